@@ -84,7 +84,7 @@ namespace Tests.Chart017
         internal static Dictionary<int, int> Paint(AdvancedChartControl chart)
         {
             chart.RenderTimer.Invalidated = true;
-            chart.RenderTimer.Flush();
+            chart.RenderTimer.RedrawIfNeeded();
             Dictionary<int, int> colours = new Dictionary<int, int>();
             using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
             {
@@ -423,12 +423,12 @@ namespace Tests.Chart017
             try
             {
                 ChartStyles.PropertyItem saved = ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair");
-                ((ChartStyles.LineStyle)saved.Value).Set(new ChartStyles.LineStyle(Color.Orange, 2, 3) { Checked = true });
+                ((ChartStyles.LineStyle)saved.Value).Set(new ChartStyles.LineStyle(Color.Orange, 2, 3) { visible = true });
                 chart.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem(saved.ToXmlNode()) });
 
                 ChartStyles.LineStyle restored = (ChartStyles.LineStyle)ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair").Value;
-                Assert.Equal(Color.Orange.ToArgb(), restored.Color.ToArgb());
-                Assert.Equal(3, restored.Width);
+                Assert.Equal(Color.Orange.ToArgb(), restored.lineColor.ToArgb());
+                Assert.Equal(3, restored.width);
             }
             finally
             {
@@ -478,7 +478,7 @@ namespace Tests.Chart017
         internal sealed class InstrumentBars : ExportedHistorySeries
         {
             public InstrumentBars(ExportedHistorySeries bars, Trading.Orders.IInstrument instrument)
-                : base(bars.InstrumentDescription, null, new TimeFrameInfo(1, 1), new List<BaseInterval>(bars.GetItems()), 0)
+                : base(bars.InstrumentDescription, null, new TimeFrameInfo(1, 1), new List<BaseInterval>(bars.b), 0)
             {
                 baseInstrument = instrument;
             }
@@ -488,7 +488,7 @@ namespace Tests.Chart017
         internal static Color[] Segment(AdvancedChartControl chart, Point from, Point to)
         {
             chart.RenderTimer.Invalidated = true;
-            chart.RenderTimer.Flush();
+            chart.RenderTimer.RedrawIfNeeded();
             List<Color> pixels = new List<Color>();
             using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
             {

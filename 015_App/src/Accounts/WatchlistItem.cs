@@ -660,7 +660,7 @@ namespace Accounts
 					if (Instrument != null)
 						return Instrument is SyntheticInstrument ? Charting.Localization2.Translate("panel.watchlist.NA") : Utils.FormatDate((DateTime)value);
 					else
-						return (contractYear >= Utils.Now().Year) ? InstrumentFormatter.FormatExpirationDate(Instrument, contractDay, contractMonth, contractYear) : Charting.Localization2.Translate("panel.watchlist.No expiry date");
+						return (contractYear >= Utils.ServerTime.Year) ? InstrumentFormatter.FormatExpirationDate(Instrument, contractDay, contractMonth, contractYear) : Charting.Localization2.Translate("panel.watchlist.No expiry date");
 				case ColumnKind.Panel_Watchlist_Comment:
 					// Line breaks become spaces so a multi-line comment fits on one cell line. For
 					// example "a\nb" shows as "a b".
@@ -1483,10 +1483,10 @@ namespace Accounts
 				// Each filter evaluates only one instrument with no account list, in check-only
 				// mode. The two filters differ only in the numeric code passed.
 				AccountFilter orderFilter = new AccountFilter((List<Account>)null, Instrument, 10030, Utils.DefaultProductType);
-				orderFilter.SetCheckOnly(true);
+				orderFilter.CheckOnly = true;
 				ValidationResult orderResult = AccountFilterEvaluator.Evaluate(orderFilter);
 				AccountFilter marketOrderFilter = new AccountFilter((List<Account>)null, Instrument, 10031, Utils.DefaultProductType);
-				marketOrderFilter.SetCheckOnly(true);
+				marketOrderFilter.CheckOnly = true;
 				ValidationResult marketOrderResult = AccountFilterEvaluator.Evaluate(marketOrderFilter);
 				// A restricted result disables the cell and clears its Restriction. Otherwise the
 				// cell is enabled and the result's restriction is stored.

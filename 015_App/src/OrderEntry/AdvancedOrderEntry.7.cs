@@ -56,7 +56,7 @@ namespace OrderEntry
 				}
 				catch (Exception e)
 				{
-					Utils.handleException(e, "NewStyleOrderEntryPanel::Properties");
+					Utils.LogException(e, "NewStyleOrderEntryPanel::Properties");
 				}
 				return result;
 			}
@@ -96,7 +96,7 @@ namespace OrderEntry
 			}
 			catch (Exception ex)
 			{
-				Utils.handleException(ex, "NewStyleOrderEntryPanel::callBack");
+				Utils.LogException(ex, "NewStyleOrderEntryPanel::callBack");
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace OrderEntry
 				}
 				catch (Exception ex)
 				{
-					Utils.handleException(ex, "NewStyleOrderEntryPanel::XmlSettingsTemplate(get)");
+					Utils.LogException(ex, "NewStyleOrderEntryPanel::XmlSettingsTemplate(get)");
 				}
 				return xmlElement;
 			}
@@ -137,7 +137,7 @@ namespace OrderEntry
 				}
 				catch (Exception ex)
 				{
-					Utils.handleException(ex, "NewStyleOrderEntryPanel::XmlSettingsTemplate(set)");
+					Utils.LogException(ex, "NewStyleOrderEntryPanel::XmlSettingsTemplate(set)");
 				}
 			}
 		}
@@ -196,7 +196,7 @@ namespace OrderEntry
 					}
 
 					if (advancedOrderType != null)
-						OrderEntryState.SetOrderType(advancedOrderType.OrderTypeId);
+						OrderEntryState.OrderType = advancedOrderType.OrderTypeId;
 				}
 				catch { }
 
@@ -209,7 +209,7 @@ namespace OrderEntry
 						stopPrice = (double)param.GetStopPrice();
 						// Prices are written into the advanced parameters supplied with the order
 						// when there are any, otherwise into the panel's own list.
-						SetStopPrice((decimal)stopPrice, param.GetAdvancedParams()?.AdvancedParams ?? advancedParamList);
+						SetStopPrice((decimal)stopPrice, param.GetAdvancedParams()?.Legs ?? advancedParamList);
 					}
 				}
 
@@ -217,7 +217,7 @@ namespace OrderEntry
 				if (param.GetPrice() != null)
 				{
 					price = (double)param.GetPrice();
-					SetPrice((decimal)price, param.GetAdvancedParams()?.AdvancedParams ?? advancedParamList);
+					SetPrice((decimal)price, param.GetAdvancedParams()?.Legs ?? advancedParamList);
 				}
 
 				if (param.GetExpireType() != null)
@@ -399,7 +399,7 @@ namespace OrderEntry
 			PropertyItem priceItem = PropertyItem.Find(advancedParams, name);
 			// If the parameter is missing, no value is set, but the display helper is still called
 			// with null.
-			priceItem?.SetValue((double)price);
+			priceItem?.Value = (double)price;
 
 			AdvancedLayoutHelper.SetMainControlValue(priceItem, FindControlForParam(priceItem));
 		}
@@ -412,7 +412,7 @@ namespace OrderEntry
 		public void SetStopPrice(decimal price, ArrayList advancedParams)
 		{
 			PropertyItem priceItem = PropertyItem.Find(advancedParams, "StopPrice");
-			priceItem?.SetValue((double)price);
+			priceItem?.Value = (double)price;
 
 			AdvancedLayoutHelper.SetMainControlValue(priceItem, FindControlForParam(priceItem));
 		}

@@ -129,9 +129,9 @@ namespace Scalper2
 
                 // Font size is offered as a number clamped to 6 through 32 in steps of 1.
                 PropertyItem fontProperty = new PropertyItem("property.ScalperGeneralSettings.MainTextFont", textFont.Size, 0, "property.appearance");
-                fontProperty.SetMinimum(6d);
-                fontProperty.SetMaximum(32d);
-                fontProperty.SetIncrement(1d);
+                fontProperty.MinValue = 6d;
+                fontProperty.MaxValue = 32d;
+                fontProperty.Increment = 1d;
                 fontProperty.SortIndex = 5;
                 fontProperty.Group = baseGroup;
                 properties.Add(fontProperty);
@@ -186,11 +186,11 @@ namespace Scalper2
             {
                 // A hard cast, unlike the other settings: a non-PenSettings value here throws.
                 PenSettings penSettings = (PenSettings)property.Value;
-                newOrderPen.Color = penSettings.Color;
+                newOrderPen.Color = penSettings.lineColor;
                 // SetDashStyle returns the pen it hands back, which replaces the field, so the
                 // alignment is set again afterwards on that result.
-                newOrderPen = Utils.ApplyLineStyle(newOrderPen, penSettings.Style);
-                newOrderPen.Width = penSettings.Width;
+                newOrderPen = Utils.ApplyLineStyle(newOrderPen, penSettings.dashStyle);
+                newOrderPen.Width = penSettings.width;
                 newOrderPen.Alignment = PenAlignment.Inset;
             }
 

@@ -71,14 +71,14 @@ namespace Screens
         {
             // The click throttle is measured from here, so the first click within the throttle
             // interval of opening is ignored.
-            lastExecuteTime = Utils.Now();
+            lastExecuteTime = Utils.ServerTime;
 
             this.InitializeComponent();
 
             asset1ComboBox.AutoComplete = true;
             FormBorderStyle = FormBorderStyle.FixedSingle;
-            withdrawalNumeric.SetControlStyleChangeble(true);
-            avaliableNumeric.SetControlStyleChangeble(true);
+            withdrawalNumeric.ControlStyleChangeable = true;
+            avaliableNumeric.ControlStyleChangeable = true;
             isDrawCaptionSeparator = true;
             executeButton.Focus();
             Localize();
@@ -315,7 +315,7 @@ namespace Screens
                 withdrawalNumeric.SetDecimalPlaces(cacheAssetBalance.Asset.Point);
                 avaliableNumeric.SetIncrement((decimal)cacheAssetBalance.Asset.MinChange);
                 withdrawalNumeric.SetIncrement((decimal)cacheAssetBalance.Asset.MinChange);
-                withdrawalNumeric.SetXMultiplierReferenceValue((decimal)cacheAssetBalance.Asset.MinChange);
+                withdrawalNumeric.XMultiplierReferenceValue = (decimal)cacheAssetBalance.Asset.MinChange;
             }
             else
             {
@@ -673,10 +673,10 @@ namespace Screens
 
 
             // Prevent a lot functions running
-            if ((Utils.Now().Ticks - lastExecuteTime.Ticks) < 2 * Utils.FIVE_SECONDS)
+            if ((Utils.ServerTime.Ticks - lastExecuteTime.Ticks) < 2 * Utils.FIVE_SECONDS)
                 return;
 
-            lastExecuteTime = Utils.Now();
+            lastExecuteTime = Utils.ServerTime;
 
             try
             {

@@ -103,17 +103,17 @@ namespace TradingIdeas2
             // every variant of the action), so the card's chart offers no menus or tools.
             foreach (Charting.ChartActionType aux in Enum.GetValues(typeof(Charting.ChartActionType)))
             {
-                this.ChartView.ActionOverrides[aux] = null;
+                this.ChartView.DisabledActions[aux] = null;
             }
 
             this.ChartView.priceIndicatorParams.Visible = false;
             this.ChartView.VolumeRenderer.Visible = false;
             this.ChartView.SessionBreaksWindow.Visible = false;
-            this.ChartView.GetChartInfoPanel().Visible = false;
+            this.ChartView.ChartSession.Visible = false;
 
             // Hides the high/low, range and bar count readouts while leaving other calculations
             // visible: on this chart they are rows of its data box.
-            Charting.DataBoxWindow calcsPanel = this.ChartView.GetChartInfoPanel();
+            Charting.DataBoxWindow calcsPanel = this.ChartView.ChartSession;
             calcsPanel?.SetItemVisible(Charting.InfoWindowItemType.High, false);
             calcsPanel?.SetItemVisible(Charting.InfoWindowItemType.Low, false);
             calcsPanel?.SetItemVisible(Charting.InfoWindowItemType.HighLow, false);

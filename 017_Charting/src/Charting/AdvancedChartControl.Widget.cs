@@ -136,7 +136,7 @@ namespace Charting
         /// <summary>The chart shows the instrument (the model takes it, as the panel's Instrument setter hands it over); the flag is the caller's reload request, which the model's change already causes.</summary>
         public void SetInstrument(Trading.Orders.IInstrument instrument, bool reload)
         {
-            this.ChartModel?.SetInstrument(instrument);
+            this.ChartModel?.Instrument = instrument;
         }
 
         /// <summary>The hot key's reset of the view: the main window's zoom back to its default and its price scale to auto scale.</summary>
@@ -149,9 +149,6 @@ namespace Charting
 
         /// <summary>What the chart asks for the analysis tools' tool strip item (the panel hands its menu's item over).</summary>
         public Func<System.Windows.Forms.ToolStripItem> GetCustomToolstripItem { get; set; }
-
-        /// <summary>The chart's overlays (other instruments drawn on it), as the panel refreshes their instruments.</summary>
-        public System.Collections.Generic.List<InstrumentChartController> IndicatorProviders => this.Overlays;
 
         /// <summary>The bars the chart shows (its main series' data).</summary>
         public CashItem GetChartData() => this.CurrentSeries?.CashItem;
@@ -166,12 +163,6 @@ namespace Charting
             return period == null ? instrument.DisplayName : instrument.DisplayName + " " + period;
         }
 
-        /// <summary>The view built anew after a template was applied (the chart's reload, with the same three switches).</summary>
-        public void CreateViewInfo(bool reload, bool quietLoad, bool continueLoadingRequest)
-        {
-            this.ReloadChart(reload, quietLoad, continueLoadingRequest);
-        }
-
         /// <summary>Whether the order entry beside the chart places OCO orders (the chart's visual trading shows them as one group).</summary>
         public bool OcoMode { get; private set; }
 
@@ -182,8 +173,6 @@ namespace Charting
 
         /// <summary>The main series' drawing as the panel's candle and bar time series (one renderer draws both styles).</summary>
         public IAdvancedChartTimeSeriesDrawings CandleStickTimeSeries => this.CurrentSeriesRenderer;
-
-        public IAdvancedChartTimeSeriesDrawings BarTimeSeries => this.CurrentSeriesRenderer;
 
         private DrawingTypeProvider drawingTypeProvider;
 
@@ -245,12 +234,6 @@ namespace Charting
                     list.Add(new PropertyItem(child));
             }
             return list;
-        }
-
-        /// <summary>The panel's recalculation pass: the chart draws its current state again.</summary>
-        public void Recalculate()
-        {
-            this.RequestRedraw();
         }
     }
 

@@ -12,9 +12,6 @@ namespace Charting
         /// </summary>
         public DataMode Mode { get; set; } = DataMode.Regular;
 
-        /// <summary>The back tester points its chart at a test's instrument and account with these (the properties' setters).</summary>
-        public void SetInstrument(Trading.Orders.IInstrument instrument) { this.Instrument = instrument; }
-
         /// <summary>The server does not allow the charts' volume bars (the main form sets it from FUNCTION_CHART_VOLUME_BARS on every reload).</summary>
         public static bool VolumeBarsDisabled { get; set; }
 
@@ -28,13 +25,6 @@ namespace Charting
             if (this.selection != null)
                 this.CurrentSelection = this.selection.CloneWith(this.selection.Period, historyType);
         }
-
-        /// <summary>
-        /// Whether the chart allows its alerts and its volume dots (the panel settings screen shows
-        /// their pages only then): the chart's allowed-actions check, as for its other actions.
-        /// </summary>
-        /// <summary>The drawing styles the current selection allows (kept by UpdateDrawingTypes; the panel's style combo lists them).</summary>
-        public System.Collections.Generic.List<com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType> AvailableDrawingTypes => this.allowedDrawingTypes;
 
         public bool IsAlertsAllowed() { return this.isChartAllowed == null || this.isChartAllowed(ChartActionType.Alerts); }
         public bool IsVolumeDotsAllowed() { return this.isChartAllowed == null || this.isChartAllowed(ChartActionType.VolumeDots); }

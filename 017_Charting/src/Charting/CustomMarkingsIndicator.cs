@@ -126,17 +126,17 @@ namespace Charting {
                 main = new ChartStyles.PropertyItem("property.CustomYMarkingValue", customYMarkingValue, 1, pscateg);
                 main.SortIndex = 1;
                 main.Enabled = useCustomYMarkings;
-                main.SetMinimum(0);
-                main.SetDecimalPlaces(1);
-                main.SetIncrement(1);
+                main.MinValue = 0;
+                main.DecimalPlaces = 1;
+                main.Increment = 1;
                 main.Tag = scaleMarkSep;
                 pl.Add(main);
 
                 main = new ChartStyles.PropertyItem("property.HighlightMarkingsStep", new CheckedValue(highlightMarkingsEnabled, highlightMarkingsStep), 186, pscateg);
                 main.SortIndex = 2;
-                main.SetDecimalPlaces(0);
-                main.SetIncrement(1);
-                main.SetMinimum(0);
+                main.DecimalPlaces = 0;
+                main.Increment = 1;
+                main.MinValue = 0;
                 // The highlight line item depends on this one, because its Enabled flag follows
                 // highlightMarkingsEnabled.
                 main.DependentNames.Add("GridPriceHighLight");
@@ -183,19 +183,19 @@ namespace Charting {
 
                 prop = ChartStyles.PropertyItem.Find(properties, "GridPriceHighLight");
                 if (prop != null && prop.Value != null) {
-                    GridLineWidth = ((ChartStyles.LineStyle)prop.Value).Width;
-                    GridLineColor = ((ChartStyles.LineStyle)prop.Value).Color;
+                    GridLineWidth = ((ChartStyles.LineStyle)prop.Value).width;
+                    GridLineColor = ((ChartStyles.LineStyle)prop.Value).lineColor;
                     // Style carries the highlight width, matching how Properties builds the item,
                     // and the setter also updates scaleFormat.
-                    HighlightWidth = ((ChartStyles.LineStyle)prop.Value).Style;
+                    HighlightWidth = ((ChartStyles.LineStyle)prop.Value).dashStyle;
                 }
                 customYMarkingValue = (double)ChartStyles.PropertyItem.GetValue(properties, "property.CustomYMarkingValue", customYMarkingValue);
                 prop = ChartStyles.PropertyItem.Find(properties, "GridPrice");
                 if (prop != null && prop.Value != null) {
-                    GridColor = ((ChartStyles.LineStyle)prop.Value).Color;
-                    GridLineStyle = ((ChartStyles.LineStyle)prop.Value).Style;
+                    GridColor = ((ChartStyles.LineStyle)prop.Value).lineColor;
+                    GridLineStyle = ((ChartStyles.LineStyle)prop.Value).dashStyle;
                     gridAllowNoneColor = ((ChartStyles.LineStyle)prop.Value).AllowNoneColor;
-                    GridWidth = ((ChartStyles.LineStyle)prop.Value).Width;
+                    GridWidth = ((ChartStyles.LineStyle)prop.Value).width;
                 }
 
                 // Colours travel as ARGB ints, so they are unboxed as int and rebuilt here.

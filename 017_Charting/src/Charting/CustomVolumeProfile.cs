@@ -36,7 +36,7 @@ namespace Charting
         /// Subscribes to the chart's history event; Dispose must unsubscribe, or the chart keeps
         /// this instance alive.
         /// </summary>
-        public CustomVolumeProfile(AdvancedChartControl chart) : base(chart, null, chart.Settings, chart.MainWindow2, chart.Host)
+        public CustomVolumeProfile(AdvancedChartControl chart) : base(chart, null, chart.ScaleSettings, chart.MainWindow2, chart.Host)
         {
             _protoBarWidth = 100;
             Visible = true;
@@ -71,11 +71,11 @@ namespace Charting
             EndDate = new DateTime(x2);
 
 
-            if (_chart != null && _chart.CurrentSeries != null)
+            if (chart != null && chart.CurrentSeries != null)
             {
                 // The period is taken from the current series so the profile uses the same bar
                 // interval as the chart.
-                DataSource = _chart.CurrentSeries.CashItem;
+                DataSource = chart.CurrentSeries.CashItem;
                 RequestLoad();
             }
         }
@@ -94,7 +94,7 @@ namespace Charting
             // are cached yet.
             if (IsLoading)
             {
-                _chart.DrawLoadingLabel(gr, _loadingText, _loadingFont, _loadingBrush, _loadingTextColor, new Point(Rectangle.Left + 20, Rectangle.Bottom - 25), _iterateState);
+                chart.DrawLoadingLabel(gr, _loadingText, _loadingFont, _loadingBrush, _loadingTextColor, new Point(Rectangle.Left + 20, Rectangle.Bottom - 25), _iterateState);
             }
 
             if (_cachedPoints.Count == 0)
@@ -118,8 +118,8 @@ namespace Charting
         {
             // Unsubscribe before nulling _chart; the reverse order would throw on the null
             // reference.
-            _chart.LoadHistoryNewFinished -= OnHistoricalDataUpdate;
-            _chart = null;
+            chart.LoadHistoryNewFinished -= OnHistoricalDataUpdate;
+            chart = null;
             base.Dispose();
         }
 
@@ -142,8 +142,8 @@ namespace Charting
                     GroupIndex = 0,
                     Value = new object[]
                 {
-                    new ComboItem("property.DockStyle.Left".Localized(), (int)DockStyle.Left),
-                    new ComboItem("property.DockStyle.Right".Localized(), (int)DockStyle.Right)
+                    new ComboItem("property.DockStyle.Left".Localize(), (int)DockStyle.Left),
+                    new ComboItem("property.DockStyle.Right".Localize(), (int)DockStyle.Right)
                 }
                 };
                 properties.Add(p);
@@ -227,7 +227,7 @@ namespace Charting
             base.ThemeChanged();
             // Loading-label resources are refreshed only here, so ThemeChanged must run before the
             // first draw while loading.
-            _loadingFont = new Font(AppHost.AppContext2.GetInstance().GetFonts().GetSmallFont(), FontStyle.Regular);
+            _loadingFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetSmallFont(), FontStyle.Regular);
             _loadingBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartLoadIndicatorBrush;
             _loadingTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_LoadIndicatorForeColor;
         }
@@ -235,7 +235,7 @@ namespace Charting
         public override void Localize()
         {
             base.Localize();
-            _loadingText = "chart.loadingTickData".Localized();
+            _loadingText = "chart.loadingTickData".Localize();
         }
 
         /// <summary>

@@ -658,8 +658,8 @@ namespace App.Commands
                 DisplayIndex = column.DisplayIndex,
                 HeaderKey = column.Key,
                 HeaderText = column.HeaderText,
-                ToolTip = column.ToolTip,
-                DisplayRectangle = column.Rectangle
+                ToolTip = column.Description,
+                DisplayRectangle = column.Bounds
             };
         }
 
@@ -672,7 +672,7 @@ namespace App.Commands
             {
                 // Columns that are hidden or have a zero-size rectangle are dropped, so exported
                 // columns may not line up with cell indexes.
-                if (column.Visible && column.Rectangle.Width > 0 && column.Rectangle.Height > 0)
+                if (column.Visible && column.Bounds.Width > 0 && column.Bounds.Height > 0)
                 {
                     tableData.ColumnsData.Add(column.ToColumnData());
                 }
@@ -699,7 +699,7 @@ namespace App.Commands
                 rowData.GroupValue = groupRow.GroupKey;
                 return rowData;
             }
-            for (int i = 0; i < row.Cells.GetCount(); i++)
+            for (int i = 0; i < row.Cells.Count; i++)
             {
                 // Cell i is matched to column i by position, and the same visibility and size
                 // rules as the column export are applied so rows and headers stay aligned.

@@ -87,9 +87,9 @@ namespace App.Panels
 				}
 				// Each indicator follows the same rule: hide it when its flag is off or the
 				// instrument is an index. A missing indicator is skipped.
-				if (chartControl.BarPattern != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
+				if (chartControl.DragRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
 				{
-					((ChartElement)chartControl.BarPattern).Visible = false;
+					((ChartElement)chartControl.DragRenderer).Visible = false;
 				}
 				if (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") || featuresUnavailable)
 				{
@@ -106,9 +106,9 @@ namespace App.Panels
 						((ChartElement)chartControl.RightVolumeProfile).Visible = false;
 					}
 				}
-				if (chartControl.GetBarStatisticIndicator() != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
+				if (chartControl.OrderRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
 				{
-					((ChartElement)chartControl.GetBarStatisticIndicator()).Visible = false;
+					((ChartElement)chartControl.OrderRenderer).Visible = false;
 				}
 				if (chartControl.ChangeSymbolRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
 				{
@@ -146,7 +146,7 @@ namespace App.Panels
 			// A missing chart, data or source counts as not historical.
 			bool? isHistorical = chartControl?.GetChartData()?.Quotes?.IsHistorical();
 			value = isHistorical.GetValueOrDefault();
-			timeAndSalesController.LoadData(Instrument, leftUTC, rightUTC, chartControl?.GetChartData()?.GetPeriod(), value);
+			timeAndSalesController.LoadData(Instrument, leftUTC, rightUTC, chartControl?.GetChartData()?.Period, value);
 		}
 
 		private void RequestDataRangeFromTicks(double leftUTC, double rightUTC)
@@ -200,7 +200,7 @@ namespace App.Panels
 					if (drawingStyleCombobox != null)
 					{
 						((ArrayList)drawingStyleCombobox.Items).Clear();
-						List<AdvancedChartDrawingType> drawingTypes = chartControl.ViewSettings.AvailableDrawingTypes;
+						List<AdvancedChartDrawingType> drawingTypes = chartControl.ViewSettings.allowedDrawingTypes;
 						foreach (AdvancedChartDrawingType drawingType in drawingTypes)
 						{
 							((ArrayList)drawingStyleCombobox.Items).Add((object)new Utils.ComboItem(Localization2.Translate("chart.tool." + drawingType.ToString().ToLower()), (object)drawingType));
@@ -261,10 +261,10 @@ namespace App.Panels
 			}
 			// A null item or source counts as not historical.
 			value = isHistorical.GetValueOrDefault();
-			timeAndSalesController?.LoadData(Instrument, timeAndSalesItem, cashItem?.GetPeriod(), value);
+			timeAndSalesController?.LoadData(Instrument, timeAndSalesItem, cashItem?.Period, value);
 			if (seriesLegend != null)
 			{
-				((ChartElement)seriesLegend).Series = (ChartSeries)chartControl.GetMainSeries();
+				((ChartElement)seriesLegend).Series = (ChartSeries)chartControl.CurrentSeries;
 				seriesLegend.RefreshLayout(-1);
 			}
 		}

@@ -154,7 +154,7 @@ namespace TalnoNor.Workspaces
         {
             get
             {
-                XmlNode workSpaceMgrNode = XmlDocumentFactory.Document.CreateElement("workspaseMgr");
+                XmlNode workSpaceMgrNode = XmlDocumentFactory.XmlDocumentProvider.CreateElement("workspaseMgr");
 
                 workSpaceMgrNode.AppendChild(new ConnectionField("countMAX", kMaxWorkspaceCount, 0, "property.hidden").ToXmlNode());
                 workSpaceMgrNode.AppendChild(new ConnectionField("selectedWS", ActiveWorkspace.Name, 3, "property.hidden").ToXmlNode());
@@ -769,7 +769,7 @@ namespace TalnoNor.Workspaces
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex, "LoadWorkSpace");
+                Utils.LogException(ex, "LoadWorkSpace");
             }
         }
 
@@ -805,7 +805,7 @@ namespace TalnoNor.Workspaces
             {
                 string targetLocation = Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, defaultWrkName);
                 string destLocation = Path.Combine(AppPaths.AppPaths.CurrentWorkspaceFolder, defaultWrkName);
-                Utils.LogError(fnex, "targetLocation = " + targetLocation + "/ destLocation = " + destLocation);
+                Utils.LogException(fnex, "targetLocation = " + targetLocation + "/ destLocation = " + destLocation);
             }
             catch (Exception ex)
             {
