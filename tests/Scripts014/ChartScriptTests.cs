@@ -146,6 +146,73 @@ namespace Tests.Scripts014
         }
 
         /// <summary>
+        /// An overlay study keeps the price pane after OK in its settings window: ATR Bands (drawn over the
+        /// prices) beside OBV (a pane of its own) on the EUR/USD chart panel; the bands' settings confirmed,
+        /// then OBV removed (the chart lays its panes out again), the bands stay in the price window.
+        /// </summary>
+        [Fact]
+        public void OverlayStudyKeepsThePricePaneAfterItsSettings()
+        {
+            Connect(server);
+            Form form;
+            Tests.Chart017.ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            App.Panels.AdvancedChartPanel2 panel = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            bool confirmed = false;
+            timer.Tick += (s, e) =>
+            {
+                App.Binding.PropertiesForm editor = Application.OpenForms.OfType<App.Binding.PropertiesForm>().FirstOrDefault();
+                if (editor == null)
+                    return;
+                timer.Stop();
+                typeof(App.Binding.PropertiesForm).GetMethod("OnOkApplyClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor, new object[] { null, EventArgs.Empty });
+                confirmed = true;
+            };
+            try
+            {
+                panel = new App.Panels.AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                AdvancedChartControl chart = panel.Chart;
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+
+                ScriptIndicator bands = ScriptIndicator.FromScript((ICSharpScript)Activator.CreateInstance(scripts.Assemblies["001_ATRBands/src/ATRBands.cs"].GetType("ATRBands.ATRBands")));
+                Assert.True(chart.AddIndicator(bands, false, true, false, true));
+                Assembly library = scripts.Assemblies["022_Volume/src/OBV.cs"];
+                ConstructorInfo constructor = library.GetType("Volume.OBV").GetConstructor(Type.EmptyTypes);
+                ProjectModel.ProjectEntry entry = new ProjectModel.ProjectEntry("On Balance Volume", Path.Combine(Path.GetDirectoryName(library.Location), "OBV.class"),
+                    constructor, ScriptHosting.ScriptHost.ParseGenInfo(ScriptHosting.ScriptHost.CreateScript(constructor)), library.Location);
+                ScriptIndicator obv = TradeApplication.Instance.TradeManager.ModuleStore.LoadIndicator(entry);
+                Assert.True(chart.AddIndicator(obv, false, true, true, true));
+                Assert.True(WaitFor(() => bands.BarCount > 0 && obv.BarCount > 0), "the studies did not run");
+                Assert.Equal(2, chart.WindowsContainer.Windows2.Count);
+                AdvancedChartBaseIndicatorRenderer bandsPlate = chart.WindowsContainer.Windows2[0].SeriesGroup.Indicators.Last();
+                AdvancedChartBaseIndicatorRenderer obvPlate = chart.WindowsContainer.Windows2[1].SeriesGroup.Indicators.Single();
+
+                timer.Start();
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.PlateIndicatorSettings, bandsPlate, true), false);
+                Assert.True(WaitFor(() => confirmed), "the settings window did not open");
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.IndicatorRemove, obvPlate, true), false);
+
+                Assert.Single(chart.WindowsContainer.Windows2);
+                Assert.Contains(bandsPlate, chart.WindowsContainer.Windows2[0].SeriesGroup.Indicators);
+            }
+            finally
+            {
+                timer.Dispose();
+                if (panel != null)
+                    Tests.Chart017.ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The program's start steps that a login needs: the vendor plug-in found beside the program,
         /// the application set up, its connection list from the settings' connection node, the active
         /// one connected; waits until the session's data is loaded.
