@@ -136,6 +136,43 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// After a switch to 15-minute bars (the panel's reset-time-frame request) the EUR/USD chart shows
+        /// its newest bars, though the one-minute view had been dragged back to older ones.
+        /// </summary>
+        [Fact]
+        public void TimeFrameSwitchShowsTheNewestBars()
+        {
+            Connect();
+            Form form = null;
+            try
+            {
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                ChartTests.Paint(chart);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 200, 200);
+                ChartTests.Mouse(chart, "OnMouseDown", MouseButtons.Left, 200, 200);
+                for (int x = 220; x <= 600; x += 20)
+                    ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.Left, x, 200);
+                ChartTests.Mouse(chart, "OnMouseUp", MouseButtons.Left, 600, 200);
+                ChartTests.Paint(chart);
+                Assert.True(chart.MainWindow2.LastBar < chart.CurrentSeries.Count - 10, "the drag did not move the view back");
+                ChartHost minuteBars = chart.CurrentSeries.CashItem;
+
+                chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(15, -1));
+                Assert.True(WaitFor(() => !chart.IsLoading && chart.CurrentSeries.CashItem != minuteBars && chart.CurrentSeries.Count > 10), "no 15-minute bars reached the chart");
+                ChartTests.Paint(chart);
+                Assert.True(chart.MainWindow2.LastBar >= chart.CurrentSeries.Count - 1, "the view ends at bar " + chart.MainWindow2.LastBar + " of " + chart.CurrentSeries.Count);
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A chart type chosen in the chart panel's time-frame selector (the panel's reset-time-frame
         /// request, each type with its default settings) makes the chart load its history again and
         /// build that type's bars from it, which it draws: Renko bricks of 10 points, Kagi lines
