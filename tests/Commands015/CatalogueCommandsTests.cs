@@ -165,6 +165,34 @@ namespace Tests.Commands015
             }
         }
 
+        /// <summary>The sidebar offers its logout button while the session is connected and its login button once it is not.</summary>
+        [Fact]
+        public void SidebarOffersLogoutWhileConnected()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            using (Form form = new Form())
+            {
+                var sidebar = new OrderEntry2.SidebarControl();
+                form.Controls.Add(sidebar);
+                form.Show();
+                Func<string, Control> button = name => (Control)typeof(OrderEntry2.SidebarControl).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sidebar);
+                try
+                {
+                    sidebar.UpdateConnectionStatus();
+                    Assert.True(button("logoutButton").Visible);
+                    Assert.False(button("loginButton").Visible);
+
+                    sidebar.SetConnectionStatus(OrderEntry2.ConnectionStatusBox.ConnectionState.Disconnected);
+                    Assert.True(button("loginButton").Visible);
+                    Assert.False(button("logoutButton").Visible);
+                }
+                finally
+                {
+                    TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+                }
+            }
+        }
+
         /// <summary>
         /// Each command of the catalogue (the menus, the toolbar's Customize dialog, the account and sidebar menus, the
         /// builder's keys and run menu) has its action. Out: the workspace bar switch, which no menu or dialog offers and

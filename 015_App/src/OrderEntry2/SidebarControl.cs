@@ -289,8 +289,8 @@ namespace OrderEntry2 {
       // Drawing is suspended so that both buttons change in a single repaint.
       Charting.DrawingHelper.SuspendDrawing(this);
 
-      loginButton.Visible = !isDisconnected;
-      logoutButton.Visible = isDisconnected;
+      loginButton.Visible = isDisconnected;
+      logoutButton.Visible = !isDisconnected;
 
       Charting.DrawingHelper.ResumeDrawing(this);
     }
