@@ -214,6 +214,71 @@ namespace Tests.OrderEntry015
             }
         }
 
+        /// <summary>
+        /// A basket row's symbol cell is edited in the symbol lookup: a symbol typed in it and confirmed (Enter) becomes
+        /// the row's order's instrument, and the row stays.
+        /// </summary>
+        [Fact]
+        public void BasketRowTakesTheSymbolTypedInItsCell()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            App.Panels.BasketPanel panel = null;
+            Timer dialogDriver = new Timer { Interval = 200 };
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                Trading.Orders.IInstrument gbpUsd = cache.Instruments.GetInstrumentByTradableRoute("1002", 1);
+                panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("BASKETPANEL");
+                panel.Show();
+                panel.SetPanelMode(null);
+                panel.populate();
+                Application.DoEvents();
+                QuickTableControls.QuickTable grid = Descendants(panel).OfType<QuickTableControls.QuickTable>().Single();
+                dialogDriver.Tick += (sender, e) =>
+                {
+                    OrderEntry.AdvancedOrderEntry entry = Application.OpenForms.OfType<AccountPerformance.ResizableDialog>()
+                        .SelectMany(Descendants).OfType<OrderEntry.AdvancedOrderEntry>().FirstOrDefault();
+                    if (entry == null)
+                        return;
+                    dialogDriver.Stop();
+                    entry.SetSymbol(eurUsd);
+                    entry.SubmitOrder();
+                };
+                dialogDriver.Start();
+                panel.GetMenuCommandById("panel.BasketOrder.menu.AddBasket").PerformClick();
+                QuickTableControls.TableRow tableRow = grid.Rows.Cast<QuickTableControls.TableRow>().Single();
+                Accounts.BasketOrderItem row = (Accounts.BasketOrderItem)tableRow.Data;
+                QuickTableControls.QuickTableCell symbolCell = tableRow.Cells[2, true];
+                // (a double click on the symbol cell, "gbp/usd" typed, Enter)
+                AccountLookup.AdvancedSymbolLookup lookup = Assert.IsType<AccountLookup.AdvancedSymbolLookup>(grid.BeginCellEdit(symbolCell.Style, symbolCell, tableRow));
+                lookup.Text = "gbp/usd";
+                System.Threading.Tasks.Task confirmed = lookup.ConfirmSearchAsync();
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return confirmed.IsCompleted && !grid.IsEditing; }), "the edit did not end");
+                Application.DoEvents();
+                Assert.Same(row, grid.Rows.Cast<QuickTableControls.TableRow>().Single().Data);
+                Assert.Equal(gbpUsd, row.Order.GetInstrument());
+            }
+            finally
+            {
+                dialogDriver.Dispose();
+                foreach (Form open in Application.OpenForms.OfType<AccountPerformance.ResizableDialog>().ToList())
+                    open.Dispose();
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         private static IEnumerable<Control> Descendants(Control control)
         {
             return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));

@@ -79,7 +79,7 @@ namespace QuickTableControls
 
         public decimal Maximum { get; set; }
 
-        /// <summary>How the number is shown (0 plain, 1 as an offset).</summary>
+        /// <summary>How the number is shown (0 plain, 1 as an offset); 55 marks a symbol cell.</summary>
         public int Format { get; set; }
 
         /// <summary>The choices of a list cell.</summary>
@@ -122,6 +122,17 @@ namespace QuickTableControls
         {
             object value = style.EditingCell == null ? null : style.EditingCell.Value;
             string text = style.EditingCell == null ? "" : style.EditingCell.Text;
+            if (style.Format == 55)
+            {
+                // A symbol cell (editor kind 55, as the grids' editor factory makes it) is edited in the symbol lookup:
+                // Enter applies the instrument found for the typed text, a drop-down closed without one drops the edit.
+                AccountLookup.AdvancedSymbolLookup lookup = new AccountLookup.AdvancedSymbolLookup(null, null, GridCellEditors.InstrumentPickerOptions.ShowName | GridCellEditors.InstrumentPickerOptions.Embedded);
+                lookup.ShowCurrentComboInstrument(Actions.InstrumentTypeFlags.All);
+                lookup.UpdateText(value as LorbeVik.Cache.Instruments.InstrumentDescription);
+                lookup.KeyInputSubmited += sender => style.Owner?.BeginInvoke(new Action<object>(style.Owner.EndEdit), true);
+                lookup.Cancelled += sender => style.Owner?.BeginInvoke(new Action<object>(style.Owner.EndEdit), false);
+                return lookup;
+            }
             if (style.ItemObjects != null)
             {
                 ComboBox objects = new ComboBox();
@@ -187,6 +198,9 @@ namespace QuickTableControls
         public static object GetEditorValue(Control editor, out int selIndex)
         {
             selIndex = -1;
+            AccountLookup.AdvancedSymbolLookup lookup = editor as AccountLookup.AdvancedSymbolLookup;
+            if (lookup != null)
+                return lookup.Description;
             ComboBox combo = editor as ComboBox;
             if (combo != null)
             {
