@@ -358,6 +358,48 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The position balance panel's net result of a USD/JPY position is the position's yen result, the currency
+        /// its row names that column in (the instrument's quote currency), beside its result in the account's dollars.
+        /// </summary>
+        [Fact]
+        public void PositionBalanceNetResultIsInTheQuoteCurrency()
+        {
+            App.Panels.PositionBalancePanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Trading.Orders.IInstrument usdJpy = cache.Instruments.GetInstrumentByTradableRoute("1003", 1);
+                Assert.True(PositionTests.WaitFor(() => cache.crossRatesCache.GetCrossPrice(usdJpy) < 0.1), "no cross rate for JPY");
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                panel = new App.Panels.PositionBalancePanel(Trading.Core.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
+                panel.SetPanelMode(null);
+                panel.populate();
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, usdJpy, PositionTests.Buy, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1 && positions.Positions2[0].HasQuote), "the fill made no position with a quote");
+                OrderTypes.Position2 position = positions.Positions2[0];
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    cache.Syncronizer();
+                    Accounts.PositionBalanceRow row = panel.PositionStore.Rows.ToArray().Select(r => r.Item).OfType<Accounts.PositionBalanceRow>().FirstOrDefault();
+                    if (row == null)
+                        return false;
+                    row.Refresh();
+                    double yen = (position.AveragePrice - position.Price) * position.Amount * position.Instrument.LotSize;
+                    return yen != 0 && Math.Abs((double)row.getValue(17) - yen) <= Math.Abs(yen) * 0.01 + 0.5;
+                }), "the net result is not the position's yen result");
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, usdJpy, PositionTests.Sell, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the position stayed");
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The main window's timers: the panels' totals, then their items (of the rows the table drew).</summary>
         private static void Tick(App.Panels.ApplicationPanelBase panel)
         {

@@ -65,7 +65,7 @@ namespace Accounts
 		/// <summary>The positions' value; NaN while the row holds none.</summary>
 		public double PositionValue { get; private set; } = double.NaN;
 
-		/// <summary>The positions' profit after swaps and commissions; null while one of them has no quote yet.</summary>
+		/// <summary>The positions' profit after swaps and commissions in the instrument's quote currency (the account's result divided by the cross price, as the positions panel's instrument currency columns take it; the row shows it under its Exp2); null while one of them has no quote yet.</summary>
 		public double? Net_PL { get; private set; }
 
 		public PositionBalanceData(SessionSettings sessionSettings, Account account)
@@ -114,7 +114,7 @@ namespace Accounts
 				{
 					anyQuote = true;
 					profit += position.GetOpenValue(true);
-					netProfit += position.GetNetProfit(true);
+					netProfit += position.GetNetProfit(true) / crossPrice;
 					if (curPrice < 0 && !double.IsNaN(position.AveragePrice))
 						curPrice = position.AveragePrice;
 				}
