@@ -360,7 +360,8 @@ namespace Tests.Panels015
 
         /// <summary>
         /// The position balance panel's net result of a USD/JPY position is the position's yen result, the currency
-        /// its row names that column in (the instrument's quote currency), beside its result in the account's dollars.
+        /// its row names that column in (the instrument's quote currency), beside its result in the account's dollars;
+        /// its net quantity is written in lots, the unit the row counts it in.
         /// </summary>
         [Fact]
         public void PositionBalanceNetResultIsInTheQuoteCurrency()
@@ -390,6 +391,9 @@ namespace Tests.Panels015
                     double yen = (position.AveragePrice - position.Price) * position.Amount * position.Instrument.LotSize;
                     return yen != 0 && Math.Abs((double)row.getValue(17) - yen) <= Math.Abs(yen) * 0.01 + 0.5;
                 }), "the net result is not the position's yen result");
+                // The net quantity of its 2 lots, as the session shows quantities (lots, with the lot's two decimals).
+                Accounts.PositionBalanceRow balance = panel.PositionStore.Rows.ToArray().Select(r => r.Item).OfType<Accounts.PositionBalanceRow>().Single();
+                Assert.Equal(2.0.ToString("N2"), balance.getColumnLabel(1, out object net));
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, usdJpy, PositionTests.Sell, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the position stayed");
             }

@@ -27,8 +27,8 @@ namespace Trading.Orders
         /// <summary>The instrument's quantity format: "N" with its amount decimals (the culture writes the separators).</summary>
         public static string GetNumberFormat(GAIB instrument, double value, bool showLots, System.Globalization.CultureInfo culture) { return "N" + GetRoundedLotAmount(instrument, showLots, ProductType.General); }
 
-        /// <summary>A quantity as the balance table writes it (= FormatVolume in units); the pending flag and the precision key change nothing here.</summary>
-        public static string GetQuantityText(GAIB instrument, double quantity, bool pending, string precisionKey) { return FormatVolume(instrument, quantity, false); }
+        /// <summary>A quantity as the balance table writes it: FormatVolume in lots or in units as the session shows quantities (the table's quantities are in that unit); the pending flag and the precision key change nothing here.</summary>
+        public static string GetQuantityText(GAIB instrument, double quantity, bool pending, string precisionKey) { return FormatVolume(instrument, quantity, global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots); }
 
         /// <summary>The per-symbol position limit of the account's plan (int.MaxValue: none, as the details panel reads it).</summary>
         public static int GetMaxPositionQty(GAIB instrument, Account account, ProductType productType) { return RiskPlan.GetMaxPositionQtyPerSymbol(account, instrument, productType) ?? int.MaxValue; }
