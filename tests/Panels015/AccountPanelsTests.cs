@@ -359,6 +359,39 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// An open position balance panel follows the fills of an instrument it lists: a second buy of EUR/USD
+        /// raises the row's net quantity from 2 to 4 lots, on the main window's timer ticks.
+        /// </summary>
+        [Fact]
+        public void PositionBalancePanelFollowsAFill()
+        {
+            App.Panels.PositionBalancePanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                panel = new App.Panels.PositionBalancePanel(Trading.Core.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
+                panel.SetPanelMode(null);
+                panel.populate();
+                string Net() => panel.PositionStore.Rows.ToArray().FirstOrDefault()?.Cells.ToArray()[1].Text;
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return Net() == 2.0.ToString("N2"); }), "the net shows " + Net());
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return Net() == 4.0.ToString("N2"); }), "the net shows " + Net());
+                foreach (int i in new[] { 1, 2 })
+                    Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the positions stayed");
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The position balance panel's net result of a USD/JPY position is the position's yen result, the currency
         /// its row names that column in (the instrument's quote currency), beside its result in the account's dollars;
         /// its net quantity is written in lots, the unit the row counts it in.

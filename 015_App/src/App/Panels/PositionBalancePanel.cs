@@ -503,6 +503,15 @@ namespace App.Panels
     /// </summary>
     private bool IsAccountSelectorEnabled => FeatureToggles != null && !FeatureToggles.FeatureFlags.IsSingleAccount && !FeatureToggles.IsRestrictedMode();
 
+    /// <summary>
+    /// The main window's item timer: the rows that told the table of a change (a fill, or the totals tick's
+    /// refresh at the current quotes) take their values again.
+    /// </summary>
+    public override void UpdateItems()
+    {
+      PositionStore?.ProcessUpdates();
+    }
+
     public override void RecalculateTotal()
     {
       try
