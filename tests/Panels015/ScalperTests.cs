@@ -134,6 +134,55 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// A shown scalper given EUR/USD moves its best bid with the market's quotes, and a scalper restored from its
+        /// saved settings (as a workspace restores it) shows the market again and follows it.
+        /// </summary>
+        [Fact]
+        public void ScalperBidFollowsTheMarketAlsoWhenRestored()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            App.Panels.ScalperPanel panel = null;
+            App.Panels.ScalperPanel restored = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                _ = Screens.MainForm.Instance.Handle;
+                panel = new App.Panels.ScalperPanel(Core2.AppContext.Instance) { Size = new Size(500, 700) };
+                panel.Show();
+                Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+                ladder.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                panel.populate();
+                AssertBidMoves(ladder);
+
+                restored = new App.Panels.ScalperPanel(Core2.AppContext.Instance) { Size = new Size(500, 700) };
+                restored.callBack(panel.Properties);
+                restored.Show();
+                restored.populate();
+                AssertBidMoves((Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(restored));
+            }
+            finally
+            {
+                restored?.Dispose();
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>The ladder's best bid (as its rows are built) is set and then changes with the stand-in's quotes.</summary>
+        private static void AssertBidMoves(Scalper.ScalperControl ladder)
+        {
+            FieldInfo bestBid = typeof(Scalper.ScalperControl).GetField("bestBid", BindingFlags.NonPublic | BindingFlags.Instance);
+            double first = 0;
+            Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return (first = (double)bestBid.GetValue(ladder)) > 0; }),
+                "the ladder shows no bid: instrument " + (ladder.Instrument == null ? "none" : ladder.Instrument.LastQuote == null ? "without a quote" : "quoted") + ", account " + ladder.TradingAccount);
+            Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return (double)bestBid.GetValue(ladder) != first; }), "the ladder's bid stays at " + first);
+        }
+
         /// <summary>The pixels of the ladder's paint (onto a bitmap) that stand out of its background.</summary>
         private static int TextPixels(Control ladder)
         {

@@ -309,9 +309,9 @@ namespace Scalper
             panelHost.NeedsRedraw = true;
         }
 
-        private void SubscribeQuotes() => instrument?.SubscribeListener(this, ChartPane.Quote1, 0, true);
+        private void SubscribeQuotes() => instrument?.SubscribeListener(this, ChartPane.Quote1 | ChartPane.Quote2, 0, true);
 
-        private void UnsubscribeQuotes() => instrument?.UnsubscribeListener(this, ChartPane.Quote1, 0);
+        private void UnsubscribeQuotes() => instrument?.UnsubscribeListener(this, ChartPane.Quote1 | ChartPane.Quote2, 0);
 
         #region IListener Members
 
