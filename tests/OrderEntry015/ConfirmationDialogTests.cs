@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 using App.Runtime;
 using Charting;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
@@ -66,6 +68,45 @@ namespace Tests.OrderEntry015
                 Assert.Equal(colors.TableVerticalNameForegroundColor, orderIdName.CustomForeColor);
                 Assert.Equal(colors.TableVerticalValueForegroundColor, values[0].CustomForeColor);
                 dialog.Close();
+            }
+        }
+
+        /// <summary>
+        /// The order confirmation's "show next time" box, unticked, stays unticked after a restart: the main window's
+        /// saved settings carry it and give it back when they are read at the next start.
+        /// </summary>
+        [Fact]
+        public void UntickedOrderConfirmationIsKeptAfterARestart()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            TradeHistory.TradeApplication app = TradeHistory.TradeApplication.Instance ?? new TradeHistory.TradeApplication();
+            if (app.Session == null)
+            {
+                app.Initialize();
+            }
+            Screens.MainForm main = Screens.MainForm.Instance;
+            _ = main.Handle;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                XmlDocument shipped = new XmlDocument();
+                shipped.Load(Path.Combine(Tests.Startup019.ProgramRun.ProgramBin, "program.ini"));
+                main.WorkspaceState = shipped.DocumentElement["properties"];
+                // The box unticked in the confirmation (OrderTicket.Confirm keeps the box's state).
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+
+                XmlNode saved = main.WorkspaceState.Clone();
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = true;
+                main.WorkspaceState = saved;
+
+                Assert.False(com.TalnoNor.Trading.util.Utils.SilentConfirmation);
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
             }
         }
     }

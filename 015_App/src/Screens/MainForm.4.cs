@@ -463,6 +463,10 @@ namespace Screens
 				}
 				properties.Remove(PropertyItem.Find(properties, "ribbon.enviroment.showInfoToolbar"));
 				properties.Add(new PropertyItem("ribbon.enviroment.showInfoToolbar", AdminPanelVisible, 4, "property.General"));
+				// The confirmation of new orders as it is now (the confirmation's "show next time" box switches it), which
+				// callBack reads back by this name.
+				properties.Remove(PropertyItem.Find(properties, "property.oe.confirmOrderCreate"));
+				properties.Add(new PropertyItem("property.oe.confirmOrderCreate", Utils.SilentConfirmation, 4, "property.hidden"));
 				return properties;
 			}
 			set
