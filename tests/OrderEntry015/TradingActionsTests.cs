@@ -533,6 +533,79 @@ namespace Tests.OrderEntry015
             }
         }
 
+        /// <summary>
+        /// The modify screen of a working order says nothing and stays when its order is linked as OCO with another (a
+        /// change the screen did not send); once the order is cancelled it says so and asks to be closed.
+        /// </summary>
+        [Fact]
+        public void ModifyScreenAsksToCloseOnlyWhenItsOrderLeaves()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            List<string> said = new List<string>();
+            // Answers the screen's message boxes, keeping what they said.
+            Timer answer = new Timer { Interval = 200 };
+            answer.Tick += (s, e) =>
+            {
+                foreach (OrderEntry2.AdvancedMessageBox box in Application.OpenForms.OfType<OrderEntry2.AdvancedMessageBox>().ToList())
+                {
+                    said.AddRange(Descendants(box).Select(c => c.Text));
+                    box.DialogResult = DialogResult.OK;
+                }
+            };
+            answer.Start();
+            try
+            {
+                if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+                {
+                    Control uiThread = new Control();
+                    uiThread.CreateControl();
+                    Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+                }
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                cache.ConnectionManager.PlaceOrder(Limit(cache, eurUsd, account, 0.5));
+                cache.ConnectionManager.PlaceOrder(Limit(cache, eurUsd, account, 0.6));
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 2), "the orders are not working");
+                ProtectiveOrder order = orders.Orders[0];
+                Screens.ModifyOrderScreen.OpenModifyScreen(order, 0, false, false, false, false);
+                Application.DoEvents();
+                OrderEntry.ModifyOrderPanel panel = (OrderEntry.ModifyOrderPanel)typeof(Screens.ModifyOrderScreen).GetField("modifyPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Single());
+                int closeRequests = 0;
+                panel.CloseRequested += () => closeRequests++;
+
+                Positions.OrdersPanel.ModifyOrders(orders.Orders.ToList(), reply => { });
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.All(o => o.BoundOrderId != "-1" && o.BoundOrderId != null); }), "the orders were not linked");
+                DateTime settle = DateTime.UtcNow.AddSeconds(1);
+                while (DateTime.UtcNow < settle)
+                    Application.DoEvents();
+                Assert.Equal(0, closeRequests);
+
+                cache.ConnectionManager.CancelOrderList(new List<string> { order.PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return closeRequests == 1; }), "the screen did not ask to close");
+                Assert.Contains("screen.modifyOrder.orderWasCanceledMessage", said);
+                cache.ConnectionManager.CancelOrderList(orders.Orders.Select(o => o.PositionId).ToList(), null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "the other order stayed");
+            }
+            finally
+            {
+                answer.Dispose();
+                CloseModifyScreens();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in Descendants(child))
+                    yield return grandChild;
+            }
+        }
+
         /// <summary>A working buy limit at 0.5 with the stop loss at the price given, and its modify screen opened as the orders panel's Modify opens it.</summary>
         private ProtectiveOrder OpenModifyScreenOfAnOrderWithStopLoss(double stopLoss)
         {

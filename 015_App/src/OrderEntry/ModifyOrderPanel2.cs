@@ -42,8 +42,8 @@ namespace OrderEntry
 
         public ModifyOrderPanel2(Order order, CancelRequest cancelRequestObject, bool isByGroup) : base(order, cancelRequestObject, isByGroup)
         {
-            // This subscribes to order changes. Dispose removes the handler.
-            Core2.AppContext.Instance.AccountData.GetTradingCache().OrderChanged += new DataEventHandler(OnOrderChanged);
+            // The screen hears when its order leaves the working orders (filled or cancelled). Dispose removes the handler.
+            Core2.AppContext.Instance.AccountData.GetTradingCache().OrderRemoved += new DataEventHandler(OnOrderChanged);
             // The quantity input is locked out of percent mode.
             lotsInput.LockPercent = QuantityMode.Locked;
             lotsInput.UpdateMaxQuantity();
@@ -580,7 +580,7 @@ namespace OrderEntry
         {
             base.Dispose(disposing);
             // The handler is removed after the base class has been disposed.
-            Core2.AppContext.Instance.AccountData.GetTradingCache().OrderChanged -= new DataEventHandler(OnOrderChanged);
+            Core2.AppContext.Instance.AccountData.GetTradingCache().OrderRemoved -= new DataEventHandler(OnOrderChanged);
         }
 
         protected override void tiffButtonList_SelectedIndexChanged(object sender, EventArgs e)

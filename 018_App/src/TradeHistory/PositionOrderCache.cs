@@ -995,6 +995,9 @@ namespace TradeHistory
       ProtectiveOrder order = this.FindOrder(message.OrderId);
       if (order != null)
         order.LastUpdateTime = message.CancelTime;
+      // The cancel notice carries no status of its own: a cancelled order leaves the book as cancelled.
+      if (order != null && !execute)
+        order.Status = OrderStatus.STATUS_CANCELED;
       this.RemoveOrder(order, execute, message.CloseTime);
     }
 
