@@ -636,6 +636,8 @@ namespace Tests.OrderEntry015
 
         private static void Cancel(ProtectiveOrder order)
         {
+            // An open modify screen of the order would say that it was cancelled.
+            CloseModifyScreens();
             PositionOrderCache orders = (PositionOrderCache)order.DataCache.OpenOrdersCache;
             order.DataCache.ConnectionManager.CancelOrderList(new List<string> { order.PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
             Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "the order stayed");
