@@ -119,5 +119,67 @@ namespace Tests.Chart017
                 TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// A working order's line dragged on the chart by its label is modified to the price it is dropped at,
+        /// also when an update of the order reaches the chart while the label is dragged.
+        /// </summary>
+        [Fact]
+        public void WorkingOrderDraggedByItsLabelIsModified()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            TradeHistory.DataCache2 cache = null;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                cache = Tests.Core018.PositionTests.Connect(server.Address);
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                panel.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                panel.populate();
+                panel.ShowOrderEntry = true;
+                AdvancedChartControl chart = panel.Chart;
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading; }), "no bars");
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.CreateInstance(ChartActionType.ToggleMouseTradeMenu, null, true), false);
+                ChartTests.Paint(chart);
+                ChartTests.Click(chart, 300, chart.MainWindow2.ClientRectangle.Top + 80);
+                ChartTests.Mouse(chart, "OnMouseClick", MouseButtons.Left, 300, chart.MainWindow2.ClientRectangle.Top + 80);
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.CreateInstance(ChartActionType.ToggleMouseTradeMenu, null, true), false);
+                VisualTradingChartTool trading = chart.MainWindow2.AllRenderers.OfType<VisualTradingChartTool>().Single();
+                ChartDrawing line = null;
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return (line = trading.Tools.FirstOrDefault(t => t.GetType().Name == "OrderChartTool")) != null; }), "no order line");
+                ChartTests.Paint(chart);
+                var order = (OrderTypes.PositionBase)line.GetType().GetProperty("Order").GetValue(line);
+                Func<double> linePrice = () => (double)line.GetType().GetProperty("Price").GetValue(line);
+                double price = linePrice();
+                var label = (System.Drawing.Rectangle)line.GetType().GetField("arrowRect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(line);
+                int x = label.X + label.Width / 2, y = label.Y + label.Height / 2;
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, x, y);
+                ChartTests.Mouse(chart, "OnMouseDown", MouseButtons.Left, x, y);
+                for (int step = 10; step <= 60; step += 10)
+                    ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.Left, x, y + step);
+                // The order's update, as the chart's order entry hands it on.
+                trading.AddOrderPosition(order);
+                ChartTests.Mouse(chart, "OnMouseUp", MouseButtons.Left, x, y + 60);
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return linePrice() < price; }), "the order was not modified");
+            }
+            finally
+            {
+                if (cache != null && ((TradeHistory.PositionOrderCache)cache.OpenOrdersCache).Orders.Count > 0)
+                    cache.ConnectionManager.CancelOrderList(((TradeHistory.PositionOrderCache)cache.OpenOrdersCache).Orders.Select(o => o.PositionId).ToList(), null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
     }
 }

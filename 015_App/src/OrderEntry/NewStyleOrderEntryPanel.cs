@@ -1501,7 +1501,7 @@ namespace OrderEntry
                   PositionsPanel.ClosePositionsByMode(PositionCloseAction.CLOSE_ALL, null, null, false, null, positions, VisualPlacedFrom, null);
                   break;
                }
-            case VisualTradingAction.ChangeRegularOrder:
+            case VisualTradingAction.ORDER_PENDING_PRICE_MODIFY:
                _ = AdvancedChartChangeOrderPrice((Order)parentBaseOrderPosition, AdvancedChartTradingOperationValues);
                break;
             case VisualTradingAction.Default:

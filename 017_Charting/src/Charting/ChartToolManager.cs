@@ -766,7 +766,7 @@ namespace Charting
 
                 // A press that never went past the minimum drag distance is treated as a click,
                 // not a move.
-                if (tool.Movement.IsMovingWhole)
+                if (tool.Movement.IsMoving)
                 {
                     tool.ProcessMoveFinish();
                     finish = true;
@@ -801,12 +801,12 @@ namespace Charting
                     // block the drag start.
                     snapMode.Snap(e.eventWindow, ref sx, ref sy);
 
-                    if (!d.IsMovingWhole && tool.CheckMinDistanceForStartMoving(x, y))
+                    if (!d.IsMoving && tool.CheckMinDistanceForStartMoving(x, y))
                     {
                         tool.ProcessMoveStart(sx, sy);
                     }
 
-                    if (d.IsMovingWhole)
+                    if (d.IsMoving)
                     {
                         tool.ProcessNewPosition(e.eventWindow, sx, sy, useSnapMode && chart != null ? chart.CurrentSeries : null);
                         e.eventValid = true;
