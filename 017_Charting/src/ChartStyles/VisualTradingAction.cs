@@ -44,7 +44,6 @@ namespace ChartStyles
         BreakevenPointSetup = 33,
         ChangeQuantity = 34,
         ClosePositions = 35,
-        ChangeRegularOrder = 36,
         // The scalper's requests from its ladder (closing, the SL/TP legs dragged, created, moved or removed, an order's
         // price moved).
         CancelingSL = 38,
