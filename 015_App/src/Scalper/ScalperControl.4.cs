@@ -543,18 +543,18 @@ namespace Scalper
 
             priceLevels = GroupOrdersByPrice(account, instrument, GetOrderPrice, -1, scalperRenderer, SelectedProductType);
 
-            // Auto-centering runs only once per request and never while a queued move is still
-            // playing out; a zero tick size, centre or top/bottom price would make the tick counts
-            // below meaningless.
-            if (scaleSettings.TickSize != 0 && !centeringInProgress && bottomPrice != 0 && topPrice != 0 && scaleSettings.BasePrice != 0 && needsAutocenter)
+            // Auto-centering runs while the Autocenter setting is on, or once per request, and never
+            // while a queued move is still playing out; a zero tick size, centre or bid/ask price
+            // would make the tick counts below meaningless.
+            if (scaleSettings.TickSize != 0 && !centeringInProgress && bestBid != 0 && bestAsk != 0 && scaleSettings.BasePrice != 0 && (autoCenter || needsAutocenter))
             {
                 var centerPrice = scaleSettings.PriceAtPixel(ladderRect.Y + ladderRect.Height / 2, ladderRect.Y, ladderRect.Height, bestBid, bestAsk);
-                var linesToBottomLine = (int)instrument.CaclulateTicks(centerPrice, (decimal)bottomPrice - (decimal)centerPrice, true) * Math.Sign(centerPrice - bottomPrice);
-                var linesToTopLine = (int)instrument.CaclulateTicks(topPrice, (decimal)scaleSettings.PriceAtHeight(ladderRect.Height, topPrice, bottomPrice) - (decimal)topPrice, true) * Math.Sign(topPrice - scaleSettings.PriceAtHeight(ladderRect.Height, topPrice, bottomPrice));
+                var linesToBottomLine = (int)instrument.CaclulateTicks(centerPrice, (decimal)bestBid - (decimal)centerPrice, true) * Math.Sign(centerPrice - bestBid);
+                var linesToTopLine = (int)instrument.CaclulateTicks(bestAsk, (decimal)scaleSettings.PriceAtHeight(ladderRect.Height, bestBid, bestAsk) - (decimal)bestAsk, true) * Math.Sign(bestAsk - scaleSettings.PriceAtHeight(ladderRect.Height, bestBid, bestAsk));
                 if (CenterOnPrice || autocenterType == AutocenterType.Bottom)
-                    linesToTopLine = (int)instrument.CaclulateTicks(bottomPrice, (decimal)scaleSettings.PriceAtHeight(ladderRect.Height, topPrice, bottomPrice) - (decimal)bottomPrice, true) * Math.Sign(bottomPrice - scaleSettings.PriceAtHeight(ladderRect.Height, topPrice, bottomPrice));
+                    linesToTopLine = (int)instrument.CaclulateTicks(bestBid, (decimal)scaleSettings.PriceAtHeight(ladderRect.Height, bestBid, bestAsk) - (decimal)bestBid, true) * Math.Sign(bestBid - scaleSettings.PriceAtHeight(ladderRect.Height, bestBid, bestAsk));
                 else if (autocenterType == AutocenterType.Top)
-                    linesToBottomLine = (int)instrument.CaclulateTicks(centerPrice, (decimal)topPrice - (decimal)centerPrice, true) * Math.Sign(centerPrice - topPrice);
+                    linesToBottomLine = (int)instrument.CaclulateTicks(centerPrice, (decimal)bestAsk - (decimal)centerPrice, true) * Math.Sign(centerPrice - bestAsk);
 
                 var removeTopLines = false;
                 var removeBottomLines = false;
@@ -569,11 +569,11 @@ namespace Scalper
 
                 if ((linesToBottomLine < 3 || removeTopLines))
                 {
-                    var center = scaleSettings.RoundPrice((topPrice + bottomPrice) / 2);
+                    var center = scaleSettings.RoundPrice((bestAsk + bestBid) / 2);
                     if (CenterOnPrice || autocenterType == AutocenterType.Bottom)
-                        center = scaleSettings.RoundPrice(bottomPrice);
+                        center = scaleSettings.RoundPrice(bestBid);
                     else if (autocenterType == AutocenterType.Top)
-                        center = scaleSettings.RoundPrice(topPrice);
+                        center = scaleSettings.RoundPrice(bestAsk);
 
                     // The centre moves in steps of three ticks, one step per painted frame. If it
                     // is more than 50 such steps away, it jumps in one go instead. For example,
@@ -596,11 +596,11 @@ namespace Scalper
                 }
                 else if (linesToTopLine <= 3 || removeBottomLines)
                 {
-                    var center = scaleSettings.RoundPrice((topPrice + bottomPrice) / 2);
+                    var center = scaleSettings.RoundPrice((bestAsk + bestBid) / 2);
                     if (CenterOnPrice || autocenterType == AutocenterType.Bottom)
-                        center = scaleSettings.RoundPrice(bottomPrice);
+                        center = scaleSettings.RoundPrice(bestBid);
                     else if (autocenterType == AutocenterType.Top)
-                        center = scaleSettings.RoundPrice(topPrice);
+                        center = scaleSettings.RoundPrice(bestAsk);
 
                     if (Math.Abs((decimal)(center - centerPrice) / (decimal)(scaleSettings.TickSize * 3)) > 50)
                         centerQueue.Enqueue(center);
@@ -652,7 +652,7 @@ namespace Scalper
                 positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.OpenOrdersCache.GetPositions(instrument, account) ?? new List<IPosition>();
             scalperRenderer.DrawMarketDepth(gr, ladderRect, instrument, account, bestBid, bestAsk, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, priceLevels, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, m_movementOrders, headerRect, positions);
 
-            timeSalesRenderer.Draw(gr, sidePanelRect, tradeHistory.ToArray(), topPrice, bottomPrice, instrument, scalperRenderer.TextFont, scalperRenderer.BuyBrush, scalperRenderer.SellBrush, ladderRect.Height);
+            timeSalesRenderer.Draw(gr, sidePanelRect, tradeHistory.ToArray(), bestAsk, bestBid, instrument, scalperRenderer.TextFont, scalperRenderer.BuyBrush, scalperRenderer.SellBrush, ladderRect.Height);
 
             overlayPanel.Draw(gr);
 

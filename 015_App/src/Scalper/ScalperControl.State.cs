@@ -22,8 +22,6 @@ namespace Scalper
 		private double ask;
 		private double bestBid;
 		private double bestAsk;
-		private double topPrice;
-		private double bottomPrice;
 		private double firstClickPrice = -1.0;
 		private double lastClickPrice;
 		private double positionPrice;
@@ -112,7 +110,6 @@ namespace Scalper
 		private bool autoCenter;
 		private bool autoScroll;
 		private bool needsAutocenter;
-		private bool needsRecenter;
 		private bool needsRebuild;
 		private bool centeringInProgress;
 		private bool aggregateLevels;

@@ -116,7 +116,7 @@ namespace Scalper
 				{
 					centerOnPrice = value;
 					// Set before UpdatePrices so the next layout pass recentres the ladder.
-					needsRecenter = true;
+					needsAutocenter = true;
 					UpdatePrices(instrument);
 				}
 			}
