@@ -90,8 +90,8 @@ namespace Tests.Panels015
                 panel.populate();
                 // The panels' timer tick.
                 panel.UpdateTotal();
-                // The position limit set in the scalper's settings.
-                ladder.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("property.LimitPosition", "10", 3, null) });
+                // The position limit set in the scalper's settings, and its Autocenter switched off so the ladder stays where it is scrolled.
+                ladder.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("property.LimitPosition", "10", 3, null), new ChartStyles.PropertyItem("property.Autocenter", false, 4, null) });
                 // The toolbar's mouse trading button.
                 typeof(App.Panels.ScalperPanel).GetMethod("mouseTrading_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
 
@@ -168,6 +168,53 @@ namespace Tests.Panels015
             finally
             {
                 restored?.Dispose();
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A shown scalper given EUR/USD and scrolled far below the market (as its mouse wheel scrolls it) brings the market
+        /// back onto its rows on its next paints while its Autocenter setting is on, as a scalper restored with the workspace does.
+        /// </summary>
+        [Fact]
+        public void ScalperLadderCentresTheMarketWhileAutocenterIsOn()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            App.Panels.ScalperPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                _ = Screens.MainForm.Instance.Handle;
+                panel = new App.Panels.ScalperPanel(Core2.AppContext.Instance) { Size = new Size(330, 450) };
+                panel.Show();
+                Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+                ladder.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return TextPixels(ladder) > 1000; }), "the ladder shows no rows");
+                ladder.ScrollDown(600);
+
+                // The ladder drawn as its host draws it, until the best bid is on its rows.
+                MethodInfo draw = typeof(Scalper.ScalperControl).GetMethod("PaintContent", BindingFlags.NonPublic | BindingFlags.Instance);
+                PriceLadder.PriceLevelCalculator scale = (PriceLadder.PriceLevelCalculator)typeof(Scalper.ScalperControl).GetField("scaleSettings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ladder);
+                FieldInfo bestBid = typeof(Scalper.ScalperControl).GetField("bestBid", BindingFlags.NonPublic | BindingFlags.Instance);
+                Rectangle rows = (Rectangle)typeof(Scalper.ScalperControl).GetField("ladderRect", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ladder);
+                double bid = 0;
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    using (Bitmap buffer = new Bitmap(ladder.Width, ladder.Height))
+                    using (Graphics graphics = Graphics.FromImage(buffer))
+                        draw.Invoke(ladder, new object[] { graphics });
+                    bid = (double)bestBid.GetValue(ladder);
+                    return bid <= scale.BasePrice && bid >= scale.PriceAtHeight(rows.Height, bid, bid);
+                }), "the bid " + bid + " stays off the rows " + scale.BasePrice + " to " + scale.PriceAtHeight(rows.Height, bid, bid));
+            }
+            finally
+            {
                 panel?.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
