@@ -57,15 +57,6 @@ namespace ChartStyles
             visible = false;
         }
 
-        /// <summary>
-        /// The line is shown (the state of the editor's check box).
-        /// </summary>
-        public bool Visible
-        {
-            get { return visible; }
-            set { visible = value; }
-        }
-
         public new LineStyle Clone()
         {
             return (LineStyle)MemberwiseClone();

@@ -17,7 +17,7 @@ namespace Charting
                 LineStyle pattern = new LineStyle(GridColor, GridLineStyle, GridWidth);
                 pattern.ShowCheckBox = true;
                 // The check box in the line-style editor toggles gridTimeVisible.
-                pattern.Visible = gridTimeVisible;
+                pattern.visible = gridTimeVisible;
 
                 // The name "GridTime" must match the lookup in callBack.
                 PropertyItem gridTime = new PropertyItem("GridTime", pattern, 187, "property.appearance");
@@ -58,7 +58,7 @@ namespace Charting
             {
                 GridColor = ((LineStyle)prop.Value).lineColor;
                 GridLineStyle = ((LineStyle)prop.Value).dashStyle;
-                gridTimeVisible = ((LineStyle)prop.Value).Visible;
+                gridTimeVisible = ((LineStyle)prop.Value).visible;
                 GridWidth = ((LineStyle)prop.Value).width;
             }
 
