@@ -8,7 +8,7 @@ namespace App.Commands
     {
         internal static string iGet(int id)
         {
-            return Charting.Localization2.Translate(global::Charting.ActiveTradeManager.GetTifName(id));
+            return global::Charting.Localization2.Translate(global::Charting.ActiveTradeManager.GetTifName(id));
         }
     }
 }

@@ -22,7 +22,7 @@ namespace App.Mutators
             Core.LocalizationRequest parameters = JsonHelper.Deserialize<Core.LocalizationRequest>(request);
             if (parameters == null || string.IsNullOrEmpty(parameters.Locale))
                 return ApiResponse.UseCorrectParameters;
-            string[] locales = Charting.Localization2.GetVisibleLocales() ?? new string[0];
+            string[] locales = global::Charting.Localization2.GetVisibleLocales() ?? new string[0];
             if (!locales.Contains(parameters.Locale))
                 return ApiResponse.CreateErrorResponse("Unknown locale " + parameters.Locale);
             Form owner = Application.OpenForms.Cast<Form>().FirstOrDefault();

@@ -21,7 +21,7 @@ namespace App.Mutators
                 return ApiResponse.UseCorrectParameters;
             string locale = string.IsNullOrEmpty(parameters.Locale) ? global::Charting.Localization2.CurrentLocale : parameters.Locale;
             global::Charting.Localization2.SetTranslation(locale, parameters.LocalizationKey, parameters.Value);
-            return ApiResponse.CreateSuccessResponce(new SingleValue<string>(Charting.Localization2.TranslateIn(parameters.LocalizationKey, locale)));
+            return ApiResponse.CreateSuccessResponce(new SingleValue<string>(global::Charting.Localization2.TranslateIn(parameters.LocalizationKey, locale)));
         }
     }
 }

@@ -91,16 +91,16 @@ namespace App.QuickTables
                         var valDrawer = ((IQuickTable)column.ParentTable).textBoxColumn_ValuesNeeded(column.Index, true);
                         // A bound that is not set shows as an empty string instead of being left
                         // out.
-                        val.Add(Charting.Localization2.Translate("panel.filterMenu.less"), valDrawer.ContainsKey(global::OrderTypes.ComparisonOperator.LessOrEqual) ? valDrawer[global::OrderTypes.ComparisonOperator.LessOrEqual] : "");
-                        val.Add(Charting.Localization2.Translate("panel.filterMenu.more"), valDrawer.ContainsKey(global::OrderTypes.ComparisonOperator.GreaterOrEqual) ? valDrawer[global::OrderTypes.ComparisonOperator.GreaterOrEqual] : "");
+                        val.Add(global::Charting.Localization2.Translate("panel.filterMenu.less"), valDrawer.ContainsKey(global::OrderTypes.ComparisonOperator.LessOrEqual) ? valDrawer[global::OrderTypes.ComparisonOperator.LessOrEqual] : "");
+                        val.Add(global::Charting.Localization2.Translate("panel.filterMenu.more"), valDrawer.ContainsKey(global::OrderTypes.ComparisonOperator.GreaterOrEqual) ? valDrawer[global::OrderTypes.ComparisonOperator.GreaterOrEqual] : "");
                         break;
 
                     case global::AccountSelection.ValuesNeededMode.DateRange:
                         // Date columns reuse the less-than and greater-than slots as before and
                         // after.
                         var valPeriod = ((IQuickTable)column.ParentTable).textBoxColumn_ValuesNeeded(column.Index, true);
-                        val.Add(Charting.Localization2.Translate("panel.filterMenu.before"), valPeriod.ContainsKey(global::OrderTypes.ComparisonOperator.LessOrEqual) ? valPeriod[global::OrderTypes.ComparisonOperator.LessOrEqual] : "");
-                        val.Add(Charting.Localization2.Translate("panel.filterMenu.after"), valPeriod.ContainsKey(global::OrderTypes.ComparisonOperator.GreaterOrEqual) ? valPeriod[global::OrderTypes.ComparisonOperator.GreaterOrEqual] : "");
+                        val.Add(global::Charting.Localization2.Translate("panel.filterMenu.before"), valPeriod.ContainsKey(global::OrderTypes.ComparisonOperator.LessOrEqual) ? valPeriod[global::OrderTypes.ComparisonOperator.LessOrEqual] : "");
+                        val.Add(global::Charting.Localization2.Translate("panel.filterMenu.after"), valPeriod.ContainsKey(global::OrderTypes.ComparisonOperator.GreaterOrEqual) ? valPeriod[global::OrderTypes.ComparisonOperator.GreaterOrEqual] : "");
                         break;
                 }
                 // The inner dictionary is added even when it is empty.
@@ -121,7 +121,7 @@ namespace App.QuickTables
                 .BeginInvoke(new Action(() =>
                 {
                     ((ToolStrip)table.__nc6a2939769822e202a6dac21).Items.Cast<ToolStripItem>()
-                    .FirstOrDefault(i => i.Text == Charting.Localization2.Translate("panel.menu.resetToDefault")).PerformClick();
+                    .FirstOrDefault(i => i.Text == global::Charting.Localization2.Translate("panel.menu.resetToDefault")).PerformClick();
                 }));
         }
     }

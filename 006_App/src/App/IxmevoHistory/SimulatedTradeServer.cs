@@ -148,7 +148,7 @@ namespace App.IxmevoHistory
             // Balance updates begin paused, and a Disconnect message pauses them again.
             pauseUpdateBalance = true;
             cancelDayOrdersTime = new TimeSpan(16, 0, 0);
-            failReason = Charting.Localization2.Translate("connect.connection.ok");
+            failReason = global::Charting.Localization2.Translate("connect.connection.ok");
             pin = "0";
             sessionId = "0";
             user = Environment.UserName;
@@ -1009,7 +1009,7 @@ namespace App.IxmevoHistory
                     expireTime = placeOrderMessage.ValidFrom.Value;
                     break;
                 case TifOnOpen:
-                    throw new NotSupportedException($"{(Charting.Localization2.Translate("IsAllowedResponceReason.NotSupportedTIF"))} in VelnoNix");
+                    throw new NotSupportedException($"{(global::Charting.Localization2.Translate("IsAllowedResponceReason.NotSupportedTIF"))} in VelnoNix");
                 default:
                     break;
             }

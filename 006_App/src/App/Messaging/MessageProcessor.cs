@@ -496,10 +496,10 @@ internal partial class MessageProcessor : IDisposable
 
                 if (loginReject == ConnectResultCode.WrongLogin
                     || loginReject == ConnectResultCode.WrongPassword
-                    ) dataText = Charting.Localization2.Translate("general.connection.Login/password combination is not valid.");
+                    ) dataText = global::Charting.Localization2.Translate("general.connection.Login/password combination is not valid.");
                 else if (loginReject == ConnectResultCode.ApplicationNotAllowed)
-                    dataText = Charting.Localization2.Translate("AdditionalProperty.ApplicationNotAllowedForUser");
-                connectionResult.FailReason = Charting.Localization2.HasKey("AdditionalProperty." + dataText) ? Charting.Localization2.Translate("AdditionalProperty." + dataText) : dataText;
+                    dataText = global::Charting.Localization2.Translate("AdditionalProperty.ApplicationNotAllowedForUser");
+                connectionResult.FailReason = global::Charting.Localization2.HasKey("AdditionalProperty." + dataText) ? global::Charting.Localization2.Translate("AdditionalProperty." + dataText) : dataText;
             }
             else
             {
@@ -850,7 +850,7 @@ internal partial class MessageProcessor : IDisposable
     {
         try
         {
-            string externalRecourceID = Charting.Localization2.Translate("general.ExternalResourceID"); // Getting ExternalResourceID from resource file
+            string externalRecourceID = global::Charting.Localization2.Translate("general.ExternalResourceID"); // Getting ExternalResourceID from resource file
             byte res_id = 0;
             if (!string.IsNullOrEmpty(externalRecourceID) && Byte.TryParse(externalRecourceID, out res_id))
             {

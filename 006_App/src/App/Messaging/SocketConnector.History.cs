@@ -136,7 +136,7 @@ internal partial class SocketConnector {
 			bf.Items = list;
 			bf.IsConfirmed = flag;
 			if (flag == true && isClosed == false) {
-				Utils.DebugPrint(Charting.Localization2.Translate("general.HistoryLoadError"), Charting.Localization2.Translate("general.HistoryLoadError.LimitReached"),
+				Utils.DebugPrint(global::Charting.Localization2.Translate("general.HistoryLoadError"), global::Charting.Localization2.Translate("general.HistoryLoadError.LimitReached"),
 					NoticeLevel.Warning);
 			}
 		}

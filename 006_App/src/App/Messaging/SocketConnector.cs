@@ -120,7 +120,7 @@ internal partial class SocketConnector {
 				Utils.DebugPrint("DataStream suceess");
 			}
 		} catch (AuthenticationException) {
-			result.Label = Charting.Localization2.Translate("connect.connection.connect.SslCerificateError");
+			result.Label = global::Charting.Localization2.Translate("connect.connection.connect.SslCerificateError");
 			return result;
 		} catch (Exception ex) {
 			Utils.DebugPrint(ex);

@@ -98,7 +98,7 @@ namespace App.Alerts
             AllowCloseButton = false;
             AllowMove = allowMove;
             FormBorderStyle = FormBorderStyle.FixedSingle;
-            cancelButton.Text = Charting.Localization2.Translate("general.messageBox.cancel");
+            cancelButton.Text = global::Charting.Localization2.Translate("general.messageBox.cancel");
             StartPosition = FormStartPosition.Manual;
 
             // A fixed dialog is 58 px narrower, has no padding and is centred on the owner's form.
@@ -453,47 +453,47 @@ namespace App.Alerts
 
             if (isEdit)
             {
-                Text = Charting.Localization2.Translate("screen.Alerts.Header.Edit");
-                applyButton.Text = Charting.Localization2.Translate("screen.PanelSettingsScreen.applyButton");
+                Text = global::Charting.Localization2.Translate("screen.Alerts.Header.Edit");
+                applyButton.Text = global::Charting.Localization2.Translate("screen.PanelSettingsScreen.applyButton");
             }
             else
             {
-                Text = Charting.Localization2.Translate("screen.Alerts.Header.Create");
-                applyButton.Text = Charting.Localization2.Translate("screen.Alerts.Button.Create");
-                applyButton.Tooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.Tooltip");
+                Text = global::Charting.Localization2.Translate("screen.Alerts.Header.Create");
+                applyButton.Text = global::Charting.Localization2.Translate("screen.Alerts.Button.Create");
+                applyButton.Tooltip = global::Charting.Localization2.Translate("screen.Alerts.AddAlert.Tooltip");
             }
 
-            notAvailableText = Charting.Localization2.Translate("panel.watchlist.NA");
-            string caption = Charting.Localization2.Translate("panel.watchlist.Bid");
+            notAvailableText = global::Charting.Localization2.Translate("panel.watchlist.NA");
+            string caption = global::Charting.Localization2.Translate("panel.watchlist.Bid");
             bidLabelControl.SetCaption(caption);
             bidLabelControl.SetCaptionToolTip(caption);
             bidLabelControl.SetValue(notAvailableText);
-            caption = Charting.Localization2.Translate("panel.watchlist.Ask");
+            caption = global::Charting.Localization2.Translate("panel.watchlist.Ask");
             askLabelControl.SetCaption(caption);
             askLabelControl.SetCaptionToolTip(caption);
             askLabelControl.SetValue(notAvailableText);
-            caption = Charting.Localization2.Translate("panel.watchlist.Last");
+            caption = global::Charting.Localization2.Translate("panel.watchlist.Last");
             lastLabelControl.SetCaption(caption);
             lastLabelControl.SetCaptionToolTip(caption);
             lastLabelControl.SetValue(notAvailableText);
-            caption = Charting.Localization2.Translate("panel.watchlist.ChangePr");
+            caption = global::Charting.Localization2.Translate("panel.watchlist.ChangePr");
             changeLabelControl.SetCaption(caption);
             changeLabelControl.SetCaptionToolTip(caption);
             changeLabelControl.SetValue(notAvailableText);
-            caption = Charting.Localization2.Translate("panel.watchlist.Volume");
+            caption = global::Charting.Localization2.Translate("panel.watchlist.Volume");
             volumeLabelControl.SetCaption(caption);
             volumeLabelControl.SetCaptionToolTip(caption);
             volumeLabelControl.SetValue(notAvailableText);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(alertTypeCombobox, Charting.Localization2.Translate("screen.Alerts.Label.AlertType.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(conditionCombobox, Charting.Localization2.Translate("screen.Alerts.Label.Condition.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(afterExecuteCombobox, Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(expirationPicker, Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Tooltip"), false, false);
-            expirationInfoControl.InfoText = Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Info");
-            notificationCombobox.AllItemsText = Charting.Localization2.Translate("screen.Alerts.NotificationsAll");
+            TooltipTypes.TooltipManager.Instance().SetToolTip(alertTypeCombobox, global::Charting.Localization2.Translate("screen.Alerts.Label.AlertType.Tooltip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(conditionCombobox, global::Charting.Localization2.Translate("screen.Alerts.Label.Condition.Tooltip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(afterExecuteCombobox, global::Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute.Tooltip"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(expirationPicker, global::Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Tooltip"), false, false);
+            expirationInfoControl.InfoText = global::Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Info");
+            notificationCombobox.AllItemsText = global::Charting.Localization2.Translate("screen.Alerts.NotificationsAll");
             accountsLookup?.Localize();
-            overnightExecutionControl.Text = Charting.Localization2.Translate("screen.Alerts.OvernightProcessing");
-            overnightExecutionControl.ActiveInfoText = Charting.Localization2.Translate("screen.Alerts.OvernightProcessing.Info.Active");
-            overnightExecutionControl.InactiveInfoText = Charting.Localization2.Translate("screen.Alerts.OvernightProcessing.Info.InActive");
+            overnightExecutionControl.Text = global::Charting.Localization2.Translate("screen.Alerts.OvernightProcessing");
+            overnightExecutionControl.ActiveInfoText = global::Charting.Localization2.Translate("screen.Alerts.OvernightProcessing.Info.Active");
+            overnightExecutionControl.InactiveInfoText = global::Charting.Localization2.Translate("screen.Alerts.OvernightProcessing.Info.InActive");
         }
 
         /// <summary>
@@ -555,14 +555,14 @@ namespace App.Alerts
         {
             isLoading = true;
 
-            accountLabel.Text = Charting.Localization2.Translate("AdditionalProperty.Account");
+            accountLabel.Text = global::Charting.Localization2.Translate("AdditionalProperty.Account");
             LoadAccounts();
 
-            symbolLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Symbol");
+            symbolLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.Symbol");
             symbolLookup.SymbolChanged += OnSymbolChanged;
             symbolLookup.ResetLookup(alert.Instrument, false);
 
-            actionLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Action");
+            actionLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.Action");
             ComboBoxHelper.FillEnum<AlertAction>(actionCombobox, InstrumentAlert.GetAlertActionStr);
 
             // If the stored action is not in the list, the alert falls back to Notify.
@@ -573,7 +573,7 @@ namespace App.Alerts
 
             actionCombobox.SelectedIndexChanged += OnActionChanged;
 
-            notificationLabel.Text = Charting.Localization2.Translate("screen.Alerts.Notification");
+            notificationLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Notification");
 
             List<BoolValue> notifications = new();
 
@@ -592,23 +592,23 @@ namespace App.Alerts
             notificationCombobox.RefreshButtonText();
             notificationCombobox.ValueSelectionChanged += OnNotificationsChanged;
 
-            orderParamsLabel.Text = Charting.Localization2.Translate("screen.Alerts.OrderParams");
+            orderParamsLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.OrderParams");
 
-            orderEntryButton.Text = Charting.Localization2.Translate("screen.Alerts.OrderEntryButton");
-            orderEntryButton.Tooltip = Charting.Localization2.Translate("screen.Alerts.OrderEntryButton.Tooltip");
+            orderEntryButton.Text = global::Charting.Localization2.Translate("screen.Alerts.OrderEntryButton");
+            orderEntryButton.Tooltip = global::Charting.Localization2.Translate("screen.Alerts.OrderEntryButton.Tooltip");
             orderEntryButton.Click += OnOrderEntryClick;
 
-            alertTypeLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.AlertType");
+            alertTypeLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.AlertType");
             ComboBoxHelper.FillEnum<AlertType>(alertTypeCombobox, InstrumentAlert.GetTypeStr);
             ComboBoxHelper.SelectValue(alertTypeCombobox, alert.Settings.GetAlertType());
             alertTypeCombobox.SelectedIndexChanged += OnAlertTypeChanged;
 
-            conditionLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Condition");
+            conditionLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.Condition");
             ComboBoxHelper.FillEnum<AlertCondition>(conditionCombobox, InstrumentAlert.GetConditionStr);
             ComboBoxHelper.SelectValue(conditionCombobox, alert.Settings.GetCondition());
             conditionCombobox.SelectedIndexChanged += OnConditionChanged;
 
-            valueLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Value");
+            valueLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.Value");
             // A new alert gets a default value derived from the market. An edited alert keeps its
             // stored value.
             UpdateValueSettings(!isEdit);
@@ -637,16 +637,16 @@ namespace App.Alerts
             // OnValueChanged or ResetMessage.
             valueNumeric.SetValueChanged((EventHandler)Delegate.Combine(valueNumeric.GetValueChanged(), new EventHandler(OnValueChanged)));
 
-            importanceLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Importance");
+            importanceLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.Importance");
             ComboBoxHelper.FillEnum<AlertImportance>(importanceCombobox, InstrumentAlert.GetImportanceStr);
             ComboBoxHelper.SelectValue(importanceCombobox, ((PropertyBag)alert.Settings).GetImportance());
             importanceCombobox.SelectedIndexChanged += OnImportanceChanged;
 
-            expirationLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Expiration");
+            expirationLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.Expiration");
             expirationPicker.MinDate = expirationPicker.ToMinDate = Utils.GetMinDate();
             expirationPicker.ToValue = AppContext.Instance.GetSettings().ToLocalTime(alert.Expiration, AppContext.Instance.AccountData.DCache);
 
-            afterExecuteLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute");
+            afterExecuteLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute");
             ComboBoxHelper.FillEnum<AlertAfterExecuteAction>(afterExecuteCombobox, InstrumentAlert.GetAfterExecutionStr);
             ComboBoxHelper.SelectValue(afterExecuteCombobox, ((PropertyBag)alert.Settings).GetAfterExecuteAction());
             afterExecuteCombobox.SelectedIndexChanged += OnAfterExecuteChanged;
@@ -655,7 +655,7 @@ namespace App.Alerts
             overnightExecutionControl.Checked = alert.IsAllowOTHTrading ?? Utils.DefaultAllowOthTrading;
             overnightExecutionControl.CheckedChanged += OnOvernightExecutionChanged;
 
-            messageLabel.Text = Charting.Localization2.Translate("screen.Alerts.Message");
+            messageLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Message");
             messageTextBox.Text = alert.MessageText;
             isLoading = false;
         }
@@ -966,32 +966,32 @@ namespace App.Alerts
         private void ValidateAlert()
         {
             bool isValid = true;
-            string applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.Tooltip");
+            string applyAlertTooltip = global::Charting.Localization2.Translate("screen.Alerts.AddAlert.Tooltip");
 
             if (alert.Action == AlertAction.PlaceOrderAndNotify && alert.BasketOrder == null)
             {
                 isValid = false;
-                applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.PlaceOrderError.Tooltip");
+                applyAlertTooltip = global::Charting.Localization2.Translate("screen.Alerts.AddAlert.PlaceOrderError.Tooltip");
             }
             else if (alert.Settings.GetAlertType() == AlertType.Volume && alert.Instrument.InstrType == InstrumentTypeEnum.FOREX)
             {
                 isValid = false;
-                applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.InstrumentTypeError.Tooltip");
+                applyAlertTooltip = global::Charting.Localization2.Translate("screen.Alerts.AddAlert.InstrumentTypeError.Tooltip");
             }
             else if (messageTextBox.State == AdvancedTextBoxState.Error)
             {
                 isValid = false;
-                applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.MessageError.Tooltip");
+                applyAlertTooltip = global::Charting.Localization2.Translate("screen.Alerts.AddAlert.MessageError.Tooltip");
             }
             else if (alert.Expiration < Utils.ServerTime)
             {
                 isValid = false;
-                applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.ExpirationError.Tooltip");
+                applyAlertTooltip = global::Charting.Localization2.Translate("screen.Alerts.AddAlert.ExpirationError.Tooltip");
             }
             else if (alert.Instrument == null || alert.Instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
             {
                 isValid = false;
-                applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.SyntheticInstrumentError.Tooltip");
+                applyAlertTooltip = global::Charting.Localization2.Translate("screen.Alerts.AddAlert.SyntheticInstrumentError.Tooltip");
             }
 
             applyButton.Enabled = isValid;

@@ -106,14 +106,14 @@ namespace App.Alerts
 
         void ApplyLocalization()
         {
-            addAlertButton.Text = Charting.Localization2.Translate("screen.Alerts.AddAlert");
-            addAlertButton.Tooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.Tooltip");
-            removeAlertMessage = Charting.Localization2.Translate("screen.Alerts.RemoveAlertMessage");
-            screenTitle = Charting.Localization2.Translate("screen.Alerts");
+            addAlertButton.Text = global::Charting.Localization2.Translate("screen.Alerts.AddAlert");
+            addAlertButton.Tooltip = global::Charting.Localization2.Translate("screen.Alerts.AddAlert.Tooltip");
+            removeAlertMessage = global::Charting.Localization2.Translate("screen.Alerts.RemoveAlertMessage");
+            screenTitle = global::Charting.Localization2.Translate("screen.Alerts");
             // The count starts at zero, and each added or removed row rewrites it with the current
             // row count.
             Text = screenTitle + " (0)";
-            columnsManagerMenuItem.Text = Charting.Localization2.Translate("panel.menu.ColumnsManager");
+            columnsManagerMenuItem.Text = global::Charting.Localization2.Translate("panel.menu.ColumnsManager");
         }
         protected override void OnDeactivate(EventArgs e)
         {
@@ -198,13 +198,13 @@ namespace App.Alerts
                                     {
                                         img.ImageNormal = theme.GetBitmap("common_icons.16x16_icon_stop_default.png", IconKind.PreserveImgWidth);
                                         img.ImageHover = theme.GetBitmap("common_icons.16x16_icon_stop_hover.png", IconKind.PreserveImgWidth);
-                                        row.Cells[j, true].TooltipText = Charting.Localization2.Translate("screen.Alerts.AfterExecute.Stop");
+                                        row.Cells[j, true].TooltipText = global::Charting.Localization2.Translate("screen.Alerts.AfterExecute.Stop");
                                     }
                                     else
                                     {
                                         img.ImageNormal = theme.GetBitmap("common_icons.16x16_icon_start_default.png", false);
                                         img.ImageHover = theme.GetBitmap("common_icons.16x16_icon_start_hover.png", false);
-                                        row.Cells[j, true].TooltipText = Charting.Localization2.Translate("screen.Alerts.Action.Start");
+                                        row.Cells[j, true].TooltipText = global::Charting.Localization2.Translate("screen.Alerts.Action.Start");
                                     }
                                     break;
 
@@ -214,7 +214,7 @@ namespace App.Alerts
                                     img.ImageNormal = theme.GetBitmap("common_icons.16x16_icon_edit_default.png", IconKind.PreserveImgWidth);
                                     img.ImageHover = theme.GetBitmap("common_icons.16x16_icon_edit_hover.png", IconKind.PreserveImgWidth);
                                     withoutBackground = true;
-                                    row.Cells[j, true].TooltipText = Charting.Localization2.Translate("screen.Alerts.Action.Edit");
+                                    row.Cells[j, true].TooltipText = global::Charting.Localization2.Translate("screen.Alerts.Action.Edit");
                                     break;
 
                                 case 4:
@@ -223,7 +223,7 @@ namespace App.Alerts
                                     withoutBackground = true;
                                     img.ImageNormal = theme.GetBitmap("common_icons.16x16_icon_remove_default.png", IconKind.PreserveImgWidth);
                                     img.ImageHover = theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", IconKind.PreserveImgWidth);
-                                    row.Cells[j, true].TooltipText = Charting.Localization2.Translate("screen.Alerts.AfterExecute.Remove");
+                                    row.Cells[j, true].TooltipText = global::Charting.Localization2.Translate("screen.Alerts.AfterExecute.Remove");
                                     break;
                             }
 
@@ -271,7 +271,7 @@ namespace App.Alerts
                         // flag keeps this window from closing under the dialog, and it is set back
                         // once the answer is in.
                         closeOnDeactivate = false;
-                        if (!Utils.AskConfirmations || MessageBoxHelper.ShowWithFocus(removeAlertMessage, Charting.Localization2.Translate("screen.Alerts.Alert"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question) == DialogResult.OK)
+                        if (!Utils.AskConfirmations || MessageBoxHelper.ShowWithFocus(removeAlertMessage, global::Charting.Localization2.Translate("screen.Alerts.Alert"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question) == DialogResult.OK)
                         {
                             AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Delete);
                         }
@@ -405,14 +405,14 @@ namespace App.Alerts
             if (alert.Settings.Notifications.HasFlag(AlertNotification.Popup))
             {
                 string text = alert.MessageText;
-                string caption = Charting.Localization2.Translate("screen.Alerts.Alert");
+                string caption = global::Charting.Localization2.Translate("screen.Alerts.Alert");
                 OrderRequest request = SavedOrderController.BuildOrderRequest(alert.BasketOrder);
                 // An alert carrying a basket order always shows the sent-order confirmation.
                 // Without one, only informative alerts show a message box.
                 if (alert.BasketOrder != null)
                 {
                     bool dontAskAgain = false;
-                    string orderSend = text + "\n" + Charting.Localization2.Translate("screen.Alerts.Notification.TheOrderHasBeenSend");
+                    string orderSend = text + "\n" + global::Charting.Localization2.Translate("screen.Alerts.Notification.TheOrderHasBeenSend");
                     OrderConfirmationDialog.Show(request.ToOrder(), orderSend, caption, OrderDialogResult.Yes, ref dontAskAgain,
                     null, null, true, "", icon);
 

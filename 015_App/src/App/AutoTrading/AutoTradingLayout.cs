@@ -86,9 +86,9 @@ namespace App.AutoTrading
 
         public void Localize()
         {
-            AddStrategyButton.Text = Charting.Localization2.Translate("screen.StrategyParams.AddStrategy");
-            PerformanceTabs.TabItems[0].Text = Charting.Localization2.Translate("panels.AutoTradingPanel.Performance");
-            PerformanceTabs.TabItems[1].Text = Charting.Localization2.Translate("panels.AutoTradingPanel.Statistics");
+            AddStrategyButton.Text = global::Charting.Localization2.Translate("screen.StrategyParams.AddStrategy");
+            PerformanceTabs.TabItems[0].Text = global::Charting.Localization2.Translate("panels.AutoTradingPanel.Performance");
+            PerformanceTabs.TabItems[1].Text = global::Charting.Localization2.Translate("panels.AutoTradingPanel.Statistics");
         }
 
         public void ThemeChanged()

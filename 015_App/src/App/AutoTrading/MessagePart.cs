@@ -19,7 +19,7 @@ namespace App.AutoTrading
         /// <summary>The text shown: a key is looked up in the program's texts.</summary>
         public string GetText()
         {
-            return Type == MessagePartType.ResourceKey ? Charting.Localization2.Translate(Value) : Value;
+            return Type == MessagePartType.ResourceKey ? global::Charting.Localization2.Translate(Value) : Value;
         }
     }
 }

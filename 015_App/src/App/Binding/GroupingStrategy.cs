@@ -23,7 +23,7 @@ namespace App.Binding
             {
                 return string.Empty;
             }
-            return Charting.Localization2.Translate(key);
+            return global::Charting.Localization2.Translate(key);
         }
 
         /// <summary>The key the rows are sorted by: the section's place, then 0 for the section's own row or 1 and the category's place.</summary>

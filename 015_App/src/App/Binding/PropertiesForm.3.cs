@@ -80,11 +80,11 @@ namespace App.Binding
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
 				if (Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = global::Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				else if (!string.IsNullOrEmpty(prop.Name) && Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = global::Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				// This number marks no maximum; only a real limit becomes MaxLength. For example,
 				// a maximum of 64 allows 64 characters. A fractional maximum is truncated by the
@@ -105,11 +105,11 @@ namespace App.Binding
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
 				if (Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = global::Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				else if (!string.IsNullOrEmpty(prop.Name) && Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = global::Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				((AdvancedTextBox)control).TextChanged += new EventHandler(HandleTextValidating);
 				break;
@@ -427,11 +427,11 @@ namespace App.Binding
 					// equal the entry from GetPeriodNames exactly.
 					if (Localization.IsHidden("chart.tic.second.name"))
 					{
-						list.Remove(Charting.Localization2.Translate("chart.tic.second.name"));
+						list.Remove(global::Charting.Localization2.Translate("chart.tic.second.name"));
 					}
 					if (Localization.IsHidden("chart.tic.range.name"))
 					{
-						list.Remove(Charting.Localization2.Translate("chart.tic.range.name"));
+						list.Remove(global::Charting.Localization2.Translate("chart.tic.range.name"));
 					}
 					array = list.ToArray();
 					obj = ValueConverter.GetPeriodName((int)obj);
@@ -557,8 +557,8 @@ namespace App.Binding
 				break;
 			case 60:
 				control = new ColorTextBox();
-				((ColorTextBox)control).OnText = Charting.Localization2.Translate((string)prop.Items[0]);
-				((ColorTextBox)control).OffText = Charting.Localization2.Translate((string)prop.Items[1]);
+				((ColorTextBox)control).OnText = global::Charting.Localization2.Translate((string)prop.Items[0]);
+				((ColorTextBox)control).OffText = global::Charting.Localization2.Translate((string)prop.Items[1]);
 				((ColorTextBox)control).Checked = (bool)prop.Value;
 				((ColorTextBox)control).CheckedChanged += new EventHandler(HandleOpValueChanged);
 				control.Margin = new Padding(0, 3, 3, 3);
@@ -739,11 +739,11 @@ namespace App.Binding
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
 				if (Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = global::Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				else if (!string.IsNullOrEmpty(prop.Name) && Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = global::Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				((AdvancedTextBox)control).Multiline = true;
 				((AdvancedTextBox)control).Height = 120;
@@ -751,7 +751,7 @@ namespace App.Binding
 				break;
 			case 172:
 				control = new ActionButtonEditor();
-				((ActionButtonEditor)control).Button.Text = Charting.Localization2.Translate("property.actions.neworder");
+				((ActionButtonEditor)control).Button.Text = global::Charting.Localization2.Translate("property.actions.neworder");
 				((ActionButtonEditor)control).SetDescription(ParamTableFormatter.DescribeParams(obj as OrderParamTable));
 				control.Margin = new Padding(3, 2, 3, 1);
 				((ActionButtonEditor)control).Button.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
@@ -763,11 +763,11 @@ namespace App.Binding
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
 				if (Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = global::Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				else if (!string.IsNullOrEmpty(prop.Name) && Localization.IsHidden(prop.Name + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.Name + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = global::Charting.Localization2.Translate(prop.Name + ".watermark");
 				}
 				((AdvancedTextBox)control).TextChanged += new EventHandler(HandleTextChanged);
 				((AdvancedTextBox)control).Multiline = true;
@@ -881,7 +881,7 @@ namespace App.Binding
 				}
 				((LoginTestEditor)control).ConnectionStringBox.TextChanged += new EventHandler(HandleTextValidating);
 				((LoginTestEditor)control).ConnectionStringBox.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.DependentNames);
-				((LoginTestEditor)control).TestButton.Text = Charting.Localization2.Translate("screen.LoginScreen.Settings.TestButton");
+				((LoginTestEditor)control).TestButton.Text = global::Charting.Localization2.Translate("screen.LoginScreen.Settings.TestButton");
 				((LoginTestEditor)control).TestButton.Style = AdvancedButtonStyle.Standard;
 				break;
 			}

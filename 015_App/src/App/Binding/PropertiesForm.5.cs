@@ -50,7 +50,7 @@ namespace App.Binding {
 
                 if ((tDefinit.Group != "property.hidden")
                     && !string.IsNullOrEmpty(tDefinit.Name)
-                    && (Charting.Localization2.TranslateIn(tDefinit.Name, "en") != "#hidden#")
+                    && (global::Charting.Localization2.TranslateIn(tDefinit.Name, "en") != "#hidden#")
                     && tDefinit.IsVisible)
                 {
                     if (tDefinit.Name == "HeaderText") {
@@ -73,7 +73,7 @@ namespace App.Binding {
                 // its name is empty, or its English text is "#hidden#".
                 if ((tDefinit.Group != "property.hidden")
                     && !string.IsNullOrEmpty(tDefinit.Name)
-                    && (Charting.Localization2.TranslateIn(tDefinit.Name, "en") != "#hidden#"))
+                    && (global::Charting.Localization2.TranslateIn(tDefinit.Name, "en") != "#hidden#"))
                 {
                     AdvancedLabel label = null;
                     Control c = null;
@@ -100,7 +100,7 @@ namespace App.Binding {
                         // The name is localized only when a key exists, so a plain group name is
                         // shown unchanged rather than as a missing-key marker.
                         if (global::Localization.Localizer.HasKey(localizedSeparatorText)) {
-                            localizedSeparatorText = Charting.Localization2.Translate(localizedSeparatorText);
+                            localizedSeparatorText = global::Charting.Localization2.Translate(localizedSeparatorText);
                         }
 
                         Forms2.GroupHeaderLabel t4;
@@ -214,7 +214,7 @@ namespace App.Binding {
                             label = new AdvancedLabel();
                             label.Text = !String.IsNullOrEmpty(tDefinit.LocalizedName)
                                 ? tDefinit.LocalizedName
-                                : Charting.Localization2.Translate(tDefinit.Name);
+                                : global::Charting.Localization2.Translate(tDefinit.Name);
                             label.Name = tDefinit.Name + ".label";
                             label.Font = ThemeManager.GetCurrent().GetFonts()
                                 .GetTextFont();
@@ -567,23 +567,23 @@ namespace App.Binding {
             // the common suffix.
             if (!hasCustomTitle) {
                 if (SettingsSource is NamedScheme) {
-                    Text = Charting.Localization2.Translate(((NamedScheme) SettingsSource).Name) + " " +
-                           Charting.Localization2.Translate("screen.properties.common");
+                    Text = global::Charting.Localization2.Translate(((NamedScheme) SettingsSource).Name) + " " +
+                           global::Charting.Localization2.Translate("screen.properties.common");
                 }
                 else {
-                    Text = Charting.Localization2.Translate("screen.properties.title");
+                    Text = global::Charting.Localization2.Translate("screen.properties.title");
                 }
             }
 
-            menuItem1.Text = Charting.Localization2.Translate("screen.properties.applyToAll");
-            menuItem2.Text = Charting.Localization2.Translate("screen.properties.apply");
-            okButton.Text = Charting.Localization2.Translate("screen.properties.ok");
-            cancelButton.Text = Charting.Localization2.Translate("screen.properties.cancel");
-            applyButton.Text = Charting.Localization2.Translate("screen.properties.apply");
-            setDefaultButton.Text = Charting.Localization2.Translate("screen.properties.butLayoutSetDef");
-            loadDefaultButton.Text = Charting.Localization2.Translate("screen.properties.butLayoutLoadDef");
-            resetToMyItem.Text = Charting.Localization2.Translate("screen.properties.butResetToMy");
-            resetToFactoryItem.Text = Charting.Localization2.Translate("screen.properties.butResetToFactory");
+            menuItem1.Text = global::Charting.Localization2.Translate("screen.properties.applyToAll");
+            menuItem2.Text = global::Charting.Localization2.Translate("screen.properties.apply");
+            okButton.Text = global::Charting.Localization2.Translate("screen.properties.ok");
+            cancelButton.Text = global::Charting.Localization2.Translate("screen.properties.cancel");
+            applyButton.Text = global::Charting.Localization2.Translate("screen.properties.apply");
+            setDefaultButton.Text = global::Charting.Localization2.Translate("screen.properties.butLayoutSetDef");
+            loadDefaultButton.Text = global::Charting.Localization2.Translate("screen.properties.butLayoutLoadDef");
+            resetToMyItem.Text = global::Charting.Localization2.Translate("screen.properties.butResetToMy");
+            resetToFactoryItem.Text = global::Charting.Localization2.Translate("screen.properties.butResetToFactory");
         }
 
         private void OnOkClicked(object sender, EventArgs e) {
@@ -631,7 +631,7 @@ namespace App.Binding {
             if (hasChanges) {
                 if (!applied) {
                     if (showWarningOnClose) {
-                        DialogResult dr = MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.properties.unsavedChanges"),
+                        DialogResult dr = MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.properties.unsavedChanges"),
                             Text,
                             MessageBoxButtons.YesNo,
                             com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question, true, this,
@@ -649,7 +649,7 @@ namespace App.Binding {
         private void OnCancelClicked(object sender, EventArgs e) {
             if (formMode == ControlLayout.FormMode.Normal || formMode == ControlLayout.FormMode.Preview) {
                 if (hasChanges && showWarningOnClose) {
-                    DialogResult dr = MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.properties.unsavedChanges"),
+                    DialogResult dr = MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.properties.unsavedChanges"),
                         Text,
                         MessageBoxButtons.YesNo,
                         com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question, true, this,

@@ -122,11 +122,11 @@ namespace App.Binding
             this.resetButton.ShowSubItems = true;
             this.resetButton.AutoExpandOnClick = true;
             this.resetToMyItem = new ToolStripMenuItem();
-            this.resetToMyItem.Text = Charting.Localization2.Translate("screen.properties.butResetToMy");
+            this.resetToMyItem.Text = global::Charting.Localization2.Translate("screen.properties.butResetToMy");
             this.resetToMyItem.Click += this.OnResetToMyClicked;
             this.resetButton.DropDownItems.Add(this.resetToMyItem);
             this.resetToFactoryItem = new ToolStripMenuItem();
-            this.resetToFactoryItem.Text = Charting.Localization2.Translate("screen.properties.butResetToFactory");
+            this.resetToFactoryItem.Text = global::Charting.Localization2.Translate("screen.properties.butResetToFactory");
             this.resetToFactoryItem.Click += this.OnResetToFactoryClicked;
             this.resetButton.DropDownItems.Add(this.resetToFactoryItem);
             this.groupTable = new QuickTable();
@@ -553,17 +553,17 @@ namespace App.Binding
                 advancedButton.ShowSubItems = true;
                 advancedButton.AutoExpandOnClick = false;
                 advancedButton.Click += PropertiesForm.OnResetClicked;
-                advancedButton.Text = Charting.Localization2.Translate("screen.properties.butResetAll");
+                advancedButton.Text = global::Charting.Localization2.Translate("screen.properties.butResetAll");
                 advancedButton.Tag = 0;
                 advancedButton.Size = new Size(100, 25);
                 advancedButton.Style = AdvancedButtonStyle.Standard;
                 ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem();
-                toolStripMenuItem.Text = Charting.Localization2.Translate("screen.properties.butResetAll");
+                toolStripMenuItem.Text = global::Charting.Localization2.Translate("screen.properties.butResetAll");
                 toolStripMenuItem.Tag = 0;
                 toolStripMenuItem.Click += PropertiesForm.OnResetClicked;
                 advancedButton.DropDownItems.Add(toolStripMenuItem);
                 ToolStripMenuItem toolStripMenuItem2 = new ToolStripMenuItem();
-                toolStripMenuItem2.Text = Charting.Localization2.Translate("screen.properties.butResetCurrent");
+                toolStripMenuItem2.Text = global::Charting.Localization2.Translate("screen.properties.butResetCurrent");
                 toolStripMenuItem2.Click += PropertiesForm.OnResetClicked;
                 toolStripMenuItem2.Tag = 1;
                 advancedButton.DropDownItems.Add(toolStripMenuItem2);
@@ -612,7 +612,7 @@ namespace App.Binding
                         num = (int)toolStripMenuItem.Tag;
                     }
                 }
-                DialogResult dialogResult = MessageBoxHelper.ShowWithFocus((num == 0) ? Charting.Localization2.Translate("screen.properties.resetAll_Confirm") : Charting.Localization2.Translate("screen.properties.resetCurrent_Confirm"), form.Text, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, form, null, true, "", DialogFlags.None);
+                DialogResult dialogResult = MessageBoxHelper.ShowWithFocus((num == 0) ? global::Charting.Localization2.Translate("screen.properties.resetAll_Confirm") : global::Charting.Localization2.Translate("screen.properties.resetCurrent_Confirm"), form.Text, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, form, null, true, "", DialogFlags.None);
                 // Both Cancel and No abort before the defaults file is read.
                 if (dialogResult == DialogResult.Cancel || dialogResult == DialogResult.No)
                 {

@@ -41,7 +41,7 @@ namespace App.Binding
                         if (item != null && !names.ContainsKey(item))
                         {
                             names[item] = !string.IsNullOrEmpty(item.LocalizationKey)
-                                ? Charting.Localization2.Translate(item.LocalizationKey)
+                                ? global::Charting.Localization2.Translate(item.LocalizationKey)
                                 : item.Value?.ToString() ?? string.Empty;
                         }
                     }

@@ -25,7 +25,7 @@ namespace App.Binding
             aggregateBox = new CheckBox();
             aggregateBox.Dock = DockStyle.Bottom;
             aggregateBox.Height = 22;
-            aggregateBox.Text = Charting.Localization2.Translate("property.infoBar.aggregate");
+            aggregateBox.Text = global::Charting.Localization2.Translate("property.infoBar.aggregate");
             aggregateBox.CheckedChanged += OnChanged;
             accountList = new CheckedListBox();
             accountList.Dock = DockStyle.Fill;

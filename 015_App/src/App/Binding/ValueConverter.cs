@@ -22,7 +22,7 @@ namespace App.Binding
 
 		public static string GetPeriodName(int period)
 		{
-			return Charting.Localization2.Translate(ChartPeriods.DefaultPeriods.GetPeriodNameKey(period));
+			return global::Charting.Localization2.Translate(ChartPeriods.DefaultPeriods.GetPeriodNameKey(period));
 		}
 
 		/// <summary>The period whose name this is; a name of no period is kept as it is.</summary>

@@ -251,7 +251,7 @@ namespace App.ConnectionSetup
             screenData = data;
 
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
-            this.Text = Charting.Localization2.Translate(title);
+            this.Text = global::Charting.Localization2.Translate(title);
 
             controlsTable.SuspendLayout();
             controlsTable.Controls.Clear();
@@ -297,7 +297,7 @@ namespace App.ConnectionSetup
                     {
                         // A property whose English label is "#hidden#" or that LabelUtil reports
                         // as hidden gets no row style, so hidden entries take up no space.
-                        if (Charting.Localization2.TranslateIn("AdditionalProperty." + data[countOne][0], "en") == "#hidden#")
+                        if (global::Charting.Localization2.TranslateIn("AdditionalProperty." + data[countOne][0], "en") == "#hidden#")
                             continue;
 
                         if (LabelUtil.IsHidden(data[countOne][0]))
@@ -392,7 +392,7 @@ namespace App.ConnectionSetup
         {
             // Message mode hides and detaches the table, so ThemeChanged and the layout only act
             // on the message label from here on.
-            title = Charting.Localization2.Translate(title);
+            title = global::Charting.Localization2.Translate(title);
 
             this.Text = title;
 

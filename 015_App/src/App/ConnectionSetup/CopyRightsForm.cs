@@ -45,7 +45,7 @@ namespace App.ConnectionSetup
 
             // The extra notice is appended only when the key, looked up for "en", yields exactly
             // "true".
-            if (Charting.Localization2.TranslateIn("dalvador.copyright", "en") == "true")
+            if (global::Charting.Localization2.TranslateIn("dalvador.copyright", "en") == "true")
             {
                 textArea.Text += "\n" + "\n" + "T.C. TÜRK PATENT ve MARKA KURUMU: Copyright (c) 2020, dalvaDor Teknoloji Yazılım Geliştirme A.Ş., 2020 87983 Marka Tescil Belgesiyle korunmaktadır.";
             }
@@ -102,7 +102,7 @@ namespace App.ConnectionSetup
             FormBorderStyle = FormBorderStyle.FixedDialog;
             SetPadding(new Padding(formPadding, 26, formPadding, formPadding));
             Name = "CopyRightsScreen";
-            Text = Charting.Localization2.Translate("screen.about.copyrightLinkLabel");
+            Text = global::Charting.Localization2.Translate("screen.about.copyrightLinkLabel");
 
             ResumeLayout(false);
             SuspendLayout();

@@ -104,15 +104,15 @@ namespace App.ConnectionSetup
 
 		public void UpdateTexts()
 		{
-			Text = Charting.Localization2.Translate("screen.customizeToolbarScreen.title");
+			Text = global::Charting.Localization2.Translate("screen.customizeToolbarScreen.title");
 
-			labAvailable.Text = Charting.Localization2.Translate("screen.customizeToolbarScreen.labAvailable.Text");
-			labCurrent.Text = Charting.Localization2.Translate("screen.customizeToolbarScreen.labCurrent.Text");
+			labAvailable.Text = global::Charting.Localization2.Translate("screen.customizeToolbarScreen.labAvailable.Text");
+			labCurrent.Text = global::Charting.Localization2.Translate("screen.customizeToolbarScreen.labCurrent.Text");
 
-			addButton.Text =  Charting.Localization2.Translate("screen.customizeToolbarScreen.addButton.Text");
-			removeButton.Text =  Charting.Localization2.Translate("screen.customizeToolbarScreen.removeButton.Text");
+			addButton.Text =  global::Charting.Localization2.Translate("screen.customizeToolbarScreen.addButton.Text");
+			removeButton.Text =  global::Charting.Localization2.Translate("screen.customizeToolbarScreen.removeButton.Text");
 
-			CancelButton2.Text =Charting.Localization2.Translate("screen.customizeToolbarScreen.CancelButton2.Text");
+			CancelButton2.Text =global::Charting.Localization2.Translate("screen.customizeToolbarScreen.CancelButton2.Text");
 		}
 
 		private void treeViewCurrent_KeyDown(object sender, KeyEventArgs e)
@@ -314,7 +314,7 @@ namespace App.ConnectionSetup
 					AvailableActions.TryGetValue(groups[i], out l);
 
 
-					var group = new ConnectionNode(Charting.Localization2.Translate("screen.customizeToolbarScreen." + groups[i]));
+					var group = new ConnectionNode(global::Charting.Localization2.Translate("screen.customizeToolbarScreen." + groups[i]));
 
 					group.Tag = groups[i];
 					treeViewAvailable.Nodes.Add(group);
@@ -322,13 +322,13 @@ namespace App.ConnectionSetup
 					{
 						foreach (ActionItem it in l)
 						{
-							ConnectionNode nodeA = new ConnectionNode(StripShortcut(Charting.Localization2.Translate(it.TitleKey)));
+							ConnectionNode nodeA = new ConnectionNode(StripShortcut(global::Charting.Localization2.Translate(it.TitleKey)));
 
 							if (additionalNames != null)
 							{
 								if (additionalNames.ContainsKey(it.Id))
 								{
-									nodeA.Text += " (" + Charting.Localization2.Translate(additionalNames[it.Id]) + ")";
+									nodeA.Text += " (" + global::Charting.Localization2.Translate(additionalNames[it.Id]) + ")";
 								}
 							}
 
@@ -351,13 +351,13 @@ namespace App.ConnectionSetup
 
 				for (int i = 0; i < current.Count; i++)
 				{
-					ConnectionNode nodeA = new ConnectionNode(StripShortcut(Charting.Localization2.Translate(current[i].TitleKey)));
+					ConnectionNode nodeA = new ConnectionNode(StripShortcut(global::Charting.Localization2.Translate(current[i].TitleKey)));
 
 					if (additionalNames != null)
 					{
 						if (additionalNames.ContainsKey(current[i].Id))
 						{
-							nodeA.Text += " (" + Charting.Localization2.Translate(additionalNames[current[i].Id]) + ")";
+							nodeA.Text += " (" + global::Charting.Localization2.Translate(additionalNames[current[i].Id]) + ")";
 						}
 					}
 
@@ -524,7 +524,7 @@ namespace App.ConnectionSetup
 		private ConnectionNode CreateSeparatorNode()
 		{
 			SeparatorAction def = new SeparatorAction();
-			return new ConnectionNode(Charting.Localization2.Translate(def.TitleKey))
+			return new ConnectionNode(global::Charting.Localization2.Translate(def.TitleKey))
 			{
 				Tag = def,
 				Preview = true,

@@ -26,8 +26,8 @@ namespace App.ConnectionSetup {
         private RenameDialog() {
             InitializeComponent();
             base.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
-            okButton.Text = Charting.Localization2.Translate("screen.renameScreen.ok");
-            cancelButton.Text = Charting.Localization2.Translate("screen.renameScreen.cancel");
+            okButton.Text = global::Charting.Localization2.Translate("screen.renameScreen.ok");
+            cancelButton.Text = global::Charting.Localization2.Translate("screen.renameScreen.cancel");
             // Caps the typed name at 40 characters, overriding the 32767 set in
             // InitializeComponent, which must run first.
             nameTextBox.MaxLength = 40;
@@ -84,7 +84,7 @@ namespace App.ConnectionSetup {
         private void OkButton_Click(object sender, System.EventArgs e) {
             // Only leading spaces are stripped, so a name of tabs alone passes as non-empty.
             if (string.IsNullOrEmpty(nameTextBox.Text.TrimStart(new char[] { ' ' })) && !allowEmptyName) {
-                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.renameScreen.illegalName"), null);
+                MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.renameScreen.illegalName"), null);
                 return;
             }
 
@@ -93,7 +93,7 @@ namespace App.ConnectionSetup {
             if (forbiddenSymbols != null && nameTextBox.Text.IndexOfAny(forbiddenSymbols) != -1) {
                 MessageBoxHelper.ShowWithFocus(global::Localization.Localizer.GetString("screen.renameScreen.illegalSymbol", new string[] {
                     nameTextBox.Text[nameTextBox.Text.IndexOfAny(forbiddenSymbols)].ToString()
-                }, null), Charting.Localization2.Translate("screen.renameScreen.illegalName"), System.Windows.Forms.MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                }, null), global::Charting.Localization2.Translate("screen.renameScreen.illegalName"), System.Windows.Forms.MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                 return;
             }
 

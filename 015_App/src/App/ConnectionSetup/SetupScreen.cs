@@ -438,8 +438,8 @@ namespace App.ConnectionSetup
             //check if there is at least 1 connection
             if (!isChecked)
             {
-                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.SetupScreen.NoConnections"),
-                        Charting.Localization2.Translate("screen.SetupScreen.NoConnections.Caption"), MessageBoxButtons.OK,
+                MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.SetupScreen.NoConnections"),
+                        global::Charting.Localization2.Translate("screen.SetupScreen.NoConnections.Caption"), MessageBoxButtons.OK,
                         AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None);
                 return;
             }
@@ -707,7 +707,7 @@ namespace App.ConnectionSetup
 				//create new sub connection
                 int counter = 1;
 				
-				string newConnectionName = Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
+				string newConnectionName = global::Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 
 				ClientConnection newConnection = ClientConnection.Create(newConnectionName, _cmp != null ? _cmp.VendorName : null);
                 newConnection.IsSubConnection = true;
@@ -730,7 +730,7 @@ namespace App.ConnectionSetup
 	            finded = true;
 	            for (int i = 0; i < _conns.Count; i++)
 	            {
-					string newtext = Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
+					string newtext = global::Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 
 					if (_conns[i].Name == newtext)
 		            {
@@ -741,7 +741,7 @@ namespace App.ConnectionSetup
 	            }
 	        }
 
-			string newConnectionName = Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
+			string newConnectionName = global::Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 			
 	        ClientConnection newConnection = ClientConnection.Create(newConnectionName, _cmp != null ? _cmp.VendorName : null);
 	        newConnection.IsSubConnection = false;
@@ -776,7 +776,7 @@ namespace App.ConnectionSetup
             if (!removable)
                 return;
 
-            if (MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.LoginScreen.Settings.removeconnection"), Charting.Localization2.Translate("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+            if (MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.LoginScreen.Settings.removeconnection"), global::Charting.Localization2.Translate("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
                 return;
 
             if (_conntable.SelectedNodes.Count > 0)
@@ -802,7 +802,7 @@ namespace App.ConnectionSetup
 			if (args == null || args.Node == null || args.Node.Tag == null || !_conntable.Nodes.Contains(args.Node) && _conntable.FindParentNode(args.Node, null) == null)
 				return;
 
-            if (args.Confirm && MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.LoginScreen.Settings.removeconnection"), Charting.Localization2.Translate("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+            if (args.Confirm && MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.LoginScreen.Settings.removeconnection"), global::Charting.Localization2.Translate("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
                 return;
 
             ClientConnection uc = (ClientConnection)args.Node.Tag;
@@ -931,13 +931,13 @@ namespace App.ConnectionSetup
                 if(node.OnResult != null)
                     node.OnResult(AdvancedTextBoxState.Error);
 
-                string msg = Charting.Localization2.Translate("screen.editConnection.connectProblemToServer");
+                string msg = global::Charting.Localization2.Translate("screen.editConnection.connectProblemToServer");
 
                 if (!string.IsNullOrEmpty(hostName))
                     msg += ": " + hostName;
 
-                msg += "\n" + Charting.Localization2.Translate("screen.editConnection.connectError") +
-                            " " + Charting.Localization2.Translate(_err_Msg);
+                msg += "\n" + global::Charting.Localization2.Translate("screen.editConnection.connectError") +
+                            " " + global::Charting.Localization2.Translate(_err_Msg);
 
                 MessageBoxHelper.ShowWithFocus(msg, (string)null);
             }
@@ -1000,7 +1000,7 @@ namespace App.ConnectionSetup
                 }
                 else
                 {
-                    MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.editConnection.exist_connection"), (string)null);
+                    MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.editConnection.exist_connection"), (string)null);
                     return false;
                 }
             }
@@ -1011,7 +1011,7 @@ namespace App.ConnectionSetup
 
             if (emptyConName)
             {
-                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.editConnection.empty_connection_name"), (string)null);
+                MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.editConnection.empty_connection_name"), (string)null);
                 return false;
             }
 
@@ -1027,7 +1027,7 @@ namespace App.ConnectionSetup
 
             if (emptyConName)
             {
-                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.editConnection.empty_host_name"), (string)null);
+                MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.editConnection.empty_host_name"), (string)null);
                 return false;
             }
             return true;
@@ -1057,10 +1057,10 @@ namespace App.ConnectionSetup
         public void ApplyLocalizedText()
         {
             _conntable.Font = Font = ThemeManager.Current().GetFonts().GetRegularFont();
-            Text = Charting.Localization2.Translate("screen.LoginScreen.Settings.FormCaption");
-            _newConlabel.Text = Charting.Localization2.Translate("screen.LoginScreen.Settings.AddNewButton");
-            _acceptButton.Text = Charting.Localization2.Translate("screen.LoginScreen.Settings.OKButton");
-            _cancelButton.Text = Charting.Localization2.Translate("screen.LoginScreen.Settings.CancelButton");
+            Text = global::Charting.Localization2.Translate("screen.LoginScreen.Settings.FormCaption");
+            _newConlabel.Text = global::Charting.Localization2.Translate("screen.LoginScreen.Settings.AddNewButton");
+            _acceptButton.Text = global::Charting.Localization2.Translate("screen.LoginScreen.Settings.OKButton");
+            _cancelButton.Text = global::Charting.Localization2.Translate("screen.LoginScreen.Settings.CancelButton");
         }
 
         protected override void Dispose(bool disposing)

@@ -54,7 +54,7 @@ namespace App.ConnectionSetup
                 Checked = ShowNextTime,
                 AutoCheck = false,
                 Visible=true,
-                Text = Charting.Localization2.Translate("general.messageBox.showNextTime"),
+                Text = global::Charting.Localization2.Translate("general.messageBox.showNextTime"),
 
             };
             showNextTimeCheckBox.Click += OnCheckBoxClick;

@@ -178,19 +178,19 @@ namespace App.ConnectionSetup
 		{
 			// Tab and button captions are overwritten here, so the designer texts only show if
 			// this is not called.
-			this.Text = Charting.Localization2.Translate("screens.StrategyPropertiesScreen.Title");
+			this.Text = global::Charting.Localization2.Translate("screens.StrategyPropertiesScreen.Title");
 
 			if (tiMainParams != null)
-				tiMainParams.Text = Charting.Localization2.Translate("builder.panel.properties.Main parameters");
+				tiMainParams.Text = global::Charting.Localization2.Translate("builder.panel.properties.Main parameters");
 
 			if (tiInputParams != null)
-				tiInputParams.Text = Charting.Localization2.Translate("builder.panel.properties.Strategy inputs");
+				tiInputParams.Text = global::Charting.Localization2.Translate("builder.panel.properties.Strategy inputs");
 
 			if (applyButton != null)
-				applyButton.Text = Charting.Localization2.Translate("panels.AutoTradingPanel.Apply");
+				applyButton.Text = global::Charting.Localization2.Translate("panels.AutoTradingPanel.Apply");
 
 			if (cancelButton != null)
-				cancelButton.Text = Charting.Localization2.Translate("panels.AutoTradingPanel.Cancel");
+				cancelButton.Text = global::Charting.Localization2.Translate("panels.AutoTradingPanel.Cancel");
 		}
 
         #region designer code

@@ -58,7 +58,7 @@ namespace App.ConnectionSetup
 			for (int i = 0; i < list.Count; i++)
 			{
 				string name2 = list[i];
-				Stream stream = Charting.Localization2.GetResourceStreamByName(name2);
+				Stream stream = global::Charting.Localization2.GetResourceStreamByName(name2);
 				name2 = name2.Remove(0, name2.IndexOf("resources."));
 				name2 = name2.Replace(key, text);
 				name2 = name2.Replace(str, text);
@@ -69,7 +69,7 @@ namespace App.ConnectionSetup
 				name2 = name2.Remove(num2, 1).Insert(num2, ".");
 				string path2 = Path.Combine(path, name2);
 				Directory.CreateDirectory(Path.GetDirectoryName(path2));
-				Charting.Localization2.ExportResource(path2, stream);
+				global::Charting.Localization2.ExportResource(path2, stream);
 			}
 		}
 	}

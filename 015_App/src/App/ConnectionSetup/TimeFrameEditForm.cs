@@ -120,8 +120,8 @@ namespace App.ConnectionSetup
         {
             // Invalid settings disable both Apply and Add to favourites and show the reason as
             // tooltip.
-            this.applyButton.SetEnabilityByIsAllowed(state, state ? Charting.Localization2.Translate("TimeFrameEditScreen.Apply.Tooltip") : Charting.Localization2.Translate("chart.timeframeselector.marketProfile.IncorrectSettings"));
-            this.addToFavoritesButton.SetEnabilityByIsAllowed(state, state ? Charting.Localization2.Translate("TimeFrameEditScreen.Apply.Tooltip") : Charting.Localization2.Translate("chart.timeframeselector.marketProfile.IncorrectSettings"));
+            this.applyButton.SetEnabilityByIsAllowed(state, state ? global::Charting.Localization2.Translate("TimeFrameEditScreen.Apply.Tooltip") : global::Charting.Localization2.Translate("chart.timeframeselector.marketProfile.IncorrectSettings"));
+            this.addToFavoritesButton.SetEnabilityByIsAllowed(state, state ? global::Charting.Localization2.Translate("TimeFrameEditScreen.Apply.Tooltip") : global::Charting.Localization2.Translate("chart.timeframeselector.marketProfile.IncorrectSettings"));
         }
 
         /// <summary>
@@ -324,17 +324,17 @@ namespace App.ConnectionSetup
 
         public void ApplyLocalizedTexts()
         {
-            this.Text = Charting.Localization2.Translate("screen.AggregationSettings");
+            this.Text = global::Charting.Localization2.Translate("screen.AggregationSettings");
             this.timeFramePropertiesPanel.LocalizeControls();
-            this.applyButton.Text = Charting.Localization2.Translate("TimeFrameEditScreen.Apply");
-            this.applyButton.Tooltip = Charting.Localization2.Translate("TimeFrameEditScreen.Apply.Tooltip");
-            this.addToFavoritesButton.Text = Charting.Localization2.Translate("TimeFrameEditScreen.AddToFavorites");
-            this.addToFavoritesButton.Tooltip = Charting.Localization2.Translate("TimeFrameEditScreen.AddToFavorites.Tooltip");
-            this.editModeButton.Text = Charting.Localization2.Translate("TimeFrameEditScreen.Edit");
-            this.editModeButton.Tooltip = Charting.Localization2.Translate("TimeFrameEditScreen.Edit.Tooltip");
-            this.editModeLabel.Text = Charting.Localization2.Translate("TimeFrameEditScreen.EditMode");
-            this.listOfFavoritesLabel.Text = Charting.Localization2.Translate("TimeFrameEditScreen.ListOfFavorites");
-            this.removeButtonPainter.ToolTipText = Charting.Localization2.Translate("TimeFrameEditScreen.Remove.Tooltip");
+            this.applyButton.Text = global::Charting.Localization2.Translate("TimeFrameEditScreen.Apply");
+            this.applyButton.Tooltip = global::Charting.Localization2.Translate("TimeFrameEditScreen.Apply.Tooltip");
+            this.addToFavoritesButton.Text = global::Charting.Localization2.Translate("TimeFrameEditScreen.AddToFavorites");
+            this.addToFavoritesButton.Tooltip = global::Charting.Localization2.Translate("TimeFrameEditScreen.AddToFavorites.Tooltip");
+            this.editModeButton.Text = global::Charting.Localization2.Translate("TimeFrameEditScreen.Edit");
+            this.editModeButton.Tooltip = global::Charting.Localization2.Translate("TimeFrameEditScreen.Edit.Tooltip");
+            this.editModeLabel.Text = global::Charting.Localization2.Translate("TimeFrameEditScreen.EditMode");
+            this.listOfFavoritesLabel.Text = global::Charting.Localization2.Translate("TimeFrameEditScreen.ListOfFavorites");
+            this.removeButtonPainter.ToolTipText = global::Charting.Localization2.Translate("TimeFrameEditScreen.Remove.Tooltip");
         }
 
         public override void ThemeChanged()

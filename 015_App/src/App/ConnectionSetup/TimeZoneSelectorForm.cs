@@ -54,11 +54,11 @@ namespace App.ConnectionSetup {
         }
 
         private void ApplyLocalization() {
-            okButton.Text = Charting.Localization2.Translate("screen.TimeZoneSelector.butOK");
-            cancelButton.Text = Charting.Localization2.Translate("screen.TimeZoneSelector.butCancel");
-            resetButton.Text = Charting.Localization2.Translate("screen.TimeZoneSelector.butResetToDefault");
-            resetButton.Tooltip = Charting.Localization2.Translate("screen.TimeZoneSelector.butResetToDefault.ToolTip");
-            Text = Charting.Localization2.Translate("screen.TimeZoneSelector.title");
+            okButton.Text = global::Charting.Localization2.Translate("screen.TimeZoneSelector.butOK");
+            cancelButton.Text = global::Charting.Localization2.Translate("screen.TimeZoneSelector.butCancel");
+            resetButton.Text = global::Charting.Localization2.Translate("screen.TimeZoneSelector.butResetToDefault");
+            resetButton.Tooltip = global::Charting.Localization2.Translate("screen.TimeZoneSelector.butResetToDefault.ToolTip");
+            Text = global::Charting.Localization2.Translate("screen.TimeZoneSelector.title");
         }
 
         private void CreateGrid() {

@@ -358,8 +358,8 @@ namespace App.DividendsCalendar
 			}
 			if (!response.Success && response.ErrorCode == 445)
 			{
-				string message = Charting.Localization2.Translate($"BusinessRejectMessage.{response.ErrorCode}");
-				string caption = Charting.Localization2.Translate("panel.DividendsCalendar");
+				string message = global::Charting.Localization2.Translate($"BusinessRejectMessage.{response.ErrorCode}");
+				string caption = global::Charting.Localization2.Translate("panel.DividendsCalendar");
 				AdvancedMessageBox.ShowWithFocus(message, caption, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 			}
 			// The cached list is kept so a day type change can regroup the week without requesting
@@ -474,13 +474,13 @@ namespace App.DividendsCalendar
 			exchangesTable.Localize();
 			foreach (ComboItem item in dayTypeComboBox.Items.OfType<ComboItem>())
 			{
-				item.Text = Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription<DividendsDayType>((DividendsDayType)item.value));
+				item.Text = global::Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription<DividendsDayType>((DividendsDayType)item.value));
 			}
-			findMenuItem.Text = Charting.Localization2.Translate("panel.menu.filter.Find");
-			symbolInfoMenuItem.Text = Charting.Localization2.Translate("panel.menu.SymbolInfo");
-			columnsManagerMenuItem.Text = Charting.Localization2.Translate("panel.menu.ColumnsManager");
-			waitingForDataText = Charting.Localization2.Translate("general.WaitingForData");
-			noResultsText = Charting.Localization2.Translate("general.NoResultsForSearchCriteria");
+			findMenuItem.Text = global::Charting.Localization2.Translate("panel.menu.filter.Find");
+			symbolInfoMenuItem.Text = global::Charting.Localization2.Translate("panel.menu.SymbolInfo");
+			columnsManagerMenuItem.Text = global::Charting.Localization2.Translate("panel.menu.ColumnsManager");
+			waitingForDataText = global::Charting.Localization2.Translate("general.WaitingForData");
+			noResultsText = global::Charting.Localization2.Translate("general.NoResultsForSearchCriteria");
 		}
 
 		public void ThemeChanged()

@@ -137,7 +137,7 @@ namespace App.DividendsCalendar
                         // An unset date arrives as DateTime's default value, shown as N/A instead
                         // of 01/01/0001.
                         if (localValue == default)
-                            return Charting.Localization2.Translate("general.N_A");
+                            return global::Charting.Localization2.Translate("general.N_A");
                         // Fixed day/month/year order regardless of culture, e.g. 5 March 2024
                         // shows as 05/03/2024.
                         return localValue.ToString("dd/MM/yyyy");
@@ -157,7 +157,7 @@ namespace App.DividendsCalendar
                         // cell.
                         if (item.Rate.HasValue)
                             return item.Rate.Value.ToString();
-                        return Charting.Localization2.Translate("general.N_A");
+                        return global::Charting.Localization2.Translate("general.N_A");
                     }
 
                 default:

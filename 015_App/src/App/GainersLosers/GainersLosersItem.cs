@@ -56,12 +56,12 @@ namespace App.GainersLosers
                 case 2:
                     if (!double.IsNaN((double)value))
                         return ((double)value).ToString("N");
-                    return Charting.Localization2.Translate("general.N_A");
+                    return global::Charting.Localization2.Translate("general.N_A");
 
                 case 4:
                     if(!double.IsNaN((double)value))
                         return value.ToString();
-                    return Charting.Localization2.Translate("general.N_A");
+                    return global::Charting.Localization2.Translate("general.N_A");
 
                 // Columns 0, 1 and 3 call ToString directly, so a null value here throws.
                 default: return value.ToString();

@@ -17,7 +17,7 @@ namespace App.Grid
         protected override void Paint(Graphics graphics, System.Drawing.Rectangle clipBounds, System.Drawing.Rectangle cellBounds, int rowIndex, DataGridViewElementStates dataGridViewElementState, object value, object formattedValue, string errorText, DataGridViewCellStyle cellStyle, DataGridViewAdvancedBorderStyle advancedBorderStyle, DataGridViewPaintParts paintParts)
         {
             // The caption is looked up from the cell value; a null value throws here.
-            string text = Charting.Localization2.Translate(value.ToString());
+            string text = global::Charting.Localization2.Translate(value.ToString());
             formattedValue = "";
             // The first paint draws the background without text, so the caption is not drawn under
             // the checkbox.

@@ -36,7 +36,7 @@ namespace App.Grid
         {
             // The shown default is replaced by the localised none text; IsNone compares against
             // this value.
-            noneText = Charting.Localization2.Translate("property.hotkeyManager.noneHotkey");
+            noneText = global::Charting.Localization2.Translate("property.hotkeyManager.noneHotkey");
             this.Text = noneText;
         }
         private string noneText = "<None>";

@@ -19,7 +19,7 @@ namespace App.Grid {
         /// </summary>
         public static bool IsRuleVisible(string rule)
         {
-            return string.IsNullOrEmpty(rule) || Charting.Localization2.TranslateIn(rule, "en") != "#hidden#";
+            return string.IsNullOrEmpty(rule) || global::Charting.Localization2.TranslateIn(rule, "en") != "#hidden#";
         }
     }
 }

@@ -45,7 +45,7 @@ namespace App.HighLowList
                     if (!String.IsNullOrEmpty(highLow.Symbol))
                         return highLow.Symbol;
                     if (fallbackInstrument == null)
-                        return Charting.Localization2.Translate("general.N_A");
+                        return global::Charting.Localization2.Translate("general.N_A");
                     return fallbackInstrument.DisplayName;
 
                 case 1: return highLow.Change;

@@ -127,20 +127,20 @@ namespace App.LiveStreams
 
 			if (loadingDataLabel != null)
 			{
-				loadingDataLabel.Text = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.LoadingData");
+				loadingDataLabel.Text = global::Charting.Localization2.Translate("accountDetailsWidget.LiveStream.LoadingData");
 				loadingDataLabel.Font = AppContext2.Instance.GetFonts().Font9Bold;
 			}
 
 			if (noDataLabel != null)
 			{
-				noDataLabel.Text = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.NoData");
+				noDataLabel.Text = global::Charting.Localization2.Translate("accountDetailsWidget.LiveStream.NoData");
 			}
 
 			LiveStreamCard.LoadLiveNowText();
 		}
 
 		/// <inheritdoc />
-		public override string PanelHeader => Charting.Localization2.Translate("accountDetailsWidget.LiveStream");
+		public override string PanelHeader => global::Charting.Localization2.Translate("accountDetailsWidget.LiveStream");
 
 		/// <summary>
 		/// Only one panel may be open; later calls do nothing until OnClosed clears instance.

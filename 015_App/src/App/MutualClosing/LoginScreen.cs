@@ -288,13 +288,13 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		guidePictureBox.Image = (Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap("g_login.guide.png", false);
 		savePasswordCheckBox.Font = Core2.AppContext2.Instance.GetFonts().DefaultFont;
 		savePasswordCheckBox.RenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
-		loadingInstrumentsText = Charting.Localization2.Translate("screen.LoginScreen.LoadingInstruments");
-		loadingAccountsText = Charting.Localization2.Translate("screen.LoginScreen.LoadingAccounts");
-		loadingRulesText = Charting.Localization2.Translate("screen.LoginScreen.LoadingRules");
-		loadingRoutesText = Charting.Localization2.Translate("screen.LoginScreen.LoadingRoutes");
-		loadingPositionsText = Charting.Localization2.Translate("screen.LoginScreen.LoadingPositions");
-		loadingOrdersText = Charting.Localization2.Translate("screen.LoginScreen.LoadingOrders");
-		loadingReportsText = Charting.Localization2.Translate("screen.LoginScreen.LoadingReports");
+		loadingInstrumentsText = global::Charting.Localization2.Translate("screen.LoginScreen.LoadingInstruments");
+		loadingAccountsText = global::Charting.Localization2.Translate("screen.LoginScreen.LoadingAccounts");
+		loadingRulesText = global::Charting.Localization2.Translate("screen.LoginScreen.LoadingRules");
+		loadingRoutesText = global::Charting.Localization2.Translate("screen.LoginScreen.LoadingRoutes");
+		loadingPositionsText = global::Charting.Localization2.Translate("screen.LoginScreen.LoadingPositions");
+		loadingOrdersText = global::Charting.Localization2.Translate("screen.LoginScreen.LoadingOrders");
+		loadingReportsText = global::Charting.Localization2.Translate("screen.LoginScreen.LoadingReports");
 	}
 
 	protected override void OnMouseDown(MouseEventArgs e)
@@ -359,13 +359,13 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	private void FillLanguages()
 	{
 		languageComboBox.Items.Clear();
-		string[] languages = Charting.Localization2.GetVisibleLocales();
+		string[] languages = global::Charting.Localization2.GetVisibleLocales();
 		Utils.ComboItem[] items = new Utils.ComboItem[languages.Length];
 		Utils.ComboItem selectedItem = null;
 		for (int i = 0; i < languages.Length; i++)
 		{
 			string key = global::Localization.Localizer.GetLanguageKey(languages[i]);
-			items[i] = new Utils.ComboItem(Charting.Localization2.Translate(key), languages[i]);
+			items[i] = new Utils.ComboItem(global::Charting.Localization2.Translate(key), languages[i]);
 			if (languages[i] == global::Charting.Localization2.CurrentLocale)
 			{
 				selectedItem = items[i];
@@ -760,7 +760,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			object value = fields[i].GetValue(lastMessage);
 			text = text + fields[i].Name + " = " + ((value != null) ? value.ToString() : "null") + "; ";
 		}
-		Utils.Log(Charting.Localization2.Translate("general.connection.CancelConnectRequested"), Charting.Localization2.Translate("general.connection.lastMessage") + ": " + lastMessage.ToString() + ". " + Charting.Localization2.Translate("general.connection.fullInfo") + ": " + text, OrderTypes.QuoteField2.Warning);
+		Utils.Log(global::Charting.Localization2.Translate("general.connection.CancelConnectRequested"), global::Charting.Localization2.Translate("general.connection.lastMessage") + ": " + lastMessage.ToString() + ". " + global::Charting.Localization2.Translate("general.connection.fullInfo") + ": " + text, OrderTypes.QuoteField2.Warning);
 	}
 
 	private LoginErrorResponce ParseLoginError(string reason)
@@ -789,7 +789,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	protected async Task ConnectAsync()
 	{
 		SetStatus(LoginStatus.Connecting);
-		SetStatusText(Charting.Localization2.Translate("screen.LoginScreen.Connecting"));
+		SetStatusText(global::Charting.Localization2.Translate("screen.LoginScreen.Connecting"));
 		// A second login click cancels the previous attempt first. Its registered callback then
 		// calls DisconnectAll before a new token source replaces it.
 		connectCancellation?.Cancel();
@@ -861,19 +861,19 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 				{
 					WaitForDataLoaded(activeConnection);
 				});
-				SetStatusText(Charting.Localization2.Translate("screen.LoginScreen.ReceivingDataFinished"));
+				SetStatusText(global::Charting.Localization2.Translate("screen.LoginScreen.ReceivingDataFinished"));
 				cancelButton.Enabled = false;
 				if (!relogin)
 				{
 					if (!Screens.MainForm.Instance.SkipWorkspaceLoading)
 					{
-						SetStatusText(Charting.Localization2.Translate("screen.LoginScreen.LoadingWorkspace"));
+						SetStatusText(global::Charting.Localization2.Translate("screen.LoginScreen.LoadingWorkspace"));
 						// The DoEvents calls let the status text repaint between long synchronous
 						// steps on the UI thread, so the form does not freeze silently.
 						Application.DoEvents();
 						Application2.Instance.LoadWorkspace();
 						Application.DoEvents();
-						SetStatusText(Charting.Localization2.Translate("screen.LoginScreen.Populating"));
+						SetStatusText(global::Charting.Localization2.Translate("screen.LoginScreen.Populating"));
 						if (Screens.MainForm.Instance.AutoRun)
 						{
 							Screens.MainForm.Instance.StartSession();
@@ -901,10 +901,10 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 				switch (loginError.Code)
 				{
 				case 195:
-					reason = Charting.Localization2.Translate("User is locked after brute force!");
+					reason = global::Charting.Localization2.Translate("User is locked after brute force!");
 					break;
 				case 214:
-					reason = Charting.Localization2.Translate("User is blocked. Please contact support.");
+					reason = global::Charting.Localization2.Translate("User is blocked. Please contact support.");
 					break;
 				case 215:
 					// Only code 215 carries Minutes. Both the login and the minutes are passed in
@@ -921,14 +921,14 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			// also be replaced here if it contains the phrase.
 			if (reason.ToLower().Contains("terminal type error"))
 			{
-				reason = Charting.Localization2.Translate("screen.login.wrong_terminal");
+				reason = global::Charting.Localization2.Translate("screen.login.wrong_terminal");
 			}
 			reason = Utils.NormalizeErrorMessage(reason);
 			// This literal is compared after NormalizeErrorMessage, so normalisation must keep it
 			// unchanged for the change-password dialog to open.
 			if (reason == "password.expired")
 			{
-				ShowError(Charting.Localization2.Translate("screen.login.change_pass"));
+				ShowError(global::Charting.Localization2.Translate("screen.login.change_pass"));
 				// The dialog changes the password of the active connection (one connection carries
 				// both the trading and the quote stream here).
 				using (Screens.ChangePasswordDialog dialog = new Screens.ChangePasswordDialog(activeConnection))
@@ -941,12 +941,12 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			}
 			else
 			{
-				string message = Charting.Localization2.Translate((!string.IsNullOrEmpty(reason)) ? reason : "Unknown Reason");
+				string message = global::Charting.Localization2.Translate((!string.IsNullOrEmpty(reason)) ? reason : "Unknown Reason");
 				// Any reason containing "User not found" is shown with the combined
 				// wrong-user-or-password text.
 				if (reason != null && reason.IndexOf("User not found") > -1)
 				{
-					message = Charting.Localization2.Translate("User not found or invalid password");
+					message = global::Charting.Localization2.Translate("User not found or invalid password");
 				}
 				ShowError(message);
 			}
@@ -1284,29 +1284,29 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 
 	public void RefreshWatermarks()
 	{
-		customerNoTextBox.WatermarkText = Charting.Localization2.Translate("screen.LoginScreen.CustomerNo");
-		loginIdTextBox.WatermarkText = Charting.Localization2.Translate("screen.LoginScreen.LoginIDLabel");
-		passwordTextBox.WatermarkText = Charting.Localization2.Translate("screen.LoginScreen.PasswordLabel");
-		languageComboBox.WatermarkText = Charting.Localization2.Translate("property.Language");
-		tokenTextBox.WatermarkText = Charting.Localization2.Translate("screen.LoginScreen.TokenLabel");
-		registrationLinkLabel.Text = Charting.Localization2.Translate("screen.LoginScreen.DemoRegistrationLinkLabel");
-		forgotLinkLabel.Text = Charting.Localization2.Translate("screen.LoginScreen.ForgotLinkLabel");
-		loginButton.Text = Charting.Localization2.Translate("screen.LoginScreen.LoginButtonText");
-		loginButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.LoginButtonTooltip");
-		cancelButton.Text = Charting.Localization2.Translate("screen.LoginScreen.CancelButtonText");
-		cancelButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.CancelButtonTooltip");
-		disconnectButton.Text = Charting.Localization2.Translate("screen.LoginScreen.DisconnectButtonText");
-		disconnectButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.DisconnectButtonTooltip");
-		helpButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.helpButtonTooltip");
-		closeButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.closeButton.Tooltip");
-		TooltipTypes.TooltipManager.Instance().SetToolTip(customerNoTextBox, Charting.Localization2.Translate("screen.LoginScreen.CustomerNo"), showImmediate: false, forceShow: false);
-		TooltipTypes.TooltipManager.Instance().SetToolTip(loginIdTextBox, Charting.Localization2.Translate("screen.LoginScreen.LoginIDTextBox.ToolTip"), showImmediate: false, forceShow: false);
-		TooltipTypes.TooltipManager.Instance().SetToolTip(passwordTextBox, Charting.Localization2.Translate("screen.LoginScreen.PasswordTextBox.ToolTip"), showImmediate: false, forceShow: false);
-		TooltipTypes.TooltipManager.Instance().SetToolTip(forgotLinkLabel, Charting.Localization2.Translate("screen.LoginScreen.ForgotLinkLabel.ToolTip"), showImmediate: false, forceShow: false);
-		TooltipTypes.TooltipManager.Instance().SetToolTip(tokenTextBox, Charting.Localization2.Translate("screen.LoginScreen.TokenLabel.ToolTip"), showImmediate: false, forceShow: false);
-		TooltipTypes.TooltipManager.Instance().SetToolTip(guidePictureBox, Charting.Localization2.Translate("screen.LoginScreen.errolConnectionText"), showImmediate: false, forceShow: false);
-		TooltipTypes.TooltipManager.Instance().SetToolTip(languageComboBox, Charting.Localization2.Translate("property.general.ChoosingLanguage.ToolTip"), showImmediate: false, forceShow: false);
-		savePasswordCheckBox.Text = Charting.Localization2.Translate("screen.LoginScreen.SavePassCheckBox");
+		customerNoTextBox.WatermarkText = global::Charting.Localization2.Translate("screen.LoginScreen.CustomerNo");
+		loginIdTextBox.WatermarkText = global::Charting.Localization2.Translate("screen.LoginScreen.LoginIDLabel");
+		passwordTextBox.WatermarkText = global::Charting.Localization2.Translate("screen.LoginScreen.PasswordLabel");
+		languageComboBox.WatermarkText = global::Charting.Localization2.Translate("property.Language");
+		tokenTextBox.WatermarkText = global::Charting.Localization2.Translate("screen.LoginScreen.TokenLabel");
+		registrationLinkLabel.Text = global::Charting.Localization2.Translate("screen.LoginScreen.DemoRegistrationLinkLabel");
+		forgotLinkLabel.Text = global::Charting.Localization2.Translate("screen.LoginScreen.ForgotLinkLabel");
+		loginButton.Text = global::Charting.Localization2.Translate("screen.LoginScreen.LoginButtonText");
+		loginButton.Tooltip = global::Charting.Localization2.Translate("screen.LoginScreen.LoginButtonTooltip");
+		cancelButton.Text = global::Charting.Localization2.Translate("screen.LoginScreen.CancelButtonText");
+		cancelButton.Tooltip = global::Charting.Localization2.Translate("screen.LoginScreen.CancelButtonTooltip");
+		disconnectButton.Text = global::Charting.Localization2.Translate("screen.LoginScreen.DisconnectButtonText");
+		disconnectButton.Tooltip = global::Charting.Localization2.Translate("screen.LoginScreen.DisconnectButtonTooltip");
+		helpButton.Tooltip = global::Charting.Localization2.Translate("screen.LoginScreen.helpButtonTooltip");
+		closeButton.Tooltip = global::Charting.Localization2.Translate("screen.LoginScreen.closeButton.Tooltip");
+		TooltipTypes.TooltipManager.Instance().SetToolTip(customerNoTextBox, global::Charting.Localization2.Translate("screen.LoginScreen.CustomerNo"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(loginIdTextBox, global::Charting.Localization2.Translate("screen.LoginScreen.LoginIDTextBox.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(passwordTextBox, global::Charting.Localization2.Translate("screen.LoginScreen.PasswordTextBox.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(forgotLinkLabel, global::Charting.Localization2.Translate("screen.LoginScreen.ForgotLinkLabel.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(tokenTextBox, global::Charting.Localization2.Translate("screen.LoginScreen.TokenLabel.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(guidePictureBox, global::Charting.Localization2.Translate("screen.LoginScreen.errolConnectionText"), showImmediate: false, forceShow: false);
+		TooltipTypes.TooltipManager.Instance().SetToolTip(languageComboBox, global::Charting.Localization2.Translate("property.general.ChoosingLanguage.ToolTip"), showImmediate: false, forceShow: false);
+		savePasswordCheckBox.Text = global::Charting.Localization2.Translate("screen.LoginScreen.SavePassCheckBox");
 	}
 
 	private void OnHelpClicked(object sender, EventArgs e)
@@ -1640,21 +1640,21 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		// without them.
 		if (loginIdTextBox.Visible && string.IsNullOrEmpty(loginIdTextBox.Text))
 		{
-			ShowLoginIdError(Charting.Localization2.Translate("screen.LoginScreen.Error.loginIdIsEmpty"));
+			ShowLoginIdError(global::Charting.Localization2.Translate("screen.LoginScreen.Error.loginIdIsEmpty"));
 			return false;
 		}
 		if (passwordTextBox.Visible)
 		{
 			if (string.IsNullOrEmpty(passwordTextBox.Text))
 			{
-				ShowPasswordError(Charting.Localization2.Translate("screen.LoginScreen.Error.passwordIdIsEmpty"));
+				ShowPasswordError(global::Charting.Localization2.Translate("screen.LoginScreen.Error.passwordIdIsEmpty"));
 				return false;
 			}
 			// The limit of 255 characters applies to the password and the token alike. Each check
 			// is skipped while its field is hidden.
 			if (passwordTextBox.Text.Length > 255)
 			{
-				ShowPasswordError(Charting.Localization2.Translate("screen.LoginScreen.Error.passwordIdIsTooLong"));
+				ShowPasswordError(global::Charting.Localization2.Translate("screen.LoginScreen.Error.passwordIdIsTooLong"));
 				return false;
 			}
 		}
@@ -1662,12 +1662,12 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		{
 			if (string.IsNullOrEmpty(tokenTextBox.Text))
 			{
-				tokenTextBox.SetTextBoxState(AdvancedTextBoxState.Error, Charting.Localization2.Translate("screen.LoginScreen.Error.TokenIsEmpty"));
+				tokenTextBox.SetTextBoxState(AdvancedTextBoxState.Error, global::Charting.Localization2.Translate("screen.LoginScreen.Error.TokenIsEmpty"));
 				return false;
 			}
 			if (tokenTextBox.Text.Length > 255)
 			{
-				tokenTextBox.SetTextBoxState(AdvancedTextBoxState.Error, Charting.Localization2.Translate("screen.LoginScreen.Error.TokenTooLong"));
+				tokenTextBox.SetTextBoxState(AdvancedTextBoxState.Error, global::Charting.Localization2.Translate("screen.LoginScreen.Error.TokenTooLong"));
 				return false;
 			}
 		}

@@ -34,7 +34,7 @@ namespace App.MutualClosing
 				bool hh = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING", (Account)null);
 				if (hh == false)
 				{
-					OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("Trade operations is not allowed for your account"), "Authentication error", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("Trade operations is not allowed for your account"), "Authentication error", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					return;
 				}
 				Show();
@@ -158,11 +158,11 @@ namespace App.MutualClosing
 				// amount is always shown as its absolute value.
 				if (total > 0)
 				{
-					side = Charting.Localization2.Translate("general.trading.position.Buy");
+					side = global::Charting.Localization2.Translate("general.trading.position.Buy");
 				}
 				else if (total < 0)
 				{
-					side = Charting.Localization2.Translate("general.trading.position.Sell");
+					side = global::Charting.Localization2.Translate("general.trading.position.Sell");
 				}
 
 				if (Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
@@ -673,17 +673,17 @@ namespace App.MutualClosing
 
 			private void createTexts()
 			{
-				this.Text = Charting.Localization2.Translate("screen.mutual.title");
+				this.Text = global::Charting.Localization2.Translate("screen.mutual.title");
 
-				nameInstrumentLabel.Text = Charting.Localization2.Translate("screen.mutual.instrument");
-				nameTotalLabel.Text = Charting.Localization2.Translate("screen.mutual.total");
-				closeButton.Text = Charting.Localization2.Translate("screen.mutual.ok");
-				cancelButton.Text = Charting.Localization2.Translate("screen.mutual.cancel");
-				powerOfAttorneyLabel.Text = Charting.Localization2.Translate("screen.mutual.powerOfAttorney");
-				receivedByLabel.Text = Charting.Localization2.Translate("screen.mutual.ReceivedBy");
+				nameInstrumentLabel.Text = global::Charting.Localization2.Translate("screen.mutual.instrument");
+				nameTotalLabel.Text = global::Charting.Localization2.Translate("screen.mutual.total");
+				closeButton.Text = global::Charting.Localization2.Translate("screen.mutual.ok");
+				cancelButton.Text = global::Charting.Localization2.Translate("screen.mutual.cancel");
+				powerOfAttorneyLabel.Text = global::Charting.Localization2.Translate("screen.mutual.powerOfAttorney");
+				receivedByLabel.Text = global::Charting.Localization2.Translate("screen.mutual.ReceivedBy");
 				
-				TooltipManager.Instance().SetToolTip(comboPowerOfAttorney, Charting.Localization2.Translate("screen.mutual.powerOfAttorney.Tooltip"), false, false);
-				TooltipManager.Instance().SetToolTip(receivedByList, Charting.Localization2.Translate("screen.mutual.ReceivedBy.Tooltip"), false, false);
+				TooltipManager.Instance().SetToolTip(comboPowerOfAttorney, global::Charting.Localization2.Translate("screen.mutual.powerOfAttorney.Tooltip"), false, false);
+				TooltipManager.Instance().SetToolTip(receivedByList, global::Charting.Localization2.Translate("screen.mutual.ReceivedBy.Tooltip"), false, false);
 
 				this.HelpRequested += MutualClosingScr_HelpRequested;
 			}

@@ -1039,7 +1039,7 @@ namespace App.Panels {
 
                         var productType = riskPlanItem.Key;
                         var headerPrefix = AppContext.Instance.AccountData.DCache.GetInstrumentGroupCache().GetRow(instrumentGroupRiskPlanItem.GetInstrumentGroupId())?.Name;
-                        var headerPostfix = productType != UnknownProductType ? Charting.Localization2.Translate("ProductType." + productType.ToString()) : null;
+                        var headerPostfix = productType != UnknownProductType ? global::Charting.Localization2.Translate("ProductType." + productType.ToString()) : null;
 
                         items.Add(new VerticalPanelDataProviderItem
                         {
@@ -1169,7 +1169,7 @@ namespace App.Panels {
                     // numeric columns were already returned above, so this does not affect them.
                     if (!Utils.IsPrivilegedUser(AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser()) && AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].GetCurrentAccount()) /* the data cache's rules (AccountFees in the other rendering) */)
                     {
-                        return Charting.Localization2.Translate("general.N_A");
+                        return global::Charting.Localization2.Translate("general.N_A");
                     }
                     var addInfo = GetAccountDynamicField(key, assetBalanceItem);
                     if (addInfo != null)
@@ -1981,7 +1981,7 @@ namespace App.Panels {
 
             if (linkButton != null)
             {
-                linkButton.Tooltip = Charting.Localization2.Translate("panel.AccountDetailsPanel.LinkButton.Tooltip");
+                linkButton.Tooltip = global::Charting.Localization2.Translate("panel.AccountDetailsPanel.LinkButton.Tooltip");
             }
         }
 
@@ -2090,7 +2090,7 @@ namespace App.Panels {
 
         private string AccountDetailsPanel_OnLocalizeGroup(string groupValue)
         {
-            return Charting.Localization2.Translate(groupValue);
+            return global::Charting.Localization2.Translate(groupValue);
         }
 
         private void AssetComboBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -2185,7 +2185,7 @@ namespace App.Panels {
             }
         }
 
-        public override string PanelHeader => Charting.Localization2.Translate("panel.AccountDetailsPanel");
+        public override string PanelHeader => global::Charting.Localization2.Translate("panel.AccountDetailsPanel");
 
         public override void populate() {
             base.populate();

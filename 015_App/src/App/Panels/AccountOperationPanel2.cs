@@ -63,7 +63,7 @@ namespace App.Panels
         {
             get
             {
-                return Charting.Localization2.Translate("panel.AccountOperationPanel");
+                return global::Charting.Localization2.Translate("panel.AccountOperationPanel");
             }
         }
 

@@ -305,10 +305,10 @@ namespace App.Panels
                 // Shows .html in the description, but the pattern itself matches *.htm.
                 dialog.Filter = "Html (*.html)|*.htm";
 
-                string reportName = Charting.Localization2.Translate("panel.strategy");
+                string reportName = global::Charting.Localization2.Translate("panel.strategy");
                 if (accountsData.ItemKind == PerformanceReportType.TradePerformance)
                 {
-                    reportName = Charting.Localization2.Translate("panel.TradePerformance");
+                    reportName = global::Charting.Localization2.Translate("panel.TradePerformance");
                 }
 
                 dialog.FileName = Path.GetFileName(ReportFileHelper.MakeFileName(reportName, ".html"));
@@ -368,13 +368,13 @@ namespace App.Panels
                 html.Append("<td style='width: 50%;' >");
                 html.Append("<table style='border: 0px currentColor; background-color: transparent; width: 50%;'  >");
                 html.Append("<tr align='top' > <td style='width: 75%;'>");
-                html.Append("<div class='panel'  style='width: 100%; margin-left: -3px;' ><div class='panel-frame'><div class='panel-title' style='text-align: center;'>" + Charting.Localization2.Translate("panel.AccountPerformance.Report.TableHeader.Summary") + "</div><div class='panel-content'>");
+                html.Append("<div class='panel'  style='width: 100%; margin-left: -3px;' ><div class='panel-frame'><div class='panel-title' style='text-align: center;'>" + global::Charting.Localization2.Translate("panel.AccountPerformance.Report.TableHeader.Summary") + "</div><div class='panel-content'>");
                 html.Append("<table  width='100%' class ='table' >");
                 AppendHeaderRow(html,
-                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Parameter"),
-                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Value"),
-                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Parameter"),
-                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Value"));
+                    global::Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Parameter"),
+                    global::Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Value"),
+                    global::Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Parameter"),
+                    global::Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Value"));
 
                 // An early return here still runs the finally block. Because success is set to
                 // false first, the "saved" notice is suppressed and no file is written.
@@ -420,31 +420,31 @@ namespace App.Panels
                 // row is dropped, so the four-column layout never gets a half-filled row.
                 if (!Localizer.IsHidden("panel.AccountPerformance.Report.StartCapital") && !Localizer.IsHidden("panel.AccountPerformance.Report.AbsoluteDrawdown"))
                 {
-                    AppendRow(html, Charting.Localization2.Translate("panel.AccountPerformance.Report.StartCapital"),
+                    AppendRow(html, global::Charting.Localization2.Translate("panel.AccountPerformance.Report.StartCapital"),
                         string.Format("{0:F2}", startCapital),
-                        Charting.Localization2.Translate("panel.AccountPerformance.Report.AbsoluteDrawdown"),
+                        global::Charting.Localization2.Translate("panel.AccountPerformance.Report.AbsoluteDrawdown"),
                         string.Format("{0:F2}", absoluteDrawdown));
                 }
 
                 if (!Localizer.IsHidden("panel.AccountPerformance.Report.FinalCapital") && !Localizer.IsHidden("panel.AccountPerformance.Report.MaximalDrawdown"))
                 {
-                    AppendRow(html, Charting.Localization2.Translate("panel.AccountPerformance.Report.FinalCapital"),
+                    AppendRow(html, global::Charting.Localization2.Translate("panel.AccountPerformance.Report.FinalCapital"),
                         string.Format("{0:F2}", finalCapital),
-                        Charting.Localization2.Translate("panel.AccountPerformance.Report.MaximalDrawdown"),
+                        global::Charting.Localization2.Translate("panel.AccountPerformance.Report.MaximalDrawdown"),
                         FormatWithPercent(maxDrawdown, maxDrawdownPercent));
                 }
 
                 if (!Localizer.IsHidden("panel.AccountPerformance.Report.DepositAmount") && !Localizer.IsHidden("panel.AccountPerformance.Report.AverageDrawdown"))
                 {
-                    AppendRow(html, Charting.Localization2.Translate("panel.AccountPerformance.Report.DepositAmount"),
+                    AppendRow(html, global::Charting.Localization2.Translate("panel.AccountPerformance.Report.DepositAmount"),
                         context.Deposit.ToString(),
-                        Charting.Localization2.Translate("panel.AccountPerformance.Report.AverageDrawdown"),
+                        global::Charting.Localization2.Translate("panel.AccountPerformance.Report.AverageDrawdown"),
                         double.IsNaN(averageDrawdown) ? "N/A" : FormatWithPercent(averageDrawdown, averageDrawdownPercent));
                 }
 
                 if (!Localizer.IsHidden("panel.AccountPerformance.Report.WithdrawalAmount"))
                 {
-                    AppendRow(html, Charting.Localization2.Translate("panel.AccountPerformance.Report.WithdrawalAmount"),
+                    AppendRow(html, global::Charting.Localization2.Translate("panel.AccountPerformance.Report.WithdrawalAmount"),
                         context.Withdrawal.ToString(), " ", " ");
                 }
                 html.Append("</table>");
@@ -452,15 +452,15 @@ namespace App.Panels
                 html.Append("</div></div></div>");
                 html.Append("</td>");
                 html.Append("<td style='width: 25%; vertical-align: top;'>");
-                html.Append("<div class='panel' style='width: 100%;'><div class='panel-frame'><div class='panel-title' style='text-align: center;'>" + Charting.Localization2.Translate("panel.AccountPerformance.Report.TableHeader.ReportInfo") + "</div><div class='panel-content'>");
+                html.Append("<div class='panel' style='width: 100%;'><div class='panel-frame'><div class='panel-title' style='text-align: center;'>" + global::Charting.Localization2.Translate("panel.AccountPerformance.Report.TableHeader.ReportInfo") + "</div><div class='panel-content'>");
 
                 // Reads the first selected account. SelectedAccounts is null when "all accounts"
                 // is chosen, and it may be empty.
                 Account account = SelectedAccounts[0];
                 html.Append("<table  width='100%' class ='table' >");
-                html.Append("<tr><td>" + Charting.Localization2.Translate("panel.AutoTrading.Account") + "</td><td>&nbsp;" + account.AccountLogin + "</td></tr>");
-                html.Append("<tr><td>" + Charting.Localization2.Translate("panel.AutoTrading.From") + "</td><td>&nbsp;" + FormatReportTime(context.StartDate) + "</td></tr>");
-                html.Append("<tr><td>" + Charting.Localization2.Translate("panel.AutoTrading.To") + "</td><td>&nbsp;" + FormatReportTime(context.EndDate) + "</td></tr>");
+                html.Append("<tr><td>" + global::Charting.Localization2.Translate("panel.AutoTrading.Account") + "</td><td>&nbsp;" + account.AccountLogin + "</td></tr>");
+                html.Append("<tr><td>" + global::Charting.Localization2.Translate("panel.AutoTrading.From") + "</td><td>&nbsp;" + FormatReportTime(context.StartDate) + "</td></tr>");
+                html.Append("<tr><td>" + global::Charting.Localization2.Translate("panel.AutoTrading.To") + "</td><td>&nbsp;" + FormatReportTime(context.EndDate) + "</td></tr>");
                 html.Append("</table>");
                 html.Append("</div></div></div>");
                 html.Append("</td> </tr> </table> ");
@@ -468,13 +468,13 @@ namespace App.Panels
                 html.Append("<tr  align='center'  >");
                 html.Append("<td style='width: 50%;' >");
                 html.Append("</br>");
-                html.Append("<div class='panel'><div class='panel-frame'><div class='panel-title'>" + Charting.Localization2.Translate("panel.AccountPerformance.Report.TableHeader.AdditionalInfo") + "</div><div class='panel-content'>");
+                html.Append("<div class='panel'><div class='panel-frame'><div class='panel-title'>" + global::Charting.Localization2.Translate("panel.AccountPerformance.Report.TableHeader.AdditionalInfo") + "</div><div class='panel-content'>");
                 html.Append("<table width='100%' class ='table' >");
                 AppendHeaderRow(html,
-                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Parameter"),
-                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Total"),
-                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Buy"),
-                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Sell"));
+                    global::Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Parameter"),
+                    global::Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Total"),
+                    global::Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Buy"),
+                    global::Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Sell"));
 
                 // Прибыль и комиссии
                 int rowCount = 0;
@@ -628,7 +628,7 @@ namespace App.Panels
                 {
                     if (success)
                     {
-                        ReportFileHelper.ShowFileSaved(fileName, Charting.Localization2.Translate("screen.reports.reports.ExpingToHTML"), null);
+                        ReportFileHelper.ShowFileSaved(fileName, global::Charting.Localization2.Translate("screen.reports.reports.ExpingToHTML"), null);
                     }
                 }));
             }
@@ -691,7 +691,7 @@ namespace App.Panels
                 return false;
             }
 
-            AppendRow(html, Charting.Localization2.Translate(key), values);
+            AppendRow(html, global::Charting.Localization2.Translate(key), values);
             return true;
         }
 
@@ -978,7 +978,7 @@ namespace App.Panels
         /// Заголовок панели.
         /// Выводится в список открытых происков
         /// </summary>
-        public override string PanelHeader { get { return Charting.Localization2.Translate("panel.NewTradePerformance"); } }
+        public override string PanelHeader { get { return global::Charting.Localization2.Translate("panel.NewTradePerformance"); } }
 
         /// <summary>
         /// Перевод элементов интерфейса
@@ -999,10 +999,10 @@ namespace App.Panels
 
             if (button != null)
             {
-                button.Tooltip = Charting.Localization2.Translate("panel.AccountPerformance.ExportData.Tooltip");
+                button.Tooltip = global::Charting.Localization2.Translate("panel.AccountPerformance.ExportData.Tooltip");
             }
 
-            TooltipTypes.TooltipManager.Instance().SetToolTip(RefreshControl, Charting.Localization2.Translate("panel.AccountPerformance.RefreshControl.descr"), false, false);
+            TooltipTypes.TooltipManager.Instance().SetToolTip(RefreshControl, global::Charting.Localization2.Translate("panel.AccountPerformance.RefreshControl.descr"), false, false);
         }
 
         public override void destroy()

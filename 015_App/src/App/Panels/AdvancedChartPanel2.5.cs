@@ -257,8 +257,8 @@ namespace App.Panels
 				case ChartAlertsOperation.RemoveAlert:
 					// With ConfirmActions off, the alert is deleted without asking.
 					if (!com.TalnoNor.Trading.util.Utils.ConfirmActions ||
-						DialogResult.OK == OrderEntry2.AdvancedMessageBox.ShowOnUiThread(Charting.Localization2.Translate("screen.Alerts.RemoveAlertMessage"), 
-						Charting.Localization2.Translate("screen.Alerts.Alert"),
+						DialogResult.OK == OrderEntry2.AdvancedMessageBox.ShowOnUiThread(global::Charting.Localization2.Translate("screen.Alerts.RemoveAlertMessage"), 
+						global::Charting.Localization2.Translate("screen.Alerts.Alert"),
 						MessageBoxButtons.OKCancel, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question))
 					{
 						AlertManagement.AlertManager.Instance.SendCommand(instrumentAlert.AlertID,

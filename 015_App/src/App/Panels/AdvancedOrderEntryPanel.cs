@@ -40,7 +40,7 @@ namespace App.Panels
         /// </summary>
         public override string PanelHeader
         {
-            get { return Charting.Localization2.Translate("panel.neworder"); }
+            get { return global::Charting.Localization2.Translate("panel.neworder"); }
         }
 
         #endregion

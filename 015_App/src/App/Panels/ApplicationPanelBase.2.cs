@@ -47,27 +47,27 @@ namespace App.Panels
                 Rectangle currentBounds = refreshControl.DisplayRectangle;
                 switch (t) {
                     case HeaderButton.HitInCloseButton:
-                        toolTipText = Charting.Localization2.Translate("panel.Close.ToolTip");
+                        toolTipText = global::Charting.Localization2.Translate("panel.Close.ToolTip");
                         currentBounds = app.closeButtonRect;
                         break;
                     case HeaderButton.HitInMinimizeButton:
-                        toolTipText = Charting.Localization2.Translate("panel.Minimize.ToolTip");
+                        toolTipText = global::Charting.Localization2.Translate("panel.Minimize.ToolTip");
                         currentBounds = app.closeZone;
                         break;
                     case HeaderButton.HitInMaximizeButton:
                         if (app.WindowState == FormWindowState.Maximized) {
-                            toolTipText = Charting.Localization2.Translate("panel.Restore.ToolTip");
+                            toolTipText = global::Charting.Localization2.Translate("panel.Restore.ToolTip");
                         } else {
-                            toolTipText = Charting.Localization2.Translate("panel.Maximize.ToolTip");
+                            toolTipText = global::Charting.Localization2.Translate("panel.Maximize.ToolTip");
                         }
                         currentBounds = app.maximizeButtonRect;
                         break;
                     case HeaderButton.HitInExpandButton:
-                        toolTipText = Charting.Localization2.Translate("panel.caption.fullscreen.toolTip");
+                        toolTipText = global::Charting.Localization2.Translate("panel.caption.fullscreen.toolTip");
                         currentBounds = app.dockZone;
                         break;
                     case HeaderButton.HitInMenuButton:
-                        toolTipText = Utils.ShowHelpButton ? Charting.Localization2.Translate("panel.caption.Help") : Charting.Localization2.Translate("panel.MoreActions.ToolTip");
+                        toolTipText = Utils.ShowHelpButton ? global::Charting.Localization2.Translate("panel.caption.Help") : global::Charting.Localization2.Translate("panel.MoreActions.ToolTip");
                         currentBounds = app.helpButtonRect;
                         break;
                     case HeaderButton.HitIAccountLinkButton:
@@ -76,17 +76,17 @@ namespace App.Panels
                         // account link and shows the hint text rather than account names.
                         if (accountsLink == null || !ActionGate.IsValidAccount(accountsLink.FirstOrDefault()))
                         {
-                            toolTipText = app is TradeManagerPanel ? Charting.Localization2.Translate("panel.AccountLink.Enabled.ToolTip") : Charting.Localization2.Translate("panel.AccountLink.Filter.ToolTip");
+                            toolTipText = app is TradeManagerPanel ? global::Charting.Localization2.Translate("panel.AccountLink.Enabled.ToolTip") : global::Charting.Localization2.Translate("panel.AccountLink.Filter.ToolTip");
                         }
                         else
                         {
-                            toolTipText = Charting.Localization2.Translate("panel.AccountLink.ToolTip") + ": " + Account.GetAccountsNames(accountsLink);
+                            toolTipText = global::Charting.Localization2.Translate("panel.AccountLink.ToolTip") + ": " + Account.GetAccountsNames(accountsLink);
                         }
                         currentBounds = app.accountLinkButtonRect;
                         break;
                     case HeaderButton.HitIAccountLinkText:
                         var symbolLink = app.GetLinkingSymbol();
-                        toolTipText = Charting.Localization2.Translate("panel.AccountLink.SymbolLink.ToolTip") + (symbolLink != null && !string.IsNullOrEmpty(symbolLink.ShortName) ? ": " + symbolLink.DisplayName : "");
+                        toolTipText = global::Charting.Localization2.Translate("panel.AccountLink.SymbolLink.ToolTip") + (symbolLink != null && !string.IsNullOrEmpty(symbolLink.ShortName) ? ": " + symbolLink.DisplayName : "");
                         currentBounds = app.lockZone;
                         break;
                     case HeaderButton.HitInHeaderText:
@@ -96,7 +96,7 @@ namespace App.Panels
                     case HeaderButton.HitInShowInFullSize:
                         // This reads ParentGridInnerPanel without a null check, so this case
                         // expects the panel to sit inside a grid.
-                        toolTipText = Charting.Localization2.Translate(app.ParentGridInnerPanel.SelectedPanel == app ? "panel.caption.exitfullsize.toolTip" : "panel.caption.fullsize.toolTip");
+                        toolTipText = global::Charting.Localization2.Translate(app.ParentGridInnerPanel.SelectedPanel == app ? "panel.caption.exitfullsize.toolTip" : "panel.caption.fullsize.toolTip");
                         currentBounds = app.fullsizeButtonRect;
                         break;
                 }
@@ -681,49 +681,49 @@ namespace App.Panels
             activeMenu.Opening += new CancelEventHandler(OnMenuDropDownChanged);
             activeMenu.Closed += new ToolStripDropDownClosedEventHandler(OnMenuDropDownChanged);
             ChartActionToolStrip linkingMenu = activeMenu;
-            ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkEmpty"));
+            ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("ribbon.linking.linkEmpty"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.None;
 	        toolStripMenuItem.Image = emptyLinkImage;
 			linkEmptyMenuItem = toolStripMenuItem;
 	        toolStripMenuItem.ImageScaling = ToolStripItemImageScaling.None;
             linkingMenu.Items.Add(toolStripMenuItem);
-	        toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkYellow"));
+	        toolStripMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("ribbon.linking.linkYellow"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.Yellow;
 	        toolStripMenuItem.Image = yellowLinkImage;
 	        toolStripMenuItem.ImageScaling = ToolStripItemImageScaling.None;
             linkYellowMenuItem = toolStripMenuItem;
             linkingMenu.Items.Add(toolStripMenuItem);
-	        toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkRed"));
+	        toolStripMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("ribbon.linking.linkRed"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.Red;
 	        toolStripMenuItem.Image = redLinkImage;
 	        toolStripMenuItem.ImageScaling = ToolStripItemImageScaling.None;
             linkRedMenuItem = toolStripMenuItem;
             linkingMenu.Items.Add(toolStripMenuItem);
-	        toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkGreen"));
+	        toolStripMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("ribbon.linking.linkGreen"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.Green;
 	        toolStripMenuItem.Image = greenLinkImage;
 	        toolStripMenuItem.ImageScaling = ToolStripItemImageScaling.None;
             linkGreenMenuItem = toolStripMenuItem;
             linkingMenu.Items.Add(toolStripMenuItem);
-	        toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkOrange"));
+	        toolStripMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("ribbon.linking.linkOrange"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.Orange;
 	        toolStripMenuItem.Image = orangeLinkImage;
 	        toolStripMenuItem.ImageScaling = ToolStripItemImageScaling.None;
             linkOrangeMenuItem = toolStripMenuItem;
             linkingMenu.Items.Add(toolStripMenuItem);
-	        toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkBlue"));
+	        toolStripMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("ribbon.linking.linkBlue"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.Blue;
 	        toolStripMenuItem.Image = blueLinkImage;
 	        toolStripMenuItem.ImageScaling = ToolStripItemImageScaling.None;
             linkBlueMenuItem = toolStripMenuItem;
             linkingMenu.Items.Add(toolStripMenuItem);
-	        toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkPurple"));
+	        toolStripMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("ribbon.linking.linkPurple"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.Purple;
 	        toolStripMenuItem.Image = purpleLinkImage;

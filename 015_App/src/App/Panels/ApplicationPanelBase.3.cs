@@ -102,21 +102,21 @@ namespace App.Panels
 			switch (ValueIn)
 			{
 				case PanelCommand.Help:
-					return Charting.Localization2.Translate("panel.caption.Help");
+					return global::Charting.Localization2.Translate("panel.caption.Help");
 				case PanelCommand.Autohide:
-					return Charting.Localization2.Translate("panel.caption.Autohide");
+					return global::Charting.Localization2.Translate("panel.caption.Autohide");
 				case PanelCommand.Detach:
-					return Charting.Localization2.Translate("panel.caption.Detach");
+					return global::Charting.Localization2.Translate("panel.caption.Detach");
 				case PanelCommand.Attach:
-					return Charting.Localization2.Translate("panel.caption.Attach");
+					return global::Charting.Localization2.Translate("panel.caption.Attach");
 				case PanelCommand.TopMost:
-					return Charting.Localization2.Translate("panel.caption.TopMost");
+					return global::Charting.Localization2.Translate("panel.caption.TopMost");
 				case PanelCommand.FullScreen:
-					return Charting.Localization2.Translate("panel.caption.fullscreen");
+					return global::Charting.Localization2.Translate("panel.caption.fullscreen");
 				case PanelCommand.CopyPanel:
-					return Charting.Localization2.Translate("panel.caption.copypanel");
+					return global::Charting.Localization2.Translate("panel.caption.copypanel");
 				case PanelCommand.ShowToolBar:
-					return Charting.Localization2.Translate("panel.caption.showHideToolbar");
+					return global::Charting.Localization2.Translate("panel.caption.showHideToolbar");
 				// Commands without a caption, such as Separator, get an empty string.
 				default:
 					return "";
@@ -373,7 +373,7 @@ namespace App.Panels
 			get { return notAllowedCaptionKey; } 
 			// The localized text is cached when the key is set. UpdatePanelDisplayMode shows this
 			// text in mini mode.
-			set { notAllowedCaptionKey=value; notAllowedText=Charting.Localization2.Translate(this.CaptionKey); }
+			set { notAllowedCaptionKey=value; notAllowedText=global::Charting.Localization2.Translate(this.CaptionKey); }
 		}
 		
 		public virtual void SetPanelMode(PanelState? dispMode = null)

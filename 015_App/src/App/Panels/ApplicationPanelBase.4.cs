@@ -401,7 +401,7 @@ namespace App.Panels
 			if (popupMenu.Items.Count > 0)
 				toolStripItems.Add(new ToolStripSeparator());
 
-			settingsMenuItem = new ChartMenuItem(Charting.Localization2.Translate("panel.menu.view.layout.Settings"));
+			settingsMenuItem = new ChartMenuItem(global::Charting.Localization2.Translate("panel.menu.view.layout.Settings"));
             settingsMenuItem.ShowShortcutKeys = false;
 			settingsMenuItem.Click += clickProperties;
 			settingsMenuItem.Tag = "panel.menu.view.layout.Settings";
@@ -409,7 +409,7 @@ namespace App.Panels
 
             if (FeatureToggles.IsAdvancedGridEnabled())
             {
-                filterManagerMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.filter.Manager"));
+                filterManagerMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.menu.filter.Manager"));
                 filterManagerMenuItem.Click += clickFilter;
                 filterManagerMenuItem.Tag = "panel.menu.filter.Manager";
                 filterManagerMenuItem.MergeIndex = 6;
@@ -420,7 +420,7 @@ namespace App.Panels
             {
                 AddSymbolInfoMenu(toolStripItems);
             }
-            findMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.filter.Find"), null, clickFind)
+            findMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.menu.filter.Find"), null, clickFind)
 			{
 				Tag = "panel.menu.filter.Find"
 			};
@@ -428,7 +428,7 @@ namespace App.Panels
 
             if (!Localizer.IsHidden("panel.menu.export"))
 			{
-				exportMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.export"), null)
+				exportMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.menu.export"), null)
 				{
 					Tag = "panel.menu.export"
 				};
@@ -439,7 +439,7 @@ namespace App.Panels
 				toolStripItems.Add(exportMenuItem);
             }
 
-            groupByMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.GroupBy"));
+            groupByMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.menu.GroupBy"));
 			groupByMenuItem.Tag = "panel.menu.GroupBy";
 			groupByMenuItem.DropDownOpening += OnGroupByOpening;
 			groupByMenuItem.DropDownItemClicked += OnGroupByItemClicked;
@@ -447,10 +447,10 @@ namespace App.Panels
 
 			// The language-independent "en" string decides whether Group By is hidden, regardless
 			// of the current UI language.
-			if (Charting.Localization2.TranslateIn("panel.menu.GroupBy", "en") == "#hidden#")
+			if (global::Charting.Localization2.TranslateIn("panel.menu.GroupBy", "en") == "#hidden#")
 				groupByMenuItem.Visible = false;
 
-			ToolStripMenuItem miNone = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.GroupBy.None"));
+			ToolStripMenuItem miNone = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.menu.GroupBy.None"));
 			miNone.CheckOnClick = true;
 			// Column index -1 in this tag stands for no grouping, matching the value written to
 			// GroupedColumn when grouping is cleared.
@@ -458,13 +458,13 @@ namespace App.Panels
 			groupByMenuItem.DropDownItems.Add(miNone);
 
 
-			alertsMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.TableAlerts"));
+			alertsMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.menu.TableAlerts"));
 			alertsMenuItem.Click += clickAlertsManager;
 			alertsMenuItem.Tag = "panel.menu.TableAlerts";
 			alertsMenuItem.Available = FeatureToggles.IsAdvancedGridEnabled();
 			toolStripItems.Add(alertsMenuItem);
 
-			columnsMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.ColumnsManager"));
+			columnsMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.menu.ColumnsManager"));
 			columnsMenuItem.Click += clickColumnManager;
 			columnsMenuItem.Tag = "panel.menu.ColumnsManager";
 			toolStripItems.Add(columnsMenuItem);
@@ -491,7 +491,7 @@ namespace App.Panels
 				{
 					if (symbolInfoMenuItem == null)
 					{
-						symbolInfoMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.SymbolInfo"), null, OpenSymbolInfo);
+						symbolInfoMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.menu.SymbolInfo"), null, OpenSymbolInfo);
 						symbolInfoMenuItem.Tag = "panel.menu.SymbolInfo";
 					}
 
@@ -530,7 +530,7 @@ namespace App.Panels
 			// seen in the loop, which at this point equals every other non-null row's description.
 			if (Core.AccountData.GetInstrumentCache().PortfolioCache.Contains(prevDescription))
 			{
-				MenuHelper.ApplyValidation(symbolInfoMenuItem, ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic")), null);
+				MenuHelper.ApplyValidation(symbolInfoMenuItem, ValidationResult.Create(global::Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic")), null);
 				return;
 			}
 
@@ -542,14 +542,14 @@ namespace App.Panels
 			switch (selectionKind)
 			{
 				case SelectionKind.Watchlist:
-					return Charting.Localization2.Translate("IsAllowedResponceReason.WatchlistHasNoSelectedSymbol");
+					return global::Charting.Localization2.Translate("IsAllowedResponceReason.WatchlistHasNoSelectedSymbol");
 				case SelectionKind.Position:
-					return Charting.Localization2.Translate("IsAllowedResponceReason.NoPositionsSelected");
+					return global::Charting.Localization2.Translate("IsAllowedResponceReason.NoPositionsSelected");
 				case SelectionKind.Order:
-					return Charting.Localization2.Translate("IsAllowedResponceReason.NoOrdersSelected");
+					return global::Charting.Localization2.Translate("IsAllowedResponceReason.NoOrdersSelected");
 			}
 
-			return Charting.Localization2.Translate("IsAllowedResponceReason.WatchlistHasNoSelectedSymbol");
+			return global::Charting.Localization2.Translate("IsAllowedResponceReason.WatchlistHasNoSelectedSymbol");
 
 		}
 
@@ -558,14 +558,14 @@ namespace App.Panels
 			switch (selectionKind)
 			{
 				case SelectionKind.Watchlist:
-					return Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOneInstrumentSelected");
+					return global::Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOneInstrumentSelected");
 				case SelectionKind.Position:
-					return Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOnePositionsSelected");
+					return global::Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOnePositionsSelected");
 				case SelectionKind.Order:
-					return Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOneOrdersSelected");
+					return global::Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOneOrdersSelected");
 			}
 
-			return Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOneInstrumentSelected");
+			return global::Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOneInstrumentSelected");
 		}
 		protected virtual void OpenSymbolInfo(object sender, EventArgs e)
 		{
@@ -586,7 +586,7 @@ namespace App.Panels
 
 		public ToolStripMenuItem CreateExportMenuItem(bool addHootkey)
 		{
-			exportHotkeyMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.export"), null, ShowExportScreen)
+			exportHotkeyMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.menu.export"), null, ShowExportScreen)
 			{
 				Tag = "panel.menu.export"
 			};
@@ -610,13 +610,13 @@ namespace App.Panels
 			if (IsLinked)
 			{
 				filterManagerMenuItem.Visible = false;
-				lockMenuItem.Text = Charting.Localization2.Translate("panel.menu.filter.Unlock");
+				lockMenuItem.Text = global::Charting.Localization2.Translate("panel.menu.filter.Unlock");
 				unlockMenuItem.Visible = true;
 			}
 			else
 			{
 				filterManagerMenuItem.Visible = true;
-				lockMenuItem.Text = Charting.Localization2.Translate("panel.menu.filter.Lock");
+				lockMenuItem.Text = global::Charting.Localization2.Translate("panel.menu.filter.Lock");
 				unlockMenuItem.Visible = false;
 			}
 		}
@@ -666,7 +666,7 @@ namespace App.Panels
 						if (visibleGroupColumnCount == 0 && groupByMenuItem != null)
                             groupByMenuItem.Visible = false;
 						else
-							groupByMenuItem.Visible = Charting.Localization2.TranslateIn("panel.menu.GroupBy", "en") != "#hidden#";
+							groupByMenuItem.Visible = global::Charting.Localization2.TranslateIn("panel.menu.GroupBy", "en") != "#hidden#";
 					}
 					else
 					{

@@ -821,11 +821,11 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 legacyItems.Add(new PropertyItem("property.gridShow", (int)accountLinkFilter.GridLines, 185, "property.appearance")
                     {
                         Items = new object[4]{
-                    new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.gridType.none"), 3),
-                    new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.gridType.all"), 2),
-                    new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.gridType.vertical"), 
+                    new com.TalnoNor.Trading.util.Utils.ComboItem(global::Charting.Localization2.Translate("property.gridType.none"), 3),
+                    new com.TalnoNor.Trading.util.Utils.ComboItem(global::Charting.Localization2.Translate("property.gridType.all"), 2),
+                    new com.TalnoNor.Trading.util.Utils.ComboItem(global::Charting.Localization2.Translate("property.gridType.vertical"), 
                     0),
-                    new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.gridType.horisontal"), 
+                    new com.TalnoNor.Trading.util.Utils.ComboItem(global::Charting.Localization2.Translate("property.gridType.horisontal"), 
                     1)},
                     SortIndex = -10
                     });

@@ -930,7 +930,7 @@ namespace App.Panels
                 }
                 else
                 {
-                    this.helpFileLink = Charting.Localization2.Translate(value);
+                    this.helpFileLink = global::Charting.Localization2.Translate(value);
                 }
             }
         }

@@ -245,7 +245,7 @@ namespace App.Panels {
     /// </summary>
     public override String PanelHeader 
     {
-      get { return Charting.Localization2.Translate("panel.exposition"); }
+      get { return global::Charting.Localization2.Translate("panel.exposition"); }
     }
 
     /// <summary>

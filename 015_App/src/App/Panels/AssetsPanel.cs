@@ -117,7 +117,7 @@ namespace App.Panels
 
         public override string PanelHeader
         {
-            get { return Charting.Localization2.Translate("panel.assets"); }
+            get { return global::Charting.Localization2.Translate("panel.assets"); }
         }
 
         public override bool ShowToolBar
@@ -390,7 +390,7 @@ namespace App.Panels
                 {
                     var exchangeItem = new ToolStripMenuItem
                     {
-                        Text = Charting.Localization2.Translate("panel.Assets.Menu.SellAssetOn") + " " + exchange,
+                        Text = global::Charting.Localization2.Translate("panel.Assets.Menu.SellAssetOn") + " " + exchange,
                         Tag = "Exchange:" + exchange
                     };
                     exchangeItem.Click += new EventHandler(_miChangeLot_Click);
@@ -403,7 +403,7 @@ namespace App.Panels
                 // attaches the denial reason to it.
                 var sellItem = new ToolStripMenuItem
                 {
-                    Text = Charting.Localization2.Translate("panel.Assets.Menu.SellAsset"),
+                    Text = global::Charting.Localization2.Translate("panel.Assets.Menu.SellAsset"),
                     Tag = "Exchange:"
                 };
                 Core2.MenuHelper.ApplyValidation(sellItem, canSell, null);
@@ -577,10 +577,10 @@ namespace App.Panels
         {
             base.Localize();
 
-            _lockByExchangeReason = Charting.Localization2.Translate("panel.Assets.QuickTable.Column.SellAsset.lockByExchange");
-            _waitText = Charting.Localization2.Translate("panel.Assets.LoadingAssets");
-            _noAssetsSelectedReason = Charting.Localization2.Translate("IsAllowedResponceReason.NoAssetsSelected");
-            _moreThanOneAssetIsSelectedReason = Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOneAssetIsSelected");
+            _lockByExchangeReason = global::Charting.Localization2.Translate("panel.Assets.QuickTable.Column.SellAsset.lockByExchange");
+            _waitText = global::Charting.Localization2.Translate("panel.Assets.LoadingAssets");
+            _noAssetsSelectedReason = global::Charting.Localization2.Translate("IsAllowedResponceReason.NoAssetsSelected");
+            _moreThanOneAssetIsSelectedReason = global::Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOneAssetIsSelected");
 
             accountLinkingEditor?.RefreshTooltip();
             ColorBlockAllRows();
@@ -829,7 +829,7 @@ namespace App.Panels
 
                     // moreMsg holds a localization key, not display text. It is resolved here into
                     // the tooltip.
-                    row.Cells[columnIndex, true].TooltipText = Charting.Localization2.Translate(moreMsg);
+                    row.Cells[columnIndex, true].TooltipText = global::Charting.Localization2.Translate(moreMsg);
                     break;
                 case 14:    // Exchange Cell
                     cellParams = new QuickTableControls.CellStyle();

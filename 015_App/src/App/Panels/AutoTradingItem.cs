@@ -103,7 +103,7 @@ namespace App.Panels
                     Row.Cells[column, true].IsEnabled = !isEnabled;
                     // The same cell toggles: it shows the stop caption while the state is non-zero
                     // and the start caption otherwise.
-                    return script.State != 0 ? Charting.Localization2.Translate("panel.AutoTradingItem.stop.descr") : columns[column].HeaderKey;
+                    return script.State != 0 ? global::Charting.Localization2.Translate("panel.AutoTradingItem.stop.descr") : columns[column].HeaderKey;
                 case 3:// More Actions
                     // The edit cell changes its enabled state only when its project exists and is
                     // unlocked; otherwise the previous Disabled value stays.
@@ -122,7 +122,7 @@ namespace App.Panels
                         }
                     }
 
-                    return Charting.Localization2.Translate("panel.MoreActions.ToolTip");
+                    return global::Charting.Localization2.Translate("panel.MoreActions.ToolTip");
                 default:
                     return null;
             }

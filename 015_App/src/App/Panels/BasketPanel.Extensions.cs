@@ -66,7 +66,7 @@ namespace App.Panels
         extension(global::Trading.Orders.LotLimits)
         {
             /// <summary>The order check's text for a cash quantity the order may not have.</summary>
-            public static string GetCashForbiddenText() => Charting.Localization2.Translate("general.trading.cashIsForbidden");
+            public static string GetCashForbiddenText() => global::Charting.Localization2.Translate("general.trading.cashIsForbidden");
         }
 
         extension(global::Trading.Orders.CachedInstrument)
@@ -109,7 +109,7 @@ namespace App.Panels
             /// <summary>The charge type's text in the basket's charge column: 1 = a percentage, 0 = an amount.</summary>
             public static string ChargeTypeToString(int chargeType)
             {
-                return chargeType == 1 ? Charting.Localization2.Translate("panel.BasketOrder.chargeType.percent") : Charting.Localization2.Translate("panel.BasketOrder.chargeType.amount");
+                return chargeType == 1 ? global::Charting.Localization2.Translate("panel.BasketOrder.chargeType.percent") : global::Charting.Localization2.Translate("panel.BasketOrder.chargeType.amount");
             }
         }
 

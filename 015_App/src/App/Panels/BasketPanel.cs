@@ -106,10 +106,10 @@ namespace App.Panels
             // enough to know the rest exist.
             if (_editSymbol != null && _removeSymbol != null)
             {
-                _editSymbol.Text = Charting.Localization2.Translate("panel.BasketOrder.menu.EditOrder");
-                _removeSymbol.Text = Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveBasket");
-                _removeAllSymbols.Text = Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveAllBasket");
-                _addSymbol.Text = Charting.Localization2.Translate("panel.BasketOrder.menu.AddBasket");
+                _editSymbol.Text = global::Charting.Localization2.Translate("panel.BasketOrder.menu.EditOrder");
+                _removeSymbol.Text = global::Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveBasket");
+                _removeAllSymbols.Text = global::Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveAllBasket");
+                _addSymbol.Text = global::Charting.Localization2.Translate("panel.BasketOrder.menu.AddBasket");
             }
 
             UpdatePanelName();
@@ -216,7 +216,7 @@ namespace App.Panels
             // jbInit creates _tradeList2 and the menu items, so everything below that touches the
             // table must come after this call.
             jbInit();
-            Name = Charting.Localization2.Translate("panel.basket");
+            Name = global::Charting.Localization2.Translate("panel.basket");
             _searchBar = new OrderBasketList
                          {
                              PlaceAllVisible = true
@@ -298,7 +298,7 @@ namespace App.Panels
                 var item = row.Data as BasketOrderItem;
                 if (item != null && item.Order.OrderNumbers().Contains(orderHistory.OrderNumber))
                 {
-                    item.Order.SetComment(Charting.Localization2.Translate("Error") + ": " + orderHistory.Message);
+                    item.Order.SetComment(global::Charting.Localization2.Translate("Error") + ": " + orderHistory.Message);
                 }
             }
         }
@@ -306,7 +306,7 @@ namespace App.Panels
         /// <summary>
         /// Header comes from the same resource key used for Name in the constructor.
         /// </summary>
-        public override string PanelHeader => Charting.Localization2.Translate("panel.basket");
+        public override string PanelHeader => global::Charting.Localization2.Translate("panel.basket");
 
         private void OnPositionUpdated(DataCache sender, IPosition position)
         {
@@ -423,12 +423,12 @@ namespace App.Panels
                         if (item != null && item.Order.RequestTag == position.GetComment().Trim())
                         {
                             item.Order.SetComment((position is IPosition
-                                                       ? Charting.Localization2.Translate("panel.BasketOrder.position")
-                                                       : Charting.Localization2.Translate("panel.BasketOrder.order"))
+                                                       ? global::Charting.Localization2.Translate("panel.BasketOrder.position")
+                                                       : global::Charting.Localization2.Translate("panel.BasketOrder.order"))
                                                   + " "
                                                   + position.GetOrderNumber()
                                                   + " "
-                                                  + Charting.Localization2.Translate("panel.BasketOrder.openedSucessfully"));
+                                                  + global::Charting.Localization2.Translate("panel.BasketOrder.openedSucessfully"));
                             item.fireUpdate();
                             return;
                         }
@@ -518,7 +518,7 @@ namespace App.Panels
                 }
 
                 if (Utils.IsBasketConfirmationRequired() &&
-                    AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("panel.BasketOrder.submitall"), global::Charting.ActiveTradeManager.GetProductName(),
+                    AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("panel.BasketOrder.submitall"), global::Charting.ActiveTradeManager.GetProductName(),
                                                      MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "",
                                                      OrderEntry2.MessageBoxOptions.None) != DialogResult.Yes)
                 {
@@ -606,7 +606,7 @@ namespace App.Panels
                 }
                 else
                 {
-                    AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.BasketOrder.NoSelected"), global::Charting.ActiveTradeManager.GetProductName());
+                    AdvancedMessageBox.ShowErrorDialog(global::Charting.Localization2.Translate("panel.BasketOrder.NoSelected"), global::Charting.ActiveTradeManager.GetProductName());
                 }
             }
             catch (Exception exc)
@@ -822,7 +822,7 @@ namespace App.Panels
         {
             if (_placingItem != null && _placingItem.Order != null && _placingItem.Row != null)
             {
-                _placingItem.Order.SetComment(Charting.Localization2.Translate("panel.BasketOrder.preparingParams"));
+                _placingItem.Order.SetComment(global::Charting.Localization2.Translate("panel.BasketOrder.preparingParams"));
                 _placingItem.Row.updateItem(_placingItem);
             }
         }
@@ -852,7 +852,7 @@ namespace App.Panels
             {
                 if (block)
                 {
-                    _placingItem.Order.SetComment(Charting.Localization2.Translate("panel.BasketOrder.placingOrder"));
+                    _placingItem.Order.SetComment(global::Charting.Localization2.Translate("panel.BasketOrder.placingOrder"));
                     _placingItem.fireUpdate();
                 }
                 else
@@ -906,38 +906,38 @@ namespace App.Panels
         /// </summary>
         public override void jbInit()
         {
-            _addSymbol = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.AddBasket"))
+            _addSymbol = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.BasketOrder.menu.AddBasket"))
                          {
                              Tag = "panel.BasketOrder.menu.AddBasket"
                          };
             _addSymbol.Click += OnAddButtonClick;
             PopupMenu.Items.Add(_addSymbol);
-            _editSymbol = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.EditOrder"))
+            _editSymbol = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.BasketOrder.menu.EditOrder"))
                           {
                               Tag = "panel.BasketOrder.menu.EditOrder"
                           };
             _editSymbol.Click += EditSelectedOrder;
             PopupMenu.Items.Add(_editSymbol);
-            _importOrders = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.ImportOrdersItem"))
+            _importOrders = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.BasketOrder.menu.ImportOrdersItem"))
                             {
                                 Tag = "panel.BasketOrder.menu.ImportOrdersItem"
                             };
             _importOrders.Click += ImportOrders;
             PopupMenu.Items.Add(_importOrders);
-            _removeSymbol = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveBasket"))
+            _removeSymbol = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveBasket"))
                             {
                                 Tag = "panel.BasketOrder.menu.RemoveBasket"
                             };
             _removeSymbol.Click += removeSymbol;
             PopupMenu.Items.Add(_removeSymbol);
-            _removeAllSymbols = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveAllBasket"))
+            _removeAllSymbols = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveAllBasket"))
                                 {
                                     Tag = "panel.BasketOrder.menu.RemoveAllBasket"
                                 };
             _removeAllSymbols.Click += removeAllSymbol;
             PopupMenu.Items.Add(_removeAllSymbols);
             PopupMenu.Items.Add(new ToolStripSeparator());
-            _listManager = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.ListManager"));
+            _listManager = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.BasketOrder.menu.ListManager"));
             PopupMenu.Items.Add(_listManager);
             PopupMenu.Items.Add(new ToolStripSeparator());
             BuildPopupMenu(true);
@@ -1325,8 +1325,8 @@ namespace App.Panels
                 {
                     quantityValid = true;
                     if (error.Contains(PriceFormatter.GetCashForbiddenText()) ||
-                        error.Contains(Charting.Localization2.Translate("general.trading.cashIsForbidden")) ||
-                        error.Contains(Charting.Localization2.Translate("general.trading.cashIsForbiddenForOrderType")))
+                        error.Contains(global::Charting.Localization2.Translate("general.trading.cashIsForbidden")) ||
+                        error.Contains(global::Charting.Localization2.Translate("general.trading.cashIsForbiddenForOrderType")))
                     {
                         SetCellError(row, 41, error);
                         continue;
@@ -1336,8 +1336,8 @@ namespace App.Panels
                 }
                 else
                 {
-                    var notMoreMax = !error.Contains(Charting.Localization2.Translate("general.trading.qtyMoreMaxQty"));
-                    var notLessMin = !error.Contains(Charting.Localization2.Translate("general.trading.qtyLessMinQty"));
+                    var notMoreMax = !error.Contains(global::Charting.Localization2.Translate("general.trading.qtyMoreMaxQty"));
+                    var notLessMin = !error.Contains(global::Charting.Localization2.Translate("general.trading.qtyLessMinQty"));
                     var stepValid = !error.Contains(PriceFormatter.WrongAmountMultiplicity);
                     quantityValid = notMoreMax && notLessMin && stepValid;
                 }
@@ -1351,12 +1351,12 @@ namespace App.Panels
                 }
 
                 ClearCellErrors(row, 10);
-                if (error.Contains(Charting.Localization2.Translate("general.trading.slMoreOpenPrice")) ||
-                    error.Contains(Charting.Localization2.Translate("general.trading.slLessOpenPrice")))
+                if (error.Contains(global::Charting.Localization2.Translate("general.trading.slMoreOpenPrice")) ||
+                    error.Contains(global::Charting.Localization2.Translate("general.trading.slLessOpenPrice")))
                 {
                     SetCellError(row, 30, error);
                 }
-                else if (error.Contains(Charting.Localization2.Translate("general.trading.Stop.NotAllowed.ByTradingSession")))
+                else if (error.Contains(global::Charting.Localization2.Translate("general.trading.Stop.NotAllowed.ByTradingSession")))
                 {
                     SetCellError(row, 30, error);
                     SetCellError(row, 32, error);
@@ -1367,12 +1367,12 @@ namespace App.Panels
                     ClearCellErrors(row, 32);
                 }
 
-                if (error.Contains(Charting.Localization2.Translate("general.trading.tpLessOpenPrice")) ||
-                    error.Contains(Charting.Localization2.Translate("general.trading.tpMoreOpenPrice")))
+                if (error.Contains(global::Charting.Localization2.Translate("general.trading.tpLessOpenPrice")) ||
+                    error.Contains(global::Charting.Localization2.Translate("general.trading.tpMoreOpenPrice")))
                 {
                     SetCellError(row, 31, error);
                 }
-                else if (error.Contains(Charting.Localization2.Translate("general.trading.Limit.NotAllowed.ByTradingSession")))
+                else if (error.Contains(global::Charting.Localization2.Translate("general.trading.Limit.NotAllowed.ByTradingSession")))
                 {
                     SetCellError(row, 31, error);
                     SetCellError(row, 33, error);
@@ -1386,11 +1386,11 @@ namespace App.Panels
                 var orderType = item.Order.GetOrderType();
                 // Symbol and account errors are compared by exact equality, not by substring like
                 // the other checks.
-                if (error == Charting.Localization2.Translate("general.trading.Symbol is unknown."))
+                if (error == global::Charting.Localization2.Translate("general.trading.Symbol is unknown."))
                 {
                     SetCellError(row, 2, error);
                 }
-                else if (error == Charting.Localization2.Translate("general.trading.Account is unknown."))
+                else if (error == global::Charting.Localization2.Translate("general.trading.Account is unknown."))
                 {
                     SetCellError(row, 1, error);
                 }
@@ -1404,8 +1404,8 @@ namespace App.Panels
                 }
                 else if (orderType == 10076)
                 {
-                    if (error.Contains(Charting.Localization2.Translate("general.trading.limitSellMoreBid")) ||
-                        error.Contains(Charting.Localization2.Translate("general.trading.limitBuyLessAsk")))
+                    if (error.Contains(global::Charting.Localization2.Translate("general.trading.limitSellMoreBid")) ||
+                        error.Contains(global::Charting.Localization2.Translate("general.trading.limitBuyLessAsk")))
                     {
                         SetCellError(row, 6, error);
                     }
@@ -1414,8 +1414,8 @@ namespace App.Panels
                         ClearCellErrors(row, 6);
                     }
 
-                    if (error.Contains(Charting.Localization2.Translate("general.trading.stopBuyMoreAsk")) ||
-                        error.Contains(Charting.Localization2.Translate("general.trading.stopSellLessBid")))
+                    if (error.Contains(global::Charting.Localization2.Translate("general.trading.stopBuyMoreAsk")) ||
+                        error.Contains(global::Charting.Localization2.Translate("general.trading.stopSellLessBid")))
                     {
                         SetCellError(row, 17, error);
                     }
@@ -1440,8 +1440,8 @@ namespace App.Panels
             {
                 _submitPanel.ErrorText = selectedError;
                 _submitPanel.ViewNextText = errorCount > 1
-                                                ? Charting.Localization2.Translate("panel.basketPanel.Next")
-                                                : Charting.Localization2.Translate("panel.basketPanel.View");
+                                                ? global::Charting.Localization2.Translate("panel.basketPanel.Next")
+                                                : global::Charting.Localization2.Translate("panel.basketPanel.View");
                 return;
             }
 
@@ -1456,7 +1456,7 @@ namespace App.Panels
                 _submitPanel.ErrorText = null;
             }
 
-            _submitPanel.ViewNextText = Charting.Localization2.Translate("panel.basketPanel.View");
+            _submitPanel.ViewNextText = global::Charting.Localization2.Translate("panel.basketPanel.View");
             _tradeList2.RequestRepaint();
         }
 
@@ -2009,8 +2009,8 @@ namespace App.Panels
                             style = new CellStyle {Format = 27};
                             strItems = new[]
                                        {
-                                           Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10000)),
-                                           Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10001))
+                                           global::Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10000)),
+                                           global::Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10001))
                                        };
                             style.Items = new List<string>(strItems);
                             break;
@@ -2154,7 +2154,7 @@ namespace App.Panels
                                 var names = new string[tifs.Count];
                                 for (var k = 0; k < tifs.Count; k++)
                                 {
-                                    names[k] = Charting.Localization2.Translate("property." + global::Charting.ActiveTradeManager.GetTifName(tifs[k]));
+                                    names[k] = global::Charting.Localization2.Translate("property." + global::Charting.ActiveTradeManager.GetTifName(tifs[k]));
                                     if (currentTif == tifs[k])
                                     {
                                         tifFound = true;
@@ -2273,7 +2273,7 @@ namespace App.Panels
                                     var key = "property." + order.PriceModes[k];
                                     if (!Localizer.IsHidden(key))
                                     {
-                                        values.Add(Charting.Localization2.Translate(key));
+                                        values.Add(global::Charting.Localization2.Translate(key));
                                     }
                                 }
 
@@ -2450,7 +2450,7 @@ namespace App.Panels
                                 foreach (var leverage in leverages)
                                 {
                                     style.ItemObjects.Add(new Utils.ComboItem(
-                                                                              string.Format(Charting.Localization2.Translate("controls.LeverageListControl.LeverageFormat"),
+                                                                              string.Format(global::Charting.Localization2.Translate("controls.LeverageListControl.LeverageFormat"),
                                                                                             leverage), leverage));
                                 }
 
@@ -2810,9 +2810,9 @@ namespace App.Panels
                         // UpdateGridViewRow offers only the first two.
                         var sides = new List<Utils.ComboItem>
                                     {
-                                        new Utils.ComboItem(Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10000)), 10000),
-                                        new Utils.ComboItem(Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10001)), 10001),
-                                        new Utils.ComboItem(Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10002)), 10002)
+                                        new Utils.ComboItem(global::Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10000)), 10000),
+                                        new Utils.ComboItem(global::Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10001)), 10001),
+                                        new Utils.ComboItem(global::Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10002)), 10002)
                                     };
                         if (value != null && value is string)
                         {
@@ -2910,7 +2910,7 @@ namespace App.Panels
                             var tifItems = new List<Utils.ComboItem>();
                             for (var i = 0; i < global::Charting.ActiveTradeManager.TifValues.Length; i++)
                             {
-                                tifItems.Add(new Utils.ComboItem(Charting.Localization2.Translate("property." + global::Charting.ActiveTradeManager.GetTifName(global::Charting.ActiveTradeManager.TifValues[i])),
+                                tifItems.Add(new Utils.ComboItem(global::Charting.Localization2.Translate("property." + global::Charting.ActiveTradeManager.GetTifName(global::Charting.ActiveTradeManager.TifValues[i])),
                                                                  global::Charting.ActiveTradeManager.TifValues[i]));
                             }
 
@@ -2932,8 +2932,8 @@ namespace App.Panels
                                                        ? order.GetExpireTime()
                                                        : Utils.ServerTime;
                                 var enabled = true;
-                                var info = Charting.Localization2.Translate("screen.DaySelector.SpecifyDate");
-                                var caption = Charting.Localization2.Translate("screen.DaySelector.GTDDate");
+                                var info = global::Charting.Localization2.Translate("screen.DaySelector.SpecifyDate");
+                                var caption = global::Charting.Localization2.Translate("screen.DaySelector.GTDDate");
                                 var isShowIcon = true;
                                 var date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(selectedDate, enabled, info, caption, null, isShowIcon, null, showTime);
                                 order.SetExpireTime(date.Value);
@@ -2955,7 +2955,7 @@ namespace App.Panels
                                     s = " " + order.GetExpireTime();
                                 }
 
-                                strItems[k] = Charting.Localization2.Translate("property." + global::Charting.ActiveTradeManager.GetTifName(tifs[k])) + s;
+                                strItems[k] = global::Charting.Localization2.Translate("property." + global::Charting.ActiveTradeManager.GetTifName(tifs[k])) + s;
                             }
 
                             basketItem.Row.Cells[11, true].Style.Items = new List<string>(strItems);
@@ -3060,7 +3060,7 @@ namespace App.Panels
                                 var key = "property." + order.PriceModes[k];
                                 if (!Localizer.IsHidden(key))
                                 {
-                                    modeItems.Add(new Utils.ComboItem(Charting.Localization2.Translate(key), order.PriceModes[k]));
+                                    modeItems.Add(new Utils.ComboItem(global::Charting.Localization2.Translate(key), order.PriceModes[k]));
                                 }
                             }
 

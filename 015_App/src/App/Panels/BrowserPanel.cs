@@ -36,7 +36,7 @@ namespace App.Panels
         {
             get
             {
-                return Charting.Localization2.Translate("panel.browser");
+                return global::Charting.Localization2.Translate("panel.browser");
             }
         }
 
@@ -50,7 +50,7 @@ namespace App.Panels
             isDetachedChanged = false;
             IsColumnManagerAvailable = false;
 
-            ToolStripMenuItem mi = new ToolStripMenuItem(Charting.Localization2.Translate("panel.browser.menu.refresh"));
+            ToolStripMenuItem mi = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.browser.menu.refresh"));
             mi.Click += new EventHandler(mi_Click);
 
             webBrowser.CoreWebView2InitializationCompleted += BrowserEvents.OnInitializationCompleted;
@@ -512,7 +512,7 @@ namespace App.Panels
         public void UpdateHeader(ExternalLinkBase externalLink)
         {
             string resName = "ExternalLinkResources.ToolName." + externalLink.Title;
-            string localized = Charting.Localization2.Translate(resName);
+            string localized = global::Charting.Localization2.Translate(resName);
             // When the resource is missing the localizer returns the key itself, which is detected
             // here so the default header is used instead.
             PanelName2 = localized != resName ? localized : PanelHeader;

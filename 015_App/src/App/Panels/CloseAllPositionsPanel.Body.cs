@@ -49,14 +49,14 @@ namespace App.Panels
                 Style = AdvancedButtonStyle.Blue,
                 Size = new Size(120, 25),
                 Anchor = AnchorStyles.Top | AnchorStyles.Right,
-                Text = Charting.Localization2.Translate(orders ? "screen.CloseAllPosition.cancelOrder" : "screen.CloseAllPosition.closePosition")
+                Text = global::Charting.Localization2.Translate(orders ? "screen.CloseAllPosition.cancelOrder" : "screen.CloseAllPosition.closePosition")
             };
             cancelButton = new AdvancedButton
             {
                 Style = AdvancedButtonStyle.Standard,
                 Size = new Size(98, 25),
                 Anchor = AnchorStyles.Top | AnchorStyles.Right,
-                Text = Charting.Localization2.Translate("general.messageBox.cancel")
+                Text = global::Charting.Localization2.Translate("general.messageBox.cancel")
             };
             buttonsPanel = new Panel { Dock = DockStyle.Bottom, Height = 40 };
             buttonsPanel.Controls.Add(actionButton);

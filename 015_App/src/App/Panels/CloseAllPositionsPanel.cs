@@ -146,7 +146,7 @@ namespace App.Panels
                         // the general one, so the two wordings can differ.
                         if (!isOrder) resStr += "position.";
                         return
-                            Charting.Localization2.Translate(resStr +
+                            global::Charting.Localization2.Translate(resStr +
                                 Resources.AppTitles.GetSideKey(
                                     item.GetSide()));
                     case 7:

@@ -40,7 +40,7 @@ namespace App.Panels
             Localize();
         }
 
-        public override string PanelHeader { get { return Charting.Localization2.Translate("panel.DividendsCalendar"); } }
+        public override string PanelHeader { get { return global::Charting.Localization2.Translate("panel.DividendsCalendar"); } }
 
         public override string ToString()
         {

@@ -17,25 +17,25 @@ namespace App.Panels {
 	public abstract partial class ApplicationPanelBase : FormBase, Resources.IPropertyProvider, IDockable, IQuoteListener, IPanelProvider, ILocalizable, IDetailsPanelProvider {
 		public virtual void Localize() {
 			try {
-				notAllowedText = Charting.Localization2.Translate(CaptionKey);
-				loadingText = Charting.Localization2.Translate("panel.selector.loading_data");
+				notAllowedText = global::Charting.Localization2.Translate(CaptionKey);
+				loadingText = global::Charting.Localization2.Translate("panel.selector.loading_data");
 				if (accountLinkFilter != null) {
 					accountLinkFilter.Localize();
 				}
 				if (linkEmptyMenuItem != null) {
-					linkEmptyMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkEmpty");
-					linkRedMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkRed");
-					linkYellowMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkYellow");
-					linkGreenMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkGreen");
-					linkOrangeMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkOrange");
-					linkBlueMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkBlue");
-					linkPurpleMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkPurple");
+					linkEmptyMenuItem.Text = global::Charting.Localization2.Translate("ribbon.linking.linkEmpty");
+					linkRedMenuItem.Text = global::Charting.Localization2.Translate("ribbon.linking.linkRed");
+					linkYellowMenuItem.Text = global::Charting.Localization2.Translate("ribbon.linking.linkYellow");
+					linkGreenMenuItem.Text = global::Charting.Localization2.Translate("ribbon.linking.linkGreen");
+					linkOrangeMenuItem.Text = global::Charting.Localization2.Translate("ribbon.linking.linkOrange");
+					linkBlueMenuItem.Text = global::Charting.Localization2.Translate("ribbon.linking.linkBlue");
+					linkPurpleMenuItem.Text = global::Charting.Localization2.Translate("ribbon.linking.linkPurple");
 				}
 				// The tab strip exists only while the panel is in a pane, so the tooltip for the
 				// window list is set only in that case.
 				Control a = Pane == null ? null : Pane.TabStripControl;
 				if (a != null) {
-					TooltipTypes.TooltipManager.Instance().SetToolTip(a, Charting.Localization2.Translate("general.VS2005DockPaneStrip.m_buttonWindowList.Tooltip"), false, false);
+					TooltipTypes.TooltipManager.Instance().SetToolTip(a, global::Charting.Localization2.Translate("general.VS2005DockPaneStrip.m_buttonWindowList.Tooltip"), false, false);
 				}
 				LocalizeMenuStrip();
 				UpdatePanelName();
@@ -47,7 +47,7 @@ namespace App.Panels {
 					UpdateMenuItemTexts();
 				}
 				if (quitFullscreenLabel != null) {
-					TooltipTypes.TooltipManager.Instance().SetToolTip((Control)quitFullscreenLabel, Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
+					TooltipTypes.TooltipManager.Instance().SetToolTip((Control)quitFullscreenLabel, global::Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
 				}
 			} catch (Exception c) {
 				Utils.LogError(c);
@@ -69,7 +69,7 @@ namespace App.Panels {
 				// Items whose Tag begins with "#" keep their current text. Submenus are translated
 				// before their parent item.
 				if (items[a].Tag is string && !((string)items[a].Tag).StartsWith("#")) {
-					items[a].Text = Charting.Localization2.Translate(items[a].Tag.ToString());
+					items[a].Text = global::Charting.Localization2.Translate(items[a].Tag.ToString());
 				}
 			}
 		}
@@ -476,14 +476,14 @@ namespace App.Panels {
 				quitFullscreenLabel.Height = 17;
 				quitFullscreenLabel.TextAlign = ContentAlignment.TopCenter;
 				quitFullscreenLabel.Font = Core2.AppContext2.Instance.GetFonts().Font9;
-				quitFullscreenLabel.Text = Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen");
+				quitFullscreenLabel.Text = global::Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen");
 				quitFullscreenLabel.CustomBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_BackgroundDefaultColor;
 				quitFullscreenLabel.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_ForegroundColor;
 				quitFullscreenLabel.Click += new EventHandler(OnExitButtonClick);
 				quitFullscreenLabel.MouseEnter += new EventHandler(OnExitButtonMouseEnter);
 				quitFullscreenLabel.MouseLeave += new EventHandler(OnExitButtonMouseLeave);
 				Controls.Add(quitFullscreenLabel);
-				TooltipTypes.TooltipManager.Instance().SetToolTip(quitFullscreenLabel, Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
+				TooltipTypes.TooltipManager.Instance().SetToolTip(quitFullscreenLabel, global::Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
 			}
 		}
 		private void OnExitButtonMouseLeave(object sender, EventArgs e) {

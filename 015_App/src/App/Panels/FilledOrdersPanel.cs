@@ -86,7 +86,7 @@ namespace App.Panels
             return new Accounts.TradeRow(sessionSettings, trade);
         }
 
-        public override string PanelHeader => Charting.Localization2.Translate("panel.trades");
+        public override string PanelHeader => global::Charting.Localization2.Translate("panel.trades");
 
         public override void Localize()
         {
@@ -202,7 +202,7 @@ namespace App.Panels
 
             if (this.PopupMenu != null)
             {
-                var clearAllMenuPoint = new ToolStripMenuItem(Charting.Localization2.Translate("popup.clearall"))
+                var clearAllMenuPoint = new ToolStripMenuItem(global::Charting.Localization2.Translate("popup.clearall"))
                     {Tag = "popup.clearall"};
                 clearAllMenuPoint.Click += clickClearall;
             }
@@ -539,7 +539,7 @@ namespace App.Panels
 
         protected override void ProcessSymbolLinkingOutError()
         {
-            OrderEntry2.AdvancedMessageBox.ShowErrorOnUiThread(Charting.Localization2.Translate("general.InstrumentIsNotAvailableNow"),
+            OrderEntry2.AdvancedMessageBox.ShowErrorOnUiThread(global::Charting.Localization2.Translate("general.InstrumentIsNotAvailableNow"),
                 (string) null);
         }
 

@@ -79,7 +79,7 @@ namespace App.Panels
 
 		public override string PanelHeader
 		{
-			get { return Charting.Localization2.Translate("ribbon.tools.full_logs"); }
+			get { return global::Charting.Localization2.Translate("ribbon.tools.full_logs"); }
 		}
 		public override string ToString()
 		{
@@ -120,7 +120,7 @@ namespace App.Panels
 			if (!Localizer.IsHidden("FullLogs.ViewSelectedMessages"))
 			{
 				//add full logs message view
-				var tsItem = new ToolStripMenuItem(Charting.Localization2.Translate("FullLogs.ViewSelectedMessages"));
+				var tsItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("FullLogs.ViewSelectedMessages"));
 				tsItem.Click += (obj, e) => viewSelectedMessages(obj, e);
 				this.menuToolStrip.Items.Add(tsItem);
 			}
@@ -129,7 +129,7 @@ namespace App.Panels
 			if (!Localizer.IsHidden("FullLogs.ImportFromJson"))
 			{
 				//add json import widget
-				var tsItemImportFromJSON = new ToolStripMenuItem(Charting.Localization2.Translate("FullLogs.ImportFromJson"));
+				var tsItemImportFromJSON = new ToolStripMenuItem(global::Charting.Localization2.Translate("FullLogs.ImportFromJson"));
 				tsItemImportFromJSON.Click += (obj, e) => importFromJson();
 				this.menuToolStrip.Items.Add(tsItemImportFromJSON);
 			}
@@ -138,7 +138,7 @@ namespace App.Panels
 			if (!Localizer.IsHidden("FullLogs.ImportFromServer"))
 			{
 				//add import from server UI widget
-				var tsItemImportFromJSON = new ToolStripMenuItem(Charting.Localization2.Translate("FullLogs.ImportFromServer"));
+				var tsItemImportFromJSON = new ToolStripMenuItem(global::Charting.Localization2.Translate("FullLogs.ImportFromServer"));
 				tsItemImportFromJSON.Click += (obj, e) => importFromServer();
 				this.menuToolStrip.Items.Add(tsItemImportFromJSON);
 			}
@@ -234,7 +234,7 @@ namespace App.Panels
 			this.useSymbolFilterCheck.Size = new Size(18, 18);
 			this.useSymbolFilterCheck.Location = new Point(leftPos, 4);
 			this.useSymbolFilterCheck.CheckedChanged += this.symbolFilterChanged;
-			TooltipTypes.TooltipManager.Instance().SetToolTip(this.useSymbolFilterCheck, Charting.Localization2.Translate("FullLogs.UseSymbolFilter.Tooltip"), false, false);
+			TooltipTypes.TooltipManager.Instance().SetToolTip(this.useSymbolFilterCheck, global::Charting.Localization2.Translate("FullLogs.UseSymbolFilter.Tooltip"), false, false);
 			toolbarPanel.Controls.Add(this.useSymbolFilterCheck);
 			leftPos += this.useSymbolFilterCheck.Width + 6;
 
@@ -250,7 +250,7 @@ namespace App.Panels
 			this.useRouteFilterCheck.Size = new Size(18, 18);
 			this.useRouteFilterCheck.Location = new Point(leftPos, 4);
 			this.useRouteFilterCheck.CheckedChanged += this.symbolFilterChanged;
-			TooltipTypes.TooltipManager.Instance().SetToolTip(this.useRouteFilterCheck, Charting.Localization2.Translate("FullLogs.UseRouteFilter.Tooltip"), false, false);
+			TooltipTypes.TooltipManager.Instance().SetToolTip(this.useRouteFilterCheck, global::Charting.Localization2.Translate("FullLogs.UseRouteFilter.Tooltip"), false, false);
 			toolbarPanel.Controls.Add(this.useRouteFilterCheck);
 			leftPos += this.useRouteFilterCheck.Width + 6;
 
@@ -268,7 +268,7 @@ namespace App.Panels
 			this.useUserFilterCheck.Size = new Size(18, 18);
 			this.useUserFilterCheck.Location = new Point(leftPos, 4);
 			this.useUserFilterCheck.CheckedChanged += this.symbolFilterChanged;
-			TooltipTypes.TooltipManager.Instance().SetToolTip(this.useUserFilterCheck, Charting.Localization2.Translate("FullLogs.UseUserFilter.Tooltip"), false, false);
+			TooltipTypes.TooltipManager.Instance().SetToolTip(this.useUserFilterCheck, global::Charting.Localization2.Translate("FullLogs.UseUserFilter.Tooltip"), false, false);
 			toolbarPanel.Controls.Add(this.useUserFilterCheck);
 
 			//gap reset

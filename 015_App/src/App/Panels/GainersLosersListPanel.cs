@@ -71,7 +71,7 @@ namespace App.Panels
         private bool selectedRangeChanged;
         private IContainer components;
 
-        public override string PanelHeader => Charting.Localization2.Translate("Externalpanels.GainersLosersList.Header");
+        public override string PanelHeader => global::Charting.Localization2.Translate("Externalpanels.GainersLosersList.Header");
 
         public GainersLosersListPanel(Core2.AppContext app) : base(app)
         {
@@ -647,10 +647,10 @@ namespace App.Panels
             var gridShow = new PropertyItem("property.gridShow", (int)tableControlGainers.CellBorder, 185, "property.appearance")
             {
                 ArgAsObject = new object[4]{
-                                                      new ComboItem(Charting.Localization2.Translate ("property.gridType.none"),3),
-                                                      new ComboItem(Charting.Localization2.Translate ("property.gridType.all"),2),
-                                                      new ComboItem(Charting.Localization2.Translate ("property.gridType.vertical"),0),
-                                                      new ComboItem(Charting.Localization2.Translate ("property.gridType.horisontal"),1)
+                                                      new ComboItem(global::Charting.Localization2.Translate ("property.gridType.none"),3),
+                                                      new ComboItem(global::Charting.Localization2.Translate ("property.gridType.all"),2),
+                                                      new ComboItem(global::Charting.Localization2.Translate ("property.gridType.vertical"),0),
+                                                      new ComboItem(global::Charting.Localization2.Translate ("property.gridType.horisontal"),1)
                                               },
                 SortIndex = 0
             };
@@ -810,44 +810,44 @@ namespace App.Panels
             
             if (tableControlGainers != null)
             {
-                tableControlGainers.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
-                tableControlGainers.tableColumns[0].HeaderText = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.GainersSymbols.descr");
-                tableControlGainers.tableColumns[1].HeaderText = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.ChangeGainers.descr");
+                tableControlGainers.EmptyText = global::Charting.Localization2.Translate("general.WaitingForData");
+                tableControlGainers.tableColumns[0].HeaderText = global::Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.GainersSymbols.descr");
+                tableControlGainers.tableColumns[1].HeaderText = global::Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.ChangeGainers.descr");
             }
 
             if (tableControlLosers != null)
             {
-                tableControlLosers.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
-                tableControlLosers.tableColumns[0].HeaderText = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.LosersSymbols.descr");
-                tableControlLosers.tableColumns[1].HeaderText = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.ChangeLosers.descr");
+                tableControlLosers.EmptyText = global::Charting.Localization2.Translate("general.WaitingForData");
+                tableControlLosers.tableColumns[0].HeaderText = global::Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.LosersSymbols.descr");
+                tableControlLosers.tableColumns[1].HeaderText = global::Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.ChangeLosers.descr");
             }
             if (this.groupingByMenu != null)
             {
-                groupingByMenu.Text = Charting.Localization2.Translate("panel.menu.GroupBy");
+                groupingByMenu.Text = global::Charting.Localization2.Translate("panel.menu.GroupBy");
             }
             if (this.groupByExchangeToggle != null)
             {
-                groupByExchangeToggle.Text = Charting.Localization2.Translate("AdditionalProperty.Exchange");
+                groupByExchangeToggle.Text = global::Charting.Localization2.Translate("AdditionalProperty.Exchange");
             }
 
             if (this.exchangeComboBox != null)
             {
-                exchangeComboBox.AllItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
+                exchangeComboBox.AllItemsText = global::Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
 
-                exchangeComboBox.NoItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
-                exchangeComboBox.ItemsCheckedText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
+                exchangeComboBox.NoItemsText = global::Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
+                exchangeComboBox.ItemsCheckedText = global::Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
 
                 exchangeComboBox.RefreshButtonText();
             }
 
             if (gainersLabel != null)
             {
-                gainersLabel.Text = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.GainersSymbols");
+                gainersLabel.Text = global::Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.GainersSymbols");
             }
 
             if (losersLabel != null)
             {
-                losersLabel.Text = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.LosersSymbols");
+                losersLabel.Text = global::Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.LosersSymbols");
             }
         }
 

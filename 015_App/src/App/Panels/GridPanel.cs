@@ -360,15 +360,15 @@ namespace App.Panels
 			base.Localize();
 			if(m_certainButton != null)
 			{
-				m_certainButton.Tooltip = Charting.Localization2.Translate("panel.GridPanel.recreateButton.ToolTip");
+				m_certainButton.Tooltip = global::Charting.Localization2.Translate("panel.GridPanel.recreateButton.ToolTip");
 			}
 			if(mi_recreatePanel != null)
 			{
-				mi_recreatePanel.Text = Charting.Localization2.Translate("panel.GridPanel.resetMI.Text");
+				mi_recreatePanel.Text = global::Charting.Localization2.Translate("panel.GridPanel.resetMI.Text");
 			}
 			if(m_refreshButton != null)
 			{
-				m_refreshButton.Tooltip = Charting.Localization2.Translate("panel.GridPanel.refreshAllCharts.ToolTip");
+				m_refreshButton.Tooltip = global::Charting.Localization2.Translate("panel.GridPanel.refreshAllCharts.ToolTip");
 			}
 			try
 			{
@@ -383,13 +383,13 @@ namespace App.Panels
 			catch { }
 			if(m_loadingLabel != null)
 			{
-				m_loadingLabel.Text = Charting.Localization2.Translate("panel.GridPanel.loadingLabel");
+				m_loadingLabel.Text = global::Charting.Localization2.Translate("panel.GridPanel.loadingLabel");
 			}
 		}
 
 		public override string PanelHeader
 		{
-			get { return Charting.Localization2.Translate("ribbon.tools.grid"); }
+			get { return global::Charting.Localization2.Translate("ribbon.tools.grid"); }
 		}
 
 		public override void ThemeChanged()

@@ -233,13 +233,13 @@ namespace App.Panels
         {
             get
             {
-                return Charting.Localization2.Translate("panel.Heatmap");
+                return global::Charting.Localization2.Translate("panel.Heatmap");
             }
         }
 
         public override string GetHeaderTooltip()
         {
-            return Charting.Localization2.Translate("panel.Heatmap.Tooltip");
+            return global::Charting.Localization2.Translate("panel.Heatmap.Tooltip");
         }
         #endregion
 
@@ -453,17 +453,17 @@ namespace App.Panels
             PopupMenu.Opening += control_menu_Opening;
 
             ToolStripMenuItem item;
-            item = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.SymbolInfo"));
+            item = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.menu.SymbolInfo"));
             item.Tag = "panel.menu.SymbolInfo";
             item.Click += control_menu_Click;
             PopupMenu.Items.Add(item);
 
-            item = new ToolStripMenuItem(Charting.Localization2.Translate("panel.neworder"));
+            item = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.neworder"));
             item.Tag = "panel.neworder";
             item.Click += control_menu_Click;
             PopupMenu.Items.Add(item);
 
-            item = new ToolStripMenuItem(Charting.Localization2.Translate("panel.chart"));
+            item = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.chart"));
             item.Tag = "panel.chart";
             item.Click += control_menu_Click;
             PopupMenu.Items.Add(item);
@@ -473,7 +473,7 @@ namespace App.Panels
 
             // This item has no Click handler. Its submenu is filled with watchlists each time the
             // menu opens, and those entries are handled by watchListMenuClick.
-            item = new ToolStripMenuItem(Charting.Localization2.Translate("OptionTraderPanel.ContextMenu.AddToWatchlist"));
+            item = new ToolStripMenuItem(global::Charting.Localization2.Translate("OptionTraderPanel.ContextMenu.AddToWatchlist"));
             item.Tag = "OptionTraderPanel.ContextMenu.AddToWatchlist";
 
             PopupMenu.Items.Add(item);

@@ -163,7 +163,7 @@ namespace App.Panels
             }
         }
 
-        public override string PanelHeader => Charting.Localization2.Translate("Externalpanels.HighLowList.Header");
+        public override string PanelHeader => global::Charting.Localization2.Translate("Externalpanels.HighLowList.Header");
 
         /// <summary>
         /// Runs only after lastTotalCalcDateTime has moved off MinDate. Resetting it first means
@@ -648,39 +648,39 @@ namespace App.Panels
             base.Localize();
             if (highLabel != null)
             {
-                highLabel.Text = Charting.Localization2.Translate("panel.watchlist.High");
+                highLabel.Text = global::Charting.Localization2.Translate("panel.watchlist.High");
             }
             if (lowLabel != null)
             {
-                lowLabel.Text = Charting.Localization2.Translate("panel.watchlist.Low");
+                lowLabel.Text = global::Charting.Localization2.Translate("panel.watchlist.Low");
             }
             if (tableHigh?.RowFilter != null)
             {
-                tableHigh.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
-                tableHigh.tableColumns[3].Description = Charting.Localization2.Translate("Externalpanels.HighLowList.Item.PriceHigh.descr");
+                tableHigh.EmptyText = global::Charting.Localization2.Translate("general.WaitingForData");
+                tableHigh.tableColumns[3].Description = global::Charting.Localization2.Translate("Externalpanels.HighLowList.Item.PriceHigh.descr");
             }
             if (tableLow?.RowFilter != null)
             {
-                tableLow.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
-                tableLow.tableColumns[3].Description = Charting.Localization2.Translate("Externalpanels.HighLowList.Item.PriceLow.descr");
+                tableLow.EmptyText = global::Charting.Localization2.Translate("general.WaitingForData");
+                tableLow.tableColumns[3].Description = global::Charting.Localization2.Translate("Externalpanels.HighLowList.Item.PriceLow.descr");
             }
             if (clearAll != null)
             {
-                clearAll.Text = Charting.Localization2.Translate("panel.watchlist.menu.clearAll");
+                clearAll.Text = global::Charting.Localization2.Translate("panel.watchlist.menu.clearAll");
             }
             if (sep4 != null)
             {
-                sep4.Text = Charting.Localization2.Translate("panel.menu.filter.Find");
+                sep4.Text = global::Charting.Localization2.Translate("panel.menu.filter.Find");
             }
             if (colmng != null)
             {
-                colmng.Text = Charting.Localization2.Translate("panel.menu.ColumnsManager");
+                colmng.Text = global::Charting.Localization2.Translate("panel.menu.ColumnsManager");
             }
             if (exchangeComboBox != null)
             {
-                exchangeComboBox.AllItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
-                exchangeComboBox.NoItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
-                exchangeComboBox.ItemsCheckedText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
+                exchangeComboBox.AllItemsText = global::Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
+                exchangeComboBox.NoItemsText = global::Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
+                exchangeComboBox.ItemsCheckedText = global::Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
                 exchangeComboBox.RefreshButtonText();
             }
         }

@@ -14,7 +14,7 @@ namespace App.Panels
     [ScreenName("IPOCalendarPanel")]
     public class IpoCalendarPanel : ApplicationPanelBase
     {
-        public override string PanelHeader => Charting.Localization2.Translate("panel.IPOCalendar");
+        public override string PanelHeader => global::Charting.Localization2.Translate("panel.IPOCalendar");
         
         public override string ToString()
         {

@@ -118,7 +118,7 @@ namespace App.Panels
                                 // non-empty part after it.
                                 var val = instr_type.Split(new string[] { GuiSeparator }, StringSplitOptions.RemoveEmptyEntries);
                                 string sp = val[1]; //spectial name
-                                string prefix = string.Concat(Charting.Localization2.Translate("InstrumentDetailsPanel.TierMargin"), " ", sp);
+                                string prefix = string.Concat(global::Charting.Localization2.Translate("InstrumentDetailsPanel.TierMargin"), " ", sp);
                                 string pstfix = productType != ProductType.None ? productType.ToString() : string.Empty;
                                 string dotPstfix = productType != ProductType.None ? "." : string.Empty;
 
@@ -158,7 +158,7 @@ namespace App.Panels
                                 {
                                     locKey += string.Concat(dotPstfix, pstfix);
                                 }
-                                AddMarginItem(locKey, string.Concat(Charting.Localization2.Translate(singleRiskPlan ? prefix : _MARGIN_IN_ACCOUNT_CURRENCY_LIST[i2]), specialStart), string.Empty, marginTypesItem, res, i2 + 70);
+                                AddMarginItem(locKey, string.Concat(global::Charting.Localization2.Translate(singleRiskPlan ? prefix : _MARGIN_IN_ACCOUNT_CURRENCY_LIST[i2]), specialStart), string.Empty, marginTypesItem, res, i2 + 70);
                             }
                         }
                     }

@@ -71,11 +71,11 @@ namespace App.Panels
                 else if (key == _BOND_SUB_TYPE)//BondSubType
                     return InstrumentFormatter.GetBondTypeText(instrument.BondSubType);
                 else if (key == _FRACTIONAL_TYPES)//FractionalTypes
-                    return Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.FractionalTypes.GetValueOrDefault()));
+                    return global::Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.FractionalTypes.GetValueOrDefault()));
                 else if (key == _UNDERLIER)//BaseInstrument
                     return instrument.ForwardBaseInstrument != null ? instrument.ForwardBaseInstrument.ShortName : "";
                 else if (key == _DELIVERY_METHOD)//DeliveryMethod
-                    return instrument.DeliveryMethod == DeliveryMethodType.Physically ? Charting.Localization2.Translate("InstrumentDetailsPanel.Physically") : Charting.Localization2.Translate("InstrumentDetailsPanel.Cash");
+                    return instrument.DeliveryMethod == DeliveryMethodType.Physically ? global::Charting.Localization2.Translate("InstrumentDetailsPanel.Physically") : global::Charting.Localization2.Translate("InstrumentDetailsPanel.Cash");
                 else if (key == _CONTACT_MONTH)//ContractMonthDate
                     return GetShortTradeDate(instrument.ContractMonthDate, instrument, SessionDirection.UTC, sett);
                 else if (key == _FIRST_TRADE_DATE)//FirstTradeDate
@@ -94,8 +94,8 @@ namespace App.Panels
                 else if (key == _STRIKE_PRICE)//StrikePrice
                     return instrument.StrikePrice.ToString();
                 else if (key == _TRADING_BALANCE)//TradingBalance
-                    return instrument.TradingBalance == 254 ? Charting.Localization2.Translate("InstrumentDetailsPanel.immediate") :
-                        instrument.TradingBalance == 255 ? Charting.Localization2.Translate("InstrumentDetailsPanel.T+0") :
+                    return instrument.TradingBalance == 254 ? global::Charting.Localization2.Translate("InstrumentDetailsPanel.immediate") :
+                        instrument.TradingBalance == 255 ? global::Charting.Localization2.Translate("InstrumentDetailsPanel.T+0") :
                         "T + " + instrument.TradingBalance;
                 else if (key == _MATURITY_DATE)//MaturityDate
                     return instrument.MaturityDate != default 
@@ -114,9 +114,9 @@ namespace App.Panels
                     return instrument.formatPrice(instrument.AccruedInterest, includeSign: true) +
                         " " + instrument.Exp2;
                 else if (key == _BOND_DAYS_PER_MONTH)
-                    return Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.DaysPerMonth));
+                    return global::Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.DaysPerMonth));
                 else if (key == _BOND_DAYS_PER_YEAR)
-                    return Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.DaysPerYear));
+                    return global::Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.DaysPerYear));
                 else if (key == _PREVIOUS_PAYMENT_DATE)
                     return instrument.CouponDatePrevUTC != default ? sett.ToLocalTime(instrument.CouponDatePrevUTC, ((CachedInstrument)instrument).DataCache).ToShortDateString() : "---";
                 else if (key == _NEXT_PAYMENT_DATE)
@@ -132,18 +132,18 @@ namespace App.Panels
                 else if (key == _INSTRUMENT_INDUSTRY)
                     return InstrumentList.GetSubCategoryText(instrument);
                 else if (key == _OPTION_EXERCISE_STYLE)
-                    return Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.ExerciseStyle.Value));
+                    return global::Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.ExerciseStyle.Value));
                 else if (key == _TRADING_STATUS)
                     return InstrumentFormatter.GetSessionInfoText(instrument, sett);
                 else if (key == _ALLOWED_OPERATIONS)
                 {
                     string centers = GetAllowedOperationsText(instrument, sett);
-                    return !string.IsNullOrEmpty(centers) ? centers : Charting.Localization2.Translate("panel.watchlist.cell.Not allow");
+                    return !string.IsNullOrEmpty(centers) ? centers : global::Charting.Localization2.Translate("panel.watchlist.cell.Not allow");
                 }
                 else if (key == _ALLOWED_ORDER_TYPES)
                 {
                     string centers = GetAllowedOrderTypesText(instrument, sett);
-                    return !string.IsNullOrEmpty(centers) ? centers : Charting.Localization2.Translate("panel.watchlist.cell.Not allow");
+                    return !string.IsNullOrEmpty(centers) ? centers : global::Charting.Localization2.Translate("panel.watchlist.cell.Not allow");
                 }
                 else if (key == _PRODUCT_TYPE) // TradingType
                 {
@@ -169,13 +169,13 @@ namespace App.Panels
                         return Core2.AppContext.Instance.AccountData.DCache.GetTradeSessionStatus(instrument.TradeSessionStatusId)?.Name;
                     else
                         return instrument.Session.BlockTrading || instrument.Session.CurrentSessionPeriod == null
-                            ? Charting.Localization2.Translate("InstrumentDetailsPanel.Close") : Charting.Localization2.Translate("InstrumentDetailsPanel.Open");
+                            ? global::Charting.Localization2.Translate("InstrumentDetailsPanel.Close") : global::Charting.Localization2.Translate("InstrumentDetailsPanel.Open");
                 }
                 else if (key == _TRADINGD_BLOCKED_ON_SESSION)
                 {
                     return (instrument.Session.BlockTrading || instrument.Session.CurrentSessionPeriod == null)
-                            ? Charting.Localization2.Translate("InstrumentDetailsPanel.Yes")
-                            : Charting.Localization2.Translate("InstrumentDetailsPanel.No");
+                            ? global::Charting.Localization2.Translate("InstrumentDetailsPanel.Yes")
+                            : global::Charting.Localization2.Translate("InstrumentDetailsPanel.No");
                 }
                 else if (key == _NEXT_HOLIDAY)
                 {
@@ -285,14 +285,14 @@ namespace App.Panels
                     if (maxQty != int.MaxValue)
                         return maxQty.ToString();
                     else
-                        return Charting.Localization2.Translate("InstrumentDetailsPanel.None");
+                        return global::Charting.Localization2.Translate("InstrumentDetailsPanel.None");
                 }
                 else if (key == _MAX_LOT_IN_CASH)
                 {
                     var flv = instrument.MaxLotInCash;
                     // A null value or -1 means no limit is set. Otherwise the number is shown with
                     // the quote currency appended and no space between them.
-                    var strValue = (flv.HasValue && flv.Value != -1) ? $"{flv}{instrument.Exp2}" : Charting.Localization2.Translate("InstrumentDetailsPanel.None");
+                    var strValue = (flv.HasValue && flv.Value != -1) ? $"{flv}{instrument.Exp2}" : global::Charting.Localization2.Translate("InstrumentDetailsPanel.None");
 
                     return strValue;
                 }
@@ -304,7 +304,7 @@ namespace App.Panels
                     if (maxLot.HasValue && maxLot.Value != -1)
                         return maxLot.Value.ToString();
                     else
-                        return Charting.Localization2.Translate("InstrumentDetailsPanel.None");
+                        return global::Charting.Localization2.Translate("InstrumentDetailsPanel.None");
                 }
                 else if (key == _MAX_POSITION_VALUE_PER_SYMBOL)
                 {
@@ -323,7 +323,7 @@ namespace App.Panels
                         return currency is null ? maxValue.Value.ToString() : currency.formatPrice(maxValue.Value);
                     }
                     else
-                        return Charting.Localization2.Translate("InstrumentDetailsPanel.None");
+                        return global::Charting.Localization2.Translate("InstrumentDetailsPanel.None");
                 }
                 else if (key == KeyQtyPerOrder)
                 {
@@ -341,7 +341,7 @@ namespace App.Panels
                     // When both swap rates are zero, no swap applies in either direction, so both
                     // rows show None.
                     if (instrument.SwapBuy == 0 && instrument.SwapSell == 0)
-                        return Charting.Localization2.Translate("InstrumentDetailsPanel.None");
+                        return global::Charting.Localization2.Translate("InstrumentDetailsPanel.None");
 
                     return (key == CommissionItem.KEY_SwapBuy)
                         ? FormatSwapPrice(instrument.SwapBuy, instrument.SwapType)
@@ -359,7 +359,7 @@ namespace App.Panels
                 {
                     var overnight = RiskPlan.AllowOvernightTradingNullable(account, instrument, productType);
                     // A null overnight setting is shown as Disabled.
-                    return (overnight != null && overnight.Value) ? Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Enabled") : Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Disabled");
+                    return (overnight != null && overnight.Value) ? global::Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Enabled") : global::Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Disabled");
                 }
                 else if (key == _ETB)
                     return instrument.Level1.GetETB();
@@ -376,7 +376,7 @@ namespace App.Panels
                 else if (key == _TRADING_UNIT)
                     return instrument.Level1.GetTradingUnit();
                 else if (instrument.SMFlags.products.ContainsKey(key))
-                    return Charting.Localization2.Translate(instrument.SMFlags.products[key]);
+                    return global::Charting.Localization2.Translate(instrument.SMFlags.products[key]);
                 // Calculate special key
                 var marginMultipliers = RiskPlan.GetMargin(account, instrument, productType);
                 var overnightMarginMultipliers = RiskPlan.GetOvernightMargin(account, instrument, productType);
@@ -393,7 +393,7 @@ namespace App.Panels
                 // The margin info row is just a heading text. Its values come from the prefixed
                 // margin keys below.
                 if (key == _MARGIN_BY_Account)
-                    return Charting.Localization2.Translate("InstrumentDetailsPanel.Depend from account");
+                    return global::Charting.Localization2.Translate("InstrumentDetailsPanel.Depend from account");
 
                 // Margin multipliers overnight
                 if (key.StartsWith(_MARGIN_OVERNIGHT))
@@ -474,7 +474,7 @@ namespace App.Panels
                 if (key.StartsWith(_LEVERAGE))
                 {
                     int id = ParseCommissionIndex(key, _LEVERAGE);
-                    var format = Charting.Localization2.Translate("controls.LeverageListControl.LeverageFormat");
+                    var format = global::Charting.Localization2.Translate("controls.LeverageListControl.LeverageFormat");
                     var value = RiskPlan.GetLeverages(account, instrument, productType)[id];
                     return string.Format(format, value.ToString());
                 }

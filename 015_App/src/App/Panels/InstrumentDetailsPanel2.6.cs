@@ -522,7 +522,7 @@ namespace App.Panels
             }
             // The ETB value is compared with the localized N/A string, so this row depends on the
             // current UI language's text for N/A.
-            if (instrument.Level1.GetETB() != Charting.Localization2.Translate("general.N_A")) itemsForTable.Add(_ETB);
+            if (instrument.Level1.GetETB() != global::Charting.Localization2.Translate("general.N_A")) itemsForTable.Add(_ETB);
 
             if (!string.IsNullOrEmpty(instrument.Level1.GetTradingUnit())) itemsForTable.Add(_TRADING_UNIT);
             if (!string.IsNullOrEmpty(instrument.Level1.GetPriceQuoteUnit())) itemsForTable.Add(_PRICE_QUOTE_UNIT);

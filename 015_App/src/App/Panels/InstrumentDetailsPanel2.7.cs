@@ -364,7 +364,7 @@ namespace App.Panels
                 return GetSessionDateText(this.anyj);
             }
 
-            return Charting.Localization2.Translate(groupValue);
+            return global::Charting.Localization2.Translate(groupValue);
         }
 
         public override void preparePopup()
@@ -380,7 +380,7 @@ namespace App.Panels
         {
             get
             {
-                return Charting.Localization2.Translate("panel.instrumentsInfo");
+                return global::Charting.Localization2.Translate("panel.instrumentsInfo");
             }
         }
 
@@ -389,7 +389,7 @@ namespace App.Panels
             if (this.instrumentsLookup != null)
             {
                 this.instrumentsLookup.Localize();
-                string advancedSymbolLookupTooltipMessage = Charting.Localization2.Translate("symbolsLookup.Tooltip.Text");
+                string advancedSymbolLookupTooltipMessage = global::Charting.Localization2.Translate("symbolsLookup.Tooltip.Text");
 
                 TooltipManager.Instance().SetToolTip(this.instrumentsLookup, advancedSymbolLookupTooltipMessage, false, false);
             }
@@ -743,7 +743,7 @@ namespace App.Panels
         private void OnInstrumentChanged(object sender)
         {
             Instrument instrument = this.instrumentsLookup.SelectedInstrument;
-            this.PositionStore.CustomToolTip = (instrument is SyntheticInstrument) ? Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic") : (string)null;
+            this.PositionStore.CustomToolTip = (instrument is SyntheticInstrument) ? global::Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic") : (string)null;
             this.UnsubscribeInstrumentUpdates(this.anyj);
             this.anyj.Value = instrument;
             this.SubscribeInstrumentUpdates(this.anyj);
@@ -765,7 +765,7 @@ namespace App.Panels
             bool hasFeesTableValue = Core2.AppContext.Instance.AccountData.DCache.AccountCache.HasFeesTableValue();
             if (!hasFeesTableValue && this.linkedAccount == null && !AccountDetailsPanel.IsAccountLinking)
             {
-                string text = string.Format(Charting.Localization2.Translate("InstrumentDetailsPanel.Fees.Tooltip"), Core2.AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount());
+                string text = string.Format(global::Charting.Localization2.Translate("InstrumentDetailsPanel.Fees.Tooltip"), Core2.AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount());
                 if (this.PositionStore == null)
                 {
                     return;

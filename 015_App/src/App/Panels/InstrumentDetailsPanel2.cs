@@ -402,11 +402,11 @@ namespace App.Panels
             switch (status)
             {
                 case 0:
-                    return Charting.Localization2.Translate("InstrumentDetailsPanel.WaitForPrice");
+                    return global::Charting.Localization2.Translate("InstrumentDetailsPanel.WaitForPrice");
                 case 1:
-                    return Charting.Localization2.Translate("InstrumentDetailsPanel.Delivered");
+                    return global::Charting.Localization2.Translate("InstrumentDetailsPanel.Delivered");
                 case 2:
-                    return Charting.Localization2.Translate("InstrumentDetailsPanel.Ready");
+                    return global::Charting.Localization2.Translate("InstrumentDetailsPanel.Ready");
             }
 
             return "";
@@ -449,21 +449,21 @@ namespace App.Panels
                 // Sending is listed only when at least one order type is also allowed, so the
                 // panel never claims sending with nothing to send.
                 if (so.HasFlag(SessionOpeartions.Open) && !string.IsNullOrEmpty(GetAllowedOrderTypesText(currentInstrument, sett)))
-                    str += Charting.Localization2.Translate("panel.watchlist.cell.sending") + ", ";
+                    str += global::Charting.Localization2.Translate("panel.watchlist.cell.sending") + ", ";
 
                 if (so.HasFlag(SessionOpeartions.Modify))
-                    str += Charting.Localization2.Translate("panel.watchlist.cell.modify") + ", ";
+                    str += global::Charting.Localization2.Translate("panel.watchlist.cell.modify") + ", ";
 
                 if (so.HasFlag(SessionOpeartions.Cancel))
-                    str += Charting.Localization2.Translate("panel.watchlist.cell.cancel") + ", ";
+                    str += global::Charting.Localization2.Translate("panel.watchlist.cell.cancel") + ", ";
                 
                 if (onlyCloseOrder)
-                    str += Charting.Localization2.Translate("InstrumentDetailsPanel.onlyCloseOrders") + ", ";
+                    str += global::Charting.Localization2.Translate("InstrumentDetailsPanel.onlyCloseOrders") + ", ";
             }
             else if (currentInstrument.TradingMode == TradingMode.RFQ_ONLY)
             {
                 // RFQ_ONLY replaces the list with cancel only.
-                str = Charting.Localization2.Translate("panel.watchlist.cell.cancel");
+                str = global::Charting.Localization2.Translate("panel.watchlist.cell.cancel");
             }
 
             // TrimEnd takes a character set, so it strips every trailing comma and space, e.g.
@@ -492,7 +492,7 @@ namespace App.Panels
                 {
                     if (item.Value.IsAvailable(par))
                     {
-                        res += Charting.Localization2.Translate(item.Key) + ", ";
+                        res += global::Charting.Localization2.Translate(item.Key) + ", ";
                     }
                 }
             }
@@ -515,7 +515,7 @@ namespace App.Panels
                 case SwapType.SWAP_IN_PERCENT:
                     return main + " %";
                 case SwapType.SWAP_IN_PIPS:
-                    return main + " " + Charting.Localization2.Translate("general.trading.pips");
+                    return main + " " + global::Charting.Localization2.Translate("general.trading.pips");
             }
 
             return "";
@@ -534,25 +534,25 @@ namespace App.Panels
 
             DateTime firstEx = instr.Session.ServerStartTimeInSession;
 
-            worktime = " - " + Charting.Localization2.Translate("general." + firstEx.DayOfWeek) + " " + firstEx.Day;
+            worktime = " - " + global::Charting.Localization2.Translate("general." + firstEx.DayOfWeek) + " " + firstEx.Day;
             HolidayDescription holidayDesc = instr.Session.GetTodayHoliday();
             if (holidayDesc != null)
             {
                 if (holidayDesc.HolidayType == DayType.NOT_WORKING)
                 {
-                    worktime += " (" + Charting.Localization2.Translate("InstrumentDetailsPanel.non trading day") + ")";
+                    worktime += " (" + global::Charting.Localization2.Translate("InstrumentDetailsPanel.non trading day") + ")";
                 }
                 else if (holidayDesc.HolidayType == DayType.SHORTED)
                 {
-                    worktime += " (" + Charting.Localization2.Translate("InstrumentDetailsPanel.shortened") + ")";
+                    worktime += " (" + global::Charting.Localization2.Translate("InstrumentDetailsPanel.shortened") + ")";
                 }
                 else
                 {
-                    worktime += " (" + Charting.Localization2.Translate("InstrumentDetailsPanel.working") + ")";
+                    worktime += " (" + global::Charting.Localization2.Translate("InstrumentDetailsPanel.working") + ")";
                 }
             }
 
-            return Charting.Localization2.Translate(SYMBOL_CATEGORY_SESSION_INFO) + worktime;
+            return global::Charting.Localization2.Translate(SYMBOL_CATEGORY_SESSION_INFO) + worktime;
         }
 
         /// <summary>
@@ -563,15 +563,15 @@ namespace App.Panels
             switch (cycle)
             {
                 case CouponCycle.ZERO:
-                    return Charting.Localization2.Translate("bonds.couponCycle.zero");
+                    return global::Charting.Localization2.Translate("bonds.couponCycle.zero");
                 case CouponCycle.M1:
-                    return Charting.Localization2.Translate("bonds.couponCycle.1m");
+                    return global::Charting.Localization2.Translate("bonds.couponCycle.1m");
                 case CouponCycle.M3:
-                    return Charting.Localization2.Translate("bonds.couponCycle.3m");
+                    return global::Charting.Localization2.Translate("bonds.couponCycle.3m");
                 case CouponCycle.M6:
-                    return Charting.Localization2.Translate("bonds.couponCycle.6m");
+                    return global::Charting.Localization2.Translate("bonds.couponCycle.6m");
                 case CouponCycle.Y1:
-                    return Charting.Localization2.Translate("bonds.couponCycle.1y");
+                    return global::Charting.Localization2.Translate("bonds.couponCycle.1y");
             }
 
             return string.Empty;
@@ -669,18 +669,18 @@ namespace App.Panels
         {
             if (!RiskPlan.IsShortable(account, instrument, productType))
             {
-                return Charting.Localization2.Translate("InstrumentDetailsPanel.Not allow short positions");
+                return global::Charting.Localization2.Translate("InstrumentDetailsPanel.Not allow short positions");
             }
             if (instrument == null || !instrument.DailyAvailableForShort.HasValue ||
                 double.IsNaN(instrument.DailyAvailableForShort.Value))
             {
-                return Charting.Localization2.Translate("InstrumentDetailsPanel.Allow short positions");
+                return global::Charting.Localization2.Translate("InstrumentDetailsPanel.Allow short positions");
             }
             if (instrument.DailyAvailableForShort.Value > 0)
             {
-                return Charting.Localization2.Translate("InstrumentDetailsPanel.Allow short positions");
+                return global::Charting.Localization2.Translate("InstrumentDetailsPanel.Allow short positions");
             }
-            return Charting.Localization2.Translate("InstrumentDetailsPanel.Not allow short positions");
+            return global::Charting.Localization2.Translate("InstrumentDetailsPanel.Not allow short positions");
         }
 
         /// <summary>

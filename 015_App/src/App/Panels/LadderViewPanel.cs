@@ -51,7 +51,7 @@ namespace App.Panels
         /// </summary>
         public override string PanelHeader
         {
-            get { return Charting.Localization2.Translate("panel.LadderViewPanel"); }
+            get { return global::Charting.Localization2.Translate("panel.LadderViewPanel"); }
         }
 
         protected override int RightButtonsWidth
@@ -338,12 +338,12 @@ namespace App.Panels
 
             if (compressSpreadButton != null)
             {
-                compressSpreadButton.Tooltip = Charting.Localization2.Translate("Scalper.collapseSpreadButton.tooltip");
+                compressSpreadButton.Tooltip = global::Charting.Localization2.Translate("Scalper.collapseSpreadButton.tooltip");
             }
 
             if (buttonOrderEntry != null)
             {
-                buttonOrderEntry.Tooltip = Charting.Localization2.Translate("panel.MDTopPanel.orderEntryButton.ToolTip");
+                buttonOrderEntry.Tooltip = global::Charting.Localization2.Translate("panel.MDTopPanel.orderEntryButton.ToolTip");
             }
         }
 
@@ -411,7 +411,7 @@ namespace App.Panels
         {
             PopupMenu.Items.Clear();
 
-            compressSpread = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.CompressSpread"));
+            compressSpread = new ToolStripMenuItem(global::Charting.Localization2.Translate("Scalper.menu.CompressSpread"));
             compressSpread.Tag = "Scalper.menu.CompressSpread";
             // The menu item flips the toolbar button rather than the ladder directly. The button's
             // CheckedChanged handler then applies the change, so the button and the ladder stay in
@@ -419,43 +419,43 @@ namespace App.Panels
             compressSpread.Click += (object obj, EventArgs sender) => compressSpreadButton.Checked = !compressSpreadButton.Checked;
             PopupMenu.Items.Add(compressSpread);
 
-            autoCenterPopup = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.AutoCenter"));
+            autoCenterPopup = new ToolStripMenuItem(global::Charting.Localization2.Translate("Scalper.menu.AutoCenter"));
             autoCenterPopup.Tag = ("Scalper.menu.AutoCenter");
             autoCenterPopup.Click += OnAutoCenterClicked;
             PopupMenu.Items.Add(autoCenterPopup);
 
             PopupMenu.Items.Add(new ToolStripSeparator());
 
-            dayHighLowPopup = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.DayHighLow"));
+            dayHighLowPopup = new ToolStripMenuItem(global::Charting.Localization2.Translate("Scalper.menu.DayHighLow"));
             dayHighLowPopup.Tag = "Scalper.menu.DayHighLow";
             dayHighLowPopup.Click += DayHighLowPopupClick;
             PopupMenu.Items.Add(dayHighLowPopup);
 
-            settlementPricePopup = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.SettlementPrice"));
+            settlementPricePopup = new ToolStripMenuItem(global::Charting.Localization2.Translate("Scalper.menu.SettlementPrice"));
             settlementPricePopup.Tag = "Scalper.menu.SettlementPrice";
             settlementPricePopup.Click += SettlementPricePopupClick;
             PopupMenu.Items.Add(settlementPricePopup);
 
-            prevSettlementPricePopup = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.PrevSettlementPrice"));
+            prevSettlementPricePopup = new ToolStripMenuItem(global::Charting.Localization2.Translate("Scalper.menu.PrevSettlementPrice"));
             prevSettlementPricePopup.Tag = "Scalper.menu.PrevSettlementPrice";
             prevSettlementPricePopup.Click += PrevSettlementPricePopupClick;
             PopupMenu.Items.Add(prevSettlementPricePopup);
 
             PopupMenu.Items.Add(new ToolStripSeparator());
 
-            antagonisticSizeBars = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.AntagonisticSizeBars"));
+            antagonisticSizeBars = new ToolStripMenuItem(global::Charting.Localization2.Translate("Scalper.menu.AntagonisticSizeBars"));
             antagonisticSizeBars.Tag = ("Scalper.menu.AntagonisticSizeBars");
             antagonisticSizeBars.Click += antagonisticSizeBarsClick;
             PopupMenu.Items.Add(antagonisticSizeBars);
 
-            fullCellBars = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.FullCellsBars"));
+            fullCellBars = new ToolStripMenuItem(global::Charting.Localization2.Translate("Scalper.menu.FullCellsBars"));
             fullCellBars.Tag = "Scalper.menu.FullCellsBars";
             fullCellBars.Click += fullCellBarsClick;
             PopupMenu.Items.Add(fullCellBars);
 
             PopupMenu.Items.Add(new ToolStripSeparator());
 
-            columnManager = new ChartMenuItem(Charting.Localization2.Translate("panel.menu.ColumnsManager"));
+            columnManager = new ChartMenuItem(global::Charting.Localization2.Translate("panel.menu.ColumnsManager"));
             columnManager.AllowImageInvert(false);
             columnManager.Tag = "panel.menu.ColumnsManager";
             columnManager.Click += clickColumnManager;
@@ -589,7 +589,7 @@ namespace App.Panels
                 ArrayList l = base.Properties;
                 // The group id is a numbered prefix plus the localized group title. All items that
                 // share this string are shown in one group, ordered by Order.
-                string sep = $"#2#{Charting.Localization2.Translate("property.SeparatorGroup.QuickTrading")}";
+                string sep = $"#2#{(global::Charting.Localization2.Translate("property.SeparatorGroup.QuickTrading"))}";
                 PropertyItem p = new PropertyItem("property.OE_ShowBuyMarketSellMarket", (object)advancedOrderEntryPanel.IsAdvancedCommentVisible, BooleanPropertyType, "property.appearance")
                 {
                     SortIndex = 0,
@@ -615,14 +615,14 @@ namespace App.Panels
                     l.Add(p);
                 }
 
-                sep = $"#3#{Charting.Localization2.Translate("property.SeparatorViewButtons")}";
+                sep = $"#3#{(global::Charting.Localization2.Translate("property.SeparatorViewButtons"))}";
 
                 // Buttons hidden by localization get no property. callBack checks PropByName for
                 // null, so their current values stay unchanged.
                 if (!Localizer.IsHidden("panel.newOrderEntry.closePosButton"))
                 {
                     p = new PropertyItem("OE_ClosePos", (object)advancedOrderEntryPanel.ClosePosButtonVisible, BooleanPropertyType, "property.appearance");
-                    p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.closePosButton"));
+                    p.SetResKey(global::Charting.Localization2.Translate("panel.newOrderEntry.closePosButton"));
                     p.SortIndex = 0;
                     p.ParentGroup = sep;
                     l.Add(p);
@@ -631,7 +631,7 @@ namespace App.Panels
                 if (!Localizer.IsHidden("panel.newOrderEntry.reversePosButton"))
                 {
                     p = new PropertyItem("OE_ReversePos", (object)advancedOrderEntryPanel.ReversePosButtonVisible, BooleanPropertyType, "property.appearance");
-                    p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.reversePosButton"));
+                    p.SetResKey(global::Charting.Localization2.Translate("panel.newOrderEntry.reversePosButton"));
                     p.SortIndex = 1;
                     p.ParentGroup = sep;
                     l.Add(p);
@@ -640,7 +640,7 @@ namespace App.Panels
                 if (!Localizer.IsHidden("panel.newOrderEntry.cancelBidsButton"))
                 {
                     p = new PropertyItem("OE_CancelBids", (object)advancedOrderEntryPanel.CancelBidsButtonVisible, BooleanPropertyType, "property.appearance");
-                    p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.cancelBidsButton"));
+                    p.SetResKey(global::Charting.Localization2.Translate("panel.newOrderEntry.cancelBidsButton"));
                     p.SortIndex = 2;
                     p.ParentGroup = sep;
                     l.Add(p);
@@ -648,7 +648,7 @@ namespace App.Panels
                 if (!Localizer.IsHidden("panel.newOrderEntry.cancelAsksButton"))
                 {
                     p = new PropertyItem("OE_CancelAsks", (object)advancedOrderEntryPanel.CancelAsksButtonVisible, BooleanPropertyType, "property.appearance");
-                    p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.cancelAsksButton"));
+                    p.SetResKey(global::Charting.Localization2.Translate("panel.newOrderEntry.cancelAsksButton"));
                     p.SortIndex = 3;
                     p.ParentGroup = sep;
                     l.Add(p);
@@ -656,7 +656,7 @@ namespace App.Panels
                 if (!Localizer.IsHidden("panel.newOrderEntry.cancelAllButton"))
                 {
                     p = new PropertyItem("OE_CancelAll", (object)advancedOrderEntryPanel.CancelAllButtonVisible, BooleanPropertyType, "property.appearance");
-                    p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.cancelAllButton"));
+                    p.SetResKey(global::Charting.Localization2.Translate("panel.newOrderEntry.cancelAllButton"));
                     p.SortIndex = 4;
                     p.ParentGroup = sep;
                     l.Add(p);

@@ -110,7 +110,7 @@ namespace App.Panels
         {
             get
             {
-                return Charting.Localization2.Translate("panel.MamManagerPanel");
+                return global::Charting.Localization2.Translate("panel.MamManagerPanel");
             }
         }
 

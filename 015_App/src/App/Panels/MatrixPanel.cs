@@ -37,7 +37,7 @@ namespace App.Panels
         {
             get
             {
-                return Charting.Localization2.Translate("panel.newMatrix");
+                return global::Charting.Localization2.Translate("panel.newMatrix");
             }
         }
 
@@ -208,11 +208,11 @@ namespace App.Panels
             base.Localize();
             if (settingsButton != null)
             {
-                settingsButton.Tooltip = Charting.Localization2.Translate("panel.matrix.menu.settings.Tooltip");
+                settingsButton.Tooltip = global::Charting.Localization2.Translate("panel.matrix.menu.settings.Tooltip");
             }
             if (orderEntryButton != null)
             {
-                orderEntryButton.Tooltip = Charting.Localization2.Translate("panel.MDTopPanel.orderEntryButton.ToolTip");
+                orderEntryButton.Tooltip = global::Charting.Localization2.Translate("panel.MDTopPanel.orderEntryButton.ToolTip");
             }
         }
     }

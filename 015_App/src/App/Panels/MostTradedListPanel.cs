@@ -69,7 +69,7 @@ namespace App.Panels
         /// </summary>
         private ConcurrentDictionary<long, ExchangeState> _exchangeStates;
 
-        public override string PanelHeader => Charting.Localization2.Translate("panel.Algorithm.MostTraded");
+        public override string PanelHeader => global::Charting.Localization2.Translate("panel.Algorithm.MostTraded");
         public override bool ShowToolBar { get => base.ShowToolBar; set => toolbarPanel.Visible = base.ShowToolBar = value; }
 
         public MostTradedListPanel(Core2.AppContext app) : base(app)
@@ -176,18 +176,18 @@ namespace App.Panels
         {
             base.Localize();
             if (this.PositionStore != null)
-                this.PositionStore.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
+                this.PositionStore.EmptyText = global::Charting.Localization2.Translate("general.WaitingForData");
             if (exchangesCombobox != null)
             {
-                exchangesCombobox.AllItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
-                exchangesCombobox.NoItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
-                exchangesCombobox.ItemsCheckedText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
+                exchangesCombobox.AllItemsText = global::Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
+                exchangesCombobox.NoItemsText = global::Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
+                exchangesCombobox.ItemsCheckedText = global::Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
                 exchangesCombobox.RefreshButtonText();
             }
             if (OrderEntryMenu != null)
-                OrderEntryMenu.Text = Charting.Localization2.Translate("panel.neworder");
+                OrderEntryMenu.Text = global::Charting.Localization2.Translate("panel.neworder");
             if (ChartMenu != null)
-                ChartMenu.Text = Charting.Localization2.Translate("panel.advancedChart");
+                ChartMenu.Text = global::Charting.Localization2.Translate("panel.advancedChart");
         }
 
         public override void destroy()

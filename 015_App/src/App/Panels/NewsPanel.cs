@@ -98,7 +98,7 @@ namespace App.Panels
 			}
 		}
 
-		public override string PanelHeader => Charting.Localization2.Translate("panel.news");
+		public override string PanelHeader => global::Charting.Localization2.Translate("panel.news");
 
 		private int SelectedRouteId
 		{
@@ -141,14 +141,14 @@ namespace App.Panels
 
 			if (labelFeed != null)
 			{
-				labelFeed.Text = Charting.Localization2.Translate("panel.News.labelFeed");
+				labelFeed.Text = global::Charting.Localization2.Translate("panel.News.labelFeed");
 			}
 
 			panel1?.RefreshCaptions();
 
 			if (comboBoxRoute != null)
 			{
-				TooltipTypes.TooltipManager.Instance().SetToolTip(comboBoxRoute, Charting.Localization2.Translate("panel.News.comboBoxRoute.ToolTip"),
+				TooltipTypes.TooltipManager.Instance().SetToolTip(comboBoxRoute, global::Charting.Localization2.Translate("panel.News.comboBoxRoute.ToolTip"),
 					false, false);
 			}
 		}
@@ -549,7 +549,7 @@ namespace App.Panels
 			// The pending route is used once, then cleared.
 			pendingRouteId = null;
 			comboBoxRoute.Items.Clear();
-			comboBoxRoute.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.News.ROUTE_ALL"), -1));
+			comboBoxRoute.Items.Add(new Utils.ComboItem(global::Charting.Localization2.Translate("panel.News.ROUTE_ALL"), -1));
 
 			foreach (var route in allRoutes)
 			{
@@ -572,17 +572,17 @@ namespace App.Panels
 
 		public override void jbInit()
 		{
-			ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.News.menu.view"));
+			ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.News.menu.view"));
 			toolStripMenuItem.Click += OnViewClick;
 			toolStripMenuItem.Name = "panel.News.menu.view";
 			toolStripMenuItem.Tag = "panel.News.menu.view";
 			PopupMenu.Items.Add(toolStripMenuItem);
-			toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.News.menu.remove"));
+			toolStripMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.News.menu.remove"));
 			toolStripMenuItem.Name = "panel.News.menu.remove";
 			toolStripMenuItem.Tag = "panel.News.menu.remove";
 			toolStripMenuItem.Click += removeSelected;
 			PopupMenu.Items.Add(toolStripMenuItem);
-			toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.News.menu.ClearAll"));
+			toolStripMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.News.menu.ClearAll"));
 			toolStripMenuItem.Name = "panel.News.menu.ClearAll";
 			toolStripMenuItem.Tag = "panel.News.menu.ClearAll";
 			toolStripMenuItem.Click += clickClearall;

@@ -111,7 +111,7 @@ namespace App.Panels
         }
 
         public override string ToString() { return ("NAME_NOTIFICATIONS_PANEL"); }
-        public override string PanelHeader { get { return Charting.Localization2.Translate("panel.Notifications"); } }
+        public override string PanelHeader { get { return global::Charting.Localization2.Translate("panel.Notifications"); } }
 
         public override async void populate()
         {
@@ -155,7 +155,7 @@ namespace App.Panels
         {
             base.Localize();
             notificationList?.Localize();
-            if (noDataPicture != null) noDataPicture.Text = Charting.Localization2.Translate("panel.Notifications.NoData");
+            if (noDataPicture != null) noDataPicture.Text = global::Charting.Localization2.Translate("panel.Notifications.NoData");
         }
 
         internal override void UpdatePadding()

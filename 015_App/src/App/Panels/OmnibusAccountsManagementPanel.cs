@@ -200,7 +200,7 @@ namespace App.Panels
         {
             get
             {
-                return Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel");
+                return global::Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel");
             }
         }
 

@@ -267,7 +267,7 @@ namespace App.Panels
 
         public override string PanelHeader
         {
-            get { return Charting.Localization2.Translate("panel.orderHistory"); }
+            get { return global::Charting.Localization2.Translate("panel.orderHistory"); }
         }
 
         public override List<Account> GetLinkingAccount()
@@ -277,7 +277,7 @@ namespace App.Panels
 
         protected override void ProcessSymbolLinkingOutError()
         {
-            AdvancedMessageBox.ShowErrorOnUiThread(Charting.Localization2.Translate("general.InstrumentIsNotAvailableNow"), null);
+            AdvancedMessageBox.ShowErrorOnUiThread(global::Charting.Localization2.Translate("general.InstrumentIsNotAvailableNow"), null);
         }
 
         public override TradingInstrument GetLinkingSymbol()

@@ -24,7 +24,7 @@ namespace App.Panels
 
         public void Localize()
         {
-            label.Text = Charting.Localization2.Translate("Chart.No data to display!");
+            label.Text = global::Charting.Localization2.Translate("Chart.No data to display!");
         }
 
         public void ThemeChanged()

@@ -113,7 +113,7 @@ namespace App.Panels
         }
         public override string PanelHeader
         {
-            get { return Charting.Localization2.Translate("panel.portfolioInstruments"); }
+            get { return global::Charting.Localization2.Translate("panel.portfolioInstruments"); }
         }
         public override void populate()
         {

@@ -68,7 +68,7 @@ namespace App.Panels
 
     private void CreateMenuItems()
     {
-      ToolStripMenuItem CloseAllPositionsMI = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.menu.CloseAllPositions"));//menu item "Close all positions"
+      ToolStripMenuItem CloseAllPositionsMI = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.PositionBalance.menu.CloseAllPositions"));//menu item "Close all positions"
       CloseAllPositionsMI.Click += CloseAllPositions;
       CloseAllPositionsMI.Tag = "panel.PositionBalance.menu.CloseAllPositions";
       PopupMenu.Items.Add(CloseAllPositionsMI);
@@ -81,7 +81,7 @@ namespace App.Panels
 
       if (!Localizer.IsHidden("panel.PositionBalance.showChartMI"))
       {
-        chartMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.showChartMI"));//menu item "Create panel "Chart"
+        chartMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.PositionBalance.showChartMI"));//menu item "Create panel "Chart"
         chartMenuItem.Tag = "CHARTPANEL";
         chartMenuItem.Click += OnCreatePanelClick;
         PopupMenu.Items.Add(chartMenuItem);
@@ -89,7 +89,7 @@ namespace App.Panels
 
       if (!Localizer.IsHidden("panel.PositionBalance.showMDMI"))
       {
-        level2MenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.showMDMI"));//menu item "Create panel "Market Depth L2"
+        level2MenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.PositionBalance.showMDMI"));//menu item "Create panel "Market Depth L2"
         level2MenuItem.Tag = "LEVEL2PANEL";
         level2MenuItem.Click += OnCreatePanelClick;
         PopupMenu.Items.Add(level2MenuItem);
@@ -97,7 +97,7 @@ namespace App.Panels
 
       if (!Localizer.IsHidden("panel.PositionBalance.showTSMI"))
       {
-        tradesMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.showTSMI"));//menu item "Create panel "Times & Sales"
+        tradesMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.PositionBalance.showTSMI"));//menu item "Create panel "Times & Sales"
         tradesMenuItem.Tag = "TRADESPANEL";
         tradesMenuItem.Click += OnCreatePanelClick;
         PopupMenu.Items.Add(tradesMenuItem);
@@ -105,7 +105,7 @@ namespace App.Panels
 
       if (!Localizer.IsHidden("panel.PositionBalance.showOEMI"))
       {
-        orderEntryMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.showOEMI"));
+        orderEntryMenuItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.PositionBalance.showOEMI"));
         orderEntryMenuItem.Tag = "NAME_ADVANCED_ORDER_ENTRY_PANEL";
         orderEntryMenuItem.Click += OnCreatePanelClick;
         PopupMenu.Items.Add(orderEntryMenuItem);
@@ -167,7 +167,7 @@ namespace App.Panels
 
         // The chart, depth, trades and order-entry items need a selected row; with none, they are
         // given a failed result carrying the no-selection reason.
-        var reason = PositionStore.SelectedRows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NoRowsSelected"));
+        var reason = PositionStore.SelectedRows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create(global::Charting.Localization2.Translate("IsAllowedResponceReason.NoRowsSelected"));
 
         //disable options based on permissions and the state of the selected position
         ToolStripMenuItem MI1 = chartMenuItem;
@@ -441,7 +441,7 @@ namespace App.Panels
       StartPosition = FormStartPosition.Manual;
     }
 
-    public override string PanelHeader => Charting.Localization2.Translate("panel.balance");
+    public override string PanelHeader => global::Charting.Localization2.Translate("panel.balance");
 
     public override void jbInit()
     {

@@ -133,14 +133,14 @@ namespace App.Panels
 
         public void Localize()
         {
-            emptyText = Charting.Localization2.Translate("panel.Products.EmptyCatalougePlaceholder");
+            emptyText = global::Charting.Localization2.Translate("panel.Products.EmptyCatalougePlaceholder");
             emptyFont = AppContext2.Instance.__nfaa755ef422f60b294179d41().GetLabelFont();
 
             for (int i = 0; i < filterComboBox.Items.Count; i++)
             {
                 var item = (com.TalnoNor.Trading.util.Utils.ComboItem)filterComboBox.Items[i];
                 var enumName = global::Core.Enums.EnumDescriptionExtensions.GetDescription<CatalougeOperationType>((CatalougeOperationType)item.value);
-                item.Text = Charting.Localization2.Translate(enumName);
+                item.Text = global::Charting.Localization2.Translate(enumName);
             }
 
             foreach (var localizableControl in scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<global::Charting.ILocalizable>())

@@ -132,7 +132,7 @@ namespace App.Panels
 				{
 					// The status text is localized through its enum key, while the type in column
 					// 1 uses the plain enum name.
-					return Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription<EntitlementProductRequestStatus>(entitlementHistory.Status));
+					return global::Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription<EntitlementProductRequestStatus>(entitlementHistory.Status));
 				}
 				case 3:
 				{

@@ -258,8 +258,8 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 		if (model != null)
 		{
 			string text = $"{DateFormatter.FormatDateTime(model.DateTime)} {model.Status} {model.Name}";
-			string text2 = Charting.Localization2.Translate("panel.Products.Request.CancelRequest");
-			if (AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panel.Products.Request.CancelRequest.Message"), text), text2, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
+			string text2 = global::Charting.Localization2.Translate("panel.Products.Request.CancelRequest");
+			if (AdvancedMessageBox.ShowWithFocus(string.Format(global::Charting.Localization2.Translate("panel.Products.Request.CancelRequest.Message"), text), text2, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
 			{
 				CancelRequestAsync(model.Number);
 			}

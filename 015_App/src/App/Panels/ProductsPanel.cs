@@ -165,7 +165,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 		return "NAME_PRODUCTS_PANEL";
 	}
 
-	public override string PanelHeader => Charting.Localization2.Translate("panel.Products");
+	public override string PanelHeader => global::Charting.Localization2.Translate("panel.Products");
 
 	/// <summary>
 	/// Cache events can arrive off the UI thread, so this marshals synchronously with Invoke before
@@ -270,8 +270,8 @@ public partial class ProductsPanel : ApplicationPanelBase
 		// prompts in every instance of this panel.
 		if (showConfirmations)
 		{
-			string text = Charting.Localization2.Translate("panel.Products.Unsubscribe.PopupMessageCaption");
-			if (AdvancedMessageBox.ShowWithInstrumentAndWarnings(string.Format(Charting.Localization2.Translate("panel.Products.Unsubscribe.PopupMessage"), product.Symbol), text, MessageBoxButtons.YesNo, ref showConfirmations, null, null, null, null, true, Charting.Localization2.Translate("panel.Products.Unsubscribe.WarningMessage")) != DialogResult.Yes)
+			string text = global::Charting.Localization2.Translate("panel.Products.Unsubscribe.PopupMessageCaption");
+			if (AdvancedMessageBox.ShowWithInstrumentAndWarnings(string.Format(global::Charting.Localization2.Translate("panel.Products.Unsubscribe.PopupMessage"), product.Symbol), text, MessageBoxButtons.YesNo, ref showConfirmations, null, null, null, null, true, global::Charting.Localization2.Translate("panel.Products.Unsubscribe.WarningMessage")) != DialogResult.Yes)
 			{
 				return;
 			}
@@ -283,8 +283,8 @@ public partial class ProductsPanel : ApplicationPanelBase
 	{
 		if (showConfirmations)
 		{
-			string caption = Charting.Localization2.Translate("panel.Products.Subscribe.PopupMessageCaption");
-			if (AdvancedMessageBox.ShowMessage(Charting.Localization2.Translate("panel.Products.Subscribe.PopupMessage"), caption, MessageBoxButtons.OK, ref showConfirmations, AdvancedMessageBoxIcon.Information, null, true) != DialogResult.OK)
+			string caption = global::Charting.Localization2.Translate("panel.Products.Subscribe.PopupMessageCaption");
+			if (AdvancedMessageBox.ShowMessage(global::Charting.Localization2.Translate("panel.Products.Subscribe.PopupMessage"), caption, MessageBoxButtons.OK, ref showConfirmations, AdvancedMessageBoxIcon.Information, null, true) != DialogResult.OK)
 			{
 				return;
 			}
@@ -314,8 +314,8 @@ public partial class ProductsPanel : ApplicationPanelBase
 	private Task CancelRequestAsync(EntitlementCache entitlementSystemCache, Product product)
 	{
 		string text = $"{product.GetRequestDate()} {product.RequestType} {product.Symbol}";
-		string text2 = Charting.Localization2.Translate("panel.Products.Request.CancelRequest");
-		if (AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panel.Products.Request.CancelRequest.Message"), text), text2, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) != DialogResult.Yes)
+		string text2 = global::Charting.Localization2.Translate("panel.Products.Request.CancelRequest");
+		if (AdvancedMessageBox.ShowWithFocus(string.Format(global::Charting.Localization2.Translate("panel.Products.Request.CancelRequest.Message"), text), text2, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) != DialogResult.Yes)
 		{
 			return Task.FromResult(result: false);
 		}
@@ -329,7 +329,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 		if (tabHost?.TabStrip.TabItems.Count > 0)
 		{
 			// For example, 5 categories gives "Subscriptions (5)" with the localized label.
-			string text = $"{Charting.Localization2.Translate("panel.Products.Tab.Subscriptions")} ({subscriptionsPanel.CategoryCount})";
+			string text = $"{(global::Charting.Localization2.Translate("panel.Products.Tab.Subscriptions"))} ({subscriptionsPanel.CategoryCount})";
 			tabHost.TabStrip.TabItems[0].Text = text;
 			tabHost.TabStrip.Invalidate();
 		}

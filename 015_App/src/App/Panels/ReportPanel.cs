@@ -133,7 +133,7 @@ namespace App.Panels
 				m_newReportsControl.Localize();
 
 			HelpTopic = "NewReport.helpIndex";
-			prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.info");
+			prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.info");
 		}
 
 		public override void populate()
@@ -154,7 +154,7 @@ namespace App.Panels
 		{
 			get
 			{
-				return Charting.Localization2.Translate("ribbon.tools.reports");
+				return global::Charting.Localization2.Translate("ribbon.tools.reports");
 			}
 
 		}
@@ -186,7 +186,7 @@ namespace App.Panels
 		void m_newReportsControl_StartExporting(bool preview)
 		{
 			prvStatus.StatusType = StatusType.proceeding;
-			prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.loading");
+			prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.loading");
 			m_bottomInfo.Text = string.Empty;
 			m_bottomInfo.Visible = false;
 			OnResize(EventArgs.Empty);
@@ -201,7 +201,7 @@ namespace App.Panels
 			if (pTable == null && report == null)
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.Canceled");
+				prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.Canceled");
 				FinishDownloadingReport(prvStatus.Description);
 				return;
 			}
@@ -209,7 +209,7 @@ namespace App.Panels
 			else if (report == null || report.Tables.Count == 0 || report.Tables[0].Rows.Count == 0)
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.noData");
+				prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.noData");
 				FinishDownloadingReport(prvStatus.Description);
 				// When the report reports a status, the server's error text replaces the "no data"
 				// message through FinishHTMLVizualization.
@@ -236,21 +236,21 @@ namespace App.Panels
 				case ExportType.Excel:
 					{
 						prvStatus.StatusType = StatusType.proceeding;
-						prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpingToExcel");
+						prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.ExpingToExcel");
 						VizualizeExcelReport(report, pTable);
 						break;
 					}
 				case ExportType.Html:
 					{
 						prvStatus.StatusType = StatusType.proceeding;
-						prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpingToHTML");
+						prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.ExpingToHTML");
 						exportedFilePath = ExportToHtml(report, pTable, true, new VizualizationCallback(VizualizeHTMLReport_finish));
 						break;
 					}
 				case ExportType.Csv:
 					{
 						prvStatus.StatusType = StatusType.proceeding;
-						prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpingToCSV");
+						prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.ExpingToCSV");
 						exportedFilePath = VizualizeCSVReport(report, pTable);
 						break;
 					}
@@ -290,7 +290,7 @@ namespace App.Panels
 
 			if (execelType == null)
 			{
-				AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.exportTable.InstallExcelfirstPlease"), Charting.Localization2.Translate("screen.exportTable.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Exclamation, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("screen.exportTable.InstallExcelfirstPlease"), global::Charting.Localization2.Translate("screen.exportTable.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Exclamation, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 				FinishExcelVizualization(false);
 				return;
 			}
@@ -332,10 +332,10 @@ namespace App.Panels
 				//Add sheets, table by table included
 				foreach (ReportTable tbl in lastReport.Tables)
 				{
-					string tableName = Charting.Localization2.Translate(tbl.Name);
+					string tableName = global::Charting.Localization2.Translate(tbl.Name);
 					if (!string.IsNullOrEmpty(tbl.Description))
 					{
-						tableName += " (" + Charting.Localization2.Translate(tbl.Description) + ")";
+						tableName += " (" + global::Charting.Localization2.Translate(tbl.Description) + ")";
 					}
 
 					_excel.FillRow(new string[] { tableName }, row, 1, new bool[] { true });
@@ -451,7 +451,7 @@ namespace App.Panels
 			else
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpToExcelErr");
+				prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.ExpToExcelErr");
 			}
 			FinishDownloadingReport(prvStatus.Description);
 		}
@@ -470,12 +470,12 @@ namespace App.Panels
 			else if (result == "ERROR")
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpToPDFErr");
+				prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.ExpToPDFErr");
 			}
 			else
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.Canceled");
+				prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.Canceled");
 			}
 			FinishDownloadingReport(prvStatus.Description);
 		}
@@ -488,7 +488,7 @@ namespace App.Panels
 		{
 			// set file name
 			repName = !string.IsNullOrEmpty(repParams.ReportName) ? repParams.ReportName : "";
-			repName = Charting.Localization2.Translate(repName);
+			repName = global::Charting.Localization2.Translate(repName);
 			countRecords = -1;
 			if (report.Tables.Count > 0)
 			{
@@ -588,7 +588,7 @@ namespace App.Panels
 				// Placeholders such as {3.1} and {3.2} are label and value pairs; both are filled
 				// or both are blanked so that no label appears without its value.
 				header = header.Replace("{3.2}", param.ClientParams.When().ToString());
-				header = header.Replace("{3.1}", Charting.Localization2.Translate("screen.reports.reportHeaders.date"));
+				header = header.Replace("{3.1}", global::Charting.Localization2.Translate("screen.reports.reportHeaders.date"));
 			}
 			else
 			{
@@ -606,7 +606,7 @@ namespace App.Panels
 			if (acNo.ToLower() != "all users" && !string.IsNullOrEmpty(acNo)) // "all users" is the texts (From BOE)
 			{
 				header = header.Replace("{5.2}", acNo);
-				header = header.Replace("{5.1}", Charting.Localization2.Translate("screen.reports.reportHeaders.account"));
+				header = header.Replace("{5.1}", global::Charting.Localization2.Translate("screen.reports.reportHeaders.account"));
 			}
 			else
 			{
@@ -619,7 +619,7 @@ namespace App.Panels
 			{
 				owner = param.ClientParams.Owner();
 				header = header.Replace("{7.2}", owner);
-				header = header.Replace("{7.1}", Charting.Localization2.Translate("screen.reports.reportHeaders.owner"));
+				header = header.Replace("{7.1}", global::Charting.Localization2.Translate("screen.reports.reportHeaders.owner"));
 			}
 			else
 			{
@@ -632,7 +632,7 @@ namespace App.Panels
 			{
 				currency = param.ClientParams.Currency();
 				header = header.Replace("{9.2}", currency);
-				header = header.Replace("{9.1}", Charting.Localization2.Translate("screen.reports.reportHeaders.currancy"));
+				header = header.Replace("{9.1}", global::Charting.Localization2.Translate("screen.reports.reportHeaders.currancy"));
 			}
 			else
 			{
@@ -646,11 +646,11 @@ namespace App.Panels
 			{
 				string fromDate = param.ClientParams.Period().From().ToString();
 				header = header.Replace("{11.2}", fromDate);
-				header = header.Replace("{11.1}", Charting.Localization2.Translate("screen.reports.reportHeaders.from"));
+				header = header.Replace("{11.1}", global::Charting.Localization2.Translate("screen.reports.reportHeaders.from"));
 
 				string toDate = param.ClientParams.Period().To().ToString();
 				header = header.Replace("{13.2}", toDate);
-				header = header.Replace("{13.1}", Charting.Localization2.Translate("screen.reports.reportHeaders.to"));
+				header = header.Replace("{13.1}", global::Charting.Localization2.Translate("screen.reports.reportHeaders.to"));
 			}
 			else
 			{
@@ -725,20 +725,20 @@ namespace App.Panels
 							 // so only the name is kept.
 							 if (!Localizer.HasKey("AdditionalProperty.customReport"))
 							 {
-								 tableName = Charting.Localization2.Translate("AdditionalProperty.customReport") + " ";
+								 tableName = global::Charting.Localization2.Translate("AdditionalProperty.customReport") + " ";
 							 }
 							 else
 								 tableName = "";
 
-							 tableName = Charting.Localization2.Translate(repNameCut);
+							 tableName = global::Charting.Localization2.Translate(repNameCut);
 						 }
 						 else
-							 tableName = Charting.Localization2.Translate(tableName);
+							 tableName = global::Charting.Localization2.Translate(tableName);
 					 }
 
 					 if (!string.IsNullOrEmpty(tbl.Description))
 					 {
-						 tableName = tableName + " (" + Charting.Localization2.Translate(tbl.Description) + ")";
+						 tableName = tableName + " (" + global::Charting.Localization2.Translate(tbl.Description) + ")";
 					 }
 				}
 				catch(Exception )
@@ -793,7 +793,7 @@ namespace App.Panels
 					// An empty table gets a single row spanning every column, including hidden
 					// columns.
 					sb.Append("<td class='string_cell' style='text-align:center;' colspan='" + tbl.Columns.Count + "'>");
-					sb.Append(Charting.Localization2.Translate("screen.reports.reports.noItemAvailable"));
+					sb.Append(global::Charting.Localization2.Translate("screen.reports.reports.noItemAvailable"));
 					sb.Append("</td>");
 					sb.Append("</tr>");
 				}
@@ -817,9 +817,9 @@ namespace App.Panels
 						// Single-column tables translate each cell as a key, and other tables use
 						// the default-prefix lookup.
 						if(oneColumnTable)
-							cellVal = Charting.Localization2.Translate(cellVal);
+							cellVal = global::Charting.Localization2.Translate(cellVal);
 						else
-							cellVal = Charting.Localization2.ExpandDollarKeys(cellVal);
+							cellVal = global::Charting.Localization2.ExpandDollarKeys(cellVal);
 
 						if (!oneColumnTable)
 						{
@@ -927,12 +927,12 @@ namespace App.Panels
 			{
 				if (errMess == "cancel")
 				{
-					prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.Canceled");
+					prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.Canceled");
 					prvStatus.StatusType = StatusType.error;
 				}
 				else
 				{
-					prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpToHTMLErr");
+					prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.ExpToHTMLErr");
 					prvStatus.StatusType = StatusType.error;
 				}
 			}
@@ -986,12 +986,12 @@ namespace App.Panels
 					string tableName;
 					var langResult = Localizer.HasKey("AdditionalProperty." + rep.Name);
 					if (langResult)
-						tableName = Charting.Localization2.Translate("AdditionalProperty." + rep.Name);
+						tableName = global::Charting.Localization2.Translate("AdditionalProperty." + rep.Name);
 					else
-						tableName = Charting.Localization2.Translate(rep.Name);
+						tableName = global::Charting.Localization2.Translate(rep.Name);
 					if (!string.IsNullOrEmpty(rep.Description))
 					{
-						tableName = tableName + " (" + Charting.Localization2.Translate(rep.Description) + ")";
+						tableName = tableName + " (" + global::Charting.Localization2.Translate(rep.Description) + ")";
 					}
 
 					ExportInfo exportInfo = new ExportInfo(rep);
@@ -1037,12 +1037,12 @@ namespace App.Panels
 			else if (result == "ERROR")
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpToCSVErr");
+				prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.ExpToCSVErr");
 			}
 			else
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.Canceled");
+				prvStatus.Description = global::Charting.Localization2.Translate("screen.reports.reports.Canceled");
 			}
 			FinishDownloadingReport(prvStatus.Description);
 		}
@@ -1098,7 +1098,7 @@ namespace App.Panels
 
 			// pTable is dereferenced here without a null check.
 			if (!string.IsNullOrEmpty(pTable.ReportName))
-				Text = Charting.Localization2.Translate(pTable.ReportName);
+				Text = global::Charting.Localization2.Translate(pTable.ReportName);
 		}
 
 		public static void ShowReportForUser(com.TalnoNor.Trading.AllowedReport report, string user)

@@ -25,7 +25,7 @@ public partial class RiskCalculatorPanel : AdvancedOrderEntryPanel
 		return "NAME_RISK_CALCULATOR_PANEL";
 	}
 
-	public override string PanelHeader => Charting.Localization2.Translate("panel.orderEntry");
+	public override string PanelHeader => global::Charting.Localization2.Translate("panel.orderEntry");
 
 	/// <summary>
 	/// Confirmation stays on for orders placed from this panel.

@@ -158,7 +158,7 @@ namespace App.Panels
 
 		private void InitializeMenu()
 		{
-			System.Windows.Forms.ToolStripMenuItem openResources = new ToolStripMenuItem(Charting.Localization2.Translate("panel.News.menu.view"));
+			System.Windows.Forms.ToolStripMenuItem openResources = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.News.menu.view"));
 			openResources.Click += new System.EventHandler(this.ViewMenuItem_Click);
 			openResources.Name = "panel.News.menu.view";
 			openResources.Tag = "panel.News.menu.view";
@@ -505,12 +505,12 @@ namespace App.Panels
 
 			if (sourceSelector == null) { return; }
 
-			this.sourceSelector.AllItemsText = Charting.Localization2.Translate("panel.Rss.AllSources");
-			this.sourceSelector.NoItemsText = Charting.Localization2.Translate("panel.Rss.NoneSources");
-			this.sourceSelector.ItemsCheckedText = Charting.Localization2.Translate("panel.Rss.FeedsChecked");
+			this.sourceSelector.AllItemsText = global::Charting.Localization2.Translate("panel.Rss.AllSources");
+			this.sourceSelector.NoItemsText = global::Charting.Localization2.Translate("panel.Rss.NoneSources");
+			this.sourceSelector.ItemsCheckedText = global::Charting.Localization2.Translate("panel.Rss.FeedsChecked");
 			this.sourceSelector.RefreshButtonText();
 
-			this.PositionStore.EmptyText = Charting.Localization2.Translate("panel.Rss.NoDataToDisplay");
+			this.PositionStore.EmptyText = global::Charting.Localization2.Translate("panel.Rss.NoDataToDisplay");
 		}
 
 		public override void ThemeChanged()
@@ -527,7 +527,7 @@ namespace App.Panels
 		{
 			get
 			{
-				return Charting.Localization2.Translate("panel.Rss");
+				return global::Charting.Localization2.Translate("panel.Rss");
 			}
 		}
 

@@ -108,23 +108,23 @@ namespace App.Panels
         public override void Localize()
         {
             base.Localize();
-			ToolTipHelper.Instance().SetToolTip( dynamicCompression, Charting.Localization2.Translate( "Scalper.collapseSpreadButton.tooltip" ), false, false );
-			ToolTipHelper.Instance().SetToolTip( autoCenter, Charting.Localization2.Translate( "Scalper.autoCenterButton.tooltip" ), false, false );
-            ToolTipHelper.Instance().SetToolTip(autoTrading, Charting.Localization2.Translate("Scalper.autoTradingButton.tooltip"), false, false);
-            ToolTipHelper.Instance().SetToolTip( mouseTrading, Charting.Localization2.Translate( "Scalper.mouseTradingButton.tooltip" ), false, false );
-			ToolTipHelper.Instance().SetToolTip(menuButton, Charting.Localization2.Translate("Scalper.menuButton.tooltip"), false, false);
+			ToolTipHelper.Instance().SetToolTip( dynamicCompression, global::Charting.Localization2.Translate( "Scalper.collapseSpreadButton.tooltip" ), false, false );
+			ToolTipHelper.Instance().SetToolTip( autoCenter, global::Charting.Localization2.Translate( "Scalper.autoCenterButton.tooltip" ), false, false );
+            ToolTipHelper.Instance().SetToolTip(autoTrading, global::Charting.Localization2.Translate("Scalper.autoTradingButton.tooltip"), false, false);
+            ToolTipHelper.Instance().SetToolTip( mouseTrading, global::Charting.Localization2.Translate( "Scalper.mouseTradingButton.tooltip" ), false, false );
+			ToolTipHelper.Instance().SetToolTip(menuButton, global::Charting.Localization2.Translate("Scalper.menuButton.tooltip"), false, false);
 			if (symbolLookup != null) symbolLookup.Localize();
-			ToolTipHelper.Instance().SetToolTip(usersLookup, Charting.Localization2.Translate("Scalper.usersLookup.tooltip"), false, false);
+			ToolTipHelper.Instance().SetToolTip(usersLookup, global::Charting.Localization2.Translate("Scalper.usersLookup.tooltip"), false, false);
 			if (miShowCumulative != null)
 			{
-				miCollapseSpread.Text = Charting.Localization2.Translate("panel.scalper.marketDepthChartRender.CollapseSpread");
-				miShowClusters.Text = Charting.Localization2.Translate("Scalper.ShowClusterMI");
-				miShowImpuleIndicators.Text = Charting.Localization2.Translate("Scalper.ShowImpulseIndicatorMI") + " 1";
-				miShowImpuleIndicators2.Text = Charting.Localization2.Translate("Scalper.ShowImpulseIndicatorMI") + " 2";
-				miShowImpuleIndicators3.Text = Charting.Localization2.Translate("Scalper.ShowImpulseIndicatorMI") + " 3";
-				miShowCumulative.Text = Charting.Localization2.Translate("Scalper.ShowCumulativeMI");
-				miShowSizeChanges.Text = Charting.Localization2.Translate("Scalper.ShowSizeChangesMI");
-				miSettings.Text = Charting.Localization2.Translate("Scalper.SettingsMI");
+				miCollapseSpread.Text = global::Charting.Localization2.Translate("panel.scalper.marketDepthChartRender.CollapseSpread");
+				miShowClusters.Text = global::Charting.Localization2.Translate("Scalper.ShowClusterMI");
+				miShowImpuleIndicators.Text = global::Charting.Localization2.Translate("Scalper.ShowImpulseIndicatorMI") + " 1";
+				miShowImpuleIndicators2.Text = global::Charting.Localization2.Translate("Scalper.ShowImpulseIndicatorMI") + " 2";
+				miShowImpuleIndicators3.Text = global::Charting.Localization2.Translate("Scalper.ShowImpulseIndicatorMI") + " 3";
+				miShowCumulative.Text = global::Charting.Localization2.Translate("Scalper.ShowCumulativeMI");
+				miShowSizeChanges.Text = global::Charting.Localization2.Translate("Scalper.ShowSizeChangesMI");
+				miSettings.Text = global::Charting.Localization2.Translate("Scalper.SettingsMI");
 			}
 
 			if (scalperControl != null) scalperControl.Localize();
@@ -229,7 +229,7 @@ namespace App.Panels
 		{
 			get
 			{
-				return Charting.Localization2.Translate("panel.scalper");
+				return global::Charting.Localization2.Translate("panel.scalper");
 			}
 		}
 
@@ -355,7 +355,7 @@ namespace App.Panels
 			PopupMenu.Items.Add(miShowSizeChanges);
 			PopupMenu.Items.Add(new ToolStripSeparator());
 
-			miSettings = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.ColumnsManager"));
+			miSettings = new ToolStripMenuItem(global::Charting.Localization2.Translate("panel.menu.ColumnsManager"));
 			miSettings.Tag = "panel.menu.ColumnsManager";
 			miSettings.Click += clickColumnManager;
 			miSettings.MergeIndex = 7;

@@ -208,9 +208,9 @@ namespace App.Panels
 			base.Localize();
 			// xfw and xfx are only assigned by GetTopPanelButtons. An override that skips them
 			// passes null here.
-			Forms2.ToolTipService.Instance().SetToolTip(this.xft, Charting.Localization2.Translate("Scalper.usersLookup.tooltip"), false, false);
-			Forms2.ToolTipService.Instance().SetToolTip(this.xfw, Charting.Localization2.Translate("Scalper.autoCenterButton.tooltip"), false, false);
-			Forms2.ToolTipService.Instance().SetToolTip(this.xfx, Charting.Localization2.Translate("Scalper.mouseTradingButton.tooltip"), false, false);
+			Forms2.ToolTipService.Instance().SetToolTip(this.xft, global::Charting.Localization2.Translate("Scalper.usersLookup.tooltip"), false, false);
+			Forms2.ToolTipService.Instance().SetToolTip(this.xfw, global::Charting.Localization2.Translate("Scalper.autoCenterButton.tooltip"), false, false);
+			Forms2.ToolTipService.Instance().SetToolTip(this.xfx, global::Charting.Localization2.Translate("Scalper.mouseTradingButton.tooltip"), false, false);
 			AccountLookup.AdvancedSymbolLookup symbolLookup = this.xfs;
 			if (symbolLookup != null)
 			{
@@ -519,7 +519,7 @@ namespace App.Panels
 					{
 						// The "#1#" prefix is kept in front of the localized group name, and the
 						// base-settings label is swapped in.
-						item.ParentGroup = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.BaseSettings");
+						item.ParentGroup = "#1#" + global::Charting.Localization2.Translate("property.SeparatorGroup.BaseSettings");
 					}
 				}
 				// Account and symbol are saved as hidden properties (type 3). callBack reads them

@@ -132,24 +132,24 @@ namespace App.Panels
             treeView.ContextMenuStrip = _contextMenu;
             treeView.ExpandMemory = ExpandMemoryMode.Remember;
             treeView.SelectionMode = App.Trees.SelectionMode.Single;
-            createNewScriptItem = new ToolStripMenuItem(Charting.Localization2.Translate(mode == ScriptLookupMode.Indicator ? "screen.lookup.scripts.createNewScript.indicator" : "screen.lookup.scripts.createNewScript.strategy"));
+            createNewScriptItem = new ToolStripMenuItem(global::Charting.Localization2.Translate(mode == ScriptLookupMode.Indicator ? "screen.lookup.scripts.createNewScript.indicator" : "screen.lookup.scripts.createNewScript.strategy"));
             createNewScriptItem.Click += new EventHandler(CreateNewScriptItem_Click);
             _contextMenu.Items.Add(createNewScriptItem);
-            editScriptItem = new ToolStripMenuItem(Charting.Localization2.Translate("screen.lookup.scripts.editScript"));
+            editScriptItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("screen.lookup.scripts.editScript"));
             editScriptItem.Click += new EventHandler(EditScriptItem_Click);
             editScriptItem.Enabled = false;
             _contextMenu.Items.Add(editScriptItem);
-            deleteScriptItem = new ToolStripMenuItem(Charting.Localization2.Translate("screen.lookup.scripts.deleteScript"));
+            deleteScriptItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("screen.lookup.scripts.deleteScript"));
             deleteScriptItem.Click += new EventHandler(DeleteScriptItem_Click);
             deleteScriptItem.Enabled = false;
             _contextMenu.Items.Add(deleteScriptItem);
             separatorItem = new ToolStripSeparator();
             _contextMenu.Items.Add(separatorItem);
 
-            expandAllItem = new ToolStripMenuItem(Charting.Localization2.Translate("screen.lookup.scripts.expandAll"));
+            expandAllItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("screen.lookup.scripts.expandAll"));
             expandAllItem.Click += new EventHandler(MenuItem_Click);
             _contextMenu.Items.Add(expandAllItem);
-            collapseAllItem = new ToolStripMenuItem(Charting.Localization2.Translate("screen.lookup.scripts.collapseAll"));
+            collapseAllItem = new ToolStripMenuItem(global::Charting.Localization2.Translate("screen.lookup.scripts.collapseAll"));
             collapseAllItem.Click += new EventHandler(MenuItem_Click);
             _contextMenu.Items.Add(collapseAllItem);
             btnExpandAll.Click += new EventHandler(MenuItem_Click);
@@ -261,8 +261,8 @@ namespace App.Panels
             scriptTypeCombo.Items.Clear();
 
             scriptTypeCombo.Items.AddRange(new object[] {
-                                                              Charting.Localization2.Translate("screen.lookup.scripts.all"),
-                                                              Charting.Localization2.Translate("panel.indicators") });
+                                                              global::Charting.Localization2.Translate("screen.lookup.scripts.all"),
+                                                              global::Charting.Localization2.Translate("panel.indicators") });
 
             // Strategies need FUNCTION_BUILDER, and auto-brokers also need
             // FUNCTION_POSITIONSADMIN. That is why the combo has 2, 3 or 4 items.
@@ -271,13 +271,13 @@ namespace App.Panels
                 if (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null))
                 {
                     scriptTypeCombo.Items.AddRange(new object[] {
-                                                              Charting.Localization2.Translate("panel.strategies"),
-                                                              Charting.Localization2.Translate("panel.autobrokers")});
+                                                              global::Charting.Localization2.Translate("panel.strategies"),
+                                                              global::Charting.Localization2.Translate("panel.autobrokers")});
                 }                
                 else
                 {
                     scriptTypeCombo.Items.AddRange(new object[] {
-                                                              Charting.Localization2.Translate("panel.strategies")});
+                                                              global::Charting.Localization2.Translate("panel.strategies")});
                 }
 
             }
@@ -424,7 +424,7 @@ namespace App.Panels
                 {
                     if (((RunningScript)AppContext.Instance.AccountData.GetRunningScripts()[i]).GetName() == curScript.FileName)
                     {
-                        AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.lookup.scripts.CannotDeleteSelectedScript") + " " + curScriptName, global::Charting.ActiveTradeManager.GetProductName());
+                        AdvancedMessageBox.ShowErrorDialog(global::Charting.Localization2.Translate("screen.lookup.scripts.CannotDeleteSelectedScript") + " " + curScriptName, global::Charting.ActiveTradeManager.GetProductName());
                         return;
                     }
                 }
@@ -472,27 +472,27 @@ namespace App.Panels
         {
             if (Mode == ScriptLookupMode.Indicator)
             {
-                this.Text = Charting.Localization2.Translate("screen.lookup.scripts.title.indicators");
-                createNewScriptItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.createNewScript.indicator");
+                this.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.title.indicators");
+                createNewScriptItem.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.createNewScript.indicator");
             }
             else
             {
-                this.Text = Charting.Localization2.Translate("screen.lookup.scripts.title.strategy");
-                createNewScriptItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.createNewScript.strategy");
+                this.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.title.strategy");
+                createNewScriptItem.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.createNewScript.strategy");
             }
 
-            filterTextBox.WatermarkText = Charting.Localization2.Translate("screen.lookup.scripts.watermark");
-            okButton.Text = Charting.Localization2.Translate("screen.lookup.scripts.ok");
-            cancelButton.Text = Charting.Localization2.Translate("screen.lookup.scripts.cancel");
-            importButton.Text = Charting.Localization2.Translate("screen.lookup.scripts.Import");
-            editScriptItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.editScript");
-            deleteScriptItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.deleteScript");
-            expandAllItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.expandAll");
-            collapseAllItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.collapseAll");
-            btnExpandAll.Tooltip = Charting.Localization2.Translate("panel.ScriptsLookupScreen.expandAllButton");
-            btnCollapseAll.Tooltip = Charting.Localization2.Translate("panel.ScriptsLookupScreen.collapseAllButton");
-            TooltipManager.Instance().SetToolTip(this.filterTextBox, Charting.Localization2.Translate("screen.lookup.scripts.SelectScript"), false, false);
-            disabledTooltip = Charting.Localization2.Translate("screen.lookup.scripts.Import.disabled");
+            filterTextBox.WatermarkText = global::Charting.Localization2.Translate("screen.lookup.scripts.watermark");
+            okButton.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.ok");
+            cancelButton.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.cancel");
+            importButton.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.Import");
+            editScriptItem.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.editScript");
+            deleteScriptItem.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.deleteScript");
+            expandAllItem.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.expandAll");
+            collapseAllItem.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.collapseAll");
+            btnExpandAll.Tooltip = global::Charting.Localization2.Translate("panel.ScriptsLookupScreen.expandAllButton");
+            btnCollapseAll.Tooltip = global::Charting.Localization2.Translate("panel.ScriptsLookupScreen.collapseAllButton");
+            TooltipManager.Instance().SetToolTip(this.filterTextBox, global::Charting.Localization2.Translate("screen.lookup.scripts.SelectScript"), false, false);
+            disabledTooltip = global::Charting.Localization2.Translate("screen.lookup.scripts.Import.disabled");
         }
 
         /// <summary>
@@ -638,7 +638,7 @@ namespace App.Panels
         {
             if (filtered == 0)
             {
-                StatusLabel.Text = Charting.Localization2.Translate("screen.lookup.scripts.noitems");
+                StatusLabel.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.noitems");
             }
             else if (filtered == total)
             {
@@ -717,7 +717,7 @@ namespace App.Panels
             FunctionNode groupNode;
             if ((Mode & ScriptLookupMode.Indicator) == ScriptLookupMode.Indicator)
             {
-                groupNode = new FunctionNode(Charting.Localization2.Translate("panel.indicators"));
+                groupNode = new FunctionNode(global::Charting.Localization2.Translate("panel.indicators"));
                 groupNode.Key = groupNode.Text;
                 LoadScriptsLib(ProjectType.Indicator, groupNode, filter, orSearch);
                 if (groupNode.Children.Count > 0)
@@ -729,7 +729,7 @@ namespace App.Panels
             {
                 if ((Mode & ScriptLookupMode.Strategy) == ScriptLookupMode.Strategy)
                 {
-                    groupNode = new FunctionNode(Charting.Localization2.Translate("panel.strategies"));
+                    groupNode = new FunctionNode(global::Charting.Localization2.Translate("panel.strategies"));
                     groupNode.Key = groupNode.Text;
                     LoadScriptsLib(ProjectType.Strategy, groupNode, filter, orSearch);
                     if (groupNode.Children.Count > 0)
@@ -738,7 +738,7 @@ namespace App.Panels
             }
             if (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && (Mode & ScriptLookupMode.AutoBroker) == ScriptLookupMode.AutoBroker)
             {
-                groupNode = new FunctionNode(Charting.Localization2.Translate("panel.autobrokers"));
+                groupNode = new FunctionNode(global::Charting.Localization2.Translate("panel.autobrokers"));
                 groupNode.Key = groupNode.Text;
                 LoadScriptsLib(ProjectType.Autobroker, groupNode, filter, orSearch);
                 if (groupNode.Children.Count > 0)
@@ -746,7 +746,7 @@ namespace App.Panels
             }
             if (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_BUILDER", null) && (Mode & ScriptLookupMode.Macro) == ScriptLookupMode.Macro)
             {
-                groupNode = new FunctionNode(Charting.Localization2.Translate("panel.macroses"));
+                groupNode = new FunctionNode(global::Charting.Localization2.Translate("panel.macroses"));
                 groupNode.Key = groupNode.Text;
                 LoadScriptsLib(ProjectType.Macros, groupNode, filter, orSearch);
                 if (groupNode.Children.Count > 0)
@@ -797,7 +797,7 @@ namespace App.Panels
             string[] titles = text.Split(new string[] { "\n\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             string[] items = values.Split(new string[] { "\n\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             StringBuilder description = new StringBuilder();
-            description.AppendLine(Charting.Localization2.Translate("builder.projectexplorerform.name") + ": " + caption);
+            description.AppendLine(global::Charting.Localization2.Translate("builder.projectexplorerform.name") + ": " + caption);
             for (int i = 0; i < titles.Length; i++)
             {
                 // This keeps the pairing in range when the values list is shorter than the titles
@@ -881,7 +881,7 @@ namespace App.Panels
             System.Text.StringBuilder toolTipHeader = new System.Text.StringBuilder();
             System.Text.StringBuilder toolTipInfo = new System.Text.StringBuilder();
             string header = GetXmlValue(xmlDoc, "comments");
-            string headerParam = Charting.Localization2.Translate("builder.projectexplorerform.comments") + ": ";
+            string headerParam = global::Charting.Localization2.Translate("builder.projectexplorerform.comments") + ": ";
             if (!string.IsNullOrEmpty(header))
             {
                 toolTipHeader.Append(headerParam + "\n");
@@ -890,21 +890,21 @@ namespace App.Panels
             if (!isSystemScript)
             {
                 header = GetXmlValue(xmlDoc, "author");
-                headerParam = Charting.Localization2.Translate("builder.projectexplorerform.author") + ": ";
+                headerParam = global::Charting.Localization2.Translate("builder.projectexplorerform.author") + ": ";
                 if (!string.IsNullOrEmpty(header))
                 {
                     toolTipHeader.Append(headerParam + "\n");
                     toolTipInfo.Append(header + "\n");
                 }
                 header = GetXmlValue(xmlDoc, "copyrights");
-                headerParam = Charting.Localization2.Translate("builder.projectexplorerform.copyrights") + ":";
+                headerParam = global::Charting.Localization2.Translate("builder.projectexplorerform.copyrights") + ":";
                 if (!string.IsNullOrEmpty(header))
                 {
                     toolTipHeader.Append(headerParam + "\n");
                     toolTipInfo.Append(header + "\n");
                 }
                 header = GetXmlValue(xmlDoc, "company");
-                headerParam = Charting.Localization2.Translate("builder.projectexplorerform.company") + ":";
+                headerParam = global::Charting.Localization2.Translate("builder.projectexplorerform.company") + ":";
                 if (!string.IsNullOrEmpty(header))
                 {
                     toolTipHeader.Append(headerParam + "\n");
@@ -919,7 +919,7 @@ namespace App.Panels
                 {
                     dateTime = Utils.FormatLongDateTime(new DateTime(date));
                 }
-                headerParam = Charting.Localization2.Translate("builder.projectexplorerform.creadate") + ": ";
+                headerParam = global::Charting.Localization2.Translate("builder.projectexplorerform.creadate") + ": ";
                 if (!string.IsNullOrEmpty(header))
                 {
                     toolTipHeader.Append(headerParam + "\n");
@@ -1245,7 +1245,7 @@ namespace App.Panels
                                 if (!Localizer.HasKey("screen.lookup.scripts." + pathItems[pi]))
                                     f_name = pathItems[pi];
                                 else
-                                    f_name = Charting.Localization2.Translate("screen.lookup.scripts." + pathItems[pi]);
+                                    f_name = global::Charting.Localization2.Translate("screen.lookup.scripts." + pathItems[pi]);
 
                                 for (int k = 0; k < folderNode.Children.Count; k++)
                                 {

@@ -101,7 +101,7 @@ namespace App.Panels
 		public void Localize()
 		{
 			nameLabel.Font = AppContext2.Instance.GetFonts().GetBoldFont();
-			baseTitle = Charting.Localization2.Translate("screen.SignDocuments");
+			baseTitle = global::Charting.Localization2.Translate("screen.SignDocuments");
 			documentPager.Localize();
 		}
 

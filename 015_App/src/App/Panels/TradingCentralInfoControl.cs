@@ -112,7 +112,7 @@ namespace App.Panels
                 label.Dock = DockStyle.Top;
                 label.Padding = new Padding(6);
 
-                label.Update(Charting.Localization2.Translate(labelParam.Title));
+                label.Update(global::Charting.Localization2.Translate(labelParam.Title));
                 label.SetValue(labelParam.Value);
 
                 ApplyLabelTheme(label);
@@ -324,7 +324,7 @@ namespace App.Panels
         {
             get
             {
-                return Charting.Localization2.Translate("panel.tradingCentral");
+                return global::Charting.Localization2.Translate("panel.tradingCentral");
             }
         }
 

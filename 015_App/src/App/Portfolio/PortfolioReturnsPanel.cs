@@ -52,7 +52,7 @@ namespace App.Portfolio {
             }
         }
 
-        public override string PanelHeader => Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.Header");
+        public override string PanelHeader => global::Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.Header");
         public PortfolioReturnsPanel(Core2.AppContext app) : base(app) {
             topPanel = new Panel();
             contentPanel = new Panel();
@@ -133,7 +133,7 @@ namespace App.Portfolio {
             rangeSelector.Size = new Size(86, 25);
             rangeSelector.Location = new Point(0, 0);
             foreach (ChartRange value in Enum.GetValues(typeof(ChartRange))) {
-                var text = Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription<ChartRange>(value));
+                var text = global::Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription<ChartRange>(value));
                 rangeSelector.Items.Add(new ComboItem(text, value));
             }
 
@@ -253,16 +253,16 @@ namespace App.Portfolio {
             // The base constructor localizes the panel before this one has created its controls.
             if (rangeSelector == null)
                 return;
-            portfolioReturnsStatistics.Text = Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.MenuItem.Returns");
-            assetReturnsStatistics.Text = Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets");
+            portfolioReturnsStatistics.Text = global::Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.MenuItem.Returns");
+            assetReturnsStatistics.Text = global::Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets");
             // Existing combo items are re-texted in place rather than rebuilt, which keeps the
             // current selection.
             foreach (ComboItem item in rangeSelector.Items.OfType<ComboItem>()) {
                 var textId = global::Core.Enums.EnumDescriptionExtensions.GetDescription<ChartRange>((ChartRange)item.value);
-                item.Text = Charting.Localization2.Translate(textId);
+                item.Text = global::Charting.Localization2.Translate(textId);
             }
 
-            assetsWarningText = Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets.Error");
+            assetsWarningText = global::Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets.Error");
         }
 
         private void OnChartStateChanged(ChartRange type) {

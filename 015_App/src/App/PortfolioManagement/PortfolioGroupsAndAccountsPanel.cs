@@ -92,7 +92,7 @@ namespace App.PortfolioManagement
             accountsPanel.SetGroup(group, account);
             SelectedGroupChanged?.Invoke(group);
         }
-        public override string PanelHeader => Charting.Localization2.Translate("panel.PortfolioManagement.GroupsAndAccountsPanel.Header");
+        public override string PanelHeader => global::Charting.Localization2.Translate("panel.PortfolioManagement.GroupsAndAccountsPanel.Header");
 
         public override void Localize()
         {

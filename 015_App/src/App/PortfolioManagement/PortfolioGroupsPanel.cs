@@ -248,13 +248,13 @@ namespace App.PortfolioManagement
                 // by whether a model is assigned (-1 means none), and then resets the cell's style
                 // and row colour.
                 case 0:
-                    if (row.Model.ModelId == -1) AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Confiramtion.Rebalancing.NoModelAssignment"), null, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
-                    else AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Confiramtion.Rebalancing.RequiredChangeModel"), null, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                    if (row.Model.ModelId == -1) AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Confiramtion.Rebalancing.NoModelAssignment"), null, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                    else AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Confiramtion.Rebalancing.RequiredChangeModel"), null, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     
                     RevertGroupData();
                     return;
                 case 3:
-                    if (AdvancedMessageBox.ShowWithFocus($"{Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Confiramtion.DeleteGroup.Text")} ({row.Model.Name})", Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Confiramtion.DeleteGroup.Header"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) ==
+                    if (AdvancedMessageBox.ShowWithFocus($"{(global::Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Confiramtion.DeleteGroup.Text"))} ({row.Model.Name})", global::Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Confiramtion.DeleteGroup.Header"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) ==
                         DialogResult.OK)
                     {
                         var manager = GroupManager;
@@ -375,7 +375,7 @@ namespace App.PortfolioManagement
                         };
                         // The first combo entry, "None", carries id -1, the same value the code
                         // treats as "no model assigned".
-                        col.ItemObjects.Add(new ComboItem(Charting.Localization2.Translate("AdditionalProperty.None"), -1));
+                        col.ItemObjects.Add(new ComboItem(global::Charting.Localization2.Translate("AdditionalProperty.None"), -1));
                         // The model list is read again on every call, so restyling rows after a
                         // model event picks up new or renamed models.
                         foreach (var model in PmGroup.GetAllModels())
@@ -488,18 +488,18 @@ namespace App.PortfolioManagement
         {
             base.Localize();
             
-            TooltipController.Instance().SetToolTip(AddButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.AddButton.Tooltip"), false, false);
-            TooltipController.Instance().SetToolTip(GenerateOrdersButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.GenerateOrdersButton.Tooltip"), false, false);
-            TooltipController.Instance().SetToolTip(RebalanceButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.RebalanceButton.Tooltip"), false, false);
-            TooltipController.Instance().SetToolTip(ReportButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.ReportsButton.Tooltip"), false, false);
+            TooltipController.Instance().SetToolTip(AddButton, global::Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.AddButton.Tooltip"), false, false);
+            TooltipController.Instance().SetToolTip(GenerateOrdersButton, global::Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.GenerateOrdersButton.Tooltip"), false, false);
+            TooltipController.Instance().SetToolTip(RebalanceButton, global::Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.RebalanceButton.Tooltip"), false, false);
+            TooltipController.Instance().SetToolTip(ReportButton, global::Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.ReportsButton.Tooltip"), false, false);
 
             if (PositionStore != null)
             {
-                PositionStore.emptyText = Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.QuickTable.EmptyTableText");
+                PositionStore.emptyText = global::Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.QuickTable.EmptyTableText");
             }
         }
 
-        public override string PanelHeader => Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Header");
+        public override string PanelHeader => global::Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Header");
 
         public override string ToString()
         {

@@ -78,11 +78,11 @@ namespace App.Products
         {
             nameLabel.Font = AppContext2.Instance.GetFonts().ProductNameFont();
             priceLabel.Font = AppContext2.Instance.GetFonts().ProductPriceFont();
-            subscribeLabel = Charting.Localization2.Translate("AdditionalProperty.Subscribe");
-            subscribedLabel = Charting.Localization2.Translate("AdditionalProperty.Subscribed");
-            unsubscribeLabel = Charting.Localization2.Translate("AdditionalProperty.Unsubscribe");
-            cancelLabel = Charting.Localization2.Translate("panel.Products.Request.CancelRequest");
-            cancelLabelTooltip = Charting.Localization2.Translate("panel.Products.Request.CancelRequest.Tooltip");
+            subscribeLabel = global::Charting.Localization2.Translate("AdditionalProperty.Subscribe");
+            subscribedLabel = global::Charting.Localization2.Translate("AdditionalProperty.Subscribed");
+            unsubscribeLabel = global::Charting.Localization2.Translate("AdditionalProperty.Unsubscribe");
+            cancelLabel = global::Charting.Localization2.Translate("panel.Products.Request.CancelRequest");
+            cancelLabelTooltip = global::Charting.Localization2.Translate("panel.Products.Request.CancelRequest.Tooltip");
             UpdateActionButton();
             UpdateProductPrice();
         }

@@ -136,7 +136,7 @@ namespace App.Products
         {
             // The free text is upper-cased so it matches the text FormatPrice puts into the price
             // line when the split compares parts to it.
-            freeText = Charting.Localization2.Translate("AdditionalProperty.free").ToUpperInvariant();
+            freeText = global::Charting.Localization2.Translate("AdditionalProperty.free").ToUpperInvariant();
             separator = "/";
         }
         #endregion

@@ -232,7 +232,7 @@ public class SoundManager
 		catch (InvalidOperationException e)
 		{
 			com.TalnoNor.Trading.util.Utils.LogException(e);
-			MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("Properties.soundManager.SoundFileError.Message"), Charting.Localization2.Translate("Properties.soundManager.SoundFileError.Caption"));
+			MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("Properties.soundManager.SoundFileError.Message"), global::Charting.Localization2.Translate("Properties.soundManager.SoundFileError.Caption"));
 		}
 		catch (Exception e2)
 		{

@@ -13,7 +13,7 @@ namespace App.StrategyParams
         public StrategyName(string name)
         {
             nameBox = new TextBox { Text = name, Dock = DockStyle.Top };
-            AdvancedButton okButton = new AdvancedButton { Text = Charting.Localization2.Translate("screen.StrategyParams.OK"), Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
+            AdvancedButton okButton = new AdvancedButton { Text = global::Charting.Localization2.Translate("screen.StrategyParams.OK"), Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
             okButton.Click += (sender, e) => strategyName = nameBox.Text;
             Controls.Add(nameBox);
             Controls.Add(okButton);

@@ -42,7 +42,7 @@ namespace App.Tables
                     bool buy = Order != null && Order.GetSide() == 10000;
                     string key = level.IsLimit ? (buy ? "chart.quickTrading.Buy limit" : "chart.quickTrading.Sell limit")
                                                : (buy ? "chart.quickTrading.Buy stop" : "chart.quickTrading.Sell stop");
-                    return Charting.Localization2.Translate(key);
+                    return global::Charting.Localization2.Translate(key);
                 default:
                     return string.Empty;
             }

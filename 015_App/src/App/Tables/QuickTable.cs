@@ -379,12 +379,12 @@ namespace App.Tables
 
         public void Localize()
         {
-            _strBuyStop = Charting.Localization2.Translate("chart.quickTrading.Buy stop");
-            _strBuyStopLimit = Charting.Localization2.Translate("chart.quickTrading.Buy stop limit");
-            _strSellStop = Charting.Localization2.Translate("chart.quickTrading.Sell stop");
-            _strSellStopLimit = Charting.Localization2.Translate("chart.quickTrading.Sell stop limit");
-            _strBuyLimit = Charting.Localization2.Translate("chart.quickTrading.Buy limit");
-            _strSellLimit = Charting.Localization2.Translate("chart.quickTrading.Sell limit");
+            _strBuyStop = global::Charting.Localization2.Translate("chart.quickTrading.Buy stop");
+            _strBuyStopLimit = global::Charting.Localization2.Translate("chart.quickTrading.Buy stop limit");
+            _strSellStop = global::Charting.Localization2.Translate("chart.quickTrading.Sell stop");
+            _strSellStopLimit = global::Charting.Localization2.Translate("chart.quickTrading.Sell stop limit");
+            _strBuyLimit = global::Charting.Localization2.Translate("chart.quickTrading.Buy limit");
+            _strSellLimit = global::Charting.Localization2.Translate("chart.quickTrading.Sell limit");
 
             foreach (var column in _columns)
             {
@@ -401,8 +401,8 @@ namespace App.Tables
                 }
             }
 
-            _resetToDefaultMenuItem.Text = Charting.Localization2.Translate("panel.menu.resetToDefault");
-            _columnSettingsMenuItem.Text = Charting.Localization2.Translate("panel.menu.ColumnsManager");
+            _resetToDefaultMenuItem.Text = global::Charting.Localization2.Translate("panel.menu.resetToDefault");
+            _columnSettingsMenuItem.Text = global::Charting.Localization2.Translate("panel.menu.ColumnsManager");
         }
 
         #endregion

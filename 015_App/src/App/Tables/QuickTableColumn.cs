@@ -52,7 +52,7 @@ namespace App.Tables {
 		{
             get {
                 var list = new System.Collections.ArrayList();
-                var group = "#2#" + Charting.Localization2.Translate("table.QuickTableColumn.generalSeparatorGroup");
+                var group = "#2#" + global::Charting.Localization2.Translate("table.QuickTableColumn.generalSeparatorGroup");
                 var item = new PropertyItem("columnColors", new ColorPair(BackColor, ForeColor), 183, "property.colors_param");
                 item.Group = group;
                 list.Add(item);
@@ -74,7 +74,7 @@ namespace App.Tables {
         /// 多语化
         /// </summary>
         public void Localize() {
-            HeaderText = Charting.Localization2.Translate(EnumHelper.EnumText.GetDescriptor<ColumnId, ColumnDescriptor>(columnId).Name);
+            HeaderText = global::Charting.Localization2.Translate(EnumHelper.EnumText.GetDescriptor<ColumnId, ColumnDescriptor>(columnId).Name);
         }
         public void Refresh() {
             ColumnDescriptor descriptor = EnumHelper.EnumText.GetDescriptor<ColumnId, ColumnDescriptor>(columnId);

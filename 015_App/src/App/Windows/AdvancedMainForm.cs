@@ -180,14 +180,14 @@ namespace App.Windows
                 // shows the restore images and tooltip; otherwise it shows the maximize ones.
                 if (oldWindowState == FormWindowState.Maximized)
                 {
-                    buttonMaximizeRestore.Tooltip = Charting.Localization2.Translate("general.DotNetBar.Restore");
+                    buttonMaximizeRestore.Tooltip = global::Charting.Localization2.Translate("general.DotNetBar.Restore");
                     Bitmap b = AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_win_default.png", false);
                     buttonMaximizeRestore.ApplyImages(b, AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_win_hover.png", false), b, b, null, null, false);
                 }
                 else
                 {
                     Bitmap b = AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_full_default.png", false);
-                    buttonMaximizeRestore.Tooltip = Charting.Localization2.Translate("general.DotNetBar.Maximize");
+                    buttonMaximizeRestore.Tooltip = global::Charting.Localization2.Translate("general.DotNetBar.Maximize");
                     buttonMaximizeRestore.ApplyImages(b, AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_full_hover.png", false), b, b, null, null, false);
                 }
             }

@@ -51,8 +51,8 @@ namespace App.Charting {
 			// 85 pixels to close the gap.
 			if (series.CashItem.Period == 0) {
 				this.highLabel.Text = "";
-				this.closeLabel.Text = Charting.Localization2.Translate("chart.screen.editBar.Ask");
-				this.openLabel.Text = Charting.Localization2.Translate("chart.screen.editBar.Bid");
+				this.closeLabel.Text = global::Charting.Localization2.Translate("chart.screen.editBar.Ask");
+				this.openLabel.Text = global::Charting.Localization2.Translate("chart.screen.editBar.Bid");
 				this.lowLabel.Text = "";
 				this.maxNumeric.Visible = false;
 				this.minNumeric.Visible = false;
@@ -101,7 +101,7 @@ namespace App.Charting {
 			}
 			barIndex = index;
 			this.infoLabel.Text = "";
-			this.dateTimeLabel.Text = ((Charting.Localization2.Translate("chart.screen.editBar.DateTime") + " ") + AppHost.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(((long)leftTime)), AppHost.AppContext.Instance.AccountData.DCache).ToString());
+			this.dateTimeLabel.Text = ((global::Charting.Localization2.Translate("chart.screen.editBar.DateTime") + " ") + AppHost.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(((long)leftTime)), AppHost.AppContext.Instance.AccountData.DCache).ToString());
 			this.Icon = AppResources.GetIcon("resources.Panels.misc.editBar.ico");
 			int precision = 0;
 			decimal increment = ((decimal)0);
@@ -143,18 +143,18 @@ namespace App.Charting {
 		}
 
 		private void ApplyTranslations() {
-			this.Text = Charting.Localization2.Translate("chart.screen.editBar(s)");
-			this.highLabel.Text = Charting.Localization2.Translate("chart.screen.editBar.maximum");
-			this.closeLabel.Text = Charting.Localization2.Translate("chart.screen.editBar.close");
-			this.openLabel.Text = Charting.Localization2.Translate("chart.screen.editBar.open");
-			this.lowLabel.Text = Charting.Localization2.Translate("chart.screen.editBar.minimum");
-			this.sourceLabel.Text = Charting.Localization2.Translate("chart.screen.editBar.sourceForBar");
-			this.okButton.Text = Charting.Localization2.Translate("chart.screen.editBar.okButton");
-			this.cancelButton.Text = Charting.Localization2.Translate("chart.screen.editBar.cancelButton");
+			this.Text = global::Charting.Localization2.Translate("chart.screen.editBar(s)");
+			this.highLabel.Text = global::Charting.Localization2.Translate("chart.screen.editBar.maximum");
+			this.closeLabel.Text = global::Charting.Localization2.Translate("chart.screen.editBar.close");
+			this.openLabel.Text = global::Charting.Localization2.Translate("chart.screen.editBar.open");
+			this.lowLabel.Text = global::Charting.Localization2.Translate("chart.screen.editBar.minimum");
+			this.sourceLabel.Text = global::Charting.Localization2.Translate("chart.screen.editBar.sourceForBar");
+			this.okButton.Text = global::Charting.Localization2.Translate("chart.screen.editBar.okButton");
+			this.cancelButton.Text = global::Charting.Localization2.Translate("chart.screen.editBar.cancelButton");
 			this.sourceCombo.Items.Clear();
-			this.sourceCombo.Items.Add(Charting.Localization2.Translate("chart.screen.editBar.None"));
-			this.sourceCombo.Items.Add(Charting.Localization2.Translate("chart.screen.editBar.PreviuosNonEmptyBar"));
-			this.sourceCombo.Items.Add(Charting.Localization2.Translate("chart.screen.editBar.NextNonEmptyBar"));
+			this.sourceCombo.Items.Add(global::Charting.Localization2.Translate("chart.screen.editBar.None"));
+			this.sourceCombo.Items.Add(global::Charting.Localization2.Translate("chart.screen.editBar.PreviuosNonEmptyBar"));
+			this.sourceCombo.Items.Add(global::Charting.Localization2.Translate("chart.screen.editBar.NextNonEmptyBar"));
 		}
 
 		/// <summary>
@@ -339,27 +339,27 @@ namespace App.Charting {
 				decimal low = Math.Round(this.minNumeric.Value, this.minNumeric.DecimalPlaces), high = Math.Round(this.maxNumeric.Value, this.minNumeric.DecimalPlaces);
 				bool lowAboveHigh = low > high;
 				if (lowAboveHigh) {
-					text = text + (Charting.Localization2.Translate("screen.editbar.maxMoreMin") + "\n");
+					text = text + (global::Charting.Localization2.Translate("screen.editbar.maxMoreMin") + "\n");
 				}
 				decimal open = Math.Round(this.openNumeric.Value, this.minNumeric.DecimalPlaces), lowForOpen = Math.Round(this.minNumeric.Value, this.minNumeric.DecimalPlaces);
 				bool openBelowLow = open < lowForOpen;
 				if (openBelowLow) {
-					text = text + (Charting.Localization2.Translate("screen.editbar.openLessMin") + "\n");
+					text = text + (global::Charting.Localization2.Translate("screen.editbar.openLessMin") + "\n");
 				}
 				decimal openForHigh = Math.Round(this.openNumeric.Value, this.minNumeric.DecimalPlaces), highForOpen = Math.Round(this.maxNumeric.Value, this.minNumeric.DecimalPlaces);
 				bool openAboveHigh = openForHigh > highForOpen;
 				if (openAboveHigh) {
-					text = text + (Charting.Localization2.Translate("screen.editbar.openMoreMax") + "\n");
+					text = text + (global::Charting.Localization2.Translate("screen.editbar.openMoreMax") + "\n");
 				}
 				decimal close = Math.Round(this.closeNumeric.Value, this.minNumeric.DecimalPlaces), lowForClose = Math.Round(this.minNumeric.Value, this.minNumeric.DecimalPlaces);
 				bool closeBelowLow = close < lowForClose;
 				if (closeBelowLow) {
-					text = text + (Charting.Localization2.Translate("screen.editbar.closeLessMin") + "\n");
+					text = text + (global::Charting.Localization2.Translate("screen.editbar.closeLessMin") + "\n");
 				}
 				decimal closeForHigh = Math.Round(this.closeNumeric.Value, this.minNumeric.DecimalPlaces), highForClose = Math.Round(this.maxNumeric.Value, this.minNumeric.DecimalPlaces);
 				bool closeAboveHigh = closeForHigh > highForClose;
 				if (closeAboveHigh) {
-					text = text + (Charting.Localization2.Translate("screen.editbar.closeMoreMax") + "\n");
+					text = text + (global::Charting.Localization2.Translate("screen.editbar.closeMoreMax") + "\n");
 				}
 			}
 			// Inconsistent prices only warn. The dialog closes with OK unless the user answers No,
@@ -367,7 +367,7 @@ namespace App.Charting {
 			bool hasWarnings = !string.IsNullOrEmpty(text);
 			if (hasWarnings) {
 				bool dontAskAgain = false;
-				bool confirmed = Dialogs.MessageBoxes.ShowMessage(Charting.Localization2.Translate("screen.editbar.areYouShure"), this.Text, Dialogs.PromptButtons.YesNo, ref dontAskAgain, null, null, null, text.Trim(), false, "") != Dialogs.PromptResult.No;
+				bool confirmed = Dialogs.MessageBoxes.ShowMessage(global::Charting.Localization2.Translate("screen.editbar.areYouShure"), this.Text, Dialogs.PromptButtons.YesNo, ref dontAskAgain, null, null, null, text.Trim(), false, "") != Dialogs.PromptResult.No;
 				bool cancelled = !confirmed;
 				if (cancelled) {
 					return;

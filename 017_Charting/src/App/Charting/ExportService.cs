@@ -114,7 +114,7 @@ namespace App.Charting
 
                             string baseName = cashItem.GetInstrument().DisplayName;
                             baseName += "_" + periodName;
-                            baseName += "(" + Charting.Localization2.Translate(sourceKey) + ")";
+                            baseName += "(" + global::Charting.Localization2.Translate(sourceKey) + ")";
                             // Strips path separators and the drive colon so the localized source
                             // name cannot redirect the file into another folder.
                             baseName = baseName.Replace("/", "").Replace("\\", "").Replace(":", "_");

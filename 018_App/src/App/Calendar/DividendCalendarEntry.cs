@@ -145,7 +145,7 @@ namespace App.Calendar
             double amount1 = amount.GetValueOrDefault();
             if (double.IsNaN(amount1) || amount1 == 0)
             {
-                return Charting.Localization2.Translate("general.N_A");
+                return global::Charting.Localization2.Translate("general.N_A");
             }
 
             // A null unit is treated as empty, so the result ends in a trailing space, e.g. 0.25
@@ -155,7 +155,7 @@ namespace App.Calendar
             // localized word. Other units are shown as given.
             if (unit1.ToLower() == "shares")
             {
-                unit1 = Charting.Localization2.Translate("panel.DividendsCalendar.Shares");
+                unit1 = global::Charting.Localization2.Translate("panel.DividendsCalendar.Shares");
             }
 
             // The amount uses the current culture's default double formatting, not the Decimals

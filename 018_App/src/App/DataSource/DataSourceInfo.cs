@@ -33,7 +33,7 @@ namespace App.DataSource
         {
             // Translated on each call, so a locale change is reflected the next time it is
             // created.
-            string n = Charting.Localization2.Translate("general.N_A");
+            string n = global::Charting.Localization2.Translate("general.N_A");
             return new DataSourceInfo()
             {
                 DataSourceType = n,

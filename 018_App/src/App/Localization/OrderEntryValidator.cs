@@ -103,9 +103,9 @@ namespace App.Localization
             if (this.IsSltpEnabled)
             {
                 if (IsStopLossEnabled && !Utils.IsStopLossAllowed(Instrument, Account) && !TradeAllowance.IsProtectiveOrderAllowed(Instrument, Account) && (StopPrice != 0 || (StopLossLevel.HasValue && StopLossLevel.Value != 0)))
-                    stringBuilder.AppendLine(Charting.Localization2.Translate("general.trading.Stop.NotAllowed.ByTradingSession"));
+                    stringBuilder.AppendLine(global::Charting.Localization2.Translate("general.trading.Stop.NotAllowed.ByTradingSession"));
                 if (IsTakeProfitEnabled && !Utils.IsTakeProfitAllowed(Instrument, Account) && !TradeAllowance.IsProtectiveOrderAllowed(Instrument, Account) && (LimitPrice != 0 || (TakeProfitLevel.HasValue && TakeProfitLevel.Value != 0)))
-                    stringBuilder.AppendLine(Charting.Localization2.Translate("general.trading.Limit.NotAllowed.ByTradingSession"));
+                    stringBuilder.AppendLine(global::Charting.Localization2.Translate("general.trading.Limit.NotAllowed.ByTradingSession"));
             }
             if (this.IsStopLossEnabled && HasValidQuote(this.Operation, this.Instrument, this.Account))
             {
@@ -142,7 +142,7 @@ namespace App.Localization
         /// </summary>
         public static bool HasValidQuote(int operation, IInstrument instr, Account acc)
         {
-            return !IsPositionsAdminEnabled || Charting.Localization2.IsHiddenLocale("general.trading.PositionAdmin.SLTPPriceValidationDisabled") || !double.IsNaN(operation == 10000 ? instr.Level1.getBid(acc) : instr.Level1.getAsk(acc));
+            return !IsPositionsAdminEnabled || global::Charting.Localization2.IsHiddenLocale("general.trading.PositionAdmin.SLTPPriceValidationDisabled") || !double.IsNaN(operation == 10000 ? instr.Level1.getBid(acc) : instr.Level1.getAsk(acc));
         }
 
         internal string GetValidationErrors(bool OnlyAdvancedModeArrors, ConditionSet OCOParams = null, ArrayList advancedOrderTypeParameters = null)
@@ -190,7 +190,7 @@ namespace App.Localization
                         double lotSize = this.Instrument.LotSize;
                         limitText = (limit * lotSize).ToString();
                     }
-                    stringBuilder.AppendLine(Charting.Localization2.TranslateWithParams("general.trading.quantityExceed", new string[2]
+                    stringBuilder.AppendLine(global::Charting.Localization2.TranslateWithParams("general.trading.quantityExceed", new string[2]
                     {
                         quantityText,
                         limitText
@@ -206,7 +206,7 @@ namespace App.Localization
                     {
                         string sumText = orderSum.ToString("N2");
                         string limitText = Utils.MinimumWidth.ToString("N2");
-                        stringBuilder.AppendLine(Charting.Localization2.TranslateWithParams("general.trading.sumExceed", new string[2]
+                        stringBuilder.AppendLine(global::Charting.Localization2.TranslateWithParams("general.trading.sumExceed", new string[2]
                         {
                             sumText,
                             limitText
@@ -225,7 +225,7 @@ namespace App.Localization
                         // already gives 0 when TodayVolume has no value.
                         if (volumeLimit < todayVolumeValue & todayVolume.HasValue)
                         {
-                            stringBuilder.AppendLine(Charting.Localization2.TranslateWithParams("panel.OrderEntry.WarnIfTodayVolumeExeed", new string[2]
+                            stringBuilder.AppendLine(global::Charting.Localization2.TranslateWithParams("panel.OrderEntry.WarnIfTodayVolumeExeed", new string[2]
                             {
                                 currentAccount.GetAssetBalanceCorrect(this.Instrument, this.Operation == 10000).TodayVolume.ToString(),
                                 Utils.DefaultWidth.ToString()
@@ -237,13 +237,13 @@ namespace App.Localization
                     // gross of 100 with profit 50 and cross price 2 gives 125.
                     double todayGross = TradeApplication.Instance.TradeManager.IsFunctionAllowed(global::com.TalnoNor.Trading.RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY) ? currentAccount.TodayGrossPNL + currentAccount.Profit : currentAccount.TodayGrossPNLCrossPrice + currentAccount.Profit / currentAccount.getCrossPrice();
                     if (Utils.IsMinimumWidthSet && Utils.MaximumWidth > todayGross)
-                        stringBuilder.AppendLine(Charting.Localization2.TranslateWithParams("panel.OrderEntry.WarnIfTodayGrossLess", new string[2]
+                        stringBuilder.AppendLine(global::Charting.Localization2.TranslateWithParams("panel.OrderEntry.WarnIfTodayGrossLess", new string[2]
                         {
                             TradeApplication.Instance.TradeManager.IsFunctionAllowed(global::com.TalnoNor.Trading.RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY) || TradeApplication.Instance.TradeManager.DCache.GetBaseCurrencyAccount() == null ? currentAccount.formatTruncatePrice(todayGross) : TradeApplication.Instance.TradeManager.DCache.GetBaseCurrencyAccount().formatTruncatePrice(todayGross),
                             currentAccount.formatTruncatePrice(Utils.MaximumWidth)
                         }, (string)null));
                     if (Utils.IsMaximumWidthSet && Utils.MinimumHeight > currentAccount.MarginAvailable)
-                        stringBuilder.AppendLine(Charting.Localization2.TranslateWithParams("panel.OrderEntry.WarnIfAvailibleFundsLess", new string[2]
+                        stringBuilder.AppendLine(global::Charting.Localization2.TranslateWithParams("panel.OrderEntry.WarnIfAvailibleFundsLess", new string[2]
                         {
                             currentAccount.formatTruncatePrice(currentAccount.MarginAvailable),
                             Utils.MinimumHeight.ToString()
@@ -259,7 +259,7 @@ namespace App.Localization
                 // price of 200 with Opacity 1.5 allows any price from 197 to 203.
                 double allowedDeviation = marketPrice * Utils.Opacity / 100.0;
                 if (this.Price < marketPrice - allowedDeviation || this.Price > marketPrice + allowedDeviation)
-                    stringBuilder.AppendLine(Charting.Localization2.TranslateWithParams("general.trading.YourManualPriceDiffersFromMarketPrice", new string[2]
+                    stringBuilder.AppendLine(global::Charting.Localization2.TranslateWithParams("general.trading.YourManualPriceDiffersFromMarketPrice", new string[2]
                     {
                         this.Price.ToString("0.##########"),
                         this.Instrument.formatPrice(marketPrice, true)
@@ -277,7 +277,7 @@ namespace App.Localization
                     if (lastQuote != null)
                         hasMarketPrice = this.Operation == 10001 ? !double.IsNaN(lastQuote.Bid) : !double.IsNaN(lastQuote.Ask);
                     if (this.Price <= 0.0 || !hasMarketPrice)
-                        stringBuilder.AppendLine(Charting.Localization2.Translate("general.trading.noPriceForMarketOrder"));
+                        stringBuilder.AppendLine(global::Charting.Localization2.Translate("general.trading.noPriceForMarketOrder"));
                 }
             }
             if (!Utils.IsBusy && hasQuote)
@@ -287,20 +287,20 @@ namespace App.Localization
                     if (this.Operation == 10000)
                     {
                         if (this.SecondaryPrice <= quote.AskSpread(this.Account, this.Instrument))
-                            stringBuilder.AppendLine(Charting.Localization2.Translate("general.trading.stopBuyMoreAsk"));
+                            stringBuilder.AppendLine(global::Charting.Localization2.Translate("general.trading.stopBuyMoreAsk"));
                     }
                     else if (this.Operation == 10001 && this.SecondaryPrice >= quote.BidSpread(this.Account, this.Instrument))
-                        stringBuilder.AppendLine(Charting.Localization2.Translate("general.trading.stopSellLessBid"));
+                        stringBuilder.AppendLine(global::Charting.Localization2.Translate("general.trading.stopSellLessBid"));
                 }
                 if (this.OrderType == 10030)
                 {
                     if (this.Operation == 10001)
                     {
                         if (this.Price <= quote.BidSpread(this.Account, this.Instrument))
-                            stringBuilder.AppendLine(Charting.Localization2.Translate("general.trading.limitSellMoreBid"));
+                            stringBuilder.AppendLine(global::Charting.Localization2.Translate("general.trading.limitSellMoreBid"));
                     }
                     else if (this.Operation == 10000 && this.Price >= quote.AskSpread(this.Account, this.Instrument))
-                        stringBuilder.AppendLine(Charting.Localization2.Translate("general.trading.limitBuyLessAsk"));
+                        stringBuilder.AppendLine(global::Charting.Localization2.Translate("general.trading.limitBuyLessAsk"));
                 }
                 // Both legs are checked against the same quote. Without OCO parameters, leg 0 is
                 // treated as a limit order at Price and leg 1 as a stop order at SecondaryPrice,
@@ -339,9 +339,9 @@ namespace App.Localization
                         {
                             string str = "";
                             if (legOrderType == 10030 && legPrice < quote.BidSpread(this.Account, this.Instrument))
-                                str = Charting.Localization2.Translate("general.trading.limitSellMoreBid");
+                                str = global::Charting.Localization2.Translate("general.trading.limitSellMoreBid");
                             if (legOrderType == 10073 && legPrice > quote.BidSpread(this.Account, this.Instrument))
-                                str += Charting.Localization2.Translate("general.trading.stopSellLessBid");
+                                str += global::Charting.Localization2.Translate("general.trading.stopSellLessBid");
                             if (!string.IsNullOrEmpty(str))
                                 stringBuilder.AppendLine(str);
                         }
@@ -349,9 +349,9 @@ namespace App.Localization
                         {
                             string str = "";
                             if (legOrderType == 10030 && legPrice > quote.AskSpread(this.Account, this.Instrument))
-                                str = Charting.Localization2.Translate("general.trading.limitBuyLessAsk");
+                                str = global::Charting.Localization2.Translate("general.trading.limitBuyLessAsk");
                             if (legOrderType == 10073 && legPrice < quote.AskSpread(this.Account, this.Instrument))
-                                str += Charting.Localization2.Translate("general.trading.stopBuyMoreAsk");
+                                str += global::Charting.Localization2.Translate("general.trading.stopBuyMoreAsk");
                             if (!string.IsNullOrEmpty(str))
                                 stringBuilder.AppendLine(str);
                         }
@@ -366,7 +366,7 @@ namespace App.Localization
                         // together with AppendLine leaves a blank line, which the final Trim
                         // removes only at the very end of the message.
                         if (!this.IsStopAtMarket && this.SecondaryPrice > quote.BidSpread(this.Account, this.Instrument))
-                            str = Charting.Localization2.Translate("general.trading.stopSellLessBid") + "\n";
+                            str = global::Charting.Localization2.Translate("general.trading.stopSellLessBid") + "\n";
                         if (!string.IsNullOrEmpty(str))
                             stringBuilder.AppendLine(str);
                     }
@@ -374,7 +374,7 @@ namespace App.Localization
                     {
                         string str = "";
                         if (!this.IsStopAtMarket && this.SecondaryPrice < quote.AskSpread(this.Account, this.Instrument))
-                            str = Charting.Localization2.Translate("general.trading.stopBuyMoreAsk") + "\n";
+                            str = global::Charting.Localization2.Translate("general.trading.stopBuyMoreAsk") + "\n";
                         if (!string.IsNullOrEmpty(str))
                             stringBuilder.AppendLine(str);
                     }
@@ -385,7 +385,7 @@ namespace App.Localization
                     {
                         string str = "";
                         if (this.Price > quote.BidSpread(this.Account, this.Instrument))
-                            str = Charting.Localization2.Translate("general.trading.trStopSellLessBid");
+                            str = global::Charting.Localization2.Translate("general.trading.trStopSellLessBid");
                         if (!string.IsNullOrEmpty(str))
                             stringBuilder.AppendLine(str);
                     }
@@ -393,7 +393,7 @@ namespace App.Localization
                     {
                         string str = "";
                         if (this.Price < quote.AskSpread(this.Account, this.Instrument))
-                            str = Charting.Localization2.Translate("general.trading.tr.StopBuyMoreAsk");
+                            str = global::Charting.Localization2.Translate("general.trading.tr.StopBuyMoreAsk");
                         if (!string.IsNullOrEmpty(str))
                             stringBuilder.AppendLine(str);
                     }
@@ -408,22 +408,22 @@ namespace App.Localization
                 // A limit of -1 means there is no limit. When both limits fail, only the
                 // minimum-quantity message is kept, because it is assigned second.
                 if (maxQuantity != -1M && totalQuantity > maxQuantity)
-                    quantityError = Charting.Localization2.Translate("general.trading.qtyMoreMaxQty");
+                    quantityError = global::Charting.Localization2.Translate("general.trading.qtyMoreMaxQty");
                 if (minQuantity != -1M && totalQuantity < minQuantity)
-                    quantityError = Charting.Localization2.Translate("general.trading.qtyLessMinQty");
+                    quantityError = global::Charting.Localization2.Translate("general.trading.qtyLessMinQty");
                 if (!string.IsNullOrEmpty(quantityError))
                     stringBuilder.AppendLine(quantityError);
                 if (TradeAllowance.IsPositionCloseOnlyBlocked(this.Instrument, this.ProductType.Value, new List<Account>()
           {
             this.Account
           }))
-                    stringBuilder.AppendLine(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedPositionCloseOnly"));
+                    stringBuilder.AppendLine(global::Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedPositionCloseOnly"));
             }
             // Trigger errors are appended without a trailing line of their own, and each of them
             // already ends with AppendLine.
             stringBuilder.Append(this.GetTriggerErrors());
             if (this.OrderType == 10031 && this.Instrument.TradingMode != TradingMode.FullyOpen)
-                stringBuilder.AppendLine(Charting.Localization2.Translate("general.trading.instrument.not.tradable"));
+                stringBuilder.AppendLine(global::Charting.Localization2.Translate("general.trading.instrument.not.tradable"));
             if (!OrderRepeatGuard.CheckOrderAllowed(this))
                 stringBuilder.AppendLine(OrderRepeatGuard.SameOrderMessage);
             if (this.Instrument.PretradeRiskInfos.Count > 0 && this.OrderType == 10030)
@@ -453,7 +453,7 @@ namespace App.Localization
                 // Without an advanced order type, the generic message depends on the side.
                 // Operation 10001 gets the "less than open price" text, and any other operation
                 // gets the "more than open price" text.
-                string str = Operation == 10001 ? Charting.Localization2.Translate("general.trading.tpLessOpenPrice") : Charting.Localization2.Translate("general.trading.tpMoreOpenPrice");
+                string str = Operation == 10001 ? global::Charting.Localization2.Translate("general.trading.tpLessOpenPrice") : global::Charting.Localization2.Translate("general.trading.tpMoreOpenPrice");
                 allErrorMessages.AppendLine(str);
             }
         }
@@ -470,7 +470,7 @@ namespace App.Localization
             }
             else
             {
-                string str = Operation == 10001 ? Charting.Localization2.Translate("general.trading.slMoreOpenPrice") : Charting.Localization2.Translate("general.trading.slLessOpenPrice");
+                string str = Operation == 10001 ? global::Charting.Localization2.Translate("general.trading.slMoreOpenPrice") : global::Charting.Localization2.Translate("general.trading.slLessOpenPrice");
                 allErrorMessages.AppendLine(str);
             }
         }

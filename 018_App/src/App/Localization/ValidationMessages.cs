@@ -40,7 +40,7 @@ namespace App.Localization
         /// </summary>
         public static string GetErrorMessage(string itemName, ErrorType errorType)
         {
-            return Charting.Localization2.Translate(abnr.FirstOrDefault(s => s.ToLower().Trim().Contains(Regex.Replace(itemName, @"\s+", "").ToLower())
+            return global::Charting.Localization2.Translate(abnr.FirstOrDefault(s => s.ToLower().Trim().Contains(Regex.Replace(itemName, @"\s+", "").ToLower())
                                                     && s.Contains(errorType.ToString())));
         }
 

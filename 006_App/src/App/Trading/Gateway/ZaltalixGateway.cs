@@ -761,7 +761,7 @@ namespace App.Trading.Gateway
                         : null;
                     Utils.Log("panel.EventLog.eventType.disconnect", state.Symbol, QuoteField2.Disconnect);
                     if (state.ErrorCode == ConnectionErrorCode.MultiPolicyLastIsValid)
-                        state.Symbol = Charting.Localization2.Translate("logoutMessage.MultiPolicy.LastIsValid");
+                        state.Symbol = global::Charting.Localization2.Translate("logoutMessage.MultiPolicy.LastIsValid");
 
                     byte? reconnectFlag = logout.GetStatusCode();
                     // Reconnecting is allowed only when the flag is exactly 1. A missing flag
@@ -800,11 +800,11 @@ namespace App.Trading.Gateway
                         return;
                     GatewayRejectMessage rm = message as GatewayRejectMessage;
                     if ((short)rm.GetRejectReason() == 191) return;
-                    string msgIdCaption = Charting.Localization2.Translate("AdditionalProperty.messageid");
-                    string msgTxtCaption = Charting.Localization2.Translate("AdditionalProperty.message");
+                    string msgIdCaption = global::Charting.Localization2.Translate("AdditionalProperty.messageid");
+                    string msgTxtCaption = global::Charting.Localization2.Translate("AdditionalProperty.message");
                     string discription = string.Format("{0}: {1}; {2}: {3}", msgIdCaption, rm.GetMessageId(), msgTxtCaption, rm.GetComment());
                     Utils.Log(
-                        Charting.Localization2.Translate(@"AdditionalProperty.Rejected"),
+                        global::Charting.Localization2.Translate(@"AdditionalProperty.Rejected"),
                         discription,
                         QuoteField2.Journal,
                         QuoteField.Refused, false);

@@ -66,7 +66,7 @@ namespace App.PortfolioManagement.AccountItems
 
                 case 3:
                     return (account as DataCacheBusinessObject)?.DataCache?.AccountCache.GetGlobalContext().getCallingCtxGroup().FindGroup(account)?.Name
-                           ?? Charting.Localization2.Translate("general.N_A");
+                           ?? global::Charting.Localization2.Translate("general.N_A");
 
                 case 4:
                     object rets = value; ;
@@ -98,7 +98,7 @@ namespace App.PortfolioManagement.AccountItems
                 case 3:
                     return (account as DataCacheBusinessObject)?.DataCache
                         .OrderCache.FindGroup(account.User.GroupId)?.GroupName
-                           ?? Charting.Localization2.Translate("general.N_A");
+                           ?? global::Charting.Localization2.Translate("general.N_A");
 
                 case 4:
                     // NaN stands for an unknown return when the account is not bound to a data

@@ -74,9 +74,9 @@ namespace App.Trading.Protective
 
         public void Localize()
         {
-            offsetHeader = Charting.Localization2.Translate("panel.RiskCalculator.RiskRuleItem.StopLossOffsetPercent");
-            riskHeader = Charting.Localization2.Translate("panel.RiskCalculator.RiskRuleItem.MaxRiskPerTrade");
-            noRulesText = Charting.Localization2.Translate("general.N_A");
+            offsetHeader = global::Charting.Localization2.Translate("panel.RiskCalculator.RiskRuleItem.StopLossOffsetPercent");
+            riskHeader = global::Charting.Localization2.Translate("panel.RiskCalculator.RiskRuleItem.MaxRiskPerTrade");
+            noRulesText = global::Charting.Localization2.Translate("general.N_A");
             Invalidate();
         }
 

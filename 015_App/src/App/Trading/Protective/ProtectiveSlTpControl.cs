@@ -57,9 +57,9 @@ namespace App.Trading.Protective
         public override void Localize()
         {
             base.Localize();
-            ((Control)calculationModeLabel).Text = Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.CalculationMode");
-            ((Control)quantityLabel).Text = Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.Quantity");
-            ((Control)maxRiskLabel).Text = Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.MaxRiskPerTrade");
+            ((Control)calculationModeLabel).Text = global::Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.CalculationMode");
+            ((Control)quantityLabel).Text = global::Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.Quantity");
+            ((Control)maxRiskLabel).Text = global::Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.MaxRiskPerTrade");
             // The combo items hold localized text, so they are rebuilt on every language change;
             // the selected index is kept.
             UpdateCalculationModeItems();
@@ -204,7 +204,7 @@ namespace App.Trading.Protective
             double num = CalculateQuantity();
             if (double.IsNaN(num))
             {
-                return Charting.Localization2.Translate("panel.OE.IncorrectAmount");
+                return global::Charting.Localization2.Translate("panel.OE.IncorrectAmount");
             }
             // The max-risk field error is set in ProcessCustomErrors; it only blocks the order in
             // ByMaxRisk mode.
@@ -357,11 +357,11 @@ namespace App.Trading.Protective
             }
             else if (maxRiskByUser > maxRiskMax)
             {
-                numeric.SetCustomError($"{Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueGreaterMax")}{maxRiskMax:0.###############}");
+                numeric.SetCustomError($"{(global::Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueGreaterMax"))}{maxRiskMax:0.###############}");
             }
             else if (maxRiskByUser < maxRiskMin)
             {
-                numeric.SetCustomError($"{Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueLessMin")}{maxRiskMin:0.###############}");
+                numeric.SetCustomError($"{(global::Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueLessMin"))}{maxRiskMin:0.###############}");
             }
             else if (SlPriceMax < SlPrice)
             {
@@ -405,8 +405,8 @@ namespace App.Trading.Protective
             {
                 return;
             }
-            string text = Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.CalculationMode.ByStopLossPrice");
-            string text2 = Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.CalculationMode.ByMaxRisk");
+            string text = global::Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.CalculationMode.ByStopLossPrice");
+            string text2 = global::Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.CalculationMode.ByMaxRisk");
             int selectedIndex = calculationModeComboBox.SelectedIndex;
             calculationModeComboBox.Items.Clear();
             calculationModeComboBox.Items.Add(new Utils.ComboItem(text, CalculationMode.ByStopLossPrice));

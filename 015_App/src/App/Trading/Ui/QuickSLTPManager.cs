@@ -130,15 +130,15 @@ namespace App.Trading.Ui {
 
         public void ApplyLocalizedText()
         {
-            Text = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Title");
-            TPOrderString = Charting.Localization2.Translate("panel.orders.TP");
-            SLOrderString = Charting.Localization2.Translate("panel.orders.SL");
-            menu_NoStop.Text = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Remove") + " " + SLOrderString;
-            menu_NoTarget.Text = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Remove") + " " + TPOrderString;
-            menu_Customize.Text = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Customize");
+            Text = global::Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Title");
+            TPOrderString = global::Charting.Localization2.Translate("panel.orders.TP");
+            SLOrderString = global::Charting.Localization2.Translate("panel.orders.SL");
+            menu_NoStop.Text = global::Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Remove") + " " + SLOrderString;
+            menu_NoTarget.Text = global::Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Remove") + " " + TPOrderString;
+            menu_Customize.Text = global::Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Customize");
 
-            btnReset.Text = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.ResetButton");
-            btnCancel.Text = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.CancelButton");
+            btnReset.Text = global::Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.ResetButton");
+            btnCancel.Text = global::Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.CancelButton");
         }
 
         public override void ThemeChanged()
@@ -150,7 +150,7 @@ namespace App.Trading.Ui {
 
         private void OnResetToDefaultHandler(object sender, EventArgs e)
         {
-            if (MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.ResetDefault"), Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Title"), MessageBoxButtons.OKCancel) == DialogResult.OK)
+            if (MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.ResetDefault"), global::Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Title"), MessageBoxButtons.OKCancel) == DialogResult.OK)
             {
                 // Clearing HotItems alone changes nothing; passing an empty list makes
                 // LoadSettings find no saved property and parse DefaultHotItems.
@@ -273,7 +273,7 @@ namespace App.Trading.Ui {
             // values are shown as raw ticks.
             var showPoints = usePointSize && pointSize != null;
 
-            string itemText = showPoints ? Charting.Localization2.Translate("panel.orders.points") : Charting.Localization2.Translate("panel.orders.ticks");
+            string itemText = showPoints ? global::Charting.Localization2.Translate("panel.orders.points") : global::Charting.Localization2.Translate("panel.orders.ticks");
             Func<double, string> translateTo = s => {
                 // The number of decimals follows the point size, so a point size of 0.01 gives
                 // "N2".

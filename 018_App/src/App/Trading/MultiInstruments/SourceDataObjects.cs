@@ -81,7 +81,7 @@ namespace App.Trading.MultiInstruments
         /// </summary>
         public static DataSourceInfo CreateNotAvailable()
         {
-            string na = Charting.Localization2.Translate("general.N_A");
+            string na = global::Charting.Localization2.Translate("general.N_A");
             return new DataSourceInfo()
             {
                 DataSourceName = na,
@@ -168,7 +168,7 @@ namespace App.Trading.MultiInstruments
         static InstrumentDataSourceWatcher()
         {
             if (Localizer.HasKey("controls.DataSource.CustomText"))
-                mCustomText = Charting.Localization2.Translate("controls.DataSource.CustomText");
+                mCustomText = global::Charting.Localization2.Translate("controls.DataSource.CustomText");
         }
 
         /// <summary>
