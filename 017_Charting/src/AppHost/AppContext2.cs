@@ -45,7 +45,6 @@ namespace AppHost
             return App.Runtime.ThemeManager.Instance.ThemeCode;
         }
 
-        public AppContext2 GetThemeManager() { return this; }
 
         public string GetText(string key)
         {
@@ -74,8 +73,6 @@ namespace AppHost
         #endregion
 
         #region Fonts
-        public FontSet GetAppearance() { return fonts; }
-        public FontSet ActiveLayout() { return fonts; }
         public FontSet FontList { get { return fonts; } }
         public FontSet __nfaa755ef422f60b294179d41() { return fonts; }
 #endregion

@@ -62,7 +62,7 @@ namespace ChartTools2
             BackgroundColor = colors.Chart_InfoLine_BackgroundColor;
             ForeColor = colors.Chart_InfoLine_ForegroundColor;
             Color = colors.Chart_InfoLine_LineColor;
-            Font = AppHost.AppContext2.GetInstance().GetAppearance().Chart_Font();
+            Font = AppHost.AppContext2.GetInstance().FontList.Chart_Font();
         }
 
 

@@ -229,7 +229,7 @@ namespace Charting
         public virtual void Localize()
         {
             // A new Font is created on each call. The one it replaces is not disposed here.
-            Font = new Font(AppContext2.GetInstance().GetAppearance().GetAppFont(), FontStyle.Regular);
+            Font = new Font(AppContext2.GetInstance().FontList.GetAppFont(), FontStyle.Regular);
             infoLabels.SetPriceText(AppContext2.GetInstance().GetText("controls.DataSource.DataSourceInfo.Price"));
             infoLabels.SetSizeText(AppContext2.GetInstance().GetText("controls.DataSource.DataSourceInfo.Size"));
             infoLabels.SetVenueText(AppContext2.GetInstance().GetText("controls.DataSource.DataSourceInfo.Venue"));

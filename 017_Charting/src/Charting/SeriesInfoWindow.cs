@@ -74,7 +74,7 @@ namespace Charting
                     {
                         Label = item.Asset?.DisplayName ?? Localization2.Translate("general.N_A"),
                         Value = AssetReturnsRenderer.FormatPercent(item.Return),
-                        Font = AppContext2.GetInstance().GetAppearance().GetAppFont()
+                        Font = AppContext2.GetInstance().FontList.GetAppFont()
                     };
                     // The Instrument can be null here, but Dictionary.TryGetValue throws on a null
                     // key.

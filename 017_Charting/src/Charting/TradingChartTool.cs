@@ -45,7 +45,7 @@ namespace Charting
         /// </summary>
         static TradingChartTool()
         {
-            themeStyle = AppHost.AppContext2.GetInstance().GetThemeManager().__nc0c339170ebaa2456c605a1a();
+            themeStyle = AppHost.AppContext2.GetInstance().__nc0c339170ebaa2456c605a1a();
             InitializeResources();
             AppHost.AppContext2.GetInstance().AddThemeChangeListener(InitializeResources);
         }

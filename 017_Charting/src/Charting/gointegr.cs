@@ -341,7 +341,7 @@ namespace Charting
         {
             InfoItem.ThemeChanged();
 
-            timelineFont = AppHost.AppContext2.GetInstance().ActiveLayout().GetFont();
+            timelineFont = AppHost.AppContext2.GetInstance().FontList.GetFont();
             tooltipTextBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.TooltipForeBrush;
             tooltipBorderPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.WindowActiveBorderPen;
             infoItemBounds.Height = timelineFont.Height;
