@@ -50,7 +50,7 @@ namespace AdvancedCharts
                 icon.Width,
                 icon.Height);
 
-            var dataBox = window.Control.Chart.ChartSession;
+            var dataBox = window.Control.ChartSession;
             // Moves the button up above a data box docked at the bottom when the two would overlap
             // horizontally.
             if (dataBox.Docked == DockMode.Bottom && dataBox.bounds.Right >= m_buttonArea.X)

@@ -77,8 +77,8 @@ namespace Charting
                         int num2 = (int)(rectangle.Bottom - (double)sizeF.Height);
                         // When the data box is docked at the bottom and reaches the text's left
                         // edge, the text is lifted by the box's height so it is not covered.
-                        if (window.Host.Chart.ChartSession.Docked == DockMode.Bottom && window.Host.Chart.ChartSession.bounds.Right >= num1)
-                            num2 -= window.Host.Chart.ChartSession.bounds.Height;
+                        if (window.Host.ChartSession.Docked == DockMode.Bottom && window.Host.ChartSession.bounds.Right >= num1)
+                            num2 -= window.Host.ChartSession.bounds.Height;
                         gr.DrawString(str, timeFont, timeBrush, (float)num1, (float)num2, DrawingTools.StringFormats.NonSpacedStringFormat);
                         gr.ResetClip();
                     }

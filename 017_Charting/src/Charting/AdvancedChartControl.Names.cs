@@ -54,13 +54,6 @@ namespace Charting
 
         #endregion
 
-        #region panel, actions, commands
-
-        /// <summary>
-        /// The chart itself, where a part asks for "the chart" or "its view" of a control.
-        /// </summary>
-        public AdvancedChartControl Chart => this;
-#endregion
 #region tools
         public ChartSeriesKind hwi => this.ChartModel.hxy;
 #endregion

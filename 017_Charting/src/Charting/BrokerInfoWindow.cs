@@ -87,7 +87,7 @@ namespace Charting
         /// </summary>
         private int GetDockedCorrection()
         {
-            DataBoxWindow dataBox = chartWindow.Host?.Chart?.ChartSession;
+            DataBoxWindow dataBox = chartWindow.Host?.ChartSession;
             if (dataBox == null)
             {
                 return 1;

@@ -101,7 +101,7 @@ namespace Charting
             var toolControl = toolContent.CurrentDrawing;
             if (toolControl is ToolControl toolCtrl)
             {
-                var mainChart = ToolWindow.Host?.Chart;
+                var mainChart = ToolWindow.Host;
                 if (mainChart != null)
                     toolControl.UpdateScreenPoints(ToolWindow, mainChart.CurrentSeries);
                 waitingForToolLoad = true;

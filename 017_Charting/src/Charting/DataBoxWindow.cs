@@ -382,7 +382,7 @@ namespace Charting
         protected virtual void UpdateData(object obj)
         {
             // Nothing is updated until the chart has its data source.
-            if (chartWindow.fid.Chart.CurrentInstrument == null)
+            if (chartWindow.fid.CurrentInstrument == null)
                 return;
 
             ChartSeries2 cashItemSeries = ((DrawParams)obj).SeriesRenderer.Series as ChartSeries2;
@@ -399,9 +399,9 @@ namespace Charting
                 UpdateCloseLabel();
             }
 
-            ChartSeriesKind dataType = chartWindow.fid.Chart.hwi;
-            int defaultChartType = chartWindow.fid.Chart.CurrentInstrument.DefaultChartHistoryType;
-            int chartRange = chartWindow.fid.Chart.CurrentCashItem.Period;
+            ChartSeriesKind dataType = chartWindow.fid.hwi;
+            int defaultChartType = chartWindow.fid.CurrentInstrument.DefaultChartHistoryType;
+            int chartRange = chartWindow.fid.CurrentCashItem.Period;
 
             bool isBarCash = dataType == ChartSeriesKind.Cash || dataType == ChartSeriesKind.Undefined;
             bool isCashCandle = dataType == ChartSeriesKind.Default && (defaultChartType == 1

@@ -76,7 +76,7 @@ namespace Charting
                             startPrice = drawParams.Instrument.roundPrice(startPrice);
                             endPrice = drawParams.Instrument.roundPrice(endPrice);
 
-                            DataBoxWindow infoWindow = ww.fid.Chart.ChartSession;
+                            DataBoxWindow infoWindow = ww.fid.ChartSession;
 
                             Point labelLocation = new Point(czt.X + 5, czt.Y - 6);
                             SizeF textSize = gr.MeasureString(startPriceText, font);

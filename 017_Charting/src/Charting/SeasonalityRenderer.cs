@@ -156,7 +156,7 @@ namespace Charting
                     return;
 
                 m_SeasoalityError = value;
-                m_Chart.Chart.RequestRedraw();
+                m_Chart.RequestRedraw();
             }
         }
 

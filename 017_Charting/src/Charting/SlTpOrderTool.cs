@@ -582,15 +582,15 @@ namespace Charting
 
 						string s = ftd.GetInstrument().formatPrice(moveP, true);
 
-						DataMode scaleType = window.fid.Chart.ScaleSettings != null ? (DataMode)window.fid.Chart.ScaleSettings.ScaleType : DataMode.Regular;
+						DataMode scaleType = window.fid.ScaleSettings != null ? (DataMode)window.fid.ScaleSettings.ScaleType : DataMode.Regular;
 						switch (scaleType)
 						{
 							case DataMode.Percent:
-								moveP = window.fid.Chart.ScaleSettings.LogScale.ToScale(moveP);
+								moveP = window.fid.ScaleSettings.LogScale.ToScale(moveP);
 								break;
 
 							case DataMode.Relative:
-								moveP = window.fid.Chart.ScaleSettings.InverseLogScale.ToScale(moveP);
+								moveP = window.fid.ScaleSettings.InverseLogScale.ToScale(moveP);
 								break;
 						}
 
@@ -629,7 +629,7 @@ namespace Charting
 			// tracking its leader keeps the overridden anchor.
 			if(ftd!=null && fta==-1 && ftb==-1)
 			{
-				DataMode scaleType = window.fid.Chart.ScaleSettings != null ? (DataMode)window.fid.Chart.ScaleSettings.ScaleType : DataMode.Regular;
+				DataMode scaleType = window.fid.ScaleSettings != null ? (DataMode)window.fid.ScaleSettings.ScaleType : DataMode.Regular;
 				switch (scaleType)
 				{
 					case DataMode.Regular:
@@ -642,7 +642,7 @@ namespace Charting
 					case DataMode.Percent:
 						{
 							double price = ftd.GetOpenPrice();
-							price = window.fid.Chart.ScaleSettings.LogScale.ToScale(price);
+							price = window.fid.ScaleSettings.LogScale.ToScale(price);
 							fsz = (int)Math.Round((double)window.fie.PriceToValue(price), 0);
 						}
 						break;
@@ -650,7 +650,7 @@ namespace Charting
 					case DataMode.Relative:
 						{
 							double price = ftd.GetOpenPrice();
-							price = window.fid.Chart.ScaleSettings.InverseLogScale.ToScale(price);
+							price = window.fid.ScaleSettings.InverseLogScale.ToScale(price);
 							fsz = (int)Math.Round((double)window.fie.PriceToValue(price), 0);
 						}
 						break;

@@ -283,7 +283,7 @@ namespace App.CumulativeCharts
                 for (int i = startIndex; i < endIndex; i++)
                     pattern[i - startIndex] = barData[i, 2];
                 calculated = false;
-                chartControl.Chart.RequestRedraw();
+                chartControl.RequestRedraw();
 
                 calculationThread = AppHost.ThreadPoolHost.Run(new System.Threading.WaitCallback(CalculateDataThread), null);
                 calculationThread.Name = "AdvancedChartBarPatternRenderer::CalculateData()";
@@ -317,7 +317,7 @@ namespace App.CumulativeCharts
                 calculationThread = null;
                 calculated = true;
 
-                chartControl.Chart.RequestRedraw();
+                chartControl.RequestRedraw();
             }
             catch
             {
