@@ -583,7 +583,7 @@ namespace Charting
 					{
 						if (Rectangle.Contains(e.Location))
 						{
-							advancedChart.YAxisSelectedWindow = ((SubWindow)parentWindow).ChartWindowSettings;
+							advancedChart.YAxisSelectedWindow = (SubWindow)parentWindow;
 						}
 					}
 				}
@@ -606,7 +606,7 @@ namespace Charting
                         bool newValue = !parentWindow.Auto;
 						for (int i = 0; i < advancedChart.YAxisWindows.Count; i++)
 						{
-							advancedChart.YAxisWindows[i].Window.Auto = newValue;
+							advancedChart.YAxisWindows[i].Auto = newValue;
 						}
 					}
 					else
@@ -628,7 +628,7 @@ namespace Charting
                 {
                     if (windowType == WindowType.IndicatorWindow)
                     {
-                        advancedChart.YAxisSelectedWindow = ((SubWindow)parentWindow).ChartWindowSettings;
+                        advancedChart.YAxisSelectedWindow = (SubWindow)parentWindow;
                     }
                     else if (windowType == WindowType.ChartWindow)
                     {

@@ -3,9 +3,6 @@ namespace Charting
     /// <summary>An indicator window under the names the price scale uses.</summary>
     public partial class SubWindow
     {
-        /// <summary>The window's scale settings holder (the window itself).</summary>
-        public SubWindow ChartWindowSettings => this;
-        public ChartWindow Window => this;
         /// <summary>The other instrument drawn in this window (an overlay sets itself here), its renderers,
         /// and its value range, which a new instrument resets.</summary>
         public InstrumentChartController fkb { get; set; }
