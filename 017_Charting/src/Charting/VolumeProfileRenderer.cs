@@ -851,7 +851,7 @@ namespace Charting
 		}
 		internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
 		{
-			if (e.HitInfo == null || !e.HitInfo.IsHit || !Visible)
+			if (e == null || !e.IsHit || !Visible)
 			{
 				return base.GetTooltip(e);
 			}

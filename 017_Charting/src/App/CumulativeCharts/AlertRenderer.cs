@@ -111,7 +111,7 @@ namespace App.CumulativeCharts
 			var addAlertToolTipRect = new Rectangle(xAddNewAlert, rect.Y, (int)(rightOffset + e.CursorInObject.borderSize), rect.Height);
 			// When the indicator panel is shown, the strip is shortened by the panel height plus
 			// half the button size so the button never covers the panel.
-			if (advancedChart.indicatorPanel.Visible && advancedChart.indicatorPanel.container != null && (advancedChart.indicatorPanel.container.indicator_collection_vis))
+			if (advancedChart.indicatorPanel.Visible && advancedChart.indicatorPanel != null && (advancedChart.indicatorPanel.indicator_collection_vis))
 				addAlertToolTipRect.Height -= (int)(advancedChart.indicatorPanel.Bounds.Height + (width / 2));
 			if (addAlertToolTipRect.Contains(e.Location))
 			{
