@@ -50,7 +50,6 @@ namespace Charting
         /// settings (the relative converter, the label mode).
         /// </summary>
         public bool hasDifference => IsMainWindow && diffSettings != null && diffSettings.ScaleType == DataMode.Relative;
-        public ChartWindow curMainItemForDiffPosDataSelected => this;
         public CashItemSettings diffSettings => Chart?.ScaleSettings;
 
         public class AutoscaleChoice

@@ -474,7 +474,7 @@ namespace App.Panels
 			if (items == null)
 				return;
 
-			var logMessages = items.Cast<FullLogRow>().Select(fli => fli.Message.OriginalFullLogsMessage).ToList();
+			var logMessages = items.Cast<FullLogRow>().Select(fli => fli.Message).ToList();
 			FullLogsView2.Show(logMessages);
 
 		}

@@ -39,14 +39,14 @@ namespace App.Drawing
             string text = string.Empty;
             // Without a diff series, or without settings for it, the mode falls back to absolute
             // price.
-            DataMode priceLinePos = (DataMode)((ww.hasDifference && ww.curMainItemForDiffPosDataSelected.curMainItemForDiffPosDataSelected.diffSettings != null) ? (int)ww.curMainItemForDiffPosDataSelected.curMainItemForDiffPosDataSelected.diffSettings.diffLinesSelected : (int)DataMode.absolute);
+            DataMode priceLinePos = (DataMode)((ww.hasDifference && ww.diffSettings != null) ? (int)ww.diffSettings.diffLinesSelected : (int)DataMode.absolute);
             switch (priceLinePos)
             {
                 case DataMode.absolute:
                     text = AppHost.AppContext.Instance.AccountData.formatPrice(DCTool.Instrument, DCTool.fields[0][1]);
                     break;
                 case DataMode.percent:
-                    text = string.Format("{0}%", ww.curMainItemForDiffPosDataSelected.curMainItemForDiffPosDataSelected.diffSettings.RelativeScale.ToScale(DCTool.fields[0][1]).ToString("N2"));
+                    text = string.Format("{0}%", ww.diffSettings.RelativeScale.ToScale(DCTool.fields[0][1]).ToString("N2"));
                     break;
                 case DataMode.absolute_percent:
                     text = AppHost.AppContext.Instance.AccountData.formatPrice(DCTool.Instrument, DCTool.fields[0][1]);

@@ -14,7 +14,5 @@ namespace App.Content2
         /// <summary>When the panel received the record, as it shows the time; set by the panel.</summary>
         public string MessageReceiveTimeString;
 
-        /// <summary>The record itself, as the message viewer opens it.</summary>
-        public MessageRecord OriginalFullLogsMessage => this;
     }
 }
