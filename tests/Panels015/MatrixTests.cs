@@ -36,8 +36,9 @@ namespace Tests.Panels015
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 panel = OpenMatrix(cache);
                 Scalper.ScalperControl ladder = panel.scalperControl;
-                // The position limit set in the matrix's settings, and its toolbar's mouse trading button.
-                ladder.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("property.LimitPosition", "10", 3, null) });
+                // The position limit set in the matrix's settings (its Autocenter off, so the ladder stays where it is
+                // scrolled), and its toolbar's mouse trading button.
+                ladder.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("property.LimitPosition", "10", 3, null), new ChartStyles.PropertyItem("property.Autocenter", false, 4, null) });
                 typeof(App.Panels.ScalperPanel).GetMethod("mouseTrading_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
 
                 // The ladder painted (onto a bitmap here) until it shows the market, then scrolled well below it.
