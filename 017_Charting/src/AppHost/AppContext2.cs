@@ -62,11 +62,6 @@ namespace AppHost
 
         public void AddThemeChangedHandler(RefreshCallback handler) { AddThemeChangedHandler(handler, false); }
         public void AddThemeChangedHandler(ThemeChangedHandler handler) { AddThemeChangedHandler(new RefreshCallback(handler), false); }
-        public void AddThemeChangeListener(RefreshCallback handler) { AddThemeChangedHandler(handler, false); }
-        public void SubscribeThemeChanged(RefreshCallback handler) { AddThemeChangedHandler(handler, false); }
-        public void SubscribeThemeChanged(ThemeCallback handler) { AddThemeChangedHandler(new RefreshCallback(handler), false); }
-        public void AddPropertiesChangedHandler(PropertiesChangedHandler handler) { AddThemeChangedHandler(new RefreshCallback(handler), false); }
-        public void RegisterResourceReloader(ReloadResourcesHandler handler, bool baseType) { AddThemeChangedHandler(new RefreshCallback(handler), baseType); }
         public void __n4c12a0aeaf298c198a002a0f(__n3641184fedf08ab9ef04ae51 handler, bool baseType) { AddThemeChangedHandler(new RefreshCallback(handler), baseType); }
         public void __n4c12a0aeaf298c198a002a0f(__n3641184fedf08ab9ef04ae51 handler) { AddThemeChangedHandler(new RefreshCallback(handler), false); }
 

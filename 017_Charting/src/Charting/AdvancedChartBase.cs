@@ -80,7 +80,7 @@ namespace Charting
         static AdvancedChartBase()
         {
             AdvancedChartBase.LoadResources();
-            AppHost.AppContext2.GetInstance().SubscribeThemeChanged(new AppHost.ThemeCallback(LoadResources));
+            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(LoadResources, false);
         }
 
         #endregion

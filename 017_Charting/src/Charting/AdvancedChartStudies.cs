@@ -88,7 +88,7 @@ namespace Charting
             // Loads the fonts and images for the current scheme at once, then follows later scheme
             // changes.
             OnTQSchemeChanged();
-            AppHost.AppContext2.GetInstance().AddThemeChangeListener(OnTQSchemeChanged);
+            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(OnTQSchemeChanged, false);
         }
 
         /// <summary>

@@ -263,7 +263,7 @@ namespace Charting
         static AlertLinePanel()
         {
             AlertLinePanel.InitializeResources2();
-            AppHost.AppContext2.GetInstance().AddThemeChangeListener(AlertLinePanel.InitializeResources2);
+            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(AlertLinePanel.InitializeResources2, false);
         }
         
         public static void InitializeResources2()

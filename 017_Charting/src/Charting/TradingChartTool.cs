@@ -47,7 +47,7 @@ namespace Charting
         {
             themeStyle = AppHost.AppContext2.GetInstance().__nc0c339170ebaa2456c605a1a();
             InitializeResources();
-            AppHost.AppContext2.GetInstance().AddThemeChangeListener(InitializeResources);
+            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(InitializeResources, false);
         }
 
         protected override ToolState CreateSetection() => new SelectionState(this);

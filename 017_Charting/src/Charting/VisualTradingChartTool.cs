@@ -351,7 +351,7 @@ namespace Charting
         {
             LoadCursors();
             //update mouse icon after theme change
-            AppHost.AppContext2.GetInstance().AddThemeChangeListener(LoadCursors);
+            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(LoadCursors, false);
         }
         #endregion
 

@@ -56,7 +56,7 @@ namespace Charting
 		static ZoomButtonsRenderer()
 		{
 			LoadIcons();
-			AppHost.AppContext2.GetInstance().RegisterResourceReloader(new AppHost.ReloadResourcesHandler(LoadIcons), true);
+			AppHost.AppContext2.GetInstance().AddThemeChangedHandler(LoadIcons, true);
 		}
 
 		/// <summary>

@@ -65,7 +65,7 @@ namespace App.CumulativeCharts
         static BarPatternRenderer()
         {
             LoadBitmaps();
-            AppHost.AppContext2.GetInstance().AddPropertiesChangedHandler(new AppHost.PropertiesChangedHandler(LoadBitmaps));
+            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(LoadBitmaps, false);
         }
         public BarPatternRenderer(AppHost.AppContext application, AdvancedChartControl chart)
         {

@@ -1,4 +1,0 @@
-namespace AppHost
-{
-    public delegate void PropertiesChangedHandler();
-}
