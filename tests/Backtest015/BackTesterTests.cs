@@ -156,6 +156,8 @@ namespace Tests.Backtest015
                 Assert.Equal(10001, close.BuySell);
                 Assert.NotEqual(0d, close.PnL);
                 Assert.Equal(1, strategy.Report.NumberOfTrades.Total);
+                // The closed position is a long one, though its closing trade sells: it counts under Long (Buy).
+                Assert.Equal(1, strategy.Report.NumberOfTrades.Buy);
                 Assert.Equal(10000d, strategy.Report.InitialBalance);
                 Assert.Equal(close.PnL, strategy.Report.NetProfit.Total, 2);
                 // The tester's account has the terminal's asset rates, which the server sends to the live session only.

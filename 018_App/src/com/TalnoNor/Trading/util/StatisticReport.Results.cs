@@ -53,7 +53,7 @@ namespace com.TalnoNor.Trading.util
                             continue;
                         double net = item.profit + item.commission;
                         rows[(int)StatisticRowType.Total].Add(net);
-                        rows[(int)(item.side == 10000 ? StatisticRowType.Buy : StatisticRowType.Sell)].Add(net);
+                        rows[(int)(PositionSide(item) == 10000 ? StatisticRowType.Buy : StatisticRowType.Sell)].Add(net);
                     }
                 }
                 for (int i = 0; i < 3; i++)

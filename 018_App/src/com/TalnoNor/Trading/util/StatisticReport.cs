@@ -319,40 +319,52 @@ namespace com.TalnoNor.Trading.util
             AbsoluteDrawdown = 0;
         }
 
+        /// <summary>
+        /// The side of the position a row counts for (10000 long): a closing row carries the side of
+        /// the trade that closed the position (a sell closes a long), any other row its own side.
+        /// </summary>
+        private static int PositionSide(StatisticItem item)
+        {
+            if (item.isClosed && item.type == AccountPerformanceRowsType.Closed)
+                return item.side == 10001 ? 10000 : 10001;
+            return item.side;
+        }
+
         private void Apply(StatisticItem item)
         {
             double net = item.profit + item.commission;
-            NetProfit.Add(item.side, net);
-            Commission.Add(item.side, item.commission);
+            int side = PositionSide(item);
+            NetProfit.Add(side, net);
+            Commission.Add(side, item.commission);
 
             if (item.isClosed && item.type == AccountPerformanceRowsType.Closed)
             {
-                NumberOfTrades.Increment(item.side);
+                NumberOfTrades.Increment(side);
                 if (net >= 0)
                 {
-                    GrossProfit.Add(item.side, net);
-                    WinsCount.Increment(item.side);
-                    WinsPnl.Add(item.side, net);
-                    Max(LargestWin, item.side, net, true);
+                    GrossProfit.Add(side, net);
+                    WinsCount.Increment(side);
+                    WinsPnl.Add(side, net);
+                    Max(LargestWin, side, net, true);
                     winRun++;
                     winRunMoney += net;
                     lossRun = 0;
                     lossRunMoney = 0;
-                    MaxCount(ConsecWinsCount, item.side, winRun);
-                    Max(ConsecWinMoney, item.side, winRunMoney, true);
+                    MaxCount(ConsecWinsCount, side, winRun);
+                    Max(ConsecWinMoney, side, winRunMoney, true);
                 }
                 else
                 {
-                    GrossLoss.Add(item.side, net);
-                    LossesCount.Increment(item.side);
-                    LossesPnl.Add(item.side, net);
-                    Max(LargestLoss, item.side, net, false);
+                    GrossLoss.Add(side, net);
+                    LossesCount.Increment(side);
+                    LossesPnl.Add(side, net);
+                    Max(LargestLoss, side, net, false);
                     lossRun++;
                     lossRunMoney += net;
                     winRun = 0;
                     winRunMoney = 0;
-                    MaxCount(ConsecLossesCount, item.side, lossRun);
-                    Max(ConsecLossesMoney, item.side, lossRunMoney, false);
+                    MaxCount(ConsecLossesCount, side, lossRun);
+                    Max(ConsecLossesMoney, side, lossRunMoney, false);
                 }
             }
 
