@@ -336,6 +336,43 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// The bars of an overlay (XYZ on the EUR/USD chart, its request made as the chart makes it for its
+        /// overlays) whose series the session's quote cache holds without bars yet: the series' history is
+        /// loaded once, for the chart's range, and no second load of the cache's own overwrites its bars.
+        /// </summary>
+        [Fact]
+        public void OverlayBarsLoadOnceForTheChartsRange()
+        {
+            Connect();
+            Form form = null;
+            try
+            {
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                var xyz = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("XYZ");
+                HistoryRequest request = new HistoryRequest();
+                request.SetSelection(new TimeFrameInfo(5, 1, chart.CurrentTimeFrame.Mode, null, false));
+                request.StartTicks = chart.ChartModel.RangeStart.Ticks;
+                request.EndTicks = chart.ChartModel.HistoryStartDate.Ticks;
+                request.SetInstrument(xyz);
+                ChartHost series = ChartHost.GetOrCreate(xyz.InstrumentDescription, request.Options, chart.DataCache.GetSubscriptionService(), false, false, false);
+                int loads = 0;
+                series.HistoryLoaded += (sender, e) => loads++;
+
+                Assert.Same(series, ChartHost.Load(xyz.InstrumentDescription, request, chart.DataCache, true));
+                Assert.Equal(1, loads);
+                Assert.Equal(chart.ChartModel.RangeStart, new DateTime(series.GetOpenTime(0)));
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The program's start steps that a login needs: the vendor plug-in found beside the program,
         /// the application set up, its connection list from the settings' connection node, the active
         /// one connected; waits until the session's data is loaded.

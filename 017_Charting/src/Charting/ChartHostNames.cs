@@ -97,7 +97,7 @@ namespace Charting
             /// </summary>
             public static ChartHost Load(InstrumentDescription instrDescr, HistoryRequest request, global::Charting.UserSession session, bool subscribe)
             {
-                ChartHost host = ChartHost.GetOrCreate(instrDescr, request.Options, session?.GetSubscriptionService(), subscribe, true, false);
+                ChartHost host = ChartHost.GetOrCreate(instrDescr, request.Options, session?.GetSubscriptionService(), subscribe, false, false);
                 host?.Reload(0, null, true, request);
                 return host;
             }
