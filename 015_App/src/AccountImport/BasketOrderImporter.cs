@@ -328,18 +328,18 @@ namespace AccountImport
                 if (!TryGetAdvancedParam(parsedParams, item.Name, out string text))
                     continue;
 
-                switch (item.GetId())
+                switch (item.TypeCode)
                 {
                     case 5:
                     case 227:
                         // These ids accept whole numbers only but are stored as double. For
                         // example, "1500" becomes 1500.0, while "1500.5" is ignored.
                         if (long.TryParse(text, out long longValue))
-                            item.SetValue((double)longValue);
+                            item.Value = (double)longValue;
                         break;
                     case 185:
                         if (int.TryParse(text, out int intValue))
-                            item.SetValue(intValue);
+                            item.Value = intValue;
                         break;
                     case 203:
                         // Expects the form "amount/count", for example "2.5/3" gives { 2.5, 3 }.
@@ -347,7 +347,7 @@ namespace AccountImport
                         string[] parts = text.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                         if (parts.Length == 2 && double.TryParse(parts[0], out double amount) && int.TryParse(parts[1], out int count))
                         {
-                            item.SetValue(new object[] { amount, count });
+                            item.Value = new object[] { amount, count };
                             item.IsModified = true;
                         }
                         break;

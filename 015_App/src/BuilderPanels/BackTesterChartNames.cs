@@ -3,7 +3,7 @@ namespace BuilderPanels
     /// <summary>
     /// Names the back tester reaches its chart and modules by:
     /// - chart.UpdateData(bars): the bars the test built drawn as the chart's series (ApplyCashItem: the chart does
-    ///   not own them); chart.Context: the application context the chart draws against (its AppContext);
+    ///   not own them);
     /// - module.Owner: the series the script module runs on (its Parent), and Owner.Detach(module, -1, -1): the
     ///   module taken off that series, not disposed (the two -1: no window and no place given);
     /// - ScriptHost.ModuleRegistry: the session's module store, where a compiled C# module is registered instead of
@@ -17,12 +17,6 @@ namespace BuilderPanels
             {
                 if (data != null)
                     chart.ApplyCashItem(data);
-            }
-
-            public AppHost.AppContext Context
-            {
-                get { return chart.AppContext; }
-                set { chart.AppContext = value; }
             }
         }
 

@@ -725,7 +725,7 @@ namespace BuilderPanels
             // Non-Metastock runs draw against the current context, and OnBacktestFinished switches
             // back to the session context.
             if (backTester.CurrentModule != null && ((Scripting.ScriptIndicator)backTester.CurrentModule).GetProjectType() != Runtime.Shared.ProjectType.Metastock)
-                Chart.Context = Core2.AppContext.Instance;
+                Chart.AppContext = Core2.AppContext.Instance;
         }
         private void OnBacktestStarted(object sender, EventArgs e)
         {
@@ -736,7 +736,7 @@ namespace BuilderPanels
             if (TcTr.util.Utils.IsChartUpdateSuspended)
                 return;
 
-            Chart.Context = Core2.AppContext.Instance;
+            Chart.AppContext = Core2.AppContext.Instance;
 
             try {
                 // Without visualisation the chart is fully repopulated at the end. With

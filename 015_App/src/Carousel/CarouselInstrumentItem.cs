@@ -161,7 +161,7 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
         {
             return ThemeManager.GetCurrent().ActiveTheme.Brushes.ItemBrush();
         }
-        return ThemeManager.GetCurrent().ActiveTheme.Brushes.ItemHoverBrush();
+        return ThemeManager.GetCurrent().ActiveTheme.Brushes.ItemBrush();
     }
 
     /// <summary>

@@ -5,8 +5,7 @@ using Trading.Orders;
 namespace OptionTrading
 {
     /// <summary>
-    /// The option chain table's names for the trader's paper book events, the paper's side and the
-    /// overlay text brush.
+    /// The option chain table's names for the trader's paper book events.
     /// </summary>
     public static class OptionChainNames
     {
@@ -47,18 +46,6 @@ namespace OptionTrading
         {
             if (book != null)
                 book.PaperRemoved -= handler;
-        }
-
-        /// <summary>The paper's side: 0 call, 1 put (PutCall).</summary>
-        public static int dAAB(this PaperOrder paper)
-        {
-            return paper.PutCall;
-        }
-
-        /// <summary>The text brush of the table area the "no data" notice is drawn on (TableForeBrush).</summary>
-        public static Brush __n2fbd52aed6e12e7ac83d19a4(this ThemeBrushes brushes)
-        {
-            return brushes.TableForeBrush;
         }
     }
 }

@@ -364,7 +364,7 @@ namespace OptionTrading
                 return;
             }
 
-            GetStrikeTableByPutCall(paper.dAAB())?.UpdatePaper(paper, false);
+            GetStrikeTableByPutCall(paper.PutCall)?.UpdatePaper(paper, false);
         }
 
         private void onPaperExecute_Quote1Method(global::Trading.Orders.PaperOrder paper, bool byQuote)
@@ -374,12 +374,12 @@ namespace OptionTrading
                 return;
             }
 
-            GetStrikeTableByPutCall(paper.dAAB())?.UpdatePaper(paper, false);
+            GetStrikeTableByPutCall(paper.PutCall)?.UpdatePaper(paper, false);
         }
 
         private void OnPaperExecute_TtusType(global::Trading.Orders.PaperOrder paper)
         {
-            GetStrikeTableByPutCall(paper.dAAB())?.UpdatePaper(paper, true);
+            GetStrikeTableByPutCall(paper.PutCall)?.UpdatePaper(paper, true);
         }
 
         private void CallsPutsTable_OnPaperClick(global::Trading.Orders.PaperOrder PaperPosition, PricingLibrary.PaperChangeType PaperPosMode)
@@ -584,7 +584,7 @@ namespace OptionTrading
 
         private void NoData_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawString(overlayText, Font, Core2.AppContext2.Instance.ThemeColors.Brushes.__n2fbd52aed6e12e7ac83d19a4(), overlayPanel.ClientRectangle, RenderResources.__n13eb390ebb577cfc2eaa6c36);
+            e.Graphics.DrawString(overlayText, Font, Core2.AppContext2.Instance.ThemeColors.Brushes.TableForeBrush, overlayPanel.ClientRectangle, RenderResources.__n13eb390ebb577cfc2eaa6c36);
         }
 
         /// <summary>

@@ -239,12 +239,12 @@ namespace OrderEntry
 		{
 			// The quantity goes to the state, the submit panel and the margin calculator before
 			// any recalculation runs, so every recalculation sees the new amount.
-			OrderEntryState.Quantity = lotsInput.Amount;
+			OrderEntryState.Quantity = (double)lotsInput.Quantity;
 			StopLossValue = lotsInput.Quantity;
 			TrailingPercent = lotsInput.PercentValue;
 			if (submitPanel != null)
 			{
-				submitPanel.Amount = lotsInput.Amount;
+				submitPanel.Amount = (double)lotsInput.Quantity;
 			}
 			if (_slTpPanel != null)
 			{

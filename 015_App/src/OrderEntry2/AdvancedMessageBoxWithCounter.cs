@@ -9,18 +9,18 @@ namespace OrderEntry2
     public partial class AdvancedMessageBoxWithCounter : AdvancedMessageBox
     {
         public bool DrawCaptionSeparator { get { return isDrawCaptionSeparator; } set { isDrawCaptionSeparator = value; } }
-        public bool ContentVisible { get { return Counter.Visible; } set { Counter.Visible = value; } }
+        public bool ContentVisible { get { return _informationPanel.Visible; } set { _informationPanel.Visible = value; } }
 
         public AdvancedMessageBoxWithCounter(string message, string caption, MessageBoxButtons buttons, int counter = -1, MessageBoxOptions focus = MessageBoxOptions.Cancel) : base(message, caption, buttons)
         {
-            DefaultFocus = focus;
+            _focusedButton = focus;
 
             remainingSeconds = counter;
             messageFormat = message;
 
             // When counter is positive, message is used as a format string and {0} receives the
             // seconds; otherwise it is shown as given.
-            MessageLabel.Text = remainingSeconds > 0 ? string.Format(message, remainingSeconds) : message;
+            _textLabel.Text = remainingSeconds > 0 ? string.Format(message, remainingSeconds) : message;
         }
 
         public DialogResult ShowCounterDialog(bool modal = false, System.Windows.Forms.Form owner = null)
@@ -79,7 +79,7 @@ namespace OrderEntry2
             }
             else { remainingSeconds--; }
 
-            MessageLabel.Text = string.Format(messageFormat, remainingSeconds);
+            _textLabel.Text = string.Format(messageFormat, remainingSeconds);
         }
 
         protected override void OnClosing(CancelEventArgs e)

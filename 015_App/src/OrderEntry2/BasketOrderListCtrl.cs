@@ -350,7 +350,7 @@ namespace OrderEntry2
 				if (sender is ToolStripMenuItem item && AdvancedMessageBox.ShowWithFocus(Localization.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.want to remove?", new string[1]
 {
 					item.Text
-}), Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Remove"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Default, true) == DialogResult.Yes)
+}, null), Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Remove"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Default, true) == DialogResult.Yes)
 				{
 					RemoveList(item.Text);
 					comboList.DropDownItems.Remove(item);

@@ -65,7 +65,7 @@ namespace OrderEntry2
 					}
 					else
 					{
-						AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new string[] { Application2.PanelDisplayName("PORTFOLIOINSTRUMENTPANEL") }), "Info");
+						AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new string[] { Application2.PanelDisplayName("PORTFOLIOINSTRUMENTPANEL") }, null), "Info");
 					}
 
 				}
@@ -321,7 +321,7 @@ namespace OrderEntry2
 				// shown and 5 incoming, the whole batch is refused even if some are duplicates.
 				if (count != -1 && (list.Count + InstrumentTable.RowCount) > count)
 				{
-					AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new string[] { Application2.PanelDisplayName("PORTFOLIOINSTRUMENTPANEL") }), "Info");
+					AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new string[] { Application2.PanelDisplayName("PORTFOLIOINSTRUMENTPANEL") }, null), "Info");
 					return;
 				}
 
@@ -363,7 +363,7 @@ namespace OrderEntry2
 				{
 					// The added count is the total minus duplicates minus invalid entries. For
 					// example, 10 requested with 2 duplicates and 1 invalid reports 7 added.
-					AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("PortfolioControl.AddingInstrument.Message", new string[] { (list.Count - notAdded - hasInvalidDescription).ToString(), notAdded.ToString(), hasInvalidDescription.ToString() }), Charting.Localization2.Translate("panel.portfolioInstruments"));
+					AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("PortfolioControl.AddingInstrument.Message", new string[] { (list.Count - notAdded - hasInvalidDescription).ToString(), notAdded.ToString(), hasInvalidDescription.ToString() }, null), Charting.Localization2.Translate("panel.portfolioInstruments"));
 				}
 			}
 

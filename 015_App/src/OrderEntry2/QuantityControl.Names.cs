@@ -12,7 +12,6 @@ namespace OrderEntry2
 		{
 			return amountNumeric.GetNumericControl();
 		}
-		public double Amount => (double)Quantity;
 
 		public bool IsCashMode => QuantityMode == QuantityEnums.QuantityMode.CashQuantity;
 

@@ -81,22 +81,22 @@ namespace ProjectWizard
                 }
                 else
                 {
-                    return Localization.Localizer.GetString("ScriptConsoleVersion.InvalidPath", new[] { path });
+                    return Localization.Localizer.GetString("ScriptConsoleVersion.InvalidPath", new[] { path }, null);
                 }
 
                 if (index != -1)
                 {
-                    return Localization.Localizer.GetString("ScriptConsoleVersion.InvalidPathName", new[] { fileName });
+                    return Localization.Localizer.GetString("ScriptConsoleVersion.InvalidPathName", new[] { fileName }, null);
                 }
 
                 if (!Path.IsPathRooted(path))
                 {
-                    return Localization.Localizer.GetString("ScriptConsoleVersion.InvalidPath", new[] { path });
+                    return Localization.Localizer.GetString("ScriptConsoleVersion.InvalidPath", new[] { path }, null);
                 }
             }
             catch 
             {
-                return Localization.Localizer.GetString("ScriptConsoleVersion.InvalidPath", new[] { path });
+                return Localization.Localizer.GetString("ScriptConsoleVersion.InvalidPath", new[] { path }, null);
             }
 
             return null;

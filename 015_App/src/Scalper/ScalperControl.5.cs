@@ -382,14 +382,14 @@ namespace Scalper
             bidFullSum = bidSum;
             askFullSum = askSum;
             double maxSize = Math.Max(maxSizeBid, maxSizeAsk);
-            // In the absolute coloring modes, a configured MaxVolume (given in lots) replaces the
+            // In the absolute coloring modes, a configured CustomMaxVolumeSize (given in lots) replaces the
             // observed maximum as the scale for size bars. For example, 50 lots with a lot size of
             // 100 gives a scale of 5000.
             if (this.scalperRenderer.VolumeColoring == VolumeColoringMode.AbsoluteValue || this.scalperRenderer.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue)
             {
-                if (this.scalperRenderer.MaxVolume != 0.0)
+                if (this.scalperRenderer.CustomMaxVolumeSize != 0.0)
                 {
-                    maxSize = this.scalperRenderer.MaxVolume * (double)this.instrument.LotSize;
+                    maxSize = this.scalperRenderer.CustomMaxVolumeSize * (double)this.instrument.LotSize;
                 }
             }
             List<LadderItem> result = new List<LadderItem>();
@@ -424,7 +424,7 @@ namespace Scalper
                 if (askItem != null && askItem.Price == price)
                 {
                     index++;
-                    // The bar ratio is capped at 1. A level larger than the configured MaxVolume
+                    // The bar ratio is capped at 1. A level larger than the configured CustomMaxVolumeSize
                     // then fills the bar and does not overflow it.
                     askItem.SizeRatio = askItem.Size / maxSize;
                     if (askItem.SizeRatio > 1.0)

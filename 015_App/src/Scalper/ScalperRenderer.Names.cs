@@ -11,10 +11,6 @@ namespace Scalper
     /// </summary>
     public partial class ScalperRenderer
     {
-        // The names the ladder's item builder reads (ladderSettings): the custom maximum volume, the
-        // asks'/bids' text colours, the size unit, rounding and digits.
-        public double MaxVolume { get { return CustomMaxVolumeSize; } }
-
         /// <summary>Whether the order highlight brushes wait to be matched to the orders again (the scalper sets it when an
         /// order of its instrument changes; UpdateOrderBrushes clears it).</summary>
         public bool OrdersChanged { get { return orderBrushesChanged; } set { orderBrushesChanged = value; } }

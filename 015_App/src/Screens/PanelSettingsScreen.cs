@@ -483,7 +483,7 @@ namespace Screens
 				regularAlerts = new List<Alert>();
 				coloringRules = new List<Alert>();
 				// Each alert is sorted into exactly one bucket. If several alerts are flagged
-				// IsFilter or IsSecondaryFilter, the later one in the collection replaces the
+				// IsFilter or IsFlagged, the later one in the collection replaces the
 				// earlier one.
 				for (int i = 0; i < dataGrid.AlertSettings.GetAlertCount(); i++)
 				{
@@ -491,7 +491,7 @@ namespace Screens
 					{
 						primaryAlert = (Alert)dataGrid.AlertSettings.GetAlert(i).Clone();
 					}
-					else if (dataGrid.AlertSettings.GetAlert(i).IsSecondaryFilter)
+					else if (dataGrid.AlertSettings.GetAlert(i).IsFlagged)
 					{
 						secondaryAlert = (Alert)dataGrid.AlertSettings.GetAlert(i).Clone();
 					}

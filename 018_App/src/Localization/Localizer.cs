@@ -27,8 +27,6 @@ namespace Localization
 		protected Localizer()
 		{
 		}
-		// The text in the current language with its {0}.. filled in.
-		public static string GetString(string key, string[] parameters) { return GetString(key, parameters, null); }
 
 		// ---- text with parameters: "{0}" (or "{1}" when the text has no "{0}") and on are filled in ----
 

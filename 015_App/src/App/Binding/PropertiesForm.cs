@@ -676,7 +676,7 @@ namespace App.Binding
                     // reset or when the current category is Hotkeys.
                     if (num == 0 || form.currentScheme.Category == "property.Hotkeys")
                     {
-                        form.hotkeysPanel.Reload(null, EventArgs.Empty);
+                        form.hotkeysPanel.OnResetClicked(null, EventArgs.Empty);
                     }
                 }
                 

@@ -109,9 +109,9 @@ namespace App.Panels
                     // unlocked; otherwise the previous Disabled value stays.
                     if (Row != null && Row.Cells[3, true].Button != null)
                     {
-                        var proj = AppContext.Instance.AccountData.GetProjects().
+                        var proj = AppContext.Instance.AccountData.GetScriptManager().
                             FindProject(((IScriptItem)script).GetProjectId(), ProjectType.Strategy);
-                        if (proj != null && !proj.IsLocked)
+                        if (proj != null && !proj.IsBuiltIn)
                         {
                             // Editing needs a state of 0, the script builder function and a row
                             // still in the table.

@@ -128,14 +128,6 @@ namespace App.Panels
 			public static string GetFeePlanCurrency() => System.Globalization.CultureInfo.CurrentUICulture.Name;
 		}
 
-		extension(FlagMessageBuilder flags)
-		{
-			/// <summary>The surveillance flags shown: flag key -> its language key.</summary>
-			public Dictionary<string, string> products => flags.Flags;
-
-			public Dictionary<string, string> FlagMap => flags.Flags;
-		}
-
 		extension(CommissionPlan)
 		{
 			/// <summary>
@@ -189,21 +181,9 @@ namespace App.Panels
 			}
 		}
 
-		/// <summary>
-		/// The fee rows of one plan's commission item; the plan id and instrument pick the item the
-		/// caller holds already, the rows are the item's own.
-		/// </summary>
-		public static void AddFeeItems(this CommissionItem item, List<string> itemsForTable, int planId, IInstrument instrument)
-		{
-			item.AddFeeItems(itemsForTable);
-		}
-
 		/// <summary>The custodial plan's row for the instrument (instrument, its group, else the plan's default).</summary>
 		public static MarkupRow GetPlan(this PlanRateCache cache, long planId, IInstrument instrument) =>
 			cache?.GetPlanRates(planId)?.GetRate(instrument);
-
-		public static MarkupRow GetCustodialCommisionPlanRow(this PlanRateCache cache, long planId, IInstrument instrument) =>
-			cache.GetPlan(planId, instrument);
 
 		/// <summary>
 		/// The trading session status of that id: the status id and the exchange session name come

@@ -327,7 +327,7 @@ namespace App.Panels
                 }
                 else if (key == KeyQtyPerOrder)
                 {
-                    decimal qtyPerOrder = PriceFormatter.GetQtyPerOrder(account, instrument, productType);
+                    decimal qtyPerOrder = (decimal)PriceFormatter.GetMaxOrderLots(instrument, account, productType);
                     return qtyPerOrder.ToString();
                 }
                 else if (key == _LOW_LIMIT)
@@ -375,8 +375,8 @@ namespace App.Panels
                     return instrument.Level1.GetTenderPeriodStartDate();
                 else if (key == _TRADING_UNIT)
                     return instrument.Level1.GetTradingUnit();
-                else if (instrument.SMFlags.products.ContainsKey(key))
-                    return global::Charting.Localization2.Translate(instrument.SMFlags.products[key]);
+                else if (instrument.SMFlags.Flags.ContainsKey(key))
+                    return global::Charting.Localization2.Translate(instrument.SMFlags.Flags[key]);
                 // Calculate special key
                 var marginMultipliers = RiskPlan.GetMargin(account, instrument, productType);
                 var overnightMarginMultipliers = RiskPlan.GetOvernightMargin(account, instrument, productType);

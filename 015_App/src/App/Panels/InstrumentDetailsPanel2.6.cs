@@ -539,7 +539,7 @@ namespace App.Panels
             
             // Every SM flag name becomes its own row key and is appended last, just before the
             // forbidden-row filter.
-            itemsForTable.AddRange(instrument.SMFlags.FlagMap.Keys);
+            itemsForTable.AddRange(instrument.SMFlags.Flags.Keys);
 
             return RemoveForbiddenItems(itemsForTable, VerticalPanelDataProvider);
         }
@@ -849,7 +849,7 @@ namespace App.Panels
                         var commissions = commPlan.GetCommissionItem(instrument);
                         // Plans with no commission item for this instrument are skipped. Keys
                         // gathered from all plans are then ordered together, not plan by plan.
-                        commissions?.AddFeeItems(tables, commPlan.Id, instrument);
+                        commissions?.AddFeeItems(tables);
                     }
 
                     var orderedList = CommissionItem.OrderFeeKeys(tables);
@@ -867,7 +867,7 @@ namespace App.Panels
             }
             // The custodial table row is shown when the cache has a custodial plan row for the
             // account's custodial plan and this instrument.
-            if (account != null && Core2.AppContext.Instance.AccountData.DCache.DialogCache.GetCustodialCommisionPlanRow(account.CustodialPlanId, instrument) != null) itemsForTable.Add(CustodialTable);
+            if (account != null && Core2.AppContext.Instance.AccountData.DCache.DialogCache.GetPlan(account.CustodialPlanId, instrument) != null) itemsForTable.Add(CustodialTable);
 
             if (instrument != null)
             {

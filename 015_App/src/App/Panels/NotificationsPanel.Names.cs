@@ -9,12 +9,6 @@ namespace App.Panels
         // (SetBorderColor; none set: the shared border shows).
         private Color? edgeColor;
 
-        /// <summary>The panel's size when it is not docked (the base's detached size), as CreatePanel sets it.</summary>
-        internal Size RestoreSize
-        {
-            set { SetDetachedSize(value); }
-        }
-
         /// <summary>Draws the panel's top, bottom and right edges in this colour from now on.</summary>
         protected void SetBorderColor(Color color)
         {

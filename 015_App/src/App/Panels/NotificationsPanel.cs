@@ -94,7 +94,7 @@ namespace App.Panels
             }
             panel.IsInitializing = false;
             panel.Location = new Point(workspaceFormBounds.X, workspaceFormBounds.Y);
-            panel.RestoreSize = new Size(0, workspaceFormBounds.Height);
+            panel.SetDetachedSize(new Size(0, workspaceFormBounds.Height));
             panel.MinimumSize = new Size(0, workspaceFormBounds.Height);
             // 850 matches the CaptionWidth used outside the empty state.
             panel.MaximumSize = new Size(850, workspaceFormBounds.Height);

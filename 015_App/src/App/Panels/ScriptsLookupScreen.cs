@@ -1196,7 +1196,7 @@ namespace App.Panels
                     // description or version.
                     if (IsMatch(script.BaseName, orSearch) ||
                         IsMatch(script.VisibleName, orSearch) || 
-                        IsMatch(script.GetDescription(), orSearch) ||
+                        IsMatch(script.VisibleName, orSearch) ||
                         IsMatch(script.GetVersion(), orSearch))
                     {
                         // Lowercased so that folder segments and keys built from it do not depend
@@ -1206,24 +1206,24 @@ namespace App.Panels
                         if (script.IsBuiltIn == false)
                         {
                             if (type == ProjectType.Indicator)
-                                path = GetFilePath(script.VisibleName, script.Category);
+                                path = GetFilePath(script.VisibleName, script.GroupName);
                             else if (type == ProjectType.Strategy)
                             {
-                                path = GetFilePath(script.VisibleName, script.Category);
+                                path = GetFilePath(script.VisibleName, script.GroupName);
                                 if (System.IO.Path.IsPathRooted(path))
-                                    path = GetFilePath(script.VisibleName, script.Category);
+                                    path = GetFilePath(script.VisibleName, script.GroupName);
                             }
                             else if (type == ProjectType.Autobroker)
-                                path = GetFilePath(script.VisibleName, script.Category);
+                                path = GetFilePath(script.VisibleName, script.GroupName);
                             else if (type == ProjectType.Lab)
-                                path = GetFilePath(script.VisibleName, script.Category);
+                                path = GetFilePath(script.VisibleName, script.GroupName);
                             else if (type == ProjectType.Macros)
-                                path = GetFilePath(script.VisibleName, script.Category);
+                                path = GetFilePath(script.VisibleName, script.GroupName);
                         }
                         // A system script with a category is nested under a folder named after
                         // that category.
-                        if (script.IsBuiltIn == true && !String.IsNullOrEmpty(script.Category))
-                            path = script.Category + "\\" + path;
+                        if (script.IsBuiltIn == true && !String.IsNullOrEmpty(script.GroupName))
+                            path = script.GroupName + "\\" + path;
 
 
                         // Every segment except the last becomes a folder node, and the last one is
@@ -1293,7 +1293,7 @@ namespace App.Panels
 
                         // The display text is "description (version)". It is also the text that
                         // saved expand state and tooltip captions use.
-                        FunctionNode scriptNode = new FunctionNode(script.GetDescription() + " (" + script.GetVersion() + ")");
+                        FunctionNode scriptNode = new FunctionNode(script.VisibleName + " (" + script.GetVersion() + ")");
                         scriptNode.InfoImages = new NodeImageSet() { Image = infoImageNormal, HoverImage = infoImageHover, Click = new Action<object>(this.ImageClick) };
                         if (_useCheckBoxes)
                             scriptNode.Checkable = true;

@@ -187,8 +187,8 @@ namespace App.Panels
 
                 if (blotterControl.SelectedTabContent == dailyInfoControl)
                 {
-                    currentRequest = service.DailyRequest;
-                    collection.Add(property = new PropertyItem("panel.tradingCentral.Term", service.DailyRequest.Term, 185, "property.Options")
+                    currentRequest = service.TechnicalAnalysisQuery;
+                    collection.Add(property = new PropertyItem("panel.tradingCentral.Term", service.TechnicalAnalysisQuery.Term, 185, "property.Options")
                     {
                         Items = new Utils.ComboItem[]
                         {
@@ -239,20 +239,20 @@ namespace App.Panels
                 if ((property = PropertyItem.Find(properties, "panel.tradingCentral.Days")) != null)
                 {
                     send |= currentRequest.Days != (Int32)property.Value;
-                    currentRequest.SetDays((Int32)property.Value);
+                    currentRequest.Days = (Int32)property.Value;
                 }
 
                 if ((property = PropertyItem.Find(properties, "panel.tradingCentral.LastOnly")) != null)
                 {
                     send |= currentRequest.LastOnly != (Boolean)property.Value;
-                    currentRequest.SetLastOnly((Boolean)property.Value);
+                    currentRequest.LastOnly = (Boolean)property.Value;
                 }
 
                 if ((property = PropertyItem.Find(properties, "panel.tradingCentral.Term")) != null)
                     if (currentRequest is TermReportRequest tc)
                     {
                         send |= tc.Term != (Term)property.Value;
-                        tc.SetTerm((Term)property.Value);
+                        tc.Term = (Term)property.Value;
                     }
 
                 if (send)
@@ -312,7 +312,7 @@ namespace App.Panels
             // field; otherwise the placeholder panel replaces the content.
             if (additionalFields != null && additionalFields.TryGetValue("Ticker for TC", out var ticker) && !string.IsNullOrEmpty(ticker))
             {
-                service.SetTicker(ticker);
+                service.Product = ticker;
                 // LoadAllData blocks on Task.WaitAll, so it runs on a pool thread; the placeholder
                 // shows only when all three report kinds failed or came back null.
                 var result = await Task.Factory.StartNew(LoadAllData);
@@ -332,7 +332,7 @@ namespace App.Panels
             {
                 pictureBox.LoadAsync(data.ImageUrl);
                 chartPanel.LevelsIndicator.Levels = data.Levels;
-                ApplyTerm(data.Term);
+                ApplyTerm(data.Horizon);
             }
             else
             {
@@ -378,7 +378,7 @@ namespace App.Panels
         {
             DataType dataType;
 
-            if (callbackRequest == service.DailyRequest)
+            if (callbackRequest == service.TechnicalAnalysisQuery)
                 dataType = DataType.TechnicalAnalysis;
             else if (callbackRequest == service.AlertsQuery)
                 dataType = DataType.Alert;
@@ -446,7 +446,7 @@ namespace App.Panels
                         // When the header term does not parse, the term from the current daily
                         // request is used instead.
                         if (!EnumParser.TryParse(header.Term, ref term))
-                            term = service.DailyRequest.Term;
+                            term = service.TechnicalAnalysisQuery.Term;
 
                         dailyData.Add(key, new DailyReportData(header.Media.Link, term, header.Option.Chartlevels));
                     }
@@ -594,7 +594,7 @@ namespace App.Panels
             }
             if (current != null && newPeriod != current.Period)
             {
-                chart.ViewSettings.CurrentSelection = current.CloneWith(newPeriod, current.HistoryType);
+                chart.ViewSettings.CurrentSelection = current.CopyWith(newPeriod, current.HistoryType);
                 chart.ViewSettings.CurrentInterval = newFrequency;
             }
         }

@@ -17,7 +17,6 @@ namespace App.Runtime {
         public SolidBrush GetSeparatorBrush() { return separatorBrush; }
 
         public System.Drawing.Brush ItemBrush() { return CarouselItemBrush(); }
-        public System.Drawing.Brush ItemHoverBrush() { return CarouselItemBrush(); }
 
         /// <summary>The toolbar buttons' default background, as a brush (the model card's buttons take it for their mouse states).</summary>
         public System.Drawing.Brush GetDefaultBrush()

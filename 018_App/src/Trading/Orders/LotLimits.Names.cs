@@ -33,9 +33,6 @@ namespace Trading.Orders
         /// <summary>The per-symbol position limit of the account's plan (int.MaxValue: none, as the details panel reads it).</summary>
         public static int GetMaxPositionQty(GAIB instrument, Account account, ProductType productType) { return RiskPlan.GetMaxPositionQtyPerSymbol(account, instrument, productType) ?? int.MaxValue; }
 
-        /// <summary>The most one order may carry (= GetMaxOrderLots).</summary>
-        public static decimal GetQtyPerOrder(Account account, GAIB instrument, ProductType productType) { return (decimal)GetMaxOrderLots(instrument, account, productType); }
-
         /// <summary>The account's margin available for new trades (its MarginAvailable; NaN without an account).</summary>
         public static double GetAvailableMargin(GAIB instrument, Account account, ProductType productType) { return account?.MarginAvailable ?? double.NaN; }
 
