@@ -353,7 +353,7 @@ namespace Tests.Chart017
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 var xyz = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("XYZ");
                 HistoryRequest request = new HistoryRequest();
-                request.SetSelection(new TimeFrameInfo(5, 1, chart.CurrentTimeFrame.Mode, null, false));
+                request.Options = new TimeFrameInfo(5, 1, chart.CurrentTimeFrame.Mode, null, false);
                 request.StartTicks = chart.ChartModel.RangeStart.Ticks;
                 request.EndTicks = chart.ChartModel.HistoryStartDate.Ticks;
                 request.SetInstrument(xyz);

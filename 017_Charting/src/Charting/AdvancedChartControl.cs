@@ -459,7 +459,7 @@ namespace Charting
             // The flag is copied into the timeframe only when the period is 0. For any other
             // period the selection keeps its own value.
             if (this.CurrentTimeFrame != null && this.CurrentTimeFrame.Period == 0)
-                this.CurrentTimeFrame.ShowLevel2 = this.Level2Flag;
+                this.CurrentTimeFrame.IsLevel2Visible = this.Level2Flag;
         }
 
         public bool VolumeDotsVisible
@@ -481,7 +481,7 @@ namespace Charting
             if (this.VolumeDotsFlag && !this.AppContext.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS"))
                 this.VolumeDotsFlag = false;
             if (this.CurrentTimeFrame != null && this.CurrentTimeFrame.Period == 0)
-                this.CurrentTimeFrame.ShowVolumeDots = this.VolumeDotsFlag;
+                this.CurrentTimeFrame.IsVolumeDotsVisible = this.VolumeDotsFlag;
         }
 
         public void SetStrategyCashItem(StrategyProcessor strategy)
@@ -542,7 +542,7 @@ namespace Charting
             // This handler is removed in Dispose with a new delegate over the same model method.
             // Delegate equality makes that removal match, but only while ChartModel is still the
             // same instance.
-            this.AppContext.AccountData.DCache.AddRefreshHandler(new EventHandler(this.ChartModel.OnDataRefreshed));
+            this.AppContext.AccountData.DCache.StaticDataChanged += new EventHandler(this.ChartModel.OnDataRefreshed);
             this.CommandExecutor = new ChartCommandExecutor(this);
             this.CommandExecutor.Enabled = true;
             this.ChartModel.ModelItemChanged += new ItemChangedHandler<ChartPropertyKey>(this.MVCModelItemChanged);
@@ -1297,7 +1297,7 @@ namespace Charting
                 global::TradeHistory.DataCache2 dataCache = this.AppContext?.AccountData.DCache;
                 if (dataCache != null)
                 {
-                    dataCache.RemoveRefreshHandler(new EventHandler(this.ChartModel.OnDataRefreshed));
+                    dataCache.StaticDataChanged -= new EventHandler(this.ChartModel.OnDataRefreshed);
                 }
                 this.ChartModel.ModelItemChanged -= new ItemChangedHandler<ChartPropertyKey>(this.MVCModelItemChanged);
                 this.ChartModel.Dispose();
@@ -1452,7 +1452,7 @@ namespace Charting
                 }
                 HistoryRequest request = this.CreateHistoryParams();
                 request.SetAlreadySubscribed(isAlreadySubscribed);
-                request.SetCallback(historyCallback);
+                request.Progress = historyCallback;
                 // A range whose start is at or after its end is rejected with a message. -1 on
                 // either side means that bound is open and is not checked.
                 if (request.StartTicks != -1L && request.EndTicks != -1L && request.StartTicks >= request.EndTicks)
@@ -1476,7 +1476,7 @@ namespace Charting
                 bool reloadHistory = string.IsNullOrEmpty(this.ErrorText) && this.ShowHistoryStatus;
                 // A strategy's cash item is reused only while it is for the chart's instrument.
                 // Its data is reset rather than a new item being created.
-                if (this.CashItemState == CashItemSource.Strategy && this.CurrentInstrument?.InstrumentDescription == this.CurrentCashItem?.GetInstrumentDescription())
+                if (this.CashItemState == CashItemSource.Strategy && this.CurrentInstrument?.InstrumentDescription == this.CurrentCashItem?.InstrumentDescription)
                 {
                     if (this.CurrentCashItemRef != null)
                     {
@@ -1501,7 +1501,7 @@ namespace Charting
                         subscriptionService = this.DataCache.GetSubscriptionService();
                     }
                     NativeGdi.Trace("Start create CashItem and LoadHistory");
-                    this.CurrentCashItemRef = cashItem = CashItem.Create(instrDescription, request.Options, subscriptionService, !quiteLoad, false, true, this.CurrentAccount);
+                    this.CurrentCashItemRef = cashItem = CashItem.GetOrCreate(instrDescription, request.Options, subscriptionService, !quiteLoad, false, true);
                     if (reloadHistory)
                     {
                         this.CurrentCashItemRef.Reload(0, null, true, request);
@@ -1775,17 +1775,17 @@ namespace Charting
         internal HistoryRequest CreateHistoryParams()
         {
             HistoryRequest request = new HistoryRequest();
-            request.AccountId = this.DataCache?.GetUser()?.Account?.AccountId ?? string.Empty;
+            request.InstrumentsAccount = this.DataCache?.GetUser()?.Account?.AccountId ?? string.Empty;
             request.SetAccount(this.CurrentAccount);
             request.SetInstrument(this.CurrentInstrument);
-            request.SetSelection(this.CurrentTimeFrame.Copy());
+            request.Options = this.CurrentTimeFrame.Duplicate();
             request.Pin = ((this.DataCache != null && this.DataCache.GetUser() != null) ? this.DataCache.GetUser().Pin : "");
             request.SetTradesHistory(this.HistoryType == ChartSeriesKind.Trades);
             request.StartTicks = this.ChartModel.RangeStart.Ticks;
             request.EndTicks = this.ChartModel.HistoryStartDate.Ticks;
             // The range is adjusted in place for the instrument. Session range types pass true as
             // the last argument.
-            Utils.AdjustRange(ref request.StartTicks, ref request.EndTicks, this.CurrentInstrument?.InstrumentDescription, this.CurrentSeries != null ? this.CurrentSeries.CashItem : null, null, false, this.ChartModel.RangeType == RangeKind.Session);
+            Utils.CorrectChartDataPeriod(ref request.StartTicks, ref request.EndTicks, this.CurrentInstrument?.InstrumentDescription, this.CurrentSeries != null ? this.CurrentSeries.CashItem : null, null, false, this.ChartModel.RangeType == RangeKind.Session);
             request.SetIncremental(false);
             // For cluster selections on instruments with Matched volume history, the request's
             // price type is forced to 1.
@@ -1953,11 +1953,11 @@ namespace Charting
                     InstrumentChartController overlay = this.Overlays[i];
                     HistoryRequest request = new HistoryRequest();
                     Account account = this.DataCache?.GetUser()?.Account;
-                    request.AccountId = (account != null) ? account.AccountId : "";
+                    request.InstrumentsAccount = (account != null) ? account.AccountId : "";
                     request.SetAccount(this.ChartModel.Account);
                     // Each overlay uses the chart's period, session and aggregation (the time
                     // frame's mode: data type, cluster / profile study) with its own history type.
-                    request.SetSelection(new ChartSelection(timeFrame.Period, overlay.HistoryType, timeFrame.Mode, this.ChartModel.Account?.SpreadPlan, timeFrame.OnlyMainSession));
+                    request.Options = new ChartSelection(timeFrame.Period, overlay.HistoryType, timeFrame.Mode, this.ChartModel.Account?.SpreadPlan, timeFrame.OnlyMainSession);
                     request.StartTicks = this.ChartModel.RangeStart.Ticks;
                     request.EndTicks = this.ChartModel.HistoryStartDate.Ticks;
                     request.SetInstrument(overlay.instrumentCache);
@@ -2037,7 +2037,7 @@ namespace Charting
                 }
                 // In trading mode the cursor position is broadcast for synchronised cursors. The
                 // price is converted back from the scale's relative or log space to a real price.
-                if (Utils.SyncCursorEnabled && this.TradingMode)
+                if (Utils.syncCrossHair && this.TradingMode)
                 {
                     double price = 0.0;
                     switch (this.ScaleSettings.ScaleType)
@@ -2148,7 +2148,7 @@ namespace Charting
             {
                 renderer.ProcessMouseLeave(e);
             }
-            if (Utils.SyncCursorEnabled)
+            if (Utils.syncCrossHair)
             {
                 // Time 0 and price 0 tell synchronised charts that the cursor has left.
                 // SetCursorPosition treats that pair as a reset.
@@ -2530,8 +2530,8 @@ namespace Charting
             }
             // The Level2 and volume dot flags are read back from the new timeframe and re-checked
             // against licensing.
-            this.Level2Visible = (this.CurrentTimeFrame?.ShowLevel2 ?? false);
-            this.VolumeDotsVisible = (this.CurrentTimeFrame?.ShowVolumeDots ?? false);
+            this.Level2Visible = (this.CurrentTimeFrame?.IsLevel2Visible ?? false);
+            this.VolumeDotsVisible = (this.CurrentTimeFrame?.IsVolumeDotsVisible ?? false);
             this.MainWindow2.ApplyZoomMode(this.CurrentTimeFrame, this.CurrentSeriesRenderer.profileFont);
             this.UpdateDayHighLow();
             this.AutoscaleNeeded = true;
@@ -3927,8 +3927,8 @@ namespace Charting
                     }
                     if (newIndicator != null)
                     {
-                        newIndicator.InstrumentDescription = newCashItem.GetInstrumentDescription();
-                        newIndicator.TimeFrameInfo = historyParams.Options.Copy();
+                        newIndicator.InstrumentDescription = newCashItem.InstrumentDescription;
+                        newIndicator.TimeFrameInfo = historyParams.Options.Duplicate();
                         newIndicator.MainChart = this;
                         // The new indicator is attached before the old one is detached, so the
                         // renderer always has a live indicator.
@@ -4640,7 +4640,7 @@ namespace Charting
         public void GetVisibleTimeRange(out DateTime start, out DateTime end)
         {
             HistoryRequest request = this.CreateHistoryParams();
-            Utils.AdjustRange(ref request.StartTicks, ref request.EndTicks, this.CurrentInstrument?.InstrumentDescription, this.CurrentSeries.CashItem, null, false, false);
+            Utils.CorrectChartDataPeriod(ref request.StartTicks, ref request.EndTicks, this.CurrentInstrument?.InstrumentDescription, this.CurrentSeries.CashItem, null, false, false);
             start = new DateTime(request.StartTicks);
             end = new DateTime(request.EndTicks);
         }
@@ -4871,7 +4871,7 @@ namespace Charting
             {
                 // A copy of the selection with the new period is set, so the model raises its
                 // change event.
-                this.ChartModel.CurrentSelection = this.ChartModel.CurrentSelection.Copy(value);
+                this.ChartModel.CurrentSelection = this.ChartModel.CurrentSelection.CopyWith(value);
             }
         }
 

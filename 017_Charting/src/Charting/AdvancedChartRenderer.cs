@@ -2136,7 +2136,7 @@ namespace Charting
                 {
                     case ChartDataType.Interval:
                         {
-                            if (historyItem.GetSelectionKind() == SelectionKind.TimeTick)
+                            if (historyItem.GetKind() == SelectionKind.TimeTick)
                             {
                                 result.AddRange(new int[] { 13 });
                             }
@@ -2289,8 +2289,8 @@ namespace Charting
 
                     var rodName = "property.Cluster.BorderBuySellMaxValue.Colors";
                     var rodPair = new global::Charting.ColorPair(maxDeltaBorderPen.Color, Color.Empty);
-                    rodPair.SetSecondAsCheckbox(true);
-                    rodPair.SetText(Localization2.Translate("property.borderColor"));
+                    rodPair.IsVisible = true;
+                    rodPair.Title = Localization2.Translate("property.borderColor");
                     obj = new ChartStyles.PropertyItem(rodName, rodPair, 183, type);
                     obj.CategoryType = 9;
                     obj.CompareValue = true;
@@ -2299,8 +2299,8 @@ namespace Charting
 
                     string clusterName = "property.Cluster.ClusterUpDownColors";
                     global::Charting.ColorPair clusterPair = new global::Charting.ColorPair(clusterUpPen.GetColor(), clusterDownPen.GetColor());
-                    clusterPair.SetText(Localization2.Translate("property.Cluster.Up"));
-                    clusterPair.SetSecondText(Localization2.Translate("property.Cluster.Down"));
+                    clusterPair.Title = Localization2.Translate("property.Cluster.Up");
+                    clusterPair.Subtitle = Localization2.Translate("property.Cluster.Down");
                     obj = new ChartStyles.PropertyItem(clusterName, clusterPair, 183, type);
                     obj.CategoryType = 10;
                     properities.Add(obj);
@@ -2329,8 +2329,8 @@ namespace Charting
 
                     string colorComboName = "property.Cluster.ColorScheme.ByDelta.Colors";
                     global::Charting.ColorPair deltaPair = new global::Charting.ColorPair(deltaBuyBrush.Color, deltaSellBrush.Color);
-                    deltaPair.SetText(Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.BuyColor"));
-                    deltaPair.SetSecondText(Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.SellColor"));
+                    deltaPair.Title = Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.BuyColor");
+                    deltaPair.Subtitle = Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.SellColor");
                     obj = new ChartStyles.PropertyItem(colorComboName, deltaPair, 183, type);
                     obj.CategoryType = 18;
                     obj.CompareValue = 3;
@@ -2363,8 +2363,8 @@ namespace Charting
 
                     string PairColorSelectName = "property.Cluster.StrongBuy.Colors";
                     var fromNow = new global::Charting.ColorPair(this.strongBuyBrush.GetColor(), Color.Empty);
-                    fromNow.SetSecondAsCheckbox(true);
-                    fromNow.SetText(useBodyColorText);
+                    fromNow.IsVisible = true;
+                    fromNow.Title = useBodyColorText;
                     obj = new ChartStyles.PropertyItem(PairColorSelectName, fromNow, 183, type);
                     obj.CategoryType = 25;
                     obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.MainDataType == VolumeMode.Delta;
@@ -2372,8 +2372,8 @@ namespace Charting
 
                     string strongSellNanme = "property.Cluster.StrongSell.Colors";
                     var fromNow2 = new global::Charting.ColorPair(this.strongSellBrush.GetColor(), Color.Empty);
-                    fromNow2.SetSecondAsCheckbox(true);
-                    fromNow2.SetText(useBodyColorText);
+                    fromNow2.IsVisible = true;
+                    fromNow2.Title = useBodyColorText;
                     obj = new ChartStyles.PropertyItem(strongSellNanme, fromNow2, 183, type);
                     obj.CategoryType = 26;
                     obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.MainDataType == VolumeMode.Delta;
@@ -2381,8 +2381,8 @@ namespace Charting
 
                     string neutralNanme = "property.Cluster.Neutral.Colors";
                     var fromNow3 = new global::Charting.ColorPair(this.neutralBrush.GetColor(), Color.Empty);
-                    fromNow3.SetSecondAsCheckbox(true);
-                    fromNow3.SetText(useBodyColorText);
+                    fromNow3.IsVisible = true;
+                    fromNow3.Title = useBodyColorText;
                     obj = new ChartStyles.PropertyItem(neutralNanme, fromNow3, 183, type);
                     obj.CategoryType = 27;
                     obj.ConditionalProp = this.settings.VolumeOptions != null && this.settings.VolumeOptions.MainDataType == VolumeMode.Delta;
@@ -2487,8 +2487,8 @@ namespace Charting
 
                     string nameBPP = "property.MarketProfile.ColorScheme.PairColor.Color";
                     var pairColor = new global::Charting.ColorPair(positiveBrush.Color, negativeBrush.Color);
-                    pairColor.SetText(Localization2.Translate("propery.MainPriceRenderer.Positive"));
-                    pairColor.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Negative"));
+                    pairColor.Title = Localization2.Translate("propery.MainPriceRenderer.Positive");
+                    pairColor.Subtitle = Localization2.Translate("propery.MainPriceRenderer.Negative");
                     obj = new ChartStyles.PropertyItem(nameBPP, pairColor, 183, type);
                     obj.CategoryType = 24;
                     obj.CompareValue = new int[] { 1, 2, 3, 4, 5 };
@@ -2500,8 +2500,8 @@ namespace Charting
 
                 string name324 = "property.bodyColor";
                 var pair32 = new global::Charting.ColorPair(UpBrush.Color, DownBrush.Color);
-                pair32.SetText(Localization2.Translate("propery.MainPriceRenderer.Up"));
-                pair32.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Down"));
+                pair32.Title = Localization2.Translate("propery.MainPriceRenderer.Up");
+                pair32.Subtitle = Localization2.Translate("propery.MainPriceRenderer.Down");
                 obj = new ChartStyles.PropertyItem(name324, pair32, 183, type);
                 obj.CategoryType = 2;
                 int[] arrrr = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_barsColor);
@@ -2512,8 +2512,8 @@ namespace Charting
 
                 string name33 = "property.borderColor";
                 global::Charting.ColorPair pair33 = new global::Charting.ColorPair(upBorderPen.Color, downBorderPen.Color);
-                pair33.SetText(Localization2.Translate("propery.MainPriceRenderer.Up"));
-                pair33.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Down"));
+                pair33.Title = Localization2.Translate("propery.MainPriceRenderer.Up");
+                pair33.Subtitle = Localization2.Translate("propery.MainPriceRenderer.Down");
                 obj = new ChartStyles.PropertyItem(name33, pair33, 183, type);
                 obj.CategoryType = 3;
                 int[] arrr = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_wickColor);
@@ -2524,8 +2524,8 @@ namespace Charting
 
                 string name34 = "property.wickColor";
                 global::Charting.ColorPair pair34 = new global::Charting.ColorPair(wickUpPen.Color, wickDownPen.Color);
-                pair34.SetText(Localization2.Translate("propery.MainPriceRenderer.Up"));
-                pair34.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Down"));
+                pair34.Title = Localization2.Translate("propery.MainPriceRenderer.Up");
+                pair34.Subtitle = Localization2.Translate("propery.MainPriceRenderer.Down");
                 obj = new ChartStyles.PropertyItem(name34, pair34, 183, type);
                 obj.CategoryType = 4;
                 int[] arrr2 = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_bodyColor);
@@ -2565,14 +2565,14 @@ namespace Charting
                 obj.CompareValue = arr5;
                 // The bid entry reuses the ask list's emptiness test, so both show or hide
                 // together.
-                obj.ConditionalProp = arr5.Length > 0 && advancedChart.CurrentTimeFrame.SourceKind != 4;
+                obj.ConditionalProp = arr5.Length > 0 && advancedChart.CurrentTimeFrame.HistoryType != 4;
                 obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                 properities.Add(obj);
 
                 obj = new ChartStyles.PropertyItem("property.BidLineColor", bidLinePen.Color.ToArgb(), 2, type);
                 obj.CategoryType = 6;
                 obj.CompareValue = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_BidLineColor);
-                obj.ConditionalProp = arr5.Length > 0 && advancedChart.CurrentTimeFrame.SourceKind != 4;
+                obj.ConditionalProp = arr5.Length > 0 && advancedChart.CurrentTimeFrame.HistoryType != 4;
                 obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                 properities.Add(obj);
 
@@ -2580,7 +2580,7 @@ namespace Charting
                 obj.CategoryType = 5;
                 int[] arr6 = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_forestLatestPeriodLineColor);
                 obj.CompareValue = arr6;
-                obj.ConditionalProp = arr6.Length > 0 && advancedChart.CurrentTimeFrame.SourceKind == 4;
+                obj.ConditionalProp = arr6.Length > 0 && advancedChart.CurrentTimeFrame.HistoryType == 4;
                 obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
                 properities.Add(obj);
 

@@ -16,21 +16,8 @@ namespace Charting
 
         }
 
-        extension(global::Session.SessionSettings settings)
-        {
-            /// <summary>
-            /// A UTC time as the user sees it (ToSessionTime); the flag, passed as false by the
-            /// volume profile's period starts, asks for no day highlighting.
-            /// </summary>
-            public System.DateTime UTCToHomeTime(System.DateTime utc, DataCache2 dc, bool checkTimeForDayHighLight) { return settings.ToLocalTime(utc, dc); }
-        }
-
         extension(DataCache2 cache)
         {
-            /// <summary>The handler runs when the cache's static data (instruments, rules) has been reloaded.</summary>
-            public void AddRefreshHandler(System.EventHandler handler) { cache.StaticDataChanged += handler; }
-            public void RemoveRefreshHandler(System.EventHandler handler) { cache.StaticDataChanged -= handler; }
-
             /// <summary>
             /// The history types a chart of the period can ask for: trades, bid and ask for ticks;
             /// bid, ask, trades and the middle of bid and ask for bars.

@@ -196,8 +196,8 @@ namespace Charting
 				};
 				properties.Add(value);
 				ColorPair colorPair = new ColorPair(PositiveColor, NegativeColor);
-				colorPair.SetText(Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Positive"));
-				colorPair.SetSecondText(Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Negative"));
+				colorPair.Title = Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Positive");
+				colorPair.Subtitle = Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Negative");
 				ColorPair value2 = colorPair;
 				value = new PropertyItem("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor", value2, 183, "panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets")
 				{

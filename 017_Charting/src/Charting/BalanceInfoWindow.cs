@@ -14,7 +14,7 @@ namespace Charting
 		public BalanceInfoWindow(ChartWindow window)
 			: base(window)
 		{
-			group = ItemGroup.Balance;
+			lastDataType = ItemGroup.Balance;
 		}
 
 		protected override Dictionary<InfoWindowItemType, InfoWindowItem> InitItems()

@@ -330,12 +330,12 @@ namespace Charting
             cellHeight = size.Height;
             cellWidth = size.Width;
 
-            panelWidth = window.rightBarsWidth;
+            panelWidth = (float)window.BarSpacing;
 
             Rectangle clientRect = Rectangle;
 
             // If there is not even room for an ellipsis in one bar column, nothing is drawn.
-            if (size.Width > window.rightBarsWidth)
+            if (size.Width > (float)window.BarSpacing)
                 return;
 
             ChartSeries2 serie = ActiveSeries;
@@ -352,7 +352,7 @@ namespace Charting
                 rowHeight = (float)clientRect.Height / (float)lastPanelRows;
             try
             {
-                float indicatorWidth = window.rightBarsWidth;
+                float indicatorWidth = (float)window.BarSpacing;
 
                 float indicatorLeft = clientRect.Right - indicatorWidth;
                 window.Owner.UpdateChartStartDataInfo(serie == null ? null : serie.Settings, gr, tableSettings);
@@ -502,7 +502,7 @@ namespace Charting
             switch (mode)
             {
                 case VolumeMode.trades:
-                    value = info == null ? 0 : info.NumTrades;
+                    value = info == null ? 0 : info.TradeCount;
                     break;
                 case VolumeMode.totalVolume:
                     value = info == null ? 0 : info.TotalVolume;
@@ -652,7 +652,7 @@ namespace Charting
                 {
                     switch (mode)
                     {
-                        case VolumeMode.trades: value = info.NumTrades; break;
+                        case VolumeMode.trades: value = info.TradeCount; break;
                         case VolumeMode.totalVolume: value = info.TotalVolume; break;
                         case VolumeMode.buyVolume: value = info.BuyVolume; break;
                         case VolumeMode.sellVolume: value = info.SellVolume; break;
@@ -834,8 +834,8 @@ namespace Charting
 
                     string name = $"property.BarStatistics.{mode}";
                     var val = new global::Charting.ColorPair(modeSettings[mode].PositiveColor, modeSettings[mode].NegativeColor);
-                    val.SetText(modeSettings[mode].HasPositiveNegative ? Localization2.Translate("property.BarStatistics.Positive") : "");
-                    val.SetSecondText(modeSettings[mode].HasPositiveNegative ? Localization2.Translate("property.BarStatistics.Negative") : "");
+                    val.Title = modeSettings[mode].HasPositiveNegative ? Localization2.Translate("property.BarStatistics.Positive") : "";
+                    val.Subtitle = modeSettings[mode].HasPositiveNegative ? Localization2.Translate("property.BarStatistics.Negative") : "";
                     // The colour picker's flag is set from the inverse of HasPositiveNegative, so
                     // signed modes show two descriptions and unsigned modes show none.
                     val.SetSingleColor(!modeSettings[mode].HasPositiveNegative);

@@ -47,7 +47,7 @@ namespace Charting
             // The initial position sits one pixel right of the window origin and 15 pixels below
             // the top correction.
             csb.Location = new Point(window.fhe + 1, window.fhf + GetTopCorrection() + 15);
-            group = (DataBoxWindow.ItemGroup)(-1);
+            lastDataType = (DataBoxWindow.ItemGroup)(-1);
         }
 
         protected override List<DataBoxWindow.InfoWindowItem> GetCandidatesToDraw()

@@ -8,9 +8,8 @@ using com.TalnoNor.Trading.cache;
 namespace Charting
 {
     /// <summary>
-    /// The chart's files reach the bar store (Charting3.ChartHost) under other names: its time
-    /// frame (the cache route, selection, info), its symbol (the route, description), its bar list,
-    /// its price type, and its resize, history-loaded and quote events.
+    /// The chart's files reach the bar store (Charting3.ChartHost) under other names: a bar's
+    /// volume and ticks, its times, the account and brokers it follows, and the overlay's load.
     /// </summary>
     public static class ChartHostNames
     {
@@ -30,13 +29,6 @@ namespace Charting
             }
 
             #region time frame
-
-            #endregion
-
-            #region symbol
-
-            public InstrumentDescription GetRoute() { return c.InstrumentDescription; }
-            public InstrumentDescription GetInstrumentDescription() { return c.InstrumentDescription; }
 
             #endregion
 
@@ -68,29 +60,10 @@ namespace Charting
 
             #endregion
 
-            #region events
-
-            public void AddNewDataLoaded(EventHandler handler) { c.HistoryLoaded += handler; }
-            public void RemoveNewDataLoaded(EventHandler handler) { c.HistoryLoaded -= handler; }
-            public void AddNewQuoteInLastBarCallback(Action<ChartHost, QuoteMessage> handler) { c.QuoteReceived += handler; }
-            public void RemoveNewQuoteInLastBarCallback(Action<ChartHost, QuoteMessage> handler) { c.QuoteReceived -= handler; }
-
-            #endregion
         }
 
         extension(ChartHost)
         {
-            /// <summary>
-            /// The bar store the chart draws for an instrument and time frame: the quote cache's
-            /// own series of them when it keeps one, else a new one (ChartHost.GetOrCreate;
-            /// subscribe asks for live quotes). The quote cache keeps one series per instrument
-            /// and time frame, so the chart's account does not select another one.
-            /// </summary>
-            public static ChartHost Create(InstrumentDescription instrDescr, TimeFrameInfo timeFrame, TradeHistory.QuoteCache quotes, bool subscribe, bool loadHistory, bool onlyCached, Account account)
-            {
-                return ChartHost.GetOrCreate(instrDescr, timeFrame, quotes, subscribe, loadHistory, onlyCached);
-            }
-
             /// <summary>
             /// An overlay's bar store: the session's series of the instrument in the request's
             /// time frame (live quotes when subscribe), its history loaded for the request.

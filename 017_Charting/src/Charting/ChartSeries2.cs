@@ -37,15 +37,15 @@ namespace Charting
                 if (this.CashItem_self != null)
                 {
                     this.CashItem_self.RemoveLengthChangedHandler(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
-                    this.CashItem_self.RemoveNewDataLoaded(new EventHandler(this.CashItemOnNewDataLoaded));
-                    this.CashItem_self.RemoveNewQuoteInLastBarCallback(new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval));
+                    this.CashItem_self.HistoryLoaded -= new EventHandler(this.CashItemOnNewDataLoaded);
+                    this.CashItem_self.QuoteReceived -= new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval);
                 }
                 this.CashItem_self = value;
                 if (this.CashItem_self != null)
                 {
                     this.CashItem_self.AddLengthChangedHandler(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
-                    this.CashItem_self.AddNewDataLoaded(new EventHandler(this.CashItemOnNewDataLoaded));
-                    this.CashItem_self.AddNewQuoteInLastBarCallback(new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval));
+                    this.CashItem_self.HistoryLoaded += new EventHandler(this.CashItemOnNewDataLoaded);
+                    this.CashItem_self.QuoteReceived += new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval);
                 }
                 if (this.CashItem_self != null)
                 {
@@ -144,7 +144,7 @@ namespace Charting
                 int intervalsPerBarCount = GetIntervalsPerBarCount(this.CashItem_self);
                 long num3 = dateFrom.Ticks;
                 long num4 = dateTo.Ticks;
-                Utils.CorrectChartDataPeriod(ref num3, ref num4, this.CashItem_self.GetRoute(), this.CashItem_self, null, false, this.dateCustomRange == RangeKind.Custom);
+                Utils.CorrectChartDataPeriod(ref num3, ref num4, this.CashItem_self.InstrumentDescription, this.CashItem_self, null, false, this.dateCustomRange == RangeKind.Custom);
                 BarItem chartInterval = this.CashItem_self.GetInterval(0);
                 long num5 = (chartInterval != null) ? (chartInterval.RightTicks - chartInterval.LeftTicks) : 0L;
                 ChartBar profileRange = null;
@@ -324,7 +324,7 @@ namespace Charting
                 int intervalsPerBarCount = GetIntervalsPerBarCount(this.CashItem_self);
                 long num2 = dateFrom.Ticks;
                 long num3 = dateTo.Ticks;
-                Utils.CorrectChartDataPeriod(ref num2, ref num3, this.CashItem_self.GetRoute(), this.CashItem_self, null, false, this.dateCustomRange == RangeKind.Custom);
+                Utils.CorrectChartDataPeriod(ref num2, ref num3, this.CashItem_self.InstrumentDescription, this.CashItem_self, null, false, this.dateCustomRange == RangeKind.Custom);
                 BarItem chartInterval = this.CashItem_self.GetInterval(0);
                 long num4 = (chartInterval != null) ? (chartInterval.RightTicks - chartInterval.LeftTicks) : 0L;
                 ChartBar profileRange = null;
@@ -469,14 +469,14 @@ namespace Charting
                 {
                     if (this.CashItem_self.Quotes.GetVendorCatalog() != null)
                     {
-                        instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(this.CashItem_self.GetRoute());
+                        instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(this.CashItem_self.InstrumentDescription);
                     }
                     if (instrument == null)
                     {
-                        instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(this.CashItem_self.GetRoute());
+                        instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(this.CashItem_self.InstrumentDescription);
                     }
                 }
-                Utils.CorrectChartDataPeriod(ref ticks, ref ticks2, this.CashItem_self?.GetRoute(), this.CashItem_self, null, false, false);
+                Utils.CorrectChartDataPeriod(ref ticks, ref ticks2, this.CashItem_self?.InstrumentDescription, this.CashItem_self, null, false, false);
                 long item = 0L;
                 long num4 = 0L;
                 if (this.CashItem_self != null)
@@ -832,8 +832,8 @@ namespace Charting
                         }
                         if (ins != null && ins.Session.CurrentSessionPeriod != null && CashItem_self != null && settings != null)
                         {
-                            double dayHigh = ins.InstrumentDayInfo.GetDayHigh(Settings.ArchiveInterval, CashItem_self.HistoryType);
-                            double dayLow = ins.InstrumentDayInfo.GetDayLow(Settings.ArchiveInterval, CashItem_self.HistoryType);
+                            double dayHigh = ins.InstrumentDayInfo.GetHighPrice(null);
+                            double dayLow = ins.InstrumentDayInfo.GetLowPrice(null);
                             switch (settings.ScaleType)
                             {
                                 case DataMode.RelativeToSelectedPrice:
@@ -968,8 +968,8 @@ namespace Charting
             if (CashItem_self != null)
             {
                 CashItem_self.RemoveLengthChangedHandler(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
-                CashItem_self.RemoveNewDataLoaded(new EventHandler(this.CashItemOnNewDataLoaded));
-                CashItem_self.RemoveNewQuoteInLastBarCallback(new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval));
+                CashItem_self.HistoryLoaded -= new EventHandler(this.CashItemOnNewDataLoaded);
+                CashItem_self.QuoteReceived -= new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval);
             }
         }
         /// <summary>
@@ -1144,7 +1144,7 @@ namespace Charting
             }
             if (found == null)
             {
-                throw new NullReferenceException(string.Format("{0}:{1} :: from:{2} :: to:{3}", CashItem_self.GetRoute().InstrumentName, CashItem_self.GetRoute().RouteName, low, high));
+                throw new NullReferenceException(string.Format("{0}:{1} :: from:{2} :: to:{3}", CashItem_self.InstrumentDescription.InstrumentName, CashItem_self.InstrumentDescription.RouteName, low, high));
             }
             // A gap range has no width, so any time inside it maps to its bar index rather than
             // being interpolated. With SnapToNextBar set, the later of the two bracketing indices
@@ -2390,11 +2390,11 @@ namespace Charting
                 CustomTimeFrame customTimeFrame = cashItem.TimeFrame.Mode as CustomTimeFrame;
                 if (customTimeFrame != null)
                 {
-                    periodInMinutes = ChartSelection.GetPeriodMinutes(customTimeFrame.Unit, customTimeFrame.Count);
+                    periodInMinutes = ChartSelection.GetPeriodMinutes(customTimeFrame.BuildFromPeriod, customTimeFrame.BuildFromPeriodValue);
                 }
             }
-            selection = cashItem.TimeFrame.Copy(periodInMinutes);
-            ProfileInfoList = cashItem.Quotes.GetProfileInfoChunk(cashItem.GetRoute(), selection);
+            selection = cashItem.TimeFrame.CopyWith(periodInMinutes);
+            ProfileInfoList = cashItem.Quotes.GetProfileInfoChunk(cashItem.InstrumentDescription, selection);
             if (!this.Disposed && ShouldInitializeWithoutFullReload(Settings))
             {
                 CashManager manager = this.GetICashManagerCallback();

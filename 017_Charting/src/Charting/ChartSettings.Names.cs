@@ -18,12 +18,12 @@ namespace Charting
         public void SetTimeFrame(Parties.TimeFrame timeFrame)
         {
             if (this.selection != null && timeFrame != null)
-                this.CurrentSelection = this.selection.CloneWith(timeFrame.Period, this.selection.HistoryType);
+                this.CurrentSelection = this.selection.CopyWith(timeFrame.Period, this.selection.HistoryType);
         }
         public void SetHistoryType(int historyType)
         {
             if (this.selection != null)
-                this.CurrentSelection = this.selection.CloneWith(this.selection.Period, historyType);
+                this.CurrentSelection = this.selection.CopyWith(this.selection.Period, historyType);
         }
 
         public bool IsAlertsAllowed() { return this.isChartAllowed == null || this.isChartAllowed(ChartActionType.Alerts); }

@@ -96,7 +96,7 @@ namespace Charting
             if ((value.GetKind() == SelectionKind.Cluster || value.GetKind() == SelectionKind.Profile) && this.instrument.InstrType == InstrumentTypeEnum.OPTIONS)
               this.selection = new ChartSelection(15, HistoryMapper.GetHistoryType(this.historyMode, this.instrument), value.ChartDataType, string.Empty, spreadPlan, !this.showAllSessions);
             else
-              this.selection = value.CloneWith(HistoryMapper.GetHistoryType(this.historyMode, this.instrument), spreadPlan, !this.showAllSessions);
+              this.selection = value.CopyWith(HistoryMapper.GetHistoryType(this.historyMode, this.instrument), spreadPlan, !this.showAllSessions);
           }
           else
           {
@@ -436,7 +436,7 @@ namespace Charting
         // Changing the mode rebuilds the selection with the mapped history type. The selection
         // setter may in turn set HistoryMode again, for example back to Auto or to Close.
         if (this.selection != null)
-          this.CurrentSelection = this.selection.CloneWith(this.selection.Period, HistoryMapper.GetHistoryType(this.historyMode, this.instrument));
+          this.CurrentSelection = this.selection.CopyWith(this.selection.Period, HistoryMapper.GetHistoryType(this.historyMode, this.instrument));
         this.NotifyChanged(new ChartItemValue(ChartPropertyKey.HistoryMode));
       }
     }
@@ -600,7 +600,7 @@ namespace Charting
       {
         ChartSelection descriptor5 = ChartSelection.FromXmlString((string) descriptor4.Value);
         SpreadPlan spreadPlan = this.account != null ? this.account.SpreadPlan : (SpreadPlan) null;
-        this.CurrentSelection = descriptor5.CloneWith(descriptor5.HistoryType, spreadPlan, !this.showAllSessions);
+        this.CurrentSelection = descriptor5.CopyWith(descriptor5.HistoryType, spreadPlan, !this.showAllSessions);
         // Parsing timeFrameInfo already goes through the selection setter, so the extra re-run at
         // the end is cancelled.
         flag = false;

@@ -12,8 +12,6 @@ namespace Charting
 
         /// <summary>What the window's autoscale takes in besides the bars (the price scale's "fit" options).</summary>
         public AutoscaleChoice AutoscaleOptions { get; } = new AutoscaleChoice();
-        /// <summary>The width of one bar's column in pixels (the bar statistics table's column width).</summary>
-        public float rightBarsWidth => (float)BarSpacing;
         /// <summary>The left edge of the window's view.</summary>
         public int ViewLeft => ClientRectangle.Left;
 

@@ -314,7 +314,7 @@ namespace Charting
             // Outside the chart the cross-hair is drawn only when global cursor tracking is on (the
             // charts' synchronised cursor: another chart hands this one its hover time) and there
             // is a valid hover time.
-            if (!(chart.IsMouseInside || Utils.SyncCursorEnabled && drawParams.HoverXValue > 0d) || IsDrawingInProgress(chart))
+            if (!(chart.IsMouseInside || Utils.syncCrossHair && drawParams.HoverXValue > 0d) || IsDrawingInProgress(chart))
                 return;
 
             if (chart.Navigator.IsDragging && chart.Navigator.IsZooming)

@@ -176,9 +176,9 @@ namespace Charting {
 
                 ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.Find(properties, "property.HighlightMarkingsStep");
                 if (prop != null) {
-                    // The highlight flag travels in the AllowNoneColor field of the step object.
-                    highlightMarkingsEnabled = ((CheckedValue)prop.Value).AllowNoneColor;
-                    highlightMarkingsStep = ((CheckedValue)prop.Value).Step;
+                    // The highlight flag travels in the IsChecked field of the step object.
+                    highlightMarkingsEnabled = ((CheckedValue)prop.Value).IsChecked;
+                    highlightMarkingsStep = (int)((CheckedValue)prop.Value).Amount;
                 }
 
                 prop = ChartStyles.PropertyItem.Find(properties, "GridPriceHighLight");

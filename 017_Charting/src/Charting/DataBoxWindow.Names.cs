@@ -68,7 +68,6 @@ namespace Charting
         /// <summary>The box's rows by kind, and the group of rows shown now.</summary>
         protected Dictionary<InfoWindowItemType, InfoWindowItem> drawItems;
         protected internal ItemGroup lastDataType;
-        protected ItemGroup group { get { return lastDataType; } set { lastDataType = value; } }
         protected internal ref Rectangle csb => ref bounds;
 
         protected partial class InfoWindowItem

@@ -14,7 +14,7 @@ namespace Charting
 		public DrawdownInfoWindow(ChartWindow window)
 			: base(window)
 		{
-			group = ItemGroup.Drawdown;
+			lastDataType = ItemGroup.Drawdown;
 		}
 
 		protected override Dictionary<InfoWindowItemType, InfoWindowItem> InitItems()

@@ -358,7 +358,7 @@ namespace Charting {
                     }
                 }
                 // 绘制昨收价
-                if (this.ShowPrevCloseLine && !double.IsNaN(mqParams.Instrument.InstrumentDayInfo.GetPrevClose())) {
+                if (this.ShowPrevCloseLine && !double.IsNaN(mqParams.Instrument.InstrumentDayInfo.GetPrevClosePrice(null))) {
                     this.DrawReferenceLine(LabelType.PrevClose, gr, window, mqParams);
                 }
                 // 绘制结算价
@@ -502,7 +502,7 @@ namespace Charting {
 
             switch (type) {
                 case LabelType.PrevClose: {
-                    price = p.Instrument.InstrumentDayInfo.GetPrevClose();
+                    price = p.Instrument.InstrumentDayInfo.GetPrevClosePrice(null);
                     text = this.prevCloseCaption;
                     pen = this.prevClosePen;
                     break;

@@ -245,8 +245,8 @@ namespace Charting
             try
             {
                 m_HistoryParams = m_Chart.CreateHistoryParams();
-                m_HistoryParams.DateFrom = new DateTime(1972, 1, 1).Ticks;
-                m_HistoryParams.DateTo = new DateTime(Utils.ServerTime.Year - 1, 12, 31).Ticks;
+                m_HistoryParams.StartTicks = new DateTime(1972, 1, 1).Ticks;
+                m_HistoryParams.EndTicks = new DateTime(Utils.ServerTime.Year - 1, 12, 31).Ticks;
                 Charting3.ChartHost item = AppHost.AppContext.Instance.AccountData.GetCashItem(m_Chart.CurrentCashItem.InstrumentDescription, m_Chart.CurrentCashItem.TimeFrame.Period, 0, null, false, m_HistoryParams);
                 SetNewCashItem(item);
             }

@@ -28,7 +28,7 @@ namespace Charting
 
         public SeriesInfoWindow(ChartWindow window) : base(window)
         {
-            group = ItemGroup.None;
+            lastDataType = ItemGroup.None;
             valueStringFormat = (StringFormat)TextFormats.CenterCenter.Clone();
         }
         #endregion

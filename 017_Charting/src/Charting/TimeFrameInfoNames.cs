@@ -6,8 +6,8 @@ namespace Charting
 {
     /// <summary>
     /// The chart's files read the time frame of a series (Charting3.TimeFrameInfo) under other
-    /// names: its period in minutes, its price (history) type, the kind of study it builds
-    /// (clusters, market profile, Renko, ticks), the level 2 and volume dot flags and its copies.
+    /// names: its period in seconds, its chart type, the kind of study it builds (clusters,
+    /// market profile, Renko, ticks) and the kind of data its bars are made of.
     /// </summary>
     public static class TimeFrameInfoNames
     {
@@ -21,7 +21,6 @@ namespace Charting
 
             /// <summary>The kind of chart (as ChartHost.GetChartType: 0 ticks, 1 bars) and the history type it is built from (4 trades).</summary>
             public int GetChartType() { return t.Period == 0 ? 0 : 1; }
-            public int SourceKind => t.HistoryType;
 
             /// <summary>
             /// What the series shows: clusters or a market profile (the study the time frame's
@@ -39,8 +38,6 @@ namespace Charting
                     return SelectionKind.TimeTick;
                 return SelectionKind.Standard;
             }
-
-            public SelectionKind GetSelectionKind() { return t.GetKind(); }
 
             /// <summary>
             /// The study the series' bars are built for (the kind of the mode's trade analysis): clusters, a market
@@ -82,16 +79,6 @@ namespace Charting
 
             #endregion
 
-            #region flags and copies
-
-            public bool ShowLevel2 { get => t.IsLevel2Visible; set => t.IsLevel2Visible = value; }
-            public bool ShowVolumeDots { get => t.IsVolumeDotsVisible; set => t.IsVolumeDotsVisible = value; }
-            public TimeFrameInfo Copy() { return t.Duplicate(); }
-            public TimeFrameInfo Copy(int period) { return t.CopyWith(period); }
-            public TimeFrameInfo CloneWith(int historyType, SpreadPlan plan, bool onlyMainSession) { return t.CopyWith(historyType, plan, onlyMainSession); }
-            public TimeFrameInfo CloneWith(int period, int historyType) { return t.CopyWith(period, historyType); }
-
-            #endregion
         }
 
         extension(TimeFrameInfo)
@@ -122,14 +109,6 @@ namespace Charting
             }
         }
 
-        extension(ProfileAnalysis p)
-        {
-            /// <summary>
-            /// The period each profile of a market profile chart covers.
-            /// </summary>
-            public TimePeriods Unit => p.BuildFromPeriod;
-            public int Count => p.BuildFromPeriodValue;
-        }
     
         /// <summary>
         /// The volume profile's names of the data kinds: minute bars and day bars are both plain

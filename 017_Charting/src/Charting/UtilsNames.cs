@@ -100,21 +100,10 @@ namespace Charting
                 }
             }
 
-            /// <summary>
-            /// The history range of a request adjusted for the instrument (the chart's name of
-            /// CorrectChartDataPeriod; the last flag keeps both ends of the range).
-            /// </summary>
-            public static void AdjustRange(ref long fromTicks, ref long toTicks, InstrumentDescription description, ChartHost cashItem, object options, bool alignToSession, bool fixedRange)
-            {
-                CorrectChartDataPeriod(ref fromTicks, ref toTicks, description, cashItem, options, alignToSession, fixedRange);
-            }
-
             #endregion
 
             #region program switches under the chart's names
 
-            /// <summary>The charts' cursors move together (the general setting "synhronizeCursor").</summary>
-            public static bool SyncCursorEnabled => Utils.syncCrossHair;
             /// <summary>Alerts are hidden or not allowed for this user.</summary>
             public static bool AlertsDisabled => !AlertManagement.AlertManager.Instance.IsEnabled;
 
@@ -180,8 +169,6 @@ namespace Charting
 
             #region trading modes (the flags the chart's trading lines test)
 
-            /// <summary>The terminal is in read-only mode: no trading from the chart.</summary>
-            public static bool IsReadOnly() => Utils.IsReadOnlyMode;
             /// <summary>The simplified retail mode (fewer buttons on the SL/TP lines): 018 has no such mode, so false.</summary>
             public static bool IsRetail() => false;
             /// <summary>A click on the chart picks a price for the order entry (no such mode in 018): false.</summary>

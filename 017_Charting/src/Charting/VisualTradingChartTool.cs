@@ -219,7 +219,7 @@ namespace Charting
                     OrderValidator.CheckAvailableTypes(new OrderTypeRequest(new List<Account>() { _account }, Instrument, OrderTypeStop, prodType)).Allowed) &&
                     Chart?.MainWindow?.ToolManager != null &&
                     Chart.MainWindow.ToolManager.HoveredTool == null &&
-                    !Utils.IsReadOnly() && !AdvancedChartControl.TradingLimitingEnabled;
+                    !Utils.IsReadOnlyMode && !AdvancedChartControl.TradingLimitingEnabled;
 
                 return allowQuickTrade && isQuickTradeEnabled && !Chart.IsLocked;
             }
@@ -781,7 +781,7 @@ namespace Charting
             {
                 if (HoveredTool is TradingChartTool && e.Button == MouseButtons.Left)
                 {
-                    if (Utils.IsReadOnly())
+                    if (Utils.IsReadOnlyMode)
                         return null;
 
                     if (!_showPositions && HoveredTool.GetType() == typeof(PositionOverlay) ||

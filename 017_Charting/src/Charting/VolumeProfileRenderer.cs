@@ -936,7 +936,7 @@ namespace Charting
 			case VolumeMode.sellVolume:
 				return info.SellVolume;
 			case VolumeMode.ticks:
-				return info.GetTicks();
+				return info.TradeCount;
 			case VolumeMode.averageSize:
 				return info.AverageSize;
 			case VolumeMode.averageSizeBuy:
@@ -950,7 +950,7 @@ namespace Charting
 			case VolumeMode.customVolumeSell:
 				return info.GetCustomSellVolume(ChartDrawingUtils.ConvertLotsValue(instr, customAmount, false));
 			case VolumeMode.trades:
-				return info.NumTrades;
+				return info.TradeCount;
 			case VolumeMode.customVolumeAverage:
 				return info.AverageSize;
 			default:
@@ -1001,7 +1001,7 @@ namespace Charting
 					ClearData();
 					// maxValue and minValue are filled here as the price extremes of the built
 					// profile.
-					volumeData = BarStatisticsData.BuildProfile((Charting3.IBarCollection)DataSource, StartDate, EndDate, pipsSize, ref maxValue, ref minValue);
+					volumeData = BarStatisticsData.BuildProfileWithRange((Charting3.IBarCollection)DataSource, StartDate, EndDate, pipsSize, out minValue, out maxValue);
 					dataDirty = true;
 				}
 				// Clear the thread reference before IsLoading, so a later CancelLoad does not

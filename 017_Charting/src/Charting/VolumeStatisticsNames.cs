@@ -17,10 +17,6 @@ namespace Charting
         {
             #region volumes and counts
 
-            public int NumTrades => s.TradeCount;
-
-            public double GetTicks() { return s.TradeCount; }
-
             public double GetMaxAskVolume() { return MaxKey(s.BuyVolumesByPrice); }
             public double GetMaxBidVolume() { return MaxKey(s.SellVolumesByPrice); }
 
@@ -72,28 +68,6 @@ namespace Charting
             }
 
             #endregion
-        }
-
-        extension(VolumeStatistics)
-        {
-
-            /// <summary>
-            /// The profile of the bars of the time range by price level (rounded to the step), with
-            /// the highest and lowest traded price of the range (BuildProfileWithRange; NaN when
-            /// the range has no trade).
-            /// </summary>
-            public static Dictionary<double, VolumeStatistics> BuildProfile(IBarCollection data, System.DateTime fromTime, System.DateTime toTime, double step, ref double max, ref double min)
-            {
-                return VolumeStatistics.BuildProfileWithRange(data, fromTime, toTime, step, out min, out max);
-            }
-
-            /// <summary>
-            /// The period-by-period profile's name of the same (lowest price first, then highest).
-            /// </summary>
-            public static Dictionary<double, VolumeStatistics> Collect(IBarCollection data, System.DateTime fromTime, System.DateTime toTime, double step, ref double min, ref double max)
-            {
-                return VolumeStatistics.BuildProfileWithRange(data, fromTime, toTime, step, out min, out max);
-            }
         }
 
         private static double MaxKey(Dictionary<double, int> sizes)

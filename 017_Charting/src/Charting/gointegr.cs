@@ -643,10 +643,9 @@ namespace Charting
                     // Aligns the start day to a multiple of stepVal counted from the 1st of the
                     // month: with stepVal 3 and day 8 the remainder is 1, so bins start on day 7.
                     remainder = (start.Day - 1) % stepVal;
-                    start = AppHost.AppContext.Instance.GetSettings().UTCToHomeTime(
+                    start = AppHost.AppContext.Instance.GetSettings().ToLocalTime(
                         new DateTime(start.Year, start.Month, start.Day - remainder),
-                        AppHost.AppContext.Instance.AccountData.DCache,
-                        false);
+                        AppHost.AppContext.Instance.AccountData.DCache);
                     // Period lengths are in .NET ticks of 100 ns: 864000000000 ticks is one day,
                     // so with stepVal 3 the window is 3 days.
                     period = 864000000000;
@@ -668,9 +667,8 @@ namespace Charting
                 case TimePeriods.Week:
                     // Moves back to Monday of the current week, since DayOfWeek counts Sunday as
                     // 0. On a Sunday this gives the following Monday, because -0 + 1 is +1.
-                    start = AppHost.AppContext.Instance.GetSettings().UTCToHomeTime(new DateTime(start.Year, start.Month, start.Day).AddDays(-(int)start.DayOfWeek + 1),
-                        AppHost.AppContext.Instance.AccountData.DCache,
-                        false);
+                    start = AppHost.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(start.Year, start.Month, start.Day).AddDays(-(int)start.DayOfWeek + 1),
+                        AppHost.AppContext.Instance.AccountData.DCache);
                     // One week is 6048000000000 ticks, which is 7 times the day period.
                     period = 6048000000000;
                     break;
@@ -735,8 +733,8 @@ namespace Charting
                             foreach (VolumeBin volumeProfile in VolumeProfiles)
                             {
                                 ClusterSelection selection = source.GetSelection(DataSource, Chart.CurrentAccount, volumeProfile.from.Ticks, volumeProfile.to.Ticks, null, false);
-                                volumeProfile._historicalPnLCumulated = BarStatisticsData.Collect((ClusterHistory)DataSource, volumeProfile.from, volumeProfile.to, pipsSize,
-                                    ref volumeProfile.MinPrice, ref volumeProfile.MaxPrice);
+                                volumeProfile._historicalPnLCumulated = BarStatisticsData.BuildProfileWithRange((ClusterHistory)DataSource, volumeProfile.from, volumeProfile.to, pipsSize,
+                                    out volumeProfile.MinPrice, out volumeProfile.MaxPrice);
 
                                 volumeProfile.Compute(Chart.CurrentInstrument, volumeMode, customAmount);
 
@@ -888,14 +886,14 @@ namespace Charting
             // The exact value 2011 is left out of the minute-data comparison, so it does not count
             // as coarse by itself.
             if (ChartSelection.NotSetFilter(filter, null) ||
-                (filter.ChartDataType == ChartDataType.Default && filter.GetSelectionKind() == SelectionKind.Base && filter.GetPeriodSeconds() > 0 && filter.GetPeriodSeconds() != 2011 && seconds <= filter.GetPeriodSeconds()))
+                (filter.ChartDataType == ChartDataType.Default && filter.GetKind() == SelectionKind.Base && filter.GetPeriodSeconds() > 0 && filter.GetPeriodSeconds() != 2011 && seconds <= filter.GetPeriodSeconds()))
             {
                 return true;
             }
 
             TimePeriods interval = filter.GetTimePeriod();
 
-            if (filter.GetSelectionKind() == SelectionKind.Range || filter.GetSelectionKind() == SelectionKind.Volume)
+            if (filter.GetKind() == SelectionKind.Range || filter.GetKind() == SelectionKind.Volume)
             {
                 if (interval != TimePeriods.Tick && seconds <= filter.GetPeriodSeconds())
                     return true;

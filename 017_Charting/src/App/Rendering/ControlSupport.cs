@@ -667,10 +667,10 @@ namespace App.Rendering
 
                 // The tooltip shows the first nested reason that is not allowed. An allowed item,
                 // or one with no nested reasons, gets its tooltip cleared.
-                if (allowedResponce != null && !allowedResponce.IsBlocked && allowedResponce.MethodNotAllowedResponses.Count > 0)
+                if (allowedResponce != null && !allowedResponce.IsBlocked && allowedResponce.Reasons.Count > 0)
                 {
                     //foreach_check_isAllowed
-                    foreach (var nestedMethodAllowedResponse in allowedResponce.MethodNotAllowedResponses)
+                    foreach (var nestedMethodAllowedResponse in allowedResponce.Reasons)
                     {
                         if (nestedMethodAllowedResponse.IsAllowed == false)
                         {
