@@ -70,7 +70,7 @@ namespace Tests.Panels015
                     Assert.True(dropDown.IsShown, "the drop-down list did not open");
 
                     InstrumentQuickTree tree = (InstrumentQuickTree)typeof(AccountLookup.AdvancedSymbolLookupDropDownForm)
-                        .GetProperty("instrumentTree", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dropDown);
+                        .GetField("quickTree", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dropDown);
                     List<InstrumentTreeNode> rows = tree.VisibleNodes;
                     Assert.Equal(new[] { "EUR/USD" }, rows.Select(node => node.Title).ToArray());
                     Assert.Equal(rows.Sum(node => node.Height) + dropDown.Padding.Vertical, dropDown.Height);

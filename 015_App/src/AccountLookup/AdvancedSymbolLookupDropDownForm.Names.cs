@@ -22,17 +22,11 @@ namespace AccountLookup
 {
 	/// <summary>
 	/// The names under which the compact symbol popup (SymbolLookup.SymbolLookupForm, derived from this form) reaches
-	/// the form's parts: the instrument tree, the header panel with the filter box and the type and exchange
-	/// filters, the collapse-all button, the name filter the next reload uses, and the base's mouse hook (the
-	/// popup keeps a keyboard hook of its own under the base's name).
+	/// the form's parts: the header panel with the filter box and the type and exchange filters, the collapse-all
+	/// button and the name filter the next reload uses.
 	/// </summary>
 	partial class AdvancedSymbolLookupDropDownForm
 	{
-		protected InstrumentQuickTree instrumentTree
-		{
-			get { return this.quickTree; }
-		}
-
 		protected Panel headerPanel
 		{
 			get { return this.topPanel; }
@@ -51,12 +45,6 @@ namespace AccountLookup
 		protected AdvancedButton collapseAllButton
 		{
 			get { return this.collapceAllButton; }
-		}
-
-		/// <summary>The handle of the mouse hook the popup base installs while the form is shown.</summary>
-		protected int mouseHookHandle
-		{
-			get { return this.hookHandle; }
 		}
 
 		protected string searchText

@@ -9,25 +9,13 @@ namespace Actions
 {
     /// <summary>
     /// The symbol lookup's instrument source (InstrumentSelector's IInstrumentCache) is the session's instrument
-    /// provider (Charting.IInstrumentProvider); these are its members under the names the selector calls them:
-    /// the batch-update event as the listener pair, the portfolio registry as the market listener provider (its
-    /// added / removed / replaced events and lookup by description), the remote search, the option contracts
-    /// request, the chain queries, lookup by name and the exchange list.
+    /// provider (Charting.IInstrumentProvider); these are the selector's questions to it: the instruments of the
+    /// lookup's kinds, and whether instruments are searched on the server.
     /// </summary>
     public static class InstrumentProviderNames
     {
         extension(Charting.IInstrumentProvider provider)
         {
-            public void AddInstrumentDescriptionListener(TradeHistory.InstrumentsEventHandler handler)
-            {
-                provider.InstrumentChanged += handler;
-            }
-
-            public void RemoveInstrumentDescriptionListener(TradeHistory.InstrumentsEventHandler handler)
-            {
-                provider.InstrumentChanged -= handler;
-            }
-
             /// <summary>
             /// The instruments of the lookup's kinds: options only beside stocks, portfolio instruments with combo
             /// strategies (as the symbol lookup's picker maps these flags).
@@ -54,40 +42,6 @@ namespace Actions
             {
                 App.DataSource.InstrumentCache cache = provider as App.DataSource.InstrumentCache;
                 return cache != null && cache.UseRemoteLookup;
-            }
-
-        }
-
-        extension(App.DataSource.IInstrumentRegistry registry)
-        {
-            public void AddMainMarketInstrumentListener(Action<InstrumentDescription> handler)
-            {
-                registry.InstrumentAdded += handler;
-            }
-
-            public void RemoveMainMarketInstrumentListener(Action<InstrumentDescription> handler)
-            {
-                registry.InstrumentAdded -= handler;
-            }
-
-            public void AddRemoveMainMarketInstrumentListener(Action<InstrumentDescription> handler)
-            {
-                registry.InstrumentRemoved += handler;
-            }
-
-            public void RemoveRemoveMainMarketInstrumentListener(Action<InstrumentDescription> handler)
-            {
-                registry.InstrumentRemoved -= handler;
-            }
-
-            public void AddUpdateMainMarketInstrumentListener(Action<InstrumentDescription, InstrumentDescription> handler)
-            {
-                registry.InstrumentReplaced += handler;
-            }
-
-            public void RemoveUpdateMainMarketInstrumentListener(Action<InstrumentDescription, InstrumentDescription> handler)
-            {
-                registry.InstrumentReplaced -= handler;
             }
 
         }

@@ -163,12 +163,12 @@ namespace Actions
             SelectedDescription = null;
             // Listeners are registered here and only removed in Dispose. A selector that is never
             // disposed keeps getting cache events.
-            DescriptionProvider.AddInstrumentDescriptionListener(MultiDataCache_OnAddInstrumentEvent);
+            DescriptionProvider.InstrumentChanged += MultiDataCache_OnAddInstrumentEvent;
             if (DescriptionProvider.InstrumentCache != null)
             {
-                DescriptionProvider.InstrumentCache.AddMainMarketInstrumentListener(OnAddMainInstrument);
-                DescriptionProvider.InstrumentCache.AddRemoveMainMarketInstrumentListener(OnRemoveMainInstrument);
-                DescriptionProvider.InstrumentCache.AddUpdateMainMarketInstrumentListener(OnUpdateMainInstrument);
+                DescriptionProvider.InstrumentCache.InstrumentAdded += OnAddMainInstrument;
+                DescriptionProvider.InstrumentCache.InstrumentRemoved += OnRemoveMainInstrument;
+                DescriptionProvider.InstrumentCache.InstrumentReplaced += OnUpdateMainInstrument;
             }
             if (Utils.StandardOEMBacktest) { LookupInstrumentType &= ~InstrumentTypeFlags.Stock; }
         }
@@ -702,12 +702,12 @@ namespace Actions
 
         public void Dispose()
         {
-            DescriptionProvider.RemoveInstrumentDescriptionListener(MultiDataCache_OnAddInstrumentEvent);
+            DescriptionProvider.InstrumentChanged -= MultiDataCache_OnAddInstrumentEvent;
             if (DescriptionProvider.InstrumentCache!=null) 
             { 
-                DescriptionProvider.InstrumentCache.RemoveMainMarketInstrumentListener(OnAddMainInstrument);
-                DescriptionProvider.InstrumentCache.RemoveRemoveMainMarketInstrumentListener(OnRemoveMainInstrument);
-                DescriptionProvider.InstrumentCache.RemoveUpdateMainMarketInstrumentListener(OnUpdateMainInstrument);
+                DescriptionProvider.InstrumentCache.InstrumentAdded -= OnAddMainInstrument;
+                DescriptionProvider.InstrumentCache.InstrumentRemoved -= OnRemoveMainInstrument;
+                DescriptionProvider.InstrumentCache.InstrumentReplaced -= OnUpdateMainInstrument;
             }            
         }
 

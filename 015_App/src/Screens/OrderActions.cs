@@ -134,7 +134,7 @@ namespace Screens
             // The text must not be null. The check only passes when "symbol" is found after the
             // first character. It shows the localized message plus " EURUSD on 12345" for symbol
             // EURUSD and account 12345.
-            if (Utils.__n3181bcc94ab4962869d7ceb8 && parameter.Message.IndexOf("symbol") > 0)
+            if (Utils.confirmClosePosition && parameter.Message.IndexOf("symbol") > 0)
             {
                 string value = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "symbol");
                 string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "account");
@@ -165,7 +165,7 @@ namespace Screens
                 });
                 return;
             }
-            if (Utils.__n3181bcc94ab4962869d7ceb8 && parameter.Message.IndexOf("symbol") > 0)
+            if (Utils.confirmClosePosition && parameter.Message.IndexOf("symbol") > 0)
             {
                 string value = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "symbol");
                 string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "account");
@@ -225,7 +225,7 @@ namespace Screens
             // Quantity is multiplied by 1 when the session flag is set, otherwise by the lot size,
             // e.g. 3 × 100 = 300. Type 10073 shows the same text as chars instead of a formatted
             // price.
-            return Utils.GetActionData(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.TimeInForce, chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.GetStopPrice(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).ProductCategory, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.__n016f7fd394792cbbf002f2e4());
+            return Utils.GetActionData(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.TimeInForce, chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.GetStopPrice(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).ProductCategory, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.IfEffectiveValue());
         }
 
         // The default source is the chart's own trading (an order cancelled on the chart); the

@@ -25,9 +25,6 @@ namespace Screens
             {
                 return order.Instrument != null ? order.Instrument.formatPrice(order.GetPrice(), true) : order.GetPrice().ToString();
             }
-
-            /// <summary>Whether the order works outside the trading hours (= IfEffectiveValue).</summary>
-            public bool? __n016f7fd394792cbbf002f2e4() => order.IfEffectiveValue();
         }
 
         extension(Utils)
@@ -40,12 +37,6 @@ namespace Screens
             {
                 return (account != null && account.LockedBySomebody) || (instrument != null && !string.IsNullOrEmpty(instrument.locked));
             }
-
-            /// <summary>
-            /// The "confirm closing positions" setting (Utils.confirmClosePosition): with it on, a cancel's answer
-            /// saying the position was closed meanwhile is shown (as the table alerts' close action reads it).
-            /// </summary>
-            public static bool __n3181bcc94ab4962869d7ceb8 => Utils.confirmClosePosition;
 
             /// <summary>The warning that the orders bound to the cancelled one go with it (their ids).</summary>
             public static string __n3243c8fe8e55962f22d9bad4(OrderTypes.ProtectiveOrder order, List<OrderTypes.ProtectiveOrder> boundOrders)

@@ -3,18 +3,10 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 namespace Screens
 {
     /// <summary>
-    /// The names the time-frame panel reads a time frame by (its data type and the study it builds)
-    /// and its labels' auto-size switches. Kept to the panel's namespace: the chart's own GetKind /
-    /// GetDataType names on time frames mean other things.
+    /// The time-frame panel's name for its labels' auto-size switches.
     /// </summary>
     internal static class TimeFramePropertiesPanelFrameNames
     {
-        /// <summary>The study the time frame builds: clusters, a market profile, or none (GetCompareType).</summary>
-        internal static Parties.SeriesKind GetKind(this Parties.TimeFrame timeFrame)
-        {
-            return timeFrame.GetCompareType();
-        }
-
         extension(AdvancedLabel label)
         {
             /// <summary>The label's auto-size steps (see LabelAutoSizeSteps).</summary>

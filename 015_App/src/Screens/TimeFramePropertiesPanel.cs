@@ -341,11 +341,11 @@ namespace Screens
                 // visible.
                 return tFInfo.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Default || (tFInfo.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Default && tFInfo.Period != 2011);
             }
-            if (tFInfo.GetKind() == Parties.SeriesKind.Cluster)
+            if (tFInfo.GetCompareType() == Parties.SeriesKind.Cluster)
             {
                 return Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_CLUSTER") && !isMultiInstrumentSelected;
             }
-            if (tFInfo.GetKind() == Parties.SeriesKind.MarketProfile)
+            if (tFInfo.GetCompareType() == Parties.SeriesKind.MarketProfile)
             {
                 return Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE") && !isMultiInstrumentSelected;
             }

@@ -45,8 +45,8 @@ namespace SymbolLookup
             base.ShowInTaskbar = false;
             base.FormBorderStyle = FormBorderStyle.None;
 
-            instrumentTree.IsSmallLookup = true;
-            instrumentTree.SelectionMode = App.Trees.SelectionMode.Single;
+            quickTree.IsSmallLookup = true;
+            quickTree.SelectionMode = App.Trees.SelectionMode.Single;
             this.collapseAllButton.Visible = this.typeFilterButton.Visible = this.exchangeFilterButton.Visible = false;
             this.headerPanel.Padding = Padding.Empty;
             this.filterTextBox.TextChanged -= OnFilterTextChanged;
@@ -82,7 +82,7 @@ namespace SymbolLookup
                 // The popup height is the summed height of the visible rows, capped at 250 px, so
                 // a 24 px row height with 3 rows gives 72 px; a larger list scrolls inside the
                 // tree.
-                int currentItemsWidth = instrumentTree.VisibleNodes.Sum(node => node.Height);
+                int currentItemsWidth = quickTree.VisibleNodes.Sum(node => node.Height);
                 if (currentItemsWidth > 250)
                     currentItemsWidth = 250;
                 // Padding is only added when rows exist, so an empty result list makes the height
@@ -214,7 +214,7 @@ namespace SymbolLookup
                                     parent.FlagImage = flag;
                                     parent.CategoryImages = new System.Collections.Generic.List<Image> { App.Rendering.InstrumentImageCache.GetCountryFlag(basCountryId, App.Runtime.ScaleMode.UI) };
                                 }
-                                instrumentTree.RootNodes.Add(parent);
+                                this.quickTree.RootNodes.Add(parent);
                             }
                             if (ActiveLookup == null || !ActiveLookup.IsOptionMasterMode)
                             {
@@ -286,7 +286,7 @@ namespace SymbolLookup
                             item.FlagImage = flag;
                             item.CategoryImages = new System.Collections.Generic.List<Image> { App.Rendering.InstrumentImageCache.GetCountryFlag(populateList[i].CountryId, App.Runtime.ScaleMode.UI) };
                             item.Tag = populateList[i];
-                            instrumentTree.RootNodes.Add(item);
+                            this.quickTree.RootNodes.Add(item);
                         }
                     }
                 }
@@ -343,14 +343,14 @@ namespace SymbolLookup
         public override void Localize()
         {
             base.Localize();
-            instrumentTree.EmptyTableText = string.Empty;
+            quickTree.EmptyTableText = string.Empty;
         }
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
             // Enter with no tree selection confirms the typed text and closes the popup; the
             // confirm call is not awaited.
-            if (e.KeyCode == Keys.Enter && instrumentTree.SelectedNode == null)
+            if (e.KeyCode == Keys.Enter && quickTree.SelectedNode == null)
             {
                 ActiveLookup?.ConfirmSearchAsync();
                 base.HideForm(null);
@@ -365,7 +365,7 @@ namespace SymbolLookup
         {
             if (strikeInstrument?.ForwardBaseInstrument == null) return null;
 
-            foreach (var n in instrumentTree.RootNodes)
+            foreach (var n in quickTree.RootNodes)
             {
                 // Only roots whose Data is a strike node are compared, because option roots store
                 // their last strike node in Data.
@@ -389,7 +389,7 @@ namespace SymbolLookup
             if (instrument == null)
                 return null;
 
-            foreach (var n in instrumentTree.RootNodes)
+            foreach (var n in quickTree.RootNodes)
             {
                 if (n.Title == baseInstrumentName)
                 {
@@ -410,7 +410,7 @@ namespace SymbolLookup
 
         private void updateRTNodesCheck()
         {
-            foreach (var n in instrumentTree.RootNodes)
+            foreach (var n in quickTree.RootNodes)
             {
                 if (n.HasChildNodes)
                 {
@@ -438,7 +438,7 @@ namespace SymbolLookup
                 // passes the message on down the hook chain.
                 var mouseHookStruct = (NativeMethods.MouseHookStruct)Marshal.PtrToStructure(lParam, typeof(NativeMethods.MouseHookStruct));
 
-                if (nCode < 0) return NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam);
+                if (nCode < 0) return NativeMethods.CallNextHookEx(base.hookHandle, nCode, wParam, lParam);
 
                 if (wParam.ToInt32() == WM_LBUTTONDOWN)
                 {
@@ -447,8 +447,8 @@ namespace SymbolLookup
                     // swallowed by returning -1.
                     if (this.Bounds.Contains(lastMousePoint))
                     {
-                        Point convertedLocation = instrumentTree.PointToClient(lastMousePoint);
-                        instrumentTree.HandleMouseDown(new MouseEventArgs(MouseButtons.Left, 1, convertedLocation.X, convertedLocation.Y, 0));
+                        Point convertedLocation = quickTree.PointToClient(lastMousePoint);
+                        quickTree.HandleMouseDown(new MouseEventArgs(MouseButtons.Left, 1, convertedLocation.X, convertedLocation.Y, 0));
                         return -1;
                     }
                     else
@@ -473,15 +473,15 @@ namespace SymbolLookup
                     HideForm(null);
                 }
 
-                return NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam);
+                return NativeMethods.CallNextHookEx(base.hookHandle, nCode, wParam, lParam);
             }
-            catch { return NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam); }
+            catch { return NativeMethods.CallNextHookEx(base.hookHandle, nCode, wParam, lParam); }
         }
         public int HandleKeyboardHook(int nCode, IntPtr wParam, IntPtr lParam)
         {
-            // This check passes mouseHookHandle to CallNextHookEx while the end of the method
-            // passes hookHandle.
-            if (nCode < 0) return NativeMethods.CallNextHookEx(mouseHookHandle, nCode, wParam, lParam);
+            // This check passes the base's mouse hook handle (base.hookHandle) to CallNextHookEx
+            // while the end of the method passes this form's keyboard hook handle (hookHandle).
+            if (nCode < 0) return NativeMethods.CallNextHookEx(base.hookHandle, nCode, wParam, lParam);
 
             // Keys is key pressed
             var key = (Keys)Marshal.ReadInt32(lParam);
@@ -495,7 +495,7 @@ namespace SymbolLookup
                     OnKeyDown(new KeyEventArgs(key));
                     return -1;
                 }
-                else if (instrumentTree.ProcessNavigationKey(key))
+                else if (quickTree.ProcessNavigationKey(key))
                 {
                     return -1;
                 }
@@ -544,8 +544,8 @@ namespace SymbolLookup
         {
             if (this.Visible)
             {
-                instrumentTree.RootNodes.Clear();
-                instrumentTree.RequestRedraw();
+                quickTree.RootNodes.Clear();
+                quickTree.RequestRedraw();
                 // The loading flag is set on the main form's thread through Invoke, so
                 // RefreshItems can be called from other threads.
                 Screens.MainForm.Instance.Invoke(new Func<bool>(() => IsLoading = true));

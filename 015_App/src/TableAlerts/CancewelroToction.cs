@@ -100,12 +100,12 @@ namespace TableAlerts {
 				return;
 			}
 			
-			if(parameter != null && parameter.Response != null){
+			if(parameter != null && parameter.Message != null){
 				// Any reply containing "<error code" counts as a failure, and anything else counts
 				// as success.
-				if(parameter.Response.IndexOf("<error code") > -1){
+				if(parameter.Message.IndexOf("<error code") > -1){
 					this.ShowAlertMessage(Charting.Localization2.Translate("AdditionalProperty.Cancel order:")+
-						" "+Charting.Localization2.Translate(OrderTypes.MessageParser.GetValue(parameter.Response,"error")));
+						" "+Charting.Localization2.Translate(OrderTypes.MessageParser.GetValue(parameter.Message,"error")));
 				}else{
 					this.ShowAlertMessage(Charting.Localization2.Translate("AdditionalProperty.Order canceled successfully"));
 				}

@@ -90,7 +90,7 @@ namespace TableAlerts {
                         await Task.Run(() =>
                         {
                             ClosePositionMessage netCloseParam = pos.CreateCloseMessage(PlacedFrom.TABLE_ALERT);
-                            ((IClosePositionFields)netCloseParam).Callback = this.OnClosePositionResponse;
+                            ((IClosePositionFields)netCloseParam).Venue = this.OnClosePositionResponse;
                             ((ITradingEntity)pos).GetDataCache().VendorStream.ClosePosition(netCloseParam);
                         });
                     }
@@ -113,7 +113,7 @@ namespace TableAlerts {
         /// </summary>
         void OnClosePositionResponse(CloseRequest parameter)
 		{
-			if(parameter == null || parameter.Response == null) {
+			if(parameter == null || parameter.Message == null) {
                 return;
             }
 
@@ -123,11 +123,11 @@ namespace TableAlerts {
 				return;
 			}
 			
-            if(parameter.Response.IndexOf("<error code") > -1){
+            if(parameter.Message.IndexOf("<error code") > -1){
             	this.ShowAlertMessage(Charting.Localization2.Translate("AdditionalProperty.Close position:")+
-            	         " "+Charting.Localization2.Translate(XmlParser.GetValue(parameter.Response,"error")));
-            }else if(parameter.Response.Contains("order-id")){
-                this.ShowAlertMessage(Localizer.GetString("AdditionalProperty.Position: {1} closed successfully",new string[]{XmlParser.GetValue(parameter.Response,"order-id")},null));
+            	         " "+Charting.Localization2.Translate(XmlParser.GetValue(parameter.Message,"error")));
+            }else if(parameter.Message.Contains("order-id")){
+                this.ShowAlertMessage(Localizer.GetString("AdditionalProperty.Position: {1} closed successfully",new string[]{XmlParser.GetValue(parameter.Message,"order-id")},null));
             }else{
             	this.ShowAlertMessage(Charting.Localization2.Translate("AdditionalProperty.Position closed successfully"));
             }
@@ -135,12 +135,12 @@ namespace TableAlerts {
             // The check uses > 0, not > -1, so "symbol" found at index 0 does not count. When the
             // confirmation setting is off or no symbol is present, the reply goes to the general
             // server-message handler instead.
-            if(Utils.ShowCloseConfirmation && parameter.Response.IndexOf("symbol") > 0){
-                var symbol = XmlParser.GetAttribute(parameter.Response, "position-closed", "symbol");
-                var account = XmlParser.GetAttribute(parameter.Response, "position-closed", "account");
+            if(Utils.confirmClosePosition && parameter.Message.IndexOf("symbol") > 0){
+                var symbol = XmlParser.GetAttribute(parameter.Message, "position-closed", "symbol");
+                var account = XmlParser.GetAttribute(parameter.Message, "position-closed", "account");
                 OrderEntry2.AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.closePosition.positionWasClose")+" "+symbol+" on "+account, Charting.Localization2.Translate("Confirmation"));
             }else{
-                Utils.Log("Server", parameter.Response, global::OrderTypes.QuoteField2.Information, default(Trading.Orders.QuoteField), false);
+                Utils.Log("Server", parameter.Message, global::OrderTypes.QuoteField2.Information, default(Trading.Orders.QuoteField), false);
             }
 		}
 		

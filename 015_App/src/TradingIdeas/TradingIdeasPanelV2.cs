@@ -254,7 +254,7 @@ namespace TradingIdeas
             panel.Location = new Point(workspaceFormBounds.X, workspaceFormBounds.Y);
             // The panel starts at zero width and may grow to 335, which matches CaptionWidth and
             // the list's minimum width.
-            panel.PanelSize = new Size(0, workspaceFormBounds.Height);
+            panel.SetDetachedSize(new Size(0, workspaceFormBounds.Height));
             panel.MinimumSize = new Size(0, workspaceFormBounds.Height);
             panel.MaximumSize = new Size(335, workspaceFormBounds.Height);
             panel.SetSizeLimited(0, workspaceFormBounds.Height);

@@ -715,7 +715,7 @@ namespace App.AutoTrading
 			base.UpdatePadding();
 			// The horizontal content padding is forced to zero; the base top and bottom padding
 			// are kept.
-			SetPanelPadding(new Padding(0, ContentPadding.Top, 0, ContentPadding.Bottom));
+			SetPanelPadding(new Padding(0, Padding.Top, 0, Padding.Bottom));
 		}
 
 		public override void UpdateTotal()

@@ -31,7 +31,7 @@ namespace App.GainersLosers
         /// The row's instrument as the panel links and reselects it: the record's tradable id, the route
         /// (exchange code) it trades on and its symbol.
         /// </summary>
-        public GainersLosersTradable Tradable => new GainersLosersTradable(entry.InstrumentId, entry.Interval, entry.Name);
+        public GainersLosersTradable Tradable => new GainersLosersTradable((int)entry.AlgorithmId, entry.Interval, entry.Name);
 
         public object getValue(int column)
         {

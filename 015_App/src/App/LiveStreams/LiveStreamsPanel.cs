@@ -435,7 +435,7 @@ namespace App.LiveStreams
 
 			panel.Location = new Point(workspaceFormBounds.X, workspaceFormBounds.Y);
 
-			panel.PopupSize = new Size(0, workspaceFormBounds.Height);
+			panel.SetDetachedSize(new Size(0, workspaceFormBounds.Height));
 
 			panel.MinimumSize = new Size(0, workspaceFormBounds.Height);
 

@@ -6,82 +6,12 @@ using LorbeVik.Cache.Instruments;
 namespace App.MutualClosing
 {
     /// <summary>
-    /// The mutual close request is the session's close request (App.Messages.OrderDetailsMessage, which the data
-    /// cache's SendClosePosition sends); these are its fields under the names the mutual closing form fills them,
-    /// in the places a position's own close request (Position2.CreateOrderRequest) and the connection's close
-    /// (OrderExecutor.ClosePositionOnVendor, CancelOrdersForStrategy) keep them: the message type in Quantity, the
-    /// amount in Price, the close price in StopPrice, the positions closed together in Errors (a mutual close is
-    /// the request with that list), the operation in Side, the power of attorney in Remarks, the receiving broker
-    /// in Sequence, the result callback in Venue.
+    /// What the mutual closing form asks of the session around its close request (App.Messages.OrderDetailsMessage,
+    /// which the data cache's SendClosePosition sends): the final status it shows, the order comment and the
+    /// connection's trading side.
     /// </summary>
     internal static class ClosePositionNames
     {
-        extension(global::App.Messages.OrderDetailsMessage request)
-        {
-            public void SetMessageType(int messageType)
-            {
-                request.Quantity = messageType;
-            }
-
-            public void SetInstrument(global::Trading.Orders.IInstrument instrument)
-            {
-                request.Contract = instrument;
-            }
-
-            public void SetInstrumentCode(InstrumentDescription description)
-            {
-                request.Instrument = description;
-            }
-
-            public void SetQuantity(double amount)
-            {
-                request.Price = amount;
-            }
-
-            public void SetPrice(double price)
-            {
-                request.StopPrice = price;
-            }
-
-            public void SetPlacedFrom(PlacedFrom placedFrom)
-            {
-                request.Origin = (global::Charting.ActiveTradeManager.PlacedFrom)(int)placedFrom;
-            }
-
-            public global::Charting.ActiveTradeManager.OrderRequestKind? Operation
-            {
-                get { return request.Side; }
-                set { request.Side = value; }
-            }
-
-            public void SetPowerOfAttorney(string powerOfAttorney)
-            {
-                request.Remarks = powerOfAttorney;
-            }
-
-            public void SetReceivedBy(int? receivedBy)
-            {
-                request.Sequence = receivedBy;
-            }
-
-            public void SetComment(string comment)
-            {
-                request.Comment = comment;
-            }
-
-            public ArrayList PositionIds
-            {
-                get { return request.Errors; }
-                set { request.Errors = value; }
-            }
-
-            public global::Connections.ResultCallback Callback
-            {
-                get { return request.Venue; }
-                set { request.Venue = value; }
-            }
-        }
-
         extension(PlacedFrom)
         {
         }

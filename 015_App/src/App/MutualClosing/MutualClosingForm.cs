@@ -383,10 +383,15 @@ namespace App.MutualClosing
 				// here, and the casts below would then fail.
 				IPosition position = positions.Cast<IPosition>().OrderBy(p => p.GetOpenTime()).FirstOrDefault();
 
-				fields.SetMessageType(50000);
+				// The fields sit where a position's own close request (Position2.CreateOrderRequest) and the
+				// connection's close (OrderExecutor.ClosePositionOnVendor, CancelOrdersForStrategy) keep them: the
+				// message type in Quantity, the amount in Price, the close price in StopPrice, the positions closed
+				// together in Errors, the operation in Side, the power of attorney in Remarks, the receiving broker
+				// in Sequence, the result callback in Venue.
+				fields.Quantity = 50000;
 
-				fields.SetInstrument(((Position)position).GetInstrument());
-				fields.SetInstrumentCode(fields.Contract.InstrumentDescription);
+				fields.Contract = ((Position)position).GetInstrument();
+				fields.Instrument = fields.Contract.InstrumentDescription;
 
 				// The quantity is the smallest amount among the positions, which is the part that
 				// can be offset on both sides. For example, amounts of 5 and 3 give a quantity of
@@ -401,14 +406,14 @@ namespace App.MutualClosing
 					}
 				}
 
-				fields.SetQuantity(d);
+				fields.Price = d;
 
-				fields.SetPrice(Utils.GetValueOrDefault(((Position)position).GetPrice(), 0.0));
+				fields.StopPrice = Utils.GetValueOrDefault(((Position)position).GetPrice(), 0.0);
 
 				// The list is attached to the request first and filled with ids afterwards.
 				// Because the request holds the same ArrayList instance, it sees every id added
 				// below.
-				closeRequest.PositionIds = closePositionIds;
+				closeRequest.Errors = closePositionIds;
 
 				foreach (IPosition pos in positions)
 				{
@@ -416,15 +421,15 @@ namespace App.MutualClosing
 				}
 
 				fields.Account = ((Position)position).GetAccount();
-				fields.SetPlacedFrom(PlacedFrom.OTHER);
-				fields.Operation = global::Charting.ActiveTradeManager.OrderRequestKind.MutualClose;
+				fields.Origin = (global::Charting.ActiveTradeManager.PlacedFrom)(int)PlacedFrom.OTHER;
+				fields.Side = global::Charting.ActiveTradeManager.OrderRequestKind.MutualClose;
 				fields.ProductType = ((Position)position).ProductCategory;
-				fields.SetPowerOfAttorney(powerOfAttorney);
-				fields.SetReceivedBy(receivedBy);
+				fields.Remarks = powerOfAttorney;
+				fields.Sequence = receivedBy;
 				
-				fields.SetComment(Utils.GetOrderComment(((Position)position).GetAccount(), ((Position)position).GetInstrument()));
+				fields.Comment = Utils.GetOrderComment(((Position)position).GetAccount(), ((Position)position).GetInstrument());
 
-				fields.Callback = closePositionsCallback;
+				fields.Venue = closePositionsCallback;
 
 				((Position)(IPosition)positions[0]).GetConnection().GetTradingProcessor().SendClosePosition(closeRequest);
 			}

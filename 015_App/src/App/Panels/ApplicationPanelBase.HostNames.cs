@@ -5,7 +5,7 @@ namespace App.Panels
 {
     /// <summary>
     /// The panel base's names the auto-trading panel uses for itself and the sub-panels it hosts: the rows' menu,
-    /// the toolbar switch, the content padding, whether the panel is saved with the workspace, whether its dialogs
+    /// the toolbar switch, whether the panel is saved with the workspace, whether its dialogs
     /// take it as owner, the size it opens with, the DPI scaling, the caption bar's style and the panel's mode.
     /// </summary>
     public abstract partial class ApplicationPanelBase
@@ -24,13 +24,6 @@ namespace App.Panels
         public ContextMenuStrip ItemsMenu
         {
             get { return itemsMenu ?? (itemsMenu = new ContextMenuStrip()); }
-        }
-
-        /// <summary>The content area's padding (what SetContentPadding sets: the panel's Padding).</summary>
-        public Padding ContentPadding
-        {
-            get { return Padding; }
-            set { SetPanelPadding(value); }
         }
 
         /// <summary>The panel is saved with the workspace (a sub-panel hosted inside another panel is set false; held).</summary>

@@ -1165,7 +1165,7 @@ namespace App.Panels
             // The exchange code is used here, while filtering and grouping use item.Exchange.
             var instrumentDescriptionsCache = Core2.AppContext.Instance.AccountData.DCache.TradeRiskCache;
             string exchange = gainerLoserData.Interval.ToString();
-            int instrumentId = gainerLoserData.InstrumentId;
+            int instrumentId = (int)gainerLoserData.AlgorithmId;
             string curreancy = gainerLoserData.Category;
             // When DataValidation is set, the item is shown only if the instrument data exists
             // with the true flag and does not exist with the false flag. Otherwise it needs the

@@ -202,12 +202,12 @@ namespace App.Panels
             {
                 // The subscription taken when a tab was selected is found again by matching the
                 // selected list's id, because the request id is not stored on the panel.
-                var algorithmWorker = AppContext.Instance?.AccountData?.DCache?.TickChecker;
+                var algorithmWorker = AppContext.Instance?.AccountData?.DCache?.marketDepthCache;
                 if (algorithmWorker != null)
                 {
                     long commonId = algorithmWorker.GetAlgorithmsByType(AlgorithmType.HeatMapListId)
-                                           .FirstOrDefault(a => a.GetUserInstrumentListIDs().Contains(instrumentList.GetId()))
-                                           ?.RequestID ?? -1;
+                                           .FirstOrDefault(a => a.RouteIds.Contains(instrumentList.GetId()))
+                                           ?.Id ?? -1;
                     // -1 is the "not found" marker from the lookup above, so nothing is removed
                     // when no algorithm matches.
                     if (commonId != -1)
@@ -346,7 +346,7 @@ namespace App.Panels
             // for an earlier set of lists does not keep going next to the new one.
             cancelHeatmapOptionsAbsenceChecking?.Cancel();
             cancelHeatmapOptionsAbsenceChecking = new CancellationTokenSource();
-            var algorithmWorker = AppContext.Instance?.AccountData?.DCache?.TickChecker;
+            var algorithmWorker = AppContext.Instance?.AccountData?.DCache?.marketDepthCache;
             // SelectedTabIndex is a tab position, not a list id, yet the comparer below checks it
             // against list ids, so the list ordered first is whichever has an id equal to the
             // selected tab's position.
@@ -371,7 +371,7 @@ namespace App.Panels
             // list id because the set treats equal ids as duplicates.
             foreach (Algorithm2 algorithm in algorithmWorker.GetAlgorithmsByType(AlgorithmType.HeatMapListId))
             {
-                var neededLists = targetHeatmapLists.Where(hml => algorithm.GetUserInstrumentListIDs().Contains(hml.GetId()));
+                var neededLists = targetHeatmapLists.Where(hml => algorithm.RouteIds.Contains(hml.GetId()));
                 if (neededLists != null)
                     pieceList.UnionWith(neededLists);
             }
@@ -387,9 +387,9 @@ namespace App.Panels
         { 
             InstrumentList newInstrumentList = ev?.RightTab?.Tag as InstrumentList;
             InstrumentList oldInstrumentList = ev?.LeftTab?.Tag as InstrumentList;
-            // With no session, account data or TickChecker the handler returns early, so nothing
+            // With no session, account data or algorithm cache the handler returns early, so nothing
             // is subscribed or loaded.
-            var oecAlgorithnsHandler = AppContext.Instance?.AccountData?.DCache?.TickChecker;
+            var oecAlgorithnsHandler = AppContext.Instance?.AccountData?.DCache?.marketDepthCache;
             if (oecAlgorithnsHandler == null)
                 return;
             long oldAlgorithmCommonId = -1,
@@ -398,12 +398,12 @@ namespace App.Panels
             // passed to add or remove.
             if (oldInstrumentList != null)
                 oldAlgorithmCommonId = oecAlgorithnsHandler.GetAlgorithmsByType(AlgorithmType.HeatMapListId)
-                    .FirstOrDefault(a => a.GetUserInstrumentListIDs().Contains(oldInstrumentList.GetId()))
-                    ?.RequestID ?? -1;
+                    .FirstOrDefault(a => a.RouteIds.Contains(oldInstrumentList.GetId()))
+                    ?.Id ?? -1;
             if (newInstrumentList != null)
                 newAlgorithmCommonId = oecAlgorithnsHandler.GetAlgorithmsByType(AlgorithmType.HeatMapListId)
-                    .FirstOrDefault(a => a.GetUserInstrumentListIDs().Contains(newInstrumentList.GetId()))
-                    ?.RequestID ?? -1;
+                    .FirstOrDefault(a => a.RouteIds.Contains(newInstrumentList.GetId()))
+                    ?.Id ?? -1;
 
             // The old subscription is removed before the new one is added, so this panel is
             // subscribed to at most one heatmap algorithm at a time.

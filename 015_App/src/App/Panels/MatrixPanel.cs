@@ -194,8 +194,8 @@ namespace App.Panels
                 // The unchecked image is used for normal, pressed and disabled backgrounds, with a
                 // distinct image only on hover; the checked image serves as the border in every
                 // state.
-                state.SetBackground(toggleOff, toggleHover, toggleOff, toggleOff);
-                state.SetBorder(toggleOn, toggleOn, toggleOn, toggleOn);
+                state.SetBaseImages(toggleOff, toggleHover, toggleOff, toggleOff);
+                state.SetCheckedImages(toggleOn, toggleOn, toggleOn, toggleOn);
 
                 this.orderEntryButton.ApplyStyles(state);
 

@@ -447,11 +447,11 @@ namespace App.Portfolio {
                         // A benchmark value is matched by calendar date only, ignoring time of
                         // day. A day with no benchmark entry gets NaN, and the first match wins if
                         // dates repeat.
-                        var benchmarkItem = benchmarkReturns.FirstOrDefault(additonal => additonal.Time.Date == dailyResult.Time.Date);
+                        var benchmarkItem = benchmarkReturns.FirstOrDefault(additonal => additonal.Date.Date == dailyResult.Date.Date);
                         // The last argument is 1440 for daily portfolio rows and 43200 for asset
                         // rows. For example, 1440 is 24 × 60 and 43200 is 30 × 1440, if these are
                         // minutes.
-                        PositionStore.GetOrCreateRow(new PortfolioReturnsItem(account, dailyResult.Time, dailyResult.Value, benchmarkItem == null ? double.NaN : benchmarkItem.AdditionalValue, 1440));
+                        PositionStore.GetOrCreateRow(new PortfolioReturnsItem(account, dailyResult.Date, dailyResult.Percent, benchmarkItem == null ? double.NaN : benchmarkItem.Percent, 1440));
                     }
 
                     portfolioReturnsChartPanel.SetDailyResults(portfolioReturns);
@@ -461,7 +461,7 @@ namespace App.Portfolio {
                     foreach (AssetReturn dailyResult in assetsStatisticsData) {
                         // Asset rows use SelectedAccount, while portfolio rows use the account
                         // resolved from the response's account id.
-                        PositionStore.GetOrCreateRow(new PortfolioReturnsItem(SelectedAccount, dailyResult.Time, dailyResult.Value, ((AdditionalReturn)dailyResult).AdditionalValue, 43200));
+                        PositionStore.GetOrCreateRow(new PortfolioReturnsItem(SelectedAccount, dailyResult.Date, dailyResult.Percent, ((AdditionalReturn)dailyResult).Percent, 43200));
                     }
 
                     portfolioReturnsChartPanel.SetDailyResults(assetsStatisticsData);

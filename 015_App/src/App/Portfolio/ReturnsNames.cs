@@ -1,4 +1,3 @@
-using Charting3;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,29 +6,11 @@ using Connections;
 namespace App.Portfolio
 {
     /// <summary>
-    /// The returns panel's names for the statistics answers (the server's dated percent results), its
-    /// requests' outcome, the chart's bars and its drop-down button's look.
+    /// The returns panel's names for its requests' outcome, the accounts they were sent for and its drop-down
+    /// button's look.
     /// </summary>
     public static class ReturnsNames
     {
-        extension(PercentResult result)
-        {
-            /// <summary>The day (or month) of the return.</summary>
-            public System.DateTime Time => result.Date;
-
-            /// <summary>The return in percent.</summary>
-            public double Value => result.Percent;
-
-            /// <summary>The compared line's return in percent (its Percent).</summary>
-            public double AdditionalValue => result.Percent;
-        }
-
-        extension(BaseInterval bar)
-        {
-            /// <summary>The bar's time (its start, in ticks).</summary>
-            public long Time => bar.LeftTicks;
-        }
-
         extension(AdvancedButtonStyle)
         {
         }

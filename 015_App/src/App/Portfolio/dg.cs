@@ -170,7 +170,7 @@ namespace App.Portfolio
             // Matches by exact tick count, so the date must equal a bar's time to the tick; a date
             // with a different time of day, or an absent series, cache or bar list, leaves the
             // index at -1 and nothing is selected.
-            int index = portfolioReturnsChart.CurrentSeries?.GetCache()?.b.FindIndex(bi => bi.Time == dateTime.Ticks) ?? -1;
+            int index = portfolioReturnsChart.CurrentSeries?.GetCache()?.b.FindIndex(bi => bi.LeftTicks == dateTime.Ticks) ?? -1;
             if (index != -1)
             {
                 // The bar index is passed as a double because the chart positions its cursor on a

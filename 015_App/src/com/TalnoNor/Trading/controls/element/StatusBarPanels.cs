@@ -277,8 +277,8 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			_connectionState = BrokerResponses.ConnectionState.Disconnected;
 			_width = 32;
-			ApplicationContext.Instance.GetConnections().AddStateChangedHandler(LockTradingPanelForStatusBar_ConnectionOnConnectionDown);
-			ApplicationContext.Instance.GetConnections().AddStateAppliedHandler(LockTradingPanelForStatusBar_ConnectionOnConnectionApplied);
+			ApplicationContext.Instance.GetConnections().StateChanged += LockTradingPanelForStatusBar_ConnectionOnConnectionDown;
+			ApplicationContext.Instance.GetConnections().DataChanged += LockTradingPanelForStatusBar_ConnectionOnConnectionApplied;
 			LoadTooltip();
 			UpdateTooltip();
 			LoadIcons();

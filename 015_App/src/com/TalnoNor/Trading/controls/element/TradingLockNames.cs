@@ -5,25 +5,14 @@ namespace com.TalnoNor.Trading.controls.element
 {
 	/// <summary>
 	/// What the status bar's trading lock asks of the connections and of the shared utilities, under the names it
-	/// calls: the connection list's state events (StateChanged; DataChanged, raised when a connection's data such as
-	/// its rules has been applied) and its connections' states; whether trading is locked (the user's lock or the
-	/// server's password lock: Utils.IsOverrideActive, which the trade checks read); locking when trading is not
-	/// allowed; and whether the user may act from the interface (not in read-only mode).
+	/// calls: the connection list's connections' states; locking when trading is not allowed (the user's lock:
+	/// Utils.IsOverrideActive, which the trade checks read); and whether the user may act from the interface (not in
+	/// read-only mode).
 	/// </summary>
 	public static class TradingLockNames
 	{
 		extension(global::Connections.ConnectionList connections)
 		{
-			public void AddStateChangedHandler(System.EventHandler handler)
-			{
-				connections.StateChanged += handler;
-			}
-
-			public void AddStateAppliedHandler(System.EventHandler handler)
-			{
-				connections.DataChanged += handler;
-			}
-
 			public List<BrokerResponses.ClientConnection> ConnectionStatesList
 			{
 				get
