@@ -552,7 +552,7 @@ namespace Accounts
                         TradingAccount = _basketOrder.GetAccount(),
                         Legs = _basketOrder.AdvancedParameters
                     };
-                    string type_text = type1.FormatParameters(func_param, "| ");
+                    string type_text = type1.BuildDescription(func_param, "| ");
                     // For CommentedOrder types, a non-blank comment is appended after the
                     // formatted parameters.
                     if (type1 is CommentedOrder && !this._basketOrder.GetComment().IsNullOrWhiteSpace())

@@ -364,7 +364,7 @@ namespace OrderEntry
                     // current order type.
                     if (advancedOrderType != null)
                     {
-                        advancedOrderType.GetPrices(OrderTypeAdvancedParams, out var price, out var stopPrice);
+                        advancedOrderType.GetTriggerPrices(OrderTypeAdvancedParams, out var price, out var stopPrice);
                         ReceivedQuantity = price;
                         ReceivedPrice = stopPrice;
                     }

@@ -143,18 +143,18 @@ namespace OrderEntry
             // type has no advanced parameters.
             ReceivedQuantity = null;
             ReceivedPrice = null;
-            if (sQAUB != null && sQAUB.AdvancedParams.Count > 0)
+            if (sQAUB != null && sQAUB.Properties.Count > 0)
             {
                 OrderValidationContext aProperty = OrderTypeAdvancedParams;
                 var layoutSettings = GetAdvancedPanelSettings();
-                for (int p = 0; p < sQAUB.AdvancedParams.Count; p++)
+                for (int p = 0; p < sQAUB.Properties.Count; p++)
                 {
                     // Each parameter is cloned so edits on the panel do not change the order
                     // type's own parameter definitions.
-                    PropertyItem pendingProp = sQAUB.CloneAdvancedParam(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, aProperty);
+                    PropertyItem pendingProp = sQAUB.CloneAdvancedParam(((Charting.DynProperty)sQAUB.Properties[p]).Name, aProperty);
                     if (layoutSettings.ShowBanner)
                     {
-                        pendingProp.Descriptor = GetParamDescriptor(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, sQAUB.OrderTypeId);
+                        pendingProp.Descriptor = GetParamDescriptor(((Charting.DynProperty)sQAUB.Properties[p]).Name, sQAUB.OrderTypeId);
                     }
                     pendingParams.Add(pendingProp);
                 }
@@ -391,7 +391,7 @@ namespace OrderEntry
             bool disclosedQtyEnabled = controlsParams["DisclosedQty"].visible;
 
             disclosedQtyNumeric.Enabled = disclosedQtyEnabled;
-            disclosedQtyNumeric.SetPointStep(controlsParams["Quantity"].PointValue);
+            disclosedQtyNumeric.DecimalPlaces = (int)controlsParams["Quantity"].PointValue;
             disclosedQtyNumeric.SetIncrement(controlsParams["Quantity"].maxIncrement);
             disclosedQtyNumeric.SetIncrement(CalculateQuantityStep());
             if (instrument != null)

@@ -304,13 +304,13 @@ namespace OrderEntry
             // collapsed side panel. The toolbar width is always subtracted from the button.
             int num9 = (IsHostedInVisibleTab && sidePanel != null && !sidePanel.IsExpanded) ? 6 : 0;
             int num10 = sideToolbar?.Width ?? 0;
-            cancelRequestButton.Bounds = new Rectangle(0, yPos, num3 - num9 - num10, 26);
+            buttonsPanel.Bounds = new Rectangle(0, yPos, num3 - num9 - num10, 26);
 
 
             // While loading, the request button is hidden and the loading state takes its place.
             if (isLoading)
             {
-                cancelRequestButton.Visible = false;
+                buttonsPanel.Visible = false;
                 SetLoadingState(true);
             }
             else
@@ -325,7 +325,7 @@ namespace OrderEntry
                 {
                     placeOrderButton.Bounds = new Rectangle(num7, 0, num4 + num, 26);
                 }
-                cancelRequestButton.Visible = true;
+                buttonsPanel.Visible = true;
                 SetLoadingState(false);
             }
 
@@ -344,7 +344,7 @@ namespace OrderEntry
                 cancelButton.Visible = true;
                 // The progress bar covers exactly the cancel button's area and shows only before
                 // initialization.
-                cancelPanel.Bounds = cancelRequestButton.Bounds;
+                cancelPanel.Bounds = buttonsPanel.Bounds;
                 cancelPanel.Visible = !IsInitialized;
                 // The extra row height is added only before initialization. Once initialized, the
                 // buttons share an existing row.

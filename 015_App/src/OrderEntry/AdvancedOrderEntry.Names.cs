@@ -71,12 +71,6 @@ namespace OrderEntry
 			get { return sessionSettings; }
 		}
 
-		// The submit row as the layout and localization pieces name it (the designer piece creates
-		// them): the row (buttonsPanel) with the place-order button and the cancel button beside it
-		// (their texts are the placeOrderButton / cancelButton keys), and the cancel-request strip
-		// (cancelPanel with its caption labCancelInfo) laid over the row until the entry is ready.
-		protected System.Windows.Forms.Panel cancelRequestButton => buttonsPanel;
-
 		/// <summary>
 		/// The order is being sent: the builder's busy state (its BusyChanged, which SetControlsBlocked
 		/// follows), under the name the modify screen reads before enabling its Modify button.

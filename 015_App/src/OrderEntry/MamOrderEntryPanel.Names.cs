@@ -9,10 +9,6 @@ namespace OrderEntry
 	/// </summary>
 	public partial class MamOrderEntryPanel
 	{
-
-		private System.Windows.Forms.Panel submitButtonPanel => buttonsPanel;
-		private new AdvancedButton cancelRequestButton => cancelButton;
-
 		// The other MAM rendering's own rows that this entry hides: a caption over the entry (the
 		// group lookup names the group instead), the quantity-type selector and its caption (a
 		// group order is always in lots) and the disclosed-quantity hint. The entry lays the
@@ -21,9 +17,5 @@ namespace OrderEntry
 		private readonly System.Windows.Forms.Control quantityTypeControl = new System.Windows.Forms.Panel { Visible = false };
 		private readonly AdvancedLabel quantityTypeLabel = new AdvancedLabel { Visible = false };
 		private readonly AdvancedLabel disclosedHintLabel = new AdvancedLabel { Visible = false };
-
-		// The session the entry was created with (its constructor's app), whose group manager
-		// holds the MAM groups.
-		private Charting.UserSession application => app;
 	}
 }

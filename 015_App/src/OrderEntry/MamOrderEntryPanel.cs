@@ -53,14 +53,14 @@ namespace OrderEntry
             get
             {
                 AccountGroup selectedAccountGroup = mamGroupLookup.SelectedItems?.FirstOrDefault();
-                if (selectedAccountGroup == null || application == null)
+                if (selectedAccountGroup == null || app == null)
                     return null;
 
                 // The group name is cleared first so that it stays empty when the lookup finds no
                 // user ids or no group.
                 OrderEntryState.GroupName = string.Empty;
 
-                string[] userIds = application.AccountGroups.GetGroupAccounts(selectedAccountGroup.ToString());
+                string[] userIds = app.AccountGroups.GetGroupAccounts(selectedAccountGroup.ToString());
 
                 Account tradingAccount = null;
 
@@ -68,7 +68,7 @@ namespace OrderEntry
                 // is taken from that instance rather than from the lookup's selected item.
                 if (userIds != null && userIds.Length > 0)
                 {
-                    AccountGroup selectedGroup = application.AccountGroups.FindGroup(selectedAccountGroup.ToString());
+                    AccountGroup selectedGroup = app.AccountGroups.FindGroup(selectedAccountGroup.ToString());
 
                     if (selectedGroup != null)
                     {
@@ -336,12 +336,12 @@ namespace OrderEntry
 
             #endregion
             Top += 16;
-            submitButtonPanel.Bounds = new Rectangle(0, Top, threadWidth, 26);
+            buttonsPanel.Bounds = new Rectangle(0, Top, threadWidth, 26);
             // While loading, the submit row is hidden, but its height has already been counted in
             // Top.
             if(isLoading)
             {
-                submitButtonPanel.Visible = false;
+                buttonsPanel.Visible = false;
                 SetLoadingState(true);
             }
             else
@@ -357,7 +357,7 @@ namespace OrderEntry
                     placeOrderButton.Bounds = new Rectangle(BorderOffset + 1, 0, InputWidth + InversedInputWidth, 26);
                 }
                 
-                submitButtonPanel.Visible = true;
+                buttonsPanel.Visible = true;
                 SetLoadingState(false);
             }
             Top += Height + VerticalGap;
@@ -371,9 +371,9 @@ namespace OrderEntry
                 }
                 labCancelInfo.Bounds = new Rectangle(BorderOffset, 0, InversedInputWidth + InputWidth, 25);
                 int controlWidth = (InputWidth + InversedInputWidth) / 2;
-                cancelRequestButton.Bounds = new Rectangle(BorderOffset + controlWidth + 2, 0, controlWidth - 4, 26);
-                cancelRequestButton.Visible = true;
-                cancelPanel.Bounds = submitButtonPanel.Bounds;
+                cancelButton.Bounds = new Rectangle(BorderOffset + controlWidth + 2, 0, controlWidth - 4, 26);
+                cancelButton.Visible = true;
+                cancelPanel.Bounds = buttonsPanel.Bounds;
                 cancelPanel.Visible = !IsInitialized;
 
                 Top += !IsInitialized ? Height + VerticalGap : 0;
@@ -382,7 +382,7 @@ namespace OrderEntry
             else
             {
                 cancelPanel.Visible = false;
-                cancelRequestButton.Visible = false;
+                cancelButton.Visible = false;
             }
 
             // The reported size is 2 wider and 15 taller than the laid-out area.
@@ -407,7 +407,7 @@ namespace OrderEntry
 
         public override void PopulateAccounts()
         {
-            mamGroupLookup.AddItems(application.AccountGroups.GetAvailableGroups(), true, null, true);
+            mamGroupLookup.AddItems(app.AccountGroups.GetAvailableGroups(), true, null, true);
         }
 
         protected override void InitializeMarginInfoControl()

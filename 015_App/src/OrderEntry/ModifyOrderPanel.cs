@@ -209,7 +209,7 @@ namespace OrderEntry
 			if (advancedOrderType != null)
 			{
 				advancedOrderType.Attach(orderPosition);
-				advancedOrderType.Populate(orderPosition, new OrderValidationContext{IsEnabled = isByGroup});
+				advancedOrderType.ApplyPermissions(orderPosition, new OrderValidationContext{IsEnabled = isByGroup});
 			}
 			
 			RefreshAccountSymbolState();

@@ -26,7 +26,6 @@ using ProductType = com.TalnoNor.Trading.cache.ProductType;
 using Quote1Message = com.TalnoNor.Trading.message.Quote1Message;
 using SLTPTriggerParameters = com.TalnoNor.Trading.commons.SLTPTriggerParameters;
 using AccountFilter = TradeHistory.AccountFilter;
-using OrderQueryMode = TradeHistory.OrderQueryMode;
 using ITradeItem = OrderTypes.PositionBase;
 using OrderParams = OrderTypes.OrderTypeBase;
 using ApplicationHost = Charting.UserSession;
@@ -244,7 +243,7 @@ namespace OrderEntry
             }
 
             List<string> orderIds = new List<string>();
-            List<Order> orders = AppContext.Instance.AccountData.GetTradingCache().GetOrders(SelectedSymbol, SelectedAccount, type, true, OrderQueryMode.ActiveOnly);
+            List<Order> orders = AppContext.Instance.AccountData.GetTradingCache().GetOrdersFor(SelectedSymbol, SelectedAccount, type, true);
             for (int i = 0; i < orders.Count; i++)
             {
                var order = orders[i];
@@ -284,14 +283,14 @@ namespace OrderEntry
 
          // Sell-side (10001) and buy-side (10000) active orders are checked separately, so each
          // cancel button can be enabled on its own.
-         List<Order> orders = AppContext.Instance.AccountData.GetTradingCache().GetOrders(sec, account, 10001, true, OrderQueryMode.ActiveOnly);
+         List<Order> orders = AppContext.Instance.AccountData.GetTradingCache().GetOrdersFor(sec, account, 10001, true);
          Order[] sellOrdersA = new Order[orders.Count];
          for (int i = 0; i < orders.Count; i++)
          {
             sellOrdersA[i] = orders[i];
          }
 
-         orders = AppContext.Instance.AccountData.GetTradingCache().GetOrders(sec, account, 10000, true, OrderQueryMode.ActiveOnly);
+         orders = AppContext.Instance.AccountData.GetTradingCache().GetOrdersFor(sec, account, 10000, true);
          Order[] buyOrdersA = new Order[orders.Count];
          for (int i = 0; i < orders.Count; i++)
          {

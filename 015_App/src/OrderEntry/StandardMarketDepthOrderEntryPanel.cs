@@ -20,7 +20,6 @@ using ApplicationHost = Charting.UserSession;
 using InformationTooltip = TooltipTypes.ToolTipR;
 using QuoteActionHandler = App.Alerts.QuoteMessageHandler;
 
-using OrderQueryMode = TradeHistory.OrderQueryMode;
 // The editors' tag of the parameter layout (its parameter: Property) and an order of the book as its id is read.
 using ParamControlTag = TableItems.AutoRowLayout;
 using OrderInfo = OrderTypes.ProtectiveOrder;
@@ -507,11 +506,11 @@ namespace OrderEntry
             OrderValidationContext advancedParams = OrderTypeAdvancedParams;
             ArrayList actualProps = new ArrayList();
 
-            if (orderType != null && orderType.AdvancedParams.Count > 0)
+            if (orderType != null && orderType.Properties.Count > 0)
             {
-                for (int i = 0; i < orderType.AdvancedParams.Count; i++)
+                for (int i = 0; i < orderType.Properties.Count; i++)
                 {
-                    PropertyItem param = orderType.GetParam(((PropertyItem)orderType.AdvancedParams[i]).Name, advancedParams);
+                    PropertyItem param = orderType.GetParam(((PropertyItem)orderType.Properties[i]).Name, advancedParams);
                     actualProps.Add(param);
                 }
             }
@@ -702,7 +701,7 @@ namespace OrderEntry
                 List<Order>
                     activeOrders =
                         Core2.AppContext.Instance.AccountData.GetTradingCache()
-                            .GetActiveOrders(instrument, account, null, true, OrderQueryMode.Client);
+                            .GetOrdersFor(instrument, account, null, true);
                 // The order list is read here and cancelled on a worker thread, so the UI does not
                 // wait for the gateway.
                 ThreadPool2.QueueUserWorkItem(CancelOrdersCallback,

@@ -24,8 +24,6 @@ namespace Scalper
         public Font TextFont { get { return font; } set { font = value; } }
         public int MinShownSize { get { return minLots; } set { minLots = value; } }
         public int MonitoredSize { get { return labelLotsThreshold; } set { labelLotsThreshold = value; } }
-        public long TreshertMinOrderSize { get { return minLots; } set { minLots = (int)value; } }
-        public long TreshertMaxOrderSize { get { return labelLotsThreshold; } set { labelLotsThreshold = (int)value; } }
     
         /// <summary>
         /// The paint piece's call: the trades whose price lies between the bottom and top prices the ladder shows,

@@ -369,13 +369,13 @@ namespace Scalper
             {
                 // The value is parsed from its ToString form, so strings and numbers are both
                 // accepted. A null value throws here.
-                this.timeSalesRenderer.TreshertMinOrderSize = Utils.ParseLongHard((flag2.Value).ToString());
+                this.timeSalesRenderer.MinShownSize = (int)Utils.ParseLongHard((flag2.Value).ToString());
             }
 
             flag2 = PropertyItem.Find(properties, "property.MonitoredSize");
             if (flag2 != null)
             {
-                this.timeSalesRenderer.TreshertMaxOrderSize = Utils.ParseLongHard((flag2.Value).ToString());
+                this.timeSalesRenderer.MonitoredSize = (int)Utils.ParseLongHard((flag2.Value).ToString());
             }
 
             flag2 = PropertyItem.Find(properties, "property.TradeBidColors");

@@ -235,7 +235,7 @@ namespace Scalper
 		{
 			// Rendering holds the ladder's lock so that the levels cannot change halfway through a
 			// frame.
-			lock (ScalperParam.SyncRoot)
+			lock (ScalperParam.Levels)
 			{
 				// Очищаем графический буфер
 				gr.Clear(ScalperBackColor);

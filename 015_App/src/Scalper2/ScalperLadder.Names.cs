@@ -51,10 +51,7 @@ namespace Scalper2
             set { autocenterType = value; }
         }
 
-        // The control draws under the lock the ladder swaps its rebuilt rows under (levels), so a frame never sees
-        // half a rebuild; it applies one queued scroll step per frame as the new top price (CurrentPrice).
-        public object SyncRoot => levels;
-
+        // The control applies one queued scroll step per frame as the new top price (CurrentPrice).
         public double CurrentPrice
         {
             get { return topPrice; }

@@ -683,7 +683,7 @@ namespace ScalperRenderers
             toolIdToToolCollection.Clear();
             toolIdToPriceCollection.Clear();
             FlushPendingTools( true );
-            foreach( Order order in Core2.AppContext.Instance.AccountData.GetTradingCache().GetOrders( Model.Instrument, Model.Account, null, false, TradeHistory.OrderQueryMode.Active ) )
+            foreach( Order order in Core2.AppContext.Instance.AccountData.GetTradingCache().GetOrdersFor( Model.Instrument, Model.Account, null, false ) )
             {
                 if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) )
                     PlaceOrderTool( order, null );
@@ -697,7 +697,7 @@ namespace ScalperRenderers
 
         public void RebuildTools()
         {
-            foreach( Order order in Core2.AppContext.Instance.AccountData.GetTradingCache().GetOrders( Model.Instrument, Model.Account, null, false, TradeHistory.OrderQueryMode.Active ) )
+            foreach( Order order in Core2.AppContext.Instance.AccountData.GetTradingCache().GetOrdersFor( Model.Instrument, Model.Account, null, false ) )
             {
                 BaseTradingTool orderBaseTool;
                 if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) && scalperRenderer.toolIdToToolCollection.TryGetValue( order.GetId(), out orderBaseTool ) )

@@ -141,8 +141,6 @@ namespace AdvancedControls
 		/// <summary>Whether an invalid value shows the error tip (on unless cleared).</summary>
 		public void SetHasErrorTooltip(bool hasErrorTooltip) => InnerNumeric.HasErrorTooltip = hasErrorTooltip;
 
-		public void SetPointStep(decimal step) => DecimalPlaces = (int)step;
-
 		/// <summary>Empties the box's text (the value is kept until a new one is typed).</summary>
 		public void ClearText() { if (InnerNumeric != null) InnerNumeric.Text = string.Empty; }
 

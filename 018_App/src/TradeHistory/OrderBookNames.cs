@@ -21,12 +21,6 @@ namespace TradeHistory
 
 			public List<Position2> GetWatchlistPositions() => new List<Position2>();
 
-			/// <summary>The order panels' names of GetOrdersFor (by account): the working orders of the instrument in the
-			/// account, on that side (null: both), with or without their SL/TP orders; see OrderQueryMode.</summary>
-			public List<ProtectiveOrder> GetOrders(IInstrument instrument, com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode) => book.GetOrdersFor(instrument, account, side, addSLTP, PositionSearchMode.ByAccount);
-
-			public List<ProtectiveOrder> GetActiveOrders(IInstrument instrument, com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode) => book.GetOrders(instrument, account, side, addSLTP, mode);
-
 		}
 	}
 }
