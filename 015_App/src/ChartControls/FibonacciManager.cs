@@ -385,7 +385,7 @@ namespace ChartControls
             FibonacciOptions tValue = tItem.Options.Clone();
             // The edited cell value is converted to double; input that cannot be converted throws
             // here.
-            tValue.SetValue(Convert.ToDouble(value));
+            tValue.Level = Convert.ToDouble(value);
             tItem.Options = tValue;
             tItem.Row.RefreshColumns(tItem);
             quickTable.RequestRepaint();

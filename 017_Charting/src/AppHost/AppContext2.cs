@@ -26,11 +26,6 @@ namespace AppHost
 
         public static AppContext2 GetInstance() { return instance; }
 
-        /// <summary>
-        /// The instance as a static member (AppContext2.ThemeManager.AppTheme).
-        /// </summary>
-        public static AppContext2 ThemeManager { get { return instance; } }
-
         #endregion
 
         #region Theme
@@ -60,16 +55,10 @@ namespace AppHost
             App.Runtime.ThemeManager.Instance.AddBaseThemeHandler(handler, baseType);
         }
 
-        public void AddThemeChangedHandler(RefreshCallback handler) { AddThemeChangedHandler(handler, false); }
-        public void AddThemeChangedHandler(ThemeChangedHandler handler) { AddThemeChangedHandler(new RefreshCallback(handler), false); }
-        public void __n4c12a0aeaf298c198a002a0f(__n3641184fedf08ab9ef04ae51 handler, bool baseType) { AddThemeChangedHandler(new RefreshCallback(handler), baseType); }
-        public void __n4c12a0aeaf298c198a002a0f(__n3641184fedf08ab9ef04ae51 handler) { AddThemeChangedHandler(new RefreshCallback(handler), false); }
-
         #endregion
 
         #region Fonts
         public FontSet FontList { get { return fonts; } }
-        public FontSet __nfaa755ef422f60b294179d41() { return fonts; }
 #endregion
 #region Placing images
 

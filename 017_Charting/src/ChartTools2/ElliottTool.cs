@@ -101,7 +101,7 @@ namespace ChartTools2
         public ElliottTool(DataCacheToolToolType toolType)
         {
             gdp = toolType;
-            TextFont = new Font(AppContext2.GetInstance().__nfaa755ef422f60b294179d41().__ndc8c91e615d59441d478f8bf(),
+            TextFont = new Font(AppContext2.GetInstance().FontList.__ndc8c91e615d59441d478f8bf(),
                     FontStyle.Regular);
             LabelForeColor = AppContext2.GetInstance().AppTheme.Colors.Chart_BilletForeColor;
             LabelBackColor = AppContext2.GetInstance().AppTheme.Colors.Chart_BilletBackColor;

@@ -68,9 +68,9 @@ namespace ChartTools2
             base.ThemeChanged();
             // A theme change overwrites font, text color and background with theme values,
             // discarding any user edits to them.
-            m_font = AppContext2.ThemeManager.FontList.Chart_General;
-            ForeColor = AppContext2.ThemeManager.AppTheme.Colors.Chart_TextToolForeColor;
-            m_TextbackColor = AppContext2.ThemeManager.AppTheme.Colors.Chart_TextToolBackColor;
+            m_font = AppContext2.GetInstance().FontList.Chart_General;
+            ForeColor = AppContext2.GetInstance().AppTheme.Colors.Chart_TextToolForeColor;
+            m_TextbackColor = AppContext2.GetInstance().AppTheme.Colors.Chart_TextToolBackColor;
         }
 
         public override ArrayList Properties

@@ -91,7 +91,7 @@ namespace Charting
             }
 
             var array = arraypoint as global::TradeHistory.VectorBase;
-            int arraypointShiftIndex = array?.GetShiftIndex() ?? 0;
+            int arraypointShiftIndex = array?.Offset ?? 0;
 
             var curvePoints = new List<CurvePoint>();
 

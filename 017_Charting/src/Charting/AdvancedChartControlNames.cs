@@ -11,9 +11,6 @@ namespace Charting
         {
             /// <summary>The main window's tool placement handler (the drawing being placed).</summary>
             public ToolPlacementHandler DrawingTool => chart.MainWindow2?.FindRendererOfType<ToolPlacementHandler>();
-
-            /// <summary>The drawing toolbar, which takes the presses over it before the chart's tools do.</summary>
-            public DrawingToolBar mouseProcessor => chart.TrackCursorRenderer;
         }
 
         extension(global::ChartControl chart)

@@ -13,10 +13,6 @@ namespace Charting
     {
         extension(BaseInterval b)
         {
-            /// <summary>The bar's start and end (ticks), as the date ranges read them.</summary>
-            public double From => b.LeftTicks;
-            public double To => b.RightTicks;
-
             /// <summary>
             /// A price of the bar by its slot (open, close, high, low).
             /// </summary>

@@ -139,7 +139,7 @@ namespace Charting
                 var point = tool.Points[i];
                 var x = clickPoint.X;
                 var y = clickPoint.Y;
-                snapBehavior.Snap(window, ref x, ref y);
+                snapBehavior.TrySnap(window, ref x, ref y);
                 var priceScreen = window.Converter.PriceToPixel(y);
 
                 switch (scaleType)

@@ -592,7 +592,7 @@ namespace Charting
 
                     // A press inside the area of the active mouse processor belongs to that
                     // processor and is not used for tool selection.
-                    if (chart.mouseProcessor != null && chart.mouseProcessor.IsInteracting(e.Location))
+                    if (chart.TrackCursorRenderer != null && chart.TrackCursorRenderer.IsInteracting(e.Location))
                         return false;
 
                     // In creation mode a left click clones the first selected tool at the cursor.
@@ -799,7 +799,7 @@ namespace Charting
                     // Snapping applies only to the position that is passed on. The raw x and y are
                     // still used for the start-distance threshold, so snapping cannot trigger or
                     // block the drag start.
-                    snapMode.Snap(e.eventWindow, ref sx, ref sy);
+                    snapMode.TrySnap(e.eventWindow, ref sx, ref sy);
 
                     if (!d.IsMoving && tool.CheckMinDistanceForStartMoving(x, y))
                     {
@@ -829,7 +829,7 @@ namespace Charting
                 }
 
                 var select = e.eventWindow != null &&
-                             tool.IsSelect(x, y, e.eventWindow.ClientRectangle, !Chart.mouseProcessor.locked) &&
+                             tool.IsSelect(x, y, e.eventWindow.ClientRectangle, !Chart.TrackCursorRenderer.locked) &&
                              tool.IsSelectCheck(x, y, e.eventWindow.ClientRectangle);
 
                 if ((e.eventWindow != null && select) || tool.State.DraggedPoint != -1 || tool.BilletIsSelectCheck(x, y))

@@ -143,7 +143,7 @@ namespace Charting
 
             chartWindow = window;
 
-            Font = AppHost.AppContext2.GetInstance().__nfaa755ef422f60b294179d41().GetValueFont();
+            Font = AppHost.AppContext2.GetInstance().FontList.GetValueFont();
             sFormat = new StringFormat(StringFormatFlags.NoWrap);
             sFormat.Trimming = StringTrimming.EllipsisCharacter;
 
@@ -177,7 +177,7 @@ namespace Charting
 
             LoadIcons();
             // LoadIcons is registered again so the icons and cursors follow a theme change.
-            AppHost.AppContext2.GetInstance().__n4c12a0aeaf298c198a002a0f(new AppHost.__n3641184fedf08ab9ef04ae51(LoadIcons), true);
+            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(LoadIcons, true);
         }
         #endregion
 

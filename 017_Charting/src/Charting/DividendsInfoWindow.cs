@@ -239,7 +239,7 @@ namespace Charting
                 iconRectangle.Inflate(1, 1);
             }
             iconRectangle.Y--;
-            Font font = AppHost.AppContext2.GetInstance().__nfaa755ef422f60b294179d41().GetLabelFont();
+            Font font = AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
             Brush brush = isHovered ? bjt : bjs;
             gr.DrawString(bjh, font, brush, iconRectangle, bjm);
             int lineX = iconRectangle.X + iconRectangle.Width / 2;
@@ -299,7 +299,7 @@ namespace Charting
 
         private void DrawHeader(Graphics gr, Rectangle headerRectangle)
         {
-            Font font = AppHost.AppContext2.GetInstance().__nfaa755ef422f60b294179d41().GetValueFont();
+            Font font = AppHost.AppContext2.GetInstance().FontList.GetValueFont();
             headerRectangle.Inflate(-6, 0);
             headerRectangle.Y += 6;
             headerRectangle.Height -= 6;
@@ -308,7 +308,7 @@ namespace Charting
 
         private void DrawDividendsItem(Graphics gr, Rectangle dividendsItemItemRectangle, DividendsItem dividendsItem)
         {
-            Font font = AppHost.AppContext2.GetInstance().__nfaa755ef422f60b294179d41().GetSmallFont();
+            Font font = AppHost.AppContext2.GetInstance().FontList.GetSmallFont();
             // Each cell holds three 12 px lines: labels in the left half, values in the right
             // half.
             dividendsItemItemRectangle.Inflate(-6, -6);

@@ -153,7 +153,7 @@ namespace Charting
                     {
                         if (slTpOrder != null && (slTpOrder.IsSLOrder || slTpOrder.IsTPOrder))
                         {
-                            TradingChartTool tool = renderer.FindTool(slTpOrder.getId(),
+                            TradingChartTool tool = renderer.FindTool(slTpOrder.PositionId,
                                 typeof(SlTpOrderTool));
 
                             if (tool != null)
@@ -169,7 +169,7 @@ namespace Charting
 
                     if (!trades.IsNoStopLoss())
                     {
-                        TradingChartTool slTool = renderer.FindTool(order.getId() + "-SL", typeof(SlTpOrderTool));
+                        TradingChartTool slTool = renderer.FindTool(order.PositionId + "-SL", typeof(SlTpOrderTool));
 
                         if (slTool != null)
                         {
@@ -178,7 +178,7 @@ namespace Charting
                     }
                     if (!trades.IsNoTakeProfit())
                     {
-                        TradingChartTool tpTool = renderer.FindTool(order.getId() + "-TP", typeof(SlTpOrderTool));
+                        TradingChartTool tpTool = renderer.FindTool(order.PositionId + "-TP", typeof(SlTpOrderTool));
 
                         if (tpTool != null)
                         {
@@ -211,12 +211,12 @@ namespace Charting
                     {
                         // When the holder is not a position, or has no stop-loss order, the id
                         // falls back to the suffixed form used for plain orders.
-                        string toolId = PositionHolder?.GetStopLossOrder()?.getId() ?? order.getId() + "-SL";
+                        string toolId = PositionHolder?.GetStopLossOrder()?.PositionId ?? order.PositionId + "-SL";
                         renderer.FindTool(toolId, typeof(SlTpOrderTool)).Hovered = base.Hovered;
                     }
                     if (!trades.IsNoTakeProfit())
                     {
-                        string toolId = PositionHolder?.GetTakeProfitOrder()?.getId() ?? order.getId() + "-TP";
+                        string toolId = PositionHolder?.GetTakeProfitOrder()?.PositionId ?? order.PositionId + "-TP";
                         renderer.FindTool(toolId, typeof(SlTpOrderTool)).Hovered = base.Hovered;
                     }
                 }
@@ -227,7 +227,7 @@ namespace Charting
         {
             get
             {
-                return order == null ? "-2" : order.getId();
+                return order == null ? "-2" : order.PositionId;
             }
         }
 
@@ -396,7 +396,7 @@ namespace Charting
                         TradeOrder linkedOrder = ParentOrder.getLinkedOrder() as TradeOrder;
                         if (linkedOrder != null)
                         {
-                            OrderChartTool linkedTool = renderer.FindTool(linkedOrder.getId(), linkedOrder
+                            OrderChartTool linkedTool = renderer.FindTool(linkedOrder.PositionId, linkedOrder
                                 .OrderType == OrderTypeStop
                                 ? typeof(TradingOrderLine) : typeof(OrderChartTool)) as OrderChartTool;
 
@@ -654,7 +654,7 @@ namespace Charting
                     TradeOrder linkedOrder = ParentOrder.getLinkedOrder() as TradeOrder;
                     if (linkedOrder != null)
                     {
-                        OrderChartTool linkedTool = renderer.FindTool(linkedOrder.getId(), linkedOrder
+                        OrderChartTool linkedTool = renderer.FindTool(linkedOrder.PositionId, linkedOrder
                             .OrderType == OrderTypeStop
                             ? typeof(TradingOrderLine) : typeof(OrderChartTool)) as OrderChartTool;
                         bool higher = ParentOrder.GetPrice() > linkedOrder.GetPrice();
@@ -850,8 +850,8 @@ namespace Charting
             if (!slTpHolder.IsNoStopLoss())
             {
                 PositionItem position = order as PositionItem;
-                string key = position != null ? position.GetStopLossOrder().getId()
-                    : order.getId() + "-SL";
+                string key = position != null ? position.GetStopLossOrder().PositionId
+                    : order.PositionId + "-SL";
                 slTool = (SlTpOrderTool)renderer.FindTool(key, typeof(SlTpOrderTool));
                 slTpLine = slTool.lossLimitTool;
             }
@@ -862,8 +862,8 @@ namespace Charting
             if (!slTpHolder.IsNoTakeProfit())
             {
                 PositionItem position = order as PositionItem;
-                string key = position != null ? position.GetTakeProfitOrder().getId()
-                   : order.getId() + "-TP";
+                string key = position != null ? position.GetTakeProfitOrder().PositionId
+                   : order.PositionId + "-TP";
                 tpTool = (SlTpOrderTool)renderer.FindTool(key, typeof(SlTpOrderTool));
             }
             else

@@ -20,8 +20,6 @@ namespace Charting
 
         extension(PositionBase p)
         {
-            /// <summary>The order number or position id (the key the chart's tools are found by).</summary>
-            public string getId() => p.PositionId;
             public string AccountId => p.GetAccount()?.AccountId;
             /// <summary>The side of the order or position as an OrderSide (the chart's tools name it so).</summary>
             public OrderSide GetOppositeSide() => p.GetSide() == SideSell ? OrderSide.Sell : OrderSide.Buy;

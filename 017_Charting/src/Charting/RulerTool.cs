@@ -25,7 +25,7 @@ namespace Charting
                 //if we have just a big release mouse up, we don't want to display anything
                 if (Math.Abs(czt.X - czu.X) > 5 || Math.Abs(czt.Y - czu.Y) > 5)
                 {
-                    Font font = AppHost.AppContext2.GetInstance().__nfaa755ef422f60b294179d41().GetLabelFont();
+                    Font font = AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
                     ChartSeries2 series = drawParams.SeriesRenderer.Series as ChartSeries2;
                     if (ww.ClientRectangle.Contains(czt))
                         if (ww.ClientRectangle.Contains(czu) && series != null)

@@ -151,7 +151,7 @@ namespace App.CumulativeCharts
                         Charting3.BaseInterval p = prChart.CurrentSeries.CashItem.GetInterval(idx);
                         if (p != null)
                         {
-                            RaiseRangeChanged(p.From, p.To);
+                            RaiseRangeChanged(p.LeftTicks, p.RightTicks);
                             return;
                         }
                     }

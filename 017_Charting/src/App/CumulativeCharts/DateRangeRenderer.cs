@@ -149,9 +149,9 @@ namespace App.CumulativeCharts {
                 gr.DrawLine(rangeSettings.pen, sx, stick.CollapserRect.Bottom, sx, areaRect.Bottom);
                 gr.DrawLine(new Pen(fillColor, 7), sx, stick.CollapserRect.Bottom, sx, areaRect.Bottom);
 
-                AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, collapserRect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen);
+                AppHost.AppContext2.DrawRoundedRectangle(gr, collapserRect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen, false, null, null, false, false);
 
-                AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, stick.CollapserRect, 2, "...", rangeSettings.Color, rangeSettings.Color, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen);
+                AppHost.AppContext2.DrawRoundedRectangle(gr, stick.CollapserRect, 2, "...", rangeSettings.Color, rangeSettings.Color, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen, false, null, null, false, false);
 
                 if (stick.Side == StickSide.Stop)
                 {
@@ -198,7 +198,7 @@ namespace App.CumulativeCharts {
                 if (rect.Left > areaRect.Left && rect.Right < areaRect.Right)
                 {
 
-                    AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, rect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen);
+                    AppHost.AppContext2.DrawRoundedRectangle(gr, rect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen, false, null, null, false, false);
 
                     rect.Y++;
                     gr.DrawString(str, labelFont, new SolidBrush(Color.White), rect, global::Localization.TextFormats.CenterCenter);
@@ -397,7 +397,7 @@ namespace App.CumulativeCharts {
             // labelFont is assigned twice; the second assignment is the one that stays.
             labelFont = AppHost.AppContext2.GetInstance().FontList.GetDefaultFont();
             selectionPen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ToolsSelectionColor;
-            labelFont = AppHost.AppContext2.GetInstance().__nfaa755ef422f60b294179d41().GetLabelFont();
+            labelFont = AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
         }
         /// <summary>
         /// Arrow images are static and shared by all instances; registering LoadThemeImages keeps
@@ -406,7 +406,7 @@ namespace App.CumulativeCharts {
         static DateRangeRenderer()
         {
             LoadThemeImages();
-            AppHost.AppContext2.GetInstance().__n4c12a0aeaf298c198a002a0f(new AppHost.__n3641184fedf08ab9ef04ae51(LoadThemeImages));
+            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(LoadThemeImages, false);
         }
         static void LoadThemeImages()
         {

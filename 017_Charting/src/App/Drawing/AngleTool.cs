@@ -114,13 +114,13 @@ namespace App.Drawing
 					double offsetX = x1 - baseX;
 					// Hit testing in IsSelectCheck reads these coordinates, so they must be stored
 					// for every level before the next mouse check.
-					levels[i].SetScreenCoords(new int[4]
+					levels[i].ExtraValues = new int[4]
 					{
 						(int)(startX - offsetX),
 						(int)(startY - offsetY),
 						(int)(endX - offsetX),
 						(int)(endY - offsetY)
-					});
+					};
 					DrawRayLine(gr, ww, startX - offsetX, startY - offsetY, endX - offsetX, endY - offsetY, tool.Ray, style.LinePen, Tool.SelectionPen, highlight, Tool.HandlePen);
 					string text = ((tool.LevelLabelMode == LabelMode.Percent) ? FormatFibonacciLevel(levels[i].Level, Tool.Points, Tool.Instrument) : string.Empty);
 					SizeF textSize = gr.MeasureString(text, style.CaptionFont);

@@ -37,13 +37,13 @@ namespace App.Drawing
 					continue;
 				}
 				DrawRayLine(gr, ww, lineX, clientRect.Y + 2, lineX, clientRect.Bottom - 1, RayDirection.None, style.LinePen, null, highlight, Tool.HandlePen);
-				levels[i].SetScreenCoords(new int[4]
+				levels[i].ExtraValues = new int[4]
 				{
 					lineX,
 					clientRect.Y + 2,
 					lineX,
 					clientRect.Bottom - 1
-				});
+				};
 				if (highlight)
 				{
 					continue;

@@ -91,7 +91,7 @@ namespace App.Drawing {
 
 				// Only the far Y is stored, so selection rebuilds the ray from anchor 0 and the
 				// same extended X.
-				genLines[i].SetScreenCoords(new int[] { (int)y2 });
+				genLines[i].ExtraValues = new int[] { (int)y2 };
 
 				if (!highlight)
 				{

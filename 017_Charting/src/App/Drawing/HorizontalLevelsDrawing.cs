@@ -81,7 +81,7 @@ namespace App.Drawing {
 				// the coordinates from the last time the level was on screen.
 				if (spid > screenRect.Y && spid < screenRect.Bottom)
 				{
-					genLines[i].SetScreenCoords(new int[] { barBegin, spid, barEnd });
+					genLines[i].ExtraValues = new int[] { barBegin, spid, barEnd };
 
 					ChartDrawing.DrawRayLine(gr, ww, barBegin, spid, barEnd, spid, Tool.Direction, clr.LinePen, Tool.SelectionPen, highlight, Tool.HandlePen);
 				}

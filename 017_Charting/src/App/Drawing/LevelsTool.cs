@@ -76,7 +76,7 @@ namespace App.Drawing
 					// testing uses their last visible position.
 					if (levelY > clientRect.Y && levelY < clientRect.Y + clientRect.Height)
 					{
-						levels[i].SetScreenCoords(new int[3] { left, levelY, right });
+						levels[i].ExtraValues = new int[3] { left, levelY, right };
 						DrawRayLine(gr, ww, left, levelY, right, levelY, ray, style.LinePen, Tool.SelectionPen, highlight, Tool.HandlePen);
 					}
 					int labelX = Math.Min(ScreenPoints[0][0], ScreenPoints[1][0]);
