@@ -40,13 +40,13 @@ namespace AccountPerformance
         /// </summary>
         public event Action<bool> ConnectionStateChanged
         {
-            add { basketManager.AddConnectionStateHandler(value); }
-            remove { basketManager.RemoveConnectionStateHandler(value); }
+            add { basketManager.BusyChanged += value; }
+            remove { basketManager.BusyChanged -= value; }
         }
         public event Action<string> ErrorReported
         {
-            add { basketManager.AddErrorHandler(value); }
-            remove { basketManager.RemoveErrorHandler(value); }
+            add { basketManager.StatusChanged += value; }
+            remove { basketManager.StatusChanged -= value; }
         }
         public event Action BeforeSubmit;
         public event Action<BasketOrder> OrderEdited;
@@ -63,7 +63,7 @@ namespace AccountPerformance
             // Placing through the manager shows the group and single-order confirmation dialogs.
             basketManager.SetGroupConfirmation(OrderDialogs.ConfirmGroupOrder);
             basketManager.SetOrderConfirmation(OrderDialogs.ShowOrderDialog);
-            basketManager.SetConfirmationEnabled(true);
+            basketManager.ConfirmAlways = true;
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace AccountPerformance
         /// </summary>
         public bool SubmitOrder(BasketOrder basketOrder, object oneClickTrading, PlacementInfo.PlacedFrom placedFrom)
         {
-            if (basketOrder == null || basketOrder.Instrument == null || basketOrder.GetOrderType() == -1)
+            if (basketOrder == null || basketOrder.Instrument == null || basketOrder.TimeInForce == -1)
                 return false;
             BeforeSubmit?.Invoke();
             // The order must be loaded first: the price type, side and price below are read back
@@ -118,14 +118,14 @@ namespace AccountPerformance
             // The manager is reused across calls. Clearing the converted price in the else branch
             // keeps an earlier submission's value from being carried over.
             if (basketManager.OrderType == 10034)
-                basketManager.SetConvertedPrice((double)Utils.OffsetPriceByTicks(basketOrder.Instrument, basketOrder.CurrentAccount, basketManager.Side, (decimal)basketManager.Price, true));
+                basketManager.TrailingStopPrice = (double)Utils.OffsetPriceByTicks(basketOrder.Instrument, basketOrder.CurrentAccount, basketManager.Side, (decimal)basketManager.Price, true);
             else
-                basketManager.SetConvertedPrice(null);
+                basketManager.TrailingStopPrice = null;
             // Placement source is set, and the order placed, only after validation against the
             // current session passes.
             if (basketManager.Prepare(tradeApp.GetSession(), true))
             {
-                basketManager.SetPlacedFrom(placedFrom);
+                basketManager.Origin = placedFrom;
                 return basketManager.Submit(oneClickTrading, true, null);
             }
             return false;
@@ -158,20 +158,20 @@ namespace AccountPerformance
                 basketOrder.OrderType,
                 basketOrder.Operation,
                 basketOrder.Quantity * (ApplicationContext.Instance.GetSession().IsQuantityInUnits() ? 1 : instrument.LotSize),
-                basketOrder.GetOrderType(),
+                basketOrder.TimeInForce,
                 basketOrder.OrderType == 10034 ? basketOrder.Price.ToString() : instrument.formatPrice(basketOrder.Price, true),
                 instrument.formatPrice(basketOrder.Price, true),
                 basketOrder.CurrentAccount?.ToString() ?? basketOrder.Account,
                 instrument,
                 basketOrder.ProductType,
-                basketOrder.GetValidity(),
+                basketOrder.StopSettings,
                 false,
                 null,
                 false,
                 null);
             // Advanced parameters are applied after the base request is built.
             if (basketOrder.AdvancedParams != null)
-                basketOrder.AdvancedParams.ApplyTo(request, instrument, Utils.ParamOptions);
+                basketOrder.AdvancedParams.ApplyTo(request, instrument, Utils.OffsetMode);
             return request;
         }
 
@@ -194,7 +194,7 @@ namespace AccountPerformance
                         return;
                     basketOrder = new BasketOrder((Instrument)null, TradeHistory.TradeApplication.Instance);
                 }
-                basketOrder.SetAccount(tradeApp.Baskets.GetTradingSession().SelectedAccount.AccountLogin);
+                basketOrder.Account = tradeApp.Baskets.GetTradingSession().SelectedAccount.AccountLogin;
                 ApplyParameters(basketOrder, orderParameters);
             };
             BasketOrderPanel panel = null;
@@ -304,39 +304,39 @@ namespace AccountPerformance
         {
             try
             {
-                basketOrder.SetAccount(param.GetAccount().AccountLogin);
+                basketOrder.Account = param.GetAccount().AccountLogin;
                 if (param.GetInstrument() != null)
                     basketOrder.SetInstrument(param.GetInstrument());
                 if (param.GetSide().HasValue)
-                    basketOrder.SetSide(param.GetSide().Value);
+                    basketOrder.Operation = param.GetSide().Value;
                 // A custom price type takes precedence over the plain one.
                 if (param.GetCustomPriceType().HasValue)
-                    basketOrder.SetPriceType(param.GetCustomPriceType().Value);
+                    basketOrder.OrderType = param.GetCustomPriceType().Value;
                 else if (param.GetOrderType().HasValue)
-                    basketOrder.SetPriceType(param.GetOrderType().Value);
+                    basketOrder.OrderType = param.GetOrderType().Value;
                 if (param.GetTif().HasValue)
-                    basketOrder.SetOrderType(param.GetTif().Value);
+                    basketOrder.TimeInForce = param.GetTif().Value;
                 // Checked after the order type is set, so a type changed in this call decides
                 // whether the trigger price is copied.
-                if (basketOrder.GetOrderType() == 11003 || basketOrder.GetOrderType() == 11005)
+                if (basketOrder.TimeInForce == 11003 || basketOrder.TimeInForce == 11005)
                 {
-                    if (param.GetTriggerPrice().HasValue)
-                        basketOrder.SetTriggerPrice(param.GetTriggerPrice().Value);
+                    if (param.GetExpireTime().HasValue)
+                        basketOrder.ExpiryDate = param.GetExpireTime().Value;
                 }
                 if (param.GetQuantity().HasValue)
                     basketOrder.SetQuantity(param.GetQuantity().Value);
                 if (param.GetDisclosedQuantity().HasValue)
-                    basketOrder.SetDisclosedQuantity(param.GetDisclosedQuantity().Value);
+                    basketOrder.DisclosedQty = param.GetDisclosedQuantity().Value;
                 if (param.GetPrice().HasValue)
-                    basketOrder.SetPrice(param.GetPrice().Value);
+                    basketOrder.Price = param.GetPrice().Value;
                 if (param.GetStopPrice().HasValue)
-                    basketOrder.SetTargetPrice(param.GetStopPrice().Value);
+                    basketOrder.StopPrice = param.GetStopPrice().Value;
                 if (param.GetAdvancedParams() != null)
                     basketOrder.AdvancedParams = param.GetAdvancedParams();
                 if (param.GetProductType().HasValue)
                     basketOrder.productType = param.GetProductType().Value;
                 if (param.GetLegs() != null)
-                    basketOrder.Legs = param.GetLegs();
+                    basketOrder.advancedOrdersParameters = param.GetLegs();
                 OrderEdited?.Invoke(basketOrder);
             }
             catch (Exception ex)
@@ -359,23 +359,23 @@ namespace AccountPerformance
                 OrderParamTable parameters = new OrderParamTable();
                 parameters.SetInstrument(basketOrder.Instrument?.InstrumentDescription);
                 parameters.SetSide(basketOrder.Operation);
-                parameters.SetPriceType(basketOrder.OrderType);
-                parameters.SetTimeInForce(basketOrder.GetOrderType());
+                parameters.SetOrderType(basketOrder.OrderType);
+                parameters.SetTimeInForce(basketOrder.TimeInForce);
                 parameters.SetQuantity(basketOrder.Quantity);
-                parameters.SetTriggerPrice(basketOrder.GetTriggerPrice());
+                parameters.SetExpirationDate(basketOrder.ExpiryDate);
                 parameters.SetPrice(basketOrder.Price);
                 parameters.SetStopPrice(basketOrder.StopPrice);
                 parameters.SetAccount(basketOrder.CurrentAccount ?? tradeApp.Baskets.AccountsStore.FindAccount(basketOrder.Account));
                 parameters.SetAdvancedParams(basketOrder.AdvancedParams);
                 parameters.SetProductType(basketOrder.ProductType);
                 // Legs are passed only when there is at least one, wrapped in a single OrderLeg.
-                if (basketOrder.Legs != null && basketOrder.Legs.Count > 0)
+                if (basketOrder.advancedOrdersParameters != null && basketOrder.advancedOrdersParameters.Count > 0)
                 {
-                    parameters.SetLeg(new OrderLeg
+                    parameters.SetAdvancedParams(new OrderLeg
                     {
                         Request = basketOrder.Instrument,
                         TradingAccount = basketOrder.CurrentAccount,
-                        Legs = basketOrder.Legs,
+                        Legs = basketOrder.advancedOrdersParameters,
                         OrderTypeId = basketOrder.OrderType
                     });
                 }
