@@ -1377,7 +1377,7 @@ namespace Accounts
             {
                 // The ABBook column depends on the selected account, not on this row's account. It
                 // also needs back-office mode and an AB book value other than -1.
-                var acc = Core2.AppContext.Instance.AccountData.GetAccountCache().GetSelectedAccount();
+                var acc = Core2.AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount();
                 columnParam.Hidden = !FeatureToggles.IsBackOfficeMode() || acc == null ||
                                      Utils.GetAssetValue(AssetField.AbBook, acc, acc.assetBalanceDefault, null) == -1;
             }

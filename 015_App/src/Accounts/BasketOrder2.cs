@@ -145,7 +145,7 @@ namespace Accounts
             if (string.IsNullOrEmpty(_accountName))
                 return null;
             var context = _context ?? Core2.AppContext.Instance;
-            return context?.AccountData?.DCache?.AccountCache?.GetAccountByLogin(_accountName);
+            return context?.AccountData?.DCache?.AccountCache?.GetByAccountLogin(_accountName);
         }
 
         public List<ProductType> GetProductTypes()

@@ -988,7 +988,7 @@ namespace Accounts
             {
                 // Group id is shown to positions admins, or when the selected account's user is a
                 // managed user. A missing selected account passes a null user.
-                result.Hidden = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !AccountFilterEvaluator.IsMamUser(Core2.AppContext.Instance.AccountData.GetAccountCache().GetSelectedAccount()
+                result.Hidden = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !AccountFilterEvaluator.IsMamUser(Core2.AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount()
                     ?.User);
             }
 

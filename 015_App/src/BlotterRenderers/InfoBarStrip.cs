@@ -131,14 +131,14 @@ namespace BlotterRenderers
                         foreach (var text in accountItem.Accounts)
                         {
                             var account = Core2.AppContext.Instance.AccountData
-                                .GetAccountCache().GetAccountByLogin(text);
+                                .GetAccountCache().GetByAccountLogin(text);
                             if (text != null || com.TalnoNor.Trading.cache.Account.IsAllLookupAccount(account))
                                 list.Add(account);
                         }
                         // With no accounts collected, the item is given a one-element list holding
                         // a default value so it is never left empty.
                         if (list.Count == 0)
-                            accountItem.Accounts = new List<string> { com.TalnoNor.Trading.util.Utils.__nee5b038547bf41933753ef8c };
+                            accountItem.Accounts = new List<string> { com.TalnoNor.Trading.util.Utils.CurrentAccountLogin };
                     }
                 }
             }

@@ -9,7 +9,6 @@ namespace BlotterRenderers
     /// empty one, as the strip's constructor assigns before it adds the groups, has nothing to apply), and applying
     /// it clears it, so handing the strip the settings it already shows (the screen cancelled) rebuilds nothing.
     /// The flag is kept beside the settings object (the collection stores none); a null object throws on the check.
-    /// __nee5b038547bf41933753ef8c is the default account (Utils.DefaultAccount, as the settings screen stores it).
     /// </summary>
     internal static class InfoBarStripNames
     {
@@ -38,11 +37,6 @@ namespace BlotterRenderers
                     applied.GetOrCreateValue(settings);
                 }
             }
-        }
-
-        extension(com.TalnoNor.Trading.util.Utils)
-        {
-            public static string __nee5b038547bf41933753ef8c => com.TalnoNor.Trading.util.Utils.CurrentAccountLogin;
         }
     }
 }

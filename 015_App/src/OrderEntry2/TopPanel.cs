@@ -673,15 +673,15 @@ namespace OrderEntry2
             Account account = null;
             if (!string.IsNullOrEmpty(forcedAccLogin))
             {
-                account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccountByLogin(forcedAccLogin);
+                account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(forcedAccLogin);
             }
             if (account == null && !string.IsNullOrEmpty(newAccNames))
             {
-                account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccountByLogin(newAccNames);
+                account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(newAccNames);
             }
             if (account == null && !string.IsNullOrEmpty(Utils.CurrentAccountLogin))
             {
-                account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccountByLogin(Utils.CurrentAccountLogin);
+                account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(Utils.CurrentAccountLogin);
             }
             accountsLookup.AddItems(accList, true, account, true);
 

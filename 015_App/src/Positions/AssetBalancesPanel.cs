@@ -1084,9 +1084,9 @@ namespace Positions
       if (this.FeatureToggles != null)
       {
         FeatureToggles.FeatureFlags.GetAccountCache()
-          .AddAccountAddedHandler(new AccountEventHandler(this.MultiDataCache_OnAddAccountEvent));
+          .AccountAdded += new AccountEventHandler(this.MultiDataCache_OnAddAccountEvent);
         FeatureToggles.FeatureFlags.GetAccountCache()
-          .AddAccountRemovedHandler(new AccountEventHandler(this.OnAccountRemoved));
+          .AccountRemoved += new AccountEventHandler(this.OnAccountRemoved);
 
         FeatureToggles.FeatureFlags.AddConnectionStateHandler(new Action(this.UpdateAccountLinking));
       }
@@ -1102,9 +1102,9 @@ namespace Positions
       if (this.FeatureToggles != null)
       {
         FeatureToggles.FeatureFlags.GetAccountCache()
-          .RemoveAccountAddedHandler(new AccountEventHandler(this.MultiDataCache_OnAddAccountEvent));
+          .AccountAdded -= new AccountEventHandler(this.MultiDataCache_OnAddAccountEvent);
         FeatureToggles.FeatureFlags.GetAccountCache()
-          .RemoveAccountRemovedHandler(new AccountEventHandler(this.OnAccountRemoved));
+          .AccountRemoved -= new AccountEventHandler(this.OnAccountRemoved);
 
         FeatureToggles.FeatureFlags.RemoveConnectionStateHandler(new Action(this.UpdateAccountLinking));
       }

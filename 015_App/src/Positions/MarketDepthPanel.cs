@@ -246,7 +246,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         level2Panel.HeaderBar.SendToBack();
         level2Panel.OrderEntryPanel.SendToBack();
         SymbolLinkEnabled = true;
-        AllowAccountLinking = true;
+        isAccountLinkable = true;
         // Set through the property so the menu check and the table title follow the same value.
         InstrInfoVisible = false;
         PopupForm = level2Panel.HeaderBar.LookupPopup;

@@ -663,7 +663,7 @@ namespace Positions
 					{
 						// Only orders that pass validation go into the list. The account check
 						// always reads row 0, not row i. When no order passes, nothing is shown.
-						if (arrayList[i] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[i]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.CheckAccount(((OrderTableModel)arrayList[0]).GetCurrentAccount(), null))
+						if (arrayList[i] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[i]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.ConfirmForeignAccount(((OrderTableModel)arrayList[0]).GetCurrentAccount()))
 						{
 							list.Add((TradeOrder)((OrderTableModel)arrayList[i]).CurrentOrder);
 						}
@@ -674,7 +674,7 @@ namespace Positions
 						return;
 					}
 				}
-				else if (arrayList.Count == 1 && arrayList[0] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[0]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.CheckAccount(((OrderTableModel)arrayList[0]).GetCurrentAccount(), null))
+				else if (arrayList.Count == 1 && arrayList[0] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[0]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.ConfirmForeignAccount(((OrderTableModel)arrayList[0]).GetCurrentAccount()))
 				{
 					OrderActions.ModifyOrder(((OrderTableModel)arrayList[0]).CurrentOrder, placedFrom, this);
 					// placedFrom is set to OTHER after a single modify, so a later

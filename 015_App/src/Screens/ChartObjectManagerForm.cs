@@ -288,7 +288,7 @@ namespace Screens {
 						avgTime += drawing.Tool.Points[i][0];
 					}
 					avgTime = avgTime/drawing.Tool.Points.Length;
-					this.chartPanel.Chart.ScrollToTime(new System.DateTime((long)avgTime,System.DateTimeKind.Utc),ChartNavigation.ScrollAlignment.Default);
+					this.chartPanel.Chart.EnsureTimeVisible(new System.DateTime((long)avgTime,System.DateTimeKind.Utc),EnsureVisibleMode.Center);
 					// Only the target drawing stays selected, so that it stands out once the chart
 					// has scrolled to it.
 					foreach(DrawingItem item2 in chartPanel.Chart.GetSelectedItems()){
@@ -305,7 +305,7 @@ namespace Screens {
 						!(this.chartPanel.Chart.GetVisibleTimeRange().Max>drawing.Tool.Points[1][0]) ||
 						!(this.chartPanel.Chart.GetVisibleTimeRange().Min<drawing.Tool.Points[1][0]))
 					)){
-						this.chartPanel.Chart.ScrollToTime(new System.DateTime((long)drawing.Tool.Points[0][0],System.DateTimeKind.Utc),ChartNavigation.ScrollAlignment.Default);
+						this.chartPanel.Chart.EnsureTimeVisible(new System.DateTime((long)drawing.Tool.Points[0][0],System.DateTimeKind.Utc),EnsureVisibleMode.Center);
 					}
 					break;
 				case 4:

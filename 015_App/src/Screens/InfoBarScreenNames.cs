@@ -10,8 +10,7 @@ namespace Screens
     /// Symbol and Clock, never sent), the features the session makes available (none: no feature list comes from the
     /// server here), the window that customizes them, the accounts of a login, the account group's "aggregate"
     /// switch (kept beside the group object: the group stores none), a drop-down button's arrow images (drawn over
-    /// the button face: the style's overlay images), and the editor's name column width and compact mode (the label
-    /// layout's DefaultWidth and IsCompact).
+    /// the button face: the style's overlay images).
     /// </summary>
     internal static class InfoBarScreenNames
     {
@@ -51,7 +50,7 @@ namespace Screens
             /// <summary>The accounts of the login (none when the session has no such account).</summary>
             public IEnumerable<Account> FindAccounts(string login)
             {
-                Account account = repository.GetAccountByLogin(login);
+                Account account = repository.GetByAccountLogin(login);
                 return account != null ? new[] { account } : new Account[0];
             }
         }
@@ -72,21 +71,6 @@ namespace Screens
 
         extension(AdvancedControls.ButtonStyleMap style)
         {
-        }
-
-        extension(ControlLayout.LabelLayoutSettings settings)
-        {
-            public int NameColumnWidth
-            {
-                get { return settings.DefaultWidth; }
-                set { settings.DefaultWidth = value; }
-            }
-
-            public bool CompactMode
-            {
-                get { return settings.IsCompact; }
-                set { settings.IsCompact = value; }
-            }
         }
     }
 }

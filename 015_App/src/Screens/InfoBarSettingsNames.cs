@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using LorbeVik.Cache.Instruments;
 using InfoBarSettings = global::Trading.Orders.InfoBarSettingsCollection;
 using InfoBarGroup = global::Trading.Orders.InfoBarGroup;
@@ -10,9 +9,8 @@ using SymbolInfoBarGroup = global::Trading.Orders.SymbolInfoBarGroup;
 namespace Screens
 {
 	/// <summary>
-	/// The info bar settings screen's names for what the info bar's settings hold (Trading.Orders): a group's
-	/// visibility and entries, an entry's title, the account group's accounts and field entries, the symbol
-	/// group's symbols and extra columns.
+	/// The info bar settings screen's names for what the info bar's settings hold (Trading.Orders): the groups'
+	/// visibility and whether a group can be shown in the session.
 	/// </summary>
 	internal static class InfoBarSettingsNames
 	{
@@ -29,11 +27,6 @@ namespace Screens
 			}
 		}
 
-		public static void SetIsVisible(this InfoBarGroup group, bool visible)
-		{
-			group.Visible = visible;
-		}
-
 		/// <summary>
 		/// Whether the group can be shown in this session: the account group only when the user's rights include
 		/// the accounts (FUNCTION_ACCOUNTS, as the info bar itself shows it), the others always.
@@ -46,11 +39,5 @@ namespace Screens
 			}
 			return true;
 		}
-
-		public static void SetAccounts(this AccountInfoBarGroup group, List<string> accounts)
-		{
-			group.Accounts = accounts;
-		}
-
 	}
 }

@@ -148,7 +148,7 @@ namespace Screens
                 if (tag?.Item != null)
                 {
                     InfoBarItem infoBarItem = tag.Item as InfoBarItem;
-                    infoBarItem?.SetIsVisible(item.IsChecked);
+                    infoBarItem?.Visible = item.IsChecked;
                 }
             }
 
@@ -388,8 +388,8 @@ namespace Screens
                 if (ifField != null)
                 {
                     AdvancedPanelSettings panelSettings = AdvancedPanelSettings.Default;
-                    panelSettings.NameColumnWidth = 180;
-                    panelSettings.CompactMode = true;
+                    panelSettings.DefaultWidth = 180;
+                    panelSettings.IsCompact = true;
                     // The editor window is given the same 400 by 519 size as this dialog. Symbol
                     // search is shown only for the symbols item.
                     DialogService.ShowEditor(new ObjectEditRequest(GetProperties(ifField.Type), this, EditMode.Default)
@@ -708,13 +708,13 @@ namespace Screens
                             {
                                 if (accountProperty.Value is AccountListValue accountsConfig)
                                 {
-                                    accountsItem.SetAccounts(accountsConfig.Accounts.Select(a => a.AccountLogin).ToList());
+                                    accountsItem.Accounts = accountsConfig.Accounts.Select(a => a.AccountLogin).ToList();
                                     accountsItem.SetAggregate(accountsConfig.Aggregate);
                                 }
                             }
                         }
                         else
-                            accountsItem.SetAccounts(new List<string> { Utils.CurrentAccountLogin });
+                            accountsItem.Accounts = new List<string> { Utils.CurrentAccountLogin };
                     }
                     break;
 

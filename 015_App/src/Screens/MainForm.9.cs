@@ -44,7 +44,7 @@ namespace Screens
 				Account account = null;
 				if (!string.IsNullOrEmpty(Utils.CurrentAccountLogin))
 				{
-					account = AppContext.Instance.AccountData.GetAccountCache().GetAccountByLogin(Utils.CurrentAccountLogin);
+					account = AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(Utils.CurrentAccountLogin);
 				}
 
 				// With no stored login, or one that no longer matches, the first listed account

@@ -31,7 +31,7 @@ namespace Screens
                 {
                     return;
                 }
-                com.TalnoNor.Trading.cache.Account account = session.GetAccountCache().GetAccountByLogin(com.TalnoNor.Trading.util.Utils.CurrentAccountLogin);
+                com.TalnoNor.Trading.cache.Account account = session.GetAccountCache().GetByAccountLogin(com.TalnoNor.Trading.util.Utils.CurrentAccountLogin);
                 if (account != null)
                 {
                     settings.SetAccount(account);

@@ -12,7 +12,7 @@ namespace Screens
     {
         public static Account GetAccount(this string login)
         {
-            return TradeApplication.Instance.TradeManager.AccountsStore?.GetAccountByLogin(login);
+            return TradeApplication.Instance.TradeManager.AccountsStore?.GetByAccountLogin(login);
         }
     }
 }

@@ -801,7 +801,7 @@ namespace Screens
 
         private void OnExecuteClick(object sender, EventArgs e)
         {
-            if (!AccountFilter.CheckAccount(this.fromAccount, null))
+            if (!AccountFilter.ConfirmForeignAccount(this.fromAccount))
                 return;
 
             this.IsBusy = true;

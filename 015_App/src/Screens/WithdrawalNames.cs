@@ -1,12 +1,10 @@
-using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 
 namespace Screens
 {
     /// <summary>
     /// The withdrawal window's names: the client information of the session's (or a data cache's) connection, the
-    /// operation kind of a withdrawal and the rule check for it (the rule by name: the operation kind does not narrow
-    /// the rules here), the account selected in the terminal (the session's selected account's id; null when none),
+    /// account selected in the terminal (the session's selected account's id; null when none),
     /// the request's account (the request message's AccountId) and its sending through the data cache's connection.
     /// </summary>
     internal static class WithdrawalNames
@@ -16,11 +14,6 @@ namespace Screens
             public ClientInformation ClientInformation
             {
                 get { return new ClientInformation(session.DCache); }
-            }
-
-            public bool VerifyTradingFunction(string functionName, AccountOperationType? operationType)
-            {
-                return session.IsFunctionAllowed(functionName);
             }
         }
 
@@ -59,7 +52,7 @@ namespace Screens
         {
             public static string selectedAccountId
             {
-                get { return TradeHistory.TradeApplication.Instance?.TradeManager?.DCache?.AccountCache?.GetSelectedAccount()?.AccountId; }
+                get { return TradeHistory.TradeApplication.Instance?.TradeManager?.DCache?.AccountCache?.GetCurrentAccount()?.AccountId; }
             }
         }
 

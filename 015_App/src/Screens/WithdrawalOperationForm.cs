@@ -430,7 +430,7 @@ namespace Screens
             {
                 // The button is enabled only if the trading function is allowed, the amount is
                 // non-zero, both inputs are valid and the available funds cover amount plus fee.
-                executeButton.Enabled = api.AccountData.VerifyTradingFunction("FUNCTION_RESERVER_WITHDRAWAL", global::com.TalnoNor.Trading.message.AccountOperationType.Withdraw) &&
+                executeButton.Enabled = api.AccountData.IsFunctionAllowed("FUNCTION_RESERVER_WITHDRAWAL") &&
                     amount != Decimal.Zero && withdrawalNumeric.CorrectValue && avaliableNumeric.CorrectValue && cachedAvailable >= finalSum;
             }
             else
@@ -666,7 +666,7 @@ namespace Screens
 
         private void executeButton_Click(object sender, EventArgs e)
         {
-            if (!AccountFilter.CheckAccount(account, null))
+            if (!AccountFilter.ConfirmForeignAccount(account))
                 return;
 
             executeButton.Enabled = false;

@@ -25,7 +25,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		OrderPlacer = new OrderBuilder(AppContext.Instance.AccountData);
 		OrderPlacer.SetGroupCheck(OrderSupport.OrderDialogs.ConfirmGroupOrder);
 		OrderPlacer.SetOrderFilter(OrderSupport.OrderDialogs.ShowOrderDialog);
-		OrderPlacer.jggB(false);
+		OrderPlacer.SilentGroupOrder = false;
 		// The session's one EventHandler-shaped account callback (the account list changed).
 		AppContext.Instance.AccountData.AddAccountTypeChangedHandler(OnAccountDataChanged);
 	}
@@ -155,7 +155,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 				return;
 			}
 			OrderParams = new OrderParameters();
-			OrderParams.SetAccount(AppContext.Instance.AccountData.GetAccountCache().GetAccountByLogin(value.Attributes["Account"].Value));
+			OrderParams.SetAccount(AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(value.Attributes["Account"].Value));
 			OrderParams.SetInstrument(InstrumentFormatter.__n238dd3e5997a3a145657895e(value.Attributes["Symbol"].Value));
 			// Operation, Duration, OrderType, Amount and Price are parsed without fallback, so a
 			// missing or malformed value throws out of the setter.

@@ -135,15 +135,6 @@ namespace Charting
         {
         }
         /// <summary>
-        /// Scrolls the chart to show the time (the object manager's "show on chart"): the default
-        /// alignment centres it, as EnsureTimeVisible's centre mode.
-        /// </summary>
-        public void ScrollToTime(System.DateTime time, ChartNavigation.ScrollAlignment alignment)
-        {
-            this.EnsureTimeVisible(time, EnsureVisibleMode.Center);
-        }
-
-        /// <summary>
         /// Scrolls so that the bar of the time is the first bar of the main window (the back
         /// tester's "view trade on chart"); a time before the first bar leaves the view as it is,
         /// as EnsureTimeVisible does.
@@ -159,7 +150,7 @@ namespace Charting
 
         /// <summary>
         /// The synced charts' scroll (another chart panel passes its position on): the time (ticks)
-        /// is centred, as ScrollToTime; the price is not used, the price scale follows the bars.
+        /// is centred, as EnsureTimeVisible's centre mode; the price is not used, the price scale follows the bars.
         /// </summary>
         public void ScrollTo(long time, double price)
         {
@@ -187,8 +178,6 @@ namespace Charting
         public Charting3.ChartMode GetChartMode() { return this.CurrentTimeFrame?.Mode; }
         /// <summary>The drawing type of the main series (candles, bars, line ...), as the panel's style combo shows it.</summary>
         public com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType GetDrawingType() { return this.ChartModel.DrawingType; }
-        /// <summary>The history type as a number (as the scripts read it: ChartHistoryType; SetHistoryType sets it).</summary>
-        public int GetHistoryType() { return (int)this.HistoryType; }
 
         /// <summary>
         /// Whether the order entry beside the chart is shown. The chart only keeps the choice; the panel shows or

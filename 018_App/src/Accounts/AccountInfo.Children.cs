@@ -18,7 +18,7 @@ namespace Accounts
         {
             get
             {
-                var account = TradeHistory.TradeApplication.Instance?.TradeManager?.AccountsStore?.GetAccountByLogin(Login);
+                var account = TradeHistory.TradeApplication.Instance?.TradeManager?.AccountsStore?.GetByAccountLogin(Login);
                 return account?.AccountId ?? Login;
             }
         }

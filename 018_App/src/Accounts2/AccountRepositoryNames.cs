@@ -17,29 +17,18 @@ namespace Accounts2
 
             /// <summary>The account shown under this login (an account without its own login goes by its id).</summary>
             public Account GetByAccountLogin(string login) => accounts.GetAccounts().Find(a => a.AccountLogin == login);
-            public Account GetAccountByLogin(string login) => accounts.GetByAccountLogin(login);
-            public List<Account> GetAccountList(bool addMAM, bool addLinked, bool addSpread) => accounts.GetFilteredAccounts(addMAM, addLinked, addSpread);
             public bool HasMultipleAccounts() => accounts.AccountCount > 1;
-            public Account LookupAccount(string login) => accounts.GetAccountByLogin(login);
-            public bool IsMultiAccount() => accounts.HasMultipleAccounts();
             /// <summary>The session's current account (the linked panels' primary account, else the selected one).</summary>
             public Account GetCurrentAccount() => global::Charting.UserSession.Current?.GetAccountSelection().GetCurrentAccount();
-            public Account GetSelectedAccount() => accounts.GetCurrentAccount();
             /// <summary>The session's default account (the selected one, else the first of the connection).</summary>
             public Account GetDefaultAccount() => Account.GetDefaultAccout();
             public List<Account> GetAccountsByEmail(string email) => accounts.GetAccounts().FindAll(a => string.Equals(a.Email, email, System.StringComparison.OrdinalIgnoreCase));
             public List<Account> GetAccountsByUserLogin(string login) => accounts.GetAccounts().FindAll(a => a.UserLogin == login);
             /// <summary>The accounts whose user belongs to a user group (User.GroupId).</summary>
             public List<Account> GetAccountsByGroup(long groupId) => accounts.GetAccounts().FindAll(a => a.User != null && a.User.GroupId == groupId);
-            public void AddAccountAddedHandler(AccountEventHandler handler) { accounts.AccountAdded += handler; }
-            public void RemoveAccountAddedHandler(AccountEventHandler handler) { accounts.AccountAdded -= handler; }
-            public void AddAccountRemovedHandler(AccountEventHandler handler) { accounts.AccountRemoved += handler; }
-            public void RemoveAccountRemovedHandler(AccountEventHandler handler) { accounts.AccountRemoved -= handler; }
-            // The current account changes in one place (the session's account linking); both names subscribe to it.
+            // The current account changes in one place (the session's account linking).
             public void AddCurrentAccountChangedHandler(AccountEventHandler handler) { var linking = global::Charting.UserSession.Current?.GetAccountSelection(); if (linking != null) linking.CurrentAccountChanged += handler; }
             public void RemoveCurrentAccountChangedHandler(AccountEventHandler handler) { var linking = global::Charting.UserSession.Current?.GetAccountSelection(); if (linking != null) linking.CurrentAccountChanged -= handler; }
-            public void AddSwitchCurrentAccountHandler(AccountEventHandler handler) => accounts.AddCurrentAccountChangedHandler(handler);
-            public void RemoveSwitchCurrentAccountHandler(AccountEventHandler handler) => accounts.RemoveCurrentAccountChangedHandler(handler);
         }
     }
 }

@@ -15,6 +15,6 @@ namespace OrderTypes
         /// The linked (hedge) account of the member account this operation goes to, null when it has none: the
         /// group order's confirmation is shown only for accounts without one.
         /// </summary>
-        public Account hedgeAccGroupCache => TradeApplication.Instance.TradeManager.AccountsStore?.GetAccountByLogin(account)?.LinkedAccount;
+        public Account hedgeAccGroupCache => TradeApplication.Instance.TradeManager.AccountsStore?.GetByAccountLogin(account)?.LinkedAccount;
     }
 }

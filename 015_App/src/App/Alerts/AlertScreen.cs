@@ -265,7 +265,7 @@ namespace App.Alerts
             {
                 if (alert.Settings.GetAlertType() == AlertType.Volume && alert.Instrument != null)
                 {
-                    if (AppContext.Instance?.GetSettings()?.IsCfdTrading() ?? false)
+                    if (AppContext.Instance?.GetSettings()?.IsQuantityInLots ?? false)
                     {
                         alert.Value = (double)(valueNumeric.GetValue() * (decimal)alert.Instrument.LotSize);
                     }
@@ -618,7 +618,7 @@ namespace App.Alerts
             // Example: 200 units with LotSize 100 shows 2.
             if (double.IsNaN(alert.Value) == false)
             {
-                if (alert.Settings.GetAlertType() == AlertType.Volume && (AppContext.Instance?.GetSettings()?.IsCfdTrading() ?? false) &&
+                if (alert.Settings.GetAlertType() == AlertType.Volume && (AppContext.Instance?.GetSettings()?.IsQuantityInLots ?? false) &&
                     alert.Instrument != null)
                 {
                     valueNumeric.SetValue((decimal)(alert.Value / alert.Instrument.LotSize));
@@ -652,7 +652,7 @@ namespace App.Alerts
             afterExecuteCombobox.SelectedIndexChanged += OnAfterExecuteChanged;
 
             // A null flag means "not chosen" and shows the application default.
-            overnightExecutionControl.Checked = alert.IsAllowOTHTrading ?? Utils.DefaultAllowOthTrading;
+            overnightExecutionControl.Checked = alert.IsAllowOTHTrading ?? Utils.DefaultOvernightExecution;
             overnightExecutionControl.CheckedChanged += OnOvernightExecutionChanged;
 
             messageLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Message");
@@ -686,7 +686,7 @@ namespace App.Alerts
             }
             else if (string.IsNullOrEmpty(Utils.CurrentAccountLogin) == false)
             {
-                alertAccount = accountsCache.GetAccountByLogin(Utils.CurrentAccountLogin);
+                alertAccount = accountsCache.GetByAccountLogin(Utils.CurrentAccountLogin);
             }
 
             // With account linking on and an account found, only the linked group is offered.

@@ -4,7 +4,7 @@ namespace App.Alerts
 {
     /// <summary>
     /// The alert form's names for its expiration picker and its volume value: a date-and-time picker of
-    /// future moments, the earliest day an alert may expire, and whether volumes are shown in lots.
+    /// future moments and the earliest day an alert may expire.
     /// </summary>
     internal static class AlertScreenNames
     {
@@ -45,16 +45,6 @@ namespace App.Alerts
                 // which UiHelper replaces by the terminal's current session settings.
                 ControlLayout.UiHelper.ApplyNumericSettings(numeric, instrument, settings as global::Session.SessionSettings, account);
             }
-        }
-
-        extension(TradeHistory.SessionSettings settings)
-        {
-            /// <summary>
-            /// Volumes are entered and shown in lots (the session's quantity-in-lots setting): the form
-            /// multiplies a volume alert's value by the lot size and divides it back. Plainest reading of
-            /// the CFD name: nothing else in the session tells CFD trading apart.
-            /// </summary>
-            public bool IsCfdTrading() => settings.IsQuantityInLots;
         }
     }
 }

@@ -60,7 +60,7 @@ namespace App.Binding
 			case AppPaths.FieldType.DecimalNumeric:
 				try
 				{
-					AdvancedNumeric.SetNumericValue(((Forms2.NumericWrapper)control).InnerNumeric, ((DecimalValue)prop.Value).ToDecimal());
+					AdvancedNumeric.SetNumericValue(((Forms2.NumericWrapper)control).InnerNumeric, ((DecimalValue)prop.Value).GetPriceOffset());
 				}
 				catch (Exception ex2)
 				{

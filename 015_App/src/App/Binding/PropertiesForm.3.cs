@@ -253,12 +253,12 @@ namespace App.Binding
 				// minimum and the default rounding step, so zero cannot be entered. A positive
 				// RoundTo overrides that rounding step.
 				DecimalValue decimalValue = (DecimalValue)prop.Value;
-				advancedNumeric.Minimum = decimalValue.GetIncrement();
+				advancedNumeric.Minimum = decimalValue.TickValue;
 				advancedNumeric.Maximum = new decimal(100000000);
 				advancedNumeric.DecimalPlaces = decimalValue.DecimalPlaces;
-				advancedNumeric.Increment = decimalValue.GetIncrement();
+				advancedNumeric.Increment = decimalValue.TickValue;
 				advancedNumeric.AllowMinus = prop.AllowMinus;
-				advancedNumeric.RoundToValue = decimalValue.GetIncrement();
+				advancedNumeric.RoundToValue = decimalValue.TickValue;
 				if (prop.RoundTo > 0.0)
 				{
 					advancedNumeric.RoundToValue = (decimal)prop.RoundTo;
@@ -702,7 +702,7 @@ namespace App.Binding
 				{
 					account = cache.AccountCache.FindAccount(prop.Value.ToString());
 				}
-				multiSelectBox.Fill(cache.AccountCache.GetAccountList(true, true, false), false, account);
+				multiSelectBox.Fill(cache.AccountCache.GetFilteredAccounts(true, true, false), false, account);
 				multiSelectBox.StandardSelectedItemsChanged += new EventHandler(HandleSelectionChanged);
 				control = multiSelectBox;
 				break;
@@ -1026,9 +1026,9 @@ namespace App.Binding
 					checkedItemsEditor.AllItems = checkedItemsValue.GetItems();
 					checkedItemsEditor.CheckedItems = checkedItemsValue.CheckedItems;
 					checkedItemsEditor.ItemNames = checkedItemsValue.ItemNames;
-					if (!string.IsNullOrEmpty(checkedItemsValue.Caption))
+					if (!string.IsNullOrEmpty(checkedItemsValue.allItemsChecked))
 					{
-						checkedItemsEditor.Caption = checkedItemsValue.Caption;
+						checkedItemsEditor.Caption = checkedItemsValue.allItemsChecked;
 					}
 				}
 				checkedItemsEditor.CheckedText = "Items Cheked";

@@ -600,7 +600,7 @@ namespace App.Binding
             else if (field.TypeCode == 210)
             {
 
-                ((DecimalValue)field.Value).SetDecimal(Convert.ToDecimal(control.Value));
+                ((DecimalValue)field.Value).SetFromPrice(Convert.ToDecimal(control.Value));
 
             }
             else if (field.TypeCode == 203)

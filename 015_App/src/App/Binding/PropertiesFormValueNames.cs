@@ -6,8 +6,7 @@ namespace App.Binding
     /// The settings form's names of two field values as 018's DynProperty stores them. A date range (type 213,
     /// Charting.DateRange): its start and end, and no kind of its own (0). A choice of several items (type 220,
     /// Charting.BoolValueOptions): its items, the checked ones, their names (an item's localization key translated,
-    /// else its value), the caption (the text the options give for "all items checked"), and writing the checked
-    /// items back as the items' check flags.
+    /// else its value), and writing the checked items back as the items' check flags.
     /// </summary>
     internal static class PropertiesFormValueNames
     {
@@ -48,8 +47,6 @@ namespace App.Binding
                     return names;
                 }
             }
-
-            public string Caption => options.allItemsChecked;
 
             public void SetItems(List<BoolValue> checkedItems)
             {

@@ -632,7 +632,7 @@ namespace App.Panels {
                 return;
             // Only a multi-account session without a selector depends on the core's current
             // account. With a selector, the user's choice stays.
-            if (AppContext.Instance.AccountData.Accounts.IsMultiAccount() && selectAccount == null)
+            if (AppContext.Instance.AccountData.Accounts.HasMultipleAccounts() && selectAccount == null)
             {
                 needUpdateValues = true;
             }
@@ -662,7 +662,7 @@ namespace App.Panels {
         {
             if (accItem != null && selectAccount != null)
             {
-                var acc = AppContext.Instance.AccountData.Accounts.LookupAccount(accItem);
+                var acc = AppContext.Instance.AccountData.Accounts.GetByAccountLogin(accItem);
                 // If the login is not among the selectable accounts, the first selectable account
                 // is chosen instead, so the panel never keeps a stale selection.
                 if (acc != null && selectAccount.AccountLookup.Items.Contains(acc))
@@ -1852,7 +1852,6 @@ namespace App.Panels {
         {
             if (FeatureToggles != null)
             {
-                FeatureToggles.FeatureFlags.Accounts.AddSwitchCurrentAccountHandler(OnCurrentAccountChanged);
                 FeatureToggles.FeatureFlags.Accounts.AddCurrentAccountChangedHandler(OnCurrentAccountChanged);
                 FeatureToggles.FeatureFlags.OnIsAllowedChanged += UpdateAvailableFeatures;
                 FeatureToggles.FeatureFlags.DCache.AddCashReinitializedHandler(OnCashReinitialized);
@@ -1866,7 +1865,6 @@ namespace App.Panels {
         {
             if (FeatureToggles != null)
             {
-                FeatureToggles.FeatureFlags.Accounts.RemoveSwitchCurrentAccountHandler(OnCurrentAccountChanged);
                 FeatureToggles.FeatureFlags.Accounts.RemoveCurrentAccountChangedHandler(OnCurrentAccountChanged);
                 FeatureToggles.FeatureFlags.OnIsAllowedChanged -= UpdateAvailableFeatures;
                 FeatureToggles.FeatureFlags.DCache.RemoveCashReinitializedHandler(OnCashReinitialized);
@@ -1905,7 +1903,7 @@ namespace App.Panels {
                 accountInfoBar.SendToBack();
             }
 
-            if (FeatureToggles != null && FeatureToggles.FeatureFlags.Accounts.IsMultiAccount())
+            if (FeatureToggles != null && FeatureToggles.FeatureFlags.Accounts.HasMultipleAccounts())
             {
                 // The selector is created once, the first time the session is multi-account. It is
                 // single-select, and all-accounts is off.
@@ -2205,7 +2203,7 @@ namespace App.Panels {
             // Both are cleared after use, so they are applied only once.
             if (string.IsNullOrEmpty(mAccountLoginSelected))
             {
-                link = AppContext.Instance.AccountData.Accounts.LookupAccount(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
+                link = AppContext.Instance.AccountData.Accounts.GetByAccountLogin(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
             }
             else
             {

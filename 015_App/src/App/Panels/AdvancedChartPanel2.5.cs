@@ -255,8 +255,8 @@ namespace App.Panels
 					App.Alerts.AlertScreen.ShowAlert(true, true, instrumentAlert, this);
 					break;
 				case ChartAlertsOperation.RemoveAlert:
-					// With ConfirmActions off, the alert is deleted without asking.
-					if (!com.TalnoNor.Trading.util.Utils.ConfirmActions ||
+					// With isShowConfirms off, the alert is deleted without asking.
+					if (!com.TalnoNor.Trading.util.Utils.isShowConfirms ||
 						DialogResult.OK == OrderEntry2.AdvancedMessageBox.ShowOnUiThread(global::Charting.Localization2.Translate("screen.Alerts.RemoveAlertMessage"), 
 						global::Charting.Localization2.Translate("screen.Alerts.Alert"),
 						MessageBoxButtons.OKCancel, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question))
@@ -276,8 +276,8 @@ namespace App.Panels
 							var alertConditionEvaluator = new AlertConditionEvaluator();
 							alertConditionEvaluator.runner = alertCallbackRunner;
 							var getPriceByHistoryType = com.TalnoNor.Trading.Alerts.InstrumentAlert.GetPriceByHistoryType(
-								Charting.OverlayHelper.GetCurrentPrice(chartControl.GetLastQuote(), chartControl.GetHistoryType()),
-								chartControl.GetHistoryType(),
+								Charting.OverlayHelper.GetCurrentPrice(chartControl.GetLastQuote(), (int)chartControl.HistoryType),
+								(int)chartControl.HistoryType,
 								chartControl.GetPricingOptions());
 							var conditionByCurrentPriceAndAlertPrice = com.TalnoNor.Trading.Alerts.InstrumentAlert.GetConditionByCurrentPriceAndAlertPrice(
 								getPriceByHistoryType,

@@ -411,12 +411,12 @@ namespace App.Panels
             com.TalnoNor.Trading.cache.Account b = null;
             if (!string.IsNullOrEmpty(a))
             {
-                b = FeatureToggles.FeatureFlags.GetAccountCache().GetAccountByLogin(a);
+                b = FeatureToggles.FeatureFlags.GetAccountCache().GetByAccountLogin(a);
             }
 
             if (b == null && !string.IsNullOrEmpty(com.TalnoNor.Trading.util.Utils.CurrentAccountLogin))
             {
-                b = FeatureToggles.FeatureFlags.GetAccountCache().GetAccountByLogin(com.TalnoNor.Trading.util.Utils.CurrentAccountLogin);
+                b = FeatureToggles.FeatureFlags.GetAccountCache().GetByAccountLogin(com.TalnoNor.Trading.util.Utils.CurrentAccountLogin);
             }
 
             // The account is assigned before the selector is populated so the selector opens with

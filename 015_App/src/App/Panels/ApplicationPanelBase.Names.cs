@@ -28,24 +28,11 @@ namespace App.Panels
             get { return destroyed; }
         }
 
-        /// <summary>The panel may be resized (isResizable: the header's help and linking items need it); the market maker panel sets it.</summary>
-        public bool IsResizable
-        {
-            get { return isResizable; }
-            set { isResizable = value; }
-        }
-
         /// <summary>The panel's symbol lookup (the one typed letters go to) under its hashed name.</summary>
         protected AccountLookup.AdvancedSymbolLookup zbn
         {
             get { return lookupControl; }
             set { lookupControl = value; }
-        }
-
-        public bool AllowAccountLinking
-        {
-            get { return isAccountLinkable; }
-            set { isAccountLinkable = value; }
         }
 
         /// <summary>The panel menu's "copy panel" command is offered (the flag that command's availability reads).</summary>

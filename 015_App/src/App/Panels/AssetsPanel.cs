@@ -712,7 +712,7 @@ namespace App.Panels
         {
             // The account selector bar is shown only for multi-account users. The same flag
             // decides whether ShowToolBar may toggle it.
-            hotkeysPanel.Visible = showHideMenu = FeatureToggles != null && FeatureToggles.FeatureFlags.GetAccountCache().IsMultiAccount();
+            hotkeysPanel.Visible = showHideMenu = FeatureToggles != null && FeatureToggles.FeatureFlags.GetAccountCache().HasMultipleAccounts();
         }
 
         private ValidationResult CanSellAsset()

@@ -212,7 +212,7 @@ namespace App.Panels
             InactiveImage = Localizer.GetImage("resources.Panels.basketPanel.ico");
             ActiveImage = Localizer.GetImage("resources.Panels.Inverse.basketPanel.png");
             SymbolLinkEnabled = true;
-            AllowAccountLinking = true;
+            isAccountLinkable = true;
             // jbInit creates _tradeList2 and the menu items, so everything below that touches the
             // table must come after this call.
             jbInit();
@@ -678,7 +678,7 @@ namespace App.Panels
                     var item = row.Data as BasketOrderItem;
                     if (item != null && item.Order.IsSelected())
                     {
-                        var account = Core2.AppContext.Instance.AccountData.Accounts.GetAccountByLogin(item.Order.GetAccountName());
+                        var account = Core2.AppContext.Instance.AccountData.Accounts.GetByAccountLogin(item.Order.GetAccountName());
 
                         var lot = (decimal) PriceFormatter.GetMinOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
                         var size = (decimal) PriceFormatter.GetMaxOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
@@ -744,7 +744,7 @@ namespace App.Panels
                     }
 
                     var instrument = item.Order.GetInstrument();
-                    var account = Core2.AppContext.Instance.AccountData.Accounts.GetAccountByLogin(item.Order.GetAccountName());
+                    var account = Core2.AppContext.Instance.AccountData.Accounts.GetByAccountLogin(item.Order.GetAccountName());
 
                     var lot = (decimal) PriceFormatter.GetMinOrderLots(instrument, account, item.Order.ProductType);
                     var step = (decimal) PriceFormatter.GetLotStepDouble(instrument, item.Order.ProductType, account);
@@ -2128,7 +2128,7 @@ namespace App.Panels
                                     var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
                                     style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Increment = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
-                                    var orderAccount = Core2.AppContext.Instance.AccountData.Accounts.GetAccountByLogin(order.GetAccountName());
+                                    var orderAccount = Core2.AppContext.Instance.AccountData.Accounts.GetByAccountLogin(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetMinOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetMaxOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
@@ -2184,7 +2184,7 @@ namespace App.Panels
                                         HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", App.Runtime.ScaleMode.Default)
                                     };
                             var orderAllowed = false;
-                            account = _app.AccountData.Accounts.GetAccountByLogin(order.GetAccountName());
+                            account = _app.AccountData.Accounts.GetByAccountLogin(order.GetAccountName());
                             if (account != null)
                             {
                                 var filter = new AccountFilter(new List<Account> {account}, order.GetInstrument(), order.GetOrderType(),
@@ -2606,7 +2606,7 @@ namespace App.Panels
                 var stopLossOffsetError = item.Row.Cells[32, true].TooltipText != null;
                 var takeProfitOffsetError = item.Row.Cells[33, true].TooltipText != null;
 
-                var account = _app.AccountData.Accounts.GetAccountByLogin(item.Order.GetAccountName());
+                var account = _app.AccountData.Accounts.GetByAccountLogin(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
@@ -2662,7 +2662,7 @@ namespace App.Panels
                 }
 
                 bool trailingAllowed;
-                var account = session.AccountData.Accounts.GetAccountByLogin(item.Order.GetAccountName());
+                var account = session.AccountData.Accounts.GetByAccountLogin(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
@@ -2749,7 +2749,7 @@ namespace App.Panels
                         order.SetAccountName(accountName);
                         try
                         {
-                            var account = _app.AccountData.Accounts.GetAccountByLogin(accountName);
+                            var account = _app.AccountData.Accounts.GetByAccountLogin(accountName);
                             var instruments = (InstrumentCache) Core2.AppContext.Instance.AccountData.Instruments;
                             // The symbol is dropped when the new account's cache does not know it
                             // but does have subscribed symbols. The cast throws for an unknown

@@ -46,7 +46,7 @@ namespace App.Panels
             AllowDock = false;
             ShowInMenu = true;
             AllowLinking = false;
-            IsResizable = true;
+            isResizable = true;
             this.UpdatePanelName();
 
             // The manager control is created before jbInit and ReInitialize because both go

@@ -324,7 +324,7 @@ namespace App.Panels
         {
             var newExchanges = new List<string>();
             var newOrderList = new List<MostTradedData>();
-            var account = Core.AccountData.GetAccountCache().GetSelectedAccount();
+            var account = Core.AccountData.GetAccountCache().GetCurrentAccount();
             foreach (var updatedItem in message.GetItems())
             {
                 if (IsAllowedInAlgorithm(updatedItem) &&

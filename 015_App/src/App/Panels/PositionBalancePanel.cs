@@ -32,7 +32,7 @@ namespace App.Panels
       ViewMode = PanelViewMode.HideOptions;
       InitializeComponent();
       balanceRows = new Dictionary<BalanceKey, PositionBalanceRow>();
-      AllowAccountLinking = true;
+      isAccountLinkable = true;
       SymbolLinkEnabled = true;
 
       CreateMenuItems();
@@ -756,7 +756,7 @@ namespace App.Panels
             var accountCache = Core2.AppContext.Instance.AccountData.DCache?.AccountCache;
             userSelector.SetSelectedAccounts(linkedAccountLogins == null || accountCache == null
                 ? new List<Account>()
-                : linkedAccountLogins.Select(login => accountCache.GetAccountByLogin(login)).Where(a => a != null).ToList());
+                : linkedAccountLogins.Select(login => accountCache.GetByAccountLogin(login)).Where(a => a != null).ToList());
             userSelector.ApplyDefaultSelection(true);
           }
         }

@@ -677,18 +677,18 @@ namespace App.Panels
 
 				if (!string.IsNullOrEmpty(scalperControl.PendingAccountLogin))
 				{
-					firstAccount = accountData.GetAccountCache().GetAccountByLogin(scalperControl.PendingAccountLogin);
+					firstAccount = accountData.GetAccountCache().GetByAccountLogin(scalperControl.PendingAccountLogin);
 					scalperControl.PendingAccountLogin = null;
 				}
 
 				if (firstAccount == null && scalperControl.TradingAccount != null)
 				{
-					firstAccount = accountData.GetAccountCache().GetAccountByLogin(scalperControl.TradingAccount.ToString());
+					firstAccount = accountData.GetAccountCache().GetByAccountLogin(scalperControl.TradingAccount.ToString());
 				}
 				
 				if (firstAccount == null && !string.IsNullOrEmpty(Utils.CurrentAccountLogin))
 				{
-					firstAccount = accountData.GetAccountCache().GetAccountByLogin(Utils.CurrentAccountLogin);
+					firstAccount = accountData.GetAccountCache().GetByAccountLogin(Utils.CurrentAccountLogin);
 				}
 				if (firstAccount == null && Utils.IsAdmin)
 				{

@@ -363,8 +363,8 @@ namespace App.Panels
 				text2 = Utils.CurrentAccountLogin;
 			}
 			ApplicationHost host = Core2.AppContext.Instance.AccountData;
-			List<Account> list = host.GetAccountCache().GetAccountList(false, true, false);
-			Account account = host.GetAccountCache().GetAccountByLogin(text2);
+			List<Account> list = host.GetAccountCache().GetFilteredAccounts(false, true, false);
+			Account account = host.GetAccountCache().GetByAccountLogin(text2);
 			this.xft.AddItems(list, true, account, true);
 			// The picker is enabled only when there is a real choice. With 0 or 1 accounts it
 			// stays disabled.

@@ -37,7 +37,7 @@ namespace App.PortfolioManagement.Accounts
             allowEditing = false;
             showFooter = false;
             showHeader = false;
-            IsResizable = false;
+            isResizable = false;
 
             accountsGrid = new QuickTable();
             accountsGrid.Dock = DockStyle.Fill;

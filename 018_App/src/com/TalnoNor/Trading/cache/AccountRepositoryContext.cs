@@ -32,7 +32,7 @@ namespace com.TalnoNor.Trading.cache
         /// <summary>The account of a login (its id when no login matches).</summary>
         public static Account GetAccount(this IAccountRepository repository, string login)
         {
-            return repository.GetAccountByLogin(login) ?? repository.FindAccountById(login);
+            return repository.GetByAccountLogin(login) ?? repository.FindAccountById(login);
         }
 
         /// <summary>
