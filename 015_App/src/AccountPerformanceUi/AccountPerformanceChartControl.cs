@@ -1295,7 +1295,7 @@ namespace AccountPerformanceUi
 
                 double currVol = 0d;
 
-                string tradeMessageSymbol = tradesReportHistory[i].symbol;
+                string tradeMessageSymbol = tradesReportHistory[i].tradableId;
                 if (String.IsNullOrEmpty(tradeMessageSymbol))
                 {
                     tradeMessageSymbol = application.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(tradesReportHistory[i].tradableId, tradesReportHistory[i].routeId)?.DisplayName;
@@ -1453,7 +1453,7 @@ namespace AccountPerformanceUi
                 if (statItem.type == CONTRIBUTION_TYPE.CONTRIBUTION_OUT && statItem.commission == 0d)
                     continue;
 
-                string symbol = statItem.symbol;
+                string symbol = statItem.tradableId;
                 if (string.IsNullOrEmpty(symbol))
                 {
                     symbol = application.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(statItem.tradableId, statItem.routeId)?.DisplayName;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using com.TalnoNor.Trading.cache;
 using OrderTypes;
-using TimeFrameInfo = Charting3.TimeFrameInfo;
 
 namespace GridCellEditors
 {
@@ -52,12 +51,6 @@ namespace GridCellEditors
                     result.Add(account);
             }
             return result;
-        }
-
-        /// <summary>The number a time-frame cell keeps: the time frame's period.</summary>
-        public static int AsNumber(this TimeFrameInfo timeFrame)
-        {
-            return timeFrame.Period;
         }
     }
 }

@@ -384,7 +384,7 @@ namespace GridCellEditors
 		private static void OnTimeFrameSelected(Control sender, TimeFrameInfo obj)
 		{
 			CellEditorFactory info = (CellEditorFactory)sender.Tag;
-			info.Cell.Value = obj.AsNumber();
+			info.Cell.Value = obj.Period;
 			info.SuppressEdit = true;
 			info.OwningGrid.EndEdit(true);
 			info.SuppressEdit = false;

@@ -312,7 +312,7 @@ namespace Optimization
                 // Weights are summed by absolute value, so +2 and -2 give 4 and pass. A non-empty
                 // target list fails only when no used target has a nonzero weight, and an empty
                 // list passes.
-                if (bound.show) totalPeriod += Math.Abs(bound.Weight);
+                if (bound.show) totalPeriod += Math.Abs(bound.position);
             }
             if (item.Targets.Count > 0 && totalPeriod == 0)
             {

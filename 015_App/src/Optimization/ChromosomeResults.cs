@@ -24,10 +24,5 @@ namespace Optimization
         {
             chromosome.Fitness = mode != default(Trading.Extras.ServiceMode) ? -fitness : fitness;
         }
-
-        internal static void AttachResult(this Chromosome chromosome, object result)
-        {
-            chromosome.Tag = result;
-        }
     }
 }

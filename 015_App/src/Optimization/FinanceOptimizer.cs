@@ -122,7 +122,7 @@ namespace Optimization {
 				UpdateProgress();
 				PendingResult pendingResult = resultCache[key];
 				if (pendingResult.Fitness != null) {
-					xChr.AttachResult(pendingResult.Result);
+					xChr.Tag = pendingResult.Result;
 					return pendingResult.Fitness.Value;
 				}
 				pendingResult.Chromosomes.Add(xChr);
@@ -224,7 +224,7 @@ namespace Optimization {
 				filePerformance.OptimizationResult = optimizationRow;
 				filePerformance.Save();
 				if (runner.DeferResults) {
-					xChr.AttachResult(pendingResult.Result = filePerformance);
+					xChr.Tag = pendingResult.Result = filePerformance;
 					runner.ResultView.Refresh();
 				} else {
 					runner.AddResult(filePerformance);
@@ -241,7 +241,7 @@ namespace Optimization {
 			double num = 0.0;
 			foreach (OptTarget target2 in target) {
 				if (target2.show) {
-					num += target2.Weight * GetTargetValue(report, target2.target);
+					num += target2.position * GetTargetValue(report, target2.target);
 				}
 			}
 			return num;
@@ -290,7 +290,7 @@ namespace Optimization {
 			double num = 0.0;
 			foreach (OptTarget target2 in target) {
 				if (target2.show) {
-					num += target2.Weight * GetTargetValue(perfrormance, target2.target);
+					num += target2.position * GetTargetValue(perfrormance, target2.target);
 				}
 			}
 			return num;

@@ -6,7 +6,7 @@ namespace Optimization
     /// One target of the strategy optimizer: which statistic of a back-test it reads, whether it is used, and its
     /// weight among the used targets. BackTestSettings keeps the list in its "OptTargetList" setting as
     /// "show;target;position" entries (show = used, position = weight); the optimizer panel's target table
-    /// edits IsUsed and Weight.
+    /// edits show and position (its Use and Weight columns).
     /// </summary>
     public class OptTarget
     {
@@ -31,12 +31,6 @@ namespace Optimization
         public static OptTarget Profit
         {
             get { return new OptTarget(Target.Profit, true, 1); }
-        }
-
-        public int Weight
-        {
-            get { return position; }
-            set { position = value; }
         }
     }
 }

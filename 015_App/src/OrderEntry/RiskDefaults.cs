@@ -6,11 +6,6 @@ namespace OrderEntry
 	/// </summary>
 	public static class RiskDefaults
 	{
-		public static string Values { get; private set; }
-
-		public static void Init(string values)
-		{
-			Values = values;
-		}
+		public static string Values { get; set; }
 	}
 }

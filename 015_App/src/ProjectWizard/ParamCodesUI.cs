@@ -614,8 +614,8 @@ namespace ProjectWizard
 					return GetTargetName();
 
 				case 2:
-					value = target.Weight;
-					return target.Weight.ToString();
+					value = target.position;
+					return target.position.ToString();
 			}
 			value = null;
 			// value is set before the throw because out parameters must be assigned on every path.
@@ -630,7 +630,7 @@ namespace ProjectWizard
 				case 1:
 					return GetTargetName();
 				case 2:
-					return target.Weight;
+					return target.position;
 			}
 			throw new NotSupportedException( string.Format( "TargetItem::SetValue invalid index : {0}", column ) );
 		}
@@ -648,7 +648,7 @@ namespace ProjectWizard
 				case 2:
 					// Weight must arrive as a boxed int. The name column (1) is read-only and
 					// throws here.
-					target.Weight = (int)value;
+					target.position = (int)value;
 					return;
 			}
 			throw new NotSupportedException( string.Format( "TargetItem::SetValue invalid index : {0}.", index ) );

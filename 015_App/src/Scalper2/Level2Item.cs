@@ -1,8 +1,7 @@
 namespace Scalper2
 {
     /// <summary>
-    /// One row of the ladder: its price, the size quoted there, its kind and its marks. The ladder fills the hashed
-    /// fields (amgt, amgu, amgv, amgw); the renderers read the same as Price, Size, Kind and Flags.
+    /// One row of the ladder: its price (amgt), the size quoted there (amgu), its kind (amgv) and its marks (amgw).
     /// </summary>
     internal class Level2Item
     {
@@ -10,8 +9,5 @@ namespace Scalper2
         public double amgu;
         public LevelKind amgv;
         public LevelFlags amgw;
-
-        public double Price => amgt;
-        public double Size => amgu;
     }
 }

@@ -207,7 +207,7 @@ namespace ScalperRenderers
 					}
 					gr.FillRectangle(brush2, rectangle);
 				}
-				string text2 = Model.Instrument.formatPrice(level.Price, true);
+				string text2 = Model.Instrument.formatPrice(level.amgt, true);
 				// The animation fill is drawn after the highlight and before the text, so it
 				// overlays the cell colour but not the price.
 				if (level.amgv == LevelKind.Animate)

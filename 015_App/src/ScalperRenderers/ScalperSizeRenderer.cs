@@ -83,16 +83,16 @@ namespace ScalperRenderers
 				}
 				// Empty or non-positive sizes draw nothing beyond the animation fill; this also
 				// keeps the division below away from a zero size.
-				if (!(level.Size > 0.0))
+				if (!(level.amgu > 0.0))
 				{
 					continue;
 				}
-				string text = Level2QuoteItem.FormatVolume(level.Size, default(LotsMode), false, 0, Model.Instrument);
+				string text = Level2QuoteItem.FormatVolume(level.amgu, default(LotsMode), false, 0, Model.Instrument);
 				// In the max-volume mode the scale is the fixed maximum times the lot size, for
 				// example 1000 × 10 = 10000; a level of 2500 in a 200-pixel column then gets a
 				// 50-pixel bar. Other modes scale against the largest level in the ladder.
 				double num2 = ((sizeBarType == SizeBarType.VolumeUsingMaxVolumeSize) ? (customMaxVolume * Model.Instrument.LotSize) : Model.MaxLevelSize);
-				int width = (int)(level.Size / num2 * (double)bounds.Width);
+				int width = (int)(level.amgu / num2 * (double)bounds.Width);
 				// Sizes above the scale are capped at the full column width.
 				if (width > bounds.Width)
 				{

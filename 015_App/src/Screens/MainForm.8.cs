@@ -178,7 +178,7 @@ namespace Screens
 					session.GetSession().SetFavoriteUsers((string)PropertyItem.GetValue(properties, "property.general.favoriteUsers", session.GetSession().GetFavoriteUsers()));
 					session.GetSession().SetFavoriteScripts((string)PropertyItem.GetValue(properties, "property.general.favoriteScripts", session.GetSession().GetFavoriteScripts()));
 					Utils.OERiskDefaultValues = (string)PropertyItem.GetValue(properties, "OERiskDefaultValues", Utils.OERiskDefaultValues);
-					OrderEntry.RiskDefaults.Init(Utils.OERiskDefaultValues);
+					OrderEntry.RiskDefaults.Values = Utils.OERiskDefaultValues;
 					Utils.useStopLimitInsteadStop = (bool)PropertyItem.GetValue(properties, "property.useStopLimitInsteadStop", Utils.useStopLimitInsteadStop);
 					Utils.stopLimitOffset = (int)PropertyItem.GetValue(properties, "property.stopLimitOffset", Utils.stopLimitOffset);
 					i = PropertyItem.Find(properties, "SLTPMappingMigrated");
@@ -657,7 +657,7 @@ namespace Screens
 			obj2 = PropertyItem.Find(properties, "AppInstallId");
 			if (obj2 != null)
 			{
-				SettingsSnapshot.SetAppInstallId((string)obj2.Value);
+				SettingsSnapshot.AppInstallId = (string)obj2.Value;
 			}
 			if (!Utils.isWebTerminal)
 			{

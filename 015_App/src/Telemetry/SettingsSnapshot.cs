@@ -9,11 +9,6 @@ namespace Telemetry
     {
         public static bool isSent;
 
-        public static string AppInstallId { get; private set; }
-
-        public static void SetAppInstallId(string appInstallId)
-        {
-            AppInstallId = appInstallId;
-        }
+        public static string AppInstallId { get; set; }
     }
 }

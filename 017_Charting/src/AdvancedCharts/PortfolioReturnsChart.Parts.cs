@@ -224,12 +224,6 @@ namespace AdvancedCharts
             }
         }
 
-        extension(TradeHistory.DataCache2 cache)
-        {
-            /// <summary>The quote cache a placeholder instrument is made with (one with no instrument of its own).</summary>
-            public TradeHistory.QuoteCache EmptyGroup() => cache.ReturnQuoteCache();
-        }
-
         extension(ChartWindow window)
         {
             /// <summary>The bars' width steps run from min to max (12 even steps, the window's fixed zoom steps).</summary>
@@ -280,19 +274,6 @@ namespace AdvancedCharts
             string caption = args["caption"] as string;
             if (Dialogs.MessageBoxes.ShowMessage(message, caption, Dialogs.PromptButtons.YesNo, Dialogs.PromptIcon.Question) == Dialogs.PromptResult.Yes)
                 (args["action"] as Action)?.Invoke();
-        }
-    }
-
-    /// <summary>The property's dependent settings list under the returns chart's name (allChanged).</summary>
-    public static class PropertyItemReturnsNames
-    {
-        extension(ChartStyles.PropertyItem item)
-        {
-            public List<string> HiddenSubPropertyNameList
-            {
-                get { return item.allChanged; }
-                set { item.allChanged = value; }
-            }
         }
     }
 }

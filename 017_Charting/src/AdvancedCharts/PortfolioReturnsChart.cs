@@ -172,7 +172,7 @@ namespace AdvancedCharts
 			this.unknownInstrument = new Lazy<GAIB>(() => 
 			{
 				DataCache dCache = AppHost.AppContext.Instance.AccountData.DCache;
-				return new InstrumentComparer(dCache.EmptyGroup(), dCache, new InstrumentMessage());
+				return new InstrumentComparer(dCache.ReturnQuoteCache(), dCache, new InstrumentMessage());
 			});
 		}
 
@@ -527,7 +527,7 @@ namespace AdvancedCharts
 				// Index 0 is both the selected and the greyed entry in the drawing-type list.
 				propertyItem.ListIndex = 0;
 				propertyItem.GrayedIndex = 0;
-				propertyItem.HiddenSubPropertyNameList.AddRange(new string[]
+				propertyItem.allChanged.AddRange(new string[]
 				{
 					"property.bodyColor",
 					"property.borderColor",
@@ -559,7 +559,7 @@ namespace AdvancedCharts
 				groupKey = "#" + 1 + "#" + Localization2.Translate("property.SeparatorGroup.Zoom");
 				PropertyItem propertyItem2 = new PropertyItem("autoYScale", Convert.ToInt32(this.MainWindow.AutoScale), 188, "property.Price Scale")
 				{
-					HiddenSubPropertyNameList = new List<string>
+					allChanged = new List<string>
 					{
 						"panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.FitMinMax"
 					},

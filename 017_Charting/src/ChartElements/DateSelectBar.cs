@@ -10,12 +10,7 @@ namespace ChartElements
     {
         public const int Height = 18;
 
-        public Color ForeColor { get; private set; } = Color.Gray;
-
-        public void SetForeColor(Color color)
-        {
-            ForeColor = color;
-        }
+        public Color ForeColor { get; set; } = Color.Gray;
 
         /// <summary>The strip inside a plot rectangle.</summary>
         public Rectangle GetBounds(Rectangle plot)

@@ -39,12 +39,6 @@ namespace ChartStyles
             return new ChartPoint(position, value);
         }
 
-        /// <summary>The bar number of the point (its position), by which patterns order their points.</summary>
-        public int getNo()
-        {
-            return position;
-        }
-
         private double ratio;
 
         /// <summary>
@@ -77,8 +71,6 @@ namespace ChartStyles
             this.isTop = isTop;
         }
 
-        public int GetBarIndex() { return position; }
-        public double GetPrice() { return value; }
         public double GetTime() { return time; }
         public bool IsTop() { return isTop; }
         public void SetIsTop(bool top) { isTop = top; }

@@ -20,7 +20,7 @@ namespace ChartTools2
         /// <summary>The zone's centre price: the average price of its points.</summary>
         public double GetAverage()
         {
-            return Points.Count == 0 ? 0 : Points.Average(p => p.GetPrice());
+            return Points.Count == 0 ? 0 : Points.Average(p => p.getVal());
         }
 
         public double GetStart()

@@ -57,11 +57,6 @@ namespace Charting
             return instrument != null && instrument.LotStep > 0 ? instrument.LotStep : 1m;
         }
 
-        public static decimal GetDefaultQuantity(Account account, IInstrument instrument, ProductType productType)
-        {
-            return GetMinimalQuantity(instrument, account, productType);
-        }
-
         /// <summary>
         /// The number of decimals of a step (0.01 gives 2, 5 gives 0).
         /// </summary>

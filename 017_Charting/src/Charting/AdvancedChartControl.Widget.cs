@@ -78,16 +78,6 @@ namespace Charting
             this.LoadHistoryNewFinished += handler;
         }
 
-        public void DataCallBack(Action<CashItem> handler)
-        {
-            this.LoadHistoryNewFinished += handler;
-        }
-
-        public void RemoveChartEventHandler(Action<CashItem> handler)
-        {
-            this.LoadHistoryNewFinished -= handler;
-        }
-
         // The refresh callbacks of the panel's own delegate type (the RefreshCallBack / RemoveRefreshHandler extension
         // names below): kept apart from RemoveRefreshHandler(UpdateCallback), which method groups keep choosing.
         internal void AddRefreshCallback(AdvancedControls.RefreshHandler handler)
@@ -99,16 +89,6 @@ namespace Charting
         internal void RemoveRefreshCallback(AdvancedControls.RefreshHandler handler)
         {
             refreshHandlers -= handler;
-        }
-
-        public void ResizeCallBack(EventHandler handler)
-        {
-            this.Resize += handler;
-        }
-
-        public void RemoveResizeHandler(EventHandler handler)
-        {
-            this.Resize -= handler;
         }
 
         /// <summary>
@@ -164,15 +144,7 @@ namespace Charting
         }
 
         /// <summary>Whether the order entry beside the chart places OCO orders (the chart's visual trading shows them as one group).</summary>
-        public bool OcoMode { get; private set; }
-
-        public void SetOcoMode(bool active)
-        {
-            OcoMode = active;
-        }
-
-        /// <summary>The main series' drawing as the panel's candle and bar time series (one renderer draws both styles).</summary>
-        public IAdvancedChartTimeSeriesDrawings CandleStickTimeSeries => this.CurrentSeriesRenderer;
+        public bool OcoMode { get; set; }
 
         private DrawingTypeProvider drawingTypeProvider;
 

@@ -395,7 +395,7 @@ namespace App.Binding {
         public string SelectedSchemeName {
             get {
                 if (currentScheme != null)
-                    return currentScheme.Name;
+                    return currentScheme.Category;
                 return null;
             }
         }

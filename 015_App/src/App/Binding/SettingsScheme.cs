@@ -12,10 +12,5 @@ namespace App.Binding
 		}
 
 		public string Category { get; private set; }
-
-		public string Name
-		{
-			get { return Category; }
-		}
 	}
 }

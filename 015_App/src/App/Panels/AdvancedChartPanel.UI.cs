@@ -357,7 +357,7 @@ namespace App.Panels
             try
             {
                 // The chart's OCO mode follows the side panel on every order-parameter change.
-                chartControl.SetOcoMode(_orderEntry.IsOcoModeActive);
+                chartControl.OcoMode = _orderEntry.IsOcoModeActive;
                 ((ChartHost)chartControl).RequestRedraw();
             }
             catch

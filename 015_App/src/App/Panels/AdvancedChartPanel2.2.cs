@@ -65,9 +65,9 @@ namespace App.Panels
 
             ichartVM.ViewSettings.ModelItemChanged += new ChartItems.ItemChangedHandler<ChartPropertyKey>(MVCModelItemChanged);
 
-            ichartVM.DataCallBack(new Action<ChartDataCollection>(ApplyCashUpdate));
+            ichartVM.LoadHistoryNewFinished += new Action<ChartDataCollection>(ApplyCashUpdate);
             ichartVM.AddRefreshCallback(new RefreshHandler(InvokePopulateCallback));
-            ichartVM.ResizeCallBack(new EventHandler(OnContentPanelResized));
+            ichartVM.Resize += new EventHandler(OnContentPanelResized);
             this._remoteModel = new ChartViewModel(ichartVM.ViewSettings);
             this.accountService = new AccountProvider();
             ichartVM.ContextMenuOverride = AdvancedChartContextMenu.GetInstance(ichartVM);

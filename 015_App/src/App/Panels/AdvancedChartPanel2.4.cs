@@ -58,10 +58,10 @@ namespace App.Panels{
 				}
 				if(widget!=null){
 					widget.RemoveLoadedHandler(new Action(HandleLoaded));
-					widget.RemoveChartEventHandler(new Action<ChartDataCollection>(HandleChartEvent));
-					widget.RemoveChartEventHandler(new Action<ChartDataCollection>(ApplyCashUpdate));
+					widget.LoadHistoryNewFinished-=new Action<ChartDataCollection>(HandleChartEvent);
+					widget.LoadHistoryNewFinished-=new Action<ChartDataCollection>(ApplyCashUpdate);
 					widget.RemoveRefreshCallback(new RefreshHandler(InvokePopulateCallback));
-					widget.RemoveResizeHandler(new EventHandler(OnContentPanelResized));
+					widget.Resize-=new EventHandler(OnContentPanelResized);
 					if(widget.ViewSettings!=null)widget.ViewSettings.ModelItemChanged-=MVCModelItemChanged;
 					widget.Release();widget=null;
 				}
@@ -199,9 +199,9 @@ namespace App.Panels{
 				_timeSalesAnalysis.DateSelectBarStyle.SmallHoverBrush.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorHoverColor;
 				_timeSalesAnalysis.DateSelectBarStyle.SelectionPen.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
 				_timeSalesAnalysis.DateSelectBarStyle.SmallSelectionPen.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
-				_timeSalesAnalysis.DateSelectBar.SetForeColor(Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesDateRangeColor);
+				_timeSalesAnalysis.DateSelectBar.ForeColor=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesDateRangeColor;
 			}
-			if(_allPriceAnalysis!=null){_allPriceAnalysis.DateSelectBar.SetForeColor(Core2.AppContext2.Instance.ThemeColors.Colors.Chart_AllPriceDateRangeColor);
+			if(_allPriceAnalysis!=null){_allPriceAnalysis.DateSelectBar.ForeColor=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_AllPriceDateRangeColor;
 			}
 			if(toolboxPanel!=null){toolboxPanel.ThemeChanged();
 			}

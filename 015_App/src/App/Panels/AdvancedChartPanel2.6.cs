@@ -305,8 +305,8 @@ namespace App.Panels
 			{
 				case ChartActionType.ZoomToFitAllData:
 					List<IAdvancedChartTimeSeriesDrawings> timeSeriesList = new List<IAdvancedChartTimeSeriesDrawings>();
-					timeSeriesList.Add(chartControl.CandleStickTimeSeries);
-					timeSeriesList.Add(chartControl.CandleStickTimeSeries);
+					timeSeriesList.Add(chartControl.CurrentSeriesRenderer);
+					timeSeriesList.Add(chartControl.CurrentSeriesRenderer);
 					foreach (IAdvancedChartTimeSeriesDrawings timeSeries in timeSeriesList)
 					{
 						if (((ChartElement)timeSeries).Visible && timeSeries.CheckInstrument() && timeSeries.CheckTimeFrame())

@@ -526,7 +526,7 @@ namespace App.Panels
 				// This test also accepts a set Secondary account. MeasureHeaderWidth checks only
 				// Primary, so the measured width and the drawn text can differ.
 				if (app.accountLinkFilter != null && app.accountLinkFilter.IsEnabled
-					&& (app.accountLinkFilter.RowFilter.Enabled || app.accountLinkFilter.Secondary.IsActive)
+					&& (app.accountLinkFilter.RowFilter.Enabled || app.accountLinkFilter.Secondary.Enabled2)
 					&& app.isCloseable && !isStripAccountValue
 				)
 				{

@@ -52,10 +52,10 @@ namespace App.Drawing
                 allExtremumsMixed.AddRange(bullsMax);
                 // Sorting by bar number puts the swing points in time order, which the recursive
                 // search relies on when it only looks forward from an index.
-                allExtremumsMixed = allExtremumsMixed.OrderBy(x => x.getNo()).ToList();
+                allExtremumsMixed = allExtremumsMixed.OrderBy(x => x.getPosition()).ToList();
                 // A bar that is both a minimum and a maximum is kept once; the first entry after
                 // sorting wins, which is the minimum because those were added first.
-                allExtremumsMixed = allExtremumsMixed.GroupBy(x => x.getNo()).Select(x=>x.First()).ToList();
+                allExtremumsMixed = allExtremumsMixed.GroupBy(x => x.getPosition()).Select(x=>x.First()).ToList();
             }
             else
             {
@@ -246,7 +246,7 @@ namespace App.Drawing
                 {
                     // Patterns shorter than MinLength bars are skipped, and then
                     // ChangePointsArtLaw stays set.
-                    if (drawTool.LineGroups[i][drawTool.LineGroups[i].Length - 1].getNo() - drawTool.LineGroups[i][0].getNo() >= drawTool.MinLength)
+                    if (drawTool.LineGroups[i][drawTool.LineGroups[i].Length - 1].getPosition() - drawTool.LineGroups[i][0].getPosition() >= drawTool.MinLength)
                     {
                         ChartSeries2 series = (ChartSeries2)param.SeriesRenderer.Series;
                         DataMode chartType = param.SeriesRenderer.settings.ScaleType;

@@ -640,7 +640,7 @@ namespace App.Drawing
             calculator.SetOutCrossRate(((DataCacheBusinessObject)account).DataCache.CrossRates.GetCrossPrice(assetBalance.Asset.Name, asset.Name, side, instrument.CrossRateForPositionsType, account, instrument.CrossRateKey));
             calculator.SetOutCurrencyMinimalChange(asset.MinChange);
             calculator.SetLotSize((double)instrument.LotSize);
-            decimal defaultQuantity = AccountMetrics.GetDefaultQuantity(account, instrument, ProductType.General);
+            decimal defaultQuantity = AccountMetrics.GetMinimalQuantity(instrument, account, ProductType.General);
             calculator.SetDefaultQuantity((double)defaultQuantity);
             calculator.SetQuantityStep(AccountMetrics.GetQuantityStep(instrument, account, ProductType.General));
             calculator.SetMinimalQuantity(AccountMetrics.GetMinimalQuantity(instrument, account, ProductType.General));

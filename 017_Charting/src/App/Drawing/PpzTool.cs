@@ -55,7 +55,7 @@ namespace App.Drawing
 				list.AddRange(list3);
 				// The merged list is ordered by bar, and when a bar gives both a top and a bottom
 				// only the first one kept for that bar survives.
-				list = list.OrderBy((ChartPoint x) => x.GetBarIndex()).GroupBy((ChartPoint x) => x.GetBarIndex()).Select((IGrouping<int, ChartPoint> x) => x.First()).ToList();
+				list = list.OrderBy((ChartPoint x) => x.getPosition()).GroupBy((ChartPoint x) => x.getPosition()).Select((IGrouping<int, ChartPoint> x) => x.First()).ToList();
 			}
 			tool.Zones = new List<ZonePointGroup>();
 			// Each point starts a candidate zone that is built only from later points, so one
@@ -64,33 +64,33 @@ namespace App.Drawing
 			{
 				List<ChartPoint> list4 = new List<ChartPoint>();
 				list4.Add(list[i]);
-				double val = list[i].GetPrice();
-				double val2 = list[i].GetPrice();
+				double val = list[i].getVal();
+				double val2 = list[i].getVal();
 				
 				for (int j = i + 1; j < list.Count; j++)
 				{
 					// The zone centre is the average of the points taken so far, so it moves as
 					// each point joins.
-					double num5 = list4.Average((ChartPoint x) => x.GetPrice());
+					double num5 = list4.Average((ChartPoint x) => x.getVal());
 					
-					if (Math.Abs(list[j].GetPrice() - num5) <= num / 2.0)
+					if (Math.Abs(list[j].getVal() - num5) <= num / 2.0)
 					{
 						ChartPoint v = list[j].Clone();
 						
 						// A bar just before the point lying below the zone means price came up
 						// into it, so the point counts as a bottom. Its price action is measured
 						// from the lowest price seen outside the zone.
-						if (list[j - 1].GetPrice() < num5 - num / 2.0)
+						if (list[j - 1].getVal() < num5 - num / 2.0)
 						{
 							v.SetIsTop(false);
-							v.SetHasPriceAction(Math.Abs(val - v.GetPrice()) > num2);
+							v.SetHasPriceAction(Math.Abs(val - v.getVal()) > num2);
 						}
 						else
 						{
-							if (list[j - 1].GetPrice() > num5 + num / 2.0)
+							if (list[j - 1].getVal() > num5 + num / 2.0)
 							{
 								v.SetIsTop(true);
-								v.SetHasPriceAction(Math.Abs(val2 - v.GetPrice()) > num2);
+								v.SetHasPriceAction(Math.Abs(val2 - v.getVal()) > num2);
 							}
 							else
 							{
@@ -109,15 +109,15 @@ namespace App.Drawing
 					}
 					else
 					{
-						if (list[j].GetPrice() < num5 - num / 2.0)
+						if (list[j].getVal() < num5 - num / 2.0)
 						{
-							val = Math.Min(val, list[j].GetPrice());
+							val = Math.Min(val, list[j].getVal());
 						}
 						else
 						{
-							if (list[j].GetPrice() > num5 + num / 2.0)
+							if (list[j].getVal() > num5 + num / 2.0)
 							{
-								val2 = Math.Max(val2, list[j].GetPrice());
+								val2 = Math.Max(val2, list[j].getVal());
 							}
 						}
 					}
@@ -191,35 +191,35 @@ namespace App.Drawing
 			for (int i = 0; i < controlPoints.Points.Count; i++)
 			{
 				int num4 = GetPriceIndex(priceType, controlPoints.Points[i].IsTop());
-				int num5 = controlPoints.Points[i].GetBarIndex() + 1;
+				int num5 = controlPoints.Points[i].getPosition() + 1;
 				double num6 = 0.0;
 				switch (dataType)
 				{
 				case DataMode.Price:
-					num6 = mainCashItemSeries.GetValue(num5, num4) - controlPoints.Points[i].GetPrice();
+					num6 = mainCashItemSeries.GetValue(num5, num4) - controlPoints.Points[i].getVal();
 					break;
 				case DataMode.Yield:
-					num6 = mainCashItemSeries.Settings.LogScale.ToScale(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
+					num6 = mainCashItemSeries.Settings.LogScale.ToScale(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].getVal();
 					break;
 				case DataMode.Spread:
-					num6 = mainCashItemSeries.Settings.RelativeScale.ToScale(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
+					num6 = mainCashItemSeries.Settings.RelativeScale.ToScale(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].getVal();
 					break;
 				}
 				
 				// Steps forward while price stays on the zone side of the point and inside the
 				// price-action distance, stopping at the next control point's bar.
-				while (Math.Abs(num6) < priceActionValue && ((controlPoints.Points[i].IsTop() && num6 >= 0.0) || (!controlPoints.Points[i].IsTop() && num6 <= 0.0)) && (i == controlPoints.Points.Count - 1 || num5 != controlPoints.Points[i + 1].GetBarIndex()))
+				while (Math.Abs(num6) < priceActionValue && ((controlPoints.Points[i].IsTop() && num6 >= 0.0) || (!controlPoints.Points[i].IsTop() && num6 <= 0.0)) && (i == controlPoints.Points.Count - 1 || num5 != controlPoints.Points[i + 1].getPosition()))
 				{
 					switch (dataType)
 					{
 					case DataMode.Price:
-						num6 = mainCashItemSeries.GetValue(num5, num4) - controlPoints.Points[i].GetPrice();
+						num6 = mainCashItemSeries.GetValue(num5, num4) - controlPoints.Points[i].getVal();
 						break;
 					case DataMode.Yield:
-						num6 = mainCashItemSeries.Settings.LogScale.ToScale(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
+						num6 = mainCashItemSeries.Settings.LogScale.ToScale(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].getVal();
 						break;
 					case DataMode.Spread:
-						num6 = mainCashItemSeries.Settings.RelativeScale.ToScale(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
+						num6 = mainCashItemSeries.Settings.RelativeScale.ToScale(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].getVal();
 						break;
 					}
 					
@@ -228,7 +228,7 @@ namespace App.Drawing
 				
 				// A point is rejected if price crossed it, if price reached the next control point
 				// without leaving, or if it has no price action.
-				if ((controlPoints.Points[i].IsTop() && num6 <= 0.0) || (!controlPoints.Points[i].IsTop() && num6 >= 0.0) || (i != controlPoints.Points.Count - 1 && num5 == controlPoints.Points[i + 1].GetBarIndex()) || !controlPoints.Points[i].HasPriceAction())
+				if ((controlPoints.Points[i].IsTop() && num6 <= 0.0) || (!controlPoints.Points[i].IsTop() && num6 >= 0.0) || (i != controlPoints.Points.Count - 1 && num5 == controlPoints.Points[i + 1].getPosition()) || !controlPoints.Points[i].HasPriceAction())
 				{
 					flag = true;
 					list.Add(controlPoints.Points[i]);
@@ -239,7 +239,7 @@ namespace App.Drawing
 				// zone band. Points with more bars than responseTime are removed.
 				if (!flag || !haveOneDirection)
 				{
-					num5 = controlPoints.Points[i].GetBarIndex() - 1;
+					num5 = controlPoints.Points[i].getPosition() - 1;
 					double num8 = 0.0;
 					switch (dataType)
 					{
@@ -282,8 +282,8 @@ namespace App.Drawing
 					
 					// Example: point at bar 50, left scan ends at num5 = 45, right scan ends at
 					// 54. num7 = 49 - 45 + 54 - 50 = 8.
-					num7 = controlPoints.Points[i].GetBarIndex() - 1 - num5;
-					num5 = controlPoints.Points[i].GetBarIndex() + 1;
+					num7 = controlPoints.Points[i].getPosition() - 1 - num5;
+					num5 = controlPoints.Points[i].getPosition() + 1;
 					double num9 = 0.0;
 					switch (dataType)
 					{
@@ -321,7 +321,7 @@ namespace App.Drawing
 						}
 					}
 					
-					num7 += num5 - controlPoints.Points[i].GetBarIndex();
+					num7 += num5 - controlPoints.Points[i].getPosition();
 					if (num7 > responseTime)
 					{
 						list.Add(controlPoints.Points[i]);
@@ -461,17 +461,17 @@ namespace App.Drawing
 						switch (chartPointType)
 						{
 						case DataMode.Price:
-							num6 = tool.Zones[i].Points[j].GetPrice();
+							num6 = tool.Zones[i].Points[j].getVal();
 							break;
 						case DataMode.Yield:
-							num6 = mainSeries.Settings.LogScale.FromScale(tool.Zones[i].Points[j].GetPrice());
+							num6 = mainSeries.Settings.LogScale.FromScale(tool.Zones[i].Points[j].getVal());
 							break;
 						case DataMode.Spread:
-							num6 = mainSeries.Settings.RelativeScale.FromScale(tool.Zones[i].Points[j].GetPrice());
+							num6 = mainSeries.Settings.RelativeScale.FromScale(tool.Zones[i].Points[j].getVal());
 							break;
 						}
 						
-						gr.FillEllipse(new SolidBrush(tool.Color), (int)ww.Scale.TimeToPixel((decimal)tool.Zones[i].Points[j].GetBarIndex(), null) - 3, (int)ww.Scale.PriceToValue(num6) - 3, 6, 6);
+						gr.FillEllipse(new SolidBrush(tool.Color), (int)ww.Scale.TimeToPixel((decimal)tool.Zones[i].Points[j].getPosition(), null) - 3, (int)ww.Scale.PriceToValue(num6) - 3, 6, 6);
 					}
 				}
 			}

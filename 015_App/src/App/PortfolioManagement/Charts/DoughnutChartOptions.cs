@@ -9,53 +9,23 @@ namespace App.PortfolioManagement.Charts
     /// </summary>
     public class DoughnutChartOptions
     {
-        public int Diameter { get; private set; } = 120;
+        public int Diameter { get; set; } = 120;
 
-        public int InnerPadding { get; private set; } = 10;
+        public int InnerPadding { get; set; } = 10;
 
-        public bool LegendVisible { get; private set; } = true;
+        public bool LegendVisible { get; set; } = true;
 
-        public bool LabelsVisible { get; private set; } = true;
+        public bool LabelsVisible { get; set; } = true;
 
-        public bool TooltipsVisible { get; private set; } = true;
+        public bool TooltipsVisible { get; set; } = true;
 
         public string Description { get; private set; } = string.Empty;
 
-        public Color DescriptionColor { get; private set; } = Color.Empty;
-
-        public void SetDiameter(int diameter)
-        {
-            Diameter = diameter;
-        }
-
-        public void SetInnerPadding(int padding)
-        {
-            InnerPadding = padding;
-        }
-
-        public void SetLegendVisible(bool visible)
-        {
-            LegendVisible = visible;
-        }
-
-        public void SetLabelsVisible(bool visible)
-        {
-            LabelsVisible = visible;
-        }
-
-        public void SetTooltipsVisible(bool visible)
-        {
-            TooltipsVisible = visible;
-        }
+        public Color DescriptionColor { get; set; } = Color.Empty;
 
         public void SetDescription(string description)
         {
             Description = description ?? string.Empty;
-        }
-
-        public void SetDescriptionColor(Color color)
-        {
-            DescriptionColor = color;
         }
     }
 }

@@ -36,11 +36,11 @@ namespace App.PortfolioManagement.Charts
             chartModel = new ChartModel();
             chartHost = new DoughnutChart(chartModel);
             chartHost.Location = new Point(0, 0);
-            chartHost.Chart.SetLegendVisible(false);
-            chartHost.Chart.SetInnerPadding(17);
-            chartHost.Chart.SetDiameter(136);
-            chartHost.Chart.SetLabelsVisible(false);
-            chartHost.Chart.SetTooltipsVisible(false);
+            chartHost.Chart.LegendVisible = false;
+            chartHost.Chart.InnerPadding = 17;
+            chartHost.Chart.Diameter = 136;
+            chartHost.Chart.LabelsVisible = false;
+            chartHost.Chart.TooltipsVisible = false;
 
             Controls.Add(chartHost);
 
@@ -79,7 +79,7 @@ namespace App.PortfolioManagement.Charts
             chartHost.ThemeChanged();
             
             // The description colour is fixed and does not follow the theme.
-            chartHost.Chart.SetDescriptionColor(Color.FromArgb(42, 60, 83));
+            chartHost.Chart.DescriptionColor = Color.FromArgb(42, 60, 83);
 
             // Panel and chart clear colour share one theme colour so the doughnut has no visible
             // box around it.

@@ -43,12 +43,6 @@ namespace com.TalnoNor.Trading.util
             this.routeId = routeId;
         }
 
-        /// <summary>The symbol the row is about (its tradable id; empty for a balance operation).</summary>
-        public string symbol
-        {
-            get { return tradableId; }
-        }
-
         /// <summary>The result with the commission.</summary>
         public double NetProfit
         {
