@@ -533,11 +533,11 @@ namespace AccountSelection
 					{
 						customXomlParams = $"<param name='showLots' value='{Core2.AppContext.Instance.GetSettings().IsQuantityInLots}' />";
 					}
-					pTable.Parameters.SetEmail(TradeHistory.BrandingManager.FindRuleText("BRANDING_EMAIL"));
-					pTable.Parameters.SetCompany(TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_DESC"));
-					pTable.Parameters.SetPhone(TradeHistory.BrandingManager.FindRuleText("BRANDING_PHONE"));
-					pTable.Parameters.SetUrl(TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_URL"));
-					pTable.Parameters.SetCompanyTitle(TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_NAME"));
+					pTable.Parameters.Email = TradeHistory.BrandingManager.FindRuleText("BRANDING_EMAIL");
+					pTable.Parameters.Company = TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_DESC");
+					pTable.Parameters.Phone = TradeHistory.BrandingManager.FindRuleText("BRANDING_PHONE");
+					pTable.Parameters.Url = TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_URL");
+					pTable.Parameters.CompanyTitle = TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_NAME");
 					if (!string.IsNullOrEmpty(pTable.Parameters.Title))
 					{
 						string[] accountMasks = pTable.Parameters.Title.Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -551,7 +551,7 @@ namespace AccountSelection
 							{
 								if (acc != null)
 								{
-									pTable.Parameters.SetCurrency(acc.Currency);
+									pTable.Parameters.Currency = acc.Currency;
 								}
 							}
 							else
@@ -559,7 +559,7 @@ namespace AccountSelection
 								pTable.Parameters.Title = "";
 							}
 						}
-						pTable.Parameters.SetOwner(Core2.AppContext.Instance.AccountData.DCache.LoginInfo.GetUser().Account.Owner);
+						pTable.Parameters.Owner = Core2.AppContext.Instance.AccountData.DCache.LoginInfo.GetUser().Account.Owner;
 					}
 				}
 				// The controls are disabled before the thread starts, so the UI is locked before

@@ -27,12 +27,6 @@ namespace Bindings2
             get { return (Control)OwnerForm ?? UiThreadControl; }
         }
 
-        /// <summary>The control to invoke on while there is no UI thread control yet: the form that owns the dialogs.</summary>
-        public static Control DefaultControl
-        {
-            get { return OwnerForm; }
-        }
-
         /// <summary>The window the user works in now (Form.ActiveForm), as a message box takes it for its parent; null when the program has none.</summary>
         public static Control ActiveWindow
         {
@@ -218,13 +212,7 @@ namespace Bindings2
                 items.Add(new Utils.ComboItem(text != null ? text(value) : value.ToString(), value));
         }
 
-        // The same three under the hashed names the product catalogue's filter and the option chain's series box call:
-        // the selected value, filling with an enum's values, selecting an item (or the item with this value).
-        public static T gfq<T>(object combo)
-        {
-            return GetSelectedValue<T>(combo);
-        }
-
+        // Filling with an enum's values under the hashed name the product catalogue's filter calls.
         public static void gfr<T>(object combo)
         {
             FillEnum<T>(combo, null);

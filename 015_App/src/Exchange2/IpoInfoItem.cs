@@ -48,9 +48,6 @@ namespace Exchange2
 
         public string GetName() => name;
 
-        /// <summary>The instrument's short name (its symbol), the text of the week table's cell.</summary>
-        public string GetInstrumentShort() => symbol;
-
         /// <summary>The exchange the week table's exchange filter tests (the same name the rows' filter tests).</summary>
         public string GetExchange() => exchangeName;
 

@@ -90,8 +90,6 @@ namespace Instruments2
 
         public static void AddRefreshHandler(Action handler) { StateUpdated += handler; }
         public static void RemoveRefreshHandler(Action handler) { StateUpdated -= handler; }
-        public static void SubscribeSessionTypeChanged(Action handler) { StateChanged += handler; }
-        public static void UnsubscribeSessionTypeChanged(Action handler) { StateChanged -= handler; }
 
         public PanelMode GetMode()
         {

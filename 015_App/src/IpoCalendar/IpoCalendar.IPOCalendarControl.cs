@@ -139,7 +139,7 @@ namespace IpoCalendar
                         {
                             _weekWorkingData.Add(
                                 ipoInfoItem.GetDate().DayOfWeek,
-                                new IpoInfoItemData(ipoInfoItem.GetInstrumentShort(), ipoInfoItem.GetExchange()));
+                                new IpoInfoItemData(ipoInfoItem.GetSymbol(), ipoInfoItem.GetExchange()));
                         }
                     }
                     else if (SelectedType == IPOCalendarType.Listed)

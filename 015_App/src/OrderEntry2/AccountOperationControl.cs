@@ -113,7 +113,7 @@ namespace OrderEntry2
             // Unsubscribe.
             this.table.MouseClick += new MouseEventHandler(parentPanel.OnAccountSelectionClick);
             if (this.accountPanel != null) {
-                this.accountPanel.Table = this.table;
+                this.accountPanel.PositionStore = this.table;
             }
             this.panelMain.Dock = DockStyle.Fill;
             // Subscribes to pushed account-operation updates. Unsubscribe removes the handler with

@@ -203,7 +203,7 @@ namespace Positions
 					return;
 				// Under a trading restriction every toolbar button is disabled and the button
 				// strip hidden, and the method returns before any per-order rule runs.
-				if (Utils.IsTradingRestricted())
+				if (Utils.IsReadOnlyMode)
 				{
 					ButtonPanel panel = toolBarPanel.Controls[0] as ButtonPanel;
 					for (int index = 0; index < panel.Buttons.Count; index++)
@@ -313,7 +313,7 @@ namespace Positions
 					this.toolBarButton7.Enabled = isAnySelected6;
 				}
 				// Trading restriction is checked a second time, after the button states are set.
-				orderSource.ButtonsVisible = !Utils.IsTradingRestricted();
+				orderSource.ButtonsVisible = !Utils.IsReadOnlyMode;
 			}
 			catch { }
 		}

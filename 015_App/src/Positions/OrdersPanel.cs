@@ -40,7 +40,7 @@ namespace Positions
             Core2.AppContext.Instance.AccountData.DCache.AddTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
             Core2.AppContext.Instance.AccountData.DCache.AddStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
             Instruments2.ActionGate.AddRefreshHandler(ReloadIfVisible);
-            Instruments2.ActionGate.SubscribeSessionTypeChanged(ReloadIfVisible);
+            Instruments2.ActionGate.StateChanged += ReloadIfVisible;
 
             base.OnConnectToCore();
         }
@@ -56,7 +56,7 @@ namespace Positions
             Core2.AppContext.Instance.AccountData.DCache.RemoveTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
             Core2.AppContext.Instance.AccountData.DCache.RemoveStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
             Instruments2.ActionGate.RemoveRefreshHandler(ReloadIfVisible);
-            Instruments2.ActionGate.UnsubscribeSessionTypeChanged(ReloadIfVisible);
+            Instruments2.ActionGate.StateChanged -= ReloadIfVisible;
 
             base.OnDisconnectFromCore();
         }
@@ -245,7 +245,7 @@ namespace Positions
         {
             // Session events are ignored while the panel is not docked in the host, which avoids
             // rebuilding a grid nobody sees.
-            if (!Application2.Instance.Panels.Contains(this))
+            if (!Application2.Instance.GetItemsOfType<ApplicationPanelBase>().Contains(this))
                 return;
 
             // Rows are cleared before populate so orders from the previous session do not remain.

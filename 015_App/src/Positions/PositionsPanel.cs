@@ -461,7 +461,7 @@ namespace Positions
 		{
 			// Only panels that are open in the dock manager reload; the table is cleared first so
 			// populate starts from empty rows.
-			bool flag = !Application2.Instance.Panels.Contains(this);
+			bool flag = !Application2.Instance.GetItemsOfType<ApplicationPanelBase>().Contains(this);
 			if (!flag)
 			{
 				this.PositionStore?.ResetRows();

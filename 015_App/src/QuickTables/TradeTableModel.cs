@@ -78,7 +78,7 @@ namespace QuickTables
 				// BuyerSellerId is split into its buyer and seller parts and shown as
 				// "buyer/seller".
 				BuyerSellerPair a = new BuyerSellerPair(this.tradeData.BuyerSellerId);
-				return string.Format("{0}/{1}", a.BuyerId, a.SellerId);
+				return string.Format("{0}/{1}", a.High16, a.Low16);
 			}
 			case 5:
 				return (int)this.tradeData.SessionType;

@@ -32,7 +32,7 @@ namespace Screens
 		public static bool ShowDialogOnUiThread()
 		{
 			_ = Core2.AppContext.Instance;
-			Control uiControl = Bindings2.ComboBoxHelper.UiThreadControl != null ? Bindings2.ComboBoxHelper.UiThreadControl : Bindings2.ComboBoxHelper.DefaultControl;
+			Control uiControl = Bindings2.ComboBoxHelper.UiThreadControl != null ? Bindings2.ComboBoxHelper.UiThreadControl : Bindings2.ComboBoxHelper.OwnerForm;
 
 			if (uiControl.InvokeRequired)
 			{
@@ -66,7 +66,7 @@ namespace Screens
 		protected override void changePwd(object obj)
 		{
 			DialogPasswordChangeRequest request = new DialogPasswordChangeRequest();
-			request.SetProperties(pTable);
+			request.Properties = pTable;
 			// With no "password" item in the settings the stored value stays empty, so only an
 			// empty old-password entry passes the check below.
 			string passwordOnPropFile = string.Empty;
@@ -94,7 +94,7 @@ namespace Screens
 			}
 			request.SetNewPassword(tbxNewPw1.Text);
 			request.SetOldPassword(tbxOldpw.Text);
-			request.SetIsAccount(isAccount);
+			request.IsAccount = isAccount;
 			if (orderStream != null)
 			{
 				orderStream.SendMessageToVendor(request);

@@ -9,13 +9,9 @@ namespace Screens
     public class DialogPasswordChangeRequest : PasswordChangeRequest
     {
         /// <summary>The connection's properties the dialog was opened with (its login settings).</summary>
-        public ArrayList Properties { get; private set; }
+        public ArrayList Properties { get; set; }
 
         /// <summary>True when the trading account's own password is changed (the dialog opened on a connection).</summary>
-        public bool IsAccount { get; private set; }
-
-        public void SetProperties(ArrayList properties) { Properties = properties; }
-
-        public void SetIsAccount(bool isAccount) { IsAccount = isAccount; }
+        public bool IsAccount { get; set; }
     }
 }

@@ -500,9 +500,9 @@ namespace Screens
 			{
 				statusBarControl.ThemeChanged();
 			}
-			for (int i = 0; i < dockManager.Panels.Count; i++)
+			for (int i = 0; i < dockManager.GetItemsOfType<ApplicationPanelBase>().Count; i++)
 			{
-				dockManager.Panels[i].ThemeChanged();
+				dockManager.GetItemsOfType<ApplicationPanelBase>()[i].ThemeChanged();
 			}
 			if (RssManagement.AppContext.MainPanel != null)
 			{
@@ -544,9 +544,9 @@ namespace Screens
 		}
 		protected void ReinitializeModules()
 		{
-			for (int i = 0; i < dockManager.Panels.Count; i++)
+			for (int i = 0; i < dockManager.GetItemsOfType<ApplicationPanelBase>().Count; i++)
 			{
-				dockManager.Panels[i].ReInitialize();
+				dockManager.GetItemsOfType<ApplicationPanelBase>()[i].ReInitialize();
 			}
 			if (RssManagement.AppContext.MainPanel != null)
 			{

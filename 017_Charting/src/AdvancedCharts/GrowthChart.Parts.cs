@@ -90,39 +90,6 @@ namespace AdvancedCharts
     /// <summary>The chart parts' names the growth chart uses on the chart's objects.</summary>
     public static class GrowthChartNames
     {
-        extension(ChartWindow window)
-        {
-            /// <summary>The renderers drawn before / after the chart's series: the window's renderers, in drawing order.</summary>
-            public List<ChartIndicatorBase> panelsBefore => window.Renderers;
-
-            public List<ChartIndicatorBase> panelsAfter => window.Renderers;
-
-        }
-
-        extension(PriceScaleRenderer2 scale)
-        {
-            public Func<double, string> ValueFormatter
-            {
-                get { return scale.formatter; }
-                set { scale.formatter = value; }
-            }
-        }
-
-        extension(AdvancedChartRenderer renderer)
-        {
-            /// <summary>The series' drawing type under the growth chart's name.</summary>
-            public AdvancedChartDrawingType ChartStyle
-            {
-                get { return renderer.dhv; }
-                set { renderer.dhv = value; }
-            }
-        }
-
-        extension(TimelinePreview preview)
-        {
-            public void SetVisible(bool visible) { preview.Visible = visible; }
-        }
-
         /// <summary>The length of one bar of the series (its period in minutes, in ticks).</summary>
         public static long GetInterval(this Charting3.ChartHost series) => Charting2.StatisticsChartNames.GetTimeInterval(series);
     }

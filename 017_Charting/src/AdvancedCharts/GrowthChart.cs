@@ -32,13 +32,13 @@ namespace AdvancedCharts
                                                 "panel.PortfolioManagement.GrowthPanel.LastRenderer.Style",
                                                 "panel.PortfolioManagement.GrowthPanel.LastRenderer.Color");
             m_mainLayer.ShowYLineForLastItem = true;
-            eiy.ChartStyle = AdvancedChartDrawingType.DotLine;
+            eiy.dhv = AdvancedChartDrawingType.DotLine;
 
             m_balanceChart.ShowScaleX = false;
             m_scaleX.ShowScaleLabels = false;
             ChartSession.ButtonVisible = ChartSession.Visible = false;
             m_grow.ButtonVisible = m_grow.Visible = false;
-            InfoRenderer.SetVisible(false);
+            InfoRenderer.Visible = false;
 
             // Starts with an empty series so the chart has a data source before any balance is
             // loaded.
@@ -52,11 +52,11 @@ namespace AdvancedCharts
 
             // Index 0 places the balance info window first among the panels drawn before the
             // chart.
-            m_panels.panelsBefore.Insert(0, m_balance = new BalanceInfoWindow(m_panels));
+            m_panels.Renderers.Insert(0, m_balance = new BalanceInfoWindow(m_panels));
             // The last-value renderer is inserted just before the last price indicator. If that
             // indicator is not found, IndexOf returns -1 and Insert throws.
-            int indexNewPb = m_panels.panelsAfter.IndexOf(m_panels.FindRendererOfType<LastPriceIndicator>());
-            m_panels.panelsAfter.Insert(indexNewPb, m_lastRenderer);
+            int indexNewPb = m_panels.Renderers.IndexOf(m_panels.FindRendererOfType<LastPriceIndicator>());
+            m_panels.Renderers.Insert(indexNewPb, m_lastRenderer);
             // Assumes a watermark renderer exists; it is dereferenced on the next line and again
             // in Properties.
             m_watermark = m_panels.FindRendererOfType<ChartWatermark>();
@@ -106,13 +106,13 @@ namespace AdvancedCharts
                 m_panels.PriceScale.MinChange = account.assetBalanceDefault.Asset.MinChange;
                 // One formatter is shared by the last-value label, the crosshair and the price
                 // scale so all three show the balance the same way.
-                m_lastRenderer.LabelFormatter = m_crossHair.ValueFormatter = m_panels.PriceScale.ValueFormatter =
+                m_lastRenderer.LabelFormatter = m_crossHair.ValueFormatter = m_panels.PriceScale.formatter =
                 (value) => account.assetBalanceDefault.Asset.formatTruncatePrice(value);
             }
             else
             {
                 m_panels.PriceScale.MinChange = 0d;
-                m_lastRenderer.LabelFormatter = m_crossHair.ValueFormatter = m_panels.PriceScale.ValueFormatter = null;
+                m_lastRenderer.LabelFormatter = m_crossHair.ValueFormatter = m_panels.PriceScale.formatter = null;
             }
         }
 

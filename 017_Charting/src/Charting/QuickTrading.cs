@@ -173,8 +173,6 @@ namespace Charting
             OrderType = orderType;
             AccountId = accountId;
         }
-
-        public void SetInternalTradingControl(bool value) { InternalTradingControl = value; }
     }
 
     /// <summary>

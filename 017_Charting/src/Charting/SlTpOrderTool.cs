@@ -58,7 +58,7 @@ namespace Charting
 
                 var request = new TradingSupervisionRequest(new List<Account> { ftd.GetAccount() },
                                     ftd.GetInstrument(), 10034, ftd.AccountId);
-                request.SetInternalTradingControl(true);
+                request.InternalTradingControl = true;
 
                 return OrderValidator.GetTradingSupervisionPermissions(request).Allowed;
             }

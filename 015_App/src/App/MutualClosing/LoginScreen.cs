@@ -344,8 +344,8 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			{
 				errorLabel.Text = Utils.StartupMessage;
 			}
-			languageComboBox.Visible = Utils.IsLanguageSelectionEnabled();
-			if (Utils.IsLanguageSelectionEnabled())
+			languageComboBox.Visible = Utils.showLanguageSelectorOnLogin;
+			if (Utils.showLanguageSelectorOnLogin)
 			{
 				FillLanguages();
 			}
@@ -644,7 +644,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		registrationLinkLabel.Location = new Point(loginButton.Left, forgotLinkLabel.Bottom);
 		errorLabel.Left = (connectingLabel.Left = left);
 		statusPanel.Location = new Point(1, 377);
-		if (Utils.IsLanguageSelectionEnabled())
+		if (Utils.showLanguageSelectorOnLogin)
 		{
 			languageComboBox.Location = new Point(left, savePasswordCheckBox.Bottom + languageSpacing);
 		}

@@ -48,7 +48,7 @@ namespace App.Panels
         /// </summary>
         public static ApplicationPanelBase GetManagerByFeedConnectionForm()
         {
-            foreach (ApplicationPanelBase panel in TalnoNor.Workspaces.WorkspaceManager.Instance.Panels)
+            foreach (ApplicationPanelBase panel in TalnoNor.Workspaces.WorkspaceManager.Instance.GetItemsOfType<ApplicationPanelBase>())
             {
                 if (panel.ToString() == "NAMEMAMMANAGERPANEL")
                 {
@@ -139,7 +139,7 @@ namespace App.Panels
             global::AccountPerformance.ISingleInstanceApp single = content as global::AccountPerformance.ISingleInstanceApp;
             if (single != null && single.OnlySinleInstance)
             {
-                foreach (ApplicationPanelBase open in TalnoNor.Workspaces.WorkspaceManager.Instance.Panels)
+                foreach (ApplicationPanelBase open in TalnoNor.Workspaces.WorkspaceManager.Instance.GetItemsOfType<ApplicationPanelBase>())
                 {
                     if (open is global::ExternalComponentPanels.ExternalComponentPanel && open.ToString() == content.ComponentName)
                     {

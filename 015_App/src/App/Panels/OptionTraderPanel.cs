@@ -639,7 +639,7 @@ namespace App.Panels
 			positionsPanel?.UpdateSettings( showLots );
 			ordersPanel?.UpdateSettings( showLots );
 			testOnPaperPanel?.UpdateSettings( showLots );
-			optionTrader?.UpdateSettings( showLots );
+			optionTrader?.ShowLots = showLots;
 		}
 
 		public override void UpdateItemsAsync()

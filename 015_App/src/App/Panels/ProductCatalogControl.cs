@@ -275,7 +275,7 @@ namespace App.Panels
             FilterChanged?.Invoke();
             // selectedFilter changes only here, so collapse states saved afterwards go into the
             // new filter's dictionary.
-            selectedFilter = Bindings2.ComboBoxHelper.gfq<CatalougeOperationType>(filterComboBox);
+            selectedFilter = Bindings2.ComboBoxHelper.GetSelectedValue<CatalougeOperationType>(filterComboBox);
             RestoreCategoryExpandedStates();
 
             scrollablePanel.__nab27e84bbbcaf8d9dd31c134().ResumeLayout();
@@ -320,7 +320,7 @@ namespace App.Panels
                 return false;
             }
 
-            switch (Bindings2.ComboBoxHelper.gfq<CatalougeOperationType>(filterComboBox))
+            switch (Bindings2.ComboBoxHelper.GetSelectedValue<CatalougeOperationType>(filterComboBox))
             {
                 case CatalougeOperationType.AVAILABLE_TO_RENT_BUT_EXPIRED:
                     return entitlementProduct.__n85ff1bc212ffb37eb6d0ed08();

@@ -20,14 +20,6 @@ namespace TalnoNor.Workspaces
         private FileWatcher workspaceWatcher;
 
         /// <summary>
-        /// The panels of every workspace.
-        /// </summary>
-        public List<TradePanel> Panels
-        {
-            get { return GetItemsOfType<TradePanel>(); }
-        }
-
-        /// <summary>
         /// The panel shown over the whole window, if any (the panel sets it when it goes full
         /// screen).
         /// </summary>
@@ -143,7 +135,7 @@ namespace TalnoNor.Workspaces
         {
             if (Instance != null)
             {
-                foreach (TradePanel panel in Instance.Panels)
+                foreach (TradePanel panel in Instance.GetItemsOfType<TradePanel>())
                 {
                     if (panel != null && panel.ToString() == panelName && !string.IsNullOrEmpty(panel.PanelHeader))
                     {

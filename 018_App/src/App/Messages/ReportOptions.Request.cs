@@ -22,20 +22,12 @@ namespace App.Messages
             }
         }
 
-        public string Email { get; private set; }
-        public string Company { get; private set; }
-        public string Phone { get; private set; }
-        public string Url { get; private set; }
-        public string CompanyTitle { get; private set; }
-        public string Currency { get; private set; }
-        public string Owner { get; private set; }
-
-        public void SetEmail(string value) { Email = value; }
-        public void SetCompany(string value) { Company = value; }
-        public void SetPhone(string value) { Phone = value; }
-        public void SetUrl(string value) { Url = value; }
-        public void SetCompanyTitle(string value) { CompanyTitle = value; }
-        public void SetCurrency(string value) { Currency = value; }
-        public void SetOwner(string value) { Owner = value; }
+        public string Email { get; set; }
+        public string Company { get; set; }
+        public string Phone { get; set; }
+        public string Url { get; set; }
+        public string CompanyTitle { get; set; }
+        public string Currency { get; set; }
+        public string Owner { get; set; }
     }
 }

@@ -123,8 +123,6 @@ namespace com.TalnoNor.Trading.util
         public static string StartupMessage;
         public static Thread ConnectThread;
 
-        public static bool IsLanguageSelectionEnabled() { return showLanguageSelectorOnLogin; }
-
         /// <summary>
         /// A server's login refusal as the login screen shows it: the text without surrounding
         /// blanks and line breaks; a localization key such as "password.expired" is kept as is.
