@@ -176,7 +176,7 @@ namespace Tests.Panels015
             Bindings2.ComboBoxHelper.UiThreadControl = form;
             AdvancedChartPanel2 panel = null;
             BoundAction oneMinute = new BoundAction(65, "Ctrl+Shift+F9");
-            KeyGestureParser.Current().Actions.Add(oneMinute);
+            KeyGestureParser.Instance().Actions.Add(oneMinute);
             try
             {
                 panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
@@ -187,14 +187,14 @@ namespace Tests.Panels015
                 panel.Chart.ViewSettings.CurrentSelection = new Charting3.TimeFrameInfo(5, -1);
                 Application.DoEvents();
 
-                Assert.True(KeyGestureParser.Current().TryProcess(new KeyEventArgs(Keys.F9 | Keys.Control | Keys.Shift), panel));
+                Assert.True(KeyGestureParser.Instance().TryProcess(new KeyEventArgs(Keys.F9 | Keys.Control | Keys.Shift), panel));
                 Application.DoEvents();
 
                 Assert.Equal(1, panel.Chart.ViewSettings.CurrentSelection.Period);
             }
             finally
             {
-                KeyGestureParser.Current().Actions.Remove(oneMinute);
+                KeyGestureParser.Instance().Actions.Remove(oneMinute);
                 Tests.Chart017.ChartMenuTests.ClosePanel(panel);
                 form.Close();
                 Bindings2.ComboBoxHelper.UiThreadControl = previous;

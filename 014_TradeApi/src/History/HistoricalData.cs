@@ -172,7 +172,7 @@ namespace TradeApi.History
             {
                 // Items whose data source equals TicksDataSource hold trades. Any other source
                 // gives best bid/offer data.
-                if (ci.DataSource == TicksDataSource)
+                if (ci.HistoryType == TicksDataSource)
                 {
                     return new TradeData(ScriptCache, instrument, ci, historicalRequest);
                 }

@@ -448,7 +448,7 @@ namespace AccountDetails
         {
             // Rows match on tradable id and route id, not object identity, because each message
             // builds new table items. If no row matches, null is passed to SelectRow.
-            quickTable.SelectRow(quickTable.GridRows.FirstOrDefault((GridRow row) => row.Item is MarketConsensusTableItem tableItem && tableItem.Entry.TradableId == instrument.TradableId && tableItem.Entry.RouteId == instrument.RouteId));
+            quickTable.SelectRow(quickTable.Rows.FirstOrDefault((GridRow row) => row.Item is MarketConsensusTableItem tableItem && tableItem.Entry.TradableId == instrument.TradableId && tableItem.Entry.RouteId == instrument.RouteId));
         }
 
         protected override void OpenSymbolInfo(object sender, EventArgs e)

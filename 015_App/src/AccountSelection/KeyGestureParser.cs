@@ -25,11 +25,6 @@ namespace AccountSelection
             return instance;
         }
 
-        public static KeyGestureParser Current()
-        {
-            return instance;
-        }
-
         public static KeyGestureParser GetInstance()
         {
             return instance;

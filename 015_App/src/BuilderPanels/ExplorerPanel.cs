@@ -99,7 +99,7 @@ namespace BuilderPanels
 		public override void preparePopup()
 		{
 			// Clears any hover tooltip so it does not stay over the popup menu.
-			ToolTipService.Current().SetToolTip(treeView, string.Empty, false, false);
+			ToolTipService.Instance().SetToolTip(treeView, string.Empty, false, false);
 			cutMenuItem.Enabled = treeView.SelectedNode != null && treeView.SelectedNode.Tag != null;
 			copyMenuItem.Enabled = treeView.SelectedNode != null && treeView.SelectedNode.Tag != null;
 			// Paste needs both a selected target and something cut or copied before.
@@ -567,7 +567,7 @@ namespace BuilderPanels
 			string text = ((hitNode != null && hitNode.Tag != null) ? hitNode.Tag.ToString() : null);
 			if (text != lastToolTipText)
 			{
-				ToolTipService.Current().SetToolTip(treeView, text, false, false);
+				ToolTipService.Instance().SetToolTip(treeView, text, false, false);
 				lastToolTipText = text;
 			}
 		}

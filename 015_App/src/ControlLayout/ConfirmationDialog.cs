@@ -5,19 +5,13 @@ namespace ControlLayout
     /// <summary>
     /// The session timeout's question (OrderEntry2.AdvancedMessageBoxWithCounter: a message box that counts the
     /// given seconds down in its text and closes with OK when they run out) under the names the inactivity
-    /// monitor uses: its icon, its "show next time" box, the buttons' tooltips and texts, and showing it.
+    /// monitor uses: its "show next time" box, the buttons' tooltips and texts, and showing it.
     /// </summary>
     public class ConfirmationDialog : OrderEntry2.AdvancedMessageBoxWithCounter
     {
         public ConfirmationDialog(string message, string caption, MessageBoxButtons buttons, int seconds, OrderEntry2.MessageBoxOptions focus)
             : base(message, caption, buttons, seconds, focus)
         {
-        }
-
-        /// <summary>The box's icon (set only, as the base's Icon).</summary>
-        public com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon MessageBoxIcon
-        {
-            set { Icon = value; }
         }
 
         public bool ShowCheckbox

@@ -333,7 +333,7 @@ namespace ControlLayout
                     30, DialogFlags.Modal
                     )
                 {
-                    MessageBoxIcon = AdvancedMessageBoxIcon.Warning,
+                    Icon = AdvancedMessageBoxIcon.Warning,
 
                     ShowCheckbox = true,
                     CheckboxPosition = false
@@ -420,7 +420,7 @@ namespace ControlLayout
                 {
                     new InformationMessageContent {code = message}
                 };
-            handler.AddMessage(information);
+            handler.Config = information;
 
             // Sending is skipped without an error when there is no cache or vendor connection.
             TerminalCore.ApplicationContext.Instance.AccountData.DCache?.VendorStream?.SendMessageToVendor(handler);

@@ -24,11 +24,6 @@ namespace Forms2
             return service;
         }
 
-        public static new ToolTipService Current()
-        {
-            return service;
-        }
-
         /// <summary>A graphics of the tooltip window, for measuring text in its fonts.</summary>
         public Graphics CreateGraphics()
         {

@@ -67,12 +67,6 @@ namespace GradationScale
             get { return item; }
         }
 
-        /// <summary>The stock's instrument.</summary>
-        public InstrumentInfo GetInstrument()
-        {
-            return instrument;
-        }
-
         /// <summary>What the info strip shows the stock as: its instrument (display name, logo).</summary>
         public InstrumentInfo getType()
         {

@@ -103,7 +103,7 @@ namespace GradationScale
                 // Instrument registration runs in the background and is not awaited, so the view
                 // is populated without waiting for it.
                 Task.Run(() => UiDispatcher.RegisterInstruments(
-                    currentData.Select<HeatmapData, InstrumentInfo>(d => d.GetInstrument()).ToList<InstrumentInfo>()
+                    currentData.Select<HeatmapData, InstrumentInfo>(d => d.getType()).ToList<InstrumentInfo>()
                     ));
                 NavigationControl navigationControl = this.navigation;
                 Heatmap.HeatmapGroup rootFilter = new Heatmap.HeatmapGroup(Layout2.LayoutModeC.Sector, currentData.Select(d => d.Item).ToList());

@@ -467,21 +467,21 @@ namespace OrderEntry2
 									// A calculation needs account data and either a last quote or
 									// a price type other than 10031. Otherwise all four margin and
 									// funds values are set to zero.
-									if (account != null && account.DataCache != null && ((accountGroup.Instrument.LastQuote != null) || (accountGroup.GetPriceType() != 10031)))
+									if (account != null && account.DataCache != null && ((accountGroup.Instrument.LastQuote != null) || (accountGroup.OrderType != 10031)))
 									{
 										// Without a last quote, both bid and ask are zero when the
 										// nominal cost is computed.
 										decimal ask = accountGroup.Instrument.LastQuote != null ? (decimal)Utils.Round(accountGroup.Instrument.LastQuote.AskSpread(account, accountGroup.Instrument, true), 0d) : 0;
 										decimal bid = accountGroup.Instrument.LastQuote != null ? (decimal)Utils.Round(accountGroup.Instrument.LastQuote.BidSpread(account, accountGroup.Instrument, true), 0d) : 0;
 
-										double cost = (double)CalculateNominalCost(accountGroup.GetPriceType(), accountGroup.OperationType == 10000, bid, ask, (decimal)accountGroup.Quantity, (decimal)(accountGroup.GetPrice() ?? 0d));
+										double cost = (double)CalculateNominalCost(accountGroup.OrderType, accountGroup.OperationType == 10000, bid, ask, (decimal)accountGroup.Quantity, (decimal)(accountGroup.GetPrice() ?? 0d));
 										MarginParameters l = new MarginParameters();
 										l.SetAccount(account);
 										l.SetInstrument(accountGroup.Instrument);
 										l.SetQuantity(accountMember.AccountItem.GetQuantity());
 										l.SetSide(accountGroup.OperationType);
 										l.SetLastPrice(cost);
-										l.SetPriceType(accountGroup.GetPriceType());
+										l.SetPriceType(accountGroup.OrderType);
 										l.SetDealPrice((double?)accountGroup.GetPrice());
 										l.SetTradeState(accountGroup.TradeState);
 										Core2.MarginResult calc = account.DataCache?.CalculateMargin(new List<MarginParameters>() { l }, Core2.MarginCalcMode.ServerCalc);

@@ -10,12 +10,6 @@ namespace QuickTableControls
     /// </summary>
     public partial class QuickTable
     {
-
-        public IEnumerable<TableRow> GridRows
-        {
-            get { return Rows; }
-        }
-
         /// <summary>The rows the table shows now (in the table's order, those its filter lets through).</summary>
         public IEnumerable<TableRow> GetVisibleRows()
         {

@@ -29,12 +29,6 @@ namespace RssManagement
 			return sources;
 		}
 
-		/// <summary>A panel that closes stops following the list (removes its handler of Changed).</summary>
-		public void hgcB(RefreshHandler handler)
-		{
-			Changed -= handler;
-		}
-
 		/// <summary>Takes the sources from the saved settings' value (the serialized list); an empty value leaves none.</summary>
 		public void Load(string serialized)
 		{

@@ -366,7 +366,7 @@ namespace Screens {
 						Charting.SettingsXmlStore.Add(ofd);
 
 					Charting.SettingsXmlStore.Add(Core2.AppContext.Instance.UserSettings().ToXml());
-					Charting.SettingsXmlStore.Add(AccountSelection.KeyGestureParser.Current().SettingsNode);
+					Charting.SettingsXmlStore.Add(AccountSelection.KeyGestureParser.Instance().SettingsNode);
 
 					if (AccountDetailsWidget != null)
 						Charting.SettingsXmlStore.Add(AccountDetailsWidget.SerializedState);

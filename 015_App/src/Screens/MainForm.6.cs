@@ -260,7 +260,7 @@ namespace Screens
       // they are F1..F12.
       if (control != null && control.GetType().ToString() == "System.Windows.Forms.UpDownBase+UpDownEdit" && (e.KeyCode == Keys.Return || e.KeyCode == Keys.Left || (e.KeyCode == Keys.Right || e.KeyCode == Keys.Up) || (e.KeyCode == Keys.Down || e.KeyCode == Keys.Add || (e.KeyCode == Keys.Subtract || e.KeyCode == Keys.NumPad0)) || (e.KeyCode == Keys.NumPad1 || e.KeyCode == Keys.NumPad2 || (e.KeyCode == Keys.NumPad3 || e.KeyCode == Keys.NumPad4) || (e.KeyCode == Keys.NumPad5 || e.KeyCode == Keys.NumPad6 || (e.KeyCode == Keys.NumPad7 || e.KeyCode == Keys.NumPad8))) || (e.KeyCode == Keys.NumPad9 || char.IsLetterOrDigit((char) e.KeyCode))) && (e.KeyValue < 112 || e.KeyValue > 123))
         return;
-      if (KeyGestureParser.Current().TryProcess(e, detachPanel ?? w.ActivePanel))
+      if (KeyGestureParser.Instance().TryProcess(e, detachPanel ?? w.ActivePanel))
       {
         // The panel that handled the gesture is remembered and flagged, so the matching key-up can
         // clear KeyPressWasProcessedByHotkey through ResetHotkeyState.

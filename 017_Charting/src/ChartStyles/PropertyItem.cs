@@ -106,12 +106,8 @@ namespace ChartStyles
         #endregion
 
         #region The setting's value, name and texts
-        /// <summary>An offset setting's value (a Resources.NumericValue: ticks shown in the offset mode's unit).</summary>
-        public void SetNumericValue(Resources.NumericValue value) { Value = value; }
-
         /// <summary>Read: the setting's name; set: the separator (sub-group title) it is shown under.</summary>
         public string GroupName { get { return Name; } set { ParentGroup = value; } }
-        public void Fill(string text) { Description = text; }
 
         /// <summary>The list editor lets several items be picked (the value then holds their comma-separated ids).</summary>
         public bool AllowMultiple { get; set; }

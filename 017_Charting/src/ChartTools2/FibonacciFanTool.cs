@@ -66,7 +66,7 @@ namespace ChartTools2
                 var labelColorProperty = new PropertyItem("LableColors",
                     new ColorPair(ForeColor, BackColor),
                     183, "property.appearance");
-                labelColorProperty.Fill(Charting.Localization2.Translate("chart.tools.labelcolors"));
+                labelColorProperty.Description = Charting.Localization2.Translate("chart.tools.labelcolors");
                 labelColorProperty.SortIndex = 32 ;
 
                 properties.Add(labelColorProperty);

@@ -847,7 +847,7 @@ namespace Charting
                     if (series.CashItem != null)
                     {
                         vwapSettings.HistorySettings = new MarketData.DateRange(new DateTime(series.FirstBarTime), new DateTime(series.BarsTime));
-                        vwapSettings.HistorySettings.Step = series.CashItem.DataSource;
+                        vwapSettings.HistorySettings.Step = series.CashItem.HistoryType;
                         // The flag is cleared right after it is read, so only the first settings
                         // built after Refresh(true) ask for a reload.
                         vwapSettings.HistorySettings.IsActive = reloadRequested;

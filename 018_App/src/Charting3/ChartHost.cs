@@ -82,11 +82,6 @@ namespace Charting3
         public InstrumentDescription InstrumentDescription => instrumentDescription;
 
         /// <summary>
-        /// The quote cache that holds the series.
-        /// </summary>
-        public object Owner => parentCache;
-
-        /// <summary>
         /// Key of the instrument in the catalogs.
         /// </summary>
         public string Symbol => instrumentDescription != null ? instrumentDescription.InstrumentName : null;
@@ -108,33 +103,13 @@ namespace Charting3
         /// </summary>
         public int HistoryType => dataType;
 
-        public int DataType => dataType;
-
         /// <summary>
         /// The history type under the names the quote cache (1 the bid series, 1000 the ask series
         /// of the same time frame) and the strategies (the chart's series index) read it by.
         /// </summary>
         public int DataKind => dataType;
 
-        public int Index => dataType;
-
-        /// <summary>
-        /// The history type under the name the multi-instrument charts key their component series
-        /// by (1 bid, 1000 ask).
-        /// </summary>
-        public int InstrumentStep => dataType;
-
-        /// <summary>
-        /// The source of the bars (the history type), as the script API reads it.
-        /// </summary>
-        public int DataSource => dataType;
-
         public ChartDataType ChartDataType => chartDataType;
-
-        /// <summary>
-        /// The price field the bars are built from: the history type.
-        /// </summary>
-        public int BarField => dataType;
 
         /// <summary>
         /// 0 for bars of single quotes (tick charts), 1 for bars that span a period.

@@ -95,7 +95,7 @@ namespace Charting3
             decimal newHigh = Math.Max(Math.Max(high, newOpen), newClose);
             decimal newLow = Math.Min(Math.Min(low, newOpen), newClose);
 
-            var newBi = new BaseInterval(new double[] { barDatetimeBinary, (double)newOpen, (double)newClose, (double)newHigh, (double)newLow, vol, volReal }, DataType, 0);
+            var newBi = new BaseInterval(new double[] { barDatetimeBinary, (double)newOpen, (double)newClose, (double)newHigh, (double)newLow, vol, volReal }, HistoryType, 0);
 
             // Borders and counts come from bi so the candle covers the same interval.
             newBi.SetBorders(sourceBi.LeftTicks, sourceBi.RightTicks);

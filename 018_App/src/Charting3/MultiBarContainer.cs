@@ -26,7 +26,7 @@ namespace Charting3
             if (keyValuePairs == null)
                 keyValuePairs = cashItemContainer[ci.InstrumentDescription] = new Dictionary<int, BaseInterval>();
 
-            keyValuePairs[ci.InstrumentStep] = bi;
+            keyValuePairs[ci.HistoryType] = bi;
         }
 
         public int InstrumentCount

@@ -13,7 +13,7 @@ namespace Charting3
 {
     /// <summary>
     /// Synthetic chart whose bars are the weighted sum of component charts' bars, kept in
-    /// cashItemsSource keyed by instrument and then by InstrumentStep.
+    /// cashItemsSource keyed by instrument and then by HistoryType.
     /// </summary>
     public class MultiInstrumentChart : ChartHost, IDisposable
     {
@@ -25,7 +25,7 @@ namespace Charting3
 
         private MultiInstrument MultiPerCach;
         /// <summary>
-        /// Outer key is the component instrument, inner key its InstrumentStep; when both step 1
+        /// Outer key is the component instrument, inner key its HistoryType; when both step 1
         /// and 1000 are needed, each instrument holds two charts.
         /// </summary>
         private Dictionary<InstrumentDescription, Dictionary<int, ChartHost>> cashItemsSource;
@@ -129,7 +129,7 @@ namespace Charting3
                 List<ChartHost> list = new List<ChartHost>();
                 foreach (Dictionary<int, ChartHost> dictionary in this.cashItemsSource.Values)
                 {
-                    if ((this.period > 0 && this.InstrumentStep == 1) || (this.InstrumentStep == 1000))
+                    if ((this.period > 0 && this.HistoryType == 1) || (this.HistoryType == 1000))
                     {
                         if (dictionary.TryGetValue(1, out cashItem))
                         {
@@ -141,15 +141,15 @@ namespace Charting3
                         }
                         continue;
                     }
-                    if (this.period >= 0 && this.InstrumentStep != 4)
+                    if (this.period >= 0 && this.HistoryType != 4)
                     {
-                        if (dictionary.TryGetValue(this.InstrumentStep, out cashItem))
+                        if (dictionary.TryGetValue(this.HistoryType, out cashItem))
                         {
                             list.Add(cashItem);
                         }
                         continue;
                     }
-                    if (dictionary.TryGetValue(this.InstrumentStep, out cashItem))
+                    if (dictionary.TryGetValue(this.HistoryType, out cashItem))
                     {
                         list.Add(cashItem);
                     }
@@ -179,7 +179,7 @@ namespace Charting3
                     keyValuePairs = cashItemsSource[cashItem.InstrumentDescription] = new Dictionary<int, ChartHost>();
                 }
 
-                keyValuePairs[cashItem.InstrumentStep] = cashItem;
+                keyValuePairs[cashItem.HistoryType] = cashItem;
             }
 
             cashItem.OnNewBarIsAdded += HandleOnCashItemAdded;
@@ -214,7 +214,7 @@ namespace Charting3
         {
             if (this.period < 0)
             {
-                TimeFrameInfo v2 = new TimeFrameInfo(0, InstrumentStep, ChartDataType.Default, "", this.timeFrameInfo.Plan, this.timeFrameInfo.OnlyMainSession);
+                TimeFrameInfo v2 = new TimeFrameInfo(0, HistoryType, ChartDataType.Default, "", this.timeFrameInfo.Plan, this.timeFrameInfo.OnlyMainSession);
                 AddCashItemToCashItemSource(this.MultiPerCach?.InstrumentDescription, v2);
             }
             else
@@ -223,7 +223,7 @@ namespace Charting3
                 {
                     // Steps 1 and 1000 both load both charts, because GetCandle reads the other
                     // one for instruments with a negative weight.
-                    if (this.period > 0 && (InstrumentStep == 1 || InstrumentStep == 1000))
+                    if (this.period > 0 && (HistoryType == 1 || HistoryType == 1000))
                     {
                         {
                             TimeFrameInfo v2 = new TimeFrameInfo(this.period, 1, ChartDataType.Default, "", this.timeFrameInfo.Plan, this.timeFrameInfo.OnlyMainSession);
@@ -236,16 +236,16 @@ namespace Charting3
                         continue;
                     }
 
-                    if (this.period == 0 || InstrumentStep == 4)
+                    if (this.period == 0 || HistoryType == 4)
                     {
                         {
-                            TimeFrameInfo v2 = new TimeFrameInfo(this.period, InstrumentStep, ChartDataType.Default, "", this.timeFrameInfo.Plan, this.timeFrameInfo.OnlyMainSession);
+                            TimeFrameInfo v2 = new TimeFrameInfo(this.period, HistoryType, ChartDataType.Default, "", this.timeFrameInfo.Plan, this.timeFrameInfo.OnlyMainSession);
                             AddCashItemToCashItemSource(MultiPerCach.Instruments[i], v2);
                         }
                     }
                     else
                     {
-                        TimeFrameInfo v2 = new TimeFrameInfo(this.period, InstrumentStep, ChartDataType.Default, "", this.timeFrameInfo.Plan, this.timeFrameInfo.OnlyMainSession);
+                        TimeFrameInfo v2 = new TimeFrameInfo(this.period, HistoryType, ChartDataType.Default, "", this.timeFrameInfo.Plan, this.timeFrameInfo.OnlyMainSession);
                         AddCashItemToCashItemSource(MultiPerCach.Instruments[i], v2);
                     }
                 }
@@ -417,7 +417,7 @@ namespace Charting3
                 // For negative steps tick volume is the mean of the components' tick volumes, e.g.
                 // 30 and 50 give 40.
                 bi.TickVol = vol / mutiCashItemContainer.InstrumentCount;
-                if (this.InstrumentStep != 4)
+                if (this.HistoryType != 4)
                     data[4] = bi.TickVol;
             }
 
@@ -429,7 +429,7 @@ namespace Charting3
         {
             if (this.period != 0)
             {
-                if (this.InstrumentStep == 1 || this.InstrumentStep == 1000)
+                if (this.HistoryType == 1 || this.HistoryType == 1000)
                 {
                     decimal open = 0;
                     decimal low = 0;
@@ -442,7 +442,7 @@ namespace Charting3
                         decimal mul = (decimal)mutiCashItemContainer.GetMultiplier(value.Key);
                         // A negative weight uses the other side's chart (1 ↔ 1000), so a short leg
                         // adds its opposite price series.
-                        var inverse = mul >= 0 ? this.InstrumentStep : this.InstrumentStep == 1000 ? 1 : 1000;
+                        var inverse = mul >= 0 ? this.HistoryType : this.HistoryType == 1000 ? 1 : 1000;
 
                         var bar = value.Value[inverse];
 
@@ -470,7 +470,7 @@ namespace Charting3
                     return candle;
                 }
 
-                if (this.InstrumentStep == 4)
+                if (this.HistoryType == 4)
                 {
                     decimal open = 0;
                     decimal low = 0;
@@ -523,9 +523,9 @@ namespace Charting3
             {
                 decimal mul = (decimal)mutiCashItemContainer.GetMultiplier(groupCashItems.Key);
                 BaseInterval barCandle = null;
-                if (this.InstrumentStep == 1 || this.InstrumentStep == 1000)
+                if (this.HistoryType == 1 || this.HistoryType == 1000)
                 {
-                    barCandle = groupCashItems.Value[this.InstrumentStep];
+                    barCandle = groupCashItems.Value[this.HistoryType];
 
                     high2 += (decimal)(mul > 0 ? barCandle.candle[0] : barCandle.candle[1]) * mul;
                     low2 += (decimal)(mul > 0 ? barCandle.candle[1] : barCandle.candle[0]) * mul;
@@ -584,7 +584,7 @@ namespace Charting3
                 {
                     // Negative steps resample the first component's bars only; each new bar
                     // refreshes the chart and indicators.
-                    foreach (var bar in HistoryProcessor.ResampleHistory(cashItems[0].b, GetInstrument(), this.period, InstrumentStep, true))
+                    foreach (var bar in HistoryProcessor.ResampleHistory(cashItems[0].b, GetInstrument(), this.period, HistoryType, true))
                     {
                         b.Add(bar);
                         cashCount = b.Count;
@@ -817,7 +817,7 @@ namespace Charting3
                     if (!cashItemsSource.TryGetValue(ci.InstrumentDescription, out cashItemsKeyValuePair)) return;
 
                     ChartHost value = null;
-                    if (!cashItemsKeyValuePair.TryGetValue(this.InstrumentStep, out value)) return;
+                    if (!cashItemsKeyValuePair.TryGetValue(this.HistoryType, out value)) return;
 
                     if (this.period < 0) return;
 
@@ -825,7 +825,7 @@ namespace Charting3
                     // its last trade.
                     if (this.period == 0)
                     {
-                        if (InstrumentStep == 1)
+                        if (HistoryType == 1)
                         {
                             this.newQuote(this.MultiPerCach.LastQuote);
                         }

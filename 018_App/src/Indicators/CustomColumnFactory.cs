@@ -777,7 +777,7 @@ namespace Indicators
 				if (MainSeries == null)
 					return 1;
 
-				return MainSeries.Index;
+				return MainSeries.HistoryType;
 			}
 		}
 
@@ -1721,7 +1721,7 @@ namespace Indicators
 			strat.callBack(properties);
 
 			if (strat.Parent != null)
-				strat.TimeFrameInfo = strat.TimeFrameInfo.CopyWith(strat.TimeFrameInfo.Period, strat.Parent.Index);
+				strat.TimeFrameInfo = strat.TimeFrameInfo.CopyWith(strat.TimeFrameInfo.Period, strat.Parent.HistoryType);
 		}
 
 		/// <summary>

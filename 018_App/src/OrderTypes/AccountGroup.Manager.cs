@@ -23,9 +23,6 @@ namespace OrderTypes
         /// <summary>The group order's deal price: the price handed over; null for a market order.</summary>
         public double? GetPrice() => OrderType == 10031 ? (double?)null : receivedPrice;
 
-        /// <summary>The order type the group's price is for (= OrderType; 10031 market).</summary>
-        public int GetPriceType() => OrderType;
-
         public int TimeInForce { get; set; }
 
         /// <summary>The state the manager hands on with the margin request, as it got it.</summary>

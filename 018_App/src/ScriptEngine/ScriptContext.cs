@@ -196,7 +196,7 @@ namespace ScriptEngine
             Session = scriptInd.Parent != null ? scriptInd.Parent.Quotes : Context.TradeManager.ActiveCache;
             DataCache = Session != null ? Session.vendorCatalog : null;
             m_theLastMonth = TradeApplication.Instance.Session;
-            PriceField = Series == null ? default(FieldType) : (FieldType)Series.BarField;
+            PriceField = Series == null ? default(FieldType) : (FieldType)Series.HistoryType;
             // This reads Indicator, not scriptInd, so Indicator must already be set before Attach
             // is called.
             basicInstrSpecial = GetInstrument(Indicator.InstrumentDescription);

@@ -18,7 +18,5 @@ namespace Serialization
         {
             return string.IsNullOrEmpty(json) ? default(T) : JsonConvert.DeserializeObject<T>(json);
         }
-
-        public static T __nd764f84be93c8b7a75fc7d42<T>(string json) => Deserialize<T>(json);
     }
 }

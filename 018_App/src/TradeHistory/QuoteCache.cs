@@ -1184,7 +1184,7 @@ namespace TradeHistory
         public IScriptItem ReplaceIndicator(IScriptItem indicator, InstrumentDescription symbol, TimeFrameInfo tfInfo,
             bool offline, bool refreshInNewThread)
         {
-            if (indicator.Parent != null && ReferenceEquals(indicator.Parent.Owner, this))
+            if (indicator.Parent != null && ReferenceEquals(indicator.Parent.Quotes, this))
             {
                 // An indicator already attached to this cache with the same symbol and time frame
                 // is returned unchanged. The exception is one on an ExportedHistorySeries that

@@ -519,7 +519,7 @@ namespace App.Panels
             // Only the part after the last '+' is matched, so "CTRL+F" becomes "F" and modifiers
             // are ignored when looking up an action. A bare modifier such as "CTRL" has no '+' and
             // stays whole.
-            var combinedKey = KeyGestureParser.Current().GetKeyString(e);
+            var combinedKey = KeyGestureParser.Instance().GetKeyString(e);
 
             if (string.IsNullOrEmpty(combinedKey) || GetActions == null) return;
 

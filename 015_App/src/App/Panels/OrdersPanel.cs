@@ -85,7 +85,7 @@ namespace App.Panels
 
             // A null FDataCache makes the cast result null and throws here; only a null list from
             // GetOrders falls back to an empty one.
-            return ((AccountDataCache)((DataCacheBusinessObject)orderSource.BusinessObject).FDataCache?.GetDataCache()).GetOrders(
+            return ((AccountDataCache)((DataCacheBusinessObject)orderSource.BusinessObject).FDataCache?.OpenOrdersCache).GetOrders(
                 (IPerformAccount)orderSource, true) ?? new List<Order>();
         }
 

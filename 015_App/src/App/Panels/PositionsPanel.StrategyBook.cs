@@ -11,12 +11,6 @@ namespace App.Panels
     /// </summary>
     internal static class StrategyBookNames
     {
-        extension(DataCache2 cache)
-        {
-            /// <summary>The data cache's book of positions and orders.</summary>
-            public IOrderBook GetDataCache() => cache.OpenOrdersCache;
-        }
-
         extension(IOrderBook book)
         {
             /// <summary>The strategy's open positions.</summary>

@@ -80,7 +80,7 @@ namespace App.Panels
             {
                 // The null-conditional only covers FDataCache; if it is null, cache is null and
                 // the next line throws.
-                AccountDataCache cache = (AccountDataCache)((DataCacheBusinessObject)positionSource.BusinessObject).FDataCache?.GetDataCache();
+                AccountDataCache cache = (AccountDataCache)((DataCacheBusinessObject)positionSource.BusinessObject).FDataCache?.OpenOrdersCache;
 
                 List<IPosition> list = cache.GetOpenPositions((IPerformAccount)positionSource);
                 List<IPosition> collection = cache.GetClosedPositions((IPerformAccount)positionSource);

@@ -582,7 +582,7 @@ namespace App.Panels
 			PropertyItem qTableColumn = PropertyItem.Find(properties, "defaultRssSourcesToCheck");
 			if (qTableColumn != null)
 			{
-				this.CheckedSourceTags = SettingsSerializer.__nd764f84be93c8b7a75fc7d42<HashSet<String>>((string)qTableColumn.Value);
+				this.CheckedSourceTags = SettingsSerializer.Deserialize<HashSet<String>>((string)qTableColumn.Value);
 			}
 
 		}
@@ -603,7 +603,7 @@ namespace App.Panels
 			}
 
 			// подчищаем NEWS источники 
-			Core2.AppContext.Instance.GetSettings().__nb114205cc8c35d47aedcd293().hgcB(new RefreshHandler(this.ReloadSources));
+			Core2.AppContext.Instance.GetSettings().__nb114205cc8c35d47aedcd293().Changed -= new RefreshHandler(this.ReloadSources);
 
 			this.sourceSelector.ValueSelectionChanged -= new EventHandler(this.Selector_ValueSelectionChanged);
 

@@ -95,8 +95,8 @@ namespace App.PortfolioManagement
             {
                 // These handlers are removed again in destroy. Any change to what is registered
                 // here must be mirrored there.
-                session.AccountData.GetFreeAccounts().AddAccountAssignedHandler(OnAccountAssigned);
-                session.AccountData.GetFreeAccounts().AddAccountUnassignedHandler(OnAccountUnassigned);
+                session.AccountData.GetFreeAccounts().AccountAssigned += OnAccountAssigned;
+                session.AccountData.GetFreeAccounts().AccountUnassigned += OnAccountUnassigned;
             }
         }
 
@@ -284,8 +284,8 @@ namespace App.PortfolioManagement
         {
             if (session != null)
             {
-                session.AccountData.GetFreeAccounts().RemoveAccountAssignedHandler(OnAccountAssigned);
-                session.AccountData.GetFreeAccounts().RemoveAccountUnassignedHandler(OnAccountUnassigned);
+                session.AccountData.GetFreeAccounts().AccountAssigned -= OnAccountAssigned;
+                session.AccountData.GetFreeAccounts().AccountUnassigned -= OnAccountUnassigned;
             }
 
             if (PositionStore != null)

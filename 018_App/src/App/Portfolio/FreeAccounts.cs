@@ -23,13 +23,5 @@ namespace App.Portfolio
         public event Action<int, string> AccountUnassigned;
 
         public List<Account> GetAccounts() => cache?.GetAvailableAccounts() ?? new List<Account>();
-
-        public void AddAccountAssignedHandler(Action<int, string> handler) => AccountAssigned += handler;
-
-        public void RemoveAccountAssignedHandler(Action<int, string> handler) => AccountAssigned -= handler;
-
-        public void AddAccountUnassignedHandler(Action<int, string> handler) => AccountUnassigned += handler;
-
-        public void RemoveAccountUnassignedHandler(Action<int, string> handler) => AccountUnassigned -= handler;
     }
 }

@@ -608,7 +608,7 @@ namespace com.TalnoNor.Trading.util
                             // barsMinutes stays -1 unless ResolvePeriod sets it. The store lookup
                             // and the period-mode choice below both depend on that value.
                             PeriodHelper.ResolvePeriod(descData.Period, ref barsMinutes, ref index2, AllowedPeriods);
-                            ChartHost baseData = (TradeApplication.Instance.TradeManager.DCache?.QuoteController as QuoteCache)?[descData.InstrumentDescription, barsMinutes, descData.DataType];
+                            ChartHost baseData = (TradeApplication.Instance.TradeManager.DCache?.QuoteController as QuoteCache)?[descData.InstrumentDescription, barsMinutes, descData.HistoryType];
                             time = (baseData != null && baseData.Count > 0) ? baseData.GetOpenTime(0) : 0L;
                             if (time == 0L)
                             {
@@ -636,7 +636,7 @@ namespace com.TalnoNor.Trading.util
 
                                     // Slashes in the short name are replaced with commas because a
                                     // slash would otherwise start a new folder level in the path.
-                                    string strPath = BuildHistoryPath(descData.DataType, AppConfig.HistoryFolder, tinfo.ShortName.Replace("/", ","), tinfo.RouteName, tradePeriodMode);
+                                    string strPath = BuildHistoryPath(descData.HistoryType, AppConfig.HistoryFolder, tinfo.ShortName.Replace("/", ","), tinfo.RouteName, tradePeriodMode);
                                     if (!string.IsNullOrEmpty(strPath) && Directory.Exists(strPath))
                                     {
                                         HistoryCatalog offlineInstrumentInfo = new HistoryCatalog(strPath) {
