@@ -21,12 +21,6 @@ namespace AccountSelection
 
         public abstract string GetName();
 
-        /// <summary>The description under the hotkeys page's name (the tooltip of the action's hotkey cell).</summary>
-        public string Description
-        {
-            get { return GetName(); }
-        }
-
         /// <summary>Whether the action has settings of its own the hotkeys page can edit (only the actions the user adds do).</summary>
         public virtual bool IsEditable
         {

@@ -256,7 +256,7 @@ namespace AccountSelection
 			// The tooltip needs the row item, its pair and its action; if any is missing, the
 			// hotkey cell gets a style with no tooltip.
 			if (row.Item != null && ((UserActionRow)row.Item).ActionPair != null && ((UserActionRow)row.Item).ActionPair.Action != null)
-				row.Cells[2, true].TooltipText = ((UserActionRow)row.Item).ActionPair.Action.Description;
+				row.Cells[2, true].TooltipText = ((UserActionRow)row.Item).ActionPair.Action.GetName();
 
 			row.Cells[2, true].Style = image;
 			row.Cells[2, true].IsEnabled = false;

@@ -1090,7 +1090,7 @@ namespace Accounts
 						// Open price minus stop price, taken in decimal so that the difference
 						// carries no binary rounding noise.
 						decimal FSLDifference=(decimal)position.GetOpenPrice()-(decimal)position.GetStopLoss().GetOpenPrice();
-						FEquivalent = Utils.CalculateStopLossEquivalent(position.GetInstrument(),position.GetAccount(),FBase,position.GetSide(),FLotSize,position.GetOpenPrice(),FSLDifference,position.ProductCategory,position.PriceType,true);
+						FEquivalent = Utils.CalculateStopLossEquivalent(position.GetInstrument(),position.GetAccount(),FBase,position.GetSide(),FLotSize,position.GetOpenPrice(),FSLDifference,position.ProductCategory,position.GetOrderType(),true);
 					}
 				}
 			}

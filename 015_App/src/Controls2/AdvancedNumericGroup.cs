@@ -148,8 +148,6 @@ namespace Controls2
             numeric.LostFocus += handler;
         }
 
-        public void AddEnabledChanged(EventHandler handler) => EnabledChanged += handler;
-
         public void ThemeChanged()
         {
             numeric.ThemeChanged();

@@ -213,7 +213,7 @@ namespace GridCellEditors
                 gr.DrawImage(indicatorImage, cellRec.Right+1, cellRec.Y + (cellRec.Height - indicatorImage.Height) / 2);
             }
 
-            gr.DrawString(ev.Cell.Text, ev.Font, ev.CellBrush, cellRec, ev.Format);
+            gr.DrawString(ev.Cell.Text, ev.Font, ev.Brush, cellRec, ev.Format);
             // Later painting sees the reduced bounds, not the full cell.
             ev.Bounds = cellRec;
             ev.Handled = true;
@@ -303,7 +303,7 @@ namespace GridCellEditors
                 cellRec.X += image.Width + 1;
             }
 
-            gr.DrawString(ev.Cell.Text, ev.Font, ev.CellBrush, cellRec, ev.Format);
+            gr.DrawString(ev.Cell.Text, ev.Font, ev.Brush, cellRec, ev.Format);
             ev.Handled = true;
         }
 
@@ -537,7 +537,7 @@ namespace GridCellEditors
             var textRectangle = new Rectangle(ev.Cell.Bounds.X + ev.Table.SpacingWidth, ev.Cell.Bounds.Y + 1,
                 ev.Cell.Bounds.Width - (ev.Cell.Bounds.Width - buttonBounds.Left) - ev.Table.SpacingWidth, ev.Cell.Bounds.Height - 2);
 
-            var textColor = ev.CellBrush;
+            Brush textColor = ev.Brush;
 
             // The hover colour is applied to the text, not the background, and only for persistent
             // buttons under the mouse.

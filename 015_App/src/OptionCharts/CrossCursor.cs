@@ -19,11 +19,6 @@ namespace OptionCharts
 			get { return basePrice; }
 		}
 
-		public void SetCrosslineColor(PenSettings settings)
-		{
-			ColorStyleWidth = settings;
-		}
-
 		public void SetBasePrice(double price)
 		{
 			basePrice = price;

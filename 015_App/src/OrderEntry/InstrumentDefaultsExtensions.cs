@@ -10,7 +10,5 @@ namespace OrderEntry
 	internal static class InstrumentDefaultsExtensions
 	{
 		public static List<DefaultLot> GetRows(this InstrumentTypeDefaults defaults) => defaults.DefaultLots ?? new List<DefaultLot>();
-
-		public static bool IsDefaultSize(this DefaultLot row) => row.Selected;
 	}
 }

@@ -75,12 +75,12 @@ namespace OrderEntry
                 modifyParam.SetOrderType((int)orderTypeValueLabel.Tag);
                 modifyParam.SetByGroup(IsByGroup);
                 modifyParam.SetOpenPrice(_modifyOrder.GetOpenPrice());
-                modifyParam.SetTriggerPrice(_modifyOrder.TriggerType);
+                modifyParam.Trigger = _modifyOrder.TriggerType;
                 // If there is no advanced order type control, 0 is sent.
-                modifyParam.SetAdvancedValue(advancedOrderType?.GetValue(OrderTypeAdvancedParams) ?? 0d);
+                modifyParam.SetAdvancedValue(advancedOrderType?.GetPriceValue(OrderTypeAdvancedParams) ?? 0d);
                 if(modifyParam.GetOrderType() == OrderTypeTrailingStop)
                 {
-                    modifyParam.SetTrailingOffset((double)Utils.TicksFromRoundedOffset(SelectedSymbol, SelectedAccount, Operation, (decimal)modifyParam.GetTrailingDistance(), true));
+                    modifyParam.TrailingStop = (double)Utils.TicksFromRoundedOffset(SelectedSymbol, SelectedAccount, Operation, (decimal)modifyParam.GetTrailingDistance(), true);
                 }
                 modifyParam.SetStopPrice(global::OrderTypes.OrderTypeBase.GetPropertyValue(advancedParamList, "StopPrice"));
                 // StopLossValue and TakeProfitValue hold the quantity and disclosed quantity.
@@ -106,7 +106,7 @@ namespace OrderEntry
                 modifyParam.SetDisclosedQuantity((double)minQty);
                 // If no duration is selected, the order's current time in force is kept.
                 int tif = tiffButtonList.SelectedItem != null ? (int)(tiffButtonList.SelectedItem as Utils.ComboItem).value : _modifyOrder.GetTimeInForce();
-                modifyParam.SetTimeInForce(tif);
+                modifyParam.TimeInForce = tif;
                 string bindTo;
                 bindTo = bindToComboBox.SelectedItem != null ? bindToComboBox.SelectedItem.ToString() : Charting.Localization2.Translate("screen.modifyOrder.[none]");
                 // The comparison ignores case. Selecting the localized "none" item, or having no
@@ -155,7 +155,7 @@ namespace OrderEntry
             // item 0, so SelectedIndex 0 means "not bound".
             bindToComboBox.Items.Clear();
             bindToComboBox.Items.Add(Charting.Localization2.Translate("screen.modifyOrder.[none]"));
-            if (AccountFilterEvaluator.IsBindSupported(_modifyOrder.GetInstrument(), _modifyOrder.GetAccount()) && _modifyOrder.OwnerCache.OpenOrdersCache.HasBoundOrder(_modifyOrder))
+            if (AccountFilterEvaluator.IsBindSupported(_modifyOrder.GetInstrument(), _modifyOrder.GetAccount()) && _modifyOrder.GetOwnerCache().OpenOrdersCache.HasBoundOrder(_modifyOrder))
             {
                 IPosition boundOrder = _modifyOrder.GetBoundPosition();
                 if (boundOrder != null)
@@ -263,7 +263,7 @@ namespace OrderEntry
                     // rounded to the lot step. For example, with default rows of 0.5, 2 and 5 and
                     // a minimum of 1, the default is 2.
                     idealQty = subInstrumementsList.GetRows()
-                        .Where(l => l.IsDefaultSize() && l.Lots >= (double)minAmountInLots)
+                        .Where(l => l.Selected && l.Lots >= (double)minAmountInLots)
                         .Select(l => l.Lots)
                         .DefaultIfEmpty((double)minAmountInLots)
                         .Min();

@@ -99,7 +99,7 @@ namespace OrderEntry
             {
                 OrderModifyRequest orderRequest = new OrderModifyRequest((Position)position, IsByGroup);
                 orderRequest.SetPammGroup(IsByGroup);
-                orderRequest.SetProductType(((Position)this.position).ProductCategory);
+                orderRequest.ProductType = ((Position)this.position).ProductCategory;
                 // A missing or invalid open price is sent as 0.
                 orderRequest.SetOpenPrice(Utils.ValueOrDefault(((Position)this.position).GetOpenPrice(), 0d));
                 orderRequest.SetClose(((Position)this.position).IsCloseByPosition());

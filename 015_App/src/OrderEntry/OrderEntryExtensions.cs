@@ -129,9 +129,6 @@ namespace OrderEntry
 			orderType.UpdatePricesFromPosition(position);
 		}
 
-		/// <summary>The order type's value (its price) for the entered parameters (GetPriceValue).</summary>
-		public static double GetValue(this OrderTypeBase orderType, OrderDetails advancedParams) => orderType.GetPriceValue(advancedParams);
-
 		/// <summary>The parameters the type changes when one of them changes (GetDependentProperties).</summary>
 		public static ArrayList RaisePropsProcess(this OrderTypeBase orderType, Charting.DynProperty changed, ArrayList allProperties, OrderDetails advancedParams)
 		{

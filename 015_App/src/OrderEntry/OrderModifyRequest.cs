@@ -86,14 +86,10 @@ namespace OrderEntry
         public void SetPrice(double price) { StopPrice = price; }
         public void SetOpenPrice(double price) { StopPrice = price; }
         public void SetStopPrice(double price) { LimitPrice = price; }
-        public void SetLimitPrice(double price) { LimitPrice = price; }
-        public void SetTimeInForce(int tif) { TimeInForce = tif; }
         public void SetExpireTime(DateTime time) { ValidFrom = time; }
-        public void SetProductType(com.TalnoNor.Trading.cache.ProductType productType) { ProductType = productType; }
         public void SetBindTo(string orderId) { Notes = string.IsNullOrEmpty(orderId) ? "-1" : orderId; }
 
-        /// <summary>A trailing stop's distance in ticks; its price where the caller has it (SetTrailingPrice).</summary>
-        public void SetTrailingOffset(double offset) { TrailingStop = offset; }
+        /// <summary>A trailing stop's distance in ticks (TrailingStop; 0 when unset); its price where the caller has it (SetTrailingPrice).</summary>
         public double GetTrailingDistance() => TrailingStop ?? 0d;
         public void SetTrailingPrice(double price) { RealTrailingPrice = price; }
 
@@ -132,8 +128,6 @@ namespace OrderEntry
         public void SetAllowOtherTrading(bool value) { allowOtherTrading = value; }
         public void SetSlAllowOtherTrading(bool value) { slAllowOtherTrading = value; }
         public void SetTpAllowOtherTrading(bool value) { tpAllowOtherTrading = value; }
-        /// <summary>The price the order triggers on (ask, bid, last ...): the message's Trigger.</summary>
-        public void SetTriggerPrice(TriggerPrice? value) { Trigger = value; }
 
         /// <summary>
         /// The quantity shown to the market (ModifyOrderMessage.DisclosedQuantity, which the

@@ -272,7 +272,7 @@ namespace OrderEntry2
 
             ((OptionAnalyzerControl)optionChart.GetAnalyzerControl()).RangePricesChanged += OnRangePricesChanged;
             optionChart.GetXAxis().ColorStyleWidth = new PenSettings(Color.Gray, 4, 1);
-            optionChart.GetCrossCursor().SetCrosslineColor(new PenSettings(Color.Gray, 4, 1));
+            optionChart.GetCrossCursor().ColorStyleWidth = new PenSettings(Color.Gray, 4, 1);
             foreach (ChartLine line in optionChart.GetLines())
             {
                 line.ColorStyleWidth = new PenSettings(Color.Green, 0, 1);

@@ -612,7 +612,7 @@ namespace OrderEntry2
 
             // Стоп
             this.slNumeric.SetMaximum(new Decimal(9999999999));
-            this.slNumeric.AddEnabledChanged(new System.EventHandler(this.slNumeric_EnabledChanged));
+            this.slNumeric.EnabledChanged += new System.EventHandler(this.slNumeric_EnabledChanged);
             this.slNumeric.AddFocusChanged(new EventHandler(this.slNumeric_FocusChanged));
 
             // Trailing

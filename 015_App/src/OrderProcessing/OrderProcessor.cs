@@ -35,11 +35,11 @@ namespace OrderProcessing
 			request.SetPrice(price);
 			if (stopPrice > 0)
 				request.SetStopPrice(stopPrice);
-			request.SetTimeInForce(timeInForce);
+			request.TimeInForce = timeInForce;
 			if (expireTime != DateTime.MinValue)
 				request.SetExpireTime(expireTime);
 			if (trailingDistance > 0)
-				request.SetTrailingOffset(trailingDistance);
+				request.TrailingStop = trailingDistance;
 			request.SetRequiresConfirmation(false);
 			return new OrderRequest(request);
 		}
@@ -77,11 +77,6 @@ namespace OrderProcessing
 			}
 			request.SetRequiresConfirmation(false);
 			return new OrderRequest(request);
-		}
-
-		public OrderResponse SendOrder(OrderRequest request)
-		{
-			return Send(request);
 		}
 
 		private static OrderResponse Send(OrderRequest request)

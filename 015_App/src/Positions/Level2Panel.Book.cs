@@ -21,8 +21,6 @@ namespace Positions
             public void SetCumulativeVolume(double volume) { entry.ExtraSize = volume; }
 
             public double GetCumulativeVolume() => entry.ExtraSize;
-
-            public void SetAveragePrice(double price) { entry.ExtraPrice = price; }
         }
 
         extension(QuoteCacheBase side)
@@ -72,12 +70,6 @@ namespace Positions
 
             /// <summary>The market makers of the instrument's route (its brokers); null when the route lists none.</summary>
             public com.TalnoNor.Trading.cache.SeriesCacheEntry GetMarketMakers(global::Trading.Orders.IInstrument instrument) => cache.GetSeriesEntry(instrument);
-        }
-
-        extension(App.Alerts.InstrumentCollection participants)
-        {
-            /// <summary>How many market makers the route lists.</summary>
-            public int GetCount() => participants.Count;
         }
 
         extension(QuoteCache book)

@@ -1054,7 +1054,7 @@ namespace Positions
                     }
 
                     levelItem.SetCumulativeVolume(cumulativeVolume);
-                    levelItem.SetAveragePrice(deltaPrice);
+                    levelItem.ExtraPrice = deltaPrice;
                     previousPrice = deltaPrice;
                     deltaVolume = cumulativeVolume;
 
@@ -1347,7 +1347,7 @@ namespace Positions
 
                         // The confirmation is skipped in one-click mode or when confirmations are
                         // turned off globally.
-                        bool showConfirmation = !Utils.IsOneClickTradingEnabled() && !Dialogs.ConfirmationSettings.IsDisabled();
+                        bool showConfirmation = !Utils.oneClickTrading && !Dialogs.ConfirmationSettings.IsDisabled();
 
                         ScalperControl.PlaceOrder
                         (
@@ -2056,7 +2056,7 @@ namespace Positions
 
                 // Prefers the market-maker list from the cache. Otherwise it falls back to the
                 // distinct non-empty sources found in both sides of the book.
-                if (marketMakers?.GetCount() > 0)
+                if (marketMakers?.Count > 0)
                 {
                     return marketMakers.Names;
                 }

@@ -442,7 +442,7 @@ namespace Positions
                     // Side 10000 takes the ask, and any other side takes the bid.
                     if (lastQuote != null)
                     {
-                        execCloseReq.SetLimitPrice(execution.GetSide() == 10000 ? lastQuote.Ask : lastQuote.Bid);
+                        execCloseReq.LimitPrice = execution.GetSide() == 10000 ? lastQuote.Ask : lastQuote.Bid;
                     }
                     execCloseReq.SetPriceAdjustmentMethod(10031);
                     execCloseReq.SetByGroup(execution.HasGroupId());

@@ -80,15 +80,6 @@ namespace PricingLibrary
 
 		public Color OutOfTheMoneyColor { get; set; } = Color.Empty;
 
-		/// <summary>
-		/// The forward base of a new paper: the underlier whose quotes price it, the one the paper book holds as its
-		/// option series (SetInstrument).
-		/// </summary>
-		public IInstrument aytn
-		{
-			get { return Underlier; }
-		}
-
 		/// <summary>The instrument a new paper starts from before its real option is resolved: the edited instrument, else the underlying.</summary>
 		public IInstrument ayto
 		{

@@ -50,11 +50,6 @@ namespace QuickTableControls
             get { return Cell == null ? null : Cell.Text; }
         }
 
-        public Brush CellBrush
-        {
-            get { return Brush; }
-        }
-
         /// <summary>The table style's drawing aids the cell painters use (the instrument details panel's divider pen).</summary>
         public CellStyleInfo styleInfo
         {

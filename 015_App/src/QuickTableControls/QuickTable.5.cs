@@ -718,7 +718,7 @@ namespace QuickTableControls {
 					for (int i = 0; i < columns.Count; i++)
 					{
 						if (tableColumns[i].Visible && !tableColumns[i].Hidden &&
-							columns[i].Bounds.Contains(pt))
+							columns[i].HeaderBounds.Contains(pt))
 						{
 							hideHS.ColumnIndex = i;
 							if (tableColumns[i].ButtonBounds.Contains(pt))
@@ -731,13 +731,13 @@ namespace QuickTableControls {
 								// its splitter. A point near the left edge resizes the previous
 								// visible column instead, except on the first column, which has
 								// nothing to its left.
-								if (Math.Abs(tableColumns[i].Bounds.Right - pt.X) <= 3)
+								if (Math.Abs(tableColumns[i].HeaderBounds.Right - pt.X) <= 3)
 								{
 									hideHS.Area = HitArea.HeaderSplitter;
 								}
 								else
 								{
-									if (Math.Abs(tableColumns[i].Bounds.Left - pt.X) <= 3)
+									if (Math.Abs(tableColumns[i].HeaderBounds.Left - pt.X) <= 3)
 									{
 										if(i != firstColumnIndex)
 										{
@@ -775,12 +775,12 @@ namespace QuickTableControls {
 					for (int i = 0; i < columns.Count; i++)
 					{
 						if (tableColumns[i].Visible && !tableColumns[i].Hidden &&
-							pt.X >= columns[i].Bounds.Left && pt.X <= columns[i].Bounds.Right)
+							pt.X >= columns[i].HeaderBounds.Left && pt.X <= columns[i].HeaderBounds.Right)
 						{
 							hideHS.ColumnIndex = i;
 							// In the body, a column edge is reported only in ByBorder mode and
 							// within 3 px of the right border (distance under 4).
-							if (columnSelectMode != ColumnSelectMode.ByBorder || Math.Abs(pt.X - columns[i].Bounds.Right) >=4 )
+							if (columnSelectMode != ColumnSelectMode.ByBorder || Math.Abs(pt.X - columns[i].HeaderBounds.Right) >=4 )
 							{
 								break;
 							}

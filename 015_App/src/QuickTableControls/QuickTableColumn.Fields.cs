@@ -203,11 +203,6 @@ namespace QuickTableControls
         // Where the parts of the column were drawn last.
         public Rectangle HeaderBounds;
 
-        public Rectangle Bounds
-        {
-            get { return HeaderBounds; }
-        }
-
         public Rectangle ButtonBounds;
 
         public Rectangle HeaderCheckBoxBounds;

@@ -137,7 +137,7 @@ namespace Scalper
 
             if (orderBuilder != null)
             {
-                orderBuilder.RemoveOpenedOrderHandler(ParseOpenedOrderId);
+                orderBuilder.StatusChanged -= ParseOpenedOrderId;
                 orderBuilder.RemoveGroupValidator(OrderSupport.OrderDialogs.ConfirmGroupOrder);
                 orderBuilder.RemoveOrderValidator(OrderSupport.OrderDialogs.ShowOrderDialog);
             }
@@ -372,7 +372,7 @@ namespace Scalper
             var selectedAccounts = new List<com.TalnoNor.Trading.cache.Account> { TradingAccount };
 
             var areSelectedAccountVerified = HasTradableAccounts(selectedAccounts);
-            var canShowOrderCancelConfirmationWindow = areSelectedAccountVerified && !com.TalnoNor.Trading.util.Utils.IsOneClickTradingEnabled() && hoverObject.Area == ChartMode.CancelButton;
+            var canShowOrderCancelConfirmationWindow = areSelectedAccountVerified && !com.TalnoNor.Trading.util.Utils.oneClickTrading && hoverObject.Area == ChartMode.CancelButton;
             // Without one-click trading, a left click on a cancel button at a price with no orders
             // does nothing else.
             if (canShowOrderCancelConfirmationWindow && e.Button == MouseButtons.Left && hoverObject.Price != 0.0 && IsOrderingEnabled)
@@ -411,7 +411,7 @@ namespace Scalper
                 ContextMenuStrip = null;
             }
 
-            if (areSelectedAccountVerified && !com.TalnoNor.Trading.util.Utils.IsOneClickTradingEnabled() && IsOrderingEnabled && ShowLots && hoverObject.Price != 0.0)
+            if (areSelectedAccountVerified && !com.TalnoNor.Trading.util.Utils.oneClickTrading && IsOrderingEnabled && ShowLots && hoverObject.Price != 0.0)
                 if (hoverObject.Area == ChartMode.ModifyButton || hoverObject.Area == ChartMode.ReverseButton)
                     highlightedPrice = hoverObject.Price;
             panelHost.NeedsRedraw = true;

@@ -149,7 +149,7 @@ namespace Scalper
 				, null, null, null, null, null, null, null, null, null, null,
 				Utils.GetDefaultReduceOnly(((OrderBase)position).GetAccount(), ((OrderBase)position).GetTradingInstrument()));
 
-				json = orderProcessor.SendOrder(requestJson).ResponseJson;
+				json = orderProcessor.SendModifyRequest(requestJson).ResponseJson;
 			}
 			return json;
 		}

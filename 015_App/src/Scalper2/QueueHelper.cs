@@ -15,11 +15,5 @@ namespace Scalper2
             {
             }
         }
-
-        // The ladder's name of Clear.
-        public static void amjl<T>(ConcurrentQueue<T> queue)
-        {
-            Clear(queue);
-        }
     }
 }

@@ -500,7 +500,7 @@ namespace Scalper2
             // the target is queued as one step.
             if (num5 > 200L)
             {
-                QueueHelper.amjl<double>(this.scrollQueue);
+                QueueHelper.Clear<double>(this.scrollQueue);
                 this.scrollTargetPrice = num4;
                 this.scrollQueue.Enqueue(this.scrollTargetPrice);
                 return;

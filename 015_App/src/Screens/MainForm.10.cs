@@ -182,14 +182,6 @@ namespace Screens
         }
 
         /// <summary>
-        /// The panels detached from the workspaces into windows of their own (MainFormBase.registeredItems).
-        /// </summary>
-        public List<ApplicationPanelBase> apps
-        {
-            get { return registeredItems; }
-        }
-
-        /// <summary>
         /// The script IDE's editor panel comes to the front: its workspace becomes the active one.
         /// </summary>
         public void ActivateEditor(BuilderPanels.EditorsPanel editor)

@@ -211,7 +211,7 @@ namespace Screens
                                     {
                                         // Values missing from older settings fall back to 150 and
                                         // 30.
-                                        setPercentageNumeric.SetValue(vc.Range ?? 150);
+                                        setPercentageNumeric.SetValue(vc.Percentage ?? 150);
                                         minDifferenceNumeric.SetValue(vc.MinDifference ?? 30);
                                     }
                                 }

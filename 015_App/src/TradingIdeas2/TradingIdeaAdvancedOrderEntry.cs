@@ -224,7 +224,7 @@ namespace TradingIdeas2
         private void UpdateSlTpLabels()
         {
             if (TradingIdea.Instrument == null) { return; }
-            bool offsetView = Utils.GetSltpOffsetMode() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
+            bool offsetView = Utils.GetSltpOffsetMode() && Utils.OffsetMode != OffsetModeView.SPREAD;
             bool trailingStop = TradingIdea.StopLossKind == OrderSide.TRAILING;
             OrderTriggerState slTp = CalculateSlTp();
             double slPrice = slTp.StopPrice;
@@ -289,7 +289,7 @@ namespace TradingIdeas2
         /// </summary>
         private OrderTriggerState CalculateSlTp()
         {
-            bool offsetView = Utils.GetSltpOffsetMode() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
+            bool offsetView = Utils.GetSltpOffsetMode() && Utils.OffsetMode != OffsetModeView.SPREAD;
             OrderSide tpOffsetType = TradingIdea.StopPriceKind;
             OrderSide slOffsetType = TradingIdea.StopLossKind;
             Instrument instrument = TradingIdea.Instrument;

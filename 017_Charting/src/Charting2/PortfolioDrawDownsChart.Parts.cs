@@ -248,29 +248,9 @@ namespace Charting2
         }
     }
 
-    /// <summary>The chart windows' and series' names the statistics charts use.</summary>
+    /// <summary>The series' names the statistics charts use.</summary>
     public static class StatisticsChartNames
     {
-        extension(ChartWindow window)
-        {
-            /// <summary>The panes and renderers drawn with the window, in drawing order.</summary>
-            public List<ChartIndicatorBase> Windows => window.Renderers;
-
-            public Rectangle DrawingArea => window.ClientRectangle;
-
-            public void SetBarWidth(double width) { window.BarWidth = width; }
-        }
-
-        extension(PriceScaleRenderer2 scale)
-        {
-            /// <summary>How the scale writes its values (the scale's formatter).</summary>
-            public Func<double, string> ValueFormatter
-            {
-                get { return scale.formatter; }
-                set { scale.formatter = value; }
-            }
-        }
-
         /// <summary>The length of one bar of the series (its period in minutes, in ticks).</summary>
         public static long GetTimeInterval(this Charting3.ChartHost series)
         {

@@ -66,7 +66,7 @@ namespace Charting2
 			ChartWindow.Renderers.Add(maxDrawdownRenderer);
 
 			// The info window is inserted at index 0 so it comes first in the window list.
-			ChartWindow.Windows.Insert(0, infoWindow = new DrawdownInfoWindow(ChartWindow));
+			ChartWindow.Renderers.Insert(0, infoWindow = new DrawdownInfoWindow(ChartWindow));
 
 			// The level renderer is inserted just before the last-price indicator, so it is drawn
 			// before that indicator.
@@ -79,7 +79,7 @@ namespace Charting2
 			ChartWindow.PriceScale.MinStep = 0.01d;
 			// The price scale and the crosshair share one formatter, so the axis and the cursor
 			// show values the same way, as percent.
-			ChartWindow.PriceScale.ValueFormatter = AssetReturnsRenderer.FormatPercent;
+			ChartWindow.PriceScale.formatter = AssetReturnsRenderer.FormatPercent;
             CrossHair.ValueFormatter = AssetReturnsRenderer.FormatPercent;
 
 			TimeScale.AllowScroll = false;
@@ -126,7 +126,7 @@ namespace Charting2
 
             // Bars are sized to fill the drawing width. Max(...,1) keeps an empty list from
             // dividing by zero.
-            ChartWindow.SetBarWidth(ChartWindow.DrawingArea.Width / Math.Max(balanceSeries.Count, 1));
+            ChartWindow.BarWidth = ChartWindow.ClientRectangle.Width / Math.Max(balanceSeries.Count, 1);
 
             // An empty list leaves the level as null.
             levelRenderer.Level = balanceSeries.LastOrDefault()?.Value;
@@ -183,8 +183,8 @@ namespace Charting2
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
-            if (CurrentSeries != null && CurrentSeries.Count > 0 && ChartWindow.DrawingArea.Width > 0)
-                ChartWindow.SetBarWidth(ChartWindow.DrawingArea.Width / CurrentSeries.Count);
+            if (CurrentSeries != null && CurrentSeries.Count > 0 && ChartWindow.ClientRectangle.Width > 0)
+                ChartWindow.BarWidth = ChartWindow.ClientRectangle.Width / CurrentSeries.Count;
         }
 
         /// <summary>

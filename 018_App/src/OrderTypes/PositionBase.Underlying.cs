@@ -3,7 +3,7 @@ namespace OrderTypes
 	/// <summary>
 	/// The option trader's names for an order or position on another instrument than the current one: the
 	/// instrument it stands on for the totals (the derivative's underlier, else its own instrument) and its
-	/// id, the price its notional is counted at (the current market price the quotes keep) and its side.
+	/// id and its side.
 	/// </summary>
 	public abstract partial class PositionBase
 	{
@@ -11,23 +11,16 @@ namespace OrderTypes
 
 		public string UnderlyingInstrumentId => !string.IsNullOrEmpty(this.instrument?.ForwardBaseInstrumentID) ? this.instrument.ForwardBaseInstrumentID : this.instrument?.InstrumentId;
 
-		public double Transfer => GetCurrentPrice();
-
 		/// <summary>
 		/// The order type code: an order's own type (ProtectiveOrder), a position's opening order's type
 		/// (Position2); 0 for anything else.
 		/// </summary>
 		public virtual int GetOrderType() => 0;
 
-		public int PriceType => GetOrderType();
-
 		/// <summary>The order's action and state flags (what may be done with it, its state); no message of this server carries them: 0.</summary>
 		public int GetActionFlags() => 0;
 
 		public int GetStateFlags() => 0;
-
-		/// <summary>The connection's data cache the order or position belongs to (= GetOwnerCache()).</summary>
-		public TradeHistory.DataCache2 OwnerCache => GetOwnerCache();
 
 		/// <summary>The order is flagged for overnight execution; no message carries the flag (null: unknown).</summary>
 		public bool? IsOvernight() => null;

@@ -6,8 +6,8 @@ namespace Parties
 {
 	/// <summary>
 	/// A cluster study (Charting3.ClusterAnalysis) as the time-frame editor builds and reads it: the
-	/// volume mode, the broker filter, the pair's two modes, and the imbalance's two values (Range: the
-	/// ratio in percent, ClusterAnalysis.Percentage, 150 by default; Percent: the minimal difference,
+	/// volume mode, the broker filter, the pair's two modes, and the imbalance's two values (Percentage: the
+	/// ratio in percent, 150 by default; Percent: the minimal difference,
 	/// ClusterAnalysis.MinDifference, 30 by default).
 	/// </summary>
 	public class ClusterData : ClusterAnalysis
@@ -34,7 +34,5 @@ namespace Parties
 		{
 			return AdditionalDataTypes ?? new List<VolumeMode>();
 		}
-
-		public int? Range => Percentage;
 	}
 }

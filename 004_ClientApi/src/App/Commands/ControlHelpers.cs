@@ -659,7 +659,7 @@ namespace App.Commands
                 HeaderKey = column.Key,
                 HeaderText = column.HeaderText,
                 ToolTip = column.Description,
-                DisplayRectangle = column.Bounds
+                DisplayRectangle = column.HeaderBounds
             };
         }
 
@@ -672,7 +672,7 @@ namespace App.Commands
             {
                 // Columns that are hidden or have a zero-size rectangle are dropped, so exported
                 // columns may not line up with cell indexes.
-                if (column.Visible && column.Bounds.Width > 0 && column.Bounds.Height > 0)
+                if (column.Visible && column.HeaderBounds.Width > 0 && column.HeaderBounds.Height > 0)
                 {
                     tableData.ColumnsData.Add(column.ToColumnData());
                 }

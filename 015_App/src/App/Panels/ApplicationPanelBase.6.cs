@@ -318,9 +318,9 @@ namespace App.Panels
         {
             this.destroyed = true;
 
-            if (this.IsLinkingEnabled && RssManagement.AppContext.MainWindow != null && RssManagement.AppContext.MainWindow.apps.Contains(this))
+            if (this.IsLinkingEnabled && RssManagement.AppContext.MainWindow != null && Screens.MainFormBase.registeredItems.Contains(this))
             {
-                RssManagement.AppContext.MainWindow.apps.Remove(this);
+                Screens.MainFormBase.registeredItems.Remove(this);
             }
 
             // Account event handlers come off before the menus and lists are cleared, so a queued

@@ -183,11 +183,11 @@ namespace App.Panels
                     double price;
                     if (rowOrder.CurrentOrder.OrderType != 10073 && rowOrder.CurrentOrder.OrderType != 10034)
                     {
-                        price = Utils.GetCorrectOrderPrice(rowOrder.CurrentOrder.OrderType, ((TradeItem)rowOrder.CurrentOrder).Transfer, rowOrder.CurrentOrder.Price);
+                        price = Utils.GetCorrectOrderPrice(rowOrder.CurrentOrder.OrderType, ((TradeItem)rowOrder.CurrentOrder).GetCurrentPrice(), rowOrder.CurrentOrder.Price);
                     }
                     else
                     {
-                        price = Utils.GetCorrectSpecialOrderPrice(rowOrder.CurrentOrder.OrderType, ((TradeItem)rowOrder.CurrentOrder).Transfer, rowOrder.CurrentOrder.Price);
+                        price = Utils.GetCorrectSpecialOrderPrice(rowOrder.CurrentOrder.OrderType, ((TradeItem)rowOrder.CurrentOrder).GetCurrentPrice(), rowOrder.CurrentOrder.Price);
                     }
 
                     // The price is rounded to a whole number before it is multiplied into the

@@ -224,7 +224,7 @@ namespace App.Panels
                     continue;
 
                 total += OptionTraderPanel.SignedNotional(
-                    ((TradeItem)rowPosition.Position).Transfer,
+                    ((TradeItem)rowPosition.Position).GetCurrentPrice(),
                     (double)PositionStore.Rows[i].Cells[2, true].Value,
                     ((TradeItem)rowPosition.Position).Operation);
 

@@ -152,7 +152,6 @@ namespace Trading.Orders
         /// the order that was opened ("... opened successfully"), which the scalper picks up.
         /// </summary>
         public void SetOrderOpenedCallback(Action<string> handler) { StatusChanged += handler; }
-        public void RemoveOpenedOrderHandler(Action<string> handler) { StatusChanged -= handler; }
         public bool Validate(SessionSettings settings, bool priceRequired) => PrepareRequest(settings, priceRequired);
 
         /// <summary>The order as an order request, for a caller that places it itself.</summary>

@@ -738,7 +738,7 @@ namespace Trading.Orders
 
             tradeId = "paper_" + (_paperCounter++);
 
-            ForwardBaseInstrument = optionTrader?.aytn;
+            ForwardBaseInstrument = optionTrader?.GetUnderlier();
             _putCall = putCall;
             _tradableId = optionTicker != null ? optionTicker.TradableId : "-1";
             OrderType = orderType;

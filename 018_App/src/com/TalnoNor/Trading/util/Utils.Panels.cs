@@ -4,20 +4,11 @@ using System.Globalization;
 namespace com.TalnoNor.Trading.util
 {
     /// <summary>
-    /// The forms the panels call some Utils members in: the offset view mode, the clock, the
+    /// The forms the panels call some Utils members in: the clock, the
     /// exception log, the parsing of stored numbers and the dash style of pens.
     /// </summary>
     public partial class Utils
     {
-        /// <summary>
-        /// How SL/TP offsets are shown (ticks, fractional ticks for forex, points): OffsetMode.
-        /// </summary>
-        public static OffsetModeView OffsetViewMode
-        {
-            get { return Utils.OffsetMode; }
-            set { Utils.OffsetMode = value; }
-        }
-
         /// <summary>
         /// The date pickers' formats: date and short time, or the date alone (GetDateTimeFormat).
         /// </summary>
@@ -76,9 +67,6 @@ namespace com.TalnoNor.Trading.util
 
         /// <summary>Closing positions asks first (the "confirm close position" setting).</summary>
         public static bool IsConfirmMultiCloseMarketPosition => Utils.confirmClosePosition;
-
-        /// <summary>Orders go out on one click, without a confirmation (the "one-click trading" setting).</summary>
-        public static bool IsOneClickTradingEnabled() { return Utils.oneClickTrading; }
 
         public static DateTime Today() { return Utils.ServerTime.Date; }
 
@@ -198,10 +186,6 @@ namespace com.TalnoNor.Trading.util
             return long.Parse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>The offset view mode the depth basket rows read their prices by (OffsetMode: in Tick mode a
-        /// stored offset is in ticks and is shown times the point size).</summary>
-        public static OffsetModeView PriceFormat { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
-
         private static TradeHistory.NumberFormatter wholeNumberFormatter;
 
         /// <summary>
@@ -213,8 +197,6 @@ namespace com.TalnoNor.Trading.util
         {
             get { return wholeNumberFormatter ?? (wholeNumberFormatter = new TradeHistory.NumberFormatter()); }
         }
-
-        public static TradeHistory.NumberFormatter IntegerFormat { get { return Utils.QuantityFormat; } }
 
         /// <summary>The "no date yet" value of the tables and the high/low list (DateTime.MinValue).</summary>
         public static readonly DateTime MinDate = DateTime.MinValue;
