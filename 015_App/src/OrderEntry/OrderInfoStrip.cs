@@ -40,8 +40,6 @@ namespace OrderEntry
 			y += Height + (addGap ? 4 : 0);
 		}
 
-		public void ArrangeBelow(int x, ref int y, int width) => ArrangeControls(x, ref y, width);
-
 		public void ThemeChanged()
 		{
 			BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;

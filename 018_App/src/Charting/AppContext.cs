@@ -171,9 +171,6 @@ namespace Charting
 		public void RefreshSettings()
 		{
 		}
-		public global::Session.SessionSettings CurrentSettings { get { return this.GetSettings(); } }
-		public global::Session.SessionSettings Timezones { get { return this.GetSettings(); } }
-		public global::Session.SessionSettings TimeManager { get { return this.GetSettings(); } }
 
 		/// <summary>
 		/// The user's time zone.

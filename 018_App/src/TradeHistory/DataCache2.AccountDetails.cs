@@ -39,7 +39,5 @@ namespace TradeHistory
 			}
 			accountCache.AccountAssetsLoaded -= wrapper;
 		}
-
-		public void RemoveRiskPlanChangedHandler(Action<RiskPlan> handler) => RiskPlanChanged -= handler;
 	}
 }

@@ -28,26 +28,10 @@ namespace App.Alerts
         }
     }
 
-    /// <summary>The alerts list's names on the sent order's confirmation and on a cell's image style.</summary>
+    /// <summary>The alerts list's names on the sent order's confirmation.</summary>
     internal static class AlertsManagerScreenNames
     {
         /// <summary>The sent order as the notice shows it: its confirmation.</summary>
         public static OrderTypes.OrderConfirmation ToOrder(this OrderTypes.OrderConfirmation confirmation) => confirmation;
-
-        extension(QuickTableControls.CellStyle style)
-        {
-            /// <summary>The image cell's normal and hover images (the style's Image / HoverImage).</summary>
-            public System.Drawing.Image ImageNormal
-            {
-                get { return style.Image; }
-                set { style.Image = value; }
-            }
-
-            public System.Drawing.Image ImageHover
-            {
-                get { return style.HoverImage; }
-                set { style.HoverImage = value; }
-            }
-        }
     }
 }

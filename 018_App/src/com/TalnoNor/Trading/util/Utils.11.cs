@@ -28,7 +28,6 @@ namespace com.TalnoNor.Trading.util
 
         public static bool IsTradingLocked() { return Utils.IsReadOnlyMode; }
         public static bool IsViewOnly() { return Utils.IsReadOnlyMode; }
-        public static bool IsLite() { return Utils.IsReadOnlyMode; }
         public static bool IsTradingDisabled() { return Utils.IsReadOnlyMode; }
         public static bool IsTradingRestricted() { return Utils.IsReadOnlyMode; }
         public static bool IsLiteMode { get { return Utils.IsReadOnlyMode; } }
