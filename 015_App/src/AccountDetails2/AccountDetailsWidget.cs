@@ -969,7 +969,7 @@ namespace AccountDetails2
             if (accountNumberWidgetItemText != widgetItemText)
             {
                 accountNumberWidgetItemText = widgetItemText;
-                TooltipManager.GetInstance().ShowTooltip(this, accountNumberWidgetItemText, PanelNameAttribute.TooltipKind.Simple, RectangleToScreen(nameArea), true, false);
+                TooltipTypes.ToolTipR.GetInstance().ShowTooltip(this, accountNumberWidgetItemText, PanelNameAttribute.TooltipKind.Simple, RectangleToScreen(nameArea), true, false);
             }
         }
 

@@ -323,7 +323,7 @@ public partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, IContai
     AutoComplete = true;
     OneItemMode = true;
     SelectAlways = false;
-    TooltipManager.Instance().SetToolTip(this.comboTextBox, string.Empty, false, false);
+    TooltipTypes.ToolTipR.Instance().SetToolTip(this.comboTextBox, string.Empty, false, false);
     ThemeChanged();
     Localize();
   }
@@ -412,10 +412,10 @@ public partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, IContai
     // would be clipped.
     if (TextRenderer.MeasureText(this.comboTextBox.Text, this.comboTextBox.Font).Width > base.Width - 22)
     {
-      TooltipManager.Instance().SetTooltip(this.comboTextBox, this.comboTextBox.Text, base.TooltipDirection, default(Rectangle), false, false);
+      TooltipTypes.ToolTipR.Instance().SetTooltip(this.comboTextBox, this.comboTextBox.Text, base.TooltipDirection, default(Rectangle), false, false);
       return;
     }
-    TooltipManager.Instance().RemoveTooltip(this.comboTextBox);
+    TooltipTypes.ToolTipR.Instance().RemoveTooltip(this.comboTextBox);
   }
 
   public event EventHandler StandardSelectedItemsChanged;

@@ -119,11 +119,11 @@ namespace AccountLookup
                 isValid = value;
                 if (isValid)
                 {
-                    TooltipManager.Instance().SetToolTip(textBox, null, false, false);
+                    TooltipTypes.ToolTipR.Instance().SetToolTip(textBox, null, false, false);
                 }
                 else
                 {
-                    TooltipManager.Instance().Show(textBox, Charting.Localization2.Translate(IncorrectSymbolKey), Charting.Localization2.Translate(SymbolNotExistKey), textBox.RectangleToScreen(textBox.ClientRectangle), true, true);
+                    TooltipTypes.ToolTipR.Instance().Show(textBox, Charting.Localization2.Translate(IncorrectSymbolKey), Charting.Localization2.Translate(SymbolNotExistKey), textBox.RectangleToScreen(textBox.ClientRectangle), true, true);
                 }
 
                 ApplyColors();
@@ -406,7 +406,7 @@ namespace AccountLookup
 
             LoadThemeResources();
 
-            TooltipManager.Instance().SetToolTip(textBox, string.Empty, null, default(Rectangle), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(textBox, string.Empty, null, default(Rectangle), false, false);
 
             Localize();
         }
@@ -605,18 +605,18 @@ namespace AccountLookup
         {
             if (isDropDownHovered)
             {
-                TooltipManager.Instance().SetToolTip(this, InfoTooltipText, true, true);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(this, InfoTooltipText, true, true);
 
                 return;
             }
 
             if (CurrentDelay > 0)
             {
-                TooltipManager.Instance().SetToolTip(this, Localizer.GetString("general.DelayedforXXminutes", new[] { CurrentDelay.ToString() }, null), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(this, Localizer.GetString("general.DelayedforXXminutes", new[] { CurrentDelay.ToString() }, null), false, false);
             }
             else
             {
-                TooltipManager.Instance().SetToolTip(this, tooltipText, false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(this, tooltipText, false, false);
             }
         }
 
@@ -626,11 +626,11 @@ namespace AccountLookup
             if (measuredText.Width > Width - DropDownWidth)
             {
 
-                TooltipManager.Instance().SetToolTip(textBox, textBox.Text, null, default(Rectangle), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(textBox, textBox.Text, null, default(Rectangle), false, false);
             }
             else
             {
-                TooltipManager.Instance().SetToolTip(textBox, null, false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(textBox, null, false, false);
             }
         }
 

@@ -162,7 +162,7 @@ namespace AccountLookup
 
 		private void HideToolTip_Click(object sender, EventArgs e)
 		{
-			TooltipTypes.TooltipManager.Instance().HideTooltip(this);
+			TooltipTypes.ToolTipR.Instance().HideTooltip(this);
 		}
 
 		private void viewModeButton_Click(object sender, EventArgs e)
@@ -2039,9 +2039,9 @@ namespace AccountLookup
 		public override void Localize()
 		{
 			this.Text = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.Header");
-			TooltipTypes.TooltipManager.Instance().SetToolTip(this.filterTextBox, Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.filterTextBox.ToolTip"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.filterTextBox, Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.filterTextBox.ToolTip"), false, false);
 			this.filterTextBox.WatermarkText = Charting.Localization2.Translate("AdvancedSymbolLookup.filterTextBox.WatermarkText");
-			TooltipTypes.TooltipManager.Instance().SetToolTip(this.exchDropDown, Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.ToolTip"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.exchDropDown, Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.ToolTip"), false, false);
 			this.okButton.Text = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.Add");
 			this.cancelButton.Text = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.Cancel");
 			this.selectAllCheckBox.Text = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.Select all");
@@ -2464,7 +2464,7 @@ namespace AccountLookup
 		/// </summary>
 		public override void HideForm(object parameter = null)
 		{
-			TooltipTypes.TooltipManager.Instance().HideTooltip(this);
+			TooltipTypes.ToolTipR.Instance().HideTooltip(this);
 			if (base.Modal)
 			{
 				base.Close();

@@ -82,13 +82,13 @@ namespace AccountLookup
 
             MinimumSize = new Size(10, 36);
             // Built-in tooltips are off on the strip and on its overflow dropdown. Tooltips go
-            // only through TooltipManager, which OnItemMouseEnter and OnItemMouseLeave drive.
+            // only through ToolTipR, which OnItemMouseEnter and OnItemMouseLeave drive.
             ShowItemToolTips = false;
             OverflowButton.DropDown.ShowItemToolTips = false;
 
             ThemeChanged();
 
-            // Registers the strip and its overflow dropdown with TooltipManager using an empty
+            // Registers the strip and its overflow dropdown with ToolTipR using an empty
             // tooltip, so later calls only change the text. This relies on currentToolTip starting
             // as something other than "".
             ShowToolTip("");
@@ -195,10 +195,10 @@ namespace AccountLookup
             // often, and most of those events do not change the text.
             if (currentToolTip != toolTip)
             {
-                TooltipTypes.TooltipManager.Instance().SetToolTip(this, toolTip, false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(this, toolTip, false, false);
                 // The overflow dropdown is a separate window, so it needs its own registration for
                 // hidden buttons to show a tooltip.
-                TooltipTypes.TooltipManager.Instance().SetToolTip(this.OverflowButton.DropDown, toolTip, false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(this.OverflowButton.DropDown, toolTip, false, false);
                 currentToolTip = toolTip;
             }
         }
@@ -458,8 +458,8 @@ namespace AccountLookup
         {
             // Both tooltip registrations made in ShowToolTip are removed. This runs on every
             // Dispose call, whether or not disposing is true.
-            TooltipTypes.TooltipManager.Instance().RemoveTooltip(this);
-            TooltipTypes.TooltipManager.Instance().RemoveTooltip(this.OverflowButton.DropDown);
+            TooltipTypes.ToolTipR.Instance().RemoveTooltip(this);
+            TooltipTypes.ToolTipR.Instance().RemoveTooltip(this.OverflowButton.DropDown);
             base.Dispose(disposing);
         }
         #endregion

@@ -1597,11 +1597,11 @@ namespace AccountPerformanceUi
             longRadioButton.Text = Localization2.Translate("panel.AccountPerformance.Charts.Long");
             shortRadioButton.Text = Localization2.Translate("panel.AccountPerformance.Charts.Short");
 
-            TooltipManager.Instance().SetToolTip(chartSelector, Localization2.Translate("panel.AccountPerformance.Charts.ChartSelector.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(chartSelector, Localization2.Translate("panel.AccountPerformance.Charts.ChartSelector.Tooltip"), false, false);
 
-            TooltipManager.Instance().SetToolTip(totalRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Total.Tooltip"), false, false);
-            TooltipManager.Instance().SetToolTip(longRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Long.Tooltip"), false, false);
-            TooltipManager.Instance().SetToolTip(shortRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Short.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(totalRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Total.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(longRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Long.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(shortRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Short.Tooltip"), false, false);
         }
 
         protected override void Dispose(bool disposing)

@@ -46,7 +46,7 @@ namespace AccountSelection
             if (nominalNumeric != null)
             {
                 // Размер корзины
-                TooltipTypes.TooltipManager.Instance().SetToolTip(nominalNumeric.GetNumericControl(), Charting.Localization2.Translate("panel.BasketOrder.totalAmountNumeric"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(nominalNumeric.GetNumericControl(), Charting.Localization2.Translate("panel.BasketOrder.totalAmountNumeric"), false, false);
             }
 
             // The combo items are only renamed when ResetBasket has already filled both entries;
@@ -58,7 +58,7 @@ namespace AccountSelection
                 cbRecalcArg.Items[1] = Charting.Localization2.Translate("panel.BasketOrder.recalcByTotal");
 
                 //Тултип выбора центрального аргумента
-                TooltipTypes.TooltipManager.Instance().SetToolTip(cbRecalcArg, Charting.Localization2.Translate("panel.BasketOrder.cbRecalcArg.ToolTip"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(cbRecalcArg, Charting.Localization2.Translate("panel.BasketOrder.cbRecalcArg.ToolTip"), false, false);
             }
 
             recalcButton.Text = Charting.Localization2.Translate("panel.BasketOrder.recalcButton");

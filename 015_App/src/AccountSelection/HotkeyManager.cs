@@ -83,7 +83,7 @@ namespace AccountSelection
 			addIndicatorItem.Text = Charting.Localization2.Translate("property.hotkeyManager.addInd");
 			quickAddIndicatorItem.Text = Charting.Localization2.Translate("property.hotkeyManager.quickAddInd");
 			resetButton.Text = Charting.Localization2.Translate("property.hotkeyManager.butSetToDefault");
-			TooltipTypes.TooltipManager.Instance().SetToolTip(resetButton, Charting.Localization2.Translate("property.hotkeyManager.butSetToDefault.ToolTip"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(resetButton, Charting.Localization2.Translate("property.hotkeyManager.butSetToDefault.ToolTip"), false, false);
 			resetButton.Visible = false;
 		}
 

@@ -362,7 +362,7 @@ namespace AccountSelection
 				reportTypeCombo.SelectedIndex = index;
 				ReportTypeCombo_SelectedIndexChanged(reportTypeCombo, null);
 			}
-			TooltipManager.Instance().SetToolTip(reportTypeCombo, Charting.Localization2.Translate("screen.reportSelector.reportTypeCombobox.ToolTip"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(reportTypeCombo, Charting.Localization2.Translate("screen.reportSelector.reportTypeCombobox.ToolTip"), false, false);
 		}
 
 		public void ThemeChanged()
@@ -1000,8 +1000,8 @@ namespace AccountSelection
 					adtp.DateTimePickerType = DateTimePickerType.To;
 				}
 				rv = adtp;
-				TooltipManager.Instance().SetToolTip(adtp, Charting.Localization2.Translate("screen.reportSelector.beginDatePicker.ToolTip"), false, false);
-				TooltipManager.Instance().SetToolTip(adtp.ButtonDropDown, Charting.Localization2.Translate("screen.reportSelector.beginDatePicker.ButtonDropDown.ToolTip"), false, false);
+				TooltipTypes.ToolTipR.Instance().SetToolTip(adtp, Charting.Localization2.Translate("screen.reportSelector.beginDatePicker.ToolTip"), false, false);
+				TooltipTypes.ToolTipR.Instance().SetToolTip(adtp.ButtonDropDown, Charting.Localization2.Translate("screen.reportSelector.beginDatePicker.ButtonDropDown.ToolTip"), false, false);
 				break;
 			}
 			}

@@ -175,7 +175,7 @@ namespace AssetAllocation
 			{
 				titleLabel.Text = Charting.Localization2.Translate("screen.PortfolioManagement.ModelDetails.Overview.Allocation.Lablel.AssetAllocation");
 			}
-			TooltipTypes.TooltipManager.Instance().SetToolTip(addAssetButton, Charting.Localization2.Translate("screen.PortfolioManagement.ModelDetails.Overview.Allocation.Button.AddAsset.Tooltip"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(addAssetButton, Charting.Localization2.Translate("screen.PortfolioManagement.ModelDetails.Overview.Allocation.Button.AddAsset.Tooltip"), false, false);
 			allocationTable?.Localize();
 		}
 

@@ -415,20 +415,20 @@ namespace BuilderPanels
 
         public void Localize()
         {
-            TooltipManager.Instance().SetToolTip(undoButton, Charting.Localization2.Translate("builder.Editor.Undo"), false, false);
-            TooltipManager.Instance().SetToolTip(redoButton, Charting.Localization2.Translate("builder.Editor.Redo"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(undoButton, Charting.Localization2.Translate("builder.Editor.Undo"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(redoButton, Charting.Localization2.Translate("builder.Editor.Redo"), false, false);
 
-            TooltipManager.Instance().SetToolTip(navigateBackButton, Charting.Localization2.Translate("builder.Editor.navigateBackward"), false, false);
-            TooltipManager.Instance().SetToolTip(navigateForwardButton, Charting.Localization2.Translate("builder.Editor.navigateForward"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(navigateBackButton, Charting.Localization2.Translate("builder.Editor.navigateBackward"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(navigateForwardButton, Charting.Localization2.Translate("builder.Editor.navigateForward"), false, false);
 
-            TooltipManager.Instance().SetToolTip(findButton, Charting.Localization2.Translate("builder.Editor.Find"), false, false);
-            TooltipManager.Instance().SetToolTip(replaceButton, Charting.Localization2.Translate("builder.Editor.Replace"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(findButton, Charting.Localization2.Translate("builder.Editor.Find"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(replaceButton, Charting.Localization2.Translate("builder.Editor.Replace"), false, false);
 
-            TooltipManager.Instance().SetToolTip(commentButton, Charting.Localization2.Translate("builder.Editor.Comment"), false, false);
-            TooltipManager.Instance().SetToolTip(uncommentButton, Charting.Localization2.Translate("builder.Editor.Uncomment"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(commentButton, Charting.Localization2.Translate("builder.Editor.Comment"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(uncommentButton, Charting.Localization2.Translate("builder.Editor.Uncomment"), false, false);
 
 
-            TooltipManager.Instance().SetToolTip(logButton, Charting.Localization2.Translate("builder.Editor.ErrorsControl"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(logButton, Charting.Localization2.Translate("builder.Editor.ErrorsControl"), false, false);
         }
 
         #endregion
@@ -2036,7 +2036,7 @@ namespace BuilderPanels
                 // display time or width of its own.
                 if (previousHoverText != hoverText)
                 {                    
-                    TooltipManager.Instance().SetTooltip(this, hoverText, TooltipDirection2.Bottom, default(Rectangle), true);
+                    TooltipTypes.ToolTipR.Instance().SetTooltip(this, hoverText, TooltipDirection2.Bottom, default(Rectangle), true);
                 }
             }
             catch (Exception) { }

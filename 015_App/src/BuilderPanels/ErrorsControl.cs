@@ -270,18 +270,18 @@ namespace BuilderPanels
 
                 // The tooltip is re-shown only when the text changes, so it doesn't restart on
                 // every mouse move over the same row.
-                if (TooltipTypes.TooltipManager.Instance().GetToolTip(grid) != text)
+                if (TooltipTypes.ToolTipR.Instance().GetToolTip(grid) != text)
                 {
                     // Shown at once below the grid (the program's tooltip; the written ToolTipData's
                     // 40 s duration, 400 px width and bottom-left direction have no counterpart
                     // there, so the tooltip keeps its own timing and width and opens below).
-                    TooltipTypes.TooltipManager.Instance().SetTooltip(grid, text, AdvancedControls.TooltipPlacement.Bottom, default(Rectangle), true);
+                    TooltipTypes.ToolTipR.Instance().SetTooltip(grid, text, AdvancedControls.TooltipPlacement.Bottom, default(Rectangle), true);
                 }
             }
             else
             {
                 // An empty text hides the tooltip when the pointer leaves the rows.
-                TooltipTypes.TooltipManager.Instance().SetToolTip(grid, "", false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(grid, "", false, false);
             }
         }
         HitTestInfo2 hitInfo;

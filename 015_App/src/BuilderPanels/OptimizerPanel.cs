@@ -1060,10 +1060,10 @@ namespace BuilderPanels
             tableTab.Text = Charting.Localization2.Translate("Panels.BackTester.table");
             chartTab.Text = Charting.Localization2.Translate("Panels.BackTester.chart");
             addButton.Tooltip = Charting.Localization2.Translate("Panels.BackTester.addLimit.ToolTip");
-            TooltipTypes.TooltipManager.Instance().SetToolTip(typeGraphComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbTypeGraph.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(xFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(yFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(optimIndexComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbOptimIndex.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(typeGraphComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbTypeGraph.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(xFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(yFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(optimIndexComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbOptimIndex.ToolTip"), false, false);
             if (chart != null)
             {
                 chart.NoDataMessage = Charting.Localization2.Translate("Chart.No data to display!");

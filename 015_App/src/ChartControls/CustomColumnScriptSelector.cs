@@ -351,13 +351,13 @@ namespace ChartControls
 
         public void Localize()
         {
-            TooltipManager.Current2()
+            TooltipTypes.ToolTipR.Current2()
                 .SetTooltip(scriptComboBox, Localizer.GetString("CustomColumnScriptSelector.select.descr"), false, false);
 
-            TooltipManager.Current2()
+            TooltipTypes.ToolTipR.Current2()
                 .SetTooltip(editButton, Localizer.GetString("CustomColumnScriptSelector.editButton.descr"), false, false);
 
-            TooltipManager.Current2()
+            TooltipTypes.ToolTipR.Current2()
                 .SetTooltip(newButton, Localizer.GetString("CustomColumnScriptSelector.newButton.descr"), false, false);
         }
     }

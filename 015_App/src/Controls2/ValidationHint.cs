@@ -13,13 +13,13 @@ namespace Controls2
         public static void ShowHint(Control control, string title, string text, HintKind kind, bool showImmediate)
         {
             Rectangle screenArea = control.Parent != null ? control.Parent.RectangleToScreen(control.Bounds) : control.RectangleToScreen(control.ClientRectangle);
-            TooltipTypes.TooltipManager.Instance().Show(control, title, text, screenArea, showImmediate, true);
+            TooltipTypes.ToolTipR.Instance().Show(control, title, text, screenArea, showImmediate, true);
         }
 
         public static void HideHint(Control control)
         {
-            TooltipTypes.TooltipManager.Instance().RemoveTooltip(control);
-            TooltipTypes.TooltipManager.Instance().HideTooltip(control);
+            TooltipTypes.ToolTipR.Instance().RemoveTooltip(control);
+            TooltipTypes.ToolTipR.Instance().HideTooltip(control);
         }
     }
 }

@@ -500,7 +500,7 @@ namespace OrderEntry
                     ((Control)disclosedQtyNumeric).Refresh();
             }
             // The tooltip always shows either the error text or the normal description.
-            TooltipManager.Instance().SetToolTip((Control)disclosedQtyNumeric, message, false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip((Control)disclosedQtyNumeric, message, false, false);
         }
 
         public virtual void Populate()

@@ -636,7 +636,7 @@ namespace OrderEntry
 			buySideCheckBox.Text = Charting.Localization2.Translate("panel.newOrderEntry.buySideCheckBox");
 			sideLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.Side");
 			careCommentLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.careCommentLabel");
-			TooltipManager.Instance().SetToolTip(riskDetailsPanel, Charting.Localization2.Translate("panel.newOrderEntry.riskDetailsPanel"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(riskDetailsPanel, Charting.Localization2.Translate("panel.newOrderEntry.riskDetailsPanel"), false, false);
 			placeOrderButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.placeOrderButton");
 			instrumentLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.instrumentLabel");
 			accountLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.accountLabel");
@@ -644,7 +644,7 @@ namespace OrderEntry
 			// A cancel button hidden by localization is hidden here. UpdateControls may later make
 			// it visible again.
 			cancelButton.Visible = !Localizer.IsHidden("panel.newOrderEntry.cancelButton");
-			TooltipManager.Instance().SetToolTip(AccountList, Charting.Localization2.Translate("panel.newOrderEntry.usersLookup.ToolTip"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(AccountList, Charting.Localization2.Translate("panel.newOrderEntry.usersLookup.ToolTip"), false, false);
 			symbolSelector.Localize();
 			disclosedLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.disclosedLabel");
 			if (sidePanel != null)
@@ -675,16 +675,16 @@ namespace OrderEntry
 			AccountList?.Localize();
 			InitializeCalculationTypes();
 			accountRiskLabel.Text = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk");
-			TooltipManager.Instance().SetToolTip(positionSizingRiskNumeric.GetInputControl(), Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk.Tooltip"), false, false);
-			TooltipManager.Instance().SetToolTip(this.orderTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(powerOfAttorneyList, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
-			TooltipManager.Instance().SetTooltip(powerOfAttorneyLabel, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.Tooltip"), TooltipDirection2.LeftCenter, Rectangle.Empty, false, false);
-			TooltipManager.Instance().SetToolTip(this.tiffButtonList, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.productTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.ProductType.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.disclosedQtyNumeric, Charting.Localization2.Translate("panel.newOrderEntry.disclosedPanel.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.placeOrderButton, Charting.Localization2.Translate("panel.newOrderEntry.placeOrderButton.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.cancelButton, Charting.Localization2.Translate("panel.newOrderEntry.cancelButton.descr"), false, false);
-			TooltipManager.Instance().SetTooltip(this.careCommentTextBox, Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxTooltip"), TooltipDirection2.Default, Rectangle.Empty, false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(positionSizingRiskNumeric.GetInputControl(), Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk.Tooltip"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.orderTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(powerOfAttorneyList, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetTooltip(powerOfAttorneyLabel, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.Tooltip"), TooltipDirection2.LeftCenter, Rectangle.Empty, false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.tiffButtonList, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.productTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.ProductType.descr"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.disclosedQtyNumeric, Charting.Localization2.Translate("panel.newOrderEntry.disclosedPanel.descr"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.placeOrderButton, Charting.Localization2.Translate("panel.newOrderEntry.placeOrderButton.descr"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.cancelButton, Charting.Localization2.Translate("panel.newOrderEntry.cancelButton.descr"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetTooltip(this.careCommentTextBox, Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxTooltip"), TooltipDirection2.Default, Rectangle.Empty, false, false);
 		}
     }
 }

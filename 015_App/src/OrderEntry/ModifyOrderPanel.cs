@@ -630,7 +630,7 @@ namespace OrderEntry
 			}
 
 			modifyProductTypeControl?.Localize();
-			TooltipTypes.TooltipManager.Instance().SetToolTip(powerOfAttorney, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(powerOfAttorney, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
 		}
 		
 		public override void Tick()

@@ -463,13 +463,13 @@ namespace OrderEntry
             bindToLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.bind_to");
             orderTypeLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.ordertype");
 
-            TooltipManager.Instance().SetToolTip(lotsInput.GetNumeric(), Charting.Localization2.Translate("screen.modifyOrder.AmountNumeric.ToolTip"), false, false);
-            TooltipManager.Instance().SetToolTip(tiffButtonList, Charting.Localization2.Translate("screen.modifyOrder.durationNumeric.ToolTip"), false, false);
-            TooltipManager.Instance().SetToolTip(bindToComboBox, Charting.Localization2.Translate("screen.modifyOrder.bindToNumeric.ToolTip"), false, false);
-            TooltipManager.Instance().SetToolTip(setMarketPriceButton, Charting.Localization2.Translate("screen.modifyOrder.setMarketPriceTooltip"), false, false);
-            TooltipManager.Instance().SetToolTip(disclosedQtyNumeric, Charting.Localization2.Translate("screen.modifyOrder.DisclosedQtyNumeric.ToolTip"), false, false);
-            TooltipManager.Instance().SetToolTip(orderTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
-            TooltipManager.Instance().SetToolTip(tiffButtonList, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(lotsInput.GetNumeric(), Charting.Localization2.Translate("screen.modifyOrder.AmountNumeric.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(tiffButtonList, Charting.Localization2.Translate("screen.modifyOrder.durationNumeric.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(bindToComboBox, Charting.Localization2.Translate("screen.modifyOrder.bindToNumeric.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(setMarketPriceButton, Charting.Localization2.Translate("screen.modifyOrder.setMarketPriceTooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(disclosedQtyNumeric, Charting.Localization2.Translate("screen.modifyOrder.DisclosedQtyNumeric.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(orderTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(tiffButtonList, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
 
             // Populating again rebuilds the "none" item in the current language.
             Populate();

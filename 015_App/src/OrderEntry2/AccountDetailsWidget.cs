@@ -716,7 +716,7 @@ namespace OrderEntry2 {
 
             if (tooltipText != toolTipMessage) {
                 tooltipText = toolTipMessage;
-                TooltipManager.Instance().SetTooltip(
+                TooltipTypes.ToolTipR.Instance().SetTooltip(
                     this, tooltipText,
                     TooltipDirection2.Below,
                     RectangleToScreen(toolTipBounds),

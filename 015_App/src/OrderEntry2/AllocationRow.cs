@@ -562,7 +562,7 @@ namespace OrderEntry2
 
 		public void ReleaseTooltip()
 		{
-			TooltipManager.Instance().HideTooltip(this);
+			TooltipTypes.ToolTipR.Instance().HideTooltip(this);
 			tooltipText = null;
 			tooltipBounds = Rectangle.Empty;
 		}
@@ -585,7 +585,7 @@ namespace OrderEntry2
 			// movement inside one panel does nothing.
 			if (newTip != tooltipText || r != tooltipBounds)
 			{
-				TooltipManager.Instance().SetTooltip(this, newTip, TooltipDirection2.None, r, false, false);
+				TooltipTypes.ToolTipR.Instance().SetTooltip(this, newTip, TooltipDirection2.None, r, false, false);
 				tooltipText = newTip;
 				tooltipBounds = r;
 			}

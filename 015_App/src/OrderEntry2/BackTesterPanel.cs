@@ -126,7 +126,7 @@ namespace OrderEntry2
 		/// </summary>
 		public void Localize()
 		{
-			TooltipManager.Current2().SetTooltip(
+			TooltipTypes.ToolTipR.Current2().SetTooltip(
 				this.addStrategyButton,
 				Localizer.GetString("builder.ribbon.enviroment.AddStrategy"),
 				false, false

@@ -102,10 +102,10 @@ namespace OrderEntry2
 
         public string ColorName
         {
-            get { return TooltipTypes.TooltipManager.Instance().GetToolTip(colorPanel); }
+            get { return TooltipTypes.ToolTipR.Instance().GetToolTip(colorPanel); }
             set 
             {
-                TooltipTypes.TooltipManager.Instance().SetToolTip(colorPanel, value, false, false); 
+                TooltipTypes.ToolTipR.Instance().SetToolTip(colorPanel, value, false, false); 
             }
         }
 
@@ -139,7 +139,7 @@ namespace OrderEntry2
         {
             try
             {
-                TooltipTypes.TooltipManager.Instance().RemoveTooltip(colorPanel);
+                TooltipTypes.ToolTipR.Instance().RemoveTooltip(colorPanel);
                 if (disposing && (components != null))
                 {
                     components.Dispose();

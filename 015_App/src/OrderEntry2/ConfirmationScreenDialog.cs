@@ -549,7 +549,7 @@ namespace OrderEntry2
         public void Localize()
         {
             leverageLabel.Text = Charting.Localization2.Translate("controls.LeverageListControl.Leverage");
-            TooltipManager.Instance().SetToolTip((Control)leverageComboBox, Charting.Localization2.Translate("controls.LeverageListControl.Leverage.descr"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip((Control)leverageComboBox, Charting.Localization2.Translate("controls.LeverageListControl.Leverage.descr"), false, false);
         }
 
         public void LayoutControls(int leftControlX, int leftControlWidth, int rightControlX, int rightControlWidth)

@@ -385,7 +385,7 @@ namespace OrderEntry2
 				text = string.Empty;
 				tooltipArea = Rectangle.Empty;
 			}
-			TooltipTypes.TooltipManager.Instance().ShowTooltip(this, text, defaultBackgroundStyle: true, copyToClipboard: false);
+			TooltipTypes.ToolTipR.Instance().ShowTooltip(this, text, defaultBackgroundStyle: true, copyToClipboard: false);
 		}
 
 		TooltipDirection2 tooltipDirection = TooltipDirection2.Top;

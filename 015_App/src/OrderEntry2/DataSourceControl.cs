@@ -267,14 +267,14 @@ namespace OrderEntry2 {
       currentTooltip = tooltip;
 
       if (tooltip == null) {
-        TooltipManager.Instance().SetToolTip(this, string.Empty, true, false);
+        TooltipTypes.ToolTipR.Instance().SetToolTip(this, string.Empty, true, false);
 
         return;
       }
 
       var location = RectangleToScreen(tooltip.Bounds);
 
-      TooltipManager.Instance().SetTooltip(this, tooltip.Text, tooltip.Direction, location, false, false);
+      TooltipTypes.ToolTipR.Instance().SetTooltip(this, tooltip.Text, tooltip.Direction, location, false, false);
     }
 
     private void ReleaseInstrument() {

@@ -264,7 +264,7 @@ namespace OrderEntry2
                 return;
             }
 
-            TooltipManager.Instance().SetToolTip(this, toolTip, false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(this, toolTip, false, false);
             currentToolTip = toolTip;
         }
 

@@ -371,7 +371,7 @@ namespace OrderEntry2
                     // Applied only when the name actually changes. The constructor sets the field
                     // directly, so the empty initial name is never applied. The derived buttons
                     // set it to their localized tooltip text, which the tooltip service shows.
-                    TooltipManager.Instance().SetToolTip(this, imageName, false, false);
+                    TooltipTypes.ToolTipR.Instance().SetToolTip(this, imageName, false, false);
                 }
             }
         }

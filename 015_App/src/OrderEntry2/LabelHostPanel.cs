@@ -398,11 +398,11 @@ namespace OrderEntry2
         {
             if (panelBorder != null)
             {
-                TooltipTypes.TooltipManager.Instance().SetToolTip(panelBorder, toolTip, false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(panelBorder, toolTip, false, false);
             }
             if (_pictureBox != null)
             {
-                TooltipTypes.TooltipManager.Instance().SetToolTip(_pictureBox, toolTip, false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(_pictureBox, toolTip, false, false);
             }
         }
 

@@ -477,9 +477,9 @@ namespace OrderEntry2
                 this.accountManager.Localize2();
             }
             this.refreshMarginReqLink.Text = Charting.Localization2.Translate("panel.MamManagerCtrl.RefreshMarginReq");
-            TooltipManager.Instance().SetToolTip(this.butCreateGroup, Charting.Localization2.Translate("panel.MamManagerCtrl.butCreateGroup.ToolTip"), false, false);
-            TooltipManager.Instance().SetToolTip(this.butAddAccounts, Charting.Localization2.Translate("panel.MamManagerCtrl.butAddAccounts.ToolTip"), false, false);
-            TooltipManager.Instance().SetToolTip(this.oeButton, Charting.Localization2.Translate("panel.newOrderEntry.headerPanel"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(this.butCreateGroup, Charting.Localization2.Translate("panel.MamManagerCtrl.butCreateGroup.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(this.butAddAccounts, Charting.Localization2.Translate("panel.MamManagerCtrl.butAddAccounts.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(this.oeButton, Charting.Localization2.Translate("panel.newOrderEntry.headerPanel"), false, false);
         }
 
         public void ThemeChanged()

@@ -209,7 +209,7 @@ namespace OrderEntry2
 
 		public void Localize()
 		{
-			TooltipTypes.TooltipManager.Instance().SetToolTip(this.refreshButton, Charting.Localization2.Translate("panel.newOrderEntry.RefreshMarginReq"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.refreshButton, Charting.Localization2.Translate("panel.newOrderEntry.RefreshMarginReq"), false, false);
 			this.noDataPictureBoxWithText.Text = Charting.Localization2.Translate("MarginInfoControl.NotAllowedForSynth");
 			this.noDataPictureBoxWithText.Font = AppContext2.Instance.GetFonts().Font15;
 		}

@@ -100,8 +100,8 @@ namespace OrderEntry2
             // Reassigning the property re-applies the hidden state, closing the action dropdown if
             // it should not be visible.
             DropDownVisible = dropDownVisible;
-            TooltipTypes.TooltipManager.Instance().SetToolTip(periodComboBox, Charting.Localization2.Translate("panel.selector.periodComboBox.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(actionButton, Charting.Localization2.Translate("panel.selector.buttonAction.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(periodComboBox, Charting.Localization2.Translate("panel.selector.periodComboBox.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(actionButton, Charting.Localization2.Translate("panel.selector.buttonAction.ToolTip"), false, false);
             if (actionButton != null && actionButton.DropDownItems.Count > 0)
             {
                 for (int i = 0; i < actionButton.DropDownItems.Count; i++)

@@ -665,7 +665,7 @@ namespace OrderEntry2
             if (calculatorButton != null)
             {
                 calculatorButton.Text = Localization2.Translate("OptionAnalyzer.OptionCalculatorButton");
-                TooltipManager.Instance().SetToolTip(calculatorButton, Localization2.Translate("OptionAnalyzer.OptionCalculatorButton.Tooltip"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(calculatorButton, Localization2.Translate("OptionAnalyzer.OptionCalculatorButton.Tooltip"), false, false);
             }
         }
 

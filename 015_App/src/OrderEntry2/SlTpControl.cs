@@ -1200,7 +1200,7 @@ namespace OrderEntry2
                     AdvancedNumeric.SetNumericValue(slLimitNumeric.InnerNumeric, bracketSL);
                 }
 
-                TooltipManager.Instance().SetToolTip(slNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(slNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
             }
             else
             {
@@ -1218,7 +1218,7 @@ namespace OrderEntry2
                     AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), PriceCalculator.ExpandValue((double)slInTicks, inst, PriceCalculator.GetTicksMode(CurrentOrder)));
                 }
 
-                TooltipManager.Instance().SetToolTip(slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
             }
 
             RaiseLayoutChanged();
@@ -1640,41 +1640,41 @@ namespace OrderEntry2
             }
 
             if (slNumeric.IsButtonVisible && IsSlTrailingStop)
-                TooltipManager.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
             else
             {       
                 if (this.SlMode.HasValue)
                 {
-                    TooltipManager.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip.offset"), false, false);
-                    TooltipManager.Instance().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip.offset"), false, false);
+                    TooltipTypes.ToolTipR.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip.offset"), false, false);
+                    TooltipTypes.ToolTipR.Instance().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip.offset"), false, false);
                 }
                 else
                 {
-                    TooltipManager.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
-                    TooltipManager.Instance().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip"), false, false);
+                    TooltipTypes.ToolTipR.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
+                    TooltipTypes.ToolTipR.Instance().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip"), false, false);
                 }
             }
 
             if (this.TpMode.HasValue)
             {
-                TooltipManager.Instance().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip.offset"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip.offset"), false, false);
             }
             else
             {
-                TooltipManager.Instance().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip"), false, false);
             }
 
-            TooltipManager.Instance().SetToolTip(this.slEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.stopLossCheckBox.descr"), false, false);
-            TooltipManager.Instance().SetToolTip(this.slNumeric.GetButton(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop"), false, false);
-            TooltipManager.Instance().SetToolTip(this.tpEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitCheckBox.descr"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(this.slEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.stopLossCheckBox.descr"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(this.slNumeric.GetButton(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(this.tpEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitCheckBox.descr"), false, false);
 
             // In the new-style order entry the tooltips set above are replaced, except for the SL
             // tooltip while trailing.
             if (this.Parent != null && this.Parent is NewStyleOrderEntryPanel)
             {
-                TooltipManager.Instance().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.matrixOe.ToolTip"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.matrixOe.ToolTip"), false, false);
                 if (!IsSlTrailingStop)
-                    TooltipManager.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.matrixOe.ToolTip"), false, false);
+                    TooltipTypes.ToolTipR.Instance().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.matrixOe.ToolTip"), false, false);
             }
 
             this.slTriggerLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.SLTrigger");

@@ -441,12 +441,12 @@ namespace OrderEntry2
                 symbolLookup.Localize();
             accountsLookup?.Localize();
 
-            TooltipTypes.TooltipManager.Instance().SetToolTip(accountsLookup, Charting.Localization2.Translate("panel.MDTopPanel.usersLookup.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(symbolLookup, Charting.Localization2.Translate("panel.MDTopPanel.symbolsLookup.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(mouseTradingButton, Charting.Localization2.Translate("Scalper.mouseTradingButton.tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(oeButton, Charting.Localization2.Translate("panel.MDTopPanel.orderEntryButton.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(optionInfoButton, Charting.Localization2.Translate("panel.MDTopPanel.optionInfoButton.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(optionSettingsButton, Charting.Localization2.Translate("panel.MDTopPanel.optionSettingsButton.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(accountsLookup, Charting.Localization2.Translate("panel.MDTopPanel.usersLookup.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(symbolLookup, Charting.Localization2.Translate("panel.MDTopPanel.symbolsLookup.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(mouseTradingButton, Charting.Localization2.Translate("Scalper.mouseTradingButton.tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(oeButton, Charting.Localization2.Translate("panel.MDTopPanel.orderEntryButton.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(optionInfoButton, Charting.Localization2.Translate("panel.MDTopPanel.optionInfoButton.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(optionSettingsButton, Charting.Localization2.Translate("panel.MDTopPanel.optionSettingsButton.ToolTip"), false, false);
 
         }
         #endregion

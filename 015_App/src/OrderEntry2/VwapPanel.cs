@@ -473,9 +473,9 @@ namespace OrderEntry2
 			buyPanel.Text = text;
 			sellPanel.Text = text2;
 			spreadLabel.Text = text3;
-			TooltipTypes.TooltipManager.Instance().SetToolTip(spreadLabel, text3, false, false);
-			TooltipTypes.TooltipManager.Instance().SetToolTip(buyPanel, buyPanel.Text, false, false);
-			TooltipTypes.TooltipManager.Instance().SetToolTip(sellPanel, sellPanel.Text, false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(spreadLabel, text3, false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(buyPanel, buyPanel.Text, false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(sellPanel, sellPanel.Text, false, false);
 		}
 		private void UpdateExpandButton(bool hover = false)
 		{
@@ -560,7 +560,7 @@ namespace OrderEntry2
 		{
 			ApplyFonts();
 			vwapSellValue.Font = (vwapBuyValue.Font = Core2.AppContext2.Instance.GetFonts().GetControlFont());
-			TooltipTypes.TooltipManager.Instance().SetToolTip(showVWPPanel, Charting.Localization2.Translate("panel.newOrderEntry.showVWPPanel"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(showVWPPanel, Charting.Localization2.Translate("panel.newOrderEntry.showVWPPanel"), false, false);
 			N_AText = Charting.Localization2.Translate("general.N_A");
 			snapshotControl?.Localize();
 		}

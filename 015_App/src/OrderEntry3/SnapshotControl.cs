@@ -177,12 +177,12 @@ namespace OrderEntry3
             if (availableRequests > 0 || availableRequests == -1)
             {
                 getSnapshotButton.IsEnabled = true;
-                TooltipTypes.TooltipManager.Instance().SetToolTip(getSnapshotButton, Charting.Localization2.Translate("panel.OrderEntry.OeSnapshot.GetSnapshot.Tooltip"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(getSnapshotButton, Charting.Localization2.Translate("panel.OrderEntry.OeSnapshot.GetSnapshot.Tooltip"), false, false);
             }
             else
             {
                 getSnapshotButton.IsEnabled = false;
-                TooltipTypes.TooltipManager.Instance().SetToolTip(getSnapshotButton, Charting.Localization2.Translate("Screen.GetSnapshot.Error.ToManyRequests"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(getSnapshotButton, Charting.Localization2.Translate("Screen.GetSnapshot.Error.ToManyRequests"), false, false);
             }
         }
         protected override void Dispose(bool disposing)

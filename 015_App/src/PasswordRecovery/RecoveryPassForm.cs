@@ -398,7 +398,7 @@ namespace PasswordRecovery
         private void InitializeComponent()
         {
             panelEmail = new Panel();
-            chckUseCode = new Forms2.CheckBoxHost();
+            chckUseCode = new AdvancedCheckBox();
             loginLabel = new AdvancedLabel();
             loginTextBox = new AdvancedTextBox();
             emailTextBox = new AdvancedTextBox();

@@ -128,7 +128,7 @@ namespace PortfolioViews
             if (Model != null)
             {
                 nameLabel.Text = PortfolioMetricsText.GetName(Model.PortfolioMetrics);
-                TooltipManager.Instance().SetTooltip(this, PortfolioMetricsText.GetDescription(Model.PortfolioMetrics), TooltipDirection2.Top, Rectangle.Empty, false, false);
+                TooltipTypes.ToolTipR.Instance().SetTooltip(this, PortfolioMetricsText.GetDescription(Model.PortfolioMetrics), TooltipDirection2.Top, Rectangle.Empty, false, false);
             }
         }
         private void OnRemoveButtonClick(object sender, EventArgs e)
@@ -142,7 +142,7 @@ namespace PortfolioViews
         private void OnControlDisposed(object sender, EventArgs e)
         {
             base.Disposed -= OnControlDisposed;
-            TooltipManager.Instance().RemoveTooltip(this);
+            TooltipTypes.ToolTipR.Instance().RemoveTooltip(this);
         }
         protected override void Dispose(bool disposing)
         {

@@ -285,12 +285,12 @@ namespace Scalper
 
 				if (typeEnum == PositionInfoControl.PositionInfoTypeEnum.None)
 				{
-					TooltipTypes.TooltipManager.Instance().HideTooltip(this);
-					TooltipTypes.TooltipManager.Instance().ClearPending(); // drops a tooltip still waiting to appear
+					TooltipTypes.ToolTipR.Instance().HideTooltip(this);
+					TooltipTypes.ToolTipR.Instance().ClearPending(); // drops a tooltip still waiting to appear
 				}
 				else
 				{
-					TooltipTypes.TooltipManager.Instance().SetToolTip(this, Localization2.Translate("PositionInfo." + typeEnum.ToString() + "ToolTip"), true, false);
+					TooltipTypes.ToolTipR.Instance().SetToolTip(this, Localization2.Translate("PositionInfo." + typeEnum.ToString() + "ToolTip"), true, false);
 				}
 			}
 

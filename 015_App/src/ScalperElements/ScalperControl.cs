@@ -371,12 +371,12 @@ namespace ScalperElements
                 if (type != PositionInfoControl.PositionInfoTypeEnum.None)
                 {
                     isMouseTraidingRendererHovered = true;
-                    TooltipTypes.TooltipManager.Instance().SetToolTip(this, Charting.Localization2.Translate("PositionInfo." + type + "ToolTip"), true, false);
+                    TooltipTypes.ToolTipR.Instance().SetToolTip(this, Charting.Localization2.Translate("PositionInfo." + type + "ToolTip"), true, false);
                 }
                 else
                 {
                     isMouseTraidingRendererHovered = false;
-                    TooltipTypes.TooltipManager.Instance().HideTooltip(this);
+                    TooltipTypes.ToolTipR.Instance().HideTooltip(this);
                 }
             }
             // Auto scroll is effectively disabled over the trading columns and runs with delay 5

@@ -82,8 +82,8 @@ namespace Screens
             ((System.Windows.Forms.Control)(object)typeLabel).Text = Charting.Localization2.Translate("screen.bugreport.type");
             ((System.Windows.Forms.Control)(object)commentLabel).Text = Charting.Localization2.Translate("screen.bugreport.comments");
             ((System.Windows.Forms.Control)(object)loadButton).Text = Charting.Localization2.Translate("screen.bugreport.attach");
-            TooltipTypes.TooltipManager.Instance().SetToolTip((System.Windows.Forms.Control)(object)okButton, Charting.Localization2.Translate("screen.bugreport.clickToSendReport"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip((System.Windows.Forms.Control)(object)commentText, Charting.Localization2.Translate("screen.bugreport.WriteCommentsToDecribeBug"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip((System.Windows.Forms.Control)(object)okButton, Charting.Localization2.Translate("screen.bugreport.clickToSendReport"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip((System.Windows.Forms.Control)(object)commentText, Charting.Localization2.Translate("screen.bugreport.WriteCommentsToDecribeBug"), false, false);
         }
 
         public override void ThemeChanged()
@@ -207,8 +207,8 @@ namespace Screens
 
         private void OnOkClick(object sender, System.EventArgs e)
         {
-            TooltipTypes.TooltipManager.Instance().SetToolTip((System.Windows.Forms.Control)(object)okButton, "", false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip((System.Windows.Forms.Control)(object)cancelButton, "", false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip((System.Windows.Forms.Control)(object)okButton, "", false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip((System.Windows.Forms.Control)(object)cancelButton, "", false, false);
             // Refuses to send only when the table has no rows and the comment is exactly empty. A
             // comment of whitespace alone still counts as content.
             if (attachmentsTable.Rows.Count == 0 && ((System.Windows.Forms.Control)(object)commentText).Text == "")
@@ -254,8 +254,8 @@ namespace Screens
 
         private void OnCancelClick(object sender, System.EventArgs e)
         {
-            TooltipTypes.TooltipManager.Instance().SetToolTip((System.Windows.Forms.Control)(object)okButton, "", false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip((System.Windows.Forms.Control)(object)cancelButton, "", false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip((System.Windows.Forms.Control)(object)okButton, "", false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip((System.Windows.Forms.Control)(object)cancelButton, "", false, false);
             base.Close();
         }
 

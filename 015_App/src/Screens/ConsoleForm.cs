@@ -66,7 +66,7 @@ namespace Screens
 			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingTimeoutNumeric, Connections.PingMonitor.PingInterval);
 			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingPeriodNumeric, Connections.PingMonitor.PingPeriod);
 			((CheckBox)this.displayAllSymbolsCheckBox).Checked = Positions.WatchlistSettings.DisplayAllSymbols;
-			TooltipManager.Instance().SetToolTip(this.displayAllSymbolsCheckBox, "Need relogin", false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.displayAllSymbolsCheckBox, "Need relogin", false, false);
 			this.ThemeChanged();
 		}
 		private void OnErrorSendingDelayChanged(object sender, EventArgs e)

@@ -181,17 +181,17 @@ namespace Screens
 
             Text = Charting.Localization2.Translate("screen.futuresFairValue.text");
 
-            TooltipManager.Instance().SetToolTip(dividendsNumeric, Charting.Localization2.Translate("screen.futuresFairValue.dividendsNumeric.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(dividendsNumeric, Charting.Localization2.Translate("screen.futuresFairValue.dividendsNumeric.ToolTip"), false, false);
 
-            TooltipManager.Instance().SetToolTip(dividendYieldNumeric, Charting.Localization2.Translate("screen.futuresFairValue.dividendYieldNumeric.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(dividendYieldNumeric, Charting.Localization2.Translate("screen.futuresFairValue.dividendYieldNumeric.ToolTip"), false, false);
 
-            TooltipManager.Instance().SetToolTip(futuresNumeric, Charting.Localization2.Translate("screen.futuresFairValue.futuresNumeric.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(futuresNumeric, Charting.Localization2.Translate("screen.futuresFairValue.futuresNumeric.ToolTip"), false, false);
 
-            TooltipManager.Instance().SetToolTip(indexNumeric, Charting.Localization2.Translate("screen.futuresFairValue.indexNumeric.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(indexNumeric, Charting.Localization2.Translate("screen.futuresFairValue.indexNumeric.ToolTip"), false, false);
 
-            TooltipManager.Instance().SetToolTip(interestRateNumeric, Charting.Localization2.Translate("screen.futuresFairValue.interestRateNumeric.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(interestRateNumeric, Charting.Localization2.Translate("screen.futuresFairValue.interestRateNumeric.ToolTip"), false, false);
 
-            TooltipManager.Instance().SetToolTip(expirationNumeric, Charting.Localization2.Translate("screen.futuresFairValue.daysTillExpirationNumeric.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(expirationNumeric, Charting.Localization2.Translate("screen.futuresFairValue.daysTillExpirationNumeric.ToolTip"), false, false);
         }
 
         /// <summary>Handles key down on the futures, index, interest rate and expiration numeric controls</summary>

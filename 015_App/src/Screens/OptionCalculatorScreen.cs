@@ -246,15 +246,15 @@ namespace Screens
             interestRateLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.interestRate");
             daysTillExpirationLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.daysTillExpiration");
             calculateButton.Text = Charting.Localization2.Translate("screen.OptionCalculator.calculate");
-            TooltipTypes.TooltipManager.Instance().SetToolTip(strikePriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.strikePrice.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(underlyingPriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.underlyingPrice.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(impliedVolatilityNumeric, Charting.Localization2.Translate("screen.OptionCalculator.impliedVolatilityText.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(optionPriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.optionPrice.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(interestRateNumeric, Charting.Localization2.Translate("screen.OptionCalculator.interestRate.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(daysTillExpirationNumeric, Charting.Localization2.Translate("screen.OptionCalculator.daysTillExpiration.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(resetButton, Charting.Localization2.Translate("screen.OptionCalculator.resetButton.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(theoreticalOptionPriceButton, Charting.Localization2.Translate("screen.OptionCalculator.calculationType.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(impliedVolatilityButton, Charting.Localization2.Translate("screen.OptionCalculator.calculationType.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(strikePriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.strikePrice.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(underlyingPriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.underlyingPrice.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(impliedVolatilityNumeric, Charting.Localization2.Translate("screen.OptionCalculator.impliedVolatilityText.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(optionPriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.optionPrice.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(interestRateNumeric, Charting.Localization2.Translate("screen.OptionCalculator.interestRate.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(daysTillExpirationNumeric, Charting.Localization2.Translate("screen.OptionCalculator.daysTillExpiration.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(resetButton, Charting.Localization2.Translate("screen.OptionCalculator.resetButton.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(theoreticalOptionPriceButton, Charting.Localization2.Translate("screen.OptionCalculator.calculationType.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(impliedVolatilityButton, Charting.Localization2.Translate("screen.OptionCalculator.calculationType.Tooltip"), false, false);
         }
 
         /// <summary>

@@ -91,7 +91,7 @@ namespace Screens
 			InitializeComponent();
 			addCustomColumnButton.Text = "";
 			addCustomColumnButton.ImageAlign = ContentAlignment.MiddleCenter;
-			TooltipTypes.TooltipManager.Instance().SetToolTip(addCustomColumnButton, Localization2.Translate("screen.columnsManager.AddCustom"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(addCustomColumnButton, Localization2.Translate("screen.columnsManager.AddCustom"), false, false);
 			tabStrip.addButton.Visible = false;
 			tabStrip.DrawBottomLine = true;
 			tabStrip.LeftPadding = 8;

@@ -215,28 +215,28 @@ namespace Screens
                 ((ComboItem)pnfStyleComboBox.Items[i]).Text = Charting.Localization2.Translate($"enum.PNFStyle.{value}");
             }
 
-            TooltipTypes.TooltipManager.Instance().SetToolTip(tickValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.tick_value.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(timeValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.time_value.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(timeBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.time_buildFrom.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(timeHeikenAshiNumeric, Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_numeric.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(timeHeikenAshiComboBox, Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_combobox.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(rangeValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.time_value.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(volumeRangeValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.volumeRange_value_numeric.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(renkoValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.renko_value.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(renkoBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.renko_buildFrom.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(renkoReversalNumeric, Charting.Localization2.Translate("chart.timeframeselector.renko_reversal.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(renkoStyleComboBox, Charting.Localization2.Translate("chart.timeframeselector.renko_style.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(kagiValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.kagi_value.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(kagiBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.kagi_buildFrom.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(kagiReversalNumeric, Charting.Localization2.Translate("chart.timeframeselector.kagi_reversal.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(pnfValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.pnf_value.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(pnfBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.pnf_buildFrom.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(pnfReversalNumeric, Charting.Localization2.Translate("chart.timeframeselector.pnf_reversal.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(pnfStyleComboBox, Charting.Localization2.Translate("chart.timeframeselector.pnf_style.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(pnfBoxNumeric, Charting.Localization2.Translate("chart.timeframeselector.pnf_box.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(lineBreakValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_value.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(lineBreakBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_buildFrom.ToolTip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(lineBreakLinesNumeric, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_lineBreaks.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(tickValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.tick_value.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(timeValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.time_value.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(timeBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.time_buildFrom.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(timeHeikenAshiNumeric, Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_numeric.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(timeHeikenAshiComboBox, Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_combobox.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(rangeValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.time_value.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(volumeRangeValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.volumeRange_value_numeric.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(renkoValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.renko_value.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(renkoBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.renko_buildFrom.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(renkoReversalNumeric, Charting.Localization2.Translate("chart.timeframeselector.renko_reversal.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(renkoStyleComboBox, Charting.Localization2.Translate("chart.timeframeselector.renko_style.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(kagiValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.kagi_value.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(kagiBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.kagi_buildFrom.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(kagiReversalNumeric, Charting.Localization2.Translate("chart.timeframeselector.kagi_reversal.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(pnfValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.pnf_value.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(pnfBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.pnf_buildFrom.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(pnfReversalNumeric, Charting.Localization2.Translate("chart.timeframeselector.pnf_reversal.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(pnfStyleComboBox, Charting.Localization2.Translate("chart.timeframeselector.pnf_style.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(pnfBoxNumeric, Charting.Localization2.Translate("chart.timeframeselector.pnf_box.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(lineBreakValueNumeric, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_value.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(lineBreakBuildFromComboBox, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_buildFrom.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(lineBreakLinesNumeric, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_lineBreaks.ToolTip"), false, false);
         }
 
         /// <summary>

@@ -143,14 +143,14 @@ namespace Screens
             this.Text = Charting.Localization2.Translate("screen.transfer.title");
 
             this.ExecuteButton.Text = Charting.Localization2.Translate("screen.transfer.exchange");
-            TooltipManager.Instance().ShowTooltipWhenOverflow(this.fromAccountBox,
+            TooltipTypes.ToolTipR.Instance().ShowTooltipWhenOverflow(this.fromAccountBox,
                                                                  Charting.Localization2.Translate("screen.transfer.usersLookup.ToolTip"), false, false);
-            TooltipManager.Instance().ShowTooltipWhenOverflow(this.toAccountBox,
+            TooltipTypes.ToolTipR.Instance().ShowTooltipWhenOverflow(this.toAccountBox,
                                                                  Charting.Localization2.Translate("screen.transfer.usersLookup2.ToolTip"), false, false);
-            TooltipManager.Instance().ShowTooltipWhenOverflow(this.toAccountBox,
+            TooltipTypes.ToolTipR.Instance().ShowTooltipWhenOverflow(this.toAccountBox,
                                                                  Charting.Localization2.Translate("screen.transfer.usersLookup2.ToolTip"), false, false);
 
-            TooltipManager.Instance().ShowTooltipWhenOverflow(this.amountNumeric,
+            TooltipTypes.ToolTipR.Instance().ShowTooltipWhenOverflow(this.amountNumeric,
                                                                  Charting.Localization2.Translate("screen.transfer.withdrawalNumeric.ToolTip"), false, false);
 
             this.FromAccountLabel.Text = Charting.Localization2.Translate("screen.transfer.From account");

@@ -348,58 +348,58 @@ namespace TimeSelection
 				{
 					hoverState = HoverState.StartMarker;
 					Cursor = hoverCursor;
-					TooltipManager.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+					TooltipTypes.ToolTipR.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
 				}
 				else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.Start))
 				{
-					TooltipManager.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+					TooltipTypes.ToolTipR.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
 					hoverState = HoverState.StartBillet;
 				}
 				else if (endMarkerRect.Contains(e.Location) && dragState != DragState.EndMarker && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
 					hoverState = HoverState.EndMarker;
 					Cursor = hoverCursor;
-					TooltipManager.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+					TooltipTypes.ToolTipR.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
 				}
 				else if (endBilletRect.Contains(e.Location) && dragState != DragState.EndBillet && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
-					TooltipManager.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+					TooltipTypes.ToolTipR.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
 					hoverState = HoverState.EndBillet;
 				}
 				else
 				{
 					hoverState = HoverState.None;
-					TooltipManager.Instance().SetToolTip(this, null, false, false);
-					TooltipManager.Instance().ClearPending();
+					TooltipTypes.ToolTipR.Instance().SetToolTip(this, null, false, false);
+					TooltipTypes.ToolTipR.Instance().ClearPending();
 				}
 			}
 			else if (endMarkerRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && !singleMarker)
 			{
 				hoverState = HoverState.EndMarker;
 				Cursor = hoverCursor;
-				TooltipManager.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+				TooltipTypes.ToolTipR.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
 			}
 			else if (endBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && !singleMarker)
 			{
-				TooltipManager.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+				TooltipTypes.ToolTipR.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
 				hoverState = HoverState.EndBillet;
 			}
 			else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartBillet)
 			{
-				TooltipManager.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+				TooltipTypes.ToolTipR.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
 				hoverState = HoverState.StartBillet;
 			}
 			else if (startMarkerRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartMarker)
 			{
 				hoverState = HoverState.StartMarker;
 				Cursor = hoverCursor;
-				TooltipManager.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+				TooltipTypes.ToolTipR.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
 			}
 			else
 			{
 				hoverState = HoverState.None;
-				TooltipManager.Instance().SetToolTip(this, null, false, false);
-				TooltipManager.Instance().ClearPending();
+				TooltipTypes.ToolTipR.Instance().SetToolTip(this, null, false, false);
+				TooltipTypes.ToolTipR.Instance().ClearPending();
 			}
 		}
 

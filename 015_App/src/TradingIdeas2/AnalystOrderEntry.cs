@@ -597,7 +597,7 @@ namespace TradingIdeas2
             if (expireDateLabel != null)
                 expireDateLabel.Text = Localizer.GetString("panel.tradingIdeasV2.AnalystOE.ExpirationDate");
             if (expireDateEditbox != null)
-                TooltipManager.Current2().SetTooltip(expireDateEditbox, Localizer.GetString("panel.tradingIdeasV2.AnalystOE.ExpirationDate.ToolTip"), false, false);
+                TooltipTypes.ToolTipR.Current2().SetTooltip(expireDateEditbox, Localizer.GetString("panel.tradingIdeasV2.AnalystOE.ExpirationDate.ToolTip"), false, false);
             if (scr2FileControl != null)
             {
                 scr2FileControl.AttachTooltip = Localizer.GetString("panel.tradingIdeasV2.TakeScreenShotButton.descr");

@@ -222,14 +222,14 @@ namespace TradingIdeas2
         {
             if (this.UserLookup != null)
             {
-                TooltipManager.Instance().SetToolTip(this.UserLookup, Charting.Localization2.Translate("usersLookup.Tooltip.Text"), false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(this.UserLookup, Charting.Localization2.Translate("usersLookup.Tooltip.Text"), false, false);
                 this.UserLookup.ToolStripItemText = Charting.Localization2.Translate("autoHideToolStripItem.accountLookUp");
             }
 
             this.chart?.Localize();
             // This overrides the tooltip and text set in the block above. It runs without a null
             // check, so UserLookup must exist here.
-            TooltipManager.Instance().SetToolTip(this.UserLookup, Charting.Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(this.UserLookup, Charting.Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"), false, false);
             this.UserLookup.ToolStripItemText = Charting.Localization2.Translate("autoHideToolStripItem.accountLookUp");
             this.UserLookup?.Localize();
         }

@@ -2608,7 +2608,7 @@ namespace Charting
                 this.LastTooltip = tooltip;
                 // Bounds are converted through the parent when there is one, otherwise through
                 // this control.
-                TooltipTypes.TooltipManager.Instance().Show(this, tooltip.Title, tooltip.Text, base.Parent != null ? base.Parent.RectangleToScreen(tooltip.Bounds) : base.RectangleToScreen(tooltip.Bounds), false, false);
+                TooltipTypes.ToolTipR.Instance().Show(this, tooltip.Title, tooltip.Text, base.Parent != null ? base.Parent.RectangleToScreen(tooltip.Bounds) : base.RectangleToScreen(tooltip.Bounds), false, false);
                 return;
             }
             base.UpdateTooltip(e);

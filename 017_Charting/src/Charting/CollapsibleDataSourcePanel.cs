@@ -391,13 +391,13 @@ namespace Charting
             if (tooltipTargetRect != Rectangle.Empty)
             {
                 // Если появляется hover
-                TooltipManager.Instance().SetPlacementString(parentControl,
+                ToolTipR.Instance().SetPlacementString(parentControl,
                     stringTooltip,
                     TooltipAlignment.Mouse, parentControl.RectangleToScreen(tooltipTargetRect), false, false);
                 return;
             }
             // Если уходит hover
-            TooltipManager.Instance().SetToolTip(parentControl, string.Empty, true, false);
+            ToolTipR.Instance().SetToolTip(parentControl, string.Empty, true, false);
         }
 
         /// <summary>

@@ -325,14 +325,14 @@ namespace Charting
             {
                 // The tooltip is anchored to the icon's screen rectangle, so parentControl must be
                 // the control the bounds are relative to.
-                TooltipManager.Instance().SetPlacementString(parentControl,
+                ToolTipR.Instance().SetPlacementString(parentControl,
                     tooltipText,
                     TooltipAlignment.Mouse, parentControl.RectangleToScreen(iconBounds), false, false);
                 return;
             }
 
             // Если уходит hover
-            TooltipManager.Instance().SetToolTip(parentControl, string.Empty, true, false);
+            ToolTipR.Instance().SetToolTip(parentControl, string.Empty, true, false);
         }
 
         /// <summary>

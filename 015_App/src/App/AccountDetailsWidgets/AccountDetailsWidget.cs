@@ -737,7 +737,7 @@ namespace App.AccountDetailsWidgets {
 
             if (currentTooltip != information) {
                 currentTooltip = information;
-                TooltipManager.GetInstance().Show(this, currentTooltip, Tooltips.TooltipPlacement.Bottom, RectangleToScreen(bounds),true,false);
+                TooltipTypes.ToolTipR.GetInstance().Show(this, currentTooltip, Tooltips.TooltipPlacement.Bottom, RectangleToScreen(bounds),true,false);
             }
         }
 

@@ -484,10 +484,10 @@ namespace App.Alerts
             volumeLabelControl.SetCaption(caption);
             volumeLabelControl.SetCaptionToolTip(caption);
             volumeLabelControl.SetValue(notAvailableText);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(alertTypeCombobox, global::Charting.Localization2.Translate("screen.Alerts.Label.AlertType.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(conditionCombobox, global::Charting.Localization2.Translate("screen.Alerts.Label.Condition.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(afterExecuteCombobox, global::Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute.Tooltip"), false, false);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(expirationPicker, global::Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(alertTypeCombobox, global::Charting.Localization2.Translate("screen.Alerts.Label.AlertType.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(conditionCombobox, global::Charting.Localization2.Translate("screen.Alerts.Label.Condition.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(afterExecuteCombobox, global::Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(expirationPicker, global::Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Tooltip"), false, false);
             expirationInfoControl.InfoText = global::Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Info");
             notificationCombobox.AllItemsText = global::Charting.Localization2.Translate("screen.Alerts.NotificationsAll");
             accountsLookup?.Localize();
@@ -1110,10 +1110,10 @@ namespace App.Alerts
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
-            TooltipTypes.TooltipManager.Instance().RemoveTooltip(alertTypeCombobox);
-            TooltipTypes.TooltipManager.Instance().RemoveTooltip(conditionCombobox);
-            TooltipTypes.TooltipManager.Instance().RemoveTooltip(afterExecuteCombobox);
-            TooltipTypes.TooltipManager.Instance().RemoveTooltip(expirationPicker);
+            TooltipTypes.ToolTipR.Instance().RemoveTooltip(alertTypeCombobox);
+            TooltipTypes.ToolTipR.Instance().RemoveTooltip(conditionCombobox);
+            TooltipTypes.ToolTipR.Instance().RemoveTooltip(afterExecuteCombobox);
+            TooltipTypes.ToolTipR.Instance().RemoveTooltip(expirationPicker);
 
             Form owner = base.Owner;
             MainForm.Instance.GuiTick6 -= OnGuiTick6;

@@ -832,7 +832,7 @@ namespace App.AutoTrading
 			strategiesTable.SelectionChanged += new EventHandler(OnSelectionChanged);
 			strategiesTable.MouseLeave += new EventHandler((sender, e) =>
 			{
-				TooltipManager.Instance().ClearPending();
+				TooltipTypes.ToolTipR.Instance().ClearPending();
 			});
 			strategiesTable.AllowSorting = false;
 			strategiesTable.AllowColumnReorder = false;

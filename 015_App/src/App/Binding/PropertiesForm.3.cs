@@ -332,7 +332,7 @@ namespace App.Binding
 				break;
 			case 4:
 			case 53:
-				control = new CheckBoxHost();
+				control = new AdvancedCheckBox();
 				((CheckBox)control).Checked = (bool)prop.Value;
 				((CheckBox)control).AutoSize = true;
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
@@ -611,10 +611,10 @@ namespace App.Binding
 				break;
 			}
 			case 183:
-				control = new AtgoEditor();
-				((AtgoEditor)control).Value = (AtgoValue)prop.Value;
-				((AtgoEditor)control).Hint = prop.Tooltip;
-				((AtgoEditor)control).ColorsChanged += new EventHandler(HandleAtgoChanged);
+				control = new ChartControls.PairColorSelector();
+				((ChartControls.PairColorSelector)control).Value = (AtgoValue)prop.Value;
+				((ChartControls.PairColorSelector)control).Hint = prop.Tooltip;
+				((ChartControls.PairColorSelector)control).ColorsChanged += new EventHandler(HandleAtgoChanged);
 				break;
 			case 186:
 				control = new AiczEditor(prop);

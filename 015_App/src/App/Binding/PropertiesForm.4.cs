@@ -834,7 +834,7 @@ namespace App.Binding
 
         private static void HandleCheckBoxChanged(object sender, EventArgs e)
         {
-            CheckBoxHost control = sender as CheckBoxHost;
+            AdvancedCheckBox control = sender as AdvancedCheckBox;
             if (control == null || !(control.Tag is BindingRelation))
             {
                 return;
@@ -896,7 +896,7 @@ namespace App.Binding
 
         private static void HandleAtgoChanged(object sender, EventArgs e)
         {
-            AtgoEditor control = sender as AtgoEditor;
+            ChartControls.PairColorSelector control = sender as ChartControls.PairColorSelector;
             if (control == null || !(control.Tag is BindingRelation))
             {
                 return;

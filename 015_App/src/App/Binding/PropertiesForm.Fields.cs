@@ -39,6 +39,6 @@ namespace App.Binding
         /// <summary>The RSS sources page, while the RSS category has been shown.</summary>
         private RssManagement.RssManagerPanel rssPanel;
         /// <summary>The category button whose settings are shown.</summary>
-        private CategoryButton selectedCategoryButton;
+        private AdvancedButton selectedCategoryButton;
     }
 }

@@ -801,11 +801,11 @@ namespace App.Binding
 
         private void OnCategoryButtonClicked(object sender, EventArgs e)
         {
-            if (!(sender is CategoryButton))
+            if (!(sender is AdvancedButton))
             {
                 return;
             }
-            CategoryButton categoryButton = (CategoryButton)sender;
+            AdvancedButton categoryButton = (AdvancedButton)sender;
             // Only one category button is marked selected at a time.
             if (this.selectedCategoryButton != null)
             {

@@ -10,6 +10,6 @@ namespace App.ConnectionSetup
 {
     partial class ShowNextTimePanel
     {
-        private CheckBoxHost showNextTimeCheckBox;
+        private AdvancedCheckBox showNextTimeCheckBox;
     }
 }

@@ -47,7 +47,7 @@ namespace App.ConnectionSetup
         private void InitializeCheckBoxPanel()
         {
             checkBoxPanel = new Panel { Visible=true};
-            showNextTimeCheckBox = new CheckBoxHost
+            showNextTimeCheckBox = new AdvancedCheckBox
             {
                 AutoSize = true,
                 Location = new Point(11, 2),

@@ -67,7 +67,7 @@ namespace App.Grid
         /// </summary>
         static CheckBoxHeaderCell()
         {
-            hvx = new Forms2.CheckBoxHost();
+            hvx = new AdvancedCheckBox();
             hvx.BackColor = Color.FromArgb(30, 30, 30);
             checkBoxImage = new Bitmap(hvx.Width, hvx.Height);
         }

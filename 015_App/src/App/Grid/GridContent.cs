@@ -580,7 +580,7 @@ namespace App.Grid
 			// One hidden control and one 16x16 bitmap are shared by every cell of this type. Each
 			// Paint sets the control's state before rendering it, so painting has to stay on the
 			// UI thread.
-			checkBoxControl = new Forms2.CheckBoxHost();
+			checkBoxControl = new AdvancedCheckBox();
 			checkBoxControl.Width = (checkBoxControl.Height = 16);
 			checkBoxImage = new Bitmap(checkBoxControl.Width, checkBoxControl.Height);
 		}
@@ -647,7 +647,7 @@ namespace App.Grid
 		/// </summary>
 		static LabelledCheckCell()
 		{
-			checkBoxControl = new Forms2.CheckBoxHost();
+			checkBoxControl = new AdvancedCheckBox();
 			checkBoxControl.Width = (checkBoxControl.Height = 16);
 			checkBoxImage = new Bitmap(checkBoxControl.Width, checkBoxControl.Height);
 		}

@@ -3,6 +3,6 @@ namespace App.Grid
     public partial class LabelledCheckCell
     {
         // The one hosted check box every cell draws through (the static constructor makes it).
-        private static Forms2.CheckBoxHost checkBoxControl;
+        private static AdvancedCheckBox checkBoxControl;
     }
 }

@@ -1299,13 +1299,13 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		disconnectButton.Tooltip = global::Charting.Localization2.Translate("screen.LoginScreen.DisconnectButtonTooltip");
 		helpButton.Tooltip = global::Charting.Localization2.Translate("screen.LoginScreen.helpButtonTooltip");
 		closeButton.Tooltip = global::Charting.Localization2.Translate("screen.LoginScreen.closeButton.Tooltip");
-		TooltipTypes.TooltipManager.Instance().SetToolTip(customerNoTextBox, global::Charting.Localization2.Translate("screen.LoginScreen.CustomerNo"), showImmediate: false, forceShow: false);
-		TooltipTypes.TooltipManager.Instance().SetToolTip(loginIdTextBox, global::Charting.Localization2.Translate("screen.LoginScreen.LoginIDTextBox.ToolTip"), showImmediate: false, forceShow: false);
-		TooltipTypes.TooltipManager.Instance().SetToolTip(passwordTextBox, global::Charting.Localization2.Translate("screen.LoginScreen.PasswordTextBox.ToolTip"), showImmediate: false, forceShow: false);
-		TooltipTypes.TooltipManager.Instance().SetToolTip(forgotLinkLabel, global::Charting.Localization2.Translate("screen.LoginScreen.ForgotLinkLabel.ToolTip"), showImmediate: false, forceShow: false);
-		TooltipTypes.TooltipManager.Instance().SetToolTip(tokenTextBox, global::Charting.Localization2.Translate("screen.LoginScreen.TokenLabel.ToolTip"), showImmediate: false, forceShow: false);
-		TooltipTypes.TooltipManager.Instance().SetToolTip(guidePictureBox, global::Charting.Localization2.Translate("screen.LoginScreen.errolConnectionText"), showImmediate: false, forceShow: false);
-		TooltipTypes.TooltipManager.Instance().SetToolTip(languageComboBox, global::Charting.Localization2.Translate("property.general.ChoosingLanguage.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.ToolTipR.Instance().SetToolTip(customerNoTextBox, global::Charting.Localization2.Translate("screen.LoginScreen.CustomerNo"), showImmediate: false, forceShow: false);
+		TooltipTypes.ToolTipR.Instance().SetToolTip(loginIdTextBox, global::Charting.Localization2.Translate("screen.LoginScreen.LoginIDTextBox.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.ToolTipR.Instance().SetToolTip(passwordTextBox, global::Charting.Localization2.Translate("screen.LoginScreen.PasswordTextBox.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.ToolTipR.Instance().SetToolTip(forgotLinkLabel, global::Charting.Localization2.Translate("screen.LoginScreen.ForgotLinkLabel.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.ToolTipR.Instance().SetToolTip(tokenTextBox, global::Charting.Localization2.Translate("screen.LoginScreen.TokenLabel.ToolTip"), showImmediate: false, forceShow: false);
+		TooltipTypes.ToolTipR.Instance().SetToolTip(guidePictureBox, global::Charting.Localization2.Translate("screen.LoginScreen.errolConnectionText"), showImmediate: false, forceShow: false);
+		TooltipTypes.ToolTipR.Instance().SetToolTip(languageComboBox, global::Charting.Localization2.Translate("property.general.ChoosingLanguage.ToolTip"), showImmediate: false, forceShow: false);
 		savePasswordCheckBox.Text = global::Charting.Localization2.Translate("screen.LoginScreen.SavePassCheckBox");
 	}
 
@@ -1340,7 +1340,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		AdvancedLabel label = errorLabel;
 		label.Text = string.Empty;
 		label.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.LabelForeColor;
-		TooltipTypes.TooltipManager.Instance().SetToolTip(label, null, false, false);
+		TooltipTypes.ToolTipR.Instance().SetToolTip(label, null, false, false);
 		guidePictureBox.Visible = false;
 	}
 

@@ -687,8 +687,8 @@ namespace App.MutualClosing
 				powerOfAttorneyLabel.Text = global::Charting.Localization2.Translate("screen.mutual.powerOfAttorney");
 				receivedByLabel.Text = global::Charting.Localization2.Translate("screen.mutual.ReceivedBy");
 				
-				TooltipManager.Instance().SetToolTip(comboPowerOfAttorney, global::Charting.Localization2.Translate("screen.mutual.powerOfAttorney.Tooltip"), false, false);
-				TooltipManager.Instance().SetToolTip(receivedByList, global::Charting.Localization2.Translate("screen.mutual.ReceivedBy.Tooltip"), false, false);
+				TooltipTypes.ToolTipR.Instance().SetToolTip(comboPowerOfAttorney, global::Charting.Localization2.Translate("screen.mutual.powerOfAttorney.Tooltip"), false, false);
+				TooltipTypes.ToolTipR.Instance().SetToolTip(receivedByList, global::Charting.Localization2.Translate("screen.mutual.ReceivedBy.Tooltip"), false, false);
 
 				this.HelpRequested += MutualClosingScr_HelpRequested;
 			}

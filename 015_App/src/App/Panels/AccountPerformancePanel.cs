@@ -1002,7 +1002,7 @@ namespace App.Panels
                 button.Tooltip = global::Charting.Localization2.Translate("panel.AccountPerformance.ExportData.Tooltip");
             }
 
-            TooltipTypes.TooltipManager.Instance().SetToolTip(RefreshControl, global::Charting.Localization2.Translate("panel.AccountPerformance.RefreshControl.descr"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(RefreshControl, global::Charting.Localization2.Translate("panel.AccountPerformance.RefreshControl.descr"), false, false);
         }
 
         public override void destroy()

@@ -248,16 +248,16 @@ namespace App.Panels{
 			if(templateListButton!=null){templateListButton.Tooltip=Localization2.Translate("chart.TemplateList.TemplateButton.Tooltip");}
 			if(symbolLookup!=null){symbolLookup.Localize();
 			}
-			if(accountLookup!=null){TooltipTypes.TooltipManager.Instance().SetToolTip((Control)accountLookup,Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"),false,false);
+			if(accountLookup!=null){TooltipTypes.ToolTipR.Instance().SetToolTip((Control)accountLookup,Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"),false,false);
 			}
 			if(accountLookup!=null){accountLookup.Localize();}
 			// Period items are translated through the key "chart.tool." plus the lowercased item
 			// value. For example, a value of Line looks up "chart.tool.line".
 			if(drawingStyleCombobox!=null){foreach(Utils.ComboItem t in drawingStyleCombobox.Items){t.Text=Localization2.Translate("chart.tool."+t.value.ToString().ToLower());
-				}TooltipTypes.TooltipManager.Instance().SetToolTip((Control)drawingStyleCombobox,Localization2.Translate("chart.StyleButton.ToolTip"),false,false);drawingStyleCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.drawingStyle");}
+				}TooltipTypes.ToolTipR.Instance().SetToolTip((Control)drawingStyleCombobox,Localization2.Translate("chart.StyleButton.ToolTip"),false,false);drawingStyleCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.drawingStyle");}
 			// Range items use their value text directly as the resource key.
 			if(styleTypeCombobox!=null){foreach(Utils.ComboItem t in styleTypeCombobox.Items){t.Text=Localization2.Translate(t.value.ToString());
-				}TooltipTypes.TooltipManager.Instance().SetToolTip((Control)styleTypeCombobox,Localization2.Translate("chart.timeframeselector.rangeButton.ToolTip"),false,false);styleTypeCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.dataPeriod");
+				}TooltipTypes.ToolTipR.Instance().SetToolTip((Control)styleTypeCombobox,Localization2.Translate("chart.timeframeselector.rangeButton.ToolTip"),false,false);styleTypeCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.dataPeriod");
 			}
 			if(widget!=null)((ChartHost)widget).Localize();
 			if(_instrumentInfoCP!=null){_instrumentInfoCP.Localize();}

@@ -35,7 +35,7 @@ namespace App.Panels {
 				// window list is set only in that case.
 				Control a = Pane == null ? null : Pane.TabStripControl;
 				if (a != null) {
-					TooltipTypes.TooltipManager.Instance().SetToolTip(a, global::Charting.Localization2.Translate("general.VS2005DockPaneStrip.m_buttonWindowList.Tooltip"), false, false);
+					TooltipTypes.ToolTipR.Instance().SetToolTip(a, global::Charting.Localization2.Translate("general.VS2005DockPaneStrip.m_buttonWindowList.Tooltip"), false, false);
 				}
 				LocalizeMenuStrip();
 				UpdatePanelName();
@@ -47,7 +47,7 @@ namespace App.Panels {
 					UpdateMenuItemTexts();
 				}
 				if (quitFullscreenLabel != null) {
-					TooltipTypes.TooltipManager.Instance().SetToolTip((Control)quitFullscreenLabel, global::Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
+					TooltipTypes.ToolTipR.Instance().SetToolTip((Control)quitFullscreenLabel, global::Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
 				}
 			} catch (Exception c) {
 				Utils.LogError(c);
@@ -483,7 +483,7 @@ namespace App.Panels {
 				quitFullscreenLabel.MouseEnter += new EventHandler(OnExitButtonMouseEnter);
 				quitFullscreenLabel.MouseLeave += new EventHandler(OnExitButtonMouseLeave);
 				Controls.Add(quitFullscreenLabel);
-				TooltipTypes.TooltipManager.Instance().SetToolTip(quitFullscreenLabel, global::Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
+				TooltipTypes.ToolTipR.Instance().SetToolTip(quitFullscreenLabel, global::Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
 			}
 		}
 		private void OnExitButtonMouseLeave(object sender, EventArgs e) {

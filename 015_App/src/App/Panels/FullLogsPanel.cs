@@ -234,7 +234,7 @@ namespace App.Panels
 			this.useSymbolFilterCheck.Size = new Size(18, 18);
 			this.useSymbolFilterCheck.Location = new Point(leftPos, 4);
 			this.useSymbolFilterCheck.CheckedChanged += this.symbolFilterChanged;
-			TooltipTypes.TooltipManager.Instance().SetToolTip(this.useSymbolFilterCheck, global::Charting.Localization2.Translate("FullLogs.UseSymbolFilter.Tooltip"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.useSymbolFilterCheck, global::Charting.Localization2.Translate("FullLogs.UseSymbolFilter.Tooltip"), false, false);
 			toolbarPanel.Controls.Add(this.useSymbolFilterCheck);
 			leftPos += this.useSymbolFilterCheck.Width + 6;
 
@@ -250,7 +250,7 @@ namespace App.Panels
 			this.useRouteFilterCheck.Size = new Size(18, 18);
 			this.useRouteFilterCheck.Location = new Point(leftPos, 4);
 			this.useRouteFilterCheck.CheckedChanged += this.symbolFilterChanged;
-			TooltipTypes.TooltipManager.Instance().SetToolTip(this.useRouteFilterCheck, global::Charting.Localization2.Translate("FullLogs.UseRouteFilter.Tooltip"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.useRouteFilterCheck, global::Charting.Localization2.Translate("FullLogs.UseRouteFilter.Tooltip"), false, false);
 			toolbarPanel.Controls.Add(this.useRouteFilterCheck);
 			leftPos += this.useRouteFilterCheck.Width + 6;
 
@@ -268,7 +268,7 @@ namespace App.Panels
 			this.useUserFilterCheck.Size = new Size(18, 18);
 			this.useUserFilterCheck.Location = new Point(leftPos, 4);
 			this.useUserFilterCheck.CheckedChanged += this.symbolFilterChanged;
-			TooltipTypes.TooltipManager.Instance().SetToolTip(this.useUserFilterCheck, global::Charting.Localization2.Translate("FullLogs.UseUserFilter.Tooltip"), false, false);
+			TooltipTypes.ToolTipR.Instance().SetToolTip(this.useUserFilterCheck, global::Charting.Localization2.Translate("FullLogs.UseUserFilter.Tooltip"), false, false);
 			toolbarPanel.Controls.Add(this.useUserFilterCheck);
 
 			//gap reset

@@ -391,7 +391,7 @@ namespace App.Panels
                 this.instrumentsLookup.Localize();
                 string advancedSymbolLookupTooltipMessage = global::Charting.Localization2.Translate("symbolsLookup.Tooltip.Text");
 
-                TooltipManager.Instance().SetToolTip(this.instrumentsLookup, advancedSymbolLookupTooltipMessage, false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(this.instrumentsLookup, advancedSymbolLookupTooltipMessage, false, false);
             }
             base.Localize();
         }

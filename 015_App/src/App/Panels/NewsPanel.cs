@@ -148,7 +148,7 @@ namespace App.Panels
 
 			if (comboBoxRoute != null)
 			{
-				TooltipTypes.TooltipManager.Instance().SetToolTip(comboBoxRoute, global::Charting.Localization2.Translate("panel.News.comboBoxRoute.ToolTip"),
+				TooltipTypes.ToolTipR.Instance().SetToolTip(comboBoxRoute, global::Charting.Localization2.Translate("panel.News.comboBoxRoute.ToolTip"),
 					false, false);
 			}
 		}

@@ -491,7 +491,7 @@ namespace App.Panels
             collapseAllItem.Text = global::Charting.Localization2.Translate("screen.lookup.scripts.collapseAll");
             btnExpandAll.Tooltip = global::Charting.Localization2.Translate("panel.ScriptsLookupScreen.expandAllButton");
             btnCollapseAll.Tooltip = global::Charting.Localization2.Translate("panel.ScriptsLookupScreen.collapseAllButton");
-            TooltipManager.Instance().SetToolTip(this.filterTextBox, global::Charting.Localization2.Translate("screen.lookup.scripts.SelectScript"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(this.filterTextBox, global::Charting.Localization2.Translate("screen.lookup.scripts.SelectScript"), false, false);
             disabledTooltip = global::Charting.Localization2.Translate("screen.lookup.scripts.Import.disabled");
         }
 
@@ -1338,7 +1338,7 @@ namespace App.Panels
             string[] details = (string[])((ScriptTreeItem)((NodeImageClickArgs)arg).Node.Value).Description;
             // The caption is taken from the tree's selected node, not from the clicked node.
             string toolTipText = BuildScriptDescription(details[0], details[1], treeView.SelectedNode.Text);
-            TooltipManager.Instance().SetToolTip(this, toolTipText, true, true);        
+            TooltipTypes.ToolTipR.Instance().SetToolTip(this, toolTipText, true, true);        
         }     
 
         /// <summary>

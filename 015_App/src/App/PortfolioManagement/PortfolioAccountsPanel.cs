@@ -276,7 +276,7 @@ namespace App.PortfolioManagement
 
         public override void Localize()
         {
-            TooltipTypes.TooltipManager.Instance().SetToolTip(addButton, global::Charting.Localization2.Translate("panel.PortfolioManagement.AccountsPanel.AddButton.Tooltip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(addButton, global::Charting.Localization2.Translate("panel.PortfolioManagement.AccountsPanel.AddButton.Tooltip"), false, false);
             base.Localize();
         }
 

@@ -16,7 +16,7 @@ using PortfolioGroups;
 using PortfolioModels;
 using QuickTableControls;
 using TableRow = QuickTableControls.TableRow;
-using TooltipController = TooltipTypes.TooltipManager;
+using TooltipController = TooltipTypes.ToolTipR;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 using PmGroup = PortfolioGroups.AccountGroup;
 using GroupAccount = global::App.Portfolio.PortfolioSnapshot;

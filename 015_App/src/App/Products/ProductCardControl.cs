@@ -130,11 +130,11 @@ namespace App.Products
             if (!String.IsNullOrEmpty(product.Description))
             {
                 infoPictureBox.Visible = true;
-                TooltipManager.Instance().SetToolTip(infoPictureBox, product.Description, false, false);
+                TooltipTypes.ToolTipR.Instance().SetToolTip(infoPictureBox, product.Description, false, false);
             }
             else
             {
-                TooltipManager.Instance().RemoveTooltip(infoPictureBox);
+                TooltipTypes.ToolTipR.Instance().RemoveTooltip(infoPictureBox);
                 infoPictureBox.Visible = false;
             }
             // No account data means a null cache and so a null currency; prices then fall back to
@@ -365,7 +365,7 @@ namespace App.Products
             // Only the not-selected case with a price produces tooltip text; other cases add none.
             if (!String.IsNullOrEmpty(tooltipText))
             {
-                TooltipManager.Instance().AddTooltip(priceLabel, tooltipText);
+                TooltipTypes.ToolTipR.Instance().AddTooltip(priceLabel, tooltipText);
             }
         }
 
@@ -439,7 +439,7 @@ namespace App.Products
         {
             e.Control.MouseLeave -= new EventHandler(ThisControl_MouseLeave);
             e.Control.MouseEnter -= new EventHandler(ThisControl_MouseEnter);
-            TooltipManager.Instance().RemoveTooltip(priceLabel);
+            TooltipTypes.ToolTipR.Instance().RemoveTooltip(priceLabel);
             base.OnControlRemoved(e);
         }
         protected override void OnMouseLeave(EventArgs e)

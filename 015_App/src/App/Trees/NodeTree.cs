@@ -820,7 +820,7 @@ namespace App.Trees
     {
       if (newToolTip != currentToolTip)
       {
-        TooltipManager.Instance().SetToolTip(this, newToolTip, true, false);
+        TooltipTypes.ToolTipR.Instance().SetToolTip(this, newToolTip, true, false);
         currentToolTip = newToolTip;
       }
     }

@@ -100,7 +100,7 @@ namespace App.Drawing
             textBox.Font = dc.TextFont;
             textBox.ForeColor = dc.ForeColor;
             textBox.Location = new Point(screenPoints[0][0], screenPoints[0][1]);
-            TooltipTypes.TooltipManager.Instance().SetToolTip(textBox, Localization2.Translate("chart.tools.TextTool.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.Instance().SetToolTip(textBox, Localization2.Translate("chart.tools.TextTool.ToolTip"), false, false);
             textBox.Text = ((ChartTools2.TextTool)dc).Text;
             // Called by hand because assigning Text before the handler runs may not size the box
             // for the initial text.
