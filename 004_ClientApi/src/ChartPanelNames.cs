@@ -1,13 +1,11 @@
 /// <summary>
-/// The chart panel's chart (AdvancedChartPanel2.Chart) and its name (the user's name for the panel when set, else its
-/// header: what the panel's header shows before the instrument) under the names the chart commands read them.
+/// The chart panel's name (the user's name for the panel when set, else its header: what the panel's header shows
+/// before the instrument) and its analyse tools menu as the chart commands read them.
 /// </summary>
 internal static class ChartPanelNames
 {
     extension(App.Panels.AdvancedChartPanel2 panel)
     {
-        public global::Charting.AdvancedChartControl AdvancedChart => panel.Chart;
-
         /// <summary>
         /// The panel's analyse tools menu as its chart hands it out (the chart's custom tool strip item, which the
         /// panel sets to its analyse tools menu's item); null while the chart has none.

@@ -22,7 +22,7 @@ namespace Actions
         internal static List<string> GetPanelsList()
         {
             string prefix = ActionRegistry.PanelCommandPrefix;
-            return RibbonItem.ItemsById.Keys
+            return RibbonItem.commandsById.Keys
                 .Where(id => id.StartsWith(prefix) && PanelDescriptor.ResolvePanelAccess(id.Substring(prefix.Length), null) == PanelMode.Allowed)
                 .ToList();
         }

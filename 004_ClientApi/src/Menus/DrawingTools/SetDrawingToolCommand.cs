@@ -20,7 +20,7 @@ namespace Menus.DrawingTools
             if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is ChartPanel control))
                 return ApiResponse.PanelNotFound;
 
-            var custom = control.GetDrawingToolsPanel();
+            var custom = control.ToolBarPanel;
             if (custom is null || !custom.Visible)
                 return ApiResponse.CreateErrorResponse("Drawing tools not found");
 

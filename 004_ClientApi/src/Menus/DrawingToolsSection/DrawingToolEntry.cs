@@ -25,7 +25,7 @@ namespace Menus.DrawingToolsSection
                 return ApiResponse.UseCorrectParameters;
             if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is ChartPanel control))
                 return ApiResponse.PanelNotFound;
-            ToolStrip toolbar = control.GetDrawingToolsPanel();
+            ToolStrip toolbar = control.ToolBarPanel;
             if (toolbar == null || !toolbar.Visible)
                 return ApiResponse.CreateErrorResponse("Drawing tools not found");
             var result = new ApiDrawingsToolStrip { GUID = param.PanelGuid, ControlType = toolbar.GetType().Name, Name = toolbar.Name, Text = toolbar.Text, Visible = toolbar.Visible, Enabled = toolbar.Enabled, Tools = new List<ApiDrawingsTool>() };

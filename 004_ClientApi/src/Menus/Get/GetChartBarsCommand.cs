@@ -25,7 +25,7 @@ namespace Menus.Get
 
                 var result = new System.Collections.Generic.List<object>();
                 var inst = control.getInstrument();
-                var ci = control.AdvancedChart.GetCashItem();
+                var ci = control.Chart.GetCashItem();
                 if (ci is null)
                     return ApiResponse.CreateErrorResponse("Cant't find ci (Cash Item)");
 

@@ -20,10 +20,10 @@ namespace Menus.Get
             if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is ChartPanel control))
                 return ApiResponse.PanelNotFound;
 
-            if (control.AdvancedChart == null)
+            if (control.Chart == null)
                 return ApiResponse.CreateErrorResponse("Advanced chart is null");
 
-            var renderer = control.AdvancedChart.MainPriceRenderer;
+            var renderer = control.Chart.MainPriceRenderer;
             if (renderer is null)
                 return ApiResponse.CreateErrorResponse("mainPriceRenderer == null");
 

@@ -26,7 +26,7 @@ namespace Menus.Indicators
             if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is ChartPanel control))
                 return ApiResponse.PanelNotFound;
 
-            var indicator = control.AdvancedChart.GetIndicatorRenderers().FirstOrDefault(renderer => renderer.Guid == param.IndicatorGuid);
+            var indicator = control.Chart.GetIndicatorRenderers().FirstOrDefault(renderer => renderer.Guid == param.IndicatorGuid);
             if (indicator is null)
                 return ApiResponse.IndicatorNotFound;
 

@@ -24,7 +24,7 @@ namespace Menus.Indicators
 
 
             var result = new System.Collections.Generic.List<object>();
-            foreach (var i in control.AdvancedChart.GetIndicatorRenderers())
+            foreach (var i in control.Chart.GetIndicatorRenderers())
             {
                 var name = i.Indicator is IndicatorInstance r ? r.FullName : i.Indicator.Name;
                 var guid = i.Guid;

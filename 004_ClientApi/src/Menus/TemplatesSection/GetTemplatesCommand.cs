@@ -24,11 +24,11 @@ namespace Menus.TemplatesSection
             if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is ChartPanel control))
                 return ApiResponse.PanelNotFound;
 
-            var templates = TemplateRepository.GetInstance().GetTemplates();
+            var templates = TemplateRepository.Instance.GetTemplates();
             return ApiResponse.CreateSuccessResponce(new KeyValuePair<string, List<string>>
             (
                 control.GetPanelName(),
-                templates.Select(t=>t.Name).ToList()));
+                templates.Select(t=>t.name).ToList()));
         }
     }
 }
