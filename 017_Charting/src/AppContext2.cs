@@ -51,10 +51,10 @@ public partial class AppContext2
 
 	#region placing images and rounded outlines (the panels' names of AppHost.AppContext2's helpers)
 
-	/// <summary>A rounded rectangle filled with br (when not null) and outlined with borderPen, with no outer outline (AppHost.AppContext2.DrawLabel).</summary>
+	/// <summary>A rounded rectangle filled with br (when not null) and outlined with borderPen, with no outer outline (App.Runtime.ThemeManager.DrawRoundedPanelCorners).</summary>
 	public static void DrawRoundedRectangle(System.Drawing.Graphics gr, System.Drawing.Rectangle rect, int rad, string text, System.Drawing.Brush br, System.Drawing.Color textColor, System.Drawing.Pen borderPen)
 	{
-		global::AppHost.AppContext2.DrawLabel(gr, rect, rad, text, br, textColor, borderPen, false, null, null);
+		global::App.Runtime.ThemeManager.DrawRoundedPanelCorners(gr, rect, rad, text, br, textColor, borderPen, false, null, null, false, false);
 	}
 
 	/// <summary>

@@ -116,7 +116,7 @@ namespace Tests.Chart017
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
                 chart.CrosshairRenderer.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("VWAPLineRenderer_1.CustomCycle", 2, 0, "property.VWAP") });
                 Assert.True(WaitFor(() => !chart.CrosshairRenderer.HasPendingUpdate));
-                Color line = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
+                Color line = App.Runtime.ThemeManager.Instance.ActiveTheme.Colors.Chart_VWAPRenderer_Line1Color;
                 Assert.True(ChartTests.Count(ChartTests.Paint(chart), line) > 100);
                 ChartHost minuteBars = chart.CurrentSeries.CashItem;
 

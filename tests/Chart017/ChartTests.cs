@@ -204,7 +204,7 @@ namespace Tests.Chart017
             AdvancedChartControl chart = OpenChart(out Form form);
             try
             {
-                ThemeColors theme = AppHost.AppContext2.GetInstance().AppTheme.Colors;
+                ThemeColors theme = App.Runtime.ThemeManager.Instance.ActiveTheme.Colors;
                 Func<Dictionary<int, int>, int> volume = colours => Count(colours, theme.Chart_VolumeUpColor) + Count(colours, theme.Chart_VolumeDownColor) + Count(colours, theme.Chart_VolumeFixedColor);
                 chart.ApplyCashItem(Bars(60, 0.5));
                 Assert.Equal(0, volume(Paint(chart)));

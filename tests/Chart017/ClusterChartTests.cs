@@ -44,7 +44,7 @@ namespace Tests.Chart017
                 chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(1, -1, cluster, null, false));
                 Assert.True(Pumped(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars), "the cluster style was not taken");
                 Assert.Equal(AdvancedChartDrawingType.Cluster, chart.MainPriceRenderer.dhv);
-                System.Drawing.Color border = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterBorderColor;
+                System.Drawing.Color border = App.Runtime.ThemeManager.Instance.ActiveTheme.Colors.Chart_ClusterBorderColor;
                 Assert.True(Pumped(() =>
                 {
                     ChartTests.Paint(chart);

@@ -357,7 +357,7 @@ namespace Tests.OrderEntry015
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.OfType<SlTpOrderTool>().Count() == 2; }), "the order's stop loss and take profit have no lines");
                 // Both labels are painted in the exit side's (sell's) label colour.
                 var withLines = Tests.Chart017.ChartTests.Paint(chart);
-                var labelColour = AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor;
+                var labelColour = App.Runtime.ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor;
                 Assert.True(Tests.Chart017.ChartTests.Count(withLines, labelColour) - Tests.Chart017.ChartTests.Count(empty, labelColour) > 500, "the stop loss and take profit labels were not painted");
 
                 // Modified with a new stop loss (as a dragged SL line sends it), the SL line moves there.

@@ -365,7 +365,7 @@ namespace OrderEntry2
                 }
 
                 // Shrinking by the pen width keeps the right and bottom stroke inside the overlay.
-                AppHost.AppContext2.DrawButtonRect(e.Graphics, br, pen, new Rectangle(rect.X, rect.Y, rect.Width - (int)pen.Width, rect.Height - (int)pen.Width), (Image)null, AdvancedButtonGroupLocation.Single, true, 7);
+                ThemeManager.DrawButtonFrame(e.Graphics, br, pen, new Rectangle(rect.X, rect.Y, rect.Width - (int)pen.Width, rect.Height - (int)pen.Width), (Image)null, AdvancedButtonGroupLocation.Single, true, 7);
                 SolidBrush brush = (_customLabelBrush != null) ? _customLabelBrush : AppContext2.Instance.ThemeColors.Brushes.TextBoxForegroundBrush;
                 e.Graphics.DrawString(LabelText, this.LabelFont, brush, 3 + this._textOffset, this._labeledControl.TopTextOffset);
                 if (_border)
@@ -378,7 +378,7 @@ namespace OrderEntry2
             }
             // In image mode the state image itself is drawn as the background; _pictureBox sits on
             // top of it.
-            AppHost.AppContext2.DrawButtonBackground(e.Graphics, img, rect, AdvancedButtonGroupLocation.Single, false);
+            ThemeManager.DrawButtonImage(e.Graphics, img, rect, AdvancedButtonGroupLocation.Single, false);
         }
 
         private void SettingHaveThemeChanged_StateChanged(object sender, EventArgs e)

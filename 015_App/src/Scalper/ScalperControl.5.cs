@@ -245,13 +245,13 @@ namespace Scalper
             if (!sellRect.IsEmpty)
             {
                 sellRect.Offset(offset, 0);
-                AppHost.AppContext2.DrawButtonRect(gr, sellHintBrush, Pens.Black, sellRect, null, AdvancedStyle.AdvancedButtonGroupLocation.First, true, 7);
+                ThemeManager.DrawButtonFrame(gr, sellHintBrush, Pens.Black, sellRect, null, AdvancedStyle.AdvancedButtonGroupLocation.First, true, 7);
                 gr.DrawString(sellText, hintFont, Brushes.White, sellRect, RenderResources.DefaultFormat);
             }
             if (!buyRect.IsEmpty)
             {
                 buyRect.Offset(offset, 0);
-                AppHost.AppContext2.DrawButtonRect(gr, buyHintBrush, Pens.Black, buyRect, null, AdvancedStyle.AdvancedButtonGroupLocation.First, true, 7);
+                ThemeManager.DrawButtonFrame(gr, buyHintBrush, Pens.Black, buyRect, null, AdvancedStyle.AdvancedButtonGroupLocation.First, true, 7);
                 gr.DrawString(buyText, hintFont, Brushes.White, buyRect, RenderResources.DefaultFormat);
             }
         }

@@ -609,7 +609,7 @@ namespace ScalperRenderers
                 // The label sits 10 px right of the cursor on the Sell column and ends at the
                 // cursor on the Buy column, so it stays toward the inside of the ladder.
                 messageRectangle.Location = new Point( location.X + ( RendererType == MouseTraidingRendererType.Sell ? 10 : ( -messageRectangle.Width ) ), location.Y + 15 );
-                AppHost.AppContext2.DrawButtonRect( gr, visualTradingMessageBrush, Pens.Black, messageRectangle, null, AdvancedButtonGroupLocation.None, true, 7 );
+                ThemeManager.DrawButtonFrame( gr, visualTradingMessageBrush, Pens.Black, messageRectangle, null, AdvancedButtonGroupLocation.None, true, 7 );
                 gr.DrawString( message, font, Brushes.White, messageRectangle, stringFormatWithEllipsis );
             }
         }

@@ -77,7 +77,7 @@ namespace ScalperRenderers
             {
                 SizeF st = gr.MeasureString(invalidPriceText, messageFont);
                 Rectangle RectForString = new Rectangle(mouseLocation.X + 5, mouseLocation.Y + 5, (int)Math.Floor(st.Width) + 10, (int)Math.Floor(st.Height));
-                AppHost.AppContext2.DrawButtonRect(gr, panelBackground, null, RectForString, null, AdvancedButtonGroupLocation.Left, true, 7);
+                ThemeManager.DrawButtonFrame(gr, panelBackground, null, RectForString, null, AdvancedButtonGroupLocation.Left, true, 7);
                 gr.DrawString(invalidPriceText, messageFont, Brushes.White, RectForString, RenderResources.TopCenter);
             }
             if (!isActive)

@@ -95,13 +95,13 @@ namespace AdvancedCharts
         {
             base.ThemeChanged();
 
-            ClearColor = AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_CumulativePlChartBackColor;
+            ClearColor = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_CumulativePlChartBackColor;
 
             if (this.advSettings != null)
             {
-                this.advSettings.GridColor = AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_CumulativePlChartGridColor;
-                this.advSettings.PriceScaleBackColor = AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_CumulativePlChartScaleBackColor;
-                this.advSettings.PriceScaleTextColor = AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_CumulativePlChartScaleTextColor;
+                this.advSettings.GridColor = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_CumulativePlChartGridColor;
+                this.advSettings.PriceScaleBackColor = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_CumulativePlChartScaleBackColor;
+                this.advSettings.PriceScaleTextColor = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_CumulativePlChartScaleTextColor;
             }
         }
 

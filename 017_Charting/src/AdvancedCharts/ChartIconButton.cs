@@ -30,8 +30,8 @@ namespace AdvancedCharts
 
         public override void ThemeChanged()
         {
-            m_defaultIcon = AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.16x16_icon_2begin_default.png", false);
-            m_hoverIcon = AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.16x16_icon_2begin_hover.png", false);
+            m_defaultIcon = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.16x16_icon_2begin_default.png", false);
+            m_hoverIcon = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.16x16_icon_2begin_hover.png", false);
         }
 
         public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)

@@ -88,14 +88,14 @@ public partial class CumulativePlChart : AdvancedSeriesChart
 	public override void ThemeChanged()
 	{
 		base.ThemeChanged();
-		BottomBrushColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_CumulativePlChartBackColor;
+		BottomBrushColor = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_CumulativePlChartBackColor;
 		// Theme colours can arrive before scale settings exist, so those are applied only once
 		// they do.
 		if (rendererSettings != null)
 		{
-			rendererSettings.GridColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_CumulativePlChartGridColor;
-			rendererSettings.PriceScaleBackColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_CumulativePlChartScaleBackColor;
-			rendererSettings.PriceScaleTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_CumulativePlChartScaleTextColor;
+			rendererSettings.GridColor = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_CumulativePlChartGridColor;
+			rendererSettings.PriceScaleBackColor = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_CumulativePlChartScaleBackColor;
+			rendererSettings.PriceScaleTextColor = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_CumulativePlChartScaleTextColor;
 		}
 	}
 

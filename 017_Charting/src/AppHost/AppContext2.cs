@@ -8,10 +8,8 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 namespace AppHost
 {
     /// <summary>
-    /// The chart's access to the look of the program: the active theme (colours, brushes, images),
-    /// its fonts, the theme-changed notification, and the drawing helpers for rounded labels and
-    /// buttons. One instance; the chart reaches it under several names (GetInstance, GetCurrent,
-    /// GetUiContext, ...). Everything comes from App.Runtime.ThemeManager.
+    /// The chart's fonts and its drawing helpers for rounded labels, drawn by App.Runtime.ThemeManager.
+    /// One instance (GetInstance).
     /// </summary>
     public partial class AppContext2
     {
@@ -25,35 +23,6 @@ namespace AppHost
         #region The instance
 
         public static AppContext2 GetInstance() { return instance; }
-
-        #endregion
-
-        #region Theme
-
-        public Theme AppTheme
-        {
-            get { return App.Runtime.ThemeManager.Instance.ActiveTheme; }
-        }
-
-        public ThemeCode __nc0c339170ebaa2456c605a1a()
-        {
-            return App.Runtime.ThemeManager.Instance.ThemeCode;
-        }
-
-
-        public string GetText(string key)
-        {
-            return Charting.Localization2.Translate(key);
-        }
-
-        /// <summary>
-        /// Calls the handler whenever the theme changes. A base handler runs before the others,
-        /// so shared resources are reloaded before the parts that use them repaint.
-        /// </summary>
-        public void AddThemeChangedHandler(RefreshCallback handler, bool baseType)
-        {
-            App.Runtime.ThemeManager.Instance.AddBaseThemeHandler(handler, baseType);
-        }
 
         #endregion
 
@@ -121,16 +90,6 @@ namespace AppHost
             gr.TextRenderingHint = previous;
         }
 
-        public static void __n853d04a1d6443ea5afe2f326(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool isHote, StringFormat sf, Font font, bool isHovered, bool isActive)
-        {
-            App.Runtime.ThemeManager.DrawRoundedPanelCorners(gr, rect, rad, text, br, textColor, borderPen, isHote, sf, font, isHovered, isActive);
-        }
-
-        public static void DrawLabel(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font)
-        {
-            App.Runtime.ThemeManager.DrawRoundedPanelCorners(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, false, false);
-        }
-
         /// <summary>
         /// A rounded box filled top to bottom from the first colour to the second.
         /// </summary>
@@ -144,23 +103,6 @@ namespace AppHost
         public static GraphicsPath CreateRoundedPath(Rectangle rect, int rad, TextAnchor corners, bool isFill)
         {
             return App.Runtime.ThemeManager.CreateRoundedPath(rect, rad, Corners(corners), isFill);
-        }
-
-        #endregion
-
-        #region Buttons
-
-        /// <summary>
-        /// A button face: the background in the shape its place in a button group gives it.
-        /// </summary>
-        public static void DrawButtonRect(Graphics gr, Brush background, Pen border, Rectangle rect, Image image, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines, int rad)
-        {
-            App.Runtime.ThemeManager.DrawButtonFrame(gr, background, border, rect, image, groupLocation, drawVerticalLines, rad);
-        }
-
-        public static void DrawButtonBackground(Graphics gr, Image image, Rectangle rect, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines)
-        {
-            App.Runtime.ThemeManager.DrawButtonImage(gr, image, rect, groupLocation, drawVerticalLines);
         }
 
         #endregion

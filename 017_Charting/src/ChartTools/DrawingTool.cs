@@ -275,7 +275,7 @@ namespace ChartTools
         /// </summary>
         public virtual void ThemeChanged()
         {
-            ThemeColors colors = AppHost.AppContext2.GetInstance().AppTheme.Colors;
+            ThemeColors colors = ThemeManager.Instance.ActiveTheme.Colors;
             Color = colors.Chart_ToolsDefaultColor;
             selectFatPen.Color = colors.Chart_ToolsSelectionColor;
             ForeColor = colors.Chart_BilletForeColor;
@@ -283,13 +283,13 @@ namespace ChartTools
             textFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetChartFont(), FontStyle.Regular);
             // 128 is about half opacity out of 255.
             fillAlpha = 128;
-            grabCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
-            crossCursor = AppHost.AppContext2.GetInstance().AppTheme.GetCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_CrossCursor);
-            cloneCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_CloneModeCursor, 0, 0);
+            grabCursor = Assets.ImageCache.LoadCursor(ThemeManager.Instance.ActiveTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
+            crossCursor = ThemeManager.Instance.ActiveTheme.GetCursor(ThemeManager.Instance.ActiveTheme.Chart_CrossCursor);
+            cloneCursor = Assets.ImageCache.LoadCursor(ThemeManager.Instance.ActiveTheme.Chart_CloneModeCursor, 0, 0);
             dotsPen = PenCache.GetPen(colors.Chart_DotsColor, 2f);
-            hoverCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_HoverCursor, 0, 0);
-            billetHoverCursor = AppHost.AppContext2.GetInstance().AppTheme.GetCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_BilletHoverCursor);
-            lockCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_LockCursor, 0, 0);
+            hoverCursor = Assets.ImageCache.LoadCursor(ThemeManager.Instance.ActiveTheme.Chart_HoverCursor, 0, 0);
+            billetHoverCursor = ThemeManager.Instance.ActiveTheme.GetCursor(ThemeManager.Instance.ActiveTheme.Chart_BilletHoverCursor);
+            lockCursor = Assets.ImageCache.LoadCursor(ThemeManager.Instance.ActiveTheme.Chart_LockCursor, 0, 0);
         }
 
         public virtual void Localize()
@@ -1427,14 +1427,14 @@ namespace ChartTools
         public double[][] GeneratrixPoints { get { return points; } set { points = value; } }
 
         /// <summary>The cursor while a drawing is being placed (the theme's cross) and while one is moved.</summary>
-        public static Cursor DrawingCursor => Assets.ImageCache.yh(AppHost.AppContext2.GetInstance().AppTheme.Chart_CrossCursor, 0, 0);
+        public static Cursor DrawingCursor => Assets.ImageCache.yh(ThemeManager.Instance.ActiveTheme.Chart_CrossCursor, 0, 0);
         public static Cursor DrawCursor => DrawingCursor;
-        public static Cursor MoveCursor => Assets.ImageCache.LoadCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
+        public static Cursor MoveCursor => Assets.ImageCache.LoadCursor(ThemeManager.Instance.ActiveTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
         /// <summary>The tool manager's cursors: over a drawing's label, over a drawing, over a locked
         /// drawing, and while a new drawing is placed.</summary>
-        public static Cursor hand => Assets.ImageCache.yh(AppHost.AppContext2.GetInstance().AppTheme.Chart_BilletHoverCursor, 0, 0);
+        public static Cursor hand => Assets.ImageCache.yh(ThemeManager.Instance.ActiveTheme.Chart_BilletHoverCursor, 0, 0);
         public static Cursor size => MoveCursor;
-        public static Cursor lockC => Assets.ImageCache.yh(AppHost.AppContext2.GetInstance().AppTheme.Chart_LockCursor, 0, 0);
+        public static Cursor lockC => Assets.ImageCache.yh(ThemeManager.Instance.ActiveTheme.Chart_LockCursor, 0, 0);
         public static Cursor cross => DrawingCursor;
         /// <summary>The dash style of the drawing's rays.</summary>
         protected internal int gdg => rayStyle;
@@ -1594,8 +1594,8 @@ namespace ChartTools
         /// The cursors shown while a new drawing is being placed and while a point is moved (the
         /// theme's cross and four-way grab cursors).
         /// </summary>
-        public static Cursor CreatingCursor => creatingCursor ?? (creatingCursor = AppHost.AppContext2.GetInstance().AppTheme.GetCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_CrossCursor));
-        public static Cursor MovingCursor => movingCursor ?? (movingCursor = Assets.ImageCache.LoadCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0));
+        public static Cursor CreatingCursor => creatingCursor ?? (creatingCursor = ThemeManager.Instance.ActiveTheme.GetCursor(ThemeManager.Instance.ActiveTheme.Chart_CrossCursor));
+        public static Cursor MovingCursor => movingCursor ?? (movingCursor = Assets.ImageCache.LoadCursor(ThemeManager.Instance.ActiveTheme.Chart_GrabCursor_FourWay_Path, 0, 0));
         private static Cursor creatingCursor;
         private static Cursor movingCursor;
 

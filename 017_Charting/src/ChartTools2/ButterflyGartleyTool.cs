@@ -80,7 +80,7 @@ namespace ChartTools2
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            System.Drawing.Color a = AppContext2.GetInstance().AppTheme.Colors.Chart_ButterflyToolColor;
+            System.Drawing.Color a = ThemeManager.Instance.ActiveTheme.Colors.Chart_ButterflyToolColor;
             Color = a;
             TopAreaColor = a;
             BottomAreaColor = a;

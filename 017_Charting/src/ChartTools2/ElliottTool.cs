@@ -103,8 +103,8 @@ namespace ChartTools2
             gdp = toolType;
             TextFont = new Font(AppContext2.GetInstance().FontList.__ndc8c91e615d59441d478f8bf(),
                     FontStyle.Regular);
-            LabelForeColor = AppContext2.GetInstance().AppTheme.Colors.Chart_BilletForeColor;
-            LabelBackColor = AppContext2.GetInstance().AppTheme.Colors.Chart_BilletBackColor;
+            LabelForeColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BilletForeColor;
+            LabelBackColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BilletBackColor;
 
             // Impulse, triangle and triple combo patterns take 6 points; correction and double
             // combo patterns take 4. Any other type allocates nothing here.

@@ -25,7 +25,7 @@ namespace ChartTools2
 
             // The grab cursor is built again on each theme change so it follows the theme's cursor
             // image.
-            _horizontalResizeCursor = ImageCache.yh(AppHost.AppContext2.GetInstance().AppTheme.Chart_GrabCursor_TwoWay_Path, 0, 0);
+            _horizontalResizeCursor = ImageCache.yh(ThemeManager.Instance.ActiveTheme.Chart_GrabCursor_TwoWay_Path, 0, 0);
         }
 
         #region Fields

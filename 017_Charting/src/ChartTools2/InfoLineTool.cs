@@ -57,7 +57,7 @@ namespace ChartTools2
         {
             base.ThemeChanged();
 
-            ThemeColors colors = AppHost.AppContext2.GetInstance().AppTheme.Colors;
+            ThemeColors colors = ThemeManager.Instance.ActiveTheme.Colors;
 
             BackgroundColor = colors.Chart_InfoLine_BackgroundColor;
             ForeColor = colors.Chart_InfoLine_ForegroundColor;

@@ -110,7 +110,7 @@ namespace ChartTools2 {
 
 		public override void ThemeChanged() {
 			base.ThemeChanged();
-			ThemeColors c = AppHost.AppContext2.GetInstance().AppTheme.Colors;
+			ThemeColors c = ThemeManager.Instance.ActiveTheme.Colors;
 
 			StopLossBrush = GraphicsCache.GetBrush(c.SellColor);
 			// Same theme color with alpha forced to 255, so the opaque brush ignores the theme's

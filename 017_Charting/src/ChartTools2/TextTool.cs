@@ -69,8 +69,8 @@ namespace ChartTools2
             // A theme change overwrites font, text color and background with theme values,
             // discarding any user edits to them.
             m_font = AppContext2.GetInstance().FontList.Chart_General;
-            ForeColor = AppContext2.GetInstance().AppTheme.Colors.Chart_TextToolForeColor;
-            m_TextbackColor = AppContext2.GetInstance().AppTheme.Colors.Chart_TextToolBackColor;
+            ForeColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_TextToolForeColor;
+            m_TextbackColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_TextToolBackColor;
         }
 
         public override ArrayList Properties

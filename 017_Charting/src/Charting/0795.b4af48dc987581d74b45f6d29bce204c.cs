@@ -149,10 +149,10 @@ namespace Charting
         {
             // Colours come from the theme that is current at construction. After that, only
             // ThemeChanged refreshes them.
-            dayColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DaySeparateColor;
-            weekColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WeekSeparateColor;
-            monthColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MonthSeparateColor;
-            yearColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_YearSeparateColor;
+            dayColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_DaySeparateColor;
+            weekColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_WeekSeparateColor;
+            monthColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_MonthSeparateColor;
+            yearColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_YearSeparateColor;
             daySeparatorsAvailable = true;
 
             // All four separators start at 4, before the pens below are built, because
@@ -164,11 +164,11 @@ namespace Charting
 
             // The text pens get their own Pen instances from the same theme colours, so the colour
             // setters can update them separately from the line pens.
-            dayTextPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DaySeparateColor);
-            weekTextPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WeekSeparateColor);
-            monthTextPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MonthSeparateColor);
-            yearTextPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_YearSeparateColor);
-            separatorTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TextSeparateColor;
+            dayTextPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_DaySeparateColor);
+            weekTextPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_WeekSeparateColor);
+            monthTextPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_MonthSeparateColor);
+            yearTextPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_YearSeparateColor);
+            separatorTextColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_TextSeparateColor;
             // The separator font uses the default font here, but ThemeChanged replaces it with the
             // chart font, so the two fonts can differ until the first theme change.
             separatorFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetDefaultFont(), FontStyle.Bold);
@@ -177,10 +177,10 @@ namespace Charting
 
             // Each line pen is built after its width is set. ApplyLineStyle's result replaces the
             // pen, so all later changes go through the returned instance.
-            dayPen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DaySeparateColor), daySeparatorWidth);
-            weekPen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WeekSeparateColor), weekSeparatorWidth);
-            monthPen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MonthSeparateColor), monthSeparatorWidth);
-            yearPen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_YearSeparateColor), yearSeparatorWidth);
+            dayPen = Utils.ApplyLineStyle(new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_DaySeparateColor), daySeparatorWidth);
+            weekPen = Utils.ApplyLineStyle(new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_WeekSeparateColor), weekSeparatorWidth);
+            monthPen = Utils.ApplyLineStyle(new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_MonthSeparateColor), monthSeparatorWidth);
+            yearPen = Utils.ApplyLineStyle(new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_YearSeparateColor), yearSeparatorWidth);
         }
 
         /// <summary>
@@ -190,17 +190,17 @@ namespace Charting
         {
             // The time scale colours are written into the inherited PriceScale* members; this
             // class has no time scale members of its own.
-            PriceScaleAxisColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScaleAxisColor;
-            PriceScaleBackColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScaleBackColor;
-            PriceScaleTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScaleTextColor;
-            GridColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridTimeColor;
+            PriceScaleAxisColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeScaleAxisColor;
+            PriceScaleBackColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeScaleBackColor;
+            PriceScaleTextColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeScaleTextColor;
+            GridColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_GridTimeColor;
             // Colours go through the public setters so that the line pens and text pens are
             // updated as well.
-            DaySeparatorColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DaySeparateColor;
-            WeekSeparatorColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WeekSeparateColor;
-            MonthSeparatorColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MonthSeparateColor;
-            YearSeparatorColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_YearSeparateColor;
-            separatorTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TextSeparateColor;
+            DaySeparatorColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_DaySeparateColor;
+            WeekSeparatorColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_WeekSeparateColor;
+            MonthSeparatorColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_MonthSeparateColor;
+            YearSeparatorColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_YearSeparateColor;
+            separatorTextColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_TextSeparateColor;
             // Each theme change creates new Font objects and replaces the previous ones.
             labelFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetChartFont(), FontStyle.Regular);
             separatorFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetChartFont(), FontStyle.Bold);
@@ -462,10 +462,10 @@ namespace Charting
         protected internal bool dcd => gridVisible;
         protected internal Font dck => labelFont;
         /// <summary>The time scale's background, axis line, label brush and grid pen (theme colours).</summary>
-        public System.Drawing.SolidBrush dch => new System.Drawing.SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScaleBackColor);
-        public System.Drawing.Pen dcf => new System.Drawing.Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScaleAxisColor);
-        public System.Drawing.SolidBrush dcj => new System.Drawing.SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScaleTextColor);
-        public System.Drawing.Pen dcb => new System.Drawing.Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridTimeColor);
+        public System.Drawing.SolidBrush dch => new System.Drawing.SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeScaleBackColor);
+        public System.Drawing.Pen dcf => new System.Drawing.Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeScaleAxisColor);
+        public System.Drawing.SolidBrush dcj => new System.Drawing.SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeScaleTextColor);
+        public System.Drawing.Pen dcb => new System.Drawing.Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_GridTimeColor);
 
         /// <summary>The day, week, month and year separators drawn on the time scale (dst, dss, dsq, dsr).</summary>
         public bool ShowDaySeparator { get => dst; set => dst = value; }

@@ -29,7 +29,7 @@ namespace Charting
             // The font and brush are only created here, so Draw relies on ThemeChanged having run
             // first. If it has not, the failure is swallowed by the catch.
             timeFont = AppHost.AppContext2.GetInstance().FontList.GetTimeToNextBarFont();
-            timeBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeToNextBar);
+            timeBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeToNextBar);
         }
 
         public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object? advParams = null)

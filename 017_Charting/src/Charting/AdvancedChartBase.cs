@@ -80,7 +80,7 @@ namespace Charting
         static AdvancedChartBase()
         {
             AdvancedChartBase.LoadResources();
-            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(LoadResources, false);
+            ThemeManager.Instance.AddBaseThemeHandler(LoadResources, false);
         }
 
         #endregion
@@ -185,10 +185,10 @@ namespace Charting
             if (left > 0)
             {
                 gr.DrawImageUnscaled(lgTradeConnected.GetImage(AppHost.ImageState.Normal), left, rect.Height / 2 - 16);
-                gr.DrawString(noDataMessage, Font, AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush, left + 42, rect.Height / 2 - Font.Height / 2);
+                gr.DrawString(noDataMessage, Font, ThemeManager.Instance.ActiveTheme.Brushes.ContentTextBrush, left + 42, rect.Height / 2 - Font.Height / 2);
                 return;
             }
-            gr.DrawString(noDataMessage, Font, AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush, rect, Localization.TextFormats.CenterCenter);
+            gr.DrawString(noDataMessage, Font, ThemeManager.Instance.ActiveTheme.Brushes.ContentTextBrush, rect, Localization.TextFormats.CenterCenter);
         }
 
         protected virtual object GetAdvancedParamsForRenderer(Gr gr)

@@ -199,7 +199,7 @@ namespace Charting
                 }
                 else
                 {
-                    var pen = new Pen(indicatorIsSelected ? AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_IndicatorLineHover : drawColor, width);
+                    var pen = new Pen(indicatorIsSelected ? ThemeManager.Instance.ActiveTheme.Colors.Chart_IndicatorLineHover : drawColor, width);
                     Utils.ApplyLineStyle(pen, chstyle);
                     if (UseRound)
                     {

@@ -593,7 +593,7 @@ namespace Charting
                 {
                     renderer.ThemeChanged();
                 }
-                Theme theme = AppHost.AppContext2.GetInstance().AppTheme;
+                Theme theme = ThemeManager.Instance.ActiveTheme;
                 ThemeColors colors = theme.Colors;
 
                 // A new Font is created on every theme change. The previous one is not disposed
@@ -981,7 +981,7 @@ namespace Charting
                 {
                     return;
                 }
-                gr.Clear(AppHost.AppContext2.GetInstance().AppTheme.Colors.Window_BackgroundColor);
+                gr.Clear(ThemeManager.Instance.ActiveTheme.Colors.Window_BackgroundColor);
                 if (this.BackgroundTexture != null)
                 {
                     gr.FillRectangle(this.BackgroundTexture, this.Bounds);
@@ -1077,8 +1077,8 @@ namespace Charting
                 {
                     SizeF sizeF = gr.MeasureString(this.DropMessage, AppHost.AppContext2.GetInstance().FontList.GetDefaultFont());
                     Rectangle rectangle = new Rectangle(this.DropPoint.X + 15, this.DropPoint.Y, (int)sizeF.Width + 3, 21);
-                    AppHost.AppContext2.DrawButtonBackground(gr, this.DragOverImage, rectangle, AdvancedButtonGroupLocation.Single, true);
-                    gr.DrawString(this.DropMessage, AppHost.AppContext2.GetInstance().FontList.GetDefaultFont(), AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush, rectangle, StringFormats.CenterCenter);
+                    ThemeManager.DrawButtonImage(gr, this.DragOverImage, rectangle, AdvancedButtonGroupLocation.Single, true);
+                    gr.DrawString(this.DropMessage, AppHost.AppContext2.GetInstance().FontList.GetDefaultFont(), ThemeManager.Instance.ActiveTheme.Brushes.ContentTextBrush, rectangle, StringFormats.CenterCenter);
                 }
             }
             catch
@@ -3463,7 +3463,7 @@ namespace Charting
                             bool visible = xmlNode.Attributes["ShowOnChart"] == null || bool.Parse(xmlNode.Attributes["ShowOnChart"].Value);
                             bool showMarker = xmlNode.Attributes["ShowMarker"] == null || bool.Parse(xmlNode.Attributes["ShowMarker"].Value);
                             bool separateScale = xmlNode.Attributes["SeparateScale"] == null || bool.Parse(xmlNode.Attributes["SeparateScale"].Value);
-                            Color markerColor = (xmlNode.Attributes["MarkerColor"] != null) ? Color.FromArgb(int.Parse(xmlNode.Attributes["MarkerColor"].Value)) : AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor;
+                            Color markerColor = (xmlNode.Attributes["MarkerColor"] != null) ? Color.FromArgb(int.Parse(xmlNode.Attributes["MarkerColor"].Value)) : ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor;
                             // false delays loading until all overlays are added; OnHistoryLoaded
                             // then loads them together.
                             InstrumentChartController overlay = this.AddOverlay(instrDescr, false, drawingType, historyType);

@@ -156,46 +156,46 @@ namespace Charting
 
         public override void ThemeChanged()
         {
-            wickUpPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickUpBorderColor);
-            wickDownPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickDownBorderColor);
-            dojiPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsHiLowColor);
-            clusterDojiPen.SetColor(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsHiLowColor);
-            linePen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor, 2);
-            solidGradientBrush = new LinearGradientBrush(new Point(0, 0), new Point(1, 1), Color.FromArgb(127, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor), Color.FromArgb(25, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor));
-            UpBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpColor);
-            DownBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownColor);
-            upBorderPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpBorderColor);
-            downBorderPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownBorderColor);
-            forestBlend.Colors = new Color[] { Color.FromArgb(230, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsForestColor), Color.FromArgb(90, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsForestColor), Color.FromArgb(230, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsForestColor) };
+            wickUpPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_WickUpBorderColor);
+            wickDownPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_WickDownBorderColor);
+            dojiPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsHiLowColor);
+            clusterDojiPen.SetColor(ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsHiLowColor);
+            linePen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor, 2);
+            solidGradientBrush = new LinearGradientBrush(new Point(0, 0), new Point(1, 1), Color.FromArgb(127, ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor), Color.FromArgb(25, ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor));
+            UpBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsUpColor);
+            DownBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsDownColor);
+            upBorderPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsUpBorderColor);
+            downBorderPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsDownBorderColor);
+            forestBlend.Colors = new Color[] { Color.FromArgb(230, ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsForestColor), Color.FromArgb(90, ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsForestColor), Color.FromArgb(230, ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsForestColor) };
 
-            clusterFontBrush.SetColor(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterRegularFontColor);
+            clusterFontBrush.SetColor(ThemeManager.Instance.ActiveTheme.Colors.Chart_ClusterRegularFontColor);
             maxTextBrush.SetColor(Color.White);
-            clusterBorderPen.SetColor(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterBorderColor);
-            deltaSellBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterColorSchemeDeltaSellSourceColor;
-            deltaBuyBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterColorSchemeDeltaBuySourceColor;
-            maxBackBrush.SetColor(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterMaxBackColor);
-            maxTextBrush.SetColor(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterMaxTextColor);
-            maxDeltaBorderPen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterMaxBackColor;
-            strongBuyBrush.SetColor(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterStrongBuyTextColor);
-            strongSellBrush.SetColor(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterStrongSellTextColor);
-            neutralBrush.SetColor(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterNeturalTextColor);
-            tradesSchemeBrush.Color = volumeSchemeBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterVolumeSchemeColor;
+            clusterBorderPen.SetColor(ThemeManager.Instance.ActiveTheme.Colors.Chart_ClusterBorderColor);
+            deltaSellBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_ClusterColorSchemeDeltaSellSourceColor;
+            deltaBuyBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_ClusterColorSchemeDeltaBuySourceColor;
+            maxBackBrush.SetColor(ThemeManager.Instance.ActiveTheme.Colors.Chart_ClusterMaxBackColor);
+            maxTextBrush.SetColor(ThemeManager.Instance.ActiveTheme.Colors.Chart_ClusterMaxTextColor);
+            maxDeltaBorderPen.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_ClusterMaxBackColor;
+            strongBuyBrush.SetColor(ThemeManager.Instance.ActiveTheme.Colors.Chart_ClusterStrongBuyTextColor);
+            strongSellBrush.SetColor(ThemeManager.Instance.ActiveTheme.Colors.Chart_ClusterStrongSellTextColor);
+            neutralBrush.SetColor(ThemeManager.Instance.ActiveTheme.Colors.Chart_ClusterNeturalTextColor);
+            tradesSchemeBrush.Color = volumeSchemeBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_ClusterVolumeSchemeColor;
 
-            profileBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MarketProfileRegularColor;
-            valueAreaVerticalPen.Color = valueAreaHorizontalPen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MarketProfileVAColor;
-            pocPen.Color = pocMarkerBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MarketProfilePocColor;
-            singlesPen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MarketProfileSingleColor;
-            positiveBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MarketProfilePositiveColor;
-            negativeBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MarketProfileNegativeColor;
-            profileVolumeColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MarketProfileVolumeColor;
-            valueAreaGradientColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MarketProfileGradientColor;
+            profileBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_MarketProfileRegularColor;
+            valueAreaVerticalPen.Color = valueAreaHorizontalPen.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_MarketProfileVAColor;
+            pocPen.Color = pocMarkerBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_MarketProfilePocColor;
+            singlesPen.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_MarketProfileSingleColor;
+            positiveBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_MarketProfilePositiveColor;
+            negativeBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_MarketProfileNegativeColor;
+            profileVolumeColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_MarketProfileVolumeColor;
+            valueAreaGradientColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_MarketProfileGradientColor;
 
-            bidLinePen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor, 2);
-            askLinePen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor, 2);
-            lastPriceLinePen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor, 2);
-            histogramLinePen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsForestColor, 2);
-            dotUpPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpBorderColor);
-            dotDownPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownBorderColor);
+            bidLinePen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.BuyColor, 2);
+            askLinePen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.SellColor, 2);
+            lastPriceLinePen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor, 2);
+            histogramLinePen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsForestColor, 2);
+            dotUpPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsUpBorderColor);
+            dotDownPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsDownBorderColor);
         }
 
 
@@ -2803,7 +2803,7 @@ namespace Charting
 
             // FindValue falls back to the theme colours when the property is absent, so the
             // brushes and the dot pens are then reset to theme values.
-            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.bodyColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownColor));
+            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.bodyColor", new global::Charting.ColorPair(ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsUpColor, ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsDownColor));
             if (resultSmth1 is global::Charting.ColorPair)
             {
                 UpBrush = new System.Drawing.SolidBrush(((global::Charting.ColorPair)resultSmth1).FirstColor);
@@ -2812,14 +2812,14 @@ namespace Charting
                 dotDownPen.Color = ((global::Charting.ColorPair)resultSmth1).SecondColor;
             }
 
-            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.borderColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownBorderColor));
+            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.borderColor", new global::Charting.ColorPair(ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsUpBorderColor, ThemeManager.Instance.ActiveTheme.Colors.Chart_BarsDownBorderColor));
             if (resultSmth1 is global::Charting.ColorPair)
             {
                 upBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).FirstColor);
                 downBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).SecondColor);
             }
 
-            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.wickColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickDownBorderColor));
+            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.wickColor", new global::Charting.ColorPair(ThemeManager.Instance.ActiveTheme.Colors.Chart_WickUpBorderColor, ThemeManager.Instance.ActiveTheme.Colors.Chart_WickDownBorderColor));
             if (resultSmth1 is global::Charting.ColorPair)
             {
                 wickUpPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).FirstColor);
@@ -2838,7 +2838,7 @@ namespace Charting
                 linePen = new System.Drawing.Pen(System.Drawing.Color.FromArgb((int)(obj.Value)), 2);
             }
 
-            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.solidPriceColor", AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor.ToArgb());
+            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.solidPriceColor", ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor.ToArgb());
             if (resultSmth1 is int)
             {
                 // Goes through the setter, so a picked colour fades to fully transparent, unlike

@@ -76,19 +76,19 @@ namespace Charting
         /// </summary>
         static PlateBase()
         {
-            DefaultBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DefaultPlateColor);
-            HoverBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_HoverPlateColor);
-            SelectedBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SelectedPlateColor);
-            TextBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Button_Standard_ForegroundDefaultColor);
-            SelectedPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SelectedPlateColor);
-            SelectionHoverPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SelectionHoverPlateColor);
+            DefaultBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_DefaultPlateColor);
+            HoverBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_HoverPlateColor);
+            SelectedBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_SelectedPlateColor);
+            TextBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_Standard_ForegroundDefaultColor);
+            SelectedPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_SelectedPlateColor);
+            SelectionHoverPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_SelectionHoverPlateColor);
             TextFormat = (StringFormat)Localization.TextFormats.LeftCenter.Clone();
             TextFormat.Trimming = StringTrimming.EllipsisCharacter;
             TextFormat.FormatFlags = StringFormatFlags.NoWrap;
             // Loads the fonts and images for the current scheme at once, then follows later scheme
             // changes.
             OnTQSchemeChanged();
-            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(OnTQSchemeChanged, false);
+            ThemeManager.Instance.AddBaseThemeHandler(OnTQSchemeChanged, false);
         }
 
         /// <summary>
@@ -98,19 +98,19 @@ namespace Charting
         private static void OnTQSchemeChanged()
         {
             TextFont = AppHost.AppContext2.GetInstance().FontList.GetDefaultFont();
-            CloseImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_default.png", false);
-            CloseHoverImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_hover.png", false);
-            EditImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_default.png", false);
-            EditHoverImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_hover.png", false);
-            HiddenImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_default.png", false);
-            HiddenHoverImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_hover.png", false);
+            CloseImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_default.png", false);
+            CloseHoverImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_hover.png", false);
+            EditImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_default.png", false);
+            EditHoverImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_hover.png", false);
+            HiddenImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_default.png", false);
+            HiddenHoverImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_hover.png", false);
 
-            HoverBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_HoverPlateColor;
-            SelectedBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SelectedPlateColor;
-            TextBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Button_Standard_ForegroundDefaultColor;
-            SelectedPen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SelectedPlateColor;
-            SelectionHoverPen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SelectionHoverPlateColor;
-            DefaultBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DefaultPlateColor;
+            HoverBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_HoverPlateColor;
+            SelectedBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_SelectedPlateColor;
+            TextBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.Button_Standard_ForegroundDefaultColor;
+            SelectedPen.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_SelectedPlateColor;
+            SelectionHoverPen.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_SelectionHoverPlateColor;
+            DefaultBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_DefaultPlateColor;
         }
 
         #endregion
@@ -323,7 +323,7 @@ namespace Charting
                 var valueRect = new Rectangle(left, Bounds.Y + 2, linesMaxWidth, Bounds.Height - 5);
                 var brush = getBrush(i);
 
-                AppHost.AppContext2.DrawButtonRect(gr, brush, null, valueRect, null, AdvancedButtonGroupLocation.Single, true, 7);
+                ThemeManager.DrawButtonFrame(gr, brush, null, valueRect, null, AdvancedButtonGroupLocation.Single, true, 7);
 
                 // The text colour is derived from the box fill, so the line brush must be a
                 // SolidBrush.

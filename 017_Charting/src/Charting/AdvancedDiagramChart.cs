@@ -141,7 +141,7 @@ namespace Charting
             {
                 // A new brush is created on each theme change; the previous one is not disposed
                 // here.
-                this.backgroundBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BackgroundColor);
+                this.backgroundBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_BackgroundColor);
             }
             catch
             {

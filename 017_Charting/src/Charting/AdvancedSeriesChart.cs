@@ -159,7 +159,7 @@ namespace Charting
 		//constructor
 		protected AdvancedSeriesChart(ChartSeries series)
 		{
-            this.bottomBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor);
+            this.bottomBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor);
 
 			// Windows must exist first, because the points converter and the renderers below are
 			// attached to mainWindow.
@@ -319,7 +319,7 @@ namespace Charting
 
 			try
 			{
-				this.bottomBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor;
+				this.bottomBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor;
 			}
 			catch
 			{ }

@@ -228,7 +228,7 @@ namespace Charting
             // the mouse is over any of the controls.
             if (this.MouseState.IsMoving)
             {
-                priceBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertHoveredBrush;
+                priceBrush = ThemeManager.Instance.ActiveTheme.Brushes.ChartAlertHoveredBrush;
             }
             else if (this.grabHandle.Contains(param.MouseLocation) || this.bellRect.Contains(param.MouseLocation) || this.editRect.Contains(param.MouseLocation) || this.removeRect.Contains(param.MouseLocation))
             {
@@ -263,21 +263,21 @@ namespace Charting
         static AlertLinePanel()
         {
             AlertLinePanel.InitializeResources2();
-            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(AlertLinePanel.InitializeResources2, false);
+            ThemeManager.Instance.AddBaseThemeHandler(AlertLinePanel.InitializeResources2, false);
         }
         
         public static void InitializeResources2()
         {
             // The border pen is cloned because its style is changed below and must not affect the
             // theme's own pen.
-            AlertLinePanel.linePen = (Pen)AppHost.AppContext2.GetInstance().AppTheme.Brushes.WindowBorderDefaultPen.Clone();
-            AlertLinePanel.separatorBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_graySeparatorColor);
-            AlertLinePanel.normalPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceLowDefaultPen;
-            AlertLinePanel.highlightedPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceLowHoverPen;
-            AlertLinePanel.warningPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceHighDefaultPen;
-            AlertLinePanel.warningHighlightPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceHighHoverPen;
-            AlertLinePanel.infoPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceMediumDefaultPen;
-            AlertLinePanel.infoHighlightPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceMediumHoverPen;
+            AlertLinePanel.linePen = (Pen)ThemeManager.Instance.ActiveTheme.Brushes.WindowBorderDefaultPen.Clone();
+            AlertLinePanel.separatorBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_graySeparatorColor);
+            AlertLinePanel.normalPen = ThemeManager.Instance.ActiveTheme.Brushes.AlertImportanceLowDefaultPen;
+            AlertLinePanel.highlightedPen = ThemeManager.Instance.ActiveTheme.Brushes.AlertImportanceLowHoverPen;
+            AlertLinePanel.warningPen = ThemeManager.Instance.ActiveTheme.Brushes.AlertImportanceHighDefaultPen;
+            AlertLinePanel.warningHighlightPen = ThemeManager.Instance.ActiveTheme.Brushes.AlertImportanceHighHoverPen;
+            AlertLinePanel.infoPen = ThemeManager.Instance.ActiveTheme.Brushes.AlertImportanceMediumDefaultPen;
+            AlertLinePanel.infoHighlightPen = ThemeManager.Instance.ActiveTheme.Brushes.AlertImportanceMediumHoverPen;
             Utils.ApplyLineStyle(AlertLinePanel.normalPen, 4);
             Utils.ApplyLineStyle(AlertLinePanel.highlightedPen, 4);
             Utils.ApplyLineStyle(AlertLinePanel.warningPen, 4);
@@ -285,9 +285,9 @@ namespace Charting
             Utils.ApplyLineStyle(AlertLinePanel.infoPen, 4);
             Utils.ApplyLineStyle(AlertLinePanel.infoHighlightPen, 4);
             Utils.ApplyLineStyle(AlertLinePanel.linePen, 0);
-            AlertLinePanel.bellImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.bell.png", false);
-            AlertLinePanel.editImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.edit.png", false);
-            AlertLinePanel.cancelImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.cancel.png", false);
+            AlertLinePanel.bellImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.alerts.bell.png", false);
+            AlertLinePanel.editImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.alerts.edit.png", false);
+            AlertLinePanel.cancelImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.alerts.cancel.png", false);
         }
         
         /// <summary>
@@ -427,33 +427,33 @@ namespace Charting
         {
             if (this.alert.Settings.Importance == AlertImportance.Low)
             {
-                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceLowDefaultBrush;
+                return ThemeManager.Instance.ActiveTheme.Brushes.AlertImportanceLowDefaultBrush;
             }
             if (this.alert.Settings.Importance == AlertImportance.High)
             {
-                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceHighDefaultBrush;
+                return ThemeManager.Instance.ActiveTheme.Brushes.AlertImportanceHighDefaultBrush;
             }
-            return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceMediumDefaultBrush;
+            return ThemeManager.Instance.ActiveTheme.Brushes.AlertImportanceMediumDefaultBrush;
         }
         
         private Brush GetHoverBrush()
         {
             if (this.alert.Settings.Importance == AlertImportance.Low)
             {
-                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceLowHoverBrush;
+                return ThemeManager.Instance.ActiveTheme.Brushes.AlertImportanceLowHoverBrush;
             }
             if (this.alert.Settings.Importance == AlertImportance.High)
             {
-                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceHighHoverBrush;
+                return ThemeManager.Instance.ActiveTheme.Brushes.AlertImportanceHighHoverBrush;
             }
-            return AppHost.AppContext2.GetInstance().AppTheme.Brushes.AlertImportanceMediumHoverBrush;
+            return ThemeManager.Instance.ActiveTheme.Brushes.AlertImportanceMediumHoverBrush;
         }
         
         private Brush GetButtonBrush(Rectangle rect, DrawParams param)
         {
             if (this.MouseState.IsMoving)
             {
-                return AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertHoveredBrush;
+                return ThemeManager.Instance.ActiveTheme.Brushes.ChartAlertHoveredBrush;
             }
             else
             {

@@ -425,11 +425,11 @@ namespace Charting
 		{
 			base.ThemeChanged();
 			font = AppContext2.GetInstance().FontList.TableFont();
-			PositiveColor = AppContext2.GetInstance().AppTheme.Colors.TableValueUpForeColor;
-			NegativeColor = AppContext2.GetInstance().AppTheme.Colors.TableValueDownForeColor;
-			GridColor = AppContext2.GetInstance().AppTheme.Colors.TableGridColor;
-			HeaderFontColor = AppContext2.GetInstance().AppTheme.Colors.TableHeaderForeColor;
-			HeaderGridColor = AppContext2.GetInstance().AppTheme.Colors.TableGridColor;
+			PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.TableValueUpForeColor;
+			NegativeColor = ThemeManager.Instance.ActiveTheme.Colors.TableValueDownForeColor;
+			GridColor = ThemeManager.Instance.ActiveTheme.Colors.TableGridColor;
+			HeaderFontColor = ThemeManager.Instance.ActiveTheme.Colors.TableHeaderForeColor;
+			HeaderGridColor = ThemeManager.Instance.ActiveTheme.Colors.TableGridColor;
 		}
 
 		public override void Localize()

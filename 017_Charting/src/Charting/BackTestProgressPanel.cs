@@ -143,8 +143,8 @@ namespace Charting
         
         public override void ThemeChanged()
         {
-            this.labelBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.LabelForeBrush;
-            this.valueBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush;
+            this.labelBrush = ThemeManager.Instance.ActiveTheme.Brushes.LabelForeBrush;
+            this.valueBrush = ThemeManager.Instance.ActiveTheme.Brushes.ContentTextBrush;
             this.labelFont = AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
             this.titleFont = AppHost.AppContext2.GetInstance().FontList.GetTitleFont();
         }

@@ -347,7 +347,7 @@ namespace Charting
         {
             // The highlight colour is the theme's tool colour at alpha 128, so bars stay visible
             // beneath it.
-            this.brush = new SolidBrush(Color.FromArgb(128, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ToolsDefaultColor));
+            this.brush = new SolidBrush(Color.FromArgb(128, ThemeManager.Instance.ActiveTheme.Colors.Chart_ToolsDefaultColor));
         }
 
         /// <summary>

@@ -754,31 +754,31 @@ namespace Charting
             foreach (KeyValuePair<VolumeMode, VolumeModeStyle> entry in this.modeSettings)
             {
 
-                entry.Value.NegativeColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_NegativeHighLightColor;
+                entry.Value.NegativeColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_NegativeHighLightColor;
             }
-            modeSettings[VolumeMode.delta].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_Delta_PositiveHighLightColor;
-            modeSettings[VolumeMode.deltaPercent].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_DeltaPercent_PositiveHighLightColor;
-            modeSettings[VolumeMode.totalVolume].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_TotalVolume_PositiveHighLightColor;
-            modeSettings[VolumeMode.buyVolume].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_BuyVolume_PositiveHighLightColor;
-            modeSettings[VolumeMode.sellVolume].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_SellVolume_PositiveHighLightColor;
-            modeSettings[VolumeMode.averageTotalSize].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_AverageTotalSize_PositiveHighLightColor;
-            modeSettings[VolumeMode.averageBuySize].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_AverageBuySize_PositiveHighLightColor;
-            modeSettings[VolumeMode.averageSellSize].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_AverageSellSize_PositiveHighLightColor;
-            modeSettings[VolumeMode.customTotalVolumePercent].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_CustomTotalVolumePercent_PositiveHighLightColor;
-            modeSettings[VolumeMode.customBuytVolumePercent].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_CustomBuyVolumePercent_PositiveHighLightColor;
-            modeSettings[VolumeMode.customSellVolumePercent].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_CustomSellVolumePercent_PositiveHighLightColor;
-            modeSettings[VolumeMode.trades].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_Trades_PositiveHighLightColor;
-            modeSettings[VolumeMode.buyVolumePercent].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_BuyVolumePercent_PositiveHighLightColor;
-            modeSettings[VolumeMode.sellVolumePercent].PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarStatistics_SellVolumePercent_PositiveHighLightColor;
+            modeSettings[VolumeMode.delta].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_Delta_PositiveHighLightColor;
+            modeSettings[VolumeMode.deltaPercent].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_DeltaPercent_PositiveHighLightColor;
+            modeSettings[VolumeMode.totalVolume].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_TotalVolume_PositiveHighLightColor;
+            modeSettings[VolumeMode.buyVolume].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_BuyVolume_PositiveHighLightColor;
+            modeSettings[VolumeMode.sellVolume].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_SellVolume_PositiveHighLightColor;
+            modeSettings[VolumeMode.averageTotalSize].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_AverageTotalSize_PositiveHighLightColor;
+            modeSettings[VolumeMode.averageBuySize].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_AverageBuySize_PositiveHighLightColor;
+            modeSettings[VolumeMode.averageSellSize].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_AverageSellSize_PositiveHighLightColor;
+            modeSettings[VolumeMode.customTotalVolumePercent].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_CustomTotalVolumePercent_PositiveHighLightColor;
+            modeSettings[VolumeMode.customBuytVolumePercent].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_CustomBuyVolumePercent_PositiveHighLightColor;
+            modeSettings[VolumeMode.customSellVolumePercent].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_CustomSellVolumePercent_PositiveHighLightColor;
+            modeSettings[VolumeMode.trades].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_Trades_PositiveHighLightColor;
+            modeSettings[VolumeMode.buyVolumePercent].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_BuyVolumePercent_PositiveHighLightColor;
+            modeSettings[VolumeMode.sellVolumePercent].PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarStatistics_SellVolumePercent_PositiveHighLightColor;
 
-            gridColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableGridColor;
-            fontColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableForeColor;
-            headerFontColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableHeaderForeColor;
-            headerGridColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableGridColor;
+            gridColor = ThemeManager.Instance.ActiveTheme.Colors.TableGridColor;
+            fontColor = ThemeManager.Instance.ActiveTheme.Colors.TableForeColor;
+            headerFontColor = ThemeManager.Instance.ActiveTheme.Colors.TableHeaderForeColor;
+            headerGridColor = ThemeManager.Instance.ActiveTheme.Colors.TableGridColor;
 
             font = AppHost.AppContext2.GetInstance().FontList.GetVisualFont();
             headerGridColor = System.Drawing.Color.FromArgb(0x33, 0x33, 0x33);
-            headerColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableHeaderBackColor;
+            headerColor = ThemeManager.Instance.ActiveTheme.Colors.TableHeaderBackColor;
         }
 
         public override ArrayList Properties

@@ -2715,7 +2715,7 @@ ToolStripMenuItem menuItem = new ToolStripMenuItem(state.ItemKeys == null ? Loca
 if (!string.IsNullOrEmpty(state.Caption))
 {
 // Caption holds an image resource name, not the item's text.
-menuItem.Image = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(state.Caption, false);
+menuItem.Image = ThemeManager.Instance.ActiveTheme.GetBitmap(state.Caption, false);
 }
 menuItem.Tag = action;
 menuItem.Checked = state.IsChecked;

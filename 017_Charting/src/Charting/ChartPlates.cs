@@ -479,10 +479,10 @@ namespace Charting {
 		public override void ThemeChanged() {
 			base.ThemeChanged();
 
-			backgroundBrush = ChartStyles.BrushCache.GetBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Button_Toolbar_BackgroundDefaultColor);
-			hoverBrush = ChartStyles.BrushCache.GetBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Button_Toolbar_BackgroundHoverColor);
-			moreIcon = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_regular.png", false);
-			moreHoverIcon = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_hover.png", false);
+			backgroundBrush = ChartStyles.BrushCache.GetBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_Toolbar_BackgroundDefaultColor);
+			hoverBrush = ChartStyles.BrushCache.GetBrush(ThemeManager.Instance.ActiveTheme.Colors.Button_Toolbar_BackgroundHoverColor);
+			moreIcon = ThemeManager.Instance.ActiveTheme.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_regular.png", false);
+			moreHoverIcon = ThemeManager.Instance.ActiveTheme.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_hover.png", false);
 		}
 
 		//---------------------------------------------------------------------------------------------------------------------------

@@ -11,9 +11,9 @@ namespace Charting
         private string axisFormatOne = ChartStyles.NumberFormats.GetFormat(4, "");
         private string axisFormatTwo = ChartStyles.NumberFormats.GetFormat(4, "");
         private string axisFormatFour = ChartStyles.NumberFormats.GetFormat(4, "");
-        private Color gridPenColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;
+        private Color gridPenColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_GridPriceColor;
         private int gridPenWidth = 1;
-        internal Pen gridPen = Utils.ConfigurePen(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor), 1);
+        internal Pen gridPen = Utils.ConfigurePen(new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_GridPriceColor), 1);
         internal Font labelFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetMonospacedFont(), FontStyle.Regular);
 
         #endregion
@@ -85,12 +85,12 @@ namespace Charting
             // Base colours are refreshed first; the scale colours below then override them with
             // the chart theme.
             base.ThemeChanged();
-            PriceScaleAxisColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_PriceScaleAxisColor;
-            PriceScaleBackColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BackgroundColor;
-            PriceScaleTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.TableForeColor;
+            PriceScaleAxisColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_PriceScaleAxisColor;
+            PriceScaleBackColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BackgroundColor;
+            PriceScaleTextColor = ThemeManager.Instance.ActiveTheme.Colors.TableForeColor;
            
-            GridColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;
-			GridLineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;            
+            GridColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_GridPriceColor;
+			GridLineColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_GridPriceColor;            
             // A new Font is created on each theme change and the previous one is not disposed
             // here.
             labelFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetMonospacedFont(), FontStyle.Regular);

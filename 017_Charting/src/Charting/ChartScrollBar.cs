@@ -70,7 +70,7 @@ namespace Charting {
                 if (!transparentBackground) {
                     gr.FillRectangle(backgroundBrush, window.Bounds.X, trackRect.Y, window.Bounds.Width, trackRect.Height);
                 }
-                using (var thumbBrush = new SolidBrush(hoverState == ThumbState.Hot ? AppHost.AppContext2.GetInstance().AppTheme.Colors.scrollThumbColor : Color.FromArgb(180, AppHost.AppContext2.GetInstance().AppTheme.Colors.scrollThumbColor)))
+                using (var thumbBrush = new SolidBrush(hoverState == ThumbState.Hot ? ThemeManager.Instance.ActiveTheme.Colors.scrollThumbColor : Color.FromArgb(180, ThemeManager.Instance.ActiveTheme.Colors.scrollThumbColor)))
             {
                 gr.FillRectangle(thumbBrush, thumbRect);
             }
@@ -112,7 +112,7 @@ namespace Charting {
 
         public override void ThemeChanged() {
             base.ThemeChanged();
-            backgroundBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.scrollbackgroundColor);
+            backgroundBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.scrollbackgroundColor);
         }
 
         protected virtual double calci1(int x) {

@@ -58,8 +58,8 @@ namespace Charting
 
         public override void ThemeChanged()
         {
-            _brush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.LabelsControl_TextColor);
-            _background = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BackgroundColor);
+            _brush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.LabelsControl_TextColor);
+            _background = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_BackgroundColor);
             _font = AppHost.AppContext2.GetInstance().FontList.GetMonospacedFont();
         }
 

@@ -513,7 +513,7 @@ namespace Charting
                 renderer.ThemeChanged();
             }
 
-            this.SetBorderColor(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WindowBorderColor);
+            this.SetBorderColor(ThemeManager.Instance.ActiveTheme.Colors.Chart_WindowBorderColor);
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace Charting
         static ChartWindowManager()
         {
             LoadArrowImages();
-            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(delegate
+            ThemeManager.Instance.AddBaseThemeHandler(delegate
             {
                 LoadArrowImages();
             }, true);
@@ -60,7 +60,7 @@ namespace Charting
                         if (!windows[i].mgrIsFixed)
                         {
                             // Draw header rectangle
-                            gr.FillRectangle(new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WindowContainerHeaderBackColor), rc);
+                            gr.FillRectangle(new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_WindowContainerHeaderBackColor), rc);
 
                             // Expand Buttons
                             Image img = null;
@@ -607,15 +607,15 @@ namespace Charting
             }
 
             // A new brush is created on every theme change.
-            headerBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WindowContainerHeaderBackColor);
+            headerBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_WindowContainerHeaderBackColor);
         }
 
         public static void LoadArrowImages()
         {
-            arrowUpDefaultImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("components.scroll.14x14_scroll_arrow_up_default.png", false);
-            arrowUpHoverImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("components.scroll.14x14_scroll_arrow_up_hover.png", false);
-            arrowDownDefaultImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("components.scroll.14x14_scroll_arrow_down_default.png", false);
-            arrowDownHoverImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("components.scroll.14x14_scroll_arrow_down_hover.png", false);
+            arrowUpDefaultImage = ThemeManager.Instance.ActiveTheme.GetBitmap("components.scroll.14x14_scroll_arrow_up_default.png", false);
+            arrowUpHoverImage = ThemeManager.Instance.ActiveTheme.GetBitmap("components.scroll.14x14_scroll_arrow_up_hover.png", false);
+            arrowDownDefaultImage = ThemeManager.Instance.ActiveTheme.GetBitmap("components.scroll.14x14_scroll_arrow_down_default.png", false);
+            arrowDownHoverImage = ThemeManager.Instance.ActiveTheme.GetBitmap("components.scroll.14x14_scroll_arrow_down_hover.png", false);
         }
 
         // Localizes the windows, the overlays and the header tooltips

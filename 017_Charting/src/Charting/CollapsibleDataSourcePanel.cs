@@ -189,7 +189,7 @@ namespace Charting
         public override void Localize()
         {
             base.Localize();
-            headerText = AppContext2.GetInstance().GetText("controls.DataSource.Text");
+            headerText = Localization2.Translate("controls.DataSource.Text");
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace Charting
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            var theme = AppContext2.GetInstance().AppTheme;
+            var theme = ThemeManager.Instance.ActiveTheme;
             // All images are cloned, so this panel owns them and disposes them in Dispose.
             collapsedArrow = (Image)theme.GetBitmap("components.DataSource.16x16_arow_collapse_default.png", false).Clone();
             collapsedArrowHover = (Image)theme.GetBitmap("components.DataSource.16x16_arow_collapse_hover.png", false).Clone();
@@ -409,7 +409,7 @@ namespace Charting
             // Font is set by Localize or the owner's font; a size asked before that (the quote
             // panel's constructor) is measured with the default font, as Windows measures a null
             // font with the device's own, where Mono's MeasureText throws.
-            var titleSize = System.Windows.Forms.TextRenderer.MeasureText(AppContext2.GetInstance().GetText("controls.DataSource.Text"), Font ?? Control.DefaultFont);
+            var titleSize = System.Windows.Forms.TextRenderer.MeasureText(Localization2.Translate("controls.DataSource.Text"), Font ?? Control.DefaultFont);
             // The expanded size is four title widths plus 20 px by four title rows, each padded by
             // 9 px. For example, a 60x15 title gives 260x96.
             return new Size(titleSize.Width * 4 + 20, (titleSize.Height + 9) * 4);
@@ -421,7 +421,7 @@ namespace Charting
         /// <returns></returns>
         internal Size GetCollapsedSize()
         {
-            var titleSize = System.Windows.Forms.TextRenderer.MeasureText(AppContext2.GetInstance().GetText("controls.DataSource.Text"), Font ?? Control.DefaultFont);
+            var titleSize = System.Windows.Forms.TextRenderer.MeasureText(Localization2.Translate("controls.DataSource.Text"), Font ?? Control.DefaultFont);
             // The collapsed size is one title plus 20 px horizontal padding and 9 px vertical
             // padding. For example, a 60x15 title gives 80x24.
             return new Size(titleSize.Width + 20, titleSize.Height + 9);

@@ -75,8 +75,8 @@ namespace Charting
             priceFontBrush = new SolidBrush(Color.White);
             timeFontBrush = new SolidBrush(Color.White);
             priceBackBrush = new SolidBrush(Color.Empty);
-            verticalLineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TrackCursorPriceColor;
-            horizontalLineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TrackCursorTimeColor;
+            verticalLineColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_TrackCursorPriceColor;
+            horizontalLineColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_TrackCursorTimeColor;
             _drawHorizontalLine = true;
             _drawVerticalLine = true;
             _clientMousePoint = Point.Empty;
@@ -549,7 +549,7 @@ namespace Charting
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            ThemeColors colors = AppHost.AppContext2.GetInstance().AppTheme.Colors;
+            ThemeColors colors = ThemeManager.Instance.ActiveTheme.Colors;
             VerticalLineColor = colors.Chart_TrackCursorPriceColor;
             HorizontalLineColor = colors.Chart_TrackCursorTimeColor;
             priceFontBrush = ChartStyles.BrushCache.GetBrush(colors.Chart_TrackCursorPriceFontColor);

@@ -70,11 +70,11 @@ namespace Charting {
         /// </summary>
         public override void ThemeChanged() {
             base.ThemeChanged();
-            PriceScaleAxisColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_PriceScaleAxisColor;
-            PriceScaleBackColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_PriceScaleBackColor;
-            PriceScaleTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_PriceScaleTextColor;
-            GridColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;
-            GridLineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;
+            PriceScaleAxisColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_PriceScaleAxisColor;
+            PriceScaleBackColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_PriceScaleBackColor;
+            PriceScaleTextColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_PriceScaleTextColor;
+            GridColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_GridPriceColor;
+            GridLineColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_GridPriceColor;
         }
 
         /// <summary>
@@ -223,7 +223,7 @@ namespace Charting {
 
         #region drawing resources of the price scale (from the theme)
 
-        private static com.TalnoNor.Trading.ThemeColors ThemeColors => AppHost.AppContext2.GetInstance().AppTheme.Colors;
+        private static com.TalnoNor.Trading.ThemeColors ThemeColors => ThemeManager.Instance.ActiveTheme.Colors;
 
         /// <summary>The scale's background.</summary>
         public SolidBrush BgBrush => new SolidBrush(ThemeColors.Chart_PriceScaleBackColor);

@@ -228,8 +228,8 @@ namespace Charting
             // Loading-label resources are refreshed only here, so ThemeChanged must run before the
             // first draw while loading.
             _loadingFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetSmallFont(), FontStyle.Regular);
-            _loadingBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartLoadIndicatorBrush;
-            _loadingTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_LoadIndicatorForeColor;
+            _loadingBrush = ThemeManager.Instance.ActiveTheme.Brushes.ChartLoadIndicatorBrush;
+            _loadingTextColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_LoadIndicatorForeColor;
         }
 
         public override void Localize()

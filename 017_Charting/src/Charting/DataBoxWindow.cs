@@ -177,7 +177,7 @@ namespace Charting
 
             LoadIcons();
             // LoadIcons is registered again so the icons and cursors follow a theme change.
-            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(LoadIcons, true);
+            ThemeManager.Instance.AddBaseThemeHandler(LoadIcons, true);
         }
         #endregion
 
@@ -1028,21 +1028,21 @@ namespace Charting
 
         public override void ThemeChanged()
         {
-            BackColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_InfoWindowBackColor;
-            ValueForeColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_InfoWindowForeColor;
-            KeyForeColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_InfoWindowForeColor;
-            NegativeValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueDownForeColor);
-            PositiveValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueUpForeColor);
+            BackColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_InfoWindowBackColor;
+            ValueForeColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_InfoWindowForeColor;
+            KeyForeColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_InfoWindowForeColor;
+            NegativeValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(ThemeManager.Instance.ActiveTheme.Colors.TableValueDownForeColor);
+            PositiveValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(ThemeManager.Instance.ActiveTheme.Colors.TableValueUpForeColor);
         }
 
         public static void LoadIcons()
         {
-            closeDefaultBitmap = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.infowindow.16x16_icon_close.png", false);
-            minimizeDefaultBitmap = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.infowindow.16x16_icon_minimize_default.png", false);
-            maximizeDefaultBitmap = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.infowindow.16x16_icon_maximize_default.png", false);
+            closeDefaultBitmap = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.infowindow.16x16_icon_close.png", false);
+            minimizeDefaultBitmap = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.infowindow.16x16_icon_minimize_default.png", false);
+            maximizeDefaultBitmap = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.infowindow.16x16_icon_maximize_default.png", false);
 
-            hoverCursor = Assets.ImageCache.yh(AppHost.AppContext2.GetInstance().AppTheme.Chart_HoverCursor, 0, 0);
-            grabCursor = Assets.ImageCache.yh(AppHost.AppContext2.GetInstance().AppTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
+            hoverCursor = Assets.ImageCache.yh(ThemeManager.Instance.ActiveTheme.Chart_HoverCursor, 0, 0);
+            grabCursor = Assets.ImageCache.yh(ThemeManager.Instance.ActiveTheme.Chart_GrabCursor_FourWay_Path, 0, 0);
         }
 
         /// <include file='doc\TAInfoWindow.uex' path='docs/doc[@for="TAInfoWindow.GetContextMenu$1"]/*' />

@@ -230,14 +230,14 @@ namespace Charting
         {
             // A new Font is created on each call. The one it replaces is not disposed here.
             Font = new Font(AppContext2.GetInstance().FontList.GetAppFont(), FontStyle.Regular);
-            infoLabels.SetPriceText(AppContext2.GetInstance().GetText("controls.DataSource.DataSourceInfo.Price"));
-            infoLabels.SetSizeText(AppContext2.GetInstance().GetText("controls.DataSource.DataSourceInfo.Size"));
-            infoLabels.SetVenueText(AppContext2.GetInstance().GetText("controls.DataSource.DataSourceInfo.Venue"));
-            infoLabels.SetLastText(AppContext2.GetInstance().GetText("controls.DataSource.DataSourceInfo.Last"));
-            infoLabels.SetBidText(AppContext2.GetInstance().GetText("controls.DataSource.DataSourceInfo.Bid"));
-            infoLabels.SetAskText(AppContext2.GetInstance().GetText("controls.DataSource.DataSourceInfo.Ask"));
+            infoLabels.SetPriceText(Localization2.Translate("controls.DataSource.DataSourceInfo.Price"));
+            infoLabels.SetSizeText(Localization2.Translate("controls.DataSource.DataSourceInfo.Size"));
+            infoLabels.SetVenueText(Localization2.Translate("controls.DataSource.DataSourceInfo.Venue"));
+            infoLabels.SetLastText(Localization2.Translate("controls.DataSource.DataSourceInfo.Last"));
+            infoLabels.SetBidText(Localization2.Translate("controls.DataSource.DataSourceInfo.Bid"));
+            infoLabels.SetAskText(Localization2.Translate("controls.DataSource.DataSourceInfo.Ask"));
             // This tooltip text is only shown for delayed sources, in UpdateTooltip.
-            tooltipText = AppContext2.GetInstance().GetText("controls.DataSource.DelayedData.Tooltip");
+            tooltipText = Localization2.Translate("controls.DataSource.DelayedData.Tooltip");
             Labels.Localize();
         }
 
@@ -246,7 +246,7 @@ namespace Charting
         /// </summary>
         public virtual void ThemeChanged()
         {
-            Theme theme = AppContext2.GetInstance().AppTheme;
+            Theme theme = ThemeManager.Instance.ActiveTheme;
             ThemeColors colors = theme.Colors;
             // Цвета
             textBrush = colors.DataSourceValueTextColor.ToBrush();

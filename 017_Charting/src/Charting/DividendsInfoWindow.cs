@@ -151,7 +151,7 @@ namespace Charting
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            ThemeColors colors = AppHost.AppContext2.GetInstance().AppTheme.Colors;
+            ThemeColors colors = ThemeManager.Instance.ActiveTheme.Colors;
             bju = ChartStyles.BrushFactory.CreatePen(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
             bjv = ChartStyles.BrushFactory.CreatePen(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
             bjv.DashStyle = DashStyle.Dash;
@@ -229,7 +229,7 @@ namespace Charting
 
         private void DrawIcon(Graphics gr, Rectangle iconRectangle, Rectangle clientRectangle, bool isHovered)
         {
-            AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, iconRectangle, 7, null, null, Color.Empty, bju, isHote: false, null, null, isHovered: false, isActive: false);
+            ThemeManager.DrawRoundedPanelCorners(gr, iconRectangle, 7, null, null, Color.Empty, bju, showOutLine: false, null, null, leftScip: false, rightScip: false);
             if (isHovered)
             {
                 // The hover fill is inset by one pixel so it stays inside the border, then the

@@ -39,8 +39,8 @@ namespace Charting {
         }
         public override void ThemeChanged() {
             base.ThemeChanged();
-            this.LabelBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsAbsoluteLabelColor;
-            this.ValueBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsAbsoluteValueColor;
+            this.LabelBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_DrawDownsAbsoluteLabelColor;
+            this.ValueBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_DrawDownsAbsoluteValueColor;
         }
         #endregion
 

@@ -48,10 +48,10 @@ namespace Charting {
         }
         public override void ThemeChanged() {
             base.ThemeChanged();
-            this.LabelBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsAverageValueColor;
-            this.PercentBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsAverageValuePercentColor;
-            this.AverageLabelBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsAverageLabelColor;
-            this.LinePen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsAverageLineColor;
+            this.LabelBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_DrawDownsAverageValueColor;
+            this.PercentBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_DrawDownsAverageValuePercentColor;
+            this.AverageLabelBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_DrawDownsAverageLabelColor;
+            this.LinePen.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_DrawDownsAverageLineColor;
         }
         #endregion
 

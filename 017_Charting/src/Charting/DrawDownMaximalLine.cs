@@ -64,10 +64,10 @@ namespace Charting {
         }
         public override void ThemeChanged() {
             base.ThemeChanged();
-            this.LabelBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsMaximalValueColor;
-            this.PercentBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsMaximalValuePercentColor;
-            this.MaximalLabelBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsMaximalLabelColor;
-            this.PointBrush.Color = this.LinePen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_DrawDownsMaximalLineColor;
+            this.LabelBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_DrawDownsMaximalValueColor;
+            this.PercentBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_DrawDownsMaximalValuePercentColor;
+            this.MaximalLabelBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_DrawDownsMaximalLabelColor;
+            this.PointBrush.Color = this.LinePen.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_DrawDownsMaximalLineColor;
         }
         #endregion
 

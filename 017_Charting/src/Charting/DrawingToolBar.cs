@@ -248,7 +248,7 @@ namespace Charting
                 var fileName = "h_chart.new_toolbar." + menuItem.IconFileName + ".png";
                 var buttonBounds = new Rectangle(buttonMenuLeft, menuItemCoordY, height, width);
                 gr.FillRectangle(active ? _hoverBrush : _defaultBrush, buttonBounds);
-                gr.DrawImage(AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(fileName, false), buttonBounds);
+                gr.DrawImage(ThemeManager.Instance.ActiveTheme.GetBitmap(fileName, false), buttonBounds);
                 menuItemCoordY += width + 1;
                 _availableMenuItems[buttonBounds] = menuItem;
             }
@@ -402,7 +402,7 @@ namespace Charting
 
         public override void ThemeChanged()
         {
-            var theme = AppHost.AppContext2.GetInstance().AppTheme;
+            var theme = ThemeManager.Instance.ActiveTheme;
             var color = theme.Colors;
             _drawerIconToolbar = theme.GetBitmap("b_toolbar.dragger_vertical.png", false);
             _menuTriangle = theme.GetBitmap("h_chart.new_toolbar.menu_triangle.png", false);

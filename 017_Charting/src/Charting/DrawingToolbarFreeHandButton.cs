@@ -42,7 +42,7 @@ namespace Charting
         public override void ThemeChanged()
         {
             for (int i = 0; i < Modes.Length; i++)
-                iconsByMode[i] = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.new_toolbar.drawbar.free_hand.free_hand_" + Modes[i] + "_icon.png", false);
+                iconsByMode[i] = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.new_toolbar.drawbar.free_hand.free_hand_" + Modes[i] + "_icon.png", false);
         }
 
         public int Compare(Object x, Object y)

@@ -66,7 +66,7 @@ namespace Charting
         public override void ThemeChanged()
         {
             foreach (string end in Ends)
-                iconsByEnd[end] = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.new_toolbar.drawbar.line_end.line_end_" + end + "_icon.png", false);
+                iconsByEnd[end] = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.new_toolbar.drawbar.line_end.line_end_" + end + "_icon.png", false);
         }
 
         public int Compare(Object x, Object y)

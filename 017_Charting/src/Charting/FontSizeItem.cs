@@ -31,7 +31,7 @@ namespace Charting
                     float key = (int)Chart.Tool.TextFont.Size;
                     // A size not in LocalList loads its icon straight from resources on every
                     // call, and it is never cached.
-                    if (!iconsBySize.ContainsKey(key)) return AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(imgKey + key + ".png", false); else return iconsBySize[key];
+                    if (!iconsBySize.ContainsKey(key)) return ThemeManager.Instance.ActiveTheme.GetBitmap(imgKey + key + ".png", false); else return iconsBySize[key];
                 }
                 return null;
             }
@@ -70,8 +70,8 @@ namespace Charting
                 string key = imgKey + item;
                 // Normal and icon images share one bitmap, and so do the two hover images. Unlike
                 // the line buttons, no separate _icon files are loaded.
-                bitmapsBySize[item] = iconsBySize[item] = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(key + ".png", false);
-                hoverBitmapsBySize[item] = iconHoverBitmapsBySize[item] = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(key + "_hover.png", false);
+                bitmapsBySize[item] = iconsBySize[item] = ThemeManager.Instance.ActiveTheme.GetBitmap(key + ".png", false);
+                hoverBitmapsBySize[item] = iconHoverBitmapsBySize[item] = ThemeManager.Instance.ActiveTheme.GetBitmap(key + "_hover.png", false);
             }
         }
 

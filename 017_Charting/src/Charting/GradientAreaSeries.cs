@@ -64,10 +64,10 @@ namespace Charting {
         /// </summary>
         public override void ThemeChanged() {
             base.ThemeChanged();
-            this.LinePen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor, 2);
+            this.LinePen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor, 2);
             // The fill fades from alpha 127 down to 25 in the price colour.
-            this.GradientStartColor = Color.FromArgb(127, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor);
-            this.GradientEndColor = Color.FromArgb(25, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor);
+            this.GradientStartColor = Color.FromArgb(127, ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor);
+            this.GradientEndColor = Color.FromArgb(25, ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor);
             this.GradientBrush = new LinearGradientBrush(new Point(), new Point(1, 1), this.GradientStartColor, this.GradientEndColor);
         }
         #endregion

@@ -30,8 +30,8 @@ namespace Charting
 		public GridSettings()
 		{
 			_gridWidth = 1;
-			_gridColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;
-			gridPen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor), 1);
+			_gridColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_GridPriceColor;
+			gridPen = Utils.ApplyLineStyle(new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_GridPriceColor), 1);
 			showGrid = true;
 			_axisColor = Color.DimGray;
 			axisPen = new Pen(Color.DimGray);
@@ -132,10 +132,10 @@ namespace Charting
 		/// </summary>
 		public virtual void ThemeChanged()
 		{
-			PriceScaleAxisColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_PriceScaleAxisColor;
-			PriceScaleBackColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_PriceScaleBackColor;
-			PriceScaleTextColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_PriceScaleTextColor;
-			GridColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor;
+			PriceScaleAxisColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_PriceScaleAxisColor;
+			PriceScaleBackColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_PriceScaleBackColor;
+			PriceScaleTextColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_PriceScaleTextColor;
+			GridColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_GridPriceColor;
 		}
 
 		/// <summary>

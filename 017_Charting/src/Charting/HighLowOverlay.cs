@@ -144,20 +144,20 @@ namespace Charting {
         /// </summary>
         public override void ThemeChanged() {
             // 设置最高价/最低价画笔。
-            this.highLowBrush = new SolidBrush(AppContext2.GetInstance().AppTheme.Colors.Chart_HighLow);
-            this.highLowPen = new Pen(AppContext2.GetInstance().AppTheme.Colors.Chart_HighLow);
+            this.highLowBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_HighLow);
+            this.highLowPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_HighLow);
             Utils.ApplyLineStyle(this.highLowPen, this.highLowDashStyle);
             // 设置昨收价画笔。
-            this.prevCloseBrush = new SolidBrush(AppContext2.GetInstance().AppTheme.Colors.PrevCloseLineColor);
-            this.prevClosePen = new Pen(AppContext2.GetInstance().AppTheme.Colors.PrevCloseLineColor);
+            this.prevCloseBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.PrevCloseLineColor);
+            this.prevClosePen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.PrevCloseLineColor);
             Utils.ApplyLineStyle(this.prevClosePen, this.prevCloseDashStyle);
             // 设置结算价画笔。
-            this.settlementBrush = new SolidBrush(AppContext2.GetInstance().AppTheme.Colors.SettlementPriceLineColor);
-            this.settlementPen = new Pen(AppContext2.GetInstance().AppTheme.Colors.SettlementPriceLineColor);
+            this.settlementBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.SettlementPriceLineColor);
+            this.settlementPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.SettlementPriceLineColor);
             Utils.ApplyLineStyle(this.settlementPen, this.settlementDashStyle);
             // 设置昨结价画笔。
-            this.prevSettlementBrush = new SolidBrush(AppContext2.GetInstance().AppTheme.Colors.PrevSettlementPriceLineColor);
-            this.prevSettlementPen = new Pen(AppContext2.GetInstance().AppTheme.Colors.PrevSettlementPriceLineColor);
+            this.prevSettlementBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.PrevSettlementPriceLineColor);
+            this.prevSettlementPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.PrevSettlementPriceLineColor);
             Utils.ApplyLineStyle(this.prevSettlementPen, this.prevSettlementDashStyle);
         }
         /// <summary>

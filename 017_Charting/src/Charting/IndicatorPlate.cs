@@ -160,7 +160,7 @@ namespace Charting {
                         case 7: {
                             int tickSize = (int) window.BarSpacing;
                             Color color = cnf
-                                              ? AppHost.AppContext2.GetInstance().AppTheme.Colors.
+                                              ? ThemeManager.Instance.ActiveTheme.Colors.
                                                   Chart_IndicatorLineHover
                                               : Color.FromArgb(indicatorModule.LineColors[i]);
                             // Bar width is capped at the bar spacing so neighbouring bars never
@@ -274,8 +274,7 @@ namespace Charting {
                             // Hover thickens step lines by 2 px, against 1 px for type 7.
                             width += cnf ? 2 : 0;
                             Pen linePen = new Pen(cnf
-                                                      ? AppHost.AppContext2.GetInstance()
-                                                            .AppTheme.Colors.Chart_IndicatorLineHover
+                                                      ? ThemeManager.Instance.ActiveTheme.Colors.Chart_IndicatorLineHover
                                                       : Color.FromArgb(indicatorModule.LineColors[i]), width);
                             int tickSize = (int) window.BarSpacing;
                             int max = window.LastBar;

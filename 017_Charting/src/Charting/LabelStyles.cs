@@ -17,11 +17,10 @@ namespace Charting
 
         public void Localize()
         {
-            var context = AppHost.AppContext2.GetInstance();
-            expandText = context.GetText("controls.DataSource.Expand");
-            collapseText = context.GetText("controls.DataSource.Collapse");
-            missingSourceText = context.GetText("controls.DataSource.MissingSource");
-            wrongRouteText = context.GetText("controls.DataSource.WrongRoute");
+            expandText = Localization2.Translate("controls.DataSource.Expand");
+            collapseText = Localization2.Translate("controls.DataSource.Collapse");
+            missingSourceText = Localization2.Translate("controls.DataSource.MissingSource");
+            wrongRouteText = Localization2.Translate("controls.DataSource.WrongRoute");
         }
 
         public string GetTooltipDataSourceAllowedText(AllowedState state, bool collapsed)

@@ -40,13 +40,13 @@ namespace Charting
 
 		private SpreadType spreadType = SpreadType.None;
 
-		private Color bidColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor;
+		private Color bidColor = ThemeManager.Instance.ActiveTheme.Colors.BuyColor;
 
-		private Color askColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor;
+		private Color askColor = ThemeManager.Instance.ActiveTheme.Colors.SellColor;
 
-		private Color lastColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor;
+		private Color lastColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_lastPrice_LastIndicatorColor;
 
-		private Color spreadColor = Color.FromArgb(40, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor);
+		private Color spreadColor = Color.FromArgb(40, ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeScalePlateBackgroundColor);
 
 		private Font labelFont = new Font(AppHost.AppContext2.GetInstance().FontList.GetChartFont(), FontStyle.Regular);
 
@@ -128,14 +128,14 @@ namespace Charting
 		/// </summary>
 		public override void ThemeChanged()
 		{
-			this.spreadBrush = new SolidBrush(Color.FromArgb(40, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor));
-			this.spreadAreaBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartSpreadIncorrectBackBrush;
-			this.askPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor);
-			this.bidPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor);
-			this.lastPen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor);
-			this.askBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor);
-			this.bidBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor);
-			this.lastBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor);
+			this.spreadBrush = new SolidBrush(Color.FromArgb(40, ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeScalePlateBackgroundColor));
+			this.spreadAreaBrush = ThemeManager.Instance.ActiveTheme.Brushes.ChartSpreadIncorrectBackBrush;
+			this.askPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.SellColor);
+			this.bidPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.BuyColor);
+			this.lastPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_lastPrice_LastIndicatorColor);
+			this.askBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.SellColor);
+			this.bidBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.BuyColor);
+			this.lastBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_lastPrice_LastIndicatorColor);
 		}
 
 		public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)

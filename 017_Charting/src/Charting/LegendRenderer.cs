@@ -54,9 +54,9 @@ namespace Charting
         #region [.overrides.]
         public override void ThemeChanged()
         {
-            this.fontBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_TradePopulationLegendFontColor);
-            this.backgroundBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BackgroundColor);
-            this.selectedFontBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_TradePopulationLegendSelectedFontColor);
+            this.fontBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_TradePopulationLegendFontColor);
+            this.backgroundBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_BackgroundColor);
+            this.selectedFontBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_TradePopulationLegendSelectedFontColor);
             this.regularFont = AppHost.AppContext2.GetInstance().FontList.GetRegularFont();
             this.selectedFont = AppHost.AppContext2.GetInstance().FontList.GetBoldFont();
         }

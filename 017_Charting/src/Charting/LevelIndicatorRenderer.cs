@@ -135,7 +135,7 @@ namespace Charting
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			IndicatorColor = AppContext2.GetInstance().AppTheme.Colors.Chart_lastPrice_LastIndicatorColor;
+			IndicatorColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_lastPrice_LastIndicatorColor;
 		}
 
 		public override void callBack(ArrayList v)

@@ -73,10 +73,10 @@ namespace Charting
             foreach (var item in LocalList)
             {
                 string key = "h_chart.new_toolbar.drawbar.line_size.line_size_" + item;
-                bitmapsBySize[item] = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(key + ".png", false);
-                hoverBitmapsBySize[item] = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(key + "_hover.png", false);
-                iconsBySize[item] = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(key + "_icon.png", false);
-                iconHoverBitmapsBySize[item] = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(key + "_icon_hover.png", false);
+                bitmapsBySize[item] = ThemeManager.Instance.ActiveTheme.GetBitmap(key + ".png", false);
+                hoverBitmapsBySize[item] = ThemeManager.Instance.ActiveTheme.GetBitmap(key + "_hover.png", false);
+                iconsBySize[item] = ThemeManager.Instance.ActiveTheme.GetBitmap(key + "_icon.png", false);
+                iconHoverBitmapsBySize[item] = ThemeManager.Instance.ActiveTheme.GetBitmap(key + "_icon_hover.png", false);
             }
         }
 

@@ -118,10 +118,10 @@ namespace Charting
             foreach (var item in LocalList)
             {
                 string key = "h_chart.new_toolbar.drawbar.line_type.line_type_" + item;
-                bitmapsByType[item] = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(key + ".png", false);
-                hoverBitmapsByType[item] = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(key + "_hover.png", false);
-                iconsByType[item] = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(key + "_icon.png", false);
-                iconHoverBitmapsByType[item] = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap(key + "_icon_hover.png", false);
+                bitmapsByType[item] = ThemeManager.Instance.ActiveTheme.GetBitmap(key + ".png", false);
+                hoverBitmapsByType[item] = ThemeManager.Instance.ActiveTheme.GetBitmap(key + "_hover.png", false);
+                iconsByType[item] = ThemeManager.Instance.ActiveTheme.GetBitmap(key + "_icon.png", false);
+                iconHoverBitmapsByType[item] = ThemeManager.Instance.ActiveTheme.GetBitmap(key + "_icon_hover.png", false);
             }
         }
 

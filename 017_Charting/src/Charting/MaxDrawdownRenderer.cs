@@ -66,7 +66,7 @@ namespace Charting
 					int height = size.Height;
 					// Centres the label box vertically on the line.
 					Rectangle rectangle = new Rectangle(clientRectangle.X + 1, y - height / 2, width, height);
-					AppContext2.DrawLabel(gr, rectangle, 5, text, labelBrush, Color.White, null, false, labelFormat, font);
+					ThemeManager.DrawRoundedPanelCorners(gr, rectangle, 5, text, labelBrush, Color.White, null, false, labelFormat, font, false, false);
 				}
 			}
 		}
@@ -78,8 +78,8 @@ namespace Charting
 
 		public override void ThemeChanged()
 		{
-			linePen = new Pen(AppContext2.GetInstance().AppTheme.Colors.DrawdownsMaxValueColor);
-			labelBrush = new SolidBrush(AppContext2.GetInstance().AppTheme.Colors.DrawdownsMaxValueColor);
+			linePen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.DrawdownsMaxValueColor);
+			labelBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.DrawdownsMaxValueColor);
 			// ThemeChanged builds new objects each time; Dispose only frees the latest set.
 			labelFont = new Font(AppContext2.GetInstance().FontList.ChartFont(), FontStyle.Bold);
 		}

@@ -515,7 +515,7 @@ namespace Charting
                         overnightRejectionTxtRect.Height += 1;
                         overnightRejectionTxtRect.Y -= 1;
                         overnightRejectionTxtRect.X = rightBound;
-                        AppHost.AppContext2.DrawButtonRect(gr, background, null, overnightRejectionTxtRect, null,
+                        ThemeManager.DrawButtonFrame(gr, background, null, overnightRejectionTxtRect, null,
                                                 AdvancedButtonGroupLocation.Last, true, 7);
                         gr.DrawLine(separatorPen, overnightRejectionTxtRect.Left - 1, overnightRejectionTxtRect.Top + 1
                             , overnightRejectionTxtRect.Left - 1, overnightRejectionTxtRect.Bottom - 1);
@@ -541,7 +541,7 @@ namespace Charting
                                 closeOrderImageRect.Y -= 1;
                                 closeOrderImageRect.X = rightBound;
 
-                                AppHost.AppContext2.DrawButtonRect(gr, backgroundBrush, null, closeOrderImageRect, null,
+                                ThemeManager.DrawButtonFrame(gr, backgroundBrush, null, closeOrderImageRect, null,
                                                            closeOrderRect, true, 7);
 
                                 if (closeOrderRect != AdvancedButtonGroupLocation.First)
@@ -1597,7 +1597,7 @@ namespace Charting
 
         protected static void DrawCloseButton(Graphics gr, Brush backgroundBrush, Pen linePen, Rectangle rect)
         {
-            AppHost.AppContext2.DrawButtonRect(gr, backgroundBrush, null, rect, null, AdvancedButtonGroupLocation.Middle, true, 7);
+            ThemeManager.DrawButtonFrame(gr, backgroundBrush, null, rect, null, AdvancedButtonGroupLocation.Middle, true, 7);
 
             gr.DrawLine(linePen, rect.X + 4, rect.Y + 4, rect.X + 4, rect.Bottom - 4);
             gr.DrawLine(linePen, rect.X + 7, rect.Y + 4, rect.X + 7, rect.Bottom - 4);
@@ -1654,18 +1654,18 @@ namespace Charting
         #region Fields the code above uses
 
         protected internal Rectangle arrowRect;
-        public Pen BuySeparatorPen => AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartVisualTradingBuySeparatorPen;
+        public Pen BuySeparatorPen => ThemeManager.Instance.ActiveTheme.Brushes.ChartVisualTradingBuySeparatorPen;
         public Image CloseOrderImage => closeIcon;
         protected internal Rectangle closeOrderImageRect;
         protected internal AdvancedButtonGroupLocation closeOrderRect;
         protected internal Rectangle leverageRect;
         public SolidBrush MovingPriceBrush => MovingLabelBrush;
-        public static Pen NeutralSeparatorPen => AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartVisualTradingGraySeparatorPen;
+        public static Pen NeutralSeparatorPen => ThemeManager.Instance.ActiveTheme.Brushes.ChartVisualTradingGraySeparatorPen;
         public static Image OvernightImage => overnightButtonImage;
         protected internal Rectangle overnightRect;
         protected internal Rectangle qtyRect;
         public Cursor QuantityCursor => Cursors.Hand;
-        public Pen SellSeparatorPen => AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartVisualTradingSellSeparatorPen;
+        public Pen SellSeparatorPen => ThemeManager.Instance.ActiveTheme.Brushes.ChartVisualTradingSellSeparatorPen;
         public Pen TailPen => LightGrayPen;
         protected internal Rectangle typeRect;
 

@@ -240,13 +240,13 @@ namespace Charting {
             base.ThemeChanged();
             this.LabelFont = AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
             this.ValueFont = AppHost.AppContext2.GetInstance().FontList.GetValueFont();
-            if (this.BackgroundBrush != null) this.BackgroundBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_AdvancedCroshHairBackColor;
-            if (LabelBrush != null) this.LabelBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_AdvancedCroshHairLabelsColor;
-            if (PositiveBrush != null) this.PositiveBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_AdvancedCroshHairDataPositiveColor;
-            if (NegativeBrush != null) this.NegativeBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_AdvancedCroshHairDataNegativeColor;
-            if (DataBrush != null) this.DataBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_AdvancedCroshHairAdditionalDataColor;
-            if (this.PointBrush != null) this.PointBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_ChartPointColor;
-            if (this.HaloBrush != null) this.HaloBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_ChartHaloPenColor;
+            if (this.BackgroundBrush != null) this.BackgroundBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_AdvancedCroshHairBackColor;
+            if (LabelBrush != null) this.LabelBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_AdvancedCroshHairLabelsColor;
+            if (PositiveBrush != null) this.PositiveBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_AdvancedCroshHairDataPositiveColor;
+            if (NegativeBrush != null) this.NegativeBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_AdvancedCroshHairDataNegativeColor;
+            if (DataBrush != null) this.DataBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_AdvancedCroshHairAdditionalDataColor;
+            if (this.PointBrush != null) this.PointBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_ChartPointColor;
+            if (this.HaloBrush != null) this.HaloBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_ChartHaloPenColor;
         }
         //***********************************************
         //***********************************************

@@ -131,17 +131,17 @@ namespace Charting
             this.markerBrush = new SolidBrush(Color.Empty);
             this.slicePaths = new List<GraphicsPath>();
             this.hoveredIndex = -1;
-            this.collapsedBackBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_CollapsedPanelBackColor);
+            this.collapsedBackBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_CollapsedPanelBackColor);
             ThemeChanged();
         }
         #endregion [.constructor's.]
 
         public override void ThemeChanged()
         {
-            this.contentBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.ContentColor);
+            this.contentBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.ContentColor);
             this.contentPen = new Pen(contentBrush);
-            this.collapsedBackBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_CollapsedPanelBackColor);
-            this.tooltipBackgroundBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentBrush;
+            this.collapsedBackBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_CollapsedPanelBackColor);
+            this.tooltipBackgroundBrush = ThemeManager.Instance.ActiveTheme.Brushes.ContentBrush;
         }
         #region [.implement class IWindowablePlugin.]
         #region [.implement override class DockableChartElement method's.]

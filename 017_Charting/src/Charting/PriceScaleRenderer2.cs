@@ -727,9 +727,9 @@ namespace Charting
 
 			// Switch bitmaps are reloaded for the new theme; RedrawMove needs them, so the
 			// constructor calls ThemeChanged through the base class.
-			pathBitmap = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.switcher.path.png", false);
-			circleBitmap = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.switcher.circle_default.png", false);
-			circleHoverBitmap = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.switcher.circle_hover.png", false);
+			pathBitmap = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.switcher.path.png", false);
+			circleBitmap = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.switcher.circle_default.png", false);
+			circleHoverBitmap = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.switcher.circle_hover.png", false);
 		}
 
 		public override void Dispose()

@@ -353,12 +353,12 @@ namespace Charting
 
         public override void ThemeChanged()
         {
-            czp = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_InfoWindowBackColor);
+            czp = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_InfoWindowBackColor);
             // czq is assigned twice, and the theme brush on the next line is the value that
             // remains.
-            czq = czo = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_InfoWindowForeColor);
-            czq = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartToolsDefaultBrush;
-            czr = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartToolsDefaultPen;
+            czq = czo = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_InfoWindowForeColor);
+            czq = ThemeManager.Instance.ActiveTheme.Brushes.ChartToolsDefaultBrush;
+            czr = ThemeManager.Instance.ActiveTheme.Brushes.ChartToolsDefaultPen;
         }
 
         #region Fields

@@ -174,13 +174,13 @@ namespace Charting
             MovingShiftPeriod = 20;
             m_Thickness = 5;
             OffsetFromEnd = 1;
-            m_Settings1 = new SeasonalityLine(true, 7, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SesonalityLine_1_Color);
+            m_Settings1 = new SeasonalityLine(true, 7, ThemeManager.Instance.ActiveTheme.Colors.Chart_SesonalityLine_1_Color);
             // SeasonalityPen is created before ThemeChanged runs because the LineColor setter
             // writes to it.
             m_Settings1.SeasonalityPen = Utils.GetThicknessForSeasonality(m_Settings1.LineColor, (int)m_Settings1.LineWidth, m_Thickness);
-            m_Settings2 = new SeasonalityLine(false, 10, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SesonalityLine_2_Color);
+            m_Settings2 = new SeasonalityLine(false, 10, ThemeManager.Instance.ActiveTheme.Colors.Chart_SesonalityLine_2_Color);
             m_Settings2.SeasonalityPen = Utils.GetThicknessForSeasonality(m_Settings2.LineColor, (int)m_Settings2.LineWidth, m_Thickness);
-            m_Settings3 = new SeasonalityLine(false, 15, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SesonalityLine_3_Color);
+            m_Settings3 = new SeasonalityLine(false, 15, ThemeManager.Instance.ActiveTheme.Colors.Chart_SesonalityLine_3_Color);
             m_Settings3.SeasonalityPen = Utils.GetThicknessForSeasonality(m_Settings3.LineColor, (int)m_Settings3.LineWidth, m_Thickness);
             m_Settings = new List<SeasonalityLine> { m_Settings1, m_Settings2, m_Settings3 };
 
@@ -696,9 +696,9 @@ namespace Charting
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            m_Settings1.LineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SesonalityLine_1_Color;
-            m_Settings2.LineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SesonalityLine_2_Color;
-            m_Settings3.LineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SesonalityLine_3_Color;
+            m_Settings1.LineColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_SesonalityLine_1_Color;
+            m_Settings2.LineColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_SesonalityLine_2_Color;
+            m_Settings3.LineColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_SesonalityLine_3_Color;
 
         }
         #endregion

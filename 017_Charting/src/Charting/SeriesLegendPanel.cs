@@ -61,13 +61,13 @@ namespace Charting
         
         public override void ThemeChanged()
         {
-            this.legendBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_TradePopulationLegendFontColor);
+            this.legendBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_TradePopulationLegendFontColor);
             this.legendFont = AppHost.AppContext2.GetInstance().FontList.GetLegendFont();
             this.footerFont = AppHost.AppContext2.GetInstance().FontList.GetFooterFont();
-            this.nextArrowImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("portfolio_management.diagram.arrow_next_default.png", false);
-            this.nextArrowHover = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("portfolio_management.diagram.arrow_next_hover.png", false);
-            this.prevArrowImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("portfolio_management.diagram.arrow_prev_deafult.png", false);
-            this.prevArrowHover = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("portfolio_management.diagram.arrow_prev_hover.png", false);
+            this.nextArrowImage = ThemeManager.Instance.ActiveTheme.GetBitmap("portfolio_management.diagram.arrow_next_default.png", false);
+            this.nextArrowHover = ThemeManager.Instance.ActiveTheme.GetBitmap("portfolio_management.diagram.arrow_next_hover.png", false);
+            this.prevArrowImage = ThemeManager.Instance.ActiveTheme.GetBitmap("portfolio_management.diagram.arrow_prev_deafult.png", false);
+            this.prevArrowHover = ThemeManager.Instance.ActiveTheme.GetBitmap("portfolio_management.diagram.arrow_prev_hover.png", false);
         }
         
         public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)
@@ -139,7 +139,7 @@ namespace Charting
                         gr.SmoothingMode = smoothingMode;
                         gr.DrawString(text, font, brush, rectangle, stringFormat);
                         linePoint = new Point(position.X, textY + textHeight);
-                        gr.DrawLine(AppHost.AppContext2.GetInstance().AppTheme.Brushes.WindowBorderDefaultPen, linePoint.X, linePoint.Y, linePoint.X + 72, linePoint.Y);
+                        gr.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.WindowBorderDefaultPen, linePoint.X, linePoint.Y, linePoint.X + 72, linePoint.Y);
                     }
                     position = new Point(position.X, position.Y + 10 + textHeight);
                 }
@@ -149,7 +149,7 @@ namespace Charting
             linePoint = new Point(linePoint.X, linePoint.Y + 10 + this.legendFont.Height);
             while (linePoint.Y < 125)
             {
-                gr.DrawLine(AppHost.AppContext2.GetInstance().AppTheme.Brushes.WindowBorderDefaultPen, linePoint.X, linePoint.Y, linePoint.X + 72, linePoint.Y);
+                gr.DrawLine(ThemeManager.Instance.ActiveTheme.Brushes.WindowBorderDefaultPen, linePoint.X, linePoint.Y, linePoint.X + 72, linePoint.Y);
                 linePoint = new Point(linePoint.X, linePoint.Y + 10 + this.legendFont.Height);
             }
             // When no next arrow was drawn its old hit rectangle is cleared, otherwise a click on

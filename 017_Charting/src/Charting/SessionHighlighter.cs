@@ -22,8 +22,8 @@ namespace Charting
         /// </summary>
         public SessionHighlighter()
         {
-            this.lineBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.HighLightSessionColor);
-            this.lineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.HighLightSessionColor;
+            this.lineBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.HighLightSessionColor);
+            this.lineColor = ThemeManager.Instance.ActiveTheme.Colors.HighLightSessionColor;
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace Charting
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.HighlightColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.HighLightSessionColor;
+            this.HighlightColor = ThemeManager.Instance.ActiveTheme.Colors.HighLightSessionColor;
         }
 
         /// <summary>

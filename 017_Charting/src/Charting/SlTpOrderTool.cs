@@ -440,7 +440,7 @@ namespace Charting
                     }
 
                     int size = 0;
-                    AppContext2.DrawButtonRect(gr, b, null, new Rectangle(fwq.X, fwq.Y - 1, fwq.Width, fwq.Height + 1), null, AdvancedButtonGroupLocation.None, true, 7);
+                    ThemeManager.DrawButtonFrame(gr, b, null, new Rectangle(fwq.X, fwq.Y - 1, fwq.Width, fwq.Height + 1), null, AdvancedButtonGroupLocation.None, true, 7);
                     gr.DrawLine(lp, fwq.Right - 1, fwq.Top, fwq.Right - 1, fwq.Bottom - 1);
                     gr.DrawString(ftk.ToString(), fva, Brushes.White, fwq, StringFormats.CenterCenter);
                     
@@ -509,7 +509,7 @@ namespace Charting
                                 fto.Y -= 1;
                                 fto.X = startX;
 
-                                AppContext2.DrawButtonRect(gr, breakevenBrush, null, fto, null, AdvancedButtonGroupLocation.Last, true, 7);
+                                ThemeManager.DrawButtonFrame(gr, breakevenBrush, null, fto, null, AdvancedButtonGroupLocation.Last, true, 7);
                                 gr.DrawLine(lp, fto.Left - 1, fto.Top + 1, fto.Left - 1, fto.Bottom - 1);
                                 gr.DrawImageUnscaled(fvk, fto.AdjustPositionToSize(fvk.Size));
                                 // After the breakeven button, the cancel button is drawn without
@@ -526,7 +526,7 @@ namespace Charting
                                 fwu.Y -= 1;
                                 fwu.X = startX;
 
-                                AppContext2.DrawButtonRect(gr, b, null, fwu, null, fwv, true, 7);
+                                ThemeManager.DrawButtonFrame(gr, b, null, fwu, null, fwv, true, 7);
 
                                 if (fwv != AdvancedButtonGroupLocation.None)
                                     gr.DrawLine(lp, fwu.Left - 1, fwu.Top + 1, fwu.Left - 1, fwu.Bottom - 1);
@@ -1091,7 +1091,7 @@ namespace Charting
         protected internal Font fva => LabelFont;
         protected internal Image fvh => overnightButtonImage;
         protected internal Image fvi => closeIcon;
-        protected internal Image fvk => AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
+        protected internal Image fvk => ThemeManager.Instance.ActiveTheme.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
         protected internal Brush fuy => BuyPriceBrush;
         protected internal Brush fuz => SellPriceBrush;
         protected internal Brush fvp => SellBackground;

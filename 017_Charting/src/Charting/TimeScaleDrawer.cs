@@ -228,7 +228,7 @@ namespace Charting {
                                 if (this.drx.dst) {
                                     separatePen = this.drx.dsz;
                                     tickPen = this.drx.dtd;
-                                    color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DaySeparateColor;
+                                    color = ThemeManager.Instance.ActiveTheme.Colors.Chart_DaySeparateColor;
                                     labelText = "D";
                                 }
                                 break;
@@ -237,7 +237,7 @@ namespace Charting {
                                 if (this.drx.dss) {
                                     separatePen = this.drx.dta;
                                     tickPen = this.drx.dte;
-                                    color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WeekSeparateColor;
+                                    color = ThemeManager.Instance.ActiveTheme.Colors.Chart_WeekSeparateColor;
                                     labelText = "W";
                                 }
                                 break;
@@ -246,7 +246,7 @@ namespace Charting {
                                 if (this.drx.dsq) {
                                     separatePen = this.drx.dtb;
                                     tickPen = this.drx.dtf;
-                                    color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_MonthSeparateColor;
+                                    color = ThemeManager.Instance.ActiveTheme.Colors.Chart_MonthSeparateColor;
                                     labelText = "M";
                                 }
                                 break;
@@ -255,7 +255,7 @@ namespace Charting {
                                 if (this.drx.dsr) {
                                     separatePen = this.drx.dtc;
                                     tickPen = this.drx.dtg;
-                                    color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_YearSeparateColor;
+                                    color = ThemeManager.Instance.ActiveTheme.Colors.Chart_YearSeparateColor;
                                     labelText = "Y";
                                 }
                                 break;

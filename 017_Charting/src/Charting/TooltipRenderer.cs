@@ -46,8 +46,8 @@ namespace Charting
         public virtual void ThemeChanged()
         {
             string toolKey = ImageKey ?? string.Empty;
-            DefaultImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.new_toolbar." + toolKey + ".png", false);
-            CheckedImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.new_toolbar." + toolKey + "_checked.png", false);
+            DefaultImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.new_toolbar." + toolKey + ".png", false);
+            CheckedImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.new_toolbar." + toolKey + "_checked.png", false);
         }
 
         /// <summary>

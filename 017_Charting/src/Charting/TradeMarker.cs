@@ -135,7 +135,7 @@ namespace Charting
                 // Centres the label on the 14 px icon: with a 60 px label, X shifts left by 23.
                 descriptionPoint.X -= (descriptionPoint.Width - 14) / 2;
 
-				AppContext2.DrawButtonRect(gr, isBuyTrade ? TradingChartTool.BuyLabelBrush : TradingChartTool.SellLabelBrush, null,  descriptionPoint, null, com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None, true, 7);
+				ThemeManager.DrawButtonFrame(gr, isBuyTrade ? TradingChartTool.BuyLabelBrush : TradingChartTool.SellLabelBrush, null,  descriptionPoint, null, com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None, true, 7);
 				
 				gr.DrawString(this.DescriptionText(), TradingChartTool.LabelFont, System.Drawing.Brushes.White, descriptionPoint, Localization.TextFormats.CenterCenter);
             }
@@ -145,7 +145,7 @@ namespace Charting
             {
                 Rectangle r = new Rectangle(this.labelX - 13, this.labelY - 13, 38, 38);
 
-                gr.DrawEllipse(new Pen(AppContext2.GetInstance().AppTheme.Colors.Chart_ToolsSelectionColor), r);
+                gr.DrawEllipse(new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_ToolsSelectionColor), r);
             }
 
             // A small triangle pointing right, with its tip at the trade's time and price.

@@ -130,7 +130,7 @@ namespace Charting
         /// </summary>
         private static void InitializeLineResources()
         {
-            var theme = AppHost.AppContext2.GetInstance().AppTheme;
+            var theme = ThemeManager.Instance.ActiveTheme;
             var colors = theme.Colors;
             var brushes = theme.Brushes;
 

@@ -45,9 +45,9 @@ namespace Charting
         /// </summary>
         static TradingChartTool()
         {
-            themeStyle = AppHost.AppContext2.GetInstance().__nc0c339170ebaa2456c605a1a();
+            themeStyle = ThemeManager.Instance.ThemeCode;
             InitializeResources();
-            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(InitializeResources, false);
+            ThemeManager.Instance.AddBaseThemeHandler(InitializeResources, false);
         }
 
         protected override ToolState CreateSetection() => new SelectionState(this);
@@ -62,8 +62,8 @@ namespace Charting
             grayPen = new Pen(Color.Gray);
 
             grayBrush = new SolidBrush(Color.Gray);
-            buyBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor);
-            sellBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor);
+            buyBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.BuyColor);
+            sellBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.SellColor);
 
             // Matrix33 scales the alpha channel, so 0.5 draws the label images at half opacity for
             // the faded variants.
@@ -73,8 +73,8 @@ namespace Charting
             };
             var imageAttributes = new System.Drawing.Imaging.ImageAttributes();
             imageAttributes.SetColorMatrix(colorMatrix);
-            buyLabelImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("p_visual_trading.trade_label_buy.png", false);
-            sellLabelImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("p_visual_trading.trade_label_sell.png", false);
+            buyLabelImage = ThemeManager.Instance.ActiveTheme.GetBitmap("p_visual_trading.trade_label_buy.png", false);
+            sellLabelImage = ThemeManager.Instance.ActiveTheme.GetBitmap("p_visual_trading.trade_label_sell.png", false);
             // The faded copies are the same size as the source label, drawn pixel for pixel
             // through the half-alpha attributes.
             buyLabelImageFaded = new Bitmap(buyLabelImage.Width, buyLabelImage.Height);
@@ -85,38 +85,38 @@ namespace Charting
             Graphics grN = Graphics.FromImage(sellLabelImageFaded);
             grN.DrawImage(sellLabelImage, new Rectangle(0, 0, sellLabelImage.Width, sellLabelImage.Height), 0, 0, sellLabelImage.Width, sellLabelImage.Height, GraphicsUnit.Pixel, imageAttributes);
             grN.Dispose();
-            hoverCursor = AppHost.AppContext2.GetInstance().AppTheme.GetCursor(AppHost.AppContext2.GetInstance().AppTheme.Chart_BilletHoverCursor);
-            sellBackgroundActive = ChartStyles.ColorUtils.Convert(AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor);
-            sellBackgroundDefault = ChartStyles.ColorUtils.Convert(AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_sellBackgroundDefaultColor);
+            hoverCursor = ThemeManager.Instance.ActiveTheme.GetCursor(ThemeManager.Instance.ActiveTheme.Chart_BilletHoverCursor);
+            sellBackgroundActive = ChartStyles.ColorUtils.Convert(ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor);
+            sellBackgroundDefault = ChartStyles.ColorUtils.Convert(ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_sellBackgroundDefaultColor);
             sellTextBrush = new SolidBrush(Color.White);
             sellTextActiveBrush = new SolidBrush(Color.White);
-            sellHoverBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor);
-            labelTextBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.LabelForeBrush;
-            labelTextActiveBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush;
-            buyBackgroundActive = ChartStyles.ColorUtils.Convert(AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_buyBackgroundActiveColor);
-            buyBackgroundDefault = ChartStyles.ColorUtils.Convert(AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_buyBackgroundDefaultColor);
-            buyBorderBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_buySeparatorColor);
-            sellBorderBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_sellSeparatorColor);
+            sellHoverBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor);
+            labelTextBrush = ThemeManager.Instance.ActiveTheme.Brushes.LabelForeBrush;
+            labelTextActiveBrush = ThemeManager.Instance.ActiveTheme.Brushes.ContentTextBrush;
+            buyBackgroundActive = ChartStyles.ColorUtils.Convert(ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_buyBackgroundActiveColor);
+            buyBackgroundDefault = ChartStyles.ColorUtils.Convert(ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_buyBackgroundDefaultColor);
+            buyBorderBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_buySeparatorColor);
+            sellBorderBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_sellSeparatorColor);
             buyBorderPen = new Pen(buyBorderBrush);
             sellBorderPen = new Pen(sellBorderBrush);
             buyTextBrush = new SolidBrush(Color.White);
             buyTextActiveBrush = new SolidBrush(Color.White);
-            buyHoverBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_buyBackgroundActiveColor);
-            separatorBrush = new SolidBrush(AppHost.AppContext2.GetInstance().AppTheme.Colors.ChartVisualTrading_graySeparatorColor);
-            profitBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.TableValueUpForeBrush;
-            lossBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.TableValueDownForeBrush;
-            positionIcon = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("p_visual_trading.scalper_position_white.png", false);
-            orderIcon = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("p_visual_trading.scalper_order_white.png", false);
-            overnightButtonImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", false);
+            buyHoverBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_buyBackgroundActiveColor);
+            separatorBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_graySeparatorColor);
+            profitBrush = ThemeManager.Instance.ActiveTheme.Brushes.TableValueUpForeBrush;
+            lossBrush = ThemeManager.Instance.ActiveTheme.Brushes.TableValueDownForeBrush;
+            positionIcon = ThemeManager.Instance.ActiveTheme.GetBitmap("p_visual_trading.scalper_position_white.png", false);
+            orderIcon = ThemeManager.Instance.ActiveTheme.GetBitmap("p_visual_trading.scalper_order_white.png", false);
+            overnightButtonImage = ThemeManager.Instance.ActiveTheme.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", false);
             // These two bitmaps are cloned, so the tool holds its own copies rather than the
             // instances returned by the theme.
-            trailingIcon = (Image)AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("components.sl_tp.10x14_tr_default.png", false).Clone();
-            menuButtonImage = (Image)AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("components.buttons.14x22_three_dots_button.png", false).Clone();
-            closeIcon = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("p_visual_trading.icon_close.png", false);
-            closeLinkedIcon = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("p_visual_trading.icon_close_linked.png", false);
-            linkedOrderIcon = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("p_visual_trading.icon_linked_order.png", false);
-            linkepriviTecltIcon = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("p_visual_trading.icon_linked_order_alt.png", false);
-            overnightButtonCheckedImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_checked.png", false);
+            trailingIcon = (Image)ThemeManager.Instance.ActiveTheme.GetBitmap("components.sl_tp.10x14_tr_default.png", false).Clone();
+            menuButtonImage = (Image)ThemeManager.Instance.ActiveTheme.GetBitmap("components.buttons.14x22_three_dots_button.png", false).Clone();
+            closeIcon = ThemeManager.Instance.ActiveTheme.GetBitmap("p_visual_trading.icon_close.png", false);
+            closeLinkedIcon = ThemeManager.Instance.ActiveTheme.GetBitmap("p_visual_trading.icon_close_linked.png", false);
+            linkedOrderIcon = ThemeManager.Instance.ActiveTheme.GetBitmap("p_visual_trading.icon_linked_order.png", false);
+            linkepriviTecltIcon = ThemeManager.Instance.ActiveTheme.GetBitmap("p_visual_trading.icon_linked_order_alt.png", false);
+            overnightButtonCheckedImage = ThemeManager.Instance.ActiveTheme.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_checked.png", false);
             moveCursorImage = Assets.ImageCache.Load("p_visual_trading.cursor-move.png", 0, 0);
             moveCursorActiveImage = Assets.ImageCache.Load("p_visual_trading.cursor-move-active.png", 0, 0);
             InitializeLineResources();

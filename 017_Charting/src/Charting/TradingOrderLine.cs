@@ -283,7 +283,7 @@ namespace Charting
                         m_CloseRectangle.Height += 1;
                         m_CloseRectangle.Y -= 1;
                         m_CloseRectangle.X = m_InfoRectangle.Right;
-                        AppContext2.DrawButtonRect(gr, bgBrush, null, m_CloseRectangle, null,
+                        ThemeManager.DrawButtonFrame(gr, bgBrush, null, m_CloseRectangle, null,
                             AdvancedButtonGroupLocation.Last, true, 7);
                         gr.DrawImageUnscaled(closeImage, App.Runtime.ThemeManager.CenterImageOrigin(m_CloseRectangle, closeImage.Size));
                     }
@@ -750,7 +750,7 @@ namespace Charting
                 ? TradingChartTool.FuturesStyleBrush
                 : TradingChartTool.CfdStyleBrush;
 
-            AppContext2.DrawButtonRect(gr, backBrush, null, linkRectangle, null,
+            ThemeManager.DrawButtonFrame(gr, backBrush, null, linkRectangle, null,
                 AdvancedButtonGroupLocation.First, true, 7);
 
             gr.DrawImageUnscaledAndClipped(

@@ -429,9 +429,9 @@ namespace Charting
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            lines[0].LineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
-            lines[1].LineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VWAPRenderer_Line2Color;
-            lines[2].LineColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VWAPRenderer_Line3Color;
+            lines[0].LineColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_VWAPRenderer_Line1Color;
+            lines[1].LineColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_VWAPRenderer_Line2Color;
+            lines[2].LineColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_VWAPRenderer_Line3Color;
         }
 
         public override void Localize()

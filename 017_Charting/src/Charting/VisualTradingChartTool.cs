@@ -314,10 +314,10 @@ namespace Charting
             _toolsGroups = new Hashtable();
             _validTrades = new Dictionary<int, List<Charting.TradeMarker>>();
             _validTradesInverted = new Dictionary<int, List<Charting.TradeMarker>>();
-            _positionBuyStylePen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor), 0);
-            _positionSellStylePen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor), 0);
-            _orderBuyStylePen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor), 4);
-            _orderSellStylePen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor), 4);
+            _positionBuyStylePen = Utils.ApplyLineStyle(new Pen(ThemeManager.Instance.ActiveTheme.Colors.BuyColor), 0);
+            _positionSellStylePen = Utils.ApplyLineStyle(new Pen(ThemeManager.Instance.ActiveTheme.Colors.SellColor), 0);
+            _orderBuyStylePen = Utils.ApplyLineStyle(new Pen(ThemeManager.Instance.ActiveTheme.Colors.BuyColor), 4);
+            _orderSellStylePen = Utils.ApplyLineStyle(new Pen(ThemeManager.Instance.ActiveTheme.Colors.SellColor), 4);
             _orderBuyStyleIndex = 4;
             _orderSellStyleIndex = 4;
             _showOrders = true;
@@ -351,7 +351,7 @@ namespace Charting
         {
             LoadCursors();
             //update mouse icon after theme change
-            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(LoadCursors, false);
+            ThemeManager.Instance.AddBaseThemeHandler(LoadCursors, false);
         }
         #endregion
 
@@ -703,7 +703,7 @@ namespace Charting
                             // measuring 20 px gives 50 px.
                             int hwidth = (int)Math.Max(gr.MeasureString(buytxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(window.ClientRectangle.Right - hwidth - 3, lineY - 18, hwidth, 16);
-                            AppHost.AppContext2.DrawButtonRect(gr, _quickTradeInfo.Side == SideBuy ? TradingChartTool.BuyLineBrush : TradingChartTool.SellLineBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
+                            ThemeManager.DrawButtonFrame(gr, _quickTradeInfo.Side == SideBuy ? TradingChartTool.BuyLineBrush : TradingChartTool.SellLineBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
                             gr.DrawString(Instrument.formatPrice(_quickTransactionValue, true), TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);
                         }
                         // The left button maps to the buy hint and the right button to the sell
@@ -737,14 +737,14 @@ namespace Charting
                         {
                             int hwidth = (int)Math.Max(gr.MeasureString(buytxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(_mouseLocation.X - hwidth - 10, _mouseLocation.Y - 24, hwidth, 16);
-                            AppHost.AppContext2.DrawButtonRect(gr, buybrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
+                            ThemeManager.DrawButtonFrame(gr, buybrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
                             gr.DrawString(buytxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);
                         }
                         if (sellbrush != null)
                         {
                             int hwidth = (int)Math.Max(gr.MeasureString(selltxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(_mouseLocation.X + 10, _mouseLocation.Y - 24, hwidth, 16);
-                            AppHost.AppContext2.DrawButtonRect(gr, sellbrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
+                            ThemeManager.DrawButtonFrame(gr, sellbrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
                             gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);
                         }
                         // In drag-trade mode a step counter is shown below the cursor: 1/2 before
@@ -759,7 +759,7 @@ namespace Charting
                             if (!string.IsNullOrEmpty(selltxt))
                             {
                                 labelrect = new Rectangle(_mouseLocation.X + 10, _mouseLocation.Y + 12, 50, 16);
-                                AppHost.AppContext2.DrawButtonRect(gr, TradingChartTool.MultiplierBackgroundBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
+                                ThemeManager.DrawButtonFrame(gr, TradingChartTool.MultiplierBackgroundBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
                                 gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);
                             }
                         }
@@ -1240,7 +1240,7 @@ namespace Charting
         #region private mehtods
         public static void LoadCursors()
         {
-            _quickTradingCursor = new Cursor(AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.cursors.buySellCursor.png", false).GetHicon());
+            _quickTradingCursor = new Cursor(ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.cursors.buySellCursor.png", false).GetHicon());
         }
 
 
@@ -1249,8 +1249,8 @@ namespace Charting
             base.ThemeChanged();
             // Buy and sell colours follow the theme. A colour set in the properties is replaced on
             // theme change.
-            _positionBuyStylePen.Color = _orderBuyStylePen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor;
-            _positionSellStylePen.Color = _orderSellStylePen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor;
+            _positionBuyStylePen.Color = _orderBuyStylePen.Color = ThemeManager.Instance.ActiveTheme.Colors.BuyColor;
+            _positionSellStylePen.Color = _orderSellStylePen.Color = ThemeManager.Instance.ActiveTheme.Colors.SellColor;
         }
         #endregion
 

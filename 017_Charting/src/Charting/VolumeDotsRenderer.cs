@@ -193,8 +193,8 @@ namespace Charting
 
 		public override void ThemeChanged()
 		{
-			this.buyBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.BuyColor;
-			this.sellBrush.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.SellColor;
+			this.buyBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.BuyColor;
+			this.sellBrush.Color = ThemeManager.Instance.ActiveTheme.Colors.SellColor;
 			this.buyHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.buyBrush.Color, 50);
 			this.sellHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.sellBrush.Color, 50);
 		}

@@ -561,7 +561,7 @@ namespace Charting
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            ThemeColors currentThemeColors = AppHost.AppContext2.GetInstance().AppTheme.Colors;
+            ThemeColors currentThemeColors = ThemeManager.Instance.ActiveTheme.Colors;
             // New brushes are created for the current theme colours. callBack later edits the
             // colours of these same brush objects.
             fixedColorBrush = ChartStyles.BrushFactory.CreateSolidBrush(currentThemeColors.Chart_VolumeFixedColor);
@@ -569,7 +569,7 @@ namespace Charting
             downBrush = ChartStyles.BrushFactory.CreateSolidBrush(currentThemeColors.Chart_VolumeDownColor);
             textColor = currentThemeColors.Chart_VolumeBarFontColor;
             textFont = AppHost.AppContext2.GetInstance().FontList.GetChartVolumeBarFont();
-            movingAverageLine = new ChartStyles.LineStyle(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeBars_MovingAverageColor, 0, 1);
+            movingAverageLine = new ChartStyles.LineStyle(ThemeManager.Instance.ActiveTheme.Colors.Chart_VolumeBars_MovingAverageColor, 0, 1);
         }
 
         public override ArrayList Properties

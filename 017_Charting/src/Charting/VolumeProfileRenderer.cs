@@ -1560,14 +1560,14 @@ namespace Charting
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			FontColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeBarFontColor;
-			MaxValueColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeProfileMaxValueColor;
-			NegativeColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeProfileNegativeValueColor;
-			PositiveColor = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_VolumeProfilePositiveValueColor;
+			FontColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_VolumeBarFontColor;
+			MaxValueColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_VolumeProfileMaxValueColor;
+			NegativeColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_VolumeProfileNegativeValueColor;
+			PositiveColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_VolumeProfilePositiveValueColor;
 			font = AppHost.AppContext2.GetInstance().FontList.GetChartFont();
 			if (dateRangeRenderer != null)
 			{
-				dateRangeRenderer.RangeSeries.Color = ((Docking == DockStyle.Right) ? AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_RightVolumeProfileDateRangeColor : AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_LeftVolumeProfileDateRangeColor);
+				dateRangeRenderer.RangeSeries.Color = ((Docking == DockStyle.Right) ? ThemeManager.Instance.ActiveTheme.Colors.Chart_RightVolumeProfileDateRangeColor : ThemeManager.Instance.ActiveTheme.Colors.Chart_LeftVolumeProfileDateRangeColor);
 			}
 		}
 		public override void Localize()

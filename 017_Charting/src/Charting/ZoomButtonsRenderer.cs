@@ -56,7 +56,7 @@ namespace Charting
 		static ZoomButtonsRenderer()
 		{
 			LoadIcons();
-			AppHost.AppContext2.GetInstance().AddThemeChangedHandler(LoadIcons, true);
+			ThemeManager.Instance.AddBaseThemeHandler(LoadIcons, true);
 		}
 
 		/// <summary>
@@ -338,7 +338,7 @@ namespace Charting
 		{
 			base.ThemeChanged();
 
-			var colors = AppHost.AppContext2.GetInstance().AppTheme.Colors;
+			var colors = ThemeManager.Instance.ActiveTheme.Colors;
 			_buttonBackgroundColor = ChartStyles.ThemeColorConverter.ToBrush(colors.Chart_ZoomRenderer_BackgroundDefaultColor);
 			_buttonBackgroundHoverColor = ChartStyles.ThemeColorConverter.ToBrush(colors.Chart_ZoomRenderer_BackgroundHoverColor);
 			_buttonBorderDefaultColorLine = ChartStyles.ThemeColorConverter.ToPen(colors.Chart_ZoomRenderer_BorderDefaultColor);
@@ -362,7 +362,7 @@ namespace Charting
 		/// </summary>
 		public static void LoadIcons()
 		{
-			var theme = AppHost.AppContext2.GetInstance().AppTheme;
+			var theme = ThemeManager.Instance.ActiveTheme;
 			_zoomInDisabledBitmap = theme.GetBitmap(@"h_chart.advanced_chart.16x16_icon_zoom_in_disable_noarrow.png", false);
 			_zoomInDefaultBitmap = theme.GetBitmap(@"h_chart.advanced_chart.16x16_icon_zoom_in_default.png", false);
 			_zoomInHoverBitmap = theme.GetBitmap(@"h_chart.advanced_chart.16x16_icon_zoom_in_hover.png", false);

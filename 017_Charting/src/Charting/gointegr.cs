@@ -342,8 +342,8 @@ namespace Charting
             InfoItem.ThemeChanged();
 
             timelineFont = AppHost.AppContext2.GetInstance().FontList.GetFont();
-            tooltipTextBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.TooltipForeBrush;
-            tooltipBorderPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.WindowActiveBorderPen;
+            tooltipTextBrush = ThemeManager.Instance.ActiveTheme.Brushes.TooltipForeBrush;
+            tooltipBorderPen = ThemeManager.Instance.ActiveTheme.Brushes.WindowActiveBorderPen;
             infoItemBounds.Height = timelineFont.Height;
             // The preview uses a fixed 4 pt info font so its cluster text stays tiny. callBack
             // sets it again after settings are applied.

@@ -243,7 +243,7 @@ namespace Charting2
                 return;
             using (var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
             {
-                gr.DrawString(message, chart.Font, AppHost.AppContext2.GetInstance().AppTheme.Brushes.ContentTextBrush, chart.ClientRectangle, format);
+                gr.DrawString(message, chart.Font, ThemeManager.Instance.ActiveTheme.Brushes.ContentTextBrush, chart.ClientRectangle, format);
             }
         }
     }

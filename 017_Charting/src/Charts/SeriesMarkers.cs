@@ -164,7 +164,7 @@ namespace Charts
         gr.SetClip(clip);
         return;
       }
-      AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, rectangle, 4, string.Empty, (Brush) this.markerBrush, Color.Empty, this.markerPen, false, (StringFormat) null, (Font) null, false, false);
+      ThemeManager.DrawRoundedPanelCorners(gr, rectangle, 4, string.Empty, (Brush) this.markerBrush, Color.Empty, this.markerPen, false, (StringFormat) null, (Font) null, false, false);
       // Nudged down 1 px to centre the text in the 2 px taller box.
       ++rectangle.Y;
       gr.DrawString(str, this.labelFont, this.labelBrush, (RectangleF) rectangle, App.Shared.TextFormats.CenterFormat);

@@ -65,7 +65,7 @@ namespace Charts
     public override void ThemeChanged()
     {
       base.ThemeChanged();
-      this.zeroLinePen = new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.AccountPerformance_AgregatePlChartZeroLineColor, 1f);
+      this.zeroLinePen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.AccountPerformance_AgregatePlChartZeroLineColor, 1f);
     }
   }
 }

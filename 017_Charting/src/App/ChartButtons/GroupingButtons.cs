@@ -212,7 +212,7 @@ namespace App.ChartButtons
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            com.TalnoNor.Trading.Theme theme = AppHost.AppContext2.GetInstance().AppTheme;
+            com.TalnoNor.Trading.Theme theme = ThemeManager.Instance.ActiveTheme;
             _cumOpsLocal = theme.GetBitmap("h_chart.cumulative_pl_chart.operations_default.png", false);
             _cumOpsHover = theme.GetBitmap("h_chart.cumulative_pl_chart.operations_hover.png", false);
             _cumOpsSelect = theme.GetBitmap("h_chart.cumulative_pl_chart.operations_selected.png", false);

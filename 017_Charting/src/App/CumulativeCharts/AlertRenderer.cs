@@ -142,10 +142,10 @@ namespace App.CumulativeCharts
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			crossHistoryBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertNormalBrush;
-			crossOverBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertHoveredBrush;
-			crossROBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertDisabledBrush;
-			addNewAlertIconBmp = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.bell.png", App.Runtime.ScaleMode.Default);
+			crossHistoryBrush = ThemeManager.Instance.ActiveTheme.Brushes.ChartAlertNormalBrush;
+			crossOverBrush = ThemeManager.Instance.ActiveTheme.Brushes.ChartAlertHoveredBrush;
+			crossROBrush = ThemeManager.Instance.ActiveTheme.Brushes.ChartAlertDisabledBrush;
+			addNewAlertIconBmp = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.alerts.bell.png", App.Runtime.ScaleMode.Default);
 			// Cleared so the next mouse move lays the button out again with the new theme.
 			addNewAlertRect = Rectangle.Empty;
 		}

@@ -65,7 +65,7 @@ namespace App.CumulativeCharts
         static BarPatternRenderer()
         {
             LoadBitmaps();
-            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(LoadBitmaps, false);
+            ThemeManager.Instance.AddBaseThemeHandler(LoadBitmaps, false);
         }
         public BarPatternRenderer(AppHost.AppContext application, AdvancedChartControl chart)
         {
@@ -93,7 +93,7 @@ namespace App.CumulativeCharts
             upBrush = new SolidBrush(upColor);
             upPen = new Pen(upColor);
 
-            daySeparatorPen = Utils.ApplyLineStyle(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_DaySeparateColor), 1);
+            daySeparatorPen = Utils.ApplyLineStyle(new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_DaySeparateColor), 1);
 
             Localize();
             ThemeChanged();
@@ -449,14 +449,14 @@ namespace App.CumulativeCharts
             UpColor = Color.Green;
             DownColor = Color.Red;
 
-            dateRange.Settings.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarPatternSelectionColor;
+            dateRange.Settings.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_BarPatternSelectionColor;
         }
 
         static void LoadBitmaps()
         {
-            arrowUpBitmap = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.7x7_bar_patern_arrow_up.png", false);
-            arrowDownBitmap = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.7x7_bar_patern_arrow_down.png", false);
-            addLineBitmap = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.7x7_bar_patern_add_line.png", false);
+            arrowUpBitmap = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.7x7_bar_patern_arrow_up.png", false);
+            arrowDownBitmap = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.7x7_bar_patern_arrow_down.png", false);
+            addLineBitmap = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.7x7_bar_patern_add_line.png", false);
         }
 
         public override void Dispose()

@@ -149,9 +149,9 @@ namespace App.CumulativeCharts {
                 gr.DrawLine(rangeSettings.pen, sx, stick.CollapserRect.Bottom, sx, areaRect.Bottom);
                 gr.DrawLine(new Pen(fillColor, 7), sx, stick.CollapserRect.Bottom, sx, areaRect.Bottom);
 
-                AppHost.AppContext2.DrawRoundedRectangle(gr, collapserRect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen, false, null, null, false, false);
+                AppHost.AppContext2.DrawRoundedRectangle(gr, collapserRect, 2, (string)null, borderColor, borderColor, ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen, false, null, null, false, false);
 
-                AppHost.AppContext2.DrawRoundedRectangle(gr, stick.CollapserRect, 2, "...", rangeSettings.Color, rangeSettings.Color, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen, false, null, null, false, false);
+                AppHost.AppContext2.DrawRoundedRectangle(gr, stick.CollapserRect, 2, "...", rangeSettings.Color, rangeSettings.Color, ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen, false, null, null, false, false);
 
                 if (stick.Side == StickSide.Stop)
                 {
@@ -198,7 +198,7 @@ namespace App.CumulativeCharts {
                 if (rect.Left > areaRect.Left && rect.Right < areaRect.Right)
                 {
 
-                    AppHost.AppContext2.DrawRoundedRectangle(gr, rect, 2, (string)null, borderColor, borderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen, false, null, null, false, false);
+                    AppHost.AppContext2.DrawRoundedRectangle(gr, rect, 2, (string)null, borderColor, borderColor, ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeScalePlateBackgroundColor, rangeSettings.pen, false, null, null, false, false);
 
                     rect.Y++;
                     gr.DrawString(str, labelFont, new SolidBrush(Color.White), rect, global::Localization.TextFormats.CenterCenter);
@@ -396,7 +396,7 @@ namespace App.CumulativeCharts {
             base.ThemeChanged();
             // labelFont is assigned twice; the second assignment is the one that stays.
             labelFont = AppHost.AppContext2.GetInstance().FontList.GetDefaultFont();
-            selectionPen.Color = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ToolsSelectionColor;
+            selectionPen.Color = ThemeManager.Instance.ActiveTheme.Colors.Chart_ToolsSelectionColor;
             labelFont = AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
         }
         /// <summary>
@@ -406,12 +406,12 @@ namespace App.CumulativeCharts {
         static DateRangeRenderer()
         {
             LoadThemeImages();
-            AppHost.AppContext2.GetInstance().AddThemeChangedHandler(LoadThemeImages, false);
+            ThemeManager.Instance.AddBaseThemeHandler(LoadThemeImages, false);
         }
         static void LoadThemeImages()
         {
-            leftArrowImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.7x7_date_range_arrow_left.png", false);
-            rightArrowImage = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.advanced_chart.7x7_date_range_arrow_right.png", false);
+            leftArrowImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.7x7_date_range_arrow_left.png", false);
+            rightArrowImage = ThemeManager.Instance.ActiveTheme.GetBitmap("h_chart.advanced_chart.7x7_date_range_arrow_right.png", false);
         }
     }
 }

@@ -114,8 +114,8 @@ namespace App.CumulativeCharts
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            _borderPen = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartToolSelectorRectPen;
-            _borderFill = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartToolSelectorRectBrush;
+            _borderPen = ThemeManager.Instance.ActiveTheme.Brushes.ChartToolSelectorRectPen;
+            _borderFill = ThemeManager.Instance.ActiveTheme.Brushes.ChartToolSelectorRectBrush;
         }
 
         internal override Cursor GetCursor(ChartHitMouseEventArgs e)

@@ -85,7 +85,7 @@ namespace App.CumulativeCharts
                     pgain.Add(new Point(pgain[0].X, zero));
 
                     gr.FillPolygon(_pgbrush, pgain.ToArray());
-                    gr.DrawLines(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueUpForeColor), pgain.ToArray());
+                    gr.DrawLines(new Pen(ThemeManager.Instance.ActiveTheme.Colors.TableValueUpForeColor), pgain.ToArray());
                 }
                 if (plost.Count > 0)
                 {
@@ -93,7 +93,7 @@ namespace App.CumulativeCharts
                     plost.Add(new Point(plost[0].X, zero));
 
                     gr.FillPolygon(_plbrush, plost.ToArray());
-                    gr.DrawLines(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueDownForeColor), plost.ToArray());
+                    gr.DrawLines(new Pen(ThemeManager.Instance.ActiveTheme.Colors.TableValueDownForeColor), plost.ToArray());
                 }
 
                 Rectangle cRect = window.ClientRectangle;
@@ -102,7 +102,7 @@ namespace App.CumulativeCharts
                 int XLeft = cRect.X + xOffset;
                 int XRight = cRect.X + xOffset + cRect.Width;
 
-                gr.DrawLine(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_GridPriceColor),
+                gr.DrawLine(new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_GridPriceColor),
                     new Point(XLeft, zero),
                     new Point(XRight, zero));
 
@@ -110,11 +110,11 @@ namespace App.CumulativeCharts
 
                 // A short axis tick in the gain colour marks the upper half; the loss-coloured one
                 // marks the lower half.
-                gr.DrawLine(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueUpForeColor), new Point(XLeft, YTop), new Point(XLeft, zero));
+                gr.DrawLine(new Pen(ThemeManager.Instance.ActiveTheme.Colors.TableValueUpForeColor), new Point(XLeft, YTop), new Point(XLeft, zero));
 
                 YTop = cRect.Y;
 
-                gr.DrawLine(new Pen(AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueDownForeColor), new Point(XLeft, zero), new Point(XLeft, cRect.Y + cRect.Height));
+                gr.DrawLine(new Pen(ThemeManager.Instance.ActiveTheme.Colors.TableValueDownForeColor), new Point(XLeft, zero), new Point(XLeft, cRect.Y + cRect.Height));
             }
             catch (Exception e)
             {
@@ -140,14 +140,14 @@ namespace App.CumulativeCharts
             base.ThemeChanged();
             // The brushes take the theme's up and down colours at alpha 180, so the fill is
             // translucent. They are rebuilt on every theme change.
-            Color b = Color.FromArgb(180, AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueUpForeColor.R,
-                      AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueUpForeColor.G,
-                      AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueUpForeColor.B);
+            Color b = Color.FromArgb(180, ThemeManager.Instance.ActiveTheme.Colors.TableValueUpForeColor.R,
+                      ThemeManager.Instance.ActiveTheme.Colors.TableValueUpForeColor.G,
+                      ThemeManager.Instance.ActiveTheme.Colors.TableValueUpForeColor.B);
             _pgbrush = new SolidBrush(b);
 
-             b = Color.FromArgb(180, AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueDownForeColor.R,
-                      AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueDownForeColor.G,
-                      AppHost.AppContext2.GetInstance().AppTheme.Colors.TableValueDownForeColor.B);
+             b = Color.FromArgb(180, ThemeManager.Instance.ActiveTheme.Colors.TableValueDownForeColor.R,
+                      ThemeManager.Instance.ActiveTheme.Colors.TableValueDownForeColor.G,
+                      ThemeManager.Instance.ActiveTheme.Colors.TableValueDownForeColor.B);
 
             _plbrush = new SolidBrush(b);
         }
