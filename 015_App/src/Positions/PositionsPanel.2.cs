@@ -276,7 +276,7 @@ namespace Positions
             fdc[50].Visible = true;
             fdc[11].Visible = true;
             fdc[0].CellHandler = new ColumnFilter(false);
-            fdc[10].CellHandler = new ColumnEditor();
+            fdc[10].CellHandler = new ColumnList();
             fdc[45].IsEditable = fdc[58].IsEditable = false;
             fdc[45].Hideable = fdc[58].Hideable = true;
 

@@ -65,8 +65,8 @@ namespace Positions
             this.PositionStore.tableColumns[50].IsEditable = true;
             this.PositionStore.tableColumns[44].IsEditable = true;
 
-            this.PositionStore.tableColumns[41].CellHandler = new ColumnEditor();
-            this.PositionStore.tableColumns[43].CellHandler = new ColumnEditor();
+            this.PositionStore.tableColumns[41].CellHandler = new ColumnList();
+            this.PositionStore.tableColumns[43].CellHandler = new ColumnList();
 
             // Column 46 shows a button instead of a value. Its clicks arrive in HandleColumnEdit
             // as index 46.

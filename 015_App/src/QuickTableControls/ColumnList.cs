@@ -1,7 +1,10 @@
 namespace QuickTableControls
 {
-    /// <summary>The drop-down list a column header offers: a filter of the column's values, or an editor.</summary>
-    public abstract class ColumnList
+    /// <summary>
+    /// The drop-down list a column header offers: a column's editor list (the values a cell of the column can be set
+    /// to), or a filter of the column's values (ColumnFilter).
+    /// </summary>
+    public class ColumnList
     {
     }
 }

@@ -179,7 +179,7 @@ namespace App.Panels
 
         extension(QuickTableColumn column)
         {
-            /// <summary>The column's filter, editor or renderer (a ColumnFilter, ColumnEditor or ColumnRenderer the basket sets).</summary>
+            /// <summary>The column's filter, editor or renderer (a ColumnFilter, ColumnList or ColumnRenderer the basket sets).</summary>
             public object Extension
             {
                 get { return BasketPanelDefaults.ColumnExtensions.TryGetValue(column, out var list) ? list : null; }

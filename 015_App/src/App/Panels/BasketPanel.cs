@@ -951,8 +951,8 @@ namespace App.Panels
             _tradeList2.KeyDown += OnTableKeyDown;
             _tradeList2.tableColumns[2].Extension = new ColumnFilter(false);
             _tradeList2.tableColumns[29].Hidden = Localizer.IsHidden(_tradeList2.tableColumns[29].Key);
-            _tradeList2.tableColumns[30].Extension = new ColumnEditor();
-            _tradeList2.tableColumns[32].Extension = new ColumnEditor();
+            _tradeList2.tableColumns[30].Extension = new ColumnList();
+            _tradeList2.tableColumns[32].Extension = new ColumnList();
             _tradeList2.tableColumns[5].Extension = new ColumnRenderer();
             Controls.Add(_tradeList2);
             SetSizeLimited(794, 350);
