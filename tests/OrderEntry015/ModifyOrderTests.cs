@@ -40,7 +40,7 @@ namespace Tests.OrderEntry015
             ProtectiveOrder order = new ProtectiveOrder(app.TradeManager.DCache, null, "42", 10030, 10000, 1.2345, 1, null, eurUsd, null);
 
             OrderTypeBase type = OrderTypeBase.CreateOrderType(10030).CreateAdvanced();
-            type.Attach(order);
+            type.UpdatePricesFromPosition(order);
 
             ChartStyles.PropertyItem modified = type.CloneAdvancedParam(OrderTypeBase.PricePropertyName, new OrderValidationContext { Request = eurUsd, IsActive = false });
             Assert.Equal(1.2345, (double)modified.Value);

@@ -40,8 +40,8 @@ namespace AccountImport
         private void InitOrderBuilder()
         {
             orderBuilder = new OrderBuilder(AppContext.Instance.AccountData);
-            orderBuilder.SetGroupCheck(new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder));
-            orderBuilder.SetOrderFilter(new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog));
+            orderBuilder.GroupConfirmHandler += new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder);
+            orderBuilder.GroupOrderHandler += new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog);
         }
         public ImportPositionsScreen()
         {
@@ -229,7 +229,7 @@ namespace AccountImport
                         var poaAcc = AppContext.Instance.AccountData.GetAccountCache().FindUser(value);
                         // A user who is not found is stored as "-1" rather than left empty. An
                         // empty cell leaves the earlier value unchanged.
-                        importedPosition.PowerOfAttorney = poaAcc != null ? OrderTypes.PowerOfAttorneyService.ResolveUserId(poaAcc.Pin, importedPosition.TradingAccount) : "-1";
+                        importedPosition.PowerOfAttorney = poaAcc != null ? OrderTypes.PowerOfAttorneyService.ResolveUserId(poaAcc.Id, importedPosition.TradingAccount) : "-1";
                     }
                     return new ItemUpdateResult(true, string.Empty);
                 case 4://OpenTime
@@ -538,8 +538,8 @@ namespace AccountImport
         {
             if (orderBuilder != null)
             {
-                orderBuilder.RemoveGroupValidator(new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder));
-                orderBuilder.RemoveOrderValidator(new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog));
+                orderBuilder.GroupConfirmHandler -= new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder);
+                orderBuilder.GroupOrderHandler -= new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog);
             }
         }
     }

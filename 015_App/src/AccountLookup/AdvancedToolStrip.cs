@@ -179,7 +179,7 @@ namespace AccountLookup
                     // checked.
                     if (toolStripButton.Tag == RibbonCommand.commandsById["ENVIROMENT_LOCKTRADING"])
                     {
-                        toolStripButton.Checked = Utils.IsTradingLocked();
+                        toolStripButton.Checked = Utils.IsReadOnlyMode;
                     }
 
                     new_items.Add(toolStripButton);

@@ -30,11 +30,6 @@ namespace AccountSelection
             return instance;
         }
 
-        public static KeyGestureParser GetInstance()
-        {
-            return instance;
-        }
-
         /// <summary>
         /// Whether pressed keys run their actions at all (true by default): a screen turns the hotkeys off while it
         /// shows a modal confirmation and on again after it, so a key pressed in the dialog runs no trading action.

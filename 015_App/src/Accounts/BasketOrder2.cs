@@ -208,7 +208,6 @@ namespace Accounts
 
         /// <summary>The order's share of the basket: its quantity is the basket's amount times this.</summary>
         public double GetBaseQuantity() => _baseQuantity;
-        public double GetRatio() => _baseQuantity;
 
         public void SetBaseQuantity(double baseQuantity)
         {
@@ -651,7 +650,7 @@ namespace Accounts
         {
             if (description == null)
                 return null;
-            var instruments = (context ?? Core2.AppContext.Instance)?.AccountData?.Instruments as App.DataSource.InstrumentCache;
+            var instruments = (context ?? Core2.AppContext.Instance)?.AccountData?.GetInstrumentCache() as App.DataSource.InstrumentCache;
             return instruments?.FindInstrument(description);
         }
 

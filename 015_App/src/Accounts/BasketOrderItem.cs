@@ -346,7 +346,7 @@ namespace Accounts
                 case 3:
                     return Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetSide());
                 case 4:
-                    return _basketOrder.GetRatio();
+                    return _basketOrder.GetBaseQuantity();
                 case 5:
                     return OrderTypeText.GetText(_basketOrder.DisplayOrderType ?? _basketOrder.GetOrderType(), null);
                 case 6:

@@ -533,7 +533,7 @@ namespace Actions
             {
                 columns.Add(i, new ColumnInfo());
             }
-            Graphics graphics = ToolTipService.GetInstance().CreateGraphics();
+            Graphics graphics = ToolTipService.Instance().CreateGraphics();
 
             for (int i = 0; i < ListVisibleColumns.Count; i++)
             {

@@ -196,11 +196,6 @@ namespace Bindings2
             return (T)Convert.ChangeType(value, typeof(T));
         }
 
-        public static T GetValue<T>(object combo)
-        {
-            return GetSelectedValue<T>(combo);
-        }
-
         /// <summary>Fills the combo with every value of the enum, each with the text the function gives.</summary>
         public static void FillEnum<T>(object combo, Func<T, string> text)
         {

@@ -144,7 +144,7 @@ namespace BuilderPanels
             Chart.DisabledActions[Charting.ChartActionType.News] = null;
             Chart.DisabledActions[Charting.ChartActionType.Compare] = null;
 
-            if (TcTr.util.Utils.IsLiteMode)
+            if (TcTr.util.Utils.IsReadOnlyMode)
             {
                 // The chart's series comes from the back test (the other rendering's data-source Backtest mode): an outside series.
                 Chart.CashItemState = Charting.CashItemSource.External;
@@ -264,7 +264,7 @@ namespace BuilderPanels
                 IsPopulated = true;
             }
 
-            if (TcTr.util.Utils.IsLiteMode)
+            if (TcTr.util.Utils.IsReadOnlyMode)
                 Chart.ViewSettings.Account = Core2.AppContext.Instance.AccountData.GetCurrentUser()?.Account; // the logged-in user's primary account
 
             Chart.Options.UseSelectedInstrument = false;
@@ -589,9 +589,9 @@ namespace BuilderPanels
         }
         private void DetachIndicator(Indicators.ScriptIndicator ind)
         {
-            ((Scripting.ScriptIndicator)ind).RemoveBreakHandler(backTester.OnModuleBreak);
+            ((Scripting.ScriptIndicator)ind).BreakPointRaised -= backTester.OnModuleBreak;
             ((Scripting.ScriptIndicator)ind).RemoveMessageHandler(backTester.OnModuleMessage);
-            ind.RemoveUpdatedHandler(OnIndicatorStep);
+            ind.Updated -= OnIndicatorStep;
         }
         private void OnIndicatorStep(object sender, EventArgs e)
         {
@@ -640,9 +640,9 @@ namespace BuilderPanels
                 if (sea.UseCount > 0)
                 {
 
-                    ((Scripting.ScriptIndicator)ind).AddBreakHandler(backTester.OnModuleBreak);
+                    ((Scripting.ScriptIndicator)ind).BreakPointRaised += backTester.OnModuleBreak;
                     ((Scripting.ScriptIndicator)ind).AddMessageHandler(backTester.OnModuleMessage);
-                    ind.AddUpdatedHandler(OnIndicatorStep);
+                    ind.Updated += OnIndicatorStep;
                 }
 
                 // UseCount rises with every add, so the next add of this module creates a copy.
@@ -687,7 +687,7 @@ namespace BuilderPanels
 
         public void Panel_KeyUp(object sender, KeyEventArgs e)
         {
-            if (Builder.BuilderManager.Instance != null && TcTr.util.Utils.IsLiteMode)
+            if (Builder.BuilderManager.Instance != null && TcTr.util.Utils.IsReadOnlyMode)
                 Builder.BuilderManager.Instance.HandleKeyDown(sender, e);
         }
 
@@ -1092,7 +1092,7 @@ namespace BuilderPanels
                 forbiddenButtons.Add(AdvancedChartToolbarButtonsType.mouseTrade);
                 forbiddenButtons.Add(AdvancedChartToolbarButtonsType.templateList);
                 // Lite mode also removes the indicator and range buttons.
-                if (TcTr.util.Utils.IsLiteMode)
+                if (TcTr.util.Utils.IsReadOnlyMode)
                 {
                     forbiddenButtons.Add(AdvancedChartToolbarButtonsType.indicator);
                     forbiddenButtons.Add(AdvancedChartToolbarButtonsType.range);

@@ -6,16 +6,6 @@ namespace BuilderPanels
     /// </summary>
     internal static class ScriptIndicatorHandlers
     {
-        internal static void AddBreakHandler(this Indicators.ScriptIndicator module, ProjectModel.BreakpointHitHandler handler)
-        {
-            module.BreakPointRaised += handler;
-        }
-
-        internal static void RemoveBreakHandler(this Indicators.ScriptIndicator module, ProjectModel.BreakpointHitHandler handler)
-        {
-            module.BreakPointRaised -= handler;
-        }
-
         internal static void AddMessageHandler(this Indicators.ScriptIndicator module, Indicators.ScriptErrorHandler handler)
         {
             module.OnError += handler;

@@ -39,8 +39,6 @@ namespace Controls2
 
         public AdvancedNumeric GetNumeric() => numeric;
 
-        public Control GetInputControl() => numeric;
-
         /// <summary>The button at the right of the input.</summary>
         public AdvancedButton GetButton() => button;
 

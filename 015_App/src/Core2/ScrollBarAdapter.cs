@@ -11,12 +11,6 @@ namespace Core2
     public class ScrollBarAdapter : App.Runtime.TextBoxScrollBar
     {
 
-        /// <summary>
-        /// The bar's orientation, as the option chain's designer sets it (hashed, declared as called). The bar is the
-        /// program's vertical scroll bar (a VScrollBar), so Vertical is what it already is; it is kept, not applied.
-        /// </summary>
-        public void __nf838ee172ab2c5a613b6066b(__nfd92a0c8b7dc54b07567b03b.__nbf1d9d4b8f05fb0c5b39ebb0 orientation) { Orientation = orientation; }
-
-        public __nfd92a0c8b7dc54b07567b03b.__nbf1d9d4b8f05fb0c5b39ebb0 Orientation { get; private set; }
+        public __nfd92a0c8b7dc54b07567b03b.__nbf1d9d4b8f05fb0c5b39ebb0 Orientation { get; set; }
     }
 }

@@ -36,19 +36,7 @@ namespace Forms2
 			return numeric;
 		}
 
-		/// <summary>The number input, as the menu items' handler reaches it through their tag's owner.</summary>
-		public AdvancedNumeric GetNumericControl()
-		{
-			return numeric;
-		}
-
 		public AdvancedButton GetMenuButton()
-		{
-			return menuButton;
-		}
-
-		/// <summary>The button holding the menu items (the same button).</summary>
-		public AdvancedButton GetMenuItem()
 		{
 			return menuButton;
 		}

@@ -21,11 +21,5 @@ namespace Forms2
 		{
 			return value;
 		}
-
-		/// <summary>The value under the name the settings form reads it by (the closing type of the number).</summary>
-		public object GetClosingType()
-		{
-			return value;
-		}
 	}
 }

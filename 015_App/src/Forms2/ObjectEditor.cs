@@ -9,11 +9,5 @@ namespace Forms2
 	/// </summary>
 	public class ObjectEditor : ChartControls.PeriodSelector
 	{
-
-		/// <summary>The value to store: the chosen names.</summary>
-		public object SelectedObject
-		{
-			get { return SelectedVariants; }
-		}
 	}
 }

@@ -19,11 +19,6 @@ namespace Forms2
             return service;
         }
 
-        public static new ToolTipService GetInstance()
-        {
-            return service;
-        }
-
         public static new ToolTipService Current()
         {
             return service;

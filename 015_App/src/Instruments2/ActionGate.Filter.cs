@@ -88,9 +88,6 @@ namespace Instruments2
             }
         }
 
-        public static void AddRefreshHandler(Action handler) { StateUpdated += handler; }
-        public static void RemoveRefreshHandler(Action handler) { StateUpdated -= handler; }
-
         public PanelMode GetMode()
         {
             return mode;

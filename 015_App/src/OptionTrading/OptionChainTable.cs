@@ -1111,7 +1111,7 @@ namespace OptionTrading
             scrollBar.Dock = DockStyle.Right;
             scrollBar.Location = new System.Drawing.Point(1003, 25);
             scrollBar.Name = "scrollbar";
-            scrollBar.__nf838ee172ab2c5a613b6066b(Core2.__nfd92a0c8b7dc54b07567b03b.__nbf1d9d4b8f05fb0c5b39ebb0.Vertical);
+            scrollBar.Orientation = Core2.__nfd92a0c8b7dc54b07567b03b.__nbf1d9d4b8f05fb0c5b39ebb0.Vertical;
             scrollBar.Size = new System.Drawing.Size(6, 427);
             scrollBar.TabIndex = 4;
             scrollBar.ThumbDown = false;

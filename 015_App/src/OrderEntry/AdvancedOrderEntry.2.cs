@@ -64,8 +64,8 @@ namespace OrderEntry
             this.app = app;
             this.sessionSettings = sessionSettings;
             this.OrderEntryState = new OrderBuilder(this.app);
-            this.OrderEntryState.SetGroupCheck(this.ConfirmOrderForAccounts);
-            this.OrderEntryState.SetOrderFilter(OrderTypeFilter.ShowOrderDialog);
+            this.OrderEntryState.GroupConfirmHandler += this.ConfirmOrderForAccounts;
+            this.OrderEntryState.GroupOrderHandler += OrderTypeFilter.ShowOrderDialog;
             this.OrderEntryState.SetBlockHandler(this.SetControlsBlocked);
             // Session settings may be null, for example when the control is created through the
             // parameterless constructor path. In that case settings changes are not tracked.

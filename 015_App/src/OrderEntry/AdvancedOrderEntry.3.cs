@@ -75,7 +75,7 @@ namespace OrderEntry
             mp.TimeInForce = OrderEntryState.TimeInForce;
             mp.SetCommission(commissionControl?.CommissionValue);
             mp.SetTrailingPercent(TrailingPercent);
-            mp.SetOrderGroup(OrderEntryState.GetOrderGroup());
+            mp.SetOrderGroup(OrderEntryState.GroupName);
             mp.SetExpirationDate(OrderEntryState.ExpireDate);
             return mp;
         }
@@ -275,7 +275,7 @@ namespace OrderEntry
                 }
             }
 
-            OrderEntryState.SetStopParams(stopLimitInsteadStopParams);
+            OrderEntryState.SetExtension(stopLimitInsteadStopParams);
             orderTypeComboBox.InfoMessage = stopOsTooltip;
         }
 
@@ -543,7 +543,7 @@ namespace OrderEntry
         {
             // The setting is read as a localized string in English and must be exactly "true".
             if (marginInfoControl != null && Charting.Localization2.TranslateIn("panel.newOrderEntry.menu.view.InfoBlockModeShowAllTime", "en") == "true")
-                infoBlockMenuItem.SetChecked(marginInfoControl.IsShown = true);
+                infoBlockMenuItem.Checked = marginInfoControl.IsShown = true;
         }
 
         protected virtual void InitializeMarketDataControl()

@@ -235,7 +235,7 @@ namespace OrderEntry
                     UnsubscribeTarget?.UnsubscribeListener(this, ChartPane.QUOTE, QuoteSubscriptionMode.SET);
         #endregion IListenerFor methods
 
-        protected virtual List<Account> GetAccountsListObj() => commandCache.Accounts.GetFilteredAccounts(false, true, false);
+        protected virtual List<Account> GetAccountsListObj() => commandCache.GetAccountCache().GetFilteredAccounts(false, true, false);
 
         /// <summary>
         /// Returns an empty list when leverage sorting is off or account, risk plan or instrument
@@ -681,9 +681,9 @@ namespace OrderEntry
 
             if (OrderEntryState != null)
             {
-                OrderEntryState.RemoveGroupValidator(ConfirmOrderForAccounts);
-                OrderEntryState.RemoveOrderValidator(OrderTypeFilter.ShowOrderDialog);
-                OrderEntryState.RemoveBlockedHandler(SetControlsBlocked);
+                OrderEntryState.GroupConfirmHandler -= ConfirmOrderForAccounts;
+                OrderEntryState.GroupOrderHandler -= OrderTypeFilter.ShowOrderDialog;
+                OrderEntryState.BusyChanged -= SetControlsBlocked;
             }
 
             if (_settingsSource != null)

@@ -526,7 +526,7 @@ namespace OrderEntry
             try
             {
                 // aChargsOrderEntrie is null when validation fails, and submission stops silently.
-                OrderParameters aChargsOrderEntrie = ((!OrderEntryState.Validate(sessionSettings, false)) ? null : OrderEntryState.CreateOrderParameters());
+                OrderParameters aChargsOrderEntrie = ((!OrderEntryState.PrepareRequest(sessionSettings, false)) ? null : OrderEntryState.CreateOrderParameters());
                 if (aChargsOrderEntrie == null)
                 {
                     return;
@@ -558,7 +558,7 @@ namespace OrderEntry
                     }
                     else if (OrderEntryState.Instrument != null && OrderEntryState.Instrument.PretradeRiskInfos.Count > 0 && OrderEntryState.OrderType == 10030 && !string.IsNullOrEmpty(PretradeRiskInfo.GetErrorByPretradeRisk(OrderEntryState.Instrument, SelectedAccount, Operation, OrderEntryState.Price)))
                     {
-                        PretradeRiskNotifier.SetAcknowledged(false);
+                        PretradeRiskNotifier.IsAcknowledged = false;
                         HandleControlChanged("Price");
                     }
                 }
@@ -675,7 +675,7 @@ namespace OrderEntry
 			AccountList?.Localize();
 			InitializeCalculationTypes();
 			accountRiskLabel.Text = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk");
-			TooltipManager.Instance().SetToolTip(positionSizingRiskNumeric.GetInputControl(), Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk.Tooltip"), false, false);
+			TooltipManager.Instance().SetToolTip(positionSizingRiskNumeric.GetNumeric(), Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk.Tooltip"), false, false);
 			TooltipManager.Instance().SetToolTip(this.orderTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(powerOfAttorneyList, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
 			TooltipManager.Instance().SetTooltip(powerOfAttorneyLabel, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.Tooltip"), TooltipDirection2.LeftCenter, Rectangle.Empty, false, false);

@@ -484,7 +484,7 @@ namespace OrderEntry
 		}
       private void OnRiskAmountChanged(object sender, EventArgs e)
 		{
-			priceCalculator.SetRiskAmount(riskResultLabel.GetValue());
+			priceCalculator.SetOffset(riskResultLabel.GetValue());
 		}
       protected virtual void tiffButtonList_OnSameItemSelected(object sender, EventArgs e)
 		{

@@ -73,7 +73,7 @@ namespace OrderEntry
 
 			public bool IsTradable()
 			{
-				return status == global::OrderTypes.TradingStatus.AllowedTrading && !com.TalnoNor.Trading.util.Utils.IsTradingLocked();
+				return status == global::OrderTypes.TradingStatus.AllowedTrading && !com.TalnoNor.Trading.util.Utils.IsReadOnlyMode;
 			}
 		}
 	}

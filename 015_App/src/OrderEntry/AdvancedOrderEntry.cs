@@ -271,7 +271,7 @@ namespace OrderEntry
             {
                 // Uses the selected account's trading state when an account is chosen. Otherwise
                 // the terminal's own state decides (tradable unless in read-only mode).
-                return tradingAccountState?.IsTradable() ?? !com.TalnoNor.Trading.util.Utils.IsTradingLocked();
+                return tradingAccountState?.IsTradable() ?? !com.TalnoNor.Trading.util.Utils.IsReadOnlyMode;
             }
         }
 

@@ -151,7 +151,7 @@ namespace OrderEntry
 			data.AdvancedParameters = advancedParamList;
 			// With no power-of-attorney combo or an empty list, "-1" is sent in place of a
 			// selected value.
-			data.SetPowerOfAttorney(powerOfAttorney != null && powerOfAttorney.Items.Count > 0 ? (string)((Utils.ComboItem)powerOfAttorney.SelectedItem).value : "-1");
+			data.PowerOfAttorney = powerOfAttorney != null && powerOfAttorney.Items.Count > 0 ? (string)((Utils.ComboItem)powerOfAttorney.SelectedItem).value : "-1";
 
 			if (OrderTypeAdvancedParams.IsReceivedByAvailable())
 			{
@@ -162,20 +162,20 @@ namespace OrderEntry
 					if (res is int)
 					{
 						var receivedby = (int)res;
-						data.SetReceivedBy(receivedby);
+						data.ReceivedBy = receivedby;
 					}
 					else
 					{
 						// When the received-by field holds something other than an int, the fixed
 						// value 8 is sent instead.
-						data.SetReceivedBy(8);
+						data.ReceivedBy = 8;
 					}
 				}
 				else
 				{
 					// The same value 8 is used when the advanced parameters have no received-by
 					// field at all.
-					data.SetReceivedBy(8);
+					data.ReceivedBy = 8;
 				}
 			}
 
@@ -208,7 +208,7 @@ namespace OrderEntry
 			
 			if (advancedOrderType != null)
 			{
-				advancedOrderType.Attach(orderPosition);
+				advancedOrderType.UpdatePricesFromPosition(orderPosition);
 				advancedOrderType.ApplyPermissions(orderPosition, new OrderValidationContext{IsEnabled = isByGroup});
 			}
 			

@@ -104,7 +104,7 @@ namespace OrderEntry
                 orderRequest.SetOpenPrice(Utils.ValueOrDefault(((Position)this.position).GetOpenPrice(), 0d));
                 orderRequest.SetClose(((Position)this.position).IsCloseByPosition());
                 // "-1" is sent when no power-of-attorney entry is selected.
-                orderRequest.SetPowerOfAttorney(powerOfAttorneyList.SelectedItem != null ? (string)((Utils.ComboItem)powerOfAttorneyList.SelectedItem).value : "-1");
+                orderRequest.PowerOfAttorney = powerOfAttorneyList.SelectedItem != null ? (string)((Utils.ComboItem)powerOfAttorneyList.SelectedItem).value : "-1";
                 orderRequest.SetOrderType(((Position)this.position).GetOrderType());
 
                 if (OrderTypeAdvancedParams.AllowExpertAdvisorFunctionality())
@@ -118,13 +118,13 @@ namespace OrderEntry
                         if (receivedBy is int)
                         {
                             var recdBy = (int)receivedBy;
-                            orderRequest.SetReceivedBy(recdBy);
+                            orderRequest.ReceivedBy = recdBy;
                         }
                         else
-                            orderRequest.SetReceivedBy(8);
+                            orderRequest.ReceivedBy = 8;
                     }
                     else
-                        orderRequest.SetReceivedBy(8);
+                        orderRequest.ReceivedBy = 8;
                 }
                 // Stop-loss and take-profit values are copied onto the request only when a handler
                 // exists; without one they are not bound by this code.

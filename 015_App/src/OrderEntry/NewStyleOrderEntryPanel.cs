@@ -1378,7 +1378,7 @@ namespace OrderEntry
                      baseOrderPosition.SetTimeInForce(Utils.GetDefaultTif(baseOrderPosition.GetOrderType().Value, SelectedSymbol));
                   }
 
-                  if (Utils.IsStopLimitEnabled())
+                  if (Utils.UseStopLimitOrders)
                   {
                      int? psordertype = baseOrderPosition.GetOrderType();
                      if ((psordertype == 10073 || psordertype == 10033)
@@ -1551,7 +1551,7 @@ namespace OrderEntry
             OrderSide ss;
             // With stop-limit enabled the offset is forced to points, because the limit part is
             // stored as StopLimitOffsetPoints, which is a point value.
-            if (Utils.IsStopLimitEnabled())
+            if (Utils.UseStopLimitOrders)
                ss = OrderSide.Points;
             else if (!sltp.IsTrailingPriceUnset)
                ss = sltp.LimitTriggerType;
@@ -1566,7 +1566,7 @@ namespace OrderEntry
             sltp.StopTriggerType = ss;
             sltp.StopPrice = priceSelect;
 
-            if (Utils.IsStopLimitEnabled())
+            if (Utils.UseStopLimitOrders)
             {
                sltp.LimitPrice = Utils.StopLimitOffset;
             }
@@ -1576,7 +1576,7 @@ namespace OrderEntry
             sltp.StopTriggerType = OrderSide.Price;
             sltp.StopPrice = slPrice;
 
-            if (Utils.IsStopLimitEnabled())
+            if (Utils.UseStopLimitOrders)
             {
                int points = PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
                // In price mode the limit is also an absolute price. It is derived from the stop's
@@ -1633,7 +1633,7 @@ namespace OrderEntry
             if (local_isOffestLocal)
             {
                priceSelect = slPrice;
-               if (Utils.IsStopLimitEnabled())
+               if (Utils.UseStopLimitOrders)
                {
                   bool isPositionSide = baseOrderPosition.GetSide() == 10000;
                   double offsetValue = PriceCalculator.CalculatePriceDistance(instrument, origBase, priceSelect, OrderSide.Price);
@@ -1647,7 +1647,7 @@ namespace OrderEntry
                   ? PriceCalculator.CalculatePercent(origBase, slPrice)
                   : PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
 
-               if (Utils.IsStopLimitEnabled())
+               if (Utils.UseStopLimitOrders)
                {
                   priceLimitSelect = Utils.StopLimitOffset;
                }
@@ -1885,7 +1885,7 @@ namespace OrderEntry
          {
             data.SetPrice((double)Utils.CalculateTrailingDistance(parentItem.GetInstrument(), parentItem.GetRelatedPositions(),
                parentItem.GetSide(), AdvancedChartTradingOperationValues.NewPrice));
-            data.SetTrailingPrice(AdvancedChartTradingOperationValues.NewPrice);
+            data.RealTrailingPrice = AdvancedChartTradingOperationValues.NewPrice;
          }
          else if (parentOrder.GetOrderType() == 10033)
          {

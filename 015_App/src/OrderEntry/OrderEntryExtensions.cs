@@ -77,12 +77,6 @@ namespace OrderEntry
 			return label != null && double.TryParse(label.Text, NumberStyles.Any, CultureInfo.CurrentCulture, out value) ? value : 0d;
 		}
 
-		/// <summary>Ticks or unticks a menu item.</summary>
-		public static void SetChecked(this ToolStripMenuItem item, bool value)
-		{
-			item.Checked = value;
-		}
-
 		/// <summary>
 		/// Colours a radio button's box in its states (border, checked, disabled border, checked-disabled, disabled
 		/// background): the button keeps the checked colour as its text colour.
@@ -123,12 +117,6 @@ namespace OrderEntry
 		/// <summary>A new instance of the order type for one order's parameters (CreateNew).</summary>
 		public static OrderTypeBase CreateAdvanced(this OrderTypeBase orderType) => orderType?.CreateNew();
 
-		/// <summary>Takes the prices of the order or position being modified (UpdatePricesFromPosition).</summary>
-		public static void Attach(this OrderTypeBase orderType, PositionBase position)
-		{
-			orderType.UpdatePricesFromPosition(position);
-		}
-
 		/// <summary>The order type's value (its price) for the entered parameters (GetPriceValue).</summary>
 		public static double GetValue(this OrderTypeBase orderType, OrderDetails advancedParams) => orderType.GetPriceValue(advancedParams);
 
@@ -137,12 +125,6 @@ namespace OrderEntry
 		{
 			return orderType.GetDependentProperties(changed, allProperties, advancedParams) ?? new ArrayList();
 		}
-
-		/// <summary>
-		/// A copy of the type's parameter of that name for the entered parameters, as the panel's editors take it
-		/// (a PropertyItem): the panel edits the copy, not the type's own definition.
-		/// </summary>
-		public static PropertyItem GetParam(this OrderTypeBase orderType, string name, OrderDetails advancedParams) => orderType.CloneAdvancedParam(name, advancedParams);
 
 		public static PropertyItem CloneAdvancedParam(this OrderTypeBase orderType, string name, OrderDetails advancedParams)
 		{

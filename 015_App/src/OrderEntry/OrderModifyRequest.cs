@@ -92,10 +92,9 @@ namespace OrderEntry
         public void SetProductType(com.TalnoNor.Trading.cache.ProductType productType) { ProductType = productType; }
         public void SetBindTo(string orderId) { Notes = string.IsNullOrEmpty(orderId) ? "-1" : orderId; }
 
-        /// <summary>A trailing stop's distance in ticks; its price where the caller has it (SetTrailingPrice).</summary>
+        /// <summary>A trailing stop's distance in ticks; its price where the caller has it (RealTrailingPrice).</summary>
         public void SetTrailingOffset(double offset) { TrailingStop = offset; }
         public double GetTrailingDistance() => TrailingStop ?? 0d;
-        public void SetTrailingPrice(double price) { RealTrailingPrice = price; }
 
         /// <summary>The order type's value for the entered parameters (its price): sent as the order's price.</summary>
         public void SetAdvancedValue(double value) { StopPrice = value; }
@@ -116,9 +115,6 @@ namespace OrderEntry
 
         /// <summary>The order's comment; the modify message has no field for it (its Comment carries the order's id).</summary>
         public void SetComment(string text) { comment = text; }
-
-        public void SetPowerOfAttorney(string id) { PowerOfAttorney = id; }
-        public void SetReceivedBy(int brokerId) { ReceivedBy = brokerId; }
 
         public void SetByGroup(bool value) { byGroup = value; }
         public void SetPammGroup(bool value) { pammGroup = value; }

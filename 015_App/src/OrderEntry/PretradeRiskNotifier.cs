@@ -6,11 +6,6 @@ namespace OrderEntry
 	/// </summary>
 	public static class PretradeRiskNotifier
 	{
-		public static bool IsAcknowledged { get; private set; }
-
-		public static void SetAcknowledged(bool value)
-		{
-			IsAcknowledged = value;
-		}
+		public static bool IsAcknowledged { get; set; }
 	}
 }

@@ -510,7 +510,7 @@ namespace OrderEntry
             {
                 for (int i = 0; i < orderType.Properties.Count; i++)
                 {
-                    PropertyItem param = orderType.GetParam(((PropertyItem)orderType.Properties[i]).Name, advancedParams);
+                    PropertyItem param = orderType.CloneAdvancedParam(((PropertyItem)orderType.Properties[i]).Name, advancedParams);
                     actualProps.Add(param);
                 }
             }
@@ -576,7 +576,7 @@ namespace OrderEntry
                 Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(10073);
             if (orderTypeProps == null)
                 return;
-            PropertyItem actualParam = orderTypeProps.GetParam("StopPrice", orderTypeAdvancedParams);
+            PropertyItem actualParam = orderTypeProps.CloneAdvancedParam("StopPrice", orderTypeAdvancedParams);
             // Fields taken from another order type cannot be configured, so ApplyRateLimit gives
             // them no descriptor.
             actualParam.IsConfigurable = false;
@@ -591,7 +591,7 @@ namespace OrderEntry
             if (orderTypeProps == null)
                 return;
             PropertyItem actualParam =
-                orderTypeProps.GetParam("Price", orderTypeAdvancedParams);
+                orderTypeProps.CloneAdvancedParam("Price", orderTypeAdvancedParams);
             actualParam.IsConfigurable = false;
             actualParam.SortIndex = 0;
             actualProps.Add(actualParam);
@@ -666,7 +666,7 @@ namespace OrderEntry
         public OrderParameters BuildOrderFromForm()
         {
             GetDataFromForm();
-            if (!OrderEntryState.Validate(currentSessionSettings, false))
+            if (!OrderEntryState.PrepareRequest(currentSessionSettings, false))
             {
                 return null;
             }

@@ -264,8 +264,8 @@ namespace OrderEntry2
 			entitlementProductTitleBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.StatusBar_EntitlementProduct_DealTicket_NormalTitleBrush);
 			// Viewer mode uses a shorter bar with less padding: 21 px high with padding 1, instead
 			// of 32 and 10.
-			panelHeight = Utils.IsLiteMode ? 21 : 32;
-			panelPadding = Utils.IsLiteMode ? 1 : 10;
+			panelHeight = Utils.IsReadOnlyMode ? 21 : 32;
+			panelPadding = Utils.IsReadOnlyMode ? 1 : 10;
 		}
 
 		public string Guid { get => guid; private set => guid = value; }
@@ -373,7 +373,7 @@ namespace OrderEntry2
 			timePanel = timeStatusBarPanel;
 			timePanelBounds = timeStatusBarPanel.Bounds;
 
-			if (Utils.IsLiteMode == false)
+			if (Utils.IsReadOnlyMode == false)
 			{
 				lockTradingPanel = new LockTradingPanelForStatusBar(this);
 				refreshablePanels.Add(lockTradingPanel);

@@ -701,7 +701,7 @@ namespace OrderEntry2
 		/// <param name="mlt"></param>
 		protected virtual void SetMultiInstrumentDestinationPanel(Trading.Orders.PortfolioInstrument mlt)
 		{
-			mlt.SetDestinationPanel(com.TalnoNor.Trading.cache.DestinationPanel.Trading);
+			mlt.DestinationPanelValueProperty = com.TalnoNor.Trading.cache.DestinationPanel.Trading;
 		}
 		private void RemoveSelectedPortfolio()
 		{
@@ -745,7 +745,7 @@ namespace OrderEntry2
 			for (int i = 0; i < Core2.AppContext.Instance.CacheManager.Portfolios().Instruments.Count; i++)
 			{
 				group = Core2.AppContext.Instance.CacheManager.Portfolios().Instruments[i];
-				if (!group.IsHidden && !SkipMultiInstrumentCondition(group))
+				if (!group.SkipSymbolRegistration && !SkipMultiInstrumentCondition(group))
 				{
 					PortfolioTableItem newGroup = new PortfolioTableItem(group);
 					portfoliosTable.GetOrCreateRow(newGroup);

@@ -471,10 +471,10 @@ namespace OrderEntry2
                 {
                     OrderTriggerState holder = tradeItem.SlTpHolder;
                     if (holder.IsStopPriceUnset)
-                        return Utils.IsStopLimitEnabled();
+                        return Utils.UseStopLimitOrders;
                     return !holder.IsLimitPriceUnset;
                 }
-                return Utils.IsStopLimitEnabled();
+                return Utils.UseStopLimitOrders;
             }
         }
 
@@ -1523,7 +1523,7 @@ namespace OrderEntry2
                 AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), sl);
                 slNumeric.GetNumeric().RoundToIncrement();
 
-                if (Utils.IsStopLimitEnabled())
+                if (Utils.UseStopLimitOrders)
                 {
                     // In price mode the default stop-limit price is measured from the default stop
                     // price just computed, so sl must be set first.

@@ -571,7 +571,7 @@ namespace OrderEntry2
             try
             {
                 mQuoteDesign?.RequestLimitRefresh();
-                bool mAllowed = !Utils.IsViewOnly();
+                bool mAllowed = !Utils.IsReadOnlyMode;
                 if (mAccount != null)
                 {
                     mAllowed &= mAccount.FDataCache?.Rules.IsAllowed("FUNCTION_TRADING", mAccount) ?? false;

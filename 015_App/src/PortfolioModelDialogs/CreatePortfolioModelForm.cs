@@ -204,7 +204,7 @@ namespace PortfolioModelDialogs
             if (!string.IsNullOrEmpty(tbName.Text))
             {
                 btnCreateNew.SetEnabilityByIsAllowed(true, null);
-                ToolTipService.GetInstance().RemoveToolTip(btnCreateNew);
+                ToolTipService.Instance().RemoveToolTip(btnCreateNew);
             }
             else
             {

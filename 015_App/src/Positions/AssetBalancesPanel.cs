@@ -1090,7 +1090,7 @@ namespace Positions
 
         FeatureToggles.FeatureFlags.AddConnectionStateHandler(new Action(this.UpdateAccountLinking));
       }
-      ActionGate.AddRefreshHandler(new Action(this.OnDataCacheRefresh));
+      ActionGate.StateUpdated += new Action(this.OnDataCacheRefresh);
       base.OnConnectToCore();
     }
 
@@ -1108,7 +1108,7 @@ namespace Positions
 
         FeatureToggles.FeatureFlags.RemoveConnectionStateHandler(new Action(this.UpdateAccountLinking));
       }
-      ActionGate.RemoveRefreshHandler(new Action(this.OnDataCacheRefresh));
+      ActionGate.StateUpdated -= new Action(this.OnDataCacheRefresh);
       base.OnDisconnectFromCore();
     }
 

@@ -9,6 +9,6 @@ public partial class MarketDepthPanel
 {
     public bool mouseTradingButtonVisible
     {
-        get { return !com.TalnoNor.Trading.util.Utils.IsTradingLocked(); }
+        get { return !com.TalnoNor.Trading.util.Utils.IsReadOnlyMode; }
     }
 }

@@ -2700,7 +2700,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
     {
         get
         {
-            if (Utils.IsTradingLocked())
+            if (Utils.IsReadOnlyMode)
                 return null;
             
             if (level2Panel != null && level2Panel.IsTradingEnabled)

@@ -68,7 +68,7 @@ namespace Positions
 
             // When trading is disabled, the top-level Close and Reverse menus get a result
             // carrying the no-result reason instead of Ok, whatever the pending-close count is.
-            if (Utils.IsTradingDisabled())
+            if (Utils.IsReadOnlyMode)
             {
                 fIsAllowed = ValidationResult.Create(IsAllowedResponceReason.NoResult);
             }
@@ -125,7 +125,7 @@ namespace Positions
                 var point = (PositionRow)selectedRows[0];
                 // This raw Enabled assignment is overwritten later, when the reverse check passes,
                 // by the per-position reverse evaluation.
-                reverseSelectedItem.Enabled = !Utils.IsTradingDisabled();
+                reverseSelectedItem.Enabled = !Utils.IsReadOnlyMode;
 
                 var closeCheck = AccountFilterEvaluator.CanClosePositions(menuList.ToArray(), true);
                 if (closeSelectedItem != null)

@@ -22,7 +22,7 @@ namespace Positions
         public override List<ActionInfo> GetActions
         {
             // In the trading-state app the panel offers no actions.
-            get { return Utils.IsTradingLocked() ? null : actionList; }
+            get { return Utils.IsReadOnlyMode ? null : actionList; }
         }
 
         protected override void OnConnectToCore()
@@ -39,7 +39,7 @@ namespace Positions
             Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved += BaseDataCache_RemoveOrderEvent;
             Core2.AppContext.Instance.AccountData.DCache.AddTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
             Core2.AppContext.Instance.AccountData.DCache.AddStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
-            Instruments2.ActionGate.AddRefreshHandler(ReloadIfVisible);
+            Instruments2.ActionGate.StateUpdated += ReloadIfVisible;
             Instruments2.ActionGate.StateChanged += ReloadIfVisible;
 
             base.OnConnectToCore();
@@ -55,7 +55,7 @@ namespace Positions
             Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved -= BaseDataCache_RemoveOrderEvent;
             Core2.AppContext.Instance.AccountData.DCache.RemoveTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
             Core2.AppContext.Instance.AccountData.DCache.RemoveStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
-            Instruments2.ActionGate.RemoveRefreshHandler(ReloadIfVisible);
+            Instruments2.ActionGate.StateUpdated -= ReloadIfVisible;
             Instruments2.ActionGate.StateChanged -= ReloadIfVisible;
 
             base.OnDisconnectFromCore();

@@ -532,7 +532,7 @@ namespace Positions
         private void OnRowDoubleClick(QuickTable table, TableRow row)
         {
             if (Localization.Localizer.IsHidden("panel.positions.doubleClickAvailability")) return;
-            if (Utils.IsTradingLocked()) return;
+            if (Utils.IsReadOnlyMode) return;
 
             // Double click closes only the first selected row's position, and only when the
             // account filter allows it.

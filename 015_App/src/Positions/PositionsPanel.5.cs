@@ -355,7 +355,7 @@ namespace Positions
                         foreach (int groupNumber in groupsPositions.Keys)
                         {
                             var positions = groupsPositions[groupNumber];
-                            if (Utils.IsConfirmMultiCloseMarketPosition)
+                            if (Utils.confirmClosePosition)
                             {
                                 if (positions != null && positions.Count > 0)
                                 {
@@ -570,7 +570,7 @@ namespace Positions
             // Confirmation, readiness and netting are checked only on the first allowed position,
             // and the result decides for the whole batch: one confirmation form, or direct closes
             // one by one.
-            if (Utils.IsConfirmMultiCloseMarketPosition || OrderEligibility.ReadyToMultipleClose(instruments[0] as IPosition) || Utils.GetIsNetting(instruments[0].Instrument, instruments[0].GetAccount()))
+            if (Utils.confirmClosePosition || OrderEligibility.ReadyToMultipleClose(instruments[0] as IPosition) || Utils.GetIsNetting(instruments[0].Instrument, instruments[0].GetAccount()))
             {
                 ClosePositionsForm.ShowCloseAllPositions(false, instruments.Cast<OrderTypes.PositionBase>().ToList(), null, null);
             }
@@ -634,7 +634,7 @@ namespace Positions
 
             // Shows a confirmation dialog when settings, eligibility or netting require it;
             // otherwise closes at market at once.
-            if (Utils.IsConfirmMultiCloseMarketPosition || OrderEligibility.ReadyToMultipleClose(position) || Utils.GetIsNetting(((BasePosition)position).Instrument, ((BasePosition)position).GetAccount()))
+            if (Utils.confirmClosePosition || OrderEligibility.ReadyToMultipleClose(position) || Utils.GetIsNetting(((BasePosition)position).Instrument, ((BasePosition)position).GetAccount()))
             {
                 ShowClosePositionDialog(position, ClosedFromPlace, this, true, false, null);
             }

@@ -37,7 +37,7 @@ namespace Positions
 			{
 				// While trading is locked no actions are offered at all, and callers get null
 				// rather than an empty list.
-				bool tradingLocked = Utils.IsTradingLocked();
+				bool tradingLocked = Utils.IsReadOnlyMode;
 				if (tradingLocked)
 				{
 					return null;

@@ -67,23 +67,23 @@ namespace Positions
             if (quickSltpMenuItem.Available)
                 BuildCloseMenu(quickSltpMenuItem, EventArgs.Empty);
             closeMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeMenuItem.Tag.ToString());
-            closeAllMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeAllMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
-            reverseMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
-            reverseAllMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseAllMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            closeAllMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeAllMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
+            reverseMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
+            reverseAllMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseAllMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
             closeMamMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && shareSecurityIds.Count > 0 && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null)
-                && !Utils.IsViewOnly();
-            doubleMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(doubleMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+                && !Utils.IsReadOnlyMode;
+            doubleMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(doubleMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
             transferMenuItem.Available = isTransferAllowed && !Localizer.IsHidden(transferMenuItem.Tag.ToString());
             mutualCloseMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE", null) && !Localizer.IsHidden(mutualCloseMenuItem.Tag.ToString()) && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE");
             // Partial close is hidden when FIFO positions apply. The toolbar block below reads
             // this same flag.
             bool fifoPositions = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
             closeByMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeByMenuItem.Tag.ToString());
-            partialCloseMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(partialCloseMenuItem.Tag.ToString()) && !Utils.IsViewOnly() && !fifoPositions;
-            closeLongMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeLongMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
-            closeShortMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeShortMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            partialCloseMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(partialCloseMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode && !fifoPositions;
+            closeLongMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeLongMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
+            closeShortMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeShortMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
             closeNegativeMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null)
-                && !Localizer.IsHidden(closeNegativeMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+                && !Localizer.IsHidden(closeNegativeMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
             adminMenuItem.Visible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !Localizer.IsHidden(adminMenuItem.Tag.ToString());
             exportMenuItem.Available = !Localizer.IsHidden(exportMenuItem.Tag.ToString());
             showTotalsMenuItem.Checked = PositionStore.ShowTotals;
@@ -361,7 +361,7 @@ namespace Positions
             {
                 ApplyColumnVisibility();
                 PositionStore.ApplyColumnLayout();
-                PositionStore.RefreshData();
+                PositionStore.ApplyLink();
             }
         }
 

@@ -454,10 +454,10 @@ namespace Positions
         {
             if (settings != null)
             {
-                if (settings.mode == __n1aee3bbaf8a7a907dee17e66.DateRange)
+                if (settings.mode == __n1aee3bbaf8a7a907dee17e66.PriceRange)
                 {
                     double from, to;
-                    if (settings.dateRange.__nb30ec24d30b535f9576205fa(out from, out to))
+                    if (settings.dateRange.TryGetRange(out from, out to))
                         this.LoadInstrumentForPeriod(instrument, new DateTime((long)from), new DateTime((long)to), brokerFilter, onlyMainSession);
                 }
             }
@@ -589,7 +589,7 @@ namespace Positions
 
                 data.SetInstrument(newInstrument);
                 data.SetIncremental(false);
-                data.__n2cb81ac73427a96581fc28e4(chartIntegrated);
+                data.ChartIntegrated = chartIntegrated;
                 data.Options = new TimeFrame(
                     newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? 4 : 1,
                     account != null ? account.SpreadPlan : null);
@@ -603,7 +603,7 @@ namespace Positions
                 try
                 {
                     if (session.__n5e2dbd11b5ccaff9211211ba().__n16b03ac4866e3987d0098359.Count > 0)
-                        data.__n86282f08260ddd04ceb626e7(false);
+                        data.Switch86282 = false;
 
                     Core2.AppContext context = application ?? session;
                     tradeData = ChartDataCollection.__n5ceb3f6c79f75f0a6079f158(newInstrument != null ? newInstrument.InstrumentDescription : null, data, context.AccountData, true);

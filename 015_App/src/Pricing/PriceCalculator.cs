@@ -52,9 +52,6 @@ namespace Pricing
 
         public double GetRiskInput() => riskInput;
 
-        /// <summary>The risk entered, under the order entry's name (SetOffset).</summary>
-        public void SetRiskAmount(double value) { riskInput = value; }
-
         /// <summary>The decimals of the account's asset (the cash risk is rounded to them).</summary>
         public void SetAssetPrecision(int precision) { assetPrecision = precision; }
 

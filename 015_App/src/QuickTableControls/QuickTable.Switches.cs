@@ -227,12 +227,6 @@ namespace QuickTableControls
         /// it while a synthetic instrument is shown, null otherwise); held.</summary>
         public string CustomToolTip { get; set; }
 
-        /// <summary>The rows take their items' current values again (= RefreshItems; the positions panel after applying settings).</summary>
-        public void RefreshData()
-        {
-            ApplyLink();
-        }
-
         /// <summary>The rows by item id under the positions panel's name (it asks whether any position row exists).</summary>
         public System.Collections.Generic.Dictionary<string, TableRow> positionsMap
         {

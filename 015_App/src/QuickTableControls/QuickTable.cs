@@ -268,7 +268,7 @@ namespace QuickTableControls
 		{
 			get
 			{
-				return coloringRows && !Localizer.IsHidden("PanelSettingsScreen.Coloring rows") && !com.TalnoNor.Trading.util.Utils.IsLiteMode;
+				return coloringRows && !Localizer.IsHidden("PanelSettingsScreen.Coloring rows") && !com.TalnoNor.Trading.util.Utils.IsReadOnlyMode;
 			}
 			set
 			{

@@ -164,8 +164,8 @@ namespace Scalper
 			orderBuilder = new Trading.Orders.OrderBuilder(Core2.AppContext.Instance.AccountData);
 			orderBuilder.SetSource(10030);
 			orderBuilder.SetOrderOpenedCallback(new Action<string>(ParseOpenedOrderId));
-			orderBuilder.SetGroupCheck(new Func<System.Collections.Generic.List<MamAccount>, OrderTypes.AccountGroup, string, bool>(OrderSupport.OrderDialogs.ConfirmGroupOrder));
-			orderBuilder.SetOrderFilter(new Func<System.Collections.Generic.List<MamAccount>, MamAccount, LorbeVik.Cache.Instruments.InstrumentDescription, double, double, int, int, DateTime, double, com.TalnoNor.Trading.cache.ProductType, bool>(OrderSupport.OrderDialogs.ShowOrderDialog));
+			orderBuilder.GroupConfirmHandler += new Func<System.Collections.Generic.List<MamAccount>, OrderTypes.AccountGroup, string, bool>(OrderSupport.OrderDialogs.ConfirmGroupOrder);
+			orderBuilder.GroupOrderHandler += new Func<System.Collections.Generic.List<MamAccount>, MamAccount, LorbeVik.Cache.Instruments.InstrumentDescription, double, double, int, int, DateTime, double, com.TalnoNor.Trading.cache.ProductType, bool>(OrderSupport.OrderDialogs.ShowOrderDialog);
 			// Order and position adds, changes, closes and removals all go through the same
 			// handlers. A repeated event for one item reaches the handler again. The events are the
 			// order book's (GetOrders()): OrderOpened, PositionOpened, PositionModified, OrderChanged

@@ -138,8 +138,8 @@ namespace Scalper
             if (orderBuilder != null)
             {
                 orderBuilder.RemoveOpenedOrderHandler(ParseOpenedOrderId);
-                orderBuilder.RemoveGroupValidator(OrderSupport.OrderDialogs.ConfirmGroupOrder);
-                orderBuilder.RemoveOrderValidator(OrderSupport.OrderDialogs.ShowOrderDialog);
+                orderBuilder.GroupConfirmHandler -= OrderSupport.OrderDialogs.ConfirmGroupOrder;
+                orderBuilder.GroupOrderHandler -= OrderSupport.OrderDialogs.ShowOrderDialog;
             }
 
             if (tradeDetailsUc != null)

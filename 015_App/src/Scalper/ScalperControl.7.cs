@@ -193,12 +193,12 @@ namespace Scalper
                                     // Strategy mode passes the panel's stop-loss and take-profit
                                     // settings. Workspace mode below places the two-price order
                                     // without them.
-                                    PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, IsStopLossEnabled, slTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.IsStopLimitEnabled(), Utils.StopLimitOffset, Utils.tif_Stop, true); 
+                                    PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, IsStopLossEnabled, slTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.UseStopLimitOrders, Utils.StopLimitOffset, Utils.tif_Stop, true); 
                                     return;
                                 }
                                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                                 orderBuilder.SetLeverage(Utils.GetLeverage(account, instrument));
-                                PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, false, false, 0.0, OrderSide.Default, null, false, 0.0, OrderSide.Default, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.IsStopLimitEnabled(), Utils.StopLimitOffset, Utils.tif_Stop, true);
+                                PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, false, false, 0.0, OrderSide.Default, null, false, 0.0, OrderSide.Default, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.UseStopLimitOrders, Utils.StopLimitOffset, Utils.tif_Stop, true);
                                 return;
                             }
                             else if (ShowPositionLine)
@@ -232,7 +232,7 @@ namespace Scalper
                                 if (showBidLine)
                                 {
                                     orderType = 10073;
-                                    if (Utils.IsStopLimitEnabled())
+                                    if (Utils.UseStopLimitOrders)
                                     {
                                         orderType = 10033;
                                         // For a stop-limit, the clicked price is the trigger and
@@ -452,14 +452,14 @@ namespace Scalper
                             // The stop-loss limit offset is used only for a non-trailing stop when
                             // stop-limit is enabled. Without a given value it falls back to the
                             // global StopLimitOffset.
-                            if (!Sl_Trailing && Utils.IsStopLimitEnabled())
+                            if (!Sl_Trailing && Utils.UseStopLimitOrders)
                             {
                                 value.LimitPrice = (SLL_Value ?? Utils.StopLimitOffset);
                             }
                         }
                         orderEntryBase.SetSlTp(value);
                     }
-                    if (orderEntryBase.Validate(Core2.AppContext.Instance.GetSettings(), true))
+                    if (orderEntryBase.PrepareRequest(Core2.AppContext.Instance.GetSettings(), true))
                     {
                         // Any source other than these three is reported as placed from the
                         // scalper. After sending, the source is reset to the default for the next
@@ -679,7 +679,7 @@ namespace Scalper
         {
             get
             {
-                return tradingEnabled && !Utils.IsTradingLocked();
+                return tradingEnabled && !Utils.IsReadOnlyMode;
             }
             set
             {

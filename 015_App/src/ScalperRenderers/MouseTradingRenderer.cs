@@ -600,7 +600,7 @@ namespace ScalperRenderers
 
                 String message;
                 if( IsAdvancedMode )
-                    message = Utils.IsStopLimitEnabled() ? tagStop_Limit : tagStop;
+                    message = Utils.UseStopLimitOrders ? tagStop_Limit : tagStop;
                 else
                     message = channelTag;
 

@@ -10,12 +10,6 @@ namespace Screens
             get { return statusBarControl; }
         }
 
-        /// <summary>The window the status bar's event log popup is shown for (its owner): the main window.</summary>
-        public static Form EventLogAlignment
-        {
-            get { return CurrentForm; }
-        }
-
         /// <summary>Shows a status text in the caption's status line.</summary>
         public void SetStatusText(string text)
         {

@@ -306,7 +306,7 @@ namespace Screens
 					// The lock is toggled through the action dispatcher, not set directly, and
 					// only when the saved state differs from the current one. With the key missing
 					// the values compare equal and nothing runs.
-					if ((bool)PropertyItem.GetValue(properties, "general.lockTrading", Utils.IsTradingLocked()) != Utils.IsTradingLocked())
+					if ((bool)PropertyItem.GetValue(properties, "general.lockTrading", Utils.IsReadOnlyMode) != Utils.IsReadOnlyMode)
 					{
 						await ActionRegistry.ActionDispatcher.Execute("ENVIROMENT_LOCKTRADING", "0");
 					}

@@ -284,7 +284,7 @@ namespace Screens
 				// A bad hotkey section is ignored so that it cannot stop the rest of the startup.
 				try
 				{
-					KeyGestureParser.GetInstance().HotkeySettings = Charting.SettingsXmlStore.GetNode("Hotkeys");
+					KeyGestureParser.Instance().HotkeySettings = Charting.SettingsXmlStore.GetNode("Hotkeys");
 				}
 				catch
 				{

@@ -569,7 +569,7 @@ namespace Screens
 			bool is_alert_visible = chartPanel != null && chartPanel.ChartSettings.IsAlertsAllowed() && UserSettings.GuiInternalSettings.Current2().IsAlertsAllowed();
 			SetCategoryVisible(is_alert, is_alert_visible);
 			SetCategoryVisible(PropertyCategory.VisualTrading, panel is IPanelLinking && !Localizer.IsHidden("property.Visual Trading"));
-			SetCategoryVisible(PropertyCategory.ChartOE, panel is IPanelLinking && !(panel is BacktesterPanel) && !(panel is BuilderBackTesterPanel) && !Localizer.IsHidden("property.Chart OE") && FeatureToggles.IsTradingAllowed() && !Utils.IsViewOnly() && !Core2.AppContext.Instance.AccountData.IsRestricted("PROTECTIVE_ORDERS"));
+			SetCategoryVisible(PropertyCategory.ChartOE, panel is IPanelLinking && !(panel is BacktesterPanel) && !(panel is BuilderBackTesterPanel) && !Localizer.IsHidden("property.Chart OE") && FeatureToggles.IsTradingAllowed() && !Utils.IsReadOnlyMode && !Core2.AppContext.Instance.AccountData.IsRestricted("PROTECTIVE_ORDERS"));
 			SetCategoryVisible(PropertyCategory.DataBox, panel is IPanelLinking || panel is PortfolioReturnsChartPanel || panel is PortfolioDrawDownsChartPanel || panel is PortfolioGrowthChartPanel);
 			SetCategoryVisible(PropertyCategory.DataStyle, panel is IPanelLinking || panel is PortfolioReturnsChartPanel || panel is PortfolioDrawDownsChartPanel || panel is PortfolioGrowthChartPanel);
 			SetCategoryVisible(PropertyCategory.Volume, panel is IPanelLinking);

@@ -23,8 +23,8 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		// Each action owns an OrderBuilder and registers for account-data changes; Dispose removes
 		// both registrations.
 		OrderPlacer = new OrderBuilder(AppContext.Instance.AccountData);
-		OrderPlacer.SetGroupCheck(OrderSupport.OrderDialogs.ConfirmGroupOrder);
-		OrderPlacer.SetOrderFilter(OrderSupport.OrderDialogs.ShowOrderDialog);
+		OrderPlacer.GroupConfirmHandler += OrderSupport.OrderDialogs.ConfirmGroupOrder;
+		OrderPlacer.GroupOrderHandler += OrderSupport.OrderDialogs.ShowOrderDialog;
 		OrderPlacer.SilentGroupOrder = false;
 		// The session's one EventHandler-shaped account callback (the account list changed).
 		AppContext.Instance.AccountData.AddAccountTypeChangedHandler(OnAccountDataChanged);
@@ -69,7 +69,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			}
 			// The order is sent only when this check passes; it is then marked as placed from an
 			// alert.
-			if (OrderPlacer.Validate(session.GetSettings(), true))
+			if (OrderPlacer.PrepareRequest(session.GetSettings(), true))
 			{
 				OrderPlacer.SetPlacedFrom(PlacedFrom.TABLE_ALERT);
 				OrderPlacer.Submit(null, false, null);
@@ -254,8 +254,8 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		Unsubscribe();
 		if (OrderPlacer != null)
 		{
-			OrderPlacer.RemoveGroupValidator(OrderSupport.OrderDialogs.ConfirmGroupOrder);
-			OrderPlacer.RemoveOrderValidator(OrderSupport.OrderDialogs.ShowOrderDialog);
+			OrderPlacer.GroupConfirmHandler -= OrderSupport.OrderDialogs.ConfirmGroupOrder;
+			OrderPlacer.GroupOrderHandler -= OrderSupport.OrderDialogs.ShowOrderDialog;
 		}
 		AppContext.Instance.AccountData.RemoveAccountTypeChangedHandler(OnAccountDataChanged);
 	}

@@ -73,11 +73,6 @@ namespace Charting
             loadedHandlers?.Invoke();
         }
 
-        public void SubscribeChartEvent(Action<CashItem> handler)
-        {
-            this.LoadHistoryNewFinished += handler;
-        }
-
         // The refresh callbacks of the panel's own delegate type (the RefreshCallBack / RemoveRefreshHandler extension
         // names below): kept apart from RemoveRefreshHandler(UpdateCallback), which method groups keep choosing.
         internal void AddRefreshCallback(AdvancedControls.RefreshHandler handler)

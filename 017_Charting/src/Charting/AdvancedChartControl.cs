@@ -1776,10 +1776,10 @@ namespace Charting
         {
             HistoryRequest request = new HistoryRequest();
             request.InstrumentsAccount = this.DataCache?.GetUser()?.Account?.AccountId ?? string.Empty;
-            request.SetAccount(this.CurrentAccount);
+            request.Account = this.CurrentAccount;
             request.SetInstrument(this.CurrentInstrument);
             request.Options = this.CurrentTimeFrame.Duplicate();
-            request.Pin = ((this.DataCache != null && this.DataCache.GetUser() != null) ? this.DataCache.GetUser().Pin : "");
+            request.Pin = ((this.DataCache != null && this.DataCache.GetUser() != null) ? this.DataCache.GetUser().Id : "");
             request.SetTradesHistory(this.HistoryType == ChartSeriesKind.Trades);
             request.StartTicks = this.ChartModel.RangeStart.Ticks;
             request.EndTicks = this.ChartModel.HistoryStartDate.Ticks;
@@ -1954,7 +1954,7 @@ namespace Charting
                     HistoryRequest request = new HistoryRequest();
                     Account account = this.DataCache?.GetUser()?.Account;
                     request.InstrumentsAccount = (account != null) ? account.AccountId : "";
-                    request.SetAccount(this.ChartModel.Account);
+                    request.Account = this.ChartModel.Account;
                     // Each overlay uses the chart's period, session and aggregation (the time
                     // frame's mode: data type, cluster / profile study) with its own history type.
                     request.Options = new ChartSelection(timeFrame.Period, overlay.HistoryType, timeFrame.Mode, this.ChartModel.Account?.SpreadPlan, timeFrame.OnlyMainSession);
@@ -5351,7 +5351,7 @@ namespace Charting
         public int downPos => BarsToRightBars;
         public List<AdvancedChartBaseIndicatorRenderer> GetIndicatorRenderers() { return IndicatorRenderers; }
         public CashItem GetCashItem() { return CurrentCashItem; }
-        public static bool TradingDisabled => com.TalnoNor.Trading.util.Utils.IsTradingDisabled();
+        public static bool TradingDisabled => com.TalnoNor.Trading.util.Utils.IsReadOnlyMode;
         public static bool IsDemoMode => com.TalnoNor.Trading.util.Utils.IsDemoMode;
         public static bool IsEmbeddedMode { get; set; }
         public static bool ScaleLocked { get; set; }

@@ -1232,7 +1232,7 @@ namespace Charting
             var historyOptions = cashItemSeries.CashItem;
             // For this data kind, high and low are replaced by the close, so only rows near the
             // close frame the box.
-            bool isFakeChart = historyOptions != null && historyOptions.DataKind == 0;
+            bool isFakeChart = historyOptions != null && historyOptions.HistoryType == 0;
 
             for (int serieIndex = priceData.Count - 1; serieIndex >= 0; serieIndex--)
             {

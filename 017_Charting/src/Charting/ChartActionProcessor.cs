@@ -1419,7 +1419,7 @@ advancedChartActionState.IsVisible = true;
 break;
 case ChartProperty.CloseAll:
 advancedChartActionState.MenuKey = "chart.menu.closeall";
-advancedChartActionState.IsEnabled = !Utils.IsViewOnly() &&
+advancedChartActionState.IsEnabled = !Utils.IsReadOnlyMode &&
 !AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML") &&
 TradingRules.CanCancelAll(true, false).Allowed;
 // Hidden when FIFO positions are in use.

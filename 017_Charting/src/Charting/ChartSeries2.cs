@@ -36,14 +36,14 @@ namespace Charting
             {
                 if (this.CashItem_self != null)
                 {
-                    this.CashItem_self.RemoveLengthChangedHandler(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
+                    this.CashItem_self.backupedModified -= new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated);
                     this.CashItem_self.HistoryLoaded -= new EventHandler(this.CashItemOnNewDataLoaded);
                     this.CashItem_self.QuoteReceived -= new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval);
                 }
                 this.CashItem_self = value;
                 if (this.CashItem_self != null)
                 {
-                    this.CashItem_self.AddLengthChangedHandler(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
+                    this.CashItem_self.backupedModified += new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated);
                     this.CashItem_self.HistoryLoaded += new EventHandler(this.CashItemOnNewDataLoaded);
                     this.CashItem_self.QuoteReceived += new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval);
                 }
@@ -967,7 +967,7 @@ namespace Charting
         {
             if (CashItem_self != null)
             {
-                CashItem_self.RemoveLengthChangedHandler(new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated));
+                CashItem_self.backupedModified -= new DepthLevelListChangedHandler(this.CashItemOnNewItemCreated);
                 CashItem_self.HistoryLoaded -= new EventHandler(this.CashItemOnNewDataLoaded);
                 CashItem_self.QuoteReceived -= new Action<CashItem, QuoteMessage>(this.CashItemOnNewQuoteInLastInterval);
             }

@@ -127,17 +127,11 @@ namespace Charting
     /// </summary>
     public class QuickOrderTicket
     {
-        public int? OrderType { get; private set; }
-        public int? Side { get; private set; }
-        public double? OrderPrice { get; private set; }
-        public double? StopPrice { get; private set; }
-        public OrderLeg Leg { get; private set; }
-
-        public void SetOrderType(int? orderType) { OrderType = orderType; }
-        public void SetSide(int? side) { Side = side; }
-        public void SetOrderPrice(double? price) { OrderPrice = price; }
-        public void SetStopPrice(double? price) { StopPrice = price; }
-        public void SetLeg(OrderLeg leg) { Leg = leg; }
+        public int? OrderType { get; set; }
+        public int? Side { get; set; }
+        public double? OrderPrice { get; set; }
+        public double? StopPrice { get; set; }
+        public OrderLeg Leg { get; set; }
     }
 
     /// <summary>The question "may these accounts place this order type on this instrument".</summary>

@@ -30,6 +30,5 @@ namespace Charting
         }
 
         public ValueConverter SecondaryPriceComponent => ScaleConverter;
-        public ValueConverter ThreeLinesBreakComponent => ScaleConverter;
     }
 }

@@ -162,10 +162,10 @@ namespace Charting
                 case SeriesPriceFormat.ThreeLinesBreak:
                     if (series != null)
                     {
-                        yHigh = (int)pointsConverter.PriceToValue(series.RealConFormat.ThreeLinesBreakComponent.ToScale(cashItem[barIndex, PriceType.High]));
-                        yOpen = (int)pointsConverter.PriceToValue(series.RealConFormat.ThreeLinesBreakComponent.ToScale(cashItem[barIndex, PriceType.Open]));
-                        yClose = (int)pointsConverter.PriceToValue(series.RealConFormat.ThreeLinesBreakComponent.ToScale(cashItem[barIndex, PriceType.Close]));
-                        yLow = (int)pointsConverter.PriceToValue(series.RealConFormat.ThreeLinesBreakComponent.ToScale(cashItem[barIndex, PriceType.Low]));
+                        yHigh = (int)pointsConverter.PriceToValue(series.RealConFormat.SecondaryPriceComponent.ToScale(cashItem[barIndex, PriceType.High]));
+                        yOpen = (int)pointsConverter.PriceToValue(series.RealConFormat.SecondaryPriceComponent.ToScale(cashItem[barIndex, PriceType.Open]));
+                        yClose = (int)pointsConverter.PriceToValue(series.RealConFormat.SecondaryPriceComponent.ToScale(cashItem[barIndex, PriceType.Close]));
+                        yLow = (int)pointsConverter.PriceToValue(series.RealConFormat.SecondaryPriceComponent.ToScale(cashItem[barIndex, PriceType.Low]));
                     }
                     break;
             }

@@ -273,7 +273,7 @@ namespace Charting
 
                     // The close button appears only on an activated limit, outside watermark mode,
                     // when cancel or close is allowed and trading is enabled.
-                    if (!param.Settings.Performance.Enabled && (AllowCancelOrder || AllowClosePosition) && !Utils.IsTradingDisabled() && isLimitActivated)
+                    if (!param.Settings.Performance.Enabled && (AllowCancelOrder || AllowClosePosition) && !Utils.IsReadOnlyMode && isLimitActivated)
                     {
                         // draw close button.
                         m_CloseRectangle = m_InfoRectangle;
@@ -687,7 +687,7 @@ namespace Charting
         public override bool CheckMinDistanceForStartMoving(int x, int y)
         {
             var plotterPortionEnum = MovingState.CurrentStart;
-            if (!Utils.IsTradingDisabled() &&
+            if (!Utils.IsReadOnlyMode &&
                 (plotterPortionEnum == HitArea.LimitEntryPriceRectangle || plotterPortionEnum == HitArea.LimitCashRectangle || plotterPortionEnum == HitArea.LimitInfoRectangle) &&
                 AllowModify)
             {

@@ -414,7 +414,7 @@ namespace Charting
             // reach lines that cannot compute.
             if (ChartSeries?.CashItem != null && !aggregationNotSupported && !instrumentMissing)
             {
-                ChartSeries.CashItem.AddLengthChangedHandler(OnCashItemLengthChanged);
+                ChartSeries.CashItem.backupedModified += OnCashItemLengthChanged;
             }
         }
 
@@ -422,7 +422,7 @@ namespace Charting
         {
             if (ChartSeries?.CashItem != null)
             {
-                ChartSeries.CashItem.RemoveLengthChangedHandler(OnCashItemLengthChanged);
+                ChartSeries.CashItem.backupedModified -= OnCashItemLengthChanged;
             }
         }
 

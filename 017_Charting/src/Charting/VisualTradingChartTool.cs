@@ -1109,7 +1109,7 @@ namespace Charting
                                 {
                                     //set second index value               
                                     orderOptions = new OrderTicket();
-                                    orderOptions.SetOrderType(new System.Nullable<int>(OrderTypeOtoco));
+                                    orderOptions.OrderType = new System.Nullable<int>(OrderTypeOtoco);
                                     int firstOrder = OrderTypeStop;
                                     // A stop entry becomes stop-limit only when
                                     // Utils.IsMwstActive() is true and the account and instrument
@@ -1120,10 +1120,10 @@ namespace Charting
                                         firstOrder = _quickTradeInfo.OrderType;
                                     OrderLeg secondMultiledgItem = new OrderLeg();
                                     secondMultiledgItem.EntryOrderType = firstOrder;
-                                    orderOptions.SetLeg(secondMultiledgItem);
-                                    orderOptions.SetSide(new System.Nullable<int>(_quickTradeInfo.Side));
-                                    orderOptions.SetOrderPrice(new System.Nullable<double>(_quickTransactionValue));
-                                    orderOptions.SetStopPrice(new System.Nullable<double>(price));
+                                    orderOptions.Leg = secondMultiledgItem;
+                                    orderOptions.Side = new System.Nullable<int>(_quickTradeInfo.Side);
+                                    orderOptions.OrderPrice = new System.Nullable<double>(_quickTransactionValue);
+                                    orderOptions.StopPrice = new System.Nullable<double>(price);
                                     //firstly get valid value for order and then override it
                                     ProcessingResult newTrade = ProcessingResult.GetTooltipAndPricesForStyle(Instrument, Account, type, e.Button, _quickTradeInfo);
                                     // If the second click gives no valid order, the pending first
@@ -1154,18 +1154,18 @@ namespace Charting
                                     else
                                     {
                                         orderOptions = new OrderTicket();
-                                        orderOptions.SetOrderType(new System.Nullable<int>(tooltip.OrderType));
-                                        orderOptions.SetSide(new System.Nullable<int>(tooltip.Side));
+                                        orderOptions.OrderType = new System.Nullable<int>(tooltip.OrderType);
+                                        orderOptions.Side = new System.Nullable<int>(tooltip.Side);
                                         // Stop and stop-limit orders are placed at the click price
                                         // as the stop price. Other order types use it as the order
                                         // price.
                                         if (tooltip.OrderType == OrderTypeStopLimit || tooltip.OrderType == OrderTypeStop)
                                         {
-                                            orderOptions.SetStopPrice(new System.Nullable<double>(price));
+                                            orderOptions.StopPrice = new System.Nullable<double>(price);
                                         }
                                         else
                                         {
-                                            orderOptions.SetOrderPrice(new System.Nullable<double>(price));
+                                            orderOptions.OrderPrice = new System.Nullable<double>(price);
                                         }
                                     }
                                 }

@@ -44,7 +44,7 @@ namespace Charting
                     CashSeries.VolumeReloadFinished -= CashSeriesUpdateEnd;
                     if (CashSeries.CashItem != null)
                     {
-                        CashSeries.CashItem.RemoveLengthChangedHandler(IntervalChanged);
+                        CashSeries.CashItem.backupedModified -= IntervalChanged;
                         CashSeries.CashItem.QuoteReceived -= QuoteReceived;
                     }
                 }
@@ -61,7 +61,7 @@ namespace Charting
 
                 if (value.CashItem != null)
                 {
-                    value.CashItem.AddLengthChangedHandler(IntervalChanged);
+                    value.CashItem.backupedModified += IntervalChanged;
                     value.CashItem.QuoteReceived += QuoteReceived;
                     instrument = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(value.CashItem.InstrumentDescription);
                 }
@@ -543,7 +543,7 @@ namespace Charting
         {
             if (Series != null && CashSeries.CashItem != null)
             {
-                CashSeries.CashItem.RemoveLengthChangedHandler(IntervalChanged);
+                CashSeries.CashItem.backupedModified -= IntervalChanged;
                 CashSeries.CashItem.QuoteReceived -= QuoteReceived;
             }
 

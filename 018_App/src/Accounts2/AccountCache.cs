@@ -157,7 +157,7 @@ namespace Accounts2
             {
                 foreach (var acc in GetAccounts())
                 {
-                    if (acc.User != null && acc.User.Pin == pin)
+                    if (acc.User != null && acc.User.Id == pin)
                     {
                         return acc.User;
                     }

@@ -110,7 +110,7 @@ namespace App.Feeds
             // before any range is requested.
             var request = new DateRangeRequest
             {
-                AccountId = _baseDataCache.LoginInfo.CurrentUser.Pin,
+                AccountId = _baseDataCache.LoginInfo.CurrentUser.Id,
                 StartDate = from,
                 EndDate = to,
             };

@@ -184,7 +184,6 @@ namespace Charting
 		#region the caches of the active connection
 
 		public App.DataSource.InstrumentCache GetInstrumentCache() { return this.DCache?.Instruments; }
-		public App.DataSource.InstrumentCache Instruments { get { return this.GetInstrumentCache(); } }
 
 		/// <summary>
 		/// A price on the instrument's tick grid.
@@ -210,7 +209,6 @@ namespace Charting
 		public Accounts2.IAccountRepository GetAccountCache() { return this.DCache?.AccountCache; }
 		/// <summary>The exchanges of the session's instruments (DataCache2.GetExchanges).</summary>
 		public List<string> GetExchanges() { return this.DCache?.GetExchanges() ?? new List<string>(); }
-		public Accounts2.IAccountRepository Accounts { get { return this.GetAccountCache(); } }
 
 		public User GetUserByLogin(string login) { return this.DCache?.AccountCache?.FindUserByLogin(login); }
 

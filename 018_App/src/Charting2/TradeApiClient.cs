@@ -171,7 +171,7 @@ namespace Charting2
                     // balanceStr and type appear twice because placeholders {5} and {6} are
                     // repeated, so the server gets duplicate parameters.
                     String request = BuildQuery("method=createAccount&login={0}&password={1}&userID={2}&accountName={3}&currency={4}&balanceStr={5}&type={6}&balanceStr={5}&type={6}&status={7}&description={8}&extAccFields={9}",
-                                                 brokerLogin, CryptoHelper.HashText(brokerPass), user.Pin, EncodeValue(newAccountName), currentAccount.Currency, "0", "1", "0", EncodeValue(comment), "");
+                                                 brokerLogin, CryptoHelper.HashText(brokerPass), user.Id, EncodeValue(newAccountName), currentAccount.Currency, "0", "1", "0", EncodeValue(comment), "");
                     string result = SendRequest(request, serverAddress, connDescr);
                     result = ParseSoapReponse(result, "createAccountReturn");
                     return result;
@@ -204,7 +204,7 @@ namespace Charting2
                     ProxySettings connDescr = new ProxySettings(ourEl.UseSsl);
                     String serverAddress = Utils.ConvertServerToHttpInvariant(ourEl.HostName);
                     String request = BuildQuery("method=removeAccount&login={0}&password={1}&accountName={2}&userID={3}",
-                                                 brokerLogin, CryptoHelper.HashText(brokerPass), EncodeValue(accountToRemove), user.Pin);
+                                                 brokerLogin, CryptoHelper.HashText(brokerPass), EncodeValue(accountToRemove), user.Id);
 
                     string result = SendRequest(request, serverAddress, connDescr);
                     result = ParseSoapReponse(result, "removeAccountReturn");

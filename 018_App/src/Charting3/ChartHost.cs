@@ -110,12 +110,6 @@ namespace Charting3
 
         public int DataType => dataType;
 
-        /// <summary>
-        /// The history type under the names the quote cache (1 the bid series, 1000 the ask series
-        /// of the same time frame) and the strategies (the chart's series index) read it by.
-        /// </summary>
-        public int DataKind => dataType;
-
         public int Index => dataType;
 
         /// <summary>
@@ -631,16 +625,6 @@ namespace Charting3
         /// Bars were added: the old and the new count.
         /// </summary>
         public event HistoryBackupedModified backupedModified;
-
-        public void AddLengthChangedHandler(HistoryBackupedModified handler)
-        {
-            backupedModified += handler;
-        }
-
-        public void RemoveLengthChangedHandler(HistoryBackupedModified handler)
-        {
-            backupedModified -= handler;
-        }
 
         #endregion
 

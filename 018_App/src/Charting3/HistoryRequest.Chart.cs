@@ -20,8 +20,6 @@ namespace Charting3
 
         private bool forceReload;
 
-        public void SetAccount(Account account) { Account = account; }
-
         public void SetTradesHistory(bool value) { tradesHistory = value; }
 
         public void SetIncremental(bool value) { incremental = value; }

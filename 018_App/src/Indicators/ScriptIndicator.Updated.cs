@@ -8,10 +8,6 @@ namespace Indicators
         /// its paused debugger on it.</summary>
         public event EventHandler Updated;
 
-        public void AddUpdatedHandler(EventHandler handler) => Updated += handler;
-
-        public void RemoveUpdatedHandler(EventHandler handler) => Updated -= handler;
-
         protected void RaiseUpdated() => Updated?.Invoke(this, EventArgs.Empty);
     }
 }

@@ -33,7 +33,7 @@ namespace MarketData
             com.TalnoNor.Trading.cache.User user = TradeHistory.TradeApplication.Instance.TradeManager.CurrentUser;
 
             Charting3.HistoryRequest historyParams = new Charting3.HistoryRequest();
-            historyParams.Pin = user != null ? user.Pin : null;
+            historyParams.Pin = user != null ? user.Id : null;
             historyParams.Comment = user?.Account?.AccountId;
             historyParams.SetInstrument(vwapSettings.Instrument);
             historyParams.IsEnabled = false;

@@ -242,7 +242,7 @@ namespace OrderTypes
                 // null account.
                 var ad = TradeApplication.Instance.TradeManager.GetAccountsOfCurrentUser();
                 bool dg = false;
-                var mcItems = TradeApplication.Instance.TradeManager.DCache.LoginInfo.CurrentUser == null ? null : TradeApplication.Instance.TradeManager.DCache.GetUserPinBindings(TradeApplication.Instance.TradeManager.DCache.LoginInfo.CurrentUser.Pin, out dg);
+                var mcItems = TradeApplication.Instance.TradeManager.DCache.LoginInfo.CurrentUser == null ? null : TradeApplication.Instance.TradeManager.DCache.GetUserPinBindings(TradeApplication.Instance.TradeManager.DCache.LoginInfo.CurrentUser.Id, out dg);
 
                 for (int i = 0; i < groups.Count; i++)
                     for (int j = 0; j < groups[i].Accounts.Count; j++)

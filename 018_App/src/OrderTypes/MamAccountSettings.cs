@@ -58,7 +58,7 @@ namespace OrderTypes
                 }
                 else
                 {
-                    array = TradeHistory.TradeApplication.Instance.TradeManager.DCache.GetUserPinBindings(TradeHistory.TradeApplication.Instance.TradeManager.DCache.LoginInfo.CurrentUser.Pin, out flag);
+                    array = TradeHistory.TradeApplication.Instance.TradeManager.DCache.GetUserPinBindings(TradeHistory.TradeApplication.Instance.TradeManager.DCache.LoginInfo.CurrentUser.Id, out flag);
                 }
                 // Set only after the cache check passed, so the constructor that takes an account
                 // leaves it unlinked while the cache is not ready.

@@ -41,7 +41,7 @@ namespace OrderTypes
             get
             {
                 var user = TradeApplication.Instance.TradeManager.CurrentUser;
-                if (user == null || !int.TryParse(user.Pin, out var pin))
+                if (user == null || !int.TryParse(user.Id, out var pin))
                     return null;
                 return pin;
             }

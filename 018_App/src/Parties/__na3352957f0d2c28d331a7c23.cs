@@ -11,13 +11,9 @@ namespace Parties
     public class __na3352957f0d2c28d331a7c23 : HistoryRequest
     {
         /// <summary>The panel showing the data sits in a chart.</summary>
-        public bool ChartIntegrated { get; private set; }
-
-        public void __n2cb81ac73427a96581fc28e4(bool chartIntegrated) { ChartIntegrated = chartIntegrated; }
+        public bool ChartIntegrated { get; set; }
 
         /// <summary>One more switch the time and sales panel sets (false) on its query; its meaning is not told by the caller, so it is kept only.</summary>
-        public bool Switch86282 { get; private set; }
-
-        public void __n86282f08260ddd04ceb626e7(bool value) { Switch86282 = value; }
+        public bool Switch86282 { get; set; }
     }
 }

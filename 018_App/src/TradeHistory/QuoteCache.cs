@@ -271,17 +271,17 @@ namespace TradeHistory
             {
                 int firstIndex = -1;
                 int secondIndex = -1;
-                // When several items match, the last one of each DataKind wins.
+                // When several items match, the last one of each HistoryType wins.
                 for (int i = 0; i < list.Count; i++)
                 {
                     var ci = list[i];
                     if (ci.InstrumentDescription.Equals(instrumentDescription) && TimeFrameInfo.AreEqual(ci.TimeFrame, timeFrameInfo))
                     {
-                        if (ci.DataKind == 1)
+                        if (ci.HistoryType == 1)
                         {
                             firstIndex = i;
                         }
-                        else if (ci.DataKind == 1000)
+                        else if (ci.HistoryType == 1000)
                         {
                             secondIndex = i;
                         }

@@ -507,7 +507,7 @@ namespace TradeHistory
             {
                 return dictionary;
             }
-            string pin = user.Pin;
+            string pin = user.Id;
             List<Account> list = new List<Account>();
             foreach (DataCache2 current in this.dataCaches.Values)
             {
@@ -534,7 +534,7 @@ namespace TradeHistory
             {
                 return false;
             }
-            string userPin = user.Pin;
+            string userPin = user.Id;
             foreach (DataCache2 current in this.dataCaches.Values)
             {
                 if (current.HasPinAccounts(userPin))

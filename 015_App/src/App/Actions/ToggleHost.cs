@@ -46,12 +46,6 @@ namespace App.Actions
 			}
 		}
 
-		/// <summary>The number input, as the form reads the value back.</summary>
-		public Control ValueControl
-		{
-			get { return numericHost; }
-		}
-
 		private void OnToggleChanged(object sender, EventArgs e)
 		{
 			if (numericHost != null)

@@ -725,24 +725,24 @@ namespace App.AutoTrading
 			for (int i = 0; i < subPanels.Count; i++)
 				subPanels[i].UpdateTotal();
 
-			// Each table's refresh flag is cleared before RefreshData runs, so a change that
+			// Each table's refresh flag is cleared before ApplyLink runs, so a change that
 			// arrives during the refresh sets the flag again for the next pass.
 			if (tradeHistoryPanel != null && tradeHistoryPanel.PositionStore.RefreshPending)
 			{
 				tradeHistoryPanel.PositionStore.RefreshPending = false;
-				tradeHistoryPanel.PositionStore.RefreshData();
+				tradeHistoryPanel.PositionStore.ApplyLink();
 			}
 
 			if (orderBookPanel != null && orderBookPanel.PositionStore.RefreshPending)
 			{
 				orderBookPanel.PositionStore.RefreshPending = false;
-				orderBookPanel.PositionStore.RefreshData();
+				orderBookPanel.PositionStore.ApplyLink();
 			}
 
 			if (logPanel != null && logPanel.PositionStore.RefreshPending)
 			{
 				logPanel.PositionStore.RefreshPending = false;
-				logPanel.PositionStore.RefreshData();
+				logPanel.PositionStore.ApplyLink();
 			}
 
 			UpdateTabTitles();

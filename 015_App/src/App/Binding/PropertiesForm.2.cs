@@ -135,7 +135,7 @@ namespace App.Binding
 				// This branch has no try block, so a wrong control or value type throws to the
 				// caller.
 				Actions.ToggleHost toggleHost = control as Actions.ToggleHost;
-				AdvancedNumeric headingUpDnCounter = (((Actions.ToggleHost)control).ValueControl as Forms2.NumericWrapper).InnerNumeric;
+				AdvancedNumeric headingUpDnCounter = (((Actions.ToggleHost)control).NumericHost as Forms2.NumericWrapper).InnerNumeric;
 				doubleValue = prop.Value as BrokerModels.DoubleValue;
 				headingUpDnCounter.TradingNumeric = true;
 				AdvancedNumeric.SetNumericValue(headingUpDnCounter, doubleValue.GetValue());

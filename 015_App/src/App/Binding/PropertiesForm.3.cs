@@ -122,7 +122,7 @@ namespace App.Binding
 				numericHost.NumericBox.DecimalPlaces = prop.DecimalPlaces;
 				numericHost.NumericBox.Increment = (decimal)prop.Increment;
 				numericHost.NumericBox.AllowMinus = prop.AllowMinus;
-				ToolTipService.GetInstance().SetToolTip(numericHost.NumericBox, prop.Tooltip, false, false);
+				ToolTipService.Instance().SetToolTip(numericHost.NumericBox, prop.Tooltip, false, false);
 				// Only a Func<decimal> in the first option is used, as the host's value provider;
 				// other option types are ignored.
 				if (prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
@@ -702,7 +702,7 @@ namespace App.Binding
 				{
 					account = cache.AccountCache.FindAccount(prop.Value.ToString());
 				}
-				multiSelectBox.Fill(cache.AccountCache.GetFilteredAccounts(true, true, false), false, account);
+				multiSelectBox.AddItems(cache.AccountCache.GetFilteredAccounts(true, true, false), false, account);
 				multiSelectBox.StandardSelectedItemsChanged += new EventHandler(HandleSelectionChanged);
 				control = multiSelectBox;
 				break;
@@ -1078,7 +1078,7 @@ namespace App.Binding
 			control.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.DependentNames);
 			control.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
 			control.ForeColor = ThemeManager.GetInstance().ActiveTheme.Colors.LabelForeColor;
-			ToolTipService.GetInstance().SetToolTip(control, prop.Tooltip, false, false);
+			ToolTipService.Instance().SetToolTip(control, prop.Tooltip, false, false);
 			// This runs again after the IsNullOrEmpty check above, so the name always ends up as
 			// prop.GetName(). That overrides a Name set inside a case, for example number.Name on
 			// an inner numeric when the outer control is a wrapper.

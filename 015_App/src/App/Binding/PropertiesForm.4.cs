@@ -174,7 +174,7 @@ namespace App.Binding
                     // A menu choice reruns the numeric handler on the owner's numeric control, so
                     // the value is stored again with the newly checked closing type. Any exception
                     // is swallowed so a menu click can never fail.
-                    HandleNumericValueChanged(((MenuTag)item.Tag).Owner.GetNumericControl(), null);
+                    HandleNumericValueChanged(((MenuTag)item.Tag).Owner.GetNumeric(), null);
                 }
 
             }
@@ -612,7 +612,7 @@ namespace App.Binding
 
                 if (progressiveToolStripMenuItem != null)
                 {
-                    foreach (ToolStripMenuItem item in progressiveToolStripMenuItem.GetMenuItem().DropDownItems)
+                    foreach (ToolStripMenuItem item in progressiveToolStripMenuItem.GetMenuButton().DropDownItems)
                     {
                         if (item.Checked)
                         {
@@ -620,7 +620,7 @@ namespace App.Binding
                             {
                                 var closingTypeInfo = (MenuTag)(item.Tag);
                                 if (closingTypeInfo != null)
-                                    closingType = closingTypeInfo.GetClosingType();
+                                    closingType = closingTypeInfo.GetValue();
 
                                 break;
                             }
@@ -737,7 +737,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            object value = control.SelectedObject;
+            object value = control.SelectedVariants;
             // With no selection, nothing is stored and nothing is raised.
             if (value == null)
             {

@@ -61,7 +61,7 @@ namespace App.ConnectionSetup {
             using (RenameDialog dialog = new RenameDialog()) {
                 dialog.nameTextBox.Text = dialog.oldName = oldName;
                 if (!string.IsNullOrEmpty(NameToolTip)) {
-                    Forms2.ToolTipService.GetInstance().SetToolTip(dialog.nameTextBox, NameToolTip, false, false);
+                    Forms2.ToolTipService.Instance().SetToolTip(dialog.nameTextBox, NameToolTip, false, false);
                 }
 
                 dialog.Text = caption;

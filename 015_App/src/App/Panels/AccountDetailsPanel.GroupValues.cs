@@ -61,7 +61,7 @@ namespace App.Panels
 
         private static Account FindAccount(AssetBalance balance)
         {
-            var accounts = global::Charting.UserSession.Current?.Accounts?.GetAllAccounts();
+            var accounts = global::Charting.UserSession.Current?.GetAccountCache()?.GetAllAccounts();
             if (balance == null || accounts == null)
                 return null;
             foreach (Account account in accounts)

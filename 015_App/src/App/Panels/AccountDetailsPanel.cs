@@ -572,7 +572,7 @@ namespace App.Panels {
                 // that was passed in.
                 if (com.TalnoNor.Trading.cache.Account.IsAllLookupAccount(selectedAccs))
                 {
-                    var accList = multiCache.Accounts.GetAccounts();
+                    var accList = multiCache.GetAccountCache().GetAccounts();
                     for (int i = 0; i < accList.Count; i++)
                     {
                         var acc = accList[i];
@@ -603,7 +603,7 @@ namespace App.Panels {
             }
             else
             {
-                var accList = multiCache.Accounts.GetAccounts();
+                var accList = multiCache.GetAccountCache().GetAccounts();
                 if (accList != null && accList.Count > 0 && accList[0] != null)
                 {
                     var acc = accList[0];
@@ -632,7 +632,7 @@ namespace App.Panels {
                 return;
             // Only a multi-account session without a selector depends on the core's current
             // account. With a selector, the user's choice stays.
-            if (AppContext.Instance.AccountData.Accounts.HasMultipleAccounts() && selectAccount == null)
+            if (AppContext.Instance.AccountData.GetAccountCache().HasMultipleAccounts() && selectAccount == null)
             {
                 needUpdateValues = true;
             }
@@ -662,7 +662,7 @@ namespace App.Panels {
         {
             if (accItem != null && selectAccount != null)
             {
-                var acc = AppContext.Instance.AccountData.Accounts.GetByAccountLogin(accItem);
+                var acc = AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(accItem);
                 // If the login is not among the selectable accounts, the first selectable account
                 // is chosen instead, so the panel never keeps a stale selection.
                 if (acc != null && selectAccount.AccountLookup.Items.Contains(acc))
@@ -878,7 +878,7 @@ namespace App.Panels {
             mAccount = account;
             // With linking on, the shown account is registered with the linkable-account service.
             if (IsAccountLinking) {
-                AppContext.Instance.AccountData.Accounts.SubscribeToLinkableAccountService(mAccount);
+                AppContext.Instance.AccountData.GetAccountCache().SubscribeToLinkableAccountService(mAccount);
             }
             if (mAccount != null) {
                 mAccount.OnReinitializeAssetBalance += OnAssetBalanceReinitialized;
@@ -1852,7 +1852,7 @@ namespace App.Panels {
         {
             if (FeatureToggles != null)
             {
-                FeatureToggles.FeatureFlags.Accounts.AddCurrentAccountChangedHandler(OnCurrentAccountChanged);
+                FeatureToggles.FeatureFlags.GetAccountCache().AddCurrentAccountChangedHandler(OnCurrentAccountChanged);
                 FeatureToggles.FeatureFlags.OnIsAllowedChanged += UpdateAvailableFeatures;
                 FeatureToggles.FeatureFlags.DCache.AddCashReinitializedHandler(OnCashReinitialized);
                 FeatureToggles.FeatureFlags.DCache.RiskPlanChanged += OnRiskPlanChanged;
@@ -1865,7 +1865,7 @@ namespace App.Panels {
         {
             if (FeatureToggles != null)
             {
-                FeatureToggles.FeatureFlags.Accounts.RemoveCurrentAccountChangedHandler(OnCurrentAccountChanged);
+                FeatureToggles.FeatureFlags.GetAccountCache().RemoveCurrentAccountChangedHandler(OnCurrentAccountChanged);
                 FeatureToggles.FeatureFlags.OnIsAllowedChanged -= UpdateAvailableFeatures;
                 FeatureToggles.FeatureFlags.DCache.RemoveCashReinitializedHandler(OnCashReinitialized);
                 FeatureToggles.FeatureFlags.DCache.RiskPlanChanged -= OnRiskPlanChanged; // the data cache's removal of AddRiskPlanChangedHandler
@@ -1903,7 +1903,7 @@ namespace App.Panels {
                 accountInfoBar.SendToBack();
             }
 
-            if (FeatureToggles != null && FeatureToggles.FeatureFlags.Accounts.HasMultipleAccounts())
+            if (FeatureToggles != null && FeatureToggles.FeatureFlags.GetAccountCache().HasMultipleAccounts())
             {
                 // The selector is created once, the first time the session is multi-account. It is
                 // single-select, and all-accounts is off.
@@ -2203,7 +2203,7 @@ namespace App.Panels {
             // Both are cleared after use, so they are applied only once.
             if (string.IsNullOrEmpty(mAccountLoginSelected))
             {
-                link = AppContext.Instance.AccountData.Accounts.GetByAccountLogin(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
+                link = AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
             }
             else
             {
@@ -2221,7 +2221,7 @@ namespace App.Panels {
             {
                 if (global::FeatureToggles.FeatureFlags?.DCache?.GetUsers().GetCurrentUser() != null)
                 {
-                    var acc = AppContext.Instance.AccountData.Accounts.GetCurrentAccount();
+                    var acc = AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount();
                     if (acc.assetBalanceDefault != null)
                     {
                         var accountDetailCur = new AccountRow(acc, FeatureToggles.CurrentSessionSettings, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);

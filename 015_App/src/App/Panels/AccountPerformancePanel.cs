@@ -949,7 +949,7 @@ namespace App.Panels
             // Combines non-demo accounts and liquidity pools, then keeps only objects that are
             // Accounts (every account this server sends is a trading one: its AccountType names
             // currency and fund kinds only).
-            List<object> baseAccounts = new List<object>(Application.AccountData.GetAccountCache().GetAccountsWithoutDemo(true, true, false));
+            List<object> baseAccounts = new List<object>(Application.AccountData.GetAccountCache().GetFilteredAccounts(true, true, false));
             baseAccounts.AddRange(Application.AccountData.GetServerObjectsCache().GetLiquidityPools());
             List<Account> loolupAccounts = new List<Account>();
             foreach (object baseAccount in baseAccounts)

@@ -276,7 +276,7 @@ namespace App.Panels{
 			var instrument=Instrument;
 			// Mouse trading starts as allowed only outside view-only mode, and never for option
 			// instruments. A null instrument does not block it.
-			bool enable=!Utils.IsViewOnly() && (instrument==null || instrument.InstrType!=InstrumentTypeEnum.OPTIONS);
+			bool enable=!Utils.IsReadOnlyMode && (instrument==null || instrument.InstrType!=InstrumentTypeEnum.OPTIONS);
 			// Visibility of the mouse-trading button depends only on the PROTECTIVE_ORDERS feature
 			// flag. The order-entry button also needs _orderEntryAllowed.
 			bool trading_activity=!_dataContext.FeatureFlags.IsHidden("PROTECTIVE_ORDERS");
@@ -291,7 +291,7 @@ namespace App.Panels{
 			// The button is touched only when its state actually differs. This keeps
 			// RefreshCursorState from running on every tick. View-only is applied again, so the
 			// button stays disabled in view-only mode whatever enable holds.
-			if(mouseTradeButton!=null && (mouseTradeButton.Enabled!=enable || ((Control)mouseTradeButton).Visible!=trading_activity)){mouseTradeButton.Enabled=!Utils.IsViewOnly() && enable;((Control)mouseTradeButton).Visible=trading_activity;
+			if(mouseTradeButton!=null && (mouseTradeButton.Enabled!=enable || ((Control)mouseTradeButton).Visible!=trading_activity)){mouseTradeButton.Enabled=!Utils.IsReadOnlyMode && enable;((Control)mouseTradeButton).Visible=trading_activity;
 				RefreshCursorState();}
 			// Order-entry visibility follows the same change-only rule. UpdateOrderEntryVisibility
 			// runs only when the button is shown or hidden.

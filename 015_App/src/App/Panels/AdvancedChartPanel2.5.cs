@@ -167,7 +167,7 @@ namespace App.Panels
 						
 						// Runs after SetOrderType, so the check sees the configured default type
 						// rather than the one the chart supplied.
-						if (com.TalnoNor.Trading.util.Utils.IsStopLimitEnabled() &&
+						if (com.TalnoNor.Trading.util.Utils.UseStopLimitOrders &&
 							(placeOrderParams.GetOrderType() == 10073 || placeOrderParams.GetOrderType() == 10033))
 						{
 							// The conversion happens only when the account filter allows type

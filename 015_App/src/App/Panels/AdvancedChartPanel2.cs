@@ -327,7 +327,7 @@ namespace App.Panels
             RestoreLayoutOnLoad = true;
             jbInit();
             chartControl.SubscribeLoaded(HandleLoaded);
-            chartControl.SubscribeChartEvent(HandleChartEvent);
+            chartControl.LoadHistoryNewFinished += HandleChartEvent;
             UpdatePanelName();
             SymbolLinkEnabled = true;
             AccountLinkEnabled = true;

@@ -247,7 +247,7 @@ namespace App.Panels
 			{
 				width += 25;
 			}
-			if (active && app.isAccountLinkable && !Utils.IsLiteMode && !FeatureToggles.IsAccountSharingEnabled())
+			if (active && app.isAccountLinkable && !Utils.IsReadOnlyMode && !FeatureToggles.IsAccountSharingEnabled())
 			{
 				width += 25;
 			}
@@ -497,7 +497,7 @@ namespace App.Panels
 				app.lockZone = Rectangle.Empty;
 			}
 			// Draw account linking button
-			if ((app.isAccountLinkable && !app.IsLinkingActive && !Utils.IsLiteMode && active) && (AccountDetailsPanel.IsAccountLinking || app.isAccountsButtonVisible)
+			if ((app.isAccountLinkable && !app.IsLinkingActive && !Utils.IsReadOnlyMode && active) && (AccountDetailsPanel.IsAccountLinking || app.isAccountsButtonVisible)
 			&& !MultiBrokerManager.IsMultiBrokerModeOn()
 			)
 			{

@@ -113,18 +113,6 @@ namespace App.Panels
         }
     }
 
-    /// <summary>
-    /// The product type an asset sale is entered with: the sold asset is a holding, so the order
-    /// is a delivery one (not a value of the enum, whose values the product type lists offer).
-    /// </summary>
-    public static class AssetProductTypes
-    {
-        extension(ProductType)
-        {
-            public static ProductType CashAsset => ProductType.Delivery;
-        }
-    }
-
     /// <summary>The account store's names of its update handler: an account of a data cache changed.</summary>
     public static class AccountManager
     {

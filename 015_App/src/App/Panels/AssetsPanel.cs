@@ -216,7 +216,7 @@ namespace App.Panels
                 Account = assetsItem.Account,
                 Side = 10001,
                 Instrument = ResolveAllowedRoute(instument, assetsItem.Account),
-                ProductType = ProductType.CashAsset,
+                ProductType = ProductType.Delivery,
                 QuantityToIncrement = assetInfo.GetAvailableAmount() / lotSize,
                 IsAssetSale = true
             });
@@ -800,7 +800,7 @@ namespace App.Panels
                     {
                         moreMsg = "IsAllowedResponceReason.LockTradingByPassword";
                     }
-                    else if (Utils.IsTradingLocked())
+                    else if (Utils.IsReadOnlyMode)
                     {
                         moreMsg = "IsAllowedResponceReason.LockTrading";
                     }

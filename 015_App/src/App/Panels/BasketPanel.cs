@@ -678,7 +678,7 @@ namespace App.Panels
                     var item = row.Data as BasketOrderItem;
                     if (item != null && item.Order.IsSelected())
                     {
-                        var account = Core2.AppContext.Instance.AccountData.Accounts.GetByAccountLogin(item.Order.GetAccountName());
+                        var account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
 
                         var lot = (decimal) PriceFormatter.GetMinOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
                         var size = (decimal) PriceFormatter.GetMaxOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
@@ -744,7 +744,7 @@ namespace App.Panels
                     }
 
                     var instrument = item.Order.GetInstrument();
-                    var account = Core2.AppContext.Instance.AccountData.Accounts.GetByAccountLogin(item.Order.GetAccountName());
+                    var account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
 
                     var lot = (decimal) PriceFormatter.GetMinOrderLots(instrument, account, item.Order.ProductType);
                     var step = (decimal) PriceFormatter.GetLotStepDouble(instrument, item.Order.ProductType, account);
@@ -1501,7 +1501,7 @@ namespace App.Panels
                         item.Order.RefreshState();
                         if (item.Order.GetInstrument() != null)
                         {
-                            var instruments = (InstrumentCache) Core2.AppContext.Instance.AccountData.Instruments;
+                            var instruments = (InstrumentCache) Core2.AppContext.Instance.AccountData.GetInstrumentCache();
                             item.Order.SetInstrument(instruments.FindInstrument(item.Order.GetInstrument()?.InstrumentDescription));
                         }
                     }
@@ -1647,7 +1647,7 @@ namespace App.Panels
         public override void SymbolLinking_In(InstrumentDescription newName, ApplicationPanelBase app = null)
         {
             base.SymbolLinking_In(newName, app);
-            _linkedInstrument = ((InstrumentCache) _app.AccountData.Instruments).FindInstrument(newName);
+            _linkedInstrument = ((InstrumentCache) _app.AccountData.GetInstrumentCache()).FindInstrument(newName);
             if (_tradeList2 != null)
             {
                 var data = new object[_tradeList2.Rows.Count];
@@ -1669,7 +1669,7 @@ namespace App.Panels
 
                 for (var i = 0; i < items.Count; i++)
                 {
-                    var instrument = ((InstrumentCache) _app.AccountData.Instruments).FindInstrument(newName);
+                    var instrument = ((InstrumentCache) _app.AccountData.GetInstrumentCache()).FindInstrument(newName);
                     if (instrument != null)
                     {
                         items[i].Order.SetInstrumentDescription(instrument.InstrumentDescription);
@@ -1842,7 +1842,7 @@ namespace App.Panels
         /// </summary>
         public virtual void addSymbol(InstrumentDescription symbol)
         {
-            var instrument = ((InstrumentCache) _app.AccountData.Instruments).FindInstrument(symbol);
+            var instrument = ((InstrumentCache) _app.AccountData.GetInstrumentCache()).FindInstrument(symbol);
             if (instrument != null)
             {
                 var order = new BasketOrder2(instrument, Core);
@@ -1984,7 +1984,7 @@ namespace App.Panels
                             style = new CellStyle {Format = 4};
                             break;
                         case 1:
-                            var accounts = Core2.AppContext.Instance.AccountData.Accounts.GetFilteredAccounts(true, true, false);
+                            var accounts = Core2.AppContext.Instance.AccountData.GetAccountCache().GetFilteredAccounts(true, true, false);
                             strItems = new string[accounts.Count];
                             for (var l = 0; l < accounts.Count; l++)
                             {
@@ -1999,7 +1999,7 @@ namespace App.Panels
                                         AutoSize = false,
                                         Items = new List<string>(strItems)
                                     };
-                            enabled = !Utils.IsTradingLocked();
+                            enabled = !Utils.IsReadOnlyMode;
                             break;
                         case 2:
                             style = new CellStyle {Format = 55};
@@ -2128,7 +2128,7 @@ namespace App.Panels
                                     var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
                                     style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Increment = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
-                                    var orderAccount = Core2.AppContext.Instance.AccountData.Accounts.GetByAccountLogin(order.GetAccountName());
+                                    var orderAccount = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetMinOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetMaxOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
@@ -2184,7 +2184,7 @@ namespace App.Panels
                                         HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", App.Runtime.ScaleMode.Default)
                                     };
                             var orderAllowed = false;
-                            account = _app.AccountData.Accounts.GetByAccountLogin(order.GetAccountName());
+                            account = _app.AccountData.GetAccountCache().GetByAccountLogin(order.GetAccountName());
                             if (account != null)
                             {
                                 var filter = new AccountFilter(new List<Account> {account}, order.GetInstrument(), order.GetOrderType(),
@@ -2606,7 +2606,7 @@ namespace App.Panels
                 var stopLossOffsetError = item.Row.Cells[32, true].TooltipText != null;
                 var takeProfitOffsetError = item.Row.Cells[33, true].TooltipText != null;
 
-                var account = _app.AccountData.Accounts.GetByAccountLogin(item.Order.GetAccountName());
+                var account = _app.AccountData.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
@@ -2616,10 +2616,10 @@ namespace App.Panels
                 }
 
                 SetCellEditable(item, 30, stopLossAllowed || stopLossError);
-                SetCellEditable(item, 38, stopLossAllowed && Utils.IsStopLimitEnabled());
+                SetCellEditable(item, 38, stopLossAllowed && Utils.UseStopLimitOrders);
                 SetCellEditable(item, 31, takeProfitAllowed || takeProfitError);
                 SetCellEditable(item, 32, stopLossAllowed || stopLossOffsetError);
-                SetCellEditable(item, 39, stopLossAllowed && Utils.IsStopLimitEnabled());
+                SetCellEditable(item, 39, stopLossAllowed && Utils.UseStopLimitOrders);
                 SetCellEditable(item, 33, takeProfitAllowed || takeProfitOffsetError);
             }
             catch (Exception ex)
@@ -2650,7 +2650,7 @@ namespace App.Panels
                 }
 
                 var solvedOrderType = false;
-                var instrument = ((InstrumentCache) session.AccountData.Instruments).FindInstrument(item.Order.GetInstrumentDescription());
+                var instrument = ((InstrumentCache) session.AccountData.GetInstrumentCache()).FindInstrument(item.Order.GetInstrumentDescription());
                 if (instrument != null && ((CachedInstrument) instrument).DataCache != null)
                 {
                     var routeName = InstrumentFormatter.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
@@ -2662,7 +2662,7 @@ namespace App.Panels
                 }
 
                 bool trailingAllowed;
-                var account = session.AccountData.Accounts.GetByAccountLogin(item.Order.GetAccountName());
+                var account = session.AccountData.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
@@ -2749,8 +2749,8 @@ namespace App.Panels
                         order.SetAccountName(accountName);
                         try
                         {
-                            var account = _app.AccountData.Accounts.GetByAccountLogin(accountName);
-                            var instruments = (InstrumentCache) Core2.AppContext.Instance.AccountData.Instruments;
+                            var account = _app.AccountData.GetAccountCache().GetByAccountLogin(accountName);
+                            var instruments = (InstrumentCache) Core2.AppContext.Instance.AccountData.GetInstrumentCache();
                             // The symbol is dropped when the new account's cache does not know it
                             // but does have subscribed symbols. The cast throws for an unknown
                             // account, and that is swallowed below.
@@ -3119,7 +3119,7 @@ namespace App.Panels
 
                             order.StopsSettings.StopTriggerType = OrderSide.Price;
                             order.StopsSettings.StopPrice = stopLoss;
-                            if (Utils.IsStopLimitEnabled() && !order.StopsSettings.IsLimitPriceUnset)
+                            if (Utils.UseStopLimitOrders && !order.StopsSettings.IsLimitPriceUnset)
                             {
                                 order.StopsSettings.LimitPrice = PriceCalculator.CalculateLimitPrice(order.GetInstrument(), order.GetSide() == 10000,
                                                                                                              order.GetOpenPrice(), order.GetDefaultSlOffset(),
@@ -3183,7 +3183,7 @@ namespace App.Panels
                             var offsetMode = PriceCalculator.GetSlMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
                             order.StopsSettings.StopTriggerType = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToOffsetType(offsetMode);
                             order.StopsSettings.StopPrice = PriceCalculator.CollapseValue(stopLossOffset, order.GetInstrument(), offsetMode);
-                            if (Utils.IsStopLimitEnabled() && !order.StopsSettings.IsLimitPriceUnset && !order.IsTrailingStop())
+                            if (Utils.UseStopLimitOrders && !order.StopsSettings.IsLimitPriceUnset && !order.IsTrailingStop())
                             {
                                 order.StopsSettings.LimitPrice = Utils.StopLimitOffset;
                             }

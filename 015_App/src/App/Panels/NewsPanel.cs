@@ -106,7 +106,7 @@ namespace App.Panels
 			{
 				if (comboBoxRoute.SelectedItem != null)
 				{
-					return ComboBoxHelper.GetValue<int>(comboBoxRoute);
+					return ComboBoxHelper.GetSelectedValue<int>(comboBoxRoute);
 				}
 
 				return -1;

@@ -128,7 +128,7 @@ namespace App.Panels
                 notificationList.Clear2();
 
                 DataCache dataCache = Core.AccountData.DCache;
-                string userID = dataCache.OpenOrdersCache.GetActiveUser().Pin;
+                string userID = dataCache.OpenOrdersCache.GetActiveUser().Id;
                 // The return value is unused. Loaded messages reach the panel only through
                 // OnNotificationReceived, which fills pendingNotifications.
                 await Task.Run(() => { dataCache.EventCache.LoadUserNotifications(userID); });

@@ -55,7 +55,7 @@ namespace App.Panels
         {
             // These instrument cache subscriptions are removed in destroy with the same handler
             // methods.
-            Core2.AppContext.Instance.AccountData.GetInstrumentCache().addInstrumentDeletedEventHandler(new Action<InstrumentDescription>(InstrumentCache_InstrumentDeleted));
+            Core2.AppContext.Instance.AccountData.GetInstrumentCache().InstrumentDeleted += new Action<InstrumentDescription>(InstrumentCache_InstrumentDeleted);
             Core2.AppContext.Instance.AccountData.GetInstrumentCache().addInstrumentUpdatedEventHandler(new Action<InstrumentDescription>(InstrumentCache_InstrumentUpdated));
             Core2.AppContext.Instance.AccountData.GetInstrumentCache().addInstrumentChangedEventHandler(new Action<InstrumentDescription, InstrumentDescription>(InstrumentCache_InstrumentChanged));
 
@@ -136,7 +136,7 @@ namespace App.Panels
         {
             // Base teardown runs first, and the cache subscriptions are removed after it.
             base.destroy();
-            Core2.AppContext.Instance.AccountData.GetInstrumentCache().removeInstrumentDeletedEventHandler(new Action<InstrumentDescription>(InstrumentCache_InstrumentDeleted));
+            Core2.AppContext.Instance.AccountData.GetInstrumentCache().InstrumentDeleted -= new Action<InstrumentDescription>(InstrumentCache_InstrumentDeleted);
             Core2.AppContext.Instance.AccountData.GetInstrumentCache().removeInstrumentUpdatedEventHandler(new Action<InstrumentDescription>(InstrumentCache_InstrumentUpdated));
             Core2.AppContext.Instance.AccountData.GetInstrumentCache().removeInstrumentChangedEventHandler(new Action<InstrumentDescription, InstrumentDescription>(InstrumentCache_InstrumentChanged));
         }

@@ -223,7 +223,7 @@ namespace App.Panels
 			{
 				// Additional parameters are cleared for every operation except those containing
 				// "type='2'". Any exception here is swallowed so that the export still runs.
-				if (pTable != null && !string.IsNullOrEmpty(pTable.Operation()) && !pTable.Operation().Contains("type='2'"))
+				if (pTable != null && !string.IsNullOrEmpty(pTable.Filter) && !pTable.Filter.Contains("type='2'"))
 				{
 					pTable.ClientParams.SetAdditionalParams((AdditionalParams)null);
 				}

@@ -801,7 +801,7 @@ namespace App.Panels
 		protected override void OnKeyUp(KeyEventArgs e)
 		{
 			base.OnKeyUp(e);
-			var hotkey = KeyGestureParser.GetInstance().GetKeyString(e);
+			var hotkey = KeyGestureParser.Instance().GetKeyString(e);
 			if (string.IsNullOrEmpty(hotkey) || GetActions == null) return;
 			var lastIndex = hotkey.LastIndexOf('+');
 			if (lastIndex != -1)

@@ -348,7 +348,7 @@ namespace App.Panels
 
             if (treeView.SelectedNode != null)
             {
-                ScriptProject script = (treeView.SelectedNode.Value as ScriptTreeItem)?.Script as ScriptProject;
+                ScriptProject script = (treeView.SelectedNode.Object as ScriptTreeItem)?.Script as ScriptProject;
                 deleteScriptItem.Enabled = SelectedScriptPath != null && !script.IsBuiltIn;
                 editScriptItem.Enabled = SelectedScriptPath != null && !script.IsBuiltIn;
             }
@@ -395,7 +395,7 @@ namespace App.Panels
                 return;
             }
 
-            ScriptTreeItem script = treeView.SelectedNode.Value as ScriptTreeItem;
+            ScriptTreeItem script = treeView.SelectedNode.Object as ScriptTreeItem;
             if (script == null)
             {
                 return;
@@ -412,7 +412,7 @@ namespace App.Panels
 
         private void DeleteScriptItem_Click(object sender, EventArgs e)
         {
-            ScriptProject curScript = (treeView.SelectedNode.Value as ScriptTreeItem).Script as ScriptProject;
+            ScriptProject curScript = (treeView.SelectedNode.Object as ScriptTreeItem).Script as ScriptProject;
 
             if (curScript != null)
             {
@@ -553,7 +553,7 @@ namespace App.Panels
 
             if (treeView.SelectedNode != null)
             {
-                ScriptProject script = (treeView.SelectedNode.Value as ScriptTreeItem)?.Script as ScriptProject;
+                ScriptProject script = (treeView.SelectedNode.Object as ScriptTreeItem)?.Script as ScriptProject;
                 if (script != null)
                 {
                     fullName = script.VisibleName;
@@ -575,23 +575,23 @@ namespace App.Panels
 
                 FunctionNode node = treeView.SelectedNode;
 
-                if (node == null || !(node.Value is ScriptTreeItem))
+                if (node == null || !(node.Object is ScriptTreeItem))
                     return null;
 
                 // For a sub-component, Script holds the parent FunctionNode rather than a project.
                 // The class name is kept as a ":Class" suffix, and resolution continues from the
                 // parent.
-                if (((ScriptTreeItem)node.Value).IsSubComponent)
+                if (((ScriptTreeItem)node.Object).IsSubComponent)
                 {
-                    use_class = ":" + ((ScriptTreeItem)node.Value).ClassName;
-                    node = (FunctionNode)((ScriptTreeItem)node.Value).Script;
+                    use_class = ":" + ((ScriptTreeItem)node.Object).ClassName;
+                    node = (FunctionNode)((ScriptTreeItem)node.Object).Script;
                 }
 
                 // A non-project item with a class name resolves to "ClassName" or
                 // "ClassName:SubClass". Folders and projects fall through to the checkbox search
                 // or to null.
-                if (node.Value != null && !((ScriptTreeItem)node.Value).IsProject && ((ScriptTreeItem)node.Value).ClassName != null)
-                    return ((ScriptTreeItem)node.Value).ClassName.ToString() + use_class;
+                if (node.Object != null && !((ScriptTreeItem)node.Object).IsProject && ((ScriptTreeItem)node.Object).ClassName != null)
+                    return ((ScriptTreeItem)node.Object).ClassName.ToString() + use_class;
 
                 // In checkbox mode, the first checked non-project node in depth-first order
                 // answers, even when the selected node gave no path.
@@ -604,9 +604,9 @@ namespace App.Panels
                     }
                     for (int i = 0; i < checkeNodes.Count; i++)
                     {
-                        if (checkeNodes[i].Value != null && !((ScriptTreeItem)checkeNodes[i].Value).IsProject && ((ScriptTreeItem)checkeNodes[i].Value).ClassName != null)
+                        if (checkeNodes[i].Object != null && !((ScriptTreeItem)checkeNodes[i].Object).IsProject && ((ScriptTreeItem)checkeNodes[i].Object).ClassName != null)
                         {
-                            return ((ScriptTreeItem)checkeNodes[i].Value).ClassName.ToString();
+                            return ((ScriptTreeItem)checkeNodes[i].Object).ClassName.ToString();
                         }
                     }
                 }
@@ -705,7 +705,7 @@ namespace App.Panels
             _recentSelectedNode = null;
             if (treeView.SelectedNode != null)
             {
-                _recentTreeNode = treeView.SelectedNode.Value as ScriptTreeItem;
+                _recentTreeNode = treeView.SelectedNode.Object as ScriptTreeItem;
             }
 
             treeView.IsDrawingSuspended = true;
@@ -998,9 +998,9 @@ namespace App.Panels
                 if (screen.ShowDialog(owner) == DialogResult.OK)
                 {
                     ScriptProject script = null;
-                    if (screen.treeView.SelectedNode != null && screen.treeView.SelectedNode.Value is ScriptTreeItem)
+                    if (screen.treeView.SelectedNode != null && screen.treeView.SelectedNode.Object is ScriptTreeItem)
                     {
-                        script = ((ScriptTreeItem)screen.treeView.SelectedNode.Value).Script as ScriptProject;
+                        script = ((ScriptTreeItem)screen.treeView.SelectedNode.Object).Script as ScriptProject;
                     }
                     return script;                    
                 }
@@ -1265,7 +1265,7 @@ namespace App.Panels
                                 if (subFolderNode == null)
                                 {
                                     subFolderNode = new FunctionNode(f_name);
-                                    subFolderNode.Value = new ScriptTreeItem(true);
+                                    subFolderNode.Object = new ScriptTreeItem(true);
                                     // A newly created folder is keyed by the library root. An
                                     // existing folder is re-keyed from each later script placed in
                                     // it (see the loop above).
@@ -1297,9 +1297,9 @@ namespace App.Panels
                         scriptNode.InfoImages = new NodeImageSet() { Image = infoImageNormal, HoverImage = infoImageHover, Click = new Action<object>(this.ImageClick) };
                         if (_useCheckBoxes)
                             scriptNode.Checkable = true;
-                        scriptNode.Value = new ScriptTreeItem(script, script.ProjectName);
+                        scriptNode.Object = new ScriptTreeItem(script, script.ProjectName);
                         string[] scriptDetails = GetScriptDetails(script.Description, script.IsBuiltIn);
-                        ScriptTreeItem scriptItem = (ScriptTreeItem)scriptNode.Value;
+                        ScriptTreeItem scriptItem = (ScriptTreeItem)scriptNode.Object;
 
                         // When the description is hidden, Description becomes an empty string
                         // instead of the header/value pair.
@@ -1335,7 +1335,7 @@ namespace App.Panels
         {
             // Description holds the two strings from GetScriptDetails, headers at index 0 and
             // values at index 1.
-            string[] details = (string[])((ScriptTreeItem)((NodeImageClickArgs)arg).Node.Value).Description;
+            string[] details = (string[])((ScriptTreeItem)((NodeImageClickArgs)arg).Node.Object).Description;
             // The caption is taken from the tree's selected node, not from the clicked node.
             string toolTipText = BuildScriptDescription(details[0], details[1], treeView.SelectedNode.Text);
             TooltipManager.Instance().SetToolTip(this, toolTipText, true, true);        
@@ -1418,9 +1418,9 @@ namespace App.Panels
             {
                 okButton_Click(sender, e);
             }
-            else if (e.KeyCode == Keys.Delete && SelectedScriptPath != null && treeView.SelectedNode != null && treeView.SelectedNode.Value is ScriptTreeItem)
+            else if (e.KeyCode == Keys.Delete && SelectedScriptPath != null && treeView.SelectedNode != null && treeView.SelectedNode.Object is ScriptTreeItem)
             {
-                ScriptProject script = (treeView.SelectedNode.Value as ScriptTreeItem).Script as ScriptProject;
+                ScriptProject script = (treeView.SelectedNode.Object as ScriptTreeItem).Script as ScriptProject;
                 if (script != null && !script.IsBuiltIn)
                 {
                     DeleteScriptItem_Click(sender, e);

@@ -966,7 +966,7 @@ namespace App.Tables
 
         private void RedrawQuickTradingButton(Graphics graphics)
         {
-            if (!Level2Enabled || Utils.IsTradingLocked())
+            if (!Level2Enabled || Utils.IsReadOnlyMode)
             {
                 return;
             }
@@ -986,7 +986,7 @@ namespace App.Tables
             // on. Any other key combination shows the limit hints.
             if (_lastMouseKeyPressed == Keys.Shift && UseShiftHints)
             {
-                if (Utils.IsStopLimitEnabled())
+                if (Utils.UseStopLimitOrders)
                 {
                     text = _strBuyStopLimit;
                     text2 = _strSellStopLimit;

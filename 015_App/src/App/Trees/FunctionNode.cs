@@ -130,12 +130,6 @@ namespace App.Trees
         /// <summary>The object the node stands for (an account, a script, an info-bar item ...).</summary>
         public object Object { get; set; }
 
-        public object Value
-        {
-            get { return Object; }
-            set { Object = value; }
-        }
-
         /// <summary>What the tree keeps with the node besides the object it stands for (a connection, a marker ...).</summary>
         public object Tag { get; set; }
 

@@ -118,7 +118,6 @@ namespace Trading.Orders
 
         /// <summary>The second leg's settings of a two-leg (stop-limit/OCO) order; null for one leg.</summary>
         public void SetExtension(OrderExtension value) { extension = value; }
-        public void SetStopParams(OrderExtension value) { extension = value; }
         public OrderExtension GetExtension() => extension;
 
         /// <summary>
@@ -135,17 +134,8 @@ namespace Trading.Orders
 
         // ---- checks the ticket runs before sending ----
 
-        /// <summary>The group confirmation (accounts, group, message): false cancels the order.</summary>
-        public void SetGroupCheck(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler += handler; }
-        public void RemoveGroupValidator(Func<List<GroupOperation>, AccountGroup, string, bool> handler) { GroupConfirmHandler -= handler; }
-
-        /// <summary>The check of each account's order of a group order: false skips that account.</summary>
-        public void SetOrderFilter(Func<List<GroupOperation>, GroupOperation, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool> handler) { GroupOrderHandler += handler; }
-        public void RemoveOrderValidator(Func<List<GroupOperation>, GroupOperation, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool> handler) { GroupOrderHandler -= handler; }
-
         /// <summary>Told true while the order is being sent and false when done (the entry blocks its controls).</summary>
         public void SetBlockHandler(Action<bool> handler) { BusyChanged += handler; }
-        public void RemoveBlockedHandler(Action<bool> handler) { BusyChanged -= handler; }
 
         /// <summary>
         /// The ticket's status texts (StatusChanged) under the scalper's names: after a submit the text names
@@ -153,13 +143,9 @@ namespace Trading.Orders
         /// </summary>
         public void SetOrderOpenedCallback(Action<string> handler) { StatusChanged += handler; }
         public void RemoveOpenedOrderHandler(Action<string> handler) { StatusChanged -= handler; }
-        public bool Validate(SessionSettings settings, bool priceRequired) => PrepareRequest(settings, priceRequired);
 
         /// <summary>The order as an order request, for a caller that places it itself.</summary>
         private OrderEntry2.SltpMode? sltpMode;
-
-        /// <summary>The account group the order goes to (its name; none for a one-account order).</summary>
-        public object GetOrderGroup() => GroupName;
 
         /// <summary>How the SL/TP legs are given (as the order's parameters said; none: the entry's own mode).</summary>
         public void SetSltpMode(OrderEntry2.SltpMode? mode) { sltpMode = mode; }

@@ -51,10 +51,6 @@ namespace App.DataSource
                 InstrumentsBatchUpdated -= wrapper;
         }
 
-        public void addInstrumentDeletedEventHandler(Action<InstrumentDescription> handler) => InstrumentDeleted += handler;
-
-        public void removeInstrumentDeletedEventHandler(Action<InstrumentDescription> handler) => InstrumentDeleted -= handler;
-
         private Delegate TakeWrapper(Delegate handler)
         {
             lock (descriptionHandlers)

@@ -1,15 +1,13 @@
 namespace App.Messages
 {
     /// <summary>
-    /// The report panel's names for a request: its param xml (Operation, which AddParam extends with one more
+    /// The report panel's names for a request: its param xml (Filter, which AddParam extends with one more
     /// param element), the wait for the answer (Timeout, in milliseconds, kept where the selector keeps it) and
     /// the texts its exported header prints (ClientParams, read from the request's options).
     /// </summary>
     public partial class ReportDefinition
     {
         private ReportHeaderParams clientParams;
-
-        public string Operation() => Filter;
 
         public void AddParam(string paramXml) { Filter = (Filter ?? string.Empty) + paramXml; }
 

@@ -22,7 +22,7 @@ namespace App.Requests
         {
             HistoryRangeRequest getDividendsRequest = new HistoryRangeRequest()
             {
-                AccountId = this.dataCache.LoginInfo.CurrentUser.Pin,
+                AccountId = this.dataCache.LoginInfo.CurrentUser.Id,
                 StartTime = from,
                 EndTime = to,
                 Level = tradableId.HasValue ? (byte)0 : (byte)1,

@@ -23,12 +23,6 @@ namespace com.TalnoNor.Trading.cache
         /// <summary>The accounts' status figures: the store itself (each account carries its own).</summary>
         public static IAccountRepository statuses(this IAccountRepository repository) => repository;
 
-        /// <summary>The accounts without the demo ones (no account here is marked demo: = GetAccounts with the same flags).</summary>
-        public static System.Collections.Generic.List<Account> GetAccountsWithoutDemo(this IAccountRepository repository, bool addMAM, bool addLinked, bool addSpread)
-        {
-            return repository.GetFilteredAccounts(addMAM, addLinked, addSpread);
-        }
-
         /// <summary>The account of a login (its id when no login matches).</summary>
         public static Account GetAccount(this IAccountRepository repository, string login)
         {

@@ -62,11 +62,6 @@ namespace com.TalnoNor.Trading.cache
 
         public override string Id => id;
 
-        /// <summary>
-        /// The user's pin is the id the server knows him by.
-        /// </summary>
-        public string Pin => id;
-
         public List<Account> Accounts => accounts;
 
         /// <summary>

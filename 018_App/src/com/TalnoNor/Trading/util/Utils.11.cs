@@ -20,17 +20,11 @@ namespace com.TalnoNor.Trading.util
 
         public static int StopLimitOffset = 3;
 
-        public static bool IsStopLimitEnabled() { return Utils.UseStopLimitOrders; }
-
         #endregion
 
         #region read-only mode: the terminal shows but does not trade
 
-        public static bool IsTradingLocked() { return Utils.IsReadOnlyMode; }
-        public static bool IsViewOnly() { return Utils.IsReadOnlyMode; }
         public static bool IsLite() { return Utils.IsReadOnlyMode; }
-        public static bool IsTradingDisabled() { return Utils.IsReadOnlyMode; }
-        public static bool IsLiteMode { get { return Utils.IsReadOnlyMode; } }
 
         #endregion
 

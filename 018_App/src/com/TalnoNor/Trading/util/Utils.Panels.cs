@@ -74,9 +74,6 @@ namespace com.TalnoNor.Trading.util
 
         public static ref bool ConfirmOnExecuteAtMarket => ref Utils.confirmOrderChange;
 
-        /// <summary>Closing positions asks first (the "confirm close position" setting).</summary>
-        public static bool IsConfirmMultiCloseMarketPosition => Utils.confirmClosePosition;
-
         /// <summary>Orders go out on one click, without a confirmation (the "one-click trading" setting).</summary>
         public static bool IsOneClickTradingEnabled() { return Utils.oneClickTrading; }
 

@@ -166,9 +166,9 @@ namespace com.TalnoNor.Trading.util
         }
 
         /// <summary>The side may be traded on the instrument: true unless trading is locked (read-only mode).</summary>
-        public static bool IsInstrumentSellAllowed(IInstrument instrument, Account account) => !IsTradingLocked();
+        public static bool IsInstrumentSellAllowed(IInstrument instrument, Account account) => !IsReadOnlyMode;
 
-        public static bool IsInstrumentBuyAllowed(IInstrument instrument, Account account) => !IsTradingLocked();
+        public static bool IsInstrumentBuyAllowed(IInstrument instrument, Account account) => !IsReadOnlyMode;
 
         /// <summary>The quantity the ladder starts an order of the instrument with: its smallest lot for the account.</summary>
         public static double GetProperAmount(Account account, IInstrument instrument)

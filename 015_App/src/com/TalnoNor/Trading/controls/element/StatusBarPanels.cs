@@ -456,7 +456,7 @@ namespace com.TalnoNor.Trading.controls.element
 
 		public override void OnPanelClick(MouseEventArgs e = null)
 		{
-			EventsToolbarPanel.ShowAt(_parent.PointToScreen(new Point(_panelRect.Right, 0)), MainForm.EventLogAlignment);
+			EventsToolbarPanel.ShowAt(_parent.PointToScreen(new Point(_panelRect.Right, 0)), MainForm.CurrentForm);
 		}
 
 		public override bool DrawPanel(Graphics gr, int leftBorder, bool shouldUpdateLocation)
