@@ -14,7 +14,6 @@ using Resources;
 using TableItems;
 // A level's options are the chart's Fibonacci level (its value, line and caption style).
 using FibonacciOptions = Charting.FibonacciLevel;
-using static Charting.FibonacciLevelNames;
 
 namespace ChartControls
 {

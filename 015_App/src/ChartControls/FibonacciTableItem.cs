@@ -7,7 +7,6 @@ using ITableItem2;
 using Resources;
 // A level's options are the chart's Fibonacci level (its value, line and caption style).
 using FibonacciOptions = Charting.FibonacciLevel;
-using static Charting.FibonacciLevelNames;
 
 namespace ChartControls
 {

@@ -6,7 +6,6 @@ using ChartStyles;
 using ChartTools;
 using com.TalnoNor.Trading.util;
 using FibonacciLevel = global::Charting.FibonacciLevel;
-using static Charting.FibonacciLevelNames;
 using static Charting.UtilsNames;
 
 namespace ChartTools2
