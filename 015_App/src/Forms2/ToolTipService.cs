@@ -19,11 +19,6 @@ namespace Forms2
             return service;
         }
 
-        public static new ToolTipService GetInstance()
-        {
-            return service;
-        }
-
         /// <summary>A graphics of the tooltip window, for measuring text in its fonts.</summary>
         public Graphics CreateGraphics()
         {

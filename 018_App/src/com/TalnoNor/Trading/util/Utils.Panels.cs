@@ -65,8 +65,6 @@ namespace com.TalnoNor.Trading.util
 
         public static ref bool ConfirmOnExecuteAtMarket => ref Utils.confirmOrderChange;
 
-        /// <summary>Closing positions asks first (the "confirm close position" setting).</summary>
-        public static bool IsConfirmMultiCloseMarketPosition => Utils.confirmClosePosition;
 
         public static DateTime Today() { return Utils.ServerTime.Date; }
 
