@@ -119,26 +119,7 @@ namespace Core2
 
         public bool GridLinesVisible { get; set; }
 
-        public bool NeedsRepaint
-        {
-            get { return dirty; }
-            set { Mark(value); }
-        }
-
         public bool NeedsRedraw
-        {
-            get { return dirty; }
-            set { Mark(value); }
-        }
-
-        /// <summary>NeedsRedraw under the name the heatmap's scale uses.</summary>
-        public bool Invalidate
-        {
-            get { return dirty; }
-            set { Mark(value); }
-        }
-
-        public bool IsInvalidated
         {
             get { return dirty; }
             set { Mark(value); }

@@ -102,7 +102,7 @@ namespace GradationScale
                     ScaleMinimumSizeChanged?.Invoke();
                 }
                 LayoutIntervals();
-                buffer.Invalidate = true;
+                buffer.NeedsRedraw = true;
             }
         }
         private int MaximumSymbolWidth()
@@ -120,19 +120,19 @@ namespace GradationScale
                 changedInterval.Change(!changedInterval.IsOn());
             partialManager.SetIntervalOff();
 
-            buffer.Invalidate = true;
+            buffer.NeedsRedraw = true;
         }
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
             MouseLocation = e.Location;
-            buffer.Invalidate = true;
+            buffer.NeedsRedraw = true;
         }
         protected override void OnMouseLeave(System.EventArgs e)
         {
             base.OnMouseLeave(e);
             MouseLocation = Point.Empty;
-            buffer.Invalidate = true;
+            buffer.NeedsRedraw = true;
         }
         protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
         {
@@ -207,7 +207,7 @@ namespace GradationScale
                 if (currentWidth > 0 && currentHeight > 0)
                 {
                     buffer.SetSize(currentWidth, currentHeight);
-                    buffer.Invalidate = true;
+                    buffer.NeedsRedraw = true;
                 }
                 LayoutIntervals();
                 base.OnResize(e);
@@ -274,7 +274,7 @@ namespace GradationScale
             buffer.ThemeChanged();
             textFont = AppContext2.Instance.GetFonts().GetFont();
             textBrush = new SolidBrush(settings.SymbolLevelFontColor);
-            buffer.Invalidate = true;
+            buffer.NeedsRedraw = true;
         }
 
         public void Localize()
@@ -315,7 +315,7 @@ namespace GradationScale
                     }
                 }
                 partialManager.SetIntervalOff();
-                buffer.Invalidate = true;
+                buffer.NeedsRedraw = true;
             }
         }
 

@@ -214,11 +214,6 @@ namespace QuickTableControls
             return editor.Text;
         }
 
-        public static void ReleaseEditor(Control editor)
-        {
-            editor.Dispose();
-        }
-
         /// <summary>
         /// The cell is a link (kind 51: a click reports its value; the news and RSS panels' story links
         /// set it with that kind). Setting it true makes the style a link; false leaves the kind alone.

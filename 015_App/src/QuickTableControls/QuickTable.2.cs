@@ -365,7 +365,7 @@ namespace QuickTableControls
             visibleRows.Clear();
             cachedRows.Clear();
             isResetting = false;
-            tableView.NeedsRepaint = true;
+            tableView.NeedsRedraw = true;
             isDirty = true;
             editingRow = null;
             lastRow = null;
@@ -376,7 +376,7 @@ namespace QuickTableControls
         {
             // Clearing the selection does not raise SelectionChanged; only SelectItem does.
             selectedItemIds.Clear();
-            tableView.NeedsRepaint = true;
+            tableView.NeedsRedraw = true;
         }
 
         public void SelectItem(TableRow row)
@@ -458,7 +458,7 @@ namespace QuickTableControls
                         if (ClampScrollPosition(ref offset))
                         {
                             scrollOffset = offset;
-                            tableView.NeedsRepaint = true;
+                            tableView.NeedsRedraw = true;
                         }
                     }
                 }
@@ -480,7 +480,7 @@ namespace QuickTableControls
                         if (ClampScrollPosition(ref offset))
                         {
                             scrollOffset = offset;
-                            tableView.NeedsRepaint = true;
+                            tableView.NeedsRedraw = true;
                         }
                     }
                 }
@@ -493,7 +493,7 @@ namespace QuickTableControls
                     if (ClampScrollPosition(ref position))
                     {
                         scrollOffset = position;
-                        tableView.NeedsRepaint = true;
+                        tableView.NeedsRedraw = true;
                     }
                 }
                 else
@@ -506,14 +506,14 @@ namespace QuickTableControls
                     if (ClampScrollPosition(ref newOffset))
                     {
                         scrollOffset = newOffset;
-                        tableView.NeedsRepaint = true;
+                        tableView.NeedsRedraw = true;
                     }
                 }
 
                 if (groupRow != null && !groupRow.IsExpanded)
                 {
                     groupRow.ToggleExpand();
-                    tableView.NeedsRepaint = true;
+                    tableView.NeedsRedraw = true;
                 }
             }
         }

@@ -122,7 +122,7 @@ namespace QuickTableControls {
 							UpdateScrollTarget(newScrollPos);
 
 						scrollOffset = newScrollPos;
-						tableView.NeedsRepaint = true;
+						tableView.NeedsRedraw = true;
 					}
 				}
 				else if (HU.Area == HitArea.VerticalScrollTrack)
@@ -143,7 +143,7 @@ namespace QuickTableControls {
 							UpdateScrollTarget(newScrollPos);
 
 						scrollOffset = newScrollPos;
-						tableView.NeedsRepaint = true;
+						tableView.NeedsRedraw = true;
 					}
 					InteractionMode = InteractionMode.ScrollingVertical;
 					// Same grab offset as a thumb press, so holding the button after a track click
@@ -338,7 +338,7 @@ namespace QuickTableControls {
 					{
 						selectedItemIds.Clear();
 					}
-					tableView.NeedsRepaint = true;
+					tableView.NeedsRedraw = true;
 					RaiseSelectionChanged();
 				}
 			}
@@ -408,7 +408,7 @@ namespace QuickTableControls {
 			if (ClampScrollPosition(ref newScrollPos))
 			{
 				scrollOffset = newScrollPos;
-				tableView.NeedsRepaint = true;
+				tableView.NeedsRedraw = true;
 			}
 		}
 
@@ -454,7 +454,7 @@ namespace QuickTableControls {
 					// selection is then unchanged and no scroll happens.
 					if (j >= 0 && j < rows.Count)
 						ScrollToRow(rows[j]);
-					tableView.NeedsRepaint = true;
+					tableView.NeedsRedraw = true;
 				}
 			}
 			catch { }
@@ -471,7 +471,7 @@ namespace QuickTableControls {
 					if (!(rows[i] is GroupRow) && rows[i].Visible && rows[i].MatchesFilter && rows[i].ParentExpanded)
 						selectedItemIds.Add(rows[i].Item.ItemId);
 				RaiseSelectionChanged();
-				tableView.NeedsRepaint = true;
+				tableView.NeedsRedraw = true;
 			}
 			catch { }
 		}
@@ -663,7 +663,7 @@ namespace QuickTableControls {
 					UpdateScrollTarget(newScrollPos);
 
 				scrollOffset = newScrollPos;
-				tableView.NeedsRepaint = true;
+				tableView.NeedsRedraw = true;
 			}
 		}
 
@@ -702,7 +702,7 @@ namespace QuickTableControls {
 			if (newHeaderPointX != horizontalOffset)
 			{
 				horizontalOffset = newHeaderPointX;
-				tableView.NeedsRepaint = true;
+				tableView.NeedsRedraw = true;
 			}
 		}
 
@@ -913,7 +913,7 @@ namespace QuickTableControls {
 			SortColumns();
 			CollectUpdateColumns();
 			RebuildColumnMenu();
-			tableView.NeedsRepaint = true;
+			tableView.NeedsRedraw = true;
 			// The table is marked static whenever it is not interactive.
 			isStatic = !IsInteractive;
 		}

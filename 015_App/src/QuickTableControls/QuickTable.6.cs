@@ -189,7 +189,7 @@ namespace QuickTableControls
             }
 
             this.RaiseSelectionChanged();
-            this.tableView.NeedsRepaint = true;
+            this.tableView.NeedsRedraw = true;
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace QuickTableControls
                 Utils.LogException(ex, "QuickTable::callBack");
             }
 
-            this.tableView.NeedsRepaint = true;
+            this.tableView.NeedsRedraw = true;
         }
 
         /// <summary>
@@ -416,7 +416,7 @@ namespace QuickTableControls
                 // The view scrolls back to the current row on the next pass, because filtering may
                 // have removed rows above it.
                 this.pendingAction = ScrollToCurrent;
-                this.tableView.NeedsRepaint = true;
+                this.tableView.NeedsRedraw = true;
 
                 CollectUpdateColumns();
             }
@@ -735,7 +735,7 @@ namespace QuickTableControls
             if (this.LayoutStateProvider is ILocalized)
                 ((ILocalized)this.LayoutStateProvider).Localize();
 
-            this.tableView.NeedsRepaint = true;
+            this.tableView.NeedsRedraw = true;
 
             // Column states are synced after the headers and the menu are rebuilt, so they carry
             // the new texts.

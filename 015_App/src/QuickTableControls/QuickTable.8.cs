@@ -16,7 +16,7 @@ namespace QuickTableControls
 		/// </summary>
 		public void SetUpDeferredLayout()
 		{
-			this.tableView.IsInvalidated = true;
+			this.tableView.NeedsRedraw = true;
 			this.tableView.RefreshCallback = new RefreshHandler(ApplyDeferredLayout);
 		}
 		/// <summary>
@@ -24,7 +24,7 @@ namespace QuickTableControls
 		/// one, which scrolls to the end. The offset and redraw change only when the clamp reports
 		/// success.
 		/// </summary>
-		private void ApplyDeferredLayout() { int position = 10000000; if (this.ClampScrollPosition(ref position)) { this.scrollOffset = position; this.tableView.IsInvalidated = true; } }
+		private void ApplyDeferredLayout() { int position = 10000000; if (this.ClampScrollPosition(ref position)) { this.scrollOffset = position; this.tableView.NeedsRedraw = true; } }
 		private void RecalculateColumnWidths() { MeasureColumnsWidth(); }
 		/// <summary>
 		/// Sets every visible active column to the wider of its header text and its widest visible
@@ -64,7 +64,7 @@ namespace QuickTableControls
 						column.Width = (int)(double)o1;
 						totalWidth += (int)column.Width;
 					}
-					this.tableView.IsInvalidated = true;
+					this.tableView.NeedsRedraw = true;
 				}
 				this.isMeasurePending = false;
 				return totalWidth;
@@ -216,7 +216,7 @@ namespace QuickTableControls
 				QuickTableCell cell = null;
 				Accounts.TableItemBase row = null;
 				if (this.activeEditor != null) {
-					CellStyle.ReleaseEditor(this.activeEditor);
+					this.activeEditor.Dispose();
 					this.activeEditor = null;
 				}
 				if (this.editorPanel != null) {
@@ -451,7 +451,7 @@ namespace QuickTableControls
 									this.rows.Insert(nc2, s1);
 									this.rows.Remove(s2);
 									this.rows.Insert(nc1, s2);
-									this.tableView.IsInvalidated = true;
+									this.tableView.NeedsRedraw = true;
 									if (this.RowsReordered != null)
 										this.RowsReordered(this, System.EventArgs.Empty);
 								}
@@ -466,7 +466,7 @@ namespace QuickTableControls
 										this.rows.Add(s);
 									else
 										this.rows.Insert(targInd, s);
-									this.tableView.IsInvalidated = true;
+									this.tableView.NeedsRedraw = true;
 									if (this.RowsReordered != null)
 										this.RowsReordered(this, System.EventArgs.Empty);
 								}
@@ -551,7 +551,7 @@ namespace QuickTableControls
 				this.SyncWithExcel();
 			if (this.isTopAligned || this.aggregatedColumnIndexes.Count == 0) {
 				if (render)
-					this.tableView.IsInvalidated = true;
+					this.tableView.NeedsRedraw = true;
 				return;
 			}
 			try {
@@ -648,7 +648,7 @@ namespace QuickTableControls
 			catch {
 			}
 			if (render)
-				this.tableView.IsInvalidated = true;
+				this.tableView.NeedsRedraw = true;
 		}
 		/// <summary>
 		/// Group header rows and hidden rows are never included. When checkedOnly is set, only

@@ -234,7 +234,7 @@ namespace QuickTableControls
             shadedBackColor = colors.TableAlternativeBackgroundColor;
             clearBackground = true;
             if (tableView != null)
-                tableView.NeedsRepaint = true;
+                tableView.NeedsRedraw = true;
         }
 
         /// <summary>

@@ -95,7 +95,7 @@ namespace QuickTableControls
         /// <summary>The table shows its rows again after rows were added, moved or selected.</summary>
         public void UpdateInformationAboutRows()
         {
-            tableView.NeedsRepaint = true;
+            tableView.NeedsRedraw = true;
             Invalidate();
         }
 
@@ -109,14 +109,14 @@ namespace QuickTableControls
         /// <summary>The header's sort marks follow the sorted column (they are drawn from SortedColumnIndex).</summary>
         public void UpdateSortImages(QuickTableColumn column)
         {
-            tableView.NeedsRepaint = true;
+            tableView.NeedsRedraw = true;
             Invalidate();
         }
 
         /// <summary>The column's cells are drawn again (their items' values changed).</summary>
         public void RefreshColumn(QuickTableColumn column)
         {
-            tableView.NeedsRepaint = true;
+            tableView.NeedsRedraw = true;
             Invalidate();
         }
 

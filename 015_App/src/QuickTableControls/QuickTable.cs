@@ -290,7 +290,7 @@ namespace QuickTableControls
 					// When live updating stops, the view scrolls back to the current row after the
 					// next refresh, and a full repaint is forced.
 					tableView.AfterRefresh = new RefreshHandler(ScrollToCurrent);
-					tableView.NeedsRepaint = true;
+					tableView.NeedsRedraw = true;
 					isDirty = true;
 					PruneStaleKeys();
 					// Sorting runs as a background job, and only when a sort column is set and
@@ -396,7 +396,7 @@ namespace QuickTableControls
 		{
 			if (tableView != null)
 			{
-				tableView.NeedsRepaint = true;
+				tableView.NeedsRedraw = true;
 			}
 		}
 
@@ -853,7 +853,7 @@ namespace QuickTableControls
 				{
 					if (tickCount >= 80 && !isUpdating && interactive)
 					{
-						tableView.NeedsRepaint = true;
+						tableView.NeedsRedraw = true;
 						fadeLevel -= 6;
 					}
 				}
@@ -1005,7 +1005,7 @@ namespace QuickTableControls
 				// Visibility is taken from IsShown rather than from the check box that was just
 				// toggled.
 				target.Visible = !target.Visible;
-				tableView.NeedsRepaint = true;
+				tableView.NeedsRedraw = true;
 			}
 		}
 

@@ -296,7 +296,7 @@ namespace Scalper
 
 			((IInstrumentView)infoPresenter).MouseMove(e.X, e.Y);
 
-			panelHost.NeedsRepaint = true;
+			panelHost.NeedsRedraw = true;
 		}
 
 		private void UpdateCursor()
@@ -715,7 +715,7 @@ namespace Scalper
 			if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Instrument, instrument))
 			{
 				RemovePendingOrder(baseOrderPosition);
-				panelHost.NeedsRepaint = true;
+				panelHost.NeedsRedraw = true;
 				scalperRenderer.OrdersChanged = true;
 			}
 		}

@@ -70,7 +70,7 @@ namespace Scalper
             // -1.0 is the "no first click" marker that OnMouseClick checks before it builds a
             // two-price order.
             firstClickPrice = -1.0;
-            panelHost.NeedsRepaint = true;
+            panelHost.NeedsRedraw = true;
         }
 
         /// <summary>
@@ -553,7 +553,7 @@ namespace Scalper
             if (parameter == null || parameter.Message == null || parameter.Message.Contains("error"))
             {
                 modifyingOrders.Clear();
-                panelHost.NeedsRepaint = true;
+                panelHost.NeedsRedraw = true;
             }
         }
 
@@ -628,7 +628,7 @@ namespace Scalper
         public void SetActivePreset(int index)
         {
             activeModelIndex = index;
-            panelHost.NeedsRepaint = true;
+            panelHost.NeedsRedraw = true;
         }
 
         /// <summary>
