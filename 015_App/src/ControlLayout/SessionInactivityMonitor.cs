@@ -117,7 +117,7 @@ namespace ControlLayout
                     properties.Add(enabledProperty);
 
                     var valueProperty = new PropertyItem("property.general.DisableInactivityPeriodValue", isDisabled, 4, "property.hidden");
-                    valueProperty.ValueChanging += OnDisablePropertyChanging;
+                    valueProperty.IsReadOnlyMethod = OnDisablePropertyChanging;
                     properties.Add(valueProperty);
                 }
 

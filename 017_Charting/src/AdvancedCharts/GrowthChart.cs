@@ -405,7 +405,7 @@ namespace AdvancedCharts
                 // The #n# prefix of the header is followed by localized text; the same ID is
                 // applied to every item that comes after it in that group.
                 var SeparatorGroupID = "#-1#" + Localization2.Translate("property.SeparatorGroup.WindowColors");
-                propItem = new PropertyItem("property.Backgr", ColorConverter.ToArgb(ChartBackgroundColor), 2, "property.appearance");
+                propItem = new PropertyItem("property.Backgr", ChartBackgroundColor.ToArgb(), 2, "property.appearance");
                 propItem.ParentGroup = SeparatorGroupID;
                 propItem.Flags = 0;
                 prop.Add(propItem);

@@ -549,7 +549,7 @@ namespace AdvancedCharts
 				});
 				arrayList.AddRange(mainSeriesProperties);
 				groupKey = "#" + -1 + "#" + Localization2.Translate("property.SeparatorGroup.WindowColors");
-				PropertyItem item2 = new PropertyItem("property.Backgr", ChartStyles.ColorConverter.ToArgb(this.ChartBackgroundColor), 2, "property.appearance")
+				PropertyItem item2 = new PropertyItem("property.Backgr", this.ChartBackgroundColor.ToArgb(), 2, "property.appearance")
 				{
 					GroupKey = groupKey,
 					ListIndex = 0

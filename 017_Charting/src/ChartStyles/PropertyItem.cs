@@ -189,15 +189,6 @@ namespace ChartStyles
                 DependencyCallback = value == null ? null : new Charting.DynProperty.DependencyRule((m, a) => value((PropertyItem)m, (PropertyItem)a));
             }
         }
-        /// <summary>
-        /// The session inactivity monitor's name of the same dependency callback: a dependent value item asks it (main,
-        /// assigned) before it changes. One handler, as the callback holds one.
-        /// </summary>
-        public event System.Func<PropertyItem, PropertyItem, bool> ValueChanging
-        {
-            add { IsReadOnlyMethod = value; }
-            remove { DependencyCallback = null; }
-        }
         public PropertyEditorKind RefreshMode { get; set; }
         public PropertyEditorKind DependencyKind { get; set; }
         public PropertyEditorKind indent { get; set; }

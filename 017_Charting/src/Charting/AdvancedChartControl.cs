@@ -2658,7 +2658,7 @@ namespace Charting
                 PropertyItem item = new PropertyItem("ID", this.ChartID, 3, "property.hidden");
                 arrayList.Add(item);
                 string separator = "#-1#" + Localization2.Translate("property.SeparatorGroup.WindowColors");
-                item = new PropertyItem("property.Backgr", ChartStyles.ColorConverter.ToArgb(this.ChartBackgroundColor), 2, "property.appearance");
+                item = new PropertyItem("property.Backgr", this.ChartBackgroundColor.ToArgb(), 2, "property.appearance");
                 item.ParentGroup = separator;
                 item.SortIndex = 0;
                 arrayList.Add(item);

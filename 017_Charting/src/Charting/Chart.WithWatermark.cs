@@ -373,7 +373,7 @@ namespace Charting
 
                 collection.Add(mode);
 
-                var clrProperty = new PropertyItem("property.WatermarkColor", ChartStyles.ColorConverter.ToArgb(WatermarkColor), 2, "property.appearance")
+                var clrProperty = new PropertyItem("property.WatermarkColor", WatermarkColor.ToArgb(), 2, "property.appearance")
                 {
                     ParentGroup = waterMarkGroup,
                     SortIndex = 2

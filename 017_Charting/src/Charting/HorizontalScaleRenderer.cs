@@ -108,7 +108,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.PrintToErrorStream(ex, Console.Error);
+                Console.Error.WriteLine(ex);
             }
             gr.ResetClip();
         }

@@ -410,19 +410,19 @@ namespace Charting
 					};
 					item.Group = group;
 					properties.Add(item);
-					item = new PropertyItem("property.lastPrice_BidIndicatorColor", ChartStyles.ColorConverter.ToArgb(this.BidIndicatorColor), 2, "property.Price Scale");
+					item = new PropertyItem("property.lastPrice_BidIndicatorColor", this.BidIndicatorColor.ToArgb(), 2, "property.Price Scale");
 					item.Group = group;
 					item.SortIndex = 40;
 					properties.Add(item);
-					item = new PropertyItem("property.lastPrice_AskIndicatorColor", ChartStyles.ColorConverter.ToArgb(this.AskIndicatorColor), 2, "property.Price Scale");
+					item = new PropertyItem("property.lastPrice_AskIndicatorColor", this.AskIndicatorColor.ToArgb(), 2, "property.Price Scale");
 					item.Group = group;
 					item.SortIndex = 20;
 					properties.Add(item);
-					item = new PropertyItem("property.lastPrice_LastIndicatorColor", ChartStyles.ColorConverter.ToArgb(this.LastIndicatorColor), 2, "property.Price Scale");
+					item = new PropertyItem("property.lastPrice_LastIndicatorColor", this.LastIndicatorColor.ToArgb(), 2, "property.Price Scale");
 					item.Group = group;
 					item.SortIndex = 30;
 					properties.Add(item);
-					item = new PropertyItem("property.lastPrice_SpreadIndicatorColor", ChartStyles.ColorConverter.ToArgb(this.SpreadIndicatorColor), 2, "property.Price Scale");
+					item = new PropertyItem("property.lastPrice_SpreadIndicatorColor", this.SpreadIndicatorColor.ToArgb(), 2, "property.Price Scale");
 					item.Group = group;
 					// The spread colour is disabled while the spread type is None. SpreadType
 					// lists it as a dependent so it is refreshed when the type changes.

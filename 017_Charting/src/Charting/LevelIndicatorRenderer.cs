@@ -85,7 +85,7 @@ namespace Charting
 					ParentGroup = categoryName
 				};
 				properties.Add(propertyItem);
-				propertyItem = new PropertyItem(colorKey, ChartStyles.ColorConverter.ToArgb(IndicatorColor), 2, "property.Price Scale")
+				propertyItem = new PropertyItem(colorKey, IndicatorColor.ToArgb(), 2, "property.Price Scale")
 				{
 					ParentGroup = categoryName,
 					SortIndex = 30

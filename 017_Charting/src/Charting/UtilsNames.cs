@@ -162,7 +162,6 @@ namespace Charting
 #endregion
 #region log
             /// <summary>Writes the exception to the given stream (the drawing code passes Console.Error).</summary>
-            public static void PrintToErrorStream(Exception e, System.IO.TextWriter stream) { stream.WriteLine(e); }
             public static void ShowDebug(string format, params object[] args) { Utils.DebugPrint(args == null || args.Length == 0 ? format : string.Format(format, args)); }
 
             #endregion

@@ -563,7 +563,7 @@ namespace Charting2
                 // The "#-1#" and "#1#" prefixes are part of the separator strings the property
                 // editor receives. Keep them as they are.
                 sep = @"#-1#" + Localization2.Translate("property.SeparatorGroup.WindowColors");
-                prop = new PropertyItem("property.Backgr", ChartStyles.ColorConverter.ToArgb(ChartBackgroundColor), 2, "property.appearance");
+                prop = new PropertyItem("property.Backgr", ChartBackgroundColor.ToArgb(), 2, "property.appearance");
                 prop.ParentGroup = sep;
                 prop.Flags = 0;
                 p.Add(prop);
