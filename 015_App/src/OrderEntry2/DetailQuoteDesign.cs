@@ -788,7 +788,7 @@ namespace OrderEntry2
 					com.TalnoNor.Trading.cache.Account account = PrimaryAccount;
 					if (account == null)
 					{
-						account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetDefaultAccount();
+						account = com.TalnoNor.Trading.cache.Account.GetDefaultAccout();
 					}
 					SessionSettings settings = Core2.AppContext.Instance.GetSettings();
 					bool isBank = settings.IsQuantityInLots; // the sizes' showLots flag (strLastSize/strBidSize/strAskSize): sizes in lots

@@ -89,7 +89,7 @@ namespace TableAlerts {
                         // there is reported and the loop moves on to the next ID.
                         await Task.Run(() =>
                         {
-                            ClosePositionMessage netCloseParam = pos.CreateCloseMessage(PlacedFrom.TABLE_ALERT);
+                            ClosePositionMessage netCloseParam = Indicators.OrderExecutor.CreateClosePositionMessage(pos, Charting.ActiveTradeManager.PlacedFrom.TABLE_ALERT);
                             ((IClosePositionFields)netCloseParam).Venue = this.OnClosePositionResponse;
                             ((ITradingEntity)pos).GetDataCache().VendorStream.ClosePosition(netCloseParam);
                         });

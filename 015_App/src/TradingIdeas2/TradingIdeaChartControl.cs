@@ -93,7 +93,7 @@ namespace TradingIdeas2
             // In beta mode accounts and the default account come from the account store and
             // manager; otherwise they come from the legacy calls.
             List<com.TalnoNor.Trading.cache.Account> accounts = betaVersionOn ? this.app.AccountData.GetAccountCache().GetAccounts() : this.app.AccountData.GetAccountCache().GetFilteredAccounts(false, true, false);
-            com.TalnoNor.Trading.cache.Account firstAccount = betaVersionOn ? Core2.AppContext.Instance.AccountData.GetAccountCache().GetDefaultAccount() : com.TalnoNor.Trading.cache.Account.GetDefaultAccout();
+            com.TalnoNor.Trading.cache.Account firstAccount = com.TalnoNor.Trading.cache.Account.GetDefaultAccout();
 
             List<com.TalnoNor.Trading.cache.Account> manualTradeAccounts = new List<com.TalnoNor.Trading.cache.Account>();
 

@@ -20,8 +20,6 @@ namespace Accounts2
             public bool HasMultipleAccounts() => accounts.AccountCount > 1;
             /// <summary>The session's current account (the linked panels' primary account, else the selected one).</summary>
             public Account GetCurrentAccount() => global::Charting.UserSession.Current?.GetAccountSelection().GetCurrentAccount();
-            /// <summary>The session's default account (the selected one, else the first of the connection).</summary>
-            public Account GetDefaultAccount() => Account.GetDefaultAccout();
             public List<Account> GetAccountsByEmail(string email) => accounts.GetAccounts().FindAll(a => string.Equals(a.Email, email, System.StringComparison.OrdinalIgnoreCase));
             public List<Account> GetAccountsByUserLogin(string login) => accounts.GetAccounts().FindAll(a => a.UserLogin == login);
             /// <summary>The accounts whose user belongs to a user group (User.GroupId).</summary>

@@ -1025,7 +1025,7 @@ namespace App.Alerts
                         if (isSetValue)
                         {
                             AccountsCache accountsCache = AppContext.Instance.AccountData.GetAccountCache();
-                            Account account = accountsCache.GetAccountById(alert.AccountId) ?? AppContext.Instance.AccountData.GetAccountCache().GetDefaultAccount();
+                            Account account = accountsCache.GetAccountById(alert.AccountId) ?? com.TalnoNor.Trading.cache.Account.GetDefaultAccout();
                             double value = InstrumentAlert.GetValueByType(alert.Instrument, account, alert.Settings.GetAlertType());
 
                             if (value != (double)valueNumeric.GetValue())

@@ -1,12 +1,11 @@
 using System.Drawing;
 using com.TalnoNor.Trading.cache;
-using com.TalnoNor.Trading.util;
 
 namespace App.Rendering
 {
     /// <summary>
     /// The trading-status combo's names: its items are the instrument trading modes
-    /// (com.TalnoNor.Trading.cache.TradingMode) as ints, which it calls Utils.TRADING_STATUS:
+    /// (com.TalnoNor.Trading.cache.TradingMode) as ints:
     /// Blocked is the fully closed market (no trading), HaltedOrderEntryAllowed the trading halt
     /// (orders may be entered, nothing trades). The combo tells the statuses apart by its line
     /// style (straight, dashed); AdjustPenColor keeps the pen's colour (the themes keep no colour
@@ -14,17 +13,6 @@ namespace App.Rendering
     /// </summary>
     public static class TradingStatusNames
     {
-        public sealed class TradingStatusValues
-        {
-            internal static readonly TradingStatusValues Instance = new TradingStatusValues();
-
-        }
-
-        extension(Utils)
-        {
-            public static TradingStatusValues TRADING_STATUS => TradingStatusValues.Instance;
-        }
-
         public static Pen AdjustPenColor(this Pen pen, int tradingStatus)
         {
             return pen;
