@@ -262,7 +262,7 @@ namespace TradeCluster
 					ex.Message,
 					ex.StackTrace
 				});
-				Utils.Log(ex);
+				Utils.LogException(ex);
 				return new ClusterConnectResult(false);
 			}
 		}
@@ -439,7 +439,7 @@ namespace TradeCluster
 				}
 				catch (Exception ex)
 				{
-					Utils.Log(ex);
+					Utils.LogException(ex);
 				}
 				// Cleared even if the release above threw, so Connected reports false after any
 				// close attempt.
@@ -576,7 +576,7 @@ namespace TradeCluster
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 

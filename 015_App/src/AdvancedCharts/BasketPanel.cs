@@ -284,7 +284,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception, "BasketPanel::basketListCtrl_SelectedNameListChangedEvent");
+                com.TalnoNor.Trading.util.Utils.LogException(exception, "BasketPanel::basketListCtrl_SelectedNameListChangedEvent");
             }
         }
 
@@ -443,7 +443,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                com.TalnoNor.Trading.util.Utils.LogException(exception);
             }
         }
 
@@ -596,7 +596,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                com.TalnoNor.Trading.util.Utils.LogException(exception);
             }
         }
 
@@ -620,7 +620,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                com.TalnoNor.Trading.util.Utils.LogException(exception);
             }
         }
 
@@ -685,7 +685,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception, "BasketPanel::OnCrateBasketOrder");
+                com.TalnoNor.Trading.util.Utils.LogException(exception, "BasketPanel::OnCrateBasketOrder");
             }
         }
 
@@ -796,7 +796,7 @@ namespace AdvancedCharts
                 }
                 catch (Exception exception)
                 {
-                    com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception, "BasketPanel::XmlSettings(get)");
+                    com.TalnoNor.Trading.util.Utils.LogException(exception, "BasketPanel::XmlSettings(get)");
                 }
                 return base.XmlSettings;
             }
@@ -840,7 +840,7 @@ namespace AdvancedCharts
                 }
                 catch (Exception exception)
                 {
-                    com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception, "BasketPanel::XmlSettings(set)");
+                    com.TalnoNor.Trading.util.Utils.LogException(exception, "BasketPanel::XmlSettings(set)");
                 }
             }
         }
@@ -931,7 +931,7 @@ namespace AdvancedCharts
                 }
                 catch (Exception exception)
                 {
-                    com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception, "BasketPanel::populate");
+                    com.TalnoNor.Trading.util.Utils.LogException(exception, "BasketPanel::populate");
                 }
                 finally
                 {
@@ -989,7 +989,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                com.TalnoNor.Trading.util.Utils.LogException(exception);
             }
         }
 
@@ -1312,7 +1312,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception, "BasketPanel::UpdateGraphics");
+                com.TalnoNor.Trading.util.Utils.LogException(exception, "BasketPanel::UpdateGraphics");
             }
         }
 
@@ -1374,7 +1374,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                com.TalnoNor.Trading.util.Utils.LogException(exception);
             }
         }
 
@@ -1509,7 +1509,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                com.TalnoNor.Trading.util.Utils.LogException(exception);
             }
         }
 
@@ -1676,7 +1676,7 @@ namespace AdvancedCharts
                                     }
                                     catch (Exception exception)
                                     {
-                                        com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                                        com.TalnoNor.Trading.util.Utils.LogException(exception);
                                     }
                                     break;
                                 }
@@ -2123,7 +2123,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                com.TalnoNor.Trading.util.Utils.LogException(exception);
             }
             this.UpdateSideColor(row);
         }
@@ -2172,7 +2172,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                com.TalnoNor.Trading.util.Utils.LogException(exception);
             }
         }
 
@@ -2243,7 +2243,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                com.TalnoNor.Trading.util.Utils.LogException(exception);
             }
         }
 
@@ -2296,7 +2296,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                com.TalnoNor.Trading.util.Utils.LogException(exception);
             }
             return false;
         }
@@ -2463,7 +2463,7 @@ namespace AdvancedCharts
                             }
                             catch (Exception exception)
                             {
-                                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                                com.TalnoNor.Trading.util.Utils.LogException(exception);
                             }
                             break;
                         }
@@ -2564,7 +2564,7 @@ namespace AdvancedCharts
                             }
                             catch (Exception exception2)
                             {
-                                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception2);
+                                com.TalnoNor.Trading.util.Utils.LogException(exception2);
                             }
                             break;
 
@@ -2880,7 +2880,7 @@ namespace AdvancedCharts
                 }
                 catch (Exception exception3)
                 {
-                    com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception3);
+                    com.TalnoNor.Trading.util.Utils.LogException(exception3);
                 }
                 finally
                 {
@@ -2939,7 +2939,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                com.TalnoNor.Trading.util.Utils.__na36b0b87ae01c2d8a882d64f(exception);
+                com.TalnoNor.Trading.util.Utils.LogException(exception);
             }
         }
 

@@ -130,7 +130,7 @@ namespace AlertActions
 			}
 			catch (Exception ex)
 			{
-				com.TalnoNor.Trading.util.Utils.Log(ex);
+				com.TalnoNor.Trading.util.Utils.LogException(ex);
 				return "";
 			}
 		}

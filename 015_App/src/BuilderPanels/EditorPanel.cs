@@ -297,7 +297,7 @@ namespace BuilderPanels
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -968,7 +968,7 @@ namespace BuilderPanels
                     }
                     catch (Exception vE)
                     {
-                        Utils.LogError(vE);
+                        Utils.LogException(vE);
                     }
                 }
             }
@@ -1085,7 +1085,7 @@ namespace BuilderPanels
             }
             catch (Exception vE)
             {
-                Utils.LogError(vE);
+                Utils.LogException(vE);
             }
         }
 
@@ -1456,7 +1456,7 @@ namespace BuilderPanels
             }
             catch (System.Exception e)
             {
-                Utils.LogError(e);
+                Utils.LogException(e);
             }
         }
         #endregion
@@ -1930,7 +1930,7 @@ namespace BuilderPanels
             }
             catch (Exception vE)
             {
-                Utils.LogError(vE);
+                Utils.LogException(vE);
             }
         }
 

@@ -846,7 +846,7 @@ namespace BuilderPanels
 			catch (Exception ex)
 			{
 				AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("builder.scriptNavigator.cantopen"), global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
-				Utils.LogError(ex);
+				Utils.LogException(ex);
 			}
 		}
 

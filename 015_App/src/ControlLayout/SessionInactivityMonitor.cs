@@ -366,7 +366,7 @@ namespace ControlLayout
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
             finally
             {

@@ -640,7 +640,7 @@ namespace ControlLayout
             }
             catch (Exception exception)
             {
-                Utils.Log(exception);
+                Utils.LogException(exception);
             }
         }
 

@@ -154,7 +154,7 @@ namespace ExternalComponentPanels
                         f.Visible = true;
                     }
                 }
-                catch (Exception ex) { com.TalnoNor.Trading.util.Utils.Log(ex); }
+                catch (Exception ex) { com.TalnoNor.Trading.util.Utils.LogException(ex); }
 
                 //has toolbar?
                 _HasToolBar = wrappedComponent is IToolbarComponent;       

@@ -228,7 +228,7 @@ namespace LiveStreams
             }
             catch (Exception e)
             {
-                Utils.Log(e);
+                Utils.LogException(e);
                 Utils.Log($"LiveStream::Can't parse url ({url})");
                 // Any failure (network, parse, cast) returns null, which the caller treats the
                 // same as an unreadable page.
@@ -397,7 +397,7 @@ namespace LiveStreams
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
             finally
             {

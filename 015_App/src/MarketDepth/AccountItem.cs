@@ -124,7 +124,7 @@ namespace MarketDepth
 			}
 			catch (Exception exception)
 			{
-				Utils.Log(exception);
+				Utils.LogException(exception);
 				return "";
 			}
 		}

@@ -103,7 +103,7 @@ namespace MarketDepth
                         return "";
                 }
             }
-            catch (Exception ex) { Utils.Log(ex); return ""; }
+            catch (Exception ex) { Utils.LogException(ex); return ""; }
         }
         public override string GetGroupWeight(int i)
         {

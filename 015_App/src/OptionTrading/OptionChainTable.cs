@@ -267,7 +267,7 @@ namespace OptionTrading
                 }
                 catch (Exception ex)
                 {
-                    Utils.Log(ex);
+                    Utils.LogException(ex);
                 }
 
                 savedTableXml = null;

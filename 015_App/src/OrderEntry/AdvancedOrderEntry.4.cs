@@ -567,7 +567,7 @@ namespace OrderEntry
             {
                 // Any failure is logged and swallowed, so OrderEntryState may be left partly
                 // filled.
-                Utils.LogError(exh);
+                Utils.LogException(exh);
             }
         }
 

@@ -642,7 +642,7 @@ namespace OrderEntry
 			{
 				// Exceptions are logged and not rethrown, so a failed cancel never reaches the
 				// click handler.
-				Utils.__na36b0b87ae01c2d8a882d64f(e, "StandartOrderEntryPanelForMD::CancelAllOrders");
+				Utils.LogException(e, "StandartOrderEntryPanelForMD::CancelAllOrders");
 			}
 		}
 
@@ -699,7 +699,7 @@ namespace OrderEntry
 			}
 			catch (Exception e)
 			{
-				Utils.__na36b0b87ae01c2d8a882d64f(e, "StandartOrderEntryPanelForMD::CancelOrderCallback");
+				Utils.LogException(e, "StandartOrderEntryPanelForMD::CancelOrderCallback");
 			}
 		}
 	}

@@ -190,7 +190,7 @@ namespace OrderEntry2
             {
                 // On an exception the label keeps whatever text was set before the failure, or
                 // stays empty.
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
             finally
             {

@@ -238,7 +238,7 @@ namespace OrderEntry2
 				}
 				catch (Exception ex)
 				{
-					Utils.LogError(ex);
+					Utils.LogException(ex);
 					return arrayList;
 				}
 			}
@@ -467,7 +467,7 @@ namespace OrderEntry2
 			}
 			catch (Exception arg)
 			{
-				Utils.LogError(arg);
+				Utils.LogException(arg);
 			}
 		}
 

@@ -1959,7 +1959,7 @@ namespace Positions
                 }
                 catch (Exception ex)
                 {
-                    Utils.Log(ex);
+                    Utils.LogException(ex);
                 }
 
                 return xml;

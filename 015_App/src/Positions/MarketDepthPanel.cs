@@ -964,12 +964,12 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             }
             catch (Exception e)
             {
-                Utils.Log(e);
+                Utils.LogException(e);
             }
         }
         catch (Exception e)
         {
-            Utils.Log(e);
+            Utils.LogException(e);
         }
     }
 

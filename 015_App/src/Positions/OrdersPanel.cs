@@ -351,7 +351,7 @@ namespace Positions
             }
             catch (Exception e)
             {
-                Utils.LogError(e);
+                Utils.LogException(e);
             }
         }
 

@@ -66,7 +66,7 @@ namespace Positions
             }
             catch (Exception e)
             {
-                Utils.LogError(e);
+                Utils.LogException(e);
             }
         }
     }

@@ -155,7 +155,7 @@ namespace Positions
             }
             catch (Exception exception)
             {
-                Utils.LogError(exception);
+                Utils.LogException(exception);
             }
         }
 

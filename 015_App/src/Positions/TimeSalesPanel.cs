@@ -862,7 +862,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -1048,7 +1048,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
         #endregion
@@ -1485,7 +1485,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -1513,7 +1513,7 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
 

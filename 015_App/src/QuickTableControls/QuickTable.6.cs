@@ -422,7 +422,7 @@ namespace QuickTableControls
             }
             catch (Exception e)
             {
-                Utils.LogError(e);
+                Utils.LogException(e);
             }
         }
 
@@ -527,7 +527,7 @@ namespace QuickTableControls
             }
             catch (Exception e)
             {
-                Utils.LogError(e);
+                Utils.LogException(e);
             }
         }
 
@@ -632,7 +632,7 @@ namespace QuickTableControls
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
 
             RefreshGroupAlerts();
@@ -1065,7 +1065,7 @@ namespace QuickTableControls
                 }
                 catch (Exception e)
                 {
-                    Utils.LogError(e);
+                    Utils.LogException(e);
                 }
             }
         }

@@ -683,7 +683,7 @@ namespace QuickTableControls
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
         }
 

@@ -197,7 +197,7 @@ namespace Scalper
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
                 return 0;
             }
         }
@@ -486,7 +486,7 @@ namespace Scalper
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -527,7 +527,7 @@ namespace Scalper
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -571,7 +571,7 @@ namespace Scalper
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
 

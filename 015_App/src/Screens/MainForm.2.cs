@@ -67,7 +67,7 @@ namespace Screens {
 			}
 			catch (Exception ex)
 			{
-				com.TalnoNor.Trading.util.Utils.Log(ex);
+				com.TalnoNor.Trading.util.Utils.LogException(ex);
 			}
 
 			AdvancedChartContextMenu.Reset();
@@ -269,7 +269,7 @@ namespace Screens {
 			}
 			catch (Exception ex)
 			{
-				com.TalnoNor.Trading.util.Utils.Log(ex);
+				com.TalnoNor.Trading.util.Utils.LogException(ex);
 			}
 			finally
 			{
@@ -328,7 +328,7 @@ namespace Screens {
 				}
 			}
 			catch (Exception ex) {
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 
 			// Closing the back-test runs even if the prompt above threw, since each step has its
@@ -337,7 +337,7 @@ namespace Screens {
 				RssManagement.AppContext.BackTesting?.Close();
 			}
 			catch (Exception ex) {
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 
 
@@ -468,7 +468,7 @@ namespace Screens {
 				}
 			}
 			catch (Exception ex) {
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 
 			App.Sounds.SoundManager.QueueSound("sound.intro");
@@ -486,7 +486,7 @@ namespace Screens {
 				ShowOnBoardingIfNeeded();
 			}
 			catch (Exception ex) {
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -633,7 +633,7 @@ namespace Screens {
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 

@@ -657,7 +657,7 @@ namespace Screens
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
             Utils.Log(Charting.Localization2.Translate("workspace.autosave.finished"));
         }

@@ -119,7 +119,7 @@ namespace Screens
       }
       catch (Exception ex)
       {
-        Utils.Log(ex);
+        Utils.LogException(ex);
       }
     }
 
@@ -183,7 +183,7 @@ namespace Screens
       }
       else
       {
-        Utils.Log(ex);
+        Utils.LogException(ex);
         // The session error log is written only when a session and its account data exist, which
         // may not hold early in startup.
         if (Core2.AppContext.Instance != null && Core2.AppContext.Instance.AccountData != null)

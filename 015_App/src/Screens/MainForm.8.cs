@@ -351,7 +351,7 @@ namespace Screens
 				}
 				catch (Exception ex2)
 				{
-					Utils.LogError(ex2);
+					Utils.LogException(ex2);
 				}
 				try
 				{

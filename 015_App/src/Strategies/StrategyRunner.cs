@@ -242,7 +242,7 @@ namespace Strategies
             catch (Exception e)
             {
                 // Reported only; ErrorMessage is left as it was before the exception.
-                com.TalnoNor.Trading.util.Utils.Log(e);
+                com.TalnoNor.Trading.util.Utils.LogException(e);
                 return false;
             }
         }

@@ -81,7 +81,7 @@ namespace TableItems
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
                 return "";
             }
         }

@@ -220,7 +220,7 @@ namespace AdvancedCharts
             /// <summary>A chart's error report: written to the program's log under its key and level.</summary>
             public static void ShowErrorMessage(string key, string message, ErrorMessageLevel level)
             {
-                com.TalnoNor.Trading.util.Utils.Log(new Exception(key + " (" + level + "): " + message));
+                com.TalnoNor.Trading.util.Utils.LogException(new Exception(key + " (" + level + "): " + message));
             }
         }
 

@@ -220,7 +220,7 @@ namespace ChartTools
 						catch (Exception exception)
 						{
 							toolElement = null;
-							Utils.Log(exception);
+							Utils.LogException(exception);
 						}
 						if (toolElement != null)
 						{

@@ -609,7 +609,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
             finally
             {
@@ -2323,7 +2323,7 @@ namespace Charting
             this.ValidateVolumeDots();
             if (this.CurrentTimeFrame == null)
             {
-                Utils.Log(new Exception("Try load chart on unknown time frame"));
+                Utils.LogException(new Exception("Try load chart on unknown time frame"));
                 return;
             }
             // Cancelling the previous source stops waits still pending from an earlier load.
@@ -3132,7 +3132,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
             finally
             {
@@ -3223,7 +3223,7 @@ namespace Charting
                 }
                 catch (Exception e)
                 {
-                    Utils.Log(e);
+                    Utils.LogException(e);
                 }
             }
         }
@@ -3367,7 +3367,7 @@ namespace Charting
                 }
                 catch (Exception e)
                 {
-                    Utils.Log(e);
+                    Utils.LogException(e);
                 }
             }
         }
@@ -4044,7 +4044,7 @@ namespace Charting
             }
             catch (Exception e)
             {
-                Utils.Log(e);
+                Utils.LogException(e);
             }
             this.UpdatePlates();
             this.LayoutWindowsContainers();

@@ -900,7 +900,7 @@ namespace Charting {
                     }
                 }
                 catch (Exception ex) {
-                    com.TalnoNor.Trading.util.Utils.Log(ex);
+                    com.TalnoNor.Trading.util.Utils.LogException(ex);
                 }
                 return tmp;
             }
@@ -921,7 +921,7 @@ namespace Charting {
                     callBack(tmp);
                 }
                 catch (Exception ex) {
-                    com.TalnoNor.Trading.util.Utils.Log(ex);
+                    com.TalnoNor.Trading.util.Utils.LogException(ex);
                 }
             }
         }
@@ -957,7 +957,7 @@ namespace Charting {
                 }
             }
             catch (Exception ec) {
-                com.TalnoNor.Trading.util.Utils.Log(ec);
+                com.TalnoNor.Trading.util.Utils.LogException(ec);
             }
         }
 
@@ -981,7 +981,7 @@ namespace Charting {
                 }
             }
             catch (Exception ec) {
-                com.TalnoNor.Trading.util.Utils.Log(ec);
+                com.TalnoNor.Trading.util.Utils.LogException(ec);
             }
         }
 
@@ -990,7 +990,7 @@ namespace Charting {
                 return indicatorModule.__nf663719903131b4e61704b9e();
             }
             catch (Exception ec) {
-                com.TalnoNor.Trading.util.Utils.Log(ec);
+                com.TalnoNor.Trading.util.Utils.LogException(ec);
             }
             return null;
         }

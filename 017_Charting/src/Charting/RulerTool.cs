@@ -265,7 +265,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
             return false;
         }
@@ -284,7 +284,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
             return false;
         }
@@ -304,7 +304,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
             finally
             {

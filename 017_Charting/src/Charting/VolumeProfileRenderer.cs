@@ -1045,7 +1045,7 @@ namespace Charting
 			}
 			catch (Exception error)
 			{
-				Utils.LogError(error);
+				Utils.LogException(error);
 			}
 		}
 		/// <summary>

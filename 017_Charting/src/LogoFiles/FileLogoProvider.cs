@@ -41,7 +41,7 @@ namespace LogoFiles
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -60,7 +60,7 @@ namespace LogoFiles
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
         }
 

@@ -517,7 +517,7 @@ namespace AlertManagement
                 }
                 catch (Exception e)
                 {
-                    Utils.Log(e);
+                    Utils.LogException(e);
                 }
                 finally
                 {

@@ -212,7 +212,7 @@ namespace Charting
 			catch (Exception exception)
 			{
 				// Failures are only logged so that the static constructor still completes.
-				com.TalnoNor.Trading.util.Utils.Log(exception);
+				com.TalnoNor.Trading.util.Utils.LogException(exception);
 			}
 		}
 
@@ -933,7 +933,7 @@ namespace Charting
 			}
 			catch (Exception exception)
 			{
-				com.TalnoNor.Trading.util.Utils.Log(exception);
+				com.TalnoNor.Trading.util.Utils.LogException(exception);
 			}
 		}
 
@@ -965,7 +965,7 @@ namespace Charting
 			}
 			catch (Exception exception)
 			{
-				com.TalnoNor.Trading.util.Utils.Log(exception);
+				com.TalnoNor.Trading.util.Utils.LogException(exception);
 			}
 		}
 
@@ -997,7 +997,7 @@ namespace Charting
 			}
 			catch (Exception exception)
 			{
-				com.TalnoNor.Trading.util.Utils.Log(exception);
+				com.TalnoNor.Trading.util.Utils.LogException(exception);
 				return false;
 			}
 			return true;
@@ -1017,7 +1017,7 @@ namespace Charting
 				}
 				catch (Exception exception)
 				{
-					com.TalnoNor.Trading.util.Utils.Log(exception);
+					com.TalnoNor.Trading.util.Utils.LogException(exception);
 					return false;
 				}
 			}

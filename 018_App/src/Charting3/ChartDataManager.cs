@@ -126,7 +126,7 @@ namespace Charting3
             }
             catch (Exception exc)
             {
-                Utils.Log(exc);
+                Utils.LogException(exc);
             }
         }
 

@@ -703,7 +703,7 @@ namespace Charting3
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
                 // On failure the error is logged and an empty string is returned, so callers
                 // storing the result get an empty attribute.
                 return "";
@@ -762,7 +762,7 @@ namespace Charting3
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
                 // Any parse failure yields default settings, not null, so callers cannot tell a
                 // bad string from a default one.
                 return new TimeFrameInfo() { IsLevel2Visible = false, IsVolumeDotsVisible = false };

@@ -364,7 +364,7 @@ namespace Charting3
             }
             catch (Exception exc)
             {
-                com.TalnoNor.Trading.util.Utils.Log(exc);
+                com.TalnoNor.Trading.util.Utils.LogException(exc);
             }
         }
 

@@ -665,7 +665,7 @@ namespace Connections {
                     node.Attributes["name"].Value = Name;
                     node.AppendChild(XmlProperties);
                 } catch (Exception ex) {
-                    Utils.LogError(ex);
+                    Utils.LogException(ex);
                 }
                 return node;
             }

@@ -42,7 +42,7 @@ namespace Indicators
 						this.pointSize = instrument.PointSize;
 				}
 				catch(Exception e) { 
-				    com.TalnoNor.Trading.util.Utils.LogError(e);
+				    com.TalnoNor.Trading.util.Utils.LogException(e);
 				}
 			}
 		}

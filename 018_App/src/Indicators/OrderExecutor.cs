@@ -106,7 +106,7 @@ namespace Indicators
 			}
 			catch (Exception exception)
 			{
-				Utils.Log(exception);
+				Utils.LogException(exception);
 			}
 			return message;
 		}
@@ -302,7 +302,7 @@ namespace Indicators
 			}
 			catch (System.Exception exception)
 			{
-				Utils.Log(exception);
+				Utils.LogException(exception);
 			}
 		}
 		/// <summary>
@@ -1301,7 +1301,7 @@ namespace Indicators
 				catch (System.Exception exception)
 				{
 					Utils.Log("OrderExecutor", "CancelOrder", QuoteField2.Error);
-					Utils.Log(exception);
+					Utils.LogException(exception);
 				}
 			}
 			else
@@ -1370,7 +1370,7 @@ namespace Indicators
 					}
 					catch (System.Exception exception)
 					{
-						Utils.Log(exception);
+						Utils.LogException(exception);
 					}
 				}
 			}
@@ -2008,7 +2008,7 @@ namespace Indicators
 			}
 			catch (System.Exception exception)
 			{
-				Utils.Log(exception);
+				Utils.LogException(exception);
 				result = true;
 			}
 			return result;

@@ -28,7 +28,7 @@ namespace Indicators
             }
             catch (Exception exc)
             {
-                Utils.Log(exc);
+                Utils.LogException(exc);
             }
         }
 
@@ -56,7 +56,7 @@ namespace Indicators
             }
             catch (Exception exc)
             {
-                Utils.Log(exc);
+                Utils.LogException(exc);
             }
         }
 

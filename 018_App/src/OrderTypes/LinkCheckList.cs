@@ -41,7 +41,7 @@ namespace OrderTypes
 					result.Add(item.Clone());
 				}
 			} catch(Exception ex) {
-				com.TalnoNor.Trading.util.Utils.Log(ex);
+				com.TalnoNor.Trading.util.Utils.LogException(ex);
 			}
 
 			return result;

@@ -1019,7 +1019,7 @@ namespace OrderTypes
 			}
 			catch (Exception ex)
 			{
-				Utils.LogError(ex);
+				Utils.LogException(ex);
 			}
 
 			return groupAccounts;

@@ -158,7 +158,7 @@ namespace OrderTypes
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
         /// <summary>
@@ -280,7 +280,7 @@ namespace OrderTypes
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
         /// <summary>
@@ -320,7 +320,7 @@ namespace OrderTypes
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
         /// <summary>
@@ -364,7 +364,7 @@ namespace OrderTypes
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
         public override void CopyFrom(MarketMessageBase message)
@@ -752,7 +752,7 @@ namespace OrderTypes
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -810,7 +810,7 @@ namespace OrderTypes
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -835,7 +835,7 @@ namespace OrderTypes
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
                 return null;
             }
         }
@@ -852,7 +852,7 @@ namespace OrderTypes
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
                 return null;
             }
         }
@@ -869,7 +869,7 @@ namespace OrderTypes
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
                 return null;
             }
         }
@@ -885,7 +885,7 @@ namespace OrderTypes
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
                 return null;
             }
         }
@@ -927,7 +927,7 @@ namespace OrderTypes
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
                 return null;
             }
         }
@@ -1047,7 +1047,7 @@ namespace OrderTypes
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
     }

@@ -101,7 +101,7 @@ namespace PortfolioGroups
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
         public AccountGroup FindGroup(Account acc)

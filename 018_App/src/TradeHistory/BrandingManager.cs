@@ -311,7 +311,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 				return false;
 			}
 			string brandCachePath = BrandingManager.GetBrandCachePath();
@@ -651,7 +651,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -829,7 +829,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -848,7 +848,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 

@@ -514,7 +514,7 @@ namespace TradeHistory
 						}
 						catch (Exception ex)
 						{
-							Utils.Log(ex);
+							Utils.LogException(ex);
 						}
 					}
 				}
@@ -697,7 +697,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -835,7 +835,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			return list.ToArray();
 		}
@@ -1262,7 +1262,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -1565,7 +1565,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -1781,7 +1781,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -1826,7 +1826,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -2078,7 +2078,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -2105,7 +2105,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			return list;
 		}
@@ -2129,7 +2129,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			return list;
 		}
@@ -2153,7 +2153,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			return list;
 		}
@@ -2177,7 +2177,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			return list;
 		}
@@ -2201,7 +2201,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			return list;
 		}
@@ -2222,7 +2222,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			return list;
 		}
@@ -2246,7 +2246,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			return list;
 		}
@@ -2270,7 +2270,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			return list;
 		}
@@ -2294,7 +2294,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			return list;
 		}
@@ -2318,7 +2318,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			return list;
 		}
@@ -2342,7 +2342,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			return list;
 		}
@@ -2481,7 +2481,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 

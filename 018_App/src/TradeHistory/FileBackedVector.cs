@@ -49,7 +49,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 				return false;
 			}
 		}
@@ -76,7 +76,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 				return false;
 			}
 		}
@@ -143,7 +143,7 @@ namespace TradeHistory
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			base.Clear ();
 		}

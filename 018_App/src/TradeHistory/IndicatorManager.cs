@@ -111,7 +111,7 @@ namespace TradeHistory
             }
             catch (System.Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
             return scriptIndicator;
         }

@@ -2439,7 +2439,7 @@ namespace TradeHistory
       }
       catch (Exception ex)
       {
-        Utils.LogError(ex);
+        Utils.LogException(ex);
       }
     }
 

@@ -636,7 +636,7 @@ namespace TradeHistory
             }
             catch (Exception exc)
             {
-                Utils.Log(exc);
+                Utils.LogException(exc);
             }
         }
 
@@ -1146,7 +1146,7 @@ namespace TradeHistory
                 }
                 catch (Exception exc)
                 {
-                    Utils.Log(exc);
+                    Utils.LogException(exc);
                 }
             }
         }

@@ -644,7 +644,7 @@ namespace TradeHistory
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -783,7 +783,7 @@ namespace TradeHistory
                 }
                 catch (Exception ex)
                 {
-                    Utils.LogError(ex);
+                    Utils.LogException(ex);
                 }
                 finally
                 {
@@ -957,7 +957,7 @@ namespace TradeHistory
                 }
                 catch (Exception ex)
                 {
-                    Utils.LogError(ex);
+                    Utils.LogException(ex);
                 }
             }
         }
@@ -2072,7 +2072,7 @@ namespace TradeHistory
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
             finally
             {

@@ -280,7 +280,7 @@ namespace TradeHistory
 			}
 			catch (Exception e)
 			{
-				Utils.Log(e);
+				Utils.LogException(e);
 			}
 		}
 

@@ -421,7 +421,7 @@ namespace App.Messaging
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
                 return new List<HistoryBar>();
             }
         }

@@ -221,7 +221,7 @@ namespace App.Messaging
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
 
             return false;

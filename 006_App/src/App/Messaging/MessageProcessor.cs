@@ -760,7 +760,7 @@ internal partial class MessageProcessor : IDisposable
         }
         catch (Exception ex)
         {
-            Utils.Log(ex);
+            Utils.LogException(ex);
         }
     }
 

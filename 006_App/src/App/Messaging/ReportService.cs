@@ -295,7 +295,7 @@ namespace App.Messaging
             {
                 // A parse error is logged rather than thrown, and the report is still requested
                 // with the parameters gathered so far.
-                Utils.Log(e);
+                Utils.LogException(e);
             }
 
             return parameters;

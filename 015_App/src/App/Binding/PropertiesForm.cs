@@ -492,7 +492,7 @@ namespace App.Binding
             {
                 // Errors are logged and swallowed, so the form can remain open with partly loaded
                 // properties.
-                Utils.Log(e);
+                Utils.LogException(e);
             }
         }
 
@@ -689,7 +689,7 @@ namespace App.Binding
             }
             catch (Exception e2)
             {
-                Utils.Log(e2);
+                Utils.LogException(e2);
             }
         }
 

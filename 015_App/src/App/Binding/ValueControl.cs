@@ -117,7 +117,7 @@ namespace App.Binding
             }
             catch (Exception e)
             {
-                com.TalnoNor.Trading.util.Utils.Log(e);
+                com.TalnoNor.Trading.util.Utils.LogException(e);
             }
             finally
             {

@@ -373,7 +373,7 @@ namespace App.ConnectionSetup
 			}
 			catch (Exception err)
 			{
-				Utils.LogError(err);
+				Utils.LogException(err);
 			}
 		}
 
@@ -436,7 +436,7 @@ namespace App.ConnectionSetup
 				}
 				catch (Exception err)
 				{
-					Utils.LogError(err);
+					Utils.LogException(err);
 				}
 			}
 
@@ -505,7 +505,7 @@ namespace App.ConnectionSetup
 				}
 				catch (Exception err)
 				{
-					Utils.LogError(err);
+					Utils.LogException(err);
 				}
 			}
 

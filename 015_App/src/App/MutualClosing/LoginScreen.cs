@@ -410,7 +410,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		}
 		catch (Exception ex)
 		{
-			Utils.Log(ex);
+			Utils.LogException(ex);
 		}
 	}
 

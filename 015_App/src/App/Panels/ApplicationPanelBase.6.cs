@@ -288,7 +288,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -301,7 +301,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -556,7 +556,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -603,7 +603,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
                 Utils.LogError("ApplicationPanelNew", new System.Object[] { "Can't invoke account lookup in panel " + this.ToString() + ". AppVersion: " + Utils.GetAppVersion() + " StackTrace: " + Environment.StackTrace, RssManagement.EventCategory.Warning });
             }
         }
@@ -657,7 +657,7 @@ namespace App.Panels
             }
             catch (Exception e)
             {
-                Utils.LogError(e);
+                Utils.LogException(e);
             }
         }
 

@@ -85,7 +85,7 @@ namespace App.Panels
             }
             catch (Exception e)
             {
-                Utils.Log(e);
+                Utils.LogException(e);
                 return "";
             }
         }

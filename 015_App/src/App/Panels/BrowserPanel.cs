@@ -173,7 +173,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
 

@@ -50,7 +50,7 @@ namespace App.Panels {
 					TooltipTypes.ToolTipR.Instance().SetToolTip((Control)quitFullscreenLabel, global::Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
 				}
 			} catch (Exception c) {
-				Utils.LogError(c);
+				Utils.LogException(c);
 			}
 		}
 		private void ClearPending() {

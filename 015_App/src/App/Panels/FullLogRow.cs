@@ -108,7 +108,7 @@ namespace App.Panels
 			{
 				// Any failure while reading a field is logged and shown as an empty cell, so one
 				// bad entry cannot break table painting.
-				com.TalnoNor.Trading.util.Utils.Log(ex);
+				com.TalnoNor.Trading.util.Utils.LogException(ex);
 				return "";
 			}
 		}

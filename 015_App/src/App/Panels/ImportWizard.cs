@@ -32,7 +32,7 @@ namespace App.Panels
                 }
                 catch (Exception e)
                 {
-                    com.TalnoNor.Trading.util.Utils.LogError(e);
+                    com.TalnoNor.Trading.util.Utils.LogException(e);
                     return false;
                 }
                 fileName = Path.GetFileNameWithoutExtension(dialog.FileName);

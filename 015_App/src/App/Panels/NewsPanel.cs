@@ -275,7 +275,7 @@ namespace App.Panels
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}
 
@@ -324,7 +324,7 @@ namespace App.Panels
 			}
 			catch (Exception exception)
 			{
-				Utils.Log(exception);
+				Utils.LogException(exception);
 			}
 		}
 

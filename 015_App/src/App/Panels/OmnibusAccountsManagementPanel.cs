@@ -113,7 +113,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
 

@@ -351,7 +351,7 @@ namespace App.Panels
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 
 		}
@@ -433,7 +433,7 @@ namespace App.Panels
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 			finally
 			{

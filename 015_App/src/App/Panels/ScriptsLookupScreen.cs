@@ -849,13 +849,13 @@ namespace App.Panels
                     }
                     catch (Exception ex)
                     {
-                        Utils.LogError(ex);
+                        Utils.LogException(ex);
                     }
                 }
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -1894,7 +1894,7 @@ namespace App.Panels
                 }
                 catch (Exception ex)
                 {
-                    Utils.LogError(ex);
+                    Utils.LogException(ex);
                     return "";
                 }
             }

@@ -121,7 +121,7 @@ namespace TalnoNor.Workspaces
                 }
                 catch (Exception ex)
                 {
-                    Utils.LogError(ex);
+                    Utils.LogException(ex);
                 }
             }
         }
@@ -482,7 +482,7 @@ namespace TalnoNor.Workspaces
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -725,7 +725,7 @@ namespace TalnoNor.Workspaces
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -809,7 +809,7 @@ namespace TalnoNor.Workspaces
             }
             catch (Exception ex)
             {
-                Utils.LogError(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -858,7 +858,7 @@ namespace TalnoNor.Workspaces
                 }
                 catch (Exception ex)
                 {
-                    Utils.LogError(ex);
+                    Utils.LogException(ex);
                 }
             }
         }

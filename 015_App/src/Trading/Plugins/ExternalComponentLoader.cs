@@ -98,7 +98,7 @@ namespace Trading.Plugins
             }
             catch (Exception e)
             {
-                Utils.Log(e);
+                Utils.LogException(e);
             }
 
             return null;

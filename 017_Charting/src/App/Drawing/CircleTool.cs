@@ -127,7 +127,7 @@ namespace App.Drawing
             {
                 // Any failure is passed to the shared handler so a bad drawing does not stop the
                 // whole chart from painting.
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
 
         }
@@ -173,7 +173,7 @@ namespace App.Drawing
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
 
         }

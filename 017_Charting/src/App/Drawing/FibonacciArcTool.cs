@@ -251,7 +251,7 @@ namespace App.Drawing
 
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
 
 

@@ -730,7 +730,7 @@ namespace App.DataSource
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(ex);
+				Utils.LogException(ex);
 			}
 		}	
 	public IInstrument GetOptionInstrument(string instrumentID, int routeID)

@@ -318,7 +318,7 @@ public static class HistoryFiles
 
         catch (Exception ex)
         {
-            Utils.Log(ex);
+            Utils.LogException(ex);
             return false;
         }
 
@@ -392,7 +392,7 @@ public static class HistoryFiles
 
         catch (Exception ex)
         {
-            Utils.Log(ex);
+            Utils.LogException(ex);
             return false;
         }
 
@@ -490,7 +490,7 @@ public static class HistoryFiles
             catch
             {
             }
-            Utils.Log(new FormatException("History WrongFormatException occured in \"" + text + "\""));
+            Utils.LogException(new FormatException("History WrongFormatException occured in \"" + text + "\""));
         }
         finally
         {
@@ -761,7 +761,7 @@ public static class HistoryFiles
             catch
             {
             }
-            Utils.Log(new FormatException("History WrongFormatException occured in \"" + text + "\""));
+            Utils.LogException(new FormatException("History WrongFormatException occured in \"" + text + "\""));
         }
         finally
         {
@@ -814,7 +814,7 @@ public static class HistoryFiles
         }
         catch (Exception ex)
         {
-            Utils.Log(ex);
+            Utils.LogException(ex);
         }
     }
 
@@ -902,7 +902,7 @@ public static class HistoryFiles
         }
         catch (Exception ex)
         {
-            Utils.Log(ex);
+            Utils.LogException(ex);
         }
     }
 

@@ -261,7 +261,7 @@ namespace App.MarketHistory {
                 OnHistoryChanged();
 
             } catch (Exception ex) {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
         }
 
@@ -269,7 +269,7 @@ namespace App.MarketHistory {
             try {
                 stream.Close();
             } catch (Exception ex) {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
 
             this.closed = true;
@@ -313,7 +313,7 @@ namespace App.MarketHistory {
                 }
                 return true;
             } catch (Exception ex) {
-                Utils.Log(ex);
+                Utils.LogException(ex);
                 return false;
             }
         }
@@ -330,7 +330,7 @@ namespace App.MarketHistory {
                 }
                 return true;
             } catch (Exception ex) {
-                Utils.Log(ex);
+                Utils.LogException(ex);
                 return false;
             }
         }

@@ -496,7 +496,7 @@ namespace App.Pricing
             }
             catch (Exception ex)
             {
-                com.TalnoNor.Trading.util.Utils.Log(ex);
+                com.TalnoNor.Trading.util.Utils.LogException(ex);
             }
 
             return items;

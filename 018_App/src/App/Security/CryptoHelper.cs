@@ -198,7 +198,7 @@ namespace App.Security
           }
           catch (System.FormatException e)
           {
-             Utils.Log(e);
+             Utils.LogException(e);
                  if (throwExcption)
                  {
                      throw;

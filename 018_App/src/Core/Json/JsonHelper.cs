@@ -18,7 +18,7 @@ namespace Core.Json
 			}
 			catch (Exception ex)
 			{
-				com.TalnoNor.Trading.util.Utils.Log(ex);
+				com.TalnoNor.Trading.util.Utils.LogException(ex);
 				return default(T);
 			}
 		}
@@ -31,7 +31,7 @@ namespace Core.Json
 			}
 			catch (Exception ex)
 			{
-				com.TalnoNor.Trading.util.Utils.Log(ex);
+				com.TalnoNor.Trading.util.Utils.LogException(ex);
 				return default(T);
             }
 		}
@@ -47,7 +47,7 @@ namespace Core.Json
 			}
 			catch (Exception ex)
 			{
-				com.TalnoNor.Trading.util.Utils.Log(ex);
+				com.TalnoNor.Trading.util.Utils.LogException(ex);
 				return null;
             }
 		}

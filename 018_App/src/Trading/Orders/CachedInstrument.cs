@@ -523,7 +523,7 @@ namespace Trading.Orders
             }
             catch (Exception e)
             {
-                Utils.LogError(e);
+                Utils.LogException(e);
             }
             finally
             {
@@ -1058,7 +1058,7 @@ namespace Trading.Orders
             }
             catch (Exception e)
             {
-                Utils.LogError(e);
+                Utils.LogException(e);
             }
             return num;
         }

@@ -47,7 +47,7 @@ namespace Trading.Orders
 			catch (Exception e)
 			{
 				Utils.Log("ClockInfoBarGroupSettings", "static", OrderTypes.QuoteField2.Error);
-				Utils.Log(e);
+				Utils.LogException(e);
 			}
 		}
 		
@@ -72,7 +72,7 @@ namespace Trading.Orders
 			catch (Exception e)
 			{
 				Utils.Log("ClockInfoBarGroupSettings", "ctor", OrderTypes.QuoteField2.Error);
-				Utils.Log(e);
+				Utils.LogException(e);
 			}
 		}
 		

@@ -432,7 +432,7 @@ namespace App.Trading.Gateway
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
                 return false;
             }
         }
@@ -497,7 +497,7 @@ namespace App.Trading.Gateway
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
                 return false;
             }
         }
@@ -629,7 +629,7 @@ namespace App.Trading.Gateway
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
 
             return 0;

@@ -490,7 +490,7 @@ namespace com.TalnoNor.Trading
             }
             catch (Exception ex)
             {
-                Utils.Log(ex);
+                Utils.LogException(ex);
             }
             return null;
         }
@@ -877,7 +877,7 @@ namespace com.TalnoNor.Trading
                 }
                 catch (Exception ex)
                 {
-                    Utils.Log(ex);
+                    Utils.LogException(ex);
                 }
             }
             return null;

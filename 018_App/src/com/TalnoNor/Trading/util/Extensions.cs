@@ -16,7 +16,7 @@ namespace com.TalnoNor.Trading.util
 
         public static void Log(this Exception e)
         {
-            Utils.Log(e);
+            Utils.LogException(e);
         }
 
         /// <summary>

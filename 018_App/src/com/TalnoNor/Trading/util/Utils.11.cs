@@ -104,7 +104,6 @@ namespace com.TalnoNor.Trading.util
             }
             return decimals;
         }
-        public static void __na36b0b87ae01c2d8a882d64f(Exception e) { Utils.LogException(e, null); }
 
         #endregion
     }

@@ -666,7 +666,7 @@ namespace com.TalnoNor.Trading.util
                                 }
                                 catch (Exception exc)
                                 {
-                                    LogError(exc);
+                                    LogException(exc);
                                 }
                             }
                         }
@@ -690,7 +690,7 @@ namespace com.TalnoNor.Trading.util
             }
             catch (Exception e)
             {
-                LogError(e);
+                LogException(e);
             }
         }
 
@@ -907,7 +907,7 @@ namespace com.TalnoNor.Trading.util
                 }
                 catch (Exception exc)
                 {
-                    LogError(exc);
+                    LogException(exc);
                 }
             }
         }
@@ -962,7 +962,7 @@ namespace com.TalnoNor.Trading.util
                 }
                 catch (Exception exc)
                 {
-                    LogError(exc);
+                    LogException(exc);
                 }
             }
         }

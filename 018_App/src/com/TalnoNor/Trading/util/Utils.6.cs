@@ -145,11 +145,6 @@ namespace com.TalnoNor.Trading.util
             }
         }
 
-        public static void Log(Exception e)
-        {
-            Utils.LogException(e, null);
-        }
-
         /// <summary>
         /// An error the program cannot recover from inside the current action: logged and written to
         /// the error file at once.
@@ -177,7 +172,6 @@ namespace com.TalnoNor.Trading.util
 
         public static void Trace_Log(string source, object message, QuoteField2 type) { Utils.Log(source, Convert.ToString(message), type); }
 
-        public static void LogError(Exception e) { Utils.LogException(e, null); }
         public static void LogError(string text) { Utils.WriteLogLine("ERROR", text); }
         public static void LogError(string format, params object[] args) { Utils.WriteLogLine("ERROR", Utils.Format(format, args)); }
         public static void LogError(string source, string message) { Utils.WriteLogLine("ERROR", source + ": " + message); }
