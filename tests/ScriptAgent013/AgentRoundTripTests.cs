@@ -109,7 +109,7 @@ namespace Tests.ScriptAgent013
         {
             Tests.Core018.PositionTests.Connect(server.Address);
             // A first start finds no settings in the settings folder and takes the program.ini beside the program.
-            string folder = Path.Combine(Charting.AppConfig.AppDataFolder, Charting.AppInfo.ProductFolderName);
+            string folder = Path.Combine(Charting.AppConfig.AppDataFolder, Charting.ActiveTradeManager.ProductName);
             string settingsFile = Path.Combine(folder, Charting.AppConfig.SettingsInfo.ConfigFileName);
             bool firstStart = !File.Exists(settingsFile);
             if (firstStart)

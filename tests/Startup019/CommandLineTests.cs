@@ -198,7 +198,7 @@ namespace Tests.Startup019
                     Assert.True(File.Exists(Path.Combine(run.SettingsFolder, "main.ttp")));
                     Assert.True(File.Exists(Path.Combine(run.SettingsFolder, "Layouts", "custom.mine.ttp")));
                     Assert.False(File.Exists(Path.Combine(run.SettingsFolder, "Layouts", "shipped.ttp")));
-                    Assert.True(File.Exists(Path.Combine(run.Home, Charting.AppInfo.ProductFolderName, "My workspaces", "old.wrk")));
+                    Assert.True(File.Exists(Path.Combine(run.Home, Charting.ActiveTradeManager.ProductName, "My workspaces", "old.wrk")));
                 }
             }
             finally

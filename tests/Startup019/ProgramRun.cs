@@ -73,7 +73,7 @@ namespace Tests.Startup019
         {
             return StartPrepared(home =>
             {
-                string settings = Path.Combine(home, ".config", Charting.AppInfo.ProductFolderName);
+                string settings = Path.Combine(home, ".config", Charting.ActiveTradeManager.ProductName);
                 Directory.CreateDirectory(settings);
                 string ini = File.ReadAllText(Path.Combine(ProgramBin, "program.ini")).Replace("127.0.0.1:5151", serverAddress);
                 File.WriteAllText(Path.Combine(settings, "program.ini"), ini);
@@ -85,7 +85,7 @@ namespace Tests.Startup019
         public bool HasExited => process.HasExited;
 
         /// <summary>The program's settings folder (program.ini, logs, the running instance's port file).</summary>
-        public string SettingsFolder => Path.Combine(Home, ".config", Charting.AppInfo.ProductFolderName);
+        public string SettingsFolder => Path.Combine(Home, ".config", Charting.ActiveTradeManager.ProductName);
 
         /// <summary>
         /// The program's log (logs/*_trace.log in its settings folder) once it holds the text, or

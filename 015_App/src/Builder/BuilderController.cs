@@ -637,7 +637,7 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
             btPanel.Chart.Controller.SetInstrument(instrument);
             btPanel.Chart.Controller.SetSeries(series);
             btPanel.Chart.Controller.SetHistoryType(ChartHistoryTypeHelper.Resolve(ChartHistoryType.Default, instrument.DefaultChartHistoryType));
-            List<PeriodDesc> periods = ChartPeriodSettings.GetPeriods(series.GetInterval());
+            List<PeriodDesc> periods = ChartPeriodSettings.GetPeriods(Charting2.StatisticsChartNames.GetTimeInterval(series));
             int days = BuilderSettings.GetRangeDays(scriptItem.Range);
             // Integer division with 30 and 365 days per unit. For 400 days this gives months = 13
             // and years = 1; under 30 days both are 0, which rules out the month and year matches

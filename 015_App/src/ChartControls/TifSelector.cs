@@ -46,15 +46,15 @@ namespace ChartControls {
             HashSet<int> validTifsSet = new HashSet<int>();
             ApplicationHost host = Core2.AppContext.Instance.AccountData;
             // A null type list on the property means every known order type is checked.
-            IEnumerable<int> types = prop.orderTypes == null ? AppTitles.AllOrderTypes : (prop.orderTypes.Cast<int>());
+            IEnumerable<int> types = prop.orderTypes == null ? Charting.ActiveTradeManager.ExchangeOrderKinds : (prop.orderTypes.Cast<int>());
             // A value is offered if at least one route allows it for at least one order type, so
             // the set is the union over all routes.
             foreach (String routingID in host.GetRoutes().GeneratePermissionRoutingIDs()) {
                 Route route = host.GetRoutes().FindRouteByName(routingID);
                 foreach (int orderType in types) {
                     if (route.IsAllowableOrderType(orderType)) {
-                        for (int i = 0; i < AppTitles.TifTypes.Length; i++) {
-                            int timeInForce = AppTitles.TifTypes[i];
+                        for (int i = 0; i < Charting.ActiveTradeManager.TifCodes.Length; i++) {
+                            int timeInForce = Charting.ActiveTradeManager.TifCodes[i];
                             if (route.IsAllowableTif(timeInForce, orderType))
                                 validTifsSet.Add(timeInForce);
                         }
@@ -65,10 +65,10 @@ namespace ChartControls {
             // Items follow the order of TifList, not the order in which the routes produced them,
             // and names come from the same index in TifNames.
             List<ComboItem> items = new List<ComboItem>();
-            for (int i = 0; i < AppTitles.TifTypes.Length; i++) {
-                int curTif = AppTitles.TifTypes[i];
+            for (int i = 0; i < Charting.ActiveTradeManager.TifCodes.Length; i++) {
+                int curTif = Charting.ActiveTradeManager.TifCodes[i];
                 if (validTifsSet.Contains(curTif))
-                    items.Add(new ComboItem(Charting.Localization2.Translate(AppTitles.TifNames[i]), curTif));
+                    items.Add(new ComboItem(Charting.Localization2.Translate(Charting.ActiveTradeManager.TifNames[i]), curTif));
             }
 
             cbTIF.Items.AddRange(items);

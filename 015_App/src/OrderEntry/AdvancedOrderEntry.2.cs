@@ -385,16 +385,16 @@ namespace OrderEntry
                         bool flag3 = num == 11003 || num == 11005;
                         if (flag3)
                         {
-                            List<int> list = new List<int>(AppTitles.TifTypes);
+                            List<int> list = new List<int>(Charting.ActiveTradeManager.TifCodes);
                             // The label is rebuilt only when the value appears in
-                            // the TIF codes (AppTitles.TifTypes); its name sits at the same index of
-                            // AppTitles.TifNames, and "property." + name is its text key.
+                            // the TIF codes (Charting.ActiveTradeManager.TifCodes); its name sits at the same index of
+                            // Charting.ActiveTradeManager.TifNames, and "property." + name is its text key.
                             int num2 = list.IndexOf(num);
                             bool flag4 = num2 != -1;
                             if (flag4)
                             {
                                 string arg = (num == 11003) ? dateTime.ToShortDateString() : dateTime.ToString();
-                                comboItem.Text = string.Concat(Charting.Localization2.Translate("property." + AppTitles.TifNames[num2]), " ", arg);
+                                comboItem.Text = string.Concat(Charting.Localization2.Translate("property." + Charting.ActiveTradeManager.TifNames[num2]), " ", arg);
                             }
                         }
                     }
@@ -417,12 +417,12 @@ namespace OrderEntry
                     // The chosen date is written back through the ref parameter before the label
                     // is refreshed, so the caller sees the new expiry even if no label is found.
                     expireTime = dateTime;
-                    List<int> list = new List<int>(AppTitles.TifTypes);
+                    List<int> list = new List<int>(Charting.ActiveTradeManager.TifCodes);
                     int num2 = list.IndexOf(num);
                     bool flag = num2 != -1;
                     if (flag)
                     {
-                        comboItem.Text = string.Concat(Charting.Localization2.Translate("property." + AppTitles.TifNames[num2]), " ", arg);
+                        comboItem.Text = string.Concat(Charting.Localization2.Translate("property." + Charting.ActiveTradeManager.TifNames[num2]), " ", arg);
                     }
                     tifsCombo.Refresh();
                 }
@@ -552,9 +552,9 @@ namespace OrderEntry
         public static bool IsTrailingStopAllowed(TradingInstrument instrument, Account account, ProductType productType)
         {
             bool hasRelatedOrders = false;
-            for (int i = 0; i < AppTitles.TifTypes.Length; i++)
+            for (int i = 0; i < Charting.ActiveTradeManager.TifCodes.Length; i++)
             {
-                bool flag = AccountFilterEvaluator.IsOrderTypeAllowed(AppTitles.TifTypes[i], instrument, 10034);
+                bool flag = AccountFilterEvaluator.IsOrderTypeAllowed(Charting.ActiveTradeManager.TifCodes[i], instrument, 10034);
                 if (flag)
                 {
                     hasRelatedOrders = true;

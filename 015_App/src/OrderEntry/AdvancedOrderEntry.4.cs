@@ -91,14 +91,14 @@ namespace OrderEntry
                 if (ot == null || !ot.IsAvailable(new OrderValidationContext { Request = instrument, TradingAccount = SelectedAccount, Destination = _destination })) return;
 
                 // Добавляем
-                for (int z = 0; z < AppTitles.TifTypes.Length; z++)
+                for (int z = 0; z < Charting.ActiveTradeManager.TifCodes.Length; z++)
                 {
-                    int Tif = AppTitles.TifTypes[z];
+                    int Tif = Charting.ActiveTradeManager.TifCodes[z];
                     // Tifs are added in AppTitles.TifOrder sequence, and TifNames is read with the
                     // same index, so the two arrays must stay aligned.
                     if (OrderBuilder.IsTifAllowed(instrument, Tif, orderType))
                     {
-                        tiffButtonList.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(AppTitles.TifNames[z]), Tif));
+                        tiffButtonList.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(Charting.ActiveTradeManager.TifNames[z]), Tif));
                     }
                 }
                 // If the remembered Tif is not among the offered ones, the first offered item is

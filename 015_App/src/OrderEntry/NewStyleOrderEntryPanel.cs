@@ -800,9 +800,9 @@ namespace OrderEntry
          if (orderParams == null || !orderParams.IsAvailable(new OrderValidationContext() { Request = instrument, TradingAccount = account }))
             return;
 
-         for (int tifPos = 0; tifPos < AppTitles.TifTypes.Length; tifPos++)
+         for (int tifPos = 0; tifPos < Charting.ActiveTradeManager.TifCodes.Length; tifPos++)
          {
-            int tif = AppTitles.TifTypes[tifPos];
+            int tif = Charting.ActiveTradeManager.TifCodes[tifPos];
             bool allowed = OrderBuilder.IsTifAllowed(instrument, tif, orderType);
 
             if (!allowed)
@@ -813,7 +813,7 @@ namespace OrderEntry
                          OrderBuilder.IsTifAllowed(instrument, tif, 10076);
 
             if (allowed)
-               tiffList.Add(new Utils.ComboItem(Charting.Localization2.Translate(AppTitles.TifNames[tifPos]), tif));
+               tiffList.Add(new Utils.ComboItem(Charting.Localization2.Translate(Charting.ActiveTradeManager.TifNames[tifPos]), tif));
          }
       }
 

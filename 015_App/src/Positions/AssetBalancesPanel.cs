@@ -1527,9 +1527,9 @@ namespace Positions
     /// </summary>
     private void OnWithdrawalClick(object sender, EventArgs e)
     {
-      if (AppTitles.WithdrawalUrl() != null)
+      if (Charting.ActiveTradeManager.WithdrawUrl != null)
       {
-        if (!AppTitles.WithdrawalUrl().Contains("http"))
+        if (!Charting.ActiveTradeManager.WithdrawUrl.Contains("http"))
         {
           Account account = null;
           AssetBalance assetBalance = null;
@@ -1544,7 +1544,7 @@ namespace Positions
           return;
         }
 
-        BrowserPanel.OpenUrl(AppTitles.WithdrawalUrl());
+        BrowserPanel.OpenUrl(Charting.ActiveTradeManager.WithdrawUrl);
       }
     }
 

@@ -306,7 +306,7 @@ namespace Screens
 			//
 			// openFile
 			//
-			openFileDialog.Filter = AppTitles.TextOpenFileFilter;
+			openFileDialog.Filter = Charting.ActiveTradeManager.CsvFileFilter;
 			//
 			// fileNameTextBox
 			//

@@ -87,22 +87,9 @@ namespace AdvancedCharts
         }
     }
 
-    /// <summary>The chart parts' names the growth chart uses on the chart's objects.</summary>
-    public static class GrowthChartNames
-    {
-        /// <summary>The length of one bar of the series (its period in minutes, in ticks).</summary>
-        public static long GetInterval(this Charting3.ChartHost series) => Charting2.StatisticsChartNames.GetTimeInterval(series);
-    }
-
     /// <summary>The growth chart's "no data" note over an empty chart (the statistics charts' texts).</summary>
     public static class ChartNotificationDrawer
     {
-    }
-
-    /// <summary>The renderer the charts' menus are drawn with (the program's themed menu renderer).</summary>
-    public static class ToolStripRendererProvider
-    {
-        public static System.Windows.Forms.ToolStripRenderer Instance() => App.Runtime.ThemedMenuRenderer.Instance;
     }
 
     /// <summary>One point of the balance series: the day and the balance.</summary>

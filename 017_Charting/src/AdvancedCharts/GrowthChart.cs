@@ -80,7 +80,7 @@ namespace AdvancedCharts
                 // whose high, low and close all equal this point's value, so consecutive bars join
                 // up; the first bar opens at its own value. Balances 100, 120 give bars (open 100,
                 // close 100) and (open 100, close 120).
-                items.Add(new IntervalBarItem(new double[] { item.Date.Ticks, prevClose != null ? (double)prevClose : value, value, value, value, double.NaN }, CurrentCashItem.GetInterval(), 0));
+                items.Add(new IntervalBarItem(new double[] { item.Date.Ticks, prevClose != null ? (double)prevClose : value, value, value, value, double.NaN }, Charting2.StatisticsChartNames.GetTimeInterval(CurrentCashItem), 0));
                 prevClose = value;
             }
             var balanceSeriesEx = new CashItem(null, 1440, 4, null, true);
@@ -172,7 +172,7 @@ namespace AdvancedCharts
             // the click and check switches must use the same strings as the tags set here.
             m_chartToolStripMenu = new ContextMenuStrip()
             {
-                Renderer = (ToolStripRenderer)ToolStripRendererProvider.Instance()
+                Renderer = App.Runtime.ThemedMenuRenderer.Instance
             };
             m_chartToolStripMenu.Opening += EP_ToolStrip_Opening;
 

@@ -248,12 +248,6 @@ namespace AdvancedCharts
     {
     }
 
-    /// <summary>The renderer the returns chart's menu is drawn with (the program's themed menu renderer).</summary>
-    public static class ToolStripStyles
-    {
-        public static System.Windows.Forms.ToolStripRenderer CreateRenderer() => App.Runtime.ThemedMenuRenderer.Instance;
-    }
-
     /// <summary>The screens a chart opens.</summary>
     public enum AppScreen
     {

@@ -184,7 +184,7 @@ namespace AdvancedCharts
 		{
 			this.ContextMenuOverride = new ThemedContextMenuStrip
 			{
-				Renderer = (ToolStripRenderer)ToolStripStyles.CreateRenderer()
+				Renderer = App.Runtime.ThemedMenuRenderer.Instance
 			};
 			this.ContextMenuOverride.Opening += OnMenuOpening;
 			ToolStripMenuItem toolStripMenuItem;

@@ -1317,7 +1317,7 @@ namespace ChartTools
 
                 Utils.ShowDebug("SAVE setting to file:{0}", file);
 
-                if (!SelectDrawingSchemeForm.SaveXml(XmlSettingsTemplate, file))
+                if (!Charting.AppConfig.SaveSettingsNode(XmlSettingsTemplate, file))
                 {
                     MessageBoxes.ShowMessage(Charting.Localization2.Translate("workspace.errorSavingFile"), "Error", MessageButtons.OK, MessageIcons.None, true, null, null, true);
 

@@ -23,11 +23,5 @@ namespace ChartTools
                 Directory.CreateDirectory(path);
             return path;
         }
-
-        /// <summary>Writes the element into a new scheme document at file; false when that fails.</summary>
-        public static bool SaveXml(XmlElement settings, string file)
-        {
-            return Charting.AppConfig.SaveSettingsNode(settings, file);
-        }
     }
 }

@@ -202,7 +202,7 @@ namespace ChartTools
 		{
 			get
 			{
-				XmlElement toolsElement = global::ChartStyles.__n6c23707a209ca83317c7d793.__n79f3a13074e1f39c99c3b034.CreateElement("ToolsCache");
+				XmlElement toolsElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("ToolsCache");
 				object obj = this.toolsLock;
 				lock (obj)
 				{
@@ -211,7 +211,7 @@ namespace ChartTools
 						XmlElement toolElement = null;
 						try
 						{
-							toolElement = global::ChartStyles.__n6c23707a209ca83317c7d793.__n79f3a13074e1f39c99c3b034.CreateElement("tool");
+							toolElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("tool");
 							foreach (PropertyItem property in tool.Properties)
 							{
 								toolElement.AppendChild(property.ToXmlNode());

@@ -881,7 +881,7 @@ namespace Charting {
         public virtual System.Xml.XmlElement XmlSettingsTemplate {
             get {
                 System.Xml.XmlElement tmp =
-                    ChartStyles.__n6c23707a209ca83317c7d793.__n79f3a13074e1f39c99c3b034.
+                    Charting.SettingsXmlStore.XmlDocumentProvider.
                                                                              CreateElement("tool");
 
                 try {
@@ -894,7 +894,7 @@ namespace Charting {
                             continue;
                         }
                         tmp.AppendChild(
-                            ChartStyles.__n6c23707a209ca83317c7d793.__n79f3a13074e1f39c99c3b034.
+                            Charting.SettingsXmlStore.XmlDocumentProvider.
                                                                ImportNode((props[i] as ChartStyles.PropertyItem).
                                                                               ToXmlNode(), true));
                     }

@@ -41,12 +41,6 @@ namespace Resources
         /// <summary>The order types that rest at a price (limit, stop, stop-limit, trailing stop): the ladder draws tools for them.</summary>
         public static readonly System.Collections.Generic.HashSet<int> ActiveOrderStatuses = new System.Collections.Generic.HashSet<int> { 10030, 10073, 10033, 10034 };
 
-        public static int[] TifTypes => global::Charting.ActiveTradeManager.TifCodes;
-        public static string[] TifNames => global::Charting.ActiveTradeManager.TifNames;
-        /// <summary>Every order kind the exchange takes (limit, market, stop, stop-limit, OCO, trailing stop).</summary>
-        public static System.Collections.Generic.IEnumerable<int> AllOrderTypes => global::Charting.ActiveTradeManager.ExchangeOrderKinds;
-        /// <summary>The broker's withdrawal page (its branding rule; empty when the broker has none).</summary>
-        public static string WithdrawalUrl() { return global::Charting.ActiveTradeManager.WithdrawUrl; }
 
         /// <summary>
         /// The localization key's last part for a side (10000 buy, 10001 sell): "Buy" or "Sell",
@@ -59,9 +53,6 @@ namespace Resources
         /// program's own (readers find the header element by its name).
         /// </summary>
         public static string GetReportNamespace() { return "urn:backtest-report"; }
-
-        /// <summary>The open-file filter of the table import (CSV files).</summary>
-        public static string TextOpenFileFilter => global::Charting.ActiveTradeManager.CsvFileFilter;
 
         /// <summary>
         /// The kinds of client program a user logs in with (the int code of User.ClientType).

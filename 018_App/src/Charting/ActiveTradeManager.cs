@@ -122,7 +122,7 @@ namespace Charting
 
         private static string GetConfiguredProductName()
         {
-            string name = TerminalConfig.Load(Utils.GetConfigPath(), true)?.AppDataPath;
+            string name = TerminalConfig.Load(AppConfig.ApplicationFolder, true)?.AppDataPath;
             if (name == null)
             {
                 return DefaultProductName;

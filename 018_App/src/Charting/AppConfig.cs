@@ -93,23 +93,23 @@ namespace Charting
         /// These Documents paths depend on MyDocumentsFolder, which the static constructor sets.
         /// Reassigning it moves every path built from it.
         /// </summary>
-        public static string MyWorkspacesFolder { get { return Path.Combine(MyDocumentsFolder, AppInfo.ProductFolderName, MyWorkspacesFolderName); } }
+        public static string MyWorkspacesFolder { get { return Path.Combine(MyDocumentsFolder, ActiveTradeManager.ProductName, MyWorkspacesFolderName); } }
         private const string BackupsFolderName = "Backups";
         private const string EvoCodeWorkspacesFolderName = "EvoCode workspaces";
-        public static string EvoCodeWorkspacesFolder { get { return Path.Combine(MyDocumentsFolder, AppInfo.ProductFolderName, MyWorkspacesFolderName, EvoCodeWorkspacesFolderName); } }
+        public static string EvoCodeWorkspacesFolder { get { return Path.Combine(MyDocumentsFolder, ActiveTradeManager.ProductName, MyWorkspacesFolderName, EvoCodeWorkspacesFolderName); } }
         private const string MyPlugInsFolderName = "My plug-ins";
-        public static string MyPlugInsFolder { get { return Path.Combine(MyDocumentsFolder, AppInfo.ProductFolderName, MyPlugInsFolderName); } }
+        public static string MyPlugInsFolder { get { return Path.Combine(MyDocumentsFolder, ActiveTradeManager.ProductName, MyPlugInsFolderName); } }
         private const string MyScriptsFolderName = "My scripts";
-        public static string MyScriptsFolder { get { return Path.Combine(MyDocumentsFolder, AppInfo.ProductFolderName, MyScriptsFolderName); } }
+        public static string MyScriptsFolder { get { return Path.Combine(MyDocumentsFolder, ActiveTradeManager.ProductName, MyScriptsFolderName); } }
 
         private const string BinFolderName = "bin";
-        public static string MyScriptsBinFolder { get { return Path.Combine(MyDocumentsFolder, AppInfo.ProductFolderName, MyScriptsFolderName, BinFolderName); } }
+        public static string MyScriptsBinFolder { get { return Path.Combine(MyDocumentsFolder, ActiveTradeManager.ProductName, MyScriptsFolderName, BinFolderName); } }
         private const string MyDatabasesFolderName = "My databases";
-        public static string MyDatabasesFolder { get { return Path.Combine(MyDocumentsFolder, AppInfo.ProductFolderName, MyDatabasesFolderName); } }
+        public static string MyDatabasesFolder { get { return Path.Combine(MyDocumentsFolder, ActiveTradeManager.ProductName, MyDatabasesFolderName); } }
         private const string ExportFolderName = "Export";
-        public static string ExportFolder { get { return Path.Combine(MyDocumentsFolder, AppInfo.ProductFolderName, ExportFolderName); } }
+        public static string ExportFolder { get { return Path.Combine(MyDocumentsFolder, ActiveTradeManager.ProductName, ExportFolderName); } }
         private const string ExportedThemesFolderName = "Exported themes";
-        public static string ExportedThemesFolder { get { return Path.Combine(MyDocumentsFolder, AppInfo.ProductFolderName, ExportedThemesFolderName); } }
+        public static string ExportedThemesFolder { get { return Path.Combine(MyDocumentsFolder, ActiveTradeManager.ProductName, ExportedThemesFolderName); } }
 
         private const string ScriptsFolderName = "Scripts";
         public static string ScriptsFolder { get { return Path.Combine(ApplicationFolder, ScriptsFolderName); } }
@@ -133,8 +133,8 @@ namespace Charting
 
         public static string WorkspaceBackupsFolder { get { return Path.Combine(MyWorkspacesFolder, BackupsFolderName); } }
 
-        public static string DocumentsAppFolder { get { return Path.Combine(MyDocumentsFolder, AppInfo.ProductFolderName); } }
-        public static string AppDataAppFolder { get { return Path.Combine(AppDataFolder, AppInfo.ProductFolderName); } }
+        public static string DocumentsAppFolder { get { return Path.Combine(MyDocumentsFolder, ActiveTradeManager.ProductName); } }
+        public static string AppDataAppFolder { get { return Path.Combine(AppDataFolder, ActiveTradeManager.ProductName); } }
 
         private const string LibraryFolderName = "Library";
         private const string LayoutsFolderName = "Layouts";
@@ -151,7 +151,7 @@ namespace Charting
         /// Resolves My Documents on every call instead of using MyDocumentsFolder, so it can differ
         /// from the other Documents paths.
         /// </summary>
-        public static string ChartTemplatesFolder { get { return Path.Combine(GetSpecialFolderPath(Environment.SpecialFolder.MyDocuments), AppInfo.ProductFolderName, ChartTemplatesFolderName); } }
+        public static string ChartTemplatesFolder { get { return Path.Combine(GetSpecialFolderPath(Environment.SpecialFolder.MyDocuments), ActiveTradeManager.ProductName, ChartTemplatesFolderName); } }
         public static string LogsFolder { get { return Path.Combine(DocumentsAppFolder, LogsFolderName); } }
         public static string AppDataLogsFolder { get { return Path.Combine(AppDataAppFolder, AppDataLogsFolderName); } }
         public static string TempFolder { get { return Path.Combine(Path.GetTempPath(), "tetemp"); } }
@@ -197,7 +197,7 @@ namespace Charting
 
         public static string ProgramIniBackupPath { get { return Path.Combine(AppDataAppFolder, ProgramIniBackupFileName); } }
 
-        public static string AlertsFilePath { get { return Path.Combine(MyDocumentsFolder, AppInfo.ProductFolderName, AlertsFileName); } }
+        public static string AlertsFilePath { get { return Path.Combine(MyDocumentsFolder, ActiveTradeManager.ProductName, AlertsFileName); } }
 
         public static string ScriptsFilePath { get { return Path.Combine(AppDataAppFolder, ScriptsFileName); } }
 
@@ -375,7 +375,7 @@ namespace Charting
 
         public static void LoadSettings()
         {
-            string dirName = AppInfo.ProductFolderName;
+            string dirName = ActiveTradeManager.ProductName;
 
             string userProfilePath = "";
             string appDataPath = "";

@@ -27,7 +27,7 @@ namespace TradingCentralClient
         protected virtual NameValueCollection QueryParameters =>
             new NameValueCollection()
            {
-               {"culture", CommonLib.ExternalLinks.TradingCentralExternalLink.Language},
+               {"culture", Charting.Localization2.CurrentLocale},
                {"type_product", Type_Product},
                {"product", Product},
                {"days", Days.ToString()},

@@ -277,7 +277,7 @@ namespace App.Panels
 				// This must be worked out before OnInlineEditorKey runs. Escape first cancels the
 				// current chart action. The panel closes only when nothing was cancelled and the
 				// panel, or its grid parent, is detached. The parent is closed before this panel.
-				bool closePanel = !((ChartHost)chartControl).CancelAction(ChartCancelType.Current) && (IsDetached || (ParentGridInnerPanel != null && ParentGridInnerPanel.IsDetached));
+				bool closePanel = !((ChartHost)chartControl).CancelAction(ChartAction.Default) && (IsDetached || (ParentGridInnerPanel != null && ParentGridInnerPanel.IsDetached));
 				OnInlineEditorKey(this, e);
 				e.Handled = true;
 				if (closePanel)

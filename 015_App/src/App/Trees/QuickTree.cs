@@ -876,9 +876,9 @@ namespace App.Trees
                 // Search highlighting is case-insensitive and applies only to leaf nodes. Parents
                 // show their match count instead.
                 if (!node.HasChildNodes && node.Title.ToLower().Contains(searchText.ToLower()))
-                    AppContext2.DrawHighlightedText(gr, backBrush, SearchMatchBrush, node.Title, searchText, textFont, node.r_title, stringFormatWithDescription, true);
+                    global::QuickTableControls.QuickTable.HighlightMatches(gr, backBrush, SearchMatchBrush, node.Title, searchText, textFont, node.r_title, stringFormatWithDescription, true);
                 if (hasDescription && !node.HasChildNodes && node.Description.ToLower().Contains(searchText.ToLower()))
-                    AppContext2.DrawHighlightedText(gr, backBrush, SearchMatchBrush, node.Description, searchText, additionalFont, node.r_description, stringFormatWithDescription, true);
+                    global::QuickTableControls.QuickTable.HighlightMatches(gr, backBrush, SearchMatchBrush, node.Description, searchText, additionalFont, node.r_description, stringFormatWithDescription, true);
             }
         }
 

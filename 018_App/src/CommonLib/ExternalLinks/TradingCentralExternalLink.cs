@@ -19,8 +19,5 @@ namespace CommonLib.ExternalLinks
         public string Alerts { get; set; }
 
         public string Candlestick { get; set; }
-
-        /// <summary>The culture the reports are asked in: the terminal's current language.</summary>
-        public static string Language => Charting.Localization2.CurrentLocale;
     }
 }

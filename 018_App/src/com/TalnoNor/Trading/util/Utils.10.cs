@@ -13,14 +13,6 @@ namespace com.TalnoNor.Trading.util
         }
 
         /// <summary>
-        /// The folder that holds the terminal config (config.xml): the program's folder.
-        /// </summary>
-        public static string GetConfigPath()
-        {
-            return AppConfig.ApplicationFolder;
-        }
-
-        /// <summary>
         /// A path as the settings keep it, with the folder markers ([%PROGRAM%], [%APP_DATA%],
         /// [%PROGRAM_FILES%], [%MY_DOCUMENTS%]) replaced by the folders of this machine.
         /// </summary>
