@@ -157,7 +157,7 @@ namespace AccountLookup
         {
             BackTestSettings item = AppContext.Instance?.ActiveItem;
             System.Collections.ArrayList properties = item?.GetPropertiesByType(group);
-            if (properties != null && AccountSelection.DialogService.ShowEditDialog(new AccountSelection.ObjectEditRequest(properties, item, AccountSelection.EditMode.Setup)))
+            if (properties != null && App.Binding.PropertiesForm.ShowModal(new AccountSelection.ObjectEditRequest(properties, item, AccountSelection.EditMode.Setup)))
                 item.callBack(properties);
         }
 

@@ -399,7 +399,7 @@ namespace AccountSelection
 			// is added with null parameters.
 			if (dm is PropertyHelper)
 			{
-				if (!DialogService.ShowEditDialog(new ObjectEditRequest(((PropertyHelper)dm).Properties, (PropertyHelper)dm, EditMode.Default)))
+				if (!App.Binding.PropertiesForm.ShowModal(new ObjectEditRequest(((PropertyHelper)dm).Properties, (PropertyHelper)dm, EditMode.Default)))
 				{
 					dm.Dispose();
 					return;

@@ -53,7 +53,7 @@ namespace AccountSelection
 		public void Edit()
 		{
 			if (Parameters != null)
-				DialogService.ShowEditDialog(new ObjectEditRequest(Parameters, this, EditMode.Default));
+				App.Binding.PropertiesForm.ShowModal(new ObjectEditRequest(Parameters, this, EditMode.Default));
 		}
 
 		public void callBack(ArrayList properties)

@@ -4,7 +4,7 @@ using ControlLayout;
 namespace AccountSelection
 {
 	/// <summary>
-	/// A list of properties to edit in the property editor (DialogService.ShowEditDialog) on behalf of an owner:
+	/// A list of properties to edit in the property editor (App.Binding.PropertiesForm.ShowModal) on behalf of an owner:
 	/// on OK the edited list goes back to the owner's callBack (an indicator module or another property provider).
 	/// </summary>
 	public class ObjectEditRequest : ButtonBarInfo

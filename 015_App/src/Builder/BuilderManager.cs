@@ -1901,7 +1901,7 @@ namespace Builder
 				PropertyItem mode = PropertyItem.Find(properties, "Mode");
 				if (mode != null)
 					mode.Value = Localization2.Translate("<strategy_setup_scr_mode>2");
-				if (DialogService.ShowEditDialog(new ObjectEditRequest(properties, strategy, EditMode.Setup)))
+				if (App.Binding.PropertiesForm.ShowModal(new ObjectEditRequest(properties, strategy, EditMode.Setup)))
 				{
 					Core2.AppContext.Instance.AccountData.StartStrategy(strategy, symbol, period, 1);
 				}
@@ -1936,14 +1936,14 @@ namespace Builder
 			// never reach other handlers.
 			if (e.KeyData == (Keys.N | Keys.Control))
 			{
-				if (mainForm == null || RssManagement.AppContext.Instance == null || !RssManagement.AppContext.Instance.IsRunning)
+				if (mainForm == null || RssManagement.AppContext.Instance == null || !IsRunning)
 					CreateNewModule();
 				e.Handled = true;
 				return;
 			}
 			if (e.KeyData == (Keys.O | Keys.Control))
 			{
-				if (mainForm == null || RssManagement.AppContext.Instance == null || !RssManagement.AppContext.Instance.IsRunning)
+				if (mainForm == null || RssManagement.AppContext.Instance == null || !IsRunning)
 					ShowOpenDialog();
 				e.Handled = true;
 			}
@@ -2001,7 +2001,7 @@ namespace Builder
 			}
 			else if (e.KeyData == (Keys.Tab | Keys.Back | Keys.Control))
 			{
-				if (runner != null && !RssManagement.AppContext.Instance.IsRunning)
+				if (runner != null && !IsRunning)
 				{
 					RssManagement.AppContext.Instance.TabStrip.ScrollNext();
 				}

@@ -959,7 +959,7 @@ namespace BuilderPanels
             var currentProfile = RssManagement.AppContext.Instance;
             // F5 is swallowed while a profile is running, so the base panel's key handling is not
             // triggered mid-run.
-            if (currentProfile != null && currentProfile.IsRunning && e.KeyCode == Keys.F5) return;
+            if (currentProfile != null && Builder.BuilderManager.IsRunning && e.KeyCode == Keys.F5) return;
             base.OnKeyDown(e);
         }
 

@@ -516,7 +516,7 @@ namespace BuilderPanels
                 if (moduleState != null)
                 {
                     if (RssManagement.AppContext.Instance != null)
-                        moduleState.MaxVisibleBars = RssManagement.AppContext.Instance.GetMaxVisibleBars();
+                        moduleState.MaxVisibleBars = Charting3.ChartHost.MaxBarsCount;
                     fileName = path;
                     Control control = null;
                     if (editor.Created)
@@ -1148,7 +1148,7 @@ namespace BuilderPanels
             }
             // Compile and build are disabled while a run is being prepared. This reads the context
             // without a null check.
-            compileToolStripMenuItem.Enabled = buildToolStripMenuItem.Enabled = !RssManagement.AppContext.Instance.IsRunning;
+            compileToolStripMenuItem.Enabled = buildToolStripMenuItem.Enabled = !Builder.BuilderManager.IsRunning;
         }
 
         private void replaceToolStripMenuItem_Click(object sender, EventArgs e)

@@ -50,7 +50,7 @@ public class GtdDateSelectorPopup : PopupFormBase
         cancelButton.Text = "Cancel";
         cancelButton.Click += CancelButtonClick;
         Controls.Add(cancelButton);
-        ((PopupFormBase)ShellServices.Current2()).AddPanelDisplayedHandler(OnPanelDisplayed);
+        ((PopupFormBase)AdvancedControls.MonthCalendarPopup.Instance).AddPanelDisplayedHandler(OnPanelDisplayed);
     }
 
     /// <summary>
@@ -73,7 +73,7 @@ public class GtdDateSelectorPopup : PopupFormBase
         {
             // In date-only mode the popup is transparent, and the shell shows the picker's own
             // panel at the popup's location instead.
-            ShellServices.Current2().ShowPanels(base.Location, datePicker, null, this, false);
+            AdvancedControls.MonthCalendarPopup.Instance.ShowPanels(base.Location, datePicker, null, this, false);
         }
     }
 
@@ -95,7 +95,7 @@ public class GtdDateSelectorPopup : PopupFormBase
         // The value is captured before the handlers are detached, so it is read on every close
         // path, Cancel included.
         selectedDate = datePicker.Value;
-        ((PopupFormBase)ShellServices.Current2()).RemovePanelDisplayedHandler(OnPanelDisplayed);
+        ((PopupFormBase)AdvancedControls.MonthCalendarPopup.Instance).RemovePanelDisplayedHandler(OnPanelDisplayed);
         okButton.Click -= OkButtonClick;
         cancelButton.Click -= CancelButtonClick;
     }

@@ -39,7 +39,7 @@ namespace OrderEntry2
         public DrawingToolbar(ChartActionProcessor processor)
         {
             guid = GuidFactory.NewGuid();
-            Renderer = ExplorerToolStripRenderer.Instance;
+            Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             Stretch = true;
             ShowItemToolTips = false;
             ImageScalingSize = new Size(30, 30);

@@ -76,7 +76,7 @@ namespace Positions {
 		protected override void OnDeactivate(System.EventArgs e) {
 			base.OnDeactivate(e);
 			// The popup stays open when focus moves away while the mouse is over a chart.
-			if (!((PopupFormBase)Controls2.ShellServices.Current2()).mouseOverChart())
+			if (!((PopupFormBase)AdvancedControls.MonthCalendarPopup.Instance).mouseOverChart())
 				this.Visible = false;
 			if (popupInstance != null && popupInstance.toolbarButton != null)
 				popupInstance.toolbarButton.isPressed = false;

@@ -84,11 +84,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             if (instrInfoMenuItem != null)
             {
                 // A hidden InstrInfo key forces the check and the title off, whatever the value.
-                instrInfoMenuItem.Checked = !"panel.Level2.menu.View.InstrInfo".IsHidden() ? instrInfoVisible : false;
+                instrInfoMenuItem.Checked = !Localizer.IsHidden("panel.Level2.menu.View.InstrInfo") ? instrInfoVisible : false;
             }
             if (level2Panel != null)
             {
-                level2Panel.IsVisibleTableTitle = !"panel.Level2.menu.View.InstrInfo".IsHidden() ? instrInfoVisible : false;
+                level2Panel.IsVisibleTableTitle = !Localizer.IsHidden("panel.Level2.menu.View.InstrInfo") ? instrInfoVisible : false;
             }
         }
     }
@@ -180,10 +180,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         // Overwritten to 2.5 below; only the later value survives construction.
         rightPanelWidthRatio = 1.0D;
         // The "#n#" prefixes order the color groups: table, tiers, monitors, trading.
-        tableGroupId = "#0#" + "tablesettings.tableGroup".GetString();
-        tiersGroupId = "#1#" + "tablesettings.tiersGroup".GetString();
-        monitorsGroupId = "#2#" + "tablesettings.monitorsGroup".GetString();
-        tradingGroupId = "#3#" + "tablesettings.tradingGroup".GetString();
+        tableGroupId = "#0#" + Charting.Localization2.Translate("tablesettings.tableGroup");
+        tiersGroupId = "#1#" + Charting.Localization2.Translate("tablesettings.tiersGroup");
+        monitorsGroupId = "#2#" + Charting.Localization2.Translate("tablesettings.monitorsGroup");
+        tradingGroupId = "#3#" + Charting.Localization2.Translate("tablesettings.tradingGroup");
 
         vertScrollVisible = true;
         ContextMenuStrip = null;
@@ -496,8 +496,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         // session.
         if (InstrumentFormatter.GetTradableSessions(instrument).Count == 0)
         {
-            OrderEntry2.AdvancedMessageBox.ShowErrorDialog("general.trading.cantPlaceOrderWhileSessionStatus".GetString(),
-                "general.trading.refused".GetString());
+            OrderEntry2.AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.trading.cantPlaceOrderWhileSessionStatus"),
+                Charting.Localization2.Translate("general.trading.refused"));
             return;
         }
         var account = level2Panel.OrderEntryPanel.SelectedAccount;
@@ -650,7 +650,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
     }
 
     // Panel Header
-    public override string PanelHeader => "panel.level2".GetString();
+    public override string PanelHeader => Charting.Localization2.Translate("panel.level2");
 
     public void OnAccountNameChanged(string acc)
     {
@@ -670,25 +670,25 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 	public override void jbInit()
     {
         InitializeForm();
-        monitorMenuItem = new ToolStripMenuItem("panel.Level2.menu.Monitor".GetString()) { Visible = !"panel.Level2.menu.Monitor".IsHidden() };
+        monitorMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.Monitor")) { Visible = !Localizer.IsHidden("panel.Level2.menu.Monitor") };
         PopupMenu.Items.Add(monitorMenuItem);
-        addMmidMenuItem = new ToolStripMenuItem("panel.Level2.menu.AddMonitor".GetString());
+        addMmidMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.AddMonitor"));
         addMmidMenuItem.Click += new EventHandler(addMMID);
         monitorMenuItem.DropDownItems.Add(addMmidMenuItem);
-        addPriceMenuItem = new ToolStripMenuItem("panel.Level2.menu.AddMonitor".GetString());
+        addPriceMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.AddMonitor"));
         addPriceMenuItem.Click += new EventHandler(addPrice);
         monitorMenuItem.DropDownItems.Add(addPriceMenuItem);
-        removeMmidMenuItem = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitor".GetString());
-        removePriceMenuItem = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitor".GetString());
+        removeMmidMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.RemoveMonitor"));
+        removePriceMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.RemoveMonitor"));
         BuildPopupMenu(true);
         PopupMenu.Opening += OnToolBarOpening;
 
-        ToolStripMenuItem viewMenu = new ToolStripMenuItem("panel.Level2.menu.View".GetString())
+        ToolStripMenuItem viewMenu = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.View"))
         {
             Tag = "panel.Level2.menu.View"
         };
         viewMenu.DropDownItems.Add(new ToolStripSeparator());
-        level1MenuItem = new ToolStripMenuItem("panel.Level2.menu.View.Level1".GetString())
+        level1MenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.View.Level1"))
         {
             Tag = "panel.Level2.menu.View.Level1"
         };
@@ -697,17 +697,17 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         level1MenuItem.Checked = true;
         viewMenu.DropDownItems.Add(level1MenuItem);
 
-        instrInfoMenuItem = new ToolStripMenuItem("panel.Level2.menu.View.InstrInfo".GetString())
+        instrInfoMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.View.InstrInfo"))
         {
             Tag = "panel.Level2.menu.View.InstrInfo"
         };
 		instrInfoMenuItem.Click += OnViewMenuItemClick;
 
         instrInfoMenuItem.Checked = true;
-        instrInfoMenuItem.Visible = !"panel.Level2.menu.View.InstrInfo".IsHidden();
+        instrInfoMenuItem.Visible = !Localizer.IsHidden("panel.Level2.menu.View.InstrInfo");
         viewMenu.DropDownItems.Add(instrInfoMenuItem);
 
-        showScrollMenuItem = new ToolStripMenuItem("panel.Level2.menu.View.showScroll".GetString())
+        showScrollMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.View.showScroll"))
         {
             Tag = "panel.Level2.menu.View.showScroll"
         };
@@ -785,19 +785,19 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
     {
         if (addMmidMenuItem != null)
         {
-            addMmidMenuItem.Text = "panel.Level2.menu.AddMonitor".GetString();
+            addMmidMenuItem.Text = Charting.Localization2.Translate("panel.Level2.menu.AddMonitor");
         }
         if (addPriceMenuItem != null)
         {
-            addPriceMenuItem.Text = "panel.Level2.menu.AddMonitor".GetString();
+            addPriceMenuItem.Text = Charting.Localization2.Translate("panel.Level2.menu.AddMonitor");
         }
         if (removeMmidMenuItem != null)
         {
-            removeMmidMenuItem.Text = "panel.Level2.menu.RemoveMonitor".GetString();
+            removeMmidMenuItem.Text = Charting.Localization2.Translate("panel.Level2.menu.RemoveMonitor");
         }
         if (removePriceMenuItem != null)
         {
-            removePriceMenuItem.Text = "panel.Level2.menu.RemoveMonitor".GetString();
+            removePriceMenuItem.Text = Charting.Localization2.Translate("panel.Level2.menu.RemoveMonitor");
         }
     }
 
@@ -808,8 +808,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         {
             level2Panel.Localize();
         }
-        vwapCalculatingText = "property.MD.VWAP.Calculating".GetString();
-        vwapWaitingText = "property.MD.VWAP.WaitingForCalculating".GetString();
+        vwapCalculatingText = Charting.Localization2.Translate("property.MD.VWAP.Calculating");
+        vwapWaitingText = Charting.Localization2.Translate("property.MD.VWAP.WaitingForCalculating");
 
         LocalizeMonitorMenu();
     }
@@ -1071,9 +1071,9 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             return;
         }
         bool isAgregateByPrice = level2Panel.ZeroPriceLevel == Parties.AggregationMethod.ByPriceLevel;
-        level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.Mp, "panel.Level2.Source".IsHidden() || isAgregateByPrice);
-        level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.Value, "panel.level2.value".IsHidden());
-        level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.TotalValue, "panel.level2.Total value".IsHidden());
+        level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.Mp, Localizer.IsHidden("panel.Level2.Source") || isAgregateByPrice);
+        level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.Value, Localizer.IsHidden("panel.level2.value"));
+        level2Panel.SetColumnVisibility(App.Tables.LevelItemColumn.TotalValue, Localizer.IsHidden("panel.level2.Total value"));
     }
 
     public override void clickColumnManager(object sender, EventArgs e)
@@ -1117,12 +1117,12 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             if (lstMMID.Count > 0)
             {
                 monitorMenuItem.DropDownItems.Add(new ToolStripSeparator());
-                var clearMmidItem = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitorAllByMPID".GetString());
+                var clearMmidItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.RemoveMonitorAllByMPID"));
                 clearMmidItem.Click += removeMMIDAll;
                 monitorMenuItem.DropDownItems.Add(clearMmidItem);
                 for (int i = 0; i < lstMMID.Count; i++)
                 {
-                    var tsi = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitor".GetString() + " " + lstMMID[i]);
+                    var tsi = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.RemoveMonitor") + " " + lstMMID[i]);
                     tsi.Tag = lstMMID[i];
                     tsi.Click += removeMMID;
                     monitorMenuItem.DropDownItems.Add(tsi);
@@ -1143,7 +1143,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             {
                 if (!level2Panel.MarketMakerKeys.Contains(currMMID))
                 {
-                    addMmidMenuItem.Text = "panel.Level2.menu.AddMonitor".GetString() + " " + currMMID;
+                    addMmidMenuItem.Text = Charting.Localization2.Translate("panel.Level2.menu.AddMonitor") + " " + currMMID;
                     addMmidMenuItem.Tag = "$$add$$" + currMMID;
                     addMmidMenuItem.Visible = true;
                     itemsVisible = true;
@@ -1164,7 +1164,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             if (lstPrices.Count > 0)
             {
                 monitorMenuItem.DropDownItems.Add(new ToolStripSeparator());
-                var clearAllMonitor = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitorAllByPrice".GetString());
+                var clearAllMonitor = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.RemoveMonitorAllByPrice"));
                 clearAllMonitor.Click += removePriceAll;
                 monitorMenuItem.DropDownItems.Add(clearAllMonitor);
 
@@ -1174,7 +1174,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                     string priceRenderValue = level2Panel.Instrument2 != null
                         ? level2Panel.Instrument2.formatPrice(val, true)
                         : val.ToString("f4");
-                    var tsi = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitor".GetString() + " " + priceRenderValue);
+                    var tsi = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.RemoveMonitor") + " " + priceRenderValue);
                     tsi.Click += removePrice;
                     tsi.Tag = val;
                     monitorMenuItem.DropDownItems.Add(tsi);
@@ -1183,7 +1183,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             if (lstMMID.Count > 0 && lstPrices.Count > 0)
             {
                 monitorMenuItem.DropDownItems.Add(new ToolStripSeparator());
-                var clearAllItem = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitorAll".GetString());
+                var clearAllItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.Level2.menu.RemoveMonitorAll"));
                 clearAllItem.Click += removeAllMonitors;
                 monitorMenuItem.DropDownItems.Add(clearAllItem);
             }
@@ -1205,7 +1205,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                         ? level2Panel.Instrument2.formatPrice(lastBuyPriceFromLevelI, true)
                         : lastBuyPriceFromLevelI.ToString("f4");
                     
-                    addPriceMenuItem.Text = "panel.Level2.menu.AddMonitor".GetString() + " " + priceRenderValue;
+                    addPriceMenuItem.Text = Charting.Localization2.Translate("panel.Level2.menu.AddMonitor") + " " + priceRenderValue;
                     addPriceMenuItem.Tag = lastBuyPriceFromLevelI;
                     addPriceMenuItem.Visible = true;
                     itemsVisible = true;
@@ -1232,7 +1232,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                 }
             }
             // The whole menu shows only if its key is not hidden and at least one entry is usable.
-            monitorMenuItem.Visible = !"panel.Level2.menu.Monitor".IsHidden() & itemsVisible;
+            monitorMenuItem.Visible = !Localizer.IsHidden("panel.Level2.menu.Monitor") & itemsVisible;
         }
         catch (Exception ex)
         {
@@ -1259,7 +1259,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         catch
         {
 
-            OrderEntry2.AdvancedMessageBox.ShowErrorDialog("panel.MarketDepthPanel.ErrorExporting".GetString(), VisName);
+            OrderEntry2.AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.MarketDepthPanel.ErrorExporting"), VisName);
         }
     }
 
@@ -1576,8 +1576,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             p.Context = PropertyContext.MarketDepth;
             p.Items = new object[]
             {
-                new Utils.ComboItem("property.quotes.MDOrderSide.Bids".GetString(), 0),
-                new Utils.ComboItem("property.quotes.MDOrderSide.Offers".GetString(), 1)
+                new Utils.ComboItem(Charting.Localization2.Translate("property.quotes.MDOrderSide.Bids"), 0),
+                new Utils.ComboItem(Charting.Localization2.Translate("property.quotes.MDOrderSide.Offers"), 1)
             };
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel;
             p.CompareValue = 0;
@@ -1589,7 +1589,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.BidLayer0ForeBrush.GetColor(), level2Panel.BidLayer0BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color1_bids", cc, 183, "property.colors_param");
-            p.Caption = "property.quotes.tair_color1".GetString();
+            p.Caption = Charting.Localization2.Translate("property.quotes.tair_color1");
             p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
@@ -1598,7 +1598,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.BidLayer1ForeBrush.GetColor(), level2Panel.BidLayer1BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color2_bids", cc, 183, "property.colors_param");
-            p.Caption = "property.quotes.tair_color2".GetString();
+            p.Caption = Charting.Localization2.Translate("property.quotes.tair_color2");
             p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
@@ -1607,7 +1607,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.BidLayer2ForeBrush.GetColor(), level2Panel.BidLayer2BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color3_bids", cc, 183, "property.colors_param");
-            p.Caption = "property.quotes.tair_color3".GetString();
+            p.Caption = Charting.Localization2.Translate("property.quotes.tair_color3");
             p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
@@ -1616,7 +1616,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.BidLayer3ForeBrush.GetColor(), level2Panel.BidLayer3BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color4_bids", cc, 183, "property.colors_param");
-            p.Caption = "property.quotes.tair_color4".GetString();
+            p.Caption = Charting.Localization2.Translate("property.quotes.tair_color4");
             p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
@@ -1625,7 +1625,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.BidLayer4ForeBrush.GetColor(), level2Panel.BidLayer4BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color5_bids", cc, 183, "property.colors_param");
-            p.Caption = "property.quotes.tair_color5".GetString();
+            p.Caption = Charting.Localization2.Translate("property.quotes.tair_color5");
             p.CompareValue = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
@@ -1634,7 +1634,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.AskLayer0ForeBrush.GetColor(), level2Panel.AskLayer0BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color1_offers", cc, 183, "property.colors_param");
-            p.Caption = "property.quotes.tair_color1".GetString();
+            p.Caption = Charting.Localization2.Translate("property.quotes.tair_color1");
             p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
@@ -1643,7 +1643,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.AskLayer1ForeBrush.GetColor(), level2Panel.AskLayer1BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color2_offers", cc, 183, "property.colors_param");
-            p.Caption = "property.quotes.tair_color2".GetString();
+            p.Caption = Charting.Localization2.Translate("property.quotes.tair_color2");
             p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
@@ -1652,7 +1652,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.AskLayer2ForeBrush.GetColor(), level2Panel.AskLayer2BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color3_offers", cc, 183, "property.colors_param");
-            p.Caption = "property.quotes.tair_color3".GetString();
+            p.Caption = Charting.Localization2.Translate("property.quotes.tair_color3");
             p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
@@ -1661,7 +1661,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.AskLayer3ForeBrush.GetColor(), level2Panel.AskLayer3BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color4_offers", cc, 183, "property.colors_param");
-            p.Caption = "property.quotes.tair_color4".GetString();
+            p.Caption = Charting.Localization2.Translate("property.quotes.tair_color4");
             p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
@@ -1670,7 +1670,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             cc = new ColorPair(level2Panel.AskLayer4ForeBrush.GetColor(), level2Panel.AskLayer4BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color5_offers", cc, 183, "property.colors_param");
-            p.Caption = "property.quotes.tair_color5".GetString();
+            p.Caption = Charting.Localization2.Translate("property.quotes.tair_color5");
             p.CompareValue = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
@@ -1844,20 +1844,20 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                 p = new PropertyItem("property.gridShow", (int)DepthView.TableMode, 185, "property.appearance");
                 p.SortIndex = -4;
                 p.Items = new object[] {
-                    new Utils.ComboItem("property.gridType.none".GetString(), (int)QuickTableControls.CellBorderStyle2.None),
-                    new Utils.ComboItem("property.gridType.all".GetString(), (int)QuickTableControls.CellBorderStyle2.All),
-                    new Utils.ComboItem("property.gridType.vertical".GetString(), (int)QuickTableControls.CellBorderStyle2.Vertical),
-                    new Utils.ComboItem("property.gridType.horisontal".GetString(), (int)QuickTableControls.CellBorderStyle2.Horizontal)};
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.gridType.none"), (int)QuickTableControls.CellBorderStyle2.None),
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.gridType.all"), (int)QuickTableControls.CellBorderStyle2.All),
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.gridType.vertical"), (int)QuickTableControls.CellBorderStyle2.Vertical),
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.gridType.horisontal"), (int)QuickTableControls.CellBorderStyle2.Horizontal)};
                 myProperties.Add(p);
             }
             PropertyItem lots;
             lots = new PropertyItem("LotsMode", (int)LotsMode, 185, "property.appearance");
             lots.SortIndex = -3;
             lots.Items = new object[] {
-                new Utils.ComboItem("MDLotsMode.General".GetString(new[] { Core.GetSettings().IsQuantityInLots ? "MDLotsMode.General.lots".GetString() : "MDLotsMode.General.real size".GetString() }, null),
+                new Utils.ComboItem(Localizer.GetString("MDLotsMode.General", new[] { Core.GetSettings().IsQuantityInLots ? Charting.Localization2.Translate("MDLotsMode.General.lots") : Charting.Localization2.Translate("MDLotsMode.General.real size") }, null),
                                               (int)LotsMode.General),
-                new Utils.ComboItem("MDLotsMode.Lots".GetString(), (int)LotsMode.Lots),
-                new Utils.ComboItem("MDLotsMode.RealSize".GetString(), (int)LotsMode.RealSize)};
+                new Utils.ComboItem(Charting.Localization2.Translate("MDLotsMode.Lots"), (int)LotsMode.Lots),
+                new Utils.ComboItem(Charting.Localization2.Translate("MDLotsMode.RealSize"), (int)LotsMode.RealSize)};
             myProperties.Add(lots);
             PropertyItem ptrecis;
             ptrecis = new PropertyItem(
@@ -1880,7 +1880,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                 myProperties.Add(MirrorShowProperty);
             }
 
-            if (level2Panel != null && !"MarketDepth.AggregateMethod".IsHidden())
+            if (level2Panel != null && !Localizer.IsHidden("MarketDepth.AggregateMethod"))
             {
                 PropertyItem aggregateByPriceOrOrdersProperty = new PropertyItem(
                     "MarketDepth.AggregateMethod", (int)level2Panel.ZeroPriceLevel, 185, "property.appearance")
@@ -1890,8 +1890,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                 aggregateByPriceOrOrdersProperty.SortIndex = 15;
                 aggregateByPriceOrOrdersProperty.Items = new object[]
                 {
-                    new Utils.ComboItem("MarketDepth.AggregateMethod.ByPriceLVL".GetString(), 0),
-                    new Utils.ComboItem("MarketDepth.AggregateMethod.None".GetString(), 1)
+                    new Utils.ComboItem(Charting.Localization2.Translate("MarketDepth.AggregateMethod.ByPriceLVL"), 0),
+                    new Utils.ComboItem(Charting.Localization2.Translate("MarketDepth.AggregateMethod.None"), 1)
                 };
 
                 aggregateByPriceOrOrdersProperty.DependentNames.AddRange(["property.marketDepth.highlightNewOrder"]);
@@ -1915,15 +1915,15 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             PropertyItem tmp = new PropertyItem("property.MarketDepth.ColoringMethod", (int)level2Panel.DisplayMode, 185, "property.colors_param");
             var lstCb = new List<Utils.ComboItem>
             {
-                new("MarketDepthPanel.ColoringMethod.ByPriceLVL".GetString(), (int)DepthMode.ByPriceLevel),
-                new("MarketDepthPanel.ColoringMethod.RelativeToVolume".GetString(), (int)DepthMode.RelativeToVolume),
-                new("MarketDepthPanel.ColoringMethod.StepToMaxVolume".GetString(), (int)DepthMode.StepToMaxVolume),
-                new("MarketDepthPanel.ColoringMethod.ByUpdateTime".GetString(), (int)DepthMode.ByUpdateTime),
-                new("MarketDepthPanel.ColoringMethod.SizeHistogram".GetString(), (int)DepthMode.SizeHistogram)
+                new(Charting.Localization2.Translate("MarketDepthPanel.ColoringMethod.ByPriceLVL"), (int)DepthMode.ByPriceLevel),
+                new(Charting.Localization2.Translate("MarketDepthPanel.ColoringMethod.RelativeToVolume"), (int)DepthMode.RelativeToVolume),
+                new(Charting.Localization2.Translate("MarketDepthPanel.ColoringMethod.StepToMaxVolume"), (int)DepthMode.StepToMaxVolume),
+                new(Charting.Localization2.Translate("MarketDepthPanel.ColoringMethod.ByUpdateTime"), (int)DepthMode.ByUpdateTime),
+                new(Charting.Localization2.Translate("MarketDepthPanel.ColoringMethod.SizeHistogram"), (int)DepthMode.SizeHistogram)
             };
             if (IsSourceColoringAvailable(instrument))
             {
-                lstCb.Add(new("MarketDepthPanel.ColoringMethod.BySorceAndVolumeConditions".GetString(), (int)DepthMode.BySourceAndVolumeConditions));
+                lstCb.Add(new(Charting.Localization2.Translate("MarketDepthPanel.ColoringMethod.BySorceAndVolumeConditions"), (int)DepthMode.BySourceAndVolumeConditions));
             }
             
             tmp.Items = lstCb.Cast<object>().ToArray();
@@ -2020,19 +2020,19 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
             // The "#n#" prefix orders the groups. 0 is the quantity hotkeys, 1 substitution, 2
             // VWAP.
-            string id = $"#{0}#{"property.OrderQtyHotkeyGroup".GetString()}";
+            string id = $"#{0}#{Charting.Localization2.Translate("property.OrderQtyHotkeyGroup")}";
             for (int i = 0; i < workingQuantities.Count; i++)
             {
                 tmp = new PropertyItem("property.WorkingQty" + i.ToString(), workingQuantities[i].ToString(), 3, "Market depth Additional");
                 tmp.Group = id;
                 tmp.SortIndex = i + 1;
                 tmp.MinValue = 1d;
-                tmp.Caption = $"{"property.WorkingQty".GetString()}{i + 1}";
+                tmp.Caption = $"{Charting.Localization2.Translate("property.WorkingQty")}{i + 1}";
                 tmp.Validator = ValidateNumericProperty;
                 myProperties.Add(tmp);
             }
 
-            id = $"#{1}#{"property.autoSubstitutionParamsGroup".GetString()}";
+            id = $"#{1}#{Charting.Localization2.Translate("property.autoSubstitutionParamsGroup")}";
             tmp = new PropertyItem("property.MD.AutoSubOrderPrice", level2Panel.IsSymbolPriceClickEnabled, 4, "Market depth Additional");
             tmp.Group = id;
             myProperties.Add(tmp);
@@ -2072,13 +2072,13 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             dv = Utils.ParseNumber(o.ToString());
             if (double.IsNaN(dv))
             {
-                err = "marketDepth.properties.Could not parse value of '{1}'".GetString(new[] { dp.GetDisplayName() }, null);
+                err = Localizer.GetString("marketDepth.properties.Could not parse value of '{1}'", new[] { dp.GetDisplayName() }, null);
                 return false;
             }
         }
         catch (Exception)
         {
-            err = "marketDepth.properties.Could not parse value of '{1}'".GetString(new[] { dp.GetDisplayName() }, null);
+            err = Localizer.GetString("marketDepth.properties.Could not parse value of '{1}'", new[] { dp.GetDisplayName() }, null);
             return false;
         }
         // Messages use as many decimals as the minimum has. A minimum of 0.00000001 gives format
@@ -2087,7 +2087,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         string numFormat = "N" + decimals;
         if (dv < dp.GetMinimum())
         {
-            err = ("UserControl.AdvancedNumeric.ValueLessMin".GetString() + " " + dp.GetMinimum().ToString(numFormat));
+            err = (Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueLessMin") + " " + dp.GetMinimum().ToString(numFormat));
             return false;
         }
         // With minimum 1, as for the WorkingQty properties, 2.5 is rejected (2.5 % 1 = 0.5) and 3
@@ -2114,13 +2114,13 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         {
             if (!decimal.TryParse(o.ToString(), out _))
             {
-                err = "marketDepth.properties.Could not parse value of '{1}'".GetString(new[] { dp.GetDisplayName() }, null);
+                err = Localizer.GetString("marketDepth.properties.Could not parse value of '{1}'", new[] { dp.GetDisplayName() }, null);
                 return false;
             }
         }
         catch
         {
-            err = "marketDepth.properties.Could not parse value of '{1}'".GetString(new[] { dp.GetDisplayName() }, null);
+            err = Localizer.GetString("marketDepth.properties.Could not parse value of '{1}'", new[] { dp.GetDisplayName() }, null);
             return false;
         }
         err = "";
@@ -2979,7 +2979,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
     private static bool IsSourceColoringAvailable(Instrument? instrument)
 	{
 
-        bool forciblyVisible = !"MarketDepthPanel.ColoringMethod.BySorceAndVolumeConditionsForciblyVisible".IsHidden();
+        bool forciblyVisible = !Localizer.IsHidden("MarketDepthPanel.ColoringMethod.BySorceAndVolumeConditionsForciblyVisible");
 
         if (instrument != null)
         {

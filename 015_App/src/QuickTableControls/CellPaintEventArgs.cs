@@ -49,11 +49,5 @@ namespace QuickTableControls
         {
             get { return Cell == null ? null : Cell.Text; }
         }
-
-        /// <summary>The table style's drawing aids the cell painters use (the instrument details panel's divider pen).</summary>
-        public CellStyleInfo styleInfo
-        {
-            get { return CellStyleInfo.Current; }
-        }
     }
 }

@@ -67,19 +67,11 @@ namespace RssManagement
 		public bool IsDirty { get; set; }
 
 		/// <summary>
-		/// The builder's runner is running a script (back-test, optimization or debugging).
-		/// </summary>
-		public bool IsRunning
-		{
-			get { return Builder.BuilderManager.IsRunning; }
-		}
-
-		/// <summary>
 		/// An optimization is running: its settings tables are read-only meanwhile.
 		/// </summary>
 		public bool IsOptimizing
 		{
-			get { return IsRunning && BuildMode == BuildMode.Optimization; }
+			get { return Builder.BuilderManager.IsRunning && BuildMode == BuildMode.Optimization; }
 		}
 
 		/// <summary>
@@ -322,15 +314,6 @@ namespace RssManagement
 		public static List<string> SupportedExtensions
 		{
 			get { return LanguageConfig.LanguageRegistry.Instance.AllExtensions; }
-		}
-
-		/// <summary>
-		/// The most bars a chart shows, which a module opened in the IDE takes for its test chart: the bars a chart's
-		/// series holds at most (Charting3.ChartHost.MaxBarsCount).
-		/// </summary>
-		public int GetMaxVisibleBars()
-		{
-			return Charting3.ChartHost.MaxBarsCount;
 		}
 
 		/// <summary>

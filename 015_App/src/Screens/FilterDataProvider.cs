@@ -16,11 +16,6 @@ namespace Screens
             this.gate = gate;
         }
 
-        public FilterMode GetFilterMode()
-        {
-            return ActionGate.GetFilterMode();
-        }
-
         public void SetFilter(string text)
         {
             gate.SetSearchText(text);

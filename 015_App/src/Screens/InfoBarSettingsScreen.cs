@@ -35,7 +35,6 @@ using SymbolEntry = global::Trading.Orders.SymbolInfoBarItem;
 // The symbol group's extra columns are the watch list row's column numbers.
 using ColumnKind = Screens.InfoBarColumnKind;
 using AdvancedPanelSettings = ControlLayout.LabelLayoutSettings;
-using DialogService = AccountSelection.DialogService;
 using ObjectEditRequest = AccountSelection.ObjectEditRequest;
 using EditMode = AccountSelection.EditMode;
 
@@ -392,7 +391,7 @@ namespace Screens
                     panelSettings.IsCompact = true;
                     // The editor window is given the same 400 by 519 size as this dialog. Symbol
                     // search is shown only for the symbols item.
-                    DialogService.ShowEditor(new ObjectEditRequest(GetProperties(ifField.Type), this, EditMode.Default)
+                    App.Binding.PropertiesForm.ShowAtLocation(new ObjectEditRequest(GetProperties(ifField.Type), this, EditMode.Default)
                     {
                         Title = GetEditorTitle(ifField.Type),
                         LockSize = true,

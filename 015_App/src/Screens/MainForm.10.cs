@@ -215,8 +215,5 @@ namespace Screens
         // OnResize), under both pieces' names.
         private int x { get { return _mainFormPreX; } set { _mainFormPreX = value; } }
         private int y { get { return _mainFormPreY; } set { _mainFormPreY = value; } }
-
-        // The window a toolbar button is being dragged as, while it is open.
-        private FloatingWindow floatingWindow { get { return FloatingWindow.Current; } }
     }
 }

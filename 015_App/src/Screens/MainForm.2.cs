@@ -126,7 +126,7 @@ namespace Screens {
 			((PopupFormBase)Controls2.NotificationPopup.Current()).Localize();
 			App.Trading.Ui.QuickSltpManagerForm.Instance.ApplyLocalizedText();
 			AccountLookupComboBox<com.TalnoNor.Trading.cache.Account>.AccountLookupForm.Instance.Localize();
-			((PopupFormBase)Controls2.ShellServices.Current()).Localize();
+			((PopupFormBase)AdvancedControls.MonthCalendarPopup.Instance).Localize();
 			com.TalnoNor.Trading.util.Utils.ResetCache();
 			ValidationResult.LoadReasonMessages();
 			ActionDispatcher.RelocalizeActions();

@@ -93,7 +93,7 @@ namespace Screens
 					filterDataLoader.filterDataProvider = AppContext.Instance.AccountData.GetFilterDataProvider();
 					if (filterDataLoader.filterDataProvider != null)
 					{
-						FilterMode filterMode = AppContext.Instance.AccountData.GetFilterDataProvider().GetFilterMode();
+						FilterMode filterMode = ActionGate.GetFilterMode();
 						switch (filterMode)
 						{
 						case FilterMode.Account:

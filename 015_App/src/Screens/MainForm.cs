@@ -214,7 +214,7 @@ namespace Screens
 		private void OnDisplaySettingsChanged(object sender, EventArgs e)
 		{
 			displaySettingsChanged = true;
-			floatingWindow?.UpdatePosition();
+			FloatingWindow.Current?.UpdatePosition();
 		}
 
 		public override void Initialize()

@@ -13,12 +13,6 @@ namespace Session
 		{
 		}
 
-		/// <summary>The user's RSS sources, as the RSS panels read them.</summary>
-		public RssManagement.RssSourceList __nb114205cc8c35d47aedcd293()
-		{
-			return RssManagement.RssSourceList.Current;
-		}
-
 		/// <summary>
 		/// The defaults of the instrument types (SL/TP offsets, quantities: the settings' AlertSettings manager), as the
 		/// order entry panels look up an instrument's defaults.

@@ -503,7 +503,7 @@ namespace App.Alerts
         /// selection.
         /// </summary>
         public bool ShouldCloseOnDeactivate => !ReferenceEquals(AdvancedSymbolLookupDropDownForm.Instance.ActiveLookup, symbolLookup) &&
-                            isOrderEntryBusy == false && notificationCombobox.IsDroppedDown == false && ((PopupFormBase)ShellServices.Current2()).IsOpened() == false &&
+                            isOrderEntryBusy == false && notificationCombobox.IsDroppedDown == false && ((PopupFormBase)AdvancedControls.MonthCalendarPopup.Instance).IsOpened() == false &&
                             symbolLookup.IsUpdatingSelection == false &&
                             (AccountLookupComboBox<Account>.AccountLookupForm.ActiveLookup == null || AccountLookupComboBox<Account>.AccountLookupForm.ActiveLookup.Guid != accountsLookup.Guid);
 

@@ -120,7 +120,7 @@ namespace App.Alerts
             base.OnDeactivate(e);
             // Deactivation closes the window unless an alert editor is open or a dialog opened
             // from here has cleared closeOnDeactivate.
-            if (!AlertWindowHelper.IsEditorOpen && closeOnDeactivate)
+            if (!AlertScreen.IsOpen && closeOnDeactivate)
             {
                 Close();
             }
@@ -149,7 +149,7 @@ namespace App.Alerts
         /// </summary>
         protected override void WndProc(ref Message m)
         {
-            if (AlertWindowHelper.IsEditorOpen)
+            if (AlertScreen.IsOpen)
             {
                 if (m.Msg == 33)
                 {

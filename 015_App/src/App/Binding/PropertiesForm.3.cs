@@ -443,14 +443,14 @@ namespace App.Binding
 				}
 				if (prop.TypeCode == 14)
 				{
-					// Type 14 always shows the five LookupTable entries keyed "0" to "4". The
+					// Type 14 always shows the five anchor mode names (ChartToolLabels.AnchorModes) keyed "0" to "4". The
 					// value selects by the same string key.
 					array = new string[5];
 					for (int j = 0; j < 5; j++)
 					{
-						array[j] = (string)LookupTable.Entries[j.ToString() ?? ""];
+						array[j] = (string)global::Charting.ChartToolLabels.AnchorModes[j.ToString() ?? ""];
 					}
-					Hashtable entries = LookupTable.Entries;
+					Hashtable entries = global::Charting.ChartToolLabels.AnchorModes;
 					int num2 = (int)prop.Value;
 					obj = entries[num2.ToString() ?? ""];
 				}

@@ -811,7 +811,7 @@ namespace App.Binding
             {
                 // Type 14 looks up the entry whose text equals the shown item and stores its key
                 // as an int. If nothing matches, the item object itself is stored.
-                foreach (DictionaryEntry item in LookupTable.Entries)
+                foreach (DictionaryEntry item in global::Charting.ChartToolLabels.AnchorModes)
                 {
                     if ((string)item.Value == selected.ToString())
                     {

@@ -160,7 +160,7 @@ namespace App.Binding
             }
             else
             {
-                MainForm.Settings.CallerChanged += new CallerChangedHandler(this.OnCallerChanged);
+                App.Binding.ProgramSettingsGroup.Main.CallerChanged += new CallerChangedHandler(this.OnCallerChanged);
             }
             this.ThemeChanged();
         }
@@ -508,7 +508,7 @@ namespace App.Binding
                 PropertiesForm.instance.BringToFront();
                 return;
             }
-            ISettingsGroup settingsGroup = MainForm.Settings;
+            ISettingsGroup settingsGroup = App.Binding.ProgramSettingsGroup.Main;
             if (Utils.IsKpcEnabled)
             {
                 settingsGroup = KpcWorkspace.Settings;

@@ -72,7 +72,7 @@ namespace App.ConnectionSetup
                     return;
                 }
 
-                Process.Start(new ProcessStartInfo(PlacementInfo.urlHowToTrade));
+                Process.Start(new ProcessStartInfo(global::Charting.ActiveTradeManager.GetNetHelpUrl()));
             }
             catch (Exception)
             {

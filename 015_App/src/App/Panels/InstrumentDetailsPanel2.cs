@@ -631,7 +631,7 @@ namespace App.Panels
                     new RectangleF(ev.Cell.Bounds.X + 3, ev.Cell.Bounds.Y, firstComisionWidth,
                     ev.Cell.Bounds.Height),
                     ev.Format);
-                gr.DrawLine(ev.styleInfo.thinDotPen,
+                gr.DrawLine(CellStyleInfo.Current.thinDotPen,
                     ev.Cell.Bounds.X + firstComisionWidth, ev.Cell.Bounds.Y,
                     ev.Cell.Bounds.X + firstComisionWidth, ev.Cell.Bounds.Y + ev.Cell.Bounds.Height);
                 gr.DrawString(firstAndSecondComissions[1],

@@ -335,7 +335,7 @@ namespace App.Panels
 				// The list is rebuilt in place; every enabled source comes back checked, so
 				// earlier unchecks are lost until saved settings are applied again.
 				chosenSources.Clear();
-				foreach (FeedSourceInfo sfd in Core2.AppContext.Instance.GetSettings().__nb114205cc8c35d47aedcd293().igcB())
+				foreach (FeedSourceInfo sfd in RssManagement.RssSourceList.Current.igcB())
 				{
 					if (sfd.Active)
 					{
@@ -603,7 +603,7 @@ namespace App.Panels
 			}
 
 			// подчищаем NEWS источники 
-			Core2.AppContext.Instance.GetSettings().__nb114205cc8c35d47aedcd293().Changed -= new RefreshHandler(this.ReloadSources);
+			RssManagement.RssSourceList.Current.Changed -= new RefreshHandler(this.ReloadSources);
 
 			this.sourceSelector.ValueSelectionChanged -= new EventHandler(this.Selector_ValueSelectionChanged);
 
