@@ -277,7 +277,7 @@ namespace Accounts
             if (BasketOrder.GetOrderType() == 0)
                 return false;
 
-            return AccountFilterEvaluator.IsTifAllowed(lTif, instr, BasketOrder.GetOrderType());
+            return OrderTypes.OrderTicket.IsTifAllowed(instr, lTif, BasketOrder.GetOrderType());
            
         }
 

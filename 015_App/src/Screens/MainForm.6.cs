@@ -187,7 +187,7 @@ namespace Screens
         // The session error log is written only when a session and its account data exist, which
         // may not hold early in startup.
         if (Core2.AppContext.Instance != null && Core2.AppContext.Instance.AccountData != null)
-          Core2.AppContext.Instance.AccountData.ErrorLog.Add(ex);
+          SessionErrorLog.Of(Core2.AppContext.Instance.AccountData).Add(ex);
         CrashReporter.Report(true, ex, (string) null);
         UnexpectedErrorScreen.ShowScreen();
       }

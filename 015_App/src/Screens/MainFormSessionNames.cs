@@ -138,9 +138,6 @@ namespace Screens
 
         extension(Charting.UserSession session)
         {
-            /// <summary>The session's error log (the main window adds the unexpected exceptions it reports).</summary>
-            public SessionErrorLog ErrorLog => SessionErrorLog.Of(session);
-
             /// <summary>
             /// The session start waits here until the session's data is in (the trading data manager is ready, or its
             /// Connected comes): done at once when it already is.

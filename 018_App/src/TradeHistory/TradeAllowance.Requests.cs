@@ -19,11 +19,6 @@ namespace TradeHistory
             return OrderTypes.OrderTicket.IsTifAllowed(instrument, timeInForce, orderType);
         }
 
-        public static bool IsTifAllowed(int timeInForce, Trading.Orders.IInstrument instrument, int orderType)
-        {
-            return OrderTypes.OrderTicket.IsTifAllowed(instrument, timeInForce, orderType);
-        }
-
         /// <summary>The new-order check of the request without the current session's order-type limits (the order may be placed in any session).</summary>
         public static TradeAccessResult CheckTradePermissionAllSessions(AccountFilter filter)
         {

@@ -17,15 +17,6 @@ namespace App.Panels
     /// </summary>
     internal static class BasketPanelNames
     {
-        extension(global::Charting.UserSession session)
-        {
-            /// <summary>The session's saved basket list of that name as the panel's orders (null: no such list).</summary>
-            public List<BasketOrder2> GetBasketOrdersFromList(string listName)
-            {
-                return BasketOrderStore.GetList(session, listName);
-            }
-        }
-
         extension(Utils)
         {
             /// <summary>"Submit all" asks for a confirmation before the basket's orders are placed.</summary>
@@ -71,9 +62,6 @@ namespace App.Panels
 
         extension(global::Trading.Orders.CachedInstrument)
         {
-            /// <summary>The decimals of a price cell without an instrument (the step beside it is 0.0000001).</summary>
-            public static int DefaultDecimals => BasketPanelDefaults.Decimals;
-
             /// <summary>A route name as the route cache keys it (trimmed; empty for none).</summary>
             public static string NormalizeRouteName(string routeName) => routeName?.Trim() ?? string.Empty;
         }

@@ -364,7 +364,7 @@ namespace App.Panels
                         return;
                     }
 
-                    var orders = _app.AccountData.GetBasketOrdersFromList(value);
+                    var orders = BasketOrderStore.GetList(_app.AccountData, value);
                     var clonedOrders = new List<BasketOrder2>();
                     if (orders != null)
                     {
@@ -1544,7 +1544,7 @@ namespace App.Panels
                 var listName = _searchBar.SelectedListName;
                 if (!string.IsNullOrEmpty(listName))
                 {
-                    var savedOrders = _app.AccountData.GetBasketOrdersFromList(listName);
+                    var savedOrders = BasketOrderStore.GetList(_app.AccountData, listName);
                     if (savedOrders != null)
                     {
                         var currentOrders = new List<BasketOrder2>();
@@ -2090,7 +2090,7 @@ namespace App.Panels
                             }
                             else
                             {
-                                style.DecimalPlaces = InstrumentFormatter.DefaultDecimals;
+                                style.DecimalPlaces = BasketPanelDefaults.Decimals;
                                 style.Increment = 0.0000001M;
                                 style.ValueFormatter = null;
                             }
