@@ -3,7 +3,7 @@ using Charting;
 
 /// <summary>
 /// The functions and features the server allows the logged-in user, as the panels ask for them
-/// without an instance (FeatureFlags.HasFunction(...), FeatureFlags.FunctionAccess...): the current
+/// without an instance (FeatureFlags.HasFunction(...) ...): the current
 /// UserSession's answers.
 /// </summary>
 public class FeatureFlags
@@ -11,8 +11,6 @@ public class FeatureFlags
 	protected FeatureFlags()
 	{
 	}
-
-	public static UserSession FunctionAccess { get { return UserSession.Current; } }
 
 	public static bool IsFunctionAllowed(string name) { return UserSession.Current.IsFunctionAllowed(name); }
 	public static bool IsFunctionAllowed(string name, Account account) { return UserSession.Current.IsFunctionAllowed(name, account); }

@@ -13,14 +13,5 @@ namespace RssManagement
 		{
 			return TradeHistory.TradeApplication.Instance.ConfigFileName;
 		}
-
-		/// <summary>
-		/// The logged-in user's session (its data cache, rights and settings), one more of the names the context
-		/// gives it (AccountData, Session ...).
-		/// </summary>
-		public global::Charting.UserSession Settings
-		{
-			get { return global::Charting.UserSession.Current; }
-		}
 	}
 }

@@ -106,7 +106,7 @@ namespace App.Binding
 					// The saved value holds the tick count as a double and is cast back to ticks.
 					DateTime dateTime = new DateTime((long)(double)prop.Value);
 					var timeService = global::TerminalCore.ApplicationContext.Instance.GetSettings();
-					obj.Value = timeService.ToLocalTime(dateTime, global::TerminalCore.ApplicationContext.Instance.Settings.DCache);
+					obj.Value = timeService.ToLocalTime(dateTime, global::Charting.UserSession.Current.DCache);
 				}
 				catch (Exception ex4)
 				{

@@ -149,7 +149,7 @@ namespace App.Panels
                     panel.PanelWindow.DockState = DockHelper.ToggleAutoHideState(panel.PanelWindow.DockState);
                     if (!DockHelper.IsDockStateAutoHide(panel.PanelWindow.DockState)) { return; }
                     panel.PanelWindow.Pane.ActiveContent = null;
-                    panel.PanelWindow.Manager.ActiveWorkspace.Redock(panel.PanelWindow);
+                    Application2.Instance.ActiveWorkspace.Redock(panel.PanelWindow);
 					break;
 				case PanelCommand.TopMost:
 					// Keep on top only has an effect on detached panels; otherwise the click is

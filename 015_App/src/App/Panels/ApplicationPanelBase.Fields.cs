@@ -134,8 +134,6 @@ namespace App.Panels
         }
         public ApplicationPanelBase PanelWindow { get { return this; } }
 
-        /// <summary>The workspace manager that docks the panel (its Layout is the active workspace).</summary>
-        public Application2 Manager { get { return Application2.Instance; } }
         private static Brush pressedButtonBrush { get { return Core2.AppContext2.Instance.ThemeColors.Brushes.WindowHeaderButtonHoverBackBrush; } }
         private ToolStripMenuItem lockMenuItem;
         protected ToolStripMenuItem findMenuItem;
