@@ -220,7 +220,7 @@ namespace AdvancedCharts
             /// <summary>A chart's error report: written to the program's log under its key and level.</summary>
             public static void ShowErrorMessage(string key, string message, ErrorMessageLevel level)
             {
-                com.TalnoNor.Trading.util.Utils.Log(new Exception(key + " (" + level + "): " + message));
+                com.TalnoNor.Trading.util.Utils.LogException(new Exception(key + " (" + level + "): " + message));
             }
         }
 
@@ -246,12 +246,6 @@ namespace AdvancedCharts
     /// <summary>The returns chart's "no data" note over an empty chart (the statistics charts' texts).</summary>
     public static class NoDataPainter
     {
-    }
-
-    /// <summary>The renderer the returns chart's menu is drawn with (the program's themed menu renderer).</summary>
-    public static class ToolStripStyles
-    {
-        public static System.Windows.Forms.ToolStripRenderer CreateRenderer() => App.Runtime.ThemedMenuRenderer.Instance;
     }
 
     /// <summary>The screens a chart opens.</summary>

@@ -881,7 +881,7 @@ namespace Charting {
         public virtual System.Xml.XmlElement XmlSettingsTemplate {
             get {
                 System.Xml.XmlElement tmp =
-                    ChartStyles.__n6c23707a209ca83317c7d793.__n79f3a13074e1f39c99c3b034.
+                    Charting.SettingsXmlStore.XmlDocumentProvider.
                                                                              CreateElement("tool");
 
                 try {
@@ -894,13 +894,13 @@ namespace Charting {
                             continue;
                         }
                         tmp.AppendChild(
-                            ChartStyles.__n6c23707a209ca83317c7d793.__n79f3a13074e1f39c99c3b034.
+                            Charting.SettingsXmlStore.XmlDocumentProvider.
                                                                ImportNode((props[i] as ChartStyles.PropertyItem).
                                                                               ToXmlNode(), true));
                     }
                 }
                 catch (Exception ex) {
-                    com.TalnoNor.Trading.util.Utils.Log(ex);
+                    com.TalnoNor.Trading.util.Utils.LogException(ex);
                 }
                 return tmp;
             }
@@ -921,7 +921,7 @@ namespace Charting {
                     callBack(tmp);
                 }
                 catch (Exception ex) {
-                    com.TalnoNor.Trading.util.Utils.Log(ex);
+                    com.TalnoNor.Trading.util.Utils.LogException(ex);
                 }
             }
         }
@@ -957,7 +957,7 @@ namespace Charting {
                 }
             }
             catch (Exception ec) {
-                com.TalnoNor.Trading.util.Utils.Log(ec);
+                com.TalnoNor.Trading.util.Utils.LogException(ec);
             }
         }
 
@@ -981,7 +981,7 @@ namespace Charting {
                 }
             }
             catch (Exception ec) {
-                com.TalnoNor.Trading.util.Utils.Log(ec);
+                com.TalnoNor.Trading.util.Utils.LogException(ec);
             }
         }
 
@@ -990,7 +990,7 @@ namespace Charting {
                 return indicatorModule.__nf663719903131b4e61704b9e();
             }
             catch (Exception ec) {
-                com.TalnoNor.Trading.util.Utils.Log(ec);
+                com.TalnoNor.Trading.util.Utils.LogException(ec);
             }
             return null;
         }

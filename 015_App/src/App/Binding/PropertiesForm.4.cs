@@ -711,7 +711,7 @@ namespace App.Binding
             }
             else
             {
-                ((BindingRelation)control.Tag).Field.Value = (Double)ApplicationContext.Instance.GetSettings().ToServerTime(control.Value, ApplicationContext.Instance.Settings.DCache /* the session's cache; the picker's time back to UTC, the reverse of PropertiesForm.2's ConvertTime */, false).Ticks;
+                ((BindingRelation)control.Tag).Field.Value = (Double)ApplicationContext.Instance.GetSettings().ToServerTime(control.Value, global::Charting.UserSession.Current.DCache /* the session's cache; the picker's time back to UTC, the reverse of PropertiesForm.2's ConvertTime */, false).Ticks;
             }
 
             RaiseRelation(((BindingRelation)control.Tag));
@@ -811,7 +811,7 @@ namespace App.Binding
             {
                 // Type 14 looks up the entry whose text equals the shown item and stores its key
                 // as an int. If nothing matches, the item object itself is stored.
-                foreach (DictionaryEntry item in LookupTable.Entries)
+                foreach (DictionaryEntry item in global::Charting.ChartToolLabels.AnchorModes)
                 {
                     if ((string)item.Value == selected.ToString())
                     {

@@ -160,7 +160,7 @@ namespace App.Binding
             }
             else
             {
-                MainForm.Settings.CallerChanged += new CallerChangedHandler(this.OnCallerChanged);
+                App.Binding.ProgramSettingsGroup.Main.CallerChanged += new CallerChangedHandler(this.OnCallerChanged);
             }
             this.ThemeChanged();
         }
@@ -492,7 +492,7 @@ namespace App.Binding
             {
                 // Errors are logged and swallowed, so the form can remain open with partly loaded
                 // properties.
-                Utils.Log(e);
+                Utils.LogException(e);
             }
         }
 
@@ -508,7 +508,7 @@ namespace App.Binding
                 PropertiesForm.instance.BringToFront();
                 return;
             }
-            ISettingsGroup settingsGroup = MainForm.Settings;
+            ISettingsGroup settingsGroup = App.Binding.ProgramSettingsGroup.Main;
             if (Utils.IsKpcEnabled)
             {
                 settingsGroup = KpcWorkspace.Settings;
@@ -689,7 +689,7 @@ namespace App.Binding
             }
             catch (Exception e2)
             {
-                Utils.Log(e2);
+                Utils.LogException(e2);
             }
         }
 
