@@ -122,7 +122,7 @@ namespace AccountDetails
         /// </summary>
         private void InitializeTable(bool isTopLong, GridControl quickTable, PanelContextMenu contextMenu, GridCellRenderer renderer)
         {
-            contextMenu.Renderer = MenuRenderer.GetInstance();
+            contextMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             contextMenu.Items.AddRange(new ToolStripItem[2]
             {
                 NewOrderMenuItem,

@@ -76,7 +76,7 @@ namespace AccountLookup
             buttons = new List<RibbonCommand>();
             dragStartPoint = Point.Empty;
 
-            Renderer = Core2.MenuRenderer.DefaultRenderer;
+            Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             ImageScalingSize = new Size(24, 24);
             Stretch = true;
 

@@ -28,7 +28,7 @@ namespace AccountLookup
 
             AutoSize = true;
 
-            Renderer = Core2.MenuRenderer.Current2();
+            Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 
             activeItemId = string.Empty;
             ThemeChanged();

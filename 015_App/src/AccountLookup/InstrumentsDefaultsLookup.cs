@@ -56,7 +56,7 @@ namespace AccountLookup
             InitializeComponent();
             Guid = GuidFactory.NewGuid();
             contextMenu = new ChartActionToolStrip();
-            ((ToolStrip)contextMenu).Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current2();
+            ((ToolStrip)contextMenu).Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
 
             ToolStripMenuItem mi = new ToolStripMenuItem(Charting.Localization2.Translate("builder.ribbon.edit.Delete"));
             mi.Click += DeleteMenuItem_Click;

@@ -113,9 +113,9 @@ namespace AccountSelection
         private void CreateMenus()
         {
             this.filterMenu = new ChartActionToolStrip();
-            this.filterMenu.Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current2();
+            this.filterMenu.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
             this.triggerMenu = new ChartActionToolStrip();
-            this.triggerMenu.Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current2();
+            this.triggerMenu.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
             this.triggerMenu.ItemClicked += this.OnTriggerMenuItemClicked;
         }
 

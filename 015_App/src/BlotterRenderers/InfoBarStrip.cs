@@ -25,7 +25,7 @@ namespace BlotterRenderers
         {
             allHidden = true;
             MinimumSize = new Size(10, 38);
-            Renderer = Core2.MenuRenderer.Current2();
+            Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             Stretch = true;
             dragState = DragState.None;
             lastMouseLocation = Point.Empty;
@@ -38,7 +38,7 @@ namespace BlotterRenderers
             tickCounter = 0;
             contentWidth = 0;
             contextMenu = new ChartActionToolStrip();
-            contextMenu.Renderer = Core2.MenuRenderer.Current2();
+            contextMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             ContextMenuStrip = contextMenu;
             tapeRollingItem = new ToolStripMenuItem
             {

@@ -39,7 +39,7 @@ namespace BuilderPanels
 
             this.compilerModule = module;
             toolStrip = new ChartActionToolStrip();
-            toolStrip.Renderer = Core2.MenuRenderer.GetInstance();
+            toolStrip.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 
             grid = new QuickTable();
             // The grid is bound to an empty ErrorItem that serves as the column template. It

@@ -127,7 +127,7 @@ namespace BuilderPanels
         void myPopup_Opening(Object sender, CancelEventArgs ev)
         {
             // The menu takes the current theme's renderer each time it opens, as the panels' popup does.
-            PositionStore.PopupMenu.Renderer = MenuRenderers.Current();
+            PositionStore.PopupMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
         }
 
         private bool FormatWorkingTimeTotal(QuickTableColumn col, out double totalValue, out string formatedTotalValue, int parTotalCount, double parTotalValue, double parAbsTotalValue)

@@ -52,7 +52,7 @@ namespace ChartTemplates
             separator = new ToolStripSeparator();
             // The menu is built once here; template entries are added on each ShowMenu and removed
             // again in ClearMenu when it closes.
-            templateMenu = new ChartActionToolStrip { ShowItemToolTips = false, Renderer = MenuRenderer.Current2() };
+            templateMenu = new ChartActionToolStrip { ShowItemToolTips = false, Renderer = App.Runtime.ThemedMenuRenderer.Instance };
             templateMenu.Opening += OnDropDownOpening;
             templateMenu.Closed += OnDropDownClosed;
             createTemplateItem.Click += OnNewTemplateItemClick;

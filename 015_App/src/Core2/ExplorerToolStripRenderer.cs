@@ -6,7 +6,7 @@ namespace Core2
     /// The themed menu renderer (ThemedMenuRenderer.Instance) under the name the chart's drawing toolbar draws
     /// its strip with.
     /// </summary>
-    public class ExplorerToolStripRenderer : MenuRenderer
+    public class ExplorerToolStripRenderer : ThemedMenuRenderer
     {
         protected ExplorerToolStripRenderer()
         {

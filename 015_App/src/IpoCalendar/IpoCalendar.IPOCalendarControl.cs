@@ -239,7 +239,7 @@ namespace IpoCalendar
             // opened.
             _ipoListedQuickTable.PopupMenu = new ChartActionToolStrip
             {
-                Renderer = MenuRenderer.Current2()
+                Renderer = App.Runtime.ThemedMenuRenderer.Instance
             };
             _ipoListedQuickTable.PopupMenu.Items.AddRange(new ToolStripMenuItem[]
             {
@@ -273,7 +273,7 @@ namespace IpoCalendar
                 Name = "ipoUpcomingQuickTable",
                 PopupMenu = new ChartActionToolStrip
                 {
-                    Renderer = MenuRenderer.Current2()
+                    Renderer = App.Runtime.ThemedMenuRenderer.Instance
                 },
             };
             _ipoUpcomingQuickTable.PopupMenu.Items.AddRange(new ToolStripMenuItem[]

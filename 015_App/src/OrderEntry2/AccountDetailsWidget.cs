@@ -202,7 +202,7 @@ namespace OrderEntry2 {
             linkControl.AccountLinkingChanged += OnAccountLinkingChanged;
             linkControl.ClearRequested += OnClearRequested;
             AccountsMenu = new ChartActionToolStrip();
-            AccountsMenu.Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current2();
+            AccountsMenu.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
             var menuItems = BuildMenuItems();
             AccountsMenu.Items.AddRange(Screens.MainForm.CreateMenuItems<ToolStripMenuItem>(menuItems, null).ToArray());
             AccountsMenu.MouseLeave += OnPopupMouseLeave;

@@ -357,7 +357,7 @@ namespace OrderEntry2
 			DoubleBuffered = true;
 
 			ContextMenuStrip = new ChartActionToolStrip();
-			ContextMenuStrip.Renderer = MenuRenderer.Current2();
+			ContextMenuStrip.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 			ContextMenuStrip.Opening += m_contextMenuStrip_Opening;
 			
 			Font = new Font(AppContext2.Instance.GetFonts().GetDefaultFont().FontFamily, 12f, GraphicsUnit.Pixel);

@@ -223,7 +223,7 @@ namespace OrderEntry2
 		protected void BuildCompactItems()
 		{
 			ContextMenuStrip = new ChartActionToolStrip();
-			ContextMenuStrip.Renderer = Core2.MenuRenderer.Current2();
+			ContextMenuStrip.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 			customizeMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.detail.Customize"));
 			customizeMenuItem.Click += OnCustomizeClick;
 			ContextMenuStrip.Items.Add(customizeMenuItem);
@@ -359,7 +359,7 @@ namespace OrderEntry2
 		protected void BuildItems(bool optionsMode = false)
 		{
 			ContextMenuStrip = new ChartActionToolStrip();
-			ContextMenuStrip.Renderer = Core2.MenuRenderer.Current2();
+			ContextMenuStrip.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 			customizeMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.detail.Customize"));
 			customizeMenuItem.Click += OnCustomizeClick;
 			ContextMenuStrip.Items.Add(customizeMenuItem);

@@ -26,7 +26,7 @@ namespace OrderEntry2
 			trackedItems = new List<ToolStripItem>();
 			DoubleBuffered = true;
 			overflowMenu = new ChartActionToolStrip();
-			overflowMenu.Renderer = Core2.MenuRenderer.Current2();
+			overflowMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 		}
 
 		protected override void OnPaint(PaintEventArgs e)

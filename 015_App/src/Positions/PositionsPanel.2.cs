@@ -298,7 +298,7 @@ namespace Positions
 
             PositionStore.SortColumns();
 
-            this.headerContextMenu.Renderer = Core2.MenuRenderer.Current2();
+            this.headerContextMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             this.headerContextMenu.Closing += new ToolStripDropDownClosingEventHandler(OnToolStripDropDownClosing);
             this.headerContextMenu.Opening += new System.ComponentModel.CancelEventHandler(OnPopupOpening);
 

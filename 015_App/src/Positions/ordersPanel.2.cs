@@ -235,7 +235,7 @@ namespace Positions
 
             // The context menu opening handler refreshes availability on every open, so permission
             // changes take effect without a rebuild.
-            this.contextMenu.Renderer = Core2.MenuRenderer.Current2();
+            this.contextMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             this.contextMenu.Closing += new ToolStripDropDownClosingEventHandler(this.OnToolStripClosing);
             ((ToolStripDropDown)this.contextMenu).Opening += this.OnToolStripOpening;
             this.toolBarPanel.Size       = new System.Drawing.Size(20, 27);

@@ -809,7 +809,7 @@ namespace QuickTableControls
 			SetStyle(ControlStyles.OptimizedDoubleBuffer, value: true);
 			SetStyle(ControlStyles.AllPaintingInWmPaint, value: true);
 			columnMenu = new ChartActionToolStrip();
-			columnMenu.Renderer = MenuRenderer.Current2();
+			columnMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 			columnMenu.ItemClicked += OnColumnMenuItemClicked;
 			columnMenu.Opening += OnColumnMenuOpening;
 			columnMenu.Closing += OnDropDownClosing;

@@ -659,7 +659,7 @@ namespace QuickTableControls {
                 }
 
                 // The renderer is set again on every show.
-                filterMenu.Renderer = ToolStripRenderers.GetDefault();
+                filterMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 
                 filterMenu.Show(position);
 

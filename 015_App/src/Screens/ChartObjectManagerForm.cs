@@ -215,7 +215,7 @@ namespace Screens {
 			this.UpdateColumnVisibility();
 		}
 		public void BuildContextMenu() {
-			this.contextMenu.Renderer = (System.Windows.Forms.ToolStripRenderer)Core2.MenuRenderer.Current2();
+			this.contextMenu.Renderer = (System.Windows.Forms.ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
 			ToolStripMenuItem menuItem = new System.Windows.Forms.ToolStripMenuItem(Localization2.Translate("chart.menu.ObjectManager.RemoveSelected"));
 			menuItem.Tag = "chart.menu.ObjectManager.RemoveSelected";
 			menuItem.Visible = true;

@@ -85,7 +85,7 @@ namespace Screens
                 tree.NodeDropped        += TreeNodeDropped;
                 tree.ContextMenuStrip = new ChartActionToolStrip();
                 {
-                    tree.ContextMenuStrip.Renderer  = Core2.MenuRenderer.Current2();
+                    tree.ContextMenuStrip.Renderer  = App.Runtime.ThemedMenuRenderer.Instance;
                     tree.ContextMenuStrip.Opening   += ContextMenuOpening;
                 }
             }

@@ -37,7 +37,7 @@ namespace Screens {
 			else
 				RightToLeft = RightToLeft.No;
 
-			Core2.MenuRenderer.Current().SetRightToLeft(this.RightToLeft == System.Windows.Forms.RightToLeft.Yes);
+			App.Runtime.ThemedMenuRenderer.Instance.SetRightToLeft(this.RightToLeft == System.Windows.Forms.RightToLeft.Yes);
 
 			base.Localize();
 
@@ -557,7 +557,7 @@ namespace Screens {
 			mainToolStrip.Move += HandleBarMoved;
 
 			toolbarContextMenu = new ChartActionToolStrip();
-			((ToolStrip)toolbarContextMenu).Renderer = Core2.MenuRenderer.Current();
+			((ToolStrip)toolbarContextMenu).Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 
 			mainToolStrip.ContextMenuStrip = toolbarContextMenu;
 

@@ -391,7 +391,7 @@ namespace Screens
         private void BuildTabContextMenu()
         {
             tabItemContextMenu = new ChartActionToolStrip();
-            tabItemContextMenu.Renderer = MenuRenderers.Current2();
+            tabItemContextMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             tabItemContextMenu.ImageScalingSize = new Size(19, 19);
             tabItemContextMenu.Opening += OnTabContextMenuOpening;
 

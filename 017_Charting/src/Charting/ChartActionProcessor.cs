@@ -2673,7 +2673,7 @@ public static void BuildContextMenu(ContextMenuStrip menuStrip, List<ChartMenuIt
 {
 try
 {
-menuStrip.Renderer = MenuRenderer.GetInstance();
+menuStrip.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 menuStrip.ItemClicked -= new ToolStripItemClickedEventHandler(OnContextMenuItemClicked);
 menuStrip.ItemClicked += new ToolStripItemClickedEventHandler(OnContextMenuItemClicked);
 menuStrip.Tag = owner;

@@ -206,7 +206,7 @@ namespace Charting {
 		/// </summary>
 		static PlateToolbar() {
 			moreMenu = new ContextMenuStrip();
-			moreMenu.Renderer = MenuRenderer.GetInstance();
+			moreMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 		}
 
 		public override void Draw(System.Drawing.Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null) {

@@ -170,7 +170,7 @@ namespace App.Alerts
             quickTable.RowSelected += HandleTableRowSelected;
             columnsManagerMenuItem.Click += this.HandleColumnsManagerClick;
             quickTable.HeaderMenu = new AdvancedContextMenu();
-            quickTable.HeaderMenu.Renderer = MenuRenderer.GetInstance();
+            quickTable.HeaderMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             quickTable.HeaderMenu.Items.Add(columnsManagerMenuItem);
         }
 

@@ -147,7 +147,7 @@ namespace App.Binding
             this.groupTable.PaintRow += this.DrawGroupSeparator;
             this.groupTable.Dock = DockStyle.Fill;
             this.categoriesPanel.Controls.Add(this.groupTable);
-            ToolStripRenderer renderer = MenuRenderer.Instance();
+            ToolStripRenderer renderer = App.Runtime.ThemedMenuRenderer.Instance;
             this.menuStrip.Renderer = renderer;
             this.contentPanel.BringToFront();
             this.extraButton.Image = null;

@@ -144,7 +144,7 @@ namespace App.ConnectionSetup
 			_newConlabel.PopupOpen += new System.EventHandler(_newConnamelabel_PopupOpen);
 
 			ChartActionToolStrip contextMenu = new ChartActionToolStrip();
-			contextMenu.Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current();
+			contextMenu.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
 
 			contextMenu.Opening += new System.ComponentModel.CancelEventHandler(ContextMenuStrip_Opening);
 

@@ -33,7 +33,6 @@ using TableRow = QuickTableControls.TableRow;
 using WeekDayEntry = IpoCalendar.IPOItem;
 using CalendarSelectionType = IpoCalendar.CalendarViewMode;
 using InstrumentsCache = App.DataSource.InstrumentCache;
-using ThemeRenderer = Core2.MenuRenderer;
 using DividendsManagementCache = App.Requests.DividendsQuery;
 using DividendsResponse = App.Requests.DividendsResult;
 using DividendsItem = App.Calendar.DividendCalendarEntry;
@@ -203,7 +202,7 @@ namespace App.DividendsCalendar
 			dividendsTable.BindTable(new DividendsRow(null, null, sessionSettings), applicationPanel);
 			dividendsTable.PopupMenu = new ChartActionToolStrip
 			{
-				Renderer = (ToolStripRenderer)ThemeRenderer.Current2()
+				Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance
 			};
 			((ToolStrip)dividendsTable.PopupMenu).Items.AddRange(new ToolStripItem[3] { findMenuItem, symbolInfoMenuItem, columnsManagerMenuItem });
 			dividendsTable.ContextMenuOpening = OnDividendsMenuOpening;

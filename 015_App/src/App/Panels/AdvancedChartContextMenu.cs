@@ -45,7 +45,7 @@ namespace App.Panels
                 return instance;
             }
             instance = new AdvancedChartContextMenu();
-            instance.Renderer = Core2.MenuRenderer.Current2();
+            instance.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             // The handler is attached once, at creation. Because the instance is reused, attaching
             // it again would make it run more than once per opening.
             instance.Opening += new CancelEventHandler(OnOpening);

@@ -59,7 +59,7 @@ namespace App.Panels
         private void CreateMenu()
         {
             toolStrip = new ChartActionToolStrip();
-            ((ToolStrip)toolStrip).Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current2();
+            ((ToolStrip)toolStrip).Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
             ((ToolStrip)toolStrip).ShowItemToolTips = false;
             ((global::System.Windows.Forms.Control)toolStrip).VisibleChanged += OnToolStripVisibleChanged;
             foreach (KeyValuePair<ChartAction, ChartAction> actionPair in actionPairs)

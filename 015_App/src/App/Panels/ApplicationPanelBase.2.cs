@@ -677,7 +677,7 @@ namespace App.Panels
             // One menu is shared by all panels. The panel that opened it is stored in its Tag, and
             // LinkMenuItem_Click reads the target from that Tag.
             activeMenu = new ChartActionToolStrip();
-            activeMenu.Renderer = (ToolStripRenderer)Core2.MenuRenderer.Instance();
+            activeMenu.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
             activeMenu.Opening += new CancelEventHandler(OnMenuDropDownChanged);
             activeMenu.Closed += new ToolStripDropDownClosedEventHandler(OnMenuDropDownChanged);
             ChartActionToolStrip linkingMenu = activeMenu;

@@ -34,7 +34,7 @@ namespace App.Panels
 			pendingCallback = new ChartActionToolStrip();
 			// The renderer is read once at build time, so later theme changes do not reach the
 			// shared menu.
-			pendingCallback.Renderer = (ToolStripRenderer)RendererFactory.Current2();
+			pendingCallback.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
 			pendingCallback.Closed+=new ToolStripDropDownClosedEventHandler(OnMenuClosed);
 			// OnMenuDropDownChanged runs both on Opening and on Closed, so header buttons repaint
 			// when the menu opens and again when it closes.

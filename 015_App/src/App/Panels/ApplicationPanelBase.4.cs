@@ -108,9 +108,9 @@ namespace App.Panels
 			// The prepare handler and OnPopupOpening both end up in preparePopup, so visibility
 			// and availability are recomputed each time the menu opens.
 			popupMenu.AddPrepareHandler(popupMenu1_OnPrepare);
-			popupMenu.Renderer = MenuRenderers.Current();
+			popupMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 			ChartActionToolStrip menu = new ChartActionToolStrip();
-			menu.Renderer = MenuRenderers.Current();
+			menu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 			// ContextMenuStrip is a separate, empty strip. Its Opening and Opened events only
 			// redirect to popupMenu, which is shown at the cursor, so the populated menu is what
 			// the user sees.

@@ -28,7 +28,6 @@ using System.Xml;
 using LorbeVik.Cache.Instruments;
 
 using InstrumentDesc = Trading.Orders.IInstrument;
-using ThemeRenderer = Core2.MenuRenderer;
 using IAlgorithmPanel = Algorithms.IMessageHandler;
 using EventNotification = App.Alerts.AlgorithmBaseMessage;
 using BusinessEventNotification = App.Alerts.AlgorithmHighLowMessage;
@@ -966,7 +965,7 @@ namespace App.Panels
             table.ShowMenuButton = true;
             table.ContextMenuOpening = new CancelEventHandler(CurrentColumns_beforeWriteXml);
             table.toolstrip = new ChartActionToolStrip();
-            table.toolstrip.Renderer = (ToolStripRenderer)ThemeRenderer.Current();
+            table.toolstrip.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
             table.toolstrip.Shown += new EventHandler(HighLow_Shown);
             table.SelectionChanged += new EventHandler(Table_EventRowClicked);
             table.ColumnVisibleChanged += new ColumnEventHandler(Table_ColumnVisibilityChanged);

@@ -1037,7 +1037,7 @@ namespace App.Panels
 		public static ChartActionToolStrip CreateContextMenu()
 		{
 			ChartActionToolStrip globalContextMenu = new ChartActionToolStrip();
-			globalContextMenu.Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current2();
+			globalContextMenu.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
 			ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem( Localization2.Translate( "panel.neworder" ) );
 			toolStripMenuItem.Tag = "panel.neworder";
 			globalContextMenu.Items.Add( toolStripMenuItem );

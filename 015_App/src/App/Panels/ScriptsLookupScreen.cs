@@ -124,7 +124,7 @@ namespace App.Panels
             // SetMode runs after the combo is filled, because the Mode setter selects by index.
             SetMode(mode);
 
-            _contextMenu.Renderer = MenuRenderer.Current2();
+            _contextMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             _contextMenu.Opening += _contextMenu_Opening;
             this.ContextMenuStrip = _contextMenu;
 

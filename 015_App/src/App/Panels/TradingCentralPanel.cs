@@ -84,7 +84,7 @@ namespace App.Panels
             var showViewButtons = !Localizer.IsHidden("panel.tradingCentral.ScreenButton");
 
             columnsManagerMenuItem = new ToolStripMenuItem(Localization2.Translate("panel.menu.ColumnsManager"), null, OnColumnsManagerClick);
-            contextMenu = new ChartActionToolStrip { Renderer = MenuRenderer.Current2() };
+            contextMenu = new ChartActionToolStrip { Renderer = App.Runtime.ThemedMenuRenderer.Instance };
             contextMenu.Items.Add(columnsManagerMenuItem);
 
             service = new TradingCentralService();

@@ -22,7 +22,6 @@ namespace App.Tables
     // class the column settings screen edits.
     using JalleTor = Core2.ChartHostRegistry;
     using GdiNative = global::Assets.NativeGdi;
-    using ToolStripRendererManager = Core2.MenuRenderer;
     using NumberParser = Utilities.NumberParser;
     using ColumnDefinition = QuickTableControls.QuickTableColumn;
     [ScreenName("Level2Control")]
@@ -684,7 +683,7 @@ namespace App.Tables
 
         private void InitItemsMenu()
         {
-            _itemsMenu.Renderer = ToolStripRendererManager.Current2();
+            _itemsMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             _itemsMenu.Opening += HeaderContextMenu_Opening;
             _itemsMenu.Closing += HeaderContextMenu_Closing;
             _itemsMenu.ItemClicked += HeaderContextMenu_ItemClicked;
