@@ -23,12 +23,6 @@ public class FeatureToggles : global::FeatureFlags
 
 	#region terminal mode
 
-	public static bool IsDealerTerminal() { return TerminalModeState.IsDealer; }
-	public static bool IsBackOffice() { return TerminalModeState.IsDealer; }
-	public static bool IsBackOfficeMode() { return TerminalModeState.IsDealer; }
-	public static bool IsUserTrader() { return TerminalModeState.IsTrade; }
-	public static bool IsReadOnly() { return com.TalnoNor.Trading.util.Utils.IsReadOnlyMode; }
-	public static bool IsViewerMode() { return com.TalnoNor.Trading.util.Utils.IsReadOnlyMode; }
 	public static bool IsDebugMode() { return System.Diagnostics.Debugger.IsAttached; }
 
 	/// <summary>
@@ -74,10 +68,6 @@ public class FeatureToggles : global::FeatureFlags
 	public static bool MultiToolsGUI() { return false; }
 	/// <summary>The account widget's asset-balance entries are shown (a plain trading terminal hides nothing).</summary>
 	public static bool HideAssetBalances() { return false; }
-
-	/// <summary>The dealer (back-office) and the portfolio-management terminal modes, as the layout files are chosen by them.</summary>
-	public static bool IsDealerMode() { return TerminalModeState.IsDealer; }
-	public static bool IsPortfolioMode() { return TerminalModeState.IsPortfolioManagement; }
 
 	/// <summary>The status bar's event log and the settings' hotkeys page are shown (nothing is hidden or disabled).</summary>
 	public static bool EventLogIsHidden() { return false; }

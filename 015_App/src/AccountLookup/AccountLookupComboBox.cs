@@ -1157,7 +1157,7 @@ namespace AccountLookup
                 }
                 catch (Exception ex)
                 {
-                    Utils.DumpError(ex);
+                    Utils.LogException(ex);
                 }
                 // The data is remembered even if building failed, so OnCacheUpdated can rebuild
                 // from the same list when the filter changes.

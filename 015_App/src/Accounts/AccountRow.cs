@@ -1219,7 +1219,7 @@ namespace Accounts
                 }
             }
             // Pricing-plan columns are shown only in back-office mode.
-            if (!FeatureToggles.IsBackOfficeMode())
+            if (!TradeHistory.TerminalModeState.IsDealer)
             {
                 if (valueId == AccountValueId.Commissions || valueId == AccountValueId.Swap || valueId == AccountValueId.Spreads || valueId == AccountValueId.Markups || valueId == AccountValueId.MarketDataCharging || valueId == AccountValueId.InsertOnBalance || valueId == AccountValueId.MarginAndRisks)
                 {
@@ -1378,7 +1378,7 @@ namespace Accounts
                 // The ABBook column depends on the selected account, not on this row's account. It
                 // also needs back-office mode and an AB book value other than -1.
                 var acc = Core2.AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount();
-                columnParam.Hidden = !FeatureToggles.IsBackOfficeMode() || acc == null ||
+                columnParam.Hidden = !TradeHistory.TerminalModeState.IsDealer || acc == null ||
                                      Utils.GetAssetValue(AssetField.AbBook, acc, acc.assetBalanceDefault, null) == -1;
             }
             return columnParam;

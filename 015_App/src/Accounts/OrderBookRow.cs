@@ -569,7 +569,7 @@ namespace Accounts
             if (i == 9) {
                 // Route is visible by default only to users with the positions-admin function or
                 // trader users.
-                par.IsHideByDefault = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsUserTrader();
+                par.IsHideByDefault = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !TradeHistory.TerminalModeState.IsTrade;
             }
             if (i == 14) {
                 par.IsHideByDefault = true;

@@ -962,7 +962,7 @@ namespace Accounts
             if (i == 13)
             {
                 // Route is shown to users with positions-admin rights or in back-office mode.
-                result.Hidden = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !FeatureToggles.IsBackOffice();
+                result.Hidden = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !TradeHistory.TerminalModeState.IsDealer;
             }
 
             if (i == 24)

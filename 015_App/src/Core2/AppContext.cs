@@ -17,17 +17,5 @@ namespace Core2
 		{
 			get { return global::Charting.UserSession.Current; }
 		}
-
-		/// <summary>The same session under the name the portfolio controls and hot-key orders use.</summary>
-		public global::Charting.UserSession CacheManager
-		{
-			get { return global::Charting.UserSession.Current; }
-		}
-
-		/// <summary>The same session, as the status bar's clock reaches its data cache.</summary>
-		public global::Charting.UserSession IceConnection
-		{
-			get { return global::Charting.UserSession.Current; }
-		}
 	}
 }

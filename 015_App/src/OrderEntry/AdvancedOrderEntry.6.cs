@@ -496,7 +496,7 @@ namespace OrderEntry
 
             // The offline check runs first, so no validation or order building happens while
             // disconnected (the session's connection state, as the positions panel asks it).
-            if (Core2.AppContext.Instance.GetConnectionStatus().IsDisconnected())
+            if (global::Charting.UserSession.Current.IsDisconnected())
             {
                 string disconnected_text = Charting.Localization2.Translate("panel.watchlist.cell.disconnected");
                 AdvancedMessageBox.ShowErrorDialog(disconnected_text, null);

@@ -320,7 +320,7 @@ namespace OrderEntry
 			}
 			catch (Exception ex)
 			{
-				Utils.handleException(ex);
+				Utils.LogException(ex);
 			}
 		}
 

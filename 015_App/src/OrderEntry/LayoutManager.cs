@@ -200,13 +200,13 @@ namespace OrderEntry
             // Dealer mode is checked before portfolio mode, so if both report true the dealer file
             // set is used. Example: dealer, default, panel "Chart" gives
             // "dealer.default.Chart.ttp".
-            if (ModeChecks.IsDealerMode())
+            if (TradeHistory.TerminalModeState.IsDealer)
             {
                 fileName = isDefault ? DealerDefaultPrefix : DealerFactoryPrefix;
                 fileName = fileName + "." + panelType + FileExtension;
                 fileName = Path.Combine(AppPaths.AppPaths.GetDefaultLayoutsPath(), fileName);
             }
-            else if (ModeChecks.IsPortfolioMode())
+            else if (TradeHistory.TerminalModeState.IsPortfolioManagement)
             {
                 fileName = isDefault ? PortfolioDefaultPrefix : PortfolioFactoryPrefix;
                 fileName = fileName + "." + panelType + FileExtension;

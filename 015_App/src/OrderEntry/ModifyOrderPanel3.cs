@@ -141,7 +141,7 @@ namespace OrderEntry
         /// </summary>
         private void ConfirmModifyProductType(IPosition position, ProductType newProductType, double amount)
         {
-            if (Core2.AppContext.Instance.GetConnectionStatus().IsDisconnected())
+            if (global::Charting.UserSession.Current.IsDisconnected())
             {
                 AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
                 return;

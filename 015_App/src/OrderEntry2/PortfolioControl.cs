@@ -49,7 +49,7 @@ namespace OrderEntry2
 						for (int i = 0; i < value.Instruments.Count; i++)
 						{
 							// The portfolio lists descriptions; the row takes the cached instrument (as the lookup and drop handlers below do).
-							MarketInstrument ins = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).FindInstrument(value.Instruments[i]);
+							MarketInstrument ins = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(value.Instruments[i]);
 							if (ins != null)
 							{
 								// The backing field is already set, so SelectedPortfolio here
@@ -329,7 +329,7 @@ namespace OrderEntry2
 				{
 					// Descriptions the instrument cache cannot resolve are counted as invalid and
 					// skipped.
-					MarketInstrument instrument = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).FindInstrument(list[count1]);
+					MarketInstrument instrument = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(list[count1]);
 					if (instrument == null)
 					{
 						hasInvalidDescription++;
@@ -560,7 +560,7 @@ namespace OrderEntry2
 						{
 							// Names are stored in upper case. A non-empty answer is error text to
 							// show; an empty or null answer means the rename worked.
-							string answer = await Core2.AppContext.Instance.CacheManager.Portfolios().RenameInstrument(group.Portfolio, value.ToString().ToUpper());
+							string answer = await global::Charting.UserSession.Current.Portfolios().RenameInstrument(group.Portfolio, value.ToString().ToUpper());
 							if (!string.IsNullOrEmpty(answer))
 							{
 								AdvancedMessageBox.ShowErrorDialog(answer, Charting.Localization2.Translate("panel.portfolioInstruments"));
@@ -613,7 +613,7 @@ namespace OrderEntry2
 				// are rejected, and so is the portfolio itself, matched by display name.
 				case 0:
 					{
-						MarketInstrument ins = ((InstrumentCache)Core2.AppContext.Instance.CacheManager.GetInstrumentCache()).FindInstrument(value as InstrumentDescription);
+						MarketInstrument ins = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(value as InstrumentDescription);
 						if (ins != null && infoRow.GetCurrentInstrument() != ins)
 						{
 							if (((Instruments2.IPortfolioEditor)currentPortfolio).GetInstrumentDescriptions().Contains(ins.InstrumentDescription))
@@ -674,7 +674,7 @@ namespace OrderEntry2
 			{
 				// The new portfolio is created and given its destination panel before its row is
 				// added, so it passes the filter in Populate later.
-				Trading.Orders.PortfolioInstrument toAdd = Core2.AppContext.Instance.CacheManager.Portfolios().CreateInstrument(false);
+				Trading.Orders.PortfolioInstrument toAdd = global::Charting.UserSession.Current.Portfolios().CreateInstrument(false);
 				SetMultiInstrumentDestinationPanel(toAdd);
 				PortfolioTableItem newGroup = new PortfolioTableItem(toAdd);
 				portfoliosTable.GetOrCreateRow(newGroup);
@@ -720,7 +720,7 @@ namespace OrderEntry2
 
 			try
 			{
-				Core2.AppContext.Instance.CacheManager.Portfolios().Unregister(portfolio);
+				global::Charting.UserSession.Current.Portfolios().Unregister(portfolio);
 				// The row is matched by portfolio reference. Any exception here is swallowed, so a
 				// missing row leaves the list unchanged.
 				portfoliosTable.RemoveRow(portfoliosTable.Rows.Find(m => (m.Item as PortfolioTableItem).Portfolio == portfolio).Item.ItemId);
@@ -742,9 +742,9 @@ namespace OrderEntry2
 
 			Trading.Orders.PortfolioInstrument group = null;
 			// Hidden portfolios and portfolios that fail the destination filter are left out.
-			for (int i = 0; i < Core2.AppContext.Instance.CacheManager.Portfolios().Instruments.Count; i++)
+			for (int i = 0; i < global::Charting.UserSession.Current.Portfolios().Instruments.Count; i++)
 			{
-				group = Core2.AppContext.Instance.CacheManager.Portfolios().Instruments[i];
+				group = global::Charting.UserSession.Current.Portfolios().Instruments[i];
 				if (!group.SkipSymbolRegistration && !SkipMultiInstrumentCondition(group))
 				{
 					PortfolioTableItem newGroup = new PortfolioTableItem(group);

@@ -468,7 +468,7 @@ namespace Positions
 		public static void ShowClosePositionDialog(IPosition position, PlacedFrom Placed_from = default(PlacedFrom), Form owner = null, bool showNextTimeCheckbox = true, bool ignoreLockTrading = false, double? qtyToClose = null)
 		{
 			// The dialog is not opened while disconnected, since the close could not be sent.
-			if (AppContext.Instance.GetConnectionStatus().IsDisconnected())
+			if (global::Charting.UserSession.Current.IsDisconnected())
 			{
 				AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
 				return;

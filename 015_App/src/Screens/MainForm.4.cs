@@ -148,11 +148,11 @@ namespace Screens
 					Tooltiper.Instance.Tick();
 					if (_miInsertOrders != null)
 					{
-						_miInsertOrders.Enabled = (Core2.AppContext.Instance.AccountData.GetSelection().GetSelectedItems().Count > 0);
+						_miInsertOrders.Enabled = (SessionSelection.Current.GetSelectedItems().Count > 0);
 					}
 					if (_miInsertProtectiveOrders != null)
 					{
-						_miInsertProtectiveOrders.Enabled = (Core2.AppContext.Instance.AccountData.GetSelection().GetSelectedItems(true).Count > 0);
+						_miInsertProtectiveOrders.Enabled = (SessionSelection.Current.GetSelectedItems(true).Count > 0);
 					}
 					if (_quickOrdering != null)
 					{
@@ -160,11 +160,11 @@ namespace Screens
 					}
 					if (_miChart != null)
 					{
-						_miChart.Enabled = (Core2.AppContext.Instance.AccountData.GetSelection().GetSelectedItems().Count > 0);
+						_miChart.Enabled = (SessionSelection.Current.GetSelectedItems().Count > 0);
 					}
 					if (_miChartProtected != null)
 					{
-						_miChartProtected.Enabled = (Core2.AppContext.Instance.AccountData.GetSelection().GetSelectedItems(true).Count > 0);
+						_miChartProtected.Enabled = (SessionSelection.Current.GetSelectedItems(true).Count > 0);
 					}
 					if (_quickOrderingProtected != null)
 					{
@@ -261,7 +261,7 @@ namespace Screens
             strings.Add(new string[] { Charting.Localization2.Translate("OvernightMarginNotificationMessage.Overnight margin available:"), ovmarginAv.ToString("f2") });
 
             redText = string.Format(Localizer.GetString("OvernightMarginNotificationMessage.Warning",
-                new string[] { Core2.AppContext.Instance.GetHolidays().GetLastTradingTime(msg.Date.AddYears(4), Core2.AppContext.Instance.AccountData.DCache).ToShortTimeString() }, null));
+                new string[] { SessionHolidays.Current.GetLastTradingTime(msg.Date.AddYears(4), Core2.AppContext.Instance.AccountData.DCache).ToShortTimeString() }, null));
 
             caption = Charting.Localization2.Translate("OvernightMarginNotificationMessage.Overnight coeficient changing");
             // A negative overnight margin picks the long message, and zero or more picks the short

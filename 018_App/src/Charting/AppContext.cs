@@ -105,8 +105,6 @@ namespace Charting
 		}
 
 		public UserSession AccountData { get { return UserSession.Current; } }
-		/// <summary>The session whose connection the caller asks about (IsConnected / IsDisconnected()).</summary>
-		public UserSession GetConnectionStatus() { return UserSession.Current; }
 
 		/// <summary>
 		/// The user's connections (the application's connection list); null before it starts.
@@ -126,17 +124,6 @@ namespace Charting
 			string name = UserSession.Current.DCache?.RouteName;
 			Connections.ConnectionList connections = this.GetConnections();
 			return connections != null && !string.IsNullOrEmpty(name) ? connections[name] : null;
-		}
-
-		/// <summary>
-		/// The main connection's data manager.
-		/// </summary>
-		public static ConnectionReference MainConnection
-		{
-			get
-			{
-				return ConnectionReference.Main;
-			}
 		}
 
 		#endregion

@@ -35,7 +35,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	{
 		get
 		{
-			if (!FeatureToggles.IsDealerTerminal())
+			if (!TradeHistory.TerminalModeState.IsDealer)
 			{
 				// This offset applies to the non-dealer background image only. The dealer
 				// background is drawn unshifted.
@@ -276,7 +276,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			null,
 			drawBackground: false
 		);
-		if (FeatureToggles.IsDealerTerminal())
+		if (TradeHistory.TerminalModeState.IsDealer)
 		{
 			backgroundImageName = "g_login.login_background_dealerTerminal.png";
 		}
@@ -284,7 +284,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		{
 			backgroundImageName = "g_login.login_background.png";
 		}
-		logoPictureBox.Image = (Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap(FeatureToggles.IsDealerTerminal() ? "g_login.login_branding_dealerTerminal.png" : "g_login.login_branding.png", false);
+		logoPictureBox.Image = (Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap(TradeHistory.TerminalModeState.IsDealer ? "g_login.login_branding_dealerTerminal.png" : "g_login.login_branding.png", false);
 		guidePictureBox.Image = (Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap("g_login.guide.png", false);
 		savePasswordCheckBox.Font = Core2.AppContext2.Instance.GetFonts().DefaultFont;
 		savePasswordCheckBox.RenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
@@ -1448,7 +1448,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		logoPictureBox.Location = new Point(40, 30);
 		logoPictureBox.Name = "LogoPictureBox";
 		logoPictureBox.Size = new Size(200, 57);
-		logoPictureBox.SizeMode = FeatureToggles.IsDealerTerminal() ? PictureBoxSizeMode.CenterImage : PictureBoxSizeMode.StretchImage;
+		logoPictureBox.SizeMode = TradeHistory.TerminalModeState.IsDealer ? PictureBoxSizeMode.CenterImage : PictureBoxSizeMode.StretchImage;
 		logoPictureBox.TabIndex = 1;
 		logoPictureBox.TabStop = false;
 		logoPictureBox.BackColor = Color.Transparent;

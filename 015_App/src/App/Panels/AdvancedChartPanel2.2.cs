@@ -320,7 +320,7 @@ namespace App.Panels
             // Trading buttons are left out when the app is read-only or chart trading is disabled,
             // in addition to the ignore list.
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.mouseTrade)
-                && !FeatureToggles.IsReadOnly()
+                && !Utils.IsReadOnlyMode
                 && !AdvancedChart.TradingDisabled)
             {
                 //单鼠标下单按键
@@ -344,7 +344,7 @@ namespace App.Panels
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.oe)
-                && !FeatureToggles.IsReadOnly()
+                && !Utils.IsReadOnlyMode
                 && !AdvancedChart.TradingDisabled
                 )
             {

@@ -455,26 +455,26 @@ namespace App.Panels
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey25,
-					Id = TradingKey25
+					LocalizationKey = com.TalnoNor.Trading.cache.Comissions.CommissionItem.KEY_ShortSwapInfo,
+					Id = com.TalnoNor.Trading.cache.Comissions.CommissionItem.KEY_ShortSwapInfo
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey26,
-					Id = TradingKey26
+					LocalizationKey = com.TalnoNor.Trading.cache.Comissions.CommissionItem.KEY_SwapBuy,
+					Id = com.TalnoNor.Trading.cache.Comissions.CommissionItem.KEY_SwapBuy
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey27,
-					Id = TradingKey27
+					LocalizationKey = com.TalnoNor.Trading.cache.Comissions.CommissionItem.KEY_SwapSell,
+					Id = com.TalnoNor.Trading.cache.Comissions.CommissionItem.KEY_SwapSell
 				});
 				// This jump leaves SortIndex values unused between the first 27 trading rows and
 				// the rest. The first trading row takes 34, after the 34 general rows at 0 to 33,
-				// and TradingKey27 takes 60, so num is 61 here. The jump moves it to 91.
+				// and the 27th (the swap sell row) takes 60, so num is 61 here. The jump moves it to 91.
 				// AllowShortPositions gets 91, TradingKey28 to TradingKey40 get 92 to 104, and the
 				// schedule row gets 105. Adding or removing a row above this line shifts every
 				// later index by the same amount, including those past the gap.

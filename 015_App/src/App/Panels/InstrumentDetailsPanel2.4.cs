@@ -207,7 +207,7 @@ namespace App.Panels
                         SortIndex = i2 + 90,
                         LocalizationKey = locKey,
                         Id = feeTypes[i2],
-                        tooltipKey = string.IsNullOrEmpty(tooptipKey) ? Utils.GetToolTipFor(name) : tooptipKey
+                        tooltipKey = string.IsNullOrEmpty(tooptipKey) ? Utils.GetDescriptionKey(name) : tooptipKey
                     };
 
                     VerticalPanelDataProviderItem feeItem = null;
@@ -281,7 +281,7 @@ namespace App.Panels
                 // today. The saved-settings lookup below uses the bare key, so every occurrence of
                 // a period shares one setting.
                 item.Id = todayDayPeriodIndex + "." + key;
-                item.tooltipKey = Utils.GetToolTipFor(key);
+                item.tooltipKey = Utils.GetDescriptionKey(key);
                 VerticalPanelDataProviderItem pdItem = null;
                 if (sessionTypesItem != null)
                     if (sessionTypesItem.TryGetValue(key, out pdItem))
@@ -373,7 +373,7 @@ namespace App.Panels
                     // get no tooltip.
                     if (!string.IsNullOrEmpty(p.localizationKey) && p.localizationKey != "InstrumentDetailsPanel.OrderPerLotFixedPart")
                     {
-                        p.tooltipKey = Utils.GetToolTipFor(p.localizationKey);
+                        p.tooltipKey = Utils.GetDescriptionKey(p.localizationKey);
                         if (p.tooltipKey == "InstrumentDetailsPanel.ShortComissionInfo")
                         {
                             if (account != null)

@@ -44,8 +44,6 @@ namespace com.TalnoNor.Trading.util
         /// <summary>A date and time in the user's date-time format (the model overview's creation date column).</summary>
         public static string FormatDateTimeFromMillis(DateTime value) { return value.ToString(Utils.getDateTimeFormat()); }
 
-        public static string GetToolTipFor(string key) { return Utils.GetDescriptionKey(key); }
-
         /// <summary>
         /// The confirmation settings under the names the orders and positions panels pass by ref to
         /// their "do not ask again" check boxes: cancelling orders, reversing positions.
@@ -69,8 +67,6 @@ namespace com.TalnoNor.Trading.util
         public static DateTime Today() { return Utils.ServerTime.Date; }
 
         public static void LogWarn(string text) { Utils.WriteLogLine("WARN", text); }
-
-        public static void DumpError(Exception e) { Utils.LogException(e, null); }
 
         /// <summary>Ask before a trading idea is deleted (the dialog's "don't ask again" clears it).</summary>
         public static bool ConfirmIdeaDeletion = true;
@@ -165,8 +161,6 @@ namespace com.TalnoNor.Trading.util
 
         /// <summary>The program runs on Mono (the account performance series skips its server permission check there).</summary>
         public static readonly bool isRunningOnMono = Type.GetType("Mono.Runtime") != null;
-
-        public static void handleException(Exception e) { Utils.LogException(e, null); }
 
         /// <summary>
         /// A number stored as text with "." as the decimal point, whatever the user's culture.

@@ -59,7 +59,7 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			// The date tooltip is refreshed on every mouse move over the bar, not just over this
 			// panel, so the date stays current between redraws.
-			var serverTime = ApplicationContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, ApplicationContext.Instance.IceConnection.DCache);
+			var serverTime = ApplicationContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, global::Charting.UserSession.Current.DCache);
 			SetTooltip(serverTime);
 		}
 
@@ -88,7 +88,7 @@ namespace com.TalnoNor.Trading.controls.element
 
 		public override bool DrawPanel(Graphics gr, int leftBorder, bool shouldUpdateLocations)
 		{
-			var serverTime = ApplicationContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, ApplicationContext.Instance.IceConnection.DCache);
+			var serverTime = ApplicationContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, global::Charting.UserSession.Current.DCache);
 			SetTooltip(serverTime);
 			// The label is the time plus the zone prefix, for example "14:05:09 (UTC+01:00)".
 			var time = String.Concat(serverTime.ToString("HH:mm:ss"), GetTimeZoneLabel(ApplicationContext.Instance.GetSettings().GetTimeZone()));
@@ -397,7 +397,7 @@ namespace com.TalnoNor.Trading.controls.element
 			// FUNCTION_TRADING action is allowed.
 			TradingLockForStatusBarIsVisible
 				= !Localization.Localizer.HasKey("newStatusBar.lockTradingPanel")
-				  && ApplicationContext.Instance.IceConnection.IsFunctionAllowed("FUNCTION_TRADING", null);
+				  && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING", null);
 			// The lock is re-applied only in the Trading state and only after the last dialog
 			// result was true.
 			if (_connectionState == BrokerResponses.ConnectionState.Trading && _ignoreDialogAutoDockPnlStatusChange)
