@@ -111,9 +111,6 @@ public partial class AppContext2
 		return regions;
 	}
 
-	/// <summary>A localized text of the program (its translation of the key).</summary>
-	public string GetString(string key) { return global::Charting.Localization2.Translate(key); }
-
 	/// <summary>
 	/// The application's one-second UI timer the status bars refresh on (one for all, started on
 	/// first use on the thread that asks for it).

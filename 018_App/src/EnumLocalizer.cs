@@ -11,19 +11,9 @@ public class EnumLocalizer
 	{
 	}
 
-	public static string GetKey<T>(T value) where T : Enum
-	{
-		return EnumDescriptionExtensions.GetDescription<T>(value);
-	}
-
-	public static string ufo<T>(T value) where T : Enum
-	{
-		return EnumLocalizer.GetKey<T>(value);
-	}
-
 	public static string GetName<T>(T value) where T : Enum
 	{
-		return Charting.Localization2.Translate(EnumLocalizer.GetKey<T>(value));
+		return Charting.Localization2.Translate(EnumDescriptionExtensions.GetDescription<T>(value));
 	}
 
 	public static string GetText(Enum value)

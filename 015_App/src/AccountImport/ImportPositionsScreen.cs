@@ -246,7 +246,7 @@ namespace AccountImport
                     if (!String.IsNullOrEmpty(value))
                     {
                         var type = Enum.GetValues(typeof(ManualExecutionType)).Cast<ManualExecutionType>()
-                                                 .Where(x => x.ToDescription().ToLower() == value.ToLower());
+                                                 .Where(x => Core.Enums.EnumDescriptionExtensions.GetDescription(x).ToLower() == value.ToLower());
                         if (type != null && type.Count() > 0)
                         {
                             receivedBy = type.First();

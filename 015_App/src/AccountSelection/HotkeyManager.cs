@@ -66,7 +66,7 @@ namespace AccountSelection
 			LocalizeControls();
 			FillGrid();
 
-			if (com.TalnoNor.Trading.util.Utils.IsRestrictedMode)
+			if (FeatureToggles.IsRestrictedMode())
 				addIndicatorItem.Available = quickAddIndicatorItem.Available = false;
 
             // The first assignment computes visibility from the items still Available after

@@ -348,7 +348,7 @@ namespace Accounts
                 case 4:
                     return _basketOrder.GetBaseQuantity();
                 case 5:
-                    return OrderTypeText.GetText(_basketOrder.DisplayOrderType ?? _basketOrder.GetOrderType(), null);
+                    return OrderTypes.OrderTypeMapper.GetOrderTypeName(_basketOrder.DisplayOrderType ?? _basketOrder.GetOrderType(), null);
                 case 6:
                     // For order types 10031, 10034 and 10073 the price column shows 0. The label
                     // for column 6 renders 0 or less as blank.

@@ -177,7 +177,7 @@ namespace Accounts
                 if (orderHistory.OrderType == 0) {
                     return "";
                 } else {
-                    return OrderTypeText.GetText(orderHistory.OrderType, null);
+                    return OrderTypes.OrderTypeMapper.GetOrderTypeName(orderHistory.OrderType, null);
                 }
             case 7: // '\007'
                 // Picks the limit or stop field by order type; NaN when there is no order.

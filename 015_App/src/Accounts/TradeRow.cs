@@ -283,7 +283,7 @@ namespace Accounts
                 case COL_ORDER_TYPE:
                     // An order type of 0 means none and shows as empty text.
                     if (trade.OrderType != 0)
-                        return Instruments2.OrderTypeText.GetText(trade.OrderType, null);
+                        return OrderTypes.OrderTypeMapper.GetOrderTypeName(trade.OrderType, null);
                     return "";
                 case COL_INSTR_TYPE:
                     if (trade.Instrument != null)

@@ -1112,7 +1112,7 @@ namespace Accounts
 			{
 				// The chart column is shown only when settings exist and the user's extended field
 				// under the allow key equals the allow value exactly.
-				bool visible = Positions.WatchlistSettings.AdvancedChart != null && !string.IsNullOrEmpty(advancedChartAllowKey) && !string.IsNullOrEmpty(advancedChartAllowValue);
+				bool visible = Positions.WatchlistPanel.ExternalLink != null && !string.IsNullOrEmpty(advancedChartAllowKey) && !string.IsNullOrEmpty(advancedChartAllowValue);
 				if (visible)
 				{
 					Dictionary<string, string> extendedFields = MyAccount?.User?.UserExtendedFields;

@@ -11,11 +11,5 @@ namespace AppPaths
 		protected AppPaths()
 		{
 		}
-
-		public static string GetDefaultLayoutsPath()
-		{
-			return Localization2.DefaultWorkspacesPath;
-		}
-
 	}
 }

@@ -210,7 +210,7 @@ namespace DebugVisualization
 			base.WndProc(ref m);
 			// Message 134 with zero parameters is treated as the dialog losing activation; unless
 			// a tooltip is showing, any open edit is committed and the form closes like a popup.
-			if (m.Msg == 134 && !Actions.ToolTipManager.ToolTip.Visible && m.LParam == IntPtr.Zero && m.WParam == IntPtr.Zero)
+			if (m.Msg == 134 && !AdvancedControls.ToolTipForm.Instance.Visible && m.LParam == IntPtr.Zero && m.WParam == IntPtr.Zero)
 			{
 				if (GridData.IsEditing)
 				{

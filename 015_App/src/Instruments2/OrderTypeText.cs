@@ -7,13 +7,8 @@ namespace Instruments2
     /// </summary>
     public static class OrderTypeText
     {
-        public static string GetText(int orderType, string loc)
-        {
-            return OrderTypes.OrderTypeMapper.GetOrderTypeName(orderType, loc);
-        }
-
         /// <summary>The name of the type code the order book found for an order; null when it found none (the row then formats its own text).</summary>
-        public static string FromOrderTypeEntry(int? orderType) { return orderType.HasValue ? GetText(orderType.Value, null) : null; }
+        public static string FromOrderTypeEntry(int? orderType) { return orderType.HasValue ? OrderTypes.OrderTypeMapper.GetOrderTypeName(orderType.Value, null) : null; }
 
         /// <summary>The names of the codes, in their order, in the current language.</summary>
         public static string[] GetNames(int[] orderTypes)
@@ -21,7 +16,7 @@ namespace Instruments2
             string[] names = new string[orderTypes.Length];
             for (int i = 0; i < orderTypes.Length; i++)
             {
-                names[i] = GetText(orderTypes[i], null);
+                names[i] = OrderTypes.OrderTypeMapper.GetOrderTypeName(orderTypes[i], null);
             }
             return names;
         }

@@ -15,12 +15,6 @@ namespace Optimization
         /// <summary>The strategy instance the optimization's passes run on (TryPrepare builds it).</summary>
         internal TradingStrategy AlgorithmCopy { get; private set; }
 
-        /// <summary>An autonomous optimization runs (RunTest of an item in the optimization mode sets it).</summary>
-        internal bool IsOptimizing
-        {
-            get { return Utils.IsOptimizing; }
-        }
-
         /// <summary>The results of the item under optimization (null between runs).</summary>
         internal System.Collections.Generic.List<GridItem> ResultList
         {

@@ -165,7 +165,7 @@ namespace Optimization
                     RaiseEpochCompleted(algo);
                     // Checked after each report, so the last epoch is always reported before
                     // stopping.
-                    if (tester == null || tester.AlgorithmCopy == null || !tester.IsOptimizing || parameters.IsCancelled)
+                    if (tester == null || tester.AlgorithmCopy == null || !com.TalnoNor.Trading.util.Utils.IsOptimizing || parameters.IsCancelled)
                         break;
                 }
             }

@@ -178,7 +178,7 @@ namespace OrderEntry
 					if (param.GetOrderType() != null)
 					{
 						int typ = (int)param.GetOrderType();
-						var orderName = OrderTypeText.GetText(typ, null);
+						var orderName = OrderTypes.OrderTypeMapper.GetOrderTypeName(typ, null);
 
 						OrderParams ordertype = null;
 						// Looks up by display name first; if that fails, scans the registry by

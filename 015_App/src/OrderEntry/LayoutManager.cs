@@ -191,9 +191,9 @@ namespace OrderEntry
 
         private static string GetLayoutFilePath(string panelType, bool isDefault, bool createIfNotExist)
         {
-            if (!Directory.Exists(AppPaths.AppPaths.GetDefaultLayoutsPath()))
+            if (!Directory.Exists(global::Charting.Localization2.DefaultWorkspacesPath))
             {
-                Directory.CreateDirectory(AppPaths.AppPaths.GetDefaultLayoutsPath());
+                Directory.CreateDirectory(global::Charting.Localization2.DefaultWorkspacesPath);
             }
 
             string fileName;
@@ -204,19 +204,19 @@ namespace OrderEntry
             {
                 fileName = isDefault ? DealerDefaultPrefix : DealerFactoryPrefix;
                 fileName = fileName + "." + panelType + FileExtension;
-                fileName = Path.Combine(AppPaths.AppPaths.GetDefaultLayoutsPath(), fileName);
+                fileName = Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, fileName);
             }
             else if (TradeHistory.TerminalModeState.IsPortfolioManagement)
             {
                 fileName = isDefault ? PortfolioDefaultPrefix : PortfolioFactoryPrefix;
                 fileName = fileName + "." + panelType + FileExtension;
-                fileName = Path.Combine(AppPaths.AppPaths.GetDefaultLayoutsPath(), fileName);
+                fileName = Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, fileName);
             }
             else
             {
                 fileName = isDefault ? DefaultPrefix : FactoryPrefix;
                 fileName = fileName + "." + panelType + FileExtension;
-                fileName = Path.Combine(AppPaths.AppPaths.GetDefaultLayoutsPath(), fileName);
+                fileName = Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, fileName);
             }
 
             // Only the save paths pass true; reads never create a file, and GetNodes returns an

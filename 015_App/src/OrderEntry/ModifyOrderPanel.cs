@@ -1049,7 +1049,7 @@ namespace OrderEntry
 			if(careCommentTextBox.Text.Length == 0)
 			{
 				careCommentTextBox.SetTextBoxState(AdvancedTextBoxState.Error, null, false);
-				ErrorTipManager.SetError(careCommentTextBox, AppContext2.Instance.GetString("screen.error.title"), Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxError"), ErrorTipIcon.Error, true);
+				ErrorTipManager.SetError(careCommentTextBox, Charting.Localization2.Translate("screen.error.title"), Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxError"), ErrorTipIcon.Error, true);
 			}
 			else
 			{

@@ -135,7 +135,7 @@ namespace OrderEntry
         {
             base.Populate();
 
-            orderTypeValueLabel.Text = OrderTypeText.GetText(_modifyOrder.GetOrderType(), null);
+            orderTypeValueLabel.Text = OrderTypes.OrderTypeMapper.GetOrderTypeName(_modifyOrder.GetOrderType(), null);
             orderTypeValueLabel.Tag = _modifyOrder.GetOrderType();
             PopulateTifs(_modifyOrder.GetOrderType(), _modifyOrder.GetInstrument(), _modifyOrder.GetAccount().ToString(), _modifyOrder.GetTimeInForce(), false);
             tiffButtonList.Enabled = allowModifyTif;

@@ -636,7 +636,7 @@ namespace OrderEntry2
 			var orderRejectTooltip = new TooltipContent(headers, texts, TooltipType.OrderReject);
 			// The rejection is queued and its sound played only when tooltips are enabled, but it
 			// is always written to the event journal if one exists.
-			if (Utils.ShowTooltips)
+			if (GeneralSettings.ToolTipSettings.showToolTips)
 			{
 				dealTooltips.Enqueue(orderRejectTooltip);
 				global::App.Sounds.SoundManager.QueueSound("sound.orderRejected");
@@ -650,7 +650,7 @@ namespace OrderEntry2
 		}
 		public void ShowSystemTooltip(string localizeKey)
 		{
-			if (Utils.ShowTooltips == false)
+			if (GeneralSettings.ToolTipSettings.showToolTips == false)
 			{
 				return;
 			}
@@ -674,7 +674,7 @@ namespace OrderEntry2
 				dealTicketsPanel.ShowTooltip(tooltip);
 			}
 
-			if (Utils.ShowTooltips == false)
+			if (GeneralSettings.ToolTipSettings.showToolTips == false)
 			{
 				return;
 			}

@@ -17,8 +17,6 @@ namespace Positions
 	/// </summary>
 	public partial class PositionsPanel
 	{
-		// The user's session (the application context) the panel reads its settings and rights from.
-		private global::Trading.Core.AppContext Session { get { return Core2.AppContext.Instance; } }
 		// The close-all dialogs kept per owner (one dialog an owner).
 		private static Hashtable mutualClosingForms = new Hashtable();
 		private Dictionary<string, IPosition> _addedEventWaitingGroups = new Dictionary<string, IPosition>();

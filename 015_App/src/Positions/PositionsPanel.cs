@@ -257,7 +257,7 @@ namespace Positions
 						// Command buttons are refreshed only when the second action button is
 						// disabled and the account filter now matches, which lets a change in
 						// order state enable the buttons again.
-						bool flag2 = this.Session != null && !this.actionButton2.Enabled && AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed;
+						bool flag2 = global::Charting.AppContext.Instance != null && !this.actionButton2.Enabled && AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed;
 						if (flag2)
 						{
 							this.RefreshCommandButtons();
@@ -402,7 +402,7 @@ namespace Positions
 			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
-				ActionGate actionGate = this.Session.AccountData.GetAccountSelection();
+				ActionGate actionGate = global::Charting.AppContext.Instance.AccountData.GetAccountSelection();
 				// Positions whose account the action gate blocks, or that are not visible under the
 				// current filter, are never added, neither buffered nor shown.
 				bool flag2 = actionGate != null && actionGate.IsHiddenByMode(((BaseOrderPosition)position).GetAccount(), false);
@@ -424,7 +424,7 @@ namespace Positions
 							{
 								// The row is added first, then tagged and built; both later steps
 								// need the row returned here.
-								TableRow row = this.PositionStore.GetOrCreateRow(this.CreatePositionItem(position, this.Session.GetSettings()));
+								TableRow row = this.PositionStore.GetOrCreateRow(this.CreatePositionItem(position, global::Charting.AppContext.Instance.GetSettings()));
 								this.ApplyPositionTags(row, position);
 								this.BuildPositionRow(row);
 								bool flag5 = this.HasActiveOrder;

@@ -464,7 +464,7 @@ namespace Screens
 				for (int i = 0; i < Core2.AppContext.Instance.GetVendorConnectionManager().Connections.Count; i++)
 				{
 					if (Core2.AppContext.Instance.GetVendorConnectionManager().Connections[i].GetId() == cache.RouteName
-						&& Core2.AppContext.Instance.GetVendorConnectionManager().Connections[i].IsAuto())
+						&& com.TalnoNor.Trading.util.Utils.IsAutoReconnect)
 					{
 						Core2.AppContext.Instance.GetVendorConnectionManager().Connections[i]
 							.SetPasswordSecure(SecureStringHelper.ToSecureString(((Control)newPasswordTextBox).Text));

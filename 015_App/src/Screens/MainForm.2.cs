@@ -129,7 +129,7 @@ namespace Screens {
 			((PopupFormBase)Controls2.ShellServices.Current()).Localize();
 			com.TalnoNor.Trading.util.Utils.ResetCache();
 			ValidationResult.LoadReasonMessages();
-			ActionDispatcher.RelocalizeActions();
+			AccountLookup.ActionRegistry.ActionDispatcher.RelocalizeActions();
 			PanelTitles.Refresh();
 			Alerts.AlertCenter.LocalizeTexts();
 			com.TalnoNor.Trading.cache.Level1Calculator.LocalizeStatic();

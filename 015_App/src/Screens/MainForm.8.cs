@@ -625,7 +625,7 @@ namespace Screens
 			obj2 = PropertyItem.Find(properties, "rss_sources");
 			if (obj2 != null)
 			{
-				Core2.AppContext.Instance.GetSession().RssSources().Load(obj2.Value as string);
+				RssManagement.RssSourceList.Current.Load(obj2.Value as string);
 			}
 			if (!Utils.isWebTerminal)
 			{
@@ -636,7 +636,7 @@ namespace Screens
 			{
 				// These are unboxed straight to int, and any other stored type throws out of this
 				// method, since this part has no try.
-				RssManagement.RssUpdater.updateInterval = (int)obj2.Value;
+				RssManagement.UpdateChecker.CheckInterval = (int)obj2.Value;
 			}
 			obj2 = PropertyItem.Find(properties, "PingTimeOut");
 			if (obj2 != null)

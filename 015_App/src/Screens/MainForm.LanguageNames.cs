@@ -2,12 +2,6 @@ namespace Screens
 {
     public partial class MainForm
     {
-        /// <summary>The main window's command registry (AccountLookup.ActionRegistry, made by Initialize).</summary>
-        private static AccountLookup.ActionRegistry ActionDispatcher
-        {
-            get { return AccountLookup.ActionRegistry.ActionDispatcher; }
-        }
-
         /// <summary>
         /// The open panels' captions in the current language: each panel takes its caption key again, so the text it
         /// shows in its small mode is read anew.

@@ -330,7 +330,7 @@ namespace Screens
 			// ignored.
 			try
 			{
-				GlobalHooks.SetActive(true);
+				AccountSelection.KeyGestureParser.ShortcutsEnabled = true;
 			}
 			catch
 			{
@@ -458,7 +458,7 @@ namespace Screens
 		protected override void Destroy()
 		{
 			// Hooks are released first so no global input reaches a form that is being torn down.
-			GlobalHooks.SetActive(false);
+			AccountSelection.KeyGestureParser.ShortcutsEnabled = false;
 			base.Destroy();
 			if (notifyIcon != null)
 			{

@@ -24,11 +24,6 @@ namespace Screens
             return cache?.RouteName;
         }
 
-        public bool IsAuto()
-        {
-            return com.TalnoNor.Trading.util.Utils.IsAutoReconnect;
-        }
-
         public TradeServerType GetTradeServerType()
         {
             return connectionCount > 1 ? TradeServerType.Multi : TradeServerType.Single;

@@ -7,7 +7,6 @@ using Themes;
 using ThemeSettings = Session.SessionSettings;
 using PanelItem = MarketDepth.AccountDetailRow;
 using ValueChangedHandler = Events.SenderEventHandler;
-using static ChartStyles.LocalizeExtensions;
 
 namespace VerticalPanelProviders
 {
@@ -141,7 +140,7 @@ namespace VerticalPanelProviders
             for (int i = 0; i < this.VisibleItems.Count; i++)
             {
                 // The prefix is always followed by a space, even when it is empty.
-                this.VisibleItems[i].Title = this.VisibleItems[i].HeaderPrefix + " " + this.VisibleItems[i].NameKey.Localize();
+                this.VisibleItems[i].Title = this.VisibleItems[i].HeaderPrefix + " " + Charting.Localization2.Translate(this.VisibleItems[i].NameKey);
             }
         }
     }

@@ -28,11 +28,6 @@ namespace dm
 			}
 		}
 
-		public string GetString(string key)
-		{
-			return Charting.Localization2.Translate(key);
-		}
-
 		/// <summary>
 		/// Set while a panel is being created.
 		/// </summary>

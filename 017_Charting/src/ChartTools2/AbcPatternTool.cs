@@ -49,15 +49,15 @@ namespace ChartTools2 {
 				// Text and background colors are edited together as one ColorPair under the key
 				// "LableColors", and callBack reads that same key.
 				PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
-				labelColorsProperty.Caption = "chart.tools.labelcolors".Localize();
+				labelColorsProperty.Caption = Charting.Localization2.Translate("chart.tools.labelcolors");
 				labelColorsProperty.SortIndex = 33;
 				result.Add(labelColorsProperty);
 				// The label position is enabled only while the data format is Price (value 1).
 				// With None it stays disabled.
-				result.Add(new PropertyItem("chart.tools.label.labelLocation", (int)labelLocation, 185, "property.appearance"){ ArgAsObject = new ComboItem[] { new ComboItem("chart.tools.label.labelLocation.fixedLeft".Localize(), 0), new ComboItem("chart.tools.label.labelLocation.fixedRight".Localize(), 1), new ComboItem("chart.tools.label.labelLocation.floatingLeft".Localize(), 2), new ComboItem("chart.tools.label.labelLocation.floatingRight".Localize(), 3) }, SelectedIndex = 0, CompareValue = new int[] { 1 }, Enabled = dataFormat != DataFormat.None, SortIndex = 31 });
+				result.Add(new PropertyItem("chart.tools.label.labelLocation", (int)labelLocation, 185, "property.appearance"){ ArgAsObject = new ComboItem[] { new ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedLeft"), 0), new ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedRight"), 1), new ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingLeft"), 2), new ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingRight"), 3) }, SelectedIndex = 0, CompareValue = new int[] { 1 }, Enabled = dataFormat != DataFormat.None, SortIndex = 31 });
 				// Changing the data format re-evaluates the label-location property that depends
 				// on it.
-				result.Add(new PropertyItem("chart.tools.ABCPatern.DataFormat", (int)dataFormat, 185, "property.appearance"){ ArgAsObject = new ComboItem[] { new ComboItem("chart.tools.ABCPatern.DataFormat.None".Localize(), 0), new ComboItem("chart.tools.ABCPatern.DataFormat.Price".Localize(), 1) }, SelectedIndex = 0, DependentNames = { "chart.tools.label.labelLocation" }, SortIndex = 29 });
+				result.Add(new PropertyItem("chart.tools.ABCPatern.DataFormat", (int)dataFormat, 185, "property.appearance"){ ArgAsObject = new ComboItem[] { new ComboItem(Charting.Localization2.Translate("chart.tools.ABCPatern.DataFormat.None"), 0), new ComboItem(Charting.Localization2.Translate("chart.tools.ABCPatern.DataFormat.Price"), 1) }, SelectedIndex = 0, DependentNames = { "chart.tools.label.labelLocation" }, SortIndex = 29 });
 				return result;
 			}
 		}

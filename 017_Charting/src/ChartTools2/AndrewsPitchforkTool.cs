@@ -44,7 +44,7 @@ namespace ChartTools2 {
 				}, 187, "property.appearance") {
 					SortIndex = 11
 				};
-				rayStyleProperty.Caption = "property.chart.rayStyle".Localize();
+				rayStyleProperty.Caption = Charting.Localization2.Translate("property.chart.rayStyle");
 				result.Add(rayStyleProperty);
 			
 				return result;

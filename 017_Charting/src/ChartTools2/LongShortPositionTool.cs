@@ -141,7 +141,7 @@ namespace ChartTools2 {
 				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.CalculateBy", (int)positionCalculator.GetCalculateBy(), 185, "property.appearance") {
 					DependentNames = new List<string>() { "chart.tools.LongSortPositionTool.Qty", "chart.tools.LongSortPositionTool.RiskValue" },
 					SortIndex = index++,
-					ArgAsObject = new List<ComboItem> { new ComboItem("chart.tools.LongSortPositionTool.CalculateBy.AvailableFunds".Localize(), 0), new ComboItem("chart.tools.LongSortPositionTool.CalculateBy.SetQty".Localize(), 1) }.ToArray()
+					ArgAsObject = new List<ComboItem> { new ComboItem(Charting.Localization2.Translate("chart.tools.LongSortPositionTool.CalculateBy.AvailableFunds"), 0), new ComboItem(Charting.Localization2.Translate("chart.tools.LongSortPositionTool.CalculateBy.SetQty"), 1) }.ToArray()
 				});
 				PropertyItem qtyProperty = new PropertyItem("chart.tools.LongSortPositionTool.Qty", positionCalculator.GetQty(), 1, "property.appearance");
 				// Whole quantities only, from 1 up to int.MaxValue.
@@ -162,7 +162,7 @@ namespace ChartTools2 {
 				riskValueProperty.MinValue = 1E-09;
 				riskValueProperty.Increment = 1E-09;
 				riskValueProperty.MaxValue = 100;
-				riskValueProperty.Tooltip = "chart.tools.LongSortPositionTool.RiskValue.Tooltip".Localize();
+				riskValueProperty.Tooltip = Charting.Localization2.Translate("chart.tools.LongSortPositionTool.RiskValue.Tooltip");
 				riskValueProperty.SortIndex = index++;
 				riskValueProperty.Enabled = positionCalculator.GetCalculateBy() == PositionCalculator.CalculateBy.AvailableFunds;
 				riskValueProperty.CompareValue = (int)PositionCalculator.CalculateBy.AvailableFunds;

@@ -162,9 +162,9 @@ namespace Charting
                 TradeHistory.DataCache2 data = source == null ? null : source.GetVendorCatalog();
                 if (data != null)
                 {
-                    if (data.GetHistory() != null)
+                    if (HistoryCollection.Of(data) != null)
                     {
-                        tableSettings = ((CalculatorCatalog)data.GetHistory().GetCatalog()).FindInstrument(cashItem.InstrumentDescription);
+                        tableSettings = ((CalculatorCatalog)HistoryCollection.Of(data).GetCatalog()).FindInstrument(cashItem.InstrumentDescription);
                     }
                     else
                     {
@@ -687,10 +687,10 @@ namespace Charting
             if (cashItem == null || cashItem.Quotes == null) return null;
 
             TradeHistory.DataCache2 data = cashItem.Quotes.GetVendorCatalog();
-            if (data == null || data.GetHistory() == null) return null;
+            if (data == null || HistoryCollection.Of(data) == null) return null;
 
 
-            return data.GetHistory().GetCashCalculator();
+            return HistoryCollection.Of(data).GetCashCalculator();
         }
 
         /// <summary>

@@ -142,8 +142,8 @@ namespace Charting
                     GroupIndex = 0,
                     Value = new object[]
                 {
-                    new ComboItem("property.DockStyle.Left".Localize(), (int)DockStyle.Left),
-                    new ComboItem("property.DockStyle.Right".Localize(), (int)DockStyle.Right)
+                    new ComboItem(Charting.Localization2.Translate("property.DockStyle.Left"), (int)DockStyle.Left),
+                    new ComboItem(Charting.Localization2.Translate("property.DockStyle.Right"), (int)DockStyle.Right)
                 }
                 };
                 properties.Add(p);
@@ -235,7 +235,7 @@ namespace Charting
         public override void Localize()
         {
             base.Localize();
-            _loadingText = "chart.loadingTickData".Localize();
+            _loadingText = Charting.Localization2.Translate("chart.loadingTickData");
         }
 
         /// <summary>

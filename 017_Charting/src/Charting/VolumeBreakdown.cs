@@ -49,11 +49,11 @@ namespace Charting
                     // In ProfitLoss mode profit and loss are kept apart for split bars, and the
                     // net is their sum.
                     if (volumeMode != com.TalnoNor.Trading.cash.VolumeMode.ProfitLoss)
-                        vol = pair.Value.GetVolume(instrument, volumeMode, customAmount);
+                        vol = VolumeProfileRenderer.GetVolumeValue(pair.Value, instrument, volumeMode, customAmount);
                     else
                     {
-                        var profit = pair.Value.GetVolume(instrument, com.TalnoNor.Trading.cash.VolumeMode.Profit, customAmount);
-                        var loss = pair.Value.GetVolume(instrument, com.TalnoNor.Trading.cash.VolumeMode.Loss, customAmount);
+                        var profit = VolumeProfileRenderer.GetVolumeValue(pair.Value, instrument, com.TalnoNor.Trading.cash.VolumeMode.Profit, customAmount);
+                        var loss = VolumeProfileRenderer.GetVolumeValue(pair.Value, instrument, com.TalnoNor.Trading.cash.VolumeMode.Loss, customAmount);
 
                         buyValues[count] = profit;
                         sellValues[count] = loss;

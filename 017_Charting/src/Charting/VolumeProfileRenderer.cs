@@ -968,11 +968,11 @@ namespace Charting
 				return null;
 			}
 			TradeHistory.DataCache2 dataCache = dataSource.Quotes.GetVendorCatalog();
-			if (dataCache == null || dataCache.GetHistory() == null)
+			if (dataCache == null || HistoryCollection.Of(dataCache) == null)
 			{
 				return null;
 			}
-			return dataCache.GetHistory().GetProvider();
+			return HistoryCollection.Of(dataCache).GetProvider();
 		}
 		/// <summary>
 		/// Runs on a pool thread started by RequestLoad. History is fetched first and the profile

@@ -259,12 +259,3 @@ namespace Charting2
         }
     }
 }
-
-namespace AppHost
-{
-    /// <summary>The program's UI theme pieces the charts build their menus with.</summary>
-    public static class UiTheme
-    {
-        public static System.Windows.Forms.ToolStripRenderer CreateMenuRenderer() => App.Runtime.ThemedMenuRenderer.Instance;
-    }
-}

@@ -226,7 +226,7 @@ namespace Charting2
         {
             ContextMenuOverride = new ThemedContextMenuStrip
             {
-                Renderer = AppHost.UiTheme.CreateMenuRenderer()
+                Renderer = App.Runtime.ThemedMenuRenderer.Instance
             };
             // The check marks are not stored. They are recomputed from chart state each time the
             // menu opens.

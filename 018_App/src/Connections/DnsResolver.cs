@@ -27,11 +27,11 @@ namespace Connections
             }
             catch (SocketException)
             {
-                $"Cannot resolve hostName: {hostName}".Log();
+                Utils.Log($"Cannot resolve hostName: {hostName}");
             }
             catch (Exception ex)
             {
-                ex.Log();
+                Utils.Log(ex);
             }
 
             return hostName;

@@ -364,7 +364,7 @@ namespace App.AutoTrading
 
 			if (strategiesTable != null)
 			{
-				var strategiesTableElement = AppGlobals.XmlDocument.CreateElement("strategiesTable");
+				var strategiesTableElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("strategiesTable");
 				strategiesTableElement.AppendChild(strategiesTable.BuildXml(isCommon));
 
 				element.AppendChild(strategiesTableElement);
@@ -372,7 +372,7 @@ namespace App.AutoTrading
 
 			if (positionsPanel != null)
 			{
-				var positionsPanelElement = AppGlobals.XmlDocument.CreateElement("positionsPanel");
+				var positionsPanelElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("positionsPanel");
 				positionsPanelElement.AppendChild(positionsPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 
 				element.AppendChild(positionsPanelElement);
@@ -380,7 +380,7 @@ namespace App.AutoTrading
 
 			if (ordersPanel != null)
 			{
-				var ordersPanelElement = AppGlobals.XmlDocument.CreateElement("ordersPanel");
+				var ordersPanelElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("ordersPanel");
 				ordersPanelElement.AppendChild(ordersPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 
 				element.AppendChild(ordersPanelElement);
@@ -388,7 +388,7 @@ namespace App.AutoTrading
 
 			if (logPanel != null)
 			{
-				var logPanelElement = AppGlobals.XmlDocument.CreateElement("logPanel");
+				var logPanelElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("logPanel");
 				logPanelElement.AppendChild(logPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 
 				element.AppendChild(logPanelElement);
@@ -396,7 +396,7 @@ namespace App.AutoTrading
 
 			if (tradeHistoryPanel != null)
 			{
-				var tradeHistoryPanelElement = AppGlobals.XmlDocument.CreateElement("tradeHistoryPanel");
+				var tradeHistoryPanelElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("tradeHistoryPanel");
 				tradeHistoryPanelElement.AppendChild(tradeHistoryPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 
 				element.AppendChild(tradeHistoryPanelElement);
@@ -404,7 +404,7 @@ namespace App.AutoTrading
 
 			if (orderBookPanel != null)
 			{
-				var orderBookPanelElement = AppGlobals.XmlDocument.CreateElement("orderBookPanel");
+				var orderBookPanelElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("orderBookPanel");
 				orderBookPanelElement.AppendChild(orderBookPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 
 				element.AppendChild(orderBookPanelElement);
@@ -412,7 +412,7 @@ namespace App.AutoTrading
 
 			if (backtesterPanel != null)
 			{
-				var backtesterPanelElement = AppGlobals.XmlDocument.CreateElement("backtesterPanel");
+				var backtesterPanelElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("backtesterPanel");
 				backtesterPanelElement.AppendChild(backtesterPanel.GetXmlSettings(isCommon, allowHidden, isTemplate));
 
 				element.AppendChild(backtesterPanelElement);

@@ -156,7 +156,7 @@ namespace App.Binding
             // The form follows caller changes of whichever settings group is active for this mode.
             if (Utils.IsKpcEnabled)
             {
-                KpcWorkspace.Settings.CallerChanged += new CallerChangedHandler(this.OnCallerChanged);
+                ProgramSettingsGroup.Main.CallerChanged += new CallerChangedHandler(this.OnCallerChanged);
             }
             else
             {
@@ -511,7 +511,7 @@ namespace App.Binding
             ISettingsGroup settingsGroup = MainForm.Settings;
             if (Utils.IsKpcEnabled)
             {
-                settingsGroup = KpcWorkspace.Settings;
+                settingsGroup = ProgramSettingsGroup.Main;
             }
             HashSet<string> hashSet = new HashSet<string>();
             if (Utils.IsKpcEnabled)

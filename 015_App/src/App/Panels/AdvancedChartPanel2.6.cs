@@ -248,7 +248,7 @@ namespace App.Panels
 					this.IsLogScaleEnabled = !this.IsLogScaleEnabled;
 					break;
 				case ScreenAction.IsTradingFlag:
-					return !Utils.SingleOrderMode && !Utils.IsReadOnlyMode && RssManagement.AppContext.ScriptFoundry != null &&
+					return !Utils.SingleOrderMode && !Utils.IsReadOnlyMode && Builder.BuilderManager.Instance != null &&
 					       Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER");
 				case ScreenAction.ShowEditOrderHandler:
 					var order = parameters["order"] as Order;

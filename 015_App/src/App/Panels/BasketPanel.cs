@@ -2046,7 +2046,7 @@ namespace App.Panels
                                     var names = new List<string>();
                                     for (var k = 0; k < types.Count; k++)
                                     {
-                                        names.Add(OrderTypeText.GetText(types[k], null));
+                                        names.Add(OrderTypes.OrderTypeMapper.GetOrderTypeName(types[k], null));
                                     }
 
                                     strItems = names.ToArray();
@@ -2837,7 +2837,7 @@ namespace App.Panels
                                                                                      OrderEntryPanelKind.Default);
                         for (var i = 0; i < orderTypes.Count; i++)
                         {
-                            comboItems.Add(new Utils.ComboItem(OrderTypeText.GetText(orderTypes[i], null), orderTypes[i]));
+                            comboItems.Add(new Utils.ComboItem(OrderTypes.OrderTypeMapper.GetOrderTypeName(orderTypes[i], null), orderTypes[i]));
                         }
 
                         for (var i = 0; i < comboItems.Count; i++)

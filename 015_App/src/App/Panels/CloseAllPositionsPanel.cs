@@ -190,11 +190,11 @@ namespace App.Panels
                                         // plain stop-loss check, since both match the same
                                         // stop-loss order id.
                                         if (inOrder.GetStopLossOrder() != null && inOrder.GetStopLossOrder().GetId() == item.GetId() && inOrder.GetStopLossOrder().GetOrderType() == Instruments2.OrderType.OCO_SL_PARTIAL_FILL)
-                                            return Instruments2.OrderTypeText.GetText(Instruments2.OrderType.OCO_SL_PARTIAL_FILL, null);
+                                            return OrderTypes.OrderTypeMapper.GetOrderTypeName(Instruments2.OrderType.OCO_SL_PARTIAL_FILL, null);
                                         if (inOrder.GetStopLossOrder() != null && inOrder.GetStopLossOrder().GetId() == item.GetId())
-                                            return Instruments2.OrderTypeText.GetText(Instruments2.OrderType.OCO_SL, null);
+                                            return OrderTypes.OrderTypeMapper.GetOrderTypeName(Instruments2.OrderType.OCO_SL, null);
                                         if (inOrder.GetTakeProfitOrder() != null && inOrder.GetTakeProfitOrder().GetId() == item.GetId())
-                                            return Instruments2.OrderTypeText.GetText(Instruments2.OrderType.OCO_PL, null);
+                                            return OrderTypes.OrderTypeMapper.GetOrderTypeName(Instruments2.OrderType.OCO_PL, null);
                                     }
                                 }
                             }
@@ -202,7 +202,7 @@ namespace App.Panels
                             // own order type; positions get an empty string.
                             var b = item as Order;
                             if (b != null)
-                                return Instruments2.OrderTypeText.GetText(b.GetOrderType(), null);
+                                return OrderTypes.OrderTypeMapper.GetOrderTypeName(b.GetOrderType(), null);
 
                         }
                         return string.Empty;
@@ -267,7 +267,7 @@ namespace App.Panels
                         var oco = item as Order;
                         // Non-orders return the integer -1, while orders return their type text,
                         // so this column mixes value types.
-                        return oco != null ? (object)Instruments2.OrderTypeText.GetText(oco.GetOrderType(), null) : -1;
+                        return oco != null ? (object)OrderTypes.OrderTypeMapper.GetOrderTypeName(oco.GetOrderType(), null) : -1;
                     case 10:
                         return item.ProductCategory;
                     default:

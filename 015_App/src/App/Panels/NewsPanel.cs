@@ -251,7 +251,7 @@ namespace App.Panels
 
 			// Read state comes from the read-news store, so stories stay marked as read after a
 			// reload. Live pushes also update the read info, while bulk loads do not.
-			if (item != null && Core2.ReadNewsStore.IsRead(news))
+			if (item != null && TradeHistory.NewsSubscriptions.IsRead(news))
 			{
 				item.ApplyReadState(true, isUpdateReadedInfo, true);
 			}

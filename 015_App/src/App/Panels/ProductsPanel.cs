@@ -32,7 +32,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 	{
 		get
 		{
-			if (!Utils.IsRestrictedMode)
+			if (!FeatureToggles.IsRestrictedMode())
 			{
 				return DisplayModeResolver.Resolve("NAME_PRODUCTS_PANEL", null) == PanelState.Enabled;
 			}

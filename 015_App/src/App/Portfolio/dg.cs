@@ -254,7 +254,7 @@ namespace App.Portfolio
             // Only simple message boxes are handled, and none are shown in read-only mode. The
             // table must hold the message, caption, yes and no texts and an Action under "action";
             // that action runs only on Yes.
-            if (type == ScreenAction.MESSAGE_BOX_SIMPLE && !Application2.Instance.GlobalSettings.Instance.IsReadOnlyMode)
+            if (type == ScreenAction.MESSAGE_BOX_SIMPLE && !TalnoNor.Workspaces.WorkspaceGlobalSettings.Shared.Instance.IsReadOnlyMode)
             {
                 bool showInFuture = false;
                 if (AdvancedMessageBox.ShowWithButtonTexts((string)parameters["message"],

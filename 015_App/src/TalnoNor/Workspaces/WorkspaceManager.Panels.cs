@@ -5,12 +5,6 @@ namespace TalnoNor.Workspaces
 {
     public partial class WorkspaceManager
     {
-        /// <summary>The terminal-wide settings the panels read through the manager (read-only mode).</summary>
-        public WorkspaceGlobalSettings GlobalSettings
-        {
-            get { return WorkspaceGlobalSettings.Shared; }
-        }
-
         /// <summary>
         /// Places a panel in the active workspace unless that workspace holds it already (as the panel access opens
         /// its panels): shown when activate is set. The third flag (a floating placement) is taken and not read: the

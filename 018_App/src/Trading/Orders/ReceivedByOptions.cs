@@ -37,7 +37,7 @@ namespace Trading.Orders
 
 		public static string GetChoiceText(MessengerType choice)
 		{
-			return EnumLocalizer.ufo<MessengerType>(choice);
+			return global::Core.Enums.EnumDescriptionExtensions.GetDescription<MessengerType>(choice);
 		}
 
 		public static int? ResolveReceivedBy(App.Messages.OrderMessageBase pTable)

@@ -4,21 +4,10 @@ using TradeHistory;
 namespace com.TalnoNor.Trading.util
 {
     /// <summary>
-    /// Small helpers called on a value: a text or an exception written to the program log
-    /// ("...".Log(), ex.Log()), a number read from report text, a user time in server terms.
+    /// Small helpers called on a value: a number read from report text, a user time in server terms.
     /// </summary>
     public static class Extensions
     {
-        public static void Log(this string text)
-        {
-            Utils.Log(text);
-        }
-
-        public static void Log(this Exception e)
-        {
-            Utils.Log(e);
-        }
-
         /// <summary>
         /// The number in a report cell ("." or "," as the decimal point). With orZero an empty or
         /// unreadable text gives 0 instead of a FormatException.

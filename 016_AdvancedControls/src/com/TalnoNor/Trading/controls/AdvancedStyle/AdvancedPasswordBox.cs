@@ -75,8 +75,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             // Must run before UpdateShowPasswordImage below, which reads the bitmaps loaded here.
             ThemeChanged();
 
-            _showPasswordOffToolTip = Terminal.Instance.GetString("AdvancedPasswordBoxWPF.showPasswordOff.ToolTip");
-            _showPasswordOnToolTip = Terminal.Instance.GetString("AdvancedPasswordBoxWPF.showPasswordOn.ToolTip");
+            _showPasswordOffToolTip = Charting.Localization2.Translate("AdvancedPasswordBoxWPF.showPasswordOff.ToolTip");
+            _showPasswordOnToolTip = Charting.Localization2.Translate("AdvancedPasswordBoxWPF.showPasswordOn.ToolTip");
 
             _showPasswordPictureBox.Size = new Size(16, 15);
             _showPasswordPictureBox.SizeMode = PictureBoxSizeMode.CenterImage;
