@@ -2,10 +2,10 @@ using Charting;
 using TradeHistory;
 
 /// <summary>
-/// The same answers as FeatureFlags under the other name the panels use; FeatureToggles.FeatureFlags
-/// is the current UserSession. The switches below say which parts of the terminal this build and
-/// terminal mode show: the dealer (back-office) terminal, read-only mode, the trading functions the
-/// server allows. A plain trading terminal shows every part; nothing is hidden or restricted.
+/// The same answers as FeatureFlags under the other name the panels use. The switches below say
+/// which parts of the terminal this build and terminal mode show: the dealer (back-office) terminal,
+/// read-only mode, the trading functions the server allows. A plain trading terminal shows every
+/// part; nothing is hidden or restricted.
 /// </summary>
 public class FeatureToggles : global::FeatureFlags
 {
@@ -17,9 +17,6 @@ public class FeatureToggles : global::FeatureFlags
 	/// The one instance, for the panels that keep the switches as a member (ApplicationPanelBase.FeatureToggles).
 	/// </summary>
 	public static readonly FeatureToggles Current = new FeatureToggles();
-
-	public static UserSession FeatureFlags { get { return UserSession.Current; } }
-	public static UserSession AccountData { get { return UserSession.Current; } }
 
 	#region terminal mode
 

@@ -999,7 +999,7 @@ namespace BuilderPanels
 
                     Indicators.ScriptIndicator act = null;
 
-                    act = FindIndicatorModule(nam, FeatureToggles.FeatureFlags);
+                    act = FindIndicatorModule(nam, global::Charting.UserSession.Current);
                     if (act == null)
                     {
                         Indicators.IScriptItem ind = null;

@@ -158,7 +158,7 @@ namespace BuilderPanels
 			PopupMenu.Items.Add(showSLTPMI);
 			// The SL/TP toggle is shown only when the feature flag supports FUNCTION_SLTP;
 			// ShowSlTpOrders also checks that flag, so a hidden item never enables SL/TP rows.
-			showSLTPMI.Visible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", (Account)null);
+			showSLTPMI.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", (Account)null);
 			showSLTPMI.Checked = true;
 			BuildPopupMenu(false);
 			HelpTopic = "builder.ordersPanel.helpIndex";
@@ -171,7 +171,7 @@ namespace BuilderPanels
 			get
 			{
 				ToolStripMenuItem item = GetMenuCommandById("panel.orders.menu.Show_SL/TP");
-				return FeatureToggles != null && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", (Account)null) && item != null && item.Checked;
+				return FeatureToggles != null && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", (Account)null) && item != null && item.Checked;
 			}
 		}
 		public void OnShowSlTpToggled(Object sender, EventArgs e)

@@ -487,7 +487,7 @@ namespace ExternalComponentPanels
                 return;
 
             //get account from account list
-            Account account = FeatureToggles.FeatureFlags.GetAccountCache().FindAccount(s); // (the repository's lookup by the account's id)
+            Account account = global::Charting.UserSession.Current.GetAccountCache().FindAccount(s); // (the repository's lookup by the account's id)
             if (account != null)
             {
                 // An unknown account key is ignored, so no empty link is sent out.

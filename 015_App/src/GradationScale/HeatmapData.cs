@@ -45,7 +45,7 @@ namespace GradationScale
         /// </summary>
         public static void CleanListAndCacheInformation(IEnumerable<Trading.CustomLists.CustomList> lists, global::FeatureToggles toggles, CancellationToken cancellation)
         {
-            TradeHistory.DataCache2 dataCache = toggles == null ? null : global::FeatureToggles.AccountData?.DCache;
+            TradeHistory.DataCache2 dataCache = toggles == null ? null : global::Charting.UserSession.Current?.DCache;
             Algorithms.AlgorithmCache algorithms = dataCache?.marketDepthCache;
             if (algorithms == null)
                 return;

@@ -109,7 +109,7 @@ namespace Positions
             this.kfa.Height = 34;
             this.kfa.Padding = new global::System.Windows.Forms.Padding(0, 8, 0, 0);
             base.Controls.Add(this.kfa);
-            this.kew = new AccountLookup.AdvancedSymbolLookup(AccountLookup.InstrumentFilter.Create(Data2.InstrumentSortType.BySymbol, null), FeatureToggles.FeatureFlags, ChartPane.AggressorBalance, null);
+            this.kew = new AccountLookup.AdvancedSymbolLookup(AccountLookup.InstrumentFilter.Create(Data2.InstrumentSortType.BySymbol, null), global::Charting.UserSession.Current, ChartPane.AggressorBalance, null);
             this.kew.SymbolChanged += this.OnSymbolChanged;
             this.kew.SetBounds(8, 8, 150, 21);
             this.kfa.Controls.Add(this.kew);
@@ -561,7 +561,7 @@ namespace Positions
                 {
                     return;
                 }
-                if (this.kew.IsEmpty && this.FeatureToggles != null && FeatureToggles.FeatureFlags != null)
+                if (this.kew.IsEmpty && this.FeatureToggles != null && global::Charting.UserSession.Current != null)
                 {
                     this.kew.ResetLookup(null, false);
                 }

@@ -126,7 +126,7 @@ namespace Positions
       this.showEmptyBalances = true;
       // The gate must exist before jbInit runs, because CreateToolBar calls FillFilterTypes, which
       // reads its mode to pick the initial combo entry.
-      this.dataFilter = new ActionGate(FeatureToggles.FeatureFlags);
+      this.dataFilter = new ActionGate(global::Charting.UserSession.Current);
       ActionGate.SetCurrent(this.dataFilter);
       this.dataFilter.SetMode(ActionGate.GetDefaultMode());
       this.dataFilter.AddActiveFiltersChangedHandler(new Action<bool>(this.OnActiveFiltersChanged));
@@ -167,7 +167,7 @@ namespace Positions
       {
         // Shown only when phone dealing is allowed and user administration is allowed with no
         // specific account.
-        this.phoneDealCheckControl.CheckVisible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN", null);
+        this.phoneDealCheckControl.CheckVisible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PHONEDEALER") && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN", null);
       }
 
       if (this.PositionStore == null)
@@ -299,7 +299,7 @@ namespace Positions
 
       if (this.FeatureToggles != null)
       {
-        this.phoneDealCheckControl.CheckVisible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN", null);
+        this.phoneDealCheckControl.CheckVisible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PHONEDEALER") && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN", null);
       }
 
       this.ProcessHotkeysMenu();
@@ -647,7 +647,7 @@ namespace Positions
       {
         // Re-read on every reload, so a change to the TERMINAL_HTML permission takes effect on the
         // next reload.
-        this.showEmptyBalances = !FeatureToggles.FeatureFlags.IsFunctionAllowed("TERMINAL_HTML");
+        this.showEmptyBalances = !global::Charting.UserSession.Current.IsFunctionAllowed("TERMINAL_HTML");
         List<Account> accounts = this.GetAccounts();
         switch (this.CurrentPanelMode)
         {
@@ -765,7 +765,7 @@ namespace Positions
 
     protected virtual List<Account> GetAccounts()
     {
-      return FeatureToggles.FeatureFlags.GetAccountCache().GetFilteredAccounts(true, true, false);
+      return global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(true, true, false);
     }
 
     /// <inheritdoc />
@@ -1083,12 +1083,12 @@ namespace Positions
     {
       if (this.FeatureToggles != null)
       {
-        FeatureToggles.FeatureFlags.GetAccountCache()
+        global::Charting.UserSession.Current.GetAccountCache()
           .AccountAdded += new AccountEventHandler(this.MultiDataCache_OnAddAccountEvent);
-        FeatureToggles.FeatureFlags.GetAccountCache()
+        global::Charting.UserSession.Current.GetAccountCache()
           .AccountRemoved += new AccountEventHandler(this.OnAccountRemoved);
 
-        FeatureToggles.FeatureFlags.AddConnectionStateHandler(new Action(this.UpdateAccountLinking));
+        global::Charting.UserSession.Current.AddConnectionStateHandler(new Action(this.UpdateAccountLinking));
       }
       ActionGate.StateUpdated += new Action(this.OnDataCacheRefresh);
       base.OnConnectToCore();
@@ -1101,12 +1101,12 @@ namespace Positions
       // method.
       if (this.FeatureToggles != null)
       {
-        FeatureToggles.FeatureFlags.GetAccountCache()
+        global::Charting.UserSession.Current.GetAccountCache()
           .AccountAdded -= new AccountEventHandler(this.MultiDataCache_OnAddAccountEvent);
-        FeatureToggles.FeatureFlags.GetAccountCache()
+        global::Charting.UserSession.Current.GetAccountCache()
           .AccountRemoved -= new AccountEventHandler(this.OnAccountRemoved);
 
-        FeatureToggles.FeatureFlags.RemoveConnectionStateHandler(new Action(this.UpdateAccountLinking));
+        global::Charting.UserSession.Current.RemoveConnectionStateHandler(new Action(this.UpdateAccountLinking));
       }
       ActionGate.StateUpdated -= new Action(this.OnDataCacheRefresh);
       base.OnDisconnectFromCore();
@@ -1120,9 +1120,9 @@ namespace Positions
         base.preparePopup();
 
         ToolStripMenuItem item = this.GetMenuCommandById("panel.accounts.menu.ImportAccountOperations");
-        item.Visible = FeatureToggles.FeatureFlags.DCache.Rules.isAllowedForMyUser("FUNCTION_FUNDING");
+        item.Visible = global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_FUNDING");
         item.Enabled = true;
-        this.usersAdminSeparator.Visible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN");
+        this.usersAdminSeparator.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN");
       }
       catch { }
     }

@@ -754,9 +754,9 @@ namespace Positions
 		protected override void OnConnectToCore()
 		{
 			base.OnConnectToCore();
-			FeatureToggles.FeatureFlags.GetEventLog().EntryAdded += new OrderTypes.EventCallback(AddEvent);
-			FeatureToggles.FeatureFlags.GetEventLog().EntryRemoved += new Trading.Orders.TextHandler(RemoveEvent);
-			FeatureToggles.FeatureFlags.GetEventLog().LogCleared += new Trading.Orders.NotifyHandler(ClearEvents);
+			global::Charting.UserSession.Current.GetEventLog().EntryAdded += new OrderTypes.EventCallback(AddEvent);
+			global::Charting.UserSession.Current.GetEventLog().EntryRemoved += new Trading.Orders.TextHandler(RemoveEvent);
+			global::Charting.UserSession.Current.GetEventLog().LogCleared += new Trading.Orders.NotifyHandler(ClearEvents);
 		}
 
 		protected override void OnDisconnectFromCore()
@@ -764,9 +764,9 @@ namespace Positions
 			base.OnDisconnectFromCore();
 			if (FeatureToggles != null)
 			{
-				FeatureToggles.FeatureFlags.GetEventLog().EntryAdded -= new OrderTypes.EventCallback(AddEvent);
-				FeatureToggles.FeatureFlags.GetEventLog().EntryRemoved -= new Trading.Orders.TextHandler(RemoveEvent);
-				FeatureToggles.FeatureFlags.GetEventLog().LogCleared -= new Trading.Orders.NotifyHandler(ClearEvents);
+				global::Charting.UserSession.Current.GetEventLog().EntryAdded -= new OrderTypes.EventCallback(AddEvent);
+				global::Charting.UserSession.Current.GetEventLog().EntryRemoved -= new Trading.Orders.TextHandler(RemoveEvent);
+				global::Charting.UserSession.Current.GetEventLog().LogCleared -= new Trading.Orders.NotifyHandler(ClearEvents);
 			}
 		}
 
@@ -845,7 +845,7 @@ namespace Positions
 
 		private void LoadEvents(DateRangeChangedArgs prms, CancellationToken cancellationToken)
 		{
-			List<AlertMessage> list = FeatureToggles.FeatureFlags.GetEventLog().GetEvents(prms.StartTime, prms.EndTime, prms.Categories);
+			List<AlertMessage> list = global::Charting.UserSession.Current.GetEventLog().GetEvents(prms.StartTime, prms.EndTime, prms.Categories);
 			// The query itself can't be interrupted, so cancellation is checked after it returns
 			// and again before each row.
 			if (cancellationToken.IsCancellationRequested)

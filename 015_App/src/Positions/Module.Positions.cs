@@ -60,7 +60,7 @@ namespace Positions
             // override whatever the button refresh left on shared items.
             UpdateButtonStates();
 
-            bool fifoMode = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
+            bool fifoMode = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
 
             var protectiveOrdersIsAllowed = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("PROTECTIVE_ORDERS");
             
@@ -304,7 +304,7 @@ namespace Positions
                 {
                     // Mutual close requires three things: the selection must qualify, the feature
                     // must be allowed, and the close check for the selection must pass.
-                    menuCommandMutual.Enabled = MutualClosingForm.CanMutuallyClose(selectedRows) && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE", (Account)null) && closeCheck.IsBlocked;
+                    menuCommandMutual.Enabled = MutualClosingForm.CanMutuallyClose(selectedRows) && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE", (Account)null) && closeCheck.IsBlocked;
                 }
                 var listGroupBy = new List<long>();
                 var hasMamPositions = false;
@@ -337,7 +337,7 @@ namespace Positions
                     // row itself is null.
                     if (point != null && point.Position != null)
                     {
-                        var closePositionsEnable = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", (Account)null);
+                        var closePositionsEnable = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", (Account)null);
                         // The group submenu is rebuilt from scratch on every opening, so click
                         // handlers are never attached twice to old items.
                         menuItemCloseAllForGroup.DropDownItems.Clear();

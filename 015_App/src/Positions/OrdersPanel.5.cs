@@ -209,7 +209,7 @@ namespace Positions
                 {
                     ExecuteMenuItemTagToolStripMenuItem.Enabled = orderGroups.Count == 1 && !isBracketsSelected;
                     ExecuteMenuItemTagToolStripMenuItem.ToolTipText = "";
-                    ExecuteMenuItemTagToolStripMenuItem.Visible = cmdModifyOrder.IsBlocked && orderGroups.Count > 0 && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null) && !Localization.Localizer.IsHidden(ExecuteMenuItemTagToolStripMenuItem.Tag.ToString());
+                    ExecuteMenuItemTagToolStripMenuItem.Visible = cmdModifyOrder.IsBlocked && orderGroups.Count > 0 && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MAM", null) && !Localization.Localizer.IsHidden(ExecuteMenuItemTagToolStripMenuItem.Tag.ToString());
                 }
                 if (dropDownMenu != null)
                 {
@@ -287,7 +287,7 @@ namespace Positions
                     // Submenu entries are rebuilt on every opening; clearing first keeps entries
                     // and click handlers from piling up across openings.
                     ExecuteMenuItemMamTagToolStripMenuItem.DropDownItems.Clear();
-                    if (orderGroups.Count == 0 || !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null))
+                    if (orderGroups.Count == 0 || !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MAM", null))
                     {
                         ExecuteMenuItemMamTagToolStripMenuItem.Visible = false;
                     }
@@ -326,12 +326,12 @@ namespace Positions
                     ValidationResult group0res = AccountFilterEvaluator.Evaluate(
                         new Core2.AccountFilter(new List<Account>() { (orderClicked as TradeOrder).GetAccount() }, (orderClicked as TradeOrder).GetInstrument(), 
                             orderClicked.GetSide(), (orderClicked as TradeOrder).GetRoute()));
-                    if (orderClicked != null && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null) && group0res.IsAllowed)
+                    if (orderClicked != null && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MAM", null) && group0res.IsAllowed)
                     {
                         // Group cancel items are shown when positions are tracked by instrument,
                         // or when closing positions is not disabled by the feature flag.
                         bool onlyChanged = (orderClicked as TradeOrder).Instrument.TradingPositionType == TradingPositionType.ByInstrument ||
-                            !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null);
+                            !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null);
 
                         CancelMenuItemTagToolStripMenuItem.DropDownItems.Clear();
                         if (orderGroups.Count == 0)

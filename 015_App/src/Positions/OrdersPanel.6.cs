@@ -140,7 +140,7 @@ namespace Positions
 		/// </summary>
 		public override void callBack(ArrayList properties)
 		{
-			if (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", (Account)null))
+			if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", (Account)null))
 			{
 				try
 				{
@@ -230,7 +230,7 @@ namespace Positions
 			{
 				var arrayList = base.Properties;
 				bool flag = false;
-				if (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", (Account)null))
+				if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", (Account)null))
 				{
 					ToolStripMenuItem menuCommandById = GetMenuCommandById("panel.orders.menu.Show_SL/TP");
 					if (menuCommandById != null)
@@ -551,7 +551,7 @@ namespace Positions
             {
                 return;
             }
-            if (!FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SHOW_ORDERS", (Account)null))
+            if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_ORDERS", (Account)null))
             {
                 // When orders may not be shown, the grid is emptied instead of being left with
                 // stale rows.

@@ -208,7 +208,7 @@ namespace Positions
         {
             if (PositionStore == null)
                 return;
-            Instruments2.ActionGate actionGate = FeatureToggles.FeatureFlags.GetAccountSelection();
+            Instruments2.ActionGate actionGate = global::Charting.UserSession.Current.GetAccountSelection();
 
             // Orders whose account the action gate blocks are never added, but an existing row
             // for such an order is neither updated nor removed here.

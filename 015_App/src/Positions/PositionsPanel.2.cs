@@ -105,7 +105,7 @@ namespace Positions
 
             // positionsAdminMenuItem is not created in this method either. It is added only when
             // the function is allowed, and it must be built beforehand for this call to work.
-            if (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
+            if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
             {
                 PopupMenu.Items.Add(positionsAdminMenuItem);
             }

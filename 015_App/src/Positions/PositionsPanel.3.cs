@@ -64,7 +64,7 @@ namespace Positions
                     // this is false, every "has" flag stays false, so the profit and order-reason
                     // buttons all end up disabled.
                     bool hasDataForToolBar = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING") &&
-                        !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) &&
+                        !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) &&
                         PositionStore.positionsMap.Count > 0;
 
                     bool canCloseAll;

@@ -57,10 +57,10 @@ namespace Positions
 
         protected virtual List<IPosition> GetPositionList()
         {
-            var res = FeatureToggles.FeatureFlags.GetTradingCache().ActivePositions;
+            var res = global::Charting.UserSession.Current.GetTradingCache().ActivePositions;
 
-            res.AddRange(FeatureToggles.FeatureFlags.GetTradingCache().GetCompetitionPositions());
-            res.AddRange(FeatureToggles.FeatureFlags.GetTradingCache().GetWatchlistPositions());
+            res.AddRange(global::Charting.UserSession.Current.GetTradingCache().GetCompetitionPositions());
+            res.AddRange(global::Charting.UserSession.Current.GetTradingCache().GetWatchlistPositions());
             return res;
         }
 
@@ -218,7 +218,7 @@ namespace Positions
                 return;
             }
 
-            if (!FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SHOW_POSITIONS", null))
+            if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_POSITIONS", null))
             {
                 PositionStore.ResetRows();
                 return;
@@ -556,7 +556,7 @@ namespace Positions
         {
             // Multi-close at market is skipped entirely when the FIFO positions function is
             // enabled.
-            if (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS"))
+            if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS"))
             {
                 return;
             }

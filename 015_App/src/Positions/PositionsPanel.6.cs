@@ -123,7 +123,7 @@ namespace Positions
 			catch
 			{
 			}
-			if (flag || !AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING") || !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
+			if (flag || !AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING") || !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
 			{
 				return;
 			}

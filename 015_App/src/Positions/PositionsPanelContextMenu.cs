@@ -58,33 +58,33 @@ namespace Positions
             bool isTransferAllowed = false;
             bool marketClosed = IsSelectionMarketClosed(PositionStore.SelectedRows);
             placeOrderMenuItem.Available = !Localizer.IsHidden(placeOrderMenuItem.Tag.ToString()) & marketClosed;
-            allocateSharesMenuItem.Available = (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") || FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null)) && (!Localizer.IsHidden(allocateSharesMenuItem.Tag.ToString()) && shareSecurityIds.Count > 0)
-                && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null);
-            modifyMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null) && !Localizer.IsHidden(modifyMenuItem.Tag.ToString()) & marketClosed;
-            quickSltpMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null) && !Localizer.IsHidden(quickSltpMenuItem.Tag.ToString()) & marketClosed;
+            allocateSharesMenuItem.Available = (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") || global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", null)) && (!Localizer.IsHidden(allocateSharesMenuItem.Tag.ToString()) && shareSecurityIds.Count > 0)
+                && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MAM", null);
+            modifyMenuItem.Available = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", null) && !Localizer.IsHidden(modifyMenuItem.Tag.ToString()) & marketClosed;
+            quickSltpMenuItem.Available = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", null) && !Localizer.IsHidden(quickSltpMenuItem.Tag.ToString()) & marketClosed;
             // The Quick SL/TP submenu is filled here, as the orders panel fills its own: an item with no entries
             // does not open, so its DropDownOpening alone would never build them.
             if (quickSltpMenuItem.Available)
                 BuildCloseMenu(quickSltpMenuItem, EventArgs.Empty);
-            closeMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeMenuItem.Tag.ToString());
-            closeAllMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeAllMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
+            closeMenuItem.Available = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeMenuItem.Tag.ToString());
+            closeAllMenuItem.Available = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeAllMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
             reverseMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
             reverseAllMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseAllMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
-            closeMamMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && shareSecurityIds.Count > 0 && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null)
+            closeMamMenuItem.Available = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && shareSecurityIds.Count > 0 && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MAM", null)
                 && !Utils.IsReadOnlyMode;
             doubleMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(doubleMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
             transferMenuItem.Available = isTransferAllowed && !Localizer.IsHidden(transferMenuItem.Tag.ToString());
-            mutualCloseMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE", null) && !Localizer.IsHidden(mutualCloseMenuItem.Tag.ToString()) && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE");
+            mutualCloseMenuItem.Available = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE", null) && !Localizer.IsHidden(mutualCloseMenuItem.Tag.ToString()) && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE");
             // Partial close is hidden when FIFO positions apply. The toolbar block below reads
             // this same flag.
-            bool fifoPositions = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
-            closeByMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeByMenuItem.Tag.ToString());
-            partialCloseMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(partialCloseMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode && !fifoPositions;
+            bool fifoPositions = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
+            closeByMenuItem.Available = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeByMenuItem.Tag.ToString());
+            partialCloseMenuItem.Available = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(partialCloseMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode && !fifoPositions;
             closeLongMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeLongMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
             closeShortMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeShortMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
-            closeNegativeMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null)
+            closeNegativeMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null)
                 && !Localizer.IsHidden(closeNegativeMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
-            adminMenuItem.Visible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !Localizer.IsHidden(adminMenuItem.Tag.ToString());
+            adminMenuItem.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !Localizer.IsHidden(adminMenuItem.Tag.ToString());
             exportMenuItem.Available = !Localizer.IsHidden(exportMenuItem.Tag.ToString());
             showTotalsMenuItem.Checked = PositionStore.ShowTotals;
             showToolBarMenuItem.Checked = ShowToolBar;
@@ -136,7 +136,7 @@ namespace Positions
                     showClosePositiveButtonItem.Available = (showCloseNegativeButtonItem.Available = (showCloseByButtonItem.Available = (showPartialCloseButtonItem.Available = false)));
                 }
 
-                showSltpButtonItem.Available = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null) && !Localizer.IsHidden(quickSltpMenuItem.Tag.ToString());
+                showSltpButtonItem.Available = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", null) && !Localizer.IsHidden(quickSltpMenuItem.Tag.ToString());
                 // A button shows only when its entry is both checked by the user and available.
                 // Each button's state therefore depends on the passes above running first.
                 sltpButton.Visible = showSltpButtonItem.Checked && showSltpButtonItem.Available;

@@ -621,7 +621,7 @@ namespace Positions
                 if (tradeData != null && tradeData.Count > 0)
                 {
                     int arrCount = tradeData.Count;
-                    SeriesCacheEntry histBuffer = FeatureToggles.AccountData.DCache.GetSeriesEntry(newInstrument);
+                    SeriesCacheEntry histBuffer = UserSession.Current.DCache.GetSeriesEntry(newInstrument);
                     for (int i = 0; i < arrCount; i++)
                     {
                         // The range is half-open, from dt12 inclusive to dt22 exclusive, so a tick
@@ -933,7 +933,7 @@ namespace Positions
                 if (instrument == null)
                     return;
 
-                if (symbolsLookup.IsEmpty && FeatureToggles != null && FeatureToggles.AccountData != null)
+                if (symbolsLookup.IsEmpty && FeatureToggles != null && UserSession.Current != null)
                     symbolsLookup.ResetLookup(null, false);
 
                 if (symbolsLookup.SelectedInstrument != instrument)
@@ -986,7 +986,7 @@ namespace Positions
             // panel uses the object from the current cache.
             if (this.subscribedInstrument != null)
             {
-                subscribedInstrument = ((InstrumentCache)FeatureToggles.AccountData.GetInstrumentCache()).FindInstrument(subscribedInstrument?.InstrumentDescription);
+                subscribedInstrument = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(subscribedInstrument?.InstrumentDescription);
             }
 
             ApplyColumnVisibility();

@@ -163,7 +163,7 @@ namespace Positions
             PopupMenu.Items.Add(b);
             // Decided once when the menu is built. The item stays hidden unless the reports cache
             // knows the contract specification report.
-            b.Visible = FeatureToggles.FeatureFlags.DCache != null && FeatureToggles.FeatureFlags.DCache.GetReportManager().FindReportByKey("_REPORTKEY_Contract Specification Report") != null;
+            b.Visible = global::Charting.UserSession.Current.DCache != null && global::Charting.UserSession.Current.DCache.GetReportManager().FindReportByKey("_REPORTKEY_Contract Specification Report") != null;
             b.MergeIndex = 36;
             viewInstrumentReportMI = b;
 
@@ -1000,7 +1000,7 @@ namespace Positions
 
                     if (accounts.Count == 0)
                     {
-                        var account = FeatureToggles.FeatureFlags.GetAccountsStorage().GetSelectedAccount(Utils.TradingAccountFilter);
+                        var account = global::Charting.UserSession.Current.GetAccountsStorage().GetSelectedAccount(Utils.TradingAccountFilter);
                         if (account != null)
                         {
                             accounts.Add(account);
@@ -1168,7 +1168,7 @@ namespace Positions
             SearchInstrumentType searchInstrumentType)
         {
             // Nothing happens while disconnected. No rows are touched and nothing is saved.
-            if (!FeatureToggles.FeatureFlags.IsConnected)
+            if (!global::Charting.UserSession.Current.IsConnected)
             {
                 return;
             }

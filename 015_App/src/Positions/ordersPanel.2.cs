@@ -96,7 +96,7 @@ namespace Positions
             this.PopupMenu.Items.Add(miOCO);
             
 			// The separator before the modify items appears only when the SLTP feature is allowed.
-			if (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null) == true)
+			if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", null) == true)
                 this.PopupMenu.Items.Add(new ToolStripSeparator());
 
             ToolStripMenuItem miModifyOrder = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.ModifyOrder"));
@@ -376,7 +376,7 @@ namespace Positions
             {
                 ToolStripMenuItem miQuickSLTP = GetMenuCommandById(@"panel.orders.menu.Show_SL/TP");
                 if (miQuickSLTP != null)
-                    miQuickSLTP.Visible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null);
+                    miQuickSLTP.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", null);
 
                 if (this.contextMenu != null)
                 {

@@ -73,7 +73,7 @@ namespace QuickTableControls
         /// <summary>The user's alerts as XML (the table's own filter and search are not stored when common is false).</summary>
         public XmlElement ToXml(bool common)
         {
-            XmlElement element = Charting.AppContext.Document.CreateElement("Alerts");
+            XmlElement element = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("Alerts");
             for (int i = 0; i < Alerts.Count; i++)
                 element.AppendChild(Alerts[i].XmlSettings);
             return element;

@@ -37,7 +37,7 @@ namespace TradingIdeas
             // The cache reference is kept in a field so that later unsubscription and the
             // comparison in UpdateCacheOnSetInstrumentChange act on the same instance that was
             // subscribed.
-            cache = FeatureToggles.FeatureFlags.DCache.quoteCache;
+            cache = global::Charting.UserSession.Current.DCache.quoteCache;
             subscribeToCache(cache);
 
             // This handler is removed again in Dispose. Without that, the main form would keep
@@ -123,7 +123,7 @@ namespace TradingIdeas
             // is still awaiting could therefore interleave items from both runs.
             _listControlUser.RemoveAllItems();
             Refresh();
-            var trandingIdeas = FeatureToggles.FeatureFlags.DCache.quoteCache
+            var trandingIdeas = global::Charting.UserSession.Current.DCache.quoteCache
                 .Signals
                 .OrderByDescending(x => x.SignalTime);
             foreach (var tradingIdea in trandingIdeas)
@@ -408,10 +408,10 @@ namespace TradingIdeas
         /// </summary>
         private void UpdateCacheOnSetInstrumentChange()
         {
-            if (cache == FeatureToggles.FeatureFlags.DCache.quoteCache)
+            if (cache == global::Charting.UserSession.Current.DCache.quoteCache)
                 return;
             unsubscribeFromCache(cache);
-            cache = FeatureToggles.FeatureFlags.DCache.quoteCache;
+            cache = global::Charting.UserSession.Current.DCache.quoteCache;
             subscribeToCache(cache);
         }
 
@@ -426,7 +426,7 @@ namespace TradingIdeas
                 return;
             }
             isNoData = false;
-            foreach (var tradingStrategySubscription in FeatureToggles.FeatureFlags.DCache.quoteCache.Strategies)
+            foreach (var tradingStrategySubscription in global::Charting.UserSession.Current.DCache.quoteCache.Strategies)
             {
                 if (tradingStrategySubscription.SubscriptionState == TradingStrategySubscriptionStatus.SubscribedToNoIdeasAvailable)
                 {

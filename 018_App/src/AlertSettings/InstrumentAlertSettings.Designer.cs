@@ -102,7 +102,7 @@ namespace AlertSettings
         {
             get
             {
-                XmlElement xmlElement = Charting.AppContext.Document.CreateElement("InstrumentAlertSettings");
+                XmlElement xmlElement = SettingsXmlStore.XmlDocumentProvider.CreateElement("InstrumentAlertSettings");
                 foreach (DynProperty property in Properties)
                 {
                     xmlElement.AppendChild(property.ToXmlNode());

@@ -168,8 +168,6 @@ namespace Charting
 
 		#region the program's settings document (SettingsXmlStore)
 
-		public static XmlDocument Document { get { return SettingsXmlStore.XmlDocumentProvider; } }
-
 		/// <summary>
 		/// The settings file as it is on disk (path null: the file the settings were loaded from).
 		/// </summary>

@@ -980,12 +980,12 @@ namespace Charting
             // are neither DynProperty nor ArrayList are not written.
             if (this.type == 52 && this.value is Hashtable)
             {
-                XmlElement xmlElement = AppContext.Document.CreateElement("hashTable");
-                xmlElement.Attributes.Append(AppContext.Document.CreateAttribute("name"));
+                XmlElement xmlElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("hashTable");
+                xmlElement.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("name"));
                 xmlElement.Attributes["name"].Value = this.name.ToString();
-                xmlElement.Attributes.Append(AppContext.Document.CreateAttribute("group"));
+                xmlElement.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("group"));
                 xmlElement.Attributes["group"].Value = this.group.ToString();
-                xmlElement.Attributes.Append(AppContext.Document.CreateAttribute("type"));
+                xmlElement.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("type"));
                 xmlElement.Attributes["type"].Value = this.type.ToString();
                 Hashtable hashtable = (Hashtable)this.value;
                 foreach (object key in hashtable.Keys)
@@ -993,42 +993,42 @@ namespace Charting
                     if (hashtable[key] is DynProperty)
                     {
                         DynProperty dp = (DynProperty)hashtable[key];
-                        xmlElement.AppendChild(AppContext.Document.ImportNode(dp.ToXmlNode(), true));
+                        xmlElement.AppendChild(global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(dp.ToXmlNode(), true));
                     }
                     else if (hashtable[key] is ArrayList)
                     {
                         // Nested lists reuse this property's group, not the group of their items.
-                        XmlElement parentNode = AppContext.Document.CreateElement("arrayList");
-                        parentNode.Attributes.Append(AppContext.Document.CreateAttribute("name"));
+                        XmlElement parentNode = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("arrayList");
+                        parentNode.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("name"));
                         parentNode.Attributes["name"].Value = key.ToString();
-                        parentNode.Attributes.Append(AppContext.Document.CreateAttribute("group"));
+                        parentNode.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("group"));
                         parentNode.Attributes["group"].Value = this.group.ToString();
                         foreach (object item in (ArrayList)hashtable[key])
                         {
                             DynProperty dp2 = item as DynProperty;
                             if (dp2 != null)
                             {
-                                parentNode.AppendChild(AppContext.Document.ImportNode(dp2.ToXmlNode(), true));
+                                parentNode.AppendChild(global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(dp2.ToXmlNode(), true));
                             }
                         }
-                        xmlElement.AppendChild(AppContext.Document.ImportNode(parentNode, true));
+                        xmlElement.AppendChild(global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(parentNode, true));
                     }
                 }
                 return xmlElement;
             }
             // Every other type becomes a "property" element. The first block below fills "value"
             // generically, and the switch after it replaces or adds to that for specific types.
-            XmlElement xmlElement2 = AppContext.Document.CreateElement("property");
-            xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("name"));
-            xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("value"));
-            xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("type"));
-            xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("group"));
+            XmlElement xmlElement2 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("property");
+            xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("name"));
+            xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("value"));
+            xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("type"));
+            xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("group"));
             xmlElement2.Attributes["name"].Value = this.name;
             xmlElement2.Attributes["type"].Value = this.type.ToString();
             xmlElement2.Attributes["group"].Value = this.group.ToString();
             if (!string.IsNullOrEmpty(this.comment))
             {
-                xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("comment"));
+                xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("comment"));
                 xmlElement2.Attributes["comment"].Value = this.comment;
             }
             if (this.value is double)
@@ -1170,8 +1170,8 @@ namespace Charting
                     }
                     break;
                 case 26:
-                    xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("bold"));
-                    xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("italic"));
+                    xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("bold"));
+                    xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("italic"));
                     // This cast requires a Font value for type 26.
                     Font font = (Font)this.value;
                     // A fractional size can print with a comma under some cultures. The size text
@@ -1190,20 +1190,20 @@ namespace Charting
                     // defaults.
                     if (this.minValue != -999999999.0)
                     {
-                        xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("min"));
+                        xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("min"));
                         xmlElement2.Attributes["min"].Value = this.minValue.ToString();
                     }
                     if (this.maxValue != 999999999.0)
                     {
-                        xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("max"));
+                        xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("max"));
                         xmlElement2.Attributes["max"].Value = this.maxValue.ToString();
                     }
                     break;
                 case 17:
                 case 56:
-                    xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("filetype"));
-                    xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("selectorType"));
-                    xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("useCheckBox"));
+                    xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("filetype"));
+                    xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("selectorType"));
+                    xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("useCheckBox"));
                     xmlElement2.Attributes["filetype"].Value = this.fileType.ToString();
                     // The path is collapsed before saving and expanded again by the XML
                     // constructor.
@@ -1212,8 +1212,8 @@ namespace Charting
                     xmlElement2.Attributes["useCheckBox"].Value = this.UseCheckBox.ToString();
                     break;
                 case 170:
-                    xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("selectorType"));
-                    xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("useCheckBox"));
+                    xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("selectorType"));
+                    xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("useCheckBox"));
                     xmlElement2.Attributes["value"].Value = com.TalnoNor.Trading.util.Utils.CollapsePath(this.value.ToString());
                     xmlElement2.Attributes["selectorType"].Value = this.SelectorType.ToString();
                     xmlElement2.Attributes["useCheckBox"].Value = this.UseCheckBox.ToString();
@@ -1233,10 +1233,10 @@ namespace Charting
                             {
                                 // The index suffix gives each element a distinct name. The reader
                                 // matches only the "ScripItemBackTestingData" prefix.
-                                XmlElement xmlElement3 = AppContext.Document.CreateElement("ScripItemBackTestingData" + i.ToString());
+                                XmlElement xmlElement3 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("ScripItemBackTestingData" + i.ToString());
                                 xmlElement2.AppendChild(xmlElement3);
-                                xmlElement3.Attributes.Append(AppContext.Document.CreateAttribute("instrument"));
-                                xmlElement3.Attributes.Append(AppContext.Document.CreateAttribute("HistoryType"));
+                                xmlElement3.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("instrument"));
+                                xmlElement3.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("HistoryType"));
                                 // A missing instrument is written as "", and the reader then looks
                                 // up an empty key.
                                 xmlElement3.Attributes["instrument"].Value = ((list3[i].instrument != null) ? list3[i].instrument.InstrumentDescription.Serialize() : "");
@@ -1250,7 +1250,7 @@ namespace Charting
                         FibonacciLevel fibonacciLevel = this.value as FibonacciLevel;
                         if (fibonacciLevel != null)
                         {
-                            XmlElement xmlElement13 = AppContext.Document.CreateElement("FibLevelOptions");
+                            XmlElement xmlElement13 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("FibLevelOptions");
                             foreach (DynProperty property in fibonacciLevel.Properties)
                             {
                                 xmlElement13.AppendChild(property.ToXmlNode());
@@ -1268,10 +1268,10 @@ namespace Charting
                             {
                                 // The currency is repeated in the element name and in the
                                 // attribute. The reader uses only the attribute.
-                                XmlElement xmlElement4 = AppContext.Document.CreateElement("ScripItemAssetData_" + key2.ToString());
+                                XmlElement xmlElement4 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("ScripItemAssetData_" + key2.ToString());
                                 xmlElement2.AppendChild(xmlElement4);
-                                xmlElement4.Attributes.Append(AppContext.Document.CreateAttribute("Currency"));
-                                xmlElement4.Attributes.Append(AppContext.Document.CreateAttribute("Balance"));
+                                xmlElement4.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Currency"));
+                                xmlElement4.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Balance"));
                                 xmlElement4.Attributes["Currency"].Value = key2.ToString();
                                 xmlElement4.Attributes["Balance"].Value = hashtable2[key2].ToString();
                             }
@@ -1290,7 +1290,7 @@ namespace Charting
                 case 185:
                     if (this.ValueType != -1)
                     {
-                        xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("valuetype"));
+                        xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("valuetype"));
                         xmlElement2.Attributes["valuetype"].Value = this.ValueType.ToString();
                     }
                     break;
@@ -1323,8 +1323,8 @@ namespace Charting
                     if (this.value is Interval<TimeSpan>)
                     {
                         Interval<TimeSpan> obj2 = (Interval<TimeSpan>)this.value;
-                        xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("startTime"));
-                        xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("endTime"));
+                        xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("startTime"));
+                        xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("endTime"));
                         xmlElement2.Attributes["startTime"].Value = obj2.From.ToString();
                         xmlElement2.Attributes["endTime"].Value = obj2.To.ToString();
                         // The times live in their own attributes, so "value" is cleared.
@@ -1342,10 +1342,10 @@ namespace Charting
                         BoolValueOptions options = this.value as BoolValueOptions;
                         if (options != null)
                         {
-                            xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("showAll"));
-                            xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("allowNone"));
-                            xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("valueType"));
-                            xmlElement2.Attributes.Append(AppContext.Document.CreateAttribute("allItemsChecked"));
+                            xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("showAll"));
+                            xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("allowNone"));
+                            xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("valueType"));
+                            xmlElement2.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("allItemsChecked"));
                             xmlElement2.Attributes["showAll"].Value = options.showAll.ToString();
                             xmlElement2.Attributes["allowNone"].Value = options.allowNone.ToString();
                             // Assigning null to an attribute value gives an empty attribute, and
@@ -1356,11 +1356,11 @@ namespace Charting
                             {
                                 foreach (com.TalnoNor.Trading.util.Utils.BoolValue item6 in options.BoolValues)
                                 {
-                                    XmlElement xmlElement7 = AppContext.Document.CreateElement("boolValue");
-                                    xmlElement7.Attributes.Append(AppContext.Document.CreateAttribute("checked"));
-                                    xmlElement7.Attributes.Append(AppContext.Document.CreateAttribute("localizationKey"));
-                                    xmlElement7.Attributes.Append(AppContext.Document.CreateAttribute("tag"));
-                                    xmlElement7.Attributes.Append(AppContext.Document.CreateAttribute("value"));
+                                    XmlElement xmlElement7 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("boolValue");
+                                    xmlElement7.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("checked"));
+                                    xmlElement7.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("localizationKey"));
+                                    xmlElement7.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("tag"));
+                                    xmlElement7.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("value"));
                                     xmlElement7.Attributes["checked"].Value = item6.Checked.ToString();
                                     xmlElement7.Attributes["localizationKey"].Value = item6.LocalizationKey;
                                     if (item6.Value != null)
@@ -1401,23 +1401,23 @@ namespace Charting
                 return null;
             }
             XmlNode xmlNode = this.ToXmlNode();
-            xmlNode.Attributes.Append(AppContext.Document.CreateAttribute("sortIndex"));
+            xmlNode.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("sortIndex"));
             xmlNode.Attributes["sortIndex"].Value = this.SortIndex.ToString();
             if (this.TypeCode == 1 || this.TypeCode == 0)
             {
-                xmlNode.Attributes.Append(AppContext.Document.CreateAttribute("decimalPlaces"));
+                xmlNode.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("decimalPlaces"));
                 xmlNode.Attributes["decimalPlaces"].Value = this.DecimalPlaces.ToString();
-                xmlNode.Attributes.Append(AppContext.Document.CreateAttribute("increment"));
+                xmlNode.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("increment"));
                 xmlNode.Attributes["increment"].Value = this.Increment.ToString();
             }
             // Both the variants and the Items each produce their own "variants" element, so a
             // property with choices gets two.
             if (this.Variants != null && this.Variants.Length != 0)
             {
-                XmlElement xmlElement = AppContext.Document.CreateElement("variants");
+                XmlElement xmlElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("variants");
                 for (int i = 0; i < this.Variants.Length; i++)
                 {
-                    XmlElement xmlElement2 = AppContext.Document.CreateElement(i.ToString());
+                    XmlElement xmlElement2 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement(i.ToString());
                     xmlElement2.InnerText = this.Variants[i];
                     xmlElement.AppendChild(xmlElement2);
                 }
@@ -1425,7 +1425,7 @@ namespace Charting
             }
             if (this.Items != null && this.Items.Length != 0)
             {
-                XmlElement xmlElement3 = AppContext.Document.CreateElement("variants");
+                XmlElement xmlElement3 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("variants");
                 for (int j = 0; j < this.Items.Length; j++)
                 {
                     com.TalnoNor.Trading.util.Utils.ComboItem comboItem = this.Items[j] as com.TalnoNor.Trading.util.Utils.ComboItem;
@@ -1433,14 +1433,14 @@ namespace Charting
                     {
                         // The combo text becomes an element name, so it is encoded to make spaces
                         // and other characters valid in XML names.
-                        XmlElement xmlElement4 = AppContext.Document.CreateElement(XmlConvert.EncodeName(comboItem.Text));
+                        XmlElement xmlElement4 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement(XmlConvert.EncodeName(comboItem.Text));
                         xmlElement4.InnerText = comboItem.value.ToString();
                         xmlElement3.AppendChild(xmlElement4);
                     }
                 }
                 xmlNode.AppendChild(xmlElement3);
             }
-            XmlElement xmlElement5 = AppContext.Document.CreateElement("comment");
+            XmlElement xmlElement5 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("comment");
             xmlElement5.InnerText = this.LocalizedName;
             xmlNode.AppendChild(xmlElement5);
             return xmlNode;

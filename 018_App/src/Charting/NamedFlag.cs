@@ -25,9 +25,9 @@ namespace Charting {
 		/// document.
 		/// </summary>
 		public XmlNode ToXmlNode() {
-			XmlElement b = AppContext.Document.CreateElement("qtc");
-			b.Attributes.Append(AppContext.Document.CreateAttribute("Name"));
-			b.Attributes.Append(AppContext.Document.CreateAttribute("Enabled"));
+			XmlElement b = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("qtc");
+			b.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Name"));
+			b.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Enabled"));
 			b.Attributes["Name"].Value = this.Name;
 			b.Attributes["Enabled"].Value = this.Enabled.ToString();
 			return b;

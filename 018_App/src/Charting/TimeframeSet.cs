@@ -31,7 +31,7 @@ namespace Charting {
 
 		public void ToXml(XmlElement xml) {
             foreach (TimeFrameInfo instance in this.TimeFrames.Values) {
-                XmlElement el = AppContext.Document.CreateElement("aggregation");
+                XmlElement el = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("aggregation");
                 instance.AppendToXml(el);
                 xml.AppendChild(el);
             }

@@ -776,7 +776,7 @@ namespace Charting3
 
             // The attribute is created on the shared config document, so xml must belong to that
             // same document or Append throws.
-            xml.Attributes.Append(Charting.AppContext.Document.CreateAttribute("TFInfoValue"));
+            xml.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("TFInfoValue"));
             xml.Attributes["TFInfoValue"].Value = this.ToXmlString();
         }
 

@@ -77,10 +77,10 @@ namespace Connections {
         /// Instrument must not be null here, unlike in ToString.
         /// </summary>
         public XmlNode ToXmlNode() {
-            XmlElement node = AppContext.Document.CreateElement("AutoLoadMap");
-            node.Attributes.Append(AppContext.Document.CreateAttribute("Symbol"));
-            node.Attributes.Append(AppContext.Document.CreateAttribute("Period"));
-            node.Attributes.Append(AppContext.Document.CreateAttribute("HistoryType"));
+            XmlElement node = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("AutoLoadMap");
+            node.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Symbol"));
+            node.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Period"));
+            node.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("HistoryType"));
             node.Attributes["Symbol"].Value = Instrument.Serialize();
             node.Attributes["Period"].Value = this.Period.ToString();
             node.Attributes["HistoryType"].Value = this.HistoryType.ToString();

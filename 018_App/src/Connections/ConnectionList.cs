@@ -81,8 +81,8 @@ namespace Connections
         {
             get
             {
-                var result = AppContext.Document.CreateElement("connectionList");
-                result.Attributes.Append(AppContext.Document.CreateAttribute("activeConnection"));
+                var result = SettingsXmlStore.XmlDocumentProvider.CreateElement("connectionList");
+                result.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("activeConnection"));
                 var str = "";
 
                 if (activeConnections.Count > 0) str += activeConnections[0].Name;
@@ -92,16 +92,16 @@ namespace Connections
                 result.Attributes["activeConnection"].Value = str;
                 var nodes = new List<XmlNode>();
 
-                var defnode = AppContext.Document.CreateElement("connectionDefaults");
+                var defnode = SettingsXmlStore.XmlDocumentProvider.CreateElement("connectionDefaults");
 
                 // Default connections go into a separate node that is never added to the result,
                 // so only non-default ones are saved.
                 foreach (VendorConnection item in Connections)
                 {
                     if (!item.isDefaultConnection)
-                        nodes.Add(AppContext.Document.ImportNode(item.XmlConnection, true));
+                        nodes.Add(SettingsXmlStore.XmlDocumentProvider.ImportNode(item.XmlConnection, true));
                     else
-                        defnode.AppendChild(AppContext.Document.ImportNode(item.XmlConnection, true));
+                        defnode.AppendChild(SettingsXmlStore.XmlDocumentProvider.ImportNode(item.XmlConnection, true));
                 }
 
                 for (var n = 0; n < nodes.Count; n++) result.AppendChild(nodes[n]);

@@ -622,7 +622,7 @@ namespace Connections {
 
         public XmlNode XmlProperties {
             get {
-                XmlElement node = AppContext.Document.CreateElement("properties");
+                XmlElement node = SettingsXmlStore.XmlDocumentProvider.CreateElement("properties");
 
                 ArrayList props = Properties;
                 // The password written to XML comes from the stored raw list, not from the
@@ -638,7 +638,7 @@ namespace Connections {
                         prop.Value = effectivePassword;
                     }
                     if (prop != null && !prop.NotSerialize) {
-                        node.AppendChild(AppContext.Document.ImportNode(prop.ToXmlNode(), true));
+                        node.AppendChild(SettingsXmlStore.XmlDocumentProvider.ImportNode(prop.ToXmlNode(), true));
                     }
                 }
                 return node;
@@ -659,9 +659,9 @@ namespace Connections {
 
         public XmlNode XmlConnection {
             get {
-                XmlNode node = AppContext.Document.CreateElement("connection");
+                XmlNode node = SettingsXmlStore.XmlDocumentProvider.CreateElement("connection");
                 try {
-                    node.Attributes.Append(AppContext.Document.CreateAttribute("name"));
+                    node.Attributes.Append(SettingsXmlStore.XmlDocumentProvider.CreateAttribute("name"));
                     node.Attributes["name"].Value = Name;
                     node.AppendChild(XmlProperties);
                 } catch (Exception ex) {

@@ -1632,7 +1632,7 @@ namespace Indicators
 		public XmlNode SaveToXml()
 		{
 			string nodeName = "data";
-			XmlElement root = Charting.AppContext.Document.CreateElement(nodeName);
+			XmlElement root = SettingsXmlStore.XmlDocumentProvider.CreateElement(nodeName);
 			foreach (DynProperty property in FullProperties)
 			{
 				// Hidden properties are skipped except the four needed to restore mode and time
@@ -1656,13 +1656,13 @@ namespace Indicators
 
 			SaveStructs(root, printMessages, "journal");
 
-			XmlElement trades = Charting.AppContext.Document.CreateElement("trades");
+			XmlElement trades = SettingsXmlStore.XmlDocumentProvider.CreateElement("trades");
 			trades.InnerText = JsonFallbackParser.Serialize(tradeMessages);
-			root.AppendChild(Charting.AppContext.Document.ImportNode(trades, true));
+			root.AppendChild(SettingsXmlStore.XmlDocumentProvider.ImportNode(trades, true));
 
-			XmlElement statistic = Charting.AppContext.Document.CreateElement("statistic");
+			XmlElement statistic = SettingsXmlStore.XmlDocumentProvider.CreateElement("statistic");
 			statistic.InnerText = JsonFallbackParser.Serialize(report.ReportHistory);
-			root.AppendChild(Charting.AppContext.Document.ImportNode(statistic, true));
+			root.AppendChild(SettingsXmlStore.XmlDocumentProvider.ImportNode(statistic, true));
 
 			return root;
 		}
@@ -2677,10 +2677,10 @@ namespace Indicators
 		/// <param name="name">Name of the element</param>
 		public static void SaveStructs(XmlNode node, List<LogEntry> structs, string name)
 		{
-			XmlElement element = Charting.AppContext.Document.CreateElement(name);
+			XmlElement element = SettingsXmlStore.XmlDocumentProvider.CreateElement(name);
 			for (int j = 0; j < structs.Count; j++)
 			{
-				element.AppendChild(structs[j].ToXml(Charting.AppContext.Document));
+				element.AppendChild(structs[j].ToXml(SettingsXmlStore.XmlDocumentProvider));
 			}
 
 			node.AppendChild(element);

@@ -185,7 +185,7 @@ namespace OrderTypes
 			{
 				// Layout is alert > ConditionGroup > ConditionsList per group > Condition, then
 				// ActionsList; the setter reads children by position, so this order must stay.
-				XmlElement xmlElement = Charting.AppContext.Document.CreateElement("alert");
+				XmlElement xmlElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("alert");
 				xmlElement.SetAttribute("Name", Name);
 				xmlElement.SetAttribute("Enabled", Enabled2.ToString());
 				xmlElement.SetAttribute("FilterAlert", FilterAlert.ToString());
@@ -193,10 +193,10 @@ namespace OrderTypes
 				// ExecuteState is stored as its integer value, for example Repeat as "2".
 				xmlElement.SetAttribute("ExecuteState", ((int)ExecuteState).ToString());
 				xmlElement.SetAttribute("AssignedAlert", AssignedAlert);
-				XmlElement xmlElement2 = Charting.AppContext.Document.CreateElement("ConditionGroup");
+				XmlElement xmlElement2 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("ConditionGroup");
 				for (int i = 0; i < ConditionGroups.Count; i++)
 				{
-					XmlElement xmlElement3 = Charting.AppContext.Document.CreateElement("ConditionsList");
+					XmlElement xmlElement3 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("ConditionsList");
 					for (int j = 0; j < ConditionGroups[i].Conditions.Count; j++)
 					{
 						xmlElement3.AppendChild(ConditionGroups[i].Conditions[j].XmlSettings);
@@ -204,7 +204,7 @@ namespace OrderTypes
 					xmlElement2.AppendChild(xmlElement3);
 				}
 				xmlElement.AppendChild(xmlElement2);
-				XmlElement xmlElement4 = Charting.AppContext.Document.CreateElement("ActionsList");
+				XmlElement xmlElement4 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("ActionsList");
 				for (int k = 0; k < Actions.Count; k++)
 				{
 					xmlElement4.AppendChild(Actions[k].XmlSettings);

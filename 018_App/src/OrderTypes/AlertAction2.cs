@@ -31,7 +31,7 @@ namespace OrderTypes
 		{
 			get
 			{
-				XmlElement xmlElement = Charting.AppContext.Document.CreateElement("Action");
+				XmlElement xmlElement = SettingsXmlStore.XmlDocumentProvider.CreateElement("Action");
 				xmlElement.SetAttribute("Enabled", Enabled.ToString());
 				return xmlElement;
 			}

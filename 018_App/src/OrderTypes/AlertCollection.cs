@@ -97,7 +97,7 @@ namespace OrderTypes
 
         public XmlElement ToXml(bool forTemplate)
         {
-            XmlElement result = Charting.AppContext.Document.CreateElement("Alerts");
+            XmlElement result = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("Alerts");
             for (int i = 0; i < this.Alerts.Count; i++)
             {
                 // A template keeps only alerts marked as coloring alerts or FilterAlert. Flagged alerts are

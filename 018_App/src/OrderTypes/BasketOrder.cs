@@ -1185,7 +1185,7 @@ namespace OrderTypes
 		{
 			try
 			{
-				XmlElement xmlElement = Charting.AppContext.Document.CreateElement("basketOrderElement");
+				XmlElement xmlElement = SettingsXmlStore.XmlDocumentProvider.CreateElement("basketOrderElement");
 				xmlElement.SetAttribute("Symbol", Description.Serialize());
 				xmlElement.SetAttribute("Active", Active.ToString());
 				xmlElement.SetAttribute("Price", Price.ToString());
@@ -1222,7 +1222,7 @@ namespace OrderTypes
 				}
 				if (advancedOrdersParameters != null)
 				{
-					XmlElement xmlElement2 = Charting.AppContext.Document.CreateElement("advancedParameters");
+					XmlElement xmlElement2 = SettingsXmlStore.XmlDocumentProvider.CreateElement("advancedParameters");
 					foreach (DynProperty advancedOrdersParameter in advancedOrdersParameters)
 					{
 						XmlElement xmlElement3 = (XmlElement)advancedOrdersParameter.ToXmlNode();

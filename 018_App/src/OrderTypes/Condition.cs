@@ -54,7 +54,7 @@ namespace OrderTypes
 		{
 			get
 			{
-				XmlElement xmlElement = Charting.AppContext.Document.CreateElement("Condition");
+				XmlElement xmlElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("Condition");
 				// The operator is stored as its enum integer, and Value as the raw text.
 				xmlElement.SetAttribute("ConditionType", ((int)OperatorType).ToString());
 				xmlElement.SetAttribute("Value", Value.Text.ToString());

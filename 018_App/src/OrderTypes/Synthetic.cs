@@ -30,12 +30,12 @@ namespace OrderTypes
         /// <returns>Объект в виде XmlNode</returns>
         public XmlNode ToXmlNode()
         {
-            XmlElement synthNode = AppContext.Document.CreateElement("Synthetic");
-            synthNode.Attributes.Append(AppContext.Document.CreateAttribute("Name"));
-            synthNode.Attributes.Append(AppContext.Document.CreateAttribute("Operation"));
-            synthNode.Attributes.Append(AppContext.Document.CreateAttribute("Summand"));
-            synthNode.Attributes.Append(AppContext.Document.CreateAttribute("Multiplier"));
-            synthNode.Attributes.Append(AppContext.Document.CreateAttribute("DestinationPanel"));
+            XmlElement synthNode = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("Synthetic");
+            synthNode.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Name"));
+            synthNode.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Operation"));
+            synthNode.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Summand"));
+            synthNode.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Multiplier"));
+            synthNode.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("DestinationPanel"));
 
             synthNode.Attributes["Name"].Value = Name;
             // Stored as the numeric enum value, so reordering or renumbering DrawTool members
@@ -51,9 +51,9 @@ namespace OrderTypes
 
             for (int i = 0; i < Symbols.Count; i++)
             {
-                XmlElement symbolNode = AppContext.Document.CreateElement("Symbol");
-                symbolNode.Attributes.Append(AppContext.Document.CreateAttribute("Name"));
-                symbolNode.Attributes.Append(AppContext.Document.CreateAttribute("Weight"));
+                XmlElement symbolNode = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("Symbol");
+                symbolNode.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Name"));
+                symbolNode.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("Weight"));
                 symbolNode.Attributes["Name"].Value = Symbols[i].Instrument.Serialize();
                 symbolNode.Attributes["Weight"].Value = Symbols[i].Weight.ToString(CultureInfo.InvariantCulture);
 

@@ -216,7 +216,7 @@ namespace TradeHistory
         {
             get
             {
-                XmlElement xmlElement = Charting.AppContext.Document.CreateElement("BasketOrderSettings");
+                XmlElement xmlElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("BasketOrderSettings");
                 try
                 {
                     if (this.BasketNames == null)
@@ -225,7 +225,7 @@ namespace TradeHistory
                     }
                     for (int i = 0; i < this.BasketNames.Count; i++)
                     {
-                        XmlElement xmlElement2 = Charting.AppContext.Document.CreateElement("basketListElement");
+                        XmlElement xmlElement2 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("basketListElement");
                         xmlElement2.SetAttribute("Name", this.BasketNames[i]);
                         xmlElement.AppendChild(xmlElement2);
                         List<OrderTypes.BasketOrder> list = this.GetBasket(this.BasketNames[i]);
@@ -2042,10 +2042,10 @@ namespace TradeHistory
             bool savePassword = connection.SavePassword;
             connection.SavePassword = true;
             XmlDocument xmlDocument = new XmlDocument();
-            XmlNode elt = Charting.AppContext.Document.CreateElement("connectionList");
-            elt.Attributes.Append(Charting.AppContext.Document.CreateAttribute("activeConnection"));
+            XmlNode elt = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("connectionList");
+            elt.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("activeConnection"));
             elt.Attributes["activeConnection"].Value = connection.Name;
-            elt.Attributes.Append(Charting.AppContext.Document.CreateAttribute("clientVersion"));
+            elt.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("clientVersion"));
             try
             {
                 elt.Attributes["clientVersion"].Value = Utils.GetVersionLabel();
@@ -2055,7 +2055,7 @@ namespace TradeHistory
                 elt.Attributes["clientVersion"].Value = "1.0";
             }
             List<XmlNode> list = new List<XmlNode>(1);
-            list.Add(Charting.AppContext.Document.ImportNode(connection.XmlConnection, true));
+            list.Add(global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(connection.XmlConnection, true));
             for (int i = 0; i < list.Count; i++)
             {
                 elt.AppendChild(list[i]);

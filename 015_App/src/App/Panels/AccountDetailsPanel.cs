@@ -1852,10 +1852,10 @@ namespace App.Panels {
         {
             if (FeatureToggles != null)
             {
-                FeatureToggles.FeatureFlags.GetAccountCache().AddCurrentAccountChangedHandler(OnCurrentAccountChanged);
-                FeatureToggles.FeatureFlags.OnIsAllowedChanged += UpdateAvailableFeatures;
-                FeatureToggles.FeatureFlags.DCache.AddCashReinitializedHandler(OnCashReinitialized);
-                FeatureToggles.FeatureFlags.DCache.RiskPlanChanged += OnRiskPlanChanged;
+                global::Charting.UserSession.Current.GetAccountCache().AddCurrentAccountChangedHandler(OnCurrentAccountChanged);
+                global::Charting.UserSession.Current.OnIsAllowedChanged += UpdateAvailableFeatures;
+                global::Charting.UserSession.Current.DCache.AddCashReinitializedHandler(OnCashReinitialized);
+                global::Charting.UserSession.Current.DCache.RiskPlanChanged += OnRiskPlanChanged;
             }
 
             base.OnConnectToCore();
@@ -1865,10 +1865,10 @@ namespace App.Panels {
         {
             if (FeatureToggles != null)
             {
-                FeatureToggles.FeatureFlags.GetAccountCache().RemoveCurrentAccountChangedHandler(OnCurrentAccountChanged);
-                FeatureToggles.FeatureFlags.OnIsAllowedChanged -= UpdateAvailableFeatures;
-                FeatureToggles.FeatureFlags.DCache.RemoveCashReinitializedHandler(OnCashReinitialized);
-                FeatureToggles.FeatureFlags.DCache.RiskPlanChanged -= OnRiskPlanChanged; // the data cache's removal of AddRiskPlanChangedHandler
+                global::Charting.UserSession.Current.GetAccountCache().RemoveCurrentAccountChangedHandler(OnCurrentAccountChanged);
+                global::Charting.UserSession.Current.OnIsAllowedChanged -= UpdateAvailableFeatures;
+                global::Charting.UserSession.Current.DCache.RemoveCashReinitializedHandler(OnCashReinitialized);
+                global::Charting.UserSession.Current.DCache.RiskPlanChanged -= OnRiskPlanChanged; // the data cache's removal of AddRiskPlanChangedHandler
             }
 
             base.OnDisconnectFromCore();
@@ -1899,17 +1899,17 @@ namespace App.Panels {
 
             if (panelLink != null && FeatureToggles != null)
             {
-                accountInfoBar.Visible = panelLink.CheckVisible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN", null);
+                accountInfoBar.Visible = panelLink.CheckVisible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PHONEDEALER") && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN", null);
                 accountInfoBar.SendToBack();
             }
 
-            if (FeatureToggles != null && FeatureToggles.FeatureFlags.GetAccountCache().HasMultipleAccounts())
+            if (FeatureToggles != null && global::Charting.UserSession.Current.GetAccountCache().HasMultipleAccounts())
             {
                 // The selector is created once, the first time the session is multi-account. It is
                 // single-select, and all-accounts is off.
                 if (selectAccount == null)
                 {
-                    selectAccount = new UserSelector(FeatureToggles.FeatureFlags);
+                    selectAccount = new UserSelector(global::Charting.UserSession.Current);
                     selectAccount.AllowRaiseSelectionsChanges = true;
                     selectAccount.Size = new Size(150, 25);
                     selectAccount.Location = new Point(3, 5);
@@ -2062,7 +2062,7 @@ namespace App.Panels {
             accountInfoBar.Controls.Add(panelLink);
             if (FeatureToggles != null)
             {
-                accountInfoBar.Visible = panelLink.CheckVisible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN", null);
+                accountInfoBar.Visible = panelLink.CheckVisible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PHONEDEALER") && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN", null);
             }
             BuildPopupMenu(false);
             SetSizeLimited(410, 450);
@@ -2219,7 +2219,7 @@ namespace App.Panels {
             // logged in.
             if (selectAccount == null)
             {
-                if (global::FeatureToggles.FeatureFlags?.DCache?.GetUsers().GetCurrentUser() != null)
+                if (global::Charting.UserSession.Current?.DCache?.GetUsers().GetCurrentUser() != null)
                 {
                     var acc = AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount();
                     if (acc.assetBalanceDefault != null)

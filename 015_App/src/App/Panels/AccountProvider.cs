@@ -5,7 +5,7 @@ namespace App.Panels
     {
         public System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> GetAccounts()
         {
-            var cache = global::FeatureToggles.FeatureFlags?.GetAccountCache();
+            var cache = global::Charting.UserSession.Current?.GetAccountCache();
             return cache != null ? cache.GetFilteredAccounts(false, true, false) : new System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account>();
         }
     }

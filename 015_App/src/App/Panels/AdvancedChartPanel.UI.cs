@@ -148,9 +148,9 @@ namespace App.Panels
                             return;
                         }
 
-                        if (FeatureToggles != null && FeatureToggles.FeatureFlags != null)
+                        if (FeatureToggles != null && UserSession.Current != null)
                         {
-                            Instrument instrument = await ((InstrumentCache)FeatureToggles.FeatureFlags.GetInstrumentCache()).GetInstrumentAsync(symbol);
+                            Instrument instrument = await ((InstrumentCache)UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(symbol);
 
                             if (instrument != null)
                             {
@@ -297,7 +297,7 @@ namespace App.Panels
         {
             // The side panel starts hidden and docked right at a fixed width of 126;
             // ShowOrderEntry is then set false so the chart state matches.
-            _orderEntry = new NewStyleOrderEntryPanel(FeatureToggles.FeatureFlags, FeatureToggles.CurrentSessionSettings);
+            _orderEntry = new NewStyleOrderEntryPanel(UserSession.Current, FeatureToggles.CurrentSessionSettings);
             _orderEntry.Visible = false;
             _orderEntry.IsChartEmbedded = true;
             _orderEntry.Dock = DockStyle.Right;

@@ -123,7 +123,7 @@ namespace App.Panels
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.Lookup))
             {
                 symbolLookup = new AdvancedSymbolLookup(
-                    FeatureToggles.FeatureFlags,
+                    UserSession.Current,
                     ChartPane.AdvancedToolStrip,
                     this
                 );

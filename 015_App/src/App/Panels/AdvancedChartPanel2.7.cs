@@ -335,15 +335,15 @@ namespace App.Panels
         private bool HasChartFunctionEnabled()
         {
             // The checks stop at the first enabled flag, so the remaining flags are not queried.
-            if (!FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") &&
-                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") &&
-                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC") &&
-                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") &&
-                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES") &&
-                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") &&
-                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") &&
-                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VWAP") &&
-                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS"))
+            if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") &&
+                !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") &&
+                !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC") &&
+                !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") &&
+                !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES") &&
+                !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") &&
+                !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") &&
+                !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VWAP") &&
+                !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS"))
                 return false;
             return true;
         }

@@ -43,7 +43,7 @@ namespace App.Panels
         /// <summary>The server allows the chart's time-and-sales function.</summary>
         private bool isTimeSalesAvailable
         {
-            get { return global::FeatureToggles.FeatureFlags != null && global::FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES"); }
+            get { return global::Charting.UserSession.Current != null && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES"); }
         }
 
         /// <summary>The symbol the panel last took from a linked panel.</summary>

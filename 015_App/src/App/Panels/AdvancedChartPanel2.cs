@@ -411,12 +411,12 @@ namespace App.Panels
             com.TalnoNor.Trading.cache.Account b = null;
             if (!string.IsNullOrEmpty(a))
             {
-                b = FeatureToggles.FeatureFlags.GetAccountCache().GetByAccountLogin(a);
+                b = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(a);
             }
 
             if (b == null && !string.IsNullOrEmpty(com.TalnoNor.Trading.util.Utils.CurrentAccountLogin))
             {
-                b = FeatureToggles.FeatureFlags.GetAccountCache().GetByAccountLogin(com.TalnoNor.Trading.util.Utils.CurrentAccountLogin);
+                b = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(com.TalnoNor.Trading.util.Utils.CurrentAccountLogin);
             }
 
             // The account is assigned before the selector is populated so the selector opens with
@@ -426,7 +426,7 @@ namespace App.Panels
                 Account = b;
             }
 
-            System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> c = FeatureToggles.FeatureFlags.GetAccountCache().GetFilteredAccounts(false, true, false);
+            System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> c = global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(false, true, false);
             accountLookup.AddItems(c, true, b, true);
         }
 

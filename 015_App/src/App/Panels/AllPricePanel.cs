@@ -155,9 +155,9 @@ namespace App.Panels
                 // not stale prices from an earlier range or instrument.
                 PositionStore.ResetRows();
                 PositionStore.EmptyText = loadingText;
-                if (FeatureToggles != null && FeatureToggles.FeatureFlags != null)
+                if (FeatureToggles != null && UserSession.Current != null)
                 {
-                    FeatureToggles.FeatureFlags.GetQuoteFeed().Load(cashItem, GetAccount(), settings.GetFromTime().Ticks, settings.GetToTime().Ticks, null, false);
+                    UserSession.Current.GetQuoteFeed().Load(cashItem, GetAccount(), settings.GetFromTime().Ticks, settings.GetToTime().Ticks, null, false);
                 }
                 // Rows are grouped with PipSize, so a step change in the settings only takes
                 // effect after a reload.
@@ -264,17 +264,17 @@ namespace App.Panels
 
         private void SubscribeQuotes()
         {
-            if (FeatureToggles != null && FeatureToggles.FeatureFlags != null)
+            if (FeatureToggles != null && UserSession.Current != null)
             {
-                FeatureToggles.FeatureFlags.GetQuoteFeed().Subscribe(this, cashItem);
+                UserSession.Current.GetQuoteFeed().Subscribe(this, cashItem);
             }
         }
 
         private void UnsubscribeQuotes()
         {
-            if (FeatureToggles != null && FeatureToggles.FeatureFlags != null)
+            if (FeatureToggles != null && UserSession.Current != null)
             {
-                FeatureToggles.FeatureFlags.GetQuoteFeed().Unsubscribe(this, cashItem);
+                UserSession.Current.GetQuoteFeed().Unsubscribe(this, cashItem);
             }
         }
 

@@ -551,7 +551,7 @@ namespace App.Panels
 
             // When the "all accounts" item is selected, it is expanded into the account manager's
             // list. Otherwise the selected accounts are returned as they are.
-            return Account.IsAllLookupAccount(accountLinkingEditor.SelectedAccounts) ? FeatureToggles.FeatureFlags.GetAccountCache().GetFilteredAccounts(false, true, false)
+            return Account.IsAllLookupAccount(accountLinkingEditor.SelectedAccounts) ? global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(false, true, false)
                                                                     : accountLinkingEditor?.SelectedAccounts;
         }
 
@@ -695,7 +695,7 @@ namespace App.Panels
         {
             hotkeysPanel = new Panel { Dock = DockStyle.Top, Size = new Size(224, 26) };
 
-            accountLinkingEditor = new AccountSelection.UserSelector(FeatureToggles.FeatureFlags) { Dock = DockStyle.Fill };
+            accountLinkingEditor = new AccountSelection.UserSelector(global::Charting.UserSession.Current) { Dock = DockStyle.Fill };
             accountLinkingEditor.PopulateUsers(Utils.CurrentUserName, true);
             // The panel starts with the "all accounts" item selected until settings or linking
             // replace it.
@@ -712,7 +712,7 @@ namespace App.Panels
         {
             // The account selector bar is shown only for multi-account users. The same flag
             // decides whether ShowToolBar may toggle it.
-            hotkeysPanel.Visible = showHideMenu = FeatureToggles != null && FeatureToggles.FeatureFlags.GetAccountCache().HasMultipleAccounts();
+            hotkeysPanel.Visible = showHideMenu = FeatureToggles != null && global::Charting.UserSession.Current.GetAccountCache().HasMultipleAccounts();
         }
 
         private ValidationResult CanSellAsset()
@@ -854,9 +854,9 @@ namespace App.Panels
         {
             if (FeatureToggles != null)
             {
-                FeatureToggles.FeatureFlags.GetTradingCache().AddTradeListener(new Core2.TradeEventHandler(OnTradeUpdated));
-                FeatureToggles.FeatureFlags.AddAssetListener(new Core2.AssetEventHandler(OnAssetUpdated));
-                FeatureToggles.FeatureFlags.GetAccountCache().AddAccountUpdated(new AccountManager.AccountUpdatedHandler(OnAccountUpdated));
+                global::Charting.UserSession.Current.GetTradingCache().AddTradeListener(new Core2.TradeEventHandler(OnTradeUpdated));
+                global::Charting.UserSession.Current.AddAssetListener(new Core2.AssetEventHandler(OnAssetUpdated));
+                global::Charting.UserSession.Current.GetAccountCache().AddAccountUpdated(new AccountManager.AccountUpdatedHandler(OnAccountUpdated));
             }
 
             base.OnConnectToCore();
@@ -868,9 +868,9 @@ namespace App.Panels
             {
                 // New delegate instances are passed to the removal calls. A delegate made from the
                 // same target and method compares equal to the one that was added.
-                FeatureToggles.FeatureFlags.GetTradingCache().RemoveTradeListener(new Core2.TradeEventHandler(OnTradeUpdated));
-                FeatureToggles.FeatureFlags.RemoveAssetListener(new Core2.AssetEventHandler(OnAssetUpdated));
-                FeatureToggles.FeatureFlags.GetAccountCache().RemoveAccountUpdated(new AccountManager.AccountUpdatedHandler(OnAccountUpdated));
+                global::Charting.UserSession.Current.GetTradingCache().RemoveTradeListener(new Core2.TradeEventHandler(OnTradeUpdated));
+                global::Charting.UserSession.Current.RemoveAssetListener(new Core2.AssetEventHandler(OnAssetUpdated));
+                global::Charting.UserSession.Current.GetAccountCache().RemoveAccountUpdated(new AccountManager.AccountUpdatedHandler(OnAccountUpdated));
             }
 
             base.OnDisconnectFromCore();
@@ -917,7 +917,7 @@ namespace App.Panels
             // back to the default selection.
             if (_accountNames != null)
             {
-                var acc = FeatureToggles.FeatureFlags.GetAccountCache().FindAccount(_accountNames);
+                var acc = global::Charting.UserSession.Current.GetAccountCache().FindAccount(_accountNames);
                 if (acc != null)
                     accountLinkingEditor.SelectedAccounts = acc.ToList();
 

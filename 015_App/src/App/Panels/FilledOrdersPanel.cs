@@ -336,7 +336,7 @@ namespace App.Panels
 
         public void LoadTradesInBackground(object obj)
         {
-            if (!FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_TRADES"))
+            if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADES"))
             {
                 return;
             }
@@ -347,11 +347,11 @@ namespace App.Panels
             // last trades are used.
             if (this.smartLoadingEnabled)
             {
-                FeatureToggles.FeatureFlags.GetReportManager().GetNewTrades(request.StartTime, request.EndTime, ApplyLoadedTrades);
+                global::Charting.UserSession.Current.GetReportManager().GetNewTrades(request.StartTime, request.EndTime, ApplyLoadedTrades);
             }
             else
             {
-                ArrayList lastTrades = FeatureToggles.FeatureFlags.DCache.TradeCache.Items;
+                ArrayList lastTrades = global::Charting.UserSession.Current.DCache.TradeCache.Items;
                 List<ITrade> items = new List<ITrade>();
                 for (int i = 0; i < lastTrades.Count; i++)
                 {
@@ -376,14 +376,14 @@ namespace App.Panels
             base.ReInitialize();
 
             this.smartLoadingEnabled = false;
-            if (FeatureToggles.FeatureFlags.DCache != null)
+            if (global::Charting.UserSession.Current.DCache != null)
             {
                 com.TalnoNor.Trading.AllowedReport report =
-                    FeatureToggles.FeatureFlags.DCache.GetReportManager().FindReportById(17);
+                    global::Charting.UserSession.Current.DCache.GetReportManager().FindReportById(17);
                 if (report == null)
                 {
                     report =
-                        FeatureToggles.FeatureFlags.DCache.GetReportManager()
+                        global::Charting.UserSession.Current.DCache.GetReportManager()
                             .FindReportByKey("_TECHNICALREPORTKEY_Trades Report");
                 }
 
@@ -399,7 +399,7 @@ namespace App.Panels
             this.toolBarAllowed = tradeSelector.Visible = smartLoadingEnabled;
 
             var periods =
-                FeatureToggles.FeatureFlags.GetSetting("AVAILABLE_TRADE_HISTORY_PERIODS", (Account) null);
+                global::Charting.UserSession.Current.GetSetting("AVAILABLE_TRADE_HISTORY_PERIODS", (Account) null);
             // A configured comma list of periods is used as given; with no setting the selector
             // falls back to its own defaults.
             if (!string.IsNullOrEmpty(periods))
@@ -660,7 +660,7 @@ namespace App.Panels
                 return;
             try
             {
-                var filter = FeatureToggles.FeatureFlags.GetAccountSelection();
+                var filter = global::Charting.UserSession.Current.GetAccountSelection();
                 // Trades from accounts the trade filter excludes are never added or refreshed
                 // here.
                 if (filter != null && filter.IsFiltered(trade.Account, false))

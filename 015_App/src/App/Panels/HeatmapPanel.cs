@@ -278,7 +278,7 @@ namespace App.Panels
         {
             // When FeatureToggles is null, dc becomes null and an empty list is returned.
             // AccountData itself is read without a null check.
-            DataCache dc = FeatureToggles == null ? null : global::FeatureToggles.AccountData.DCache;
+            DataCache dc = FeatureToggles == null ? null : global::Charting.UserSession.Current.DCache;
             if (dc?.Instruments is UserDataLists udl)
                 return udl.StoredData.GetCustomListsOfKind();
             else
@@ -293,7 +293,7 @@ namespace App.Panels
         {
             _toolbarTabStrip.ClearTabItems();
 
-            DataCache dataCache = FeatureToggles == null ? null : global::FeatureToggles.AccountData.DCache;
+            DataCache dataCache = FeatureToggles == null ? null : global::Charting.UserSession.Current.DCache;
             // Отбор списков
             var listsArray = GetInstrumentLists();
             _toolbarPanel.Visible = listsArray.Count > 1;
@@ -432,7 +432,7 @@ namespace App.Panels
         {
             if (_toolbarTabStrip == null) return;
 
-            DataCache dataCache = FeatureToggles == null ? null : global::FeatureToggles.AccountData.DCache;
+            DataCache dataCache = FeatureToggles == null ? null : global::Charting.UserSession.Current.DCache;
             foreach (var tab in _toolbarTabStrip.TabItems)
             {
                 var userInstrumentList = tab.Tag as InstrumentList;

@@ -533,10 +533,10 @@ namespace App.Panels
                 // redundant reselect and relink loop.
                 if (instrument == null || !newName.Equals(instrument?.InstrumentDescription))
                 {
-                    instrument = await ((InstrumentCache)FeatureToggles.FeatureFlags.GetInstrumentCache()).GetInstrumentAsync(newName);
+                    instrument = await ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(newName);
                     // An edit in progress is reset before selecting the loaded instrument so typed
                     // text does not override it.
-                    if (this.instrumentsLookup.IsEditing && this.FeatureToggles != null && FeatureToggles.FeatureFlags != null)
+                    if (this.instrumentsLookup.IsEditing && this.FeatureToggles != null && global::Charting.UserSession.Current != null)
                     {
                         this.instrumentsLookup.ResetLookup(null, false);
                     }
@@ -724,7 +724,7 @@ namespace App.Panels
 
             if (account == null)
             {
-                User user = FeatureToggles.FeatureFlags.GetCurrentUser();
+                User user = global::Charting.UserSession.Current.GetCurrentUser();
 
                 if (user == null)
                 {

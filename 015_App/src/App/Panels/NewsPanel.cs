@@ -359,7 +359,7 @@ namespace App.Panels
 		{
 			base.OnConnectToCore();
 
-			FeatureToggles.FeatureFlags.AddNewsListener(OnAddNews);
+			global::Charting.UserSession.Current.AddNewsListener(OnAddNews);
 		}
 
 		protected override void OnDisconnectFromCore()
@@ -368,7 +368,7 @@ namespace App.Panels
 
 			if (FeatureToggles != null)
 			{
-				FeatureToggles.FeatureFlags.RemoveNewsListener(OnAddNews);
+				global::Charting.UserSession.Current.RemoveNewsListener(OnAddNews);
 			}
 		}
 
@@ -529,7 +529,7 @@ namespace App.Panels
 
 		private void FillRoutes()
 		{
-			Dictionary<int, string> allRoutes = FeatureToggles.FeatureFlags.DCache.tradeSessionManager.RouteNames;
+			Dictionary<int, string> allRoutes = global::Charting.UserSession.Current.DCache.tradeSessionManager.RouteNames;
 
 			// With no feeds, the combo box is left as it is and any pending route stays queued.
 			if (allRoutes.Count == 0)
@@ -843,7 +843,7 @@ namespace App.Panels
 			}
 
 			// The feed picker is only shown when there is more than one feed to choose from.
-			feedPanel.Visible = FeatureToggles.FeatureFlags.DCache.tradeSessionManager.RouteNames.Count > 1;
+			feedPanel.Visible = global::Charting.UserSession.Current.DCache.tradeSessionManager.RouteNames.Count > 1;
 		}
 	}
 }

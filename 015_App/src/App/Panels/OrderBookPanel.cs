@@ -144,7 +144,7 @@ namespace App.Panels
 
         public void LoadOrderHistoryFromCache(object obj)
         {
-            if (!FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_ORDER_BOOK"))
+            if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_ORDER_BOOK"))
             {
                 return;
             }
@@ -154,7 +154,7 @@ namespace App.Panels
             // fills the table, possibly on another thread.
             if (smartLoadingEnabled)
             {
-                FeatureToggles.FeatureFlags.Allowed().GetOrderBook(prms.StartTime, prms.EndTime, (x) =>
+                global::Charting.UserSession.Current.Allowed().GetOrderBook(prms.StartTime, prms.EndTime, (x) =>
                 {
                     PopulateOrderBook(x);
                 });
@@ -165,7 +165,7 @@ namespace App.Panels
             // Without smart loading every cached order is copied regardless of the chosen dates;
             // the cast assumes the store holds only OrderHistory items. The store is the data cache's
             // order-history cache (ClosePositionCache; OrderHistories is a fresh copy).
-            ArrayList list = FeatureToggles.FeatureFlags.DCache.ClosePositionCache.OrderHistories;
+            ArrayList list = global::Charting.UserSession.Current.DCache.ClosePositionCache.OrderHistories;
             var historyList = new List<OrderHistory>();
             for (int i = 0; i < list.Count; i++)
             {
@@ -316,7 +316,7 @@ namespace App.Panels
             BuildPopupMenu(AddMenuNew);
 
             PositionStore = new QuickTable();
-            PositionStore.BindTable(CreateOrderBookItem(FeatureToggles.FeatureFlags, null, FeatureToggles.CurrentSessionSettings), this);
+            PositionStore.BindTable(CreateOrderBookItem(global::Charting.UserSession.Current, null, FeatureToggles.CurrentSessionSettings), this);
             PositionStore.IsUpdating = false;
             PositionStore.KeepSelection = true;
             // The table takes the panel's toolbar as its menu.
@@ -406,11 +406,11 @@ namespace App.Panels
             {
                 // Reset first so a missing report or an exception below leaves smart loading off.
                 smartLoadingEnabled = false;
-                if (FeatureToggles.FeatureFlags.DCache != null)
+                if (global::Charting.UserSession.Current.DCache != null)
                 {
                     // The report key must match the server's report name exactly; if it is absent
                     // the panel falls back to loading from the cache.
-                    AllowedReport reportByKey = FeatureToggles.FeatureFlags.DCache.GetReportManager().FindReportByKey("_TECHNICALREPORTKEY_Order Book Report");
+                    AllowedReport reportByKey = global::Charting.UserSession.Current.DCache.GetReportManager().FindReportByKey("_TECHNICALREPORTKEY_Order Book Report");
                     if (reportByKey != null)
                     {
                         smartLoadingEnabled = true;
@@ -625,7 +625,7 @@ namespace App.Panels
             {
                 return;
             }
-            ActionGate gate = FeatureToggles.FeatureFlags.GetAccountSelection();
+            ActionGate gate = global::Charting.UserSession.Current.GetAccountSelection();
             // Orders whose account the gate hides are dropped before a row is made.
             if (gate != null && gate.IsHiddenByMode(orderHistory.Account, false))
             {

@@ -64,7 +64,7 @@ namespace App.Panels
                 return;
             }
 
-            Order order = FeatureToggles.FeatureFlags.DCache.OpenOrdersCache.FindOrder(message.OrderNumber);
+            Order order = global::Charting.UserSession.Current.DCache.OpenOrdersCache.FindOrder(message.OrderNumber);
             if (order != null)
             {
                 // Calls the base handler directly because this class overrides it with an empty

@@ -72,7 +72,7 @@ namespace App.Panels
       CloseAllPositionsMI.Click += CloseAllPositions;
       CloseAllPositionsMI.Tag = "panel.PositionBalance.menu.CloseAllPositions";
       PopupMenu.Items.Add(CloseAllPositionsMI);
-      CloseAllPositionsMI.Visible = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null);
+      CloseAllPositionsMI.Visible = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null);
 
       if (!Localizer.IsHidden("panel.PositionBalance.showChartMI") || !Localizer.IsHidden("panel.PositionBalance.showMDMI") || !Localizer.IsHidden("panel.PositionBalance.showTSMI") || !Localizer.IsHidden("panel.PositionBalance.showOEMI"))
       {
@@ -119,7 +119,7 @@ namespace App.Panels
       // A double-click opens the close-positions dialog, and only when the account filter allows
       // it and FIFO positions are not enabled, matching the rule used for the popup menu item.
       if (AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed &&
-            !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS"))
+            !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS"))
       {
         CloseAllPositions(null, null);
       }
@@ -160,7 +160,7 @@ namespace App.Panels
         {
           // This visibility replaces the one set when the menu was built, and is checked again on
           // each popup opening.
-          MI.Visible = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS") &&
+          MI.Visible = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS") &&
                        AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed &&
                        !Localizer.IsHidden("panel.PositionBalance.menu.CloseAllPositions");
         }
@@ -369,7 +369,7 @@ namespace App.Panels
         Account account = null;
         try
         {
-          if (FeatureToggles.FeatureFlags.IsSingleAccount)
+          if (global::Charting.UserSession.Current.IsSingleAccount)
           {
             account = position.GetAccount();
           }
@@ -456,7 +456,7 @@ namespace App.Panels
       accountPanel.Dock = DockStyle.Top;
       accountPanel.Size = new Size(224, 26);
       Controls.Add(accountPanel);
-      userSelector = new UserSelector(FeatureToggles.FeatureFlags);
+      userSelector = new UserSelector(global::Charting.UserSession.Current);
       userSelector.Dock = DockStyle.Fill;
       if (IsAccountSelectorEnabled)
       {
@@ -501,7 +501,7 @@ namespace App.Panels
     /// The account selector is shown only with multiple accounts and outside restricted mode; this
     /// flag also decides HasAccountFilter.
     /// </summary>
-    private bool IsAccountSelectorEnabled => FeatureToggles != null && !FeatureToggles.FeatureFlags.IsSingleAccount && !FeatureToggles.IsRestrictedMode();
+    private bool IsAccountSelectorEnabled => FeatureToggles != null && !global::Charting.UserSession.Current.IsSingleAccount && !FeatureToggles.IsRestrictedMode();
 
     /// <summary>
     /// The main window's item timer: the rows that told the table of a change (a fill, or the totals tick's
@@ -784,10 +784,10 @@ namespace App.Panels
       // Live-update mode is held for the whole replay and only turned off after the loop, so the
       // table repaints once rather than per position.
       PositionStore.IsLiveUpdating = true;
-      List<IPosition> positions = FeatureToggles.FeatureFlags.GetTradingCache().ActivePositions;
+      List<IPosition> positions = global::Charting.UserSession.Current.GetTradingCache().ActivePositions;
       // Aggregated positions are appended to the plain ones, and both go through the same update
       // path, so their rows share the key scheme set by aggregateBySymbol.
-      positions.AddRange(FeatureToggles.FeatureFlags.GetTradingCache().GetAggregatedPositions());
+      positions.AddRange(global::Charting.UserSession.Current.GetTradingCache().GetAggregatedPositions());
 
       foreach (IPosition position in positions)
       {

@@ -47,7 +47,7 @@ namespace App.Panels
                 return;
             }
 
-            IPosition position = FeatureToggles.FeatureFlags.DCache.OpenOrdersCache.FindPositionById(message.PositionId);
+            IPosition position = global::Charting.UserSession.Current.DCache.OpenOrdersCache.FindPositionById(message.PositionId);
             if (position != null)
             {
                 // Calls the base handler directly because this class overrides it with an empty

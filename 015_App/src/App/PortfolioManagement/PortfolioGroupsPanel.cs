@@ -137,9 +137,9 @@ namespace App.PortfolioManagement
 
             if (FeatureToggles != null)
             {
-                FeatureToggles.FeatureFlags.getMainCP().ModelSnapshot += OnModelChanged;
-                FeatureToggles.FeatureFlags.getMainCP().ModelUpdated += OnModelUpdated;
-                FeatureToggles.FeatureFlags.getMainCP().AccountsChanged += OnGroupSelected;
+                global::Charting.UserSession.Current.getMainCP().ModelSnapshot += OnModelChanged;
+                global::Charting.UserSession.Current.getMainCP().ModelUpdated += OnModelUpdated;
+                global::Charting.UserSession.Current.getMainCP().AccountsChanged += OnGroupSelected;
             }
         }
 
@@ -176,7 +176,7 @@ namespace App.PortfolioManagement
             }
         }
 
-        private GroupManager GroupManager => global::FeatureToggles.FeatureFlags?.DCache?.DepthCache?.CurrentGroup?.EventSource;
+        private GroupManager GroupManager => global::Charting.UserSession.Current?.DCache?.DepthCache?.CurrentGroup?.EventSource;
         
         public override void populate()
         {
@@ -512,9 +512,9 @@ namespace App.PortfolioManagement
             {
                 // The same three listeners that were added in the constructor must be removed
                 // here, or the shared provider keeps this panel alive.
-                FeatureToggles.FeatureFlags.getMainCP().ModelSnapshot -= OnModelChanged;
-                FeatureToggles.FeatureFlags.getMainCP().ModelUpdated -= OnModelUpdated;
-                FeatureToggles.FeatureFlags.getMainCP().AccountsChanged -= OnGroupSelected;
+                global::Charting.UserSession.Current.getMainCP().ModelSnapshot -= OnModelChanged;
+                global::Charting.UserSession.Current.getMainCP().ModelUpdated -= OnModelUpdated;
+                global::Charting.UserSession.Current.getMainCP().AccountsChanged -= OnGroupSelected;
             }
 
             if (PositionStore != null)

@@ -344,8 +344,8 @@ namespace App.Security
 
       internal static void WriteProtectedValue(XmlElement xml, string input)
       {
-         xml.Attributes.Append(Charting.AppContext.Document.CreateAttribute("encodingType"));
-         xml.Attributes.Append(Charting.AppContext.Document.CreateAttribute("encryptingSystem"));
+         xml.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("encodingType"));
+         xml.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("encryptingSystem"));
 
          if (!File.Exists("System.Security.Cryptography.ProtectedData.dll"))
          {

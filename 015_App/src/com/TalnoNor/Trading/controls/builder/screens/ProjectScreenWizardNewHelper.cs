@@ -81,7 +81,7 @@ namespace com.TalnoNor.Trading.controls.builder.screens
                 case PanelType.Positions:
                     return new global::Accounts.PositionRow(null, FeatureToggles.CurrentSessionSettings);
                 case PanelType.OrderHistory:
-                    return new global::Accounts.OrderBookRow(FeatureToggles.FeatureFlags, null, FeatureToggles.CurrentSessionSettings);
+                    return new global::Accounts.OrderBookRow(global::Charting.UserSession.Current, null, FeatureToggles.CurrentSessionSettings);
                 case PanelType.TimeSales:
                     return new global::Accounts.TimeSalesItem();
                 case PanelType.EventLog:
