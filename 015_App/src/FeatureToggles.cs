@@ -2,10 +2,10 @@ using Charting;
 using TradeHistory;
 
 /// <summary>
-/// The same answers as FeatureFlags under the other name the panels use; FeatureToggles.FeatureFlags
-/// is the current UserSession. The switches below say which parts of the terminal this build and
-/// terminal mode show: the dealer (back-office) terminal, read-only mode, the trading functions the
-/// server allows. A plain trading terminal shows every part; nothing is hidden or restricted.
+/// The same answers as FeatureFlags under the other name the panels use. The switches below say
+/// which parts of the terminal this build and terminal mode show: the dealer (back-office) terminal,
+/// read-only mode, the trading functions the server allows. A plain trading terminal shows every
+/// part; nothing is hidden or restricted.
 /// </summary>
 public class FeatureToggles : global::FeatureFlags
 {
@@ -18,17 +18,8 @@ public class FeatureToggles : global::FeatureFlags
 	/// </summary>
 	public static readonly FeatureToggles Current = new FeatureToggles();
 
-	public static UserSession FeatureFlags { get { return UserSession.Current; } }
-	public static UserSession AccountData { get { return UserSession.Current; } }
-
 	#region terminal mode
 
-	public static bool IsDealerTerminal() { return TerminalModeState.IsDealer; }
-	public static bool IsBackOffice() { return TerminalModeState.IsDealer; }
-	public static bool IsBackOfficeMode() { return TerminalModeState.IsDealer; }
-	public static bool IsUserTrader() { return TerminalModeState.IsTrade; }
-	public static bool IsReadOnly() { return com.TalnoNor.Trading.util.Utils.IsReadOnlyMode; }
-	public static bool IsViewerMode() { return com.TalnoNor.Trading.util.Utils.IsReadOnlyMode; }
 	public static bool IsDebugMode() { return System.Diagnostics.Debugger.IsAttached; }
 
 	/// <summary>
@@ -74,10 +65,6 @@ public class FeatureToggles : global::FeatureFlags
 	public static bool MultiToolsGUI() { return false; }
 	/// <summary>The account widget's asset-balance entries are shown (a plain trading terminal hides nothing).</summary>
 	public static bool HideAssetBalances() { return false; }
-
-	/// <summary>The dealer (back-office) and the portfolio-management terminal modes, as the layout files are chosen by them.</summary>
-	public static bool IsDealerMode() { return TerminalModeState.IsDealer; }
-	public static bool IsPortfolioMode() { return TerminalModeState.IsPortfolioManagement; }
 
 	/// <summary>The status bar's event log and the settings' hotkeys page are shown (nothing is hidden or disabled).</summary>
 	public static bool EventLogIsHidden() { return false; }

@@ -177,7 +177,7 @@ namespace Accounts
                 if (orderHistory.OrderType == 0) {
                     return "";
                 } else {
-                    return OrderTypeText.GetText(orderHistory.OrderType, null);
+                    return OrderTypes.OrderTypeMapper.GetOrderTypeName(orderHistory.OrderType, null);
                 }
             case 7: // '\007'
                 // Picks the limit or stop field by order type; NaN when there is no order.
@@ -569,7 +569,7 @@ namespace Accounts
             if (i == 9) {
                 // Route is visible by default only to users with the positions-admin function or
                 // trader users.
-                par.IsHideByDefault = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsUserTrader();
+                par.IsHideByDefault = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !TradeHistory.TerminalModeState.IsTrade;
             }
             if (i == 14) {
                 par.IsHideByDefault = true;

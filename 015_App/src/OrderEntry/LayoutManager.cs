@@ -191,32 +191,32 @@ namespace OrderEntry
 
         private static string GetLayoutFilePath(string panelType, bool isDefault, bool createIfNotExist)
         {
-            if (!Directory.Exists(AppPaths.AppPaths.GetDefaultLayoutsPath()))
+            if (!Directory.Exists(global::Charting.Localization2.DefaultWorkspacesPath))
             {
-                Directory.CreateDirectory(AppPaths.AppPaths.GetDefaultLayoutsPath());
+                Directory.CreateDirectory(global::Charting.Localization2.DefaultWorkspacesPath);
             }
 
             string fileName;
             // Dealer mode is checked before portfolio mode, so if both report true the dealer file
             // set is used. Example: dealer, default, panel "Chart" gives
             // "dealer.default.Chart.ttp".
-            if (ModeChecks.IsDealerMode())
+            if (TradeHistory.TerminalModeState.IsDealer)
             {
                 fileName = isDefault ? DealerDefaultPrefix : DealerFactoryPrefix;
                 fileName = fileName + "." + panelType + FileExtension;
-                fileName = Path.Combine(AppPaths.AppPaths.GetDefaultLayoutsPath(), fileName);
+                fileName = Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, fileName);
             }
-            else if (ModeChecks.IsPortfolioMode())
+            else if (TradeHistory.TerminalModeState.IsPortfolioManagement)
             {
                 fileName = isDefault ? PortfolioDefaultPrefix : PortfolioFactoryPrefix;
                 fileName = fileName + "." + panelType + FileExtension;
-                fileName = Path.Combine(AppPaths.AppPaths.GetDefaultLayoutsPath(), fileName);
+                fileName = Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, fileName);
             }
             else
             {
                 fileName = isDefault ? DefaultPrefix : FactoryPrefix;
                 fileName = fileName + "." + panelType + FileExtension;
-                fileName = Path.Combine(AppPaths.AppPaths.GetDefaultLayoutsPath(), fileName);
+                fileName = Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, fileName);
             }
 
             // Only the save paths pass true; reads never create a file, and GetNodes returns an

@@ -105,7 +105,7 @@ namespace Positions
 
             // positionsAdminMenuItem is not created in this method either. It is added only when
             // the function is allowed, and it must be built beforehand for this call to work.
-            if (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
+            if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
             {
                 PopupMenu.Items.Add(positionsAdminMenuItem);
             }
@@ -298,7 +298,7 @@ namespace Positions
 
             PositionStore.SortColumns();
 
-            this.headerContextMenu.Renderer = Core2.MenuRenderer.Current2();
+            this.headerContextMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             this.headerContextMenu.Closing += new ToolStripDropDownClosingEventHandler(OnToolStripDropDownClosing);
             this.headerContextMenu.Opening += new System.ComponentModel.CancelEventHandler(OnPopupOpening);
 

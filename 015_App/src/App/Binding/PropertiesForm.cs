@@ -147,7 +147,7 @@ namespace App.Binding
             this.groupTable.PaintRow += this.DrawGroupSeparator;
             this.groupTable.Dock = DockStyle.Fill;
             this.categoriesPanel.Controls.Add(this.groupTable);
-            ToolStripRenderer renderer = MenuRenderer.Instance();
+            ToolStripRenderer renderer = App.Runtime.ThemedMenuRenderer.Instance;
             this.menuStrip.Renderer = renderer;
             this.contentPanel.BringToFront();
             this.extraButton.Image = null;
@@ -156,7 +156,7 @@ namespace App.Binding
             // The form follows caller changes of whichever settings group is active for this mode.
             if (Utils.IsKpcEnabled)
             {
-                KpcWorkspace.Settings.CallerChanged += new CallerChangedHandler(this.OnCallerChanged);
+                ProgramSettingsGroup.Main.CallerChanged += new CallerChangedHandler(this.OnCallerChanged);
             }
             else
             {
@@ -511,7 +511,7 @@ namespace App.Binding
             ISettingsGroup settingsGroup = App.Binding.ProgramSettingsGroup.Main;
             if (Utils.IsKpcEnabled)
             {
-                settingsGroup = KpcWorkspace.Settings;
+                settingsGroup = ProgramSettingsGroup.Main;
             }
             HashSet<string> hashSet = new HashSet<string>();
             if (Utils.IsKpcEnabled)
