@@ -108,7 +108,7 @@ namespace Tests.Backtest015
                 Assert.True(BuilderManager.Instance.Tester.ConnectTester(), BuilderManager.Instance.Tester.pendingMessage);
 
                 Assert.Same(account, TradeApplication.Instance.Session.SelectedAccount);
-                Assert.True(Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_BUILDER", null));
+                Assert.True(UserSession.Current.IsFunctionAllowed("FUNCTION_BUILDER", null));
             }
             finally
             {

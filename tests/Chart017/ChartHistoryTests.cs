@@ -45,7 +45,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
                 // The load ends its loading state before it sets the window's range to the new bars; its end is this notice.
                 var loaded = new ManualResetEventSlim();
                 chart.LoadHistoryNewFinished += _ => loaded.Set();
@@ -76,7 +76,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 ChartHost bars = chart.CurrentSeries.CashItem;
@@ -110,7 +110,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
@@ -147,7 +147,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 ChartTests.Paint(chart);
@@ -192,7 +192,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 ChartHost timeBars = chart.CurrentSeries.CashItem;
@@ -303,7 +303,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 Dictionary<int, int> before = ChartTests.Paint(chart);
@@ -348,7 +348,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 var xyz = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("XYZ");
@@ -396,7 +396,7 @@ namespace Tests.Chart017
                 "</properties></connection></connectionList>");
             TradeApplication.Instance.LoadConnections(settings.DocumentElement);
             TradeApplication.Instance.Connections.ReconnectActive();
-            Assert.True(WaitFor(() => Core2.AppContext.Instance.AccountData.IsReady), "the session's data was not loaded");
+            Assert.True(WaitFor(() => UserSession.Current.IsReady), "the session's data was not loaded");
         }
 
         /// <summary>

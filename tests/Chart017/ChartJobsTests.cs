@@ -73,7 +73,7 @@ namespace Tests.Chart017
             {
                 DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(Pumped(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 Dictionary<int, int> before = ChartTests.Paint(chart);
@@ -136,7 +136,7 @@ namespace Tests.Chart017
                     form.Controls.Add(opened);
                     opened.Show();
                     Array.ForEach(saved, opened.SetXmlSettings);
-                    opened.Chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.Instance.AccountData.GetCurrentUser().Account);
+                    opened.Chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
                     opened.Chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
                     Assert.True(Pumped(() => opened.Chart.CurrentSeries != null && opened.Chart.CurrentSeries.Count > 50 && !opened.Chart.IsLoading), "no bars reached the chart");
                     return opened;

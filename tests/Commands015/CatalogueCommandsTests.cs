@@ -123,7 +123,7 @@ namespace Tests.Commands015
                 Assert.Null(tester.testItem);
                 tester.ReInitialize();
                 var report = Assert.IsType<BuilderPanels.PerformancePanel>(factory.CreatePanel("BUILDERPERFORMANCEPANEL"));
-                report.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("userSelector.SelectedUser", Core2.AppContext.Instance.AccountData.GetCurrentUser().Account.AccountId, 3, "property.hidden") });
+                report.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("userSelector.SelectedUser", global::Charting.UserSession.Current.GetCurrentUser().Account.AccountId, 3, "property.hidden") });
             });
         }
 

@@ -139,8 +139,8 @@ namespace Tests.Core018
                 "</properties></connection></connectionList>");
             TradeApplication.Instance.LoadConnections(settings.DocumentElement);
             TradeApplication.Instance.Connections.ReconnectActive();
-            Assert.True(WaitFor(() => Core2.AppContext.Instance.AccountData.IsReady), "the session's data was not loaded");
-            return (DataCache2)(object)Core2.AppContext.Instance.AccountData.DCache;
+            Assert.True(WaitFor(() => global::Charting.UserSession.Current.IsReady), "the session's data was not loaded");
+            return (DataCache2)(object)global::Charting.UserSession.Current.DCache;
         }
 
         /// <summary>

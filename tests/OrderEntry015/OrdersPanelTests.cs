@@ -201,7 +201,7 @@ namespace Tests.OrderEntry015
                 {
                     Application.DoEvents();
                     panel.RecalculateTotal();
-                    return Core2.AppContext.Instance.AccountData.Manager.BasketLists.Values.Any(list => list.Count == 1 && list[0].Instrument == gbpUsd && list[0].Account == account);
+                    return UserSession.Current.Manager.BasketLists.Values.Any(list => list.Count == 1 && list[0].Instrument == gbpUsd && list[0].Account == account);
                 }), "the basket's order is not kept in its list");
             }
             finally

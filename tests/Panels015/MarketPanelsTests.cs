@@ -378,7 +378,7 @@ namespace Tests.Panels015
             Scripts014.ChartScriptTests.Connect(server);
             try
             {
-                App.Requests.DividendsResult result = Core2.AppContext.Instance.AccountData.DCache.NotificationCache
+                App.Requests.DividendsResult result = UserSession.Current.DCache.NotificationCache
                     .GetDividends(new System.DateTime(2026, 6, 14), new System.DateTime(2026, 6, 20), null);
                 App.Calendar.DividendCalendarEntry dividend = Assert.Single(result.Records);
                 Assert.Equal("XYZ", dividend.Symbol);

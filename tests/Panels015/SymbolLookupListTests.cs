@@ -260,7 +260,7 @@ namespace Tests.Panels015
                 "</properties></connection></connectionList>");
             TradeApplication.Instance.LoadConnections(settings.DocumentElement);
             TradeApplication.Instance.Connections.ReconnectActive();
-            Assert.True(WaitFor(() => Core2.AppContext.Instance.AccountData.IsReady), "the session's data was not loaded");
+            Assert.True(WaitFor(() => UserSession.Current.IsReady), "the session's data was not loaded");
         }
 
         /// <summary>

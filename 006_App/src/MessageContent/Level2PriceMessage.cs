@@ -56,7 +56,7 @@ message = quote1Prov.ConvertFields(fieldSet)[0] as com.TalnoNor.Trading.message.
 
 // The lookup uses the shared terminal instrument cache, so it needs the terminal context to be set
 // up first.
-var instrument = global::Trading.Core.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(message.TradableId, message.QuoteRouteId);
+var instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(message.TradableId, message.QuoteRouteId);
 // Quotes for instruments missing from the cache are dropped.
 if (instrument != null)
 {

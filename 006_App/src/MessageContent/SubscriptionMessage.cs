@@ -43,7 +43,7 @@ var quoteRouteId = reader_entry.GetQuoteRouteId();
 var quoteType = reader_entry.GetRequestType();
 // Quote type values 1, 2, 4 and 32 have labels; any other value prints UNKNOWN.
 sb.AppendLine(quoteType == 1 ? "L1 (QUOTE1, INSTRUMENT_PRICE_MESSAGE)" : quoteType == 2 ? "L2 (QUOTE2, QUOTE2_AGGREGATED)" : quoteType == 4 ? "L3 (QUOTE_TRADES)" : quoteType == 32 ? "IDBM (INSTRUMENT_DAY_BAR_MESSAGE)" : "UNKNOWN");
-var instr = global::Trading.Core.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(tradableId.ToString(), quoteRouteId);
+var instr = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(tradableId.ToString(), quoteRouteId);
 // If the instrument is not in the cache, the raw ids are shown instead of the name.
 sb.AppendLine(instr != null ? instr.DisplayName : $"TradableId: {tradableId} RouteId: {quoteRouteId}");
 }

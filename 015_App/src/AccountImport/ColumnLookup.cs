@@ -46,7 +46,7 @@ namespace AccountImport
             List<IInstrument> result = new List<IInstrument>();
             if (string.IsNullOrWhiteSpace(displayName))
                 return result;
-            App.DataSource.InstrumentCache cache = Core2.AppContext.Instance?.AccountData?.GetInstrumentCache();
+            App.DataSource.InstrumentCache cache = global::Charting.UserSession.Current?.GetInstrumentCache();
             if (cache == null)
                 return result;
             string name = displayName.Trim();

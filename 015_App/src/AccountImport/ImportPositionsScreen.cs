@@ -39,7 +39,7 @@ namespace AccountImport
         private OrderBuilder orderBuilder;
         private void InitOrderBuilder()
         {
-            orderBuilder = new OrderBuilder(AppContext.Instance.AccountData);
+            orderBuilder = new OrderBuilder(global::Charting.UserSession.Current);
             orderBuilder.GroupConfirmHandler += new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder);
             orderBuilder.GroupOrderHandler += new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog);
         }
@@ -140,7 +140,7 @@ namespace AccountImport
                     {
                         return new ItemUpdateResult(false, "Field cannot be empty");
                     }
-                    var routeByRouteName = AppContext.Instance.AccountData.GetRoutes().FindRouteByName(value);
+                    var routeByRouteName = global::Charting.UserSession.Current.GetRoutes().FindRouteByName(value);
                     if (routeByRouteName == null)
                     {
                         return new ItemUpdateResult(false, $"Can't find route {value}");
@@ -175,7 +175,7 @@ namespace AccountImport
                     // exchange list. Otherwise it must match an instrument for the current symbol
                     // and route.
                     if (ColumnLookup.FindInstruments(importedPosition.InstrumentName).Count == 0 &&
-                        AppContext.Instance.AccountData.GetExchanges().Contains(value))
+                        global::Charting.UserSession.Current.GetExchanges().Contains(value))
                     {
                         importedPosition.ExchangeName = value;
                         return new ItemUpdateResult(true, String.Empty);
@@ -193,7 +193,7 @@ namespace AccountImport
                 case 0://Account
                     // A login that is not found leaves TradingAccount null. TrySubmitPosition then
                     // refuses the row.
-                    importedPosition.TradingAccount = AppContext.Instance.AccountData.GetAccountCache().FindAccount(value);
+                    importedPosition.TradingAccount = global::Charting.UserSession.Current.GetAccountCache().FindAccount(value);
                     if (importedPosition.TradingAccount == null)
                     {
                         return new ItemUpdateResult(false, string.Empty);
@@ -226,7 +226,7 @@ namespace AccountImport
                 case 7://PowerOfAttorney
                     if (!String.IsNullOrEmpty(value))
                     {
-                        var poaAcc = AppContext.Instance.AccountData.GetAccountCache().FindUser(value);
+                        var poaAcc = global::Charting.UserSession.Current.GetAccountCache().FindUser(value);
                         // A user who is not found is stored as "-1" rather than left empty. An
                         // empty cell leaves the earlier value unchanged.
                         importedPosition.PowerOfAttorney = poaAcc != null ? OrderTypes.PowerOfAttorneyService.ResolveUserId(poaAcc.Id, importedPosition.TradingAccount) : "-1";

@@ -17,7 +17,7 @@ namespace AccountImport
 
 		public static OrderParams Get(int orderTypeId)
 		{
-			OrderTypes.OrderTypeBase orderType = Core2.AppContext.Instance.AccountData.OrderTypes?.GetOrderTypeById(orderTypeId);
+			OrderTypes.OrderTypeBase orderType = global::Charting.UserSession.Current.OrderTypes?.GetOrderTypeById(orderTypeId);
 			return new OrderParams(orderType?.Properties);
 		}
 	}

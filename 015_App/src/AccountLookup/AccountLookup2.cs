@@ -81,9 +81,9 @@ namespace AccountLookup
             ensureIsVisible();
             setDropDownStyle();
 
-            Core2.AppContext.Instance.AccountData.AddAccountTypeChangedHandler(Instance_AccountTypeChangedInvoker);
-            Core2.AppContext.Instance.AccountData.AddAccountsChangedHandler(ensureIsVisible);
-            Core2.AppContext.Instance.AccountData.AddAccountAddedHandler(Instance_AccountAdded);
+            global::Charting.UserSession.Current.AddAccountTypeChangedHandler(Instance_AccountTypeChangedInvoker);
+            global::Charting.UserSession.Current.AddAccountsChangedHandler(ensureIsVisible);
+            global::Charting.UserSession.Current.AddAccountAddedHandler(Instance_AccountAdded);
         }
 
         public override com.TalnoNor.Trading.cache.Account DefaultAllItem
@@ -136,9 +136,9 @@ namespace AccountLookup
 
         protected override void Dispose(bool disposing)
         {
-            Core2.AppContext.Instance.AccountData.RemoveAccountTypeChangedHandler(Instance_AccountTypeChangedInvoker);
-            Core2.AppContext.Instance.AccountData.RemoveAccountsChangedHandler(ensureIsVisible);
-            Core2.AppContext.Instance.AccountData.RemoveAccountAddedHandler(Instance_AccountAdded);
+            global::Charting.UserSession.Current.RemoveAccountTypeChangedHandler(Instance_AccountTypeChangedInvoker);
+            global::Charting.UserSession.Current.RemoveAccountsChangedHandler(ensureIsVisible);
+            global::Charting.UserSession.Current.RemoveAccountAddedHandler(Instance_AccountAdded);
 
             base.Dispose(disposing);
         }
@@ -202,7 +202,7 @@ namespace AccountLookup
 
             // Free-text style is used with more than one account or with multi-select; a single
             // account uses a fixed list with the account type drawn per item.
-            ComboBoxStyle newDropDownStyle = Core2.AppContext.Instance.AccountData.GetAccounts().Count > 1 || AllowMultySelect
+            ComboBoxStyle newDropDownStyle = global::Charting.UserSession.Current.GetAccounts().Count > 1 || AllowMultySelect
                                                  ? ComboBoxStyle.DropDown
                                                  : ComboBoxStyle.DropDownList;
 

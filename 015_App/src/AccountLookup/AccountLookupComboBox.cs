@@ -685,7 +685,7 @@ namespace AccountLookup
                         // group stays at the root.
                         if (userGroup.SuperGroupId > 0)
                         {
-                            var groupsCache = Core2.AppContext.Instance.AccountData.GetDataCache(userGroup.VendorName);
+                            var groupsCache = global::Charting.UserSession.Current.GetDataCache(userGroup.VendorName);
                             if (groupsCache != null)
                             {
                                 var parentUserGroup = groupsCache.OrderCache.FindGroup(userGroup.SuperGroupId);
@@ -787,7 +787,7 @@ namespace AccountLookup
 
                     // The account of the logged-in user gets the extra marker icon; all other
                     // accounts get only the default brush.
-                    if (((accountNode.Object as ObjectInfo).Object as Account).User == Core2.AppContext.Instance.AccountData.DCache.LoginInfo.GetUser())
+                    if (((accountNode.Object as ObjectInfo).Object as Account).User == global::Charting.UserSession.Current.DCache.LoginInfo.GetUser())
                     {
                         accountNode.IconAlt = Core2.AppContext2.Instance.Icons().LoggedUserIcon();
                         accountNode.IconAltBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.LoggedUserBrush();
@@ -833,7 +833,7 @@ namespace AccountLookup
                             item.SelectedImage = checkedAccountIcon;
 
                             SetAccountIcons(account, item);
-                            if (((item.Object as ObjectInfo).Object as Account).User == Core2.AppContext.Instance.AccountData.DCache.LoginInfo.GetUser())
+                            if (((item.Object as ObjectInfo).Object as Account).User == global::Charting.UserSession.Current.DCache.LoginInfo.GetUser())
                             {
                                 item.IconAlt = Core2.AppContext2.Instance.Icons().LoggedUserIcon();
                                 item.IconAltBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.AccountLookupLoggedColor);
@@ -969,7 +969,7 @@ namespace AccountLookup
                 // takes effect on the next load. When the flag is on, accounts are nested under
                 // their user groups in AddAccountNode.
                 Core2.AppContext.Instance.RefreshSettings();
-                isHtmlTerminal = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML") || ActionGate.IsMultiAccountMode();
+                isHtmlTerminal = global::Charting.UserSession.Current.IsFunctionAllowed("TERMINAL_HTML") || ActionGate.IsMultiAccountMode();
                 try
                 {
                     #region Reading data
@@ -1060,7 +1060,7 @@ namespace AccountLookup
                         // user, when MAM mode is on, or when the LookupDialogHiddenFlag bit (4) is
                         // clear in its visibility flags. For example, flags 5 include bit 4, so
                         // that account moves to the linked group; flags 3 do not.
-                        if (account.User == Core2.AppContext.Instance.AccountData.DCache.LoginInfo.GetUser() || isMamMode || (((int)account.AccountVisibilityFlag) & LookupDialogHiddenFlag) != LookupDialogHiddenFlag)
+                        if (account.User == global::Charting.UserSession.Current.DCache.LoginInfo.GetUser() || isMamMode || (((int)account.AccountVisibilityFlag) & LookupDialogHiddenFlag) != LookupDialogHiddenFlag)
                         {
                             AddAccountNode(account, accountTree, nodeTypes, searchConstraints, structure, true, null, false);
                         }

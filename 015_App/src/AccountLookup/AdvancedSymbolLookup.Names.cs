@@ -19,7 +19,7 @@ namespace AccountLookup
         /// </summary>
         public void loadInstrument()
         {
-            SelectInstrument((object)Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByName(Text));
+            SelectInstrument((object)global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByName(Text));
         }
 
         /// <summary>A search of the lookup's data provider is running (the chart panel keeps only the latest linked symbol meanwhile).</summary>

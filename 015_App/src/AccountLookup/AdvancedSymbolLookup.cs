@@ -347,7 +347,7 @@ namespace AccountLookup
             wrapStringFormat = RenderResources.DefaultFormat.Clone() as StringFormat;
             wrapStringFormat.Trimming = StringTrimming.EllipsisCharacter;
 
-            ApplicationHost cache = dataCache ?? Core2.AppContext.Instance.AccountData;
+            ApplicationHost cache = dataCache ?? global::Charting.UserSession.Current;
             instrumentSubscriptions = subscriptions;
             this.accountProvider = accountProvider;
 
@@ -700,7 +700,7 @@ namespace AccountLookup
 
         public void SetInstrumentTypeFilter(InstrumentSortType lookupInstrumentType)
         {
-            if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_INSTRUMENT_PORTFOLIO", null))
+            if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_INSTRUMENT_PORTFOLIO", null))
             {
                 // Portfolio instruments are removed from the mask when the account may not use
                 // them.
@@ -748,7 +748,7 @@ namespace AccountLookup
             {
                 // Instruments are looked up one by one and in order, so the new list keeps the
                 // input order. Null entries go through as a null description.
-                var instr = await Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentAsync(list[i]?.InstrumentDescription);
+                var instr = await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(list[i]?.InstrumentDescription);
                 newList.Add(instr);
             }
             DataProvider.SelectedInstruments = newList;
@@ -1580,7 +1580,7 @@ namespace AccountLookup
             object instrument = null;
             if (instrumentDescription != null)
             {
-                instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(instrumentDescription.TradableId, instrumentDescription.RouteId);
+                instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(instrumentDescription.TradableId, instrumentDescription.RouteId);
             }
 
             SelectInstrument(instrument);

@@ -88,7 +88,7 @@ namespace AccountLookup
 				{
 					return this.provider.DataStore.UseRemoteLookup;
 				}
-				return ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).UseRemoteLookup;
+				return ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).UseRemoteLookup;
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace AccountLookup
 		{
 			get
 			{
-				return Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_INSTRUMENT_LOOKUP_INSTRUMENT_TYPE_SEARCH_MODE");
+				return global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_INSTRUMENT_LOOKUP_INSTRUMENT_TYPE_SEARCH_MODE");
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace AccountLookup
 			get
 			{
 				int exchangeSelectionMode;
-				if (int.TryParse(Core2.AppContext.Instance.AccountData.GetSetting("FUNCTION_INSTRUMENT_LOOKUP_EXCHANGE_SEARCH_MODE", (com.TalnoNor.Trading.cache.Account)null), out exchangeSelectionMode))
+				if (int.TryParse(global::Charting.UserSession.Current.GetSetting("FUNCTION_INSTRUMENT_LOOKUP_EXCHANGE_SEARCH_MODE", (com.TalnoNor.Trading.cache.Account)null), out exchangeSelectionMode))
 				{
 					return (SearchMode)exchangeSelectionMode;
 				}
@@ -122,7 +122,7 @@ namespace AccountLookup
 			get
 			{
 				int instrTypeSelectionMode;
-				if (int.TryParse(Core2.AppContext.Instance.AccountData.GetSetting("FUNCTION_INSTRUMENT_LOOKUP_INSTRUMENT_TYPE_SEARCH_MODE", (com.TalnoNor.Trading.cache.Account)null), out instrTypeSelectionMode))
+				if (int.TryParse(global::Charting.UserSession.Current.GetSetting("FUNCTION_INSTRUMENT_LOOKUP_INSTRUMENT_TYPE_SEARCH_MODE", (com.TalnoNor.Trading.cache.Account)null), out instrTypeSelectionMode))
 				{
 					return (SearchMode)instrTypeSelectionMode;
 				}
@@ -1702,7 +1702,7 @@ namespace AccountLookup
 				this.isWasChanged = false;
 				List<string> exchanges = null;
 				List<InstrumentTypeEnum> instrumentTypes = null;
-				if (this.HasNonFixedInstruments && Core2.AppContext.Instance.AccountData.IsConnected && Core2.AppContext.Instance.AccountData.DCache.Instruments != null)
+				if (this.HasNonFixedInstruments && global::Charting.UserSession.Current.IsConnected && global::Charting.UserSession.Current.DCache.Instruments != null)
 				{
 					exchanges = new List<string>();
 					foreach (string exch in this.selectedExchange)

@@ -172,7 +172,7 @@ namespace AccountLookup
                 bool firstInstrument = true;
                 // The tradable IDs are collected so they can be looked up in one batch call.
                 var tradableIds = instrumentDescriptions.Select(desc => desc.TradableId).ToList();
-                var instrumentsDict = await Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetNonFixedInstrumentsByTradableIDsAsync(tradableIds, cancellationTokenSource.Token);
+                var instrumentsDict = await global::Charting.UserSession.Current.GetInstrumentCache().GetNonFixedInstrumentsByTradableIDsAsync(tradableIds, cancellationTokenSource.Token);
                 // Only descriptions with at least one non-fixed instrument are resolved; the rest
                 // are dropped without notice.
                 var suitableInstrumentDescriptions = instrumentDescriptions.Where(desc => instrumentsDict.ContainsKey(desc.TradableId) && instrumentsDict[desc.TradableId].Count > 0).ToList();
@@ -209,7 +209,7 @@ namespace AccountLookup
 
         async Task<GAIB> ResolveInstrumentAsync(InstrumentDescription id)
         {
-            var instrument = AddInstrument(await ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentAsync(id));
+            var instrument = AddInstrument(await ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(id));
             return instrument;
         }
 

@@ -110,7 +110,7 @@ namespace AccountPerformance
                 }
             }
             // check permissions for statistic data
-            if (!Utils.isRunningOnMono && !ApplicationContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_ACC_PERF", null))
+            if (!Utils.isRunningOnMono && !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_ACC_PERF", null))
             {
                 return false;
             }
@@ -547,9 +547,9 @@ namespace AccountPerformance
         /// </summary>
         protected void UnsubscribeEvents()
         {
-            ApplicationContext.Instance.AccountData.DCache.TradeCache.OrderUpdated -= TradeMessageHandler;
-            ApplicationContext.Instance.AccountData.Manager.AccountOperationInfo -= AccountOperationInfoMessageHandler;
-            ApplicationContext.Instance.AccountData.Manager.AccountOperationReceived -= AccountOperationMessageHandler;
+            global::Charting.UserSession.Current.DCache.TradeCache.OrderUpdated -= TradeMessageHandler;
+            global::Charting.UserSession.Current.Manager.AccountOperationInfo -= AccountOperationInfoMessageHandler;
+            global::Charting.UserSession.Current.Manager.AccountOperationReceived -= AccountOperationMessageHandler;
         }
 
         /// <summary>
@@ -557,9 +557,9 @@ namespace AccountPerformance
         /// </summary>
         protected void SubscribeEvents()
         {
-            ApplicationContext.Instance.AccountData.DCache.TradeCache.OrderUpdated += TradeMessageHandler;
-            ApplicationContext.Instance.AccountData.Manager.AccountOperationInfo += AccountOperationInfoMessageHandler;
-            ApplicationContext.Instance.AccountData.Manager.AccountOperationReceived += AccountOperationMessageHandler;
+            global::Charting.UserSession.Current.DCache.TradeCache.OrderUpdated += TradeMessageHandler;
+            global::Charting.UserSession.Current.Manager.AccountOperationInfo += AccountOperationInfoMessageHandler;
+            global::Charting.UserSession.Current.Manager.AccountOperationReceived += AccountOperationMessageHandler;
         }
 
         /// <summary>

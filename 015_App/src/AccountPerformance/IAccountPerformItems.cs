@@ -8,7 +8,7 @@ namespace AccountPerformance
     {
         public static void Flush()
         {
-            System.Collections.Generic.List<Performance.IAccountPerformItems> items = Screens.MainFormPerformNames.GetPerformItems(Core2.AppContext.Instance.AccountData);
+            System.Collections.Generic.List<Performance.IAccountPerformItems> items = Screens.MainFormPerformNames.GetPerformItems(global::Charting.UserSession.Current);
             foreach (Performance.IAccountPerformItems item in items.ToArray())
             {
                 item?.Dispose();

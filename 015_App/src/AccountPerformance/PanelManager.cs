@@ -128,7 +128,7 @@ typeof(TradeItem)
 			System.Windows.Forms.ToolStripMenuItem p_LinkFunctionrRouter = p.GetMenuCommandById("subscr.popup.create_strategy");
 			if (p_LinkFunctionrRouter != null)
 			{
-				p_LinkFunctionrRouter.Visible = app.AccountData.IsFunctionAllowed("FUNCTION_BUILDER", null);
+				p_LinkFunctionrRouter.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_BUILDER", null);
 			}
 		}
 
@@ -315,7 +315,7 @@ typeof(TradeItem)
 
 		public virtual void OnChartPanelRequested(object sender, EventArgs e)
 		{
-			if (!app.AccountData.IsFunctionAllowed("FUNCTION_CHART", null))
+			if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART", null))
 			{
 				return;
 			}
@@ -707,7 +707,7 @@ typeof(TradeItem)
 
 		public virtual TradePanel CreateOrderEntryPanel(bool populate, bool show, bool useDefaultSymbolLookupSelection = true, System.Windows.Forms.Screen parentScreen = null, LorbeVik.Cache.Instruments.InstrumentDescription defaultSymbol = null)
 		{
-			TradePanel p = ApplicationContext.Instance.AccountData.HasFeatureFlag("PROTECTIVE_ORDERS")
+			TradePanel p = global::Charting.UserSession.Current.HasFeatureFlag("PROTECTIVE_ORDERS")
 				? new RiskCalculatorPanel(ApplicationContext.Instance)
 				: new ResizableHostForm(ApplicationContext.Instance, null, false, useDefaultSymbolLookupSelection);
 			// The symbol is linked before ShowPanel, so populate already sees it.
@@ -762,7 +762,7 @@ typeof(TradeItem)
 				// Having at least one account counts as the right to open news. With no accounts,
 				// NEWSPANEL falls through to the later branches and ends with a null result or an
 				// external component.
-				bool hasRightForAccessModules = app.AccountData.DCache.AccountCache.GetAccounts().Count > 0; // (the cache's account list)
+				bool hasRightForAccessModules = global::Charting.UserSession.Current.DCache.AccountCache.GetAccounts().Count > 0; // (the cache's account list)
 
 				if (name == "NAME_TERCERACHART_PANEL" || name == "CHARTPANEL")
 				{
@@ -843,7 +843,7 @@ typeof(TradeItem)
 				}
 				else if (name == "ECONOMICCALENDARPANEL")
 				{
-					if (App.AccountData.IsFunctionAllowed("FUNCTION_ECONOMIC_CALENDAR", null))
+					if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_ECONOMIC_CALENDAR", null))
 					{
 						return CreateEconomicCalendarPanel(populate, show);
 					}
@@ -992,21 +992,21 @@ typeof(TradeItem)
 					// created is brought to the front and returned, and null is returned when no
 					// right is held.
 					List<TradePanel> ps = new List<TradePanel>();
-					if (App.AccountData.IsFunctionAllowed("FUNCTION_SHOW_POSITIONS", null))
+					if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_POSITIONS", null))
 					{
 						ps.Add(CreatePositionsPanel(populate, show, true));
 					}
-					if (App.AccountData.IsFunctionAllowed("FUNCTION_TRADES", null))
+					if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADES", null))
 					{
 						ps.Add(CreateNewTradesPanel(populate, show, true));
 					}
-					if (App.AccountData.IsFunctionAllowed("FUNCTION_SHOW_ORDERS", null))
+					if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_ORDERS", null))
 					{
 						ps.Add(CreateOrdersPanel(populate, show, true));
 					}
 					// Order history needs both the order book right and the show orders right.
-					if (App.AccountData.IsFunctionAllowed("FUNCTION_ORDER_BOOK", null)
-						&& App.AccountData.IsFunctionAllowed("FUNCTION_SHOW_ORDERS", null))
+					if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_ORDER_BOOK", null)
+						&& global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_ORDERS", null))
 					{
 						ps.Add(CreateOrderHistoryPanel(populate, show));
 					}

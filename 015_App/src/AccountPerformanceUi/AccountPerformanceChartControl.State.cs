@@ -24,7 +24,6 @@ namespace AccountPerformanceUi
             Losing
         }
 
-        private Core2.AppContext application;
 
         // The way the charts group the data (the provider they are filled from is in .Data.cs).
         private YAxeScaleType scaleType;

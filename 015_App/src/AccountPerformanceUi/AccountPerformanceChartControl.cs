@@ -38,7 +38,6 @@ namespace AccountPerformanceUi
 
             InitializeComponent();
 
-            application = App;
             symbolFormat = NumberFormats.GetFormat(2, "");
 
             init_charts();
@@ -49,7 +48,7 @@ namespace AccountPerformanceUi
             shortRadioButton.Visible = !Localizer.IsHidden("panel.AccountPerformance.Charts.Short");
 
             UpdateRiskVisibility(true);
-            application.AccountData.OnIsAllowedChanged += new RefreshHandler(accountData_FunctionsChanged);
+            UserSession.Current.OnIsAllowedChanged += new RefreshHandler(accountData_FunctionsChanged);
         }
 
         private void init_charts()
@@ -372,14 +371,14 @@ namespace AccountPerformanceUi
                 // unchanged.
                 if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
                 {
-                    var instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(statItem.tradableId, statItem.routeId);
+                    var instrument = UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(statItem.tradableId, statItem.routeId);
                     if (instrument != null)
                     {
                         currVol *= instrument.LotSize;
                     }
                 }
 
-                currentTime = Core2.AppContext.Instance.GetSettings().ToLocalTime(statItem.createdTime, Core2.AppContext.Instance.AccountData.DCache);
+                currentTime = Core2.AppContext.Instance.GetSettings().ToLocalTime(statItem.createdTime, UserSession.Current.DCache);
 
                 if (minTradeTimeOfReport > currentTime)
                 {
@@ -763,7 +762,7 @@ namespace AccountPerformanceUi
                 {
                     currVol = statItem.volume;
 
-                    var instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(statItem.tradableId, statItem.routeId);
+                    var instrument = UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(statItem.tradableId, statItem.routeId);
                     if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots
                         && instrument != null)
                     {
@@ -775,7 +774,7 @@ namespace AccountPerformanceUi
                     drawdownsData.Add(currentDrawdown);
                     balanceData.Add(currentBalance);
                     volumeData.Add(currVol);
-                    tradeTimeData.Add(Core2.AppContext.Instance.GetSettings().ToLocalTime(statItem.createdTime, Core2.AppContext.Instance.AccountData.DCache).ToString());
+                    tradeTimeData.Add(Core2.AppContext.Instance.GetSettings().ToLocalTime(statItem.createdTime, UserSession.Current.DCache).ToString());
 
                     itemNo = itemNo + 1;
                 }
@@ -1003,7 +1002,7 @@ namespace AccountPerformanceUi
             if (tradeEntryReportHistory.Count > 0)
             {
                 var periodsData = new SortedDictionary<int, List<StatisticItem>>();
-                var dsf = Core2.AppContext.Instance.AccountData.DCache;
+                var dsf = UserSession.Current.DCache;
                 var tg = Core2.AppContext.Instance.GetSettings();
 
                 int statItemSide = -1;
@@ -1298,7 +1297,7 @@ namespace AccountPerformanceUi
                 string tradeMessageSymbol = tradesReportHistory[i].tradableId;
                 if (String.IsNullOrEmpty(tradeMessageSymbol))
                 {
-                    tradeMessageSymbol = application.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(tradesReportHistory[i].tradableId, tradesReportHistory[i].routeId)?.DisplayName;
+                    tradeMessageSymbol = UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(tradesReportHistory[i].tradableId, tradesReportHistory[i].routeId)?.DisplayName;
                 }
 
                 if (!String.IsNullOrEmpty(tradeMessageSymbol))
@@ -1323,7 +1322,7 @@ namespace AccountPerformanceUi
                             strXDataTradesPopulation.Add(itemNo.ToString());
                             cumulativePnLData.Add(cumulativeValue);
                             volumeCumulativePnLData.Add(currVol);
-                            tradeTimeCumulativePnLData.Add(Core2.AppContext.Instance.GetSettings().ToLocalTime(tradesReportHistory[i].createdTime, Core2.AppContext.Instance.AccountData.DCache).ToString());
+                            tradeTimeCumulativePnLData.Add(Core2.AppContext.Instance.GetSettings().ToLocalTime(tradesReportHistory[i].createdTime, UserSession.Current.DCache).ToString());
                             itemNo++;
                         }
                     }
@@ -1456,7 +1455,7 @@ namespace AccountPerformanceUi
                 string symbol = statItem.tradableId;
                 if (string.IsNullOrEmpty(symbol))
                 {
-                    symbol = application.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(statItem.tradableId, statItem.routeId)?.DisplayName;
+                    symbol = UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(statItem.tradableId, statItem.routeId)?.DisplayName;
                     if (string.IsNullOrEmpty(symbol))
                     {
                         continue;
@@ -1527,7 +1526,7 @@ namespace AccountPerformanceUi
 
         public void UpdateRiskVisibility(bool forceUpdate)
         {
-            bool riskFlag = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_EXT_RISK", (Account)null);
+            bool riskFlag = UserSession.Current.IsFunctionAllowed("FUNCTION_EXT_RISK", (Account)null);
             // A non-short-circuit OR is used. The state is re-applied when the flag changes or
             // when a forced update is requested.
             if ((allowExternalRisks != riskFlag) | forceUpdate)
@@ -1608,7 +1607,7 @@ namespace AccountPerformanceUi
         {
             // A new delegate over the same method is used, which equals the one added in the
             // constructor, so the handler is removed.
-            application.AccountData.OnIsAllowedChanged -= new RefreshHandler(accountData_FunctionsChanged);
+            UserSession.Current.OnIsAllowedChanged -= new RefreshHandler(accountData_FunctionsChanged);
 
             if (disposing && (disposables != null))
             {

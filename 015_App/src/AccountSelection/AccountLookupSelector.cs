@@ -87,7 +87,7 @@ namespace AccountSelection
         {
             // Resolves the name through the session cache rather than the vendor cache used to
             // fill the list; an unknown name leaves the selection unchanged.
-            var account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountByFullName(value);
+            var account = global::Charting.UserSession.Current.GetAccountCache().FindAccountByFullName(value);
             if(account != null)
             {
                 accountSelector.SelectedItems = account.ToList();

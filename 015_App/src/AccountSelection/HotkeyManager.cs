@@ -301,7 +301,7 @@ namespace AccountSelection
 			}
 
 			// add user hotkeys
-			if( Core2.AppContext.Instance.AccountData.IsFunctionAllowed( "FUNCTION_TRADING", (Account)null ) )
+			if( global::Charting.UserSession.Current.IsFunctionAllowed( "FUNCTION_TRADING", (Account)null ) )
 			{
 				List<IndicatorUserAction> userActionList = hotKeySettings.GetUserActions();
 				for ( int i = 0;  i < userActionList.Count;  ++i )
@@ -394,7 +394,7 @@ namespace AccountSelection
 
 			string name = indicatorName + (!string.IsNullOrEmpty(guid) ? " (" + guid + ")" : string.Empty);
 			ArrayList list = null;
-			ModuleBase dm = Core2.AppContext.Instance.AccountData.GetIndicatorModule(id);
+			ModuleBase dm = global::Charting.UserSession.Current.GetIndicatorModule(id);
 			// Only modules that are a PropertyHelper get a parameter dialog; for others the action
 			// is added with null parameters.
 			if (dm is PropertyHelper)

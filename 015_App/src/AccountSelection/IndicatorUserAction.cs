@@ -67,7 +67,7 @@ namespace AccountSelection
 			AdvancedChartPanel2 chart = panel as AdvancedChartPanel2;
 			if (chart == null || string.IsNullOrEmpty(ModuleId))
 				return;
-			Indicators.ScriptIndicator module = Core2.AppContext.Instance.AccountData.GetIndicatorModule(ModuleId) as Indicators.ScriptIndicator;
+			Indicators.ScriptIndicator module = global::Charting.UserSession.Current.GetIndicatorModule(ModuleId) as Indicators.ScriptIndicator;
 			if (module == null)
 				return;
 			if (Parameters != null)

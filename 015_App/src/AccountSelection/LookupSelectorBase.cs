@@ -49,7 +49,7 @@ namespace AccountSelection
             this.paramType = paramType;
             // May yield null for an unknown vendor; derived constructors must cope with that
             // before using cache.
-            cache = Core2.AppContext.Instance.AccountData.GetDataCache(vendorName);
+            cache = global::Charting.UserSession.Current.GetDataCache(vendorName);
         }
 
         protected void InitializeGroupControls()
@@ -60,7 +60,7 @@ namespace AccountSelection
             comboBox.Width = 120;
             comboBox.Height = 25;
 
-            List<GroupItem> allGroups = Core2.AppContext.Instance.AccountData.GetUserGroupsList();
+            List<GroupItem> allGroups = global::Charting.UserSession.Current.GetUserGroupsList();
 
             comboBox.Items.Clear();
             for (int i = 0; i < allGroups.Count; i++)
@@ -72,7 +72,7 @@ namespace AccountSelection
             hasGroups = false;
             if (comboBox.Items.Count > 0)
             {
-                hasGroups = Core2.AppContext.Instance.AccountData.Manager.HaveGroups();
+                hasGroups = global::Charting.UserSession.Current.Manager.HaveGroups();
                 // Preselects the first group so SelectedGroup is never null once groups exist.
                 comboBox.SelectedIndex = 0;
             }

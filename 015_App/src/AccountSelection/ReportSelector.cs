@@ -219,9 +219,9 @@ namespace AccountSelection
 			{
 				// The data cache is only matched when more than one exists; with a single cache
 				// the current report is kept.
-				if (Core2.AppContext.Instance.AccountData.GetDataCaches().Count > 1)
+				if (global::Charting.UserSession.Current.GetDataCaches().Count > 1)
 				{
-					Account acc = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccount(value);
+					Account acc = global::Charting.UserSession.Current.GetAccountCache().FindAccount(value);
 					if (acc != null && ((DataCacheBusinessObject)acc).DataCache != null)
 					{
 						string valueDataCacheName = ((DataCacheBusinessObject)acc).DataCache.RouteName;
@@ -401,7 +401,7 @@ namespace AccountSelection
 			reportTypeCombo.Items.Clear();
 			// Null when there is no data cache manager; GetValueOrDefault then treats it as false,
 			// so vendor suffixes are hidden.
-			bool? displayVendor = Core2.AppContext.Instance.AccountData.Manager?.DataCaches?.Count > 1;
+			bool? displayVendor = global::Charting.UserSession.Current.Manager?.DataCaches?.Count > 1;
 			if (reportList != null)
 			{
 				foreach (AllowedReport item in availableReports)
@@ -559,7 +559,7 @@ namespace AccountSelection
 								pTable.Parameters.Title = "";
 							}
 						}
-						pTable.Parameters.Owner = Core2.AppContext.Instance.AccountData.DCache.LoginInfo.GetUser().Account.Owner;
+						pTable.Parameters.Owner = global::Charting.UserSession.Current.DCache.LoginInfo.GetUser().Account.Owner;
 					}
 				}
 				// The controls are disabled before the thread starts, so the UI is locked before
@@ -873,7 +873,7 @@ namespace AccountSelection
 					}
 					// The date is converted to server time before it becomes Unix time; the local
 					// dates above stay unconverted for the range check.
-					param = Core2.AppContext.Instance.GetSettings().ToServerTime(param, Core2.AppContext.Instance.AccountData.DCache, false);
+					param = Core2.AppContext.Instance.GetSettings().ToServerTime(param, global::Charting.UserSession.Current.DCache, false);
 					value = Utility.toTicks(param.Ticks).ToString();
 					break;
 				}
@@ -954,7 +954,7 @@ namespace AccountSelection
 			case AllowedReportParamType.AccountGroup:
 			case AllowedReportParamType.AccountsAndGroups:
 			{
-				DataCache userDC = Core2.AppContext.Instance.AccountData.GetDataCache(currentDataCacheKey);
+				DataCache userDC = global::Charting.UserSession.Current.GetDataCache(currentDataCacheKey);
 				// Returns null when the cache has exactly one account; the caller then skips the
 				// param.
 				if (userDC == null || userDC.AccountCache.GetFilteredAccounts(true, true, false).Count != 1)
@@ -973,7 +973,7 @@ namespace AccountSelection
 					UseAllItem = true,
 					ForceShow = true
 				};
-				List<Account> accountList = Core2.AppContext.Instance.AccountData.GetAccounts().Values.ToList();
+				List<Account> accountList = global::Charting.UserSession.Current.GetAccounts().Values.ToList();
 				myControl.AddItems(accountList, true, null, true);
 				myControl.SelectedItems = AccountLookup2.AllAccountItem.ToList();
 				rv = myControl;

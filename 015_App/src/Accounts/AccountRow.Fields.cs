@@ -8,8 +8,8 @@ using com.TalnoNor.Trading.util;
 namespace Accounts
 {
 	/// <summary>
-	/// The state of an accounts-table row: the account and asset balance it shows, the session it
-	/// reads settings from, and the column set shared by all rows.
+	/// The state of an accounts-table row: the account and asset balance it shows and the
+	/// column set shared by all rows.
 	/// </summary>
 	public partial class AccountRow
 	{
@@ -62,7 +62,6 @@ namespace Accounts
 
 		private Asset estimatedCurrency;
 
-		private Core2.AppContext settings;
 
 		private ArrayList listeners;
 

@@ -40,7 +40,7 @@ namespace Accounts
                 // currency at the mid price. For example, a balance of 100 at a cross price of 1.1
                 // shows as 110. The mid rate is the cache's default rate kind (AlertLevel.Default, the
                 // last/mid rate), read for the direct pair asset/base currency.
-                return UseAccountCurrency || assetBalance?.FDataCache == null ? 1d : assetBalance.FDataCache.CrossRates.GetCrossPrice(assetBalance.Asset.Name, Core2.AppContext.Instance.AccountData.DCache.BaseCurrency, AlertLevel.Default);
+                return UseAccountCurrency || assetBalance?.FDataCache == null ? 1d : assetBalance.FDataCache.CrossRates.GetCrossPrice(assetBalance.Asset.Name, global::Charting.UserSession.Current.DCache.BaseCurrency, AlertLevel.Default);
             }
         }
         public AccountRow(com.TalnoNor.Trading.cache.Account account, SessionSettings sessionSettings, com.TalnoNor.Trading.cache.AssetBalance assetBalance, com.TalnoNor.Trading.cache.Asset EstimatedCurrency) : base(sessionSettings)
@@ -50,7 +50,6 @@ namespace Accounts
             {
                 ""
             };
-            settings = Core2.AppContext.Instance;
             this.account = account;
             estimatedCurrency = EstimatedCurrency;
             try
@@ -91,7 +90,6 @@ namespace Accounts
             {
                 ""
             };
-            settings = Core2.AppContext.Instance;
         }
         public override com.TalnoNor.Trading.cache.Account GetCurrentAccount()
         {
@@ -288,9 +286,9 @@ namespace Accounts
                     // Minimum margin includes the margin deficiency. The currency setting chooses
                     // between asset-currency fields and cross-price fields, and no CrossRate is
                     // applied on either path.
-                    return assetBalance != null ? (settings.AccountData.ShowInAccountCurrency ? assetBalance.MinMargin + assetBalance.MarginDeficiency : assetBalance.MinMarginCrossPrice + assetBalance.MarginDeficiencyCrossPrice) : 0d;
+                    return assetBalance != null ? (global::Charting.UserSession.Current.ShowInAccountCurrency ? assetBalance.MinMargin + assetBalance.MarginDeficiency : assetBalance.MinMarginCrossPrice + assetBalance.MarginDeficiencyCrossPrice) : 0d;
                 case AccountValueId.BlockedByOrders:
-                    return assetBalance != null ? (settings.AccountData.ShowInAccountCurrency ? assetBalance.BlockedForOrders : assetBalance.BlockedForOrdersCrossPrice) : 0d;
+                    return assetBalance != null ? (global::Charting.UserSession.Current.ShowInAccountCurrency ? assetBalance.BlockedForOrders : assetBalance.BlockedForOrdersCrossPrice) : 0d;
                 case AccountValueId.CurMargin:
                     return Utils.GetAssetValue(AssetField.CurrentMargin, account, assetBalance, null);
                 case AccountValueId.MaintMargin:
@@ -379,11 +377,11 @@ namespace Accounts
                 case AccountValueId.MarginRequirement:
                     // These fields assume assetBalance is set; unlike MinMargin, there is no null
                     // check.
-                    return settings.AccountData.ShowInAccountCurrency ? assetBalance.MaintanceMargin : assetBalance.MaintMarginForPositionCrossPrice;
+                    return global::Charting.UserSession.Current.ShowInAccountCurrency ? assetBalance.MaintanceMargin : assetBalance.MaintMarginForPositionCrossPrice;
                 case AccountValueId.MarginDeficiency:
-                    return settings.AccountData.ShowInAccountCurrency ? assetBalance.MarginDeficiency : assetBalance.MarginDeficiencyCrossPrice;
+                    return global::Charting.UserSession.Current.ShowInAccountCurrency ? assetBalance.MarginDeficiency : assetBalance.MarginDeficiencyCrossPrice;
                 case AccountValueId.MarginSurplus:
-                    return settings.AccountData.ShowInAccountCurrency ? assetBalance.MarginSurplus : assetBalance.MarginSurplusCrossPrice;
+                    return global::Charting.UserSession.Current.ShowInAccountCurrency ? assetBalance.MarginSurplus : assetBalance.MarginSurplusCrossPrice;
                 case AccountValueId.IntradayRiskManagement:
                     {
                         if (account.IntradayRiskManagement)
@@ -433,10 +431,10 @@ namespace Accounts
                 case AccountValueId.MarginAvailableReal:
                     return Utils.GetAssetValue(AssetField.MarginAvailableReal, account, assetBalance, null) * CrossRate;
                 case AccountValueId.FundsUsed:
-                    return settings.AccountData.ShowInAccountCurrency ? assetBalance.MinMargin + assetBalance.BlockedForOrders : assetBalance.MinMarginCrossPrice + assetBalance.BlockedForOrdersCrossPrice;
+                    return global::Charting.UserSession.Current.ShowInAccountCurrency ? assetBalance.MinMargin + assetBalance.BlockedForOrders : assetBalance.MinMarginCrossPrice + assetBalance.BlockedForOrdersCrossPrice;
                 case AccountValueId.FundsUsedPercent:
                     {
-                        if (settings.AccountData.ShowInAccountCurrency)
+                        if (global::Charting.UserSession.Current.ShowInAccountCurrency)
                         {
                             // The percentage is used funds over balance plus all risks, and a zero
                             // denominator gives 0 rather than dividing. For example, (300 + 200) /
@@ -494,7 +492,7 @@ namespace Accounts
                 case AccountValueId.AccountDescription:
                     return string.Empty;
                 case AccountValueId.TodaySwaps:
-                    return settings.AccountData.ShowInAccountCurrency ? assetBalance.TodaySwaps : assetBalance.TodaySwapsCrossPrice;
+                    return global::Charting.UserSession.Current.ShowInAccountCurrency ? assetBalance.TodaySwaps : assetBalance.TodaySwapsCrossPrice;
                 case AccountValueId.UnsettledCash:
                     return Utils.GetAssetValue(AssetField.UnsettledCash, account, assetBalance, null) * CrossRate;
                 case AccountValueId.MaxPendingOrdersValue:
@@ -1193,7 +1191,7 @@ namespace Accounts
             // columns, so this default often does not survive.
             columnParam.Hidden = currentStateColumns.Contains(valueId);
             columnParam.MenuIndex = this.GetMenuIndex(columnParam.HeaderKey);
-            ApplicationHost host = Core2.AppContext.Instance.AccountData;
+            ApplicationHost host = global::Charting.UserSession.Current;
             if (host == null)
             {
                 return columnParam;
@@ -1377,7 +1375,7 @@ namespace Accounts
             {
                 // The ABBook column depends on the selected account, not on this row's account. It
                 // also needs back-office mode and an AB book value other than -1.
-                var acc = Core2.AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount();
+                var acc = global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount();
                 columnParam.Hidden = !TradeHistory.TerminalModeState.IsDealer || acc == null ||
                                      Utils.GetAssetValue(AssetField.AbBook, acc, acc.assetBalanceDefault, null) == -1;
             }
@@ -1518,7 +1516,7 @@ namespace Accounts
         {
             // Values are hidden only for users who are not privileged and whose rules enable the
             // display-results function. Summary columns and Balance always show.
-            return !Utils.IsPrivilegedUser(Core2.AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser()) && Core2.AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", account) && !(AccountRow.IsSummaryColumn(column) || column == AccountValueId.Balance);
+            return !Utils.IsPrivilegedUser(global::Charting.UserSession.Current.DCache.GetUsers().GetCurrentUser()) && global::Charting.UserSession.Current.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", account) && !(AccountRow.IsSummaryColumn(column) || column == AccountValueId.Balance);
         }
         /// <summary>
         /// The empty value has the type the column sorts by, so that sorting and totals do not see

@@ -145,7 +145,7 @@ namespace Accounts
             if (string.IsNullOrEmpty(_accountName))
                 return null;
             var context = _context ?? Core2.AppContext.Instance;
-            return context?.AccountData?.DCache?.AccountCache?.GetByAccountLogin(_accountName);
+            return global::Charting.UserSession.Current?.DCache?.AccountCache?.GetByAccountLogin(_accountName);
         }
 
         public List<ProductType> GetProductTypes()
@@ -650,7 +650,7 @@ namespace Accounts
         {
             if (description == null)
                 return null;
-            var instruments = (context ?? Core2.AppContext.Instance)?.AccountData?.GetInstrumentCache() as App.DataSource.InstrumentCache;
+            var instruments = global::Charting.UserSession.Current?.GetInstrumentCache() as App.DataSource.InstrumentCache;
             return instruments?.FindInstrument(description);
         }
 

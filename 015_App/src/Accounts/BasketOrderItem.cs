@@ -421,7 +421,7 @@ namespace Accounts
                                 this._basketOrder.GetPrice() * this._basketOrder.GetInstrument().PointSize : this._basketOrder.GetPrice() : _basketOrder.GetPrice();
                         if (this._basketOrder.GetOrderType() == 10076)
                             return this._basketOrder.GetStopPrice();
-                        var type = Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(this._basketOrder.GetOrderType());
+                        var type = global::Charting.UserSession.Current.OrderTypes.FindOrderType(this._basketOrder.GetOrderType());
                         // When the order type is unknown to UsesStopPrice, the stop price is still
                         // shown because null is treated as true. The calculated stop price falls
                         // back to 0 when there is no value.
@@ -543,7 +543,7 @@ namespace Accounts
                     // empty cell.
                     if (_basketOrder.AdvancedParameters == null)
                         return string.Empty;
-                    var type1 = Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(_basketOrder.GetOrderType());
+                    var type1 = global::Charting.UserSession.Current.OrderTypes.FindOrderType(_basketOrder.GetOrderType());
                     if (type1 == null)
                         return string.Empty;
                     var func_param = new OrderValidationContext()
@@ -809,10 +809,10 @@ namespace Accounts
                     // Trailing-stop, route and SL/TP columns are shown only when the session's
                     // account data does not forbid the matching function. The check runs on each
                     // call, so it follows the current session.
-                    qi.IsShown = !Core2.AppContext.Instance.AccountData.IsForbidden("FUNCTION_TRAILING_STOP", null);
+                    qi.IsShown = !global::Charting.UserSession.Current.IsForbidden("FUNCTION_TRAILING_STOP", null);
                     break;
                 case 28:
-                    qi.IsShown = !Core2.AppContext.Instance.AccountData.IsForbidden("FUNCTION_POSITIONSADMIN", null);
+                    qi.IsShown = !global::Charting.UserSession.Current.IsForbidden("FUNCTION_POSITIONSADMIN", null);
                     break;
                 case 30:
                 case 31:
@@ -820,7 +820,7 @@ namespace Accounts
                 case 33:
                 case 38:
                 case 39:
-                    qi.IsShown = !Core2.AppContext.Instance.AccountData.IsForbidden("FUNCTION_SLTP", null);
+                    qi.IsShown = !global::Charting.UserSession.Current.IsForbidden("FUNCTION_SLTP", null);
                     break;
                 case 34:
                     qi.IsShown = Utils.ShowProductType;

@@ -138,7 +138,7 @@ namespace Accounts
             // Instrument lookup is only tried when the position has a data cache; if no instrument
             // is found, the raw quantity is returned unscaled.
             var a = ((DataCacheBusinessObject)closedPosition).DataCache != null
-              ? Core2.AppContext.Instance.AccountData.GetInstrumentCache()
+              ? global::Charting.UserSession.Current.GetInstrumentCache()
                 .GetInstrumentByTradableRoute(closedPosition.TradableId, closedPosition.RouteId)
               : null;
             if (a != null)
@@ -244,7 +244,7 @@ namespace Accounts
           if (((DataCacheBusinessObject)closedPosition).FDataCache != null)
           {
             return PriceFormatter.FormatVolume(
-              Core2.AppContext.Instance.AccountData.GetInstrumentCache()
+              global::Charting.UserSession.Current.GetInstrumentCache()
                 .GetInstrumentByTradableRoute(closedPosition.TradableId, closedPosition.RouteId),
               (double) value,
               SessionSettings.IsQuantityInLots,

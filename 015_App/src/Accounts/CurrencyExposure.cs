@@ -50,7 +50,7 @@ namespace Accounts
 
             fCurrency = currency;
             // fAsset may be null here; callers fall back to plain number formatting in that case.
-            fAsset = Core2.AppContext.Instance.AccountData?.DCache != null ? Core2.AppContext.Instance.AccountData.DCache.FindAssetByName(currency) : null;
+            fAsset = global::Charting.UserSession.Current?.DCache != null ? global::Charting.UserSession.Current.DCache.FindAssetByName(currency) : null;
             Route = _Route;
             fAggregateByCurrency = aggregateByCurrency;
         }
@@ -457,14 +457,14 @@ namespace Accounts
             {
                 // The same static ColumnParams instance is shared by all rows, so this sets Hide
                 // for every row at once.
-                column.Hidden = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", (Account)null);
+                column.Hidden = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", (Account)null);
             }
             return column;
         }
 
         private com.TalnoNor.Trading.cache.Asset GetAsset()
         {
-            return Core2.AppContext.Instance?.AccountData?.DCache?.FindAssetByName(PositionRow.GetSessionName());
+            return global::Charting.UserSession.Current?.DCache?.FindAssetByName(PositionRow.GetSessionName());
         }
 
         /// <summary>

@@ -186,7 +186,7 @@ namespace Accounts
                 case 0:
                     // The received time is converted with the logged-in account's data cache when
                     // one exists, otherwise with the record's own cache.
-                    return SessionSettings.GetConvertedTimeString(this.Source.Time, Core2.AppContext.Instance.AccountData != null ? Core2.AppContext.Instance.AccountData.DCache : this.Source.FDataCache);
+                    return SessionSettings.GetConvertedTimeString(this.Source.Time, global::Charting.UserSession.Current != null ? global::Charting.UserSession.Current.DCache : this.Source.FDataCache);
                 case 1:
                     return this.Source.Source;
                 case 2:

@@ -35,8 +35,8 @@ namespace Accounts
             // process; the counter is static and not synchronised across threads.
             itemKey = "" + ++instanceCounter;
             this.dataCache = dataCache;
-            InstrumentExpiration instrumentExpiration1 = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.Instance.AccountData.DCache != null ? Core2.AppContext.Instance.AccountData.DCache.FindAssetByName(orderHistory.Instrument.Exp1) : null;
-            InstrumentExpiration cacheExpiration = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.Instance.AccountData.DCache != null ? Core2.AppContext.Instance.AccountData.DCache.FindAssetByName(orderHistory.Instrument.Exp2) : null;
+            InstrumentExpiration instrumentExpiration1 = orderHistory != null && orderHistory.Instrument != null && global::Charting.UserSession.Current.DCache != null ? global::Charting.UserSession.Current.DCache.FindAssetByName(orderHistory.Instrument.Exp1) : null;
+            InstrumentExpiration cacheExpiration = orderHistory != null && orderHistory.Instrument != null && global::Charting.UserSession.Current.DCache != null ? global::Charting.UserSession.Current.DCache.FindAssetByName(orderHistory.Instrument.Exp2) : null;
             this.expiryOne = instrumentExpiration1;
             this.expiryTwo = cacheExpiration;
         }
@@ -194,7 +194,7 @@ namespace Accounts
                 }
                 // A stored route name wins; otherwise the id is resolved through the route cache,
                 // and an unknown id is shown as its number.
-                Route route = Core2.AppContext.Instance.AccountData.GetRoutes().FindRouteById(orderHistory.RouteId);
+                Route route = global::Charting.UserSession.Current.GetRoutes().FindRouteById(orderHistory.RouteId);
                 if (route == null) {
                     return orderHistory.RouteId.ToString();
                 } else {
@@ -569,7 +569,7 @@ namespace Accounts
             if (i == 9) {
                 // Route is visible by default only to users with the positions-admin function or
                 // trader users.
-                par.IsHideByDefault = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !TradeHistory.TerminalModeState.IsTrade;
+                par.IsHideByDefault = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !TradeHistory.TerminalModeState.IsTrade;
             }
             if (i == 14) {
                 par.IsHideByDefault = true;

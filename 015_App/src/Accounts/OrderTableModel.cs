@@ -28,7 +28,7 @@ namespace Accounts
         /// </summary>
         public OrderTableModel(DataCache baseDataCache, Order order, SessionSettings sessionSettings) : base(sessionSettings)
         {
-            accountData = Core2.AppContext.Instance.AccountData;
+            accountData = global::Charting.UserSession.Current;
             itemListeners = new ArrayList(10);
             headerKeys = new string[1] { "" };
             CurrentOrder = order;
@@ -43,7 +43,7 @@ namespace Accounts
         /// </summary>
         public OrderTableModel(ApplicationHost multiCache, Order order, SessionSettings sessionSettings) : base(sessionSettings)
         {
-            accountData = Core2.AppContext.Instance.AccountData;
+            accountData = global::Charting.UserSession.Current;
             itemListeners = new ArrayList(10);
             headerKeys = new string[1] {
                 ""
@@ -962,7 +962,7 @@ namespace Accounts
             if (i == 13)
             {
                 // Route is shown to users with positions-admin rights or in back-office mode.
-                result.Hidden = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !TradeHistory.TerminalModeState.IsDealer;
+                result.Hidden = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !TradeHistory.TerminalModeState.IsDealer;
             }
 
             if (i == 24)
@@ -977,8 +977,8 @@ namespace Accounts
 
             // The current user and the users-admin flag are looked up for every column, although
             // only column 30 uses them.
-            User currentUser = Core2.AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser();
-            bool flag = Core2.AppContext.Instance.AccountData.IsAllowedForUser("FUNCTION_USERSADMIN", currentUser);
+            User currentUser = global::Charting.UserSession.Current.DCache.GetUsers().GetCurrentUser();
+            bool flag = global::Charting.UserSession.Current.IsAllowedForUser("FUNCTION_USERSADMIN", currentUser);
             if (i == 30 && accountData != null)
             {
                 result.Hidden = !flag;
@@ -988,7 +988,7 @@ namespace Accounts
             {
                 // Group id is shown to positions admins, or when the selected account's user is a
                 // managed user. A missing selected account passes a null user.
-                result.Hidden = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !AccountFilterEvaluator.IsMamUser(Core2.AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount()
+                result.Hidden = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !AccountFilterEvaluator.IsMamUser(global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount()
                     ?.User);
             }
 
@@ -999,7 +999,7 @@ namespace Accounts
 
             if (i == 38)
             {
-                result.Hidden = !Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE");
+                result.Hidden = !global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE");
             }
             if (i == 45)
             {
@@ -1026,19 +1026,19 @@ namespace Accounts
             // restricted. Column 41 is not covered by this rule.
             if (i == 43 || i == 44 || i == 49 || i == 50)
             {
-                result.Hidden = Core2.AppContext.Instance.AccountData.IsRestricted("PROTECTIVE_ORDERS");
+                result.Hidden = global::Charting.UserSession.Current.IsRestricted("PROTECTIVE_ORDERS");
             }
 
             if (i == 52)
             {
                 // Care comment is shown with either the care-orders rule or the builder function.
-                result.Hidden = !Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_CARE_ORDERS") &&
-                !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_BUILDER");
+                result.Hidden = !global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_CARE_ORDERS") &&
+                !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_BUILDER");
             }
 
             if (i == 53)
             {
-                result.Hidden = !Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_BUILDER");
+                result.Hidden = !global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_BUILDER");
             }
 
             return result;
@@ -1062,7 +1062,7 @@ namespace Accounts
             // Column 32 totals are amounts in base currency, so the currency code is appended.
             if (column == 32)
             {
-                return text + " " + Core2.AppContext.Instance.AccountData.BaseCurrency;
+                return text + " " + global::Charting.UserSession.Current.BaseCurrency;
             }
 
             return text;

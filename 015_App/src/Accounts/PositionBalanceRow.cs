@@ -357,7 +357,7 @@ namespace Accounts
             // A strike of 0 or less is shown as blank.
             if ((double)o > 0)
             {
-              if (_currentAccount != null && AppContext.Instance.AccountData.ShowBaseCurrency)
+              if (_currentAccount != null && global::Charting.UserSession.Current.ShowBaseCurrency)
               {
                 return InstrumentFormatter.FormatDecimal((double)o, 2) + " " + _currentAccount.Currency;
               }
@@ -390,7 +390,7 @@ namespace Accounts
           // Net P/L is formatted with the asset named by the instrument's Exp2 when it is found in
           // the cache, else as two decimals followed by that name, for example 1234.5 becomes
           // "1,234.50" plus the name.
-          Asset asset = AppContext.Instance.AccountData.DCache.FindAssetByName(_instrument.Exp2);
+          Asset asset = global::Charting.UserSession.Current.DCache.FindAssetByName(_instrument.Exp2);
           if (asset != null)
           {
             return asset.formatPrice(v.Value);
@@ -460,7 +460,7 @@ namespace Accounts
       // The route column's flag depends on the session's admin function and a feature toggle, and
       // is read afresh on every call.
       if (i == 15)
-        param.BuyPriceAvailable = !AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsActive();
+        param.BuyPriceAvailable = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsActive();
 
 
       if (i == 18)
@@ -517,7 +517,7 @@ namespace Accounts
     /// Each link in the chain may be null, and then this gives null, which sends the callers to
     /// their fallback.
     /// </summary>
-    private Asset BaseCurrencyAsset => AppContext.Instance?.AccountData?.DCache?.FindAssetByName(PositionRow.GetSessionName());
+    private Asset BaseCurrencyAsset => global::Charting.UserSession.Current?.DCache?.FindAssetByName(PositionRow.GetSessionName());
 
     public void Dispose()
     {

@@ -885,7 +885,7 @@ namespace Accounts
 				{
 					if(position!=null)
 					{
-						Asset lAsset=AppContext.Instance.AccountData.DCache.FindAssetByName(position.GetInstrument().Exp2);
+						Asset lAsset=global::Charting.UserSession.Current.DCache.FindAssetByName(position.GetInstrument().Exp2);
 						if(lAsset!=null)
 						{
 							return lAsset.formatPrice(Convert.ToDouble(o));
@@ -901,7 +901,7 @@ namespace Accounts
 					{
 						return naText;
 					}
-					Asset lAsset=AppContext.Instance.AccountData.DCache.FindAssetByName(position.GetInstrument().Exp2);
+					Asset lAsset=global::Charting.UserSession.Current.DCache.FindAssetByName(position.GetInstrument().Exp2);
 					if(lAsset!=null)
 					{
 						return lAsset.formatPrice(Convert.ToDouble(o));
@@ -930,7 +930,7 @@ namespace Accounts
 					{
 						return naText;
 					}
-					Asset lAsset=AppContext.Instance.AccountData.DCache.FindAssetByName(position.GetInstrument().Exp2);
+					Asset lAsset=global::Charting.UserSession.Current.DCache.FindAssetByName(position.GetInstrument().Exp2);
 					if(lAsset!=null)
 					{
 						return lAsset.formatPrice(Convert.ToDouble(o));
@@ -1173,7 +1173,7 @@ namespace Accounts
 			{
 				// The route column is visible to position admins, or to anyone when routing is
 				// enabled.
-				item.Hidden=AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN",null)==false && FeatureToggles.IsRoutingEnabled()==false;
+				item.Hidden=global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN",null)==false && FeatureToggles.IsRoutingEnabled()==false;
 			}
 			if(i==19)
 			{
@@ -1181,7 +1181,7 @@ namespace Accounts
 			}
 			if(i==16)
 			{
-				item.Hidden=AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_BUILDER")==false;
+				item.Hidden=global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_BUILDER")==false;
 			}
 			if(i==22)
 			{
@@ -1195,15 +1195,15 @@ namespace Accounts
 			{
 				item.Hidden=true;
 			}
-			User user=AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser();
-			bool canViewOthersPosition=AppContext.Instance.AccountData.IsAllowedForUser("FUNCTION_USERSADMIN",user);
+			User user=global::Charting.UserSession.Current.DCache.GetUsers().GetCurrentUser();
+			bool canViewOthersPosition=global::Charting.UserSession.Current.IsAllowedForUser("FUNCTION_USERSADMIN",user);
 			if(i==26)
 			{
 				item.Hidden=(canViewOthersPosition==false);
 			}
 			if(i==25)
 			{
-				item.Hidden=AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN")==false && AccountFilterEvaluator.IsMamUser(AppContext.Instance.AccountData.GetAccountSelection().GetCurrentAccount()?.User)==false;
+				item.Hidden=global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN")==false && AccountFilterEvaluator.IsMamUser(global::Charting.UserSession.Current.GetAccountSelection().GetCurrentAccount()?.User)==false;
 			}
 			if(i==5 || i==20 || i==13 || i==15 || i==24)
 			{
@@ -1214,7 +1214,7 @@ namespace Accounts
 			}
 			if(i==34)
 			{
-				item.Hidden=!AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_SLTP");
+				item.Hidden=!global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_SLTP");
 			}
 			if(i==43)
 			{
@@ -1246,11 +1246,11 @@ namespace Accounts
 			{
 				// The stop-loss, take-profit and stop-limit columns are hidden when protective
 				// orders are restricted for the session.
-				item.Hidden = AppContext.Instance.AccountData.IsRestricted("PROTECTIVE_ORDERS");
+				item.Hidden = global::Charting.UserSession.Current.IsRestricted("PROTECTIVE_ORDERS");
 			}
 			if(i==59)
 			{
-				item.Hidden=!AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_BUILDER");
+				item.Hidden=!global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_BUILDER");
 			}
 			return item;
 		}
@@ -1344,13 +1344,13 @@ namespace Accounts
 		{
 			get
 			{
-				if(AppContext.Instance.AccountData.GetDefaultSessionInfo().IsActive)
+				if(global::Charting.UserSession.Current.GetDefaultSessionInfo().IsActive)
 				{
 					return true;
 				}
 				// The position cache must be a TotalsCalculator, or the cast throws
 				// InvalidCastException.
-				return ((TotalsCalculator)AppContext.Instance.AccountData.GetTradingCache()).GetSessionInfo().IsActive;
+				return ((TotalsCalculator)global::Charting.UserSession.Current.GetTradingCache()).GetSessionInfo().IsActive;
 			}
 		}
 
@@ -1360,17 +1360,17 @@ namespace Accounts
 		/// </summary>
 		public static string GetSessionName()
 		{
-			PriceTypeInfo FDef=AppContext.Instance.AccountData.GetDefaultSessionInfo();
+			PriceTypeInfo FDef=global::Charting.UserSession.Current.GetDefaultSessionInfo();
 			if(FDef.IsActive)
 			{
 				return FDef.Names[0];
 			}
-			FDef=((TotalsCalculator)AppContext.Instance.AccountData.GetTradingCache()).GetSessionInfo();
+			FDef=((TotalsCalculator)global::Charting.UserSession.Current.GetTradingCache()).GetSessionInfo();
 			if(FDef.IsActive)
 			{
 				return FDef.Names[0];
 			}
-			return AppContext.Instance.AccountData.DCache.BaseCurrency;
+			return global::Charting.UserSession.Current.DCache.BaseCurrency;
 		}
 
 		static PositionRow()

@@ -358,7 +358,7 @@ namespace Accounts
 						{
 							// The out argument overwrites this.bid with the value strBid returns.
 							// Showing the label can therefore change the stored bid.
-							return this.instrument.Level1.strBid(Core2.AppContext.Instance.AccountData.GetSettings().GetPriceFormat(), out this.bid);
+							return this.instrument.Level1.strBid(global::Charting.UserSession.Current.GetSettings().GetPriceFormat(), out this.bid);
 						}
 						return Utils.GetNumberFormatter().FormatNumber(this.bid);
 					}
@@ -375,7 +375,7 @@ namespace Accounts
 						{
 							// As with the bid, showing the label can overwrite this.ask through
 							// the out argument.
-							return this.instrument.Level1.strAsk(Core2.AppContext.Instance.AccountData.GetSettings().GetPriceFormat(), out this.ask);
+							return this.instrument.Level1.strAsk(global::Charting.UserSession.Current.GetSettings().GetPriceFormat(), out this.ask);
 						}
 						return Utils.GetNumberFormatter().FormatNumber(this.ask);
 					}

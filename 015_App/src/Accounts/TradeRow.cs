@@ -93,9 +93,9 @@ namespace Accounts
             set
             {
                 this.trade = value;
-                bool b = trade == null || trade.Instrument == null || Core2.AppContext.Instance.AccountData.DCache == null;
-                baseAsset = b ? null : Core2.AppContext.Instance.AccountData.DCache.FindAssetByName(Trade.Instrument.Exp1);
-                assetTerm = b ? null : Core2.AppContext.Instance.AccountData.DCache.FindAssetByName(Trade.Instrument.Exp2);
+                bool b = trade == null || trade.Instrument == null || global::Charting.UserSession.Current.DCache == null;
+                baseAsset = b ? null : global::Charting.UserSession.Current.DCache.FindAssetByName(Trade.Instrument.Exp1);
+                assetTerm = b ? null : global::Charting.UserSession.Current.DCache.FindAssetByName(Trade.Instrument.Exp2);
             }
         }
 
@@ -257,10 +257,10 @@ namespace Accounts
                 case COL_TIME:
                     // Time and Date return the same local DateTime. Only the label differs: Time
                     // shows the long time, and Date uses the default ToString.
-                    return SessionSettings.ToLocalTime(trade.Time, Core2.AppContext.Instance.AccountData != null ? Core2.AppContext.Instance.AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
+                    return SessionSettings.ToLocalTime(trade.Time, global::Charting.UserSession.Current != null ? global::Charting.UserSession.Current.DCache : ((DataCacheBusinessObject)trade).DataCache);
 
                 case COL_DATE:
-                    return SessionSettings.ToLocalTime(trade.Time, Core2.AppContext.Instance.AccountData != null ? Core2.AppContext.Instance.AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
+                    return SessionSettings.ToLocalTime(trade.Time, global::Charting.UserSession.Current != null ? global::Charting.UserSession.Current.DCache : ((DataCacheBusinessObject)trade).DataCache);
                 case COL_EXT_ID:
                 case COL_EXTERNAL_TRADE_NO:
                     return trade.ExtId;
@@ -269,7 +269,7 @@ namespace Accounts
                     return string.Empty;
                 case COL_ROUTE:
                     // Falls back to the numeric route id when the route is not found.
-                    var route = Core2.AppContext.Instance.AccountData.GetRoutes().FindRouteById(trade.RouteId);
+                    var route = global::Charting.UserSession.Current.GetRoutes().FindRouteById(trade.RouteId);
                     if (route != null)
                         return route.Name;
                     return trade.RouteId.ToString();
@@ -516,7 +516,7 @@ namespace Accounts
                         // If the term asset is unknown, its name is appended to the raw value.
                         if (trade.Account.AccountType == AccountType.FOR_URS && trade.Instrument != null)
                         {
-                            if (Core2.AppContext.Instance == null || ((DataCacheBusinessObject)trade.Account).DataCache?.AccountCache != ((Core2.AppContext)Core2.AppContext.Instance).AccountData)
+                            if (Core2.AppContext.Instance == null || ((DataCacheBusinessObject)trade.Account).DataCache?.AccountCache != global::Charting.UserSession.Current)
                             {
                                 if (assetTerm == null)
                                 {
@@ -629,7 +629,7 @@ namespace Accounts
                 {
                     if (account.AccountType == AccountType.FOR_URS)
                     {
-                        if (Core2.AppContext.Instance == null || ((DataCacheBusinessObject)account).DataCache?.AccountCache != ((Core2.AppContext)Core2.AppContext.Instance).AccountData)
+                        if (Core2.AppContext.Instance == null || ((DataCacheBusinessObject)account).DataCache?.AccountCache != global::Charting.UserSession.Current)
                         {
                             if (trade.Instrument != null)
                             {
@@ -666,12 +666,12 @@ namespace Accounts
             columnParam.ColumnIndex = GetMenuIndex(columnParam.HeaderKey);
             if (i == COL_EXTERNAL_PRICE)
             {
-                User user = Core2.AppContext.Instance.AccountData.GetCurrentUser();
+                User user = global::Charting.UserSession.Current.GetCurrentUser();
                 columnParam.IsHideByDefault = user == null || !user.IsRoleBroker();
             }
             if (i == COL_ROUTE)
             {
-                columnParam.IsHideByDefault = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsRouteColumnEnabled();
+                columnParam.IsHideByDefault = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsRouteColumnEnabled();
             }
 
             // Limited view hides these columns by default. For ExtID, the check below overwrites
@@ -686,8 +686,8 @@ namespace Accounts
 
             if (i == COL_EXT_ID)
             {
-                User user = Core2.AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser();
-                bool v = Core2.AppContext.Instance.AccountData.IsAllowedForUser("FUNCTION_USERSADMIN", user);
+                User user = global::Charting.UserSession.Current.DCache.GetUsers().GetCurrentUser();
+                bool v = global::Charting.UserSession.Current.IsAllowedForUser("FUNCTION_USERSADMIN", user);
                 columnParam.IsHideByDefault = !v;
             }
 
@@ -719,13 +719,13 @@ namespace Accounts
 
             if (i == COL_EXECUTION_VENUE)
             {
-                bool isAccountCompanyIndividual = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") || Localization.Localizer.GetBoolean("panel.NewTrades.ExecutionVenue.ForceShow");
+                bool isAccountCompanyIndividual = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") || Localization.Localizer.GetBoolean("panel.NewTrades.ExecutionVenue.ForceShow");
                 columnParam.IsHideByDefault = !isAccountCompanyIndividual;
             }
 
             if (i == COL_PRICE)
             {
-                bool isShowAggregatedPrice = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_AGGREGATED_PRICE");
+                bool isShowAggregatedPrice = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_AGGREGATED_PRICE");
                 // Users with the aggregated price grant skip the price column on MOEX.
                 columnParam.SkipOnMoex = isShowAggregatedPrice;
             }

@@ -90,7 +90,7 @@ namespace Accounts
 			{
 				// Read on every call, so prices and day values follow the account that is current
 				// at the time, not the one at resolve.
-				return Core2.AppContext.Instance.AccountData.GetAccountSelection().GetCurrentAccount();
+				return global::Charting.UserSession.Current.GetAccountSelection().GetCurrentAccount();
 			}
 		}
 
@@ -929,18 +929,18 @@ namespace Accounts
 				}
 				if (searchInstrumentType == SearchInstrumentType.BY_ID)
 				{
-					Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(instDescr.TradableId, instDescr.RouteId);
+					Instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(instDescr.TradableId, instDescr.RouteId);
 					// If the exact tradable and route pair is not cached, a continuous tradable id
 					// falls back to the continuous contract of the same instrument id.
 					if (Instrument == null && InstrumentDescription.IsContiniousTradableId(instDescr.TradableId))
-						Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsById(instDescr.InstrumentId).FirstOrDefault(instr => instr.IsContiniousContract);
+						Instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentsById(instDescr.InstrumentId).FirstOrDefault(instr => instr.IsContiniousContract);
 				}
 				else if (searchInstrumentType == SearchInstrumentType.BY_DESCR)
-					Instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(instDescr);
+					Instrument = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(instDescr);
 
 				else if (searchInstrumentType == SearchInstrumentType.BY_EXPIRY)
 				{
-					List<TradableInstrument> instruments = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsByDisplayName(Description.InstrumentName);
+					List<TradableInstrument> instruments = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentsByDisplayName(Description.InstrumentName);
 					instruments.Sort(new InstrumentComparer(Description.InstrumentName));
 					if (instruments.Count > 0)
 					{

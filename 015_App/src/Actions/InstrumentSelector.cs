@@ -156,7 +156,7 @@ namespace Actions
         /// Uses the terminal's shared description provider. The provider must already exist,
         /// because the other constructor calls into it right away.
         /// </summary>
-        public InstrumentSelector() : this((IInstrumentCache)ApplicationContext.Instance.AccountData.GetInstrumentCache()) { }
+        public InstrumentSelector() : this((IInstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()) { }
         public InstrumentSelector(IInstrumentCache source) {
             this.DescriptionProvider = source;
             _lookupedInstrumentDescriptions = new List<Instrument>();
@@ -391,7 +391,7 @@ namespace Actions
                     if (DescriptionProvider.IsLookupOnlyMode())
                     {
                         GetNonFixedInstrumentList(SymbolFormatter.Normalize(pattern),out res, autocompleteCts.Token, exchanges, instrumentTypes, generateStrikes, DeliveryMethodFilter);
-                        if (AutoAddNewInstruments && ApplicationContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_INSTRUMENT_PORTFOLIO", null)) 
+                        if (AutoAddNewInstruments && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_INSTRUMENT_PORTFOLIO", null)) 
                         {
                             res.AddRange(_lookupedInstrumentDescriptions.FindAll(x => (!DeliveryMethodFilter.HasValue || x.DeliveryMethod == DeliveryMethodFilter) && x.InstrType == InstrumentTypeEnum.PORTFOLIO && x.DisplayName.Contains(paternUpperCase)));
                         }
@@ -426,7 +426,7 @@ namespace Actions
 				// default. A parsed value is used as is, so "0" gives the task almost no time to
 				// finish.
 				int defaultLookUpDelay = 10000;
-				var delay_str = ApplicationContext.Instance.AccountData.GetSetting("FUNCTION_DEFAULT_LOOKUP_DELAY_MS", null);
+				var delay_str = global::Charting.UserSession.Current.GetSetting("FUNCTION_DEFAULT_LOOKUP_DELAY_MS", null);
 				if (!string.IsNullOrEmpty(delay_str))
 				{
 					if (int.TryParse(delay_str,out var value))
@@ -487,7 +487,7 @@ namespace Actions
         public static InstrumentSelector GetStandardTradingAdvancedSymbolLookupDataProvider() { return GetStandardTradingAdvancedSymbolLookupDataProvider(InstrumentTypeFlags.Future | InstrumentTypeFlags.Stock); }
 
         public static InstrumentSelector GetStandardTradingAdvancedSymbolLookupDataProvider(InstrumentTypeFlags lookupInstrumentType, Predicate<Instrument> skipInstrumentPredicate = null) {
-            if (!ApplicationContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_INSTRUMENT_PORTFOLIO", null))
+            if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_INSTRUMENT_PORTFOLIO", null))
             {
                 lookupInstrumentType &= ~InstrumentTypeFlags.COMBO_STRATEGY;
             }
@@ -578,7 +578,7 @@ namespace Actions
         /// </summary>
         protected virtual void MultiDataCache_OnAddInstrumentEvent(TradeCacheIndex sender, Instrument[] instr)
         {
-            if(!ApplicationContext.Instance.AccountData.OptionChainInstrumentsLookup()) { return; }
+            if(!global::Charting.UserSession.Current.OptionChainInstrumentsLookup()) { return; }
             for (int i = 0; i < instr.Length; i++)
             {
                 if (IsInstrAllowed(instr[i]) && !_lookupedInstrumentDescriptions.Contains(instr[i]))
@@ -602,8 +602,8 @@ namespace Actions
         }
 
         private void OnAddMainInstrument(InstrumentDescription s)        {
-            if(!ApplicationContext.Instance.AccountData.OptionChainInstrumentsLookup() || !AutoAddNewInstruments) { return; }
-            Instrument inst = ApplicationContext.Instance.AccountData.MarketListenerProvider().FindByDescription(s);
+            if(!global::Charting.UserSession.Current.OptionChainInstrumentsLookup() || !AutoAddNewInstruments) { return; }
+            Instrument inst = global::Charting.UserSession.Current.MarketListenerProvider().FindByDescription(s);
             if (inst is not null) {
                 if (!IncludeDestinations)
                 {

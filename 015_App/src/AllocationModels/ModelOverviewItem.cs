@@ -79,7 +79,7 @@ namespace AllocationModels
                             Utils.FormatDateTimeFromMillis
                             (
                                 SessionSettings != null
-                                ? SessionSettings.ToLocalTime(model.Timestamp, Core2.AppContext.Instance.AccountData.DCache)
+                                ? SessionSettings.ToLocalTime(model.Timestamp, global::Charting.UserSession.Current.DCache)
                                 : model.Timestamp
                             );
                     }

@@ -70,7 +70,7 @@ namespace BlotterRenderers
             get
             {
                 return
-                    !Core2.AppContext.Instance.AccountData.
+                    !global::Charting.UserSession.Current.
                     IsFunctionAllowed("FUNCTION_USERSADMIN") &&
                     !FeatureToggles.__ndcc266145057cb3df7889251();
             }
@@ -100,7 +100,7 @@ namespace BlotterRenderers
 
         public void RefreshData()
         {
-            if (!Core2.AppContext.Instance.AccountData.IsReady || DataCollection?.Items == null)
+            if (!global::Charting.UserSession.Current.IsReady || DataCollection?.Items == null)
             {
                 return;
             }
@@ -112,7 +112,7 @@ namespace BlotterRenderers
                     // cache still resolves; any other entry is removed.
                     if (!(symbolsItem.Items[i] is SymbolEntry symbolEntry) ||
                         symbolEntry.Instrument == null ||
-                        ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache())
+                        ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache())
                         .FindInstrument(symbolEntry.Instrument) != null) continue;
                     DataCollection.RemoveItem(symbolEntry);
                     // The removal shifts the later entries down one slot, so the index steps back
@@ -122,7 +122,7 @@ namespace BlotterRenderers
             }
             if (DataCollection[com.TalnoNor.Trading.cache.InfoBarDataType.Account] is AccountInfoBarItem accountItem)
             {
-                accountItem.Visible = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_ACCOUNTS");
+                accountItem.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_ACCOUNTS");
                 if (accountItem.Visible)
                 {
                     for (var i = 0; i < accountItem.Items.Count; i++)
@@ -130,7 +130,7 @@ namespace BlotterRenderers
                         var list = new List<com.TalnoNor.Trading.cache.Account>();
                         foreach (var text in accountItem.Accounts)
                         {
-                            var account = Core2.AppContext.Instance.AccountData
+                            var account = global::Charting.UserSession.Current
                                 .GetAccountCache().GetByAccountLogin(text);
                             if (text != null || com.TalnoNor.Trading.cache.Account.IsAllLookupAccount(account))
                                 list.Add(account);

@@ -65,7 +65,7 @@ namespace BlotterRenderers
                 List<DataRenderer<AccountRow>> renderers = new List<DataRenderer<AccountRow>>();
                 foreach (string login in logins)
                 {
-                    com.TalnoNor.Trading.cache.Account account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(login);
+                    com.TalnoNor.Trading.cache.Account account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(login);
                     if (account == null || values.Count == 0)
                     {
                         continue;

@@ -252,7 +252,7 @@ namespace Builder
 				{
 					// With no default instrument, the first instrument in the loaded database is
 					// used. Failures are swallowed, so Instrument may stay null.
-					InstrumentDatabase c = new InstrumentDatabase((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache());
+					InstrumentDatabase c = new InstrumentDatabase((InstrumentCache)UserSession.Current.GetInstrumentCache());
 					c.LoadInstruments(null);
 					Instrument = c.Instruments.Count > 0 ? c.Instruments[0] : null;
 				}
@@ -322,10 +322,10 @@ namespace Builder
 				}
 				// The lookup tries the panel's default description first, then the global default,
 				// and finally the first instrument in portfolio sort order.
-				GAIB gaib = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(def);
+				GAIB gaib = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(def);
 				if (gaib == null)
 				{
-					List<GAIB> list = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetAllInstruments(); // the cache's instruments in its sort order
+					List<GAIB> list = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).GetAllInstruments(); // the cache's instruments in its sort order
 					if (list != null && list.Count > 0)
 					{
 						gaib = list[0];
@@ -347,7 +347,7 @@ namespace Builder
 			{
 				if (Instrument == null) return;
 
-				GAIB dbi = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(Instrument.InstrumentDescription);
+				GAIB dbi = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(Instrument.InstrumentDescription);
 				// If the instrument is no longer in the cache, the exception is logged and
 				// Instrument keeps its old object.
 				if (dbi == null) throw new InvalidOperationException();
@@ -907,7 +907,7 @@ namespace Builder
 				// clock's ConvertToServer, whose result the code names localTime). ApplyProperties
 				// converts the edited value back with ToServerTime, so both conversions must use the
 				// same session settings and cache or the time drifts on each edit.
-				DateTime localTime = Core2.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(t.Year, t.Month, t.Day, cancelDayOrdersTime.Hours, cancelDayOrdersTime.Minutes, cancelDayOrdersTime.Seconds), Core2.AppContext.Instance.AccountData.DCache);
+				DateTime localTime = Core2.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(t.Year, t.Month, t.Day, cancelDayOrdersTime.Hours, cancelDayOrdersTime.Minutes, cancelDayOrdersTime.Seconds), UserSession.Current.DCache);
 				// The value is passed as a double holding ticks. ApplyProperties rebuilds it with
 				// new TimeSpan((long)(double)value), so the type must stay a double.
 				prop = new PropertyItem("CancelDayOrdersTime", (double)new TimeSpan(localTime.Hour, localTime.Minute, localTime.Second).Ticks, 8, "property.General");
@@ -1237,7 +1237,7 @@ namespace Builder
 								}
 								else
 								{
-									GAIB instrumentValue = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(prop.Value as InstrumentDescription);
+									GAIB instrumentValue = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(prop.Value as InstrumentDescription);
 									varInput.Value = PropertyHelper.GetValueByType(prop.GetDataType(), instrumentValue);
 								}
 							}
@@ -1310,7 +1310,7 @@ namespace Builder
 					}
 					else
 					{
-						Instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(prop.Value as InstrumentDescription);
+						Instrument = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(prop.Value as InstrumentDescription);
 					}
 
 					// An unknown or empty symbol falls back to the default instrument instead of
@@ -1416,7 +1416,7 @@ namespace Builder
 					DateTime tmpDT = Utils.GetLocalNow();
 					// The user's time back to server terms (SessionSettings.ToServerTime, with the
 					// written clock's ConvertToLocal(..., false) flag as its third argument).
-					DateTime serverTime = Core2.AppContext.Instance.GetSettings().ToServerTime(new DateTime(tmpDT.Year, tmpDT.Month, tmpDT.Day, localT.Hours, localT.Minutes, localT.Seconds), Core2.AppContext.Instance.AccountData.DCache, false);
+					DateTime serverTime = Core2.AppContext.Instance.GetSettings().ToServerTime(new DateTime(tmpDT.Year, tmpDT.Month, tmpDT.Day, localT.Hours, localT.Minutes, localT.Seconds), UserSession.Current.DCache, false);
 					// Only the hour, minute and second are kept. The date that was used only to
 					// carry the conversion is dropped.
 					cancelDayOrdersTime = new TimeSpan(serverTime.Hour, serverTime.Minute, serverTime.Second);
@@ -1698,7 +1698,7 @@ namespace Builder
 				InstrumentDescription instrumentDescription = mainProp.Value as InstrumentDescription;
 				if (instrumentDescription != null)
 				{
-					GAIB gaibs = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(instrumentDescription);
+					GAIB gaibs = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(instrumentDescription);
 					if (gaibs != null)
 					{
 						// These are the trigger modes currently offered, read back from the combo

@@ -1840,7 +1840,7 @@ namespace Builder
 				newEditorPanel = null;
 
 				if (!string.IsNullOrEmpty(specificFolder))
-					((Modules.ModuleRepository)Core2.AppContext.Instance.AccountData.GetModules()).RemoveModule(exeFileName, true);
+					((Modules.ModuleRepository)UserSession.Current.GetModules()).RemoveModule(exeFileName, true);
 			}
 
 			return true;
@@ -1893,7 +1893,7 @@ namespace Builder
 				objs[1] as LorbeVik.Cache.Instruments.InstrumentDescription;
 			int period = (int)objs[2];
 			string strategyName = ((ModuleBase)abStrategy).Name;
-			Modules.ModuleSetup strategySetup = Core2.AppContext.Instance.AccountData.GetModules().GetModuleSetup(strategyName, ProjectType.Strategy);
+			Modules.ModuleSetup strategySetup = UserSession.Current.GetModules().GetModuleSetup(strategyName, ProjectType.Strategy);
 			IAccountPerformItems strategy = IAccountPerformItems.Create(strategySetup.GetTypeName(), strategySetup.GetModuleParams());
 			if (strategy != null)
 			{
@@ -1903,7 +1903,7 @@ namespace Builder
 					mode.Value = Localization2.Translate("<strategy_setup_scr_mode>2");
 				if (App.Binding.PropertiesForm.ShowModal(new ObjectEditRequest(properties, strategy, EditMode.Setup)))
 				{
-					Core2.AppContext.Instance.AccountData.StartStrategy(strategy, symbol, period, 1);
+					UserSession.Current.StartStrategy(strategy, symbol, period, 1);
 				}
 			}
 		}

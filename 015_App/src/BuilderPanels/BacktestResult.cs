@@ -751,7 +751,7 @@ public partial class BacktestResult : IPerformItems
                 }
                 // Restored positions and orders are bound to the current session's data cache,
                 // which is null when no session is open.
-                DataCache dataCache = (Core2.AppContext.Instance != null && Core2.AppContext.Instance.AccountData != null) ? Core2.AppContext.Instance.AccountData.DCache : null;
+                DataCache dataCache = (Core2.AppContext.Instance != null && global::Charting.UserSession.Current != null) ? global::Charting.UserSession.Current.DCache : null;
                 elementsByTagName2 = xmlDocument.GetElementsByTagName("closedPositions");
                 if (elementsByTagName2.Count > 0)
                 {
@@ -781,13 +781,13 @@ public partial class BacktestResult : IPerformItems
                             // session this throws and the outer catch ends the load there, leaving
                             // the remaining sections unread.
                             orderHistory.Instrument = dataCache.Instruments.GetInstrumentByTradableRoute(orderHistory.TradableId, orderHistory.RouteId);
-                            if (orderHistory.Instrument == null && Core2.AppContext.Instance.AccountData != null)
+                            if (orderHistory.Instrument == null && global::Charting.UserSession.Current != null)
                             {
                                 // When the stored instrument is not known by its current
                                 // identifier, its text is converted to the newer instrument format
                                 // and looked up through auto-creation.
                                 string newInstrument = InstrumentFormatter.ConvertToNewInstrument(instrumentStr);
-                                orderHistory.Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentAutoCreation().GetInstrumentByTradableRoute(newInstrument, orderHistory.RouteId);
+                                orderHistory.Instrument = global::Charting.UserSession.Current.GetInstrumentAutoCreation().GetInstrumentByTradableRoute(newInstrument, orderHistory.RouteId);
                             }
                             orderHistory.Account = dataCache.AccountCache.GetAccountById(orderHistory.AccountStr);
                         }
@@ -837,7 +837,7 @@ public partial class BacktestResult : IPerformItems
                 Account account = null;
                 // The account is looked up in the backtesting route's cache (the tester's connection,
                 // registered under RouteNames.TESTER); when not found, Accounts keeps its earlier value.
-                DataCache routeDataCache = Core2.AppContext.Instance.AccountData.GetDataCache(RouteNames.TESTER.ToString());
+                DataCache routeDataCache = global::Charting.UserSession.Current.GetDataCache(RouteNames.TESTER.ToString());
                 if (routeDataCache != null)
                 {
                     account = routeDataCache.AccountCache.GetAccountById(this.AccountName);

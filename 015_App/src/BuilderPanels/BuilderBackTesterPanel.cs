@@ -254,7 +254,7 @@ namespace BuilderPanels
         {
             // Nothing loads until the account connection is up, so a populate before login is
             // silently skipped.
-            if (!Core2.AppContext.Instance.AccountData.IsConnected)
+            if (!global::Charting.UserSession.Current.IsConnected)
                 return;
 
             // OnConnectToCore runs only once per panel lifetime.
@@ -265,7 +265,7 @@ namespace BuilderPanels
             }
 
             if (TcTr.util.Utils.IsReadOnlyMode)
-                Chart.ViewSettings.Account = Core2.AppContext.Instance.AccountData.GetCurrentUser()?.Account; // the logged-in user's primary account
+                Chart.ViewSettings.Account = global::Charting.UserSession.Current.GetCurrentUser()?.Account; // the logged-in user's primary account
 
             Chart.Options.UseSelectedInstrument = false;
 
@@ -797,7 +797,7 @@ namespace BuilderPanels
                                 // The previously selected instrument is kept; the first fill
                                 // defaults to the one described by the perform items.
                                 if (selectedInstrument == null)
-                                    selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument((indCPI as Indicators.ScriptIndicator).InstrumentDescription);
+                                    selectedInstrument = ((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument((indCPI as Indicators.ScriptIndicator).InstrumentDescription);
 
                                 string comboboxText = null;
                                 int idx = 0;
@@ -922,7 +922,7 @@ namespace BuilderPanels
             }
             else
             {
-                selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument((TrCCI.InstrumentDescription)(symbolComboBox.SelectedItem as TcTr.util.Utils.ComboItem).value);
+                selectedInstrument = ((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument((TrCCI.InstrumentDescription)(symbolComboBox.SelectedItem as TcTr.util.Utils.ComboItem).value);
                 Chart.Options.UseSelectedInstrument = true;
                 Chart.ViewSettings.Instrument = selectedInstrument;
                 Chart.ReloadChart(false, false, false);

@@ -29,7 +29,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
                     // compares target and method.
                     performItems.PositionClosed -= new Indicators.PositionEventHandler(OnPositionMessage);
                     performItems.ClosedPositionEvent -= new Indicators.ClosedPositionEventHandler(OnClosedPosition);
-                    ((Core2.AppContext)Core2.AppContext.Instance).AccountData.DCache.OpenOrdersCache.PositionClosed -= new TradeHistory.OrderUpdateHandler(OnPositionFlattened);
+                    global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionClosed -= new TradeHistory.OrderUpdateHandler(OnPositionFlattened);
                 }
                 // Anything that is not an IAccountPerformItems is stored as null, so such a value
                 // shows an empty table and gets no subscriptions.
@@ -42,7 +42,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
                     performItems.PositionClosed += new Indicators.PositionEventHandler(OnPositionMessage);
                     performItems.ClosedPositionEvent += new Indicators.ClosedPositionEventHandler(OnClosedPosition);
                     // A position flattened (closed) in the shared order book removes its row (the book's PositionClosed).
-                    ((Core2.AppContext)Core2.AppContext.Instance).AccountData.DCache.OpenOrdersCache.PositionClosed += new TradeHistory.OrderUpdateHandler(OnPositionFlattened);
+                    global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionClosed += new TradeHistory.OrderUpdateHandler(OnPositionFlattened);
                 }
             }
             catch

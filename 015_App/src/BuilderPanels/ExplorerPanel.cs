@@ -1008,7 +1008,7 @@ namespace BuilderPanels
 			get
 			{
 				// Auto refresh counts as on only while the account session is connected.
-				return autoRefresh && Core2.AppContext.Instance.AccountData.IsConnected;
+				return autoRefresh && global::Charting.UserSession.Current.IsConnected;
 			}
 			set
 			{

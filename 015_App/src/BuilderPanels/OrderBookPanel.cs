@@ -74,7 +74,7 @@ namespace BuilderPanels
                 }
                 for (int i = 0; i < CurrentPerformItems.OrderBookMessages.Count; i++)
 				{
-                    senders.Add(new OrderBookRow(AppContext.Instance.AccountData, CurrentPerformItems.OrderBookMessages[i], AppContext.Instance.GetSettings()));                    
+                    senders.Add(new OrderBookRow(global::Charting.UserSession.Current, CurrentPerformItems.OrderBookMessages[i], AppContext.Instance.GetSettings()));                    
                 }
                 if(done)
 				{
@@ -112,7 +112,7 @@ namespace BuilderPanels
 
 			// The template row built with a null history only defines the column layout; it
 			// carries no data.
-			PositionStore.BindTable(new OrderBookRow(AppContext.Instance.AccountData, (OrderHistory)null, AppContext.Instance.GetSettings()), this);
+			PositionStore.BindTable(new OrderBookRow(global::Charting.UserSession.Current, (OrderHistory)null, AppContext.Instance.GetSettings()), this);
 			PositionStore.AmountText = new QuickTable.AmountTextHandler(SetAmountText);
 			PositionStore.PopupMenu = PopupMenu;
 			PositionStore.Dock = DockStyle.Fill;
@@ -204,7 +204,7 @@ namespace BuilderPanels
 			if (currentPerformItems == null || !currentPerformItems.VisualizeBacktesting
 				|| PositionStore == null || currentPerformItems != sender)
 				return;
-			PositionStore.GetOrCreateRow(new OrderBookRow(AppContext.Instance.AccountData, orderHistory, AppContext.Instance.GetSettings()));
+			PositionStore.GetOrCreateRow(new OrderBookRow(global::Charting.UserSession.Current, orderHistory, AppContext.Instance.GetSettings()));
 		}
 
 		void clear_Click(Object sender, EventArgs e)

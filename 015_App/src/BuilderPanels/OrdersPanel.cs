@@ -37,7 +37,7 @@ namespace BuilderPanels
 					if (currentPerformItems != null)
 					{
 						currentPerformItems.AddOrderEvent -= AddOrderEvent;
-						DataCache cache = ((AppContext)AppContext.Instance).AccountData.DCache;
+						DataCache cache = global::Charting.UserSession.Current.DCache;
 						cache.OpenOrdersCache.OrderRemoved -= OnOrderRemoved;
 						cache.OpenOrdersCache.HedgePositionClosed -= PositionHs_RemoveOrderEvent;
 						cache.OpenOrdersCache.NetPositionClosed -= PositionNett_RemoveOrderEvent;
@@ -51,7 +51,7 @@ namespace BuilderPanels
 					if (currentPerformItems != null && ((IConnectable)currentPerformItems).IsConnected)
 					{
 						currentPerformItems.AddOrderEvent += AddOrderEvent;
-						DataCache cache = ((AppContext)AppContext.Instance).AccountData.DCache;
+						DataCache cache = global::Charting.UserSession.Current.DCache;
 						cache.OpenOrdersCache.OrderRemoved += OnOrderRemoved;
 						cache.OpenOrdersCache.HedgePositionClosed += PositionHs_RemoveOrderEvent;
 						cache.OpenOrdersCache.NetPositionClosed += PositionNett_RemoveOrderEvent;
@@ -139,7 +139,7 @@ namespace BuilderPanels
 			PositionStore = new QuickTable();
 			// Template row with null order and settings; it only defines the columns used by the
 			// index-based settings below.
-			PositionStore.BindTable(new OrderTableModel(AppContext.Instance.AccountData, (Order)null, (SessionSettings)null), this);
+			PositionStore.BindTable(new OrderTableModel(global::Charting.UserSession.Current, (Order)null, (SessionSettings)null), this);
 			PositionStore.Dock = DockStyle.Fill;
 			PositionStore.AmountText = new QuickTable.AmountTextHandler(SetAmountText);
 			PositionStore.PopupMenu = PopupMenu;

@@ -83,7 +83,7 @@ namespace BuilderPanels
                 switch (column)
                 {
                     case 0:
-                        return SessionSettings.ToLocalTime(Time, Core2.AppContext.Instance.AccountData.DCache);
+                        return SessionSettings.ToLocalTime(Time, global::Charting.UserSession.Current.DCache);
 
                     case 1:
                         return Message;

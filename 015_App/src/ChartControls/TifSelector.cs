@@ -44,7 +44,7 @@ namespace ChartControls {
             guid = GuidFactory.NewGuid();
             InitializeComponent();
             HashSet<int> validTifsSet = new HashSet<int>();
-            ApplicationHost host = Core2.AppContext.Instance.AccountData;
+            ApplicationHost host = global::Charting.UserSession.Current;
             // A null type list on the property means every known order type is checked.
             IEnumerable<int> types = prop.orderTypes == null ? Charting.ActiveTradeManager.ExchangeOrderKinds : (prop.orderTypes.Cast<int>());
             // A value is offered if at least one route allows it for at least one order type, so

@@ -255,7 +255,7 @@ namespace ChartOverlays
         {
             try
             {
-                DataCache cache = Core2.AppContext.Instance.AccountData.DCache;
+                DataCache cache = UserSession.Current.DCache;
                 // The chart's period (minutes; 0 for ticks): the data cache lists the history types
                 // it offers for that period.
                 int settings = cw.CurrentTimeFrame != null ? cw.CurrentTimeFrame.Period : 0;

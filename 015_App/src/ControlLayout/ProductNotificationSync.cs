@@ -11,7 +11,7 @@ namespace ControlLayout
     {
         private static Products.ProductCache Cache
         {
-            get { return TradingSession.ApplicationContext.Instance.AccountData.DCache.TradeRiskCache; }
+            get { return global::Charting.UserSession.Current.DCache.TradeRiskCache; }
         }
 
         public static ArrayList ProductProperties

@@ -423,7 +423,7 @@ namespace ControlLayout
             handler.Config = information;
 
             // Sending is skipped without an error when there is no cache or vendor connection.
-            TerminalCore.ApplicationContext.Instance.AccountData.DCache?.VendorStream?.SendMessageToVendor(handler);
+            global::Charting.UserSession.Current.DCache?.VendorStream?.SendMessageToVendor(handler);
         }
     }
 }

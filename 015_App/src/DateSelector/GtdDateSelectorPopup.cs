@@ -102,7 +102,7 @@ public class GtdDateSelectorPopup : PopupFormBase
 
     public static System.DateTime SelectDate(System.DateTime selectedDate, bool setMinDate, IWin32Window parentForm, Point location, bool showTimeForGTT)
     {
-        bool showTime = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null) || showTimeForGTT;
+        bool showTime = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null) || showTimeForGTT;
         using GtdDateSelectorPopup popup = new GtdDateSelectorPopup(setMinDate, showTime);
         // Date-only mode makes the form fully transparent and the size of the picker, so only the
         // shell panel is seen.

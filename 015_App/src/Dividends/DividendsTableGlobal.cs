@@ -300,7 +300,7 @@ namespace MostTraded
 			{
 				return null;
 			}
-			return ((global::App.DataSource.InstrumentCache)Session.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentByIds(mostTradedData.GetTradableId(), mostTradedData.GetRouteId());
+			return ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(mostTradedData.GetTradableId(), mostTradedData.GetRouteId());
 		}
 
 		public object getValue(int column)
@@ -489,12 +489,12 @@ namespace MarketConsensus
 			{
 				return null;
 			}
-			Instrument2 instrumentByTradableIdRouteId = Session.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(marketConsensusData.TradableId, marketConsensusData.RouteId);
+			Instrument2 instrumentByTradableIdRouteId = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(marketConsensusData.TradableId, marketConsensusData.RouteId);
 			// If the lookup by string id finds nothing, a numeric id is tried against the
 			// non-fixed instruments. Ids that do not parse as long skip this step and return null.
 			if (instrumentByTradableIdRouteId == null && long.TryParse(tradableId, out var result))
 			{
-				instrumentByTradableIdRouteId = ((global::App.DataSource.InstrumentCache)Session.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentByIds(result, marketConsensusData.RouteId);
+				instrumentByTradableIdRouteId = ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(result, marketConsensusData.RouteId);
 			}
 			return instrumentByTradableIdRouteId;
 		}

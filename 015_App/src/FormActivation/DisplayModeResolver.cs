@@ -12,7 +12,7 @@ namespace FormActivation
         public static PanelState Resolve(string panelType, User user)
         {
             if (user == null)
-                user = Core2.AppContext.Instance?.AccountData?.GetCurrentUser();
+                user = global::Charting.UserSession.Current?.GetCurrentUser();
             return PanelDescriptor.ResolvePanelAccess(panelType, user) == PanelMode.Allowed ? PanelState.Enabled : PanelState.Disabled;
         }
     }

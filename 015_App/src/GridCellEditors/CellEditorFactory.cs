@@ -219,7 +219,7 @@ namespace GridCellEditors
 					// AutoSelectDefault from IsLive.
 					if (info.SharedSource == null)
 					{
-						selector = new InstrumentSelector((IInstrumentCache)ApplicationContext.Instance.AccountData.GetInstrumentCache());
+						selector = new InstrumentSelector((IInstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache());
 						selector.AutoSelectDefault = info.IsLive;
 					}
 					else
@@ -239,7 +239,7 @@ namespace GridCellEditors
 				}
 				case 57:
 				{
-					List<Account> accounts = ApplicationContext.Instance.AccountData.GetAccounts().GetGeneral(info.IncludeInactive, true, false);
+					List<Account> accounts = global::Charting.UserSession.Current.GetAccounts().GetGeneral(info.IncludeInactive, true, false);
 					// With fewer than two accounts there is nothing to choose between, so no
 					// editor is created and null is returned.
 					if (accounts.Count < 2)
@@ -252,7 +252,7 @@ namespace GridCellEditors
 					((MultiSelectBox)control).OneItemMode = false;
 					((MultiSelectBox)control).AllowEmptySelection = false;
 					((MultiSelectBox)control).DisplaySubAccounts = info.AllowPartial;
-					((MultiSelectBox)control).SetItems(accounts, true, ApplicationContext.Instance.AccountData.GetAccounts().ParseSelection(info.Cell.Text));
+					((MultiSelectBox)control).SetItems(accounts, true, global::Charting.UserSession.Current.GetAccounts().ParseSelection(info.Cell.Text));
 					HookAccountsApplied((MultiSelectBox)control); // the box's applied selection (Action<List<Account>>) ends the edit
 					break;
 				}

@@ -31,7 +31,7 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
             instrument?.SubscribeListener(this, ChartPane.IPOCalendar, QuoteSubscriptionMode.Default, true);
         }
     }
-    public double LastPrice => Instrument?.Level1.getLastPrice(Core2.AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount(), true) ?? double.NaN;
+    public double LastPrice => Instrument?.Level1.getLastPrice(global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount(), true) ?? double.NaN;
 
     public double InitPrice => ipoInfo?.GetIpoPrice() ?? double.NaN;
     private Exchange2.IpoInfoItem ipoInfo;
@@ -48,8 +48,8 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
             if (ipoInfo != null) {
                 // Without a tradable id the row has no instrument, so the live price and change
                 // since listing show as N/A.
-                if (ipoInfo.GetTradableId() is { } instrumentId) _ = Instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(instrumentId.ToString(), ipoInfo.GetRouteId());
-                assetBalance = Core2.AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount().GetAssetBalanceByName(ipoInfo.GetCurrency());
+                if (ipoInfo.GetTradableId() is { } instrumentId) _ = Instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(instrumentId.ToString(), ipoInfo.GetRouteId());
+                assetBalance = global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount().GetAssetBalanceByName(ipoInfo.GetCurrency());
             }
         }
     }
@@ -265,7 +265,7 @@ internal class IpoUpcomingItemRow : Accounts.TableItemBase, ITableItem2.ITableIt
             }
             ipoInfo = value;
             if (ipoInfo != null) {
-                assetBalance = Core2.AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount().GetAssetBalanceByName(ipoInfo.GetCurrency());
+                assetBalance = global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount().GetAssetBalanceByName(ipoInfo.GetCurrency());
             }
         }
     }

@@ -66,7 +66,7 @@ namespace MarketDepth
 						// units without going back to the instrument. A null instrument falls back
 						// to 1, so a division by it leaves the amount unchanged.
 						aoaj = aoai.LotSize;
-						aoat = Core2.AppContext.Instance.AccountData.DCache.FindAssetByName(aoai.Exp2);
+						aoat = global::Charting.UserSession.Current.DCache.FindAssetByName(aoai.Exp2);
 					}
 					else
 					{

@@ -292,7 +292,7 @@ namespace OptionTrading
         /// </summary>
         private void InstrumentDayBarMsg(InstrumentDayBarMessage idbm)
         {
-            GAIB instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(idbm.TradableId, idbm.QuoteRouteId);
+            GAIB instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(idbm.TradableId, idbm.QuoteRouteId);
             if (instrument == null)
             {
                 return;
@@ -617,12 +617,12 @@ namespace OptionTrading
         {
             // If the quote's own route finds nothing, the lookup is retried with the same tradable
             // id on the alternate route, when one exists.
-            GAIB instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(qm.TradableId, qm.QuoteRouteId);
+            GAIB instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(qm.TradableId, qm.QuoteRouteId);
             if (instrument == null)
             {
                 if (optionTrader?.GetUnderlier() != null)
                 {
-                    instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(qm.TradableId, optionTrader.GetUnderlier().RouteId);
+                    instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(qm.TradableId, optionTrader.GetUnderlier().RouteId);
                 }
             }
 

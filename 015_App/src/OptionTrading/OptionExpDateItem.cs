@@ -571,7 +571,7 @@ namespace OptionTrading
 			}
 			if (i == 3)
 			{
-				columnParams[i].Hidden = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_OPTION_TRADER_TEST_ON_PAPER");
+				columnParams[i].Hidden = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_OPTION_TRADER_TEST_ON_PAPER");
 			}
 			return columnParams[i];
 		}

@@ -149,8 +149,8 @@ namespace OrderEntry
             this.UpdateControls();
             // These session-wide subscriptions and the GUI tick handler hold references to this
             // control. They are never removed in the code shown here.
-            Core2.AppContext.Instance.AccountData.DCache.OnUpdateInstrumentEvent += this.OnInstrumentUpdated;
-            Core2.AppContext.Instance.AccountData.AddDataChangedHandler(this.OnDataChanged);
+            global::Charting.UserSession.Current.DCache.OnUpdateInstrumentEvent += this.OnInstrumentUpdated;
+            global::Charting.UserSession.Current.AddDataChangedHandler(this.OnDataChanged);
             this.Localize();
             // The risk details control is shown only when a localized label exists for it.
             bool visible = !Localizer.IsHidden("panel.newOrderEntry.riskDetailsLabel");
@@ -445,14 +445,14 @@ namespace OrderEntry
             else
             {
                 List<int> list = new List<int>();
-                bool flag2 = Core2.AppContext.Instance.AccountData.OrderTypes == null;
+                bool flag2 = global::Charting.UserSession.Current.OrderTypes == null;
                 if (flag2)
                 {
                     result = list;
                 }
                 else
                 {
-                    foreach (KeyValuePair<string, OrderParams> keyValuePair in Core2.AppContext.Instance.AccountData.OrderTypes.GetAll())
+                    foreach (KeyValuePair<string, OrderParams> keyValuePair in global::Charting.UserSession.Current.OrderTypes.GetAll())
                     {
                         // In cash-quantity mode, order types that PriceFormatter reports as not
                         // supporting cash are dropped before the availability check.
@@ -498,7 +498,7 @@ namespace OrderEntry
                 // Orders are matched by reference equality on the resolved instrument and the
                 // account, so an order that holds a different instrument object for the same
                 // symbol is not picked up.
-                List<Order> list = Core2.AppContext.Instance.AccountData.GetTradingCache().GetOrders().Where(delegate(Order order)
+                List<Order> list = global::Charting.UserSession.Current.GetTradingCache().GetOrders().Where(delegate(Order order)
                 {
                     TradeOrder tradeOrder = (TradeOrder)order;
                     return tradeOrder.GetInstrument() == inst && tradeOrder.GetAccount() == account && tradeOrder.GetSide() == buySell;
@@ -538,7 +538,7 @@ namespace OrderEntry
                     // The cancel request runs off the calling thread. Any failure message comes
                     // back through ShowParameterMessage, on whatever thread the service invokes
                     // the callback.
-                    System.Threading.Tasks.Task.Run(() => Core2.AppContext.Instance.AccountData.DCache.ConnectionManager.CancelOrders(ids,
+                    System.Threading.Tasks.Task.Run(() => global::Charting.UserSession.Current.DCache.ConnectionManager.CancelOrders(ids,
                         new Connections.ResultCallback(ShowParameterMessage), null, panel));
                 }
             }
@@ -573,7 +573,7 @@ namespace OrderEntry
             else
             {
                 // Without an account, only the session-wide route-setting override is checked.
-                isAllowed = (isAllowed || Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_DONT_USE_ROUTE_SETTING_FOR_CLOSE_TS_ORDER", null));
+                isAllowed = (isAllowed || global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_DONT_USE_ROUTE_SETTING_FOR_CLOSE_TS_ORDER", null));
             }
             return isAllowed;
         }

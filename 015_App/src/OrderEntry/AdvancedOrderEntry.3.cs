@@ -192,7 +192,7 @@ namespace OrderEntry
                 objInvoke.BeginInvoke(new RefreshHandler(RefreshOrderTypes));
                 return;
             }
-            var typesManager = Core2.AppContext.Instance.AccountData.OrderTypes;
+            var typesManager = global::Charting.UserSession.Current.OrderTypes;
             if (typesManager == null)
                 return;
 
@@ -343,7 +343,7 @@ namespace OrderEntry
                 case "Tr. Stop Price":
                     // When the trailing-limit type defines this property, the price comes from its
                     // own conversion instead of the raw property value.
-                    var trailingLimitDefaults = Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(OrderTypeTrailingLimit);
+                    var trailingLimitDefaults = global::Charting.UserSession.Current.OrderTypes.FindOrderType(OrderTypeTrailingLimit);
                     if (trailingLimitDefaults != null && OrderTypeAdvancedParams.Legs != null && PropertyItem.Find(OrderTypeAdvancedParams.Legs, "Tr. Stop Price") != null)
                     {
                         ReceivedQuantity = (decimal)trailingLimitDefaults.GetPrice(OrderTypeAdvancedParams);

@@ -84,7 +84,7 @@ namespace OrderEntry
                 // SelectedItem.
                 tiffButtonList.Items.Clear();
 
-                OrderParams ot = Core2.AppContext.Instance.AccountData.OrderTypes.GetOrderTypeById(orderType);
+                OrderParams ot = global::Charting.UserSession.Current.OrderTypes.GetOrderTypeById(orderType);
                 // When the order type is unknown or cannot run for this instrument, account and
                 // destination, the combo is left empty; the finally block still runs and appends
                 // the expiry dates.
@@ -641,8 +641,8 @@ namespace OrderEntry
                 PlaceOrderRequested -= OnOrderParametersConfirmed;
             // Global session and cache handlers must be detached, otherwise the shared caches keep
             // this disposed control alive and keep calling it.
-            Core2.AppContext.Instance.AccountData.GetInstrumentCache().OnUpdateInstrumentEvent -= OnInstrumentUpdated;
-            Core2.AppContext.Instance.AccountData.RemoveDataChangedHandler(OnDataChanged);
+            global::Charting.UserSession.Current.GetInstrumentCache().OnUpdateInstrumentEvent -= OnInstrumentUpdated;
+            global::Charting.UserSession.Current.RemoveDataChangedHandler(OnDataChanged);
 
             if (commandCache != null && commandCache.GetDataCaches() != null)
             {

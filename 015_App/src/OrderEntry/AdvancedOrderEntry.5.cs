@@ -506,7 +506,7 @@ namespace OrderEntry
         public virtual void Populate()
         {
             // Nothing is populated until account data has loaded.
-            if (!Core2.AppContext.Instance.AccountData.IsReady)
+            if (!global::Charting.UserSession.Current.IsReady)
                 return;
 
             SetLoadingState(false);

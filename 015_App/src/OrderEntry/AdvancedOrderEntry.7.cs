@@ -157,7 +157,7 @@ namespace OrderEntry
 					AccountList.SelectedItems = param.GetAccount().ToList();
 
 				if (param.GetInstrument() != null)
-					symbolSelector.ResetLookup(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(param.GetInstrument()), false);
+					symbolSelector.ResetLookup(((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(param.GetInstrument()), false);
 
 				if (param.GetSide() != null)
 				{
@@ -183,9 +183,9 @@ namespace OrderEntry
 						OrderParams ordertype = null;
 						// Looks up by display name first; if that fails, scans the registry by
 						// numeric type and keeps the last entry with a matching type.
-						if (!Core2.AppContext.Instance.AccountData.OrderTypes.GetAll().TryGetValue(orderName, out ordertype))
+						if (!global::Charting.UserSession.Current.OrderTypes.GetAll().TryGetValue(orderName, out ordertype))
 						{
-							foreach (var orderTypeEntry in Core2.AppContext.Instance.AccountData.OrderTypes.GetAll())
+							foreach (var orderTypeEntry in global::Charting.UserSession.Current.OrderTypes.GetAll())
 							{
 								if (orderTypeEntry.Value.OrderTypeId == typ)
 									ordertype = orderTypeEntry.Value;
@@ -619,7 +619,7 @@ namespace OrderEntry
 			// Only positions on the currently selected symbol and account are counted (all of the
 			// position book's positions are filtered); references are compared, so an equal but
 			// distinct instrument object does not match.
-			var    ls = Core2.AppContext.Instance.AccountData.GetTradingCache().Positions.OfType<IPosition>().Where(pos => ((PositionInfo)pos).GetInstrument() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
+			var    ls = global::Charting.UserSession.Current.GetTradingCache().Positions.OfType<IPosition>().Where(pos => ((PositionInfo)pos).GetInstrument() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
 
 			double result = 0;
 			// With no matching position the result stays 0, and ApplyPositionQuantity then leaves
@@ -706,7 +706,7 @@ namespace OrderEntry
 				selectedAccount = com.TalnoNor.Trading.cache.Account.GetFirstAccount(AccountList.SelectedItems);
 
 			bool chNet;
-			ExchangeInfo exch = Core2.AppContext.Instance.AccountData.GetExchange();
+			ExchangeInfo exch = global::Charting.UserSession.Current.GetExchange();
 			chNet = exch != null && (exch.GetExchangeType() == ExchangeType.BackOffice || exch.GetExchangeType() == ExchangeType.FrontOffice);
 
 			if (selectedAccount == null && chNet == false)

@@ -107,7 +107,7 @@ namespace OrderEntry
 		/// </summary>
 		public async System.Threading.Tasks.Task ChangeInstrumentAsync(LorbeVik.Cache.Instruments.InstrumentDescription symbol)
 		{
-			var instrument = await Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentAsync(symbol);
+			var instrument = await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(symbol);
 			if (instrument != null)
 			{
 				SetSymbol(instrument);

@@ -453,7 +453,7 @@ namespace OrderEntry
             // types the risk plans switch on) is offered instead of an empty one.
             if (productTypes.Count == 0)
             {
-                return Core2.AppContext.Instance.AccountData.DCache.ProductTypes;
+                return global::Charting.UserSession.Current.DCache.ProductTypes;
             }
 
             return productTypes;

@@ -88,7 +88,7 @@ namespace OrderEntry
 
 		public ModifyOrderPanel(BaseOrderPosition baseOrderPosition, CancelRequest CancelRequestObject, bool isByGroup = false)
 		{
-			app = Core2.AppContext.Instance.AccountData;
+			app = global::Charting.UserSession.Current;
 			cancelRequest = CancelRequestObject;
 			orderPosition = baseOrderPosition;
 			// The panel's order state holds the order's instrument and product type, as the new-order entry's holds its own.
@@ -147,7 +147,7 @@ namespace OrderEntry
 			data.CancelRequest = CancelRequestObject;
 			// Expiry is kept in local time on the panel and converted to UTC only here; the empty
 			// date and DateTime.MinValue mean no expiry and are passed through unconverted.
-			data.SetExpireTime(ExpireTime != Utils.GetEmptyDate() && ExpireTime != DateTime.MinValue ? Core2.AppContext.Instance.GetSettings().ToServerTime(ExpireTime, Core2.AppContext.Instance.AccountData.DCache, false) : ExpireTime);
+			data.SetExpireTime(ExpireTime != Utils.GetEmptyDate() && ExpireTime != DateTime.MinValue ? Core2.AppContext.Instance.GetSettings().ToServerTime(ExpireTime, global::Charting.UserSession.Current.DCache, false) : ExpireTime);
 			data.AdvancedParameters = advancedParamList;
 			// With no power-of-attorney combo or an empty list, "-1" is sent in place of a
 			// selected value.
@@ -204,7 +204,7 @@ namespace OrderEntry
 			// for orders this line relies on orderPosition being an Order whenever isPosition is
 			// false.
 			int orderType = isPosition ? 10031 : order.GetOrderType();
-			advancedOrderType = Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(orderType).CreateAdvanced();
+			advancedOrderType = global::Charting.UserSession.Current.OrderTypes.FindOrderType(orderType).CreateAdvanced();
 			
 			if (advancedOrderType != null)
 			{
@@ -224,7 +224,7 @@ namespace OrderEntry
 				// The order stores expiry in UTC; it is shown in local time, and the empty or
 				// minimum date becomes DateTime.MinValue so that SendModifyOrderAsync passes it
 				// back untouched.
-				expireTime = order.GetExpireTime() != Utils.GetEmptyDate() && order.GetExpireTime() != DateTime.MinValue ? Core2.AppContext.Instance.GetSettings().ToLocalTime(order.GetExpireTime(), Core2.AppContext.Instance.AccountData.DCache) : DateTime.MinValue;
+				expireTime = order.GetExpireTime() != Utils.GetEmptyDate() && order.GetExpireTime() != DateTime.MinValue ? Core2.AppContext.Instance.GetSettings().ToLocalTime(order.GetExpireTime(), global::Charting.UserSession.Current.DCache) : DateTime.MinValue;
 			}
 			
 			instrumentLabel.Text = InstrumentFormatter.FormatName(orderPosition.InstrumentRoute.DisplayName);
@@ -259,11 +259,11 @@ namespace OrderEntry
 			{
 				if (isPosition)
 				{
-					list.AddRange(Core2.AppContext.Instance.AccountData.GetTradingCache().GetGroupPositions(orderPosition.GetGroupId()));
+					list.AddRange(global::Charting.UserSession.Current.GetTradingCache().GetGroupPositions(orderPosition.GetGroupId()));
 				}
 				else
 				{
-					list.AddRange(Core2.AppContext.Instance.AccountData.GetTradingCache().GetGroupOrders(orderPosition.GetGroupId()));
+					list.AddRange(global::Charting.UserSession.Current.GetTradingCache().GetGroupOrders(orderPosition.GetGroupId()));
 				}
 			}
 
@@ -300,7 +300,7 @@ namespace OrderEntry
 			PopulateAdvancedControls();
 			isSlAllowed = Utils.IsStopLossAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
 			isTpAllowed = Utils.IsTakeProfitAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
-			IsCareModeEnabled = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP", (object)orderPosition != null && orderPosition.GetAccount() != null ? orderPosition.GetAccount() : null);
+			IsCareModeEnabled = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", (object)orderPosition != null && orderPosition.GetAccount() != null ? orderPosition.GetAccount() : null);
 			
 			if (_slTpPanel != null)
 			{

@@ -43,7 +43,7 @@ namespace OrderEntry
         public ModifyOrderPanel2(Order order, CancelRequest cancelRequestObject, bool isByGroup) : base(order, cancelRequestObject, isByGroup)
         {
             // The screen hears when its order leaves the working orders (filled or cancelled). Dispose removes the handler.
-            Core2.AppContext.Instance.AccountData.GetTradingCache().OrderRemoved += new DataEventHandler(OnOrderChanged);
+            global::Charting.UserSession.Current.GetTradingCache().OrderRemoved += new DataEventHandler(OnOrderChanged);
             // The quantity input is locked out of percent mode.
             lotsInput.LockPercent = QuantityMode.Locked;
             lotsInput.UpdateMaxQuantity();
@@ -167,7 +167,7 @@ namespace OrderEntry
                     bindToComboBox.Enabled = false;
                 }
             }
-            else if (Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE"))
+            else if (global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_ADVANCED_OCO_MODE"))
             {
                 // A set is used so that an OCO group shared by several orders of this account
                 // appears once. Empty group ids are skipped below.
@@ -580,7 +580,7 @@ namespace OrderEntry
         {
             base.Dispose(disposing);
             // The handler is removed after the base class has been disposed.
-            Core2.AppContext.Instance.AccountData.GetTradingCache().OrderRemoved -= new DataEventHandler(OnOrderChanged);
+            global::Charting.UserSession.Current.GetTradingCache().OrderRemoved -= new DataEventHandler(OnOrderChanged);
         }
 
         protected override void tiffButtonList_SelectedIndexChanged(object sender, EventArgs e)

@@ -50,7 +50,7 @@ namespace OrderEntry
             // Subscribes to position removal (the position book's PositionClosed) so the panel can
             // close when this position disappears. Dispose removes the handler again, so the two must
             // stay paired.
-            Core2.AppContext.Instance.AccountData.GetTradingCache().PositionClosed += new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
+            global::Charting.UserSession.Current.GetTradingCache().PositionClosed += new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
             UpdateIsAllowTS();
             // The account comes from the position being modified, so it cannot be changed here (the
             // modify panel makes no account box of its own).
@@ -377,7 +377,7 @@ namespace OrderEntry
             base.Dispose(disposing);
             // The handler is removed with a fresh delegate for the same method, which .NET matches
             // by target and method, so it is the same subscription.
-            Core2.AppContext.Instance.AccountData.GetTradingCache().PositionClosed -= new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
+            global::Charting.UserSession.Current.GetTradingCache().PositionClosed -= new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
         }
 
         /// <summary>

@@ -166,7 +166,7 @@ namespace OrderEntry
       {
          try
          {
-            ApplicationHost multiDataCache = AppContext.Instance.AccountData;
+            ApplicationHost multiDataCache = global::Charting.UserSession.Current;
             List<string> ids = new List<string>();
             // Only positions with an id (GetOrderId, as AdvancedChartOrderEntryPanel's close collects
             // them) are collected. Positions without one cannot be addressed by the close request.
@@ -191,7 +191,7 @@ namespace OrderEntry
       {
          try
          {
-            List<IPosition> positions = AppContext.Instance.AccountData.GetTradingCache().GetPositions(SelectedSymbol, SelectedAccount);
+            List<IPosition> positions = global::Charting.UserSession.Current.GetTradingCache().GetPositions(SelectedSymbol, SelectedAccount);
             int reverseErrorCount = 0;
 
             // This counts the positions the panel helper reports as valid. A non-zero count adds a
@@ -243,7 +243,7 @@ namespace OrderEntry
             }
 
             List<string> orderIds = new List<string>();
-            List<Order> orders = AppContext.Instance.AccountData.GetTradingCache().GetOrdersFor(SelectedSymbol, SelectedAccount, type, true);
+            List<Order> orders = global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor(SelectedSymbol, SelectedAccount, type, true);
             for (int i = 0; i < orders.Count; i++)
             {
                var order = orders[i];
@@ -257,7 +257,7 @@ namespace OrderEntry
             // No request is sent when there is nothing active to cancel.
             if (orderIds.Count > 0)
             {
-               Task.Run(() => AppContext.Instance.AccountData.DCache.GetTradingGateway().CancelOrders(orderIds, ShowParameterMessage, null, PlacedFrom));
+               Task.Run(() => global::Charting.UserSession.Current.DCache.GetTradingGateway().CancelOrders(orderIds, ShowParameterMessage, null, PlacedFrom));
             }
          }
          catch
@@ -274,7 +274,7 @@ namespace OrderEntry
          Instrument sec = this.SelectedSymbol;
          Account account = this.SelectedAccount;
 
-         List<IPosition> positions = AppContext.Instance.AccountData.GetTradingCache().GetPositions(sec, account);
+         List<IPosition> positions = global::Charting.UserSession.Current.GetTradingCache().GetPositions(sec, account);
          IPosition[] positionsA = new IPosition[positions.Count];
          for (int i = 0; i < positions.Count; i++)
          {
@@ -283,14 +283,14 @@ namespace OrderEntry
 
          // Sell-side (10001) and buy-side (10000) active orders are checked separately, so each
          // cancel button can be enabled on its own.
-         List<Order> orders = AppContext.Instance.AccountData.GetTradingCache().GetOrdersFor(sec, account, 10001, true);
+         List<Order> orders = global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor(sec, account, 10001, true);
          Order[] sellOrdersA = new Order[orders.Count];
          for (int i = 0; i < orders.Count; i++)
          {
             sellOrdersA[i] = orders[i];
          }
 
-         orders = AppContext.Instance.AccountData.GetTradingCache().GetOrdersFor(sec, account, 10000, true);
+         orders = global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor(sec, account, 10000, true);
          Order[] buyOrdersA = new Order[orders.Count];
          for (int i = 0; i < orders.Count; i++)
          {
@@ -796,7 +796,7 @@ namespace OrderEntry
       /// </summary>
       public static void AddTifItems(List<Utils.ComboItem> tiffList, Instrument instrument, Account account, int orderType)
       {
-         OrderParams orderParams = AppContext.Instance.AccountData.OrderTypes.GetOrderParams(orderType);
+         OrderParams orderParams = global::Charting.UserSession.Current.OrderTypes.GetOrderParams(orderType);
          if (orderParams == null || !orderParams.IsAvailable(new OrderValidationContext() { Request = instrument, TradingAccount = account }))
             return;
 
@@ -1297,7 +1297,7 @@ namespace OrderEntry
       protected bool IsOrderTypeAllowed(int orderType, bool checkSession = true)
       {
          // A missing registry or order type means not allowed.
-         OrderParams orderParams = AppContext.Instance.AccountData.OrderTypes?.GetOrderParams(orderType);
+         OrderParams orderParams = global::Charting.UserSession.Current.OrderTypes?.GetOrderParams(orderType);
          if (orderParams == null)
             return false;
 
@@ -1311,7 +1311,7 @@ namespace OrderEntry
 
       private bool IsOcoAllowed()
       {
-         OrderParams orderParams = AppContext.Instance.AccountData.OrderTypes.GetOrderParams(10076);
+         OrderParams orderParams = global::Charting.UserSession.Current.OrderTypes.GetOrderParams(10076);
          if (orderParams == null)
             return false;
 

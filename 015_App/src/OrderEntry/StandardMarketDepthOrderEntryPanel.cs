@@ -194,7 +194,7 @@ namespace OrderEntry
             buyButton.SetEnabilityByIsAllowed(result.IsAllowed, result.Message);
             sellButton.SetEnabilityByIsAllowed(result.IsAllowed, result.Message);
 
-            bool hasClientActiveOrders = Core2.AppContext.Instance.AccountData.GetTradingCache().HasOrders(SelectedSymbol, SelectedAccount, null);
+            bool hasClientActiveOrders = global::Charting.UserSession.Current.GetTradingCache().HasOrders(SelectedSymbol, SelectedAccount, null);
             ValidationResult cancelAllResult;
             // Cancel all is enabled only when a symbol is selected, it has active orders, and the
             // cancel operation is allowed, in that order of checks.
@@ -517,7 +517,7 @@ namespace OrderEntry
 
             // The extra trigger and price fields from other order types are added unless the
             // account has the function that turns these static controls off.
-            if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_DISABLE_STATIC_MD_CONTROLS", null))
+            if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_DISABLE_STATIC_MD_CONTROLS", null))
             {
                 switch (orderType.OrderTypeId)
                 {
@@ -573,7 +573,7 @@ namespace OrderEntry
         void populateTriggerProps(ArrayList actualProps, OrderValidationContext orderTypeAdvancedParams)
         {
             OrderParams orderTypeProps =
-                Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(10073);
+                global::Charting.UserSession.Current.OrderTypes.FindOrderType(10073);
             if (orderTypeProps == null)
                 return;
             PropertyItem actualParam = orderTypeProps.CloneAdvancedParam("StopPrice", orderTypeAdvancedParams);
@@ -587,7 +587,7 @@ namespace OrderEntry
         void populateTrailLimitProps(ArrayList actualProps, OrderValidationContext orderTypeAdvancedParams)
         {
             OrderParams orderTypeProps =
-                Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(10030);
+                global::Charting.UserSession.Current.OrderTypes.FindOrderType(10030);
             if (orderTypeProps == null)
                 return;
             PropertyItem actualParam =
@@ -700,7 +700,7 @@ namespace OrderEntry
 
                 List<Order>
                     activeOrders =
-                        Core2.AppContext.Instance.AccountData.GetTradingCache()
+                        global::Charting.UserSession.Current.GetTradingCache()
                             .GetOrdersFor(instrument, account, null, true);
                 // The order list is read here and cancelled on a worker thread, so the UI does not
                 // wait for the gateway.

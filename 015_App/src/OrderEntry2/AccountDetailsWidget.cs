@@ -88,7 +88,7 @@ namespace OrderEntry2 {
 
         private Boolean HasMultipleOwners {
             get {
-                return Core2.AppContext.Instance.AccountData.GetAccountCache().GetUsers().Count > 1;
+                return global::Charting.UserSession.Current.GetAccountCache().GetUsers().Count > 1;
             }
         }
 
@@ -325,7 +325,7 @@ namespace OrderEntry2 {
         }
 
         public void RefreshIfVisible() {
-            if (!Visible || !Core2.AppContext.Instance.AccountData.DCache.IsReady) {
+            if (!Visible || !global::Charting.UserSession.Current.DCache.IsReady) {
                 return;
             }
             Refresh();
@@ -444,7 +444,7 @@ namespace OrderEntry2 {
         private void OnMenuOpening(Object sender, CancelEventArgs e) {
             RemoveAccountItems();
             if (!HasMultipleOwners) {
-                var accounts = Core2.AppContext.Instance.AccountData.GetAccountCache().GetFilteredAccounts(true, true);
+                var accounts = global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(true, true);
                 if (accounts.Count > 1) {
                     var showLeverageString = accounts.Exists(acc => acc.PrefferedInstrumentType != global::LorbeVik.Cache.Instruments.InstrumentTypeEnum.UNKNOWN);
                     var maxIconWidth = AccountMenu.AccountTypeMenuItem.GetMaxAccountTypeWidth(accounts);

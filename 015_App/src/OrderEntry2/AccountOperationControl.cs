@@ -118,7 +118,7 @@ namespace OrderEntry2
             this.panelMain.Dock = DockStyle.Fill;
             // Subscribes to pushed account-operation updates. Unsubscribe removes the handler with
             // a new delegate over the same method, which matches this one by target and method.
-            Core2.AppContext.Instance.AccountData.AddAccountOperationHandler(new AccountOperationHandler(this.OnAccountOperationUpdated));
+            global::Charting.UserSession.Current.AddAccountOperationHandler(new AccountOperationHandler(this.OnAccountOperationUpdated));
             this.ThemeChanged();
         }
 
@@ -128,7 +128,7 @@ namespace OrderEntry2
         /// </summary>
         public void Unsubscribe()
         {
-            Core2.AppContext.Instance.AccountData.RemoveAccountOperationHandler(new AccountOperationHandler(this.OnAccountOperationUpdated));
+            global::Charting.UserSession.Current.RemoveAccountOperationHandler(new AccountOperationHandler(this.OnAccountOperationUpdated));
             if (this.table != null) {
                 this.table.AmountText = null;
             }
@@ -205,7 +205,7 @@ namespace OrderEntry2
         {
             try {
                 this.table.ResetRows();
-                List<AccountOperationInfo> vResult = Core2.AppContext.Instance.AccountData.GetAccountOperations();
+                List<AccountOperationInfo> vResult = global::Charting.UserSession.Current.GetAccountOperations();
                 for (int i = 0; i < vResult.Count; i++) {
                     AccountOperationRow ao = new AccountOperationRow(vResult[i], Core2.AppContext.Instance.GetSettings());
                     TableRow iItem = this.table.GetOrCreateRow(ao);
@@ -231,11 +231,11 @@ namespace OrderEntry2
                     return;
                 }
                 AccountOperationInfo accOperInfo = ao.AccountOperation;
-                Account account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(accOperInfo.CounterAccountId);
+                Account account = global::Charting.UserSession.Current.GetAccountCache().FindAccountById(accOperInfo.CounterAccountId);
                 // Rounding precision comes from the counter account's default asset. If that
                 // account is missing, is a multi-asset account, or has no default balance, the
                 // registered asset of the operation is used instead.
-                Asset asset = account == null || account.AccountType == AccountType.MultiAsset || account.assetBalanceDefault == null ? Core2.AppContext.Instance.AccountData.DCache.FindAsset(accOperInfo.InstrumentId) : account.assetBalanceDefault.Asset;
+                Asset asset = account == null || account.AccountType == AccountType.MultiAsset || account.assetBalanceDefault == null ? global::Charting.UserSession.Current.DCache.FindAsset(accOperInfo.InstrumentId) : account.assetBalanceDefault.Asset;
 
                 switch (index) {
                     case 6:
@@ -309,8 +309,8 @@ namespace OrderEntry2
                 if ((vReq == null)) {
                     return;
                 }
-                if (((Core2.AppContext.Instance.AccountData.DCache != null))) {
-                    Core2.AppContext.Instance.AccountData.DCache.ConfirmAccountOperation(vReq);
+                if (((global::Charting.UserSession.Current.DCache != null))) {
+                    global::Charting.UserSession.Current.DCache.ConfirmAccountOperation(vReq);
                 }
                 this.ShowRequestResult(vReq);
             } catch (Exception e) {
@@ -401,8 +401,8 @@ namespace OrderEntry2
                             // The minimum is the negative of the maximum, so the counter amount
                             // may be entered as a negative value.
                             cmb.Minimum = new decimal(1316134902, 2328, 0, true, 1);
-                            Account account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(ai.CounterAccountId);
-                            Asset asset = Core2.AppContext.Instance.AccountData.DCache != null ? Core2.AppContext.Instance.AccountData.DCache.FindAsset(ai.InstrumentId) : null;
+                            Account account = global::Charting.UserSession.Current.GetAccountCache().FindAccountById(ai.CounterAccountId);
+                            Asset asset = global::Charting.UserSession.Current.DCache != null ? global::Charting.UserSession.Current.DCache.FindAsset(ai.InstrumentId) : null;
                             if (account != null && account.AccountType != AccountType.MultiAsset)
                                 asset = account.assetBalanceDefault.Asset;
                             // When no asset is available, the counter amount falls back to 2

@@ -99,10 +99,10 @@ namespace OrderEntry2
             itemId = counter.ToString();
             accountOperation = accOperInfo;
             if ((accOperInfo != null)) {
-                account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(accOperInfo.AccountCode);
+                account = global::Charting.UserSession.Current.GetAccountCache().FindAccountById(accOperInfo.AccountCode);
                 // Account and asset are resolved once, when the row is built. The counter account
                 // is looked up again on each read because it may load later.
-                asset = Core2.AppContext.Instance.AccountData.DCache.FindAsset(accOperInfo.InstrumentId);
+                asset = global::Charting.UserSession.Current.DCache.FindAsset(accOperInfo.InstrumentId);
             }
         }
 
@@ -148,7 +148,7 @@ namespace OrderEntry2
                             return "";
                         }
                     case 2:
-                        Account acc = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(accountOperation.CounterAccountId);
+                        Account acc = global::Charting.UserSession.Current.GetAccountCache().FindAccountById(accountOperation.CounterAccountId);
                         if ((acc != null)) {
                             return acc.AccountLogin;
                         } else if (accountOperation.CounterAccountId != "")
@@ -181,7 +181,7 @@ namespace OrderEntry2
                     case 7:
                         // The operation time is converted to session time on every read rather
                         // than stored.
-                        return Core2.AppContext.Instance.GetSettings().ToLocalTime(accountOperation.Time, Core2.AppContext.Instance.AccountData.DCache);
+                        return Core2.AppContext.Instance.GetSettings().ToLocalTime(accountOperation.Time, global::Charting.UserSession.Current.DCache);
                     case 8:
                         return null;
                     case 9:
@@ -230,7 +230,7 @@ namespace OrderEntry2
                 // multi-asset accounts the registered asset of the operation is used instead.
                 case 5:
                     if (o is double) {
-                        Account account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(accountOperation.AccountCode);
+                        Account account = global::Charting.UserSession.Current.GetAccountCache().FindAccountById(accountOperation.AccountCode);
                         if ((account != null)) {
                             if (account.AccountType != AccountType.MultiAsset) {
                                 return account.assetBalanceDefault.formatTruncatePrice((double)o);
@@ -246,7 +246,7 @@ namespace OrderEntry2
                 // back to the operation's own account when the counter account is not loaded.
                 case 10:
                     if (o is double) {
-                        Account account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(accountOperation.CounterAccountId);
+                        Account account = global::Charting.UserSession.Current.GetAccountCache().FindAccountById(accountOperation.CounterAccountId);
                         if ((account != null)) {
                             if (account.AccountType != AccountType.MultiAsset) {
                                 return account.assetBalanceDefault.formatTruncatePrice((double)o);
@@ -254,7 +254,7 @@ namespace OrderEntry2
                                 return asset.formatTruncatePrice((double)o);
                             }
                         }
-                        account = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccountById(accountOperation.AccountCode);
+                        account = global::Charting.UserSession.Current.GetAccountCache().FindAccountById(accountOperation.AccountCode);
                         if ((account != null)) {
                             if (account.AccountType != AccountType.MultiAsset) {
                                 return account.assetBalanceDefault.formatTruncatePrice((double)o);

@@ -248,7 +248,7 @@ namespace OrderEntry2
         private void InitializeComponent()
         {
             this.panelCheck = new System.Windows.Forms.Panel();
-            this.userSelector = new AccountSelection.UserSelector(Core2.AppContext.Instance.AccountData);
+            this.userSelector = new AccountSelection.UserSelector(global::Charting.UserSession.Current);
             this.panelCheckInfo = new System.Windows.Forms.Panel();
             this.labResCheck = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.labPhonePass = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();

@@ -180,7 +180,7 @@ namespace OrderEntry2
 				// Values are rounded to 2 places before formatting. For example, 1234.567 becomes
 				// 1234.57.
 				double num = Math.Round((double)o, 2);
-				ApplicationHost accountData = Core2.AppContext.Instance.AccountData;
+				ApplicationHost accountData = UserSession.Current;
 				string text = "";
 				// For multi-account sessions, the currency comes from the first account in the
 				// group. Otherwise it comes from the session cache, and it stays empty if neither
@@ -642,7 +642,7 @@ namespace OrderEntry2
 				global::App.Sounds.SoundManager.QueueSound("sound.orderRejected");
 			}
 
-			var journal = Core2.AppContext.Instance?.AccountData?.GetEventJournal();
+			var journal = UserSession.Current?.GetEventJournal();
 			journal?.AddEntry(new AlertMessage(ActiveTradeManager.GetProductName(), orderRejectTooltip.GetHeader(), orderRejectTooltip.GetText(), EventKind.Trading, false)
 			{
 				Status = EventStatus.Error,
@@ -657,10 +657,9 @@ namespace OrderEntry2
 			dealTooltips.Enqueue(new TooltipContent("panel.tooltiper.System", localizeKey, TooltipType.Info));
 
 			//add system error logs to report too.
-			var session = Core2.AppContext.Instance;
-			if (session?.AccountData?.GetEventJournal() != null)
+			if (UserSession.Current?.GetEventJournal() != null)
 			{
-				session.AccountData.GetEventJournal().AddEntry(
+				UserSession.Current.GetEventJournal().AddEntry(
 					new AlertMessage(ActiveTradeManager.GetProductName(), "panel.tooltiper.System", localizeKey, EventKind.System, false));
 			}
 		}

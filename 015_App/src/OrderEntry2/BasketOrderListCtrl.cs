@@ -298,7 +298,7 @@ namespace OrderEntry2
 			// same name returns it without calling RenameList.
 			if (str2 != oldName)
 			{
-				if (Core2.AppContext.Instance.AccountData.Manager.BasketLists.ContainsKey(str2))
+				if (global::Charting.UserSession.Current.Manager.BasketLists.ContainsKey(str2))
 				{
 					AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), str2), Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Rename Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Default, true);
 					return null;

@@ -168,9 +168,9 @@ namespace OrderEntry2
 			try
 			{
 				Connection.PingRequest obj = new Connection.PingRequest();
-				if (Core2.AppContext.Instance.AccountData.DCache != null && Core2.AppContext.Instance.AccountData.DCache.VendorStream != null)
+				if (global::Charting.UserSession.Current.DCache != null && global::Charting.UserSession.Current.DCache.VendorStream != null)
 				{
-					Core2.AppContext.Instance.AccountData.DCache.VendorStream.SendMessageToVendor(obj);
+					global::Charting.UserSession.Current.DCache.VendorStream.SendMessageToVendor(obj);
 					// The ping is measured by sending a request to the vendor on every paint; with
 					// no data cache or vendor, the last value is reused instead.
 					return obj.GetPingTime();

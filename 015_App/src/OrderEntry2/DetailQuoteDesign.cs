@@ -212,7 +212,7 @@ namespace OrderEntry2
 			previousClientWidth = clientWidth;
 			// These subscriptions keep the control referenced. Detach removes them and must run
 			// before the control is dropped.
-			Core2.AppContext.Instance.AccountData.GetInstrumentCache().OnUpdateInstrumentEvent += OnInstrumentUpdated;
+			global::Charting.UserSession.Current.GetInstrumentCache().OnUpdateInstrumentEvent += OnInstrumentUpdated;
 			Screens.MainForm.Instance.GuiTick6 += OnGuiTick;
 		}
 
@@ -627,7 +627,7 @@ namespace OrderEntry2
 		/// </summary>
 		public void Detach()
 		{
-			Core2.AppContext.Instance.AccountData.GetInstrumentCache().OnUpdateInstrumentEvent -= OnInstrumentUpdated;
+			global::Charting.UserSession.Current.GetInstrumentCache().OnUpdateInstrumentEvent -= OnInstrumentUpdated;
 			Screens.MainForm.Instance.GuiTick6 -= OnGuiTick;
 			Core2.ChartPanelHost.Unregister(renderer);
 			renderer.Dispose();
@@ -2496,7 +2496,7 @@ namespace OrderEntry2
 			{
 				foreach (DetailQuoteCell item in items)
 				{
-					if (!string.IsNullOrEmpty(item.Quote.Rule) && !Core2.AppContext.Instance.AccountData.IsFunctionAllowed(item.Quote.Rule))
+					if (!string.IsNullOrEmpty(item.Quote.Rule) && !global::Charting.UserSession.Current.IsFunctionAllowed(item.Quote.Rule))
 					{
 						item.Quote.Allowed = false;
 					}

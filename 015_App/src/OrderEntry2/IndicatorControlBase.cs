@@ -93,7 +93,7 @@ namespace OrderEntry2
         /// </summary>
         public void SetSelectedAccount(Account selectedAccount)
         {
-            accountLookup.AddItems(Core2.AppContext.Instance.AccountData.GetAccountCache().GetFilteredAccounts(true, true, false), false, selectedAccount, true);
+            accountLookup.AddItems(global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(true, true, false), false, selectedAccount, true);
         }
 
         private void InitializeControls()

@@ -63,7 +63,7 @@ namespace OrderEntry2
         /// 1 when the row is already in base currency or has no asset balance. For example a
         /// balance of 500 with a cross price of 1.1 shows as 550 in getValue.
         /// </summary>
-        private double ConversionRate { get { if (IsBaseCurrency || accountItem.AssetBalance == null) return 1; else return (double)accountItem.LinkedAccount.FDataCache.CrossRates.GetCrossPrice(accountItem.AssetBalance.Asset.Name, Core2.AppContext.Instance.AccountData.DCache.BaseCurrency); /* the mid rate (AVG_MID): the cache's default table */ } }
+        private double ConversionRate { get { if (IsBaseCurrency || accountItem.AssetBalance == null) return 1; else return (double)accountItem.LinkedAccount.FDataCache.CrossRates.GetCrossPrice(accountItem.AssetBalance.Asset.Name, global::Charting.UserSession.Current.DCache.BaseCurrency); /* the mid rate (AVG_MID): the cache's default table */ } }
         /// <summary>
         /// Parameterless form leaves accountItem null, so every getValue path that checks for null
         /// falls back to 0, false or an empty string.
@@ -441,7 +441,7 @@ namespace OrderEntry2
 
         private bool HasMamAccounts()
         {
-            var groups = session?.AccountData?.AccountGroups?.GetAvailableGroups();
+            var groups = global::Charting.UserSession.Current?.AccountGroups?.GetAvailableGroups();
             if (groups == null)
             {
                 return false;
@@ -473,7 +473,7 @@ namespace OrderEntry2
 
                 // The connection's base currency names the total (this version configures no
                 // separate price currencies, which the other version put first).
-                string pps = Core2.AppContext.Instance.AccountData.DCache.BaseCurrency;
+                string pps = global::Charting.UserSession.Current.DCache.BaseCurrency;
 
                 return $"{r} {pps}";
             }

@@ -141,7 +141,7 @@ namespace OrderEntry2
 			this.tableView.MouseClick += tableView_MouseClick;
 			this.tableView.FilterUpdated += ToDoAfterTableUpdated;
 
-			Core2.AppContext.Instance.AccountData.DCache.AccountOperation += TradeCacheObject_OnAccountChanged;
+			UserSession.Current.DCache.AccountOperation += TradeCacheObject_OnAccountChanged;
 			infoPresenter = new InfoPresenter(this);
 
 			ThemeChanged();
@@ -228,7 +228,7 @@ namespace OrderEntry2
 		public void DetachHandlers()
 		{
 			((IInstrumentView)infoPresenter).Dispose();
-			Core2.AppContext.Instance.AccountData.DCache.AccountOperation -= TradeCacheObject_OnAccountChanged;
+			UserSession.Current.DCache.AccountOperation -= TradeCacheObject_OnAccountChanged;
 			// Only viewLink and nextLink are checked here. The handlers exist only after
 			// BindWarningControls, which sets all four buttons together.
 			if(viewLink != null && nextLink != null)
@@ -294,7 +294,7 @@ namespace OrderEntry2
 				}
 
 				AccountGroup Mgr = accountGroup;
-				Dictionary <string,Account> accs =  Core2.AppContext.Instance.AccountData.GetAccounts();
+				Dictionary <string,Account> accs =  UserSession.Current.GetAccounts();
 				this.tableView.ResetRows();
 				// Each member is linked to the session's account of its login; linking loads the
 				// member's fee terms from the user's own bindings (SetAccount), as this version
@@ -521,7 +521,7 @@ namespace OrderEntry2
 									// Accounts with the FUNCTION_DO_NOT_MARGIN module forbidden
 									// skip the margin and negative-funds checks. The quantity
 									// check still applies to them.
-									bool checkDenyModule = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_DO_NOT_MARGIN", account);
+									bool checkDenyModule = !UserSession.Current.IsFunctionAllowed("FUNCTION_DO_NOT_MARGIN", account);
 									accountGroup.ActiveCount++;
 									if (checkDenyModule == true && accountMember.AccountItem.Balance != null && accountMember.AccountItem.MarginRequirement > accountMember.AccountItem.Balance.AvailableMargin)
 									{
@@ -657,7 +657,7 @@ namespace OrderEntry2
 					else if (commonAccountCurrency != visibleItem.AccountItem.Balance?.Asset)
 					{
 						useAccountCurrency = false;
-						commonAccountCurrency = Core2.AppContext.Instance.AccountData.DCache.GetBaseAsset();
+						commonAccountCurrency = UserSession.Current.DCache.GetBaseAsset();
 					}
 				}
 			}
@@ -960,8 +960,8 @@ namespace OrderEntry2
 		// Чистим удаленные счета
 		internal void RemoveUnknownAccounts()
 		{
-			var allAccounts = Core2.AppContext.Instance.AccountData.GetAccounts().Values.ToList();
-			Core2.AppContext.Instance.AccountData.AccountGroups.GetGroups().ForEach(group => group.Accounts.RemoveAll(accountInGroup => !allAccounts.Any(account => account.AccountLogin == accountInGroup.AccountLogin)));
+			var allAccounts = UserSession.Current.GetAccounts().Values.ToList();
+			UserSession.Current.AccountGroups.GetGroups().ForEach(group => group.Accounts.RemoveAll(accountInGroup => !allAccounts.Any(account => account.AccountLogin == accountInGroup.AccountLogin)));
 		}
 
 		protected override void Dispose(bool disposing)

@@ -177,7 +177,7 @@ namespace OrderEntry2
             this.groupTable.BringToFront();
             // The properties holder and left panel are built before listeners are registered,
             // because the handlers use orderEntry and propertiesHolder.
-            ApplicationHost host = Core2.AppContext.Instance.AccountData;
+            ApplicationHost host = global::Charting.UserSession.Current;
             this.propertiesHolder = new MamPropertiesHolder(host);
             this.BuildLeftPanel();
             host.AddGroupAddedListener(new AccountGroupHandler(this.OnGroupAdded));
@@ -239,7 +239,7 @@ namespace OrderEntry2
 
         protected void BuildLeftPanel()
         {
-            this.orderEntry = new MamOrderEntryPanel(Core2.AppContext.Instance.AccountData, Core2.AppContext.Instance.GetSettings());
+            this.orderEntry = new MamOrderEntryPanel(global::Charting.UserSession.Current, Core2.AppContext.Instance.GetSettings());
             this.orderEntry.SymbolSelected += new Action<InstrumentDescription>(this.OnInstrumentSelected);
             this.orderEntry.OperationTypeChanged += new Action<int>(this.OnOperationChanged);
             this.orderEntry.Dock = DockStyle.Left;
@@ -420,12 +420,12 @@ namespace OrderEntry2
         /// </summary>
         public void Detach()
         {
-            Core2.AppContext.Instance.AccountData.RemoveGroupAddedListener(new AccountGroupHandler(this.OnGroupAdded));
-            Core2.AppContext.Instance.AccountData.RemoveGroupRenamedListener(new RenameHandler(this.OnGroupRenamed));
-            Core2.AppContext.Instance.AccountData.RemoveGroupRemovedListener(new AccountGroupHandler(this.OnGroupRemoved));
-            Core2.AppContext.Instance.AccountData.RemoveAccountAddedListener(new GroupAccountHandler(this.OnAccountAdded));
-            Core2.AppContext.Instance.AccountData.RemoveAccountRemovedListener(new GroupAccountHandler(this.OnAccountRemoved));
-            Core2.AppContext.Instance.AccountData.RemoveLoadedListener(new Action(this.OnDataLoaded));
+            global::Charting.UserSession.Current.RemoveGroupAddedListener(new AccountGroupHandler(this.OnGroupAdded));
+            global::Charting.UserSession.Current.RemoveGroupRenamedListener(new RenameHandler(this.OnGroupRenamed));
+            global::Charting.UserSession.Current.RemoveGroupRemovedListener(new AccountGroupHandler(this.OnGroupRemoved));
+            global::Charting.UserSession.Current.RemoveAccountAddedListener(new GroupAccountHandler(this.OnAccountAdded));
+            global::Charting.UserSession.Current.RemoveAccountRemovedListener(new GroupAccountHandler(this.OnAccountRemoved));
+            global::Charting.UserSession.Current.RemoveLoadedListener(new Action(this.OnDataLoaded));
             if (this.accountManager != null)
             {
                 this.accountManager.DetachHandlers();
@@ -578,7 +578,7 @@ namespace OrderEntry2
                 this.orderEntry.PopulateAccounts();
                 // After a rename the order-entry list is repopulated, which can drop its
                 // selection, so the group is looked up by its new name and reselected.
-                AccountGroup group = Core2.AppContext.Instance.AccountData.AccountGroups.FindGroup(newName);
+                AccountGroup group = global::Charting.UserSession.Current.AccountGroups.FindGroup(newName);
                 if (group != null)
                 {
                     this.orderEntry.SelectMamGroup(group);
@@ -960,13 +960,13 @@ namespace OrderEntry2
                         if (row != null && value is string)
                         {
                             string text = (string)value;
-                            AccountGroupManager groupManager = Core2.AppContext.Instance.AccountData.AccountGroups;
+                            AccountGroupManager groupManager = global::Charting.UserSession.Current.AccountGroups;
                             // A new name is accepted only if it is non-empty, not already a group
                             // name, and not equal to any account login. This keeps group names and
                             // account logins from colliding wherever the two are listed together.
                             if (!string.IsNullOrEmpty(text) && !groupManager.GroupExists(text))
                             {
-                                List<Account> accCollection = Core2.AppContext.Instance.AccountData.GetAccountCache().GetFilteredAccounts(true, true, false);
+                                List<Account> accCollection = global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(true, true, false);
                                 bool flag = true;
                                 for (int i = 0; i < accCollection.Count; i++)
                                 {
@@ -1015,7 +1015,7 @@ namespace OrderEntry2
                                             // The type is also written to the manager's instance,
                                             // found by name, so the change reaches the stored
                                             // group even if the row holds a different object.
-                                            AccountGroup group = Core2.AppContext.Instance.AccountData.AccountGroups.FindGroup(this.SelectedGroup.Name);
+                                            AccountGroup group = global::Charting.UserSession.Current.AccountGroups.FindGroup(this.SelectedGroup.Name);
                                             if (group == null)
                                             {
                                                 break;
@@ -1102,7 +1102,7 @@ namespace OrderEntry2
         {
             try
             {
-                this.selectedInstrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(value);
+                this.selectedInstrument = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(value);
                 if (this.selectedGroup != null)
                 {
                     this.selectedGroup.Instrument = this.selectedInstrument;
@@ -1169,7 +1169,7 @@ namespace OrderEntry2
                 this.groupTable.ResetRows();
                 this.accountManager.RemoveUnknownAccounts();
                 this.propertiesHolder.ApplyAutoAllocation();
-                List<AccountGroup> list = Core2.AppContext.Instance.AccountData.AccountGroups.GetAvailableGroups();
+                List<AccountGroup> list = global::Charting.UserSession.Current.AccountGroups.GetAvailableGroups();
                 for (int i = 0; i < list.Count; i++)
                 {
                     AllocationRow item = new AllocationRow(list[i], Core2.AppContext.Instance.GetSettings());
@@ -1197,7 +1197,7 @@ namespace OrderEntry2
 
         public void OnInstrumentChanged(InstrumentDescription newName)
         {
-            SymbolInfo byDescription = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(newName);
+            SymbolInfo byDescription = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(newName);
             if (byDescription != null && this.orderEntry != null)
             {
                 this.orderEntry.SetSymbol(byDescription);
@@ -1242,7 +1242,7 @@ namespace OrderEntry2
             try
             {
                 AllocationType allocationType = AllocationType.Fixed;
-                Core2.AppContext.Instance.AccountData.AccountGroups.CreateGroup(allocationType);
+                global::Charting.UserSession.Current.AccountGroups.CreateGroup(allocationType);
             }
             catch (Exception ex)
             {
@@ -1340,7 +1340,7 @@ namespace OrderEntry2
                     AllocationRow selectedRow = list[j];
                     if (selectedRow != null && selectedRow.Group != null)
                     {
-                        Core2.AppContext.Instance.AccountData.AccountGroups.RemoveGroup(selectedRow.Group.Name);
+                        global::Charting.UserSession.Current.AccountGroups.RemoveGroup(selectedRow.Group.Name);
                     }
                 }
             }
@@ -1394,7 +1394,7 @@ namespace OrderEntry2
                 AccountGroup group = this.SelectedGroup;
                 // The lookup offers the session's accounts (this version keeps no user categories
                 // to narrow them to the current user's category).
-                List<Account> offered = new List<Account>(Core2.AppContext.Instance.AccountData.GetAccounts().Values);
+                List<Account> offered = new List<Account>(global::Charting.UserSession.Current.GetAccounts().Values);
                 List<Account> list = AccountLookupComboBox<Account>.ShowLookupDialog(offered, this.FindForm(), false, true);
                 // An empty pick from the lookup dialog means the user cancelled, and nothing
                 // changes.
@@ -1407,7 +1407,7 @@ namespace OrderEntry2
                 this.isUpdatingAccounts = true;
                 string[] accLogins = (from x in list
                                       select x.AccountLogin).ToArray<string>();
-                Core2.AppContext.Instance.AccountData.AccountGroups.AddAccounts(group, accLogins);
+                global::Charting.UserSession.Current.AccountGroups.AddAccounts(group, accLogins);
                 this.isUpdatingAccounts = false;
                 this.SelectedGroup = group;
                 this.selectedGroup.NotifyChanged();
@@ -1459,7 +1459,7 @@ namespace OrderEntry2
                 this.isUpdatingAccounts = true;
                 for (int j = 0; j < list.Count; j++)
                 {
-                    Core2.AppContext.Instance.AccountData.AccountGroups.RemoveAccount(group, list[j]);
+                    global::Charting.UserSession.Current.AccountGroups.RemoveAccount(group, list[j]);
                 }
                 this.isUpdatingAccounts = false;
                 this.SelectedGroup = group;

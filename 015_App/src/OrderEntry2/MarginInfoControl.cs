@@ -366,7 +366,7 @@ namespace OrderEntry2
 					}
 					string baseCurrency = (assetBalance != null) ? assetBalance.Asset.Name : account.Currency;
 					// The mid rate in the automatic mode: the cross-rate cache's default rate for the pair.
-					double crossPrice = Core2.AppContext.Instance.AccountData.DCache.CrossRates.GetCrossPrice(instrument.Exp2, baseCurrency);
+					double crossPrice = global::Charting.UserSession.Current.DCache.CrossRates.GetCrossPrice(instrument.Exp2, baseCurrency);
 					double num8 = (double)amount * instrument.LotSize;
 					// Spread loss is (ask spread - bid spread) × amount × lot size × cross rate to
 					// the balance currency × point cost, shown negated. The spreads are subtracted

@@ -85,8 +85,8 @@ namespace OrderEntry2
             RangePicker.CustomFormat = Utils.getDateTimeFormat();
             // The picker defaults to the start of the current UTC day, converted to terminal time,
             // for both ends.
-            RangePicker.Value = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime.Date, AppContext.Instance.AccountData.DCache);
-            RangePicker.ToValue = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime.Date, AppContext.Instance.AccountData.DCache);
+            RangePicker.Value = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime.Date, global::Charting.UserSession.Current.DCache);
+            RangePicker.ToValue = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime.Date, global::Charting.UserSession.Current.DCache);
             ThemeChanged();
             RefreshCaptions();
         }
@@ -372,11 +372,11 @@ namespace OrderEntry2
             // Both values start as terminal "now". The second is then truncated to 23:59:59 today
             // and serves as the default end for the rolling presets (Daily, 24 hours, 7/30/90
             // days).
-            DateTime dateTime = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, AppContext.Instance.AccountData.DCache);
+            DateTime dateTime = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
             DateTime dateTime2 = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, 23, 59, 59);
             // This is a second, separate snapshot of terminal "now". The future-mode cases base
             // today, week and month on it and leave the first two values to be overwritten.
-            DateTime dateTime3 = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, AppContext.Instance.AccountData.DCache);
+            DateTime dateTime3 = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
             bool flag = false;
             Utils.ComboItem comboItem = periodComboBox.SelectedItem as Utils.ComboItem;
             // The period key is stored as the combo item's value, not its localized text. The
@@ -450,8 +450,8 @@ namespace OrderEntry2
                     // Choosing the future-mode range resets both picker ends to the current
                     // terminal time before reading them, so any earlier pick is discarded on each
                     // selection.
-                    RangePicker.Value = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, AppContext.Instance.AccountData.DCache);
-                    RangePicker.ToValue = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, AppContext.Instance.AccountData.DCache);
+                    RangePicker.Value = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
+                    RangePicker.ToValue = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
                     dateTime = RangePicker.Value;
                     dateTime2 = RangePicker.ToValue;
                     if (RangePicker.Format == DateTimePickerFormat.Short)
@@ -475,8 +475,8 @@ namespace OrderEntry2
             // All computed bounds are in terminal time up to here. They are converted back only
             // now, so the preset arithmetic (midnight, 23:59:59, day offsets) stays on
             // terminal-clock boundaries.
-            dateTime = AppContext.Instance.GetSettings().ToServerTime(dateTime, AppContext.Instance.AccountData.DCache, false);
-            dateTime2 = AppContext.Instance.GetSettings().ToServerTime(dateTime2, AppContext.Instance.AccountData.DCache, false);
+            dateTime = AppContext.Instance.GetSettings().ToServerTime(dateTime, global::Charting.UserSession.Current.DCache, false);
+            dateTime2 = AppContext.Instance.GetSettings().ToServerTime(dateTime2, global::Charting.UserSession.Current.DCache, false);
             // Only custom ranges update the stored range bounds. Preset periods leave the last
             // custom range untouched.
             if (flag)
@@ -588,8 +588,8 @@ namespace OrderEntry2
                 }
                 // The picker works in terminal time. The range is converted before being stored
                 // and sent, as on the combo path.
-                value = AppContext.Instance.GetSettings().ToServerTime(value, AppContext.Instance.AccountData.DCache, false);
-                toValue = AppContext.Instance.GetSettings().ToServerTime(toValue, AppContext.Instance.AccountData.DCache, false);
+                value = AppContext.Instance.GetSettings().ToServerTime(value, global::Charting.UserSession.Current.DCache, false);
+                toValue = AppContext.Instance.GetSettings().ToServerTime(toValue, global::Charting.UserSession.Current.DCache, false);
                 rangeFrom = value;
                 rangeTo = toValue;
                 DateRangeChangedArgs args = new DateRangeChangedArgs(value, toValue, PeriodRangeMode.Custom)

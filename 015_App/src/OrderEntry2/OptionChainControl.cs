@@ -151,7 +151,7 @@ namespace OrderEntry2
 
         private void Grid_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            if (gridChain.SelectedTableRows.Count > 0 && AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_TRADING"))
+            if (gridChain.SelectedTableRows.Count > 0 && global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_TRADING"))
             {
                 OptionExpDateItem item = gridChain.SelectedTableRows[0].Item as OptionExpDateItem;
                 HitTestInfo2 hitInfo = gridChain.HitTest(e.Location);
@@ -380,20 +380,20 @@ namespace OrderEntry2
                     switch (menuItem.Tag.ToString())
                     {
                         case "panel.neworder":
-                            menuItem.Visible = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING", null)
-                                || AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null);
+                            menuItem.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING", null)
+                                || global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null);
                             break;
                         case "panel.chart":
-                            menuItem.Visible = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART", null);
+                            menuItem.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART", null);
                             break;
                         case "panel.LadderViewPanel":
-                            menuItem.Visible = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SUPER_DOM", null);
+                            menuItem.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SUPER_DOM", null);
                             break;
                         case "panel.level2":
-                            menuItem.Visible = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_LEVEL2", null);
+                            menuItem.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_LEVEL2", null);
                             break;
                         case "OptionTraderPanel.ContextMenu.AddToWatchlist":
-                            menuItem.Visible = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_WATCHLIST", null);
+                            menuItem.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_WATCHLIST", null);
                             // The favourites submenu is rebuilt on every opening, so it reflects
                             // the lists that exist at that moment.
                             SymbolBasketOrderList.PopulateFavoritesMenu(menuItem, new EventHandler(AddToWatchlist_Click));

@@ -396,7 +396,7 @@ namespace OrderEntry2
 
         private void LayoutPanels()
         {
-            var show = Core2.AppContext.Instance.AccountData.
+            var show = global::Charting.UserSession.Current.
                 IsFunctionAllowed("FUNCTION_OPTION_TRADER_TEST_ON_PAPER");
 
             availablePanel.Visible = show;

@@ -28,12 +28,12 @@ namespace OrderEntry2
 
         public OrderBasketList() : base("panels.BasketOrder.BasketOrderListCtrl.AddOrder.tooltip")
         {
-            Core2.AppContext.Instance.AccountData.Manager.BasketUpdated += OnListsChanged;
+            global::Charting.UserSession.Current.Manager.BasketUpdated += OnListsChanged;
         }
 
         protected override void RenameList(string newName, string oldName)
         {
-            Core2.AppContext.Instance.AccountData.Manager.RenameBasket(newName, oldName);
+            global::Charting.UserSession.Current.Manager.RenameBasket(newName, oldName);
         }
 
         protected override bool ValidateListName(string newName, string oldName)
@@ -42,7 +42,7 @@ namespace OrderEntry2
 
             // A null old name means a new list, so any clash is an error; for a rename, keeping
             // the same name is not reported as a clash.
-            if (Core2.AppContext.Instance.AccountData.Manager.BasketLists.ContainsKey(newName) && (oldName == null || !equals))
+            if (global::Charting.UserSession.Current.Manager.BasketLists.ContainsKey(newName) && (oldName == null || !equals))
             {
                 AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newName),
                     Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Caption.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
@@ -68,7 +68,7 @@ namespace OrderEntry2
                 return;
             }
 
-            if (Core2.AppContext.Instance.AccountData.Manager.BasketLists.ContainsKey(newListName))
+            if (global::Charting.UserSession.Current.Manager.BasketLists.ContainsKey(newListName))
             {
                 AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newListName),
                     Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Create Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
@@ -76,7 +76,7 @@ namespace OrderEntry2
             }
 
             // The new list starts with no orders.
-            Core2.AppContext.Instance.AccountData.Manager.SetBasket(newListName, new List<OrderTypes.BasketOrder>());
+            global::Charting.UserSession.Current.Manager.SetBasket(newListName, new List<OrderTypes.BasketOrder>());
             SelectedListName = newListName;
         }
 
@@ -93,13 +93,13 @@ namespace OrderEntry2
         {
             try
             {
-                if (Core2.AppContext.Instance != null && Core2.AppContext.Instance.AccountData.Manager.BasketNames != null)
+                if (Core2.AppContext.Instance != null && global::Charting.UserSession.Current.Manager.BasketNames != null)
                 {
                     int num = 1;
                     string text = Charting.Localization2.Translate("Panels.BasketOrders.BasketList.Name");
                     // Counts up from 1 until the store has no list with that name, so gaps are
                     // filled before higher numbers are used.
-                    while (Core2.AppContext.Instance.AccountData.Manager.BasketNames.Contains(text + num.ToString()))
+                    while (global::Charting.UserSession.Current.Manager.BasketNames.Contains(text + num.ToString()))
                     {
                         num++;
                     }
@@ -124,7 +124,7 @@ namespace OrderEntry2
 
         protected override void Dispose(bool disposing)
         {
-            Core2.AppContext.Instance.AccountData.Manager.BasketUpdated -= OnListsChanged;
+            global::Charting.UserSession.Current.Manager.BasketUpdated -= OnListsChanged;
             base.Dispose(disposing);
         }
 
@@ -135,14 +135,14 @@ namespace OrderEntry2
 
         public override void Repopulate()
         {
-            if (Core2.AppContext.Instance.AccountData.Manager.BasketNames.Count == 0)
+            if (global::Charting.UserSession.Current.Manager.BasketNames.Count == 0)
             {
                 // Keeps at least one list in existence, which also triggers a further change
                 // notification.
                 CreateNewList(createDefault: true);
             }
             List<ChartActionMenuItem> list = new List<ChartActionMenuItem>();
-            foreach (string item2 in Core2.AppContext.Instance.AccountData.Manager.BasketNames)
+            foreach (string item2 in global::Charting.UserSession.Current.Manager.BasketNames)
             {
                 ChartActionMenuItem menuItem = new ChartActionMenuItem(item2, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png", "common_icons.16x16_icon_rename_hover.png");
                 menuItem.KeepCloseButtonVisibility = true;
@@ -173,7 +173,7 @@ namespace OrderEntry2
                 }
                 // Saving over the selected list is allowed, but a name that belongs to a different
                 // existing list is refused.
-                if (Core2.AppContext.Instance.AccountData.Manager.BasketLists.ContainsKey(text) && text != SelectedListName)
+                if (global::Charting.UserSession.Current.Manager.BasketLists.ContainsKey(text) && text != SelectedListName)
                 {
                     AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), text), Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Save Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
                     return;
@@ -187,7 +187,7 @@ namespace OrderEntry2
                 }
                 // Stores the orders under the name and only then selects it, so a failed store
                 // leaves the selection unchanged.
-                Core2.AppContext.Instance.AccountData.Manager.SetBasket(text, basketItems);
+                global::Charting.UserSession.Current.Manager.SetBasket(text, basketItems);
                 SelectedListName = text;
             }
             catch (Exception ex)
@@ -200,7 +200,7 @@ namespace OrderEntry2
         {
             try
             {
-                Core2.AppContext.Instance.AccountData.Manager.DeleteBasket(listName);
+                global::Charting.UserSession.Current.Manager.DeleteBasket(listName);
             }
             catch (Exception ex)
             {

@@ -98,8 +98,8 @@ namespace OrderEntry2 {
       liveStreamsButton.CheckedStateChanged += OnButtonCheckedStateChanged;
       notificationsButton.CheckedStateChanged += OnButtonCheckedStateChanged;
 
-      Core2.AppContext.Instance.AccountData.Manager.CountChanged += new EventHandler<int>(OnTradingIdeasCountChanged);
-      Core2.AppContext.Instance.AccountData.Manager.CountNotified += new Action<int>(OnNotificationsCountChanged);
+      global::Charting.UserSession.Current.Manager.CountChanged += new EventHandler<int>(OnTradingIdeasCountChanged);
+      global::Charting.UserSession.Current.Manager.CountNotified += new Action<int>(OnNotificationsCountChanged);
 
       topPanel.AddButton(liveStreamsButton);
       topPanel.AddButton(notificationsButton);
@@ -300,7 +300,7 @@ namespace OrderEntry2 {
     /// window calls it on its timer and after a reconnect).
     /// </summary>
     public void UpdateConnectionStatus() {
-      var session = Core2.AppContext.Instance?.AccountData;
+      var session = global::Charting.UserSession.Current;
       SetConnectionStatus(session != null && session.IsConnected ? ConnectionStatusBox.ConnectionState.Connected : ConnectionStatusBox.ConnectionState.Disconnected);
     }
 

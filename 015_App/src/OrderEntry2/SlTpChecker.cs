@@ -53,7 +53,7 @@ namespace OrderEntry2
         {
             if (instrument == null || account == null || operation < OperationBuy || operation > OperationBuy + 1)
                 return false;
-            return Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP", account);
+            return global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", account);
         }
 
         public string Check()

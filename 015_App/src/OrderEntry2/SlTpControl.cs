@@ -126,7 +126,7 @@ namespace OrderEntry2
         /// </summary>
         public virtual Boolean IsAllowUpdateSLTP
         {
-            get { return Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP", (com.TalnoNor.Trading.cache.Account)null); }
+            get { return global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", (com.TalnoNor.Trading.cache.Account)null); }
         }
 
         /// <summary>
@@ -740,7 +740,7 @@ namespace OrderEntry2
         public virtual OrderTriggerState GetSlTpHolder()
         {
             OrderTriggerState holder = new OrderTriggerState();
-            if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP", Account))
+            if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", Account))
                 return holder;
             if (IsSlEnabled)
             {
@@ -993,7 +993,7 @@ namespace OrderEntry2
         {
             if (!(isSL ? IsSlEnabled : IsTpEnabled)) return ""; // не ставили - не показываем
 
-            var pl_in_quote = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_PL_IN_QUOTE_CURRENCY");
+            var pl_in_quote = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PL_IN_QUOTE_CURRENCY");
 
             var price = isSL ? SlBasePrice : TpBasePrice;
             var priceRiskOffset = GetPriceRiskOffset(isSL);
@@ -1002,7 +1002,7 @@ namespace OrderEntry2
             if (position != null)
                 cross_price = position.OpenCrossPrice;
             else if (pl_in_quote)
-                cross_price = Core2.AppContext.Instance.AccountData.DCache.CrossRates.GetCrossPriceForPositionType(CurrentOrder, assetBalance.Asset.Name, Operation, Account);
+                cross_price = global::Charting.UserSession.Current.DCache.CrossRates.GetCrossPriceForPositionType(CurrentOrder, assetBalance.Asset.Name, Operation, Account);
             else
                 cross_price = 1d;
 

@@ -255,7 +255,7 @@ namespace OrderEntry2
 
             InitializeComponent();
             BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-            mUserData = Core2.AppContext.Instance.AccountData;
+            mUserData = global::Charting.UserSession.Current;
             mQuoteDesign = new DetailQuoteDesign(DetailQuoteDesign.DetailLayout.optionsDetailQuoteDesign, maxColumn, maxRow, OptionsMode);
             mQuoteDesign.TabStop = false;
 
@@ -324,7 +324,7 @@ namespace OrderEntry2
 
             if (mSearchInstrumentDescription != null)
             {
-                symb = await ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentAsync(mSearchInstrumentDescription);
+                symb = await ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(mSearchInstrumentDescription);
                 mSearchInstrumentDescription = null;
             }
             if (symbolLookup != null)
@@ -343,7 +343,7 @@ namespace OrderEntry2
         /// </summary>
         public async Task SetInstrumentAsync(LorbeVik.Cache.Instruments.InstrumentDescription symbol)
         {
-            if (Core2.AppContext.Instance.AccountData.IsConnected)
+            if (global::Charting.UserSession.Current.IsConnected)
             {
                 try
                 {
@@ -351,7 +351,7 @@ namespace OrderEntry2
                     { mSearchInstrumentDescription = symbol; return; }
                     if (IsOptionsMode == true)
                     {
-                        Instrument folder = await ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetOptionInstrumentAsync(symbol);
+                        Instrument folder = await ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetOptionInstrumentAsync(symbol);
                         // Comparing with the current selection avoids reselecting the same
                         // instrument, which would unsubscribe and resubscribe quotes through
                         // ChangeSymbol.
@@ -362,7 +362,7 @@ namespace OrderEntry2
                     }
                     else
                     {
-                        Instrument ti = await ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentAsync(symbol);
+                        Instrument ti = await ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(symbol);
                         if (ti != null && symbolLookup.SelectedInstrument != ti)
                         {
                             symbolLookup.SelectInstrumentInternalAsync(ti, false);
@@ -576,7 +576,7 @@ namespace OrderEntry2
                 {
                     mAllowed &= mAccount.FDataCache?.Rules.IsAllowed("FUNCTION_TRADING", mAccount) ?? false;
                 }
-                if (mAllowed && ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(forcedSymbolID) is Instrument nonTradable && !nonTradable.RouteIsTradable) // an instrument on no trading route (an index feed) cannot be traded
+                if (mAllowed && ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(forcedSymbolID) is Instrument nonTradable && !nonTradable.RouteIsTradable) // an instrument on no trading route (an index feed) cannot be traded
                 {
                     mAllowed = false;
                 }
@@ -635,7 +635,7 @@ namespace OrderEntry2
         {
             if (IsOptionsMode)
             {
-                optionInfoButton.Visible = Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_TRADING") && !Localization.Localizer.IsHidden("panel.MDTopPanel.optionInfoButton.ToolTip");
+                optionInfoButton.Visible = global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_TRADING") && !Localization.Localizer.IsHidden("panel.MDTopPanel.optionInfoButton.ToolTip");
             }
             RefreshAccounts();
             GetInstrumentFromSearchInstrumentAsync();
@@ -673,15 +673,15 @@ namespace OrderEntry2
             Account account = null;
             if (!string.IsNullOrEmpty(forcedAccLogin))
             {
-                account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(forcedAccLogin);
+                account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(forcedAccLogin);
             }
             if (account == null && !string.IsNullOrEmpty(newAccNames))
             {
-                account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(newAccNames);
+                account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(newAccNames);
             }
             if (account == null && !string.IsNullOrEmpty(Utils.CurrentAccountLogin))
             {
-                account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(Utils.CurrentAccountLogin);
+                account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(Utils.CurrentAccountLogin);
             }
             accountsLookup.AddItems(accList, true, account, true);
 
@@ -886,7 +886,7 @@ namespace OrderEntry2
             mAccount = newAccount;
             if (!IsOptionsMode)
             {
-                MouseTradingVisible = !Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_HIDE_TRADING_BUTTONS_IN_MDTOP");
+                MouseTradingVisible = !global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_HIDE_TRADING_BUTTONS_IN_MDTOP");
             }
         }
         #endregion

@@ -246,7 +246,7 @@ namespace OrderEntry2
 							// Compact mode, an account already set on the order builder, or no
 							// local account all fall back to the primary account; the same rule is
 							// used in UpdateQuotePrices so both rows price against one account.
-							var targetAccount = (_isCompact || !string.IsNullOrEmpty(_orderProcessor.AccountName) || _account == null) ? Core2.AppContext.Instance.AccountData.GetCurrentUser()?.Account : _account;
+							var targetAccount = (_isCompact || !string.IsNullOrEmpty(_orderProcessor.AccountName) || _account == null) ? global::Charting.UserSession.Current.GetCurrentUser()?.Account : _account;
 							var buyCostResult = level2Data.GetAskBook(targetAccount);
 							var sellCostResult = level2Data.GetBidBook(targetAccount);
 							// For limit kinds each side is priced from the opposite book side,
@@ -457,7 +457,7 @@ namespace OrderEntry2
 				return;
 			}
 			var a = _orderAccessor;
-			var account = _isCompact || !string.IsNullOrEmpty(_orderProcessor.AccountName) || _account == null ? Core2.AppContext.Instance.AccountData.GetCurrentUser()?.Account : _account;
+			var account = _isCompact || !string.IsNullOrEmpty(_orderProcessor.AccountName) || _account == null ? global::Charting.UserSession.Current.GetCurrentUser()?.Account : _account;
 			var text = N_AText;
 			var text2 = N_AText;
 			var text3 = System.String.Empty;

@@ -165,7 +165,7 @@ namespace OrderEntry3
         private void ChangeSnapshotState()
         {
             // A missing rules cache counts as zero requests left.
-            int snapshotAvailable = (int)(Core2.AppContext.Instance.AccountData.DCache?.Rules.getRuleDoubleValue("AVAILABLE_NUMBER_OF_SNAPSHOT_REQUESTS") ?? 0);
+            int snapshotAvailable = (int)(global::Charting.UserSession.Current.DCache?.Rules.getRuleDoubleValue("AVAILABLE_NUMBER_OF_SNAPSHOT_REQUESTS") ?? 0);
             // Nothing changes while the quota stays the same, which keeps the tooltip from being
             // reset on every refresh.
             if (availableRequests == snapshotAvailable)

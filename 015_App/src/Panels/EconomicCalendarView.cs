@@ -54,7 +54,7 @@ namespace Panels
             }
 
             destroy();
-            var cache = Core2.AppContext.Instance?.AccountData?.DCache;
+            var cache = global::Charting.UserSession.Current?.DCache;
             List<EconomicEventMessage> events = cache != null ? cache.GetOptionOrders() : null;
             if (events == null)
             {

@@ -161,7 +161,7 @@ namespace PortfolioViews
             var message = new PortfolioStatsRequestMessage(accountFiltered.AccountId, PortfolioStatisticsType.PortfolioGrowth, startTime, endTime);
             // The request runs on a worker thread so the UI thread stays free; execution comes
             // back here once it is done.
-            await System.Threading.Tasks.Task.Run(() => Core.AccountData.DCache.SendToVendor(message));
+            await System.Threading.Tasks.Task.Run(() => UserSession.Current.DCache.SendToVendor(message));
             if (((IBrokerResponseCase)message).responseOkay())
             {
                 // The chart only changes when the response is OK and its data is a list of this

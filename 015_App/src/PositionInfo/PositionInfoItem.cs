@@ -212,8 +212,8 @@ namespace PositionInfo
 
                 // With no DCache the plain decimal text is used. Otherwise the shared quantity
                 // formatter applies, which receives the contract setting again.
-                var longValueString = Core2.AppContext.Instance.AccountData.DCache == null ? totalLongQty.ToString() : PriceFormatter.manipulateQty(calculator.instrument, (double)totalLongQty, Core2.AppContext.Instance.GetSettings().IsQuantityInLots, Utils.unsetCntString);
-                var shortValueString = Core2.AppContext.Instance.AccountData.DCache == null ? totalShortQty.ToString() : PriceFormatter.manipulateQty(calculator.instrument, (double)totalShortQty, Core2.AppContext.Instance.GetSettings().IsQuantityInLots, Utils.unsetCntString);
+                var longValueString = UserSession.Current.DCache == null ? totalLongQty.ToString() : PriceFormatter.manipulateQty(calculator.instrument, (double)totalLongQty, Core2.AppContext.Instance.GetSettings().IsQuantityInLots, Utils.unsetCntString);
+                var shortValueString = UserSession.Current.DCache == null ? totalShortQty.ToString() : PriceFormatter.manipulateQty(calculator.instrument, (double)totalShortQty, Core2.AppContext.Instance.GetSettings().IsQuantityInLots, Utils.unsetCntString);
 
                 // A zero side shows "---". This happens after formatting, so the placeholder
                 // replaces whatever the formatter produced for zero. The width checks below

@@ -155,7 +155,7 @@ namespace PositionPanels
 
 			// Target weights live outside the position rows, so changes to them are tracked
 			// through this subscription; it is removed in destroy.
-			Core2.AppContext.Instance.AccountData.DCache.DepthCache.GetTargetAllocations().Subscribe(new Action(OnTargetAllocationsChanged));
+			global::Charting.UserSession.Current.DCache.DepthCache.GetTargetAllocations().Subscribe(new Action(OnTargetAllocationsChanged));
 		}
 
 		/// <summary>
@@ -297,7 +297,7 @@ namespace PositionPanels
 
 		public override void destroy()
 		{
-			Core2.AppContext.Instance.AccountData.DCache.DepthCache.GetTargetAllocations().Unsubscribe(new Action(OnTargetAllocationsChanged));
+			global::Charting.UserSession.Current.DCache.DepthCache.GetTargetAllocations().Unsubscribe(new Action(OnTargetAllocationsChanged));
 
 			base.destroy();
 		}

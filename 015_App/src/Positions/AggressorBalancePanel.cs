@@ -526,7 +526,7 @@ namespace Positions
         /// </summary>
         public override void populate()
         {
-            if (!Core2.AppContext.Instance.AccountData.IsReady)
+            if (!global::Charting.UserSession.Current.IsReady)
             {
                 return;
             }
@@ -556,7 +556,7 @@ namespace Positions
             if (symbol != null && this.kew != null)
             {
                 // Linking ignores symbols that cannot be resolved in the instrument cache.
-                GAIB instrument = ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(symbol);
+                GAIB instrument = ((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(symbol);
                 if (instrument == null)
                 {
                     return;
@@ -996,7 +996,7 @@ namespace Positions
                     this.kfo = this.kev.RangePicker.Value;
                     // The picked date is converted by the session service before the session open
                     // time is applied to it.
-                    this.kfo = Core2.AppContext.Instance.GetSettings().ToServerTime(this.kfo, Core2.AppContext.Instance.AccountData.DCache, false);
+                    this.kfo = Core2.AppContext.Instance.GetSettings().ToServerTime(this.kfo, global::Charting.UserSession.Current.DCache, false);
                     this.kfn = this.GetRangeEnd(this.kev.RangePicker.ToValue);
                     global::System.TimeSpan timeOfDay = AggressorBalancePanel.GetSessionStart(this.kfk).TimeOfDay;
                     this.kfo = new global::System.DateTime(this.kfo.Year, this.kfo.Month, this.kfo.Day, timeOfDay.Hours, timeOfDay.Minutes, timeOfDay.Seconds);
@@ -1695,7 +1695,7 @@ namespace Positions
         {
             global::System.DateTime sessionDate = AggressorBalancePanel.GetSessionStart(sess).Date;
             global::System.DateTime dateTime = new global::System.DateTime(sessionDate.Year, sessionDate.Month, sessionDate.Day, com.TalnoNor.Trading.util.Utils.ServerUtcTime.Hour, com.TalnoNor.Trading.util.Utils.ServerUtcTime.Minute, com.TalnoNor.Trading.util.Utils.ServerUtcTime.Second);
-            return Core2.AppContext.Instance.GetSettings().ToLocalTime(dateTime, Core2.AppContext.Instance.AccountData.DCache);
+            return Core2.AppContext.Instance.GetSettings().ToLocalTime(dateTime, global::Charting.UserSession.Current.DCache);
         }
 
         /// <summary>
@@ -1706,7 +1706,7 @@ namespace Positions
         {
             Parties.__na3352957f0d2c28d331a7c23 query = new Parties.__na3352957f0d2c28d331a7c23
             {
-                InstrumentsAccount = (Core2.AppContext.Instance.AccountData?.GetCurrentUser()?.Account?.AccountId ?? string.Empty)
+                InstrumentsAccount = (global::Charting.UserSession.Current?.GetCurrentUser()?.Account?.AccountId ?? string.Empty)
             };
             query.SetInstrument(instrument);
             query.Options = new Parties.TimeFrame(0, 4);
@@ -2029,7 +2029,7 @@ namespace Positions
             GAIB instrument = null;
             if (this.kga != null)
             {
-                instrument = await ((App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentAsync(this.kga);
+                instrument = await ((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(this.kga);
                 this.kga = null;
             }
             this.kew.ResetLookup(instrument, false);
@@ -2238,8 +2238,8 @@ namespace Positions
             this.kev.RangePicker.ToMaxDate = global::System.DateTime.Now.Date;
             // Both range ends default to the converted current date. The picker allows the last 90
             // days.
-            this.kev.RangePicker.Value = Core2.AppContext.Instance.GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerUtcTime, Core2.AppContext.Instance.AccountData.DCache);
-            this.kev.RangePicker.ToValue = Core2.AppContext.Instance.GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerUtcTime, Core2.AppContext.Instance.AccountData.DCache);
+            this.kev.RangePicker.Value = Core2.AppContext.Instance.GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
+            this.kev.RangePicker.ToValue = Core2.AppContext.Instance.GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
             this.kev.RangePicker.DateTimePickerType = com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType.Range;
             this.kev.AttachToHost(null);
             this.kev.GetRangeCompleted += this.OnRangeCompleted;

@@ -207,7 +207,7 @@ namespace Positions
       // its visibility and enables it each time the popup opens.
       if (this.Core?.AccountData?.DCache?.Rules != null)
       {
-        this.importMenuItem.Enabled = this.Core.AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_FUNDING");
+        this.importMenuItem.Enabled = global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_FUNDING");
       }
       else
       {
@@ -464,7 +464,7 @@ namespace Positions
         return;
       }
 
-      ApplicationHost multiDataCache = Core2.AppContext.Instance.AccountData;
+      ApplicationHost multiDataCache = global::Charting.UserSession.Current;
       if (!multiDataCache.IsReady)
       {
         return;
@@ -723,7 +723,7 @@ namespace Positions
             else if (!ReferenceEquals(assetToUse, item.currentAssetBalance?.Asset))
             {
               useAccountCurrency = false;
-              assetToUse = this.Core.AccountData.DCache.GetBaseAsset();
+              assetToUse = global::Charting.UserSession.Current.DCache.GetBaseAsset();
             }
           }
         }
@@ -1031,13 +1031,13 @@ namespace Positions
           {
             return null;
           }
-          return this.Core.AccountData.GetAccountCache().GetAccountsByEmail(this.filterTextBox.Text);
+          return global::Charting.UserSession.Current.GetAccountCache().GetAccountsByEmail(this.filterTextBox.Text);
         case PanelMode.UserLogin:
           if (ExtensionString.IsNullOrWhiteSpace(this.filterTextBox.Text))
           {
             return null;
           }
-          return this.Core.AccountData.GetAccountCache().GetAccountsByUserLogin(this.filterTextBox.Text);
+          return global::Charting.UserSession.Current.GetAccountCache().GetAccountsByUserLogin(this.filterTextBox.Text);
         case PanelMode.UserGroup:
           List<GroupItem> groupsToUse;
           if (this.userGroupLookup.Items.Count <= 1)
@@ -1055,7 +1055,7 @@ namespace Positions
           }
 
           return groupsToUse
-            .SelectMany(group => this.Core.AccountData.GetAccountCache()
+            .SelectMany(group => global::Charting.UserSession.Current.GetAccountCache()
               .GetAccountsByGroup(group.GroupId))
             .ToList();
         default:
@@ -1454,7 +1454,7 @@ namespace Positions
       Task.Run(() => this.ReloadTable()).ContinueWith(t =>
       {
         List<Account> accounts = !userGroups.Any(group => group.GroupName == "All")
-          ? userGroups.SelectMany(group => this.Core.AccountData.GetAccountCache().GetAccountsByGroup(group.GroupId)).ToList()
+          ? userGroups.SelectMany(group => global::Charting.UserSession.Current.GetAccountCache().GetAccountsByGroup(group.GroupId)).ToList()
           : new List<Account> { AccountLookup2.AllAccountItem };
 
         if (this.PositionStore.SelectedRows.Count == 0)
@@ -1498,7 +1498,7 @@ namespace Positions
     /// </summary>
     public void OnOrderEntryClick(object sender, EventArgs evArgs)
     {
-      if (!this.Core.AccountData.IsFunctionAllowed("FUNCTION_TRADING"))
+      if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING"))
       {
         return;
       }
@@ -1644,7 +1644,7 @@ namespace Positions
           return;
         }
 
-        if (Core2.AppContext.Instance.AccountData.IsConnected)
+        if (global::Charting.UserSession.Current.IsConnected)
         {
           this.IsAccountLinked = true;
           AccountDetailsPanel.IsAccountLinking = true;
@@ -1679,7 +1679,7 @@ namespace Positions
         return new List<Account>();
       }
 
-      return this.Core.AccountData.GetAccountCache().GetAccountsByEmail(this.filterTextBox.Text);
+      return global::Charting.UserSession.Current.GetAccountCache().GetAccountsByEmail(this.filterTextBox.Text);
     }
 
     /// <summary>
@@ -1692,7 +1692,7 @@ namespace Positions
         return new List<Account>();
       }
 
-      return this.Core.AccountData.GetAccountCache().GetAccountsByUserLogin(this.filterTextBox.Text);
+      return global::Charting.UserSession.Current.GetAccountCache().GetAccountsByUserLogin(this.filterTextBox.Text);
     }
 
     /// <summary>
@@ -1703,7 +1703,7 @@ namespace Positions
       if (!this.userGroupLookup.SelectedItems.Any(group => group.GroupName == "All"))
       {
         return this.userGroupLookup.SelectedItems
-          .SelectMany(group => this.Core.AccountData.GetAccountCache().GetAccountsByGroup(group.GroupId))
+          .SelectMany(group => global::Charting.UserSession.Current.GetAccountCache().GetAccountsByGroup(group.GroupId))
           .ToList();
       }
 

@@ -29,7 +29,7 @@ namespace Positions
 			string p27, object p28, object p29, object p30, object p31, object p32, object p33, short? leverage, object p35, object p36,
 			object p37, object p38)
 		{
-			var order = new Orders.ClosePositionOrder(Core2.AppContext.Instance.AccountData);
+			var order = new Orders.ClosePositionOrder(global::Charting.UserSession.Current);
 			order.Instrument = instrument;
 			order.AccountName = account?.AccountLogin;
 			order.Side = side;

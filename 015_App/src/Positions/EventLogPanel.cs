@@ -238,7 +238,7 @@ namespace Positions
 			{
 				return;
 			}
-			if (Core2.AppContext.Instance.AccountData.DCache == null)
+			if (global::Charting.UserSession.Current.DCache == null)
 			{
 				return;
 			}
@@ -247,7 +247,7 @@ namespace Positions
 			Color backColor = colors.backColor;
 			// Colours are resolved before the row is built, so a new row starts with the current
 			// custom or theme colours instead of waiting for the next ApplyEventColors pass.
-			TableRow row = PositionStore.GetOrCreateRow(new EventLogItem(ev, FeatureToggles.CurrentSessionSettings, Core2.AppContext.Instance.AccountData.DCache, foreColor, backColor));
+			TableRow row = PositionStore.GetOrCreateRow(new EventLogItem(ev, FeatureToggles.CurrentSessionSettings, global::Charting.UserSession.Current.DCache, foreColor, backColor));
 			ApplyInfoIcon(row);
 		}
 
@@ -595,7 +595,7 @@ namespace Positions
 				}
 				else
 				{
-					EventSender.SendMultiple(message.Title, ev.Id, message.Lines, Core2.AppContext.Instance.GetSettings(), Core2.AppContext.Instance.AccountData.DCache, message.Instrument, flag);
+					EventSender.SendMultiple(message.Title, ev.Id, message.Lines, Core2.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache, message.Instrument, flag);
 				}
 			}
 			catch (Exception ex)
@@ -623,7 +623,7 @@ namespace Positions
 			Instrument instrument = null;
 			// Without an account cache the instrument stays null, and the message is still built
 			// from the event text alone.
-			if (Core2.AppContext.Instance.AccountData.DCache != null)
+			if (global::Charting.UserSession.Current.DCache != null)
 			{
 				// The event names its instrument in its data (the TradableId / RouteId pairs).
 				instrument = AlertMessage.FindInstrument(ev.ToPairs());
@@ -727,7 +727,7 @@ namespace Positions
 			{
 				return;
 			}
-			if (!Core2.AppContext.Instance.AccountData.IsCachingPossible())
+			if (!global::Charting.UserSession.Current.IsCachingPossible())
 			{
 				return;
 			}

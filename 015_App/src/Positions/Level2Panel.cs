@@ -551,7 +551,7 @@ namespace Positions
                         instrument = value;
                         // The expiration data is looked up again for each instrument and passes to
                         // every level row.
-                        expirationData = instrument != null ? Core2.AppContext.Instance.AccountData.DCache.FindAssetByName(instrument.Exp2) : null;
+                        expirationData = instrument != null ? global::Charting.UserSession.Current.DCache.FindAssetByName(instrument.Exp2) : null;
 
                         footerPanel.DisplayMode = instrument;
 
@@ -710,7 +710,7 @@ namespace Positions
 
                 Controls.Add(topPanel);
 
-                orderEntryPanel = new StandardMarketDepthOrderEntryPanel(Core2.AppContext.Instance.AccountData, Core2.AppContext.Instance.GetSettings());
+                orderEntryPanel = new StandardMarketDepthOrderEntryPanel(global::Charting.UserSession.Current, Core2.AppContext.Instance.GetSettings());
                 orderEntryPanel.Dock = DockStyle.Bottom;
                 orderEntryPanel.QuoteReceived += OnOrderEntryQuoteReceived;
 
@@ -735,13 +735,13 @@ namespace Positions
                 // subscription here needs a matching unsubscribe there. They are the order book's
                 // (GetDataCache().GetOrders()) and the data cache's RemovePositionEvent, as the scalper's.
                 scrollBar.SubscribeForParentContainerMouseEvents(null);
-                Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderOpened += OnTradingDataChanged;
-                Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionOpened += OnTradingDataChanged;
-                Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionModified += OnTradingDataChanged;
-                Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderChanged += OnTradingDataChanged;
-                Core2.AppContext.Instance.AccountData.DCache.RemovePositionEvent += OnTradingDataChanged;
-                Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionClosed += OnTradingDataChanged;
-                Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved += OnTradingDataChanged;
+                global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderOpened += OnTradingDataChanged;
+                global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionOpened += OnTradingDataChanged;
+                global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionModified += OnTradingDataChanged;
+                global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderChanged += OnTradingDataChanged;
+                global::Charting.UserSession.Current.DCache.RemovePositionEvent += OnTradingDataChanged;
+                global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionClosed += OnTradingDataChanged;
+                global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderRemoved += OnTradingDataChanged;
 
                 refreshTimer = new System.Threading.Timer(OnRefreshTimer);
                 refreshTimer.Change(100, 200);
@@ -2052,7 +2052,7 @@ namespace Positions
             {
                 var ret = new List<string>();
 
-                var marketMakers = Core2.AppContext.Instance.AccountData.DCache.GetMarketMakers(Instrument2);
+                var marketMakers = global::Charting.UserSession.Current.DCache.GetMarketMakers(Instrument2);
 
                 // Prefers the market-maker list from the cache. Otherwise it falls back to the
                 // distinct non-empty sources found in both sides of the book.
@@ -2406,13 +2406,13 @@ namespace Positions
                         refreshTimer.Dispose();
                     }
 
-                    Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderOpened -= OnTradingDataChanged;
-                    Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionOpened -= OnTradingDataChanged;
-                    Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionModified -= OnTradingDataChanged;
-                    Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderChanged -= OnTradingDataChanged;
-                    Core2.AppContext.Instance.AccountData.DCache.RemovePositionEvent -= OnTradingDataChanged;
-                    Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionClosed -= OnTradingDataChanged;
-                    Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved -= OnTradingDataChanged;
+                    global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderOpened -= OnTradingDataChanged;
+                    global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionOpened -= OnTradingDataChanged;
+                    global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionModified -= OnTradingDataChanged;
+                    global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderChanged -= OnTradingDataChanged;
+                    global::Charting.UserSession.Current.DCache.RemovePositionEvent -= OnTradingDataChanged;
+                    global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionClosed -= OnTradingDataChanged;
+                    global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderRemoved -= OnTradingDataChanged;
 
                     UnsubscribeOnInsturmentEvents(instrument);
 

@@ -545,7 +545,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         {
             // The hotkey does nothing when order type 10030 has no handler. It then selects that
             // type and focuses the Price control.
-            if (Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(10030).
+            if (global::Charting.UserSession.Current.OrderTypes.FindOrderType(10030).
                     GetHandler() == null)
             {
                 return;
@@ -951,7 +951,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                 if (element.HasAttribute("IsVisibleOE"))
                 {
                     OrderEntryVisible = bool.Parse(element.Attributes["IsVisibleOE"].Value) && 
-                        Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING");
+                        global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING");
                 }
                 if (element.HasAttribute("IsVisibleQuotes"))
                 {
@@ -2038,7 +2038,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             myProperties.Add(tmp);
 
             // The VWAP interval is offered only when the account has the VWAP chart function.
-            if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VWAP"))
+            if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VWAP"))
             {
                 id = $"#{2}#{"VWAP"}";
                 tmp = new PropertyItem("property.MD.VWAP.TimeInterval", vwapInterval, 212, "Market depth Additional");
@@ -2267,7 +2267,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                     // checked against the instrument parsed from the "symbol" property above.
                     if ((tmpcpt == DepthMode.BySourceConditionsWholeRow || tmpcpt == DepthMode.ByVolumeConditionsWholeRow || tmpcpt == DepthMode.BySourceAndVolumeConditions) 
                         && !IsSourceColoringAvailable(instrument ??
-                                                      ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).
+                                                      ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).
                                                       FindInstrument(newInstrument)))
                     {
                         level2Panel.DisplayMode = DepthMode.ByPriceLevel;
@@ -2558,7 +2558,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                 {
                     // As in SetXmlSettings, order entry needs both the saved flag and the trading
                     // function.
-                    OrderEntryVisible = bool.Parse(value.Attributes["IsVisibleOE"].Value) && Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING");
+                    OrderEntryVisible = bool.Parse(value.Attributes["IsVisibleOE"].Value) && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING");
                 }
                 if (value.HasAttribute("IsVisibleInstrInfo"))
                 {

@@ -62,7 +62,7 @@ namespace Positions
 
             bool fifoMode = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
 
-            var protectiveOrdersIsAllowed = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("PROTECTIVE_ORDERS");
+            var protectiveOrdersIsAllowed = global::Charting.UserSession.Current.IsFunctionAllowed("PROTECTIVE_ORDERS");
             
             ValidationResult fIsAllowed;
 
@@ -254,7 +254,7 @@ namespace Positions
                     {
                         // In single-account mode the account suffix is empty. Otherwise, for
                         // example, it reads " in account 12345" after the symbol.
-                        var title = Core2.AppContext.Instance.AccountData.IsSingleAccount ? string.Empty : $" {Charting.Localization2.Translate("panel.positions.menu.InAccount")} {((TradeItem)point.Position).GetAccount()}";
+                        var title = global::Charting.UserSession.Current.IsSingleAccount ? string.Empty : $" {Charting.Localization2.Translate("panel.positions.menu.InAccount")} {((TradeItem)point.Position).GetAccount()}";
                         MenuHelper.setEnableButton(reverseSelectedItem, AccountFilterEvaluator.CanReversePositions(menuList.ToArray(), false));
 
                         if (selectedRows.Count == 1)

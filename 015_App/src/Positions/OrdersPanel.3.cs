@@ -33,7 +33,7 @@ namespace Positions
 		/// </summary>
 		public static void CancelMostRecent(Instrument instrument, Account account, PlacedFrom placeFrom)
 		{
-			List<Order> marketPositions = Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.GetMarketPositions(instrument, account.AccountId);
+			List<Order> marketPositions = global::Charting.UserSession.Current.DCache.OpenOrdersCache.GetMarketPositions(instrument, account.AccountId);
 			if (marketPositions.Count == 0)
 				return;
 			Order latestPosition = marketPositions[0];
@@ -61,7 +61,7 @@ namespace Positions
 		/// </summary>
 		public static void CancelAllForInstrument(Instrument instrument, Account account, PlacedFrom placeFrom)
 		{
-			List<Order> marketPositions = Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.GetMarketPositions(instrument, account.AccountId);
+			List<Order> marketPositions = global::Charting.UserSession.Current.DCache.OpenOrdersCache.GetMarketPositions(instrument, account.AccountId);
 			int num = 1;
 			Instrument instrument1 = instrument;
 			Account account1 = account;
@@ -259,7 +259,7 @@ namespace Positions
 				}
 				// The seven bulk cancel buttons are all disabled when the grid is empty or the
 				// session lacks the trading function, whatever the selection is.
-				if (PositionStore.Rows.Count == 0 || !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING"))
+				if (PositionStore.Rows.Count == 0 || !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING"))
 				{
 					// Buttons 8 to 11 are not reset here; they keep whatever the selection branch
 					// above set.

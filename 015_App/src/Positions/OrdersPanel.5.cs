@@ -61,8 +61,8 @@ namespace Positions
                 CancelAllFromAccountMenuItem.Visible = !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllForAccount");
             }
 
-            bool functionTrading = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING");
-            bool functionProtective = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("PROTECTIVE_ORDERS");
+            bool functionTrading = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING");
+            bool functionProtective = global::Charting.UserSession.Current.IsFunctionAllowed("PROTECTIVE_ORDERS");
 
             // Constant true, so it never changes the result of the protective-orders menu
             // condition it is combined with.
@@ -143,7 +143,7 @@ namespace Positions
             // Execute-as-market is first checked against every order in the cache so the item has
             // a state even with no selection; inside the clicked-order branch it is checked again
             // against the visible orders only.
-            List<Order> allOrders = new List<Order>(from s in Core2.AppContext.Instance.AccountData.GetTradingCache().GetOrders(false).Cast<Order>() select s);
+            List<Order> allOrders = new List<Order>(from s in global::Charting.UserSession.Current.GetTradingCache().GetOrders(false).Cast<Order>() select s);
             AccountCheckResult executeAsMarketResult = AccountFilterEvaluator.CheckOrdersExecuteAtMarket(allOrders.ToArray());
             Core2.MenuHelper.ApplyCheck(ExecuteMenuItem, executeAsMarketResult);
             // Per-order actions are evaluated only when a row is selected and the panel is not the

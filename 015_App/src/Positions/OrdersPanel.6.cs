@@ -295,7 +295,7 @@ namespace Positions
 			}
 			Order order = orders[0];
 			Account account = ((TradeOrder)order).GetAccount();
-			if (Core2.AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
+			if (global::Charting.UserSession.Current.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
 			{
 				string[] array = new string[orders.Count];
 				string[] array2 = new string[orders.Count];
@@ -357,7 +357,7 @@ namespace Positions
 			}
 			Order order = orders[0];
 			Account account = ((TradeOrder)order).GetAccount();
-			if (Core2.AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
+			if (global::Charting.UserSession.Current.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
 			{
 				for (int i = 0; i < orders.Count; i++)
 				{
@@ -512,7 +512,7 @@ namespace Positions
 
         protected virtual List<Order> GetOrdersList(bool activeOnly)
         {
-            return Core2.AppContext.Instance.AccountData.GetOrderCacheHandler().GetOrders(activeOnly);
+            return global::Charting.UserSession.Current.GetOrderCacheHandler().GetOrders(activeOnly);
         }
 
         /// <summary>
@@ -547,7 +547,7 @@ namespace Positions
             {
                 return;
             }
-            if (!Core2.AppContext.Instance.AccountData.IsReady)
+            if (!global::Charting.UserSession.Current.IsReady)
             {
                 return;
             }
@@ -607,7 +607,7 @@ namespace Positions
 			if (arrayList.Count > 0)
 			{
 				Order order = ((OrderTableModel)arrayList[0]).CurrentOrder;
-				bool flag = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING");
+				bool flag = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING");
 				ValidationResult validationResult = AccountFilterEvaluator.ValidateOrderBook(order, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false);
 				// A validation failure message takes precedence over the missing trading
 				// permission message.

@@ -31,14 +31,14 @@ namespace Positions
             // so the two lists must be kept in step or the panel keeps receiving events after
             // disconnect. The order book's events: OrderOpened (a new working order), OrderChanged
             // (the book's OrderUpdated: an order's fields were updated) and OrderRemoved.
-            Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderOpened += BaseDataCache_AddOrderEvent;
-            Core2.AppContext.Instance.AccountData.DCache.AddTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
-            Core2.AppContext.Instance.AccountData.DCache.AddStopOrderAddedHandler(HandlePositionAddedStopOrder);
-            Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderChanged += HandleOrderUpdated;
-            Core2.AppContext.Instance.AccountData.DCache.AddOrderChangedHandler(HandleOrderChanged);
-            Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved += BaseDataCache_RemoveOrderEvent;
-            Core2.AppContext.Instance.AccountData.DCache.AddTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
-            Core2.AppContext.Instance.AccountData.DCache.AddStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
+            global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderOpened += BaseDataCache_AddOrderEvent;
+            global::Charting.UserSession.Current.DCache.AddTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
+            global::Charting.UserSession.Current.DCache.AddStopOrderAddedHandler(HandlePositionAddedStopOrder);
+            global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderChanged += HandleOrderUpdated;
+            global::Charting.UserSession.Current.DCache.AddOrderChangedHandler(HandleOrderChanged);
+            global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderRemoved += BaseDataCache_RemoveOrderEvent;
+            global::Charting.UserSession.Current.DCache.AddTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
+            global::Charting.UserSession.Current.DCache.AddStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
             Instruments2.ActionGate.StateUpdated += ReloadIfVisible;
             Instruments2.ActionGate.StateChanged += ReloadIfVisible;
 
@@ -47,14 +47,14 @@ namespace Positions
 
         protected override void OnDisconnectFromCore()
         {
-            Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderOpened -= BaseDataCache_AddOrderEvent;
-            Core2.AppContext.Instance.AccountData.DCache.RemoveTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
-            Core2.AppContext.Instance.AccountData.DCache.RemoveStopOrderAddedHandler(HandlePositionAddedStopOrder);
-            Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderChanged -= HandleOrderUpdated;
-            Core2.AppContext.Instance.AccountData.DCache.RemoveOrderChangedHandler(HandleOrderChanged);
-            Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved -= BaseDataCache_RemoveOrderEvent;
-            Core2.AppContext.Instance.AccountData.DCache.RemoveTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
-            Core2.AppContext.Instance.AccountData.DCache.RemoveStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
+            global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderOpened -= BaseDataCache_AddOrderEvent;
+            global::Charting.UserSession.Current.DCache.RemoveTakeOrderAddedHandler(HandlePositionAddedTakeOrder);
+            global::Charting.UserSession.Current.DCache.RemoveStopOrderAddedHandler(HandlePositionAddedStopOrder);
+            global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderChanged -= HandleOrderUpdated;
+            global::Charting.UserSession.Current.DCache.RemoveOrderChangedHandler(HandleOrderChanged);
+            global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderRemoved -= BaseDataCache_RemoveOrderEvent;
+            global::Charting.UserSession.Current.DCache.RemoveTakeOrderRemovedHandler(HandlePositionRemovedTakeOrder);
+            global::Charting.UserSession.Current.DCache.RemoveStopOrderRemovedHandler(HandlePositionRemovedStopOrder);
             Instruments2.ActionGate.StateUpdated -= ReloadIfVisible;
             Instruments2.ActionGate.StateChanged -= ReloadIfVisible;
 
@@ -396,7 +396,7 @@ namespace Positions
             PositionStore = new QuickTable();
             // The grid is bound using a model with no order, which only sets up the columns; rows
             // are created later per order.
-            PositionStore.BindTable(CreateOrderItem(panel.AccountData, null, FeatureToggles.CurrentSessionSettings), this);
+            PositionStore.BindTable(CreateOrderItem(global::Charting.UserSession.Current, null, FeatureToggles.CurrentSessionSettings), this);
             PositionStore.tableColumns[4].CellRenderer = new ColumnRenderer();
             isGridReady = true;
             isLayoutReady = true;

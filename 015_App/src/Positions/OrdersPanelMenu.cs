@@ -217,7 +217,7 @@ namespace Positions
                         int id = -1;
                         if (int.TryParse(ids[i], out id))
                         {
-                            var possibleOrders = Core2.AppContext.Instance.AccountData.GetTradingCache().GetGroupOrders(id);
+                            var possibleOrders = global::Charting.UserSession.Current.GetTradingCache().GetGroupOrders(id);
                             if (possibleOrders.Count > 0 && possibleOrders[0] != null)
                             {
                                 execs[id] = possibleOrders[0];
@@ -346,7 +346,7 @@ namespace Positions
                 // That is caught below, and nothing is executed.
                 foreach (string id in ((ToolStripMenuItem)sender).Tag.ToString().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    List<Order> possibleOrders = Core2.AppContext.Instance.AccountData.GetTradingCache().GetGroupOrders(Convert.ToInt32(id));
+                    List<Order> possibleOrders = global::Charting.UserSession.Current.GetTradingCache().GetGroupOrders(Convert.ToInt32(id));
                     if (possibleOrders.Count > 0)
                     {
                         // Only the first order found for each id is executed.
@@ -491,7 +491,7 @@ namespace Positions
         }
         protected virtual void CancelAll_Click(object sender, EventArgs e)
         {
-            if (Core2.AppContext.Instance.AccountData.DCache != null)
+            if (global::Charting.UserSession.Current.DCache != null)
             {
                 ClosePositionsForm.ShowCloseAllPositions(true, null, null, null);
             }

@@ -63,7 +63,7 @@ namespace Positions
                     // close-positions kill switch is off, and at least one position exists. When
                     // this is false, every "has" flag stays false, so the profit and order-reason
                     // buttons all end up disabled.
-                    bool hasDataForToolBar = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING") &&
+                    bool hasDataForToolBar = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING") &&
                         !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) &&
                         PositionStore.positionsMap.Count > 0;
 
@@ -158,8 +158,8 @@ namespace Positions
                     }
                     else
                     {
-                        List<IPosition> localPositions = AppContext.Instance.AccountData.getLocalStorageItem().getBordersForSelectedPositions();
-                        List<Order> localBorders = AppContext.Instance.AccountData.getLocalStorageItem().getSelectedPendingCashOrders();
+                        List<IPosition> localPositions = global::Charting.UserSession.Current.getLocalStorageItem().getBordersForSelectedPositions();
+                        List<Order> localBorders = global::Charting.UserSession.Current.getLocalStorageItem().getSelectedPendingCashOrders();
 
                         // Either list being null counts the same as empty.
                         if ((localPositions != null && localPositions.Count > 0) || (localBorders != null && localBorders.Count > 0))

@@ -70,7 +70,7 @@ namespace Positions
                     // not only visible rows.
                     if (needCancelOrders && mode == PositionCloseAction.CLOSE_ALL)
                     {
-                        tOrders = ((PositionMessageCache)AppContext.Instance.AccountData.DCache.OpenOrdersCache).GetClosePositionMessages();
+                        tOrders = ((PositionMessageCache)global::Charting.UserSession.Current.DCache.OpenOrdersCache).GetClosePositionMessages();
                         foreach (var t in tOrders)
                             if (!string.IsNullOrEmpty(t.Comment))
                                 positionIds.Add(t.Comment);
@@ -99,11 +99,11 @@ namespace Positions
                                     }
                                     // Every cached position on the same tradable and account is
                                     // closed, not only the selected row.
-                                    foreach (var oPz in AppContext.Instance.AccountData.DCache.OpenOrdersCache.GetPositions(
+                                    foreach (var oPz in global::Charting.UserSession.Current.DCache.OpenOrdersCache.GetPositions(
                                         pItPosition.Tradable, pItPosition.GetAccount()))
                                     {
                                         var container = ((PositionMessageCache)
-                                            AppContext.Instance.AccountData.DCache.OpenOrdersCache).CreateClosePositionMessage(oPz);
+                                            global::Charting.UserSession.Current.DCache.OpenOrdersCache).CreateClosePositionMessage(oPz);
                                         // A message is taken only when its account login and
                                         // tradable id match the selected position, and it is not
                                         // already queued.
@@ -147,7 +147,7 @@ namespace Positions
                                         positionIds.Add(t.Comment);
                                     else
                                     {
-                                        var pos = AppContext.Instance.AccountData.DCache.OpenOrdersCache.FindPositionById(t.Comment);
+                                        var pos = global::Charting.UserSession.Current.DCache.OpenOrdersCache.FindPositionById(t.Comment);
                                         // Ids whose position is no longer cached are skipped.
                                         if (pos != null)
                                         {
@@ -189,8 +189,8 @@ namespace Positions
 
                 // With both of these functions, the id list is narrowed by the account filter
                 // before anything is closed.
-                if (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_PHONEDEALER") &&
-                    AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN"))
+                if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PHONEDEALER") &&
+                    global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN"))
                     positionIds = AccountFilter.FilterAccessibleItems(positionIds);
 
                 // The shared list is passed on purpose: ClosePositionsByIds rewrites it in place
@@ -200,14 +200,14 @@ namespace Positions
 
                 // The close request runs on a worker thread, so the handler returns before the
                 // server answers; results come back through ShowOrderResult.
-                Task.Run(() => app.AccountData.DCache.ConnectionManager.CancelOrdersForStrategy(positionIds, ShowOrderResult, null,
+                Task.Run(() => global::Charting.UserSession.Current.DCache.ConnectionManager.CancelOrdersForStrategy(positionIds, ShowOrderResult, null,
                     (ActiveTradeManager.PlacedFrom)(int)placedFrom, null, null));
 
                 if (needCancelOrders)
                 {
                     if (mode == PositionCloseAction.CLOSE_ALL || mode == PositionCloseAction.CLOSE_SELECTED)
                     {
-                        var orders = AppContext.Instance.AccountData.DCache.OpenOrdersCache.GetOrders();
+                        var orders = global::Charting.UserSession.Current.DCache.OpenOrdersCache.GetOrders();
                         var orderIds = new List<string>();
 
                         var externalOrderList = new List<Order>();
@@ -250,7 +250,7 @@ namespace Positions
                                 orderIds.Add(order.GetId());
                         }
 
-                        Task.Run(() => app.AccountData.DCache.ConnectionManager.CancelOrderList(orderIds, ShowOrderResult, null,
+                        Task.Run(() => global::Charting.UserSession.Current.DCache.ConnectionManager.CancelOrderList(orderIds, ShowOrderResult, null,
                         (ActiveTradeManager.PlacedFrom)(int)placedFrom));
                     }
                 }
@@ -278,8 +278,8 @@ namespace Positions
         {
             var useLegalEntityName = true;
             // The panel setting wins when it is on; otherwise the cache settings decide.
-            if (!AppContext.Instance.AccountData.GetUserSettings().UseLegalEntityName)
-                useLegalEntityName = ((TotalsCalculator)AppContext.Instance.AccountData.DCache).GetSettings().UseLegalEntityName;
+            if (!global::Charting.UserSession.Current.GetUserSettings().UseLegalEntityName)
+                useLegalEntityName = ((TotalsCalculator)global::Charting.UserSession.Current.DCache).GetSettings().UseLegalEntityName;
             return position.GetOpenValue(useLegalEntityName);
         }
 
@@ -294,7 +294,7 @@ namespace Positions
             {
                 // Positions are looked up in the given context, or in the current session when
                 // none is given.
-                var dc = (app != null) ? app.AccountData : AppContext.Instance.AccountData;
+                var dc = (app != null) ? global::Charting.UserSession.Current : global::Charting.UserSession.Current;
                 var listClosePos = new List<IPosition>();
 
                 for (var i = 0; i < ids.Count; i++)
@@ -328,7 +328,7 @@ namespace Positions
         public static void CloseGroupedPositions(List<IPosition> listClosePos, PlacedFrom placedFrom = PlacedFrom.OTHER)
         {
             var app = AppContext.Instance;
-            var dc = app.AccountData;
+            var dc = global::Charting.UserSession.Current;
             try
             {
                 var hashGroupPosition = new Dictionary<long, List<IPosition>>();

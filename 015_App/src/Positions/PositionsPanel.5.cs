@@ -176,7 +176,7 @@ namespace Positions
                             useAccountCurrency = false;
                             // Visible rows with mixed account currencies make the total fall back
                             // to the base currency.
-                            defaultAssetBalance = Core.AccountData.DCache.GetBaseAsset();
+                            defaultAssetBalance = global::Charting.UserSession.Current.DCache.GetBaseAsset();
                         }
                     }
                 }
@@ -213,7 +213,7 @@ namespace Positions
 
             // Positions are not loaded until account integration completes; a later populate call
             // is needed to fill the panel.
-            if (!Core2.AppContext.Instance.AccountData.IsReady)
+            if (!global::Charting.UserSession.Current.IsReady)
             {
                 return;
             }
@@ -346,7 +346,7 @@ namespace Positions
                         {
                             // A repeated id overwrites the same key, so each group is closed only
                             // once.
-                            groupsPositions[groupNumber] = Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.GetGroupPositions(groupNumber);
+                            groupsPositions[groupNumber] = global::Charting.UserSession.Current.DCache.OpenOrdersCache.GetGroupPositions(groupNumber);
                         }
                     }
 

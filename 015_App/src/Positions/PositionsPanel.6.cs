@@ -62,7 +62,7 @@ namespace Positions
 
 		private string BuildInAccountSuffix(PositionRow position)
 		{
-			if (AppContext.Instance.AccountData.IsSingleAccount)
+			if (global::Charting.UserSession.Current.IsSingleAccount)
 			{
 				return string.Empty;
 			}
@@ -123,7 +123,7 @@ namespace Positions
 			catch
 			{
 			}
-			if (flag || !AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING") || !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
+			if (flag || !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING") || !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
 			{
 				return;
 			}
@@ -299,7 +299,7 @@ namespace Positions
 
 		public static bool CanClosePosition(IPosition p)
 		{
-			return !AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden("screen.closePosition.title") && !Utils.IsReadOnlyMode && AccountFilterEvaluator.CheckPositionClose(p, false, true).IsAllowed;
+			return !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden("screen.closePosition.title") && !Utils.IsReadOnlyMode && AccountFilterEvaluator.CheckPositionClose(p, false, true).IsAllowed;
 		}
 
 		private void ModifyPositions(bool isSLselected, bool isTPselected, bool isProductTypeQtySelected, bool isByGroup, bool isQuickSLTP, double offset, PlacedFrom inModifyFromScreen, string focusControl = null)

@@ -79,7 +79,7 @@ namespace Positions
                 // Excluded accounts are filtered out after the dialog has been built, so its count
                 // and wording still reflect the unfiltered list. The filter applies only to users
                 // who have both the phone-dealer and users-admin functions.
-                if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_PHONEDEALER") && Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
+                if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PHONEDEALER") && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
                     myPos = AccountFilter.FilterAccessibleItems(myPos);
                 if (dr == DialogResult.Yes)
                 {
@@ -124,7 +124,7 @@ namespace Positions
                     }
 
                 List<IPosition> myPos = new List<IPosition>();
-                List<IPosition> myPositions = Core2.AppContext.Instance.AccountData.GetTradingCache().GetListOpenMine();
+                List<IPosition> myPositions = global::Charting.UserSession.Current.GetTradingCache().GetListOpenMine();
                 for (int i = 0; i < myPositions.Count; i++)
                 {
                     // A failure on one position skips only that position, and the loop continues.
@@ -160,7 +160,7 @@ namespace Positions
                 {
                     dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Charting.Localization2.Translate("panel.positions.confirmation.ReverseByInstrument"), Charting.Localization2.Translate("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
                 }
-                if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_PHONEDEALER") && Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
+                if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PHONEDEALER") && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
                     myPos = AccountFilter.FilterAccessibleItems(myPos);
                 if (dr == DialogResult.Yes)
                 {
@@ -203,7 +203,7 @@ namespace Positions
                     dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Charting.Localization2.Translate("panel.positions.confirmation.ReverseByAccount"), Charting.Localization2.Translate("screen.confirmation.ReversePosition"),
                           MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
                 }
-                if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_PHONEDEALER") && Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
+                if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PHONEDEALER") && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
                     myPositions = AccountFilter.FilterAccessibleItems(myPositions);
                 if (dr == DialogResult.Yes)
                 {
@@ -245,7 +245,7 @@ namespace Positions
                         && !accounts.Contains(((Position)((PositionRow)selRows[i]).Position).GetAccount().AccountLogin))
                         accounts.Add(((Position)((PositionRow)selRows[i]).Position).GetAccount().AccountLogin);
                 }
-                ListPos allPositions = Core2.AppContext.Instance.AccountData.GetTradingCache().GetListOpenMine();
+                ListPos allPositions = global::Charting.UserSession.Current.GetTradingCache().GetListOpenMine();
                 for (int i = 0; i < allPositions.Count; i++)
                 {
                     IPosition pos = allPositions[i];
@@ -310,7 +310,7 @@ namespace Positions
                 {
                     dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Charting.Localization2.Translate("panel.positions.confirmation.ReverseAllPositions"), Charting.Localization2.Translate("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
                 }
-                if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_PHONEDEALER") && Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
+                if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PHONEDEALER") && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
                     positions = AccountFilter.FilterAccessibleItems(positions);
                 if (dr == DialogResult.Yes)
                 {

@@ -122,18 +122,18 @@ namespace Positions
 			// Every handler taken off here must match one added in OnConnectToCore, with the same
 			// event and method, or the data cache keeps a reference to this panel after
 			// disconnect.
-			Core2.AppContext.Instance.AccountData.DCache.AddPositionEvent -= new AccountChangedHandler(this.BaseDataCache_AddPositionEvent);
-			Core2.AppContext.Instance.AccountData.DCache.PositionOpenedEvent -= new AccountChangedHandler(this.BaseDataCache_AddPositionEvent);
-			Core2.AppContext.Instance.AccountData.DCache.UpdatePositionEvent -= new AccountChangedHandler(this.BaseDataCache_UpdatePositionEvent);
-			Core2.AppContext.Instance.AccountData.DCache.PositionModifiedEvent -= new AccountChangedHandler(this.BaseDataCache_UpdatePositionEvent);
-			Core2.AppContext.Instance.AccountData.DCache.RemovePositionEvent -= new PositionChangedHandler(this.BaseDataCache_RemovePositionEvent);
-			Core2.AppContext.Instance.AccountData.DCache.PositionClosedEvent -= new PositionChangedHandler(this.BaseDataCache_RemovePositionEvent);
-			Core2.AppContext.Instance.AccountData.DCache.PositionTotalFloatingChanged -= new Action<DataCache, IPosition>(this.OnPositionRowSync);
-			Core2.AppContext.Instance.AccountData.DCache.BuyPositionTotalFloatingChanged -= new Action<DataCache, IPosition>(this.OnPositionRowChanged);
-			Core2.AppContext.Instance.AccountData.DCache.SellPositionTotalFloatingChanged -= new Action<DataCache, IPosition>(this.OnPositionRowUpdate);
-			Core2.AppContext.Instance.AccountData.DCache.ObjectModified -= new Action<DataCache, IPosition>(this.OnPositionRowRefresh);
-			Core2.AppContext.Instance.AccountData.DCache.StopLossAndTakeProfitChanged -= new Action<DataCache, Order>(this.QueueOrderUpdate);
-			Core2.AppContext.Instance.AccountData.DCache.ManualOrderModified -= new DataEventHandler(this.QueueOrderUpdate);
+			global::Charting.UserSession.Current.DCache.AddPositionEvent -= new AccountChangedHandler(this.BaseDataCache_AddPositionEvent);
+			global::Charting.UserSession.Current.DCache.PositionOpenedEvent -= new AccountChangedHandler(this.BaseDataCache_AddPositionEvent);
+			global::Charting.UserSession.Current.DCache.UpdatePositionEvent -= new AccountChangedHandler(this.BaseDataCache_UpdatePositionEvent);
+			global::Charting.UserSession.Current.DCache.PositionModifiedEvent -= new AccountChangedHandler(this.BaseDataCache_UpdatePositionEvent);
+			global::Charting.UserSession.Current.DCache.RemovePositionEvent -= new PositionChangedHandler(this.BaseDataCache_RemovePositionEvent);
+			global::Charting.UserSession.Current.DCache.PositionClosedEvent -= new PositionChangedHandler(this.BaseDataCache_RemovePositionEvent);
+			global::Charting.UserSession.Current.DCache.PositionTotalFloatingChanged -= new Action<DataCache, IPosition>(this.OnPositionRowSync);
+			global::Charting.UserSession.Current.DCache.BuyPositionTotalFloatingChanged -= new Action<DataCache, IPosition>(this.OnPositionRowChanged);
+			global::Charting.UserSession.Current.DCache.SellPositionTotalFloatingChanged -= new Action<DataCache, IPosition>(this.OnPositionRowUpdate);
+			global::Charting.UserSession.Current.DCache.ObjectModified -= new Action<DataCache, IPosition>(this.OnPositionRowRefresh);
+			global::Charting.UserSession.Current.DCache.StopLossAndTakeProfitChanged -= new Action<DataCache, Order>(this.QueueOrderUpdate);
+			global::Charting.UserSession.Current.DCache.ManualOrderModified -= new DataEventHandler(this.QueueOrderUpdate);
 			// Both action gate events trigger a full reload of the open panel.
 			ActionGate.StateChanged -= new Action(this.RefreshPanelIfVisible);
 			ActionGate.StateUpdated -= new Action(this.RefreshPanelIfVisible);
@@ -141,18 +141,18 @@ namespace Positions
 		}
 		protected override void OnConnectToCore()
 		{
-			Core2.AppContext.Instance.AccountData.DCache.AddPositionEvent += new AccountChangedHandler(this.BaseDataCache_AddPositionEvent);
-			Core2.AppContext.Instance.AccountData.DCache.PositionOpenedEvent += new AccountChangedHandler(this.BaseDataCache_AddPositionEvent);
-			Core2.AppContext.Instance.AccountData.DCache.UpdatePositionEvent += new AccountChangedHandler(this.BaseDataCache_UpdatePositionEvent);
-			Core2.AppContext.Instance.AccountData.DCache.PositionModifiedEvent += new AccountChangedHandler(this.BaseDataCache_UpdatePositionEvent);
-			Core2.AppContext.Instance.AccountData.DCache.RemovePositionEvent += new PositionChangedHandler(this.BaseDataCache_RemovePositionEvent);
-			Core2.AppContext.Instance.AccountData.DCache.PositionClosedEvent += new PositionChangedHandler(this.BaseDataCache_RemovePositionEvent);
-			Core2.AppContext.Instance.AccountData.DCache.PositionTotalFloatingChanged += new Action<DataCache, IPosition>(this.OnPositionRowSync);
-			Core2.AppContext.Instance.AccountData.DCache.BuyPositionTotalFloatingChanged += new Action<DataCache, IPosition>(this.OnPositionRowChanged);
-			Core2.AppContext.Instance.AccountData.DCache.SellPositionTotalFloatingChanged += new Action<DataCache, IPosition>(this.OnPositionRowUpdate);
-			Core2.AppContext.Instance.AccountData.DCache.ObjectModified += new Action<DataCache, IPosition>(this.OnPositionRowRefresh);
-			Core2.AppContext.Instance.AccountData.DCache.StopLossAndTakeProfitChanged += new Action<DataCache, Order>(this.QueueOrderUpdate);
-			Core2.AppContext.Instance.AccountData.DCache.ManualOrderModified += new DataEventHandler(this.QueueOrderUpdate);
+			global::Charting.UserSession.Current.DCache.AddPositionEvent += new AccountChangedHandler(this.BaseDataCache_AddPositionEvent);
+			global::Charting.UserSession.Current.DCache.PositionOpenedEvent += new AccountChangedHandler(this.BaseDataCache_AddPositionEvent);
+			global::Charting.UserSession.Current.DCache.UpdatePositionEvent += new AccountChangedHandler(this.BaseDataCache_UpdatePositionEvent);
+			global::Charting.UserSession.Current.DCache.PositionModifiedEvent += new AccountChangedHandler(this.BaseDataCache_UpdatePositionEvent);
+			global::Charting.UserSession.Current.DCache.RemovePositionEvent += new PositionChangedHandler(this.BaseDataCache_RemovePositionEvent);
+			global::Charting.UserSession.Current.DCache.PositionClosedEvent += new PositionChangedHandler(this.BaseDataCache_RemovePositionEvent);
+			global::Charting.UserSession.Current.DCache.PositionTotalFloatingChanged += new Action<DataCache, IPosition>(this.OnPositionRowSync);
+			global::Charting.UserSession.Current.DCache.BuyPositionTotalFloatingChanged += new Action<DataCache, IPosition>(this.OnPositionRowChanged);
+			global::Charting.UserSession.Current.DCache.SellPositionTotalFloatingChanged += new Action<DataCache, IPosition>(this.OnPositionRowUpdate);
+			global::Charting.UserSession.Current.DCache.ObjectModified += new Action<DataCache, IPosition>(this.OnPositionRowRefresh);
+			global::Charting.UserSession.Current.DCache.StopLossAndTakeProfitChanged += new Action<DataCache, Order>(this.QueueOrderUpdate);
+			global::Charting.UserSession.Current.DCache.ManualOrderModified += new DataEventHandler(this.QueueOrderUpdate);
 			ActionGate.StateChanged += new Action(this.RefreshPanelIfVisible);
 			ActionGate.StateUpdated += new Action(this.RefreshPanelIfVisible);
 			base.OnConnectToCore();
@@ -402,7 +402,7 @@ namespace Positions
 			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
-				ActionGate actionGate = global::Charting.AppContext.Instance.AccountData.GetAccountSelection();
+				ActionGate actionGate = global::Charting.UserSession.Current.GetAccountSelection();
 				// Positions whose account the action gate blocks, or that are not visible under the
 				// current filter, are never added, neither buffered nor shown.
 				bool flag2 = actionGate != null && actionGate.IsHiddenByMode(((BaseOrderPosition)position).GetAccount(), false);

@@ -332,7 +332,7 @@ namespace Positions
                 CommandHandler.Padding = new Padding(0, 0, 0, 0);
             }
 
-            this.symbolsLookup = new AdvancedSymbolLookup(app.AccountData, ChartPane.Tick2, (ChartSymbol)null);
+            this.symbolsLookup = new AdvancedSymbolLookup(UserSession.Current, ChartPane.Tick2, (ChartSymbol)null);
             this.symbolsLookup.SymbolChanged += symbolsLookup_SelectedItemsChange;
             symbolsLookup.LostFocus += SymbolsLookup_LostFocus;
             symbolsLookup.SetBounds(0, 0, 200, 21);
@@ -490,8 +490,8 @@ namespace Positions
             }
 
             var session = Core2.AppContext.Instance;
-            DateTime from = session.GetSettings().ToLocalTime(dt1, session.AccountData.DCache);
-            DateTime to = session.GetSettings().ToLocalTime(dt2, session.AccountData.DCache);
+            DateTime from = session.GetSettings().ToLocalTime(dt1, UserSession.Current.DCache);
+            DateTime to = session.GetSettings().ToLocalTime(dt2, UserSession.Current.DCache);
 
             GetTicksDataInternal(from, to, brokerFilter, onlyMainSession);
             // Live messages in history mode are shown only when they fall inside the original
@@ -576,11 +576,11 @@ namespace Positions
             try
             {
                 var session = Core2.AppContext.Instance;
-                com.TalnoNor.Trading.cache.Account account = session.AccountData?.GetCurrentUser()?.Account;
+                com.TalnoNor.Trading.cache.Account account = UserSession.Current?.GetCurrentUser()?.Account;
                 // The bounds are converted back through session settings into tick counts. Later
                 // these ticks are compared directly with each tick's time field.
-                long dt12 = session.GetSettings().ToServerTime(dt1_, session.AccountData.DCache, false).Ticks;
-                long dt22 = session.GetSettings().ToServerTime(dt2_, session.AccountData.DCache, false).Ticks;
+                long dt12 = session.GetSettings().ToServerTime(dt1_, UserSession.Current.DCache, false).Ticks;
+                long dt22 = session.GetSettings().ToServerTime(dt2_, UserSession.Current.DCache, false).Ticks;
 
                 var data = new __na3352957f0d2c28d331a7c23();
                 data.InstrumentsAccount = account != null ? account.AccountId : "";
@@ -605,8 +605,7 @@ namespace Positions
                     if (session.__n5e2dbd11b5ccaff9211211ba().__n16b03ac4866e3987d0098359.Count > 0)
                         data.Switch86282 = false;
 
-                    Core2.AppContext context = application ?? session;
-                    tradeData = ChartDataCollection.__n5ceb3f6c79f75f0a6079f158(newInstrument != null ? newInstrument.InstrumentDescription : null, data, context.AccountData, true);
+                    tradeData = ChartDataCollection.__n5ceb3f6c79f75f0a6079f158(newInstrument != null ? newInstrument.InstrumentDescription : null, data, UserSession.Current, true);
 
                     // The collection loads asynchronously. Polling every 100 ms blocks only this
                     // worker thread, and CancelLoading can stop the wait by aborting it.
@@ -929,7 +928,7 @@ namespace Positions
             base.SymbolLinking_In(symbol, app);
             if (symbol != null && symbolsLookup != null)
             {
-                var instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(symbol);
+                var instrument = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(symbol);
                 if (instrument == null)
                     return;
 
@@ -1039,7 +1038,7 @@ namespace Positions
         {
             try
             {
-                var instrument = await ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache())
+                var instrument = await ((InstrumentCache)UserSession.Current.GetInstrumentCache())
                     .GetInstrumentAsync(instrumentDescriptionToSelect);
 
                 symbolsLookup.SetInstrumentTypeFilter(InstrumentSortType.All);
@@ -1422,7 +1421,7 @@ namespace Positions
             {
                 if (symbolsLookup != null)
                 {
-                    symbolsLookup.SelectInstrumentInternalAsync(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(item.Description), false);
+                    symbolsLookup.SelectInstrumentInternalAsync(((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(item.Description), false);
                     return;
                 }
                 if (SymbolRequested != null)

@@ -79,7 +79,7 @@ namespace Positions
             PositionOnOwner();
             HelpTopic = "watchlistPanel.helpIndex";
             // Removed again in destroy().
-            Core2.AppContext.Instance.AccountData.GetInstrumentCache().addInstrumentUpdatedEventHandler(TradableDone);
+            global::Charting.UserSession.Current.GetInstrumentCache().addInstrumentUpdatedEventHandler(TradableDone);
             // The list control has to exist before the search control is initialised with it on
             // the next line.
             InitializeWatchlistListCtrl();
@@ -513,7 +513,7 @@ namespace Positions
 
             DestroyWatchlistControl();
             SubscriptionsListCtrl();
-            Core2.AppContext.Instance.AccountData.GetInstrumentCache().removeInstrumentUpdatedEventHandler(TradableDone);
+            global::Charting.UserSession.Current.GetInstrumentCache().removeInstrumentUpdatedEventHandler(TradableDone);
             instrumentListsMenuButton?.DropDownItems?.Clear();
             base.destroy();
             progressLitener?.Dispose();
@@ -674,7 +674,7 @@ namespace Positions
                 return;
             }
 
-            if (!Core2.AppContext.Instance.AccountData.IsConnected)
+            if (!global::Charting.UserSession.Current.IsConnected)
                 return;
 
             try

@@ -447,7 +447,7 @@ namespace Positions
                         if (index == 6 || index == 7)
                         {
                             var orderIntType = portfItem.CurrentOrder.GetOrderType();
-                            var orderTypeDesc = Core2.AppContext.Instance.AccountData.OrderTypes.GetOrderParams(orderIntType);
+                            var orderTypeDesc = global::Charting.UserSession.Current.OrderTypes.GetOrderParams(orderIntType);
                             // When the order type has no description, types 10075 and 10072 are
                             // treated as stop-only and all others are not.
                             bool? mbs = orderTypeDesc != null ? orderTypeDesc.IsStopOnly() : (orderIntType == 10075 || orderIntType == 10072);
@@ -588,13 +588,13 @@ namespace Positions
 
                 // When the phone dealer function is enabled and users admin is allowed, the IDs
                 // are narrowed through the account filter before cancelling.
-                if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed(@"FUNCTION_PHONEDEALER") == true && Core2.AppContext.Instance.AccountData.IsFunctionAllowed(@"FUNCTION_USERSADMIN", null) == true)
+                if (global::Charting.UserSession.Current.IsFunctionAllowed(@"FUNCTION_PHONEDEALER") == true && global::Charting.UserSession.Current.IsFunctionAllowed(@"FUNCTION_USERSADMIN", null) == true)
                     IDs = AccountFilter.FilterAccessibleItems(IDs);
 
                 // Cancellation runs on the thread pool, so the UI thread does not wait on the
                 // order service. Exceptions thrown inside the task are not caught by the
                 // surrounding try.
-                System.Threading.Tasks.Task.Run(() => Core2.AppContext.Instance.AccountData.DCache.ConnectionManager.CancelOrderList(IDs, callBack, null, (ActiveTradeManager.PlacedFrom)(int)PlacedFrom));
+                System.Threading.Tasks.Task.Run(() => global::Charting.UserSession.Current.DCache.ConnectionManager.CancelOrderList(IDs, callBack, null, (ActiveTradeManager.PlacedFrom)(int)PlacedFrom));
             }
             catch { }
         }        

@@ -213,7 +213,7 @@ namespace ProjectWizard
                 var projectPath = strategy.GetScriptPath();
                 // When a backtesting project is stored for the script, its project path replaces
                 // the script path as the assembly that is copied and loaded.
-                var backtesting = Core2.AppContext.Instance.AccountData.GetQuotesDao().LoadProjectBacktesting(strategy.GetScriptPath(), ProjectType.Source);
+                var backtesting = global::Charting.UserSession.Current.GetQuotesDao().LoadProjectBacktesting(strategy.GetScriptPath(), ProjectType.Source);
 
                 if (backtesting != null)
                 {
@@ -247,7 +247,7 @@ namespace ProjectWizard
                     }
                 }
 
-                foreach (var name in com.TalnoNor.Trading.VendorServices.GetExternalLibsNames(Core2.AppContext.Instance.AccountData.GetTradingSchema()))
+                foreach (var name in com.TalnoNor.Trading.VendorServices.GetExternalLibsNames(global::Charting.UserSession.Current.GetTradingSchema()))
                 {
                     // Single throws when a required library is absent or matched more than once,
                     // which aborts the export into the generic failure message with the folder

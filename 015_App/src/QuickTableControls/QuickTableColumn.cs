@@ -1161,7 +1161,7 @@ namespace QuickTableControls {
                 var state = "property.hidden";
                 // The script editor is visible only in debug mode or when the account has the
                 // script builder feature. Otherwise it is hidden but still present.
-                if (Utils.IsDebug || Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER"))
+                if (Utils.IsDebug || global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER"))
                 {
                     state = "property.appearance";
                 }

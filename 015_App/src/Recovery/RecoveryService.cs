@@ -9,7 +9,7 @@ namespace Recovery
     {
         public static void StartRecovery()
         {
-            TradeHistory.TradingDataManager manager = Core2.AppContext.Instance.AccountData.Manager;
+            TradeHistory.TradingDataManager manager = global::Charting.UserSession.Current.Manager;
             if (manager == null)
                 return;
             manager.LoadStrategies();

@@ -361,7 +361,7 @@ namespace RssManagement
 				}
 				return;
 			}
-			TradeHistory.IndicatorManager store = AccountData?.Manager?.ModuleStore;
+			TradeHistory.IndicatorManager store = global::Charting.UserSession.Current?.Manager?.ModuleStore;
 			if (module == null || store == null)
 				return;
 			Indicators.ScriptIndicator indicator = store.LoadByName(module.Name, module.ModuleType);

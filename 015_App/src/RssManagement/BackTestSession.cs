@@ -32,7 +32,7 @@ namespace RssManagement
 		/// <summary>The builder's strategies are written out with the workspace (the trading data manager's file of them).</summary>
 		public void SaveState()
 		{
-			Core2.AppContext.Instance.AccountData.Manager?.SaveStrategies();
+			global::Charting.UserSession.Current.Manager?.SaveStrategies();
 		}
 	}
 }

@@ -36,8 +36,8 @@ namespace Scalper
                 // in the cache, the fallback is two decimals plus the currency code.
                 if (position.GetInstrument().IsCurrencyPriced)
                 {
-                    var asset = Core2.AppContext.Instance
-                        .AccountData.DCache.FindAssetByName(position.GetCurrency());
+                    var asset = global::Charting.UserSession.Current
+                        .DCache.FindAssetByName(position.GetCurrency());
                     if (asset == null)
                     {
                         return $"{price:N2} {position.GetCurrency()}";

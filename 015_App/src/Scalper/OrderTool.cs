@@ -291,7 +291,7 @@ namespace Scalper
 				DateTime expDatetime = Core2.AppContext.Instance.GetSettings().ConvertToAccountTime(Order.GetExpireTime(), ((BaseOrderPosition) Order).GetAccount());
 				// GTT expiry always shows the time. GTD shows the time only when the account has
 				// the matching function, and otherwise shows just the date.
-				string expDatetimeString = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") || Order.GetTimeInForce() == TimeInForceGtt
+				string expDatetimeString = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") || Order.GetTimeInForce() == TimeInForceGtt
 					? expDatetime.ToString("dd.MM.yyyy HH:mm")
 					: expDatetime.ToShortDateString();
 				validityInfo += " (" + expDatetimeString + ")";

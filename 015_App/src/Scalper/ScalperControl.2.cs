@@ -848,7 +848,7 @@ namespace Scalper
                     {
                         // The instrument is resolved through the session's instrument cache. Only
                         // a change in object identity counts as a change.
-                        InstrumentInfo instrument = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(desc);
+                        InstrumentInfo instrument = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(desc);
                         if (!object.ReferenceEquals(instrument, this.ImpulseIndicators[index].DataSource))
                         {
                             this.ImpulseIndicators[index].DataSource = instrument;
@@ -997,7 +997,7 @@ namespace Scalper
                     var check = flag2.Value;
                     if (check is InstrumentDescription desc)
                     {
-                        var tmp = (InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache();
+                        var tmp = (InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache();
                         this.overlayIndicators[index].Instrument = tmp.FindInstrument(desc);
                     }
                 }

@@ -161,7 +161,7 @@ namespace Scalper
 			refreshTimer = new System.Threading.Timer(OnRefreshTimerTick);
 			refreshTimer.Change(100, 200);
 			stopOnShow = true;
-			orderBuilder = new Trading.Orders.OrderBuilder(Core2.AppContext.Instance.AccountData);
+			orderBuilder = new Trading.Orders.OrderBuilder(global::Charting.UserSession.Current);
 			orderBuilder.SetSource(10030);
 			orderBuilder.SetOrderOpenedCallback(new Action<string>(ParseOpenedOrderId));
 			orderBuilder.GroupConfirmHandler += new Func<System.Collections.Generic.List<MamAccount>, OrderTypes.AccountGroup, string, bool>(OrderSupport.OrderDialogs.ConfirmGroupOrder);
@@ -171,14 +171,14 @@ namespace Scalper
 			// order book's (GetOrders()): OrderOpened, PositionOpened, PositionModified, OrderChanged
 			// (an order updated), PositionClosed, PositionUpdated, OrderRemoved; a position's removal is
 			// the data cache's RemovePositionEvent (the book's PositionClosed2).
-			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderOpened += new Action<DataCache, Order>(HandleBaseOrderChanged);
-			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionOpened += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionModified += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderChanged += new TradeHistory.OrderEventHandler(HandleOrderUpdated);
-			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionClosed += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.PositionUpdated += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-			Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.OrderRemoved += new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
-			Core2.AppContext.Instance.AccountData.DCache.RemovePositionEvent += new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
+			global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderOpened += new Action<DataCache, Order>(HandleBaseOrderChanged);
+			global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionOpened += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+			global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionModified += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+			global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderChanged += new TradeHistory.OrderEventHandler(HandleOrderUpdated);
+			global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionClosed += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
+			global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionUpdated += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+			global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderRemoved += new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
+			global::Charting.UserSession.Current.DCache.RemovePositionEvent += new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
 			PrimarySwitcher = PopUpType.None;
 			SecondarySwitcher = PopUpType.None;
 			productType = com.TalnoNor.Trading.controls.element.Scalper.ScalperProductType.GeneralDefaults;

@@ -26,7 +26,7 @@ namespace Scalper
             foreach (var s in ImpulseIndicators)
                 s.ResetIfExpired(utcTicks);
 
-            if (!Core2.AppContext.Instance.AccountData.IsTradingAllowed())
+            if (!global::Charting.UserSession.Current.IsTradingAllowed())
                 return;
 
             // Read once so that every branch below, and the final comparison, sees the same order.
@@ -123,7 +123,7 @@ namespace Scalper
                 refreshTimer = null;
             }
 
-            var dataCache = Core2.AppContext.Instance.AccountData.DCache;
+            var dataCache = global::Charting.UserSession.Current.DCache;
             // Each removal passes a fresh delegate for the same method and target; delegate
             // equality matches these against the handlers that were added.
             dataCache.OpenOrdersCache.OrderOpened -= new Action<DataCache, Order>(HandleBaseOrderChanged);

@@ -69,7 +69,7 @@ namespace Scalper
 
 			// When the account has FUNCTION_USERSADMIN, fromScreen is sent as null instead of an
 			// empty string.
-			if (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
+			if (UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
 				fromScreen = null;
 
 			OrderProcessor orderProcessor = ((OrderBase)position).GetDataCache().GetOrderProcessor();

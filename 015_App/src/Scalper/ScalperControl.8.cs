@@ -566,7 +566,7 @@ namespace Scalper
                 {
                     // The cancel request goes out on a background task. Its result returns through
                     // OnCancelOrdersCompleted, possibly on a worker thread.
-                    Task.Run(() => Core2.AppContext.Instance.AccountData.DCache.ConnectionManager.CancelOrders(ids, OnCancelOrdersCompleted, null, PlacedFrom.SCALPER));
+                    Task.Run(() => global::Charting.UserSession.Current.DCache.ConnectionManager.CancelOrders(ids, OnCancelOrdersCompleted, null, PlacedFrom.SCALPER));
                 }
             }
             catch (Exception ex)

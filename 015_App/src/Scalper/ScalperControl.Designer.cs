@@ -164,7 +164,7 @@ namespace Scalper
                         DefaultValue = 0,
                         ArgAsObject = new object[] {
                         new ComboItem(Charting.Localization2.Translate("ScalperProductType.GeneralDefaults"), -1) }
-                        .Concat(Core2.AppContext.Instance.AccountData.DCache.ProductTypes
+                        .Concat(global::Charting.UserSession.Current.DCache.ProductTypes
                             .Select((j) => (object)new ComboItem(Charting.Localization2.Translate("ProductType." + j.ToString()), (int)j))).ToArray()
                     });
                     var limitPositionPr = new PropertyItem("property.LimitPosition", ((decimal)limitPosition).ToString(),

@@ -247,7 +247,7 @@ namespace Scalper
 				}
 				// Read again on every instrument change, so a flag altered during the session
 				// takes effect at the next switch.
-				copyLevel2Items = Core2.AppContext.Instance.AccountData.
+				copyLevel2Items = global::Charting.UserSession.Current.
 					IsFunctionAllowed("FUNCTION_NEED_COPY_LEVEL2ITEMS_IN_SCALPER", null);
 				StartCooldown();
 				UnsubscribeQuotes();

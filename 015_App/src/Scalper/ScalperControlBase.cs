@@ -24,7 +24,7 @@ namespace Scalper
 				// The listener must leave the old instrument before the ladder's instrument is
 				// replaced, or quotes from the old instrument keep arriving after the switch.
 				UnsubscribeQuotesFrom(ScalperParam.Instrument);
-				ScalperParam.CopyLevel2Items = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_NEED_COPY_LEVEL2ITEMS_IN_SCALPER", (com.TalnoNor.Trading.cache.Account)null);
+				ScalperParam.CopyLevel2Items = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_NEED_COPY_LEVEL2ITEMS_IN_SCALPER", (com.TalnoNor.Trading.cache.Account)null);
 				ScalperParam.Instrument = value;
 				// Prices queued for the old instrument are dropped, so Draw never applies a stale
 				// price to the new ladder.

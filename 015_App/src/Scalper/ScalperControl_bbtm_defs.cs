@@ -58,10 +58,10 @@ namespace Scalper
 					string externalId = order.GetExternalOrderId();
 
 					// The parent trade is looked up by linked id, then by external id.
-					ITrade current = Core2.AppContext.Instance.AccountData.GetTrades().FindById(order.GetBindToId());
+					ITrade current = global::Charting.UserSession.Current.GetTrades().FindById(order.GetBindToId());
 					if (current == null)
 					{
-						current = Core2.AppContext.Instance.AccountData.GetTrades().FindByExternalId(externalId);
+						current = global::Charting.UserSession.Current.GetTrades().FindByExternalId(externalId);
 					}
 
 					Order linkedOrder = current as Order;

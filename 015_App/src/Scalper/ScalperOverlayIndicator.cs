@@ -425,7 +425,7 @@ namespace Scalper
 
             if (instrument != null)
             {
-                var l1ChangePercent = instrument.Level1.getChangePercent(Core2.AppContext.Instance.AccountData.GetSettings().GetChangeBase());
+                var l1ChangePercent = instrument.Level1.getChangePercent(global::Charting.UserSession.Current.GetSettings().GetChangeBase());
 
                 var pLast = com.TalnoNor.Trading.util.Utils.ValueOrDefault(l1ChangePercent, double.NaN);
 

@@ -1901,7 +1901,7 @@ namespace Scalper
             var unusedColor = new List<string>();
             foreach (var item in orderBrushes.Keys)
             {
-                Order cachedOrder = Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache.FindOrder(item);
+                Order cachedOrder = global::Charting.UserSession.Current.DCache.OpenOrdersCache.FindOrder(item);
                 if (cachedOrder == null || cachedOrder.GetBindToId() == "-1" || cachedOrder.IsSLOrder || cachedOrder.IsTPOrder)
                 {
                     // The fallback brush is shared and never enters the free pool. The Contains

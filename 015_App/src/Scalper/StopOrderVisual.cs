@@ -426,7 +426,7 @@ namespace Scalper
                 if (this.ParentOrder.GetTimeInForce() == 11003 || this.ParentOrder.GetTimeInForce() == 11005)
                 {
                     DateTime expiry = Core2.AppContext.Instance.GetSettings().ToLocalTime(this.ParentOrder.ExpireTime, this.ParentOrder.GetDataCache());
-                    string str3 = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") && this.ParentOrder.GetTimeInForce() != 11005 ? expiry.ToShortDateString() : expiry.ToString("dd.MM.yyyy HH:mm");
+                    string str3 = !UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") && this.ParentOrder.GetTimeInForce() != 11005 ? expiry.ToShortDateString() : expiry.ToString("dd.MM.yyyy HH:mm");
                     str2 = str2 + " (" + str3 + ")";
                 }
                 return str + " " + str2;

@@ -166,15 +166,15 @@ namespace ScalperRenderers
             this.visualTradingController = visualTradingController;
             this.toolTipRenderer = toolTipRenderer;
 
-            Core2.AppContext.Instance.AccountData.GetTradingCache().AddOrderUpdatedHandler( new Action<DataCache, Order>( OnOrderUpdated ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().AddOrderRemovedHandler( new DataEventHandler( OnOrderRemoved ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionAddedHandler( new AccountChangedHandler( OnPositionUpdated ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionUpdatedHandler( new AccountChangedHandler( OnPositionUpdated ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionRemovedHandler( new PositionChangedHandler( OnOrderRemoved ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().AddTakeProfitAddedHandler( new Action<DataCache, IPosition>( OnTakeProfitAdded ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().AddTakeProfitRemovedHandler( new Action<DataCache, IPosition>( OnTakeProfitRemoved ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().AddStopLossAddedHandler( new Action<DataCache, IPosition>( OnStopLossAdded ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().AddStopLossRemovedHandler( new Action<DataCache, IPosition>( OnStopLossRemoved ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddOrderUpdatedHandler( new Action<DataCache, Order>( OnOrderUpdated ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddOrderRemovedHandler( new DataEventHandler( OnOrderRemoved ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddPositionAddedHandler( new AccountChangedHandler( OnPositionUpdated ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddPositionUpdatedHandler( new AccountChangedHandler( OnPositionUpdated ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddPositionRemovedHandler( new PositionChangedHandler( OnOrderRemoved ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddTakeProfitAddedHandler( new Action<DataCache, IPosition>( OnTakeProfitAdded ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddTakeProfitRemovedHandler( new Action<DataCache, IPosition>( OnTakeProfitRemoved ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddStopLossAddedHandler( new Action<DataCache, IPosition>( OnStopLossAdded ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddStopLossRemovedHandler( new Action<DataCache, IPosition>( OnStopLossRemoved ) );
 
             model.PriceScrolled += OnPriceScrolled;
 
@@ -683,13 +683,13 @@ namespace ScalperRenderers
             toolIdToToolCollection.Clear();
             toolIdToPriceCollection.Clear();
             FlushPendingTools( true );
-            foreach( Order order in Core2.AppContext.Instance.AccountData.GetTradingCache().GetOrdersFor( Model.Instrument, Model.Account, null, false ) )
+            foreach( Order order in global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor( Model.Instrument, Model.Account, null, false ) )
             {
                 if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) )
                     PlaceOrderTool( order, null );
             }
 
-            foreach( IPosition position in Core2.AppContext.Instance.AccountData.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
+            foreach( IPosition position in global::Charting.UserSession.Current.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
             {
                 PlaceOrderTool( (BaseOrderPosition)position, null );
             }
@@ -697,7 +697,7 @@ namespace ScalperRenderers
 
         public void RebuildTools()
         {
-            foreach( Order order in Core2.AppContext.Instance.AccountData.GetTradingCache().GetOrdersFor( Model.Instrument, Model.Account, null, false ) )
+            foreach( Order order in global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor( Model.Instrument, Model.Account, null, false ) )
             {
                 BaseTradingTool orderBaseTool;
                 if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) && scalperRenderer.toolIdToToolCollection.TryGetValue( order.GetId(), out orderBaseTool ) )
@@ -745,7 +745,7 @@ namespace ScalperRenderers
                 }
             }
 
-            foreach( IPosition position in Core2.AppContext.Instance.AccountData.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
+            foreach( IPosition position in global::Charting.UserSession.Current.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
             {
                 BaseTradingTool positionBaseTool;
                 if( scalperRenderer.toolIdToToolCollection.TryGetValue( ( (BaseOrderPosition)position ).GetId(), out positionBaseTool ) )
@@ -1422,15 +1422,15 @@ namespace ScalperRenderers
         public override void Dispose()
         {
             base.Dispose();
-            Core2.AppContext.Instance.AccountData.GetTradingCache().RemoveOrderUpdatedHandler( new Action<DataCache, Order>( OnOrderUpdated ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().RemoveOrderRemovedHandler( new DataEventHandler( OnOrderRemoved ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionAddedHandler( new AccountChangedHandler( OnPositionUpdated ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionRemovedHandler( new PositionChangedHandler( OnOrderRemoved ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionUpdatedHandler( new AccountChangedHandler( OnPositionUpdated ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().RemoveTakeProfitAddedHandler( new Action<DataCache, IPosition>( OnTakeProfitAdded ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().RemoveTakeProfitRemovedHandler( new Action<DataCache, IPosition>( OnTakeProfitRemoved ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().RemoveStopLossAddedHandler( new Action<DataCache, IPosition>( OnStopLossAdded ) );
-            Core2.AppContext.Instance.AccountData.GetTradingCache().RemoveStopLossRemovedHandler( new Action<DataCache, IPosition>( OnStopLossRemoved ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemoveOrderUpdatedHandler( new Action<DataCache, Order>( OnOrderUpdated ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemoveOrderRemovedHandler( new DataEventHandler( OnOrderRemoved ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemovePositionAddedHandler( new AccountChangedHandler( OnPositionUpdated ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemovePositionRemovedHandler( new PositionChangedHandler( OnOrderRemoved ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemovePositionUpdatedHandler( new AccountChangedHandler( OnPositionUpdated ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemoveTakeProfitAddedHandler( new Action<DataCache, IPosition>( OnTakeProfitAdded ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemoveTakeProfitRemovedHandler( new Action<DataCache, IPosition>( OnTakeProfitRemoved ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemoveStopLossAddedHandler( new Action<DataCache, IPosition>( OnStopLossAdded ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemoveStopLossRemovedHandler( new Action<DataCache, IPosition>( OnStopLossRemoved ) );
 
             scalperRenderer = null;
             Model.PriceScrolled -= OnPriceScrolled;

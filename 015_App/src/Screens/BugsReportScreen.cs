@@ -352,7 +352,7 @@ namespace Screens
                     stringBuilder.AppendLine("Time (UTC): " + events[i].dateTime.ToUniversalTime().ToString());
                     stringBuilder.AppendLine("Type: " + events[i].GetEventTypeName());
                     stringBuilder.AppendLine("Action: " + events[i].action);
-                    stringBuilder.AppendLine("Comment: " + events[i].ToDisplayString(TradeHistory.TradeApplication.Instance?.Session, Core2.AppContext.Instance.AccountData.DCache));
+                    stringBuilder.AppendLine("Comment: " + events[i].ToDisplayString(TradeHistory.TradeApplication.Instance?.Session, global::Charting.UserSession.Current.DCache));
                     stringBuilder.AppendLine("");
                 }
                 form.commentText.Text = stringBuilder.ToString();

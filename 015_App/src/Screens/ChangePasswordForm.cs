@@ -495,7 +495,7 @@ namespace Screens
 			// is allowed only when the account data contains ALLOW_CHANGE_PASSWORD.
 			if (Core2.AppContext.Instance.GetVendorConnectionManager().Connections[0]
 				.GetTradeServerType() != TradeServerType.Single
-				|| Core2.AppContext.Instance.AccountData.IsFunctionAllowed("ALLOW_CHANGE_PASSWORD"))
+				|| global::Charting.UserSession.Current.IsFunctionAllowed("ALLOW_CHANGE_PASSWORD"))
 			{
 				changePwd(null);
 			}

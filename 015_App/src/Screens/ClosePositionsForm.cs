@@ -54,7 +54,7 @@ namespace Screens
                 }
             }
 
-            closePanel = new CloseAllPositionsPanel(Core2.AppContext.Instance.AccountData, orders, selectedBaseOrdersPositions);
+            closePanel = new CloseAllPositionsPanel(global::Charting.UserSession.Current, orders, selectedBaseOrdersPositions);
             closePanel.Dock = DockStyle.Fill;
 
             // Overrides the smaller minimum set in InitializeComponent, which runs first.
@@ -106,7 +106,7 @@ namespace Screens
         /// </summary>
         public static void ShowCloseAllPositions(bool orders, List<IPositionsBase_Position> selectedOrders, List<InstrumentDescription> allIns, List<Account> accounts)
         {
-            if (!Core2.AppContext.Instance.AccountData.IsConnected) // "disconnected mode": the session's cache is not logged in
+            if (!global::Charting.UserSession.Current.IsConnected) // "disconnected mode": the session's cache is not logged in
             {
                 AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
                 return;
@@ -115,7 +115,7 @@ namespace Screens
             // Cancelling orders skips the disable-function check, so orders=true always opens past
             // the connection check. Closing positions opens only when the function is not reported
             // as enabled.
-            if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) || orders)
+            if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) || orders)
             {
                 ClosePositionsForm ClosePosElem = new ClosePositionsForm(orders, selectedOrders);
                 // Null or empty lists leave the panel's own defaults in place; only a non-empty

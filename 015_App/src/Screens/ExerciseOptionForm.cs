@@ -52,7 +52,7 @@ namespace Screens
         /// </summary>
         static ExerciseOptionForm()
         {
-            ((TradeHistory.PositionOrderCache)Core2.AppContext.Instance.AccountData.DCache.OpenOrdersCache).OptionExerciseChanged += new TradeHistory.PositionEventHandler(TradeDataExerciseStatusReceived);
+            ((TradeHistory.PositionOrderCache)global::Charting.UserSession.Current.DCache.OpenOrdersCache).OptionExerciseChanged += new TradeHistory.PositionEventHandler(TradeDataExerciseStatusReceived);
         }
         /// <summary>
         /// Shows the window modelessly and returns at once. Each call opens a new window, even for

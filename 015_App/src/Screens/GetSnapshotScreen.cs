@@ -524,7 +524,7 @@ namespace Screens
                 Connection.SnapshotRequest requestSnapshot = new Connection.SnapshotRequest(this.instrument.InstrumentDescription.GetCorrectTradableId(), this.instrument.QuoteRouteId);
                 // If there is no data cache or no vendor connection, nothing is sent, yet
                 // WaitResponse below is still called.
-                Core2.AppContext.Instance.AccountData.DCache?.VendorStream?.SendMessageToVendor(requestSnapshot);
+                global::Charting.UserSession.Current.DCache?.VendorStream?.SendMessageToVendor(requestSnapshot);
                 return ((Connection.IBrokerResponseCase)requestSnapshot).WaitResponse();
             }));
         }
@@ -649,7 +649,7 @@ namespace Screens
         private void UpdateAvailableRequests()
         {
             int num;
-            double? nullable = Core2.AppContext.Instance.AccountData.DCache?.Rules.getRuleDoubleValue("AVAILABLE_NUMBER_OF_SNAPSHOT_REQUESTS");
+            double? nullable = global::Charting.UserSession.Current.DCache?.Rules.getRuleDoubleValue("AVAILABLE_NUMBER_OF_SNAPSHOT_REQUESTS");
             // The cast truncates, so a rule value of 2.7 shows as 2.
             num = (int)(nullable ?? 0.0);
             if (this.availableRequests.HasValue && this.availableRequests.GetValueOrDefault() == num)
@@ -812,7 +812,7 @@ namespace Screens
                 {
                     return;
                 }
-                DateTime dateTime = Core2.AppContext.Instance.GetSettings().ToLocalTime(this.snapshotTime, Core2.AppContext.Instance.AccountData.DCache);
+                DateTime dateTime = Core2.AppContext.Instance.GetSettings().ToLocalTime(this.snapshotTime, global::Charting.UserSession.Current.DCache);
                 string str = dateTime.ToLongTimeString();
                 Graphics graphic = e.Graphics;
                 Rectangle clientRectangle = base.ClientRectangle;

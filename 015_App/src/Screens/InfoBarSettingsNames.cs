@@ -35,7 +35,7 @@ namespace Screens
 		{
 			if (group is AccountInfoBarGroup)
 			{
-				return Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_ACCOUNTS");
+				return global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_ACCOUNTS");
 			}
 			return true;
 		}

@@ -18,7 +18,7 @@ namespace Screens
             }
             foreach (string login in logins)
             {
-                Account account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(login);
+                Account account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(login);
                 if (account != null && !accounts.Contains(account))
                 {
                     accounts.Add(account);

@@ -555,14 +555,14 @@ namespace Screens
                     // With no stored accounts, the editor starts with the accounts matching the
                     // default account.
                     if (accountInfoBar.Accounts == null || !accountInfoBar.Accounts.Any())
-                        accounts = Core2.AppContext.Instance.AccountData.GetAccountCache().FindAccounts(Utils.CurrentAccountLogin).ToList();
+                        accounts = global::Charting.UserSession.Current.GetAccountCache().FindAccounts(Utils.CurrentAccountLogin).ToList();
                     else
                         accounts = GetAccounts(accountInfoBar.Accounts);
 
                     // The account selector sits in a visible category only when the store has more
                     // than one account. With one account it is hidden, and ChangeInfoBarFieldData
                     // stores the default account instead.
-                    PropertyItem accountInfoBarProperty = new PropertyItem("Account", new AccountListValue(accounts, accountInfoBar.GetAggregate()), 206, Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccounts().Count > 1 ? "property.appearance" : "property.hidden")
+                    PropertyItem accountInfoBarProperty = new PropertyItem("Account", new AccountListValue(accounts, accountInfoBar.GetAggregate()), 206, global::Charting.UserSession.Current.GetAccountCache().GetAccounts().Count > 1 ? "property.appearance" : "property.hidden")
                     {
                         IsReadOnly = true,
                         ControlIsBrowsable = true,
@@ -575,7 +575,7 @@ namespace Screens
                     List<string> accountsInfoBarView = accountInfoBar.Items.Select(d => ((InfoBarValue)d).HeaderKey).ToList();
                     var groupedAccounts = new Dictionary<string, List<AccountFieldInfo>>();
 
-                    foreach (Account acc in Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccounts())
+                    foreach (Account acc in global::Charting.UserSession.Current.GetAccountCache().GetAccounts())
                     {
                         AccountRow balance = new AccountRow(acc, Core2.AppContext.Instance.GetSettings(), acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
                         // Keys are grouped by header, and a key with an empty header is skipped.
@@ -700,7 +700,7 @@ namespace Screens
 
                         // The account selection is read only when the selector was visible,
                         // meaning more than one account. Otherwise the default account is stored.
-                        if (Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccounts().Count > 1)
+                        if (global::Charting.UserSession.Current.GetAccountCache().GetAccounts().Count > 1)
                         {
                             PropertyItem accountProperty = PropertyItem.Find(properties, "Account");
                             if (accountProperty != null)

@@ -178,11 +178,11 @@ namespace Screens
 
             // The plain instruments of the cache: options and forwards (their flags unset) are left
             // out of the pool.
-            var instrumentCache = (App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache();
+            var instrumentCache = (App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache();
             var instruments = instrumentCache.GetInstrumentsByType(SymbolOptions.SymbolOptions2.None);
             // Portfolio instruments join the search pool only when the session has the portfolio
             // function.
-            if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_INSTRUMENT_PORTFOLIO", (Account)null))
+            if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_INSTRUMENT_PORTFOLIO", (Account)null))
                 instruments.AddRange(instrumentCache.PortfolioCache.Instruments.ToArray());
 
             instrumentAddScreenParameter.PoolSymbols = instruments;

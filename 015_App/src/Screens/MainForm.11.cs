@@ -146,7 +146,7 @@ namespace Screens
 
             public void OpenDealTicket()
             {
-                App.Panels.AccessControl.Instance?.ShowEventDialog(dealTicket.ReportMessage, Core2.AppContext.Instance.GetSettings(), Core2.AppContext.Instance.AccountData.DCache);
+                App.Panels.AccessControl.Instance?.ShowEventDialog(dealTicket.ReportMessage, Core2.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache);
             }
         }
 

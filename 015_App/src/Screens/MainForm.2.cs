@@ -220,7 +220,7 @@ namespace Screens {
 
 			if (pendingReportMessages.Count > 0) {
 				for (int i = 0; i < pendingReportMessages.Count; i++) {
-					OnReportMessage(Core2.AppContext.Instance.AccountData.DCache, pendingReportMessages[i]);
+					OnReportMessage(global::Charting.UserSession.Current.DCache, pendingReportMessages[i]);
 				}
 
 				pendingReportMessages.Clear();
@@ -257,12 +257,12 @@ namespace Screens {
 			var watch = Stopwatch.StartNew();
 			// Both waits are started before any await, so their handlers are attached before the
 			// custom-group request runs and an early echo for either list is not missed.
-			var initPositionRequestCache = WaitForUserListAsync(Core2.AppContext.Instance.AccountData.DCache, 0, UserLists.UserListType.PositionRequest);
-			var initOrderRequestCache = WaitForUserListAsync(Core2.AppContext.Instance.AccountData.DCache, 0, UserLists.UserListType.OrderRequest);
+			var initPositionRequestCache = WaitForUserListAsync(global::Charting.UserSession.Current.DCache, 0, UserLists.UserListType.PositionRequest);
+			var initOrderRequestCache = WaitForUserListAsync(global::Charting.UserSession.Current.DCache, 0, UserLists.UserListType.OrderRequest);
 			try
 			{
 				if (HasCustomGroupCache())
-					await WaitForUserListAsync(Core2.AppContext.Instance.AccountData.DCache, 1, UserLists.UserListType.CustomGroupRequest);
+					await WaitForUserListAsync(global::Charting.UserSession.Current.DCache, 1, UserLists.UserListType.CustomGroupRequest);
 
 				await initPositionRequestCache;
 				await initOrderRequestCache;
@@ -361,7 +361,7 @@ namespace Screens {
 					Charting.SettingsXmlStore.Add(TradeHistory.TradeApplication.Instance.Connections.ConnectionsNode);
 					Charting.SettingsXmlStore.Add(WorkspaceState);
 					Charting.SettingsXmlStore.Add(Docking.WorkspaceSettings);
-					var ofd = Core2.AppContext.Instance.AccountData.SaveToXml();
+					var ofd = global::Charting.UserSession.Current.SaveToXml();
 					if (ofd != null)
 						Charting.SettingsXmlStore.Add(ofd);
 

@@ -42,20 +42,20 @@ namespace Screens
 				workspace = null;
 			}
 			List<App.Alerts.OvernightMarginMessage> list = null;
-			if (Core2.AppContext.Instance.AccountData.DCache != null && Core2.AppContext.Instance.AccountData.DCache.pendingChatMessages.Count > 0)
+			if (global::Charting.UserSession.Current.DCache != null && global::Charting.UserSession.Current.DCache.pendingChatMessages.Count > 0)
 			{
 				// The queue is copied and cleared under its own lock, so notifications added by
 				// other threads are neither lost nor shown twice. Pop-ups are shown only after the
 				// lock is released.
-				lock (Core2.AppContext.Instance.AccountData.DCache.pendingChatMessages)
+				lock (global::Charting.UserSession.Current.DCache.pendingChatMessages)
 				{
 					// Admin users have the queue cleared without seeing it, so their notifications
 					// are dropped rather than kept for later.
-					if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN"))
+					if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN"))
 					{
-						list = new List<App.Alerts.OvernightMarginMessage>(Core2.AppContext.Instance.AccountData.DCache.pendingChatMessages);
+						list = new List<App.Alerts.OvernightMarginMessage>(global::Charting.UserSession.Current.DCache.pendingChatMessages);
 					}
-					Core2.AppContext.Instance.AccountData.DCache.pendingChatMessages.Clear();
+					global::Charting.UserSession.Current.DCache.pendingChatMessages.Clear();
 				}
 				// When the handler flag is off, the copied notifications are discarded, because
 				// the queue has already been cleared.
@@ -248,7 +248,7 @@ namespace Screens
             message = string.Empty;
             caption = string.Empty;
 
-            Account account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(msg.AccountId.ToString());
+            Account account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(msg.AccountId.ToString());
 
             strings.Add(new string[] { Charting.Localization2.Translate("OvernightMarginNotificationMessage.Account:"), account != null ? account.AccountLogin : "" });
             strings.Add(new string[] { Charting.Localization2.Translate("OvernightMarginNotificationMessage.Margin available:"), msg.CurrentMargin.ToString("f2") });
@@ -261,7 +261,7 @@ namespace Screens
             strings.Add(new string[] { Charting.Localization2.Translate("OvernightMarginNotificationMessage.Overnight margin available:"), ovmarginAv.ToString("f2") });
 
             redText = string.Format(Localizer.GetString("OvernightMarginNotificationMessage.Warning",
-                new string[] { SessionHolidays.Current.GetLastTradingTime(msg.Date.AddYears(4), Core2.AppContext.Instance.AccountData.DCache).ToShortTimeString() }, null));
+                new string[] { SessionHolidays.Current.GetLastTradingTime(msg.Date.AddYears(4), global::Charting.UserSession.Current.DCache).ToShortTimeString() }, null));
 
             caption = Charting.Localization2.Translate("OvernightMarginNotificationMessage.Overnight coeficient changing");
             // A negative overnight margin picks the long message, and zero or more picks the short

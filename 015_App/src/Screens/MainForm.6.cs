@@ -102,7 +102,7 @@ namespace Screens
     {
       // EvoCode starts only outside safe mode and only for accounts holding the script-builder
       // permission. Otherwise the call does nothing.
-      if (Utils.IsSafeMode || !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER"))
+      if (Utils.IsSafeMode || !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER"))
         return;
       try
       {
@@ -137,9 +137,9 @@ namespace Screens
     {
       try
       {
-        for (int index = 0; index < Core2.AppContext.Instance.AccountData.GetPerformItems().Count; ++index)
+        for (int index = 0; index < global::Charting.UserSession.Current.GetPerformItems().Count; ++index)
         {
-          IAccountPerformItems performItems = Core2.AppContext.Instance.AccountData.GetPerformItems()[index];
+          IAccountPerformItems performItems = global::Charting.UserSession.Current.GetPerformItems()[index];
           if (!performItems.IsProcessed() && performItems.GetOrderId() != 0)
             PanelGroup.ProcessPerformItem(performItems);
         }
@@ -186,8 +186,8 @@ namespace Screens
         Utils.LogException(ex);
         // The session error log is written only when a session and its account data exist, which
         // may not hold early in startup.
-        if (Core2.AppContext.Instance != null && Core2.AppContext.Instance.AccountData != null)
-          SessionErrorLog.Of(Core2.AppContext.Instance.AccountData).Add(ex);
+        if (Core2.AppContext.Instance != null && global::Charting.UserSession.Current != null)
+          SessionErrorLog.Of(global::Charting.UserSession.Current).Add(ex);
         CrashReporter.Report(true, ex, (string) null);
         UnexpectedErrorScreen.ShowScreen();
       }
@@ -316,7 +316,7 @@ namespace Screens
     public void ShowTooltip(Resources.ITooltip tooltip)
     {
       ReportMessageTooltip reportTooltip = tooltip as ReportMessageTooltip;
-      bool flag1 = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML");
+      bool flag1 = global::Charting.UserSession.Current.IsFunctionAllowed("TERMINAL_HTML");
       // Triggered events follow the event-dialog setting. Every other notice, including ones that
       // are not report messages, follows the report-dialog setting.
       bool flag2 = reportTooltip != null && reportTooltip.ReportMessage.GetStatus() == Instruments2.EventStatus.Triggered ? NotificationSettings.ShowEventDialogs : NotificationSettings.ShowReportDialogs;
@@ -324,7 +324,7 @@ namespace Screens
       // to be a ReportMessageTooltip.
       if (tooltip.TooltipType == Resources.TooltipType.ToastrControl && flag2)
       {
-        AccessControl.Instance.ShowEventDialog(reportTooltip.ReportMessage, Core2.AppContext.Instance.GetSettings(), Core2.AppContext.Instance.AccountData.DCache);
+        AccessControl.Instance.ShowEventDialog(reportTooltip.ReportMessage, Core2.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache);
       }
       else
       {
@@ -370,7 +370,7 @@ namespace Screens
           else
             MessageInfoDialog.Show(messageInfo);
         }
-        Core2.AppContext.Instance.AccountData.DCache.EventCache.AddNotification(messageInfo, true);
+        global::Charting.UserSession.Current.DCache.EventCache.AddNotification(messageInfo, true);
       }
     }
 

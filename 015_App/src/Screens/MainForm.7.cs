@@ -186,7 +186,7 @@ namespace Screens {
             }
             // The reload-pending flag is cleared before any work, so a failed or skipped reload is
             // not retried until something sets the flag again.
-            DataCache dCache = this.session.AccountData.DCache;
+            DataCache dCache = global::Charting.UserSession.Current.DCache;
             int userId;
             // A non-numeric primary account user ID skips both list loads.
             if (!int.TryParse(dCache.LoginInfo.GetUser().Account.UserID, out userId)) {

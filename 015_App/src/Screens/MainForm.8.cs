@@ -429,14 +429,14 @@ namespace Screens
 				try
 				{
 					Utils.saveloadOffline = (bool)PropertyItem.GetValue(properties, "property.saveloadOffline", Utils.saveloadOffline);
-					session.AccountData.AccountGroups.LoadSettings((string)PropertyItem.GetValue(properties, "property.general.accountgroups", session.AccountData.AccountGroups.SaveSettings()));
+					global::Charting.UserSession.Current.AccountGroups.LoadSettings((string)PropertyItem.GetValue(properties, "property.general.accountgroups", global::Charting.UserSession.Current.AccountGroups.SaveSettings()));
 				}
 				catch (Exception)
 				{
 				}
 				try
 				{
-					object value5 = PropertyItem.GetValue(properties, "property.general.multiSymbols", session.AccountData.MultiSymbols().DefaultValue());
+					object value5 = PropertyItem.GetValue(properties, "property.general.multiSymbols", global::Charting.UserSession.Current.MultiSymbols().DefaultValue());
 					List<MultiSymbolItem> list = null;
 					if (value5 is List<MultiSymbolItem>)
 					{
@@ -446,21 +446,21 @@ namespace Screens
 					{
 						// Once the cache has loaded, the list is replaced and refreshed at once;
 						// before that it is only stored, for later use.
-						if (Core2.AppContext.Instance.AccountData.DCache != null && Core2.AppContext.Instance.AccountData.DCache.IsReady)
+						if (global::Charting.UserSession.Current.DCache != null && global::Charting.UserSession.Current.DCache.IsReady)
 						{
-							session.AccountData.MultiSymbols().Replace(list);
-							Core2.AppContext.Instance.AccountData.MultiSymbols().Refresh();
+							global::Charting.UserSession.Current.MultiSymbols().Replace(list);
+							global::Charting.UserSession.Current.MultiSymbols().Refresh();
 						}
 						else
 						{
-							session.AccountData.MultiSymbols().Set(list);
+							global::Charting.UserSession.Current.MultiSymbols().Set(list);
 						}
 					}
 				}
 				catch
 				{
 				}
-				Core2.AppContext.Instance.AccountData.LoadSettings(properties);
+				global::Charting.UserSession.Current.LoadSettings(properties);
 				// Cleared first so that repeated loads do not pile up custom properties; only
 				// items of kind 29 are kept, and a null value becomes an empty string.
 				Utils.customProperties.Clear();

@@ -40,26 +40,26 @@ namespace Screens
 			{
 				FilterDataLoader filterDataLoader = new FilterDataLoader();
 				startupScreen?.OnStarting(wasInitialized);
-				await AppContext.Instance.AccountData.InitializeAsync();
+				await global::Charting.UserSession.Current.InitializeAsync();
 				Account account = null;
 				if (!string.IsNullOrEmpty(Utils.CurrentAccountLogin))
 				{
-					account = AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(Utils.CurrentAccountLogin);
+					account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(Utils.CurrentAccountLogin);
 				}
 
 				// With no stored login, or one that no longer matches, the first listed account
 				// becomes the current login.
 				if (account == null)
 				{
-					List<Account> accounts = await Task.Run(() => AppContext.Instance.AccountData.GetAccountCache().GetFilteredAccounts(true, true, false));
+					List<Account> accounts = await Task.Run(() => global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(true, true, false));
 					if (accounts.Count > 0)
 					{
 						Utils.CurrentAccountLogin = accounts[0].AccountLogin;
 					}
 				}
 
-				AppContext.Instance.AccountData.PrepareSession();
-				AppContext.Instance.AccountData.ProcessProgramIniAutoSave();
+				global::Charting.UserSession.Current.PrepareSession();
+				global::Charting.UserSession.Current.ProcessProgramIniAutoSave();
 				// ReloadAsync runs on a pool thread and its returned task is awaited by Task.Run's
 				// unwrapping overload.
 				await Task.Run(() => ReloadAsync());
@@ -68,9 +68,9 @@ namespace Screens
 				startupScreen?.OnDataLoaded();
 				// When the instrument list is fixed and the default instrument is not found by
 				// description, the sorted list is built off the UI thread.
-				if (AppContext.Instance.AccountData.DCache != null && !AppContext.Instance.AccountData.DCache.Instruments.UseRemoteLookup && (await AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
+				if (global::Charting.UserSession.Current.DCache != null && !global::Charting.UserSession.Current.DCache.Instruments.UseRemoteLookup && (await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
 				{
-					await Task.Run(() => AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsByType(default(InstrumentSortType)));
+					await Task.Run(() => global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentsByType(default(InstrumentSortType)));
 				}
 
 				Reinitialize();
@@ -90,7 +90,7 @@ namespace Screens
 				{
 					// The provider is read again for the mode below; only the cached field is
 					// null-checked.
-					filterDataLoader.filterDataProvider = AppContext.Instance.AccountData.GetFilterDataProvider();
+					filterDataLoader.filterDataProvider = global::Charting.UserSession.Current.GetFilterDataProvider();
 					if (filterDataLoader.filterDataProvider != null)
 					{
 						FilterMode filterMode = ActionGate.GetFilterMode();

@@ -28,7 +28,7 @@ namespace Screens
         /// <summary>The session keeps account groups, so the user's custom groups are asked for as well.</summary>
         private bool HasCustomGroupCache()
         {
-            return Core2.AppContext.Instance.AccountData.AccountGroups != null;
+            return global::Charting.UserSession.Current.AccountGroups != null;
         }
     }
 }

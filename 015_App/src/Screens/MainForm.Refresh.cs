@@ -18,7 +18,7 @@ namespace Screens
 				{
 					return;
 				}
-				bool hasAccounts = (form.session.AccountData.GetAccountCache()?.AccountCount ?? 0) > 0;
+				bool hasAccounts = (global::Charting.UserSession.Current.GetAccountCache()?.AccountCount ?? 0) > 0;
 				if (form.closeAllPositionsItem != null)
 				{
 					form.closeAllPositionsItem.Enabled = hasAccounts;

@@ -76,7 +76,7 @@ namespace Screens
 			// applies its groups only for them). The stored flag is ANDed with that, so once the
 			// function is granted the flag stays false even after it is taken away, until the
 			// property is set again.
-			adminPanelVisible = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN") && adminPanelVisible;
+			adminPanelVisible = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_USERSADMIN") && adminPanelVisible;
 			if (infoBar != null)
 			{
 				infoBar.Visible = adminPanelVisible;
@@ -191,16 +191,16 @@ namespace Screens
 			CloseOnEscape = false;
 			Closing += OnMainFormClosing;
 			BuildTabStrip();
-			session.AccountData.Manager.MessageInfoReceived += QueueMessageInfo;
-			session.AccountData.Manager.ReportReceived += OnReportMessage;
+			global::Charting.UserSession.Current.Manager.MessageInfoReceived += QueueMessageInfo;
+			global::Charting.UserSession.Current.Manager.ReportReceived += OnReportMessage;
 			base.AllowDrop = true;
 			SystemEvents.DisplaySettingsChanged += OnDisplaySettingsChanged;
 			CreateStartupScreen();
-			session.AccountData.SetEventNoticeHandler(ShowEventNotice);
-			session.AccountData.SetProductsErrorHandler(ShowProductsError);
-			session.AccountData.Manager.MessageReceived += ShowDealMessage;
-			session.AccountData.SetLayoutRefreshHandler(RefreshLayoutAsync);
-			session.AccountData.SetMessageBoxHandler(ShowMessageBox);
+			global::Charting.UserSession.Current.SetEventNoticeHandler(ShowEventNotice);
+			global::Charting.UserSession.Current.SetProductsErrorHandler(ShowProductsError);
+			global::Charting.UserSession.Current.Manager.MessageReceived += ShowDealMessage;
+			global::Charting.UserSession.Current.SetLayoutRefreshHandler(RefreshLayoutAsync);
+			global::Charting.UserSession.Current.SetMessageBoxHandler(ShowMessageBox);
 			session.GetLoginManager().SetLogoutHandler(OnLogout);
 			SubscribeTimeChanged();
 			MinimumSize = new Size(790, base.MinimumSize.Height);
@@ -229,7 +229,7 @@ namespace Screens
 			{
 				initializing = true;
 				new AccessControl(session);
-				Core2.AppContext.Instance.AccountData.Manager.Connected += OnLoginCompleted;
+				global::Charting.UserSession.Current.Manager.Connected += OnLoginCompleted;
 				// Set before the remaining steps, so an exception later still leaves the form
 				// marked as initialized.
 				initialized = true;
@@ -264,7 +264,7 @@ namespace Screens
 				XmlNode xmlNode2 = Charting.SettingsXmlStore.GetNode("BasketOrderSettings");
 				if (xmlNode2 != null)
 				{
-					Core2.AppContext.Instance.AccountData.LoadBasketOrderSettings(xmlNode2);
+					global::Charting.UserSession.Current.LoadBasketOrderSettings(xmlNode2);
 				}
 				XmlNode xmlNode3 = Charting.SettingsXmlStore.GetNode("NewStatusBar");
 				if (statusBarControl != null)
@@ -300,8 +300,8 @@ namespace Screens
 				notifyIcon.BalloonTipText = Charting.ActiveTradeManager.GetProductName();
 				notifyIcon.Text = Charting.Localization2.Translate("general.statusbar.clickToRestore") + " " + Charting.ActiveTradeManager.GetProductName();
 				UpdateTitle();
-				Core2.AppContext.Instance.AccountData.GetModuleLoader().AddModuleLoadedHandler(OnModuleLoaded);
-				Core2.AppContext.Instance.AccountData.GetModuleLoader().AddModuleReloadedHandler(OnModuleLoaded);
+				global::Charting.UserSession.Current.GetModuleLoader().AddModuleLoadedHandler(OnModuleLoaded);
+				global::Charting.UserSession.Current.GetModuleLoader().AddModuleReloadedHandler(OnModuleLoaded);
 				ChartTools.ToolManager.Instance.ToolsXml = Charting.SettingsXmlStore.GetNode("ToolsCache") as XmlElement;
 				AlertManagement.AlertManager.Instance.DefaultSettings.XmlSettings = Charting.SettingsXmlStore.GetNode("InstrumentAlertSettings") as XmlElement;
 				// Marks that saved settings have been read; any exception earlier leaves this
@@ -431,8 +431,8 @@ namespace Screens
 			{
 				runPending = true;
 			}
-			Utils.ReadFormat(session.AccountData.DCache.GetNumberFormat(), ref TableItemBase.DefaultFormat, "N");
-			if (session.AccountData.IsFunctionAllowed("CA_LOGIN_CHECK") && !session.GetLoginManager().IsLoginChecked())
+			Utils.ReadFormat(global::Charting.UserSession.Current.DCache.GetNumberFormat(), ref TableItemBase.DefaultFormat, "N");
+			if (global::Charting.UserSession.Current.IsFunctionAllowed("CA_LOGIN_CHECK") && !session.GetLoginManager().IsLoginChecked())
 			{
 				// The login check runs on a worker thread; the hidden-start branch showing all
 				// forms is reached only when no check is needed.
@@ -526,14 +526,14 @@ namespace Screens
 			toolStrip.RebuildItems();
 			toolStrip.Localize();
 			accountDetailsWidget?.RefreshAll();
-			Charting.ChartSettings.VolumeBarsDisabled = !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
+			Charting.ChartSettings.VolumeBarsDisabled = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
 			ResizeCaptionControls();
 			ReinitializeModules();
 			// The basket is fetched a second time for the reload; when it is null no reload
 			// happens.
-			if (Core2.AppContext.Instance.AccountData.GetOrderBasket() != null)
+			if (global::Charting.UserSession.Current.GetOrderBasket() != null)
 			{
-				Core2.AppContext.Instance.AccountData.GetOrderBasket().Reload();
+				global::Charting.UserSession.Current.GetOrderBasket().Reload();
 			}
 			if (ReinitializeEvent != null)
 			{

@@ -32,8 +32,8 @@ namespace Screens
 
             cacheBridge = new CacheBridge(this);
             Core2.AppContext.Instance.ClientSizeChanged += new System.EventHandler(cacheBridge.OnActivity);
-            Core2.AppContext.Instance.AccountData.Manager.Connected += new System.EventHandler(multiDataCache_OnLoaded);
-            Core2.AppContext.Instance.AccountData.OnIsAllowedChanged += new RefreshHandler(multiDataCache_OnIsAllowedChanged);
+            global::Charting.UserSession.Current.Manager.Connected += new System.EventHandler(multiDataCache_OnLoaded);
+            global::Charting.UserSession.Current.OnIsAllowedChanged += new RefreshHandler(multiDataCache_OnIsAllowedChanged);
         }
 
         protected virtual void multiDataCache_OnLoaded(object sender, EventArgs e)
@@ -142,7 +142,7 @@ namespace Screens
             try
             {
                 inTimerCallback = true;
-                Core2.AppContext.Instance.AccountData.ProcessProgramIniAutoSave();
+                global::Charting.UserSession.Current.ProcessProgramIniAutoSave();
                 Reconnection.ReconnectManager.Instance.CheckConnection();
             }
             catch (Exception error)

@@ -87,7 +87,7 @@ namespace Screens
 			// always gets through the equality check below and draws its properties.
 			selectedCategory = (PropertyCategory)(-1);
 			SetPadding(new Padding(1, 30, 1, 9));
-			ApplicationHost host = Core2.AppContext.Instance.AccountData;
+			ApplicationHost host = UserSession.Current;
 			InitializeComponent();
 			addCustomColumnButton.Text = "";
 			addCustomColumnButton.ImageAlign = ContentAlignment.MiddleCenter;
@@ -569,7 +569,7 @@ namespace Screens
 			bool is_alert_visible = chartPanel != null && chartPanel.ChartSettings.IsAlertsAllowed() && UserSettings.GuiInternalSettings.Current2().IsAlertsAllowed();
 			SetCategoryVisible(is_alert, is_alert_visible);
 			SetCategoryVisible(PropertyCategory.VisualTrading, panel is IPanelLinking && !Localizer.IsHidden("property.Visual Trading"));
-			SetCategoryVisible(PropertyCategory.ChartOE, panel is IPanelLinking && !(panel is BacktesterPanel) && !(panel is BuilderBackTesterPanel) && !Localizer.IsHidden("property.Chart OE") && FeatureToggles.IsTradingAllowed() && !Utils.IsReadOnlyMode && !Core2.AppContext.Instance.AccountData.IsRestricted("PROTECTIVE_ORDERS"));
+			SetCategoryVisible(PropertyCategory.ChartOE, panel is IPanelLinking && !(panel is BacktesterPanel) && !(panel is BuilderBackTesterPanel) && !Localizer.IsHidden("property.Chart OE") && FeatureToggles.IsTradingAllowed() && !Utils.IsReadOnlyMode && !UserSession.Current.IsRestricted("PROTECTIVE_ORDERS"));
 			SetCategoryVisible(PropertyCategory.DataBox, panel is IPanelLinking || panel is PortfolioReturnsChartPanel || panel is PortfolioDrawDownsChartPanel || panel is PortfolioGrowthChartPanel);
 			SetCategoryVisible(PropertyCategory.DataStyle, panel is IPanelLinking || panel is PortfolioReturnsChartPanel || panel is PortfolioDrawDownsChartPanel || panel is PortfolioGrowthChartPanel);
 			SetCategoryVisible(PropertyCategory.Volume, panel is IPanelLinking);
@@ -667,7 +667,7 @@ namespace Screens
 			LoadAlerts();
 			LoadColoringAlerts();
 			bool isCustomRowVisible = !Localizer.IsHidden("screen.columnsManager.AddCustom");
-			bool isAllowCreateCustomRow = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER") || Utils.IsBuilderApplication;
+			bool isAllowCreateCustomRow = UserSession.Current.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER") || Utils.IsBuilderApplication;
 			// Custom columns need a position store that allows them. The add button additionally
 			// needs the script-builder function or the builder application.
 			if (panel.PositionStore == null || panel.PositionStore != null && !panel.PositionStore.AllowCustomColumns)

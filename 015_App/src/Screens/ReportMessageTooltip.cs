@@ -192,7 +192,7 @@ namespace Screens
                         // looked up by its tradable id to get a display name.
                         if (instrument == reportMessage.Data[i][1])
                         {
-                            var tmpInstrumentInfo = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(reportMessage.Data[i][1], -1);
+                            var tmpInstrumentInfo = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(reportMessage.Data[i][1], -1);
 
                             if (tmpInstrumentInfo != null)
                             {
@@ -405,7 +405,7 @@ namespace Screens
 
             // Converts the UTC time into the session's display time before formatting. The result
             // has millisecond precision, for example "12:05:07.042".
-            fDate = sess.ToLocalTime(fDate, Core2.AppContext.Instance.AccountData.DCache);
+            fDate = sess.ToLocalTime(fDate, global::Charting.UserSession.Current.DCache);
             return fDate.ToShortDateString() + " " + fDate.ToString("HH:mm:ss.fff");
         }
 

@@ -19,7 +19,7 @@ namespace Screens
         public static bool CanEditTypesSettings()
         {
             var session = Core2.AppContext.Instance;
-            return session != null && session.AccountData != null;
+            return session != null && global::Charting.UserSession.Current != null;
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace Screens
         public static bool IsChangeLogEnabled()
         {
             var session = Core2.AppContext.Instance;
-            return session != null && session.AccountData != null && session.AccountData.IsFunctionAllowed(RulesSet.FUNCTION_EVENT_LOG);
+            return session != null && global::Charting.UserSession.Current != null && global::Charting.UserSession.Current.IsFunctionAllowed(RulesSet.FUNCTION_EVENT_LOG);
         }
 
         /// <summary>

@@ -331,13 +331,13 @@ namespace Screens
         private void UpdateOrderFlowVisibility()
         {
             // Shown only for one-tick charts when the account has the order flow function.
-            level2SurfaceCheckBox.Visible = tickValueNumeric.GetValue() == 1 && Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_ORDER_FLOW_SURFACE");
+            level2SurfaceCheckBox.Visible = tickValueNumeric.GetValue() == 1 && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_ORDER_FLOW_SURFACE");
         }
 
         private void UpdateVolumeDotsVisibility()
         {
             // Shown only for one-tick charts when the account has the volume dots function.
-            volumeDotsCheckBox.Visible = tickValueNumeric.GetValue() == 1 && Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS");
+            volumeDotsCheckBox.Visible = tickValueNumeric.GetValue() == 1 && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS");
         }
 
         private void HandleChartTypeChanged(object sender, EventArgs e)

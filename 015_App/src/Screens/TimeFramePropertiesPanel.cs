@@ -172,7 +172,7 @@ namespace Screens
             {
                 return;
             }
-            OffsetMode.SeriesCacheEntry seriesCache = Core2.AppContext.Instance.AccountData.DCache.GetSeriesEntry(instrument);
+            OffsetMode.SeriesCacheEntry seriesCache = global::Charting.UserSession.Current.DCache.GetSeriesEntry(instrument);
             if (seriesCache == null)
             {
                 return;
@@ -277,7 +277,7 @@ namespace Screens
             chartTypeCombo.Items.Clear();
             // Tick and price-range aggregations need data capability 0 together with tick history;
             // Lite builds stop after time and tick.
-            bool flag = Core2.AppContext.Instance.AccountData.DCache.GetCapabilities().Supports(0) && com.TalnoNor.Trading.util.Utils.IsTickHistoryEnabled();
+            bool flag = global::Charting.UserSession.Current.DCache.GetCapabilities().Supports(0) && com.TalnoNor.Trading.util.Utils.IsTickHistoryEnabled();
             if (flag)
             {
                 AddTimeFrameItem("tick");
@@ -299,17 +299,17 @@ namespace Screens
             AddTimeFrameItem("pnf");
             AddTimeFrameItem("lineBreak");
             // Cluster and market profile also need the account function and a single instrument.
-            if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_CLUSTER") && !isMultiInstrumentSelected)
+            if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_CLUSTER") && !isMultiInstrumentSelected)
             {
                 AddTimeFrameItem("cluster");
             }
-            if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE") && !isMultiInstrumentSelected)
+            if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE") && !isMultiInstrumentSelected)
             {
                 AddTimeFrameItem("marketProfile");
             }
             AddTimeFrameItem("HeikenAshi");
-            bool flag2 = Core2.AppContext.Instance.AccountData.DCache.GetCapabilities().Supports(0);
-            int[] array = Core2.AppContext.Instance.AccountData.DCache.GetHistoryPeriods(0);
+            bool flag2 = global::Charting.UserSession.Current.DCache.GetCapabilities().Supports(0);
+            int[] array = global::Charting.UserSession.Current.DCache.GetHistoryPeriods(0);
             // VolumeRange needs capability 0, data kind 4 among the kinds for 0, and a single
             // instrument; an empty kinds array excludes it.
             bool flag3 = array.Length != 0 && array.Contains(4);
@@ -335,7 +335,7 @@ namespace Screens
                 // capability and tick history.
                 if (tFInfo.Period == 0)
                 {
-                    return Core2.AppContext.Instance.AccountData.DCache.GetCapabilities().Supports(0) && com.TalnoNor.Trading.util.Utils.IsTickHistoryEnabled();
+                    return global::Charting.UserSession.Current.DCache.GetCapabilities().Supports(0) && com.TalnoNor.Trading.util.Utils.IsTickHistoryEnabled();
                 }
                 // In Lite builds only time frames, and tick frames whose period is not 2011, stay
                 // visible.
@@ -343,13 +343,13 @@ namespace Screens
             }
             if (tFInfo.GetCompareType() == Parties.SeriesKind.Cluster)
             {
-                return Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_CLUSTER") && !isMultiInstrumentSelected;
+                return global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_CLUSTER") && !isMultiInstrumentSelected;
             }
             if (tFInfo.GetCompareType() == Parties.SeriesKind.MarketProfile)
             {
-                return Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE") && !isMultiInstrumentSelected;
+                return global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE") && !isMultiInstrumentSelected;
             }
-            bool flag = Core2.AppContext.Instance.AccountData.DCache.GetCapabilities().Supports(0);
+            bool flag = global::Charting.UserSession.Current.DCache.GetCapabilities().Supports(0);
             // Period values 0 and 2011 depend only on capability 0 outside Lite builds.
             if (tFInfo.Period == 0 || tFInfo.Period == 2011)
             {
@@ -357,7 +357,7 @@ namespace Screens
             }
             if (tFInfo.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.VolumeRange)
             {
-                int[] array = Core2.AppContext.Instance.AccountData.DCache.GetHistoryPeriods(0);
+                int[] array = global::Charting.UserSession.Current.DCache.GetHistoryPeriods(0);
                 bool flag2 = array.Length != 0 && array.Contains(4);
                 return flag && flag2 && !isMultiInstrumentSelected;
             }
@@ -486,7 +486,7 @@ namespace Screens
 
         private void ApplyDefaultValues()
         {
-            bool flag = Core2.AppContext.Instance.AccountData.DCache.GetCapabilities().Supports(0);
+            bool flag = global::Charting.UserSession.Current.DCache.GetCapabilities().Supports(0);
             // Without capability 0, index 2 is used. Because the period list is filtered, the
             // period that index 2 stands for depends on tick history.
             renkoBuildFromComboBox.SelectedIndex = ((!flag) ? 2 : 0);

@@ -226,7 +226,7 @@ namespace Screens
             {
                 // A null list of default accounts becomes an empty selection, which the block
                 // below then replaces with the first item.
-                this.fromAccountBox.SelectedItems = Core2.AppContext.Instance.AccountData.GetCurrentUser().GetDefaultAccounts(Utils.ContractAccountType)?.ToList() ?? new List<com.TalnoNor.Trading.cache.Account>();
+                this.fromAccountBox.SelectedItems = global::Charting.UserSession.Current.GetCurrentUser().GetDefaultAccounts(Utils.ContractAccountType)?.ToList() ?? new List<com.TalnoNor.Trading.cache.Account>();
             }
 
             // If the preferred account is not in the transferable list, the first listed account
@@ -254,7 +254,7 @@ namespace Screens
 
             // Both asset boxes list every asset in the cache, in the same order. Index equality
             // between them is relied on when the source asset follows the destination asset.
-            foreach (com.TalnoNor.Trading.cache.Asset asset in Core2.AppContext.Instance.AccountData.DCache.GetAssets())
+            foreach (com.TalnoNor.Trading.cache.Asset asset in global::Charting.UserSession.Current.DCache.GetAssets())
             {
                 this.fromAssetBox.Items.Add(new Utils.ComboItem(asset.Name, asset));
                 this.toAssetBox.Items.Add(new Utils.ComboItem(asset.Name, asset));
@@ -302,15 +302,15 @@ namespace Screens
                 List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
                 try
                 {
-                    DataCache DCache = Core2.AppContext.Instance.AccountData.DCache;
+                    DataCache DCache = global::Charting.UserSession.Current.DCache;
                     User user = DCache.GetCurrentUser().AsUser();
                     // Users with the admin function see all available accounts. Other users see
                     // only their own accounts, sorted by ID.
-                    if (Core2.AppContext.Instance.AccountData.IsAllowedForUser("FUNCTION_USERSADMIN", user))
+                    if (global::Charting.UserSession.Current.IsAllowedForUser("FUNCTION_USERSADMIN", user))
                     {
                         if (DCache != null)
                         {
-                            accountsList = Core2.AppContext.Instance.AccountData.GetCurrentUser().GetAvailableAccounts(true, true, false);
+                            accountsList = global::Charting.UserSession.Current.GetCurrentUser().GetAvailableAccounts(true, true, false);
                         }
                     }
                     else
@@ -363,7 +363,7 @@ namespace Screens
                 this.OperationTextLabel.Text = Charting.Localization2.Translate("screen.transfer.unavailableUnknownAccount");
                 this.operationAllowed = false;
             }
-            else if (!Core2.AppContext.Instance.AccountData.IsConnected /* the session's cache is not logged in */)
+            else if (!global::Charting.UserSession.Current.IsConnected /* the session's cache is not logged in */)
             {
                 this.OperationTextLabel.Text = Charting.Localization2.Translate("screen.transfer.disconnected");
                 this.operationAllowed = false;
@@ -390,7 +390,7 @@ namespace Screens
                     fee = this.CalculateTransferFee();
                 }
 
-                double rate = Core2.AppContext.Instance.AccountData.DCache.CrossRates.GetCrossPrice(this.fromBalance.Asset.Name, this.toBalance.Asset.Name, PriceSource2.Middle, RateMode.Default, null, null);
+                double rate = global::Charting.UserSession.Current.DCache.CrossRates.GetCrossPrice(this.fromBalance.Asset.Name, this.toBalance.Asset.Name, PriceSource2.Middle, RateMode.Default, null, null);
 
                 // The plan's markup is subtracted from the mid cross price, so the displayed rate
                 // and result already include it.
@@ -703,7 +703,7 @@ namespace Screens
         {
             // The disconnected check only blocks opening a new window. An already open instance is
             // still refreshed and activated while disconnected.
-            if (!Core2.AppContext.Instance.AccountData.IsConnected /* the session's cache is not logged in */ && activeInstance == null)
+            if (!global::Charting.UserSession.Current.IsConnected /* the session's cache is not logged in */ && activeInstance == null)
             {
                 AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.transfer.disconnected"), null);
                 return;

@@ -72,7 +72,7 @@ namespace Screens {
         private InstrumentDefaults currentDefaults;
 
         // Properties
-        private bool IsSltpAllowed => Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP", null);
+        private bool IsSltpAllowed => global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP", null);
         private bool IsPercentOffsetAllowed => PriceCalculator.IsPercentOffsetSupported();
         private bool IsTriggerPriceAllowed => SLTPTriggerParameters.IsAllowedForUser;
 
@@ -145,14 +145,14 @@ namespace Screens {
 
             // Warrants are left out. CFD instruments are filtered under the CFD type rather than
             // their own instrument type.
-            foreach (var instr in ((InstrumentCache)Core2.AppContext.Instance.AccountData.DCache.Instruments).getSortedInstruments(InstrumentSortType.ByName)) {
+            foreach (var instr in ((InstrumentCache)global::Charting.UserSession.Current.DCache.Instruments).getSortedInstruments(InstrumentSortType.ByName)) {
                 if (instr.InstrType != InstrumentTypeEnum.WARRANT) {
                     instruments.Add(instr);
                     availableInstrTypes.Add(instr.CFD ? InstrumentTypeEnum.CFD : instr.InstrType);
                 }
             }
 
-            var hwInstruments = Core2.AppContext.Instance.AccountData.GetHardwareInstruments().HwsB();
+            var hwInstruments = global::Charting.UserSession.Current.GetHardwareInstruments().HwsB();
 
             // The hardware type is offered only when at least one hardware instrument exists.
             if (hwInstruments.Count > 0) {
@@ -264,7 +264,7 @@ namespace Screens {
             @params[1] = action;
 
             if (item.Instrument != null) {
-                var instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(item.Instrument.TradableId, item.Instrument.RouteId);
+                var instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(item.Instrument.TradableId, item.Instrument.RouteId);
 
                 if (instrument != null) {
                     @params[0] = instrument.DisplayName;

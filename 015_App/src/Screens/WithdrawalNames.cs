@@ -21,7 +21,7 @@ namespace Screens
         {
             public ClientInformation ClientInformation
             {
-                get { return new ClientInformation(context.AccountData?.DCache); }
+                get { return new ClientInformation(global::Charting.UserSession.Current?.DCache); }
             }
         }
 

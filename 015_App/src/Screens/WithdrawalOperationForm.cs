@@ -32,7 +32,6 @@ namespace Screens
     [ScreenName("WithdrawalOperationScr")]
     public class WithdrawalOperationForm : AdvancedForm, ILocalizable, IThemeable
     {
-        private AppContext api;
         private AssetBalance defaultAssetBalance;
         private static WithdrawalOperationForm instance;
         private Account account;
@@ -92,13 +91,12 @@ namespace Screens
         private WithdrawalOperationForm(AppContext app, Account activeAccount = null, AssetBalance selectedAsset = null)
             : this()
         {
-            api = app;
             SetAccount(activeAccount, selectedAsset);
             usersLookup.UseAllItem = false;
             usersLookup.AllowMultySelect = false;
             usersLookup.ForceShow = true;
 
-            api.AccountData.SubscribeAccountUpdated(new AccountUpdateEventHandler(AccountsListUpdated));
+            global::Charting.UserSession.Current.SubscribeAccountUpdated(new AccountUpdateEventHandler(AccountsListUpdated));
             MainForm.Instance.Repopulated += new EventHandler(RefreshLists);
         }
 
@@ -117,7 +115,7 @@ namespace Screens
         {
             asset1ComboBox.Items.Clear();
 
-            List<Asset> assets = new List<Asset>(AppContext.Instance.AccountData.DCache.GetAssets());
+            List<Asset> assets = new List<Asset>(global::Charting.UserSession.Current.DCache.GetAssets());
             foreach (Asset asset in assets)
             {
                 asset1ComboBox.Items.Add(new Utils.ComboItem(asset.Name, asset));
@@ -150,7 +148,7 @@ namespace Screens
                 }
                 else if (Utils.selectedAccountId != null)
                 {
-                    Account account = api.AccountData.ClientInformation.GetAccountById(Utils.selectedAccountId);
+                    Account account = global::Charting.UserSession.Current.ClientInformation.GetAccountById(Utils.selectedAccountId);
                     if (account != null)
                        usersLookup.SelectedItems = (account.ToList());
                 }
@@ -266,7 +264,7 @@ namespace Screens
             Asset assetToWithdraw = null;
             if (!string.IsNullOrEmpty(assetStr))
             {
-                foreach (Asset asset in AppContext.Instance.AccountData.DCache.GetAssets())
+                foreach (Asset asset in global::Charting.UserSession.Current.DCache.GetAssets())
                 {
                     if (asset.Name == assetStr)
                     {
@@ -430,7 +428,7 @@ namespace Screens
             {
                 // The button is enabled only if the trading function is allowed, the amount is
                 // non-zero, both inputs are valid and the available funds cover amount plus fee.
-                executeButton.Enabled = api.AccountData.IsFunctionAllowed("FUNCTION_RESERVER_WITHDRAWAL") &&
+                executeButton.Enabled = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_RESERVER_WITHDRAWAL") &&
                     amount != Decimal.Zero && withdrawalNumeric.CorrectValue && avaliableNumeric.CorrectValue && cachedAvailable >= finalSum;
             }
             else
@@ -647,7 +645,7 @@ namespace Screens
         #region Buttons
         private void CloseForm()
         {
-            api.AccountData.UnsubscribeAccountUpdated(new AccountUpdateEventHandler(AccountsListUpdated));
+            global::Charting.UserSession.Current.UnsubscribeAccountUpdated(new AccountUpdateEventHandler(AccountsListUpdated));
             Close();
         }
 
@@ -738,9 +736,9 @@ namespace Screens
                 if (operation == null) return;
 
 
-                if (AppContext.Instance.AccountData.DCache != null)
+                if (global::Charting.UserSession.Current.DCache != null)
                 {
-                    AppContext.Instance.AccountData.DCache.SendReserveWithdrattRequest((IBrokerResponseCase)operation);
+                    global::Charting.UserSession.Current.DCache.SendReserveWithdrattRequest((IBrokerResponseCase)operation);
                 }
 
                 OnOperationResponse(operation);
@@ -884,7 +882,7 @@ namespace Screens
         {
             // Delegates built from the same target and method compare equal, so these new
             // instances remove the handlers added in the constructor.
-            api.AccountData.UnsubscribeAccountUpdated(new AccountUpdateEventHandler(AccountsListUpdated));
+            global::Charting.UserSession.Current.UnsubscribeAccountUpdated(new AccountUpdateEventHandler(AccountsListUpdated));
             if (MainForm.Instance != null)
                 MainForm.Instance.Repopulated -= new EventHandler(RefreshLists);
             // usersLookup is cleared here, which is why the ThemeChanged and Localize calls check

@@ -11,7 +11,7 @@ namespace Security
 		public static bool IsHiddenStart()
 		{
 			var session = Core2.AppContext.Instance;
-			return session != null && session.AccountData != null && session.AccountData.IsFunctionAllowed("CA_LOGIN_CHECK");
+			return session != null && global::Charting.UserSession.Current != null && global::Charting.UserSession.Current.IsFunctionAllowed("CA_LOGIN_CHECK");
 		}
 	}
 }

@@ -61,7 +61,7 @@ namespace TableAlerts {
 
                 Order order = null;
                 try {
-                    order = Core2.AppContext.Instance.AccountData.DCache.FindOrder(posIDArray[i]);
+                    order = global::Charting.UserSession.Current.DCache.FindOrder(posIDArray[i]);
                 } catch {
                     this.ShowAlertMessage("Cann't find order with this ID");
                     return;
@@ -150,7 +150,7 @@ namespace TableAlerts {
 
                 List<Utils.ComboItem> listItems = new List<Utils.ComboItem>();
 
-                foreach (Order t in Core2.AppContext.Instance.AccountData.DCache.GetOrders(true))
+                foreach (Order t in global::Charting.UserSession.Current.DCache.GetOrders(true))
                 {
                     listItems.Add(new Utils.ComboItem(((ITradingEntity)t).GetId() + " " + ((ITradingEntity)t).GetInstrument().DisplayName, ((ITradingEntity)t).GetId()));
                 }

@@ -68,7 +68,7 @@ namespace TableAlerts {
                     IPosition pos = null;
                     try
                     {
-                        pos = Core2.AppContext.Instance.AccountData.DCache.FindPosition(posIDArray[i]);
+                        pos = global::Charting.UserSession.Current.DCache.FindPosition(posIDArray[i]);
                     }
                     catch
                     {
@@ -180,7 +180,7 @@ namespace TableAlerts {
                 // Positions are gathered from every connection's trading state (each holds its
                 // accounts' positions). This differs from the cancel action, which lists orders
                 // from the session's main trading state only.
-                foreach (TradeHistory.DataCache2 tradingState in Core2.AppContext.Instance.AccountData.GetDataCaches())
+                foreach (TradeHistory.DataCache2 tradingState in global::Charting.UserSession.Current.GetDataCaches())
                 {
                     foreach (IPosition sv in tradingState.OpenOrdersCache.Positions)
                     {

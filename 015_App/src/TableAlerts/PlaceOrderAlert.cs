@@ -22,12 +22,12 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		cya = Charting.Localization2.Translate("screen.tableAlerts.action.placeOrder");
 		// Each action owns an OrderBuilder and registers for account-data changes; Dispose removes
 		// both registrations.
-		OrderPlacer = new OrderBuilder(AppContext.Instance.AccountData);
+		OrderPlacer = new OrderBuilder(global::Charting.UserSession.Current);
 		OrderPlacer.GroupConfirmHandler += OrderSupport.OrderDialogs.ConfirmGroupOrder;
 		OrderPlacer.GroupOrderHandler += OrderSupport.OrderDialogs.ShowOrderDialog;
 		OrderPlacer.SilentGroupOrder = false;
 		// The session's one EventHandler-shaped account callback (the account list changed).
-		AppContext.Instance.AccountData.AddAccountTypeChangedHandler(OnAccountDataChanged);
+		global::Charting.UserSession.Current.AddAccountTypeChangedHandler(OnAccountDataChanged);
 	}
 
 	public override void Run(object obj)
@@ -46,7 +46,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			// Several fields are read with .Value, so missing values throw and are reported by the
 			// catch below instead of placing a partial order.
 			OrderPlacer.Side = OrderParams.GetSide().Value;
-			OrderPlacer.Instrument = ((InstrumentCache)session.AccountData.GetInstrumentCache()).FindInstrument(OrderParams.GetInstrument());
+			OrderPlacer.Instrument = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(OrderParams.GetInstrument());
 			OrderPlacer.OrderType = OrderParams.GetOrderType().Value;
 			OrderPlacer.TimeInForce = OrderParams.GetTif().Value;
 			OrderPlacer.Price = OrderParams.GetPrice().Value;
@@ -155,7 +155,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 				return;
 			}
 			OrderParams = new OrderParameters();
-			OrderParams.SetAccount(AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(value.Attributes["Account"].Value));
+			OrderParams.SetAccount(global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(value.Attributes["Account"].Value));
 			OrderParams.SetInstrument(InstrumentFormatter.__n238dd3e5997a3a145657895e(value.Attributes["Symbol"].Value));
 			// Operation, Duration, OrderType, Amount and Price are parsed without fallback, so a
 			// missing or malformed value throws out of the setter.
@@ -224,7 +224,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 	{
 		if (OrderParams != null)
 		{
-			InstrumentCache descriptionController = (InstrumentCache)AppContext.Instance.AccountData.GetInstrumentCache();
+			InstrumentCache descriptionController = (InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache();
 			GAIB instrument = await descriptionController.GetInstrumentAsync(OrderParams.GetInstrument());
 			// Nothing happens when the instrument is not found or has no DataCache, for subscribe
 			// and unsubscribe alike.
@@ -257,6 +257,6 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			OrderPlacer.GroupConfirmHandler -= OrderSupport.OrderDialogs.ConfirmGroupOrder;
 			OrderPlacer.GroupOrderHandler -= OrderSupport.OrderDialogs.ShowOrderDialog;
 		}
-		AppContext.Instance.AccountData.RemoveAccountTypeChangedHandler(OnAccountDataChanged);
+		global::Charting.UserSession.Current.RemoveAccountTypeChangedHandler(OnAccountDataChanged);
 	}
 }

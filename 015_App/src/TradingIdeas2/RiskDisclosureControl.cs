@@ -25,13 +25,11 @@ namespace TradingIdeas2
         private AdvancedLabel disclosureLabel;
         private AdvancedButton agreeButton;
         private TradingStrategy strategy;
-        private Core2.AppContext appContext;
 
         public string Guid => guid;
         public RiskDisclosureControl(Core2.AppContext app)
         {
             guid = GuidFactory.NewGuid();
-            appContext = app;
             Dock = DockStyle.Fill;
             panel = new AdvancedControlPanel();
             panel.Dock = DockStyle.None;
@@ -60,7 +58,7 @@ namespace TradingIdeas2
 
         private void OnAgreeClick(object sender, EventArgs e)
         {
-            appContext.AccountData.DCache.quoteCache.SubscribeStrategy(strategy);
+            global::Charting.UserSession.Current.DCache.quoteCache.SubscribeStrategy(strategy);
         }
 
         public void SetIdea(TradingStrategy stragegy)

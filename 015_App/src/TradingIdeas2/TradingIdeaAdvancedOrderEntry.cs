@@ -35,7 +35,7 @@ namespace TradingIdeas2
     public partial class TradingIdeaAdvancedOrderEntry : AdvancedOrderEntry
     {
         /// <summary>The order entry of a trading-idea card, on the session's data and settings.</summary>
-        public TradingIdeaAdvancedOrderEntry(Core2.AppContext app) : base(app.AccountData, app.GetSettings())
+        public TradingIdeaAdvancedOrderEntry(Core2.AppContext app) : base(global::Charting.UserSession.Current, app.GetSettings())
         {
             InitializeComponent();
         }
@@ -196,7 +196,7 @@ namespace TradingIdeas2
             }
             // A declined dialog returns early above, so the order is only placed after Yes or when
             // no dialog was needed.
-            Core2.AppContext.Instance.AccountData.DCache.quoteCache.PlaceRealOrder(TradingIdea, warnings);
+            global::Charting.UserSession.Current.DCache.quoteCache.PlaceRealOrder(TradingIdea, warnings);
         }
 
         public override void Tick()

@@ -92,7 +92,7 @@ namespace TradingIdeas2
 
             // In beta mode accounts and the default account come from the account store and
             // manager; otherwise they come from the legacy calls.
-            List<com.TalnoNor.Trading.cache.Account> accounts = betaVersionOn ? this.app.AccountData.GetAccountCache().GetAccounts() : this.app.AccountData.GetAccountCache().GetFilteredAccounts(false, true, false);
+            List<com.TalnoNor.Trading.cache.Account> accounts = betaVersionOn ? global::Charting.UserSession.Current.GetAccountCache().GetAccounts() : global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(false, true, false);
             com.TalnoNor.Trading.cache.Account firstAccount = com.TalnoNor.Trading.cache.Account.GetDefaultAccout();
 
             List<com.TalnoNor.Trading.cache.Account> manualTradeAccounts = new List<com.TalnoNor.Trading.cache.Account>();
@@ -115,7 +115,7 @@ namespace TradingIdeas2
             {
                 // In beta mode the picker is enabled by the total account count, not by the number
                 // of manual accounts listed.
-                this.UserLookup.ShowEnabled = this.app.AccountData.GetAccountCache().AccountCount > 1;
+                this.UserLookup.ShowEnabled = global::Charting.UserSession.Current.GetAccountCache().AccountCount > 1;
             }
             else
             {

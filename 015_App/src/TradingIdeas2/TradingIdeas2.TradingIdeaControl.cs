@@ -182,7 +182,7 @@ namespace TradingIdeas2
       set
       {
         idea = value;
-        IEnumerable<TradingStrategy> enumerable = appContext.AccountData.DCache.quoteCache.Strategies.Where((TradingStrategy x) => x.Id == idea.StrategyId);
+        IEnumerable<TradingStrategy> enumerable = global::Charting.UserSession.Current.DCache.quoteCache.Strategies.Where((TradingStrategy x) => x.Id == idea.StrategyId);
         if (enumerable.Count() != 1)
           return;
         
@@ -232,7 +232,7 @@ namespace TradingIdeas2
       this.DoubleBuffered = true;
       this.ResizeRedraw = true;
       appContext = app;
-      canRemoveExpanded = appContext.AccountData.IsFunctionAllowed("FUNCTION_TRADING_IDEAS_ANALYST");
+      canRemoveExpanded = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING_IDEAS_ANALYST");
       InitializeComponent();
       labelTitle.WordWrap = false;
       labelName.WordWrap = false;
@@ -584,7 +584,7 @@ namespace TradingIdeas2
         
       }
       
-      appContext.AccountData.DCache.quoteCache.SendSignalRemoval(idea);
+      global::Charting.UserSession.Current.DCache.quoteCache.SendSignalRemoval(idea);
     }
     
     private void UpdateSideIndicator()

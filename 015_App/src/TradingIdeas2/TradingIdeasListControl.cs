@@ -67,7 +67,7 @@ namespace TradingIdeas2
         public TradingIdeasListControl(Control parent)
         {
             guid = GuidFactory.NewGuid();
-            isAnalyst = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING_IDEAS_ANALYST");
+            isAnalyst = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING_IDEAS_ANALYST");
             parentControl = parent;
 
             InitializeComponent();

@@ -15,7 +15,7 @@ namespace __nace610bb5dc23c8bbc321a66
 		/// <summary>The user's account sessions: the data manager's caches, one a connection.</summary>
 		public TradeHistory.TradingDataManager Sessions
 		{
-			get { return this.AccountData.Manager; }
+			get { return global::Charting.UserSession.Current.Manager; }
 		}
 	}
 }

@@ -171,7 +171,7 @@ namespace AdvancedCharts
 			// the data cache from the current context.
 			this.unknownInstrument = new Lazy<GAIB>(() => 
 			{
-				DataCache dCache = AppHost.AppContext.Instance.AccountData.DCache;
+				DataCache dCache = UserSession.Current.DCache;
 				return new InstrumentComparer(dCache.ReturnQuoteCache(), dCache, new InstrumentMessage());
 			});
 		}
@@ -723,10 +723,10 @@ namespace AdvancedCharts
 				// The lookup tries tradable id plus route id first. It then falls back to the
 				// first instrument with the same tradable id, and finally to one shared
 				// placeholder, so every entry still gets drawn.
-				GAIB gaib = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentByIds(num, num2);
+				GAIB gaib = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(num, num2);
 				if (gaib == null)
 				{
-					gaib = AppHost.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsByTradableId(num.ToString()).FirstOrDefault<GAIB>();
+					gaib = UserSession.Current.GetInstrumentCache().GetInstrumentsByTradableId(num.ToString()).FirstOrDefault<GAIB>();
 				}
 				if (gaib == null)
 				{

@@ -20,7 +20,7 @@ namespace AlertServices
 
         public bool IsVisualTradingVisible()
         {
-            var session = AppHost.AppContext.Instance?.AccountData;
+            var session = global::Charting.UserSession.Current;
             return session != null && session.IsFunctionAllowed(com.TalnoNor.Trading.RulesSet.FUNCTION_ALERTS);
         }
 

@@ -72,7 +72,7 @@ namespace ChartTools2
 
             // Rounding goes through the app cache for this instrument. With roundPrice false, the
             // raw double is returned, including any fractional ticks.
-            return roundPrice ? AppHost.AppContext.Instance.AccountData.RoundPrice(Instrument, price) : price;
+            return roundPrice ? global::Charting.UserSession.Current.RoundPrice(Instrument, price) : price;
         }
         /// <summary>
         /// Подсчёт собственных свойств

@@ -56,7 +56,7 @@ namespace ChartTools2 {
 
             // Rounding is optional and is done by the data cache for this tool's instrument.
             // Unrounded prices keep full precision for later calculations.
-            return roundPrice ? AppHost.AppContext.Instance.AccountData.RoundPrice(Instrument, price) : price;
+            return roundPrice ? global::Charting.UserSession.Current.RoundPrice(Instrument, price) : price;
         }
         /// <summary>
         /// Gets a list of tool properties

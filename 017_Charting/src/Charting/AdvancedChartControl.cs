@@ -454,7 +454,7 @@ namespace Charting
         {
             // Whichever way the flag is set, it is forced back to false when the license function
             // is not allowed.
-            if (this.Level2Flag && !this.AppContext.AccountData.IsFunctionAllowed("FUNCTION_CHART_ORDER_FLOW_SURFACE"))
+            if (this.Level2Flag && !UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_ORDER_FLOW_SURFACE"))
                 this.Level2Flag = false;
             // The flag is copied into the timeframe only when the period is 0. For any other
             // period the selection keeps its own value.
@@ -478,7 +478,7 @@ namespace Charting
         private void ValidateVolumeDots()
         {
             // Uses the same licensing rule as ValidateLevel2, with its own function name.
-            if (this.VolumeDotsFlag && !this.AppContext.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS"))
+            if (this.VolumeDotsFlag && !UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS"))
                 this.VolumeDotsFlag = false;
             if (this.CurrentTimeFrame != null && this.CurrentTimeFrame.Period == 0)
                 this.CurrentTimeFrame.IsVolumeDotsVisible = this.VolumeDotsFlag;
@@ -542,13 +542,13 @@ namespace Charting
             // This handler is removed in Dispose with a new delegate over the same model method.
             // Delegate equality makes that removal match, but only while ChartModel is still the
             // same instance.
-            this.AppContext.AccountData.DCache.StaticDataChanged += new EventHandler(this.ChartModel.OnDataRefreshed);
+            UserSession.Current.DCache.StaticDataChanged += new EventHandler(this.ChartModel.OnDataRefreshed);
             this.CommandExecutor = new ChartCommandExecutor(this);
             this.CommandExecutor.Enabled = true;
             this.ChartModel.ModelItemChanged += new ItemChangedHandler<ChartPropertyKey>(this.MVCModelItemChanged);
             this.ScaleSettings = new CashItemSettings(this.ChartModel);
             this.GenerateChartId();
-            this.DataCache = this.AppContext.AccountData;
+            this.DataCache = UserSession.Current;
             // The control's own menu only takes its context-menu message (the chart shows its menu on the click); empty, it
             // does not open, so the chart's menu keeps closing at a click elsewhere.
             base.ContextMenuStrip = new ChartTools.ChartActionToolStrip();
@@ -565,7 +565,7 @@ namespace Charting
             base.DragEnter += new DragEventHandler(this.HandleDragEnter);
             base.DragLeave += new EventHandler(this.HandleDragLeave);
             base.DragDrop += new DragEventHandler(this.HandleDragDrop);
-            this.AppContext.AccountData.AddHistoryReloadHandler(new Action<HistoryReloadResponse>(this.OnHistoryReloaded));
+            UserSession.Current.AddHistoryReloadHandler(new Action<HistoryReloadResponse>(this.OnHistoryReloaded));
             this.InitializeRenderers();
             this.ThemeChanged();
             // Setting SnapModeEnabled to true only takes effect if the field was false. Otherwise
@@ -664,7 +664,7 @@ namespace Charting
             this.ProfileScaleRenderer = new BrokerInfoWindow(this.MainWindow2);
             this.CrosshairRenderer = new VwapRenderer(this, new Action(this.UpdatePlates));
             this.MarkerRenderer = new VolumeDotsRenderer(this);
-            this.TimeLabelRenderer = new DividendsInfoWindow(this, this.AppContext.AccountData);
+            this.TimeLabelRenderer = new DividendsInfoWindow(this, UserSession.Current);
             // This is only a placeholder rectangle. LayoutWindowsContainers overwrites its width
             // and height with the control size.
             this.WindowsContainer.LayoutRect = new Rectangle(0, 0, 100, 100);
@@ -1306,7 +1306,7 @@ namespace Charting
             if (this.AppContext != null)
             {
                 ChartTools.ToolManager.Instance.ToolChanged -= new ToolEventHandler(this.OnToolChanged);
-                this.AppContext.AccountData.RemoveHistoryReloadHandler(new Action<HistoryReloadResponse>(this.OnHistoryReloaded));
+                UserSession.Current.RemoveHistoryReloadHandler(new Action<HistoryReloadResponse>(this.OnHistoryReloaded));
                 this.AppContext = null;
             }
             if (this.CommandExecutor != null)
@@ -1395,7 +1395,7 @@ namespace Charting
             this.RenderTimer.Invalidated = true;
             // Loading is skipped silently while the cache is not ready. The token and ChartActions
             // state set by ReloadChart stay as they were.
-            if (!AppHost.AppContext.Instance.AccountData.IsReady)
+            if (!UserSession.Current.IsReady)
             {
                 return;
             }
@@ -1488,7 +1488,7 @@ namespace Charting
                         cashItem.Reload(0, null, true, request);
                     }
                 }
-                else if (timeFrame.GetAnalysisKind() == SelectionKind.Standard || (timeFrame.GetKind() == SelectionKind.Cluster && AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_CLUSTER")) || (timeFrame.GetKind() == SelectionKind.Profile && AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE")))
+                else if (timeFrame.GetAnalysisKind() == SelectionKind.Standard || (timeFrame.GetKind() == SelectionKind.Cluster && UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_CLUSTER")) || (timeFrame.GetKind() == SelectionKind.Profile && UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE")))
                 {
                     if (this.CurrentCashItemRef != null)
                     {
@@ -1911,7 +1911,7 @@ namespace Charting
         {
             try
             {
-                if (!AppHost.AppContext.Instance.AccountData.IsReady || this.DataCache == null)
+                if (!UserSession.Current.IsReady || this.DataCache == null)
                 {
                     return;
                 }
@@ -2837,7 +2837,7 @@ namespace Charting
                 double stepSize = 0.01;
                 // The custom amount's decimals and step follow the instrument's volume precision.
                 ChartDrawingUtils.GetPrecisionAndIncrement(this.CurrentInstrument, out numOfDecimalsToRoundTo, out stepSize, ProductType.General);
-                item = new PropertyItem("property.Volume.UseTicksData", this.ScaleSettings.UseTicksData, 4, AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
+                item = new PropertyItem("property.Volume.UseTicksData", this.ScaleSettings.UseTicksData, 4, UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
                 item.DependentNames = new List<string>
                 {
                     "property.Volume.ResultType"
@@ -2846,7 +2846,7 @@ namespace Charting
                 item.IsReadOnly = false;
                 item.SortIndex = 1;
                 arrayList.Add(item);
-                item = new PropertyItem("property.Volume.ResultType", (int)volumeMode, 185, AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
+                item = new PropertyItem("property.Volume.ResultType", (int)volumeMode, 185, UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
                 item.Enabled = (this.VolumeRenderer.Visible && this.ScaleSettings.UseTicksData);
                 item.SortIndex = 6;
                 item.ValueType = 0;
@@ -2870,7 +2870,7 @@ namespace Charting
                     new Utils.ComboItem(Localization2.Translate("property.VolumeMode.BuySell"), 19)
                 };
                 arrayList.Add(item);
-                item = new PropertyItem("property.Volume.CustomAmount", customAmount, 1, AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
+                item = new PropertyItem("property.Volume.CustomAmount", customAmount, 1, UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
                 item.SortIndex = 7;
                 item.CompareValue = new int[]
                 {
@@ -3233,7 +3233,7 @@ namespace Charting
             // The program folder placeholder is expanded before lookup, so saved paths work after
             // the install folder moves.
             string text = ExpandProgramPath(xml.Attributes["name"].Value.Trim());
-            ChartObject indicatorModule = this.AppContext.AccountData.GetIndicatorModule(text) as ChartObject;
+            ChartObject indicatorModule = UserSession.Current.GetIndicatorModule(text) as ChartObject;
             if (indicatorModule == null)
             {
                 Utils.Log("Chart", "Indicator " + text + " not found.", LogLevel.System);
@@ -3245,21 +3245,21 @@ namespace Charting
                     string fileName = Path.GetFileName(text);
                     string name = new DirectoryInfo(Path.GetDirectoryName(text)).Name;
                     text = Path.Combine(AppPaths.IndicatorsFolder, fileName);
-                    indicatorModule = this.AppContext.AccountData.GetIndicatorModule(text) as ChartObject;
+                    indicatorModule = UserSession.Current.GetIndicatorModule(text) as ChartObject;
                     if (indicatorModule == null)
                     {
                         text = Path.Combine(AppPaths.IndicatorsFolder, name, fileName);
-                        indicatorModule = this.AppContext.AccountData.GetIndicatorModule(text) as ChartObject;
+                        indicatorModule = UserSession.Current.GetIndicatorModule(text) as ChartObject;
                     }
                     if (indicatorModule == null)
                     {
                         text = Path.Combine(AppPaths.MyScriptsIndicatorsFolder, fileName);
-                        indicatorModule = this.AppContext.AccountData.GetIndicatorModule(text) as ChartObject;
+                        indicatorModule = UserSession.Current.GetIndicatorModule(text) as ChartObject;
                     }
                     if (indicatorModule == null)
                     {
                         text = Path.Combine(AppPaths.MyScriptsIndicatorsFolder, name, fileName);
-                        indicatorModule = this.AppContext.AccountData.GetIndicatorModule(text) as ChartObject;
+                        indicatorModule = UserSession.Current.GetIndicatorModule(text) as ChartObject;
                     }
                 }
                 catch
@@ -3628,7 +3628,7 @@ namespace Charting
                 else
                 {
                     // The cache needs to know whether the series uses the dummy controller.
-                    bool isDummyProcessor = cashItem != null && cashItem.Controller == AppHost.AppContext.Instance.AccountData.GetDummyController();
+                    bool isDummyProcessor = cashItem != null && cashItem.Controller == UserSession.Current.GetDummyController();
                     this.DataCache.AddIndicator((IndicatorBase)indicator, isDummyProcessor, false);
                 }
             }
@@ -3893,7 +3893,7 @@ namespace Charting
             // This throws if the current series is not a ChartSeries2; the caller catches per
             // indicator.
             CashItem cashItem = ((ChartSeries2)this.CurrentSeriesRenderer.Series).CashItem;
-            bool isDummyProcessor = cashItem != null && cashItem.Controller == this.AppContext.AccountData.GetDummyController();
+            bool isDummyProcessor = cashItem != null && cashItem.Controller == UserSession.Current.GetDummyController();
             return this.DataCache.ReplaceIndicator(scriptInd, this.CurrentInstrument?.InstrumentDescription, this.CurrentTimeFrame, isDummyProcessor, false);
         }
 
@@ -3921,7 +3921,7 @@ namespace Charting
                     else if (indicator is ChartObject)
                     {
                         ChartObject chartObject = indicator as ChartObject;
-                        newIndicator = AppHost.AppContext.Instance.AccountData.GetIndicatorModule(((IScriptProcessor)chartObject).FilePath) as ChartObject;
+                        newIndicator = UserSession.Current.GetIndicatorModule(((IScriptProcessor)chartObject).FilePath) as ChartObject;
                         ((ChartObject)newIndicator).callBack(chartObject.Properties);
                         ((ChartObject)newIndicator).SetupProperties = "newIndicator";
                     }
@@ -4534,7 +4534,7 @@ namespace Charting
                     {
                         // This cast to InstrumentDescription throws if the string is not an
                         // InstrumentDescription. The exception is not caught here.
-                        dragInstrument = ((CalculatorCatalog)this.AppContext.AccountData.GetInstrumentCache()).FindInstrument((InstrumentDescription)array[0]);
+                        dragInstrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument((InstrumentDescription)array[0]);
                     }
                     this.RenderTimer.Invalidated = true;
                 }
@@ -4544,7 +4544,7 @@ namespace Charting
                 InstrumentDescription instrumentDescription = (InstrumentDescription)e.Data.GetData(typeof(InstrumentDescription));
                 if (instrumentDescription != null)
                 {
-                    dragInstrument = ((CalculatorCatalog)this.AppContext.AccountData.GetInstrumentCache()).FindInstrument(instrumentDescription);
+                    dragInstrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(instrumentDescription);
                     this.RenderTimer.Invalidated = true;
                 }
             }

@@ -12,7 +12,7 @@ namespace Charting
     {
         extension(AppContext context)
         {
-            public TradingServer GetTradingServer() { return new TradingServer(context.AccountData?.DCache); }
+            public TradingServer GetTradingServer() { return new TradingServer(UserSession.Current?.DCache); }
 
         }
 

@@ -168,7 +168,7 @@ namespace Charting
                     }
                     else
                     {
-                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(cashItem.InstrumentDescription);
+                        tableSettings = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItem.InstrumentDescription);
                     }
                 }
             }

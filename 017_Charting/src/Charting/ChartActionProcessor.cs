@@ -334,7 +334,7 @@ try
 // Duplicating means fetching a new module by the same indicator name, copying the source's
 // properties into it through callBack and adding it with the source's visibility. A failure is
 // only logged; the chart keeps its current indicators.
-Indicator im = AppHost.AppContext.Instance.AccountData.GetIndicatorModule(((PlateIndicatorHost)action.Details).Indicator.Name) as Indicator;
+Indicator im = UserSession.Current.GetIndicatorModule(((PlateIndicatorHost)action.Details).Indicator.Name) as Indicator;
 if (im != null)
 {
 PlateIndicatorHost i = (PlateIndicatorHost)action.Details;
@@ -689,7 +689,7 @@ if (chart != null && action.Details is ScreenType) {
 // instead means "remove all".
 string indicatorName = chart.TerminalScreens.ShowScreen((ScreenType)action.Details, new Hashtable() { { "ScriptLookupMode", ScriptLookupMode.Indicators } }) as string;
 if (!string.IsNullOrEmpty(indicatorName)) {
-Indicator indicator = AppHost.AppContext.Instance.AccountData.GetIndicatorModule(indicatorName) as Indicator;
+Indicator indicator = UserSession.Current.GetIndicatorModule(indicatorName) as Indicator;
 if (indicator != null) {
 chart.AddIndicator(indicator, false, true, true, false);
 }
@@ -1398,7 +1398,7 @@ advancedChartActionState.MenuKey = "chart.menu.breakevenPoint";
 // FUNCTION_SLTP and a modifiable order.
 advancedChartActionState.ButtonKey = allowed ? null : "breakeven.slModificationPriceWarning";
 advancedChartActionState.IsEnabled = allowed;
-advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP") &&
+advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP") &&
 OrderValidator.CheckModifyPrice(position.GetStopLossOrder()).Allowed;
 }
 else
@@ -1420,10 +1420,10 @@ break;
 case ChartProperty.CloseAll:
 advancedChartActionState.MenuKey = "chart.menu.closeall";
 advancedChartActionState.IsEnabled = !Utils.IsReadOnlyMode &&
-!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML") &&
+!UserSession.Current.IsFunctionAllowed("TERMINAL_HTML") &&
 TradingRules.CanCancelAll(true, false).Allowed;
 // Hidden when FIFO positions are in use.
-advancedChartActionState.IsVisible = !AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
+advancedChartActionState.IsVisible = !UserSession.Current.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
 break;
 case ChartProperty.ModifyOrder:
 {
@@ -1656,7 +1656,7 @@ advancedChartActionState.Caption = "h_chart.tools.16x16_icon_custom_volume_profi
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_custom_volume_profile_checked.png";
 // Shown only when the volume profile function is present.
 advancedChartActionState.IsChecked = chart.ToolCreator?.CurrentTool != null && chart.ToolCreator.CurrentTool.ToolType == DataCacheToolToolType.CustomVolumeProfile;
-advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE");
+advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE");
 advancedChartActionState.ButtonKey = "chart.tools.VolumeProfile.ToolTip";
 break;
 case DataCacheToolToolType.PriceLabel:
@@ -1846,7 +1846,7 @@ break;
 case CursorMode.OrderEntry:
 advancedChartActionState.MenuKey = "chart.view.orderEntry";
 advancedChartActionState.IsChecked = (bool)chart.TerminalScreens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", false }, { "toolBarType", CursorMode.OrderEntry } });
-advancedChartActionState.IsVisible = !!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("PROTECTIVE_ORDERS");
+advancedChartActionState.IsVisible = !!UserSession.Current.IsFunctionAllowed("PROTECTIVE_ORDERS");
 break;
 case CursorMode.PreviousCloseLine:
 {
@@ -1877,7 +1877,7 @@ advancedChartActionState.MenuKey = "chart.mainlayer.volume";
 advancedChartActionState.IsChecked = chart.VolumeRenderer.Visible;
 // Visible only when FUNCTION_CHART_VOLUME_BARS is absent. The VolumeBars analysis item needs that
 // function, so exactly one of the two is shown.
-advancedChartActionState.IsVisible = !AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
+advancedChartActionState.IsVisible = !UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
 break;
 case CursorMode.TimeGrid:
 advancedChartActionState.MenuKey = "chart.mainlayer.gridTime";
@@ -1914,7 +1914,7 @@ break;
 case CursorMode.Dividends:
 advancedChartActionState.MenuKey = "panel.DividendsCalendar.AdvancedChartDividendsRenderer.DividendPaymentHistory";
 advancedChartActionState.IsChecked = chart.TimeLabelRenderer.Visible;
-advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_DIVIDENDS");
+advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_DIVIDENDS");
 break;
 }
 }
@@ -2162,7 +2162,7 @@ advancedChartActionState.IsEnabled = false;
 break;
 case ChartProperty.NewOrder:
 advancedChartActionState.MenuKey = "panel.neworder";
-advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING");
+advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING");
 break;
 case ChartProperty.TradingTool:
 advancedChartActionState.IsEnabled = chart.HasCorrectData;
@@ -2173,15 +2173,15 @@ advancedChartActionState.IsEnabled = !chart.DragRenderer.IsCalculated;
 break;
 case ChartProperty.AnalyseGroup:
 advancedChartActionState.MenuKey = "chart.view.analyseGroupMenu";
-if (!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC") &&
-!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") &&
-!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") &&
-!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") &&
-!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES") &&
-!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") &&
-!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") &&
-!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VWAP") &&
-!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS"))
+if (!UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC") &&
+!UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") &&
+!UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") &&
+!UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") &&
+!UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES") &&
+!UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") &&
+!UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") &&
+!UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VWAP") &&
+!UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS"))
 {
 advancedChartActionState.IsVisible = false;
 }
@@ -2208,7 +2208,7 @@ else if ((bool)toolbarState[2]) {
 advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
 }
 }
-advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC");
+advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC");
 }
 break;
 case ChartProperty.VolumeProfile:
@@ -2238,7 +2238,7 @@ chart.RightVolumeProfile.Visible && chart.RightVolumeProfile.IsLeftOutOfRange &&
 advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
 }
 }
-advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE");
+advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE");
 break;
 case ChartProperty.VolumeBars:
 advancedChartActionState.MenuKey = "chart.mainlayer.volume";
@@ -2249,7 +2249,7 @@ advancedChartActionState.IsChecked = chart.VolumeRenderer.Visible;
 // The payload is set only while the bars are shown and report no trades.
 if (advancedChartActionState.IsChecked && chart.VolumeRenderer.HasNoTrades)
 advancedChartActionState.Payload = "chart.VolumeBars.NoTradeHostory";
-advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
+advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
 }
 break;
 case ChartProperty.Vwap:
@@ -2260,7 +2260,7 @@ if (chart != null)
 advancedChartActionState.IsChecked = chart.CrosshairRenderer.Visible;
 if (advancedChartActionState.IsChecked && !string.IsNullOrEmpty(chart.CrosshairRenderer.ErrorMessage))
 advancedChartActionState.Payload = chart.CrosshairRenderer.ErrorMessage;
-advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VWAP");
+advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VWAP");
 }
 break;
 case ChartProperty.BarStatistics:
@@ -2274,7 +2274,7 @@ if (chart.OrderRenderer.BarSize.Width > chart.MainWindow.BarWidth)
 advancedChartActionState.Payload = "chart.BarStatistics.IncorrectZoom";
 }
 advancedChartActionState.ButtonKey = "chart.barStatitics.Tooltip";
-advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC");
+advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC");
 }
 break;
 case ChartProperty.Seasonality:
@@ -2311,7 +2311,7 @@ else if ((bool)toolbarState[2])
 advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
 }
 }
-advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES");
+advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES");
 }
 break;
 case ChartProperty.BarPattern:
@@ -2349,7 +2349,7 @@ advancedChartActionState.ButtonKey = "panel.AllPrice.Settings.Tooltip";
 break;
 case ChartProperty.VolumeProfileSettings:
 advancedChartActionState.ButtonKey = "chart.volumeProfile.Settings.Tooltip";
-advancedChartActionState.IsVisible = AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE");
+advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE");
 break;
 case ChartProperty.VwapSettings:
 advancedChartActionState.ButtonKey = "chart.VWAPRenderer.Settings.Tooltip";

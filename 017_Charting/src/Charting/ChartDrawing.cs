@@ -945,7 +945,7 @@ namespace Charting
             // This interpolates between point 1 (0%) and point 0 (100%). For example, a level of
             // 50 with prices 100 and 200 gives 200 + 0.5 * (100 - 200) = 150.
             var price = points[1][1] + fibLevel / 100 * (points[0][1] - points[1][1]);
-            var s = AppHost.AppContext.Instance.AccountData.formatPrice(instrDescr, price);
+            var s = UserSession.Current.formatPrice(instrDescr, price);
             // The formatted price replaces the "%$" placeholder in the level's text.
             return m2.Replace("%$", s);
         }

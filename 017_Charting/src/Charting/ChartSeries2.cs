@@ -469,11 +469,11 @@ namespace Charting
                 {
                     if (this.CashItem_self.Quotes.GetVendorCatalog() != null)
                     {
-                        instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(this.CashItem_self.InstrumentDescription);
+                        instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(this.CashItem_self.InstrumentDescription);
                     }
                     if (instrument == null)
                     {
-                        instrument = ((CalculatorCatalog)AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(this.CashItem_self.InstrumentDescription);
+                        instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(this.CashItem_self.InstrumentDescription);
                     }
                 }
                 Utils.CorrectChartDataPeriod(ref ticks, ref ticks2, this.CashItem_self?.InstrumentDescription, this.CashItem_self, null, false, false);
@@ -702,7 +702,7 @@ namespace Charting
                 bool monthChanged = false;
                 TimeZoneInfo timeZone = AppContext.Instance.GetSettings().GetTimeZone();
                 string timeZoneName = AppContext.Instance.GetSettings().GetTimeZoneName();
-                DataCache dataCache = AppContext.Instance.AccountData.DCache;
+                DataCache dataCache = UserSession.Current.DCache;
                 CashItemSettings settings = Settings;
                 // prevTime starts at the bar before start, so a separator can appear on the first
                 // built bar.

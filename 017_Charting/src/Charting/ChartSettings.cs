@@ -71,7 +71,7 @@ namespace Charting
           // A cluster or profile selection whose function is not allowed is dropped.
           // EnsureSelection then falls back to a one-unit time selection. Returning here skips the
           // notification and the interval update for the rejected value.
-          if (!AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_CLUSTER") && value.GetKind() == SelectionKind.Cluster || !AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE") && value.GetKind() == SelectionKind.Profile)
+          if (!UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_CLUSTER") && value.GetKind() == SelectionKind.Cluster || !UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE") && value.GetKind() == SelectionKind.Profile)
           {
             this.selection = (ChartSelection) null;
             this.EnsureSelection();
@@ -370,7 +370,7 @@ namespace Charting
 
     public void ApplyHistoryInterval(ChartScale descr)
     {
-      DataCache target = this.instrument == null || ((CacheInstrument) this.instrument).DataCache == null ? AppContext.Instance.AccountData.DCache : ((CacheInstrument) this.instrument).DataCache;
+      DataCache target = this.instrument == null || ((CacheInstrument) this.instrument).DataCache == null ? UserSession.Current.DCache : ((CacheInstrument) this.instrument).DataCache;
       DateTime dateTime = AppContext.Instance.GetTradingServer().AdjustDate(this.HistoryStartDate, target, false);
       // When the server cannot adjust the start date, the previous from-date is readjusted
       // instead, and the interval is not applied.

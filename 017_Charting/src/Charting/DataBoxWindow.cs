@@ -390,7 +390,7 @@ namespace Charting
 
             // The Close row becomes a settlement row only for whole-day bars (period divisible by
             // 1440) on futures or options, and only when the account permits that function.
-            bool isDaily = cashItemSeries.CashItem.Period % 1440 == 0 && (this.instrument.InstrType == InstrumentTypeEnum.FUTURES || this.instrument.InstrType == InstrumentTypeEnum.OPTIONS) && AppHost.AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE");
+            bool isDaily = cashItemSeries.CashItem.Period % 1440 == 0 && (this.instrument.InstrType == InstrumentTypeEnum.FUTURES || this.instrument.InstrType == InstrumentTypeEnum.OPTIONS) && UserSession.Current.DCache.Rules.IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE");
             // The label is rewritten only when the state flips, so it is not re-localized on every
             // frame.
             if (isCloseSettlement != isDaily)
@@ -499,7 +499,7 @@ namespace Charting
                             }
 
                             drawItems[item].Value = AppHost.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(val),
-                                AppHost.AppContext.Instance.AccountData.DCache).ToShortDateString();
+                                UserSession.Current.DCache).ToShortDateString();
                             break;
 
                         case InfoWindowItemType.Time:
@@ -510,7 +510,7 @@ namespace Charting
                             }
 
                             drawItems[item].Value = AppHost.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(cashItemSeries.GetTimeExact(barIndex, 0)),
-                                AppHost.AppContext.Instance.AccountData.DCache).ToLongTimeString();
+                                UserSession.Current.DCache).ToLongTimeString();
                             break;
 
                         case InfoWindowItemType.Open:

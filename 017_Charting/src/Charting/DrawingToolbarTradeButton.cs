@@ -20,7 +20,7 @@ namespace Charting
             {
                 AdvancedChartControl chart = renderer?.m_advancedChart;
                 return Position != null && Position.PositionRenderer != null && chart != null
-                    && AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING", null)
+                    && UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING", null)
                     && Position.PositionRenderer.CanPlaceOrder(chart.CurrentAccount, chart.CurrentInstrument);
             }
         }

@@ -85,7 +85,7 @@ namespace Charting
                 }
                 // The user's function rights decide whether protective orders may be changed
                 // and whether prices may be changed from the chart.
-                var rights = AppHost.AppContext.Instance.AccountData;
+                var rights = UserSession.Current;
                 if (order is TradeOrder protectiveOrder && protectiveOrder.IsProtective && !rights.IsFunctionAllowed("PROTECTIVE_ORDERS"))
                 {
                     return false;

@@ -197,7 +197,7 @@ namespace Charting
         {
             if (!Visible)
                 return;
-            if (!AppHost.AppContext.Instance.AccountData.IsFunctionAllowed(global::com.TalnoNor.Trading.RulesSet.FUNCTION_CHART) || m_Chart.CurrentCashItem == null ||
+            if (!UserSession.Current.IsFunctionAllowed(global::com.TalnoNor.Trading.RulesSet.FUNCTION_CHART) || m_Chart.CurrentCashItem == null ||
                 m_Chart.CurrentTimeFrame == null || m_Chart.CurrentCashItem.InstrumentDescription == null)
                 return;
             try
@@ -247,7 +247,7 @@ namespace Charting
                 m_HistoryParams = m_Chart.CreateHistoryParams();
                 m_HistoryParams.StartTicks = new DateTime(1972, 1, 1).Ticks;
                 m_HistoryParams.EndTicks = new DateTime(Utils.ServerTime.Year - 1, 12, 31).Ticks;
-                Charting3.ChartHost item = AppHost.AppContext.Instance.AccountData.GetCashItem(m_Chart.CurrentCashItem.InstrumentDescription, m_Chart.CurrentCashItem.TimeFrame.Period, 0, null, false, m_HistoryParams);
+                Charting3.ChartHost item = UserSession.Current.GetCashItem(m_Chart.CurrentCashItem.InstrumentDescription, m_Chart.CurrentCashItem.TimeFrame.Period, 0, null, false, m_HistoryParams);
                 SetNewCashItem(item);
             }
             catch { }

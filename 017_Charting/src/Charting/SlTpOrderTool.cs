@@ -90,7 +90,7 @@ namespace Charting
                 return trade != null
                    && !Utils.IsRetail()
                    && fte.IsSLOrder
-                   && AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP")
+                   && UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP")
                    && Utils.IsFlowSource(trade)
                    && OrderValidator.isOCO(fte).Allowed
                    && Utils.IsOneOf(fte.OrderType, 10073, 10030);

@@ -146,7 +146,7 @@ namespace Charting
         public static string FormatProfitLoss(TradeItem ordOrPos, double openPrice, double closePrice, double amount)
         {
             bool loadProfitInQuoteCurrency =
-                AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_PL_IN_QUOTE_CURRENCY");
+                UserSession.Current.IsFunctionAllowed("FUNCTION_PL_IN_QUOTE_CURRENCY");
 
             var account = ordOrPos.GetAccount();
             var instrument = ordOrPos.GetInstrument();

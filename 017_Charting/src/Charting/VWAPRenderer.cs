@@ -32,7 +32,7 @@ namespace Charting
                 }
                 // The instrument is resolved before the checks, because Subscribe and the line
                 // refreshes depend on the flags those checks set.
-                instrument = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(ChartSeries.CashItem.InstrumentDescription);
+                instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(ChartSeries.CashItem.InstrumentDescription);
                 CheckAggregationSupport();
                 CheckInstrument();
                 Subscribe();

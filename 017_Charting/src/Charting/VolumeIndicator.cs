@@ -63,7 +63,7 @@ namespace Charting
                 {
                     value.CashItem.backupedModified += IntervalChanged;
                     value.CashItem.QuoteReceived += QuoteReceived;
-                    instrument = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(value.CashItem.InstrumentDescription);
+                    instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(value.CashItem.InstrumentDescription);
                 }
             }
         }
@@ -352,7 +352,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
+            IInstrument instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
 
             if (instrument == null || movingAverageCache.ContainsKey(newLength - 1))
                 return;
@@ -380,7 +380,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
+            IInstrument instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
             int curIndex = cashItemSeries.Count - 1;
 
             // Returns until IntervalChanged has seeded the entry for the last index. Without that
@@ -430,7 +430,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
+            IInstrument instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
 
             // A period equal to or larger than the bar count cannot fill a single window, so the
             // old cache is kept unchanged.

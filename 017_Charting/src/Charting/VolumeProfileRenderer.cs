@@ -118,7 +118,7 @@ namespace Charting
 				{
 					return customStartDate;
 				}
-				DateTime now = AppHost.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.Instance.AccountData.DCache);
+				DateTime now = AppHost.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, UserSession.Current.DCache);
 				DateTime start = startDate;
 				switch (calculatingPeriod)
 				{
@@ -165,7 +165,7 @@ namespace Charting
 				case ChartStyles.DateTimePeriodType.CustomRange:
 					return startDate;
 				}
-				return AppHost.AppContext.Instance.GetSettings().ToServerTime(start, AppHost.AppContext.Instance.AccountData.DCache, false);
+				return AppHost.AppContext.Instance.GetSettings().ToServerTime(start, UserSession.Current.DCache, false);
 			}
 			set
 			{
@@ -185,7 +185,7 @@ namespace Charting
 				{
 					return customEndDate;
 				}
-				DateTime now = AppHost.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, AppHost.AppContext.Instance.AccountData.DCache);
+				DateTime now = AppHost.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, UserSession.Current.DCache);
 				DateTime endOfDay = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
 				DateTime dateTime = endDate;
 				switch (calculatingPeriod)
@@ -225,7 +225,7 @@ namespace Charting
 				case ChartStyles.DateTimePeriodType.CustomRange:
 					return endDate;
 				}
-				return AppHost.AppContext.Instance.GetSettings().ToServerTime(dateTime, AppHost.AppContext.Instance.AccountData.DCache, false);
+				return AppHost.AppContext.Instance.GetSettings().ToServerTime(dateTime, UserSession.Current.DCache, false);
 			}
 			set
 			{
@@ -413,8 +413,8 @@ namespace Charting
 				}
 				// Bar times are converted to server time to compare them with StartDate and
 				// EndDate.
-				DateTime firstTime = AppHost.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.First().Time), AppHost.AppContext.Instance.AccountData.DCache, false);
-				DateTime lastTime = AppHost.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.Last().Time), AppHost.AppContext.Instance.AccountData.DCache, false);
+				DateTime firstTime = AppHost.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.First().Time), UserSession.Current.DCache, false);
+				DateTime lastTime = AppHost.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.Last().Time), UserSession.Current.DCache, false);
 				return StartDate > lastTime || EndDate < firstTime;
 			}
 		}
@@ -1086,7 +1086,7 @@ namespace Charting
 				TradeHistory.QuoteCache subscription = DataSource.Quotes;
 				if (((subscription != null) ? subscription.GetVendorCatalog() : null) != null)
 				{
-					result = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(DataSource.InstrumentDescription);
+					result = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(DataSource.InstrumentDescription);
 				}
 			}
 			return result;

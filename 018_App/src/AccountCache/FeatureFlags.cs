@@ -10,7 +10,7 @@ namespace AccountCache {
         /// </summary>
         public static bool IsAccountLinkedWorkspace =>
             (
-                AppContext.Instance.AccountData.HasFeatureFlag("ACCOUNT_LINKED_WORKSPACE")) || (LinkedWorkspaceOverride);
+                global::Charting.UserSession.Current.HasFeatureFlag("ACCOUNT_LINKED_WORKSPACE")) || (LinkedWorkspaceOverride);
 
         public static bool LinkedWorkspaceOverride {
             get => linkedWorkspaceOverride;

@@ -245,7 +245,7 @@ namespace AlertManagement
         {
             string text;
             bool flag = false;
-            InstrumentDescription instrumentDescriptionByID = hv.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByIds(alertMessage.InstrumentId, alertMessage.RouteId)?.InstrumentDescription;
+            InstrumentDescription instrumentDescriptionByID = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByIds(alertMessage.InstrumentId, alertMessage.RouteId)?.InstrumentDescription;
             if (instrumentDescriptionByID != null)
             {
                 InstrumentAlert instrumentAlert = new InstrumentAlert(alertMessage.AlertId, instrumentDescriptionByID);
@@ -529,7 +529,7 @@ namespace AlertManagement
         public void SendCreateRequest(InstrumentAlert instrumentAlert)
         {
             CreateAlertRequest request = new CreateAlertRequest(instrumentAlert.AccountId, new AlertMessage(instrumentAlert));
-            hv.AppContext.Instance.AccountData.DCache.SendToVendor(request);
+            global::Charting.UserSession.Current.DCache.SendToVendor(request);
         }
 
         /// <summary>
@@ -545,12 +545,12 @@ namespace AlertManagement
             instrumentAlert.Value = value;
             instrumentAlert.AccountId = account.AccountId;
             CreateAlertRequest request = new CreateAlertRequest(instrumentAlert.AccountId, new AlertMessage(instrumentAlert));
-            hv.AppContext.Instance.AccountData.DCache.SendToVendor(request);
+            global::Charting.UserSession.Current.DCache.SendToVendor(request);
         }
         public void SendModifyRequest(InstrumentAlert instrumentAlert)
         {
             ModifyAlertRequest request = new ModifyAlertRequest(instrumentAlert.AccountId, new AlertMessage(instrumentAlert));
-            hv.AppContext.Instance.AccountData.DCache.SendToVendor(request);
+            global::Charting.UserSession.Current.DCache.SendToVendor(request);
         }
 
         /// <summary>
@@ -564,14 +564,14 @@ namespace AlertManagement
             instrumentAlert2.Value = value;
             instrumentAlert2.MessageText = null;
             ModifyAlertRequest request = new ModifyAlertRequest(instrumentAlert2.AccountId, new AlertMessage(instrumentAlert2));
-            hv.AppContext.Instance.AccountData.DCache.SendToVendor(request);
+            global::Charting.UserSession.Current.DCache.SendToVendor(request);
             // True once the server's reply sequence to the request is complete.
             return request.IsLast;
         }
         public void SendCommand(long alertId, string accountId, AlertCommand command)
         {
             AlertCommandRequest request = new AlertCommandRequest(accountId, alertId, command);
-            hv.AppContext.Instance.AccountData.DCache.SendToVendor(request);
+            global::Charting.UserSession.Current.DCache.SendToVendor(request);
         }
         /// <summary>
         /// Falls back to the first watchlist instrument when the default description gives no

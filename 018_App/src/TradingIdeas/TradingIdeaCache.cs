@@ -135,7 +135,7 @@ namespace TradingIdeas
         {
             get
             {
-                string login = hv.AppContext.Instance.AccountData.GetCurrentUser().Login;
+                string login = global::Charting.UserSession.Current.GetCurrentUser().Login;
                 return Strategies.Where(s => s.Title == login);
             }
         }
@@ -765,13 +765,13 @@ namespace TradingIdeas
                 return;
             }
             SignalTicket args = new SignalTicket(new List<TicketLine>() { new TicketLine("Trading ideas") }, text, signalId, false);
-            hv.AppContext.Instance.AccountData.vmq(args);
+            global::Charting.UserSession.Current.vmq(args);
         }
 
         private void ShowRefusedTicket(List<TicketLine> text)
         {
             SignalTicket args = new SignalTicket(new List<TicketLine>() { new TicketLine("Refused") }, text, -1, true);
-            hv.AppContext.Instance.AccountData.vmq(args);
+            global::Charting.UserSession.Current.vmq(args);
         }
     }
 }

@@ -36,7 +36,7 @@ namespace TradingIdeas
         /// </summary>
         public TradingSignal GetLatestVersion()
         {
-            return hv.AppContext.Instance.AccountData.DCache?.quoteCache?.GetSignal(Id) ?? this;
+            return global::Charting.UserSession.Current.DCache?.quoteCache?.GetSignal(Id) ?? this;
         }
     }
 }

@@ -33,7 +33,7 @@ namespace TradingIdeas
         /// <summary>
         /// Разрешен ли аналитикам писать идеи
         /// </summary>
-        public static bool IsTradingIdeasAnalystEnabled => hv.AppContext.Instance.AccountData.HasFeatureFlag("FUNCTION_TRADING_IDEAS_ANALYST");
+        public static bool IsTradingIdeasAnalystEnabled => global::Charting.UserSession.Current.HasFeatureFlag("FUNCTION_TRADING_IDEAS_ANALYST");
 
         /// <summary>
         /// Проверяет, есть ли расширение переданного пути в списке поддерживаемых UGO расширений файлов
@@ -103,7 +103,7 @@ namespace TradingIdeas
                                                                     priceText, // трейлинг стоп
                                                                     account != null
                                                                         ? account.AccountLogin
-                                                                        : hv.AppContext.Instance.AccountData.GetCurrentUser().Account
+                                                                        : global::Charting.UserSession.Current.GetCurrentUser().Account
                                                                             .AccountLogin, signal.Instrument,
                                                                     signal.ProductTypeOverride.HasValue
                                                                         ? signal.ProductTypeOverride.Value
@@ -455,7 +455,7 @@ namespace TradingIdeas
                 // caller has not suppressed it.
                 if (!dontSendMessageToVendor && !IsNotSeen)
                     // Отправляем сообщение, только если сигнал только что был просмотрен.
-                    hv.AppContext.Instance.AccountData.DCache.quoteCache.SendSignalCancellation(this);
+                    global::Charting.UserSession.Current.DCache.quoteCache.SendSignalCancellation(this);
             }
         }
 
@@ -514,7 +514,7 @@ namespace TradingIdeas
             protected set => strategyName = value;
         }
 
-        public TradingIdea StrategyInfo => hv.AppContext.Instance.AccountData.DCache.quoteCache.GetStrategy(StrategyId);
+        public TradingIdea StrategyInfo => global::Charting.UserSession.Current.DCache.quoteCache.GetStrategy(StrategyId);
 
         /// <summary>
         /// Торговый счет трейдера
@@ -544,7 +544,7 @@ namespace TradingIdeas
 
         public virtual int LifetimeMinutes { get => lifetimeMinutes; protected set => lifetimeMinutes = value; }
 
-        public ProtectiveOrder TradableInfo => hv.AppContext.Instance.AccountData.DCache.quoteCache.GetOrder(Id);
+        public ProtectiveOrder TradableInfo => global::Charting.UserSession.Current.DCache.quoteCache.GetOrder(Id);
 
         /// <summary>
         /// Код портфеля
@@ -645,7 +645,7 @@ namespace TradingIdeas
         /// <returns></returns>
         public async Task<bool> UpdateFromMessage(SignalMessage msg, bool isNewSignal)
         {
-            var route = hv.AppContext.Instance.AccountData.DCache.RouteCache.FindRouteById(msg.type);
+            var route = global::Charting.UserSession.Current.DCache.RouteCache.FindRouteById(msg.type);
 
             // An unknown route aborts the update before any field is touched, so the signal keeps
             // its previous values.
@@ -711,7 +711,7 @@ namespace TradingIdeas
 
         public async Task ResolveInstrument()
         {
-            var cache = hv.AppContext.Instance.AccountData.DCache;
+            var cache = global::Charting.UserSession.Current.DCache;
 
             // Resolution runs only when tradableKey parses as a long; otherwise Instrument keeps
             // its current value.

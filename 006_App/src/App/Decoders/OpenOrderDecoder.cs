@@ -303,7 +303,7 @@ namespace App.Decoders
 				{
 					// Without a last amount the whole quantity is treated as the remainder.
 					double remainingAmount = message.LastAmount.HasValue ? message.LastAmount.Value : message.Quantity;
-					OrderTypes.ProtectiveOrder order = global::Trading.Core.AppContext.Instance.AccountData.DCache.OpenOrdersCache.FindOrder(message.OrderNumber.ToString());
+					OrderTypes.ProtectiveOrder order = global::Charting.UserSession.Current.DCache.OpenOrdersCache.FindOrder(message.OrderNumber.ToString());
 					if (order != null)
 					{
 						// If the order is not in the cache, the executed amount stays zero and the

@@ -157,7 +157,7 @@ namespace ScriptAgent.Core {
             Task.WaitAll(pendingTasks.ToArray());
             // The agent's data cache is its own session's (logged in with the saved connection): the run waits for it
             // within the same five minutes.
-            return TradeHistory.ThreadRunner.PollUntil(1000, timeOutInMinutes * 60, false, () => Core2.AppContext.Instance.AccountData.IsReady);
+            return TradeHistory.ThreadRunner.PollUntil(1000, timeOutInMinutes * 60, false, () => global::Charting.UserSession.Current.IsReady);
         }
 
         /// <summary>
@@ -334,7 +334,7 @@ namespace ScriptAgent.Core {
                     // The task is recorded so WaitForDataCache waits for it. Data that is not a
                     // string is passed as null.
                     at.AddPendingTask(Task.Factory.StartNew(() => {
-                        Charting.AppContext.Instance.AccountData.DCache.__nacfd38aef54d6ac262a2379b(
+                        global::Charting.UserSession.Current.DCache.__nacfd38aef54d6ac262a2379b(
                             intEnum.Value, inputMsg.Data as string);
                     }));
                     break;

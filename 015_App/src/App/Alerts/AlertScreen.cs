@@ -406,7 +406,7 @@ namespace App.Alerts
         /// </summary>
         private void OnExpirationChanged()
         {
-            alert.Expiration = AppContext.Instance.GetSettings().ToServerTime(expirationPicker.ToValue, AppContext.Instance.AccountData.DCache, false);
+            alert.Expiration = AppContext.Instance.GetSettings().ToServerTime(expirationPicker.ToValue, global::Charting.UserSession.Current.DCache, false);
             ValidateAlert();
         }
 
@@ -644,7 +644,7 @@ namespace App.Alerts
 
             expirationLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.Expiration");
             expirationPicker.MinDate = expirationPicker.ToMinDate = Utils.GetMinDate();
-            expirationPicker.ToValue = AppContext.Instance.GetSettings().ToLocalTime(alert.Expiration, AppContext.Instance.AccountData.DCache);
+            expirationPicker.ToValue = AppContext.Instance.GetSettings().ToLocalTime(alert.Expiration, global::Charting.UserSession.Current.DCache);
 
             afterExecuteLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute");
             ComboBoxHelper.FillEnum<AlertAfterExecuteAction>(afterExecuteCombobox, InstrumentAlert.GetAfterExecutionStr);
@@ -672,7 +672,7 @@ namespace App.Alerts
                 return;
             }
 
-            AccountsCache accountsCache = AppContext.Instance.AccountData.GetAccountCache();
+            AccountsCache accountsCache = global::Charting.UserSession.Current.GetAccountCache();
             bool isEnabled = AccountDetailsPanel.IsAccountLinking;
             Account alertAccount = null;
 
@@ -691,7 +691,7 @@ namespace App.Alerts
 
             // With account linking on and an account found, only the linked group is offered.
             // Otherwise the cache's account list is used.
-            List<Account> accounts = isEnabled && alertAccount != null ? AppContext.Instance.AccountData.GetAccountSelection().GetLinkedAccounts().ToList() : accountsCache.GetFilteredAccounts(false, true, false);
+            List<Account> accounts = isEnabled && alertAccount != null ? global::Charting.UserSession.Current.GetAccountSelection().GetLinkedAccounts().ToList() : accountsCache.GetFilteredAccounts(false, true, false);
 
             if (alertAccount == null)
             {
@@ -728,7 +728,7 @@ namespace App.Alerts
             }
             else if (AccountDetailsPanel.IsAccountLinking)
             {
-                someAccounts = AppContext.Instance.AccountData.GetAccountCache().AccountCount > 1;
+                someAccounts = global::Charting.UserSession.Current.GetAccountCache().AccountCount > 1;
             }
             else
             {
@@ -1024,7 +1024,7 @@ namespace App.Alerts
 
                         if (isSetValue)
                         {
-                            AccountsCache accountsCache = AppContext.Instance.AccountData.GetAccountCache();
+                            AccountsCache accountsCache = global::Charting.UserSession.Current.GetAccountCache();
                             Account account = accountsCache.GetAccountById(alert.AccountId) ?? com.TalnoNor.Trading.cache.Account.GetDefaultAccout();
                             double value = InstrumentAlert.GetValueByType(alert.Instrument, account, alert.Settings.GetAlertType());
 

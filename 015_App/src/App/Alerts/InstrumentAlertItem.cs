@@ -33,7 +33,7 @@ namespace App.Alerts
             // The login is resolved once here and cached, so the Account column keeps showing this
             // value even if the account cache changes later; an unknown account shows an empty
             // string.
-            Account account = ((alert != null) ? AppContext.Instance.AccountData.GetAccountCache().FindAccount(alert.AccountId) : null);
+            Account account = ((alert != null) ? global::Charting.UserSession.Current.GetAccountCache().FindAccount(alert.AccountId) : null);
             accountLogin = account?.AccountLogin ?? string.Empty;
         }
 

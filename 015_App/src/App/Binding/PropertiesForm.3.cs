@@ -389,7 +389,7 @@ namespace App.Binding
 				}
 				else
 				{
-					((AdvancedDateTimePicker)control).Value = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.GetSettings().ToLocalTime(new DateTime((long)((double)prop.Value)), __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.AccountData.DCache);
+					((AdvancedDateTimePicker)control).Value = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.GetSettings().ToLocalTime(new DateTime((long)((double)prop.Value)), global::Charting.UserSession.Current.DCache);
 				}
 				control.Font = ThemeManager.GetInstance().GetFonts().GetControlFont();
 				((AdvancedDateTimePicker)control).ValueChanged += new EventHandler(HandleDateRangeChanged);
@@ -652,7 +652,7 @@ namespace App.Binding
 				if (prop.Value != null)
 				{
 					InstrumentDescription description = prop.Value as InstrumentDescription;
-					instrument = ((IInstrumentCache)__nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(description);
+					instrument = ((IInstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(description);
 				}
 				flag = instrument == null;
 				((InstrumentPicker)control).SelectInstrumentInternalAsync(instrument, false);
@@ -672,7 +672,7 @@ namespace App.Binding
 				{
 					foreach (InstrumentDescription description in descriptions)
 					{
-						Instrument instrument = ((IInstrumentCache)__nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(description);
+						Instrument instrument = ((IInstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(description);
 						if (instrument != null)
 						{
 							instruments.Add(instrument);
@@ -697,7 +697,7 @@ namespace App.Binding
 				};
 				Account account = null;
 				string accountId = prop.Value as string;
-				DataCache cache = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.AccountData.DCache; // (the session's data cache, as :374 reads it)
+				DataCache cache = global::Charting.UserSession.Current.DCache; // (the session's data cache, as :374 reads it)
 				if (!string.IsNullOrEmpty(accountId))
 				{
 					account = cache.AccountCache.FindAccount(prop.Value.ToString());
@@ -717,7 +717,7 @@ namespace App.Binding
 				AccountValue accountValue = prop.Value as AccountValue;
 				if (!string.IsNullOrEmpty(accountValue.AccountId))
 				{
-					account = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.AccountData.GetAccounts().FindAccount(accountValue.AccountId);
+					account = global::Charting.UserSession.Current.GetAccounts().FindAccount(accountValue.AccountId);
 				}
 				valueControl.SetAccount(account, accountValue.SelectedValue);
 				if (account != null)

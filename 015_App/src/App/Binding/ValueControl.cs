@@ -110,7 +110,7 @@ namespace App.Binding
             try
             {
                 accountList.Items.Clear();
-                foreach (Account account in Core2.AppContext.Instance.AccountData.GetAccountCache().GetAccounts())
+                foreach (Account account in global::Charting.UserSession.Current.GetAccountCache().GetAccounts())
                 {
                     accountList.Items.Add(account);
                 }

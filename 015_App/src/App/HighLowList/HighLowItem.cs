@@ -76,7 +76,7 @@ namespace App.HighLowList
                     // conversion applied below.
                     if (SessionSettings is null)
                         return highLow.Time.TimeOfDay.ToString();
-                    return SessionSettings.ToLocalTime(highLow.Time, Core2.AppContext.Instance?.AccountData?.DCache).ToString();
+                    return SessionSettings.ToLocalTime(highLow.Time, global::Charting.UserSession.Current?.DCache).ToString();
 
                 case 5: return Utils.FormatVolume((double)value, value.ToString(), com.TalnoNor.Trading.util.Utils.AbbreviateVolumes);
 

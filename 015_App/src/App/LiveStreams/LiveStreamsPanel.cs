@@ -43,7 +43,7 @@ namespace App.LiveStreams
 		{
 			get
 			{
-				return AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_VIDEO");
+				return global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_VIDEO");
 			}
 		}
 

@@ -527,8 +527,8 @@ namespace App.ModelCards {
             // subscribe to any model changes
             if (Core != null)
             {
-                Core.AccountData.__n107683b3f1dcc97a8d824810().__ned3808d3b4579f9134904df3(OnModelRemoved); // model removed
-                Core.AccountData.__n107683b3f1dcc97a8d824810().__n93847a626f94f2c209cb058b(OnModelAddedOrUpdated); // model added or updated
+                global::Charting.UserSession.Current.__n107683b3f1dcc97a8d824810().__ned3808d3b4579f9134904df3(OnModelRemoved); // model removed
+                global::Charting.UserSession.Current.__n107683b3f1dcc97a8d824810().__n93847a626f94f2c209cb058b(OnModelAddedOrUpdated); // model added or updated
             }
         }
 
@@ -561,7 +561,7 @@ namespace App.ModelCards {
             if (string.IsNullOrEmpty(name))
                 return;
 
-            var portfolioSystemId = this.Core.AccountData.DCache?.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
+            var portfolioSystemId = global::Charting.UserSession.Current.DCache?.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
             if (!portfolioSystemId.HasValue)
             {
                 OrderEntry2.AdvancedMessageBox.ShowErrorDialog("Can't create model. Reason: can't find assigned portfolio system", null);
@@ -573,7 +573,7 @@ namespace App.ModelCards {
             await
                 System.Threading.Tasks.Task.Run(() =>
                 {
-                    this.Core.AccountData.DCache?.__n8cbe0d8a635fd93d84e78380(createNewModelRequest);
+                    global::Charting.UserSession.Current.DCache?.__n8cbe0d8a635fd93d84e78380(createNewModelRequest);
                 }).ConfigureAwait(true);
 
             if (!((Connection.IBrokerResponseCase)createNewModelRequest).__n7a594db07c72151fd93b0730())
@@ -595,11 +595,11 @@ namespace App.ModelCards {
             if (!((cardModel as CardModel)?.awqv is GroupAccount modelCard))
                 return;
 
-            var portfolioSystemId = Core.AccountData.DCache.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
+            var portfolioSystemId = global::Charting.UserSession.Current.DCache.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
             if (!portfolioSystemId.HasValue)
                 return;
             var deleteModelRequest = new Connection.ModelSelectionRequest(portfolioSystemId.Value, modelCard.PortfolioId);
-            Core.AccountData.DCache?.__n8cbe0d8a635fd93d84e78380(deleteModelRequest);
+            global::Charting.UserSession.Current.DCache?.__n8cbe0d8a635fd93d84e78380(deleteModelRequest);
         }
 
         public override void ThemeChanged()
@@ -630,7 +630,7 @@ namespace App.ModelCards {
         public override void populate()
         {
             base.populate();
-            var dCache = this.Core.AccountData.DCache;
+            var dCache = global::Charting.UserSession.Current.DCache;
             if (dCache is null)
                 return;
 
@@ -656,8 +656,8 @@ namespace App.ModelCards {
             // unsubscribe from all subscriptions
             if (Core != null)
             {
-                Core.AccountData.__n107683b3f1dcc97a8d824810().__nad271863b0b65b6fc888cd20(OnModelRemoved);
-                Core.AccountData.__n107683b3f1dcc97a8d824810().__n8f8a211f80986938d211263e(OnModelAddedOrUpdated);
+                global::Charting.UserSession.Current.__n107683b3f1dcc97a8d824810().__nad271863b0b65b6fc888cd20(OnModelRemoved);
+                global::Charting.UserSession.Current.__n107683b3f1dcc97a8d824810().__n8f8a211f80986938d211263e(OnModelAddedOrUpdated);
             }
             if (this.cardsListControl != null)
             {

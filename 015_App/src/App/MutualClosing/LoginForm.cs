@@ -30,7 +30,7 @@ public class LoginForm : Form, CellBase
         {
             connections = connList;
             connections.RemoveTesterRoute();
-            if (connections.ActiveConnections.Count == 0 && connections.Count > 0 && !Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_MULTI_CONNECTION", null))
+            if (connections.ActiveConnections.Count == 0 && connections.Count > 0 && !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MULTI_CONNECTION", null))
             {
                 connections.ActiveConnections.Add((TradingAccount)connections.Connections[0]);
             }

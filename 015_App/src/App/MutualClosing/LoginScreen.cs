@@ -969,7 +969,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		string text = string.Empty;
 		// This polls every 500 ms until account data is loaded. It only ends early on cancel, so
 		// without data or a cancel it never returns.
-		while (!Core2.AppContext.Instance.AccountData.IsReady)
+		while (!global::Charting.UserSession.Current.IsReady)
 		{
 			if (cancelRequested)
 			{

@@ -31,7 +31,7 @@ namespace App.MutualClosing
 			/// </summary>
 			public void OpenIfPermitted()
 			{
-				bool hh = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING", (Account)null);
+				bool hh = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING", (Account)null);
 				if (hh == false)
 				{
 					OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("Trade operations is not allowed for your account"), "Authentication error", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
@@ -294,7 +294,7 @@ namespace App.MutualClosing
 
 				// Only the first position's account is checked for the permission. The loop above
 				// has already confirmed that both positions share that account id.
-				if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_PARTIAL_CLOSE", ((Position)list[0]).GetAccount()))
+				if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PARTIAL_CLOSE", ((Position)list[0]).GetAccount()))
 				{
 					return buy && sell;
 				}

@@ -69,7 +69,7 @@ namespace App.PanelAccess
 				// Beyond the accounts rule, these panels need more than one account or a super
 				// role, and both are read from the current session's user and role, not from the
 				// user argument.
-				return ((Rules.isAllowedRule("FUNCTION_ACCOUNTS", user) && (ApplicationContext.Instance.AccountData.GetCurrentUser().Accounts.Count > 1 || ApplicationContext.Instance.AccountData.GetCurrentUser().IsRoleBroker())) ? PanelMode.Allowed : PanelMode.Denied);
+				return ((Rules.isAllowedRule("FUNCTION_ACCOUNTS", user) && (global::Charting.UserSession.Current.GetCurrentUser().Accounts.Count > 1 || global::Charting.UserSession.Current.GetCurrentUser().IsRoleBroker())) ? PanelMode.Allowed : PanelMode.Denied);
 			case "ASSET_BALANCES_PANEL":
 				return (Rules.isAllowedRule("FUNCTION_ACCOUNTS", user) ? PanelMode.Allowed : PanelMode.Denied);
 			case "CHARTPANEL":
@@ -79,13 +79,13 @@ namespace App.PanelAccess
 			case "NAME_ADVANCED_ORDER_ENTRY_PANEL":
 				// A disabled protective-orders feature denies this panel before any rule is
 				// checked, even for users holding trading rights.
-				if (ApplicationContext.Instance.AccountData.isFeatureDisabled("PROTECTIVE_ORDERS"))
+				if (global::Charting.UserSession.Current.isFeatureDisabled("PROTECTIVE_ORDERS"))
 				{
 					return PanelMode.Denied;
 				}
 				// Either the trading rule for this user or the positions-admin grant on the
 				// session is enough; only lacking both denies.
-				if (!Rules.isAllowedRule("FUNCTION_TRADING", user) && !ApplicationContext.Instance.AccountData.isGranted("FUNCTION_POSITIONSADMIN", null))
+				if (!Rules.isAllowedRule("FUNCTION_TRADING", user) && !global::Charting.UserSession.Current.isGranted("FUNCTION_POSITIONSADMIN", null))
 				{
 					return PanelMode.Denied;
 				}

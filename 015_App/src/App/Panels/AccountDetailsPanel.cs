@@ -84,7 +84,7 @@ namespace App.Panels {
         public override bool ShowToolBar{get => base.ShowToolBar;set{panel3.Visible = base.ShowToolBar = value;}}
         #region Public methods
 
-        private bool IsAccountsInfoBlockVisible => AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_EXT_RISK", AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser());
+        private bool IsAccountsInfoBlockVisible => global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_EXT_RISK", global::Charting.UserSession.Current.DCache.GetUsers().GetCurrentUser());
 
         public static bool IsAccountLinking {
             get {
@@ -632,7 +632,7 @@ namespace App.Panels {
                 return;
             // Only a multi-account session without a selector depends on the core's current
             // account. With a selector, the user's choice stays.
-            if (AppContext.Instance.AccountData.GetAccountCache().HasMultipleAccounts() && selectAccount == null)
+            if (global::Charting.UserSession.Current.GetAccountCache().HasMultipleAccounts() && selectAccount == null)
             {
                 needUpdateValues = true;
             }
@@ -662,7 +662,7 @@ namespace App.Panels {
         {
             if (accItem != null && selectAccount != null)
             {
-                var acc = AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(accItem);
+                var acc = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(accItem);
                 // If the login is not among the selectable accounts, the first selectable account
                 // is chosen instead, so the panel never keeps a stale selection.
                 if (acc != null && selectAccount.AccountLookup.Items.Contains(acc))
@@ -698,7 +698,7 @@ namespace App.Panels {
             // Order matters. The balance subscription moves to the new account first, and the rows
             // are rebuilt before the toolbar reads them.
             UpdateAccountCurrenciesAndItems(GetAccount());
-            LoadSelectedAccountItems(anyj, mQuoteSettings, AppContext.Instance.AccountData, selectAccount.SelectedAccounts, out mCurrentAccountGroupAccount);
+            LoadSelectedAccountItems(anyj, mQuoteSettings, global::Charting.UserSession.Current, selectAccount.SelectedAccounts, out mCurrentAccountGroupAccount);
             populateToolBar();
             // No linking broadcast while the selector fills itself, so loading the list does not
             // change the other windows.
@@ -768,7 +768,7 @@ namespace App.Panels {
                     }
                     // Starts on the session's default asset. The first name alphabetically is used
                     // only when the session has no cache.
-                    nameAsset = AppContext.Instance.AccountData != null && AppContext.Instance.AccountData.DCache != null ? AppContext.Instance.AccountData.DCache.BaseCurrency : assetBalance[0].Asset.Name;
+                    nameAsset = global::Charting.UserSession.Current != null && global::Charting.UserSession.Current.DCache != null ? global::Charting.UserSession.Current.DCache.BaseCurrency : assetBalance[0].Asset.Name;
                 }
                 else
                 {
@@ -777,7 +777,7 @@ namespace App.Panels {
 
                 // An empty name still goes through GetAsset. Whatever comes back, including null,
                 // is handled by the SelectedAsset setter.
-                SelectedAsset = AppContext.Instance.AccountData.DCache.FindAssetByName(nameAsset);
+                SelectedAsset = global::Charting.UserSession.Current.DCache.FindAssetByName(nameAsset);
 
                 if (isShowComboBoxData || selectAccount != null)
                 {
@@ -878,7 +878,7 @@ namespace App.Panels {
             mAccount = account;
             // With linking on, the shown account is registered with the linkable-account service.
             if (IsAccountLinking) {
-                AppContext.Instance.AccountData.GetAccountCache().SubscribeToLinkableAccountService(mAccount);
+                global::Charting.UserSession.Current.GetAccountCache().SubscribeToLinkableAccountService(mAccount);
             }
             if (mAccount != null) {
                 mAccount.OnReinitializeAssetBalance += OnAssetBalanceReinitialized;
@@ -1038,7 +1038,7 @@ namespace App.Panels {
                         var id = CreateCompositeId(key, instrumentGroupRiskPlanItem.GetRouteId(), instrumentGroupRiskPlanItem.IsSuperGroup(), instrumentGroupRiskPlanItem.GetInstrumentGroupId(), riskPlanItem.Key);
 
                         var productType = riskPlanItem.Key;
-                        var headerPrefix = AppContext.Instance.AccountData.DCache.GetInstrumentGroupCache().GetRow(instrumentGroupRiskPlanItem.GetInstrumentGroupId())?.Name;
+                        var headerPrefix = global::Charting.UserSession.Current.DCache.GetInstrumentGroupCache().GetRow(instrumentGroupRiskPlanItem.GetInstrumentGroupId())?.Name;
                         var headerPostfix = productType != UnknownProductType ? global::Charting.Localization2.Translate("ProductType." + productType.ToString()) : null;
 
                         items.Add(new VerticalPanelDataProviderItem
@@ -1167,7 +1167,7 @@ namespace App.Panels {
                     // When the current user may not see results but the account allows the
                     // display-results function, dynamic and buying-power fields show N/A. Fixed
                     // numeric columns were already returned above, so this does not affect them.
-                    if (!Utils.IsPrivilegedUser(AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser()) && AppContext.Instance.AccountData.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].GetCurrentAccount()) /* the data cache's rules (AccountFees in the other rendering) */)
+                    if (!Utils.IsPrivilegedUser(global::Charting.UserSession.Current.DCache.GetUsers().GetCurrentUser()) && global::Charting.UserSession.Current.DCache.Rules.IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].GetCurrentAccount()) /* the data cache's rules (AccountFees in the other rendering) */)
                     {
                         return global::Charting.Localization2.Translate("general.N_A");
                     }
@@ -1429,7 +1429,7 @@ namespace App.Panels {
                     // Otherwise they use the asset of the current balance.
                     if (maxPosValue.PositionValueCurrencyId.HasValue)
                     {
-                        asset = AppContext.Instance.AccountData.DCache.FindAsset(maxPosValue.PositionValueCurrencyId.Value);
+                        asset = global::Charting.UserSession.Current.DCache.FindAsset(maxPosValue.PositionValueCurrencyId.Value);
                     }
                 }
 
@@ -1920,7 +1920,7 @@ namespace App.Panels {
 
                     selectAccount.RefreshTooltip();
 
-                    var primaryAccount = AppContext.Instance.AccountData.DCache.GetUsers().GetCurrentUser().Account; // the session user's primary account
+                    var primaryAccount = global::Charting.UserSession.Current.DCache.GetUsers().GetCurrentUser().Account; // the session user's primary account
                     selectAccount.PopulateUsers(primaryAccount.AccountLogin, true);
                     AccountListBoxes.Clear();
                     AccountListBoxes.Add(selectAccount.AccountLookup);
@@ -2095,7 +2095,7 @@ namespace App.Panels {
         {
             if (!isPopulateToolBar && toolStripComboBoxAsset.SelectedItem is Utils.ComboItem && ((Utils.ComboItem)toolStripComboBoxAsset.SelectedItem).value is string)
             {
-                SelectedAsset = AppContext.Instance.AccountData.DCache.FindAssetByName((string)((Utils.ComboItem)toolStripComboBoxAsset.SelectedItem).value);
+                SelectedAsset = global::Charting.UserSession.Current.DCache.FindAssetByName((string)((Utils.ComboItem)toolStripComboBoxAsset.SelectedItem).value);
             }
         }
 
@@ -2203,7 +2203,7 @@ namespace App.Panels {
             // Both are cleared after use, so they are applied only once.
             if (string.IsNullOrEmpty(mAccountLoginSelected))
             {
-                link = AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
+                link = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
             }
             else
             {
@@ -2221,7 +2221,7 @@ namespace App.Panels {
             {
                 if (global::Charting.UserSession.Current?.DCache?.GetUsers().GetCurrentUser() != null)
                 {
-                    var acc = AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount();
+                    var acc = global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount();
                     if (acc.assetBalanceDefault != null)
                     {
                         var accountDetailCur = new AccountRow(acc, FeatureToggles.CurrentSessionSettings, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);

@@ -638,7 +638,7 @@ namespace App.Panels
         {
             // Converts the report time to local time through the session settings. It runs on the
             // export worker thread.
-            return Core2.AppContext.Instance.GetSettings().ToLocalTime(time, Core2.AppContext.Instance.AccountData.DCache).ToString();
+            return Core2.AppContext.Instance.GetSettings().ToLocalTime(time, global::Charting.UserSession.Current.DCache).ToString();
         }
 
         private static string FormatValue(double value)
@@ -770,7 +770,7 @@ namespace App.Panels
                     // Prefers the session's base currency as the default asset and falls back to
                     // the first asset by name. If that name is not in the list, the index falls
                     // back to 0, which is "All".
-                    string defaultAsset = Core2.AppContext.Instance.AccountData != null && Core2.AppContext.Instance.AccountData.DCache != null ? Core2.AppContext.Instance.AccountData.DCache.BaseCurrency : assets[0].Asset.Name;
+                    string defaultAsset = global::Charting.UserSession.Current != null && global::Charting.UserSession.Current.DCache != null ? global::Charting.UserSession.Current.DCache.BaseCurrency : assets[0].Asset.Name;
                     if (comboBox != null && comboBox.Items.Count > 0)
                     {
                         ComboBoxHelper.SelectItem(comboBox, defaultAsset);
@@ -836,7 +836,7 @@ namespace App.Panels
         {
             // Skips the reload entirely while the session does not allow requests. In that case no
             // loading overlay is shown.
-            if (!Core2.AppContext.Instance.AccountData.IsRequestAllowed())
+            if (!global::Charting.UserSession.Current.IsRequestAllowed())
             {
                 return;
             }
@@ -909,7 +909,7 @@ namespace App.Panels
 
         public override void populate()
         {
-            if (!Application.AccountData.IsRequestAllowed())
+            if (!global::Charting.UserSession.Current.IsRequestAllowed())
             {
                 return;
             }
@@ -949,8 +949,8 @@ namespace App.Panels
             // Combines non-demo accounts and liquidity pools, then keeps only objects that are
             // Accounts (every account this server sends is a trading one: its AccountType names
             // currency and fund kinds only).
-            List<object> baseAccounts = new List<object>(Application.AccountData.GetAccountCache().GetFilteredAccounts(true, true, false));
-            baseAccounts.AddRange(Application.AccountData.GetServerObjectsCache().GetLiquidityPools());
+            List<object> baseAccounts = new List<object>(global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(true, true, false));
+            baseAccounts.AddRange(global::Charting.UserSession.Current.GetServerObjectsCache().GetLiquidityPools());
             List<Account> loolupAccounts = new List<Account>();
             foreach (object baseAccount in baseAccounts)
             {
@@ -1099,7 +1099,7 @@ namespace App.Panels
                 {
                     if (accountsList == null)
                     {
-                        accountsList = new UserSelector(Application.AccountData);
+                        accountsList = new UserSelector(global::Charting.UserSession.Current);
                         accountsList.LabelVisible = false;
                         accountsList.Dock = DockStyle.Left;
                         accountsList.SendToBack();
@@ -1117,7 +1117,7 @@ namespace App.Panels
 
                     // The account selector is shown only when the cache holds more than one
                     // account.
-                    accountsList.Visible = Application.AccountData.GetAccountCache().HasMultipleAccounts();
+                    accountsList.Visible = global::Charting.UserSession.Current.GetAccountCache().HasMultipleAccounts();
                 }
                 else if (accountsList != null)
                 {
@@ -1265,7 +1265,7 @@ namespace App.Panels
                 {
                     SelectedAccounts = new List<Account>();
                 }
-                Account account = Application.AccountData.GetAccountCache().GetAccount(accounts[i]);
+                Account account = global::Charting.UserSession.Current.GetAccountCache().GetAccount(accounts[i]);
 
                 if (account != null)
                 {

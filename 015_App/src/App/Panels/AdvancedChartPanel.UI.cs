@@ -262,9 +262,9 @@ namespace App.Panels
 
             // Trading permission, embedded mode or the protective orders option each force order
             // entry off, whatever the user or saved settings asked for.
-            if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING")
+            if (!UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING")
                 || AdvancedChart.IsEmbeddedMode
-                || Core2.AppContext.Instance.AccountData.IsFunctionAllowed("PROTECTIVE_ORDERS"))
+                || UserSession.Current.IsFunctionAllowed("PROTECTIVE_ORDERS"))
             {
                 chartControl.SetOrderEntryVisible(false);
             }
@@ -334,7 +334,7 @@ namespace App.Panels
             {
                 // Both checks are taken against the current instrument and the chart's account, so
                 // they are run again whenever the account or symbol changes.
-                OrderParams quAction = Core2.AppContext.Instance.AccountData.OrderTypes.FindOrderType(10076);
+                OrderParams quAction = UserSession.Current.OrderTypes.FindOrderType(10076);
                 var isAllowed = false;
                 if (quAction != null)
                     isAllowed = quAction.FirewallIsAllowed(new OrderValidationContext
@@ -420,7 +420,7 @@ namespace App.Panels
                     // Order-entry options are left out when there is no side panel or the
                     // protective orders option is on, the same case that keeps the panel hidden.
                     if (_orderEntry != null)
-                        if (!Core2.AppContext.Instance.AccountData.IsFunctionAllowed("PROTECTIVE_ORDERS"))
+                        if (!UserSession.Current.IsFunctionAllowed("PROTECTIVE_ORDERS"))
                         {
                             var separatorVisibility = "#0#" + Localization2.Translate("property.VisibilitySeparatorGroup");
 
@@ -525,7 +525,7 @@ namespace App.Panels
                             property2.IsReadOnly = ShowOrderEntry;
                             // The stop-loss/take-profit option is offered only when the server
                             // allows that function.
-                            property2.IsVisible = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SLTP");
+                            property2.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP");
                             arrayList.Add(property2);
                         }
 

@@ -138,7 +138,7 @@ namespace App.Panels
                     // The dialog works in display time, but the chart works in data time, so the
                     // value is converted before setLastDate; the label below still shows the
                     // display value.
-                    var selDate = Core2.AppContext.Instance.GetSettings().ToServerTime(date.Value, Core2.AppContext.Instance.AccountData.DCache, false);
+                    var selDate = Core2.AppContext.Instance.GetSettings().ToServerTime(date.Value, global::Charting.UserSession.Current.DCache, false);
                     chartControl.SelectedTimeFrameInfo.setLastDate(selDate);
                     _timeframeComboBox.Text = date.Value.ToShortDateString() + (datepicker ? (" " + date.Value.ToString("HH:mm")) : "");
                     // Updates are switched off here, just as RefreshContent leaves them off at its
@@ -274,7 +274,7 @@ namespace App.Panels
                             // the current cache, so the chart points to the refreshed instrument
                             // objects rather than old ones.
                             if (indicatorProvider.instrumentCache != null)
-                                indicatorProvider.instrumentCache = Core2.AppContext.Instance.AccountData.GetInstrumentCache().FindInstrument(indicatorProvider.instrumentCache?.InstrumentDescription);
+                                indicatorProvider.instrumentCache = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(indicatorProvider.instrumentCache?.InstrumentDescription);
                         }
                     }
                 }

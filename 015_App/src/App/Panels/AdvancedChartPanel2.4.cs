@@ -48,7 +48,7 @@ namespace App.Panels{
 				if(accountLookup!=null){
 					((System.ComponentModel.Component)accountLookup).Dispose();accountLookup=null;
 				}
-				Core2.AppContext.Instance.AccountData.GetChartStorage().RemoveFileChangedHandler(new Core2.ChartFileHandler(ReloadChartsByFile));
+				UserSession.Current.GetChartStorage().RemoveFileChangedHandler(new Core2.ChartFileHandler(ReloadChartsByFile));
 				_currentTemplate=null;
 				// This has to run before the _priceChart block further down. It unhooks
 				// _priceChart.ApplyRange, and _priceChart is still set at this point.
@@ -286,7 +286,7 @@ namespace App.Panels{
 			if(widget!=null && widget.ViewSettings.Account!=null){
 				// A missing FDataCache counts as not permitted because of the ?? false. Trading
 				// also has to be enabled in the session's account data.
-				enable&=(((DataCacheBusinessObject)widget.ViewSettings.Account).FDataCache?.Rules.IsAllowed("FUNCTION_TRADING",widget.ViewSettings.Account)??false) && Core2.AppContext.Instance.AccountData.TradingStatus.IsEnabled();
+				enable&=(((DataCacheBusinessObject)widget.ViewSettings.Account).FDataCache?.Rules.IsAllowed("FUNCTION_TRADING",widget.ViewSettings.Account)??false) && UserSession.Current.TradingStatus.IsEnabled();
 			}
 			// The button is touched only when its state actually differs. This keeps
 			// RefreshCursorState from running on every tick. View-only is applied again, so the

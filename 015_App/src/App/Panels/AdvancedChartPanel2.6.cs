@@ -98,7 +98,7 @@ namespace App.Panels
 					}
 					// GetByDescription may find no instrument; in that case the chart keeps its
 					// current instrument but the descriptions are still returned.
-					var instrumentObject = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(instrumentDescriptions[0]);
+					var instrumentObject = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(instrumentDescriptions[0]);
 					if (instrumentObject != null)
 						symbolLookup.SelectInstrumentInternalAsync(instrumentObject, false);
 					return instrumentDescriptions;
@@ -249,7 +249,7 @@ namespace App.Panels
 					break;
 				case ScreenAction.IsTradingFlag:
 					return !Utils.SingleOrderMode && !Utils.IsReadOnlyMode && Builder.BuilderManager.Instance != null &&
-					       Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER");
+					       UserSession.Current.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER");
 				case ScreenAction.ShowEditOrderHandler:
 					var order = parameters["order"] as Order;
 					var rectArea = parameters["rectArea"] as Rectangle?;

@@ -311,7 +311,7 @@ namespace App.Panels
 		{
 			// Only the first selected instrument is loaded.
 			List<InstrumentDescription> instr = InstrumentAddScreen.Instance.SelectedInstruments;
-			Instrument = await ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentAsync(instr[0]);
+			Instrument = await ((InstrumentCache)UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(instr[0]);
 			UpdatePanelName();
 			symbolLookup.Text = Instrument.DisplayName;
 		}

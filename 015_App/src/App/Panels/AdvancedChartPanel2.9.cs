@@ -42,9 +42,9 @@ namespace App.Panels
                     return;
                 }
 
-                if (Core == null || Core.AccountData == null) return;
+                if (Core == null || global::Charting.UserSession.Current == null) return;
 
-                var inst = await ((InstrumentCache)Core.AccountData.GetInstrumentCache()).GetInstrumentAsync(symbol);
+                var inst = await ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(symbol);
                 if (inst != null)
                 {
                     // The chart model takes the instrument (as the panel's Instrument setter hands it over).
@@ -61,7 +61,7 @@ namespace App.Panels
             InstrumentInfo inst = null;
             if (_wastakenInstrumentId != null)
             {
-                inst = await ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentAsync(_wastakenInstrumentId);
+                inst = await ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(_wastakenInstrumentId);
                 // Cleared after the lookup so a parked symbol is applied at most once.
                 _wastakenInstrumentId = null;
             }

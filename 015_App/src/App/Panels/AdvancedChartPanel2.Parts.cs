@@ -67,7 +67,7 @@ namespace App.Panels
             /// buttons, as it keeps the order entry off).</summary>
             public bool IsHidden(string option)
             {
-                return Core2.AppContext.Instance.AccountData.IsFunctionAllowed(option);
+                return global::Charting.UserSession.Current.IsFunctionAllowed(option);
             }
 
             public ChartDataContext GetChartData() => this;

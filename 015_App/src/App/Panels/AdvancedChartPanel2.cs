@@ -358,7 +358,7 @@ namespace App.Panels
 
             // This registers a file reload handler with the script manager for the lifetime of the
             // panel.
-            app.AccountData.GetScriptManager().AddFileReloadedHandler(ReloadChartsByFile);
+            global::Charting.UserSession.Current.GetScriptManager().AddFileReloadedHandler(ReloadChartsByFile);
         }
 
         private void HandleLoaded()
@@ -384,7 +384,7 @@ namespace App.Panels
             TradableInstrument a = null;
             if (_wastakenInstrumentId != null)
             {
-                a = await Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentAsync(_wastakenInstrumentId);
+                a = await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(_wastakenInstrumentId);
                 _wastakenInstrumentId = null;
             }
 
@@ -451,7 +451,7 @@ namespace App.Panels
                         continue;
                     }
 
-                    Scripting.ScriptModuleInfo d = Core2.AppContext.Instance.AccountData.GetScriptManager().FindModule(((Scripting.IScriptInstance)c).GetModuleName(), Runtime.Shared.ProjectType.Indicator);
+                    Scripting.ScriptModuleInfo d = global::Charting.UserSession.Current.GetScriptManager().FindModule(((Scripting.IScriptInstance)c).GetModuleName(), Runtime.Shared.ProjectType.Indicator);
                     if (d == null || string.Compare(d.GetFileName(), fileName, true) != 0)
                     {
                         continue;
@@ -460,7 +460,7 @@ namespace App.Panels
                     // The replacement is built from the old indicator's template with the same
                     // period and history type and the panel's current instrument. If creation
                     // fails, the old indicator keeps running unchanged.
-                    PropertyHelper e = (PropertyHelper)Core2.AppContext.Instance.AccountData.GetIndicatorFactory().CreateIndicator((IndicatorTemplate)c, Instrument == null ? null : Instrument.InstrumentDescription, c.Period, c.HistoryType, false, false, false);
+                    PropertyHelper e = (PropertyHelper)global::Charting.UserSession.Current.GetIndicatorFactory().CreateIndicator((IndicatorTemplate)c, Instrument == null ? null : Instrument.InstrumentDescription, c.Period, c.HistoryType, false, false, false);
                     if (e == null)
                     {
                         continue;

@@ -144,7 +144,7 @@ namespace App.Panels
             var oldHistLookup = advancedOE;
             // On the first call advancedOE is still null, so previousOE and oldHistLookup are both
             // null and nothing is carried over or removed.
-            advancedOE = CreateAdvancedOE(appContext.AccountData, appContext.GetSettings(), useDefaultSymbolLookupSelection);
+            advancedOE = CreateAdvancedOE(global::Charting.UserSession.Current, appContext.GetSettings(), useDefaultSymbolLookupSelection);
 
             if (advancedOE.AccountList != null)
             {
@@ -317,7 +317,7 @@ namespace App.Panels
                 return;
             }
 
-            if (!Core2.AppContext.Instance.AccountData.IsReady)
+            if (!global::Charting.UserSession.Current.IsReady)
             {
                 return;
             }

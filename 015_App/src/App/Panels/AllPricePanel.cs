@@ -256,7 +256,7 @@ namespace App.Panels
                 Level2Book sp = cashItem.OrderBook;
                 if (((sp != null) ? sp.GetISecurityInfo() : null) != null)
                 {
-                    result = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(cashItem.InstrumentDescription);
+                    result = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItem.InstrumentDescription);
                 }
             }
             return result;

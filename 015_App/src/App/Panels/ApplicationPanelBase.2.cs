@@ -314,7 +314,7 @@ namespace App.Panels
         }
         private static void PropagateAccountLinks(List<Account> accounts, ApplicationPanelBase app) {
             LinkedAccounts = accounts;
-            var tmmData = Core2.AppContext.Instance.AccountData.GetAccountSelection();
+            var tmmData = global::Charting.UserSession.Current.GetAccountSelection();
             if (tmmData != null) {
                 tmmData.SetLinkedAccounts(accounts);
             }
@@ -544,7 +544,7 @@ namespace App.Panels
             // and nothing is propagated.
             if (!AccountDetailsPanel.IsAccountLinking)
             {
-                var tmmData = Core2.AppContext.Instance.AccountData.GetAccountSelection();
+                var tmmData = global::Charting.UserSession.Current.GetAccountSelection();
                 if (tmmData != null)
                 {
                     tmmData.GetLinkedAccounts().Clear();
@@ -561,13 +561,13 @@ namespace App.Panels
             // The all-accounts lookup maps to the configured primary account, and any other list
             // maps to its first entry. In multi-account mode, more than one account means there is
             // no single primary account.
-            var primaryAccount = Account.IsAllLookupAccount(accounts) ? Core2.AppContext.Instance.AccountData.GetCurrentUser()?.Account : accounts.FirstOrDefault();
+            var primaryAccount = Account.IsAllLookupAccount(accounts) ? global::Charting.UserSession.Current.GetCurrentUser()?.Account : accounts.FirstOrDefault();
             
             if (ActionGate.IsMultiAccountMode() && accounts.Count > 1){
                 primaryAccount = null;
             }
 
-            Core2.AppContext.Instance.AccountData.GetAccountSelection().SetPrimaryAccount(primaryAccount);
+            global::Charting.UserSession.Current.GetAccountSelection().SetPrimaryAccount(primaryAccount);
 
             // With no primary account, the list is emptied, so other panels receive an empty list.
             // Through ApplyAccountLinking, that turns off their account filter.
@@ -578,7 +578,7 @@ namespace App.Panels
             else
             {
                 var removedAccounts = new List<int>();
-                var accounts2 = Core.AccountData.GetExcludedAccounts();
+                var accounts2 = global::Charting.UserSession.Current.GetExcludedAccounts();
                 for (int i = 0; i < accounts.Count; i++)
                 {
                     if (accounts2.ContainsValue((Account)accounts[i]))

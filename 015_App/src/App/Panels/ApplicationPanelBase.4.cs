@@ -485,7 +485,7 @@ namespace App.Panels
 			// The symbol info item is added only when the FUNCTION_SYMBOL_INFO rule allows it,
 			// outside arrangement load mode, and when it is enabled and not hidden. One instance
 			// is created lazily and reused on later builds.
-			if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SYMBOL_INFO"))
+			if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SYMBOL_INFO"))
 			{
 				if (!Utils.ArrangmentLoadMode && IsSymbolInfoEnabled && !Localizer.IsHidden("panel.menu.SymbolInfo"))
 				{
@@ -528,7 +528,7 @@ namespace App.Panels
 			// When the selection resolves to one of the cache's multi-instruments, the item is
 			// denied with the synthetic-instrument reason. prevDescription is the last description
 			// seen in the loop, which at this point equals every other non-null row's description.
-			if (Core.AccountData.GetInstrumentCache().PortfolioCache.Contains(prevDescription))
+			if (global::Charting.UserSession.Current.GetInstrumentCache().PortfolioCache.Contains(prevDescription))
 			{
 				MenuHelper.ApplyValidation(symbolInfoMenuItem, ValidationResult.Create(global::Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic")), null);
 				return;

@@ -135,7 +135,7 @@ namespace App.Panels
                             description = newPanel.getInstrument()?.InstrumentDescription;
                         }
 
-                        var ins = Core2.AppContext.Instance.AccountData.GetInstrumentCache().FindInstrument(description);
+                        var ins = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(description);
                         // The symbol link is applied only when the description resolves to an
                         // instrument in the cache.
                         if (ins != null)
@@ -510,9 +510,9 @@ namespace App.Panels
             // nor disposed.
             if (this.application != null && !this.destroyed && !this.isDisposed)
             {
-                this.application.AccountData.GetAccountCache().AccountAdded += this.OnAccountOpened;
-                this.application.AccountData.GetAccountCache().AccountRemoved += this.OnAccountClosed;
-                this.application.AccountData.AccountGroups.GroupRenamed += this.OnItemRenamed;
+                global::Charting.UserSession.Current.GetAccountCache().AccountAdded += this.OnAccountOpened;
+                global::Charting.UserSession.Current.GetAccountCache().AccountRemoved += this.OnAccountClosed;
+                global::Charting.UserSession.Current.AccountGroups.GroupRenamed += this.OnItemRenamed;
             }
         }
 
@@ -522,9 +522,9 @@ namespace App.Panels
             {
                 // Removal uses new delegates for the same instance methods, which matches the
                 // delegates added in OnConnectToCore by target and method.
-                this.application.AccountData.GetAccountCache().AccountAdded -= this.OnAccountOpened;
-                this.application.AccountData.GetAccountCache().AccountRemoved -= this.OnAccountClosed;
-                this.application.AccountData.AccountGroups.GroupRenamed -= this.OnItemRenamed;
+                global::Charting.UserSession.Current.GetAccountCache().AccountAdded -= this.OnAccountOpened;
+                global::Charting.UserSession.Current.GetAccountCache().AccountRemoved -= this.OnAccountClosed;
+                global::Charting.UserSession.Current.AccountGroups.GroupRenamed -= this.OnItemRenamed;
             }
         }
 
@@ -541,7 +541,7 @@ namespace App.Panels
                 // Master accounts and null accounts never leave the pickers.
                 if (acc == null || acc.IsMasterAccount) return;
 
-                if (this.IsHandleCreated && Core2.AppContext.Instance.AccountData.IsConnected && AccountListBoxes != null && AccountListBoxes.Count > 0)
+                if (this.IsHandleCreated && global::Charting.UserSession.Current.IsConnected && AccountListBoxes != null && AccountListBoxes.Count > 0)
                 {
                     // Account events can come from a worker thread. The first account picker is
                     // used to move the call onto the UI thread, and the method then runs again
@@ -626,7 +626,7 @@ namespace App.Panels
                 // A rename with an empty old or new name is ignored.
                 if (string.IsNullOrEmpty(oldName) || string.IsNullOrEmpty(newName)) return;
 
-                if (Core2.AppContext.Instance.AccountData.IsConnected && AccountListBoxes != null && AccountListBoxes.Count > 0)
+                if (global::Charting.UserSession.Current.IsConnected && AccountListBoxes != null && AccountListBoxes.Count > 0)
                 {
                     if (this.instrumentList[0].InvokeRequired)
                     {
@@ -635,8 +635,8 @@ namespace App.Panels
                     }
                     // Both groups are looked up after the rename. If GetByName returns null for
                     // the new name, null is what gets added to the picker.
-                    OrderTypes.AccountGroup accOld = this.application.AccountData.AccountGroups.FindGroup(oldName);
-                    OrderTypes.AccountGroup accNew = this.application.AccountData.AccountGroups.FindGroup(newName);
+                    OrderTypes.AccountGroup accOld = global::Charting.UserSession.Current.AccountGroups.FindGroup(oldName);
+                    OrderTypes.AccountGroup accNew = global::Charting.UserSession.Current.AccountGroups.FindGroup(newName);
                     for (int s = 0; s < AccountListBoxes.Count; s++)
                     {
                         AccountLookup2 comboBox = this.AccountListBoxes[s];
@@ -866,7 +866,7 @@ namespace App.Panels
         public virtual Account GetAccount()
         {
             if (!AccountDetailsPanel.IsAccountLinking) return null;
-            return Core2.AppContext.Instance.AccountData.GetAccountSelection().GetCurrentAccount();
+            return global::Charting.UserSession.Current.GetAccountSelection().GetCurrentAccount();
         }
 
         public virtual AssetBalance GetAssetBalance()

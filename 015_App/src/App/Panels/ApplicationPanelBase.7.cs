@@ -121,9 +121,9 @@ namespace App.Panels {
       ProcessHotkeysMenu();
       // Added and updated positions share one handler; removals use their own handler so they can
       // drop empty buckets.
-      Core2.AppContext.Instance.AccountData.GetTradingCache().PositionOpened += UpdateForeignExchangePositions;
-      Core2.AppContext.Instance.AccountData.GetTradingCache().PositionUpdated += UpdateForeignExchangePositions;
-      Core2.AppContext.Instance.AccountData.GetTradingCache().PositionClosed += NormolizePositionMessage;
+      global::Charting.UserSession.Current.GetTradingCache().PositionOpened += UpdateForeignExchangePositions;
+      global::Charting.UserSession.Current.GetTradingCache().PositionUpdated += UpdateForeignExchangePositions;
+      global::Charting.UserSession.Current.GetTradingCache().PositionClosed += NormolizePositionMessage;
       HelpTopic = "exposurePanel.helpIndex";
       
       UpdatePanelName();
@@ -153,7 +153,7 @@ namespace App.Panels {
       get 
       {
         try {
-          bool isTerminalHTML = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML");
+          bool isTerminalHTML = global::Charting.UserSession.Current.IsFunctionAllowed("TERMINAL_HTML");
           ArrayList Properies = base.Properties;
           // Selected account names are stored as a hidden property so callBack can restore the
           // selection.
@@ -197,7 +197,7 @@ namespace App.Panels {
       {
         if (selectedAccountLogins == null)
           selectedAccountLogins = new List<string>() { name };
-        Account acc = application.AccountData.GetAccountCache().FindAccountByFullName(name);
+        Account acc = global::Charting.UserSession.Current.GetAccountCache().FindAccountByFullName(name);
         if (acc != null) 
         {
           // Uses the field directly, so this throws if jbInit has not created the selector yet.
@@ -205,7 +205,7 @@ namespace App.Panels {
         }
       }
       try {
-        bool isTerminalHTML = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML");
+        bool isTerminalHTML = global::Charting.UserSession.Current.IsFunctionAllowed("TERMINAL_HTML");
         PropertyItem serviceProperty = PropertyItem.Find(properties, "property.aggregateByCurrency");
         if (serviceProperty != null && serviceProperty.Value is bool && isTerminalHTML) {
           aggregateByCurrency = (bool)serviceProperty.Value;
@@ -409,9 +409,9 @@ namespace App.Panels {
       }
       // Each removal passes a new delegate; removal by delegate equality matches on target and
       // method, so this depends on the cache comparing handlers that way.
-      Core2.AppContext.Instance.AccountData.GetTradingCache().PositionOpened -= UpdateForeignExchangePositions;
-      Core2.AppContext.Instance.AccountData.GetTradingCache().PositionUpdated -= UpdateForeignExchangePositions;
-      Core2.AppContext.Instance.AccountData.GetTradingCache().PositionClosed -= NormolizePositionMessage;
+      global::Charting.UserSession.Current.GetTradingCache().PositionOpened -= UpdateForeignExchangePositions;
+      global::Charting.UserSession.Current.GetTradingCache().PositionUpdated -= UpdateForeignExchangePositions;
+      global::Charting.UserSession.Current.GetTradingCache().PositionClosed -= NormolizePositionMessage;
       foreach (CurrencyExposure item in exposureBuckets.Values) 
       {
         item.ClearPositions();
@@ -485,7 +485,7 @@ namespace App.Panels {
       // set either.
       if (statusKind != PanelState.Ready)
         return;
-      if (!Core2.AppContext.Instance.AccountData.IsReady)
+      if (!global::Charting.UserSession.Current.IsReady)
         return;
 
       if (accountSelector != null && canLoadAccounts) 
@@ -536,7 +536,7 @@ namespace App.Panels {
       toolBarPanel.Size = new Size(224, 26);
       this.Controls.Add(toolBarPanel);
 
-      accountSelector = new UserSelector(application.AccountData);
+      accountSelector = new UserSelector(global::Charting.UserSession.Current);
       accountSelector.Dock = DockStyle.Fill;
       if (canLoadAccounts)
         accountSelector.PopulateUsers(Utils.CurrentAccountLogin, true);
@@ -570,7 +570,7 @@ namespace App.Panels {
     {
       get 
       {
-        return application != null && application.AccountData.GetAccountCache().AccountCount > 0
+        return application != null && global::Charting.UserSession.Current.GetAccountCache().AccountCount > 0
                && !FeatureToggles.IsDeveloper();
       }
     }
@@ -601,7 +601,7 @@ namespace App.Panels {
       exposureGrid.IsLiveUpdating = true;
 
     
-      List<IPosition> orderedPQS = application.AccountData.GetTradingCache().Positions;
+      List<IPosition> orderedPQS = global::Charting.UserSession.Current.GetTradingCache().Positions;
 
       foreach (IPosition position in orderedPQS) 
       {

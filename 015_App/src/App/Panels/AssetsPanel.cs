@@ -50,7 +50,7 @@ namespace App.Panels
             {
                 foreach (var an in account.AssetSharesNames)
                 {
-                    var asset = Core2.AppContext.Instance.AccountData.DCache.FindAssetByName(an);
+                    var asset = global::Charting.UserSession.Current.DCache.FindAssetByName(an);
 
                     if (asset != null)
                     {
@@ -187,7 +187,7 @@ namespace App.Panels
             if (assetsItem == null)
                 return;
 
-            var instruments = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsByAsset(assetsItem.Asset?.Name);
+            var instruments = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentsByAsset(assetsItem.Asset?.Name);
             // The row's own instrument is used only when no exchange is given. Otherwise the first
             // instrument on that exchange, ordered by display name, is used, or null if there is
             // none.
@@ -201,7 +201,7 @@ namespace App.Panels
                 // id and route, and that result replaces the one picked above. The lookup may
                 // return null, which then ends the sale below.
                 if (long.TryParse(instument.TradableId, out long tradableId))
-                    instument = ((global::App.DataSource.InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentByIds(tradableId, instument.RouteId);
+                    instument = ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(tradableId, instument.RouteId);
             }
 
             if (instument == null)
@@ -489,7 +489,7 @@ namespace App.Panels
             if (m_panelMode != LoadState.Loaded)
                 return false;
 
-            if (!Core2.AppContext.Instance.AccountData.IsConnected)
+            if (!global::Charting.UserSession.Current.IsConnected)
                 return false;
 
             return true;

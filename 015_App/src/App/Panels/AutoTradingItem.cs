@@ -109,13 +109,13 @@ namespace App.Panels
                     // unlocked; otherwise the previous Disabled value stays.
                     if (Row != null && Row.Cells[3, true].Button != null)
                     {
-                        var proj = AppContext.Instance.AccountData.GetScriptManager().
+                        var proj = global::Charting.UserSession.Current.GetScriptManager().
                             FindProject(((IScriptItem)script).GetProjectId(), ProjectType.Strategy);
                         if (proj != null && !proj.IsBuiltIn)
                         {
                             // Editing needs a state of 0, the script builder function and a row
                             // still in the table.
-                            if ((script.State == 0 && AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER")) && isEnabled)
+                            if ((script.State == 0 && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER")) && isEnabled)
                                 Row.Cells[3, true].IsEnabled = false;
                             else
                                 Row.Cells[3, true].IsEnabled = true;

@@ -197,10 +197,10 @@ namespace App.Panels
             _app = app;
             IsSymbolInfoEnabled = true;
             ViewMode = PanelViewMode.Table;
-            _app.AccountData.Manager.AddOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
-            _app.AccountData.Manager.AddPositionListener(new AccountChangedHandler(OnPositionUpdated));
-            _app.AccountData.Manager.AddPositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
-            _app.AccountData.AddSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
+            global::Charting.UserSession.Current.Manager.AddOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
+            global::Charting.UserSession.Current.Manager.AddPositionListener(new AccountChangedHandler(OnPositionUpdated));
+            global::Charting.UserSession.Current.Manager.AddPositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
+            global::Charting.UserSession.Current.AddSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
             _submitPanel = new BasketGroupPanel
                            {
                                Dock = DockStyle.Bottom
@@ -270,7 +270,7 @@ namespace App.Panels
 
         protected override void OnConnectToCore()
         {
-            Core2.AppContext.Instance.AccountData.TradesInfo().AddOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
+            global::Charting.UserSession.Current.TradesInfo().AddOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
             base.OnConnectToCore();
         }
 
@@ -278,7 +278,7 @@ namespace App.Panels
         {
             // Removal builds a new delegate over the same method; it matches the one added in
             // OnConnectToCore because delegate equality compares target and method.
-            Core2.AppContext.Instance.AccountData.TradesInfo().RemoveOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
+            global::Charting.UserSession.Current.TradesInfo().RemoveOrderHistoryListener(new OrderHistoryHandler(OnOrderHistoryGet));
             base.OnDisconnectFromCore();
         }
 
@@ -364,7 +364,7 @@ namespace App.Panels
                         return;
                     }
 
-                    var orders = BasketOrderStore.GetList(_app.AccountData, value);
+                    var orders = BasketOrderStore.GetList(global::Charting.UserSession.Current, value);
                     var clonedOrders = new List<BasketOrder2>();
                     if (orders != null)
                     {
@@ -678,7 +678,7 @@ namespace App.Panels
                     var item = row.Data as BasketOrderItem;
                     if (item != null && item.Order.IsSelected())
                     {
-                        var account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
+                        var account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
 
                         var lot = (decimal) PriceFormatter.GetMinOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
                         var size = (decimal) PriceFormatter.GetMaxOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
@@ -744,7 +744,7 @@ namespace App.Panels
                     }
 
                     var instrument = item.Order.GetInstrument();
-                    var account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
+                    var account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
 
                     var lot = (decimal) PriceFormatter.GetMinOrderLots(instrument, account, item.Order.ProductType);
                     var step = (decimal) PriceFormatter.GetLotStepDouble(instrument, item.Order.ProductType, account);
@@ -1088,10 +1088,10 @@ namespace App.Panels
         {
             if (_app != null)
             {
-                _app.AccountData.Manager.RemoveOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
-                _app.AccountData.Manager.RemovePositionListener(new AccountChangedHandler(OnPositionUpdated));
-                _app.AccountData.Manager.RemovePositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
-                _app.AccountData.RemoveSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
+                global::Charting.UserSession.Current.Manager.RemoveOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
+                global::Charting.UserSession.Current.Manager.RemovePositionListener(new AccountChangedHandler(OnPositionUpdated));
+                global::Charting.UserSession.Current.Manager.RemovePositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
+                global::Charting.UserSession.Current.RemoveSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
             }
 
             if (_tradeList2 != null)
@@ -1501,7 +1501,7 @@ namespace App.Panels
                         item.Order.RefreshState();
                         if (item.Order.GetInstrument() != null)
                         {
-                            var instruments = (InstrumentCache) Core2.AppContext.Instance.AccountData.GetInstrumentCache();
+                            var instruments = (InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache();
                             item.Order.SetInstrument(instruments.FindInstrument(item.Order.GetInstrument()?.InstrumentDescription));
                         }
                     }
@@ -1544,7 +1544,7 @@ namespace App.Panels
                 var listName = _searchBar.SelectedListName;
                 if (!string.IsNullOrEmpty(listName))
                 {
-                    var savedOrders = BasketOrderStore.GetList(_app.AccountData, listName);
+                    var savedOrders = BasketOrderStore.GetList(global::Charting.UserSession.Current, listName);
                     if (savedOrders != null)
                     {
                         var currentOrders = new List<BasketOrder2>();
@@ -1647,7 +1647,7 @@ namespace App.Panels
         public override void SymbolLinking_In(InstrumentDescription newName, ApplicationPanelBase app = null)
         {
             base.SymbolLinking_In(newName, app);
-            _linkedInstrument = ((InstrumentCache) _app.AccountData.GetInstrumentCache()).FindInstrument(newName);
+            _linkedInstrument = ((InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(newName);
             if (_tradeList2 != null)
             {
                 var data = new object[_tradeList2.Rows.Count];
@@ -1669,7 +1669,7 @@ namespace App.Panels
 
                 for (var i = 0; i < items.Count; i++)
                 {
-                    var instrument = ((InstrumentCache) _app.AccountData.GetInstrumentCache()).FindInstrument(newName);
+                    var instrument = ((InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(newName);
                     if (instrument != null)
                     {
                         items[i].Order.SetInstrumentDescription(instrument.InstrumentDescription);
@@ -1842,7 +1842,7 @@ namespace App.Panels
         /// </summary>
         public virtual void addSymbol(InstrumentDescription symbol)
         {
-            var instrument = ((InstrumentCache) _app.AccountData.GetInstrumentCache()).FindInstrument(symbol);
+            var instrument = ((InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(symbol);
             if (instrument != null)
             {
                 var order = new BasketOrder2(instrument, Core);
@@ -1984,7 +1984,7 @@ namespace App.Panels
                             style = new CellStyle {Format = 4};
                             break;
                         case 1:
-                            var accounts = Core2.AppContext.Instance.AccountData.GetAccountCache().GetFilteredAccounts(true, true, false);
+                            var accounts = global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(true, true, false);
                             strItems = new string[accounts.Count];
                             for (var l = 0; l < accounts.Count; l++)
                             {
@@ -2128,7 +2128,7 @@ namespace App.Panels
                                     var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
                                     style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Increment = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
-                                    var orderAccount = Core2.AppContext.Instance.AccountData.GetAccountCache().GetByAccountLogin(order.GetAccountName());
+                                    var orderAccount = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetMinOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetMaxOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
@@ -2184,7 +2184,7 @@ namespace App.Panels
                                         HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", App.Runtime.ScaleMode.Default)
                                     };
                             var orderAllowed = false;
-                            account = _app.AccountData.GetAccountCache().GetByAccountLogin(order.GetAccountName());
+                            account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(order.GetAccountName());
                             if (account != null)
                             {
                                 var filter = new AccountFilter(new List<Account> {account}, order.GetInstrument(), order.GetOrderType(),
@@ -2606,7 +2606,7 @@ namespace App.Panels
                 var stopLossOffsetError = item.Row.Cells[32, true].TooltipText != null;
                 var takeProfitOffsetError = item.Row.Cells[33, true].TooltipText != null;
 
-                var account = _app.AccountData.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
+                var account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
@@ -2638,8 +2638,7 @@ namespace App.Panels
         {
             try
             {
-                var session = Core2.AppContext.Instance;
-                if (session.AccountData == null || session.AccountData.DCache == null || !session.AccountData.DCache.IsReady)
+                if (global::Charting.UserSession.Current == null || global::Charting.UserSession.Current.DCache == null || !global::Charting.UserSession.Current.DCache.IsReady)
                 {
                     return false;
                 }
@@ -2650,7 +2649,7 @@ namespace App.Panels
                 }
 
                 var solvedOrderType = false;
-                var instrument = ((InstrumentCache) session.AccountData.GetInstrumentCache()).FindInstrument(item.Order.GetInstrumentDescription());
+                var instrument = ((InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(item.Order.GetInstrumentDescription());
                 if (instrument != null && ((CachedInstrument) instrument).DataCache != null)
                 {
                     var routeName = InstrumentFormatter.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
@@ -2662,7 +2661,7 @@ namespace App.Panels
                 }
 
                 bool trailingAllowed;
-                var account = session.AccountData.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
+                var account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
                     ((DataCacheBusinessObject) account).DataCache.Rules != null)
                 {
@@ -2671,7 +2670,7 @@ namespace App.Panels
                 else
                 {
                     // With no account-level permissions, the session-wide flag decides.
-                    trailingAllowed = session.AccountData.IsFunctionAllowed("FUNCTION_TRAILING_STOP", null);
+                    trailingAllowed = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRAILING_STOP", null);
                 }
 
                 var isEditable = (isForOrderType && solvedOrderType) || (!isForOrderType && trailingAllowed);
@@ -2749,8 +2748,8 @@ namespace App.Panels
                         order.SetAccountName(accountName);
                         try
                         {
-                            var account = _app.AccountData.GetAccountCache().GetByAccountLogin(accountName);
-                            var instruments = (InstrumentCache) Core2.AppContext.Instance.AccountData.GetInstrumentCache();
+                            var account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(accountName);
+                            var instruments = (InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache();
                             // The symbol is dropped when the new account's cache does not know it
                             // but does have subscribed symbols. The cast throws for an unknown
                             // account, and that is swallowed below.
@@ -2926,7 +2925,7 @@ namespace App.Panels
                             // value, and reading .Value then throws.
                             if (order.GetTif() == 11003 || order.GetTif() == 11005)
                             {
-                                var showTime = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null) ||
+                                var showTime = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null) ||
                                                order.GetTif() == 11005;
                                 var selectedDate = order.GetExpireTime() != DateTime.MinValue
                                                        ? order.GetExpireTime()

@@ -258,7 +258,7 @@ namespace App.Panels
                             var ipp = item as IPosition;
                             // Display follows the account-currency setting, so totals in this
                             // column match the currency suffix added by FormatTotal.
-                            if (ipp != null) return ipp.GetOpenValue(Core2.AppContext.Instance.AccountData.ShowInAccountCurrency);
+                            if (ipp != null) return ipp.GetOpenValue(global::Charting.UserSession.Current.ShowInAccountCurrency);
                         }
                         // Non-positions count as zero, so they do not change the profit or loss
                         // total.
@@ -289,7 +289,7 @@ namespace App.Panels
                     // Open price, position number, time and profit or loss are hidden whenever
                     // FIFO positions are allowed for the account.
                     col.Hidden =
-                           Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
+                           global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
                 }
 
                 return col;
@@ -306,7 +306,7 @@ namespace App.Panels
                 if (column == 8)
                 {
                     ApplicationHost settings =
-                        Core2.AppContext.Instance.AccountData;
+                        global::Charting.UserSession.Current;
                     // In account-currency mode the suffix is the base currency of the first
                     // account in the list, so an empty account list would throw.
                     return resultString + ' ' + (settings.ShowInAccountCurrency

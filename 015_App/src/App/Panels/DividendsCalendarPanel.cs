@@ -28,9 +28,9 @@ namespace App.Panels
             InitializeComponent();
             _dividendsCalendarControl = new DividendsCalendarControl(this,
                 app.GetSettings(),
-                app.AccountData.DCache.NotificationCache,
-                app.AccountData.DCache.TradeRiskCache,
-                app.AccountData.GetInstrumentCache())
+                global::Charting.UserSession.Current.DCache.NotificationCache,
+                global::Charting.UserSession.Current.DCache.TradeRiskCache,
+                global::Charting.UserSession.Current.GetInstrumentCache())
             { Dock = DockStyle.Fill };
             _dividendsCalendarControl.SearchRequested += OnAnchorTableInitiated;
             _dividendsCalendarControl.SettingsRequested += OnAnchorMenuDropDown;

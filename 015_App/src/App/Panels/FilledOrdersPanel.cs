@@ -303,7 +303,7 @@ namespace App.Panels
 
         private void OnReloadRequested(OrderEntry2.DateRangeChangedArgs prms)
         {
-            if (!Core2.AppContext.Instance.AccountData
+            if (!global::Charting.UserSession.Current
                     .IsConnected)
             {
                 return;
@@ -554,22 +554,22 @@ namespace App.Panels
         /// </summary>
         protected override void OnDisconnectFromCore()
         {
-            Core2.AppContext.Instance.AccountData
+            global::Charting.UserSession.Current
                 .DCache.TradeCache.OrderUpdated -= MultiDataCache_AddNewTradeEvent;
-            Core2.AppContext.Instance.AccountData
+            global::Charting.UserSession.Current
                 .DCache.TradeCache.OrderCancelled -= RemoveTradesByOrderId;
-            Core2.AppContext.Instance.AccountData
+            global::Charting.UserSession.Current
                 .DCache.TradeCache.Refreshed -= MultiDataCache_UpdateNewTradeEvent;
             base.OnDisconnectFromCore();
         }
 
         protected override void OnConnectToCore()
         {
-            Core2.AppContext.Instance.AccountData
+            global::Charting.UserSession.Current
                 .DCache.TradeCache.OrderUpdated += MultiDataCache_AddNewTradeEvent;
-            Core2.AppContext.Instance.AccountData
+            global::Charting.UserSession.Current
                 .DCache.TradeCache.OrderCancelled += RemoveTradesByOrderId;
-            Core2.AppContext.Instance.AccountData
+            global::Charting.UserSession.Current
                 .DCache.TradeCache.Refreshed += MultiDataCache_UpdateNewTradeEvent;
             base.OnConnectToCore();
         }
@@ -698,7 +698,7 @@ namespace App.Panels
             if (this.m_panelMode != FormActivation.PanelState.Active)
                 return;
 
-            if (!Core2.AppContext.Instance.AccountData.IsConnected)
+            if (!global::Charting.UserSession.Current.IsConnected)
             {
                 return;
             }
@@ -755,7 +755,7 @@ namespace App.Panels
                             useAccountCurrency = false;
 
                             currentCurrency =
-                                Core.AccountData.DCache.GetBaseAsset();
+                                global::Charting.UserSession.Current.DCache.GetBaseAsset();
                         }
                     }
                 }

@@ -356,7 +356,7 @@ namespace App.Panels
 
 		private void routeFilterChanged(object sender, EventArgs e)
 		{
-			var route = Core2.AppContext.Instance.AccountData.GetRoutes().FindRouteById((int)(this.routeComboBox.SelectedItem as ComboItem).value);
+			var route = global::Charting.UserSession.Current.GetRoutes().FindRouteById((int)(this.routeComboBox.SelectedItem as ComboItem).value);
 			// The filter is re-applied before the early return, so a route change takes effect
 			// even when no info message is shown. The info box appears only while the route filter
 			// is unchecked.
@@ -427,7 +427,7 @@ namespace App.Panels
 				contarr.Add(new ColumnCondition(2, ConditionOperator.Present, "90" + "=" + (this.accountComboBox.SelectedItem as Account).UserID));
 			if (this.useRouteFilterCheck.Checked)
 			{
-				var selectedroute = Core2.AppContext.Instance.AccountData.GetRoutes().FindRouteById((int)(this.routeComboBox.SelectedItem as ComboItem).value);
+				var selectedroute = global::Charting.UserSession.Current.GetRoutes().FindRouteById((int)(this.routeComboBox.SelectedItem as ComboItem).value);
 				contarr.Add(new ColumnCondition(2, ConditionOperator.Present, "85" + "=" + selectedroute.RouteId));
 			}
 			// The default filter set is rebuilt from scratch each time, so every checked filter
@@ -623,9 +623,9 @@ namespace App.Panels
 			this.messageIdCombo.Items.AddRange(list.OrderBy(x => x.Text).ToArray());
 			this.PopulateAccounts();
 			this.resetSymbolLookup();
-			foreach (var item in Core2.AppContext.Instance.AccountData.GetRoutes().RouteNames)
+			foreach (var item in global::Charting.UserSession.Current.GetRoutes().RouteNames)
 			{
-				this.routeComboBox.Items.Add(new ComboItem(item, Core2.AppContext.Instance.AccountData.GetRoutes().FindRouteByName(item).RouteId));
+				this.routeComboBox.Items.Add(new ComboItem(item, global::Charting.UserSession.Current.GetRoutes().FindRouteByName(item).RouteId));
 			}
 			this.useFilterAsExcludeCheck.Checked = this.useFilterAsExclude;
 		}
@@ -637,7 +637,7 @@ namespace App.Panels
 		public void PopulateAccounts()
 		{
 			this.populatingAccounts = true;
-			var val = Core2.AppContext.Instance.AccountData.GetAccountCache().GetFilteredAccounts(true, true, false);
+			var val = global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(true, true, false);
 			var vale = Account.GetFirstAccount(this.accountComboBox.SelectedItems);
 			if (vale == null)
 				vale = Account.GetDefaultAccout();

@@ -603,7 +603,7 @@ namespace App.Panels
 
                     // The lookup may return null; a null description is then both sent and stored
                     // as the last one.
-                    InstrumentDescription instrumentDescriptionByTradableId = ((InstrumentCache)Core.AccountData.GetInstrumentCache()).GetBestMatchNonFixedInstrumentByTradableId(capitalMarketData.Tradable.InstrumentID, capitalMarketData.Tradable.Exchange)?.InstrumentDescription;
+                    InstrumentDescription instrumentDescriptionByTradableId = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetBestMatchNonFixedInstrumentByTradableId(capitalMarketData.Tradable.InstrumentID, capitalMarketData.Tradable.Exchange)?.InstrumentDescription;
 
                     if (this.lastInstrumentDescription == (InstrumentDescription)null || !this.lastInstrumentDescription.Equals(instrumentDescriptionByTradableId))
                     {
@@ -1163,7 +1163,7 @@ namespace App.Panels
         private bool CanShowItem(GainersLosersData gainerLoserData)
         {
             // The exchange code is used here, while filtering and grouping use item.Exchange.
-            var instrumentDescriptionsCache = Core2.AppContext.Instance.AccountData.DCache.TradeRiskCache;
+            var instrumentDescriptionsCache = global::Charting.UserSession.Current.DCache.TradeRiskCache;
             string exchange = gainerLoserData.Interval.ToString();
             int instrumentId = (int)gainerLoserData.AlgorithmId;
             string curreancy = gainerLoserData.Category;

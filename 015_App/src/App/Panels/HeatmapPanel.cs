@@ -202,7 +202,7 @@ namespace App.Panels
             {
                 // The subscription taken when a tab was selected is found again by matching the
                 // selected list's id, because the request id is not stored on the panel.
-                var algorithmWorker = AppContext.Instance?.AccountData?.DCache?.marketDepthCache;
+                var algorithmWorker = global::Charting.UserSession.Current?.DCache?.marketDepthCache;
                 if (algorithmWorker != null)
                 {
                     long commonId = algorithmWorker.GetAlgorithmsByType(AlgorithmType.HeatMapListId)
@@ -277,7 +277,7 @@ namespace App.Panels
         public List<InstrumentList> GetInstrumentLists()
         {
             // When FeatureToggles is null, dc becomes null and an empty list is returned.
-            // AccountData itself is read without a null check.
+            // The session itself is read without a null check.
             DataCache dc = FeatureToggles == null ? null : global::Charting.UserSession.Current.DCache;
             if (dc?.Instruments is UserDataLists udl)
                 return udl.StoredData.GetCustomListsOfKind();
@@ -346,7 +346,7 @@ namespace App.Panels
             // for an earlier set of lists does not keep going next to the new one.
             cancelHeatmapOptionsAbsenceChecking?.Cancel();
             cancelHeatmapOptionsAbsenceChecking = new CancellationTokenSource();
-            var algorithmWorker = AppContext.Instance?.AccountData?.DCache?.marketDepthCache;
+            var algorithmWorker = global::Charting.UserSession.Current?.DCache?.marketDepthCache;
             // SelectedTabIndex is a tab position, not a list id, yet the comparer below checks it
             // against list ids, so the list ordered first is whichever has an id equal to the
             // selected tab's position.
@@ -389,7 +389,7 @@ namespace App.Panels
             InstrumentList oldInstrumentList = ev?.LeftTab?.Tag as InstrumentList;
             // With no session, account data or algorithm cache the handler returns early, so nothing
             // is subscribed or loaded.
-            var oecAlgorithnsHandler = AppContext.Instance?.AccountData?.DCache?.marketDepthCache;
+            var oecAlgorithnsHandler = global::Charting.UserSession.Current?.DCache?.marketDepthCache;
             if (oecAlgorithnsHandler == null)
                 return;
             long oldAlgorithmCommonId = -1,
@@ -496,19 +496,19 @@ namespace App.Panels
                     case "panel.neworder":
                         // New order is shown to users with either the trading right or the
                         // positions admin right.
-                        item.Visible = container != null && (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING", null) || AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null));
+                        item.Visible = container != null && (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING", null) || global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null));
                         break;
                     case "panel.chart":
-                        item.Visible = container != null && AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_CHART", null);
+                        item.Visible = container != null && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART", null);
                         break;
                     case "OptionTraderPanel.ContextMenu.AddToWatchlist":
-                        item.Visible = container != null && AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_WATCHLIST", null);
+                        item.Visible = container != null && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_WATCHLIST", null);
                         // The watchlist submenu is rebuilt on every opening, so it always shows
                         // the watchlists as they are at that moment.
                         SymbolBasketOrderList.PopulateFavoritesMenu(item, new EventHandler(watchListMenuClick));
                         break;
                     case "panel.menu.SymbolInfo":
-                        item.Visible = container != null && AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SYMBOL_INFO", null);
+                        item.Visible = container != null && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SYMBOL_INFO", null);
                         break;
                 }
             }

@@ -312,7 +312,7 @@ namespace App.Panels
                 {
                     // Falls back to a best-match lookup by tradable and route id when the item was
                     // built without an instrument.
-                    instrument = Core.AccountData.GetInstrumentCache().GetBestMatchNonFixedInstrumentByTradableId(highLowData.Data.TradableId, highLowData.Data.QuoteRouteId);
+                    instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetBestMatchNonFixedInstrumentByTradableId(highLowData.Data.TradableId, highLowData.Data.QuoteRouteId);
                 }
                 if (instrument == null)
                 {
@@ -741,7 +741,7 @@ namespace App.Panels
                         // An instrument is resolved from the cache only when the event carries no
                         // instrument id; otherwise null is passed. Table_EventRowClicked looks it
                         // up later if it is still missing.
-                        InstrumentDesc instrumentDesc = string.IsNullOrEmpty(highLowData.InstrumentId) ? Core.AccountData.GetInstrumentCache().GetInstrumentByIds(highLowData.TradableId, highLowData.QuoteRouteId) : null;
+                        InstrumentDesc instrumentDesc = string.IsNullOrEmpty(highLowData.InstrumentId) ? global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByIds(highLowData.TradableId, highLowData.QuoteRouteId) : null;
                         HighLowItem item = new HighLowItem(highLowData, instrumentDesc, Core.GetSettings()); // the row's third argument is the session's settings
                         // Event types other than the four listed are dropped without adding a row.
                         switch (highLowData.EventType)
@@ -788,7 +788,7 @@ namespace App.Panels
         /// </summary>
         private bool IsHighLowList(HighLowData highLowData)
         {
-            ExchangeConfig exchangeConfig = Core2.AppContext.Instance.AccountData.DCache.GetExchangeConfig();
+            ExchangeConfig exchangeConfig = global::Charting.UserSession.Current.DCache.GetExchangeConfig();
             string symbolId = highLowData.SymbolId.ToString();
             int routeId = highLowData.RouteId;
             string market = highLowData.Market;

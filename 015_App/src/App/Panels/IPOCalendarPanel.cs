@@ -31,7 +31,7 @@ namespace App.Panels
         {
             InitializeComponent();
             instrumentsTable = new IPOCalendarControl(this, app.GetSettings(),
-                new IpoCalendar.IPOManagement(app.AccountData.DCache), app.AccountData.DCache.TradeRiskCache)
+                new IpoCalendar.IPOManagement(global::Charting.UserSession.Current.DCache), global::Charting.UserSession.Current.DCache.TradeRiskCache)
             {
                 Dock = DockStyle.Fill
             };

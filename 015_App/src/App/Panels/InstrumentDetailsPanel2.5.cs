@@ -166,7 +166,7 @@ namespace App.Panels
                     // An explicit session status id of -1 means none is set. Open or closed is
                     // then derived from the session, the same way as the halted row below.
                     if (instrument.TradeSessionStatusId != -1)
-                        return Core2.AppContext.Instance.AccountData.DCache.GetTradeSessionStatus(instrument.TradeSessionStatusId)?.Name;
+                        return global::Charting.UserSession.Current.DCache.GetTradeSessionStatus(instrument.TradeSessionStatusId)?.Name;
                     else
                         return instrument.Session.BlockTrading || instrument.Session.CurrentSessionPeriod == null
                             ? global::Charting.Localization2.Translate("InstrumentDetailsPanel.Close") : global::Charting.Localization2.Translate("InstrumentDetailsPanel.Open");
@@ -314,7 +314,7 @@ namespace App.Panels
                         var currencyId = RiskPlan.GetPositionValueCurrencyId(account, instrument, productType);
                         // The position value currency falls back to the account's default balance
                         // asset. If that is null too, the raw number is shown.
-                        var currency = currencyId != null ? Core2.AppContext.Instance.AccountData.DCache.FindAsset(currencyId.Value) : null;
+                        var currency = currencyId != null ? global::Charting.UserSession.Current.DCache.FindAsset(currencyId.Value) : null;
 
                         // if currency is null calculate it
                         if (currency is null)

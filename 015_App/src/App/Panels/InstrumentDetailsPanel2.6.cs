@@ -648,7 +648,7 @@ namespace App.Panels
             // The haircut row depends on every account in the cache, not just the selected one. It
             // is shown only when all listed accounts share a base currency, and never when there
             // are no accounts.
-            var accounts = Core2.AppContext.Instance.AccountData.GetAccountCache().GetFilteredAccounts(true, true, false);
+            var accounts = global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(true, true, false);
 
             if (accounts.Count > 0)
             {
@@ -867,7 +867,7 @@ namespace App.Panels
             }
             // The custodial table row is shown when the cache has a custodial plan row for the
             // account's custodial plan and this instrument.
-            if (account != null && Core2.AppContext.Instance.AccountData.DCache.DialogCache.GetPlan(account.CustodialPlanId, instrument) != null) itemsForTable.Add(CustodialTable);
+            if (account != null && global::Charting.UserSession.Current.DCache.DialogCache.GetPlan(account.CustodialPlanId, instrument) != null) itemsForTable.Add(CustodialTable);
 
             if (instrument != null)
             {

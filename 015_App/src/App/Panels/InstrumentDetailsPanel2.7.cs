@@ -469,9 +469,9 @@ namespace App.Panels
                     this.instrumentsLookup.Dispose();
                     this.instrumentsLookup = null;
                 }
-                Core2.AppContext.Instance.AccountData.GetInstrumentCache().OnUpdateInstrumentEvent -= this.OnInstrumentChanged;
-                Core2.AppContext.Instance.AccountData.GetAccountCache().RemoveAccountListener(new AccountChangedHandler(this.OnAccountChanged));
-                Core2.AppContext.Instance.AccountData.RemoveCommissionPlanListener(new Action<CommissionPlan>(this.OnCommissionPlanChanged));
+                global::Charting.UserSession.Current.GetInstrumentCache().OnUpdateInstrumentEvent -= this.OnInstrumentChanged;
+                global::Charting.UserSession.Current.GetAccountCache().RemoveAccountListener(new AccountChangedHandler(this.OnAccountChanged));
+                global::Charting.UserSession.Current.RemoveCommissionPlanListener(new Action<CommissionPlan>(this.OnCommissionPlanChanged));
                 base.DragEnter -= this.OnDragEnter;
                 this.DragDrop -= this.OnDragDrop;
                 if (this.PositionStore != null)
@@ -715,7 +715,7 @@ namespace App.Panels
 
             if (this.linkedAccount == null || AccountDetailsPanel.IsAccountLinking)
             {
-                account = Core2.AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount();
+                account = global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount();
             }
             else
             {
@@ -762,10 +762,10 @@ namespace App.Panels
         protected override void PopulateTable()
         {
             base.PopulateTable();
-            bool hasFeesTableValue = Core2.AppContext.Instance.AccountData.DCache.AccountCache.HasFeesTableValue();
+            bool hasFeesTableValue = global::Charting.UserSession.Current.DCache.AccountCache.HasFeesTableValue();
             if (!hasFeesTableValue && this.linkedAccount == null && !AccountDetailsPanel.IsAccountLinking)
             {
-                string text = string.Format(global::Charting.Localization2.Translate("InstrumentDetailsPanel.Fees.Tooltip"), Core2.AppContext.Instance.AccountData.GetAccountCache().GetCurrentAccount());
+                string text = string.Format(global::Charting.Localization2.Translate("InstrumentDetailsPanel.Fees.Tooltip"), global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount());
                 if (this.PositionStore == null)
                 {
                     return;

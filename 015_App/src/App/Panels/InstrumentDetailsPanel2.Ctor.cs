@@ -18,12 +18,12 @@ namespace App.Panels
             : base(app, app.GetSettings())
         {
             linkedAccount = account;
-            instrumentsLookup = new AdvancedSymbolLookup(app.AccountData);
+            instrumentsLookup = new AdvancedSymbolLookup(global::Charting.UserSession.Current);
             jbInit();
             ShowToolBar = !hideTopPanel;
-            Core2.AppContext.Instance.AccountData.GetInstrumentCache().OnUpdateInstrumentEvent += this.OnInstrumentChanged;
-            Core2.AppContext.Instance.AccountData.GetAccountCache().AddAccountListener(new AccountChangedHandler(this.OnAccountChanged));
-            Core2.AppContext.Instance.AccountData.AddCommissionPlanListener(new Action<CommissionPlan>(this.OnCommissionPlanChanged));
+            global::Charting.UserSession.Current.GetInstrumentCache().OnUpdateInstrumentEvent += this.OnInstrumentChanged;
+            global::Charting.UserSession.Current.GetAccountCache().AddAccountListener(new AccountChangedHandler(this.OnAccountChanged));
+            global::Charting.UserSession.Current.AddCommissionPlanListener(new Action<CommissionPlan>(this.OnCommissionPlanChanged));
             base.DragEnter += this.OnDragEnter;
             this.DragDrop += this.OnDragDrop;
             HelpTopic = "InstrumentDetails.helpIndex";

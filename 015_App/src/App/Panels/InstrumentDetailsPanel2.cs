@@ -488,7 +488,7 @@ namespace App.Panels
                 // instrument, so the result does not depend on side, quantity or account.
                 OrderValidationContext par = new OrderValidationContext();
                 par.Request = currentInstrument;
-                foreach (KeyValuePair<string, OrderParams> item in Core2.AppContext.Instance.AccountData.OrderTypes.GetItems())
+                foreach (KeyValuePair<string, OrderParams> item in global::Charting.UserSession.Current.OrderTypes.GetItems())
                 {
                     if (item.Value.IsAvailable(par))
                     {
@@ -511,7 +511,7 @@ namespace App.Panels
             switch (swapType)
             {
                 case SwapType.SWAP_IN_CURRENCY:
-                    return main + " " + Core2.AppContext.Instance.AccountData.DCache.BaseCurrency;
+                    return main + " " + global::Charting.UserSession.Current.DCache.BaseCurrency;
                 case SwapType.SWAP_IN_PERCENT:
                     return main + " %";
                 case SwapType.SWAP_IN_PIPS:
@@ -652,7 +652,7 @@ namespace App.Panels
 
         internal static bool IsTradableInstrument(TradingInstrument instrument)
         {
-            Route route = instrument == null ? null : Core2.AppContext.Instance.AccountData.GetTradingCache().GetRoute(instrument.RouteName);
+            Route route = instrument == null ? null : global::Charting.UserSession.Current.GetTradingCache().GetRoute(instrument.RouteName);
 
             if (route == null || !route.IsTradable || instrument.InstrType == InstrumentTypeEnum.INDICES)
                 return true;

@@ -113,7 +113,7 @@ namespace App.Panels
         {
             // The order-entry panel must exist before ScalperControl is built, because the ladder
             // receives it in its constructor.
-            advancedOrderEntryPanel = new PortfolioOrderEntryPanel(Core2.AppContext.Instance.AccountData, Core2.AppContext.Instance.GetSettings());
+            advancedOrderEntryPanel = new PortfolioOrderEntryPanel(global::Charting.UserSession.Current, Core2.AppContext.Instance.GetSettings());
             advancedOrderEntryPanel.ToolTipMode = true;
             advancedOrderEntryPanel.PlacedFrom = PlacedFrom.LADDER_VIEW;
             advancedOrderEntryPanel.Populate();

@@ -68,8 +68,8 @@ namespace App.Panels
             // function; with no symbol selector this whole step is skipped.
             if (managerControl.SymbolSelector != null)
             {
-                if (Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING") ||
-                    Core2.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
+                if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING") ||
+                    global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
                 {
                     managerControl.ShowOrderEntry();
                 }

@@ -161,7 +161,7 @@ namespace App.Panels
             {
                 // The instrument is looked up by tradable id and route id together, because the
                 // same tradable can appear on several routes.
-                return ((InstrumentCache)Core.AccountData.GetInstrumentCache()).GetInstrumentByIds(book.Data.GetTradableId(), book.Data.GetRouteId());
+                return ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(book.Data.GetTradableId(), book.Data.GetRouteId());
             }
             return null;
         }
@@ -324,7 +324,7 @@ namespace App.Panels
         {
             var newExchanges = new List<string>();
             var newOrderList = new List<MostTradedData>();
-            var account = Core.AccountData.GetAccountCache().GetCurrentAccount();
+            var account = global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount();
             foreach (var updatedItem in message.GetItems())
             {
                 if (IsAllowedInAlgorithm(updatedItem) &&
@@ -449,7 +449,7 @@ namespace App.Panels
 
         private bool IsAllowedInAlgorithm(MostTradedData mostTradedData)
         {
-            var instrumentCache = Core.AccountData.DCache.TradeRiskCache;
+            var instrumentCache = global::Charting.UserSession.Current.DCache.TradeRiskCache;
             var instrumentType = mostTradedData.GetInstrumentType().ToString();
             var tradableId = mostTradedData.GetTradableId().ToString();
             var exchange = mostTradedData.GetExchange();

@@ -5,7 +5,7 @@ namespace App.Panels
     {
         public static bool IsMultiBrokerModeOn()
         {
-            var manager = Core2.AppContext.Instance?.AccountData?.Manager;
+            var manager = global::Charting.UserSession.Current?.Manager;
             return manager != null && manager.DataCaches != null && manager.DataCaches.Count > 1;
         }
     }

@@ -183,12 +183,12 @@ namespace App.Panels
 
 		private void SubscribeNews()
 		{
-			Core2.AppContext.Instance.AccountData.DCache.tradeSessionManager.SubscribeAll(this);
+			global::Charting.UserSession.Current.DCache.tradeSessionManager.SubscribeAll(this);
 		}
 
 		private void UnsubscribeNews()
 		{
-			Core2.AppContext.Instance.AccountData.DCache.tradeSessionManager.UnsubscribeAll(this);
+			global::Charting.UserSession.Current.DCache.tradeSessionManager.UnsubscribeAll(this);
 		}
 
 		public void OnAddNews(NewsRecord news)
@@ -294,7 +294,7 @@ namespace App.Panels
 				// sent to the linked panel.
 				if (index == 5 && !string.IsNullOrEmpty(newsRow.Source.GetSymbol()))
 				{
-					List<Instrument> instruments = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentsByDisplayName(newsRow.Source.GetSymbol());
+					List<Instrument> instruments = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentsByDisplayName(newsRow.Source.GetSymbol());
 
 					if (instruments != null && instruments.Count > 0)
 					{
@@ -309,7 +309,7 @@ namespace App.Panels
 							{
 								int routeId = instrument.RoutesSupported[0];
 								Route route = instrument.DataCache?.RouteCache.FindRouteById(routeId);
-								Instrument foundInstrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(instrument.TradableId, route.RouteId);
+								Instrument foundInstrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(instrument.TradableId, route.RouteId);
 
 								if (foundInstrument != null)
 								{
@@ -491,7 +491,7 @@ namespace App.Panels
 				return;
 			}
 
-			if (!Core2.AppContext.Instance.AccountData.IsConnected)
+			if (!global::Charting.UserSession.Current.IsConnected)
 			{
 				return;
 			}
@@ -823,7 +823,7 @@ namespace App.Panels
 				int displaylimit = currentRouteId == -1 ? (comboBoxRoute.Items.Count - 1) * limit : limit;
 				PositionStore.MaxRowCount = displaylimit;
 
-				foreach (NewsRecord news in Core2.AppContext.Instance.AccountData.DCache.tradeSessionManager.LoadHistory(filterStartDate, filterEndDate, currentRouteId, limit, token.Token))
+				foreach (NewsRecord news in global::Charting.UserSession.Current.DCache.tradeSessionManager.LoadHistory(filterStartDate, filterEndDate, currentRouteId, limit, token.Token))
 				{
 					if (token.IsCancellationRequested)
 					{

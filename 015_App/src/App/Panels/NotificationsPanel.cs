@@ -47,8 +47,8 @@ namespace App.Panels
             UpdateEmptyState();
 
             HelpTopic = "panel.Notifications.helpindex";
-            Core.AccountData.SubscribeNotifications(OnNotificationReceived);
-            Core.AccountData.SubscribeNotificationRead(OnNotificationMarkedRead);
+            global::Charting.UserSession.Current.SubscribeNotifications(OnNotificationReceived);
+            global::Charting.UserSession.Current.SubscribeNotificationRead(OnNotificationMarkedRead);
             ThemeChanged();
             Localize();
         }
@@ -127,7 +127,7 @@ namespace App.Panels
                 
                 notificationList.Clear2();
 
-                DataCache dataCache = Core.AccountData.DCache;
+                DataCache dataCache = global::Charting.UserSession.Current.DCache;
                 string userID = dataCache.OpenOrdersCache.GetActiveUser().Id;
                 // The return value is unused. Loaded messages reach the panel only through
                 // OnNotificationReceived, which fills pendingNotifications.
@@ -178,8 +178,8 @@ namespace App.Panels
             notificationList.NotificationRead -= OnNotificationRead;
             notificationList.NotificationSelected -= OnNotificationSelected;
             // Unsubscribing stops the hub from calling into a destroyed panel.
-            Core.AccountData.UnsubscribeNotifications(OnNotificationReceived);
-            Core.AccountData.UnsubscribeNotificationRead(OnNotificationMarkedRead);
+            global::Charting.UserSession.Current.UnsubscribeNotifications(OnNotificationReceived);
+            global::Charting.UserSession.Current.UnsubscribeNotificationRead(OnNotificationMarkedRead);
 
             base.destroy();
         }
@@ -187,7 +187,7 @@ namespace App.Panels
         private void OnNotificationReceived(BrokerMessageInfo messageInfo)
         {
             Product product = null;
-            if (messageInfo.ProductId != null) product = Core.AccountData.DCache.TradeRiskCache.GetProduct(messageInfo.ProductId.Value);
+            if (messageInfo.ProductId != null) product = global::Charting.UserSession.Current.DCache.TradeRiskCache.GetProduct(messageInfo.ProductId.Value);
             NotificationInfo notificationInfo = new NotificationInfo(messageInfo, product);
             // During a populate, messages are buffered and replayed once loading ends. Otherwise
             // the call is marshalled to the UI thread with BeginInvoke.
@@ -224,7 +224,7 @@ namespace App.Panels
         {
             Task.Run(() =>
             {
-                Core.AccountData.DCache.EventCache.MarkRead(messageID, false);
+                global::Charting.UserSession.Current.DCache.EventCache.MarkRead(messageID, false);
             });
         }
 

@@ -537,7 +537,7 @@ namespace App.Panels
 				panelBottom.Visible = false;
 				return;
 			}
-			Rules rules = Core2.AppContext.Instance.AccountData.DCache.Rules;
+			Rules rules = UserSession.Current.DCache.Rules;
 			bool flag = rules.isAllowedForMyUser( "FUNCTION_OPTION_TRADER_POSITIONS" );
 			bool flag2 = rules.isAllowedForMyUser( "FUNCTION_OPTION_TRADER_WORKING_ORDERS" );
 			bool flag3 = rules.isAllowedForMyUser( "FUNCTION_OPTION_TRADER_TEST_ON_PAPER" );
@@ -694,7 +694,7 @@ namespace App.Panels
 			ordersPanel.populate();
 			positionsPanel.populate();
 			testOnPaperPanel.populate();
-			Rules rules = Core2.AppContext.Instance.AccountData.DCache.Rules;
+			Rules rules = UserSession.Current.DCache.Rules;
 			// The info strip is turned off unless the user may trade and the tooltip key is not
 			// defined in the localizer.
 			if ( !( rules.isAllowedForMyUser( "FUNCTION_TRADING" ) && !Localizer.IsHidden( "panel.MDTopPanel.optionInfoButton.ToolTip" ) ) && OptionInfoVisible )
@@ -712,7 +712,7 @@ namespace App.Panels
 		/// </summary>
 		private void ApplyRules()
 		{
-			Rules rules = Core2.AppContext.Instance.AccountData.DCache.Rules;
+			Rules rules = UserSession.Current.DCache.Rules;
 			volatilityTab.Visible = rules.isAllowedForMyUser( "FUNCTION_OPTION_TRADER_VOLATILITY_LAB" );
 			analyzerTab.Visible = rules.isAllowedForMyUser( "FUNCTION_OPTION_TRADER_ANALYZER" );
 			tabStripOption.Visible = analyzerTab.Visible || volatilityTab.Visible;
@@ -993,10 +993,10 @@ namespace App.Panels
 				switch ( (OptionTab)tabItem.Tag )
 				{
 				case OptionTab.Positions:
-					tabItem.Visible = Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser( "FUNCTION_TRADING" );
+					tabItem.Visible = UserSession.Current.DCache.Rules.isAllowedForMyUser( "FUNCTION_TRADING" );
 					break;
 				case OptionTab.Orders:
-					tabItem.Visible = Core2.AppContext.Instance.AccountData.DCache.Rules.isAllowedForMyUser( "FUNCTION_TRADING" );
+					tabItem.Visible = UserSession.Current.DCache.Rules.isAllowedForMyUser( "FUNCTION_TRADING" );
 					break;
 				}
 			}

@@ -493,16 +493,16 @@ namespace App.Panels
 
         protected override void OnConnectToCore()
         {
-            Core2.AppContext.Instance.AccountData.DCache.ClosePositionCache.OnUpdateOrderHistory += BaseDataCache_AddOrderHistoryEvent;
-            Core2.AppContext.Instance.AccountData.DCache.ClosePositionCache.OnHistoryRemoved += OnOrderNumberRemoved;
+            global::Charting.UserSession.Current.DCache.ClosePositionCache.OnUpdateOrderHistory += BaseDataCache_AddOrderHistoryEvent;
+            global::Charting.UserSession.Current.DCache.ClosePositionCache.OnHistoryRemoved += OnOrderNumberRemoved;
 
             base.OnConnectToCore();
         }
 
         protected override void OnDisconnectFromCore()
         {
-            Core2.AppContext.Instance.AccountData.DCache.ClosePositionCache.OnUpdateOrderHistory -= BaseDataCache_AddOrderHistoryEvent;
-            Core2.AppContext.Instance.AccountData.DCache.ClosePositionCache.OnHistoryRemoved -= OnOrderNumberRemoved;
+            global::Charting.UserSession.Current.DCache.ClosePositionCache.OnUpdateOrderHistory -= BaseDataCache_AddOrderHistoryEvent;
+            global::Charting.UserSession.Current.DCache.ClosePositionCache.OnHistoryRemoved -= OnOrderNumberRemoved;
 
             base.OnDisconnectFromCore();
         }
@@ -655,7 +655,7 @@ namespace App.Panels
                 return;
             }
 
-            if (!Core2.AppContext.Instance.AccountData.IsConnected)
+            if (!global::Charting.UserSession.Current.IsConnected)
             {
                 return;
             }

@@ -55,9 +55,9 @@ namespace App.Panels
         {
             // These instrument cache subscriptions are removed in destroy with the same handler
             // methods.
-            Core2.AppContext.Instance.AccountData.GetInstrumentCache().InstrumentDeleted += new Action<InstrumentDescription>(InstrumentCache_InstrumentDeleted);
-            Core2.AppContext.Instance.AccountData.GetInstrumentCache().addInstrumentUpdatedEventHandler(new Action<InstrumentDescription>(InstrumentCache_InstrumentUpdated));
-            Core2.AppContext.Instance.AccountData.GetInstrumentCache().addInstrumentChangedEventHandler(new Action<InstrumentDescription, InstrumentDescription>(InstrumentCache_InstrumentChanged));
+            global::Charting.UserSession.Current.GetInstrumentCache().InstrumentDeleted += new Action<InstrumentDescription>(InstrumentCache_InstrumentDeleted);
+            global::Charting.UserSession.Current.GetInstrumentCache().addInstrumentUpdatedEventHandler(new Action<InstrumentDescription>(InstrumentCache_InstrumentUpdated));
+            global::Charting.UserSession.Current.GetInstrumentCache().addInstrumentChangedEventHandler(new Action<InstrumentDescription, InstrumentDescription>(InstrumentCache_InstrumentChanged));
 
             // Virtual so subclasses can supply a different PortfolioControl. It must exist before
             // the lines below use it.
@@ -136,9 +136,9 @@ namespace App.Panels
         {
             // Base teardown runs first, and the cache subscriptions are removed after it.
             base.destroy();
-            Core2.AppContext.Instance.AccountData.GetInstrumentCache().InstrumentDeleted -= new Action<InstrumentDescription>(InstrumentCache_InstrumentDeleted);
-            Core2.AppContext.Instance.AccountData.GetInstrumentCache().removeInstrumentUpdatedEventHandler(new Action<InstrumentDescription>(InstrumentCache_InstrumentUpdated));
-            Core2.AppContext.Instance.AccountData.GetInstrumentCache().removeInstrumentChangedEventHandler(new Action<InstrumentDescription, InstrumentDescription>(InstrumentCache_InstrumentChanged));
+            global::Charting.UserSession.Current.GetInstrumentCache().InstrumentDeleted -= new Action<InstrumentDescription>(InstrumentCache_InstrumentDeleted);
+            global::Charting.UserSession.Current.GetInstrumentCache().removeInstrumentUpdatedEventHandler(new Action<InstrumentDescription>(InstrumentCache_InstrumentUpdated));
+            global::Charting.UserSession.Current.GetInstrumentCache().removeInstrumentChangedEventHandler(new Action<InstrumentDescription, InstrumentDescription>(InstrumentCache_InstrumentChanged));
         }
 
         private void InstrumentCache_InstrumentChanged(InstrumentDescription oldInstrDescr, InstrumentDescription newInstrDescr)
@@ -191,7 +191,7 @@ namespace App.Panels
                 {
                     // Deletions that arrive while the instrument cache is still populating do not
                     // trigger a refill.
-                    if (!portfolioInstrumentsControl.isUpdating && !Core2.AppContext.Instance.AccountData.GetInstrumentCache().isPopulating())
+                    if (!portfolioInstrumentsControl.isUpdating && !global::Charting.UserSession.Current.GetInstrumentCache().isPopulating())
                     {
                         portfolioInstrumentsControl.Populate();
                     }

@@ -56,12 +56,12 @@ namespace App.Panels
       jbInit();
       // Every handler and listener added here is removed in destroy; both lists must stay in step,
       // or a closed panel will keep getting position events.
-      Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionAddedHandler(OnPositionUpdated);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionUpdatedHandler(OnPositionUpdated);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionAddedHandler(OnPositionUpdated);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionUpdatedHandler(OnPositionUpdated);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionRemovedHandler(OnPositionRemoved);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().AddPositionRemovedHandler(OnPositionRemoved);
+      global::Charting.UserSession.Current.GetTradingCache().AddPositionAddedHandler(OnPositionUpdated);
+      global::Charting.UserSession.Current.GetTradingCache().AddPositionUpdatedHandler(OnPositionUpdated);
+      global::Charting.UserSession.Current.GetTradingCache().AddPositionAddedHandler(OnPositionUpdated);
+      global::Charting.UserSession.Current.GetTradingCache().AddPositionUpdatedHandler(OnPositionUpdated);
+      global::Charting.UserSession.Current.GetTradingCache().AddPositionRemovedHandler(OnPositionRemoved);
+      global::Charting.UserSession.Current.GetTradingCache().AddPositionRemovedHandler(OnPositionRemoved);
       HelpTopic = "balancePanel.helpIndex";
       UpdatePanelName();
     }
@@ -277,7 +277,7 @@ namespace App.Panels
 
           ClosePositionsForm.ShowCloseAllPositions(false, null, symbols, userSelector?.SelectedAccounts);
         }
-        else if (Core2.AppContext.Instance.AccountData.DCache != null)
+        else if (global::Charting.UserSession.Current.DCache != null)
         {
           ClosePositionsForm.ShowCloseAllPositions(false, null, null, null);
         }
@@ -390,7 +390,7 @@ namespace App.Panels
           PositionBalanceRow balanceItem = null;
           if (!balanceRows.TryGetValue(key, out balanceItem))
           {
-            TradableInstrument instrument = Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(position.TradableId, position.RouteId);
+            TradableInstrument instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(position.TradableId, position.RouteId);
             // A position whose instrument is not in the instrument cache gets no row, and later
             // updates for it will try the lookup again.
             if (instrument != null)
@@ -518,7 +518,7 @@ namespace App.Panels
       {
         // The open orders are loaded once and handed to every row, and any failure is ignored so
         // the base totals are still recalculated.
-        var orders = (Core2.AppContext.Instance.AccountData.GetTradingCache() as TotalsCalculator).GetAllOrders(true);
+        var orders = (global::Charting.UserSession.Current.GetTradingCache() as TotalsCalculator).GetAllOrders(true);
         foreach (PositionBalanceRow balanceItem in balanceRows.Values)
         {
           balanceItem.SetOrders(orders);
@@ -545,7 +545,7 @@ namespace App.Panels
       {
         try
         {
-          bool TERMINAL_HTML = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML", null);
+          bool TERMINAL_HTML = global::Charting.UserSession.Current.IsFunctionAllowed("TERMINAL_HTML", null);
 
           ArrayList res = base.Properties;
           if (TERMINAL_HTML)
@@ -572,7 +572,7 @@ namespace App.Panels
       base.callBack(properties);
       try
       {
-        bool TERMINAL_HTML = Core2.AppContext.Instance.AccountData.IsFunctionAllowed("TERMINAL_HTML", null);
+        bool TERMINAL_HTML = global::Charting.UserSession.Current.IsFunctionAllowed("TERMINAL_HTML", null);
         var AggregateBySymbol_Property = PropertyItem.Find(properties, "property.aggregateBySymbol");
 
         // The aggregate option is read only when TERMINAL_HTML applies; otherwise aggregation is
@@ -679,12 +679,12 @@ namespace App.Panels
         userSelector.UserChanged -= OnUserChanged;
       if (PositionStore != null)
         PositionStore.RowDoubleClicked -= new GridRowEventHandler(OnRowDoubleClicked);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionAddedHandler(OnPositionUpdated);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionUpdatedHandler(OnPositionUpdated);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionRemovedHandler(OnPositionRemoved);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionRemovedHandler(OnPositionRemoved);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionAddedHandler(OnPositionUpdated);
-      Core2.AppContext.Instance.AccountData.GetTradingCache().RemovePositionUpdatedHandler(OnPositionUpdated);
+      global::Charting.UserSession.Current.GetTradingCache().RemovePositionAddedHandler(OnPositionUpdated);
+      global::Charting.UserSession.Current.GetTradingCache().RemovePositionUpdatedHandler(OnPositionUpdated);
+      global::Charting.UserSession.Current.GetTradingCache().RemovePositionRemovedHandler(OnPositionRemoved);
+      global::Charting.UserSession.Current.GetTradingCache().RemovePositionRemovedHandler(OnPositionRemoved);
+      global::Charting.UserSession.Current.GetTradingCache().RemovePositionAddedHandler(OnPositionUpdated);
+      global::Charting.UserSession.Current.GetTradingCache().RemovePositionUpdatedHandler(OnPositionUpdated);
       base.destroy();
     }
 
@@ -729,7 +729,7 @@ namespace App.Panels
         return;
       }
 
-      if (!Core2.AppContext.Instance.AccountData.IsReady)
+      if (!global::Charting.UserSession.Current.IsReady)
       {
         return;
       }
@@ -753,7 +753,7 @@ namespace App.Panels
           {
             // The linked logins are looked up in the session's account cache (logins it does not
             // know are left out).
-            var accountCache = Core2.AppContext.Instance.AccountData.DCache?.AccountCache;
+            var accountCache = global::Charting.UserSession.Current.DCache?.AccountCache;
             userSelector.SetSelectedAccounts(linkedAccountLogins == null || accountCache == null
                 ? new List<Account>()
                 : linkedAccountLogins.Select(login => accountCache.GetByAccountLogin(login)).Where(a => a != null).ToList());

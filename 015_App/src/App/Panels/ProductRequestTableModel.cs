@@ -140,7 +140,7 @@ namespace App.Panels
 					// available, otherwise the stored value as is.
 					if (SessionSettings != null)
 					{
-						return SessionSettings.ToLocalTime(entitlementHistory.Date, Core2.AppContext.Instance.AccountData.DCache).ToString();
+						return SessionSettings.ToLocalTime(entitlementHistory.Date, global::Charting.UserSession.Current.DCache).ToString();
 					}
 					return entitlementHistory.Date.ToString();
 				}

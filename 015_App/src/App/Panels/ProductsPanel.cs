@@ -74,7 +74,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 		Controls.Add(tabHost);
 		subscriptionsPanel.ProductActionClick += OnProductAction;
 		subscriptionsPanel.FilterChanged += RefreshAllProducts;
-		EntitlementCache dCache = Core2.AppContext.Instance.AccountData.DCache.TradeRiskCache;
+		EntitlementCache dCache = global::Charting.UserSession.Current.DCache.TradeRiskCache;
 		// Without an entitlement cache the panel still builds, but it gets no live product or
 		// request updates.
 		if (dCache != null)
@@ -98,7 +98,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 	{
 		base.populate();
 		ReloadAll();
-		EntitlementCache dCache = Core2.AppContext.Instance.AccountData.DCache.TradeRiskCache;
+		EntitlementCache dCache = global::Charting.UserSession.Current.DCache.TradeRiskCache;
 		if (dCache != null)
 		{
 			foreach (Product item in dCache.Products)
@@ -149,7 +149,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 	{
 		subscriptionsPanel.ProductActionClick -= OnProductAction;
 		subscriptionsPanel.FilterChanged -= RefreshAllProducts;
-		EntitlementCache dCache = Core2.AppContext.Instance.AccountData.DCache.TradeRiskCache;
+		EntitlementCache dCache = global::Charting.UserSession.Current.DCache.TradeRiskCache;
 		if (dCache != null)
 		{
 			dCache.ProductStatusChanged -= UpdateProductView;
@@ -226,7 +226,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 	private void RefreshAllProducts()
 	{
 		subscriptionsPanel.RebuildCategories();
-		EntitlementCache dCache = Core2.AppContext.Instance.AccountData.DCache.TradeRiskCache;
+		EntitlementCache dCache = global::Charting.UserSession.Current.DCache.TradeRiskCache;
 		if (dCache != null)
 		{
 			foreach (Product item in dCache.Products)
@@ -242,7 +242,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 	/// </summary>
 	private void OnProductAction(int productId)
 	{
-		EntitlementCache dCache = Core2.AppContext.Instance.AccountData.DCache.TradeRiskCache;
+		EntitlementCache dCache = global::Charting.UserSession.Current.DCache.TradeRiskCache;
 		if (dCache != null)
 		{
 			Product product = dCache.GetProduct(productId);

@@ -63,7 +63,7 @@ namespace App.Panels
 			ShowValue = false;
 			FloatingValue = true;
 
-			m_newReportsControl = new ReportSelector(AppContext.Instance.AccountData)
+			m_newReportsControl = new ReportSelector(global::Charting.UserSession.Current)
 			{
 				Dock = DockStyle.Top,
 				ContextMenuStrip = new ChartActionToolStrip(),
@@ -408,7 +408,7 @@ namespace App.Panels
 							// an empty string. Other values go through the session's date
 							// formatter.
 							if (tbl.Columns[j].ComparingType == QuickTableComparingType.Time)
-								valToPrint = (DateTime)tbl.Rows[i].Cells[j].DateTimeValue != DateTime.MinValue ? (object)AppContext.Instance.GetSettings().ToLocalTime((DateTime)tbl.Rows[i].Cells[j].DateTimeValue, AppContext.Instance.AccountData.DCache) : string.Empty;
+								valToPrint = (DateTime)tbl.Rows[i].Cells[j].DateTimeValue != DateTime.MinValue ? (object)AppContext.Instance.GetSettings().ToLocalTime((DateTime)tbl.Rows[i].Cells[j].DateTimeValue, global::Charting.UserSession.Current.DCache) : string.Empty;
 
 							cells[j] = valToPrint;
 							visible[j] = !hiddenColumns.Contains(j);
@@ -830,7 +830,7 @@ namespace App.Panels
 
 							// For time columns the formatted date replaces the translated value.
 							if (tbl.Columns[j].ComparingType == QuickTableComparingType.Time)
-								cellVal = (DateTime)tbl.Rows[i].Cells[j].DateTimeValue != DateTime.MinValue ? AppContext.Instance.GetSettings().ToLocalTime((DateTime)tbl.Rows[i].Cells[j].DateTimeValue, AppContext.Instance.AccountData.DCache).ToString() : string.Empty;
+								cellVal = (DateTime)tbl.Rows[i].Cells[j].DateTimeValue != DateTime.MinValue ? AppContext.Instance.GetSettings().ToLocalTime((DateTime)tbl.Rows[i].Cells[j].DateTimeValue, global::Charting.UserSession.Current.DCache).ToString() : string.Empty;
 
 							sb.Append(cellVal);
 							sb.Append("</td>");
@@ -1149,7 +1149,7 @@ namespace App.Panels
 					return;
 				// Only the first instrument is used to find the data cache, so every instrument in
 				// the list is reported through that one connection.
-				DataCache dCache = ((CachedInstrument)AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(ins[0].TradableId, ins[0].RouteId)).DataCache;
+				DataCache dCache = ((CachedInstrument)global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(ins[0].TradableId, ins[0].RouteId)).DataCache;
 				// A null cache or a missing report title ends the call quietly; the lookup is by
 				// the exact title string.
 				AllowedReport rep = dCache?.GetReportManager().FindReportByKey("_REPORTKEY_Contract Specification Report");

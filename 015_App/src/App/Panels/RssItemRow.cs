@@ -129,7 +129,7 @@ namespace App.Panels
             {
                 case 0:
                     // значение, для сортировки и т.д.
-                    return SessionSettings.ToLocalTime(SyndicationItem.PublishDate.UtcDateTime, Core2.AppContext.Instance.AccountData.DCache);
+                    return SessionSettings.ToLocalTime(SyndicationItem.PublishDate.UtcDateTime, global::Charting.UserSession.Current.DCache);
                 case 1:
                     return feedName;
                 case 2:

@@ -46,7 +46,7 @@ namespace App.Panels
             #region Initialize
             buttonPanel = new ButtonPanel();
             canChangeAccount = true;
-            accountData = Core2.AppContext.Instance.AccountData;
+            accountData = global::Charting.UserSession.Current;
             linkAccountEnabled = true;
             linkSymbolEnabled = true;
             linkingEnabled = true;
@@ -577,7 +577,7 @@ namespace App.Panels
 
 		public void SelectSymbol(InstrumentDescription symbol)
 		{
-			var gaib = Core2.AppContext.Instance.AccountData.GetInstrumentCache().FindInstrument(symbol);
+			var gaib = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(symbol);
 			if (gaib != null)
 			{
 
@@ -715,7 +715,7 @@ namespace App.Panels
 				GAIB instrument = null;
 				if (scalperControl.PendingInstrument != null)
 				{
-					instrument = await Core2.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentAsync(scalperControl.PendingInstrument);
+					instrument = await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(scalperControl.PendingInstrument);
 					scalperControl.PendingInstrument = null;
 				}
 				symbolLookup.ResetLookup(instrument, false);

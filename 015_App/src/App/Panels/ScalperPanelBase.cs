@@ -250,7 +250,7 @@ namespace App.Panels
 			base.SymbolLinking_In(newName, app);
 			// Resolves the linked description through the session instrument cache. When no match
 			// is found, the current symbol is kept.
-			GAIB gaib = ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(newName);
+			GAIB gaib = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(newName);
 			// Skips reselecting the same instrument, which would raise SymbolChanged and echo the
 			// link straight back out.
 			if (gaib != null && this.xfs.SelectedInstrument != gaib)
@@ -362,7 +362,7 @@ namespace App.Panels
 			{
 				text2 = Utils.CurrentAccountLogin;
 			}
-			ApplicationHost host = Core2.AppContext.Instance.AccountData;
+			ApplicationHost host = global::Charting.UserSession.Current;
 			List<Account> list = host.GetAccountCache().GetFilteredAccounts(false, true, false);
 			Account account = host.GetAccountCache().GetByAccountLogin(text2);
 			this.xft.AddItems(list, true, account, true);
@@ -384,7 +384,7 @@ namespace App.Panels
 			{
 				// This is a continuation: xfs, which was checked before the await, is used again
 				// after it.
-				gaib = await ((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).GetInstrumentAsync(this.xfv);
+				gaib = await ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(this.xfv);
 				this.xfv = null;
 			}
 			this.xfs.ResetLookup(gaib, false);

@@ -107,8 +107,8 @@ namespace App.Panels
             Icon = Localizer.GetIcon("resources.Panels.scriptsLookupPanel.ico");
 
             LoadModulesList();
-            AppContext.Instance.AccountData.GetScriptManager().AddScriptRemovedListener(new ScriptChangedHandler(this.OnScriptDeleted));
-            AppContext.Instance.AccountData.GetScriptManager().AddScriptChangedListener(new ScriptChangedHandler(this.OnScriptChanged));
+            global::Charting.UserSession.Current.GetScriptManager().AddScriptRemovedListener(new ScriptChangedHandler(this.OnScriptDeleted));
+            global::Charting.UserSession.Current.GetScriptManager().AddScriptChangedListener(new ScriptChangedHandler(this.OnScriptChanged));
 
             infoTable = new QuickTable();
             // The table is bound with an empty row so that it picks up the two-column layout from
@@ -173,7 +173,7 @@ namespace App.Panels
         /// </summary>
         private void HandleInfoFunction()
         {
-            var isInfoDisplay = AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_INDICATOR_IMPORT");
+            var isInfoDisplay = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_INDICATOR_IMPORT");
             importButton.Enabled = isInfoDisplay;
             importButton.Tooltip = isInfoDisplay ? null : disabledTooltip;
         }
@@ -266,9 +266,9 @@ namespace App.Panels
 
             // Strategies need FUNCTION_BUILDER, and auto-brokers also need
             // FUNCTION_POSITIONSADMIN. That is why the combo has 2, 3 or 4 items.
-            if (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_BUILDER", null))
+            if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_BUILDER", null))
             {
-                if (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null))
+                if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null))
                 {
                     scriptTypeCombo.Items.AddRange(new object[] {
                                                               global::Charting.Localization2.Translate("panel.strategies"),
@@ -304,8 +304,8 @@ namespace App.Panels
         {
             // The handlers are removed with new delegate instances that match by target and
             // method.
-            AppContext.Instance.AccountData.GetScriptManager().RemoveScriptRemovedListener(new ScriptChangedHandler(this.OnScriptDeleted));
-            AppContext.Instance.AccountData.GetScriptManager().RemoveScriptChangedListener(new ScriptChangedHandler(this.OnScriptChanged));
+            global::Charting.UserSession.Current.GetScriptManager().RemoveScriptRemovedListener(new ScriptChangedHandler(this.OnScriptDeleted));
+            global::Charting.UserSession.Current.GetScriptManager().RemoveScriptChangedListener(new ScriptChangedHandler(this.OnScriptChanged));
 
             if (_contextMenu != null)
             {
@@ -339,7 +339,7 @@ namespace App.Panels
             // Create and edit are shown only with the script-builder function, and only when the
             // mode's create text is not hidden.
             editScriptItem.Visible = createNewScriptItem.Visible =
-                AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER", null) &&
+                global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER", null) &&
                 !Localizer.IsHidden(Mode == ScriptLookupMode.Indicator ? "screen.lookup.scripts.createNewScript.indicator" : "screen.lookup.scripts.createNewScript.strategy");
             // Both items start out enabled by path. The branch below then also disables them for
             // system scripts or when nothing is selected.
@@ -390,7 +390,7 @@ namespace App.Panels
 
         private void EditScriptItem_Click(object sender, EventArgs e)
         {
-            if (!AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_BUILDER", null))
+            if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_BUILDER", null))
             {
                 return;
             }
@@ -420,9 +420,9 @@ namespace App.Panels
 
                 // Deletion is blocked while any running script has the same name. The list is
                 // re-read on each iteration.
-                for (int i = 0; i < AppContext.Instance.AccountData.GetRunningScripts().Count; i++)
+                for (int i = 0; i < global::Charting.UserSession.Current.GetRunningScripts().Count; i++)
                 {
-                    if (((RunningScript)AppContext.Instance.AccountData.GetRunningScripts()[i]).GetName() == curScript.FileName)
+                    if (((RunningScript)global::Charting.UserSession.Current.GetRunningScripts()[i]).GetName() == curScript.FileName)
                     {
                         AdvancedMessageBox.ShowErrorDialog(global::Charting.Localization2.Translate("screen.lookup.scripts.CannotDeleteSelectedScript") + " " + curScriptName, global::Charting.ActiveTradeManager.GetProductName());
                         return;
@@ -725,7 +725,7 @@ namespace App.Panels
             }
             // Strategies appear with FUNCTION_BUILDER, or when a caller forces them through
             // PickScript.
-            if (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_BUILDER", null) || _forceAllowStrategy)
+            if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_BUILDER", null) || _forceAllowStrategy)
             {
                 if ((Mode & ScriptLookupMode.Strategy) == ScriptLookupMode.Strategy)
                 {
@@ -736,7 +736,7 @@ namespace App.Panels
                         treeView.Nodes.Add(groupNode);
                 }
             }
-            if (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && (Mode & ScriptLookupMode.AutoBroker) == ScriptLookupMode.AutoBroker)
+            if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && (Mode & ScriptLookupMode.AutoBroker) == ScriptLookupMode.AutoBroker)
             {
                 groupNode = new FunctionNode(global::Charting.Localization2.Translate("panel.autobrokers"));
                 groupNode.Key = groupNode.Text;
@@ -744,7 +744,7 @@ namespace App.Panels
                 if (groupNode.Children.Count > 0)
                     treeView.Nodes.Add(groupNode);
             }
-            if (AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_BUILDER", null) && (Mode & ScriptLookupMode.Macro) == ScriptLookupMode.Macro)
+            if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_BUILDER", null) && (Mode & ScriptLookupMode.Macro) == ScriptLookupMode.Macro)
             {
                 groupNode = new FunctionNode(global::Charting.Localization2.Translate("panel.macroses"));
                 groupNode.Key = groupNode.Text;
@@ -826,18 +826,18 @@ namespace App.Panels
                     {
                         if (!string.IsNullOrEmpty(fileName))
                         {
-                            ScriptProject script = AppContext.Instance.AccountData.GetScriptManager().FindProject(fileName, ProjectType.Strategy);
+                            ScriptProject script = global::Charting.UserSession.Current.GetScriptManager().FindProject(fileName, ProjectType.Strategy);
                             if (script == null)
                             {
-                                script = AppContext.Instance.AccountData.GetScriptManager().FindProject(fileName, ProjectType.Indicator);
+                                script = global::Charting.UserSession.Current.GetScriptManager().FindProject(fileName, ProjectType.Indicator);
                             }
                             if (script == null)
                             {
-                                script = AppContext.Instance.AccountData.GetScriptManager().FindProject(fileName, ProjectType.Autobroker);
+                                script = global::Charting.UserSession.Current.GetScriptManager().FindProject(fileName, ProjectType.Autobroker);
                             }
                             if (script == null)
                             {
-                                script = AppContext.Instance.AccountData.GetScriptManager().FindProject(fileName, ProjectType.Macros);
+                                script = global::Charting.UserSession.Current.GetScriptManager().FindProject(fileName, ProjectType.Macros);
                             }
                             if (script != null)
                             {
@@ -1132,7 +1132,7 @@ namespace App.Panels
         {
             FunctionNode currentNode = node;
 
-            string[] filesList = ((ScriptManager)AppContext.Instance.AccountData.GetScriptManager()).GetProjectFiles(type);
+            string[] filesList = ((ScriptManager)global::Charting.UserSession.Current.GetScriptManager()).GetProjectFiles(type);
             // The raw file list is sorted first for a stable load order. The final display order
             // comes from Utils.SortScripts below.
             Array.Sort(filesList);
@@ -1151,7 +1151,7 @@ namespace App.Panels
             for (int i = 0; i < filesList.Length; i++)
                 if (filesList[i] != null)
                 {
-                    ScriptProject script = AppContext.Instance.AccountData.GetScriptManager().FindProject(filesList[i], type);
+                    ScriptProject script = global::Charting.UserSession.Current.GetScriptManager().FindProject(filesList[i], type);
 
                     // Files whose name starts with the excluded prefix are skipped, compared
                     // case-insensitively.

@@ -39,7 +39,7 @@ namespace App.Panels
           {
             // Set values are converted through the session settings, and the label is rebuilt from
             // the converted value so the two agree.
-            values[i] = sessionSettings.ToLocalTime(dateTime, Core2.AppContext.Instance.AccountData.DCache);
+            values[i] = sessionSettings.ToLocalTime(dateTime, global::Charting.UserSession.Current.DCache);
             labels[i] = values[i].ToString();
           }
           else

@@ -636,7 +636,7 @@ namespace App.Panels
         private static DateTime ParseDate(String date, String time)
         {
             if (DateTime.TryParseExact(String.Concat(date, " ", time), "yyyyMMdd HH:mm", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var dateTime))
-                return Core2.AppContext.Instance.GetSettings().ToLocalTime(dateTime, Core2.AppContext.Instance.AccountData.DCache);
+                return Core2.AppContext.Instance.GetSettings().ToLocalTime(dateTime, UserSession.Current.DCache);
             return DateTime.MinValue;
         }
 

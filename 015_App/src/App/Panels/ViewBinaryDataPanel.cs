@@ -27,7 +27,7 @@ namespace App.Panels
 				Height = 30,
 				Visible = true
 			};
-			wvf = new AccountLookup.AdvancedSymbolLookup(Core2.AppContext.Instance.AccountData, ChartPane.ScrollableComboBox, null);
+			wvf = new AccountLookup.AdvancedSymbolLookup(global::Charting.UserSession.Current, ChartPane.ScrollableComboBox, null);
 			wvf.Size = new Size(150, 30);
 			wvf.Location = new Point(0, 0);
 			wvf.TabStop = false;

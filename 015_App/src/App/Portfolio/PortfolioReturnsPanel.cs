@@ -402,12 +402,12 @@ namespace App.Portfolio {
 
                     var message = new PortfolioStatisticsMessage(accountId, statisticsType);
                     var infoMessage = new PortfolioStatisticsMessage(accountId, infoDetails);
-                    Core2.AppContext.Instance.AccountData.DCache.SendToVendor(message);
+                    global::Charting.UserSession.Current.DCache.SendToVendor(message);
                     // portfolioInfoDetails is set only for the Portfolio range, so the Assets
                     // range sends two requests and the Portfolio range sends three.
                     if (portfolioInfoDetails.HasValue) {
                         var portfolioInfoMessage = new PortfolioStatisticsMessage(accountId, portfolioInfoDetails.Value);
-                        Core2.AppContext.Instance.AccountData.DCache.SendToVendor(portfolioInfoMessage);
+                        global::Charting.UserSession.Current.DCache.SendToVendor(portfolioInfoMessage);
                         // The returns request carries only the portfolio series, so its data is
                         // swapped for a two-element array: portfolio returns first, benchmark
                         // returns second. The ReturnsWithStat branch of ProcessStatisticsMessage
@@ -416,7 +416,7 @@ namespace App.Portfolio {
                         message.Payload = value;
                     }
 
-                    Core2.AppContext.Instance.AccountData.DCache.SendToVendor(infoMessage);
+                    global::Charting.UserSession.Current.DCache.SendToVendor(infoMessage);
                     // The returns message is processed before the details message, so the table
                     // rows and daily series are in place before the details ranges are passed to
                     // the chart.
@@ -441,7 +441,7 @@ namespace App.Portfolio {
             if (message != null
                 && ((IBrokerResponseCase)message).IsSuccess()
                 && message.Payload != null) {
-                var account = Core.AccountData.GetAccounts().GetAccount(((IBrokerResponseCase)message).GetAccountId());
+                var account = global::Charting.UserSession.Current.GetAccounts().GetAccount(((IBrokerResponseCase)message).GetAccountId());
                 void addChartData(List<DailyReturn> portfolioReturns, List<AdditionalReturn> benchmarkReturns) {
                     foreach (var dailyResult in portfolioReturns) {
                         // A benchmark value is matched by calendar date only, ignoring time of

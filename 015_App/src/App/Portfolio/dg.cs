@@ -379,7 +379,7 @@ namespace App.Portfolio
             switch (column)
             {
                 case 0:
-                    return Core2.AppContext.Instance.GetSettings().ToLocalTime(_date, Core2.AppContext.Instance.AccountData.DCache);
+                    return Core2.AppContext.Instance.GetSettings().ToLocalTime(_date, UserSession.Current.DCache);
                 case 1:
                     return _percent;
                 case 2:

@@ -237,7 +237,7 @@ namespace App.PortfolioDrawDowns
 			
 			// The cache request runs on a thread-pool thread so the UI stays responsive, and
 			// execution then resumes on the UI context.
-			await Task.Run(() => Core.AccountData.DCache.SendToVendor(message));
+			await Task.Run(() => UserSession.Current.DCache.SendToVendor(message));
 			
 			// If the result is missing or not a list of series, the chart and table keep their
 			// previous contents, but the loading state is still cleared below.

@@ -31,7 +31,7 @@ namespace App.PortfolioManagement
 
         private PmGroup currentGroup;
 
-        /// <summary>The panel's application context (= the base's application): its AccountData and session settings.</summary>
+        /// <summary>The panel's application context (= the base's application): its session settings.</summary>
         private Core2.AppContext session => application;
 
         public event Action ActiveAccountsChanged;
@@ -95,8 +95,8 @@ namespace App.PortfolioManagement
             {
                 // These handlers are removed again in destroy. Any change to what is registered
                 // here must be mirrored there.
-                session.AccountData.GetFreeAccounts().AccountAssigned += OnAccountAssigned;
-                session.AccountData.GetFreeAccounts().AccountUnassigned += OnAccountUnassigned;
+                global::Charting.UserSession.Current.GetFreeAccounts().AccountAssigned += OnAccountAssigned;
+                global::Charting.UserSession.Current.GetFreeAccounts().AccountUnassigned += OnAccountUnassigned;
             }
         }
 
@@ -178,7 +178,7 @@ namespace App.PortfolioManagement
 
         private void OnAddDictionaryButtonClick(object sender, EventArgs e)
         {
-            var accountsProvider = Core2.AppContext.Instance.AccountData?.DCache?.GetFreeAccounts();
+            var accountsProvider = global::Charting.UserSession.Current?.DCache?.GetFreeAccounts();
             if (accountsProvider == null || currentGroup == null)
             {
                 return;
@@ -284,8 +284,8 @@ namespace App.PortfolioManagement
         {
             if (session != null)
             {
-                session.AccountData.GetFreeAccounts().AccountAssigned -= OnAccountAssigned;
-                session.AccountData.GetFreeAccounts().AccountUnassigned -= OnAccountUnassigned;
+                global::Charting.UserSession.Current.GetFreeAccounts().AccountAssigned -= OnAccountAssigned;
+                global::Charting.UserSession.Current.GetFreeAccounts().AccountUnassigned -= OnAccountUnassigned;
             }
 
             if (PositionStore != null)

@@ -139,7 +139,7 @@ namespace App.Products
             }
             // No account data means a null cache and so a null currency; prices then fall back to
             // plain two-decimal numbers with no currency.
-            var cache = Core2.AppContext.Instance.AccountData?.DCache;
+            var cache = global::Charting.UserSession.Current?.DCache;
             if (requestExistsAndCancellable)
             {
                 // Becomes the single argument of the localized cancel tooltip, e.g. "<date> <time>
@@ -384,7 +384,7 @@ namespace App.Products
         /// </summary>
         SubscriberStatus GetCurrentSubscriberStatus()
         {
-            switch ((int)Core2.AppContext.Instance.AccountData.GetRuleValue("VALUE_MARKET_DATA_SUBSCRIBER_STATUS", null))
+            switch ((int)global::Charting.UserSession.Current.GetRuleValue("VALUE_MARKET_DATA_SUBSCRIBER_STATUS", null))
             {
                 case 0: return SubscriberStatus.NOT_SELECTED;
                 case 1: return SubscriberStatus.PRO;

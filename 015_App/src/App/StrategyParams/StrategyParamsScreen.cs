@@ -38,7 +38,7 @@ namespace App.StrategyParams
         private bool scrollButOnProps;
         private MetaClassInformation m_selectStrat;
 
-        internal DataCache DataCache { get { return Core2.AppContext.Instance.AccountData.DCache; } }
+        internal DataCache DataCache { get { return UserSession.Current.DCache; } }
 
         /// <summary>The window the script picker opens over.</summary>
         internal IWin32Window OwnerPanel
@@ -222,7 +222,7 @@ namespace App.StrategyParams
 
                 // The instrument is selected asynchronously, so it may show in the lookup after
                 // the constructor returns.
-                instrumentsLookup.SelectInstrumentInternalAsync(((InstrumentCache)Core2.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(((PropertyHelper)strat).InstrumentDescription), false);
+                instrumentsLookup.SelectInstrumentInternalAsync(((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(((PropertyHelper)strat).InstrumentDescription), false);
 
                 ArrayList props = GetProperties(strat);
                 SetProps(props);
@@ -377,7 +377,7 @@ namespace App.StrategyParams
                 ((Indicators.CustomColumnFactory)strategy).Mode = Indicators.CustomColumnFactory.ModeOff;
                 if (SelectedPeriod != null)
                     ((PropertyHelper)strategy).TimeFrameInfo = ((PropertyHelper)strategy).TimeFrameInfo.CopyWith(SelectedPeriod.Period);
-                ((PropertyHelper)strategy).InstrumentDescription = Core2.AppContext.Instance?.AccountData.GetInstrumentCache().GetByDescriptionOrDefault(SelectedInstrument).InstrumentDescription;
+                ((PropertyHelper)strategy).InstrumentDescription = UserSession.Current.GetInstrumentCache().GetByDescriptionOrDefault(SelectedInstrument).InstrumentDescription;
                 return strategy;
             }
             return null;

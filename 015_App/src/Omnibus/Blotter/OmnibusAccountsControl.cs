@@ -33,7 +33,7 @@ namespace Omnibus.Blotter {
             // The read model is made and its listener attached before the grid exists, so
             // OnDataReceived assumes the grid is set up by the time data arrives.
             _accountsReadModel = new Instruments2.OmnibusAccountsReadModel(
-application.AccountData);
+global::Charting.UserSession.Current);
             _accountsReadModel.AddListener(OnDataReceived);
 
             Dock = DockStyle.Fill;

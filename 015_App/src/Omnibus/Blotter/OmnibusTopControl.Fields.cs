@@ -6,7 +6,6 @@ namespace Omnibus.Blotter
         private string _guid;
 
         /// <summary>The application whose omnibus accounts the bar lists.</summary>
-        private Core2.AppContext _appLink;
 
         // The account lookup on the left and the refresh button on the right (InitializeControl makes them).
         private AccountLookup.AccountLookup2 usersLookup;

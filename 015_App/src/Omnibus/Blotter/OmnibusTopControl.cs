@@ -33,7 +33,6 @@ namespace Omnibus.Blotter {
         public OmnibusTopControl(Core2.AppContext application) {
             // A fresh id per instance, so two top bars never share one.
             _guid = GuidFactory.NewGuid();
-            _appLink = application;
 
             Dock = DockStyle.Top;
             // A 26 pixel strip docked to the top; the lookup is 23 pixels high and the refresh
@@ -48,7 +47,7 @@ namespace Omnibus.Blotter {
 
             // The update listener is registered after the first fill; Dispose removes it only when
             // usersLookup is not null.
-            _appLink.AccountData.DCache.GetOmnibusCache().AddUpdateListener(OnUpdateData);
+            global::Charting.UserSession.Current.DCache.GetOmnibusCache().AddUpdateListener(OnUpdateData);
 
             ThemeChanged();
             Localize();
@@ -182,7 +181,7 @@ Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel.TopPanel.R
             if (usersLookup != null)
             {
                 usersLookup.SelectedItemsChanged -= OnUsersLookupSelectionChanged;
-                _appLink.AccountData.DCache.GetOmnibusCache().RemoveUpdateListener(OnUpdateData);
+                global::Charting.UserSession.Current.DCache.GetOmnibusCache().RemoveUpdateListener(OnUpdateData);
             }
         }
 
@@ -204,7 +203,7 @@ Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel.TopPanel.R
             if (_comboBoxShowAllData != null && _comboBoxShowAllData.Value is string && usersLookup != null){
                 string lookupResult = (string) _comboBoxShowAllData.
 Value;
-                var account = _appLink.AccountData.DCache.FindAccount(lookupResult);
+                var account = global::Charting.UserSession.Current.DCache.FindAccount(lookupResult);
                 if (account != null){
                     usersLookup.SelectedItems = account.ToList();
                 }
@@ -225,7 +224,7 @@ Value;
             // When "all" is selected, subscribers get the AccountId of every omnibus account;
             // otherwise they get the login of each selected account.
             if (Account.IsAllLookupAccount(accounts)) {
-                var omnibusChildrens = _appLink.AccountData.DCache.GetOmnibusCache().GetOmnibusAccounts();
+                var omnibusChildrens = global::Charting.UserSession.Current.DCache.GetOmnibusCache().GetOmnibusAccounts();
 
                 AccountSelectionChanged?.Invoke(omnibusChildrens.Select(x => x.Id).ToList());
             }
@@ -238,7 +237,7 @@ Value;
         /// Loads available accounts into the lookup control.
         /// </summary>
         void populateAccounts() {
-            var accounts = _appLink.AccountData.DCache.GetOmnibusCache().GetAccounts();
+            var accounts = global::Charting.UserSession.Current.DCache.GetOmnibusCache().GetAccounts();
             // Filling the list always resets the selection to "all", so a cache update drops any
             // selection the user made.
             usersLookup.AddItems(accounts, true, null, true);

@@ -956,7 +956,7 @@ namespace TalnoNor.Workspaces
                 }
             }
             // The server sends its VALUE_* rules as text; a rule it does not set means no limit.
-            return int.TryParse(AppCore.ApplicationContext.Instance.AccountData.GetVariable(variableName), out int limit) ? limit : -1;
+            return int.TryParse(global::Charting.UserSession.Current.GetVariable(variableName), out int limit) ? limit : -1;
         }
 
         public static void SetLockIcon(AdvancedTabItem item, Workspace wrk)

@@ -298,7 +298,7 @@ namespace App.Charting
                     }
 
                     // The session's instrument of the bar store's description (its formatting of prices).
-                    Instrument instrument = global::Charting.AppContext.Instance.AccountData.GetInstrumentCache().FindInstrument(cfi.InstrumentDescription);
+                    Instrument instrument = UserSession.Current.GetInstrumentCache().FindInstrument(cfi.InstrumentDescription);
 
                     // Uses the period-only field filter overload, unlike the bar path, which also
                     // passes PriceType.
@@ -347,7 +347,7 @@ namespace App.Charting
 
                                 // Times are written in the chart's display time zone rather than
                                 // as stored.
-                                dateTime = AppHost.AppContext.Instance.GetSettings().ToLocalTime(dateTime, AppHost.AppContext.Instance.AccountData.DCache);
+                                dateTime = AppHost.AppContext.Instance.GetSettings().ToLocalTime(dateTime, UserSession.Current.DCache);
 
                                 string dateText = dateTime.ToString(settings.DateFormat, invariantCulture);
                                 bool isTick = cfi.Period == 0;
@@ -551,7 +551,7 @@ namespace App.Charting
 						processInfo = new ExportProcessInfo();
 					}
 					InstrumentDescription instrumentDescription = cashItem.InstrumentDescription;
-					Instrument instrument = global::Charting.AppContext.Instance.AccountData.GetInstrumentCache().FindInstrument(instrumentDescription);
+					Instrument instrument = UserSession.Current.GetInstrumentCache().FindInstrument(instrumentDescription);
 					List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.Period, cashItem.HistoryType).ConvertAll(f => (ExportField)f);
 					int exportedCount = 0;
 
@@ -591,7 +591,7 @@ namespace App.Charting
 						{
 							// A bar's timestamp is its LeftTime, the start of the interval.
 							DateTime dateTime = interval.LeftTime;
-							dateTime = AppHost.AppContext.Instance.GetSettings().ToLocalTime(dateTime, AppHost.AppContext.Instance.AccountData.DCache);
+							dateTime = AppHost.AppContext.Instance.GetSettings().ToLocalTime(dateTime, UserSession.Current.DCache);
 							string dateText = dateTime.ToString(settings.DateFormat, CultureInfo.InvariantCulture);
 							bool isTick = cashItem.Period == 0;
 							string timeText;

@@ -48,7 +48,7 @@ namespace App.CumulativeCharts
 				visibleForAccount = value;
 				// The account check is made once, when the account is assigned; later changes to
 				// the client's account list are not seen until it is set again.
-				accessAccountCheck = visibleForAccount != null && AppHost.AppContext.Instance.AccountData.GetCurrentUser().Accounts.Contains(visibleForAccount);
+				accessAccountCheck = visibleForAccount != null && UserSession.Current.GetCurrentUser().Accounts.Contains(visibleForAccount);
 			}
 		}
 

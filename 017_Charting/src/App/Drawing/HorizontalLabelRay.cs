@@ -43,13 +43,13 @@ namespace App.Drawing
             switch (priceLinePos)
             {
                 case DataMode.absolute:
-                    text = AppHost.AppContext.Instance.AccountData.formatPrice(DCTool.Instrument, DCTool.fields[0][1]);
+                    text = UserSession.Current.formatPrice(DCTool.Instrument, DCTool.fields[0][1]);
                     break;
                 case DataMode.percent:
                     text = string.Format("{0}%", ww.diffSettings.RelativeScale.ToScale(DCTool.fields[0][1]).ToString("N2"));
                     break;
                 case DataMode.absolute_percent:
-                    text = AppHost.AppContext.Instance.AccountData.formatPrice(DCTool.Instrument, DCTool.fields[0][1]);
+                    text = UserSession.Current.formatPrice(DCTool.Instrument, DCTool.fields[0][1]);
                     break;
             }
 

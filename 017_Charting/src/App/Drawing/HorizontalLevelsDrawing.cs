@@ -97,7 +97,7 @@ namespace App.Drawing {
 				// height.
 				if (!highlight && (ScreenPoints[0][1] != ScreenPoints[1][1]))
 				{
-					string price = AppHost.AppContext.Instance.AccountData.formatPrice(Tool.Instrument, tangecs);
+					string price = UserSession.Current.formatPrice(Tool.Instrument, tangecs);
 
 					if (tx_bX < screenRect.Right)
 					{

@@ -89,7 +89,7 @@ namespace App.Drawing
 					{
 						continue;
 					}
-					string priceText = AppHost.AppContext.Instance.AccountData.formatPrice(Tool.Instrument, price);
+					string priceText = UserSession.Current.formatPrice(Tool.Instrument, price);
 					if (labelX >= clientRect.Right)
 					{
 						continue;

@@ -312,7 +312,7 @@ namespace App.Drawing
         {
             // The button needs edit mode, the tool's own setting, and trading permission for the
             // current context.
-            if (this.State.Mode != ChartMode.Editing || !longShortPositionDataCacheTool.ShowPlaceOrderButton || !AppHost.AppContext.Instance.AccountData.IsFunctionAllowed("FUNCTION_TRADING", null))
+            if (this.State.Mode != ChartMode.Editing || !longShortPositionDataCacheTool.ShowPlaceOrderButton || !UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING", null))
             {
                 return;
             }

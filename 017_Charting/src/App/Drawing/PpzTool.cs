@@ -385,7 +385,7 @@ namespace App.Drawing
 		{
 			try{
 			PriceProjectionZoneTool tool = Tool as PriceProjectionZoneTool;
-			GAIB byDescription = ((CalculatorCatalog)AppHost.AppContext.Instance.AccountData.GetInstrumentCache()).FindInstrument(Tool.Instrument);
+			GAIB byDescription = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(Tool.Instrument);
 			
 			if (tool == null || byDescription == null)
 			{

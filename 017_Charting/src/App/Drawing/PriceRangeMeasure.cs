@@ -224,8 +224,8 @@ namespace App.Drawing
                 Point position2 = Point.Empty;
 
                 // Formatting price
-                string price1_text = AppHost.AppContext.Instance.AccountData.formatPrice(t.Instrument, price1); // отображаемый текст
-                string price2_text = AppHost.AppContext.Instance.AccountData.formatPrice(t.Instrument, price2); // отображаемый текст
+                string price1_text = UserSession.Current.formatPrice(t.Instrument, price1); // отображаемый текст
+                string price2_text = UserSession.Current.formatPrice(t.Instrument, price2); // отображаемый текст
 
                 // Calculating price coordinates
                 SizeF size1 = gr.MeasureString(price1_text, t.Font);

@@ -93,7 +93,7 @@ namespace App.Drawing
                 columnsTimeString.Replace(" ", "", columnsTimeString.Length - 1, 1);
 
             string timeString = columnsTimeString.ToString();
-            string percentString = AppHost.AppContext.Instance.AccountData.formatPrice(this.DCTool.Instrument, Math.Abs(endpt[1] - startpt[1]));
+            string percentString = UserSession.Current.formatPrice(this.DCTool.Instrument, Math.Abs(endpt[1] - startpt[1]));
             // The percentage is measured from field 0 to field 1 in drawing order, not in time
             // order, so its sign follows the way the line was drawn.
             string changeStringRate = FormatPercentChange(this.DCTool.fields[0][1], P1[1]);

@@ -32,7 +32,7 @@ namespace CommonLib.ExternalLinks
             return Task.Run(() =>
             {
                 TokenMessage ms = new TokenMessage(Id);
-                hv.AppContext.Instance.AccountData.DCache?.VendorStream?.SendMessageToVendor(ms);
+                global::Charting.UserSession.Current.DCache?.VendorStream?.SendMessageToVendor(ms);
                 if (!String.IsNullOrEmpty(ms.azpe))
                 {
                     Dialogs.MessageBoxes.ShowMessage(ms.azpe, null);

@@ -278,7 +278,7 @@ namespace Trading.Orders
             RouteId = routeId;
             UpdateByMessage(mess);
             // A route id of -1 means no route, so no lookup is made and no error is logged.
-            var cachedRoute = routeId != -1 ? AppContext.Instance.AccountData.GetRoutes().FindRouteById(routeId) : null;
+            var cachedRoute = routeId != -1 ? UserSession.Current.GetRoutes().FindRouteById(routeId) : null;
             if (cachedRoute != null)
             {
                 RouteName = cachedRoute.Name;
@@ -291,7 +291,7 @@ namespace Trading.Orders
                 // or the same.
                 if (cachedRoute.QuoteRouteId != null && cachedRoute.QuoteRouteId != cachedRoute.RouteId)
                 {
-                    var quoteRoute = AppContext.Instance.AccountData.GetRoutes().FindRouteById(cachedRoute.QuoteRouteId.Value);
+                    var quoteRoute = UserSession.Current.GetRoutes().FindRouteById(cachedRoute.QuoteRouteId.Value);
                     if (quoteRoute != null)
                     {
                         QuoteRouteName = quoteRoute.Name;
@@ -307,7 +307,7 @@ namespace Trading.Orders
 
             if (mess.DataSourceRouteId != null)
             {
-                var dataSourceRoute = AppContext.Instance.AccountData.GetRoutes().FindRouteById(mess.DataSourceRouteId.Value);
+                var dataSourceRoute = UserSession.Current.GetRoutes().FindRouteById(mess.DataSourceRouteId.Value);
                 if (dataSourceRoute != null)
                 {
                     dataSourceCalculator.Value.SetDayBarUpdateMode(dataSourceRoute.InstrumentDayBarMessageUpdateMode);
@@ -1519,7 +1519,7 @@ namespace Trading.Orders
 
             InstrDateSettings result = null;
             var timeUTC = Utils.ServerTime;
-            var timeZone = AppContext.Instance.AccountData.DCache;
+            var timeZone = UserSession.Current.DCache;
             if (timeZone != null)
                 timeUTC = timeUTC.AddHours(timeZone.TimeZoneOffset);
 
@@ -3198,7 +3198,7 @@ namespace Trading.Orders
         {
             get
             {
-                var route = AppContext.Instance.AccountData.GetRoutes().FindRouteById(instrumentDescription.RouteId);
+                var route = UserSession.Current.GetRoutes().FindRouteById(instrumentDescription.RouteId);
                 return route == null ? false : route.IsTradable;
             }
         }
@@ -3415,7 +3415,7 @@ namespace Trading.Orders
             List<int> result = new List<int>();
             if (instrument.TradeSessionStatusId != -1)
             {
-                var session = AppContext.Instance.AccountData.DCache.FindOptionSeries(instrument.TradeSessionStatusId);
+                var session = UserSession.Current.DCache.FindOptionSeries(instrument.TradeSessionStatusId);
                 if (session != null) result = session.SessionIds;
             }
 
@@ -3427,7 +3427,7 @@ namespace Trading.Orders
             List<int> result = new List<int>();
             if (instrument.TradeSessionStatusId != -1)
             {
-                var session = AppContext.Instance.AccountData.DCache.FindOptionSeries(instrument.TradeSessionStatusId);
+                var session = UserSession.Current.DCache.FindOptionSeries(instrument.TradeSessionStatusId);
                 if (session != null) result = session.SecondaryIds;
             }
 
@@ -3442,7 +3442,7 @@ namespace Trading.Orders
         {
             SessionOpeartions result = SessionOpeartions.None;
             if (instrument == null) return result;
-            if (AppContext.Instance.AccountData.GetInstrumentCache().IsNonFixed(instrument.InstrumentDescription))
+            if (UserSession.Current.GetInstrumentCache().IsNonFixed(instrument.InstrumentDescription))
             {
                 var fakeInstrument = instrument as NonFixedInstrument;
                 if (fakeInstrument != null)
@@ -3468,7 +3468,7 @@ namespace Trading.Orders
 
             if (instrument.TradeSessionStatusId != -1)
             {
-                var session = AppContext.Instance.AccountData.DCache.FindOptionSeries(instrument.TradeSessionStatusId);
+                var session = UserSession.Current.DCache.FindOptionSeries(instrument.TradeSessionStatusId);
                 if (session != null) result = session.Operations;
             }
 
@@ -3484,7 +3484,7 @@ namespace Trading.Orders
             bool result = false;
             if (instrument.TradeSessionStatusId != -1)
             {
-                var session = AppContext.Instance.AccountData.DCache.FindOptionSeries(instrument.TradeSessionStatusId);
+                var session = UserSession.Current.DCache.FindOptionSeries(instrument.TradeSessionStatusId);
                 if (session != null) result = session.FeeOnBuyOnly;
             }
             else
@@ -3507,7 +3507,7 @@ namespace Trading.Orders
         {
             SessionPeriod result = currentInstrument.Session.CurrentSessionPeriod;
             // When the rule is on, the first main period of today replaces the current period.
-            if (AppContext.Instance.AccountData.GetRuleValue("FUNCTION_IGNORE_TRADE_SESSION_TIME", null) == 1.0)
+            if (UserSession.Current.GetRuleValue("FUNCTION_IGNORE_TRADE_SESSION_TIME", null) == 1.0)
             {
                 var serverSessionPeriod = currentInstrument.Session.GetTodayFirstMainPeriod();
                 if (serverSessionPeriod != null) result = serverSessionPeriod;
@@ -3553,7 +3553,7 @@ namespace Trading.Orders
             string openLowerCase = Localization2.CurrentLocale;
 
             string status = "";
-            var instrumentRoute = AppContext.Instance.AccountData.GetRoutes().FindRouteByName(instrument.RouteName);
+            var instrumentRoute = UserSession.Current.GetRoutes().FindRouteByName(instrument.RouteName);
             // A missing or non-tradable route is shown as closed and indicative, whatever the
             // trading mode.
             if (instrumentRoute != null && !instrumentRoute.IsTradable || instrumentRoute == null)

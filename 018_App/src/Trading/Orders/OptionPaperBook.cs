@@ -141,18 +141,18 @@ namespace Trading.Orders
 			this.optionTrader.Quote3Received += this.OnQuote3Received;
 			this.optionTrader.PaperStateChanged += this.OnPaperStateChanged;
 			this.optionTrader.ParametersChanged += this.OnParametersChanged;
-			hv.AppContext.Instance.AccountData.Manager.PositionAdded += this.HandleNewPosition;
-			hv.AppContext.Instance.AccountData.Manager.PositionLoaded += this.HandleNewPosition;
-			hv.AppContext.Instance.AccountData.Manager.PositionFilled += this.HandleNewPosition;
-			hv.AppContext.Instance.AccountData.Manager.PositionRestored += this.HandleNewPosition;
-			hv.AppContext.Instance.AccountData.Manager.PositionRemoved += this.HandlePositionRemoved;
-			hv.AppContext.Instance.AccountData.Manager.PositionDeleted += this.HandlePositionRemoved;
-			hv.AppContext.Instance.AccountData.Manager.StopLossChanged += this.HandleStopLossSet;
-			hv.AppContext.Instance.AccountData.Manager.TakeProfitChanged += this.HandleTakeProfitSet;
-			hv.AppContext.Instance.AccountData.Manager.PositionOpened += this.HandlePositionOpened;
-			hv.AppContext.Instance.AccountData.Manager.PositionClosed += this.HandlePositionClosed;
-			hv.AppContext.Instance.AccountData.Manager.OrderPlaced += this.HandleOrderPlaced;
-			hv.AppContext.Instance.AccountData.Manager.OrderCancelled += this.HandleOrderCancelled;
+			global::Charting.UserSession.Current.Manager.PositionAdded += this.HandleNewPosition;
+			global::Charting.UserSession.Current.Manager.PositionLoaded += this.HandleNewPosition;
+			global::Charting.UserSession.Current.Manager.PositionFilled += this.HandleNewPosition;
+			global::Charting.UserSession.Current.Manager.PositionRestored += this.HandleNewPosition;
+			global::Charting.UserSession.Current.Manager.PositionRemoved += this.HandlePositionRemoved;
+			global::Charting.UserSession.Current.Manager.PositionDeleted += this.HandlePositionRemoved;
+			global::Charting.UserSession.Current.Manager.StopLossChanged += this.HandleStopLossSet;
+			global::Charting.UserSession.Current.Manager.TakeProfitChanged += this.HandleTakeProfitSet;
+			global::Charting.UserSession.Current.Manager.PositionOpened += this.HandlePositionOpened;
+			global::Charting.UserSession.Current.Manager.PositionClosed += this.HandlePositionClosed;
+			global::Charting.UserSession.Current.Manager.OrderPlaced += this.HandleOrderPlaced;
+			global::Charting.UserSession.Current.Manager.OrderCancelled += this.HandleOrderCancelled;
 		}
 
 		private void OnParametersChanged()
@@ -224,18 +224,18 @@ namespace Trading.Orders
 			this.underlier = null;
 			this.OptionSeries = null;
 			this.account = null;
-			hv.AppContext.Instance.AccountData.Manager.PositionAdded -= this.HandleNewPosition;
-			hv.AppContext.Instance.AccountData.Manager.PositionLoaded -= this.HandleNewPosition;
-			hv.AppContext.Instance.AccountData.Manager.PositionFilled -= this.HandleNewPosition;
-			hv.AppContext.Instance.AccountData.Manager.PositionRestored -= this.HandleNewPosition;
-			hv.AppContext.Instance.AccountData.Manager.PositionRemoved -= this.HandlePositionRemoved;
-			hv.AppContext.Instance.AccountData.Manager.PositionDeleted -= this.HandlePositionRemoved;
-			hv.AppContext.Instance.AccountData.Manager.StopLossChanged -= this.HandleStopLossSet;
-			hv.AppContext.Instance.AccountData.Manager.TakeProfitChanged -= this.HandleTakeProfitSet;
-			hv.AppContext.Instance.AccountData.Manager.PositionOpened -= this.HandlePositionOpened;
-			hv.AppContext.Instance.AccountData.Manager.PositionClosed -= this.HandlePositionClosed;
-			hv.AppContext.Instance.AccountData.Manager.OrderPlaced -= this.HandleOrderPlaced;
-			hv.AppContext.Instance.AccountData.Manager.OrderCancelled -= this.HandleOrderCancelled;
+			global::Charting.UserSession.Current.Manager.PositionAdded -= this.HandleNewPosition;
+			global::Charting.UserSession.Current.Manager.PositionLoaded -= this.HandleNewPosition;
+			global::Charting.UserSession.Current.Manager.PositionFilled -= this.HandleNewPosition;
+			global::Charting.UserSession.Current.Manager.PositionRestored -= this.HandleNewPosition;
+			global::Charting.UserSession.Current.Manager.PositionRemoved -= this.HandlePositionRemoved;
+			global::Charting.UserSession.Current.Manager.PositionDeleted -= this.HandlePositionRemoved;
+			global::Charting.UserSession.Current.Manager.StopLossChanged -= this.HandleStopLossSet;
+			global::Charting.UserSession.Current.Manager.TakeProfitChanged -= this.HandleTakeProfitSet;
+			global::Charting.UserSession.Current.Manager.PositionOpened -= this.HandlePositionOpened;
+			global::Charting.UserSession.Current.Manager.PositionClosed -= this.HandlePositionClosed;
+			global::Charting.UserSession.Current.Manager.OrderPlaced -= this.HandleOrderPlaced;
+			global::Charting.UserSession.Current.Manager.OrderCancelled -= this.HandleOrderCancelled;
 		}
 
 		protected void HandleNewPosition(DataCache2 sender, OpenPosition position)
@@ -399,7 +399,7 @@ namespace Trading.Orders
 				// CachedInstrument throws here while the orders lock is held.
 				list = (this.underlier as CachedInstrument).GetExpDates(this.OptionSeries);
 				ArrayList arrayList = new ArrayList();
-				foreach (ProtectiveOrder order in hv.AppContext.Instance.AccountData.Manager.GetOrders(this.underlier, this.account, null, true, TradeHistory.PositionSearchMode.ByAccount))
+				foreach (ProtectiveOrder order in global::Charting.UserSession.Current.Manager.GetOrders(this.underlier, this.account, null, true, TradeHistory.PositionSearchMode.ByAccount))
 				{
 					foreach (ExpirySeries expiry in list)
 					{
@@ -412,7 +412,7 @@ namespace Trading.Orders
 						}
 					}
 				}
-				arrayList.AddRange(hv.AppContext.Instance.AccountData.Manager.GetOrders(this.OptionSeries, this.account, null, true, TradeHistory.PositionSearchMode.ByTradableId));
+				arrayList.AddRange(global::Charting.UserSession.Current.Manager.GetOrders(this.OptionSeries, this.account, null, true, TradeHistory.PositionSearchMode.ByTradableId));
 				for (int i = 0; i < arrayList.Count; i++)
 				{
 					// Stop-loss and take-profit orders are kept even when not active, so reloaded
@@ -462,7 +462,7 @@ namespace Trading.Orders
 					// A non-cached underlier yields an empty expiry list, so no forward positions
 					// pass the filter below, but series positions are still loaded.
 					List<ExpirySeries> list = (this.underlier as CachedInstrument)?.GetExpDates(this.OptionSeries) ?? new List<ExpirySeries>();
-					OrderHub hub = hv.AppContext.Instance.AccountData.Manager;
+					OrderHub hub = global::Charting.UserSession.Current.Manager;
 					// Forward positions on the underlier are kept only when their expiry date and
 					// series group match one of the series expiries, so other expiries of the same
 					// underlier stay out of the book.

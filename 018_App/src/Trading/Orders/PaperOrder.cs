@@ -198,7 +198,7 @@ namespace Trading.Orders
                     var routeId = Instrument?.RouteId;
                     // A route id of -1, or an empty tradable id, leaves RealInstrument unchanged.
                     if (routeId != null && routeId != -1 && !string.IsNullOrEmpty(_tradableId))
-                        RealInstrument = global::hv.AppContext.Instance.AccountData.GetInstrumentCache().GetInstrumentByTradableRoute(_tradableId, (int)routeId);
+                        RealInstrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(_tradableId, (int)routeId);
                 }
                 catch { }
             }

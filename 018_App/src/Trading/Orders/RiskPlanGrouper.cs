@@ -19,7 +19,7 @@ namespace Trading.Orders
             {
                 // GroupId.Value cannot throw here because FilterByMarginType skips keys with a
                 // null GroupId.
-                RiskPlanGroup group = new RiskPlanGroup((int)AppContext.Instance.AccountData.DCache.OrderCache.FindGroup(item.Key.GroupId.Value).SuperGroupId, item.Key, item.Value);
+                RiskPlanGroup group = new RiskPlanGroup((int)global::Charting.UserSession.Current.DCache.OrderCache.FindGroup(item.Key.GroupId.Value).SuperGroupId, item.Key, item.Value);
                 instrGroups.Add(group);
             }
 

@@ -30,7 +30,7 @@ namespace Trading.Orders
             {
                 // Falls back to the application-wide cache when none was supplied.
                 if (multiCache == null)
-                    multiCache = AppContext.Instance.AccountData?.Manager;
+                    multiCache = global::Charting.UserSession.Current?.Manager;
                 return multiCache;
             }
         }

@@ -39,7 +39,7 @@ namespace App.Trading.Gateway
         /// </summary>
         internal string GetSourceName(int assetId)
         {
-            var asset = global::Trading.Core.AppContext.Instance.AccountData.DCache.FindAsset(assetId);
+            var asset = global::Charting.UserSession.Current.DCache.FindAsset(assetId);
             return asset != null ? asset.Name : null;
         }
     }

@@ -177,19 +177,19 @@ namespace App.Trading.MultiInstruments
         public void Load()
         {
             // The global list is enabled only while it is reloaded, then switched off again.
-            hv.AppContext.Instance.AccountData.Portfolios().IsLoaded = true;
+            global::Charting.UserSession.Current.Portfolios().IsLoaded = true;
 
-            if (hv.AppContext.Instance.AccountData.Portfolios().PendingInstruments != null)
+            if (global::Charting.UserSession.Current.Portfolios().PendingInstruments != null)
             {
                 // Whatever was pending is pushed through the ActiveInstruments setter, which builds
                 // and registers instruments. PendingInstruments is then nulled so the same items are
                 // not loaded twice.
-                hv.AppContext.Instance.AccountData.Portfolios().ActiveInstruments = hv.AppContext.Instance.AccountData.Portfolios().PendingInstruments;
-                hv.AppContext.Instance.AccountData.Portfolios().PendingInstruments = null;
+                global::Charting.UserSession.Current.Portfolios().ActiveInstruments = global::Charting.UserSession.Current.Portfolios().PendingInstruments;
+                global::Charting.UserSession.Current.Portfolios().PendingInstruments = null;
             }
 
-            hv.AppContext.Instance.AccountData.Portfolios().Save();
-            hv.AppContext.Instance.AccountData.Portfolios().IsLoaded = false;
+            global::Charting.UserSession.Current.Portfolios().Save();
+            global::Charting.UserSession.Current.Portfolios().IsLoaded = false;
         }
 
         #endregion
