@@ -21,5 +21,5 @@ public class FeatureFlags
 	public static TradeHistory.DataCache2 DCache { get { return UserSession.Current.DCache; } }
 	public static TradeHistory.DataCache2 GetDataCache() { return UserSession.Current.DCache; }
 
-	public static global::Session.SessionSettings CurrentSessionSettings { get { return Charting.AppContext.Instance.GetSettings(); } }
+	public static global::TradeHistory.SessionSettings CurrentSessionSettings { get { return Charting.AppContext.Instance.GetSettings(); } }
 }

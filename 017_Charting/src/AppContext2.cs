@@ -173,29 +173,4 @@ public partial class AppContext2
 	}
 
 	#endregion
-
-	#region the names used with the prefix AppContext2
-
-	/// <summary>
-	/// The application context (Charting.AppContext).
-	/// </summary>
-	public class AppContext : Core2.AppContext
-	{
-		protected AppContext()
-		{
-		}
-	}
-
-	/// <summary>
-	/// The user's session settings (TradeHistory.SessionSettings).
-	/// </summary>
-	public class SessionSettings : Core2.SessionSettings
-	{
-		protected SessionSettings()
-		{
-		}
-	}
-
-
-	#endregion
 }

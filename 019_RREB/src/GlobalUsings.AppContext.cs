@@ -1,3 +1,4 @@
-// The other names of the application context (the last class of the Charting.AppContext line);
-// without it System.Windows.Forms.ApplicationContext hides the name.
-global using ApplicationContext = Trading.Core.AppContext;
+// The application context (Charting.AppContext) under the names the files use without its namespace;
+// without them System.AppContext and System.Windows.Forms.ApplicationContext hide the name.
+global using AppContext = Charting.AppContext;
+global using ApplicationContext = Charting.AppContext;

@@ -1,2 +1,2 @@
-// The other names of the user's session settings (the last class of the TradeHistory.SessionSettings line).
-global using SessionSettings = Session.SessionSettings;
+// The user's session settings (TradeHistory.SessionSettings) under the name the files use without its namespace.
+global using SessionSettings = TradeHistory.SessionSettings;

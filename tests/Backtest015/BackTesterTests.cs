@@ -201,11 +201,11 @@ namespace Tests.Backtest015
                     workspace = workspaces.ActiveWorkspace;
                 }
                 panel = (BuilderPanels.BuilderBackTesterPanel)BuilderManager.Instance.CreatePanel("BUILDERBACKTESTERPANEL", false, false);
-                Assert.Same(panel, RssManagement.AppContext.Instance.BackTesterPanel);
+                Assert.Same(panel, Charting.AppContext.Instance.BackTesterPanel);
                 var module = new App.Scripting.CSharpModule(BuilderManager.Instance.Solution);
                 Assert.True(module.Load(strategyFile));
                 BackTestSettings item = LastHour();
-                RssManagement.AppContext.Instance.SetActiveItem(item);
+                Charting.AppContext.Instance.SetActiveItem(item);
 
                 BuilderManager.Instance.RunModuleAsync(module).GetAwaiter().GetResult();
 
@@ -226,8 +226,8 @@ namespace Tests.Backtest015
             finally
             {
                 com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
-                RssManagement.AppContext.Instance.VisualizeBacktesting = true;
-                RssManagement.AppContext.Instance.SetActiveItem(null);
+                Charting.AppContext.Instance.VisualizeBacktesting = true;
+                Charting.AppContext.Instance.SetActiveItem(null);
                 panel?.Dispose();
                 if (workspace != null)
                     workspaces.CloseWorkspace(workspace, false);

@@ -196,7 +196,7 @@ namespace Tests.Backtest015
                 panel = BuilderManager.Instance.CreatePanel("BUILDEROPTIMIZERPANEL", false, false);
                 var module = new App.Scripting.CSharpModule(BuilderManager.Instance.Solution);
                 Assert.True(module.Load(strategy));
-                RssManagement.AppContext.Instance.BuildMode = RssManagement.BuildMode.Optimization;
+                Charting.AppContext.Instance.BuildMode = RssManagement.BuildMode.Optimization;
                 BuilderManager.Instance.Runner.WalkForward.OptimizationCompleted += onOptimized;
                 BuilderManager.Instance.Runner.WalkForward.BacktestingCompleted += onRetested;
                 var item = new BackTestSettings(null);
@@ -218,10 +218,10 @@ namespace Tests.Backtest015
                 rounds.Use = true;
                 rounds.Min = 1;
                 rounds.Max = 3;
-                RssManagement.AppContext.Instance.SetActiveItem(item);
+                Charting.AppContext.Instance.SetActiveItem(item);
 
                 // The builder's run, on the program's thread as its run command calls it.
-                RssManagement.AppContext.Instance.RunModule(module);
+                Charting.AppContext.Instance.RunModule(module);
 
                 Assert.True(BuilderManager.Instance.Runner.IsCompleted, BuilderManager.Instance.Tester.pendingMessage);
                 Assert.Same(item, ((BuilderPanels.ObbemexOptimizerPanel)panel).Optimizer.ScriptItem);
@@ -250,8 +250,8 @@ namespace Tests.Backtest015
                 BuilderManager.Instance.Runner.WalkForward.BacktestingCompleted -= onRetested;
                 com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
                 com.TalnoNor.Trading.util.Utils.IsOptimizing = optimizing;
-                RssManagement.AppContext.Instance.SetActiveItem(null);
-                RssManagement.AppContext.Instance.BuildMode = RssManagement.BuildMode.Default;
+                Charting.AppContext.Instance.SetActiveItem(null);
+                Charting.AppContext.Instance.BuildMode = RssManagement.BuildMode.Default;
                 panel?.Dispose();
                 if (workspace != null)
                     workspaces.CloseWorkspace(workspace, false);
@@ -296,7 +296,7 @@ namespace Tests.Backtest015
                 for (int i = 1; i <= 3; i++)
                 {
                     var result = new BuilderPanels.BacktestResult(null);
-                    var row = new BuilderPanels.OptimizationRow(result, Core2.AppContext.Instance.GetSettings());
+                    var row = new BuilderPanels.OptimizationRow(result, Charting.AppContext.Instance.GetSettings());
                     // Each column's value of the pass, of the column's type; the values grow from pass to pass.
                     for (int column = 0; column < 41; column++)
                     {

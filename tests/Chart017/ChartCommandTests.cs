@@ -246,7 +246,7 @@ namespace Tests.Chart017
             try
             {
                 Tests.Core018.PositionTests.Connect(server.Address);
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 Application.DoEvents();
@@ -290,7 +290,7 @@ namespace Tests.Chart017
             try
             {
                 Tests.Core018.PositionTests.Connect(server.Address);
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
@@ -338,7 +338,7 @@ namespace Tests.Chart017
             timer.Tick += (s, e) => { editor = Application.OpenForms.OfType<App.Binding.PropertiesForm>().FirstOrDefault(); editor?.Close(); };
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
@@ -378,7 +378,7 @@ namespace Tests.Chart017
                 com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
                 TradeHistory.DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
                 var positions = (TradeHistory.PositionOrderCache)cache.OpenOrdersCache;
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
@@ -420,7 +420,7 @@ namespace Tests.Chart017
             string name = "ChartCommandTests " + Guid.NewGuid().ToString("N");
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
@@ -461,7 +461,7 @@ namespace Tests.Chart017
             AdvancedChartPanel2 panel = null;
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 Type panelBase = typeof(ApplicationPanelBase);
@@ -498,7 +498,7 @@ namespace Tests.Chart017
             Screens.ChartObjectManagerForm manager = null;
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
@@ -583,7 +583,7 @@ namespace Tests.Chart017
             AdvancedChartPanel2 panel = null;
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 // The panel lies in a tab that another tab covers.
                 Panel tab = new Panel { Dock = DockStyle.Fill };
                 form.Controls.Add(tab);

@@ -264,7 +264,7 @@ namespace Tests.Chart017
             try
             {
                 form.Show();
-                grid = new App.Panels.GridPanel(Trading.Core.AppContext.Instance) { TopLevel = false, Dock = DockStyle.Fill };
+                grid = new App.Panels.GridPanel(Charting.AppContext.Instance) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(grid);
                 grid.Show();
                 Application.DoEvents();

@@ -132,7 +132,7 @@ namespace Tests.Chart017
                 DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
                 Func<XmlElement[], AdvancedChartPanel2> open = saved =>
                 {
-                    var opened = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                    var opened = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                     form.Controls.Add(opened);
                     opened.Show();
                     Array.ForEach(saved, opened.SetXmlSettings);

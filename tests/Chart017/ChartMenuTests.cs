@@ -86,7 +86,7 @@ namespace Tests.Chart017
             try
             {
                 form.Size = new System.Drawing.Size(1600, 1000);
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 Application.DoEvents();
@@ -143,7 +143,7 @@ namespace Tests.Chart017
             Timer timer = new Timer { Interval = 100 };
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 Application.DoEvents();
@@ -191,7 +191,7 @@ namespace Tests.Chart017
             AdvancedChartPanel2 panel = null;
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
@@ -274,7 +274,7 @@ namespace Tests.Chart017
             Form settings = null;
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 // The settings window asks the builder whether the panel is one of its own.

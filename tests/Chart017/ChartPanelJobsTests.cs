@@ -37,7 +37,7 @@ namespace Tests.Chart017
             {
                 com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
                 TradeHistory.DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
@@ -92,7 +92,7 @@ namespace Tests.Chart017
                 com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
                 cache = Tests.Core018.PositionTests.Connect(server.Address);
                 var orders = (TradeHistory.PositionOrderCache)cache.OpenOrdersCache;
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
@@ -138,7 +138,7 @@ namespace Tests.Chart017
             {
                 com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
                 cache = Tests.Core018.PositionTests.Connect(server.Address);
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);

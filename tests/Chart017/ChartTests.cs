@@ -22,7 +22,7 @@ namespace Tests.Chart017
         /// the application object holds the data manager, and the connection's data cache is the
         /// active one (AddVendor on connect, ApplyActiveConnections with the connection list).
         /// </summary>
-        internal static AdvancedChartControl OpenChart(out Form form, Func<AppHost.AppContext, AdvancedChartControl> make = null)
+        internal static AdvancedChartControl OpenChart(out Form form, Func<Charting.AppContext, AdvancedChartControl> make = null)
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
             ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
@@ -41,7 +41,7 @@ namespace Tests.Chart017
             }
 
             form = new Form { Size = new Size(700, 450), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
-            AppHost.AppContext context = (AppHost.AppContext)AppHost.AppContext.Instance;
+            Charting.AppContext context = (Charting.AppContext)Charting.AppContext.Instance;
             AdvancedChartControl chart = make != null ? make(context) : new AdvancedChartControl(null, context);
             chart.Dock = DockStyle.Fill;
             form.Controls.Add(chart);
@@ -179,7 +179,7 @@ namespace Tests.Chart017
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
                 System.Collections.ArrayList saved = chart.Properties;
 
-                restored = new AdvancedChartControl(null, (AppHost.AppContext)AppHost.AppContext.Instance);
+                restored = new AdvancedChartControl(null, (Charting.AppContext)Charting.AppContext.Instance);
                 Assert.Equal(AdvancedChartDrawingType.Candle, restored.MainPriceRenderer.dhv);
                 Assert.False(restored.VolumeRenderer.Visible);
                 restored.callBack(saved);

@@ -53,7 +53,7 @@ namespace Tests.Chart017
                 AdvancedChartControl other = ChartTests.OpenChart(out form);
                 form.Controls.Remove(other);
                 other.Dispose();
-                panel = new App.PortfolioDrawDowns.PortfolioDrawDownsPanel(Core2.AppContext.Instance) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new App.PortfolioDrawDowns.PortfolioDrawDownsPanel(Charting.AppContext.Instance) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 Application.DoEvents();

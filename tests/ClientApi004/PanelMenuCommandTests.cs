@@ -20,7 +20,7 @@ namespace Tests.ClientApi004
             public int Finds;
 
             public FindPanel()
-                : base(Trading.Core.AppContext.Instance, false)
+                : base(Charting.AppContext.Instance, false)
             {
                 BuildPopupMenu(false);
             }

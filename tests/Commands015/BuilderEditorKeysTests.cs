@@ -34,26 +34,26 @@ namespace Tests.Commands015
             Control uiThread = Bindings2.ComboBoxHelper.UiThreadControl;
             Bindings2.ComboBoxHelper.UiThreadControl = new Control();
             Bindings2.ComboBoxHelper.UiThreadControl.CreateControl();
-            RssManagement.BuildMode mode = RssManagement.AppContext.Instance.BuildMode;
+            RssManagement.BuildMode mode = Charting.AppContext.Instance.BuildMode;
             TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
             workspaces.AddNewWorkspace();
             TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
             try
             {
-                using (var editor = (BuilderPanels.EditorsPanel)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("BUILDEREDITORSPANEL"))
+                using (var editor = (BuilderPanels.EditorsPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("BUILDEREDITORSPANEL"))
                 {
                     var key = new KeyEventArgs(Keys.Control | Keys.B);
                     Screens.MainForm.ProcessHotkey(workspace, key, editor);
 
                     Assert.True(key.Handled);
-                    Assert.Equal(RssManagement.BuildMode.Backtesting, RssManagement.AppContext.Instance.BuildMode);
+                    Assert.Equal(RssManagement.BuildMode.Backtesting, Charting.AppContext.Instance.BuildMode);
                     Assert.Contains(workspace.PanelList.Cast<object>(), p => p is BuilderPanels.BuilderBackTesterPanel);
                     Assert.Contains(workspace.PanelList.Cast<object>(), p => p is BuilderPanels.PerformancePanel);
                 }
             }
             finally
             {
-                RssManagement.AppContext.Instance.BuildMode = mode;
+                Charting.AppContext.Instance.BuildMode = mode;
                 foreach (App.Panels.ApplicationPanelBase panel in workspace.PanelList.Cast<object>().OfType<App.Panels.ApplicationPanelBase>().ToList())
                 {
                     workspace.RemovePanel(panel);
@@ -82,7 +82,7 @@ namespace Tests.Commands015
             TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
             try
             {
-                using (var editor = (BuilderPanels.EditorsPanel)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("BUILDEREDITORSPANEL"))
+                using (var editor = (BuilderPanels.EditorsPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("BUILDEREDITORSPANEL"))
                 {
                     var replace = new KeyEventArgs(Keys.Control | Keys.H);
                     Screens.MainForm.ProcessHotkey(workspace, replace, editor);

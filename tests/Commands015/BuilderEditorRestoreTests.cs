@@ -50,7 +50,7 @@ namespace Tests.Commands015
                 editors.PersistId = 3;
                 XmlElement saved = editors.GetXmlSettings(true, true, false);
 
-                restored = (BuilderPanels.EditorsPanel)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("BUILDEREDITORSPANEL");
+                restored = (BuilderPanels.EditorsPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("BUILDEREDITORSPANEL");
                 restored.SetXmlSettings(saved);
                 Stopwatch watch = Stopwatch.StartNew();
                 while (restored.ProjectModule == null && watch.ElapsedMilliseconds < 20000)

@@ -46,7 +46,7 @@ namespace Tests.Commands015
             }
             TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
             var before = workspace.PanelList.Cast<object>().ToList();
-            RssManagement.BuildMode mode = RssManagement.AppContext.Instance.BuildMode;
+            RssManagement.BuildMode mode = Charting.AppContext.Instance.BuildMode;
             // The control the panels send their UI work to (the main window, in the program): one of this thread.
             Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
             Control uiThread = new Control();
@@ -60,7 +60,7 @@ namespace Tests.Commands015
             {
                 Bindings2.ComboBoxHelper.UiThreadControl = previous;
                 uiThread.Dispose();
-                RssManagement.AppContext.Instance.BuildMode = mode;
+                Charting.AppContext.Instance.BuildMode = mode;
                 foreach (App.Panels.ApplicationPanelBase panel in workspace.PanelList.Cast<object>().Except(before).OfType<App.Panels.ApplicationPanelBase>().ToList())
                 {
                     workspace.RemovePanel(panel);
@@ -86,14 +86,14 @@ namespace Tests.Commands015
             {
                 InBuilderWorkspace(workspace =>
                 {
-                    using (var output = (App.Panels.ApplicationPanelBase)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("BUILDEROUTPUTPANEL"))
+                    using (var output = (App.Panels.ApplicationPanelBase)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("BUILDEROUTPUTPANEL"))
                     {
                         var key = new KeyEventArgs(Keys.Control | Keys.B);
                         Screens.MainForm.ProcessHotkey(Screens.MainForm.Instance.Docking.ActiveWorkspace, key, output);
                         Assert.True(key.Handled);
                     }
 
-                    Assert.Equal(RssManagement.BuildMode.Backtesting, RssManagement.AppContext.Instance.BuildMode);
+                    Assert.Equal(RssManagement.BuildMode.Backtesting, Charting.AppContext.Instance.BuildMode);
                     Assert.Contains(workspace.PanelList.Cast<object>(), p => p is BuilderPanels.BuilderBackTesterPanel);
                     Assert.Contains(workspace.PanelList.Cast<object>(), p => p is BuilderPanels.PerformancePanel);
                     Assert.Contains(workspace.PanelList.Cast<object>(), p => p is BuilderPanels.BuilderTradesHistoryPanel);
@@ -116,7 +116,7 @@ namespace Tests.Commands015
         {
             InBuilderWorkspace(workspace =>
             {
-                var factory = new App.Panels.AccessControl(Core2.AppContext.Instance);
+                var factory = new App.Panels.AccessControl(Charting.AppContext.Instance);
                 Assert.IsType<BuilderPanels.OutputPanel>(factory.CreatePanel("BUILDEROUTPUTPANEL"));
                 Assert.IsType<BuilderPanels.BuilderWatchPanel>(factory.CreatePanel("BUILDERWATCHPANEL"));
                 var tester = Assert.IsType<BuilderPanels.BuilderBackTesterPanel>(factory.CreatePanel("BUILDERBACKTESTERPANEL"));
@@ -280,7 +280,7 @@ namespace Tests.Commands015
                         new ChartStyles.PropertyItem("Range", (int)Optimization.RangeType.Custom, 3, "property.General"),
                         new ChartStyles.PropertyItem("RangeTime", Tuple.Create(now.AddHours(-1), now), 3, "property.General")
                     });
-                    RssManagement.AppContext.Instance.SetActiveItem(item);
+                    Charting.AppContext.Instance.SetActiveItem(item);
                     ActionRegistry.ActionDispatcher.Execute("BUILDER_BACKTESTING_MODE");
                     var trades = (BuilderPanels.BuilderTradesHistoryPanel)workspace.PanelList.Cast<object>().Single(p => p is BuilderPanels.BuilderTradesHistoryPanel);
                     var report = (BuilderPanels.PerformancePanel)workspace.PanelList.Cast<object>().Single(p => p is BuilderPanels.PerformancePanel);
@@ -296,7 +296,7 @@ namespace Tests.Commands015
                             Assert.Equal(run.EndsWith("VISUALIZEBACKTESTING"), result.VisualizeBacktesting);
                             Assert.Equal(2, result.TradeMessages.Count);
                             Assert.Same(result, report.CurrentPerformItems);
-                            Assert.Same(result, RssManagement.AppContext.Instance.BackTesterPanel.CurrentPerformItems);
+                            Assert.Same(result, Charting.AppContext.Instance.BackTesterPanel.CurrentPerformItems);
                             Assert.Same(result, trades.CurrentPerformItems);
                             for (int i = 0; i < 100 && trades.PositionStore.Rows.Count < 2; i++)
                                 System.Threading.Thread.Sleep(50);
@@ -305,8 +305,8 @@ namespace Tests.Commands015
                     }
                     finally
                     {
-                        RssManagement.AppContext.Instance.VisualizeBacktesting = true;
-                        RssManagement.AppContext.Instance.SetActiveItem(null);
+                        Charting.AppContext.Instance.VisualizeBacktesting = true;
+                        Charting.AppContext.Instance.SetActiveItem(null);
                     }
                 });
             }
@@ -331,7 +331,7 @@ namespace Tests.Commands015
                 Assert.Equal(DialogResult.OK, wizard.DialogResult);
                 var module = (App.Scripting.ScriptModule2)Solution.AddModule(wizard);
                 module.OutputDirectory = folder;
-                module.DebugMode = RssManagement.AppContext.Instance.IsDebugMode();
+                module.DebugMode = Charting.AppContext.Instance.IsDebugMode();
                 return module;
             }
         }

@@ -40,7 +40,7 @@ namespace Tests.Core018
             try
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
-                using (App.Panels.AccountDetailsPanel panel = new App.Panels.AccountDetailsPanel(Core2.AppContext.Instance, Core2.AppContext.Instance.GetSettings()))
+                using (App.Panels.AccountDetailsPanel panel = new App.Panels.AccountDetailsPanel(Charting.AppContext.Instance, Charting.AppContext.Instance.GetSettings()))
                 {
                     panel.SetPanelMode();
                     panel.populate();

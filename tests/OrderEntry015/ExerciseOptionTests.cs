@@ -64,7 +64,7 @@ namespace Tests.OrderEntry015
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
                 Trading.Orders.IInstrument call = cache.Instruments.GetInstrumentByTradableRoute("2009", 1);
                 Assert.NotNull(call);
-                panel = new Positions.PositionsPanel(Core2.AppContext.Instance, false);
+                panel = new Positions.PositionsPanel(Charting.AppContext.Instance, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
                 panel.populate();

@@ -51,7 +51,7 @@ namespace Tests.OrderEntry015
                 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
-                panel = new App.Panels.AdvancedOrderEntryPanel(Core2.AppContext.Instance, null, false);
+                panel = new App.Panels.AdvancedOrderEntryPanel(Charting.AppContext.Instance, null, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Enabled);
                 panel.populate();

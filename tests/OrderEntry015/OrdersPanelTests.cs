@@ -50,7 +50,7 @@ namespace Tests.OrderEntry015
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
-                panel = new Positions.OrdersPanel(Core2.AppContext.Instance);
+                panel = new Positions.OrdersPanel(Charting.AppContext.Instance);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
                 panel.populate();
@@ -108,7 +108,7 @@ namespace Tests.OrderEntry015
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
-                panel = new Positions.PositionsPanel(Core2.AppContext.Instance, false);
+                panel = new Positions.PositionsPanel(Charting.AppContext.Instance, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
                 panel.populate();
@@ -162,7 +162,7 @@ namespace Tests.OrderEntry015
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 Trading.Orders.IInstrument gbpUsd = cache.Instruments.GetInstrumentByTradableRoute("1002", 1);
                 string account = cache.AccountCache.FindUserByLogin("demo").Accounts[0].ToString();
-                panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("BASKETPANEL");
+                panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("BASKETPANEL");
                 panel.Show();
                 panel.SetPanelMode(null);
                 panel.populate();
@@ -239,7 +239,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 Trading.Orders.IInstrument gbpUsd = cache.Instruments.GetInstrumentByTradableRoute("1002", 1);
-                panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("BASKETPANEL");
+                panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("BASKETPANEL");
                 panel.Show();
                 panel.SetPanelMode(null);
                 panel.populate();
@@ -309,7 +309,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
-                panel = new Positions.PositionsPanel(Core2.AppContext.Instance, false);
+                panel = new Positions.PositionsPanel(Charting.AppContext.Instance, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
                 panel.populate();

@@ -304,7 +304,7 @@ namespace Tests.OrderEntry015
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
-                panel = new Positions.PositionsPanel(Core2.AppContext.Instance, false);
+                panel = new Positions.PositionsPanel(Charting.AppContext.Instance, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
                 panel.populate();

@@ -55,7 +55,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
-                panel = new App.Panels.AdvancedOrderEntryPanel(Core2.AppContext.Instance, null, false);
+                panel = new App.Panels.AdvancedOrderEntryPanel(Charting.AppContext.Instance, null, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Enabled);
                 panel.populate();
@@ -122,7 +122,7 @@ namespace Tests.OrderEntry015
                 com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
-                panel = new App.Panels.AdvancedOrderEntryPanel(Core2.AppContext.Instance, null, false);
+                panel = new App.Panels.AdvancedOrderEntryPanel(Charting.AppContext.Instance, null, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Enabled);
                 panel.populate();
@@ -176,7 +176,7 @@ namespace Tests.OrderEntry015
             try
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
-                panel = new App.Panels.AdvancedOrderEntryPanel(Core2.AppContext.Instance, null, false);
+                panel = new App.Panels.AdvancedOrderEntryPanel(Charting.AppContext.Instance, null, false);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Enabled);
                 panel.populate();
@@ -225,7 +225,7 @@ namespace Tests.OrderEntry015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 // The panel factory as the main window makes it, with the session.
-                App.Panels.AccessControl panels = new App.Panels.AccessControl(Core2.AppContext.Instance);
+                App.Panels.AccessControl panels = new App.Panels.AccessControl(Charting.AppContext.Instance);
                 panel = panels.CreatePanel("NAME_ADVANCED_ORDER_ENTRY_PANEL");
                 panel.SetPanelMode();
                 panel.populate();

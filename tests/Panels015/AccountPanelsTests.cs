@@ -49,7 +49,7 @@ namespace Tests.Panels015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
                 // As the panel factory makes it (PanelManager.CreateAssetBalancesPanel).
-                panel = new Positions.AssetBalancesPanel(Trading.Core.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
+                panel = new Positions.AssetBalancesPanel(Charting.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
                 panel.SetPanelMode(null);
                 panel.populate();
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return Texts(panel).Contains(Balance(account)); }), "the panel shows no balance");
@@ -79,7 +79,7 @@ namespace Tests.Panels015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
-                panel = new Positions.AssetBalancesPanel(Trading.Core.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
+                panel = new Positions.AssetBalancesPanel(Charting.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
                 panel.SetPanelMode(null);
                 panel.populate();
                 string Cell(AccountColumns.AccountValueId id) => panel.PositionStore.Rows.ToArray().FirstOrDefault()?.Cells.ToArray()[(int)id].Text;
@@ -114,7 +114,7 @@ namespace Tests.Panels015
                 Trading.Orders.IInstrument xyz = cache.Instruments.GetInstrumentByTradableRoute("1004", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, xyz, PositionTests.Buy, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => account.GetAssetDataInfoByName("XYZ")?.GetTotalAmount() == 2), "the account holds no XYZ shares");
-                panel = new App.Panels.AssetsPanel(Trading.Core.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
+                panel = new App.Panels.AssetsPanel(Charting.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
                 panel.SetPanelMode(null);
                 panel.populate();
                 string[] row = null;
@@ -252,7 +252,7 @@ namespace Tests.Panels015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 // As the panel factory makes it (PanelManager, NAME_RISK_CALCULATOR_PANEL).
-                panel = new App.Panels.RiskCalculatorPanel(Trading.Core.AppContext.Instance);
+                panel = new App.Panels.RiskCalculatorPanel(Charting.AppContext.Instance);
                 panel.Show();
                 panel.SetPanelMode(null);
                 panel.populate();
@@ -278,7 +278,7 @@ namespace Tests.Panels015
             try
             {
                 PositionTests.Connect(server.Address);
-                panel = new App.Panels.RiskCalculatorPanel(Trading.Core.AppContext.Instance);
+                panel = new App.Panels.RiskCalculatorPanel(Charting.AppContext.Instance);
                 OrderEntry.AdvancedOrderEntry entry = (OrderEntry.AdvancedOrderEntry)panel.EntryControl;
                 Control rules = (Control)typeof(App.Trading.Protective.ProtectiveOrdersPanel).GetField("commonParamsControl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(entry);
 
@@ -332,7 +332,7 @@ namespace Tests.Panels015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
-                panel = new App.Panels.RiskCalculatorPanel(Trading.Core.AppContext.Instance);
+                panel = new App.Panels.RiskCalculatorPanel(Charting.AppContext.Instance);
                 panel.Show();
                 panel.SetPanelMode(null);
                 panel.populate();
@@ -372,7 +372,7 @@ namespace Tests.Panels015
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
-                panel = new App.Panels.PositionBalancePanel(Trading.Core.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
+                panel = new App.Panels.PositionBalancePanel(Charting.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
                 panel.SetPanelMode(null);
                 panel.populate();
                 string Net() => panel.PositionStore.Rows.ToArray().FirstOrDefault()?.Cells.ToArray()[1].Text;
@@ -407,7 +407,7 @@ namespace Tests.Panels015
                 Assert.True(PositionTests.WaitFor(() => cache.crossRatesCache.GetCrossPrice(usdJpy) < 0.1), "no cross rate for JPY");
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
-                panel = new App.Panels.PositionBalancePanel(Trading.Core.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
+                panel = new App.Panels.PositionBalancePanel(Charting.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
                 panel.SetPanelMode(null);
                 panel.populate();
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, usdJpy, PositionTests.Buy, account)).Success);

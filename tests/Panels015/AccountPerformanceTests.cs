@@ -62,7 +62,7 @@ namespace Tests.Panels015
                 Assert.Equal(1, provider.Item.Report.NumberOfTrades.Total);
 
                 form = new Form { Size = new Size(700, 450), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
-                AccountPerformanceChartControl control = new AccountPerformanceChartControl(Core2.AppContext.Instance);
+                AccountPerformanceChartControl control = new AccountPerformanceChartControl(Charting.AppContext.Instance);
                 control.Dock = DockStyle.Fill;
                 form.Controls.Add(control);
                 control.ThemeChanged();
@@ -101,7 +101,7 @@ namespace Tests.Panels015
             BuilderPanels.PerformancePanel panel = null;
             try
             {
-                panel = new BuilderPanels.PerformancePanel(Core2.AppContext.Instance, true) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new BuilderPanels.PerformancePanel(Charting.AppContext.Instance, true) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 form.Show();
                 panel.Show();

@@ -32,7 +32,7 @@ namespace Tests.Panels015
             System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
             uiThread.CreateControl();
             Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
-            var panel = (App.AutoTrading.AutoTradingPanel)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("AUTOTRADINGPANEL");
+            var panel = (App.AutoTrading.AutoTradingPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("AUTOTRADINGPANEL");
             var strategy = new Indicators.CustomColumnFactory();
             try
             {
@@ -221,7 +221,7 @@ namespace Tests.Panels015
             System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
             uiThread.CreateControl();
             Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
-            var panel = (App.AutoTrading.AutoTradingPanel)new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("AUTOTRADINGPANEL");
+            var panel = (App.AutoTrading.AutoTradingPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("AUTOTRADINGPANEL");
             // Answers the update's question with Apply.
             var apply = new System.Windows.Forms.Timer { Interval = 200 };
             apply.Tick += (s, e) => { foreach (OrderEntry2.AdvancedMessageBox box in System.Windows.Forms.Application.OpenForms.OfType<OrderEntry2.AdvancedMessageBox>().ToList()) box.DialogResult = System.Windows.Forms.DialogResult.OK; };

@@ -38,7 +38,7 @@ namespace Tests.Panels015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 cache.HandleOrderMessage(Event("ACTUAL=1.5"));
-                panel = new Panels.EconomicCalendar(Core2.AppContext.Instance);
+                panel = new Panels.EconomicCalendar(Charting.AppContext.Instance);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
                 panel.populate();

@@ -49,7 +49,7 @@ namespace Tests.Panels015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 // As the panel factory makes it (PanelManager.CreateEventsPanel).
-                panel = new Positions.EventLogPanel(Trading.Core.AppContext.Instance);
+                panel = new Positions.EventLogPanel(Charting.AppContext.Instance);
                 panel.SetPanelMode(null);
                 panel.populate();
                 int before = panel.PositionStore.Rows.Count;
@@ -85,7 +85,7 @@ namespace Tests.Panels015
             try
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
-                panel = new Positions.EventLogPanel(Trading.Core.AppContext.Instance);
+                panel = new Positions.EventLogPanel(Charting.AppContext.Instance);
                 panel.SetPanelMode(null);
                 panel.populate();
                 DateTime start = DateTime.Now.AddSeconds(-1);
@@ -120,7 +120,7 @@ namespace Tests.Panels015
                 PositionTests.Connect(server.Address);
                 string action = "Filled " + Guid.NewGuid().ToString("N");
                 TradeApplication.Instance.TradeManager.ReportLog.AddEntryAndFlush(new LogEntry(DateTime.Now, action, "", QuoteField2.Trading, Trading.Orders.QuoteField.In));
-                panel = new Positions.EventLogPanel(Trading.Core.AppContext.Instance);
+                panel = new Positions.EventLogPanel(Charting.AppContext.Instance);
                 panel.SetPanelMode(null);
                 var range = new OrderEntry2.DateRangeChangedArgs(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1), OrderEntry2.PeriodRangeMode.Custom) { Categories = new System.Collections.Hashtable { { "Trading", true } } };
                 var load = typeof(Positions.EventLogPanel).GetMethod("LoadEvents", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);

@@ -45,7 +45,7 @@ namespace Tests.Panels015
             {
                 PositionTests.Connect(server.Address);
                 // As the panel factory makes it (PanelManager.CreateExposurePanel).
-                panel = new App.Panels.CurrencyExposurePanel(Trading.Core.AppContext.Instance);
+                panel = new App.Panels.CurrencyExposurePanel(Charting.AppContext.Instance);
                 panel.SetPanelMode(null);
                 panel.populate();
                 panel.ReInitialize();

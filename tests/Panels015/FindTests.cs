@@ -45,7 +45,7 @@ namespace Tests.Panels015
             uiThread.CreateControl();
             Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
             var form = new Form { ShowInTaskbar = false, Size = new Size(500, 400) };
-            var panel = new WatchlistPanel(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+            var panel = new WatchlistPanel(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
             try
             {
                 form.Controls.Add(panel);

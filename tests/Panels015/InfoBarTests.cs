@@ -41,7 +41,7 @@ namespace Tests.Panels015
             {
                 Account account = PositionTests.Connect(server.Address).AccountCache.FindUserByLogin("demo").Accounts[0];
                 string key;
-                using (Accounts.AccountRow row = new Accounts.AccountRow(account, Core2.AppContext.Instance.GetSettings(), account.assetBalanceDefault, account.assetBalanceDefault.Asset))
+                using (Accounts.AccountRow row = new Accounts.AccountRow(account, Charting.AppContext.Instance.GetSettings(), account.assetBalanceDefault, account.assetBalanceDefault.Asset))
                 {
                     key = App.Panels.AccountDetailsPanel.GetVisibleItemKeys(row).First();
                 }

@@ -35,7 +35,7 @@ namespace Tests.Panels015
             try
             {
                 PositionTests.Connect(server.Address);
-                panel = new App.Panels.InstrumentDetailsPanel2(Trading.Core.AppContext.Instance) { Size = new System.Drawing.Size(400, 600) };
+                panel = new App.Panels.InstrumentDetailsPanel2(Charting.AppContext.Instance) { Size = new System.Drawing.Size(400, 600) };
                 panel.SetPanelMode(null);
                 panel.populate();
                 panel.ReInitialize();

@@ -44,7 +44,7 @@ namespace Tests.Panels015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 _ = Screens.MainForm.Instance.Handle;
-                panel = new App.Panels.LadderViewPanel(Core2.AppContext.Instance) { Size = new Size(600, 1400) };
+                panel = new App.Panels.LadderViewPanel(Charting.AppContext.Instance) { Size = new Size(600, 1400) };
                 panel.Show();
                 panel.populate();
                 ScalperElements.ScalperControl ladder = (ScalperElements.ScalperControl)typeof(App.Panels.ScalperPanelBase).GetField("ViewPanelContent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);

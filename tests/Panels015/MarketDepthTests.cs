@@ -60,7 +60,7 @@ namespace Tests.Panels015
             }
             // The ladder follows the main window's background tick.
             _ = Screens.MainForm.Instance.Handle;
-            using (App.Panels.ApplicationPanelBase ladder = new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("LADDER_VIEW"))
+            using (App.Panels.ApplicationPanelBase ladder = new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("LADDER_VIEW"))
             {
                 Assert.NotNull(ladder);
                 // Its ladder's paint copies the ladder's drawing onto the device context of the paint's Graphics.
@@ -104,7 +104,7 @@ namespace Tests.Panels015
             ThemeManager.Lookup = new StringLoader(Localization2.Translate);
             AdvancedForm.myDesignMode = false;
             _ = Screens.MainForm.Instance.Handle;
-            using (var panel = new Positions.MarketDepthPanel(Core2.AppContext.Instance))
+            using (var panel = new Positions.MarketDepthPanel(Charting.AppContext.Instance))
             {
                 OrderEntry2.DetailQuoteDesign quotes = MarketDepthTests.Descendants(panel).OfType<OrderEntry2.DetailQuoteDesign>().First();
                 // The instrument as the header's symbol box hands it on.

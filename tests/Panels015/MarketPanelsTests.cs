@@ -78,7 +78,7 @@ namespace Tests.Panels015
             uiThread.CreateControl();
             Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
             var form = new Form { ShowInTaskbar = false, Size = new Size(500, 400) };
-            var panel = new WatchlistPanel(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+            var panel = new WatchlistPanel(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
             var editor = new AlertActions.ConditionBaseManager();
             try
             {
@@ -146,8 +146,8 @@ namespace Tests.Panels015
         public void TimeSalesSettingsComeBackFromTheWorkspace()
         {
             Initialize();
-            using (var panel = new TimeSalesPanel(Core2.AppContext.Instance, false, false, false))
-            using (var restored = new TimeSalesPanel(Core2.AppContext.Instance, false, false, false))
+            using (var panel = new TimeSalesPanel(Charting.AppContext.Instance, false, false, false))
+            using (var restored = new TimeSalesPanel(Charting.AppContext.Instance, false, false, false))
             {
                 panel.RoundedLotsPrecision = 3;
                 restored.SetXmlSettings(panel.GetXmlSettings(true, true, false));
@@ -321,7 +321,7 @@ namespace Tests.Panels015
         public void HeatmapPanelPaintsItsMapAndScale()
         {
             Initialize();
-            using (App.Panels.ApplicationPanelBase heatmap = new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("NAME_HEATMAP_PANEL"))
+            using (App.Panels.ApplicationPanelBase heatmap = new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("NAME_HEATMAP_PANEL"))
             using (Bitmap bitmap = new Bitmap(200, 100))
             {
                 Control[] painted = new Control[]

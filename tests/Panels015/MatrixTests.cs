@@ -94,7 +94,7 @@ namespace Tests.Panels015
                 typeof(OrderEntry.NewStyleOrderEntryPanel).GetMethod("OnBuyMarketClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pane, new object[] { null, System.EventArgs.Empty });
                 Assert.True(PositionTests.WaitFor(() => cache.OpenOrdersCache.Positions.Count == 1), "the pane placed no order");
 
-                var restored = new App.Panels.MatrixPanel(Core2.AppContext.Instance);
+                var restored = new App.Panels.MatrixPanel(Charting.AppContext.Instance);
                 restored.callBack(panel.Properties);
                 Assert.Equal("0.01", ChartStyles.PropertyItem.Find(restored.Properties, "property.WorkingQty0").Value);
                 restored.Dispose();
@@ -117,7 +117,7 @@ namespace Tests.Panels015
             AdvancedForm.myDesignMode = false;
             com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
             _ = Screens.MainForm.Instance.Handle;
-            var panel = new App.Panels.MatrixPanel(Core2.AppContext.Instance) { Size = new Size(500, 1400) };
+            var panel = new App.Panels.MatrixPanel(Charting.AppContext.Instance) { Size = new Size(500, 1400) };
             panel.Show();
             _ = panel.Handle;
             panel.scalperControl.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);

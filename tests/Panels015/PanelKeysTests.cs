@@ -140,8 +140,8 @@ namespace Tests.Panels015
             AdvancedChartPanel2 first = null, second = null;
             try
             {
-                first = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false);
-                second = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false);
+                first = new AdvancedChartPanel2(Charting.AppContext.Instance, false);
+                second = new AdvancedChartPanel2(Charting.AppContext.Instance, false);
                 System.Action userAction = place(form, first, second);
                 Application.DoEvents();
                 workspace.ActivePanel = first;
@@ -179,7 +179,7 @@ namespace Tests.Panels015
             KeyGestureParser.Instance().Actions.Add(oneMinute);
             try
             {
-                panel = new AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Chart.ApplyCashItem(new Tests.Chart017.ChartTests.InstrumentBars(Tests.Chart017.ChartTests.Bars(60, 0.5), Tests.Chart017.ChartTests.EurUsd()));

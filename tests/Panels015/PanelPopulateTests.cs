@@ -16,7 +16,7 @@ namespace Tests.Panels015
             public int Connections;
 
             public CountingPanel()
-                : base(Trading.Core.AppContext.Instance, false)
+                : base(Charting.AppContext.Instance, false)
             {
             }
 
@@ -98,7 +98,7 @@ namespace Tests.Panels015
             NewPanel().Dispose();
             ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
             ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
-            using (App.Panels.ApplicationPanelBase basket = new App.Panels.AccessControl(Core2.AppContext.Instance).CreatePanel("BASKETPANEL"))
+            using (App.Panels.ApplicationPanelBase basket = new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("BASKETPANEL"))
             {
                 Assert.NotNull(basket);
             }

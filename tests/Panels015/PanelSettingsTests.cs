@@ -14,7 +14,7 @@ namespace Tests.Panels015
         private class PlainPanel : App.Panels.ApplicationPanelBase
         {
             public PlainPanel()
-                : base(Trading.Core.AppContext.Instance, false)
+                : base(Charting.AppContext.Instance, false)
             {
             }
         }
@@ -136,8 +136,8 @@ namespace Tests.Panels015
             }
             // The scalper follows the main window's background tick.
             _ = Screens.MainForm.Instance.Handle;
-            using (App.Panels.ScalperPanel panel = new App.Panels.ScalperPanel(Core2.AppContext.Instance))
-            using (App.Panels.ScalperPanel restored = new App.Panels.ScalperPanel(Core2.AppContext.Instance))
+            using (App.Panels.ScalperPanel panel = new App.Panels.ScalperPanel(Charting.AppContext.Instance))
+            using (App.Panels.ScalperPanel restored = new App.Panels.ScalperPanel(Charting.AppContext.Instance))
             {
                 XmlElement settings = panel.GetXmlSettings(true, true, false);
                 restored.SetXmlSettings(settings);

@@ -43,7 +43,7 @@ namespace Tests.Panels015
             {
                 LorbeVik.Cache.Instruments.InstrumentDescription eurUsd =
                     LorbeVik.Cache.Instruments.InstrumentDescription.CreateInstrumentDescription(default, "1", "EUR/USD", "1001", 1);
-                WatchlistItem row = new WatchlistItem(eurUsd, Core2.AppContext.Instance.GetSettings());
+                WatchlistItem row = new WatchlistItem(eurUsd, Charting.AppContext.Instance.GetSettings());
                 Updates updates = new Updates();
                 row.addItemListener(updates);
                 row.ResolveInstrument(SearchInstrumentType.BY_ID);

@@ -38,7 +38,7 @@ namespace Tests.Panels015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 _ = Screens.MainForm.Instance.Handle;
-                panel = new App.Panels.ScalperPanel(Core2.AppContext.Instance) { Size = new Size(500, 700) };
+                panel = new App.Panels.ScalperPanel(Charting.AppContext.Instance) { Size = new Size(500, 700) };
                 panel.Show();
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 ladder.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);

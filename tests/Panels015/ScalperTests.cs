@@ -39,7 +39,7 @@ namespace Tests.Panels015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 // The scalper follows the main window's background tick.
                 _ = Screens.MainForm.Instance.Handle;
-                panel = new App.Panels.ScalperPanel(Core2.AppContext.Instance) { Size = new Size(500, 700) };
+                panel = new App.Panels.ScalperPanel(Charting.AppContext.Instance) { Size = new Size(500, 700) };
                 panel.Show();
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 // The symbol the user picks in the panel's symbol box.
@@ -82,7 +82,7 @@ namespace Tests.Panels015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 _ = Screens.MainForm.Instance.Handle;
-                panel = new App.Panels.ScalperPanel(Core2.AppContext.Instance) { Size = new Size(500, 1400) };
+                panel = new App.Panels.ScalperPanel(Charting.AppContext.Instance) { Size = new Size(500, 1400) };
                 panel.Show();
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 ladder.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
@@ -152,14 +152,14 @@ namespace Tests.Panels015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 _ = Screens.MainForm.Instance.Handle;
-                panel = new App.Panels.ScalperPanel(Core2.AppContext.Instance) { Size = new Size(500, 700) };
+                panel = new App.Panels.ScalperPanel(Charting.AppContext.Instance) { Size = new Size(500, 700) };
                 panel.Show();
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 ladder.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
                 panel.populate();
                 AssertBidMoves(ladder);
 
-                restored = new App.Panels.ScalperPanel(Core2.AppContext.Instance) { Size = new Size(500, 700) };
+                restored = new App.Panels.ScalperPanel(Charting.AppContext.Instance) { Size = new Size(500, 700) };
                 restored.callBack(panel.Properties);
                 restored.Show();
                 restored.populate();
@@ -190,7 +190,7 @@ namespace Tests.Panels015
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 _ = Screens.MainForm.Instance.Handle;
-                panel = new App.Panels.ScalperPanel(Core2.AppContext.Instance) { Size = new Size(330, 450) };
+                panel = new App.Panels.ScalperPanel(Charting.AppContext.Instance) { Size = new Size(330, 450) };
                 panel.Show();
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 ladder.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);

@@ -20,7 +20,7 @@ namespace Tests.Panels015
             {
                 QuickTable table = new QuickTable { Dock = DockStyle.Fill };
                 form.Controls.Add(table);
-                table.BindTable(new WatchlistItem((Session.SessionSettings)null), null);
+                table.BindTable(new WatchlistItem((TradeHistory.SessionSettings)null), null);
 
                 ColumnKind[] placed =
                 {

@@ -172,7 +172,7 @@ namespace Tests.Scripts014
             };
             try
             {
-                panel = new App.Panels.AdvancedChartPanel2(Trading.Core.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new App.Panels.AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 AdvancedChartControl chart = panel.Chart;

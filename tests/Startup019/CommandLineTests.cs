@@ -243,20 +243,20 @@ namespace Tests.Startup019
 
                 CommandLine.CommandLineOptions options = new CommandLine.CommandLineOptions();
                 options.ParseArgs(new[] { file.Replace(" ", "<SPC>") });
-                Assert.Equal(file, AppCore.ApplicationContext.StartupWorkspaceFile);
+                Assert.Equal(file, Charting.AppContext.StartupWorkspaceFile);
                 Assert.Null(options.AutoConnect);
 
                 CommandLine.CommandLineOptions autoConnect = new CommandLine.CommandLineOptions();
                 autoConnect.ParseArgs(new[] { "autoconnect", file });
                 Assert.True(autoConnect.AutoConnect);
-                Assert.Equal(file, AppCore.ApplicationContext.StartupWorkspaceFile);
+                Assert.Equal(file, Charting.AppContext.StartupWorkspaceFile);
 
                 new CommandLine.CommandLineOptions().ParseArgs(new[] { Path.Combine(dir, "missing.wrk") });
-                Assert.Null(AppCore.ApplicationContext.StartupWorkspaceFile);
+                Assert.Null(Charting.AppContext.StartupWorkspaceFile);
             }
             finally
             {
-                AppCore.ApplicationContext.StartupWorkspaceFile = null;
+                Charting.AppContext.StartupWorkspaceFile = null;
                 try { Directory.Delete(dir, true); } catch { }
             }
         }

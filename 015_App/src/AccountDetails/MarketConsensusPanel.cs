@@ -17,7 +17,6 @@ using MarketConsensus;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.commons.cache.Algorithm;
-using AppContext = Session.AppContext;
 using AppStyle = App.Runtime.ThemeManager;
 
 namespace AccountDetails

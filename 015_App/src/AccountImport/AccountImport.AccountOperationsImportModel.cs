@@ -82,7 +82,7 @@ namespace AccountImport {
 			if (importParams == null) {
 				return importItem;
 			}
-			Core2.AppContext appContext = Core2.AppContext.Instance;
+			Charting.AppContext appContext = Charting.AppContext.Instance;
 			return new ImportAccountOperationItem(new AccountOperationItemData(), appContext.GetSettings());
 		}
 

@@ -50,7 +50,7 @@ namespace AccountImport
             if (importParams == null)
                 return templateItem;
 
-            Core2.AppContext context = Core2.AppContext.Instance;
+            Charting.AppContext context = Charting.AppContext.Instance;
             Dictionary<int, string> columnValues = new Dictionary<int, string>();
             foreach (string columnName in importParams.Keys)
             {

@@ -10,7 +10,6 @@ using Accounts;
 using Instruments2;
 using OrderEntry;
 using Resources;
-using AppContext = Core2.AppContext;
 using SpreadType = Instruments2.ManualSpread.SpreadType;
 using SpreadMeasure = Instruments2.ManualSpread.SpreadMeasure;
 

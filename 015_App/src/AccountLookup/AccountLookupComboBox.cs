@@ -968,7 +968,7 @@ namespace AccountLookup
                 // Settings are refreshed before the terminal flag is read, so a changed setting
                 // takes effect on the next load. When the flag is on, accounts are nested under
                 // their user groups in AddAccountNode.
-                Core2.AppContext.Instance.RefreshSettings();
+                Charting.AppContext.Instance.RefreshSettings();
                 isHtmlTerminal = global::Charting.UserSession.Current.IsFunctionAllowed("TERMINAL_HTML") || ActionGate.IsMultiAccountMode();
                 try
                 {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Builder;
 using BuilderPanels;
-using AppContext = RssManagement.AppContext;
 using BuildMode = RssManagement.BuildMode;
 
 namespace AccountLookup

@@ -14,7 +14,7 @@ namespace AccountLookup
             // The scripts lookup (the script explorer, SCRIPTEXPLORER) over every script, as the panel factory opens it.
             Register("TOOLS_SCRIPTSERVER", (object parameter) =>
             {
-                App.Panels.ScriptsLookupScreen lookup = new App.Panels.ScriptsLookupScreen(Resources.ScriptLookupMode.All, Core2.AppContext.Instance, false);
+                App.Panels.ScriptsLookupScreen lookup = new App.Panels.ScriptsLookupScreen(Resources.ScriptLookupMode.All, Charting.AppContext.Instance, false);
                 lookup.RefreshTree();
                 lookup.Show();
             });

@@ -33,9 +33,9 @@ namespace AccountLookup
 			this.statusLoadingPanel = loadingPicture;
 			this.quickTree.Controls.Add(loadingPicture);
 			loadingPicture.BringToFront();
-			if (Utils.IsRssManagementMode && RssManagement.AppContext.MainWindow != null)
+			if (Utils.IsRssManagementMode && Charting.AppContext.MainWindow != null)
 			{
-				RssManagement.AppContext.MainWindow.BackgrTick += new RefreshHandler(this.OnRefreshTick);
+				Charting.AppContext.MainWindow.BackgrTick += new RefreshHandler(this.OnRefreshTick);
 			}
 			else if (!Utils.IsRssManagementMode)
 			{

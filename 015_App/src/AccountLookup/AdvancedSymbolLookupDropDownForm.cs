@@ -942,7 +942,7 @@ namespace AccountLookup
 		/// </summary>
 		protected virtual void Populate(InstrumentQuickTree quickTree, List<TradeInstrument> populateList, string currentNameFilter, Func<string, TradeInstrument, bool> customFilter, List<string> currentExchangesFilter, List<InstrumentTypeEnum> currentTypeFilter, List<TradeInstrument> lastSelectedInstruments, HashSet<InstrumentTypeEnum> instrTypesToIgnore = null, bool isInstrumentsDefaultsMode = false, HashSet<InstrumentTypeEnum> existingInstumentTypes = null, UpdateUiCallback UpdateUICallback = null, bool showInstrumentsCount = true, List<string> AllExchanges = null, SelectionMode selectionMode = SelectionMode.SelectionMulty, bool showCheckBoxes = false)
 		{
-			Core2.AppContext.Instance.InstrumentTreeChanged();
+			Charting.AppContext.Instance.InstrumentTreeChanged();
 			Dictionary<InstrumentTypeEnum, int> dicCounts = new Dictionary<InstrumentTypeEnum, int>();
 			Dictionary<InstrumentTypeEnum, int> dicFiltersCounts = new Dictionary<InstrumentTypeEnum, int>();
 			HashSet<string> exchangeExist = new HashSet<string>();
@@ -2129,9 +2129,9 @@ namespace AccountLookup
 			}
 			// The refresh tick must be unsubscribed from the same source it was attached to, or
 			// the main form would keep this instance alive.
-			if (Utils.IsRssManagementMode && RssManagement.AppContext.MainWindow != null)
+			if (Utils.IsRssManagementMode && Charting.AppContext.MainWindow != null)
 			{
-				RssManagement.AppContext.MainWindow.BackgrTick -= new RefreshHandler(this.OnRefreshTick);
+				Charting.AppContext.MainWindow.BackgrTick -= new RefreshHandler(this.OnRefreshTick);
 			}
 			else if (!Utils.IsRssManagementMode)
 			{

@@ -49,7 +49,7 @@ namespace AccountLookup
             }
         }
 
-        public CheckBoxListItem(BoolValue BoolTextValue, Core2.SessionSettings settings) : base(settings)
+        public CheckBoxListItem(BoolValue BoolTextValue, TradeHistory.SessionSettings settings) : base(settings)
         {
             itemListeners = new List<IItemListener>();
             itemIdValue = "0";

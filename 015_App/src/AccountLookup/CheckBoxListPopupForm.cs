@@ -233,7 +233,7 @@ namespace AccountLookup
                 foreach (BoolValue boolValue in BoolTextValues)
                 {
                     TableRow boolRow = dataTable.GetOrCreateRow(
-                        new CheckBoxListItem(boolValue, Core2.AppContext.Instance.GetSettings()));
+                        new CheckBoxListItem(boolValue, Charting.AppContext.Instance.GetSettings()));
 
                     CellStyle cse = new CellStyle
                               {

@@ -14,7 +14,7 @@ namespace AccountPerformance
     using BrokerModels;
     using __nace610bb5dc23c8bbc321a66;
     using __n0a9e1d419ab53b55c7fd7cf2;
-    using ApplicationContext = __nace610bb5dc23c8bbc321a66.ApplicationContext;
+    using ApplicationContext = Charting.AppContext;
     using AdvancedControls;
     using PerformanceReportType = PerformanceData.PerformanceReportType;
     using OnReloadDataFinishHandler = AdvancedControls.RefreshHandler;

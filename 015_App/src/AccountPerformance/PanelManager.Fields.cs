@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AppCore;
 using AppPaths;
 using App.Trading.Ui;
 using BrokerMessageKind;

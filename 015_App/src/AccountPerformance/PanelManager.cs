@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AppCore;
 using AppPaths;
 using App.Trading.Ui;
 using BrokerMessageKind;
@@ -81,7 +80,7 @@ using NewsRow = Accounts.NewsItemRow;
 using InstrumentRow = Accounts.WatchlistItem;
 // A server report (its code and lines), the session's settings and the connection's data cache it comes with.
 using TradeMsgResponse = App.Messages2.DetailMessage;
-using TradeMsgResponseSessionSettings = Session.SessionSettings;
+using TradeMsgResponseSessionSettings = TradeHistory.SessionSettings;
 using TradeMsgResponseDataCache = TradeHistory.DataCache2;
 // The script explorer is the scripts lookup window (its name is "SCRIPTEXPLORER"), listing scripts of a kind.
 using ControlExplorerWindow = App.Panels.ScriptsLookupScreen;

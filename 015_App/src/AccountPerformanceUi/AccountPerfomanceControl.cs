@@ -27,12 +27,12 @@ namespace AccountPerformanceUi
     public class AccountPerformancePanel : UserControl, ITheme, ILocalization
     {
         private string id;
-        private Core2.AppContext app;
+        private Charting.AppContext app;
         private SessionSettings settings;
         private AccountPerformanceDataView dataView;
         private AccountPerformanceChartControl chartView;
         /// <summary>The panel's parts under the names a derived panel reads them by.</summary>
-        protected Core2.AppContext FApp { get { return app; } }
+        protected Charting.AppContext FApp { get { return app; } }
         protected SessionSettings AppSettings { get { return settings; } }
         protected AccountPerformanceDataView DataControl { get { return dataView; } }
         protected AccountPerformanceChartControl ChartControl { get { return chartView; } }
@@ -42,7 +42,7 @@ namespace AccountPerformanceUi
         private System.ComponentModel.IContainer components = null;
 
         public string Id { get { return id; } }
-        public AccountPerformancePanel(Core2.AppContext App, SessionSettings settings)
+        public AccountPerformancePanel(Charting.AppContext App, SessionSettings settings)
         {
             id = GuidFactory.NewGuid();
             InitializeComponent();

@@ -32,7 +32,7 @@ namespace AccountPerformanceUi
         public string Guid { get { return controlGuid; } }
         private List<Account> accounts { get { if (dataProvider as global::AccountPerformance.AccountPerformancePanel != null) { return (dataProvider as global::AccountPerformance.AccountPerformancePanel).Accounts; } return null; } }
 
-        public AccountPerformanceChartControl(Core2.AppContext App)
+        public AccountPerformanceChartControl(Charting.AppContext App)
         {
             controlGuid = GuidFactory.NewGuid();
 
@@ -369,7 +369,7 @@ namespace AccountPerformanceUi
                 // Volume is stored in lots. When the settings do not show lots it is multiplied by
                 // the instrument's LotSize. If the instrument is not found, the lot value is kept
                 // unchanged.
-                if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+                if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
                 {
                     var instrument = UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(statItem.tradableId, statItem.routeId);
                     if (instrument != null)
@@ -378,7 +378,7 @@ namespace AccountPerformanceUi
                     }
                 }
 
-                currentTime = Core2.AppContext.Instance.GetSettings().ToLocalTime(statItem.createdTime, UserSession.Current.DCache);
+                currentTime = Charting.AppContext.Instance.GetSettings().ToLocalTime(statItem.createdTime, UserSession.Current.DCache);
 
                 if (minTradeTimeOfReport > currentTime)
                 {
@@ -640,7 +640,7 @@ namespace AccountPerformanceUi
 
             return Localization2.Translate(st.operationType) + ": " +
                        profitNoCommission +
-                       (st.volume == 0d ? "" : (", " + volume.ToString() + (Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? " lots" : "")));
+                       (st.volume == 0d ? "" : (", " + volume.ToString() + (Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? " lots" : "")));
         }
 
         private void _FillPnLHistory_MainData(bool fullRefresh = true)
@@ -763,7 +763,7 @@ namespace AccountPerformanceUi
                     currVol = statItem.volume;
 
                     var instrument = UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(statItem.tradableId, statItem.routeId);
-                    if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots
+                    if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots
                         && instrument != null)
                     {
                         currVol *= instrument.LotSize;
@@ -774,7 +774,7 @@ namespace AccountPerformanceUi
                     drawdownsData.Add(currentDrawdown);
                     balanceData.Add(currentBalance);
                     volumeData.Add(currVol);
-                    tradeTimeData.Add(Core2.AppContext.Instance.GetSettings().ToLocalTime(statItem.createdTime, UserSession.Current.DCache).ToString());
+                    tradeTimeData.Add(Charting.AppContext.Instance.GetSettings().ToLocalTime(statItem.createdTime, UserSession.Current.DCache).ToString());
 
                     itemNo = itemNo + 1;
                 }
@@ -1003,7 +1003,7 @@ namespace AccountPerformanceUi
             {
                 var periodsData = new SortedDictionary<int, List<StatisticItem>>();
                 var dsf = UserSession.Current.DCache;
-                var tg = Core2.AppContext.Instance.GetSettings();
+                var tg = Charting.AppContext.Instance.GetSettings();
 
                 int statItemSide = -1;
                 switch (rowType)
@@ -1322,7 +1322,7 @@ namespace AccountPerformanceUi
                             strXDataTradesPopulation.Add(itemNo.ToString());
                             cumulativePnLData.Add(cumulativeValue);
                             volumeCumulativePnLData.Add(currVol);
-                            tradeTimeCumulativePnLData.Add(Core2.AppContext.Instance.GetSettings().ToLocalTime(tradesReportHistory[i].createdTime, UserSession.Current.DCache).ToString());
+                            tradeTimeCumulativePnLData.Add(Charting.AppContext.Instance.GetSettings().ToLocalTime(tradesReportHistory[i].createdTime, UserSession.Current.DCache).ToString());
                             itemNo++;
                         }
                     }

@@ -10,7 +10,7 @@ namespace AccountSelection
     public abstract class ConditionListBase
     {
         protected IList conditions;
-        protected Session.SessionSettings owner;
+        protected TradeHistory.SessionSettings owner;
 
         protected ConditionListBase()
         {

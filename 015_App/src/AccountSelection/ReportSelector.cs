@@ -531,7 +531,7 @@ namespace AccountSelection
 					}
 					else
 					{
-						customXomlParams = $"<param name='showLots' value='{Core2.AppContext.Instance.GetSettings().IsQuantityInLots}' />";
+						customXomlParams = $"<param name='showLots' value='{Charting.AppContext.Instance.GetSettings().IsQuantityInLots}' />";
 					}
 					pTable.Parameters.Email = TradeHistory.BrandingManager.FindRuleText("BRANDING_EMAIL");
 					pTable.Parameters.Company = TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_DESC");
@@ -712,7 +712,7 @@ namespace AccountSelection
 					c.Bounds = new Rectangle(91, paramY, 200, 25);
 					if (p.Name == "IsShowLots")
 					{
-						((AdvancedCheckBox)c).Checked = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
+						((AdvancedCheckBox)c).Checked = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
 						c.Visible = false;
 						paramsPanel.Controls.Add(c);
 						continue;
@@ -873,7 +873,7 @@ namespace AccountSelection
 					}
 					// The date is converted to server time before it becomes Unix time; the local
 					// dates above stay unconverted for the range check.
-					param = Core2.AppContext.Instance.GetSettings().ToServerTime(param, global::Charting.UserSession.Current.DCache, false);
+					param = Charting.AppContext.Instance.GetSettings().ToServerTime(param, global::Charting.UserSession.Current.DCache, false);
 					value = Utility.toTicks(param.Ticks).ToString();
 					break;
 				}

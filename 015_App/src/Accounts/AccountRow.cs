@@ -1486,7 +1486,7 @@ namespace Accounts
             // the first asset balance supplies the header columns
             var assetBalance = assetBalances.FirstOrDefault();
 
-            AccountRow headers = new AccountRow(account, Core2.AppContext.Instance.GetSettings(),
+            AccountRow headers = new AccountRow(account, Charting.AppContext.Instance.GetSettings(),
               assetBalance.Value, assetBalance.Value.Asset);
 
             for (int i = 0; i < headers.ColumnCount(); i++)

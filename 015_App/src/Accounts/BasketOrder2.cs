@@ -25,7 +25,7 @@ namespace Accounts
         private static int _counter;
 
         private readonly string _id;
-        private readonly Core2.AppContext _context;
+        private readonly Charting.AppContext _context;
         private IInstrument _instrument;
         private IInstrument _defaultInstrument;
         private InstrumentDescription _instrumentDescription;
@@ -92,7 +92,7 @@ namespace Accounts
         /// <summary>The tag the placed order carries in its comment, by which the panel finds the row of a new position.</summary>
         public string RequestTag { get; set; }
 
-        public BasketOrder2(IInstrument instrument, Core2.AppContext context)
+        public BasketOrder2(IInstrument instrument, Charting.AppContext context)
         {
             _id = (++_counter).ToString(CultureInfo.InvariantCulture);
             _context = context;
@@ -102,7 +102,7 @@ namespace Accounts
         }
 
         public string GetId() => _id;
-        public Core2.AppContext GetContext() => _context;
+        public Charting.AppContext GetContext() => _context;
 
         #region Instrument and account
 
@@ -144,7 +144,7 @@ namespace Accounts
         {
             if (string.IsNullOrEmpty(_accountName))
                 return null;
-            var context = _context ?? Core2.AppContext.Instance;
+            var context = _context ?? Charting.AppContext.Instance;
             return global::Charting.UserSession.Current?.DCache?.AccountCache?.GetByAccountLogin(_accountName);
         }
 
@@ -612,7 +612,7 @@ namespace Accounts
         {
             if (element == null)
                 return null;
-            var context = Core2.AppContext.Instance;
+            var context = Charting.AppContext.Instance;
             IInstrument instrument = null;
             var text = element.GetAttribute("Instrument");
             if (!string.IsNullOrEmpty(text))
@@ -646,7 +646,7 @@ namespace Accounts
             return order;
         }
 
-        private static IInstrument FindInstrument(Core2.AppContext context, InstrumentDescription description)
+        private static IInstrument FindInstrument(Charting.AppContext context, InstrumentDescription description)
         {
             if (description == null)
                 return null;

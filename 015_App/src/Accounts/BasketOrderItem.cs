@@ -109,7 +109,7 @@ namespace Accounts
         #region ------ Data
 
         private readonly BasketOrder2 _basketOrder;
-        private readonly Core2.AppContext _application;
+        private readonly Charting.AppContext _application;
         private List<IItemListener> _instrumentListeners = new List<IItemListener>();
 
         /// <summary> Validation error text of the order, empty if the order is valid </summary>
@@ -207,7 +207,7 @@ namespace Accounts
 
 
 
-        public BasketOrderItem(BasketOrder2 basketOrder, Core2.AppContext application, SessionSettings sessionSettings)
+        public BasketOrderItem(BasketOrder2 basketOrder, Charting.AppContext application, SessionSettings sessionSettings)
             : base(sessionSettings)
         {
             _application = application;

@@ -36,7 +36,7 @@ namespace Accounts
         }
 
         /// <summary>A saved basket list entry as a panel order of the given session (into the given order, else a new one).</summary>
-        public static BasketOrder2 FromStored(OrderTypes.BasketOrder stored, Core2.AppContext context, BasketOrder2 order = null)
+        public static BasketOrder2 FromStored(OrderTypes.BasketOrder stored, Charting.AppContext context, BasketOrder2 order = null)
         {
             if (stored == null)
                 return order;
@@ -70,7 +70,7 @@ namespace Accounts
                 return null;
             var orders = new List<BasketOrder2>(stored.Count);
             foreach (OrderTypes.BasketOrder entry in stored)
-                orders.Add(FromStored(entry, Core2.AppContext.Instance));
+                orders.Add(FromStored(entry, Charting.AppContext.Instance));
             return orders;
         }
     }

@@ -13,7 +13,6 @@ using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using System.Linq;
-using AppContext = Core2.AppContext;
 
 #endregion
 

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using Resources;
 using AccountSelection;
 using ITableItem2;
-using AppContext = Core2.AppContext;
 using GroupItem = App.Alerts.GroupMessage;
 
 namespace Accounts

@@ -516,7 +516,7 @@ namespace Accounts
                         // If the term asset is unknown, its name is appended to the raw value.
                         if (trade.Account.AccountType == AccountType.FOR_URS && trade.Instrument != null)
                         {
-                            if (Core2.AppContext.Instance == null || ((DataCacheBusinessObject)trade.Account).DataCache?.AccountCache != global::Charting.UserSession.Current)
+                            if (Charting.AppContext.Instance == null || ((DataCacheBusinessObject)trade.Account).DataCache?.AccountCache != global::Charting.UserSession.Current)
                             {
                                 if (assetTerm == null)
                                 {
@@ -629,7 +629,7 @@ namespace Accounts
                 {
                     if (account.AccountType == AccountType.FOR_URS)
                     {
-                        if (Core2.AppContext.Instance == null || ((DataCacheBusinessObject)account).DataCache?.AccountCache != global::Charting.UserSession.Current)
+                        if (Charting.AppContext.Instance == null || ((DataCacheBusinessObject)account).DataCache?.AccountCache != global::Charting.UserSession.Current)
                         {
                             if (trade.Instrument != null)
                             {

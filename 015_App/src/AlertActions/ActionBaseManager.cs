@@ -124,7 +124,7 @@ namespace AlertActions
                 // The action goes into the alert's list first, so it is already stored there even
                 // if the grid returns no row for it.
                 alert.Actions.Add(actionBase);
-                ActionRow row = new ActionRow(actionBase, Core2.AppContext.Instance.GetSettings());
+                ActionRow row = new ActionRow(actionBase, Charting.AppContext.Instance.GetSettings());
                 TableRow activatedRow = actionGrid.GetOrCreateRow(row);
                 if (activatedRow != null)
                 {
@@ -180,7 +180,7 @@ namespace AlertActions
             actionGrid.IsLiveUpdating = true;
             actionGrid.ResetRows();
 
-            SessionSettings sessionSettings = Core2.AppContext.Instance.GetSettings();
+            SessionSettings sessionSettings = Charting.AppContext.Instance.GetSettings();
             if (alert != null)
             {
 

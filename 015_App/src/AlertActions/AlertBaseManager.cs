@@ -191,7 +191,7 @@ namespace AlertActions
 			alertsTable.ResetRows();
             
 			// One session settings object is shared by all rows loaded here.
-			SessionSettings sessionSettings = Core2.AppContext.Instance.GetSettings();
+			SessionSettings sessionSettings = Charting.AppContext.Instance.GetSettings();
             foreach (Alert alert in alerts)
             {   
                 AlertRow row = new AlertRow(alert, sessionSettings);
@@ -287,7 +287,7 @@ namespace AlertActions
 			}
 			alert.Name = alert.Name + " " + index.ToString();
 
-            AlertRow row = new AlertRow(alert, Core2.AppContext.Instance.GetSettings());
+            AlertRow row = new AlertRow(alert, Charting.AppContext.Instance.GetSettings());
 
             TableRow newItem = alertsTable.GetOrCreateRow(row);
             if (newItem != null)

@@ -193,7 +193,7 @@ namespace AlertActions
             // Sorting is switched off during the load and set back to the hidden column 6
             // afterwards; column 6 is also the grouping and sort column set in the constructor.
             conditionsTable.SortColumnIndex2 = -1;
-            var st = Core2.AppContext.Instance.GetSettings();
+            var st = Charting.AppContext.Instance.GetSettings();
 
             // Text filter alerts get no condition rows and leave the check-all box as it was; the
             // table still ends up empty because of the reset above.
@@ -428,7 +428,7 @@ namespace AlertActions
             {
                 gridActiveMenu.Actions.Add(property);
 
-                var fil = new ActionRow(property, Core2.AppContext.Instance.GetSettings());
+                var fil = new ActionRow(property, Charting.AppContext.Instance.GetSettings());
                 var row = conditionsTable.GetOrCreateRow(fil);
                 if (row != null)
                 {
@@ -457,7 +457,7 @@ namespace AlertActions
             Condition2 menuItem = gridActiveMenu.CreateConditionInstance();
 
             group.Conditions.Add(menuItem);
-            var fil = new ConditionRow(menuItem, Core2.AppContext.Instance.GetSettings(), group);
+            var fil = new ConditionRow(menuItem, Charting.AppContext.Instance.GetSettings(), group);
 
             var row = conditionsTable.GetOrCreateRow(fil);
             if (row != null)

@@ -25,7 +25,7 @@ namespace AllocationModels
             : base(null)
         { itemListeners = new List<IItemListener>(); }
 
-        public ModelOverviewItem(GroupAccount model, Core2.SessionSettings sessionSettings)
+        public ModelOverviewItem(GroupAccount model, TradeHistory.SessionSettings sessionSettings)
             : base(sessionSettings)
         {
             itemListeners = new List<IItemListener>();

@@ -12,7 +12,7 @@ namespace AssetAllocation
     internal partial class AllocationView
     {
         private System.ComponentModel.IContainer components;
-        private Core2.AppContext context;
+        private Charting.AppContext context;
         private GroupAccount modelAccount;
         private AdvancedLabel titleLabel;
         private AdvancedButton addAssetButton;
@@ -23,7 +23,7 @@ namespace AssetAllocation
     internal partial class GeneralSettingsView
     {
         private System.ComponentModel.IContainer components;
-        private Core2.AppContext context;
+        private Charting.AppContext context;
         private GroupAccount modelAccount;
         private AdvancedLabel titleLabel;
         private QuickTable generalTable;

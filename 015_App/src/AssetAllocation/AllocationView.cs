@@ -31,7 +31,6 @@ using Data2;
 using TotalRow = AllocationModels.TotalRow;
 using AllocationRow = AllocationModels.AllocationRow;
 using InstrumentRules;
-using AppContext = Core2.AppContext;
 using GroupAccount = global::App.Portfolio.PortfolioSnapshot;
 using ModelAllocation = global::App.Portfolio.Allocation;
 // The symbol dialog's model factory and its selection mode under the names this view uses.

@@ -26,7 +26,7 @@ namespace BlotterRenderers
 		: base(data)
 		{
 			infoSetts = settings;
-			tableItem = new WatchlistItem(data.Instrument, Core2.AppContext.Instance.GetSettings());
+			tableItem = new WatchlistItem(data.Instrument, Charting.AppContext.Instance.GetSettings());
 			// The watchlist row is resolved once here and used for all labels afterwards.
 			tableItem.ResolveInstrument(SearchInstrumentType.BY_DESCR);
 			// Shown on the bar from the start, so the row takes the instrument's quotes as a shown table row does.

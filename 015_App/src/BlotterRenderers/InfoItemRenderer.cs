@@ -71,7 +71,7 @@ namespace BlotterRenderers
                         continue;
                     }
                     com.TalnoNor.Trading.cache.AssetBalance balance = (accounts.Asset != null ? account.GetAssetBalanceByName(accounts.Asset) : null) ?? account.assetBalanceDefault;
-                    AccountRow row = new AccountRow(account, Core2.AppContext.Instance.GetSettings(), balance, balance.Asset);
+                    AccountRow row = new AccountRow(account, Charting.AppContext.Instance.GetSettings(), balance, balance.Asset);
                     rows.Add(row);
                     renderers.Add(new SelectedItemsRenderer(row, values, logins.Count > 1));
                 }

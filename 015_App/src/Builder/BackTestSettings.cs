@@ -316,7 +316,7 @@ namespace Builder
 				{
 					def = editorsPanel.Symbol;
 				}
-				if (Core2.AppContext.Instance == null)
+				if (Charting.AppContext.Instance == null)
 				{
 					return null;
 				}
@@ -907,7 +907,7 @@ namespace Builder
 				// clock's ConvertToServer, whose result the code names localTime). ApplyProperties
 				// converts the edited value back with ToServerTime, so both conversions must use the
 				// same session settings and cache or the time drifts on each edit.
-				DateTime localTime = Core2.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(t.Year, t.Month, t.Day, cancelDayOrdersTime.Hours, cancelDayOrdersTime.Minutes, cancelDayOrdersTime.Seconds), UserSession.Current.DCache);
+				DateTime localTime = Charting.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(t.Year, t.Month, t.Day, cancelDayOrdersTime.Hours, cancelDayOrdersTime.Minutes, cancelDayOrdersTime.Seconds), UserSession.Current.DCache);
 				// The value is passed as a double holding ticks. ApplyProperties rebuilds it with
 				// new TimeSpan((long)(double)value), so the type must stay a double.
 				prop = new PropertyItem("CancelDayOrdersTime", (double)new TimeSpan(localTime.Hour, localTime.Minute, localTime.Second).Ticks, 8, "property.General");
@@ -938,7 +938,7 @@ namespace Builder
 				// The optimizer settings are shown only when the parameter optimizer is available
 				// or the app runs in Pro mode. The same check guards the hidden optimizer data in
 				// BuildProperties.
-				if (Utils.IsParameterOptimizerAvailable || (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.BuildMode == BuildMode.Pro))
+				if (Utils.IsParameterOptimizerAvailable || (Charting.AppContext.Instance != null && Charting.AppContext.Instance.BuildMode == BuildMode.Pro))
 				{
 					PropertyItem prop = new PropertyItem("OptAlgoType", (int)optimizationAlgorithm, 185, "property.General");
 					prop.Caption = Localization2.Translate("builder.panel.properties.Type");
@@ -1141,7 +1141,7 @@ namespace Builder
 
 				if (projModule.ModuleType != ProjectType.Indicator)
 				{
-					if (Utils.IsParameterOptimizerAvailable || (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.BuildMode == BuildMode.Pro))
+					if (Utils.IsParameterOptimizerAvailable || (Charting.AppContext.Instance != null && Charting.AppContext.Instance.BuildMode == BuildMode.Pro))
 					{
 						if (inputVarSettings != null && inputVarSettings.Count > 0)
 						{
@@ -1155,7 +1155,7 @@ namespace Builder
 							list.Add(new PropertyItem("constrations", ObjectSerializer.Serialize(constrations), 3, "property.hidden"));
 						}
 
-						if (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.PerformanceType == FilePerformanceType.Pro)
+						if (Charting.AppContext.Instance != null && Charting.AppContext.Instance.PerformanceType == FilePerformanceType.Pro)
 						{
 							ArrayList ISkoPro = new ArrayList();
 
@@ -1416,7 +1416,7 @@ namespace Builder
 					DateTime tmpDT = Utils.GetLocalNow();
 					// The user's time back to server terms (SessionSettings.ToServerTime, with the
 					// written clock's ConvertToLocal(..., false) flag as its third argument).
-					DateTime serverTime = Core2.AppContext.Instance.GetSettings().ToServerTime(new DateTime(tmpDT.Year, tmpDT.Month, tmpDT.Day, localT.Hours, localT.Minutes, localT.Seconds), UserSession.Current.DCache, false);
+					DateTime serverTime = Charting.AppContext.Instance.GetSettings().ToServerTime(new DateTime(tmpDT.Year, tmpDT.Month, tmpDT.Day, localT.Hours, localT.Minutes, localT.Seconds), UserSession.Current.DCache, false);
 					// Only the hour, minute and second are kept. The date that was used only to
 					// carry the conversion is dropped.
 					cancelDayOrdersTime = new TimeSpan(serverTime.Hour, serverTime.Minute, serverTime.Second);
@@ -1462,9 +1462,9 @@ namespace Builder
 								newOptimizeFields.Reverse();
 							}
 							optimizeFields = newOptimizeFields;
-							if (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.OptimizerPanel != null)
+							if (Charting.AppContext.Instance != null && Charting.AppContext.Instance.OptimizerPanel != null)
 							{
-								RssManagement.AppContext.Instance.OptimizerPanel.Optimizer.RefreshTargetsTable();
+								Charting.AppContext.Instance.OptimizerPanel.Optimizer.RefreshTargetsTable();
 							}
 						}
 					}
@@ -1609,7 +1609,7 @@ namespace Builder
 				if (prop != null && prop.Value is Boolean && multiAsset != (Boolean)prop.Value)
 				{
 					multiAsset = (Boolean)prop.Value;
-					RssManagement.AppContext expertAdvisorsMain = RssManagement.AppContext.Instance;
+					Charting.AppContext expertAdvisorsMain = Charting.AppContext.Instance;
 					if (expertAdvisorsMain != null)
 					{
 						expertAdvisorsMain.SetActiveItem(null);
@@ -1678,9 +1678,9 @@ namespace Builder
 					// when the symbol, range, extra data or time frame changed.
 					BuilderManager.Instance.UpdateChartForItem(this, needRefresh);
 				}
-				if (needRefresh && RssManagement.AppContext.Instance != null)
+				if (needRefresh && Charting.AppContext.Instance != null)
 				{
-					RssManagement.AppContext.Instance.NeedsRefresh = true;
+					Charting.AppContext.Instance.NeedsRefresh = true;
 				}
 			}
 			catch (Exception x)

@@ -77,9 +77,9 @@ namespace Builder
 	/// </summary>
 	public partial class BuilderManager : Localizable, IDisposable, IPropertyProvider, ITableSource
 	{
-		internal RssManagement.AppContext GetMainForm()
+		internal Charting.AppContext GetMainForm()
 		{
-			return RssManagement.AppContext.Instance;
+			return Charting.AppContext.Instance;
 		}
 
 		public static void Startup()
@@ -209,11 +209,11 @@ namespace Builder
 			ScriptAlertScreen.ShowAlert(name, message);
 		}
 
-		private Core2.AppContext Context
+		private Charting.AppContext Context
 		{
 			get
 			{
-				return Core2.AppContext.Instance;
+				return Charting.AppContext.Instance;
 			}
 		}
 
@@ -287,7 +287,7 @@ namespace Builder
 
 		public void callBack(ArrayList properties)
 		{
-			Core2.AppContext.Instance.GetSettings().SetTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", Context.GetSettings().GetTimeZoneId()));
+			Charting.AppContext.Instance.GetSettings().SetTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", Context.GetSettings().GetTimeZoneId()));
 
 			if (settings != null)
 				settings.callBack(properties);
@@ -334,12 +334,12 @@ namespace Builder
 			EditorsPanel newEditorPanel = CreateEditor(module != null ? module.FileName : "");
 			newEditorPanel.ProjectModule = module as IScriptModule;
 
-			if (RssManagement.AppContext.Instance != null)
-				((ModuleBase)newEditorPanel.ProjectModule).DebugMode = RssManagement.AppContext.Instance.IsDebugMode();
+			if (Charting.AppContext.Instance != null)
+				((ModuleBase)newEditorPanel.ProjectModule).DebugMode = Charting.AppContext.Instance.IsDebugMode();
 
 			// The build mode goes back to Default unless the active item asks to keep it.
-			if (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.ActiveItem != null && !RssManagement.AppContext.Instance.ActiveItem.KeepBuildMode)
-				RssManagement.AppContext.Instance.BuildMode = BuildMode.Default;
+			if (Charting.AppContext.Instance != null && Charting.AppContext.Instance.ActiveItem != null && !Charting.AppContext.Instance.ActiveItem.KeepBuildMode)
+				Charting.AppContext.Instance.BuildMode = BuildMode.Default;
 			return newEditorPanel;
 		}
 
@@ -358,7 +358,7 @@ namespace Builder
 		{
 			string fileName = "";
 			string[] fileNames = null;
-			return ShowOpenFileDialog(ref fileName, OpenFileFilter, out fileNames) && OpenFiles(fileNames, RssManagement.AppContext.Instance.TabStrip, CheckType.LoadOpenInBuilder);
+			return ShowOpenFileDialog(ref fileName, OpenFileFilter, out fileNames) && OpenFiles(fileNames, Charting.AppContext.Instance.TabStrip, CheckType.LoadOpenInBuilder);
 		}
 
 		internal void OpenFile(string fileName)
@@ -386,8 +386,8 @@ namespace Builder
 				}
 				OpenInEditor(fileName);
 
-				if (RssManagement.AppContext.Instance.ActiveItem != null && !RssManagement.AppContext.Instance.ActiveItem.KeepBuildMode && RssManagement.AppContext.Instance.AutoSwitchMode)
-					RssManagement.AppContext.Instance.BuildMode = BuildMode.Default;
+				if (Charting.AppContext.Instance.ActiveItem != null && !Charting.AppContext.Instance.ActiveItem.KeepBuildMode && Charting.AppContext.Instance.AutoSwitchMode)
+					Charting.AppContext.Instance.BuildMode = BuildMode.Default;
 			}
 			catch (Exception ex)
 			{
@@ -580,9 +580,9 @@ namespace Builder
 				IScriptModule module = item as IScriptModule;
 				// A module compiled in the other debug mode has its result dropped, so the compile
 				// below rebuilds it in the current mode.
-				if (RssManagement.AppContext.Instance != null && module != null && ((ModuleBase)module).DebugMode != RssManagement.AppContext.Instance.IsDebugMode())
+				if (Charting.AppContext.Instance != null && module != null && ((ModuleBase)module).DebugMode != Charting.AppContext.Instance.IsDebugMode())
 				{
-					((ModuleBase)module).DebugMode = RssManagement.AppContext.Instance.IsDebugMode();
+					((ModuleBase)module).DebugMode = Charting.AppContext.Instance.IsDebugMode();
 					module.DropCompilationResult();
 				}
 			}
@@ -606,9 +606,9 @@ namespace Builder
 		/// <returns>true, if module is successfully built. Othervise - false</returns>
 		internal async Task<bool> CompileModuleAsync(IScriptModule module)
 		{
-			if (module != null && RssManagement.AppContext.Instance != null && ((ModuleBase)module).DebugMode != RssManagement.AppContext.Instance.IsDebugMode())
+			if (module != null && Charting.AppContext.Instance != null && ((ModuleBase)module).DebugMode != Charting.AppContext.Instance.IsDebugMode())
 			{
-				((ModuleBase)module).DebugMode = RssManagement.AppContext.Instance.IsDebugMode();
+				((ModuleBase)module).DebugMode = Charting.AppContext.Instance.IsDebugMode();
 				module.DropCompilationResult();
 			}
 
@@ -645,14 +645,14 @@ namespace Builder
 			// The module runs only if compilation cleared NeedCompilation, so a failed compile
 			// never starts a run.
 			if (!module.NeedCompilation)
-				RssManagement.AppContext.Instance.RunModule(module);
+				Charting.AppContext.Instance.RunModule(module);
 		}
 
 		public void UpdateChartForItem(BackTestSettings item, bool needChangeChart)
 		{
 			if (needChangeChart)
 			{
-				RssManagement.AppContext context = GetMainForm();
+				Charting.AppContext context = GetMainForm();
 				if (context == null)
 					return;
 
@@ -775,10 +775,10 @@ namespace Builder
 		{
 			if (result)
 			{
-				if (RssManagement.AppContext.Instance != null)
+				if (Charting.AppContext.Instance != null)
 					NotificationPopup.ShowNotification("Compile succeeded",
 						Core2.AppContext2.Instance.ThemeColors.GetBitmap("o_notification.48x48_icon_succeeded.png", false),
-						RssManagement.AppContext.MainWindow);
+						Charting.AppContext.MainWindow);
 				SetStatusText("Compiling finished sucessfully.");
 			}
 			else
@@ -788,10 +788,10 @@ namespace Builder
 				string message = failCount == 0 ?
 					"Compile failed!" : failCount.ToString() +
 					" script(s) were not compiled!";
-				if (RssManagement.AppContext.Instance != null)
+				if (Charting.AppContext.Instance != null)
 					NotificationPopup.ShowNotification(message,
 						Core2.AppContext2.Instance.ThemeColors.GetBitmap("o_notification.48x48_icon_failed.png", false),
-						RssManagement.AppContext.MainWindow);
+						Charting.AppContext.MainWindow);
 			}
 		}
 
@@ -803,8 +803,8 @@ namespace Builder
 		{
 			get
 			{
-				if (RssManagement.AppContext.Instance?.ActiveItem?.EditorsPanel != null)
-					return RssManagement.AppContext.Instance.ActiveItem.EditorsPanel.Editor;
+				if (Charting.AppContext.Instance?.ActiveItem?.EditorsPanel != null)
+					return Charting.AppContext.Instance.ActiveItem.EditorsPanel.Editor;
 				return null;
 			}
 		}
@@ -832,8 +832,8 @@ namespace Builder
 
 			// A multi-file open turns off automatic mode switching so each file does not change
 			// the build mode. The finally block turns it back on even when an exception occurs.
-			if (RssManagement.AppContext.Instance != null && filesArray.Length > 1)
-				RssManagement.AppContext.Instance.AutoSwitchMode = false;
+			if (Charting.AppContext.Instance != null && filesArray.Length > 1)
+				Charting.AppContext.Instance.AutoSwitchMode = false;
 
 			try
 			{
@@ -943,7 +943,7 @@ namespace Builder
 								break;
 						}												
 					}
-					RssManagement.AppContext.Instance?.TabStrip?.Refresh();
+					Charting.AppContext.Instance?.TabStrip?.Refresh();
 				}
 
 				if (eErr != MessageCode.noError)
@@ -964,10 +964,10 @@ namespace Builder
 			}
 			finally
 			{
-				if (RssManagement.AppContext.Instance != null && filesArray.Length > 1)
+				if (Charting.AppContext.Instance != null && filesArray.Length > 1)
 				{
-					RssManagement.AppContext.Instance.AutoSwitchMode = true;
-					RssManagement.AppContext.Instance.TabStrip.Refresh();
+					Charting.AppContext.Instance.AutoSwitchMode = true;
+					Charting.AppContext.Instance.TabStrip.Refresh();
 				}
 			}
 			// Returns true while at least one file was not rejected. For example, 3 files with 1
@@ -1034,10 +1034,10 @@ namespace Builder
 		/// <param name="searchAllWorkspaces">if true search in all workspaces</param>
 		internal List<ApplicationPanelBase> GetPanels(string name, bool searchAllWorkspaces = false)
 		{
-			if (RssManagement.AppContext.Instance == null)
+			if (Charting.AppContext.Instance == null)
 				return new List<ApplicationPanelBase>();
 
-			return RssManagement.AppContext.Instance.GetPanels(name, searchAllWorkspaces);
+			return Charting.AppContext.Instance.GetPanels(name, searchAllWorkspaces);
 		}
 
 		/// <summary>
@@ -1065,8 +1065,8 @@ namespace Builder
 		{
 			get
 			{
-				if (RssManagement.AppContext.Instance != null)
-					return RssManagement.AppContext.Instance.ActiveEditorsPanel;
+				if (Charting.AppContext.Instance != null)
+					return Charting.AppContext.Instance.ActiveEditorsPanel;
 				return null;
 			}
 		}
@@ -1152,9 +1152,9 @@ namespace Builder
 		/// <param name="isReplace"> true - find and replace in text</param>
 		internal void SetFindReplaceMode(bool isReplace)
 		{
-			if (RssManagement.AppContext.Instance != null)
+			if (Charting.AppContext.Instance != null)
 			{
-				FindPanel.ShowPanel(Context, RssManagement.AppContext.Instance.MainDockPanel);
+				FindPanel.ShowPanel(Context, Charting.AppContext.Instance.MainDockPanel);
 				if (FindPanel.Current != null)
 					FindPanel.Current.ReplaceTabSelected = isReplace;
 			}
@@ -1240,16 +1240,16 @@ namespace Builder
 			}
 			if (panel != null)
 			{
-				if (RssManagement.AppContext.Instance != null)
+				if (Charting.AppContext.Instance != null)
 				{
 					panel.IsUndockable = panel.AllowClose = false;					
 					panel.Locked = true;
-					DockPanel workspace = RssManagement.AppContext.Instance.MainDockPanel;
+					DockPanel workspace = Charting.AppContext.Instance.MainDockPanel;
 
 					// Editor panels go to the editors dock panel and all other panels go to the
 					// main one. No panel can be undocked or closed by the user.
 					if (panel is EditorsPanel)
-						workspace = RssManagement.AppContext.Instance.MainDockPanel;
+						workspace = Charting.AppContext.Instance.MainDockPanel;
 
 					if (workspace != null)
 						workspace.AddPanel(panel, show, false);
@@ -1440,7 +1440,7 @@ namespace Builder
 		/// <param name="statusText">status string</param>
 		internal void SetStatusText(string statusText)
 		{
-			RssManagement.AppContext context = GetMainForm();
+			Charting.AppContext context = GetMainForm();
 
 			if (context == null)
 				return;
@@ -1454,7 +1454,7 @@ namespace Builder
 		/// <param name="progressText"> progress string</param>
 		internal void SetProgressText(string progressText)
 		{
-			RssManagement.AppContext context = GetMainForm();
+			Charting.AppContext context = GetMainForm();
 
 			if (context == null)
 				return;
@@ -1465,9 +1465,9 @@ namespace Builder
 		private void CollectOpenEditors(FindOptions options)
 		{
 			this.openEditors.Clear();
-			for (int i = 0; i < RssManagement.AppContext.Instance.MainDockPanel.Panels.Count; i++)
+			for (int i = 0; i < Charting.AppContext.Instance.MainDockPanel.Panels.Count; i++)
 			{
-				EditorsPanel p = RssManagement.AppContext.Instance.MainDockPanel.PanelList[i] as EditorsPanel;
+				EditorsPanel p = Charting.AppContext.Instance.MainDockPanel.PanelList[i] as EditorsPanel;
 				if (p != null)
 					this.openEditors.Add(p);
 			}
@@ -1656,10 +1656,10 @@ namespace Builder
 		{
 			try
 			{
-				AdvancedTabItem tab = RssManagement.AppContext.Instance.FindTab(ed);
+				AdvancedTabItem tab = Charting.AppContext.Instance.FindTab(ed);
 				if (tab != null)
-					if (RssManagement.AppContext.Instance.TabStrip.SelectedTabItem != tab)
-						RssManagement.AppContext.Instance.TabStrip.SelectedTabItem = tab;
+					if (Charting.AppContext.Instance.TabStrip.SelectedTabItem != tab)
+						Charting.AppContext.Instance.TabStrip.SelectedTabItem = tab;
 			}
 			catch (Exception ex)
 			{
@@ -1817,7 +1817,7 @@ namespace Builder
 			if (!OpenFiles(modulesToLoad, null, CheckType.LoadOpenInBuilderInCleanMode))
 				return true;
 
-			EditorsPanel newEditorPanel = new EditorsPanel(Core2.AppContext.Instance, BuilderManager.Instance.Solution, !string.IsNullOrEmpty(specificFolder), fileName);
+			EditorsPanel newEditorPanel = new EditorsPanel(Charting.AppContext.Instance, BuilderManager.Instance.Solution, !string.IsNullOrEmpty(specificFolder), fileName);
 			newEditorPanel.AllowCompile = false;
 
 			if (!quitMode)
@@ -1858,7 +1858,7 @@ namespace Builder
 			if (wrk == null)
 				return;
 
-			EditorsPanel newEditorPanel = new EditorsPanel(Core2.AppContext.Instance, BuilderManager.Instance.Solution, false, inf.FileName);
+			EditorsPanel newEditorPanel = new EditorsPanel(Charting.AppContext.Instance, BuilderManager.Instance.Solution, false, inf.FileName);
 			newEditorPanel.Symbol = symbol;
 			newEditorPanel.Period = period;
 			newEditorPanel.RunStrategyRequested += new EventHandler(OnRunStrategyRequested);
@@ -1936,14 +1936,14 @@ namespace Builder
 			// never reach other handlers.
 			if (e.KeyData == (Keys.N | Keys.Control))
 			{
-				if (mainForm == null || RssManagement.AppContext.Instance == null || !IsRunning)
+				if (mainForm == null || Charting.AppContext.Instance == null || !IsRunning)
 					CreateNewModule();
 				e.Handled = true;
 				return;
 			}
 			if (e.KeyData == (Keys.O | Keys.Control))
 			{
-				if (mainForm == null || RssManagement.AppContext.Instance == null || !IsRunning)
+				if (mainForm == null || Charting.AppContext.Instance == null || !IsRunning)
 					ShowOpenDialog();
 				e.Handled = true;
 			}
@@ -1991,7 +1991,7 @@ namespace Builder
 			}
 			else if (e.KeyData == (Keys.W | Keys.Control))
 			{
-				RssManagement.AppContext.Instance.CloseActivePanel(false);
+				Charting.AppContext.Instance.CloseActivePanel(false);
 				e.Handled = true;
 			}
 			else if (e.KeyData == (Keys.B | Keys.Control))
@@ -2003,7 +2003,7 @@ namespace Builder
 			{
 				if (runner != null && !IsRunning)
 				{
-					RssManagement.AppContext.Instance.TabStrip.ScrollNext();
+					Charting.AppContext.Instance.TabStrip.ScrollNext();
 				}
 				e.Handled = true;
 			}

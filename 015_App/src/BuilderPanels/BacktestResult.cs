@@ -751,7 +751,7 @@ public partial class BacktestResult : IPerformItems
                 }
                 // Restored positions and orders are bound to the current session's data cache,
                 // which is null when no session is open.
-                DataCache dataCache = (Core2.AppContext.Instance != null && global::Charting.UserSession.Current != null) ? global::Charting.UserSession.Current.DCache : null;
+                DataCache dataCache = (Charting.AppContext.Instance != null && global::Charting.UserSession.Current != null) ? global::Charting.UserSession.Current.DCache : null;
                 elementsByTagName2 = xmlDocument.GetElementsByTagName("closedPositions");
                 if (elementsByTagName2.Count > 0)
                 {

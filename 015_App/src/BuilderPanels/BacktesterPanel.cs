@@ -3,7 +3,6 @@ using System.ComponentModel;
 using App.Panels;
 using Controls2;
 using Resources;
-using AppContext = Core2.AppContext;
 
 namespace BuilderPanels
 {

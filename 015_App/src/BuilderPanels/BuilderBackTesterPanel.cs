@@ -85,7 +85,7 @@ namespace BuilderPanels
         /// When UseInTSL is true no runner events are hooked, so the panel shows no module, quote
         /// or progress updates from that runner.
         /// </summary>
-        internal BuilderBackTesterPanel(Optimization.ScriptRunner tester, Core2.AppContext app, string symbol, bool isSatelite, bool hideMenuItems, bool UseInTSL)
+        internal BuilderBackTesterPanel(Optimization.ScriptRunner tester, Charting.AppContext app, string symbol, bool isSatelite, bool hideMenuItems, bool UseInTSL)
             : base(app, isSatelite, App.Panels.PanelKind.Builder) // the chart panel's kind: the builder's (an embedded, compact chart)
         {
             Padding padding = ToolbarPanel.Padding;
@@ -186,7 +186,7 @@ namespace BuilderPanels
         /// This uses the shared builder runner and hides the new-order, chart and new-panel menu
         /// items.
         /// </summary>
-        internal BuilderBackTesterPanel(Core2.AppContext app) : this(Builder.BuilderManager.Instance.Runner, Core2.AppContext.Instance, null, false, true, false)
+        internal BuilderBackTesterPanel(Charting.AppContext app) : this(Builder.BuilderManager.Instance.Runner, Charting.AppContext.Instance, null, false, true, false)
         {
             base.HelpTopic = "testerPanel.Editing.helpIndex";
         }
@@ -198,11 +198,11 @@ namespace BuilderPanels
 
         protected override void OnHelpRequested(HelpEventArgs hevent)
         {
-            if (RssManagement.AppContext.Instance != null)
+            if (Charting.AppContext.Instance != null)
             {
-                if (RssManagement.AppContext.Instance.BuildMode == RssManagement.BuildMode.Editing)
+                if (Charting.AppContext.Instance.BuildMode == RssManagement.BuildMode.Editing)
                     base.HelpTopic = "testerPanel.Editing.helpIndex";
-                else if (RssManagement.AppContext.Instance.BuildMode == RssManagement.BuildMode.Backtesting)
+                else if (Charting.AppContext.Instance.BuildMode == RssManagement.BuildMode.Backtesting)
                     base.HelpTopic = "testerPanel.Backtesting.helpIndex";
 
             }
@@ -725,7 +725,7 @@ namespace BuilderPanels
             // Non-Metastock runs draw against the current context, and OnBacktestFinished switches
             // back to the session context.
             if (backTester.CurrentModule != null && ((Scripting.ScriptIndicator)backTester.CurrentModule).GetProjectType() != Runtime.Shared.ProjectType.Metastock)
-                Chart.AppContext = Core2.AppContext.Instance;
+                Chart.AppContext = Charting.AppContext.Instance;
         }
         private void OnBacktestStarted(object sender, EventArgs e)
         {
@@ -736,7 +736,7 @@ namespace BuilderPanels
             if (TcTr.util.Utils.IsChartUpdateSuspended)
                 return;
 
-            Chart.AppContext = Core2.AppContext.Instance;
+            Chart.AppContext = Charting.AppContext.Instance;
 
             try {
                 // Without visualisation the chart is fully repopulated at the end. With
@@ -956,7 +956,7 @@ namespace BuilderPanels
         /// <param name="e">EventArgs.</param>
         protected override void OnKeyDown(KeyEventArgs e)
         {
-            var currentProfile = RssManagement.AppContext.Instance;
+            var currentProfile = Charting.AppContext.Instance;
             // F5 is swallowed while a profile is running, so the base panel's key handling is not
             // triggered mid-run.
             if (currentProfile != null && Builder.BuilderManager.IsRunning && e.KeyCode == Keys.F5) return;
@@ -1068,12 +1068,12 @@ namespace BuilderPanels
             return module as Indicators.ScriptIndicator;
         }
         #endregion
-        protected virtual void InitTradingToolsRenderer(Core2.AppContext app)
+        protected virtual void InitTradingToolsRenderer(Charting.AppContext app)
         {
             // The renderer is installed here because the CurrentPerformItems setter casts
             // GetRenderer() to FilteredTradeSource.
             Chart.OrdersRenderer.OrderEntry = new FilteredTradeSource(app, Chart.OrdersRenderer);
-            Chart.OrdersRenderer.OrderEntry.AttachContext((Core2.AppContext)Core2.AppContext.Instance);
+            Chart.OrdersRenderer.OrderEntry.AttachContext((Charting.AppContext)Charting.AppContext.Instance);
         }
 
         protected override List<App.Panels.AdvancedChartPanel2.AdvancedChartToolbarButtonsType> ForbiddenButtons

@@ -51,7 +51,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         }
     }
     public BuilderPositionPanel(
-        Core2.AppContext app)
+        Charting.AppContext app)
     : base(app)
     {
 

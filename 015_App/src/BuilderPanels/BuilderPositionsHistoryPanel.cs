@@ -57,7 +57,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
         }
     }
     public BuilderPositionsHistoryPanel(
-                    Core2.AppContext app)
+                    Charting.AppContext app)
         : base(app)
     {
         jbInit();
@@ -89,7 +89,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
             // loaded flag's override short.
             for (int i = 0; i < performItems.ClosedPositions.Count; i++)
             {
-                benm.Add(new Accounts.ClosedPositionModel(Core2.AppContext.Instance.GetSettings(), performItems.ClosedPositions[i]));
+                benm.Add(new Accounts.ClosedPositionModel(Charting.AppContext.Instance.GetSettings(), performItems.ClosedPositions[i]));
             }
 
             if (npmi)
@@ -112,7 +112,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
         base.UpdateTotal();
         if (PositionStore != null)
         {
-            if (RssManagement.AppContext.Instance != null) // (the other rendering asked its active connection's settings)
+            if (Charting.AppContext.Instance != null) // (the other rendering asked its active connection's settings)
             {
                 // The empty hint shows only for a DEMO connection with no rows; other position
                 // types never show it.
@@ -144,7 +144,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
     public override void jbInit()
     {
         PositionStore = new QuickTableControls.QuickTable();
-        PositionStore.BindTable(new Accounts.ClosedPositionModel(Core2.AppContext.Instance.GetSettings(), null), this);
+        PositionStore.BindTable(new Accounts.ClosedPositionModel(Charting.AppContext.Instance.GetSettings(), null), this);
         PositionStore.Dock = System.Windows.Forms.DockStyle.Fill;
         PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
         PositionStore.PopupMenu = PopupMenu;
@@ -216,7 +216,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
         {
             return;
         }
-        PositionStore.GetOrCreateRow(new Accounts.ClosedPositionModel(Core2.AppContext.Instance.GetSettings(), closedPosition));
+        PositionStore.GetOrCreateRow(new Accounts.ClosedPositionModel(Charting.AppContext.Instance.GetSettings(), closedPosition));
     }
 
     private void OnClearClick(object sender, System.EventArgs e)

@@ -37,7 +37,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         }
     }
     public BuilderTradesHistoryPanel(
-                     Core2.AppContext app)
+                     Charting.AppContext app)
         : base(app)
     {
         // rowsLock serializes populate and incoming trade messages so a rebuild and a live insert
@@ -98,7 +98,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
                 PositionStore.IsLiveUpdating = true;
                 for (int i = 0; i < mlis.Count; i++)
                 {
-                    PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.Instance.GetSettings(), new ITrade(account.DataCache, mlis[i])));
+                    PositionStore.GetOrCreateRow(new Accounts.TradeRow(Charting.AppContext.Instance.GetSettings(), new ITrade(account.DataCache, mlis[i])));
                 }
                 PositionStore.IsLiveUpdating = false;
                 PositionStore.RequestRepaint();
@@ -129,7 +129,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
     public override void jbInit()
     {
         PositionStore = new QuickTableControls.QuickTable();
-        PositionStore.BindTable(new Accounts.TradeRow(Core2.AppContext.Instance.GetSettings(), null), this);
+        PositionStore.BindTable(new Accounts.TradeRow(Charting.AppContext.Instance.GetSettings(), null), this);
         PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
         PositionStore.PopupMenu = PopupMenu;
         PositionStore.RowDoubleClicked += new QuickTableControls.GridRowEventHandler(OnRowDoubleClicked);
@@ -201,7 +201,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         {
             // In TSL mode the action is enabled for any selection, since the jump is delegated to
             // ViewOnChartRequested subscribers rather than the builder chart.
-            bool stopJumping = RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.stopFormatChart;
+            bool stopJumping = Charting.AppContext.Instance != null && Charting.AppContext.Instance.stopFormatChart;
             viewOnChartMenuItem.Enabled = PositionStore.SelectedRows.Count > 0 && ((IsSelectedTradeOnChart() && !stopJumping) || isTslMode);
         }
     }
@@ -220,7 +220,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
             return false;
         }
 
-        BuilderBackTesterPanel chart = RssManagement.AppContext.Instance != null ? RssManagement.AppContext.Instance.BackTesterPanel : null;
+        BuilderBackTesterPanel chart = Charting.AppContext.Instance != null ? Charting.AppContext.Instance.BackTesterPanel : null;
 
         if (chart == null)
         {
@@ -251,7 +251,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
             }
             else
             {
-                BuilderBackTesterPanel chart = RssManagement.AppContext.Instance != null ? RssManagement.AppContext.Instance.BackTesterPanel : null;
+                BuilderBackTesterPanel chart = Charting.AppContext.Instance != null ? Charting.AppContext.Instance.BackTesterPanel : null;
 
                 if (chart != null)
                 {
@@ -339,7 +339,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         }
         lock (rowsLock)
         {
-            PositionStore.GetOrCreateRow(new Accounts.TradeRow(Core2.AppContext.Instance.GetSettings(), new ITrade(sender.AccountValueProperty.DataCache, (com.TalnoNor.Trading.message.TradeMessage)msg)));
+            PositionStore.GetOrCreateRow(new Accounts.TradeRow(Charting.AppContext.Instance.GetSettings(), new ITrade(sender.AccountValueProperty.DataCache, (com.TalnoNor.Trading.message.TradeMessage)msg)));
         }
     }
 

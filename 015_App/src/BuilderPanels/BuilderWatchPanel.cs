@@ -26,7 +26,7 @@ namespace BuilderPanels
 		/// Builds the grid, subscribes to runner pause and finish events, adds the menu items and
 		/// appends a third column for the view button.
 		/// </summary>
-		internal BuilderWatchPanel(Core2.AppContext application) : base(application)
+		internal BuilderWatchPanel(Charting.AppContext application) : base(application)
 		{
 			autoAddedVariables = new List<string>();
 

@@ -343,7 +343,7 @@ namespace BuilderPanels
             if (vKeyCode == (Keys.Control | Keys.F4))
             {
                 // нужно было забиндить close all
-                RssManagement.AppContext.Instance.CloseAllDocuments(false);
+                Charting.AppContext.Instance.CloseAllDocuments(false);
                 e.Handled = true;
                 return;
             }
@@ -351,7 +351,7 @@ namespace BuilderPanels
             if (vKeyCode == (Keys.Shift | Keys.Control | Keys.W))
             {
                 // нужно было забиндить close all without saving
-                RssManagement.AppContext.Instance.CloseAllDocuments(true);
+                Charting.AppContext.Instance.CloseAllDocuments(true);
                 e.Handled = true;
                 return;
             }
@@ -396,7 +396,7 @@ namespace BuilderPanels
         /// </summary>
         internal async Task<bool> PrepareModuleAsync()
         {
-            if (RssManagement.AppContext.Instance.IsClosing)
+            if (Charting.AppContext.Instance.IsClosing)
                 return false;
 
             if (BuilderManager.Instance == null || SourceModule == null || !(SourceModule is ProgModule))
@@ -1080,7 +1080,7 @@ namespace BuilderPanels
                 {
                     // All dropped paths are passed on, including ones whose extension is not
                     // supported.
-                    BuilderManager.OpenFiles(paths, RssManagement.AppContext.Instance.TabStrip, BuilderManager.CheckType.None);
+                    BuilderManager.OpenFiles(paths, Charting.AppContext.Instance.TabStrip, BuilderManager.CheckType.None);
                 }
             }
             catch (Exception vE)
@@ -1103,7 +1103,7 @@ namespace BuilderPanels
 
                 if ((e.Data.GetDataPresent(DataFormats.FileDrop)))
                 {
-                    var vExtCollect = RssManagement.AppContext.SupportedExtensions;
+                    var vExtCollect = Charting.AppContext.SupportedExtensions;
 
                     var files = (string[])e.Data.GetData(DataFormats.FileDrop);
 

@@ -101,7 +101,7 @@ namespace BuilderPanels
         /// <summary>
         /// Editor source panel
         /// </summary>
-        internal EditorsPanel(Core2.AppContext application, Solution solution, bool issatelite, string fileName)
+        internal EditorsPanel(Charting.AppContext application, Solution solution, bool issatelite, string fileName)
             : base(application, issatelite)
         {
             // Text view is the default until a project module sets module view.
@@ -288,9 +288,9 @@ namespace BuilderPanels
                 }
 
                 // Panels are registered only when not starting.
-                if (!this.isStarting && RssManagement.AppContext.Instance != null)
+                if (!this.isStarting && Charting.AppContext.Instance != null)
                 {
-                    RssManagement.AppContext.Instance.RegisterPanel(this);
+                    Charting.AppContext.Instance.RegisterPanel(this);
                 }
             }
         }
@@ -332,9 +332,9 @@ namespace BuilderPanels
 
                 // Unlike ActiveModule, registration here also waits until the application context
                 // is loaded.
-                if (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.IsLoaded && !this.isStarting)
+                if (Charting.AppContext.Instance != null && Charting.AppContext.Instance.IsLoaded && !this.isStarting)
                 {
-                    RssManagement.AppContext.Instance.RegisterPanel(this);
+                    Charting.AppContext.Instance.RegisterPanel(this);
                 }
             }
         }
@@ -442,9 +442,9 @@ namespace BuilderPanels
                         }
                         else
                         {
-                            if (!isStarting && RssManagement.AppContext.Instance != null)
+                            if (!isStarting && Charting.AppContext.Instance != null)
                             {
-                                RssManagement.AppContext.Instance.RegisterPanel(this);
+                                Charting.AppContext.Instance.RegisterPanel(this);
                             }
                         }
                     }
@@ -515,7 +515,7 @@ namespace BuilderPanels
                 TradingScriptObject moduleState = solution.AddModule(path, false) as TradingScriptObject;
                 if (moduleState != null)
                 {
-                    if (RssManagement.AppContext.Instance != null)
+                    if (Charting.AppContext.Instance != null)
                         moduleState.MaxVisibleBars = Charting3.ChartHost.MaxBarsCount;
                     fileName = path;
                     Control control = null;
@@ -604,7 +604,7 @@ namespace BuilderPanels
 
         void AfterModuleDeleted()
         {
-            RssManagement.AppContext evs = RssManagement.AppContext.Instance;
+            Charting.AppContext evs = Charting.AppContext.Instance;
             if (evs != null)
             {
                 evs.CloseActivePanel(false);
@@ -926,7 +926,7 @@ namespace BuilderPanels
         /// </summary>
         void addWatchItem_Click(object sender, EventArgs e)
         {
-            RssManagement.AppContext manager = BuilderManager.Instance.GetMainForm();
+            Charting.AppContext manager = BuilderManager.Instance.GetMainForm();
             if (manager != null)
             {
                 string curExpress = null;

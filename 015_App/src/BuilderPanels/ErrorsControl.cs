@@ -44,7 +44,7 @@ namespace BuilderPanels
             grid = new QuickTable();
             // The grid is bound to an empty ErrorItem that serves as the column template. It
             // supplies the column count and ColumnParams before any real rows exist.
-            grid.BindTable(new ErrorItem(Core2.AppContext.Instance.GetSettings()), null);
+            grid.BindTable(new ErrorItem(Charting.AppContext.Instance.GetSettings()), null);
             grid.Dock = DockStyle.Fill;
             grid.HeaderVisible = false;
             grid.ShowGridLines = false;
@@ -136,7 +136,7 @@ namespace BuilderPanels
                 // direction changes the order on screen.
                 for (int i = errs.Count - 1; i >= 0; i--)
                 {
-                    ErrorItem newItem = new ErrorItem(errs[i].Message, id, errs[i].Line, errs[i].Column, errs[i].IsWarning, Core2.AppContext.Instance.GetSettings());
+                    ErrorItem newItem = new ErrorItem(errs[i].Message, id, errs[i].Line, errs[i].Column, errs[i].IsWarning, Charting.AppContext.Instance.GetSettings());
                     grid.GetOrCreateRow(newItem);
 
                     MakeLabel(newItem.Row, errs[i].IsWarning);
@@ -168,7 +168,7 @@ namespace BuilderPanels
             // synthetic row whose position comes from the event args.
             if (!args.IsAcceptable)
             {
-                ErrorItem newItem = new ErrorItem(BuildErrorMessage(args), id, args.lineNumber, args.column, false, Core2.AppContext.Instance.GetSettings());
+                ErrorItem newItem = new ErrorItem(BuildErrorMessage(args), id, args.lineNumber, args.column, false, Charting.AppContext.Instance.GetSettings());
                 grid.GetOrCreateRow(newItem);
                 MakeLabel(newItem.Row, false);
 

@@ -53,7 +53,7 @@ namespace BuilderPanels
 			// ExpandedStates); the program's QuickTree2 does not take an outside set, so the panel
 			// holds the set and records each change in OnNodeCollapseChanged (an expanded folder
 			// is stored as true, a collapsed one removed: the tree's ExpandedOnly rule).
-			expandedStates = RssManagement.AppContext.Instance.ExplorerExpandedFolders;
+			expandedStates = Charting.AppContext.Instance.ExplorerExpandedFolders;
 			base.Controls.Add(treeView);
 			SetSizeLimited(340, 440);
 			PositionOnOwner();
@@ -390,7 +390,7 @@ namespace BuilderPanels
 			}
 			else
 			{
-				BuilderManager.OpenFiles(new string[1] { fileInfo.FullName }, RssManagement.AppContext.Instance.TabStrip, CheckType.None);
+				BuilderManager.OpenFiles(new string[1] { fileInfo.FullName }, Charting.AppContext.Instance.TabStrip, CheckType.None);
 			}
 		}
 
@@ -1022,7 +1022,7 @@ namespace BuilderPanels
 			lastSelectedPath = string.Empty;
 		}
 
-		internal ExplorerPanel(global::App.Scripting.Solution solution, Core2.AppContext application)
+		internal ExplorerPanel(global::App.Scripting.Solution solution, Charting.AppContext application)
 			: base(application)
 		{
 			addedBackupNames = new Dictionary<string, bool>();

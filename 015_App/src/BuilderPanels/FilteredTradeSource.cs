@@ -27,7 +27,7 @@ namespace BuilderPanels
 			get { return true; }
 		}
 
-		public FilteredTradeSource(Core2.AppContext app, Charting.VisualTradingChartTool storage) : base(app, storage)
+		public FilteredTradeSource(Charting.AppContext app, Charting.VisualTradingChartTool storage) : base(app, storage)
 		{ }
 
 		/// <summary>

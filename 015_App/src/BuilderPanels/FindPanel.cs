@@ -33,7 +33,7 @@ namespace BuilderPanels
 			ReplaceHistory = new List<string>();
 		}
 		
-		public FindPanel(Core2.AppContext app, EditorsPanel editorsPanel):base(app)
+		public FindPanel(Charting.AppContext app, EditorsPanel editorsPanel):base(app)
 		{
 
 			#region  Компоненты формы
@@ -46,7 +46,7 @@ namespace BuilderPanels
 
 			#region Настройка формы
 			
-			Owner = RssManagement.AppContext.MainWindow;
+			Owner = Charting.AppContext.MainWindow;
 			findPanelIcon = Localizer.GetIcon("resources.Builder.Panels.findResultsPanel.ico");
 			findPanelIconSmall = Localizer.GetImage("resources.Builder.Panels.findResultsPanel.ico");
 			findPanelIconInverse = Localizer.GetImage("resources.Builder.Panels.Inverse.findResultsPanel.png");
@@ -186,7 +186,7 @@ namespace BuilderPanels
 				this.findComboBox.Focus();
 		}
 		
-		public static void ShowPanel(Core2.AppContext app, TalnoNor.Workspaces.Workspace wrk)
+		public static void ShowPanel(Charting.AppContext app, TalnoNor.Workspaces.Workspace wrk)
 		{
 			try
 			{
@@ -674,7 +674,7 @@ namespace BuilderPanels
 				}
 			}
 			List<EditorsPanel> list = new List<EditorsPanel>();
-			RssManagement.AppContext context = RssManagement.AppContext.Instance;
+			Charting.AppContext context = Charting.AppContext.Instance;
 			int num3 = 0;
 			while (context != null && num3 < context.MainDockPanel.Panels.Count)
 			{

@@ -16,7 +16,7 @@ namespace BuilderPanels
         /// Find-results panel: one header row followed by one row per match, and a double-click on
         /// a match row selects that match in its editor.
         /// </summary>
-        public FindResultsPanel(Core2.AppContext app) : base(app)
+        public FindResultsPanel(Charting.AppContext app) : base(app)
         {
             SetSizeLimited(700, 300);
             PositionOnOwner();
@@ -116,17 +116,17 @@ namespace BuilderPanels
             if (results.Count == 0)
             {
                 resultsTable.GetOrCreateRow(new OutputMessage(" Find all \"" + what + "\" : no results!",
-                                        Core2.AppContext.Instance.GetSettings()));
+                                        Charting.AppContext.Instance.GetSettings()));
                 return;
             }
 
             resultsTable.GetOrCreateRow(new OutputMessage(" Find all \"" + what + "\" : " + results.Count + " matching\n",
-                         Core2.AppContext.Instance.GetSettings()));
+                         Charting.AppContext.Instance.GetSettings()));
             for (int i = 0; i < results.Count; i++)
             {
                 // Each row shows the whole line containing the match, not only the matched text.
                 resultsTable.GetOrCreateRow(new OutputMessage(" " + results[i].Panel.Title + ":   \"" + results[i].Panel.Editor.GetLineTextAt(results[i].Offset) + "\"\n",
-                      Core2.AppContext.Instance.GetSettings()));
+                      Charting.AppContext.Instance.GetSettings()));
             }
             resultsTable.IsLiveUpdating = (false);
         }

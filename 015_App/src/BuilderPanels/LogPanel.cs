@@ -23,7 +23,7 @@ namespace BuilderPanels
 	{
 		#region ctor
 
-		public LogPanel(Core2.AppContext app)
+		public LogPanel(Charting.AppContext app)
 			: base(app)
 		{
 			jbInit();
@@ -232,7 +232,7 @@ namespace BuilderPanels
                     string[] lines = loAlert.Text.Split(new char[] { '\n' });
                     foreach (string line in lines)
                     {
-                        OutputMessage item = new OutputMessage(line, Core2.AppContext.Instance.GetSettings());
+                        OutputMessage item = new OutputMessage(line, Charting.AppContext.Instance.GetSettings());
                         // MinValue marks a message without a time, so the row keeps its default
                         // time instead of a converted minimum.
                         if (loAlert.Time != DateTime.MinValue)

@@ -20,7 +20,7 @@ namespace BuilderPanels
 	{
 		#region ctor
 
-		public ObbemexOptimizerPanel(Core2.AppContext app)
+		public ObbemexOptimizerPanel(Charting.AppContext app)
             : base(app)
 		{
 			jbInit();
@@ -180,7 +180,7 @@ namespace BuilderPanels
 
 			exportResultMenuItem.Enabled = isAllSelectedAllowed;
 
-            importResultMenuItem.Enabled = !BuilderManager.Instance.Runner.IsEnterprise && RssManagement.AppContext.Instance.FileDialogs != null;
+            importResultMenuItem.Enabled = !BuilderManager.Instance.Runner.IsEnterprise && Charting.AppContext.Instance.FileDialogs != null;
 
 			// The Results submenu is disabled when none of its items can run.
 			resultsMenuItem.Enabled = exportInputsMenuItem.Enabled || exportResultMenuItem.Enabled || importResultMenuItem.Enabled;

@@ -82,7 +82,7 @@ namespace BuilderPanels
         private OptimizationRow resultTemplate;
         private AdvancedObbemexOptimizerChart chart;
         private System.ComponentModel.IContainer components;
-        private RssManagement.AppContext appContext;
+        private Charting.AppContext appContext;
         private ObbemexOptimizerPanel parentPanel;
         private string guid;
         private int optimizationIndex;

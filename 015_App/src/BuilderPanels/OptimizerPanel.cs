@@ -66,7 +66,7 @@ namespace BuilderPanels
             }
         }
 
-        private BackTestSettings CurrentSettings => RssManagement.AppContext.Instance.ActiveItem;
+        private BackTestSettings CurrentSettings => Charting.AppContext.Instance.ActiveItem;
 
         /// <summary>
         /// The chart tab (tab 0) exists only for optimization results. Walk-forward mode shows the
@@ -292,7 +292,7 @@ namespace BuilderPanels
         /// </summary>
         public OptimizerPanel(ChartActionToolStrip popupMenu, ObbemexOptimizerPanel panel)
         {
-            this.appContext = RssManagement.AppContext.Instance;
+            this.appContext = Charting.AppContext.Instance;
             optimizationIndex = -1;
             optimizationIndexes = new List<int>();
             changedLimits = new List<GridItem>();
@@ -815,7 +815,7 @@ namespace BuilderPanels
                     return;
                 }
 
-                RssManagement.AppContext context = RssManagement.AppContext.Instance;
+                Charting.AppContext context = Charting.AppContext.Instance;
                 IPerformItems result = optimizationRow.PerformItems;
                 optimizationRow.PerformItems.IsApplying = true;
                 for (int i = 0; i < context.MainDockPanel.Panels.Count; i++)
@@ -1502,7 +1502,7 @@ namespace BuilderPanels
         {
             try
             {
-                BackTestSettings settings = RssManagement.AppContext.Instance.ActiveItem;
+                BackTestSettings settings = Charting.AppContext.Instance.ActiveItem;
                 List<ValueConstration> list = new List<ValueConstration>();
                 for (int i = 0; i < limitsTable.Rows.Count; i++)
                 {

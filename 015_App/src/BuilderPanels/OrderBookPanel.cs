@@ -10,7 +10,6 @@ using Resources;
 using RssManagement;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.gui.element;
-using AppContext = Core2.AppContext;
 
 namespace BuilderPanels
 {	

@@ -16,7 +16,6 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using ApplicationHost = Charting.UserSession;
-using AppContext = Core2.AppContext;
 // An order's key is its id, the one the orders table keys its rows by (OrderTableModel.ItemId = order.GetId()).
 using IKeyedItem = OrderTypes.PositionBase;
 

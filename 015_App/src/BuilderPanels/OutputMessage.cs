@@ -36,7 +36,7 @@ namespace BuilderPanels
             itemId = instanceCounter.ToString();
         }
 
-        public OutputMessage(string message, Core2.SessionSettings sessionSettings)
+        public OutputMessage(string message, TradeHistory.SessionSettings sessionSettings)
             : base(sessionSettings)
         {
             instanceCounter++;

@@ -27,7 +27,7 @@ namespace BuilderPanels
         /// Build and script handlers are registered only when a builder manager exists; destroy
         /// removes them under a stricter check that also needs a runner.
         /// </summary>
-        internal OutputPanel(Core2.AppContext application) : base(application)
+        internal OutputPanel(Charting.AppContext application) : base(application)
         {
             jbInit();
             Localize();
@@ -186,7 +186,7 @@ namespace BuilderPanels
                     for (int i = 0; i < parts.Length; i++)
                     {
                         outputTable.GetOrCreateRow(new OutputMessage(parts[i],
-                            Core2.AppContext.Instance.GetSettings()));
+                            Charting.AppContext.Instance.GetSettings()));
                     }
                     // Layout is deferred so that a burst of rows is laid out once rather than once
                     // per row.
@@ -209,7 +209,7 @@ namespace BuilderPanels
                 try
                 {
                     outputTable.GetOrCreateRow(new OutputMessage(message,
-                        Core2.AppContext.Instance.GetSettings()){Time = dateTime});
+                        Charting.AppContext.Instance.GetSettings()){Time = dateTime});
                     outputTable.SetUpDeferredLayout();
                 }
                 catch

@@ -32,7 +32,7 @@ namespace BuilderPanels
                 for (int i = 0; i < selectedData.Count; i++)
                 {
                     sb.AppendLine(
-                         Core2.AppContext.Instance.GetSettings().ToLocalTime(selectedData[i].Time, global::Charting.UserSession.Current.DCache).ToLongTimeString() +
+                         Charting.AppContext.Instance.GetSettings().ToLocalTime(selectedData[i].Time, global::Charting.UserSession.Current.DCache).ToLongTimeString() +
                         " " + selectedData[i].Message);
                 }
 

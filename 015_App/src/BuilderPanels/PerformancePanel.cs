@@ -11,7 +11,6 @@ using PerformanceModel;
 using RssManagement;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
-using AppContext = Core2.AppContext;
 using AccountPerfomanceControl = com.TalnoNor.Trading.controls.element.AccountPerfomanceControl;
 
 namespace BuilderPanels

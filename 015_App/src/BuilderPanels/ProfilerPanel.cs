@@ -44,7 +44,7 @@ namespace BuilderPanels
 
 		#region ctor
 
-        internal ProfilerPanel(Core2.AppContext application)
+        internal ProfilerPanel(Charting.AppContext application)
             : base(application)
 		{
 			jbInit();
@@ -88,7 +88,7 @@ namespace BuilderPanels
         private void onRowDoubleClick(QuickTable table, TableRow row)
         {
             ProfilingStatement statement = ((ProfilerStatementRow)row.Item).profilingStatement;
-            RssManagement.AppContext.Instance.Editor.GoToLine(statement.StartLine, statement.StartColumn);
+            Charting.AppContext.Instance.Editor.GoToLine(statement.StartLine, statement.StartColumn);
         }
 
 		#region ToolPanel overriding
@@ -176,7 +176,7 @@ namespace BuilderPanels
             foreach (ProfilingStatement ps in profilingStatements.Values)
                 totalTime += ps.WorkingTime;
 
-            var editor = RssManagement.AppContext.Instance.Editor;
+            var editor = Charting.AppContext.Instance.Editor;
 
             foreach (ProfilingStatement ps in profilingStatements.Values)
             {
@@ -195,7 +195,7 @@ namespace BuilderPanels
                             // The statement's text: its end column is inclusive, GetLineText's end is not.
                             statement = editor.GetLineText(ps.StartLine, ps.StartColumn, ps.EndColumn + 1);
                         }));
-                    PositionStore.GetOrCreateRow(new ProfilerStatementRow(ps, Core2.AppContext.Instance.GetSettings(), (double)ps.WorkingTime / (double)totalTime * 100.0, statement));
+                    PositionStore.GetOrCreateRow(new ProfilerStatementRow(ps, Charting.AppContext.Instance.GetSettings(), (double)ps.WorkingTime / (double)totalTime * 100.0, statement));
                 }
                 catch
                 { }

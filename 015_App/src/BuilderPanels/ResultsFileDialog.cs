@@ -82,7 +82,7 @@ namespace BuilderPanels
                 for (int i = 0; i < count; i++)
                 {
                     BacktestResult result = new BacktestResult(dialog.FileName, false, i);
-                    OptimizationRow row = new OptimizationRow(result, Core2.AppContext.Instance.GetSettings());
+                    OptimizationRow row = new OptimizationRow(result, Charting.AppContext.Instance.GetSettings());
                     result.OptimizationResult = row;
                     rows.Add(row);
                 }

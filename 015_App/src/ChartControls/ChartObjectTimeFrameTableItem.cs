@@ -31,7 +31,7 @@ namespace ChartControls
         };
 
         private ChartObjectTimeFrameTableItem()
-            : base(Core2.AppContext.Instance.GetSettings())
+            : base(Charting.AppContext.Instance.GetSettings())
         {
         }
 

@@ -44,7 +44,7 @@ namespace ChartControls
         /// Settings come from the current application session, so this constructor needs that
         /// session to exist first.
         /// </summary>
-        FibonacciTableItem() : base(Core2.AppContext.Instance.GetSettings())
+        FibonacciTableItem() : base(Charting.AppContext.Instance.GetSettings())
         {
         }
         /// <summary>

@@ -249,7 +249,7 @@ namespace ChartControls
         }
 
         private PointTableItem()
-            : base(Core2.AppContext.Instance.GetSettings())
+            : base(Charting.AppContext.Instance.GetSettings())
         {
         }
 

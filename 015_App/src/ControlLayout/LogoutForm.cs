@@ -34,7 +34,7 @@ namespace ControlLayout
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
-            Core2.AppContext.Instance?.GetLoginManager().Logout();
+            Charting.AppContext.Instance?.GetLoginManager().Logout();
             Close();
         }
     }

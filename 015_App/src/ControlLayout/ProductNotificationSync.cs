@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 // The application context's other name (TerminalCore.ApplicationContext.TerminalContext(): the terminal's context).
-using TradingSession = TerminalCore;
 
 namespace ControlLayout
 {

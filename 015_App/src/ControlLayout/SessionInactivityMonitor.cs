@@ -156,7 +156,7 @@ namespace ControlLayout
             // No check while a dialog is open, while there is no Connected connection, or while
             // the login screen is up. The idle time still runs on, because LastCheckTime is only
             // reset after a dialog closes.
-            if (isDialogShown || (TerminalCore.ApplicationContext.Instance.GetConnection() == null) || TerminalCore.ApplicationContext.Instance.GetConnection().GetState() != global::Connections.ConnectionState.Connected || LoginScreenWPF.TryFindLoginScreen(out LoginScreenWPF _))
+            if (isDialogShown || (Charting.AppContext.Instance.GetConnection() == null) || Charting.AppContext.Instance.GetConnection().GetState() != global::Connections.ConnectionState.Connected || LoginScreenWPF.TryFindLoginScreen(out LoginScreenWPF _))
             {
                 return;
             }

@@ -28,9 +28,8 @@ namespace ControlLayout
     using Dispatching;
     using FastTrading;
     using Forms2;
-    using ClientSession = TerminalCore.ApplicationContext;
+    using ClientSession = Charting.AppContext;
     using RenderingTools;
-    using TerminalCore;
     using LorbeVik.Cache.Instruments;
     using ThreadTimerHelper = Dialogs.UiInvoker;
     using AdvancedNumericInterval = AdvancedControls.NumericInterval;
@@ -667,7 +666,7 @@ namespace ControlLayout
                     {
                         // A null SessionSettings is replaced by the terminal's current session
                         // settings, so callers may pass null.
-                        SessionSettings = TerminalCore.ApplicationContext.Instance.GetSettings();
+                        SessionSettings = Charting.AppContext.Instance.GetSettings();
                     }
                     decimal num = (decimal)instrument.LotSize;
                     decimal minAmount = (decimal)Accesser.getMinDealAmount(instrument, account, Utils._CONST_DEALING_MODULE_BASE);
@@ -677,7 +676,7 @@ namespace ControlLayout
                     decimal num3 = (decimal)global::Trading.Orders.LotLimits.GetLotStepDouble(instrument, ProductType.General) * ((instrument.getInstrumentTypeSettings() != null) ? instrument.getInstrumentTypeSettings().QtyInc : 1M);
                     int num4 = Accesser.getMaxPartialDealAmount(instrument, SessionSettings.isShowVolumeInMillions(), Utils._CONST_DEALING_MODULE_BASE);
                     decimal amt = minAmount;
-                    FastTradingAmountSet clientSettingsInstrumentFastTradingAmount = TerminalCore.ApplicationContext.Instance.GetSettings().getClientSettingsInstrumentFastTradingAmount().getClientSettingsInstrumentFastTradingAmountByLiquidity(instrument);
+                    FastTradingAmountSet clientSettingsInstrumentFastTradingAmount = Charting.AppContext.Instance.GetSettings().getClientSettingsInstrumentFastTradingAmount().getClientSettingsInstrumentFastTradingAmountByLiquidity(instrument);
                     if (clientSettingsInstrumentFastTradingAmount != null)
                     {
                         // The start amount is the smallest active fast-trading amount that is not
@@ -775,7 +774,7 @@ namespace ControlLayout
         {
             // Returns false only when not trading. In that case the configuration error box is
             // shown first, because ShowConfigurationError always returns false.
-            if (!TerminalCore.ApplicationContext.IsTrading() && !ShowConfigurationError())
+            if (!Charting.AppContext.IsTrading() && !ShowConfigurationError())
             {
                 return false;
             }

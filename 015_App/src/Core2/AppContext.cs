@@ -1,14 +1,7 @@
-namespace Core2
+namespace Charting
 {
-	/// <summary>
-	/// The application context (Charting.AppContext) under the name these files use.
-	/// </summary>
-	public class AppContext : hv.AppContext
+	public partial class AppContext
 	{
-		protected AppContext()
-		{
-		}
-
 		/// <summary>
 		/// The logged-in user's session (its data cache, current account and trading manager) under the name
 		/// the market consensus panel reads it by.

@@ -38,7 +38,7 @@ namespace DebugVisualization
 
         /// <summary>Each item, the column template among them, takes the next number as its id.</summary>
         public VisualizerListViewItem()
-            : base((Core2.SessionSettings)null)
+            : base((TradeHistory.SessionSettings)null)
         {
             instanceCounter++;
             itemId = instanceCounter.ToString();

@@ -55,7 +55,7 @@ namespace Dividends
 
 		public string ItemId => itemId;
 
-		public DividendsTableItem(InstrumentsCache instrumentsCache, DividendsData dividendsItem, Session.SessionSettings sessionSettings)
+		public DividendsTableItem(InstrumentsCache instrumentsCache, DividendsData dividendsItem, TradeHistory.SessionSettings sessionSettings)
 			: base(sessionSettings)
 		{
 			itemId = arrItemKeyGenerator.ToString();
@@ -266,7 +266,7 @@ namespace MostTraded
 		/// <summary>The list entry the row shows (the most-traded panel reads its symbol and instrument).</summary>
 		public MostTradedData Data => mostTradedData;
 
-		public MostTradedTableItem(Session.SessionSettings sessionSettings, MostTradedData mostTradedData)
+		public MostTradedTableItem(TradeHistory.SessionSettings sessionSettings, MostTradedData mostTradedData)
 			: base(sessionSettings)
 		{
 			// Post-increment: the first row gets "0", the next "1", and so on.

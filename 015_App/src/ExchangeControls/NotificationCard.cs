@@ -220,8 +220,8 @@ namespace ExchangeControls
                 // Both now and the timestamp go through the session's converter so the same-day
                 // test uses the same time zone; a message from today shows a time, older ones show
                 // a date.
-                var dateTime = Core2.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerTime, global::Charting.UserSession.Current.DCache);
-                var dateTime2 = Core2.AppContext.Instance.GetSettings().ToLocalTime(Timestamp, global::Charting.UserSession.Current.DCache);
+                var dateTime = Charting.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerTime, global::Charting.UserSession.Current.DCache);
+                var dateTime2 = Charting.AppContext.Instance.GetSettings().ToLocalTime(Timestamp, global::Charting.UserSession.Current.DCache);
                 string text = dateTime2.Date == dateTime.Date
                     ? dateTime2.ToShortTimeString()
                     : dateTime2.ToShortDateString();

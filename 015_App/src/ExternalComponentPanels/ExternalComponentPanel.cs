@@ -79,7 +79,7 @@ namespace ExternalComponentPanels
         /// </summary>
         /// <param name="app"></param>
         /// <param name="linkingComponent"></param>
-        public ExternalComponentPanel(Core2.AppContext app, IExternalComponent linkingComponent) : base(app)
+        public ExternalComponentPanel(Charting.AppContext app, IExternalComponent linkingComponent) : base(app)
         {
             // The whole setup runs inside one try, so if a step throws, the later steps are
             // skipped and the panel stays partly built.

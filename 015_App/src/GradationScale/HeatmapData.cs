@@ -24,7 +24,7 @@ namespace GradationScale
         /// The stocks of the list (HeatmapItem.LoadAsync: its instruments with a market capitalization, hidden ones left
         /// out), with the figures of the given calculation; a load cancelled meanwhile stops early (the caller drops it).
         /// </summary>
-        public static async Task<List<HeatmapData>> LoadAsync(Trading.CustomLists.CustomList list, Core2.AppContext app, HeatmapCacheInfo cacheInfo, CancellationToken cancellation)
+        public static async Task<List<HeatmapData>> LoadAsync(Trading.CustomLists.CustomList list, Charting.AppContext app, HeatmapCacheInfo cacheInfo, CancellationToken cancellation)
         {
             var items = await Heatmap.HeatmapItem.LoadAsync(list, TradeHistory.TradeApplication.Instance, cacheInfo != null ? cacheInfo.ToCacheKey() : null);
             var result = new List<HeatmapData>(items.Count);

@@ -29,7 +29,7 @@ namespace GradationScale
 
         private readonly HeatMapControl heatMap;
 
-        private readonly Core2.AppContext app;
+        private readonly Charting.AppContext app;
 
         private CancellationTokenSource loadCancellation;
 
@@ -50,7 +50,7 @@ namespace GradationScale
             }
         }
 
-        public HeatmapMainControl(Core2.AppContext app, HeatmapSettings settings)
+        public HeatmapMainControl(Charting.AppContext app, HeatmapSettings settings)
         {
             this.guid = GuidFactory.NewGuid();
             this.Name = "HeatmapMainControl";

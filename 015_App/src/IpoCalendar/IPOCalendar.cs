@@ -53,7 +53,7 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
             }
         }
     }
-    public IpoListedItemRow(Exchange2.IpoInfoItem ipoInfoItem, Core2.SessionSettings sessionSettings) : base(sessionSettings) {
+    public IpoListedItemRow(Exchange2.IpoInfoItem ipoInfoItem, TradeHistory.SessionSettings sessionSettings) : base(sessionSettings) {
         // The id comes from a per-type static counter in creation order; the counter is not
         // guarded against concurrent construction.
         itemId = IpoListedItemRow.counter.ToString();
@@ -269,7 +269,7 @@ internal class IpoUpcomingItemRow : Accounts.TableItemBase, ITableItem2.ITableIt
             }
         }
     }
-    public IpoUpcomingItemRow(Exchange2.IpoInfoItem ipoInfoItem, Core2.SessionSettings settings) : base(settings) {
+    public IpoUpcomingItemRow(Exchange2.IpoInfoItem ipoInfoItem, TradeHistory.SessionSettings settings) : base(settings) {
         itemId = IpoUpcomingItemRow.counter.ToString();
         IpoUpcomingItemRow.counter++;
         this.IpoInfo = ipoInfoItem;

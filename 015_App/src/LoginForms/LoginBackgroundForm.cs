@@ -9,7 +9,7 @@ namespace LoginForms
 
         #region Constructor
 
-        public LoginBackgroundForm(Core2.AppContext ba, Connections.ConnectionList connList)
+        public LoginBackgroundForm(Charting.AppContext ba, Connections.ConnectionList connList)
                 : base(ba, connList)
         {
         }

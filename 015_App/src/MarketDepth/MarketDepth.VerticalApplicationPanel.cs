@@ -25,7 +25,7 @@ namespace MarketDepth
             dataItem.SortIndex = wr.SortIndex;
             dataItem.callBack(wr.Properties);
         }
-        public VerticalApplicationPanel(Core2.AppContext baseApplication, SessionSettings sett) :
+        public VerticalApplicationPanel(Charting.AppContext baseApplication, SessionSettings sett) :
             base(baseApplication)
         {
             anyk = sett;

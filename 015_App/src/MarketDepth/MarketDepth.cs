@@ -88,7 +88,7 @@ namespace MarketDepth
 		/// The parameterless constructor takes its settings from the current application session,
 		/// so it must only run after a session exists.
 		/// </summary>
-		public Level2QuoteItem() : this(Core2.AppContext.Instance.GetSettings())
+		public Level2QuoteItem() : this(Charting.AppContext.Instance.GetSettings())
 		{
 		}
 
@@ -185,7 +185,7 @@ namespace MarketDepth
 				case 8:
 					// With lots display switched on in the session settings, the day volume goes
 					// through the fractional formatter. Otherwise it is shown as a whole number.
-					if (Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+					if (Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
 					{
 						return PriceFormatter.FormatVolume(aoai, (double)value, SessionSettings.IsQuantityInLots, Utils.DefaultProductType);
 					}
@@ -257,7 +257,7 @@ namespace MarketDepth
 				return PortfolioLevel1Calculator.getFormatVolumePortfolio(size);
 			}
 			double amount = size;
-			bool inLots = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
+			bool inLots = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
 			if (mdLotsMode == LotsMode.Lots)
 			{
 				inLots = true;
@@ -337,7 +337,7 @@ namespace MarketDepth
 					// The lots and units choice here repeats FormatVolume so that sorting uses the
 					// same scale as the displayed text. Quote sizes arrive in units and are
 					// divided by the lot size for lots.
-					bool inLots = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
+					bool inLots = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
 					if (aoap == LotsMode.Lots)
 					{
 						inLots = true;
@@ -357,19 +357,19 @@ namespace MarketDepth
 					}
 					return size;
 				case 3:
-					return Core2.AppContext.Instance.GetSettings().ToLocalTime(((QuoteMessage)aoag).cTime, ((CachedInstrument)aoai).DataCache);
+					return Charting.AppContext.Instance.GetSettings().ToLocalTime(((QuoteMessage)aoag).cTime, ((CachedInstrument)aoai).DataCache);
 				case 4:
 					return aoam;
 				case 5:
 					// The total is divided by the lot size only when the session shows lots. The
 					// explicit per-row lots mode is not consulted here.
-					return aoao / (double)(Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? aoaj : 1);
+					return aoao / (double)(Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? aoaj : 1);
 				case 6:
 					return aoag.Source;
 				case 7:
 					return aoal;
 				case 8:
-					if (Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+					if (Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
 					{
 						// When the day volume in lots would fall below 0.01, the raw volume is
 						// returned instead, so tiny lot fractions are not shown.
@@ -401,7 +401,7 @@ namespace MarketDepth
 				case 1:
 					return aoah.Price;
 				case 2:
-					bool inLots = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
+					bool inLots = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
 					if (aoap == LotsMode.Lots)
 					{
 						inLots = true;
@@ -427,7 +427,7 @@ namespace MarketDepth
 					// method falls through to the column default.
 					if (aoah.LimitOrders.Count > 0)
 					{
-						return Core2.AppContext.Instance.GetSettings().ToLocalTime(aoah.LimitOrders[aoah.LimitOrders.Count - 1].GetCreationTime(), ((CachedInstrument)aoai).DataCache);
+						return Charting.AppContext.Instance.GetSettings().ToLocalTime(aoah.LimitOrders[aoah.LimitOrders.Count - 1].GetCreationTime(), ((CachedInstrument)aoai).DataCache);
 					}
 					break;
 				case 7:

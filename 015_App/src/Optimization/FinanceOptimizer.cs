@@ -220,7 +220,7 @@ namespace Optimization {
 				evaluationCount++;
 				arrayList2[v] = evaluationCount;
 				filePerformance.Values[33] = (filePerformance.ResultIndex = backTestSettings.SelectedResultIndex.ToString());
-				var optimizationRow = new OptimizationRow(filePerformance, Core2.AppContext.Instance.GetSettings());
+				var optimizationRow = new OptimizationRow(filePerformance, Charting.AppContext.Instance.GetSettings());
 				filePerformance.OptimizationResult = optimizationRow;
 				filePerformance.Save();
 				if (runner.DeferResults) {
@@ -373,7 +373,7 @@ namespace Optimization {
 			var ns = sa.Settings;
 			string text = ns != null && ns.Template != null ? ns.Template.Name : ((CStrategyProxy)strategy).Title;
 			var performance = new BacktestResult(strategy, text, resultValue, id, new TimeSpan(sa.GetElapsedTicks()), (ns != null) ? ns.SelectedResultIndex.ToString() : null, parametersList, sa.DeferResults, mode, serialize);
-			var optimizationRow = new OptimizationRow(performance, Core2.AppContext.Instance.GetSettings());
+			var optimizationRow = new OptimizationRow(performance, Charting.AppContext.Instance.GetSettings());
 			performance.OptimizationResult = optimizationRow;
 			if (ns != null) {
 				performance.DataSource = ns.DataSource;

@@ -92,7 +92,7 @@ namespace OptionTrading
             optionTrader.PaperPositionCache.VQYB(new global::Trading.Orders.PaperQuoteHandler(onPaperExecute_Quote1Method));
             optionTrader.PaperPositionCache.UgYB(new global::Trading.Orders.PaperHandler(OnPaperExecute_TtusType));
             strikeTable = new QuickTable();
-            strikeTable.BindTable(new StrikePriceItem(null, null, Core2.AppContext.Instance.GetSettings()), null);
+            strikeTable.BindTable(new StrikePriceItem(null, null, Charting.AppContext.Instance.GetSettings()), null);
             // Column 0 is hidden; column 1 is the visible strike column styled here.
             strikeTable.tableColumns[1].CellAlignment = DataGridViewContentAlignment.MiddleCenter;
             strikeTable.tableColumns[1].CellRenderer = new QuickTableControls.CellStyle();
@@ -194,7 +194,7 @@ namespace OptionTrading
             strikeTable.ResetRows();
             foreach (StrikePriceSettings strike in optionTrader.__n63a6b2419ddbf7d5b3edf41e(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, PricingLibrary.__nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632))
             {
-                strikeTable.GetOrCreateRow(new StrikePriceItem(optionTrader.GetUnderlying(), strike, Core2.AppContext.Instance.GetSettings()));
+                strikeTable.GetOrCreateRow(new StrikePriceItem(optionTrader.GetUnderlying(), strike, Charting.AppContext.Instance.GetSettings()));
             }
         }
 

@@ -323,7 +323,7 @@ namespace OptionTrading
 				// Depending on a session setting, the position is shown either in lots as stored
 				// or in units. Lots are multiplied by lot size in decimal so products like 3 × 0.1
 				// come out exact.
-				double num2 = Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? this.akin.Amount : ((double)((Decimal)this.akin.Amount * (Decimal)this.instrument.LotSize));
+				double num2 = Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? this.akin.Amount : ((double)((Decimal)this.akin.Amount * (Decimal)this.instrument.LotSize));
 				return num2 * (double)num;
 			case 4:
 				return this.CalculateGreeks().Item3;

@@ -74,7 +74,7 @@ namespace OptionTrading
         {
         }
 
-        public PaperRowItem(PaperOrder paper, Core2.SessionSettings sessionSettings, Func<bool> netAmounts)
+        public PaperRowItem(PaperOrder paper, TradeHistory.SessionSettings sessionSettings, Func<bool> netAmounts)
             : base(sessionSettings)
         {
             this.paper = paper;

@@ -157,7 +157,7 @@ namespace OptionTrading
 
         private PaperRowItem CreateItem(PaperOrder paper)
         {
-            return new PaperRowItem(paper, Core2.AppContext.Instance.GetSettings(), () => netAmounts);
+            return new PaperRowItem(paper, Charting.AppContext.Instance.GetSettings(), () => netAmounts);
         }
 
         private static double Signed(PaperOrder paper, double value)

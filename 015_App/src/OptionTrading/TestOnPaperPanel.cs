@@ -12,7 +12,7 @@ namespace OptionTrading
 		private TestOnPaperMainControl panel;
 
 		public TestOnPaperPanel(OptionTrader optionTrader)
-		: base(Core2.AppContext.Instance)
+		: base(Charting.AppContext.Instance)
 		{
 			// The order below matters: the main control must exist before PositionStore is taken
 			// from its option table, and the toolbar and column tweaks need PositionStore set.

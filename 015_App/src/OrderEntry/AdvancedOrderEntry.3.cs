@@ -388,7 +388,7 @@ namespace OrderEntry
             var size = priceCalculator.CalculatePositionSize();
             // The calculator returns units; with lots enabled, 300 units at a lot size of 100
             // become 3 lots.
-            if (Core2.AppContext.Instance.GetSettings().IsQuantityInLots && symbol != null)
+            if (Charting.AppContext.Instance.GetSettings().IsQuantityInLots && symbol != null)
                 size /= symbol.LotSize;
 
             if (lotsInput != null)

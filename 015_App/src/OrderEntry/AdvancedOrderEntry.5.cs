@@ -59,7 +59,7 @@ namespace OrderEntry
             }
             if (Instrument != null)
             {
-                InstrumentDefaults instrumentLimits = Core2.AppContext.Instance.GetSession().AlertSettings.GetInstrumentSettings(Instrument);
+                InstrumentDefaults instrumentLimits = Charting.AppContext.Instance.GetSession().AlertSettings.GetInstrumentSettings(Instrument);
                 Account account = commandCache.DCache.FindAccount(Account);
 
                 // The cast truncates any fractional lot size.

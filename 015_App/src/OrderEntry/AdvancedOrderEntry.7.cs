@@ -634,7 +634,7 @@ namespace OrderEntry
 						IPosition posFirst = ls.First();
 						// In quantity mode lots are used as is; otherwise they are scaled by lot
 						// size, e.g. 2 lots with LotSize 100000 gives 200000.
-						result = Core2.AppContext.Instance.GetSession().IsEnabled ? ((PositionInfo)posFirst).GetLots()
+						result = Charting.AppContext.Instance.GetSession().IsEnabled ? ((PositionInfo)posFirst).GetLots()
 						: ((PositionInfo)posFirst).GetLots() * instrument.LotSize;
 						break;
 					}
@@ -642,14 +642,14 @@ namespace OrderEntry
 					{
 					// Gross takes only the most recently opened position, not the total.
 					IPosition posLast = ls.OrderBy(pos => pos.GetOpenTime()).Last();
-						result = Core2.AppContext.Instance.GetSession().IsEnabled ? ((PositionInfo)posLast).GetLots()
+						result = Charting.AppContext.Instance.GetSession().IsEnabled ? ((PositionInfo)posLast).GetLots()
 						: ((PositionInfo)posLast).GetLots() * instrument.LotSize;
 						break;
 					}
 				case TradingPositionType.Hedge:
 					// Hedge adds up every matching position, e.g. 1.5 + 0.5 lots gives 2 before
 					// any lot-size scaling.
-					result = Core2.AppContext.Instance.GetSession().IsEnabled ? ls.Sum(pos => ((PositionInfo)pos).GetLots())
+					result = Charting.AppContext.Instance.GetSession().IsEnabled ? ls.Sum(pos => ((PositionInfo)pos).GetLots())
 					: ls.Sum(pos => ((PositionInfo)pos).GetLots()) * instrument.LotSize;
 					break;
 				}

@@ -496,7 +496,7 @@ namespace OrderEntry
             // The stop loss value is divided by the symbol's lot size only when quantities are not
             // shown in lots and a symbol is chosen; otherwise the divisor is 1. A value of 500
             // with a lot size of 100 gives 5.
-            double varCalLotValue = (double)StopLossValue / (Core2.AppContext.Instance.GetSettings().IsQuantityInLots || SelectedSymbol == null ? 1 : SelectedSymbol.LotSize);
+            double varCalLotValue = (double)StopLossValue / (Charting.AppContext.Instance.GetSettings().IsQuantityInLots || SelectedSymbol == null ? 1 : SelectedSymbol.LotSize);
 
             lotsInput.ValidateMamLots(varCalLotValue, minMamLots, maxMamLots, lotsInputMode);
         }

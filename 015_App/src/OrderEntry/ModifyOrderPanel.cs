@@ -147,7 +147,7 @@ namespace OrderEntry
 			data.CancelRequest = CancelRequestObject;
 			// Expiry is kept in local time on the panel and converted to UTC only here; the empty
 			// date and DateTime.MinValue mean no expiry and are passed through unconverted.
-			data.SetExpireTime(ExpireTime != Utils.GetEmptyDate() && ExpireTime != DateTime.MinValue ? Core2.AppContext.Instance.GetSettings().ToServerTime(ExpireTime, global::Charting.UserSession.Current.DCache, false) : ExpireTime);
+			data.SetExpireTime(ExpireTime != Utils.GetEmptyDate() && ExpireTime != DateTime.MinValue ? Charting.AppContext.Instance.GetSettings().ToServerTime(ExpireTime, global::Charting.UserSession.Current.DCache, false) : ExpireTime);
 			data.AdvancedParameters = advancedParamList;
 			// With no power-of-attorney combo or an empty list, "-1" is sent in place of a
 			// selected value.
@@ -224,7 +224,7 @@ namespace OrderEntry
 				// The order stores expiry in UTC; it is shown in local time, and the empty or
 				// minimum date becomes DateTime.MinValue so that SendModifyOrderAsync passes it
 				// back untouched.
-				expireTime = order.GetExpireTime() != Utils.GetEmptyDate() && order.GetExpireTime() != DateTime.MinValue ? Core2.AppContext.Instance.GetSettings().ToLocalTime(order.GetExpireTime(), global::Charting.UserSession.Current.DCache) : DateTime.MinValue;
+				expireTime = order.GetExpireTime() != Utils.GetEmptyDate() && order.GetExpireTime() != DateTime.MinValue ? Charting.AppContext.Instance.GetSettings().ToLocalTime(order.GetExpireTime(), global::Charting.UserSession.Current.DCache) : DateTime.MinValue;
 			}
 			
 			instrumentLabel.Text = InstrumentFormatter.FormatName(orderPosition.InstrumentRoute.DisplayName);
@@ -291,12 +291,12 @@ namespace OrderEntry
 				}
 			}
 
-			orderAmountValue.Text = FormatQuantity(orderQuantity, Core2.AppContext.Instance.GetSettings());
+			orderAmountValue.Text = FormatQuantity(orderQuantity, Charting.AppContext.Instance.GetSettings());
 			// Both assignments write StopLossValue, so only the second, based on visibleQuantity,
 			// survives. In units mode the value is multiplied by the product multiplier, for
 			// example 3 lots times 100 gives 300.
-			StopLossValue = (decimal)(Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? orderQuantity : orderQuantity * productMult);
-			StopLossValue = (decimal)(Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? visibleQuantity : visibleQuantity * productMult);
+			StopLossValue = (decimal)(Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? orderQuantity : orderQuantity * productMult);
+			StopLossValue = (decimal)(Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? visibleQuantity : visibleQuantity * productMult);
 			PopulateAdvancedControls();
 			isSlAllowed = Utils.IsStopLossAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
 			isTpAllowed = Utils.IsTakeProfitAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());

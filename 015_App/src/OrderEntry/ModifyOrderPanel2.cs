@@ -94,7 +94,7 @@ namespace OrderEntry
                 decimal newQty = orderQty - (decimal)_modifyOrder.GetFilledQuantity();
                 decimal minQty = newQty < TakeProfitValue ? newQty : TakeProfitValue;
                 int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
-                if(!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+                if(!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
                 {
                     // When quantities are shown in units, both values are divided by the lot size,
                     // so the request always carries lots. For example, 5000 units with a lot size
@@ -216,7 +216,7 @@ namespace OrderEntry
                 }
             }
 
-            var offsetMode = Core2.AppContext.Instance.GetSettings();
+            var offsetMode = Charting.AppContext.Instance.GetSettings();
             int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
             decimal minAmount = (decimal)PriceFormatter.GetMinOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
             decimal disclosedMinAmount = (decimal)PriceFormatter.GetMinOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
@@ -252,7 +252,7 @@ namespace OrderEntry
             if (_modifyOrder != null && _modifyOrder.GetInstrument() != null)
             {
                 var instr = _modifyOrder.GetInstrument();
-                var subInstrumementsList = Core2.AppContext.Instance.GetSettings().GetInstrumentDefaults()
+                var subInstrumementsList = Charting.AppContext.Instance.GetSettings().GetInstrumentDefaults()
                                   .GetInstrumentSettings(instr);
 
                 double idealQty = (double)minAmount;

@@ -150,7 +150,7 @@ namespace OrderEntry
             if (Utils.AskConfirmation)
             {
                 if (AdvancedMessageBox.ShowWithInstrument(string.Format(Charting.Localization2.Translate("panel.positions.confirmation.ModifyProductType"), ((Position)position).Symbol, newProductType,
-                   ((Position)position).Instrument.DisplayName, Accounts.PositionRow.ConvertAmount(amount, ((Position)position).Instrument, Core2.AppContext.Instance.GetSettings()), ((Position)position).Instrument.formatPrice(((Position)position).GetOpenPrice(), true)),
+                   ((Position)position).Instrument.DisplayName, Accounts.PositionRow.ConvertAmount(amount, ((Position)position).Instrument, Charting.AppContext.Instance.GetSettings()), ((Position)position).Instrument.formatPrice(((Position)position).GetOpenPrice(), true)),
                      Charting.Localization2.Translate("general.messageBox.Confirmation"), MessageBoxButtons.YesNo, ref Utils.AskConfirmation, null, null, null, null, true) == DialogResult.Yes)
                 {
                     ModifyProductTypeAsync(position, newProductType, amount);
@@ -243,7 +243,7 @@ namespace OrderEntry
                 StopLossValue = (decimal)amount;
                 // When amounts are shown in units rather than lots, the value is scaled by lot
                 // size. For example, amount 2 with lot size 100 gives 200.
-                if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+                if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
                     StopLossValue = (decimal)amount * lotSize;
                 sltpHandler.position = position;
                 sltpHandler.isActivatedLimit = ((Position)position).IsActivatedLimit;
@@ -254,7 +254,7 @@ namespace OrderEntry
 
             openPrice.Text = ((Position)position).GetTrader().formatPricePrecision(((Position)position).GetOpenPrice());
             // The opening time is converted from the server's time to local display time.
-            created.Text = Core2.AppContext.Instance.GetSettings().ToLocalTime(((Position)position).GetOpenTime(), ((Position)position).GetOwnerCache()).ToString();
+            created.Text = Charting.AppContext.Instance.GetSettings().ToLocalTime(((Position)position).GetOpenTime(), ((Position)position).GetOwnerCache()).ToString();
         }
 
         /// <summary> Localizes this object. </summary>

@@ -20,7 +20,6 @@ using Resources;
 using Screens;
 
 using Account = com.TalnoNor.Trading.cache.Account;
-using AppContext = Core2.AppContext;
 using InstrumentDescription = LorbeVik.Cache.Instruments.InstrumentDescription;
 using ProductType = com.TalnoNor.Trading.cache.ProductType;
 using Quote1Message = com.TalnoNor.Trading.message.Quote1Message;

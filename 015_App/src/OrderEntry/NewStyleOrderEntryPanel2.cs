@@ -481,7 +481,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		orderParameters.SetSlTp(_slTpPanel.GetSlTpHolder());
 		// The order quantity is read from StopLossValue, not from ReceivedQuantity.
 		decimal num = StopLossValue;
-		if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots && SelectedSymbol != null)
+		if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots && SelectedSymbol != null)
 		{
 			// When the session setting says quantities are not entered in lots, the entered amount
 			// is divided by the symbol's lot size, so 500 with a LotSize of 100 is sent as 5 lots.

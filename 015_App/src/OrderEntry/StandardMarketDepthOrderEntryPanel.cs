@@ -104,7 +104,7 @@ namespace OrderEntry
             // them.
             UpdateControls();
 
-            UpdateLotsMinimum(Core2.AppContext.Instance.GetSettings().IsQuantityInLots);
+            UpdateLotsMinimum(Charting.AppContext.Instance.GetSettings().IsQuantityInLots);
         }
 
         private void BuyButtonClick(object sender, EventArgs e)
@@ -438,7 +438,7 @@ namespace OrderEntry
             paddingDelta += 26;
             Height = paddingDelta;
 
-            UpdateLotsMinimum(Core2.AppContext.Instance.GetSettings().IsQuantityInLots);
+            UpdateLotsMinimum(Charting.AppContext.Instance.GetSettings().IsQuantityInLots);
             Refresh();
         }
 
@@ -490,7 +490,7 @@ namespace OrderEntry
                 if (minimalQuantity > 0M)
                 {
                     lotsInput.MinAllowed =
-                        Core2.AppContext.Instance.GetSettings().IsQuantityInLots
+                        Charting.AppContext.Instance.GetSettings().IsQuantityInLots
                             ? minimalQuantity : minimalQuantity * (decimal) instrument.LotSize;
                 }
             }

@@ -109,7 +109,7 @@ namespace OrderEntry
         /// </summary>
         private void OnCalendarUpdated(object sender, EventArgs e)
         {
-            if (AppContext2.AppContext.Instance != null && ComboHelper.UiThreadControl != null && ComboHelper.UiThreadControl.InvokeRequired)
+            if (Charting.AppContext.Instance != null && ComboHelper.UiThreadControl != null && ComboHelper.UiThreadControl.InvokeRequired)
             {
                 ComboHelper.UiThreadControl.BeginInvoke(new EventHandler(OnCalendarUpdated), new object[] { sender, e });
             }

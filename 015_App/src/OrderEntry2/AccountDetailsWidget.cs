@@ -159,7 +159,7 @@ namespace OrderEntry2 {
         /// </summary>
         private void CreatePanel() {
             Application2.Instance.IsLoading = true;
-            panel = new App.Panels.AccountDetailsPanel(Core2.AppContext.Instance, Core2.AppContext.Instance.GetSettings());
+            panel = new App.Panels.AccountDetailsPanel(Charting.AppContext.Instance, Charting.AppContext.Instance.GetSettings());
             Screens.MainFormBase.registeredItems.Add(panel);
             panel.ShowInTaskbar = false;
             panel.IsInitializing = true;
@@ -734,7 +734,7 @@ namespace OrderEntry2 {
 
             if (CurrentHover == HoverArea.AccountType) {
                 AccountsMenu.Show(this, new Point(accountTypeBounds.X, Bottom - 2));
-                RssManagement.AppContext.MainWindow?.Activate();
+                Charting.AppContext.MainWindow?.Activate();
             }
         }
 

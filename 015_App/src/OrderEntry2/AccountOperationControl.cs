@@ -187,7 +187,7 @@ namespace OrderEntry2
                     // AccountOperationInfo it already holds.
                     iItem.updateItem(iItem.Item);
                 } else {
-                    AccountOperationRow fe = new AccountOperationRow(accOperInfo, Core2.AppContext.Instance.GetSettings());
+                    AccountOperationRow fe = new AccountOperationRow(accOperInfo, Charting.AppContext.Instance.GetSettings());
                     iItem = this.table.GetOrCreateRow(fe);
                 }
                 this.UpdateRowEditors(iItem);
@@ -207,7 +207,7 @@ namespace OrderEntry2
                 this.table.ResetRows();
                 List<AccountOperationInfo> vResult = global::Charting.UserSession.Current.GetAccountOperations();
                 for (int i = 0; i < vResult.Count; i++) {
-                    AccountOperationRow ao = new AccountOperationRow(vResult[i], Core2.AppContext.Instance.GetSettings());
+                    AccountOperationRow ao = new AccountOperationRow(vResult[i], Charting.AppContext.Instance.GetSettings());
                     TableRow iItem = this.table.GetOrCreateRow(ao);
                     this.UpdateRowEditors(iItem);
                 }

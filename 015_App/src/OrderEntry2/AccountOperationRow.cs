@@ -181,7 +181,7 @@ namespace OrderEntry2
                     case 7:
                         // The operation time is converted to session time on every read rather
                         // than stored.
-                        return Core2.AppContext.Instance.GetSettings().ToLocalTime(accountOperation.Time, global::Charting.UserSession.Current.DCache);
+                        return Charting.AppContext.Instance.GetSettings().ToLocalTime(accountOperation.Time, global::Charting.UserSession.Current.DCache);
                     case 8:
                         return null;
                     case 9:

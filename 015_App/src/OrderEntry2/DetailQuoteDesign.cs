@@ -790,7 +790,7 @@ namespace OrderEntry2
 					{
 						account = com.TalnoNor.Trading.cache.Account.GetDefaultAccout();
 					}
-					SessionSettings settings = Core2.AppContext.Instance.GetSettings();
+					SessionSettings settings = Charting.AppContext.Instance.GetSettings();
 					bool isBank = settings.IsQuantityInLots; // the sizes' showLots flag (strLastSize/strBidSize/strAskSize): sizes in lots
 					// The last-message time shows "N/A" until a message has arrived (the
 					// DateTime.MinValue case).

@@ -49,7 +49,7 @@ namespace OrderEntry2
             actionProcessor.StateChanged += OnProcessorStateChanged;
             if (Utils.IsRssManagementMode)
             {
-                RssManagement.AppContext.Instance.GuiTick1 += OnGuiTick;
+                Charting.AppContext.Instance.GuiTick1 += OnGuiTick;
             }
             else
             {
@@ -274,9 +274,9 @@ namespace OrderEntry2
             {
                 actionProcessor.StateChanged -= OnProcessorStateChanged;
             }
-            if (Utils.IsRssManagementMode && RssManagement.AppContext.Instance != null)
+            if (Utils.IsRssManagementMode && Charting.AppContext.Instance != null)
             {
-                RssManagement.AppContext.Instance.GuiTick1 -= OnGuiTick;
+                Charting.AppContext.Instance.GuiTick1 -= OnGuiTick;
             }
             else if (Screens.MainForm.Instance != null)
             {

@@ -11,7 +11,7 @@ namespace OrderEntry2
 	internal static class HotWordsExtensions
 	{
 		/// <summary>The store of the user's word groups: his client settings (their favorites lists).</summary>
-		public static TradeHistory.ClientSettings HotWords(this Core2.AppContext context) => context?.GetSettings()?.Client;
+		public static TradeHistory.ClientSettings HotWords(this Charting.AppContext context) => context?.GetSettings()?.Client;
 
 		/// <summary>Each favorites list as a word group: its name and its instruments.</summary>
 		public static List<App.Panels.HotWordsGroup> GetHotWordsGroups(this TradeHistory.ClientSettings settings)

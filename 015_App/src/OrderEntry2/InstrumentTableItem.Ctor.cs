@@ -10,7 +10,7 @@ namespace OrderEntry2
         private Trading.Orders.PortfolioInstrument synchronizer;
 
         public InstrumentTableItem(Trading.Orders.PortfolioInstrument portfolio)
-            : base(Core2.AppContext.Instance.GetSettings())
+            : base(Charting.AppContext.Instance.GetSettings())
         {
             synchronizer = portfolio;
             id = (counterId++).ToString();

@@ -178,13 +178,13 @@ namespace OrderEntry2
                 case 1:
                     return instrument != null ? synchronizer.GetWeight(instrument?.InstrumentDescription) : 0;
                 case 2:
-                    return instrument != null ? instrument.Level1.getBid(Core2.AppContext.Instance.GetSession().SelectedAccount) : double.NaN;
+                    return instrument != null ? instrument.Level1.getBid(Charting.AppContext.Instance.GetSession().SelectedAccount) : double.NaN;
                 case 3:
-                    return instrument != null ? instrument.Level1.getAsk(Core2.AppContext.Instance.GetSession().SelectedAccount) : double.NaN;
+                    return instrument != null ? instrument.Level1.getAsk(Charting.AppContext.Instance.GetSession().SelectedAccount) : double.NaN;
                 case 4:
                     return "";
                 case 5:
-                    return instrument != null ? instrument.Level1.getLastPrice(Core2.AppContext.Instance.GetSession().SelectedAccount, true) : double.NaN;
+                    return instrument != null ? instrument.Level1.getLastPrice(Charting.AppContext.Instance.GetSession().SelectedAccount, true) : double.NaN;
 
                 default:
                     return "";

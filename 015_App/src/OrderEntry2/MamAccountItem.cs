@@ -40,7 +40,7 @@ namespace OrderEntry2
         private string itemLabel;
         private string itemId;
         private AccountsGroupItem accountItem;
-        private Core2.AppContext session;
+        private Charting.AppContext session;
         private bool isBaseCurrency;
         private Asset priceFormatter;
         private List<IItemListener> listeners = new List<IItemListener>();
@@ -74,7 +74,7 @@ namespace OrderEntry2
             // the process; the increment is not synchronized.
             instanceCounter++;
             itemId = instanceCounter.ToString();
-            session = Core2.AppContext.Instance;
+            session = Charting.AppContext.Instance;
         }
 
         public MamAccountItem(AccountsGroupItem accountsGroupItem, SessionSettings sessionSettings) : base(sessionSettings)
@@ -86,7 +86,7 @@ namespace OrderEntry2
             // Subscribes to account changes; Dispose must run to unsubscribe, or the account keeps
             // this row alive and keeps notifying it.
             accountsGroupItem.Changed += OnAccountItemChanged;
-            session = Core2.AppContext.Instance;
+            session = Charting.AppContext.Instance;
         }
 
         /// <summary>

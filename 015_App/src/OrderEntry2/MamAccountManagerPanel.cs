@@ -304,7 +304,7 @@ namespace OrderEntry2
 					// An account login that the session does not know is assigned a null account.
 					// RefreshRow then disables such a member and locks its checkbox.
 					Mgr.Accounts[ i ].SetAccount(accs.ContainsKey(Mgr.Accounts[i].AccountLogin)?accs[Mgr.Accounts[i].AccountLogin]:null);
-					MamAccountItem item_acc_member = new MamAccountItem( Mgr.Accounts[ i ], Core2.AppContext.Instance.GetSettings() );
+					MamAccountItem item_acc_member = new MamAccountItem( Mgr.Accounts[ i ], Charting.AppContext.Instance.GetSettings() );
 					RefreshRow(item_acc_member);
 				}
 

@@ -239,7 +239,7 @@ namespace OrderEntry2
 
         protected void BuildLeftPanel()
         {
-            this.orderEntry = new MamOrderEntryPanel(global::Charting.UserSession.Current, Core2.AppContext.Instance.GetSettings());
+            this.orderEntry = new MamOrderEntryPanel(global::Charting.UserSession.Current, Charting.AppContext.Instance.GetSettings());
             this.orderEntry.SymbolSelected += new Action<InstrumentDescription>(this.OnInstrumentSelected);
             this.orderEntry.OperationTypeChanged += new Action<int>(this.OnOperationChanged);
             this.orderEntry.Dock = DockStyle.Left;
@@ -685,7 +685,7 @@ namespace OrderEntry2
         {
             if (this.orderEntry != null)
             {
-                if (Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+                if (Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
                 {
                     this.quantity = (double)this.orderEntry.StopLossValue;
                 }
@@ -1172,7 +1172,7 @@ namespace OrderEntry2
                 List<AccountGroup> list = global::Charting.UserSession.Current.AccountGroups.GetAvailableGroups();
                 for (int i = 0; i < list.Count; i++)
                 {
-                    AllocationRow item = new AllocationRow(list[i], Core2.AppContext.Instance.GetSettings());
+                    AllocationRow item = new AllocationRow(list[i], Charting.AppContext.Instance.GetSettings());
                     this.AddGroupRow(item);
                 }
                 // The grid selection itself is restored later, by FlushPendingReload.
@@ -1258,7 +1258,7 @@ namespace OrderEntry2
                 {
                     return;
                 }
-                AllocationRow row = new AllocationRow(group, Core2.AppContext.Instance.GetSettings());
+                AllocationRow row = new AllocationRow(group, Charting.AppContext.Instance.GetSettings());
                 TableRow tableRow = this.AddGroupRow(row);
                 this.SelectedGroup = group;
                 if (isEdit && tableRow != null)

@@ -41,7 +41,7 @@ namespace OrderEntry2
 			get
 			{
 				double num = (double)modifyQuantityNumericControl.GetValue();
-				if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+				if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
 				{
 					num /= (double)((IRiskPosition)RiskPosition).GetInstrument().LotSize;
 				}
@@ -161,7 +161,7 @@ namespace OrderEntry2
 		{
 			if (RiskPosition != null)
 			{
-				bool flag = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
+				bool flag = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
 				Instrument instrument = ((IRiskPosition)RiskPosition).GetInstrument();
 				int num = PriceFormatter.GetLotSize(instrument);
 				decimal num2 = (decimal)PriceFormatter.GetLotStepDouble(instrument, ((IRiskPosition)RiskPosition).ProductCategory, ((IRiskPosition)RiskPosition).GetAccount());
@@ -198,7 +198,7 @@ namespace OrderEntry2
 				// Unlike in UpdateQuantityLimits, this value is not floored at zero, so a zero or
 				// negative free quantity reaches the "nothing available" message.
 				decimal num3 = (decimal)((IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault();
-				if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+				if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
 				{
 					num3 *= (decimal)num;
 					num2 *= (double)num;

@@ -13,7 +13,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using AppContext = Core2.AppContext;
 
 #endregion
 

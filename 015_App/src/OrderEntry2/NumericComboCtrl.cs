@@ -14,7 +14,6 @@ using Instruments2;
 using InstrumentData;
 using Resources;
 using Screens;
-using AppContext = Core2.AppContext;
 
 namespace OrderEntry2
 {

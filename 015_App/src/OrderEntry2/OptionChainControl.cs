@@ -20,7 +20,6 @@ using OrderEntry;
 using AccountSelection;
 using Resources;
 using ChartControls;
-using AppContext = Core2.AppContext;
 using TableRow = QuickTableControls.TableRow;
 // The strike range a highlight covers: 018's App.Pricing.DoubleRange (Lower/Upper, Contains(double)), the one range type
 // with the Contains test HighlightRange asks.

@@ -93,7 +93,7 @@ namespace OrderEntry2
         {
             try
             {
-                if (Core2.AppContext.Instance != null && global::Charting.UserSession.Current.Manager.BasketNames != null)
+                if (Charting.AppContext.Instance != null && global::Charting.UserSession.Current.Manager.BasketNames != null)
                 {
                     int num = 1;
                     string text = Charting.Localization2.Translate("Panels.BasketOrders.BasketList.Name");

@@ -217,7 +217,7 @@ namespace OrderEntry2
 
 			// The list button menu is rebuilt when the word groups change. Dispose removes this
 			// handler.
-			Core2.AppContext.Instance.HotWords().FavoritesChanged += RebuildListButtonMenu;
+			Charting.AppContext.Instance.HotWords().FavoritesChanged += RebuildListButtonMenu;
 
 			ThemeChanged();
 			ApplyLocalizedText();
@@ -248,7 +248,7 @@ namespace OrderEntry2
 			fromLookupMenuItem.Click += OnFromLookupClick;
 			listButton.DropDownItems.Add(fromLookupMenuItem);
 
-			List<App.Panels.HotWordsGroup> hotWordsGroupsInstruments = App.Panels.HotWordsGroup.Load(Core2.AppContext.Instance.HotWords().GetHotWordsGroups());
+			List<App.Panels.HotWordsGroup> hotWordsGroupsInstruments = App.Panels.HotWordsGroup.Load(Charting.AppContext.Instance.HotWords().GetHotWordsGroups());
 
 			// The separator is added only when at least one word group follows the lookup item.
 			if (hotWordsGroupsInstruments.Count > 0)
@@ -965,7 +965,7 @@ namespace OrderEntry2
 			if (disposing)
 			{
 				// The word groups handler is removed only when disposing.
-				Core2.AppContext.Instance.HotWords().FavoritesChanged -= RebuildListButtonMenu;
+				Charting.AppContext.Instance.HotWords().FavoritesChanged -= RebuildListButtonMenu;
 			}
 
 			base.Dispose(disposing);

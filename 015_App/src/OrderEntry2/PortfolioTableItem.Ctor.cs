@@ -12,7 +12,7 @@ namespace OrderEntry2
         private readonly List<IItemListener> listeners = new List<IItemListener>();
 
         public PortfolioTableItem(Trading.Orders.PortfolioInstrument portfolio)
-            : base(Core2.AppContext.Instance.GetSettings())
+            : base(Charting.AppContext.Instance.GetSettings())
         {
             section = portfolio;
             id = (counterId++).ToString();

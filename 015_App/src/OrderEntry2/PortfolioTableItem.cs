@@ -161,7 +161,7 @@ namespace OrderEntry2
                         return Charting.Localization2.Translate("general.N_A");
                     }
                     double bid;
-                    return section.Level1.strBid(Core2.AppContext.Instance.GetSession().SelectedAccount, out bid);
+                    return section.Level1.strBid(Charting.AppContext.Instance.GetSession().SelectedAccount, out bid);
                 case 4:
 
                     if (section == null)
@@ -169,14 +169,14 @@ namespace OrderEntry2
                         return Charting.Localization2.Translate("general.N_A");
                     }
                     double ask;
-                    return section.Level1.strAsk(Core2.AppContext.Instance.GetSession().SelectedAccount, out ask);
+                    return section.Level1.strAsk(Charting.AppContext.Instance.GetSession().SelectedAccount, out ask);
                 case 5:
 
                     if (section == null)
                     {
                         return Charting.Localization2.Translate("general.N_A");
                     }
-                    return section.Level1.strLastPrice(Core2.AppContext.Instance.GetSession().SelectedAccount);
+                    return section.Level1.strLastPrice(Charting.AppContext.Instance.GetSession().SelectedAccount);
 
                 default:
                     return value.ToString();
@@ -204,13 +204,13 @@ namespace OrderEntry2
                     return "";
                 case 3:
 
-                    return section != null ? section.Level1.getBid(Core2.AppContext.Instance.GetSession().SelectedAccount) : -1;
+                    return section != null ? section.Level1.getBid(Charting.AppContext.Instance.GetSession().SelectedAccount) : -1;
                 case 4:
 
-                    return section != null ? section.Level1.getAsk(Core2.AppContext.Instance.GetSession().SelectedAccount) : -1;
+                    return section != null ? section.Level1.getAsk(Charting.AppContext.Instance.GetSession().SelectedAccount) : -1;
                 case 5:
 
-                    return section != null ? section.Level1.getLastPrice(Core2.AppContext.Instance.GetSession().SelectedAccount, true) : -1;
+                    return section != null ? section.Level1.getLastPrice(Charting.AppContext.Instance.GetSession().SelectedAccount, true) : -1;
 
                 default:
                     return "";

@@ -196,7 +196,7 @@ namespace OrderEntry2
 					// the typed amount, which is money. The estimate is held in lots. When trading
 					// settings show units, it is scaled by the lot size: for example, a raw
 					// quantity of 2.5 with a lot size of 100000 gives 250000.
-					return Core2.AppContext
+					return Charting.AppContext
 					.Instance
 					.GetSession()
 					.IsEnabled
@@ -215,7 +215,7 @@ namespace OrderEntry2
 		{
 			// This undoes the unit scaling done in Quantity, so the value is always in lots: a
 			// Quantity of 250000 with a lot size of 100000 shows as 2.5.
-			get { return Core2.AppContext.Instance.GetSession().IsEnabled ? Quantity : (Quantity / (decimal)SelectedInstrument.LotSize); }
+			get { return Charting.AppContext.Instance.GetSession().IsEnabled ? Quantity : (Quantity / (decimal)SelectedInstrument.LotSize); }
 		}
 
 		/// <summary>
@@ -421,7 +421,7 @@ namespace OrderEntry2
 			// price. For example, 1000 with a price of 1.25 gives 800. SafeDivide is used so that
 			// a zero price does not throw.
 			double accLotSize = (double)Utils.SafeDivide(((decimal)RawQuantity), accBaseCurrPrice);
-			if (!Core2.AppContext
+			if (!Charting.AppContext
 						.Instance
 						.GetSession()
 						.IsEnabled)
@@ -432,7 +432,7 @@ namespace OrderEntry2
 				accLotSize = accLotSize * SelectedInstrument.LotSize;
 			}
 			string estQuantityMax = PriceFormatter.FormatVolume(selectedInstrument, accLotSize,
-				Core2.AppContext
+				Charting.AppContext
 					.Instance
 					.GetSession()
 					.IsEnabled, ProductKind);
@@ -732,7 +732,7 @@ namespace OrderEntry2
 				// The stored quantity is in lots and is converted back to units when settings show
 				// units, which reverses OnAmountChanged.
 				if (StoredQuantity != null)
-					SetAmountValue((double)(Core2.AppContext
+					SetAmountValue((double)(Charting.AppContext
 					.Instance
 					.GetSession()
 					.IsEnabled
@@ -795,7 +795,7 @@ namespace OrderEntry2
 			// Stored quantities are always kept in lots, so they survive a switch between lot and
 			// unit display. With no instrument selected, the value is stored as entered because
 			// there is no lot size to divide by.
-			StoredQuantity = (Core2.AppContext
+			StoredQuantity = (Charting.AppContext
 					.Instance
 					.GetSession()
 					.IsEnabled

@@ -1480,7 +1480,7 @@ namespace OrderEntry2
             if (g == null)
                 return;
 
-            InstrumentDefaults defaults = Core2.AppContext.Instance.GetSettings().GetInstrumentDefaults().GetInstrumentSettings(g);
+            InstrumentDefaults defaults = Charting.AppContext.Instance.GetSettings().GetInstrumentDefaults().GetInstrumentSettings(g);
             decimal slDefault, tpDefault;
             if (defaults != null)
             {

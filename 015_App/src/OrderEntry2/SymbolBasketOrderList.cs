@@ -51,25 +51,25 @@ namespace OrderEntry2
             Dock = DockStyle.Top;
             // Subscribes to store refreshes and renames; Dispose removes both handlers, so a
             // disposed control is not kept alive or called by the store.
-            Core2.AppContext.Instance.GetSettings().Client.FavoritesChanged += new Charting.SettingsChangedHandler(Repopulate);
-            Core2.AppContext.Instance.GetSettings().Client.ListRenamed += OnListRenamed;
+            Charting.AppContext.Instance.GetSettings().Client.FavoritesChanged += new Charting.SettingsChangedHandler(Repopulate);
+            Charting.AppContext.Instance.GetSettings().Client.ListRenamed += OnListRenamed;
         }
 
         protected override void RenameList(string newName, string oldName)
         {
-            Core2.AppContext.Instance.GetSettings().Client.RenameFavoritesList(oldName, newName);
+            Charting.AppContext.Instance.GetSettings().Client.RenameFavoritesList(oldName, newName);
         }
 
         protected override void CreateNewList(bool createDefault)
         {
             // The default name is a localized constant, while an entered name starts from the
             // store's suggested name, which the dialog then offers for editing.
-            var newListName = createDefault ? Charting.Localization2.Translate("Panels.BasketOrders.BasketList.Default") : Core2.AppContext.Instance.GetSettings().Client.CreateUniqueListName();
+            var newListName = createDefault ? Charting.Localization2.Translate("Panels.BasketOrders.BasketList.Default") : Charting.AppContext.Instance.GetSettings().Client.CreateUniqueListName();
             if (!createDefault)
             {
                 // The dialog rejects the characters * $ : ; and checks names with ValidateNewName,
                 // so a clash is reported while the user is still typing.
-                newListName = App.ConnectionSetup.RenameDialog.ShowRenameDialog(Core2.AppContext.Instance.GetSettings().Client.CreateUniqueListName(), false, Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.List name"), Charting.Localization2.Translate("Panels.BasketPanel.NameListOfBasketOrders"), new[] { '*', '$', ':', ';' }, ValidateNewName, null);
+                newListName = App.ConnectionSetup.RenameDialog.ShowRenameDialog(Charting.AppContext.Instance.GetSettings().Client.CreateUniqueListName(), false, Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.List name"), Charting.Localization2.Translate("Panels.BasketPanel.NameListOfBasketOrders"), new[] { '*', '$', ':', ';' }, ValidateNewName, null);
             }
             // A cancelled dialog or an empty name creates nothing.
             if (string.IsNullOrEmpty(newListName))
@@ -78,12 +78,12 @@ namespace OrderEntry2
             }
             // Checked again after the dialog because the default path never passes through
             // validation.
-            if (Core2.AppContext.Instance.GetSettings().GetFavorites().ContainsName(newListName))
+            if (Charting.AppContext.Instance.GetSettings().GetFavorites().ContainsName(newListName))
             {
                 AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newListName), Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Create Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
                 return;
             }
-            Core2.AppContext.Instance.GetSettings().__nf48ae6c9365a6d67f784fa08(newListName, new List<InstrumentItem>(), ugsB.wwsB.None, null, true);
+            Charting.AppContext.Instance.GetSettings().__nf48ae6c9365a6d67f784fa08(newListName, new List<InstrumentItem>(), ugsB.wwsB.None, null, true);
             // Selecting the new list after it is stored lets the control show it once the store
             // refreshes.
             SelectedListName = newListName;
@@ -101,7 +101,7 @@ namespace OrderEntry2
             // An unchanged name is rejected without a message; the duplicate message appears only
             // when a different list already has the name.
             bool flag = newName == oldName;
-            if (Core2.AppContext.Instance.GetSettings().GetFavorites().ContainsName(newName) && !flag)
+            if (Charting.AppContext.Instance.GetSettings().GetFavorites().ContainsName(newName) && !flag)
             {
                 AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newName), Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Caption.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
                 return false;
@@ -113,8 +113,8 @@ namespace OrderEntry2
         {
             // Unsubscribes with a new delegate to the same method; delegate equality matches on
             // target and method, so the original subscription is removed.
-            Core2.AppContext.Instance.GetSettings().Client.FavoritesChanged -= new Charting.SettingsChangedHandler(Repopulate);
-            Core2.AppContext.Instance.GetSettings().Client.ListRenamed -= OnListRenamed;
+            Charting.AppContext.Instance.GetSettings().Client.FavoritesChanged -= new Charting.SettingsChangedHandler(Repopulate);
+            Charting.AppContext.Instance.GetSettings().Client.ListRenamed -= OnListRenamed;
             base.Dispose(disposing);
         }
 
@@ -166,11 +166,11 @@ namespace OrderEntry2
 
         private List<ChartActionMenuItem> BuildListItems()
         {
-            if (Core2.AppContext.Instance.GetSettings().GetFavorites().Count == 0)
+            if (Charting.AppContext.Instance.GetSettings().GetFavorites().Count == 0)
             {
                 CreateNewList(true);
             }
-            FavoritesList fobj = Core2.AppContext.Instance.GetSettings().GetFavorites();
+            FavoritesList fobj = Charting.AppContext.Instance.GetSettings().GetFavorites();
             var res = new List<ChartActionMenuItem>();
             for (int i = 0; i < fobj.Count; i++)
             {
@@ -208,15 +208,15 @@ namespace OrderEntry2
             {
                 // With nothing selected, the items go under the store's suggested name, which
                 // becomes the selection.
-                text = Core2.AppContext.Instance.GetSettings().Client.CreateUniqueListName();
+                text = Charting.AppContext.Instance.GetSettings().Client.CreateUniqueListName();
             }
             SelectedListName = text;
-            Core2.AppContext.Instance.GetSettings().Client.AddFavoritesList(text, listBasketItems);
+            Charting.AppContext.Instance.GetSettings().Client.AddFavoritesList(text, listBasketItems);
         }
 
         protected override void RemoveList(string listName)
         {
-            Core2.AppContext.Instance.GetSettings().Client.RemoveFavoritesList(listName);
+            Charting.AppContext.Instance.GetSettings().Client.RemoveFavoritesList(listName);
         }
 
         public void SaveSymbols(List<InstrumentItem> savedSymbols)
@@ -228,7 +228,7 @@ namespace OrderEntry2
             {
                 return;
             }
-            Core2.AppContext.Instance.GetSettings().Client.AppendFavoritesList(text, savedSymbols);
+            Charting.AppContext.Instance.GetSettings().Client.AppendFavoritesList(text, savedSymbols);
         }
 
         public static void PopulateFavoritesMenu(ToolStripMenuItem item, EventHandler onClick)
@@ -248,7 +248,7 @@ namespace OrderEntry2
             {
                 return;
             }
-            List<string> list = Core2.AppContext.Instance.GetSettings().GetFavorites().Select((Favorite x) => x.Name).ToList();
+            List<string> list = Charting.AppContext.Instance.GetSettings().GetFavorites().Select((Favorite x) => x.Name).ToList();
             // The menu is sorted by name whatever order the store keeps; each item's Tag holds the
             // list name for the click handler.
             list.Sort();

@@ -239,7 +239,7 @@ namespace OrderEntry2
 							// The quantity is in lots when the trading settings say so and is
 							// turned into units with the lot size before the book is walked.
 							var totalQuantity = (double)_lastDisplayData.Quantity;
-							if (Core2.AppContext.Instance.GetSession().IsEnabled && currentOrder != null)
+							if (Charting.AppContext.Instance.GetSession().IsEnabled && currentOrder != null)
 							{
 								totalQuantity *= currentOrder.LotSize;
 							}

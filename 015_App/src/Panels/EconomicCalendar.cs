@@ -8,7 +8,6 @@ using Localization;
 using OrderEntry;
 using PanelEnums;
 
-using AppContext = AppContext2.AppContext;
 
 namespace Panels
 {

@@ -13,7 +13,7 @@ namespace PortfolioBlotter
 		/// Holds the summary, returns and drawdown tabs in that order, and sends every lifecycle
 		/// call to all three.
 		/// </summary>
-		public PortfolioPerformanceBlotter(Core2.AppContext application)
+		public PortfolioPerformanceBlotter(Charting.AppContext application)
 		{
 			Dock = DockStyle.Fill;
 			Height = 550;

@@ -11,7 +11,7 @@ namespace PortfolioManagement
     internal static class ModelNavigator
     {
         /// <summary>Shows the details of the model with that id; nothing when the portfolio manager has no such model.</summary>
-        public static void aaww(Core2.AppContext app, int modelId)
+        public static void aaww(Charting.AppContext app, int modelId)
         {
             PortfolioSnapshot model = app?.AccountData?.DCache?.DepthCache?.GetModel(modelId);
             if (model == null)

@@ -14,7 +14,7 @@ namespace PortfolioPanels
 		/// right, and the performance blotter below them; selection changes on the left drive the
 		/// other two.
 		/// </summary>
-		public PortfolioAccountsPanel(Core2.AppContext app, bool satelite) : base(app, satelite)
+		public PortfolioAccountsPanel(Charting.AppContext app, bool satelite) : base(app, satelite)
 		{
 			showTotalsRow = false;
 			showGroupsPanel = false;

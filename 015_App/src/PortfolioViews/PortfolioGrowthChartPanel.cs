@@ -36,7 +36,7 @@ namespace PortfolioViews
             }
         }
         public override string PanelHeader => Localization2.Translate("panel.PortfolioManagement.GrowthPanel.Header");
-        public PortfolioGrowthChartPanel(Core2.AppContext app)
+        public PortfolioGrowthChartPanel(Charting.AppContext app)
             : base(app)
         {
             // Embedded inside another screen: not top-level, no header, toolbar, status bar or

@@ -39,7 +39,7 @@ namespace PortfolioViews
         /// Child controls are created before any theme, localize or range setup, because those
         /// calls reach into them.
         /// </summary>
-        public PortfolioGrowthPanel(Core2.AppContext application)
+        public PortfolioGrowthPanel(Charting.AppContext application)
             : base(application)
         {
             topPanel = new Panel();

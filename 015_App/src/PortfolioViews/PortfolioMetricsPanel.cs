@@ -21,7 +21,7 @@ namespace PortfolioViews
     {
         #region Constructor
 
-        public PortfolioMetricsPanel(Core2.AppContext app)
+        public PortfolioMetricsPanel(Charting.AppContext app)
             : base(app)
         {
             cardsList = new CardsListControl<MetricCardControl, MetricCardModel>();

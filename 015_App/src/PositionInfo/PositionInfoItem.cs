@@ -204,7 +204,7 @@ namespace PositionInfo
                 // When quantities are not shown as contracts, the contract counts are scaled by
                 // the instrument's lot size. Example: 3 contracts at lot size 100 show as 300.
                 // Without an instrument the raw counts are kept.
-                if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots && calculator.instrument != null)
+                if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots && calculator.instrument != null)
                 {
                     totalLongQty *= (decimal)calculator.instrument.LotSize;
                     totalShortQty *= (decimal)calculator.instrument.LotSize;
@@ -212,8 +212,8 @@ namespace PositionInfo
 
                 // With no DCache the plain decimal text is used. Otherwise the shared quantity
                 // formatter applies, which receives the contract setting again.
-                var longValueString = UserSession.Current.DCache == null ? totalLongQty.ToString() : PriceFormatter.manipulateQty(calculator.instrument, (double)totalLongQty, Core2.AppContext.Instance.GetSettings().IsQuantityInLots, Utils.unsetCntString);
-                var shortValueString = UserSession.Current.DCache == null ? totalShortQty.ToString() : PriceFormatter.manipulateQty(calculator.instrument, (double)totalShortQty, Core2.AppContext.Instance.GetSettings().IsQuantityInLots, Utils.unsetCntString);
+                var longValueString = UserSession.Current.DCache == null ? totalLongQty.ToString() : PriceFormatter.manipulateQty(calculator.instrument, (double)totalLongQty, Charting.AppContext.Instance.GetSettings().IsQuantityInLots, Utils.unsetCntString);
+                var shortValueString = UserSession.Current.DCache == null ? totalShortQty.ToString() : PriceFormatter.manipulateQty(calculator.instrument, (double)totalShortQty, Charting.AppContext.Instance.GetSettings().IsQuantityInLots, Utils.unsetCntString);
 
                 // A zero side shows "---". This happens after formatting, so the placeholder
                 // replaces whatever the formatter produced for zero. The width checks below
@@ -448,11 +448,11 @@ namespace PositionInfo
                     {
                         // Net quantity is scaled by lot size only when quantities are not shown as
                         // contracts. The scaled number is also what truncation receives below.
-                        dValue = Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? dValue : dValue * calculator.instrument.LotSize;
+                        dValue = Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? dValue : dValue * calculator.instrument.LotSize;
                         valueString = PriceFormatter.manipulateQty(
                             calculator.instrument,
                             dValue,
-                            Core2.AppContext.Instance.GetSettings().IsQuantityInLots,
+                            Charting.AppContext.Instance.GetSettings().IsQuantityInLots,
                             Utils.unsetCntString);
                     }
                     else

@@ -132,7 +132,7 @@ namespace PositionPanels
 			}
 		}
 
-		public PositionsPanel(Core2.AppContext application, bool satelite) : base(application, satelite)
+		public PositionsPanel(Charting.AppContext application, bool satelite) : base(application, satelite)
 		{
 			TopLevel = false;
 			this.Dock = System.Windows.Forms.DockStyle.Fill;

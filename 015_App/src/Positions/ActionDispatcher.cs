@@ -31,7 +31,7 @@ namespace Positions
 			string id = ((BaseOrderPosition)args.Position).GetOrderID();
 			if (Screens.ModifyOrderScreen.ActivateExisting(id))
 				return;
-			if (!Core2.AppContext.Instance.GetConnection().IsConnected)
+			if (!Charting.AppContext.Instance.GetConnection().IsConnected)
 			{
 				AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
 				return;

@@ -88,7 +88,7 @@ namespace Positions
         /// toolbar, so the toolbar docks above it. The live queue and the trade filter default to
         /// All and must exist before any quote arrives.
         /// </summary>
-        public AggressorBalancePanel(Core2.AppContext application, bool satelite) : base(application, satelite)
+        public AggressorBalancePanel(Charting.AppContext application, bool satelite) : base(application, satelite)
         {
             this.kgl = new global::System.Collections.Concurrent.ConcurrentQueue<com.TalnoNor.Trading.message.QuoteMessage>();
             this.HeaderButtons = App.Panels.HeaderButtonFlags.Settings;
@@ -996,7 +996,7 @@ namespace Positions
                     this.kfo = this.kev.RangePicker.Value;
                     // The picked date is converted by the session service before the session open
                     // time is applied to it.
-                    this.kfo = Core2.AppContext.Instance.GetSettings().ToServerTime(this.kfo, global::Charting.UserSession.Current.DCache, false);
+                    this.kfo = Charting.AppContext.Instance.GetSettings().ToServerTime(this.kfo, global::Charting.UserSession.Current.DCache, false);
                     this.kfn = this.GetRangeEnd(this.kev.RangePicker.ToValue);
                     global::System.TimeSpan timeOfDay = AggressorBalancePanel.GetSessionStart(this.kfk).TimeOfDay;
                     this.kfo = new global::System.DateTime(this.kfo.Year, this.kfo.Month, this.kfo.Day, timeOfDay.Hours, timeOfDay.Minutes, timeOfDay.Seconds);
@@ -1695,7 +1695,7 @@ namespace Positions
         {
             global::System.DateTime sessionDate = AggressorBalancePanel.GetSessionStart(sess).Date;
             global::System.DateTime dateTime = new global::System.DateTime(sessionDate.Year, sessionDate.Month, sessionDate.Day, com.TalnoNor.Trading.util.Utils.ServerUtcTime.Hour, com.TalnoNor.Trading.util.Utils.ServerUtcTime.Minute, com.TalnoNor.Trading.util.Utils.ServerUtcTime.Second);
-            return Core2.AppContext.Instance.GetSettings().ToLocalTime(dateTime, global::Charting.UserSession.Current.DCache);
+            return Charting.AppContext.Instance.GetSettings().ToLocalTime(dateTime, global::Charting.UserSession.Current.DCache);
         }
 
         /// <summary>
@@ -2238,8 +2238,8 @@ namespace Positions
             this.kev.RangePicker.ToMaxDate = global::System.DateTime.Now.Date;
             // Both range ends default to the converted current date. The picker allows the last 90
             // days.
-            this.kev.RangePicker.Value = Core2.AppContext.Instance.GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
-            this.kev.RangePicker.ToValue = Core2.AppContext.Instance.GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
+            this.kev.RangePicker.Value = Charting.AppContext.Instance.GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
+            this.kev.RangePicker.ToValue = Charting.AppContext.Instance.GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
             this.kev.RangePicker.DateTimePickerType = com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType.Range;
             this.kev.AttachToHost(null);
             this.kev.GetRangeCompleted += this.OnRangeCompleted;

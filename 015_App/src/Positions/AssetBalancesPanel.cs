@@ -28,7 +28,7 @@ namespace Positions
   using FeatureToggles = global::FeatureToggles;
   using GroupItem = App.Alerts.GroupMessage;
   using AccountEventHandler = Accounts2.AccountEventHandler;
-  using SessionSettings = Session.SessionSettings;
+  using SessionSettings = TradeHistory.SessionSettings;
   using dAwB;
   using EnumHelper;
   using FormActivation;
@@ -113,7 +113,7 @@ namespace Positions
       }
     }
 
-    public AssetBalancesPanel(Core2.AppContext application)
+    public AssetBalancesPanel(Charting.AppContext application)
       : base(application)
     {
       this.usersAdminSeparator = new ToolStripSeparator();

@@ -56,7 +56,7 @@ namespace Positions
 			Connections.OrderResult result;
 			if (order == null)
 				result = new Connections.OrderResult("no order", null, false);
-			else if (!order.PrepareRequest(Core2.AppContext.Instance.GetSettings(), true))
+			else if (!order.PrepareRequest(Charting.AppContext.Instance.GetSettings(), true))
 				result = new Connections.OrderResult("the order is not valid", null, false);
 			else
 			{

@@ -201,7 +201,7 @@ namespace Positions
 		/// IsInitialized is set before populate and ThemeChanged, and jbInit has to run before them
 		/// because they use the selector, the table and eventColoring.
 		/// </summary>
-		public EventLogPanel(Core2.AppContext app) : base(app)
+		public EventLogPanel(Charting.AppContext app) : base(app)
 		{
 			PanelIcon = Localization.Localizer.GetIcon("resources.Panels.eventLogPanel.ico");
 			InactiveImage = Localization.Localizer.GetImage("resources.Panels.eventLogPanel.ico");
@@ -595,7 +595,7 @@ namespace Positions
 				}
 				else
 				{
-					EventSender.SendMultiple(message.Title, ev.Id, message.Lines, Core2.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache, message.Instrument, flag);
+					EventSender.SendMultiple(message.Title, ev.Id, message.Lines, Charting.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache, message.Instrument, flag);
 				}
 			}
 			catch (Exception ex)

@@ -15,7 +15,7 @@ namespace Positions {
 		public static void ReapplyLocalization() {
 			popupInstance?.Localize();
 		}
-		private EventsToolbarPanel(Core2.AppContext app) : base(app) {
+		private EventsToolbarPanel(Charting.AppContext app) : base(app) {
 			this.initializing = true;
 			this.percentsOnContract = false;
 			this.IsInitialized = false;
@@ -46,7 +46,7 @@ namespace Positions {
 				// The flag is set only around construction so the dock manager can tell this
 				// creation apart from user docking.
 				Application2.Instance.IsLayoutSuspended = true;
-				popupInstance = new EventsToolbarPanel(Core2.AppContext.Instance);
+				popupInstance = new EventsToolbarPanel(Charting.AppContext.Instance);
 				Application2.Instance.IsLayoutSuspended = false;
 			}
 			// A repeat call while the popup is visible hides it, so one button toggles the window.

@@ -710,7 +710,7 @@ namespace Positions
 
                 Controls.Add(topPanel);
 
-                orderEntryPanel = new StandardMarketDepthOrderEntryPanel(global::Charting.UserSession.Current, Core2.AppContext.Instance.GetSettings());
+                orderEntryPanel = new StandardMarketDepthOrderEntryPanel(global::Charting.UserSession.Current, Charting.AppContext.Instance.GetSettings());
                 orderEntryPanel.Dock = DockStyle.Bottom;
                 orderEntryPanel.QuoteReceived += OnOrderEntryQuoteReceived;
 
@@ -1189,7 +1189,7 @@ namespace Positions
             {
                 // In lots mode, volume is divided by the lot size so the thresholds compare in
                 // lots. With no instrument it divides by 1.
-                if (Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+                if (Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
                     volume /= Instrument2 != null ? Instrument2.LotSize : 1;
 
                 foreach (var cond in parentPanel.VolumeConditions)
@@ -1332,7 +1332,7 @@ namespace Positions
                     // Quantity is converted to lots when the settings show units, since the shown
                     // value is then in units.
                     double qty = (double)orderEntryPanel.StopLossValue;
-                    if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+                    if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
                     {
                         qty = qty / Instrument2.LotSize;
                     }

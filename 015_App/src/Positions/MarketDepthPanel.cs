@@ -171,7 +171,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
     /// Constructor order matters: jbInit builds the menus before the depth view exists, and the
     /// property setters later sync against both.
     /// </summary>
-    public MarketDepthPanel(Core2.AppContext app) : base(app)
+    public MarketDepthPanel(Charting.AppContext app) : base(app)
     {
         showToolBar = true;
         quotesVisible = true;
@@ -469,7 +469,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         {
             Account account = level2Panel.OrderEntryPanel.SelectedAccount;
             double amount = level2Panel.OrderEntryPanel.GetOpenPositionQuantity();
-            if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+            if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
             {
                 amount /= instrument.LotSize;
             }
@@ -511,7 +511,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             }
 
             amount = (double)level2Panel.OrderEntryPanel.StopLossValue;
-            if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+            if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
             {
                 amount /= instrument.LotSize;
             }

@@ -388,7 +388,7 @@ namespace Positions
             return "ORDERSPANEL";
         }
 
-        public OrdersPanel(Core2.AppContext panel) : base(panel)
+        public OrdersPanel(Charting.AppContext panel) : base(panel)
         {
             placedFrom = PlacedFrom.ORDERS_PANEL_HOT_BTN;
             isTradingPanel = true;

@@ -271,7 +271,7 @@ namespace Positions
 
         private static void ShowToolTipMessage(CloseRequest parameter)
         {
-            System.Windows.Forms.Control c = Core2.AppContext.Instance != null ? ComboBoxHelper.UiThreadControl : null;
+            System.Windows.Forms.Control c = Charting.AppContext.Instance != null ? ComboBoxHelper.UiThreadControl : null;
             if (c != null)
             {
                 if (c.InvokeRequired)

@@ -16,7 +16,6 @@ using Resources;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using AppContext = Core2.AppContext;
 
 namespace Positions
 {

@@ -14,7 +14,6 @@ using Instruments2;
 using Messages;
 using OrderEntry2;
 using QuickTableControls;
-using AppContext = Core2.AppContext;
 using TableRow = QuickTableControls.TableRow;
 
 using AccountFilter = Trading.Orders2.OrderFilter;

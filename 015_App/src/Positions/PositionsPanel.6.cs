@@ -27,7 +27,6 @@ using OrderExecutor = Indicators.OrderExecutor;
 using AccountFilter = Trading.Orders2.OrderFilter;
 using AccountCheckResult = TradeHistory.TradeAccessResultSet;
 using Condition2 = OrderTypes.Condition;
-using AppContext = Core2.AppContext;
 using SltpSelection = OrderEntry.QuickSlTpParams;
 namespace Positions
 {

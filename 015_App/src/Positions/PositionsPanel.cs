@@ -45,7 +45,7 @@ namespace Positions
 				return this.actionList;
 			}
 		}
-		public PositionsPanel(Core2.AppContext application, bool satelite) : base(application, satelite)
+		public PositionsPanel(Charting.AppContext application, bool satelite) : base(application, satelite)
 		{
 			this.IsInitialLoad = true;
 			this.pendingAdds = new ConcurrentDictionary<string, IPosition>();

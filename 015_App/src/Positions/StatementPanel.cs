@@ -36,7 +36,7 @@ namespace Positions
             }
         }
         #region Constructors and fields
-        public StatementPanel(Core2.AppContext app)
+        public StatementPanel(Charting.AppContext app)
             : base(app, false)
         {
             TopLevel = false;

@@ -291,7 +291,7 @@ namespace Positions
         /// <summary>
         /// Регистрация событий таблицы
         /// </summary>
-        public TimeSalesPanel(Core2.AppContext app, bool addDetailsPanel, bool isQuoteLevel1, bool satelite, bool chartIntegrated = false, bool sendKeyDownToHotkey = false) : base(app, satelite)
+        public TimeSalesPanel(Charting.AppContext app, bool addDetailsPanel, bool isQuoteLevel1, bool satelite, bool chartIntegrated = false, bool sendKeyDownToHotkey = false) : base(app, satelite)
         {
             // Bid/ask display is allowed unless localisation turns off the Quote2Subscribe key.
             // This decides whether quotes are subscribed at all.
@@ -489,7 +489,7 @@ namespace Positions
                 subscribedInstrument?.SubscribeListener(this, subscribedInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? ChartPane.Tick3 : ChartPane.Tick2, 0, true);
             }
 
-            var session = Core2.AppContext.Instance;
+            var session = Charting.AppContext.Instance;
             DateTime from = session.GetSettings().ToLocalTime(dt1, UserSession.Current.DCache);
             DateTime to = session.GetSettings().ToLocalTime(dt2, UserSession.Current.DCache);
 
@@ -575,7 +575,7 @@ namespace Positions
             ChartDataCollection tradeData = null;
             try
             {
-                var session = Core2.AppContext.Instance;
+                var session = Charting.AppContext.Instance;
                 com.TalnoNor.Trading.cache.Account account = UserSession.Current?.GetCurrentUser()?.Account;
                 // The bounds are converted back through session settings into tick counts. Later
                 // these ticks are compared directly with each tick's time field.
@@ -1082,7 +1082,7 @@ namespace Positions
                 {
                     // The session setting is the default. LotsMode.Lots and LotsMode.RealSize
                     // override it in either direction, and only General follows the session.
-                    bool useLots = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
+                    bool useLots = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
                     if (this.LotsMode == LotsMode.Lots) useLots = true;
                     else if (this.LotsMode == LotsMode.RealSize) useLots = false;
                     // Lots are applied only in RealVolumeWSingleTick mode. In other modes history
@@ -1834,7 +1834,7 @@ namespace Positions
                 double askQty = Utils.ValueOrDefault(mess.AskSize, 0.0);
                 double bidQty = Utils.ValueOrDefault(mess.BidSize, 0.0);
 
-                bool account = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
+                bool account = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
                 if (LotsMode == LotsMode.Lots)
                 {
                     account = true; // перевести в лоты

@@ -67,7 +67,7 @@ namespace Positions
         private static readonly ConditionalWeakTable<ChartHost, List<Parties.__na8d1d99ed35773c2630e31ed>> prints =
             new ConditionalWeakTable<ChartHost, List<Parties.__na8d1d99ed35773c2630e31ed>>();
 
-        extension(Core2.AppContext session)
+        extension(Charting.AppContext session)
         {
             /// <summary>The session's trade history loader.</summary>
             public TradePrintHistory __n5056800ae8f26f81d2908650() => new TradePrintHistory();

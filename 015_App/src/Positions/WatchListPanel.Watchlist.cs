@@ -68,7 +68,7 @@ namespace Positions
             }
         }
 
-        public WatchlistPanel(Core2.AppContext app, bool isSatelite) : base(app, isSatelite)
+        public WatchlistPanel(Charting.AppContext app, bool isSatelite) : base(app, isSatelite)
         {
             lastwlclick = -1;
             progressLitener = new ProgressOverlay(this);
@@ -554,12 +554,12 @@ namespace Positions
                 _watchlistListCtrl?.Repopulate();
                 return;
             }
-            if (!Core2.AppContext.Instance.GetSettings().GetFavorites().ContainsName(_watchlistListCtrl.SelectedListName))
+            if (!Charting.AppContext.Instance.GetSettings().GetFavorites().ContainsName(_watchlistListCtrl.SelectedListName))
             {
                 _watchlistListCtrl.Repopulate();
                 return;
             }
-            var favoriteObject = Core2.AppContext.Instance.GetSettings().GetFavorites()[_watchlistListCtrl.SelectedListName];
+            var favoriteObject = Charting.AppContext.Instance.GetSettings().GetFavorites()[_watchlistListCtrl.SelectedListName];
             var favoriteTypeEnum = favoriteObject.ListType;
             // Restored symbols are merged only for lists other than equation constituents. For
             // those lists they are cleared afterwards, so the merge happens once.
@@ -617,7 +617,7 @@ namespace Positions
         {
             // Choosing a list replaces the rows with that list's instruments (populate mode). None
             // as the search type never matches an existing row, so every item gets its own row.
-            LookupInstruments(new List<InstrumentItem>(Core2.AppContext.Instance.GetSettings().GetFavorites()[_watchlistListCtrl.SelectedListName2].Instruments), true, SearchInstrumentType.None);
+            LookupInstruments(new List<InstrumentItem>(Charting.AppContext.Instance.GetSettings().GetFavorites()[_watchlistListCtrl.SelectedListName2].Instruments), true, SearchInstrumentType.None);
         }
 
         private void WatchlistControl_SymbolsDropped(object event_sender, EventArgs e)
@@ -1277,7 +1277,7 @@ namespace Positions
                         }
                         else
                         {
-                            WatchlistItem rnew = new WatchlistItem(description, Core2.AppContext.Instance.GetSettings()) { IsUserEditable = false, Comment = comment };
+                            WatchlistItem rnew = new WatchlistItem(description, Charting.AppContext.Instance.GetSettings()) { IsUserEditable = false, Comment = comment };
                             rnew.ResolveInstrument(searchInstrumentType);
                             //catch symbols out of throttle limit 
                             if (exceededLimitNonFixedList && rnew.Instrument != null)

@@ -125,14 +125,14 @@ namespace ProjectWizard
 				return itemId;
 			}
 		}
-		public ImportScriptItem( Core2.SessionSettings sett ) : base( sett )
+		public ImportScriptItem( TradeHistory.SessionSettings sett ) : base( sett )
 		{
 			// The counter is separate from PropertyItem's, because each class has its own static
 			// field, so ids may repeat across the two tables.
 			instanceCounter++;
 			itemId = instanceCounter.ToString();
 		}
-		public ImportScriptItem( Core2.SessionSettings sett, string name, object value, string type ) : base( sett )
+		public ImportScriptItem( TradeHistory.SessionSettings sett, string name, object value, string type ) : base( sett )
 		{
 			instanceCounter++;
 			itemId = instanceCounter.ToString();
@@ -222,7 +222,7 @@ namespace ProjectWizard
 				return parameterRange;
 			}
 		}
-		internal OptimizerItem() : base( Core2.AppContext.Instance.GetSettings() )
+		internal OptimizerItem() : base( Charting.AppContext.Instance.GetSettings() )
 		{
 			enabled = true;
 		}
@@ -436,7 +436,7 @@ namespace ProjectWizard
 		{
 			return dataTypes[columnIndex];
 		}
-		internal ConstraintItem() : base( Core2.AppContext.Instance.GetSettings() )
+		internal ConstraintItem() : base( Charting.AppContext.Instance.GetSettings() )
 		{
 			constraint = new com.TalnoNor.Trading.controls.builder.cache.ValueConstration( com.TalnoNor.Trading.controls.builder.cache.Target.ProfitFactor, com.TalnoNor.Trading.controls.builder.cache.CompareMode.MoreOrEqual, 1.0 );
 			extraNames = new List<string>();
@@ -567,7 +567,7 @@ namespace ProjectWizard
 				return target;
 			}
 		}
-		internal TargetRow() : base( Core2.AppContext.Instance.GetSettings() )
+		internal TargetRow() : base( Charting.AppContext.Instance.GetSettings() )
 		{
 		}
 		internal TargetRow( OptTarget value ) : this()

@@ -187,7 +187,7 @@ namespace ProjectWizard
 
         private void __Arrive(string name, string message)
         {
-            ScriptAlertItem item = new ScriptAlertItem(name, message, Core2.AppContext.Instance.GetSettings());
+            ScriptAlertItem item = new ScriptAlertItem(name, message, Charting.AppContext.Instance.GetSettings());
             // Inserting at the front keeps the newest alert first. Past 1000 entries the oldest
             // are removed from the list, e.g. 1001 items drop index 1000. Rows already in the
             // table are not removed here; the table caps its own rows through MaxRowCount.

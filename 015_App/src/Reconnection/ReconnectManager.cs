@@ -58,7 +58,7 @@ namespace Reconnection
 		private ReconnectManager()
 		{
 			this.statesByConnection = new Dictionary<ClientConnection, ReconnectState>();
-			__nace610bb5dc23c8bbc321a66.ApplicationContext context = (__nace610bb5dc23c8bbc321a66.ApplicationContext)__nace610bb5dc23c8bbc321a66.ApplicationContext.Instance;
+			Charting.AppContext context = (Charting.AppContext)Charting.AppContext.Instance;
 			this.sessions = context.Sessions;
 			this.mainControl = UiHelper.MainInvokeControl;
 		}
@@ -334,7 +334,7 @@ namespace Reconnection
 
 		public void CheckConnection()
 		{
-			ConnectionList connections = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.GetConnections();
+			ConnectionList connections = Charting.AppContext.Instance.GetConnections();
 			ClientConnection activeConnection = null;
 			// Only the first connection in the list is checked. With an empty list, null is passed
 			// and TryStartReconnect returns early.

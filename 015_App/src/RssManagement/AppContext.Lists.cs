@@ -1,4 +1,6 @@
-namespace RssManagement
+using RssManagement;
+
+namespace Charting
 {
 	/// <summary>
 	/// The user's server-side lists (baskets, watch lists) as the main window reloads them.

@@ -1,4 +1,6 @@
-namespace RssManagement
+using RssManagement;
+
+namespace Charting
 {
 	/// <summary>
 	/// The login's state (LoginManager) and the certificate check of the login (CertificateActionManager), one of

@@ -1,4 +1,6 @@
-namespace RssManagement
+using RssManagement;
+
+namespace Charting
 {
 	/// <summary>
 	/// The main window as the application context hands it to the panels (a piece of its own: the rest of

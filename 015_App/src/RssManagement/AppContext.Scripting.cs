@@ -4,8 +4,9 @@ using BuilderPanels;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using CloseReason = App.Panels.CloseReason;
 using DockPanel = TalnoNor.Workspaces.Workspace;
+using RssManagement;
 
-namespace RssManagement
+namespace Charting
 {
 	/// <summary>
 	/// The script IDE's state as its panels reach it through the application context: the IDE's mode, the

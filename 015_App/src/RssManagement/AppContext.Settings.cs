@@ -1,4 +1,6 @@
-namespace RssManagement
+using RssManagement;
+
+namespace Charting
 {
 	/// <summary>
 	/// The terminal's settings files as the context names them.

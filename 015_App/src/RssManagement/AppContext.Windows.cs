@@ -1,4 +1,6 @@
-namespace RssManagement
+using RssManagement;
+
+namespace Charting
 {
 	/// <summary>
 	/// The windows and runs the context holds beside the main window's workspaces (each null until one

@@ -57,7 +57,7 @@ namespace Scalper
 		{
 			get
 			{
-				if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+				if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
 					return ((BaseOrderPosition)this.Order).GetQuantity() * ((BaseOrderPosition)this.Order).GetInstrument().LotSize;
 				else
 					return ((BaseOrderPosition)this.Order)?.GetQuantity() ?? 0;
@@ -277,7 +277,7 @@ namespace Scalper
 			if (Order == null)
 				return string.Empty;
 			string quantityInfo = PriceFormatter.FormatVolume(((BaseOrderPosition)this.Order).Instrument, OrderQty,
-				Core2.AppContext.Instance.GetSettings().IsQuantityInLots,
+				Charting.AppContext.Instance.GetSettings().IsQuantityInLots,
 				((BaseOrderPosition)Order).ProductCategory);
 			if (isAbbreviate)
 			{
@@ -288,7 +288,7 @@ namespace Scalper
 			if (Order.GetTimeInForce() == TimeInForceGtd ||
 			    Order.GetTimeInForce() == TimeInForceGtt)
 			{
-				DateTime expDatetime = Core2.AppContext.Instance.GetSettings().ConvertToAccountTime(Order.GetExpireTime(), ((BaseOrderPosition) Order).GetAccount());
+				DateTime expDatetime = Charting.AppContext.Instance.GetSettings().ConvertToAccountTime(Order.GetExpireTime(), ((BaseOrderPosition) Order).GetAccount());
 				// GTT expiry always shows the time. GTD shows the time only when the account has
 				// the matching function, and otherwise shows just the date.
 				string expDatetimeString = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") || Order.GetTimeInForce() == TimeInForceGtt

@@ -76,7 +76,7 @@ namespace Scalper
                 double num = @object.GetQuantity();
                 // When the settings do not use lots, the quantity is multiplied by the lot size.
                 // For example, 2 lots of size 100 gives 200.
-                if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+                if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
                 {
                     return num * (double)@object.GetInstrument().LotSize;
                 }

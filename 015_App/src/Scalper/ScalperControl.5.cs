@@ -70,7 +70,7 @@ namespace Scalper
             // Shares step by 1, while other instruments step by the current instrument's lot size.
             // Note that the type is read from the session's selected instrument and not from
             // currentInstrument.
-            int step = Core2.AppContext.Instance.SelectedInstrument.IsShares() ? 1 : this.instrument.LotSize;
+            int step = Charting.AppContext.Instance.SelectedInstrument.IsShares() ? 1 : this.instrument.LotSize;
             double bestbid = PriceFormatter.GetMinOrderLots(this.Instrument, this.TradingAccount, this.SelectedProductType);
             double bestask = PriceFormatter.GetMaxOrderLots(this.Instrument, this.TradingAccount, this.SelectedProductType);
             decimal tickSize = PriceFormatter.GetLotStep(this.TradingAccount, this.Instrument, this.SelectedProductType);

@@ -14,7 +14,6 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
 using HistoryRequests2;
-using AppContext = Core2.AppContext;
 
 using OrderBase = OrderTypes.PositionBase;
 using InstrumentInfo = Trading.Orders.IInstrument;

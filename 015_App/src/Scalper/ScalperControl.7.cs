@@ -459,7 +459,7 @@ namespace Scalper
                         }
                         orderEntryBase.SetSlTp(value);
                     }
-                    if (orderEntryBase.PrepareRequest(Core2.AppContext.Instance.GetSettings(), true))
+                    if (orderEntryBase.PrepareRequest(Charting.AppContext.Instance.GetSettings(), true))
                     {
                         // Any source other than these three is reported as placed from the
                         // scalper. After sending, the source is reset to the default for the next

@@ -170,7 +170,7 @@ namespace Scalper
 		/// </summary>
 		private Control CreateOrderPanel()
 		{
-			tradeDetailsUc = new NewStyleOrderEntryPanel2(global::Charting.UserSession.Current, Core2.AppContext.Instance.GetSettings());
+			tradeDetailsUc = new NewStyleOrderEntryPanel2(global::Charting.UserSession.Current, Charting.AppContext.Instance.GetSettings());
 			tradeDetailsUc.Populate();
 			tradeDetailsUc.Dock = DockStyle.Fill;
 			var cotainedTradeDetailsControl = new OrderPanelHost

@@ -451,7 +451,7 @@ namespace Scalper
                     DefaultValue = 0,
                     ArgAsObject = new object[] {
                         new ComboItem(Localizer.GetString(
-                            "MDLotsMode.General", new string[] { Core2.AppContext.Instance.GetSettings().IsQuantityInLots?
+                            "MDLotsMode.General", new string[] { Charting.AppContext.Instance.GetSettings().IsQuantityInLots?
                             Charting.Localization2.Translate("MDLotsMode.General.lots"):
                             Charting.Localization2.Translate("MDLotsMode.General.real size") }, null), 0),
                         new ComboItem(Charting.Localization2.Translate("MDLotsMode.RealSize"), 1),

@@ -1513,7 +1513,7 @@ namespace Scalper
         /// </summary>
         private string FormatAmount(GAIB ins, double amount)
         {
-            bool isLot = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
+            bool isLot = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
             if (lotsMode == LotsMode.Lots)
             {
                 isLot = true;

@@ -418,14 +418,14 @@ namespace Scalper
                 {
                     return String.Empty;
                 }
-                String str = PriceFormatter.FormatVolume(this.ParentOrder.Symbol, this.OrderQty, Core2.AppContext.Instance.GetSettings().IsQuantityInLots, this.ParentOrder.ProductCategory);
+                String str = PriceFormatter.FormatVolume(this.ParentOrder.Symbol, this.OrderQty, Charting.AppContext.Instance.GetSettings().IsQuantityInLots, this.ParentOrder.ProductCategory);
                 string key = "property." + ActiveTradeManager.GetTifName(this.ParentOrder.GetTimeInForce());
                 string str2 = Localization2.Translate(key);
                 // For TIF codes 11003 and 11005 the expiry is appended. Code 11005 always shows
                 // time; 11003 shows time only when the account has FUNCTION_SHOW_TIME_FOR_GTD.
                 if (this.ParentOrder.GetTimeInForce() == 11003 || this.ParentOrder.GetTimeInForce() == 11005)
                 {
-                    DateTime expiry = Core2.AppContext.Instance.GetSettings().ToLocalTime(this.ParentOrder.ExpireTime, this.ParentOrder.GetDataCache());
+                    DateTime expiry = Charting.AppContext.Instance.GetSettings().ToLocalTime(this.ParentOrder.ExpireTime, this.ParentOrder.GetDataCache());
                     string str3 = !UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") && this.ParentOrder.GetTimeInForce() != 11005 ? expiry.ToShortDateString() : expiry.ToString("dd.MM.yyyy HH:mm");
                     str2 = str2 + " (" + str3 + ")";
                 }

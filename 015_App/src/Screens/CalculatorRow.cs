@@ -49,7 +49,7 @@ namespace Screens
         /// decimalPlaces goes to Math.Round on decimal, which throws outside 0 to 28.
         /// getColumnLabel then returns an empty string for the number columns.
         /// </summary>
-        public CalculatorRow(string rowLocalizationKey, double rowPutValue, double rowCallValue, int sortIndex, int decimalPlaces, Core2.SessionSettings sessionSettings)
+        public CalculatorRow(string rowLocalizationKey, double rowPutValue, double rowCallValue, int sortIndex, int decimalPlaces, TradeHistory.SessionSettings sessionSettings)
             : base(sessionSettings)
         {
             localizationKey = rowLocalizationKey;

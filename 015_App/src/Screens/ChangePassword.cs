@@ -31,7 +31,7 @@ namespace Screens
 
 		public static bool ShowDialogOnUiThread()
 		{
-			_ = Core2.AppContext.Instance;
+			_ = Charting.AppContext.Instance;
 			Control uiControl = Bindings2.ComboBoxHelper.UiThreadControl != null ? Bindings2.ComboBoxHelper.UiThreadControl : Bindings2.ComboBoxHelper.OwnerForm;
 
 			if (uiControl.InvokeRequired)
@@ -46,7 +46,7 @@ namespace Screens
 
 		public static bool ShowChangePasswordDialog()
 		{
-			TradingAccount current = Core2.AppContext.Instance.GetCurrentConnection()?.TradingAccounts[0];
+			TradingAccount current = Charting.AppContext.Instance.GetCurrentConnection()?.TradingAccounts[0];
 			if (current == null)
 			{
 				return false;

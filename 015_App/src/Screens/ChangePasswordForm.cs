@@ -461,12 +461,12 @@ namespace Screens
 			cache.GetAccountManager().SetPasswordFromPm(SecureStringHelper.ToSecureString(((Control)newPasswordTextBox).Text));
 			try
 			{
-				for (int i = 0; i < Core2.AppContext.Instance.GetVendorConnectionManager().Connections.Count; i++)
+				for (int i = 0; i < Charting.AppContext.Instance.GetVendorConnectionManager().Connections.Count; i++)
 				{
-					if (Core2.AppContext.Instance.GetVendorConnectionManager().Connections[i].GetId() == cache.RouteName
+					if (Charting.AppContext.Instance.GetVendorConnectionManager().Connections[i].GetId() == cache.RouteName
 						&& com.TalnoNor.Trading.util.Utils.IsAutoReconnect)
 					{
-						Core2.AppContext.Instance.GetVendorConnectionManager().Connections[i]
+						Charting.AppContext.Instance.GetVendorConnectionManager().Connections[i]
 							.SetPasswordSecure(SecureStringHelper.ToSecureString(((Control)newPasswordTextBox).Text));
 						break;
 					}
@@ -493,7 +493,7 @@ namespace Screens
 		{
 			// Only the first connection decides the server type. On a Single-type server, a change
 			// is allowed only when the account data contains ALLOW_CHANGE_PASSWORD.
-			if (Core2.AppContext.Instance.GetVendorConnectionManager().Connections[0]
+			if (Charting.AppContext.Instance.GetVendorConnectionManager().Connections[0]
 				.GetTradeServerType() != TradeServerType.Single
 				|| global::Charting.UserSession.Current.IsFunctionAllowed("ALLOW_CHANGE_PASSWORD"))
 			{

@@ -14,7 +14,7 @@ namespace Screens
             public SessionPasswordStore GetAccountManager() => new SessionPasswordStore(cache);
         }
 
-        extension(Trading.Core.AppContext context)
+        extension(Charting.AppContext context)
         {
             /// <summary>The session's trade connections (the trading data manager's data caches).</summary>
             public VendorConnectionManager GetVendorConnectionManager() => new VendorConnectionManager(TradeApplication.Instance.TradeManager);

@@ -58,7 +58,7 @@ namespace Screens
 			// Assumes at least one language is returned. Selecting index 0 of an empty list
 			// throws.
 			this.saveKeysComboBox.SelectedIndex = 0;
-			((Control)this.saveIniButton).Text = "Save " + Core2.AppContext.Instance.GetIniFileName();
+			((Control)this.saveIniButton).Text = "Save " + Charting.AppContext.Instance.GetIniFileName();
 			// Values are pushed through SetNumericValue, presumably to respect the control's
 			// range: max bars is 100000 to 10000000, ping timeout at least 1000 ms, and ping
 			// period at least 100 ms.
@@ -141,7 +141,7 @@ namespace Screens
 			// show-all-keys setting takes effect at once.
 			if (Utils.IsBuilderApplication)
 			{
-				RssManagement.AppContext.MainWindow.ApplyLanguage(global::Charting.Localization2.CurrentLocale);
+				Charting.AppContext.MainWindow.ApplyLanguage(global::Charting.Localization2.CurrentLocale);
 			}
 			else
 			{
@@ -251,7 +251,7 @@ namespace Screens
 			{
 				if (Utils.IsBuilderApplication)
 				{
-					RssManagement.AppContext.MainWindow.Save(false);
+					Charting.AppContext.MainWindow.Save(false);
 				}
 				else
 				{
@@ -259,7 +259,7 @@ namespace Screens
 				}
 				// The settings are saved first so the file read back here reflects the current
 				// session before logins and paths are stripped from the copy.
-				XmlDocument xmlDocument = Charting.SettingsXmlStore.LoadDocument(System.IO.Path.Combine(Resources.ProjectPaths.AppDataAppFolder, Core2.AppContext.Instance.GetIniFileName()));
+				XmlDocument xmlDocument = Charting.SettingsXmlStore.LoadDocument(System.IO.Path.Combine(Resources.ProjectPaths.AppDataAppFolder, Charting.AppContext.Instance.GetIniFileName()));
 				// Standalone mode only clears four path-like properties. The full client also
 				// strips logins, passwords, account data and caches.
 				if (Utils.IsBuilderApplication)
@@ -272,7 +272,7 @@ namespace Screens
 				}
 				SaveFileDialog saveFileDialog = new SaveFileDialog();
 				saveFileDialog.Filter = "ini files | *.ini";
-				saveFileDialog.FileName = System.IO.Path.GetFileNameWithoutExtension(Core2.AppContext.Instance.GetIniFileName());
+				saveFileDialog.FileName = System.IO.Path.GetFileNameWithoutExtension(Charting.AppContext.Instance.GetIniFileName());
 				saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 				if (saveFileDialog.ShowDialog() == DialogResult.OK)
 				{

@@ -54,7 +54,7 @@ namespace Screens
 
             // The first item acts as the binding template, so this line needs at least one item.
             // The template row also takes an id from the shared counter.
-            this.quickTable.BindTable(new DetailQuoteRowItem(Core2.AppContext.Instance.GetSettings(), listItems[0]), null);
+            this.quickTable.BindTable(new DetailQuoteRowItem(Charting.AppContext.Instance.GetSettings(), listItems[0]), null);
             this.quickTable.CellBorder = CellBorderStyle2.None;
             this.quickTable.HeaderVisible = false;
             this.quickTable.DisplayMode = TableSelectionMode.FullRow;
@@ -65,7 +65,7 @@ namespace Screens
             this.quickTable.RowDoubleClicked += new GridRowEventHandler(this.table_RowDoubleClicked);
             for (int i = 0; i < listItems.Count; i++)
             {
-                this.quickTable.GetOrCreateRow(new DetailQuoteRowItem(Core2.AppContext.Instance.GetSettings(), listItems[i]));
+                this.quickTable.GetOrCreateRow(new DetailQuoteRowItem(Charting.AppContext.Instance.GetSettings(), listItems[i]));
             }
             // Selects the first row up front so that OnSelect always finds an entry in
             // SelectedTableRows.

@@ -30,7 +30,7 @@ namespace Screens
         /// (the values come formatted already; the event's id, the settings, the data cache and the instrument are
         /// not needed for the text).
         /// </summary>
-        public static ConfirmationScreen SendMultiple(string title, string eventId, string[][] lines, global::Session.SessionSettings settings, TradeHistory.DataCache2 cache, Trading.Orders.IInstrument instrument, bool isTradeEvent)
+        public static ConfirmationScreen SendMultiple(string title, string eventId, string[][] lines, global::TradeHistory.SessionSettings settings, TradeHistory.DataCache2 cache, Trading.Orders.IInstrument instrument, bool isTradeEvent)
         {
             System.Text.StringBuilder text = new System.Text.StringBuilder();
             if (lines != null)

@@ -773,7 +773,7 @@ namespace Screens
             // With no session or settings, the size is shown in units, not lots.
             // (The session settings' IsVolumeInLots; volumes are formatted as the General product type, the
             // level-1 formatter's default.)
-            bool? nullable = Core2.AppContext.Instance?.GetSettings()?.IsQuantityInLots;
+            bool? nullable = Charting.AppContext.Instance?.GetSettings()?.IsQuantityInLots;
             flag = nullable.GetValueOrDefault();
             if (double.IsNaN(volume))
             {
@@ -812,7 +812,7 @@ namespace Screens
                 {
                     return;
                 }
-                DateTime dateTime = Core2.AppContext.Instance.GetSettings().ToLocalTime(this.snapshotTime, global::Charting.UserSession.Current.DCache);
+                DateTime dateTime = Charting.AppContext.Instance.GetSettings().ToLocalTime(this.snapshotTime, global::Charting.UserSession.Current.DCache);
                 string str = dateTime.ToLongTimeString();
                 Graphics graphic = e.Graphics;
                 Rectangle clientRectangle = base.ClientRectangle;

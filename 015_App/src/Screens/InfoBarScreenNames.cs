@@ -29,7 +29,7 @@ namespace Screens
             public static InfoBarDataType InstrumentFeatures => (InfoBarDataType)3;
         }
 
-        extension(Session.SessionSettings settings)
+        extension(TradeHistory.SessionSettings settings)
         {
             public HashSet<int> AvailableFeatureIds
             {

@@ -226,7 +226,7 @@ namespace Screens
                 // A feature is offered if it is already checked or if its id is among the
                 // available features in the session cache. A checked feature therefore stays
                 // reachable so it can be unchecked.
-                tsmiInstrumentFeature.Available = option.IsChecked() || Core2.AppContext.Instance.GetSettings().AvailableFeatureIds.Contains(option.GetFeature().Id);
+                tsmiInstrumentFeature.Available = option.IsChecked() || Charting.AppContext.Instance.GetSettings().AvailableFeatureIds.Contains(option.GetFeature().Id);
                 tsmiInstrumentFeature.Click += FeatureMenuItemClick;
                 instrumentFeaturesMenuItem.DropDownItems.Add(tsmiInstrumentFeature);
                 instrumentFeaturesMenuItem.DropDown.Closing += FeaturesDropDownClosing;
@@ -577,7 +577,7 @@ namespace Screens
 
                     foreach (Account acc in global::Charting.UserSession.Current.GetAccountCache().GetAccounts())
                     {
-                        AccountRow balance = new AccountRow(acc, Core2.AppContext.Instance.GetSettings(), acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
+                        AccountRow balance = new AccountRow(acc, Charting.AppContext.Instance.GetSettings(), acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
                         // Keys are grouped by header, and a key with an empty header is skipped.
                         // The same key can come from several accounts, so duplicates are removed
                         // below.
@@ -630,7 +630,7 @@ namespace Screens
                     };
                     properties.Add(symbolsProperty);
 
-                    using (WatchlistItem watchlistItem = new WatchlistItem(Core2.AppContext.Instance.GetSettings()))
+                    using (WatchlistItem watchlistItem = new WatchlistItem(Charting.AppContext.Instance.GetSettings()))
                     {
                         for (int column = 0; column < watchlistItem.ColumnCount(); column++)
                         {

@@ -8,7 +8,7 @@ namespace Screens
         /// Ids come from a static counter shared by all rows and never reset, so they stay unique
         /// for the life of the process.
         /// </summary>
-        public InstrumentDetailRow(string name, string value1, string value2, Core2.SessionSettings settings) : base(settings)
+        public InstrumentDetailRow(string name, string value1, string value2, TradeHistory.SessionSettings settings) : base(settings)
         {
             rowId = "0";
             instanceCounter++;

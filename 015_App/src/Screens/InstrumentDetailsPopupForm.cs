@@ -62,7 +62,7 @@ namespace Screens
             {
                 // Each new row gets a fresh id from the instance counter, so identical texts still
                 // become separate rows.
-                resultsTable.GetOrCreateRow(new InstrumentDetailRow(rowColumnValue[0], rowColumnValue[1], rowColumnValue[2], Core2.AppContext.Instance.GetSettings()));
+                resultsTable.GetOrCreateRow(new InstrumentDetailRow(rowColumnValue[0], rowColumnValue[1], rowColumnValue[2], Charting.AppContext.Instance.GetSettings()));
             }
             resultsTable.SortColumns();
             resultsTable.UpdateAllItems(false);

@@ -21,7 +21,7 @@ namespace Screens
             ClientSize = new Size(260, 220);
 
             ListBox features = new ListBox { Dock = DockStyle.Fill };
-            Session.SessionSettings settings = Core2.AppContext.Instance?.GetSettings();
+            TradeHistory.SessionSettings settings = Charting.AppContext.Instance?.GetSettings();
             if (settings != null)
             {
                 foreach (int id in settings.AvailableFeatureIds)

@@ -23,7 +23,7 @@ namespace Screens
         private static MainForm instance;
         private static ApplicationPanelBase hotkeyPanel;
 
-        private global::Trading.Core.AppContext session;
+        private global::Charting.AppContext session;
         private WorkspaceManager dockManager;
 
         private AdvancedTabStrip workspaceTabStrip;

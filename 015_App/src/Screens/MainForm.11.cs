@@ -146,7 +146,7 @@ namespace Screens
 
             public void OpenDealTicket()
             {
-                App.Panels.AccessControl.Instance?.ShowEventDialog(dealTicket.ReportMessage, Core2.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache);
+                App.Panels.AccessControl.Instance?.ShowEventDialog(dealTicket.ReportMessage, Charting.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache);
             }
         }
 

@@ -316,7 +316,7 @@ namespace Screens {
 
 			// BackTesting
 			try {
-				if (RssManagement.AppContext.BackTesting != null && RssManagement.AppContext.BackTesting.IsRunning) {
+				if (Charting.AppContext.BackTesting != null && Charting.AppContext.BackTesting.IsRunning) {
 					var dlgResult = OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate(Charting.Localization2.Translate("general.youHaveActiveBackTesting") + "\n" + Charting.Localization2.Translate("general.areYouShureExit")), Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					// No or Cancel keeps the application open and skips all saving; only Yes stops
 					// the running back-test.
@@ -324,7 +324,7 @@ namespace Screens {
 						e.Cancel = true;
 						return;
 					}
-					RssManagement.AppContext.BackTesting.Stop();
+					Charting.AppContext.BackTesting.Stop();
 				}
 			}
 			catch (Exception ex) {
@@ -334,7 +334,7 @@ namespace Screens {
 			// Closing the back-test runs even if the prompt above threw, since each step has its
 			// own handler.
 			try {
-				RssManagement.AppContext.BackTesting?.Close();
+				Charting.AppContext.BackTesting?.Close();
 			}
 			catch (Exception ex) {
 				Utils.LogException(ex);
@@ -365,7 +365,7 @@ namespace Screens {
 					if (ofd != null)
 						Charting.SettingsXmlStore.Add(ofd);
 
-					Charting.SettingsXmlStore.Add(Core2.AppContext.Instance.UserSettings().ToXml());
+					Charting.SettingsXmlStore.Add(Charting.AppContext.Instance.UserSettings().ToXml());
 					Charting.SettingsXmlStore.Add(AccountSelection.KeyGestureParser.Instance().SettingsNode);
 
 					if (AccountDetailsWidget != null)
@@ -402,7 +402,7 @@ namespace Screens {
 				if (forceSave || forceSaveWorkspace) {
 					Cursor = Cursors.WaitCursor;
 					Docking.SaveAll(true);
-					RssManagement.AppContext.BackTesting?.SaveState();
+					Charting.AppContext.BackTesting?.SaveState();
 					Cursor = Cursors.Default;
 				}
 				else if (Docking.ActiveWorkspace != null)
@@ -417,7 +417,7 @@ namespace Screens {
 				AccountPerformance.IAccountPerformItems.Flush();
 
 				Save(false);
-				Core2.AppContext.Instance.Shutdown();
+				Charting.AppContext.Instance.Shutdown();
 			}
 			catch { }
 		}

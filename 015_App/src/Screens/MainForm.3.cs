@@ -568,9 +568,9 @@ namespace Screens
                         // The RSS update only runs while a current workspace exists. With no
                         // workspace, only the cache reload and the slower background event run.
                         mainWorkspace.RecalculateTotals();
-                        if (RssManagement.AppContext.Instance != null)
+                        if (Charting.AppContext.Instance != null)
                         {
-                            RssManagement.AppContext.Instance.Update();
+                            Charting.AppContext.Instance.Update();
                         }
                     }
 

@@ -106,10 +106,10 @@ namespace Screens
 				}
 				// Maximized child windows are toggled Normal and back to Maximized so they fit the
 				// new client area again.
-				if (RssManagement.AppContext.OrdersFloatingWindow != null && RssManagement.AppContext.OrdersFloatingWindow.WindowState == FormWindowState.Maximized)
+				if (Charting.AppContext.OrdersFloatingWindow != null && Charting.AppContext.OrdersFloatingWindow.WindowState == FormWindowState.Maximized)
 				{
-					RssManagement.AppContext.OrdersFloatingWindow.WindowState = FormWindowState.Normal;
-					RssManagement.AppContext.OrdersFloatingWindow.WindowState = FormWindowState.Maximized;
+					Charting.AppContext.OrdersFloatingWindow.WindowState = FormWindowState.Normal;
+					Charting.AppContext.OrdersFloatingWindow.WindowState = FormWindowState.Maximized;
 				}
 				foreach (DockPanel nTabStrip in dockManager.Workspaces)
 				{
@@ -140,9 +140,9 @@ namespace Screens
 					{
 						workspace.UpdateTotal();
 					}
-					if (RssManagement.AppContext.OrdersFloatingWindow != null)
+					if (Charting.AppContext.OrdersFloatingWindow != null)
 					{
-						RssManagement.AppContext.OrdersFloatingWindow.UpdateState();
+						Charting.AppContext.OrdersFloatingWindow.UpdateState();
 					}
 					Services.HotUpdateTimer.UpdateOldMessagesStatus();
 					Tooltiper.Instance.Tick();
@@ -189,9 +189,9 @@ namespace Screens
 			{
 				guiIterator = 0;
                 currentPanel.UpdateItems();
-				if (RssManagement.AppContext.OrdersFloatingWindow != null)
+				if (Charting.AppContext.OrdersFloatingWindow != null)
 				{
-					RssManagement.AppContext.OrdersFloatingWindow.UpdateLists();
+					Charting.AppContext.OrdersFloatingWindow.UpdateLists();
 				}
 				for (int i = 0; i < dockManager.Workspaces.Count; i++)
 				{
@@ -202,9 +202,9 @@ namespace Screens
 				}
 			}
 			currentPanel.UpdateGraphics();
-			if (RssManagement.AppContext.OrdersFloatingWindow != null)
+			if (Charting.AppContext.OrdersFloatingWindow != null)
 			{
-				RssManagement.AppContext.OrdersFloatingWindow.UpdateGraphics();
+				Charting.AppContext.OrdersFloatingWindow.UpdateGraphics();
 			}
 			if (toolStrip != null)
 			{

@@ -106,7 +106,7 @@ namespace Screens
         return;
       try
       {
-        string evoCodePath = RssManagement.AppContext.EvoCodePath;
+        string evoCodePath = Charting.AppContext.EvoCodePath;
         // An empty path means the executable was not found. This is logged and no process is
         // started.
         if (string.IsNullOrEmpty(evoCodePath))
@@ -186,7 +186,7 @@ namespace Screens
         Utils.LogException(ex);
         // The session error log is written only when a session and its account data exist, which
         // may not hold early in startup.
-        if (Core2.AppContext.Instance != null && global::Charting.UserSession.Current != null)
+        if (Charting.AppContext.Instance != null && global::Charting.UserSession.Current != null)
           SessionErrorLog.Of(global::Charting.UserSession.Current).Add(ex);
         CrashReporter.Report(true, ex, (string) null);
         UnexpectedErrorScreen.ShowScreen();
@@ -324,7 +324,7 @@ namespace Screens
       // to be a ReportMessageTooltip.
       if (tooltip.TooltipType == Resources.TooltipType.ToastrControl && flag2)
       {
-        AccessControl.Instance.ShowEventDialog(reportTooltip.ReportMessage, Core2.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache);
+        AccessControl.Instance.ShowEventDialog(reportTooltip.ReportMessage, Charting.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache);
       }
       else
       {

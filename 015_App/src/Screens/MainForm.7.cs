@@ -231,7 +231,7 @@ namespace Screens {
             // When the server returns more than one basket, none of them is stored; a single empty
             // default basket is added instead and the method returns.
             if (listType == UserLists.UserListType.Basket && lists.Count > 1) {
-                Core2.AppContext.Instance.GetUserLists().AddList(
+                Charting.AppContext.Instance.GetUserLists().AddList(
                     Charting.Localization2.Translate("Panels.BasketOrders.BasketList.Default"),
                     new List<com.TalnoNor.Trading.cache.instruments.InstrumentItem>(),
                     UserLists.UserListType.Basket,

@@ -522,10 +522,10 @@ namespace Screens
 						SettingsUpdated();
 					}
 				}
-				else if (Utils.isWebTerminal && RssManagement.AppContext.webTerminal != null)
+				else if (Utils.isWebTerminal && Charting.AppContext.webTerminal != null)
 				{
-					RssManagement.AppContext.webTerminal.chartView?.UpdateSettings();
-					RssManagement.AppContext.webTerminal.quotesView?.UpdateSettings();
+					Charting.AppContext.webTerminal.chartView?.UpdateSettings();
+					Charting.AppContext.webTerminal.quotesView?.UpdateSettings();
 				}
 				BuilderManager.Instance.callBack(properties);
 			}
@@ -575,15 +575,15 @@ namespace Screens
 			isAlgoTraderVisible = (bool)PropertyItem.GetValue(properties, "AlgoTraderVisible", false);
 			// The algo trader properties are captured only once per process, from the first
 			// settings list; later calls leave them as they are.
-			if (RssManagement.AppContext.algoTraderProperties == null)
+			if (Charting.AppContext.algoTraderProperties == null)
 			{
-				RssManagement.AppContext.algoTraderProperties = new ArrayList();
+				Charting.AppContext.algoTraderProperties = new ArrayList();
 				for (int j = 0; j < properties.Count; j++)
 				{
 					PropertyItem properties6 = properties[j] as PropertyItem;
 					if (properties6 != null && properties6.Name.Contains("algoTrader"))
 					{
-						RssManagement.AppContext.algoTraderProperties.Add(properties6);
+						Charting.AppContext.algoTraderProperties.Add(properties6);
 					}
 				}
 			}
@@ -603,13 +603,13 @@ namespace Screens
 			{
 				try
 				{
-					Core2.AppContext.Instance.GetSession().TimeZoneIds.Clear();
+					Charting.AppContext.Instance.GetSession().TimeZoneIds.Clear();
 					// The selection is replaced only when the key holds a string, with entries
 					// separated by ';'. For example, "UTC;;Tokyo" gives two ids.
 					string[] array2 = properties3.Value.ToString().Split(new char[1] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 					foreach (string item2 in array2)
 					{
-						Core2.AppContext.Instance.GetSession().TimeZoneIds.Add(item2);
+						Charting.AppContext.Instance.GetSession().TimeZoneIds.Add(item2);
 					}
 				}
 				catch
@@ -620,7 +620,7 @@ namespace Screens
 			PropertyItem obj2 = PropertyItem.Find(properties, "instruments_defaults");
 			if (obj2 != null)
 			{
-				Core2.AppContext.Instance.GetSession().AlertSettings.Load(obj2.Value as string, migrateTriggers);
+				Charting.AppContext.Instance.GetSession().AlertSettings.Load(obj2.Value as string, migrateTriggers);
 			}
 			obj2 = PropertyItem.Find(properties, "rss_sources");
 			if (obj2 != null)

@@ -12,7 +12,6 @@ using Data2;
 using Instruments2;
 using Resources;
 using LorbeVik.Cache.Instruments;
-using AppContext = Core2.AppContext;
 using InstrumentSortType = SymbolOptions.SymbolOptions2;
 
 namespace Screens

@@ -12,7 +12,7 @@ namespace Screens
         {
             public static void Load(ArrayList properties)
             {
-                global::Session.SessionSettings settings = Core2.AppContext.Instance.GetSettings();
+                global::TradeHistory.SessionSettings settings = Charting.AppContext.Instance.GetSettings();
                 if (settings != null)
                 {
                     OrderEntry.OrderEntryExtensions.GetOrderEntrySettings(settings).RaiseChanged();

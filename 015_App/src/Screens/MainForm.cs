@@ -182,7 +182,7 @@ namespace Screens
 			childForms = new HashSet<Form>();
 			statusBarVisible = true;
 			displayMode = 1;
-			session = Core2.AppContext.Instance;
+			session = Charting.AppContext.Instance;
 			dockManager = Application2.Instance;
 			loadedModuleFiles = new List<string>();
 			pendingMessages = new List<ReportMessage>();
@@ -504,9 +504,9 @@ namespace Screens
 			{
 				dockManager.GetItemsOfType<ApplicationPanelBase>()[i].ThemeChanged();
 			}
-			if (RssManagement.AppContext.MainPanel != null)
+			if (Charting.AppContext.MainPanel != null)
 			{
-				RssManagement.AppContext.MainPanel.ThemeChanged();
+				Charting.AppContext.MainPanel.ThemeChanged();
 			}
 			ChartTools.ToolManager.Instance.ThemeChanged();
 			accountDetailsWidget?.ThemeChanged();
@@ -548,9 +548,9 @@ namespace Screens
 			{
 				dockManager.GetItemsOfType<ApplicationPanelBase>()[i].ReInitialize();
 			}
-			if (RssManagement.AppContext.MainPanel != null)
+			if (Charting.AppContext.MainPanel != null)
 			{
-				RssManagement.AppContext.MainPanel.Reinitialize();
+				Charting.AppContext.MainPanel.Reinitialize();
 			}
 		}
 
@@ -578,9 +578,9 @@ namespace Screens
 				RePopulate(null, null);
 			}
 			dockManager.RefreshData(dataCache);
-			if (RssManagement.AppContext.MainPanel != null)
+			if (Charting.AppContext.MainPanel != null)
 			{
-				RssManagement.AppContext.MainPanel.Repopulate();
+				Charting.AppContext.MainPanel.Repopulate();
 			}
 		}
 	}

@@ -31,7 +31,7 @@ namespace Screens
             buttonMaximizeRestore = maximizeButton;
 
             cacheBridge = new CacheBridge(this);
-            Core2.AppContext.Instance.ClientSizeChanged += new System.EventHandler(cacheBridge.OnActivity);
+            Charting.AppContext.Instance.ClientSizeChanged += new System.EventHandler(cacheBridge.OnActivity);
             global::Charting.UserSession.Current.Manager.Connected += new System.EventHandler(multiDataCache_OnLoaded);
             global::Charting.UserSession.Current.OnIsAllowedChanged += new RefreshHandler(multiDataCache_OnIsAllowedChanged);
         }
@@ -361,7 +361,7 @@ namespace Screens
             }
             else
             {
-                Core2.AppContext.Instance.Shutdown();
+                Charting.AppContext.Instance.Shutdown();
                 base.Dispose();
             }
         }

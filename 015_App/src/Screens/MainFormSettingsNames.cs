@@ -46,7 +46,7 @@ namespace Screens
             }
         }
 
-        extension(Trading.Core.AppContext context)
+        extension(Charting.AppContext context)
         {
             /// <summary>The session takes the program's folders it works in.</summary>
             public void SetProjectPaths(Resources.ProjectPaths paths)

@@ -70,9 +70,9 @@ namespace Screens
                     decimal max = 1000000000.0m;
                     decimal min = 0m;
                     decimal inc = 1.0m;
-                    int decimals = PriceFormatter.GetRoundedLotAmount(mamGroup.Instrument, Core2.AppContext.Instance.GetSession().IsEnabled, mamGroup.Product, null);
+                    int decimals = PriceFormatter.GetRoundedLotAmount(mamGroup.Instrument, Charting.AppContext.Instance.GetSession().IsEnabled, mamGroup.Product, null);
 
-                    if (Core2.AppContext.Instance.GetSession().IsEnabled)
+                    if (Charting.AppContext.Instance.GetSession().IsEnabled)
                     {
                         min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.Instrument, null, mamGroup.Product);
                         max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.Instrument, null, mamGroup.Product);
@@ -550,7 +550,7 @@ namespace Screens
                 {
                     // The group keeps quantity in lots. In units mode the value is divided by
                     // LotSize, so 250 units with LotSize 100 is stored as 2.5 lots.
-                    mamGroup.Quantity = Core2.AppContext.Instance.GetSession().IsEnabled ? 
+                    mamGroup.Quantity = Charting.AppContext.Instance.GetSession().IsEnabled ? 
                         (double)this.numQuantity.Value : 
                         (double)this.numQuantity.Value / mamGroup.Instrument.LotSize;
                 }
@@ -597,7 +597,7 @@ namespace Screens
                 }
 
                 //trading mode dependant
-                decimal quantity = Core2.AppContext.Instance.GetSession().IsEnabled ? 
+                decimal quantity = Charting.AppContext.Instance.GetSession().IsEnabled ? 
                     (decimal)mamGroup.Quantity : 
                     (decimal)mamGroup.Quantity * (decimal)mamGroup.Instrument.LotSize;
                 

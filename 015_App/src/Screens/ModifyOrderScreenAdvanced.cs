@@ -112,7 +112,7 @@ namespace Screens
             {
                 return;
             }
-            if (!Core2.AppContext.Instance.GetConnection().IsConnected) // the connection is not up
+            if (!Charting.AppContext.Instance.GetConnection().IsConnected) // the connection is not up
             {
                 AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
                 return;

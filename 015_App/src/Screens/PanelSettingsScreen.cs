@@ -253,7 +253,7 @@ namespace Screens
 			coloringConditionsTable.QuickFiltersCaption = "propertyScreen.alerts.EmptyColoringConditions";
 			coloringConditionsTable.AddConditionsTooltip = "propertyScreen.ColoringCondition.addButton.tooltip";
 			coloringFillTopPanel.Controls.Add(coloringConditionsTable);
-			SessionSettings sessionSettings = Core2.AppContext.Instance.GetSettings();
+			SessionSettings sessionSettings = Charting.AppContext.Instance.GetSettings();
 			propertyGrid.GetOrCreateRow(new DataItem("property.Data Style", "", sessionSettings, PropertyCategory.DataStyle));
 			propertyGrid.GetOrCreateRow(new DataItem("property.View", "", sessionSettings, PropertyCategory.View));
 			propertyGrid.GetOrCreateRow(new DataItem("property.Colors", "", sessionSettings, PropertyCategory.Colors));
@@ -335,7 +335,7 @@ namespace Screens
 			{
 				// Tab captions are refreshed from a periodic GUI tick rather than from alert
 				// events. The handler is removed again in OnClosed and in Dispose.
-				RssManagement.AppContext.MainWindow.GuiTick6 += updateRightSideHeaders;
+				Charting.AppContext.MainWindow.GuiTick6 += updateRightSideHeaders;
 			}
 			else
 			{
@@ -438,17 +438,17 @@ namespace Screens
 			// the main window is the last fallback.
 			if (Owner == null || Owner != panel)
 			{
-				if (BuilderManager.Instance.IsBuilderPanelName(panel.ToString()) && RssManagement.AppContext.MainWindow != null)
+				if (BuilderManager.Instance.IsBuilderPanelName(panel.ToString()) && Charting.AppContext.MainWindow != null)
 				{
-					Owner = RssManagement.AppContext.MainWindow;
+					Owner = Charting.AppContext.MainWindow;
 				}
 				else if (Application2.Instance.ActiveWorkspace != null)
 				{
 					Owner = Application2.Instance.ActiveWorkspace.HostForm;
 				}
-				else if (RssManagement.AppContext.MainWindow != null)
+				else if (Charting.AppContext.MainWindow != null)
 				{
-					Owner = RssManagement.AppContext.MainWindow;
+					Owner = Charting.AppContext.MainWindow;
 				}
 			}
 			// The pages edit the panel's settings as the settings form's fields (copies, given back to the panel on apply).
@@ -1476,9 +1476,9 @@ namespace Screens
 		{
 			if (Utils.IsBuilderApplication)
 			{
-				if (RssManagement.AppContext.MainWindow != null)
+				if (Charting.AppContext.MainWindow != null)
 				{
-					RssManagement.AppContext.MainWindow.GuiTick6 -= updateRightSideHeaders;
+					Charting.AppContext.MainWindow.GuiTick6 -= updateRightSideHeaders;
 				}
 			}
 			else

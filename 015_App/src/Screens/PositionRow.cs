@@ -58,7 +58,7 @@ namespace Screens
             itemId = instanceCounter.ToString();
         }
 
-        public PositionRow(IPosition position, bool UseAccCurr, Core2.SessionSettings sessionSettings)
+        public PositionRow(IPosition position, bool UseAccCurr, TradeHistory.SessionSettings sessionSettings)
             : base(sessionSettings)
         {
             isActive = true;

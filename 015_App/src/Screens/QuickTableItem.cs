@@ -30,7 +30,7 @@ namespace Screens
         /// A row of a property table belongs to no session, so the row base gets no session settings; the text
         /// and the state image the row used to hand its list-item base are kept on the row itself.
         /// </summary>
-        public QuickTableItem(string text) : base((Session.SessionSettings)null)
+        public QuickTableItem(string text) : base((TradeHistory.SessionSettings)null)
         {
             this.Text = text;
             this.StateImageIndex = _defaultStateImageIndex;

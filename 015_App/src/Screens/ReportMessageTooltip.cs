@@ -135,7 +135,7 @@ namespace Screens
                 }
                 if (!string.IsNullOrEmpty(_time))
                 {
-                    _time = FormatDateTime(_time, Core2.AppContext.Instance.GetSettings());
+                    _time = FormatDateTime(_time, Charting.AppContext.Instance.GetSettings());
                 }
                 // The English word "at" is built in here rather than looked up from the localizer.
                 _text = operationType + " " + sumText + " " + account + " at " + _time;
@@ -252,7 +252,7 @@ namespace Screens
                 // The raw amount is taken as lots and multiplied by the instrument's LotSize; for
                 // example 3 lots with LotSize 100 show as 300. Account-operation amounts are
                 // already plain sums, so they skip this step.
-                if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots && !bRTTradeNotificationBodyCase 
+                if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots && !bRTTradeNotificationBodyCase 
                     && reportMessage.Instrument != null)
                 {
                     amount = PriceFormatter.FormatVolume(reportMessage.Instrument, Utils.ParseNumber(amount) * reportMessage.Instrument.LotSize, false, productType); // (the quantity text in units; the amount is the notice's number text)
@@ -268,7 +268,7 @@ namespace Screens
                 string timeStr = string.Empty;
                 if (!string.IsNullOrEmpty(_time))
                 {
-                    _time = FormatDateTime(_time, Core2.AppContext.Instance.GetSettings());
+                    _time = FormatDateTime(_time, Charting.AppContext.Instance.GetSettings());
                     timeStr = Charting.Localization2.Translate("screen.ReportMessageTooltip.CreatedAt");
                     if (reportMessage.Name.ToLower().Contains("modified"))
                         timeStr = Charting.Localization2.Translate("screen.ReportMessageTooltip.ModifiedAt");
@@ -307,7 +307,7 @@ namespace Screens
             }
             if (!string.IsNullOrEmpty(_time))
             {
-                _time = FormatDateTime(_time, Core2.AppContext.Instance.GetSettings());
+                _time = FormatDateTime(_time, Charting.AppContext.Instance.GetSettings());
             }
 
             _data = UpdateData(reportMessage.Data);
@@ -387,7 +387,7 @@ namespace Screens
             return arr;
         }
 
-        public static string FormatDateTime(string date, Core2.SessionSettings sess)
+        public static string FormatDateTime(string date, TradeHistory.SessionSettings sess)
         {
             DateTime fDate;
 

@@ -18,7 +18,7 @@ namespace Screens
         /// </summary>
         public static bool CanEditTypesSettings()
         {
-            var session = Core2.AppContext.Instance;
+            var session = Charting.AppContext.Instance;
             return session != null && global::Charting.UserSession.Current != null;
         }
 
@@ -27,7 +27,7 @@ namespace Screens
         /// </summary>
         public static bool IsChangeLogEnabled()
         {
-            var session = Core2.AppContext.Instance;
+            var session = Charting.AppContext.Instance;
             return session != null && global::Charting.UserSession.Current != null && global::Charting.UserSession.Current.IsFunctionAllowed(RulesSet.FUNCTION_EVENT_LOG);
         }
 

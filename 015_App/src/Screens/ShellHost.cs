@@ -19,7 +19,7 @@ namespace Screens
 		{
 			get
 			{
-				TradeHistory.ClientSettings client = Core2.AppContext.Instance?.GetSettings()?.Client;
+				TradeHistory.ClientSettings client = Charting.AppContext.Instance?.GetSettings()?.Client;
 				return client != null ? client.TimeZoneIds : new List<string>();
 			}
 		}

@@ -12,7 +12,7 @@ namespace Screens
     public class TimeZoneTable : Accounts.TableItemBase, ITableItem2.ITableItem, IDisposable
     {
         /// <summary>A row of no zone (the table takes its columns from it).</summary>
-        public TimeZoneTable() : base((Core2.SessionSettings)null)
+        public TimeZoneTable() : base((TradeHistory.SessionSettings)null)
         {
         }
 

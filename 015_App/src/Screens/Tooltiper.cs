@@ -360,7 +360,7 @@ namespace Screens
                             // TableField entries are cast to ReportMessageTooltip, so that kind
                             // must always be queued as that type. The click opens the message's details
                             // pop-up, as the main window does for a clicked deal ticket (MainForm.11).
-                            App.Panels.AccessControl.Instance.ShowEventDialog(((ReportMessageTooltip)t.Tooltip).ReportMessage, Core2.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache);                                        
+                            App.Panels.AccessControl.Instance.ShowEventDialog(((ReportMessageTooltip)t.Tooltip).ReportMessage, Charting.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache);                                        
                             break;
                         case Resources.TooltipKind.AlertNotification:
                         case Resources.TooltipKind.AlertNotification_HelpMe:

@@ -184,7 +184,7 @@ namespace Screens {
                 instance.Show();
                 // The selected node is set after Show so the lookup is already created and visible
                 // when it fills.
-                instance.instrumentsLookup.SelectedNode = Core2.AppContext.Instance.GetSettings().Client.AlertSettings.GetSettings();
+                instance.instrumentsLookup.SelectedNode = Charting.AppContext.Instance.GetSettings().Client.AlertSettings.GetSettings();
             }
 
             // Also applies to an already open dialog, adding the instrument to the existing one.
@@ -243,7 +243,7 @@ namespace Screens {
         public static List<PropertyItem> BuildAddedSettingItems() {
             var listeners = new List<PropertyItem>();
 
-            foreach (var item in Core2.AppContext.Instance.GetSettings().Client.AlertSettings.GetSettings().GetItems()) {
+            foreach (var item in Charting.AppContext.Instance.GetSettings().Client.AlertSettings.GetSettings().GetItems()) {
                 listeners.AddRange(BuildSettingItems(item.Key, "added", item.Value, SettingChangeFlags.All));
             }
 
@@ -629,8 +629,8 @@ namespace Screens {
         private void OnOkClick(object sender, EventArgs e) {
             // The audit diff must run before SetInstrumentsDefaults, because afterwards the stored
             // defaults already equal the selection and no change would be found.
-            ApplySettingsChanges(Core2.AppContext.Instance.GetSettings().Client.AlertSettings.GetSettings(), this.instrumentsLookup.SelectedNode);
-            Core2.AppContext.Instance.GetSettings().Client.AlertSettings.ApplySettings(this.instrumentsLookup.SelectedNode);
+            ApplySettingsChanges(Charting.AppContext.Instance.GetSettings().Client.AlertSettings.GetSettings(), this.instrumentsLookup.SelectedNode);
+            Charting.AppContext.Instance.GetSettings().Client.AlertSettings.ApplySettings(this.instrumentsLookup.SelectedNode);
             this.Close();
         }
 

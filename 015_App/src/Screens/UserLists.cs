@@ -25,9 +25,9 @@ namespace Screens
 			Watchlist
 		}
 
-		private readonly global::Session.SessionSettings settings;
+		private readonly global::TradeHistory.SessionSettings settings;
 
-		public UserLists(global::Session.SessionSettings settings)
+		public UserLists(global::TradeHistory.SessionSettings settings)
 		{
 			this.settings = settings;
 		}

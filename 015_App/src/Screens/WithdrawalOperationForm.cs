@@ -17,7 +17,6 @@ using DateSelector;
 using Instruments2;
 using OrderEntry2;
 using Resources;
-using AppContext = Core2.AppContext;
 using AdvancedToolTip = Controls2.ToolTipHelper;
 using AccountUpdateEventHandler = TradeHistory.AccountsEventHandler;
 using com.TalnoNor.Trading.cache.Comissions;

@@ -10,7 +10,7 @@ namespace Security
 	{
 		public static bool IsHiddenStart()
 		{
-			var session = Core2.AppContext.Instance;
+			var session = Charting.AppContext.Instance;
 			return session != null && global::Charting.UserSession.Current != null && global::Charting.UserSession.Current.IsFunctionAllowed("CA_LOGIN_CHECK");
 		}
 	}

@@ -2,17 +2,10 @@ using System.Collections.Generic;
 using com.TalnoNor.Trading.cache.instruments;
 using LorbeVik.Cache.Instruments;
 
-namespace Session
+namespace TradeHistory
 {
-	/// <summary>
-	/// The user's session settings (TradeHistory.SessionSettings) under the name these files use.
-	/// </summary>
-	public class SessionSettings : global::AppContext2.SessionSettings
+	public partial class SessionSettings
 	{
-		protected SessionSettings()
-		{
-		}
-
 		/// <summary>
 		/// The defaults of the instrument types (SL/TP offsets, quantities: the settings' AlertSettings manager), as the
 		/// order entry panels look up an instrument's defaults.

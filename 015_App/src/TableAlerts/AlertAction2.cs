@@ -58,7 +58,7 @@ public abstract partial class AlertAction2 : OrderTypes.AlertAction2
 	{
 		// The message goes to the event log (an alert entry, stamped with the server time) only when a
 		// session and account data exist and the action has an owning alert; otherwise nothing is shown.
-		if (Core2.AppContext.Instance != null && global::Charting.UserSession.Current != null && OrderTypes.EventLogger.Instance != null && this.OwnerAlert != null)
+		if (Charting.AppContext.Instance != null && global::Charting.UserSession.Current != null && OrderTypes.EventLogger.Instance != null && this.OwnerAlert != null)
 		{
 			com.TalnoNor.Trading.util.Utils.Log("Alert: " + this.OwnerAlert.Name, text, OrderTypes.QuoteField2.Alert, default(Trading.Orders.QuoteField), false);
 		}

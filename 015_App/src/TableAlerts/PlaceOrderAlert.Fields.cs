@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Xml;
 using Alert = OrderTypes.Alert;
-using AppContext = Core2.AppContext;
 using PlacedFrom = com.TalnoNor.Trading.util.PlacedFrom;
 using ProductType = com.TalnoNor.Trading.cache.ProductType;
 

@@ -1,14 +1,7 @@
-namespace TerminalCore
+namespace Charting
 {
-	/// <summary>
-	/// The application context (Charting.AppContext) under the name these files use.
-	/// </summary>
-	public class ApplicationContext : Session.AppContext
+	public partial class AppContext
 	{
-		protected ApplicationContext()
-		{
-		}
-
 		/// <summary>
 		/// The terminal is trading: the user's session is logged in and connected (the settings checks show the
 		/// configuration error otherwise).

@@ -29,7 +29,7 @@ namespace TradingIdeas
         /// tick. IsInitialized is left false at the end, after theme and localization have been
         /// applied.
         /// </summary>
-        public TradingIdeasPanelV2(Core2.AppContext app)
+        public TradingIdeasPanelV2(Charting.AppContext app)
             : base(app)
         {
             InitializeComponent();
@@ -239,7 +239,7 @@ namespace TradingIdeas
             // Data-node updates are held off while the panel is set up, then released before
             // UpdateData runs.
             Application2.Instance.IsLayoutSuspended = true;
-            TradingIdeasPanelV2 panel = new TradingIdeasPanelV2(Core2.AppContext.Instance);
+            TradingIdeasPanelV2 panel = new TradingIdeasPanelV2(Charting.AppContext.Instance);
             panel.ShowInTaskbar = false;
             panel.IsInitializing = true;
             panel.SetPanelMode();

@@ -74,7 +74,7 @@ namespace TradingIdeas2
         }
 
         public ChartPanel()
-            : base(Core2.AppContext.Instance, false, App.Panels.PanelKind.stocks)
+            : base(Charting.AppContext.Instance, false, App.Panels.PanelKind.stocks)
         {
             this.HasHeader = false;
             this.ShowToolBar = false;

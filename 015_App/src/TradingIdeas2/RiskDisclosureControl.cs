@@ -27,7 +27,7 @@ namespace TradingIdeas2
         private TradingStrategy strategy;
 
         public string Guid => guid;
-        public RiskDisclosureControl(Core2.AppContext app)
+        public RiskDisclosureControl(Charting.AppContext app)
         {
             guid = GuidFactory.NewGuid();
             Dock = DockStyle.Fill;

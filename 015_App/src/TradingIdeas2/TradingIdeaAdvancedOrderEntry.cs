@@ -35,7 +35,7 @@ namespace TradingIdeas2
     public partial class TradingIdeaAdvancedOrderEntry : AdvancedOrderEntry
     {
         /// <summary>The order entry of a trading-idea card, on the session's data and settings.</summary>
-        public TradingIdeaAdvancedOrderEntry(Core2.AppContext app) : base(global::Charting.UserSession.Current, app.GetSettings())
+        public TradingIdeaAdvancedOrderEntry(Charting.AppContext app) : base(global::Charting.UserSession.Current, app.GetSettings())
         {
             InitializeComponent();
         }
@@ -252,7 +252,7 @@ namespace TradingIdeas2
             string tpRiskText;
             // The quantity passed on is in units. When settings are in lots it is multiplied by
             // LotSize, for example 2 lots × 100000 = 200000.
-            Utils.CalculateSlTpRisks(true, true, orderType, side == 10000, offsetView || trailingStop, offsetView, (decimal)slValue, (decimal)tpPrice, instrument, account, GetAssetBalanceForOperation(account, instrument, side), price, stopPrice, Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? quantity * (decimal)instrument.LotSize : quantity, productType, out slRiskText, out tpRiskText, -1m, true, null, -1.0, true, null, default(double?), default(TriggerPrice?), default(TriggerPrice?));
+            Utils.CalculateSlTpRisks(true, true, orderType, side == 10000, offsetView || trailingStop, offsetView, (decimal)slValue, (decimal)tpPrice, instrument, account, GetAssetBalanceForOperation(account, instrument, side), price, stopPrice, Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? quantity * (decimal)instrument.LotSize : quantity, productType, out slRiskText, out tpRiskText, -1m, true, null, -1.0, true, null, default(double?), default(TriggerPrice?), default(TriggerPrice?));
             string text = (slOffsetType == OrderSide.PRICE) ? instrument.formatPrice(slPrice, true) : instrument.formatOffset(instrument.CaclulateTicks((double)price, (decimal)slPrice, true), true, false);
             if (!double.IsNaN(slLimitPrice))
             {

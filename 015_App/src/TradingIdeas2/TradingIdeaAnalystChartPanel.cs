@@ -16,7 +16,7 @@ namespace TradingIdeas2
         /// the visible chart area to a temporary image file.
         /// </summary>
         public TradingIdeaAnalystChartPanel()
-            : base(Core2.AppContext.Instance, false, App.Panels.PanelKind.stocks)
+            : base(Charting.AppContext.Instance, false, App.Panels.PanelKind.stocks)
         {
             this.bottomPanel = new Panel();
             this.bottomPanel.Dock = DockStyle.Bottom;

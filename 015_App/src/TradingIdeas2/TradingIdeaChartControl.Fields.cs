@@ -11,7 +11,7 @@ namespace TradingIdeas2
     partial class TradingIdeaChartControl
     {
         private String guid;
-        private Core2.AppContext app;
+        private Charting.AppContext app;
         private TradingIdeaInfo signal;
         private ChartPanel chart;
         private Positions.ButtonPanel toolbar;

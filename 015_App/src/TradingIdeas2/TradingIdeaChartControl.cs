@@ -52,7 +52,7 @@ namespace TradingIdeas2
         /// Builds the toolbar with an account picker and period combo, and puts the chart inside a
         /// container below the 28 pixel toolbar.
         /// </summary>
-        public TradingIdeaChartControl(Core2.AppContext app)
+        public TradingIdeaChartControl(Charting.AppContext app)
         {
             this.guid = GuidFactory.NewGuid();
             this.app = app;

@@ -57,7 +57,7 @@ namespace TradingIdeas2
         private LifeTimeLabel labelLifeTime;
         private System.ComponentModel.IContainer components;
         private IItemListControl parentInsideControl;
-        private Core2.AppContext appContext;
+        private Charting.AppContext appContext;
         private static Color backgroundColor;
         private static Color notSeenBackgroundColor;
         private static Pen defaultBorderPen;

@@ -223,7 +223,7 @@ namespace TradingIdeas2
       }
     }
   
-    internal TradingIdeaControl(IItemListControl parentInsideControl, Core2.AppContext app)
+    internal TradingIdeaControl(IItemListControl parentInsideControl, Charting.AppContext app)
     {
       radius = 20;
       collapsed = true;

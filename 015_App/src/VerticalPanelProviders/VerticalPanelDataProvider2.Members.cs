@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.cache;
-using ThemeSettings = Session.SessionSettings;
+using ThemeSettings = TradeHistory.SessionSettings;
 using PanelItem = MarketDepth.AccountDetailRow;
 
 namespace VerticalPanelProviders

@@ -4,7 +4,7 @@ using System.Linq;
 using com.TalnoNor.Trading.controls.cache;
 using AppPaths;
 using Themes;
-using ThemeSettings = Session.SessionSettings;
+using ThemeSettings = TradeHistory.SessionSettings;
 using PanelItem = MarketDepth.AccountDetailRow;
 using ValueChangedHandler = Events.SenderEventHandler;
 

@@ -14,11 +14,6 @@ namespace AdvancedCharts
     /// </summary>
     public partial class GrowthChart
     {
-        public GrowthChart(Core2.AppContext app)
-            : this((AppHost.AppContext)AppHost.AppContext.Instance)
-        {
-        }
-
         public void SetData(List<Connections.AmountResult> amounts, Account account)
         {
             LoadBalanceSeries((amounts ?? new List<Connections.AmountResult>())

@@ -26,7 +26,7 @@ namespace AdvancedCharts
         private ChartWatermark m_watermark;
         private NoDataState noDataState;
 
-        public GrowthChart(AppHost.AppContext app) : base(null, app)
+        public GrowthChart(Charting.AppContext app) : base(null, app)
         {
             m_lastRenderer = new LevelIndicatorRenderer("panel.PortfolioManagement.GrowthPanel.LastRenderer.SeparatorGroup",
                                                 "panel.PortfolioManagement.GrowthPanel.LastRenderer.Style",

@@ -20,8 +20,8 @@ namespace AdvancedCharts
         private Action<App.Portfolio.ChartRange> chartStateChanged;
         private bool reloadHooked;
 
-        public PortfolioReturnsChart(object context, Core2.AppContext app)
-            : this(context as ChartStyles.ChartPanelContext, (AppHost.AppContext)AppHost.AppContext.Instance)
+        public PortfolioReturnsChart(object context, Charting.AppContext app)
+            : this(context as ChartStyles.ChartPanelContext, (Charting.AppContext)Charting.AppContext.Instance)
         {
         }
 

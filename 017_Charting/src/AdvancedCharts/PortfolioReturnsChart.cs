@@ -123,7 +123,7 @@ namespace AdvancedCharts
 				this.MainWindow.SetZoomScale(this.MainWindow.ZoomSteps[num]);
 			}
 		}
-		public PortfolioReturnsChart(TradeLogic context, AppHost.AppContext app) : base(context, app)
+		public PortfolioReturnsChart(TradeLogic context, Charting.AppContext app) : base(context, app)
 		{
 			this.assetReturnsRenderer = new AssetReturnsRenderer();
 			this.lastValueRenderer = new LevelIndicatorRenderer("panel.PortfolioManagement.ReturnsPanel.LastRenderer.SeparatorGroup", "panel.PortfolioManagement.ReturnsPanel.LastRenderer.Style", "panel.PortfolioManagement.ReturnsPanel.LastRenderer.Color");

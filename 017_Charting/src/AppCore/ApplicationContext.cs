@@ -1,15 +1,8 @@
-namespace AppCore
+namespace Charting
 {
-	/// <summary>
-	/// The application context (Charting.AppContext) under the name these files use.
-	/// </summary>
-	public class ApplicationContext : TerminalCore.ApplicationContext
+	public partial class AppContext
 	{
 		private static string startupWorkspaceFile;
-
-		protected ApplicationContext()
-		{
-		}
 
 		/// <summary>
 		/// The workspace file given on the command line, opened at the start instead of the last one.
@@ -18,11 +11,11 @@ namespace AppCore
 		{
 			get
 			{
-				return ApplicationContext.startupWorkspaceFile;
+				return AppContext.startupWorkspaceFile;
 			}
 			set
 			{
-				ApplicationContext.startupWorkspaceFile = value;
+				AppContext.startupWorkspaceFile = value;
 			}
 		}
 	}

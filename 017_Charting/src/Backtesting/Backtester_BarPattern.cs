@@ -11,9 +11,9 @@ namespace Backtesting
     /// </summary>
     public class Backtester_BarPattern
     {
-        private readonly AppHost.AppContext context;
+        private readonly Charting.AppContext context;
 
-        public Backtester_BarPattern(AppHost.AppContext context)
+        public Backtester_BarPattern(Charting.AppContext context)
         {
             this.context = context;
         }

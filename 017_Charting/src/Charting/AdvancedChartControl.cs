@@ -517,7 +517,7 @@ namespace Charting
         /// TimeScaleSettings, and SnapModeEnabled walks MainWindow2's renderers, so both run only
         /// after InitializeRenderers.
         /// </summary>
-        public AdvancedChartControl(ITerminalScreens context, AppHost.AppContext app)
+        public AdvancedChartControl(ITerminalScreens context, Charting.AppContext app)
         {
             this.Renderers = new List<ChartIndicatorBase>();
             // -1 stands for "no id yet". The ChartID setter removes the old id from UsedChartIds,
@@ -534,7 +534,7 @@ namespace Charting
             this.VolumeProfileDocking = DockStyle.Right;
             this.ShowHistoryStatusFlag = true;
             this.Overlays = new List<InstrumentChartController>();
-            this.CurrentAppContext = AppHost.AppContext.Instance;
+            this.CurrentAppContext = Charting.AppContext.Instance;
             this.AppContext = app;
             // The model asks this predicate whether a menu action is allowed. An action is blocked
             // only while it is a key in DisabledActions; the value stored with it is ignored.
@@ -5144,7 +5144,7 @@ namespace Charting
             {
                 return Point.Empty;
             }
-            _ = AppHost.AppContext.Instance;
+            _ = Charting.AppContext.Instance;
             // Calls from a non-UI thread are marshalled to the UI thread, because control
             // coordinates must be read there.
             if (UiInvoker.Instance != null && UiInvoker.Instance.IsInvoking)
@@ -5318,8 +5318,8 @@ namespace Charting
         /// </summary>
         public List<ChartWindow> IndicatorWindows => windowsContainer == null ? new List<ChartWindow>() : windowsContainer.Windows.Where(w => w != mainWindow).ToList();
 
-        protected internal AppHost.AppContext AppContext;
-        protected internal AppHost.AppContext CurrentAppContext;
+        protected internal Charting.AppContext AppContext;
+        protected internal Charting.AppContext CurrentAppContext;
         protected internal global::Charting.UserSession DataCache;
         protected internal ChartStyles.ChartPanelContext TerminalScreens;
         protected internal ChartActionProcessor ActionProcessorField;

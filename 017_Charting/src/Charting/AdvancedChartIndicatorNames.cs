@@ -24,7 +24,7 @@ namespace Charting
         private static readonly ConditionalWeakTable<ScriptIndicator, string> setupProperties = new ConditionalWeakTable<ScriptIndicator, string>();
         private static readonly ConditionalWeakTable<IndicatorBase, object> scriptSetups = new ConditionalWeakTable<IndicatorBase, object>();
 
-        extension(AppHost.AppContext context)
+        extension(Charting.AppContext context)
         {
             public InstrumentDescription ResolveDescription(InstrumentDescription description)
             {

@@ -49,7 +49,7 @@ namespace Charting
 			{
 				index = (int)series.TimeToIndex(chartWindow.Scaler.PixelToTime(mouseDownLocation.X), null);
 			}
-			drawItems[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? AppHost.AppContext.Instance.GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), UserSession.Current.DCache)
+			drawItems[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? Charting.AppContext.Instance.GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), UserSession.Current.DCache)
 				.ToShortDateString() : "---");
 			AssetBalance assetBalanceDefault = Account?.assetBalanceDefault;
 			// NaN marks "no bar" and shows as "---".

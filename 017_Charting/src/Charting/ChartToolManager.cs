@@ -182,7 +182,7 @@ namespace Charting
         public ChartToolManager(long chartID,
                                 int windowNumber,
                                 AdvancedChartControl chart,
-                                AppHost.AppContext fApp,
+                                Charting.AppContext fApp,
                                 ToolPlacementHandler newToolRenderer)
 
         {
@@ -232,7 +232,7 @@ namespace Charting
             }
         }
 
-        public void SetApplication(AppHost.AppContext application)
+        public void SetApplication(Charting.AppContext application)
         {
             Unsubscribe();
             fApp = application;
@@ -1237,7 +1237,7 @@ namespace Charting
         protected internal AdvancedChartControl chart;
         protected internal long chartId;
         protected internal int chartWindow;
-        protected internal AppHost.AppContext fApp;
+        protected internal Charting.AppContext fApp;
         protected internal ChartDrawing hoveredTool;
         protected internal Trading.Orders.IInstrument instrument;
         protected internal object locker;

@@ -36,7 +36,7 @@ namespace Charting
                 // In FromPeriod mode the bounds are computed from the current time in the DCache
                 // zone each time this is read, so the result moves with the clock; only Custom
                 // returns the stored periodStart unchanged.
-                DateTime dcache = AppHost.AppContext.Instance.GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerTime, UserSession.Current.DCache);
+                DateTime dcache = Charting.AppContext.Instance.GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerTime, UserSession.Current.DCache);
                 DateTime result = this.periodStart;
                 int dayOfWeek;
                 switch (this.calculatingPeriod)
@@ -84,7 +84,7 @@ namespace Charting
                         return this.periodStart;
                 }
                 // The bound is built in zone time and then converted back out of the DCache zone.
-                return AppHost.AppContext.Instance.GetSettings().ToServerTime(result, UserSession.Current.DCache, false);
+                return Charting.AppContext.Instance.GetSettings().ToServerTime(result, UserSession.Current.DCache, false);
             }
             // The setter writes to one of two field pairs chosen by calculatingStyle. Switching
             // the style afterwards exposes the other pair, so set the style before the bounds.
@@ -106,7 +106,7 @@ namespace Charting
                 {
                     return this.priceRangeEnd;
                 }
-                DateTime dcache = AppHost.AppContext.Instance.GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerTime, UserSession.Current.DCache);
+                DateTime dcache = Charting.AppContext.Instance.GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.ServerTime, UserSession.Current.DCache);
                 DateTime dateTime = this.periodEnd;
                 switch (this.calculatingPeriod)
                 {
@@ -147,7 +147,7 @@ namespace Charting
                     case DateTimePeriodType.Custom:
                         return this.periodEnd;
                 }
-                return AppHost.AppContext.Instance.GetSettings().ToServerTime(dateTime, UserSession.Current.DCache, false);
+                return Charting.AppContext.Instance.GetSettings().ToServerTime(dateTime, UserSession.Current.DCache, false);
             }
             set
             {

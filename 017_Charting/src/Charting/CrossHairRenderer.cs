@@ -392,7 +392,7 @@ namespace Charting
                     DateTime dtm = new DateTime(chart.CurrentSeries.GetTimeExact((int)barIndex, 0), DateTimeKind.Utc);
                     // Year 1 means no time was found for the bar, and "-" is shown instead.
                     // The bar's time as the chart captions a bar for its period (client time zone).
-                    string timeFormated = dtm.Year > 1 ? Charting3.PeriodHelper.FormatDateByPeriod(dtm, chart.CurrentTimeFrame.Period, AppHost.AppContext.Instance.GetSession(), UserSession.Current.DCache) : "-";
+                    string timeFormated = dtm.Year > 1 ? Charting3.PeriodHelper.FormatDateByPeriod(dtm, chart.CurrentTimeFrame.Period, Charting.AppContext.Instance.GetSession(), UserSession.Current.DCache) : "-";
 
                     DrawTimeLabel(gr, clientRect, drawParams.MouseLocation.X, timeFormated);
                 }

@@ -498,7 +498,7 @@ namespace Charting
                                 break;
                             }
 
-                            drawItems[item].Value = AppHost.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(val),
+                            drawItems[item].Value = Charting.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(val),
                                 UserSession.Current.DCache).ToShortDateString();
                             break;
 
@@ -509,7 +509,7 @@ namespace Charting
                                 break;
                             }
 
-                            drawItems[item].Value = AppHost.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(cashItemSeries.GetTimeExact(barIndex, 0)),
+                            drawItems[item].Value = Charting.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(cashItemSeries.GetTimeExact(barIndex, 0)),
                                 UserSession.Current.DCache).ToLongTimeString();
                             break;
 

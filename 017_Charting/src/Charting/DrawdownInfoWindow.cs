@@ -53,7 +53,7 @@ namespace Charting
 			{
 				index = (int)series.TimeToIndex(chartWindow.Scaler.PixelToTime(mouseDownLocation.X), null);
 			}
-			drawItems[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? AppHost.AppContext.Instance.GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), UserSession.Current.DCache)
+			drawItems[InfoWindowItemType.Date].Value = ((index >= 0 && index < count) ? Charting.AppContext.Instance.GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), UserSession.Current.DCache)
 				.ToShortDateString() : "---");
 			// Drawdown is read from value field 3 of the series and printed as a percent.
 			drawItems[InfoWindowItemType.Drawdown].Value = ((index >= 0 && index < count) ? (series.GetValue(index, 3).ToString("N2") + "%") : "---");

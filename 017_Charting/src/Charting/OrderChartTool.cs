@@ -325,7 +325,7 @@ namespace Charting
         /// </summary>
         public override string DescriptionText()
         {
-            bool quantityInLots = AppHost.AppContext.Instance.GetSettings().IsQuantityInLots;
+            bool quantityInLots = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
             double orderQuantity = quantityInLots ? order.GetQuantity() : order.GetQuantity() * order
                 .GetInstrument().LotSize;
 

@@ -18,19 +18,13 @@ namespace Charting
     {
         private readonly VisualTradingChartTool owner;
 
-        public OrderEntryControl(AppHost.AppContext app, VisualTradingChartTool owner)
-        {
-            this.owner = owner;
-        }
-
-        /// <summary>The back tester's trade source hands in the program's context (the lists need none).</summary>
-        public OrderEntryControl(App.Charting.AppContext app, VisualTradingChartTool owner)
+        public OrderEntryControl(Charting.AppContext app, VisualTradingChartTool owner)
         {
             this.owner = owner;
         }
 
         /// <summary>The back tester attaches its context after creating the source: nothing to keep.</summary>
-        public virtual void AttachContext(App.Charting.AppContext app)
+        public virtual void AttachContext(Charting.AppContext app)
         {
         }
 
@@ -134,7 +128,7 @@ namespace Charting
         public virtual bool IsReady => Instrument != null && Account != null && Account.DataCache != null;
 
         /// <summary>Nothing to set up: the lists are read from the cache on each call.</summary>
-        public void ApplyDefaultSettings(AppHost.AppContext app)
+        public void ApplyDefaultSettings(Charting.AppContext app)
         {
         }
 

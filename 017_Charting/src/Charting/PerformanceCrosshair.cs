@@ -97,7 +97,7 @@ namespace Charting {
             string time = this.FormatLabel(3, this.Series.GetValue(index, 3));
             string s1 = this.FormatLabel(1, value);
             // The lots suffix follows the global settings at draw time, not the series data.
-            string s2 = volume.ToString() + (AppHost.AppContext.Instance.GetSettings().IsQuantityInLots ? " lots" : "");
+            string s2 = volume.ToString() + (Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? " lots" : "");
             float slabelSize = gr.MeasureString(this.ReturnLabel, this.LabelFont).Width;
             // Column 4, when present, holds symbols separated by ';'. An empty result leaves the
             // list empty.

@@ -14,7 +14,7 @@ namespace Charting
     public class ToolsLayer : ChartToolManager
     {
         #region Constructor
-        public ToolsLayer(long chartID, int windowNumber, AdvancedChartControl chart, AppHost.AppContext fApp) : base(chartID, windowNumber, chart, fApp, null)
+        public ToolsLayer(long chartID, int windowNumber, AdvancedChartControl chart, Charting.AppContext fApp) : base(chartID, windowNumber, chart, fApp, null)
         {
             UseScreenOfPoints = true;
         }

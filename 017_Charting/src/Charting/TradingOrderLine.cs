@@ -245,7 +245,7 @@ namespace Charting
                 {
                     // FX accounts already count quantity in units; other accounts count lots, so
                     // it is multiplied by the lot size.
-                    var isFXOrder = AppHost.AppContext.Instance.GetSettings().IsQuantityInLots;
+                    var isFXOrder = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
                     var quantity = isFXOrder
                         ? m_Order.GetQuantity()
                         : m_Order.GetQuantity() * m_Order.GetInstrument().LotSize;

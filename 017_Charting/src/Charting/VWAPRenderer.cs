@@ -133,7 +133,7 @@ namespace Charting
         public VwapRenderer(AdvancedChartControl chart, Action toogleVWAPPlate)
         {
             showLines = true;
-            timeZone = AppHost.AppContext.Instance.GetSettings().GetTimeZone();
+            timeZone = Charting.AppContext.Instance.GetSettings().GetTimeZone();
             this.chart = chart;
             toggleVwapPlate = toogleVWAPPlate;
             lines = new List<VwapLineRenderer>();
@@ -329,7 +329,7 @@ namespace Charting
 
         public void RefreshTimeZone()
         {
-            TimeZoneInfo current = AppHost.AppContext.Instance.GetSettings().GetTimeZone();
+            TimeZoneInfo current = Charting.AppContext.Instance.GetSettings().GetTimeZone();
             if (timeZone != current)
             {
                 timeZone = current;

@@ -308,7 +308,7 @@ namespace Charting
         /// Order lines start with dash style index 4 and position lines with index 0. The index
         /// fields are kept in step with the pens so the property grid shows the right style.
         /// </summary>
-        public VisualTradingChartTool(ChartStyles.ChartPanelContext advancedChartPanelContext, AdvancedChartControl chart, AppHost.AppContext fApp, ChartWindow instanceWindow, ToolPlacementHandler newToolRenderer) :
+        public VisualTradingChartTool(ChartStyles.ChartPanelContext advancedChartPanelContext, AdvancedChartControl chart, Charting.AppContext fApp, ChartWindow instanceWindow, ToolPlacementHandler newToolRenderer) :
             base(-1, 0, chart, fApp, newToolRenderer)
         {
             _toolsGroups = new Hashtable();

@@ -120,7 +120,7 @@ namespace Charting
 			if (hoveredDot != null)
 			{
 				this.tooltipRectangle = hoveredRectangle;
-				DateTime dateTime = Utils.minLocal(hoveredDot.LastTradeTime.Ticks, UserSession.Current.DCache, AppHost.AppContext.Instance.GetSettings().GetTimeZone(), AppHost.AppContext.Instance.GetSettings().GetDaylightSaving());
+				DateTime dateTime = Utils.minLocal(hoveredDot.LastTradeTime.Ticks, UserSession.Current.DCache, Charting.AppContext.Instance.GetSettings().GetTimeZone(), Charting.AppContext.Instance.GetSettings().GetDaylightSaving());
 				this.tooltipText = string.Format("{0}{1}{2} {3}@{4}", new object[]
 				{
 					dateTime,

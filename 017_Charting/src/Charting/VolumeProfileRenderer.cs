@@ -118,7 +118,7 @@ namespace Charting
 				{
 					return customStartDate;
 				}
-				DateTime now = AppHost.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, UserSession.Current.DCache);
+				DateTime now = Charting.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, UserSession.Current.DCache);
 				DateTime start = startDate;
 				switch (calculatingPeriod)
 				{
@@ -165,7 +165,7 @@ namespace Charting
 				case ChartStyles.DateTimePeriodType.CustomRange:
 					return startDate;
 				}
-				return AppHost.AppContext.Instance.GetSettings().ToServerTime(start, UserSession.Current.DCache, false);
+				return Charting.AppContext.Instance.GetSettings().ToServerTime(start, UserSession.Current.DCache, false);
 			}
 			set
 			{
@@ -185,7 +185,7 @@ namespace Charting
 				{
 					return customEndDate;
 				}
-				DateTime now = AppHost.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, UserSession.Current.DCache);
+				DateTime now = Charting.AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, UserSession.Current.DCache);
 				DateTime endOfDay = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
 				DateTime dateTime = endDate;
 				switch (calculatingPeriod)
@@ -225,7 +225,7 @@ namespace Charting
 				case ChartStyles.DateTimePeriodType.CustomRange:
 					return endDate;
 				}
-				return AppHost.AppContext.Instance.GetSettings().ToServerTime(dateTime, UserSession.Current.DCache, false);
+				return Charting.AppContext.Instance.GetSettings().ToServerTime(dateTime, UserSession.Current.DCache, false);
 			}
 			set
 			{
@@ -413,8 +413,8 @@ namespace Charting
 				}
 				// Bar times are converted to server time to compare them with StartDate and
 				// EndDate.
-				DateTime firstTime = AppHost.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.First().Time), UserSession.Current.DCache, false);
-				DateTime lastTime = AppHost.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.Last().Time), UserSession.Current.DCache, false);
+				DateTime firstTime = Charting.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.First().Time), UserSession.Current.DCache, false);
+				DateTime lastTime = Charting.AppContext.Instance.GetSettings().ToServerTime(new DateTime(bars.Last().Time), UserSession.Current.DCache, false);
 				return StartDate > lastTime || EndDate < firstTime;
 			}
 		}
@@ -716,7 +716,7 @@ namespace Charting
 					// skipped ones. For example, a sum of 90 over 3 levels shows 30.
 					total /= (double)prices.Count();
 				}
-				string text = "Total: " + AccountMetrics.FormatMoney(instrument, total, AppHost.AppContext.Instance.GetSettings().GetCurrencyCode(), global::com.TalnoNor.Trading.cache.ProductType.General);
+				string text = "Total: " + AccountMetrics.FormatMoney(instrument, total, Charting.AppContext.Instance.GetSettings().GetCurrencyCode(), global::com.TalnoNor.Trading.cache.ProductType.General);
 				// The text lines up with the last bar that was handled, and sits 1 px below the
 				// lowest label position.
 				int textX = (int)barRect.Left;

@@ -421,7 +421,7 @@ namespace Charting
                 DateTime dateOfCurrentValue = new DateTime(par.Chart.CurrentSeries.GetTimeExact(tooltipContainer.LastBar, 0), DateTimeKind.Utc);
                 // Year 1 means the time lookup gave no date, so a dash is shown instead.
                 // The bar's time as the chart captions a bar for its period (client time zone).
-                string dateText = (dateOfCurrentValue.Year > 1) ? Charting3.PeriodHelper.FormatDateByPeriod(dateOfCurrentValue, par.Chart.CurrentTimeFrame.Period, AppHost.AppContext.Instance.GetSession(), UserSession.Current.DCache) : "-";
+                string dateText = (dateOfCurrentValue.Year > 1) ? Charting3.PeriodHelper.FormatDateByPeriod(dateOfCurrentValue, par.Chart.CurrentTimeFrame.Period, Charting.AppContext.Instance.GetSession(), UserSession.Current.DCache) : "-";
                 gr.DrawString(dateText, timelineFont, tooltipTextBrush, infoItemBounds, formatStr);
             }
         }
@@ -643,7 +643,7 @@ namespace Charting
                     // Aligns the start day to a multiple of stepVal counted from the 1st of the
                     // month: with stepVal 3 and day 8 the remainder is 1, so bins start on day 7.
                     remainder = (start.Day - 1) % stepVal;
-                    start = AppHost.AppContext.Instance.GetSettings().ToLocalTime(
+                    start = Charting.AppContext.Instance.GetSettings().ToLocalTime(
                         new DateTime(start.Year, start.Month, start.Day - remainder),
                         UserSession.Current.DCache);
                     // Period lengths are in .NET ticks of 100 ns: 864000000000 ticks is one day,
@@ -667,7 +667,7 @@ namespace Charting
                 case TimePeriods.Week:
                     // Moves back to Monday of the current week, since DayOfWeek counts Sunday as
                     // 0. On a Sunday this gives the following Monday, because -0 + 1 is +1.
-                    start = AppHost.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(start.Year, start.Month, start.Day).AddDays(-(int)start.DayOfWeek + 1),
+                    start = Charting.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(start.Year, start.Month, start.Day).AddDays(-(int)start.DayOfWeek + 1),
                         UserSession.Current.DCache);
                     // One week is 6048000000000 ticks, which is 7 times the day period.
                     period = 6048000000000;

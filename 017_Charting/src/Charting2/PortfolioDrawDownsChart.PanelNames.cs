@@ -14,11 +14,6 @@ namespace Charting2
     /// </summary>
     public partial class PortfolioDrawDownsChart
     {
-        public PortfolioDrawDownsChart(Core2.AppContext app)
-            : this((AppHost.AppContext)AppHost.AppContext.Instance)
-        {
-        }
-
         public void SetDrawDownsSeries(List<App.PortfolioDrawDowns.BalanceSeriesResult> series)
         {
             SetBalanceSeries((series ?? new List<App.PortfolioDrawDowns.BalanceSeriesResult>())

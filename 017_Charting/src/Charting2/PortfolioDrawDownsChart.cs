@@ -36,7 +36,7 @@ namespace Charting2
         /// Конструктор
         /// </summary>
         /// <param name="app">Приложение</param>
-        public PortfolioDrawDownsChart(AppHost.AppContext app) :
+        public PortfolioDrawDownsChart(Charting.AppContext app) :
 			base(null, app)
 		{
 			// The three keys name the separator group, style and colour properties that this

@@ -1,4 +1,3 @@
-using hv;
 
 namespace AccountCache {
     internal static class FeatureFlags {

@@ -2,7 +2,6 @@ using Trading.Orders;
 using com.TalnoNor.Trading.cache;
 using ap;
 using System.Collections.Generic;
-using hv;
 using TradingAccount = OrderTypes.CurrencyAccount;
 
 namespace Accounts {

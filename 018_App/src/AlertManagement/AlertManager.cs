@@ -16,7 +16,6 @@ using ae;
 using ap;
 using fm;
 using gi;
-using hv;
 using Trading.Orders;
 using AlertSettings;
 using Utilities;

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Xml;
 using TradeHistory;
 
@@ -9,17 +8,13 @@ namespace Charting
 	/// The application context the whole program reaches its state through: the logged-in user's
 	/// session (UserSession: the data manager, the active data cache, the function rights), the
 	/// user's session settings (SessionSettings) and the program's settings document
-	/// (SettingsXmlStore). The callers name it under several namespaces (hv, Core2, AppContext2,
-	/// Session, RssManagement ...); those classes derive from this one in a single line, and the one
-	/// instance is of the last of them (Trading.Core.AppContext), which the accessors return, so that
-	/// it is accepted wherever any of the names is expected (panels take it as their constructor's
-	/// "app"). The session settings are made the same way (the last: Session.SessionSettings).
+	/// (SettingsXmlStore). Panels take it as their constructor's "app".
 	/// </summary>
-	public class AppContext
+	public partial class AppContext
 	{
-		private static global::Trading.Core.AppContext instance;
+		private static AppContext instance;
 
-		private static global::Session.SessionSettings settings;
+		private static SessionSettings settings;
 
 		private static readonly object creationLock = new object();
 
@@ -29,7 +24,7 @@ namespace Charting
 
 		#region the instance
 
-		public static global::Trading.Core.AppContext Instance
+		public static AppContext Instance
 		{
 			get
 			{
@@ -39,46 +34,12 @@ namespace Charting
 					{
 						if (AppContext.instance == null)
 						{
-							AppContext.instance = AppContext.CreateLast<global::Trading.Core.AppContext>();
+							AppContext.instance = new AppContext();
 						}
 					}
 				}
 				return AppContext.instance;
 			}
-		}
-
-		/// <summary>
-		/// An instance of the last class of the line that derives from T (T itself when none does).
-		/// The classes are the names the callers reach the context by; they add nothing, so the last
-		/// one can stand for all.
-		/// </summary>
-		internal static T CreateLast<T>() where T : class
-		{
-			Type[] types;
-			try
-			{
-				types = typeof(T).Assembly.GetTypes();
-			}
-			catch (ReflectionTypeLoadException e)
-			{
-				types = e.Types;
-			}
-			Type last = typeof(T);
-			bool found = true;
-			while (found)
-			{
-				found = false;
-				foreach (Type type in types)
-				{
-					if (type != null && type.BaseType == last)
-					{
-						last = type;
-						found = true;
-						break;
-					}
-				}
-			}
-			return (T)Activator.CreateInstance(last, true);
 		}
 
 		#endregion
@@ -135,7 +96,7 @@ namespace Charting
 		/// </summary>
 		public ClientSettings GetSession() { return TradeApplication.Instance?.Session; }
 
-		public global::Session.SessionSettings GetSettings()
+		public SessionSettings GetSettings()
 		{
 			if (AppContext.settings == null)
 			{
@@ -143,7 +104,7 @@ namespace Charting
 				{
 					if (AppContext.settings == null)
 					{
-						AppContext.settings = (global::Session.SessionSettings)AppContext.CreateLast<TradeHistory.SessionSettings>();
+						AppContext.settings = new SessionSettings();
 					}
 				}
 			}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml;
 using LorbeVik.Cache.Instruments;
 using OrderTypes;
-using AppContext = Charting.AppContext;
 
 namespace Connections {
     /// <summary>

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using App.Alerts;
 using Charting;
 using LorbeVik.Cache.Routes;
-using AppContext = Charting.AppContext;
 
 namespace Connections
 {

@@ -16,7 +16,6 @@ using Charting3;
 using Dialogs;
 using TradeHistory;
 using Utils = com.TalnoNor.Trading.util.Utils;
-using AppContext = Charting.AppContext;
 
 namespace Connections {
     using Rules = com.TalnoNor.Trading.cache.Rules;

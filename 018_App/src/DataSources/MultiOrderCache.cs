@@ -1,5 +1,4 @@
 using Trading.Orders;
-using hv;
 using System.Collections;
 using System.Collections.Generic;
 using com.TalnoNor.Trading.cache;

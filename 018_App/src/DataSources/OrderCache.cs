@@ -2,7 +2,6 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using Trading.Orders;
-using hv;
 using ap;
 using TradeHistory;
 using System.Collections;

@@ -3,7 +3,6 @@
 using System;
 using bq;
 using Trading.Orders;
-using hv;
 
 #endregion
 

@@ -6,7 +6,6 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using Trading.Orders;
 using fz;
-using hv;
 using bq;
 using Charting;
 using OrderProperty = ChartStyles.PropertyItem;

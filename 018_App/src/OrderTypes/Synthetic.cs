@@ -5,7 +5,6 @@ using System.Xml;
 using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading.cache;
 using Charting3;
-using AppContext = Charting.AppContext;
 using InstrumentLookup = Trading.Orders.CachedInstrument;
 
 namespace OrderTypes

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using LorbeVik.Cache.Routes;
-using hv;
 using TradeHistory;
 using com.TalnoNor.Trading.cache;
 

@@ -5,7 +5,6 @@ using LorbeVik.Cache.Routes;
 using ap;
 using App.Trading.MultiInstruments;
 using System.Collections.Concurrent;
-using hv;
 using App.Alerts;
 using TradeHistory;
 

@@ -16,7 +16,7 @@ namespace TradeHistory
 
 		private bool volumeInMillions;
 
-		protected SessionSettings()
+		internal SessionSettings()
 		{
 		}
 

@@ -13,7 +13,6 @@ using com.TalnoNor.Trading.commons;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using hr;
-using hv;
 using ib;
 using Trading.Orders;
 using chm = App.Alerts.ReportMessage;

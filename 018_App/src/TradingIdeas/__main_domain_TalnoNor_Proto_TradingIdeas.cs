@@ -98,7 +98,7 @@ namespace TradingIdeas
             // size of 10 give 20.
             string confirmation = com.TalnoNor.Trading.util.Utils.CreateConfirmation(signal.VolumeType, signal.Side,
                                                                     (signal.QuantityMultiplier.HasValue ? signal.QuantityMultiplier.Value : 1.0) *
-                                                                    (hv.AppContext.Instance.GetSettings().IsQuantityInLots ? 1 : signal.Instrument.LotSize),
+                                                                    (Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? 1 : signal.Instrument.LotSize),
                                                                     signal.TimeInForce, priceText, // цена
                                                                     priceText, // трейлинг стоп
                                                                     account != null

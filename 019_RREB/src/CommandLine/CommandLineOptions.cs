@@ -43,11 +43,11 @@ namespace CommandLine
             {
                 // StartupFilePath is set only when the file exists. Otherwise it is cleared, so it
                 // never points at a missing file.
-                AppCore.ApplicationContext.StartupWorkspaceFile = argValue;
+                Charting.AppContext.StartupWorkspaceFile = argValue;
             }
             else
             {
-                AppCore.ApplicationContext.StartupWorkspaceFile = null;
+                Charting.AppContext.StartupWorkspaceFile = null;
             }
         }
     }

@@ -142,7 +142,7 @@ namespace Instances
                 mainForm.Activate();
                 new CommandLine.CommandLineOptions().ParseArgs(args);
                 TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
-                if (workspaces.IsInitialized && !string.IsNullOrEmpty(AppCore.ApplicationContext.StartupWorkspaceFile))
+                if (workspaces.IsInitialized && !string.IsNullOrEmpty(Charting.AppContext.StartupWorkspaceFile))
                 {
                     workspaces.RestoreWorkspaces();
                     workspaces.ActiveWorkspace.PopulateAllPanels(null);

@@ -22,7 +22,7 @@ namespace App.Alerts
             get
             {
                 if (controller == null)
-                    controller = new AccountPerformance.SavedOrderController(TerminalCore.ApplicationContext.Instance) { AllowCreate = true };
+                    controller = new AccountPerformance.SavedOrderController(global::Charting.AppContext.Instance) { AllowCreate = true };
                 return controller;
             }
         }

@@ -25,7 +25,6 @@ using Resources;
 using AlertStorage;
 using AccountsModel;
 using ApplicationHost = Charting.UserSession;
-using AppContext = Core2.AppContext;
 using static com.TalnoNor.Trading.util.Utils;
 using InfoLabel2 = InfoLabels.ValueLabel;
 using PropertyBag = AlertSettings.AlertSettingsBase;

@@ -43,7 +43,7 @@ namespace App.Alerts
             {
                 // UiHelper reads the terminal's session settings (a derived kind); another kind is passed as null,
                 // which UiHelper replaces by the terminal's current session settings.
-                ControlLayout.UiHelper.ApplyNumericSettings(numeric, instrument, settings as global::Session.SessionSettings, account);
+                ControlLayout.UiHelper.ApplyNumericSettings(numeric, instrument, settings as global::TradeHistory.SessionSettings, account);
             }
         }
     }

@@ -38,7 +38,7 @@ namespace App.Alerts
     {
         private IContainer components;
         private AdvancedButton addAlertButton;
-        public static readonly SavedOrderController defaultOrderDialog = new SavedOrderController(TerminalCore.ApplicationContext.Instance) { AllowCreate = true, ReadOnlyMode = true, LocalizationKey = "panel.newOrderEntry.placeOrderButtonDialogMode" };
+        public static readonly SavedOrderController defaultOrderDialog = new SavedOrderController(global::Charting.AppContext.Instance) { AllowCreate = true, ReadOnlyMode = true, LocalizationKey = "panel.newOrderEntry.placeOrderButtonDialogMode" };
         static AlertsManagerScreen instance;
         static bool subscribed = false;
 
@@ -319,7 +319,7 @@ namespace App.Alerts
                 return;
             }
 
-            InstrumentAlertRow trigger = new InstrumentAlertRow(alert, TerminalCore.ApplicationContext.Instance.GetSettings());
+            InstrumentAlertRow trigger = new InstrumentAlertRow(alert, global::Charting.AppContext.Instance.GetSettings());
             GridRow row = quickTable.GetOrCreateRow(trigger);
             UpdateRowImages(row);
             quickTable.RequestRepaint();

@@ -45,7 +45,7 @@ namespace App.AutoTrading
 	// trade manager that keeps the session's strategies, the trading system list's row, and the builder's panels
 	// the list embeds for the selected strategy (the positions and orders panels over one strategy).
 	using BasePanel = App.Panels.ApplicationPanelBase;
-	using ShellContext = Core2.AppContext;
+	using ShellContext = global::Charting.AppContext;
 	using Strategy = Indicators.CustomColumnFactory;
 	using TradingManager = TradeHistory.TradingDataManager;
 	using AutoTradeItem = App.Panels.AutoTradingItem;

@@ -56,7 +56,7 @@ namespace App.Binding
     /// <summary>The category list's grouping under the name the settings form asks the application context for it (a new one a build).</summary>
     internal static class GroupingStrategyAccess
     {
-        public static GroupingStrategy GetGroupingStrategy(this global::Trading.Core.AppContext context)
+        public static GroupingStrategy GetGroupingStrategy(this global::Charting.AppContext context)
         {
             return new GroupingStrategy();
         }

@@ -105,7 +105,7 @@ namespace App.Binding
 					AdvancedDateTimePicker obj = (AdvancedDateTimePicker)control;
 					// The saved value holds the tick count as a double and is cast back to ticks.
 					DateTime dateTime = new DateTime((long)(double)prop.Value);
-					var timeService = global::TerminalCore.ApplicationContext.Instance.GetSettings();
+					var timeService = global::Charting.AppContext.Instance.GetSettings();
 					obj.Value = timeService.ToLocalTime(dateTime, global::Charting.UserSession.Current.DCache);
 				}
 				catch (Exception ex4)

@@ -389,7 +389,7 @@ namespace App.Binding
 				}
 				else
 				{
-					((AdvancedDateTimePicker)control).Value = __nace610bb5dc23c8bbc321a66.ApplicationContext.Instance.GetSettings().ToLocalTime(new DateTime((long)((double)prop.Value)), global::Charting.UserSession.Current.DCache);
+					((AdvancedDateTimePicker)control).Value = global::Charting.AppContext.Instance.GetSettings().ToLocalTime(new DateTime((long)((double)prop.Value)), global::Charting.UserSession.Current.DCache);
 				}
 				control.Font = ThemeManager.GetInstance().GetFonts().GetControlFont();
 				((AdvancedDateTimePicker)control).ValueChanged += new EventHandler(HandleDateRangeChanged);

@@ -11,7 +11,6 @@ using LorbeVik.Cache.Instruments;
 using App.ConnectionSetup;
 using App.Grid;
 using App.Trading.Ui;
-using AppCore;
 using AppPaths;
 using Actions;
 using BrokerModels;

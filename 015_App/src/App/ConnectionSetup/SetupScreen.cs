@@ -94,7 +94,7 @@ namespace App.ConnectionSetup
             }
         }
 
-        public SetupScreen(ConnectionList connList, __nace610bb5dc23c8bbc321a66.ApplicationContext baseApp) : base(false)
+        public SetupScreen(ConnectionList connList, global::Charting.AppContext baseApp) : base(false)
 		{
             _connsToShow = new List<ClientConnection>();
             _conns = new List<ClientConnection>();

@@ -41,7 +41,7 @@ namespace App.DividendsCalendar
                     Row.Visible = value;
             }
         }
-        public DividendsRow(InstrumentsCache instrumentsCache, DividendsItem dividendsItem, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        public DividendsRow(InstrumentsCache instrumentsCache, DividendsItem dividendsItem, TradeHistory.SessionSettings sessionSettings) : base(sessionSettings)
         {
             // Ids count up from zero per process run and are never reused, even after a row is
             // disposed.

@@ -20,7 +20,7 @@ namespace App.HighLowList
         private readonly HighLowData highLow;
         private readonly GAIB fallbackInstrument;
 
-        public HighLowItem(HighLowData data, GAIB instrument, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        public HighLowItem(HighLowData data, GAIB instrument, TradeHistory.SessionSettings sessionSettings) : base(sessionSettings)
         {
             itemId = nextId;
             nextId++;

@@ -26,7 +26,7 @@ namespace App.LiveStreams
 	using com.TalnoNor.Trading.controls.AdvancedStyle;
 	using com.TalnoNor.Trading.util;
 
-	using AppContext = Core2.AppContext;
+	using AppContext = global::Charting.AppContext;
 	using Panel = AdvancedControls.AdvancedPanel;
 
 	internal partial class LiveStreamsPanel : SlidingPanel

@@ -504,7 +504,7 @@ namespace App.ModelCards {
             }
         }
 
-        public ModelsManagementPanel(Core2.AppContext app, bool satelite) : base(app, satelite)
+        public ModelsManagementPanel(global::Charting.AppContext app, bool satelite) : base(app, satelite)
         {
             cardsListControl = new CardsListControl<ModelCardControl, ModelInfo> { Dock = System.Windows.Forms.DockStyle.Fill };
 
@@ -685,7 +685,7 @@ namespace PortfolioManagement {
     /// </summary>
     internal class ModelDetailsPanel : System.Windows.Forms.Control, global::Charting.ILocalizable, Resources.IThemeable
     {
-        public ModelDetailsPanel(Core2.AppContext app, GroupAccount model)
+        public ModelDetailsPanel(Charting.AppContext app, GroupAccount model)
         {
             InitializeComponent();
             this.Dock = System.Windows.Forms.DockStyle.Fill;

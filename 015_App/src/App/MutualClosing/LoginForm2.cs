@@ -4,7 +4,7 @@ namespace App.MutualClosing {
     public class LoginForm2 : LoginScreen {
         protected override Point BackgroundImageOffsetPosition => new Point(-283, -70);
 
-        public LoginForm2(Core2.AppContext ba, global::Connections.ConnectionList connList) : base(ba, connList) { }
+        public LoginForm2(global::Charting.AppContext ba, global::Connections.ConnectionList connList) : base(ba, connList) { }
 
         public override void ThemeChanged() {
             base.ThemeChanged();

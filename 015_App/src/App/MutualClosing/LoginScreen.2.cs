@@ -45,7 +45,7 @@ public partial class LoginScreen
 	private AdvancedComboBox languageComboBox;
 	private Panel statusPanel;
 
-	private Core2.AppContext appContext;
+	private global::Charting.AppContext appContext;
 	private Queue<char> keyBuffer;
 	/// <summary>The theme's background picture of the screen (a derived screen sets its own).</summary>
 	protected string backgroundImageName;

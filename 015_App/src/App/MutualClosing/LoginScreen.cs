@@ -82,7 +82,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		isShown = false;
 	}
 
-	public LoginScreen(Core2.AppContext ba, ConnectList connList)
+	public LoginScreen(global::Charting.AppContext ba, ConnectList connList)
 		: base(connList)
 	{
 		keyBuffer = new Queue<char>();
@@ -159,9 +159,9 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		// On relogin the LoginForm2 variant is used with the same session and connections.
 		if (IsRelogin)
 		{
-			return new LoginForm2(Core2.AppContext.Instance, TradeHistory.TradeApplication.Instance.Connections);
+			return new LoginForm2(global::Charting.AppContext.Instance, TradeHistory.TradeApplication.Instance.Connections);
 		}
-		return new LoginScreen(Core2.AppContext.Instance, TradeHistory.TradeApplication.Instance.Connections);
+		return new LoginScreen(global::Charting.AppContext.Instance, TradeHistory.TradeApplication.Instance.Connections);
 	}
 
 	private void OnGuideClicked(object sender, EventArgs e)
@@ -1232,7 +1232,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	private void ShowConnectionsDialog(object sender, EventArgs e)
 	{
 		ClearError();
-		using App.ConnectionSetup.SetupScreen connectionsForm = new App.ConnectionSetup.SetupScreen(connections, (__nace610bb5dc23c8bbc321a66.ApplicationContext)Core2.AppContext.Instance);
+		using App.ConnectionSetup.SetupScreen connectionsForm = new App.ConnectionSetup.SetupScreen(connections, (global::Charting.AppContext)global::Charting.AppContext.Instance);
 		if (connectionsForm.ShowDialog() == DialogResult.OK)
 		{
 			// The connections list is rebuilt in comparer order from the dialog. Only the first

@@ -134,11 +134,11 @@ namespace App.MutualClosing
 						// 100 in units mode give 200 - 100 = 100.
 						if (((Position)element).GetSide() == 10000)
 						{
-							total += (decimal)(Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).Instrument.LotSize);
+							total += (decimal)(global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).Instrument.LotSize);
 						}
 						else
 						{
-							total -= (decimal)(Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).Instrument.LotSize);
+							total -= (decimal)(global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).Instrument.LotSize);
 						}
 					}
 				}
@@ -165,7 +165,7 @@ namespace App.MutualClosing
 					side = global::Charting.Localization2.Translate("general.trading.position.Sell");
 				}
 
-				if (Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+				if (global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
 				{
 					totalLabel.Text = string.Format("{0} {1}", side, Math.Abs(total));
 				}

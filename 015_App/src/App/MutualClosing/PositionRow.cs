@@ -78,7 +78,7 @@ namespace App.MutualClosing
         /// </summary>
         /// <param name="position">Position to be used</param>
         public PositionRow(IPosition position)
-            : base(Core2.AppContext.Instance.GetSettings())
+            : base(global::Charting.AppContext.Instance.GetSettings())
         {
             // Each new row takes the next counter value as its id, so the first row built gets "1"
             // and the next "2". Ids are never reused when rows are disposed.

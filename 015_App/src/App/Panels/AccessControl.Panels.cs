@@ -148,7 +148,7 @@ namespace App.Panels
                     }
                 }
             }
-            Core2.AppContext app = session as Core2.AppContext ?? Core2.AppContext.Instance;
+            global::Charting.AppContext app = session as global::Charting.AppContext ?? global::Charting.AppContext.Instance;
             ApplicationPanelBase panel = new global::ExternalComponentPanels.ExternalComponentPanel(app, content);
             TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.AddPanel(panel, show);
             if (populate)

@@ -9,7 +9,7 @@ namespace App.Panels
         /// settings and builds the data provider (InitializeDataProvider); the toolbar with the
         /// account selector is laid out by jbInit, as the instrument details panel does it.
         /// </summary>
-        public AccountDetailsPanel(Core2.AppContext app)
+        public AccountDetailsPanel(global::Charting.AppContext app)
             : base(app, app.GetSettings())
         {
             InitializeComponent();
@@ -20,7 +20,7 @@ namespace App.Panels
         /// The same panel with the settings the caller gives (the main window's account widget passes the session's
         /// GetSettings()) in place of app.GetSessionSettings().
         /// </summary>
-        public AccountDetailsPanel(Core2.AppContext app, global::Session.SessionSettings settings)
+        public AccountDetailsPanel(global::Charting.AppContext app, global::TradeHistory.SessionSettings settings)
             : base(app, settings)
         {
             InitializeComponent();

@@ -27,7 +27,6 @@ using Resources;
 using RssManagement;
 using Screens;
 using ApplicationHost = Charting.UserSession;
-using AppContext = Core2.AppContext;
 
 namespace App.Panels
 {

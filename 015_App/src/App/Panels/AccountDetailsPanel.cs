@@ -28,7 +28,6 @@ using Resources;
 using RssManagement;
 using Screens;
 using ApplicationHost = Charting.UserSession;
-using AppContext = Core2.AppContext;
 using IValueProvider = OrderEntry2.AccountDetailsProvider;
 using ComboBoxHelper = Bindings2.ComboBoxHelper;
 using ThemeImageScale = App.Runtime.ScaleMode;

@@ -18,7 +18,7 @@ namespace App.Panels
     public partial class AccountOperationPanel : ApplicationPanelBase
     {
         #region Constructors
-        public AccountOperationPanel(Core2.AppContext FApp) : base(Core2.AppContext.Instance)
+        public AccountOperationPanel(global::Charting.AppContext FApp) : base(global::Charting.AppContext.Instance)
         {
             Core = FApp;
 

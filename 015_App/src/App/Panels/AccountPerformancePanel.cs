@@ -60,7 +60,7 @@ namespace App.Panels
         private int TimeSecond;
         private System.ComponentModel.IContainer components;
         /// <summary>The application context the panel was made with (the ctor sets it; the account data is read through it).</summary>
-        protected Core2.AppContext Application { get; set; }
+        protected global::Charting.AppContext Application { get; set; }
 
         /// <summary>The panel's content area (the control panel the performance view is added to); derived panels put their own view there.</summary>
         protected AdvancedControlPanel contentPanel => mainPanel;
@@ -126,7 +126,7 @@ namespace App.Panels
         /// <summary>
         /// Конструктор
         /// </summary>
-        public AccountPerformancePanel(Core2.AppContext app)
+        public AccountPerformancePanel(global::Charting.AppContext app)
         {
             // Компоненты
             InitializeComponent2();
@@ -638,7 +638,7 @@ namespace App.Panels
         {
             // Converts the report time to local time through the session settings. It runs on the
             // export worker thread.
-            return Core2.AppContext.Instance.GetSettings().ToLocalTime(time, global::Charting.UserSession.Current.DCache).ToString();
+            return global::Charting.AppContext.Instance.GetSettings().ToLocalTime(time, global::Charting.UserSession.Current.DCache).ToString();
         }
 
         private static string FormatValue(double value)

@@ -138,7 +138,7 @@ namespace App.Panels
                     // The dialog works in display time, but the chart works in data time, so the
                     // value is converted before setLastDate; the label below still shows the
                     // display value.
-                    var selDate = Core2.AppContext.Instance.GetSettings().ToServerTime(date.Value, global::Charting.UserSession.Current.DCache, false);
+                    var selDate = global::Charting.AppContext.Instance.GetSettings().ToServerTime(date.Value, global::Charting.UserSession.Current.DCache, false);
                     chartControl.SelectedTimeFrameInfo.setLastDate(selDate);
                     _timeframeComboBox.Text = date.Value.ToShortDateString() + (datepicker ? (" " + date.Value.ToString("HH:mm")) : "");
                     // Updates are switched off here, just as RefreshContent leaves them off at its

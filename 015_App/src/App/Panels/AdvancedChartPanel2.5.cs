@@ -316,7 +316,7 @@ namespace App.Panels
 					var defQty = tradingSettings.DefaultQuantity;
 					// Default quantity is kept in units; when quantities are not shown in lots it
 					// is divided by LotSize. For example, 1000 with a lot size of 100 gives 10.
-					if ((!Core2.AppContext.Instance.GetSettings().IsQuantityInLots) && (Instrument!=null))
+					if ((!global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots) && (Instrument!=null))
 						defQty = tradingSettings.DefaultQuantity / (decimal)Instrument.LotSize;
 					placeOrderParams.SetQuantity((double)defQty);
 				}
@@ -365,7 +365,7 @@ namespace App.Panels
 				// built only when none exists or its OrderEntry is gone.
 				if (orderEntryForm==null || orderEntryForm.OrderEntryControl==null)
 				{
-					orderEntryForm = new AdvancedOrderEntryPanel(Core2.AppContext.Instance, null, false, false);
+					orderEntryForm = new AdvancedOrderEntryPanel(global::Charting.AppContext.Instance, null, false, false);
 					if (!orderEntryForm.HasSavedSettings)
 						orderEntryForm.SaveDeafaultSettings(true);
 					orderEntryForm.StartPosition = FormStartPosition.CenterScreen;

@@ -276,7 +276,7 @@ namespace App.Panels
 						// mode the raw quantity is used as it is; otherwise it is multiplied by
 						// the instrument lot size. Example: a quantity of 2 with a lot size of 100
 						// shows as 200.
-						var lotSize = Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? ((InstrumentOrderBase)order).GetQuantity() : ((InstrumentOrderBase)order).GetQuantity() * ((InstrumentOrderBase)order).GetInstrument().LotSize;
+						var lotSize = global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? ((InstrumentOrderBase)order).GetQuantity() : ((InstrumentOrderBase)order).GetQuantity() * ((InstrumentOrderBase)order).GetInstrument().LotSize;
 						editFastOrderBarPanel.Value = (decimal)lotSize;
 
 						// Adding the editor again each time is harmless: a control that is already

@@ -406,7 +406,7 @@ namespace App.Panels
 				decimal quantity = inlineQuantityEditor.GetEnteredQuantity();
 				// When quantities are not entered in lots, units are turned into lots. For
 				// example, 500 entered with a LotSize of 100 gives 5.
-				quantity = (Core2.AppContext.Instance.GetSettings().IsQuantityInLots ? quantity : (quantity / (decimal)((OrderBase)order).GetInstrument().LotSize));
+				quantity = (global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? quantity : (quantity / (decimal)((OrderBase)order).GetInstrument().LotSize));
 				request.SetQuantity((double)quantity);
 				// Both the quantity and the initial quantity are set to the new value.
 				request.SetInitialQuantity((double)quantity);

@@ -32,7 +32,7 @@ namespace App.Panels
                 get
                 {
                     decimal lots = (decimal)entry.Quantity;
-                    bool inLots = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
+                    bool inLots = global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
                     return inLots || instrument == null ? lots : lots * (decimal)instrument.LotSize;
                 }
             }

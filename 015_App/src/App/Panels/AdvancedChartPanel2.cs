@@ -317,7 +317,7 @@ namespace App.Panels
             };
         }
 
-        public AdvancedChartPanel2(Core2.AppContext app, bool isSatelite, PanelKind usingContext = PanelKind.Default) : base(app, isSatelite)
+        public AdvancedChartPanel2(Charting.AppContext app, bool isSatelite, PanelKind usingContext = PanelKind.Default) : base(app, isSatelite)
         {
             splitterPosition = 250;
             minimumChartSize = new System.Drawing.Size(200, 200);

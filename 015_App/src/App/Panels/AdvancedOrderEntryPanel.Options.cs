@@ -7,7 +7,7 @@ namespace App.Panels
     /// </summary>
     public partial class AdvancedOrderEntryPanel
     {
-        public AdvancedOrderEntryPanel(Core2.AppContext app, ApplicationPanelBase baseCompositPanel, bool hideOrderMessages, bool autoSyncCaptionWithSymbol,
+        public AdvancedOrderEntryPanel(global::Charting.AppContext app, ApplicationPanelBase baseCompositPanel, bool hideOrderMessages, bool autoSyncCaptionWithSymbol,
             bool satelite = false, bool useDefaultSymbolLookupSelection = true)
             : this(app, baseCompositPanel, satelite, useDefaultSymbolLookupSelection)
         {

@@ -52,7 +52,7 @@ namespace App.Panels
         /// <param name="baseCompositPanel"></param>
         /// <param name="satelite"></param>
         /// <param name="useDefaultSymbolLookupSelection">Enables selecting the default symbol.</param>
-        public AdvancedOrderEntryPanel(Core2.AppContext app, ApplicationPanelBase baseCompositPanel, bool satelite,
+        public AdvancedOrderEntryPanel(global::Charting.AppContext app, ApplicationPanelBase baseCompositPanel, bool satelite,
             bool useDefaultSymbolLookupSelection = true) : base(app, satelite)
         {
             parentCompositePanel = baseCompositPanel;
@@ -123,7 +123,7 @@ namespace App.Panels
 
         #region Control Variables
 
-        private Core2.AppContext appContext;
+        private global::Charting.AppContext appContext;
         private OrderEntry.AdvancedOrderEntry advancedOE;
 
         public override System.Windows.Forms.Control EntryControl

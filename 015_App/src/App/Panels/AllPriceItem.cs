@@ -21,7 +21,7 @@ namespace App.Panels
         /// <summary>
         /// Takes info as given; a null info makes getValue fail for every column except 0.
         /// </summary>
-        public AllPriceItem(double price, PriceLevelInfo info) : base(Core2.AppContext.Instance.GetSettings())
+        public AllPriceItem(double price, PriceLevelInfo info) : base(global::Charting.AppContext.Instance.GetSettings())
         {
             this.price = price;
             this.info = info;

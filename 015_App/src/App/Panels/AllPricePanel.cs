@@ -343,7 +343,7 @@ namespace App.Panels
             AddPriceRow(price, info);
         }
 
-        public AllPricePanel(Core2.AppContext app, AllPrice_Model settings) : base(app)
+        public AllPricePanel(global::Charting.AppContext app, AllPrice_Model settings) : base(app)
         {
             this.linkEnabled = false;
             this.toolBarVisible = true;

@@ -32,7 +32,7 @@ namespace App.Panels
         /// </summary>
         /// <param name="app">The app.</param>
         /// <param name="satelite">if set to <c>true</c> [satelite].</param>
-        public ApplicationPanelBase(Core2.AppContext app, bool satelite)
+        public ApplicationPanelBase(global::Charting.AppContext app, bool satelite)
 		{
             // Field defaults are assigned before InitializeComponentLayout and InitializeStyle,
             // because InitializeStyle reads useCompactPadding and showHeaderFlag through

@@ -438,10 +438,10 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
 
             // Candidates are tried in a fixed order: builder window, this panel, the parent grid
             // panel, the dock's active panel, the dock's default panel, and finally the main form.
-            if ((RssManagement.AppContext.MainWindow != null) &&
+            if ((global::Charting.AppContext.MainWindow != null) &&
                 BuilderManager.Instance.IsBuilderPanelName(this.ToString()))
             {
-                control = RssManagement.AppContext.MainWindow.ActiveControl;
+                control = global::Charting.AppContext.MainWindow.ActiveControl;
             }
             else if (IsLinkingEnabled)
             {

@@ -318,7 +318,7 @@ namespace App.Panels
         {
             this.destroyed = true;
 
-            if (this.IsLinkingEnabled && RssManagement.AppContext.MainWindow != null && Screens.MainFormBase.registeredItems.Contains(this))
+            if (this.IsLinkingEnabled && global::Charting.AppContext.MainWindow != null && Screens.MainFormBase.registeredItems.Contains(this))
             {
                 Screens.MainFormBase.registeredItems.Remove(this);
             }
@@ -717,7 +717,7 @@ namespace App.Panels
         {
         }
 
-        public Core2.AppContext Core
+        public global::Charting.AppContext Core
         {
             get => application;
             set => this.application = value;

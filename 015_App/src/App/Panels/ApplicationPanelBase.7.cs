@@ -91,7 +91,7 @@ namespace App.Panels {
     }
   }
 
-  public CurrencyExposurePanel(Core2.AppContext app)
+  public CurrencyExposurePanel(global::Charting.AppContext app)
       : base(app)
     {
       aggregateByCurrency = true;

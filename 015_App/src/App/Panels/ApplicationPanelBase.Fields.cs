@@ -115,7 +115,7 @@ namespace App.Panels
         private Panel overlayPanel;
         private ArrayList legacyItems = new ArrayList();
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel infoLabel;
-        protected Core2.AppContext application;
+        protected global::Charting.AppContext application;
         private ChartMenuItem settingsMenuItem;
         private static ChartActionToolStrip activeMenu;
         protected FormActivation.PanelState statusKind;

@@ -140,7 +140,7 @@ namespace App.Panels
             }
         }
 
-        public AssetsPanel(Core2.AppContext application) : base(application)
+        public AssetsPanel(global::Charting.AppContext application) : base(application)
         {
             _acccountsToUpdateQueue = new BlockingCollection<Account>();
             _updateLock = new object();

@@ -187,12 +187,12 @@ namespace App.Panels
 				return;
 			}
 			DateTime now = DateTime.Now;
-			DateTime todayStart = Core2.AppContext.Instance.GetSettings().ToServerTime(new DateTime(now.Year, now.Month, now.Day, 0, 0, 0), global::Charting.UserSession.Current.DCache, false);
+			DateTime todayStart = global::Charting.AppContext.Instance.GetSettings().ToServerTime(new DateTime(now.Year, now.Month, now.Day, 0, 0, 0), global::Charting.UserSession.Current.DCache, false);
 			// Counts days from Monday; DayOfWeek Sunday is 0, so Sunday gives 6 and Wednesday
 			// gives 2.
 			int daysSinceMonday = ((now.DayOfWeek != 0) ? ((int)now.DayOfWeek - 1) : 6);
-			DateTime weekStart = Core2.AppContext.Instance.GetSettings().ToServerTime(now.AddDays(-daysSinceMonday).Date, global::Charting.UserSession.Current.DCache, false);
-			DateTime monthStart = Core2.AppContext.Instance.GetSettings().ToServerTime(new DateTime(now.Year, now.Month, 1, 0, 0, 0), global::Charting.UserSession.Current.DCache, false);
+			DateTime weekStart = global::Charting.AppContext.Instance.GetSettings().ToServerTime(now.AddDays(-daysSinceMonday).Date, global::Charting.UserSession.Current.DCache, false);
+			DateTime monthStart = global::Charting.AppContext.Instance.GetSettings().ToServerTime(new DateTime(now.Year, now.Month, 1, 0, 0, 0), global::Charting.UserSession.Current.DCache, false);
 			wvx.Sort(new Core2.__n1ccc234d23d94f38eff5d566());
 			double withdrawal = 0.0;
 			double deposit = 0.0;

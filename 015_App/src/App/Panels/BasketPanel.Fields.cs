@@ -4,6 +4,6 @@ namespace App.Panels
     public partial class BasketPanel
     {
         private QuickTableControls.QuickTable _tradeList2;
-        private Core2.AppContext _app;
+        private global::Charting.AppContext _app;
     }
 }

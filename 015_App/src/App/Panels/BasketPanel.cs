@@ -184,7 +184,7 @@ namespace App.Panels
         /// destroy(); they are removed by constructing new delegates over the same methods, which
         /// matches because delegate equality compares target and method.
         /// </summary>
-        public BasketPanel(Core2.AppContext app)
+        public BasketPanel(global::Charting.AppContext app)
             : base(app)
         {
             // Starts as true so Place All stays disabled until RecalculateTotal finds at least one
@@ -250,7 +250,7 @@ namespace App.Panels
             _searchBar.AddButtonClick += OnAddButtonClick;
             _searchBar.SelectedNameListChanged += LoadSelectedNameList;
             InitializeSearchControl(null, _searchBar);
-            _basketService = new AccountPerformance.SavedOrderController(TerminalCore.ApplicationContext.Instance);
+            _basketService = new AccountPerformance.SavedOrderController(global::Charting.AppContext.Instance);
             _basketService.ConnectionStateChanged += OnPlacingStateChanged;
             _basketService.ErrorReported += OnStatusMessage;
             _basketService.BeforeSubmit += OnPreparingParameters;
@@ -2125,13 +2125,13 @@ namespace App.Panels
                                         };
                                 if (order.GetInstrument() != null)
                                 {
-                                    var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
+                                    var calculateInSum = global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
                                     style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                     style.Increment = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                     var orderAccount = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetMinOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetMaxOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
-                                    if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+                                    if (!global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
                                     {
                                         instrumentLot *= (decimal) order.GetInstrument().LotSize;
                                         instrumentSize *= (decimal) order.GetInstrument().LotSize;
@@ -2337,7 +2337,7 @@ namespace App.Panels
                                     };
                             if (order.GetInstrument() != null)
                             {
-                                var calculateInSum = Core2.AppContext.Instance.GetSettings().IsQuantityInLots;
+                                var calculateInSum = global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
                                 style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
                                 style.Increment = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                 // The max-quantity limits run from 10% of the quantity, rounded up
@@ -2346,7 +2346,7 @@ namespace App.Panels
                                 // which is caught at the end of this method.
                                 var minQuantity = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / style.Increment) * style.Increment;
                                 var maxQuantity = (decimal) order.GetQuantity();
-                                if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+                                if (!global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
                                 {
                                     minQuantity *= (decimal) order.GetInstrument().LotSize;
                                     maxQuantity *= (decimal) order.GetInstrument().LotSize;
@@ -3369,7 +3369,7 @@ namespace App.Panels
                         var item = (BasketOrderItem) _tradeList2.SelectedRows[i];
                         if (item.Order != null)
                         {
-                            var clonedOrder = new BasketOrder2(item.Order.GetInstrument(), Core2.AppContext.Instance);
+                            var clonedOrder = new BasketOrder2(item.Order.GetInstrument(), global::Charting.AppContext.Instance);
                             item.Order.CopyTo(clonedOrder);
                             _copiedOrders.Add(clonedOrder);
                         }

@@ -40,7 +40,7 @@ namespace App.Panels
             }
         }
 
-        public BrowserPanel(Core2.AppContext app, bool isSatelite)
+        public BrowserPanel(global::Charting.AppContext app, bool isSatelite)
             : base(app, isSatelite)
         {
 

@@ -67,7 +67,7 @@ namespace App.Panels
 
             table = new QuickTable { Dock = DockStyle.Fill };
             // A row on no item only sets the table's columns up (as the mutual closing form does).
-            table.BindTable(new CloseAllPositionRow(null, Core2.AppContext.Instance.GetSettings(), true, orders), null);
+            table.BindTable(new CloseAllPositionRow(null, global::Charting.AppContext.Instance.GetSettings(), true, orders), null);
 
             Controls.Add(table);
             Controls.Add(buttonsPanel);
@@ -164,7 +164,7 @@ namespace App.Panels
                 {
                     continue;
                 }
-                var row = new CloseAllPositionRow(item, Core2.AppContext.Instance.GetSettings(), true, ordersMode);
+                var row = new CloseAllPositionRow(item, global::Charting.AppContext.Instance.GetSettings(), true, ordersMode);
                 shownRows.Add(new KeyValuePair<CloseAllPositionRow, PositionBase>(row, item));
                 table.GetOrCreateRow(row);
             }

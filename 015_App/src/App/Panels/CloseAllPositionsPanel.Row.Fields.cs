@@ -15,7 +15,7 @@ namespace App.Panels
             private OrderTypes.PositionBase item;
             /// <summary>The row's own listeners (the outer panel's field of that name is not reachable from the nested row).</summary>
             private List<IItemListener> listeners;
-            private Core2.SessionSettings rowSettings;
+            private TradeHistory.SessionSettings rowSettings;
             private bool isChecked;
             private bool isOrder;
         }

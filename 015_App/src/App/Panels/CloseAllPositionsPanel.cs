@@ -13,7 +13,7 @@ namespace App.Panels
         {
             // ReSharper disable once TooManyDependencies
             public CloseAllPositionRow(OrderTypes.PositionBase baseOrderPosition,
-                Core2.SessionSettings settings, bool active, bool inIsOrder)
+                TradeHistory.SessionSettings settings, bool active, bool inIsOrder)
                 : base(settings)
             {
                 // This first assignment is overwritten by the active argument below, so the

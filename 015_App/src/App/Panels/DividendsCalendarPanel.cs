@@ -22,7 +22,7 @@ namespace App.Panels
         private DividendsCalendarControl _dividendsCalendarControl;
         private IContainer components;
 
-        public DividendsCalendarPanel(Core2.AppContext app)
+        public DividendsCalendarPanel(global::Charting.AppContext app)
             : base(app)
         {
             InitializeComponent();

@@ -235,8 +235,8 @@ namespace App.Panels {
 		}
 		public virtual void ActivatePanel() {
 			try {
-				if (this is EditorsPanel && RssManagement.AppContext.MainWindow != null) {
-					RssManagement.AppContext.MainWindow.ActivateEditor((EditorsPanel)(object)this);
+				if (this is EditorsPanel && global::Charting.AppContext.MainWindow != null) {
+					global::Charting.AppContext.MainWindow.ActivateEditor((EditorsPanel)(object)this);
 				}
 			} catch {
 			}
@@ -596,7 +596,7 @@ namespace App.Panels {
 				HasHeader = true;
 			}
 			IsFloating = isFloating;
-			bool e = Utils.UseAlternateShell ? RssManagement.AppContext.MainWindow.IsShown : MainForm.Instance.IsShown;
+			bool e = Utils.UseAlternateShell ? global::Charting.AppContext.MainWindow.IsShown : MainForm.Instance.IsShown;
 			// The window stays hidden while the manager is hiding panels or while the main window
 			// is not shown.
 			Visible = (Application2.Instance.IsTrayMode || !e ? 0 : 1) != 0;
@@ -650,7 +650,7 @@ namespace App.Panels {
 		}
 		public ApplicationPanelBase() : this(null, false) {
 		}
-		public ApplicationPanelBase(Core2.AppContext app) : this(app, false) {
+		public ApplicationPanelBase(global::Charting.AppContext app) : this(app, false) {
 		}
 	}
 }

@@ -64,7 +64,7 @@ namespace App.Panels
             }
         }
 
-        public FilledOrdersPanel(Core2.AppContext app) : base(app)
+        public FilledOrdersPanel(global::Charting.AppContext app) : base(app)
         {
             this.selectorHost = new Panel();
             this.totalsDirty = true;

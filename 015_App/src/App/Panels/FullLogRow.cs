@@ -120,7 +120,7 @@ namespace App.Panels
 			{
 				// Column 0 shows the time converted through the account date cache first, then the
 				// raw stored time in brackets.
-				string text = Core2.AppContext.Instance.GetSettings().ToLocalTime(wut.Timestamp, global::Charting.UserSession.Current.DCache).ToString("HH:mm:ss.fffffff");
+				string text = global::Charting.AppContext.Instance.GetSettings().ToLocalTime(wut.Timestamp, global::Charting.UserSession.Current.DCache).ToString("HH:mm:ss.fffffff");
 				string text2 = wut.Timestamp.ToString("HH:mm:ss.fffffff");
 				return text + " (" + text2 + ")";
 			}

@@ -73,7 +73,7 @@ namespace App.Panels
 
         public override string PanelHeader => global::Charting.Localization2.Translate("Externalpanels.GainersLosersList.Header");
 
-        public GainersLosersListPanel(Core2.AppContext app) : base(app)
+        public GainersLosersListPanel(global::Charting.AppContext app) : base(app)
         {
             InitializeComponent();
             this.HeaderButtons = HeaderButtonFlags.Link;

@@ -66,7 +66,7 @@ namespace App.Panels
 		#endregion
 
         #region CONSTRUCTOR
-        public GridPanel(Core2.AppContext app) : base(app)
+        public GridPanel(global::Charting.AppContext app) : base(app)
         {
             m_row = m_column = 2;
             m_isContainer = true;
@@ -253,7 +253,7 @@ namespace App.Panels
 				{//simple chart panel
 					m_refreshButton.Visible = true;
 					m_refreshButton.Enabled = true;
-                    panel = new AdvancedChartPanel2(Core2.AppContext.Instance, false, PanelKind.GridPanel) {ShowOrderEntry = false};
+                    panel = new AdvancedChartPanel2(global::Charting.AppContext.Instance, false, PanelKind.GridPanel) {ShowOrderEntry = false};
 					panel.SaveDeafaultSettings(true);
 
 					panel.IsDetached = false;

@@ -23,7 +23,6 @@ using OrderEntry2;
 using Resources;
 using SymbolMaps;
 using LorbeVik.Cache.Instruments;
-using AppContext = Core2.AppContext;
 using InstrumentList = Trading.CustomLists.CustomList;
 // The algorithm panels' message interface (as GainersLosersListPanel names it) and its message.
 using IAlgorithmPanel = Algorithms.IMessageHandler;

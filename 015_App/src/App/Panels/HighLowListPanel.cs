@@ -51,7 +51,7 @@ namespace App.Panels
         /// highs and locker are created before jbInit and ThemeChanged run, because those paths use
         /// them.
         /// </summary>
-        public HighLowListPanel(Core2.AppContext app) : base(app)
+        public HighLowListPanel(global::Charting.AppContext app) : base(app)
         {
             highs = new List<string>();
             locker = new object();

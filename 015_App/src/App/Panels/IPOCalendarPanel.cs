@@ -27,7 +27,7 @@ namespace App.Panels
         /// exists to receive them.
         /// </summary>
         public IpoCalendarPanel(
-            Core2.AppContext app) : base(app)
+            global::Charting.AppContext app) : base(app)
         {
             InitializeComponent();
             instrumentsTable = new IPOCalendarControl(this, app.GetSettings(),

@@ -7,7 +7,6 @@ using Data2;
 using RssManagement;
 using LorbeVik.Cache.Instruments;
 
-using AppContext = Core2.AppContext;
 using InstrumentSortType = SymbolOptions.SymbolOptions2;
 
 namespace App.Panels

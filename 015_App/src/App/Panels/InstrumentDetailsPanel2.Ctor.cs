@@ -14,7 +14,7 @@ namespace App.Panels
         /// The subscriptions made here are the ones destroy() removes (instrument updates, account changes,
         /// commission plan changes, drag and drop of a symbol), as the older rendering's constructor made them.
         /// </summary>
-        public InstrumentDetailsPanel2(Core2.AppContext app, bool hideTopPanel = false, Account account = null)
+        public InstrumentDetailsPanel2(global::Charting.AppContext app, bool hideTopPanel = false, Account account = null)
             : base(app, app.GetSettings())
         {
             linkedAccount = account;

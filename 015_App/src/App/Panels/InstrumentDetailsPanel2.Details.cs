@@ -20,7 +20,7 @@ namespace App.Panels
             {
                 return fields;
             }
-            global::Session.SessionSettings sett = Core2.AppContext.Instance.GetSettings();
+            global::TradeHistory.SessionSettings sett = global::Charting.AppContext.Instance.GetSettings();
             var provider = new VerticalPanelDataProvider2(sett)
             {
                 Account = account,
@@ -50,7 +50,7 @@ namespace App.Panels
         /// instrument without limits shows no row for this key. (Taken over unchanged from the
         /// other rendering, InstrumentDetailsPanel.2.cs, which is left out.)
         /// </summary>
-        private static void AddPretradeRiskRows(string key, List<string> itemsForTable, VerticalPanelDataProvider2 VerticalPanelDataProvider, Core2.SessionSettings sett)
+        private static void AddPretradeRiskRows(string key, List<string> itemsForTable, VerticalPanelDataProvider2 VerticalPanelDataProvider, TradeHistory.SessionSettings sett)
         {
             // The cast fails for any instrument that is not an InstrumentFormatter; the
             // null-conditional only covers a null instrument.

@@ -80,7 +80,7 @@ namespace App.Panels
             Core2.AppContext2.Instance.RegisterPalette(ApplicationPanelBase.LoadThemeResources, true);
         }
 
-        public LadderViewPanel(Core2.AppContext app)
+        public LadderViewPanel(global::Charting.AppContext app)
             : base(app)
         {
             HelpTopic = "LadderViewPanel.helpIndex";
@@ -113,7 +113,7 @@ namespace App.Panels
         {
             // The order-entry panel must exist before ScalperControl is built, because the ladder
             // receives it in its constructor.
-            advancedOrderEntryPanel = new PortfolioOrderEntryPanel(global::Charting.UserSession.Current, Core2.AppContext.Instance.GetSettings());
+            advancedOrderEntryPanel = new PortfolioOrderEntryPanel(global::Charting.UserSession.Current, global::Charting.AppContext.Instance.GetSettings());
             advancedOrderEntryPanel.ToolTipMode = true;
             advancedOrderEntryPanel.PlacedFrom = PlacedFrom.LADDER_VIEW;
             advancedOrderEntryPanel.Populate();

@@ -5,6 +5,6 @@ namespace App.Panels
         private OrderEntry2.MamManagerControl managerControl;
 
         /// <summary>The application context the panel was opened with (the base is given the session's).</summary>
-        private Core2.AppContext mainApp;
+        private global::Charting.AppContext mainApp;
     }
 }

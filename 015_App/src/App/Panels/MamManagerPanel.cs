@@ -40,7 +40,7 @@ namespace App.Panels
             get { return managerControl; }
         }
 
-        public MamManagerPanel(Core2.AppContext FApp) : base(Core2.AppContext.Instance)
+        public MamManagerPanel(global::Charting.AppContext FApp) : base(global::Charting.AppContext.Instance)
         {
             mainApp = FApp;
             AllowDock = false;

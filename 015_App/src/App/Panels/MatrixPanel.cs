@@ -28,7 +28,7 @@ namespace App.Panels
     [Controls2.ScreenName("MatrixPanel")]
     public partial class MatrixPanel : ScalperPanel
     {
-        public MatrixPanel(Core2.AppContext app) : base(app)
+        public MatrixPanel(global::Charting.AppContext app) : base(app)
         {
             this.HelpTopic = "NewMatrixPanel.helpIndex";
         }

@@ -72,7 +72,7 @@ namespace App.Panels
         public override string PanelHeader => global::Charting.Localization2.Translate("panel.Algorithm.MostTraded");
         public override bool ShowToolBar { get => base.ShowToolBar; set => toolbarPanel.Visible = base.ShowToolBar = value; }
 
-        public MostTradedListPanel(Core2.AppContext app) : base(app)
+        public MostTradedListPanel(global::Charting.AppContext app) : base(app)
         {
             _lastAlgorithm = -1;
             _orderLock = new object();

@@ -113,7 +113,7 @@ namespace App.Panels
 			}
 		}
 
-		public NewsPanel(Core2.AppContext app)
+		public NewsPanel(global::Charting.AppContext app)
 			: base(app)
 		{
 			filterStartDate = DateTime.MinValue;

@@ -33,7 +33,7 @@ namespace App.Panels
                 return 335;
             }
         }
-        public NotificationsPanel(Core2.AppContext app) : base(app)
+        public NotificationsPanel(global::Charting.AppContext app) : base(app)
         {
             isCompact = true;
             pendingNotifications = new List<NotificationInfo>();
@@ -82,7 +82,7 @@ namespace App.Panels
         private static void CreatePanel(Rectangle workspaceFormBounds)
         {
             Application2.Instance.IsLayoutSuspended = true;
-            NotificationsPanel panel = new NotificationsPanel(Core2.AppContext.Instance);
+            NotificationsPanel panel = new NotificationsPanel(global::Charting.AppContext.Instance);
             panel.ShowInTaskbar = false;
 
             panel.IsInitializing = true;

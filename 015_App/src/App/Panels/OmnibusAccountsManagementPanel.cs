@@ -8,7 +8,6 @@ using Controls2;
 using Omnibus.Blotter;
 using Resources;
 
-using AppContext = Core2.AppContext;
 
 namespace App.Panels
 {

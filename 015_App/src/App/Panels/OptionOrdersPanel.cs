@@ -29,7 +29,7 @@ namespace App.Panels
     {
         private OptionTrader _optionTrader;
 
-        public OptionOrdersPanel(OptionTrader optionTrader) : base(Core2.AppContext.Instance)
+        public OptionOrdersPanel(OptionTrader optionTrader) : base(global::Charting.AppContext.Instance)
         {
             this._optionTrader = optionTrader;
             // Any external update to the trader's cache triggers a full repopulate.

@@ -34,7 +34,7 @@ namespace App.Panels
         /// Each handler subscribed here has a matching removal in destroy. Add or remove them in
         /// pairs so the cache is not left pointing at a closed panel.
         /// </summary>
-        public OptionPositionsPanel(OptionTrader optionTrader) : base(Core2.AppContext.Instance, true)
+        public OptionPositionsPanel(OptionTrader optionTrader) : base(global::Charting.AppContext.Instance, true)
         {
             this._optionTrader = optionTrader;
             _optionTrader.PaperPositionCache.PaperAdded += new PaperPositionHandler(_optionTrader_PaperCreated);

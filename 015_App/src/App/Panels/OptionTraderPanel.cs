@@ -125,7 +125,7 @@ namespace App.Panels
 		/// The panel picks its own account and saves its own settings, and the option trader is
 		/// created before jbInit because every child control is built on it.
 		/// </summary>
-		public OptionTraderPanel( Core2.AppContext app )
+		public OptionTraderPanel( global::Charting.AppContext app )
 			: base( app, false )
 		{
 			InitializeComponent();

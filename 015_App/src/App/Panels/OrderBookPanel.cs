@@ -245,7 +245,7 @@ namespace App.Panels
             loadingIndicator.Stop();
         }
 
-        public OrderBookPanel(Core2.AppContext application)
+        public OrderBookPanel(global::Charting.AppContext application)
             : base(application)
         {
             searchHost = new Panel();

@@ -38,7 +38,7 @@ namespace App.Panels
                     base.ShowToolBar = value;
             }
         }
-        public PortfolioInstrumentsPanel(Core2.AppContext app) : base(app)
+        public PortfolioInstrumentsPanel(global::Charting.AppContext app) : base(app)
         {
             // Set before jbInit so the base class already sees this panel as a synthetics panel
             // during setup.

@@ -25,7 +25,7 @@ namespace App.Panels
   [ScreenName("BalancePanel")]
   public partial class PositionBalancePanel : ApplicationPanelBase
   {
-    public PositionBalancePanel(Core2.AppContext app) : base(app)
+    public PositionBalancePanel(global::Charting.AppContext app) : base(app)
     {
       aggregateBySymbol = true;
       IsSymbolInfoEnabled = true;

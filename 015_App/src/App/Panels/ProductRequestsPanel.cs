@@ -21,7 +21,7 @@ namespace App.Panels;
 
 internal partial class ProductRequestsPanel : ApplicationPanelBase
 {
-	public ProductRequestsPanel(Core2.AppContext app)
+	public ProductRequestsPanel(global::Charting.AppContext app)
 		: base(app, satelite: false)
 	{
 		syncLock = new object();

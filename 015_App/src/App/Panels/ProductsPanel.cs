@@ -44,7 +44,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 	/// Entitlement cache events are subscribed here and removed in destroy; both lists must stay in
 	/// step or the cache keeps this panel alive after close.
 	/// </summary>
-	public ProductsPanel(Core2.AppContext app, bool satelite)
+	public ProductsPanel(global::Charting.AppContext app, bool satelite)
 		: base(app, satelite)
 	{
 		tabHost = new BlotterTabControl

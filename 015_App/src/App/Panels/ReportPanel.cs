@@ -23,7 +23,6 @@ using OrderEntry2;
 using QuickTableControls;
 using Reporting;
 using Resources;
-using AppContext = Core2.AppContext;
 using ExportType = AccountSelection.ReportExportFormat;
 using ExportInfo = App.Panels.TableDescription;
 using Report = global::Trading.Orders.QuickTableSet;

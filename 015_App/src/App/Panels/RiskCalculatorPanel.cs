@@ -13,8 +13,8 @@ public partial class RiskCalculatorPanel : AdvancedOrderEntryPanel
 	/// <summary>
 	/// The application argument is not used; the session comes from the static app context.
 	/// </summary>
-	public RiskCalculatorPanel(Core2.AppContext application)
-		: base(Core2.AppContext.Instance, null, hideOrderMessages: true, autoSyncCaptionWithSymbol: true)
+	public RiskCalculatorPanel(global::Charting.AppContext application)
+		: base(global::Charting.AppContext.Instance, null, hideOrderMessages: true, autoSyncCaptionWithSymbol: true)
 	{
 		InitializeComponent();
 		HelpTopic = string.Empty;

@@ -32,7 +32,7 @@ namespace App.Panels
         /// <param name="item">RSS сообщение</param>
         /// <param name="rssFeedName">источник новости</param>
         public RssItemRow(SyndicationItem item, string rssFeedName)
-            : base(Core2.AppContext.Instance.GetSettings())
+            : base(global::Charting.AppContext.Instance.GetSettings())
         {
             // The counter is static and never reset, so each row, including the template row bound
             // in the table, gets a different fallback id; it is used only when there is no

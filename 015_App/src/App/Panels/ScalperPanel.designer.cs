@@ -40,7 +40,7 @@ namespace App.Panels
 			}
 		}
 
-		public ScalperPanel(Core2.AppContext app)
+		public ScalperPanel(global::Charting.AppContext app)
 			: base(app)
         {
             #region Initialize

@@ -97,7 +97,7 @@ namespace App.Panels
 		/// <summary>
 		/// The three flags are set before jbInit runs; their meaning lives in the base class.
 		/// </summary>
-		public ScalperPanelBase(Core2.AppContext app) : base(app)
+		public ScalperPanelBase(global::Charting.AppContext app) : base(app)
 		{
 			this.xfr = new ButtonPanel();
 			this.zcg = true;

@@ -28,7 +28,6 @@ using Resources;
 using Screens;
 using Scripting;
 using Search;
-using AppContext = Core2.AppContext;
 // A script project of the user's script folders (the module store's entry).
 using ScriptProject = ProjectModel.ProjectEntry;
 

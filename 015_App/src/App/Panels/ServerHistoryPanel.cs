@@ -12,7 +12,7 @@ namespace App.Panels
 	internal partial class ServerHistoryPanel : ApplicationPanelBase
 	{
 		public ServerHistoryPanel(List<__na8d1d99ed35773c2630e31ed> history)
-			: base(Core2.AppContext.Instance)
+			: base(global::Charting.AppContext.Instance)
 		{
 			wvo = history;
 			GridItem gridItem = null;

@@ -34,7 +34,7 @@ namespace App.Panels
         protected AdvancedControls.AdvancedPanel noDataPanel;
         private Controls2.AdvancedPictureBoxWithText noDataPictureBox;
 
-        public SlidingPanel(Core2.AppContext app)
+        public SlidingPanel(global::Charting.AppContext app)
             : base(app)
         {
             zby = false;

@@ -97,7 +97,7 @@ namespace App.Panels
     static ReportTableRow()
     {
       nextId = 0;
-      sessionSettings = Core2.AppContext.Instance.GetSettings();
+      sessionSettings = global::Charting.AppContext.Instance.GetSettings();
     }
   }
 }

@@ -14,7 +14,7 @@ public partial class TotalPanel : PanelFormBase // 汇总信息弹出窗口
 {                  
     public static bool IsOpen { get { return instance != null && instance.Visible; } }
 
-    private TotalPanel(Core2.AppContext FApp) : base(FApp)
+    private TotalPanel(global::Charting.AppContext FApp) : base(FApp)
     {
         IsInitializing = true;
         MinimizeBox = false;
@@ -45,7 +45,7 @@ public partial class TotalPanel : PanelFormBase // 汇总信息弹出窗口
         // The dock manager treats panel creation between these two settings as a local change.
         Application2.Instance.IsLayoutSuspended = true;  //设置为本地操作
 
-        instance = new TotalPanel(Core2.AppContext.Instance);    //创建一个新的实例
+        instance = new TotalPanel(global::Charting.AppContext.Instance);    //创建一个新的实例
 
         //订阅主窗口的定时刷新事件  定时更新此窗口的视图
 

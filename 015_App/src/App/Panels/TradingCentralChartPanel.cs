@@ -51,7 +51,7 @@ namespace App.Panels
         #endregion
 
         #region constructors
-        public TradingCentralChartPanel(Core2.AppContext app, bool isSatelite) : base(app, isSatelite, PanelKind.stocks)
+        public TradingCentralChartPanel(global::Charting.AppContext app, bool isSatelite) : base(app, isSatelite, PanelKind.stocks)
         {
             TopLevel = false;
             RenderToBitmap = false;

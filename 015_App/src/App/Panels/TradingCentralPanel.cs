@@ -77,7 +77,7 @@ namespace App.Panels
             set => symbolLookup.SelectInstrument(value);
         }
 
-        public TradingCentralPanel(Core2.AppContext app)
+        public TradingCentralPanel(global::Charting.AppContext app)
         {
             InitializeComponent();
 
@@ -636,7 +636,7 @@ namespace App.Panels
         private static DateTime ParseDate(String date, String time)
         {
             if (DateTime.TryParseExact(String.Concat(date, " ", time), "yyyyMMdd HH:mm", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var dateTime))
-                return Core2.AppContext.Instance.GetSettings().ToLocalTime(dateTime, UserSession.Current.DCache);
+                return global::Charting.AppContext.Instance.GetSettings().ToLocalTime(dateTime, UserSession.Current.DCache);
             return DateTime.MinValue;
         }
 

@@ -10,7 +10,7 @@ namespace App.Panels
 	[Controls2.ScreenNameAttribute("ViewBinaryDataBasePanel")]
 	internal partial class ViewBinaryDataPanel : ApplicationPanelBase
 	{
-		public ViewBinaryDataPanel(Core2.AppContext app)
+		public ViewBinaryDataPanel(global::Charting.AppContext app)
 			: base(app)
 		{
 			PositionStore = new QuickTable();

@@ -53,7 +53,7 @@ namespace App.Portfolio {
         }
 
         public override string PanelHeader => global::Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.Header");
-        public PortfolioReturnsPanel(Core2.AppContext app) : base(app) {
+        public PortfolioReturnsPanel(global::Charting.AppContext app) : base(app) {
             topPanel = new Panel();
             contentPanel = new Panel();
             chartPanel = new Panel();

@@ -81,7 +81,7 @@ namespace App.Portfolio
 
         public override string PanelHeader => Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.Header");
 
-        public PortfolioReturnsChartPanel(Core2.AppContext app) : base(app)
+        public PortfolioReturnsChartPanel(global::Charting.AppContext app) : base(app)
         {
             // Set up as an embedded child filling its host, with no header, toolbar, border or
             // padding, so the chart takes the whole area.
@@ -379,7 +379,7 @@ namespace App.Portfolio
             switch (column)
             {
                 case 0:
-                    return Core2.AppContext.Instance.GetSettings().ToLocalTime(_date, UserSession.Current.DCache);
+                    return global::Charting.AppContext.Instance.GetSettings().ToLocalTime(_date, UserSession.Current.DCache);
                 case 1:
                     return _percent;
                 case 2:

@@ -30,7 +30,7 @@ namespace App.PortfolioDrawDowns
 
 		#region Public Constructors
 
-		public PortfolioDrawDownsChartPanel(Core2.AppContext app)
+		public PortfolioDrawDownsChartPanel(global::Charting.AppContext app)
 			: base(app)
 		{
 			TopLevel = false;

@@ -59,7 +59,7 @@ namespace App.PortfolioDrawDowns
 			get => Localization2.Translate("panel.PortfolioManagement.DrawDownsPanel.Header");
 		}
 
-		public PortfolioDrawDownsPanel(Core2.AppContext app)
+		public PortfolioDrawDownsPanel(global::Charting.AppContext app)
 			: base(app)
 		{
 			topPanel = new Panel();

@@ -32,12 +32,12 @@ namespace App.PortfolioManagement
         private PmGroup currentGroup;
 
         /// <summary>The panel's application context (= the base's application): its session settings.</summary>
-        private Core2.AppContext session => application;
+        private global::Charting.AppContext session => application;
 
         public event Action ActiveAccountsChanged;
 
         public event Action<Account> AccountSelected;
-        public PortfolioAccountsPanel(Core2.AppContext application) : base(application)
+        public PortfolioAccountsPanel(global::Charting.AppContext application) : base(application)
         {
             TopLevel = false;
             base.Dock = DockStyle.Fill;

@@ -18,7 +18,7 @@ namespace App.PortfolioManagement
         private BorderedPanel accountsContainer;
         private Controls2.AdvancedSplitter groupsSplitter;
 
-        public PortfolioGroupsAndAccountsPanel(Core2.AppContext app)
+        public PortfolioGroupsAndAccountsPanel(global::Charting.AppContext app)
             : base(app)
         {
             TopLevel = false;

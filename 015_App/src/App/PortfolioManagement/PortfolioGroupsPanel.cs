@@ -45,7 +45,7 @@ namespace App.PortfolioManagement
         private AdvancedButton ReportButton;
         private PmAccount _saveAccount;
 
-        public PortfolioGroupsPanel(Core2.AppContext app) : base(app)
+        public PortfolioGroupsPanel(global::Charting.AppContext app) : base(app)
         {
             isGroupButtonsEnabled = true;
             TopLevel = false;

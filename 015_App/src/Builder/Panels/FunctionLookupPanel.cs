@@ -41,7 +41,7 @@ namespace Builder.Panels
 			}
 		}
 
-		public FunctionLookupPanel(Core2.AppContext app)
+		public FunctionLookupPanel(Charting.AppContext app)
 			: base(app)
 		{
 			highlightConfig = new DefaultConfiguration();

@@ -6,7 +6,7 @@ namespace Omnibus.Blotter
         private string _guid;
 
         /// <summary>The application whose market data the account rows show.</summary>
-        private Core2.AppContext _appLink;
+        private Charting.AppContext _appLink;
 
         /// <summary>The panel that hosts the grid (its popup menu and command handler; may be null).</summary>
         private App.Panels.ApplicationPanelBase _parentPanel;

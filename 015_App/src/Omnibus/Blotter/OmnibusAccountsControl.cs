@@ -23,7 +23,7 @@ namespace Omnibus.Blotter {
         ///</summary>
         ///<param name="application">Parent application instance.</param>
         ///<param name="parentPanel">Parent panel</param>
-        public OmnibusAccountsControl(Core2.AppContext application, App.Panels.ApplicationPanelBase parentPanel) {
+        public OmnibusAccountsControl(Charting.AppContext application, App.Panels.ApplicationPanelBase parentPanel) {
             // A fresh id per instance, so two accounts controls never share one.
             _guid = GuidFactory.NewGuid();
 

@@ -8,7 +8,7 @@ namespace Omnibus.Blotter
         private string _guid;
 
         /// <summary>The application the blotter's panels work on (its account data gives the omnibus accounts).</summary>
-        private Core2.AppContext __appLink;
+        private Charting.AppContext __appLink;
 
         // The six panels the constructor embeds, one per tab, and the tab control that holds them.
         private OmnibusPanels.OmnibusPositionsPanel positionsPanel;

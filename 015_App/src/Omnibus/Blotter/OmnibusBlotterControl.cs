@@ -22,7 +22,7 @@ namespace Omnibus.Blotter
         /// Blotter with the omnibus panels
         ///</summary>
         ///<param name="application">Parent app</param>
-        public OmnibusBlotterControl(Core2.AppContext application)
+        public OmnibusBlotterControl(Charting.AppContext application)
         {
             // A fresh id per instance, so two blotters never share one.
             _guid = GuidFactory.NewGuid();

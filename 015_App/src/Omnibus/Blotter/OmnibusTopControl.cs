@@ -30,7 +30,7 @@ namespace Omnibus.Blotter {
         /// Account selection bar
         ///</summary>
         ///<param name="application">Parent app</param>
-        public OmnibusTopControl(Core2.AppContext application) {
+        public OmnibusTopControl(Charting.AppContext application) {
             // A fresh id per instance, so two top bars never share one.
             _guid = GuidFactory.NewGuid();
 
@@ -60,7 +60,7 @@ namespace Omnibus.Blotter {
             // A cache update can come from any thread, so it is marshalled through the shared UI
             // thread control when that is needed. With no session or no such control the list is
             // filled on the calling thread.
-            if (Core2.AppContext.Instance != null && Bindings2.ComboBoxHelper.UiThreadControl != null && Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired) {
+            if (Charting.AppContext.Instance != null && Bindings2.ComboBoxHelper.UiThreadControl != null && Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired) {
                 Bindings2.ComboBoxHelper.UiThreadControl.Invoke(new Action(() => {
                     populateAccounts();
                 }));

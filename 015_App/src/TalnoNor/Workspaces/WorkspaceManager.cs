@@ -13,7 +13,6 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
 using App.Trading.Ui;
-using AppCore;
 using AppPaths;
 using Forms2;
 using GridCellEditors;
@@ -399,10 +398,10 @@ namespace TalnoNor.Workspaces
 
         public void RestoreWorkspaces()
         {
-            if (!string.IsNullOrEmpty(AppCore.ApplicationContext.StartupWorkspaceFile))
+            if (!string.IsNullOrEmpty(Charting.AppContext.StartupWorkspaceFile))
             {
-                LoadWorkspace(AppCore.ApplicationContext.StartupWorkspaceFile, false);
-                AppCore.ApplicationContext.StartupWorkspaceFile = null;
+                LoadWorkspace(Charting.AppContext.StartupWorkspaceFile, false);
+                Charting.AppContext.StartupWorkspaceFile = null;
             }
             else
             {

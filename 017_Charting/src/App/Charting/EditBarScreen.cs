@@ -101,7 +101,7 @@ namespace App.Charting {
 			}
 			barIndex = index;
 			this.infoLabel.Text = "";
-			this.dateTimeLabel.Text = ((global::Charting.Localization2.Translate("chart.screen.editBar.DateTime") + " ") + AppHost.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(((long)leftTime)), UserSession.Current.DCache).ToString());
+			this.dateTimeLabel.Text = ((global::Charting.Localization2.Translate("chart.screen.editBar.DateTime") + " ") + global::Charting.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(((long)leftTime)), UserSession.Current.DCache).ToString());
 			this.Icon = AppResources.GetIcon("resources.Panels.misc.editBar.ico");
 			int precision = 0;
 			decimal increment = ((decimal)0);

@@ -347,7 +347,7 @@ namespace App.Charting
 
                                 // Times are written in the chart's display time zone rather than
                                 // as stored.
-                                dateTime = AppHost.AppContext.Instance.GetSettings().ToLocalTime(dateTime, UserSession.Current.DCache);
+                                dateTime = global::Charting.AppContext.Instance.GetSettings().ToLocalTime(dateTime, UserSession.Current.DCache);
 
                                 string dateText = dateTime.ToString(settings.DateFormat, invariantCulture);
                                 bool isTick = cfi.Period == 0;
@@ -591,7 +591,7 @@ namespace App.Charting
 						{
 							// A bar's timestamp is its LeftTime, the start of the interval.
 							DateTime dateTime = interval.LeftTime;
-							dateTime = AppHost.AppContext.Instance.GetSettings().ToLocalTime(dateTime, UserSession.Current.DCache);
+							dateTime = global::Charting.AppContext.Instance.GetSettings().ToLocalTime(dateTime, UserSession.Current.DCache);
 							string dateText = dateTime.ToString(settings.DateFormat, CultureInfo.InvariantCulture);
 							bool isTick = cashItem.Period == 0;
 							string timeText;

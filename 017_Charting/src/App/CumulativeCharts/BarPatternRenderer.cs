@@ -55,7 +55,7 @@ namespace App.CumulativeCharts
         private double correlation;
         private int predictionBars;
         private int examplesCount;
-        private AppHost.AppContext hostApplication;
+        private global::Charting.AppContext hostApplication;
         private System.Threading.Thread calculationThread;
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace App.CumulativeCharts
             LoadBitmaps();
             ThemeManager.Instance.AddBaseThemeHandler(LoadBitmaps, false);
         }
-        public BarPatternRenderer(AppHost.AppContext application, AdvancedChartControl chart)
+        public BarPatternRenderer(global::Charting.AppContext application, AdvancedChartControl chart)
         {
             // Defaults: correlation 0.8, 1 prediction bar, at least 1 example.
             correlation = 0.8;
@@ -160,7 +160,7 @@ namespace App.CumulativeCharts
             get { return (int)Math.Round(correlation * 100); }
             set { correlation = value / 100.0; }
         }
-        public AppHost.AppContext HostApplication
+        public global::Charting.AppContext HostApplication
         {
             get { return hostApplication; }
             set { hostApplication = value; }

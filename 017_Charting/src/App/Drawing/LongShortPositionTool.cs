@@ -763,7 +763,7 @@ namespace App.Drawing
             double quantity = calculator.CalculateQuantity();
             // Quantity is shown in units unless the settings show it in lots, in which case it is
             // multiplied by the lot size.
-            if (!AppHost.AppContext.Instance.GetSettings().IsQuantityInLots)
+            if (!global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
             {
                 quantity *= (double)instrument.LotSize;
             }

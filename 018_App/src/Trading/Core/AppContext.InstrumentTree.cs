@@ -1,6 +1,6 @@
 using System;
 
-namespace Trading.Core
+namespace Charting
 {
 	public partial class AppContext
 	{

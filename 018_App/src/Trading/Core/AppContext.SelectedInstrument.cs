@@ -1,4 +1,4 @@
-namespace Trading.Core
+namespace Charting
 {
 	public partial class AppContext
 	{

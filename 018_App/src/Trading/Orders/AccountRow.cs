@@ -1,6 +1,5 @@
 using bq;
 using com.TalnoNor.Trading.cache;
-using hv;
 using System;
 using System.Threading;
 

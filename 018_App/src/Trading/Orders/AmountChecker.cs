@@ -122,7 +122,7 @@ namespace Trading.Orders
         /// When settings.axxc is set the amount passes through; otherwise it is divided by the lot
         /// size.
         /// </summary>
-        public static double AmountInCash(double amount, GAIB inst, hv.SessionSettings settings)
+        public static double AmountInCash(double amount, GAIB inst, TradeHistory.SessionSettings settings)
         {
             if (settings.IsQuantityInLots)
             {

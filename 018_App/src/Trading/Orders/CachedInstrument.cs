@@ -17,7 +17,6 @@ using App.Pricing;
 using Charting;
 using OrderTypes;
 using TradeHistory;
-using AppContext = Trading.Core.AppContext;
 using NonFixedInstrument = Trading.Orders.PortfolioInstrument;
 using NumberFormatter = TradeHistory.NumberFormatter;
 using PriceFormatting = TradeHistory.PriceFormatter;

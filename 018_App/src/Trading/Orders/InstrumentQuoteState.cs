@@ -7,7 +7,6 @@ using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading.message;
 using ap;
 using av;
-using hv;
 using com.TalnoNor.Trading.cache;
 using Charting3;
 using TradeHistory;

@@ -1,5 +1,3 @@
-using hv;
-using AppContext = hv.AppContext;
 
 namespace Trading.Orders
 {

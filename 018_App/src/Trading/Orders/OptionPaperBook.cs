@@ -7,7 +7,6 @@ using bq;
 using ef;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
-using hv;
 
 namespace Trading.Orders
 {
@@ -651,7 +650,7 @@ namespace Trading.Orders
 						orderEntryBase.ExtraFlag = paper.IsAllowOTHTrading;
 						// Only papers whose request prepares successfully are queued for removal
 						// after Submit; an exception is logged and the loop moves on.
-						if (orderEntryBase.PrepareRequest(hv.AppContext.Instance.GetSettings(), true))
+						if (orderEntryBase.PrepareRequest(Charting.AppContext.Instance.GetSettings(), true))
 						{
 							list.Add(paper);
 							orderEntryBase.Origin = PlacedFrom.OPTION_MASTER;

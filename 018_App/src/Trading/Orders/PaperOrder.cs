@@ -7,7 +7,6 @@ using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using dz;
 using ef;
-using hv;
 
 namespace Trading.Orders
 {

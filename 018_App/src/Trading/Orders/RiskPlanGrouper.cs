@@ -1,5 +1,4 @@
 using com.TalnoNor.Trading.cache;
-using hv;
 using System.Collections.Generic;
 
 namespace Trading.Orders

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using av;
-using hv;
 using com.TalnoNor.Trading.cash;
 using LorbeVik.Cache.Instruments;
 using Charting3;

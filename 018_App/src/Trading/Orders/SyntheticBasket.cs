@@ -1,7 +1,6 @@
 using LorbeVik.Cache.Instruments;
 using System.Collections.Generic;
 using com.TalnoNor.Trading.cache;
-using hv;
 using av;
 using FormulaMode = Charting3.DrawTool;
 

@@ -1,6 +1,5 @@
 using System;
 
-using hv;
 
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.cache.Instruments;

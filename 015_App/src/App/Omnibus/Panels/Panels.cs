@@ -18,7 +18,7 @@ namespace App.Omnibus.Panels
         /// </summary>
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
 
-        public OmnibusAssetBalancesPanel(Core2.AppContext application) : base(application)
+        public OmnibusAssetBalancesPanel(global::Charting.AppContext application) : base(application)
         {
             TopLevel = false;
             this.Dock = DockStyle.Bottom;
@@ -114,7 +114,7 @@ namespace App.Omnibus.Panels
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
 
-        public OmnibusAssetsPanel(Core2.AppContext application) : base(application)
+        public OmnibusAssetsPanel(global::Charting.AppContext application) : base(application)
         {
             TopLevel = false;
             this.Dock = DockStyle.Bottom;
@@ -174,7 +174,7 @@ namespace App.Omnibus.Panels
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
 
-        public OmnibusFilledOrdersPanel(Core2.AppContext application) : base(application)
+        public OmnibusFilledOrdersPanel(global::Charting.AppContext application) : base(application)
         {
             TopLevel = false;
             this.Dock = DockStyle.Bottom;
@@ -225,7 +225,7 @@ namespace App.Omnibus.Panels
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
 
-        public OmnibusOrderBookPanel(Core2.AppContext application) : base(application)
+        public OmnibusOrderBookPanel(global::Charting.AppContext application) : base(application)
         {
             TopLevel = false;
             this.Dock = DockStyle.Bottom;
@@ -281,7 +281,7 @@ namespace App.Omnibus.Panels
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
 
-        public OmnibusOrdersPanel(Core2.AppContext application) : base(application)
+        public OmnibusOrdersPanel(global::Charting.AppContext application) : base(application)
         {
             TopLevel = false;
             this.Dock = DockStyle.Bottom;
@@ -350,7 +350,7 @@ namespace App.Omnibus.Panels
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
 
-        public OmnibusPositionsPanel(Core2.AppContext application) : base(application, true)
+        public OmnibusPositionsPanel(global::Charting.AppContext application) : base(application, true)
         {
             TopLevel = false;
             this.Dock = DockStyle.Bottom;

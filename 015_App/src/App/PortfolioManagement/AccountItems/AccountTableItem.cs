@@ -24,7 +24,7 @@ namespace App.PortfolioManagement.AccountItems
         /// values throw on it because account is null.
         /// </summary>
         public AccountTableItem() : base(null) { itemListeners = new List<IItemListener>(); }
-        public AccountTableItem(Account account, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        public AccountTableItem(Account account, TradeHistory.SessionSettings sessionSettings) : base(sessionSettings)
         {
             itemListeners = new List<IItemListener>();
             this.account = account;

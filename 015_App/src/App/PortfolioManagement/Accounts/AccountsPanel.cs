@@ -15,12 +15,12 @@ namespace App.PortfolioManagement.Accounts
     /// </summary>
     class AccountsPanel : ApplicationPanelBase
     {
-        private Core2.AppContext app;
+        private global::Charting.AppContext app;
         private GroupAccount model;
         private QuickTable accountsGrid;
         private System.ComponentModel.IContainer components;
 
-        public AccountsPanel(Core2.AppContext app, GroupAccount model)
+        public AccountsPanel(global::Charting.AppContext app, GroupAccount model)
         {
             TopLevel = false;
             Dock = DockStyle.Fill;

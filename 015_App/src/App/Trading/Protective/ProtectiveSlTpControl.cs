@@ -443,7 +443,7 @@ namespace App.Trading.Protective
             // 1000 lot.
             int directParameter = PriceFormatter.GetRoundedLotAmount(CurrentOrder, true, Product, Account);
             double result = Utils.Round(num, directParameter);
-            if (!Core2.AppContext.Instance.GetSettings().IsQuantityInLots)
+            if (!global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
             {
                 return result * CurrentOrder.LotSize;
             }

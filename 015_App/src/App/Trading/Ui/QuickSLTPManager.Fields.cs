@@ -59,7 +59,7 @@ namespace App.Trading.Ui {
         }
 
         public SltpGridItem()
-            : base(Core2.AppContext.Instance.GetSettings())
+            : base(global::Charting.AppContext.Instance.GetSettings())
         {
         }
 

@@ -6,7 +6,6 @@ namespace App.Trading.MultiInstruments
     using System.Threading.Tasks;
     using App.DataSource;
     using global::Trading.Orders;
-    using hv;
     using LorbeVik.Cache.Instruments;
     using OrderTypes;
     

@@ -1,7 +1,6 @@
 using System;
 using com.TalnoNor.Trading.message;
 using Trading.Orders;
-using hv;
 using bq;
 using ap;
 

@@ -59,7 +59,7 @@ namespace com.TalnoNor.Trading.controls.element
 			{
 				if (report != null)
 				{
-					access.ShowEventDialog(report, Core2.AppContext.Instance.GetSettings(), dataCache);
+					access.ShowEventDialog(report, Charting.AppContext.Instance.GetSettings(), dataCache);
 				}
 			}
 		}
