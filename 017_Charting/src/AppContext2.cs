@@ -3,8 +3,8 @@ using App.Runtime;
 /// <summary>
 /// The user-interface context as the panels and charts reach it (AppContext2.Instance...): the
 /// active theme (its colours, brushes and images) and the theme's fonts, kept by 016's ThemeManager.
-/// The callers also use the name as a prefix of the application context (AppContext2.AppContext),
-/// of the session settings and of the theme manager: the nested classes are those.
+/// The callers also use the name as a prefix of the icon set and of the trees' fonts: the nested
+/// classes are those.
 /// </summary>
 public partial class AppContext2
 {

@@ -63,7 +63,7 @@ namespace Tests.OrderEntry015
                 Assert.Equal(new[] { "42", "1", "1.10500" }, values.Select(l => l.Text));
                 Assert.True(values[0].Top < values[1].Top && values[1].Top < values[2].Top);
 
-                com.TalnoNor.Trading.ThemeColors colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+                com.TalnoNor.Trading.ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
                 AdvancedLabel orderIdName = All(dialog).OfType<AdvancedLabel>().Single(l => l.Name == "OrderId");
                 Assert.Equal(colors.TableVerticalNameForegroundColor, orderIdName.CustomForeColor);
                 Assert.Equal(colors.TableVerticalValueForegroundColor, values[0].CustomForeColor);

@@ -135,7 +135,7 @@ namespace Tests.Panels015
         /// <summary>The chart's balance line is drawn in its colour in the top and the bottom quarter of the view.</summary>
         private static void AssertLineOverTheHeight(AdvancedCharts.CumulativePlChart chart)
         {
-            Color line = Core2.AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor;
+            Color line = AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor;
             int top = 0, bottom = 0;
             using (Bitmap bitmap = chart.ToBitmap(new Size(600, 300)))
             {
@@ -155,7 +155,7 @@ namespace Tests.Panels015
         /// <summary>The trades' P/L stand as bars in the aggregate chart's gross and net colours, below its legend strip.</summary>
         private static void AssertBarDrawn(AdvancedCharts.AdvancedColumnZeroCenterChart chart)
         {
-            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             int[] bars = { colors.AccountPerformance_AgregatePlChartGrossPositive.ToArgb(), colors.AccountPerformance_AgregatePlChartNetPositive.ToArgb(),
                 colors.AccountPerformance_AgregatePlChartGrossNegative.ToArgb(), colors.AccountPerformance_AgregatePlChartNetNegative.ToArgb() };
             int drawn = 0;
@@ -178,7 +178,7 @@ namespace Tests.Panels015
         {
             SeriesCollection counts = (SeriesCollection)((ChartControl)chart).MainWindow.Renderers.OfType<PieSeriesRenderer>().Single().Series;
             Assert.Equal(new[] { 2d }, counts.Series.Select(s => s.Values[0]));
-            int slice = Color.FromArgb(255, counts.GetColor(0)).ToArgb(), line = Core2.AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor.ToArgb();
+            int slice = Color.FromArgb(255, counts.GetColor(0)).ToArgb(), line = AppContext2.Instance.ThemeColors.Colors.Chart_SolidPriceColor.ToArgb();
             int slicePixels = 0, linePixels = 0;
             using (Bitmap bitmap = chart.ToBitmap(new Size(600, 300)))
             {

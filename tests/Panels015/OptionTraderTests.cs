@@ -44,8 +44,8 @@ namespace Tests.Panels015
             VolatilitySmilePanel smile = new VolatilitySmilePanel(trader) { Size = new Size(600, 300) };
             try
             {
-                Color call = Core2.AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_BuyColor;
-                Color put = Core2.AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_SellColor;
+                Color call = AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_BuyColor;
+                Color put = AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_SellColor;
                 Assert.True(ChartScriptTests.WaitFor(() =>
                 {
                     smile.Recalculate();

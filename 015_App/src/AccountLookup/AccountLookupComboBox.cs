@@ -69,11 +69,11 @@ namespace AccountLookup
         }
         private static void LoadImages()
         {
-            DefaultImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.lookup.account_lookup_default.png", false);
-            SelectImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.select_account_regular.png", false);
-            SelectHoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.select_account_hover.png", false);
-            ToolStripImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.select_account_regular.png", false);
-            ToolStripHoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.select_account_hover.png", false);
+            DefaultImage = AppContext2.Instance.ThemeColors.GetBitmap("components.lookup.account_lookup_default.png", false);
+            SelectImage = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.select_account_regular.png", false);
+            SelectHoverImage = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.select_account_hover.png", false);
+            ToolStripImage = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.select_account_regular.png", false);
+            ToolStripHoverImage = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.select_account_hover.png", false);
         }
         public override List<T> SelectedItems
         {
@@ -462,7 +462,7 @@ namespace AccountLookup
             static AccountLookupForm()
             {
                 LoadIcons();
-                Core2.AppContext2.Instance.AddThemeChangedHandler(LoadIcons);
+                AppContext2.Instance.AddThemeChangedHandler(LoadIcons);
             }
             public AccountLookupForm()
             {
@@ -789,12 +789,12 @@ namespace AccountLookup
                     // accounts get only the default brush.
                     if (((accountNode.Object as ObjectInfo).Object as Account).User == global::Charting.UserSession.Current.DCache.LoginInfo.GetUser())
                     {
-                        accountNode.IconAlt = Core2.AppContext2.Instance.Icons().LoggedUserIcon();
-                        accountNode.IconAltBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.LoggedUserBrush();
+                        accountNode.IconAlt = AppContext2.Instance.Icons().LoggedUserIcon();
+                        accountNode.IconAltBrush = AppContext2.Instance.ThemeColors.Brushes.LoggedUserBrush();
                     }
                     else
                     {
-                        accountNode.IconAltBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.DefaultUserBrush();
+                        accountNode.IconAltBrush = AppContext2.Instance.ThemeColors.Brushes.DefaultUserBrush();
                     }
                     FunctionNode userNode = null;
                     // The dictionary maps a user id to the node that holds that user's accounts.
@@ -835,8 +835,8 @@ namespace AccountLookup
                             SetAccountIcons(account, item);
                             if (((item.Object as ObjectInfo).Object as Account).User == global::Charting.UserSession.Current.DCache.LoginInfo.GetUser())
                             {
-                                item.IconAlt = Core2.AppContext2.Instance.Icons().LoggedUserIcon();
-                                item.IconAltBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.AccountLookupLoggedColor);
+                                item.IconAlt = AppContext2.Instance.Icons().LoggedUserIcon();
+                                item.IconAltBrush = BrushFactory.CreateSolidBrush(AppContext2.Instance.ThemeColors.Colors.AccountLookupLoggedColor);
                             }
 
                             if (footerVisible)
@@ -1429,33 +1429,33 @@ namespace AccountLookup
                 base.ThemeChanged();
                 filterTextBox.ThemeChanged();
                 accountTree.ThemeChanged();
-                accountTree.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-                this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-                multiSelectCheckBox.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-                selectAllCheckBox.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
+                accountTree.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+                this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+                multiSelectCheckBox.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+                selectAllCheckBox.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
             }
             private static void LoadIcons()
             {
-                userIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user.png", false);
-                lockedUserIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_locked.png", false);
-                groupIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_group.png",false);
-                accountIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_account.png", false);
-                checkedUserIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_checked.png", false);
-                checkedLockedIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_locked_checked.png", false);
-                checkedGroupIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_group_checked.png", false);
-                checkedAccountIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_account_checked.png", false);
+                userIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user.png", false);
+                lockedUserIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_locked.png", false);
+                groupIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_group.png",false);
+                accountIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_account.png", false);
+                checkedUserIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_checked.png", false);
+                checkedLockedIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_locked_checked.png", false);
+                checkedGroupIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_group_checked.png", false);
+                checkedAccountIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_account_checked.png", false);
 
-                closedEndIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_ClosedEnd.png", false);
-                closedEndCheckedIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_ClosedEnd_Checked.png", false);
+                closedEndIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_ClosedEnd.png", false);
+                closedEndCheckedIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_ClosedEnd_Checked.png", false);
 
-                openedEndIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_OpenedEnd.png", false);
-                openedEndCheckedIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_OpenedEnd_checked.png", false);
+                openedEndIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_OpenedEnd.png", false);
+                openedEndCheckedIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_OpenedEnd_checked.png", false);
 
-                mamIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_MAM.png", false);
-                mamCheckedIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_MAM_checked.png", false);
+                mamIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_MAM.png", false);
+                mamCheckedIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_MAM_checked.png", false);
 
-                linkedIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_Linked.png", false);
-                linkedCheckedIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_Linked_checked.png", false);
+                linkedIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_Linked.png", false);
+                linkedCheckedIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_user_Linked_checked.png", false);
             }
             public override void Localize()
             {

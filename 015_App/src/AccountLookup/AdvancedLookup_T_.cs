@@ -597,7 +597,7 @@ public partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, IContai
   public override void ThemeChanged()
   {
     base.ThemeChanged();
-    this.Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+    this.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
     UpdateColor();
     this.Refresh();
   }

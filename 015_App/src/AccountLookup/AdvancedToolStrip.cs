@@ -155,7 +155,7 @@ namespace AccountLookup
 
                     if (buttons_list[i].DisplayStyle == ToolStripItemDisplayStyle.Text || buttons_list[i].DisplayStyle == ToolStripItemDisplayStyle.None)
                     {
-                        toolStripButton.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.ContentColor;
+                        toolStripButton.ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
                         toolStripButton.AutoSize = true;
                     }
                     else if (buttons_list[i].DisplayStyle == ToolStripItemDisplayStyle.ImageAndText)
@@ -309,15 +309,15 @@ namespace AccountLookup
         {
             // Both the strip and its overflow dropdown take the strip background, so hidden
             // buttons match it.
-            BackColor = OverflowButton.DropDown.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.AdvancedToolStrip_BackColor;
-            OverflowButton.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.AdvancedToolStrip_OverflowButton_BackColor;
+            BackColor = OverflowButton.DropDown.BackColor = AppContext2.Instance.ThemeColors.Colors.AdvancedToolStrip_BackColor;
+            OverflowButton.BackColor = AppContext2.Instance.ThemeColors.Colors.AdvancedToolStrip_OverflowButton_BackColor;
 
             foreach (object item in Items)
             {
                 if (item is ToolStripButton)
                 {
-                    ((ToolStripButton)item).ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.ContentColor;
-                    ((ToolStripButton)item).Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+                    ((ToolStripButton)item).ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+                    ((ToolStripButton)item).Font = AppContext2.Instance.GetFonts().GetDefaultFont();
                 }
             }
 
@@ -328,7 +328,7 @@ namespace AccountLookup
                 ((Resources.IThemeable)Renderer).ThemeChanged();
             }
 
-            Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+            Font = AppContext2.Instance.GetFonts().GetDefaultFont();
         }
 
         public void Localize()

@@ -86,7 +86,7 @@ namespace AccountLookup
             if (allowSearch)
             {
                 dataTable.HighlightSearchMatches = true;
-                dataTable.SearchMatchForeColor = BrushFactory.CreateSolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.QuickTree_Node_SearchMatchForegroundColor);
+                dataTable.SearchMatchForeColor = BrushFactory.CreateSolidBrush(AppContext2.Instance.ThemeColors.Colors.QuickTree_Node_SearchMatchForegroundColor);
 
                 searchBox = new STBoolTableSearch
                                  {

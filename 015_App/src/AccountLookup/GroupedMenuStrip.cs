@@ -201,9 +201,9 @@ namespace AccountLookup
             if (Renderer is Resources.IThemeable)
                 ((Resources.IThemeable)Renderer).ThemeChanged();
 
-            Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.AdvancedMenuStrip_BackColor;
-            dotBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.MenuStripDotColor);
+            Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            BackColor = AppContext2.Instance.ThemeColors.Colors.AdvancedMenuStrip_BackColor;
+            dotBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.MenuStripDotColor);
         }
 
         public void Localize()

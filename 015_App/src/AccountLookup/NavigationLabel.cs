@@ -29,7 +29,7 @@ namespace AccountLookup
             {
                 isLink = value;
                 Cursor = value ? Cursors.Hand : Cursors.Default;
-                CustomForeColor = value ? Core2.AppContext2.Instance.ThemeColors.Colors.LinkColor : Color.Empty;
+                CustomForeColor = value ? AppContext2.Instance.ThemeColors.Colors.LinkColor : Color.Empty;
                 Invalidate();
             }
         }

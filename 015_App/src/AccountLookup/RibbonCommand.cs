@@ -17,7 +17,7 @@ namespace AccountLookup
 
             // The subscription comes after the first InitControls, so icons exist before any
             // change fires. Each theme change reloads every icon from the current ThemeColors.
-            Core2.AppContext2.Instance.AddThemeChangedHandler((System.Delegate)new System.Action(InitControls));
+            AppContext2.Instance.AddThemeChangedHandler((System.Delegate)new System.Action(InitControls));
         }
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace AccountLookup
         /// </summary>
         private static void InitControls()
         {
-            com.TalnoNor.Trading.Theme theme = Core2.AppContext2.Instance.ThemeColors;
+            com.TalnoNor.Trading.Theme theme = AppContext2.Instance.ThemeColors;
 
             // This walks commandsById rather than allCommands, so a command shadowed by a
             // duplicate id gets no icons.

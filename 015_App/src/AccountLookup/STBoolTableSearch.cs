@@ -66,7 +66,7 @@ namespace AccountLookup
         /// </summary>
         public void Localize()
         {
-            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             BackColor = searchPanel.BackColor = colors.SearchControlBackground;
             searchTextBox.BackColor = colors.TextBox_BackGround_Color;
             searchTextBox.ForeColor = colors.LabelForeColor;

@@ -30,7 +30,7 @@ namespace AccountPerformanceUi
 
         public void ApplyTheme()
         {
-            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             positiveColor = colors.AccountPerformance_Table_WinColor;
             negativeColor = colors.AccountPerformance_Table_LossColor;
             Invalidate();

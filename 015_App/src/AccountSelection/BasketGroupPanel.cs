@@ -66,8 +66,8 @@ namespace AccountSelection
 
         public void ThemeChanged()
         {
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-            pictureBox1.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.notification_info_icon_14x14.png", false);
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            pictureBox1.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.notification_info_icon_14x14.png", false);
 
             nominalNumeric.ThemeChanged();
         }

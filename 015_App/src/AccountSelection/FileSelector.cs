@@ -103,8 +103,8 @@ namespace AccountSelection
 
 		public void ThemeChanged()
 		{
-			this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-			openDialogButton.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.16x16_icon_browse.png", false);
+			this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			openDialogButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.16x16_icon_browse.png", false);
 		}
 
 		public void Localize()

@@ -90,14 +90,14 @@ namespace AccountSelection
 
 		public void ThemeChanged()
 		{
-			BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-			addButton.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
-			removeIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-			removeHoverIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
-			clearIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_clear_default.png", false);
-			clearHoverIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_clear_hover.png", false);
-			editIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_edit_default.png", false);
-			editHoverIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_edit_hover.png", false);
+			BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			addButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
+			removeIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+			removeHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+			clearIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_clear_default.png", false);
+			clearHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_clear_hover.png", false);
+			editIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_edit_default.png", false);
+			editHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_edit_hover.png", false);
 
 			if (grid != null)
 			{
@@ -124,7 +124,7 @@ namespace AccountSelection
 
         protected override void Dispose(bool disposing)
         {
-			Core2.AppContext2.Instance.RemoveThemeChangedHandler(new ThemeChangedHandler(ThemeChanged));
+			AppContext2.Instance.RemoveThemeChangedHandler(new ThemeChangedHandler(ThemeChanged));
 
 			if( disposing && components != null )
 			{

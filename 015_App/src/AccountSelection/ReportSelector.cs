@@ -367,10 +367,10 @@ namespace AccountSelection
 
 		public void ThemeChanged()
 		{
-			ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.ContentColor;
-			buttonPanel.Separator.TopColor = Core2.AppContext2.Instance.ThemeColors.Colors.ReportSelector_BorderPanel_SeparatorTopColor;
-			buttonPanel.Separator.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.ReportSelector_BorderPanel_SeparatorBottomColor;
-			buttonPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ReportSelector_BorderPanel_BackColor;
+			ForeColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
+			buttonPanel.Separator.TopColor = AppContext2.Instance.ThemeColors.Colors.ReportSelector_BorderPanel_SeparatorTopColor;
+			buttonPanel.Separator.BottomColor = AppContext2.Instance.ThemeColors.Colors.ReportSelector_BorderPanel_SeparatorBottomColor;
+			buttonPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.ReportSelector_BorderPanel_BackColor;
 			for (int i = 0; i < paramsPanel.Controls.Count; i++)
 			{
 				IThemeable obj = paramsPanel.Controls[i] as IThemeable;
@@ -378,7 +378,7 @@ namespace AccountSelection
 				QuickTable val = paramsPanel.Controls[i] as QuickTable;
 				if (val != null)
 				{
-					val.HeaderBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableAlternativeBackgroundColor;
+					val.HeaderBackColor = AppContext2.Instance.ThemeColors.Colors.TableAlternativeBackgroundColor;
 				}
 			}
 			Refresh();

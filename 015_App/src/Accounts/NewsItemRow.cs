@@ -87,7 +87,7 @@ namespace Accounts
                 {
                     // Alpha 122 of 255 blends the theme's read colour about half-way to
                     // transparent, which dims read rows.
-                    Row.ForeColor = System.Drawing.Color.FromArgb(122, Core2.AppContext2.Instance.ThemeColors.Colors.NewsItem_QuickTableRow_Readed_ForeColor);
+                    Row.ForeColor = System.Drawing.Color.FromArgb(122, AppContext2.Instance.ThemeColors.Colors.NewsItem_QuickTableRow_Readed_ForeColor);
                 }
                 else if (isOverwrite)
                 {

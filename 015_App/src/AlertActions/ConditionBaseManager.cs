@@ -131,10 +131,10 @@ namespace AlertActions
 
         public void ThemeChanged()
         {
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-            quickFiltersPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            quickFiltersPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             conditionsTable.ThemeChanged();
-            butAddOrder.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
+            butAddOrder.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
 
             // Remove icons are stored per cell style, so they must be reloaded for every existing
             // row when the theme changes.
@@ -142,8 +142,8 @@ namespace AlertActions
             {
                 if (tableRow.Item != null)
                 {
-                    tableRow.Cells[5, true].Style.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                    tableRow.Cells[5, true].Style.HoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                    tableRow.Cells[5, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                    tableRow.Cells[5, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                 }
             }
         }
@@ -484,8 +484,8 @@ namespace AlertActions
                 row.Cells[5, true].Style = new CellStyle();
                 row.Cells[5, true].Style.Kind = ButtonCellDataType;
                 row.Cells[5, true].IsEnabled = false;
-                row.Cells[5, true].Style.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                row.Cells[5, true].Style.HoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                row.Cells[5, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                row.Cells[5, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
             }
 
             if (index == 4 || index == -1)

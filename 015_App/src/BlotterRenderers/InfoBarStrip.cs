@@ -411,12 +411,12 @@ namespace BlotterRenderers
         public void ThemeChanged()
         {
             renderers?.ThemeChanged();
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.
+            BackColor = AppContext2.Instance.ThemeColors.Colors.
                 ContentBackGroundColor;
-            overlayBrush.Color = Core2.AppContext2.Instance.ThemeColors.Colors.InfoBarToolStrip_BackColor;
-            backgroundBrush.Color = Core2.AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor;
+            overlayBrush.Color = AppContext2.Instance.ThemeColors.Colors.InfoBarToolStrip_BackColor;
+            backgroundBrush.Color = AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor;
             CreateFadeBrushes();
-            grabCursor = Core2.AppContext2.Instance.ThemeColors.GetCursor(Core2.AppContext2.Instance.ThemeColors.Infobar_GrabCusror);
+            grabCursor = AppContext2.Instance.ThemeColors.GetCursor(AppContext2.Instance.ThemeColors.Infobar_GrabCusror);
         }
 
         /// <summary>
@@ -430,18 +430,18 @@ namespace BlotterRenderers
                 leftFadeBrush.Dispose();
             }
             leftFadeBrush = new LinearGradientBrush(new PointF(viewRect.X, 15f), new PointF(viewRect.X + 16, 15f), Color.FromArgb(0xFF,
-                Core2.AppContext2.Instance.ThemeColors.Colors.
+                AppContext2.Instance.ThemeColors.Colors.
                 InfoBarToolStrip_GradientColor), Color.FromArgb(0x00,
-                Core2.AppContext2.Instance.ThemeColors.Colors.
+                AppContext2.Instance.ThemeColors.Colors.
                 InfoBarToolStrip_GradientColor));
             if (rightFadeBrush != null)
             {
                 rightFadeBrush.Dispose();
             }
             rightFadeBrush = new LinearGradientBrush(new PointF(viewRect.Right - 16, 15f), new PointF(viewRect.Right, 15f), Color.FromArgb(0x00,
-                Core2.AppContext2.Instance.ThemeColors.Colors.
+                AppContext2.Instance.ThemeColors.Colors.
                 InfoBarToolStrip_GradientColor), Color.FromArgb(0xFF,
-                Core2.AppContext2.Instance.ThemeColors.Colors.
+                AppContext2.Instance.ThemeColors.Colors.
                 InfoBarToolStrip_GradientColor));
         }
 

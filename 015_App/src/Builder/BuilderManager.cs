@@ -777,7 +777,7 @@ namespace Builder
 			{
 				if (Charting.AppContext.Instance != null)
 					NotificationPopup.ShowNotification("Compile succeeded",
-						Core2.AppContext2.Instance.ThemeColors.GetBitmap("o_notification.48x48_icon_succeeded.png", false),
+						AppContext2.Instance.ThemeColors.GetBitmap("o_notification.48x48_icon_succeeded.png", false),
 						Charting.AppContext.MainWindow);
 				SetStatusText("Compiling finished sucessfully.");
 			}
@@ -790,7 +790,7 @@ namespace Builder
 					" script(s) were not compiled!";
 				if (Charting.AppContext.Instance != null)
 					NotificationPopup.ShowNotification(message,
-						Core2.AppContext2.Instance.ThemeColors.GetBitmap("o_notification.48x48_icon_failed.png", false),
+						AppContext2.Instance.ThemeColors.GetBitmap("o_notification.48x48_icon_failed.png", false),
 						Charting.AppContext.MainWindow);
 			}
 		}

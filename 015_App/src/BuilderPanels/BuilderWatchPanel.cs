@@ -581,7 +581,7 @@ namespace BuilderPanels
 			else
 			{
 				row.DefaultCellStyle.ForeColor = valueChanged && updateColor ?
-					System.Drawing.Color.Red : Core2.AppContext2.Instance.ThemeColors.Colors.ContentColor;
+					System.Drawing.Color.Red : AppContext2.Instance.ThemeColors.Colors.ContentColor;
 			}
 		}
 

@@ -535,7 +535,7 @@ namespace BuilderPanels
                 alternateRow = !alternateRow;
             }
 
-            row.BackColor = (alternateRow ? Color.Empty : Core2.AppContext2.Instance.ThemeColors.Colors.TableAlternativeRowBackColor);
+            row.BackColor = (alternateRow ? Color.Empty : AppContext2.Instance.ThemeColors.Colors.TableAlternativeRowBackColor);
             walkForwardTable.RequestRepaint();
         }
 
@@ -772,7 +772,7 @@ namespace BuilderPanels
             try
             {
                 walkForwardTable.SortRowsAsync(null);
-                Color tableAlternativeRowBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableAlternativeRowBackColor;
+                Color tableAlternativeRowBackColor = AppContext2.Instance.ThemeColors.Colors.TableAlternativeRowBackColor;
                 for (int i = 0; i < walkForwardTable.Rows.Count; i++)
                 {
                     TableRow row = walkForwardTable.Rows[i];
@@ -969,9 +969,9 @@ namespace BuilderPanels
 
         public void ThemeChanged()
         {
-            removeImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-            removeHoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
-            chartTopPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            removeImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+            removeHoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+            chartTopPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             if (variablesTable != null)
             {
                 variablesTable.ThemeChanged();

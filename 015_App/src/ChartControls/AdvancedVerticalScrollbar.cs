@@ -125,7 +125,7 @@ namespace ChartControls
             // The label copies the checkbox caption. That caption is the property's own caption
             // when one is set, and otherwise the localized property name.
             label.Text = checkBox.Text;
-            label.Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+            label.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
             label.TextAlign = ContentAlignment.MiddleLeft;
             label.AutoSize = false;
             checkBox.AutoSize = false;

@@ -29,7 +29,7 @@ namespace ChartControls
         {
             Guid = GuidFactory.NewGuid();
             InitializeComponent();
-            this.Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+            this.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
             this.Dock = DockStyle.Fill;
             this.AutoSize = false;
             variants = ObjectVariants;

@@ -232,7 +232,7 @@ namespace ChartControls {
 			}
 		}
 		public void ThemeChanged() {
-			modeTabs.BackColor = spanelControls.BackColor = BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor;
+			modeTabs.BackColor = spanelControls.BackColor = BackColor = AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor;
 		}
 		/// <summary>
 		/// Market clears the offset label. PutOverVolume reuses the same label for volume, since it

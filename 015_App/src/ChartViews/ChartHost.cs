@@ -31,7 +31,7 @@ namespace ChartViews
             if (Parent != null)
             {
                 BackColor = Parent.BackColor;
-                ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.AccountPerformance_CumulativePlChartScaleTextColor;
+                ForeColor = AppContext2.Instance.ThemeColors.Colors.AccountPerformance_CumulativePlChartScaleTextColor;
             }
             Renderer.NeedsRedraw = true;
         }

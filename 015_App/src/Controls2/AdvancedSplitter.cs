@@ -19,7 +19,7 @@ namespace Controls2
         /// </summary>
         public void ThemeChanged()
         {
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.SplitterDefaultColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.SplitterDefaultColor;
             Invalidate();
         }
     }

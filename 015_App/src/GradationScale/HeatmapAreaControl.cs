@@ -188,7 +188,7 @@ namespace GradationScale
             {
                 // The background is cleared on every call, so a frame never keeps content from the
                 // previous layout.
-                gr.Clear(Core2.AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor);
+                gr.Clear(AppContext2.Instance.ThemeColors.Colors.ContentBackGroundColor);
                 gr.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                 // && binds tighter than ||, so the overlay is drawn when an empty state is set, or
                 // when the level is the sectors' and no sector area was built. Any other mode with empty

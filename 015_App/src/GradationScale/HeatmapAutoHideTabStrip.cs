@@ -155,8 +155,8 @@ namespace GradationScale
         {
             this.tabStrip.ThemeChanged();
             this.menuButton.BackColor = this.tabStrip.BackColor;
-            Bitmap bitmap1 = Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_regular.png", false);
-            Bitmap bitmap2 = Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_hover.png", false);
+            Bitmap bitmap1 = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_regular.png", false);
+            Bitmap bitmap2 = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_hover.png", false);
             ButtonStyle2 buttonStyle = ButtonStyle2.Create(default(AdvancedButtonStyle));
             buttonStyle.SetImages(bitmap1, bitmap2, bitmap1, bitmap1);
             buttonStyle.SetCheckedImages(bitmap1, bitmap1, bitmap1, bitmap1);

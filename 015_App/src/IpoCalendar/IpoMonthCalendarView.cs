@@ -89,17 +89,17 @@ public class IpoMonthCalendarView : UserControl, Resources.IThemeable, ILocaliza
     }
 
     public void ThemeChanged() {
-        dayWeekSwitcher.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableHeaderBackColor;
-        calendarPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.MonthCalendar_Back;
-        dayWeekSelectorPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TimePicker_Border_Color;
-        dateRangeLabel.CustomBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableHeaderBackColor;
-        dateRangeLabel.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.IPOCalendarPanel_CalendarRangeLabelForegroundColor;
+        dayWeekSwitcher.BackColor = AppContext2.Instance.ThemeColors.Colors.TableHeaderBackColor;
+        calendarPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.MonthCalendar_Back;
+        dayWeekSelectorPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.TimePicker_Border_Color;
+        dateRangeLabel.CustomBackColor = AppContext2.Instance.ThemeColors.Colors.TableHeaderBackColor;
+        dateRangeLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.IPOCalendarPanel_CalendarRangeLabelForegroundColor;
         calendar.ApplyTheme();
     }
 
     public void Localize() {
         calendar.ApplyLocalization();
-        dateRangeLabel.Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+        dateRangeLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
         dayWeekSwitcher.SetDayText(Charting.Localization2.Translate("panel.IPOCalendar.MonthCalendar.Day"));
         dayWeekSwitcher.SetWeekText(Charting.Localization2.Translate("panel.IPOCalendar.MonthCalendar.Week"));
     }

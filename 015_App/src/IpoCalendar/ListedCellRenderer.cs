@@ -30,7 +30,7 @@ namespace IpoCalendar
             {
                 return;
             }
-            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             Color color = price > initialPrice ? colors.TableValueUpForeColor : colors.TableValueDownForeColor;
             using (var brush = new SolidBrush(color))
             {

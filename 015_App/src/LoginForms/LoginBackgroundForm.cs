@@ -29,9 +29,9 @@ namespace LoginForms
             // once it exists.
             if (logoPictureBox != null)
             {
-                logoPictureBox.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("g_login.login_branding_velnonix.png", false);
+                logoPictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("g_login.login_branding_velnonix.png", false);
             }
-            Icon = Core2.AppContext2.Instance.ThemeColors.GetIcon("j_velnonix.velnonix_icon.ico");
+            Icon = AppContext2.Instance.ThemeColors.GetIcon("j_velnonix.velnonix_icon.ico");
         }
 
 

@@ -35,7 +35,7 @@ namespace MarketDepth
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            var themeColors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            var themeColors = AppContext2.Instance.ThemeColors.Colors;
             if (this.PositionStore != null)
             {
                 this.PositionStore.tableColumns[0].ForeColor = themeColors.TableVerticalNameForegroundColor;

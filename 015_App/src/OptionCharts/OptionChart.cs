@@ -213,7 +213,7 @@ namespace OptionCharts
 		/// <summary>The main and asset lines take the theme's analyzer P/L colours (where the theme has them).</summary>
 		public override void ThemeChanged()
 		{
-			var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+			var colors = AppContext2.Instance.ThemeColors.Colors;
 			if (!colors.OptionMasterAnalyzerPnLColor.IsEmpty)
 			{
 				plot.ColorStyleWidth = new PenSettings(colors.OptionMasterAnalyzerPnLColor, plot.ColorStyleWidth.dashStyle, plot.ColorStyleWidth.width);

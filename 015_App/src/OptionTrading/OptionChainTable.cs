@@ -584,7 +584,7 @@ namespace OptionTrading
 
         private void NoData_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawString(overlayText, Font, Core2.AppContext2.Instance.ThemeColors.Brushes.TableForeBrush, overlayPanel.ClientRectangle, RenderResources.__n13eb390ebb577cfc2eaa6c36);
+            e.Graphics.DrawString(overlayText, Font, AppContext2.Instance.ThemeColors.Brushes.TableForeBrush, overlayPanel.ClientRectangle, RenderResources.__n13eb390ebb577cfc2eaa6c36);
         }
 
         /// <summary>
@@ -698,11 +698,11 @@ namespace OptionTrading
                             StrikePriceItem rowData = row.Item as StrikePriceItem;
                             if (rowData != null && atmStrikes.Contains(rowData.StrikePrice))
                             {
-                                row.Cells[1, true].FillColor = Core2.AppContext2.Instance.ThemeColors.Colors.OptionTraderClassicControl_AtmStrikeCellColor;
+                                row.Cells[1, true].FillColor = AppContext2.Instance.ThemeColors.Colors.OptionTraderClassicControl_AtmStrikeCellColor;
                             }
                             else
                             {
-                                row.Cells[1, true].FillColor = Core2.AppContext2.Instance.ThemeColors.Colors.OptionTraderClassicControl_StrikeCellColor;
+                                row.Cells[1, true].FillColor = AppContext2.Instance.ThemeColors.Colors.OptionTraderClassicControl_StrikeCellColor;
                             }
                         }
 
@@ -833,14 +833,14 @@ namespace OptionTrading
 
         public void ThemeChanged()
         {
-            ThemeColors colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
             strikeTable.ThemeChanged();
             strikeTable.HeaderBackColor = (strikeTable.AlternateRowBackColor = colors.OptionTraderClassicControl_TableStrikes_RowBackColor);
             strikeTable.tableColumns[0].ForeColor = (strikeTable.tableColumns[1].ForeColor = colors.ContentColor);
             strikeTable.SeparatorColor = colors.OptionTraderClassicControl_TableStrikes_TableBorderColor;
             callTable?.ThemeChanged();
             putTable?.ThemeChanged();
-            overlayPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableBackcolor;
+            overlayPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.TableBackcolor;
             overlayPanel.TopBorder.SetColor(colors.TableGridColor);
             overlayPanel.LeftBorder.SetColor(colors.TableGridColor);
             overlayPanel.RightBorder.SetColor(colors.TableGridColor);

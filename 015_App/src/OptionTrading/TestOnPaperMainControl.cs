@@ -93,7 +93,7 @@ namespace OptionTrading
         public void ThemeChanged()
         {
             optionTable.ThemeChanged();
-            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             totalLabel.BackColor = colors.Window_BackgroundColor;
             totalLabel.ForeColor = colors.AdvancedTabStrip_ForeColor;
             totalLabel.Font = App.Runtime.ThemeManager.Instance.ThemeState.DefaultFont;

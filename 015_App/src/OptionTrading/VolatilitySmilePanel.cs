@@ -149,7 +149,7 @@ namespace OptionTrading
 
 		public void ApplyTheme()
 		{
-			var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+			var colors = AppContext2.Instance.ThemeColors.Colors;
 			BackColor = colors.Window_BackgroundColor;
 			callColor = colors.QuickTable_Side_BuyColor;
 			putColor = colors.QuickTable_Side_SellColor;

@@ -427,7 +427,7 @@ namespace OrderEntry
                 // 0.01 if that is unknown.
                 positionSizingRiskNumeric.SetMinimum(minChange);
                 positionSizingRiskNumeric.SetMaximum(decimal.MaxValue);
-                positionSizingRiskNumeric.GetUnitLabel().Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+                positionSizingRiskNumeric.GetUnitLabel().Font = AppContext2.Instance.GetFonts().GetDefaultFont();
                 positionSizingRiskNumeric.GetUnitLabel().Text = assetBalance?.ToString();
                 // The label names the other measure, which riskResultLabel shows as the derived
                 // value.
@@ -441,7 +441,7 @@ namespace OrderEntry
                 positionSizingRiskNumeric.SetMaximum(new decimal(100));
                 positionSizingRiskNumeric.SetMinimum(new decimal(0.01));
                 positionSizingRiskNumeric.SetStep(new decimal(0.01));
-                positionSizingRiskNumeric.GetUnitLabel().Font = Core2.AppContext2.Instance.GetTheme().GetSymbolFont();
+                positionSizingRiskNumeric.GetUnitLabel().Font = AppContext2.Instance.GetTheme().GetSymbolFont();
                 positionSizingRiskNumeric.GetUnitLabel().Text = "%";
                 riskTypeLabel.Text = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.CashRisk");
             }
@@ -510,7 +510,7 @@ namespace OrderEntry
             lotsInput?.UpdateLabelColor();
 
             // Calculated sizes are tinted; Color.Empty restores the default colour.
-            var foreColor = lotsInput != null && lotsInput.IsCalculatorEnabled ? Core2.AppContext2.Instance.ThemeColors.Colors.TableTotalForeColor : System.Drawing.Color.Empty;
+            var foreColor = lotsInput != null && lotsInput.IsCalculatorEnabled ? AppContext2.Instance.ThemeColors.Colors.TableTotalForeColor : System.Drawing.Color.Empty;
             accountRiskLabel.CustomForeColor = riskTypeLabel.CustomForeColor = foreColor;
 
             string priceLabelTag;

@@ -570,14 +570,14 @@ namespace OrderEntry
 		{
 			if (cancelButton != null)
 			{
-				cancelButton.Font = Core2.AppContext2.Instance.GetFonts().GetButtonFont();
+				cancelButton.Font = AppContext2.Instance.GetFonts().GetButtonFont();
 			}
 			if (placeOrderButton != null)
 			{
-				placeOrderButton.Font = Core2.AppContext2.Instance.GetFonts().GetButtonFont();
+				placeOrderButton.Font = AppContext2.Instance.GetFonts().GetButtonFont();
 			}
 
-			com.TalnoNor.Trading.ThemeColors themeColors = Core2.AppContext2.Instance.ThemeColors.Colors;
+			com.TalnoNor.Trading.ThemeColors themeColors = AppContext2.Instance.ThemeColors.Colors;
 			disclosedQtyNumeric.BackColor = themeColors.Window_BackgroundColor;
 			separatingPanel.BackColor = themeColors.Window_BackgroundColor;
 			separatingPanel.TopBorder.SetTopColor(themeColors.Window_SeparatorTopColor);
@@ -589,7 +589,7 @@ namespace OrderEntry
 			sellSideCheckBox.CustomForeColor = themeColors.SellColor;
 			// Only the sell button gets explicit border colors, and only in the high-contrast
 			// black theme.
-			if (Core2.AppContext2.Instance.GetTheme() == ThemeCode.HighContrastBlack)
+			if (AppContext2.Instance.GetTheme() == ThemeCode.HighContrastBlack)
 			{
 				sellSideCheckBox.SetCustomColors(themeColors.RadioButton_DefaultBorderColor, themeColors.SellColor, themeColors.RadioButton_DisabledBorderColor, themeColors.SellColor, themeColors.RadioButton_CheckedDisabledBackgroundColor);
 			}
@@ -601,7 +601,7 @@ namespace OrderEntry
 				_slTpPanel.ThemeChanged();
 			}
 			lotsInput.ThemeChanged();
-			BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 			if (sidePanel != null)
 			{
 				sidePanel.ThemeChanged();

@@ -38,7 +38,7 @@ namespace OrderEntry
 
 		public void ThemeChanged()
 		{
-			BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 		}
 
 		public void Localize()

@@ -67,7 +67,7 @@ namespace OrderEntry
 		/// <summary>The font of the unit signs beside the entry's inputs ("%").</summary>
 		public static Font GetSymbolFont(this com.TalnoNor.Trading.ThemeCode theme)
 		{
-			return Core2.AppContext2.Instance.GetFonts().Font11;
+			return AppContext2.Instance.GetFonts().Font11;
 		}
 
 		/// <summary>The number a label shows (0 when its text is not a number).</summary>
@@ -89,7 +89,7 @@ namespace OrderEntry
 		/// <summary>A strip laid out by the entry: its colours follow the theme.</summary>
 		public static void ThemeChanged(this Controls2.CustomPanel panel)
 		{
-			panel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			panel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 		}
 
 		/// <summary>The risk details strip takes the width left beside the side panel (the whole width while it is collapsed).</summary>

@@ -42,7 +42,7 @@ namespace OrderEntry
 
 		public void ThemeChanged()
 		{
-			BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 		}
 
 		/// <summary>The text comes from the order; nothing of the strip itself is translated.</summary>

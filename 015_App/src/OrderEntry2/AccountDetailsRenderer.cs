@@ -406,15 +406,15 @@ namespace OrderEntry2
 
         public void ThemeChanged()
         {
-            com.TalnoNor.Trading.ThemeColors clrs = Core2.AppContext2.Instance.ThemeColors.Colors;
+            com.TalnoNor.Trading.ThemeColors clrs = AppContext2.Instance.ThemeColors.Colors;
             widgetUpBrush.Color = clrs.TableValueUpForeColor;
             widgetDownBrush.Color = clrs.TableValueDownForeColor;
 
             // The plain up, down and default brushes come from BrushFactory instead of being
             // updated in place like the widget brushes.
-            upBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor);
-            downBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor);
-            defaultBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.AccountDetailsWidget_ForegroundColor);
+            upBrush = BrushFactory.CreateSolidBrush(AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor);
+            downBrush = BrushFactory.CreateSolidBrush(AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor);
+            defaultBrush = BrushFactory.CreateSolidBrush(AppContext2.Instance.ThemeColors.Colors.AccountDetailsWidget_ForegroundColor);
         }
 
         public void Localize()

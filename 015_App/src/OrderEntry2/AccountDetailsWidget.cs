@@ -771,7 +771,7 @@ namespace OrderEntry2 {
             // The badge sits in the lower half of the column, 13 px tall. The link icon goes above
             // it and the instrument badge or arrow to its right.
             Rectangle accTypeRect = new Rectangle(arrowRect.X, arrowRect.Y + arrowRect.Height / 2 + 2, typeWidth, 13);
-            Core2.AppContext2.DrawShadow(gr, accTypeRect, 9, 1f);
+            AppContext2.DrawShadow(gr, accTypeRect, 9, 1f);
             var typeBackground = GetBackgroundBrush(false);
             using (GraphicsPath typeRounded = AppHost.AppContext2.CreateRoundedPath(accTypeRect, 9, AppHost.TextAnchor.All, true)) {
                 gr.FillPath(typeBackground, typeRounded);
@@ -826,7 +826,7 @@ namespace OrderEntry2 {
                 return;
             }
 
-            var font = Core2.AppContext2.Instance.GetFonts().GetSmallFont();
+            var font = AppContext2.Instance.GetFonts().GetSmallFont();
             {
                 var brush = accountBrush; {
                     gr.DrawString(text, font, brush, tileValueRect, compactFormat);
@@ -1079,7 +1079,7 @@ namespace OrderEntry2 {
         #region ThemeManager/Language
 
         public void ThemeChanged() {
-            var theme = Core2.AppContext2.Instance.ThemeColors;
+            var theme = AppContext2.Instance.ThemeColors;
             var colors = theme.Colors;
             // 255 * 24 / 100 = 61 in integer math, which is about 24% opacity for the account type
             // fills.
@@ -1119,8 +1119,8 @@ namespace OrderEntry2 {
         }
 
         public void Localize() {
-            Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
-            badgeFont = Core2.AppContext2.Instance.GetFonts().GetBadgeFont();
+            Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+            badgeFont = AppContext2.Instance.GetFonts().GetBadgeFont();
             headerText = Charting.Localization2.Translate("accountDetailsWidget.DropdownButton").ToUpperInvariant();
             panel?.Localize();
             leftItem?.Localize();

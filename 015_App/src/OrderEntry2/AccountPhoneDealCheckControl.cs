@@ -104,7 +104,7 @@ namespace OrderEntry2
             }
             textPassword.ThemeChanged();
         //panel colors
-            panelCheck.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            panelCheck.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
         }
 
         public void ApplyLocalizedTexts()
@@ -175,7 +175,7 @@ namespace OrderEntry2
                         labResCheck.Text = Charting.Localization2.Translate("UserControl.AccountPhoneDealCheckCtrl.PasswordCorrect");
                         // Success uses the theme colour, while both failure cases use the same
                         // fixed red.
-                        labResCheck.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
+                        labResCheck.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
                     }
                     else
                     {

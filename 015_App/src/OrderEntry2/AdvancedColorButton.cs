@@ -25,7 +25,7 @@ namespace OrderEntry2
         {
             // DrawColorButton is static and reads textFont, so each new instance sets the shared
             // font before it paints.
-            Font = textFont = Core2.AppContext2.Instance.GetFonts().GetMenuFont();
+            Font = textFont = AppContext2.Instance.GetFonts().GetMenuFont();
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace OrderEntry2
         static AdvancedColorButton()
         {
             LoadThemeResources();
-            Core2.AppContext2.Instance.RegisterPalette(new Core2.SmartCallback(LoadThemeResources), true);
+            AppContext2.Instance.RegisterPalette(new Core2.SmartCallback(LoadThemeResources), true);
         }
 
         public void ThemeChanged()
@@ -44,7 +44,7 @@ namespace OrderEntry2
 
         public static void LoadThemeResources()
         {
-            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             hoverBorderPen = BrushFactory.CreatePen(colors.ColorAdvancedSelector_BorderHoverColor);
             defaultBorderPen = BrushFactory.CreatePen(colors.ColorAdvancedSelector_BorderDefaultColor);
             disableBorderPen = BrushFactory.CreatePen(colors.ColorAdvancedSelector_BorderDisabledColor);
@@ -56,7 +56,7 @@ namespace OrderEntry2
         {
             // Inset by 2 pixels on each side. For example, a 53x25 area gives a 49x21 inner area.
             Rectangle displayRectNoBorder = new Rectangle(displayRect.X + 2, displayRect.Y + 2, displayRect.Width - 4, displayRect.Height - 4);
-            gr.FillRectangle(Core2.AppContext2.Instance.ThemeColors.Brushes.ContentBackgroundBrush, displayRect);
+            gr.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.ContentBackgroundBrush, displayRect);
 
             // Any color with alpha 0 shows the no-color image instead of a fill, and draws no
             // text.

@@ -141,7 +141,7 @@ namespace OrderEntry2
 
 		public void ThemeChanged()
 		{
-			var theme = Core2.AppContext2.Instance.ThemeColors;
+			var theme = AppContext2.Instance.ThemeColors;
 			var imgSet1 = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.NumericButton);
 			var img1 = theme.GetBitmap("components.select.numericbutton_standard_default.png", global::App.Runtime.ScaleMode.Default);
 			var img2 = theme.GetBitmap("components.select.numericbutton_standard_disabled.png", global::App.Runtime.ScaleMode.Default);

@@ -699,7 +699,7 @@ namespace OrderEntry2
         {
             this.quantityNumeric?.ThemeChanged();
 
-            ThemeColors themeColors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            ThemeColors themeColors = AppContext2.Instance.ThemeColors.Colors;
 
             this.BackColor = themeColors.ChartQuantityBar_BackgroundColor;
 
@@ -712,8 +712,8 @@ namespace OrderEntry2
             // The pen is recreated on every theme change; the previous pen is not disposed here.
             this.separatorPen = BrushFactory.CreatePen(themeColors.ChartQuantityBar_SeparatorColor);
 
-            var newButtonUnchechedImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", false);
-            var newButtonChechedImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_checked.png", false);
+            var newButtonUnchechedImage = AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", false);
+            var newButtonChechedImage = AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_checked.png", false);
 
             // The style table (016 ButtonStyleMap) has no "none blue" style: the toolbar's image button
             // style, whose images are replaced below.
@@ -723,8 +723,8 @@ namespace OrderEntry2
             this.overnightButton.ApplyStyles(newButtonStyle);
 
             this.settingsButton.ApplyCustomBackgroundStyle(backgroundBrush, backgroundHoverBrush, backgroundDisabledBrush, backgroundPressedBrush, backgroundCheckedHoverBrush);
-            var newButtonImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_settings_button_default.png", false);
-            var newButtonHoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_settings_button_hover.png", false);
+            var newButtonImage = AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_settings_button_default.png", false);
+            var newButtonHoverImage = AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_settings_button_hover.png", false);
             this.settingsButton.ApplyImages(newButtonImage, newButtonHoverImage, newButtonImage, newButtonImage, newButtonImage, newButtonImage, true);
         }
 

@@ -87,7 +87,7 @@ namespace OrderEntry2
 
         static CollapsiblePanel()
         {
-            Core2.AppContext2.Instance.RegisterPalette(new Core2.SmartCallback(InitializeImages));
+            AppContext2.Instance.RegisterPalette(new Core2.SmartCallback(InitializeImages));
             InitializeImages();
         }
 
@@ -241,15 +241,15 @@ namespace OrderEntry2
         public virtual void ThemeChanged()
         {
 
-            headerBrush.Color = Core2.AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderBackColor;
-            headerHoverBrush.Color = Core2.AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderHoverBackColor;
-            collapsedBorderPen.Color = Core2.AppContext2.Instance.ThemeColors.Colors.AccountPerformance_CollapsedPanelBackColor;
-            headerPen.Color = Core2.AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderBorderColor;
-            headerHoverPen.Color = Core2.AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderHoverBorderColor;
-            headerBorderPen.Color = Core2.AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderBorderColor;
-            headerTextColor.Color = Core2.AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderTextColor;
-            headerHoverTextColor.Color = Core2.AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderHoverTextColor;
-            headerFont = Core2.AppContext2.Instance.GetFonts().GetMenuFont();
+            headerBrush.Color = AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderBackColor;
+            headerHoverBrush.Color = AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderHoverBackColor;
+            collapsedBorderPen.Color = AppContext2.Instance.ThemeColors.Colors.AccountPerformance_CollapsedPanelBackColor;
+            headerPen.Color = AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderBorderColor;
+            headerHoverPen.Color = AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderHoverBorderColor;
+            headerBorderPen.Color = AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderBorderColor;
+            headerTextColor.Color = AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderTextColor;
+            headerHoverTextColor.Color = AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_HeaderHoverTextColor;
+            headerFont = AppContext2.Instance.GetFonts().GetMenuFont();
 
             // Only direct children of the expanded content that implement IThemeable are notified;
             // the collapsed content is not.
@@ -263,8 +263,8 @@ namespace OrderEntry2
         static void InitializeImages()
         {
 
-            opendImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap(@"components.tables.16x16_icon_group_open.png", App.Runtime.ScaleMode.UI);
-            collapsedImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap(@"components.tables.16x16_icon_group_closed.png", App.Runtime.ScaleMode.UI);
+            opendImage = AppContext2.Instance.ThemeColors.GetBitmap(@"components.tables.16x16_icon_group_open.png", App.Runtime.ScaleMode.UI);
+            collapsedImage = AppContext2.Instance.ThemeColors.GetBitmap(@"components.tables.16x16_icon_group_closed.png", App.Runtime.ScaleMode.UI);
         }
 
         /// <summary>

@@ -122,7 +122,7 @@ namespace OrderEntry2
             }
             else
             {
-                colorPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ColorAdvancedSelector_DisabledColor;
+                colorPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.ColorAdvancedSelector_DisabledColor;
             }
         }
 

@@ -107,23 +107,23 @@ namespace OrderEntry2
 		static ConnectionStatusBox()
 		{
 			LoadImages();
-			Core2.AppContext2.Instance.AddThemeChangedHandler(new Action(LoadImages));
+			AppContext2.Instance.AddThemeChangedHandler(new Action(LoadImages));
 		}
 
 		private static void LoadImages()
 		{
-			connectedImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.ConnectionStatus.connected.gif");
-			reconnectingImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.ConnectionStatus.reconnection.gif");
-			disconnectedImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.ConnectionStatus.disconnected.png");
+			connectedImage = AppContext2.Instance.ThemeColors.GetBitmap("a_header.ConnectionStatus.connected.gif");
+			reconnectingImage = AppContext2.Instance.ThemeColors.GetBitmap("a_header.ConnectionStatus.reconnection.gif");
+			disconnectedImage = AppContext2.Instance.ThemeColors.GetBitmap("a_header.ConnectionStatus.disconnected.png");
 		}
 
 		public void ThemeChanged()
 		{
-			Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
-			connectedBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.ConnectionStatusConnectedBrush;
-			disconnectedBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.ConnectionStatusDisconnectedBrush;
-			reconnectingBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.ConnectionStatusReconnectingBrush;
-			pingBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.TextBoxForegroundBrush;
+			Font = AppContext2.Instance.GetFonts().GetDefaultFont();
+			connectedBrush = AppContext2.Instance.ThemeColors.Brushes.ConnectionStatusConnectedBrush;
+			disconnectedBrush = AppContext2.Instance.ThemeColors.Brushes.ConnectionStatusDisconnectedBrush;
+			reconnectingBrush = AppContext2.Instance.ThemeColors.Brushes.ConnectionStatusReconnectingBrush;
+			pingBrush = AppContext2.Instance.ThemeColors.Brushes.TextBoxForegroundBrush;
 			UpdateImage();
 		}
 
@@ -279,7 +279,7 @@ namespace OrderEntry2
 				connection.Connected -= UpdateState;
 				connection.Disconnected -= UpdateState;
 			}
-			var obj = Core2.AppContext2.Instance;
+			var obj = AppContext2.Instance;
 			// This removes the static LoadImages handler that the static constructor registered
 			// once, so disposing any one instance removes it for all instances.
 			obj.RemoveThemeChangedHandler(new Action(LoadImages));
@@ -321,7 +321,7 @@ namespace OrderEntry2
 				// triggers a resize, so it is only assigned when the measured width changes.
 				Width = Math.Max(100, measuredWidth + 5 + 15 + 3);
 			}
-			Core2.AppContext2.DrawText(text, Font, graphics, brush, null, statusArea, statusFont, Core2.TextAlign.Left);
+			AppContext2.DrawText(text, Font, graphics, brush, null, statusArea, statusFont, Core2.TextAlign.Left);
 			try
 			{
 				double num2 = GetPing();
@@ -345,7 +345,7 @@ namespace OrderEntry2
 				// FormatPing returns exactly "..." only for a zero ping, which GetPing also
 				// returns on failure, so that string is the marker for the no-data tooltip.
 				pingTooltip = ((text2 == "...") ? noDataTooltip : normalPingTooltip);
-				Core2.AppContext2.DrawText(text2, Font, graphics, pingBrush, null, pingArea, pingFont, Core2.TextAlign.Left);
+				AppContext2.DrawText(text2, Font, graphics, pingBrush, null, pingArea, pingFont, Core2.TextAlign.Left);
 			}
 			catch (Exception fail)
 			{

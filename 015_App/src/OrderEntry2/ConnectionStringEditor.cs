@@ -105,7 +105,7 @@ namespace OrderEntry2
             this.Size = new System.Drawing.Size(300, 70);
             ConnectionTextBox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTextBox();
             ConnectionTextBox.Name = "Connection string";
-            ConnectionTextBox.Font = Core2.AppContext2.Instance.GetFonts().GetRegularFont();
+            ConnectionTextBox.Font = AppContext2.Instance.GetFonts().GetRegularFont();
             ConnectionTextBox.Location = new System.Drawing.Point(0, 0);
             ConnectionTextBox.MaximumSize = new System.Drawing.Size(300, 25);
             // The inner text box is sized to the same 300x25 cap, so the field never grows taller
@@ -241,7 +241,7 @@ namespace OrderEntry2
         private void InitializeComponent()
         {
             components = new System.ComponentModel.Container();
-            this.Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+            this.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
         }
     }
 }

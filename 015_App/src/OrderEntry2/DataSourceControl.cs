@@ -96,7 +96,7 @@ namespace OrderEntry2 {
     public void Localize() {
       instrumentView.Localize();
 
-      font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+      font = AppContext2.Instance.GetFonts().GetDefaultFont();
 
       text = Charting.Localization2.Translate("controls.DataSource.Text");
     }
@@ -108,7 +108,7 @@ namespace OrderEntry2 {
     public void ThemeChanged() {
       instrumentView.ThemeChanged();
 
-      var theme  = Core2.AppContext2.Instance.ThemeColors;
+      var theme  = AppContext2.Instance.ThemeColors;
       var colors = theme.Colors;
 
       BackColor  = backColorDefault = IsTradingIdeaMode ? colors.DataSourceTradingIdeaOeBackgroundColor : colors.OeMarketDataControl_BackgroundDefaultColor;

@@ -105,25 +105,25 @@ namespace OrderEntry2
         /// </summary>
         public void InitializeGraphics()
         {
-            cellFont = Core2.AppContext2.Instance.GetFonts()
+            cellFont = AppContext2.Instance.GetFonts()
                 .GetMatrixFont();
-            foregroundBrush = new SolidBrush(Core2.AppContext2.Instance
+            foregroundBrush = new SolidBrush(AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_ForegroundColor);
 
-            defaultBackgroundBrush = new SolidBrush(Core2.AppContext2.Instance
+            defaultBackgroundBrush = new SolidBrush(AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_DefaultBackgroundColor);
-            hoverBackgroundBrush = new SolidBrush(Core2.AppContext2.Instance
+            hoverBackgroundBrush = new SolidBrush(AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_HoverBackgroundColor);
-            pressedBackgroundBrush = new SolidBrush(Core2.AppContext2.Instance
+            pressedBackgroundBrush = new SolidBrush(AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_PressedBackgroundColor);
-            borderPen = new Pen(Core2.AppContext2.Instance
+            borderPen = new Pen(AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_DefaultBorderColor);
 
-            addNewBackgroundBrush = new SolidBrush(Core2.AppContext2.Instance
+            addNewBackgroundBrush = new SolidBrush(AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_AddNew_DefaultBackground);
-            addNewDefaultBorderPen = new Pen(Core2.AppContext2.Instance
+            addNewDefaultBorderPen = new Pen(AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_AddNew_DefaultBorderColor);
-            addNewHoverBorderPen = new Pen(Core2.AppContext2.Instance
+            addNewHoverBorderPen = new Pen(AppContext2.Instance
                 .ThemeColors.Colors.MatrixCellControl_DetailQuoteDesign_AddNew_HoverBorderColor);
         }
 

@@ -148,7 +148,7 @@ namespace OrderEntry2
 			checkBoxOffset = 2;
 			maxWidth = 800;
 			accounts = new List<com.TalnoNor.Trading.cache.Account>();
-			itemFont = (Font)Core2.AppContext2.Instance.GetFonts().GetQuoteFont().Clone();
+			itemFont = (Font)AppContext2.Instance.GetFonts().GetQuoteFont().Clone();
 			nameBrush = Brushes.Black;
 			valueBrush = Brushes.Blue;
 			syncLock = new object();
@@ -169,8 +169,8 @@ namespace OrderEntry2
 			renderer.PaintCallback = PaintContent;
 			renderer.RefreshCallback = RedrawThreadSafe;
 			Core2.ChartPanelHost.Register(renderer);
-			this.Font = Core2.AppContext2.Instance.GetFonts().GetControlFont();
-			this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.DetailQuoteDesign_BackColor;
+			this.Font = AppContext2.Instance.GetFonts().GetControlFont();
+			this.BackColor = AppContext2.Instance.ThemeColors.Colors.DetailQuoteDesign_BackColor;
 			this.DoubleBuffered = true;
 			Rectangle clientRectangle = this.ClientRectangle;
 			clientLeft = clientRectangle.Location.X;
@@ -655,11 +655,11 @@ namespace OrderEntry2
 
 		public void ThemeChanged()
 		{
-			BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.DetailQuoteDesign_BackColor;
-			valueBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.DetailQuoteDesign_ItemValue_ForeColor);
-			nameBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.DetailQuoteDesign_ItemName_ForeColor);
-			upColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
-			downColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
+			BackColor = AppContext2.Instance.ThemeColors.Colors.DetailQuoteDesign_BackColor;
+			valueBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DetailQuoteDesign_ItemValue_ForeColor);
+			nameBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DetailQuoteDesign_ItemName_ForeColor);
+			upColor = AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
+			downColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
 			if (renderer != null)
 			{
 				renderer.NeedsRedraw = true;
@@ -1384,7 +1384,7 @@ namespace OrderEntry2
 				gr.FillRectangle(new SolidBrush(BackColor), clientRectangle);
 				clientRectangle.Height--;
 				clientRectangle.Width--;
-				gr.DrawRectangle(Core2.AppContext2.Instance.ThemeColors.Brushes.WindowBorderDefaultPen, clientRectangle);
+				gr.DrawRectangle(AppContext2.Instance.ThemeColors.Brushes.WindowBorderDefaultPen, clientRectangle);
 				Pen pen2 = new Pen(Color.FromArgb(121, 122, 116));
 				pen2.DashStyle = DashStyle.Dash;
 				pen2.Width = 1f;

@@ -34,7 +34,7 @@ namespace OrderEntry2
 
         public void ThemeChanged()
         {
-            BackColor = Core2.AppContext2.Instance
+            BackColor = AppContext2.Instance
                 .ThemeColors.Colors.Window_BackgroundColor;
         }
 

@@ -32,7 +32,7 @@ namespace OrderEntry2
 
         public void ThemeChanged()
         {
-            var theme = Core2.AppContext2.Instance.ThemeColors;
+            var theme = AppContext2.Instance.ThemeColors;
             infoIcon = theme.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", false);
             textBrush = BrushFactory.CreateSolidBrush(theme.Colors.TableForeColor);
         }

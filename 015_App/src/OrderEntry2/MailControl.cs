@@ -554,7 +554,7 @@ namespace OrderEntry2
 
         public void ThemeChanged()
         {
-            backBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.DiagramBackColor);
+            backBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DiagramBackColor);
             borderPen = new Pen(Color.Black);
 
             // The bar colour survives theme changes, while the background, border, font and text
@@ -563,8 +563,8 @@ namespace OrderEntry2
             {
                 barBrush = new SolidBrush(((Color)Color.FromArgb(119, 51, 192)));
             }
-            textFont = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
-            textBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.DiagramFontColor);
+            textFont = AppContext2.Instance.GetFonts().GetDefaultFont();
+            textBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DiagramFontColor);
         }
     }
 }

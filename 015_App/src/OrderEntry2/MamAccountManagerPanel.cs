@@ -254,8 +254,8 @@ namespace OrderEntry2
 		// Смена темы
 		public void ThemeChanged()
 		{
-			removeIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-			removeHoverIcon   = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+			removeIcon = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+			removeHoverIcon   = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 			if(this.tableView != null)
 			{
 				this.tableView.ThemeChanged();
@@ -270,7 +270,7 @@ namespace OrderEntry2
 					}
 				}
 			}
-			this.BackColor				= Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			this.BackColor				= AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 			accountTablePanel.BackColor	= this.BackColor;
 
 			if(this.tableView != null)
@@ -367,11 +367,11 @@ namespace OrderEntry2
 				// again loses the grey.
 				if (!accountMember.AccountItem.IsActive)
 				{
-					row.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.MamAccountMrg_QuickTableRow_Disabled_ForeColor;
+					row.ForeColor = AppContext2.Instance.ThemeColors.Colors.MamAccountMrg_QuickTableRow_Disabled_ForeColor;
 				}
 				else
 				{
-					row.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableForeColor;
+					row.ForeColor = AppContext2.Instance.ThemeColors.Colors.TableForeColor;
 				}
 			}
 			catch(Exception ex)
@@ -525,7 +525,7 @@ namespace OrderEntry2
 									accountGroup.ActiveCount++;
 									if (checkDenyModule == true && accountMember.AccountItem.Balance != null && accountMember.AccountItem.MarginRequirement > accountMember.AccountItem.Balance.AvailableMargin)
 									{
-										row.Cells[11, true].FillColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
+										row.Cells[11, true].FillColor = AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;
 										// Each failing check overwrites errorMessageTooltip, so a
 										// row with several problems shows only the message of the
@@ -538,7 +538,7 @@ namespace OrderEntry2
 									}
 									if (checkDenyModule && accountMember.AccountItem.AfterTradeFunds < 0)
 									{
-										row.Cells[14, true].FillColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
+										row.Cells[14, true].FillColor = AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;
 										errorMessageTooltip = "panel.MamAccountMrg.Warning.AfterTradeFunds<0";
 									}
@@ -548,7 +548,7 @@ namespace OrderEntry2
 									}
 									if (accountMember.AccountItem.GetQuantity() <= 0)       // Неверное количество
 									{
-										row.Cells[1, true].FillColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
+										row.Cells[1, true].FillColor = AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;
 										errorMessageTooltip = "panel.MamAccountMrg.Warning.Wrong quantity";
 									}
@@ -573,7 +573,7 @@ namespace OrderEntry2
 										bool currentActiveUsd = (account.AccountType == AccountType.MultiAsset);
 										if (wasActiveUsd != currentActiveUsd)
 										{
-											row.Cells[4, true].FillColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
+											row.Cells[4, true].FillColor = AppContext2.Instance.ThemeColors.Colors.TableValueRedBackColor;
 											accountGroup.HasTypeMismatch = true;
 											accountMember.AccountItem.HasError = true;
 											errorMessageTooltip = "panel.MamAccountMrg.Warning.Wrong account type";

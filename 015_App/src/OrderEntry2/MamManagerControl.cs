@@ -110,8 +110,8 @@ namespace OrderEntry2
         /// </summary>
         public MamManagerControl(MamManagerPanel parentPanel)
         {
-            this.removeImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-            this.removeHoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+            this.removeImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+            this.removeHoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
             this.InitializeComponent();
             this.parentPanel = parentPanel;
             this.accountManager = new MamAccountManagerPanel(parentPanel);
@@ -484,7 +484,7 @@ namespace OrderEntry2
 
         public void ThemeChanged()
         {
-            Theme theme = Core2.AppContext2.Instance.ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             this.warningPicture.Image = (Image)theme.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
             this.removeImage = theme.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
             this.removeHoverImage = theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);

@@ -85,10 +85,10 @@ namespace OrderEntry2
 
 		public void ThemeChanged()
 		{
-			additionalInfoPanel.Borders.TopColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
-			additionalInfoPanel.Borders.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
-			additionalInfoLabel.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
-			additionalInfoPictureBox.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
+			additionalInfoPanel.Borders.TopColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
+			additionalInfoPanel.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
+			additionalInfoLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
+			additionalInfoPictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
 			targetProductTypeCombobox.ThemeChanged();
 			modifyQuantityNumericControl.ThemeChanged();
 		}
@@ -234,11 +234,11 @@ namespace OrderEntry2
 			}
 			else if (!IsNumericEnabled)
 			{
-				modifyQuantityEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Instance.ThemeColors.Brushes.InputBorderErrorPen;
+				modifyQuantityEnabilityControl.CheckBox.CustomBorderPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderErrorPen;
 			}
 			else if (modifyQuantityNumericControl.Focused)
 			{
-				modifyQuantityEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Instance.ThemeColors.Brushes.InputBorderActivePen;
+				modifyQuantityEnabilityControl.CheckBox.CustomBorderPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderActivePen;
 			}
 			else
 			{

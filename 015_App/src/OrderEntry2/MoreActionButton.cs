@@ -148,10 +148,10 @@ namespace OrderEntry2
 		/// </summary>
 		public void ThemeChanged()
 		{
-			defaultImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.more_action_default_button.png", false);
-			hoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.more_action_hover_button.png", false);
-			defaultBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.AppWindowBackgroundBrush;
-			hoverBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.AppWindow_MoreActionBackColor);
+			defaultImage = AppContext2.Instance.ThemeColors.GetBitmap("a_header.more_action_default_button.png", false);
+			hoverImage = AppContext2.Instance.ThemeColors.GetBitmap("a_header.more_action_hover_button.png", false);
+			defaultBrush = AppContext2.Instance.ThemeColors.Brushes.AppWindowBackgroundBrush;
+			hoverBrush = BrushFactory.CreateSolidBrush(AppContext2.Instance.ThemeColors.Colors.AppWindow_MoreActionBackColor);
 		}
 	}
 }

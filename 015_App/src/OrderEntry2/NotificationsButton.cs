@@ -47,7 +47,7 @@ namespace OrderEntry2
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			com.TalnoNor.Trading.Theme theme = Core2.AppContext2.Instance.ThemeColors;
+			com.TalnoNor.Trading.Theme theme = AppContext2.Instance.ThemeColors;
 			com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
 			NormalImage = theme.GetBitmap("a_header.account_details_widget_notifications_default.png", false);
 			CheckedImage = theme.GetBitmap("a_header.account_details_widget_notifications_hover.png", false);

@@ -542,16 +542,16 @@ namespace OrderEntry2
 
         public void ApplyTheme()
         {
-            imgHide = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_hide_default.png", false);
-            imgHideHover = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_hide_hover.png", false);
-            imgHidePush = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_hide_click.png", false);
-            imgShow = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_show_default.png", false);
-            imgShowHover = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_show_hover.png", false);
-            imgShowPush = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_show_click.png", false);
+            imgHide = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_hide_default.png", false);
+            imgHideHover = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_hide_hover.png", false);
+            imgHidePush = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_hide_click.png", false);
+            imgShow = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_show_default.png", false);
+            imgShowHover = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_show_hover.png", false);
+            imgShowPush = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_chevron_horizontal_show_click.png", false);
 
             if (rightPanel != null)
             {
-                rightPanel.LeftBorder.SetColor(Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_RightPanelLeftBorderColor);
+                rightPanel.LeftBorder.SetColor(AppContext2.Instance.ThemeColors.Colors.OptionMaster_RightPanelLeftBorderColor);
             }
 
             // The chevron image has to reflect the current collapsed or expanded state after the
@@ -564,10 +564,10 @@ namespace OrderEntry2
 
             volatilityChangeNumeric.ThemeChanged();
             quickTableLineProps.ThemeChanged();
-            topLabel.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.LabelCustomForeColor;
+            topLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.LabelCustomForeColor;
 
             daysNumeric.ThemeChanged();
-            refreshButton.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("l_about.16x16_icon_update.png", false);
+            refreshButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("l_about.16x16_icon_update.png", false);
             if (optionChart != null)
             {
                 ((ChartHost)optionChart).ThemeChanged();

@@ -101,8 +101,8 @@ namespace OrderEntry2
 
 			// The remove icons are loaded before any row gets a style. ThemeChanged reloads them
 			// and updates rows that already exist.
-			removeImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-			removeHoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+			removeImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+			removeHoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 
 			InitializeComponent();
 
@@ -897,7 +897,7 @@ namespace OrderEntry2
 		/// </summary>
 		public void ThemeChanged()
 		{
-			com.TalnoNor.Trading.Theme theme = Core2.AppContext2.Instance.ThemeColors;
+			com.TalnoNor.Trading.Theme theme = AppContext2.Instance.ThemeColors;
 
 			removeImage = theme.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
 			removeHoverImage = theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);

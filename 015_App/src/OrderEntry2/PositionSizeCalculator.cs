@@ -91,7 +91,7 @@ namespace OrderEntry2
 			// override, the button is still null at that point.
 			if (positionSizeCalculatorButton != null)
 			{
-				Theme currentTheme = Core2.AppContext2.Instance.ThemeColors;
+				Theme currentTheme = AppContext2.Instance.ThemeColors;
 				Bitmap bmp = currentTheme.GetBitmap("components.numeric.position_size_calculator.png", false);
 				Bitmap bitmap = currentTheme.GetBitmap("components.numeric.position_size_calculator_hovered.png", false);
 				Bitmap bitmap2 = currentTheme.GetBitmap("components.numeric.position_size_calculator_disabled.png", false);
@@ -203,7 +203,7 @@ namespace OrderEntry2
 			{
 				if (d != value)
 				{
-					aiso.CustomDisabledForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.QuickTree_Node_SearchMatchForegroundColor;
+					aiso.CustomDisabledForeColor = AppContext2.Instance.ThemeColors.Colors.QuickTree_Node_SearchMatchForegroundColor;
 				}
 				else
 				{

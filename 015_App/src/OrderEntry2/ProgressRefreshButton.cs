@@ -116,7 +116,7 @@ namespace OrderEntry2
         static ProgressRefreshButton()
         {
 
-            Core2.AppContext2.Instance.RegisterPalette(new Core2.SmartCallback(ThemeChanged));
+            AppContext2.Instance.RegisterPalette(new Core2.SmartCallback(ThemeChanged));
 
             ThemeChanged();
 
@@ -124,7 +124,7 @@ namespace OrderEntry2
 
         static void ThemeChanged()
         {
-            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             AA_BackColor1 = BrushFactory.CreateSolidBrush(colors.TimerRefresh_BackgroundColor_Default);
             BB_BackgroundPen = BrushFactory.CreatePen(colors.TimerRefresh_BorderColor);
             DD_FillPieColor = BrushFactory.CreateSolidBrush(colors.TimerRefresh_FillPieColor_Default);

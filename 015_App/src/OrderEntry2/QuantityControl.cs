@@ -392,7 +392,7 @@ namespace OrderEntry2
 		public void ThemeChanged()
 		{
 			amountNumeric.ThemeChanged();
-			amountNumeric.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			amountNumeric.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 		}
 
 		/// <summary>
@@ -554,7 +554,7 @@ namespace OrderEntry2
 		/// </summary>
 		internal void UpdateLabelColor()
 		{
-			amountLabel.CustomForeColor = IsCalculatorEnabled ? Core2.AppContext2.Instance.ThemeColors.Colors.TableTotalForeColor : Color.Empty;
+			amountLabel.CustomForeColor = IsCalculatorEnabled ? AppContext2.Instance.ThemeColors.Colors.TableTotalForeColor : Color.Empty;
 		}
 
 		/// <summary>

@@ -21,7 +21,7 @@ namespace OrderEntry2
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			com.TalnoNor.Trading.Theme theme = Core2.AppContext2.Instance.ThemeColors;
+			com.TalnoNor.Trading.Theme theme = AppContext2.Instance.ThemeColors;
 			NormalImage = theme.GetBitmap("b_toolbar.icons.17_24x24_icon_settings_default.png", false);
 			CheckedImage = theme.GetBitmap("b_toolbar.icons.17_24x24_icon_settings_hover.png", false);
 		}

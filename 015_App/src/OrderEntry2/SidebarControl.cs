@@ -38,7 +38,7 @@ namespace OrderEntry2 {
     /// Color.Empty is used when the button that raised the change is no longer checked.
     /// </summary>
     private void SetSelectedBorder(bool isChecked) {
-      var borderColor = isChecked ? Core2.AppContext2.Instance.ThemeColors.Colors.SidebarControl_Selected_Border : Color.Empty;
+      var borderColor = isChecked ? AppContext2.Instance.ThemeColors.Colors.SidebarControl_Selected_Border : Color.Empty;
 
       mainPanel.LeftBorder.Color = mainPanel.RightBorder.Color = borderColor;
 
@@ -254,7 +254,7 @@ namespace OrderEntry2 {
     }
 
     public void ThemeChanged() {
-      var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+      var colors = AppContext2.Instance.ThemeColors.Colors;
 
       BackColor = colors.App_WorkspaceForm_BackgroundColor;
       mainPanel.BackColor = colors.MainFormBase_CaptionPanel_BackColor;

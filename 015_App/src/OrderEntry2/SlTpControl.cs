@@ -1058,7 +1058,7 @@ namespace OrderEntry2
         /// </summary>
         private void UpdateRiskLabelColors()
         {
-            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             slPriceRiskRiskLabel.CustomForeColor = !slPriceRiskRiskLabel.Text.StartsWith("-") ? colors.TableValueUpForeColor : colors.TableValueDownForeColor;
             tpPriceRiskRiskLabel.CustomForeColor = !tpPriceRiskRiskLabel.Text.StartsWith("-") ? colors.TableValueUpForeColor : colors.TableValueDownForeColor;
         }
@@ -1691,22 +1691,22 @@ namespace OrderEntry2
 
         public void ThemeChanged()
         {
-            slNumeric.BackColor = this.tpNumeric.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            slNumeric.BackColor = this.tpNumeric.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             slNumeric.ThemeChanged();
             slLimitNumeric.ThemeChanged();
             tpNumericInput.ThemeChanged();
-            slNumeric.GetNumeric().WatermarkForegroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.TextBox_Foreground_WaterMark_Color;
-            this.tpNumeric.WatermarkForegroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.TextBox_Foreground_WaterMark_Color;
+            slNumeric.GetNumeric().WatermarkForegroundColor = AppContext2.Instance.ThemeColors.Colors.TextBox_Foreground_WaterMark_Color;
+            this.tpNumeric.WatermarkForegroundColor = AppContext2.Instance.ThemeColors.Colors.TextBox_Foreground_WaterMark_Color;
 
             UpdateRiskLabelColors();
 
-            var defaultSLTicksImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.10x14_tr_default.png", false);
-            var enabledSLTicksImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.10x14_tr_checked.png", false);
-            var breakevenImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
-            var breakevenActiveImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow_active.png", false);
-            var breakevenDisabledImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow_disabled.png", false);
+            var defaultSLTicksImage = AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.10x14_tr_default.png", false);
+            var enabledSLTicksImage = AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.10x14_tr_checked.png", false);
+            var breakevenImage = AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow.png", false);
+            var breakevenActiveImage = AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow_active.png", false);
+            var breakevenDisabledImage = AppContext2.Instance.ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow_disabled.png", false);
             breakevenButton.ApplyImages(breakevenImage, breakevenActiveImage, breakevenDisabledImage, breakevenActiveImage, breakevenActiveImage, breakevenActiveImage, false);
-            var toolbarIconColors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            var toolbarIconColors = AppContext2.Instance.ThemeColors.Colors;
             breakevenButton.ApplyCustomBackgroundStyle(BrushFactory.CreateSolidBrush(toolbarIconColors.Button_Toolbar_BackgroundDefaultColor),
                                                         BrushFactory.CreateSolidBrush(toolbarIconColors.Button_Toolbar_BackgroundHoverColor),
                                                         BrushFactory.CreateSolidBrush(toolbarIconColors.Button_Toolbar_BackgroundDisabledColor),
@@ -1973,9 +1973,9 @@ namespace OrderEntry2
             if (!this.slNumeric.Enabled)
                 this.slEnabilityControl.CheckBox.CustomBorderPen = null;
             else if (!this.IsSlCorrectValue)
-                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Instance.ThemeColors.Brushes.InputBorderErrorPen;
+                this.slEnabilityControl.CheckBox.CustomBorderPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderErrorPen;
             else if (this.slNumeric.GetNumeric().Focused)
-                this.slEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Instance.ThemeColors.Brushes.InputBorderActivePen;
+                this.slEnabilityControl.CheckBox.CustomBorderPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderActivePen;
             else
                 this.slEnabilityControl.CheckBox.CustomBorderPen = null;
         }
@@ -1985,9 +1985,9 @@ namespace OrderEntry2
             if (!this.tpNumeric.Enabled)
                 this.tpEnabilityControl.CheckBox.CustomBorderPen = null;
             else if (!this.IsTpCorrectValue)
-                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Instance.ThemeColors.Brushes.InputBorderErrorPen;
+                this.tpEnabilityControl.CheckBox.CustomBorderPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderErrorPen;
             else if (tpNumeric.Focused)
-                this.tpEnabilityControl.CheckBox.CustomBorderPen = Core2.AppContext2.Instance.ThemeColors.Brushes.InputBorderActivePen;
+                this.tpEnabilityControl.CheckBox.CustomBorderPen = AppContext2.Instance.ThemeColors.Brushes.InputBorderActivePen;
             else
                 this.tpEnabilityControl.CheckBox.CustomBorderPen = null;
 

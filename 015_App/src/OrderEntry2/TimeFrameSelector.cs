@@ -244,7 +244,7 @@ namespace OrderEntry2
         {
             if (timeFrameButton != null)
             {
-                timeFrameButton.Font = Core2.AppContext2.Instance.GetFonts().GetRegularFont();
+                timeFrameButton.Font = AppContext2.Instance.GetFonts().GetRegularFont();
             }
         }
 

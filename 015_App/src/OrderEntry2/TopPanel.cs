@@ -254,7 +254,7 @@ namespace OrderEntry2
             IsOptionsMode = OptionsMode;
 
             InitializeComponent();
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             mUserData = global::Charting.UserSession.Current;
             mQuoteDesign = new DetailQuoteDesign(DetailQuoteDesign.DetailLayout.optionsDetailQuoteDesign, maxColumn, maxRow, OptionsMode);
             mQuoteDesign.TabStop = false;
@@ -454,7 +454,7 @@ namespace OrderEntry2
         #region Theme change
         public void ThemeChanged()
         {
-            Theme theme = Core2.AppContext2.Instance.ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
             BackColor = colors.Window_BackgroundColor;
 

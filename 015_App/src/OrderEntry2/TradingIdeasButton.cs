@@ -15,7 +15,7 @@ namespace OrderEntry2 {
     public override void ThemeChanged() {
       base.ThemeChanged();
 
-      var theme  = Core2.AppContext2.Instance.ThemeColors;
+      var theme  = AppContext2.Instance.ThemeColors;
       var colors = theme.Colors;
 
       NormalImage = theme.GetBitmap("a_header.account_details_widget_trading_ideas_default.png", false);

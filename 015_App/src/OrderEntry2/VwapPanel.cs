@@ -530,7 +530,7 @@ namespace OrderEntry2
 		public void ThemeChanged()
 		{
 			snapshotControl.ThemeChanged();
-			var theme = Core2.AppContext2.Instance.ThemeColors;
+			var theme = AppContext2.Instance.ThemeColors;
 			var colors = theme.Colors;
 			mainInfoPanel.BackColor=colors.OeMarketDataControl_BackgroundDefaultColor;
 			_defaultColor = colors.OeMarketDataControl_BackgroundDefaultColor;
@@ -559,7 +559,7 @@ namespace OrderEntry2
 		public void Localize()
 		{
 			ApplyFonts();
-			vwapSellValue.Font = (vwapBuyValue.Font = Core2.AppContext2.Instance.GetFonts().GetControlFont());
+			vwapSellValue.Font = (vwapBuyValue.Font = AppContext2.Instance.GetFonts().GetControlFont());
 			TooltipTypes.ToolTipR.Instance().SetToolTip(showVWPPanel, Charting.Localization2.Translate("panel.newOrderEntry.showVWPPanel"), false, false);
 			N_AText = Charting.Localization2.Translate("general.N_A");
 			snapshotControl?.Localize();
@@ -573,19 +573,19 @@ namespace OrderEntry2
 		{
 			if (IsCompact)
 			{
-				sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Instance.GetFonts().GetLargeFont());
-				spreadLabel.Font = Core2.AppContext2.Instance.GetFonts().GetSmallFont();
+				sellPanel.Font = (buyPanel.Font = AppContext2.Instance.GetFonts().GetLargeFont());
+				spreadLabel.Font = AppContext2.Instance.GetFonts().GetSmallFont();
 				return;
 			}
 			if (IsWindows8) // Windows 8 and 8.1 (NT 6.2, 6.3)
 			{
-				sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Instance.GetFonts().MiniBoldFont());
-				spreadLabel.Font = Core2.AppContext2.Instance.GetFonts().GetSmallFont();
+				sellPanel.Font = (buyPanel.Font = AppContext2.Instance.GetFonts().MiniBoldFont());
+				spreadLabel.Font = AppContext2.Instance.GetFonts().GetSmallFont();
 				return;
 			}
 			// Medium size (14, as AppFonts.GetMediumFont) in bold for the prices.
-			sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Instance.GetFonts().Font14Bold);
-			spreadLabel.Font = Core2.AppContext2.Instance.GetFonts().GetMediumFont();
+			sellPanel.Font = (buyPanel.Font = AppContext2.Instance.GetFonts().Font14Bold);
+			spreadLabel.Font = AppContext2.Instance.GetFonts().GetMediumFont();
 		}
 		private void InitializeComponent()
 		{

@@ -112,7 +112,7 @@ namespace OrderSupport
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
         }
     }
 }

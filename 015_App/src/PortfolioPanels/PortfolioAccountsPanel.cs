@@ -159,8 +159,8 @@ namespace PortfolioPanels
 
             // Both side panels use the alternative border colour of the current theme with no
             // adaptive second colour.
-            leftPanel?.SetBorderColors(Core2.AppContext2.Instance.ThemeColors.Colors.AdvancedPanel_AlternativeBorderColor, Color.Empty);
-            rightPanel?.SetBorderColors(Core2.AppContext2.Instance.ThemeColors.Colors.AdvancedPanel_AlternativeBorderColor, Color.Empty);
+            leftPanel?.SetBorderColors(AppContext2.Instance.ThemeColors.Colors.AdvancedPanel_AlternativeBorderColor, Color.Empty);
+            rightPanel?.SetBorderColors(AppContext2.Instance.ThemeColors.Colors.AdvancedPanel_AlternativeBorderColor, Color.Empty);
 		}
 
 		public override void Localize()

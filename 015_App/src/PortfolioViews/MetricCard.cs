@@ -21,8 +21,8 @@ namespace PortfolioViews
 					isHovered = value;
 
                     var borderColor = isHovered
-                        ? Core2.AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderHoverColor
-                        : Core2.AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderDefaultColor;
+                        ? AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderHoverColor
+                        : AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderDefaultColor;
 
                     backgroundPanel.SetBorderColors(borderColor, Color.Empty);
                     backgroundPanel.Invalidate();
@@ -42,7 +42,7 @@ namespace PortfolioViews
                 if (isSelectedState != value)
                 {
 					isSelectedState = value;
-					backgroundPanel.BackColor = isSelectedState ? Core2.AppContext2.Instance.ThemeColors.Colors.AddMetricsControl_SelectedBackColor : Core2.AppContext2.Instance.ThemeColors.Colors.AddMetricsControl_BackColor;
+					backgroundPanel.BackColor = isSelectedState ? AppContext2.Instance.ThemeColors.Colors.AddMetricsControl_SelectedBackColor : AppContext2.Instance.ThemeColors.Colors.AddMetricsControl_BackColor;
 					backgroundPanel.Invalidate();
 
 					if (value)
@@ -84,13 +84,13 @@ namespace PortfolioViews
 		{
             // The background is reset to the unselected colour even if the card is currently
             // selected.
-            backgroundPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.AddMetricsControl_BackColor;
+            backgroundPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.AddMetricsControl_BackColor;
 
             var borderColor = isHovered
-				? Core2.AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderHoverColor
-				: Core2.AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderDefaultColor;
+				? AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderHoverColor
+				: AppContext2.Instance.ThemeColors.Colors.MetricCard_BorderDefaultColor;
 			backgroundPanel.SetBorderColors(borderColor, Color.Empty);
-			valueLabel.Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+			valueLabel.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
 		}
 
 		protected override void OnSizeChanged(EventArgs e)

@@ -599,33 +599,33 @@ namespace PositionInfo
         {
             // Fonts and colours are read from the current theme at call time. Call this again
             // after a theme change. Each call creates new brushes.
-            labelFont = Core2.AppContext2.Instance.GetFonts().GetTitleFont();
-            valueFont = Core2.AppContext2.Instance.GetFonts().FormFont;
+            labelFont = AppContext2.Instance.GetFonts().GetTitleFont();
+            valueFont = AppContext2.Instance.GetFonts().FormFont;
 
-            buyBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Buy_BackGrountColor);
-            buyTextBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Buy_TextColor);
-            sellBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Sell_BackGrountColor);
-            sellTextBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Sell_TextColor);
+            buyBackBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Buy_BackGrountColor);
+            buyTextBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Buy_TextColor);
+            sellBackBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Sell_BackGrountColor);
+            sellTextBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Sell_TextColor);
 
             // These are separate brush instances even though they start from the same theme
             // colours as buy and sell.
-            priceBuyBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Buy_BackGrountColor);
-            priceBuyTextBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Buy_TextColor);
-            priceSellBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Sell_BackGrountColor);
-            priceSellTextBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Sell_TextColor);
+            priceBuyBackBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Buy_BackGrountColor);
+            priceBuyTextBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Buy_TextColor);
+            priceSellBackBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Sell_BackGrountColor);
+            priceSellTextBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Sell_TextColor);
 
-            profitBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Profit_BackGrountColor);
-            profitTextBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Profit_TextColor);
-            lossBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Loss_BackGrountColor);
-            lossTextBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Loss_TextColor);
+            profitBackBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Profit_BackGrountColor);
+            profitTextBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Profit_TextColor);
+            lossBackBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Loss_BackGrountColor);
+            lossTextBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Loss_TextColor);
 
-            buySellBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_BuySell_BackGrountColor);
-            buySellTextBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_BuySell_TextColor);
+            buySellBackBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_BuySell_BackGrountColor);
+            buySellTextBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_BuySell_TextColor);
 
-            noneBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_NonePnL_BackGrountColor);
-            noneTextBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_NonePnL_TextColor);
+            noneBackBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_NonePnL_BackGrountColor);
+            noneTextBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_NonePnL_TextColor);
 
-            hoverBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_BackgroundHoverColor);
+            hoverBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_BackgroundHoverColor);
         }
 
         /// <summary>

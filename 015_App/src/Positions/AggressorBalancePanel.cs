@@ -95,7 +95,7 @@ namespace Positions
             this.kfs = AggressorBalancePanel.IncludedTradesType.All;
             this.kft = new global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>();
             this.kfq = new OrderTypes.InstrumentStatistics();
-            this.kfp = new zg(Core2.AppContext2.Instance.GetTheme());
+            this.kfp = new zg(AppContext2.Instance.GetTheme());
             this.zch = true;
             this.zdq = true;
             this.kgb = 0;
@@ -657,10 +657,10 @@ namespace Positions
 
         public override void ThemeChanged()
         {
-            this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             if (this.kfb != null)
             {
-                this.kfb.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_BackColor;
+                this.kfb.BackColor = AppContext2.Instance.ThemeColors.Colors.CollapsiblePanel_BackColor;
             }
             if (this.kew != null)
             {
@@ -688,7 +688,7 @@ namespace Positions
             }
             if (this.kfd != null)
             {
-                this.kfd.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.AccountPerformance_ContainerBackColor;
+                this.kfd.BackColor = AppContext2.Instance.ThemeColors.Colors.AccountPerformance_ContainerBackColor;
             }
             OrderEntry2.NewTradeSelector tradeSelector = this.kev;
             if (tradeSelector != null)
@@ -697,7 +697,7 @@ namespace Positions
             }
             if (this.kfc != null)
             {
-                this.kfc.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.AccountPerformance_CollapsedPanelBackColor;
+                this.kfc.BackColor = AppContext2.Instance.ThemeColors.Colors.AccountPerformance_CollapsedPanelBackColor;
             }
             OrderEntry2.CollapsiblePanel dataBlock = this.kfh;
             if (dataBlock != null)
@@ -717,7 +717,7 @@ namespace Positions
             zg colorPool = this.kfp;
             if (colorPool != null)
             {
-                colorPool.kjs(Core2.AppContext2.Instance.GetTheme());
+                colorPool.kjs(AppContext2.Instance.GetTheme());
             }
             this.RefreshBarColors();
             ChartViews.ChartHost chartHost = this.kex;
@@ -730,16 +730,16 @@ namespace Positions
             {
                 loadingOverlay.ThemeChanged();
             }
-            this.kfl = Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.dragger_horizontal.png", false);
+            this.kfl = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.dragger_horizontal.png", false);
             if (this.kfe != null)
             {
-                this.kfe.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+                this.kfe.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             }
             if (this.kff != null)
             {
-                this.kff.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+                this.kff.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             }
-            this.kgk = BrushFactory.CreateSolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.SplitterHoverColor);
+            this.kgk = BrushFactory.CreateSolidBrush(AppContext2.Instance.ThemeColors.Colors.SplitterHoverColor);
             base.ThemeChanged();
         }
 

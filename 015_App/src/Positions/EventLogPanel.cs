@@ -77,22 +77,22 @@ namespace Positions
 			{
 				loadingIndicator.ThemeChanged();
 			}
-			eventColoring.RequestBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RequestBackColor;
-			eventColoring.RequestForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RequestForeColor;
-			eventColoring.MarginCallBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_MarginCallBackColor;
-			eventColoring.MarginCallForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_MarginCallForeColor;
-			eventColoring.RefusedBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RefusedBackColor;
-			eventColoring.RefusedForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RefusedForeColor;
-			eventColoring.FilledBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_FilledBackColor;
-			eventColoring.FilledForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_FilledForeColor;
-			eventColoring.ModifyBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_ModifyBackColor;
-			eventColoring.ModifyForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_ModifyForeColor;
-			eventColoring.CreateBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_CreateBackColor;
-			eventColoring.CreateForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_CreateForeColor;
-			eventColoring.RemoveBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RemoveBackColor;
-			eventColoring.RemoveForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RemoveForeColor;
-			eventColoring.RiskWarningForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RiskWarningForeColor;
-			eventColoring.RiskWarningBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RiskWarningBackColor;
+			eventColoring.RequestBackColor = AppContext2.Instance.ThemeColors.Colors.EventLog_RequestBackColor;
+			eventColoring.RequestForeColor = AppContext2.Instance.ThemeColors.Colors.EventLog_RequestForeColor;
+			eventColoring.MarginCallBackColor = AppContext2.Instance.ThemeColors.Colors.EventLog_MarginCallBackColor;
+			eventColoring.MarginCallForeColor = AppContext2.Instance.ThemeColors.Colors.EventLog_MarginCallForeColor;
+			eventColoring.RefusedBackColor = AppContext2.Instance.ThemeColors.Colors.EventLog_RefusedBackColor;
+			eventColoring.RefusedForeColor = AppContext2.Instance.ThemeColors.Colors.EventLog_RefusedForeColor;
+			eventColoring.FilledBackColor = AppContext2.Instance.ThemeColors.Colors.EventLog_FilledBackColor;
+			eventColoring.FilledForeColor = AppContext2.Instance.ThemeColors.Colors.EventLog_FilledForeColor;
+			eventColoring.ModifyBackColor = AppContext2.Instance.ThemeColors.Colors.EventLog_ModifyBackColor;
+			eventColoring.ModifyForeColor = AppContext2.Instance.ThemeColors.Colors.EventLog_ModifyForeColor;
+			eventColoring.CreateBackColor = AppContext2.Instance.ThemeColors.Colors.EventLog_CreateBackColor;
+			eventColoring.CreateForeColor = AppContext2.Instance.ThemeColors.Colors.EventLog_CreateForeColor;
+			eventColoring.RemoveBackColor = AppContext2.Instance.ThemeColors.Colors.EventLog_RemoveBackColor;
+			eventColoring.RemoveForeColor = AppContext2.Instance.ThemeColors.Colors.EventLog_RemoveForeColor;
+			eventColoring.RiskWarningForeColor = AppContext2.Instance.ThemeColors.Colors.EventLog_RiskWarningForeColor;
+			eventColoring.RiskWarningBackColor = AppContext2.Instance.ThemeColors.Colors.EventLog_RiskWarningBackColor;
 			ApplyEventColors();
 		}
 
@@ -125,8 +125,8 @@ namespace Positions
 							// because the themed bitmaps change along with the theme.
 							if (text != null && text.Length != 0)
 							{
-								item.Row.Cells[3, true].Style.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", App.Runtime.ScaleMode.Default);
-								item.Row.Cells[3, true].Style.HoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", App.Runtime.ScaleMode.Default);
+								item.Row.Cells[3, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", App.Runtime.ScaleMode.Default);
+								item.Row.Cells[3, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", App.Runtime.ScaleMode.Default);
 							}
 						}
 					}
@@ -151,43 +151,43 @@ namespace Positions
 			Color foreColor = Color.Empty;
 			if (eventType == EventType.CLOSEOUT)
 			{
-				backColor = ((eventColoring != null) ? eventColoring.MarginCallBackColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_MarginCallBackColor);
-				foreColor = ((eventColoring != null) ? eventColoring.MarginCallForeColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_MarginCallForeColor);
+				backColor = ((eventColoring != null) ? eventColoring.MarginCallBackColor : AppContext2.Instance.ThemeColors.Colors.EventLog_MarginCallBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.MarginCallForeColor : AppContext2.Instance.ThemeColors.Colors.EventLog_MarginCallForeColor);
 			}
 			else if (eventType == EventType.EXPIRY)
 			{
-				backColor = ((eventColoring != null) ? eventColoring.RiskWarningBackColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RiskWarningBackColor);
-				foreColor = ((eventColoring != null) ? eventColoring.RiskWarningForeColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RiskWarningForeColor);
+				backColor = ((eventColoring != null) ? eventColoring.RiskWarningBackColor : AppContext2.Instance.ThemeColors.Colors.EventLog_RiskWarningBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.RiskWarningForeColor : AppContext2.Instance.ThemeColors.Colors.EventLog_RiskWarningForeColor);
 			}
 			else if (eventType == EventType.ERROR)
 			{
-				backColor = ((eventColoring != null) ? eventColoring.RefusedBackColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RefusedBackColor);
-				foreColor = ((eventColoring != null) ? eventColoring.RefusedForeColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RefusedForeColor);
+				backColor = ((eventColoring != null) ? eventColoring.RefusedBackColor : AppContext2.Instance.ThemeColors.Colors.EventLog_RefusedBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.RefusedForeColor : AppContext2.Instance.ThemeColors.Colors.EventLog_RefusedForeColor);
 			}
 			else if (eventType == EventType.FILL)
 			{
-				backColor = ((eventColoring != null) ? eventColoring.FilledBackColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_FilledBackColor);
-				foreColor = ((eventColoring != null) ? eventColoring.FilledForeColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_FilledForeColor);
+				backColor = ((eventColoring != null) ? eventColoring.FilledBackColor : AppContext2.Instance.ThemeColors.Colors.EventLog_FilledBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.FilledForeColor : AppContext2.Instance.ThemeColors.Colors.EventLog_FilledForeColor);
 			}
 			else if (eventType == EventType.NEW_ORDER)
 			{
-				backColor = ((eventColoring != null) ? eventColoring.CreateBackColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_CreateBackColor);
-				foreColor = ((eventColoring != null) ? eventColoring.CreateForeColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_CreateForeColor);
+				backColor = ((eventColoring != null) ? eventColoring.CreateBackColor : AppContext2.Instance.ThemeColors.Colors.EventLog_CreateBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.CreateForeColor : AppContext2.Instance.ThemeColors.Colors.EventLog_CreateForeColor);
 			}
 			else if (eventType == EventType.CHANGED_ORDER)
 			{
-				backColor = ((eventColoring != null) ? eventColoring.ModifyBackColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_ModifyBackColor);
-				foreColor = ((eventColoring != null) ? eventColoring.ModifyForeColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_ModifyForeColor);
+				backColor = ((eventColoring != null) ? eventColoring.ModifyBackColor : AppContext2.Instance.ThemeColors.Colors.EventLog_ModifyBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.ModifyForeColor : AppContext2.Instance.ThemeColors.Colors.EventLog_ModifyForeColor);
 			}
 			else if (eventType == EventType.CANCEL_ORDER)
 			{
-				backColor = ((eventColoring != null) ? eventColoring.RemoveBackColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RemoveBackColor);
-				foreColor = ((eventColoring != null) ? eventColoring.RemoveForeColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RemoveForeColor);
+				backColor = ((eventColoring != null) ? eventColoring.RemoveBackColor : AppContext2.Instance.ThemeColors.Colors.EventLog_RemoveBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.RemoveForeColor : AppContext2.Instance.ThemeColors.Colors.EventLog_RemoveForeColor);
 			}
 			else if (eventType == EventType.COMMENT)
 			{
-				backColor = ((eventColoring != null) ? eventColoring.RequestBackColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RequestBackColor);
-				foreColor = ((eventColoring != null) ? eventColoring.RequestForeColor : Core2.AppContext2.Instance.ThemeColors.Colors.EventLog_RequestForeColor);
+				backColor = ((eventColoring != null) ? eventColoring.RequestBackColor : AppContext2.Instance.ThemeColors.Colors.EventLog_RequestBackColor);
+				foreColor = ((eventColoring != null) ? eventColoring.RequestForeColor : AppContext2.Instance.ThemeColors.Colors.EventLog_RequestForeColor);
 			}
 			return (foreColor: foreColor, backColor: backColor);
 		}
@@ -359,8 +359,8 @@ namespace Positions
 								{
 									style = new CellStyle();
 									style.Kind = 174;
-									style.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", App.Runtime.ScaleMode.Default);
-									style.HoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", App.Runtime.ScaleMode.Default);
+									style.Image = AppContext2.Instance.ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", App.Runtime.ScaleMode.Default);
+									style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", App.Runtime.ScaleMode.Default);
 									flag = true;
 								}
 							}

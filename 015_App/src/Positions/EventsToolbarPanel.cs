@@ -38,7 +38,7 @@ namespace Positions {
 			this.showTitleBar = false;
 			ShowInTaskbar = false;
 			this.initializing = false;
-			Core2.AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(ThemeChanged));
+			AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(ThemeChanged));
 		}
 
 		public static void ShowAt(System.Drawing.Point location, System.Windows.Forms.Form owner) {

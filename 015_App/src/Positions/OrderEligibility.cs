@@ -39,7 +39,7 @@ namespace Positions
 				{ "panel.positions.OpenPrice", position.GetOpenPrice().ToString() }
 			};
 			int lineHeight = font.Height + 6;
-			using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Window_ActiveHeaderTextColor))
+			using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.Window_ActiveHeaderTextColor))
 			{
 				for (int i = 0; i < lines.GetLength(0); i++)
 				{

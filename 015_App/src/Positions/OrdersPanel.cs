@@ -118,13 +118,13 @@ namespace Positions
                     // Column 46 holds the remove icon, and its bitmaps are theme-specific, so
                     // every existing row is given the new images before the grid repaints; new
                     // rows get them from PopulateRow.
-                    row.Cells[46, true].Style.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                    row.Cells[46, true].Style.HoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                    row.Cells[46, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                    row.Cells[46, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                 }
                 PositionStore.ThemeChanged();
                 PositionStore.RequestRepaint();
             }
-            toolBarPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            toolBarPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
         }
 
         private void RefreshOrderItem(Order order)
@@ -327,8 +327,8 @@ namespace Positions
                         case 46:
                             cp = new CellStyle();
                             cp.Kind = 174;
-                            cp.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                            cp.HoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                            cp.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                            cp.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                             row.Cells[i, true].ReadOnlyCondition = () => !IsOrderActive(item);
                             break;
                     }

@@ -52,8 +52,8 @@ namespace Positions
                             break;
                         case 45:
                             cp = new CellStyle { Kind = 174 };
-                            cp.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                            cp.HoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                            cp.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                            cp.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                             break;
                     }
                     // Frozen columns keep their own settings; only the cells given a style above

@@ -40,7 +40,7 @@ namespace Positions
 
         public void ThemeChanged()
         {
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.DataSourceExpandedControlBackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.DataSourceExpandedControlBackgroundColor;
             ((Charting.IInstrumentView)presenter).ThemeChanged();
         }
 

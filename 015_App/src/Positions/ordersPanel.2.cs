@@ -243,7 +243,7 @@ namespace Positions
             this.toolBarPanel.Visible    = true;
             this.toolBarPanel.ContextMenuStrip = this.contextMenu;
             this.Controls.Add(this.toolBarPanel);
-            this.toolBarPanel.BackColor  = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            this.toolBarPanel.BackColor  = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
            
             // The search control is created before orderSource is docked into the toolbar panel.
             this.InitializeSearchControl(null, null);

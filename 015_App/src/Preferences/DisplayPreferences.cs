@@ -20,7 +20,7 @@ namespace Preferences
         {
             XmlDocument document = new XmlDocument();
             XmlElement element = document.CreateElement("DisplayPreferences");
-            element.SetAttribute("theme", ((int)Core2.AppContext2.Instance.GetTheme()).ToString());
+            element.SetAttribute("theme", ((int)AppContext2.Instance.GetTheme()).ToString());
             element.SetAttribute("language", global::Charting.Localization2.CurrentLocale ?? string.Empty);
             return element;
         }

@@ -25,7 +25,7 @@ namespace QuickTableControls
         {
             get
             {
-                Color gridColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableGridColor;
+                Color gridColor = AppContext2.Instance.ThemeColors.Colors.TableGridColor;
                 CellStyleInfo info = current;
                 if (info == null || info.GridColor != gridColor)
                 {

@@ -31,13 +31,13 @@ namespace QuickTableControls
                     break;
                 case ColumnKind.ColouredByChange:
                     column.ColouringMode = com.TalnoNor.Trading.gui.element.ColouringModes.Previous;
-                    column.ValueUpBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
-                    column.ValueDownBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
+                    column.ValueUpBackColor = AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
+                    column.ValueDownBackColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
                     break;
                 case ColumnKind.ColouredBySign:
                     column.ColouringMode = com.TalnoNor.Trading.gui.element.ColouringModes.Signed;
-                    column.ValueUpBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
-                    column.ValueDownBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
+                    column.ValueUpBackColor = AppContext2.Instance.ThemeColors.Colors.TableValueUpForeColor;
+                    column.ValueDownBackColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
                     break;
                 case ColumnKind.Side:
                     {
@@ -63,7 +63,7 @@ namespace QuickTableControls
                             sideAlert.SetConditions(sideAlert.ConditionGroups[0].Conditions, false, false);
                             ColoringAlert buyColoring = new ColoringAlert(sideAlert);
                             buyColoring.ColorWholeRow = false;
-                            buyColoring.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_BuyColor;
+                            buyColoring.ForeColor = AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_BuyColor;
                             // Only the fore colour is set. An empty back colour leaves the
                             // column's normal background in place.
                             buyColoring.BackColor = System.Drawing.Color.Empty;
@@ -79,7 +79,7 @@ namespace QuickTableControls
                             // throws. The theme colours are reapplied so a theme change takes
                             // effect.
                             ColoringAlert existingBuyColoring = sideAlert.Actions[0] as ColoringAlert;
-                            existingBuyColoring.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_BuyColor;
+                            existingBuyColoring.ForeColor = AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_BuyColor;
                             existingBuyColoring.BackColor = System.Drawing.Color.Empty;
                         }
 
@@ -99,7 +99,7 @@ namespace QuickTableControls
                             sideAlert.SetConditions(sideAlert.ConditionGroups[0].Conditions, false, false);
                             ColoringAlert sellColoring = new ColoringAlert(sideAlert);
                             sellColoring.ColorWholeRow = false;
-                            sellColoring.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_SellColor;
+                            sellColoring.ForeColor = AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_SellColor;
                             sellColoring.BackColor = System.Drawing.Color.Empty;
                             sellColoring.ColumnIndexes.Add(column.DisplayIndex);
                             sideAlert.AddAction(sellColoring);
@@ -109,7 +109,7 @@ namespace QuickTableControls
                         else
                         {
                             ColoringAlert existingSellColoring = sideAlert.Actions[0] as ColoringAlert;
-                            existingSellColoring.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_SellColor;
+                            existingSellColoring.ForeColor = AppContext2.Instance.ThemeColors.Colors.QuickTable_Side_SellColor;
                             existingSellColoring.BackColor = System.Drawing.Color.Empty;
                         }
 

@@ -43,7 +43,7 @@ namespace QuickTableControls
                 using (var brush = new SolidBrush(HoverBackColor))
                     g.FillRectangle(brush, bounds);
             }
-            Bitmap image = Core2.AppContext2.Instance.ThemeColors.GetBitmap(iconHovered ? hoverImageName : imageName, false);
+            Bitmap image = AppContext2.Instance.ThemeColors.GetBitmap(iconHovered ? hoverImageName : imageName, false);
             if (image != null)
                 g.DrawImage(image, bounds.X + (bounds.Width - image.Width) / 2, bounds.Y + (bounds.Height - image.Height) / 2, image.Width, image.Height);
         }

@@ -70,10 +70,10 @@ namespace RssManagement {
         {
             base.ThemeChanged();
             BackColor = pictureBox.BackColor =
-                Core2.AppContext2.Instance.
+                AppContext2.Instance.
                 ThemeColors.Colors.Window_BackgroundColor;
             picturePanel.BackColor =
-                Core2.AppContext2.Instance.
+                AppContext2.Instance.
                 ThemeColors.Colors.OldPanelBorderColor;
             addressBox.ThemeChanged();
             copyToBox.ThemeChanged();

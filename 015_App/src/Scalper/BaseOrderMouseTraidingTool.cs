@@ -226,7 +226,7 @@ namespace Scalper
         static BaseTradingTool()
         {
             LoadImages();
-            Core2.AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadImages));
+            AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadImages));
         }
 
         public BaseTradingTool(ScalperRenderers.MouseTradingRenderer traidingRenderer)
@@ -252,10 +252,10 @@ namespace Scalper
 
         private static void LoadImages()
         {
-            positionImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.scalper_position_white.png", false);
-            orderImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.scalper_order_white.png", false);
-            closeImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.scalper_mouse_trading_close.png", false);
-            arrowImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.arrow_down.png", false);
+            positionImage = AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.scalper_position_white.png", false);
+            orderImage = AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.scalper_order_white.png", false);
+            closeImage = AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.scalper_mouse_trading_close.png", false);
+            arrowImage = AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.arrow_down.png", false);
         }
 
         public virtual BaseTradingTool AddTool(BaseTradingTool newTool)

@@ -60,12 +60,12 @@ namespace Scalper
 
         public void ThemeChanged()
         {
-            bidColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_Tick_BidColor;
+            bidColor = AppContext2.Instance.ThemeColors.Colors.Scalper_Tick_BidColor;
             // The width is applied again because a new pen starts at width 1.
             bidPen = new Pen(bidColor);
             bidPen.Width = bidLineWidth;
 
-            askColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_Tick_AskColor;
+            askColor = AppContext2.Instance.ThemeColors.Colors.Scalper_Tick_AskColor;
             askPen = new Pen(askColor);
             askPen.Width = askLineWidth;
         }
@@ -211,14 +211,14 @@ namespace Scalper
         public void ThemeChanged()
         {
             // Going through the property setters rebuilds each brush to match its colour.
-            SellBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_SellBackGroundColor;
-            SellTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_SellTextColor;
+            SellBackColor = AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_SellBackGroundColor;
+            SellTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_SellTextColor;
 
-            BuyBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_BuyBackGroundColor;
-            BuyTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_BuyTextColor;
+            BuyBackColor = AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_BuyBackGroundColor;
+            BuyTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_BuyTextColor;
 
-            SpreadBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_SpreadBackGroundColor;
-            SpreadTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_SpreadTextColor;
+            SpreadBackColor = AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_SpreadBackGroundColor;
+            SpreadTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_SpreadTextColor;
         }
 
         public void DrawTimeSales(Graphics gr, Rectangle rect, Quote3Record[] items, double bid, double ask, GAIB ins, LotsMode ShowSizeInLots, bool RoundSizeWithPrecision, int RoundSizeWithPrecision_Value, int height)

@@ -21,7 +21,7 @@ namespace Scalper
 			}
 			// The colour properties and HighlightColor must already hold the new theme values
 			// here. ThemeChanged assigns them before calling this method for that reason.
-			scalperRenderer.SetColorScheme(BidColor, LastTradeColor, AskColor, PositionColor, BuyOrderColor, StopColor, Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_NonePnL_BackGrountColor, HighlightColor);
+			scalperRenderer.SetColorScheme(BidColor, LastTradeColor, AskColor, PositionColor, BuyOrderColor, StopColor, AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_NonePnL_BackGrountColor, HighlightColor);
 			if (overlayIndicators != null)
 			{
 				foreach (ScalperOverlayIndicator s in overlayIndicators)
@@ -199,7 +199,7 @@ namespace Scalper
 			groupActionCursor = System.Windows.Forms.Cursors.SizeNESW;
 			ocoCursor = System.Windows.Forms.Cursors.UpArrow;
 			LoadCursorsAndBrushes();
-			Core2.AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadCursorsAndBrushes));
+			AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadCursorsAndBrushes));
 		}
 		
 		/// <summary>
@@ -263,21 +263,21 @@ namespace Scalper
 			centerFormat.Trimming = System.Drawing.StringTrimming.EllipsisCharacter;
 			centerFormat.Alignment = System.Drawing.StringAlignment.Center;
 			centerFormat.LineAlignment = System.Drawing.StringAlignment.Center;
-			autoSlTpToggleImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.scalper_auto_sltp_toggle_16x16.png", false);
-			autoSlTpDefaultImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.scalper_auto_sltp_default_16x16.png", false);
-			regularFont = Core2.AppContext2.Instance.GetFonts().GetRegularFont();
-			boldFont = Core2.AppContext2.Instance.GetFonts().GetBoldFont();
-			weakGridColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_ImpulceIndicator_WeakGridColor;
-			strongGridColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_ImpulceIndicator_StrongGridColor;
+			autoSlTpToggleImage = AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.scalper_auto_sltp_toggle_16x16.png", false);
+			autoSlTpDefaultImage = AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.scalper_auto_sltp_default_16x16.png", false);
+			regularFont = AppContext2.Instance.GetFonts().GetRegularFont();
+			boldFont = AppContext2.Instance.GetFonts().GetBoldFont();
+			weakGridColor = AppContext2.Instance.ThemeColors.Colors.Scalper_ImpulceIndicator_WeakGridColor;
+			strongGridColor = AppContext2.Instance.ThemeColors.Colors.Scalper_ImpulceIndicator_StrongGridColor;
 			// Must follow the font and grid colour loads above and come before the brushes that
 			// depend on the theme.
 			RecalculateRanges();
-			infoGridPen = new System.Drawing.Pen(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_Info_GridColor);
-			infoGridBrush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_Info_GridColor);
-			infoBackBrush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_Info_BackGrountColor);
-			infoLabelBrush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_Info_TextLabelColor);
-			infoValueBrush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_Info_TextValueColor);
-			HighlightColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_BackGroundColor;
+			infoGridPen = new System.Drawing.Pen(AppContext2.Instance.ThemeColors.Colors.Scalper_Info_GridColor);
+			infoGridBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_Info_GridColor);
+			infoBackBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_Info_BackGrountColor);
+			infoLabelBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_Info_TextLabelColor);
+			infoValueBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_Info_TextValueColor);
+			HighlightColor = AppContext2.Instance.ThemeColors.Colors.Scalper_BackGroundColor;
 			if (impulseIndicators != null)
 			{
 				for (int n = 0; n < impulseIndicators.Length; n++)
@@ -305,27 +305,27 @@ namespace Scalper
 				scalperRenderer.ThemeChanged();
 				// Assigned after the renderer's own ThemeChanged, so the renderer ends with these
 				// values whatever that call sets.
-				scalperRenderer.AskTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.MostSaturatedAskForeColor;
-				scalperRenderer.MaxVolumeAskBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.MostSaturatedAskBackColor;
-				scalperRenderer.BidTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.MostSaturatedBidForeColor;
-				scalperRenderer.MaxVolumeBidBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.MostSaturatedBidBackColor;
+				scalperRenderer.AskTextColor = AppContext2.Instance.ThemeColors.Colors.MostSaturatedAskForeColor;
+				scalperRenderer.MaxVolumeAskBackgroundColor = AppContext2.Instance.ThemeColors.Colors.MostSaturatedAskBackColor;
+				scalperRenderer.BidTextColor = AppContext2.Instance.ThemeColors.Colors.MostSaturatedBidForeColor;
+				scalperRenderer.MaxVolumeBidBackgroundColor = AppContext2.Instance.ThemeColors.Colors.MostSaturatedBidBackColor;
 			}
 			if (volumeBarPainter != null)
 			{
 				volumeBarPainter.ThemeChanged();
 			}
-			BidColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Buy_BackGrountColor;
-			AskColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Buy_TextColor;
-			LastTradeColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Sell_BackGrountColor;
-			PositionColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Sell_TextColor;
-			BuyOrderColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Profit_BackGrountColor;
-			SellOrderColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Profit_TextColor;
-			StopColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Loss_BackGrountColor;
-			TargetColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Loss_TextColor;
-			buySellBackBrush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_BuySell_BackGrountColor);
-			buySellTextBrush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_BuySell_TextColor);
-			nonePnlBackBrush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_NonePnL_BackGrountColor);
-			nonePnlTextBrush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_NonePnL_TextColor);
+			BidColor = AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Buy_BackGrountColor;
+			AskColor = AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Buy_TextColor;
+			LastTradeColor = AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Sell_BackGrountColor;
+			PositionColor = AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Sell_TextColor;
+			BuyOrderColor = AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Profit_BackGrountColor;
+			SellOrderColor = AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Profit_TextColor;
+			StopColor = AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Loss_BackGrountColor;
+			TargetColor = AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Loss_TextColor;
+			buySellBackBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_BuySell_BackGrountColor);
+			buySellTextBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_BuySell_TextColor);
+			nonePnlBackBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_NonePnL_BackGrountColor);
+			nonePnlTextBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_NonePnL_TextColor);
 			// Runs only after every colour property above is updated. Moving it earlier would pass
 			// the previous theme's colours to the renderer.
 			ApplyColorsToChildren();
@@ -337,11 +337,11 @@ namespace Scalper
 			{
 				positionInfoPanel.ThemeChanged();
 			}
-			hoverCursor = Core2.AppContext2.Instance.ThemeColors.GetCursor(Core2.AppContext2.Instance.ThemeColors.Chart_BilletHoverCursor);
-			errorBrush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.ToolTipInfo_ErrorColor);
-			tooltipErrorBackBrush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.ScalperControl_TooltipError_BackColor);
-			tooltipErrorHeaderBrush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.ScalperControl_TooltipError_HeaderTextColor);
-			labelBrush = new System.Drawing.SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.LabelForeColor);
+			hoverCursor = AppContext2.Instance.ThemeColors.GetCursor(AppContext2.Instance.ThemeColors.Chart_BilletHoverCursor);
+			errorBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.ToolTipInfo_ErrorColor);
+			tooltipErrorBackBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.ScalperControl_TooltipError_BackColor);
+			tooltipErrorHeaderBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.ScalperControl_TooltipError_HeaderTextColor);
+			labelBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.LabelForeColor);
 			((Charting.IInstrumentView)infoPresenter).ThemeChanged();
 			// Only flags a repaint. The actual drawing happens when the host next paints.
 			panelHost.NeedsRedraw = true;
@@ -360,9 +360,9 @@ namespace Scalper
 			grabCursor = Assets.ImageCache.yh("h_chart.cursors.Grab_active_cursor.png", 0, 0);
 			groupActionCursor = Assets.ImageCache.yh("h_chart.cursors.Group_action_cursor.png", 0, 0);
 			ocoCursor = Assets.ImageCache.yh("h_chart.cursors.OCO_cursor.png", 0, 0);
-			smallFont = Core2.AppContext2.Instance.GetFonts().GetSmallFont();
-			buyActiveColor = BrushFactory.CreateSolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.ChartVisualTrading_buyBackgroundActiveColor);
-			sellActiveColor = BrushFactory.CreateSolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.ChartVisualTrading_sellBackgroundActiveColor);
+			smallFont = AppContext2.Instance.GetFonts().GetSmallFont();
+			buyActiveColor = BrushFactory.CreateSolidBrush(AppContext2.Instance.ThemeColors.Colors.ChartVisualTrading_buyBackgroundActiveColor);
+			sellActiveColor = BrushFactory.CreateSolidBrush(AppContext2.Instance.ThemeColors.Colors.ChartVisualTrading_sellBackgroundActiveColor);
 		}
 		
 		private void MarkRedrawNeeded(object sender, EventArgs e)

@@ -166,7 +166,7 @@ namespace Scalper
 
 		public virtual void ThemeChanged()
 		{
-			ScalperBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperControlBackGroundColor;
+			ScalperBackColor = AppContext2.Instance.ThemeColors.Colors.ScalperControlBackGroundColor;
 			ColumnsRenderer.ThemeChanged();
 			if (ScalperParam != null)
 				ScalperParam.TopOffset = ColumnsRenderer.PriceFont.Height + 8;

@@ -135,11 +135,11 @@ namespace Scalper
             // Only indicator numbers 1 to 3 have theme colours; any other number keeps its current
             // colour.
             if (indicatorNumber == 1)
-                overlayColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_OverlayIndicator_1_Color;
+                overlayColor = AppContext2.Instance.ThemeColors.Colors.Scalper_OverlayIndicator_1_Color;
             else if (indicatorNumber == 2)
-                overlayColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_OverlayIndicator_2_Color;
+                overlayColor = AppContext2.Instance.ThemeColors.Colors.Scalper_OverlayIndicator_2_Color;
             else if (indicatorNumber == 3)
-                overlayColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_OverlayIndicator_3_Color;
+                overlayColor = AppContext2.Instance.ThemeColors.Colors.Scalper_OverlayIndicator_3_Color;
             UpdateDrawingTools();
         }
 

@@ -46,7 +46,7 @@ namespace Scalper
 		{
 			if (Bounds.Width <= 0 || Bounds.Height <= 0)
 				return;
-			var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+			var colors = AppContext2.Instance.ThemeColors.Colors;
 			using (var back = new SolidBrush(colors.Scalper_BackGroundColor))
 				gr.FillRectangle(back, Bounds);
 			for (int i = 0; i < 3; i++)

@@ -692,51 +692,51 @@ namespace Scalper
         /// </summary>
         public void ThemeChanged()
         {
-            TextFont = Core2.AppContext2.Instance.__nfaa755ef422f60b294179d41().__ndc8c91e615d59441d478f8bf();
+            TextFont = AppContext2.Instance.__nfaa755ef422f60b294179d41().__ndc8c91e615d59441d478f8bf();
 
-            AskBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
-            BidBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
-            BestAskBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BestAskBackgroundColor;
-            BestBidBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BestBidBackgroundColor;
-            SpreadBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_SpreadBackgroundColor;
+            AskBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
+            BidBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
+            BestAskBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BestAskBackgroundColor;
+            BestBidBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BestBidBackgroundColor;
+            SpreadBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_SpreadBackgroundColor;
 
-            AskTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
-            BidTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
-            BestAskTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BestAskTextColor;
-            BestBidTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BestBidTextColor;
-            SpreadTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_SpreadTextColor;
+            AskTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
+            BidTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
+            BestAskTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BestAskTextColor;
+            BestBidTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BestBidTextColor;
+            SpreadTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_SpreadTextColor;
 
-            GridColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_GridColor;
-            HoverPenColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_HoverPenColor;
+            GridColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_GridColor;
+            HoverPenColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_HoverPenColor;
 
-            VolumeAskTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_VolumeAskTextColor;
-            VolumeAskBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_VolumeAskBackgroundColor;
-            VolumeBidTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_VolumeBidTextColor;
-            VolumeBidBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_VolumeBidBackgroundColor;
+            VolumeAskTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_VolumeAskTextColor;
+            VolumeAskBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_VolumeAskBackgroundColor;
+            VolumeBidTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_VolumeBidTextColor;
+            VolumeBidBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_VolumeBidBackgroundColor;
 
-            ProfitBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Profit_BackGrountColor;
-            LossBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Loss_BackGrountColor;
+            ProfitBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Profit_BackGrountColor;
+            LossBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_PositionInfo_Loss_BackGrountColor;
 
             // MarketDepth - Orders
-            PlusOrderBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_PlusOrderBackgroundColor;
-            PlusOrderTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_PlusOrderTextColor;
-            MinusOrderBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_MinusOrderBackgroundColor;
-            MinusOrderTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_MinusOrderTextColor;
+            PlusOrderBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_PlusOrderBackgroundColor;
+            PlusOrderTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_PlusOrderTextColor;
+            MinusOrderBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_MinusOrderBackgroundColor;
+            MinusOrderTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_MinusOrderTextColor;
 
 
             // Max Volume
-            MaxVolumeAskBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_MaxVolumeAskBackgroundColor;
-            MaxVolumeBidBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_MaxVolumeBidBackgroundColor;
+            MaxVolumeAskBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_MaxVolumeAskBackgroundColor;
+            MaxVolumeBidBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_MaxVolumeBidBackgroundColor;
 
-            modifyOrderBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_ModifyOrderBackground);
-            modifyOrderPen = new Pen(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_ModifyOrderBackground);
+            modifyOrderBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_ModifyOrderBackground);
+            modifyOrderPen = new Pen(AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_ModifyOrderBackground);
             // The previous fade brush is disposed before it is replaced.
             if (fadeBrush != null)
             {
                 fadeBrush.Dispose();
             }
-            fadeBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_FadeBackGroundColor);
-            ocoIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.7x7_icon_oco.png", false);
+            fadeBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_FadeBackGroundColor);
+            ocoIcon = AppContext2.Instance.ThemeColors.GetBitmap("p_visual_trading.7x7_icon_oco.png", false);
         }
 
         public void UpdateHeaderTexts()
@@ -1056,19 +1056,19 @@ namespace Scalper
                 if (!HeaderRect.IsEmpty)
                 {
 
-                    gr.FillRectangle(Core2.AppContext2.Instance.ThemeColors.Brushes.TableHeaderBackBrush, HeaderRect);
+                    gr.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.TableHeaderBackBrush, HeaderRect);
 
                     Rectangle tRect = HeaderRect;
                     tRect.Width = column2_X - column1_X;
-                    gr.DrawString(sizeHeader, Core2.AppContext2.Instance.__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Instance.ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
+                    gr.DrawString(sizeHeader, AppContext2.Instance.__nfaa755ef422f60b294179d41().HeaderFont(), AppContext2.Instance.ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
 
                     tRect.X = column2_X;
                     tRect.Width = column3_X - column2_X;
-                    gr.DrawString(priceHeader, Core2.AppContext2.Instance.__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Instance.ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
+                    gr.DrawString(priceHeader, AppContext2.Instance.__nfaa755ef422f60b294179d41().HeaderFont(), AppContext2.Instance.ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
 
                     tRect.X = column3_X;
                     tRect.Width = column4_X - column3_X;
-                    gr.DrawString(ordersHeader, Core2.AppContext2.Instance.__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Instance.ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
+                    gr.DrawString(ordersHeader, AppContext2.Instance.__nfaa755ef422f60b294179d41().HeaderFont(), AppContext2.Instance.ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
                 }
 
                 // With nothing hovered and nothing being dragged, the method stops here, so no

@@ -37,7 +37,7 @@ namespace Scalper
 		/// <summary>The panel takes the theme's colours and redraws.</summary>
 		public void ThemeChanged()
 		{
-			BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_BackGroundColor;
+			BackColor = AppContext2.Instance.ThemeColors.Colors.Scalper_BackGroundColor;
 			Invalidate();
 		}
 	}

@@ -100,12 +100,12 @@ namespace Scalper
         /// </summary>
         public void ThemeChanged()
         {
-            BidFullSumColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_IncreaseVolumeIndicator_BidFullSumColor;
-            AskFullSumColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_IncreaseVolumeIndicator_AskFullSumColor;
-            AskBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_IncreaseVolumeIndicator_AskBackgroundColor;
-            BidBackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_IncreaseVolumeIndicator_BidBackgroundColor;
-            AskTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_IncreaseVolumeIndicator_AskTextColor;
-            BidTextColor = Core2.AppContext2.Instance.ThemeColors.Colors.Scalper_IncreaseVolumeIndicator_BidTextColor;
+            BidFullSumColor = AppContext2.Instance.ThemeColors.Colors.Scalper_IncreaseVolumeIndicator_BidFullSumColor;
+            AskFullSumColor = AppContext2.Instance.ThemeColors.Colors.Scalper_IncreaseVolumeIndicator_AskFullSumColor;
+            AskBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_IncreaseVolumeIndicator_AskBackgroundColor;
+            BidBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_IncreaseVolumeIndicator_BidBackgroundColor;
+            AskTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_IncreaseVolumeIndicator_AskTextColor;
+            BidTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_IncreaseVolumeIndicator_BidTextColor;
         }
 
         public void DrawVolumes(Graphics gr, Rectangle rect, LadderItem[] level2Items, double bidFullSum, double askFullSum,

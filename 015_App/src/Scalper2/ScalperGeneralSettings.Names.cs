@@ -58,7 +58,7 @@ namespace Scalper2
         /// <summary>Rebuilds the bid/ask brushes from the theme; ThemeChanged calls it.</summary>
         private void BidAskThemeChanged()
         {
-            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
             bidBackBrush = new SolidBrush(colors.ScalperPriceRendererBestBidCellColor);
             bidForeBrush = new SolidBrush(colors.ScalperPriceRendererBestBidFontColor);
             askBackBrush = new SolidBrush(colors.ScalperPriceRendererBestAskCellColor);

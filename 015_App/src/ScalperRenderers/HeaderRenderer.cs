@@ -45,11 +45,11 @@ namespace ScalperRenderers
 
 			this.headerFormat = RenderResources.HeaderFormat;
 
-			this.headerFont = new global::System.Drawing.Font (Core2.AppContext2.Instance.GetFonts ().GetDefaultFont (), global::System.Drawing.FontStyle.Regular);
+			this.headerFont = new global::System.Drawing.Font (AppContext2.Instance.GetFonts ().GetDefaultFont (), global::System.Drawing.FontStyle.Regular);
 
-			this.FontColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperHeaderRendererFontColor;
-			this.BackgroundColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperHeaderRendererBackColor;
-			this.SeparatorColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperHeaderRendererSeparatorColor;
+			this.FontColor = AppContext2.Instance.ThemeColors.Colors.ScalperHeaderRendererFontColor;
+			this.BackgroundColor = AppContext2.Instance.ThemeColors.Colors.ScalperHeaderRendererBackColor;
+			this.SeparatorColor = AppContext2.Instance.ThemeColors.Colors.ScalperHeaderRendererSeparatorColor;
 		}
 
 		public override bool ProcessMouseDown (global::System.Windows.Forms.MouseEventArgs e)

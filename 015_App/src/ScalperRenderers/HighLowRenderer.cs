@@ -103,9 +103,9 @@ namespace ScalperRenderers
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			this.HighLowBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperHighLowRendererBackColor;
-			this.BarColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperHighLowRendererBarColor;
-			this.SpreadColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperHighLowRendererSpreadColor;
+			this.HighLowBackColor = AppContext2.Instance.ThemeColors.Colors.ScalperHighLowRendererBackColor;
+			this.BarColor = AppContext2.Instance.ThemeColors.Colors.ScalperHighLowRendererBarColor;
+			this.SpreadColor = AppContext2.Instance.ThemeColors.Colors.ScalperHighLowRendererSpreadColor;
 		}
 		public int RowHeight{
 			get

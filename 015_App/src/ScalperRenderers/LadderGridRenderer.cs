@@ -53,7 +53,7 @@ namespace ScalperRenderers
 		public override void ThemeChanged ()
 		{
 			base.ThemeChanged ();
-			this.GridColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperGridColor;
+			this.GridColor = AppContext2.Instance.ThemeColors.Colors.ScalperGridColor;
 		}
 
 		public override global::System.Collections.ArrayList Properties

@@ -241,11 +241,11 @@ namespace ScalperRenderers
 			// The theme sets the best ask, settlement and previous settlement font colours from
 			// the theme's best-bid entry, and the best bid from the best-ask entry. Line 225 then
 			// overwrites both settlement font colours with the price font colour.
-			BestAskFontColor = (settlementFontColor = (prevSettlementFontColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestBidFontColor));
-			BestBidFontColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestAskFontColor;
-			BestAskCellColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestAskCellColor;
-			BestBidCellColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestBidCellColor;
-			PriceFontColor = (SettlementFontColor = (PrevSettlementFontColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererPriceFontColor));
+			BestAskFontColor = (settlementFontColor = (prevSettlementFontColor = AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestBidFontColor));
+			BestBidFontColor = AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestAskFontColor;
+			BestAskCellColor = AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestAskCellColor;
+			BestBidCellColor = AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestBidCellColor;
+			PriceFontColor = (SettlementFontColor = (PrevSettlementFontColor = AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererPriceFontColor));
 			// Settlement cell colours are fixed values, not taken from the theme, so a theme
 			// change resets any user choice for them.
 			SettlementCellColor = Color.FromArgb(93, 129, 18);

@@ -172,8 +172,8 @@ namespace ScalperRenderers
 			// set up.
 			bidBarFormat.FormatFlags = askBarFormat.FormatFlags | StringFormatFlags.NoWrap;
 			// Ask and bid text share the same theme colour until the user changes one.
-			AskFontColor = (BidFontColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperSizeRendererFontColor);
-			SizeBarColor = Core2.AppContext2.Instance.ThemeColors.Colors.ScalperSizeRendererSizeBarColor;
+			AskFontColor = (BidFontColor = AppContext2.Instance.ThemeColors.Colors.ScalperSizeRendererFontColor);
+			SizeBarColor = AppContext2.Instance.ThemeColors.Colors.ScalperSizeRendererSizeBarColor;
 		}
 
 		public override void Localize()

@@ -58,7 +58,7 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
         }
 
         private void OkButtonClick(object sender, EventArgs e)
@@ -73,22 +73,22 @@ namespace Screens
             base.OnPaint(e);
 
             //Important Message
-            e.Graphics.DrawImageUnscaled((Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false), 20, 38 + (_messageHeight - 32) / 2);
+            e.Graphics.DrawImageUnscaled((Image)AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false), 20, 38 + (_messageHeight - 32) / 2);
             var yPos = 18;
             yPos += 20;
-            Brush textBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.LabelForeBrush;
-            Brush textShadowBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.LabelShadowBrush;
+            Brush textBrush = AppContext2.Instance.ThemeColors.Brushes.LabelForeBrush;
+            Brush textShadowBrush = AppContext2.Instance.ThemeColors.Brushes.LabelShadowBrush;
             // The light theme uses the value brushes for the message so it contrasts with the
             // window background.
-            if (Core2.AppContext2.Instance.ThemeColors.Name == "light")
+            if (AppContext2.Instance.ThemeColors.Name == "light")
             {
-                textBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.LabelForeAltBrush;
-                textShadowBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.LabelShadowAltBrush;
+                textBrush = AppContext2.Instance.ThemeColors.Brushes.LabelForeAltBrush;
+                textShadowBrush = AppContext2.Instance.ThemeColors.Brushes.LabelShadowAltBrush;
             }
             // The red headline and the message share a rectangle; the message is drawn 15 px
             // lower, and that offset is the extra 15 px added to the measured height.
-            Core2.AppContext2.DrawShadowedString(_redText, Font, e.Graphics, Core2.AppContext2.Instance.ThemeColors.Brushes.TableValueDownForeBrush, null, new Rectangle(70, yPos, _textWidth, _messageHeight), null, Core2.TextAlignment.Near);
-            Core2.AppContext2.DrawShadowedString(_message, Font, e.Graphics, textBrush, textShadowBrush, new Rectangle(70, yPos + 15, _textWidth, _messageHeight), null, Core2.TextAlignment.Near);
+            AppContext2.DrawShadowedString(_redText, Font, e.Graphics, AppContext2.Instance.ThemeColors.Brushes.TableValueDownForeBrush, null, new Rectangle(70, yPos, _textWidth, _messageHeight), null, Core2.TextAlignment.Near);
+            AppContext2.DrawShadowedString(_message, Font, e.Graphics, textBrush, textShadowBrush, new Rectangle(70, yPos + 15, _textWidth, _messageHeight), null, Core2.TextAlignment.Near);
             // Moves below the message block so the divider follows the same height used to size
             // the form.
             yPos += _messageHeight + 15;
@@ -96,19 +96,19 @@ namespace Screens
             // Divider
             yPos += 2;
             // A dark line with a light line under it gives a 2 px etched divider.
-            e.Graphics.DrawLine(Core2.AppContext2.Instance.ThemeColors.Brushes.WindowSeparatorConfirmTopPen, 2, yPos, Width - 3, yPos);
-            e.Graphics.DrawLine(Core2.AppContext2.Instance.ThemeColors.Brushes.WindowSeparatorConfirmBottomPen, 2, yPos + 1, Width - 3, yPos + 1);
+            e.Graphics.DrawLine(AppContext2.Instance.ThemeColors.Brushes.WindowSeparatorConfirmTopPen, 2, yPos, Width - 3, yPos);
+            e.Graphics.DrawLine(AppContext2.Instance.ThemeColors.Brushes.WindowSeparatorConfirmBottomPen, 2, yPos + 1, Width - 3, yPos + 1);
             yPos += 2;
 
             //Confirm List
-            e.Graphics.FillRectangle(Core2.AppContext2.Instance.ThemeColors.Brushes.WindowConfirmAreaBackgroundBrush, new Rectangle(2, yPos, Width - 3, _fields.Count * 20 + 27));
+            e.Graphics.FillRectangle(AppContext2.Instance.ThemeColors.Brushes.WindowConfirmAreaBackgroundBrush, new Rectangle(2, yPos, Width - 3, _fields.Count * 20 + 27));
             yPos += 17;
             foreach (var confirmField in _fields)
             {
                 // Each field is a label at index 0 and a value at index 1; an array shorter than
                 // two throws here.
-                Core2.AppContext2.DrawShadowedString(confirmField[0], Font, e.Graphics, Core2.AppContext2.Instance.ThemeColors.Brushes.LabelForeBrush, Core2.AppContext2.Instance.ThemeColors.Brushes.LabelShadowBrush, 70f, yPos, null, Core2.TextAlignment.Near);
-                Core2.AppContext2.DrawShadowedString(confirmField[1], Font, e.Graphics, Core2.AppContext2.Instance.ThemeColors.Brushes.LabelForeAltBrush, Core2.AppContext2.Instance.ThemeColors.Brushes.LabelShadowAltBrush, 267f, yPos, null, Core2.TextAlignment.Near);
+                AppContext2.DrawShadowedString(confirmField[0], Font, e.Graphics, AppContext2.Instance.ThemeColors.Brushes.LabelForeBrush, AppContext2.Instance.ThemeColors.Brushes.LabelShadowBrush, 70f, yPos, null, Core2.TextAlignment.Near);
+                AppContext2.DrawShadowedString(confirmField[1], Font, e.Graphics, AppContext2.Instance.ThemeColors.Brushes.LabelForeAltBrush, AppContext2.Instance.ThemeColors.Brushes.LabelShadowAltBrush, 267f, yPos, null, Core2.TextAlignment.Near);
                 yPos += 20;
             }
         }

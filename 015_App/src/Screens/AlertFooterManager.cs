@@ -56,8 +56,8 @@ namespace Screens
 
 		public void UpdateTheme()
 		{
-			BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-			caption.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.LabelForeColor;
+			BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			caption.ForeColor = AppContext2.Instance.ThemeColors.Colors.LabelForeColor;
 		}
 
 		private void Localize()

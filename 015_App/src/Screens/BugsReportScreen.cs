@@ -89,19 +89,19 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            topSeparator.Borders.TopColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
-            topSeparator.Borders.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
-            bottomSeparator.Borders.TopColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
-            bottomSeparator.Borders.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
-            this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-            System.Drawing.Image im = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-            System.Drawing.Image im2 = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+            topSeparator.Borders.TopColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
+            topSeparator.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
+            bottomSeparator.Borders.TopColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
+            bottomSeparator.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            System.Drawing.Image im = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+            System.Drawing.Image im2 = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
             commentText.ThemeChanged();
             attachmentsTable.ThemeChanged();
 
             foreach (QuickTableControls.TableRow i in attachmentsTable.Rows)
             {
-                i.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+                i.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
                 // Only rows that got a style from SetupRemoveCell have their remove icons swapped,
                 // so the icons follow the active theme.
                 if (i.Item != null && i.Cells[1, true].Style != null)
@@ -110,7 +110,7 @@ namespace Screens
                     i.Cells[1, true].Style.HoverImage = im2;
                 }
             }
-            tablePanel.BackColor = (attachmentsTable).BorderColor = (attachmentsTable).AlternateRowBackColor = (attachmentsTable).HeaderBackColor = (attachmentsTable).SelectedRowBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            tablePanel.BackColor = (attachmentsTable).BorderColor = (attachmentsTable).AlternateRowBackColor = (attachmentsTable).HeaderBackColor = (attachmentsTable).SelectedRowBackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
         }
 
         private void OnAttachClick(object sender, System.EventArgs e)
@@ -271,13 +271,13 @@ namespace Screens
         {
             QuickTableControls.CellStyle style = new QuickTableControls.CellStyle();
 
-            style.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-            style.HoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+            style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+            style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
             // Offset 174 places the remove icon within the cell's row, and the table's row layout
             // decides the final position.
             style.Kind = 174;
             row.Cells[1, true].Style = style;
-            row.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            row.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 
             // Marked not selectable so that clicking the remove cell acts as a button and does not
             // select the row.

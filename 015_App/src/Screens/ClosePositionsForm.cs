@@ -74,7 +74,7 @@ namespace Screens
         {
             base.ThemeChanged();
 
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 
             if (closePanel != null)
             {

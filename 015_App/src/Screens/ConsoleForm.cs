@@ -82,9 +82,9 @@ namespace Screens
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			base.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-			this.freeMemoryLabel.LinkColor = Core2.AppContext2.Instance.ThemeColors.Colors.LinkColor;
-			((Control)this.notAllowedPanel).BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Chart_BackgroundColor;
+			base.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+			this.freeMemoryLabel.LinkColor = AppContext2.Instance.ThemeColors.Colors.LinkColor;
+			((Control)this.notAllowedPanel).BackColor = AppContext2.Instance.ThemeColors.Colors.Chart_BackgroundColor;
 			// Only direct child controls that are themeable are refreshed.
 			foreach (Resources.IThemeable current in ((IEnumerable)base.Controls).OfType<Resources.IThemeable>())
 			{
@@ -101,7 +101,7 @@ namespace Screens
 			// Vertical offset of the next status line: the first line is drawn at y = 10 and each
 			// following one 10 pixels lower, so the fourth is at y = 40.
 			int num = 10;
-			graphics.Clear(Core2.AppContext2.Instance.ThemeColors.Colors.Chart_BackgroundColor);
+			graphics.Clear(AppContext2.Instance.ThemeColors.Colors.Chart_BackgroundColor);
 			// Any exception while drawing is swallowed, so a failed status paint leaves only the
 			// cleared background.
 			try
@@ -111,7 +111,7 @@ namespace Screens
 				Dictionary<string, string> dictionary = new Dictionary<string, string>(AccountFilterEvaluator.ReasonLog);
 				foreach (KeyValuePair<string, string> current in dictionary)
 				{
-					graphics.DrawString(current.Value, new Font(Core2.AppContext2.Instance.GetFonts().GetDefaultFont(), FontStyle.Regular), Brushes.Red, new Point(5, num));
+					graphics.DrawString(current.Value, new Font(AppContext2.Instance.GetFonts().GetDefaultFont(), FontStyle.Regular), Brushes.Red, new Point(5, num));
 					num += 10;
 				}
 			}

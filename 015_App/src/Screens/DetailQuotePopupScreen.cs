@@ -143,8 +143,8 @@ namespace Screens
         {
             base.ThemeChanged();
             this.quickTable.ThemeChanged();
-            this.quickTable.SeparatorColor = Core2.AppContext2.Instance.ThemeColors.Colors.MainFormBase_BorderSecription_OuterColor;
-            this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            this.quickTable.SeparatorColor = AppContext2.Instance.ThemeColors.Colors.MainFormBase_BorderSecription_OuterColor;
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
         }
 
         private void table_SelectionChanged(object sender, EventArgs e)

@@ -66,9 +66,9 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-            this.m_topPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-            this.m_positionInfoPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ClosePosition_Info_BackgroundColor;
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            this.m_topPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            this.m_positionInfoPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.ClosePosition_Info_BackgroundColor;
         }
         public void ApplyLocalizedTexts()
         {

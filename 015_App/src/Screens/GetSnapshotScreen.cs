@@ -35,7 +35,7 @@ namespace Screens
         {
             AdvancedLabel obj = this.lblLastPrice;
             Font font;
-            this.lblBidPrice.Font = (font = (this.lblAskPrice.Font = Core2.AppContext2.Instance.GetFonts().GetControlFont()));
+            this.lblBidPrice.Font = (font = (this.lblAskPrice.Font = AppContext2.Instance.GetFonts().GetControlFont()));
             ((Control)obj).Font = font;
             this.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Title"));
             this.lblLast.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Lablel.Last"));
@@ -67,7 +67,7 @@ namespace Screens
             Color customForeColor;
             // Every caption label gets the same text colour; the chained assignment leaves that
             // colour in customForeColor for the lines below.
-            this.lblTodayLow.CustomForeColor = (customForeColor = this.lblTodayVolume.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.OeSnapshotControlTextBoxForegroundColor);
+            this.lblTodayLow.CustomForeColor = (customForeColor = this.lblTodayVolume.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.OeSnapshotControlTextBoxForegroundColor);
             obj7.CustomForeColor = (customForeColor);
             obj6.CustomForeColor = (customForeColor);
             obj5.CustomForeColor = (customForeColor);
@@ -86,7 +86,7 @@ namespace Screens
             AdvancedLabel obj16 = this.lblChangePercentValue;
             // neutralColor is kept so ShowSnapshot can put the change labels back to it when the
             // change is zero or unknown.
-            this.lblChangeValue.CustomForeColor = (customForeColor = this.neutralColor = Core2.AppContext2.Instance.ThemeColors.Colors.SnapshotScreenVolumeForegroundColor);
+            this.lblChangeValue.CustomForeColor = (customForeColor = this.neutralColor = AppContext2.Instance.ThemeColors.Colors.SnapshotScreenVolumeForegroundColor);
             obj16.CustomForeColor = (customForeColor);
             obj15.CustomForeColor = (customForeColor);
             obj14.CustomForeColor = (customForeColor);
@@ -95,15 +95,15 @@ namespace Screens
             obj11.CustomForeColor = (customForeColor);
             obj10.CustomForeColor = (customForeColor);
             obj9.CustomForeColor = (customForeColor);
-            this.lblBidPrice.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.SnapshotScreenBidForegroundColor;
+            this.lblBidPrice.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.SnapshotScreenBidForegroundColor;
             AdvancedLabel objAux2 = this.lblAskPrice;
             AdvancedLabel astAdvanced = objAux2;
             // downColor is the same colour as the ask price, and upColor below is a separate theme
             // colour; ShowSnapshot uses both to colour a negative or positive change.
-            this.downColor = (customForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.SnapshotScreenAskForegroundColor);
+            this.downColor = (customForeColor = AppContext2.Instance.ThemeColors.Colors.SnapshotScreenAskForegroundColor);
             astAdvanced.CustomForeColor = (customForeColor);
-            this.upColor = Core2.AppContext2.Instance.ThemeColors.Colors.SnapshotScreenChangeForegroundColor;
-            this.mainPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.SnapshotScreenMainBackgroundColor;
+            this.upColor = AppContext2.Instance.ThemeColors.Colors.SnapshotScreenChangeForegroundColor;
+            this.mainPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.SnapshotScreenMainBackgroundColor;
         }
 
         /// <summary>

@@ -499,8 +499,8 @@ namespace Screens
         {
             node.ImageSet = new NodeImageSet()
             {
-                Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
-                HoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                Image = AppContext2.Instance.ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
                 Click = DeleteNodeClick
             };
         }
@@ -742,7 +742,7 @@ namespace Screens
             if (tree != null)
                 tree.ThemeChanged();
 
-            Theme theme = Core2.AppContext2.Instance.ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
 
             Bitmap _normal = theme.GetBitmap("common_icons.16x16_icon_add.png", BitmapColorMode.Default);
             Bitmap _hover = theme.GetBitmap("common_icons.16x16_icon_add_hovered.png", BitmapColorMode.Default);

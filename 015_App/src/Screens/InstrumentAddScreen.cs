@@ -81,7 +81,7 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            instrumentsLabel.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.LabelForeColor;
+            instrumentsLabel.ForeColor = AppContext2.Instance.ThemeColors.Colors.LabelForeColor;
             symbolsLookup?.LoadThemeResources();
         }
 

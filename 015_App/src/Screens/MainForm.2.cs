@@ -111,7 +111,7 @@ namespace Screens {
 				WorkspaceTabs.ActionTabTooltip = Charting.Localization2.Translate("workspace.ActionTab.Tooltip");
 				WorkspaceTabs.CloseTabTooltip = Charting.Localization2.Translate("workspace.CloseTab.Tooltip");
 				WorkspaceTabs.MoreTabTooltip = Charting.Localization2.Translate("workspace.MoreTab.Tooltip");
-				WorkspaceTabs.Font = Core2.AppContext2.Instance.GetFonts().DefaultFont;
+				WorkspaceTabs.Font = AppContext2.Instance.GetFonts().DefaultFont;
 				WorkspaceTabs.OffsetBetweenTabs = 4;
 				WorkspaceTabs.UpdateTooltips();
 			}
@@ -175,17 +175,17 @@ namespace Screens {
 			if (sidebarControl != null) sidebarControl.ThemeChanged();
 			// Accesses bottomWindowPanel and workspaceTabs without a null check, unlike the
 			// optional controls above, so ThemeChanged expects both to exist.
-			bottomWindowPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.NewNetTrader_BottomWindowPanel_BackColor;
+			bottomWindowPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.NewNetTrader_BottomWindowPanel_BackColor;
 			WorkspaceTabs.ThemeChanged();
 			foreach (AdvancedTabItem advancedTabItem in WorkspaceTabs.TabItems)
 				Application2.ApplyTabTheme(advancedTabItem, (DockPanel)advancedTabItem.Tag);
-			toolStripContainer.TopToolStripPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_TopToolStripPanel_BackColor;
-			toolStripContainer.ContentPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_ContentPanel_BackColor;
-			toolStripContainer.BottomToolStripPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_BottomToolStripPanel_BackColor;
-			toolStripContainer.RightToolStripPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_RightToolStripPanel_BackColor;
-			toolStripContainer.LeftToolStripPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_LeftToolStripPanel_BackColor;
-			SetLogos(Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.logo.png", false), Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.logo_right.png", true));
-			toolStripContainer.ContentPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.App_BackgroundColor;
+			toolStripContainer.TopToolStripPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_TopToolStripPanel_BackColor;
+			toolStripContainer.ContentPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_ContentPanel_BackColor;
+			toolStripContainer.BottomToolStripPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_BottomToolStripPanel_BackColor;
+			toolStripContainer.RightToolStripPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_RightToolStripPanel_BackColor;
+			toolStripContainer.LeftToolStripPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_LeftToolStripPanel_BackColor;
+			SetLogos(AppContext2.Instance.ThemeColors.GetBitmap("a_header.logo.png", false), AppContext2.Instance.ThemeColors.GetBitmap("a_header.logo_right.png", true));
+			toolStripContainer.ContentPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.App_BackgroundColor;
 			RefreshExternalMenuIcons();
 
 			this.Refresh();

@@ -461,7 +461,7 @@ namespace Screens
           RibbonCommand command = toolStripItem.Tag as RibbonCommand;
           if (command != null && list.Contains(command.Id))
           {
-            Theme theme = Core2.AppContext2.Instance.ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             if (command.MenuDefaultImageKey != null)
               toolStripItem.Image = command.MenuDefaultImage = theme.GetBitmap(command.MenuDefaultImageKey, false);
             if (command.MenuHoverImageKey != null)

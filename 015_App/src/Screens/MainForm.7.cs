@@ -252,13 +252,13 @@ namespace Screens {
             com.TalnoNor.Trading.ThemeCode theme = (com.TalnoNor.Trading.ThemeCode)Convert.ToInt32(colorScheme.Value);
             // A saved scheme equal to the current theme does nothing, which avoids a needless
             // layout save.
-            if (theme == Core2.AppContext2.Instance.GetTheme()) {
+            if (theme == AppContext2.Instance.GetTheme()) {
                 return;
             }
             // The current layout is saved before the theme switch, so docked panels keep their
             // placement when the scheme changes.
             await Application2.Instance.CloseAllWorkspacesAsync(false);
-            Core2.AppContext2.Instance.SetTheme(theme, false);
+            AppContext2.Instance.SetTheme(theme, false);
         }
 
         private async Task<bool> ValidateCertificateAsync(CertificateActionManager certificateActionManager) {

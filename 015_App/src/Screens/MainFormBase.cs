@@ -521,13 +521,13 @@ namespace Screens
         
         public virtual void ThemeChanged()
         {
-            var colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            var colors = AppContext2.Instance.ThemeColors.Colors;
 
             captionPanel.BackColor = colors.MainFormBase_CaptionPanel_BackColor;
             mainPanel.BackColor = colors.MainFormBase_BackgroundColor;
 
-            Bitmap minimizeButtonImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_min_default.png", false);
-            minimizeButton.ApplyImages(minimizeButtonImage, Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_min_hover.png", false), minimizeButtonImage, minimizeButtonImage, null, null, false); ;
+            Bitmap minimizeButtonImage = AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_min_default.png", false);
+            minimizeButton.ApplyImages(minimizeButtonImage, AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_min_hover.png", false), minimizeButtonImage, minimizeButtonImage, null, null, false); ;
 
             var transparentBrush = System.Drawing.Brushes.Transparent;
             var closeHoverBrush = BrushFactory.CreateSolidBrush(colors.Window_HeaderCloseButtonHoverStateBackgroundColor);
@@ -536,20 +536,20 @@ namespace Screens
             maximizeButton.ApplyCustomBackgroundStyle(transparentBrush, hoverBrush, transparentBrush, hoverBrush, null);
             if (WindowState == FormWindowState.Maximized)
             {
-                Bitmap maximizeButtonImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_win_default.png", false);
-                maximizeButton.ApplyImages(maximizeButtonImage, Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_win_hover.png", false), maximizeButtonImage, maximizeButtonImage, null, null, false);
+                Bitmap maximizeButtonImage = AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_win_default.png", false);
+                maximizeButton.ApplyImages(maximizeButtonImage, AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_win_hover.png", false), maximizeButtonImage, maximizeButtonImage, null, null, false);
             }
             else
             {
-                Bitmap maximizeButtonImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_full_default.png", false);
-                maximizeButton.ApplyImages(maximizeButtonImage, Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_full_hover.png", false), maximizeButtonImage, maximizeButtonImage, null, null, false);
+                Bitmap maximizeButtonImage = AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_full_default.png", false);
+                maximizeButton.ApplyImages(maximizeButtonImage, AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_full_hover.png", false), maximizeButtonImage, maximizeButtonImage, null, null, false);
             }
 
-            Bitmap closeButtonImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_close_default.png", false);
-            closeButton.ApplyImages(closeButtonImage, Core2.AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_close_hover.png", false), closeButtonImage, closeButtonImage, null, null, false);
+            Bitmap closeButtonImage = AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_close_default.png", false);
+            closeButton.ApplyImages(closeButtonImage, AppContext2.Instance.ThemeColors.GetBitmap("a_header.win_ctrls_close_hover.png", false), closeButtonImage, closeButtonImage, null, null, false);
             closeButton.ApplyCustomBackgroundStyle(transparentBrush, closeHoverBrush, transparentBrush, closeHoverBrush, null);
             
-            this.captionPanel.LeftBorder.OuterColor = Core2.AppContext2.Instance.ThemeColors.Colors.MainFormBase_BorderSecription_OuterColor;
+            this.captionPanel.LeftBorder.OuterColor = AppContext2.Instance.ThemeColors.Colors.MainFormBase_BorderSecription_OuterColor;
             connectionPanel?.ThemeChanged();
             menuStrip?.ThemeChanged();
         }

@@ -655,12 +655,12 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.additionalErrorPanel.Borders.TopColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
-            this.additionalErrorPanel.Borders.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
-            this.additionalErrorLabel.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
+            this.additionalErrorPanel.Borders.TopColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorTopColor;
+            this.additionalErrorPanel.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorBottomColor;
+            this.additionalErrorLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
             // The warning icon is reloaded from the current theme each time the theme changes.
-            this.additionalErrorsPictureBox.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
-            this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ModifyScreenAdvanced_BackColor;
+            this.additionalErrorsPictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.ModifyScreenAdvanced_BackColor;
             if (this.modifyPanel != null)
             {
                 this.modifyPanel.ThemeChanged();

@@ -57,7 +57,7 @@ namespace Screens
         public void ThemeChanged()
         {
             // The browse icon stays null until a host calls this.
-            this.m_butFolderDialog.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.16x16_icon_browse.png", false);
+            this.m_butFolderDialog.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.16x16_icon_browse.png", false);
         }
 
         public ThemeExportImportControl()

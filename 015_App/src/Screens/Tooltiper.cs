@@ -48,7 +48,7 @@ namespace Screens
             // queued entry may replace it.
             maxTicks = (int)Math.Ceiling(700 / 245.0);
             // The handler is kept in a field so OnClosed can remove the same instance.
-            Core2.AppContext2.Instance.AddThemeChangedHandler(themeChangedHandler = new AppHost.ThemeChangedHandler(ThemeChanged));
+            AppContext2.Instance.AddThemeChangedHandler(themeChangedHandler = new AppHost.ThemeChangedHandler(ThemeChanged));
             ThemeChanged();
         }
 
@@ -60,7 +60,7 @@ namespace Screens
 
         protected override void OnClosed(EventArgs e)
         {
-            Core2.AppContext2.Instance.RemoveThemeChangedHandler(themeChangedHandler);
+            AppContext2.Instance.RemoveThemeChangedHandler(themeChangedHandler);
             base.OnClosed(e);
         }
 
@@ -69,21 +69,21 @@ namespace Screens
         /// </summary>
         public void ThemeChanged()
         {
-            alarmIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("d_system_alerts.32x33_alarm_icon.png", false);
-            infoIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("d_system_alerts.close_account_info.png", false);
-            approveIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("d_system_alerts.close_account_approve.png", false);
-            cancelledIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("d_system_alerts.close_account_cancelled.png", false);
-            rejectedIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("d_system_alerts.close_account_rejected.png", false);
-            closeImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_close_default.png", false);
-            closeHoverImage = Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_close_hover.png", false);
-            hoverBackgroundBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush;
-            backgroundBrush = Core2.AppContext2.Instance.ThemeColors.Brushes.WindowBackgroundBrush;
-            defaultTextBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.DealTicket_MarginTitleColor);
-            messageBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.DealTicket_MessageColor);
-            infoBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.CloseAccountDealTicket_MessageColor_Info);
-            approveBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.CloseAccountDealTicket_MessageColor_Approve);
-            cancelledBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.CloseAccountDealTicket_MessageColor_Cancelled);
-            rejectedBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.CloseAccountDealTicket_MessageColor_Rejected);
+            alarmIcon = AppContext2.Instance.ThemeColors.GetBitmap("d_system_alerts.32x33_alarm_icon.png", false);
+            infoIcon = AppContext2.Instance.ThemeColors.GetBitmap("d_system_alerts.close_account_info.png", false);
+            approveIcon = AppContext2.Instance.ThemeColors.GetBitmap("d_system_alerts.close_account_approve.png", false);
+            cancelledIcon = AppContext2.Instance.ThemeColors.GetBitmap("d_system_alerts.close_account_cancelled.png", false);
+            rejectedIcon = AppContext2.Instance.ThemeColors.GetBitmap("d_system_alerts.close_account_rejected.png", false);
+            closeImage = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_close_default.png", false);
+            closeHoverImage = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_close_hover.png", false);
+            hoverBackgroundBrush = AppContext2.Instance.ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush;
+            backgroundBrush = AppContext2.Instance.ThemeColors.Brushes.WindowBackgroundBrush;
+            defaultTextBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DealTicket_MarginTitleColor);
+            messageBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DealTicket_MessageColor);
+            infoBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.CloseAccountDealTicket_MessageColor_Info);
+            approveBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.CloseAccountDealTicket_MessageColor_Approve);
+            cancelledBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.CloseAccountDealTicket_MessageColor_Cancelled);
+            rejectedBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.CloseAccountDealTicket_MessageColor_Rejected);
             currentCloseImage = closeImage;
             needsRedraw = true;
             base.Invalidate();
@@ -252,7 +252,7 @@ namespace Screens
                         }
                         gr.FillRectangle(backgroundBrush, currentTooltip.Bounds);
                         Rectangle clientRectangle = ClientRectangle;
-                        Pen borderPen = Core2.AppContext2.Instance.ThemeColors.Brushes.WindowBorderDefaultPen;
+                        Pen borderPen = AppContext2.Instance.ThemeColors.Brushes.WindowBorderDefaultPen;
                         // A 1-pixel pen draws outside the right and bottom edges, so those sides
                         // are pulled in by one; wider pens are inset on every side.
                         if (borderPen.Width == 1f)
@@ -266,8 +266,8 @@ namespace Screens
                         }
                         gr.DrawRectangle(borderPen, clientRectangle);
                         stringFormat.FormatFlags = StringFormatFlags.LineLimit;
-                        Core2.AppContext2.DrawString(currentTooltip.Tooltip.GetHeader(), Core2.AppContext2.Instance.GetFonts().GetBoldFont(), gr, brush, null, rectangle, stringFormat, Core2.TextDrawOptions.None);                            
-                        Core2.AppContext2.DrawString(currentTooltip.Tooltip.GetText(), Core2.AppContext2.Instance.GetFonts().GetRegularFont(), gr, messageBrush, null, rectangle2, stringFormat, Core2.TextDrawOptions.None);                            
+                        AppContext2.DrawString(currentTooltip.Tooltip.GetHeader(), AppContext2.Instance.GetFonts().GetBoldFont(), gr, brush, null, rectangle, stringFormat, Core2.TextDrawOptions.None);                            
+                        AppContext2.DrawString(currentTooltip.Tooltip.GetText(), AppContext2.Instance.GetFonts().GetRegularFont(), gr, messageBrush, null, rectangle2, stringFormat, Core2.TextDrawOptions.None);                            
                         gr.DrawImageUnscaledAndClipped(bitmap, new Rectangle(10, 16, 32, 32));                            
                         if (isCloseHovered)                            
                         {

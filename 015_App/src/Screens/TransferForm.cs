@@ -120,17 +120,17 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-            this.OperationTextLabel.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            this.OperationTextLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
             this.TransferFeeValueLabel.CustomForeColor = this.RequiredAmountValueLabel.CustomForeColor
                                                         = this.TransferRateValueLabel.CustomForeColor
                                                                   = this.AvailableValueLabel.CustomForeColor
                                                                             = this.ResultAmountValueLabel.CustomForeColor
-                                                                                      = Core2.AppContext2.Instance.ThemeColors.Colors.ContentColor;
+                                                                                      = AppContext2.Instance.ThemeColors.Colors.ContentColor;
 
-            this.ButtonPanel.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
-            this.ButtonPanel.Borders.TopColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor;
-            this.ButtonPanel.Borders.BottomColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
+            this.ButtonPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
+            this.ButtonPanel.Borders.TopColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmTopColor;
+            this.ButtonPanel.Borders.BottomColor = AppContext2.Instance.ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
 
             this.amountNumeric.ThemeChanged();
             this.fromAccountBox?.ThemeChanged();

@@ -760,8 +760,8 @@ namespace Screens {
         public override void ThemeChanged() {
             base.ThemeChanged();
 
-            this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-            this.scrollablePanel.SetBackColor(Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            this.scrollablePanel.SetBackColor(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
 
             this.instrumentsLookup.ThemeChanged();
             this.numUsrQuantityCoef.ThemeChanged();

@@ -36,8 +36,8 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            captionPictureBox.Image = (Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            captionPictureBox.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
         }
 
         protected override void Dispose(bool disposing)

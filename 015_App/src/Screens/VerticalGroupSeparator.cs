@@ -11,7 +11,7 @@ namespace Screens
             base.OnPaint(e);
             // The line is drawn one pixel left of the horizontal middle and starts 5 pixels below
             // the top edge. For a width of 10 it sits at x = 4.
-            e.Graphics.DrawLine(Core2.AppContext2.Instance.ThemeColors.Brushes.ToolStripSeparatorPen, base.Width / 2 - 1, 5, base.Width / 2 - 1, base.Height);
+            e.Graphics.DrawLine(AppContext2.Instance.ThemeColors.Brushes.ToolStripSeparatorPen, base.Width / 2 - 1, 5, base.Width / 2 - 1, base.Height);
         }
     }
 }

@@ -330,7 +330,7 @@ namespace SymbolLookup
         {
             base.OnPaintBackground(e);
             // paint border
-            System.Drawing.Pen pen = Core2.AppContext2.Instance.ThemeColors.Brushes.WindowBorderDefaultPen;
+            System.Drawing.Pen pen = AppContext2.Instance.ThemeColors.Brushes.WindowBorderDefaultPen;
             Rectangle borderRect = this.ClientRectangle;
             // The pen width is subtracted so that the right and bottom edges of the border fall
             // inside the client area.

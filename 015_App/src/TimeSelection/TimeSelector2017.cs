@@ -256,7 +256,7 @@ namespace TimeSelection
 			rect.X = ClampBilletX(markerRect, rect);
 			// The billet position is stored back into startBilletRect or endBilletRect by the
 			// callers, so hit testing uses where the billet was last drawn.
-			Core2.AppContext2.DrawRoundedRectangle(gr, rect, 4, null, Enabled ? backBrush : null, Color.Empty, BilletPen);
+			AppContext2.DrawRoundedRectangle(gr, rect, 4, null, Enabled ? backBrush : null, Color.Empty, BilletPen);
 			gr.DrawString(text, billetFont, Enabled ? fontBrush : ((Brush)fontDisabledBrush), rect.X + 1, rect.Y + 1);
 			return rect.X;
 		}
@@ -503,22 +503,22 @@ namespace TimeSelection
 
 		public virtual void ThemeChanged()
 		{
-			backgroundBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
-			scaleBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelector_Scale_BackColor);
-			regionBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorScaleRegionColor);
-			regionDisabledBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorScaleRegionDisabledColor);
-			regionHoverBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorScaleRegionHoverColor);
-			billetBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TextBox_BackGround_Color);
-			billetHoverBackBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorBilletBackColorHover);
+			backgroundBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
+			scaleBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.TimeSelector_Scale_BackColor);
+			regionBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.TimeSelectorScaleRegionColor);
+			regionDisabledBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.TimeSelectorScaleRegionDisabledColor);
+			regionHoverBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.TimeSelectorScaleRegionHoverColor);
+			billetBackBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.TextBox_BackGround_Color);
+			billetHoverBackBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.TimeSelectorBilletBackColorHover);
 			cutPen = new Pen(scaleBrush.Color);
 			billetPen = new Pen(regionBrush.Color);
 			billetDisabledPen = new Pen(regionDisabledBrush.Color);
 			billetHoverPen = new Pen(regionHoverBrush.Color);
-			billetFont = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
-			fontBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorFontColor);
-			fontDisabledBrush = new SolidBrush(Core2.AppContext2.Instance.ThemeColors.Colors.TimeSelectorFontColorDisabled);
-			hoverCursor = Assets.ImageCache.yh(Core2.AppContext2.Instance.ThemeColors.TimeSelectorHoverCursor, 0, 0);
-			grabCursor = Assets.ImageCache.yh(Core2.AppContext2.Instance.ThemeColors.Chart_GrabCursor_TwoWay_Path, 0, 0);
+			billetFont = AppContext2.Instance.GetFonts().GetDefaultFont();
+			fontBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.TimeSelectorFontColor);
+			fontDisabledBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.TimeSelectorFontColorDisabled);
+			hoverCursor = Assets.ImageCache.yh(AppContext2.Instance.ThemeColors.TimeSelectorHoverCursor, 0, 0);
+			grabCursor = Assets.ImageCache.yh(AppContext2.Instance.ThemeColors.Chart_GrabCursor_TwoWay_Path, 0, 0);
 		}
 
 		public void Localize()

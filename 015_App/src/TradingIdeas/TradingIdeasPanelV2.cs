@@ -64,7 +64,7 @@ namespace TradingIdeas
         {
             base.ThemeChanged();
 
-            var theme = Core2.AppContext2.Instance.ThemeColors;
+            var theme = AppContext2.Instance.ThemeColors;
             var colors = theme.Colors;
             BackColor = colors.AlertsManagerPanel_BackColor;
             _listControlUser?.ThemeChanged();

@@ -70,7 +70,7 @@ namespace TradingIdeas2
 
         public void ThemeChanged()
         {
-            Color color = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor;
+            Color color = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor;
             captionLabel.CustomForeColor = color;
             valueLabel.CustomForeColor = color;
         }

@@ -552,14 +552,14 @@ namespace TradingIdeas2
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            if (lblStopLoss != null) { lblStopLoss.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
-            if (lblTakeProfit != null) { lblTakeProfit.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
-            if (lblLimitPrice != null) { lblLimitPrice.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
-            if (lblTakeProfitRisks != null) { lblTakeProfitRisks.CustomForeColor = (lblTakeProfitPrice.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_TpValueColor); }
-            if (lblStopLossRisks != null) { lblStopLossRisks.CustomForeColor = (lblStopLossPrice.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_SlValueColor); }
-            if (btnBuySellOrder != null) { btnBuySellOrder.Font = Core2.AppContext2.Instance.GetFonts().GetButtonFont(); }
-            if (lblLimitPriceValue != null) { lblLimitPriceValue.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LimitValueColor; }
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_BackgroundColor;
+            if (lblStopLoss != null) { lblStopLoss.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
+            if (lblTakeProfit != null) { lblTakeProfit.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
+            if (lblLimitPrice != null) { lblLimitPrice.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LabelColor; }
+            if (lblTakeProfitRisks != null) { lblTakeProfitRisks.CustomForeColor = (lblTakeProfitPrice.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_TpValueColor); }
+            if (lblStopLossRisks != null) { lblStopLossRisks.CustomForeColor = (lblStopLossPrice.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_SlValueColor); }
+            if (btnBuySellOrder != null) { btnBuySellOrder.Font = AppContext2.Instance.GetFonts().GetButtonFont(); }
+            if (lblLimitPriceValue != null) { lblLimitPriceValue.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_OE_LimitValueColor; }
+            BackColor = AppContext2.Instance.ThemeColors.Colors.TradingIdeas_TradingIdeaControl_BackgroundColor;
             if (lotsInput != null) { lotsInput.SetBackColor(BackColor); }
         }
         public override void Localize()

@@ -148,7 +148,7 @@ namespace TradingIdeas2
             // is needed.
             if (this.snapshotButton != null)
             {
-                this.snapshotButton.Font = Core2.AppContext2.Instance.GetFonts().GetDefaultFont();
+                this.snapshotButton.Font = AppContext2.Instance.GetFonts().GetDefaultFont();
             }
             base.ThemeChanged();
         }

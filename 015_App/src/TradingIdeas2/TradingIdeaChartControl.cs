@@ -210,7 +210,7 @@ namespace TradingIdeas2
         {
             if (this.toolbar != null)
             {
-                this.toolbar.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+                this.toolbar.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             }
 
             this.UserLookup?.ThemeChanged();

@@ -35,7 +35,7 @@ namespace App.Alerts
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            Bitmap icon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.notification_info_icon_14x14.png", false);
+            Bitmap icon = AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.notification_info_icon_14x14.png", false);
             if (icon == null)
                 return;
             if (Enabled)

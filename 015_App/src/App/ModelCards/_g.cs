@@ -234,11 +234,11 @@ namespace App.ModelCards {
 
         public void ThemeChanged()
         {
-            this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ModelCardList_BackgroundColor;
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.ModelCardList_BackgroundColor;
 
-            addCardButton.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ModelCardList_AddItemButtonBackgroundDefaultColor;
-            addCardButton.SetBorderColors(Core2.AppContext2.Instance.ThemeColors.Colors.ModelCardList_AddItemButtonBorderDefaultColor, System.Drawing.Color.Empty);
-            addCardButton.BackgroundImage = (System.Drawing.Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap(@"common_icons.add_item.png", false);
+            addCardButton.BackColor = AppContext2.Instance.ThemeColors.Colors.ModelCardList_AddItemButtonBackgroundDefaultColor;
+            addCardButton.SetBorderColors(AppContext2.Instance.ThemeColors.Colors.ModelCardList_AddItemButtonBorderDefaultColor, System.Drawing.Color.Empty);
+            addCardButton.BackgroundImage = (System.Drawing.Image)AppContext2.Instance.ThemeColors.GetBitmap(@"common_icons.add_item.png", false);
 
             cardsPanel.Controls.OfType<Resources.IThemeable>().ToList().ForEach(modelCardControl => modelCardControl.ThemeChanged());
         }

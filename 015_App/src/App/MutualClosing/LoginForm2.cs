@@ -12,8 +12,8 @@ namespace App.MutualClosing {
             // assigned; assigning it earlier would be overwritten.
             backgroundImageName = "g_login.login_background_evoCode.png";
             // logoPictureBox may be null, so the branding logo is only applied when that control exists.
-            if (logoPictureBox != null) logoPictureBox.Image = Core2.AppContext2.Instance.ThemeColors.GetBitmap("g_login.login_branding_evo_code.png", false);
-            Icon = Core2.AppContext2.Instance.ThemeColors.GetIcon("j_evocode.evocode_icon.ico");
+            if (logoPictureBox != null) logoPictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("g_login.login_branding_evo_code.png", false);
+            Icon = AppContext2.Instance.ThemeColors.GetIcon("j_evocode.evocode_icon.ico");
         }
 
         protected override void UpdateControlsLocation() {

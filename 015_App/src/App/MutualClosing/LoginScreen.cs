@@ -91,7 +91,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		try
 		{
 			guidePictureBox = new AdvancedPictureBox();
-			guidePictureBox.Image = (Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap("g_login.guide.png", false);
+			guidePictureBox.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("g_login.guide.png", false);
 			guidePictureBox.Size = new Size(22, 30);
 			guidePictureBox.Left = 10;
 			guidePictureBox.Top = 8;
@@ -111,13 +111,13 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			RefreshWatermarks();
 			LoadConnections();
 			SetStatus(CurrentStatus);
-			loginIdTextBox.Font = (passwordTextBox.Font = (customerNoTextBox.Font = (errorLabel.Font = (base.Font = (loginButton.Font = (cancelButton.Font = (disconnectButton.Font = (savePasswordCheckBox.Font = Core2.AppContext2.Instance.GetFonts().DefaultFont))))))));
+			loginIdTextBox.Font = (passwordTextBox.Font = (customerNoTextBox.Font = (errorLabel.Font = (base.Font = (loginButton.Font = (cancelButton.Font = (disconnectButton.Font = (savePasswordCheckBox.Font = AppContext2.Instance.GetFonts().DefaultFont))))))));
 			errorLabel.ShowToolTip = true;
 			loginButton.Style = (cancelButton.Style = (disconnectButton.Style = AdvancedButtonStyle.Blue));
-			registrationLinkLabel.LinkColor = Core2.AppContext2.Instance.ThemeColors.Colors.LinkColor;
-			forgotLinkLabel.LinkColor = Core2.AppContext2.Instance.ThemeColors.Colors.LinkColor;
+			registrationLinkLabel.LinkColor = AppContext2.Instance.ThemeColors.Colors.LinkColor;
+			forgotLinkLabel.LinkColor = AppContext2.Instance.ThemeColors.Colors.LinkColor;
 			forgotLinkLabel.RenderingHint = TextRenderingHint.AntiAliasGridFit;
-			errorLabel.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
+			errorLabel.ForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
 			global::TradeHistory.BrandingManager serverSettings = global::TradeHistory.BrandingManager.Instance;
 			if (serverSettings != null)
 			{
@@ -259,7 +259,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		// are visible.
 		clientRectangle.Width--;
 		clientRectangle.Height--;
-		e.Graphics.DrawRectangle(Core2.AppContext2.Instance.ThemeColors.Brushes.LoginScreenBorderPen, clientRectangle);
+		e.Graphics.DrawRectangle(AppContext2.Instance.ThemeColors.Brushes.LoginScreenBorderPen, clientRectangle);
 	}
 
 	public virtual void ThemeChanged()
@@ -268,10 +268,10 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		// avoided so black pixels in themed images stay opaque.
 		BackColor = Color.FromArgb(0, 0, 1);
 		closeButton.ApplyImages(
-			(Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
-			(Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_red.png", false),
-			(Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
-			(Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
+			(Image)AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
+			(Image)AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_red.png", false),
+			(Image)AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
+			(Image)AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
 			null,
 			null,
 			drawBackground: false
@@ -284,9 +284,9 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		{
 			backgroundImageName = "g_login.login_background.png";
 		}
-		logoPictureBox.Image = (Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap(TradeHistory.TerminalModeState.IsDealer ? "g_login.login_branding_dealerTerminal.png" : "g_login.login_branding.png", false);
-		guidePictureBox.Image = (Image)Core2.AppContext2.Instance.ThemeColors.GetBitmap("g_login.guide.png", false);
-		savePasswordCheckBox.Font = Core2.AppContext2.Instance.GetFonts().DefaultFont;
+		logoPictureBox.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap(TradeHistory.TerminalModeState.IsDealer ? "g_login.login_branding_dealerTerminal.png" : "g_login.login_branding.png", false);
+		guidePictureBox.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("g_login.guide.png", false);
+		savePasswordCheckBox.Font = AppContext2.Instance.GetFonts().DefaultFont;
 		savePasswordCheckBox.RenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
 		loadingInstrumentsText = global::Charting.Localization2.Translate("screen.LoginScreen.LoadingInstruments");
 		loadingAccountsText = global::Charting.Localization2.Translate("screen.LoginScreen.LoadingAccounts");
@@ -1339,7 +1339,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		}
 		AdvancedLabel label = errorLabel;
 		label.Text = string.Empty;
-		label.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.LabelForeColor;
+		label.ForeColor = AppContext2.Instance.ThemeColors.Colors.LabelForeColor;
 		TooltipTypes.ToolTipR.Instance().SetToolTip(label, null, false, false);
 		guidePictureBox.Visible = false;
 	}
@@ -1353,7 +1353,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		}
 		AdvancedLabel label = errorLabel;
 		label.Text = errorMessage;
-		label.ForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
+		label.ForeColor = AppContext2.Instance.ThemeColors.Colors.TableValueDownForeColor;
 		VendorMetaData vendorMetaData = GetVendorMetaData();
 		// The guide icon only appears with an error when the vendor defines a connection guide.
 		// ClearError hides it again.

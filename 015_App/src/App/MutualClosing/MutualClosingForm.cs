@@ -188,7 +188,7 @@ namespace App.MutualClosing
 			{
 				base.ThemeChanged();
 
-				com.TalnoNor.Trading.ThemeColors themeColors = Core2.AppContext2.Instance.ThemeColors.Colors;
+				com.TalnoNor.Trading.ThemeColors themeColors = AppContext2.Instance.ThemeColors.Colors;
 
 				BackColor = themeColors.Window_BackgroundColor;
 				

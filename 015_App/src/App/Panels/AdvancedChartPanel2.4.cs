@@ -139,7 +139,7 @@ namespace App.Panels{
 			if(_orderEntry!=null){_orderEntry.ThemeChanged();}
 			if(chartToolBar!=null){chartToolBar.ThemeChanged();}
 			if(accountLookup!=null){accountLookup.ThemeChanged();}
-			Theme theme=Core2.AppContext2.Instance.ThemeColors;
+			Theme theme=AppContext2.Instance.ThemeColors;
 			if(overlayButton!=null){
 				Bitmap mc_active_exclude=theme.GetBitmap("h_chart.16x16_icon_overlay.png",false);Bitmap mc_checked_exclude=theme.GetBitmap("h_chart.16x16_icon_overlay_checked.png",false);Bitmap mc_on=theme.GetBitmap("h_chart.16x16_icon_overlay_hovered.png",false);
 				ButtonStyle2 toolBtnCPStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
@@ -193,15 +193,15 @@ namespace App.Panels{
 			}
 			// The colours are read from the current theme each time, so the selector bar follows a
 			// theme switch without being rebuilt.
-			if(_timeSalesAnalysis!=null){_timeSalesAnalysis.DateSelectBarStyle.SelectionBrush.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectorSelectionColor;
-				_timeSalesAnalysis.DateSelectBarStyle.HoverBrush.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectorHoverColor;
-				_timeSalesAnalysis.DateSelectBarStyle.SmallSelectionBrush.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorSelectionColor;
-				_timeSalesAnalysis.DateSelectBarStyle.SmallHoverBrush.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorHoverColor;
-				_timeSalesAnalysis.DateSelectBarStyle.SelectionPen.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
-				_timeSalesAnalysis.DateSelectBarStyle.SmallSelectionPen.Color=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
-				_timeSalesAnalysis.DateSelectBar.ForeColor=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesDateRangeColor;
+			if(_timeSalesAnalysis!=null){_timeSalesAnalysis.DateSelectBarStyle.SelectionBrush.Color=AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectorSelectionColor;
+				_timeSalesAnalysis.DateSelectBarStyle.HoverBrush.Color=AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectorHoverColor;
+				_timeSalesAnalysis.DateSelectBarStyle.SmallSelectionBrush.Color=AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorSelectionColor;
+				_timeSalesAnalysis.DateSelectBarStyle.SmallHoverBrush.Color=AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorHoverColor;
+				_timeSalesAnalysis.DateSelectBarStyle.SelectionPen.Color=AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
+				_timeSalesAnalysis.DateSelectBarStyle.SmallSelectionPen.Color=AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
+				_timeSalesAnalysis.DateSelectBar.ForeColor=AppContext2.Instance.ThemeColors.Colors.Chart_TimeSalesDateRangeColor;
 			}
-			if(_allPriceAnalysis!=null){_allPriceAnalysis.DateSelectBar.ForeColor=Core2.AppContext2.Instance.ThemeColors.Colors.Chart_AllPriceDateRangeColor;
+			if(_allPriceAnalysis!=null){_allPriceAnalysis.DateSelectBar.ForeColor=AppContext2.Instance.ThemeColors.Colors.Chart_AllPriceDateRangeColor;
 			}
 			if(toolboxPanel!=null){toolboxPanel.ThemeChanged();
 			}

@@ -8,7 +8,7 @@ namespace App.Panels
         // buttons take theirs ("h_chart.16x16_icon_<name>.png", "_hovered" for the hover state).
         private static Bitmap DrawingIcon(string name, bool hover)
         {
-            return Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.16x16_icon_" + name + (hover ? "_hovered" : string.Empty) + ".png", false);
+            return AppContext2.Instance.ThemeColors.GetBitmap("h_chart.16x16_icon_" + name + (hover ? "_hovered" : string.Empty) + ".png", false);
         }
 
     }

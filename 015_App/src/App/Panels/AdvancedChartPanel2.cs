@@ -265,7 +265,7 @@ namespace App.Panels
         {
             ChartTemplates.ChartTemplateMenu.Placeholder();
             LoadChartIcons();
-            Core2.AppContext2.Instance.AddThemeChangedHandler(new Core2.ThemeChangedCallback(LoadChartIcons));
+            AppContext2.Instance.AddThemeChangedHandler(new Core2.ThemeChangedCallback(LoadChartIcons));
         }
 
         /// <summary>
@@ -274,46 +274,46 @@ namespace App.Panels
         /// </summary>
         private static void LoadChartIcons()
         {
-            BarNormalIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_bar_normal.png", false);
-            CandleNormalIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_candle_normal.png", false);
-            DotsNormalIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_dots_normal.png", false);
-            LineDarkNormalIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_line_dark_normal.png", false);
-            LineNormalIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_line_normal.png", false);
-            ForestNormalIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_forest_normal.png", false);
-            AreaNormalIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_area_normal.png", false);
-            BarHoverIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_bar_hover.png", false);
-            CandleHoverIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_candle_hover.png", false);
-            DotsHoverIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_dots_hover.png", false);
-            LineDarkHoverIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_line_dark_hover.png", false);
-            LineHoverIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_line_hover.png", false);
-            ForestHoverIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_forest_hover.png", false);
-            AreaHoverIcon = Core2.AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_area_hover.png", false);
+            BarNormalIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_bar_normal.png", false);
+            CandleNormalIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_candle_normal.png", false);
+            DotsNormalIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_dots_normal.png", false);
+            LineDarkNormalIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_line_dark_normal.png", false);
+            LineNormalIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_line_normal.png", false);
+            ForestNormalIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_forest_normal.png", false);
+            AreaNormalIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_area_normal.png", false);
+            BarHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_bar_hover.png", false);
+            CandleHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_candle_hover.png", false);
+            DotsHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_dots_hover.png", false);
+            LineDarkHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_line_dark_hover.png", false);
+            LineHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_line_hover.png", false);
+            ForestHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_forest_hover.png", false);
+            AreaHoverIcon = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.chart_types.15x15_area_hover.png", false);
             SmileLineColors = new System.Drawing.Color[]
             {
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color2,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color3,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color4,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color5,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color6,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color7,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color8,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color9,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color10,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color11,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color12,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color13,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color14,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color15,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color16,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color17,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color18,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color19,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color20,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color21,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color22,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color23,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color24,
-                Core2.AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color25
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color2,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color3,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color4,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color5,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color6,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color7,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color8,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color9,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color10,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color11,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color12,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color13,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color14,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color15,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color16,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color17,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color18,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color19,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color20,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color21,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color22,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color23,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color24,
+                AppContext2.Instance.ThemeColors.Colors.VolatilitySmily_LineColor_Color25
             };
         }
 

@@ -74,7 +74,7 @@ namespace App.Panels
 
             controlPanel.Size = new System.Drawing.Size(10, 10);
 
-            controlPanel.SetBackColor(Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
+            controlPanel.SetBackColor(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
             controlPanel.Dock = System.Windows.Forms.DockStyle.Fill;
             Controls.Add(controlPanel);
             zcg = true;
@@ -749,7 +749,7 @@ namespace App.Panels
             ///Reset Icons.
             PanelIcon = global::Localization.Localizer.GetIcon("resources.Panels.orderEntryPanel.ico");
             InactiveImage = global::Localization.Localizer.GetImage("resources.Panels.orderEntryPanel.ico");
-            controlPanel.SetBackColor(Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
+            controlPanel.SetBackColor(AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor);
             advancedOE?.ThemeChanged();
         }
 

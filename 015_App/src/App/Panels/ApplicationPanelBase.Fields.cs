@@ -134,7 +134,7 @@ namespace App.Panels
         }
         public ApplicationPanelBase PanelWindow { get { return this; } }
 
-        private static Brush pressedButtonBrush { get { return Core2.AppContext2.Instance.ThemeColors.Brushes.WindowHeaderButtonHoverBackBrush; } }
+        private static Brush pressedButtonBrush { get { return AppContext2.Instance.ThemeColors.Brushes.WindowHeaderButtonHoverBackBrush; } }
         private ToolStripMenuItem lockMenuItem;
         protected ToolStripMenuItem findMenuItem;
         private App.Panels.HeaderButton CurrentHitArea;
@@ -415,7 +415,7 @@ namespace App.Panels
         private Image defaultLinkPressedImage;
         private SolidBrush customColor;
         private static Image closePressedImage { get { return CloseHover; } }
-        private static Brush closePressedBrush { get { return Core2.AppContext2.Instance.ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush; } }
+        private static Brush closePressedBrush { get { return AppContext2.Instance.ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush; } }
         private static Image closeLinkPressedImage { get { return CloseHoverInTray; } }
         private static Image closeLinkImage { get { return CloseInTray; } }
         // The header buttons' pictures and brushes are read under these names; LoadThemeResources loads them

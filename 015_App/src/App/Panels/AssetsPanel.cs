@@ -561,9 +561,9 @@ namespace App.Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            sellBtnImg = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.13x13_order_add.png", false);
-            selBtnImgHover = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.13x13_order_add_hover.png", false);
-            sellBtnImgNotActive = Core2.AppContext2.Instance.ThemeColors.GetBitmap("common_icons.13x13_order_add_not_active.png", false);
+            sellBtnImg = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.13x13_order_add.png", false);
+            selBtnImgHover = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.13x13_order_add_hover.png", false);
+            sellBtnImgNotActive = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.13x13_order_add_not_active.png", false);
 
             if (waitIndicator != null)
                 waitIndicator.ApplyTheme();

@@ -27,7 +27,7 @@ namespace App.Panels
         /// <summary>The dark theme is active: the page's dark variant is shown.</summary>
         private bool _isDarkTheme
         {
-            get { return Core2.AppContext2.Instance.GetTheme() == com.TalnoNor.Trading.ThemeCode.Dark; }
+            get { return AppContext2.Instance.GetTheme() == com.TalnoNor.Trading.ThemeCode.Dark; }
         }
     }
 }

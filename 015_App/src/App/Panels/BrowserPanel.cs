@@ -215,8 +215,8 @@ namespace App.Panels
         }
         private async Task ApplyColors()
         {
-            await BrowserHost.SetBackgroundColorAsync(webBrowser, System.Drawing.ColorTranslator.ToHtml(Core2.AppContext2.Instance.ThemeColors.Colors.BrowserPanelBackgroundColor));
-            await BrowserHost.SetTextColorAsync(webBrowser, System.Drawing.ColorTranslator.ToHtml(Core2.AppContext2.Instance.ThemeColors.Colors.BrowserPanelForeColor));
+            await BrowserHost.SetBackgroundColorAsync(webBrowser, System.Drawing.ColorTranslator.ToHtml(AppContext2.Instance.ThemeColors.Colors.BrowserPanelBackgroundColor));
+            await BrowserHost.SetTextColorAsync(webBrowser, System.Drawing.ColorTranslator.ToHtml(AppContext2.Instance.ThemeColors.Colors.BrowserPanelForeColor));
         }
 
         public override ArrayList Properties

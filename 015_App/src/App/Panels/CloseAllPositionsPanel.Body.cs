@@ -91,7 +91,7 @@ namespace App.Panels
 
         public void ApplyTheme()
         {
-            com.TalnoNor.Trading.ThemeColors colors = Core2.AppContext2.Instance.ThemeColors.Colors;
+            com.TalnoNor.Trading.ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
             BackColor = buttonsPanel.BackColor = colors.Window_BackgroundColor;
             table.ThemeChanged();
         }

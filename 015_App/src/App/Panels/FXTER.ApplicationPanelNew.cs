@@ -475,10 +475,10 @@ namespace App.Panels {
 				quitFullscreenLabel.Dock = DockStyle.Top;
 				quitFullscreenLabel.Height = 17;
 				quitFullscreenLabel.TextAlign = ContentAlignment.TopCenter;
-				quitFullscreenLabel.Font = Core2.AppContext2.Instance.GetFonts().Font9;
+				quitFullscreenLabel.Font = AppContext2.Instance.GetFonts().Font9;
 				quitFullscreenLabel.Text = global::Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen");
-				quitFullscreenLabel.CustomBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_BackgroundDefaultColor;
-				quitFullscreenLabel.CustomForeColor = Core2.AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_ForegroundColor;
+				quitFullscreenLabel.CustomBackColor = AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_BackgroundDefaultColor;
+				quitFullscreenLabel.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_ForegroundColor;
 				quitFullscreenLabel.Click += new EventHandler(OnExitButtonClick);
 				quitFullscreenLabel.MouseEnter += new EventHandler(OnExitButtonMouseEnter);
 				quitFullscreenLabel.MouseLeave += new EventHandler(OnExitButtonMouseLeave);
@@ -487,11 +487,11 @@ namespace App.Panels {
 			}
 		}
 		private void OnExitButtonMouseLeave(object sender, EventArgs e) {
-			quitFullscreenLabel.CustomBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_BackgroundDefaultColor;
+			quitFullscreenLabel.CustomBackColor = AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_BackgroundDefaultColor;
 			quitFullscreenLabel.Invalidate();
 		}
 		private void OnExitButtonMouseEnter(object sender, EventArgs e) {
-			quitFullscreenLabel.CustomBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_BackgroundHoverColor;
+			quitFullscreenLabel.CustomBackColor = AppContext2.Instance.ThemeColors.Colors.ExitFullScreen_BackgroundHoverColor;
 			quitFullscreenLabel.Invalidate();
 		}
 		private void OnExitButtonClick(object sender, EventArgs e) {

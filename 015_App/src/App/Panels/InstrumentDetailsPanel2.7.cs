@@ -501,7 +501,7 @@ namespace App.Panels
 
         public static void LoadIcons2()
         {
-            Theme theme = Core2.AppContext2.Instance.ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
             InstrumentDetailsPanel2.infoIconDefault = theme.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", App.Runtime.ScaleMode.Default);
             InstrumentDetailsPanel2.infoIconHover = theme.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", App.Runtime.ScaleMode.Default);
         }

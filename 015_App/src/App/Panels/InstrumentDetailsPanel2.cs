@@ -274,7 +274,7 @@ namespace App.Panels
         static InstrumentDetailsPanel2()
         {
             LoadIcons2();
-            Core2.AppContext2.Instance.AddStockerBack(LoadIcons2);
+            AppContext2.Instance.AddStockerBack(LoadIcons2);
         }
 
         /// <summary>

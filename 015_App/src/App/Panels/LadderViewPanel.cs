@@ -77,7 +77,7 @@ namespace App.Panels
         static LadderViewPanel()
         {
             ApplicationPanelBase.LoadThemeResources();
-            Core2.AppContext2.Instance.RegisterPalette(ApplicationPanelBase.LoadThemeResources, true);
+            AppContext2.Instance.RegisterPalette(ApplicationPanelBase.LoadThemeResources, true);
         }
 
         public LadderViewPanel(global::Charting.AppContext app)
@@ -295,7 +295,7 @@ namespace App.Panels
 
             advancedOrderEntryPanel?.ThemeChanged();
 
-            var theme = Core2.AppContext2.Instance.ThemeColors;
+            var theme = AppContext2.Instance.ThemeColors;
 
             if (compressSpreadButton != null)
             {
@@ -325,8 +325,8 @@ namespace App.Panels
                 advancedButtonStyle.SetCheckedImages(checkedImage, checkedImage, checkedImage, checkedImage);
 
                 buttonOrderEntry.ApplyStyles(advancedButtonStyle);
-                buttonOrderEntry.SetToolStripItemImages(Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_regular.png", false),
-                     Core2.AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_hover.png", false));
+                buttonOrderEntry.SetToolStripItemImages(AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_regular.png", false),
+                     AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_hover.png", false));
             }
         }
 

@@ -99,7 +99,7 @@ namespace App.Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             if (managerControl != null)
             {
                 managerControl.ThemeChanged();

@@ -179,7 +179,7 @@ namespace App.Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            Theme theme = Core2.AppContext2.Instance.ThemeColors;
+            Theme theme = AppContext2.Instance.ThemeColors;
 
             if (orderEntryButton != null)
             {

@@ -131,7 +131,7 @@ namespace App.Panels
 		static NewsPanel()
 		{
 			ApplicationPanelBase.LoadThemeResources();
-			Core2.AppContext2.Instance.AddThemeChangedHandler(
+			AppContext2.Instance.AddThemeChangedHandler(
 				new Core2.ThemeChangedHandler(ApplicationPanelBase.LoadThemeResources));
 		}
 

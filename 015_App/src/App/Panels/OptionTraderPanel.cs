@@ -902,13 +902,13 @@ namespace App.Panels
 			{
 				return;
 			}
-			optionTrader.AtmStrikeColor = Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_AtmStrikeColor;
-			optionTrader.StdColor = Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_StdColor;
-			optionTrader.StdColorX2 = Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_stdColor_x_2;
-			optionTrader.ChainAtmStrikeColor = Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_AtmStrikeColor;
-			optionTrader.ChainStdColor = Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_StdColor;
-			tabStripOption.BackColor = tabStripOrder.BackColor = panelOption.BackColor = (panelOrder.BackColor = ( panelInfo.BackColor = BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor));
-			panelInfo.SetBorderColors( Core2.AppContext2.Instance.ThemeColors.Colors.OptionMaster_InfoPanel_BorderColor, Color.Empty );
+			optionTrader.AtmStrikeColor = AppContext2.Instance.ThemeColors.Colors.OptionMaster_AtmStrikeColor;
+			optionTrader.StdColor = AppContext2.Instance.ThemeColors.Colors.OptionMaster_StdColor;
+			optionTrader.StdColorX2 = AppContext2.Instance.ThemeColors.Colors.OptionMaster_stdColor_x_2;
+			optionTrader.ChainAtmStrikeColor = AppContext2.Instance.ThemeColors.Colors.OptionMaster_AtmStrikeColor;
+			optionTrader.ChainStdColor = AppContext2.Instance.ThemeColors.Colors.OptionMaster_StdColor;
+			tabStripOption.BackColor = tabStripOrder.BackColor = panelOption.BackColor = (panelOrder.BackColor = ( panelInfo.BackColor = BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor));
+			panelInfo.SetBorderColors( AppContext2.Instance.ThemeColors.Colors.OptionMaster_InfoPanel_BorderColor, Color.Empty );
 			topPanel.ThemeChanged();
 			volatilitySmilePanel.ApplyTheme();
 			positionsPanel.ThemeChanged();

@@ -518,7 +518,7 @@ namespace App.Panels
 			base.ThemeChanged();
 
 			// цвет устаревших новостей
-			this.oldItemBackColor = Core2.AppContext2.Instance.ThemeColors.Colors.QuickTable_OldItemBackColor;
+			this.oldItemBackColor = AppContext2.Instance.ThemeColors.Colors.QuickTable_OldItemBackColor;
 
 			this.themeChanged = true;
 		}

@@ -105,8 +105,8 @@ namespace App.PortfolioManagement
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            groupsContainer?.SetBorderColors(Core2.AppContext2.Instance.ThemeColors.Colors.AdvancedPanel_AlternativeBorderColor, Color.Empty);
-            accountsContainer?.SetBorderColors(Core2.AppContext2.Instance.ThemeColors.Colors.AdvancedPanel_AlternativeBorderColor, Color.Empty);
+            groupsContainer?.SetBorderColors(AppContext2.Instance.ThemeColors.Colors.AdvancedPanel_AlternativeBorderColor, Color.Empty);
+            accountsContainer?.SetBorderColors(AppContext2.Instance.ThemeColors.Colors.AdvancedPanel_AlternativeBorderColor, Color.Empty);
             groupsPanel?.ThemeChanged();
             accountsPanel?.ThemeChanged();
             groupsSplitter?.ThemeChanged();

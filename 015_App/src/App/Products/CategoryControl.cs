@@ -87,7 +87,7 @@ namespace App.Products
         {
             // Refreshes the header font from the current trade font, then localizes each card that
             // supports it.
-            categoryHeaderPanel.Font = Core2.AppContext2.Instance.CurrentTradeFont().Bold();
+            categoryHeaderPanel.Font = AppContext2.Instance.CurrentTradeFont().Bold();
             foreach (ILocalizable localizableControl in scrollerPanel.GetControlsCollection().OfType<ILocalizable>())
             {
                 localizableControl.Localize();

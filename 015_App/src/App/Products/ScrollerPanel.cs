@@ -32,7 +32,7 @@ namespace App.Products
         /// <summary>The panel takes the theme's window background; the cards theme themselves.</summary>
         public void ThemeChanged()
         {
-            BackColor = Core2.AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
+            BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
             cards.BackColor = BackColor;
         }
     }

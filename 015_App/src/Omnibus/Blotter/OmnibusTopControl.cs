@@ -162,7 +162,7 @@ Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel.TopPanel.R
         ///</summary>
         public void ThemeChanged() {
             if (refreshAllChartsButton != null){
-                var theme = Core2.AppContext2.Instance.ThemeColors;
+                var theme = AppContext2.Instance.ThemeColors;
                 var style = ButtonStyle2.Create(AdvancedStyle.AdvancedButtonStyle.Blue);
                 var icon_refresh = theme.GetBitmap("common_icons.icon_refresh.png", false);
                 var icon_refreshD = theme.GetBitmap("common_icons.icon_refresh_disabled.png", false);

@@ -83,7 +83,7 @@ namespace App.PortfolioManagement.Accounts
         {
             // Column index 2 is Owner in the AccountTableItem column order; reordering those
             // columns has to update this index.
-            row.Cells[2, true].FillColor = Core2.AppContext2.Instance.ThemeColors.Colors.PortfolioManagementOwnerColumnColor;
+            row.Cells[2, true].FillColor = AppContext2.Instance.ThemeColors.Colors.PortfolioManagementOwnerColumnColor;
         }
 
         public override void ThemeChanged()
