@@ -215,7 +215,7 @@ namespace Tests.Panels015
         {
             PositionTests.Connect(server.Address);
             TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
-            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
             workspaces.AddNewWorkspace();
             TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
             App.Panels.ApplicationPanelBase panel = null;

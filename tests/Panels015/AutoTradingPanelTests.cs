@@ -447,7 +447,7 @@ namespace Tests.Panels015
         {
             Tests.Core018.PositionTests.Connect(server.Address);
             TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
-            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
             System.Windows.Forms.Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
             System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
             uiThread.CreateControl();

@@ -132,7 +132,7 @@ namespace Tests.Panels015
                 Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
             }
             TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
-            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
             workspaces.AddNewWorkspace();
             TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
             App.Panels.ApplicationPanelBase panel = null;
@@ -190,7 +190,7 @@ namespace Tests.Panels015
                 Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
             }
             TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
-            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
             workspaces.AddNewWorkspace();
             TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
             App.Panels.ApplicationPanelBase panel = null;
@@ -234,7 +234,7 @@ namespace Tests.Panels015
                 Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
             }
             TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
-            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
             workspaces.AddNewWorkspace();
             TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
             App.Panels.ApplicationPanelBase panel = null, restored = null;

@@ -60,7 +60,7 @@ namespace Tests.Panels015
         {
             Setup();
             TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
-            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
             workspaces.AddNewWorkspace();
             TalnoNor.Workspaces.Workspace first = workspaces.ActiveWorkspace;
             workspaces.AddNewWorkspace();

@@ -414,7 +414,7 @@ namespace ControlLayout
         
         private static void SendVendorNotification(string message)
         {
-            var handler = new BrokerResponses.VendorRequest();
+            var handler = new Connections.ConfigMessage();
             var information = new VendorMessaging.InformationMessage(VendorMessaging.InformationMessageKind.Notification);
             information.Contents = new List<InformationMessageContent>
                 {

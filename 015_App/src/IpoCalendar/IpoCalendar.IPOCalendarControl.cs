@@ -311,7 +311,7 @@ namespace IpoCalendar
 
             _exchangesQuickTable.tableColumns[0].AllowResizing = true;
             _exchangesQuickTable.tableColumns[1].CellAlignment = DataGridViewContentAlignment.MiddleLeft;
-            _exchangesQuickTable.tableColumns[1].CellRenderer = new QuickTableControls.ColumnRenderer();
+            _exchangesQuickTable.tableColumns[1].CellRenderer = new QuickTableControls.CellStyle();
 
             exchangesPanel.Controls.Add(_exchangesQuickTable);
         }

@@ -8,7 +8,7 @@ namespace IpoCalendar
     /// price (the row's column 3), in the down colour when below, else the table's own colour. Cells without two
     /// numbers are left to the table's default drawing.
     /// </summary>
-    public class ListedCellRenderer : ColumnRenderer
+    public class ListedCellRenderer : QuickTableControls.CellStyle
     {
         private const int InitialPriceColumn = 3;
 

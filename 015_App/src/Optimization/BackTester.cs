@@ -592,12 +592,12 @@ namespace Optimization
         {
             if (currentItem != null)
             {
-                XmlElement indicatorsElement = XmlDocumentFactory.XmlDocumentProvider.CreateElement("indicators");
+                XmlElement indicatorsElement = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("indicators");
                 for (int a = 0; a < CurrentIndicator.SubIndicators.Count; a++)
                 {
                     var props = ((object)CurrentIndicator.SubIndicators[a] as ISettingsGroup).Properties;
-                    XmlElement b = XmlDocumentFactory.XmlDocumentProvider.CreateElement("indicator");
-                    b.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("name"));
+                    XmlElement b = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("indicator");
+                    b.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("name"));
                     b.Attributes["name"].Value = CurrentIndicator.SubIndicators[a].Source.Name;
                     if (props != null)
                     {

@@ -167,13 +167,13 @@ namespace Optimization
         /// </summary>
         internal XmlNode ToXml(bool use)
         {
-            XmlElement node = XmlDocumentFactory.XmlDocumentProvider.CreateElement("parameter");
-            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("name"));
-            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("index"));
-            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("min"));
-            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("max"));
-            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("precision"));
-            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("use"));
+            XmlElement node = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("parameter");
+            node.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("name"));
+            node.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("index"));
+            node.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("min"));
+            node.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("max"));
+            node.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("precision"));
+            node.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("use"));
             node.Attributes["name"].Value = _name;
             // Numbers are written with the current culture's formatting, matching the
             // culture-aware parsing in the loading constructor.

@@ -44,7 +44,7 @@ namespace Optimization
         internal override XmlNode ToXml()
         {
             XmlElement node = (XmlElement)base.ToXml();
-            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("valueName"));
+            node.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("valueName"));
             node.Attributes["valueName"].Value = valueName;
             return node;
         }

@@ -415,7 +415,7 @@ namespace OrderEntry
 
         private static void MigrateLayouts()
         {
-            string path = AppPaths.AppPaths.LayoutsFolder;
+            string path = Charting.AppConfig.LayoutsFolder;
 
             // Every loose .ttp file goes into the "dark" folder; LayoutsDirectory later reads from
             // the folder named after the current theme brushes.
@@ -473,7 +473,7 @@ namespace OrderEntry
         }
 
 
-        private static string LayoutsDirectory => Path.Combine(AppPaths.AppPaths.LayoutsFolder, ThemeManager.GetInstance().ActiveTheme.Name);
+        private static string LayoutsDirectory => Path.Combine(Charting.AppConfig.LayoutsFolder, ThemeManager.GetInstance().ActiveTheme.Name);
     }
 
     public class LayoutInfo

@@ -397,7 +397,7 @@ namespace Positions
             // The grid is bound using a model with no order, which only sets up the columns; rows
             // are created later per order.
             PositionStore.BindTable(CreateOrderItem(global::Charting.UserSession.Current, null, FeatureToggles.CurrentSessionSettings), this);
-            PositionStore.tableColumns[4].CellRenderer = new ColumnRenderer();
+            PositionStore.tableColumns[4].CellRenderer = new QuickTableControls.CellStyle();
             isGridReady = true;
             isLayoutReady = true;
             // The stored flag means hide when false, so it is inverted here and then ANDed in

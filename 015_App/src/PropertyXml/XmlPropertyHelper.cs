@@ -15,13 +15,13 @@ namespace PropertyXml
             if (caller == null)
                 throw new ArgumentException("ManualBacktester::Util::GetXmlNode::Caller can't be NULL");
 
-            XmlElement xmlRetProperties = AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateElement("properties");
+            XmlElement xmlRetProperties = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("properties");
             ArrayList arrayProps = caller.Properties;
             for (int i = 0; i < arrayProps.Count; i++)
             {
                 // Every entry in Properties is cast to ConnectionField; an entry of another type
                 // becomes null and the call throws.
-                xmlRetProperties.AppendChild(AppPaths.XmlDocumentFactory.XmlDocumentProvider.ImportNode((arrayProps[i] as AppPaths.ConnectionField).ToXmlNode(), true));
+                xmlRetProperties.AppendChild(Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode((arrayProps[i] as AppPaths.ConnectionField).ToXmlNode(), true));
             }
             return xmlRetProperties;
         }

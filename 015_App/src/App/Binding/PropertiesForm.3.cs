@@ -550,10 +550,10 @@ namespace App.Binding
 				((AtgvEditor)control).SelectionChanged += new EventHandler(HandleAtgvChanged);
 				break;
 			case 128:
-				control = new ObjectEditor();
-				((ObjectEditor)control).SetVariants(array);
-				((ObjectEditor)control).SelectedVariants = prop.Value.ToString();
-				((ObjectEditor)control).VariantsChanged += new EventHandler(HandleObjectValueChanged);
+				control = new ChartControls.PeriodSelector();
+				((ChartControls.PeriodSelector)control).SetVariants(array);
+				((ChartControls.PeriodSelector)control).SelectedVariants = prop.Value.ToString();
+				((ChartControls.PeriodSelector)control).VariantsChanged += new EventHandler(HandleObjectValueChanged);
 				break;
 			case 60:
 				control = new ColorTextBox();

@@ -730,7 +730,7 @@ namespace App.Binding
 
         private static void HandleObjectValueChanged(object sender, EventArgs e)
         {
-            ObjectEditor control = sender as ObjectEditor;
+            ChartControls.PeriodSelector control = sender as ChartControls.PeriodSelector;
             if (control == null || !(control.Tag is BindingRelation))
             {
                 return;

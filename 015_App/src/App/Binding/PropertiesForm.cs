@@ -32,7 +32,7 @@ namespace App.Binding
     using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;
     using TextResources = global::Localization.Localizer;
-    using AppPaths = global::AppPaths.AppPaths;
+    using AppPaths = global::Charting.AppConfig;
     public partial class PropertiesForm : AdvancedForm
     {
         private IChangeApplier changeApplier;
@@ -625,7 +625,7 @@ namespace App.Binding
                 }
                 // The defaults file is parsed again on every reset. A file without a "properties"
                 // element throws here, and the catch below logs it.
-                ArrayList arrayList = PropertiesParser.Parse(XmlDocumentFactory.LoadDocument(text).GetElementsByTagName("properties")[0]);
+                ArrayList arrayList = PropertiesParser.Parse(global::Charting.SettingsXmlStore.LoadDocument(text).GetElementsByTagName("properties")[0]);
                 ArrayList arrayList2 = new ArrayList();
                 if (num == 0)
                 {

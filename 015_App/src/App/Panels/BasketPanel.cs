@@ -953,7 +953,7 @@ namespace App.Panels
             _tradeList2.tableColumns[29].Hidden = Localizer.IsHidden(_tradeList2.tableColumns[29].Key);
             _tradeList2.tableColumns[30].Extension = new ColumnList();
             _tradeList2.tableColumns[32].Extension = new ColumnList();
-            _tradeList2.tableColumns[5].Extension = new ColumnRenderer();
+            _tradeList2.tableColumns[5].Extension = new QuickTableControls.CellStyle();
             Controls.Add(_tradeList2);
             SetSizeLimited(794, 350);
             PositionOnOwner();

@@ -115,7 +115,7 @@ public class SoundManager
 		// the sound is silently skipped.
 		if (!File.Exists(text) || !Path.IsPathRooted(text))
 		{
-			string text2 = Path.Combine(AppPaths.AppPaths.ApplicationFolder, text);
+			string text2 = Path.Combine(global::Charting.AppConfig.ApplicationFolder, text);
 			if (File.Exists(text2))
 			{
 				text = text2;
@@ -213,7 +213,7 @@ public class SoundManager
 		}
 		if (!File.Exists(path))
 		{
-			string text = Path.Combine(AppPaths.AppPaths.ApplicationFolder, path);
+			string text = Path.Combine(global::Charting.AppConfig.ApplicationFolder, path);
 			if (File.Exists(text))
 			{
 				path = text;

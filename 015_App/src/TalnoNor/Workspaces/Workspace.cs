@@ -1307,7 +1307,7 @@ namespace TalnoNor.Workspaces
 		private static string GetBackupFilePath(string workspaceFilePath)
 		{
 			string fileName = Path.ChangeExtension(Path.GetFileName(workspaceFilePath), ".bak");
-			return Path.Combine(AppPaths.AppPaths.WorkspaceBackupsFolder, fileName);
+			return Path.Combine(Charting.AppConfig.WorkspaceBackupsFolder, fileName);
 		}
 
 		/// <summary>
@@ -1460,7 +1460,7 @@ namespace TalnoNor.Workspaces
 			try
 			{
 				XmlDocument xmlDocument = new XmlDocument();
-				xmlDocument.LoadXml(XmlDocumentFactory.GetTemplate(Charting.SettingsTemplate.Workspace));
+				xmlDocument.LoadXml(Charting.SettingsXmlStore.GetTemplate(Charting.SettingsTemplate.Workspace));
 				XmlNode xmlNode = xmlDocument.GetElementsByTagName("settings")[0];
 				xmlNode.Attributes.Append(xmlDocument.CreateAttribute("name"));
 				xmlNode.Attributes["name"].Value = Name;
@@ -1540,14 +1540,14 @@ namespace TalnoNor.Workspaces
 		{
 			try
 			{
-				if (!Utils.IsLocked && File.Exists(filePath) && XmlDocumentFactory.LoadDocument(filePath) != null)
+				if (!Utils.IsLocked && File.Exists(filePath) && Charting.SettingsXmlStore.LoadDocument(filePath) != null)
 				{
                     string text = GetBackupFilePath(filePath);
 					if (File.Exists(text))
 					{
 						File.Delete(text);
 					}
-					AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.WorkspaceBackupsFolder);
+					Charting.AppConfig.EnsureDirectory(Charting.AppConfig.WorkspaceBackupsFolder);
 					File.Copy(filePath, text);
 				}
 			}

@@ -153,7 +153,7 @@ namespace TalnoNor.Workspaces
         {
             get
             {
-                XmlNode workSpaceMgrNode = XmlDocumentFactory.XmlDocumentProvider.CreateElement("workspaseMgr");
+                XmlNode workSpaceMgrNode = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("workspaseMgr");
 
                 workSpaceMgrNode.AppendChild(new ConnectionField("countMAX", kMaxWorkspaceCount, 0, "property.hidden").ToXmlNode());
                 workSpaceMgrNode.AppendChild(new ConnectionField("selectedWS", ActiveWorkspace.Name, 3, "property.hidden").ToXmlNode());
@@ -257,7 +257,7 @@ namespace TalnoNor.Workspaces
         {
             workspaces = new List<Workspace>();
 
-            workspaceWatcher = new FileWatcher(AppPaths.AppPaths.CurrentWorkspaceFolder, "*.wrk", NotifyFilters.FileName);
+            workspaceWatcher = new FileWatcher(Charting.AppConfig.CurrentWorkspaceFolder, "*.wrk", NotifyFilters.FileName);
         }
 
         public void StartUpdateThread()
@@ -470,7 +470,7 @@ namespace TalnoNor.Workspaces
                     string tempName;
                     do
                     {
-                        tempName = Path.Combine(AppPaths.AppPaths.CurrentWorkspaceFolder, string.Format("{0}-{1}{2}", dirName, i, ".wrk"));
+                        tempName = Path.Combine(Charting.AppConfig.CurrentWorkspaceFolder, string.Format("{0}-{1}{2}", dirName, i, ".wrk"));
                         i++;
                     } while (File.Exists(tempName));
 
@@ -645,7 +645,7 @@ namespace TalnoNor.Workspaces
                 for (; usedNames.Contains(string.Format("{0}{1}", defaultName, j)); j++) ;
 
                 wrk.Name = string.Format("{0}{1}", defaultName, j);
-                wrk.FilePath = Path.Combine(AppPaths.AppPaths.CurrentWorkspaceFolder, wrk.Name + ".wrk");
+                wrk.FilePath = Path.Combine(Charting.AppConfig.CurrentWorkspaceFolder, wrk.Name + ".wrk");
             }
             else
             {
@@ -777,7 +777,7 @@ namespace TalnoNor.Workspaces
             if (string.IsNullOrEmpty(defaultWrkName))
                 return;
 
-            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.CurrentWorkspaceFolder);
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
 
             try
             {
@@ -786,8 +786,8 @@ namespace TalnoNor.Workspaces
                 if (!File.Exists(targetLocation))
                     return;
 
-                string destLocation =Path.Combine(AppPaths.AppPaths.CurrentWorkspaceFolder, defaultWrkName);
-                var existingFiles = Directory.GetFiles(AppPaths.AppPaths.CurrentWorkspaceFolder, "*.wrk");
+                string destLocation =Path.Combine(Charting.AppConfig.CurrentWorkspaceFolder, defaultWrkName);
+                var existingFiles = Directory.GetFiles(Charting.AppConfig.CurrentWorkspaceFolder, "*.wrk");
 
                 if (existingFiles.Contains(destLocation))
                     return;
@@ -803,7 +803,7 @@ namespace TalnoNor.Workspaces
             catch (FileNotFoundException fnex)
             {
                 string targetLocation = Path.Combine(global::Charting.Localization2.DefaultWorkspacesPath, defaultWrkName);
-                string destLocation = Path.Combine(AppPaths.AppPaths.CurrentWorkspaceFolder, defaultWrkName);
+                string destLocation = Path.Combine(Charting.AppConfig.CurrentWorkspaceFolder, defaultWrkName);
                 Utils.LogException(fnex, "targetLocation = " + targetLocation + "/ destLocation = " + destLocation);
             }
             catch (Exception ex)

@@ -70,7 +70,7 @@ namespace Trading.Plugins
         {
             get
             {
-                return Path.Combine(AppPaths.AppPaths.MyPlugInsFolder, "UnzipFolder");
+                return Path.Combine(Charting.AppConfig.MyPlugInsFolder, "UnzipFolder");
             }
         }
 
@@ -112,9 +112,9 @@ namespace Trading.Plugins
             LoadFolder(pluginDir);
             SubscribeOnFileChangedEvents(pluginDir);
 
-            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.MyPlugInsFolder);
-            LoadFolder(AppPaths.AppPaths.MyPlugInsFolder);
-            SubscribeOnFileChangedEvents(AppPaths.AppPaths.MyPlugInsFolder);
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.MyPlugInsFolder);
+            LoadFolder(Charting.AppConfig.MyPlugInsFolder);
+            SubscribeOnFileChangedEvents(Charting.AppConfig.MyPlugInsFolder);
         }
 
         internal void LoadFolder(string loadFolderName)
@@ -260,7 +260,7 @@ namespace Trading.Plugins
 
         private void SubscribeOnFileChangedEvents(string folder)
         {
-            AppPaths.AppPaths.EnsureDirectory(folder);
+            Charting.AppConfig.EnsureDirectory(folder);
             FileSystemWatcher externalLibrariesWatcher = new FileSystemWatcher()
             {
                 Path = folder,
@@ -469,7 +469,7 @@ namespace Trading.Plugins
 
         internal void ImportFromDialog()
         {
-            var allUsersFolder = AppPaths.AppPaths.MyPlugInsFolder;
+            var allUsersFolder = Charting.AppConfig.MyPlugInsFolder;
             if (!Directory.Exists(allUsersFolder))
             {
                 Directory.CreateDirectory(allUsersFolder);

@@ -26,12 +26,12 @@ namespace com.TalnoNor.Trading.controls{
 		/// </summary>
 		internal XmlNode ToXml()
 		{
-			XmlElement xe = AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateElement ("parameter");
-			xe.Attributes.Append (AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateAttribute ("name"));
-			xe.Attributes.Append (AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateAttribute ("min"));
-			xe.Attributes.Append (AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateAttribute ("max"));
-			xe.Attributes.Append (AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateAttribute ("precision"));
-			xe.Attributes.Append (AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateAttribute ("use"));
+			XmlElement xe = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement ("parameter");
+			xe.Attributes.Append (Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute ("name"));
+			xe.Attributes.Append (Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute ("min"));
+			xe.Attributes.Append (Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute ("max"));
+			xe.Attributes.Append (Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute ("precision"));
+			xe.Attributes.Append (Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute ("use"));
 			xe.Attributes["name"].Value = Name;
 			xe.Attributes["min"].Value = Min.ToString();
 			xe.Attributes["max"].Value = Max.ToString();

@@ -381,7 +381,7 @@ namespace com.TalnoNor.Trading.controls.element
             {
                 try
                 {
-                    XmlElement element = XmlDocumentFactory.XmlDocumentProvider.CreateElement(ToString());
+                    XmlElement element = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement(ToString());
                     element.SetAttribute("Visible", IsVisible.ToString());
                     return element;
                 }

@@ -201,7 +201,7 @@ namespace com.TalnoNor.Trading.controls.element
 				{
 					// The element is named by ToString(), so that string is the key stored in the
 					// saved XML.
-					var content = AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateElement(this.ToString());
+					var content = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement(this.ToString());
 					content.SetAttribute("Visible", this.Visible.ToString());
 					return content;
 				}
@@ -485,7 +485,7 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			get
 			{
-				var content = AppPaths.XmlDocumentFactory.XmlDocumentProvider.CreateElement(this.ToString());
+				var content = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement(this.ToString());
 				// Settings is appended into this document, so it has to belong to the same
 				// XmlDocument.
 				content.AppendChild(EventsToolbarPanel.SavedProperties);

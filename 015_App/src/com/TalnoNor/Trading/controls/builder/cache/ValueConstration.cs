@@ -86,11 +86,11 @@ namespace com.TalnoNor.Trading.controls.builder.cache
         /// </summary>
         internal virtual XmlNode ToXml()
         {
-            XmlElement node = XmlDocumentFactory.XmlDocumentProvider.CreateElement("condition");
-            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("parameter"));
-            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("name"));
-            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("compare"));
-            node.Attributes.Append(XmlDocumentFactory.XmlDocumentProvider.CreateAttribute("value"));
+            XmlElement node = Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("condition");
+            node.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("parameter"));
+            node.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("name"));
+            node.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("compare"));
+            node.Attributes.Append(Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("value"));
             node.Attributes["parameter"].Value = _parameter.ToString();
             node.Attributes["name"].Value = _name;
             node.Attributes["compare"].Value = _сompare.ToString();
