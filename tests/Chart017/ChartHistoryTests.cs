@@ -197,7 +197,7 @@ namespace Tests.Chart017
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 ChartHost timeBars = chart.CurrentSeries.CashItem;
 
-                Charting3.ChartMode mode = type == "renko" ? new Parties.RenkoData("") : type == "kagi" ? new Parties.KagiData("") : type == "lineBreak" ? (Charting3.ChartMode)new Parties.LineBreakData("") : new Parties.PointAndFigureData("");
+                Charting3.ChartMode mode = type == "renko" ? new Charting3.RenkoSettings("") : type == "kagi" ? new Charting3.KagiSettings("") : type == "lineBreak" ? (Charting3.ChartMode)new Charting3.ThreeLineBreakSettings("") : new Charting3.PointAndFigureSettings("");
                 chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(1, -1, mode, null, false));
                 Assert.True(WaitFor(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars && chart.CurrentSeries.Count > 10), "no " + type + " bars reached the chart");
                 ChartHost bars = chart.CurrentSeries.CashItem;

@@ -81,7 +81,7 @@ namespace Tests.Chart017
                 Assert.True(Pumped(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 ChartHost timeBars = chart.CurrentSeries.CashItem;
 
-                Parties.MarketProfileData profile = new Parties.MarketProfileData(TimePeriods.Minute, 5);
+                Charting3.ProfileAnalysis profile = new Charting3.ProfileAnalysis(TimePeriods.Minute, 5);
                 chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(60, -1, profile, null, false));
                 Assert.True(Pumped(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars), "the market profile style was not taken");
                 Assert.Equal(AdvancedChartDrawingType.Profile, chart.MainPriceRenderer.dhv);

@@ -415,7 +415,7 @@ namespace ControlLayout
         private static void SendVendorNotification(string message)
         {
             var handler = new Connections.ConfigMessage();
-            var information = new VendorMessaging.InformationMessage(VendorMessaging.InformationMessageKind.Notification);
+            var information = new App.Messages.InformationMessage(VendorMessaging.InformationMessageKind.Notification);
             information.Contents = new List<InformationMessageContent>
                 {
                     new InformationMessageContent {code = message}

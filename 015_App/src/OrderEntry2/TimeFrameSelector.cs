@@ -144,7 +144,7 @@ namespace OrderEntry2
 
             // The entries added after the list use -1 as the second argument, the same value
             // LoadTimeFrames uses for every restored entry.
-            defaultTimeFrames.Add(new Parties.TimeFrame(2011, -1, new Parties.PriceRangeData(string.Empty) { RangeSize = 1 }));
+            defaultTimeFrames.Add(new Parties.TimeFrame(2011, -1, new Charting3.RangeSettings(string.Empty) { RangeSize = 1 }));
             defaultTimeFrames.Add(new Parties.TimeFrame(0, -1, Charting3.ChartMode.CreateMode(com.TalnoNor.Trading.cash.ChartDataType.Dynamic, 1, "10$0$100$100$False$True")));
             defaultTimeFrames.Add(new Parties.TimeFrame(1, -1, Charting3.ChartMode.CreateMode(com.TalnoNor.Trading.cash.ChartDataType.VolumeRange, 1, "10")));
             defaultTimeFrames.Add(new Parties.TimeFrame(1, -1, Charting3.ChartMode.CreateMode(com.TalnoNor.Trading.cash.ChartDataType.Renco, 1, "5$0$3")));

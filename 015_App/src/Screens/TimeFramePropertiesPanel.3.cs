@@ -49,7 +49,7 @@ namespace Screens
                         // Price range frames are marked by the fixed range 2011; the setter checks
                         // for this same value to restore the price range controls, so both sides
                         // must change together.
-                        tf = new TimeFrame(2011, -1, new PriceRangeData("") { RangeSize = (int)rangeValueNumeric.GetValue() }, null, false);
+                        tf = new TimeFrame(2011, -1, new Charting3.RangeSettings("") { RangeSize = (int)rangeValueNumeric.GetValue() }, null, false);
                         break;
                     case "renkoNew":
                         RenkoStyle rstyle = (RenkoStyle)((ComboItem)renkoStyleComboBox.SelectedItem).value;
@@ -70,24 +70,24 @@ namespace Screens
                             showPercent = true;
                         }
 
-                        RenkoData renkoDaataType = new RenkoData(rstyle, upBarsColor, downBarsColor, noChangesBarsColor, hideNoChangebars, showPercent, renkoNew_OnlyShow50);
+                        Charting3.RenkoSettings renkoDaataType = new Charting3.RenkoSettings(rstyle, upBarsColor, downBarsColor, noChangesBarsColor, hideNoChangebars, showPercent, renkoNew_OnlyShow50);
 
                         tf = new TimeFrame(TimeFrame.GetPeriodMinutes(mod, mod_InMinutesMultiplier), -1, renkoDaataType, null, false);
                         break;
                     case "kagi":
                         tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)kagiBuildFromComboBox.SelectedItem).value, (int)kagiValueNumeric.GetValue()), -1,
-                            new KagiData((int)kagiReversalNumeric.GetValue()), null, false);
+                            new Charting3.KagiSettings((int)kagiReversalNumeric.GetValue()), null, false);
                         break;
                     case "pnf":
                         int range = (int)pnfBoxNumeric.GetValue();
                         PNFStyle style = (PNFStyle)((ComboItem)pnfStyleComboBox.SelectedItem).value;
                         int reversal = (int)pnfReversalNumeric.GetValue();
-                        PointAndFigureData pnfType = new PointAndFigureData(range, style, reversal);
+                        Charting3.PointAndFigureSettings pnfType = new Charting3.PointAndFigureSettings(range, style, reversal);
                         tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)pnfBuildFromComboBox.SelectedItem).value,
                             (int)pnfValueNumeric.GetValue()), -1, pnfType, null, false);
                         break;
                     case "lineBreak":
-                        LineBreakData lineBreakType = new LineBreakData((int)lineBreakLinesNumeric.GetValue());
+                        Charting3.ThreeLineBreakSettings lineBreakType = new Charting3.ThreeLineBreakSettings((int)lineBreakLinesNumeric.GetValue());
                         tf = new TimeFrame(TimeFrame.GetPeriodMinutes((TimePeriods)((ComboItem)lineBreakBuildFromComboBox.SelectedItem).value,
                             (int)lineBreakValueNumeric.GetValue()), -1, lineBreakType, null, false);
                         break;
@@ -146,7 +146,7 @@ namespace Screens
                         int modvpm = (int)mpBasedOnValueNumeric.GetValue();
                         // The volume profile period and multiplier go inside the data; the frame's
                         // own modfactor comes from the market profile controls.
-                        MarketProfileData mpType = new MarketProfileData(modvp, modvpm);
+                        Charting3.ProfileAnalysis mpType = new Charting3.ProfileAnalysis(modvp, modvpm);
                         tf = new TimeFrame(TimeFrame.GetPeriodMinutes(modmp, modmpm), -1, mpType, null, false);
                         break;
                     case "HeikenAshi":
@@ -156,7 +156,7 @@ namespace Screens
                     case "VolumeRange":
                         // The bar size is read as an int and then widened to decimal, so
                         // fractional sizes cannot be entered here.
-                        tf = new TimeFrame(0, -1, new VolumeRangeData((decimal)(int)volumeRangeValueNumeric.GetValue()), null, false);
+                        tf = new TimeFrame(0, -1, new Charting3.VolumeRangeSettings((decimal)(int)volumeRangeValueNumeric.GetValue()), null, false);
                         break;
                     default:
                         break;
@@ -226,7 +226,7 @@ namespace Screens
                                 ComboBoxHelper.setComboBox(mpBuildFromComboBox, mod);
                                 mpBuildFromValueNumeric.SetValue(TimeFrame.GetPeriodCount(value.Period, mod));
 
-                                MarketProfileData md = value.ChartData as MarketProfileData;
+                                Charting3.ProfileAnalysis md = value.ChartData as Charting3.ProfileAnalysis;
                                 if (md != null)
                                 {
                                     ComboBoxHelper.setComboBox(mpBasedOnComboBox, md.BuildFromPeriod);
@@ -242,7 +242,7 @@ namespace Screens
                             else if (value.Period == 2011)
                             {
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "priceRange");
-                                rangeValueNumeric.SetValue(((PriceRangeData)value.ChartData).RangeSize);
+                                rangeValueNumeric.SetValue(((Charting3.RangeSettings)value.ChartData).RangeSize);
                             }
                             else
                             {
@@ -261,7 +261,7 @@ namespace Screens
                             renkoValueNumeric.SetValue(TimeFrame.GetPeriodCount(value.Period, mod));
                             // Renko settings are rebuilt by parsing the frame's stored data
                             // string.
-                            RenkoData renkoSettins = new RenkoData(value.AdditionalKey);
+                            Charting3.RenkoSettings renkoSettins = new Charting3.RenkoSettings(value.AdditionalKey);
                             renkoReversalNumeric.SetValue(renkoSettins.BrickSize);
                             ComboBoxHelper.setComboBox(renkoStyleComboBox, renkoSettins.Style);
                             renkoExtensionNumeric.SetValue(renkoSettins.Extension);
@@ -284,7 +284,7 @@ namespace Screens
                         case ChartDataType.LINE_BREAK:
                             ComboBoxHelper.setComboBox(lineBreakBuildFromComboBox, mod);
                             lineBreakValueNumeric.SetValue(TimeFrame.GetPeriodCount(value.Period, mod));
-                            lineBreakLinesNumeric.SetValue(((LineBreakData)value.ChartData).LineCount);
+                            lineBreakLinesNumeric.SetValue(((Charting3.ThreeLineBreakSettings)value.ChartData).LineCount);
                             ComboBoxHelper.setComboBox(chartTypeCombo, "lineBreak");
                             break;
                         case ChartDataType.PNF:
@@ -299,7 +299,7 @@ namespace Screens
                             break;
                         case ChartDataType.VOLUME_RANGE:
                             ComboBoxHelper.setComboBox(chartTypeCombo, "VolumeRange");
-                            volumeRangeValueNumeric.SetValue(((VolumeRangeData)value.ChartData).Volume);
+                            volumeRangeValueNumeric.SetValue(((Charting3.VolumeRangeSettings)value.ChartData).Volume);
                             break;
                         default:
                             // Unknown data types fall back to the time chart type, leaving its

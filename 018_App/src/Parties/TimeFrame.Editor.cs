@@ -7,7 +7,7 @@ namespace Parties
 	/// <summary>
 	/// The time frame as the chart's time-frame editor reads and builds it: a period made of a time
 	/// unit and a count, the chart mode's key, the study kind, the level 2 / volume dot flags and the
-	/// mode as the editor's data kinds (ClusterData, RenkoData ...).
+	/// mode as the editor reads it.
 	/// </summary>
 	public partial class TimeFrame
 	{
@@ -31,50 +31,17 @@ namespace Parties
 		}
 
 		/// <summary>
-		/// The chart mode as the editor's data kind (a ClusterData for a cluster study, RenkoData for
-		/// renko settings ...): a mode read back from a key is rebuilt from that key; any other mode as it is.
+		/// The chart mode as the editor reads it: a cluster study read back from a key is rebuilt from
+		/// that key as a ClusterData; any other mode as it is.
 		/// </summary>
 		public ChartMode ChartData
 		{
 			get
 			{
 				ChartMode mode = Mode;
-				if (mode == null || mode is ClusterData || mode is MarketProfileData || mode is PriceRangeData || mode is RenkoData
-					|| mode is KagiData || mode is LineBreakData || mode is PointAndFigureData || mode is VolumeRangeData)
-				{
-					return mode;
-				}
-				if (mode is ClusterAnalysis)
+				if (mode is ClusterAnalysis && !(mode is ClusterData))
 				{
 					return new ClusterData(mode.AdditionalKey);
-				}
-				if (mode is ProfileAnalysis)
-				{
-					return new MarketProfileData(mode.AdditionalKey);
-				}
-				if (mode is RangeSettings)
-				{
-					return new PriceRangeData(mode.AdditionalKey);
-				}
-				if (mode is RenkoSettings)
-				{
-					return new RenkoData(mode.AdditionalKey);
-				}
-				if (mode is KagiSettings)
-				{
-					return new KagiData(mode.AdditionalKey);
-				}
-				if (mode is ThreeLineBreakSettings)
-				{
-					return new LineBreakData(mode.AdditionalKey);
-				}
-				if (mode is PointAndFigureSettings)
-				{
-					return new PointAndFigureData(mode.AdditionalKey);
-				}
-				if (mode is VolumeRangeSettings)
-				{
-					return new VolumeRangeData(mode.AdditionalKey);
 				}
 				return mode;
 			}

@@ -546,8 +546,8 @@ namespace App.Binding
 				break;
 			case 188:
 			case 225:
-				control = new AtgvEditor(prop.ArgAsObject, (int)obj);
-				((AtgvEditor)control).SelectionChanged += new EventHandler(HandleAtgvChanged);
+				control = new ChartControls.RadioButtonSelector(prop.ArgAsObject, (int)obj);
+				((ChartControls.RadioButtonSelector)control).SelectionChanged += new EventHandler(HandleAtgvChanged);
 				break;
 			case 128:
 				control = new ChartControls.PeriodSelector();
@@ -621,8 +621,8 @@ namespace App.Binding
 				((AiczEditor)control).ValueChanged += new EventHandler(HandleAiczChanged);
 				break;
 			case 191:
-				control = new StateEditorValue(prop);
-				((StateEditorValue)control).Changed += new EventHandler(HandleStateValueChanged);
+				control = new ChartControls.ScalperTradingModeControl(prop);
+				((ChartControls.ScalperTradingModeControl)control).Changed += new EventHandler(HandleStateValueChanged);
 				break;
 			case 26:
 				if (prop.Items != null)

@@ -748,7 +748,7 @@ namespace App.Binding
 
         private static void HandleAtgvChanged(object sender, EventArgs e)
         {
-            AtgvEditor control = sender as AtgvEditor;
+            ChartControls.RadioButtonSelector control = sender as ChartControls.RadioButtonSelector;
             if (control == null || !(control.Tag is BindingRelation))
             {
                 return;
@@ -907,7 +907,7 @@ namespace App.Binding
 
         private static void HandleStateValueChanged(object sender, EventArgs e)
         {
-            StateEditorValue control = sender as StateEditorValue;
+            ChartControls.ScalperTradingModeControl control = sender as ChartControls.ScalperTradingModeControl;
             if (control == null || !(control.Tag is BindingRelation))
             {
                 return;
