@@ -641,14 +641,14 @@ namespace AccountPerformanceUi
                 ev.Handled = true;
             }
         }
-        public Charting.ToolTipParams GetToolTipPrams(TableRow row)
+        public Charting.TooltipInfo GetToolTipPrams(TableRow row)
         {
             AccountPerformanceRow data = row.Data as AccountPerformanceRow;
             if (data != null)
             {
                 // The tooltip key is built from the row's type name plus ".Tooltip", so every enum
                 // value needs a matching resource.
-                return new Charting.ToolTipParams(Charting.Localization2.Translate("panel.AccountPerformance.DataItem." + data.DataType.ToString() + ".Tooltip"), TooltipDirection2.Near, Rectangle.Empty);
+                return new Charting.TooltipInfo(Charting.Localization2.Translate("panel.AccountPerformance.DataItem." + data.DataType.ToString() + ".Tooltip"), TooltipDirection2.Near, Rectangle.Empty);
             }
             return null;
         }

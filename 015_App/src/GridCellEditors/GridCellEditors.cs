@@ -19,7 +19,7 @@ using com.TalnoNor.Trading.util;
 using CellPaintEventArgs = QuickTableControls.CellPaintEventArgs;
 using GridRow = QuickTableControls.TableRow;
 using IconKind = App.Runtime.ScaleMode;
-using ToolTipParams = Charting.ToolTipParams;
+using ToolTipParams = Charting.TooltipInfo;
 using TooltipDirection = AdvancedControls.TooltipPlacement;
 using BrushCache = ChartStyles.BrushCache;
 using ColumnCell = QuickTableControls.QuickTableCell;

@@ -11,7 +11,7 @@ namespace MarketConsensus
         /// A tooltip over an area of a cell, in one of the tooltip colour schemes: the table's tooltip
         /// (text, area; shown over the area) with the scheme it is drawn in.
         /// </summary>
-        public class ToolTipParams : Charting.ToolTipParams
+        public class ToolTipParams : Charting.TooltipInfo
         {
             public ToolTipParams(string text, TooltipColor color, Rectangle area)
                 : base(text, TooltipPlacement.Auto, area)

@@ -75,12 +75,12 @@ namespace OrderEntry2
             }
         }
 
-        public Charting.ToolTipParams GetToolTipPrams(TableRow row)
+        public Charting.TooltipInfo GetToolTipPrams(TableRow row)
         {
-            Charting.ToolTipParams resultTT = null;
+            Charting.TooltipInfo resultTT = null;
             if (isIconHovered && !string.IsNullOrEmpty(TooltipText))
             {
-                resultTT = new Charting.ToolTipParams(TooltipText, TooltipDirection2.BOTTOM_RIGHT, GetIconBounds(row));
+                resultTT = new Charting.TooltipInfo(TooltipText, TooltipDirection2.BOTTOM_RIGHT, GetIconBounds(row));
             }
             return resultTT;
         }
