@@ -15,7 +15,7 @@ namespace ChartControls {
 
 		private System.ComponentModel.IContainer components = null;
 		private string guid;
-		private Resources.NumericValue offsetLimitPrice;
+		private Charting.PriceOffset offsetLimitPrice;
 		private PropertyItem propertyItem;
 		private List<ScalperTradingModel> models;
 		private ScalperTradingModel currentModel;
@@ -80,16 +80,16 @@ namespace ChartControls {
 		private void InitControls(PropertyItem prop) {
 
 			// With no instrument in prop.Args, the offset uses step 1, zero decimals and
-			// NumericValue(1, 1, Step). Otherwise the point size and step come from the
+			// PriceOffset(1, 1, Step). Otherwise the point size and step come from the
 			// instrument.
 			var minPriceStep = (decimal)1;
 			var pointSize = 0;
 			
-			offsetLimitPrice = new Resources.NumericValue(1, 1, OffsetModeView.Step);
+			offsetLimitPrice = new Charting.PriceOffset(1, 1, OffsetModeView.Step);
 			if(prop.ArgAsObject is object[] && ((object[])prop.ArgAsObject).Length > 0 && ((object[])prop.ArgAsObject)[0] is GAIB) {
 				GAIB symbol = ((object[])prop.ArgAsObject)[0] as GAIB;
 				Utils.GetPrecisionAndIncrement(symbol, out pointSize, out minPriceStep, true);
-				offsetLimitPrice = new Resources.NumericValue(1, symbol.PointSize, Utils.OffsetMode);
+				offsetLimitPrice = new Charting.PriceOffset(1, symbol.PointSize, Utils.OffsetMode);
 			}
 
 			// The offset may be negative, in the range -10000 to 10000, stepping by the

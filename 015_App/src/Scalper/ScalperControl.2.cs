@@ -250,9 +250,9 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.SL_VALUE");
             if (flag2 != null && flag2.Value != null)
             {
-                // The value must be a NumericValue. Any other non-null type throws
+                // The value must be a PriceOffset. Any other non-null type throws
                 // InvalidCastException at this cast.
-                this.StopLossValue = Convert.ToDouble(((NumericValue)flag2.Value).Ticks);
+                this.StopLossValue = Convert.ToDouble(((Charting.PriceOffset)flag2.Value).Ticks);
             }
 
             flag2 = PropertyItem.Find(properties, "property.SL_VALUE_PERCENT");
@@ -275,7 +275,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.TP_VALUE");
             if (flag2 != null && flag2.Value != null)
             {
-                this.TakeProfitValue = Convert.ToDouble(((NumericValue)flag2.Value).Ticks);
+                this.TakeProfitValue = Convert.ToDouble(((Charting.PriceOffset)flag2.Value).Ticks);
             }
 
             flag2 = PropertyItem.Find(properties, "property.TP_VALUE_PERCENT");
@@ -291,7 +291,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "property.TR_ST_Value");
             if (flag2 != null && flag2.Value != null)
             {
-                this.TrialingStop = Convert.ToDouble(((NumericValue)flag2.Value).Ticks);
+                this.TrialingStop = Convert.ToDouble(((Charting.PriceOffset)flag2.Value).Ticks);
             }
 
             // Key suffixes start at 0 here, e.g. "property.WorkingQty0". The bar and overlay

@@ -215,7 +215,7 @@ namespace Scalper
                         Enabled = offsetMode != OffsetModeView.Percent,
                         SortIndex = 9
                     };
-                    parSL.Value = new NumericValue(stopLossValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode);
+                    parSL.Value = new Charting.PriceOffset(stopLossValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode);
                     arrayList1.Add(parSL);
                     var parTP = new PropertyItem("property.TP_VALUE", takeProfitValue, 210, contrTPName)
                     {
@@ -223,7 +223,7 @@ namespace Scalper
                         Enabled = offsetMode != OffsetModeView.Percent,
                         SortIndex = 10
                     };
-                    parTP.Value = new NumericValue(takeProfitValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode);
+                    parTP.Value = new Charting.PriceOffset(takeProfitValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode);
                     arrayList1.Add(parTP);
                     var parSLPercent = new PropertyItem("property.SL_VALUE_PERCENT", stopLossPercent, 1, contrSLName)
                     {
@@ -253,7 +253,7 @@ namespace Scalper
                     {
                         SortIndex = 11
                     };
-                    parTrailingStop.Value = new NumericValue(trailingStopValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode == OffsetModeView.Percent ? OffsetModeView.Points : offsetMode);
+                    parTrailingStop.Value = new Charting.PriceOffset(trailingStopValue, Instrument?.PointSize ?? 0, Instrument == null ? OffsetModeView.Points : offsetMode == OffsetModeView.Percent ? OffsetModeView.Points : offsetMode);
                     arrayList1.Add(parTrailingStop);
 
 

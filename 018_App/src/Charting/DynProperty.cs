@@ -706,7 +706,7 @@ namespace Charting
                                 // step 1.0 and tick mode. The writer stores the Ticks property of
                                 // the offset.
                                 double percent = Convert.ToDouble(s, InvariantFormat);
-                                this.value = new Resources.NumericValue(percent, 1.0, com.TalnoNor.Trading.util.OffsetModeView.Ticks);
+                                this.value = new Charting.PriceOffset(percent, 1.0, com.TalnoNor.Trading.util.OffsetModeView.Ticks);
                                 break;
                             }
                         case 212:
