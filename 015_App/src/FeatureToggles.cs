@@ -2,12 +2,11 @@ using Charting;
 using TradeHistory;
 
 /// <summary>
-/// The same answers as FeatureFlags under the other name the panels use. The switches below say
-/// which parts of the terminal this build and terminal mode show: the dealer (back-office) terminal,
-/// read-only mode, the trading functions the server allows. A plain trading terminal shows every
-/// part; nothing is hidden or restricted.
+/// The switches that say which parts of the terminal this build and terminal mode show: the
+/// dealer (back-office) terminal, read-only mode, the trading functions the server allows. A plain
+/// trading terminal shows every part; nothing is hidden or restricted.
 /// </summary>
-public class FeatureToggles : global::FeatureFlags
+public class FeatureToggles
 {
 	protected FeatureToggles()
 	{

@@ -14,7 +14,7 @@ namespace AccountSelection
 
         protected ConditionListBase()
         {
-            owner = global::FeatureToggles.CurrentSessionSettings;
+            owner = global::Charting.AppContext.Instance.GetSettings();
         }
     }
 }

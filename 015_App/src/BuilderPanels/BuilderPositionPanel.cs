@@ -97,7 +97,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
                 // position in the shared cache.
                 if (performItems.FlatIDs(((IIdentifiable)pos).GetId()))
                 {
-                    PositionStore.GetOrCreateRow(new Accounts.PositionRow(pos, FeatureToggles.CurrentSessionSettings));
+                    PositionStore.GetOrCreateRow(new Accounts.PositionRow(pos, global::Charting.AppContext.Instance.GetSettings()));
                 }
             }
             PositionStore.IsLiveUpdating = false;
@@ -206,7 +206,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         IPosition npmi = performItems.HoldingsBox.DataCache.OpenOrdersCache.FindPositionById(message.PositionId);
         if (npmi != null)
         {
-            PositionStore.GetOrCreateRow(new Accounts.PositionRow(npmi, FeatureToggles.CurrentSessionSettings));
+            PositionStore.GetOrCreateRow(new Accounts.PositionRow(npmi, global::Charting.AppContext.Instance.GetSettings()));
         }
     }
     private void OnRunnerStateChanged(object sender, System.EventArgs e)

@@ -99,7 +99,7 @@ namespace BuilderPanels
 					{
 						if (currentPerformItems.FilterByCurrency(((IKeyedItem)order).GetId()))
 						{
-							PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, order, FeatureToggles.CurrentSessionSettings));
+							PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, order, global::Charting.AppContext.Instance.GetSettings()));
 						}
 					}
 					else
@@ -109,7 +109,7 @@ namespace BuilderPanels
 						if (currentPerformItems.FilterByCurrency(((IKeyedItem)order).GetId()) && !order.IsSLOrder &&
 							!order.IsTPOrder)
 						{
-							PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, order, FeatureToggles.CurrentSessionSettings));
+							PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, order, global::Charting.AppContext.Instance.GetSettings()));
 						}
 					}
 				}
@@ -232,7 +232,7 @@ namespace BuilderPanels
 				return;
 			if (ShowSlTpOrders || (!rec.IsSLOrder && !rec.IsTPOrder))
 			{
-				PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, rec, FeatureToggles.CurrentSessionSettings));
+				PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, rec, global::Charting.AppContext.Instance.GetSettings()));
 			}
         }
 

@@ -241,7 +241,7 @@ namespace OrderEntry
             }
 
             // SL/TP is offered where the session allows the SL/TP function.
-            bool isStopLossTakeProfitVisible = global::FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP");
+            bool isStopLossTakeProfitVisible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SLTP");
 
             int paddingDelta = 0;
             // Three columns share the width: e.g. Width 300 gives columnWidth 97 and column starts

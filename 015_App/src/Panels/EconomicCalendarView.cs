@@ -62,7 +62,7 @@ namespace Panels
             }
             foreach (EconomicEventMessage ev in events)
             {
-                CalendarTableItem item = new CalendarTableItem(ev, FeatureToggles.CurrentSessionSettings);
+                CalendarTableItem item = new CalendarTableItem(ev, global::Charting.AppContext.Instance.GetSettings());
                 items.Add(item);
                 table.GetOrCreateRow(item);
             }

@@ -684,7 +684,7 @@ namespace Positions
             this.showEmptyBalances || !balance.IsEmpty)
         {
           this.PositionStore.GetOrCreateRow(new AccountRow(account,
-            FeatureToggles.CurrentSessionSettings, balance, balance.Asset));
+            global::Charting.AppContext.Instance.GetSettings(), balance, balance.Asset));
         }
       }
     }
@@ -949,7 +949,7 @@ namespace Positions
           if (this.showEmptyBalances || !assetBalance.IsEmpty)
           {
             this.PositionStore.GetOrCreateRow(new AccountRow(acc,
-              FeatureToggles.CurrentSessionSettings, assetBalance, assetBalance.Asset));
+              global::Charting.AppContext.Instance.GetSettings(), assetBalance, assetBalance.Asset));
           }
 
           if (this.IsTotalInAccountCurrency)

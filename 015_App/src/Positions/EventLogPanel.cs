@@ -247,7 +247,7 @@ namespace Positions
 			Color backColor = colors.backColor;
 			// Colours are resolved before the row is built, so a new row starts with the current
 			// custom or theme colours instead of waiting for the next ApplyEventColors pass.
-			TableRow row = PositionStore.GetOrCreateRow(new EventLogItem(ev, FeatureToggles.CurrentSessionSettings, global::Charting.UserSession.Current.DCache, foreColor, backColor));
+			TableRow row = PositionStore.GetOrCreateRow(new EventLogItem(ev, global::Charting.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache, foreColor, backColor));
 			ApplyInfoIcon(row);
 		}
 

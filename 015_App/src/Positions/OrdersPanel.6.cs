@@ -473,7 +473,7 @@ namespace Positions
             var token = _cancellationTokenSource.Token;
             Action<Order> addOrder = delegate (Order order)
             {
-                TableRow row = PositionStore.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
+                TableRow row = PositionStore.GetOrCreateRow(CreateOrderItem(null, order, global::Charting.AppContext.Instance.GetSettings()));
                 PopulateRow(row);
             };
 

@@ -220,7 +220,7 @@ namespace Positions
             // PopulateRow call at the end; no row is populated twice.
             if (rw == null)
             {
-                rw = PositionStore.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
+                rw = PositionStore.GetOrCreateRow(CreateOrderItem(null, order, global::Charting.AppContext.Instance.GetSettings()));
                 PopulateRow(rw);
                 return;
             }
@@ -396,7 +396,7 @@ namespace Positions
             PositionStore = new QuickTable();
             // The grid is bound using a model with no order, which only sets up the columns; rows
             // are created later per order.
-            PositionStore.BindTable(CreateOrderItem(global::Charting.UserSession.Current, null, FeatureToggles.CurrentSessionSettings), this);
+            PositionStore.BindTable(CreateOrderItem(global::Charting.UserSession.Current, null, global::Charting.AppContext.Instance.GetSettings()), this);
             PositionStore.tableColumns[4].CellRenderer = new QuickTableControls.CellStyle();
             isGridReady = true;
             isLayoutReady = true;

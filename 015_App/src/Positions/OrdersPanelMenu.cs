@@ -678,7 +678,7 @@ namespace Positions
 
         private void OnRefreshConnectedOrders(Order order)
         {
-            TableRow row = PositionStore.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
+            TableRow row = PositionStore.GetOrCreateRow(CreateOrderItem(null, order, global::Charting.AppContext.Instance.GetSettings()));
             PopulateRow(row);
         }
 

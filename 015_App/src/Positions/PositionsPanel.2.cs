@@ -254,7 +254,7 @@ namespace Positions
             // The table is bound to a template row built with a null position, so
             // CreatePositionItem and the PositionRow constructor must both accept null. The
             // override point lets subclasses supply their own row type.
-            this.PositionStore.BindTable(CreatePositionItem(null, FeatureToggles.CurrentSessionSettings), this);
+            this.PositionStore.BindTable(CreatePositionItem(null, global::Charting.AppContext.Instance.GetSettings()), this);
             this.PositionStore.ChangeProvider = this.ShowZeroPositions;
             this.PositionStore.IsPositionMode = true;
             this.PositionStore.MultiLink = true;

@@ -88,7 +88,7 @@ namespace Positions
                 // transactional position through the visibility check.
                 if (((BasePosition)position).GetPosAmount() != 0)
                 {
-                    TableRow row = PositionStore.GetOrCreateRow(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings));
+                    TableRow row = PositionStore.GetOrCreateRow(CreatePositionItem(position, global::Charting.AppContext.Instance.GetSettings()));
                     ApplyPositionTags(row, position);
                     BuildPositionRow(row);
                 }

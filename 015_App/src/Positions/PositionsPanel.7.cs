@@ -349,7 +349,7 @@ namespace Positions
         private void AddPositionRow(IPosition position)
         {
             TableRow graphicRow =
-             PositionStore.GetOrCreateRow(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings));
+             PositionStore.GetOrCreateRow(CreatePositionItem(position, global::Charting.AppContext.Instance.GetSettings()));
 
             ApplyPositionTags(graphicRow, position);
             BuildPositionRow(graphicRow);

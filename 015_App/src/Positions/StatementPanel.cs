@@ -41,7 +41,7 @@ namespace Positions
         {
             TopLevel = false;
             PositionStore = new QuickTable();
-            PositionStore.BindTable(new StatementItem(FeatureToggles.CurrentSessionSettings),this);
+            PositionStore.BindTable(new StatementItem(global::Charting.AppContext.Instance.GetSettings()),this);
             PositionStore.BulkInsertMode= true;
             PositionStore.ColoringRowsEnabled = false;
             PositionStore.AutoSizeColumns = true;

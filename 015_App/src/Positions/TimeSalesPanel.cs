@@ -1130,7 +1130,7 @@ namespace Positions
                             if (mess.Exchange != null)
                             {
                                 tsQuote = new TimeSalesItem(itemCounter.ToString(), instrument, mess.cTime, bid, mess.Price, Qty,
-                                    mess.Exchange, ask, 0, 0, "", FeatureToggles.CurrentSessionSettings, correctAgressorFlag,
+                                    mess.Exchange, ask, 0, 0, "", global::Charting.AppContext.Instance.GetSettings(), correctAgressorFlag,
                                     itemColors.FirstColor, itemColors.SecondColor);
                             }
                             else if (!_showOnlyDifferentCounterparties || mess.BuyerSource != mess.SellerSource)
@@ -1138,7 +1138,7 @@ namespace Positions
                                 tsQuote = new TimeSalesItem(itemCounter.ToString(), instrument, mess.cTime,
                                     bid, mess.Price, Qty, isQuoteLevel2 && mess.LType == Quote3Message.AgressorFlagType.Bid ? "-" : mess.BuyerSource, 
                                     isQuoteLevel2 && mess.LType == Quote3Message.AgressorFlagType.Ask ? "-" : mess.SellerSource, ask, 0, 0, "", 
-                                    FeatureToggles.CurrentSessionSettings, correctAgressorFlag,
+                                    global::Charting.AppContext.Instance.GetSettings(), correctAgressorFlag,
                                     itemColors.FirstColor, itemColors.SecondColor);
                             }
 
@@ -1904,7 +1904,7 @@ namespace Positions
 
                     // Quote rows use flag -2 and are marked aoyd, so RemoveQuoteRows can later
                     // find and remove only these rows.
-                    item = new TimeSalesItem(itemCounter.ToString(), subscribedInstrument, mess.cTime, "action", 0, 0, "", "", newAsk, newBid, venue, buyExch, sellExch, FeatureToggles.CurrentSessionSettings, -2);
+                    item = new TimeSalesItem(itemCounter.ToString(), subscribedInstrument, mess.cTime, "action", 0, 0, "", "", newAsk, newBid, venue, buyExch, sellExch, global::Charting.AppContext.Instance.GetSettings(), -2);
                     Interlocked.Increment(ref itemCounter);
                     item.Highlighted = true;
                     item.aoxr = RoundedLotsRoundToDigits;

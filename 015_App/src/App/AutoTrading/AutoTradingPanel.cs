@@ -593,7 +593,7 @@ namespace App.AutoTrading
 				// Macros are also strategies, but they are never listed in this panel.
 				if (!strategy.IsMacro())
 				{
-					var item = new AutoTradeItem(FeatureToggles.CurrentSessionSettings, strategy);
+					var item = new AutoTradeItem(global::Charting.AppContext.Instance.GetSettings(), strategy);
 
 					if (backtesterPanel != null)
 						strategy.MainChart = backtesterPanel.Chart;
@@ -1453,7 +1453,7 @@ namespace App.AutoTrading
 				switch (action)
 				{
 					case ModelAction.Add:
-						item = new AutoTradeItem(FeatureToggles.CurrentSessionSettings, strategy);
+						item = new AutoTradeItem(global::Charting.AppContext.Instance.GetSettings(), strategy);
 
 						TableRow row = strategiesTable.GetOrCreateRow(item);
 						if (row != null)

@@ -2223,7 +2223,7 @@ namespace App.Panels {
                     var acc = global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount();
                     if (acc.assetBalanceDefault != null)
                     {
-                        var accountDetailCur = new AccountRow(acc, FeatureToggles.CurrentSessionSettings, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
+                        var accountDetailCur = new AccountRow(acc, global::Charting.AppContext.Instance.GetSettings(), acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
                         anyj.Value = new List<AccountRow> { accountDetailCur };
                     }
                     populateToolBar();

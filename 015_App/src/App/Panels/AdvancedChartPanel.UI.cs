@@ -297,7 +297,7 @@ namespace App.Panels
         {
             // The side panel starts hidden and docked right at a fixed width of 126;
             // ShowOrderEntry is then set false so the chart state matches.
-            _orderEntry = new NewStyleOrderEntryPanel(UserSession.Current, FeatureToggles.CurrentSessionSettings);
+            _orderEntry = new NewStyleOrderEntryPanel(UserSession.Current, global::Charting.AppContext.Instance.GetSettings());
             _orderEntry.Visible = false;
             _orderEntry.IsChartEmbedded = true;
             _orderEntry.Dock = DockStyle.Right;

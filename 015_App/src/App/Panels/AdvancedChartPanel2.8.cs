@@ -87,11 +87,11 @@ namespace App.Panels
 				}
 				// Each indicator follows the same rule: hide it when its flag is off or the
 				// instrument is an index. A missing indicator is skipped.
-				if (chartControl.DragRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
+				if (chartControl.DragRenderer != null && (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
 				{
 					((ChartElement)chartControl.DragRenderer).Visible = false;
 				}
-				if (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") || featuresUnavailable)
+				if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") || featuresUnavailable)
 				{
 					if (chartControl.FillVolumeProfile != null)
 					{
@@ -106,29 +106,29 @@ namespace App.Panels
 						((ChartElement)chartControl.RightVolumeProfile).Visible = false;
 					}
 				}
-				if (chartControl.OrderRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
+				if (chartControl.OrderRenderer != null && (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
 				{
 					((ChartElement)chartControl.OrderRenderer).Visible = false;
 				}
-				if (chartControl.ChangeSymbolRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
+				if (chartControl.ChangeSymbolRenderer != null && (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
 				{
 					((ChartElement)chartControl.ChangeSymbolRenderer).Visible = false;
 				}
 				// These two entries are marked as not allowed instead of hidden. ApplyCashUpdate
 				// reads priceStatisticItem.Allowed.
-				if (priceStatisticItem != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC") || featuresUnavailable))
+				if (priceStatisticItem != null && (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC") || featuresUnavailable))
 				{
 					priceStatisticItem.Allowed = false;
 				}
-				if (timeAndSalesItem != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES") || featuresUnavailable))
+				if (timeAndSalesItem != null && (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES") || featuresUnavailable))
 				{
 					timeAndSalesItem.Allowed = false;
 				}
-				if (chartControl.CrosshairRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VWAP") || featuresUnavailable))
+				if (chartControl.CrosshairRenderer != null && (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VWAP") || featuresUnavailable))
 				{
 					((ChartElement)chartControl.CrosshairRenderer).Visible = false;
 				}
-				if (chartControl.MarkerRenderer != null && (!FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS") || featuresUnavailable))
+				if (chartControl.MarkerRenderer != null && (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS") || featuresUnavailable))
 				{
 					((ChartElement)chartControl.MarkerRenderer).Visible = false;
 				}

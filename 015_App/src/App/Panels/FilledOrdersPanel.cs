@@ -72,7 +72,7 @@ namespace App.Panels
             this.viewMode = ApplicationPanelBase.PanelViewMode.Table;
 
             this.PositionStore = new QuickTableControls.QuickTable();
-            this.PositionStore.BindTable(this.CreateFilledOrderItem(FeatureToggles.CurrentSessionSettings, null), this);
+            this.PositionStore.BindTable(this.CreateFilledOrderItem(global::Charting.AppContext.Instance.GetSettings(), null), this);
             this.allowAccountLinking = true;
             this.allowSymbolLinking = true;
             this.jbInit();
@@ -677,7 +677,7 @@ namespace App.Panels
                 }
                 else
                 {
-                    var filledOrderItem = this.CreateFilledOrderItem(FeatureToggles.CurrentSessionSettings, trade);
+                    var filledOrderItem = this.CreateFilledOrderItem(global::Charting.AppContext.Instance.GetSettings(), trade);
                     this.PositionStore.GetOrCreateRow(filledOrderItem);
                     UpdateSymbolToolTip(filledOrderItem);
                 }

@@ -231,7 +231,7 @@ namespace App.Panels
 			}
 			else
 			{
-				item = new NewsItemRow(news, FeatureToggles.CurrentSessionSettings);
+				item = new NewsItemRow(news, global::Charting.AppContext.Instance.GetSettings());
 				GridRow tableRow = PositionStore.GetOrCreateRow(item);
 
 				if (tableRow != null)

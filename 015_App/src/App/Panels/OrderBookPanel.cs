@@ -316,7 +316,7 @@ namespace App.Panels
             BuildPopupMenu(AddMenuNew);
 
             PositionStore = new QuickTable();
-            PositionStore.BindTable(CreateOrderBookItem(global::Charting.UserSession.Current, null, FeatureToggles.CurrentSessionSettings), this);
+            PositionStore.BindTable(CreateOrderBookItem(global::Charting.UserSession.Current, null, global::Charting.AppContext.Instance.GetSettings()), this);
             PositionStore.IsUpdating = false;
             PositionStore.KeepSelection = true;
             // The table takes the panel's toolbar as its menu.
@@ -631,7 +631,7 @@ namespace App.Panels
             {
                 return;
             }
-            OrderBookRow orderBookItem = CreateOrderBookItem(null, orderHistory, FeatureToggles.CurrentSessionSettings);
+            OrderBookRow orderBookItem = CreateOrderBookItem(null, orderHistory, global::Charting.AppContext.Instance.GetSettings());
 
             // Reuses an existing row for the item if there is one, so repeated events do not
             // create duplicate rows.

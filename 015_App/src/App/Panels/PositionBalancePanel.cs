@@ -395,7 +395,7 @@ namespace App.Panels
             // updates for it will try the lookup again.
             if (instrument != null)
             {
-              balanceItem = new PositionBalanceRow(instrument, FeatureToggles.CurrentSessionSettings, key, aggregateBySymbol);
+              balanceItem = new PositionBalanceRow(instrument, global::Charting.AppContext.Instance.GetSettings(), key, aggregateBySymbol);
               // LinkedAccount is set only when the row is created; later updates for the same key
               // do not change it.
               balanceItem.LinkedAccount = account;

@@ -55,7 +55,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 			Padding = new Padding(0, 2, 0, 2)
 		};
 		gridPanel.Controls.Add(quickTable);
-		quickTable.BindTable(new ProductRequestTableModel(FeatureToggles.CurrentSessionSettings, null), this);
+		quickTable.BindTable(new ProductRequestTableModel(global::Charting.AppContext.Instance.GetSettings(), null), this);
 		quickTable.AutoSizeColumns = true;
 		quickTable.Dock = DockStyle.Fill;
 		quickTable.AfterButtonItem += OnCellButtonClick;

@@ -202,8 +202,8 @@ namespace App.PortfolioManagement
             PositionStore.IsLiveUpdating = true;
             foreach (var model in manager.GetGroups())
             {
-                var temp = new GroupTableItem(model, global::FeatureToggles.CurrentSessionSettings);
-                var row = PositionStore.GetOrCreateRow(new GroupTableItem(model, global::FeatureToggles.CurrentSessionSettings));
+                var temp = new GroupTableItem(model, global::Charting.AppContext.Instance.GetSettings());
+                var row = PositionStore.GetOrCreateRow(new GroupTableItem(model, global::Charting.AppContext.Instance.GetSettings()));
                 InitTableRow(row);
                 row.RefreshColumns(temp);
             }
@@ -338,7 +338,7 @@ namespace App.PortfolioManagement
             
             // addGroup creates the group in the manager first, and the new row is then styled like
             // the rows that populate builds.
-            InitTableRow(PositionStore.GetOrCreateRow(new GroupTableItem(groupManager.AddNumberedGroup(), global::FeatureToggles.CurrentSessionSettings)));
+            InitTableRow(PositionStore.GetOrCreateRow(new GroupTableItem(groupManager.AddNumberedGroup(), global::Charting.AppContext.Instance.GetSettings())));
         }
 
         /// <summary>

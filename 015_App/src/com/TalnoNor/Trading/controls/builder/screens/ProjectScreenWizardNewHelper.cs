@@ -77,11 +77,11 @@ namespace com.TalnoNor.Trading.controls.builder.screens
                 case PanelType.NotSpecified:
                     return null;
                 case PanelType.Orders:
-                    return new global::Accounts.OrderTableModel((global::Charting.UserSession)null, null, FeatureToggles.CurrentSessionSettings);
+                    return new global::Accounts.OrderTableModel((global::Charting.UserSession)null, null, global::Charting.AppContext.Instance.GetSettings());
                 case PanelType.Positions:
-                    return new global::Accounts.PositionRow(null, FeatureToggles.CurrentSessionSettings);
+                    return new global::Accounts.PositionRow(null, global::Charting.AppContext.Instance.GetSettings());
                 case PanelType.OrderHistory:
-                    return new global::Accounts.OrderBookRow(global::Charting.UserSession.Current, null, FeatureToggles.CurrentSessionSettings);
+                    return new global::Accounts.OrderBookRow(global::Charting.UserSession.Current, null, global::Charting.AppContext.Instance.GetSettings());
                 case PanelType.TimeSales:
                     return new global::Accounts.TimeSalesItem();
                 case PanelType.EventLog:
