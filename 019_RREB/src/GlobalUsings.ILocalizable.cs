@@ -1,4 +1,2 @@
-// Names that mean ILocalizable everywhere in the terminal and are declared nowhere under that name.
+// Charting.ILocalizable under its name, for the files that do not import its namespace.
 global using ILocalizable = Charting.ILocalizable;
-global using ILocalizeControl = Charting.ILocalizable;
-global using ITerminalLocalizationAware = Charting.ILocalizable;

@@ -43,7 +43,7 @@ namespace AccountDetails
     using GridDisplayMode = QuickTableControls.TableSelectionMode;
     using PanelContextMenu = System.Windows.Forms.ContextMenuStrip;
 
-    [PanelName("MarketConsensusPanel")]
+    [ScreenNameAttribute("MarketConsensusPanel")]
     public partial class MarketConsensusPanel : ChartPanelBase, IAlgorithmSubscriber
     {
         public override string PanelHeader => Charting.Localization2.Translate(

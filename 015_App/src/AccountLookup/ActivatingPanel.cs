@@ -6,7 +6,7 @@ namespace AccountLookup
     using System.Windows.Forms;
     using com.TalnoNor.Trading.controls.AdvancedStyle;
 
-    public partial class ActivatingPanel : UserControl, IThemeAware
+    public partial class ActivatingPanel : UserControl, IThemeable
     {
         /// <summary>
         /// Exposed so callers can set keepActivated-independent state such as Checked or Text on

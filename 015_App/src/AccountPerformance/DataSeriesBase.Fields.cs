@@ -6,7 +6,7 @@ namespace AccountPerformance
     public partial class DataSeriesBase
     {
         /// <summary>The performance items the series reports on (Item).</summary>
-        private IPerformItems ChartControl;
+        private Indicators.IScriptRuntime ChartControl;
 
         /// <summary>Raised when a reload has finished (a derived series' ReloadDataFinished).</summary>
         protected RefreshHandler OnReloadDataFinish;

@@ -8,13 +8,13 @@ namespace AccountPerformance
         public bool IsLoaded;
         protected PerformanceReportType itemKind;
         public double[] samples;
-        public IPerformItems Item { get { return ChartControl; } set { ChartControl = value;} }
+        public Indicators.IScriptRuntime Item { get { return ChartControl; } set { ChartControl = value;} }
         public PerformanceReportType ItemKind { get { return itemKind; } }
 
         /// <summary>
         /// New series start with the Visible kind and are not loaded.
         /// </summary>
-        public DataSeriesBase(IPerformItems item)
+        public DataSeriesBase(Indicators.IScriptRuntime item)
         {
             this.itemKind = PerformanceReportType.StrategyPerformance;
             this.Item = item;

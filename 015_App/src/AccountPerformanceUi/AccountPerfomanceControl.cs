@@ -262,7 +262,7 @@ namespace AccountPerformanceUi
         }
         public void Refresh(global::AccountPerformance.DataSeriesBase dataProvider, bool onlyCapitalPanel = false)
         {
-            IPerformItems cache = dataProvider.Item;
+            Indicators.IScriptRuntime cache = dataProvider.Item;
             // The statistics cache is switched before anything reads it. Both the table rows and
             // the strip depend on this, even when only the strip is refreshed.
             statistics.ExecuteChangeCache(cache, dataProvider);

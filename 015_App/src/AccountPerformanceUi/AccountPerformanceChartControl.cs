@@ -27,7 +27,7 @@ using CONTRIBUTION_TYPE = com.TalnoNor.Trading.util.AccountPerformanceRowsType;
 namespace AccountPerformanceUi
 {
     [ScreenName("AccountPerfomanceChartControl")]
-    public partial class AccountPerformanceChartControl : UserControl, IThemedControl, ILocalizable, CellBase
+    public partial class AccountPerformanceChartControl : UserControl, IThemeable, ILocalizable, CellBase
     {
         public string Guid { get { return controlGuid; } }
         private List<Account> accounts { get { if (dataProvider as global::AccountPerformance.AccountPerformancePanel != null) { return (dataProvider as global::AccountPerformance.AccountPerformancePanel).Accounts; } return null; } }

@@ -15,7 +15,7 @@ namespace AccountPerformanceUi
         private StatisticReport report;
 
         /// <summary>The shown items changed: their report is the one read from now on.</summary>
-        public void ExecuteChangeCache(IPerformItems cache, object accountData)
+        public void ExecuteChangeCache(Indicators.IScriptRuntime cache, object accountData)
         {
             report = cache != null ? cache.Report : null;
         }

@@ -18,7 +18,7 @@ using ApplicationHost = Charting.UserSession;
 using RuleKey = System.String;
 namespace Accounts
 {
-    public partial class AccountRow : TableItemBase, ITableItem2.ITableItem, System.IDisposable, IItemFormatter
+    public partial class AccountRow : TableItemBase, ITableItem2.ITableItem, System.IDisposable, App.Grid.IMenuSortable
     {
         public bool UseAccountCurrency
         {

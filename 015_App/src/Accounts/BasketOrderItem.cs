@@ -19,7 +19,7 @@ using CommentedOrder = OrderTypes.CommentedOrder;
 
 namespace Accounts
 {
-    public class BasketOrderItem : TableItemBase, ITableItem, IQuickTableRow, IDisposable, IItemFormatter
+    public class BasketOrderItem : TableItemBase, ITableItem, IQuickTableRow, IDisposable, App.Grid.IMenuSortable
     {
         #region ------ Static
 

@@ -17,7 +17,7 @@ using ProfitLossCalculator = Accounts.TradeSums;
 
 namespace Accounts
 {
-    public class OrderBookRow : TableItemBase, ITableItem2.ITableItem, IItemFormatter
+    public class OrderBookRow : TableItemBase, ITableItem2.ITableItem, App.Grid.IMenuSortable
     {
         /// <summary>
         /// Resolves both expirations up front so the profit and loss columns can format without a

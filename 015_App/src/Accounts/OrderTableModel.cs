@@ -15,7 +15,7 @@ using ApplicationHost = Charting.UserSession;
 using PriceCalculator = Charting.PriceUtils;
 namespace Accounts
 {
-    public partial class OrderTableModel : TableItemBase, ITableItem2.ITableItem, MarketDepth.IQuickTableRow, IDisposable, IItemFormatter
+    public partial class OrderTableModel : TableItemBase, ITableItem2.ITableItem, MarketDepth.IQuickTableRow, IDisposable, App.Grid.IMenuSortable
     {
         /// <summary>
         /// This is false when there is no order.

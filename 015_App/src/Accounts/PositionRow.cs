@@ -14,7 +14,7 @@ using GroupItem = App.Alerts.GroupMessage;
 
 namespace Accounts
 {
-	public partial class PositionRow : TableItemBase, ITableItem, IItemFormatter, IDisposable
+	public partial class PositionRow : TableItemBase, ITableItem, App.Grid.IMenuSortable, IDisposable
 	{
 		public IPosition Position
 		{

@@ -14,7 +14,7 @@ namespace Accounts
     /// for sorting and totals, and getColumnLabel returns the text shown. Money columns are
     /// converted with a cross price and cut to the precision of the account's target asset.
     /// </summary>
-    public class TradeRow : TableItemBase, ITableItem2.ITableItem, IDisposable, IItemFormatter
+    public class TradeRow : TableItemBase, ITableItem2.ITableItem, IDisposable, App.Grid.IMenuSortable
     {
         /// <summary>
         /// Each constant is a position in cols and columnTypes, and those arrays are read by index.

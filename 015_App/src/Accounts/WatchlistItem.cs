@@ -25,7 +25,7 @@ using RulesSetType = System.String;
 namespace Accounts
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
-	public partial class WatchlistItem : TableItemBase, ITableItem2.ITableItem, IQuoteListener, IDisposable, IItemFormatter
+	public partial class WatchlistItem : TableItemBase, ITableItem2.ITableItem, IQuoteListener, IDisposable, App.Grid.IMenuSortable
 	{
 		private string comment;
 		private InstrumentDescription description;

@@ -23,7 +23,7 @@ using ThemedLabel = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel;
 
 namespace AlertActions
 {
-    public class ConditionBaseManager : UserControl, IThemeChangeable, ILocalizable
+    public class ConditionBaseManager : UserControl, IThemeable, ILocalizable
     {
         private const int ButtonCellDataType = 174;
         private const int TextCellDataType = 3;

@@ -17,7 +17,7 @@ using EnumHelper;
 namespace AlertCards
 {
 	[ScreenName("AlertCard")]
-    public partial class AlertCard : System.Windows.Forms.UserControl, ITerminalControlMenu, IThemedControl, IFlatControl
+    public partial class AlertCard : System.Windows.Forms.UserControl, ITerminalControlMenu, IThemeable, IFlatControl
     {
         #region event RemoveButtonClicked
 

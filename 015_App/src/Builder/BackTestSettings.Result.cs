@@ -6,7 +6,7 @@ namespace Builder
         internal SelectedResultInfo SelectedResult { get; set; }
 
         /// <summary>The performance items the back tester shows for these settings: those of the applied result.</summary>
-        internal IPerformItems PerformItems
+        internal Indicators.IScriptRuntime PerformItems
         {
             get { return SelectedResult != null ? SelectedResult.PerformItems : null; }
         }

@@ -6,6 +6,6 @@ namespace Builder
     /// </summary>
     internal class SelectedResultInfo
     {
-        public IPerformItems PerformItems { get; set; }
+        public Indicators.IScriptRuntime PerformItems { get; set; }
     }
 }

@@ -31,7 +31,7 @@ using System.Xml;
 using RssManagement;
 using com.TalnoNor.Trading.util;
 
-public partial class BacktestResult : IPerformItems
+public partial class BacktestResult : Indicators.IScriptRuntime
 {
     private static bool resultsLoaded;
 

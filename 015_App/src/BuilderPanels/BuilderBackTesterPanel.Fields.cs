@@ -16,7 +16,7 @@ namespace BuilderPanels
     {
         private bool isFillingSymbols;
         private bool chartUpdatePending;
-        private IPerformItems performItems;
+        private Indicators.IScriptRuntime performItems;
         private Charting.BackTestProgressPanel progressElement;
         private TcTr.controls.AdvancedStyle.AdvancedComboBox symbolComboBox;
 

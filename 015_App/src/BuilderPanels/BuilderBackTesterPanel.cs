@@ -26,7 +26,7 @@ namespace BuilderPanels
         public Optimization.ScriptRunner backTester;
         public Builder.BackTestSettings testItem;
 
-        public IPerformItems CurrentPerformItems
+        public Indicators.IScriptRuntime CurrentPerformItems
         {
             get { return performItems; }
             set

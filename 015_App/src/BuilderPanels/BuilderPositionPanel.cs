@@ -15,7 +15,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
     /// so a panel never receives events from two runs. Any exception while switching is swallowed,
     /// which can leave the panel half-switched.
     /// </summary>
-    public IPerformItems CurrentPerformItems
+    public Indicators.IScriptRuntime CurrentPerformItems
     {
         get { return performItems; }
         set
@@ -170,7 +170,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         base.UpdateSettings(showLots);
     }
 
-    private void OnClosedPosition(IPerformItems sender, com.TalnoNor.Trading.cache.ClosedPosition closedPosition)
+    private void OnClosedPosition(Indicators.IScriptRuntime sender, com.TalnoNor.Trading.cache.ClosedPosition closedPosition)
     {
         // While a direct-market-access run is actively stepping (neither stopped nor paused),
         // closes are ignored and the row stays until the next populate.
@@ -195,7 +195,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         }
         PositionStore.RemoveRow(((IIdentifiable)pos).GetId());
     }
-    private void OnPositionMessage(IPerformItems sender, com.TalnoNor.Trading.message.PositionMessage message)
+    private void OnPositionMessage(Indicators.IScriptRuntime sender, com.TalnoNor.Trading.message.PositionMessage message)
     {
         if (message == null || FeatureToggles == null)
         {

@@ -6,7 +6,7 @@ namespace BuilderPanels
 {
     partial class BuilderPositionsHistoryPanel
     {
-        private IPerformItems performItems;
+        private Indicators.IScriptRuntime performItems;
         private bool showEmptyText;
         private ToolStripMenuItem clearMenuItem;
         private bool isTslMode;

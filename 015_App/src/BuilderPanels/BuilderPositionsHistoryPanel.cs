@@ -9,7 +9,7 @@ public partial class
 BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
 ,RssManagement.IPanel
 {
-    public IPerformItems CurrentPerformItems
+    public Indicators.IScriptRuntime CurrentPerformItems
     {
         get { return performItems; }
         set
@@ -208,7 +208,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
         base.UpdateSettings(showLots);
     }
 
-    private void OnClosedPosition(IPerformItems sender, com.TalnoNor.Trading.cache.ClosedPosition closedPosition)
+    private void OnClosedPosition(Indicators.IScriptRuntime sender, com.TalnoNor.Trading.cache.ClosedPosition closedPosition)
     {
         // Events from a result other than the current one are dropped, guarding against a late
         // event after the source was switched.

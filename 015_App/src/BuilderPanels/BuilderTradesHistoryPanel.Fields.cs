@@ -6,7 +6,7 @@ namespace BuilderPanels
 {
     partial class BuilderTradesHistoryPanel
     {
-        private IPerformItems performItems;
+        private Indicators.IScriptRuntime performItems;
         private ToolStripMenuItem clearMenuItem;
         private ToolStripMenuItem viewOnChartMenuItem;
         private object rowsLock;

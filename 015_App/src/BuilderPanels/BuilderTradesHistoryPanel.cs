@@ -10,7 +10,7 @@ public partial class
 BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
 ,RssManagement.IPanel
 {
-    public IPerformItems CurrentPerformItems
+    public Indicators.IScriptRuntime CurrentPerformItems
     {
         get { return performItems; }
         set
@@ -329,7 +329,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         OnViewOnChartClick(table, System.EventArgs.Empty);
     }
 
-    private void OnTradeMessage(IPerformItems sender, com.TalnoNor.Trading.message.Message msg)
+    private void OnTradeMessage(Indicators.IScriptRuntime sender, com.TalnoNor.Trading.message.Message msg)
     {
         // Only TradeMessage instances from the current, visualized result are added; other
         // messages are ignored.

@@ -24,7 +24,7 @@ using CompilerError = BuildTools.CompilerError;
 namespace BuilderPanels
 {
     [ScreenName("ErrorsControl")]
-    public partial class ErrorsControl : UserControl, IDisposable, IThemeAware, CellBase
+    public partial class ErrorsControl : UserControl, IDisposable, IThemeable, CellBase
     {
         private System.ComponentModel.IContainer components = null;
         private string instanceGuid;

@@ -7,6 +7,6 @@ namespace BuilderPanels
 {
     partial class FilteredTradeSource
     {
-        private IPerformItems perfItem;
+        private Indicators.IScriptRuntime perfItem;
     }
 }

@@ -16,7 +16,7 @@ namespace BuilderPanels
 		/// Source of the trades, positions and orders returned below; while null every getter
 		/// returns an empty list.
 		/// </summary>
-		public virtual IPerformItems PerfItem
+		public virtual Indicators.IScriptRuntime PerfItem
 		{
 			get { return perfItem; }
 			set { perfItem = value; }

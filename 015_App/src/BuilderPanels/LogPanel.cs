@@ -39,7 +39,7 @@ namespace BuilderPanels
 
 		#region public members
 
-		public IPerformItems CurrentPerformItems
+		public Indicators.IScriptRuntime CurrentPerformItems
 		{
 			get { return printSource; }
 			// Unhooks the old source before swapping so its prints stop arriving; the buffer is
@@ -282,7 +282,7 @@ namespace BuilderPanels
 		private ToolStripMenuItem clearMenuItem;
 		private ToolStripMenuItem findMenuItem;
 		private ToolStripMenuItem copyMenuItem;
-		private IPerformItems printSource;
+		private Indicators.IScriptRuntime printSource;
 
         private List<IStatement> pendingAlerts = new List<IStatement>();
 		#endregion

@@ -9,7 +9,7 @@ using ITableItem2;
 
 
 namespace BuilderPanels {
-    public partial class OptimizationRow : TableItemBase, ITableItem, IItemFormatter {
+    public partial class OptimizationRow : TableItemBase, ITableItem, App.Grid.IMenuSortable {
 
         public OptimizationRow(BacktestResult filePerfomance, SessionSettings sessionSettings) : base(sessionSettings) {
             // TimeSpan.MinValue stands for an elapsed time that has not been set.

@@ -91,6 +91,6 @@ namespace BuilderPanels
         private int yColumnIndex;
         private Image removeImage;
         private Image removeHoverImage;
-        private Action<IPerformItems> resultApplied;
+        private Action<Indicators.IScriptRuntime> resultApplied;
     }
 }

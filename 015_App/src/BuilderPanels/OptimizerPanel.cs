@@ -526,7 +526,7 @@ namespace BuilderPanels
         /// starts (StepIndex 0), so all steps of one run share a color and neighbouring runs
         /// alternate.
         /// </summary>
-        private void OnWalkForwardResult(IPerformItems strat)
+        private void OnWalkForwardResult(Indicators.IScriptRuntime strat)
         {
             OptimizationRow optimizationRow = (OptimizationRow)strat.OptimizationResult;
             TableRow row = walkForwardTable.GetOrCreateRow(optimizationRow);
@@ -597,7 +597,7 @@ namespace BuilderPanels
             }
         }
 
-        private void OnResultAdded(BackTestSettings settings, IPerformItems strat)
+        private void OnResultAdded(BackTestSettings settings, Indicators.IScriptRuntime strat)
         {
             try
             {
@@ -816,7 +816,7 @@ namespace BuilderPanels
                 }
 
                 Charting.AppContext context = Charting.AppContext.Instance;
-                IPerformItems result = optimizationRow.PerformItems;
+                Indicators.IScriptRuntime result = optimizationRow.PerformItems;
                 optimizationRow.PerformItems.IsApplying = true;
                 for (int i = 0; i < context.MainDockPanel.Panels.Count; i++)
                 {

@@ -2,7 +2,7 @@ namespace BuilderPanels
 {
     partial class OrderBookPanel
     {
-        private IPerformItems currentPerformItems;
+        private Indicators.IScriptRuntime currentPerformItems;
         private System.Windows.Forms.ToolStripMenuItem clearMI;
     }
 }

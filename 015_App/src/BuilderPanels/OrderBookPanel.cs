@@ -16,7 +16,7 @@ namespace BuilderPanels
 	[ScreenName("BuilderOrderBookPanel")]
 	public partial class OrderBookPanel : ApplicationPanelBase, IPanel
 	{
-		public IPerformItems CurrentPerformItems
+		public Indicators.IScriptRuntime CurrentPerformItems
 		{
 			get { return currentPerformItems; }
 			set
@@ -196,7 +196,7 @@ namespace BuilderPanels
 			base.UpdateSettings(showLots);
 		}
 
-		void UpdateOrderBooksData(IPerformItems sender, OrderHistory orderHistory)
+		void UpdateOrderBooksData(Indicators.IScriptRuntime sender, OrderHistory orderHistory)
 		{
 			// Ignores messages from any source other than the current one and all messages while
 			// backtesting is not being visualized, so stale runs cannot add rows.

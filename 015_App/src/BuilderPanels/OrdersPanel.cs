@@ -24,7 +24,7 @@ namespace BuilderPanels
 	[ScreenName("BuilderOrdersPanel")]
 	public partial class OrdersPanel : ApplicationPanelBase, IPanel
 	{
-        public IPerformItems CurrentPerformItems
+        public Indicators.IScriptRuntime CurrentPerformItems
 		{
 			get { return currentPerformItems; }
 			set
@@ -212,7 +212,7 @@ namespace BuilderPanels
 			base.UpdateSettings(showLots);
 		}
 
-		void AddOrderEvent(IPerformItems sender, OpenOrderMessage message)
+		void AddOrderEvent(Indicators.IScriptRuntime sender, OpenOrderMessage message)
 		{
 			if (message == null || FeatureToggles == null || PositionStore == null)
 			{

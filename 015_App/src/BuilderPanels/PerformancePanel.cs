@@ -18,7 +18,7 @@ namespace BuilderPanels
     [ScreenName("BuilderPerformancePanel")]
     public partial class PerformancePanel : App.Panels.AccountPerformancePanel, IPanel
     {
-        public override IPerformItems CurrentPerformItems
+        public override Indicators.IScriptRuntime CurrentPerformItems
         {
             get
             {

@@ -24,7 +24,7 @@ namespace GradationScale
     using TimeInterval = GradationScale.ColorScaleInterval;
 
     [ScreenName("GradationScaleControl")]
-    class GradationScaleControl : Control, ILocalizable, IThemeAware, CellBase, ICommandHandler<HeatMapGradationScaleExecutorCommand>, IChartQuantityHost
+    class GradationScaleControl : Control, ILocalizable, IThemeable, CellBase, ICommandHandler<HeatMapGradationScaleExecutorCommand>, IChartQuantityHost
     {
         public event Action ScaleMinimumSizeChanged;
         public string Guid { get { return guid; } }

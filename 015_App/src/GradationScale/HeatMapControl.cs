@@ -15,7 +15,7 @@ namespace GradationScale
     // The heatmap's settings: the holder the panel makes (its ViewSettings are the map's colours and labels).
     using HeatMapSettings = Heatmap2.HeatmapSettingsHolder;
     [ScreenName("HeatMapControl")]
-    internal partial class HeatMapControl : Control, ILocalizable, IThemeAware, CellBase
+    internal partial class HeatMapControl : Control, ILocalizable, IThemeable, CellBase
     {
         public event Action<List<Heatmap.HeatmapGroup>> AreaClicked;
         public event Action<Heatmap2.StockTile> SymbolClicked;

@@ -10,7 +10,7 @@ namespace GradationScale
     /// The screen name matches the Name assigned in the constructor.
     /// </summary>
     [Controls2.ScreenNameAttribute("HeatmapAreaControl")]
-    internal class HeatmapAreaControl : Control, ILocalizable, IThemeAware, CellBase
+    internal class HeatmapAreaControl : Control, ILocalizable, IThemeable, CellBase
     {
         #region Fields
         private string identifier;

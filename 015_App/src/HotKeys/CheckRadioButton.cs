@@ -8,8 +8,8 @@ namespace HotKeys
     /// <summary>
     /// Two-option selector. Value is true exactly when trueCheckBox is checked.
     /// </summary>
-    [ControlName("CheckRadioButton")]
-    public class CheckRadioButton : UserControl, IContentControl
+    [ScreenNameAttribute("CheckRadioButton")]
+    public class CheckRadioButton : UserControl, App.Shared.IIdentifiedItem
     {
         private string guid;
         private AdvancedCheckBox trueCheckBox;

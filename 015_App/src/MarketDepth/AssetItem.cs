@@ -13,7 +13,7 @@ using AccountSelection;
 
 namespace MarketDepth
 {
-	public partial class AssetItem : TableItemBase, ITableItem, IQuoteListener, IItemFormatter, IDisposable
+	public partial class AssetItem : TableItemBase, ITableItem, IQuoteListener, App.Grid.IMenuSortable, IDisposable
 	{
 		public GAIB Instrument
 		{

@@ -7,7 +7,7 @@ namespace Optimization
     internal partial class FinanceOptimizer
     {
         /// <summary>The strategy whose inputs are optimized (Strategy).</summary>
-        private IPerformItems strategy;
+        private Indicators.IScriptRuntime strategy;
 
         /// <summary>The builder's runner the tests run on (OptimizationSettings).</summary>
         private ScriptRunner runner;

@@ -22,7 +22,7 @@ using ExecutionMode = ProjectModel.WatchKind;
 
 namespace Optimization {
 	internal partial class FinanceOptimizer : CAlgorithm, IDisposable {
-		internal FinanceOptimizer(IPerformItems strat) {
+		internal FinanceOptimizer(Indicators.IScriptRuntime strat) {
 			pendingTests = new List<TestThread>();
 			algorithmName = "FinanceOptimization";
 			parameterCount = 1;
@@ -45,7 +45,7 @@ namespace Optimization {
 			threadCount = Utils.GetThreadCount();
 		}
 
-		internal IPerformItems Strategy {
+		internal Indicators.IScriptRuntime Strategy {
 			get {
 				return strategy;
 			}

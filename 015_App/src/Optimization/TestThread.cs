@@ -35,7 +35,7 @@ namespace Optimization
         /// Hands the test to a free agent (or one it starts): the strategy's compiled script with these inputs, the
         /// result written to a new file of the optimizer's result folder. False when no agent takes it.
         /// </summary>
-        internal bool Start(IPerformItems strategy)
+        internal bool Start(Indicators.IScriptRuntime strategy)
         {
             string scriptPath = ((ProjectModel.ErrorReporter)strategy).FilePath;
             resultFileName = BacktestResult.BuildFilePath(scriptPath, BacktestResult.StorageLocation.GridSearch);

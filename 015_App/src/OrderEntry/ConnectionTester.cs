@@ -9,8 +9,8 @@ using System.Windows.Forms;
 using GuidGenerator = Infrastructure.GuidFactory;
 namespace OrderEntry
 {
-	[ControlName("ConnectionButton")]
-	public partial class ConnectionTester : UserControl, IContentControl
+	[ScreenNameAttribute("ConnectionButton")]
+	public partial class ConnectionTester : UserControl, App.Shared.IIdentifiedItem
 	{
 		public string Guid
 		{

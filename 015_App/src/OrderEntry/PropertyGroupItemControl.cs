@@ -11,10 +11,10 @@ using Tools = Infrastructure.GuidFactory;
 
 namespace OrderEntry {
 
-	[ControlName("PropertyGroupItem")]
+	[ScreenNameAttribute("PropertyGroupItem")]
 	public class PropertyGroupItemControl:UserControl,
 		ILocalizable,
-		IContentControl
+		App.Shared.IIdentifiedItem
 	{
 		public string Guid {
 			get {return _guid;}

@@ -10,9 +10,9 @@ using Tools = Infrastructure.GuidFactory;
 namespace OrderEntry
 {
 
-	[ControlName("TextPlusButtonBox")]
+	[ScreenNameAttribute("TextPlusButtonBox")]
 	public class TextPlusButtonBoxControl:System.Windows.Forms.UserControl,
-		IContentControl
+		App.Shared.IIdentifiedItem
 	{
 		public string Guid {
 			get {return _guid;}

@@ -10,7 +10,7 @@ namespace OrderEntry2
     /// <summary>
     /// Interaction logic for AccountDetailsWidgetDragWindow.xaml
     /// </summary>
-    public partial class AccountDetailsDragWindow : Window, IThemeChangeable
+    public partial class AccountDetailsDragWindow : Window, IThemeable
     {
         private SolidColorBrush foregroundBrush;
         private System.Drawing.Font currentFont;

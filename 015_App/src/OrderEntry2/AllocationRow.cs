@@ -284,8 +284,8 @@ namespace OrderEntry2
 		private DealTicketsPanelForStatusBar dealTicketsPanel;
 		private TradingIdeasDealTicketsPanel tradingIdeasPanel;
 		private com.TalnoNor.Trading.controls.element.DealTicketsPanelForStatusBar entitlementProductsPanel;
-		private System.Collections.Generic.Queue<ITooltipInfo> dealTooltips = new System.Collections.Generic.Queue<ITooltipInfo>();
-		private System.Collections.Generic.Queue<ITooltipInfo> tradingIdeaTooltips = new System.Collections.Generic.Queue<ITooltipInfo>();
+		private System.Collections.Generic.Queue<Resources.ITooltip> dealTooltips = new System.Collections.Generic.Queue<Resources.ITooltip>();
+		private System.Collections.Generic.Queue<Resources.ITooltip> tradingIdeaTooltips = new System.Collections.Generic.Queue<Resources.ITooltip>();
 		
 		/// <summary>
 		/// Static ColumnParams entries are shared by every row, so GetColumnParams setting
@@ -664,7 +664,7 @@ namespace OrderEntry2
 			}
 		}
 
-		public void EnqueueTooltip(ITooltipInfo tooltip)
+		public void EnqueueTooltip(Resources.ITooltip tooltip)
 		{
 			// The interactive-resize prompt is shown even when tooltips are switched off.
 			// dealTicketsPanel is only created outside viewer mode.

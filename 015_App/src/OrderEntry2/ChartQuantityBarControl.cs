@@ -12,7 +12,7 @@ using com.TalnoNor.Trading.util;
 
 namespace OrderEntry2
 {
-    public class ChartQuantityBarControl : UserControl, IThemedControl, ICommandTarget, App.Shared.ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost
+    public class ChartQuantityBarControl : UserControl, IThemeable, ICommandTarget, App.Shared.ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost
     {
         public event EventHandler SingleOcoCheckedChanged;
 

@@ -11,7 +11,7 @@ using com.TalnoNor.Trading.util;
 
 namespace OrderEntry2
 {
-	public partial class DetailQuoteDesign : UserControl, IThemeAware, CellBase
+	public partial class DetailQuoteDesign : UserControl, IThemeable, CellBase
 	{
 		public string Guid
 		{

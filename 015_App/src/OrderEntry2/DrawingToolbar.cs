@@ -14,7 +14,7 @@ using Resources;
 
 namespace OrderEntry2
 {
-    public partial class DrawingToolbar : ToolStrip, IThemeAware, ILocalizable,
+    public partial class DrawingToolbar : ToolStrip, IThemeable, ILocalizable,
         IPropertyProvider, IToolTipHost, CellBase
     {
         public ChartActionProcessor Processor

@@ -13,7 +13,7 @@ using Region = System.Drawing.Region;
 
 namespace OrderEntry2
 {
-    public partial class DrawingsPopupForm : PopupFormBase, IThemeAware
+    public partial class DrawingsPopupForm : PopupFormBase, IThemeable
     {
         /// <summary>
         /// The owner button's Tag holds the group whose Items fill this list; any other Tag makes

@@ -16,7 +16,7 @@ namespace OrderEntry2
     /// <summary>
     /// Summary description for EventAdvancedCriteriaControl.
     /// </summary>
-    public class EventAdvancedCriteriaControl : UserControl, IThemeAware
+    public class EventAdvancedCriteriaControl : UserControl, IThemeable
     {
         // Designer
         private System.Windows.Forms.CheckBox updaterCB;

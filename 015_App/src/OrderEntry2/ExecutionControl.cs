@@ -16,7 +16,7 @@ namespace OrderEntry2
     /// Allows user define the Order Algorithm.
     /// Additionally the user can select the OWNER user.
     /// </summary>
-    internal class ExecutionControl : UserControl, IPasswordEntry, IHaveThemeChanged, IPropertyProvider
+    internal class ExecutionControl : UserControl, IPasswordEntry, IThemeable, IPropertyProvider
     {
         private AdvancedLabel labewelroTolgorithm;
         private AdvancedLabel labelOwner;

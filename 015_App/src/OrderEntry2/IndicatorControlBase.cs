@@ -20,7 +20,7 @@ namespace OrderEntry2
     /// Hosts an account lookup on the left and a toggle link button on the right. It forwards their
     /// changes as AccountChanged and AccountLinkingChanged.
     /// </summary>
-    internal class AccountLinkControl : Control, IThemeChangeable, ILocalizable
+    internal class AccountLinkControl : Control, IThemeable, ILocalizable
     {
         private AccountLookup2 accountLookup;
 
@@ -271,7 +271,7 @@ namespace OrderEntry2
     /// A rounded, double-buffered button that can act as a toggle. Hovering or being checked shows
     /// CheckedImage, and being checked also switches the background brush.
     /// </summary>
-    public abstract class StyledButtonBase : UserControl, IThemeChangeable, ILocalizable
+    public abstract class StyledButtonBase : UserControl, IThemeable, ILocalizable
     {
         protected static readonly StringFormat textFormat;
 

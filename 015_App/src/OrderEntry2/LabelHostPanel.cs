@@ -14,7 +14,7 @@ namespace OrderEntry2
     /// <summary>
     /// Wrapper that draws a label or an image in front of the hosted control.
     /// </summary>
-    public class LabelHostPanel : UserControl, IPasswordEntry, IHaveThemeChanged
+    public class LabelHostPanel : UserControl, IPasswordEntry, IThemeable
     {
         #region Fields
 
@@ -460,8 +460,8 @@ namespace OrderEntry2
         /// </summary>
         public void ThemeChanged()
         {
-            (_labeledControl as IHaveThemeChanged)?.ThemeChanged();
-            (_control as IHaveThemeChanged)?.ThemeChanged();
+            (_labeledControl as IThemeable)?.ThemeChanged();
+            (_control as IThemeable)?.ThemeChanged();
             // The content is repainted after both theme calls so it picks up the new colors; the
             // overlay is repainted too because its brushes come from the theme.
             _control?.Invalidate();

@@ -13,7 +13,7 @@ using AccountsGroupItem = OrderTypes.MamAccountSettings;
 
 namespace OrderEntry2
 {
-    public partial class MamAccountItem : TableItemBase, ITableItem2.ITableItem, IDisposable, IItemFormatter
+    public partial class MamAccountItem : TableItemBase, ITableItem2.ITableItem, IDisposable, App.Grid.IMenuSortable
 
     {
         private const int ColumnActive = 0;

@@ -23,7 +23,7 @@ using MarginParameters = Core2.MarginParameters;
 using static Core2.MarginCalculations;
 namespace OrderEntry2
 {
-	public class MamAccountManagerPanel : UserControl, IThemeChanged
+	public class MamAccountManagerPanel : UserControl, IThemeable
 	{
 		#region Variables, Events и т.д.
 		private QuickTable	tableView;

@@ -40,7 +40,7 @@ namespace OrderEntry2
     using LorbeVik.Cache.Instruments;
     using TableRow = QuickTableControls.TableRow;
     using GridItem = ITableItem2.ITableItem;
-    public partial class MamManagerControl : UserControl, IThemeAware, IPropertyProvider
+    public partial class MamManagerControl : UserControl, IThemeable, IPropertyProvider
     {
         public bool HeadersVisible
         {

@@ -6,7 +6,7 @@ using System.Drawing;
 
 namespace OrderEntry2
 {
-	public partial class MoreActionButton : Control, IThemeAware
+	public partial class MoreActionButton : Control, IThemeable
 	{
 
 		/// <summary>

@@ -19,7 +19,7 @@ namespace OrderEntry2
 {
 	using InstrumentDefaults = global::InstrumentDefaults.InstrumentTypeDefaults;
 
-	public partial class NumericComboCtrl : UserControl, ISupportThemeChange
+	public partial class NumericComboCtrl : UserControl, IThemeable
 	{
 		public bool UseCustomLots
 		{

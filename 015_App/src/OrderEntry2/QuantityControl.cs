@@ -17,7 +17,7 @@ namespace OrderEntry2
 	/// Quantity control
 	/// </summary>
 	[Controls2.ScreenName("QuantityControl")]
-	public partial class QuantityControl : UserControl, ILocalizable, IThemeAware
+	public partial class QuantityControl : UserControl, ILocalizable, IThemeable
 	{
 		#region Events
 

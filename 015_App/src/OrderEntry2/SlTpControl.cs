@@ -35,7 +35,7 @@ namespace OrderEntry2
     /// <summary>
     /// Stop loss and take profit parameters panel.
     /// </summary>
-    public partial class SlTpControl : System.Windows.Forms.UserControl, ILocalizable, IThemeChangeable
+    public partial class SlTpControl : System.Windows.Forms.UserControl, ILocalizable, IThemeable
     {
         private const int OperationBuy = 10000;
         private const int OperationSell = 10001;

@@ -11,7 +11,7 @@ using PanelEnums;
 
 namespace Panels
 {
-    [ControlName("EconomicCalendarPanel")]
+    [ScreenNameAttribute("EconomicCalendarPanel")]
     public class EconomicCalendar : ApplicationPanel
     {
         private AppContext app;

@@ -20,7 +20,7 @@ using cv;
 namespace ProjectWizard
 {
     [ScreenName("ScriptAlertScreen")]
-    public class ScriptAlertScreen : AdvancedForm, IThemeChangeable, ILocalizable
+    public class ScriptAlertScreen : AdvancedForm, IThemeable, ILocalizable
     {
         private ScriptAlertScreen()
         {

@@ -579,7 +579,7 @@ namespace QuickTableControls {
 						items.Add(columnItem);
 					}
 
-				if (Data is IItemFormatter && ((IItemFormatter)Data).NeedSortMenu)
+				if (Data is App.Grid.IMenuSortable && ((App.Grid.IMenuSortable)Data).NeedSortMenu)
 				{
 					items.Sort(new ColumnMenuComparer());
 				}

@@ -6,6 +6,6 @@ namespace RssManagement
     /// </summary>
     public interface IPanel
     {
-        IPerformItems CurrentPerformItems { get; set; }
+        Indicators.IScriptRuntime CurrentPerformItems { get; set; }
     }
 }

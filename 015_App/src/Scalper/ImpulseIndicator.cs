@@ -8,7 +8,7 @@ namespace Scalper
     using Instruments2;
     using Core2;
 
-    public partial class ImpulseIndicator : IQuoteListener, IThemeAware
+    public partial class ImpulseIndicator : IQuoteListener, IThemeable
     {
         /// <summary>
         /// Each colour setter makes a new brush. The old brush is not disposed.

@@ -9,7 +9,7 @@ namespace Scalper
 	/// <summary>
 	/// Базовый класс для скальпера
 	/// </summary>
-	internal abstract partial class ScalperControlBase : Control, IThemeAware, ILocalizable, Resources.IPropertyProvider, IQuoteListener, IDisposable
+	internal abstract partial class ScalperControlBase : Control, IThemeable, ILocalizable, Resources.IPropertyProvider, IQuoteListener, IDisposable
 	{
 		/// <summary>
 		/// Рабочий инструмент

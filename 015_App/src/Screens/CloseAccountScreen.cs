@@ -12,7 +12,7 @@ using System.Windows.Forms;
 namespace Screens
 {
     [ScreenName("CloseAccountScreen")]
-    public class CloseAccountScreen : AdvancedForm, ITerminalLocalizationAware
+    public class CloseAccountScreen : AdvancedForm, ILocalizable
     {
         //constructors
         public CloseAccountScreen(DataCache dataCache)

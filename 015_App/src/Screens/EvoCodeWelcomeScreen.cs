@@ -16,7 +16,7 @@ using System.IO;
 namespace Screens
 {
     [ScreenName("EvoCodeWelcomeScreen")]
-    public class EvoCodeWelcomeScreen : AdvancedForm, ILocalizable, IThemeAware
+    public class EvoCodeWelcomeScreen : AdvancedForm, ILocalizable, IThemeable
     {
         private PictureButton createModuleButton;
         private PictureButton loadModuleButton;

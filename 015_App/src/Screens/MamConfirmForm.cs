@@ -25,7 +25,7 @@ namespace Screens
     /// Confirmation dialog for mam accounts
     /// </summary>
     [ScreenName( "MamConfirmScr" )]
-    public class MamConfirmForm : AdvancedForm, IThemeAware
+    public class MamConfirmForm : AdvancedForm, IThemeable
     {
         public MamConfirmForm(AccountGroup group, String confirmMessage, List<MamAccount> accs)
         {

@@ -43,7 +43,7 @@ using AlertsManagerPanel = App.Alerts.AlertsManagerScreen;
 namespace Screens
 {
 	[ScreenName("PanelSettingsScreen")]
-	public partial class PanelSettingsScreen : AdvancedForm, IThemeSupport
+	public partial class PanelSettingsScreen : AdvancedForm, IThemeable
 	{
 		public bool SaveLayoutButtonVisible
 		{

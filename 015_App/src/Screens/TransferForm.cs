@@ -29,7 +29,7 @@ namespace Screens
     /// Transfer Screen.
     /// </summary>
     [ScreenName("TransferScreen")]
-    public class TransferForm : AdvancedForm, ILocalizable, IThemeChanged
+    public class TransferForm : AdvancedForm, ILocalizable, IThemeable
     {
         private com.TalnoNor.Trading.cache.Account fromAccount;
         private com.TalnoNor.Trading.cache.Account toAccount;

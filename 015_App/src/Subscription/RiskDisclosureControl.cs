@@ -20,8 +20,8 @@ namespace Subscription
     /// <summary>
     ///     Step 3: Accept the risk disclosure
     /// </summary>
-    [ControlName("Step3RiskDisclosureControl")]
-    public partial class RiskDisclosureControl : UserControl, ILocalizable, IStepPage, IContentControl
+    [ScreenNameAttribute("Step3RiskDisclosureControl")]
+    public partial class RiskDisclosureControl : UserControl, ILocalizable, IStepPage, App.Shared.IIdentifiedItem
     {
         public string Guid => guid;
 

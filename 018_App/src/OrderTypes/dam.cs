@@ -625,7 +625,7 @@ namespace com.TalnoNor.Trading.cache
 		}
 	}
 	[Serializable]
-	public class DataCacheBusinessObject : IDataCacheHolder, IDisposable
+	public class DataCacheBusinessObject : global::Trading.Orders.IDataCacheOwner, IDisposable
 	{
 		[NonSerialized]
 		public DataCache2 FDataCache;

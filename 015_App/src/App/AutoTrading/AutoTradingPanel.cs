@@ -84,7 +84,7 @@ namespace App.AutoTrading
 	using CellButton = QuickTableControls.CellButton;
 	// A strategy's settings are the program's properties.
 	using PropertyItem = global::Charting.DynProperty;
-	[PanelRegistration("AutoTradingPanel")]
+	[ScreenNameAttribute("AutoTradingPanel")]
 	public class AutoTradingPanel : BasePanel
 	{
 		/// <summary>

@@ -82,7 +82,7 @@ namespace App.Panels
             }
         }
 
-        public virtual IPerformItems CurrentPerformItems
+        public virtual Indicators.IScriptRuntime CurrentPerformItems
         {
             get
             {
@@ -378,7 +378,7 @@ namespace App.Panels
 
                 // An early return here still runs the finally block. Because success is set to
                 // false first, the "saved" notice is suppressed and no file is written.
-                IPerformItems items = accountsData.Item;
+                Indicators.IScriptRuntime items = accountsData.Item;
                 if (items == null)
                 {
                     success = false;

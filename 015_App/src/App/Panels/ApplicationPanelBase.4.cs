@@ -23,7 +23,7 @@ using InstrumentKey = App.Panels.ApplicationPanelBase.ButtonState;
 namespace App.Panels
 {
     [ScreenName("ApplicationPanelNew")]
-    public abstract partial class ApplicationPanelBase : Docking2.FormBase, IPropertyProvider, IDockable, IQuoteListener, IPanelProvider, IThemeAware, ChartSymbol
+    public abstract partial class ApplicationPanelBase : Docking2.FormBase, IPropertyProvider, IDockable, IQuoteListener, IPanelProvider, IThemeable, ChartSymbol
     {
         #region Constructor / Destructor
 

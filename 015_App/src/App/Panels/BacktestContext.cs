@@ -15,7 +15,7 @@ namespace App.Panels
 	using ClosedPositionEventHandler = Indicators.ClosedPositionEventHandler;
 	using TradeMessageEventHandler = Indicators.TradeMessageEventHandler;
 	using PrintEventHandler = Indicators.PrintEventHandler;
-	public partial class BacktestContext : IPerformItems
+	public partial class BacktestContext : Indicators.IScriptRuntime
 	{
 		public InstrumentDescription InstrumentDescription
 		{

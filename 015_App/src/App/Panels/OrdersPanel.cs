@@ -57,7 +57,7 @@ namespace App.Panels
             base.destroy();
         }
 
-        public void OnOrderMessage(IPerformItems sender, OpenOrderMessage message)
+        public void OnOrderMessage(Indicators.IScriptRuntime sender, OpenOrderMessage message)
         {
             if (message == null || FeatureToggles == null)
             {

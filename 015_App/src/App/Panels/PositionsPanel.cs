@@ -40,7 +40,7 @@ namespace App.Panels
         /// Listener for the strategy's position messages; the position is looked up in the data
         /// cache by id.
         /// </summary>
-        public void OnPositionMessage(IPerformItems sender, PositionMessage message)
+        public void OnPositionMessage(Indicators.IScriptRuntime sender, PositionMessage message)
         {
             if (message == null || FeatureToggles == null)
             {

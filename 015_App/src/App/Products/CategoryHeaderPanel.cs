@@ -15,7 +15,7 @@ namespace App.Products
     /// collapsed state.
     /// </summary>
     [ScreenName("CategoryHeaderPanel")]
-    public class CategoryHeaderPanel : Panel, IThemeAware, CellBase
+    public class CategoryHeaderPanel : Panel, IThemeable, CellBase
     {
         public event EventHandler CollapsedChanged;
 

@@ -9,7 +9,7 @@ using Resources;
 
 namespace App.Trees
 {
-  public abstract partial class NodeTree<TNode> : UserControl, IThemeAware, ILocalizable where TNode : FunctionNode
+  public abstract partial class NodeTree<TNode> : UserControl, IThemeable, ILocalizable where TNode : FunctionNode
   {
     public bool IsInitialized { get => isInitialized; }
 

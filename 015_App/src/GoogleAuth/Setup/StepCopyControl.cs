@@ -17,7 +17,7 @@ namespace GoogleAuth.Setup
     /// Setup page that shows the secret key masked or in plain text with show/hide and copy icons,
     /// plus a theme-recolored QR code beside the instruction text.
     /// </summary>
-    public class StepCopyControl : UserControl, IThemedControl, ILocalizeControl
+    public class StepCopyControl : UserControl, IThemeable, ILocalizable
     {
         #region Public
 

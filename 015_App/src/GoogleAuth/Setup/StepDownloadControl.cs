@@ -11,7 +11,7 @@ namespace GoogleAuth.Setup
     /// <summary>
     /// First setup page: an app logo above a localized download instruction.
     /// </summary>
-    public class StepDownloadControl : System.Windows.Forms.UserControl, IThemedControl, ILocalizeControl
+    public class StepDownloadControl : System.Windows.Forms.UserControl, IThemeable, ILocalizable
     {
         public StepDownloadControl()
         {

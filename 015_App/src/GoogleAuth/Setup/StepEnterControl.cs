@@ -15,7 +15,7 @@ namespace GoogleAuth.Setup
     /// Last setup page: the code entry box with an error line under it, exposed through
     /// IPasswordEntry.
     /// </summary>
-    public class StepEnterControl : System.Windows.Forms.UserControl, IPasswordEntry, ILocalizeControl
+    public class StepEnterControl : System.Windows.Forms.UserControl, IPasswordEntry, ILocalizable
     {
         #region Public
 

@@ -34,7 +34,7 @@ namespace Trading.Orders
     /// several helpers index without a null check, so they expect UpdateByMessage to have run
     /// first.
     /// </summary>
-    public partial class CachedInstrument : DataCacheBusinessObject, IDisposable, IInstrument, IQuoteListener, IQuoteSubscriber, IDataCacheOwner
+    public partial class CachedInstrument : DataCacheBusinessObject, IDisposable, IInstrument, IQuoteListener, App.Alerts.IListenerBase, IDataCacheOwner
     {
         #region Fields
 

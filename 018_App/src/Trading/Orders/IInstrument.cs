@@ -15,7 +15,7 @@ namespace Trading.Orders
     /// IDisposable is listed here and again through IDataCacheOwner, and one Dispose implementation
     /// satisfies both.
     /// </summary>
-    public interface IInstrument:IQuoteListener,IQuoteSubscriber,IDataCacheOwner,IDisposable
+    public interface IInstrument:IQuoteListener,App.Alerts.IListenerBase,IDataCacheOwner,IDisposable
     {
         InstrumentMessage CreateInstrumentMessage();
 

@@ -1,5 +1,5 @@
 namespace Trading.Orders {
-    public partial class PortfolioInstrument : SyntheticBasket, GAIB, App.Alerts.IQuoteListener, IQuoteSubscriber, IDataCacheOwner, System.IDisposable {
+    public partial class PortfolioInstrument : SyntheticBasket, GAIB, App.Alerts.IQuoteListener, App.Alerts.IListenerBase, IDataCacheOwner, System.IDisposable {
         public bool SkipSymbolRegistration;
         private readonly OrderTypes.CombinedSession session;
         /// <summary>

@@ -9,7 +9,7 @@ namespace App.Omnibus.Panels
     /// Asset balances panel that lists only the accounts handed to SetAssetBalancesAccounts. It
     /// starts with an empty list, so no rows appear until that call.
     /// </summary>
-    [ControlName("OmnibusAssetBalancesPanel")]
+    [ScreenNameAttribute("OmnibusAssetBalancesPanel")]
     class OmnibusAssetBalancesPanel : global::Positions.AssetBalancesPanel
     {
         /// <summary>
@@ -109,7 +109,7 @@ namespace App.Omnibus.Panels
     /// Assets panel limited to the accounts passed to SetAssetsAccounts. It has no column setup of
     /// its own.
     /// </summary>
-    [ControlName("OmnibusAssetsPanel")]
+    [ScreenNameAttribute("OmnibusAssetsPanel")]
     class OmnibusAssetsPanel : global::App.Panels.AssetsPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
@@ -169,7 +169,7 @@ namespace App.Omnibus.Panels
     /// <summary>
     /// Filled orders panel that shows trades only for the chosen accounts.
     /// </summary>
-    [ControlName("OmnibusFilledOrdersPanel")]
+    [ScreenNameAttribute("OmnibusFilledOrdersPanel")]
     class OmnibusFilledOrdersPanel : global::App.Panels.FilledOrdersPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
@@ -220,7 +220,7 @@ namespace App.Omnibus.Panels
     /// <summary>
     /// Order history panel restricted to the chosen accounts.
     /// </summary>
-    [ControlName("OmnibusOrderBookPanel")]
+    [ScreenNameAttribute("OmnibusOrderBookPanel")]
     class OmnibusOrderBookPanel : global::App.Panels.OrderBookPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
@@ -276,7 +276,7 @@ namespace App.Omnibus.Panels
     /// <summary>
     /// Open orders panel restricted to the chosen accounts.
     /// </summary>
-    [ControlName("OmnibusOrdersPanel")]
+    [ScreenNameAttribute("OmnibusOrdersPanel")]
     class OmnibusOrdersPanel : global::Positions.OrdersPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
@@ -345,7 +345,7 @@ namespace App.Omnibus.Panels
     /// <summary>
     /// Positions panel restricted to the chosen accounts. It passes true to the base constructor.
     /// </summary>
-    [ControlName("OmnibusPositionsPanel")]
+    [ScreenNameAttribute("OmnibusPositionsPanel")]
     class OmnibusPositionsPanel : global::Positions.PositionsPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();

@@ -21,7 +21,7 @@ namespace com.TalnoNor.Trading.controls.screen
     /// </summary>
     [ScreenName("BrokerInfoScreen")]
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
-    public partial class BrokerInfoScreenWPF : Window, ITerminalThemeAware, ITerminalLocalizationAware
+    public partial class BrokerInfoScreenWPF : Window, ITerminalThemeAware, ILocalizable
     {
         /// <summary>
         /// Holds the open dialog so a second ShowScreen call focuses it instead of opening another;

@@ -1,2 +1,0 @@
-// The other names of App.Alerts.IListenerBase.
-global using IQuoteSubscriber = App.Alerts.IListenerBase;
