@@ -1,3 +1,2 @@
-// Names that mean ColumnAlignment2 everywhere in the terminal and are declared nowhere under that name.
+// AccountSelection.ColumnAlignment2 under its name, for the files that do not import its namespace.
 global using ColumnAlignment2 = AccountSelection.ColumnAlignment2;
-global using ColumnFormat = AccountSelection.ColumnAlignment2;

@@ -1,3 +1,2 @@
-// The other names of TradeHistory.DataCache2.
-global using DataCache = TradeHistory.DataCache2;
+// TradeHistory.DataCache2 under its name, for the files that do not import its namespace.
 global using DataCache2 = TradeHistory.DataCache2;

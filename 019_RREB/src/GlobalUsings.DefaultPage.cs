@@ -1,3 +1,2 @@
-// Names that mean DefaultPage everywhere in the terminal and are declared nowhere under that name.
+// Screens.DefaultPage under its name, for the files that do not import its namespace.
 global using DefaultPage = Screens.DefaultPage;
-global using ColumnsManagerMode = Screens.DefaultPage;

@@ -1,3 +1,2 @@
-// The other names of Localization.Localizer.
+// Localization.Localizer under its name, for the files that do not import its namespace.
 global using Localizer = Localization.Localizer;
-global using LanguageManager = Localization.Localizer;

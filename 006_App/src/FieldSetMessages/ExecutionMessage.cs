@@ -52,7 +52,7 @@ namespace FieldSetMessages
         /// <summary>
         /// Returns null when no processor is given instead of failing, so callers must handle null.
         /// </summary>
-        public string ResolveSourceName(MessageProcessor2 proc)
+        public string ResolveSourceName(App.Trading.Gateway.ZaltalixGateway proc)
         {
             if (proc != null)
             {

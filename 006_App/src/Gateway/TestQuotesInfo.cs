@@ -108,7 +108,7 @@ namespace Gateway
             return date;
         }
 
-        internal static SessionInfo Create(LoginSession logon, string login, string password, int timeOut, int reqTimeout, int clientType, bool useSSL, LorbeVik.Connection.ServerConnectionMode mode, ConnectionParameters connectionsParameters)
+        internal static SessionInfo Create(LoginSession logon, string login, string password, int timeOut, int reqTimeout, int clientType, bool useSSL, LorbeVik.Connection.ServerConnectionMode mode, App.Trading.Gateway.ConnectionSettings connectionsParameters)
         {
             string server = string.Empty;
             if (!string.IsNullOrWhiteSpace(connectionsParameters.GetAddress()))

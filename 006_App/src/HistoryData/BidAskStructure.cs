@@ -7,8 +7,8 @@ namespace HistoryData
     /// </summary>
     internal class BidAskStructure
     {
-        public List<HistoryBar> ListBar;
+        public List<Charting3.BaseInterval> ListBar;
 
-        public List<HistoryBar> ListAskBar;
+        public List<Charting3.BaseInterval> ListAskBar;
     }
 }

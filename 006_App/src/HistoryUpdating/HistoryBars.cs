@@ -17,11 +17,11 @@ namespace HistoryUpdating
         /// The bars that start up to the last timestamp (seconds since 1970), at most the last
         /// thousand of them; a timestamp of 1 or less leaves the end open.
         /// </summary>
-        public static List<HistoryBar> UpdateHistoryBarsForLast(List<HistoryBar> bars, int lastTimestamp, int period, HistoryParams historyParams)
+        public static List<Charting3.BaseInterval> UpdateHistoryBarsForLast(List<Charting3.BaseInterval> bars, int lastTimestamp, int period, HistoryParams historyParams)
         {
-            List<HistoryBar> result = new List<HistoryBar>();
+            List<Charting3.BaseInterval> result = new List<Charting3.BaseInterval>();
             long end = lastTimestamp > 1 ? UnixEpochTicks + lastTimestamp * TimeSpan.TicksPerSecond : long.MaxValue;
-            foreach (HistoryBar bar in bars)
+            foreach (Charting3.BaseInterval bar in bars)
             {
                 if (bar.LeftTicks <= end)
                 {

@@ -272,9 +272,9 @@ namespace Reports
         {
 
             var listDecoder = new NestedListDecoder2();
-            var messages = new List<FinalizableMessage>();
+            var messages = new List<App.Alerts.ReportGroupResponseMessage>();
 
-            inputList.Cast<TableReport>().ToList().ForEach(x => messages.AddRange(listDecoder.ConvertFields(x.Fields).Select(y => (FinalizableMessage) y).ToList()));
+            inputList.Cast<TableReport>().ToList().ForEach(x => messages.AddRange(listDecoder.ConvertFields(x.Fields).Select(y => (App.Alerts.ReportGroupResponseMessage) y).ToList()));
 
             return Trading.Orders.QuickTableSet.FromMessages(messages);
         }

@@ -14,21 +14,21 @@ namespace SpreadHistory
         /// Puts the plan's spread on the bars: each bid bar and the ask bar of the same time (the
         /// quote legs) get the bid and ask the plan's item calculates from the two.
         /// </summary>
-        public static void FillInInterfaceArrayUsingQuotesLegs(HistoryParams historyParams, List<HistoryBar> bidBars, List<HistoryBar> askBars, IInstrument instrument)
+        public static void FillInInterfaceArrayUsingQuotesLegs(HistoryParams historyParams, List<Charting3.BaseInterval> bidBars, List<Charting3.BaseInterval> askBars, IInstrument instrument)
         {
             SpreadItem item = historyParams.GetChart().SpreadPlan?.GetItem(instrument.InstrumentDescription);
             if (item == null || bidBars == null || askBars == null)
             {
                 return;
             }
-            Dictionary<long, HistoryBar> asks = new Dictionary<long, HistoryBar>();
-            foreach (HistoryBar askBar in askBars)
+            Dictionary<long, Charting3.BaseInterval> asks = new Dictionary<long, Charting3.BaseInterval>();
+            foreach (Charting3.BaseInterval askBar in askBars)
             {
                 asks[askBar.LeftTicks] = askBar;
             }
-            foreach (HistoryBar bidBar in bidBars)
+            foreach (Charting3.BaseInterval bidBar in bidBars)
             {
-                HistoryBar askBar;
+                Charting3.BaseInterval askBar;
                 if (!asks.TryGetValue(bidBar.LeftTicks, out askBar))
                 {
                     continue;

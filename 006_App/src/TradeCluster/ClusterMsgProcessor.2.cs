@@ -24,7 +24,7 @@ namespace TradeCluster
         /// <summary>
         /// The history reloads already asked for (shared by the history streams).
         /// </summary>
-        internal readonly ReloadHistoryIdCache m_historyIdCache;
+        internal readonly Trading.History.ReloadRequestTracker m_historyIdCache;
 
         private readonly ClusterStreamRegistry m_pMessagesProcessorSelector;
 
@@ -48,7 +48,7 @@ namespace TradeCluster
 
         private ServerConnectionMode _mode;
 
-        private IMessageListener _oExternalMessageListener;
+        private App.Alerts.ConnectionBase _oExternalMessageListener;
 
         private Timer m_tokenTimer;
 

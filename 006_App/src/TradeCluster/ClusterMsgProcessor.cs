@@ -27,7 +27,7 @@ using Strings = Localization.Localizer;
 
 namespace TradeCluster
 {
-	public partial class ClusterMsgProcessor : IVendorObject, IQuoteStream, IVendorStream, IDisposable, IVendorBase, IHistoryProvider
+	public partial class ClusterMsgProcessor : IVendorObject, Connections.IQuoteSession, Connections.ConnectionEndpoint, IDisposable, Connections.TradeSession, Connections.VendorConnection2
 	{
 		static ClusterMsgProcessor()
 		{
@@ -36,7 +36,7 @@ namespace TradeCluster
 
 		internal ClusterMsgProcessor(VendorGateway parent)
 		{
-			this.m_historyIdCache = new ReloadHistoryIdCache();
+			this.m_historyIdCache = new Trading.History.ReloadRequestTracker();
 			this._parent = parent;
 			this._firstConnectionProcessor = this.CreateProcessor("Cluster", ServerConnectionMode.Trade);
 			this.m_pMessagesProcessorSelector = new ClusterStreamRegistry();
@@ -126,7 +126,7 @@ namespace TradeCluster
 			}
 		}
 
-		public ConnectResult Reconnect()
+		public Connections.StatusBase Reconnect()
 		{
 			// Streams are closed with needDisconnect false, so listeners get no OnDisconnect
 			// during a reconnect. The token is then refreshed before the new login uses it.
@@ -148,7 +148,7 @@ namespace TradeCluster
 			return connectResult;
 		}
 
-		public ConnectResult Connect(ConnectParams connectionsParameters)
+		public Connections.StatusBase Connect(Connections.ParamsBase connectionsParameters)
 		{
 			try
 			{
@@ -267,7 +267,7 @@ namespace TradeCluster
 			}
 		}
 
-		private ConnectResult ConnectToServers()
+		private Connections.StatusBase ConnectToServers()
 		{
 			List<SubscriptionEntry> list = this.m_addressAndAuthorizationData?.m_list;
 			string text = this.m_addressAndAuthorizationData?.m_authAndAddresses?.AccessToken;
@@ -492,7 +492,7 @@ namespace TradeCluster
 
 		public event ConnectionHandler OnDisconnect;
 
-		public event MessageSndRcvHandler OnMessageSndRcv;
+		public event Connections.TraceMessageHandler OnMessageSndRcv;
 
 		protected void RaiseMessageSndRcv(MessageKind msgType)
 		{
@@ -502,12 +502,12 @@ namespace TradeCluster
 			}
 		}
 
-		public void RemoveListener(IMessageListener listener)
+		public void RemoveListener(App.Alerts.ConnectionBase listener)
 		{
 			this._oExternalMessageListener = null;
 		}
 
-		public void AddListener(IMessageListener listener)
+		public void AddListener(App.Alerts.ConnectionBase listener)
 		{
 			this._oExternalMessageListener = listener;
 		}
@@ -520,9 +520,9 @@ namespace TradeCluster
 			}
 		}
 
-		public event VendorMessageHandler VendorMessage;
+		public event Connections.ConnectionMessageHandler VendorMessage;
 
-		public void SendMessageToVendor(VendorMessageBase message)
+		public void SendMessageToVendor(Connections.TerminalMessage message)
 		{
 			// The session's property bag, the ping time, the history reload id, the alert requests and the
 			// portfolio statistics, portfolio model and account groups (metadata) requests, the dividends requests, an
@@ -542,7 +542,7 @@ namespace TradeCluster
 		/// Sends a request to the stream of its account or node, or by its type
 		/// (ClusterMsgProcessor.Requests.cs).
 		/// </summary>
-		partial void RouteRequest(VendorMessageBase message);
+		partial void RouteRequest(Connections.TerminalMessage message);
 
 		/// <summary>
 		/// Renews the cluster's access token shortly before it expires (ClusterMsgProcessor.Requests.cs).
@@ -594,11 +594,11 @@ namespace TradeCluster
 		{
 			// Items are grouped by serving stream so each stream gets a single subscription. Items
 			// with no known stream are only logged, and the method still returns true.
-			Dictionary<IQuoteStream, SubscriptionBatch> dictionary = new Dictionary<IQuoteStream, SubscriptionBatch>();
+			Dictionary<Connections.IQuoteSession, SubscriptionBatch> dictionary = new Dictionary<Connections.IQuoteSession, SubscriptionBatch>();
 			for (int i = 0; i < subscribeVendorMessage.Count; i++)
 			{
 				int quoteRouteId = subscribeVendorMessage[i].Instrument.QuoteRouteId;
-				IQuoteStream streamSubscribedForQuoteRouteId = this.GetStreamSubscribedForQuoteRouteId(quoteRouteId);
+				Connections.IQuoteSession streamSubscribedForQuoteRouteId = this.GetStreamSubscribedForQuoteRouteId(quoteRouteId);
 				if (streamSubscribedForQuoteRouteId == null)
 				{
 					Utils.Log(string.Format("Not found quote stream for quote route: {0} Instrument description: {1}", quoteRouteId, subscribeVendorMessage[i].Instrument), new object[0]);
@@ -614,7 +614,7 @@ namespace TradeCluster
 					batch.Items.Add(subscribeVendorMessage[i]);
 				}
 			}
-			foreach (IQuoteStream quoteStream in dictionary.Keys)
+			foreach (Connections.IQuoteSession quoteStream in dictionary.Keys)
 			{
 				ClusterMsgProcessor.QuoteSubscriptionHelper helper = new ClusterMsgProcessor.QuoteSubscriptionHelper();
 				SubscriptionBatch batch2 = dictionary[quoteStream];
@@ -632,12 +632,12 @@ namespace TradeCluster
 			return true;
 		}
 
-		public List<HistoryItem> GetHistory(HistoryParams historyParams)
+		public List<Charting3.BaseInterval> GetHistory(HistoryParams historyParams)
 		{
 			historyParams.SetClusterToken(this.m_addressAndAuthorizationData?.m_authAndAddresses?.AccessToken);
 			using (ZaltalixGateway historyStream = this.CreateHistoryStream())
 			{
-				return historyStream?.GetHistory(historyParams) ?? new List<HistoryItem>();
+				return historyStream?.GetHistory(historyParams) ?? new List<Charting3.BaseInterval>();
 			}
 		}
 
@@ -693,7 +693,7 @@ namespace TradeCluster
 		public OrderResult PlaceOrder(PlaceOrderRequest placeOrderMessage)
 		{
 			Account account = placeOrderMessage.Account;
-			IVendorBase nDestStream;
+			Connections.TradeSession nDestStream;
 			if (account == null)
 			{
 				nDestStream = this._firstConnectionProcessor;
@@ -713,9 +713,9 @@ namespace TradeCluster
 		/// The account of the order to cancel, looked up in the terminal's order stores when the
 		/// request names none (ClusterMsgProcessor.Requests.cs).
 		/// </summary>
-		partial void FindOrderAccount(CancelOrderRequest cancelOrderMessage, ref Account account);
+		partial void FindOrderAccount(App.Messages.GroupedOrderMessage cancelOrderMessage, ref Account account);
 
-		public OrderResult CancelOrder(CancelOrderRequest cancelOrderMessage)
+		public OrderResult CancelOrder(App.Messages.GroupedOrderMessage cancelOrderMessage)
 		{
 			Account account = cancelOrderMessage.Account;
 			// Looks the account up in the live, history and archived stores and then by numeric
@@ -724,7 +724,7 @@ namespace TradeCluster
 			{
 				this.FindOrderAccount(cancelOrderMessage, ref account);
 			}
-			IVendorBase nDestStream;
+			Connections.TradeSession nDestStream;
 			if (account == null)
 			{
 				nDestStream = this._firstConnectionProcessor;
@@ -740,10 +740,10 @@ namespace TradeCluster
 			return nDestStream.CancelOrder(cancelOrderMessage);
 		}
 
-		public OrderResult ClosePosition(ClosePositionRequest closePositionMessage)
+		public OrderResult ClosePosition(App.Messages.OrderDetailsMessage closePositionMessage)
 		{
 			Account account = closePositionMessage.Account;
-			IVendorBase nDestStream;
+			Connections.TradeSession nDestStream;
 			if (account == null)
 			{
 				nDestStream = this._firstConnectionProcessor;
@@ -762,7 +762,7 @@ namespace TradeCluster
 		public OrderResult RollbackPosition(App.Messages.DefaultSideOrderMessage rollbackPositionMessage)
 		{
 			Account account = rollbackPositionMessage.Account;
-			IVendorBase nDestStream;
+			Connections.TradeSession nDestStream;
 			if (account == null)
 			{
 				nDestStream = this._firstConnectionProcessor;
@@ -781,7 +781,7 @@ namespace TradeCluster
 		public OrderResult ReplaceOrder(ReplaceOrderRequest replaceOrderMessage)
 		{
 			Account account = replaceOrderMessage.Account;
-			IVendorBase nDestStream;
+			Connections.TradeSession nDestStream;
 			if (account == null)
 			{
 				nDestStream = this._firstConnectionProcessor;
@@ -816,7 +816,7 @@ namespace TradeCluster
 			this.ProcessMessage(sender, message);
 		}
 
-		private void OnStreamMessageSndRcv(IVendorStream sender, MessageKind messageType)
+		private void OnStreamMessageSndRcv(Connections.ConnectionEndpoint sender, MessageKind messageType)
 		{
 			this.RaiseMessageSndRcv(messageType);
 		}
@@ -832,12 +832,12 @@ namespace TradeCluster
 		/// <summary>
 		/// The loss of any single stream takes down the whole cluster connection.
 		/// </summary>
-		private void OnStreamDisconnect(IVendorStream sender)
+		private void OnStreamDisconnect(Connections.ConnectionEndpoint sender)
 		{
 			this.Disconnect(DisconnectReason.ByNodeDisconnected);
 		}
 
-		private void OnStreamConnect(IVendorStream sender)
+		private void OnStreamConnect(Connections.ConnectionEndpoint sender)
 		{
 		}
 
@@ -848,7 +848,7 @@ namespace TradeCluster
 				case 314:
 					// A history stream opened for one request takes no part in the login's block
 					// transfer: its connect's start marker would leave the listener not ready.
-					if (((IVendorStream)sender).Mode == ServerConnectionMode.History && (((App.Messages2.PropertyMessage)message).name ?? string.Empty).EndsWith("blocktransfer"))
+					if (((Connections.ConnectionEndpoint)sender).Mode == ServerConnectionMode.History && (((App.Messages2.PropertyMessage)message).name ?? string.Empty).EndsWith("blocktransfer"))
 					{
 						return;
 					}
@@ -890,7 +890,7 @@ namespace TradeCluster
 				case 114:
 					// These codes are passed on only from quote-capable streams; the same codes
 					// from a trade-only stream are dropped.
-					if ((((IVendorStream)sender).Mode & ServerConnectionMode.Quote) != ServerConnectionMode.Quote)
+					if ((((Connections.ConnectionEndpoint)sender).Mode & ServerConnectionMode.Quote) != ServerConnectionMode.Quote)
 					{
 						break;
 					}
@@ -916,7 +916,7 @@ namespace TradeCluster
 		/// Returns the first stream holding the route, in dictionary key order; if several streams
 		/// hold it, which one is chosen is not fixed.
 		/// </summary>
-		private IQuoteStream GetStreamSubscribedForQuoteRouteId(int quoteRouteId)
+		private Connections.IQuoteSession GetStreamSubscribedForQuoteRouteId(int quoteRouteId)
 		{
 			lock (this.m_pMessagesProcessorSelector.m_messagesProcessorAndVendorStreamsList)
 			{

@@ -24,7 +24,7 @@ namespace TradingGateway
     /// every Connect. Events and messages from the back end are re-raised to this object's own
     /// subscribers and listeners.
     /// </summary>
-    public partial class VendorGateway : IVendorObject, IQuoteStream, IVendorStream, IDisposable, IVendorBase, IHistoryProvider, IMessageListener, IHistoryCacheHost, Connections.IConnection
+    public partial class VendorGateway : IVendorObject, Connections.IQuoteSession, Connections.ConnectionEndpoint, IDisposable, Connections.TradeSession, Connections.VendorConnection2, App.Alerts.ConnectionBase, Trading.History.IReloadHistoryProvider, Connections.IConnection
     {
         public enum WorkingMode
         {
@@ -35,15 +35,15 @@ namespace TradingGateway
         private const int LazyModeFlag = 2;
         private const int StreamModeFlag = 1;
 
-        private readonly List<IMessageListener> _listeners;
+        private readonly List<App.Alerts.ConnectionBase> _listeners;
         private readonly WorkingMode _workingMode;
-        private IVendorBase _stream;
-        private IQuoteStream _streamProvider;
-        private IHistoryProvider _historyProvider;
+        private Connections.TradeSession _stream;
+        private Connections.IQuoteSession _streamProvider;
+        private Connections.VendorConnection2 _historyProvider;
 
         public VendorGateway(string workingMode)
         {
-            _listeners = new List<IMessageListener>();
+            _listeners = new List<App.Alerts.ConnectionBase>();
             // Any value other than the exact, case-sensitive "TESTER" selects live mode, including
             // null.
             _workingMode = workingMode == "TESTER" ? WorkingMode.Tester : WorkingMode.Live;
@@ -58,7 +58,7 @@ namespace TradingGateway
             (_stream as IDisposable)?.Dispose();
             _unInit();
         }
-        public void InitRules(com.TalnoNor.Trading.cache.Rules ruleSet) { (_stream as IVendorStream)?.InitRules(ruleSet); }
+        public void InitRules(com.TalnoNor.Trading.cache.Rules ruleSet) { (_stream as Connections.ConnectionEndpoint)?.InitRules(ruleSet); }
         public ServerConnectionMode Mode { get; set; }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace TradingGateway
         {
             get { return _workingMode.ToString(); }
         }
-        public void AddListener(IMessageListener listener)
+        public void AddListener(App.Alerts.ConnectionBase listener)
         {
             // Duplicate registrations are ignored, so a listener receives each message once.
             if (!_listeners.Contains(listener))
@@ -76,7 +76,7 @@ namespace TradingGateway
                 _listeners.Add(listener);
             }
         }
-        public void RemoveListener(IMessageListener listener)
+        public void RemoveListener(App.Alerts.ConnectionBase listener)
         {
             if (_listeners.Contains(listener))
             {
@@ -92,26 +92,26 @@ namespace TradingGateway
 
         public string VendorName
         {
-            get { return (_stream as IVendorStream)?.VendorName ?? "Unknown VeldeVo name"; }
+            get { return (_stream as Connections.ConnectionEndpoint)?.VendorName ?? "Unknown VeldeVo name"; }
         }
-        public ConnectResult Reconnect()
+        public Connections.StatusBase Reconnect()
         {
-            return (_stream as IVendorStream).Reconnect();
+            return (_stream as Connections.ConnectionEndpoint).Reconnect();
         }
-        public ConnectResult Connect(ConnectParams parameters)
+        public Connections.StatusBase Connect(Connections.ParamsBase parameters)
         {
             if (_workingMode == WorkingMode.Tester)
             {
-                return (_stream as IVendorStream).Connect(parameters);
+                return (_stream as Connections.ConnectionEndpoint).Connect(parameters);
             }
 
             // Each live connect replaces the back end without detaching handlers from the previous
             // one, so the old processor still holds references to this gateway.
             _ProxyCreate();
-            return (_stream as IVendorStream).Connect(parameters);
+            return (_stream as Connections.ConnectionEndpoint).Connect(parameters);
         }
-        public void Disconnect(DisconnectReason reason) { (_stream as IVendorStream)?.Disconnect(reason); }
-        public void SendMessageToVendor(VendorMessageBase message)
+        public void Disconnect(DisconnectReason reason) { (_stream as Connections.ConnectionEndpoint)?.Disconnect(reason); }
+        public void SendMessageToVendor(Connections.TerminalMessage message)
         {
             switch (_workingMode)
             {
@@ -122,7 +122,7 @@ namespace TradingGateway
                 QueueOrderRequest(message, ref queued);
                 if (!queued)
                 {
-                    (_stream as IVendorStream)?.SendMessageToVendor(message);
+                    (_stream as Connections.ConnectionEndpoint)?.SendMessageToVendor(message);
                 }
 
                 break;
@@ -133,8 +133,8 @@ namespace TradingGateway
             }
         }
 
-        public event VendorMessageHandler VendorMessage;
-        public event MessageSndRcvHandler OnMessageSndRcv;
+        public event Connections.ConnectionMessageHandler VendorMessage;
+        public event Connections.TraceMessageHandler OnMessageSndRcv;
         public event ConnectionHandler OnDisconnect;
         public event ConnectionHandler OnConnect;
 
@@ -154,7 +154,7 @@ namespace TradingGateway
         {
             return _stream?.PlaceOrder(placeOrderMessage);
         }
-        public OrderResult CancelOrder(CancelOrderRequest cancelOrderMessage)
+        public OrderResult CancelOrder(App.Messages.GroupedOrderMessage cancelOrderMessage)
         {
             return _stream?.CancelOrder(cancelOrderMessage);
         }
@@ -162,7 +162,7 @@ namespace TradingGateway
         {
             return _stream?.ReplaceOrder(replaceOrderMessage);
         }
-        public OrderResult ClosePosition(ClosePositionRequest closePositionMessage)
+        public OrderResult ClosePosition(App.Messages.OrderDetailsMessage closePositionMessage)
         {
             return _stream?.ClosePosition(closePositionMessage);
         }
@@ -174,7 +174,7 @@ namespace TradingGateway
         {
             _stream?.GetMargin(requests);
         }
-        public List<HistoryItem> GetHistory(HistoryParams historyParams)
+        public List<Charting3.BaseInterval> GetHistory(HistoryParams historyParams)
         {
             return _historyProvider?.GetHistory(historyParams);
         }
@@ -190,7 +190,7 @@ namespace TradingGateway
         {
             // Listeners are called in registration order. Adding or removing a listener from
             // inside a callback alters the list during enumeration, and that throws.
-            foreach (IMessageListener l in _listeners)
+            foreach (App.Alerts.ConnectionBase l in _listeners)
             {
                 l.newMessage(sender, message);
             }
@@ -214,7 +214,7 @@ namespace TradingGateway
         /// <summary>
         /// Sends a live order request to its order queue, and says so (VendorGateway.Requests.cs).
         /// </summary>
-        partial void QueueOrderRequest(VendorMessageBase message, ref bool queued);
+        partial void QueueOrderRequest(Connections.TerminalMessage message, ref bool queued);
 
         private void _ProxyCreate()
         {
@@ -222,16 +222,16 @@ namespace TradingGateway
             {
                 // The processor receives this gateway; it is also registered as a listener of it
                 // below.
-                IVendorStream stream = new ClusterMsgProcessor(this);
+                Connections.ConnectionEndpoint stream = new ClusterMsgProcessor(this);
 
-                _stream = (IVendorBase)stream;
-                _streamProvider = (IQuoteStream)stream;
-                _historyProvider = (IHistoryProvider)stream;
+                _stream = (Connections.TradeSession)stream;
+                _streamProvider = (Connections.IQuoteSession)stream;
+                _historyProvider = (Connections.VendorConnection2)stream;
                 _RegisterIVendorStream();
             }
         }
 
-        private void _connect_handler(IVendorStream sender)
+        private void _connect_handler(Connections.ConnectionEndpoint sender)
         {
             if (OnConnect != null)
             {
@@ -242,7 +242,7 @@ namespace TradingGateway
                 OnConnect(sender);
             }
         }
-        private void _onMessageSndRcv(IVendorStream sender, MessageKind messageType)
+        private void _onMessageSndRcv(Connections.ConnectionEndpoint sender, MessageKind messageType)
         {
             OnMessageSndRcv?.Invoke(sender, messageType);
         }
@@ -274,11 +274,11 @@ namespace TradingGateway
             _streamProvider = null;
             _historyProvider = null;
         }
-        private void _disconnect_handler(IVendorStream sender)
+        private void _disconnect_handler(Connections.ConnectionEndpoint sender)
         {
             OnDisconnect?.Invoke(sender);
         }
-        private bool _ConnState(IVendorStream stream)
+        private bool _ConnState(Connections.ConnectionEndpoint stream)
         {
             if (stream == null) return false;
 
@@ -297,8 +297,8 @@ namespace TradingGateway
             bool lazy = ((int)processor.Mode & LazyModeFlag) > 0;
             bool stream = ((int)processor.Mode & StreamModeFlag) > 0;
 
-            IVendorBase stream2 = _stream;
-            IQuoteStream quote = _streamProvider;
+            Connections.TradeSession stream2 = _stream;
+            Connections.IQuoteSession quote = _streamProvider;
 
             ZaltalixGateway proc = null;
 
@@ -410,11 +410,11 @@ namespace TradingGateway
 
         internal void SendToVendor(VendorMessageEnvelope msg)
         {
-            (_stream as IVendorStream)?.SendMessageToVendor((VendorMessageBase)msg);
+            (_stream as Connections.ConnectionEndpoint)?.SendMessageToVendor((Connections.TerminalMessage)msg);
         }
 
         #region RELOAD_CACHE
-        public ReloadHistoryIdCache GetReloadHistoryIdCache()
+        public Trading.History.ReloadRequestTracker GetReloadHistoryIdCache()
         {
             // Available only when the back end is a cluster processor; otherwise null.
             return (_stream as ClusterMsgProcessor)?.m_historyIdCache;

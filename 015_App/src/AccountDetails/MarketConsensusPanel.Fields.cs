@@ -42,7 +42,7 @@ namespace AccountDetails
 
         private MarketConsensusAlgorithm selectedInstrument;
         private bool isLongSelected;
-        private Instrument2 lastSelectedInstrument;
+        private Trading.Orders.IInstrument lastSelectedInstrument;
 
         private MarketConsensusMessage pendingMessage;
         private bool hasPendingMessage;

@@ -44,7 +44,7 @@ namespace AccountDetails
     using PanelContextMenu = System.Windows.Forms.ContextMenuStrip;
 
     [ScreenNameAttribute("MarketConsensusPanel")]
-    public partial class MarketConsensusPanel : ChartPanelBase, IAlgorithmSubscriber
+    public partial class MarketConsensusPanel : App.Panels.ApplicationPanelBase, IAlgorithmSubscriber
     {
         public override string PanelHeader => Charting.Localization2.Translate(
             "panel.Algorithm.MarketConsensus");
@@ -318,7 +318,7 @@ namespace AccountDetails
             ShortTable?.ResetRows();
         }
 
-        private void RestoreTableState(GridControl table, Instrument2 lastSelectedInstrument, int lastScrollPosition)
+        private void RestoreTableState(GridControl table, Trading.Orders.IInstrument lastSelectedInstrument, int lastScrollPosition)
         {
             table.SelectRow(null);
             table.SetHoveredRow(null);
@@ -392,8 +392,8 @@ namespace AccountDetails
         /// </summary>
         private void ProcessPendingMessage(MarketConsensusMessage lastMessage)
         {
-            Instrument2 lastLongInstrument = null;
-            Instrument2 lastShortInstrument = null;
+            Trading.Orders.IInstrument lastLongInstrument = null;
+            Trading.Orders.IInstrument lastShortInstrument = null;
             if (isLongSelected)
             {
                 lastLongInstrument = lastSelectedInstrument;
@@ -433,17 +433,17 @@ namespace AccountDetails
             }
         }
 
-        public override Instrument2 getInstrument()
+        public override Trading.Orders.IInstrument getInstrument()
         {
             return GetFirstInstrument(isLongSelected ? LongTable : ShortTable);
         }
 
-        private Instrument2 GetFirstInstrument(GridControl quickTable)
+        private Trading.Orders.IInstrument GetFirstInstrument(GridControl quickTable)
         {
             return (quickTable.SelectedGridRows.FirstOrDefault()?.Item as MarketConsensusTableItem)?.Entry.Instrument;
         }
 
-        private void SelectInstrument(GridControl quickTable, Instrument2 instrument)
+        private void SelectInstrument(GridControl quickTable, Trading.Orders.IInstrument instrument)
         {
             // Rows match on tradable id and route id, not object identity, because each message
             // builds new table items. If no row matches, null is passed to SelectRow.

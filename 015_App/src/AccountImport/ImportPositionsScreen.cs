@@ -39,8 +39,8 @@ namespace AccountImport
         private void InitOrderBuilder()
         {
             orderBuilder = new OrderBuilder(global::Charting.UserSession.Current);
-            orderBuilder.GroupConfirmHandler += new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder);
-            orderBuilder.GroupOrderHandler += new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog);
+            orderBuilder.GroupConfirmHandler += new Func<List<OrderTypes.GroupOperation>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder);
+            orderBuilder.GroupOrderHandler += new Func<List<OrderTypes.GroupOperation>, OrderTypes.GroupOperation, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog);
         }
         public ImportPositionsScreen()
         {
@@ -537,8 +537,8 @@ namespace AccountImport
         {
             if (orderBuilder != null)
             {
-                orderBuilder.GroupConfirmHandler -= new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder);
-                orderBuilder.GroupOrderHandler -= new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog);
+                orderBuilder.GroupConfirmHandler -= new Func<List<OrderTypes.GroupOperation>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder);
+                orderBuilder.GroupOrderHandler -= new Func<List<OrderTypes.GroupOperation>, OrderTypes.GroupOperation, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog);
             }
         }
     }

@@ -149,7 +149,7 @@ namespace AccountLookup
             setDropDownStyle();
         }
 
-        private void Instance_AccountAdded(DataCache sender, com.TalnoNor.Trading.cache.Account acc)
+        private void Instance_AccountAdded(TradeHistory.DataCache2 sender, com.TalnoNor.Trading.cache.Account acc)
         {
             setDropDownStyle();
         }

@@ -323,7 +323,7 @@ namespace AccountLookup
             };
             return item;
         }
-        public class AccountLookupForm : PopupFormBase, ILocalizable
+        public class AccountLookupForm : AdvancedControls.AdvancedPopupForm, ILocalizable
         {
             private const int LookupDialogHiddenFlag = 4;
 
@@ -1175,7 +1175,7 @@ namespace AccountLookup
                 // Loading runs as a queued background job, so callers return before the tree is
                 // filled. RunSelectionDialog and ShowForm therefore show the form first, and the
                 // nodes appear once LoadData has run.
-                Utils.QueueJob(new BackgroundJob(LoadData, new object[] { data, selectedObjects }));
+                Utils.QueueJob(new Charting.WorkItem(LoadData, new object[] { data, selectedObjects }));
             }
             public static List<T> RunSelectionDialog(List<T> allAccounts, Form parentForm, bool allowMultiSelect, bool mamMode = false)
             {

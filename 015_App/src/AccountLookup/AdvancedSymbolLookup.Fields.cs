@@ -32,7 +32,7 @@ namespace AccountLookup
         private string instanceGuid;
         private Image instrumentIcon;
         private Image instrumentIconAlt;
-        private ChartPane instrumentSubscriptions;
+        private TradeHistory.SubscriptionFlags instrumentSubscriptions;
         private bool isDisposed;
         private bool isDropDownHovered;
         private bool isFocused;

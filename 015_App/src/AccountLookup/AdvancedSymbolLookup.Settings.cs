@@ -18,11 +18,11 @@ namespace AccountLookup
         public event InstrumentsChangedHandler InstrumentsChanged;
 
         /// <summary>The instruments picked in list mode (the lookup shows their count and names).</summary>
-        public void SetInstruments(List<TradableInstrument> instruments)
+        public void SetInstruments(List<Trading.Orders.IInstrument> instruments)
         {
             if (DataProvider == null)
                 return;
-            DataProvider.SelectedInstruments = instruments != null ? new List<TradableInstrument>(instruments) : new List<TradableInstrument>();
+            DataProvider.SelectedInstruments = instruments != null ? new List<Trading.Orders.IInstrument>(instruments) : new List<Trading.Orders.IInstrument>();
             Invalidate();
         }
     }

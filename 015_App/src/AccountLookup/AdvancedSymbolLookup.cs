@@ -136,7 +136,7 @@ namespace AccountLookup
         /// Gets or sets the current selected symbol.
         /// </summary>
         /// <value>The current symbol.</value>
-        public TradableInstrument SelectedInstrument
+        public Trading.Orders.IInstrument SelectedInstrument
         {
             get
             {
@@ -168,7 +168,7 @@ namespace AccountLookup
                     }
 
                     IsValid = true;
-                    TradableInstrument instrument = SelectedInstrument;
+                    Trading.Orders.IInstrument instrument = SelectedInstrument;
                     if (instrument != null)
                     {
                         textBox.Text = GetDisplayText(instrument);
@@ -190,9 +190,9 @@ namespace AccountLookup
             }
         }
 
-        public List<TradableInstrument> Instruments
+        public List<Trading.Orders.IInstrument> Instruments
         {
-            get { return DataProvider?.SelectedInstruments ?? new List<TradableInstrument>(); }
+            get { return DataProvider?.SelectedInstruments ?? new List<Trading.Orders.IInstrument>(); }
         }
 
         public override string Text
@@ -336,7 +336,7 @@ namespace AccountLookup
         /// <summary>
         /// Initializes a new instance of the <see cref="AdvancedSymbolLookup" /> class.
         /// </summary>
-        public AdvancedSymbolLookup(InstrumentDataProvider lookupDataProvider, ApplicationHost dataCache = null, ChartPane subscriptions = ChartPane.OnlyFixed, ChartSymbol accountProvider = null)
+        public AdvancedSymbolLookup(InstrumentDataProvider lookupDataProvider, ApplicationHost dataCache = null, TradeHistory.SubscriptionFlags subscriptions = TradeHistory.SubscriptionFlags.OnlyFixed, ChartSymbol accountProvider = null)
         {
             isValid = true;               // symbol is in lookup list.
             toolStripGroupIndex = -1;
@@ -411,7 +411,7 @@ namespace AccountLookup
             Localize();
         }
 
-        public AdvancedSymbolLookup(ApplicationHost dataCache = null, ChartPane subscriptions = ChartPane.OnlyFixed, ChartSymbol accountProvider = null) :
+        public AdvancedSymbolLookup(ApplicationHost dataCache = null, TradeHistory.SubscriptionFlags subscriptions = TradeHistory.SubscriptionFlags.OnlyFixed, ChartSymbol accountProvider = null) :
             this(new InstrumentDataProvider(), dataCache, subscriptions, accountProvider)
         {
 
@@ -514,7 +514,7 @@ namespace AccountLookup
             textBox.Visible = visible;
         }
 
-        private string GetDisplayText(TradableInstrument instrument)
+        private string GetDisplayText(Trading.Orders.IInstrument instrument)
         {
             // In option master mode the forward base instrument's name is shown instead of the
             // option's. A null instrument gives an empty string.
@@ -534,7 +534,7 @@ namespace AccountLookup
             return;
         }
 
-        public void ResetLookup(TradableInstrument lastSymbol = null, bool selectAll = false)
+        public void ResetLookup(Trading.Orders.IInstrument lastSymbol = null, bool selectAll = false)
         {
             if (DataProvider != null)
                 DataProvider.ResetAsync(lastSymbol);
@@ -681,7 +681,7 @@ namespace AccountLookup
             EnterKeyPressed?.Invoke(this);
         }
 
-        public async Task SelectInstrumentInternalAsync(TradableInstrument instrument, bool skipSearchByName = false)
+        public async Task SelectInstrumentInternalAsync(Trading.Orders.IInstrument instrument, bool skipSearchByName = false)
         {
             textBox.Enabled = true;
 
@@ -718,7 +718,7 @@ namespace AccountLookup
             }
         }
 
-        public async Task LoadInstrumentsAsync(List<TradableInstrument> list)
+        public async Task LoadInstrumentsAsync(List<Trading.Orders.IInstrument> list)
         {
             Action updateEnabled = () =>
             {
@@ -743,7 +743,7 @@ namespace AccountLookup
                 updateEnabled();
             }
 
-            var newList = new List<TradableInstrument>();
+            var newList = new List<Trading.Orders.IInstrument>();
             for (int i = 0; i < list.Count; i++)
             {
                 // Instruments are looked up one by one and in order, so the new list keeps the
@@ -1337,7 +1337,7 @@ namespace AccountLookup
                 return;
             }
 
-            TradableInstrument value = DataProvider.LookupInstruments[i];
+            Trading.Orders.IInstrument value = DataProvider.LookupInstruments[i];
             // Fake (placeholder) entries are skipped by stepping further in the same direction. If an edge
             // is reached first, the selection stays where it was.
             if (value.OptionType == OptionTypeEnum.Fake)
@@ -1551,7 +1551,7 @@ namespace AccountLookup
         /// <returns>Item text.</returns>
         public virtual string GetItemText(object item, bool lower)
         {
-            return item != null ? GetDisplayText(item as TradableInstrument) : string.Empty;
+            return item != null ? GetDisplayText(item as Trading.Orders.IInstrument) : string.Empty;
         }
 
         /// <summary>
@@ -1560,7 +1560,7 @@ namespace AccountLookup
         /// <param name="selection">The selection.</param>
         public void SelectInstrument(object selection)
         {
-            var instrument = selection as TradableInstrument;
+            var instrument = selection as Trading.Orders.IInstrument;
             if (instrument != null)
             {
                 Text = GetDisplayText(instrument);
@@ -1683,7 +1683,7 @@ namespace AccountLookup
         /// Gets or sets the tooltip direction.
         /// </summary>
         /// <value>The tooltip direction.</value>
-        public TooltipDirection2 TooltipDirection
+        public AdvancedControls.TooltipPlacement TooltipDirection
         {
             get { return tooltipDirection; }
             set { tooltipDirection = value; }

@@ -29,7 +29,7 @@ namespace AccountLookup
 {
 	using InstrumentCache = App.DataSource.InstrumentCache;
 	[ScreenName("AdvancedSymbolLookupDropDownForm")]
-	public partial class AdvancedSymbolLookupDropDownForm : PopupFormBase, ISmartThemeFormable, ISmartDropDownForm
+	public partial class AdvancedSymbolLookupDropDownForm : AdvancedControls.AdvancedPopupForm, ISmartThemeFormable, ISmartDropDownForm
 	{
 		public static AdvancedSymbolLookupDropDownForm Instance
 		{
@@ -218,31 +218,31 @@ namespace AccountLookup
 			string quickTreeNodeName = ev.Node.Name;
 			if (quickTreeNodeName == "LazyLoadOptionOnExpand" && !ev.Node.IsBusy)
 			{
-				this.LazyLoadOptionOnExpand(ev.Node, ev.Node.Tag as TradeInstrument);
+				this.LazyLoadOptionOnExpand(ev.Node, ev.Node.Tag as Trading.Orders.IInstrument);
 				return;
 			}
 			if (quickTreeNodeName == "LazyLoadStrikeOnExpand" && !ev.Node.IsBusy)
 			{
 				// The placeholder child of a strike-level node carries the forward instrument. It
 				// is read before Nodes.Clear, which removes it.
-				TradeInstrument forwardInstrument = ((ev.Node.Childs.Count > 0) ? (ev.Node.Childs[0].Tag as TradeInstrument) : null);
+				Trading.Orders.IInstrument forwardInstrument = ((ev.Node.Childs.Count > 0) ? (ev.Node.Childs[0].Tag as Trading.Orders.IInstrument) : null);
 				ev.Node.Childs.Clear();
 				if (forwardInstrument != null)
 				{
 					this.LazyLoadStrikeOnExpand(ev.Node, forwardInstrument);
 				}
 			}
-			TradeInstrument savedInstrument = null;
+			Trading.Orders.IInstrument savedInstrument = null;
 			InstrumentTreeNode quickTreeNode = ev.Node.Tag as InstrumentTreeNode;
 			if (quickTreeNode != null)
 			{
-				savedInstrument = quickTreeNode.Tag as TradeInstrument;
+				savedInstrument = quickTreeNode.Tag as Trading.Orders.IInstrument;
 			}
 			if (quickTreeNodeName == "LazyLoadExpDateOnExpand")
 			{
 				// For an expiry-level node, the instrument comes from its first grandchild, two
 				// levels down, because the node's own Tag is not the instrument.
-				savedInstrument = ((ev.Node.Childs.Count > 0 && ev.Node.Childs[0].Childs.Count > 0) ? (ev.Node.Childs[0].Childs[0].Tag as TradeInstrument) : null);
+				savedInstrument = ((ev.Node.Childs.Count > 0 && ev.Node.Childs[0].Childs.Count > 0) ? (ev.Node.Childs[0].Childs[0].Tag as Trading.Orders.IInstrument) : null);
 			}
 			// Options load contracts first and expiries second. Futures load only when the node's
 			// marker names the matching step, so an ordinary future node does not trigger a load.
@@ -277,7 +277,7 @@ namespace AccountLookup
 		/// Replaces the children of the node with expiry groups and strike leaves fetched off the
 		/// UI thread. In option-master mode, or without a provider, it does nothing.
 		/// </summary>
-		private async Task LazyLoadOptionsOnExpand(InstrumentTreeNode quickTreeNode, TradeInstrument instrument)
+		private async Task LazyLoadOptionsOnExpand(InstrumentTreeNode quickTreeNode, Trading.Orders.IInstrument instrument)
 		{
 			if (this.ActiveLookup != null && this.ActiveLookup.IsOptionMasterMode)
 			{
@@ -299,8 +299,8 @@ namespace AccountLookup
 			}
 			// For an option, expiries are requested for its forward base instrument; for anything
 			// else, for the instrument itself.
-			TradeInstrument baseInstr = (instrument.InstrType == InstrumentTypeEnum.OPTIONS) ? instrument.ForwardBaseInstrument : instrument;
-			List<TradeInstrument> expirations = await Task<List<TradeInstrument>>.Factory.StartNew(() => this.provider.GetExpirations(new InstrumentRequest(baseInstr, instrument.TradingExchange)));
+			Trading.Orders.IInstrument baseInstr = (instrument.InstrType == InstrumentTypeEnum.OPTIONS) ? instrument.ForwardBaseInstrument : instrument;
+			List<Trading.Orders.IInstrument> expirations = await Task<List<Trading.Orders.IInstrument>>.Factory.StartNew(() => this.provider.GetExpirations(new InstrumentRequest(baseInstr, instrument.TradingExchange)));
 			// A null result leaves the loading indicator on and the marker in Name, so a later
 			// expand can retry.
 			if (expirations == null)
@@ -308,7 +308,7 @@ namespace AccountLookup
 				return;
 			}
 			quickTreeNode.Childs.Clear();
-			foreach (TradeInstrument instr in expirations)
+			foreach (Trading.Orders.IInstrument instr in expirations)
 			{
 				// Expiries from different series on the same date get distinct labels. Example:
 				// series "W1" on 03/15 gives "W1 (3/15/2024)" in short-date form; without a series
@@ -353,19 +353,19 @@ namespace AccountLookup
 		/// Expands an option root shown in option-master mode. It fetches the real option by the
 		/// placeholder's id and route and builds a future/expiry/strike hierarchy beneath it.
 		/// </summary>
-		private async Task LazyLoadOptionOnExpand(InstrumentTreeNode quickTreeNode, TradeInstrument fakeInstr)
+		private async Task LazyLoadOptionOnExpand(InstrumentTreeNode quickTreeNode, Trading.Orders.IInstrument fakeInstr)
 		{
 			MainForm.Instance.BeginInvoke(new Action(() => this.IsLoading = true));
-			List<TradeInstrument> strikes = await Task.Run<List<TradeInstrument>>(() =>
+			List<Trading.Orders.IInstrument> strikes = await Task.Run<List<Trading.Orders.IInstrument>>(() =>
 			{
-				TradeInstrument optionInstrument = this.provider.DataStore.GetOptionInstrument(fakeInstr.InstrumentId, fakeInstr.RouteId);
+				Trading.Orders.IInstrument optionInstrument = this.provider.DataStore.GetOptionInstrument(fakeInstr.InstrumentId, fakeInstr.RouteId);
 				if (optionInstrument == null)
 				{
 					// An unknown option yields an empty list, so the else branch below removes the
 					// node and any parents that become empty.
-					return new List<TradeInstrument>();
+					return new List<Trading.Orders.IInstrument>();
 				}
-				List<TradeInstrument> result = this.provider.DataStore.GetStrikes(optionInstrument.InstrumentId, optionInstrument.RouteId, null);
+				List<Trading.Orders.IInstrument> result = this.provider.DataStore.GetStrikes(optionInstrument.InstrumentId, optionInstrument.RouteId, null);
 				result.Sort(new InstrumentComparer());
 				return result;
 			});
@@ -376,7 +376,7 @@ namespace AccountLookup
 			this.mergedDicFilterCounts[InstrumentTypeEnum.OPTIONS] -= 1;
 			if (strikes.Count != 0)
 			{
-				foreach (TradeInstrument instr in strikes)
+				foreach (Trading.Orders.IInstrument instr in strikes)
 				{
 					InstrumentTreeNode parentNode = quickTreeNode;
 					// Strikes on a futures underlying get an extra level per future contract.
@@ -446,7 +446,7 @@ namespace AccountLookup
 		/// Runs on a worker thread: lists option instruments for the placeholder under the current
 		/// name filter and appends them as children of the node.
 		/// </summary>
-		private void LazyLoadStrikeOnExpand(InstrumentTreeNode quickTreeNode, TradeInstrument fakeInstr)
+		private void LazyLoadStrikeOnExpand(InstrumentTreeNode quickTreeNode, Trading.Orders.IInstrument fakeInstr)
 		{
 			ThreadPool2.QueueUserWorkItem(new WaitCallback(delegate(object empty)
 			{
@@ -457,7 +457,7 @@ namespace AccountLookup
 				{
 					return;
 				}
-				foreach (TradeInstrument instrument in this.provider.FindOptionInstruments(fakeInstr, this.currentFilter))
+				foreach (Trading.Orders.IInstrument instrument in this.provider.FindOptionInstruments(fakeInstr, this.currentFilter))
 				{
 					InstrumentTreeNode instrumentNode = new InstrumentTreeNode(instrument.DisplayName, instrument.Description, instrument.TradingExchange)
 					{
@@ -478,7 +478,7 @@ namespace AccountLookup
 		/// Replaces the children of the node with contract nodes fetched off the UI thread. For
 		/// option roots it also adds a one-level expiry and instrument chain under each contract.
 		/// </summary>
-		private async Task LazyLoadForwardOnExpand(InstrumentTreeNode quickTreeNode, TradeInstrument instrument)
+		private async Task LazyLoadForwardOnExpand(InstrumentTreeNode quickTreeNode, Trading.Orders.IInstrument instrument)
 		{
 			if (this.ActiveLookup != null && this.ActiveLookup.IsOptionMasterMode)
 			{
@@ -492,21 +492,21 @@ namespace AccountLookup
 			MainForm.Instance.BeginInvoke(new Action(() => this.IsLoading = true));
 			this.quickTree.InvalidateLayout();
 			this.quickTree.RequestRedraw();
-			List<TradeInstrument> contracts = await Task<List<TradeInstrument>>.Factory.StartNew(() => this.provider.GetContracts(new InstrumentRequest(instrument, instrument.TradingExchange)));
+			List<Trading.Orders.IInstrument> contracts = await Task<List<Trading.Orders.IInstrument>>.Factory.StartNew(() => this.provider.GetContracts(new InstrumentRequest(instrument, instrument.TradingExchange)));
 			if (contracts == null)
 			{
 				return;
 			}
 			Image optionsImage = App.Rendering.InstrumentImageCache.GetInstrumentTypeImage(InstrumentTypeEnum.OPTIONS, false, App.Runtime.ScaleMode.UI);
-			foreach (TradeInstrument instr in contracts)
+			foreach (Trading.Orders.IInstrument instr in contracts)
 			{
 				string displayName = instr.DisplayName;
 				InstrumentTreeNode contractNode = quickTreeNode.Childs.Find((InstrumentTreeNode a) => a.Title == instr.DisplayName);
-				TradeInstrument savedInstrument = null;
+				Trading.Orders.IInstrument savedInstrument = null;
 				InstrumentTreeNode tagNode = quickTreeNode.Tag as InstrumentTreeNode;
 				if (tagNode != null)
 				{
-					savedInstrument = tagNode.Tag as TradeInstrument;
+					savedInstrument = tagNode.Tag as Trading.Orders.IInstrument;
 				}
 				// Option contracts skip the name filter (except in instrument-list-only mode),
 				// because the typed text usually matches the underlying, not the contract name.
@@ -940,7 +940,7 @@ namespace AccountLookup
 		/// allowed, dicFiltersCounts holds what passes the filters. Key Null holds the totals.
 		/// Painting is suspended until the finally block.
 		/// </summary>
-		protected virtual void Populate(InstrumentQuickTree quickTree, List<TradeInstrument> populateList, string currentNameFilter, Func<string, TradeInstrument, bool> customFilter, List<string> currentExchangesFilter, List<InstrumentTypeEnum> currentTypeFilter, List<TradeInstrument> lastSelectedInstruments, HashSet<InstrumentTypeEnum> instrTypesToIgnore = null, bool isInstrumentsDefaultsMode = false, HashSet<InstrumentTypeEnum> existingInstumentTypes = null, UpdateUiCallback UpdateUICallback = null, bool showInstrumentsCount = true, List<string> AllExchanges = null, SelectionMode selectionMode = SelectionMode.SelectionMulty, bool showCheckBoxes = false)
+		protected virtual void Populate(InstrumentQuickTree quickTree, List<Trading.Orders.IInstrument> populateList, string currentNameFilter, Func<string, Trading.Orders.IInstrument, bool> customFilter, List<string> currentExchangesFilter, List<InstrumentTypeEnum> currentTypeFilter, List<Trading.Orders.IInstrument> lastSelectedInstruments, HashSet<InstrumentTypeEnum> instrTypesToIgnore = null, bool isInstrumentsDefaultsMode = false, HashSet<InstrumentTypeEnum> existingInstumentTypes = null, UpdateUiCallback UpdateUICallback = null, bool showInstrumentsCount = true, List<string> AllExchanges = null, SelectionMode selectionMode = SelectionMode.SelectionMulty, bool showCheckBoxes = false)
 		{
 			Charting.AppContext.Instance.InstrumentTreeChanged();
 			Dictionary<InstrumentTypeEnum, int> dicCounts = new Dictionary<InstrumentTypeEnum, int>();
@@ -967,7 +967,7 @@ namespace AccountLookup
 					exchangeExist.Add("All Exchanges");
 					if (populateList == null)
 					{
-						populateList = new List<TradeInstrument>();
+						populateList = new List<Trading.Orders.IInstrument>();
 					}
 				}
 				if (populateList != null)
@@ -978,7 +978,7 @@ namespace AccountLookup
 					Image imageFramened = App.Rendering.InstrumentImageCache.GetInstrumentTypeImage(InstrumentTypeEnum.OPTIONS, false, App.Runtime.ScaleMode.UI);
 					for (int i = 0; i < populateList.Count; i++)
 					{
-						TradeInstrument tempInstrument = populateList[i];
+						Trading.Orders.IInstrument tempInstrument = populateList[i];
 						// An instrument is skipped when its type is ignored, or when the lookup is
 						// in instrument-list-only mode and the instrument is not an option.
 						if (instrTypesToIgnore == null || !instrTypesToIgnore.Contains(tempInstrument.InstrType))
@@ -1058,7 +1058,7 @@ namespace AccountLookup
 														string optionBaseDescription;
 														string optTradeExchange = string.Empty;
 														int? baseCountryId = null;
-														TradeInstrument instr = populateList[i];
+														Trading.Orders.IInstrument instr = populateList[i];
 														instrDescription = ((instr.ForwardBaseInstrument != null) ? instr.ForwardBaseInstrument.Description : instr.Description);
 														if (instr.isOptionSymbol())
 														{
@@ -1381,7 +1381,7 @@ namespace AccountLookup
 											{
 												quickTree.RootNodes.Add(item);
 											}
-											if (typeNode.auxiliaryItemImage == null && item.Tag is TradeInstrument)
+											if (typeNode.auxiliaryItemImage == null && item.Tag is Trading.Orders.IInstrument)
 											{
 												typeNode.auxiliaryItemImage = instrFramenedImage;
 											}
@@ -1436,9 +1436,9 @@ namespace AccountLookup
 					foreach (InstrumentTreeNode node in oldchoiseNodesInListNow)
 					{
 						InstrumentTreeNode nodeCopy = node;
-						if (node.Tag is TradeInstrument)
+						if (node.Tag is Trading.Orders.IInstrument)
 						{
-							TradeInstrument instr2 = node.Tag as TradeInstrument;
+							Trading.Orders.IInstrument instr2 = node.Tag as Trading.Orders.IInstrument;
 							bool noActiveLookup = this.ActiveLookup == null;
 							if (instr2.InstrType == InstrumentTypeEnum.OPTIONS && noActiveLookup)
 							{
@@ -1521,10 +1521,10 @@ namespace AccountLookup
 		/// Static entry point used by other screens. It matches names and descriptions against an
 		/// OR search pattern and builds the tree through the shared instance.
 		/// </summary>
-		public static void Populate(InstrumentQuickTree quickTree, List<TradeInstrument> populateList, string currentNameFilter, List<string> currentExchangeFilter, List<InstrumentTypeEnum> currentTypeFilter, List<TradeInstrument> lastSelectedInstruments, HashSet<InstrumentTypeEnum> instrTypesToIgnore = null, bool isInstrumentsDefaultsMode = false, HashSet<InstrumentTypeEnum> existingInstumentTypes = null, UpdateUiCallback UpdateUICallback = null)
+		public static void Populate(InstrumentQuickTree quickTree, List<Trading.Orders.IInstrument> populateList, string currentNameFilter, List<string> currentExchangeFilter, List<InstrumentTypeEnum> currentTypeFilter, List<Trading.Orders.IInstrument> lastSelectedInstruments, HashSet<InstrumentTypeEnum> instrTypesToIgnore = null, bool isInstrumentsDefaultsMode = false, HashSet<InstrumentTypeEnum> existingInstumentTypes = null, UpdateUiCallback UpdateUICallback = null)
 		{
 			TextSearch.Filters.SearchConstraints orSearch = new TextSearch.Filters.SearchConstraints(currentNameFilter);
-			Func<string, TradeInstrument, bool> customFilter = (string symbol, TradeInstrument instrument) => orSearch.Matches(symbol) || orSearch.Matches(instrument.Description);
+			Func<string, Trading.Orders.IInstrument, bool> customFilter = (string symbol, Trading.Orders.IInstrument instrument) => orSearch.Matches(symbol) || orSearch.Matches(instrument.Description);
 			AdvancedSymbolLookupDropDownForm.Instance.Populate(quickTree, populateList, currentNameFilter, customFilter, currentExchangeFilter, currentTypeFilter, lastSelectedInstruments, instrTypesToIgnore, isInstrumentsDefaultsMode, existingInstumentTypes, UpdateUICallback, false, null, SelectionMode.SelectionMulty, false);
 		}
 
@@ -1536,8 +1536,8 @@ namespace AccountLookup
 		private async Task PopulateSymbolSearch(List<string> exchanges = null, List<InstrumentTypeEnum> instrumentTypes = null)
 		{
 			string filter = this.currentFilter;
-			List<TradeInstrument> populateList;
-			List<TradeInstrument> filteredList;
+			List<Trading.Orders.IInstrument> populateList;
+			List<Trading.Orders.IInstrument> filteredList;
 			if (string.IsNullOrEmpty(filter))
 			{
 				populateList = (filteredList = this.provider.AllInstruments);
@@ -1558,19 +1558,19 @@ namespace AccountLookup
 				{
 					return;
 				}
-				filteredList = lookupResult.Instruments ?? new List<TradeInstrument>();
-				populateList = new List<TradeInstrument>(this.provider.AllInstruments);
+				filteredList = lookupResult.Instruments ?? new List<Trading.Orders.IInstrument>();
+				populateList = new List<Trading.Orders.IInstrument>(this.provider.AllInstruments);
 				// ToDictionary throws on duplicate descriptions, so the full list must hold each
 				// description once.
-				Dictionary<InstrumentDescription, TradeInstrument> fullListDictionary = populateList.ToDictionary((TradeInstrument y) => y.InstrumentDescription);
-				filteredList = filteredList.Select(delegate(TradeInstrument x)
+				Dictionary<InstrumentDescription, Trading.Orders.IInstrument> fullListDictionary = populateList.ToDictionary((Trading.Orders.IInstrument y) => y.InstrumentDescription);
+				filteredList = filteredList.Select(delegate(Trading.Orders.IInstrument x)
 				{
-					TradeInstrument fullInstrument;
+					Trading.Orders.IInstrument fullInstrument;
 					return fullListDictionary.TryGetValue(x.InstrumentDescription, out fullInstrument) ? fullInstrument : x;
-				}).ToList<TradeInstrument>();
-				populateList.AddRange(filteredList.Where((TradeInstrument x) => !fullListDictionary.ContainsKey(x.InstrumentDescription)));
+				}).ToList<Trading.Orders.IInstrument>();
+				populateList.AddRange(filteredList.Where((Trading.Orders.IInstrument x) => !fullListDictionary.ContainsKey(x.InstrumentDescription)));
 			}
-			Func<string, TradeInstrument, bool> customFilter = (string symbol, TradeInstrument instrument) => filteredList.Contains(instrument);
+			Func<string, Trading.Orders.IInstrument, bool> customFilter = (string symbol, Trading.Orders.IInstrument instrument) => filteredList.Contains(instrument);
 			if (populateList != null)
 			{
 				populateList.Sort(new InstrumentComparer(filter));
@@ -1817,7 +1817,7 @@ namespace AccountLookup
 						// In single-selection mode OK is enabled only for a node that carries an
 						// instrument. The exception is the futures-root mode, where a root node
 						// stands for all of its contracts.
-						this.okButton.SetEnabilityByIsAllowed(selectedNode != null && (selectedNode.Tag is TradeInstrument || this.selectionMode == SelectionMode.SelectionFromFutRootToAllContracts), string.Empty);
+						this.okButton.SetEnabilityByIsAllowed(selectedNode != null && (selectedNode.Tag is Trading.Orders.IInstrument || this.selectionMode == SelectionMode.SelectionFromFutRootToAllContracts), string.Empty);
 						this.okButton.Text = okBtnText;
 					}));
 				}
@@ -1927,7 +1927,7 @@ namespace AccountLookup
 			}
 			if (this.showCheckBoxes)
 			{
-				Utils.RunInBackground(new BackgroundJob(new WaitCallback(delegate(object obj)
+				Utils.RunInBackground(new Charting.WorkItem(new WaitCallback(delegate(object obj)
 				{
 					bool isChecked = this.selectAllCheckBox.Checked;
 					foreach (InstrumentTreeNode rootNode in this.quickTree.RootNodes)
@@ -1937,7 +1937,7 @@ namespace AccountLookup
 				}), null));
 				return;
 			}
-			Utils.RunInBackground(new BackgroundJob(new WaitCallback(delegate(object obj)
+			Utils.RunInBackground(new Charting.WorkItem(new WaitCallback(delegate(object obj)
 			{
 				if (this.selectAllCheckBox.Checked)
 				{
@@ -1965,7 +1965,7 @@ namespace AccountLookup
 			}
 			if (this.ActiveLookup != null)
 			{
-				this.ActiveLookup.SelectInstrumentInternalAsync(ev.Node.Tag as TradeInstrument, true);
+				this.ActiveLookup.SelectInstrumentInternalAsync(ev.Node.Tag as Trading.Orders.IInstrument, true);
 			}
 			this.HideForm(null);
 		}
@@ -1985,7 +1985,7 @@ namespace AccountLookup
 					this.okButton_Click(this.okButton, EventArgs.Empty);
 					return;
 				}
-				List<TradeInstrument> selectedInstruments = this.SelectedInstruments();
+				List<Trading.Orders.IInstrument> selectedInstruments = this.SelectedInstruments();
 				if (selectedInstruments != null && selectedInstruments.Count > 0)
 				{
 					if (this.ActiveLookup != null)
@@ -2084,17 +2084,17 @@ namespace AccountLookup
 			this.panelButtons.Separator.TopColor = colors.Window_SeparatorConfirmTopColor;
 			this.panelButtons.Separator.BottomColor = colors.Window_SeparatorConfirmBottomColor;
 			this.InfoLabel.LinkColor = colors.LinkColor;
-			ButtonStyle2 selectButtonClrs = ButtonStyle2.GenerateDefaultColors(AdvancedButtonStyle.Standard);
+			AdvancedControls.ButtonStyleMap selectButtonClrs = AdvancedControls.ButtonStyleMap.GenerateDefaultColors(AdvancedButtonStyle.Standard);
 			Bitmap collapseAllBmpNormal = theme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_default.png", false);
 			Bitmap collapseAllBmpMouseOver = theme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_hover.png", false);
 			selectButtonClrs.SetImages(collapseAllBmpNormal, collapseAllBmpMouseOver, collapseAllBmpMouseOver, null);
 			this.collapceAllButton.ApplyStyles(selectButtonClrs);
-			ButtonStyle2 selectButtonClrs2 = ButtonStyle2.GenerateDefaultColors(AdvancedButtonStyle.Standard);
+			AdvancedControls.ButtonStyleMap selectButtonClrs2 = AdvancedControls.ButtonStyleMap.GenerateDefaultColors(AdvancedButtonStyle.Standard);
 			Bitmap expandExchangesBmpNormal = theme.GetBitmap("components.advanced_symbol_lookup.icon_expand_exchanges_default.png", false);
 			Bitmap expandExchangesBmpMouseOver = theme.GetBitmap("components.advanced_symbol_lookup.icon_expand_exchanges_hover.png", false);
 			selectButtonClrs2.SetImages(expandExchangesBmpNormal, expandExchangesBmpMouseOver, expandExchangesBmpMouseOver, null);
 			this.expandExchangesButton.ApplyStyles(selectButtonClrs2);
-			ButtonStyle2 selectButtonClrs3 = ButtonStyle2.GenerateDefaultColors(AdvancedButtonStyle.Standard);
+			AdvancedControls.ButtonStyleMap selectButtonClrs3 = AdvancedControls.ButtonStyleMap.GenerateDefaultColors(AdvancedButtonStyle.Standard);
 			Bitmap expandTypesBmpNormal = theme.GetBitmap("components.advanced_symbol_lookup.icon_expand_types_default.png", false);
 			Bitmap expandTypesBmpMouseOver = theme.GetBitmap("components.advanced_symbol_lookup.icon_expand_types_hover.png", false);
 			selectButtonClrs3.SetImages(expandTypesBmpNormal, expandTypesBmpMouseOver, expandTypesBmpMouseOver, null);
@@ -2182,10 +2182,10 @@ namespace AccountLookup
 			{
 				AdvancedSymbolLookupDropDownForm.PrepareForm(this, lookup, lookup.IsListModeEnabled);
 				this.quickTree.SelectionMode = (lookup.IsListModeEnabled ? App.Trees.SelectionMode.Multiple : App.Trees.SelectionMode.Single);
-				this.lastSelectedInstruments = new List<TradeInstrument>();
+				this.lastSelectedInstruments = new List<Trading.Orders.IInstrument>();
 				if (!this.quickTree.IsSmallLookup)
 				{
-					List<TradeInstrument> lastInstruments = lookup.Instruments;
+					List<Trading.Orders.IInstrument> lastInstruments = lookup.Instruments;
 					for (int i = 0; i < lastInstruments.Count; i++)
 					{
 						if (lastInstruments[i] != null)
@@ -2251,7 +2251,7 @@ namespace AccountLookup
 				// Example: on a 1920x1080 screen at the origin with the 530x582 size set by
 				// PrepareForm, the location is (695, 249).
 				advancedSymbolsLookup.Location = new Point(bounds.X + bounds.Width / 2 - advancedSymbolsLookup.Width / 2, bounds.Y + bounds.Height / 2 - advancedSymbolsLookup.Height / 2);
-				advancedSymbolsLookup.lastSelectedInstruments = new List<TradeInstrument>();
+				advancedSymbolsLookup.lastSelectedInstruments = new List<Trading.Orders.IInstrument>();
 				advancedSymbolsLookup.provider = dataProvider;
 				advancedSymbolsLookup.needRepopulateExchangesAndInstTypes = true;
 				advancedSymbolsLookup.isGroupHeadersChangingNow = false;
@@ -2283,16 +2283,16 @@ namespace AccountLookup
 		/// group node contributes its loaded instruments. Fake (placeholder) options count only in
 		/// option-master mode.
 		/// </summary>
-		private List<TradeInstrument> SelectedInstruments()
+		private List<Trading.Orders.IInstrument> SelectedInstruments()
 		{
-			HashSet<TradeInstrument> selectedUnique = new HashSet<TradeInstrument>();
+			HashSet<Trading.Orders.IInstrument> selectedUnique = new HashSet<Trading.Orders.IInstrument>();
 			if (this.showCheckBoxes)
 			{
 				foreach (InstrumentTreeNode node in this.quickTree.CheckedNodes)
 				{
-					if (node.Tag is TradeInstrument)
+					if (node.Tag is Trading.Orders.IInstrument)
 					{
-						TradeInstrument instr = node.Tag as TradeInstrument;
+						Trading.Orders.IInstrument instr = node.Tag as Trading.Orders.IInstrument;
 						if (instr != null && (this.provider.IsOptionMasterLookupMode || instr.OptionType != OptionTypeEnum.Fake))
 						{
 							selectedUnique.Add(instr);
@@ -2304,7 +2304,7 @@ namespace AccountLookup
 			{
 				foreach (InstrumentTreeNode selectedNode in this.quickTree.SelectedNodes)
 				{
-					TradeInstrument instr2 = selectedNode.Tag as TradeInstrument;
+					Trading.Orders.IInstrument instr2 = selectedNode.Tag as Trading.Orders.IInstrument;
 					if (instr2 != null)
 					{
 						if (!this.provider.IsOptionMasterLookupMode && instr2.OptionType == OptionTypeEnum.Fake)
@@ -2323,22 +2323,22 @@ namespace AccountLookup
 					}
 					else
 					{
-						foreach (TradeInstrument instrument in this.AddCurrentOptionExpanded(selectedNode))
+						foreach (Trading.Orders.IInstrument instrument in this.AddCurrentOptionExpanded(selectedNode))
 						{
 							selectedUnique.Add(instrument);
 						}
 					}
 				}
 			}
-			return selectedUnique.ToList<TradeInstrument>();
+			return selectedUnique.ToList<Trading.Orders.IInstrument>();
 		}
 
-		private HashSet<TradeInstrument> AddCurrentOptionExpanded(InstrumentTreeNode baseNode)
+		private HashSet<Trading.Orders.IInstrument> AddCurrentOptionExpanded(InstrumentTreeNode baseNode)
 		{
-			HashSet<TradeInstrument> selectedUnique = new HashSet<TradeInstrument>();
+			HashSet<Trading.Orders.IInstrument> selectedUnique = new HashSet<Trading.Orders.IInstrument>();
 			foreach (InstrumentTreeNode node in baseNode.Childs)
 			{
-				TradeInstrument instrument = node.Tag as TradeInstrument;
+				Trading.Orders.IInstrument instrument = node.Tag as Trading.Orders.IInstrument;
 				if (instrument != null)
 				{
 					if (this.provider.IsOptionMasterLookupMode || instrument.OptionType != OptionTypeEnum.Fake)
@@ -2348,7 +2348,7 @@ namespace AccountLookup
 				}
 				else
 				{
-					foreach (TradeInstrument instrument2 in this.AddCurrentOptionExpanded(node))
+					foreach (Trading.Orders.IInstrument instrument2 in this.AddCurrentOptionExpanded(node))
 					{
 						selectedUnique.Add(instrument2);
 					}
@@ -2360,7 +2360,7 @@ namespace AccountLookup
 		private List<InstrumentDescription> SelectedInstrumentDescriptions()
 		{
 			List<InstrumentDescription> descriptions = new List<InstrumentDescription>();
-			foreach (TradeInstrument instrument in this.SelectedInstruments_())
+			foreach (Trading.Orders.IInstrument instrument in this.SelectedInstruments_())
 			{
 				descriptions.Add((instrument != null) ? instrument.InstrumentDescription : null);
 			}
@@ -2376,7 +2376,7 @@ namespace AccountLookup
 			for (int i = 0; i < nodes.Count; i++)
 			{
 				InstrumentTreeNode searchNode = nodes[i];
-				TradeInstrument instrument = searchNode.Tag as TradeInstrument;
+				Trading.Orders.IInstrument instrument = searchNode.Tag as Trading.Orders.IInstrument;
 				if (instrument != null && instrument.OptionType == OptionTypeEnum.Fake)
 				{
 					return true;
@@ -2389,16 +2389,16 @@ namespace AccountLookup
 			return false;
 		}
 
-		private HashSet<TradeInstrument> SelectedInstruments_()
+		private HashSet<Trading.Orders.IInstrument> SelectedInstruments_()
 		{
-			HashSet<TradeInstrument> selectedUnique = new HashSet<TradeInstrument>();
+			HashSet<Trading.Orders.IInstrument> selectedUnique = new HashSet<Trading.Orders.IInstrument>();
 			if (this.showCheckBoxes)
 			{
 				foreach (InstrumentTreeNode node in this.quickTree.CheckedNodes)
 				{
-					if (node.Tag is TradeInstrument)
+					if (node.Tag is Trading.Orders.IInstrument)
 					{
-						TradeInstrument instr = node.Tag as TradeInstrument;
+						Trading.Orders.IInstrument instr = node.Tag as Trading.Orders.IInstrument;
 						if (instr != null && (this.provider.IsOptionMasterLookupMode || instr.OptionType != OptionTypeEnum.Fake))
 						{
 							selectedUnique.Add(instr);
@@ -2411,9 +2411,9 @@ namespace AccountLookup
 				for (int i = 0; i < this.quickTree.SelectedNodes.Count; i++)
 				{
 					InstrumentTreeNode node2 = this.quickTree.SelectedNodes[i];
-					if (node2.Tag is TradeInstrument)
+					if (node2.Tag is Trading.Orders.IInstrument)
 					{
-						TradeInstrument instr2 = node2.Tag as TradeInstrument;
+						Trading.Orders.IInstrument instr2 = node2.Tag as Trading.Orders.IInstrument;
 						if (instr2 != null)
 						{
 							if (!this.provider.IsOptionMasterLookupMode && instr2.OptionType == OptionTypeEnum.Fake)
@@ -2442,7 +2442,7 @@ namespace AccountLookup
 		/// Descends into a node unless it still has a lazy-load marker and is busy, so unloaded
 		/// placeholders are not traversed.
 		/// </summary>
-		private void AddSelectedInstrumentsFromGroupNodes(List<InstrumentTreeNode> nodes, HashSet<TradeInstrument> selectedUnique)
+		private void AddSelectedInstrumentsFromGroupNodes(List<InstrumentTreeNode> nodes, HashSet<Trading.Orders.IInstrument> selectedUnique)
 		{
 			foreach (InstrumentTreeNode node in nodes)
 			{
@@ -2450,7 +2450,7 @@ namespace AccountLookup
 				{
 					this.AddSelectedInstrumentsFromGroupNodes(node.Childs, selectedUnique);
 				}
-				TradeInstrument instr = node.Tag as TradeInstrument;
+				Trading.Orders.IInstrument instr = node.Tag as Trading.Orders.IInstrument;
 				if (instr != null && (this.provider.IsOptionMasterLookupMode || instr.OptionType != OptionTypeEnum.Fake))
 				{
 					selectedUnique.Add(instr);
@@ -2863,7 +2863,7 @@ namespace AccountLookup
 
 		private bool isSelected;
 
-		private List<TradeInstrument> lastSelectedInstruments;
+		private List<Trading.Orders.IInstrument> lastSelectedInstruments;
 
 		private byte? lookupLimit;
 

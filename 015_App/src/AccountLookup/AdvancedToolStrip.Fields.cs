@@ -12,8 +12,8 @@ namespace AccountLookup
     {
         private bool inHeaderNow;
         private List<RibbonCommand> buttons;
-        private ButtonEventHandler ToolStripButtonClicked;
-        private ButtonEventHandler ToolStripButtonDragged;
+        private AccountLookup.ActionEventHandler ToolStripButtonClicked;
+        private AccountLookup.ActionEventHandler ToolStripButtonDragged;
         private Point dragStartPoint;
         private string currentToolTip;
     }

@@ -253,52 +253,52 @@ namespace AccountLookup
         /// changed the delegate between the read and the write, so concurrent add and remove calls
         /// never lose a handler.
         /// </summary>
-        public event ButtonEventHandler ButtonClicked
+        public event AccountLookup.ActionEventHandler ButtonClicked
         {
             add
             {
-                ButtonEventHandler delegate1, delegate2 = this.ToolStripButtonClicked;
+                AccountLookup.ActionEventHandler delegate1, delegate2 = this.ToolStripButtonClicked;
                 do
                 {
                     delegate1 = delegate2;
-                    ButtonEventHandler delegate3 = (ButtonEventHandler)global::System.Delegate.Combine(delegate1, value);
+                    AccountLookup.ActionEventHandler delegate3 = (AccountLookup.ActionEventHandler)global::System.Delegate.Combine(delegate1, value);
                     delegate2 = System.Threading.Interlocked.CompareExchange(ref this.ToolStripButtonClicked, delegate3, delegate1);
                 }
                 while (delegate2 != delegate1);
             }
             remove
             {
-                ButtonEventHandler delegate1, delegate2 = this.ToolStripButtonClicked;
+                AccountLookup.ActionEventHandler delegate1, delegate2 = this.ToolStripButtonClicked;
                 do
                 {
                     delegate1 = delegate2;
-                    ButtonEventHandler delegate3 = (ButtonEventHandler)global::System.Delegate.Remove(delegate1, value);
+                    AccountLookup.ActionEventHandler delegate3 = (AccountLookup.ActionEventHandler)global::System.Delegate.Remove(delegate1, value);
                     delegate2 = System.Threading.Interlocked.CompareExchange(ref this.ToolStripButtonClicked, delegate3, delegate1);
                 }
                 while (delegate2 != delegate1);
             }
         }
 
-        public event ButtonEventHandler ButtonDragged
+        public event AccountLookup.ActionEventHandler ButtonDragged
         {
             add
             {
-                ButtonEventHandler delegate1, delegate2 = this.ToolStripButtonDragged;
+                AccountLookup.ActionEventHandler delegate1, delegate2 = this.ToolStripButtonDragged;
                 do
                 {
                     delegate1 = delegate2;
-                    ButtonEventHandler delegate3 = (ButtonEventHandler)global::System.Delegate.Combine(delegate1, value);
+                    AccountLookup.ActionEventHandler delegate3 = (AccountLookup.ActionEventHandler)global::System.Delegate.Combine(delegate1, value);
                     delegate2 = System.Threading.Interlocked.CompareExchange(ref this.ToolStripButtonDragged, delegate3, delegate1);
                 }
                 while (delegate2 != delegate1);
             }
             remove
             {
-                ButtonEventHandler delegate1, delegate2 = this.ToolStripButtonDragged;
+                AccountLookup.ActionEventHandler delegate1, delegate2 = this.ToolStripButtonDragged;
                 do
                 {
                     delegate1 = delegate2;
-                    ButtonEventHandler delegate3 = (ButtonEventHandler)global::System.Delegate.Remove(delegate1, value);
+                    AccountLookup.ActionEventHandler delegate3 = (AccountLookup.ActionEventHandler)global::System.Delegate.Remove(delegate1, value);
                     delegate2 = System.Threading.Interlocked.CompareExchange(ref this.ToolStripButtonDragged, delegate3, delegate1);
                 }
                 while (delegate2 != delegate1);
@@ -464,13 +464,13 @@ namespace AccountLookup
         }
         #endregion
 
-        public TooltipDirection2 TooltipDirection
+        public AdvancedControls.TooltipPlacement TooltipDirection
         {
             // Tooltips open above a horizontal strip and to the left otherwise. The setter ignores
             // assigned values.
             get => LayoutStyle == ToolStripLayoutStyle.HorizontalStackWithOverflow
-                ? TooltipDirection2.NORTH
-                : TooltipDirection2.WEST;
+                ? AdvancedControls.TooltipPlacement.NORTH
+                : AdvancedControls.TooltipPlacement.WEST;
             set { }
         }
 

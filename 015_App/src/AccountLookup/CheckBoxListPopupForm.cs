@@ -15,7 +15,7 @@ using Screens;
 namespace AccountLookup
 {
     [ScreenName("PopupMultiCkeckBoxForm")]
-    public partial class CheckBoxListPopupForm : PopupFormBase
+    public partial class CheckBoxListPopupForm : AdvancedControls.AdvancedPopupForm
     {
         internal static CheckBoxListPopupForm instance;
 
@@ -195,7 +195,7 @@ namespace AccountLookup
 
             Point pt = AdvancedComboBox.CorrectPopupLocation(button, rect, false);
 
-            PopupFormBase parentForm = button?.FindForm() as PopupFormBase;
+            AdvancedControls.AdvancedPopupForm parentForm = button?.FindForm() as AdvancedControls.AdvancedPopupForm;
             // When shown from another popup, the left edge is moved so the list does not stick out
             // past the parent's right edge; for example, a list ending 30 px past the parent moves
             // left by 30.

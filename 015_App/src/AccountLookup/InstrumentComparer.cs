@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Instruments2;
 namespace AccountLookup
 {
-	public partial class InstrumentComparer : IComparer<GAIB>
+	public partial class InstrumentComparer : IComparer<Trading.Orders.IInstrument>
 	{
 		/// <summary>
 		/// The pattern is lowercased once here so that every comparison can match it against
@@ -14,7 +14,7 @@ namespace AccountLookup
 		}
 		public InstrumentComparer() : this(default(string)) { }
 		
-		public int Compare(GAIB x, GAIB y)
+		public int Compare(Trading.Orders.IInstrument x, Trading.Orders.IInstrument y)
 		{
 			bool xIsOption = x.isOptionSymbol();
 			bool yIsOption = y.isOptionSymbol();
@@ -79,7 +79,7 @@ namespace AccountLookup
 			}
 		}
 
-		int CompareRegular(GAIB x, GAIB y)
+		int CompareRegular(Trading.Orders.IInstrument x, Trading.Orders.IInstrument y)
 		{
 			if (!string.IsNullOrEmpty(_pattern)) // filter pattern is specified
 			{

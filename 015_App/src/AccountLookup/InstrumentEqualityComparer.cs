@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace AccountLookup
 {
-	public partial class InstrumentEqualityComparer : IEqualityComparer<GAIB>
+	public partial class InstrumentEqualityComparer : IEqualityComparer<Trading.Orders.IInstrument>
 	{
 		public static InstrumentEqualityComparer Default
 		{
@@ -20,7 +20,7 @@ namespace AccountLookup
 		/// <summary>
 		/// Two nulls are never equal, and a non-null item with a null DisplayName throws.
 		/// </summary>
-		public bool Equals(GAIB x, GAIB y)
+		public bool Equals(Trading.Orders.IInstrument x, Trading.Orders.IInstrument y)
 		{
 			if (x == null || y == null)
 			{
@@ -36,7 +36,7 @@ namespace AccountLookup
 		/// The hash follows DisplayName only, matching Equals, so items with the same display name
 		/// land in one bucket.
 		/// </summary>
-		public int GetHashCode(GAIB obj)
+		public int GetHashCode(Trading.Orders.IInstrument obj)
 		{
 			if (obj == null)
 			{

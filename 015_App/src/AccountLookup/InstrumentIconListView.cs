@@ -12,7 +12,7 @@ namespace AccountLookup
   /// by how well their display name or description matches the search pattern.
   /// Matched names are shown first.
   /// </summary>
-  public class SymbolOrderComparer : IComparer<Instrument2>
+  public class SymbolOrderComparer : IComparer<Trading.Orders.IInstrument>
   {
     /// <summary>
     /// Stored lower-cased once so each comparison can match against lower-cased names and
@@ -28,7 +28,7 @@ namespace AccountLookup
     {
     }
 
-    public int Compare(Instrument2 a, Instrument2 b) {
+    public int Compare(Trading.Orders.IInstrument a, Trading.Orders.IInstrument b) {
       bool optA = a.isOptionSymbol();
       bool optB = b.isOptionSymbol();
       bool futA = a.isFutureSymbol();
@@ -161,7 +161,7 @@ namespace AccountLookup
   /// <summary>
   /// Equality comparer on display names.
   /// </summary>
-  public class DisplayNameEqualityComparer : IEqualityComparer<Instrument2>
+  public class DisplayNameEqualityComparer : IEqualityComparer<Trading.Orders.IInstrument>
   {
     private static DisplayNameEqualityComparer _insProvider;
 
@@ -188,7 +188,7 @@ namespace AccountLookup
     /// <param name="x"></param>
     /// <param name="y"></param>
     /// <returns></returns>
-    public bool Equals(Instrument2 x, Instrument2 y)
+    public bool Equals(Trading.Orders.IInstrument x, Trading.Orders.IInstrument y)
     {
       if (x == null || y == null)
         return false;
@@ -201,7 +201,7 @@ namespace AccountLookup
     /// </summary>
     /// <param name="obj"></param>
     /// <returns></returns>
-    public int GetHashCode(Instrument2 obj)
+    public int GetHashCode(Trading.Orders.IInstrument obj)
     {
       if (obj == null) return 0;
       // Must stay consistent with Equals: both use DisplayName with ordinal, case-sensitive

@@ -32,12 +32,12 @@ namespace AccountLookup
         private System.Timers.Timer filterTimer;
         private string searchText;
         /// <summary>The instrument the tree selects after a refresh (the last one selected or loaded).</summary>
-        private GAIB selectedInstrument;
+        private Trading.Orders.IInstrument selectedInstrument;
         /// <summary>The tag of the type node selected last ("instrument_type" + the type name).</summary>
         private string selectedInstrumentType;
         private bool searchTextChanged;
         private bool isLoading;
-        private List<GAIB> selectedInstruments;
+        private List<Trading.Orders.IInstrument> selectedInstruments;
         private HashSet<InstrumentTypeEnum> instrumentTypeFilter;
         private InstrumentsDefaultsStorage storage;
         private InstrumentQuickTree qtreeInstruments;
@@ -47,7 +47,7 @@ namespace AccountLookup
         private ChartActionToolStrip contextMenu;
         private AdvancedTextBox tbSymbolSearch;
         private AdvancedButton btnAddInstrument;
-        private Dictionary<string, GAIB> instrumentsByName;
+        private Dictionary<string, Trading.Orders.IInstrument> instrumentsByName;
         private AdvancedPictureBox loadingPicture;
         private System.ComponentModel.IContainer components;
         private UnifiedControl headerPanel;

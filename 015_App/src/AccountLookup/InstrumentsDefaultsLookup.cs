@@ -41,7 +41,7 @@ namespace AccountLookup
         }
 
         public HashSet<InstrumentTypeEnum> InstrumentTypeFilter { get => instrumentTypeFilter; set => instrumentTypeFilter = value; }
-        public List<GAIB> SelectedInstruments { get => selectedInstruments; set => selectedInstruments = value; }
+        public List<Trading.Orders.IInstrument> SelectedInstruments { get => selectedInstruments; set => selectedInstruments = value; }
 
         public int NodeCount => qtreeInstruments.SelectedNodes.Count;
 
@@ -73,7 +73,7 @@ namespace AccountLookup
             filterTimer.Elapsed += FilterTimer_Elapsed;
             filterTimer.Start();
 
-            instrumentsByName = new Dictionary<string, GAIB>();
+            instrumentsByName = new Dictionary<string, Trading.Orders.IInstrument>();
 
             loadingPicture = new AdvancedPictureBox();
             loadingPicture.Image = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.loadingHistory.gif", false);
@@ -88,9 +88,9 @@ namespace AccountLookup
 
         private void RefreshTree()
         {
-            List<GAIB> unsortedInstruments = GetSortedInstruments();
+            List<Trading.Orders.IInstrument> unsortedInstruments = GetSortedInstruments();
             if (unsortedInstruments == null) return;
-            List<GAIB> instrumentList = new List<GAIB>();
+            List<Trading.Orders.IInstrument> instrumentList = new List<Trading.Orders.IInstrument>();
             // The selected instrument is passed so the tree can select it after it is rebuilt.
             if (selectedInstrument != null) instrumentList.Add(selectedInstrument);
 
@@ -201,13 +201,13 @@ namespace AccountLookup
             catch { }
         }
 
-        public void SetDefaultInstrument(GAIB instrument)
+        public void SetDefaultInstrument(Trading.Orders.IInstrument instrument)
         {
             selectedInstrument = AddInstrument(instrument);
             RefreshTree();
         }
 
-        async Task<GAIB> ResolveInstrumentAsync(InstrumentDescription id)
+        async Task<Trading.Orders.IInstrument> ResolveInstrumentAsync(InstrumentDescription id)
         {
             var instrument = AddInstrument(await ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(id));
             return instrument;
@@ -219,7 +219,7 @@ namespace AccountLookup
         /// </summary>
         /// <param name="instrument"></param>
         /// <returns></returns>
-        GAIB AddInstrument(GAIB instrument)
+        Trading.Orders.IInstrument AddInstrument(Trading.Orders.IInstrument instrument)
         {
             // Instruments are keyed by their ToString text. A duplicate is neither stored again
             // nor passed to storage, and a null goes straight through and is returned as null.
@@ -237,7 +237,7 @@ namespace AccountLookup
         /// treeview.
         /// </summary>
         /// <returns></returns>
-        List<GAIB> GetSortedInstruments()
+        List<Trading.Orders.IInstrument> GetSortedInstruments()
         {
             // Returns null rather than an empty list when the map is missing, and RefreshTree then
             // does nothing.
@@ -382,7 +382,7 @@ namespace AccountLookup
             foreach (var child in nodeChildren)
                 DeleteNode(child);
 
-            var instrument = nodeToDelete.Tag as GAIB;
+            var instrument = nodeToDelete.Tag as Trading.Orders.IInstrument;
             if (instrument != null)
             {
                 storage.RemoveInstrument(instrument);
@@ -498,7 +498,7 @@ namespace AccountLookup
                 OnSelectionChanged(null);
                 return;
             }
-            var instrument = val.Tag as GAIB;
+            var instrument = val.Tag as Trading.Orders.IInstrument;
             if (instrument != null)
             {
                 selectedInstrument = instrument;

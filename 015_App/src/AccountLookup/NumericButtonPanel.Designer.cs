@@ -25,7 +25,7 @@ namespace AccountLookup
             const int offsetBetween = 2;
             Height = 25;
 
-            advancedAccNumeric = new NumericInput();
+            advancedAccNumeric = new AdvancedControls.NumericControl();
             advancedAccNumeric.Size = new Size(200 - Height - offsetBetween, Height);
             Controls.Add(advancedAccNumeric);
 
@@ -100,7 +100,7 @@ namespace AccountLookup
             if (advancedButton != null)
             {
                 Theme theme = AppContext2.Instance.ThemeColors;
-                ButtonStyle2 styleActive = ButtonStyle2.FromStyle(AdvancedButtonStyle.NumericButton);
+                AdvancedControls.ButtonStyleMap styleActive = AdvancedControls.ButtonStyleMap.FromStyle(AdvancedButtonStyle.NumericButton);
 
                 Bitmap imageNormal = theme.GetBitmap("common_icons.icon_refresh.png", false);
                 Bitmap imageDis = theme.GetBitmap("common_icons.icon_refresh_disabled.png", false);

@@ -6,7 +6,7 @@ namespace AccountLookup
     partial class NumericButtonPanel
     {
         private System.ComponentModel.IContainer components;
-        private NumericInput advancedAccNumeric;
+        private AdvancedControls.NumericControl advancedAccNumeric;
         private AdvancedButton advancedButton;
 
         /// <summary>Gives the value the refresh button puts in the number box (run off the UI thread).</summary>

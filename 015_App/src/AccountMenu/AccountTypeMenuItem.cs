@@ -162,7 +162,7 @@ namespace AccountMenu {
             var accountTypeRectRight = maxAccountTypeWidth == 0 ? accountTypeRect.Right : accountTypeRect.Left + maxAccountTypeWidth;
             int contentX = accountTypeRectRight + 9;
 
-            using (var path = AppHost.AppContext2.CreateRoundedPath(accountTypeRect, 9, CornerType.All, true)) {
+            using (var path = AppHost.AppContext2.CreateRoundedPath(accountTypeRect, 9, AppHost.TextAnchor.All, true)) {
                 // A rounded rectangle is filled before the coloured path is drawn over it.
                 AppContext2.DrawShadow(gr, accountTypeRect, 9, 1f);
 

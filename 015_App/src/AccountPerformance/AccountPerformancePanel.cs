@@ -192,7 +192,7 @@ namespace AccountPerformance
         /// <param name="dc"></param>
         /// <param name="par"></param>
         /// <returns></returns>
-        private bool AddToTradesHistoryReport(DateTime startTime, DateTime endTime, DataCache dc, Hashtable par)
+        private bool AddToTradesHistoryReport(DateTime startTime, DateTime endTime, TradeHistory.DataCache2 dc, Hashtable par)
         {
             if (Item == null) return false;
 
@@ -305,7 +305,7 @@ namespace AccountPerformance
         }
 
 
-        private bool AddToStatisticReport(DateTime startTime, DateTime endTime, DataCache dc, Hashtable par)
+        private bool AddToStatisticReport(DateTime startTime, DateTime endTime, TradeHistory.DataCache2 dc, Hashtable par)
         {
             if (Item == null)
                 return false;
@@ -567,7 +567,7 @@ namespace AccountPerformance
         /// </summary>
         /// <param name="sender">Message source</param>
         /// <param name="accOperMessage">AccountOperationMessage object.</param>
-        private void AccountOperationMessageHandler(DataCache sender, AccountOperationMessage accOperMessage)
+        private void AccountOperationMessageHandler(TradeHistory.DataCache2 sender, AccountOperationMessage accOperMessage)
         {
             // Any account operation marks the data as stale. The next reload then actually runs.
             this.allowToReload = true;
@@ -579,7 +579,7 @@ namespace AccountPerformance
         /// </summary>
         /// <param name="sender">Message source</param>
         /// <param name="accOperInfo">AccountInfo object.</param>
-        private void AccountOperationInfoMessageHandler(DataCache sender, AccountInfo accOperInfo)
+        private void AccountOperationInfoMessageHandler(TradeHistory.DataCache2 sender, AccountInfo accOperInfo)
         {
             this.allowToReload = true;
         }
@@ -589,7 +589,7 @@ namespace AccountPerformance
         /// </summary>
         /// <param name="sender">Message source</param>
         /// <param name="trade">Trade object.</param>
-        private void TradeMessageHandler(DataCache sender, TradeInfo trade)
+        private void TradeMessageHandler(TradeHistory.DataCache2 sender, TradeInfo trade)
         {
             this.allowToReload = true;
         }

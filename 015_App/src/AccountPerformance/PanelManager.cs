@@ -323,12 +323,12 @@ typeof(TradeItem)
 			// because CreatePanel opens both names as the same chart.
 			if (WorkspaceManager.IsPanelCountExceeded("CHARTPANEL", -1) == false)
 			{
-				MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelTitle("CHARTPANEL") }, null), "Info");
+				OrderEntry2.AdvancedMessageBox.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelTitle("CHARTPANEL") }, null), "Info");
 				return;
 			}
 			if (WorkspaceManager.IsPanelCountExceeded("NAME_TERCERACHART_PANEL", -1) == false)
 			{
-				MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelTitle("NAME_TERCERACHART_PANEL") }, null), "Info");
+				OrderEntry2.AdvancedMessageBox.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelTitle("NAME_TERCERACHART_PANEL") }, null), "Info");
 				return;
 			}
 			LorbeVik.Cache.Instruments.InstrumentDescription extInstrument = null;
@@ -381,7 +381,7 @@ typeof(TradeItem)
 		{
 			if (WorkspaceManager.IsPanelCountExceeded("LEVEL2PANEL", -1) == false)
 			{
-				MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelTitle("LEVEL2PANEL") }, null), "Info");
+				OrderEntry2.AdvancedMessageBox.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelTitle("LEVEL2PANEL") }, null), "Info");
 				return;
 			}
 
@@ -755,7 +755,7 @@ typeof(TradeItem)
 				// otherwise the message would be shown twice.
 				if ((needRecountOfPanels) && !WorkspaceManager.IsPanelCountExceeded(name, -1))
 				{
-					MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelTitle(name) }, null), "Info", System.Windows.Forms.MessageBoxButtons.OK, AdvancedMessageBoxIcon.None);
+					OrderEntry2.AdvancedMessageBox.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelTitle(name) }, null), "Info", System.Windows.Forms.MessageBoxButtons.OK, AdvancedMessageBoxIcon.None);
 					return null;
 				}
 				// Having at least one account counts as the right to open news. With no accounts,

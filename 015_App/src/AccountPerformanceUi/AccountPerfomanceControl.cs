@@ -648,7 +648,7 @@ namespace AccountPerformanceUi
             {
                 // The tooltip key is built from the row's type name plus ".Tooltip", so every enum
                 // value needs a matching resource.
-                return new Charting.TooltipInfo(Charting.Localization2.Translate("panel.AccountPerformance.DataItem." + data.DataType.ToString() + ".Tooltip"), TooltipDirection2.Near, Rectangle.Empty);
+                return new Charting.TooltipInfo(Charting.Localization2.Translate("panel.AccountPerformance.DataItem." + data.DataType.ToString() + ".Tooltip"), AdvancedControls.TooltipPlacement.Near, Rectangle.Empty);
             }
             return null;
         }

@@ -1677,7 +1677,7 @@ namespace AccountPerformanceUi
             this.shortRadioButton.Text = "Short";
             this.shortRadioButton.UseVisualStyleBackColor = true;
             this.shortRadioButton.Tag = StatisticRowType.Sell;
-            this.shortRadioButton.TooltipDirection = TooltipDirection2.Default;
+            this.shortRadioButton.TooltipDirection = AdvancedControls.TooltipPlacement.Default;
             this.shortRadioButton.CheckedChanged += new EventHandler(scaleTypeButton_CheckedChanged);
             // 
             // longRadioButton
@@ -1694,7 +1694,7 @@ namespace AccountPerformanceUi
             this.longRadioButton.Text = "Long";
             this.longRadioButton.UseVisualStyleBackColor = true;
             this.longRadioButton.Tag = StatisticRowType.Buy;
-            this.longRadioButton.TooltipDirection = TooltipDirection2.Default;
+            this.longRadioButton.TooltipDirection = AdvancedControls.TooltipPlacement.Default;
             this.longRadioButton.CheckedChanged += new EventHandler(scaleTypeButton_CheckedChanged);
             // 
             // totalRadioButton
@@ -1711,7 +1711,7 @@ namespace AccountPerformanceUi
             this.totalRadioButton.Text = "Total";
             this.totalRadioButton.UseVisualStyleBackColor = true;
             this.totalRadioButton.Tag = StatisticRowType.Total;
-            this.totalRadioButton.TooltipDirection = TooltipDirection2.Default;
+            this.totalRadioButton.TooltipDirection = AdvancedControls.TooltipPlacement.Default;
             this.totalRadioButton.CheckedChanged += new EventHandler(scaleTypeButton_CheckedChanged);
             // 
             // chartSelector
@@ -1729,7 +1729,7 @@ namespace AccountPerformanceUi
             this.chartSelector.TabIndex = 0;
             this.chartSelector.ToolStripItemGroupIndex = -1;
             this.chartSelector.ToolStripItemText = "";
-            this.chartSelector.TooltipDirection = TooltipDirection2.Default;
+            this.chartSelector.TooltipDirection = AdvancedControls.TooltipPlacement.Default;
             this.chartSelector.UseVisualStyleBackColor = true;
             // 
             // chartPanel

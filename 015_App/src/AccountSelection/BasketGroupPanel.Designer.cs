@@ -20,7 +20,7 @@ namespace AccountSelection
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(BasketGroupPanel));
-            this.progressBarX1 = new ProgressTracker();
+            this.progressBarX1 = new Controls2.ThemedProgressBar();
             this.placeAllOrdersButton = new AdvancedButton { IsTradingButton = true };
             this.statusLabel = new AdvancedLabel();
             this.cbRecalcArg = new AdvancedComboBox();
@@ -236,7 +236,7 @@ namespace AccountSelection
         }
 
         private AdvancedButton placeAllOrdersButton;
-        private ProgressTracker progressBarX1;
+        private Controls2.ThemedProgressBar progressBarX1;
         private AdvancedLabel statusLabel;
         private NumericComboCtrl nominalNumeric;
         private AdvancedComboBox cbRecalcArg;

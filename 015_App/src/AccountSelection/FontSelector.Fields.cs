@@ -17,6 +17,6 @@ namespace AccountSelection
 		private AdvancedButton boldButton;
 		private AdvancedNumeric fontSizeNumeric;
 		// The input box that wraps fontSizeNumeric (created last by InitializeComponent).
-		private NumericInput fontSizeInput;
+		private AdvancedControls.NumericControl fontSizeInput;
 	}
 }

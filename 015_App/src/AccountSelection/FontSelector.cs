@@ -204,7 +204,7 @@ namespace AccountSelection
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
 			this.AutoSize = true;
 			this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
-			fontSizeInput = new NumericInput(this.fontSizeNumeric);
+			fontSizeInput = new AdvancedControls.NumericControl(this.fontSizeNumeric);
 			this.Name = "FontSelector";
 			this.Controls.Add(this.boldButton);
 			this.Controls.Add(this.fontSizeInput);

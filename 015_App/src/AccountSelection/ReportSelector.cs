@@ -570,7 +570,7 @@ namespace AccountSelection
 					foreach (DictionaryEntry table in requestTable)
 					{
 						ReportRequest pTable2 = (ReportRequest)table.Value;
-						DataCache dataCache = (DataCache)table.Key;
+						TradeHistory.DataCache2 dataCache = (TradeHistory.DataCache2)table.Key;
 						// Non-external reports make no server call; CompleteReport runs straight
 						// away, with a null response, on the worker thread.
 						if (allowedReport.ExternalType)
@@ -954,7 +954,7 @@ namespace AccountSelection
 			case AllowedReportParamType.AccountGroup:
 			case AllowedReportParamType.AccountsAndGroups:
 			{
-				DataCache userDC = global::Charting.UserSession.Current.GetDataCache(currentDataCacheKey);
+				TradeHistory.DataCache2 userDC = global::Charting.UserSession.Current.GetDataCache(currentDataCacheKey);
 				// Returns null when the cache has exactly one account; the caller then skips the
 				// param.
 				if (userDC == null || userDC.AccountCache.GetFilteredAccounts(true, true, false).Count != 1)

@@ -16,7 +16,7 @@ namespace Accounts
 	public partial class AggressoBalanceItem : TableItemBase, ITableItem
 	{
 		// Token: 0x06000E23 RID: 3619 RVA: 0x000B5008 File Offset: 0x000B3208
-		public AggressoBalanceItem(string id, TradingInstrument instrument, InstrumentStatisticData satisticData) : base(null)
+		public AggressoBalanceItem(string id, Trading.Orders.IInstrument instrument, InstrumentStatisticData satisticData) : base(null)
 		{
 			this.listeners = new List<IItemListener>();
 			this.itemId = id;
@@ -182,7 +182,7 @@ namespace Accounts
 		}
 
 		// Token: 0x06000E2D RID: 3629 RVA: 0x000B5265 File Offset: 0x000B3465
-		public TradingInstrument GetCurrentInstrument()
+		public Trading.Orders.IInstrument GetCurrentInstrument()
 		{
 			return this.instrument;
 		}
@@ -204,7 +204,7 @@ namespace Accounts
 		private readonly string itemId;
 
 		// Token: 0x04000AC0 RID: 2752
-		private readonly TradingInstrument instrument;
+		private readonly Trading.Orders.IInstrument instrument;
 
 		// Token: 0x04000AC1 RID: 2753
 		private InstrumentStatisticData statisticData;

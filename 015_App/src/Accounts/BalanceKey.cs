@@ -10,7 +10,7 @@ namespace Accounts
 	/// </summary>
 	public class BalanceKey
 	{
-		public BalanceKey(IPosition position, bool aggregateBySymbol)
+		public BalanceKey(OrderTypes.Position2 position, bool aggregateBySymbol)
 		{
 			TradableId = ((OrderTypes.PositionBase)position).TradableId ?? string.Empty;
 			RouteId = aggregateBySymbol ? -1 : ((OrderTypes.PositionBase)position).RouteId;

@@ -228,7 +228,7 @@ namespace Accounts
             return Order?.GetAccount();
         }
 
-        public override InstrumentBase GetCurrentInstrument()
+        public override Trading.Orders.IInstrument GetCurrentInstrument()
         {
             return Order?.GetInstrument();
         }
@@ -679,7 +679,7 @@ namespace Accounts
                     // The disclosed quantity is blanked when the order type, TIF and instrument do
                     // not allow it, whatever value is stored.
                     if (_basketOrder != null && _basketOrder.GetInstrument() != null && 
-                        (!AccountFilterEvaluator.IsDurationAllowed(_basketOrder.GetOrderType(), 
+                        (!TradeHistory.TradeAllowance.IsDurationAllowed(_basketOrder.GetOrderType(), 
                             _basketOrder.GetTif(), _basketOrder.GetInstrument())))
                         return String.Empty;
                     if (value is double && _basketOrder != null && _basketOrder.GetInstrument() != null)

@@ -142,7 +142,7 @@ namespace Accounts
         /// The base currency is refreshed on add, but totals are not; RecalculateTotals must be
         /// called separately.
         /// </summary>
-        public virtual void addPosition(IPosition position)
+        public virtual void addPosition(OrderTypes.Position2 position)
         {
             lock (positionLock)
             {
@@ -154,7 +154,7 @@ namespace Accounts
         /// <summary>
         /// Returns true when the row has no positions left, so the caller can drop it.
         /// </summary>
-        public virtual bool removePosition(IPosition position)
+        public virtual bool removePosition(OrderTypes.Position2 position)
         {
             lock (positionLock)
                 positions.Remove(((IPositionInfo)position).PositionId);
@@ -188,7 +188,7 @@ namespace Accounts
         {
             lock (positionLock)
             {
-                foreach (IPosition pos in positions.Values)
+                foreach (OrderTypes.Position2 pos in positions.Values)
                 {
                     if (pos == null)
                         continue;
@@ -245,16 +245,16 @@ namespace Accounts
             fTotalFee_XE_Close = 0;
             fPL_Close = 0;
 
-            IPosition[] positionsList;
+            OrderTypes.Position2[] positionsList;
             // Snapshot under the lock, then compute outside it, so listeners and cross-rate
             // lookups never run while holding positionLock.
             lock (positionLock)
             {
-                positionsList = new IPosition[positions.Count];
+                positionsList = new OrderTypes.Position2[positions.Count];
                 positions.Values.CopyTo(positionsList, 0);
             }
 
-            foreach (IPosition pos in positionsList)
+            foreach (OrderTypes.Position2 pos in positionsList)
             {
                 if (!IsPositionIncluded(pos))
                     continue;
@@ -270,7 +270,7 @@ namespace Accounts
                 else if (order.Exp2.ToUpper() == fCurrency.ToUpper())
                     posAmount = (double)PositionMath.GetCounterAmount(pos);
 
-                double slideCoefficient = IPosition.GetSlideCoefficient(order);
+                double slideCoefficient = OrderTypes.Position2.GetSlideCoefficient(order);
                 // E.g. base amount 1000 with slide coefficient 1 and face value multiplier 100
                 // adds 100000 to the amount.
                 posAmount *= slideCoefficient * order.FaceValueMultiplier;
@@ -333,7 +333,7 @@ namespace Accounts
             fireUpdate();
         }
 
-        public bool IsPositionIncluded(IPosition pos)
+        public bool IsPositionIncluded(OrderTypes.Position2 pos)
         {
             return true;
         }

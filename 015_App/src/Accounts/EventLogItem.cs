@@ -24,7 +24,7 @@ namespace Accounts
         private readonly string[] headerValues = new string[0];
         private readonly string itemId = "";
         private AlertMessage fEvent;
-        private DataCache fDatacache;
+        private TradeHistory.DataCache2 fDatacache;
         private Color fForeColor = Color.Empty;
         private Color fBackColor = Color.Empty;
         private bool isSelected;
@@ -50,7 +50,7 @@ namespace Accounts
                                };
         }
 
-        public EventLogItem(AlertMessage ev, SessionSettings settings, DataCache dataCache, Color foreColor, Color backColor) : base(settings)
+        public EventLogItem(AlertMessage ev, SessionSettings settings, TradeHistory.DataCache2 dataCache, Color foreColor, Color backColor) : base(settings)
         {
             fDatacache = dataCache;
             fEvent = ev;

@@ -44,7 +44,7 @@ namespace Accounts
         /// <summary>
         /// This overload keeps only a fallback cache and leaves both expirations null.
         /// </summary>
-        public OrderBookRow(DataCache dataCache, OrderHistory ordHist, SessionSettings sessionSettings) : base(sessionSettings)
+        public OrderBookRow(TradeHistory.DataCache2 dataCache, OrderHistory ordHist, SessionSettings sessionSettings) : base(sessionSettings)
         {
             this.itemKey = "";
             this.listeners = new ArrayList();
@@ -621,7 +621,7 @@ namespace Accounts
 
         private ApplicationHost dataCache { get; }
         
-        private DataCache fallbackDataCache
+        private TradeHistory.DataCache2 fallbackDataCache
         {
             get;
         }

@@ -26,7 +26,7 @@ namespace Accounts
 
         private Charting.UserSession accountData;
 
-        private DataCache dataCache;
+        private TradeHistory.DataCache2 dataCache;
 
         private string userGroupName;
 

@@ -26,7 +26,7 @@ namespace Accounts
         /// The listener list and header keys are set before CurrentOrder so that the setter's
         /// handler hookup and balance lookup run on a fully set up object.
         /// </summary>
-        public OrderTableModel(DataCache baseDataCache, Order order, SessionSettings sessionSettings) : base(sessionSettings)
+        public OrderTableModel(TradeHistory.DataCache2 baseDataCache, Order order, SessionSettings sessionSettings) : base(sessionSettings)
         {
             accountData = global::Charting.UserSession.Current;
             itemListeners = new ArrayList(10);
@@ -83,7 +83,7 @@ namespace Accounts
             return null;
         }
 
-        public override TradingInstrument GetCurrentInstrument()
+        public override Trading.Orders.IInstrument GetCurrentInstrument()
         {
             if (currentOrder != null)
             {
@@ -749,7 +749,7 @@ namespace Accounts
                 case 35:
                     // Disclosed quantity is blanked for order type, time-in-force or instrument
                     // combinations where it does not apply.
-                    if (currentOrder != null && !AccountFilterEvaluator.IsDurationAllowed(currentOrder.GetOrderType(), currentOrder.GetTimeInForce(), currentOrder.GetInstrument()))
+                    if (currentOrder != null && !TradeHistory.TradeAllowance.IsDurationAllowed(currentOrder.GetOrderType(), currentOrder.GetTimeInForce(), currentOrder.GetInstrument()))
                     {
                         return "";
                     }
@@ -818,7 +818,7 @@ namespace Accounts
 
                         if (CurrentOrder != null && CurrentOrder.GetInstrument() != null)
                         {
-                            TradingInstrument ownedInstrument = CurrentOrder.GetInstrument();
+                            Trading.Orders.IInstrument ownedInstrument = CurrentOrder.GetInstrument();
                             // When the holder has no stop-loss offset mode, the instrument's
                             // default mode is used. Column 50 is formatted in the stop-loss mode
                             // with the stop-loss trigger.
@@ -838,7 +838,7 @@ namespace Accounts
 
                         if (CurrentOrder != null && CurrentOrder.GetInstrument() != null)
                         {
-                            TradingInstrument instrument = CurrentOrder.GetInstrument();
+                            Trading.Orders.IInstrument instrument = CurrentOrder.GetInstrument();
                             // When the holder has no take-profit offset mode, the instrument's
                             // default mode is used.
                             OffsetModeView offsetModeView = PriceCalculator.GetTakeProfitOffsetMode(instrument, CurrentOrder.SlTpHolder) ?? PriceCalculator.GetOffsetMode(instrument);
@@ -988,7 +988,7 @@ namespace Accounts
             {
                 // Group id is shown to positions admins, or when the selected account's user is a
                 // managed user. A missing selected account passes a null user.
-                result.Hidden = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !AccountFilterEvaluator.IsMamUser(global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount()
+                result.Hidden = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !TradeHistory.TradeAllowance.IsMamUser(global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount()
                     ?.User);
             }
 

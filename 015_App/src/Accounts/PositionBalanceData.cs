@@ -74,9 +74,9 @@ namespace Accounts
 			PriceCaltulatorAccount = account;
 		}
 
-		public void updatePosition(ConcurrentDictionary<string, IPosition> positions)
+		public void updatePosition(ConcurrentDictionary<string, OrderTypes.Position2> positions)
 		{
-			List<IPosition> list = positions != null ? positions.Values.Where(p => p != null).ToList() : new List<IPosition>();
+			List<OrderTypes.Position2> list = positions != null ? positions.Values.Where(p => p != null).ToList() : new List<OrderTypes.Position2>();
 			bool inLots = sessionSettings == null || sessionSettings.IsQuantityInLots;
 
 			double buySize = 0d, sellSize = 0d, buyCost = 0d, sellCost = 0d, buyLots = 0d, sellLots = 0d;
@@ -84,7 +84,7 @@ namespace Accounts
 			bool anyQuote = false, allQuotes = true;
 			double curPrice = -1d;
 			IInstrument instrument = null;
-			foreach (IPosition position in list)
+			foreach (OrderTypes.Position2 position in list)
 			{
 				if (instrument == null)
 					instrument = position.Instrument;

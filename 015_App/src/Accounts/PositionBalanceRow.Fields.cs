@@ -20,7 +20,7 @@ namespace Accounts
 	/// </summary>
 	partial class PositionBalanceRow
 	{
-		private ConcurrentDictionary<string, IPosition> positions;
+		private ConcurrentDictionary<string, OrderTypes.Position2> positions;
 		private PositionBalanceData priceCalculator;
 		private Account _account;
 		private bool _isExpanded;

@@ -30,13 +30,13 @@ namespace Accounts
       // The listener list is synchronized because updates can come from other threads; fireUpdate
       // reads Count on each pass, so the list can change while it loops.
       _listeners = ArrayList.Synchronized(new ArrayList(10));
-      positions = new ConcurrentDictionary<string, IPosition>();
+      positions = new ConcurrentDictionary<string, OrderTypes.Position2>();
 
       columnNames = new[] { "" };
       _instrument = instrument;
       // The row subscribes itself to the instrument; Dispose removes the same subscription with
       // the same arguments.
-      if (instrument != null) instrument.SubscribeListener(this, ChartPane.AFPSUB, QuoteSubscriptionMode.Default, true);
+      if (instrument != null) instrument.SubscribeListener(this, TradeHistory.SubscriptionFlags.AFPSUB, TradeHistory.SubscriptionSource.Default, true);
       // The calculator is built while _currentAccount is still null; addPosition later sets the
       // account through the property setter.
       priceCalculator = new PositionBalanceData(sessionSettings, _currentAccount);
@@ -56,7 +56,7 @@ namespace Accounts
     public PositionBalanceRow() : base(null)
     {
       _listeners = ArrayList.Synchronized(new ArrayList(10));
-      positions = new ConcurrentDictionary<string, IPosition>();
+      positions = new ConcurrentDictionary<string, OrderTypes.Position2>();
 
       columnNames = new[] { "" };
     }
@@ -163,7 +163,7 @@ namespace Accounts
     /// <summary>
     /// Add the specified record to this position. It is a child record of this parent.
     /// </summary>
-    public virtual void addPosition(IPosition position)
+    public virtual void addPosition(OrderTypes.Position2 position)
     {
       // Empty positions are neither stored nor allowed to change the account, but Refresh still
       // runs so the row recomputes either way.
@@ -183,7 +183,7 @@ namespace Accounts
     /// <summary>
     /// Remove the specified record from this position. It is a child record of this parent. Return true if this was the last child.
     /// </summary>
-    public virtual bool removePosition(IPosition position)
+    public virtual bool removePosition(OrderTypes.Position2 position)
     {
       // Removing a key that is not present is harmless; the row still refreshes and reports
       // whether it is now empty, so the caller can drop the row when this returns true.
@@ -217,7 +217,7 @@ namespace Accounts
         // The first position decides which instrument the row shows; if positions hold different
         // instruments, the one enumerated first wins, and the row keeps its last instrument once
         // emptied.
-        IPosition o = positions.Values.First();
+        OrderTypes.Position2 o = positions.Values.First();
         if (o != null && _instrument != o.Instrument)
           _instrument = o.Instrument;
       }
@@ -267,8 +267,8 @@ namespace Accounts
         case 0:
           if (_instrument != null)
           {
-            IPosition pos = positions.Values.FirstOrDefault();
-            string name = pos != null ? IPosition.GetDisplayName(pos) : _instrument.DisplayName;
+            OrderTypes.Position2 pos = positions.Values.FirstOrDefault();
+            string name = pos != null ? OrderTypes.Position2.GetDisplayName(pos) : _instrument.DisplayName;
 
             if (priceCalculator.RoundMarketValue)
               return InstrumentFormatter.FormatName(name);
@@ -521,7 +521,7 @@ namespace Accounts
     public void Dispose()
     {
       // Only the subscription is released; listeners and positions are kept.
-      _instrument?.UnsubscribeListener(this, ChartPane.AFPSUB, QuoteSubscriptionMode.Default);
+      _instrument?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.AFPSUB, TradeHistory.SubscriptionSource.Default);
     }
     #endregion
   }

@@ -7,7 +7,7 @@ namespace Accounts
 	/// </summary>
 	public static class PositionMath
 	{
-		public static decimal GetBaseAmount(IPosition position)
+		public static decimal GetBaseAmount(OrderTypes.Position2 position)
 		{
 			if (position == null)
 				return 0m;
@@ -15,7 +15,7 @@ namespace Accounts
 			return position.GetSide() == 10000 ? amount : -amount;
 		}
 
-		public static decimal GetCounterAmount(IPosition position)
+		public static decimal GetCounterAmount(OrderTypes.Position2 position)
 		{
 			if (position == null)
 				return 0m;

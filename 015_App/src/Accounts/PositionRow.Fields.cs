@@ -29,7 +29,7 @@ namespace Accounts
 
 		private static List<string> headerKeys;
 
-		private IPosition position;
+		private OrderTypes.Position2 position;
 
 		private List<IItemListener> itemListeners;
 

@@ -16,7 +16,7 @@ namespace Accounts
 {
 	public partial class PositionRow : TableItemBase, ITableItem, App.Grid.IMenuSortable, IDisposable
 	{
-		public IPosition Position
+		public OrderTypes.Position2 Position
 		{
 			get
 			{
@@ -43,7 +43,7 @@ namespace Accounts
 			return position.GetAccount();
 		}
 
-		public override TradingInstrument GetCurrentInstrument()
+		public override Trading.Orders.IInstrument GetCurrentInstrument()
 		{
 			return position.GetInstrument();
 		}
@@ -90,7 +90,7 @@ namespace Accounts
 			}
 		}
 
-		public PositionRow(IPosition pos,SessionSettings sessionSettings): base(sessionSettings)
+		public PositionRow(OrderTypes.Position2 pos,SessionSettings sessionSettings): base(sessionSettings)
 		{
 			itemListeners=new List<IItemListener>();
 			Position=pos;
@@ -115,7 +115,7 @@ namespace Accounts
 			{
 				return;
 			}
-			IPosition FPos;
+			OrderTypes.Position2 FPos;
 			if(!position.IsNetPosition())
 			{
 				FPos=position;
@@ -161,7 +161,7 @@ namespace Accounts
 			return QuickTableComparingType.DOUBLE;
 		}
 
-		private int GetSideSign(IPosition FPosition)
+		private int GetSideSign(OrderTypes.Position2 FPosition)
 		{
 			if(FPosition==null||FPosition.GetSide()!=10001)
 			{
@@ -170,7 +170,7 @@ namespace Accounts
 			return -1;
 		}
 
-		public static double GetConvertedVolume(IPosition FPosition,SessionSettings sessionSettings)
+		public static double GetConvertedVolume(OrderTypes.Position2 FPosition,SessionSettings sessionSettings)
 		{
 			if(FPosition!=null)
 			{
@@ -179,7 +179,7 @@ namespace Accounts
 			return 0;
 		}
 
-		public static double GetConvertedAmount(IPosition FPosition,SessionSettings sessionSettings)
+		public static double GetConvertedAmount(OrderTypes.Position2 FPosition,SessionSettings sessionSettings)
 		{
 			if(FPosition!=null)
 			{
@@ -192,7 +192,7 @@ namespace Accounts
 			return 0;
 		}
 
-		public static double ConvertAmount(double amount,TradingInstrument instrument,SessionSettings sessionSettings)
+		public static double ConvertAmount(double amount,Trading.Orders.IInstrument instrument,SessionSettings sessionSettings)
 		{
 			// In lot mode the amount is returned as is. Otherwise it is multiplied by the
 			// instrument's lot size.
@@ -225,7 +225,7 @@ namespace Accounts
 			double FMargin=GetSideSign(position)*position.GetQuantity();
 			if(pricingModel!=null&&position!=null&&position.GetInstrument()!=null)
 			{
-				TradingInstrument FTempInstr=position.GetInstrument();
+				Trading.Orders.IInstrument FTempInstr=position.GetInstrument();
 				bool FIsCall=(FTempInstr.PutCall==0);
 				double FForwardPrice=0;
 				if(FTempInstr.ForwardBaseInstrument!=null)
@@ -264,7 +264,7 @@ namespace Accounts
 					{
 						return "";
 					}
-					return IPosition.GetDisplayName(position);
+					return OrderTypes.Position2.GetDisplayName(position);
 				}
 				case 1:
 				{
@@ -438,7 +438,7 @@ namespace Accounts
 					{
 						return "";
 					}
-					return IPosition.GetDescription(position);
+					return OrderTypes.Position2.GetDescription(position);
 				}
 				case 22:
 				{
@@ -1202,7 +1202,7 @@ namespace Accounts
 			}
 			if(i==25)
 			{
-				item.Hidden=global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN")==false && AccountFilterEvaluator.IsMamUser(global::Charting.UserSession.Current.GetAccountSelection().GetCurrentAccount()?.User)==false;
+				item.Hidden=global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN")==false && TradeHistory.TradeAllowance.IsMamUser(global::Charting.UserSession.Current.GetAccountSelection().GetCurrentAccount()?.User)==false;
 			}
 			if(i==5 || i==20 || i==13 || i==15 || i==24)
 			{

@@ -23,7 +23,7 @@ namespace Accounts
 		}
 
 		// Token: 0x06000E30 RID: 3632 RVA: 0x000B528D File Offset: 0x000B348D
-		public virtual TradingInstrument GetCurrentInstrument()
+		public virtual Trading.Orders.IInstrument GetCurrentInstrument()
 		{
 			return null;
 		}

@@ -400,7 +400,7 @@ namespace Accounts
             var instrument = trade.Instrument;
             if (instrument != null)
             {
-                return (double)(decimal)(trade.Price * trade.Amount * instrument.LotSize * IPosition.GetContractFactor(instrument))
+                return (double)(decimal)(trade.Price * trade.Amount * instrument.LotSize * OrderTypes.Position2.GetContractFactor(instrument))
                     * instrument.FaceValueMultiplier * crossPrice;
             }
             if (trade.Exposure > 0d)

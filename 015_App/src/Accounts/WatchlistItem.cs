@@ -29,7 +29,7 @@ namespace Accounts
 	{
 		private string comment;
 		private InstrumentDescription description;
-		private TradableInstrument instrument;
+		private Trading.Orders.IInstrument instrument;
 		private string itemId;
 		private int contractMonth;
 		private int contractDay;
@@ -52,7 +52,7 @@ namespace Accounts
 			get { return description; }
 		}
 
-		public TradableInstrument Instrument
+		public Trading.Orders.IInstrument Instrument
 		{
 			get { return instrument; }
 			// Moving the Update handler from the old instrument to the new one keeps one
@@ -114,7 +114,7 @@ namespace Accounts
 			}
 		}
 
-		public override TradableInstrument GetCurrentInstrument()
+		public override Trading.Orders.IInstrument GetCurrentInstrument()
 		{
 			return Instrument;
 		}
@@ -940,7 +940,7 @@ namespace Accounts
 
 				else if (searchInstrumentType == SearchInstrumentType.BY_EXPIRY)
 				{
-					List<TradableInstrument> instruments = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentsByDisplayName(Description.InstrumentName);
+					List<Trading.Orders.IInstrument> instruments = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentsByDisplayName(Description.InstrumentName);
 					instruments.Sort(new InstrumentComparer(Description.InstrumentName));
 					if (instruments.Count > 0)
 					{
@@ -1029,9 +1029,9 @@ namespace Accounts
 				return;
 
 			if (isSubscribe)
-				currInstrument.SubscribeListener(this, ChartPane.Quote, QuoteSubscriptionMode.NoDelay, true);
+				currInstrument.SubscribeListener(this, TradeHistory.SubscriptionFlags.Quote, TradeHistory.SubscriptionSource.NoDelay, true);
 			else
-				currInstrument.UnsubscribeListener(this, ChartPane.Quote, QuoteSubscriptionMode.NoDelay);
+				currInstrument.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Quote, TradeHistory.SubscriptionSource.NoDelay);
 		}
 
 		private void SetQuoteRequestSubscription(bool isSubscribe)
@@ -1484,10 +1484,10 @@ namespace Accounts
 				// mode. The two filters differ only in the numeric code passed.
 				AccountFilter orderFilter = new AccountFilter((List<Account>)null, Instrument, 10030, Utils.DefaultProductType);
 				orderFilter.CheckOnly = true;
-				ValidationResult orderResult = AccountFilterEvaluator.Evaluate(orderFilter);
+				ValidationResult orderResult = TradeHistory.TradeAllowance.Evaluate(orderFilter);
 				AccountFilter marketOrderFilter = new AccountFilter((List<Account>)null, Instrument, 10031, Utils.DefaultProductType);
 				marketOrderFilter.CheckOnly = true;
-				ValidationResult marketOrderResult = AccountFilterEvaluator.Evaluate(marketOrderFilter);
+				ValidationResult marketOrderResult = TradeHistory.TradeAllowance.Evaluate(marketOrderFilter);
 				// A restricted result disables the cell and clears its Restriction. Otherwise the
 				// cell is enabled and the result's restriction is stored.
 				orderCell.IsEnabled = !orderResult.IsRestricted;

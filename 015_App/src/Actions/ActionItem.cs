@@ -3,26 +3,26 @@ using System.Collections.Generic;
 
 namespace Actions
 {
-    public class SeparatorAction : ActionItem
+    public class SeparatorAction : AccountLookup.RibbonCommand
     {
         public SeparatorAction() : base("SEPARATOR", "SEPARATOR_NAME", "SEPARATOR_TOOLTIP", "", null, null, null, -1)
         {
         }
     }
 
-    public class ActionGroup : ActionItem
+    public class ActionGroup : AccountLookup.RibbonCommand
     {
         public ActionGroup(string key)
             : base("GROUP", key, "", "", null, null, null, -1)
         {
             // A new group starts with an empty child list.
-            Items = new List<ActionItem>();
+            Items = new List<AccountLookup.RibbonCommand>();
         }
 
         public ActionGroup(string ID, string key)
             : base(ID, key, "", "", null, null, null, -1)
         {
-            Items = new List<ActionItem>();
+            Items = new List<AccountLookup.RibbonCommand>();
         }
     }
 
@@ -35,7 +35,7 @@ namespace Actions
             _groupOrder = AdvancedStripActionGroups;
         }
 
-        public int Compare(ActionItem x, ActionItem y)
+        public int Compare(AccountLookup.RibbonCommand x, AccountLookup.RibbonCommand y)
         {
             if (x.GroupID != y.GroupID)
             {
@@ -64,7 +64,7 @@ namespace Actions
 
     internal class DefaultActionComparer
     {
-        public int Compare(ActionItem x, ActionItem y)
+        public int Compare(AccountLookup.RibbonCommand x, AccountLookup.RibbonCommand y)
         {
             if (x.GroupID != y.GroupID)
             {

@@ -32,7 +32,7 @@ namespace AdvancedTabControls
         /// </summary>
         public Control SelectedTabContent => tabStrip?.SelectedTabItem?.AttachedControl?.Controls?.OfType<Control>().FirstOrDefault();
 
-        public event TabChangedHandler SelectedTabChangedEvent;
+        public event AdvancedControls.EventArgsHandler SelectedTabChangedEvent;
 
         public TabbedPanelHost()
         {
@@ -78,7 +78,7 @@ namespace AdvancedTabControls
             tabStrip.SelectedTabChanged += OnTabStripSelectedTabChanged;
         }
 
-        private void OnTabStripSelectedTabChanged(TabChangedEventArgs ev)
+        private void OnTabStripSelectedTabChanged(AdvancedControls.TabItemPair ev)
         {
             SelectedTabChangedEvent?.Invoke(ev);
         }

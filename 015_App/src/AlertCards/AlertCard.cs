@@ -245,7 +245,7 @@ namespace AlertCards
             // Inset by 1 pixel on each side, with a radius 5 less than the clip region, so the
             // 1-pixel border stays inside the rounded Region set in UpdateRegion. With the default
             // Radius of 19 the border corners use radius 14.
-            using (var graphicsPath = AppHost.AppContext2.CreateRoundedPath(new Rectangle(1, 1, Width - 2, Height - 2), Radius - 5, RoundAngles.All, false))
+            using (var graphicsPath = AppHost.AppContext2.CreateRoundedPath(new Rectangle(1, 1, Width - 2, Height - 2), Radius - 5, AppHost.TextAnchor.All, false))
             {
                 using (var pen = new Pen(
                     AppContext2.Instance.ThemeColors.Colors.ProductCardBorderHoverColor, 1))
@@ -305,7 +305,7 @@ namespace AlertCards
         {
             // The Region clips both painting and hit testing to the rounded shape. It is rebuilt
             // on each size change because it is computed from ClientRectangle.
-            using (var graphicsPath = AppHost.AppContext2.CreateRoundedPath(ClientRectangle, Radius, RoundAngles.All, false))
+            using (var graphicsPath = AppHost.AppContext2.CreateRoundedPath(ClientRectangle, Radius, AppHost.TextAnchor.All, false))
             {
                 Region = new Region(graphicsPath);
             }
@@ -518,7 +518,7 @@ namespace AlertCards
             this.startStopButton.Name = "_startStopButton";
             this.startStopButton.Size = new System.Drawing.Size(16, 16);
             this.startStopButton.TabIndex = 1;
-            this.startStopButton.TooltipDirection = TooltipDirection2.Down;
+            this.startStopButton.TooltipDirection = AdvancedControls.TooltipPlacement.Down;
             this.startStopButton.Click += this.OnStartStopButtonClick;
             this.startStopButton.Location = new System.Drawing.Point(0, 0);
             // 
@@ -528,7 +528,7 @@ namespace AlertCards
             this.editButton.Name = "_editButton";
             this.editButton.Size = new System.Drawing.Size(16, 16);
             this.editButton.TabIndex = 1;
-            this.editButton.TooltipDirection = TooltipDirection2.Down;
+            this.editButton.TooltipDirection = AdvancedControls.TooltipPlacement.Down;
             this.editButton.Click += this.OnEditButtonClick;
             this.editButton.Location = new System.Drawing.Point(20, 0);
             // 
@@ -538,7 +538,7 @@ namespace AlertCards
             this.closeButton.Name = "_closeButton";
             this.closeButton.Size = new System.Drawing.Size(16, 16);
             this.closeButton.TabIndex = 1;
-            this.closeButton.TooltipDirection = TooltipDirection2.Down;
+            this.closeButton.TooltipDirection = AdvancedControls.TooltipPlacement.Down;
             this.closeButton.Click += this.OnCloseButtonClick;
             this.closeButton.Location = new System.Drawing.Point(40, 0);
             // 

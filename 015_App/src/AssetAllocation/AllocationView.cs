@@ -139,10 +139,10 @@ namespace AssetAllocation
 
 		private void OnAddAssetClick(object sender, EventArgs e)
 		{
-			List<GAIB> instrumentsInUse = modelAccount.GetInstruments();
+			List<Trading.Orders.IInstrument> instrumentsInUse = modelAccount.GetInstruments();
 			// The filter hides instruments that are not model types and instruments the model
 			// already holds, so one instrument cannot be added twice.
-			List<InstrumentDescription> list = AdvancedSymbolLookupDropDownForm.SelectInstruments(SymbolLookupOptions.Create(default(InstrumentSortType) /* the lookup's default listing (by symbol) */, (GAIB x) => !InstrumentTypeRules.IsModelInstrumentType(x.InstrType) || instrumentsInUse.Contains(x)), null, true, null, false, true, LookupMode.Default);
+			List<InstrumentDescription> list = AdvancedSymbolLookupDropDownForm.SelectInstruments(SymbolLookupOptions.Create(default(InstrumentSortType) /* the lookup's default listing (by symbol) */, (Trading.Orders.IInstrument x) => !InstrumentTypeRules.IsModelInstrumentType(x.InstrType) || instrumentsInUse.Contains(x)), null, true, null, false, true, LookupMode.Default);
 			if (list.Count <= 0)
 			{
 				return;
@@ -153,7 +153,7 @@ namespace AssetAllocation
 			foreach (InstrumentDescription item in list)
 			{
 				ModelAllocation allocation = new ModelAllocation();
-				GAIB fixedInstrumentByDescription = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(item);
+				Trading.Orders.IInstrument fixedInstrumentByDescription = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(item);
 				allocation.TradableId = fixedInstrumentByDescription.TradableId;
 				allocation.RouteId = fixedInstrumentByDescription.RouteId;
 				allocation.Instrument = fixedInstrumentByDescription;

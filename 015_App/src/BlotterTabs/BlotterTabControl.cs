@@ -164,7 +164,7 @@ namespace BlotterTabs
 			tabContainerPanel.Controls.Add(tabControl);
 			tabContainerPanel.Controls.Add(tabStrip);
 			ThemeChanged();
-			tabStrip.SelectedTabChanged += delegate(TabChangedEventArgs ev)
+			tabStrip.SelectedTabChanged += delegate(AdvancedControls.TabItemPair ev)
 			{
 				TabSelectionChanged?.Invoke(ev);
 			};

@@ -37,7 +37,7 @@ namespace Builder
         private int selectedResultIndex;
         /// <summary>The IDE's mode when the settings were last saved ("LastJalvarexMode").</summary>
         private BuildMode lastMode;
-        private GAIB instrument;
+        private Trading.Orders.IInstrument instrument;
         private List<OptimizedParameter> parameters;
         private TimeFrame timeFrame;
         private List<ScripItemBackTestingData> additionalInstruments;

@@ -112,7 +112,7 @@ namespace Builder
 			return symbol + ", " + TimeFrameHelper.PeriodToString(Period);
 		}
 
-		public void GetActiveInstrument(out GAIB ins, out TimeFrame tf)
+		public void GetActiveInstrument(out Trading.Orders.IInstrument ins, out TimeFrame tf)
 		{
 			ins = Instrument;
 			tf = timeFrame;
@@ -136,7 +136,7 @@ namespace Builder
 			set => optimizedParameters = value;
 		}
 
-		public GAIB Instrument
+		public Trading.Orders.IInstrument Instrument
 		{
 			get => instrument;
 			set
@@ -241,7 +241,7 @@ namespace Builder
 			resultList = new List<GridItem>();
 			tradeList = new List<GridItem>();
 
-			GAIB defInstr = GetDefaultInstrument();
+			Trading.Orders.IInstrument defInstr = GetDefaultInstrument();
 			if (defInstr != null)
 			{
 				Instrument = defInstr;
@@ -307,7 +307,7 @@ namespace Builder
 			noneLabel = Localization2.Translate("builder.properties.PropNone");
 		}
 
-		protected virtual GAIB GetDefaultInstrument()
+		protected virtual Trading.Orders.IInstrument GetDefaultInstrument()
 		{
 			try
 			{
@@ -322,10 +322,10 @@ namespace Builder
 				}
 				// The lookup tries the panel's default description first, then the global default,
 				// and finally the first instrument in portfolio sort order.
-				GAIB gaib = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(def);
+				Trading.Orders.IInstrument gaib = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(def);
 				if (gaib == null)
 				{
-					List<GAIB> list = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).GetAllInstruments(); // the cache's instruments in its sort order
+					List<Trading.Orders.IInstrument> list = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).GetAllInstruments(); // the cache's instruments in its sort order
 					if (list != null && list.Count > 0)
 					{
 						gaib = list[0];
@@ -347,7 +347,7 @@ namespace Builder
 			{
 				if (Instrument == null) return;
 
-				GAIB dbi = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(Instrument.InstrumentDescription);
+				Trading.Orders.IInstrument dbi = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(Instrument.InstrumentDescription);
 				// If the instrument is no longer in the cache, the exception is logged and
 				// Instrument keeps its old object.
 				if (dbi == null) throw new InvalidOperationException();
@@ -1237,7 +1237,7 @@ namespace Builder
 								}
 								else
 								{
-									GAIB instrumentValue = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(prop.Value as InstrumentDescription);
+									Trading.Orders.IInstrument instrumentValue = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(prop.Value as InstrumentDescription);
 									varInput.Value = PropertyHelper.GetValueByType(prop.GetDataType(), instrumentValue);
 								}
 							}
@@ -1698,7 +1698,7 @@ namespace Builder
 				InstrumentDescription instrumentDescription = mainProp.Value as InstrumentDescription;
 				if (instrumentDescription != null)
 				{
-					GAIB gaibs = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(instrumentDescription);
+					Trading.Orders.IInstrument gaibs = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(instrumentDescription);
 					if (gaibs != null)
 					{
 						// These are the trigger modes currently offered, read back from the combo

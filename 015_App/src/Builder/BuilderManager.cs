@@ -701,7 +701,7 @@ namespace Builder
 						((TradingItem)order).RaiseChanged();
 					}
 				}
-				foreach (IPosition position in ((Core2.TradingState)runner.TradingAccount.GetState()).GetPositions())
+				foreach (OrderTypes.Position2 position in ((Core2.TradingState)runner.TradingAccount.GetState()).GetPositions())
 				{
 					if (((TradingItem)position).GetTradableId() == message.TradableId && ((TradingItem)position).GetQuoteRouteId() == message.QuoteRouteId)
 					{
@@ -726,13 +726,13 @@ namespace Builder
 				if (scriptItem == null || scriptItem.Instrument == null)
 					return;
 
-				AdvancedChart chart = btPanel.Chart;
+				Charting.AdvancedChartControl chart = btPanel.Chart;
 				// The instrument list is refreshed through BeginInvoke only once the chart handle
 				// exists, because BeginInvoke needs a created handle.
 				if (chart.Created)
 					chart.BeginInvoke(new RefreshHandler(btPanel.RefreshInstrumentList));
 
-				TradableInstrument instrument;
+				Trading.Orders.IInstrument instrument;
 				TimeFrame timeFrame;
 				scriptItem.GetActiveInstrument(out instrument, out timeFrame);
 				// Refresh is suspended while the instrument, time frame, history type and range
@@ -2168,7 +2168,7 @@ namespace Builder
 
 			try
 			{
-				foreach (DockPanel wrk in Application2.Instance.Workspaces)
+				foreach (DockPanel wrk in TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces)
 				{
 					for (int i = 0; i < wrk.PanelList.Count; i++)
 					{
@@ -2192,7 +2192,7 @@ namespace Builder
 
 			try
 			{
-				foreach (DockPanel wrk in Application2.Instance.Workspaces)
+				foreach (DockPanel wrk in TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces)
 				{
 					for (int i = 0; i < wrk.PanelList.Count; i++)
 					{
@@ -2218,7 +2218,7 @@ namespace Builder
 
 			try
 			{
-				foreach (DockPanel wrk in Application2.Instance.Workspaces)
+				foreach (DockPanel wrk in TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces)
 				{
 					for (int i = 0; i < wrk.PanelList.Count; i++)
 					{

@@ -10,16 +10,16 @@ namespace Builder
         internal InstrumentDatabase(App.DataSource.InstrumentCache cache)
         {
             this.cache = cache;
-            Instruments = new List<GAIB>();
+            Instruments = new List<Trading.Orders.IInstrument>();
         }
 
         /// <summary>The loaded instruments (empty until LoadInstruments).</summary>
-        internal List<GAIB> Instruments { get; private set; }
+        internal List<Trading.Orders.IInstrument> Instruments { get; private set; }
 
         /// <summary>Loads the cache's instruments whose name matches the pattern (null or empty: all of them).</summary>
         internal void LoadInstruments(string pattern)
         {
-            var list = new List<GAIB>();
+            var list = new List<Trading.Orders.IInstrument>();
             if (cache != null)
             {
                 foreach (var instrument in string.IsNullOrEmpty(pattern) ? cache.GetAllInstruments() : cache.FilterInstrumentsByPattern(pattern))

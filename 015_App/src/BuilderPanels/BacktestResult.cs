@@ -751,7 +751,7 @@ public partial class BacktestResult : Indicators.IScriptRuntime
                 }
                 // Restored positions and orders are bound to the current session's data cache,
                 // which is null when no session is open.
-                DataCache dataCache = (Charting.AppContext.Instance != null && global::Charting.UserSession.Current != null) ? global::Charting.UserSession.Current.DCache : null;
+                TradeHistory.DataCache2 dataCache = (Charting.AppContext.Instance != null && global::Charting.UserSession.Current != null) ? global::Charting.UserSession.Current.DCache : null;
                 elementsByTagName2 = xmlDocument.GetElementsByTagName("closedPositions");
                 if (elementsByTagName2.Count > 0)
                 {
@@ -837,7 +837,7 @@ public partial class BacktestResult : Indicators.IScriptRuntime
                 Account account = null;
                 // The account is looked up in the backtesting route's cache (the tester's connection,
                 // registered under RouteNames.TESTER); when not found, Accounts keeps its earlier value.
-                DataCache routeDataCache = global::Charting.UserSession.Current.GetDataCache(RouteNames.TESTER.ToString());
+                TradeHistory.DataCache2 routeDataCache = global::Charting.UserSession.Current.GetDataCache(RouteNames.TESTER.ToString());
                 if (routeDataCache != null)
                 {
                     account = routeDataCache.AccountCache.GetAccountById(this.AccountName);

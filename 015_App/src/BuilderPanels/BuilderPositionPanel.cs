@@ -91,7 +91,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
             // Rows are added in bulk with live updating on, then one repaint is requested at the
             // end instead of one per row.
             PositionStore.IsLiveUpdating = true;
-            foreach (IPosition pos in performItems.HoldingsBox.DataCache.OpenOrdersCache.Positions)
+            foreach (OrderTypes.Position2 pos in performItems.HoldingsBox.DataCache.OpenOrdersCache.Positions)
             {
                 // Only positions whose id passes FlatIDs on this result are listed, not every
                 // position in the shared cache.
@@ -183,7 +183,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         PositionStore.RemoveRow(closedPosition.ID);
     }
 
-    private void OnPositionFlattened(DataCache sender, IPosition pos)
+    private void OnPositionFlattened(TradeHistory.DataCache2 sender, OrderTypes.Position2 pos)
     {
         // Same stepping rule as OnClosedPosition, applied to positions flattened in the shared
         // trade cache.
@@ -203,7 +203,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         }
         // The row is built from the cache's current position for the message id; an id not found
         // in the cache adds nothing.
-        IPosition npmi = performItems.HoldingsBox.DataCache.OpenOrdersCache.FindPositionById(message.PositionId);
+        OrderTypes.Position2 npmi = performItems.HoldingsBox.DataCache.OpenOrdersCache.FindPositionById(message.PositionId);
         if (npmi != null)
         {
             PositionStore.GetOrCreateRow(new Accounts.PositionRow(npmi, global::Charting.AppContext.Instance.GetSettings()));

@@ -255,7 +255,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
 
                 if (chart != null)
                 {
-                    AdvancedChart cw = chart.Chart;
+                    Charting.AdvancedChartControl cw = chart.Chart;
                     // When the chart shows another instrument, the combo is switched first: index
                     // 0 is the main instrument and index i+1 is OtherInstruments[i], matched by
                     // instrument description. A failed switch is swallowed and the jump still
@@ -306,7 +306,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
     /// within the chart's current range, bounds included; a trade outside it is selected without
     /// scrolling.
     /// </summary>
-    public static void ViewTradeOnChart(Accounts.TradeRow newTradeItem, AdvancedChart cw, App.Panels.ApplicationPanelBase appToActivate)
+    public static void ViewTradeOnChart(Accounts.TradeRow newTradeItem, Charting.AdvancedChartControl cw, App.Panels.ApplicationPanelBase appToActivate)
     {
         cw.TradeMarkers.SelectItem(newTradeItem.ItemId);
         DateTime now = newTradeItem.Trade.Time;

@@ -1017,7 +1017,7 @@ namespace BuilderPanels
             foldingDirty = false;
             isFoldingParsing = true;
 
-            Utils.RunInBackground(new BackgroundJob(new System.Threading.WaitCallback(FoldingParseWorker), textEditor.Text));
+            Utils.RunInBackground(new Charting.WorkItem(new System.Threading.WaitCallback(FoldingParseWorker), textEditor.Text));
         }
 
         private void FoldingParseWorker(object data)
@@ -2036,7 +2036,7 @@ namespace BuilderPanels
                 // display time or width of its own.
                 if (previousHoverText != hoverText)
                 {                    
-                    TooltipTypes.ToolTipR.Instance().SetTooltip(this, hoverText, TooltipDirection2.Bottom, default(Rectangle), true);
+                    TooltipTypes.ToolTipR.Instance().SetTooltip(this, hoverText, AdvancedControls.TooltipPlacement.Bottom, default(Rectangle), true);
                 }
             }
             catch (Exception) { }

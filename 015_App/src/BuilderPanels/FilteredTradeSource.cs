@@ -87,7 +87,7 @@ namespace BuilderPanels
 				return new System.Collections.ArrayList();
 			}
 
-			List<IPosition> all = ((Core2.TradingCache)((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache.GetTradingCache()).GetAccountPositions((Performance.IAccountPerformItems)perfItem);
+			List<OrderTypes.Position2> all = ((Core2.TradingCache)((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache.GetTradingCache()).GetAccountPositions((Performance.IAccountPerformItems)perfItem);
 			int count = 0;
 			for (int i = all.Count - 1; i >= 0; i--)
 			{

@@ -132,7 +132,7 @@ namespace BuilderPanels
 			e.Graphics.DrawLine(AppContext2.Instance.ThemeColors.Brushes.WindowSeparatorConfirmBottomPen, 0, r.Y + 1, r.Width, r.Y + 1);
 		}
 		
-		private void TabStrip_SelectedTabChanged(TabChangedEventArgs ev)
+		private void TabStrip_SelectedTabChanged(AdvancedControls.TabItemPair ev)
 		{
 			if(this.tabStrip.SelectedTabIndex == 0)
 			{

@@ -759,7 +759,7 @@ namespace BuilderPanels
 
         private void RecolorWalkForwardRowsAsync()
         {
-            Utils.QueueJob(new BackgroundJob(new WaitCallback(RecolorWalkForwardRows), null));
+            Utils.QueueJob(new Charting.WorkItem(new WaitCallback(RecolorWalkForwardRows), null));
         }
 
         /// <summary>

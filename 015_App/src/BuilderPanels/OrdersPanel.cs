@@ -36,7 +36,7 @@ namespace BuilderPanels
 					if (currentPerformItems != null)
 					{
 						currentPerformItems.AddOrderEvent -= AddOrderEvent;
-						DataCache cache = global::Charting.UserSession.Current.DCache;
+						TradeHistory.DataCache2 cache = global::Charting.UserSession.Current.DCache;
 						cache.OpenOrdersCache.OrderRemoved -= OnOrderRemoved;
 						cache.OpenOrdersCache.HedgePositionClosed -= PositionHs_RemoveOrderEvent;
 						cache.OpenOrdersCache.NetPositionClosed -= PositionNett_RemoveOrderEvent;
@@ -50,7 +50,7 @@ namespace BuilderPanels
 					if (currentPerformItems != null && ((IConnectable)currentPerformItems).IsConnected)
 					{
 						currentPerformItems.AddOrderEvent += AddOrderEvent;
-						DataCache cache = global::Charting.UserSession.Current.DCache;
+						TradeHistory.DataCache2 cache = global::Charting.UserSession.Current.DCache;
 						cache.OpenOrdersCache.OrderRemoved += OnOrderRemoved;
 						cache.OpenOrdersCache.HedgePositionClosed += PositionHs_RemoveOrderEvent;
 						cache.OpenOrdersCache.NetPositionClosed += PositionNett_RemoveOrderEvent;
@@ -236,7 +236,7 @@ namespace BuilderPanels
 			}
         }
 
-        void OnOrderRemoved(DataCache sender, Order order)
+        void OnOrderRemoved(TradeHistory.DataCache2 sender, Order order)
         {
             // While the runner is active and debugging has gone past validation, removals are
             // ignored so rows stay visible during a stepped run.
@@ -248,13 +248,13 @@ namespace BuilderPanels
                 return;
             PositionStore.RemoveRow(((IKeyedItem)order).GetId());
         }
-        void PositionHs_RemoveOrderEvent(DataCache sender, IPosition position)
+        void PositionHs_RemoveOrderEvent(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             // Hedge positions remove their close order, whereas net positions remove their own
             // order.
             OnOrderRemoved(sender, position.GetCloseOrder());
         }
-        void PositionNett_RemoveOrderEvent(DataCache sender, IPosition position)
+        void PositionNett_RemoveOrderEvent(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             OnOrderRemoved(sender, position.GetOrder());
         }

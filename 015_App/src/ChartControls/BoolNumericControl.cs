@@ -12,7 +12,7 @@ namespace ChartControls
     public class BoolNumericControl : UserControl, CellBase
     {
         private string _Guid;
-        private NumericInput ControlBase;
+        private AdvancedControls.NumericControl ControlBase;
         private System.ComponentModel.IContainer components = null;
         private AdvancedNumeric advancedNumeric1;
         private AdvancedCheckBox advancedCheckBox1;
@@ -69,7 +69,7 @@ namespace ChartControls
         {
             _Guid = GuidFactory.NewGuid();
             InitializeComponent();
-            ControlBase = new NumericInput(advancedNumeric1);
+            ControlBase = new AdvancedControls.NumericControl(advancedNumeric1);
             // The numeric wrapper is added after InitializeComponent, and the control height is
             // taken from it.
             this.Controls.Add(ControlBase);

@@ -27,7 +27,7 @@ namespace ChartControls
         {
             this.addNewLevelButton = new AdvancedButton();
             this.quickTable = new QuickTable();
-            this.propertiesPanel = new AdvancedControlPanel();
+            this.propertiesPanel = new AdvancedControls.AdvancedScrollablePanel();
             this.SuspendLayout();
             // 
             // AddNewLevel_button
@@ -404,6 +404,6 @@ namespace ChartControls
         private IContainer components = null;
         private AdvancedButton addNewLevelButton;
         private QuickTable quickTable;
-        private AdvancedControlPanel propertiesPanel;
+        private AdvancedControls.AdvancedScrollablePanel propertiesPanel;
     }
 }

@@ -86,8 +86,8 @@ namespace ChartControls {
 			var pointSize = 0;
 			
 			offsetLimitPrice = new Charting.PriceOffset(1, 1, OffsetModeView.Step);
-			if(prop.ArgAsObject is object[] && ((object[])prop.ArgAsObject).Length > 0 && ((object[])prop.ArgAsObject)[0] is GAIB) {
-				GAIB symbol = ((object[])prop.ArgAsObject)[0] as GAIB;
+			if(prop.ArgAsObject is object[] && ((object[])prop.ArgAsObject).Length > 0 && ((object[])prop.ArgAsObject)[0] is Trading.Orders.IInstrument) {
+				Trading.Orders.IInstrument symbol = ((object[])prop.ArgAsObject)[0] as Trading.Orders.IInstrument;
 				Utils.GetPrecisionAndIncrement(symbol, out pointSize, out minPriceStep, true);
 				offsetLimitPrice = new Charting.PriceOffset(1, symbol.PointSize, Utils.OffsetMode);
 			}
@@ -292,7 +292,7 @@ namespace ChartControls {
 				}
 			}
 		}
-		private void modeTabs_SelectedTabChanged(TabChangedEventArgs ev) {
+		private void modeTabs_SelectedTabChanged(AdvancedControls.TabItemPair ev) {
 			if(models != null && modeTabs.SelectedTabItem != null && modeTabs.SelectedTabItem.Tag is ScalperTradingModel) {
 				CurrentModel = modeTabs.SelectedTabItem.Tag as ScalperTradingModel;
 			}
@@ -335,8 +335,8 @@ namespace ChartControls {
 			this.cbVolumeOffsetLimit = new AdvancedComboBox();
 			this.orderTypeLabel = new AdvancedLabel();
 			this.offsetLabel = new AdvancedLabel();
-			this.volumeNumeric = new NumericInput();
-			this.offsetNumeric = new NumericInput();
+			this.volumeNumeric = new AdvancedControls.NumericControl();
+			this.offsetNumeric = new AdvancedControls.NumericControl();
 			this.labelMode = new AdvancedLabel();
 			this.levelOffsetLimitLabel = new AdvancedLabel();
 			this.spanelControls.SuspendLayout();
@@ -549,8 +549,8 @@ namespace ChartControls {
 		private AdvancedComboBox cbVolumeOffsetLimit;
 		private AdvancedLabel orderTypeLabel;
 		private AdvancedLabel offsetLabel;
-		private NumericInput volumeNumeric;
-		private NumericInput offsetNumeric;
+		private AdvancedControls.NumericControl volumeNumeric;
+		private AdvancedControls.NumericControl offsetNumeric;
 		private AdvancedLabel labelMode;
 		private AdvancedLabel levelOffsetLimitLabel;
 

@@ -29,7 +29,7 @@ namespace ChartOverlays
     [ScreenName("AdvancedChartOverlayScreen")]
     public partial class OverlayScreen : AdvancedForm, ISupportLocalizationDynamic
     {
-        public OverlayScreen(AdvancedChart cw)
+        public OverlayScreen(Charting.AdvancedChartControl cw)
         {
 
             #region init Attributes
@@ -91,7 +91,7 @@ namespace ChartOverlays
 
             // The lookup is created in code rather than in the designer. Its bounds are set here,
             // but PositioningDataVisualElemetns later moves it to (95, 10).
-            symbolLookup = new AdvancedSymbolLookup(null, ChartPane.NoDescriptionField, null);
+            symbolLookup = new AdvancedSymbolLookup(null, TradeHistory.SubscriptionFlags.NoDescriptionField, null);
             symbolLookup.MaximumSize = new System.Drawing.Size(200, symbolLookup.MaximumSize.Height);
             InitInstrumentLookup();
             symbolLookup.Bounds = new System.Drawing.Rectangle(sourceTypeCombo.Left, 9, sourceTypeCombo.Width, 21);
@@ -226,7 +226,7 @@ namespace ChartOverlays
             symbolLookup.ResetLookup(null, false);
         }
 
-        bool IsInstrumentFound(GAIB instr)
+        bool IsInstrumentFound(Trading.Orders.IInstrument instr)
         {
             if (instr != null && instr.InstrType != InstrumentTypeEnum.BOND)
                 return true;
@@ -240,7 +240,7 @@ namespace ChartOverlays
         /// </summary>
         private void OnInstrumentChanged(object sender)
         {
-            GAIB cline = symbolLookup.SelectedInstrument;
+            Trading.Orders.IInstrument cline = symbolLookup.SelectedInstrument;
             if (cline != null)
                 ComboBoxHelper.SelectValue(sourceTypeCombo, cline.DefaultChartHistoryType);
 
@@ -251,11 +251,11 @@ namespace ChartOverlays
         /// history mode. Items are sorted with ComboComparer and their values are the raw ints. Any
         /// exception is logged and the combo keeps whatever items it already had.
         /// </summary>
-        public void LoadSourceTypes(AdvancedChart cw)
+        public void LoadSourceTypes(Charting.AdvancedChartControl cw)
         {
             try
             {
-                DataCache cache = UserSession.Current.DCache;
+                TradeHistory.DataCache2 cache = UserSession.Current.DCache;
                 // The chart's period (minutes; 0 for ticks): the data cache lists the history types
                 // it offers for that period.
                 int settings = cw.CurrentTimeFrame != null ? cw.CurrentTimeFrame.Period : 0;
@@ -311,7 +311,7 @@ namespace ChartOverlays
         /// Refuses a new overlay once the chart has ten. Otherwise it shows the dialog and builds
         /// the overlay only on OK with an instrument selected.
         /// </summary>
-        public static void ShowNewOverlayDialog(AdvancedChart cw)
+        public static void ShowNewOverlayDialog(Charting.AdvancedChartControl cw)
         {
 
             if (cw.Overlays.Count >= 10)
@@ -360,7 +360,7 @@ namespace ChartOverlays
         /// Applies the dialog's values to an existing overlay and redraws the chart. Nothing
         /// changes on Cancel, or if the instrument is cleared.
         /// </summary>
-        internal static void EditOverlay(AdvancedChart cw, AdvancedChartOverlay over)
+        internal static void EditOverlay(Charting.AdvancedChartControl cw, AdvancedChartOverlay over)
         {
             using (OverlayScreen form = new OverlayScreen(cw))
             {

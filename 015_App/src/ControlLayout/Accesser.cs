@@ -8,18 +8,18 @@ namespace ControlLayout
     /// </summary>
     internal static class Accesser
     {
-        internal static double getMinDealAmount(GAIB instrument, com.TalnoNor.Trading.cache.Account account, int dealingModule)
+        internal static double getMinDealAmount(Trading.Orders.IInstrument instrument, com.TalnoNor.Trading.cache.Account account, int dealingModule)
         {
             return Trading.Orders.LotLimits.GetMinOrderLots(instrument, account);
         }
 
-        internal static double getDealAmountMaximum(GAIB instrument, com.TalnoNor.Trading.cache.Account account, int dealingModule)
+        internal static double getDealAmountMaximum(Trading.Orders.IInstrument instrument, com.TalnoNor.Trading.cache.Account account, int dealingModule)
         {
             return Trading.Orders.LotLimits.GetMaxOrderLots(instrument, account);
         }
 
         /// <summary>The decimals of an amount: in lots when showInLots (the amounts are not multiplied by the lot size), else in units.</summary>
-        internal static int getMaxPartialDealAmount(GAIB instrument, bool showInLots, int dealingModule)
+        internal static int getMaxPartialDealAmount(Trading.Orders.IInstrument instrument, bool showInLots, int dealingModule)
         {
             return Trading.Orders.LotLimits.GetRoundedLotAmount(instrument, showInLots, com.TalnoNor.Trading.cache.ProductType.General);
         }

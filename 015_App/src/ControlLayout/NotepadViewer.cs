@@ -33,17 +33,17 @@ namespace ControlLayout
                     }
                     else
                     {
-                        MessageBoxHelper.ShowWithFocus("Can't open notepad", null);
+                        OrderEntry2.AdvancedMessageBox.ShowWithFocus("Can't open notepad", null);
                     }
                 }
                 else
                 {
-                    MessageBoxHelper.ShowWithFocus("Can't open text", null);
+                    OrderEntry2.AdvancedMessageBox.ShowWithFocus("Can't open text", null);
                 }
             }
             catch
             {
-                MessageBoxHelper.ShowWithFocus("Can't view text", null);
+                OrderEntry2.AdvancedMessageBox.ShowWithFocus("Can't view text", null);
             }
         }
     }

@@ -179,7 +179,7 @@ namespace ControlLayout
                 return;
             }
 
-            if (!ModeChecks.IsSessionTimeoutSupported())
+            if (!FeatureToggles.IsSessionTimeoutSupported())
             {
                 return;
             }
@@ -289,7 +289,7 @@ namespace ControlLayout
                 var message = Charting.Localization2.Translate("property.general.DisableInactivityPeriod.confirmation.message");
                 var caption = Charting.Localization2.Translate("property.general.DisableInactivityPeriod.confirmation.caption");
 
-                var result = MessageBoxHelper.ShowWithFocus(message, caption, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.None, true, null, null, true, "", DialogFlags.None) == DialogResult.Yes; // (the message box's ten-argument form)
+                var result = OrderEntry2.AdvancedMessageBox.ShowWithFocus(message, caption, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes; // (the message box's ten-argument form)
 
                 mainProperty.Value = result;
             }
@@ -330,7 +330,7 @@ namespace ControlLayout
                     (
                     text, headerText,
                     MessageBoxButtons.OKCancel,
-                    30, DialogFlags.Modal
+                    30, OrderEntry2.MessageBoxOptions.Modal
                     )
                 {
                     Icon = AdvancedMessageBoxIcon.Warning,

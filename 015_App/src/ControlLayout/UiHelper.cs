@@ -750,7 +750,7 @@ namespace ControlLayout
             List<System.Windows.Forms.Form> source = Enumerable.ToList<System.Windows.Forms.Form>(Enumerable.Where<System.Windows.Forms.Form>(Enumerable.OfType<System.Windows.Forms.Form>(Application.OpenForms), form => form.ToString() == "NAME_AGGRESSOR_BALANCE_PANEL_NEW"));
             if (Enumerable.Any<System.Windows.Forms.Form>(source))
             {
-                foreach (AggregationBalancePanelNew balancePanel in Enumerable.OfType<AggregationBalancePanelNew>(source))
+                foreach (Positions.AggressorBalancePanel balancePanel in Enumerable.OfType<Positions.AggressorBalancePanel>(source))
                 {
                     Instrument instrument = balancePanel.getInstrument();
                     if ((instrument != null) && instrumentDescriptions.Contains(instrument.InstrumentDescription))

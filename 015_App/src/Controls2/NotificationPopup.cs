@@ -4,7 +4,7 @@ namespace Controls2
     /// The main window's notification pop-up: one for the program, made when first asked for (the main window
     /// localizes it with the other shared pop-ups); a disposed one is made anew.
     /// </summary>
-    public class NotificationPopup : PopupFormBase
+    public class NotificationPopup : AdvancedControls.AdvancedPopupForm
     {
         private static NotificationPopup instance;
 

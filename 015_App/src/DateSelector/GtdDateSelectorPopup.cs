@@ -13,7 +13,7 @@ namespace DateSelector;
 /// Popup that picks a good-till-date expiry. SelectDate returns the picker's value at close,
 /// whether the dialog was confirmed or cancelled.
 /// </summary>
-public class GtdDateSelectorPopup : PopupFormBase
+public class GtdDateSelectorPopup : AdvancedControls.AdvancedPopupForm
 {
     private System.DateTime selectedDate = System.DateTime.MinValue;
 
@@ -50,7 +50,7 @@ public class GtdDateSelectorPopup : PopupFormBase
         cancelButton.Text = "Cancel";
         cancelButton.Click += CancelButtonClick;
         Controls.Add(cancelButton);
-        ((PopupFormBase)AdvancedControls.MonthCalendarPopup.Instance).AddPanelDisplayedHandler(OnPanelDisplayed);
+        ((AdvancedControls.AdvancedPopupForm)AdvancedControls.MonthCalendarPopup.Instance).AddPanelDisplayedHandler(OnPanelDisplayed);
     }
 
     /// <summary>
@@ -95,7 +95,7 @@ public class GtdDateSelectorPopup : PopupFormBase
         // The value is captured before the handlers are detached, so it is read on every close
         // path, Cancel included.
         selectedDate = datePicker.Value;
-        ((PopupFormBase)AdvancedControls.MonthCalendarPopup.Instance).RemovePanelDisplayedHandler(OnPanelDisplayed);
+        ((AdvancedControls.AdvancedPopupForm)AdvancedControls.MonthCalendarPopup.Instance).RemovePanelDisplayedHandler(OnPanelDisplayed);
         okButton.Click -= OkButtonClick;
         cancelButton.Click -= CancelButtonClick;
     }

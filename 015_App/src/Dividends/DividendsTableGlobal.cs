@@ -97,7 +97,7 @@ namespace Dividends
 		{
 		}
 
-		public override Instrument2 GetCurrentInstrument()
+		public override Trading.Orders.IInstrument GetCurrentInstrument()
 		{
 			if (dividendsItem == null)
 			{
@@ -105,7 +105,7 @@ namespace Dividends
 			}
 			// Several instruments can share a tradable id. The one trading on the dividend's
 			// exchange is chosen, and null is returned when none matches.
-			return instrumentsCache.GetInstrumentsByTradableId(dividendsItem.Identifier.ToString()).FirstOrDefault((Instrument2 instrument) => instrument.TradingExchange == dividendsItem.Remarks);
+			return instrumentsCache.GetInstrumentsByTradableId(dividendsItem.Identifier.ToString()).FirstOrDefault((Trading.Orders.IInstrument instrument) => instrument.TradingExchange == dividendsItem.Remarks);
 		}
 
 		public ColumnParams GetColumnParams(int i)
@@ -294,7 +294,7 @@ namespace MostTraded
 			return QuickTableComparingType.STRING;
 		}
 
-		public override Instrument2 GetCurrentInstrument()
+		public override Trading.Orders.IInstrument GetCurrentInstrument()
 		{
 			if (mostTradedData == null)
 			{
@@ -477,7 +477,7 @@ namespace MarketConsensus
 			return QuickTableComparingType.STRING;
 		}
 
-		public override Instrument2 GetCurrentInstrument()
+		public override Trading.Orders.IInstrument GetCurrentInstrument()
 		{
 			if (marketConsensusData == null)
 			{
@@ -489,7 +489,7 @@ namespace MarketConsensus
 			{
 				return null;
 			}
-			Instrument2 instrumentByTradableIdRouteId = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(marketConsensusData.TradableId, marketConsensusData.RouteId);
+			Trading.Orders.IInstrument instrumentByTradableIdRouteId = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(marketConsensusData.TradableId, marketConsensusData.RouteId);
 			// If the lookup by string id finds nothing, a numeric id is tried against the
 			// non-fixed instruments. Ids that do not parse as long skip this step and return null.
 			if (instrumentByTradableIdRouteId == null && long.TryParse(tradableId, out var result))

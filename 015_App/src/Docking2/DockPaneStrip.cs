@@ -114,7 +114,7 @@ namespace Docking2
                 return;
             }
             base.OnMouseDown(e);
-            if (DockPane.ActiveContent is ApplicationPanelBase picked && Application2.Instance.ActiveWorkspace != null)
+            if (DockPane.ActiveContent is ApplicationPanelBase picked && TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace != null)
                 picked.DoActivate();
             Invalidate();
         }

@@ -37,9 +37,9 @@ namespace DocumentationRendering
         /// written label (Overload) is the node's Text, its XML element (XmlNode) the object the node
         /// stands for (Data, which the function lookup panel renders) and its icon (ImageSource) the
         /// node's Image; the list is the tree's node list (App.Trees.NodeCollection).</remarks>
-        public App.Trees.NodeCollection<ConnectionNode> FilterTree(string filterString)
+        public App.Trees.NodeCollection<App.Trees.FunctionNode> FilterTree(string filterString)
         {
-            App.Trees.NodeCollection<ConnectionNode> list = new App.Trees.NodeCollection<ConnectionNode>();
+            App.Trees.NodeCollection<App.Trees.FunctionNode> list = new App.Trees.NodeCollection<App.Trees.FunctionNode>();
 
             // With no document, an empty list is returned rather than throwing.
             if (xml == null)
@@ -50,7 +50,7 @@ namespace DocumentationRendering
                 if (namespaceNode.Name != "namespace")
                     continue;
 
-                ConnectionNode nsItem = CreateNamespaceItem(namespaceNode);
+                App.Trees.FunctionNode nsItem = CreateNamespaceItem(namespaceNode);
                 // Types and members are ordered by XML element name, such as "class" or "method",
                 // not by their name attribute. So all classes come before all structs, and so on.
                 foreach (XmlNode node in namespaceNode.ChildNodes.OfType<XmlNode>().OrderBy(n => n.Name))
@@ -58,13 +58,13 @@ namespace DocumentationRendering
                     if (!IsTypeNode(node))
                         continue;
 
-                    ConnectionNode classItem = CreateClassLikeItem(node);
+                    App.Trees.FunctionNode classItem = CreateClassLikeItem(node);
                     foreach (XmlNode childNode in node.ChildNodes.OfType<XmlNode>().OrderBy(n => n.Name))
                     {
                         if (!IsMemberNode(childNode))
                             continue;
 
-                        ConnectionNode memberItem = CreateMemberItem(childNode);
+                        App.Trees.FunctionNode memberItem = CreateMemberItem(childNode);
                         // If filter is null or empty then we did not filter items
                         if (string.IsNullOrEmpty(filterString) || memberItem.Text.IndexOf(filterString, StringComparison.OrdinalIgnoreCase) >= 0)
                             classItem.Children.Add(memberItem);
@@ -81,25 +81,25 @@ namespace DocumentationRendering
             return list;
         }
 
-        private ConnectionNode CreateNamespaceItem(XmlNode node)
+        private App.Trees.FunctionNode CreateNamespaceItem(XmlNode node)
         {
-            return new ConnectionNode(node.Attributes["name"].Value)
+            return new App.Trees.FunctionNode(node.Attributes["name"].Value)
             {
                 Object = node,
                 Image = ThemeManager.GetCurrent().ActiveTheme.GetBitmap("j_evocode.intellisence.Icons.16x16.NameSpace.png", false)
             };
         }
 
-        private ConnectionNode CreateClassLikeItem(XmlNode node)
+        private App.Trees.FunctionNode CreateClassLikeItem(XmlNode node)
         {
-            return new ConnectionNode(node.Attributes["name"].Value)
+            return new App.Trees.FunctionNode(node.Attributes["name"].Value)
             {
                 Object = node,
                 Image = ThemeManager.GetCurrent().ActiveTheme.GetBitmap(GetTypeIconKey(node.Name), false)
             };
         }
 
-        private ConnectionNode CreateMemberItem(XmlNode node)
+        private App.Trees.FunctionNode CreateMemberItem(XmlNode node)
         {
             // Properties and events store their name in "Name", while other members use "name";
             // both spellings must stay in step with the XML.
@@ -109,7 +109,7 @@ namespace DocumentationRendering
             if (node.Name == "method" || node.Name == "constructor")
                 name += " " + SignatureFormatter.FormatSignature(node);
 
-            return new ConnectionNode(name)
+            return new App.Trees.FunctionNode(name)
             {
                 Object = node,
                 Image = ThemeManager.GetCurrent().ActiveTheme.GetBitmap(GetMemberIconKey(node.Name), false),

@@ -33,7 +33,7 @@ namespace GradationScale
             set => this.tabStrip.TabItemsBackgroundColor = value;
         }
         
-        public TooltipDirection2 TooltipDirection
+        public AdvancedControls.TooltipPlacement TooltipDirection
         {
             get => this.tabStrip.TooltipDirection;
             set => this.tabStrip.TooltipDirection = value;
@@ -88,7 +88,7 @@ namespace GradationScale
             this.tabStrip.TabIndex = 0;
             this.tabStrip.TabItemsBackgroundColor = Color.Empty;
             this.tabStrip.Text = "_toolbarTabStrip";
-            this.tabStrip.TooltipDirection = default(TooltipDirection2);
+            this.tabStrip.TooltipDirection = default(AdvancedControls.TooltipPlacement);
             this.tabStrip.addButton.Visible = false;
             this.tabStrip.WidthStyle = AdvancedTabWidthStyle.AutoSizedEvenlyDistributed;
             // The tab strip's own selection event also recomputes the window, so clicks on tabs
@@ -157,7 +157,7 @@ namespace GradationScale
             this.menuButton.BackColor = this.tabStrip.BackColor;
             Bitmap bitmap1 = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_regular.png", false);
             Bitmap bitmap2 = AppContext2.Instance.ThemeColors.GetBitmap("b_toolbar.toolStripMenuIcons.more_actions_hover.png", false);
-            ButtonStyle2 buttonStyle = ButtonStyle2.Create(default(AdvancedButtonStyle));
+            AdvancedControls.ButtonStyleMap buttonStyle = AdvancedControls.ButtonStyleMap.Create(default(AdvancedButtonStyle));
             buttonStyle.SetImages(bitmap1, bitmap2, bitmap1, bitmap1);
             buttonStyle.SetCheckedImages(bitmap1, bitmap1, bitmap1, bitmap1);
             this.menuButton.ApplyStyles(buttonStyle);
@@ -228,7 +228,7 @@ namespace GradationScale
             this.SelectedTabIndex = this.menuButton.DropDownItems.IndexOf(menuItem);
         }
         
-        private void OnTabStripSelectedTabChanged(TabChangedEventArgs ev)
+        private void OnTabStripSelectedTabChanged(AdvancedControls.TabItemPair ev)
         {
             this.UpdateVisibleTabs(this.tabStrip.SelectedTabIndex);
             this.TabSelectionChanged?.Invoke(ev);

@@ -6,10 +6,10 @@ namespace Grid
 		{
 		}
 
-		public int Compare(GridColumn x, GridColumn y)
+		public int Compare(QuickTableControls.QuickTableColumn x, QuickTableControls.QuickTableColumn y)
 		{
-		 GridColumn colx=x;
-		 GridColumn coly=y;
+		 QuickTableControls.QuickTableColumn colx=x;
+		 QuickTableControls.QuickTableColumn coly=y;
 
 			// Only the sign of the difference matters.
 			int nComp = colx.DisplayIndex - coly.DisplayIndex; 

@@ -10,9 +10,9 @@ namespace GridCellEditors
 		{
 			// Items without a GridColumn tag compare as equal, so they keep no defined place
 			// relative to tagged items.
-			if (x != null && y != null && x.Tag is GridColumn && y.Tag is GridColumn)
+			if (x != null && y != null && x.Tag is QuickTableControls.QuickTableColumn && y.Tag is QuickTableControls.QuickTableColumn)
 			{
-				return ((GridColumn)x.Tag).DisplayIndex.CompareTo(((GridColumn)y.Tag).DisplayIndex);
+				return ((QuickTableControls.QuickTableColumn)x.Tag).DisplayIndex.CompareTo(((QuickTableControls.QuickTableColumn)y.Tag).DisplayIndex);
 			}
 			return 0;
 		}

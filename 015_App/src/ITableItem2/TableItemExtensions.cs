@@ -14,7 +14,7 @@ namespace ITableItem2
             return (item as Accounts.TableItemBase)?.GetCurrentAccount();
         }
 
-        public static TradingInstrument GetCurrentInstrument(this ITableItem item)
+        public static Trading.Orders.IInstrument GetCurrentInstrument(this ITableItem item)
         {
             return (item as Accounts.TableItemBase)?.GetCurrentInstrument();
         }

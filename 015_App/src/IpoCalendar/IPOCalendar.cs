@@ -20,15 +20,15 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
     private com.TalnoNor.Trading.cache.AssetBalance assetBalance;
 
     public string ItemId => itemId;
-    private GAIB instrument;
-    private GAIB Instrument {
+    private Trading.Orders.IInstrument instrument;
+    private Trading.Orders.IInstrument Instrument {
         get => instrument;
         set {
             // Unsubscribe before replacing so the row never stays subscribed to two instruments
             // and never misses a release of the old one.
-            instrument?.UnsubscribeListener(this, ChartPane.IPOCalendar, QuoteSubscriptionMode.Default);
+            instrument?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.IPOCalendar, TradeHistory.SubscriptionSource.Default);
             instrument = value;
-            instrument?.SubscribeListener(this, ChartPane.IPOCalendar, QuoteSubscriptionMode.Default, true);
+            instrument?.SubscribeListener(this, TradeHistory.SubscriptionFlags.IPOCalendar, TradeHistory.SubscriptionSource.Default, true);
         }
     }
     public double LastPrice => Instrument?.Level1.getLastPrice(global::Charting.UserSession.Current.GetAccountCache().GetCurrentAccount(), true) ?? double.NaN;
@@ -109,7 +109,7 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
         } catch { }
     }
 
-    public override GAIB GetCurrentInstrument() => Instrument;
+    public override Trading.Orders.IInstrument GetCurrentInstrument() => Instrument;
 
     public void addItemListener(IItemListener listener) {
         if (!listeners.Contains(listener)) listeners.Add(listener);

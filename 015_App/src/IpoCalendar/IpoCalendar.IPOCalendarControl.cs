@@ -668,7 +668,7 @@ namespace IpoCalendar
             }
         }
 
-        private void calendarTypeTabStrip_SelectedTabChanged(TabChangedEventArgs e)
+        private void calendarTypeTabStrip_SelectedTabChanged(AdvancedControls.TabItemPair e)
         {
             SelectedType = (IPOCalendarType)e.RightTab.Tag;
         }
@@ -1036,7 +1036,7 @@ namespace IpoCalendar
             this._calendarTypeTabStrip.TabIndex = 0;
             this._calendarTypeTabStrip.TabItemsBackgroundColor = System.Drawing.Color.Empty;
             this._calendarTypeTabStrip.Text = "calendarTypeTabStrip";
-            this._calendarTypeTabStrip.TooltipDirection = TooltipDirection2.Top;
+            this._calendarTypeTabStrip.TooltipDirection = AdvancedControls.TooltipPlacement.Top;
             // 
             // _weekLabelPanel
             // 

@@ -75,7 +75,7 @@ namespace ItemGrid {
 			return tableItem.GetCurrentAccount();
 		}
 
-		public override GAIB GetCurrentInstrument() {
+		public override Trading.Orders.IInstrument GetCurrentInstrument() {
 			return tableItem.GetCurrentInstrument();
 		}
 	}

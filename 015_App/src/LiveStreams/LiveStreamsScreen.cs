@@ -20,7 +20,7 @@ using Regex = System.Text.RegularExpressions.Regex;
 
 namespace LiveStreams
 {
-    public partial class LiveStreamsScreen : PopupFormBase
+    public partial class LiveStreamsScreen : AdvancedControls.AdvancedPopupForm
     {
         #region Private member variables
 
@@ -456,7 +456,7 @@ namespace LiveStreams
 
         private void InitializeComponent()
         {
-            scrollPanel = new AdvancedControlPanel();
+            scrollPanel = new AdvancedControls.AdvancedScrollablePanel();
             noDataPanel = new AdvancedPanel();
             loadingDataPanel = new AdvancedPanel();
             noDataPictureBox = new Controls2.AdvancedPictureBoxWithText();
@@ -525,7 +525,7 @@ namespace LiveStreams
 
         #region Windows control designer variables
 
-        internal AdvancedControlPanel scrollPanel;
+        internal AdvancedControls.AdvancedScrollablePanel scrollPanel;
         internal AdvancedPanel noDataPanel;
         internal Controls2.AdvancedPictureBoxWithText noDataPictureBox;
         internal com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel loadingDataLabel;

@@ -19,7 +19,7 @@ namespace MarketDepth
 	/// </summary>
 	partial class AssetItem
 	{
-		private GAIB anvq;
+		private Trading.Orders.IInstrument anvq;
 		private string anvs;
 		private bool aohx;
 		private bool anvx;

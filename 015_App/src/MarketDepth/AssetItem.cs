@@ -15,7 +15,7 @@ namespace MarketDepth
 {
 	public partial class AssetItem : TableItemBase, ITableItem, IQuoteListener, App.Grid.IMenuSortable, IDisposable
 	{
-		public GAIB Instrument
+		public Trading.Orders.IInstrument Instrument
 		{
 			get
 			{
@@ -149,21 +149,21 @@ namespace MarketDepth
 			Dispose(disposing: false);
 		}
 
-		private void SubscribeInstrument(GAIB instr)
+		private void SubscribeInstrument(Trading.Orders.IInstrument instr)
 		{
 			if (instr != null)
 			{
 				// The unsubscribe call passes the same pane flags and mode, so the two must be
 				// changed together or the listener stays registered.
-				instr.SubscribeListener(this, ChartPane.Bid | ChartPane.Ask | ChartPane.Trade, QuoteSubscriptionMode.Default, true);
+				instr.SubscribeListener(this, TradeHistory.SubscriptionFlags.Bid | TradeHistory.SubscriptionFlags.Ask | TradeHistory.SubscriptionFlags.Trade, TradeHistory.SubscriptionSource.Default, true);
 			}
 		}
 
-		private void UnsubscribeInstrument(GAIB instr)
+		private void UnsubscribeInstrument(Trading.Orders.IInstrument instr)
 		{
 			if (instr != null)
 			{
-				instr.UnsubscribeListener(this, ChartPane.Bid | ChartPane.Ask | ChartPane.Trade, QuoteSubscriptionMode.Default);
+				instr.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Bid | TradeHistory.SubscriptionFlags.Ask | TradeHistory.SubscriptionFlags.Trade, TradeHistory.SubscriptionSource.Default);
 			}
 		}
 
@@ -340,7 +340,7 @@ namespace MarketDepth
 			return null;
 		}
 
-		public override GAIB GetCurrentInstrument()
+		public override Trading.Orders.IInstrument GetCurrentInstrument()
 		{
 			return null;
 		}

@@ -18,7 +18,7 @@ namespace MarketDepth
 		private static QuickTableComparingType[] aoax;
 		private static ColumnParams[] aobh;
 		private Quote2Message aoag;
-		private GAIB aoai;
+		private Trading.Orders.IInstrument aoai;
 		private int aoaj;
 		private double aoak;
 		private string aoac;

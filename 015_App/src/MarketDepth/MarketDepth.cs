@@ -42,12 +42,12 @@ namespace MarketDepth
 			}
 		}
 
-		public override GAIB GetCurrentInstrument()
+		public override Trading.Orders.IInstrument GetCurrentInstrument()
 		{
 			return Instrument;
 		}
 
-		public GAIB Instrument
+		public Trading.Orders.IInstrument Instrument
 		{
 			get
 			{
@@ -245,7 +245,7 @@ namespace MarketDepth
 		/// any other mode keeps the session choice. Returns null when there is no instrument.
 		/// Portfolio instruments skip the lot logic entirely.
 		/// </summary>
-		public static string FormatVolume(double size, LotsMode mdLotsMode, bool RoundedPrecision, int RoundedPrecisionValue, GAIB Instrument)
+		public static string FormatVolume(double size, LotsMode mdLotsMode, bool RoundedPrecision, int RoundedPrecisionValue, Trading.Orders.IInstrument Instrument)
 		{
 			if (Instrument == null)
 			{
@@ -383,9 +383,9 @@ namespace MarketDepth
 				case 9:
 					// Price times size in units times the instrument's multiplier gives the value
 					// in contract currency.
-					return aoag.Price * aoak * IPosition.GetContractFactor(aoai);
+					return aoag.Price * aoak * OrderTypes.Position2.GetContractFactor(aoai);
 				case 10:
-					return aoao * aoam * IPosition.GetContractFactor(aoai);
+					return aoao * aoam * OrderTypes.Position2.GetContractFactor(aoai);
 				case 11:
 					// Age is the current time minus the quote time, so this value changes on every
 					// read.
@@ -771,7 +771,7 @@ namespace Accounts
 				return ImportedPosition.TradingAccount.AccountLogin;
 			case 3:
 			{
-				GAIB halksymb = ImportedPosition.GetInstrument();
+				Trading.Orders.IInstrument halksymb = ImportedPosition.GetInstrument();
 				if (halksymb == null)
 				{
 					// Without an instrument, the price falls back to a formatter given 2, because

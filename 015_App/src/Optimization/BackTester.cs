@@ -1014,7 +1014,7 @@ namespace Optimization
         /// Rebuilds the tester's instrument set from the given descriptions. Each instrument
         /// becomes a copy routed only to TESTER, inside one whole-day session with id 0.
         /// </summary>
-        internal static void PrepareTesterInstruments(List<InstrumentDescription> instrumentDescriptions, DataCache source, DataCache tester, QuoteCache qc)
+        internal static void PrepareTesterInstruments(List<InstrumentDescription> instrumentDescriptions, TradeHistory.DataCache2 source, TradeHistory.DataCache2 tester, QuoteCache qc)
         {
             tester.Instruments.Reset();
             // Instrument types are copied only into an empty store, so repeated runs do not
@@ -2747,7 +2747,7 @@ namespace Optimization
         {
             if (!Utils.IsSilentMode)
             {
-                MessageBoxHelper.ShowWithFocus(message, caption);
+                OrderEntry2.AdvancedMessageBox.ShowWithFocus(message, caption);
             }
             else
             {

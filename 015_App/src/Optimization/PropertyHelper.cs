@@ -67,7 +67,7 @@ namespace Optimization
                             item = new ChartStyles.PropertyItem(name, value is TimeSpan ? (double)((TimeSpan)value).Ticks : value, 8, "property.Inputs");
                             break;
                         case ScriptDataTypes.ScriptInstrument:
-                            item = new ChartStyles.PropertyItem(name, value is GAIB ? ((GAIB)value).InstrumentDescription : value, 55, "property.Inputs");
+                            item = new ChartStyles.PropertyItem(name, value is Trading.Orders.IInstrument ? ((Trading.Orders.IInstrument)value).InstrumentDescription : value, 55, "property.Inputs");
                             break;
                         default:
                             item = new ChartStyles.PropertyItem(name, value == null ? string.Empty : value.ToString(), 3, "property.Inputs");

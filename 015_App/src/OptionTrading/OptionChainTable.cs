@@ -221,7 +221,7 @@ namespace OptionTrading
 
             List<PricingLibrary.SeriesItem> playListIndexes = optionTrader.__nb05cd79731d106b710779472.__nd2cbd1e9763a96b8615ff62b(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359);
             // With no selected series, the tables are built for a default series value.
-            ExpDateSerieInfo playListIndex = playListIndexes.Count > 0 ? playListIndexes[0].__n0a230322a202323c3b399276 : default(ExpDateSerieInfo);
+            OrderTypes.ExpiryDate playListIndex = playListIndexes.Count > 0 ? playListIndexes[0].__n0a230322a202323c3b399276 : default(OrderTypes.ExpiryDate);
             List<StrikePriceSettings> strikePrices = optionTrader.__nd2b2927c6fa6ca0d5da50a9d(playListIndex);
             strikePrices.Sort();
             // 0 marks the call side and 1 the put side, matching GetStrikeTableByPutCall.
@@ -292,7 +292,7 @@ namespace OptionTrading
         /// </summary>
         private void InstrumentDayBarMsg(InstrumentDayBarMessage idbm)
         {
-            GAIB instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(idbm.TradableId, idbm.QuoteRouteId);
+            Trading.Orders.IInstrument instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(idbm.TradableId, idbm.QuoteRouteId);
             if (instrument == null)
             {
                 return;
@@ -313,7 +313,7 @@ namespace OptionTrading
             }
         }
 
-        private void AllCallsPuts_onInstrumentsImported(GAIB instr)
+        private void AllCallsPuts_onInstrumentsImported(Trading.Orders.IInstrument instr)
         {
             PopulateUi();
         }
@@ -451,7 +451,7 @@ namespace OptionTrading
         private void SeriesComboBox_SelectionChanged(object sender, EventArgs e)
         {
             PricingLibrary.SeriesItem obj = (PricingLibrary.SeriesItem)((Utils.ComboItem)seriesComboBox.SelectedItem).value;
-            ExpDateSerieInfo series = obj.__n0a230322a202323c3b399276;
+            OrderTypes.ExpiryDate series = obj.__n0a230322a202323c3b399276;
             optionTrader.__nb05cd79731d106b710779472.__n813c980e5655d96374ac6d3d(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, false);
             optionTrader.__nb05cd79731d106b710779472.__n4a964cf2f95838f2f4be891d(series, PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, true, !isReloading);
         }
@@ -617,7 +617,7 @@ namespace OptionTrading
         {
             // If the quote's own route finds nothing, the lookup is retried with the same tradable
             // id on the alternate route, when one exists.
-            GAIB instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(qm.TradableId, qm.QuoteRouteId);
+            Trading.Orders.IInstrument instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(qm.TradableId, qm.QuoteRouteId);
             if (instrument == null)
             {
                 if (optionTrader?.GetUnderlier() != null)

@@ -119,7 +119,7 @@ namespace OptionTrading
 		{
 			get
 			{
-				GAIB gaib = this.optionTrader.GetUnderlier();
+				Trading.Orders.IInstrument gaib = this.optionTrader.GetUnderlier();
 				if (gaib == null)
 				{
 					return double.NaN;
@@ -139,7 +139,7 @@ namespace OptionTrading
 				double crossPrice = ((CachedInstrument)gaib).DataCache?.CrossRates.GetCrossPrice(gaib.Exp2, this.optionTrader.GetAccount().assetBalanceDefault.Asset.Name, PriceSource2.Account, RateMode.All, null, null) ?? 1.0;
 				// Stock-quoted instruments use the lot size as the multiplier. For example, last
 				// 1.5 × lot 100 × cross 0.9 gives 135.
-				double num2 = (gaib.QuotingType == QuotingType.Stock) ? gaib.LotSize : IPosition.GetContractFactor(gaib);
+				double num2 = (gaib.QuotingType == QuotingType.Stock) ? gaib.LotSize : OrderTypes.Position2.GetContractFactor(gaib);
 				return lastPrice * num2 * crossPrice;
 			}
 		}
@@ -164,7 +164,7 @@ namespace OptionTrading
 			}
 		}
 
-		public GAIB Instrument
+		public Trading.Orders.IInstrument Instrument
 		{
 			get
 			{
@@ -633,7 +633,7 @@ namespace OptionTrading
 
 		private readonly string tradableId;
 
-		private GAIB instrument;
+		private Trading.Orders.IInstrument instrument;
 
 		private bool hasQuote;
 

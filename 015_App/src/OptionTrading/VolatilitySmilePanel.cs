@@ -103,7 +103,7 @@ namespace OptionTrading
 				try
 				{
 					DateTime today = Utils.ServerTime.Date;
-					ExpirationSeriesInfo nearest = option.GetAllExpDates()?.Where(d => d.Date.Date >= today).OrderBy(d => d.Date).FirstOrDefault();
+					OrderTypes.ExpiryDate nearest = option.GetAllExpDates()?.Where(d => d.Date.Date >= today).OrderBy(d => d.Date).FirstOrDefault();
 					if (nearest != null)
 					{
 						basePrice = VolatilitySmileCalculator.GetUnderlierPrice(underlier);
@@ -132,7 +132,7 @@ namespace OptionTrading
 		/// The smile of one side of the expiration. The chain's instrument is both the calculator's forward and its
 		/// option series (it holds the strikes in either selection mode); the price is the tradable underlying's.
 		/// </summary>
-		private void AddSmile(List<ChartSeries> series, List<LineStyle> styles, CachedInstrument option, ExpirationSeriesInfo expiration, double basePrice, ViewMode side, Color color)
+		private void AddSmile(List<ChartSeries> series, List<LineStyle> styles, CachedInstrument option, OrderTypes.ExpiryDate expiration, double basePrice, ViewMode side, Color color)
 		{
 			PlotSeries smile = VolatilitySmileCalculator.BuildExpirySmile(option, option, expiration, OrderTypes.TimeFrame.middle, basePrice, side, VolatilitySmileUnderlierPriceType.StrikePrices, null, optionTrader.RiskFreeRate);
 			SeriesCollection points = new SeriesCollection();

@@ -15,10 +15,10 @@ namespace OrderEntry
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel tifLabel;
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel labelProductType;
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel amountLabel;
-        protected NumericInput disclosedQtyNumeric;
+        protected AdvancedControls.NumericControl disclosedQtyNumeric;
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel disclosedLabel;
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel instrumentLabel;
-        protected AdvancedControlPanel advancedControlsPanel;
+        protected AdvancedControls.AdvancedScrollablePanel advancedControlsPanel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel primaryPositionSizingRiskLabel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel secondaryPositionSizingRiskLabel;
         protected Controls2.AdvancedNumericGroup positionSizingRiskNumeric;

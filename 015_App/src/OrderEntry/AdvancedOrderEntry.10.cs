@@ -23,10 +23,10 @@ namespace OrderEntry
             this.tifLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.labelProductType = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.amountLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.disclosedQtyNumeric = new NumericInput();
+            this.disclosedQtyNumeric = new AdvancedControls.NumericControl();
             this.disclosedLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.instrumentLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.advancedControlsPanel = new AdvancedControlPanel();
+            this.advancedControlsPanel = new AdvancedControls.AdvancedScrollablePanel();
             this.primaryPositionSizingRiskLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.secondaryPositionSizingRiskLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.positionSizingRiskNumeric = new Controls2.AdvancedNumericGroup();

@@ -75,7 +75,7 @@ namespace OrderEntry
             }
             this.DoubleBuffered = true;
             this.currentDisplayMode = Utils.DefaultDisplayMode;
-            this.symbolsLookup = new AdvancedSymbolLookup(app, ChartPane.OrderEntry, this);
+            this.symbolsLookup = new AdvancedSymbolLookup(app, TradeHistory.SubscriptionFlags.OrderEntry, this);
             this.symbolsLookup.Location = new Point(73, 27);
             this.symbolsLookup.Margin = new Padding(2);
             this.symbolsLookup.MaximumSize = Size.Empty;
@@ -104,7 +104,7 @@ namespace OrderEntry
             this.lotsInput.TypeChanged += this.HandleAccountErrorState;
             this.disclosedQtyNumeric.SetHasErrorTooltip(true);
             this.disclosedQtyNumeric.ShowControlButtons = false;
-            NumericInput input = this.disclosedQtyNumeric;
+            AdvancedControls.NumericControl input = this.disclosedQtyNumeric;
             // The handler is appended to the existing delegate rather than replacing it, so
             // earlier subscribers keep receiving changes.
             input.SetValueChangedHandler((EventHandler)Delegate.Combine(input.GetValueChangedHandler(), new EventHandler(this.OnLotAmountChanged)));
@@ -156,7 +156,7 @@ namespace OrderEntry
             bool visible = !Localizer.IsHidden("panel.newOrderEntry.riskDetailsLabel");
             this.riskDetailsPanel.Visible = visible;
             this.InitializeMarketDataControl();
-            foreach (DataCache dataCache in this.app.GetDataCaches())
+            foreach (TradeHistory.DataCache2 dataCache in this.app.GetDataCaches())
             {
                 dataCache.RiskPlanChanged += this.OnRiskPlanChanged;
                 dataCache.AccountChanged += this.OnAccountUpdated;
@@ -277,7 +277,7 @@ namespace OrderEntry
             this.settingEnabled19 = true;
         }
 
-        private static AssetBalance GetAssetBalanceForAccount(Account account, TradingInstrument instrument)
+        private static AssetBalance GetAssetBalanceForAccount(Account account, Trading.Orders.IInstrument instrument)
         {
             // Returns null when the account or the instrument is missing, so callers must handle a
             // null balance.
@@ -296,7 +296,7 @@ namespace OrderEntry
             return result;
         }
 
-        protected static AssetBalance GetAssetBalanceForOperation(Account account, TradingInstrument instrument, int Operation)
+        protected static AssetBalance GetAssetBalanceForOperation(Account account, Trading.Orders.IInstrument instrument, int Operation)
         {
             bool flag = account == null || instrument == null;
             AssetBalance result;
@@ -330,7 +330,7 @@ namespace OrderEntry
             receivedByCombobox.SelectedIndex = 0;
         }
 
-        internal static void PopulateCounterpartiesCombo(AdvancedComboBox cmbox, TradingInstrument instr)
+        internal static void PopulateCounterpartiesCombo(AdvancedComboBox cmbox, Trading.Orders.IInstrument instr)
         {
             cmbox.Items.Clear();
             // Event instruments and a missing instrument leave the combo empty. The combo is also
@@ -434,7 +434,7 @@ namespace OrderEntry
         /// Otherwise it returns every order type id whose IsAvailable check passes for this
         /// account, instrument, panel kind and mode.
         /// </summary>
-        public static List<int> GetAvailableOrderTypeIds(Account account, TradingInstrument instrument, bool isProtectedOrdersMode, bool checkSession, OrderEntryPanelKind orderEntryPanelType, bool isCashTrading)
+        public static List<int> GetAvailableOrderTypeIds(Account account, Trading.Orders.IInstrument instrument, bool isProtectedOrdersMode, bool checkSession, OrderEntryPanelKind orderEntryPanelType, bool isCashTrading)
         {
             bool flag = account == null;
             List<int> result;
@@ -486,9 +486,9 @@ namespace OrderEntry
         /// the last trade price. All orders tied at the smallest distance are cancelled together.
         /// Nothing is cancelled when the last price is NaN or no order matches.
         /// </summary>
-        public static void CancelNearestPricedOrders(TradingInstrument instrument, Account account, int buySell, PlacedFrom panel)
+        public static void CancelNearestPricedOrders(Trading.Orders.IInstrument instrument, Account account, int buySell, PlacedFrom panel)
         {
-            TradingInstrument inst = InstrumentFormatter.Resolve(instrument);
+            Trading.Orders.IInstrument inst = InstrumentFormatter.Resolve(instrument);
             // A NaN last price means there is no reference point to measure distance from, so the
             // method returns without cancelling anything.
             double lastPrice = inst.Level1.getLastPrice(account, true);
@@ -549,12 +549,12 @@ namespace OrderEntry
         /// the strict account filter passes. Permissions can also allow it independently of those
         /// checks.
         /// </summary>
-        public static bool IsTrailingStopAllowed(TradingInstrument instrument, Account account, ProductType productType)
+        public static bool IsTrailingStopAllowed(Trading.Orders.IInstrument instrument, Account account, ProductType productType)
         {
             bool hasRelatedOrders = false;
             for (int i = 0; i < Charting.ActiveTradeManager.TifCodes.Length; i++)
             {
-                bool flag = AccountFilterEvaluator.IsOrderTypeAllowed(Charting.ActiveTradeManager.TifCodes[i], instrument, 10034);
+                bool flag = TradeHistory.TradeAllowance.IsOrderTypeAllowed(Charting.ActiveTradeManager.TifCodes[i], instrument, 10034);
                 if (flag)
                 {
                     hasRelatedOrders = true;
@@ -563,7 +563,7 @@ namespace OrderEntry
             }
             AccountFilter args = new AccountFilter(new List<Account> { account }, instrument, 10034, productType);
             args.SetStrictMode(true);
-            bool isAllowed = hasRelatedOrders && AccountFilterEvaluator.Evaluate(args).IsAllowed;
+            bool isAllowed = hasRelatedOrders && TradeHistory.TradeAllowance.Evaluate(args).IsAllowed;
             if (account != null)
             {
                 // With an account, the route-setting override only grants the trailing stop when

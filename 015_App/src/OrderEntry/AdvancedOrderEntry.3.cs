@@ -461,7 +461,7 @@ namespace OrderEntry
                 return;
 
             priceCalculator.SetAssetPrecision(assetBalance.Asset.Point);
-            priceCalculator.SetContractSize(IPosition.GetContractSize(symbol));
+            priceCalculator.SetContractSize(OrderTypes.Position2.GetContractSize(symbol));
             priceCalculator.SetBalance(Utils.GetAssetValue(AssetField.Balance, account, assetBalance, null));
             // The cross rate falls back to 1 when the account has no data cache.
             priceCalculator.SetCrossRate(((DataCacheBusinessObject)account).DataCache?.CrossRates.GetCrossPrice(assetBalance.Asset.Name, symbol.Exp2) ?? 1);

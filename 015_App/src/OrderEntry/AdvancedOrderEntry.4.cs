@@ -45,14 +45,14 @@ namespace OrderEntry
         /// <param name="setExpireTime">Указывает, нужно ли менять время экспирации. По умолчанию всегда нужно. Если мы меняем только Tif, то время менять не нужно.
         /// В остальных случаях время меняется, т.к. при смене инструмента или типа ордера дефолтный Tif может измениться и желательно менять и время экспирации. 
         /// А в случае если мы меняем только Tif, то нам ненужно переустанавливать время.</param>
-        protected virtual void PopulateTifs(int orderType, TradeInstrument instrument, string Account, int? currentTif = null, bool setExpireTime = true)
+        protected virtual void PopulateTifs(int orderType, Trading.Orders.IInstrument instrument, string Account, int? currentTif = null, bool setExpireTime = true)
         {
             // Marshals to the UI thread with a blocking Invoke, so the caller sees the combo
             // already rebuilt.
             if (InvokeRequired)
             {
                 // Вызываем метод PopulateTifs в потоке пользовательского интерфейса.
-                Invoke(new Action<int, TradeInstrument, string, int?, bool>(PopulateTifs), orderType, instrument, Account, currentTif, setExpireTime);
+                Invoke(new Action<int, Trading.Orders.IInstrument, string, int?, bool>(PopulateTifs), orderType, instrument, Account, currentTif, setExpireTime);
                 return;
             }
             // The flag marks the combo as being rebuilt programmatically and is cleared in
@@ -222,7 +222,7 @@ namespace OrderEntry
             if (SelectedSymbol == null) { return; }
             // After subscribing, the last known quote of any validity is pushed at once so the
             // form shows prices before the next tick arrives.
-            SelectedSymbol.SubscribeListener(this, ChartPane.QUOTE, QuoteSubscriptionMode.SET, true);
+            SelectedSymbol.SubscribeListener(this, TradeHistory.SubscriptionFlags.QUOTE, TradeHistory.SubscriptionSource.SET, true);
             this.newQuote(SelectedSymbol.GetLastQuote(QuoteValid.ANY));
         }
 
@@ -230,9 +230,9 @@ namespace OrderEntry
         /// Unsubscribe targets the instrument held in OrderEntryState, which may differ from
         /// SelectedSymbol if the symbol changed without the state being updated.
         /// </summary>
-        protected virtual TradeInstrument UnsubscribeTarget => OrderEntryState?.Instrument;
+        protected virtual Trading.Orders.IInstrument UnsubscribeTarget => OrderEntryState?.Instrument;
         protected virtual void Unsubscribe() =>
-                    UnsubscribeTarget?.UnsubscribeListener(this, ChartPane.QUOTE, QuoteSubscriptionMode.SET);
+                    UnsubscribeTarget?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.QUOTE, TradeHistory.SubscriptionSource.SET);
         #endregion IListenerFor methods
 
         protected virtual List<Account> GetAccountsListObj() => commandCache.GetAccountCache().GetFilteredAccounts(false, true, false);
@@ -646,7 +646,7 @@ namespace OrderEntry
 
             if (commandCache != null && commandCache.GetDataCaches() != null)
             {
-                foreach (DataCache cache in commandCache.GetDataCaches())
+                foreach (TradeHistory.DataCache2 cache in commandCache.GetDataCaches())
                 {
                     cache.RiskPlanChanged -= OnRiskPlanChanged;
                     cache.AccountChanged -= OnAccountUpdated;

@@ -32,7 +32,7 @@ namespace OrderEntry
         /// <summary>
         /// Initializes quantity, price and stop price controls
         /// </summary>
-        protected Dictionary<string, ControlParameter> CreateParamSettings(string Account, GAIB Instrument, int OrderType, ProductType productType)
+        protected Dictionary<string, ControlParameter> CreateParamSettings(string Account, Trading.Orders.IInstrument Instrument, int OrderType, ProductType productType)
         {
             Dictionary<string, ControlParameter> numericConfig = new Dictionary<string, ControlParameter>();
             numericConfig.Add("Quantity", new ControlParameter());
@@ -54,7 +54,7 @@ namespace OrderEntry
                 numericConfig["StopPrice"].visible = global::Charting.ActiveTradeManager.HasStopFlag(OrderType);
                 // Disclosed quantity: market or limit orders with a GTC duration, not options, futures or CFDs
                 // outside MCX (TradeAllowance.IsDurationAllowed).
-                numericConfig["DisclosedQty"].visible = AccountFilterEvaluator.IsDurationAllowed(OrderType, Duration, Instrument);
+                numericConfig["DisclosedQty"].visible = TradeHistory.TradeAllowance.IsDurationAllowed(OrderType, Duration, Instrument);
 
             }
             if (Instrument != null)
@@ -216,11 +216,11 @@ namespace OrderEntry
         /// <summary>
         /// Validates data, that user is inputed.
         /// </summary>
-        protected ValidationResult CheckOrderAllowed(GAIB symb, List<Account> accs)
+        protected ValidationResult CheckOrderAllowed(Trading.Orders.IInstrument symb, List<Account> accs)
         {
             // Checks run in order, and each one runs only while the earlier ones still allow the
             // order, so the first failure's message is the one reported.
-            ValidationResult isAllowedResponce = AccountFilterEvaluator.CheckSubscription(accs);
+            ValidationResult isAllowedResponce = TradeHistory.TradeAllowance.CheckSubscription(accs);
 
             if (isAllowedResponce.IsAllowed && advancedOrderType == null)
             {
@@ -232,7 +232,7 @@ namespace OrderEntry
                 var value = ReceivedBy;
                 if (value.HasValue)
                 {
-                    isAllowedResponce = AccountFilterEvaluator.CheckReceivedBy(value.Value);
+                    isAllowedResponce = TradeHistory.TradeAllowance.CheckReceivedBy(value.Value);
                 }
             }
 
@@ -242,7 +242,7 @@ namespace OrderEntry
                 var prop = PropertyItem.Find(advancedParamList, "panel.newOrderEntry.Counterparty");
                 if (prop != null)
                 {
-                    isAllowedResponce = AccountFilterEvaluator.CheckCounterparty(prop.Value?.ToString(), prop.IsRequired);
+                    isAllowedResponce = TradeHistory.TradeAllowance.CheckCounterparty(prop.Value?.ToString(), prop.IsRequired);
                 }
             }
 
@@ -257,7 +257,7 @@ namespace OrderEntry
                 info.SetTakeProfitEnabled(IsTakeProfitEnabled);
                 // This result replaces any earlier result, but it is only reached when those
                 // earlier checks allowed the order.
-                isAllowedResponce = AccountFilterEvaluator.Evaluate(info);
+                isAllowedResponce = TradeHistory.TradeAllowance.Evaluate(info);
                 // A non-empty SL/TP error overrides the general result even when that result
                 // allowed the order.
                 string tpslErrorMessage = _slTpPanel.CheckSLTPOrderParams();

@@ -678,13 +678,13 @@ namespace OrderEntry
 			TooltipTypes.ToolTipR.Instance().SetToolTip(positionSizingRiskNumeric.GetNumeric(), Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk.Tooltip"), false, false);
 			TooltipTypes.ToolTipR.Instance().SetToolTip(this.orderTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
 			TooltipTypes.ToolTipR.Instance().SetToolTip(powerOfAttorneyList, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
-			TooltipTypes.ToolTipR.Instance().SetTooltip(powerOfAttorneyLabel, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.Tooltip"), TooltipDirection2.LeftCenter, Rectangle.Empty, false, false);
+			TooltipTypes.ToolTipR.Instance().SetTooltip(powerOfAttorneyLabel, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.Tooltip"), AdvancedControls.TooltipPlacement.LeftCenter, Rectangle.Empty, false, false);
 			TooltipTypes.ToolTipR.Instance().SetToolTip(this.tiffButtonList, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
 			TooltipTypes.ToolTipR.Instance().SetToolTip(this.productTypeComboBox, Charting.Localization2.Translate("panel.newOrderEntry.ProductType.descr"), false, false);
 			TooltipTypes.ToolTipR.Instance().SetToolTip(this.disclosedQtyNumeric, Charting.Localization2.Translate("panel.newOrderEntry.disclosedPanel.descr"), false, false);
 			TooltipTypes.ToolTipR.Instance().SetToolTip(this.placeOrderButton, Charting.Localization2.Translate("panel.newOrderEntry.placeOrderButton.descr"), false, false);
 			TooltipTypes.ToolTipR.Instance().SetToolTip(this.cancelButton, Charting.Localization2.Translate("panel.newOrderEntry.cancelButton.descr"), false, false);
-			TooltipTypes.ToolTipR.Instance().SetTooltip(this.careCommentTextBox, Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxTooltip"), TooltipDirection2.Default, Rectangle.Empty, false, false);
+			TooltipTypes.ToolTipR.Instance().SetTooltip(this.careCommentTextBox, Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxTooltip"), AdvancedControls.TooltipPlacement.Default, Rectangle.Empty, false, false);
 		}
     }
 }

@@ -517,7 +517,7 @@ namespace OrderEntry
 				if (advControlCrossBuying is EnabilityControl enabilityControl)
 					if (enabilityControl.IsEnabilityVisible && enabilityControl.CheckBox.Checked)
 					{
-						if (enabilityControl.LinkedControl is NumericInput crossRateInput)
+						if (enabilityControl.LinkedControl is AdvancedControls.NumericControl crossRateInput)
 						{
 							if (!crossRateInput.CorrectValue)
 							{
@@ -580,7 +580,7 @@ namespace OrderEntry
 						}
 
 						bool correctPrice = true;
-						if (advControl is NumericInput numericInput)
+						if (advControl is AdvancedControls.NumericControl numericInput)
 						{
 							correctPrice = numericInput.CorrectValue;
 						}
@@ -619,7 +619,7 @@ namespace OrderEntry
 			// Only positions on the currently selected symbol and account are counted (all of the
 			// position book's positions are filtered); references are compared, so an equal but
 			// distinct instrument object does not match.
-			var    ls = global::Charting.UserSession.Current.GetTradingCache().Positions.OfType<IPosition>().Where(pos => ((PositionInfo)pos).GetInstrument() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
+			var    ls = global::Charting.UserSession.Current.GetTradingCache().Positions.OfType<OrderTypes.Position2>().Where(pos => ((PositionInfo)pos).GetInstrument() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
 
 			double result = 0;
 			// With no matching position the result stays 0, and ApplyPositionQuantity then leaves
@@ -631,7 +631,7 @@ namespace OrderEntry
 				// symbol holds one position per account.
 				case TradingPositionType.Net:
 					{
-						IPosition posFirst = ls.First();
+						OrderTypes.Position2 posFirst = ls.First();
 						// In quantity mode lots are used as is; otherwise they are scaled by lot
 						// size, e.g. 2 lots with LotSize 100000 gives 200000.
 						result = Charting.AppContext.Instance.GetSession().IsEnabled ? ((PositionInfo)posFirst).GetLots()
@@ -641,7 +641,7 @@ namespace OrderEntry
 				case TradingPositionType.Gross:
 					{
 					// Gross takes only the most recently opened position, not the total.
-					IPosition posLast = ls.OrderBy(pos => pos.GetOpenTime()).Last();
+					OrderTypes.Position2 posLast = ls.OrderBy(pos => pos.GetOpenTime()).Last();
 						result = Charting.AppContext.Instance.GetSession().IsEnabled ? ((PositionInfo)posLast).GetLots()
 						: ((PositionInfo)posLast).GetLots() * instrument.LotSize;
 						break;

@@ -357,7 +357,7 @@ namespace OrderEntry
 				submitPanel.OrderTypeId = advancedOrderType.OrderTypeId;
 			}
 			UpdateInterface(forceFullUpdate ? DefaultValueUpdate.fullUpdate : DefaultValueUpdate.forOrderType);
-			bool isProxyInstrument = AccountFilterEvaluator.IsProxyInstrument(SelectedSymbol, SelectedAccount);
+			bool isProxyInstrument = TradeHistory.TradeAllowance.IsProxyInstrument(SelectedSymbol, SelectedAccount);
 			isSellAllowed = com.TalnoNor.Trading.util.Utils.IsInstrumentSellAllowed(SelectedSymbol, SelectedAccount);
 			isBuyAllowed = com.TalnoNor.Trading.util.Utils.IsInstrumentBuyAllowed(SelectedSymbol, SelectedAccount);
 			// Submit buttons are only disabled here, never re-enabled. Proxy instruments keep both
@@ -417,7 +417,7 @@ namespace OrderEntry
 				Invoke(new Action(UpdateControls));
 			}
 		}
-      private void OnInstrumentUpdated(DataCache sender, Instrument instr)
+      private void OnInstrumentUpdated(TradeHistory.DataCache2 sender, Instrument instr)
 		{
 			// Updates for other instruments are ignored. For the selected one only a flag is set,
 			// and nothing is refreshed here.
@@ -449,7 +449,7 @@ namespace OrderEntry
 		{
 			UpdateControls();
 		}
-		private bool ConfirmOrderForAccounts(List<MamAccount> accountInfos, OrderTypes.AccountGroup accountsGroup, string confirmMessage)
+		private bool ConfirmOrderForAccounts(List<OrderTypes.GroupOperation> accountInfos, OrderTypes.AccountGroup accountsGroup, string confirmMessage)
 		{
 			// Group orders use the group confirmation, and all others use the single-account
 			// confirmation, with the same arguments.

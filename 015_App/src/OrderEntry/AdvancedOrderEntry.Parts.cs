@@ -43,7 +43,7 @@ namespace OrderEntry
 		// The two-tone separator strip the wider layouts draw under the disclosed-quantity row; this
 		// entry's layout keeps it hidden (UpdateControls) and themes it with the window's separator
 		// colours.
-		private readonly BorderedPanel separatingPanel = new BorderedPanel();
+		private readonly AdvancedControls.AdvancedPanel separatingPanel = new AdvancedControls.AdvancedPanel();
 
 		private MarginRecalculation marginRecalculation;
 

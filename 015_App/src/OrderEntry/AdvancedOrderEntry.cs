@@ -112,7 +112,7 @@ namespace OrderEntry
         /// no back arrow in this version; its scroll bar is what takes width from the layout).
         /// </summary>
         protected bool IsHostedInVisibleTab => this.Parent != null && this.Parent.Parent != null
-            && this.Parent.Parent is AdvancedControlPanel && (this.Parent.Parent as AdvancedControlPanel).VerticalBar?.Visible == true;
+            && this.Parent.Parent is AdvancedControls.AdvancedScrollablePanel && (this.Parent.Parent as AdvancedControls.AdvancedScrollablePanel).VerticalBar?.Visible == true;
 
         /// <summary> usually means a deal ticket</summary>
         protected virtual bool IsProtectedOrdersMode => false;

@@ -39,7 +39,7 @@ namespace OrderEntry
 			Comment
 		}
 
-		protected BaseOrderPosition orderPosition;
+		protected OrderTypes.PositionBase orderPosition;
 		protected CancelRequest cancelRequest;
 		protected bool isPosition;
 		protected bool isByGroup;

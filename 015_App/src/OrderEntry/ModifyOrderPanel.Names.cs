@@ -12,7 +12,7 @@ namespace OrderEntry
 			set { isByGroup = value; }
 		}
 
-		public BaseOrderPosition Position => orderPosition;
+		public OrderTypes.PositionBase Position => orderPosition;
 
 		/// <summary>
 		/// Where the change was started from (the modify screen hands it over; the modify request is

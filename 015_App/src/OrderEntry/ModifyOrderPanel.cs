@@ -86,7 +86,7 @@ namespace OrderEntry
 			get{return modifyProductTypeControl.AvailableQuantity;}
 		}
 
-		public ModifyOrderPanel(BaseOrderPosition baseOrderPosition, CancelRequest CancelRequestObject, bool isByGroup = false)
+		public ModifyOrderPanel(OrderTypes.PositionBase baseOrderPosition, CancelRequest CancelRequestObject, bool isByGroup = false)
 		{
 			app = global::Charting.UserSession.Current;
 			cancelRequest = CancelRequestObject;
@@ -95,7 +95,7 @@ namespace OrderEntry
 			OrderEntryState = new OrderBuilder(app);
 			OrderEntryState.Instrument = baseOrderPosition.GetInstrument();
 			OrderEntryState.ProductType = baseOrderPosition.ProductCategory;
-			isPosition = baseOrderPosition is IPosition;
+			isPosition = baseOrderPosition is OrderTypes.Position2;
 			this.isByGroup = isByGroup;
 
 			InitializeParamTables();
@@ -119,7 +119,7 @@ namespace OrderEntry
 		{
 			Order order = orderPosition as Order;
 			
-			if (order != null && AccountFilterEvaluator.AllowPowerOfAttorney(orderPosition.GetInstrument(), orderPosition.GetAccount()))
+			if (order != null && TradeHistory.TradeAllowance.AllowPowerOfAttorney(orderPosition.GetInstrument(), orderPosition.GetAccount()))
 			{
 				// A managed order's protective orders are not edited here (the control shows nothing for it).
 				ProtectiveOrdersMode orderMode = order.IsManaged ? ProtectiveOrdersMode.Hidden : ProtectiveOrdersMode.SlTpOnly;
@@ -253,7 +253,7 @@ namespace OrderEntry
 				string.Format(Charting.Localization2.Translate("controls.LeverageListControl.LeverageFormat"), orderPosition.GetLeverage().Value):
 				Charting.Localization2.Translate("general.N_A");
 
-			List<BaseOrderPosition> list = new List<BaseOrderPosition>();
+			List<OrderTypes.PositionBase> list = new List<OrderTypes.PositionBase>();
 
 			if (orderPosition.HasGroupId())
 			{
@@ -317,7 +317,7 @@ namespace OrderEntry
 				if (isPosition)
 				{
 					_slTpPanel.IsBreakevenVisible = !Localizer.IsHidden("panel.newOrderEntry.breakeven");
-					_slTpPanel.BreakevenPrice = Utils.GetBreakevenPrice((IPosition)(object)orderPosition);
+					_slTpPanel.BreakevenPrice = Utils.GetBreakevenPrice((OrderTypes.Position2)(object)orderPosition);
 				}
 
 				_slTpPanel.SlTpState = orderPosition.SlTpHolder;
@@ -326,7 +326,7 @@ namespace OrderEntry
 			// For a position the side is flipped, because closing it trades the opposite way; the
 			// price colour then follows the closing side, so a buy position shows the sell-side
 			// colour rule.
-			if ((orderPosition is IPosition ? orderPosition.GetSide() == 10000 ? 10001 : 10000 : orderPosition.GetSide()) == 10001)
+			if ((orderPosition is OrderTypes.Position2 ? orderPosition.GetSide() == 10000 ? 10001 : 10000 : orderPosition.GetSide()) == 10001)
 			{
 				marketPriceValue.CustomForeColor = AppContext2.Instance.ThemeColors.Colors.BuyColor;
 			}
@@ -558,7 +558,7 @@ namespace OrderEntry
 			
 			// The product type editor appears only in ModifyOrderPanel3 and only when the account
 			// filter allows changing it for this position.
-			if (this is ModifyOrderPanel3 && AccountFilterEvaluator.GetProductTypeModifyState(orderPosition as IPosition).IsAllowed)
+			if (this is ModifyOrderPanel3 && TradeHistory.TradeAllowance.GetProductTypeModifyState(orderPosition as OrderTypes.Position2).IsAllowed)
 			{
 				modifyProductTypeControl.Bounds = new Rectangle(0, top, Width, yStep);
 				modifyProductTypeControl.LayoutControls(9, controlValueXloc - 9 - 3, controlValueXloc - 3, 200, 25, 8);
@@ -676,8 +676,8 @@ namespace OrderEntry
 			}
 			bool result = lotsInput != null && lotsInput.IsValid && (disclosedQtyNumeric.CorrectValue || !flag);
 
-			IPosition position = orderPosition as IPosition;
-			if (position != null && ProductTypeAllowed && AccountFilterEvaluator.GetProductTypeModifyState(position).IsAllowed)
+			OrderTypes.Position2 position = orderPosition as OrderTypes.Position2;
+			if (position != null && ProductTypeAllowed && TradeHistory.TradeAllowance.GetProductTypeModifyState(position).IsAllowed)
 			{
 				result = result && modifyProductTypeControl.IsNumericEnabled;
 			}
@@ -703,7 +703,7 @@ namespace OrderEntry
 			// kinds (a price) along with its values.
 			OrderTriggerState slTp = BuildSltpParams(orderPosition, isQuickSLTPParams.IsSlSelected(), isQuickSLTPParams.IsTpSelected(), offset);
 			_slTpPanel.SlTpState = slTp;
-			var position = orderPosition as IPosition;
+			var position = orderPosition as OrderTypes.Position2;
 
 			if (position != null)
 			{
@@ -717,7 +717,7 @@ namespace OrderEntry
 		
 		void InitializeParamTables()
 		{
-			Dictionary<String, Boolean> dict = AccountFilterEvaluator.GetModifyPermissions(orderPosition, isByGroup);
+			Dictionary<String, Boolean> dict = TradeHistory.TradeAllowance.GetModifyPermissions(orderPosition, isByGroup);
 			// The permission dictionary must contain all four keys; a missing key throws from the
 			// indexer.
 			allowModifyOrderType = dict["allowModifyOrderType"];
@@ -740,14 +740,14 @@ namespace OrderEntry
 				askSpread = quoteMessage.AskSpread(orderPosition.GetAccount(), orderPosition.InstrumentRoute, true);
 			}
 			
-			IPosition position = orderPosition as IPosition;
+			OrderTypes.Position2 position = orderPosition as OrderTypes.Position2;
 			if (position != null)
 			{
 				// A position with no current price (HasQuote: none applied from a quote yet), or a NaN
 				// one, shows N/A in place of a number.
-				if (position.HasQuote && !double.IsNaN(((BaseOrderPosition)position).GetCurrentPrice()))
+				if (position.HasQuote && !double.IsNaN(((OrderTypes.PositionBase)position).GetCurrentPrice()))
 				{
-					marketPriceValue.Text = ((BaseOrderPosition)position).GetInstrument().formatPrice(((BaseOrderPosition)position).GetCurrentPrice(), true);
+					marketPriceValue.Text = ((OrderTypes.PositionBase)position).GetInstrument().formatPrice(((OrderTypes.PositionBase)position).GetCurrentPrice(), true);
 				}
 				else
 				{
@@ -1058,7 +1058,7 @@ namespace OrderEntry
 			}
 		}
 		
-		protected void OnOrderChanged(DataCache sender, Order order)
+		protected void OnOrderChanged(TradeHistory.DataCache2 sender, Order order)
 		{
 			// Waiting and releasing at once makes order updates block while a modify request is in
 			// flight, so a fill or cancel that arrives mid-send is checked only after requestState
@@ -1104,7 +1104,7 @@ namespace OrderEntry
 		/// <param name="baseOrderPosition">Ordem ou Posição</param>
 		/// <param name="isSLSelected">Ordem ou Posição com Stop?</param>
 		/// <param name="isTPSelected">Ordem ou Posição com TP?</param>
-		public static OrderTriggerState BuildSltpParams(BaseOrderPosition baseOrderPosition, bool isSLSelected, bool isTPSelected, double offset)
+		public static OrderTriggerState BuildSltpParams(OrderTypes.PositionBase baseOrderPosition, bool isSLSelected, bool isTPSelected, double offset)
 		{
 			Instrument instrument = baseOrderPosition.GetInstrument();
 			bool isBuy = baseOrderPosition.GetSide() == 10000;

@@ -155,9 +155,9 @@ namespace OrderEntry
             // item 0, so SelectedIndex 0 means "not bound".
             bindToComboBox.Items.Clear();
             bindToComboBox.Items.Add(Charting.Localization2.Translate("screen.modifyOrder.[none]"));
-            if (AccountFilterEvaluator.IsBindSupported(_modifyOrder.GetInstrument(), _modifyOrder.GetAccount()) && _modifyOrder.GetOwnerCache().OpenOrdersCache.HasBoundOrder(_modifyOrder))
+            if (TradeHistory.TradeAllowance.IsBindSupported(_modifyOrder.GetInstrument(), _modifyOrder.GetAccount()) && _modifyOrder.GetOwnerCache().OpenOrdersCache.HasBoundOrder(_modifyOrder))
             {
-                IPosition boundOrder = _modifyOrder.GetBoundPosition();
+                OrderTypes.Position2 boundOrder = _modifyOrder.GetBoundPosition();
                 if (boundOrder != null)
                 {
                     bindToComboBox.Items.Add(boundOrder.PositionId);
@@ -301,7 +301,7 @@ namespace OrderEntry
             lotsInput.Enabled = allowModifyAmount;
             // The disclosed-quantity rule (018's TradeAllowance.IsDurationAllowed): market or limit orders with a GTC
             // duration, not on options, futures or CFDs outside MCX.
-            disclosedQtyNumeric.Enabled = allowModifyAmount && _modifyOrder != null && AccountFilterEvaluator.IsDurationAllowed(_modifyOrder.GetOrderType(), Duration, _modifyOrder.GetInstrument());
+            disclosedQtyNumeric.Enabled = allowModifyAmount && _modifyOrder != null && TradeHistory.TradeAllowance.IsDurationAllowed(_modifyOrder.GetOrderType(), Duration, _modifyOrder.GetInstrument());
             careCommentTextBox.Text = _modifyOrder?.GetComment() ?? string.Empty;
         }
 

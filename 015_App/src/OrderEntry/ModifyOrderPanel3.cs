@@ -36,7 +36,7 @@ namespace OrderEntry
         private AdvancedLabel openPrice;
         private AdvancedLabel createdLabel;
         private AdvancedLabel created;
-        private IPosition position;
+        private OrderTypes.Position2 position;
 
         public override OrderEntryPanelKind OrderEntryPanelType => OrderEntryPanelKind.ModifyPosition;
 
@@ -44,7 +44,7 @@ namespace OrderEntry
 
         protected override SltpMode SLTPMode => SltpMode.OpenPosition;
 
-        public ModifyOrderPanel3(IPosition position, CancelRequest cancelRequestObject) : base(position, cancelRequestObject, false)
+        public ModifyOrderPanel3(OrderTypes.Position2 position, CancelRequest cancelRequestObject) : base(position, cancelRequestObject, false)
         {
             this.position = position;
             // Subscribes to position removal (the position book's PositionClosed) so the panel can
@@ -139,7 +139,7 @@ namespace OrderEntry
         /// dialog passes Utils.AskConfirmation by ref, so it can turn off later prompts. Declining
         /// sends nothing.
         /// </summary>
-        private void ConfirmModifyProductType(IPosition position, ProductType newProductType, double amount)
+        private void ConfirmModifyProductType(OrderTypes.Position2 position, ProductType newProductType, double amount)
         {
             if (global::Charting.UserSession.Current.IsDisconnected())
             {
@@ -162,7 +162,7 @@ namespace OrderEntry
             }
         }
 
-        private Task ModifyProductTypeAsync(IPosition position, ProductType newProductType, double amount)
+        private Task ModifyProductTypeAsync(OrderTypes.Position2 position, ProductType newProductType, double amount)
         {
             // The send runs on a worker thread and the returned task is not awaited. Send errors
             // therefore never reach the caller, and the panel may close before the request goes
@@ -418,7 +418,7 @@ namespace OrderEntry
             }
         }
 
-        protected void OnPositionRemoved(DataCache sender, IPosition position)
+        protected void OnPositionRemoved(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             // Wait and release at once: this only blocks until any product-type confirmation in
             // ModifyOrder finishes, then goes on.
@@ -432,7 +432,7 @@ namespace OrderEntry
                 {
                     // Cache events can come from other threads, so the handler re-enters itself on
                     // the UI thread before showing the dialog.
-                    this.BeginInvoke(new Action<DataCache, IPosition>(OnPositionRemoved), new object[] { sender, position });
+                    this.BeginInvoke(new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnPositionRemoved), new object[] { sender, position });
                 }
                 else
                 {

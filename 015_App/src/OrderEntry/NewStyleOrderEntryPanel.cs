@@ -169,7 +169,7 @@ namespace OrderEntry
             List<string> ids = new List<string>();
             // Only positions with an id (GetOrderId, as AdvancedChartOrderEntryPanel's close collects
             // them) are collected. Positions without one cannot be addressed by the close request.
-            foreach (IPosition position in multiDataCache.GetTradingCache().GetPositions(SelectedSymbol, SelectedAccount))
+            foreach (OrderTypes.Position2 position in multiDataCache.GetTradingCache().GetPositions(SelectedSymbol, SelectedAccount))
             {
                if (!string.IsNullOrEmpty(((ITradeItem)position).GetOrderID()))
                {
@@ -190,12 +190,12 @@ namespace OrderEntry
       {
          try
          {
-            List<IPosition> positions = global::Charting.UserSession.Current.GetTradingCache().GetPositions(SelectedSymbol, SelectedAccount);
+            List<OrderTypes.Position2> positions = global::Charting.UserSession.Current.GetTradingCache().GetPositions(SelectedSymbol, SelectedAccount);
             int reverseErrorCount = 0;
 
             // This counts the positions the panel helper reports as valid. A non-zero count adds a
             // warning to the confirmation, and with zero no dialog is shown.
-            foreach (IPosition position in positions)
+            foreach (OrderTypes.Position2 position in positions)
             {
                if (!PositionsPanel.IsPositionInvalid(position))
                {
@@ -273,8 +273,8 @@ namespace OrderEntry
          Instrument sec = this.SelectedSymbol;
          Account account = this.SelectedAccount;
 
-         List<IPosition> positions = global::Charting.UserSession.Current.GetTradingCache().GetPositions(sec, account);
-         IPosition[] positionsA = new IPosition[positions.Count];
+         List<OrderTypes.Position2> positions = global::Charting.UserSession.Current.GetTradingCache().GetPositions(sec, account);
+         OrderTypes.Position2[] positionsA = new OrderTypes.Position2[positions.Count];
          for (int i = 0; i < positions.Count; i++)
          {
             positionsA[i] = positions[i];
@@ -299,13 +299,13 @@ namespace OrderEntry
          // Each action needs an instrument, an account and at least one item, and the account
          // filter must allow it.
          canClosePositions = sec != null && account != null && positionsA.Length > 0
-                                            && AccountFilterEvaluator.CanClosePositions(positionsA, true).IsBlocked;
+                                            && TradeHistory.TradeAllowance.CanClosePositions(positionsA, true).IsBlocked;
          canCancelSellOrders = sec != null && account != null && sellOrdersA.Length > 0
-                                            && AccountFilterEvaluator.CheckOrdersCancel(sellOrdersA).IsBlocked;
+                                            && TradeHistory.TradeAllowance.CheckOrdersCancel(sellOrdersA).IsBlocked;
          canCancelBuyOrders = sec != null && account != null && buyOrdersA.Length > 0
-                                            && AccountFilterEvaluator.CheckOrdersCancel(buyOrdersA).IsBlocked;
+                                            && TradeHistory.TradeAllowance.CheckOrdersCancel(buyOrdersA).IsBlocked;
          canReversePositions = sec != null && account != null && positionsA.Length > 0
-                                            && AccountFilterEvaluator.CanReversePositions(positionsA, false).IsBlocked;
+                                            && TradeHistory.TradeAllowance.CanReversePositions(positionsA, false).IsBlocked;
       }
       /// <summary>
       /// Controls are stacked top to bottom, with labelTopOffset advancing by each control's height
@@ -911,13 +911,13 @@ namespace OrderEntry
          {
             // The market buttons share one permission check. The limit buttons also need an
             // account and a per-side instrument check.
-            tradingAllowed = AccountFilterEvaluator.CheckTradePermissionAllSessions(new AccountFilter(new List<Account>() { SelectedAccount }, SelectedSymbol,
+            tradingAllowed = TradeHistory.TradeAllowance.CheckTradePermissionAllSessions(new AccountFilter(new List<Account>() { SelectedAccount }, SelectedSymbol,
                    10031, OrderEntryState.ProductType));
                    
             sellMarketButton.SetEnabilityByIsAllowed(tradingAllowed.IsAllowed, tradingAllowed.Message);
             buyMarketButton.SetEnabilityByIsAllowed(tradingAllowed.IsAllowed, tradingAllowed.Message);
 
-            tradingAllowed = AccountFilterEvaluator.CheckTradePermissionAllSessions(new AccountFilter(new List<Account>() { SelectedAccount }, SelectedSymbol,
+            tradingAllowed = TradeHistory.TradeAllowance.CheckTradePermissionAllSessions(new AccountFilter(new List<Account>() { SelectedAccount }, SelectedSymbol,
                    10030, OrderEntryState.ProductType));
 
             ValidationResult tradingAllowedBuy = tradingAllowed;
@@ -925,8 +925,8 @@ namespace OrderEntry
             Account acc = SelectedAccount;
             if (tradingAllowed.IsAllowed && acc != null)
             {
-               tradingAllowedBuy = AccountFilterEvaluator.CheckInstrumentTrading(SelectedSymbol, AccountFilterEvaluator.TradeOperation.BuyItem);
-               tradingAllowedSell = AccountFilterEvaluator.CheckInstrumentTrading(SelectedSymbol, AccountFilterEvaluator.TradeOperation.SellItem);
+               tradingAllowedBuy = TradeHistory.TradeAllowance.CheckInstrumentTrading(SelectedSymbol, TradeHistory.TradeAllowance.TradeOperation.BuyItem);
+               tradingAllowedSell = TradeHistory.TradeAllowance.CheckInstrumentTrading(SelectedSymbol, TradeHistory.TradeAllowance.TradeOperation.SellItem);
             }
             
             sellBidButton.SetEnabilityByIsAllowed(tradingAllowedSell.IsAllowed && acc != null, tradingAllowedSell.Message);
@@ -1086,7 +1086,7 @@ namespace OrderEntry
       }
       private void CreateQuickButtons()
       {
-         tiffButtonList.TooltipDirection = TooltipDirection2.Left;
+         tiffButtonList.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
          this.orderModePanel = new Panel();
          this.Controls.Add(orderModePanel);
          orderModePanel.TabStop = false;
@@ -1098,7 +1098,7 @@ namespace OrderEntry
          sellMarketButton.Name = "AdvancedCharOE.sellMarketButton";
          sellMarketButton.Style = AdvancedButtonStyle.Sell;
 
-         sellMarketButton.TooltipDirection = TooltipDirection2.Left;
+         sellMarketButton.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
          sellMarketButton.Click += new EventHandler(this.OnSellMarketClick);
          sellMarketButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.SellMarketButton");
          sellMarketButton.TabStop = false;
@@ -1110,7 +1110,7 @@ namespace OrderEntry
             };
          buyMarketButton.Name = "AdvancedCharOE.buyMarketButton";
          buyMarketButton.Style = AdvancedButtonStyle.Buy;
-         buyMarketButton.TooltipDirection = TooltipDirection2.Left;
+         buyMarketButton.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
          buyMarketButton.Click += new EventHandler(this.OnBuyMarketClick);
          buyMarketButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.BuyMarketButton");
          buyMarketButton.TabStop = false;
@@ -1123,7 +1123,7 @@ namespace OrderEntry
          sellBidButton.Name = "AdvancedCharOE.sellBidButton";
          sellBidButton.Style = AdvancedButtonStyle.Sell;
 
-         sellBidButton.TooltipDirection = TooltipDirection2.Left;
+         sellBidButton.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
          sellBidButton.Click += new EventHandler(this.OnSellBidClick);
          sellBidButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.SellBidButton");
          sellBidButton.TabStop = false;
@@ -1136,7 +1136,7 @@ namespace OrderEntry
          buyAskButton.Name = "AdvancedCharOE.buyAskButton";
          buyAskButton.Style = AdvancedButtonStyle.Buy;
 
-         buyAskButton.TooltipDirection = TooltipDirection2.Left;
+         buyAskButton.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
          buyAskButton.Click += new EventHandler(this.OnBuyAskClick);
          buyAskButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.BuyAskButton");
          buyAskButton.TabStop = false;
@@ -1150,7 +1150,7 @@ namespace OrderEntry
          addAskButton.Name = "AdvancedCharOE.addAskButton";
          addAskButton.Style = AdvancedButtonStyle.Sell;
 
-         addAskButton.TooltipDirection = TooltipDirection2.Left;
+         addAskButton.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
          addAskButton.Click += new System.EventHandler(this.OnAddAskClick);
 
          addAskButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.AddAskButton");
@@ -1164,7 +1164,7 @@ namespace OrderEntry
          addBidButton.Name = "AdvancedCharOE.addBidButton";
          addBidButton.Style = AdvancedButtonStyle.Buy;
 
-         addBidButton.TooltipDirection = TooltipDirection2.Left;
+         addBidButton.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
          addBidButton.Click += new EventHandler(this.OnAddBidClick);
          addBidButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.AddBitButton");
          addBidButton.TabStop = false;
@@ -1381,7 +1381,7 @@ namespace OrderEntry
                   {
                      int? psordertype = baseOrderPosition.GetOrderType();
                      if ((psordertype == 10073 || psordertype == 10033)
-                         && AccountFilterEvaluator.CheckTradePermissionAllSessions(new AccountFilter( 
+                         && TradeHistory.TradeAllowance.CheckTradePermissionAllSessions(new AccountFilter( 
                            new List<Account> { SelectedAccount }, SelectedSymbol, 10033, OrderEntryState.ProductType)).IsAllowed)
                      {
                         baseOrderPosition.SetOrderType(10033);
@@ -1442,14 +1442,14 @@ namespace OrderEntry
             case VisualTradingAction.ORDER_CANCEL:
                {
                   if (Utils.AlwaysShowCloseDialog ||
-                      OrderEligibility.IsDialogRequired((IPosition)parentBaseOrderPosition))
+                      OrderEligibility.IsDialogRequired((OrderTypes.Position2)parentBaseOrderPosition))
                   {
-                     PositionsPanel.ShowClosePositionDialog((IPosition)parentBaseOrderPosition, cancelPlacedFrom, 
+                     PositionsPanel.ShowClosePositionDialog((OrderTypes.Position2)parentBaseOrderPosition, cancelPlacedFrom, 
                         null, true, false, null);
                   }
                   else
                   {
-                     PositionsPanel.ClosePosition((IPosition)parentBaseOrderPosition, VisualPlacedFrom);
+                     PositionsPanel.ClosePosition((OrderTypes.Position2)parentBaseOrderPosition, VisualPlacedFrom);
                   }
                   break;
                }
@@ -1468,7 +1468,7 @@ namespace OrderEntry
                break;
             case VisualTradingAction.BreakevenPointSetup:
                {
-                  IPosition position = parentBaseOrderPosition as IPosition;
+                  OrderTypes.Position2 position = parentBaseOrderPosition as OrderTypes.Position2;
                   // Breakeven needs a position with a contract, and anything else is ignored.
                   if (position == null || position.Contract == null)
                   {
@@ -1477,7 +1477,7 @@ namespace OrderEntry
 
                   if (PositionsPanel.ConfirmAction(Charting.Localization2.Translate("chart.menu.breakevenPoint.confirmation.message"),
                          Charting.Localization2.Translate("chart.menu.breakevenPoint.confirmation.caption")) == DialogResult.Yes)
-                     PositionsPanel.ClosePositionsAsync(new List<IPosition> { position }, VisualPlacedFrom);
+                     PositionsPanel.ClosePositionsAsync(new List<OrderTypes.Position2> { position }, VisualPlacedFrom);
                   break;
                }
             case VisualTradingAction.ChangeQuantity:
@@ -1492,7 +1492,7 @@ namespace OrderEntry
                }
             case VisualTradingAction.ClosePositions:
                {
-                  List<IPosition> positions = AdvancedChartTradingOperationValues?.Items.Cast<IPosition>().ToList();
+                  List<OrderTypes.Position2> positions = AdvancedChartTradingOperationValues?.Items.Cast<OrderTypes.Position2>().ToList();
                   if (positions == null)
                      break;
 
@@ -1524,7 +1524,7 @@ namespace OrderEntry
       }
       private OrderTriggerState CalcSLTP_AddActiveSL(ITradeItem baseOrderPosition, double slPrice, bool isTrStop)
       {
-         bool isPosition = baseOrderPosition is IPosition;
+         bool isPosition = baseOrderPosition is OrderTypes.Position2;
          Instrument instrument = baseOrderPosition.GetInstrument();
          // Positions measure offsets from the open price, and orders from their own price.
          double origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
@@ -1592,7 +1592,7 @@ namespace OrderEntry
       private OrderTriggerState CalcSLTP_AddActiveSLLocked(ITradeItem baseOrderPosition, double slPrice, bool isTrStop)
       {
          Instrument instrument = baseOrderPosition.GetInstrument();
-         bool isPosition = baseOrderPosition is IPosition;
+         bool isPosition = baseOrderPosition is OrderTypes.Position2;
          double origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
          OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
 
@@ -1670,7 +1670,7 @@ namespace OrderEntry
       private OrderTriggerState CalcSLTP_SetActiveSLLimit(ITradeItem baseOrderPosition, double sllPrice)
       {
          Instrument instrument = baseOrderPosition.GetInstrument();
-         double origBase = baseOrderPosition is IPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
+         double origBase = baseOrderPosition is OrderTypes.Position2 ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
          OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
 
          // In offset mode the limit is stored relative to the stop. The absolute stop is rebuilt
@@ -1701,7 +1701,7 @@ namespace OrderEntry
       }
       private OrderTriggerState CalcSLTP_AddActiveTP(ITradeItem baseOrderPosition, double tpPrice)
       {
-         var isPosition = baseOrderPosition is IPosition;
+         var isPosition = baseOrderPosition is OrderTypes.Position2;
          var instrument = baseOrderPosition.GetInstrument();
          var origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
          OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
@@ -1741,7 +1741,7 @@ namespace OrderEntry
       }
       private OrderTriggerState CalcSLTP_EditActiveTP(ITradeItem baseOrderPosition, double tpPrice)
       {
-         var isPosition = baseOrderPosition is IPosition;
+         var isPosition = baseOrderPosition is OrderTypes.Position2;
          var instrument = baseOrderPosition.GetInstrument();
          var origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
          OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
@@ -1773,7 +1773,7 @@ namespace OrderEntry
       {
          // Orders carry one allow-other-trading flag. Positions keep a separate flag for the SL
          // and the TP, so only the flag of the edited level is set.
-         if (!(data.GetOrder() is IPosition))
+         if (!(data.GetOrder() is OrderTypes.Position2))
          {
             data.SetAllowOtherTrading(isAllowOTHTrading);
             return;

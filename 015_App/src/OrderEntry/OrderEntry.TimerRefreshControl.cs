@@ -25,7 +25,7 @@ namespace OrderEntry
 
         private float progress;
         private bool isHovered;
-        private TooltipDirection2 tooltipDirection;
+        private AdvancedControls.TooltipPlacement tooltipDirection;
 
         public float Progress
         {
@@ -49,7 +49,7 @@ namespace OrderEntry
             }
         }
 
-        public TooltipDirection2 TooltipDirection
+        public AdvancedControls.TooltipPlacement TooltipDirection
         {
             set
             {

@@ -185,7 +185,7 @@ namespace OrderEntry
                 // Even when the base check allows trading, the account filter for the selected
                 // account, symbol, order type and product type has the final word; a placeFormId
                 // of -1 means no order type is selected.
-                result = AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account>()
+                result = TradeHistory.TradeAllowance.Evaluate(new AccountFilter(new List<Account>()
                 {
                     SelectedAccount
                 },
@@ -209,7 +209,7 @@ namespace OrderEntry
             }
             else
             {
-                cancelAllResult = AccountFilterEvaluator.CheckSessionOperation(SelectedSymbol, SessionOpeartions.Cancel, SelectedAccount);
+                cancelAllResult = TradeHistory.TradeAllowance.CheckSessionOperation(SelectedSymbol, SessionOpeartions.Cancel, SelectedAccount);
             }
             cancelAllButton.SetEnabilityByIsAllowed(cancelAllResult.IsAllowed, cancelAllResult.Message);
 
@@ -750,7 +750,7 @@ namespace OrderEntry
 
                 if (activeOrders.Count > 0)
                 {
-                    DataCache dataCache = ((CachedInstrument)instrument).DataCache;
+                    TradeHistory.DataCache2 dataCache = ((CachedInstrument)instrument).DataCache;
                     if (dataCache == null)
                     {
                         return;

@@ -11,7 +11,7 @@ using IEconomicCalendar = OrderTypes.EconomicEventMessage;
 
 namespace OrderEntry
 {
-    public class CalendarTableItem : ItemBase, IQuickTableItem, IDisposable
+    public class CalendarTableItem : Accounts.TableItemBase, IQuickTableItem, IDisposable
     {
 
         private static int instanceCounter;
@@ -109,9 +109,9 @@ namespace OrderEntry
         /// </summary>
         private void OnCalendarUpdated(object sender, EventArgs e)
         {
-            if (Charting.AppContext.Instance != null && ComboHelper.UiThreadControl != null && ComboHelper.UiThreadControl.InvokeRequired)
+            if (Charting.AppContext.Instance != null && Bindings2.ComboBoxHelper.UiThreadControl != null && Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
-                ComboHelper.UiThreadControl.BeginInvoke(new EventHandler(OnCalendarUpdated), new object[] { sender, e });
+                Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new EventHandler(OnCalendarUpdated), new object[] { sender, e });
             }
             else
             {
@@ -338,16 +338,16 @@ namespace OrderEntry
             // language active at that moment. Only the Date column is 80 wide; the rest are 110.
             // Date and Time are right-aligned and the rest left-aligned.
             columnParams = new ColumnParams[] {
-                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Date"), 80, ColumnAlignment.Right, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Time"), 110, ColumnAlignment.Right, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Country"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Period"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Event"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Importance"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Actual"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Forecast"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Previous"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Remark"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Date"), 80, ColumnAlignment.Right, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Time"), 110, ColumnAlignment.Right, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Country"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Period"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Event"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Importance"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Actual"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Forecast"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Previous"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Remark"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, AccountSelection.ColumnAlignment2.None, true),
             };
         }
 

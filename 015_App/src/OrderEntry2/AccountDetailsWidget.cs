@@ -158,7 +158,7 @@ namespace OrderEntry2 {
         /// stay set while the panel populates and writes default settings, then both are cleared.
         /// </summary>
         private void CreatePanel() {
-            Application2.Instance.IsLoading = true;
+            TalnoNor.Workspaces.WorkspaceManager.Instance.IsLoading = true;
             panel = new App.Panels.AccountDetailsPanel(Charting.AppContext.Instance, Charting.AppContext.Instance.GetSettings());
             Screens.MainFormBase.registeredItems.Add(panel);
             panel.ShowInTaskbar = false;
@@ -180,7 +180,7 @@ namespace OrderEntry2 {
                 valueColumnWidth = null;
             }
             UpdateWidgetItems();
-            Application2.Instance.IsLoading = false;
+            TalnoNor.Workspaces.WorkspaceManager.Instance.IsLoading = false;
             panel.PositionStore.IsDragSource = true;
             panel.Deactivate += OnPanelDeactivate;
             panel.MouseLeave += OnPopupMouseLeave;
@@ -718,7 +718,7 @@ namespace OrderEntry2 {
                 tooltipText = toolTipMessage;
                 TooltipTypes.ToolTipR.Instance().SetTooltip(
                     this, tooltipText,
-                    TooltipDirection2.Below,
+                    AdvancedControls.TooltipPlacement.Below,
                     RectangleToScreen(toolTipBounds),
                     true, false
                 );

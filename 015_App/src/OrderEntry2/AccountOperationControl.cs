@@ -166,7 +166,7 @@ namespace OrderEntry2
         /// unknown one gets a new row. The editors are rebuilt in both cases because Mode may have
         /// changed, for example from pending to approved, which locks the cells.
         /// </summary>
-        public void OnAccountOperationUpdated(DataCache sender, AccountOperationInfo accOperInfo)
+        public void OnAccountOperationUpdated(TradeHistory.DataCache2 sender, AccountOperationInfo accOperInfo)
         {
             try {
                 if (accOperInfo == null) {

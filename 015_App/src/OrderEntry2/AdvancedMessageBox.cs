@@ -632,7 +632,7 @@ namespace OrderEntry2
             }
         }
 
-        public static DialogResult ShowWithInstrument(string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, GAIB ins = null, Account acc = null, IWin32Window parentForm = null, string additionalErrorStrings = null,
+        public static DialogResult ShowWithInstrument(string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, Trading.Orders.IInstrument ins = null, Account acc = null, IWin32Window parentForm = null, string additionalErrorStrings = null,
             bool defCheckBoxState = true)
         {
             if (ComboBoxHelper.UiThreadControl != null && ComboBoxHelper.UiThreadControl.InvokeRequired)
@@ -662,7 +662,7 @@ namespace OrderEntry2
         /// delegate call, so it goes in boxed and comes back as element 1 of the result array, with
         /// the DialogResult as element 0.
         /// </summary>
-        private static object[] ShowWithInstrumentResult(string message, string caption, MessageBoxButtons buttons, object showNext, GAIB ins, Account acc, IWin32Window parentForm = null, string additionalErrorStrings = null,
+        private static object[] ShowWithInstrumentResult(string message, string caption, MessageBoxButtons buttons, object showNext, Trading.Orders.IInstrument ins, Account acc, IWin32Window parentForm = null, string additionalErrorStrings = null,
             bool defCheckBoxState = true)
         {
             bool showNextParam = (bool)showNext;
@@ -712,7 +712,7 @@ namespace OrderEntry2
         /// starts at defCheckBoxState, but when showNextParam is false it is hidden and forced to
         /// unchecked. On return, showNextParam holds the final checkbox state.
         /// </summary>
-        public static DialogResult ShowWithInstrumentAndWarnings(string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, GAIB ins, Account acc, IWin32Window parentForm = null, string additionalErrorStrings = null,
+        public static DialogResult ShowWithInstrumentAndWarnings(string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, Trading.Orders.IInstrument ins, Account acc, IWin32Window parentForm = null, string additionalErrorStrings = null,
             bool defCheckBoxState = true, string warnings = "")
         {
             if (caption == "Confirmation")
@@ -854,7 +854,7 @@ namespace OrderEntry2
         /// because the text is replaced with the filled-in prices from then on. The last known
         /// quote is applied straight away, so prices show before the first live update.
         /// </summary>
-        public void BindInstrument(GAIB ins)
+        public void BindInstrument(Trading.Orders.IInstrument ins)
         {
             _notifyMessageQuoteFormat = _textLabel.Text;
             _msgIns = ins;
@@ -864,7 +864,7 @@ namespace OrderEntry2
             }
             if (ins != null)
             {
-                ins.SubscribeListener(this, ChartPane.UpdateQuote, QuoteSubscriptionMode.Default, true);
+                ins.SubscribeListener(this, TradeHistory.SubscriptionFlags.UpdateQuote, TradeHistory.SubscriptionSource.Default, true);
             }
         }
 
@@ -872,9 +872,9 @@ namespace OrderEntry2
         /// Pair every BindInstrument with this call after the dialog closes. Otherwise the
         /// instrument keeps a reference to the disposed form and keeps calling newQuote on it.
         /// </summary>
-        public void UnbindInstrument(GAIB ins)
+        public void UnbindInstrument(Trading.Orders.IInstrument ins)
         {
-            _msgIns?.UnsubscribeListener(this, ChartPane.UpdateQuote, QuoteSubscriptionMode.Default);
+            _msgIns?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.UpdateQuote, TradeHistory.SubscriptionSource.Default);
         }
 
         /// <summary>
@@ -887,10 +887,10 @@ namespace OrderEntry2
                 (message, caption) => ShowErrorDialog(message, caption),
                 (message, caption, buttons, icon, playSound, parentForm, additionalErrorStrings, allowClosebutton) =>
                     ShowWithFocus(message, caption, buttons, icon, playSound, parentForm as IWin32Window, additionalErrorStrings, allowClosebutton, "", MessageBoxOptions.None),
-                (string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, GAIB ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState, string warnings) =>
+                (string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, Trading.Orders.IInstrument ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState, string warnings) =>
                     ShowWithInstrumentAndWarnings(message, caption, buttons, ref showNextParam, ins, acc, parentForm as IWin32Window, additionalErrorStrings, defCheckBoxState, warnings),
                 (message, caption) => ShowErrorOnUiThread(message, caption),
-                (string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, GAIB ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState) =>
+                (string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, Trading.Orders.IInstrument ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState) =>
                     ShowWithInstrument(message, caption, buttons, ref showNextParam, ins, acc, parentForm as IWin32Window, additionalErrorStrings, defCheckBoxState),
                 (message, caption, buttons, icon) => ShowOnUiThread(message, caption, buttons, icon),
                 (ConfirmationParams<OrderConfirmationParameter> confirmParams, string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, object parentForm, string additionalErrorStrings, bool defCheckBoxState, string warnings, AdvancedMessageBoxIcon icon, string commissionInfo) =>
@@ -913,7 +913,7 @@ namespace OrderEntry2
         private Panel _informationLabelPanel;
         private AdvancedPictureBox _informationImagePictureBox;
         protected AdvancedLabel _textLabel;
-        private AdvancedLink _linkLabel;
+        private AdvancedControls.BrandingLinkLabel _linkLabel;
         private AdvancedPanel _additionalErrorsPanel;
         private Panel _additionalErrorsLabelsPanel;
         private Panel _additionalErrorsPictureBoxPanel;
@@ -929,7 +929,7 @@ namespace OrderEntry2
         private MessageLink _link;
 
         private string _notifyMessageQuoteFormat;
-        private GAIB _msgIns;
+        private Trading.Orders.IInstrument _msgIns;
         private Account _msgAcc;
         private string _additionalErrorStrings;
 
@@ -944,7 +944,7 @@ namespace OrderEntry2
 
             _informationLabelPanel = new Panel();
             _textLabel = new AdvancedLabel();
-            _linkLabel = new AdvancedLink();
+            _linkLabel = new AdvancedControls.BrandingLinkLabel();
 
             _additionalErrorsPanel = new AdvancedPanel();
             _additionalErrorsLabelsPanel = new Panel();

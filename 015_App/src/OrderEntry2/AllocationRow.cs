@@ -585,7 +585,7 @@ namespace OrderEntry2
 			// movement inside one panel does nothing.
 			if (newTip != tooltipText || r != tooltipBounds)
 			{
-				TooltipTypes.ToolTipR.Instance().SetTooltip(this, newTip, TooltipDirection2.None, r, false, false);
+				TooltipTypes.ToolTipR.Instance().SetTooltip(this, newTip, AdvancedControls.TooltipPlacement.None, r, false, false);
 				tooltipText = newTip;
 				tooltipBounds = r;
 			}

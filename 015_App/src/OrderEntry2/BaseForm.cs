@@ -544,7 +544,7 @@ namespace OrderEntry2
           
             if (includeWindows)
             {
-                foreach (DockPanel dockPanel in Application2.Instance.Workspaces)
+                foreach (DockPanel dockPanel in TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces)
                 {
                     foreach (ApplicationPanelBase panel in dockPanel.Panels)
                     {

@@ -16,7 +16,7 @@ namespace OrderEntry2
     {
         public event EventHandler SingleOcoCheckedChanged;
 
-        private readonly AdvancedChart chart;
+        private readonly Charting.AdvancedChartControl chart;
         private AdvancedComboBox tifComboBox;
         private LeverageListControl leverageListControl;
         private NumericComboCtrl quantityNumeric;
@@ -162,7 +162,7 @@ namespace OrderEntry2
             }
         }
 
-        public ChartQuantityBarControl(AdvancedChart advancedChart)
+        public ChartQuantityBarControl(Charting.AdvancedChartControl advancedChart)
         {
             DoubleBuffered = true;
             this.Padding = new Padding(10, 3, 0, 2);
@@ -412,7 +412,7 @@ namespace OrderEntry2
             Invalidate();
         }
 
-        public void ApplyInstrumentSettings(GAIB instrument, Account account, SessionSettings sessionSettings, Dictionary<string, OrderEntry.ControlParameter> controlsParams, OrderEntry.DefaultValueUpdate updateToDefaultValue)
+        public void ApplyInstrumentSettings(Trading.Orders.IInstrument instrument, Account account, SessionSettings sessionSettings, Dictionary<string, OrderEntry.ControlParameter> controlsParams, OrderEntry.DefaultValueUpdate updateToDefaultValue)
         {
             // With the default-value flag the quantity is taken from the "Quantity" parameter;
             // otherwise the value typed in the control is kept across the instrument update.
@@ -717,7 +717,7 @@ namespace OrderEntry2
 
             // The style table (016 ButtonStyleMap) has no "none blue" style: the toolbar's image button
             // style, whose images are replaced below.
-            var newButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+            var newButtonStyle = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
             newButtonStyle.SetUncheckedImages(newButtonUnchechedImage, newButtonUnchechedImage, newButtonUnchechedImage, newButtonUnchechedImage);
             newButtonStyle.SetCheckedImages(newButtonChechedImage, newButtonChechedImage, newButtonChechedImage, newButtonChechedImage);
             this.overnightButton.ApplyStyles(newButtonStyle);

@@ -163,7 +163,7 @@ namespace OrderEntry2
             // Location is in the parent's coordinates, so Parent must be set. The popup opens at
             // the panel's bottom-right corner in screen coordinates.
             Point location = Parent.PointToScreen(new Point(Location.X + colorPanel.Width, Location.Y + colorPanel.Height));
-            ((PopupFormBase)global::AdvancedControls.PickerHost.Instance).ShowForm(location, new global::AdvancedControls.ColorEntry
+            ((AdvancedControls.AdvancedPopupForm)global::AdvancedControls.PickerHost.Instance).ShowForm(location, new global::AdvancedControls.ColorEntry
             {
                 SampledColor = color,
                 Owner = new global::AdvancedControls.ColorChangedHandler(SetColor)

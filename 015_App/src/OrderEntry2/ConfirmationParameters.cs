@@ -19,9 +19,9 @@ namespace OrderEntry2
     /// </summary>
     public static class ConfirmationParameters
     {
-        public delegate DialogResult MessageWithAccountHandler(string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, GAIB ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState, string warnings);
+        public delegate DialogResult MessageWithAccountHandler(string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, Trading.Orders.IInstrument ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState, string warnings);
 
-        public delegate DialogResult ThreadSafeMessageWithAccountHandler(string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, GAIB ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState);
+        public delegate DialogResult ThreadSafeMessageWithAccountHandler(string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, Trading.Orders.IInstrument ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState);
 
         public delegate DialogResult ConfirmScreenHandler(ConfirmationParams<OrderConfirmationParameter> confirmParams, string message, string caption, MessageBoxButtons buttons, ref bool showNextParam, object parentForm, string additionalErrorStrings, bool defCheckBoxState, string warnings, AdvancedMessageBoxIcon icon, string commissionInfo);
 
@@ -38,10 +38,10 @@ namespace OrderEntry2
                 (message, caption) => (PromptResult)showMessage(message, caption),
                 (message, caption, buttons, icon, playSound, parentForm, additionalErrorStrings, allowCloseButton) =>
                     (PromptResult)showMessageWithButtons(message, caption, (MessageBoxButtons)buttons, (AdvancedMessageBoxIcon)icon, playSound, parentForm, additionalErrorStrings, allowCloseButton),
-                (string message, string caption, PromptButtons buttons, ref bool showNextParam, GAIB ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState, string warnings) =>
+                (string message, string caption, PromptButtons buttons, ref bool showNextParam, Trading.Orders.IInstrument ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState, string warnings) =>
                     (PromptResult)showMessageWithAccount(message, caption, (MessageBoxButtons)buttons, ref showNextParam, ins, acc, parentForm, additionalErrorStrings, defCheckBoxState, warnings),
                 (message, caption) => (PromptResult)showMessageThreadSafe(message, caption),
-                (string message, string caption, PromptButtons buttons, ref bool showNextParam, GAIB ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState) =>
+                (string message, string caption, PromptButtons buttons, ref bool showNextParam, Trading.Orders.IInstrument ins, Account acc, object parentForm, string additionalErrorStrings, bool defCheckBoxState) =>
                     (PromptResult)showMessageWithAccountThreadSafe(message, caption, (MessageBoxButtons)buttons, ref showNextParam, ins, acc, parentForm, additionalErrorStrings, defCheckBoxState),
                 (message, caption, buttons, icon) =>
                     (PromptResult)showMessageWithIconThreadSafe(message, caption, (MessageBoxButtons)buttons, (AdvancedMessageBoxIcon)icon),

@@ -13,7 +13,7 @@ namespace OrderEntry2
 	/// </summary>
 	public partial class ConfirmationDialog<T>
 	{
-		private BorderedPanel parameterPanel;
+		private AdvancedControls.AdvancedPanel parameterPanel;
 		// Field initializers: the base message box's constructor calls ThemeChanged, which walks both lists.
 		private List<AdvancedLabel> nameLabels = new List<AdvancedLabel>();
 		private List<AdvancedLabel> valueLabels = new List<AdvancedLabel>();

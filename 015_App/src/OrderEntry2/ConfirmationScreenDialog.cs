@@ -132,7 +132,7 @@ namespace OrderEntry2
         /// </summary>
         private void CreateParameterPanel(SortedDictionary<T, string> confirmationParamsList)
         {
-            parameterPanel = new BorderedPanel
+            parameterPanel = new AdvancedControls.AdvancedPanel
             {
                 Dock = DockStyle.Top
             };

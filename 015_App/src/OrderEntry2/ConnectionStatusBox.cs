@@ -388,9 +388,9 @@ namespace OrderEntry2
 			TooltipTypes.ToolTipR.Instance().ShowTooltip(this, text, defaultBackgroundStyle: true, copyToClipboard: false);
 		}
 
-		TooltipDirection2 tooltipDirection = TooltipDirection2.Top;
+		AdvancedControls.TooltipPlacement tooltipDirection = AdvancedControls.TooltipPlacement.Top;
 
-		public TooltipDirection2 TooltipDirection
+		public AdvancedControls.TooltipPlacement TooltipDirection
 		{
 			get
 			{

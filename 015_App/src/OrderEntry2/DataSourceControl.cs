@@ -256,7 +256,7 @@ namespace OrderEntry2 {
       var tooltipText = instrumentView.GetAllowedStateText(isCollapsed);
       var tooltip =
         isHeaderHovered ?
-          new Charting.TooltipInfo(tooltipText, TooltipDirection2.Bottom, headerBounds)
+          new Charting.TooltipInfo(tooltipText, AdvancedControls.TooltipPlacement.Bottom, headerBounds)
           :
           null;
 

@@ -21,7 +21,7 @@ namespace OrderEntry2
 		private Font itemFont;
 		private int columnSpacing;
 		private List<com.TalnoNor.Trading.cache.Account> accounts;
-		private TradingInstrument instrument;
+		private Trading.Orders.IInstrument instrument;
 		private Core2.ChartPanelHost renderer;
 		private List<DetailQuoteCell> items;
 		private static StringFormat leftAlignFormat;

@@ -74,7 +74,7 @@ namespace OrderEntry2
 			}
 		}
 
-		public TradingInstrument Instrument
+		public Trading.Orders.IInstrument Instrument
 		{
 			get
 			{
@@ -1200,7 +1200,7 @@ namespace OrderEntry2
 		/// Only sets a flag. The high/low limit text is recomputed later, on the next
 		/// RequestLimitRefresh.
 		/// </summary>
-		private void OnInstrumentUpdated(DataCache sender, TradingInstrument instr)
+		private void OnInstrumentUpdated(TradeHistory.DataCache2 sender, Trading.Orders.IInstrument instr)
 		{
 			if (instr != instrument)
 			{
@@ -1243,7 +1243,7 @@ namespace OrderEntry2
 			}
 		}
 
-		private string GetHighLowLimit(TradingInstrument instrument)
+		private string GetHighLowLimit(Trading.Orders.IInstrument instrument)
 		{
 			if (instrument == null)
 			{

@@ -445,7 +445,7 @@ namespace OrderEntry2
             }
         }
 
-        public TooltipDirection2 TooltipDirection
+        public AdvancedControls.TooltipPlacement TooltipDirection
         {
             get
             {
@@ -453,8 +453,8 @@ namespace OrderEntry2
                 // one. The setter ignores values because the direction always comes from the
                 // layout.
                 return LayoutStyle == ToolStripLayoutStyle.HorizontalStackWithOverflow
-                    ? TooltipDirection2.Bottom
-                    : TooltipDirection2.Right;
+                    ? AdvancedControls.TooltipPlacement.Bottom
+                    : AdvancedControls.TooltipPlacement.Right;
             }
             set { }
         }

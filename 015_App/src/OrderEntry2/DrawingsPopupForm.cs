@@ -13,7 +13,7 @@ using Region = System.Drawing.Region;
 
 namespace OrderEntry2
 {
-    public partial class DrawingsPopupForm : PopupFormBase, IThemeable
+    public partial class DrawingsPopupForm : AdvancedControls.AdvancedPopupForm, IThemeable
     {
         /// <summary>
         /// The owner button's Tag holds the group whose Items fill this list; any other Tag makes
@@ -250,7 +250,7 @@ namespace OrderEntry2
             base.WndProc(ref m);
         }
 
-        private Point GetPopupLocation(ToolStripButton tsButton, PopupFormBase popupFrom, int padding)
+        private Point GetPopupLocation(ToolStripButton tsButton, AdvancedControls.AdvancedPopupForm popupFrom, int padding)
         {
             var defaultOwner = tsButton.Owner;
             var screenCoord = defaultOwner.PointToScreen(defaultOwner.ClientRectangle.Location);

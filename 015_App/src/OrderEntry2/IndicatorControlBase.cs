@@ -151,7 +151,7 @@ namespace OrderEntry2
             // Checked pressed and disabled states reuse the plain checked image. Only hover has
             // its own checked image.
             // The style table has no "custom" style: the toolbar one, whose images are replaced below.
-            ButtonStyle2 avancedButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+            AdvancedControls.ButtonStyleMap avancedButtonStyle = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
             avancedButtonStyle.SetImages(theme.GetBitmap("components.window_header.account_default.png"),
                 theme.GetBitmap("components.window_header.account_hover.png"),
                 theme.GetBitmap("components.window_header.account_pressed.png"),

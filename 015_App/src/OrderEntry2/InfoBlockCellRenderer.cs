@@ -80,7 +80,7 @@ namespace OrderEntry2
             Charting.TooltipInfo resultTT = null;
             if (isIconHovered && !string.IsNullOrEmpty(TooltipText))
             {
-                resultTT = new Charting.TooltipInfo(TooltipText, TooltipDirection2.BOTTOM_RIGHT, GetIconBounds(row));
+                resultTT = new Charting.TooltipInfo(TooltipText, AdvancedControls.TooltipPlacement.BOTTOM_RIGHT, GetIconBounds(row));
             }
             return resultTT;
         }

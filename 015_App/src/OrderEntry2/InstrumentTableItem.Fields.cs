@@ -18,7 +18,7 @@ namespace OrderEntry2
 	partial class InstrumentTableItem
 	{
 		private string id;
-		private GAIB instrument;
+		private Trading.Orders.IInstrument instrument;
 		private readonly List<IItemListener> listeners = new List<IItemListener>();
 	}
 }

@@ -26,7 +26,7 @@ namespace OrderEntry2
         /// Returns the currently bound instrument, which is null until SetInstrument has been
         /// called.
         /// </summary>
-        public override GAIB GetCurrentInstrument()
+        public override Trading.Orders.IInstrument GetCurrentInstrument()
         {
 			return instrument;
         }
@@ -36,11 +36,11 @@ namespace OrderEntry2
         /// NewQuote handler are removed first, so a stale instrument can't keep refreshing this
         /// row.
         /// </summary>
-        public void SetInstrument(GAIB ins)
+        public void SetInstrument(Trading.Orders.IInstrument ins)
         {
 			if (instrument != null)
 			{
-				instrument.UnsubscribeListener(this, (ChartPane)33, (QuoteSubscriptionMode)0);
+				instrument.UnsubscribeListener(this, (TradeHistory.SubscriptionFlags)33, (TradeHistory.SubscriptionSource)0);
 				instrument.NewQuote -= new Action(instrument_NewQuote);
 				synchronizer.RemoveInstrument(instrument.InstrumentDescription);
 			}
@@ -52,7 +52,7 @@ namespace OrderEntry2
 			if (instrument.DataCache != null)
 			{
 				instrument.NewQuote += new Action(instrument_NewQuote);
-				instrument.SubscribeListener(this, (ChartPane)33, (QuoteSubscriptionMode)0, true);
+				instrument.SubscribeListener(this, (TradeHistory.SubscriptionFlags)33, (TradeHistory.SubscriptionSource)0, true);
 				
 				// If the instrument holds no last quote yet, the cache is asked for one, so the
 				// row can show prices before the first live tick arrives.
@@ -106,7 +106,7 @@ namespace OrderEntry2
 				instrument.NewQuote -= new Action(instrument_NewQuote);
 				// The handler is removed with a new delegate instance. Delegate equality by target
 				// and method makes this detach the handler added in SetInstrument.
-				instrument?.UnsubscribeListener(this, (ChartPane)33, (QuoteSubscriptionMode)0);
+				instrument?.UnsubscribeListener(this, (TradeHistory.SubscriptionFlags)33, (TradeHistory.SubscriptionSource)0);
 			}
         }
 

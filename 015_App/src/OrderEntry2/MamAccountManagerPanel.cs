@@ -69,7 +69,7 @@ namespace OrderEntry2
 			needsRefresh = true;
 		}
 
-		public 	GAIB	SelectedInstrument
+		public 	Trading.Orders.IInstrument	SelectedInstrument
 		{
 			get { return ((IInstrumentView)infoPresenter).Instrument; }
 			set { infoPresenter.TryApplyInstrument(value); }
@@ -772,7 +772,7 @@ namespace OrderEntry2
 			}
 		}
 
-		private void TradeCacheObject_OnAccountChanged(DataCache sender, AccountOperationMessage accOperMessage)
+		private void TradeCacheObject_OnAccountChanged(TradeHistory.DataCache2 sender, AccountOperationMessage accOperMessage)
 		{
 			if (accountGroup == null)
 				return;

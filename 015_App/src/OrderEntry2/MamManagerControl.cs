@@ -493,7 +493,7 @@ namespace OrderEntry2
                 Bitmap @default = theme.GetBitmap("p_visual_trading.chart_trading_button_default.png", false);
                 Bitmap hover = theme.GetBitmap("p_visual_trading.chart_trading_button_hover.png", false);
                 Bitmap bitmap = theme.GetBitmap("p_visual_trading.chart_trading_button_checked.png", false);
-                ButtonStyle2 buttonStyle = ButtonStyle2.GetChartTradingButtonStyle(AdvancedButtonStyle.Standard);
+                AdvancedControls.ButtonStyleMap buttonStyle = AdvancedControls.ButtonStyleMap.GetChartTradingButtonStyle(AdvancedButtonStyle.Standard);
                 buttonStyle.SetStateImages(@default, hover, @default, @default);
                 buttonStyle.SetCheckedStateImages(bitmap, bitmap, bitmap, bitmap);
                 this.oeButton.ApplyStyles(buttonStyle);
@@ -1562,7 +1562,7 @@ namespace OrderEntry2
             this.panelGroupTable = new Panel();
             this.panelBottom = new Panel();
             this.panelAccountHeader = new AdvancedHeaderPanel();
-            this.refreshMarginReqLink = new AdvancedLink();
+            this.refreshMarginReqLink = new AdvancedControls.BrandingLinkLabel();
             this.butAddAccounts = new AdvancedButton();
             this.accountsLabel = new AdvancedLabel();
             this.panelGroupHeader = new Panel();
@@ -1624,7 +1624,7 @@ namespace OrderEntry2
             this.butAddAccounts.TabIndex = 52;
             // The style table has no green style: the standard one.
             this.butAddAccounts.Style = AdvancedButtonStyle.Standard;
-            this.butAddAccounts.TooltipDirection = TooltipDirection2.Left;
+            this.butAddAccounts.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
             this.butAddAccounts.Click += new EventHandler(this.OnAddAccounts);
             this.accountsLabel.CustomBackColor = Color.Empty;
             this.accountsLabel.CustomForeColor = Color.Empty;
@@ -1654,7 +1654,7 @@ namespace OrderEntry2
             this.oeButton.Name = "oeButton";
             this.oeButton.Size = new Size(21, 21);
             this.oeButton.TabIndex = 53;
-            this.oeButton.TooltipDirection = TooltipDirection2.Left;
+            this.oeButton.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
             this.oeButton.Click += new EventHandler(this.OnToggleOrderEntry);
             this.butCreateGroup.AccessibleRole = AccessibleRole.PushButton;
             this.butCreateGroup.Location = new Point(0, 0);
@@ -1663,7 +1663,7 @@ namespace OrderEntry2
             this.butCreateGroup.Size = new Size(108, 21);
             this.butCreateGroup.TabIndex = 0;
             this.butCreateGroup.Style = AdvancedButtonStyle.Standard;
-            this.butCreateGroup.TooltipDirection = TooltipDirection2.Left;
+            this.butCreateGroup.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
             this.butCreateGroup.Click += new EventHandler(this.OnCreateGroup);
             this.groupsLabel.CustomBackColor = Color.Empty;
             this.groupsLabel.CustomForeColor = Color.Empty;
@@ -1789,7 +1789,7 @@ namespace OrderEntry2
 
         private AdvancedButton butCreateGroup;
 
-        private AdvancedLink refreshMarginReqLink;
+        private AdvancedControls.BrandingLinkLabel refreshMarginReqLink;
 
         private AdvancedButton oeButton;
 

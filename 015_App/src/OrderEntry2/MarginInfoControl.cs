@@ -76,9 +76,9 @@ namespace OrderEntry2
 
 		private IContainer components;
 
-		private BorderedPanel borderedPanel;
+		private AdvancedControls.AdvancedPanel borderedPanel;
 
-		private BorderedPanel noDataPanel;
+		private AdvancedControls.AdvancedPanel noDataPanel;
 
 		private PictureBoxWithText noDataPictureBoxWithText;
 
@@ -372,7 +372,7 @@ namespace OrderEntry2
 					// the balance currency × point cost, shown negated. The spreads are subtracted
 					// in decimal to avoid double rounding. Example: spreads 0.0003 and 0.0001, 2
 					// lots of 100000, cross rate 1, point cost 1 give a cost of 40, shown as -40.
-					double num9 = (double)((decimal)num7 - (decimal)num6) * num8 * crossPrice * IPosition.GetContractFactor(instrument);
+					double num9 = (double)((decimal)num7 - (decimal)num6) * num8 * crossPrice * OrderTypes.Position2.GetContractFactor(instrument);
 					return MarginInfoControl.FormatWithCurrency(-num9, assetBalance, account);
 				}
 				case "OrderEntry.InfoBlock.Tick cost * Qty.":
@@ -966,9 +966,9 @@ namespace OrderEntry2
 
 		private void InitializeComponent()
 		{
-			this.borderedPanel = new BorderedPanel();
+			this.borderedPanel = new AdvancedControls.AdvancedPanel();
 			this.noDataPictureBoxWithText = new PictureBoxWithText();
-			this.noDataPanel = new BorderedPanel();
+			this.noDataPanel = new AdvancedControls.AdvancedPanel();
 			base.SuspendLayout();
 			this.borderedPanel.Dock = DockStyle.Fill;
 			this.borderedPanel.Location = new Point(0, 0);

@@ -11,9 +11,9 @@ namespace OrderEntry2
 	partial class ModifyProductTypeControl
 	{
 		private AccountLookup.EnabilityControl modifyQuantityEnabilityControl;
-		private NumericInput modifyQuantityNumericControl;
+		private AdvancedControls.NumericControl modifyQuantityNumericControl;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox targetProductTypeCombobox;
-		private IPosition riskPosition;
+		private OrderTypes.Position2 riskPosition;
 		private Controls2.ColoredPanel additionalInfoPanel;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel additionalInfoLabel;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedPictureBox additionalInfoPictureBox;

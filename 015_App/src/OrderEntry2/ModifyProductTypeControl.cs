@@ -49,7 +49,7 @@ namespace OrderEntry2
 			}
 		}
 
-		public IPosition RiskPosition
+		public OrderTypes.Position2 RiskPosition
 		{
 			get
 			{
@@ -305,7 +305,7 @@ namespace OrderEntry2
 			targetProductTypeLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			modifyQuantityLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			targetProductTypeCombobox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();
-			modifyQuantityNumericControl = new NumericInput();
+			modifyQuantityNumericControl = new AdvancedControls.NumericControl();
 			additionalInfoPanel = new Controls2.ColoredPanel();
 			additionalInfoPictureBox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedPictureBox();
 			additionalInfoLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
@@ -355,7 +355,7 @@ namespace OrderEntry2
 			targetProductTypeCombobox.TabIndex = 3;
 			targetProductTypeCombobox.ToolStripItemGroupIndex = -1;
 			targetProductTypeCombobox.ToolStripItemText = "";
-			targetProductTypeCombobox.TooltipDirection = TooltipDirection2.Default;
+			targetProductTypeCombobox.TooltipDirection = AdvancedControls.TooltipPlacement.Default;
 			targetProductTypeCombobox.UseVisualStyleBackColor = true;
 			modifyQuantityNumericControl.SetIncrement((decimal)1m);
 			modifyQuantityNumericControl.CtrlIncrement = (decimal)1m;

@@ -130,7 +130,7 @@ namespace OrderEntry2
             // criteria control there is no button to style.
             if (actionButton != null && actionButton.ShowSubItems)
             {
-                ButtonStyle2 buttonStyle = ButtonStyle2.Create(default(AdvancedButtonStyle));
+                AdvancedControls.ButtonStyleMap buttonStyle = AdvancedControls.ButtonStyleMap.Create(default(AdvancedButtonStyle));
                 buttonStyle.SetImages(actionsBitmap, actionsHoveredBitmap, actionsBitmap, actionsBitmap);
                 buttonStyle.SetCheckedImages(actionsBitmap, actionsBitmap, actionsBitmap, actionsBitmap);
                 actionButton.ApplyStyles(buttonStyle);

@@ -30,6 +30,6 @@ namespace OrderEntry2
 		private static Pen aisl;
 		private static Pen aism;
 		protected AdvancedButton aisq;
-		protected NumericInput aisp;
+		protected AdvancedControls.NumericControl aisp;
 	}
 }

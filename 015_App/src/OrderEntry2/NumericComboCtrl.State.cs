@@ -10,7 +10,7 @@ namespace OrderEntry2
 		// designer's components.
 		private Dictionary<InstrumentTypeEnum, Queue<decimal>> aisb;
 		private Dictionary<string, RecentValueList<decimal>> aisc;
-		private GAIB aisd;
+		private Trading.Orders.IInstrument aisd;
 		private decimal aise;
 		private decimal aisf;
 		private System.ComponentModel.IContainer aisn;

@@ -470,7 +470,7 @@ namespace OrderEntry2
 			}
 		}
 
-		public void SetInstrument(GAIB instr, decimal min, decimal lotSize)
+		public void SetInstrument(Trading.Orders.IInstrument instr, decimal min, decimal lotSize)
 		{
 			try
 			{
@@ -710,7 +710,7 @@ namespace OrderEntry2
 		{
 			aiso.ThemeChanged();
 			ThemeColors colors = AppContext2.Instance.ThemeColors.Colors;
-			ButtonStyle2 obj = ButtonStyle2.FromStyle(AdvancedButtonStyle.NumericButton);
+			AdvancedControls.ButtonStyleMap obj = AdvancedControls.ButtonStyleMap.FromStyle(AdvancedButtonStyle.NumericButton);
 			obj.SetBackgroundColor(colors.Button_NumericButton_BackgroundDefaultColor, colors.Button_NumericComboCtrl_BackgroundHoverColor, colors.Button_NumericButton_BackgroundPressedColor, colors.Button_NumericButton_BackgroundDisabledColor);
 			Bitmap defaultState = AppContext2.Instance.ThemeColors.GetBitmap("components.select.numericbutton_standard_default.png");
 			Bitmap disabled = AppContext2.Instance.ThemeColors.GetBitmap("components.select.numericbutton_standard_disabled.png");
@@ -780,7 +780,7 @@ namespace OrderEntry2
 			((Control)aiso).TabIndex = 1;
 			base.AutoScaleMode = AutoScaleMode.None;
 			((Control)this).Controls.Add((Control)aisq);
-			aisp = new NumericInput(aiso);
+			aisp = new AdvancedControls.NumericControl(aiso);
 			((Control)this).Controls.Add((Control)aisp);
 			base.Margin = new Padding(0);
 			((Control)this).Name = "NumericComboCtrl";

@@ -34,7 +34,7 @@ namespace OrderEntry2
 
     public partial class OptionChainControl : Control, IThemeable, ILocalizable
     {
-        private ExpDateSerieInfo _expDateSerieInfo;
+        private OrderTypes.ExpiryDate _expDateSerieInfo;
         private QuickTable gridChain;
         private int _putCall;
         private List<int> _notVisibleColumns;
@@ -63,7 +63,7 @@ namespace OrderEntry2
             }
         }
 
-        public OptionChainControl(OptionTrader optionTrader, ExpDateSerieInfo expDateSerieInfo, int putCall, List<StrikePriceSettings> strikesCurrent, List<int> notVisibleColumns = null)
+        public OptionChainControl(OptionTrader optionTrader, OrderTypes.ExpiryDate expDateSerieInfo, int putCall, List<StrikePriceSettings> strikesCurrent, List<int> notVisibleColumns = null)
         {
             _notVisibleColumns = notVisibleColumns;
             _optionTrader = optionTrader;
@@ -78,7 +78,7 @@ namespace OrderEntry2
             gridChain = new QuickTable();
             // The table is bound to a placeholder item, built with an empty ticker, strike 0 and
             // today's date, so the columns exist before any real rows are added.
-            gridChain.BindTable(new OptionExpDateItem(optionTrader, AppContext.Instance.GetSettings(), new ExpDateSerieInfo(Utils.Today()), string.Empty, 0m, 0, string.Empty), null);
+            gridChain.BindTable(new OptionExpDateItem(optionTrader, AppContext.Instance.GetSettings(), new OrderTypes.ExpiryDate(Utils.Today()), string.Empty, 0m, 0, string.Empty), null);
             gridChain.AfterEditItem += Grid_AfterEditItem;
             gridChain.Dock = DockStyle.Fill;
             gridChain.FullRowSelect = true;
@@ -112,7 +112,7 @@ namespace OrderEntry2
 
             // References held in the underlier's cache are cleared before the rows for this expiry
             // are built.
-            DataCache cache = ((CachedInstrument)optionTrader.GetUnderlier())?.DataCache;
+            TradeHistory.DataCache2 cache = ((CachedInstrument)optionTrader.GetUnderlier())?.DataCache;
             cache?.ClearReferences();
 
             for (int i = 0; i < strikesCurrent.Count; i++)
@@ -161,7 +161,7 @@ namespace OrderEntry2
                 if (result)
                 {
                     string key = item.Instrument.TradableId;
-                    TradeInstrument instrument = _optionTrader.FindInstrument(key);
+                    Trading.Orders.IInstrument instrument = _optionTrader.FindInstrument(key);
                     // The instrument and account links are each applied only when present. The
                     // price is set only when the opened panel is an advanced order entry.
                     ApplicationPanelBase panel = AccessControl.Instance.OpenOrderEntry(true, true, true, Screen.FromControl(this), null, false);
@@ -203,7 +203,7 @@ namespace OrderEntry2
             _optionTrader.InstrumentForOrder(item);
         }
 
-        public void UpdateRowState(ExpDateSerieInfo expDate, string version, decimal strike, RowState state = RowState.None)
+        public void UpdateRowState(OrderTypes.ExpiryDate expDate, string version, decimal strike, RowState state = RowState.None)
         {
             string key = OptionTrader.MakeStrikeKey(expDate.Date, version, strike);
             TableRow row = gridChain.FindRow(key);
@@ -252,7 +252,7 @@ namespace OrderEntry2
                 OptionExpDateItem model = row.Item as OptionExpDateItem;
                 if (model != null && model.Instrument != null)
                 {
-                    TradeInstrument inst = model.Instrument;
+                    Trading.Orders.IInstrument inst = model.Instrument;
                     style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(inst, AppContext.Instance.GetSettings().IsQuantityInLots, Utils.DefaultProductType, null);
                     // When quantities are shown in units, the spin step is the instrument's
                     // quantity step times LotSize. Example: step 1 and LotSize 100 give an

@@ -34,7 +34,7 @@ namespace OrderEntry2
 		private AdvancedComboBox linesCombo;
 		private AdvancedLabel linesLabel;
 		private AdvancedLabel volatilityChangeLabel;
-		private NumericInput volatilityChangeNumeric;
+		private AdvancedControls.NumericControl volatilityChangeNumeric;
 		private QuickTable quickTableLineProps;
 		private AdvancedLabel changeLabel;
 		private AdvancedComboBox chartTypeCombo;
@@ -42,13 +42,13 @@ namespace OrderEntry2
 		private AdvancedComboBox cbox_ProbabilityCalculationType;
 		private AdvancedLabel lb_ProbabilityCalculationType;
 		private AdvancedLabel daysLabel;
-		private NumericInput daysNumeric;
+		private AdvancedControls.NumericControl daysNumeric;
 		private AdvancedLabel modeLabel;
 		private AdvancedButton calculatorButton;
 		private ThemedLabel probabilitySpacerLabel;
 		private ThemedLabel topSpacerLabel;
 		private ThemedLabel calculatorSpacerLabel;
-		private BorderedPanel rightPanel;
+		private AdvancedControls.AdvancedPanel rightPanel;
 		private AdvancedButton shevronButton;
 		private App.Pricing.QuoteSnapshot tradeSettings;
 		private ProbabilityAnalyzer probabilityAnalyzer;

@@ -175,7 +175,7 @@ namespace OrderEntry2
             };
             rightPanel.Controls.Add(daysLabel);
 
-            daysNumeric = new NumericInput
+            daysNumeric = new AdvancedControls.NumericControl
             {
                 Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right
             };
@@ -436,7 +436,7 @@ namespace OrderEntry2
             // through ApplyLineColor.
             selectedLine = analizerLineProps;
 
-            ((PopupFormBase)ColorPickerForm.Current2()).ShowForm(
+            ((AdvancedControls.AdvancedPopupForm)ColorPickerForm.Current2()).ShowForm(
                 Cursor.Position,
                 new ColorPickerParam
                 {
@@ -1186,11 +1186,11 @@ namespace OrderEntry2
             components = new Container();
             chartTypeCombo = new AdvancedComboBox();
             chartTypeLabel = new AdvancedLabel();
-            volatilityChangeNumeric = new NumericInput();
+            volatilityChangeNumeric = new AdvancedControls.NumericControl();
             volatilityChangeLabel = new AdvancedLabel();
             linesCombo = new AdvancedComboBox();
             linesLabel = new AdvancedLabel();
-            rightPanel = new BorderedPanel();
+            rightPanel = new AdvancedControls.AdvancedPanel();
             cbox_ProbabilityCalculationType = new AdvancedComboBox();
             lb_ProbabilityCalculationType = new AdvancedLabel();
             changeLabel = new AdvancedLabel();

@@ -84,12 +84,12 @@ namespace OrderEntry2
             optionTrader.PaperPositionCache.PaperRemoved += new PaperPositionHandler(OnPaperChanged);
             optionTrader.PaperPositionCache.Refreshed += new RefreshHandler(OnPapersUpdated);
 
-            optionTrader.PaperPositionCache.OrderTracked += new Action<DataCache, Order>(OnOrderPositionChanged);
-            optionTrader.PaperPositionCache.PositionOpened += new Action<DataCache, IPosition>(OnOrderPositionChanged);
-            optionTrader.PaperPositionCache.AddPositionChangedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
+            optionTrader.PaperPositionCache.OrderTracked += new Action<TradeHistory.DataCache2, Order>(OnOrderPositionChanged);
+            optionTrader.PaperPositionCache.PositionOpened += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnOrderPositionChanged);
+            optionTrader.PaperPositionCache.AddPositionChangedHandler(new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnOrderPositionChanged));
             optionTrader.PaperPositionCache.OrderCancelled += new DataEventHandler(OnOrderPositionChanged);
-            optionTrader.PaperPositionCache.PositionClosed += new Action<DataCache, IPosition>(OnOrderPositionChanged);
-            optionTrader.PaperPositionCache.PositionClosed += new Action<DataCache, IPosition>(OnOrderPositionChanged);
+            optionTrader.PaperPositionCache.PositionClosed += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnOrderPositionChanged);
+            optionTrader.PaperPositionCache.PositionClosed += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnOrderPositionChanged);
 
             Screens.MainForm.Instance.GuiTick1 += new RefreshHandler(OnGuiTick);
         }
@@ -151,7 +151,7 @@ namespace OrderEntry2
         /// One handler serves both order and position events through their common IOrderPosition
         /// type. Neither is quote-driven, so each one requests a full refresh.
         /// </summary>
-        private void OnOrderPositionChanged(DataCache sender, IOrderPosition baseOrderPosition)
+        private void OnOrderPositionChanged(TradeHistory.DataCache2 sender, IOrderPosition baseOrderPosition)
         {
             OnPapersUpdated(false);
         }
@@ -172,12 +172,12 @@ namespace OrderEntry2
                 cacheQuote.PaperUpdated -= new PaperChangedHandler(OnPaperChanged);
                 cacheQuote.PaperRemoved -= new PaperPositionHandler(OnPaperChanged);
                 cacheQuote.Refreshed -= new RefreshHandler(OnPapersUpdated);
-                cacheQuote.OrderTracked -= new Action<DataCache, Order>(OnOrderPositionChanged);
-                cacheQuote.PositionOpened -= new Action<DataCache, IPosition>(OnOrderPositionChanged);
-                cacheQuote.RemovePositionChangedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
+                cacheQuote.OrderTracked -= new Action<TradeHistory.DataCache2, Order>(OnOrderPositionChanged);
+                cacheQuote.PositionOpened -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnOrderPositionChanged);
+                cacheQuote.RemovePositionChangedHandler(new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnOrderPositionChanged));
                 cacheQuote.OrderCancelled -= new DataEventHandler(OnOrderPositionChanged);
-                cacheQuote.PositionClosed -= new Action<DataCache, IPosition>(OnOrderPositionChanged);
-                cacheQuote.PositionClosed -= new Action<DataCache, IPosition>(OnOrderPositionChanged);
+                cacheQuote.PositionClosed -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnOrderPositionChanged);
+                cacheQuote.PositionClosed -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnOrderPositionChanged);
 
                 // This is cleared only after the handlers are detached. Any later use of
                 // _optionTrader in this control would then throw.

@@ -43,13 +43,13 @@ namespace OrderEntry2
 					// A limit of -1 means no row limit. When the portfolio has more instruments
 					// than the limit, none of its rows are shown and an error is raised instead;
 					// the list is never cut short.
-					int count = Application2.GetThrottleLimit("PORTFOLIOINSTRUMENTPANEL", com.TalnoNor.Trading.util.Utils.ThrottlingControlType.ROWS);
+					int count = TalnoNor.Workspaces.WorkspaceManager.GetThrottleLimit("PORTFOLIOINSTRUMENTPANEL", com.TalnoNor.Trading.util.Utils.ThrottlingControlType.ROWS);
 					if ((count == -1) || (value.Instruments.Count <= count))
 					{
 						for (int i = 0; i < value.Instruments.Count; i++)
 						{
 							// The portfolio lists descriptions; the row takes the cached instrument (as the lookup and drop handlers below do).
-							MarketInstrument ins = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(value.Instruments[i]);
+							Trading.Orders.IInstrument ins = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(value.Instruments[i]);
 							if (ins != null)
 							{
 								// The backing field is already set, so SelectedPortfolio here
@@ -65,7 +65,7 @@ namespace OrderEntry2
 					}
 					else
 					{
-						AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new string[] { Application2.PanelDisplayName("PORTFOLIOINSTRUMENTPANEL") }, null), "Info");
+						AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new string[] { TalnoNor.Workspaces.WorkspaceManager.PanelDisplayName("PORTFOLIOINSTRUMENTPANEL") }, null), "Info");
 					}
 
 				}
@@ -209,7 +209,7 @@ namespace OrderEntry2
 			// OnPortfolioSelectionChanged.
 			listButton.Enabled = false;
 			listButton.ImageAlign = System.Drawing.ContentAlignment.MiddleCenter;
-			listButton.TooltipDirection = TooltipDirection2.down;
+			listButton.TooltipDirection = AdvancedControls.TooltipPlacement.down;
 
 			rightBottomPanel.Controls.Add(listButton);
 
@@ -285,7 +285,7 @@ namespace OrderEntry2
 			{
 				// The list is queued as element 0 of an object array. AddInstrumentsJob reads only
 				// that element.
-				com.TalnoNor.Trading.util.Utils.RunInBackground(new BackgroundJob(new WaitCallback(AddInstrumentsJob), new object[] { instruments, null, false }));
+				com.TalnoNor.Trading.util.Utils.RunInBackground(new Charting.WorkItem(new WaitCallback(AddInstrumentsJob), new object[] { instruments, null, false }));
 			}
 		}
 		/// <summary>
@@ -315,13 +315,13 @@ namespace OrderEntry2
 				int notAdded = 0, hasInvalidDescription = 0;
 				Trading.Orders.PortfolioInstrument mlt = (portfoliosTable.SelectedTableRows[0].Item as PortfolioTableItem).Portfolio;
 
-				int count = Application2.GetThrottleLimit("PORTFOLIOINSTRUMENTPANEL", com.TalnoNor.Trading.util.Utils.ThrottlingControlType.ROWS);
+				int count = TalnoNor.Workspaces.WorkspaceManager.GetThrottleLimit("PORTFOLIOINSTRUMENTPANEL", com.TalnoNor.Trading.util.Utils.ThrottlingControlType.ROWS);
 				// The limit is checked against the full incoming list plus the rows already shown,
 				// before duplicates are filtered out. For example, with a limit of 10, 6 rows
 				// shown and 5 incoming, the whole batch is refused even if some are duplicates.
 				if (count != -1 && (list.Count + InstrumentTable.RowCount) > count)
 				{
-					AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new string[] { Application2.PanelDisplayName("PORTFOLIOINSTRUMENTPANEL") }, null), "Info");
+					AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new string[] { TalnoNor.Workspaces.WorkspaceManager.PanelDisplayName("PORTFOLIOINSTRUMENTPANEL") }, null), "Info");
 					return;
 				}
 
@@ -329,7 +329,7 @@ namespace OrderEntry2
 				{
 					// Descriptions the instrument cache cannot resolve are counted as invalid and
 					// skipped.
-					MarketInstrument instrument = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(list[count1]);
+					Trading.Orders.IInstrument instrument = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(list[count1]);
 					if (instrument == null)
 					{
 						hasInvalidDescription++;
@@ -613,7 +613,7 @@ namespace OrderEntry2
 				// are rejected, and so is the portfolio itself, matched by display name.
 				case 0:
 					{
-						MarketInstrument ins = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(value as InstrumentDescription);
+						Trading.Orders.IInstrument ins = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(value as InstrumentDescription);
 						if (ins != null && infoRow.GetCurrentInstrument() != ins)
 						{
 							if (((Instruments2.IPortfolioEditor)currentPortfolio).GetInstrumentDescriptions().Contains(ins.InstrumentDescription))
@@ -906,7 +906,7 @@ namespace OrderEntry2
 			var addImg = theme.GetBitmap("common_icons.16x16_icon_add.png", false);
 			var addOverImg = theme.GetBitmap("common_icons.16x16_icon_add_hovered.png", false);
 			var addDisabledImg = theme.GetBitmap("common_icons.16x16_icon_add_disabled.png", false);
-			ButtonStyle2 buttonStyle = ButtonStyle2.Get(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard);
+			AdvancedControls.ButtonStyleMap buttonStyle = AdvancedControls.ButtonStyleMap.Get(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard);
 			// The hover image is also used for the pressed state.
 			buttonStyle.SetImages(addImg, addOverImg, addOverImg, addDisabledImg);
 			createButton.ApplyStyles(buttonStyle);
@@ -977,16 +977,16 @@ namespace OrderEntry2
 		{
 			createButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
 
-			leftTopPanel = new BorderedPanel();
-			leftBottomPanel = new BorderedPanel();
-			rightTopPanel = new BorderedPanel();
+			leftTopPanel = new AdvancedControls.AdvancedPanel();
+			leftBottomPanel = new AdvancedControls.AdvancedPanel();
+			rightTopPanel = new AdvancedControls.AdvancedPanel();
 			rightPanel = new System.Windows.Forms.Panel();
 			verticalSplitter = new Controls2.AdvancedSplitter();
 			leftPanel = new System.Windows.Forms.Panel();
 			leftTablePanel = new System.Windows.Forms.Panel();
 			leftLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			rightLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-			rightBottomPanel = new BorderedPanel();
+			rightBottomPanel = new AdvancedControls.AdvancedPanel();
 			leftTopPanel.SuspendLayout();
 			leftBottomPanel.SuspendLayout();
 			rightTopPanel.SuspendLayout();
@@ -1005,7 +1005,7 @@ namespace OrderEntry2
 			createButton.TabStop = true;
 			createButton.MainButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.Right;
 			createButton.Click += newGroupBI_Click;
-			createButton.TooltipDirection = TooltipDirection2.down;
+			createButton.TooltipDirection = AdvancedControls.TooltipPlacement.down;
 			// 
 			// leftTopPanel
 			// 
@@ -1105,16 +1105,16 @@ namespace OrderEntry2
 
 		}
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton createButton;
-		private BorderedPanel leftTopPanel;
-		private BorderedPanel leftBottomPanel;
-		private BorderedPanel rightTopPanel;
+		private AdvancedControls.AdvancedPanel leftTopPanel;
+		private AdvancedControls.AdvancedPanel leftBottomPanel;
+		private AdvancedControls.AdvancedPanel rightTopPanel;
 		private System.Windows.Forms.Panel rightPanel;
 		private Controls2.AdvancedSplitter verticalSplitter;
 		private System.Windows.Forms.Panel leftPanel;
 		private System.Windows.Forms.Panel leftTablePanel;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel leftLabel;
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel rightLabel;
-		private BorderedPanel rightBottomPanel;
+		private AdvancedControls.AdvancedPanel rightBottomPanel;
 
 		private Trading.Orders.PortfolioInstrument currentPortfolio;
 		private QuickTableControls.QuickTable instrumentsTable;

@@ -17,7 +17,7 @@ namespace OrderEntry2
 	/// </summary>
 	partial class PortfolioTableItem
 	{
-		private List<GAIB> instruments;
+		private List<Trading.Orders.IInstrument> instruments;
 		private string id;
 	}
 }

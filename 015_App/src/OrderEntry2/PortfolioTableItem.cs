@@ -34,24 +34,24 @@ namespace OrderEntry2
             {
                 if (instruments != null && instruments.Count > 0)
                 {
-                    foreach (GAIB instrument in instruments)
+                    foreach (Trading.Orders.IInstrument instrument in instruments)
                     {
                         if (instrument != null)
                         {
-                            instrument.UnsubscribeListener(this, (ChartPane)33, (QuoteSubscriptionMode)0);
+                            instrument.UnsubscribeListener(this, (TradeHistory.SubscriptionFlags)33, (TradeHistory.SubscriptionSource)0);
                         }
                     }
                     instruments.Clear();
                 }
                 if (instruments == null)
                 {
-                    instruments = new List<GAIB>();
+                    instruments = new List<Trading.Orders.IInstrument>();
                 }
-                foreach (GAIB instrument in section.instruments)
+                foreach (Trading.Orders.IInstrument instrument in section.instruments)
                 {
                     if (instrument != null)
                     {
-                        instrument.SubscribeListener(this, (ChartPane)33, (QuoteSubscriptionMode)0, true);
+                        instrument.SubscribeListener(this, (TradeHistory.SubscriptionFlags)33, (TradeHistory.SubscriptionSource)0, true);
                     }
                     // Null entries are still added so the list matches section's collection one
                     // for one, though only non-null entries are subscribed.
@@ -108,11 +108,11 @@ namespace OrderEntry2
         /// </summary>
         public void Dispose()
         {
-            foreach (GAIB instrument in section.instruments)
+            foreach (Trading.Orders.IInstrument instrument in section.instruments)
             {
                 if (instrument != null)
                 {
-                    instrument.UnsubscribeListener(this, (ChartPane)33, (QuoteSubscriptionMode)0);
+                    instrument.UnsubscribeListener(this, (TradeHistory.SubscriptionFlags)33, (TradeHistory.SubscriptionSource)0);
                 }
             }
         }

@@ -95,7 +95,7 @@ namespace OrderEntry2
 				Bitmap bmp = currentTheme.GetBitmap("components.numeric.position_size_calculator.png", false);
 				Bitmap bitmap = currentTheme.GetBitmap("components.numeric.position_size_calculator_hovered.png", false);
 				Bitmap bitmap2 = currentTheme.GetBitmap("components.numeric.position_size_calculator_disabled.png", false);
-				ButtonStyle2 advancedButtonStyle = ButtonStyle2.Get(AdvancedButtonStyle.NumericButton);
+				AdvancedControls.ButtonStyleMap advancedButtonStyle = AdvancedControls.ButtonStyleMap.Get(AdvancedButtonStyle.NumericButton);
 				advancedButtonStyle.SetCheckedImages(bmp, bitmap, bitmap, bitmap2);
 				advancedButtonStyle.SetUncheckedImages(bmp, bmp, bmp, bitmap2);
 				ThemeColors colors = currentTheme.Colors;

@@ -11,7 +11,7 @@ namespace RiskCalculation
     /// </summary>
     public class PriceRiskParams
     {
-        public PriceRiskParams(TradeInstrument instrument, Account account, int operation, decimal quantity, decimal price, decimal crossPrice, decimal riskPrice, AssetBalance assetBalance, bool? volumeInLots, ProductType productType)
+        public PriceRiskParams(Trading.Orders.IInstrument instrument, Account account, int operation, decimal quantity, decimal price, decimal crossPrice, decimal riskPrice, AssetBalance assetBalance, bool? volumeInLots, ProductType productType)
         {
             Instrument = instrument;
             Account = account;
@@ -25,7 +25,7 @@ namespace RiskCalculation
             ProductType = productType;
         }
 
-        public TradeInstrument Instrument { get; }
+        public Trading.Orders.IInstrument Instrument { get; }
         public Account Account { get; }
         public int Operation { get; }
         public decimal Quantity { get; }

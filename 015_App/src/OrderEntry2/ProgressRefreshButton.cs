@@ -36,7 +36,7 @@ namespace OrderEntry2
         private float BB_MaxValue;
         private float CC_Interval;
         private bool isMousein;
-        private TooltipDirection2 EE_TooltipDirection;
+        private AdvancedControls.TooltipPlacement EE_TooltipDirection;
 
         #endregion
 
@@ -71,7 +71,7 @@ namespace OrderEntry2
         /// <summary>
         /// the direction in which the popup opens.
         /// </summary>
-        public TooltipDirection2 TooltipDirection
+        public AdvancedControls.TooltipPlacement TooltipDirection
         {
             get { return EE_TooltipDirection; }
             set { EE_TooltipDirection = value; }

@@ -10,7 +10,7 @@ namespace OrderEntry2
 	/// </summary>
 	partial class SidebarControl
 	{
-		private BorderedPanel mainPanel;
+		private AdvancedControls.AdvancedPanel mainPanel;
 		private TradingIdeasButton tradingIdeasButton;
 		private AlertsButton alertsButton;
 		private LiveStreamsButton liveStreamsButton;

@@ -155,7 +155,7 @@ namespace OrderEntry2 {
     /// there is no main workspace form.
     /// </summary>
     private void HandleButton(StyledButtonBase button) {
-      var w = Application2.Instance.ActiveWorkspace?.HostForm;
+      var w = TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace?.HostForm;
       if (w == null) {
         return;
       }
@@ -331,7 +331,7 @@ namespace OrderEntry2 {
     }
 
     private void InitializeComponent() {
-      mainPanel = new BorderedPanel();
+      mainPanel = new AdvancedControls.AdvancedPanel();
 
       topPanel = new SidebarPanel();
       bottomPanel = new SidebarPanel();

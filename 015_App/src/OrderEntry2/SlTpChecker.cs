@@ -22,7 +22,7 @@ namespace OrderEntry2
         private const int OperationBuy = 10000;
         private const int PriceTypeStop = 10073;
 
-        private TradeInstrument instrument;
+        private Trading.Orders.IInstrument instrument;
         private Account account;
         private int operation;
         private int priceType;
@@ -33,7 +33,7 @@ namespace OrderEntry2
         private bool isPosition;
         private bool isActivatedLimit;
 
-        public void SetInstrument(TradeInstrument value) { instrument = value; }
+        public void SetInstrument(Trading.Orders.IInstrument value) { instrument = value; }
         public void SetAccount(Account value) { account = value; }
         public void SetOperation(int value) { operation = value; }
         public void SetPriceType(int value) { priceType = value; }
@@ -49,7 +49,7 @@ namespace OrderEntry2
         /// instrument, and an account that may place stop losses and take profits (FUNCTION_SLTP, the
         /// right the box's holder is built under).
         /// </summary>
-        public static bool IsValidationRequired(int operation, TradeInstrument instrument, Account account)
+        public static bool IsValidationRequired(int operation, Trading.Orders.IInstrument instrument, Account account)
         {
             if (instrument == null || account == null || operation < OperationBuy || operation > OperationBuy + 1)
                 return false;

@@ -16,8 +16,8 @@ namespace OrderEntry2
 		protected decimal SlPriceMin => slMinimum;
 
 		protected Controls2.AdvancedNumericGroup slPriceInput => slNumeric;
-		protected NumericInput tpPriceInput => tpNumericInput;
-		protected NumericInput slLimitOffsetInput => slLimitNumeric;
+		protected AdvancedControls.NumericControl tpPriceInput => tpNumericInput;
+		protected AdvancedControls.NumericControl slLimitOffsetInput => slLimitNumeric;
 		protected AdvancedLabel slPriceLabel => slLabel;
 
 		protected AdvancedLabel slTypeLabel => slTriggerLabel;

@@ -53,7 +53,7 @@ namespace OrderEntry2
         public event Action TpCheckedChanged;
 
         private SltpMode mode;
-        private TradeInstrument instrument;
+        private Trading.Orders.IInstrument instrument;
         private Account account;
         private AssetBalance assetBalance;
         private int operation;
@@ -93,7 +93,7 @@ namespace OrderEntry2
         private EnabilityControl slEnabilityControl;
         private EnabilityControl tpEnabilityControl;
         private AdvancedNumeric tpNumeric;
-        private NumericInput tpNumericInput;
+        private AdvancedControls.NumericControl tpNumericInput;
         private AdvancedLabel slLabel;
         protected AdvancedLabel slLimitLabel;
         protected AdvancedLabel tpLabel;
@@ -106,7 +106,7 @@ namespace OrderEntry2
         private AdvancedLabel tpPriceRiskPriceLabel;
         private AdvancedLabel tpPriceRiskLabel;
         private AdvancedNumericGroup slNumeric;
-        private NumericInput slLimitNumeric;
+        private AdvancedControls.NumericControl slLimitNumeric;
         private AdvancedLabel breakevenLabel;
         private AdvancedButton breakevenButton;
         private AdvancedLabel breakevenCurrentPrice;
@@ -133,7 +133,7 @@ namespace OrderEntry2
         /// Assigning the same instrument again does nothing, so the state is not reinitialized
         /// without need.
         /// </summary>
-        public TradeInstrument CurrentOrder
+        public Trading.Orders.IInstrument CurrentOrder
         {
             get { return instrument; }
             set
@@ -235,7 +235,7 @@ namespace OrderEntry2
                 // callers always get a number.
                 if (quote == null)
                     return (double)slValue;
-                IPosition position = tradeItem as IPosition;
+                OrderTypes.Position2 position = tradeItem as OrderTypes.Position2;
                 if (position != null)
                 {
                     if (((ITradeItem)position).GetSide() != OperationBuy)
@@ -676,7 +676,7 @@ namespace OrderEntry2
         /// </summary>
         private void breakevenButton_Click(object sender, EventArgs e)
         {
-            TradeInstrument inst = CurrentOrder;
+            Trading.Orders.IInstrument inst = CurrentOrder;
             if (IsSlTrailingStop)
             {
                 var newValue = CalculateTicksForPrice(inst.LastQuote);
@@ -727,7 +727,7 @@ namespace OrderEntry2
             checker.SetStopPrice((double)TpValue);
             checker.SetCheckPriceLimits(checkPriceLimits);
             checker.SetSlTpHolder(GetSlTpHolder());
-            checker.SetIsPosition(tradeItem is IPosition);
+            checker.SetIsPosition(tradeItem is OrderTypes.Position2);
             checker.SetIsActivatedLimit(tradeItem != null && tradeItem.IsActivatedLimit);
             return checker.Check();
         }
@@ -784,7 +784,7 @@ namespace OrderEntry2
             IsSlEnabled = !holder.IsStopPriceUnset;
             IsTpEnabled = !holder.IsTrailingPriceUnset;
             
-            TradeInstrument inst = CurrentOrder;
+            Trading.Orders.IInstrument inst = CurrentOrder;
             if (!holder.IsStopPriceUnset)
             {
                 var newValue = PriceCalculator.ExpandValue(holder.StopPrice, inst, PriceCalculator.GetSlMode(inst, holder));
@@ -894,7 +894,7 @@ namespace OrderEntry2
                 this.BeginInvoke(new Action(UpdatePriceRiskLabels));
                 return;
             }
-            TradeInstrument inst = CurrentOrder;
+            Trading.Orders.IInstrument inst = CurrentOrder;
             Account acc = Account;
             AssetBalance ab = assetBalance;
             if (inst == null || acc == null || ab == null)
@@ -998,7 +998,7 @@ namespace OrderEntry2
             var price = isSL ? SlBasePrice : TpBasePrice;
             var priceRiskOffset = GetPriceRiskOffset(isSL);
             double cross_price;
-            IPosition position = tradeItem as IPosition;
+            OrderTypes.Position2 position = tradeItem as OrderTypes.Position2;
             if (position != null)
                 cross_price = position.OpenCrossPrice;
             else if (pl_in_quote)
@@ -1184,7 +1184,7 @@ namespace OrderEntry2
             decimal cachedBracketSL = this.slLimitOffset;
 
             InitializeControlsState();
-            TradeInstrument inst = CurrentOrder;
+            Trading.Orders.IInstrument inst = CurrentOrder;
             if (!IsSlTrailingStop)
             {
                 //Update/reset to current price
@@ -1357,7 +1357,7 @@ namespace OrderEntry2
         /// </summary>
         private void UpdateNumericRanges()
         {
-            TradeInstrument inst = CurrentOrder;
+            Trading.Orders.IInstrument inst = CurrentOrder;
             if (inst == null || !(inst is InstrumentFormatter))
                 return;
 
@@ -1717,7 +1717,7 @@ namespace OrderEntry2
             var bracketDirectionButtonStyle =
                 // No "image and text" style in the style table: the toolbar one, whose colours this
                 // button takes (Button_Toolbar_*) and whose images are replaced below.
-                ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+                AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
             bracketDirectionButtonStyle.SetImages(defaultSLTicksImage, enabledSLTicksImage, defaultSLTicksImage, iconDisabled);
             bracketDirectionButtonStyle.SetCheckedImages(defaultSLTicksImage, defaultSLTicksImage, defaultSLTicksImage, iconDisabled);
             this.slNumeric.GetButton().ApplyStyles(bracketDirectionButtonStyle);
@@ -2002,7 +2002,7 @@ namespace OrderEntry2
         /// </summary>
         private Decimal CalculateTicksForPrice(Quote1Message msg)
         {
-            TradeInstrument inst = CurrentOrder;
+            Trading.Orders.IInstrument inst = CurrentOrder;
             if (inst == null)
                 return Decimal.Zero;
             Decimal spread = (Decimal)Utils.ValueOrDefault(Operation == OperationBuy ? msg.BidSpread(Account, inst, true) :
@@ -2041,7 +2041,7 @@ namespace OrderEntry2
             this.tpPriceRiskLabel = new AdvancedLabel();
             this.tpRiskPanel = new Panel();
             this.slNumeric = new AdvancedNumericGroup();
-            this.slLimitNumeric = new NumericInput();
+            this.slLimitNumeric = new AdvancedControls.NumericControl();
             this.breakevenLabel = new AdvancedLabel();
             this.breakevenButton = new AdvancedButton();
             this.breakevenCurrentPrice = new AdvancedLabel();
@@ -2087,7 +2087,7 @@ namespace OrderEntry2
             this.slEnabilityControl.Size = new System.Drawing.Size(150, 39);
             this.slEnabilityControl.TabIndex = 13;
             this.slEnabilityControl.CheckBox.Text = "SL";
-            this.slEnabilityControl.CheckBox.TooltipDirection = TooltipDirection2.Left;
+            this.slEnabilityControl.CheckBox.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
             // 
             // tpEnabilityControl
             // 
@@ -2097,7 +2097,7 @@ namespace OrderEntry2
             this.tpEnabilityControl.Size = new System.Drawing.Size(150, 40);
             this.tpEnabilityControl.TabIndex = 12;
             this.tpEnabilityControl.CheckBox.Text = "TP";
-            this.tpEnabilityControl.CheckBox.TooltipDirection = TooltipDirection2.Left;
+            this.tpEnabilityControl.CheckBox.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
             // 
             // tpNumeric
             // 
@@ -2137,7 +2137,7 @@ namespace OrderEntry2
                                                           0});
             this.tpNumeric.Size = new System.Drawing.Size(120, 30);
             this.tpNumeric.TabIndex = 3;
-            this.tpNumericInput = new NumericInput(tpNumeric);
+            this.tpNumericInput = new AdvancedControls.NumericControl(tpNumeric);
             this.tpNumeric.Name = "tpNumeric";
             // 
             // slLabel

@@ -434,7 +434,7 @@ namespace OrderEntry2
         /// /// </summary>
         /// /// <doctype>field</doctype>
         /// /// <docdatatype>TooltipPosition</docdatatype>
-        private TooltipDirection2 tooltipDirection;
+        private AdvancedControls.TooltipPlacement tooltipDirection;
 
         /// <summary>
         /// Gets or sets the tooltip position.
@@ -445,7 +445,7 @@ namespace OrderEntry2
         /// <doctype>property</doctype>
         /// <docdatatype>TooltipPosition</docdatatype>
         /// <docformulas>[[None]]</docformulas>
-        public TooltipDirection2 TooltipDirection { get => tooltipDirection; set { tooltipDirection = value; timeFrameButton.TooltipDirection = value; } }
+        public AdvancedControls.TooltipPlacement TooltipDirection { get => tooltipDirection; set { tooltipDirection = value; timeFrameButton.TooltipDirection = value; } }
 
         /// <summary>
         /// Gets the tooltip area.

@@ -471,7 +471,7 @@ namespace OrderEntry2
             {
                 Bitmap normal = theme.GetBitmap("common_icons.icon_info_default.png", false);
                 Bitmap over = theme.GetBitmap("common_icons.icon_info_hover.png", false);
-                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
+                AdvancedControls.ButtonStyleMap colorStates = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.Standard);
                 colorStates.SetImages(normal, over, normal, normal);
                 colorStates.SetCheckedImages(normal, normal, normal, normal);
                 optionInfoButton.ApplyStyles(colorStates);
@@ -481,7 +481,7 @@ namespace OrderEntry2
             {
                 Bitmap normal = theme.GetBitmap("common_icons.icon_settings_default.png", false);
                 Bitmap over = theme.GetBitmap("common_icons.icon_settings_hover.png", false);
-                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
+                AdvancedControls.ButtonStyleMap colorStates = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.Standard);
                 colorStates.SetImages(normal, over, normal, normal);
                 colorStates.SetCheckedImages(normal, normal, normal, normal);
                 optionSettingsButton.ApplyStyles(colorStates);
@@ -495,7 +495,7 @@ namespace OrderEntry2
                 Bitmap checkednormal = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked.png", false);
                 Bitmap disablednormal = theme.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png", false);
                 Bitmap checkeddisablednormal = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png", false);
-                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
+                AdvancedControls.ButtonStyleMap colorStates = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.Standard);
                 colorStates.SetImages(normal, over, normal, disablednormal);
                 colorStates.SetCheckedImages(checkednormal, checkednormal, checkednormal, checkeddisablednormal);
                 mouseTradingButton.ApplyStyles(colorStates);
@@ -507,7 +507,7 @@ namespace OrderEntry2
                 Bitmap normal = theme.GetBitmap("p_visual_trading.chart_trading_button_default.png", false);
                 Bitmap over = theme.GetBitmap("p_visual_trading.chart_trading_button_hover.png", false);
                 Bitmap checkednormal = theme.GetBitmap("p_visual_trading.chart_trading_button_checked.png", false);
-                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
+                AdvancedControls.ButtonStyleMap colorStates = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.Standard);
 
                 colorStates.SetImages(normal, over, normal, normal);
                 colorStates.SetCheckedImages(checkednormal, checkednormal, checkednormal, checkednormal);
@@ -723,7 +723,7 @@ namespace OrderEntry2
         {
             if (mShowHeader)
             {
-                mInstrument?.SubscribeListener(this, ChartPane.MarketDepth, QuoteSubscriptionMode.Default, true);
+                mInstrument?.SubscribeListener(this, TradeHistory.SubscriptionFlags.MarketDepth, TradeHistory.SubscriptionSource.Default, true);
             }
         }
 
@@ -754,7 +754,7 @@ namespace OrderEntry2
 
         private void RemoveQuoteListener()
         {
-            mInstrument?.UnsubscribeListener(this, ChartPane.MarketDepth, QuoteSubscriptionMode.Default);
+            mInstrument?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.MarketDepth, TradeHistory.SubscriptionSource.Default);
         }
 
 
@@ -930,9 +930,9 @@ namespace OrderEntry2
             optionSettingsButton = new AdvancedButton();
             optionInfoButton = new AdvancedButton();
             if (IsOptionsMode)
-                symbolLookup = new AdvancedSymbolLookup(new OptionLookupDataProvider(), (ApplicationHost)null, ChartPane.OptionChain, this);
+                symbolLookup = new AdvancedSymbolLookup(new OptionLookupDataProvider(), (ApplicationHost)null, TradeHistory.SubscriptionFlags.OptionChain, this);
             else
-                symbolLookup = new AdvancedSymbolLookup(new InstrumentLookupDataProvider(), (ApplicationHost)null, ChartPane.MarketDepth, this);
+                symbolLookup = new AdvancedSymbolLookup(new InstrumentLookupDataProvider(), (ApplicationHost)null, TradeHistory.SubscriptionFlags.MarketDepth, this);
             accountsLookup = new AccountLookup2();
             mouseTradingButton = new AdvancedButton();
             oeButton = new AdvancedButton();

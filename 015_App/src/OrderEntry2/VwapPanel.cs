@@ -10,19 +10,19 @@ namespace OrderEntry2
 	public partial class VwapPanel : System.Windows.Forms.UserControl, IQuoteListener, Resources.IThemeable, ILocalizable
 	{
 		private System.ComponentModel.IContainer components;
-		private BorderedPanel _borderShadowControl;
-		private BorderedPanel mainInfoPanel;
+		private AdvancedControls.AdvancedPanel _borderShadowControl;
+		private AdvancedControls.AdvancedPanel mainInfoPanel;
 		private OrderEntry3.SnapshotControl snapshotControl;
-		private BorderedPanel showVWPPanel;
+		private AdvancedControls.AdvancedPanel showVWPPanel;
 		private AdvancedLabel spreadLabel;
 		private AdvancedLabel sellPanel;
 		private AdvancedLabel buyPanel;
-		private BorderedPanel additionalInfoPanel;
+		private AdvancedControls.AdvancedPanel additionalInfoPanel;
 		private AdvancedLabel wvapSpread;
 		private AdvancedLabel vwapSellValue;
 		private AdvancedLabel vwapBuyValue;
 
-		private TradableInstrument _orderAccessor;
+		private Trading.Orders.IInstrument _orderAccessor;
 		private readonly Trading.Orders.OrderBuilder _orderProcessor;
 		private Account _account;
 		private bool _isPanelVisible;
@@ -50,7 +50,7 @@ namespace OrderEntry2
 
 		public event System.Action IsVwapExpandedChanged;
 
-		public TradableInstrument Instrument
+		public Trading.Orders.IInstrument Instrument
 		{
 			get => _orderAccessor;
 			set
@@ -345,7 +345,7 @@ namespace OrderEntry2
 				}
 				// When snapshot panes are configured but none of them is Level 1, the snapshot
 				// strip is hidden.
-				if (instrument.InstrumentDayInfo.HasSnapshotPanes() && instrument.InstrumentDayInfo.GetSnapshotPanes().CountOf(ChartPane.Level1) == 0)
+				if (instrument.InstrumentDayInfo.HasSnapshotPanes() && instrument.InstrumentDayInfo.GetSnapshotPanes().CountOf(TradeHistory.SubscriptionFlags.Level1) == 0)
 				{
 					return false;
 				}
@@ -500,20 +500,20 @@ namespace OrderEntry2
 			}
 			// The last known quote is pushed through newQuote right after subscribing, so the
 			// labels fill in without waiting for the next tick from the feed.
-			_orderAccessor?.SubscribeListener(this, ChartPane.Level1, QuoteSubscriptionMode.Default, true);
+			_orderAccessor?.SubscribeListener(this, TradeHistory.SubscriptionFlags.Level1, TradeHistory.SubscriptionSource.Default, true);
 			newQuote(_orderAccessor.GetLastQuote(QuoteValid.Current));
 			// Level 2 book data is only subscribed while the VWAP section is expanded.
 			if (_vwapVisible)
 			{
-				_orderAccessor?.SubscribeListener(this, ChartPane.Level2, QuoteSubscriptionMode.Default, true);
+				_orderAccessor?.SubscribeListener(this, TradeHistory.SubscriptionFlags.Level2, TradeHistory.SubscriptionSource.Default, true);
 			}
 		}
 		private void UnsubscribeOrderUpdate()
 		{
-			_orderAccessor?.UnsubscribeListener(this, ChartPane.Level1, QuoteSubscriptionMode.Default);
+			_orderAccessor?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Level1, TradeHistory.SubscriptionSource.Default);
 			if (_vwapVisible)
 			{
-				_orderAccessor?.UnsubscribeListener(this, ChartPane.Level2, QuoteSubscriptionMode.Default);
+				_orderAccessor?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Level2, TradeHistory.SubscriptionSource.Default);
 			}
 		}
 		protected override void Dispose(bool disposing)
@@ -589,14 +589,14 @@ namespace OrderEntry2
 		}
 		private void InitializeComponent()
 		{
-			_borderShadowControl = new BorderedPanel();
-			mainInfoPanel = new BorderedPanel();
+			_borderShadowControl = new AdvancedControls.AdvancedPanel();
+			mainInfoPanel = new AdvancedControls.AdvancedPanel();
 			snapshotControl = new OrderEntry3.SnapshotControl();
-			showVWPPanel = new BorderedPanel();
+			showVWPPanel = new AdvancedControls.AdvancedPanel();
 			spreadLabel = new AdvancedLabel();
 			sellPanel = new AdvancedLabel();
 			buyPanel = new AdvancedLabel();
-			additionalInfoPanel = new BorderedPanel();
+			additionalInfoPanel = new AdvancedControls.AdvancedPanel();
 			wvapSpread = new AdvancedLabel();
 			vwapSellValue = new AdvancedLabel();
 			vwapBuyValue = new AdvancedLabel();

@@ -79,7 +79,7 @@ namespace OrderEntry3
             int offsetLeft = 6;
             // The notice is shown only when the instrument's extra fields carry the delayed-data
             // bit.
-            delayedDataLabel.Visible = SelectedInstrument != null && SelectedInstrument.InstrumentDayInfo.GetExtraFieldsUsage().GetMaxDelay(ChartPane.DelayedData) > 0;
+            delayedDataLabel.Visible = SelectedInstrument != null && SelectedInstrument.InstrumentDayInfo.GetExtraFieldsUsage().GetMaxDelay(TradeHistory.SubscriptionFlags.DelayedData) > 0;
             int textWidth = 0;
             int iconWidth = delayedDataLabel.shImageNormal == null ? 0 : delayedDataLabel.shImageNormal.Width;
             int iconIndent = 2;

@@ -12,7 +12,7 @@ using PanelEnums;
 namespace Panels
 {
     [ScreenNameAttribute("EconomicCalendarPanel")]
-    public class EconomicCalendar : ApplicationPanel
+    public class EconomicCalendar : App.Panels.ApplicationPanelBase
     {
         private AppContext app;
 

@@ -153,7 +153,7 @@ namespace PasswordRecovery
                 {
                     message = Charting.Localization2.Translate("screen.RecoveryPassForm.Your request for password recovering has sent successfully. Please check your email!");
                 }
-                MessageBoxHelper.ShowWithFocus(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information, true, null, null, true, "", DialogFlags.None);
+                OrderEntry2.AdvancedMessageBox.ShowWithFocus(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 // The message box blocks, and the dialog may have been closed while it was open,
                 // so currentForm is checked again before it is used.
                 if (currentForm == null)
@@ -183,7 +183,7 @@ namespace PasswordRecovery
                     {
                         message = string.Format(message, systemError.GetErrorCode());
                     }
-                    MessageBoxHelper.ShowWithFocus(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                    OrderEntry2.AdvancedMessageBox.ShowWithFocus(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     // After a failure the passwords are always cleared, so the user must type both
                     // again.
                     currentForm.textNewPass.Text = currentForm.textConfirm.Text = "";
@@ -195,7 +195,7 @@ namespace PasswordRecovery
                 }
                 else
                 {
-                    MessageBoxHelper.ShowWithFocus(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                    OrderEntry2.AdvancedMessageBox.ShowWithFocus(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     return;
                 }
             }
@@ -271,7 +271,7 @@ namespace PasswordRecovery
             // The login is sent in both modes, so it is checked before the mode is looked at.
             if (string.IsNullOrEmpty(loginTextBox.Text))
             {
-                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.RecoveryPassForm.Login field is obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.RecoveryPassForm.Login field is obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 return;
             }
             
@@ -300,11 +300,11 @@ namespace PasswordRecovery
                     // Disabled until recoveryPassProcess re-enables them on the UI thread.
                     IsEnableControls = false;
                 
-                    threadHelper = ThreadPoolRunner.StartThread(new WaitCallback(RunRecoveryRequest), h);
+                    threadHelper = Core2.ThreadPool2.StartThread(new WaitCallback(RunRecoveryRequest), h);
                 }
                 else
                 {
-                    MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.RecoveryPassForm.Login field and Email field are obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                    OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.RecoveryPassForm.Login field and Email field are obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 }
             }
             else
@@ -315,7 +315,7 @@ namespace PasswordRecovery
                     // On a mismatch both fields are cleared and nothing is sent.
                     if (textNewPass.Text != textConfirm.Text)
                     {
-                        MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.RecoveryPassForm.New password and Confirm are not concured!"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                        OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.RecoveryPassForm.New password and Confirm are not concured!"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                         textNewPass.Text = textConfirm.Text = "";
                         return;
                     }
@@ -340,11 +340,11 @@ namespace PasswordRecovery
                     h["Params"] = p;
                     IsEnableControls = false;
 
-                    threadHelper = ThreadPoolRunner.StartThread(new WaitCallback(RunRecoveryRequest), h);    
+                    threadHelper = Core2.ThreadPool2.StartThread(new WaitCallback(RunRecoveryRequest), h);    
                 }
                 else
                 {
-                    MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.RecoveryPassForm.Key field, New password field and Confirm field are obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                    OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.RecoveryPassForm.Key field, New password field and Confirm field are obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 }
             }
         }

@@ -13,7 +13,7 @@ namespace PortfolioViews
     {
         private List<PortfolioMetrics> availableMetrics;
         private List<MetricCard> hoveredCards;
-        private AdvancedControlPanel scrollablePanel;
+        private AdvancedControls.AdvancedScrollablePanel scrollablePanel;
         private FlowLayoutPanel cardsPanel;
         private AdvancedButton addButton;
         private Panel bottomPanel;

@@ -237,7 +237,7 @@ namespace PortfolioViews
             base.AutoScaleMode = AutoScaleMode.Font;
             base.ClientSize = new Size(800, 450);
             Text = "AddMetricsScreen";
-            scrollablePanel = new AdvancedControlPanel();
+            scrollablePanel = new AdvancedControls.AdvancedScrollablePanel();
             cardsPanel = new FlowLayoutPanel();
             bottomPanel = new Panel();
             addButton = new AdvancedButton();

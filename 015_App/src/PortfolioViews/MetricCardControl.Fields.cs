@@ -13,7 +13,7 @@ namespace PortfolioViews
         private IContainer components;
         private MetricCardModel model;
         private bool hovered;
-        private BorderedPanel backgroundPanel;
+        private AdvancedControls.AdvancedPanel backgroundPanel;
         private Panel headerPanel;
         private AdvancedLabel nameLabel;
         private AdvancedLabel valueLabel;

@@ -128,7 +128,7 @@ namespace PortfolioViews
             if (Model != null)
             {
                 nameLabel.Text = PortfolioMetricsText.GetName(Model.PortfolioMetrics);
-                TooltipTypes.ToolTipR.Instance().SetTooltip(this, PortfolioMetricsText.GetDescription(Model.PortfolioMetrics), TooltipDirection2.Top, Rectangle.Empty, false, false);
+                TooltipTypes.ToolTipR.Instance().SetTooltip(this, PortfolioMetricsText.GetDescription(Model.PortfolioMetrics), AdvancedControls.TooltipPlacement.Top, Rectangle.Empty, false, false);
             }
         }
         private void OnRemoveButtonClick(object sender, EventArgs e)
@@ -154,7 +154,7 @@ namespace PortfolioViews
         }
         private void InitializeComponent()
         {
-            backgroundPanel = new BorderedPanel();
+            backgroundPanel = new AdvancedControls.AdvancedPanel();
             headerPanel = new Panel();
             nameLabel = new AdvancedLabel();
             removeButton = new AdvancedButton();
@@ -210,7 +210,7 @@ namespace PortfolioViews
             removeButton.TabIndex = 0;
             removeButton.ToolStripItemGroupIndex = -1;
             removeButton.Tooltip = null;
-            removeButton.TooltipDirection = TooltipDirection2.Top;
+            removeButton.TooltipDirection = AdvancedControls.TooltipPlacement.Top;
             removeButton.Click += OnRemoveButtonClick;
             valueLabel.CustomBackColor = Color.Empty;
             valueLabel.CustomForeColor = Color.Empty;

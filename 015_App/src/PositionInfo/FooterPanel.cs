@@ -181,7 +181,7 @@ namespace PositionInfo
 			}
 		}
 
-		public GAIB DisplayMode
+		public Trading.Orders.IInstrument DisplayMode
 		{
 			get
 			{

@@ -38,7 +38,7 @@ namespace PositionInfo
         {
             this.instrument = instrument;
             Account account = extraSettings as Account;
-            List<IPosition> positions = new List<IPosition>();
+            List<OrderTypes.Position2> positions = new List<OrderTypes.Position2>();
             if (instrument != null && account != null && instrument.DataCache != null && instrument.DataCache.OpenOrdersCache != null)
             {
                 positions = instrument.DataCache.OpenOrdersCache.GetPositions(instrument, account).Where(p => p != null && p.HasAmount).ToList();
@@ -56,7 +56,7 @@ namespace PositionInfo
             decimal longQty = 0m, shortQty = 0m;
             double longCost = 0d, shortCost = 0d, profit = 0d, currentPrice = double.NaN;
             bool anyQuote = false;
-            foreach (IPosition position in positions)
+            foreach (OrderTypes.Position2 position in positions)
             {
                 if (position.Operation == 10000)
                 {

@@ -15,14 +15,14 @@ namespace PositionInfo
     public partial class PositionInfoPanel : IControlLogic, IPropertyProvider, ILocalizable
     {
         private object extraSettings;
-        private GAIB position;
+        private Trading.Orders.IInstrument position;
         private List<PositionInfoItem> items;
         private PositionInfoCalculator settings;
         private Rectangle bounds;
         private SolidBrush gridBrush;
         private bool plByCurrencyOnly;
 
-        public GAIB CurrentPosition
+        public Trading.Orders.IInstrument CurrentPosition
         {
             get
             {

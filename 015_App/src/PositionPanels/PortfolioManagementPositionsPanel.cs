@@ -14,7 +14,7 @@ namespace PositionPanels
 		/// A positions row with two extra columns, 51 for actual weight and 52 for target weight,
 		/// both shown as percentages.
 		/// </summary>
-		public PositionItem(IPosition pos, SessionSettings sessionSettings) :
+		public PositionItem(OrderTypes.Position2 pos, SessionSettings sessionSettings) :
 			base(pos, sessionSettings)
 		{
 		}
@@ -268,9 +268,9 @@ namespace PositionPanels
 			return true;
 		}
 
-		protected override List<IPosition> GetPositionList()
+		protected override List<OrderTypes.Position2> GetPositionList()
 		{
-			var positionList = new List<IPosition>();
+			var positionList = new List<OrderTypes.Position2>();
 			foreach (var position in base.GetPositionList())
 			{
 				if (MatchesFilter(position.GetAccount()))
@@ -282,7 +282,7 @@ namespace PositionPanels
 		/// <summary>
 		/// Positions added live are run through the same filter as the initial list.
 		/// </summary>
-		protected override void BaseDataCache_AddPositionEvent(DataCache sender, IPosition position)
+		protected override void BaseDataCache_AddPositionEvent(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             if (!MatchesFilter(position.GetAccount()))
 				return;
@@ -290,7 +290,7 @@ namespace PositionPanels
 			base.BaseDataCache_AddPositionEvent(sender, position);
 		}
 
-		public override Accounts.PositionRow CreatePositionItem(IPosition pos, SessionSettings sessionSettings)
+		public override Accounts.PositionRow CreatePositionItem(OrderTypes.Position2 pos, SessionSettings sessionSettings)
 		{
 			return new PositionItem(pos, sessionSettings);
 		}

@@ -109,7 +109,7 @@ namespace Positions
             this.kfa.Height = 34;
             this.kfa.Padding = new global::System.Windows.Forms.Padding(0, 8, 0, 0);
             base.Controls.Add(this.kfa);
-            this.kew = new AccountLookup.AdvancedSymbolLookup(AccountLookup.InstrumentFilter.Create(Data2.InstrumentSortType.BySymbol, null), global::Charting.UserSession.Current, ChartPane.AggressorBalance, null);
+            this.kew = new AccountLookup.AdvancedSymbolLookup(AccountLookup.InstrumentFilter.Create(Data2.InstrumentSortType.BySymbol, null), global::Charting.UserSession.Current, TradeHistory.SubscriptionFlags.AggressorBalance, null);
             this.kew.SymbolChanged += this.OnSymbolChanged;
             this.kew.SetBounds(8, 8, 150, 21);
             this.kfa.Controls.Add(this.kew);
@@ -556,7 +556,7 @@ namespace Positions
             if (symbol != null && this.kew != null)
             {
                 // Linking ignores symbols that cannot be resolved in the instrument cache.
-                GAIB instrument = ((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(symbol);
+                Trading.Orders.IInstrument instrument = ((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(symbol);
                 if (instrument == null)
                 {
                     return;
@@ -756,7 +756,7 @@ namespace Positions
             }
         }
 
-        public override GAIB GetLinkingSymbol()
+        public override Trading.Orders.IInstrument GetLinkingSymbol()
         {
             if (this.kew == null)
             {
@@ -781,7 +781,7 @@ namespace Positions
             this.RefreshCollapsiblePanels();
         }
 
-        public override GAIB getInstrument()
+        public override Trading.Orders.IInstrument getInstrument()
         {
             return this.kfr;
         }
@@ -1102,7 +1102,7 @@ namespace Positions
         /// <summary>
         /// The search control follows the selected tab's table.
         /// </summary>
-        private void OnSelectedTabChanged(TabChangedEventArgs ev)
+        private void OnSelectedTabChanged(AdvancedControls.TabItemPair ev)
         {
             this.PositionStore = (ev.RightTab.AttachedControl as QuickTableControls.QuickTable);
             if (this.CommandHandler != null)
@@ -1702,7 +1702,7 @@ namespace Positions
         /// Each query covers the primary account, or an empty id if there is none, for the
         /// instrument over the given tick range.
         /// </summary>
-        private Parties.__na3352957f0d2c28d331a7c23 CreateHistoryQuery(GAIB instrument, long from, long to, bool forceReoload)
+        private Parties.__na3352957f0d2c28d331a7c23 CreateHistoryQuery(Trading.Orders.IInstrument instrument, long from, long to, bool forceReoload)
         {
             Parties.__na3352957f0d2c28d331a7c23 query = new Parties.__na3352957f0d2c28d331a7c23
             {
@@ -1722,22 +1722,22 @@ namespace Positions
         /// </summary>
         private void SubscribeNotes()
         {
-            GAIB instrument = this.kfr;
+            Trading.Orders.IInstrument instrument = this.kfr;
             if (instrument == null)
             {
                 return;
             }
-            instrument.SubscribeListener(this, ChartPane.NoteMessage, QuoteSubscriptionMode.Low, true);
+            instrument.SubscribeListener(this, TradeHistory.SubscriptionFlags.NoteMessage, TradeHistory.SubscriptionSource.Low, true);
         }
 
         private void UnsubscribeNotes()
         {
-            GAIB instrument = this.kfr;
+            Trading.Orders.IInstrument instrument = this.kfr;
             if (instrument == null)
             {
                 return;
             }
-            instrument.UnsubscribeListener(this, ChartPane.NoteMessage, QuoteSubscriptionMode.Low);
+            instrument.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.NoteMessage, TradeHistory.SubscriptionSource.Low);
         }
 
         /// <summary>
@@ -2026,7 +2026,7 @@ namespace Positions
         /// </summary>
         private async global::System.Threading.Tasks.Task LoadLinkedInstrumentAsync()
         {
-            GAIB instrument = null;
+            Trading.Orders.IInstrument instrument = null;
             if (this.kga != null)
             {
                 instrument = await ((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(this.kga);

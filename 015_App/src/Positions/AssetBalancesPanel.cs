@@ -884,7 +884,7 @@ namespace Positions
     /// Multi-asset accounts lose one row per balance; other accounts lose only the row of their
     /// default balance.
     /// </summary>
-    private void OnAccountRemoved(DataCache sender, Account acc)
+    private void OnAccountRemoved(TradeHistory.DataCache2 sender, Account acc)
     {
       if (this.PositionStore == null || acc == null)
       {
@@ -915,7 +915,7 @@ namespace Positions
     /// skipped regardless of account type.
     /// </summary>
     protected virtual void MultiDataCache_OnAddAccountEvent(
-      DataCache sender,
+      TradeHistory.DataCache2 sender,
       Account acc)
     {
       if (this.PositionStore == null || acc == null)
@@ -1296,7 +1296,7 @@ namespace Positions
 
     private void OnPredefinedFiltersClick(object sender, EventArgs e)
     {
-      PanelSettingsScreen.Show(this, ColumnsManagerMode.PredefinedFilters);
+      PanelSettingsScreen.Show(this, Screens.DefaultPage.PredefinedFilters);
     }
 
     private void ApplyPanelFilter(bool forceRepopulate = false)
@@ -1575,13 +1575,13 @@ namespace Positions
     internal static AssetBalancesPanel GetActivePanel()
     {
       AssetBalancesPanel activePanel = null;
-      for (int i = 0; i < Application2.Instance.Workspaces.Count; i++)
+      for (int i = 0; i < TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces.Count; i++)
       {
-        if (Application2.Instance.Workspaces[i].IsActive)
+        if (TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces[i].IsActive)
         {
-          for (int j = 0; j < Application2.Instance.Workspaces[i].Panels.Count; j++)
+          for (int j = 0; j < TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces[i].Panels.Count; j++)
           {
-            if (Application2.Instance.Workspaces[i].Panels[j] is AssetBalancesPanel panel)
+            if (TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces[i].Panels[j] is AssetBalancesPanel panel)
             {
               activePanel = panel;
               break;
@@ -1605,7 +1605,7 @@ namespace Positions
     /// </summary>
     internal void OnDataCacheRefresh()
     {
-      if (!Application2.Instance.ActiveWorkspace.Panels.Contains(this))
+      if (!TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.Panels.Contains(this))
       {
         return;
       }

@@ -45,9 +45,9 @@ namespace Positions {
 			if (popupInstance == null) {
 				// The flag is set only around construction so the dock manager can tell this
 				// creation apart from user docking.
-				Application2.Instance.IsLayoutSuspended = true;
+				TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = true;
 				popupInstance = new EventsToolbarPanel(Charting.AppContext.Instance);
-				Application2.Instance.IsLayoutSuspended = false;
+				TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = false;
 			}
 			// A repeat call while the popup is visible hides it, so one button toggles the window.
 			if (popupInstance.Visible) {
@@ -76,7 +76,7 @@ namespace Positions {
 		protected override void OnDeactivate(System.EventArgs e) {
 			base.OnDeactivate(e);
 			// The popup stays open when focus moves away while the mouse is over a chart.
-			if (!((PopupFormBase)AdvancedControls.MonthCalendarPopup.Instance).mouseOverChart())
+			if (!((AdvancedControls.AdvancedPopupForm)AdvancedControls.MonthCalendarPopup.Instance).mouseOverChart())
 				this.Visible = false;
 			if (popupInstance != null && popupInstance.toolbarButton != null)
 				popupInstance.toolbarButton.isPressed = false;

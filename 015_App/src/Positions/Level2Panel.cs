@@ -791,7 +791,7 @@ namespace Positions
 
                 if (instr != null)
                 {
-                    instr.SubscribeListener(this, ChartPane.Level2, QuoteSubscriptionMode.Default, true);
+                    instr.SubscribeListener(this, TradeHistory.SubscriptionFlags.Level2, TradeHistory.SubscriptionSource.Default, true);
                 }
             }
 
@@ -804,7 +804,7 @@ namespace Positions
 
                 if (instr != null)
                 {
-                    instr.UnsubscribeListener(this, ChartPane.Level2, QuoteSubscriptionMode.Default);
+                    instr.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Level2, TradeHistory.SubscriptionSource.Default);
                 }
             }
 
@@ -1341,7 +1341,7 @@ namespace Positions
                     // does not change the panel's selected quantity.
                     int tempCount = orderEntryPanel.OrderEntryState.GetQuantityIndex();
 
-                    if (AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { orderEntryPanel.SelectedAccount }, instrument, ot, orderEntryPanel.OrderEntryState.ProductType)).IsAllowed)
+                    if (TradeHistory.TradeAllowance.Evaluate(new AccountFilter(new List<Account> { orderEntryPanel.SelectedAccount }, instrument, ot, orderEntryPanel.OrderEntryState.ProductType)).IsAllowed)
                     {
                         orderEntryPanel.OrderEntryState.SetPlacedFrom(PlacedFrom.MARKETDEPTH);
 
@@ -2128,7 +2128,7 @@ namespace Positions
                 timerBusy = false;
             }
 
-            private void OnTradingDataChanged(DataCache sender, ITradeItem baseOrderPosition)
+            private void OnTradingDataChanged(TradeHistory.DataCache2 sender, ITradeItem baseOrderPosition)
             {
                 if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Symbol, instrument))
                 {

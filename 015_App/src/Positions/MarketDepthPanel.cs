@@ -850,7 +850,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         {
             lstAccs.Add(selectedAccount);
         }
-        accountFilterResult = AccountFilterEvaluator.Evaluate(
+        accountFilterResult = TradeHistory.TradeAllowance.Evaluate(
             new AccountFilter(
                 lstAccs,
                 instrument,

@@ -127,7 +127,7 @@ namespace Positions
                 // by the per-position reverse evaluation.
                 reverseSelectedItem.Enabled = !Utils.IsReadOnlyMode;
 
-                var closeCheck = AccountFilterEvaluator.CanClosePositions(menuList.ToArray(), true);
+                var closeCheck = TradeHistory.TradeAllowance.CanClosePositions(menuList.ToArray(), true);
                 if (closeSelectedItem != null)
                 {
                     closeSelectedItem.Text = BuildCloseMenuText(selectedRows.Count, fifoMode, point);
@@ -142,17 +142,17 @@ namespace Positions
                     var closeViaOeToolTip = Charting.Localization2.Translate("panel.positions.ClosingViaOE.Tooltip");
                     closeByOeItem.Text = BuildCloseByOeText(point);
                     closeByOeItem.Visible = !Localizer.IsHidden("panel.positions.menu.CloseByOE");
-                    MenuHelper.setEnableButton(closeByOeItem, AccountFilterEvaluator.CanCloseByOe(point.Position, default(CheckContext), false), closeViaOeToolTip);
+                    MenuHelper.setEnableButton(closeByOeItem, TradeHistory.TradeAllowance.CanCloseByOe(point.Position, default(CheckContext), false), closeViaOeToolTip);
                 }
 
                 if (menuItemCloseAllBySymbol != null)
                 {
-                    var closeAllBySymbolResponce = AccountFilterEvaluator.CheckInstrumentAccess(((TradeItem)point.Position).Instrument, null);
+                    var closeAllBySymbolResponce = TradeHistory.TradeAllowance.CheckInstrumentAccess(((TradeItem)point.Position).Instrument, null);
                     // The account-wide close-all check runs only after the symbol check passes, so
                     // a disallowed symbol's reason is the one shown.
                     if (closeAllBySymbolResponce.IsAllowed)
                     {
-                        closeAllBySymbolResponce = AccountFilterEvaluator.CheckGeneralTrading(true, true);
+                        closeAllBySymbolResponce = TradeHistory.TradeAllowance.CheckGeneralTrading(true, true);
                     }
                     menuItemCloseAllBySymbol.Text = Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllBySymbol");
                     MenuHelper.setEnableButton(menuItemCloseAllBySymbol, closeAllBySymbolResponce, null);
@@ -162,11 +162,11 @@ namespace Positions
                 if (menuItemCloseAllForAccount != null)
                 {
                     menuItemCloseAllForAccount.Text = Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllForAccount");
-                    MenuHelper.setEnableButton(menuItemCloseAllForAccount, AccountFilterEvaluator.CheckGeneralTrading(true, true), null);
+                    MenuHelper.setEnableButton(menuItemCloseAllForAccount, TradeHistory.TradeAllowance.CheckGeneralTrading(true, true), null);
                     menuItemCloseAllForAccount.Visible = !fifoMode && !Localizer.IsHidden("panel.positions.menu.Close.CloseAllForAccount");
                 }
 
-                var isAllowedEdit = AccountFilterEvaluator.CanModify(menuList.ToArray());
+                var isAllowedEdit = TradeHistory.TradeAllowance.CanModify(menuList.ToArray());
 
                 if (menuItemEdit != null)
                 {
@@ -184,12 +184,12 @@ namespace Positions
                     // zero-amount orders never enable the close options.
                     if (x != null && x.OptionExerciseStatus != OptionExerciseStatus.Cancelled)
                     {
-                        if (x.GetStopLossOrder() != null && ((TradeItem)x.GetStopLossOrder()).GetQuantity() > 0.0 && AccountFilterEvaluator.CheckOrderModify(x.GetStopLossOrder()).IsAllowed)
+                        if (x.GetStopLossOrder() != null && ((TradeItem)x.GetStopLossOrder()).GetQuantity() > 0.0 && TradeHistory.TradeAllowance.CheckOrderModify(x.GetStopLossOrder()).IsAllowed)
                         {
                             isAllowedSLOrders = true;
                         }
 
-                        if (x.GetTakeProfitOrder() != null && ((TradeItem)x.GetTakeProfitOrder()).GetQuantity() > 0.0 && AccountFilterEvaluator.CheckOrderModify(x.GetTakeProfitOrder()).IsAllowed)
+                        if (x.GetTakeProfitOrder() != null && ((TradeItem)x.GetTakeProfitOrder()).GetQuantity() > 0.0 && TradeHistory.TradeAllowance.CheckOrderModify(x.GetTakeProfitOrder()).IsAllowed)
                         {
                             isAllowedTPOrders = true;
                         }
@@ -238,9 +238,9 @@ namespace Positions
                 {
                     // Reverse stays enabled if at least one selected position can be reversed.
                     // Only when none can is the first position's refusal shown as the reason.
-                    if (!menuList.Any(p => AccountFilterEvaluator.CanReverse(p, false, false).IsAllowed))
+                    if (!menuList.Any(p => TradeHistory.TradeAllowance.CanReverse(p, false, false).IsAllowed))
                     {
-                        isAllowedSelectedReverse = AccountFilterEvaluator.CanReverse(menuList.First(), false, false);
+                        isAllowedSelectedReverse = TradeHistory.TradeAllowance.CanReverse(menuList.First(), false, false);
                     }
                 }
 
@@ -255,7 +255,7 @@ namespace Positions
                         // In single-account mode the account suffix is empty. Otherwise, for
                         // example, it reads " in account 12345" after the symbol.
                         var title = global::Charting.UserSession.Current.IsSingleAccount ? string.Empty : $" {Charting.Localization2.Translate("panel.positions.menu.InAccount")} {((TradeItem)point.Position).GetAccount()}";
-                        MenuHelper.setEnableButton(reverseSelectedItem, AccountFilterEvaluator.CanReversePositions(menuList.ToArray(), false));
+                        MenuHelper.setEnableButton(reverseSelectedItem, TradeHistory.TradeAllowance.CanReversePositions(menuList.ToArray(), false));
 
                         if (selectedRows.Count == 1)
                         {
@@ -272,7 +272,7 @@ namespace Positions
                         menuItemReverseAllBySymbol.Text = Charting.Localization2.Translate("panel.positions.menu.reverse.reverseAllBySymbol");
                         if (isAllowedSelectedReverse.IsAllowed)
                         {
-                            responseReason = AccountFilterEvaluator.CheckInstrumentAccess(((TradeItem)point.Position).Instrument, null);
+                            responseReason = TradeHistory.TradeAllowance.CheckInstrumentAccess(((TradeItem)point.Position).Instrument, null);
                             MenuHelper.setEnableButton(menuItemReverseAllBySymbol, responseReason, null);
                         }
                         else
@@ -290,7 +290,7 @@ namespace Positions
 
                         // Reverse-all-for-account checks every visible row, not only the
                         // selection. The count it fills in is not used here.
-                        MenuHelper.setEnableButton(menuItemReverseAllForAccount, AccountFilterEvaluator.CanReversePositions(GetVisibleRows(ref visibleCount).Cast<IPosition>().ToList().ToArray(), true));
+                        MenuHelper.setEnableButton(menuItemReverseAllForAccount, TradeHistory.TradeAllowance.CanReversePositions(GetVisibleRows(ref visibleCount).Cast<OrderTypes.Position2>().ToList().ToArray(), true));
                         menuItemReverseAllForAccount.Visible = !Localizer.IsHidden("panel.positions.menu.reverse.reverseAllForAccount");
                     }
                 }
@@ -418,12 +418,12 @@ namespace Positions
                 // menu is closed. Trailing stop needs exactly one selected position.
                 if (menuItemRunTrailingStop.Available)
                 {
-                    var trailingStopCreateResponce = menuList.Count == 1 ? AccountFilterEvaluator.CanRunTrailingStop(menuList[0], false) : ValidationResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected);
+                    var trailingStopCreateResponce = menuList.Count == 1 ? TradeHistory.TradeAllowance.CanRunTrailingStop(menuList[0], false) : ValidationResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected);
                     MenuHelper.setEnableButton(menuItemRunTrailingStop, trailingStopCreateResponce, null);
                 }
                 if (menuItemRunTrailingStopCustomSl.Available)
                 {
-                    var trailingStopCreateResponceCustomSl = menuList.Count == 1 ? AccountFilterEvaluator.CanRunTrailingStop(menuList[0], true) : ValidationResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected);
+                    var trailingStopCreateResponceCustomSl = menuList.Count == 1 ? TradeHistory.TradeAllowance.CanRunTrailingStop(menuList[0], true) : ValidationResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected);
                     MenuHelper.setEnableButton(menuItemRunTrailingStopCustomSl, trailingStopCreateResponceCustomSl, null);
                 }
             }
@@ -433,7 +433,7 @@ namespace Positions
                 // when close-all is also refused. Otherwise they stay open for the account-wide
                 // actions.
                 responseReason = ValidationResult.Create("No positions selected");
-                if (menuItemClose != null && !AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed)
+                if (menuItemClose != null && !TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed)
                 {
                     MenuHelper.setEnableButton(menuItemClose, responseReason, null);
                 }
@@ -452,7 +452,7 @@ namespace Positions
                     menuItemCloseAllForAccount.Visible = !Localizer.IsHidden("panel.positions.menu.Close.CloseAllForAccount");
                 }
 
-                if (menuItemReverse != null && !AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed)
+                if (menuItemReverse != null && !TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed)
                 {
                     MenuHelper.setEnableButton(menuItemReverse, responseReason, null);
                 }
@@ -531,7 +531,7 @@ namespace Positions
             // branches. Their results override anything the branches set.
             if (menuItemCloseAll != null)
             {
-                MenuHelper.setEnableButton(menuItemCloseAll, AccountFilterEvaluator.CheckGeneralTrading(true, true), null);
+                MenuHelper.setEnableButton(menuItemCloseAll, TradeHistory.TradeAllowance.CheckGeneralTrading(true, true), null);
                 menuItemCloseAll.Visible = !fifoMode && !Localizer.IsHidden("panel.positions.menu.Close.CloseAll");
             }
 
@@ -545,7 +545,7 @@ namespace Positions
             {
                 // Reverse-all is checked against the positions pending close, matching the
                 // top-level menu check, not against the selection.
-                MenuHelper.setEnableButton(menuItemReverseAll, AccountFilterEvaluator.CanReversePositions(GetPendingClosePositions().ToArray(), true));
+                MenuHelper.setEnableButton(menuItemReverseAll, TradeHistory.TradeAllowance.CanReversePositions(GetPendingClosePositions().ToArray(), true));
                 menuItemReverseAll.Visible = !Localizer.IsHidden("panel.positions.menu.reverse.reverseAll");
             }
 

@@ -9,12 +9,12 @@ namespace Positions
 	/// </summary>
 	public static class OrderEligibility
 	{
-		public static bool ReadyToMultipleClose(IPosition position)
+		public static bool ReadyToMultipleClose(OrderTypes.Position2 position)
 		{
 			return position != null && TradeHistory.TradeAllowance.CheckPositionClose(position).IsAllowed;
 		}
 
-		public static bool IsRestricted(IPosition position)
+		public static bool IsRestricted(OrderTypes.Position2 position)
 		{
 			return position == null || !TradeHistory.TradeAllowance.CheckPositionClose(position).IsAllowed;
 		}
@@ -27,7 +27,7 @@ namespace Positions
 		public static int PaintActionsPanel(System.Drawing.Graphics graphics, System.Drawing.Font font, ActionsPanelData data)
 		{
 			const int margin = 15;
-			IPosition position = data?.Position;
+			OrderTypes.Position2 position = data?.Position;
 			if (position == null)
 				return 2 * margin;
 			string[,] lines =

@@ -218,7 +218,7 @@ namespace Positions
 				// Cancel all is hidden and its menu item unchecked only when the account filter
 				// rejects it and restrictCloseAll is set. It is never shown again here; only the
 				// menu handler can do that.
-				if (!AccountFilterEvaluator.CheckGeneralTrading(false, false).IsAllowed && restrictCloseAll)
+				if (!TradeHistory.TradeAllowance.CheckGeneralTrading(false, false).IsAllowed && restrictCloseAll)
 				{
 					this.toolBarButton1.Visible = false;
 					if (this.menuItem1 != null)
@@ -237,14 +237,14 @@ namespace Positions
 						Order path2_2 = ((OrderTableModel)path2_1[0]).CurrentOrder;
 						List<Account> account2 = new List<Account>();
 						account2.Add(path2_2.GetAccount());
-						this.toolBarButton9.Enabled = AccountFilterEvaluator.CheckOrdersCancel(pathr2_1.ToArray()).IsBlocked;
-						this.toolBarButton8.Enabled = AccountFilterEvaluator.CheckOrdersCancel(pathr2_1.ToArray()).IsBlocked;
-						this.toolBarButton10.Enabled = AccountFilterEvaluator.CheckOrderModify(path2_2).IsAllowed;
+						this.toolBarButton9.Enabled = TradeHistory.TradeAllowance.CheckOrdersCancel(pathr2_1.ToArray()).IsBlocked;
+						this.toolBarButton8.Enabled = TradeHistory.TradeAllowance.CheckOrdersCancel(pathr2_1.ToArray()).IsBlocked;
+						this.toolBarButton10.Enabled = TradeHistory.TradeAllowance.CheckOrderModify(path2_2).IsAllowed;
 						string itemModifyMessage = null;
 						int num = this.CountSingleOrders(pathr2_1, out itemModifyMessage);
 						// When CountSingleOrders returns zero or less, the button takes the Value
 						// of a failure result and is never asked about conversion to market.
-						this.toolBarButton11.Enabled = num <= 0 ? ValidationResult.Create("Unable to modify order opened through MAM panel").IsAllowed : AccountFilterEvaluator.CheckOrdersExecuteAtMarket(pathr2_1.ToArray()).IsBlocked;
+						this.toolBarButton11.Enabled = num <= 0 ? ValidationResult.Create("Unable to modify order opened through MAM panel").IsAllowed : TradeHistory.TradeAllowance.CheckOrdersExecuteAtMarket(pathr2_1.ToArray()).IsBlocked;
 						string str1 = path2_2.GetInstrument()?.DisplayName ?? "";
 						// The button label gets the first selected order's instrument name; with
 						// no instrument it ends with a trailing space. The else branch puts back
@@ -371,7 +371,7 @@ namespace Positions
 					case "panels.orders.buttons.CancelAllButton":
 						// Cancel all is shown only if the account filter allows it, besides being
 						// checked and available.
-						this.toolBarButton1.Visible = toolStripMenuItem.Checked && AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && toolStripMenuItem.Available;
+						this.toolBarButton1.Visible = toolStripMenuItem.Checked && TradeHistory.TradeAllowance.CheckGeneralTrading(false, true).IsAllowed && toolStripMenuItem.Available;
 						break;
 					case "panels.orders.buttons.CancelBuyButton":
 						this.toolBarButton2.Visible = toolStripMenuItem.Checked && toolStripMenuItem.Available;

@@ -98,11 +98,11 @@ namespace Positions
 
             if (CancelAllByInstrumentMenuItem != null)
             {
-                CancelAllByInstrumentMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed;
+                CancelAllByInstrumentMenuItem.Visible = TradeHistory.TradeAllowance.CheckGeneralTrading(false, true).IsAllowed;
             }
             if (CancelAllFromAccountMenuItem != null)
             {
-                CancelAllFromAccountMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed;
+                CancelAllFromAccountMenuItem.Visible = TradeHistory.TradeAllowance.CheckGeneralTrading(false, true).IsAllowed;
             }
 
             // Collects the order behind every selected row, not only the first, so the OCO link
@@ -129,7 +129,7 @@ namespace Positions
             // is disabled with a reason rather than hidden.
             if (RemoveMenuItem != null)
             {
-                RemoveMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllOrders");
+                RemoveMenuItem.Visible = TradeHistory.TradeAllowance.CheckGeneralTrading(false, true).IsAllowed && !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllOrders");
                 if (GetAllOrders().Count > 0)
                 {
                     RemoveMenuItem.Enabled = true;
@@ -144,20 +144,20 @@ namespace Positions
             // a state even with no selection; inside the clicked-order branch it is checked again
             // against the visible orders only.
             List<Order> allOrders = new List<Order>(from s in global::Charting.UserSession.Current.GetTradingCache().GetOrders(false).Cast<Order>() select s);
-            AccountCheckResult executeAsMarketResult = AccountFilterEvaluator.CheckOrdersExecuteAtMarket(allOrders.ToArray());
+            AccountCheckResult executeAsMarketResult = TradeHistory.TradeAllowance.CheckOrdersExecuteAtMarket(allOrders.ToArray());
             Core2.MenuHelper.ApplyCheck(ExecuteMenuItem, executeAsMarketResult);
             // Per-order actions are evaluated only when a row is selected and the panel is not the
             // MAM panel; otherwise the else branch disables them with a reason chosen in this
             // order: pro-only, then MAM panel, then no selection.
             if (orderClicked != null && !Utils.IsMAMPanel())
             {
-                AccountCheckResult cmdModifyOrder = AccountFilterEvaluator.CheckOrdersModify(visibleOrders.ToArray());
+                AccountCheckResult cmdModifyOrder = TradeHistory.TradeAllowance.CheckOrdersModify(visibleOrders.ToArray());
                 if (ModifyMenuItem != null)
                 {
                     Core2.MenuHelper.ApplyCheck(ModifyMenuItem, cmdModifyOrder);
                 }
                 AccountCheckResult cmdCancelOrder =
-                    AccountFilterEvaluator.CheckOrdersCancel(visibleOrders.ToArray());
+                    TradeHistory.TradeAllowance.CheckOrdersCancel(visibleOrders.ToArray());
                 
                 // Captions are reset here because the disabled branch below writes plain captions,
                 // and a count or id from a previous opening must not remain.
@@ -167,11 +167,11 @@ namespace Positions
                 {
                     subDropDownMenu.Enabled = cmdCancelOrder.IsBlocked;
                 }
-                CancelAllByInstrumentMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllByInstrument");
-                CancelAllFromAccountMenuItem.Visible = AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllForAccount");
+                CancelAllByInstrumentMenuItem.Visible = TradeHistory.TradeAllowance.CheckGeneralTrading(false, true).IsAllowed && !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllByInstrument");
+                CancelAllFromAccountMenuItem.Visible = TradeHistory.TradeAllowance.CheckGeneralTrading(false, true).IsAllowed && !Localization.Localizer.IsHidden("panel.orders.menu.CancelAllForAccount");
                 Core2.MenuHelper.ApplyCheck(CancelOrderMenuItem, cmdCancelOrder);
-                Core2.MenuHelper.ApplyValidation(CancelAllByInstrumentMenuItem, AccountFilterEvaluator.CheckOrderCancel(orderClicked, false, true, false), null);
-                Core2.MenuHelper.ApplyValidation(CancelAllFromAccountMenuItem, AccountFilterEvaluator.CheckOrderCancel(orderClicked, false, false, true), null);
+                Core2.MenuHelper.ApplyValidation(CancelAllByInstrumentMenuItem, TradeHistory.TradeAllowance.CheckOrderCancel(orderClicked, false, true, false), null);
+                Core2.MenuHelper.ApplyValidation(CancelAllFromAccountMenuItem, TradeHistory.TradeAllowance.CheckOrderCancel(orderClicked, false, false, true), null);
                 // With several rows the caption shows the selection count, for example "[3]"; with
                 // one row it shows the order id of the clicked order instead.
                 if (allSelectedOrders.Count > 1)
@@ -220,8 +220,8 @@ namespace Positions
                     ValidationResult isAllowedResult = ValidateSlTpModify();
                     if (isAllowedResult.IsAllowed)
                     {
-                        AccountCheckResult cmdAddOCOOrder = AccountFilterEvaluator.CheckOrdersSl(visibleOrders.ToArray());
-                        AccountCheckResult cmdRemoveOCOOrder = AccountFilterEvaluator.CheckOrdersTp(visibleOrders.ToArray());
+                        AccountCheckResult cmdAddOCOOrder = TradeHistory.TradeAllowance.CheckOrdersSl(visibleOrders.ToArray());
+                        AccountCheckResult cmdRemoveOCOOrder = TradeHistory.TradeAllowance.CheckOrdersTp(visibleOrders.ToArray());
                         if (!cmdAddOCOOrder.IsBlocked)
                         {
                             Core2.MenuHelper.ApplyCheck(dropDownMenu, cmdAddOCOOrder);
@@ -262,7 +262,7 @@ namespace Positions
                     // brackets, 0 shows no suffix and disables the item, and a larger number, such
                     // as 4, appends the selected-orders label with "[4]".
                     int groupCount = CountSingleOrders(visibleOrders, out groupStr);
-                    executeAsMarketResult = AccountFilterEvaluator.CheckOrdersExecuteAtMarket(visibleOrders.ToArray());
+                    executeAsMarketResult = TradeHistory.TradeAllowance.CheckOrdersExecuteAtMarket(visibleOrders.ToArray());
                     if (groupCount <= 0)
                     {
                         Core2.MenuHelper.ApplyValidation(ExecuteMenuItemSelected, ValidationResult.Create("Unable to modify order opened through MAM panel"), null);
@@ -323,7 +323,7 @@ namespace Positions
                     // The filter is built from the clicked order's account, instrument, side and
                     // route, so group cancel permission follows the first selected row, not each
                     // selected order.
-                    ValidationResult group0res = AccountFilterEvaluator.Evaluate(
+                    ValidationResult group0res = TradeHistory.TradeAllowance.Evaluate(
                         new Core2.AccountFilter(new List<Account>() { (orderClicked as TradeOrder).GetAccount() }, (orderClicked as TradeOrder).GetInstrument(), 
                             orderClicked.GetSide(), (orderClicked as TradeOrder).GetRoute()));
                     if (orderClicked != null && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MAM", null) && group0res.IsAllowed)
@@ -452,7 +452,7 @@ namespace Positions
                 // Returns early so the cancel-all menus stay disabled when cancel-all is not
                 // permitted and no orders are visible; when either is available they are
                 // re-enabled below.
-                if (!AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && visibleOrders.Count == 0)
+                if (!TradeHistory.TradeAllowance.CheckGeneralTrading(false, true).IsAllowed && visibleOrders.Count == 0)
                 {
                     notAllowedResult = ValidationResult.Create("No orders selected");
                     Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);

@@ -608,7 +608,7 @@ namespace Positions
 			{
 				Order order = ((OrderTableModel)arrayList[0]).CurrentOrder;
 				bool flag = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING");
-				ValidationResult validationResult = AccountFilterEvaluator.ValidateOrderBook(order, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false);
+				ValidationResult validationResult = TradeHistory.TradeAllowance.ValidateOrderBook(order, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false);
 				// A validation failure message takes precedence over the missing trading
 				// permission message.
 				if (flag && validationResult.IsAllowed)
@@ -663,7 +663,7 @@ namespace Positions
 					{
 						// Only orders that pass validation go into the list. The account check
 						// always reads row 0, not row i. When no order passes, nothing is shown.
-						if (arrayList[i] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[i]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.ConfirmForeignAccount(((OrderTableModel)arrayList[0]).GetCurrentAccount()))
+						if (arrayList[i] is OrderTableModel && TradeHistory.TradeAllowance.ValidateOrderBook(((OrderTableModel)arrayList[i]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.ConfirmForeignAccount(((OrderTableModel)arrayList[0]).GetCurrentAccount()))
 						{
 							list.Add((TradeOrder)((OrderTableModel)arrayList[i]).CurrentOrder);
 						}
@@ -674,7 +674,7 @@ namespace Positions
 						return;
 					}
 				}
-				else if (arrayList.Count == 1 && arrayList[0] is OrderTableModel && AccountFilterEvaluator.ValidateOrderBook(((OrderTableModel)arrayList[0]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.ConfirmForeignAccount(((OrderTableModel)arrayList[0]).GetCurrentAccount()))
+				else if (arrayList.Count == 1 && arrayList[0] is OrderTableModel && TradeHistory.TradeAllowance.ValidateOrderBook(((OrderTableModel)arrayList[0]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.ConfirmForeignAccount(((OrderTableModel)arrayList[0]).GetCurrentAccount()))
 				{
 					OrderActions.ModifyOrder(((OrderTableModel)arrayList[0]).CurrentOrder, placedFrom, this);
 					// placedFrom is set to OTHER after a single modify, so a later

@@ -142,7 +142,7 @@ namespace Positions
             }
         }
 
-        protected void HandlePositionRemovedStopOrder(DataCache sender, IPosition position)
+        protected void HandlePositionRemovedStopOrder(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             if (PositionStore == null)
                 return;
@@ -152,7 +152,7 @@ namespace Positions
                 BaseDataCache_RemoveOrderEvent(null, position.GetStopOrder());
         }
 
-        protected void HandlePositionRemovedTakeOrder(DataCache sender, IPosition position)
+        protected void HandlePositionRemovedTakeOrder(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             if (PositionStore == null)
                 return;
@@ -160,7 +160,7 @@ namespace Positions
                 BaseDataCache_RemoveOrderEvent(null, position.GetTakeOrder());
         }
 
-        protected void HandlePositionAddedStopOrder(DataCache sender, IPosition position)
+        protected void HandlePositionAddedStopOrder(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             if (PositionStore == null)
                 return;
@@ -168,7 +168,7 @@ namespace Positions
                 BaseDataCache_AddOrderEvent(null, position.GetStopOrder());
         }
 
-        protected void HandleOrderUpdated(DataCache sender, Order order)
+        protected void HandleOrderUpdated(TradeHistory.DataCache2 sender, Order order)
         {
             if (PositionStore == null)
                 return;
@@ -178,7 +178,7 @@ namespace Positions
             BaseDataCache_AddOrderEvent(null, order);
         }
 
-        protected void HandlePositionAddedTakeOrder(DataCache sender, IPosition position)
+        protected void HandlePositionAddedTakeOrder(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             if (PositionStore == null)
                 return;
@@ -186,14 +186,14 @@ namespace Positions
                 BaseDataCache_AddOrderEvent(null, position.GetTakeOrder());
         }
 
-        protected void HandleOrderChanged(DataCache sender, Order order)
+        protected void HandleOrderChanged(TradeHistory.DataCache2 sender, Order order)
         {
             if (PositionStore == null)
                 return;
             RefreshOrderItem(order);
         }
 
-        protected virtual void BaseDataCache_RemoveOrderEvent(DataCache sender, Order order)
+        protected virtual void BaseDataCache_RemoveOrderEvent(TradeHistory.DataCache2 sender, Order order)
         {
             if (PositionStore == null)
                 return;
@@ -204,7 +204,7 @@ namespace Positions
             PositionStore.RemoveRow(orderId);
         }
 
-        protected virtual void BaseDataCache_AddOrderEvent(DataCache sender, Order order)
+        protected virtual void BaseDataCache_AddOrderEvent(TradeHistory.DataCache2 sender, Order order)
         {
             if (PositionStore == null)
                 return;
@@ -212,7 +212,7 @@ namespace Positions
 
             // Orders whose account the action gate blocks are never added, but an existing row
             // for such an order is neither updated nor removed here.
-            if (actionGate != null && actionGate.IsHiddenByMode(((BaseOrderPosition)order).GetAccount(), false))
+            if (actionGate != null && actionGate.IsHiddenByMode(((OrderTypes.PositionBase)order).GetAccount(), false))
                 return;
 
             TableRow rw = PositionStore.FindRow(OrderTableModel.GetOrderId(order));
@@ -245,7 +245,7 @@ namespace Positions
         {
             // Session events are ignored while the panel is not docked in the host, which avoids
             // rebuilding a grid nobody sees.
-            if (!Application2.Instance.GetItemsOfType<ApplicationPanelBase>().Contains(this))
+            if (!TalnoNor.Workspaces.WorkspaceManager.Instance.GetItemsOfType<ApplicationPanelBase>().Contains(this))
                 return;
 
             // Rows are cleared before populate so orders from the previous session do not remain.
@@ -283,7 +283,7 @@ namespace Positions
                             if (item.CurrentOrder.IsStopOrder())
                                 row.Cells[i, true].ReadOnlyCondition = () => true;
                             else
-                                row.Cells[i, true].ReadOnlyCondition = () => ((BaseOrderPosition)item.CurrentOrder).IsActivatedLimit;
+                                row.Cells[i, true].ReadOnlyCondition = () => ((OrderTypes.PositionBase)item.CurrentOrder).IsActivatedLimit;
                             break;
                         case 6:
                             cp = new CellStyle { Kind = 174, Wrap = false };
@@ -297,7 +297,7 @@ namespace Positions
                             // This test runs once per PopulateRow, so an order that becomes an
                             // activated limit later only turns read-only after the next add or
                             // update event repopulates the row.
-                            if (OrderTypes.OrderStatusMapper.IsTrailingType(item.CurrentOrder.OrderType) || item.CurrentOrder.OrderType == 10031 || ((BaseOrderPosition)item.CurrentOrder).IsActivatedLimit)
+                            if (OrderTypes.OrderStatusMapper.IsTrailingType(item.CurrentOrder.OrderType) || item.CurrentOrder.OrderType == 10031 || ((OrderTypes.PositionBase)item.CurrentOrder).IsActivatedLimit)
                                 row.Cells[i, true].ReadOnlyCondition = () => true;
                             else
                                 row.Cells[i, true].ReadOnlyCondition = () => !CanEditOrder(item, true);
@@ -357,7 +357,7 @@ namespace Positions
 
         private bool CanEditOrder(OrderTableModel item, bool checkSl)
         {
-            if (AccountFilterEvaluator.HasSetPriceFlag(((BaseOrderPosition)item.CurrentOrder).GetActionFlags(), ((BaseOrderPosition)item.CurrentOrder).GetStateFlags()))
+            if (TradeHistory.TradeAllowance.HasSetPriceFlag(((OrderTypes.PositionBase)item.CurrentOrder).GetActionFlags(), ((OrderTypes.PositionBase)item.CurrentOrder).GetStateFlags()))
             {
                 if (item.CurrentOrder.NewLimitPrice() != null)
                     return false;
@@ -367,8 +367,8 @@ namespace Positions
                 if (item.CurrentOrder.IsStopOrder())
                     return false;
 
-                if (checkSl ? !Utils.HasSetSlFlag(((BaseOrderPosition)item.CurrentOrder).GetActionFlags(), ((BaseOrderPosition)item.CurrentOrder).GetStateFlags()) :
-                              !Utils.HasSetTpFlag(((BaseOrderPosition)item.CurrentOrder).GetActionFlags(), ((BaseOrderPosition)item.CurrentOrder).GetStateFlags()))
+                if (checkSl ? !Utils.HasSetSlFlag(((OrderTypes.PositionBase)item.CurrentOrder).GetActionFlags(), ((OrderTypes.PositionBase)item.CurrentOrder).GetStateFlags()) :
+                              !Utils.HasSetTpFlag(((OrderTypes.PositionBase)item.CurrentOrder).GetActionFlags(), ((OrderTypes.PositionBase)item.CurrentOrder).GetStateFlags()))
                     return false;
             }
             return IsOrderEnabled(item);
@@ -376,12 +376,12 @@ namespace Positions
         private bool IsOrderActive(OrderTableModel item)
         {
             // An order counts as active only if it is present and the refresh check allows it.
-            return item.CurrentOrder != null && AccountFilterEvaluator.CheckOrderCancel(item.CurrentOrder, false, false, false).IsAllowed;
+            return item.CurrentOrder != null && TradeHistory.TradeAllowance.CheckOrderCancel(item.CurrentOrder, false, false, false).IsAllowed;
         }
         private static bool IsOrderEnabled(OrderTableModel item)
         {
             // An order counts as enabled only if it is present and the update check allows it.
-            return item.CurrentOrder != null && AccountFilterEvaluator.CheckOrderModify(item.CurrentOrder).IsAllowed;
+            return item.CurrentOrder != null && TradeHistory.TradeAllowance.CheckOrderModify(item.CurrentOrder).IsAllowed;
         }
         public override string ToString()
         {

@@ -81,7 +81,7 @@ namespace Positions
                 // Disallowed rows are collected first and removed afterwards, because removing
                 // while indexing forward would shift the list and skip rows.
                 ArrayList arrayList = new ArrayList();
-                List<BaseOrderPosition> nList; // the orders whose SL/TP the quick change confirms (ConfirmSltpChange takes BaseOrderPosition)
+                List<OrderTypes.PositionBase> nList; // the orders whose SL/TP the quick change confirms (ConfirmSltpChange takes BaseOrderPosition)
                 for (int j = 0; j < selectedRows.Count; j++)
                 {
                     if (!AccountFilter.ConfirmForeignAccount(((OrderTableModel)selectedRows[j]).GetCurrentAccount()))
@@ -118,7 +118,7 @@ namespace Positions
                     }
                 }
 
-                nList = new List<BaseOrderPosition>();
+                nList = new List<OrderTypes.PositionBase>();
                 foreach (OrderTableModel row in selectedRows)
                 {
                     nList.Add(row.CurrentOrder);
@@ -133,7 +133,7 @@ namespace Positions
 
                 foreach (OrderTableModel row in selectedRows)
                 {
-                    if (AccountFilterEvaluator.CheckOrderModify(row.CurrentOrder).IsAllowed)
+                    if (TradeHistory.TradeAllowance.CheckOrderModify(row.CurrentOrder).IsAllowed)
                     {
                         // The id the order is bound to ("-1" = bound to none) keys the lookups
                         // below; an unbound order falls back to its position's id. The same "-1"
@@ -145,12 +145,12 @@ namespace Positions
                         // modifies the order itself.
                         if (row.CurrentOrder.DataCache.OpenOrdersCache.IsSlOrTpOrder(row.CurrentOrder) && !isQuickSLTP)
                         {
-                            IPosition m = row.CurrentOrder.DataCache.OpenOrdersCache.FindPosition(Status);
+                            OrderTypes.Position2 m = row.CurrentOrder.DataCache.OpenOrdersCache.FindPosition(Status);
                             if (m != null)
                             {
                                 // When the position's instrument is blocked for its account, the
                                 // order's own modify screen opens instead of the position action.
-                                if (!AccountFilterEvaluator.IsInstrumentBlocked(m.Instrument, m.GetAccount()))
+                                if (!TradeHistory.TradeAllowance.IsInstrumentBlocked(m.Instrument, m.GetAccount()))
                                 {
                                     ActionDispatcher.Dispatch(new PositionActionArgs
                                     {
@@ -311,7 +311,7 @@ namespace Positions
             }
             // The whole selection is validated as one set, so a single failing order stops all of
             // them.
-            if (!AccountFilterEvaluator.CheckOrdersModify(Sls.ToArray()).IsBlocked)
+            if (!TradeHistory.TradeAllowance.CheckOrdersModify(Sls.ToArray()).IsBlocked)
             {
                 return;
             }
@@ -356,7 +356,7 @@ namespace Positions
                 }
                 if (execs.Count > 0)
                 {
-                    if (!AccountFilterEvaluator.CheckOrdersModify(execs.ToArray()).IsBlocked)
+                    if (!TradeHistory.TradeAllowance.CheckOrdersModify(execs.ToArray()).IsBlocked)
                     {
                         return;
                     }

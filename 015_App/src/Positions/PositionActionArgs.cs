@@ -12,7 +12,7 @@ namespace Positions
 	/// </summary>
 	public class PositionActionArgs
 	{
-		public IPosition Position { get; set; }
+		public OrderTypes.Position2 Position { get; set; }
 
 		public bool IsModify { get; set; }
 

@@ -9,7 +9,7 @@ namespace Positions
 	/// </summary>
 	public static class PositionsAdminForm
 	{
-		public static void Open(IPosition position, PlacedFrom placedFrom)
+		public static void Open(OrderTypes.Position2 position, PlacedFrom placedFrom)
 		{
 			if (position == null)
 				return;

@@ -366,7 +366,7 @@ namespace Positions
 		/// Factory for table rows. Override this to change the row type; the base version passes
 		/// the position and session settings straight through.
 		/// </summary>
-		public virtual PositionRow CreatePositionItem(IPosition pos, SessionSettings sessionSettings)
+		public virtual PositionRow CreatePositionItem(OrderTypes.Position2 pos, SessionSettings sessionSettings)
 		{
 			return new PositionRow(pos, sessionSettings);
 		}

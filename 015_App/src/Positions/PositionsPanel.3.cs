@@ -78,10 +78,10 @@ namespace Positions
                         // flags. For example, one position with reason 10000 and profit -5 sets
                         // hasBE and hasNegative. A position with profit exactly 0 sets neither
                         // profit flag.
-                        List<IPosition> p = GetPendingClosePositions();
+                        List<OrderTypes.Position2> p = GetPendingClosePositions();
                         for (int i = 0; i < p.Count; i++)
                         {
-                            IPosition pos = p[i];
+                            OrderTypes.Position2 pos = p[i];
                             if (pos.getOrderReason() == 10000)
                             {
                                 hasBE = true;
@@ -120,7 +120,7 @@ namespace Positions
                     // items are unchecked, which fires OnMenuItemCheckedChanged and hides their
                     // buttons. That handler calls back into this method, so this path runs again
                     // from inside itself.
-                    if (!AccountFilterEvaluator.CheckGeneralTrading(true, false).IsAllowed && hideWhenGroupInactive)
+                    if (!TradeHistory.TradeAllowance.CheckGeneralTrading(true, false).IsAllowed && hideWhenGroupInactive)
                     {
                         // These assignments override the profit flags computed above, so the later
                         // Enabled assignments see false even if matching positions exist.
@@ -146,7 +146,7 @@ namespace Positions
                     // disables it outright. Otherwise it is enabled by a selected position in the
                     // store, or, failing that, by any selected position or pending order held in
                     // the account's local storage.
-                    if (!AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed)
+                    if (!TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed)
                     {
                         canClxAll = false;
                     }
@@ -157,7 +157,7 @@ namespace Positions
                     }
                     else
                     {
-                        List<IPosition> localPositions = global::Charting.UserSession.Current.getLocalStorageItem().getBordersForSelectedPositions();
+                        List<OrderTypes.Position2> localPositions = global::Charting.UserSession.Current.getLocalStorageItem().getBordersForSelectedPositions();
                         List<Order> localBorders = global::Charting.UserSession.Current.getLocalStorageItem().getSelectedPendingCashOrders();
 
                         // Either list being null counts the same as empty.
@@ -170,7 +170,7 @@ namespace Positions
                             canClxAll = false;
                         }
                     }
-                    List<IPosition> poss = new List<IPosition>();
+                    List<OrderTypes.Position2> poss = new List<OrderTypes.Position2>();
                     // Only the first row of sortedPos is used. It names the instrument in the
                     // three "for instrument" captions and is the single entry in poss. If that row
                     // is not a PositionRow, poss stays empty.
@@ -180,7 +180,7 @@ namespace Positions
                         ArrayList list = new ArrayList(PositionStore.Rows.ConvertAll(r => r.Item));
                         if (list[0] is PositionRow)
                         {
-                            IPosition pos = (list[0] as PositionRow).Position;
+                            OrderTypes.Position2 pos = (list[0] as PositionRow).Position;
                             poss.Add(pos);
                             string instrument = pos.GetInstrument().DisplayName;
                             closeForInstrumentToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeForInstrument") + " " + instrument;
@@ -193,8 +193,8 @@ namespace Positions
                     // positions are filtered out before the trading check.
                     if (reverseAllStripMenuItem.Checked && reverseAllStripMenuItem.Available)
                     {
-                        IPosition[] positions = GetPendingClosePositions().Where(pos => !pos.HasGroupId()).ToArray();
-                        reverseAllToolStripButton.Enabled = positions.Length > 0 && AccountFilterEvaluator
+                        OrderTypes.Position2[] positions = GetPendingClosePositions().Where(pos => !pos.HasGroupId()).ToArray();
+                        reverseAllToolStripButton.Enabled = positions.Length > 0 && TradeHistory.TradeAllowance
                                                                                           .CanReversePositions(positions, false).IsBlocked;
                     }
                     closeAllToolStripButton.Enabled = canCloseAll;
@@ -209,11 +209,11 @@ namespace Positions
                     // non-empty but its first row is not a PositionRow, poss is empty, and the
                     // IndexOutOfRange exception is caught by the outer catch. The remaining
                     // buttons then stay unchanged.
-                    clxForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
-                    closeForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
-                    reverseForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanReverse(poss[0], true, false).IsAllowed;
-                    reverseSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanReversePositions(poss.ToArray(), false).IsBlocked;
-                    closeSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanClosePositions(poss.ToArray(), true).IsBlocked;
+                    clxForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && TradeHistory.TradeAllowance.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
+                    closeForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && TradeHistory.TradeAllowance.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
+                    reverseForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && TradeHistory.TradeAllowance.CanReverse(poss[0], true, false).IsAllowed;
+                    reverseSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && TradeHistory.TradeAllowance.CanReversePositions(poss.ToArray(), false).IsBlocked;
+                    closeSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && TradeHistory.TradeAllowance.CanClosePositions(poss.ToArray(), true).IsBlocked;
                     string message;
                     // The validation message is discarded. Only the boolean result drives the
                     // button.
@@ -297,12 +297,12 @@ namespace Positions
         /// Returns true for a null position, a missing instrument or portfolio, and also when the
         /// trading check reports active. A passing trading check therefore counts as invalid here.
         /// </summary>
-        public static bool IsPositionInvalid(IPosition pos)
+        public static bool IsPositionInvalid(OrderTypes.Position2 pos)
         {
             if (pos == null ||
                 pos.GetInstrument() == null ||
                 pos.Account == null ||
-                AccountFilterEvaluator.CanReversePositions(new IPosition[] { pos }, false).IsBlocked)
+                TradeHistory.TradeAllowance.CanReversePositions(new OrderTypes.Position2[] { pos }, false).IsBlocked)
                 return true;
 
             return false;

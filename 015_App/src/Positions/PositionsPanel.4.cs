@@ -43,8 +43,8 @@ namespace Positions
         /// <param name="visibleInTablePositions">Visible positions</param>
         /// <param name="placedFrom">Place from</param>
         /// <param name="app">App instance</param>
-        public static void ClosePositionsByMode(PositionCloseAction mode, TradingInstrument instrument, List<string> posIDs, bool needCancelOrders,
-            List<IPosition> selectedPositions, List<IPosition> visibleInTablePositions, PlacedFrom placedFrom = PlacedFrom.OTHER, AppContext app = null)
+        public static void ClosePositionsByMode(PositionCloseAction mode, Trading.Orders.IInstrument instrument, List<string> posIDs, bool needCancelOrders,
+            List<OrderTypes.Position2> selectedPositions, List<OrderTypes.Position2> visibleInTablePositions, PlacedFrom placedFrom = PlacedFrom.OTHER, AppContext app = null)
         {
             try
             {
@@ -273,7 +273,7 @@ namespace Positions
                 ref Utils.ShowConfirmation, AdvancedMessageBoxIcon.Warning, null, true);
         }
 
-        public static double? GetPositionProfit(IPosition position)
+        public static double? GetPositionProfit(OrderTypes.Position2 position)
         {
             var useLegalEntityName = true;
             // The panel setting wins when it is on; otherwise the cache settings decide.
@@ -294,7 +294,7 @@ namespace Positions
                 // Positions are looked up in the given context, or in the current session when
                 // none is given.
                 var dc = (app != null) ? global::Charting.UserSession.Current : global::Charting.UserSession.Current;
-                var listClosePos = new List<IPosition>();
+                var listClosePos = new List<OrderTypes.Position2>();
 
                 for (var i = 0; i < ids.Count; i++)
                 {
@@ -324,13 +324,13 @@ namespace Positions
             }
         }
 
-        public static void CloseGroupedPositions(List<IPosition> listClosePos, PlacedFrom placedFrom = PlacedFrom.OTHER)
+        public static void CloseGroupedPositions(List<OrderTypes.Position2> listClosePos, PlacedFrom placedFrom = PlacedFrom.OTHER)
         {
             var app = AppContext.Instance;
             var dc = global::Charting.UserSession.Current;
             try
             {
-                var hashGroupPosition = new Dictionary<long, List<IPosition>>();
+                var hashGroupPosition = new Dictionary<long, List<OrderTypes.Position2>>();
                 for(var i = 0; i < listClosePos.Count; i++)
                 {
                     var v = listClosePos[i];
@@ -340,7 +340,7 @@ namespace Positions
                     {
                         if (!hashGroupPosition.ContainsKey(v.GetGroupId()))
                         {
-                            hashGroupPosition[v.GetGroupId()] = new List<IPosition>();
+                            hashGroupPosition[v.GetGroupId()] = new List<OrderTypes.Position2>();
                         }
 
                         hashGroupPosition[v.GetGroupId()].Add(v);
@@ -537,7 +537,7 @@ namespace Positions
             // account filter allows it.
             if (PositionStore != null && PositionStore.SelectedRows != null && PositionStore.SelectedRows.Count > 0)
             {
-                var q = AccountFilterEvaluator.CheckPositionClose((PositionStore.SelectedRows[0] as PositionRow).Position, false, true);
+                var q = TradeHistory.TradeAllowance.CheckPositionClose((PositionStore.SelectedRows[0] as PositionRow).Position, false, true);
                 if (q.IsAllowed)
                 {
                     // Set before closing so the request is marked as coming from this panel.
@@ -576,8 +576,8 @@ namespace Positions
                     // Editing goes on when either the positions or the first position's stop-loss
                     // and take-profit orders may be modified.
                     if (selPos.Count >= 1 &&
-                        (AccountFilterEvaluator.CheckPositionsSlTp(selPos.ToArray()).IsBlocked ||
-                        AccountFilterEvaluator.CheckOrdersModify(new Order[] { selPos[0].GetStopLossOrder(), selPos[0].GetTakeProfitOrder() }).IsBlocked))
+                        (TradeHistory.TradeAllowance.CheckPositionsSlTp(selPos.ToArray()).IsBlocked ||
+                        TradeHistory.TradeAllowance.CheckOrdersModify(new Order[] { selPos[0].GetStopLossOrder(), selPos[0].GetTakeProfitOrder() }).IsBlocked))
                     {
                         bool isSL = false, isTP = false, isPTQty = false;
                         string hookname = string.Empty;

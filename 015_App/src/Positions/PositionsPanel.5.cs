@@ -55,7 +55,7 @@ namespace Positions
             base.UpdateTotal();
         }
 
-        protected virtual List<IPosition> GetPositionList()
+        protected virtual List<OrderTypes.Position2> GetPositionList()
         {
             var res = global::Charting.UserSession.Current.GetTradingCache().ActivePositions;
 
@@ -69,8 +69,8 @@ namespace Positions
             ResetPopulateToken();
             CancellationToken token = _populateCancellationTokenSource.Token;
 
-            List<IPosition> list = GetPositionList();
-            foreach (IPosition position in list)
+            List<OrderTypes.Position2> list = GetPositionList();
+            foreach (OrderTypes.Position2 position in list)
             {
                 if (token.IsCancellationRequested)
                 {
@@ -97,7 +97,7 @@ namespace Positions
             // The flag is set before replaying the queued add and remove events, so the handlers
             // called below apply them directly instead of queueing them again.
             _populatedByGroupEvents = true;
-            foreach (IPosition position in _addedEventWaitingGroups.Values)
+            foreach (OrderTypes.Position2 position in _addedEventWaitingGroups.Values)
             {
                 BaseDataCache_AddPositionEvent(null, position);
             }
@@ -105,7 +105,7 @@ namespace Positions
             // Adds are replayed before removes, so a position that was added and then removed
             // while populating ends up absent.
             _addedEventWaitingGroups.Clear();
-            foreach (IPosition position in _removedEventWaitingGroups.Values)
+            foreach (OrderTypes.Position2 position in _removedEventWaitingGroups.Values)
             {
                 BaseDataCache_RemovePositionEvent(null, position);
             }
@@ -254,7 +254,7 @@ namespace Positions
             }
         }
 
-        private bool IsPositionVisible(IPosition position)
+        private bool IsPositionVisible(OrderTypes.Position2 position)
         {
             if (!ShowZeroPositions && position.IsTransactionalPosition())
             {
@@ -264,7 +264,7 @@ namespace Positions
             return true;
         }
 
-        private void ApplyPositionTags(TableRow row, IPosition position)
+        private void ApplyPositionTags(TableRow row, OrderTypes.Position2 position)
         {
             // Transactional grouping is applied only when zero positions are shown: the originator
             // row adopts its children, and other rows attach under their TransID.
@@ -336,7 +336,7 @@ namespace Positions
 
                 if (PositionStore.SelectedRows != null)
                 {
-                    Dictionary<int, List<IPosition>> groupsPositions = new Dictionary<int, List<IPosition>>();
+                    Dictionary<int, List<OrderTypes.Position2>> groupsPositions = new Dictionary<int, List<OrderTypes.Position2>>();
                     string[] groupIdStrings = ((string)((ToolStripMenuItem)event_sender).Tag).Split(',');
 
                     for (int i = 0; i < groupIdStrings.Length; i++)
@@ -359,7 +359,7 @@ namespace Positions
                             {
                                 if (positions != null && positions.Count > 0)
                                 {
-                                    List<IPosition> positionsOnly = new List<IPosition>();
+                                    List<OrderTypes.Position2> positionsOnly = new List<OrderTypes.Position2>();
 
                                     for (int i = 0; i < positions.Count; ++i)
                                     {
@@ -398,7 +398,7 @@ namespace Positions
                 return;
             }
 
-            List<IPosition> positions = new List<IPosition>();
+            List<OrderTypes.Position2> positions = new List<OrderTypes.Position2>();
             List<double> amounts = new List<double>();
             for (int i = 0; i < tasks.Count; ++i)
             {
@@ -420,7 +420,7 @@ namespace Positions
             {
                 if (host != null)
                 {
-                    List<IPosition> positions = host.DCache.OpenOrdersCache.GetGroupPositions(groupId);
+                    List<OrderTypes.Position2> positions = host.DCache.OpenOrdersCache.GetGroupPositions(groupId);
                     if (positions.Count > 0)
                     {
                         ThreadPool2.QueueUserWorkItem(CloseGroupPositionsCallback, new object[] { positions, placedFrom });
@@ -444,7 +444,7 @@ namespace Positions
 
             // The placed-from value is optional in the argument array and defaults to Undefined.
             PlacedFrom placedFrom = arguments.Length == 2 && arguments[1] is PlacedFrom ? (PlacedFrom)arguments[1] : PlacedFrom.OTHER;
-            List<IPosition> positions = arguments[0] as List<IPosition>;
+            List<OrderTypes.Position2> positions = arguments[0] as List<OrderTypes.Position2>;
 
             if (positions != null)
             {
@@ -452,7 +452,7 @@ namespace Positions
             }
         }
 
-        private static void SendClosePositions(List<IPosition> positions, List<double> amounts, PlacedFrom placedFrom = PlacedFrom.OTHER)
+        private static void SendClosePositions(List<OrderTypes.Position2> positions, List<double> amounts, PlacedFrom placedFrom = PlacedFrom.OTHER)
         {
             try
             {
@@ -468,7 +468,7 @@ namespace Positions
 
                 for (int i = 0; i < positions.Count; i++)
                 {
-                    IPosition position = positions[i];
+                    OrderTypes.Position2 position = positions[i];
                     // An explicit amount is used when one exists at this index; otherwise the
                     // whole position amount is closed.
                     double amount = amounts != null && i < amounts.Count ? amounts[i] : ((BasePosition)position).GetPosAmount();
@@ -520,12 +520,12 @@ namespace Positions
 
         internal void ClosePositions(bool isMarket = true)
         {
-            List<IPosition> positions = GetSelectedPositions();
+            List<OrderTypes.Position2> positions = GetSelectedPositions();
             // A single selection gets a reason-specific refusal message; multiple selections get
             // only the generic one.
             bool isSinglePos = positions.Count == 1;
 
-            AccountCheckResult isPositionCloseAllowed = (isMarket ? AccountFilterEvaluator.CheckPositionsClose(positions.ToArray()) : AccountFilterEvaluator.CheckPositionsCloseAdvanced(positions.ToArray()));
+            AccountCheckResult isPositionCloseAllowed = (isMarket ? TradeHistory.TradeAllowance.CheckPositionsClose(positions.ToArray()) : TradeHistory.TradeAllowance.CheckPositionsCloseAdvanced(positions.ToArray()));
 
             if (!isPositionCloseAllowed.IsBlocked)
             {
@@ -541,7 +541,7 @@ namespace Positions
                 {
                     if (isSinglePos)
                     {
-                        IPosition position = positions.FirstOrDefault();
+                        OrderTypes.Position2 position = positions.FirstOrDefault();
                         ClosePosition(position);
                     }
                     else
@@ -552,7 +552,7 @@ namespace Positions
             }
         }
 
-        private void CloseFifoPositions(List<IPosition> positions)
+        private void CloseFifoPositions(List<OrderTypes.Position2> positions)
         {
             // Multi-close at market is skipped entirely when the FIFO positions function is
             // enabled.
@@ -570,7 +570,7 @@ namespace Positions
             // Confirmation, readiness and netting are checked only on the first allowed position,
             // and the result decides for the whole batch: one confirmation form, or direct closes
             // one by one.
-            if (Utils.confirmClosePosition || OrderEligibility.ReadyToMultipleClose(instruments[0] as IPosition) || Utils.GetIsNetting(instruments[0].Instrument, instruments[0].GetAccount()))
+            if (Utils.confirmClosePosition || OrderEligibility.ReadyToMultipleClose(instruments[0] as OrderTypes.Position2) || Utils.GetIsNetting(instruments[0].Instrument, instruments[0].GetAccount()))
             {
                 ClosePositionsForm.ShowCloseAllPositions(false, instruments.Cast<OrderTypes.PositionBase>().ToList(), null, null);
             }
@@ -578,19 +578,19 @@ namespace Positions
             {
                 for (int i = 0; i < instruments.Count; i++)
                 {
-                    ClosePosition((IPosition)instruments[i], ClosedFromPlace);
+                    ClosePosition((OrderTypes.Position2)instruments[i], ClosedFromPlace);
                 }
             }
         }
 
-        private static List<BasePosition> FilterAllowedPositions(List<IPosition> positions)
+        private static List<BasePosition> FilterAllowedPositions(List<OrderTypes.Position2> positions)
         {
             List<BasePosition> instruments = new List<BasePosition>();
             // Caches each account's access result by login, so AccountFilter is called once per
             // account.
             Hashtable accountsForAccess = new Hashtable();
 
-            foreach (IPosition position in positions)
+            foreach (OrderTypes.Position2 position in positions)
             {
                 if (position.IsMultiCloseEnabled())
                 {
@@ -625,7 +625,7 @@ namespace Positions
             return instruments;
         }
 
-        private void ClosePosition(IPosition position)
+        private void ClosePosition(OrderTypes.Position2 position)
         {
             if (!AccountFilter.ConfirmForeignAccount(((BasePosition)position).GetAccount()))
             {
@@ -644,9 +644,9 @@ namespace Positions
             }
         }
 
-        private void OpenClosePositionDialogs(IEnumerable<IPosition> positions)
+        private void OpenClosePositionDialogs(IEnumerable<OrderTypes.Position2> positions)
         {
-            foreach (IPosition position in positions)
+            foreach (OrderTypes.Position2 position in positions)
             {
                 AdvancedOrderEntry orderEntry = (AccessControl.Instance.OpenOrderEntry(true, true, false, Screen.FromControl(this), ((BasePosition)position).Instrument?.InstrumentDescription, false) as AdvancedOrderEntryPanel)?.OrderEntryControl;
                 if (orderEntry == null)
@@ -767,14 +767,14 @@ namespace Positions
             return null;
         }
 
-        public List<IPosition> GetSelectedPositions()
+        public List<OrderTypes.Position2> GetSelectedPositions()
         {
             return PositionStore.SelectedRows.OfType<PositionRow>().Select(posItem => posItem.Position).ToList();
         }
 
-        private List<IPosition> GetPendingClosePositions()
+        private List<OrderTypes.Position2> GetPendingClosePositions()
         {
-            List<IPosition> res = new List<IPosition>();
+            List<OrderTypes.Position2> res = new List<OrderTypes.Position2>();
 
             for (int i = 0; i < PositionStore.UnorderedRows.Count; i++)
             {

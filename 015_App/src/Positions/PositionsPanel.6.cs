@@ -70,7 +70,7 @@ namespace Positions
 
 		public AccountCheckResult ValidateSelection()
 		{
-			AccountCheckResult result = AccountFilterEvaluator.CheckPositionsSlTp(this.GetSelectedPositions().ToArray());
+			AccountCheckResult result = TradeHistory.TradeAllowance.CheckPositionsSlTp(this.GetSelectedPositions().ToArray());
 			bool flag = false;
 			ArrayList selectedRows = PositionStore.SelectedRows;
 			if (selectedRows != null)
@@ -140,12 +140,12 @@ namespace Positions
 			return this.GetAccount()?.ToList();
 		}
 
-		public override TradeInstrument GetLinkingSymbol()
+		public override Trading.Orders.IInstrument GetLinkingSymbol()
 		{
 			return this.getInstrument();
 		}
 
-		public override TradeInstrument getInstrument()
+		public override Trading.Orders.IInstrument getInstrument()
 		{
 			ArrayList arrayList = PositionStore.SelectedRows;
 			// The linked symbol and account come from the first selected row only.
@@ -244,7 +244,7 @@ namespace Positions
 				message = Charting.Localization2.Translate("panel.positions.breakeven.slOrderIsNotExists");
 				return false;
 			}
-			ValidationResult showMessage = AccountFilterEvaluator.CheckOrderModify(row.Position.GetStopLossOrder());
+			ValidationResult showMessage = TradeHistory.TradeAllowance.CheckOrderModify(row.Position.GetStopLossOrder());
 			if (!showMessage.IsAllowed)
 			{
 				message = showMessage.Message;
@@ -296,9 +296,9 @@ namespace Positions
 			this.ModifyPositions(true, false, false, false, true, 0.0, PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU, null);
 		}
 
-		public static bool CanClosePosition(IPosition p)
+		public static bool CanClosePosition(OrderTypes.Position2 p)
 		{
-			return !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden("screen.closePosition.title") && !Utils.IsReadOnlyMode && AccountFilterEvaluator.CheckPositionClose(p, false, true).IsAllowed;
+			return !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden("screen.closePosition.title") && !Utils.IsReadOnlyMode && TradeHistory.TradeAllowance.CheckPositionClose(p, false, true).IsAllowed;
 		}
 
 		private void ModifyPositions(bool isSLselected, bool isTPselected, bool isProductTypeQtySelected, bool isByGroup, bool isQuickSLTP, double offset, PlacedFrom inModifyFromScreen, string focusControl = null)
@@ -362,7 +362,7 @@ namespace Positions
 				// A row is dispatched if modification is allowed or if it already has a stop-loss
 				// or take-profit order, so a position with attached orders is passed on even when
 				// the modify check fails.
-				if (AccountFilterEvaluator.CheckPositionModify(row2.Position).IsAllowed || (row2.Position != null && (row2.Position.GetStopLossOrder() != null || row2.Position.GetTakeProfitOrder() != null)))
+				if (TradeHistory.TradeAllowance.CheckPositionModify(row2.Position).IsAllowed || (row2.Position != null && (row2.Position.GetStopLossOrder() != null || row2.Position.GetTakeProfitOrder() != null)))
 				{
 					ActionDispatcher.Dispatch(new PositionActionArgs
 					{
@@ -386,7 +386,7 @@ namespace Positions
 		{
 			if (MutualClosingForm.CanMutuallyClose(PositionStore.SelectedRows))
 			{
-				List<IPosition> list = new List<IPosition>();
+				List<OrderTypes.Position2> list = new List<OrderTypes.Position2>();
 				foreach (PositionRow row in PositionStore.SelectedRows)
 				{
 					list.Add(row.Position);
@@ -404,7 +404,7 @@ namespace Positions
 			base.UpdateSettings(showLots);
 		}
 
-		public static void ShowPositionsDialog(object owner, List<IPosition> posList)
+		public static void ShowPositionsDialog(object owner, List<OrderTypes.Position2> posList)
 		{
 			// Forms are kept per owner so each owner has at most one dialog; an existing one is
 			// just focused.
@@ -438,7 +438,7 @@ namespace Positions
 			}
 		}
 
-		public static void ClosePosition(IPosition position, PlacedFrom Placed_from = default(PlacedFrom))
+		public static void ClosePosition(OrderTypes.Position2 position, PlacedFrom Placed_from = default(PlacedFrom))
 		{
 			PositionsPanel.ClosePosition(position, (double)((TradePosition)position).GetQuantity(), Placed_from);
 		}
@@ -448,14 +448,14 @@ namespace Positions
 		/// the spread of the side that closes, the route's time in force), for the given amount; an
 		/// amount of zero means the full position quantity.
 		/// </summary>
-		public static OrderDetailsMessage BuildClosePositionMessage(IPosition position, double amount)
+		public static OrderDetailsMessage BuildClosePositionMessage(OrderTypes.Position2 position, double amount)
 		{
 			OrderDetailsMessage message = OrderExecutor.CreateClosePositionMessage(position, default(ActiveTradeManager.PlacedFrom));
 			message.Price = (amount == 0.0) ? position.Amount : amount;
 			return message;
 		}
 
-		public static void ClosePosition(IPosition position, double amount, PlacedFrom Placed_from)
+		public static void ClosePosition(OrderTypes.Position2 position, double amount, PlacedFrom Placed_from)
 		{
 			OrderDetailsMessage closePositionVendorMessage = PositionsPanel.BuildClosePositionMessage(position, amount);
 			closePositionVendorMessage.Origin = (ActiveTradeManager.PlacedFrom)(int)Placed_from;
@@ -464,7 +464,7 @@ namespace Positions
 			Task.Run(() => ((TradePosition)position).DataCache.ConnectionManager.ClosePositionOnVendor(closePositionVendorMessage));
 		}
 
-		public static void ShowClosePositionDialog(IPosition position, PlacedFrom Placed_from = default(PlacedFrom), Form owner = null, bool showNextTimeCheckbox = true, bool ignoreLockTrading = false, double? qtyToClose = null)
+		public static void ShowClosePositionDialog(OrderTypes.Position2 position, PlacedFrom Placed_from = default(PlacedFrom), Form owner = null, bool showNextTimeCheckbox = true, bool ignoreLockTrading = false, double? qtyToClose = null)
 		{
 			// The dialog is not opened while disconnected, since the close could not be sent.
 			if (global::Charting.UserSession.Current.IsDisconnected())
@@ -476,7 +476,7 @@ namespace Positions
 			ActionDispatcher.Dispatch(new PositionActionArgs
 			{
 				CanClose = true,
-				CanModify = AccountFilterEvaluator.CheckPositionModify(position).IsAllowed && !Localizer.IsHidden("screen.modifyOrder.modifyPosition"),
+				CanModify = TradeHistory.TradeAllowance.CheckPositionModify(position).IsAllowed && !Localizer.IsHidden("screen.modifyOrder.modifyPosition"),
 				CloseMode = true,
 				PlacedFrom = Placed_from,
 				Position = position,
@@ -488,7 +488,7 @@ namespace Positions
 			});
 		}
 
-		public static Task ClosePositionsAsync(List<IPosition> positions, PlacedFrom placedFrom)
+		public static Task ClosePositionsAsync(List<OrderTypes.Position2> positions, PlacedFrom placedFrom)
 		{
 			// Positions are closed one after another on one worker thread; positions that fail the
 			// close check are skipped without notice.
@@ -500,8 +500,8 @@ namespace Positions
 				}
 				for (int index = 0; index < positions.Count; index++)
 				{
-					IPosition position = positions[index];
-					if (AccountFilterEvaluator.CheckPositionClose(position, false, false).IsAllowed)
+					OrderTypes.Position2 position = positions[index];
+					if (TradeHistory.TradeAllowance.CheckPositionClose(position, false, false).IsAllowed)
 					{
 						ClosePositionOrder closePositionOrder = OrderFactories.ClosePositionOrderFactory.Create(position, placedFrom);
 						((TradePosition)position).GetConnection().ConnectionManager.ClosePositionOnVendor(closePositionOrder);
@@ -514,13 +514,13 @@ namespace Positions
 		/// Sends the order executor's reverse request of each position (a market order of the opposite side), one
 		/// after another on one worker thread; positions that fail the reverse check are skipped.
 		/// </summary>
-		public static Task ReversePositionsAsync(List<IPosition> positions, PlacedFrom placedFrom)
+		public static Task ReversePositionsAsync(List<OrderTypes.Position2> positions, PlacedFrom placedFrom)
 		{
 			return Task.Run(delegate()
 			{
-				foreach (IPosition position in positions)
+				foreach (OrderTypes.Position2 position in positions)
 				{
-					if (AccountFilterEvaluator.CanReverse((TradePosition)position, false, false).IsAllowed)
+					if (TradeHistory.TradeAllowance.CanReverse((TradePosition)position, false, false).IsAllowed)
 					{
 						App.Messages.OrderRequestMessage request = OrderExecutor.CreateReverseOrderMessage((TradePosition)position, (ActiveTradeManager.PlacedFrom)(int)placedFrom);
 						((TradePosition)position).GetConnection().ConnectionManager.ReversePosition(request);

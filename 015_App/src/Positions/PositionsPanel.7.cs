@@ -37,7 +37,7 @@ namespace Positions
                 // PlacedFrom value is sent.
                 bool is2click = event_sender is ToolStripDropDownItem;
                 int groupPartCount = 0;
-                List<IPosition> myPos = new List<IPosition>();
+                List<OrderTypes.Position2> myPos = new List<OrderTypes.Position2>();
                 for (int i = 0; i < selRows.Count; i++)
                 {
                     if (selRows[i] is PositionRow
@@ -53,7 +53,7 @@ namespace Positions
                 // The warning number adds subgroup parts and positions for which IsPositionInvalid
                 // returns false. For example, 2 parts plus 1 such position gives "3". A count of
                 // zero leaves reverseCheckMessage null, so no warning is shown.
-                foreach (IPosition pos in myPos)
+                foreach (OrderTypes.Position2 pos in myPos)
                     if (!IsPositionInvalid(pos))
                         groupPartCount++;
 
@@ -123,14 +123,14 @@ namespace Positions
                         break;
                     }
 
-                List<IPosition> myPos = new List<IPosition>();
-                List<IPosition> myPositions = global::Charting.UserSession.Current.GetTradingCache().GetListOpenMine();
+                List<OrderTypes.Position2> myPos = new List<OrderTypes.Position2>();
+                List<OrderTypes.Position2> myPositions = global::Charting.UserSession.Current.GetTradingCache().GetListOpenMine();
                 for (int i = 0; i < myPositions.Count; i++)
                 {
                     // A failure on one position skips only that position, and the loop continues.
                     try
                     {
-                        IPosition pos = myPositions[i];
+                        OrderTypes.Position2 pos = myPositions[i];
                         if (pos != null && instruments.Find(
                                     delegate(string[] p)
                                     {
@@ -187,12 +187,12 @@ namespace Positions
             {
                 bool is2click = event_sender is ToolStripDropDownItem;
                 int groupPartCount = 0;
-                List<IPosition> myPositions = GetPositionsByAccount(ref groupPartCount);
+                List<OrderTypes.Position2> myPositions = GetPositionsByAccount(ref groupPartCount);
              
                 // The error count starts from the subgroup parts that GetPositionsByAccount
                 // skipped.
                 int errorCount = groupPartCount;
-                foreach(IPosition pos in myPositions)
+                foreach(OrderTypes.Position2 pos in myPositions)
                     if(!IsPositionInvalid(pos))
                         errorCount++;
 
@@ -248,7 +248,7 @@ namespace Positions
                 ListPos allPositions = global::Charting.UserSession.Current.GetTradingCache().GetListOpenMine();
                 for (int i = 0; i < allPositions.Count; i++)
                 {
-                    IPosition pos = allPositions[i];
+                    OrderTypes.Position2 pos = allPositions[i];
                     if (pos != null && ((Position)pos).GetAccount() != null && accounts.Contains(((Position)pos).GetAccount().AccountLogin))
                         if (!((Position)pos).HasSuperPosition)
                             myPositions.Add(pos);
@@ -281,7 +281,7 @@ namespace Positions
                 {   
                     if(row.Item is PositionRow)
                     {
-                        IPosition pos = ((PositionRow)row.Item).Position;
+                        OrderTypes.Position2 pos = ((PositionRow)row.Item).Position;
 
                         if (row.Visible && row.ParentExpanded)
                         {
@@ -295,12 +295,12 @@ namespace Positions
                 // Null positions are dropped here and are not counted in the warning.
                 for (int i = 0; i < gridRows.Count; i++)
                 {
-                    IPosition pos = (IPosition)gridRows[i];
+                    OrderTypes.Position2 pos = (OrderTypes.Position2)gridRows[i];
                     if (pos != null)
                         positions.Add(pos);
                 }
                 string reverseCheckMessage = "";
-                foreach (IPosition position in positions)
+                foreach (OrderTypes.Position2 position in positions)
                     if (!IsPositionInvalid(position))
                         groupPartCount++;
                 reverseCheckMessage = ((groupPartCount == 0) ? null : Localizer.GetString("positions.reverseError", new string[] { groupPartCount.ToString() }, null));
@@ -346,7 +346,7 @@ namespace Positions
             RefreshCommandButtons();
         }
     
-        private void AddPositionRow(IPosition position)
+        private void AddPositionRow(OrderTypes.Position2 position)
         {
             TableRow graphicRow =
              PositionStore.GetOrCreateRow(CreatePositionItem(position, global::Charting.AppContext.Instance.GetSettings()));

@@ -19,13 +19,13 @@ namespace Positions
 	{
 		// The close-all dialogs kept per owner (one dialog an owner).
 		private static Hashtable mutualClosingForms = new Hashtable();
-		private Dictionary<string, IPosition> _addedEventWaitingGroups = new Dictionary<string, IPosition>();
+		private Dictionary<string, OrderTypes.Position2> _addedEventWaitingGroups = new Dictionary<string, OrderTypes.Position2>();
 		private CancellationTokenSource _populateCancellationTokenSource;
 		private bool _populatedByGroupEvents;
 		private bool _populating;
 		private bool _primaryInstrumentSaved;
 		private static Hashtable _releasedIds;
-		private Dictionary<string, IPosition> _removedEventWaitingGroups = new Dictionary<string, IPosition>();
+		private Dictionary<string, OrderTypes.Position2> _removedEventWaitingGroups = new Dictionary<string, OrderTypes.Position2>();
 		private AdvancedButton actionButton1;
 		private AdvancedButton actionButton10;
 		private AdvancedButton actionButton11;
@@ -122,7 +122,7 @@ namespace Positions
 		private AdvancedButton clxAllToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem clxForInstrumentStripMenuItem = new ToolStripMenuItem();
 		private AdvancedButton clxForInstrumentToolStripButton = new AdvancedButton();
-		private TradingInstrument currentInstrument;
+		private Trading.Orders.IInstrument currentInstrument;
 		private ToolStripMenuItem displayTradesMenuItem;
 		private ToolStripMenuItem doubleMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private ToolStripMenuItem exerciseOptionMenuItem;
@@ -187,10 +187,10 @@ namespace Positions
 		private Panel panelClosed;
 		private AdvancedButton partialCloseButton = new AdvancedButton();
 		private ToolStripMenuItem partialCloseMenuItem = new ToolStripMenuItem { Tag = string.Empty };
-		private ConcurrentDictionary<string, IPosition> pendingAdds;
+		private ConcurrentDictionary<string, OrderTypes.Position2> pendingAdds;
 		private List<Order> pendingOrders;
 		private object pendingOrdersLock;
-		private ConcurrentDictionary<string, IPosition> pendingRemovals;
+		private ConcurrentDictionary<string, OrderTypes.Position2> pendingRemovals;
 		private ToolStripMenuItem placeOrderMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private PlacedFrom placedFrom;
 		private ToolStripMenuItem positionsAdminMenuItem = new ToolStripMenuItem();
@@ -251,7 +251,7 @@ namespace Positions
 		private PlacedFrom ClosedFromPlace;
 
 		/// <summary>The instrument linked out again once the panel has restored its primary instrument.</summary>
-		private TradingInstrument Trash;
+		private Trading.Orders.IInstrument Trash;
 
 		/// <summary>Whether the toolbar may be shown at all (the toolbar item is not hidden by the localization).</summary>
 		private bool ToolbarAllowed;

@@ -22,7 +22,7 @@ namespace Positions
                 {
                     return;
                 }
-                IPosition position = item.Position;
+                OrderTypes.Position2 position = item.Position;
                 for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                 {
                     CellStyle cp = null;

@@ -10,9 +10,9 @@ namespace Positions
     /// </summary>
     public partial class PositionsPanel
     {
-        private List<IPosition> GetVisibleRows(ref int count)
+        private List<OrderTypes.Position2> GetVisibleRows(ref int count)
         {
-            var positions = new List<IPosition>();
+            var positions = new List<OrderTypes.Position2>();
             if (PositionStore != null)
             {
                 for (int i = 0; i < PositionStore.Rows.Count; i++)

@@ -48,8 +48,8 @@ namespace Positions
 		public PositionsPanel(Charting.AppContext application, bool satelite) : base(application, satelite)
 		{
 			this.IsInitialLoad = true;
-			this.pendingAdds = new ConcurrentDictionary<string, IPosition>();
-			this.pendingRemovals = new ConcurrentDictionary<string, IPosition>();
+			this.pendingAdds = new ConcurrentDictionary<string, OrderTypes.Position2>();
+			this.pendingRemovals = new ConcurrentDictionary<string, OrderTypes.Position2>();
 			this.pendingOrders = new List<Order>();
 			this.pendingOrdersLock = new object();
 			this.searchPanel = new SearchStripPanel();
@@ -128,11 +128,11 @@ namespace Positions
 			global::Charting.UserSession.Current.DCache.PositionModifiedEvent -= new AccountChangedHandler(this.BaseDataCache_UpdatePositionEvent);
 			global::Charting.UserSession.Current.DCache.RemovePositionEvent -= new PositionChangedHandler(this.BaseDataCache_RemovePositionEvent);
 			global::Charting.UserSession.Current.DCache.PositionClosedEvent -= new PositionChangedHandler(this.BaseDataCache_RemovePositionEvent);
-			global::Charting.UserSession.Current.DCache.PositionTotalFloatingChanged -= new Action<DataCache, IPosition>(this.OnPositionRowSync);
-			global::Charting.UserSession.Current.DCache.BuyPositionTotalFloatingChanged -= new Action<DataCache, IPosition>(this.OnPositionRowChanged);
-			global::Charting.UserSession.Current.DCache.SellPositionTotalFloatingChanged -= new Action<DataCache, IPosition>(this.OnPositionRowUpdate);
-			global::Charting.UserSession.Current.DCache.ObjectModified -= new Action<DataCache, IPosition>(this.OnPositionRowRefresh);
-			global::Charting.UserSession.Current.DCache.StopLossAndTakeProfitChanged -= new Action<DataCache, Order>(this.QueueOrderUpdate);
+			global::Charting.UserSession.Current.DCache.PositionTotalFloatingChanged -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowSync);
+			global::Charting.UserSession.Current.DCache.BuyPositionTotalFloatingChanged -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowChanged);
+			global::Charting.UserSession.Current.DCache.SellPositionTotalFloatingChanged -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowUpdate);
+			global::Charting.UserSession.Current.DCache.ObjectModified -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowRefresh);
+			global::Charting.UserSession.Current.DCache.StopLossAndTakeProfitChanged -= new Action<TradeHistory.DataCache2, Order>(this.QueueOrderUpdate);
 			global::Charting.UserSession.Current.DCache.ManualOrderModified -= new DataEventHandler(this.QueueOrderUpdate);
 			// Both action gate events trigger a full reload of the open panel.
 			ActionGate.StateChanged -= new Action(this.RefreshPanelIfVisible);
@@ -147,11 +147,11 @@ namespace Positions
 			global::Charting.UserSession.Current.DCache.PositionModifiedEvent += new AccountChangedHandler(this.BaseDataCache_UpdatePositionEvent);
 			global::Charting.UserSession.Current.DCache.RemovePositionEvent += new PositionChangedHandler(this.BaseDataCache_RemovePositionEvent);
 			global::Charting.UserSession.Current.DCache.PositionClosedEvent += new PositionChangedHandler(this.BaseDataCache_RemovePositionEvent);
-			global::Charting.UserSession.Current.DCache.PositionTotalFloatingChanged += new Action<DataCache, IPosition>(this.OnPositionRowSync);
-			global::Charting.UserSession.Current.DCache.BuyPositionTotalFloatingChanged += new Action<DataCache, IPosition>(this.OnPositionRowChanged);
-			global::Charting.UserSession.Current.DCache.SellPositionTotalFloatingChanged += new Action<DataCache, IPosition>(this.OnPositionRowUpdate);
-			global::Charting.UserSession.Current.DCache.ObjectModified += new Action<DataCache, IPosition>(this.OnPositionRowRefresh);
-			global::Charting.UserSession.Current.DCache.StopLossAndTakeProfitChanged += new Action<DataCache, Order>(this.QueueOrderUpdate);
+			global::Charting.UserSession.Current.DCache.PositionTotalFloatingChanged += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowSync);
+			global::Charting.UserSession.Current.DCache.BuyPositionTotalFloatingChanged += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowChanged);
+			global::Charting.UserSession.Current.DCache.SellPositionTotalFloatingChanged += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowUpdate);
+			global::Charting.UserSession.Current.DCache.ObjectModified += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowRefresh);
+			global::Charting.UserSession.Current.DCache.StopLossAndTakeProfitChanged += new Action<TradeHistory.DataCache2, Order>(this.QueueOrderUpdate);
 			global::Charting.UserSession.Current.DCache.ManualOrderModified += new DataEventHandler(this.QueueOrderUpdate);
 			ActionGate.StateChanged += new Action(this.RefreshPanelIfVisible);
 			ActionGate.StateUpdated += new Action(this.RefreshPanelIfVisible);
@@ -191,11 +191,11 @@ namespace Positions
 						{
 						}
 					}
-					using (IEnumerator<IPosition> enumerator = this.GetPositionList().GetEnumerator())
+					using (IEnumerator<OrderTypes.Position2> enumerator = this.GetPositionList().GetEnumerator())
 					{
 						while (enumerator.MoveNext())
 						{
-							IPosition position = enumerator.Current;
+							OrderTypes.Position2 position = enumerator.Current;
 							bool flag2 = position != null;
 							if (flag2)
 							{
@@ -208,7 +208,7 @@ namespace Positions
 									// the very same symbol object, since the object casts make
 									// this a reference comparison. The break refreshes each
 									// position at most once, however many orders match it.
-									bool flag3 = order != null && order.IsStopOrLimitOrder() && ((BaseOrderPosition)order).GetOrderType() == 10001 && ((BaseOrderPosition)order).Instrument.InstrumentDescription == ((BaseOrderPosition)position).Instrument.InstrumentDescription && (object)((BaseOrderPosition)order).Symbol == (object)((BaseOrderPosition)position).Symbol;
+									bool flag3 = order != null && order.IsStopOrLimitOrder() && ((OrderTypes.PositionBase)order).GetOrderType() == 10001 && ((OrderTypes.PositionBase)order).Instrument.InstrumentDescription == ((OrderTypes.PositionBase)position).Instrument.InstrumentDescription && (object)((OrderTypes.PositionBase)order).Symbol == (object)((OrderTypes.PositionBase)position).Symbol;
 									if (flag3)
 									{
 										this.RefreshRow(position);
@@ -233,7 +233,7 @@ namespace Positions
 				this.ApplyAccountCurrency();
 			}
 		}
-		private void QueueOrderUpdate(DataCache sender, Order order)
+		private void QueueOrderUpdate(TradeHistory.DataCache2 sender, Order order)
 		{
 			try
 			{
@@ -246,7 +246,7 @@ namespace Positions
 						// Events may arrive off the UI thread; this re-posts the same call to the
 						// table's thread and returns, so the queueing below always runs on the UI
 						// thread.
-						this.PositionStore.BeginInvoke(new Action<DataCache, Order>(this.QueueOrderUpdate), new object[]
+						this.PositionStore.BeginInvoke(new Action<TradeHistory.DataCache2, Order>(this.QueueOrderUpdate), new object[]
 						{
 							sender,
 							order
@@ -257,7 +257,7 @@ namespace Positions
 						// Command buttons are refreshed only when the second action button is
 						// disabled and the account filter now matches, which lets a change in
 						// order state enable the buttons again.
-						bool flag2 = global::Charting.AppContext.Instance != null && !this.actionButton2.Enabled && AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed;
+						bool flag2 = global::Charting.AppContext.Instance != null && !this.actionButton2.Enabled && TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed;
 						if (flag2)
 						{
 							this.RefreshCommandButtons();
@@ -280,9 +280,9 @@ namespace Positions
 				Utils.LogException(ex);
 			}
 		}
-		private void RefreshRow(IPosition position)
+		private void RefreshRow(OrderTypes.Position2 position)
 		{
-			TableRow row = this.PositionStore.FindRow(((BaseOrderPosition)position).GetItemId());
+			TableRow row = this.PositionStore.FindRow(((OrderTypes.PositionBase)position).GetItemId());
 			bool flag = row != null;
 			if (flag)
 			{
@@ -294,63 +294,63 @@ namespace Positions
 				}
 			}
 		}
-		private void OnPositionRowRefresh(DataCache sender, BaseOrderPosition baseOrderPosition)
+		private void OnPositionRowRefresh(TradeHistory.DataCache2 sender, OrderTypes.PositionBase baseOrderPosition)
 		{
 			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
 				try
 				{
-					this.RefreshRow((IPosition)baseOrderPosition);
+					this.RefreshRow((OrderTypes.Position2)baseOrderPosition);
 				}
 				catch (Exception)
 				{
 				}
 			}
 		}
-		private void OnPositionRowUpdate(DataCache sender, BaseOrderPosition baseOrderPosition)
+		private void OnPositionRowUpdate(TradeHistory.DataCache2 sender, OrderTypes.PositionBase baseOrderPosition)
 		{
 			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
 				try
 				{
-					this.RefreshRow((IPosition)baseOrderPosition);
+					this.RefreshRow((OrderTypes.Position2)baseOrderPosition);
 				}
 				catch (Exception)
 				{
 				}
 			}
 		}
-		private void OnPositionRowChanged(DataCache sender, BaseOrderPosition baseOrderPosition)
+		private void OnPositionRowChanged(TradeHistory.DataCache2 sender, OrderTypes.PositionBase baseOrderPosition)
 		{
 			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
 				try
 				{
-					this.RefreshRow((IPosition)baseOrderPosition);
+					this.RefreshRow((OrderTypes.Position2)baseOrderPosition);
 				}
 				catch (Exception)
 				{
 				}
 			}
 		}
-		private void OnPositionRowSync(DataCache sender, BaseOrderPosition baseOrderPosition)
+		private void OnPositionRowSync(TradeHistory.DataCache2 sender, OrderTypes.PositionBase baseOrderPosition)
 		{
 			bool flag = this.PositionStore == null;
 			if (!flag)
 			{
 				try
 				{
-					this.RefreshRow((IPosition)baseOrderPosition);
+					this.RefreshRow((OrderTypes.Position2)baseOrderPosition);
 				}
 				catch (Exception)
 				{
 				}
 			}
 		}
-		protected virtual void BaseDataCache_RemovePositionEvent(DataCache sender, IPosition position)
+		protected virtual void BaseDataCache_RemovePositionEvent(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
 		{
 			bool flag = this.PositionStore == null;
 			if (!flag)
@@ -363,16 +363,16 @@ namespace Positions
 					bool flag2 = !this.IsPopulated;
 					if (flag2)
 					{
-						IPosition removedPosition;
-						bool flag4 = !this.pendingAdds.TryRemove(((BaseOrderPosition)position).GetItemId(), out removedPosition);
+						OrderTypes.Position2 removedPosition;
+						bool flag4 = !this.pendingAdds.TryRemove(((OrderTypes.PositionBase)position).GetItemId(), out removedPosition);
 						if (flag4)
 						{
-							this.pendingRemovals.TryAdd(((BaseOrderPosition)position).GetItemId(), position);
+							this.pendingRemovals.TryAdd(((OrderTypes.PositionBase)position).GetItemId(), position);
 						}
 					}
 					else
 					{
-						TableRow tableRow = this.PositionStore.FindRow(((BaseOrderPosition)position).GetItemId());
+						TableRow tableRow = this.PositionStore.FindRow(((OrderTypes.PositionBase)position).GetItemId());
 						bool flag3 = tableRow == null;
 						if (!flag3)
 						{
@@ -397,7 +397,7 @@ namespace Positions
 				}
 			}
 		}
-		protected virtual void BaseDataCache_AddPositionEvent(DataCache sender, IPosition position)
+		protected virtual void BaseDataCache_AddPositionEvent(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
 		{
 			bool flag = this.PositionStore == null;
 			if (!flag)
@@ -405,7 +405,7 @@ namespace Positions
 				ActionGate actionGate = global::Charting.UserSession.Current.GetAccountSelection();
 				// Positions whose account the action gate blocks, or that are not visible under the
 				// current filter, are never added, neither buffered nor shown.
-				bool flag2 = actionGate != null && actionGate.IsHiddenByMode(((BaseOrderPosition)position).GetAccount(), false);
+				bool flag2 = actionGate != null && actionGate.IsHiddenByMode(((OrderTypes.PositionBase)position).GetAccount(), false);
 				if (!flag2)
 				{
 					bool flag3 = !this.IsPositionVisible(position);
@@ -418,7 +418,7 @@ namespace Positions
 							{
 								// Buffered by item id; TryAdd keeps the first position for an id
 								// and ignores later duplicates until the load is done.
-								this.pendingAdds.TryAdd(((BaseOrderPosition)position).GetItemId(), position);
+								this.pendingAdds.TryAdd(((OrderTypes.PositionBase)position).GetItemId(), position);
 							}
 							else
 							{
@@ -441,7 +441,7 @@ namespace Positions
 				}
 			}
 		}
-		protected virtual void BaseDataCache_UpdatePositionEvent(DataCache sender, IPosition position)
+		protected virtual void BaseDataCache_UpdatePositionEvent(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
 		{
 			// An orphan that already has a row is removed first, then goes through the add path
 			// with its gate and visibility checks. A row already removed is not added back while
@@ -449,7 +449,7 @@ namespace Positions
 			bool orphan = position.IsOrphan();
 			if (orphan)
 			{
-				bool flag = this.PositionStore != null && this.PositionStore.FindRow(((BaseOrderPosition)position).GetItemId()) != null;
+				bool flag = this.PositionStore != null && this.PositionStore.FindRow(((OrderTypes.PositionBase)position).GetItemId()) != null;
 				if (flag)
 				{
 					this.BaseDataCache_RemovePositionEvent(sender, position);
@@ -461,7 +461,7 @@ namespace Positions
 		{
 			// Only panels that are open in the dock manager reload; the table is cleared first so
 			// populate starts from empty rows.
-			bool flag = !Application2.Instance.GetItemsOfType<ApplicationPanelBase>().Contains(this);
+			bool flag = !TalnoNor.Workspaces.WorkspaceManager.Instance.GetItemsOfType<ApplicationPanelBase>().Contains(this);
 			if (!flag)
 			{
 				this.PositionStore?.ResetRows();
@@ -474,7 +474,7 @@ namespace Positions
 			bool flag = positionRow?.Position == null;
 			// A row needs quotes when its position, or its stop or limit order, matches the
 			// account filter; rows with no position never do.
-			return !flag && (AccountFilterEvaluator.EvaluatePosition(positionRow.Position).IsAllowed || AccountFilterEvaluator.EvaluateOrders(new Order[]
+			return !flag && (TradeHistory.TradeAllowance.EvaluatePosition(positionRow.Position).IsAllowed || TradeHistory.TradeAllowance.EvaluateOrders(new Order[]
 			{
 				positionRow.Position.GetStopOrder(),
 				positionRow.Position.GetLimitOrder()

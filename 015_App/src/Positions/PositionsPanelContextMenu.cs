@@ -32,17 +32,17 @@ namespace Positions
     {
         private void UpdateButtonStates()
         {
-            List<IPosition> selectedPositions = GetSelectedPositions();
+            List<OrderTypes.Position2> selectedPositions = GetSelectedPositions();
 
             List<long> shareSecurityIds = new List<long>();
-            foreach (IPosition item in selectedPositions)
+            foreach (OrderTypes.Position2 item in selectedPositions)
             {
                 if (item.Account != null)
                 {
                     // The account filter is checked against this position's own account,
                     // instrument and product type (a market order, 10031). A share only counts
                     // toward the share-based items when that check passes.
-                    ValidationResult validationResult = AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account>
+                    ValidationResult validationResult = TradeHistory.TradeAllowance.Evaluate(new AccountFilter(new List<Account>
                     {
                         item.Account
                     }, item.Security(), 10031, item.ProductCategory));
@@ -68,11 +68,11 @@ namespace Positions
                 BuildCloseMenu(quickSltpMenuItem, EventArgs.Empty);
             closeMenuItem.Available = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeMenuItem.Tag.ToString());
             closeAllMenuItem.Available = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeAllMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
-            reverseMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
-            reverseAllMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseAllMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
+            reverseMenuItem.Available = TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
+            reverseAllMenuItem.Available = TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseAllMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
             closeMamMenuItem.Available = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && shareSecurityIds.Count > 0 && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MAM", null)
                 && !Utils.IsReadOnlyMode;
-            doubleMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(doubleMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
+            doubleMenuItem.Available = TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(doubleMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
             transferMenuItem.Available = isTransferAllowed && !Localizer.IsHidden(transferMenuItem.Tag.ToString());
             mutualCloseMenuItem.Available = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE", null) && !Localizer.IsHidden(mutualCloseMenuItem.Tag.ToString()) && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE");
             // Partial close is hidden when FIFO positions apply. The toolbar block below reads
@@ -80,9 +80,9 @@ namespace Positions
             bool fifoPositions = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
             closeByMenuItem.Available = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeByMenuItem.Tag.ToString());
             partialCloseMenuItem.Available = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(partialCloseMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode && !fifoPositions;
-            closeLongMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeLongMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
-            closeShortMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeShortMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
-            closeNegativeMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null)
+            closeLongMenuItem.Available = TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeLongMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
+            closeShortMenuItem.Available = TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeShortMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
+            closeNegativeMenuItem.Available = TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed && !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null)
                 && !Localizer.IsHidden(closeNegativeMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
             adminMenuItem.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !Localizer.IsHidden(adminMenuItem.Tag.ToString());
             exportMenuItem.Available = !Localizer.IsHidden(exportMenuItem.Tag.ToString());
@@ -94,7 +94,7 @@ namespace Positions
             exerciseOptionMenuItem.Available = CanExercisePositions(selectedPositions);
             // An empty selection hides this item. Otherwise every selected position must pass the
             // position filter.
-            closeSelectedMenuItem.Available = selectedPositions.Count > 0 && selectedPositions.All((IPosition pos) => AccountFilterEvaluator.EvaluatePosition(pos).IsAllowed);
+            closeSelectedMenuItem.Available = selectedPositions.Count > 0 && selectedPositions.All((OrderTypes.Position2 pos) => TradeHistory.TradeAllowance.EvaluatePosition(pos).IsAllowed);
             // Without the toolbar buttons menu, only the context menu items are updated. The
             // toolbar part below runs only when that menu exists.
             if ((object)toolbarButtonsMenu == null)
@@ -102,7 +102,7 @@ namespace Positions
                 return;
             }
 
-            bool tradingAllowed = AccountFilterEvaluator.CheckGeneralTrading(true, false).IsAllowed;
+            bool tradingAllowed = TradeHistory.TradeAllowance.CheckGeneralTrading(true, false).IsAllowed;
             try
             {
                 // This pass first sets each toolbar entry from its localizer hidden flag. The
@@ -159,7 +159,7 @@ namespace Positions
             }
         }
 
-        private bool CanExercisePositions(List<IPosition> selectedPositions)
+        private bool CanExercisePositions(List<OrderTypes.Position2> selectedPositions)
         {
             if (!selectedPositions.Any())
             {
@@ -169,7 +169,7 @@ namespace Positions
             // An American option qualifies only while no exercise status is recorded and
             // CheckAmount is false. The whole selection must pass, so one failing row falls
             // through to the European test below.
-            if (selectedPositions.All((IPosition pos) => pos.Security().ExerciseStyle == ExerciseStyleOption.American &&
+            if (selectedPositions.All((OrderTypes.Position2 pos) => pos.Security().ExerciseStyle == ExerciseStyleOption.American &&
                                                    pos.OptionExerciseStatus == OptionExerciseStatus.Empty &&
                                                    !pos.CheckAmount()))
             {
@@ -179,7 +179,7 @@ namespace Positions
             // This fallback also needs every row to pass. A European option qualifies only on its
             // last trade date by server date, and only while the current session period allows
             // exercise on that date. A null session period means not allowed.
-            return selectedPositions.All(delegate(IPosition pos)
+            return selectedPositions.All(delegate(OrderTypes.Position2 pos)
             {
                 if (pos.Security().ExerciseStyle == ExerciseStyleOption.European && pos.Security().LastTradeDate == pos.Security().Session.ServerTodayDate)
                 {
@@ -193,7 +193,7 @@ namespace Positions
             });
         }
 
-        private bool CanAbandonPositions(List<IPosition> selectedPositions)
+        private bool CanAbandonPositions(List<OrderTypes.Position2> selectedPositions)
         {
             if (!selectedPositions.Any())
             {
@@ -203,7 +203,7 @@ namespace Positions
             // This mirrors CanExercisePositions with the status test reversed. Abandon is offered
             // only for rows that already carry an exercise status, so the two items never both
             // apply to the same single row.
-            if (selectedPositions.All((IPosition pos) => pos.Security().ExerciseStyle == ExerciseStyleOption.American &&
+            if (selectedPositions.All((OrderTypes.Position2 pos) => pos.Security().ExerciseStyle == ExerciseStyleOption.American &&
                                                    pos.OptionExerciseStatus != OptionExerciseStatus.Empty &&
                                                    !pos.CheckAmount()))
             {
@@ -212,7 +212,7 @@ namespace Positions
 
             // A mixed selection of American and European rows fails both checks and hides the
             // item, because each check needs every row to pass.
-            return selectedPositions.All(delegate(IPosition pos)
+            return selectedPositions.All(delegate(OrderTypes.Position2 pos)
             {
                 if (pos.Security().ExerciseStyle == ExerciseStyleOption.European && pos.Security().LastTradeDate == pos.Security().Session.ServerTodayDate)
                 {
@@ -237,13 +237,13 @@ namespace Positions
                 {
                     // The cast assumes every entry in SelectedRows is a PositionRow. Any other
                     // type throws here, unlike the type test in BuildCloseMenu.
-                    IPosition position = ((PositionRow)item).Position;
+                    OrderTypes.Position2 position = ((PositionRow)item).Position;
                     if (position != null)
                     {
                         // Only the first row with a non-null position decides the result. Later
                         // rows are never checked, so a mixed selection takes the market state of
                         // that first row.
-                        result = !AccountFilterEvaluator.IsMarketOpen(position.Security(), position.Account);
+                        result = !TradeHistory.TradeAllowance.IsMarketOpen(position.Security(), position.Account);
                         break;
                     }
                 }
@@ -320,14 +320,14 @@ namespace Positions
 
         private void ShowPositionDetailsClick(object sender, EventArgs e)
         {
-            IPosition position = GetSelectedPositions().FirstOrDefault();
+            OrderTypes.Position2 position = GetSelectedPositions().FirstOrDefault();
             ExerciseOptionForm.OpenFor(this, position);
         }
 
         private void CancelExerciseClick(object sender, EventArgs e)
         {
             // Only the first selected position is used, even when several rows are selected.
-            IPosition position = GetSelectedPositions().FirstOrDefault();
+            OrderTypes.Position2 position = GetSelectedPositions().FirstOrDefault();
             if (position == null)
             {
                 return;

@@ -9,12 +9,12 @@ namespace Positions
 	/// </summary>
 	public static class QuoteUtils
 	{
-		public static List<TaskCloseAsset> IsReadyToClosePositions(List<IPosition> positions)
+		public static List<TaskCloseAsset> IsReadyToClosePositions(List<OrderTypes.Position2> positions)
 		{
 			var tasks = new List<TaskCloseAsset>();
 			if (positions == null)
 				return tasks;
-			foreach (IPosition position in positions)
+			foreach (OrderTypes.Position2 position in positions)
 			{
 				if (position == null)
 					continue;

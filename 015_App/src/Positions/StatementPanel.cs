@@ -161,7 +161,7 @@ namespace Positions
             if (_btnRefresh != null)
             {
                 Theme th = AppContext2.Instance.ThemeColors;
-                ButtonStyle2 _btnRefreshStyleSettings = ButtonStyle2.CreateStyleSettingsForStyle(AdvancedButtonStyle.ToolBar);
+                AdvancedControls.ButtonStyleMap _btnRefreshStyleSettings = AdvancedControls.ButtonStyleMap.CreateStyleSettingsForStyle(AdvancedButtonStyle.ToolBar);
                 Bitmap bmpNormal = th.GetBitmap("common_icons.icon_refresh.png", false);
                 Bitmap bmpDisabled = th.GetBitmap("common_icons.icon_refresh_disabled.png", false);
                 Bitmap bmpHover = th.GetBitmap("common_icons.icon_refresh_hover.png", false);

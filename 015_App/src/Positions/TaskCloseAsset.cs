@@ -6,7 +6,7 @@ namespace Positions
 	/// </summary>
 	public class TaskCloseAsset
 	{
-		public IPosition Position { get; set; }
+		public OrderTypes.Position2 Position { get; set; }
 
 		public double Amount { get; set; }
 

@@ -143,7 +143,7 @@ namespace Positions
         private ToolStripMenuItem AggregationMenu;
         private ToolStripMenuItem scrollHideUnhideMenu;
 
-        private GAIB subscribedInstrument;
+        private Trading.Orders.IInstrument subscribedInstrument;
         private string noDataText;
         private string loadingText;
         private Queue<Quote3Message> cachedTrades = new Queue<Quote3Message>();
@@ -211,7 +211,7 @@ namespace Positions
             }
         }
 
-        public GAIB CurrentInstrument
+        public Trading.Orders.IInstrument CurrentInstrument
         {
             get { return symbolsLookup.SelectedInstrument; }
         }
@@ -332,7 +332,7 @@ namespace Positions
                 CommandHandler.Padding = new Padding(0, 0, 0, 0);
             }
 
-            this.symbolsLookup = new AdvancedSymbolLookup(UserSession.Current, ChartPane.Tick2, (ChartSymbol)null);
+            this.symbolsLookup = new AdvancedSymbolLookup(UserSession.Current, TradeHistory.SubscriptionFlags.Tick2, (ChartSymbol)null);
             this.symbolsLookup.SymbolChanged += symbolsLookup_SelectedItemsChange;
             symbolsLookup.LostFocus += SymbolsLookup_LostFocus;
             symbolsLookup.SetBounds(0, 0, 200, 21);
@@ -450,7 +450,7 @@ namespace Positions
         /// <param name="settings">Настройки графика</param>
         /// <param name="brokerFilter">Фильтр брокеров</param>
         /// <param name="onlyMainSession">Флаг, определяющий, использовать ли только сделки основной торговой сессии или все сделки</param>
-        public void LoadInstrumentForSettings(GAIB instrument, __na862ef9919f5b4e090fc93be settings, VolumeProfileData brokerFilter, bool onlyMainSession)
+        public void LoadInstrumentForSettings(Trading.Orders.IInstrument instrument, __na862ef9919f5b4e090fc93be settings, VolumeProfileData brokerFilter, bool onlyMainSession)
         {
             if (settings != null)
             {
@@ -471,7 +471,7 @@ namespace Positions
         /// <param name="dt2">Время конца периода истории</param>
         /// <param name="brokerFilter">Фильтр брокеров</param>
         /// <param name="onlyMainSession">Флаг, определяющий, использовать ли только сделки основной торговой сессии или все сделки</param>
-        public void LoadInstrumentForPeriod(GAIB newInstrument, DateTime dt1, DateTime dt2, VolumeProfileData brokerFilter, bool onlyMainSession)
+        public void LoadInstrumentForPeriod(Trading.Orders.IInstrument newInstrument, DateTime dt1, DateTime dt2, VolumeProfileData brokerFilter, bool onlyMainSession)
         {
             if (newInstrument == null)
                 return;
@@ -484,9 +484,9 @@ namespace Positions
             {
                 // The tick channel depends on the volume mode. Unsubscribe uses the old
                 // instrument's mode, so it undoes the subscription that instrument actually made.
-                subscribedInstrument?.UnsubscribeListener(this, subscribedInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? ChartPane.Tick3 : ChartPane.Tick2, 0);
+                subscribedInstrument?.UnsubscribeListener(this, subscribedInstrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeWSingleTick ? TradeHistory.SubscriptionFlags.Tick3 : TradeHistory.SubscriptionFlags.Tick2, 0);
                 subscribedInstrument = newInstrument;
-                subscribedInstrument?.SubscribeListener(this, subscribedInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? ChartPane.Tick3 : ChartPane.Tick2, 0, true);
+                subscribedInstrument?.SubscribeListener(this, subscribedInstrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeWSingleTick ? TradeHistory.SubscriptionFlags.Tick3 : TradeHistory.SubscriptionFlags.Tick2, 0, true);
             }
 
             var session = Charting.AppContext.Instance;
@@ -562,7 +562,7 @@ namespace Positions
         private void GetTicksDataThread(object obj)
         {
             object[] args = (object[])obj;
-            GAIB newInstrument = (GAIB)args[0];
+            Trading.Orders.IInstrument newInstrument = (Trading.Orders.IInstrument)args[0];
 
             DateTime dt1_ = (DateTime)args[1];
             DateTime dt2_ = (DateTime)args[2];
@@ -591,7 +591,7 @@ namespace Positions
                 data.SetIncremental(false);
                 data.ChartIntegrated = chartIntegrated;
                 data.Options = new TimeFrame(
-                    newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? 4 : 1,
+                    newInstrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeWSingleTick ? 4 : 1,
                     account != null ? account.SpreadPlan : null);
                 data.Options.OnlyMainSession = onlyMainSession;
 
@@ -631,8 +631,8 @@ namespace Positions
                             // In RealVolumeWSingleTick mode the price comes from GetData(1) and
                             // the real size is used. In other modes each tick counts as size 1
                             // with price from GetData(0).
-                            double Price = newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? tick.GetData(1) : tick.GetData(0);
-                            double Size = newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? tick.Volume : 1d;
+                            double Price = newInstrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeWSingleTick ? tick.GetData(1) : tick.GetData(0);
+                            double Size = newInstrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeWSingleTick ? tick.Volume : 1d;
                             Quote3Message.AgressorFlagType LType = tick.AgressorFlag;
 
                             if (brokerFilter.IsAllowed(tick.Kind))
@@ -641,7 +641,7 @@ namespace Positions
                                 // the previous tick's price, up for Buy and down for Sell. An
                                 // unchanged price keeps the stored flag, and the first tick (i ==
                                 // 0) keeps it too because it has no predecessor.
-                                if (newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeMultiplyByPrice && i > 0)
+                                if (newInstrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeMultiplyByPrice && i > 0)
                                 {
                                     double prevPrice = tradeData.__n4f5d3598856347cabddc51eb()[i - 1].GetData(0);
                                     if (Price > prevPrice)
@@ -779,7 +779,7 @@ namespace Positions
         /// <summary>
         /// возвращает инструмент, на который подписана панель
         /// </summary>
-        public override GAIB getInstrument()
+        public override Trading.Orders.IInstrument getInstrument()
         {
             return subscribedInstrument;
         }
@@ -822,7 +822,7 @@ namespace Positions
                 lookupShownBySysytem = false;
             }
 
-            GAIB instrument = this.CurrentInstrument;
+            Trading.Orders.IInstrument instrument = this.CurrentInstrument;
             UpdateTableColumnVisiblity(instrument);
 
             if (instrument == null)
@@ -873,13 +873,13 @@ namespace Positions
             // With a chart and RealVolumeMultiplyByPrice, only quotes (Tick2) are used and trades
             // are built from them. Otherwise trades (Tick3) are used, plus quotes when bid/ask
             // display is allowed.
-            if (chartIntegrated && subscribedInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeMultiplyByPrice)
-                subscribedInstrument?.SubscribeListener(this, ChartPane.Tick2, 0, true);
+            if (chartIntegrated && subscribedInstrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeMultiplyByPrice)
+                subscribedInstrument?.SubscribeListener(this, TradeHistory.SubscriptionFlags.Tick2, 0, true);
             else
             {
-                subscribedInstrument?.SubscribeListener(this, ChartPane.Tick3, 0, true);
+                subscribedInstrument?.SubscribeListener(this, TradeHistory.SubscriptionFlags.Tick3, 0, true);
                 if (drawAskBidForTrades)
-                    subscribedInstrument?.SubscribeListener(this, ChartPane.Tick2, 0, true);
+                    subscribedInstrument?.SubscribeListener(this, TradeHistory.SubscriptionFlags.Tick2, 0, true);
             }
         }
 
@@ -888,17 +888,17 @@ namespace Positions
         /// </summary>
         private void UnSubscribeInstrumentTrade()
         {
-            if (chartIntegrated && subscribedInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeMultiplyByPrice)
-                subscribedInstrument?.UnsubscribeListener(this, ChartPane.Tick2, 0);
+            if (chartIntegrated && subscribedInstrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeMultiplyByPrice)
+                subscribedInstrument?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Tick2, 0);
             else
             {
-                subscribedInstrument?.UnsubscribeListener(this, ChartPane.Tick3, 0);
+                subscribedInstrument?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Tick3, 0);
                 if (drawAskBidForTrades)
-                    subscribedInstrument?.UnsubscribeListener(this, ChartPane.Tick2, 0);
+                    subscribedInstrument?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Tick2, 0);
             }
         }
 
-        private void UpdateTableColumnVisiblity(GAIB newInstrument)
+        private void UpdateTableColumnVisiblity(Trading.Orders.IInstrument newInstrument)
         {
             bool IsSepatatedSourceMode = newInstrument != null && Route.IsSeparatedSourceMode(newInstrument);
             UpdateTableColumnVisiblity(IsSepatatedSourceMode);
@@ -917,7 +917,7 @@ namespace Positions
         #endregion
         #region Связывание и заполнение
 
-        public override GAIB GetLinkingSymbol()
+        public override Trading.Orders.IInstrument GetLinkingSymbol()
         {
             if (symbolsLookup != null && symbolsLookup.SelectedInstrument != null)
                 return symbolsLookup.SelectedInstrument;
@@ -1061,7 +1061,7 @@ namespace Positions
         /// </summary>
         /// <param name="mess">Сделка</param>
         /// <param name="instrument">Инструмент</param>
-        protected void AddTradeItem(Quote3Message mess, GAIB instrument)
+        protected void AddTradeItem(Quote3Message mess, Trading.Orders.IInstrument instrument)
         {
             try
             {
@@ -1089,7 +1089,7 @@ namespace Positions
                     // Size is always 1 per tick (see GetTicksDataThread), so dividing by LotSize
                     // would give fractions of a tick. For example, 500 units with LotSize 100 show
                     // as 5.
-                    if (useLots && instrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick)
+                    if (useLots && instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeWSingleTick)
                     {
                         Qty = Qty / instrument.LotSize;
                     }
@@ -1214,7 +1214,7 @@ namespace Positions
         /// The live quote is copied into tCurBid/tCurAsk before classifying, so one call uses a
         /// single bid/ask pair even if a new quote updates curBid/curAsk on the same panel.
         /// </summary>
-        public TimeSalesItemType GetAgressorItemType(Quote3Message mess, GAIB globalInstrument, out int correctAgressorFlag)
+        public TimeSalesItemType GetAgressorItemType(Quote3Message mess, Trading.Orders.IInstrument globalInstrument, out int correctAgressorFlag)
         {
             // The classification reads the latest bid/ask kept by SetInProcessQuote1. Those values
             // are 0 after an instrument change until the first quote arrives, so ClassifyQuote
@@ -1783,7 +1783,7 @@ namespace Positions
                     return;
                 if (chartIntegrated)
                 {
-                    if (subscribedInstrument?.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeMultiplyByPrice)
+                    if (subscribedInstrument?.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeMultiplyByPrice)
                     {
                         // In RealVolumeMultiplyByPrice mode a trade is built from each quote,
                         // using the previous quote's bid, or -1 when there is none. previousQuote

@@ -301,7 +301,7 @@ namespace Positions
                 // Bounds is relative to the parent, so it is converted to screen coordinates when
                 // there is a parent, to place the add screen over the panel.
                 Rectangle r = (this.Parent != null ? this.Parent.RectangleToScreen(this.Bounds) : this.Bounds);
-                InstrumentAddScreen.TryShowForKeyPress(e.KeyChar, new InstrumentAddRequest(e.KeyChar, r, AddFromSearchResults, AddInstrumentsButtonClick));
+                InstrumentAddScreen.TryShowForKeyPress(e.KeyChar, new Screens.InstrumentAddScreenParameter(e.KeyChar, r, AddFromSearchResults, AddInstrumentsButtonClick));
             }
         }
 
@@ -414,18 +414,18 @@ namespace Positions
             if (row != null && !(row is GroupRow))
             {
                 var oeButtonStyle = row.Cells[(int)ColumnKind.OE_BUTTON, true].Style;
-                oeButtonStyle.Image = resource.GetBitmap("common_icons.oe_button_default.png", ImageScale.Normal);
-                oeButtonStyle.HoverImage = resource.GetBitmap("common_icons.oe_button_hover.png", ImageScale.Normal);
-                oeButtonStyle.CellDecoratorDisabledImageDefault = resource.GetBitmap("common_icons.oe_button_disabled_default.png", ImageScale.Normal);
-                oeButtonStyle.CellDecoratorDisabledImageHover = resource.GetBitmap("common_icons.oe_button_disabled_hover.png", ImageScale.Normal);
+                oeButtonStyle.Image = resource.GetBitmap("common_icons.oe_button_default.png", App.Runtime.ScaleMode.Normal);
+                oeButtonStyle.HoverImage = resource.GetBitmap("common_icons.oe_button_hover.png", App.Runtime.ScaleMode.Normal);
+                oeButtonStyle.CellDecoratorDisabledImageDefault = resource.GetBitmap("common_icons.oe_button_disabled_default.png", App.Runtime.ScaleMode.Normal);
+                oeButtonStyle.CellDecoratorDisabledImageHover = resource.GetBitmap("common_icons.oe_button_disabled_hover.png", App.Runtime.ScaleMode.Normal);
                 var marketOrderIcon = row.Cells[(int)ColumnKind.MARKET_ORDER, true].Style;
-                marketOrderIcon.Image = resource.GetBitmap("common_icons.market_button_default.png", ImageScale.Normal);
-                marketOrderIcon.HoverImage = resource.GetBitmap("common_icons.market_button_hover.png", ImageScale.Normal);
-                marketOrderIcon.CellDecoratorDisabledImageDefault = resource.GetBitmap("common_icons.market_button_disabled_default.png", ImageScale.Normal);
-                marketOrderIcon.CellDecoratorDisabledImageHover = resource.GetBitmap("common_icons.market_button_disabled_hover.png", ImageScale.Normal);
+                marketOrderIcon.Image = resource.GetBitmap("common_icons.market_button_default.png", App.Runtime.ScaleMode.Normal);
+                marketOrderIcon.HoverImage = resource.GetBitmap("common_icons.market_button_hover.png", App.Runtime.ScaleMode.Normal);
+                marketOrderIcon.CellDecoratorDisabledImageDefault = resource.GetBitmap("common_icons.market_button_disabled_default.png", App.Runtime.ScaleMode.Normal);
+                marketOrderIcon.CellDecoratorDisabledImageHover = resource.GetBitmap("common_icons.market_button_disabled_hover.png", App.Runtime.ScaleMode.Normal);
                 var itChartAdvancedSetButton = row.Cells[(int)ColumnKind.ITCHART_ADVANCED_SET_OPTION, true].Style;
-                itChartAdvancedSetButton.Image = resource.GetBitmap("common_icons.it_chart_advanced_button_default.png", ImageScale.Normal);
-                itChartAdvancedSetButton.HoverImage = resource.GetBitmap("common_icons.it_chart_advanced_button_hover.png", ImageScale.Normal);
+                itChartAdvancedSetButton.Image = resource.GetBitmap("common_icons.it_chart_advanced_button_default.png", App.Runtime.ScaleMode.Normal);
+                itChartAdvancedSetButton.HoverImage = resource.GetBitmap("common_icons.it_chart_advanced_button_hover.png", App.Runtime.ScaleMode.Normal);
             }
         }
 
@@ -623,7 +623,7 @@ namespace Positions
         private void WatchlistControl_SymbolsDropped(object event_sender, EventArgs e)
         {
             // Drops are handled only when this panel is the sync view or the current application.
-            if (!Application2.IsSyncViewOrCurrentApp(this.ToString(), PositionStore))
+            if (!TalnoNor.Workspaces.WorkspaceManager.IsSyncViewOrCurrentApp(this.ToString(), PositionStore))
                 return;
 
             if (!(event_sender is WatchlistItem row))
@@ -1174,7 +1174,7 @@ namespace Positions
             }
 
             //Prevents the repopulation in background panel when login.
-            if (!IsOnActiveWorkspace() && AccountFilterEvaluator.AllowLoadOnDemand())
+            if (!IsOnActiveWorkspace() && TradeHistory.TradeAllowance.AllowLoadOnDemand())
             {
                 return;
             }
@@ -1204,7 +1204,7 @@ namespace Positions
                 }
 
                 // A limit of -1 means no row limit; the check below is skipped entirely.
-                int limit = Application2.GetThrottleLimit("INFORMERPANEL", Utils.ThrottlingControlType.ROWS);
+                int limit = TalnoNor.Workspaces.WorkspaceManager.GetThrottleLimit("INFORMERPANEL", Utils.ThrottlingControlType.ROWS);
                 // Rows already in the table count toward the limit, and the check runs before each
                 // item is handled. For example, with a limit of 100 and 98 rows present, the first
                 // two resolved additions pass (98 and 99 are below 100). On the third item 2 + 98

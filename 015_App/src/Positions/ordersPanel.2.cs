@@ -309,7 +309,7 @@ namespace Positions
             if (this.contextMenu == null)
                 return;
 
-            bool emEnabled = AccountFilterEvaluator.CheckGeneralTrading(true, false).IsAllowed;
+            bool emEnabled = TradeHistory.TradeAllowance.CheckGeneralTrading(true, false).IsAllowed;
             try
             {
                 // Each item's visibility follows its Tag key in the localizer. An item without a
@@ -427,10 +427,10 @@ namespace Positions
                     List<Order> orders = GetVisibleOrders();
                     // The modify permission is checked against the whole selection, not just the
                     // edited row. An empty selection does nothing.
-                    if (orders.Count >= 1 && AccountFilterEvaluator.CheckOrdersModify(orders.ToArray()).IsBlocked)
+                    if (orders.Count >= 1 && TradeHistory.TradeAllowance.CheckOrdersModify(orders.ToArray()).IsBlocked)
                     {
-                        bool slAllowed = AccountFilterEvaluator.CheckOrderSl(portfItem.CurrentOrder.GetTradeContext()).IsAllowed;
-                        bool tpAllowed = AccountFilterEvaluator.CheckOrderTp(portfItem.CurrentOrder.GetTradeContext()).IsAllowed;
+                        bool slAllowed = TradeHistory.TradeAllowance.CheckOrderSl(portfItem.CurrentOrder.GetTradeContext()).IsAllowed;
+                        bool tpAllowed = TradeHistory.TradeAllowance.CheckOrderTp(portfItem.CurrentOrder.GetTradeContext()).IsAllowed;
                         // A child order takes its stop-loss/take-profit from its parent's holder.
                         // Otherwise the order's own holder is used.
                         var sltpholder = portfItem.CurrentOrder.HasParent() ?

@@ -49,13 +49,13 @@ namespace PricingLibrary
 	/// <summary>A strike of the chain whose row state changed: its expiration series, series version and strike.</summary>
 	public class __n5385095cdc3492f82940efd3
 	{
-		public ExpDateSerieInfo __n4978a404171ca9a39f64bdbe;
+		public OrderTypes.ExpiryDate __n4978a404171ca9a39f64bdbe;
 
 		public string __na5566a935159d1626e95d27f;
 
 		public decimal __n070efe08181e382729f752d1;
 
-		public __n5385095cdc3492f82940efd3(ExpDateSerieInfo series, string version, decimal strike)
+		public __n5385095cdc3492f82940efd3(OrderTypes.ExpiryDate series, string version, decimal strike)
 		{
 			__n4978a404171ca9a39f64bdbe = series;
 			__na5566a935159d1626e95d27f = version;
@@ -66,13 +66,13 @@ namespace PricingLibrary
 	/// <summary>One expiration series of the underlying's options, with the marks it carries.</summary>
 	public class SeriesItem
 	{
-		public SeriesItem(ExpDateSerieInfo series)
+		public SeriesItem(OrderTypes.ExpiryDate series)
 		{
 			__n0a230322a202323c3b399276 = series;
 		}
 
 		/// <summary>The expiration series (its text is the series combo's entry).</summary>
-		public ExpDateSerieInfo __n0a230322a202323c3b399276 { get; private set; }
+		public OrderTypes.ExpiryDate __n0a230322a202323c3b399276 { get; private set; }
 
 		public __n8e48442c7f2368d0b70ffae1 Marks { get; set; }
 	}
@@ -93,14 +93,14 @@ namespace PricingLibrary
 		}
 
 		/// <summary>Takes the underlying's series (sorted by date); a series marked before keeps its marks.</summary>
-		internal void Load(IEnumerable<ExpDateSerieInfo> series)
+		internal void Load(IEnumerable<OrderTypes.ExpiryDate> series)
 		{
 			List<SeriesItem> old;
 			lock (items)
 			{
 				old = new List<SeriesItem>(items);
 				items.Clear();
-				foreach (ExpDateSerieInfo s in (series ?? Enumerable.Empty<ExpDateSerieInfo>()).OrderBy(x => x.Date))
+				foreach (OrderTypes.ExpiryDate s in (series ?? Enumerable.Empty<OrderTypes.ExpiryDate>()).OrderBy(x => x.Date))
 				{
 					SeriesItem item = new SeriesItem(s);
 					SeriesItem before = old.FirstOrDefault(o => o.__n0a230322a202323c3b399276.Date == s.Date && o.__n0a230322a202323c3b399276.SeriesGroupName == s.SeriesGroupName);
@@ -144,7 +144,7 @@ namespace PricingLibrary
 		}
 
 		/// <summary>Sets or clears the mark on that series; with notify the trader's listeners hear of the change.</summary>
-		public void __n4a964cf2f95838f2f4be891d(ExpDateSerieInfo series, __n8e48442c7f2368d0b70ffae1 mark, bool set, bool notify)
+		public void __n4a964cf2f95838f2f4be891d(OrderTypes.ExpiryDate series, __n8e48442c7f2368d0b70ffae1 mark, bool set, bool notify)
 		{
 			lock (items)
 			{

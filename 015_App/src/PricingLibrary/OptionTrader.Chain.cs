@@ -95,7 +95,7 @@ namespace PricingLibrary
 		}
 
 		/// <summary>The strikes of one expiration series of the underlying.</summary>
-		public List<StrikePriceSettings> __nd2b2927c6fa6ca0d5da50a9d(ExpDateSerieInfo series)
+		public List<StrikePriceSettings> __nd2b2927c6fa6ca0d5da50a9d(OrderTypes.ExpiryDate series)
 		{
 			if (underlying == null || series == null)
 			{
@@ -264,7 +264,7 @@ namespace PricingLibrary
 			}
 			instrumentsLoadedHandlers?.Invoke(underlying);
 			quoteInstruments.Add(Underlier);
-			foreach (ExpDateSerieInfo series in underlying.GetAllExpDates() ?? new List<ExpDateSerieInfo>())
+			foreach (OrderTypes.ExpiryDate series in underlying.GetAllExpDates() ?? new List<OrderTypes.ExpiryDate>())
 			{
 				foreach (StrikePriceSettings strike in __nd2b2927c6fa6ca0d5da50a9d(series))
 				{

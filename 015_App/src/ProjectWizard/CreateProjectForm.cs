@@ -126,9 +126,9 @@ namespace ProjectWizard
 
             // The hints are attached to the info icons rather than the radio buttons, so the
             // description appears when hovering the icon.
-            AppHints.Instance().SetTooltip(this.indicatorPictureBox, this.ProjectTypeHint(ProjectType.Indicator), TooltipDirection2.Default, Rectangle.Empty, false, false);
-            AppHints.Instance().SetTooltip(tradingSystemPictureBox, this.ProjectTypeHint(ProjectType.Strategy), TooltipDirection2.Default, Rectangle.Empty, false, false);
-            AppHints.Instance().SetTooltip(this.customColumnPictureBox, this.ProjectTypeHint(ProjectType.CustomColumn), TooltipDirection2.Default, Rectangle.Empty, false, false);
+            AppHints.Instance().SetTooltip(this.indicatorPictureBox, this.ProjectTypeHint(ProjectType.Indicator), AdvancedControls.TooltipPlacement.Default, Rectangle.Empty, false, false);
+            AppHints.Instance().SetTooltip(tradingSystemPictureBox, this.ProjectTypeHint(ProjectType.Strategy), AdvancedControls.TooltipPlacement.Default, Rectangle.Empty, false, false);
+            AppHints.Instance().SetTooltip(this.customColumnPictureBox, this.ProjectTypeHint(ProjectType.CustomColumn), AdvancedControls.TooltipPlacement.Default, Rectangle.Empty, false, false);
         }
 
     #region DialogData
@@ -540,7 +540,7 @@ namespace ProjectWizard
             this.butSaveTo.ToolStripItemGroupIndex = -1;
             this.butSaveTo.ToolStripItemText = "...";
             this.butSaveTo.Tooltip = null;
-            this.butSaveTo.TooltipDirection = TooltipDirection2.Default;
+            this.butSaveTo.TooltipDirection = AdvancedControls.TooltipPlacement.Default;
             this.butSaveTo.TooltipSubButton = null;
             this.butSaveTo.Click += new System.EventHandler(this.butSaveTo_Click);
             // 
@@ -615,7 +615,7 @@ namespace ProjectWizard
             this.rbTradingSystem.TabIndex = 64;
             this.rbTradingSystem.Tag = Runtime.Shared.ProjectType.Strategy;
             this.rbTradingSystem.Text = "Advisor";
-            this.rbTradingSystem.TooltipDirection = TooltipDirection2.Left;
+            this.rbTradingSystem.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
             this.rbTradingSystem.UseVisualStyleBackColor = false;
             this.rbTradingSystem.CheckedChanged += new System.EventHandler(this.rbTradingSystem_CheckedChanged);
             // 
@@ -670,7 +670,7 @@ namespace ProjectWizard
             this.rbIndicator.TabStop = true;
             this.rbIndicator.Tag = Runtime.Shared.ProjectType.Indicator;
             this.rbIndicator.Text = "Indicator";
-            this.rbIndicator.TooltipDirection = TooltipDirection2.Left;
+            this.rbIndicator.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
             this.rbIndicator.UseVisualStyleBackColor = false;
             this.rbIndicator.CheckedChanged += new System.EventHandler(this.rbTradingSystem_CheckedChanged);
             // 
@@ -707,7 +707,7 @@ namespace ProjectWizard
             this.butCreate.ToolStripItemGroupIndex = -1;
             this.butCreate.ToolStripItemText = "Next";
             this.butCreate.Tooltip = null;
-            this.butCreate.TooltipDirection = TooltipDirection2.Default;
+            this.butCreate.TooltipDirection = AdvancedControls.TooltipPlacement.Default;
             this.butCreate.TooltipSubButton = null;
             this.butCreate.Click += new System.EventHandler(this.butCreate_Click);
             // 
@@ -734,7 +734,7 @@ namespace ProjectWizard
             this.cancelButton.ToolStripItemGroupIndex = -1;
             this.cancelButton.ToolStripItemText = "Cancel";
             this.cancelButton.Tooltip = null;
-            this.cancelButton.TooltipDirection = TooltipDirection2.Default;
+            this.cancelButton.TooltipDirection = AdvancedControls.TooltipPlacement.Default;
             this.cancelButton.TooltipSubButton = null;
             this.cancelButton.Click += new System.EventHandler(this.cancelButton_Click);
             // 
@@ -752,7 +752,7 @@ namespace ProjectWizard
             this.rbCustomColumn.TabStop = true;
             this.rbCustomColumn.Tag = Runtime.Shared.ProjectType.CustomColumn;
             this.rbCustomColumn.Text = "Custom Column";
-            this.rbCustomColumn.TooltipDirection = TooltipDirection2.Left;
+            this.rbCustomColumn.TooltipDirection = AdvancedControls.TooltipPlacement.Left;
             this.rbCustomColumn.UseVisualStyleBackColor = false;
             this.rbCustomColumn.CheckedChanged += new System.EventHandler(this.rbTradingSystem_CheckedChanged);
             // 

@@ -234,7 +234,7 @@ namespace ProjectWizard
         private AdvancedLabel textLabel;
         private AdvancedButton okButton;
         private System.Windows.Forms.Panel tablePanel;
-        private AdvancedLink advancedLink1;
+        private AdvancedControls.BrandingLinkLabel advancedLink1;
         private AdvancedButton clearButton;
         private AdvancedPanel panel1;
         private AdvancedPanel panel2;
@@ -250,7 +250,7 @@ namespace ProjectWizard
             this.textLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.okButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.tablePanel = new System.Windows.Forms.Panel();
-            this.advancedLink1 = new AdvancedLink();
+            this.advancedLink1 = new AdvancedControls.BrandingLinkLabel();
             this.clearButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.panel1 = new AdvancedPanel();
             this.panel2 = new AdvancedPanel();

@@ -344,7 +344,7 @@ namespace QuickTableControls
                     this.ParentApplicationPanelNew.PositionStore = this;
                 }
 
-                PanelSettingsScreen.Show(this.ParentApplicationPanelNew, ColumnsManagerMode.AlertsActive);
+                PanelSettingsScreen.Show(this.ParentApplicationPanelNew, Screens.DefaultPage.AlertsActive);
             }
         }
 
@@ -535,7 +535,7 @@ namespace QuickTableControls
         {
             if (this.ParentApplicationPanelNew != null)
             {
-                PanelSettingsScreen.Show(this.ParentApplicationPanelNew, ColumnsManagerMode.AlertsHidden);
+                PanelSettingsScreen.Show(this.ParentApplicationPanelNew, Screens.DefaultPage.AlertsHidden);
             }
         }
 
@@ -1061,7 +1061,7 @@ namespace QuickTableControls
                     this.RebuildColumnMenu();
                     // Groups are rebuilt on a background job after the sort, so this setter
                     // returns before grouping finishes.
-                    Utils.RunInBackground(new BackgroundJob(new WaitCallback(this.RebuildGroups), null));
+                    Utils.RunInBackground(new Charting.WorkItem(new WaitCallback(this.RebuildGroups), null));
                 }
                 catch (Exception e)
                 {

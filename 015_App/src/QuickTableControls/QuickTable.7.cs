@@ -650,7 +650,7 @@ namespace QuickTableControls
 
         public void QueueRemovals()
         {
-            Utils.QueueJob(new BackgroundJob(new WaitCallback(ProcessPendingRemovals), null));
+            Utils.QueueJob(new Charting.WorkItem(new WaitCallback(ProcessPendingRemovals), null));
         }
 
         public event EventHandler RemoveSelectedItem;
@@ -910,7 +910,7 @@ namespace QuickTableControls
                     {
                         canUpdateSort = false;
                         sortPending = false;
-                        Utils.QueueJob(new BackgroundJob(new WaitCallback(SortRowsAsync), null));
+                        Utils.QueueJob(new Charting.WorkItem(new WaitCallback(SortRowsAsync), null));
                     }
                 }
             }

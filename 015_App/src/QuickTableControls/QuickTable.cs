@@ -297,7 +297,7 @@ namespace QuickTableControls
 					// there are rows to sort.
 					if (SortColumnIndex != -1 && rows.Count > 0)
 					{
-						com.TalnoNor.Trading.util.Utils.QueueJob(new BackgroundJob(new WaitCallback(SortRowsAsync), null));
+						com.TalnoNor.Trading.util.Utils.QueueJob(new Charting.WorkItem(new WaitCallback(SortRowsAsync), null));
 					}
 					// The pending list is swapped out under its lock. The actual disposal is
 					// queued outside the lock as a low-priority job, so the lock is held only for
@@ -313,7 +313,7 @@ namespace QuickTableControls
 					}
 					if (array != null)
 					{
-						com.TalnoNor.Trading.util.Utils.QueueLowPriorityJob(new BackgroundJob(new WaitCallback(DisposeAll), array));
+						com.TalnoNor.Trading.util.Utils.QueueLowPriorityJob(new Charting.WorkItem(new WaitCallback(DisposeAll), array));
 					}
 				}
 			}
@@ -870,7 +870,7 @@ namespace QuickTableControls
 			AppContext2.Instance.AddThemeChangedHandler(new AppHost.ThemeChangedHandler(LoadThemeResources));
 		}
 
-		public void ShowTooltip(string newToolTip, Rectangle tooltipArea = default(Rectangle), TooltipDirection2 direction = TooltipDirection2.Below)
+		public void ShowTooltip(string newToolTip, Rectangle tooltipArea = default(Rectangle), AdvancedControls.TooltipPlacement direction = AdvancedControls.TooltipPlacement.Below)
 		{
 			// The tooltip is shown again only when the text or the area changes, so repeated mouse
 			// moves over the same cell don't restart it. It is shown with the values 40000 and

@@ -116,7 +116,7 @@ namespace Reconnection
 						// Marked before the worker is queued: a worker that starts later than the next
 						// half-second check would otherwise be queued again and log in twice.
 						activeConnection.SetReconnectInProgress(true);
-						ThreadPoolRunner.QueueUserWorkItem(new WaitCallback(this.ReconnectWorker), state);
+						Core2.ThreadPool2.QueueUserWorkItem(new WaitCallback(this.ReconnectWorker), state);
 					}
 				}
 				else if (activeConnection.GetState() == ConnectionStatus.Connecting || activeConnection.IsReconnectInProgress())
@@ -187,7 +187,7 @@ namespace Reconnection
 					}
 					else if (state.Connection.IsReconnectForbidden())
 					{
-						Utils.Log("Stop reconnect", "Unable to connect: reconnect is forbidden", MessageSeverity.Warning);
+						Utils.Log("Stop reconnect", "Unable to connect: reconnect is forbidden", OrderTypes.QuoteField2.Warning);
 						if (this.mainControl != null)
 						{
 							this.mainControl.BeginInvoke(new WaitCallback(this.StopReconnect), new object[]
@@ -329,7 +329,7 @@ namespace Reconnection
 			string title = Charting.Localization2.Translate("Error");
 			// This runs on whichever thread called it, and that is the worker thread when
 			// ReconnectWorker calls it.
-			MessageBoxHelper.ShowWithFocus(text, title, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", DialogFlags.None);
+			OrderEntry2.AdvancedMessageBox.ShowWithFocus(text, title, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 		}
 
 		public void CheckConnection()

@@ -215,7 +215,7 @@ namespace RssManagement
         {
             var th = AppContext2.Instance.ThemeColors;
 
-            var style = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
+            var style = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.Standard);
             // Note that the plain bitmap is loaded from the hovered file name and the other way
             // round; SetImages receives them in that order.
             var hover = th.GetBitmap("common_icons.16x16_icon_add.png", ThemeConstants.Default);

@@ -50,7 +50,7 @@ namespace RssManagement
             }
         }
 
-        public WorkspaceForm(DockPanel wrk, Application2 manager)
+        public WorkspaceForm(DockPanel wrk, TalnoNor.Workspaces.WorkspaceManager manager)
         {
             Guid = GuidFactory.NewGuid();
             InitializeComponent();
@@ -126,12 +126,12 @@ namespace RssManagement
         {
             base.OnActivated(e);
 
-            if (Application2.Instance.FullscreenPanel != null)
+            if (TalnoNor.Workspaces.WorkspaceManager.Instance.FullscreenPanel != null)
             {
-                Application2.Instance.FullscreenPanel.IsFullscreen = false;
+                TalnoNor.Workspaces.WorkspaceManager.Instance.FullscreenPanel.IsFullscreen = false;
             }
 
-            Application2.Instance.SelectWorkspace(dockPanel, true);
+            TalnoNor.Workspaces.WorkspaceManager.Instance.SelectWorkspace(dockPanel, true);
             AdvancedForm.IAmActiveForm(this);
         }
 

@@ -63,6 +63,6 @@ namespace Scalper
 	internal partial class PositionTool
 	{
 		// Read by the base's ParentBaseOrderPosition and by a position group's close.
-		internal IPosition position;
+		internal OrderTypes.Position2 position;
 	}
 }

@@ -75,11 +75,11 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator
+                return TradeHistory.TradeAllowance
                     .CanClosePositions(new[] { this.position }, true).IsBlocked;
             }
         }
-        public PositionTool(IPosition position, ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
+        public PositionTool(OrderTypes.Position2 position, ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
         {
             this.position = position;
 
@@ -273,13 +273,13 @@ namespace Scalper
             return this;
         }
 
-        public static BaseTradingTool CreateTool(BaseOrderPosition baseOrderPosition, BaseOrderPosition parent, ScalperRenderers.MouseTradingRenderer traidingRenderer)
+        public static BaseTradingTool CreateTool(OrderTypes.PositionBase baseOrderPosition, OrderTypes.PositionBase parent, ScalperRenderers.MouseTradingRenderer traidingRenderer)
         {
             BaseTradingTool visualTradingTool = null;
 
-            if (baseOrderPosition is IPosition)
+            if (baseOrderPosition is OrderTypes.Position2)
             {
-                visualTradingTool = new PositionTool((IPosition)baseOrderPosition, traidingRenderer);
+                visualTradingTool = new PositionTool((OrderTypes.Position2)baseOrderPosition, traidingRenderer);
             }
             else
             {
@@ -581,7 +581,7 @@ namespace Scalper
     }
     internal abstract partial class OrderLevelTool : IconTool
     {
-        protected virtual BaseOrderPosition ParentBaseOrderPosition
+        protected virtual OrderTypes.PositionBase ParentBaseOrderPosition
         {
             get
             {
@@ -600,14 +600,14 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CheckOrderSl(this.ParentBaseOrderPosition).IsAllowed;
+                return TradeHistory.TradeAllowance.CheckOrderSl(this.ParentBaseOrderPosition).IsAllowed;
             }
         }
         public virtual bool AllowTP
         {
             get
             {
-                return AccountFilterEvaluator.CheckOrderTp(this.ParentBaseOrderPosition).IsAllowed;
+                return TradeHistory.TradeAllowance.CheckOrderTp(this.ParentBaseOrderPosition).IsAllowed;
             }
         }
         public OrderLevelTool(ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
@@ -938,7 +938,7 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CanClosePositions(this.tools.Select((x) => x.position).ToArray(), true).IsBlocked;
+                return TradeHistory.TradeAllowance.CanClosePositions(this.tools.Select((x) => x.position).ToArray(), true).IsBlocked;
             }
         }
 
@@ -958,7 +958,7 @@ namespace Scalper
             {
                 if (this.AllowClose)
                 {
-                    var positions = tools.Select(x => (BaseOrderPosition)x.position).ToList();
+                    var positions = tools.Select(x => (OrderTypes.PositionBase)x.position).ToList();
                     // Positions are ordered with the renderer's comparer before they are sent as a
                     // single close-all request.
                     positions.Sort(renderer.GetPositionComparer());

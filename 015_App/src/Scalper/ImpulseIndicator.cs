@@ -110,7 +110,7 @@ namespace Scalper
         {
             if (this.dataSource != null)
             {
-                this.dataSource.SubscribeListener(this, ChartPane.Quotes, QuoteSubscriptionMode.Default, true);
+                this.dataSource.SubscribeListener(this, TradeHistory.SubscriptionFlags.Quotes, TradeHistory.SubscriptionSource.Default, true);
             }
         }
 
@@ -118,7 +118,7 @@ namespace Scalper
         {
             if (this.dataSource != null)
             {
-                this.dataSource.UnsubscribeListener(this, ChartPane.Quotes, QuoteSubscriptionMode.Default);
+                this.dataSource.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Quotes, TradeHistory.SubscriptionSource.Default);
             }
         }
 

@@ -47,7 +47,7 @@ namespace Scalper
 		{
 			get
 			{
-				return ((BaseOrderPosition)this.Order).GetId();
+				return ((OrderTypes.PositionBase)this.Order).GetId();
 			}
 		}
 		/// <summary>
@@ -58,9 +58,9 @@ namespace Scalper
 			get
 			{
 				if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
-					return ((BaseOrderPosition)this.Order).GetQuantity() * ((BaseOrderPosition)this.Order).GetInstrument().LotSize;
+					return ((OrderTypes.PositionBase)this.Order).GetQuantity() * ((OrderTypes.PositionBase)this.Order).GetInstrument().LotSize;
 				else
-					return ((BaseOrderPosition)this.Order)?.GetQuantity() ?? 0;
+					return ((OrderTypes.PositionBase)this.Order)?.GetQuantity() ?? 0;
 			}
 		}
 		protected override int IconWidth
@@ -86,16 +86,16 @@ namespace Scalper
 		{
 			get
 			{
-				com.TalnoNor.Trading.cache.Route route = ((BaseOrderPosition)Order).GetAccount().GetRoutes().FindRouteById(((BaseOrderPosition)Order).RouteId);
-				bool allowed = ((BaseOrderPosition)Order).GetAccount().GetPermissions().IsAllowed("FUNCTION_MODIFY_PRICE") && (route == null || route.AllowPriceModify);
-				return AccountFilterEvaluator.CheckOrderModify(Order).IsAllowed && allowed;
+				com.TalnoNor.Trading.cache.Route route = ((OrderTypes.PositionBase)Order).GetAccount().GetRoutes().FindRouteById(((OrderTypes.PositionBase)Order).RouteId);
+				bool allowed = ((OrderTypes.PositionBase)Order).GetAccount().GetPermissions().IsAllowed("FUNCTION_MODIFY_PRICE") && (route == null || route.AllowPriceModify);
+				return TradeHistory.TradeAllowance.CheckOrderModify(Order).IsAllowed && allowed;
 			}
 		}
 		public override bool AllowClose
 		{
 			get
 			{
-				return AccountFilterEvaluator.CheckOrderCancel(Order, false, false, false).IsAllowed;
+				return TradeHistory.TradeAllowance.CheckOrderCancel(Order, false, false, false).IsAllowed;
 			}
 		}
 		public override bool AllowSL
@@ -205,8 +205,8 @@ namespace Scalper
                 {
                     double price = this.Order.GetOrderType() == StopLimitOrderType
                         ? this.Order.GetStopPrice()
-                        : ((BaseOrderPosition) this.Order).GetPrice();
-                    price = (double)((BaseOrderPosition) this.Order).Instrument.RoundPriceToNearestPointSize(price); // округляем до точности инструмента
+                        : ((OrderTypes.PositionBase) this.Order).GetPrice();
+                    price = (double)((OrderTypes.PositionBase) this.Order).Instrument.RoundPriceToNearestPointSize(price); // округляем до точности инструмента
                     this.renderer.PlaceTool(price, this);
                 }
 
@@ -276,9 +276,9 @@ namespace Scalper
 			// информация об объеме и сроке действия заявки
 			if (Order == null)
 				return string.Empty;
-			string quantityInfo = PriceFormatter.FormatVolume(((BaseOrderPosition)this.Order).Instrument, OrderQty,
+			string quantityInfo = PriceFormatter.FormatVolume(((OrderTypes.PositionBase)this.Order).Instrument, OrderQty,
 				Charting.AppContext.Instance.GetSettings().IsQuantityInLots,
-				((BaseOrderPosition)Order).ProductCategory);
+				((OrderTypes.PositionBase)Order).ProductCategory);
 			if (isAbbreviate)
 			{
 				quantityInfo = com.TalnoNor.Trading.util.Utils.truncateNumbers(OrderQty, quantityInfo, true);
@@ -288,7 +288,7 @@ namespace Scalper
 			if (Order.GetTimeInForce() == TimeInForceGtd ||
 			    Order.GetTimeInForce() == TimeInForceGtt)
 			{
-				DateTime expDatetime = Charting.AppContext.Instance.GetSettings().ConvertToAccountTime(Order.GetExpireTime(), ((BaseOrderPosition) Order).GetAccount());
+				DateTime expDatetime = Charting.AppContext.Instance.GetSettings().ConvertToAccountTime(Order.GetExpireTime(), ((OrderTypes.PositionBase) Order).GetAccount());
 				// GTT expiry always shows the time. GTD shows the time only when the account has
 				// the matching function, and otherwise shows just the date.
 				string expDatetimeString = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") || Order.GetTimeInForce() == TimeInForceGtt

@@ -8,7 +8,7 @@ namespace Scalper
 	/// </summary>
 	internal abstract partial class PendingOrderTool
 	{
-		protected BaseOrderPosition parentOrder;
+		protected OrderTypes.PositionBase parentOrder;
 		internal double pendingPrice;
 		internal bool isBusy;
 		// Lets the tool be dragged whatever the modify checks say (off unless set).

@@ -12,7 +12,7 @@ namespace Scalper
         /// <summary>
         /// Without an order of its own, the valid price is 0.
         /// </summary>
-        public virtual double ValidPrice => ((BaseOrderPosition)base.orderItem)?.GetPrice() ?? 0.0;
+        public virtual double ValidPrice => ((OrderTypes.PositionBase)base.orderItem)?.GetPrice() ?? 0.0;
 
         public override bool AllowSL => false;
 
@@ -22,7 +22,7 @@ namespace Scalper
         /// A marker that has no order yet can be closed whenever its parent order or position can
         /// be modified.
         /// </summary>
-        public override bool AllowClose => AccountFilterEvaluator.CheckOrderCancel(base.orderItem, false, false, false).IsAllowed || (base.orderItem == null && CanModifyParent());
+        public override bool AllowClose => TradeHistory.TradeAllowance.CheckOrderCancel(base.orderItem, false, false, false).IsAllowed || (base.orderItem == null && CanModifyParent());
 
         private bool CanModifyParent()
         {
@@ -31,9 +31,9 @@ namespace Scalper
             Order obj = parentOrder as Order;
             if (obj != null)
             {
-                return AccountFilterEvaluator.CheckOrderModify(obj).IsAllowed;
+                return TradeHistory.TradeAllowance.CheckOrderModify(obj).IsAllowed;
             }
-            return AccountFilterEvaluator.CheckPositionModify((IPosition)parentOrder).IsAllowed;
+            return TradeHistory.TradeAllowance.CheckPositionModify((OrderTypes.Position2)parentOrder).IsAllowed;
         }
 
         public override bool AllowDrag
@@ -44,7 +44,7 @@ namespace Scalper
                 {
                     return true;
                 }
-                if (base.orderItem != null && AccountFilterEvaluator.CheckOrderModify(base.orderItem).IsAllowed)
+                if (base.orderItem != null && TradeHistory.TradeAllowance.CheckOrderModify(base.orderItem).IsAllowed)
                 {
                     return true;
                 }
@@ -60,7 +60,7 @@ namespace Scalper
         /// A marker with no order gets an Id built from the parent's id and the type string, for
         /// example "123-TP". This keeps it distinct from other pending kinds on the same parent.
         /// </summary>
-        public override string Id => ((BaseOrderPosition)base.orderItem)?.GetId() ?? (parentOrder.GetId() + "-" + OrderTypeString);
+        public override string Id => ((OrderTypes.PositionBase)base.orderItem)?.GetId() ?? (parentOrder.GetId() + "-" + OrderTypeString);
 
         public override double OrderQty
         {
@@ -68,7 +68,7 @@ namespace Scalper
             {
                 // Quantity comes from the marker's own order, or from the parent when there is
                 // none. With neither, it is 0.
-                BaseOrderPosition @object = (base.orderItem ?? parentOrder);
+                OrderTypes.PositionBase @object = (base.orderItem ?? parentOrder);
                 if (@object == null)
                 {
                     return 0.0;
@@ -84,9 +84,9 @@ namespace Scalper
             }
         }
 
-        protected override BaseOrderPosition ParentBaseOrderPosition => base.ParentBaseOrderPosition ?? parentOrder;
+        protected override OrderTypes.PositionBase ParentBaseOrderPosition => base.ParentBaseOrderPosition ?? parentOrder;
 
-        public PendingOrderTool(Order order, BaseOrderPosition parent, MouseTradingRenderer traidingRenderer) : base(order, traidingRenderer)
+        public PendingOrderTool(Order order, OrderTypes.PositionBase parent, MouseTradingRenderer traidingRenderer) : base(order, traidingRenderer)
         {
             // NaN means no drag is in progress.
             pendingPrice = double.NaN;

@@ -5,5 +5,5 @@ namespace Scalper
 	/// the scalper takes it off its pending modifications (RemovePendingOrder). The pieces that start the task pass
 	/// it as PendingOrderCallback (.4) and OrderRemovedCallback (.7); the task casts its argument to this type.
 	/// </summary>
-	public delegate void RemoveOrderCallback(BaseOrderPosition order);
+	public delegate void RemoveOrderCallback(OrderTypes.PositionBase order);
 }

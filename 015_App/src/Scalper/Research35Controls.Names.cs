@@ -30,7 +30,7 @@ namespace Scalper
         /// in the ladder's font, their sizes as the user's lots setting says (the two brushes are the ladder's; the
         /// column keeps its own buy/sell colours). No spread is collapsed for them (no bid/ask is handed over).
         /// </summary>
-        public void Draw(Graphics gr, Rectangle rect, Quote3Record[] items, double topPrice, double bottomPrice, GAIB ins, Font font,
+        public void Draw(Graphics gr, Rectangle rect, Quote3Record[] items, double topPrice, double bottomPrice, Trading.Orders.IInstrument ins, Font font,
             SolidBrush buyBrush, SolidBrush sellBrush, int height)
         {
             if (font != null)

@@ -221,7 +221,7 @@ namespace Scalper
             SpreadTextColor = AppContext2.Instance.ThemeColors.Colors.Scalper_TimeSales_SpreadTextColor;
         }
 
-        public void DrawTimeSales(Graphics gr, Rectangle rect, Quote3Record[] items, double bid, double ask, GAIB ins, LotsMode ShowSizeInLots, bool RoundSizeWithPrecision, int RoundSizeWithPrecision_Value, int height)
+        public void DrawTimeSales(Graphics gr, Rectangle rect, Quote3Record[] items, double bid, double ask, Trading.Orders.IInstrument ins, LotsMode ShowSizeInLots, bool RoundSizeWithPrecision, int RoundSizeWithPrecision_Value, int height)
         {
             try
             {

@@ -164,19 +164,19 @@ namespace Scalper
 			orderBuilder = new Trading.Orders.OrderBuilder(global::Charting.UserSession.Current);
 			orderBuilder.SetSource(10030);
 			orderBuilder.SetOrderOpenedCallback(new Action<string>(ParseOpenedOrderId));
-			orderBuilder.GroupConfirmHandler += new Func<System.Collections.Generic.List<MamAccount>, OrderTypes.AccountGroup, string, bool>(OrderSupport.OrderDialogs.ConfirmGroupOrder);
-			orderBuilder.GroupOrderHandler += new Func<System.Collections.Generic.List<MamAccount>, MamAccount, LorbeVik.Cache.Instruments.InstrumentDescription, double, double, int, int, DateTime, double, com.TalnoNor.Trading.cache.ProductType, bool>(OrderSupport.OrderDialogs.ShowOrderDialog);
+			orderBuilder.GroupConfirmHandler += new Func<System.Collections.Generic.List<OrderTypes.GroupOperation>, OrderTypes.AccountGroup, string, bool>(OrderSupport.OrderDialogs.ConfirmGroupOrder);
+			orderBuilder.GroupOrderHandler += new Func<System.Collections.Generic.List<OrderTypes.GroupOperation>, OrderTypes.GroupOperation, LorbeVik.Cache.Instruments.InstrumentDescription, double, double, int, int, DateTime, double, com.TalnoNor.Trading.cache.ProductType, bool>(OrderSupport.OrderDialogs.ShowOrderDialog);
 			// Order and position adds, changes, closes and removals all go through the same
 			// handlers. A repeated event for one item reaches the handler again. The events are the
 			// order book's (GetOrders()): OrderOpened, PositionOpened, PositionModified, OrderChanged
 			// (an order updated), PositionClosed, PositionUpdated, OrderRemoved; a position's removal is
 			// the data cache's RemovePositionEvent (the book's PositionClosed2).
-			global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderOpened += new Action<DataCache, Order>(HandleBaseOrderChanged);
+			global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderOpened += new Action<TradeHistory.DataCache2, Order>(HandleBaseOrderChanged);
 			global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionOpened += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-			global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionModified += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+			global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionModified += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(HandleBaseOrderChanged);
 			global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderChanged += new TradeHistory.OrderEventHandler(HandleOrderUpdated);
 			global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionClosed += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
-			global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionUpdated += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+			global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionUpdated += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(HandleBaseOrderChanged);
 			global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderRemoved += new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
 			global::Charting.UserSession.Current.DCache.RemovePositionEvent += new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
 			PrimarySwitcher = PopUpType.None;

@@ -126,13 +126,13 @@ namespace Scalper
             var dataCache = global::Charting.UserSession.Current.DCache;
             // Each removal passes a fresh delegate for the same method and target; delegate
             // equality matches these against the handlers that were added.
-            dataCache.OpenOrdersCache.OrderOpened -= new Action<DataCache, Order>(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.OrderOpened -= new Action<TradeHistory.DataCache2, Order>(HandleBaseOrderChanged);
             dataCache.OpenOrdersCache.PositionOpened -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
             dataCache.OpenOrdersCache.PositionClosed -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
             dataCache.OpenOrdersCache.OrderChanged -= new TradeHistory.OrderEventHandler(HandleOrderUpdated);
             dataCache.RemovePositionEvent -= new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
-            dataCache.OpenOrdersCache.PositionUpdated -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
-            dataCache.OpenOrdersCache.PositionModified -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.PositionUpdated -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.PositionModified -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(HandleBaseOrderChanged);
             dataCache.OpenOrdersCache.OrderRemoved -= new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
 
             if (orderBuilder != null)
@@ -309,9 +309,9 @@ namespace Scalper
             panelHost.NeedsRedraw = true;
         }
 
-        private void SubscribeQuotes() => instrument?.SubscribeListener(this, ChartPane.Quote1 | ChartPane.Quote2, 0, true);
+        private void SubscribeQuotes() => instrument?.SubscribeListener(this, TradeHistory.SubscriptionFlags.Quote1 | TradeHistory.SubscriptionFlags.Quote2, 0, true);
 
-        private void UnsubscribeQuotes() => instrument?.UnsubscribeListener(this, ChartPane.Quote1 | ChartPane.Quote2, 0);
+        private void UnsubscribeQuotes() => instrument?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Quote1 | TradeHistory.SubscriptionFlags.Quote2, 0);
 
         #region IListener Members
 
@@ -647,9 +647,9 @@ namespace Scalper
             if (showSidePanel)
                 tickRenderer.DrawTicks(gr, sidePanelRect, quoteHistory.ToArray(), ladderRect.Height);
 
-            List<IPosition> positions = null;
+            List<OrderTypes.Position2> positions = null;
             if (isBookerMode && account != null)
-                positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.OpenOrdersCache.GetPositions(instrument, account) ?? new List<IPosition>();
+                positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.OpenOrdersCache.GetPositions(instrument, account) ?? new List<OrderTypes.Position2>();
             scalperRenderer.DrawMarketDepth(gr, ladderRect, instrument, account, bestBid, bestAsk, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, priceLevels, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, m_movementOrders, headerRect, positions);
 
             timeSalesRenderer.Draw(gr, sidePanelRect, tradeHistory.ToArray(), bestAsk, bestBid, instrument, scalperRenderer.TextFont, scalperRenderer.BuyBrush, scalperRenderer.SellBrush, ladderRect.Height);

@@ -26,7 +26,7 @@ namespace Scalper
 	/// </summary>
 	public partial class ScalperControl : Control, ISkinnable, IQuoteListener, IPropertyProvider, ILocalizable
 	{
-		public static string ModifyPositionAction(IPosition position, Double price, bool ts, PlacedFrom ModifyFromScreen)
+		public static string ModifyPositionAction(OrderTypes.Position2 position, Double price, bool ts, PlacedFrom ModifyFromScreen)
 		{
 			int orderType = ((OrderBase)position).GetSide();
 			Double openPrice = ((OrderBase)position).GetOpenPrice();
@@ -157,22 +157,22 @@ namespace Scalper
 		/// Returns the first allowed type in the fixed order 10008, 10011, 10010, 11000, 11003. It
 		/// falls back to 10008 when none is allowed or the position is null.
 		/// </summary>
-		public static int GetPriorityOrderType(IPosition position, int orderType)
+		public static int GetPriorityOrderType(OrderTypes.Position2 position, int orderType)
 		{
 			if (position == null)
 				return 10008;
 
 			InstrumentInfo instrument = ((OrderBase)position).GetTradingInstrument();
 
-			if (AccountFilterEvaluator.IsOrderTypeAllowed(10008, instrument, orderType))
+			if (TradeHistory.TradeAllowance.IsOrderTypeAllowed(10008, instrument, orderType))
 				return 10008;
-			if (AccountFilterEvaluator.IsOrderTypeAllowed(10011, instrument, orderType))
+			if (TradeHistory.TradeAllowance.IsOrderTypeAllowed(10011, instrument, orderType))
 				return 10011;
-			if (AccountFilterEvaluator.IsOrderTypeAllowed(10010, instrument, orderType))
+			if (TradeHistory.TradeAllowance.IsOrderTypeAllowed(10010, instrument, orderType))
 				return 10010;
-			if (AccountFilterEvaluator.IsOrderTypeAllowed(11000, instrument, orderType))
+			if (TradeHistory.TradeAllowance.IsOrderTypeAllowed(11000, instrument, orderType))
 				return 11000;
-			if (AccountFilterEvaluator.IsOrderTypeAllowed(11003, instrument, orderType))
+			if (TradeHistory.TradeAllowance.IsOrderTypeAllowed(11003, instrument, orderType))
 				return 11003;
 
 			return 10008;
@@ -709,7 +709,7 @@ namespace Scalper
 			return new Order(account.FDataCache, account.FDataCache?.QuoteController, id, orderType, side, price, ((OrderBase)mainOrder).GetQuantity(), ((OrderBase)mainOrder).GetAccount(), ((OrderBase)mainOrder).Instrument, ((OrderBase)mainOrder).GetId());
 		}
 
-		private void HandleBaseOrderChanged(DataCache sender, OrderBase baseOrderPosition)
+		private void HandleBaseOrderChanged(TradeHistory.DataCache2 sender, OrderBase baseOrderPosition)
 		{
 			if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Instrument, instrument))
 			{
@@ -719,7 +719,7 @@ namespace Scalper
 			}
 		}
 
-		private void HandleOrderUpdated(DataCache sender, Order order)
+		private void HandleOrderUpdated(TradeHistory.DataCache2 sender, Order order)
 		{
 			// A pending local id is swapped for its server id once the server assigns a real one,
 			// meaning anything that is not empty and not "-1".

@@ -49,11 +49,11 @@ namespace Scalper
         /// Drops the removed order's id from pendingPositionIds. The cast to BaseOrderPosition
         /// throws if the removed position is not one.
         /// </summary>
-        private void HandleOrderRemoved(DataCache sender, IPosition pos)
+        private void HandleOrderRemoved(TradeHistory.DataCache2 sender, OrderTypes.Position2 pos)
         {
-            if (openedOrderIds.Contains(((BaseOrderPosition)pos).GetId()))
+            if (openedOrderIds.Contains(((OrderTypes.PositionBase)pos).GetId()))
             {
-                openedOrderIds.Remove(((BaseOrderPosition)pos).GetId());
+                openedOrderIds.Remove(((OrderTypes.PositionBase)pos).GetId());
             }
         }
 
@@ -207,7 +207,7 @@ namespace Scalper
                                 {
                                     return;
                                 }
-                                IPosition position = currentPosition;
+                                OrderTypes.Position2 position = currentPosition;
                                 if (position != null)
                                 {
                                     // The price is recomputed from the pixel Y rather than
@@ -350,7 +350,7 @@ namespace Scalper
             AccountFilter accountFilter = new AccountFilter(accs, instrument, 10030, SelectedProductType);
             AccountFilter accountFilter2 = new AccountFilter(accs, instrument, 10031, SelectedProductType);
             AccountFilter accountFilter3 = new AccountFilter(accs, instrument, 10073, SelectedProductType);
-            return AccountFilterEvaluator.Evaluate(accountFilter).IsAllowed || AccountFilterEvaluator.Evaluate(accountFilter2).IsAllowed || AccountFilterEvaluator.Evaluate(accountFilter3).IsAllowed;
+            return TradeHistory.TradeAllowance.Evaluate(accountFilter).IsAllowed || TradeHistory.TradeAllowance.Evaluate(accountFilter2).IsAllowed || TradeHistory.TradeAllowance.Evaluate(accountFilter3).IsAllowed;
         }
 
         /// <summary>
@@ -358,7 +358,7 @@ namespace Scalper
         /// account, a declined confirmation, a failed validation or an exception. The builder is
         /// reused between calls, so every field that a previous order may have set is reset here.
         /// </summary>
-        public static bool PlaceOrder(OrderBuilder orderEntryBase, InstrumentBase instrument, Account account, int orderType, double price, int fBuySell, double amount, int tif, ProductType productType, double stopPrice = 0.0, bool Sl_Enabled = false, bool Sl_Trailing = false, double Sl_Value = 0.0, OrderSide SL_Type = OrderSide.Default, double? SLL_Value = null, bool Tp_Enabled = false, double Tp_Value = 0.0, OrderSide TP_Type = OrderSide.Default, DateTime? expireTime = null, bool UseStopLimitInsteadStop = false, double StopLimitOffsetForOCO = 0.0, int stopTif = 0, bool withoutConfirm = true)
+        public static bool PlaceOrder(OrderBuilder orderEntryBase, Trading.Orders.IInstrument instrument, Account account, int orderType, double price, int fBuySell, double amount, int tif, ProductType productType, double stopPrice = 0.0, bool Sl_Enabled = false, bool Sl_Trailing = false, double Sl_Value = 0.0, OrderSide SL_Type = OrderSide.Default, double? SLL_Value = null, bool Tp_Enabled = false, double Tp_Value = 0.0, OrderSide TP_Type = OrderSide.Default, DateTime? expireTime = null, bool UseStopLimitInsteadStop = false, double StopLimitOffsetForOCO = 0.0, int stopTif = 0, bool withoutConfirm = true)
         {
             bool result;
             try
@@ -503,7 +503,7 @@ namespace Scalper
                     List<Order> ordersToModify = new List<Order>();
                     for (int i = 0; i < ordersToCancel.Count; i++)
                     {
-                        string text = ((BaseOrderPosition)ordersToCancel[i]).GetId();
+                        string text = ((OrderTypes.PositionBase)ordersToCancel[i]).GetId();
                         if (text.Contains("-SL") || text.Contains("-TP"))
                         {
                             ordersToModify.Add(ordersToCancel[i]);
@@ -584,7 +584,7 @@ namespace Scalper
         /// Removes the first in-flight modification that matches the order itself, or for a
         /// position, its stop-loss or take-profit order.
         /// </summary>
-        private void RemovePendingOrder(BaseOrderPosition baseOrderPosition)
+        private void RemovePendingOrder(OrderTypes.PositionBase baseOrderPosition)
         {
             for (int i = 0; i < modifyingOrders.Count; i++)
             {
@@ -593,7 +593,7 @@ namespace Scalper
                     modifyingOrders.RemoveAt(i);
                     return;
                 }
-                IPosition position = baseOrderPosition as IPosition;
+                OrderTypes.Position2 position = baseOrderPosition as OrderTypes.Position2;
                 if (position != null)
                 {
                     if (((position.GetStopLossOrder() != null && position.GetStopLossOrder() == modifyingOrders[i].Order) || (position.GetTakeProfitOrder() != null && position.GetTakeProfitOrder() == modifyingOrders[i].Order)))
@@ -710,7 +710,7 @@ namespace Scalper
                 // In limited mode the account must support type 10031, otherwise type 10030. The
                 // check uses the default product type, not the one selected in the panel.
                 int securityCode = (openPositionModel.ScalperTradingModelType == ScalperTradingModelType.Limit) ? 10031 : 10030;
-                return AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account>
+                return TradeHistory.TradeAllowance.Evaluate(new AccountFilter(new List<Account>
             {
                 account
             }, Instrument, securityCode, Utils.DefaultProductType)).IsAllowed;

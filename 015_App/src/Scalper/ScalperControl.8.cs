@@ -42,7 +42,7 @@ namespace Scalper
             // lot and position-limit checks.
             if (useTicketRules) return true;
 
-            IPosition position;
+            OrderTypes.Position2 position;
 
             if (!useTicketRules)
             {
@@ -467,14 +467,14 @@ namespace Scalper
                 }
                 // The position is read once into a local variable, so the background task below
                 // sends the close for the same object that was checked.
-                IPosition position = currentPosition;
+                OrderTypes.Position2 position = currentPosition;
                 if (position == null)
                 {
                     return;
                 }
 
                 // Verifying position status
-                if (!AccountFilterEvaluator.CheckPositionClose(position, false, false).IsAllowed)
+                if (!TradeHistory.TradeAllowance.CheckPositionClose(position, false, false).IsAllowed)
                 {
                     return;
                 }
@@ -516,12 +516,12 @@ namespace Scalper
                 {
                     return;
                 }
-                IPosition position = currentPosition;
+                OrderTypes.Position2 position = currentPosition;
                 if (position != null)
                 {
                     // Only the current position is passed to the shared close routine, wrapped as
                     // a one-element ArrayList.
-                    CloseAllPositionsPanel.ClosePositions(false, new ArrayList(new IPosition[] { position }), PlacedFrom.SCALPER);
+                    CloseAllPositionsPanel.ClosePositions(false, new ArrayList(new OrderTypes.Position2[] { position }), PlacedFrom.SCALPER);
                 }
 
             }
@@ -606,7 +606,7 @@ namespace Scalper
                 return;
             }
 
-            IPosition order = FindOrder;
+            OrderTypes.Position2 order = FindOrder;
             if (order != null)
             {
                 // In the OffsetOnBQML mode the step count comes from the tradeable quote levels
@@ -631,7 +631,7 @@ namespace Scalper
                 return;
             }
 
-            IPosition order = FindOrder;
+            OrderTypes.Position2 order = FindOrder;
             if (order != null)
             {
                 double number = offsetMode == OffsetModeView.OffsetOnBQML ? PriceCalculator.GetQuoteTrueNthTradeable(((TradeItem)order).GetSide() == 10000, false, ((TradeItem)order).GetPrice(), closerLevelCount, ((TradeItem)order).GetOrderType()) : closerOffset;
@@ -654,7 +654,7 @@ namespace Scalper
                 return;
             }
 
-            IPosition order = FindOrder;
+            OrderTypes.Position2 order = FindOrder;
             // Without a last quote for the order's instrument, the order is left where it is.
             if (order != null && ((TradeItem)order).Instrument != null && ((TradeItem)order).Instrument.LastQuote != null)
             {

@@ -12,7 +12,7 @@ namespace Scalper
 	partial class ScalperControl
 	{
 		// What the ladder trades
-		private TradeInstrument instrument;
+		private Trading.Orders.IInstrument instrument;
 		private com.TalnoNor.Trading.cache.Account account;
 		private OrderTypes.Position2 currentPosition;
 		private com.TalnoNor.Trading.controls.element.Scalper.ScalperProductType productType;

@@ -231,7 +231,7 @@ namespace Scalper
 			}
 		}
 
-		public TradeInstrument Instrument
+		public Trading.Orders.IInstrument Instrument
 		{
 			get
 			{
@@ -277,7 +277,7 @@ namespace Scalper
 		/// Any missing input (no instrument, no last quote, or a NaN bid or ask) resets the
 		/// reference price and sets bid and ask to zero instead of keeping stale prices.
 		/// </summary>
-		private void UpdatePrices(TradeInstrument ins)
+		private void UpdatePrices(Trading.Orders.IInstrument ins)
 		{
 			if (ins == null)
 			{
@@ -345,16 +345,16 @@ namespace Scalper
 		/// Returns the first position in the account's store that matches the instrument, the
 		/// account and SelectedProductType, or null if none does or the account has no data cache.
 		/// </summary>
-		private IPosition FindOrder
+		private OrderTypes.Position2 FindOrder
 		{
 			get
 			{
-				IPosition fallbackTask = null;
+				OrderTypes.Position2 fallbackTask = null;
 
 				if (account != null && instrument != null)
 				{
-					foreach (IPosition task in account.FDataCache?.OpenOrdersCache.Positions
-						?? new List<IPosition>()
+					foreach (OrderTypes.Position2 task in account.FDataCache?.OpenOrdersCache.Positions
+						?? new List<OrderTypes.Position2>()
 					)
 					{
 						if (InstrumentFormatter.AreSameInstrument(task.InstrumentKey, instrument) &&
@@ -376,7 +376,7 @@ namespace Scalper
 		/// </summary>
 		private bool CanModifyProtection(bool isSL)
 		{
-			IPosition task = FindOrder;
+			OrderTypes.Position2 task = FindOrder;
 			if (task == null)
 			{
 				return false;
@@ -388,11 +388,11 @@ namespace Scalper
 			if (isSL)
 			{
 				return
-				AccountFilterEvaluator.CheckOrderSl(task)
+				TradeHistory.TradeAllowance.CheckOrderSl(task)
 				.IsAllowed;
 			}
 			return
-			AccountFilterEvaluator.CheckOrderTp(task)
+			TradeHistory.TradeAllowance.CheckOrderTp(task)
 			.IsAllowed;
 		}
 	}

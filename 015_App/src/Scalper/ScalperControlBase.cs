@@ -522,7 +522,7 @@ namespace Scalper
 		{
 			if (instrument != null)
 			{
-				instrument.UnsubscribeListener(this, ChartPane.Scalper, QuoteSubscriptionMode.Default);
+				instrument.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Scalper, TradeHistory.SubscriptionSource.Default);
 			}
 		}
 
@@ -530,7 +530,7 @@ namespace Scalper
 		{
 			if (instrument != null)
 			{
-				instrument.SubscribeListener(this, ChartPane.Scalper, QuoteSubscriptionMode.Default, true);
+				instrument.SubscribeListener(this, TradeHistory.SubscriptionFlags.Scalper, TradeHistory.SubscriptionSource.Default, true);
 			}
 		}
 		public void newQuote(com.TalnoNor.Trading.message.QuoteMessage message)

@@ -85,7 +85,7 @@ namespace Scalper
 					bool isSl = current != null && ((ITrade)order).GetId().Contains("-SL");
 					bool isTp = current != null && ((ITrade)order).GetId().Contains("-TP");
 
-					if (!isSl && !isTp && !AccountFilterEvaluator.CheckOrderModify(order).IsAllowed)
+					if (!isSl && !isTp && !TradeHistory.TradeAllowance.CheckOrderModify(order).IsAllowed)
 					{
 						onResponse?.Invoke(null);
 						continue;
@@ -102,7 +102,7 @@ namespace Scalper
 						{
 							// A stop-loss measures from the parent's open price when the parent is
 							// a position, and from its price otherwise.
-							basePrice = current is IPosition ? current.GetOpenPrice() : current.GetPrice();
+							basePrice = current is OrderTypes.Position2 ? current.GetOpenPrice() : current.GetPrice();
 						}
 
 						originalPrice = modifyToPrice;
@@ -220,7 +220,7 @@ namespace Scalper
 									? current.Symbol.LastQuote.BidSpread(current.GetAccount(), current.Symbol, true)
 									: current.Symbol.LastQuote.AskSpread(current.GetAccount(), current.Symbol, true);
 							}
-							else if (current is IPosition)
+							else if (current is OrderTypes.Position2)
 							{
 								marketPrice = current.GetSide() == 10000
 									? current.Symbol.LastQuote.BidSpread(current.GetAccount(), current.Symbol, true)

@@ -74,7 +74,7 @@ namespace Scalper
         /// <summary>
         /// Instrument to build chart.
         /// </summary>
-        public TradingInstrument Instrument
+        public Trading.Orders.IInstrument Instrument
         {
             get { return instrument; }
             set
@@ -278,7 +278,7 @@ namespace Scalper
             }
         }
 
-        private void InitializeFromInstrument(TradingInstrument ins)
+        private void InitializeFromInstrument(Trading.Orders.IInstrument ins)
         {
             if (ins == null)
             {
@@ -347,12 +347,12 @@ namespace Scalper
 
         private void Subscribe()
         {
-            instrument?.SubscribeListener((IQuoteListener)this, ChartPane.Quotes, QuoteSubscriptionMode.Default, true);
+            instrument?.SubscribeListener((IQuoteListener)this, TradeHistory.SubscriptionFlags.Quotes, TradeHistory.SubscriptionSource.Default, true);
         }
 
         private void Unsubscribe()
         {
-            instrument?.UnsubscribeListener((IQuoteListener)this, ChartPane.Quotes, QuoteSubscriptionMode.Default);
+            instrument?.UnsubscribeListener((IQuoteListener)this, TradeHistory.SubscriptionFlags.Quotes, TradeHistory.SubscriptionSource.Default);
         }
 
 

@@ -769,12 +769,12 @@ namespace Scalper
         public void DrawMarketDepth(
             Graphics gr,
             Rectangle rect,
-            GAIB ins,
+            Trading.Orders.IInstrument ins,
             com.TalnoNor.Trading.cache.Account account,
             double bid,
             double ask,
             LadderItem[] level2Items,
-            IPosition pos,
+            OrderTypes.Position2 pos,
             HitTestResult hitTestInfo,
             List<PriceLevelInfo> ordersInfo,
             bool mouseIN,
@@ -782,7 +782,7 @@ namespace Scalper
             double ocoFirstOrder,
             List<OrderLine> draggingOrders,
             Rectangle HeaderRect,
-            List<IPosition> allPoses = null)
+            List<OrderTypes.Position2> allPoses = null)
         {
             // Any exception while painting is swallowed, which leaves a partly drawn frame instead
             // of propagating out of the paint path.
@@ -868,10 +868,10 @@ namespace Scalper
                     gr.DrawLine(gridPen, column3_X, rect.Y, column3_X, rect.Bottom);
                 }
 
-                List<IPosition> posesToDraw = null;
+                List<OrderTypes.Position2> posesToDraw = null;
                 if (allPoses != null)
                 {
-                    posesToDraw = new List<IPosition>();
+                    posesToDraw = new List<OrderTypes.Position2>();
 
                     for (int i = 0; i < allPoses.Count; i++)
                     {
@@ -880,7 +880,7 @@ namespace Scalper
                 }
                 else if (pos != null)
                 {
-                    posesToDraw = new List<IPosition>(new[] { pos });
+                    posesToDraw = new List<OrderTypes.Position2>(new[] { pos });
                 }
 
                 if (posesToDraw != null)
@@ -892,7 +892,7 @@ namespace Scalper
 
                     for (int posIndex = 0; posIndex < posesToDraw.Count; posIndex++)
                     {
-                        IPosition curPos = posesToDraw[posIndex];
+                        OrderTypes.Position2 curPos = posesToDraw[posIndex];
                         double posTickValue = scale.RoundPrice(((__na7f8801c06be0fead0fb6cf4)curPos).GetPrice());
 
                         bool onlyOnSpread = true;
@@ -1199,7 +1199,7 @@ namespace Scalper
         private void DrawOrders(
             Graphics gr,
             Rectangle rect,
-            GAIB ins,
+            Trading.Orders.IInstrument ins,
             HitTestResult hitTestInfo,
             int column2_X,
             int column3_X,
@@ -1511,7 +1511,7 @@ namespace Scalper
         /// default; otherwise the session default applies. In units mode the amount is multiplied
         /// by the lot size before formatting.
         /// </summary>
-        private string FormatAmount(GAIB ins, double amount)
+        private string FormatAmount(Trading.Orders.IInstrument ins, double amount)
         {
             bool isLot = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
             if (lotsMode == LotsMode.Lots)
@@ -1580,9 +1580,9 @@ namespace Scalper
             int column2_X,
             int column3_X,
             int priceMarkerWidth,
-            GAIB ins,
+            Trading.Orders.IInstrument ins,
             com.TalnoNor.Trading.cache.Account account,
-            IPosition pos,
+            OrderTypes.Position2 pos,
             LadderItem curLevelItem,
             double bid,
             double ask,

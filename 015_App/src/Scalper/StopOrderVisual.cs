@@ -70,7 +70,7 @@ namespace Scalper
             {
                 // Adding a stop-loss from this cell is offered only for orders, never for an open
                 // position, and only when stop-losses are allowed for the symbol and account.
-                return !(this.parentOrder is IPosition) && Utils.IsStopLossAllowed(this.parentOrder.Symbol, this.parentOrder.GetAccount());
+                return !(this.parentOrder is OrderTypes.Position2) && Utils.IsStopLossAllowed(this.parentOrder.Symbol, this.parentOrder.GetAccount());
             }
         }
 
@@ -80,7 +80,7 @@ namespace Scalper
             {
                 // A stop-limit cell can be cancelled only after its limit is activated; this cast
                 // assumes stopOrder is set whenever isStopLimit is true.
-                return  (!this.isStopLimit || ((BaseOrderPosition) this.order).IsActivatedLimit) && base.AllowClose;
+                return  (!this.isStopLimit || ((OrderTypes.PositionBase) this.order).IsActivatedLimit) && base.AllowClose;
             }
         }
 
@@ -99,7 +99,7 @@ namespace Scalper
         {
             get
             {
-                BaseOrderPosition parentBaseOrderPosition = this.ParentBaseOrderPosition;
+                OrderTypes.PositionBase parentBaseOrderPosition = this.ParentBaseOrderPosition;
                 if (parentBaseOrderPosition != null)
                 {
                     double num = parentBaseOrderPosition.GetPrice();
@@ -156,11 +156,11 @@ namespace Scalper
             {
                 // Toggling trailing needs the same activation rule as closing for stop-limit, plus
                 // an account filter check for action 10034 on this account and instrument.
-                return (!this.isStopLimit || this.order != null && ((BaseOrderPosition) this.order).IsActivatedLimit) && this.parentOrder != null && AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { this.parentOrder.GetAccount() }, this.parentOrder.GetInstrument(), 10034, this.parentOrder.ProductCategory)).IsAllowed;
+                return (!this.isStopLimit || this.order != null && ((OrderTypes.PositionBase) this.order).IsActivatedLimit) && this.parentOrder != null && TradeHistory.TradeAllowance.Evaluate(new AccountFilter(new List<Account> { this.parentOrder.GetAccount() }, this.parentOrder.GetInstrument(), 10034, this.parentOrder.ProductCategory)).IsAllowed;
             }
         }
 
-        public StopLossOrderCell(Order order, BaseOrderPosition parent, MouseTradingRenderer traidingRenderer) : base(order, parent, traidingRenderer)
+        public StopLossOrderCell(Order order, OrderTypes.PositionBase parent, MouseTradingRenderer traidingRenderer) : base(order, parent, traidingRenderer)
         {
             if (this.order != null)
             {
@@ -178,7 +178,7 @@ namespace Scalper
             if (this.IsTrailing)
             {
                 base.renderer.TryRemoveToolAt(double.NaN, this);
-                base.renderer.PlaceTool((double) ((BaseOrderPosition) this.order).GetInstrument().RoundPriceToNearestPointSize(((BaseOrderPosition) this.order).GetPrice()), this);
+                base.renderer.PlaceTool((double) ((OrderTypes.PositionBase) this.order).GetInstrument().RoundPriceToNearestPointSize(((OrderTypes.PositionBase) this.order).GetPrice()), this);
             }
         }
 
@@ -313,7 +313,7 @@ namespace Scalper
                 return true;
             }
             bool flag = false;
-            if (this.parentOrder is IPosition)
+            if (this.parentOrder is OrderTypes.Position2)
             {
                 // For an open position the stop must lie on the loss side of the open price; a buy
                 // (side 10000) stop at or above the open price is rejected.
@@ -362,7 +362,7 @@ namespace Scalper
         protected override void DrawButton(Graphics gr, Rectangle cellRect, SolidBrush backBrush, ref int restWidth, Image buttonImage)
         {
             // An inactive stop-limit cannot be cancelled, so no close button is drawn.
-            if (isStopLimit && (order == null || !((BaseOrderPosition)order).IsActivatedLimit))
+            if (isStopLimit && (order == null || !((OrderTypes.PositionBase)order).IsActivatedLimit))
                 return;
             if (this.ShowTrailingButton && this.State != CellState.Hover)
             {
@@ -400,13 +400,13 @@ namespace Scalper
     {
         protected override string OrderTypeString => "STL";
 
-        public override double ValidPrice => ((BaseOrderPosition) this.order)?.GetPrice() ?? this.parentOrder.GetPrice();
+        public override double ValidPrice => ((OrderTypes.PositionBase) this.order)?.GetPrice() ?? this.parentOrder.GetPrice();
 
         public override bool AllowClose
         {
             get
             {
-                return AccountFilterEvaluator.CheckOrderCancel((Order) this.parentOrder, false, false, false).IsAllowed;
+                return TradeHistory.TradeAllowance.CheckOrderCancel((Order) this.parentOrder, false, false, false).IsAllowed;
             }
         }
 
@@ -445,7 +445,7 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CheckOrderSl(this.ParentOrder).IsAllowed;
+                return TradeHistory.TradeAllowance.CheckOrderSl(this.ParentOrder).IsAllowed;
             }
         }
 
@@ -453,11 +453,11 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CheckOrderTp(this.ParentOrder).IsAllowed;
+                return TradeHistory.TradeAllowance.CheckOrderTp(this.ParentOrder).IsAllowed;
             }
         }
 
-        protected override BaseOrderPosition ParentBaseOrderPosition => this.parentOrder;
+        protected override OrderTypes.PositionBase ParentBaseOrderPosition => this.parentOrder;
 
         public void SetOrder(Order order)
         {

@@ -33,7 +33,7 @@ namespace Scalper
             get
             {
                 // Positions never offer to add a take profit from this marker.
-                if (parentOrder is IPosition)
+                if (parentOrder is OrderTypes.Position2)
                 {
                     return false;
                 }
@@ -50,7 +50,7 @@ namespace Scalper
                 Order order = base.orderItem;
                 if (order != null)
                 {
-                    return ((BaseOrderPosition)order).GetPrice();
+                    return ((OrderTypes.PositionBase)order).GetPrice();
                 }
                 // Without an order, the parent order's TP price is used. For a position parent or
                 // a missing TP, the result is NaN.
@@ -62,7 +62,7 @@ namespace Scalper
         {
             get
             {
-                BaseOrderPosition parentBaseOrderPosition = ParentBaseOrderPosition;
+                OrderTypes.PositionBase parentBaseOrderPosition = ParentBaseOrderPosition;
                 if (parentBaseOrderPosition == null)
                 {
                     return string.Empty;
@@ -99,7 +99,7 @@ namespace Scalper
             }
         }
 
-        public TakeProfitTool(Order order, BaseOrderPosition parent, MouseTradingRenderer traidingRenderer)
+        public TakeProfitTool(Order order, OrderTypes.PositionBase parent, MouseTradingRenderer traidingRenderer)
             : base(order, parent, traidingRenderer)
         {
             ThemeChanged();
@@ -118,7 +118,7 @@ namespace Scalper
                     pendingTool.pendingPrice = double.NaN;
                 }
             };
-            BaseOrderPosition position = ParentBaseOrderPosition;
+            OrderTypes.PositionBase position = ParentBaseOrderPosition;
             // An existing take profit is moved. On success, the linked companion marker at the new
             // price is removed.
             if (position.SlTpHolder.HasTakeProfit())
@@ -180,7 +180,7 @@ namespace Scalper
             // For a position, the limit is the average price, which the price must not cross on
             // the wrong side. For example, with side code 10000 and an average of 50, a price of
             // 49 is rejected.
-            if (parentOrder is IPosition)
+            if (parentOrder is OrderTypes.Position2)
             {
                 flag = parentOrder.GetSide() == 10000 ? (newPrice < parentOrder.AveragePrice) : (newPrice > parentOrder.AveragePrice);
             }

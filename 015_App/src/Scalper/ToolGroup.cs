@@ -24,7 +24,7 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CheckOrdersCancel(tools.Select((OrderTool x) => x.orderItem).ToArray()).IsBlocked;
+                return TradeHistory.TradeAllowance.CheckOrdersCancel(tools.Select((OrderTool x) => x.orderItem).ToArray()).IsBlocked;
             }
         }
 
@@ -49,14 +49,14 @@ namespace Scalper
             }
             if (location.X > cellRectWidth - 15 && location.X < cellRectWidth)
             {
-                List<BaseOrderPosition> list = new List<BaseOrderPosition>();
+                List<OrderTypes.PositionBase> list = new List<OrderTypes.PositionBase>();
                 // Members that have an order are closed together in one request. Members with no
                 // order of their own handle the click themselves.
                 foreach (OrderTool tool in tools)
                 {
                     if (tool.orderItem != null)
                     {
-                        list.Add((BaseOrderPosition)tool.orderItem);
+                        list.Add((OrderTypes.PositionBase)tool.orderItem);
                     }
                     else
                     {
@@ -70,7 +70,7 @@ namespace Scalper
                     // Orders are sorted by the renderer's position comparer before the batch is
                     // sent.
                     list.Sort(renderer.GetPositionComparer());
-                    visualTradingController?.VisualTrading((BaseOrderPosition)null, ChartStyles.VisualTradingAction.ChangeQuantity, new ChartStyles.TradingContext
+                    visualTradingController?.VisualTrading((OrderTypes.PositionBase)null, ChartStyles.VisualTradingAction.ChangeQuantity, new ChartStyles.TradingContext
                     {
                         Items = list
                     });

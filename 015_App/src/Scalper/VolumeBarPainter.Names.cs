@@ -16,7 +16,7 @@ namespace Scalper
         public Font TextFont { get { return valueFont; } set { valueFont = value; } }
     
         /// <summary>The instrument whose sizes the bars show (the ladder hands it over on each switch).</summary>
-        public GAIB Instrument { get; set; }
+        public Trading.Orders.IInstrument Instrument { get; set; }
 
         /// <summary>
         /// The paint piece's call: the bars of the ladder's rows and the two sums, in the ladder's font, the sums
@@ -24,7 +24,7 @@ namespace Scalper
         /// says, unrounded; the two volume colours are the renderer's and leave the bars' own colours as set.
         /// </summary>
         public void Draw(Graphics gr, Rectangle rect, LadderItem[] items, double bidSum, double askSum, SolidBrush buyBrush, SolidBrush sellBrush,
-            Font font, GAIB instrument, Color buyVolumeColor, Color sellVolumeColor)
+            Font font, Trading.Orders.IInstrument instrument, Color buyVolumeColor, Color sellVolumeColor)
         {
             if (font != null)
                 TextFont = font;

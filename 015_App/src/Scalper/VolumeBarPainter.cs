@@ -109,7 +109,7 @@ namespace Scalper
         }
 
         public void DrawVolumes(Graphics gr, Rectangle rect, LadderItem[] level2Items, double bidFullSum, double askFullSum,
-            bool RoundSizeWithPrecision, int RoundSizeWithPrecision_Value, LotsMode mdLotsMode, GAIB instrument,
+            bool RoundSizeWithPrecision, int RoundSizeWithPrecision_Value, LotsMode mdLotsMode, Trading.Orders.IInstrument instrument,
             SolidBrush overflowBidBrush, SolidBrush overflowAskBrush)
         {
             // Any exception while painting is swallowed, so a failed frame leaves the column

@@ -31,7 +31,7 @@ namespace ScalperElements
         /// Both trading columns reload and rebuild their tools after the base has stored the new
         /// instrument, since the tools depend on it.
         /// </summary>
-        public override GAIB Instrument
+        public override Trading.Orders.IInstrument Instrument
         {
             set
             {

@@ -7,9 +7,9 @@ namespace ScalperRenderers
 	/// Orders the orders or positions of a price by their price, highest first; a null on either side compares
 	/// equal, so nulls stay where the sort leaves them.
 	/// </summary>
-	class DescendingKeyComparer : global::System.Collections.Generic.IComparer<BaseOrderPosition>
+	class DescendingKeyComparer : global::System.Collections.Generic.IComparer<OrderTypes.PositionBase>
 	{
-		public int Compare (BaseOrderPosition x, BaseOrderPosition y)
+		public int Compare (OrderTypes.PositionBase x, OrderTypes.PositionBase y)
 		{
 			if (x == null || y == null)
 			{
@@ -24,9 +24,9 @@ namespace ScalperRenderers
 	/// Same as the descending price order with operands swapped, lowest price first; null still
 	/// compares equal.
 	/// </summary>
-	class AscendingKeyComparer : global::System.Collections.Generic.IComparer<BaseOrderPosition>
+	class AscendingKeyComparer : global::System.Collections.Generic.IComparer<OrderTypes.PositionBase>
 	{
-		public virtual int Compare (BaseOrderPosition x, BaseOrderPosition y)
+		public virtual int Compare (OrderTypes.PositionBase x, OrderTypes.PositionBase y)
 		{
 			if (x == null || y == null)
 			{
@@ -40,9 +40,9 @@ namespace ScalperRenderers
 	/// <summary>
 	/// Orders them by amount, largest first; null compares equal.
 	/// </summary>
-	class DescendingTotalComparer : global::System.Collections.Generic.IComparer<BaseOrderPosition>
+	class DescendingTotalComparer : global::System.Collections.Generic.IComparer<OrderTypes.PositionBase>
 	{
-		public int Compare (BaseOrderPosition x, BaseOrderPosition y)
+		public int Compare (OrderTypes.PositionBase x, OrderTypes.PositionBase y)
 		{
 			if (x == null || y == null)
 			{

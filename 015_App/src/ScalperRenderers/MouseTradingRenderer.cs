@@ -93,7 +93,7 @@ namespace ScalperRenderers
 
         public override Boolean ResizeTempDisabled => toolTipRenderer.IsTextBlockResizing;
 
-        public IComparer<BaseOrderPosition> GetPositionComparer()
+        public IComparer<OrderTypes.PositionBase> GetPositionComparer()
         {
             // Null leaves the items in their unsorted order.
             if( Settings.PositionsSortType == PopUpType.Ascending )
@@ -133,7 +133,7 @@ namespace ScalperRenderers
         {
             get
             {
-                return AccountFilterEvaluator.Evaluate( new AccountFilter(
+                return TradeHistory.TradeAllowance.Evaluate( new AccountFilter(
                     new List<Account>() { Account },
                     Model.Instrument,
                     LimitOrderCode,
@@ -145,7 +145,7 @@ namespace ScalperRenderers
         {
             get
             {
-                return AccountFilterEvaluator.Evaluate( new AccountFilter(
+                return TradeHistory.TradeAllowance.Evaluate( new AccountFilter(
                     new List<Account>() { Account },
                     Model.Instrument,
                     StopOrderCode,
@@ -166,15 +166,15 @@ namespace ScalperRenderers
             this.visualTradingController = visualTradingController;
             this.toolTipRenderer = toolTipRenderer;
 
-            global::Charting.UserSession.Current.GetTradingCache().AddOrderUpdatedHandler( new Action<DataCache, Order>( OnOrderUpdated ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddOrderUpdatedHandler( new Action<TradeHistory.DataCache2, Order>( OnOrderUpdated ) );
             global::Charting.UserSession.Current.GetTradingCache().AddOrderRemovedHandler( new DataEventHandler( OnOrderRemoved ) );
             global::Charting.UserSession.Current.GetTradingCache().AddPositionAddedHandler( new AccountChangedHandler( OnPositionUpdated ) );
             global::Charting.UserSession.Current.GetTradingCache().AddPositionUpdatedHandler( new AccountChangedHandler( OnPositionUpdated ) );
             global::Charting.UserSession.Current.GetTradingCache().AddPositionRemovedHandler( new PositionChangedHandler( OnOrderRemoved ) );
-            global::Charting.UserSession.Current.GetTradingCache().AddTakeProfitAddedHandler( new Action<DataCache, IPosition>( OnTakeProfitAdded ) );
-            global::Charting.UserSession.Current.GetTradingCache().AddTakeProfitRemovedHandler( new Action<DataCache, IPosition>( OnTakeProfitRemoved ) );
-            global::Charting.UserSession.Current.GetTradingCache().AddStopLossAddedHandler( new Action<DataCache, IPosition>( OnStopLossAdded ) );
-            global::Charting.UserSession.Current.GetTradingCache().AddStopLossRemovedHandler( new Action<DataCache, IPosition>( OnStopLossRemoved ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddTakeProfitAddedHandler( new Action<TradeHistory.DataCache2, OrderTypes.Position2>( OnTakeProfitAdded ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddTakeProfitRemovedHandler( new Action<TradeHistory.DataCache2, OrderTypes.Position2>( OnTakeProfitRemoved ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddStopLossAddedHandler( new Action<TradeHistory.DataCache2, OrderTypes.Position2>( OnStopLossAdded ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddStopLossRemovedHandler( new Action<TradeHistory.DataCache2, OrderTypes.Position2>( OnStopLossRemoved ) );
 
             model.PriceScrolled += OnPriceScrolled;
 
@@ -187,7 +187,7 @@ namespace ScalperRenderers
             foreColor = settings.scalperAdditionalInfoForeColor;
         }
 
-        private void OnOrderRemoved( DataCache sender, BaseOrderPosition baseOrderPosition )
+        private void OnOrderRemoved( TradeHistory.DataCache2 sender, OrderTypes.PositionBase baseOrderPosition )
         {
             BaseTradingTool oldTool;
             Double price;
@@ -227,7 +227,7 @@ namespace ScalperRenderers
             RemoveOrderTool( baseOrderPosition );
         }
 
-        private void OnOrderUpdated( DataCache sender, Order order )
+        private void OnOrderUpdated( TradeHistory.DataCache2 sender, Order order )
         {
             // Only orders in an active status are shown. Updates to filled or cancelled orders are
             // ignored here, and removal arrives through OnOrderRemoved.
@@ -414,17 +414,17 @@ namespace ScalperRenderers
             }
         }
 
-        private void OnPositionUpdated( DataCache sender, IPosition position )
+        private void OnPositionUpdated( TradeHistory.DataCache2 sender, OrderTypes.Position2 position )
         {
             // Position updates go to both renderers. A position that changed side is removed by
             // the non-matching one inside PlaceOrderTool.
-            PlaceOrderTool( (BaseOrderPosition)position, null );
-            scalperRenderer.PlaceOrderTool( (BaseOrderPosition)position, null );
+            PlaceOrderTool( (OrderTypes.PositionBase)position, null );
+            scalperRenderer.PlaceOrderTool( (OrderTypes.PositionBase)position, null );
         }
 
-        private void OnTakeProfitAdded( DataCache sender, IPosition position )
+        private void OnTakeProfitAdded( TradeHistory.DataCache2 sender, OrderTypes.Position2 position )
         {
-            BaseOrderPosition positionOrder = (BaseOrderPosition)position;
+            OrderTypes.PositionBase positionOrder = (OrderTypes.PositionBase)position;
             BaseTradingTool baseTool;
             // A TP is attached only when the position's main cell exists in the partner renderer.
             // Without it, there is no parent to link to.
@@ -452,7 +452,7 @@ namespace ScalperRenderers
             }
         }
 
-        private void OnTakeProfitRemoved( DataCache sender, IPosition position )
+        private void OnTakeProfitRemoved( TradeHistory.DataCache2 sender, OrderTypes.Position2 position )
         {
             RemoveOrderTool( position.GetTakeOrder() );
             if( draggingTool != null && draggingTool.Id == position.GetTakeOrder().GetId() )
@@ -462,9 +462,9 @@ namespace ScalperRenderers
             }
         }
 
-        private void OnStopLossAdded( DataCache sender, IPosition position )
+        private void OnStopLossAdded( TradeHistory.DataCache2 sender, OrderTypes.Position2 position )
         {
-            BaseOrderPosition positionOrder = (BaseOrderPosition)position;
+            OrderTypes.PositionBase positionOrder = (OrderTypes.PositionBase)position;
             BaseTradingTool baseTool;
             if( !scalperRenderer.toolIdToToolCollection.TryGetValue( positionOrder.GetId(), out baseTool ) )
                 return;
@@ -504,7 +504,7 @@ namespace ScalperRenderers
             }
         }
 
-        private void OnStopLossRemoved( DataCache sender, IPosition position )
+        private void OnStopLossRemoved( TradeHistory.DataCache2 sender, OrderTypes.Position2 position )
         {
             RemoveOrderTool( position.GetStopOrder() );
 
@@ -515,7 +515,7 @@ namespace ScalperRenderers
             }
 
             BaseTradingTool stopLimitBaseTool;
-            if( ( (BaseOrderPosition)position ).HasStopLossLimit && toolIdToToolCollection.TryGetValue( String.Concat( position.GetStopOrder().GetId(), "-SLL" ), out stopLimitBaseTool ) )
+            if( ( (OrderTypes.PositionBase)position ).HasStopLossLimit && toolIdToToolCollection.TryGetValue( String.Concat( position.GetStopOrder().GetId(), "-SLL" ), out stopLimitBaseTool ) )
             {
                 // The stop-limit cell is removed at the stop order's price. If that row no longer
                 // holds it, TryRemoveToolAt falls back to the price recorded for its Id.
@@ -689,9 +689,9 @@ namespace ScalperRenderers
                     PlaceOrderTool( order, null );
             }
 
-            foreach( IPosition position in global::Charting.UserSession.Current.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
+            foreach( OrderTypes.Position2 position in global::Charting.UserSession.Current.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
             {
-                PlaceOrderTool( (BaseOrderPosition)position, null );
+                PlaceOrderTool( (OrderTypes.PositionBase)position, null );
             }
         }
 
@@ -745,14 +745,14 @@ namespace ScalperRenderers
                 }
             }
 
-            foreach( IPosition position in global::Charting.UserSession.Current.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
+            foreach( OrderTypes.Position2 position in global::Charting.UserSession.Current.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
             {
                 BaseTradingTool positionBaseTool;
-                if( scalperRenderer.toolIdToToolCollection.TryGetValue( ( (BaseOrderPosition)position ).GetId(), out positionBaseTool ) )
+                if( scalperRenderer.toolIdToToolCollection.TryGetValue( ( (OrderTypes.PositionBase)position ).GetId(), out positionBaseTool ) )
                 {
                     if( position.GetTakeOrder() != null )
                     {
-                        BaseTradingTool takeBaseTool = PlaceOrderTool( position.GetTakeOrder(), (BaseOrderPosition)position );
+                        BaseTradingTool takeBaseTool = PlaceOrderTool( position.GetTakeOrder(), (OrderTypes.PositionBase)position );
                         if( positionBaseTool.renderedOrders == null )
                             positionBaseTool.renderedOrders = new List<BaseTradingTool>();
                         positionBaseTool.renderedOrders.Add( takeBaseTool );
@@ -760,7 +760,7 @@ namespace ScalperRenderers
 
                     if( position.GetStopOrder() != null )
                     {
-                        BaseTradingTool stopBaseTool = PlaceOrderTool( position.GetStopOrder(), (BaseOrderPosition)position );
+                        BaseTradingTool stopBaseTool = PlaceOrderTool( position.GetStopOrder(), (OrderTypes.PositionBase)position );
                         if( positionBaseTool.renderedOrders == null )
                             positionBaseTool.renderedOrders = new List<BaseTradingTool>();
                         positionBaseTool.renderedOrders.Add( stopBaseTool );
@@ -773,7 +773,7 @@ namespace ScalperRenderers
         /// Returns the tool that was placed, or null when the item belongs to another account,
         /// instrument or side, or is currently being dragged.
         /// </summary>
-        private BaseTradingTool PlaceOrderTool( BaseOrderPosition baseOrderPosition, BaseOrderPosition parent = null )
+        private BaseTradingTool PlaceOrderTool( OrderTypes.PositionBase baseOrderPosition, OrderTypes.PositionBase parent = null )
         {
             if( Model.Account != baseOrderPosition.GetAccount() )
                 return null;
@@ -786,7 +786,7 @@ namespace ScalperRenderers
             // renderer handles it.
             if( !MatchesRendererSide( baseOrderPosition ) )
             {
-                if( baseOrderPosition is IPosition )
+                if( baseOrderPosition is OrderTypes.Position2 )
                     RemoveOrderTool( baseOrderPosition );
                 return null;
             }
@@ -954,7 +954,7 @@ namespace ScalperRenderers
             }
         }
 
-        private void RemoveOrderTool( BaseOrderPosition baseOrderPosition )
+        private void RemoveOrderTool( OrderTypes.PositionBase baseOrderPosition )
         {
             if( !toolIdToToolCollection.TryRemove( baseOrderPosition.GetId(), out BaseTradingTool toolToRemvoe ) )
                 return;
@@ -963,9 +963,9 @@ namespace ScalperRenderers
             // price, everything else at its price (a position at its open price). TryRemoveToolAt
             // falls back to the Id map if this row does not match.
             Double price;
-            if( baseOrderPosition is IPosition position )
+            if( baseOrderPosition is OrderTypes.Position2 position )
             {
-                price = ( (BaseOrderPosition)position ).Price;
+                price = ( (OrderTypes.PositionBase)position ).Price;
             }
             else
             {
@@ -1422,15 +1422,15 @@ namespace ScalperRenderers
         public override void Dispose()
         {
             base.Dispose();
-            global::Charting.UserSession.Current.GetTradingCache().RemoveOrderUpdatedHandler( new Action<DataCache, Order>( OnOrderUpdated ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemoveOrderUpdatedHandler( new Action<TradeHistory.DataCache2, Order>( OnOrderUpdated ) );
             global::Charting.UserSession.Current.GetTradingCache().RemoveOrderRemovedHandler( new DataEventHandler( OnOrderRemoved ) );
             global::Charting.UserSession.Current.GetTradingCache().RemovePositionAddedHandler( new AccountChangedHandler( OnPositionUpdated ) );
             global::Charting.UserSession.Current.GetTradingCache().RemovePositionRemovedHandler( new PositionChangedHandler( OnOrderRemoved ) );
             global::Charting.UserSession.Current.GetTradingCache().RemovePositionUpdatedHandler( new AccountChangedHandler( OnPositionUpdated ) );
-            global::Charting.UserSession.Current.GetTradingCache().RemoveTakeProfitAddedHandler( new Action<DataCache, IPosition>( OnTakeProfitAdded ) );
-            global::Charting.UserSession.Current.GetTradingCache().RemoveTakeProfitRemovedHandler( new Action<DataCache, IPosition>( OnTakeProfitRemoved ) );
-            global::Charting.UserSession.Current.GetTradingCache().RemoveStopLossAddedHandler( new Action<DataCache, IPosition>( OnStopLossAdded ) );
-            global::Charting.UserSession.Current.GetTradingCache().RemoveStopLossRemovedHandler( new Action<DataCache, IPosition>( OnStopLossRemoved ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemoveTakeProfitAddedHandler( new Action<TradeHistory.DataCache2, OrderTypes.Position2>( OnTakeProfitAdded ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemoveTakeProfitRemovedHandler( new Action<TradeHistory.DataCache2, OrderTypes.Position2>( OnTakeProfitRemoved ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemoveStopLossAddedHandler( new Action<TradeHistory.DataCache2, OrderTypes.Position2>( OnStopLossAdded ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemoveStopLossRemovedHandler( new Action<TradeHistory.DataCache2, OrderTypes.Position2>( OnStopLossRemoved ) );
 
             scalperRenderer = null;
             Model.PriceScrolled -= OnPriceScrolled;
@@ -1533,7 +1533,7 @@ namespace ScalperRenderers
             return new Point( point.X - Bounds.Left, point.Y );
         }
 
-        private Boolean MatchesRendererSide( BaseOrderPosition baseOrderPosition )
+        private Boolean MatchesRendererSide( OrderTypes.PositionBase baseOrderPosition )
         {
             return ( baseOrderPosition.GetSide() == BuySide && rendType == MouseTraidingRendererType.Buy ) ||
                     ( baseOrderPosition.GetSide() == SellSide && rendType == MouseTraidingRendererType.Sell );

@@ -89,7 +89,7 @@ namespace ScalperRenderers
             base.Dispose();
         }
 
-        public void SetInstrument(GAIB instrument)
+        public void SetInstrument(Trading.Orders.IInstrument instrument)
         {
             placeOrderRenderer.TryApplyInstrument(instrument);
         }

@@ -183,7 +183,7 @@ namespace Screens
 
 	public partial class ChangePasswordScreen : ChangePasswordForm
 	{
-		public ChangePasswordScreen(DataCache dataCache)
+		public ChangePasswordScreen(TradeHistory.DataCache2 dataCache)
 			: base(dataCache)
 		{
 		}

@@ -17,10 +17,10 @@ namespace Screens
     {
         private Thread changePasswordThread;
         private System.ComponentModel.IContainer components;
-        private DataCache cache;
+        private TradeHistory.DataCache2 cache;
 
         /// <summary>The connection's data cache the window changes the password of (the trading screen reads its connection).</summary>
-        protected DataCache Cache { get { return cache; } }
+        protected TradeHistory.DataCache2 Cache { get { return cache; } }
         private AdvancedLabel oldPasswordLabel;
         private AdvancedPasswordBox oldPasswordTextBox;
         private AdvancedLabel newPasswordLabel;

@@ -225,7 +225,7 @@ namespace Screens
 			base.OnClosed(e);
 		}
 
-		public ChangePasswordForm(DataCache dataCache)
+		public ChangePasswordForm(TradeHistory.DataCache2 dataCache)
 			: this()
 		{
 			cache = dataCache;
@@ -416,7 +416,7 @@ namespace Screens
 		/// UnknownError with the text "Error", so an unanswered request does not read as a success.
 		/// Without a session the text is "Connection lost." and nothing is sent.
 		/// </summary>
-		public static PasswordChangeRequest BuildChangeRequest(DataCache dataCache, string oldPassword, string newPassword)
+		public static PasswordChangeRequest BuildChangeRequest(TradeHistory.DataCache2 dataCache, string oldPassword, string newPassword)
 		{
 			PasswordChangeRequest changePasswordRequest = new PasswordChangeRequest();
 			changePasswordRequest.SetNewPassword(newPassword);
@@ -483,7 +483,7 @@ namespace Screens
 		/// <summary>
 		/// Shown modeless. The result is reported by the form itself, not returned to the caller.
 		/// </summary>
-		public static void ShowChangePassword(DataCache dataCache)
+		public static void ShowChangePassword(TradeHistory.DataCache2 dataCache)
 		{
 			ChangePasswordForm obj = new ChangePasswordForm(dataCache);
 			obj.Show();

@@ -92,7 +92,7 @@ namespace Screens {
 			this.objectTable.RequestRepaint();
 		}
 		
-		private void OnSelectedTabChanged(TabChangedEventArgs ev){
+		private void OnSelectedTabChanged(AdvancedControls.TabItemPair ev){
 			this.ActiveType=(ObjectManagerType)this.tabStrip.SelectedTabItem.Tag;
 			this.LoadItems(this.activeTab);
 		}

@@ -15,7 +15,7 @@ namespace Screens
     public class CloseAccountScreen : AdvancedForm, ILocalizable
     {
         //constructors
-        public CloseAccountScreen(DataCache dataCache)
+        public CloseAccountScreen(TradeHistory.DataCache2 dataCache)
         {
             // The request object comes from the data cache and carries the close-account status
             // this screen mirrors.
@@ -39,10 +39,10 @@ namespace Screens
         /// Builds the standard button style with cancel-button foreground colours for the default
         /// and disabled states and standard colours for hover and checked.
         /// </summary>
-        private ButtonStyle2 GetButtonStyleSet()
+        private AdvancedControls.ButtonStyleMap GetButtonStyleSet()
         {
             var themeColors = AppContext2.Instance.ThemeColors.Colors;
-            var buttonStyleSet = ButtonStyle2.CreateFromBase(AdvancedButtonStyle.Standard);
+            var buttonStyleSet = AdvancedControls.ButtonStyleMap.CreateFromBase(AdvancedButtonStyle.Standard);
             buttonStyleSet.SetForeground(themeColors.Button_CancelButton_ForegroundDefaultColor, themeColors.Button_Standard_ForegroundHoverColor,
                 themeColors.Button_Standard_ForegroundCheckedDefaultColor, themeColors.Button_CancelButton_ForegroundDisabledColor);
 

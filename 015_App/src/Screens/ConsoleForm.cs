@@ -37,7 +37,7 @@ namespace Screens
 			((NumericUpDown)this.errorSendingDelayNumeric).ValueChanged += new EventHandler(this.OnErrorSendingDelayChanged);
 			// Subscribes so the status panel repaints whenever a status changes. This is undone in
 			// Dispose.
-			AccountFilterEvaluator.LogChanged += new EventHandler(this.OnStatusChanged); // (the trade checks' denial log: ReasonLog, LogChanged)
+			TradeHistory.TradeAllowance.LogChanged += new EventHandler(this.OnStatusChanged); // (the trade checks' denial log: ReasonLog, LogChanged)
 			((Control)this.notAllowedPanel).Paint += new PaintEventHandler(this.OnNotAllowedPanelPaint);
 			((NumericUpDown)this.instrumentTimeoutNumeric).Value = (decimal)Utils.InstrumentTimeout;
 			((NumericUpDown)this.updateIntervalNumeric).Value = (decimal)RssManagement.UpdateChecker.CheckInterval;
@@ -108,7 +108,7 @@ namespace Screens
 			{
 				// The status dictionary is copied before drawing so the loop enumerates a snapshot
 				// rather than the shared collection.
-				Dictionary<string, string> dictionary = new Dictionary<string, string>(AccountFilterEvaluator.ReasonLog);
+				Dictionary<string, string> dictionary = new Dictionary<string, string>(TradeHistory.TradeAllowance.ReasonLog);
 				foreach (KeyValuePair<string, string> current in dictionary)
 				{
 					graphics.DrawString(current.Value, new Font(AppContext2.Instance.GetFonts().GetDefaultFont(), FontStyle.Regular), Brushes.Red, new Point(5, num));
@@ -237,12 +237,12 @@ namespace Screens
 				this.components.Dispose();
 			}
 			((Control)this.notAllowedPanel).Paint -= new PaintEventHandler(this.OnNotAllowedPanelPaint);
-			AccountFilterEvaluator.LogChanged -= new EventHandler(this.OnStatusChanged);
+			TradeHistory.TradeAllowance.LogChanged -= new EventHandler(this.OnStatusChanged);
 			base.Dispose(disposing);
 		}
 		private void OnClearStatusClick(object sender, EventArgs e)
 		{
-			AccountFilterEvaluator.ReasonLog.Clear();
+			TradeHistory.TradeAllowance.ReasonLog.Clear();
 			((Control)this.notAllowedPanel).Invalidate();
 		}
 		private void OnSaveIniClick(object sender, EventArgs e)

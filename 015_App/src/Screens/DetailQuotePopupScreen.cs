@@ -15,7 +15,7 @@ using Resources;
 namespace Screens
 {
     [ScreenName("DetailQuotePopupScreen")]
-	public class DetailQuotePopupScreen : PopupFormBase
+	public class DetailQuotePopupScreen : AdvancedControls.AdvancedPopupForm
     {
         private System.ComponentModel.Container components;
         private QuickTable quickTable;

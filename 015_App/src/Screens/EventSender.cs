@@ -8,9 +8,9 @@ namespace Screens
     /// </summary>
     internal static class EventSender
     {
-        public static ConfirmationScreen ShowMessage(string caption, string text, MessageSeverity severity, bool isTradeEvent)
+        public static ConfirmationScreen ShowMessage(string caption, string text, OrderTypes.QuoteField2 severity, bool isTradeEvent)
         {
-            MessageFormType kind = severity == MessageSeverity.Error ? MessageFormType.Message : MessageFormType.Information;
+            MessageFormType kind = severity == OrderTypes.QuoteField2.Error ? MessageFormType.Message : MessageFormType.Information;
             return ConfirmationScreen.ShowMessage(caption, text, kind, isTradeEvent);
         }
 

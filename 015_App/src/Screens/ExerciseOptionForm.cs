@@ -22,7 +22,7 @@ namespace Screens
     [Controls2.ScreenNameAttribute("ExerciseOptionScreen")]
     public class ExerciseOptionForm : AdvancedForm, Resources.IThemeable
     {
-        private IPosition m_position;
+        private OrderTypes.Position2 m_position;
         private ExerciseStatusMonitor m_accountChanger;
         private System.ComponentModel.IContainer components;
         private Controls2.AlignPanel m_topPanel;
@@ -34,7 +34,7 @@ namespace Screens
         /// InitializeComponentThis must run first: ThemeChanged and ApplyLocalizedTexts both touch
         /// controls that it creates.
         /// </summary>
-        private ExerciseOptionForm(IPosition position) :
+        private ExerciseOptionForm(OrderTypes.Position2 position) :
             base(false)
         {
             this.InitializeComponentThis();
@@ -58,7 +58,7 @@ namespace Screens
         /// Shows the window modelessly and returns at once. Each call opens a new window, even for
         /// the same position.
         /// </summary>
-        public static void OpenFor(IWin32Window parent, IPosition position)
+        public static void OpenFor(IWin32Window parent, OrderTypes.Position2 position)
         {
             ExerciseOptionForm dialog = new ExerciseOptionForm(position);
             dialog.Show(parent);
@@ -148,7 +148,7 @@ namespace Screens
         /// Static and public, and also called off the UI thread, so it must not touch any form
         /// state.
         /// </summary>
-        public static void SubmitExercise(IPosition position, Connections.ExerciseStatus requestStatus)
+        public static void SubmitExercise(OrderTypes.Position2 position, Connections.ExerciseStatus requestStatus)
         {
             ClosePositionMessage message = MessageFactories.ClosePositionOrderFactory.Create(position, PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
             IClosePositionFields fields = message;
@@ -159,13 +159,13 @@ namespace Screens
         /// <summary>
         /// Receives status changes for every position, not just the one this window shows.
         /// </summary>
-        private static void TradeDataExerciseStatusReceived(DataCache sender, IPosition position)
+        private static void TradeDataExerciseStatusReceived(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             // Calls arrive from the data side. BeginInvoke re-enters this method on the UI thread
             // without blocking the caller.
             if (Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
-                Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new Action<DataCache, IPosition>(TradeDataExerciseStatusReceived), sender, position);
+                Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new Action<TradeHistory.DataCache2, OrderTypes.Position2>(TradeDataExerciseStatusReceived), sender, position);
                 return;
             }
 
@@ -243,7 +243,7 @@ namespace Screens
             this.m_cancelButton.ToolStripItemGroupIndex = -1;
             this.m_cancelButton.ToolStripItemText = "advancedButton1";
             this.m_cancelButton.Tooltip = null;
-            this.m_cancelButton.TooltipDirection = TooltipDirection2.None;
+            this.m_cancelButton.TooltipDirection = AdvancedControls.TooltipPlacement.None;
             this.m_cancelButton.Click += this.CancelButton_Click;
             // 
             // m_exerciseButton
@@ -266,7 +266,7 @@ namespace Screens
             this.m_exerciseButton.ToolStripItemGroupIndex = -1;
             this.m_exerciseButton.ToolStripItemText = "advancedButton1";
             this.m_exerciseButton.Tooltip = null;
-            this.m_exerciseButton.TooltipDirection = TooltipDirection2.None;
+            this.m_exerciseButton.TooltipDirection = AdvancedControls.TooltipPlacement.None;
             this.m_exerciseButton.Click += this.ExerciseButton_Click;
             // 
             // m_positionInfoPanel

@@ -9,9 +9,9 @@ namespace Screens
 	/// </summary>
 	public class ExerciseStatusMonitor : IDisposable
 	{
-		private IPosition m_position;
+		private OrderTypes.Position2 m_position;
 
-		public ExerciseStatusMonitor(IPosition position)
+		public ExerciseStatusMonitor(OrderTypes.Position2 position)
 		{
 			this.m_position = position;
 		}

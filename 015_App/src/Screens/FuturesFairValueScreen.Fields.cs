@@ -18,19 +18,19 @@ namespace Screens
         private AdvancedNumeric activeDividendInput;
         private System.ComponentModel.IContainer components;
         private bool suppressUpdates;
-        private NumericInput indexNumeric;
-        private NumericInput expirationNumeric;
-        private NumericInput interestRateNumeric;
-        private NumericInput dividendsNumeric;
+        private AdvancedControls.NumericControl indexNumeric;
+        private AdvancedControls.NumericControl expirationNumeric;
+        private AdvancedControls.NumericControl interestRateNumeric;
+        private AdvancedControls.NumericControl dividendsNumeric;
         private Label fairValueResultlabel;
         private Label overUnderResultlabel;
         private static FuturesFairValueScreen instance;
-        private NumericInput futuresNumeric;
-        private NumericInput dividendYieldNumeric;
-        private BorderedPanel controlPanel;
+        private AdvancedControls.NumericControl futuresNumeric;
+        private AdvancedControls.NumericControl dividendYieldNumeric;
+        private AdvancedControls.AdvancedPanel controlPanel;
         private AdvancedLabel fairValueLabel;
         private AdvancedLabel overUnderLabel;
-        private BorderedPanel resultBorderPanel;
+        private AdvancedControls.AdvancedPanel resultBorderPanel;
         private AdvancedButton calculateButton;
         private AdvancedLabel expirationLabel;
         private AdvancedLabel dividendYieldLabel;
@@ -39,6 +39,6 @@ namespace Screens
         private AdvancedLabel interestRateLabel;
         private AdvancedLabel futuresLabel;
         private AdvancedButton resetButton;
-        private BorderedPanel resultPanel;
+        private AdvancedControls.AdvancedPanel resultPanel;
     }
 }

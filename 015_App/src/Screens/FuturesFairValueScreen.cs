@@ -135,7 +135,7 @@ namespace Screens
 
             BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 
-            foreach(NumericInput nm in controlPanel.Controls.OfType<NumericInput>())
+            foreach(AdvancedControls.NumericControl nm in controlPanel.Controls.OfType<AdvancedControls.NumericControl>())
             {
                 nm.ThemeChanged();
             }
@@ -212,7 +212,7 @@ namespace Screens
         /// <summary>Handles lost focus on the dividends and dividend yield numeric controls</summary>
         private void DividendLostFocus(Object sender, EventArgs e)
         {
-            NumericInput nm = sender as NumericInput;
+            AdvancedControls.NumericControl nm = sender as AdvancedControls.NumericControl;
 
             // When text is present but no value was taken, a recalculation runs as focus leaves.
             if (nm.InputText != String.Empty && !nm.HasValue)
@@ -224,7 +224,7 @@ namespace Screens
         /// <summary>Handles key down on the dividends and dividend yield numeric controls</summary>
         private void DividendKeyDown(Object sender, KeyEventArgs e)
         {
-            NumericInput nm = sender as NumericInput;
+            AdvancedControls.NumericControl nm = sender as AdvancedControls.NumericControl;
 
             // Clearing either dividend box releases the pair. The other box is re-enabled,
             // rehooked and cleared, and no input stays active. suppressUpdates stops these
@@ -370,7 +370,7 @@ namespace Screens
             // Each value write in the loop would otherwise raise UpdateDividends.
             suppressUpdates = true;
 
-            foreach(NumericInput nm in controlPanel.Controls.OfType<NumericInput>())
+            foreach(AdvancedControls.NumericControl nm in controlPanel.Controls.OfType<AdvancedControls.NumericControl>())
             {
                 nm.SuppressEvents = false;
                 nm.Value = nm.MinimumLimit;
@@ -478,23 +478,23 @@ namespace Screens
 
         private void InitializeComponent()
         {
-            this.controlPanel = new BorderedPanel();
+            this.controlPanel = new AdvancedControls.AdvancedPanel();
             this.resetButton = new AdvancedButton();
             this.futuresLabel = new AdvancedLabel();
             this.indexLabel = new AdvancedLabel();
-            this.expirationNumeric = new NumericInput();
+            this.expirationNumeric = new AdvancedControls.NumericControl();
             this.calculateButton = new AdvancedButton();
-            this.futuresNumeric = new NumericInput();
-            this.indexNumeric = new NumericInput();
-            this.interestRateNumeric = new NumericInput();
-            this.dividendsNumeric = new NumericInput();
+            this.futuresNumeric = new AdvancedControls.NumericControl();
+            this.indexNumeric = new AdvancedControls.NumericControl();
+            this.interestRateNumeric = new AdvancedControls.NumericControl();
+            this.dividendsNumeric = new AdvancedControls.NumericControl();
             this.expirationLabel = new AdvancedLabel();
-            this.dividendYieldNumeric = new NumericInput();
+            this.dividendYieldNumeric = new AdvancedControls.NumericControl();
             this.interestRateLabel = new AdvancedLabel();
             this.dividendYieldLabel = new AdvancedLabel();
             this.dividendsLabel = new AdvancedLabel();
-            this.resultPanel = new BorderedPanel();
-            this.resultBorderPanel = new BorderedPanel();
+            this.resultPanel = new AdvancedControls.AdvancedPanel();
+            this.resultBorderPanel = new AdvancedControls.AdvancedPanel();
             this.fairValueResultlabel = new Label();
             this.overUnderResultlabel = new Label();
             this.overUnderLabel = new AdvancedLabel();
@@ -554,7 +554,7 @@ namespace Screens
             this.resetButton.ToolStripItemGroupIndex = -1;
             this.resetButton.ToolStripItemText = "";
             this.resetButton.Tooltip = null;
-            this.resetButton.TooltipDirection = TooltipDirection2.Right;
+            this.resetButton.TooltipDirection = AdvancedControls.TooltipPlacement.Right;
             this.resetButton.Click += new System.EventHandler(this.ResetButtonClick);
             // 
             // futuresLabel
@@ -638,7 +638,7 @@ namespace Screens
             this.calculateButton.ToolStripItemGroupIndex = -1;
             this.calculateButton.ToolStripItemText = "Calculate";
             this.calculateButton.Tooltip = null;
-            this.calculateButton.TooltipDirection = TooltipDirection2.Right;
+            this.calculateButton.TooltipDirection = AdvancedControls.TooltipPlacement.Right;
             this.calculateButton.Click += new System.EventHandler(this.CalculateButtonClick);
             // 
             // futuresNumeric

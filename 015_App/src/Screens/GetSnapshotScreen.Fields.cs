@@ -13,7 +13,7 @@ namespace Screens
 {
     partial class GetSnapshotScreen
     {
-        private GAIB instrument;
+        private Trading.Orders.IInstrument instrument;
         private int? availableRequests;
         private string notAvailableText;
         private string getSnapshotText;

@@ -17,7 +17,7 @@ namespace Screens
         /// constructor subscribes to MainForm.GuiTick6, and Dispose unsubscribes, so every instance
         /// must be disposed or the main form keeps it alive and keeps ticking it.
         /// </summary>
-        public GetSnapshotScreen(GAIB instrument)
+        public GetSnapshotScreen(Trading.Orders.IInstrument instrument)
         {
             this.instrument = instrument;
             this.isDrawCaptionSeparator = true;
@@ -111,7 +111,7 @@ namespace Screens
         /// RefreshSnapshot runs before ShowDialog, so the first request goes out while the form is
         /// still hidden.
         /// </summary>
-        public static void Show(Form parent, GAIB instrument)
+        public static void Show(Form parent, Trading.Orders.IInstrument instrument)
         {
             using (GetSnapshotScreen winGetSnapshot = new GetSnapshotScreen(instrument))
             {

@@ -751,7 +751,7 @@ namespace Screens
             Bitmap upPressed = theme.GetBitmap("components.select.splitbutton_standard_checked.png", BitmapColorMode.Default);
             Bitmap upDisabled = theme.GetBitmap("components.select.numericbutton_standard_disabled.png", BitmapColorMode.Default);
 
-            ButtonStyle2 addButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
+            AdvancedControls.ButtonStyleMap addButtonStyle = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.Standard);
 
             addButtonStyle.SetImages(_normal, _hover, _hover, _normal);
             addButtonStyle.SetCheckedImages(_normal, _hover, _hover, _normal);
@@ -759,7 +759,7 @@ namespace Screens
 
             addButton.ApplyStyles(addButtonStyle);
 
-            ButtonStyle2 collapseAllStyle = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+            AdvancedControls.ButtonStyleMap collapseAllStyle = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 
             Bitmap collapseAllIconNormal = theme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_default.png", false);
             Bitmap collapseAllIconHover = theme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_hover.png", false);
@@ -767,7 +767,7 @@ namespace Screens
             collapseAllStyle.SetImages(collapseAllIconNormal, collapseAllIconHover, collapseAllIconHover, null);
             collapseAllButton.ApplyStyles(collapseAllStyle);
 
-            ButtonStyle2 expandAllStyle = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+            AdvancedControls.ButtonStyleMap expandAllStyle = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 
             Bitmap expandAllIconNormal = theme.GetBitmap("components.advanced_symbol_lookup.icon_expand_exchanges_default.png", false);
             Bitmap expandAllIconHover = theme.GetBitmap("components.advanced_symbol_lookup.icon_expand_exchanges_hover.png", false);

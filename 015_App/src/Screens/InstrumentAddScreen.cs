@@ -12,7 +12,7 @@ using LorbeVik.Cache.Instruments;
 namespace Screens
 {
     [Controls2.ScreenNameAttribute("InstrumentAddScreen")]
-    public partial class InstrumentAddScreen : PopupFormBase
+    public partial class InstrumentAddScreen : AdvancedControls.AdvancedPopupForm
     {
         public InstrumentAddScreen() 
         {
@@ -211,7 +211,7 @@ namespace Screens
         private void InitializeComponent()
         {
             this.instrumentsLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.symbolsLookup = new AccountLookup.AdvancedSymbolLookup(null, ChartPane.InstrumentLookup, null);
+            this.symbolsLookup = new AccountLookup.AdvancedSymbolLookup(null, TradeHistory.SubscriptionFlags.InstrumentLookup, null);
             this.SuspendLayout();
             // 
             // instrumentsLabel

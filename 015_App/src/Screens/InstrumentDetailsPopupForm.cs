@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Screens
 {
     [Controls2.ScreenNameAttribute("InstrumentDetailsPopupForm")]
-    public partial class InstrumentDetailsPopupForm : PopupFormBase
+    public partial class InstrumentDetailsPopupForm : AdvancedControls.AdvancedPopupForm
     {
         /// <summary>
         /// Private; ShowPopup reuses a single instance.

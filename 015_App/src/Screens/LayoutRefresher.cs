@@ -33,11 +33,11 @@ namespace Screens
 		/// </summary>
 		public static void RefreshPanels()
 		{
-			if (Application2.Instance == null)
+			if (TalnoNor.Workspaces.WorkspaceManager.Instance == null)
 			{
 				return;
 			}
-			foreach (Workspace workspace in Application2.Instance.Workspaces)
+			foreach (Workspace workspace in TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces)
 			{
 				workspace.UpdateSettings();
 			}

@@ -10,31 +10,31 @@ namespace Screens
     /// </summary>
     public partial class MainForm
     {
-        public event ActionCallback GuiTimerTick1Elapsed
+        public event System.Action GuiTimerTick1Elapsed
         {
             add { GuiTick1 += AsRefreshHandler(value); }
             remove { GuiTick1 -= AsRefreshHandler(value); }
         }
 
-        public event ActionCallback GuiTimerTick6Elapsed
+        public event System.Action GuiTimerTick6Elapsed
         {
             add { GuiTick6 += AsRefreshHandler(value); }
             remove { GuiTick6 -= AsRefreshHandler(value); }
         }
 
-        public event ActionCallback BackgroundTimerElapsed
+        public event System.Action BackgroundTimerElapsed
         {
             add { BackgrTick += AsRefreshHandler(value); }
             remove { BackgrTick -= AsRefreshHandler(value); }
         }
 
-        public event ActionCallback BackgroundTimer6Elapsed
+        public event System.Action BackgroundTimer6Elapsed
         {
             add { Backgr6Tick += AsRefreshHandler(value); }
             remove { Backgr6Tick -= AsRefreshHandler(value); }
         }
 
-        private static RefreshHandler AsRefreshHandler(ActionCallback handler)
+        private static RefreshHandler AsRefreshHandler(System.Action handler)
         {
             if (handler == null)
             {

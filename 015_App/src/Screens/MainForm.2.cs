@@ -123,10 +123,10 @@ namespace Screens {
 			// Localized captions can change the centre control's width, so the caption controls
 			// are laid out again after the texts change.
 			ResizeCaptionControls();
-			((PopupFormBase)Controls2.NotificationPopup.Current()).Localize();
+			((AdvancedControls.AdvancedPopupForm)Controls2.NotificationPopup.Current()).Localize();
 			App.Trading.Ui.QuickSltpManagerForm.Instance.ApplyLocalizedText();
 			AccountLookupComboBox<com.TalnoNor.Trading.cache.Account>.AccountLookupForm.Instance.Localize();
-			((PopupFormBase)AdvancedControls.MonthCalendarPopup.Instance).Localize();
+			((AdvancedControls.AdvancedPopupForm)AdvancedControls.MonthCalendarPopup.Instance).Localize();
 			com.TalnoNor.Trading.util.Utils.ResetCache();
 			ValidationResult.LoadReasonMessages();
 			AccountLookup.ActionRegistry.ActionDispatcher.RelocalizeActions();
@@ -178,7 +178,7 @@ namespace Screens {
 			bottomWindowPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.NewNetTrader_BottomWindowPanel_BackColor;
 			WorkspaceTabs.ThemeChanged();
 			foreach (AdvancedTabItem advancedTabItem in WorkspaceTabs.TabItems)
-				Application2.ApplyTabTheme(advancedTabItem, (DockPanel)advancedTabItem.Tag);
+				TalnoNor.Workspaces.WorkspaceManager.ApplyTabTheme(advancedTabItem, (DockPanel)advancedTabItem.Tag);
 			toolStripContainer.TopToolStripPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_TopToolStripPanel_BackColor;
 			toolStripContainer.ContentPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_ContentPanel_BackColor;
 			toolStripContainer.BottomToolStripPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.NewNetTrader_ToolStripContainer_BottomToolStripPanel_BackColor;
@@ -285,7 +285,7 @@ namespace Screens {
 		/// completes on one echo; if no matching line ever arrives, the returned task never
 		/// completes.
 		/// </summary>
-		private async Task WaitForUserListAsync(DataCache dCache, int userID, UserLists.UserListType listType)
+		private async Task WaitForUserListAsync(TradeHistory.DataCache2 dCache, int userID, UserLists.UserListType listType)
 		{
 			TaskCompletionSource<object> tcs = new TaskCompletionSource<object>();
 			string commandLine = JsonFormatter.Format("{\"iu\":{0},\"ia\":0,\"pi\":{1}}", userID, (int)listType);
@@ -424,7 +424,7 @@ namespace Screens {
 
 		protected override void OnActivated(EventArgs e)
 		{
-			if (Application2.Instance.FullscreenPanel != null) Application2.Instance.FullscreenPanel.IsFullscreen = false;
+			if (TalnoNor.Workspaces.WorkspaceManager.Instance.FullscreenPanel != null) TalnoNor.Workspaces.WorkspaceManager.Instance.FullscreenPanel.IsFullscreen = false;
 			AdvancedForm.IAmActiveForm(this);
 			base.OnActivated(e);
 		}
@@ -584,7 +584,7 @@ namespace Screens {
 
 			// The popup opens as a small rectangle at the cursor, inside the active docked
 			// window's container, so ActiveWindow is expected to be set here.
-			FloatingWindow.Instance.ShowAt(Application2.Instance.ActiveWorkspace.HostForm.DockContainer, new Rectangle(MousePosition.X, MousePosition.Y, 10, 10));
+			FloatingWindow.Instance.ShowAt(TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.HostForm.DockContainer, new Rectangle(MousePosition.X, MousePosition.Y, 10, 10));
 			if (FloatingWindow.Instance.DockPanel.ActiveContent != null && FloatingWindow.Instance.DockPanel.ActiveContent.DockHandler != null)
 			{
 				FloatingWindow.Instance.DockPanel.ActiveContent.DockHandler.DockAreas = DockAreas.Float | DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | 

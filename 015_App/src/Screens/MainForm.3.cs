@@ -220,7 +220,7 @@ namespace Screens
 
             workspaceTabStrip = new AdvancedTabStrip();
             workspaceTabStrip.AdvancedTabStripStyle = AdvancedTabStripStyle.Workspace;
-            workspaceTabStrip.TooltipDirection = TooltipDirection2.Top;
+            workspaceTabStrip.TooltipDirection = AdvancedControls.TooltipPlacement.Top;
             // The add and action buttons are shown only when the terminal is visible and their
             // tooltip text has been localized. An empty localization string hides the button.
             workspaceTabStrip.addButton.Visible = !FeatureToggles.IsTerminalHidden() &&
@@ -299,7 +299,7 @@ namespace Screens
 
         private void OnBrandingLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            var labelSender = (AdvancedLink)sender;
+            var labelSender = (AdvancedControls.BrandingLinkLabel)sender;
             // If no URL was set, the label has no links and a click does nothing.
             if (labelSender.Links.Count > 0)
             {
@@ -364,7 +364,7 @@ namespace Screens
         {
             if (tabItem != null && tabItem.Tag is DockPanel workspace)
             {
-                Application2.Instance.CloseWorkspace(workspace, false);
+                TalnoNor.Workspaces.WorkspaceManager.Instance.CloseWorkspace(workspace, false);
             }
         }
 

@@ -285,7 +285,7 @@ namespace Screens
       MainForm.hotkeyPanel = (ApplicationPanelBase) null;
     }
 
-    private void OnReportMessage(DataCache sender, ReportMessage reportMessage)
+    private void OnReportMessage(TradeHistory.DataCache2 sender, ReportMessage reportMessage)
     {
       if (reportMessage.GetAccount() == null)
         return;
@@ -698,7 +698,7 @@ namespace Screens
 
     private void RefreshChartIds()
     {
-      ChartRegistry.Current2().SetOpenChartIds(MainForm.GetChartItems().Select<AdvancedChartPanel2, AdvancedChart>((Func<AdvancedChartPanel2, AdvancedChart>) (p => p.Chart)).Select<AdvancedChart, long>((Func<AdvancedChart, long>) (c => c.ChartID)).ToList<long>());
+      ChartRegistry.Current2().SetOpenChartIds(MainForm.GetChartItems().Select<AdvancedChartPanel2, Charting.AdvancedChartControl>((Func<AdvancedChartPanel2, Charting.AdvancedChartControl>) (p => p.Chart)).Select<Charting.AdvancedChartControl, long>((Func<Charting.AdvancedChartControl, long>) (c => c.ChartID)).ToList<long>());
     }
 
     /// <summary>
@@ -708,9 +708,9 @@ namespace Screens
     private static List<AdvancedChartPanel2> GetChartItems()
     {
       List<AdvancedChartPanel2> chartPanels = new List<AdvancedChartPanel2>();
-      chartPanels.AddRange((IEnumerable<AdvancedChartPanel2>) Application2.Instance.GetPanels<AdvancedChartPanel2>());
-      chartPanels.AddRange(Application2.Instance.GetPanels<GridPanel>().SelectMany<GridPanel, ApplicationPanelBase>((Func<GridPanel, IEnumerable<ApplicationPanelBase>>) (g => g.ChildPanels)).OfType<AdvancedChartPanel2>());
-      chartPanels.AddRange(Application2.Instance.GetPanels<PanelGroup>().SelectMany<PanelGroup, ApplicationPanelBase>((Func<PanelGroup, IEnumerable<ApplicationPanelBase>>) (a => a.ChildPanels)).OfType<AdvancedChartPanel2>());
+      chartPanels.AddRange((IEnumerable<AdvancedChartPanel2>) TalnoNor.Workspaces.WorkspaceManager.Instance.GetPanels<AdvancedChartPanel2>());
+      chartPanels.AddRange(TalnoNor.Workspaces.WorkspaceManager.Instance.GetPanels<GridPanel>().SelectMany<GridPanel, ApplicationPanelBase>((Func<GridPanel, IEnumerable<ApplicationPanelBase>>) (g => g.ChildPanels)).OfType<AdvancedChartPanel2>());
+      chartPanels.AddRange(TalnoNor.Workspaces.WorkspaceManager.Instance.GetPanels<PanelGroup>().SelectMany<PanelGroup, ApplicationPanelBase>((Func<PanelGroup, IEnumerable<ApplicationPanelBase>>) (a => a.ChildPanels)).OfType<AdvancedChartPanel2>());
       return chartPanels;
     }
 

@@ -111,7 +111,7 @@ namespace Screens {
             /// fresh placement is made so the next drag starts clean.
             /// </summary>
             public void EndDragging() {
-                Application2.Instance.ActiveWorkspace.FloatingPlacement = this.mDockInfo;
+                TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.FloatingPlacement = this.mDockInfo;
                 ActionRegistry.ActionDispatcher.Execute(this.mDockChild);
                 this.mDockChild = null;
                 this.mDockInfo = new Docking2.DockingPlacementInfo();
@@ -186,7 +186,7 @@ namespace Screens {
             }
             // The reload-pending flag is cleared before any work, so a failed or skipped reload is
             // not retried until something sets the flag again.
-            DataCache dCache = global::Charting.UserSession.Current.DCache;
+            TradeHistory.DataCache2 dCache = global::Charting.UserSession.Current.DCache;
             int userId;
             // A non-numeric primary account user ID skips both list loads.
             if (!int.TryParse(dCache.LoginInfo.GetUser().Account.UserID, out userId)) {
@@ -210,7 +210,7 @@ namespace Screens {
             }
         }
 
-        private async Task LoadUserListAsync(DataCache dCache, int userID, UserLists.UserListType listType) {
+        private async Task LoadUserListAsync(TradeHistory.DataCache2 dCache, int userID, UserLists.UserListType listType) {
             Requests.UserListRequest request = new Requests.UserListRequest();
             request.SetUserId(userID);
             request.SetListType((int)listType);
@@ -257,7 +257,7 @@ namespace Screens {
             }
             // The current layout is saved before the theme switch, so docked panels keep their
             // placement when the scheme changes.
-            await Application2.Instance.CloseAllWorkspacesAsync(false);
+            await TalnoNor.Workspaces.WorkspaceManager.Instance.CloseAllWorkspacesAsync(false);
             AppContext2.Instance.SetTheme(theme, false);
         }
 

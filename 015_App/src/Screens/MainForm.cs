@@ -183,7 +183,7 @@ namespace Screens
 			statusBarVisible = true;
 			displayMode = 1;
 			session = Charting.AppContext.Instance;
-			dockManager = Application2.Instance;
+			dockManager = TalnoNor.Workspaces.WorkspaceManager.Instance;
 			loadedModuleFiles = new List<string>();
 			pendingMessages = new List<ReportMessage>();
 			InitializeComponent();
@@ -571,7 +571,7 @@ namespace Screens
 		/// Subscribers are notified first, then the dock panels and the RSS panel repopulate from
 		/// the new cache.
 		/// </summary>
-		private void OnDataCacheUpdated(DataCache dataCache)
+		private void OnDataCacheUpdated(TradeHistory.DataCache2 dataCache)
 		{
 			if (RePopulate != null)
 			{

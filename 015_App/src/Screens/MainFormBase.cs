@@ -758,7 +758,7 @@ namespace Screens
             this.minimizeButton.ToolStripItemGroupIndex = -1;
             this.minimizeButton.ToolStripItemText = null;
             this.minimizeButton.Tooltip = null;
-            this.minimizeButton.TooltipDirection = TooltipDirection2.Top;
+            this.minimizeButton.TooltipDirection = AdvancedControls.TooltipPlacement.Top;
             this.minimizeButton.MouseClick += new System.Windows.Forms.MouseEventHandler(this.OnMouseMinimizeButton);
             // 
             // maximizeButton
@@ -784,7 +784,7 @@ namespace Screens
             this.maximizeButton.ToolStripItemGroupIndex = -1;
             this.maximizeButton.ToolStripItemText = null;
             this.maximizeButton.Tooltip = null;
-            this.maximizeButton.TooltipDirection = TooltipDirection2.Top;
+            this.maximizeButton.TooltipDirection = AdvancedControls.TooltipPlacement.Top;
             this.maximizeButton.MouseClick += new System.Windows.Forms.MouseEventHandler(this.OnMouseMaximizeButton);
             // 
             // closeButton
@@ -810,7 +810,7 @@ namespace Screens
             this.closeButton.ToolStripItemGroupIndex = -1;
             this.closeButton.ToolStripItemText = null;
             this.closeButton.Tooltip = null;
-            this.closeButton.TooltipDirection = TooltipDirection2.Top;
+            this.closeButton.TooltipDirection = AdvancedControls.TooltipPlacement.Top;
             this.closeButton.MouseClick += new System.Windows.Forms.MouseEventHandler(this.OnMouseCloseButton);
             // 
             // headerLeftPanel

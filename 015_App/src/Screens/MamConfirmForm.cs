@@ -27,7 +27,7 @@ namespace Screens
     [ScreenName( "MamConfirmScr" )]
     public class MamConfirmForm : AdvancedForm, IThemeable
     {
-        public MamConfirmForm(AccountGroup group, String confirmMessage, List<MamAccount> accs)
+        public MamConfirmForm(AccountGroup group, String confirmMessage, List<OrderTypes.GroupOperation> accs)
         {
             InitializeComponent();
 
@@ -713,7 +713,7 @@ namespace Screens
         /// </summary>
         public static DialogResult ShowMamConfirmation(
             AccountGroup group, 
-            String confirmMessage, List<MamAccount> accs)
+            String confirmMessage, List<OrderTypes.GroupOperation> accs)
         {
             DialogResult res;
             // The form is disposed as soon as ShowDialog returns, so only the result leaves this
@@ -814,7 +814,7 @@ namespace Screens
         private string message = "";
         private System.Threading.Timer updateContractStatusTimer;
         private bool updatingMAMSettings;
-        private List<MamAccount> accounts;
+        private List<OrderTypes.GroupOperation> accounts;
         private bool isUpdatingContractStatus;
         private System.ComponentModel.IContainer components = null;
         private AdvancedButton butCancel;

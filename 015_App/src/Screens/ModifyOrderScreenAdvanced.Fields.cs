@@ -24,7 +24,7 @@ namespace Screens
         private System.Windows.Forms.Panel buttonGroupBox;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton CloseBtn;
         private ModifyOrderPanel modifyPanel;
-        private BaseOrderPosition orderPosition;
+        private OrderTypes.PositionBase orderPosition;
         private CancelRequest cancelRequest;
         private Action closeAction;
     }

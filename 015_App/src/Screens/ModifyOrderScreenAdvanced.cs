@@ -55,7 +55,7 @@ namespace Screens
             }
         }
 
-        internal ModifyOrderScreen(BaseOrderPosition baseOrderPosition, bool isByGroup)
+        internal ModifyOrderScreen(OrderTypes.PositionBase baseOrderPosition, bool isByGroup)
         {
             AllowBorder = false;
             // Each subscription is removed in OnFormClosing; otherwise MainForm's events keep this
@@ -73,7 +73,7 @@ namespace Screens
 
             // Positions get the position panel; anything that is not an IPosition must be an
             // Order, or the cast throws.
-            IPosition position = baseOrderPosition as IPosition;
+            OrderTypes.Position2 position = baseOrderPosition as OrderTypes.Position2;
             if (position != null)
             {
                 modifyPanel = new ModifyOrderPanel3(position, cancelRequest);
@@ -97,14 +97,14 @@ namespace Screens
             Localize();
         }
 
-        public static void OpenModifyScreen(BaseOrderPosition order, double offset, bool slSelected, bool tpSelected, bool isByGroup, bool isQuickSLTP, string focusedControl = null, PlacedFrom placedFrom = PlacedFrom.OTHER /* not given: the enum's default, as the modify panel's own */)
+        public static void OpenModifyScreen(OrderTypes.PositionBase order, double offset, bool slSelected, bool tpSelected, bool isByGroup, bool isQuickSLTP, string focusedControl = null, PlacedFrom placedFrom = PlacedFrom.OTHER /* not given: the enum's default, as the modify panel's own */)
         {
             // A null order leaves the id empty, which ActivateExisting compares against each open
             // screen's order id.
             string currentID = "";
             if (order != null)
             {
-                currentID = isByGroup ? ((BaseOrderPosition)order).GetGroupId().ToString() : ((BaseOrderPosition)order).GetOrderID();
+                currentID = isByGroup ? ((OrderTypes.PositionBase)order).GetGroupId().ToString() : ((OrderTypes.PositionBase)order).GetOrderID();
             }
             // Only one modify screen per id is kept; a second request brings the existing one to
             // the front instead.
@@ -167,14 +167,14 @@ namespace Screens
             return false;
         }
 
-        public static ModifyActionData BuildConfirmationParams(BaseOrderPosition baseOrderPosition, OrderTriggerState slTpHolder)
+        public static ModifyActionData BuildConfirmationParams(OrderTypes.PositionBase baseOrderPosition, OrderTriggerState slTpHolder)
         {
-            IPosition position = baseOrderPosition as IPosition;
+            OrderTypes.Position2 position = baseOrderPosition as OrderTypes.Position2;
             if (position != null)
             {
                 bool? slOrderEffectiveValue = GetSltpAllowed(true, position, slTpHolder);
                 bool? tpOrderEffectiveValue = GetSltpAllowed(false, position, slTpHolder);
-                return Utils.CreateModifyActionData(position, slTpHolder, ((BaseOrderPosition)position).IsLong(), null, slOrderEffectiveValue, tpOrderEffectiveValue, null);
+                return Utils.CreateModifyActionData(position, slTpHolder, ((OrderTypes.PositionBase)position).IsLong(), null, slOrderEffectiveValue, tpOrderEffectiveValue, null);
             }
             Order order = baseOrderPosition as Order;
             if (order != null)
@@ -209,9 +209,9 @@ namespace Screens
         /// when the holder already carries a new SL/TP for this side. It is the default value when
         /// no protective order exists, and otherwise the existing order's own value.
         /// </summary>
-        public static bool? GetSltpAllowed(bool isSL, IPosition position, OrderTriggerState slTpHolder)
+        public static bool? GetSltpAllowed(bool isSL, OrderTypes.Position2 position, OrderTriggerState slTpHolder)
         {
-            BaseOrderPosition basePosition = (BaseOrderPosition)position;
+            OrderTypes.PositionBase basePosition = (OrderTypes.PositionBase)position;
             if (!basePosition.GetAccount().AllowTradingOnPrepostMarket)
             {
                 return null;
@@ -238,7 +238,7 @@ namespace Screens
         /// When warnings are switched off the change is approved without asking. The list must not
         /// be empty, because a single-item list is read at index 0.
         /// </summary>
-        public static bool ConfirmSltpChange(List<BaseOrderPosition> list, bool slSelected, bool tpSelected, double offset)
+        public static bool ConfirmSltpChange(List<OrderTypes.PositionBase> list, bool slSelected, bool tpSelected, double offset)
         {
             bool flag = true;
             if (Utils.ShowWarningsSetting)
@@ -271,12 +271,12 @@ namespace Screens
                 }
                 else
                 {
-                    BaseOrderPosition baseOrderPosition = list[0];
+                    OrderTypes.PositionBase baseOrderPosition = list[0];
                     OrderTriggerState slTpHolder = ModifyOrderPanel.BuildSltpParams(baseOrderPosition, slSelected, tpSelected, offset);
                     ModifyActionData actionData = BuildConfirmationParams(baseOrderPosition, slTpHolder);
                     string text2;
                     string title2;
-                    if (baseOrderPosition is IPosition)
+                    if (baseOrderPosition is OrderTypes.Position2)
                     {
                         text2 = Charting.Localization2.Translate("screen.confirmation.ModifyPosition.Message");
                         title2 = Charting.Localization2.Translate("screen.confirmation.ModifyPosition");
@@ -298,7 +298,7 @@ namespace Screens
         /// A type of 2 selects the stop-loss order; any other value selects the take-profit order.
         /// Nothing happens when that order does not exist.
         /// </summary>
-        public static void CancelSltpOrder(IPosition pos, int type, PlacedFrom ModifyFromScreen = PlacedFrom.OTHER)
+        public static void CancelSltpOrder(OrderTypes.Position2 pos, int type, PlacedFrom ModifyFromScreen = PlacedFrom.OTHER)
         {
             App.Messages.GroupedOrderMessage cancelOrderParams;
             Order sltpOrder = type == 2 ? pos.GetStopLossOrder() : pos.GetTakeProfitOrder();
@@ -313,7 +313,7 @@ namespace Screens
                 }
                 cancelOrderParams = OrderRequests.RequestFactory.CreateCancelParams(sltpOrder, (CloseCallback)null, (CancelRequest)null, ModifyFromScreen);
                 // The cancel is sent off the UI thread, and its result is not awaited.
-                Task.Run<CloseRequest>(() => ((BaseOrderPosition)sltpOrder).DataCache.ConnectionManager.CancelOrder(cancelOrderParams));
+                Task.Run<CloseRequest>(() => ((OrderTypes.PositionBase)sltpOrder).DataCache.ConnectionManager.CancelOrder(cancelOrderParams));
             }
         }
 
@@ -420,10 +420,10 @@ namespace Screens
         {
             if (this.orderPosition != null)
             {
-                IPosition position = this.orderPosition as IPosition;
+                OrderTypes.Position2 position = this.orderPosition as OrderTypes.Position2;
                 if (position != null)
                 {
-                    return AccountFilterEvaluator.CanModifyPosition(position) && !Localizer.IsHidden("screen.modifyOrder.modifyPosition");
+                    return TradeHistory.TradeAllowance.CanModifyPosition(position) && !Localizer.IsHidden("screen.modifyOrder.modifyPosition");
                 }
                 Order order = this.orderPosition as Order;
                 if (order != null)

@@ -442,9 +442,9 @@ namespace Screens
 				{
 					Owner = Charting.AppContext.MainWindow;
 				}
-				else if (Application2.Instance.ActiveWorkspace != null)
+				else if (TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace != null)
 				{
-					Owner = Application2.Instance.ActiveWorkspace.HostForm;
+					Owner = TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.HostForm;
 				}
 				else if (Charting.AppContext.MainWindow != null)
 				{
@@ -1017,7 +1017,7 @@ namespace Screens
 					List<ApplicationPanelBase> panels = new List<ApplicationPanelBase>();
 					if (applyMode == ApplyMode.AllGrid)
 					{
-						foreach (DockPanel ws in Application2.Instance.Workspaces)
+						foreach (DockPanel ws in TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces)
 						{
 							foreach (ApplicationPanelBase p in ws.Panels)
 							{
@@ -1052,7 +1052,7 @@ namespace Screens
 					}
 					else
 					{
-						foreach (DockPanel ws in Application2.Instance.Workspaces)
+						foreach (DockPanel ws in TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces)
 						{
 							if (applyMode != ApplyMode.Workspace || ws.IsActive)
 							{
@@ -1512,7 +1512,7 @@ namespace Screens
 				row.Cells[4, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 			}
 		}
-		void OnSelectedTabChanged(TabChangedEventArgs ev)
+		void OnSelectedTabChanged(AdvancedControls.TabItemPair ev)
 		{
 			if ((object) tabStrip.SelectedTabItem == (object)generalTab)
 			{
@@ -1814,37 +1814,37 @@ namespace Screens
 		void InitializeComponent()
 		{
 			this.tabStrip = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStrip();
-			this.mainPanel = new BorderedPanel();
-			this.bottomPanel = new BorderedPanel();
+			this.mainPanel = new AdvancedControls.AdvancedPanel();
+			this.bottomPanel = new AdvancedControls.AdvancedPanel();
 			this.applyButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
 			this.saveLayoutButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
 			this.mainPanel.SuspendLayout();
 			this.bottomPanel.SuspendLayout();
 			this.generalPanel = new System.Windows.Forms.Panel();
-			this.generalLeftPanel = new BorderedPanel();
+			this.generalLeftPanel = new AdvancedControls.AdvancedPanel();
 			this.generalFillPanel = new System.Windows.Forms.Panel();
-			this.categoryScrollablePanel = new AdvancedControlPanel();
+			this.categoryScrollablePanel = new AdvancedControls.AdvancedScrollablePanel();
 			this.generalPanel.SuspendLayout();
 			this.generalLeftPanel.SuspendLayout();
 			this.generalFillPanel.SuspendLayout();
 			this.categoryScrollablePanel.SuspendLayout();
 			this.columnsPanel = new System.Windows.Forms.Panel();
-			this.columnsLeftPanel = new BorderedPanel();
+			this.columnsLeftPanel = new AdvancedControls.AdvancedPanel();
 			this.columnsLeftAddButtonPanel = new System.Windows.Forms.Panel();
 			this.columnsFillPanel = new System.Windows.Forms.Panel();
 			this.addCustomColumnButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
-			this.columnsScrollablePanel = new AdvancedControlPanel();
+			this.columnsScrollablePanel = new AdvancedControls.AdvancedScrollablePanel();
 			this.columnsPanel.SuspendLayout();
 			this.columnsLeftPanel.SuspendLayout();
 			this.columnsLeftAddButtonPanel.SuspendLayout();
 			this.columnsFillPanel.SuspendLayout();
 			this.columnsScrollablePanel.SuspendLayout();
 			this.coloringPanel = new System.Windows.Forms.Panel();
-			this.coloringLeftPanel = new BorderedPanel();
+			this.coloringLeftPanel = new AdvancedControls.AdvancedPanel();
 			this.coloringFillPanel = new System.Windows.Forms.Panel();
 			this.coloringFillTopPanel = new System.Windows.Forms.Panel();
-			this.coloringFillBottomPanel = new BorderedPanel();
-			this.coloringScrollablePanel = new AdvancedControlPanel();
+			this.coloringFillBottomPanel = new AdvancedControls.AdvancedPanel();
+			this.coloringScrollablePanel = new AdvancedControls.AdvancedScrollablePanel();
 			this.coloringPanel.SuspendLayout();
 			this.coloringLeftPanel.SuspendLayout();
 			this.coloringFillPanel.SuspendLayout();

@@ -6,7 +6,7 @@ namespace Screens
     {
         private bool isActive;
         private bool useAccountCurrency;
-        private IPosition tradePosition;
+        private OrderTypes.Position2 tradePosition;
         private com.TalnoNor.Trading.cache.AssetBalance assetBalance;
         private double closeQuantity;
         private string currencyName;

@@ -58,7 +58,7 @@ namespace Screens
             itemId = instanceCounter.ToString();
         }
 
-        public PositionRow(IPosition position, bool UseAccCurr, TradeHistory.SessionSettings sessionSettings)
+        public PositionRow(OrderTypes.Position2 position, bool UseAccCurr, TradeHistory.SessionSettings sessionSettings)
             : base(sessionSettings)
         {
             isActive = true;

@@ -352,7 +352,7 @@ namespace Screens
 			browseButton.ToolStripItemGroupIndex = -1;
 			browseButton.ToolStripItemText = "";
 			browseButton.Tooltip = null;
-			browseButton.TooltipDirection = TooltipDirection2.Top;
+			browseButton.TooltipDirection = AdvancedControls.TooltipPlacement.Top;
 			browseButton.Click += new System.EventHandler(OnBrowseClick);
 			//
 			// cancelButton
@@ -376,7 +376,7 @@ namespace Screens
 			cancelButton.ToolStripItemGroupIndex = -1;
 			cancelButton.ToolStripItemText = "Cancel";
 			cancelButton.Tooltip = null;
-			cancelButton.TooltipDirection = TooltipDirection2.Top;
+			cancelButton.TooltipDirection = AdvancedControls.TooltipPlacement.Top;
 			cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			//
 			// okButton
@@ -400,7 +400,7 @@ namespace Screens
 			okButton.ToolStripItemGroupIndex = -1;
 			okButton.ToolStripItemText = "Import";
 			okButton.Tooltip = null;
-			okButton.TooltipDirection = TooltipDirection2.Top;
+			okButton.TooltipDirection = AdvancedControls.TooltipPlacement.Top;
 			okButton.Click += new System.EventHandler(OnOkClick);
 			//
 			// tablePanel

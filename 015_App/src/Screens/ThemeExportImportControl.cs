@@ -175,7 +175,7 @@ namespace Screens
             this.m_butFolderDialog.ToolStripItemGroupIndex = -1;
             this.m_butFolderDialog.ToolStripItemText = "";
             this.m_butFolderDialog.Tooltip = null;
-            this.m_butFolderDialog.TooltipDirection = TooltipDirection2.None;
+            this.m_butFolderDialog.TooltipDirection = AdvancedControls.TooltipPlacement.None;
             this.m_butFolderDialog.Click += this.m_butFolderDialog_Click;
             // 
             // m_okButton
@@ -203,7 +203,7 @@ namespace Screens
             this.m_okButton.ToolStripItemGroupIndex = -1;
             this.m_okButton.ToolStripItemText = "OK";
             this.m_okButton.Tooltip = null;
-            this.m_okButton.TooltipDirection = TooltipDirection2.None;
+            this.m_okButton.TooltipDirection = AdvancedControls.TooltipPlacement.None;
             // 
             // m_cancelButton
             // 
@@ -230,7 +230,7 @@ namespace Screens
             this.m_cancelButton.ToolStripItemGroupIndex = -1;
             this.m_cancelButton.ToolStripItemText = "cancel";
             this.m_cancelButton.Tooltip = null;
-            this.m_cancelButton.TooltipDirection = TooltipDirection2.None;
+            this.m_cancelButton.TooltipDirection = AdvancedControls.TooltipPlacement.None;
             // 
             // ExportImportThemeCtrl
             // 

@@ -19,7 +19,7 @@ namespace Screens
         // The instrument's series cache has cluster groups to choose from.
         private bool clusterGroupsVisible;
         // The designer's range panel has one input only: the count the code also sets stays off the panel.
-        private readonly NumericInput priceRangeCountInput = new NumericInput();
+        private readonly AdvancedControls.NumericControl priceRangeCountInput = new AdvancedControls.NumericControl();
         private System.Action<int> OnRecalculatePanelHeight => RecalculatePanelHeight;
         private System.Action<bool> OnValidStateChanged => ValidStateChanged;
         // The Series code's names (the time frame read from and written to the same controls).
@@ -31,6 +31,6 @@ namespace Screens
         private TimeFramePropertiesPanel panel_content => this;
         private AdvancedPanel noneValueChangedPanel;
         private AdvancedButton btn_moreSetting;
-        private readonly NumericInput marketProfileValue_numericInt = new NumericInput();
+        private readonly AdvancedControls.NumericControl marketProfileValue_numericInt = new AdvancedControls.NumericControl();
     }
 }

@@ -164,7 +164,7 @@ namespace Screens
         /// Hides the cluster groups block first, so a null instrument or a missing series cache
         /// leaves it hidden with the previous list unchanged.
         /// </summary>
-        internal void LoadInstrumentPeriods(GAIB instrument)
+        internal void LoadInstrumentPeriods(Trading.Orders.IInstrument instrument)
         {
             clusterGroupsVisible = false;
             SetVolumeBlockVisible(clusterGroupsVisible);
@@ -241,12 +241,12 @@ namespace Screens
             }
             if (mpBasedOnValueNumeric != null)
             {
-                NumericInput numericInput = mpBasedOnValueNumeric;
+                AdvancedControls.NumericControl numericInput = mpBasedOnValueNumeric;
                 numericInput.ValueChanged -= RaiseValidStateChanged;
             }
             if (mpBuildFromValueNumeric != null)
             {
-                NumericInput numericInput2 = mpBuildFromValueNumeric;
+                AdvancedControls.NumericControl numericInput2 = mpBuildFromValueNumeric;
                 numericInput2.ValueChanged -= RaiseValidStateChanged;
             }
             base.Dispose(disposing);
@@ -462,8 +462,8 @@ namespace Screens
             bool flag2 = clusterPar1Label.Visible = clusterPar2Label.Visible = (com.TalnoNor.Trading.cash.VolumeMode)comboItem.value == com.TalnoNor.Trading.cash.VolumeMode.CustomPair;
             advancedComboBox2.Visible = flag2;
             advancedComboBox.Visible = flag2;
-            NumericInput numericInput = setPercentageNumeric;
-            NumericInput numericInput2 = minDifferenceNumeric;
+            AdvancedControls.NumericControl numericInput = setPercentageNumeric;
+            AdvancedControls.NumericControl numericInput2 = minDifferenceNumeric;
             flag2 = setPercentageLabel.Visible = minDifferenceLabel.Visible = (com.TalnoNor.Trading.cash.VolumeMode)comboItem.value == com.TalnoNor.Trading.cash.VolumeMode.VolumeImbalance;
             numericInput2.Visible = flag2;
             numericInput.Visible = flag2;

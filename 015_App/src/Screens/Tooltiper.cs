@@ -366,17 +366,17 @@ namespace Screens
                         case Resources.TooltipKind.AlertNotification_HelpMe:
                             // Alert kinds are cast to SimpleTooltip and must be queued as that
                             // type.
-                            EventSender.ShowMessage(((SimpleTooltip)t.Tooltip).GetHeader(), ((SimpleTooltip)t.Tooltip).GetText(), MessageSeverity.Info, false);                                        
+                            EventSender.ShowMessage(((SimpleTooltip)t.Tooltip).GetHeader(), ((SimpleTooltip)t.Tooltip).GetText(), OrderTypes.QuoteField2.Info, false);                                        
                             break;
                         case Resources.TooltipKind.AlertNotification_Close_Message:
                         case Resources.TooltipKind.AlertNotification_Close_Message_ClickAccept:
-                            EventSender.ShowMessage(((SimpleTooltip)t.Tooltip).GetHeader(), ((SimpleTooltip)t.Tooltip).GetText(), MessageSeverity.Error, false);                                        
+                            EventSender.ShowMessage(((SimpleTooltip)t.Tooltip).GetHeader(), ((SimpleTooltip)t.Tooltip).GetText(), OrderTypes.QuoteField2.Error, false);                                        
                             break;
                         case Resources.TooltipKind.CloseAccountDealTicket_Info:
                         case Resources.TooltipKind.CloseAccountDealTicket_Approve:
                         case Resources.TooltipKind.CloseAccountDealTicket_Reject:
                         case Resources.TooltipKind.CloseAccountDealTicket_Reveal:
-                            EventSender.ShowMessage(t.Tooltip.GetHeader(), t.Tooltip.GetText(), MessageSeverity.Error, false);                                        
+                            EventSender.ShowMessage(t.Tooltip.GetHeader(), t.Tooltip.GetText(), OrderTypes.QuoteField2.Error, false);                                        
                             break;
                     }
                 }

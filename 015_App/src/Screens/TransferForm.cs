@@ -58,7 +58,7 @@ namespace Screens
         private AdvancedLabel AvailableValueLabel;
         private AccountLookup2 fromAccountBox;
         private AdvancedLabel FromAccountLabel;
-        private NumericInput amountNumeric;
+        private AdvancedControls.NumericControl amountNumeric;
         private AdvancedLabel ToAccountLabel;
         private AccountLookup2 toAccountBox;
         private AdvancedButton CancelButton2;
@@ -302,7 +302,7 @@ namespace Screens
                 List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
                 try
                 {
-                    DataCache DCache = global::Charting.UserSession.Current.DCache;
+                    TradeHistory.DataCache2 DCache = global::Charting.UserSession.Current.DCache;
                     User user = DCache.GetCurrentUser().AsUser();
                     // Users with the admin function see all available accounts. Other users see
                     // only their own accounts, sorted by ID.
@@ -903,7 +903,7 @@ namespace Screens
             this.TransferRateValueLabel = new AdvancedLabel();
             this.RequiredAmountValueLabel = new AdvancedLabel();
             this.TransferFeeValueLabel = new AdvancedLabel();
-            this.amountNumeric = new NumericInput();
+            this.amountNumeric = new AdvancedControls.NumericControl();
             this.transferPanel = new Controls2.ColoredPanel();
             this.ButtonPanel = new Controls2.ColoredPanel();
             this.fromAssetBox = new AdvancedComboBox();

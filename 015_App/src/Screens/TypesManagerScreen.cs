@@ -140,7 +140,7 @@ namespace Screens {
 
         // Procedures
         private void FillInstruments() {
-            var instruments = new List<GAIB>();
+            var instruments = new List<Trading.Orders.IInstrument>();
             var availableInstrTypes = new HashSet<InstrumentTypeEnum>();
 
             // Warrants are left out. CFD instruments are filtered under the CFD type rather than
@@ -171,7 +171,7 @@ namespace Screens {
         /// Only one instance exists; a second call activates it instead of opening another. The
         /// permission check applies only when creating a new instance.
         /// </summary>
-        public static void OpenScreen(GAIB instrumentToAdd = null) {
+        public static void OpenScreen(Trading.Orders.IInstrument instrumentToAdd = null) {
             if (instance != null) {
                 instance.Activate();
             } else {
@@ -805,17 +805,17 @@ namespace Screens {
         private void InitializeComponent() {
             this.components = new Container();
 
-            this.scrollablePanel = new AdvancedControlPanel();
+            this.scrollablePanel = new AdvancedControls.AdvancedScrollablePanel();
 
             this.lookupPanel = new BasicPanel();
             this.bottomPanel = new BasicPanel();
 
-            this.numSLOffset = new NumericInput();
-            this.numTPOffset = new NumericInput();
-            this.numSLPercent = new NumericInput();
-            this.numTPPercent = new NumericInput();
-            this.numUsrQuantityCoef = new NumericInput();
-            this.numPriceIncr = new NumericInput();
+            this.numSLOffset = new AdvancedControls.NumericControl();
+            this.numTPOffset = new AdvancedControls.NumericControl();
+            this.numSLPercent = new AdvancedControls.NumericControl();
+            this.numTPPercent = new AdvancedControls.NumericControl();
+            this.numUsrQuantityCoef = new AdvancedControls.NumericControl();
+            this.numPriceIncr = new AdvancedControls.NumericControl();
 
             this.tradeTriggerPicker1 = new RadioButtonSelector(this.GetTriggerItems(), 1);
             this.tradeTriggerPicker2 = new RadioButtonSelector(this.GetTriggerItems(), 2);
@@ -1164,7 +1164,7 @@ namespace Screens {
         }
 
         private Container components;
-        private AdvancedControlPanel scrollablePanel;
+        private AdvancedControls.AdvancedScrollablePanel scrollablePanel;
         private BasicPanel lookupPanel;
         private BasicPanel bottomPanel;
         private AdvancedLabel labSLDefOffset;
@@ -1182,12 +1182,12 @@ namespace Screens {
         private AdvancedButton btnCancel;
         private InstrumentsDefaultsLookup instrumentsLookup;
         private QuickTable tableDefaultLots;
-        private NumericInput numSLOffset;
-        private NumericInput numTPOffset;
-        private NumericInput numSLPercent;
-        private NumericInput numTPPercent;
-        private NumericInput numUsrQuantityCoef;
-        private NumericInput numPriceIncr;
+        private AdvancedControls.NumericControl numSLOffset;
+        private AdvancedControls.NumericControl numTPOffset;
+        private AdvancedControls.NumericControl numSLPercent;
+        private AdvancedControls.NumericControl numTPPercent;
+        private AdvancedControls.NumericControl numUsrQuantityCoef;
+        private AdvancedControls.NumericControl numPriceIncr;
         private RadioButtonSelector tradeTriggerPicker1;
         private RadioButtonSelector tradeTriggerPicker2;
         private RadioButtonSelector tradeTriggerPicker3;

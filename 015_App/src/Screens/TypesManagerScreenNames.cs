@@ -17,9 +17,9 @@ namespace Screens
             /// Every instrument of the cache but the hardware ones (the screen adds those from GetHardwareInstruments), by symbol (BySymbol, Alphabetical = ByName: ShortName, case ignored), else in
             /// the cache's order.
             /// </summary>
-            public List<GAIB> getSortedInstruments(InstrumentSortType sortType)
+            public List<Trading.Orders.IInstrument> getSortedInstruments(InstrumentSortType sortType)
             {
-                IEnumerable<GAIB> instruments = cache.GetAllInstruments().Where(x => x.InstrType != LorbeVik.Cache.Instruments.InstrumentTypeEnum.HARDWARE);
+                IEnumerable<Trading.Orders.IInstrument> instruments = cache.GetAllInstruments().Where(x => x.InstrType != LorbeVik.Cache.Instruments.InstrumentTypeEnum.HARDWARE);
                 if (sortType == InstrumentSortType.BySymbol || sortType == InstrumentSortType.Alphabetical)
                 {
                     instruments = instruments.OrderBy(x => x.ShortName, StringComparer.OrdinalIgnoreCase);
@@ -49,9 +49,9 @@ namespace Screens
         }
 
         /// <summary>The hardware instruments as a list (empty when there are none).</summary>
-        public List<GAIB> HwsB()
+        public List<Trading.Orders.IInstrument> HwsB()
         {
-            return cache.GetAllInstruments().Where(x => x.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.HARDWARE).Cast<GAIB>().ToList();
+            return cache.GetAllInstruments().Where(x => x.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.HARDWARE).Cast<Trading.Orders.IInstrument>().ToList();
         }
     }
 }

@@ -45,8 +45,8 @@ namespace Screens
         private IContainer components = null;
 
         private AdvancedLabel accountLabel;
-        private NumericInput withdrawalNumeric;
-        private NumericInput avaliableNumeric;
+        private AdvancedControls.NumericControl withdrawalNumeric;
+        private AdvancedControls.NumericControl avaliableNumeric;
         private AdvancedLabel marginTitleLabel;
         private AdvancedLabel amountLabel;
         private AdvancedLabel avaliableLabel;
@@ -331,7 +331,7 @@ namespace Screens
         /// <summary>
         /// Функция обрабатывает изменения счетов в платформе
         /// </summary>
-        void AccountsListUpdated(DataCache sender, object[] accounts)
+        void AccountsListUpdated(TradeHistory.DataCache2 sender, object[] accounts)
         {
             if (withdrawalNumeric == null || !withdrawalNumeric.Created) return;
 
@@ -910,8 +910,8 @@ namespace Screens
             accountLabel = new AdvancedLabel();
             cancelButton = new AdvancedButton();
             executeButton = new AdvancedButton();
-            withdrawalNumeric = new NumericInput();
-            avaliableNumeric = new NumericInput();
+            withdrawalNumeric = new AdvancedControls.NumericControl();
+            avaliableNumeric = new AdvancedControls.NumericControl();
             asset1ComboBox = new AdvancedComboBox();
             asset1Label = new AdvancedLabel();
             buttonsPanel = new Controls2.ColoredPanel();

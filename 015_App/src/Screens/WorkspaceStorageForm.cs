@@ -12,7 +12,7 @@ using InteractiveColumn = QuickTableControls.RowActionButton;
 namespace Screens
 {
     [Controls2.ScreenNameAttribute("WorkspaceStorageScreen")]
-    public partial class WorkspaceStorageForm : PopupFormBase
+    public partial class WorkspaceStorageForm : AdvancedControls.AdvancedPopupForm
     {
         private WorkspaceStorageForm(EventHandler<string> RemoveCallBack, EventHandler<string> LoadCallBack, Action OnCloseHandler)
         {

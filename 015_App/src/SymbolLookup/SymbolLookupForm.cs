@@ -116,11 +116,11 @@ namespace SymbolLookup
 
         protected override void Populate(
             InstrumentQuickTree quickTree,
-            List<GAIB> populateList, string currentNameFilter,
-            Func<string, GAIB, bool> customFilter,
+            List<Trading.Orders.IInstrument> populateList, string currentNameFilter,
+            Func<string, Trading.Orders.IInstrument, bool> customFilter,
             List<string> currentExchangesFilter,
             List<LorbeVik.Cache.Instruments.InstrumentTypeEnum> currentTypeFilter,
-            List<GAIB> lastSelectedInstruments,
+            List<Trading.Orders.IInstrument> lastSelectedInstruments,
             HashSet<LorbeVik.Cache.Instruments.InstrumentTypeEnum> instrTypesToIgnore = null,
             bool isInstrumentsDefaultsMode = false,
             HashSet<LorbeVik.Cache.Instruments.InstrumentTypeEnum> existingInstumentTypes = null,
@@ -176,7 +176,7 @@ namespace SymbolLookup
                         if (typeEnum == LorbeVik.Cache.Instruments.InstrumentTypeEnum.OPTIONS &&
                             populateList[i].ForwardBaseInstrument != null)
                         {
-                            GAIB strikeInstrumet = populateList[i];
+                            Trading.Orders.IInstrument strikeInstrumet = populateList[i];
                             string baseName = (!string.IsNullOrEmpty(strikeInstrumet.ForwardBaseInstrument.SourceName) ?
                                 strikeInstrumet.ForwardBaseInstrument.SourceName :
                                 strikeInstrumet.ForwardBaseInstrument.DisplayName);
@@ -361,7 +361,7 @@ namespace SymbolLookup
         }
 
         // finds a node with a given strikeInstrument as child
-        private InstrumentTreeNode findParenNode(GAIB strikeInstrument)
+        private InstrumentTreeNode findParenNode(Trading.Orders.IInstrument strikeInstrument)
         {
             if (strikeInstrument?.ForwardBaseInstrument == null) return null;
 
@@ -371,7 +371,7 @@ namespace SymbolLookup
                 // their last strike node in Data.
                 if (n.Tag is InstrumentTreeNode parent)
                 {
-                    GAIB parentData = parent.Tag as GAIB;
+                    Trading.Orders.IInstrument parentData = parent.Tag as Trading.Orders.IInstrument;
                     if (parentData?.ForwardBaseInstrument != null &&
                         parentData.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.OPTIONS &&
                         parentData.ForwardBaseInstrument.TradableId == strikeInstrument.ForwardBaseInstrument.TradableId &&
@@ -384,7 +384,7 @@ namespace SymbolLookup
             return null;
         }
 
-        private InstrumentTreeNode findParenNode(GAIB instrument, string baseInstrumentName)
+        private InstrumentTreeNode findParenNode(Trading.Orders.IInstrument instrument, string baseInstrumentName)
         {
             if (instrument == null)
                 return null;
@@ -397,7 +397,7 @@ namespace SymbolLookup
 
                     if (parent != null)
                     {
-                        GAIB parentData = parent.Tag as GAIB;
+                        Trading.Orders.IInstrument parentData = parent.Tag as Trading.Orders.IInstrument;
                         if (parentData != null && parentData.TradingExchange == instrument.TradingExchange &&
                             parentData.InstrType == instrument.InstrType &&
                             parentData.getInstrumentGroupName() == instrument.getInstrumentGroupName())
@@ -417,7 +417,7 @@ namespace SymbolLookup
                     InstrumentTreeNode parent = n.Tag as InstrumentTreeNode;
                     if (parent != null)
                     {
-                        GAIB parentData = parent.Tag as GAIB;
+                        Trading.Orders.IInstrument parentData = parent.Tag as Trading.Orders.IInstrument;
                         if (parentData != null && parentData.isFutureSymbol())
                         {
                             // Roots grouping options on a futures base are forced unchecked after

@@ -65,7 +65,7 @@ namespace TableAlerts {
                         return;
                     }
 
-                    IPosition pos = null;
+                    OrderTypes.Position2 pos = null;
                     try
                     {
                         pos = global::Charting.UserSession.Current.DCache.FindPosition(posIDArray[i]);
@@ -182,7 +182,7 @@ namespace TableAlerts {
                 // from the session's main trading state only.
                 foreach (TradeHistory.DataCache2 tradingState in global::Charting.UserSession.Current.GetDataCaches())
                 {
-                    foreach (IPosition sv in tradingState.OpenOrdersCache.Positions)
+                    foreach (OrderTypes.Position2 sv in tradingState.OpenOrdersCache.Positions)
                     {
                         listItems.Add(new Utils.ComboItem(((ITradingEntity)sv).GetId() + " " + ((ITradingEntity)sv).GetInstrument().DisplayName, ((ITradingEntity)sv).GetId()));
                     }

@@ -224,18 +224,18 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		if (OrderParams != null)
 		{
 			InstrumentCache descriptionController = (InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache();
-			GAIB instrument = await descriptionController.GetInstrumentAsync(OrderParams.GetInstrument());
+			Trading.Orders.IInstrument instrument = await descriptionController.GetInstrumentAsync(OrderParams.GetInstrument());
 			// Nothing happens when the instrument is not found or has no DataCache, for subscribe
 			// and unsubscribe alike.
 			if (instrument != null && ((CachedInstrument)instrument).DataCache != null)
 			{
 				if (subscribe)
 				{
-					instrument.SubscribeListener(this, ChartPane.newQuote, 0L, true);
+					instrument.SubscribeListener(this, TradeHistory.SubscriptionFlags.newQuote, 0L, true);
 				}
 				else
 				{
-					instrument.UnsubscribeListener(this, ChartPane.newQuote, 0L);
+					instrument.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.newQuote, 0L);
 				}
 			}
 		}

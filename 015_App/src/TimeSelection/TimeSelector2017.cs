@@ -348,22 +348,22 @@ namespace TimeSelection
 				{
 					hoverState = HoverState.StartMarker;
 					Cursor = hoverCursor;
-					TooltipTypes.ToolTipR.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+					TooltipTypes.ToolTipR.Instance().SetTooltip(this, startToolTip, AdvancedControls.TooltipPlacement.Bottom, RectangleToScreen(startMarkerRect));
 				}
 				else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.Start))
 				{
-					TooltipTypes.ToolTipR.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+					TooltipTypes.ToolTipR.Instance().SetTooltip(this, startToolTip, AdvancedControls.TooltipPlacement.Bottom, RectangleToScreen(startBilletRect));
 					hoverState = HoverState.StartBillet;
 				}
 				else if (endMarkerRect.Contains(e.Location) && dragState != DragState.EndMarker && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
 					hoverState = HoverState.EndMarker;
 					Cursor = hoverCursor;
-					TooltipTypes.ToolTipR.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+					TooltipTypes.ToolTipR.Instance().SetTooltip(this, endToolTip, AdvancedControls.TooltipPlacement.Bottom, RectangleToScreen(endMarkerRect));
 				}
 				else if (endBilletRect.Contains(e.Location) && dragState != DragState.EndBillet && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
-					TooltipTypes.ToolTipR.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+					TooltipTypes.ToolTipR.Instance().SetTooltip(this, endToolTip, AdvancedControls.TooltipPlacement.Bottom, RectangleToScreen(endBilletRect));
 					hoverState = HoverState.EndBillet;
 				}
 				else
@@ -377,23 +377,23 @@ namespace TimeSelection
 			{
 				hoverState = HoverState.EndMarker;
 				Cursor = hoverCursor;
-				TooltipTypes.ToolTipR.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+				TooltipTypes.ToolTipR.Instance().SetTooltip(this, endToolTip, AdvancedControls.TooltipPlacement.Bottom, RectangleToScreen(endMarkerRect));
 			}
 			else if (endBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && !singleMarker)
 			{
-				TooltipTypes.ToolTipR.Instance().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+				TooltipTypes.ToolTipR.Instance().SetTooltip(this, endToolTip, AdvancedControls.TooltipPlacement.Bottom, RectangleToScreen(endBilletRect));
 				hoverState = HoverState.EndBillet;
 			}
 			else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartBillet)
 			{
-				TooltipTypes.ToolTipR.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+				TooltipTypes.ToolTipR.Instance().SetTooltip(this, startToolTip, AdvancedControls.TooltipPlacement.Bottom, RectangleToScreen(startBilletRect));
 				hoverState = HoverState.StartBillet;
 			}
 			else if (startMarkerRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartMarker)
 			{
 				hoverState = HoverState.StartMarker;
 				Cursor = hoverCursor;
-				TooltipTypes.ToolTipR.Instance().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+				TooltipTypes.ToolTipR.Instance().SetTooltip(this, startToolTip, AdvancedControls.TooltipPlacement.Bottom, RectangleToScreen(startMarkerRect));
 			}
 			else
 			{

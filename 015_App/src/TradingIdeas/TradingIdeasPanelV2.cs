@@ -238,7 +238,7 @@ namespace TradingIdeas
         {
             // Data-node updates are held off while the panel is set up, then released before
             // UpdateData runs.
-            Application2.Instance.IsLayoutSuspended = true;
+            TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = true;
             TradingIdeasPanelV2 panel = new TradingIdeasPanelV2(Charting.AppContext.Instance);
             panel.ShowInTaskbar = false;
             panel.IsInitializing = true;
@@ -258,7 +258,7 @@ namespace TradingIdeas
             panel.MinimumSize = new Size(0, workspaceFormBounds.Height);
             panel.MaximumSize = new Size(335, workspaceFormBounds.Height);
             panel.SetSizeLimited(0, workspaceFormBounds.Height);
-            Application2.Instance.IsLayoutSuspended = false;
+            TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = false;
             panel.UpdateItems();
             panel.SetSizeLimited(0, workspaceFormBounds.Height);
             panel.Focus();

@@ -44,7 +44,7 @@ namespace TradingIdeas2
         /// (onlyAdvancedModeErrors); the OCO legs and the order type's advanced parameters when
         /// the order has them. The last argument is taken and not read.
         /// </summary>
-        public string GetWarnings(bool onlyAdvancedModeErrors, ConditionSet ocoParams, ArrayList advancedParams, object unused)
+        public string GetWarnings(bool onlyAdvancedModeErrors, Trading.Orders.OrderTemplate ocoParams, ArrayList advancedParams, object unused)
         {
             bool hasSl = slTp != null && !slTp.IsStopPriceUnset;
             bool hasTp = slTp != null && !slTp.IsTrailingPriceUnset;

@@ -20,7 +20,7 @@ namespace TradingIdeas2
     internal class RiskDisclosureControl : Control, ILocalizableControl, IThemeble, CellBase
     {
         private string guid;
-        private AdvancedControlPanel panel;
+        private AdvancedControls.AdvancedScrollablePanel panel;
         private AdvancedLabel titleLabel;
         private AdvancedLabel disclosureLabel;
         private AdvancedButton agreeButton;
@@ -31,7 +31,7 @@ namespace TradingIdeas2
         {
             guid = GuidFactory.NewGuid();
             Dock = DockStyle.Fill;
-            panel = new AdvancedControlPanel();
+            panel = new AdvancedControls.AdvancedScrollablePanel();
             panel.Dock = DockStyle.None;
             panel.ContentAutoScroll = true;
             panel.GetVerticalScrollBar().EnableAutoHide(true);

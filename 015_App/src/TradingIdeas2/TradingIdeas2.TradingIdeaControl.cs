@@ -431,7 +431,7 @@ namespace TradingIdeas2
       if ((pen == null))
         return;
       
-      using (GraphicsPath graphicsPath = AppHost.AppContext2.CreateRoundedPath(new Rectangle(1, 1, (Width - 2), (Height - 2)), (Radius - 5), RectangleCorners.All, false))
+      using (GraphicsPath graphicsPath = AppHost.AppContext2.CreateRoundedPath(new Rectangle(1, 1, (Width - 2), (Height - 2)), (Radius - 5), AppHost.TextAnchor.All, false))
       {
         pen.Alignment = PenAlignment.Inset;
         e.Graphics.DrawPath(pen, graphicsPath);
@@ -856,7 +856,7 @@ namespace TradingIdeas2
     
     private void UpdateRegion()
     {
-      using (GraphicsPath graphicsPath = AppHost.AppContext2.CreateRoundedPath(ClientRectangle, Radius, RectangleCorners.All, false))
+      using (GraphicsPath graphicsPath = AppHost.AppContext2.CreateRoundedPath(ClientRectangle, Radius, AppHost.TextAnchor.All, false))
         this.Region = new Region(graphicsPath);
       
       Invalidate();

@@ -37,7 +37,7 @@ namespace TradingIdeas2
     {
         private string guid;
         private List<T> items = new List<T>();
-        private AdvancedControlPanel mainPanel;
+        private AdvancedControls.AdvancedScrollablePanel mainPanel;
         private Control parentControl;
         private CarouselControl<InstrumentTypeEnum> carousel;
         private bool isAnalyst;
@@ -480,7 +480,7 @@ namespace TradingIdeas2
 
         private void InitializeComponent()
         {
-            mainPanel = new AdvancedControlPanel();
+            mainPanel = new AdvancedControls.AdvancedScrollablePanel();
             SuspendLayout();
             mainPanel.SuspendLayout();
 

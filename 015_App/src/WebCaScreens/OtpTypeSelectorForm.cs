@@ -178,7 +178,7 @@ namespace WebCaScreens
             this.otpTypeSmsRadioButton.Text = "Sms";
             this.otpTypeSmsRadioButton.UseVisualStyleBackColor = true;
             this.otpTypeSmsRadioButton.Tag = OtpSourceType.Sms;
-            this.otpTypeSmsRadioButton.TooltipDirection = TooltipDirection2.Up;
+            this.otpTypeSmsRadioButton.TooltipDirection = AdvancedControls.TooltipPlacement.Up;
             this.otpTypeSmsRadioButton.CheckedChanged += OnOtpTypeRadioButtonCheckedChanged;
             // 
             // otpTypeEmailRadioButton
@@ -194,7 +194,7 @@ namespace WebCaScreens
             this.otpTypeEmailRadioButton.Text = "Email";
             this.otpTypeEmailRadioButton.UseVisualStyleBackColor = true;
             this.otpTypeEmailRadioButton.Tag = OtpSourceType.Email;
-            this.otpTypeEmailRadioButton.TooltipDirection = TooltipDirection2.Up;
+            this.otpTypeEmailRadioButton.TooltipDirection = AdvancedControls.TooltipPlacement.Up;
             this.otpTypeEmailRadioButton.CheckedChanged += OnOtpTypeRadioButtonCheckedChanged;
             // 
             // OtpTypeSelectorForm

@@ -33,7 +33,7 @@ namespace WebView2Extensions
                 
                 // The link lets the user open the download page from the dialog; the dontShowAgain
                 // result is not used afterwards.
-                MessageBoxHelper.ShowLink(new Link(runtimeDownloadUrl, runtimeDownloadUrl, $"{TEXT}"), title,
+                OrderEntry2.AdvancedMessageBox.ShowLink(new Link(runtimeDownloadUrl, runtimeDownloadUrl, $"{TEXT}"), title,
                     MessageBoxButtons.OK, ref dontShowAgain,
                     AdvancedMessageBoxIcon.Error, parentForm, false);
             }

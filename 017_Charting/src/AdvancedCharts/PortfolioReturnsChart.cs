@@ -41,9 +41,9 @@ namespace AdvancedCharts
 		private PriceLabelRenderer priceLabelRenderer;
 		private AllPriceGroup allPriceGroup;
 		private ColorPalette colorPalette;
-		private Dictionary<GAIB, Brush> instrumentBrushes;
+		private Dictionary<Trading.Orders.IInstrument, Brush> instrumentBrushes;
 		private Dictionary<DateTime, List<InstrumentInfo>> returnsByDate;
-		private Lazy<GAIB> unknownInstrument;
+		private Lazy<Trading.Orders.IInstrument> unknownInstrument;
 		private NoDataState noDataState;
 		private bool returnsVisible;
 		private AggregationType selectedAggregationType;
@@ -128,7 +128,7 @@ namespace AdvancedCharts
 			this.assetReturnsRenderer = new AssetReturnsRenderer();
 			this.lastValueRenderer = new LevelIndicatorRenderer("panel.PortfolioManagement.ReturnsPanel.LastRenderer.SeparatorGroup", "panel.PortfolioManagement.ReturnsPanel.LastRenderer.Style", "panel.PortfolioManagement.ReturnsPanel.LastRenderer.Color");
 			this.colorPalette = new ColorPalette();
-			this.instrumentBrushes = new Dictionary<GAIB, Brush>();
+			this.instrumentBrushes = new Dictionary<Trading.Orders.IInstrument, Brush>();
 			this.returnsByDate = new Dictionary<DateTime, List<InstrumentInfo>>();
 			this.zoomLevel = 1;
 			// Percent mode, together with FormatPercent on the scale, crosshair and labels, makes
@@ -169,9 +169,9 @@ namespace AdvancedCharts
 			this.Localize();
 			// The placeholder instrument is built only on the first lookup miss, because it needs
 			// the data cache from the current context.
-			this.unknownInstrument = new Lazy<GAIB>(() => 
+			this.unknownInstrument = new Lazy<Trading.Orders.IInstrument>(() => 
 			{
-				DataCache dCache = UserSession.Current.DCache;
+				TradeHistory.DataCache2 dCache = UserSession.Current.DCache;
 				return new InstrumentComparer(dCache.ReturnQuoteCache(), dCache, new InstrumentMessage());
 			});
 		}
@@ -723,10 +723,10 @@ namespace AdvancedCharts
 				// The lookup tries tradable id plus route id first. It then falls back to the
 				// first instrument with the same tradable id, and finally to one shared
 				// placeholder, so every entry still gets drawn.
-				GAIB gaib = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(num, num2);
+				Trading.Orders.IInstrument gaib = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(num, num2);
 				if (gaib == null)
 				{
-					gaib = UserSession.Current.GetInstrumentCache().GetInstrumentsByTradableId(num.ToString()).FirstOrDefault<GAIB>();
+					gaib = UserSession.Current.GetInstrumentCache().GetInstrumentsByTradableId(num.ToString()).FirstOrDefault<Trading.Orders.IInstrument>();
 				}
 				if (gaib == null)
 				{

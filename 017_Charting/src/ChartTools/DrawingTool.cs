@@ -113,7 +113,7 @@ namespace ChartTools
             // When the instrument is not found, minDelta and minDeltaPrecision keep their previous
             // values. These are the step and precision used later for the Y price fields in
             // Properties.
-            var keyValuePair = await ((CalculatorCatalog)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(this.symbol);
+            var keyValuePair = await ((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(this.symbol);
             if (keyValuePair != null)
             {
                 this.minDelta = keyValuePair.MinDelta;

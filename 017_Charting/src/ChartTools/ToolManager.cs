@@ -144,7 +144,7 @@ namespace ChartTools
 			}
 		}
 
-		public List<DrawingTool> GetToolsForInstrument(GAIB ins, DrawingBehavior chartDrawingBehavior)
+		public List<DrawingTool> GetToolsForInstrument(Trading.Orders.IInstrument ins, DrawingBehavior chartDrawingBehavior)
 		{
 			List<DrawingTool> list = new List<DrawingTool>();
 			if (ins == null)
@@ -162,7 +162,7 @@ namespace ChartTools
 			return list;
 		}
 
-		public bool IsToolForInstrument(DrawingTool tool, GAIB ins, DrawingBehavior chartDrawingBehavior)
+		public bool IsToolForInstrument(DrawingTool tool, Trading.Orders.IInstrument ins, DrawingBehavior chartDrawingBehavior)
 		{
 			// A tool matches when its instrument equals the given description and the behavior is
 			// not iac; under iad, tools with gdv set are also left out.

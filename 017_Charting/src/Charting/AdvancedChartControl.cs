@@ -104,7 +104,7 @@ namespace Charting
         /// <summary>
         /// Gets the instrument.
         /// </summary>
-        public TradableInstrument CurrentInstrument
+        public Trading.Orders.IInstrument CurrentInstrument
         {
             get
             {
@@ -1793,7 +1793,7 @@ namespace Charting
             // traded volume, Charting3.VolumeHistoryMode.Actual.)
             if (request.Options.GetKind() == SelectionKind.Cluster)
             {
-                TradableInstrument instrument = this.CurrentInstrument;
+                Trading.Orders.IInstrument instrument = this.CurrentInstrument;
                 bool matched = instrument != null && instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.Actual;
                 if (matched)
                 {
@@ -2265,7 +2265,7 @@ namespace Charting
             }
         }
 
-        private void SubscribeQuotes(TradableInstrument ins)
+        private void SubscribeQuotes(Trading.Orders.IInstrument ins)
         {
             if (ins != null)
             {
@@ -2273,7 +2273,7 @@ namespace Charting
             }
         }
 
-        private void UnsubscribeQuotes(TradableInstrument ins)
+        private void UnsubscribeQuotes(Trading.Orders.IInstrument ins)
         {
             if (ins != null)
             {
@@ -4520,7 +4520,7 @@ namespace Charting
         protected override void OnDragOver(DragEventArgs e)
         {
             this.DropPoint = this.PointToClient(new Point(e.X, e.Y));
-            TradableInstrument dragInstrument = null;
+            Trading.Orders.IInstrument dragInstrument = null;
             if (e.Data.GetDataPresent(typeof(object[])))
             {
                 object[] array = (object[])e.Data.GetData(typeof(object[]));
@@ -4534,7 +4534,7 @@ namespace Charting
                     {
                         // This cast to InstrumentDescription throws if the string is not an
                         // InstrumentDescription. The exception is not caught here.
-                        dragInstrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument((InstrumentDescription)array[0]);
+                        dragInstrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument((InstrumentDescription)array[0]);
                     }
                     this.RenderTimer.Invalidated = true;
                 }
@@ -4544,7 +4544,7 @@ namespace Charting
                 InstrumentDescription instrumentDescription = (InstrumentDescription)e.Data.GetData(typeof(InstrumentDescription));
                 if (instrumentDescription != null)
                 {
-                    dragInstrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(instrumentDescription);
+                    dragInstrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(instrumentDescription);
                     this.RenderTimer.Invalidated = true;
                 }
             }

@@ -1244,10 +1244,10 @@ namespace Charting
                 }
                 // All four prices are snapped to the cluster price step so they line up with the
                 // row keys.
-                double v = global::Charting3.VolumeStatistics.RoundPrice(currentPoint.Close, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
-                double openPrice = global::Charting3.VolumeStatistics.RoundPrice(currentPoint.Open, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
-                double highPrice = global::Charting3.VolumeStatistics.RoundPrice(isFakeChart ? v : currentPoint.High, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
-                double lowPrice = global::Charting3.VolumeStatistics.RoundPrice(isFakeChart ? v : currentPoint.Low, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
+                double v = global::Charting3.VolumeStatistics.RoundPrice(currentPoint.Close, settings.LastCalculatedProfilePipSize, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
+                double openPrice = global::Charting3.VolumeStatistics.RoundPrice(currentPoint.Open, settings.LastCalculatedProfilePipSize, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
+                double highPrice = global::Charting3.VolumeStatistics.RoundPrice(isFakeChart ? v : currentPoint.High, settings.LastCalculatedProfilePipSize, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
+                double lowPrice = global::Charting3.VolumeStatistics.RoundPrice(isFakeChart ? v : currentPoint.Low, settings.LastCalculatedProfilePipSize, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
 
                 int closeY = (int)window.Scaler.PriceToValue(v);
                 int openY = (int)window.Scaler.PriceToValue(openPrice);

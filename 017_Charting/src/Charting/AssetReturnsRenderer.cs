@@ -34,9 +34,9 @@ namespace Charting
 		/// </summary>
 		private Dictionary<DateTime, List<InstrumentInfo>> instrumentSeries;
 
-		private Dictionary<GAIB, Brush> legendBrushes;
+		private Dictionary<Trading.Orders.IInstrument, Brush> legendBrushes;
 
-		private Dictionary<GAIB, Brush> fadedLegendBrushes;
+		private Dictionary<Trading.Orders.IInstrument, Brush> fadedLegendBrushes;
 
 		/// <summary>
 		/// Never below 1, since Draw divides by it; SetSeries and ClearSeries both fall back to 1
@@ -234,7 +234,7 @@ namespace Charting
 		public AssetReturnsRenderer()
 		{
 			drawingType = AdvancedChartDrawingType.Forest;
-			fadedLegendBrushes = new Dictionary<GAIB, Brush>();
+			fadedLegendBrushes = new Dictionary<Trading.Orders.IInstrument, Brush>();
 			maxInstrumentCount = 1;
 			headerText = string.Empty;
 			mouseLocation = Point.Empty;
@@ -398,12 +398,12 @@ namespace Charting
 			base.ProcessMouseLeave(e);
 		}
 
-		public void SetSeries(Dictionary<DateTime, List<InstrumentInfo>> instrumentInfoSeries, Dictionary<GAIB, Brush> legend)
+		public void SetSeries(Dictionary<DateTime, List<InstrumentInfo>> instrumentInfoSeries, Dictionary<Trading.Orders.IInstrument, Brush> legend)
 		{
 			instrumentSeries = instrumentInfoSeries;
 			legendBrushes = legend;
 			fadedLegendBrushes.Clear();
-			foreach (KeyValuePair<GAIB, Brush> item in legendBrushes)
+			foreach (KeyValuePair<Trading.Orders.IInstrument, Brush> item in legendBrushes)
 			{
 				// A faded copy with alpha 80 of each legend color; legend brushes must be
 				// SolidBrush or the cast throws.

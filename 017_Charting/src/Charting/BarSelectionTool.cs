@@ -41,7 +41,7 @@ namespace Charting
         /// <summary>
         /// Gets or sets a loaded Instrument.
         /// </summary>
-        public GAIB Instrument { get; set; }
+        public Trading.Orders.IInstrument Instrument { get; set; }
 
         /// <summary>
         /// Initializes a new instance of the BarSelectionTool class.

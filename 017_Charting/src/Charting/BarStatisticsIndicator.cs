@@ -164,11 +164,11 @@ namespace Charting
                 {
                     if (HistoryCollection.Of(data) != null)
                     {
-                        tableSettings = ((CalculatorCatalog)HistoryCollection.Of(data).GetCatalog()).FindInstrument(cashItem.InstrumentDescription);
+                        tableSettings = ((App.DataSource.InstrumentCache)HistoryCollection.Of(data).GetCatalog()).FindInstrument(cashItem.InstrumentDescription);
                     }
                     else
                     {
-                        tableSettings = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItem.InstrumentDescription);
+                        tableSettings = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItem.InstrumentDescription);
                     }
                 }
             }
@@ -362,7 +362,7 @@ namespace Charting
                 {
                     int index = serie.GetIndex(window.LastBar - i, CompareMode.Exact);
                     Charting3.BaseInterval interval = cashItem.GetInterval(index);
-                    BarStatisticsData info;
+                    Charting3.VolumeStatistics info;
                     if (interval == null || skipCalculations)
                         info = null;
                     else
@@ -430,7 +430,7 @@ namespace Charting
         /// Draws one bar's column of visible rows, top to bottom in modeList order, and returns how
         /// many rows it drew. When info is null only the grid cell is drawn.
         /// </summary>
-        int DrawRow(Graphics gr, ChartWindow window, BarStatisticsData info, Rectangle clientRect, float x, float width, float height, ChartSeries2 tableIndicator)
+        int DrawRow(Graphics gr, ChartWindow window, Charting3.VolumeStatistics info, Rectangle clientRect, float x, float width, float height, ChartSeries2 tableIndicator)
         {
             int rowDrawed = 0;
             RectangleF cellRect = new RectangleF(x, 0, width, height);
@@ -494,7 +494,7 @@ namespace Charting
             return "...";
         }
 
-        CellDrawInfo GetCalculatedVolumeValue(BarStatisticsData info, VolumeMode mode, Graphics gr, float cellWidth, ChartSeries2 tableIndicator)
+        CellDrawInfo GetCalculatedVolumeValue(Charting3.VolumeStatistics info, VolumeMode mode, Graphics gr, float cellWidth, ChartSeries2 tableIndicator)
         {
             CellDrawInfo arb = new CellDrawInfo();
             double value = 0;
@@ -643,7 +643,7 @@ namespace Charting
                 return;
 
             double value = 0;
-            BarStatisticsData info = bi.Info;
+            Charting3.VolumeStatistics info = bi.Info;
             if (info != null)
             {
                 // Every enum value is visited, not just the visible rows, so the ranges are

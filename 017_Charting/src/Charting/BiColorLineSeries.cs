@@ -29,7 +29,7 @@ namespace Charting {
         public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null) {
             if (!Visible)
                 return;
-            PointList s = this.LineSeriesData;
+            Charting.DataSeries s = this.LineSeriesData;
             if (s == null || s.Count == 0 || window.XScale == 0 || window.YScale == 0)
                 return;
             Rectangle rect = window.ClientRectangle;

@@ -8,7 +8,7 @@ namespace Charting
         /// <summary>
         /// Action type
         /// </summary>
-        public ChartProperty ActionType;
+        public Charting.ChartActionType ActionType;
 
         /// <summary>
         /// Details object
@@ -34,21 +34,21 @@ namespace Charting
         /// <param name="details">Details</param>
         /// <param name="usualClosing">Close after processing</param>
         /// <returns></returns>
-        public static ChartAction Create(ChartProperty type, object details = null, bool usualClosing = true)
+        public static ChartAction Create(Charting.ChartActionType type, object details = null, bool usualClosing = true)
         {
             // Details is never checked here; each handler casts or tests it by ActionType.
             return new ChartAction { ActionType = type, Details = details, CloseWhenDone = usualClosing };
         }
 
-        public static ChartAction CreateAction(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
-        public static ChartAction CreateActionInfo(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
-        public static ChartAction CreateActionKey(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
-        public static ChartAction CreateActionMessage(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
-        public static ChartAction CreateEvent(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
-        public static ChartAction CreateMenuItem(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
-        public static ChartAction ezc(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
-        public static ChartAction CreateInstance(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
-        public static ChartAction GetNumericCode(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction CreateAction(Charting.ChartActionType type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction CreateActionInfo(Charting.ChartActionType type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction CreateActionKey(Charting.ChartActionType type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction CreateActionMessage(Charting.ChartActionType type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction CreateEvent(Charting.ChartActionType type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction CreateMenuItem(Charting.ChartActionType type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction ezc(Charting.ChartActionType type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction CreateInstance(Charting.ChartActionType type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction GetNumericCode(Charting.ChartActionType type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
 
         #region Fields
 
@@ -59,7 +59,7 @@ namespace Charting
 
         #region Fields
 
-        public ChartProperty Action { get; set; }
+        public Charting.ChartActionType Action { get; set; }
 
         #endregion
     }

@@ -106,28 +106,28 @@ DrawingTool tool = action.Details as DrawingTool;
 if (IsCanceAction(action) && !recursive &&
 GetAdvancedChartActionState(action).IsChecked)
 {
-ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.DefaultTool, true, true), true);
+ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.DefaultTool, true, true), true);
 return true;
 }
 
 // Any other top-level command first drops a pending tool mode by resetting to the default tool,
 // unless that tool is already active. The excluded types may run while a tool stays armed.
 // DefaultTool is among them so that it does not call itself.
-if (action.ActionType != ChartProperty.DefaultTool &&
-action.ActionType != ChartProperty.Zoom &&
-action.ActionType != ChartProperty.SnapToCandle &&
-action.ActionType != ChartProperty.InfoWindowDisplayMode &&
-!GetAdvancedChartActionState(ChartAction.Create(ChartProperty.DefaultTool, null, true)).IsChecked &&
+if (action.ActionType != Charting.ChartActionType.DefaultTool &&
+action.ActionType != Charting.ChartActionType.Zoom &&
+action.ActionType != Charting.ChartActionType.SnapToCandle &&
+action.ActionType != Charting.ChartActionType.InfoWindowDisplayMode &&
+!GetAdvancedChartActionState(ChartAction.Create(Charting.ChartActionType.DefaultTool, null, true)).IsChecked &&
 !recursive)
 {
-ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.DefaultTool, true, true), true);
+ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.DefaultTool, true, true), true);
 }
 
 bool enabled = false;
 Hashtable ht = new Hashtable();
 switch (action.ActionType)
 {
-case ChartProperty.DefaultTool:
+case Charting.ChartActionType.DefaultTool:
 {
 // With any SnapMode other than All, the trading tool is left as it is. Only the drawing and zoom
 // modes are cancelled.
@@ -137,17 +137,17 @@ mode = (SnapMode)action.Details;
 }
 // Each mode is forced off with an explicit false, so none of them is toggled on by mistake. OR-ing
 // the results reports whether any mode was actually on.
-anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.ZoomByRect, false, true), true);
-anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Eraser, false, true), true);
-anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Selection, false, true), true);
+anyAction |= ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.ZoomByRect, false, true), true);
+anyAction |= ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.Eraser, false, true), true);
+anyAction |= ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.Selection, false, true), true);
 if (mode == SnapMode.All)
-anyAction |= ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.TradingTool, false, true), true);
+anyAction |= ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.TradingTool, false, true), true);
 anyAction |= chart.ToolCreator.Cancel();
 anyAction |= chart.MainWindow.ToolManager.CancelMoving();
 anyAction |= chart.OrdersRenderer.Deactivate();
 }
 break;
-case ChartProperty.Eraser:
+case Charting.ChartActionType.Eraser:
 if (chart != null && chart.MainWindow != null && chart.InfoOverlay != null)
 {
 EraserTool eraser = chart.InfoOverlay;
@@ -158,11 +158,11 @@ anyAction = eraser.Enabled != enabled;
 eraser.Enabled = enabled;
 }
 break;
-case ChartProperty.SnapToCandle:
+case Charting.ChartActionType.SnapToCandle:
 if (chart != null)
 chart.SnapModeEnabled = !chart.SnapModeEnabled;
 break;
-case ChartProperty.StayDrawingMode:
+case Charting.ChartActionType.StayDrawingMode:
 if (chart != null)
 {
 // Works only if the main window holds a StayInDrawingModeTool. Without one the command does
@@ -170,7 +170,7 @@ if (chart != null)
 chart.StayInDrawingMode = !chart.StayInDrawingMode;
 }
 break;
-case ChartProperty.Selection:
+case Charting.ChartActionType.Selection:
 if (chart != null && chart.MainWindow != null && chart.ClickOverlay != null)
 {
 SelectionTool selection = chart.ClickOverlay;
@@ -179,7 +179,7 @@ anyAction = selection.Enabled != enabled;
 selection.Enabled = enabled;
 }
 break;
-case ChartProperty.InstrumentsLookup:
+case Charting.ChartActionType.InstrumentsLookup:
 if (chart != null)
 {
 // The lookup screen returns the chosen instrument as a string. Null or empty means nothing was
@@ -187,7 +187,7 @@ if (chart != null)
 anyAction = !string.IsNullOrEmpty(chart.TerminalScreens.ShowScreen(ScreenType.InstrumentLookup, null) as string);
 }
 break;
-case ChartProperty.ObjectManager:
+case Charting.ChartActionType.ObjectManager:
 if (chart != null)
 {
 // An ObjectManagerType in Details is passed on to the screen. Any other Details opens the manager
@@ -200,11 +200,11 @@ chart.TerminalScreens.ShowScreen(ScreenType.ObjectManager, null);
 }
 }
 break;
-case ChartProperty.LayerManager:
-case ChartProperty.Properties:
+case Charting.ChartActionType.LayerManager:
+case Charting.ChartActionType.Properties:
 chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, null);
 break;
-case ChartProperty.DeleteTool:
+case Charting.ChartActionType.DeleteTool:
 if (tool != null)
 {
 // Every window's renderer gets the removal call, since the tool may sit in any window of the
@@ -214,19 +214,19 @@ chart.Layout.Windows[i].ToolManager.RemoveTool(tool);
 }
 }
 break;
-case ChartProperty.DeleteAllTools:
+case Charting.ChartActionType.DeleteAllTools:
 if (chart != null) {
 for (int i = 0; i < chart.Layout.Windows.Count; i++) {
 chart.Layout.Windows[i].ToolManager.RemoveAllTools();
 }
 }
 break;
-case ChartProperty.DeleteSelectedTools:
+case Charting.ChartActionType.DeleteSelectedTools:
 for (int i = 0; i < chart.Layout.Windows.Count; i++) {
 chart.Layout.Windows[i].ToolManager.RemoveSelectedTools();
 }
 break;
-case ChartProperty.LockSelectedTools:
+case Charting.ChartActionType.LockSelectedTools:
 {
 // Collects the tools whose hit area is Body or Point. If even one of them is unlocked, all of them
 // get state 1. Only when all are already locked do they all get state 0. Example: with three such
@@ -239,14 +239,14 @@ tools[i].Model.DrawingState = lockTools ? ChartTools.DrawingState.LockedLocation
 }
 }
 break;
-case ChartProperty.DeleteToolsByType:
+case Charting.ChartActionType.DeleteToolsByType:
 if (chart != null && action.Details is DataCacheToolToolType) {
 for (int i = 0; i < chart.Layout.Windows.Count; i++) {
 chart.Layout.Windows[i].ToolManager.RemoveToolsOfType((DataCacheToolToolType)action.Details);
 }
 }
 break;
-case ChartProperty.CloneTool:
+case Charting.ChartActionType.CloneTool:
 if (tool != null)
 {
 for (int i = 0; i < chart.Layout.Windows.Count; i++) {
@@ -256,7 +256,7 @@ chart.Layout.Windows[i].ToolManager.IsFrozen = !chart.Layout.Windows[i].ToolMana
 }
 }
 break;
-case ChartProperty.ToolColor:
+case Charting.ChartActionType.ToolColor:
 {
 // Details must hold a Color. Only selected tools that expose a "Color" property take it; the
 // others are skipped without notice.
@@ -268,7 +268,7 @@ selectedTool.Model.Color = color;
 }
 }
 break;
-case ChartProperty.ToolWidth:
+case Charting.ChartActionType.ToolWidth:
 {
 // Details must hold an int. It is applied only to selected tools that expose a "Width" property.
 int width = (int)action.Details;
@@ -279,7 +279,7 @@ selectedTool.Model.LineWidth = width;
 }
 }
 break;
-case ChartProperty.ToolProperties:
+case Charting.ChartActionType.ToolProperties:
 // With no tool in Details, the first selected tool is used. With no selection, nothing opens.
 if (tool == null) {
 tool = chart.SelectedDrawingTools.FirstOrDefault();
@@ -302,33 +302,33 @@ ht["allowResetToDefault"] = true;
 chart.TerminalScreens.ShowScreen(ScreenType.Properties, ht);
 }
 break;
-case ChartProperty.InfoWindowHide:
+case Charting.ChartActionType.InfoWindowHide:
 ((InfoWindow)action.Details).DisplayMode = InfoWindow.InfoWindowDisplayMode.Hidden;
 break;
-case ChartProperty.InfoWindowShortMode:
+case Charting.ChartActionType.InfoWindowShortMode:
 ((InfoWindow)action.Details).ShortMode = !((InfoWindow)action.Details).ShortMode;
 break;
-case ChartProperty.InfoWindowSettings:
+case Charting.ChartActionType.InfoWindowSettings:
 ht["PanelSettingsDefaultPage"] = 8;
 chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, ht);
 break;
-case ChartProperty.PlateOverlayVisible:
+case Charting.ChartActionType.PlateOverlayVisible:
 ((ChartOverlay)action.Details).Renderer.Visible = !((ChartOverlay)action.Details).Renderer.Visible;
 break;
-case ChartProperty.PlateOverlayRemove:
+case Charting.ChartActionType.PlateOverlayRemove:
 chart.RemoveOverlay((ChartOverlay)action.Details);
 break;
-case ChartProperty.PlateOverlaySettings:
+case Charting.ChartActionType.PlateOverlaySettings:
 ht["overlay"] = (ChartOverlay)action.Details;
 chart.TerminalScreens.ShowScreen(ScreenType.OverlaySettings, ht);
 break;
-case ChartProperty.PlateIndicatorVisible:
+case Charting.ChartActionType.PlateIndicatorVisible:
 ((IndicatorPlate2)action.Details).Visible = !((IndicatorPlate2)action.Details).Visible;
 break;
-case ChartProperty.PlateIndicatorRemove:
+case Charting.ChartActionType.PlateIndicatorRemove:
 chart.RemoveIndicator((IndicatorPlate2)action.Details, true, true, false);
 break;
-case ChartProperty.PlateIndicatorDuplicate:
+case Charting.ChartActionType.PlateIndicatorDuplicate:
 try
 {
 // Duplicating means fetching a new module by the same indicator name, copying the source's
@@ -347,7 +347,7 @@ catch (Exception ex)
 Utils.LogException(ex);
 }
 break;
-case ChartProperty.PlateIndicatorEdit:
+case Charting.ChartActionType.PlateIndicatorEdit:
 if (chart != null && action.Details is PlateIndicatorHost) {
 // The script editor is opened on the indicator's source file. Details must wrap a
 // ProtectedIndicator.
@@ -356,7 +356,7 @@ chart.TerminalScreens.ShowScreen(ScreenType.ScriptEditor, ht);
 anyAction = true;
 }
 break;
-case ChartProperty.PlateIndicatorSettings:
+case Charting.ChartActionType.PlateIndicatorSettings:
 {
 IndicatorPlate2 g = action.Details as IndicatorPlate2;
 // Refreshes the indicator's properties before reading them, so the screen opens with current
@@ -381,39 +381,39 @@ ThreadPool.QueueUserWorkItem(new WaitCallback(ExportService.CompleteAndRefresh),
 }
 }
 break;
-case ChartProperty.CancelOrderItem:
+case Charting.ChartActionType.CancelOrderItem:
 ((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_CANCEL, null);
 break;
-case ChartProperty.CancelByAccount:
+case Charting.ChartActionType.CancelByAccount:
 ((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CancelByAccount, null);
 break;
-case ChartProperty.Breakeven:
+case Charting.ChartActionType.Breakeven:
 ((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Position)action.Details, VisualTradingAction.Breakeven, null);
 break;
-case ChartProperty.CancelByInstrument:
+case Charting.ChartActionType.CancelByInstrument:
 ((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CancelByInstrument, null);
 break;
-case ChartProperty.ClosePosition:
+case Charting.ChartActionType.ClosePosition:
 ((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.PositionClose, null);
 break;
-case ChartProperty.CloseAll:
+case Charting.ChartActionType.CloseAll:
 ((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CloseAll, null);
 break;
 // Both modify commands send the same Modify request with Details read as an Order.
-case ChartProperty.ModifyOrder:
-case ChartProperty.ModifyPosition:
+case Charting.ChartActionType.ModifyOrder:
+case Charting.ChartActionType.ModifyPosition:
 ((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_PENDING_PRICE_MODIFY, null);
 break;
-case ChartProperty.ExecuteAsMarket:
+case Charting.ChartActionType.ExecuteAsMarket:
 ((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_MOBILE_TO_MARKET, null);
 break;
-case ChartProperty.ZoomByRect:
+case Charting.ChartActionType.ZoomByRect:
 // Same force-or-flip rule as the eraser. Setting the value it already has reports no change.
 enabled = checkedEnabled.HasValue ? checkedEnabled.Value : !chart.ZoomSelection.Enabled;
 anyAction = chart.ZoomSelection.Enabled != enabled;
 chart.ZoomSelection.Enabled = enabled;
 break;
-case ChartProperty.DrawingTool:
+case Charting.ChartActionType.DrawingTool:
 if (action.Details is DataCacheToolToolType)
 {
 DataCacheToolToolType toolType = (DataCacheToolToolType)action.Details;
@@ -422,7 +422,7 @@ chart.ToolCreator.Reset(toolType);
 }
 }
 break;
-case ChartProperty.DrawingType:
+case Charting.ChartActionType.DrawingType:
 if (action.Details is AdvancedChartDrawingType) {
 chart.CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.DrawingType), (AdvancedChartDrawingType)action.Details);
 }
@@ -430,7 +430,7 @@ else {
 return false;
 }
 break;
-case ChartProperty.EditBars:
+case Charting.ChartActionType.EditBars:
 if (action.Details is AdvancedChartEditBarsEnum) {
 chart.BarSelection.ApplyEditAction((AdvancedChartEditBarsEnum)action.Details);
 }
@@ -438,7 +438,7 @@ else {
 return false;
 }
 break;
-case ChartProperty.TimeFrame:
+case Charting.ChartActionType.TimeFrame:
 if (action.Details is Charting3.TimeFrameInfo) {
 Charting3.TimeFrameInfo timeFrame = (Charting3.TimeFrameInfo)action.Details;
 if (chart != null) {
@@ -455,7 +455,7 @@ else if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.TimeFrameEditor, null);
 }
 break;
-case ChartProperty.ScrollChart:
+case Charting.ChartActionType.ScrollChart:
 if (chart != null && chart.MainWindow != null && action.Details is ChartActionArgs scroll) {
 // Dragging the time scale to the right shows older bars: the last bar shown moves left by a
 // thirtieth of the visible bars (at least one bar) per step.
@@ -464,13 +464,13 @@ chart.CheckAndSeti1(chart.MainWindow.LastBar + (scroll.Direction == ChartDragDir
 anyAction = true;
 }
 break;
-case ChartProperty.ScrollToNextBar:
+case Charting.ChartActionType.ScrollToNextBar:
 if (chart != null) {
 // Moves the main window's position forward by one.
 chart.CheckAndSeti1(chart.MainWindow.LastBar + 1d, false, null, null, false, false);
 }
 break;
-case ChartProperty.Zoom:
+case Charting.ChartActionType.Zoom:
 if (chart != null)
 {
 ChartMouseEvent mouseEvent = action.Details as ChartMouseEvent;
@@ -499,9 +499,9 @@ chart.CheckAndSeti1(chart.MainWindow.LastBar, false, null, null, false, false);
 }
 // Once no further zoom-in is possible, rect zoom is switched off through its normal toggle and the
 // flag records this, so the next zoom-out can switch it back on.
-ChartActionState rectState = GetAdvancedChartActionState(ChartAction.Create(ChartProperty.Zoom, new ChartMouseEvent(AlertFlags.ZoomByRect), true));
+ChartActionState rectState = GetAdvancedChartActionState(ChartAction.Create(Charting.ChartActionType.Zoom, new ChartMouseEvent(AlertFlags.ZoomByRect), true));
 if (!chart.MainWindow.CanZoomIn && rectState.IsChecked) {
-ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Zoom, new ChartMouseEvent(AlertFlags.ZoomByRect), true), false);
+ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.Zoom, new ChartMouseEvent(AlertFlags.ZoomByRect), true), false);
 rectZoomSuspended = true;
 }
 if (chart.Navigator != null) {
@@ -531,7 +531,7 @@ chart.Invalidate();
 // zooming in possible again, so the ZoomByRect branch below turns it on.
 if (rectZoomSuspended) {
 rectZoomSuspended = false;
-ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.Zoom, new ChartMouseEvent(AlertFlags.ZoomByRect), true), false);
+ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.Zoom, new ChartMouseEvent(AlertFlags.ZoomByRect), true), false);
 }
 anyAction = true;
 }
@@ -542,11 +542,11 @@ case AlertFlags.ZoomByRect:
 if (chart.MainWindow.CanZoomIn) {
 if (chart.ZoomSelection.Enabled) {
 // Switching off goes through DefaultTool, so every other mode is reset at the same time.
-anyAction = ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.DefaultTool, true, true), false);
+anyAction = ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.DefaultTool, true, true), false);
 }
 else {
 // Null Details makes ZoomByRect flip, which here turns rect zoom on.
-anyAction = ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.ZoomByRect, null, true), false);
+anyAction = ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.ZoomByRect, null, true), false);
 if (chart.Navigator != null) {
 chart.Invalidate();
 }
@@ -560,7 +560,7 @@ break;
 }
 }
 break;
-case ChartProperty.AutoScale:
+case Charting.ChartActionType.AutoScale:
 {
 // AutoScale and ManualScale set a fixed value instead of toggling. Details must be the target
 // ChartWindow, otherwise nothing happens.
@@ -570,7 +570,7 @@ window.AutoScale = true;
 }
 }
 break;
-case ChartProperty.ManualScale:
+case Charting.ChartActionType.ManualScale:
 {
 ChartWindow window = action.Details as ChartWindow;
 if (window != null) {
@@ -578,7 +578,7 @@ window.AutoScale = false;
 }
 }
 break;
-case ChartProperty.RecenterChart:
+case Charting.ChartActionType.RecenterChart:
 {
 ChartWindow window = action.Details as ChartWindow;
 if (window != null) {
@@ -587,7 +587,7 @@ window.Recenter = !window.Recenter;
 }
 }
 break;
-case ChartProperty.FitIndicators:
+case Charting.ChartActionType.FitIndicators:
 {
 ChartWindow window = action.Details as ChartWindow;
 if (window != null && chart != null) {
@@ -595,17 +595,17 @@ window.AutoscaleOptions.FitIndicators = !window.AutoscaleOptions.FitIndicators;
 }
 }
 break;
-case ChartProperty.FitOrdersPositions:
+case Charting.ChartActionType.FitOrdersPositions:
 if (chart != null) {
 chart.OrdersRenderer.FitOrdersPositions = !chart.OrdersRenderer.FitOrdersPositions;
 }
 break;
-case ChartProperty.FitDay:
+case Charting.ChartActionType.FitDay:
 if (chart != null) {
 chart.HighLowRenderer.UseInAutoscale = !chart.HighLowRenderer.UseInAutoscale;
 }
 break;
-case ChartProperty.FitDrawings:
+case Charting.ChartActionType.FitDrawings:
 {
 ChartWindow window = action.Details as ChartWindow;
 if (window != null) {
@@ -618,12 +618,12 @@ drawings.UseInAutoscale = !drawings.UseInAutoscale;
 }
 }
 break;
-case ChartProperty.FitAlerts:
+case Charting.ChartActionType.FitAlerts:
 if (chart != null) {
 chart.OrdersRenderer.FitAlerts = !chart.OrdersRenderer.FitAlerts;
 }
 break;
-case ChartProperty.ScaleType:
+case Charting.ChartActionType.ScaleType:
 {
 // Details is an object[] of { new ExportFormat, ChartSettings, ChartWindow } in that order. All
 // three are cast directly.
@@ -660,7 +660,7 @@ chart.CalculateMinMax();
 }
 }
 break;
-case ChartProperty.InvertScale:
+case Charting.ChartActionType.InvertScale:
 {
 ChartWindow window = action.Details as ChartWindow;
 // Inversion flips only for a window that has a Scale.
@@ -669,7 +669,7 @@ window.Inverted = !window.Inverted;
 }
 }
 break;
-case ChartProperty.SelectOverlay:
+case Charting.ChartActionType.SelectOverlay:
 {
 ChartOverlay overlay = action.Details as ChartOverlay;
 if (overlay != null && chart != null) {
@@ -678,12 +678,12 @@ chart.SelectedOverlay = overlay;
 }
 }
 break;
-case ChartProperty.HistorySource:
+case Charting.ChartActionType.HistorySource:
 if (action.Details is AvailabilityQuery) {
 chart.CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.SeriesKind), ((AvailabilityQuery)action.Details).Kind);
 }
 break;
-case ChartProperty.Indicators:
+case Charting.ChartActionType.Indicators:
 if (chart != null && action.Details is ScreenType) {
 // The picker returns the indicator name. Null or empty means it was cancelled. Details true
 // instead means "remove all".
@@ -699,7 +699,7 @@ else if (action.Details is bool && (bool)action.Details && chart != null) {
 chart.RemoveAllIndicators(true, false);
 }
 break;
-case ChartProperty.View:
+case Charting.ChartActionType.View:
 if (action.Details is CursorMode && chart != null) {
 ChartIndicatorBase chartObject;
 switch ((CursorMode)action.Details) {
@@ -758,7 +758,7 @@ break;
 }
 }
 break;
-case ChartProperty.Overlays:
+case Charting.ChartActionType.Overlays:
 if (chart != null && action.Details is ScreenType) {
 chart.TerminalScreens.ShowScreen(ScreenType.OverlayLookup, null);
 }
@@ -766,7 +766,7 @@ else if (action.Details is bool && (bool)action.Details && chart != null) {
 chart.RemoveAllOverlays();
 }
 break;
-case ChartProperty.TimeSeparators:
+case Charting.ChartActionType.TimeSeparators:
 if (action.Details is IndicatorKind) {
 var timeScale = chart.TimeScaler;
 if (timeScale != null) {
@@ -787,18 +787,18 @@ break;
 }
 }
 break;
-case ChartProperty.ShowEmptyBars:
+case Charting.ChartActionType.ShowEmptyBars:
 if (chart != null) {
 // Sends the inverse of Settings.ShouldRecalc, which is also the value the state shows as checked.
 chart.CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.ExtendedMode), !chart.ScaleSettings.ShouldRecalc);
 }
 break;
-case ChartProperty.ShowAllSessions:
+case Charting.ChartActionType.ShowAllSessions:
 if (chart != null) {
 chart.CommandExecutor.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.SkipGaps), !chart.ShowAllSessions);
 }
 break;
-case ChartProperty.Refresh:
+case Charting.ChartActionType.Refresh:
 if (chart != null) {
 // The command reports a change whether or not a reload starts. A click while this link group's
 // chain is still running is dropped.
@@ -811,7 +811,7 @@ RefreshLinkedCharts();
 anyAction = true;
 }
 break;
-case ChartProperty.VolumeModeSelection:
+case Charting.ChartActionType.VolumeModeSelection:
 {
 VolumeMode volumeMode = (VolumeMode)action.Details;
 // Flips one mode. The state side disables the item for the last checked mode, so at least one mode
@@ -820,12 +820,12 @@ chart.VolumeSettings.Modes[volumeMode].IsChecked = !chart.VolumeSettings.Modes[v
 anyAction = true;
 }
 break;
-case ChartProperty.NewOrder:
+case Charting.ChartActionType.NewOrder:
 if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.Panel, new Hashtable() { { "panelName", "NAME_ORDERCOMPOSIT_PANEL" } });
 }
 break;
-case ChartProperty.TradingTool:
+case Charting.ChartActionType.TradingTool:
 if (chart != null) {
 if (action.Details != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.TradingTool, new Hashtable() { { "tradingFlag", action.Details } });
@@ -835,20 +835,20 @@ chart.TerminalScreens.ShowScreen(ScreenType.TradingTool, null);
 }
 }
 break;
-case ChartProperty.RecalculateBarPattern:
+case Charting.ChartActionType.RecalculateBarPattern:
 chart.DragRenderer.CalculateData();
 break;
-case ChartProperty.TimeAndSalesAnalysis:
+case Charting.ChartActionType.TimeAndSalesAnalysis:
 if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }, { "toolBarType", CursorMode.TimeAndSales } });
 }
 break;
-case ChartProperty.PriceStatistic:
+case Charting.ChartActionType.PriceStatistic:
 if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }, { "toolBarType", CursorMode.PriceStatistic } });
 }
 break;
-case ChartProperty.VolumeProfile:
+case Charting.ChartActionType.VolumeProfile:
 if (chart != null) {
 chart.VolumeProfileActive = !chart.VolumeProfileActive;
 // When the profile is turned on with none of its three kinds visible, the visible-range profile is
@@ -858,12 +858,12 @@ chart.RightVolumeProfile.Visible = true;
 }
 }
 break;
-case ChartProperty.ExternalAction1:
-case ChartProperty.ExternalAction2:
-case ChartProperty.ExternalAction3:
+case Charting.ChartActionType.ExternalAction1:
+case Charting.ChartActionType.ExternalAction2:
+case Charting.ChartActionType.ExternalAction3:
 chart?.TerminalScreens?.ProcessAction((int)action.ActionType);
 break;
-case ChartProperty.ExportData:
+case Charting.ChartActionType.ExportData:
 if (chart != null && chart.CurrentCashItem != null) {
 // The chart's bars in the range of its own history request go to a CSV file in the program's
 // export folder, with the program's export settings (made once, with every column).
@@ -882,7 +882,7 @@ Utils.ShowError(error);
 }
 }
 break;
-case ChartProperty.VolumeBars:
+case Charting.ChartActionType.VolumeBars:
 if (chart != null) {
 // The flag is read before the toggle, so trades are requested only when analysis renderers go from
 // none to some. OnAnalysisHidden runs once none are left.
@@ -896,11 +896,11 @@ chart.CurrentSeries.Request(false);
 }
 }
 break;
-case ChartProperty.Vwap:
-case ChartProperty.VwapBands:
+case Charting.ChartActionType.Vwap:
+case Charting.ChartActionType.VwapBands:
 if (chart != null) {
 VwapIndicator vwap = chart.CrosshairRenderer;
-if (action.ActionType == ChartProperty.Vwap) {
+if (action.ActionType == Charting.ChartActionType.Vwap) {
 vwap.Visible = !vwap.Visible;
 // Showing VWAP with no bands adds one band through AddBand(0, true).
 if (vwap.Visible && vwap.VisibleLineCount == 0) {
@@ -912,7 +912,7 @@ vwap.ShowLines = !vwap.ShowLines;
 }
 }
 break;
-case ChartProperty.BarStatistics:
+case Charting.ChartActionType.BarStatistics:
 if (chart != null) {
 bool hadAnalysis = chart.HasAnalysisRenderers;
 chart.OrderRenderer.Visible = !chart.OrderRenderer.Visible;
@@ -939,7 +939,7 @@ chart.CurrentSeries.Request(false);
 }
 }
 break;
-case ChartProperty.Seasonality:
+case Charting.ChartActionType.Seasonality:
 if (chart != null) {
 chart.ChangeSymbolRenderer.Visible = !chart.ChangeSymbolRenderer.Visible;
 }
@@ -955,13 +955,13 @@ chart.TerminalScreens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "m
 {
 // The time frame switch goes through the normal TimeFrame command with recursive = false, so the
 // default-tool reset and StateChanged both happen.
-chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.TimeFrame,
+chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.TimeFrame,
 new Charting3.TimeFrameInfo(1440, -1, (ChartDataType)0, string.Empty), true), false);
 }) } });
 }
 }
 break;
-case ChartProperty.BarPattern:
+case Charting.ChartActionType.BarPattern:
 if (chart != null)
 {
 chart.DragRenderer.Visible = !chart.DragRenderer.Visible;
@@ -976,58 +976,58 @@ chart.TerminalScreens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "m
 { "noText", Localization2.Translate("chart.barPattern.ErrorScreen.noText") },
 { "action", new Action(() =>
 {
-ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.RecalculateBarPattern, null, true), false);
+ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.RecalculateBarPattern, null, true), false);
 }) } });
 }
 }
 break;
-case ChartProperty.PriceStatisticSettings:
+case Charting.ChartActionType.PriceStatisticSettings:
 if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 9 } });
 }
 break;
-case ChartProperty.VolumeProfileSettings:
+case Charting.ChartActionType.VolumeProfileSettings:
 if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 10 } });
 }
 break;
-case ChartProperty.VolumeBarsSettings:
+case Charting.ChartActionType.VolumeBarsSettings:
 if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 12 } });
 }
 break;
-case ChartProperty.VwapSettings:
+case Charting.ChartActionType.VwapSettings:
 if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 18 } });
 }
 break;
-case ChartProperty.BarStatisticsSettings:
+case Charting.ChartActionType.BarStatisticsSettings:
 if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 11 } });
 }
 break;
-case ChartProperty.SeasonalitySettings:
+case Charting.ChartActionType.SeasonalitySettings:
 if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 13 } });
 }
 break;
-case ChartProperty.TimeAndSalesAnalysisSettings:
+case Charting.ChartActionType.TimeAndSalesAnalysisSettings:
 if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 14 } });
 }
 break;
-case ChartProperty.BarPatternSettings:
+case Charting.ChartActionType.BarPatternSettings:
 if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 15 } });
 }
 break;
-case ChartProperty.CancelStopLoss:
+case Charting.ChartActionType.CancelStopLoss:
 ((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CancelStopLoss, null);
 break;
-case ChartProperty.CancelTakeProfit:
+case Charting.ChartActionType.CancelTakeProfit:
 ((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CancelTakeProfit, null);
 break;
-case ChartProperty.InfoWindowDisplayMode:
+case Charting.ChartActionType.InfoWindowDisplayMode:
 {
 InfoWindow infoWindow = chart?.ChartSession;
 // A DisplayMode in Details is applied as given. Null toggles between Floated and Default, so a
@@ -1047,17 +1047,17 @@ infoWindow.DisplayMode = InfoWindow.InfoWindowDisplayMode.Floated;
 }
 }
 break;
-case ChartProperty.InfoWindowDefaultLocation:
+case Charting.ChartActionType.InfoWindowDefaultLocation:
 if (chart?.ChartSession != null) {
 chart?.ChartSession.ResetLocation(chart.MainWindow);
 }
 break;
-case ChartProperty.AnalysisSettings:
+case Charting.ChartActionType.AnalysisSettings:
 if (chart != null) {
 chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "PanelSettingsDefaultPage", 19 } });
 }
 break;
-case ChartProperty.CancelOrder:
+case Charting.ChartActionType.CancelOrder:
 break;
 }
 }
@@ -1145,10 +1145,10 @@ return advancedChartActionState;
 action = ChartCommand(action);
 switch (action.ActionType)
 {
-case ChartProperty.ExportData:
+case Charting.ChartActionType.ExportData:
 advancedChartActionState.MenuKey = "panel.menu.export";
 break;
-case ChartProperty.DefaultTool:
+case Charting.ChartActionType.DefaultTool:
 advancedChartActionState.MenuKey = "chart.tools.default";
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_moving_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_moving_checked.png";
@@ -1156,12 +1156,12 @@ advancedChartActionState.Payload = "arrow_icon";
 // The default tool counts as active only when no drawing tool is set and none of the four modes is
 // on. ProcessAdvancedChartAction relies on this to skip a needless reset.
 advancedChartActionState.IsChecked = chart.ToolCreator.CurrentTool == null &&
-!GetAdvancedChartActionState(ChartAction.Create(ChartProperty.ZoomByRect, null, true)).IsChecked &&
-!GetAdvancedChartActionState(ChartAction.Create(ChartProperty.Eraser, null, true)).IsChecked &&
-!GetAdvancedChartActionState(ChartAction.Create(ChartProperty.Selection, null, true)).IsChecked &&
-!GetAdvancedChartActionState(ChartAction.Create(ChartProperty.TradingTool, null, true)).IsChecked;
+!GetAdvancedChartActionState(ChartAction.Create(Charting.ChartActionType.ZoomByRect, null, true)).IsChecked &&
+!GetAdvancedChartActionState(ChartAction.Create(Charting.ChartActionType.Eraser, null, true)).IsChecked &&
+!GetAdvancedChartActionState(ChartAction.Create(Charting.ChartActionType.Selection, null, true)).IsChecked &&
+!GetAdvancedChartActionState(ChartAction.Create(Charting.ChartActionType.TradingTool, null, true)).IsChecked;
 break;
-case ChartProperty.Eraser:
+case Charting.ChartActionType.Eraser:
 advancedChartActionState.MenuKey = "chart.tools.eraser";
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_erase_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_erase_checked.png";
@@ -1174,7 +1174,7 @@ else
 advancedChartActionState.IsChecked = false;
 }
 break;
-case ChartProperty.SnapToCandle:
+case Charting.ChartActionType.SnapToCandle:
 advancedChartActionState.MenuKey = "chart.tools.snapToCandle";
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_snap_to_candle_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_snap_to_candle_checked.png";
@@ -1184,7 +1184,7 @@ advancedChartActionState.IsChecked = chart.SnapModeEnabled;
 else
 advancedChartActionState.IsChecked = false;
 break;
-case ChartProperty.StayDrawingMode:
+case Charting.ChartActionType.StayDrawingMode:
 advancedChartActionState.MenuKey = "chart.tools.StayDrawingMode";
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_stay_in_drawind_mode_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_stay_in_drawind_mode_checked.png";
@@ -1196,7 +1196,7 @@ advancedChartActionState.IsChecked = chart.StayInDrawingMode;
 else
 advancedChartActionState.IsChecked = false;
 break;
-case ChartProperty.Selection:
+case Charting.ChartActionType.Selection:
 advancedChartActionState.MenuKey = "chart.tools.selection";
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_selection_default.png";
 advancedChartActionState.HintKey = "h_chart.tools.16x16_icon_selection_checked.png";
@@ -1208,13 +1208,13 @@ advancedChartActionState.IsChecked = chart.ClickOverlay.Enabled;
 else
 advancedChartActionState.IsChecked = false;
 break;
-case ChartProperty.InstrumentsLookup:
+case Charting.ChartActionType.InstrumentsLookup:
 advancedChartActionState.MenuKey = "chart.instrumentsLookup";
 break;
-case ChartProperty.ObjectManager:
+case Charting.ChartActionType.ObjectManager:
 advancedChartActionState.MenuKey = "chart.menu.ObjectManager";
 break;
-case ChartProperty.LayerManager:
+case Charting.ChartActionType.LayerManager:
 if (chart != null)
 {
 // Disabled while the chart is loading.
@@ -1222,17 +1222,17 @@ advancedChartActionState.IsEnabled = !chart.IsLoading;
 }
 advancedChartActionState.MenuKey = "chart.layerManager";
 break;
-case ChartProperty.DeleteTool:
+case Charting.ChartActionType.DeleteTool:
 advancedChartActionState.MenuKey = "chart.tool.delete";
 advancedChartActionState.IsVisible = chart.SelectedDrawingTools.Count > 0;
 break;
-case ChartProperty.DeleteSelectedTools:
+case Charting.ChartActionType.DeleteSelectedTools:
 advancedChartActionState.MenuKey = "chart.tool.deleteSelected";
 // The selection count is passed as a format argument of the caption.
 advancedChartActionState.ItemKeys = new string[] { chart.SelectedDrawingTools.Count.ToString() };
 advancedChartActionState.IsVisible = chart.SelectedDrawingTools.Count > 0;
 break;
-case ChartProperty.LockSelectedTools:
+case Charting.ChartActionType.LockSelectedTools:
 advancedChartActionState.MenuKey = "chart.tool.lockSelected";
 advancedChartActionState.ItemKeys = new string[] { chart.SelectedDrawingTools.Count.ToString() };
 advancedChartActionState.IsVisible = chart.SelectedDrawingTools.Count > 0;
@@ -1240,7 +1240,7 @@ advancedChartActionState.IsVisible = chart.SelectedDrawingTools.Count > 0;
 // hidden then.
 advancedChartActionState.IsChecked = !chart.SelectedDrawingTools.Any(tool => !tool.IsLocked);
 break;
-case ChartProperty.DeleteAllTools:
+case Charting.ChartActionType.DeleteAllTools:
 if (chart != null)
 {
 // Enabled only if some window holds at least one tool.
@@ -1255,7 +1255,7 @@ break;
 }
 advancedChartActionState.MenuKey = "chart.tool.deleteAll";
 break;
-case ChartProperty.DeleteToolsByType:
+case Charting.ChartActionType.DeleteToolsByType:
 if (chart != null && action.Details is DataCacheToolToolType) {
 DataCacheToolToolType toolType = (DataCacheToolToolType)action.Details;
 // Visible only when some window holds a tool of that type.
@@ -1274,14 +1274,14 @@ else {
 advancedChartActionState.MenuKey = "chart.tool.delete";
 }
 break;
-case ChartProperty.CloneTool:
+case Charting.ChartActionType.CloneTool:
 advancedChartActionState.MenuKey = "chart.tool.clone";
 break;
-case ChartProperty.ToolProperties:
+case Charting.ChartActionType.ToolProperties:
 advancedChartActionState.MenuKey = "chart.tool.properties";
 advancedChartActionState.IsVisible = chart.SelectedDrawingTools.Count > 0;
 break;
-case ChartProperty.ToolColor:
+case Charting.ChartActionType.ToolColor:
 {
 advancedChartActionState.IsVisible = false;
 List<DrawingTool> selectedTools = chart.SelectedDrawingTools;
@@ -1298,7 +1298,7 @@ advancedChartActionState.Payload = Color.FromArgb((int)tfi.Value);
 }
 }
 break;
-case ChartProperty.ToolWidth:
+case Charting.ChartActionType.ToolWidth:
 {
 advancedChartActionState.IsVisible = false;
 List<DrawingTool> selectedTools = chart.SelectedDrawingTools;
@@ -1313,45 +1313,45 @@ advancedChartActionState.Payload = (int)tfi.Value;
 }
 }
 break;
-case ChartProperty.InfoWindowHide:
+case Charting.ChartActionType.InfoWindowHide:
 advancedChartActionState.MenuKey = "chart.menu.InfoWindowHide";
 if (action.Details is InfoWindow) {
 advancedChartActionState.IsChecked = ((InfoWindow)action.Details).DisplayMode == InfoWindow.InfoWindowDisplayMode.Hidden;
 }
 break;
-case ChartProperty.InfoWindowShortMode:
+case Charting.ChartActionType.InfoWindowShortMode:
 advancedChartActionState.MenuKey = "chart.menu.InfoWindowShortMode";
 if (action.Details is InfoWindow) {
 advancedChartActionState.IsChecked = ((InfoWindow)action.Details).ShortMode;
 }
 break;
-case ChartProperty.InfoWindowSettings:
+case Charting.ChartActionType.InfoWindowSettings:
 advancedChartActionState.MenuKey = "chart.menu.InfoWindowSettings";
 break;
-case ChartProperty.PlateOverlayVisible:
+case Charting.ChartActionType.PlateOverlayVisible:
 advancedChartActionState.MenuKey = "chart.menu.PlateOverlayVisible";
 advancedChartActionState.IsChecked = ((ChartOverlay)action.Details).Renderer.Visible;
 break;
-case ChartProperty.PlateOverlayRemove:
+case Charting.ChartActionType.PlateOverlayRemove:
 advancedChartActionState.MenuKey = "chart.menu.PlateOverlayRemove";
 break;
-case ChartProperty.PlateOverlaySettings:
+case Charting.ChartActionType.PlateOverlaySettings:
 advancedChartActionState.MenuKey = "chart.menu.PlateOverlaySettings";
 break;
-case ChartProperty.PlateIndicatorVisible:
+case Charting.ChartActionType.PlateIndicatorVisible:
 advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorVisible";
 if (chart != null && action.Details is IndicatorPlate2) {
 advancedChartActionState.IsChecked = ((IndicatorPlate2)action.Details).Visible;
 }
 break;
-case ChartProperty.PlateIndicatorDuplicate:
+case Charting.ChartActionType.PlateIndicatorDuplicate:
 advancedChartActionState.IsVisible = ((IndicatorPlate2)action.Details).AllowDublicate;
 advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorDublicate";
 break;
-case ChartProperty.PlateIndicatorRemove:
+case Charting.ChartActionType.PlateIndicatorRemove:
 advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorRemove";
 break;
-case ChartProperty.PlateIndicatorEdit:
+case Charting.ChartActionType.PlateIndicatorEdit:
 advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorEdit";
 if (chart != null && action.Details is PlateIndicatorHost) {
 string currentPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
@@ -1367,27 +1367,27 @@ else {
 advancedChartActionState.IsEnabled = advancedChartActionState.IsVisible = false;
 }
 break;
-case ChartProperty.PlateIndicatorSettings:
+case Charting.ChartActionType.PlateIndicatorSettings:
 advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorSettings";
 break;
-case ChartProperty.CancelOrder:
+case Charting.ChartActionType.CancelOrder:
 advancedChartActionState.MenuKey = "chart.menu.cancelOrder";
 advancedChartActionState.IsEnabled = OrderValidator.CheckCancel(action.Details as Order, false, false, false).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
-case ChartProperty.CancelOrderItem:
+case Charting.ChartActionType.CancelOrderItem:
 // MenuKey here holds finished display text, not a resource key.
 advancedChartActionState.MenuKey = Localization2.Translate("chart.menu.cancelOrder") + " " +
 (action.Details is OrderTypes.PositionBase orderOrPosition ? orderOrPosition.GetDescription(false) : string.Empty);
 advancedChartActionState.IsEnabled = OrderValidator.CheckCancel(action.Details as Order, false, false, false).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
-case ChartProperty.CancelByAccount:
+case Charting.ChartActionType.CancelByAccount:
 advancedChartActionState.MenuKey = "chart.menu.cancelByAccount";
 advancedChartActionState.IsEnabled = TradingRules.CanCancelAll(false, true).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
-case ChartProperty.Breakeven:
+case Charting.ChartActionType.Breakeven:
 {
 Position position = action.Details as Position;
 if (position != null)
@@ -1407,17 +1407,17 @@ advancedChartActionState.IsVisible = false;
 }
 }
 break;
-case ChartProperty.CancelByInstrument:
+case Charting.ChartActionType.CancelByInstrument:
 advancedChartActionState.MenuKey = "chart.menu.cancelByInstrument";
 advancedChartActionState.IsEnabled = TradingRules.CanCancelAll(false, true).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
-case ChartProperty.ClosePosition:
+case Charting.ChartActionType.ClosePosition:
 advancedChartActionState.MenuKey = "chart.menu.close";
 advancedChartActionState.IsEnabled = TradingRules.CanClosePosition((Position)action.Details, false, false, false).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
-case ChartProperty.CloseAll:
+case Charting.ChartActionType.CloseAll:
 advancedChartActionState.MenuKey = "chart.menu.closeall";
 advancedChartActionState.IsEnabled = !Utils.IsReadOnlyMode &&
 !UserSession.Current.IsFunctionAllowed("TERMINAL_HTML") &&
@@ -1425,7 +1425,7 @@ TradingRules.CanCancelAll(true, false).Allowed;
 // Hidden when FIFO positions are in use.
 advancedChartActionState.IsVisible = !UserSession.Current.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
 break;
-case ChartProperty.ModifyOrder:
+case Charting.ChartActionType.ModifyOrder:
 {
 advancedChartActionState.MenuKey = "chart.menu.modify";
 Position position = action.Details as Position;
@@ -1436,7 +1436,7 @@ advancedChartActionState.IsEnabled = OrderValidator.CheckModifyPrice((Order)acti
 advancedChartActionState.IsVisible = true;
 }
 break;
-case ChartProperty.ModifyPosition:
+case Charting.ChartActionType.ModifyPosition:
 {
 advancedChartActionState.MenuKey = "chart.menu.modify";
 Position position = action.Details as Position;
@@ -1444,19 +1444,19 @@ advancedChartActionState.IsEnabled = position != null && TradingRules.CanModifyP
 advancedChartActionState.IsVisible = true;
 }
 break;
-case ChartProperty.ExecuteAsMarket:
+case Charting.ChartActionType.ExecuteAsMarket:
 advancedChartActionState.MenuKey = "panel.orders.menu.ExecuteAsMarket";
 advancedChartActionState.IsEnabled = OrderValidator.CheckChangeToMarket((Order)action.Details).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
-case ChartProperty.ZoomByRect:
+case Charting.ChartActionType.ZoomByRect:
 advancedChartActionState.ButtonKey = "chart.tools.ScalingByRect";
 advancedChartActionState.IsChecked = chart.ZoomSelection.Enabled;
 // Exposes rectZoomSuspended so a caller can tell that rect zoom was switched off at the zoom
 // limit.
 advancedChartActionState.Payload = rectZoomSuspended;
 break;
-case ChartProperty.DrawingTool:
+case Charting.ChartActionType.DrawingTool:
 if (action.Details is DataCacheToolToolType) {
 DataCacheToolToolType xw = (DataCacheToolToolType)action.Details;
 // Each tool type has its own image names and payload. The item is checked when the armed tool is
@@ -1722,7 +1722,7 @@ else
 advancedChartActionState.MenuKey = "chart.head.line";
 }
 break;
-case ChartProperty.DrawingType:
+case Charting.ChartActionType.DrawingType:
 {
 object details = action.Details;
 if (details is AdvancedChartDrawingType)
@@ -1747,7 +1747,7 @@ advancedChartActionState.IsEnabled = chart.ViewSettings.GetAllowedDrawingTypes(c
 }
 }
 break;
-case ChartProperty.EditBars:
+case Charting.ChartActionType.EditBars:
 if (action.Details is AdvancedChartEditBarsEnum)
 {
 AdvancedChartEditBarsEnum editBars = (AdvancedChartEditBarsEnum)action.Details;
@@ -1759,7 +1759,7 @@ advancedChartActionState.MenuKey = "chart.head.editBars";
 advancedChartActionState.IsVisible = chart.BarSelection != null && chart.BarSelection.IsActive;
 }
 break;
-case ChartProperty.TimeFrame:
+case Charting.ChartActionType.TimeFrame:
 if (action.Details is Charting3.TimeFrameInfo)
 {
 Charting3.TimeFrameInfo timeFrame = (Charting3.TimeFrameInfo)action.Details;
@@ -1770,7 +1770,7 @@ advancedChartActionState.MenuKey = timeFrame.ToString().Split(new char[] { '-' }
 else
 advancedChartActionState.MenuKey = "chart.head.agregation";
 break;
-case ChartProperty.Zoom:
+case Charting.ChartActionType.Zoom:
 if (chart != null) {
 ChartMouseEvent info = action.Details as ChartMouseEvent;
 if (info != null) {
@@ -1786,13 +1786,13 @@ break;
 case AlertFlags.ZoomByRect:
 // Replaces the whole state with the ZoomByRect state, so both entry points show the same checked
 // flag and payload.
-advancedChartActionState = chart.ActionProcessor.GetAdvancedChartActionState(ChartAction.Create(ChartProperty.ZoomByRect, null, true));
+advancedChartActionState = chart.ActionProcessor.GetAdvancedChartActionState(ChartAction.Create(Charting.ChartActionType.ZoomByRect, null, true));
 break;
 }
 }
 }
 break;
-case ChartProperty.HistorySource:
+case Charting.ChartActionType.HistorySource:
 if (action.Details is AvailabilityQuery && chart.CurrentInstrument != null && chart.CurrentTimeFrame != null) {
 advancedChartActionState = GetActionState(
 (AvailabilityQuery)action.Details,
@@ -1811,7 +1811,7 @@ if (chart != null && chart.ViewSettings != null && chart.ViewSettings.CurrentSel
 advancedChartActionState.IsEnabled = !(chart.ViewSettings.CurrentSelection.GetKind() == SelectionKind.TimeTick);
 }
 break;
-case ChartProperty.Indicators:
+case Charting.ChartActionType.Indicators:
 if (action.Details is ScreenType)
 {
 advancedChartActionState.MenuKey = "chart.indicatorAdd";
@@ -1829,7 +1829,7 @@ else
 advancedChartActionState.MenuKey = "chart.indicators";
 }
 break;
-case ChartProperty.View:
+case Charting.ChartActionType.View:
 if (action.Details is CursorMode && chart != null)
 {
 switch ((CursorMode)action.Details)
@@ -1922,7 +1922,7 @@ else {
 advancedChartActionState.MenuKey = "chart.view";
 }
 break;
-case ChartProperty.Overlays:
+case Charting.ChartActionType.Overlays:
 if (action.Details is ScreenType) {
 advancedChartActionState.MenuKey = "chart.head.addOverlay";
 }
@@ -1936,7 +1936,7 @@ else {
 advancedChartActionState.MenuKey = "chart.head.overlays";
 }
 break;
-case ChartProperty.TimeSeparators:
+case Charting.ChartActionType.TimeSeparators:
 if (action.Details is IndicatorKind) {
 var dateTimePane = chart.TimeScaler;
 if (dateTimePane != null) {
@@ -1964,7 +1964,7 @@ else {
 advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowTimePeriodsSeparator";
 }
 break;
-case ChartProperty.ShowEmptyBars:
+case Charting.ChartActionType.ShowEmptyBars:
 if (chart != null) {
 // Disabled when the current time frame has data type 2.
 advancedChartActionState.IsEnabled = !(chart.CurrentTimeFrame.ChartDataType == (ChartDataType)2);
@@ -1972,13 +1972,13 @@ advancedChartActionState.IsChecked = chart.ScaleSettings.ShouldRecalc;
 }
 advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowEmptyBars";
 break;
-case ChartProperty.ShowAllSessions:
+case Charting.ChartActionType.ShowAllSessions:
 if (chart != null) {
 advancedChartActionState.IsChecked = chart.ShowAllSessions;
 }
 advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowAllSessions";
 break;
-case ChartProperty.ManualScale:
+case Charting.ChartActionType.ManualScale:
 {
 ChartWindow window = action.Details as ChartWindow;
 if (window != null) {
@@ -1988,7 +1988,7 @@ advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.ManualScale";
 advancedChartActionState.ButtonKey = "chart.chartWindowManager.SetAuto";
 }
 break;
-case ChartProperty.AutoScale:
+case Charting.ChartActionType.AutoScale:
 {
 ChartWindow window = action.Details as ChartWindow;
 if (window != null) {
@@ -1998,7 +1998,7 @@ advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.AutoScale";
 advancedChartActionState.ButtonKey = "chart.chartWindowManager.SetManual";
 }
 break;
-case ChartProperty.RecenterChart:
+case Charting.ChartActionType.RecenterChart:
 {
 ChartWindow window = action.Details as ChartWindow;
 if (window != null) {
@@ -2008,7 +2008,7 @@ advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.RecenterChart";
 advancedChartActionState.ButtonKey = "chart.chartWindowManager.RecenterChart";
 }
 break;
-case ChartProperty.FitIndicators:
+case Charting.ChartActionType.FitIndicators:
 {
 ChartWindow window = action.Details as ChartWindow;
 if (window != null) {
@@ -2017,19 +2017,19 @@ advancedChartActionState.IsChecked = window.AutoscaleOptions.FitIndicators;
 advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitIndicators";
 }
 break;
-case ChartProperty.FitOrdersPositions:
+case Charting.ChartActionType.FitOrdersPositions:
 if (chart != null) {
 advancedChartActionState.IsChecked = chart.OrdersRenderer.FitOrdersPositions;
 }
 advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitOrdersPositions";
 break;
-case ChartProperty.FitDay:
+case Charting.ChartActionType.FitDay:
 if (chart != null) {
 advancedChartActionState.IsChecked = chart.HighLowRenderer.UseInAutoscale;
 }
 advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitDay";
 break;
-case ChartProperty.FitDrawings:
+case Charting.ChartActionType.FitDrawings:
 {
 ChartWindow window = action.Details as ChartWindow;
 if (window != null) {
@@ -2044,14 +2044,14 @@ advancedChartActionState.IsVisible = false;
 advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitDrawings";
 }
 break;
-case ChartProperty.FitAlerts:
+case Charting.ChartActionType.FitAlerts:
 if (chart != null) {
 advancedChartActionState.IsChecked = chart.OrdersRenderer.FitAlerts;
 advancedChartActionState.IsVisible = AlertManagement.AlertManager.Instance.IsEnabled;
 }
 advancedChartActionState.MenuKey = "chart.priceScaleContextMenu.FitAlerts";
 break;
-case ChartProperty.ScaleType:
+case Charting.ChartActionType.ScaleType:
 {
 object[] args = action.Details as object[];
 if (args != null) {
@@ -2080,7 +2080,7 @@ advancedChartActionState.IsChecked = settings != null && settings.ScaleType == (
 }
 }
 break;
-case ChartProperty.InvertScale:
+case Charting.ChartActionType.InvertScale:
 {
 ChartWindow window = action.Details as ChartWindow;
 if (window?.Scale != null)
@@ -2089,7 +2089,7 @@ advancedChartActionState.MenuKey = "property.ScaleType.IsInverted";
 advancedChartActionState.ButtonKey = "property.ScaleType.IsInverted";
 }
 break;
-case ChartProperty.SelectOverlay:
+case Charting.ChartActionType.SelectOverlay:
 {
 ChartOverlay overlay = action.Details as ChartOverlay;
 if (overlay != null && chart != null) {
@@ -2098,13 +2098,13 @@ advancedChartActionState.MenuKey = overlay.Symbol != null ? overlay.Symbol.Short
 }
 }
 break;
-case ChartProperty.Refresh:
+case Charting.ChartActionType.Refresh:
 if (chart != null) {
 advancedChartActionState.IsEnabled = !chart.IsLoading;
 }
 advancedChartActionState.MenuKey = "chart.refresh";
 break;
-case ChartProperty.VolumeModeSelection:
+case Charting.ChartActionType.VolumeModeSelection:
 {
 VolumeMode psp = (VolumeMode)action.Details;
 switch (psp)
@@ -2160,18 +2160,18 @@ if (checkedTitle.Count() == 1 && checkedTitle.First() == psp)
 advancedChartActionState.IsEnabled = false;
 }
 break;
-case ChartProperty.NewOrder:
+case Charting.ChartActionType.NewOrder:
 advancedChartActionState.MenuKey = "panel.neworder";
 advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING");
 break;
-case ChartProperty.TradingTool:
+case Charting.ChartActionType.TradingTool:
 advancedChartActionState.IsEnabled = chart.HasCorrectData;
 advancedChartActionState.IsChecked = chart.OrdersRenderer.ShowQuickTradingButtons;
 break;
-case ChartProperty.RecalculateBarPattern:
+case Charting.ChartActionType.RecalculateBarPattern:
 advancedChartActionState.IsEnabled = !chart.DragRenderer.IsCalculated;
 break;
-case ChartProperty.AnalyseGroup:
+case Charting.ChartActionType.AnalyseGroup:
 advancedChartActionState.MenuKey = "chart.view.analyseGroupMenu";
 if (!UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC") &&
 !UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") &&
@@ -2190,7 +2190,7 @@ else
 advancedChartActionState.IsVisible = true;
 }
 break;
-case ChartProperty.PriceStatistic:
+case Charting.ChartActionType.PriceStatistic:
 advancedChartActionState.MenuKey = "panel.AllPrice.Name";
 advancedChartActionState.ButtonKey = "panel.AllPrice.ToolTip";
 if (chart?.TerminalScreens != null)
@@ -2211,7 +2211,7 @@ advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
 advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC");
 }
 break;
-case ChartProperty.VolumeProfile:
+case Charting.ChartActionType.VolumeProfile:
 advancedChartActionState.MenuKey = "chart.volumeProfile.Name";
 advancedChartActionState.ButtonKey = "chart.volumeProfile.Tooltip";
 if (chart != null) {
@@ -2240,7 +2240,7 @@ advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
 }
 advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE");
 break;
-case ChartProperty.VolumeBars:
+case Charting.ChartActionType.VolumeBars:
 advancedChartActionState.MenuKey = "chart.mainlayer.volume";
 advancedChartActionState.ButtonKey = "chart.mainlayer.volume.Tooltip";
 if (chart != null)
@@ -2252,7 +2252,7 @@ advancedChartActionState.Payload = "chart.VolumeBars.NoTradeHostory";
 advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
 }
 break;
-case ChartProperty.Vwap:
+case Charting.ChartActionType.Vwap:
 advancedChartActionState.MenuKey = "chart.mainlayer.vwap";
 advancedChartActionState.ButtonKey = "chart.mainlayer.vwap.Tooltip";
 if (chart != null)
@@ -2263,7 +2263,7 @@ advancedChartActionState.Payload = chart.CrosshairRenderer.ErrorMessage;
 advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VWAP");
 }
 break;
-case ChartProperty.BarStatistics:
+case Charting.ChartActionType.BarStatistics:
 advancedChartActionState.MenuKey = "chart.barStatitics.Name";
 if (chart != null)
 {
@@ -2277,7 +2277,7 @@ advancedChartActionState.ButtonKey = "chart.barStatitics.Tooltip";
 advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC");
 }
 break;
-case ChartProperty.Seasonality:
+case Charting.ChartActionType.Seasonality:
 advancedChartActionState.MenuKey = "chart.sesonality.Name";
 advancedChartActionState.ButtonKey = "chart.sesonality.Tooltip";
 if (chart != null && chart.ChangeSymbolRenderer != null)
@@ -2293,7 +2293,7 @@ advancedChartActionState.Payload = "chart.sesonality." + chart.ChangeSymbolRende
 // Always hidden from menus, whatever the checks above found.
 advancedChartActionState.IsVisible = false;
 break;
-case ChartProperty.TimeAndSalesAnalysis:
+case Charting.ChartActionType.TimeAndSalesAnalysis:
 advancedChartActionState.MenuKey = "chart.timeAndSalesBarAnalysis.Name";
 advancedChartActionState.ButtonKey = "chart.timeAndSalesBarAnalysis.Tooltip";
 if (chart?.TerminalScreens != null)
@@ -2314,7 +2314,7 @@ advancedChartActionState.Payload = "chart.VolumeProfile.OutOfChartRange";
 advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES");
 }
 break;
-case ChartProperty.BarPattern:
+case Charting.ChartActionType.BarPattern:
 advancedChartActionState.MenuKey = "chart.barPattern.Name";
 advancedChartActionState.ButtonKey = "chart.barPattern.Tooltip";
 if (chart != null && chart.DragRenderer != null)
@@ -2344,41 +2344,41 @@ advancedChartActionState.Payload = "chart.barPatternRenderer.NotEnoughExperiment
 // Always hidden from menus, whatever the checks above found.
 advancedChartActionState.IsVisible = false;
 break;
-case ChartProperty.PriceStatisticSettings:
+case Charting.ChartActionType.PriceStatisticSettings:
 advancedChartActionState.ButtonKey = "panel.AllPrice.Settings.Tooltip";
 break;
-case ChartProperty.VolumeProfileSettings:
+case Charting.ChartActionType.VolumeProfileSettings:
 advancedChartActionState.ButtonKey = "chart.volumeProfile.Settings.Tooltip";
 advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE");
 break;
-case ChartProperty.VwapSettings:
+case Charting.ChartActionType.VwapSettings:
 advancedChartActionState.ButtonKey = "chart.VWAPRenderer.Settings.Tooltip";
 break;
-case ChartProperty.VolumeBarsSettings:
+case Charting.ChartActionType.VolumeBarsSettings:
 advancedChartActionState.ButtonKey = "chart.mainlayer.volume.Settings.Tooltip";
 break;
-case ChartProperty.BarStatisticsSettings:
+case Charting.ChartActionType.BarStatisticsSettings:
 advancedChartActionState.ButtonKey = "chart.barStatitics.Settings.Tooltip";
 break;
-case ChartProperty.SeasonalitySettings:
+case Charting.ChartActionType.SeasonalitySettings:
 advancedChartActionState.ButtonKey = "chart.sesonality.Settings.Tooltip";
 break;
-case ChartProperty.TimeAndSalesAnalysisSettings:
+case Charting.ChartActionType.TimeAndSalesAnalysisSettings:
 advancedChartActionState.ButtonKey = "chart.timeAndSalesBarAnalysis.Settings.Tooltip";
 break;
-case ChartProperty.BarPatternSettings:
+case Charting.ChartActionType.BarPatternSettings:
 advancedChartActionState.ButtonKey = "chart.barPattern.Settings.Tooltip";
 break;
-case ChartProperty.CancelStopLoss:
+case Charting.ChartActionType.CancelStopLoss:
 advancedChartActionState.MenuKey = "TradeTool.Cancel SL";
 break;
-case ChartProperty.CancelTakeProfit:
+case Charting.ChartActionType.CancelTakeProfit:
 advancedChartActionState.MenuKey = "TradeTool.Cancel TP";
 break;
-case ChartProperty.InfoWindow:
+case Charting.ChartActionType.InfoWindow:
 advancedChartActionState.MenuKey = "chart.infowindow.infoWindow";
 break;
-case ChartProperty.InfoWindowDisplayMode:
+case Charting.ChartActionType.InfoWindowDisplayMode:
 {
 InfoWindow infologic = chart?.ChartSession;
 if (action.Details is InfoWindow.InfoWindowDisplayMode)
@@ -2408,10 +2408,10 @@ advancedChartActionState.IsChecked = true;
 }
 }
 break;
-case ChartProperty.InfoWindowDefaultLocation:
+case Charting.ChartActionType.InfoWindowDefaultLocation:
 advancedChartActionState.MenuKey = "chart.infowindow.infoWindow.defaultLocation";
 break;
-case ChartProperty.ResetToDefault:
+case Charting.ChartActionType.ResetToDefault:
 advancedChartActionState.MenuKey = "panel.menu.resetToDefault";
 break;
 }
@@ -2562,20 +2562,20 @@ StateChanged(this, EventArgs.Empty);
 /// </summary>
 bool IsCanceAction(ChartAction action)
 {
-if (action.ActionType == ChartProperty.Eraser || action.ActionType == ChartProperty.Selection)
+if (action.ActionType == Charting.ChartActionType.Eraser || action.ActionType == Charting.ChartActionType.Selection)
 return true;
 
-if (action.ActionType == ChartProperty.Zoom)
+if (action.ActionType == Charting.ChartActionType.Zoom)
 {
 ChartMouseEvent mouseEvent = action.Details as ChartMouseEvent;
 if (mouseEvent != null && mouseEvent.Type == AlertFlags.ZoomByRect)
 return true;
 }
 
-if (action.ActionType == ChartProperty.DrawingTool)
+if (action.ActionType == Charting.ChartActionType.DrawingTool)
 return true;
 
-if (action.ActionType == ChartProperty.TradingTool) {
+if (action.ActionType == Charting.ChartActionType.TradingTool) {
 return true;
 }
 return false;
@@ -2590,43 +2590,43 @@ return false;
 private ChartAction ChartCommand(ChartAction action)
 {
 object details = action.Details;
-ChartProperty type = action.ActionType;
+Charting.ChartActionType type = action.ActionType;
 switch (type) {
-case ChartProperty.Symbol: type = ChartProperty.InstrumentsLookup; break;
-case ChartProperty.Timeframe: type = ChartProperty.TimeFrame; break;
-case ChartProperty.ClearDrawings: type = ChartProperty.DeleteAllTools; break;
-case ChartProperty.ToolsManager: type = ChartProperty.ObjectManager; break;
-case ChartProperty.RemoveAllTools: type = ChartProperty.Indicators; details = true; break;
+case Charting.ChartActionType.Symbol: type = Charting.ChartActionType.InstrumentsLookup; break;
+case Charting.ChartActionType.Timeframe: type = Charting.ChartActionType.TimeFrame; break;
+case Charting.ChartActionType.ClearDrawings: type = Charting.ChartActionType.DeleteAllTools; break;
+case Charting.ChartActionType.ToolsManager: type = Charting.ChartActionType.ObjectManager; break;
+case Charting.ChartActionType.RemoveAllTools: type = Charting.ChartActionType.Indicators; details = true; break;
 // The Tools menu's studies: the chart's own volume profile and VWAP, any other study from the study lookup.
-case ChartProperty.Tools:
-if (details == null) type = ChartProperty.Indicators;
+case Charting.ChartActionType.Tools:
+if (details == null) type = Charting.ChartActionType.Indicators;
 else if (details is DataCacheToolToolType study) {
-type = study == DataCacheToolToolType.VolumeProfile ? ChartProperty.VolumeProfile : study == DataCacheToolToolType.Vwap ? ChartProperty.Vwap : ChartProperty.Indicators;
-details = type == ChartProperty.Indicators ? ScreenType.GetScriptLookup : null;
+type = study == DataCacheToolToolType.VolumeProfile ? Charting.ChartActionType.VolumeProfile : study == DataCacheToolToolType.Vwap ? Charting.ChartActionType.Vwap : Charting.ChartActionType.Indicators;
+details = type == Charting.ChartActionType.Indicators ? ScreenType.GetScriptLookup : null;
 }
 break;
 // The object manager's commands on a row (or all rows) of its drawings, studies and overlays.
-case ChartProperty.RemoveObject: type = ChartProperty.DeleteTool; break;
-case ChartProperty.RemoveAllObjects: type = ChartProperty.DeleteAllTools; break;
-case ChartProperty.ShowDrawObjectPropertiesWindow: type = ChartProperty.ToolProperties; break;
-case ChartProperty.RemoveIndicator: type = ChartProperty.PlateIndicatorRemove; break;
-case ChartProperty.RemoveAllIndicators: type = ChartProperty.Indicators; break;
-case ChartProperty.ShowIndicatorPropertyWindow: type = ChartProperty.PlateIndicatorSettings; break;
-case ChartProperty.RemoveOverlay: type = ChartProperty.PlateOverlayRemove; break;
-case ChartProperty.RemoveAllOverlays: type = ChartProperty.Overlays; break;
-case ChartProperty.ShowOverlayPropertyWindow: type = ChartProperty.PlateOverlaySettings; break;
+case Charting.ChartActionType.RemoveObject: type = Charting.ChartActionType.DeleteTool; break;
+case Charting.ChartActionType.RemoveAllObjects: type = Charting.ChartActionType.DeleteAllTools; break;
+case Charting.ChartActionType.ShowDrawObjectPropertiesWindow: type = Charting.ChartActionType.ToolProperties; break;
+case Charting.ChartActionType.RemoveIndicator: type = Charting.ChartActionType.PlateIndicatorRemove; break;
+case Charting.ChartActionType.RemoveAllIndicators: type = Charting.ChartActionType.Indicators; break;
+case Charting.ChartActionType.ShowIndicatorPropertyWindow: type = Charting.ChartActionType.PlateIndicatorSettings; break;
+case Charting.ChartActionType.RemoveOverlay: type = Charting.ChartActionType.PlateOverlayRemove; break;
+case Charting.ChartActionType.RemoveAllOverlays: type = Charting.ChartActionType.Overlays; break;
+case Charting.ChartActionType.ShowOverlayPropertyWindow: type = Charting.ChartActionType.PlateOverlaySettings; break;
 // The overlay button asks for the overlay lookup.
-case ChartProperty.SymbolScreenCommand: type = ChartProperty.Overlays; break;
+case Charting.ChartActionType.SymbolScreenCommand: type = Charting.ChartActionType.Overlays; break;
 // The mouse trading button switches the chart's trading tool.
-case ChartProperty.ToggleMouseTradeMenu: type = ChartProperty.TradingTool; break;
-case ChartProperty.YAxisScale: type = ChartProperty.ScaleType; details = new object[] { details, chart.ScaleSettings, chart.MainWindow }; break;
+case Charting.ChartActionType.ToggleMouseTradeMenu: type = Charting.ChartActionType.TradingTool; break;
+case Charting.ChartActionType.YAxisScale: type = Charting.ChartActionType.ScaleType; details = new object[] { details, chart.ScaleSettings, chart.MainWindow }; break;
 // The zoom buttons and the wheel give the zoom as a drag direction: Plus in, Minus out, Zoom by rectangle.
-case ChartProperty.Zoom:
+case Charting.ChartActionType.Zoom:
 if (details is ChartActionArgs zoom && zoom.Direction != ChartDragDirection.None)
 details = new ChartMouseEvent(zoom.Direction == ChartDragDirection.Plus ? AlertFlags.ZoomIn : zoom.Direction == ChartDragDirection.Minus ? AlertFlags.ZoomOut : AlertFlags.ZoomByRect, zoom.Location);
 break;
-case ChartProperty.ChartStyle:
-type = ChartProperty.DrawingType;
+case Charting.ChartActionType.ChartStyle:
+type = Charting.ChartActionType.DrawingType;
 switch ((details as global::App.Panels.ChartStyleOption)?.Kind) {
 case global::App.Panels.ChartStyleKind.Candles: details = AdvancedChartDrawingType.Candle; break;
 case global::App.Panels.ChartStyleKind.Bars: details = AdvancedChartDrawingType.Bar; break;
@@ -2636,12 +2636,12 @@ case null: break;
 default: type = action.ActionType; break;
 }
 break;
-case ChartProperty.Drawing:
-type = ChartProperty.DrawingTool;
+case Charting.ChartActionType.Drawing:
+type = Charting.ChartActionType.DrawingTool;
 switch (details as AdvancedChartDrawingType?) {
-case AdvancedChartDrawingType.Pointer: type = ChartProperty.DefaultTool; details = null; break;
-case AdvancedChartDrawingType.Crosshair: type = ChartProperty.View; details = CursorMode.Crosshair; break;
-case AdvancedChartDrawingType.Eraser: type = ChartProperty.Eraser; details = null; break;
+case AdvancedChartDrawingType.Pointer: type = Charting.ChartActionType.DefaultTool; details = null; break;
+case AdvancedChartDrawingType.Crosshair: type = Charting.ChartActionType.View; details = CursorMode.Crosshair; break;
+case AdvancedChartDrawingType.Eraser: type = Charting.ChartActionType.Eraser; details = null; break;
 case AdvancedChartDrawingType.Line: details = DataCacheToolToolType.Line; break;
 case AdvancedChartDrawingType.HorizontalLine: details = DataCacheToolToolType.HorizontalLine; break;
 case AdvancedChartDrawingType.VerticalLine: details = DataCacheToolToolType.VerticalLine; break;
@@ -2702,7 +2702,7 @@ ChartActionState state = owner.ActionProcessor.GetAdvancedChartActionState(actio
 if (state != null)
 {
 // Items without an action or without a state are left out.
-if (action.ActionType == ChartProperty.Separator)
+if (action.ActionType == Charting.ChartActionType.Separator)
 {
 ToolStripSeparator separator = new ToolStripSeparator();
 separator.Tag = action;

@@ -22,7 +22,7 @@ namespace Charting
         {
             ChartActionState state = new ChartActionState();
             ChartActionArgs args = action.Details as ChartActionArgs;
-            if (action.ActionType == ChartProperty.Zoom && args != null)
+            if (action.ActionType == Charting.ChartActionType.Zoom && args != null)
             {
                 state.IsEnabled = args.Direction == ChartDragDirection.Plus ? chart.MainWindow.CanZoomIn
                     : args.Direction == ChartDragDirection.Minus && chart.MainWindow.CanZoomOut;
@@ -33,7 +33,7 @@ namespace Charting
         public bool ProcessAdvancedChartAction(ChartAction action, bool recursive = false)
         {
             ChartActionArgs args = action.Details as ChartActionArgs;
-            if (action.ActionType != ChartProperty.Zoom || args == null || !GetAdvancedChartActionState(action).IsEnabled)
+            if (action.ActionType != Charting.ChartActionType.Zoom || args == null || !GetAdvancedChartActionState(action).IsEnabled)
                 return false;
             if (args.Direction == ChartDragDirection.Plus)
                 chart.MainWindow.ZoomIn();

@@ -469,11 +469,11 @@ namespace Charting
                 {
                     if (this.CashItem_self.Quotes.GetVendorCatalog() != null)
                     {
-                        instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(this.CashItem_self.InstrumentDescription);
+                        instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(this.CashItem_self.InstrumentDescription);
                     }
                     if (instrument == null)
                     {
-                        instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(this.CashItem_self.InstrumentDescription);
+                        instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(this.CashItem_self.InstrumentDescription);
                     }
                 }
                 Utils.CorrectChartDataPeriod(ref ticks, ref ticks2, this.CashItem_self?.InstrumentDescription, this.CashItem_self, null, false, false);
@@ -695,14 +695,14 @@ namespace Charting
             {
                 int period = CashItem_self != null ? CashItem_self.Period : 1;
                 ChartDataType dataType = CashItem_self != null ? CashItem_self.ChartDataType : ChartDataType.Default;
-                BarStatisticsData volumeInfo = period == 0 ? new BarStatisticsData() : null;
+                Charting3.VolumeStatistics volumeInfo = period == 0 ? new Charting3.VolumeStatistics() : null;
                 BarInfoList barInfos = new BarInfoList();
                 bool weekChanged = false;
                 bool yearChanged = false;
                 bool monthChanged = false;
                 TimeZoneInfo timeZone = AppContext.Instance.GetSettings().GetTimeZone();
                 string timeZoneName = AppContext.Instance.GetSettings().GetTimeZoneName();
-                DataCache dataCache = UserSession.Current.DCache;
+                TradeHistory.DataCache2 dataCache = UserSession.Current.DCache;
                 CashItemSettings settings = Settings;
                 // prevTime starts at the bar before start, so a separator can appear on the first
                 // built bar.
@@ -1330,7 +1330,7 @@ namespace Charting
             {
                 return null;
             }
-            DataCache dataCache = CashItem_self.Quotes.GetVendorCatalog();
+            TradeHistory.DataCache2 dataCache = CashItem_self.Quotes.GetVendorCatalog();
             if (dataCache == null)
             {
                 return null;
@@ -1438,7 +1438,7 @@ namespace Charting
             }
             return GetVolumeByMode(index);
         }
-        public BarStatisticsData GetVolumeInfo(int index)
+        public Charting3.VolumeStatistics GetVolumeInfo(int index)
         {
             if (this.CashItem_self == null)
             {
@@ -1451,7 +1451,7 @@ namespace Charting
             }
             return GetVolumeInfoAt(this.CashItem_self, index);
         }
-        public BarStatisticsData GetVolumeInfoAt(CashItem ci, int index)
+        public Charting3.VolumeStatistics GetVolumeInfoAt(CashItem ci, int index)
         {
             BarItem chartInterval = ci.GetInterval(index);
             // Tick-timeframe items have per-bar statistics only for BarType 4.
@@ -1461,7 +1461,7 @@ namespace Charting
             }
             return chartInterval.Info;
         }
-        public void FillVolumeInfo(BarStatisticsData info, int index)
+        public void FillVolumeInfo(Charting3.VolumeStatistics info, int index)
         {
             if (this.CashItem_self == null)
             {
@@ -1524,7 +1524,7 @@ namespace Charting
                     return "";
             }
         }
-        private static double ProfileHasVolumeModeValueAtCurrentLevel(BarStatisticsData info, BarStatisticsData level, VolumeMode mode)
+        private static double ProfileHasVolumeModeValueAtCurrentLevel(Charting3.VolumeStatistics info, Charting3.VolumeStatistics level, VolumeMode mode)
         {
             switch (mode)
             {
@@ -1549,7 +1549,7 @@ namespace Charting
             }
             return 0.0d;
         }
-        private BarInfo.PriceCluster ProfileHasMinMaxValues(BarStatisticsData profile, VolumeMode mode, Instrument instrument)
+        private BarInfo.PriceCluster ProfileHasMinMaxValues(Charting3.VolumeStatistics profile, VolumeMode mode, Instrument instrument)
         {
             if (((profile != null) ? profile.Levels : null) == null || instrument == null)
             {
@@ -1564,7 +1564,7 @@ namespace Charting
             Dictionary<double, double> dictionary2 = new Dictionary<double, double>(count);
             double num = double.MaxValue;
             double num2 = double.MinValue;
-            Dictionary<double, BarStatisticsData> dictionary3;
+            Dictionary<double, Charting3.VolumeStatistics> dictionary3;
             double profilePipSize;
             if (Settings.ProfilePipSizeMode == ProfilePipSizeModes.BySymbol)
             {
@@ -1586,13 +1586,13 @@ namespace Charting
             // fill it.
             lock (profile.Levels)
             {
-                dictionary3 = global::Charting3.VolumeStatistics.BuildProfile(profile, profilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
+                dictionary3 = global::Charting3.VolumeStatistics.BuildProfile(profile, profilePipSize, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
             }
             if (dictionary3.Count == 0)
             {
                 return null;
             }
-            foreach (KeyValuePair<double, BarStatisticsData> keyValuePair in dictionary3)
+            foreach (KeyValuePair<double, Charting3.VolumeStatistics> keyValuePair in dictionary3)
             {
                 double key = keyValuePair.Key;
                 double num3 = ProfileHasVolumeModeValueAtCurrentLevel(profile, keyValuePair.Value, mode);
@@ -1751,7 +1751,7 @@ namespace Charting
         /// Trades-count, volume and delta clusters are always computed because each shown cluster
         /// carries them as summaries.
         /// </summary>
-        private void UpdateCashItemProfileData(Instrument ins, BarStatisticsData info, BarInfo cs)
+        private void UpdateCashItemProfileData(Instrument ins, Charting3.VolumeStatistics info, BarInfo cs)
         {
             if (info == null)
             {
@@ -1819,7 +1819,7 @@ namespace Charting
             {
                 return 0.0;
             }
-            BarStatisticsData info = chartInterval.Info;
+            Charting3.VolumeStatistics info = chartInterval.Info;
             switch (volumeMode)
             {
                 case VolumeMode.Delta:
@@ -1861,7 +1861,7 @@ namespace Charting
             {
                 return null;
             }
-            BarStatisticsData advancedViewProfileList = ShouldLoadMinMaxTime(settings) ? GetVolumeInfo(index) : null;
+            Charting3.VolumeStatistics advancedViewProfileList = ShouldLoadMinMaxTime(settings) ? GetVolumeInfo(index) : null;
             int num = this.GetIndex(index);
             long openTime = CashItem_self.GetOpenTime(num);
             long barClose = CashItem_self.GetCloseTime(num);
@@ -1886,8 +1886,8 @@ namespace Charting
                 }
                 interval = ProfileInfoList.GetOpenTime(++subProfileIndex);
             }
-            double lowPrice = global::Charting3.VolumeStatistics.RoundPrice(Utils.trimDouble(cs.Low, 0d), num2, BarStatisticsData.RoundingMode.Nearest, null);
-            double highPrice = global::Charting3.VolumeStatistics.RoundPrice(Utils.trimDouble(cs.High, 0d), num2, BarStatisticsData.RoundingMode.Nearest, null);
+            double lowPrice = global::Charting3.VolumeStatistics.RoundPrice(Utils.trimDouble(cs.Low, 0d), num2, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
+            double highPrice = global::Charting3.VolumeStatistics.RoundPrice(Utils.trimDouble(cs.High, 0d), num2, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
 
             Dictionary<double, List<int>> cellDeltas = null;
             CashItemSettings.ProfileColoringType mode = settings.ColoringType;
@@ -1904,17 +1904,17 @@ namespace Charting
             // sub-profile opening before the bar's close is included.
             while (isIntradayArhive ? (interval <= barClose && currentPeriod < -CashItem_self.Period) : (interval < barClose))
             {
-                double subProfileHighPrice = global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex, PriceType.High], num2, BarStatisticsData.RoundingMode.Nearest, null);
+                double subProfileHighPrice = global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex, PriceType.High], num2, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
                 // A zero high marks a sub-profile with no data, so the scan stops there.
                 if (subProfileHighPrice == 0d)
                 {
                     break;
                 }
                 char periodChar = GetProfileChar(currentPeriod);
-                double subProfileLowPrice = global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex, PriceType.Low], num2, BarStatisticsData.RoundingMode.Nearest, null);
-                double subProfileOpenPrice = needReadDelta ? global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex, PriceType.Open], num2, BarStatisticsData.RoundingMode.Nearest, null) : 0d;
-                double subProfileClosePrice = needReadDelta ? global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex, PriceType.Close], num2, BarStatisticsData.RoundingMode.Nearest, null) : 0d;
-                BarStatisticsData subProfileInfo = needReadDelta ? GetVolumeInfoAt(ProfileInfoList, subProfileIndex) : null;
+                double subProfileLowPrice = global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex, PriceType.Low], num2, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
+                double subProfileOpenPrice = needReadDelta ? global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex, PriceType.Open], num2, Charting3.VolumeStatistics.RoundingMode.Nearest, null) : 0d;
+                double subProfileClosePrice = needReadDelta ? global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex, PriceType.Close], num2, Charting3.VolumeStatistics.RoundingMode.Nearest, null) : 0d;
+                Charting3.VolumeStatistics subProfileInfo = needReadDelta ? GetVolumeInfoAt(ProfileInfoList, subProfileIndex) : null;
 
                 double price = subProfileLowPrice;
                 while (price <= subProfileHighPrice)
@@ -1966,13 +1966,13 @@ namespace Charting
             profileLevel.CellDeltas = cellDeltas;
             // subProfileIndex has moved one past the last sub-profile used, so subtracting
             // currentPeriod gives the first one and subtracting 1 gives the last one.
-            double closestOpenPrice = global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex - currentPeriod, PriceType.Open], num2, BarStatisticsData.RoundingMode.Nearest, null);
-            double closestClosePrice = global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex - 1, PriceType.Close], num2, BarStatisticsData.RoundingMode.Nearest, null);
+            double closestOpenPrice = global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex - currentPeriod, PriceType.Open], num2, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
+            double closestClosePrice = global::Charting3.VolumeStatistics.RoundPrice(ProfileInfoList[subProfileIndex - 1, PriceType.Close], num2, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
             UpdateProfileHighlighting(closestOpenPrice, closestClosePrice, profile);
             double middlePriceValue = 0.0;
             if (settings.PointOfControl != CashItemSettings.PointOfControlType.None || settings.ValueArea != CashItemSettings.ValueAreaType.None)
             {
-                middlePriceValue = ProfileMiddlePrice(global::Charting3.VolumeStatistics.RoundPrice((cs.High + cs.Low) / 2d, num2, BarStatisticsData.RoundingMode.Nearest, null), profile);
+                middlePriceValue = ProfileMiddlePrice(global::Charting3.VolumeStatistics.RoundPrice((cs.High + cs.Low) / 2d, num2, Charting3.VolumeStatistics.RoundingMode.Nearest, null), profile);
                 profileLevel.middleLevelVolume = middlePriceValue;
             }
             if (settings.ValueArea != CashItemSettings.ValueAreaType.None)
@@ -2169,10 +2169,10 @@ namespace Charting
                     }
                 }
             }
-            Dictionary<double, BarStatisticsData> dictionary = null;
+            Dictionary<double, Charting3.VolumeStatistics> dictionary = null;
             if (advancedViewProfileList != null && advancedViewProfileList.Levels != null)
             {
-                dictionary = global::Charting3.VolumeStatistics.BuildProfile(advancedViewProfileList, num2, BarStatisticsData.RoundingMode.Nearest, null);
+                dictionary = global::Charting3.VolumeStatistics.BuildProfile(advancedViewProfileList, num2, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
             }
             switch (mode)
             {
@@ -2192,7 +2192,7 @@ namespace Charting
                         double key = lowPrice;
                         while (key <= highPrice)
                         {
-                            BarStatisticsData level;
+                            Charting3.VolumeStatistics level;
                             if (dictionary != null && dictionary.TryGetValue(key, out level) && level != null)
                             {
                                 lastSign = Math.Sign(level.Delta);
@@ -2234,7 +2234,7 @@ namespace Charting
                         double key = lowPrice;
                         while (key <= highPrice)
                         {
-                            BarStatisticsData level;
+                            Charting3.VolumeStatistics level;
                             if (dictionary != null && dictionary.TryGetValue(key, out level) && level != null)
                             {
                                 // Scales volume to an intensity from 100 to 255. For example,

@@ -370,7 +370,7 @@ namespace Charting
 
     public void ApplyHistoryInterval(ChartScale descr)
     {
-      DataCache target = this.instrument == null || ((CacheInstrument) this.instrument).DataCache == null ? UserSession.Current.DCache : ((CacheInstrument) this.instrument).DataCache;
+      TradeHistory.DataCache2 target = this.instrument == null || ((CacheInstrument) this.instrument).DataCache == null ? UserSession.Current.DCache : ((CacheInstrument) this.instrument).DataCache;
       DateTime dateTime = AppContext.Instance.GetTradingServer().AdjustDate(this.HistoryStartDate, target, false);
       // When the server cannot adjust the start date, the previous from-date is readjusted
       // instead, and the interval is not applied.

@@ -60,7 +60,7 @@ namespace Charting
         public List<ChartDrawing> Tools => tools;
         protected List<ChartDrawing> m_Tools => tools;
 
-        public virtual GAIB Instrument
+        public virtual Trading.Orders.IInstrument Instrument
         {
             get { return instrument; }
             set

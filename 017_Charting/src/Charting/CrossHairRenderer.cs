@@ -256,7 +256,7 @@ namespace Charting
         /// handled cases. Price and sub windows use the series price mode; any other window always
         /// shows a stock price.
         /// </summary>
-        private static string FormatPrice(ChartWindow window, DrawParams drawParams, GAIB instrument, double HoverWindowYValue, ChartSeries2 cashItemSeries)
+        private static string FormatPrice(ChartWindow window, DrawParams drawParams, Trading.Orders.IInstrument instrument, double HoverWindowYValue, ChartSeries2 cashItemSeries)
         {
             string formattedValue = string.Empty;
 
@@ -322,7 +322,7 @@ namespace Charting
             if (chart.Magnifier != null && chart.Magnifier.HitTest(drawParams.MouseLocation))
                 return;
 
-            GAIB instrument = drawParams.Instrument;
+            Trading.Orders.IInstrument instrument = drawParams.Instrument;
             Rectangle clientRect = window.ClientRectangle;
             // Must run before the line drawing below, which reads the cached images.
             UpdateCacheBitmaps(clientRect);

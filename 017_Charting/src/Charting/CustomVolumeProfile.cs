@@ -261,7 +261,7 @@ namespace Charting
         protected double[] _levelVolumes => values;
         protected double _maxValue => maxValue;
         protected double _minValue => minValue;
-        protected System.Collections.Generic.Dictionary<double, BarStatisticsData> _cachedPoints => volumeData;
+        protected System.Collections.Generic.Dictionary<double, Charting3.VolumeStatistics> _cachedPoints => volumeData;
         protected internal int _protoBarWidth;
         protected internal bool _wheelEnabled;
         protected bool needToCache { get { return dataDirty; } set { dataDirty = value; } }

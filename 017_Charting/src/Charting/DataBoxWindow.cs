@@ -94,7 +94,7 @@ namespace Charting
         }
 
         /// <include file='doc\TAInfoWindow.uex' path='docs/doc[@for="TAInfoWindow.Instrument"]/*' />
-        public GAIB Instrument
+        public Trading.Orders.IInstrument Instrument
         {
             get { return instrument; }
             set

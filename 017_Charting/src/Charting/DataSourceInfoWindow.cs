@@ -11,7 +11,7 @@ namespace Charting
 {
     internal partial class DataSourceInfoWindow : ChartIndicatorBase, IAutoscaleSource
     {
-        public GAIB Instrument
+        public Trading.Orders.IInstrument Instrument
         {
             get
             {

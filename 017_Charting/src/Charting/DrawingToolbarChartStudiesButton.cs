@@ -11,7 +11,7 @@ namespace Charting
 
         public override void ProcessAction()
         {
-            ChartAction action = ChartAction.Create(ChartProperty.Indicators, ScreenType.GetScriptLookup, true);
+            ChartAction action = ChartAction.Create(Charting.ChartActionType.Indicators, ScreenType.GetScriptLookup, true);
             renderer.m_advancedChart.ActionProcessor.ProcessAdvancedChartAction(action, false);
         }
     }

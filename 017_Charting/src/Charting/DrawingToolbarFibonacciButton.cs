@@ -14,7 +14,7 @@ namespace Charting
 
         public override void ProcessAction()
         {
-            ChartAction action = ChartAction.Create(ChartProperty.SETTINGS, Chart, true);
+            ChartAction action = ChartAction.Create(Charting.ChartActionType.SETTINGS, Chart, true);
             renderer.m_advancedChart.ActionProcessor.ProcessAdvancedChartAction(action, false);
         }
     }

@@ -3,9 +3,9 @@ using FormattableSeries = Charting.ILevelPresenter;
 
 namespace Charting {
     public partial class FixedStepAxis : HorizontalScaleRenderer {
-        public PointList SeriesData {
+        public Charting.DataSeries SeriesData {
             get {
-                return (PointList)this.Series;
+                return (Charting.DataSeries)this.Series;
             }
         }
         #region templates

@@ -149,7 +149,7 @@ namespace Charting
 			{
 				return;
 			}
-			GAIB instrument = drawParams.Instrument;
+			Trading.Orders.IInstrument instrument = drawParams.Instrument;
 			if (instrument == null || instrument.Level1 == null || drawParams.Chart.CurrentSeries == null || !(drawParams.Chart.CurrentSeries is ChartSeries2))
 			{
 				return;

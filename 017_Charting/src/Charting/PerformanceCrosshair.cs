@@ -59,7 +59,7 @@ namespace Charting {
             }
             if (window == null || !base.Visible)
                 return;
-            PointList s = this.Series as PointList;
+            Charting.DataSeries s = this.Series as Charting.DataSeries;
             if (s == null || s.Count == 0 || window.XScale == 0 || window.YScale == 0)
                 return;
             Rectangle r = window.ClientRectangle;

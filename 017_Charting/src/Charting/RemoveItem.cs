@@ -15,7 +15,7 @@ namespace Charting
         protected override string TooltipKey { get { return TooltipKeyM1; } }
         public override void ProcessAction()
         {
-            ChartAction action = ChartAction.Create(ChartProperty.REMOVE, Chart, true);
+            ChartAction action = ChartAction.Create(Charting.ChartActionType.REMOVE, Chart, true);
             renderer.m_advancedChart.ActionProcessor.ProcessAdvancedChartAction(action, false);
         }
     }

@@ -103,7 +103,7 @@ namespace Charting
 
                             double ticks = Convert.ToDouble(priceDiffText) / (double)drawParams.Instrument.PipsSize;
 
-                            GAIB symbol = drawParams.Instrument;
+                            Trading.Orders.IInstrument symbol = drawParams.Instrument;
                             Account account = drawParams.Account;
                             // The rate from the symbol's quote currency into the account's base
                             // currency for a long position (the data cache's cross rates).

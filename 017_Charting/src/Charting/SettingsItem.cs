@@ -15,7 +15,7 @@ namespace Charting
         protected override string TooltipKey { get { return TooltipKeyM1; } }
         public override void ProcessAction()
         {
-            ChartAction action = ChartAction.Create(ChartProperty.SETTINGS, Chart, true);
+            ChartAction action = ChartAction.Create(Charting.ChartActionType.SETTINGS, Chart, true);
             renderer.m_advancedChart.ActionProcessor.ProcessAdvancedChartAction(action, false);
         }
     }

@@ -32,7 +32,7 @@ namespace Charting
                     {
                         // Each case casts value to the property's type; a mismatched or null value
                         // for a value type throws before any state changes.
-                        chart.eil.hxs = (GAIB)value;
+                        chart.eil.hxs = (Trading.Orders.IInstrument)value;
                         break;
                     }
                 case ChartPropertyKey.Account:

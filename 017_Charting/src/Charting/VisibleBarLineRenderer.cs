@@ -20,7 +20,7 @@ namespace Charting
             {
                 return;
             }
-            PointList stat = LineSeriesData;
+            Charting.DataSeries stat = LineSeriesData;
             if (stat == null || window.ScaleX == 0 || window.ScaleY == 0)
             {
                 return;

@@ -147,7 +147,7 @@ namespace Charting
         }
 
         #region instrument
-        public override TradingInstrument Instrument
+        public override Trading.Orders.IInstrument Instrument
         {
             get { return base.Instrument; }
             set

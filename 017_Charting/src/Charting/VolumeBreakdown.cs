@@ -20,7 +20,7 @@ namespace Charting
         public double maxValue;
         public VolumeBreakdown()
         {
-            _historicalPnLCumulated = new Dictionary<double, BarStatisticsData>();
+            _historicalPnLCumulated = new Dictionary<double, Charting3.VolumeStatistics>();
             levels = new double[] { };
             values = new double[] { };
 
@@ -95,7 +95,7 @@ namespace Charting
 
         #region Fields
 
-        protected internal Dictionary<double, BarStatisticsData> _historicalPnLCumulated;
+        protected internal Dictionary<double, Charting3.VolumeStatistics> _historicalPnLCumulated;
 
         #endregion
     }

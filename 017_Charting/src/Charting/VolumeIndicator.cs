@@ -63,7 +63,7 @@ namespace Charting
                 {
                     value.CashItem.backupedModified += IntervalChanged;
                     value.CashItem.QuoteReceived += QuoteReceived;
-                    instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(value.CashItem.InstrumentDescription);
+                    instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(value.CashItem.InstrumentDescription);
                 }
             }
         }
@@ -337,7 +337,7 @@ namespace Charting
                 return;
 
             Charting3.BaseInterval item = cashItemSeries.CashItem.GetInterval(index);
-            BarStatisticsData info = item?.Info;
+            Charting3.VolumeStatistics info = item?.Info;
 
             // With tick data drawn, delta mode shows the bar's buy minus sell volume.
             if (info != null && cashSettings.DrawTicks && cashSettings.RawVolumeColoringMode == VolumeMode.Delta)
@@ -352,7 +352,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
+            IInstrument instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
 
             if (instrument == null || movingAverageCache.ContainsKey(newLength - 1))
                 return;
@@ -380,7 +380,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
+            IInstrument instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
             int curIndex = cashItemSeries.Count - 1;
 
             // Returns until IntervalChanged has seeded the entry for the last index. Without that
@@ -430,7 +430,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
+            IInstrument instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
 
             // A period equal to or larger than the bar count cannot fill a single window, so the
             // old cache is kept unchanged.

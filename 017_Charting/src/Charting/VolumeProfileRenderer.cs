@@ -441,7 +441,7 @@ namespace Charting
 			dataProcessor = processor;
 			Visible = false;
 			startDate = (endDate = Utils.ServerUtcTime);
-			volumeData = new Dictionary<double, BarStatisticsData>();
+			volumeData = new Dictionary<double, Charting3.VolumeStatistics>();
 			volumeMode = VolumeMode.volume;
 			customAmount = 0.0;
 			calculatingPeriod = ChartStyles.DateTimePeriodType.CustomRange;
@@ -542,7 +542,7 @@ namespace Charting
 			DrawBars(gr, window, clientRectangle, prices, values, count, maxValueCache, drawParams.Instrument, maxValue, minValue);
 			gr.ResetClip();
 		}
-		protected void DrawBars(Graphics gr, ChartWindow window, Rectangle rect, double[] prices, double[] values, int count, double maxValue, GAIB instrument, double min, double max)
+		protected void DrawBars(Graphics gr, ChartWindow window, Rectangle rect, double[] prices, double[] values, int count, double maxValue, Trading.Orders.IInstrument instrument, double min, double max)
 		{
 			if (count > prices.Length || count > values.Length)
 			{
@@ -731,7 +731,7 @@ namespace Charting
 		/// Draws the bar's value inside the bar and records the lowest bar bottom, which is used to
 		/// place the totals line.
 		/// </summary>
-		private void DrawBarLabel(Graphics gr, RectangleF barRect, double value, GAIB instrument, ref int closestToBottomPanelCoordY)
+		private void DrawBarLabel(Graphics gr, RectangleF barRect, double value, Trading.Orders.IInstrument instrument, ref int closestToBottomPanelCoordY)
 		{
 			if (barRect.Y < minCoordY)
 			{
@@ -876,7 +876,7 @@ namespace Charting
 				volumeData.Clear();
 			}
 		}
-		protected virtual void CacheData(GAIB instr)
+		protected virtual void CacheData(Trading.Orders.IInstrument instr)
 		{
 			// Starting from MinValue means an empty dictionary leaves maxValueCache at
 			// double.MinValue.
@@ -895,7 +895,7 @@ namespace Charting
 				}
 			}
 			int index = 0;
-			foreach (KeyValuePair<double, BarStatisticsData> item in volumeData)
+			foreach (KeyValuePair<double, Charting3.VolumeStatistics> item in volumeData)
 			{
 				prices[index] = item.Key;
 				double value = 0.0;
@@ -925,7 +925,7 @@ namespace Charting
 		/// Maps a display mode to one statistic. Custom modes convert customAmount with the
 		/// instrument before comparing trade sizes. Unknown modes yield 0.
 		/// </summary>
-		public static double GetVolumeValue(BarStatisticsData info, GAIB instr, VolumeMode volumeMode, double customAmount)
+		public static double GetVolumeValue(Charting3.VolumeStatistics info, Trading.Orders.IInstrument instr, VolumeMode volumeMode, double customAmount)
 		{
 			switch (volumeMode)
 			{
@@ -1001,7 +1001,7 @@ namespace Charting
 					ClearData();
 					// maxValue and minValue are filled here as the price extremes of the built
 					// profile.
-					volumeData = BarStatisticsData.BuildProfileWithRange((Charting3.IBarCollection)DataSource, StartDate, EndDate, pipsSize, out minValue, out maxValue);
+					volumeData = Charting3.VolumeStatistics.BuildProfileWithRange((Charting3.IBarCollection)DataSource, StartDate, EndDate, pipsSize, out minValue, out maxValue);
 					dataDirty = true;
 				}
 				// Clear the thread reference before IsLoading, so a later CancelLoad does not
@@ -1065,28 +1065,28 @@ namespace Charting
 			}
 			// Uses the same nearest-step rounding as the built profile, so live trades land in
 			// existing levels.
-			double key = BarStatisticsData.RoundPrice(quote3Message.Price, pipsSize, BarStatisticsData.RoundingMode.Nearest, null);
+			double key = Charting3.VolumeStatistics.RoundPrice(quote3Message.Price, pipsSize, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
 			lock (volumeData)
 			{
 				if (!volumeData.TryGetValue(key, out var statistics))
 				{
 					// A trade at a new price creates its level here.
-					volumeData[key] = (statistics = new BarStatisticsData());
+					volumeData[key] = (statistics = new Charting3.VolumeStatistics());
 				}
 				statistics.AddQuote(quote3Message);
 				// The next Draw rebuilds the arrays from this change.
 				dataDirty = true;
 			}
 		}
-		protected GAIB GetInstrument()
+		protected Trading.Orders.IInstrument GetInstrument()
 		{
-			GAIB result = null;
+			Trading.Orders.IInstrument result = null;
 			if (DataSource != null)
 			{
 				TradeHistory.QuoteCache subscription = DataSource.Quotes;
 				if (((subscription != null) ? subscription.GetVendorCatalog() : null) != null)
 				{
-					result = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(DataSource.InstrumentDescription);
+					result = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(DataSource.InstrumentDescription);
 				}
 			}
 			return result;
@@ -1244,7 +1244,7 @@ namespace Charting
 					new Utils.ComboItem(Localization2.Translate("property.VolumeProfile.PriceStep.Custom"), 1)
 				};
 				arrayList.Add(item);
-				GAIB instrument = GetInstrument();
+				Trading.Orders.IInstrument instrument = GetInstrument();
 				double step = customStep;
 				// A custom step of 0 shows the instrument's minimum tick instead.
 				if (customStep == 0.0 && instrument != null)
@@ -1611,7 +1611,7 @@ namespace Charting
 		{
 			if (priceStep != PriceStepMode.Custom)
 			{
-				GAIB instrument = GetInstrument();
+				Trading.Orders.IInstrument instrument = GetInstrument();
 				pipsSize = ((instrument != null) ? (double)instrument.MinimumPipsSize(false) : 1E-05);
 				return;
 			}
@@ -1682,7 +1682,7 @@ namespace Charting
 
         /// <summary>The volume at each price of the range (locked while it is filled), the prices and
         /// values of the bars drawn (CacheData), and which side the bar labels are on.</summary>
-        protected internal Dictionary<double, BarStatisticsData> volumeData;
+        protected internal Dictionary<double, Charting3.VolumeStatistics> volumeData;
         protected internal double[] prices;
         protected internal double[] values;
         protected internal double[] buyValues;

@@ -733,7 +733,7 @@ namespace Charting
                             foreach (VolumeBin volumeProfile in VolumeProfiles)
                             {
                                 ClusterSelection selection = source.GetSelection(DataSource, Chart.CurrentAccount, volumeProfile.from.Ticks, volumeProfile.to.Ticks, null, false);
-                                volumeProfile._historicalPnLCumulated = BarStatisticsData.BuildProfileWithRange((ClusterHistory)DataSource, volumeProfile.from, volumeProfile.to, pipsSize,
+                                volumeProfile._historicalPnLCumulated = Charting3.VolumeStatistics.BuildProfileWithRange((ClusterHistory)DataSource, volumeProfile.from, volumeProfile.to, pipsSize,
                                     out volumeProfile.MinPrice, out volumeProfile.MaxPrice);
 
                                 volumeProfile.Compute(Chart.CurrentInstrument, volumeMode, customAmount);
@@ -794,7 +794,7 @@ namespace Charting
            
             // The cluster key is the price rounded to the nearest grid step, while min and max
             // below keep the raw trade price.
-            double displayedPrice = global::Charting3.VolumeStatistics.RoundPrice(q.Price, priceStepVal, BarStatisticsData.RoundingMode.Nearest, null);
+            double displayedPrice = global::Charting3.VolumeStatistics.RoundPrice(q.Price, priceStepVal, Charting3.VolumeStatistics.RoundingMode.Nearest, null);
 
             double price = q.Price;
             // Обновляем min/max цены
@@ -814,17 +814,17 @@ namespace Charting
                 minValue = Math.Min(minValue, profile.MinPrice);
             }
 
-            BarStatisticsData cluster;
+            Charting3.VolumeStatistics cluster;
             // Creates a cluster the first time a price level is seen in this bin.
             if (!profile._historicalPnLCumulated.TryGetValue(displayedPrice, out cluster))
-                profile._historicalPnLCumulated[displayedPrice] = (cluster = new BarStatisticsData());
+                profile._historicalPnLCumulated[displayedPrice] = (cluster = new Charting3.VolumeStatistics());
             
             cluster.newQuote(q);
             
             profile.Compute(Chart.CurrentInstrument, volumeMode, customAmount);
         }
 
-        protected override void CacheData(GAIB instr)
+        protected override void CacheData(Trading.Orders.IInstrument instr)
         {
             foreach (VolumeBin vp in VolumeProfiles)
             {

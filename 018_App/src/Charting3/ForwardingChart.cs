@@ -268,9 +268,9 @@ namespace Charting3
         {
             this.instrument = GetInstrument();
 
-            if (this.instrument is MultiInstrument)
+            if (this.instrument is Trading.Orders.PortfolioInstrument)
             {
-                this.historySource = new HistoryBarSeries((MultiInstrument)this.instrument, parent, timeFrameInfo, allowRefreshMultiCashItemHimself);
+                this.historySource = new HistoryBarSeries((Trading.Orders.PortfolioInstrument)this.instrument, parent, timeFrameInfo, allowRefreshMultiCashItemHimself);
             }
             else
             {

@@ -250,7 +250,7 @@ namespace Charting3 {
         /// <summary> 
         /// Конструктор. 
         /// </summary> 
-        public HistoryBarSeries(MultiInstrument instrument, QuoteCache parent, TimeFrameInfo timeFrameInfo, bool allowRefreshMultiCashItemHimself)
+        public HistoryBarSeries(Trading.Orders.PortfolioInstrument instrument, QuoteCache parent, TimeFrameInfo timeFrameInfo, bool allowRefreshMultiCashItemHimself)
             : base(instrument, parent, timeFrameInfo, allowRefreshMultiCashItemHimself) {
             // Processed quotes from the base class are passed on to OnQuoteProcessed listeners.
             base.QuoteReceived += this.HandleQuoteProcessed;

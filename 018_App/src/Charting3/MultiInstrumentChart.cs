@@ -23,7 +23,7 @@ namespace Charting3
         /// </summary>
         private const int MinReloadCount = 600;
 
-        private MultiInstrument MultiPerCach;
+        private Trading.Orders.PortfolioInstrument MultiPerCach;
         /// <summary>
         /// Outer key is the component instrument, inner key its HistoryType; when both step 1
         /// and 1000 are needed, each instrument holds two charts.
@@ -44,7 +44,7 @@ namespace Charting3
         private readonly List<HistoryRequest> reloadHistoryParamsQueue = new List<HistoryRequest>();
 
         #region For Use
-        public MultiInstrumentChart(MultiInstrument muliInstr, QuoteCache parent, TimeFrameInfo info, bool allowRefreshMultiCashItemHimself = true)
+        public MultiInstrumentChart(Trading.Orders.PortfolioInstrument muliInstr, QuoteCache parent, TimeFrameInfo info, bool allowRefreshMultiCashItemHimself = true)
             : base(InstrumentDescription.CreateSyntethicInstrumentDescription(muliInstr.DisplayName), parent, info, false, false)
         {
             this.allowRefreshMultiCashItemHimself = allowRefreshMultiCashItemHimself;

@@ -18,9 +18,9 @@ namespace DataSources
 
         public event TradeIdEventHandler Refreshed;
 
-        private MultiDataCache multiDataCache;
+        private TradeHistory.TradingDataManager multiDataCache;
 
-        public MultiOrderCache(MultiDataCache multiDataCache)
+        public MultiOrderCache(TradeHistory.TradingDataManager multiDataCache)
         {
             this.multiDataCache = multiDataCache;
         }

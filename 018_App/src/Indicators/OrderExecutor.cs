@@ -966,7 +966,7 @@ namespace Indicators
 				OrderRequestMessage requestMessage = baseMessage as OrderRequestMessage;
 				if (requestMessage != null && requestMessage.Conditions != null)
 				{
-					ConditionSet conditions = requestMessage.Conditions;
+					Trading.Orders.OrderTemplate conditions = requestMessage.Conditions;
 					if (conditions.FourthIndex != -1 && conditions.FourthIndex == 10033)
 					{
 						priceText = "AdditionalProperty.stopprice:" + instrument.formatPrice(price, true) + "; ";
@@ -1319,7 +1319,7 @@ namespace Indicators
 		/// in LimitPrice. An expiry of DateTime.MinValue means none. A boundTo other than empty or
 		/// "-1" marks the order as closing.
 		/// </summary>
-		public OrderRequestMessage CreateOrderMessage (IInstrument instrument, int m_lBuySell, double m_lQty, double m_dPrice, double m_dStopPrice, int m_lTif, int m_lOrdType, Account m_sAccount, int m_sRoute, long m_timeActivate, string comment, string fromName, string boundTo, int orderGroupID, NotifyingFlag CancelRequestObject, System.DateTime ExpireTime, bool isByStrategy, bool skipAnswer, ActiveTradeManager.PlacedFrom Placed_from = ActiveTradeManager.PlacedFrom.OTHER, ConditionSet OCO_additional_params = null, double m_disClosedQty = -1d, ResultCallback callBack = null, SpreadSettings spreadForManual = null, System.Collections.ArrayList advancedOrderTypesParameters = null, OrderTriggerState sltpHolder = null, ProductType productType = ProductType.General, string powerOfAttorney = "-1", int? receivedBy = null, string counterParty = null, double? realPriceForTrailingStop = null, long? tradingSignalId = null, string warnings = null, TriggerPrice? sltpTriggerPrice = null)
+		public OrderRequestMessage CreateOrderMessage (IInstrument instrument, int m_lBuySell, double m_lQty, double m_dPrice, double m_dStopPrice, int m_lTif, int m_lOrdType, Account m_sAccount, int m_sRoute, long m_timeActivate, string comment, string fromName, string boundTo, int orderGroupID, NotifyingFlag CancelRequestObject, System.DateTime ExpireTime, bool isByStrategy, bool skipAnswer, ActiveTradeManager.PlacedFrom Placed_from = ActiveTradeManager.PlacedFrom.OTHER, Trading.Orders.OrderTemplate OCO_additional_params = null, double m_disClosedQty = -1d, ResultCallback callBack = null, SpreadSettings spreadForManual = null, System.Collections.ArrayList advancedOrderTypesParameters = null, OrderTriggerState sltpHolder = null, ProductType productType = ProductType.General, string powerOfAttorney = "-1", int? receivedBy = null, string counterParty = null, double? realPriceForTrailingStop = null, long? tradingSignalId = null, string warnings = null, TriggerPrice? sltpTriggerPrice = null)
 		{
 			OrderRequestMessage message = new OrderRequestMessage();
 			message.DisplayQuantity = new int?(m_lBuySell);

@@ -17,14 +17,14 @@ namespace InstrumentLimits {
     public double getLowLimit() { return LowLimit; }
     // The instrument details' high/low limit rows (FormatUpperLimit / FormatLowerLimit).
 
-    private readonly GAIB instrument;
+    private readonly Trading.Orders.IInstrument instrument;
     private double upperLimit = double.NaN;
     private double lowerLimit = double.NaN;
     private QuoteFeedState limitKind = QuoteFeedState.NotDefined;
     private bool checkUpperLimit;
     private bool checkLowerLimit;
 
-    internal OrderPriceLimits(GAIB instrument) {
+    internal OrderPriceLimits(Trading.Orders.IInstrument instrument) {
       this.instrument = instrument;
     }
 

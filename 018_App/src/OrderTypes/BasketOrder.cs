@@ -119,7 +119,7 @@ namespace OrderTypes
 
 		public double Factor = 1.0;
 
-		private ConditionSet _stopSettings;
+		private Trading.Orders.OrderTemplate _stopSettings;
 
 		private EventHandler _changed;
 
@@ -138,7 +138,7 @@ namespace OrderTypes
 			}
 			// MultiInstrument keeps the default order type. Other instruments get the type mapped
 			// from the scripts folder, which also runs ProcessAutoIocTif.
-			if (!(Instrument is MultiInstrument))
+			if (!(Instrument is Trading.Orders.PortfolioInstrument))
 			{
 				OrderType = OrderTypeMapper.GetOrderTypeId(Utils.ScriptsFolder);
 			}
@@ -636,7 +636,7 @@ namespace OrderTypes
 			}
 		}
 
-		public ConditionSet StopSettings
+		public Trading.Orders.OrderTemplate StopSettings
 		{
 			get
 			{
@@ -1482,7 +1482,7 @@ namespace OrderTypes
 			// TimeInForce as they are at this moment. Setting those later does not update
 			// StopSettings.
 			case 10076:
-				StopSettings = new ConditionSet
+				StopSettings = new Trading.Orders.OrderTemplate
 				{
 					SecondIndex = Operation,
 					ThirdIndex = 10033,

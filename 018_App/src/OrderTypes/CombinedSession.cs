@@ -9,7 +9,7 @@ namespace OrderTypes
 	/// </summary>
 	internal class CombinedSession : Session
 	{
-		private readonly MultiInstrument multiInstrument;
+		private readonly Trading.Orders.PortfolioInstrument multiInstrument;
 
 		public Session InstrumentSession
 		{
@@ -21,7 +21,7 @@ namespace OrderTypes
             }
         }
 
-        public CombinedSession(MultiInstrument syntetic) : base(-1, "MultiInstrumentSession") {
+        public CombinedSession(Trading.Orders.PortfolioInstrument syntetic) : base(-1, "MultiInstrumentSession") {
 			this.multiInstrument = syntetic;
 		}
 

@@ -312,7 +312,7 @@ namespace OrderTypes
 			{
 				result = false;
 			}
-			else if (instrument is MultiInstrument)
+			else if (instrument is Trading.Orders.PortfolioInstrument)
 			{
 				result = false;
 			}

@@ -35,7 +35,7 @@ namespace OrderTypes
     {
       // Market orders are the one type allowed for multi-instruments; the base check would refuse
       // them.
-      if( advancedParams.Request is MultiInstrument )
+      if( advancedParams.Request is Trading.Orders.PortfolioInstrument )
         return true;
 
       return base.IsAvailable( advancedParams );

@@ -116,7 +116,7 @@ namespace OrderTypes
 
         public string TradableId;
         public string Route;
-        public ConditionSet TimeInForce;
+        public Trading.Orders.OrderTemplate TimeInForce;
         public bool IsEnabled;
         public SpreadSettings PriceSource;
 

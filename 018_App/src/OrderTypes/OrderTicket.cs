@@ -262,7 +262,7 @@ namespace OrderTypes
 			}
 		}
 
-		public ConditionSet Modifier
+		public Trading.Orders.OrderTemplate Modifier
 		{
 			get
 			{
@@ -458,7 +458,7 @@ namespace OrderTypes
 
 		string reference;
 
-		ConditionSet modifier;
+		Trading.Orders.OrderTemplate modifier;
 
 		string groupName;
 
@@ -1754,7 +1754,7 @@ namespace OrderTypes
 			// found is skipped and does not veto.
 			if (isIndex)
 			{
-				MultiInstrument indexCqh = instrument as MultiInstrument;
+				Trading.Orders.PortfolioInstrument indexCqh = instrument as Trading.Orders.PortfolioInstrument;
 				if (indexCqh == null) return false;
 
 				HashSet<Route> routes = new HashSet<Route>();

@@ -540,7 +540,7 @@ namespace OrderTypes
       if( instrument == null )
         return false;
 
-      if( instrument is MultiInstrument )
+      if( instrument is Trading.Orders.PortfolioInstrument )
         return false;
 
       string LRouteName = instrument.RouteName;

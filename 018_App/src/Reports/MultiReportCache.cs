@@ -19,9 +19,9 @@ namespace Reports
     /// </summary>
     public class MultiReportCache : ReportCacheBase
     {
-        private MultiDataCache multiDataCache;
+        private TradeHistory.TradingDataManager multiDataCache;
 
-        public MultiReportCache(MultiDataCache multiDataCache)
+        public MultiReportCache(TradeHistory.TradingDataManager multiDataCache)
         {
             this.multiDataCache = multiDataCache;
         }
@@ -32,7 +32,7 @@ namespace Reports
         /// </summary>
         public AllowedReport FindReportByKey(string reportType)
         {
-            foreach (DataCache cache in this.Caches)
+            foreach (TradeHistory.DataCache2 cache in this.Caches)
             {
                 AllowedReport report = cache.ReportCache.GetAllowedReport(reportType);
                 if (report != null)
@@ -45,7 +45,7 @@ namespace Reports
 
         public AllowedReport FindReportById(int reportType)
         {
-            foreach (DataCache cache in this.Caches)
+            foreach (TradeHistory.DataCache2 cache in this.Caches)
             {
                 AllowedReport report = cache.ReportCache.GetAllowedReport(reportType);
                 if (report != null)
@@ -73,7 +73,7 @@ namespace Reports
         public Hashtable GetReports()
         {
             Hashtable hashtable = new Hashtable();
-            foreach (DataCache cache in this.Caches)
+            foreach (TradeHistory.DataCache2 cache in this.Caches)
             {
                 hashtable.Add(cache.RouteName, cache.ReportCache.GetAllowedReports());
             }
@@ -87,7 +87,7 @@ namespace Reports
             get
             {
                 ArrayList list = new ArrayList();
-                foreach (DataCache dataCache in this.Caches)
+                foreach (TradeHistory.DataCache2 dataCache in this.Caches)
                 {
                     ArrayList list2 = new ArrayList();
                     foreach (object obj2 in dataCache.ReportCache.GetAllowedReports().Values)
@@ -108,7 +108,7 @@ namespace Reports
         public Dictionary<string, OmnibusStatistics> GetOmnibusStatistics(List<string> omnibusAccounts)
         {
             Dictionary<string, OmnibusStatistics> dictionary = new Dictionary<string, OmnibusStatistics>();
-            foreach (DataCache cache in this.Caches)
+            foreach (TradeHistory.DataCache2 cache in this.Caches)
             {
                 foreach (KeyValuePair<string, OmnibusStatistics> pair in cache.ReportCache.GetAccountStatistics(omnibusAccounts))
                 {
@@ -121,7 +121,7 @@ namespace Reports
         public Dictionary<string, OmnibusStatement> GetOmnibusStatements(List<string> omnibusAccounts)
         {
             Dictionary<string, OmnibusStatement> dictionary = new Dictionary<string, OmnibusStatement>();
-            foreach (DataCache cache in this.Caches)
+            foreach (TradeHistory.DataCache2 cache in this.Caches)
             {
                 foreach (KeyValuePair<string, OmnibusStatement> pair in cache.ReportCache.GetAccountValues(omnibusAccounts))
                 {
@@ -147,7 +147,7 @@ namespace Reports
 
         Dictionary<string, OmnibusStatement> IReportService.GetAccountValues(List<string> omnibusAccounts) => GetOmnibusStatements(omnibusAccounts);
 
-        private List<DataCache> Caches
+        private List<TradeHistory.DataCache2> Caches
         {
             get
             {
@@ -155,7 +155,7 @@ namespace Reports
             }
         }
 
-        private DataCache MainCache
+        private TradeHistory.DataCache2 MainCache
         {
             get
             {

@@ -35,7 +35,7 @@ namespace Reports
     /// </summary>
     public class ReportCache : ReportCacheBase
     {
-        private DataCache dataCache;
+        private TradeHistory.DataCache2 dataCache;
         /// <summary>
         /// Maps a report key (prefixed "_REPORTKEY_" or "_TECHNICALREPORTKEY_") to its
         /// AllowedReport; keysById maps the numeric id back to that key, so both tables must be
@@ -44,7 +44,7 @@ namespace Reports
         protected Hashtable reportsByKey = new Hashtable();
         protected Hashtable keysById = new Hashtable();
 
-        public ReportCache(DataCache dataCache)
+        public ReportCache(TradeHistory.DataCache2 dataCache)
         {
             this.dataCache = dataCache;
         }

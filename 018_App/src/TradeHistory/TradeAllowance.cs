@@ -1325,9 +1325,9 @@ namespace TradeHistory
 
             // For a multi-instrument, every leg must suit the account. Legs are checked
             // recursively and the first mismatch stops the check.
-            if (ins is MultiInstrument && ((MultiInstrument)ins).Instruments != null)
+            if (ins is Trading.Orders.PortfolioInstrument && ((Trading.Orders.PortfolioInstrument)ins).Instruments != null)
             {
-                foreach (IInstrument curIns in ((MultiInstrument)ins).Instruments)
+                foreach (IInstrument curIns in ((Trading.Orders.PortfolioInstrument)ins).Instruments)
                 {
                     if (!IsDeliveryMethodAllowed(curIns, acc))
                         return false;
@@ -1462,7 +1462,7 @@ namespace TradeHistory
         private static bool IsOrderTypeAllowedBySession(IInstrument ins, int OrderType)
         {
             // Multi-instruments are not checked against session order types.
-            if (ins == null || ins is MultiInstrument || TradeApplication.Instance.TradeManager.GetRuleDoubleForAccount("FUNCTION_IGNORE_TRADE_SESSION_TIME", null) == 1d)
+            if (ins == null || ins is Trading.Orders.PortfolioInstrument || TradeApplication.Instance.TradeManager.GetRuleDoubleForAccount("FUNCTION_IGNORE_TRADE_SESSION_TIME", null) == 1d)
                 return true;
 
             List<int> list = Trading.Orders.CachedInstrument.GetAllowedOrderTypes(ins);
@@ -1485,9 +1485,9 @@ namespace TradeHistory
             // A multi-instrument counts as running if at least one leg's route is running. Null
             // legs and legs whose route is not found are skipped. If there are no legs, or none of
             // them is running, the result is false.
-            if (ins is MultiInstrument)
+            if (ins is Trading.Orders.PortfolioInstrument)
             {
-                foreach (IInstrument curIns in ((MultiInstrument)ins).Instruments)
+                foreach (IInstrument curIns in ((Trading.Orders.PortfolioInstrument)ins).Instruments)
                 {
                     Route route1 = curIns == null ? null : multiDataCache.OrdersStore.FindRouteByName(curIns.RouteName);
                     if (route1 != null && route1.RouteStatus == RouteStatusRunning)
@@ -1553,7 +1553,7 @@ namespace TradeHistory
             {
                 // A null account, a null instrument and a multi-instrument count as visible. An
                 // empty route name counts as hidden.
-                if (acc == null || instrument == null || instrument is MultiInstrument)
+                if (acc == null || instrument == null || instrument is Trading.Orders.PortfolioInstrument)
                     return true;
 
                 if (string.IsNullOrEmpty(instrument.RouteName))

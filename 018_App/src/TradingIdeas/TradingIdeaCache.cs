@@ -155,14 +155,14 @@ namespace TradingIdeas
 
             if (dataCache == null || dataCache.ConnectionManager == null)
             {
-                Utils.Log("TradingIdeas", "TradingIdeaCache::PlaceRealOrder::DataCache is NULL", LogEntryType.Warning);
+                Utils.Log("TradingIdeas", "TradingIdeaCache::PlaceRealOrder::DataCache is NULL", OrderTypes.QuoteField2.Warning);
                 return false;
             }
 
             try
             {
                 OrderFactory orderFactory = dataCache.ConnectionManager;
-                GAIB order = signal.Instrument;
+                Trading.Orders.IInstrument order = signal.Instrument;
                 int markPrice = signal.Side;
                 double limitPrice = signal.EffectivePrice;
                 double triggerPrice1 = signal.Price;
@@ -238,7 +238,7 @@ namespace TradingIdeas
             }
             catch (Exception ex)
             {
-                Utils.Log("TradingIdeas", "TradingIdeaCache::PlaceRealOrder::" + ex.Message, LogEntryType.Warning);
+                Utils.Log("TradingIdeas", "TradingIdeaCache::PlaceRealOrder::" + ex.Message, OrderTypes.QuoteField2.Warning);
                 return false;
             }
         }
@@ -341,7 +341,7 @@ namespace TradingIdeas
         private static cfq CreateTradeSignalMessage(ReportRequest tsParams, TradingIdea strategy)
         {
             OrderEntry entry = tsParams.Processor;
-            GAIB order = tsParams.Processor.Instrument;
+            Trading.Orders.IInstrument order = tsParams.Processor.Instrument;
             int routeId = order.RouteId;
 
             cfq msg = new cfq();

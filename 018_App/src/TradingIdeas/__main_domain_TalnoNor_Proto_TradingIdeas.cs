@@ -309,7 +309,7 @@ namespace TradingIdeas
         /// <summary>
         /// Базовый инструмент сигнала
         /// </summary>
-        private GAIB instrument;
+        private Trading.Orders.IInstrument instrument;
 
         /// <summary>
         /// Идентификатор сигнала
@@ -481,7 +481,7 @@ namespace TradingIdeas
         /// <summary>
         /// Базовый инструмент сигнала
         /// </summary>
-        public GAIB Instrument
+        public Trading.Orders.IInstrument Instrument
         {
             get => instrument;
             private set

@@ -15,7 +15,7 @@ namespace App.Decoders
         private readonly System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<int, string>> groups = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<int, string>>();
         private App.Messaging.CertificateVerifier validator;
         private int instrum_limit;
-        internal MessageProcessor2 Parser { get; private set; }
+        internal App.Trading.Gateway.ZaltalixGateway Parser { get; private set; }
         private string instrum_curr;
 
         private FieldModel.FieldSet ReadFieldSet(byte[] msg)
@@ -145,7 +145,7 @@ namespace App.Decoders
             return (string)codec_name[id];
         }
 
-        public ClientContext(MessageProcessor2 parser = null)
+        public ClientContext(App.Trading.Gateway.ZaltalixGateway parser = null)
         {
             if (parser != null)
             {

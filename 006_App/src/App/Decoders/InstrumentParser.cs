@@ -30,7 +30,7 @@ namespace App.Decoders
 		/// </summary>
 		private Dictionary<int, List<InstrumentMessage>> WaitingDirectionsMessages = new Dictionary<int, List<InstrumentMessage>>();
 		private IRouteDirectory parentDecoder;
-		private MessageProcessor2 parentProcessor;
+		private App.Trading.Gateway.ZaltalixGateway parentProcessor;
 		private TimeZoneInfo ServerTimeZone;
 
 		/// <summary>
@@ -158,7 +158,7 @@ namespace App.Decoders
 		{93, "ATHEX"}
 	};
 
-		public InstrumentParser(IRouteDirectory parentDecoder, MessageProcessor2 parentProcessor)
+		public InstrumentParser(IRouteDirectory parentDecoder, App.Trading.Gateway.ZaltalixGateway parentProcessor)
 		{
 			this.parentDecoder = parentDecoder;
 			this.parentProcessor = parentProcessor;
@@ -262,7 +262,7 @@ namespace App.Decoders
 			if (fieldSet.HasField(fids.PriceHiLimit))
 				((InstrumentMessage)msg).HightLimit = fieldSet.GetDouble(fids.PriceHiLimit);
 			if (fieldSet.HasField(fids.PriceLimitMesure))
-				((InstrumentMessage)msg).PriceLimitMeasure = ((PriceLimitMeasureOption)fieldSet.GetByte(fids.PriceLimitMesure));
+				((InstrumentMessage)msg).PriceLimitMeasure = ((global::Trading.PriceLimits.ResultCode)fieldSet.GetByte(fids.PriceLimitMesure));
 			if (fieldSet.HasField(fids.TradeSessionId))
 				((InstrumentMessage)msg).TradingSessionsId = fieldSet.GetInt(fids.TradeSessionId);
 			// The zone is resolved once and then cached. Settings that TimeZoneParser changes
@@ -394,7 +394,7 @@ namespace App.Decoders
 				instrDateSettings.LowLimit = fs.HasField(Fids.PriceLowLimit) ? fs.GetDouble(Fids.PriceLowLimit) : -1;
 				instrDateSettings.HightLimit = fs.HasField(Fids.PriceHiLimit) ? fs.GetDouble(Fids.PriceHiLimit) : -1;
 				if (fs.HasField(Fids.PriceLimitMesure))
-					instrDateSettings.PriceLimitMeasure = ((PriceLimitMeasureOption)fs.GetByte(Fids.PriceLimitMesure));
+					instrDateSettings.PriceLimitMeasure = ((global::Trading.PriceLimits.ResultCode)fs.GetByte(Fids.PriceLimitMesure));
 				// Falls back to the instrument-level trade mode when the contract has none.
 				instrDateSettings.TradingMode = (TradingMode)(fs.HasField(Fids.TradeMode) ? fs.GetByte(Fids.TradeMode) : fieldSet.GetByte(Fids.TradeMode));
 				if (fs.HasField(Fids.CheckIntrinsicValue))

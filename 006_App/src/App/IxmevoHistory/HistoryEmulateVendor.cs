@@ -22,7 +22,7 @@ namespace App.IxmevoHistory
     /// Back-testing quote source that replays files from a local offline folder instead of a live
     /// feed. It reports itself connected at all times, and live quote subscriptions are refused.
     /// </summary>
-    internal class HistoryEmulateVendor : QuoteProcessorBase, IQuoteStream, IVendorStream, IDisposable
+    internal class HistoryEmulateVendor : QuoteProcessorBase, global::Connections.IQuoteSession, global::Connections.ConnectionEndpoint, IDisposable
     {
         /// <summary>
         /// Bar-modelling schemes offered to the user. The chosen string is passed as-is to the
@@ -62,7 +62,7 @@ namespace App.IxmevoHistory
             modellingScheme = modellingSchemes[1];
         }
 
-        public void SendMessageToVendor(VendorMessageBase message)
+        public void SendMessageToVendor(global::Connections.TerminalMessage message)
         {
             Query query;
             List<Instrument1MGrid> source;
@@ -234,7 +234,7 @@ namespace App.IxmevoHistory
             this.quotesProvider.Reset();
          }
 
-        public void AddListener(IMessageListener listener)
+        public void AddListener(App.Alerts.ConnectionBase listener)
         {
             if (this.listeners.Contains((object)listener))
                 return;
@@ -243,7 +243,7 @@ namespace App.IxmevoHistory
             this.listeners.Insert(0, (object)listener);
         }
 
-        public void RemoveListener(IMessageListener listener)
+        public void RemoveListener(App.Alerts.ConnectionBase listener)
         {
             if (!this.listeners.Contains((object)listener))
                 return;
@@ -254,7 +254,7 @@ namespace App.IxmevoHistory
         {
             for (int index = 0; index < this.listeners.Count; ++index)
             {
-                ((IMessageListener)this.listeners[index]).newMessage((object)this, msg);
+                ((App.Alerts.ConnectionBase)this.listeners[index]).newMessage((object)this, msg);
             }
         }
 
@@ -273,9 +273,9 @@ namespace App.IxmevoHistory
             VendorMessage?.Invoke(this, message);
         }
 
-        public event VendorMessageHandler VendorMessage;
+        public event global::Connections.ConnectionMessageHandler VendorMessage;
 
-        public event MessageSndRcvHandler OnMessageSndRcv;
+        public event global::Connections.TraceMessageHandler OnMessageSndRcv;
 
         public bool Connected
         {
@@ -290,12 +290,12 @@ namespace App.IxmevoHistory
             get { return "IXMEVO"; }
         }
 
-        public ConnectResult Reconnect()
+        public global::Connections.StatusBase Reconnect()
         {
             throw new NotSupportedException();
         }
 
-        public ConnectResult Connect(ConnectParams parameters)
+        public global::Connections.StatusBase Connect(global::Connections.ParamsBase parameters)
         {
             this.OnConnect?.Invoke(this);
 

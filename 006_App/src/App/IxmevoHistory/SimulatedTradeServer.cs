@@ -40,7 +40,7 @@ using ServerPropertiesMessage = App.Messages2.PropertyMessage;
 
 namespace App.IxmevoHistory
 {
-    public class SimulatedTradeServer : IVendorObject, IQuoteStream, IVendorStream, IDisposable, IVendorBase, IHistoryProvider, IDynPropertiesHolder, IBalanceEngine, IOrderManager, EmulatorHandle
+    public class SimulatedTradeServer : IVendorObject, global::Connections.IQuoteSession, global::Connections.ConnectionEndpoint, IDisposable, global::Connections.TradeSession, global::Connections.VendorConnection2, IDynPropertiesHolder, IBalanceEngine, IOrderManager, EmulatorHandle
     {
         private const int EmulatorRouteId = -200;
 
@@ -107,7 +107,7 @@ namespace App.IxmevoHistory
         private ServerConnectionMode mode;
         private cache.Rules rules;
         private bool tradingEnabled;
-        private IMessageListener listener;
+        private App.Alerts.ConnectionBase listener;
         private string usersPropertyName;
 
         protected void ClearCaches()
@@ -230,7 +230,7 @@ namespace App.IxmevoHistory
 
             if (historyVendor != null)
             {
-                ((IVendorStream)historyVendor).Disconnect(connection.DisconnectReason.ByUser);
+                ((global::Connections.ConnectionEndpoint)historyVendor).Disconnect(connection.DisconnectReason.ByUser);
                 historyVendor.Dispose();
             }
             historyVendor = null;
@@ -1130,7 +1130,7 @@ namespace App.IxmevoHistory
             return (!double.IsNaN(takeProfitValue) || !double.IsNaN(stopLossValue) || !double.IsNaN(trailingOffset));
         }
 
-        public OrderResult CancelOrder(CancelOrderRequest cancelOrderMessage)
+        public OrderResult CancelOrder(App.Messages.GroupedOrderMessage cancelOrderMessage)
         {
             OrderResult commandResult = new OrderResult(cancelOrderMessage);
 
@@ -1141,14 +1141,14 @@ namespace App.IxmevoHistory
             }
             clock.TimeRequested?.Invoke(this.lastQuoteHolder.Quote1.cTime);
 
-            List<CancelOrderRequest> cancelRequests = cancelOrderMessage.GroupedOrders;
+            List<App.Messages.GroupedOrderMessage> cancelRequests = cancelOrderMessage.GroupedOrders;
 
             if (cancelRequests != null)
             {
                 // The reply is pre-filled with not-found, and a successful cancel turns it into an
                 // accepted one.
                 commandResult.SetFailure("ORDER_DOES_NOT_EXISTS_");
-                foreach (CancelOrderRequest order in cancelRequests)
+                foreach (App.Messages.GroupedOrderMessage order in cancelRequests)
                 {
                     string orderId = order.Comment;
                     if (orderId == null)
@@ -1291,7 +1291,7 @@ namespace App.IxmevoHistory
             return commandResult;
         }
 
-        public OrderResult ClosePosition(ClosePositionRequest closePositionMessage)
+        public OrderResult ClosePosition(App.Messages.OrderDetailsMessage closePositionMessage)
         {
             OrderResult commandResult = new OrderResult(closePositionMessage);
 
@@ -1410,12 +1410,12 @@ namespace App.IxmevoHistory
             }
         }
 
-        public List<HistoryItem> GetHistory(HistoryParams historyParams)
+        public List<Charting3.BaseInterval> GetHistory(HistoryParams historyParams)
         {
-            return new List<HistoryItem>();
+            return new List<Charting3.BaseInterval>();
         }
 
-        public void SendMessageToVendor(VendorMessageBase message)
+        public void SendMessageToVendor(global::Connections.TerminalMessage message)
         {
             // The session's property bag (its login) is answered from the connection's properties.
             if (message is global::Connections.PropertyBagMessage propertyBag)
@@ -1457,7 +1457,7 @@ namespace App.IxmevoHistory
                     if (propsList.Count > 0)
                         callBack(propsList);
                     if (historyVendor != null)
-                        ((IVendorStream)historyVendor).SendMessageToVendor(message);
+                        ((global::Connections.ConnectionEndpoint)historyVendor).SendMessageToVendor(message);
                     break;
                 case MessageType.ServerProperties:
                     ServerPropsMessage serverPropsMessage = (ServerPropsMessage)message;
@@ -1472,7 +1472,7 @@ namespace App.IxmevoHistory
                         // The history vendor answers its parameters (symbols, periods, the
                         // modelling scheme ...) to a parameters request.
                         CustomBody derivativeVendorMsg = new CustomBody();
-                        ((IVendorStream)historyVendor).SendMessageToVendor(derivativeVendorMsg);
+                        ((global::Connections.ConnectionEndpoint)historyVendor).SendMessageToVendor(derivativeVendorMsg);
                         Hashtable serverProperties = derivativeVendorMsg.getParameters();
                         foreach (object key in serverProperties.Keys)
                         {
@@ -1497,7 +1497,7 @@ namespace App.IxmevoHistory
             // forwarded message, which makes trading commands reply "No quotes".
             if (historyVendor != null)
             {
-                ((IVendorStream)historyVendor).SendMessageToVendor(message);
+                ((global::Connections.ConnectionEndpoint)historyVendor).SendMessageToVendor(message);
 
                 ConnectMessage msg = message as ConnectMessage;
                 if (msg != null)
@@ -1516,7 +1516,7 @@ namespace App.IxmevoHistory
             instrMessage.Name = "TEST_INSTRUMENT";
         }
 
-        public event VendorMessageHandler VendorMessage;
+        public event global::Connections.ConnectionMessageHandler VendorMessage;
 
         protected void RaiseVendorMessage(Hashtable message)
         {
@@ -1569,12 +1569,12 @@ namespace App.IxmevoHistory
             }
         }
 
-        public ConnectResult Reconnect()
+        public global::Connections.StatusBase Reconnect()
         {
             throw new NotSupportedException();
         }
 
-        public ConnectResult Connect(ConnectParams parameters)
+        public global::Connections.StatusBase Connect(global::Connections.ParamsBase parameters)
         {
             if (Connected)
                 return new ConnectSuccess(true);
@@ -1586,7 +1586,7 @@ namespace App.IxmevoHistory
                 this.CurrentUser = new LoginAccount(user, this);
 
             if (historyVendor != null)
-                ((IVendorStream)historyVendor).Connect(parameters);
+                ((global::Connections.ConnectionEndpoint)historyVendor).Connect(parameters);
 
             this.instruments = this.CreateInstrumentTable();
 
@@ -1631,7 +1631,7 @@ namespace App.IxmevoHistory
             rules = rs;
 
             if (historyVendor != null)
-                ((IVendorStream)historyVendor).InitRules(rs);
+                ((global::Connections.ConnectionEndpoint)historyVendor).InitRules(rs);
 
             rs.AddGlobalRule("FUNCTION_POSITIONSADMIN", "0");
             rs.AddGlobalRule("FUNCTION_USERSADMIN", "0");
@@ -1663,12 +1663,12 @@ namespace App.IxmevoHistory
             set { tradingEnabled = value; }
         }
 
-        public void AddListener(IMessageListener listener)
+        public void AddListener(App.Alerts.ConnectionBase listener)
         {
             this.listener = listener;
         }
 
-        public void RemoveListener(IMessageListener listener)
+        public void RemoveListener(App.Alerts.ConnectionBase listener)
         {
         }
 
@@ -1957,7 +1957,7 @@ namespace App.IxmevoHistory
             SendToListener(message);
         }
 
-        public event MessageSndRcvHandler OnMessageSndRcv;
+        public event global::Connections.TraceMessageHandler OnMessageSndRcv;
 
         public ArrayList Properties
         {

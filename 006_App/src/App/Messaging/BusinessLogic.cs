@@ -21,14 +21,14 @@ namespace App.Messaging
     {
         readonly MessageCaches wrapperManager;
 
-        public HistoryLoader(SessionLessContext parent, MessageCaches wrapperManager)
+        public HistoryLoader(App.Trading.Gateway.ZaltalixGateway parent, MessageCaches wrapperManager)
         {
             this.Parent = parent;
             this.wrapperManager = wrapperManager;
         }
         #region History.cs
 
-        public List<HistoryBar> LoadHistory(HistoryParams historyParams)
+        public List<Charting3.BaseInterval> LoadHistory(HistoryParams historyParams)
         {
             // Stays 1 unless the bar-chart branch reads the buffer's last timestamp.
             int lastTimestamp = 1;
@@ -42,7 +42,7 @@ namespace App.Messaging
                 CandleSeries.GetLastTimestampFromBuffer(historyParamsClone, out lastTimestamp);
             }
 
-            List<HistoryBar> resultList = RequestHistory(historyParamsClone);
+            List<Charting3.BaseInterval> resultList = RequestHistory(historyParamsClone);
             if (bLast1000BarsHistory)
             {
                 resultList = HistoryBars.UpdateHistoryBarsForLast(resultList, lastTimestamp, periodValue, historyParamsClone);
@@ -54,7 +54,7 @@ namespace App.Messaging
             return resultList;
         }
 
-        public List<HistoryBar> RequestHistory(HistoryParams historyParams)
+        public List<Charting3.BaseInterval> RequestHistory(HistoryParams historyParams)
         {
             var bidAskStructure = new BidAskStructure();
 
@@ -88,13 +88,13 @@ namespace App.Messaging
 
             if (historyParams.GetChart().HistoryType == 1001 || historyParams.GetChart().HistoryType == 1002)
             {
-                List<HistoryBar> resultList = new List<HistoryBar>();
+                List<Charting3.BaseInterval> resultList = new List<Charting3.BaseInterval>();
                 int i = 0;
                 double[] array = new double[7];
 
                 for (int index = 0; index < bidAskStructure.ListBar.Count; index++)
                 {
-                    HistoryBar bidBar = bidAskStructure.ListBar[index];
+                    Charting3.BaseInterval bidBar = bidAskStructure.ListBar[index];
                     if (historyParams.GetChart().GetAggregationValue() == 0)
                     {
                         array[0] = bidBar.LeftTicks;
@@ -106,7 +106,7 @@ namespace App.Messaging
                         array[3] = 0;
                         array[4] = array[5] = bidBar.Volume;
                         array[6] = bidBar.Volume;
-                        resultList.Add(new HistoryBar(array, historyParams.GetChart().GetAggregationValue(), 0));
+                        resultList.Add(new Charting3.BaseInterval(array, historyParams.GetChart().GetAggregationValue(), 0));
                         continue; // current bar processing completed
                     }
 
@@ -115,7 +115,7 @@ namespace App.Messaging
                     if (i >= bidAskStructure.ListAskBar.Count)
                         break;
 
-                    HistoryBar askBar = bidAskStructure.ListAskBar[i];
+                    Charting3.BaseInterval askBar = bidAskStructure.ListAskBar[i];
                     // A bid bar with no ask bar at the same timestamp is skipped, and the ask
                     // index does not move. An ask bar with a timestamp earlier than the current
                     // bid bar is therefore never matched.
@@ -142,7 +142,7 @@ namespace App.Messaging
                             array[4] = Math.Min(bidBar.Buffer[3], askBar.Buffer[3]);
                         }
                         array[5] = bidBar.Volume;
-                        resultList.Add(new HistoryBar(array, historyParams.GetChart().GetAggregationValue(), 0));
+                        resultList.Add(new Charting3.BaseInterval(array, historyParams.GetChart().GetAggregationValue(), 0));
                         i++;
                     }
                 }
@@ -155,7 +155,7 @@ namespace App.Messaging
 
         void MidLineProcess(HistoryParams historyParams, BidAskStructure bidAskStructure)
         {
-            StaticParamsMessage staticParamsMessage = historyParams.GetInstrument() as StaticParamsMessage;
+            global::Trading.Orders.IInstrument staticParamsMessage = historyParams.GetInstrument() as global::Trading.Orders.IInstrument;
             bool isNeedGetMidLine = staticParamsMessage != null
                              && historyParams.GetChart().SpreadPlan != null && historyParams.GetChart().SpreadPlan.IsNotEmptyPlan(staticParamsMessage.InstrumentDescription)
                              && historyParams.GetChart().HistoryType != 4;
@@ -182,7 +182,7 @@ namespace App.Messaging
             }
         }
 
-        List<HistoryBar> CallbackRequestData(HistoryParams historyParams, CancellationToken token)
+        List<Charting3.BaseInterval> CallbackRequestData(HistoryParams historyParams, CancellationToken token)
         {
             if (historyParams.HasTimeRange())
             {
@@ -196,7 +196,7 @@ namespace App.Messaging
         #endregion
 
         #region GetReloadHistoryRequestIDMsg
-        public void HandleReloadHistoryId(GetReloadHistoryRequestIdMsg getHistoryReloadIdMsg)
+        public void HandleReloadHistoryId(global::Connections.TradeMessage2 getHistoryReloadIdMsg)
         {
             if (getHistoryReloadIdMsg == null)
                 return;
@@ -254,18 +254,18 @@ namespace App.Messaging
             var resErrorMsg = resultIo.ResultMessage as BusinessReject;
             if (resErrorMsg != null)
             {
-                Utils.LogError("GetReloadHistoryRequestID", "Error from server: " + resErrorMsg.GetComment(), LogSeverity.Error);
+                Utils.LogError("GetReloadHistoryRequestID", "Error from server: " + resErrorMsg.GetComment(), cr.LogLevel.Error);
                 return;
             }
 
             var resultMsg = resultIo.ResultMessage as HistoricalBarsRequest;
             if (resultMsg == null)
             {
-                getHistoryReloadIdMsg.SetGetHistoryIDMsg(new ReloadHistoryIdInfo());
+                getHistoryReloadIdMsg.SetGetHistoryIDMsg(new global::Trading.History.ReloadHistoryId());
             }
             else
             {
-                getHistoryReloadIdMsg.SetGetHistoryIDMsg(new ReloadHistoryIdInfo()
+                getHistoryReloadIdMsg.SetGetHistoryIDMsg(new global::Trading.History.ReloadHistoryId()
                 {
                     ReloadId = resultMsg.GetSeqNum(),
                     ReloadTime = resultMsg.GetStartTime()
@@ -319,20 +319,20 @@ namespace App.Messaging
 
         #region History Process
 
-        List<HistoryBar> readHistory(SessionLessContext stream, HistoryParams historyParams)
+        List<Charting3.BaseInterval> readHistory(App.Trading.Gateway.ZaltalixGateway stream, HistoryParams historyParams)
         {
             try
             {
-                List<HistoryBar> list = new List<HistoryBar>();
+                List<Charting3.BaseInterval> list = new List<Charting3.BaseInterval>();
 
                 var dateTimeNow = Utils.ServerUtcTime;
 
                 PositionFilter snapshot = stream.DataStream.GetHistory(convertHistoryParams(historyParams));
-                Log.Trace("Get list time: " + (Utils.ServerUtcTime - dateTimeNow));
+                App.Messaging.TraceLog.Trace("Get list time: " + (Utils.ServerUtcTime - dateTimeNow));
 
                 if (snapshot == null)
                 {
-                    return new List<HistoryBar>();
+                    return new List<Charting3.BaseInterval>();
                 }
 
                 // IsVisible is treated here as the server's history-queue overflow signal. The
@@ -341,7 +341,7 @@ namespace App.Messaging
                 {
                     historyParams.SetHistoryBarsCountLimitExceeded(true);
                     Utils.LogError("BusinessRejectMessage: Server history queue was overflowed");
-                    return new List<HistoryBar>();
+                    return new List<Charting3.BaseInterval>();
                 }
 
                 if (snapshot.IsConfirmed.HasValue)
@@ -357,7 +357,7 @@ namespace App.Messaging
                 // An invalid request yields an empty list even when the server returned bars.
                 if (!historyParams.CheckForValidHistoryRequest())
                 {
-                    return new List<HistoryBar>();
+                    return new List<Charting3.BaseInterval>();
                 }
                 try
                 {
@@ -387,18 +387,18 @@ namespace App.Messaging
                         }
                     }
 
-                    Log.Trace("Start Sort");
+                    App.Messaging.TraceLog.Trace("Start Sort");
                     list.Sort();
-                    Log.Trace("End Sort");
+                    App.Messaging.TraceLog.Trace("End Sort");
                 }
                 catch
                 {
                     Utils.LogError("Can't sort history");
                 }
 
-                Log.Trace("Start Filter Bars");
+                App.Messaging.TraceLog.Trace("Start Filter Bars");
                 filterBars(list, historyParams);
-                Log.Trace("End Filter Bars");
+                App.Messaging.TraceLog.Trace("End Filter Bars");
 
                 // Records the loaded edge so the next request continues from it. Forward loads
                 // keep the first bar's start; backward loads keep the last bar's right edge.
@@ -422,10 +422,10 @@ namespace App.Messaging
             catch (Exception ex)
             {
                 Utils.LogException(ex);
-                return new List<HistoryBar>();
+                return new List<Charting3.BaseInterval>();
             }
         }
-        void filterBars(List<HistoryBar> data, HistoryParams historyParams)
+        void filterBars(List<Charting3.BaseInterval> data, HistoryParams historyParams)
         {
             // Bar count filter
             if (data.Count > CandleSeries.MAX_BARS_TO_READ && !historyParams.IsToOvernightMode())

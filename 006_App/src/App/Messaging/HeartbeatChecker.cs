@@ -9,7 +9,7 @@ namespace App.Messaging
     internal partial class HeartbeatChecker : IDisposable
     {       
         private global::Connections.PingMonitor _pingDispatcher;
-        private MessageProcessor2 _parent;
+        private App.Trading.Gateway.ZaltalixGateway _parent;
         private MessageCaches _wrapperManager;
         private bool _isCreatorWorking;
         private double _roundTripDelay;
@@ -20,7 +20,7 @@ namespace App.Messaging
             set { _pingDispatcher.IsMonitoring = value; }
         }
 
-        public HeartbeatChecker(MessageProcessor2 parent, MessageCaches wrapperManager)
+        public HeartbeatChecker(App.Trading.Gateway.ZaltalixGateway parent, MessageCaches wrapperManager)
         {
             _pingDispatcher = new global::Connections.PingMonitor();
             _pingDispatcher.PingRequested += Ping;

@@ -5,13 +5,13 @@ namespace App.Messaging
         /// <summary>
         /// The stream whose server the history is asked of (the per-server processor).
         /// </summary>
-        internal SessionLessContext Parent { get; private set; }
+        internal App.Trading.Gateway.ZaltalixGateway Parent { get; private set; }
 
         /// <summary>
         /// Asks the server the id of the last change of the request's history (the reload id); the
         /// answer is set on the request.
         /// </summary>
-        public void ReloadHistory(GetReloadHistoryRequestIdMsg message)
+        public void ReloadHistory(global::Connections.TradeMessage2 message)
         {
             HandleReloadHistoryId(message);
         }

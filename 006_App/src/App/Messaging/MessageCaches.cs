@@ -24,7 +24,7 @@ namespace App.Messaging
         /// <summary>
         /// The processor the requests are sent through.
         /// </summary>
-        private readonly MessageProcessor2 _parent;
+        private readonly App.Trading.Gateway.ZaltalixGateway _parent;
 
         #endregion
 
@@ -34,7 +34,7 @@ namespace App.Messaging
         /// Default constructor.
         /// </summary>
         /// <param name="parent">Parent</param>
-        public MessageCaches(MessageProcessor2 parent)
+        public MessageCaches(App.Trading.Gateway.ZaltalixGateway parent)
         {                   
             _parent = parent;
             pendingRequests = new List<OrderMatcher>();           

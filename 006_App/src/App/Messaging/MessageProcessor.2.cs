@@ -22,7 +22,7 @@ namespace App.Messaging
         /// <summary>
         /// The per-server processor this session serves (see ParentConnection).
         /// </summary>
-        private readonly MessageProcessor2 aaz;
+        private readonly App.Trading.Gateway.ZaltalixGateway aaz;
 
         /// <summary>
         /// The external resource id of the terminal's resources ("general.ExternalResourceID"),
@@ -56,7 +56,7 @@ namespace App.Messaging
         /// Connects on a pool thread and returns at once; the callback, when given, runs once the
         /// connect has ended.
         /// </summary>
-        internal void BeginConnect(AsyncCallback callback, ConnectionParameters connectionsParameters)
+        internal void BeginConnect(AsyncCallback callback, App.Trading.Gateway.ConnectionSettings connectionsParameters)
         {
             ThreadPool.QueueUserWorkItem(delegate (object state)
             {

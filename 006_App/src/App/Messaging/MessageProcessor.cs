@@ -30,7 +30,7 @@ internal partial class MessageProcessor : IDisposable
     /// <summary>
 	/// Parent processor
 	/// </summary>
-	internal MessageProcessor2 ParentConnection
+	internal App.Trading.Gateway.ZaltalixGateway ParentConnection
 	{
 		get
 		{
@@ -142,7 +142,7 @@ internal partial class MessageProcessor : IDisposable
 	/// <param name="parent"></param>
 	/// <param name="wrapperManager"></param>
 	/// <param name="pingManager"></param>
-	internal MessageProcessor(MessageProcessor2 parent, MessageCaches wrapperManager, HeartbeatChecker pingManager)
+	internal MessageProcessor(App.Trading.Gateway.ZaltalixGateway parent, MessageCaches wrapperManager, HeartbeatChecker pingManager)
     {
         aaz = parent;
         messageCaches = wrapperManager;
@@ -197,7 +197,7 @@ internal partial class MessageProcessor : IDisposable
 	/// </summary>
 	/// <param name="logonAnswer">LogonAnswer package instance</param>
 	/// <param name="connectionsParameters">Connection settings (login, password, etc)</param>
-	internal void ApplyLogonAnswer(LoginSession logonAnswer, ConnectionParameters connectionsParameters)
+	internal void ApplyLogonAnswer(LoginSession logonAnswer, App.Trading.Gateway.ConnectionSettings connectionsParameters)
     {
         string userID = connectionsParameters.Login;
         string password = connectionsParameters.Protocol;
@@ -245,7 +245,7 @@ internal partial class MessageProcessor : IDisposable
 	/// </summary>
 	/// <param name="connectionsParameters">Connection settings (login, password, etc)</param>
 	/// <returns>True if the stream connection is established</returns>
-	private bool OpenStream(ConnectionParameters connectionsParameters)
+	private bool OpenStream(App.Trading.Gateway.ConnectionSettings connectionsParameters)
     {
         if (!socketConnector.Connect(connectionsParameters))
         {
@@ -262,7 +262,7 @@ internal partial class MessageProcessor : IDisposable
 	/// <param name="connectionsParameters">Connection settings (login, password, etc)</param>
 	/// <param name="connectionResult">The instance of the information holder about the connection state</param>
 	/// <returns>True if the connetion is established</returns>
-	private bool SendHello(ConnectionParameters connectionsParameters, ConnectionHandler connectionResult)
+	private bool SendHello(App.Trading.Gateway.ConnectionSettings connectionsParameters, ConnectionHandler connectionResult)
     {
         lastAnswer = null;
         answerSignal.Reset();
@@ -302,7 +302,7 @@ internal partial class MessageProcessor : IDisposable
 	/// </summary>
 	/// <param name="connectionsParameters">Connection settings (login, password, etc)</param>
 	/// <returns>Logon message with all necessary filed in place</returns>
-	private LoginSession BuildLogonMessage(ConnectionParameters connectionsParameters)
+	private LoginSession BuildLogonMessage(App.Trading.Gateway.ConnectionSettings connectionsParameters)
     {
         LoginSession logon = new LoginSession();
         if (string.IsNullOrEmpty(connectionsParameters.Token))
@@ -389,7 +389,7 @@ internal partial class MessageProcessor : IDisposable
 	/// <param name="connectionsParameters">Connection settings (login, password, etc)</param>
 	/// <param name="connectionResult">The instance of the information holder about the connection state</param>
 	/// <returns>True if the logon was successfull</returns>
-	private bool SendLogon(ConnectionParameters connectionsParameters, ConnectionHandler connectionResult)
+	private bool SendLogon(App.Trading.Gateway.ConnectionSettings connectionsParameters, ConnectionHandler connectionResult)
     {
         lastAnswer = null;
         answerSignal.Reset();
@@ -516,7 +516,7 @@ internal partial class MessageProcessor : IDisposable
 	/// </summary>
 	/// <param name="inputConnectionsParameters">Connection settings (login, password, etc)</param>
 	/// <returns>The instance of the information holder about the connection state</returns>
-	internal ConnectionHandler Connect(ConnectParams inputConnectionsParameters)
+	internal ConnectionHandler Connect(global::Connections.ParamsBase inputConnectionsParameters)
     {
         if (!CanStartConnection())
         {
@@ -525,7 +525,7 @@ internal partial class MessageProcessor : IDisposable
         ResolveClientAddress();
         ClearPendingMessages();
 
-        ConnectionParameters connectionsParameters = inputConnectionsParameters as ConnectionParameters;
+        App.Trading.Gateway.ConnectionSettings connectionsParameters = inputConnectionsParameters as App.Trading.Gateway.ConnectionSettings;
         ConnectionHandler connectionResult = new ConnectionHandler(true);
         try
         {
@@ -771,7 +771,7 @@ internal partial class MessageProcessor : IDisposable
 	/// <param name="connectionsParameters">Connection settings (login, password, etc)</param>
 	/// <param name="logon">Any logon message (related meant)</param>
 	/// <param name="logonAnswer">Any logon answer message (related meant)</param>
-	private void LogConnectionError(string message, ConnectionParameters connectionsParameters, LoginSession logon, LoginSession logonAnswer)
+	private void LogConnectionError(string message, App.Trading.Gateway.ConnectionSettings connectionsParameters, LoginSession logon, LoginSession logonAnswer)
     {
         try
         {

@@ -20,7 +20,7 @@ namespace App.Messaging
 		/// </summary>
 		private bool? isConfirmed;
 
-		private List<HistoryBar> items;
+		private List<Charting3.BaseInterval> items;
 
 		private bool isVisible;
 
@@ -28,7 +28,7 @@ namespace App.Messaging
 		/// The setter keeps the caller's list reference, so later changes to that list show through
 		/// here.
 		/// </summary>
-		public List<HistoryBar> Items
+		public List<Charting3.BaseInterval> Items
 		{
 			get
 			{

@@ -15,12 +15,12 @@ namespace App.Messaging
     /// </summary>
     internal static class ProxyConnector
     {
-        public static bool IsProxyRequired(ConnectionParameters connectionsParameters)
+        public static bool IsProxyRequired(App.Trading.Gateway.ConnectionSettings connectionsParameters)
         {
             return Utils.UseProxy && !string.IsNullOrEmpty(Utils.ProxyAddress);
         }
 
-        public static LinkedItem Connect(ConnectionParameters connectionsParameters, out EndpointInfo streamParam, ProxyOptions options)
+        public static LinkedItem Connect(App.Trading.Gateway.ConnectionSettings connectionsParameters, out EndpointInfo streamParam, ProxyOptions options)
         {
             LinkedItem result = new LinkedItem();
             streamParam = null;

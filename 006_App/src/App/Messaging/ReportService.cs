@@ -15,14 +15,14 @@ namespace App.Messaging
 
         private MessageCaches _wrapperManager;
 
-        private MessageProcessor2 _parent;
+        private App.Trading.Gateway.ZaltalixGateway _parent;
 
         /// <summary>
         /// Default constructor
         /// </summary>
         /// <param name="parent">Parent</param>
         /// <param name="wrapperManager">Message wrapper manager</param>
-        public ReportService(MessageProcessor2 parent,
+        public ReportService(App.Trading.Gateway.ZaltalixGateway parent,
                   MessageCaches wrapperManager)
         {
             _parent = parent;
@@ -92,7 +92,7 @@ namespace App.Messaging
             int maxWaitingTimeout = reportParams.PageSize.HasValue ? reportParams.PageSize.Value : _parent.Settings.Timeout;
 
             _wrapperManager.WaitForResponse(messageFromServer, maxWaitingTimeout);
-            System.Collections.Generic.List<FinalizableMessage> response = messageFromServer.Results;            
+            System.Collections.Generic.List<App.Alerts.ReportGroupResponseMessage> response = messageFromServer.Results;            
 
             // No results can mean either a business reject or a timeout; only a reject yields a
             // report, holding just its comment.

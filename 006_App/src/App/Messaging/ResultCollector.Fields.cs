@@ -5,6 +5,6 @@ namespace App.Messaging
     internal partial class ResultCollector
     {
         /// <summary>The report answer's parts gathered so far.</summary>
-        private List<FinalizableMessage> results;
+        private List<App.Alerts.ReportGroupResponseMessage> results;
     }
 }

@@ -13,7 +13,7 @@ namespace App.Messaging
         /// </summary>
         internal ResultCollector()
         {
-            this.results = new List<FinalizableMessage>();
+            this.results = new List<App.Alerts.ReportGroupResponseMessage>();
         }
 
         public override bool Matches(Message message, out string comment)
@@ -27,7 +27,7 @@ namespace App.Messaging
             {
                 return false;
             }
-            FinalizableMessage item = message as FinalizableMessage;
+            App.Alerts.ReportGroupResponseMessage item = message as App.Alerts.ReportGroupResponseMessage;
             if (item == null)
             {
                 BusinessReject reject = message as BusinessReject;
@@ -44,7 +44,7 @@ namespace App.Messaging
             return item.IsComplete;
         }
 
-        internal List<FinalizableMessage> Results
+        internal List<App.Alerts.ReportGroupResponseMessage> Results
         {
             get
             {

@@ -42,7 +42,7 @@ internal partial class SocketConnector {
 		// The answer holds the server's history type that was asked for (a mid or spread chart asks for bid ticks).
 		int decimals = InstrumentMessage.GetLocalHistoryType(message.Precision);
 		PositionFilter bf = new PositionFilter();
-		List<HistoryBar> list = new List<HistoryBar>();
+		List<Charting3.BaseInterval> list = new List<Charting3.BaseInterval>();
 		bool flag = false;
 		bool isClosed = message.IsClosed;
 		try {
@@ -67,7 +67,7 @@ internal partial class SocketConnector {
 			if (Utils.IsDebug == true && Utils.IsLoggedMessageType(fields.GetShort(this.FieldIds.MsgType))) {
 				Utils.DebugPrint(" out: " + fields);
 			}
-			if (FullLogSettings.ContentCreated != null) {
+			if (App.Content2.ContentRegistry.ContentCreated != null) {
 				this.owner.RaiseFullLog(fields, fields.GetShort(this.FieldIds.MsgType), true, buffer.Length);
 			}
 			int length = buffer.Length;
@@ -137,7 +137,7 @@ internal partial class SocketConnector {
 			bf.IsConfirmed = flag;
 			if (flag == true && isClosed == false) {
 				Utils.DebugPrint(global::Charting.Localization2.Translate("general.HistoryLoadError"), global::Charting.Localization2.Translate("general.HistoryLoadError.LimitReached"),
-					NoticeLevel.Warning);
+					cr.MessageKind.Warning);
 			}
 		}
 

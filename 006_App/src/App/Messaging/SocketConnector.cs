@@ -37,11 +37,11 @@ internal partial class SocketConnector {
 	/// connector of its own, so opening it does not close the session's client.
 	/// </summary>
 	public ISocketConnection CreateConnection(string connectTo, bool useSsl, out EndpointInfo streamParam) {
-		ConnectionParameters parameters = this.CreateParameters(connectTo, useSsl);
+		App.Trading.Gateway.ConnectionSettings parameters = this.CreateParameters(connectTo, useSsl);
 		return new SocketConnector(this.owner).CreateStream(parameters, out streamParam).Target;
 	}
 
-	public bool Connect(ConnectionParameters connectionsParameters) {
+	public bool Connect(App.Trading.Gateway.ConnectionSettings connectionsParameters) {
 		EndpointInfo streamParam;
 		connection = CreateStream(connectionsParameters, out streamParam).Target;
 		if (this.connection == null || streamParam == null) {
@@ -52,7 +52,7 @@ internal partial class SocketConnector {
 		return true;
 	}
 
-	private LinkedItem CreateStream(ConnectionParameters connectionsParameters, out EndpointInfo streamParam) {
+	private LinkedItem CreateStream(App.Trading.Gateway.ConnectionSettings connectionsParameters, out EndpointInfo streamParam) {
 		LinkedItem result = new LinkedItem();
 		streamParam = null;
 		if (connectionsParameters == null) {
@@ -129,7 +129,7 @@ internal partial class SocketConnector {
 		return result;
 	}
 
-	public static (string targetAddress, int? port, string targetAddressDefaultPort) ParseEndpoint(ConnectionParameters connectionsParameters) {
+	public static (string targetAddress, int? port, string targetAddressDefaultPort) ParseEndpoint(App.Trading.Gateway.ConnectionSettings connectionsParameters) {
 		bool useSsl = connectionsParameters.IsUseSsl();
 		string[] array = connectionsParameters.GetAddress()
 			.Split(new char[] { ' ', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -142,8 +142,8 @@ internal partial class SocketConnector {
 		return true;
 	}
 
-	private ConnectionParameters CreateParameters(string connectTo, bool useSsl) {
-		ConnectionParameters parameters = new ConnectionParameters();
+	private App.Trading.Gateway.ConnectionSettings CreateParameters(string connectTo, bool useSsl) {
+		App.Trading.Gateway.ConnectionSettings parameters = new App.Trading.Gateway.ConnectionSettings();
 		if (useSsl && this.owner.SessionHolder != null && !this.owner.SessionHolder.UseSsl) {
 			useSsl = false;
 		}
@@ -198,7 +198,7 @@ internal partial class SocketConnector {
 	}
 
 	public static Message SendSessionLess(TradeMessageBase msg, string connectTo, bool useSsl) {
-		using (SessionLessContext context = new SessionLessContext("SessionLessProcessor", ServerConnectionMode.Socket, null)) {
+		using (App.Trading.Gateway.ZaltalixGateway context = new App.Trading.Gateway.ZaltalixGateway("SessionLessProcessor", ServerConnectionMode.Socket, null)) {
 			return context.Session.StreamManager.SendMessageAndWait(msg, connectTo, useSsl);
 		}
 	}

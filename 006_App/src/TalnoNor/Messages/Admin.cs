@@ -284,7 +284,7 @@ namespace TalnoNor.Messages
             Code = 448;
         }
 
-        public static void Send(MessageProcessor2 processor)
+        public static void Send(App.Trading.Gateway.ZaltalixGateway processor)
         {
             processor.SendRequest(new StatusRequest());
         }
@@ -766,7 +766,7 @@ namespace TalnoNor.Messages
 
     internal partial class TimeWindowRequest
     {
-        internal static void Process(MessageProcessor2 selviFenMsgProcessor, global::Connections.HistoryRangeRequest message)
+        internal static void Process(App.Trading.Gateway.ZaltalixGateway selviFenMsgProcessor, global::Connections.HistoryRangeRequest message)
         {
             TimeWindowRequest cenMsg = new TimeWindowRequest
             {

@@ -1042,7 +1042,7 @@ namespace TalnoNor.Messages
         /// (negative) and note, and the asset when it names one; sent with no wait, as the server answers it with the
         /// account's new balance.
         /// </summary>
-        public static void SendOperation(MessageProcessor2 processor, global::Connection.ReserveWithdrawOperation operation)
+        public static void SendOperation(App.Trading.Gateway.ZaltalixGateway processor, global::Connection.ReserveWithdrawOperation operation)
         {
             var msg = new OrderPlacementMessage();
             int.TryParse(operation.AccountId, out int accountId);

@@ -16,7 +16,7 @@ namespace TalnoNor.Messages {
         /// <summary>
         /// Sent with no wait for a reply.
         /// </summary>
-        public static void SendCancelAll(MessageProcessor2 processor) {
+        public static void SendCancelAll(App.Trading.Gateway.ZaltalixGateway processor) {
             var req = new CancelAllRequest();
 
             var seq = req.ReadRequestId();

@@ -44,7 +44,7 @@ namespace TalnoNor.Messages
       this.Code = 468;
     }
 
-    public static void ProcessCancelPortfolioModel(MessageProcessor2 processor, global::Connection.ModelSelectionRequest message)
+    public static void ProcessCancelPortfolioModel(App.Trading.Gateway.ZaltalixGateway processor, global::Connection.ModelSelectionRequest message)
     {
       CancelPortfolioModelMessage request = new CancelPortfolioModelMessage();
       request.ModelVersion = message.ModelId;

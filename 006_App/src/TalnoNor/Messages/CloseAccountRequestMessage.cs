@@ -29,7 +29,7 @@ namespace TalnoNor.Messages
         /// <summary>
         /// Sends the request and waits for the server's answer: the request's status, or the reject's text.
         /// </summary>
-        internal static void Process(MessageProcessor2 processor, global::Connections.AccountStateRequest message)
+        internal static void Process(App.Trading.Gateway.ZaltalixGateway processor, global::Connections.AccountStateRequest message)
         {
             CloseAccountRequestMessage request = new CloseAccountRequestMessage { Status = message.RequestedStatus };
             processor.OrderCache.SendAndGetSingle<CloseAccountRequestMessage>(request, message);

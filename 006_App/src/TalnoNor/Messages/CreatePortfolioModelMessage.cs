@@ -66,7 +66,7 @@ namespace TalnoNor.Messages
       this.Fields.AddGroup(priceFields);
     }
 
-    public static void ProcessCreatePortfolioModel(MessageProcessor2 processor, global::Connection.CreateModelRequest message)
+    public static void ProcessCreatePortfolioModel(App.Trading.Gateway.ZaltalixGateway processor, global::Connection.CreateModelRequest message)
     {
       CreatePortfolioModelMessage request = new CreatePortfolioModelMessage();
       request.ModelId = message.SystemId;

@@ -41,12 +41,12 @@ namespace TalnoNor.Messages
         {
             return fields.GetBool(FieldTags.Tradable);
         }
-        public List<HistoryBarItem> GetBars(int period, int historyType, bool addInvalidBars = false)
+        public List<Charting3.BaseInterval> GetBars(int period, int historyType, bool addInvalidBars = false)
         {
             // Ticks are read from repeating group 23. Each tick becomes at most one bar, and bars
             // come out in the same order as the groups.
             List<TickFields> ticks = fields.GetGroups<TickFields>(23);
-            List<HistoryBarItem> bars = new List<HistoryBarItem>();
+            List<Charting3.BaseInterval> bars = new List<Charting3.BaseInterval>();
             int barIndex = 0;
             DateTime lowerBound = DateTime.MinValue;
             DateTime upperBound = DateTime.MaxValue;
@@ -128,9 +128,9 @@ namespace TalnoNor.Messages
                     values[6] = positiveVolume;
                 }
 
-                HistoryBarItem bar = period == 0
-                    ? new HistoryBarItemExtended(time.Ticks, values, period, barIndex)
-                    : new HistoryBarItem(time.Ticks, values, period, barIndex);
+                Charting3.BaseInterval bar = period == 0
+                    ? new Charting3.QuoteBar(time.Ticks, values, period, barIndex)
+                    : new Charting3.BaseInterval(time.Ticks, values, period, barIndex);
 
                 if (side.HasValue)
                 {

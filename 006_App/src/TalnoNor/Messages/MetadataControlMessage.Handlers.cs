@@ -11,7 +11,7 @@ namespace TalnoNor.Messages
     /// Registers a matcher keyed by the metadata id before sending, so a reply that arrives quickly
     /// is not missed. The request is sent without waiting.
     /// </summary>
-    public static void HandleMetadataControl(MessageProcessor2 processor, global::Connections.OutputEnvelope message)
+    public static void HandleMetadataControl(App.Trading.Gateway.ZaltalixGateway processor, global::Connections.OutputEnvelope message)
     {
       App.Alerts.MetadataControlMessage reader = message.OutputMessage;
 

@@ -22,7 +22,7 @@ namespace TalnoNor.Messages
       this.SetField(this.fieldIds.RequestId, (object) (int) this.ReadRequestId());
     }
 
-    public static void ProcessPortfolioModelRequest(MessageProcessor2 processor)
+    public static void ProcessPortfolioModelRequest(App.Trading.Gateway.ZaltalixGateway processor)
     {
       processor.SendRequest(new PortfolioModelRequest());
     }

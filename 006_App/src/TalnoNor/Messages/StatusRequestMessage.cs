@@ -32,7 +32,7 @@ namespace TalnoNor.Messages
       return (long) this.GetField(this.fieldIds.Id);
     }
 
-    public static void SendRequest(MessageProcessor2 processor)
+    public static void SendRequest(App.Trading.Gateway.ZaltalixGateway processor)
     {
       processor.SendRequest(new StatusRequestMessage());
     }

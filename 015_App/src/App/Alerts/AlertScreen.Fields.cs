@@ -48,13 +48,13 @@ namespace App.Alerts
         private Color upColor;
         private Color downColor;
         private Color foreColor;
-        private TradingInstrument instrumentSource;
+        private global::Trading.Orders.IInstrument instrumentSource;
         private AdvancedButton cancelButton;
         private AdvancedTextBox messageTextBox;
         private static AlertScreen currentScreen;
         private AdvancedSymbolLookup symbolLookup;
         private AccountLookup2 accountsLookup;
-        private NumericInput valueNumeric;
+        private AdvancedControls.NumericControl valueNumeric;
         private MultiCheckBoxSelector notificationCombobox;
         private OvernightExecutionControl overnightExecutionControl;
         private AdvancedButton orderEntryButton;

@@ -47,14 +47,14 @@ namespace App.Alerts
         /// Clearing or refreshing the basket order's instrument keeps a prepared order tied to the
         /// current symbol. Assigning null only unsubscribes, which OnClosed relies on.
         /// </summary>
-        private TradingInstrument CurrentInstrument
+        private global::Trading.Orders.IInstrument CurrentInstrument
         {
             get => instrumentSource;
             set
             {
                 if (instrumentSource != null)
                 {
-                    instrumentSource.UnsubscribeListener(this, ChartPane.Alerts, QuoteSubscriptionMode.Default);
+                    instrumentSource.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Alerts, TradeHistory.SubscriptionSource.Default);
                     alert?.BasketOrder?.SetInstrument(null);
                 }
 
@@ -62,7 +62,7 @@ namespace App.Alerts
 
                 if (instrumentSource != null)
                 {
-                    instrumentSource.SubscribeListener(this, ChartPane.Alerts, QuoteSubscriptionMode.Default, true);
+                    instrumentSource.SubscribeListener(this, TradeHistory.SubscriptionFlags.Alerts, TradeHistory.SubscriptionSource.Default, true);
                     alert?.BasketOrder?.RefreshInstrument();
                 }
             }
@@ -502,7 +502,7 @@ namespace App.Alerts
         /// selection.
         /// </summary>
         public bool ShouldCloseOnDeactivate => !ReferenceEquals(AdvancedSymbolLookupDropDownForm.Instance.ActiveLookup, symbolLookup) &&
-                            isOrderEntryBusy == false && notificationCombobox.IsDroppedDown == false && ((PopupFormBase)AdvancedControls.MonthCalendarPopup.Instance).IsOpened() == false &&
+                            isOrderEntryBusy == false && notificationCombobox.IsDroppedDown == false && ((AdvancedControls.AdvancedPopupForm)AdvancedControls.MonthCalendarPopup.Instance).IsOpened() == false &&
                             symbolLookup.IsUpdatingSelection == false &&
                             (AccountLookupComboBox<Account>.AccountLookupForm.ActiveLookup == null || AccountLookupComboBox<Account>.AccountLookupForm.ActiveLookup.Guid != accountsLookup.Guid);
 
@@ -1185,7 +1185,7 @@ namespace App.Alerts
         /// </summary>
         private void OnRepopulated(object sender, EventArgs e)
         {
-            symbolLookup?.ResetLookup((TradingInstrument)null, false);
+            symbolLookup?.ResetLookup((global::Trading.Orders.IInstrument)null, false);
             AlertOrderEntryManager.Instance.OnRepopulated();
         }
 
@@ -1333,14 +1333,14 @@ namespace App.Alerts
             notificationLabel = new Label();
             alertTypeCombobox = new AdvancedComboBox();
             conditionCombobox = new AdvancedComboBox();
-            valueNumeric = new NumericInput();
+            valueNumeric = new AdvancedControls.NumericControl();
             importanceCombobox = new AdvancedComboBox();
             expirationInfoControl = new InfoIconControl();
             expirationPicker = new AdvancedDateTimePicker(OnExpirationChanged, true);
             afterExecuteCombobox = new AdvancedComboBox();
             actionCombobox = new InfoCombobox();
             notificationCombobox = new MultiCheckBoxSelector(null, null, null);
-            symbolLookup = new AdvancedSymbolLookup((ApplicationHost)null, ChartPane.AlertsLookup, this);
+            symbolLookup = new AdvancedSymbolLookup((ApplicationHost)null, TradeHistory.SubscriptionFlags.AlertsLookup, this);
             accountsLookup = new AccountLookup2();
             messageLabel = new Label();
             messageTextBox = new AdvancedTextBox();
@@ -1422,7 +1422,7 @@ namespace App.Alerts
             cancelButton.ToolStripItemGroupIndex = -1;
             cancelButton.ToolStripItemText = "Cancel";
             cancelButton.Tooltip = null;
-            cancelButton.TooltipDirection = TooltipDirection2.Up;
+            cancelButton.TooltipDirection = AdvancedControls.TooltipPlacement.Up;
             cancelButton.Click += OnCancelClick;
 
             applyButton.Style = AdvancedButtonStyle.Buy;
@@ -1443,7 +1443,7 @@ namespace App.Alerts
             applyButton.ToolStripItemGroupIndex = -1;
             applyButton.ToolStripItemText = "Apply";
             applyButton.Tooltip = null;
-            applyButton.TooltipDirection = TooltipDirection2.Up;
+            applyButton.TooltipDirection = AdvancedControls.TooltipPlacement.Up;
             applyButton.Click += OnApplyClick;
 
             orderEntryButton.Style = AdvancedButtonStyle.ToolBar;
@@ -1466,7 +1466,7 @@ namespace App.Alerts
             orderEntryButton.ToolStripItemGroupIndex = -1;
             orderEntryButton.ToolStripItemText = "Order entry";
             orderEntryButton.Tooltip = null;
-            orderEntryButton.TooltipDirection = TooltipDirection2.Up;
+            orderEntryButton.TooltipDirection = AdvancedControls.TooltipPlacement.Up;
             orderEntryButton.Visible = false;
 
             orderEntryInfoControl.Name = "oeButtonInfoControl";
@@ -1695,7 +1695,7 @@ namespace App.Alerts
             alertTypeCombobox.TabIndex = 1;
             alertTypeCombobox.ToolStripItemGroupIndex = -1;
             alertTypeCombobox.ToolStripItemText = "";
-            alertTypeCombobox.TooltipDirection = TooltipDirection2.Up;
+            alertTypeCombobox.TooltipDirection = AdvancedControls.TooltipPlacement.Up;
             alertTypeCombobox.UseVisualStyleBackColor = true;
 
             conditionCombobox.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -1711,7 +1711,7 @@ namespace App.Alerts
             conditionCombobox.TabIndex = 3;
             conditionCombobox.ToolStripItemGroupIndex = -1;
             conditionCombobox.ToolStripItemText = "";
-            conditionCombobox.TooltipDirection = TooltipDirection2.Up;
+            conditionCombobox.TooltipDirection = AdvancedControls.TooltipPlacement.Up;
             conditionCombobox.UseVisualStyleBackColor = true;
 
             valueNumeric.SetAutoValidate(true);
@@ -1753,7 +1753,7 @@ namespace App.Alerts
             importanceCombobox.TabIndex = 7;
             importanceCombobox.ToolStripItemGroupIndex = -1;
             importanceCombobox.ToolStripItemText = "";
-            importanceCombobox.TooltipDirection = TooltipDirection2.Up;
+            importanceCombobox.TooltipDirection = AdvancedControls.TooltipPlacement.Up;
             importanceCombobox.UseVisualStyleBackColor = true;
 
             expirationInfoControl.Name = "expirationDateInfoControl";
@@ -1767,7 +1767,7 @@ namespace App.Alerts
             expirationPicker.DateTimePickerType = DateTimePickerType.TradingIdeas;
             expirationPicker.Format = DateTimePickerFormat.Custom;
             expirationPicker.CustomFormat = "dd.MM.yyyy hh:mm";
-            expirationPicker.TooltipDirection = TooltipDirection2.Up;
+            expirationPicker.TooltipDirection = AdvancedControls.TooltipPlacement.Up;
 
             afterExecuteCombobox.DropDownStyle = ComboBoxStyle.DropDownList;
             afterExecuteCombobox.DroppedDown = false;
@@ -1782,7 +1782,7 @@ namespace App.Alerts
             afterExecuteCombobox.TabIndex = 9;
             afterExecuteCombobox.ToolStripItemGroupIndex = -1;
             afterExecuteCombobox.ToolStripItemText = "";
-            afterExecuteCombobox.TooltipDirection = TooltipDirection2.Up;
+            afterExecuteCombobox.TooltipDirection = AdvancedControls.TooltipPlacement.Up;
             afterExecuteCombobox.UseVisualStyleBackColor = true;
 
             actionCombobox.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -1798,7 +1798,7 @@ namespace App.Alerts
             actionCombobox.TabIndex = 11;
             actionCombobox.ToolStripItemGroupIndex = -1;
             actionCombobox.ToolStripItemText = "";
-            actionCombobox.TooltipDirection = TooltipDirection2.Up;
+            actionCombobox.TooltipDirection = AdvancedControls.TooltipPlacement.Up;
             actionCombobox.UseVisualStyleBackColor = true;
 
             notificationCombobox.ShowSelectAll = false;

@@ -271,7 +271,7 @@ namespace App.Alerts
                         // flag keeps this window from closing under the dialog, and it is set back
                         // once the answer is in.
                         closeOnDeactivate = false;
-                        if (!Utils.isShowConfirms || MessageBoxHelper.ShowWithFocus(removeAlertMessage, global::Charting.Localization2.Translate("screen.Alerts.Alert"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question) == DialogResult.OK)
+                        if (!Utils.isShowConfirms || OrderEntry2.AdvancedMessageBox.ShowWithFocus(removeAlertMessage, global::Charting.Localization2.Translate("screen.Alerts.Alert"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question) == DialogResult.OK)
                         {
                             AlertsManager.Instance.SendCommand(alert.AlertId, AlertCommand.Delete);
                         }
@@ -421,7 +421,7 @@ namespace App.Alerts
                 {
                     if (alert.Action == AlertAction.Notify)
                     {
-                        MessageBoxHelper.ShowWithFocus(text, caption, MessageBoxButtons.OK, icon);
+                        OrderEntry2.AdvancedMessageBox.ShowWithFocus(text, caption, MessageBoxButtons.OK, icon);
                     }
                 }
             }

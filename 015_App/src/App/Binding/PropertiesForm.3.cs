@@ -115,7 +115,7 @@ namespace App.Binding
 				break;
 			case 200:
 			{
-				NumericEditorHost numericHost = new NumericEditorHost();
+				AccountLookup.NumericButtonPanel numericHost = new AccountLookup.NumericButtonPanel();
 				control = numericHost;
 				numericHost.NumericBox.Minimum = (decimal)prop.MinValue;
 				numericHost.NumericBox.Maximum = (decimal)prop.MaxValue;
@@ -697,7 +697,7 @@ namespace App.Binding
 				};
 				Account account = null;
 				string accountId = prop.Value as string;
-				DataCache cache = global::Charting.UserSession.Current.DCache; // (the session's data cache, as :374 reads it)
+				TradeHistory.DataCache2 cache = global::Charting.UserSession.Current.DCache; // (the session's data cache, as :374 reads it)
 				if (!string.IsNullOrEmpty(accountId))
 				{
 					account = cache.AccountCache.FindAccount(prop.Value.ToString());

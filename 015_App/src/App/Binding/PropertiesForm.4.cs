@@ -559,7 +559,7 @@ namespace App.Binding
                 if (relation == null)
                 {
                     if (control.Parent is NumericEditor ||
-                        control.Parent is NumericEditorHost ||
+                        control.Parent is AccountLookup.NumericButtonPanel ||
                         control.Parent is NumericWrapper)
                     {
                         relation = control.Parent.Tag as BindingRelation;

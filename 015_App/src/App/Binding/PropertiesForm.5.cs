@@ -631,11 +631,11 @@ namespace App.Binding {
             if (hasChanges) {
                 if (!applied) {
                     if (showWarningOnClose) {
-                        DialogResult dr = MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.properties.unsavedChanges"),
+                        DialogResult dr = OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("screen.properties.unsavedChanges"),
                             Text,
                             MessageBoxButtons.YesNo,
                             com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question, true, this,
-                            null, true, "", DialogFlags.None);
+                            null, true, "", OrderEntry2.MessageBoxOptions.None);
                         if (dr == DialogResult.No || dr == DialogResult.Cancel) {
                             e.Cancel = true;
                         }
@@ -649,11 +649,11 @@ namespace App.Binding {
         private void OnCancelClicked(object sender, EventArgs e) {
             if (formMode == ControlLayout.FormMode.Normal || formMode == ControlLayout.FormMode.Preview) {
                 if (hasChanges && showWarningOnClose) {
-                    DialogResult dr = MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.properties.unsavedChanges"),
+                    DialogResult dr = OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("screen.properties.unsavedChanges"),
                         Text,
                         MessageBoxButtons.YesNo,
                         com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question, true, this,
-                        null, true, "", DialogFlags.None);
+                        null, true, "", OrderEntry2.MessageBoxOptions.None);
                     // A No answer keeps the form open with its edits; otherwise applied is set so
                     // OnClosing does not ask a second time.
                     if (dr == DialogResult.No || dr == DialogResult.Cancel) {

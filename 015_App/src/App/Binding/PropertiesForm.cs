@@ -530,7 +530,7 @@ namespace App.Binding
             }
             ArrayList arrayList = new ArrayList();
             arrayList = PropertiesForm.GetPropertyValues(settingsGroup.Properties, hashSet);
-            if (!TextResources.IsHidden("property.Hotkeys") && !ModeChecks.IsHotkeysDisabled())
+            if (!TextResources.IsHidden("property.Hotkeys") && !FeatureToggles.IsHotkeysDisabled())
             {
                 // Hotkeys are not stored in the settings group and are appended as their own
                 // field, unless restricted or disabled.
@@ -612,7 +612,7 @@ namespace App.Binding
                         num = (int)toolStripMenuItem.Tag;
                     }
                 }
-                DialogResult dialogResult = MessageBoxHelper.ShowWithFocus((num == 0) ? global::Charting.Localization2.Translate("screen.properties.resetAll_Confirm") : global::Charting.Localization2.Translate("screen.properties.resetCurrent_Confirm"), form.Text, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, form, null, true, "", DialogFlags.None);
+                DialogResult dialogResult = OrderEntry2.AdvancedMessageBox.ShowWithFocus((num == 0) ? global::Charting.Localization2.Translate("screen.properties.resetAll_Confirm") : global::Charting.Localization2.Translate("screen.properties.resetCurrent_Confirm"), form.Text, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, form, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 // Both Cancel and No abort before the defaults file is read.
                 if (dialogResult == DialogResult.Cancel || dialogResult == DialogResult.No)
                 {

@@ -93,7 +93,7 @@ namespace App.ConnectionSetup
         /// <param name="reportIns"></param>
         public static void ShowPopup(string title, object time, string[][] data,
                                                             SessionSettings sesSettings,
-                                                            DataCache dataCache,
+                                                            TradeHistory.DataCache2 dataCache,
                                                             Instrument reportIns,
                                                             bool isTradeEvent = false)
 
@@ -238,7 +238,7 @@ namespace App.ConnectionSetup
         /// <param name="reportIns"></param>
         public void Populate(string title, object time, string[][] data,
                                             SessionSettings sesSettings,
-                                            DataCache dataCache,
+                                            TradeHistory.DataCache2 dataCache,
                                             Instrument reportIns)
 
         {

@@ -29,7 +29,7 @@ namespace App.ConnectionSetup
 		/// <summary>
 		/// Доступные действия по группам
 		/// </summary>
-		Dictionary<string, List<ActionItem>> AvailableActions;
+		Dictionary<string, List<AccountLookup.RibbonCommand>> AvailableActions;
 
 		/// <summary>
 		/// Дополнительные наименования действий
@@ -44,12 +44,12 @@ namespace App.ConnectionSetup
 		/// <summary>
 		/// Все признаки
 		/// </summary>
-		List<ActionItem> all;
+		List<AccountLookup.RibbonCommand> all;
 
 		/// <summary>
 		/// Текущие признаки
 		/// </summary>
-		List<ActionItem> current;
+		List<AccountLookup.RibbonCommand> current;
 
 		#region Компоненты
 
@@ -69,7 +69,7 @@ namespace App.ConnectionSetup
 
 
 		public CustomizeToolbarForm() : base(false) {
-			AvailableActions = new Dictionary<string, List<ActionItem>>();
+			AvailableActions = new Dictionary<string, List<AccountLookup.RibbonCommand>>();
 			InitializeComponent();
 
 			FormBorderStyle = FormBorderStyle.FixedSingle;
@@ -132,7 +132,7 @@ namespace App.ConnectionSetup
 		/// are written back, so separators added in the dialog are kept only if SeparatorAction is
 		/// an ActionItem.
 		/// </summary>
-		public static void EditToolbar(List<ActionItem> allAvailable, List<ActionItem> currentActions, List<string> AdvancedStripActionGroups, bool builderActions, Dictionary<string, string> AdditionalName = null)
+		public static void EditToolbar(List<AccountLookup.RibbonCommand> allAvailable, List<AccountLookup.RibbonCommand> currentActions, List<string> AdvancedStripActionGroups, bool builderActions, Dictionary<string, string> AdditionalName = null)
 		{
 			using (CustomizeToolbarForm screen = new CustomizeToolbarForm())
 			{
@@ -140,12 +140,12 @@ namespace App.ConnectionSetup
 				screen.groups = AdvancedStripActionGroups;
 				screen.additionalNames = AdditionalName;
 				// Делаем клоны исходных данных
-				screen.all = new List<ActionItem>(allAvailable.ToArray());
+				screen.all = new List<AccountLookup.RibbonCommand>(allAvailable.ToArray());
 				// Sorting by the group order keeps actions in the same order as their groups when
 				// FillTrees scans them group by group.
 				screen.all.Sort(new ListOrderComparer(AdvancedStripActionGroups));
 
-				screen.current = new List<ActionItem>(currentActions.ToArray());
+				screen.current = new List<AccountLookup.RibbonCommand>(currentActions.ToArray());
 
 				screen.FillTrees();
 
@@ -156,9 +156,9 @@ namespace App.ConnectionSetup
 					// order becomes the saved toolbar order.
 					for (int i = 0; i < screen.treeViewCurrent.Nodes.Count; i++)
 					{
-						if (screen.treeViewCurrent.Nodes[i].Tag is ActionItem)
+						if (screen.treeViewCurrent.Nodes[i].Tag is AccountLookup.RibbonCommand)
 						{
-							currentActions.Add(screen.treeViewCurrent.Nodes[i].Tag as ActionItem);
+							currentActions.Add(screen.treeViewCurrent.Nodes[i].Tag as AccountLookup.RibbonCommand);
 						}
 					}
 				}
@@ -177,7 +177,7 @@ namespace App.ConnectionSetup
 				AvailableActions.Clear();
 				for (int i = 0; i < groups.Count; i++)
 				{
-					List<ActionItem> l = new List<ActionItem>();
+					List<AccountLookup.RibbonCommand> l = new List<AccountLookup.RibbonCommand>();
 					AvailableActions[groups[i]] = l;
 
 					for (int j = 0; j < all.Count; j++)
@@ -309,20 +309,20 @@ namespace App.ConnectionSetup
 				treeViewAvailable.Nodes.Clear();
 				for (int i = 0; i < groups.Count; i++)
 				{
-					List<ActionItem> l;
+					List<AccountLookup.RibbonCommand> l;
 					// A group with no matching actions still gets an empty, titled group node.
 					AvailableActions.TryGetValue(groups[i], out l);
 
 
-					var group = new ConnectionNode(global::Charting.Localization2.Translate("screen.customizeToolbarScreen." + groups[i]));
+					var group = new App.Trees.FunctionNode(global::Charting.Localization2.Translate("screen.customizeToolbarScreen." + groups[i]));
 
 					group.Tag = groups[i];
 					treeViewAvailable.Nodes.Add(group);
 					if (l != null)
 					{
-						foreach (ActionItem it in l)
+						foreach (AccountLookup.RibbonCommand it in l)
 						{
-							ConnectionNode nodeA = new ConnectionNode(StripShortcut(global::Charting.Localization2.Translate(it.TitleKey)));
+							App.Trees.FunctionNode nodeA = new App.Trees.FunctionNode(StripShortcut(global::Charting.Localization2.Translate(it.TitleKey)));
 
 							if (additionalNames != null)
 							{
@@ -351,7 +351,7 @@ namespace App.ConnectionSetup
 
 				for (int i = 0; i < current.Count; i++)
 				{
-					ConnectionNode nodeA = new ConnectionNode(StripShortcut(global::Charting.Localization2.Translate(current[i].TitleKey)));
+					App.Trees.FunctionNode nodeA = new App.Trees.FunctionNode(StripShortcut(global::Charting.Localization2.Translate(current[i].TitleKey)));
 
 					if (additionalNames != null)
 					{
@@ -404,14 +404,14 @@ namespace App.ConnectionSetup
 			treeViewAvailable.IsDrawingSuspended = true;
 			treeViewCurrent.IsDrawingSuspended = true;
 
-			List<ConnectionNode> list = treeViewAvailable.SelectedNodes;
+			List<App.Trees.FunctionNode> list = treeViewAvailable.SelectedNodes;
 			for (int i = 0; i < list.Count; i++)
 			{
 				try
 				{
-					ConnectionNode node = list[i];
+					App.Trees.FunctionNode node = list[i];
 
-					if (!(node.Tag is ActionItem))
+					if (!(node.Tag is AccountLookup.RibbonCommand))
 					{
 						continue;
 					}
@@ -422,7 +422,7 @@ namespace App.ConnectionSetup
 					}
 					else
 					{
-						ActionItem currentAction = (ActionItem)node.Tag;
+						AccountLookup.RibbonCommand currentAction = (AccountLookup.RibbonCommand)node.Tag;
 						current.Add(currentAction);
 
 						// The same node object moves between trees, keeping its text, image and
@@ -455,7 +455,7 @@ namespace App.ConnectionSetup
 			treeViewAvailable.IsDrawingSuspended = true;
 			treeViewCurrent.IsDrawingSuspended = true;
 
-			List<ConnectionNode> copyList = new List<ConnectionNode>();
+			List<App.Trees.FunctionNode> copyList = new List<App.Trees.FunctionNode>();
 
 			// The selection is copied first because RemoveNode changes the SelectedNodes
 			// collection while the loop runs.
@@ -468,9 +468,9 @@ namespace App.ConnectionSetup
 			{
 				try
 				{
-					ConnectionNode node = copyList[i];
+					App.Trees.FunctionNode node = copyList[i];
 
-					ActionItem currentAction = (ActionItem)node.Tag;
+					AccountLookup.RibbonCommand currentAction = (AccountLookup.RibbonCommand)node.Tag;
 					// Puts the action back into all, so a later FillTrees can list it again. The
 					// action is not removed from current.
 					all.Add(currentAction);
@@ -479,7 +479,7 @@ namespace App.ConnectionSetup
 					// Добавляем в лист доступных
 					if (!(node.Tag is SeparatorAction))
 					{
-						ConnectionNode groupNode = null;
+						App.Trees.FunctionNode groupNode = null;
 
 						for (int j = 0; j < treeViewAvailable.Nodes.Count; j++)
 						{
@@ -521,10 +521,10 @@ namespace App.ConnectionSetup
 		}
 
 
-		private ConnectionNode CreateSeparatorNode()
+		private App.Trees.FunctionNode CreateSeparatorNode()
 		{
 			SeparatorAction def = new SeparatorAction();
-			return new ConnectionNode(global::Charting.Localization2.Translate(def.TitleKey))
+			return new App.Trees.FunctionNode(global::Charting.Localization2.Translate(def.TitleKey))
 			{
 				Tag = def,
 				Preview = true,
@@ -540,7 +540,7 @@ namespace App.ConnectionSetup
 		/// </summary>
 		private void treeViewAvailable_DragOver(object sender, NodeDropEventArgs e)
 		{
-			if (!(e.target.Tag is ActionItem))
+			if (!(e.target.Tag is AccountLookup.RibbonCommand))
 			{
 				e.messageResult = true;
 			}

@@ -253,7 +253,7 @@ namespace App.ConnectionSetup
 
 		public void UpdateTitle()
 		{
-			this.Text = LanguageManager.GetString("screen.detailQuoteEdit.Title", null, null);
+			this.Text = global::Localization.Localizer.GetString("screen.detailQuoteEdit.Title", null, null);
 		}
 
 		protected override void Dispose(bool disposing)

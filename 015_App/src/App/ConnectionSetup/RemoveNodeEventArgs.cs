@@ -7,13 +7,13 @@ namespace App.ConnectionSetup
     /// </summary>
     internal class RemoveNodeEventArgs
     {
-        public RemoveNodeEventArgs(ConnectionNode node, bool confirm)
+        public RemoveNodeEventArgs(App.Trees.FunctionNode node, bool confirm)
         {
             Node = node;
             Confirm = confirm;
         }
 
-        public ConnectionNode Node { get; private set; }
+        public App.Trees.FunctionNode Node { get; private set; }
 
         public bool Confirm { get; private set; }
     }

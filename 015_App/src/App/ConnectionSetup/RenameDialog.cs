@@ -84,16 +84,16 @@ namespace App.ConnectionSetup {
         private void OkButton_Click(object sender, System.EventArgs e) {
             // Only leading spaces are stripped, so a name of tabs alone passes as non-empty.
             if (string.IsNullOrEmpty(nameTextBox.Text.TrimStart(new char[] { ' ' })) && !allowEmptyName) {
-                MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.renameScreen.illegalName"), null);
+                OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("screen.renameScreen.illegalName"), null);
                 return;
             }
 
             // The first forbidden character found is named in the warning; a null array skips this
             // check.
             if (forbiddenSymbols != null && nameTextBox.Text.IndexOfAny(forbiddenSymbols) != -1) {
-                MessageBoxHelper.ShowWithFocus(global::Localization.Localizer.GetString("screen.renameScreen.illegalSymbol", new string[] {
+                OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Localization.Localizer.GetString("screen.renameScreen.illegalSymbol", new string[] {
                     nameTextBox.Text[nameTextBox.Text.IndexOfAny(forbiddenSymbols)].ToString()
-                }, null), global::Charting.Localization2.Translate("screen.renameScreen.illegalName"), System.Windows.Forms.MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                }, null), global::Charting.Localization2.Translate("screen.renameScreen.illegalName"), System.Windows.Forms.MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 return;
             }
 

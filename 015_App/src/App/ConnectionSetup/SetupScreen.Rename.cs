@@ -8,7 +8,7 @@ namespace App.ConnectionSetup
         /// the connection's fields (its name field among them). An empty name keeps the old one; a
         /// name another connection has is refused when the dialog is accepted (ValidateConnection).
         /// </summary>
-        private void _conntable_select(ConnectionNode node, string text)
+        private void _conntable_select(App.Trees.FunctionNode node, string text)
         {
             ClientConnection connection = node != null ? node.Tag as ClientConnection : null;
             if (connection != null && !string.IsNullOrEmpty(text) && text.Trim().Length > 0)

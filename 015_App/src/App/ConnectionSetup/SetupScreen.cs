@@ -36,7 +36,7 @@ namespace App.ConnectionSetup
 
         private string _err_Msg;
         private bool _connect_result;
-        private ConnectionNode _gridCon;
+        private App.Trees.FunctionNode _gridCon;
         private ArrayList _Props;
         private LabelLayoutSettings _currnetPropertyGridSetting;
         private Dictionary<string, int> _keyOrders;
@@ -45,8 +45,8 @@ namespace App.ConnectionSetup
         private ToolStripMenuItem _removeItem;
         private int _rootDepth;
 
-        private ConnectionNode _connectionsRoot;
-        private ConnectionNode _subConnectionsRoot;
+        private App.Trees.FunctionNode _connectionsRoot;
+        private App.Trees.FunctionNode _subConnectionsRoot;
         private IContainer components;
         private AdvancedButton _acceptButton;
         private AdvancedButton _cancelButton;
@@ -175,7 +175,7 @@ namespace App.ConnectionSetup
 
         void _newConnamelabel_PopupOpen(object sender, System.EventArgs e)
         {
-            ConnectionNode currNode = _conntable.SelectedNode;
+            App.Trees.FunctionNode currNode = _conntable.SelectedNode;
 
             if (currNode == null)
                 return;
@@ -342,7 +342,7 @@ namespace App.ConnectionSetup
                 {
                     // A group node is added to the tree only when it has children, so taking child
                     // 0 of a group found at the top is safe here.
-                    ConnectionNode node = _conntable.Nodes[0];
+                    App.Trees.FunctionNode node = _conntable.Nodes[0];
                     if (_conntable.Nodes[0] == _connectionsRoot)
                         node = _connectionsRoot.Children[0];
                     else if (_conntable.Nodes[0] == _subConnectionsRoot)
@@ -438,9 +438,9 @@ namespace App.ConnectionSetup
             //check if there is at least 1 connection
             if (!isChecked)
             {
-                MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.SetupScreen.NoConnections"),
+                OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("screen.SetupScreen.NoConnections"),
                         global::Charting.Localization2.Translate("screen.SetupScreen.NoConnections.Caption"), MessageBoxButtons.OK,
-                        AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None);
+                        AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", OrderEntry2.MessageBoxOptions.None);
                 return;
             }
 
@@ -473,7 +473,7 @@ namespace App.ConnectionSetup
         /// The return ends only the current level; callers higher up keep looping, but the flag
         /// stays true.
         /// </summary>
-        private void isConnectionChecked(List<ConnectionNode> nodes, ref bool isChecked)
+        private void isConnectionChecked(List<App.Trees.FunctionNode> nodes, ref bool isChecked)
         {
             foreach (var node in nodes)
             {
@@ -491,7 +491,7 @@ namespace App.ConnectionSetup
         /// The checked state is copied back into each connection here as well, so unchecked rows
         /// are saved unchecked.
         /// </summary>
-        private void setConnectionsOrder(List<ConnectionNode> nodes, ref int sortIndex)
+        private void setConnectionsOrder(List<App.Trees.FunctionNode> nodes, ref int sortIndex)
         {
             if (nodes == null || nodes.Count == 0)
                 return;
@@ -595,7 +595,7 @@ namespace App.ConnectionSetup
                 }
                 else
                 {
-                    foreach (ConnectionNode node in _subConnectionsRoot.Children)
+                    foreach (App.Trees.FunctionNode node in _subConnectionsRoot.Children)
                         _conntable.Nodes.Add(node);
 
                     _subConnectionsRoot.Children.Clear();
@@ -606,9 +606,9 @@ namespace App.ConnectionSetup
             _conntable.RebuildAndRefresh();
         }
 
-        private List<ConnectionNode> findCollectionByConName(ClientConnection connection)
+        private List<App.Trees.FunctionNode> findCollectionByConName(ClientConnection connection)
         {
-            List<ConnectionNode> collection = _conntable.Nodes;
+            List<App.Trees.FunctionNode> collection = _conntable.Nodes;
 
             // Flagged connections go into the sub connections group and the others into the
             // connections group; when that group does not exist the top-level list is used.
@@ -622,7 +622,7 @@ namespace App.ConnectionSetup
 
         private void addConnectionNode(ClientConnection connection)
         {
-            ConnectionNode node = new ConnectionNode(connection.Name);
+            App.Trees.FunctionNode node = new App.Trees.FunctionNode(connection.Name);
             node.Tag = connection;
             node.Checkable = true;
             node.IsChecked = connection.isChecked;
@@ -642,9 +642,9 @@ namespace App.ConnectionSetup
             findCollectionByConName(connection).Add(node);
         }
 
-        private ConnectionNode createChildConnection(ConnectionNode connectionNode, ClientConnection childConnection)
+        private App.Trees.FunctionNode createChildConnection(App.Trees.FunctionNode connectionNode, ClientConnection childConnection)
         {
-            ConnectionNode node = new ConnectionNode(childConnection.Name);
+            App.Trees.FunctionNode node = new App.Trees.FunctionNode(childConnection.Name);
             node.Tag = childConnection;
             node.Image = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_subelem_binder.png", false);
             node.Editable = true;
@@ -664,7 +664,7 @@ namespace App.ConnectionSetup
             return node;
         }
 
-        private void selectConnection(ConnectionNode node, bool selectInTable = true)
+        private void selectConnection(App.Trees.FunctionNode node, bool selectInTable = true)
         {
             ClientConnection connection = node.Tag as ClientConnection;
 
@@ -692,7 +692,7 @@ namespace App.ConnectionSetup
             if (_conntable.SelectedNode == null)
                 return;
            
-            ConnectionNode currNode = _conntable.SelectedNode;
+            App.Trees.FunctionNode currNode = _conntable.SelectedNode;
 
             // A sub-level node is replaced by its top-level parent, since sub connections hang
             // only under root connections.
@@ -764,7 +764,7 @@ namespace App.ConnectionSetup
 
             bool removable = false;
             // Removal goes ahead only when at least one selected node is not flagged.
-            foreach (ConnectionNode node in _conntable.SelectedNodes)
+            foreach (App.Trees.FunctionNode node in _conntable.SelectedNodes)
             {
                 if (node.Tag != null && !((ClientConnection)node.Tag).isDefaultConnection)
                 {
@@ -776,7 +776,7 @@ namespace App.ConnectionSetup
             if (!removable)
                 return;
 
-            if (MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.LoginScreen.Settings.removeconnection"), global::Charting.Localization2.Translate("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+            if (OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("screen.LoginScreen.Settings.removeconnection"), global::Charting.Localization2.Translate("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Cancel)
                 return;
 
             if (_conntable.SelectedNodes.Count > 0)
@@ -802,7 +802,7 @@ namespace App.ConnectionSetup
 			if (args == null || args.Node == null || args.Node.Tag == null || !_conntable.Nodes.Contains(args.Node) && _conntable.FindParentNode(args.Node, null) == null)
 				return;
 
-            if (args.Confirm && MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.LoginScreen.Settings.removeconnection"), global::Charting.Localization2.Translate("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+            if (args.Confirm && OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("screen.LoginScreen.Settings.removeconnection"), global::Charting.Localization2.Translate("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Cancel)
                 return;
 
             ClientConnection uc = (ClientConnection)args.Node.Tag;
@@ -848,7 +848,7 @@ namespace App.ConnectionSetup
             {
             }
 
-            _thConnect = ThreadPoolRunner.StartThread(new WaitCallback(getConnection), parameter);
+            _thConnect = Core2.ThreadPool2.StartThread(new WaitCallback(getConnection), parameter);
         }
 
         /// <summary>
@@ -879,7 +879,7 @@ namespace App.ConnectionSetup
 
         private void doConnect()
         {
-            __ndd858741fde661494cb5aa66 usmReq = new __ndd858741fde661494cb5aa66();
+            global::Connections.ConnectionTestMessage usmReq = new global::Connections.ConnectionTestMessage();
             usmReq.SetParameters(_Props);
 
             __n8ee01950138e3b9de8a995f9 usSelviFen = com.TalnoNor.Trading.VendorServices.GetOrderStream("SelviFen");
@@ -939,7 +939,7 @@ namespace App.ConnectionSetup
                 msg += "\n" + global::Charting.Localization2.Translate("screen.editConnection.connectError") +
                             " " + global::Charting.Localization2.Translate(_err_Msg);
 
-                MessageBoxHelper.ShowWithFocus(msg, (string)null);
+                OrderEntry2.AdvancedMessageBox.ShowWithFocus(msg, (string)null);
             }
             // The thread reference is cleared once the result is shown.
             __cancelConnect();
@@ -1000,7 +1000,7 @@ namespace App.ConnectionSetup
                 }
                 else
                 {
-                    MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.editConnection.exist_connection"), (string)null);
+                    OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("screen.editConnection.exist_connection"), (string)null);
                     return false;
                 }
             }
@@ -1011,7 +1011,7 @@ namespace App.ConnectionSetup
 
             if (emptyConName)
             {
-                MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.editConnection.empty_connection_name"), (string)null);
+                OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("screen.editConnection.empty_connection_name"), (string)null);
                 return false;
             }
 
@@ -1027,7 +1027,7 @@ namespace App.ConnectionSetup
 
             if (emptyConName)
             {
-                MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("screen.editConnection.empty_host_name"), (string)null);
+                OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("screen.editConnection.empty_host_name"), (string)null);
                 return false;
             }
             return true;

@@ -44,7 +44,7 @@ namespace App.ConnectionSetup
 
         private void OnClick(object sender, NodeButtonEventArgs e)
         {
-            ConnectionNode node = e.Node as ConnectionNode;
+            App.Trees.FunctionNode node = e.Node as App.Trees.FunctionNode;
             Action<object> action = __n9c7f29816ed8c7568ad47761;
             if (node != null && action != null)
             {

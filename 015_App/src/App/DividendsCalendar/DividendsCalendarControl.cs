@@ -758,7 +758,7 @@ namespace App.DividendsCalendar
 			dayTypeComboBox.TabIndex = 0;
 			dayTypeComboBox.ToolStripItemGroupIndex = -1;
 			dayTypeComboBox.ToolStripItemText = "";
-			dayTypeComboBox.TooltipDirection = TooltipDirection2.Up;
+			dayTypeComboBox.TooltipDirection = AdvancedControls.TooltipPlacement.Up;
 			dayTypeComboBox.UseVisualStyleBackColor = true;
 			Controls.Add(contentPanel);
 			Controls.Add(filterPanel);

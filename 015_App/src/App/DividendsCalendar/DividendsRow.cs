@@ -83,7 +83,7 @@ namespace App.DividendsCalendar
         /// <summary>
         /// Returns null after Dispose, because item is cleared there.
         /// </summary>
-        public override GAIB GetCurrentInstrument()
+        public override global::Trading.Orders.IInstrument GetCurrentInstrument()
         {
             if (item is null)
                 return null;
@@ -96,7 +96,7 @@ namespace App.DividendsCalendar
         private DividendsItem item;
         private bool disposed;
 
-        private bool MatchesTradingExchange(GAIB instrument)
+        private bool MatchesTradingExchange(global::Trading.Orders.IInstrument instrument)
         {
             return instrument.TradingExchange == item.Remarks;
         }

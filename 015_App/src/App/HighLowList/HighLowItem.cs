@@ -18,9 +18,9 @@ namespace App.HighLowList
         public string ItemId => itemId.ToString();
 
         private readonly HighLowData highLow;
-        private readonly GAIB fallbackInstrument;
+        private readonly global::Trading.Orders.IInstrument fallbackInstrument;
 
-        public HighLowItem(HighLowData data, GAIB instrument, TradeHistory.SessionSettings sessionSettings) : base(sessionSettings)
+        public HighLowItem(HighLowData data, global::Trading.Orders.IInstrument instrument, TradeHistory.SessionSettings sessionSettings) : base(sessionSettings)
         {
             itemId = nextId;
             nextId++;
@@ -31,7 +31,7 @@ namespace App.HighLowList
         /// <summary>The high/low entry the row shows, and the instrument it was built with (may be null).</summary>
         public HighLowData Data => highLow;
 
-        public GAIB Instrument => fallbackInstrument;
+        public global::Trading.Orders.IInstrument Instrument => fallbackInstrument;
 
         /// <summary>
         /// Column 0 prefers the data's own name, then the fallback instrument's display name, then

@@ -412,7 +412,7 @@ namespace App.LiveStreams
 		{
 			// LockUi is held only while the panel is sized and placed. It is released before the
 			// post-resize step.
-			Application2.Instance.IsLayoutSuspended = true;
+			TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = true;
 
 			LiveStreamsPanel panel = new LiveStreamsPanel(AppContext.Instance)
 			{
@@ -444,7 +444,7 @@ namespace App.LiveStreams
 			// The panel starts at zero width. MaximumSize caps it at CaptionWidth, which is 336.
 			panel.SetSizeLimited(0, workspaceFormBounds.Height);
 
-			Application2.Instance.IsLayoutSuspended = false;
+			TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = false;
 
 			panel.UpdateItems();
 			// The size is applied again after AfterWorkspaceFormPopupResize.

@@ -398,7 +398,7 @@ namespace App.ModelCards {
         #region Windos designer part
         private void InitializeComponent()
         {
-            this.scrollablePanel = new AdvancedControlPanel();
+            this.scrollablePanel = new AdvancedControls.AdvancedScrollablePanel();
             this.addCardButton = new AdvancedControls.AdvancedPanel();
             this.cardsPanel = new System.Windows.Forms.FlowLayoutPanel();
             this.scrollablePanel.SuspendLayout();
@@ -454,7 +454,7 @@ namespace App.ModelCards {
 
         }
 
-        private AdvancedControlPanel scrollablePanel;
+        private AdvancedControls.AdvancedScrollablePanel scrollablePanel;
         private System.Windows.Forms.FlowLayoutPanel cardsPanel;
         private AdvancedControls.AdvancedPanel addCardButton;
 
@@ -701,7 +701,7 @@ namespace PortfolioManagement {
             tabbedPanel.TabSelectionChanged += OnTabSelectionChanged;
         }
 
-        private void OnTabSelectionChanged(TabChangedEventArgs ev)
+        private void OnTabSelectionChanged(AdvancedControls.TabItemPair ev)
         {
             if (ev.RightTab.AttachedControl.Controls.Contains(allocationsPanel))
                 allocationsPanel.RefreshCharts();

@@ -871,7 +871,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 						// The DoEvents calls let the status text repaint between long synchronous
 						// steps on the UI thread, so the form does not freeze silently.
 						Application.DoEvents();
-						Application2.Instance.LoadWorkspace();
+						TalnoNor.Workspaces.WorkspaceManager.Instance.LoadWorkspace();
 						Application.DoEvents();
 						SetStatusText(global::Charting.Localization2.Translate("screen.LoginScreen.Populating"));
 						if (Screens.MainForm.Instance.AutoRun)

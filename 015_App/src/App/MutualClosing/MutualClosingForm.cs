@@ -40,14 +40,14 @@ namespace App.MutualClosing
 				Show();
 			}
 
-			List<IPosition> positions;
+			List<OrderTypes.Position2> positions;
 
 			/// <summary>
 			/// Builds the dialog from the given positions. Optional rows are shown depending on
 			/// feature flags, every control below them is shifted down by the height those rows
 			/// add, and the net total is calculated.
 			/// </summary>
-			public MutualClosingForm(List<IPosition> positions)
+			public MutualClosingForm(List<OrderTypes.Position2> positions)
 			{
 				this.positions = positions;
 
@@ -66,7 +66,7 @@ namespace App.MutualClosing
 					
 					// The combo stays enabled only if every position belongs to the same account
 					// object as the first one. This compares references, not account ids.
-					bool hasSamePowerOfattorney = positions.Count > 0 && positions.Cast<IPosition>().Count(x => ((Position)x).GetAccount() == ((Position)positions[0]).GetAccount()) == positions.Count;
+					bool hasSamePowerOfattorney = positions.Count > 0 && positions.Cast<OrderTypes.Position2>().Count(x => ((Position)x).GetAccount() == ((Position)positions[0]).GetAccount()) == positions.Count;
 					
 					comboPowerOfAttorney.Enabled = powerOfAttorneyLabel.Enabled = hasSamePowerOfattorney;
 					
@@ -122,7 +122,7 @@ namespace App.MutualClosing
 
 				for (int i = 0; i < positions.Count; i++)
 				{
-					IPosition element = positions[i];
+					OrderTypes.Position2 element = positions[i];
 
 					if (element != null)
 					{
@@ -228,7 +228,7 @@ namespace App.MutualClosing
 			/// name. If partial close is not allowed, the buy and sell amounts must also cancel out
 			/// exactly.
 			/// </summary>
-			public static bool CanMutuallyClose(IPosition[] list)
+			public static bool CanMutuallyClose(OrderTypes.Position2[] list)
 			{
 				if (list.Length != 2)
 				{
@@ -242,7 +242,7 @@ namespace App.MutualClosing
 				double total = 0.0;
 
 				ProductType productType = ((Position)list[0]).ProductCategory;
-				foreach (IPosition item in list)
+				foreach (OrderTypes.Position2 item in list)
 				{
 					if (productType != ((Position)item).ProductCategory)
 					{
@@ -314,7 +314,7 @@ namespace App.MutualClosing
 				// Rows without a position are dropped before the check. If either row has a null
 				// Position, the array will hold fewer than two items and the overload below
 				// returns false.
-				List<IPosition> positions = new List<IPosition>();
+				List<OrderTypes.Position2> positions = new List<OrderTypes.Position2>();
 				
 				foreach (PositionRow item in list)
 				{
@@ -381,7 +381,7 @@ namespace App.MutualClosing
 
 				// The earliest position supplies the request's fields. An empty list gives null
 				// here, and the casts below would then fail.
-				IPosition position = positions.Cast<IPosition>().OrderBy(p => p.GetOpenTime()).FirstOrDefault();
+				OrderTypes.Position2 position = positions.Cast<OrderTypes.Position2>().OrderBy(p => p.GetOpenTime()).FirstOrDefault();
 
 				// The fields sit where a position's own close request (Position2.CreateOrderRequest) and the
 				// connection's close (OrderExecutor.ClosePositionOnVendor, CancelOrdersForStrategy) keep them: the
@@ -398,7 +398,7 @@ namespace App.MutualClosing
 				// 3.
 				double d = ((Position)position).GetAmount();
 
-				foreach (IPosition pos in positions)
+				foreach (OrderTypes.Position2 pos in positions)
 				{
 					if (d > ((Position)pos).GetAmount())
 					{
@@ -415,7 +415,7 @@ namespace App.MutualClosing
 				// below.
 				closeRequest.Errors = closePositionIds;
 
-				foreach (IPosition pos in positions)
+				foreach (OrderTypes.Position2 pos in positions)
 				{
 					closePositionIds.Add(((Position)pos).GetPositionId());
 				}
@@ -431,7 +431,7 @@ namespace App.MutualClosing
 
 				fields.Venue = closePositionsCallback;
 
-				((Position)(IPosition)positions[0]).GetConnection().GetTradingProcessor().SendClosePosition(closeRequest);
+				((Position)(OrderTypes.Position2)positions[0]).GetConnection().GetTradingProcessor().SendClosePosition(closeRequest);
 			}
 
 			private void createControl()

@@ -45,7 +45,7 @@ namespace App.MutualClosing
         /// <summary>
         /// Position shown in this row.
         /// </summary>
-        private IPosition position;
+        private OrderTypes.Position2 position;
 
         /// <summary>
         /// Item id of mutual closing row element.
@@ -57,7 +57,7 @@ namespace App.MutualClosing
         /// <summary>
         /// Get or set Position.
         /// </summary>
-        public IPosition Position
+        public OrderTypes.Position2 Position
         {
             get { return position; }
             set { position = value; }
@@ -77,7 +77,7 @@ namespace App.MutualClosing
         /// Initializes new instance of PositionRow.
         /// </summary>
         /// <param name="position">Position to be used</param>
-        public PositionRow(IPosition position)
+        public PositionRow(OrderTypes.Position2 position)
             : base(global::Charting.AppContext.Instance.GetSettings())
         {
             // Each new row takes the next counter value as its id, so the first row built gets "1"

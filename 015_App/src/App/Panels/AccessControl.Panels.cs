@@ -69,7 +69,7 @@ namespace App.Panels
         /// <summary>
         /// The details of a report message (an event or a deal ticket) in a pop-up screen.
         /// </summary>
-        public void ShowEventDialog(App.Messages2.DetailMessage message, SessionSettings settings, DataCache dataCache)
+        public void ShowEventDialog(App.Messages2.DetailMessage message, SessionSettings settings, TradeHistory.DataCache2 dataCache)
         {
             App.ConnectionSetup.ConfirmationScreen.ShowPopup(message.Name, message.Time, message.Data, settings, dataCache, message.Instrument);
         }

@@ -625,7 +625,7 @@ namespace App.Panels {
         /// </summary>
         /// <param name="sender">отправитель</param>
         /// <param name="acc">объект нового аккаунта</param>
-        void OnCurrentAccountChanged(DataCache sender, com.TalnoNor.Trading.cache.Account acc)
+        void OnCurrentAccountChanged(TradeHistory.DataCache2 sender, com.TalnoNor.Trading.cache.Account acc)
         {
             if (acc == null)
                 return;
@@ -2122,7 +2122,7 @@ namespace App.Panels {
             // Collects the panels in the docked windows and the registered main-form items, then
             // refreshes the account menu of every panel that is linked.
             var totalForms = new List<ApplicationPanelBase>();
-            foreach (DockPanel windowsPanel in Application2.Instance.Workspaces) {
+            foreach (DockPanel windowsPanel in TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces) {
                 foreach (ApplicationPanelBase form in windowsPanel.Panels) {
                     totalForms.Add(form);
                 }
@@ -2161,7 +2161,7 @@ namespace App.Panels {
 
             if (linkButton != null)
             {
-                var style = ButtonStyle2.FromStyle(AdvancedButtonStyle.Standard);
+                var style = AdvancedControls.ButtonStyleMap.FromStyle(AdvancedButtonStyle.Standard);
 
                 var accountDefault = theme.GetBitmap("components.window_header.account_default.png", ThemeImageScale.DPI100);
                 var accountHover = theme.GetBitmap("components.window_header.account_hover.png", ThemeImageScale.DPI100);

@@ -43,7 +43,7 @@ namespace App.Panels
         #region fields
 
         private Controls2.ColoredPanel topPanel;
-        private AdvancedControlPanel mainPanel;
+        private AdvancedControls.AdvancedScrollablePanel mainPanel;
         private UserSelector accountsList;
         private NewTradeSelector tradeSelectornew;
         private AdvancedComboBox comboBox;
@@ -63,7 +63,7 @@ namespace App.Panels
         protected global::Charting.AppContext Application { get; set; }
 
         /// <summary>The panel's content area (the control panel the performance view is added to); derived panels put their own view there.</summary>
-        protected AdvancedControlPanel contentPanel => mainPanel;
+        protected AdvancedControls.AdvancedScrollablePanel contentPanel => mainPanel;
 
         /// <summary>The panel's performance view and its data under the names a derived panel sets them by (the builder's
         /// performance panel puts its own view and provider there; the panel updates, themes and localizes them).</summary>
@@ -1075,7 +1075,7 @@ namespace App.Panels
             {
                 Image exportToHtmlImage = theme.GetBitmap("common_icons.16x16_icon_export.png", false);
                 Image exportToHtmlImageChecked = theme.GetBitmap("common_icons.16x16_icon_export_checked.png", false);
-                ButtonStyle2 styles = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
+                AdvancedControls.ButtonStyleMap styles = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.Standard);
                 styles.SetImages(exportToHtmlImage, exportToHtmlImageChecked, exportToHtmlImageChecked, null);
 
                 button.ApplyStyles(styles);
@@ -1293,7 +1293,7 @@ namespace App.Panels
         private void InitializeComponent2()
         {
             this.topPanel = new Controls2.ColoredPanel();
-            this.mainPanel = new AdvancedControlPanel();
+            this.mainPanel = new AdvancedControls.AdvancedScrollablePanel();
 
             this.Controls.Add(this.mainPanel);
             this.Controls.Add(this.topPanel);

@@ -17,7 +17,7 @@ namespace App.Panels
 {
     internal partial class AdvancedChartContextMenu : ChartActionToolStrip, IChartMenu
     {
-        public static ChartActionToolStrip GetInstance(AdvancedChart chart)
+        public static ChartActionToolStrip GetInstance(global::Charting.AdvancedChartControl chart)
         {
             // Every entry wraps one ChartAction. When UpdateItems runs, it reads that action back
             // from the item's Tag to fetch the item's current state.
@@ -110,11 +110,11 @@ namespace App.Panels
             menuEntries.Add(CreateEntry(ChartActionType.Separator));
 
             MenuEntry orderBookEntry = CreateEntry(ChartActionType.OrderBook);
-            AddChildren(orderBookEntry, ChartActionType.OrderBook, ScreenAction.OpenOrderBook, true);
+            AddChildren(orderBookEntry, ChartActionType.OrderBook, global::Charting.ScreenType.OpenOrderBook, true);
             menuEntries.Add(orderBookEntry);
 
             MenuEntry timeAndSalesEntry = CreateEntry(ChartActionType.TimeAndSales);
-            AddChildren(timeAndSalesEntry, ChartActionType.TimeAndSales, ScreenAction.OpenTimeAndSales, true);
+            AddChildren(timeAndSalesEntry, ChartActionType.TimeAndSales, global::Charting.ScreenType.OpenTimeAndSales, true);
             menuEntries.Add(timeAndSalesEntry);
 
             MenuEntry toolsEntry = CreateEntry(ChartActionType.Tools);
@@ -250,7 +250,7 @@ namespace App.Panels
             // flag is cleared so the rebuild happens only once.
             if (isPendingAssign)
             {
-                IChartActionProcessor.BuildMenu(instance, menuEntries, (AdvancedChart)obj);
+                IChartActionProcessor.BuildMenu(instance, menuEntries, (global::Charting.AdvancedChartControl)obj);
                 isPendingAssign = false;
             }
             // Tag holds the chart the menu currently serves. OnOpening reads it and casts it to
@@ -278,7 +278,7 @@ namespace App.Panels
         /// </summary>
         private static void OnOpening(object sender, CancelEventArgs e)
         {
-            AdvancedChart chart = (AdvancedChart)instance.Tag;
+            global::Charting.AdvancedChartControl chart = (global::Charting.AdvancedChartControl)instance.Tag;
             if (chart != null && !chart.IsDisposed)
             {
                 UpdateItems(instance.Items, chart);
@@ -295,7 +295,7 @@ namespace App.Panels
         /// them) that carry a ChartAction are refreshed or descended into. Any other item,
         /// including its children, is left as it is.
         /// </summary>
-        private static void UpdateItems(ToolStripItemCollection toolStripItems, AdvancedChart chart)
+        private static void UpdateItems(ToolStripItemCollection toolStripItems, global::Charting.AdvancedChartControl chart)
         {
             // Any exception is logged rather than thrown out of the Opening event. Items not yet
             // reached keep the state they had after the previous opening.

@@ -263,7 +263,7 @@ namespace App.Panels
             // Trading permission, embedded mode or the protective orders option each force order
             // entry off, whatever the user or saved settings asked for.
             if (!UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING")
-                || AdvancedChart.IsEmbeddedMode
+                || global::Charting.AdvancedChartControl.IsEmbeddedMode
                 || UserSession.Current.IsFunctionAllowed("PROTECTIVE_ORDERS"))
             {
                 chartControl.SetOrderEntryVisible(false);

@@ -59,7 +59,7 @@ namespace App.Panels
 
             // The chart has to exist before the callbacks, the view model and the context menu
             // below, since all of them are taken from ichartVM.
-            ichartVM = new AdvancedChart(this, FeatureToggles);
+            ichartVM = new global::Charting.AdvancedChartControl(this, FeatureToggles);
 
             ichartVM.Dock = DockStyle.Fill;
 
@@ -124,7 +124,7 @@ namespace App.Panels
             {
                 symbolLookup = new AdvancedSymbolLookup(
                     UserSession.Current,
-                    ChartPane.AdvancedToolStrip,
+                    TradeHistory.SubscriptionFlags.AdvancedToolStrip,
                     this
                 );
                 symbolLookup.Name = "AdvancedChartPanel.symbolsLookup";
@@ -321,7 +321,7 @@ namespace App.Panels
             // in addition to the ignore list.
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.mouseTrade)
                 && !Utils.IsReadOnlyMode
-                && !AdvancedChart.TradingDisabled)
+                && !global::Charting.AdvancedChartControl.TradingDisabled)
             {
                 //单鼠标下单按键
                 mouseTradeButton = new AdvancedButton
@@ -345,7 +345,7 @@ namespace App.Panels
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.oe)
                 && !Utils.IsReadOnlyMode
-                && !AdvancedChart.TradingDisabled
+                && !global::Charting.AdvancedChartControl.TradingDisabled
                 )
             {
                 //add OE to advanced chart

@@ -178,11 +178,11 @@ namespace App.Panels
         }
         private void OnChartActionClicked(object sender, EventArgs e)
         {
-            chartControl.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ScreenCommand, ScreenAction.ShowHideOrders, true), false);
+            chartControl.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ScreenCommand, global::Charting.ScreenType.ShowHideOrders, true), false);
         }
         private void OnShowScreenClicked(object sender, EventArgs e)
         {
-            ShowScreen(ScreenAction.FundamentalsScreen, null);
+            ShowScreen(global::Charting.ScreenType.FundamentalsScreen, null);
         }
         private void OnCheckedButtonClicked(object sender, EventArgs e)
         {
@@ -227,7 +227,7 @@ namespace App.Panels
         }
         private void OnSecondaryChartActionClicked(object sender, EventArgs e)
         {
-            chartControl.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.SymbolScreenCommand, ScreenAction.RelativeVolumeSymbols, true), false);
+            chartControl.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.SymbolScreenCommand, global::Charting.ScreenType.RelativeVolumeSymbols, true), false);
         }
         protected virtual void symbolLookup_SelectedItemsChange(object sender)
         {
@@ -305,7 +305,7 @@ namespace App.Panels
             }
             // The data reset runs after DoUpdate has been switched off again, so it is the one
             // request that triggers a reload instead of each step above doing so.
-            chartControl?.RequestReSetData(false, Application2.CurrentPeriod, false);
+            chartControl?.RequestReSetData(false, TalnoNor.Workspaces.WorkspaceManager.CurrentPeriod, false);
             UpdateAccountLookupState();
         }
     }

@@ -142,38 +142,38 @@ namespace App.Panels{
 			Theme theme=AppContext2.Instance.ThemeColors;
 			if(overlayButton!=null){
 				Bitmap mc_active_exclude=theme.GetBitmap("h_chart.16x16_icon_overlay.png",false);Bitmap mc_checked_exclude=theme.GetBitmap("h_chart.16x16_icon_overlay_checked.png",false);Bitmap mc_on=theme.GetBitmap("h_chart.16x16_icon_overlay_hovered.png",false);
-				ButtonStyle2 toolBtnCPStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap toolBtnCPStyle=AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				toolBtnCPStyle.SetCheckStatusImages(mc_active_exclude,mc_on,mc_active_exclude,mc_active_exclude);toolBtnCPStyle.SetUncheckedStatusImages(mc_checked_exclude,mc_checked_exclude,mc_checked_exclude,mc_checked_exclude);
 				overlayButton.ApplyStyles(toolBtnCPStyle);overlayButton.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.add_overlay_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.add_overlay_hover.png",false));
 			}
 			if(addIndicatorButton!=null){
 				Bitmap mc_active_stu=theme.GetBitmap("h_chart.16x16_icon_indicators.png",false);Bitmap mc_checked_stu=theme.GetBitmap("h_chart.16x16_icon_indicators_checked.png",false);Bitmap mc_on_stu=theme.GetBitmap("h_chart.16x16_icon_indicators_hovered.png",false);
-				ButtonStyle2 newBtnCPStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap newBtnCPStyle=AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				newBtnCPStyle.SetCheckStatusImages(mc_active_stu,mc_on_stu,mc_active_stu,mc_active_stu);newBtnCPStyle.SetUncheckedStatusImages(mc_checked_stu,mc_checked_stu,mc_checked_stu,mc_checked_stu);
 				addIndicatorButton.ApplyStyles(newBtnCPStyle);addIndicatorButton.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.add_indicator_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.add_indicator_hover.png",false));
 			}
 			if(objectManagerButton!=null){
 				Bitmap mc_active_stu=theme.GetBitmap("h_chart.16x16_icon_objectManager.png",false);Bitmap mc_checked_stu=theme.GetBitmap("h_chart.16x16_icon_objectManager_checked.png",false);Bitmap mc_on_stu=theme.GetBitmap("h_chart.16x16_icon_objectManager_hovered.png",false);
-				ButtonStyle2 objectManagerStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap objectManagerStyle=AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				objectManagerStyle.SetCheckStatusImages(mc_active_stu,mc_on_stu,mc_active_stu,mc_active_stu);objectManagerStyle.SetUncheckedStatusImages(mc_checked_stu,mc_checked_stu,mc_checked_stu,mc_checked_stu);
 				objectManagerButton.ApplyStyles(objectManagerStyle);
 				objectManagerButton.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.object_manager_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.object_manager_hover.png",false));
 			}
 			if(toolsButton!=null){
 				Bitmap mc_active_stu=theme.GetBitmap("h_chart.16x16_icon_drawings.png",false);Bitmap mc_checked_stu=theme.GetBitmap("h_chart.16x16_icon_drawings_checked.png",false);Bitmap mc_on_stu=theme.GetBitmap("h_chart.16x16_icon_drawings_hovered.png",false);
-				ButtonStyle2 drawingStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap drawingStyle=AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				drawingStyle.SetCheckStatusImages(mc_active_stu,mc_on_stu,mc_active_stu,mc_active_stu);drawingStyle.SetUncheckedStatusImages(mc_checked_stu,mc_checked_stu,mc_checked_stu,mc_checked_stu);
 				toolsButton.ApplyStyles(drawingStyle);toolsButton.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.show_hide_drawing_toolbar_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.show_hide_drawing_toolbar_hover.png",false));
 			}
 			if(analyseToolsButton!=null){
 				Bitmap mc_active_stu=theme.GetBitmap("h_chart.16x16_icon_analytics.png",false);Bitmap mc_checked_stu=theme.GetBitmap("h_chart.16x16_icon_analytics_checked.png",false);Bitmap mc_on_stu=theme.GetBitmap("h_chart.16x16_icon_analytics_hovered.png",false);
-				ButtonStyle2 analyticsStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap analyticsStyle=AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				analyticsStyle.SetCheckStatusImages(mc_active_stu,mc_on_stu,mc_active_stu,mc_active_stu);analyticsStyle.SetUncheckedStatusImages(mc_checked_stu,mc_checked_stu,mc_checked_stu,mc_checked_stu);
 				analyseToolsButton.ApplyStyles(analyticsStyle);
 			}
 			if(templateListButton!=null){
 				Bitmap mc_active_stu=theme.GetBitmap("h_chart.templateList.png",false);Bitmap mc_checked_stu=theme.GetBitmap("h_chart.templateList_checked.png",false);Bitmap mc_on_stu=theme.GetBitmap("h_chart.templateList_hovered.png",false);
-				ButtonStyle2 templateStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap templateStyle=AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				templateStyle.SetCheckStatusImages(mc_active_stu,mc_on_stu,mc_active_stu,mc_active_stu);templateStyle.SetUncheckedStatusImages(mc_checked_stu,mc_checked_stu,mc_checked_stu,mc_checked_stu);
 				templateListButton.ApplyStyles(templateStyle);
 			}
@@ -181,13 +181,13 @@ namespace App.Panels{
 			// because it is the one that UpdateTotal enables and disables.
 			if(mouseTradeButton!=null){
 				Bitmap mc_active=theme.GetBitmap("p_visual_trading.mouse_trading_button_default.png",false);Bitmap mc_on=theme.GetBitmap("p_visual_trading.mouse_trading_button_hover.png",false);Bitmap mc_checked=theme.GetBitmap("p_visual_trading.mouse_trading_button_checked.png",false);Bitmap mc_active_exclude=theme.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png",false);Bitmap mc_checked_exclude=theme.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png",false);
-				ButtonStyle2 TradingOnBtnCPStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap TradingOnBtnCPStyle=AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				TradingOnBtnCPStyle.SetCheckStatusImages(mc_active,mc_on,mc_active,mc_active_exclude);TradingOnBtnCPStyle.SetUncheckedStatusImages(mc_checked,mc_checked,mc_checked,mc_checked_exclude);
 				mouseTradeButton.ApplyStyles(TradingOnBtnCPStyle);mouseTradeButton.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.mouse_trading_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.mouse_trading_hover.png",false));
 			}
 			if(oeButton!=null){
 				Bitmap mc_active=theme.GetBitmap("p_visual_trading.chart_trading_button_default.png",false);Bitmap mc_on=theme.GetBitmap("p_visual_trading.chart_trading_button_hover.png",false);Bitmap mc_checked=theme.GetBitmap("p_visual_trading.chart_trading_button_checked.png",false);
-				ButtonStyle2 orderEntryStyle=ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap orderEntryStyle=AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				orderEntryStyle.SetCheckStatusImages(mc_active,mc_on,mc_active,mc_active);orderEntryStyle.SetUncheckedStatusImages(mc_checked,mc_checked,mc_checked,mc_checked);
 				oeButton.ApplyStyles(orderEntryStyle);oeButton.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_regular.png",false),theme.GetBitmap("b_toolbar.toolStripMenuIcons.order_entry_hover.png",false));
 			}

@@ -145,7 +145,7 @@ namespace App.Panels
 		}
 
 		public void VisualTrading(
-			BaseOrderPosition parentBaseOrderPosition,
+			OrderTypes.PositionBase parentBaseOrderPosition,
 			VisualTradingAction AdvancedChartTradingOperation,
 			VisualTradingArgs AdvancedChartTradingOperationValues = null)
 		{
@@ -173,7 +173,7 @@ namespace App.Panels
 							// The conversion happens only when the account filter allows type
 							// 10033 for the selected account, instrument and product type;
 							// otherwise the order keeps its plain stop type.
-							var checkResult = AccountFilterEvaluator.Evaluate(new TradeHistory.AccountFilter(
+							var checkResult = TradeHistory.TradeAllowance.Evaluate(new TradeHistory.AccountFilter(
 								new List<com.TalnoNor.Trading.cache.Account>(){_orderEntry.SelectedAccount},
 								Instrument, 10033, _orderEntry.SelectedProductType));
 							if(checkResult.IsAllowed)
@@ -377,7 +377,7 @@ namespace App.Panels
 					orderEntryForm.AllowDock=orderEntryForm.AllowFloat=orderEntryForm.IsInitialized=false;
 					orderEntryForm.IsTicket = true;
 					orderEntryForm.Owner = this;
-					Application2.Instance.ShowForm(orderEntryForm, true, true);
+					TalnoNor.Workspaces.WorkspaceManager.Instance.ShowForm(orderEntryForm, true, true);
 				}
 				else
 					orderEntryForm.OrderEntryControl.ApplyParams(placeOrderParams);

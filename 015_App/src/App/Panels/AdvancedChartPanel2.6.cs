@@ -55,18 +55,18 @@ namespace App.Panels
 		/// them the Hashtable must be non-null and hold correctly typed values, or the casts throw.
 		/// Cases that break out of the switch return null.
 		/// </summary>
-		public object ShowScreen(ScreenAction type, Hashtable parameters)
+		public object ShowScreen(global::Charting.ScreenType type, Hashtable parameters)
 		{
 			switch (type)
 			{
-				case ScreenAction.ShowSettings:
+				case global::Charting.ScreenType.ShowSettings:
 					if (IsColumnManagerAvailable)
 						PanelSettingsScreen.Show(this,
 							(parameters != null && parameters["PanelSettingsDefaultPage"] != null)
-								? (ColumnsManagerMode)(int)parameters["PanelSettingsDefaultPage"]
-								: ColumnsManagerMode.Default);
+								? (Screens.DefaultPage)(int)parameters["PanelSettingsDefaultPage"]
+								: Screens.DefaultPage.Default);
 					break;
-				case ScreenAction.ShowChangeOptionsForm:
+				case global::Charting.ScreenType.ShowChangeOptionsForm:
 					ArrayList properties = (ArrayList)parameters["Properties"];
 					IPropertyProvider caller = (IPropertyProvider)parameters["caller"];
 					RefreshHandler refreshHandler = (RefreshHandler)parameters["refreshHandler"];
@@ -78,7 +78,7 @@ namespace App.Panels
 					// selects nothing.
 					App.Binding.PropertiesForm.ShowOrActivate(new ControlLayout.ButtonBarInfo(properties, new EditedSettings(properties, caller, refreshHandler), ControlLayout.FormMode.OkCancel), this);
 					break;
-				case ScreenAction.ShowChangeOptionsFormOnly:
+				case global::Charting.ScreenType.ShowChangeOptionsFormOnly:
 					ArrayList propertiesOnly = (ArrayList)parameters["Properties"];
 					IPropertyProvider callerOnly = (IPropertyProvider)parameters["caller"];
 					bool allowResetToDefaultOnly = (bool)parameters["allowResetToDefault"];
@@ -87,7 +87,7 @@ namespace App.Panels
 					bool result = App.Binding.PropertiesForm.ShowModal(new ControlLayout.ButtonBarInfo(propertiesOnly, new EditedSettings(propertiesOnly, callerOnly, null), ControlLayout.FormMode.OkCancel));
 					((ChartHost)chartControl).RequestRedraw();
 					return result;
-				case ScreenAction.GetSubscribedSymbols:
+				case global::Charting.ScreenType.GetSubscribedSymbols:
 					// Only the first selected instrument is applied to the chart, but the whole
 					// selection is returned to the caller. An empty selection returns null and
 					// leaves the chart unchanged.
@@ -102,7 +102,7 @@ namespace App.Panels
 					if (instrumentObject != null)
 						symbolLookup.SelectInstrumentInternalAsync(instrumentObject, false);
 					return instrumentDescriptions;
-				case ScreenAction.TogglePeriodOptions:
+				case global::Charting.ScreenType.TogglePeriodOptions:
 					objectManagerButton.Checked = true;
 					((Control)objectManagerButton).Invalidate();
 					if (parameters != null && parameters["objectManagerType"] is ObjectManagerType)
@@ -114,7 +114,7 @@ namespace App.Panels
 						ChartObjectManagerForm.ShowForPanel(this, ObjectManagerType.None);
 					}
 					return null;
-				case ScreenAction.SetOptionsVisibility:
+				case global::Charting.ScreenType.SetOptionsVisibility:
 					// Fullscreen is left before another panel is opened or copied, presumably so
 					// the new panel is not hidden behind it.
 					if (IsFullscreen)
@@ -138,7 +138,7 @@ namespace App.Panels
 							break;
 					}
 					return null;
-				case ScreenAction.GetScriptLookup:
+				case global::Charting.ScreenType.GetScriptLookup:
 					string scriptLookup = null;
 					if (parameters["ScriptLookupMode"] is ScriptLookupMode)
 					{
@@ -151,16 +151,16 @@ namespace App.Panels
 						((Control)addIndicatorButton).Invalidate();
 					}
 					return scriptLookup;
-				case ScreenAction.AddOverlayFromScript:
+				case global::Charting.ScreenType.AddOverlayFromScript:
 					OverlayScreen.EditOverlay(chartControl, (IOverlay)parameters["overlay"]);
 					return null;
-				case ScreenAction.OpenScript:
+				case global::Charting.ScreenType.OpenScript:
 					ScriptsLookupScreen.OpenScript((string)parameters["fileName"], false);
 					return null;
-				case ScreenAction.ScrollTo:
+				case global::Charting.ScreenType.ScrollTo:
 					PropagateTickToCharts((long)parameters["time"], (double)parameters["price"]);
 					return null;
-				case ScreenAction.ToolbarVisibility:
+				case global::Charting.ScreenType.ToolbarVisibility:
 					bool isSet = (bool)parameters["isSet"];
 					ToolBarType type1 = (ToolBarType)parameters["toolBarType"];
 					switch (type1)
@@ -197,7 +197,7 @@ namespace App.Panels
 							return new object[] { timeSalesSettings.IsVisible, (timeSalesSettings.IsVisible && timeSalesPanel?.DataStore != null && timeSalesPanel.DataStore.RowCount > 0), (timeSalesSettings.AnalysisMode == AnalysisDisplayMode.BarAnalysis && timeSalesAnalysis != null && timeSalesAnalysis.CheckInstrument() && timeSalesAnalysis.CheckTimeFrame()) };
 					}
 					break;
-				case ScreenAction.ShowNewOverlay:
+				case global::Charting.ScreenType.ShowNewOverlay:
 					overlayButton.Checked = true;
 					((Control)overlayButton).Invalidate();
 					if (chartControl != null)
@@ -207,17 +207,17 @@ namespace App.Panels
 					overlayButton.Checked = false;
 					((Control)overlayButton).Invalidate();
 					return null;
-				case ScreenAction.OpenPanels:
+				case global::Charting.ScreenType.OpenPanels:
 					if (PanelManager.Instance != null)
 					{
 						PanelManager.Instance.OpenPanels(this, (object[])parameters["objectArray"]);
 					}
 					break;
-				case ScreenAction.ShowChartProperties:
+				case global::Charting.ScreenType.ShowChartProperties:
 					chartPropertiesForm.Chart = chartControl;
 					chartPropertiesForm.ShowFor(this.FindForm());
 					break;
-				case ScreenAction.ShowAdvancedMessageBox:
+				case global::Charting.ScreenType.ShowAdvancedMessageBox:
 					{
 						bool tradingFlag = false;
 						var messageResult = AdvancedMessageBox.ShowWithButtonTexts((string)parameters["message"],
@@ -236,7 +236,7 @@ namespace App.Panels
 						}
 						break;
 					}
-				case ScreenAction.SetTradingFlag:
+				case global::Charting.ScreenType.SetTradingFlag:
 					// An explicit boolean sets the log scale directly. Without one the log scale
 					// is toggled.
 					if (parameters != null && parameters.ContainsKey("tradingFlag") && parameters["tradingFlag"] is bool tradingFlag1)
@@ -247,10 +247,10 @@ namespace App.Panels
 
 					this.IsLogScaleEnabled = !this.IsLogScaleEnabled;
 					break;
-				case ScreenAction.IsTradingFlag:
+				case global::Charting.ScreenType.IsTradingFlag:
 					return !Utils.SingleOrderMode && !Utils.IsReadOnlyMode && Builder.BuilderManager.Instance != null &&
 					       UserSession.Current.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER");
-				case ScreenAction.ShowEditOrderHandler:
+				case global::Charting.ScreenType.ShowEditOrderHandler:
 					var order = parameters["order"] as Order;
 					var rectArea = parameters["rectArea"] as Rectangle?;
 					if (order != null && rectArea != null)
@@ -259,7 +259,7 @@ namespace App.Panels
 						// are attached only here, so repeated edits never subscribe them twice.
 						if (editFastOrderBarPanel == null)
 						{
-							editFastOrderBarPanel = new NumericInput();
+							editFastOrderBarPanel = new AdvancedControls.NumericControl();
 							editFastOrderBarPanel.TradingNumeric = true;
 							editFastOrderBarPanel.ThemeChanged();
 							((Control)editFastOrderBarPanel.InnerNumeric).KeyDown += OnInlineEditorKey;
@@ -287,7 +287,7 @@ namespace App.Panels
 						((Control)editFastOrderBarPanel.InnerNumeric).Focus();
 					}
 					break;
-				case ScreenAction.ShowCancelAllFastOrdersHandler:
+				case global::Charting.ScreenType.ShowCancelAllFastOrdersHandler:
 					var propertyBindings = parameters["orderParameters"] as Instruments2.OrderParameters;
 					if (propertyBindings != null)
 					{
@@ -350,7 +350,7 @@ namespace App.Panels
 			try
 			{
 				if (!Utils.SyncCharts) return;
-				foreach (ApplicationPanelBase panel in Application2.Instance.ActiveWorkspace.Panels)
+				foreach (ApplicationPanelBase panel in TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.Panels)
 				{
 					if (panel is AdvancedChartPanel2 chartPanel && panel != this)
 					{

@@ -83,7 +83,7 @@ namespace App.Panels
                     this.chartControl.TrackCursorInvert();
                     break;
                 case 62:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.SCREEN_ACTION, ScreenAction.SCREENSHOT, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.SCREEN_ACTION, Charting.ScreenType.SCREENSHOT, true), false);
                     break;
                 case 64:
                     // The timeframe hotkeys differ only in the first TimeFrame argument. The other

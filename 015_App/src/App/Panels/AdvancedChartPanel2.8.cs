@@ -52,7 +52,7 @@ namespace App.Panels
 			}
 			else
 			{
-				TradeInstrument instrument = Instrument;
+				global::Trading.Orders.IInstrument instrument = Instrument;
 				bool featuresUnavailable;
 				// With no instrument loaded, the features count as available. Only index
 				// instruments turn them off.
@@ -299,7 +299,7 @@ namespace App.Panels
 			if (handled)
 			{
 				Rectangle screenBounds = ((this.Parent != null) ? this.Parent.RectangleToScreen(((Control)this).Bounds) : ((Control)this).Bounds);
-				handled = handled && InstrumentAddScreen.TryShowForKeyPress(e.KeyChar, new InstrumentAddArgs(e.KeyChar, screenBounds, new RefreshHandler(() => { LoadInstrumentAsync(); }), new RefreshHandler(OpenScreen)));
+				handled = handled && InstrumentAddScreen.TryShowForKeyPress(e.KeyChar, new Screens.InstrumentAddScreenParameter(e.KeyChar, screenBounds, new RefreshHandler(() => { LoadInstrumentAsync(); }), new RefreshHandler(OpenScreen)));
 			}
 			if (!handled)
 			{
@@ -318,7 +318,7 @@ namespace App.Panels
 
 		internal void OpenScreen()
 		{
-			ShowScreen(ScreenAction.InstrumentSearch, new Hashtable());
+			ShowScreen(global::Charting.ScreenType.InstrumentSearch, new Hashtable());
 		}
 
 		protected override void WndProc(ref Message m)

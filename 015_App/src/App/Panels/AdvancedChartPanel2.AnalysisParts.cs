@@ -37,14 +37,14 @@ namespace App.Panels
             /// <summary>Whether the instrument's quotes and trades come from separate sources (the legend shows both).</summary>
             public bool IsSeparatedSourceMode { get; set; }
 
-            public void LoadData(TradableInstrument instrument, DateTime fromUtc, DateTime toUtc, int? period, bool isHistorical)
+            public void LoadData(global::Trading.Orders.IInstrument instrument, DateTime fromUtc, DateTime toUtc, int? period, bool isHistorical)
             {
                 if (panel.timeSalesPanel == null || instrument == null || fromUtc >= toUtc)
                     return;
                 panel.timeSalesPanel.LoadInstrumentForPeriod(instrument, fromUtc, toUtc, null, false);
             }
 
-            public void LoadData(TradableInstrument instrument, AnalysisEntry entry, int? period, bool isHistorical)
+            public void LoadData(global::Trading.Orders.IInstrument instrument, AnalysisEntry entry, int? period, bool isHistorical)
             {
                 var analysis = panel.timeSalesAnalysis;
                 if (entry == null || !entry.Allowed || analysis == null || !analysis.Range.IsValid)

@@ -30,12 +30,12 @@ namespace App.Panels
             oe,
         }
 
-        private AdvancedChart ichartVM;
+        private global::Charting.AdvancedChartControl ichartVM;
 
-        internal AdvancedChart chartControl { get { return ichartVM; } set { ichartVM = value; } }
+        internal global::Charting.AdvancedChartControl chartControl { get { return ichartVM; } set { ichartVM = value; } }
 
         /// <summary>The panel's chart, as the object manager, the back-tester panel and the client API reach it.</summary>
-        public AdvancedChart Chart { get { return ichartVM; } }
+        public global::Charting.AdvancedChartControl Chart { get { return ichartVM; } }
         /// <summary>The chart's model (its settings: instrument, selection, the actions it allows), as the panel settings screen reads it.</summary>
         public global::Charting.ChartSettings ChartSettings { get { return ichartVM?.ViewSettings; } }
 
@@ -90,7 +90,7 @@ namespace App.Panels
         private AnalyseToolsMenu toolboxPanel;
         private global::AccountLookup.AdvancedSymbolLookup symbolLookup;
         private global::AccountLookup.AccountLookup2 accountLookup;
-        private NumericInput editFastOrderBarPanel;
+        private AdvancedControls.NumericControl editFastOrderBarPanel;
 
         private AdvancedComboBox drawingStyleCombobox;
         private AdvancedComboBox styleTypeCombobox;

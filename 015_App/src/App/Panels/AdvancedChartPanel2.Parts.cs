@@ -13,7 +13,7 @@ namespace App.Panels
         /// role: the chart itself stays and is destroyed next under its own name.
         /// </summary>
         private bool widgetReleased;
-        private AdvancedChart widget { get { return widgetReleased ? null : ichartVM; } set { widgetReleased = value == null; } }
+        private global::Charting.AdvancedChartControl widget { get { return widgetReleased ? null : ichartVM; } set { widgetReleased = value == null; } }
 
         /// <summary>
         /// Parts of the panel's header that restyle and relabel themselves: the instrument info, the chart style strip and
@@ -89,9 +89,9 @@ namespace App.Panels
 
         private sealed class SeriesState
         {
-            private readonly AdvancedChart chart;
+            private readonly global::Charting.AdvancedChartControl chart;
 
-            public SeriesState(AdvancedChart chart)
+            public SeriesState(global::Charting.AdvancedChartControl chart)
             {
                 this.chart = chart;
             }

@@ -11,7 +11,7 @@ namespace App.Panels
     {
         private sealed class ChartPropertiesDialog : Resources.IPropertyProvider
         {
-            public AdvancedChart Chart { get; set; }
+            public global::Charting.AdvancedChartControl Chart { get; set; }
 
             public void callBack(ArrayList properties)
             {
@@ -23,7 +23,7 @@ namespace App.Panels
                 if (Chart == null)
                     return;
                 ArrayList properties = Chart.Properties;
-                AdvancedChart chart = Chart;
+                global::Charting.AdvancedChartControl chart = Chart;
                 App.Binding.PropertiesForm.ShowModal(new ControlLayout.ButtonBarInfo(properties, new EditedSettings(properties, this, () => chart.RequestRedraw()), ControlLayout.FormMode.OkCancel));
             }
         }

@@ -154,7 +154,7 @@ namespace App.Panels
             }
         }
 
-        public virtual TradableInstrument Instrument
+        public virtual global::Trading.Orders.IInstrument Instrument
         {
             get
             {
@@ -212,7 +212,7 @@ namespace App.Panels
             // and the global scale lock is off. The setter stores the raw setting, so reading back
             // right after setting true can still return false.
             // It is the chart's quick orders (on while Ctrl is held, OnModifierKeyPressed).
-            get { return chartControl.OrdersRenderer.AllowQuickOrders && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
+            get { return chartControl.OrdersRenderer.AllowQuickOrders && !global::FeatureToggles.IsRestrictedMode() && !Charting.AdvancedChartControl.ScaleLocked; }
             set
             {
                 chartControl.OrdersRenderer.AllowQuickOrders = value;
@@ -224,7 +224,7 @@ namespace App.Panels
         {
             // The same gating as auto scale applies to log scale. It is the chart's mouse trading
             // (its trading tool, which the chart switches through the panel's SetTradingFlag).
-            get { return chartControl.OrdersRenderer.ShowQuickTradingButtons && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
+            get { return chartControl.OrdersRenderer.ShowQuickTradingButtons && !global::FeatureToggles.IsRestrictedMode() && !Charting.AdvancedChartControl.ScaleLocked; }
             set
             {
                 chartControl.OrdersRenderer.ShowQuickTradingButtons = value;
@@ -381,7 +381,7 @@ namespace App.Panels
                 return;
             }
 
-            TradableInstrument a = null;
+            global::Trading.Orders.IInstrument a = null;
             if (_wastakenInstrumentId != null)
             {
                 a = await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(_wastakenInstrumentId);

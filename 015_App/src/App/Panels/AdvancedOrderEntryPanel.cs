@@ -64,7 +64,7 @@ namespace App.Panels
             IsHiddenByUser = false;
             IsFloating = true;
             zfg = false;
-            DockContainer = (PanelDockMode)2;
+            DockContainer = (App.Panels.ResizeDirections)2;
 
             UpdatePanelName();
 
@@ -132,9 +132,9 @@ namespace App.Panels
         }
         private ApplicationPanelBase parentCompositePanel;
         private bool isDragging;
-        private GAIB selectedInstrument;
+        private global::Trading.Orders.IInstrument selectedInstrument;
         private System.Collections.Generic.List<AccountSelection.ActionInfo> actions;
-        private AdvancedControlPanel controlPanel = new AdvancedControlPanel();
+        private AdvancedControls.AdvancedScrollablePanel controlPanel = new AdvancedControls.AdvancedScrollablePanel();
 
         private void InitializeOrderEntry(bool useDefaultSymbolLookupSelection)
         {
@@ -175,7 +175,7 @@ namespace App.Panels
             {
                 for (int i = 0; i < Controls.Count; i++)
                 {
-                    if (Controls[i] is AdvancedControlPanel contextMenu)
+                    if (Controls[i] is AdvancedControls.AdvancedScrollablePanel contextMenu)
                     {
                         contextMenu.GetContentControls().Remove(oldHistLookup);
                         break;
@@ -349,7 +349,7 @@ namespace App.Panels
         /// This is used for Symbol Linking.
         /// </summary>
         /// <returns>The current linking symbol.</returns>
-        public override GAIB GetLinkingSymbol()
+        public override global::Trading.Orders.IInstrument GetLinkingSymbol()
         {
             return getInstrument();
         }
@@ -400,7 +400,7 @@ namespace App.Panels
         /// Gets the instrument of the Advanced Order Entry Panel.
         /// </summary>
         /// <returns></returns>
-        public override GAIB getInstrument()
+        public override global::Trading.Orders.IInstrument getInstrument()
         {
             if (advancedOE != null)
             {

@@ -16,7 +16,7 @@ namespace App.Panels
         internal PriceLevelInfo info;
 
         /// <summary>The instrument (its price format, lot size, volume mode) and the panel's "big trade" sizes, set by the panel.</summary>
-        internal GAIB symbolInfo;
+        internal global::Trading.Orders.IInstrument symbolInfo;
         internal double rangeFrom;
         internal double rangeTo;
         internal double sessionFilter;

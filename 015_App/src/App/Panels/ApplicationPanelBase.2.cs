@@ -100,7 +100,7 @@ namespace App.Panels
                         currentBounds = app.fullsizeButtonRect;
                         break;
                 }
-                ToolTipService.Instance().ShowToolTip(refreshControl, toolTipText, TooltipDirection2.TopLeft, refreshControl.RectangleToScreen(currentBounds), true, false);
+                ToolTipService.Instance().ShowToolTip(refreshControl, toolTipText, AdvancedControls.TooltipPlacement.TopLeft, refreshControl.RectangleToScreen(currentBounds), true, false);
             }
 
             if (app.IsLinkingEnabled && app.PendingHitCode != HitTestArea.Nowhere)
@@ -320,7 +320,7 @@ namespace App.Panels
             }
             var accesssssPanels = new List<ApplicationPanelBase>();
 
-            foreach (var item in Application2.Instance.Workspaces)
+            foreach (var item in TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces)
             {
                 foreach (var item1 in item.Panels)
                 {
@@ -371,7 +371,7 @@ namespace App.Panels
 
             var accesssssPanels = new List<ApplicationPanelBase>();
 
-            foreach (var item in Application2.Instance.Workspaces)
+            foreach (var item in TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces)
             {
                 foreach (var item1 in item.Panels)
                 {
@@ -466,7 +466,7 @@ namespace App.Panels
         private static bool IsColorLinkedElsewhere(ApplicationPanelBase panel, ButtonState color) {
             var accesssssPanels = new List<ApplicationPanelBase>();
 
-			foreach (var item in Application2.Instance.Workspaces)
+			foreach (var item in TalnoNor.Workspaces.WorkspaceManager.Instance.Workspaces)
             {
                 foreach (var item1 in item.Panels)
                 {
@@ -606,7 +606,7 @@ namespace App.Panels
 
             // Symbol changes made while a layout is loading are not broadcast, so panels restoring
             // their own symbols do not overwrite one another.
-            if (Application2.Instance.IsLayoutLoading)
+            if (TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutLoading)
             {
                 return;
             }

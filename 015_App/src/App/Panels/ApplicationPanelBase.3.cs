@@ -149,7 +149,7 @@ namespace App.Panels
                     panel.PanelWindow.DockState = DockHelper.ToggleAutoHideState(panel.PanelWindow.DockState);
                     if (!DockHelper.IsDockStateAutoHide(panel.PanelWindow.DockState)) { return; }
                     panel.PanelWindow.Pane.ActiveContent = null;
-                    Application2.Instance.ActiveWorkspace.Redock(panel.PanelWindow);
+                    TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.Redock(panel.PanelWindow);
 					break;
 				case PanelCommand.TopMost:
 					// Keep on top only has an effect on detached panels; otherwise the click is
@@ -181,14 +181,14 @@ namespace App.Panels
                 }
                 else
                 {
-                    Application2.Instance.ActivateMainForm(this);
+                    TalnoNor.Workspaces.WorkspaceManager.Instance.ActivateMainForm(this);
                     TopMost = false;
                 }
                 this.isFloating = value;
 
                 // Assigning Visible to itself is skipped while a workspace's layout loads: a panel
                 // restored then is not shown yet (nor is the host of an embedded one), so it would hide.
-                if (!value && !Application2.Instance.IsLayoutLoading) 
+                if (!value && !TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutLoading) 
                     this.Visible = this.Visible;
             }
         }
@@ -207,7 +207,7 @@ namespace App.Panels
             Rectangle bounds = pendingCallback.Bounds;
             // A null panel makes GetMenuLocation fall back to the cursor position, so a call not
             // made from the actions button opens at the mouse.
-            bounds.Location = GetMenuLocation(isActionButtonClick ? app : null, HitZone.Actions);
+            bounds.Location = GetMenuLocation(isActionButtonClick ? app : null, App.Panels.HeaderButton.Actions);
             pendingCallback.Show(AdvancedComboBox.CorrectPopupLocation(null, bounds, false));
         }
 
@@ -244,7 +244,7 @@ namespace App.Panels
 						case PanelCommand.Attach:
                             // Attach stays hidden while the main form is closing, so a panel is
                             // never docked into a window that is going away.
-                            element.Available = this.IsLinkingEnabled && isResizable && (Application2.Instance.MainUIForm == null || Application2.Instance.MainUIForm.ClosingInProgress == false);
+                            element.Available = this.IsLinkingEnabled && isResizable && (TalnoNor.Workspaces.WorkspaceManager.Instance.MainUIForm == null || TalnoNor.Workspaces.WorkspaceManager.Instance.MainUIForm.ClosingInProgress == false);
 							break;
 						case PanelCommand.TopMost:
                             element.Available = this.IsLinkingEnabled && !this.hideAutoHide && IsHiddenByUser;
@@ -286,17 +286,17 @@ namespace App.Panels
 			isPopupSuppressed=false;
 		}
 
-		static private Point GetMenuLocation(ApplicationPanelBase app,HitZone action)
+		static private Point GetMenuLocation(ApplicationPanelBase app,App.Panels.HeaderButton action)
 		{
 			// With no panel, or no rectangle for the requested zone, the menu opens at the cursor.
 			if(app == null)	return Cursor.Position;
 			Rectangle element=Rectangle.Empty;
 			switch(action)
 			{
-				case HitZone.Actions:
+				case App.Panels.HeaderButton.Actions:
 					element=app.helpButtonRect;
 					break;
-				case HitZone.LinkMenu:
+				case App.Panels.HeaderButton.LinkMenu:
 					element=app.lockZone;
 					break;
 			}

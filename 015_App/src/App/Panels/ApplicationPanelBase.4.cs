@@ -58,7 +58,7 @@ namespace App.Panels
             isSortable = true;
             isFilterable = true;
             isResizable = true;
-            dockMode = PanelDockMode.Document;
+            dockMode = App.Panels.ResizeDirections.Document;
             isDraggable = true;
             isCollapsible = true;
             isPinnable = true;
@@ -221,45 +221,45 @@ namespace App.Panels
 		/// CloseZone, and both rectangles start at the same 16x16 origin, so an overlapping point
 		/// reports Close.
 		/// </summary>
-		private HitZone HitTestBorder2(Point pt)
+		private App.Panels.HeaderButton HitTestBorder2(Point pt)
 		{
 			if (closeButtonRect.Contains(pt))
 			{
-				return HitZone.Close;
+				return App.Panels.HeaderButton.Close;
 			}
 			if (closeZone.Contains(pt))
 			{
-				return HitZone.CloseZone;
+				return App.Panels.HeaderButton.CloseZone;
 			}
 			if (maximizeButtonRect.Contains(pt))
 			{
-				return HitZone.Maximize;
+				return App.Panels.HeaderButton.Maximize;
 			}
 			if (accountLinkButtonRect.Contains(pt))
 			{
-				return HitZone.AccountLink;
+				return App.Panels.HeaderButton.AccountLink;
 			}
 			if (dockZone.Contains(pt))
 			{
-				return HitZone.Dock;
+				return App.Panels.HeaderButton.Dock;
 			}
 			if (lockZone.Contains(pt))
 			{
-				return HitZone.Lock;
+				return App.Panels.HeaderButton.Lock;
 			}
 			if (helpButtonRect.Contains(pt))
 			{
-				return HitZone.Help;
+				return App.Panels.HeaderButton.Help;
 			}
             if (headerRect.Contains(pt))
             {
-                return HitZone.Header;
+                return App.Panels.HeaderButton.Header;
             }
             if (fullsizeButtonRect.Contains(pt))
             {
-                return HitZone.FullSize;
+                return App.Panels.HeaderButton.FullSize;
             }
-            return HitZone.None;
+            return App.Panels.HeaderButton.None;
 		}
 
 		private void InitializeStyle()
@@ -752,7 +752,7 @@ namespace App.Panels
 				accountLinkFilter.SortColumnIndex2 = -1;
 			else
 				accountLinkFilter.SortColumnIndex2 = tag.ColumnIndex;
-            Utils.QueueJob(new BackgroundJob(new WaitCallback(accountLinkFilter.RebuildGroups), null));
+            Utils.QueueJob(new global::Charting.WorkItem(new WaitCallback(accountLinkFilter.RebuildGroups), null));
 		}
 
         public void InvalidateGroupByMenu()

@@ -112,7 +112,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             EventArgs e)
         {
             if (IsColumnManagerAvailable)
-                PanelSettingsScreen.Show(this, ColumnsManagerMode.Columns);
+                PanelSettingsScreen.Show(this, Screens.DefaultPage.Columns);
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             {
                 return;
             }
-            Application2.Instance.ActiveWorkspace.ActivePanel = this;
+            TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.ActivePanel = this;
             this.Focus();
         }
         #endregion
@@ -451,14 +451,14 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             {
                 control = ParentGridInnerPanel.ActiveControl;
             }
-            else if ((Application2.Instance.ActiveWorkspace != null) &&
-                (Application2.Instance.ActiveWorkspace.ActivePanel != null))
+            else if ((TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace != null) &&
+                (TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.ActivePanel != null))
             {
-                control = Application2.Instance.ActiveWorkspace.ActivePanel.ActiveControl;
+                control = TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.ActivePanel.ActiveControl;
             }
-            else if ((Application2.Instance.ActiveWorkspace != null))
+            else if ((TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace != null))
             {
-                control = Application2.Instance.ActiveWorkspace.DefaultPanel.ActiveControl;
+                control = TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.DefaultPanel.ActiveControl;
             }
             else
             {

@@ -534,7 +534,7 @@ namespace App.Panels
             set => this.populated = value;
         }
 
-        private void OnAccountClosed(DataCache sender, Account acc)
+        private void OnAccountClosed(TradeHistory.DataCache2 sender, Account acc)
         {
             try
             {
@@ -583,7 +583,7 @@ namespace App.Panels
             catch { }
         }
 
-        private void OnAccountOpened(DataCache sender, Account acc)
+        private void OnAccountOpened(TradeHistory.DataCache2 sender, Account acc)
         {
             try
             {
@@ -858,7 +858,7 @@ namespace App.Panels
             set => this.types = value;
         }
 
-        public virtual GAIB getInstrument()
+        public virtual global::Trading.Orders.IInstrument getInstrument()
         {
             return null;
         }
@@ -1074,7 +1074,7 @@ namespace App.Panels
         public virtual bool IsOnActiveWorkspace()
         {
             // Returns false when there is no dock manager or no workspace is selected.
-            return Application2.Instance?.ActiveWorkspace?.PanelList.Contains(this) ?? false;
+            return TalnoNor.Workspaces.WorkspaceManager.Instance?.ActiveWorkspace?.PanelList.Contains(this) ?? false;
         }
 
         private void ShowPendingPanel()

@@ -292,7 +292,7 @@ namespace App.Panels {
     }
 
     private void NormolizePositionMessage(
-             DataCache sender, IPosition position) {
+             TradeHistory.DataCache2 sender, OrderTypes.Position2 position) {
       List<string> iterFor = new List<string>();
 
       lock (lockObject) {
@@ -323,13 +323,13 @@ namespace App.Panels {
     }
 
     
-    private void UpdateForeignExchangePositions(DataCache sender, IPosition position) 
+    private void UpdateForeignExchangePositions(TradeHistory.DataCache2 sender, OrderTypes.Position2 position) 
     {
       UpdateForeignExchangePosition(position);
       AggregateUpdateCalculatedTotals();
     }
 
-    private void UpdateForeignExchangePosition(IPosition position) {
+    private void UpdateForeignExchangePosition(OrderTypes.Position2 position) {
       if (IsPositionRelevant(position)) {
         string exp1 = ((Position)position).GetInstrument().Exp1;
         string exp2 = ((Position)position).GetInstrument().Exp2;
@@ -387,7 +387,7 @@ namespace App.Panels {
         }
       }
     }
-  public bool IsPositionRelevant(IPosition p) {
+  public bool IsPositionRelevant(OrderTypes.Position2 p) {
       // Instruments of type forex are excluded here, while isForexSymbol is tested separately in
       // UpdateForeignExchangePosition.
       if (((Position)p).instrument.InstrType == InstrumentTypeEnum.FOREX) return false;
@@ -601,9 +601,9 @@ namespace App.Panels {
       exposureGrid.IsLiveUpdating = true;
 
     
-      List<IPosition> orderedPQS = global::Charting.UserSession.Current.GetTradingCache().Positions;
+      List<OrderTypes.Position2> orderedPQS = global::Charting.UserSession.Current.GetTradingCache().Positions;
 
-      foreach (IPosition position in orderedPQS) 
+      foreach (OrderTypes.Position2 position in orderedPQS) 
       {
         UpdateForeignExchangePosition(position);
 

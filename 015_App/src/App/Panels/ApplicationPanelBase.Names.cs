@@ -103,8 +103,8 @@ namespace App.Panels
         /// </summary>
         protected bool LayoutChanged
         {
-            get { return Application2.Instance.LayoutChanged; }
-            set { Application2.Instance.LayoutChanged = value; }
+            get { return TalnoNor.Workspaces.WorkspaceManager.Instance.LayoutChanged; }
+            set { TalnoNor.Workspaces.WorkspaceManager.Instance.LayoutChanged = value; }
         }
 
         /// <summary>The display state (= statusKind) under the name the grid panel sets on its embedded chart cells.</summary>

@@ -179,7 +179,7 @@ namespace App.Panels
 		protected override void WndProc(ref Message m)
 		{
 			int press = m.Msg == 0x210 ? m.WParam.ToInt32() & 0xFFFF : m.Msg;
-			if ((press == 0x201 || press == 0x204 || press == 0x207) && Application2.Instance.ActiveWorkspace != null && Application2.Instance.ActiveWorkspace.ActivePanel != this)
+			if ((press == 0x201 || press == 0x204 || press == 0x207) && TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace != null && TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.ActivePanel != this)
 				DoActivate();
 			base.WndProc(ref m);
 		}
@@ -195,7 +195,7 @@ namespace App.Panels
 			base.OnControlAdded(e);
 			e.Control.Enter += (sender, args) =>
 			{
-				if (Application2.Instance.ActiveWorkspace != null)
+				if (TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace != null)
 					DoActivate();
 			};
 		}

@@ -222,7 +222,7 @@ namespace App.Panels
             });
         }
 
-        private TradableInstrument ResolveAllowedRoute(TradableInstrument instrument, Account acc)
+        private global::Trading.Orders.IInstrument ResolveAllowedRoute(global::Trading.Orders.IInstrument instrument, Account acc)
         {
             // The instrument is returned unchanged when there are no alternative routes or its
             // current route is already tradable.
@@ -277,12 +277,12 @@ namespace App.Panels
             }
         }
 
-        private void OnTradeUpdated(DataCache sender, global::Trading.Orders.TradeExecution trade)
+        private void OnTradeUpdated(TradeHistory.DataCache2 sender, global::Trading.Orders.TradeExecution trade)
         {
             PositionStore?.UpdateAllItems(true);
         }
 
-        private void OnAssetUpdated(DataCache sender, Asset asset)
+        private void OnAssetUpdated(TradeHistory.DataCache2 sender, Asset asset)
         {
             if (PositionStore == null)
                 return;
@@ -298,7 +298,7 @@ namespace App.Panels
             }
         }
 
-        private void OnAccountUpdated(DataCache sender, Account acc)
+        private void OnAccountUpdated(TradeHistory.DataCache2 sender, Account acc)
         {
             // Updates are queued only for accounts the panel is showing, either all accounts or
             // the selected ones. The timer picks them up later, off the event thread.
@@ -473,7 +473,7 @@ namespace App.Panels
             return assetsItem?.Account;
         }
 
-        public override TradableInstrument getInstrument()
+        public override global::Trading.Orders.IInstrument getInstrument()
         {
             if (PositionStore == null) return null;
 

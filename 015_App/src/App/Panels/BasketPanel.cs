@@ -58,7 +58,7 @@ namespace App.Panels
         private bool _useOffsetStops;
         private AccountPerformance.SavedOrderController _basketService;
         private BasketGroupPanel _submitPanel;
-        private TradableInstrument _linkedInstrument;
+        private global::Trading.Orders.IInstrument _linkedInstrument;
         private Thread _submitThread;
         private ToolStripMenuItem _addSymbol;
         private ToolStripMenuItem _editSymbol;
@@ -197,7 +197,7 @@ namespace App.Panels
             _app = app;
             IsSymbolInfoEnabled = true;
             ViewMode = PanelViewMode.Table;
-            global::Charting.UserSession.Current.Manager.AddOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
+            global::Charting.UserSession.Current.Manager.AddOrderListener(new Action<TradeHistory.DataCache2, Order>(OnOrderUpdated));
             global::Charting.UserSession.Current.Manager.AddPositionListener(new AccountChangedHandler(OnPositionUpdated));
             global::Charting.UserSession.Current.Manager.AddPositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
             global::Charting.UserSession.Current.AddSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
@@ -286,7 +286,7 @@ namespace App.Panels
         /// Only rejections are handled: the rejection reason is copied into the comment of every
         /// row whose order numbers include the rejected one.
         /// </summary>
-        private void OnOrderHistoryGet(DataCache sender, OrderHistory orderHistory)
+        private void OnOrderHistoryGet(TradeHistory.DataCache2 sender, OrderHistory orderHistory)
         {
             if (orderHistory.Event != LorbeVik.Cache.Orders.OrderExecutionType.REFUSED)
             {
@@ -308,12 +308,12 @@ namespace App.Panels
         /// </summary>
         public override string PanelHeader => global::Charting.Localization2.Translate("panel.basket");
 
-        private void OnPositionUpdated(DataCache sender, IPosition position)
+        private void OnPositionUpdated(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             UpdatePositions(position);
         }
 
-        private void OnOrderUpdated(DataCache sender, Order order)
+        private void OnOrderUpdated(TradeHistory.DataCache2 sender, Order order)
         {
             UpdatePositions(order);
         }
@@ -422,7 +422,7 @@ namespace App.Panels
                         var item = row.Data as BasketOrderItem;
                         if (item != null && item.Order.RequestTag == position.GetComment().Trim())
                         {
-                            item.Order.SetComment((position is IPosition
+                            item.Order.SetComment((position is OrderTypes.Position2
                                                        ? global::Charting.Localization2.Translate("panel.BasketOrder.position")
                                                        : global::Charting.Localization2.Translate("panel.BasketOrder.order"))
                                                   + " "
@@ -1049,7 +1049,7 @@ namespace App.Panels
                         }
 
                         var children = node.ChildNodes;
-                        var rowLimit = Application2.GetThrottleLimit(ToString(), Utils.ThrottlingControlType.ROWS);
+                        var rowLimit = TalnoNor.Workspaces.WorkspaceManager.GetThrottleLimit(ToString(), Utils.ThrottlingControlType.ROWS);
                         // A limit of -1 means unlimited. A list over the row limit is not loaded
                         // at all, not even in part; only a message is shown.
                         if (rowLimit == -1 || children.Count <= rowLimit)
@@ -1088,7 +1088,7 @@ namespace App.Panels
         {
             if (_app != null)
             {
-                global::Charting.UserSession.Current.Manager.RemoveOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
+                global::Charting.UserSession.Current.Manager.RemoveOrderListener(new Action<TradeHistory.DataCache2, Order>(OnOrderUpdated));
                 global::Charting.UserSession.Current.Manager.RemovePositionListener(new AccountChangedHandler(OnPositionUpdated));
                 global::Charting.UserSession.Current.Manager.RemovePositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
                 global::Charting.UserSession.Current.RemoveSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
@@ -1490,7 +1490,7 @@ namespace App.Panels
         public override void ReInitialize()
         {
             base.ReInitialize();
-            var rowLimit = Application2.GetThrottleLimit(ToString(), Utils.ThrottlingControlType.ROWS);
+            var rowLimit = TalnoNor.Workspaces.WorkspaceManager.GetThrottleLimit(ToString(), Utils.ThrottlingControlType.ROWS);
             if (rowLimit == -1 || _tradeList2.RowCount <= rowLimit)
             {
                 foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
@@ -1687,7 +1687,7 @@ namespace App.Panels
             }
         }
 
-        public override TradableInstrument GetLinkingSymbol()
+        public override global::Trading.Orders.IInstrument GetLinkingSymbol()
         {
             return _linkedInstrument;
         }
@@ -2041,7 +2041,7 @@ namespace App.Panels
                                         ((CachedInstrument) order.GetInstrument()).DataCache.RouteCache.FindRouteByName(order.GetInstrument().RouteName);
                                     }
 
-                                    var types = AccountFilterEvaluator.GetAllowedOrderTypes(order.GetAccount(), order.GetInstrument(), false, true,
+                                    var types = TradeHistory.TradeAllowance.GetAllowedOrderTypes(order.GetAccount(), order.GetInstrument(), false, true,
                                                                                             OrderEntryPanelKind.Default);
                                     var names = new List<string>();
                                     for (var k = 0; k < types.Count; k++)
@@ -2190,7 +2190,7 @@ namespace App.Panels
                                 var filter = new AccountFilter(new List<Account> {account}, order.GetInstrument(), order.GetOrderType(),
                                                                order.ProductType);
                                 filter.SetTif(order.GetTif());
-                                orderAllowed = AccountFilterEvaluator.Evaluate(filter).IsAllowed;
+                                orderAllowed = TradeHistory.TradeAllowance.Evaluate(filter).IsAllowed;
                             }
 
                             // Computed here and read by SubmitBasketOrders and RecalculateTotal,
@@ -2568,7 +2568,7 @@ namespace App.Panels
             }
         }
 
-        public override TradableInstrument getInstrument()
+        public override global::Trading.Orders.IInstrument getInstrument()
         {
             try
             {
@@ -2832,7 +2832,7 @@ namespace App.Panels
                         break;
                     case 5:
                         var comboItems = new List<Utils.ComboItem>();
-                        var orderTypes = AccountFilterEvaluator.GetAllowedOrderTypes(order.GetAccount(), order.GetInstrument(), false, true,
+                        var orderTypes = TradeHistory.TradeAllowance.GetAllowedOrderTypes(order.GetAccount(), order.GetInstrument(), false, true,
                                                                                      OrderEntryPanelKind.Default);
                         for (var i = 0; i < orderTypes.Count; i++)
                         {
@@ -3318,7 +3318,7 @@ namespace App.Panels
             try
             {
                 // The row limit blocks new rows quietly, with no message.
-                if (_tradeList2 == null || !Application2.CanAddRow(ToString(), _tradeList2))
+                if (_tradeList2 == null || !TalnoNor.Workspaces.WorkspaceManager.CanAddRow(ToString(), _tradeList2))
                 {
                     return;
                 }
@@ -3384,7 +3384,7 @@ namespace App.Panels
                     {
                         // Built without an instrument; CopyTo supplies it. The default instrument
                         // is cleared and the quantity restored after the row is added.
-                        var clonedOrder = new BasketOrder2((TradableInstrument) null, Core);
+                        var clonedOrder = new BasketOrder2((global::Trading.Orders.IInstrument) null, Core);
                         _copiedOrders[i].CopyTo(clonedOrder);
                         AddBasketOrderToTable(clonedOrder);
                         clonedOrder.SetDefaultInstrument(null);

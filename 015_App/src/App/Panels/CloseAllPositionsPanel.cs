@@ -153,7 +153,7 @@ namespace App.Panels
                         return getValue(column).ToString();
                     case 8:
                         // Only positions have profit or loss; order rows leave this cell blank.
-                        return item is IPosition ? item.GetAccount().formatTruncatePrice(((IPosition)item).GetOpenValue(true)) : "";
+                        return item is OrderTypes.Position2 ? item.GetAccount().formatTruncatePrice(((OrderTypes.Position2)item).GetOpenValue(true)) : "";
                     case 9:
                         {
                             // Bound stop-loss and take-profit labels are only resolved when the
@@ -183,7 +183,7 @@ namespace App.Panels
                                     {
 
                                     }
-                                    var inOrder = order as IPosition;
+                                    var inOrder = order as OrderTypes.Position2;
                                     if (inOrder != null)
                                     {
                                         // The partial-fill stop-loss check must come before the
@@ -255,7 +255,7 @@ namespace App.Panels
                         return SessionSettings.ToLocalTime(item.GetOpenTime(), item.GetConnection());
                     case 8:
                         {
-                            var ipp = item as IPosition;
+                            var ipp = item as OrderTypes.Position2;
                             // Display follows the account-currency setting, so totals in this
                             // column match the currency suffix added by FormatTotal.
                             if (ipp != null) return ipp.GetOpenValue(global::Charting.UserSession.Current.ShowInAccountCurrency);

@@ -354,7 +354,7 @@ namespace App.Panels {
 					// and also refused when the panel sits inside a grid; in both cases the flag
 					// stays unchanged.
 					if (IsLinkingEnabled != value) {
-						if (!value && Application2.Instance.ActiveWorkspace.IsLoading) {
+						if (!value && TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.IsLoading) {
 							return;
 						}
 						if (value && ParentGridInnerPanel != null) {
@@ -409,10 +409,10 @@ namespace App.Panels {
 						if (isFullscreen) {
 							// Only one panel may be fullscreen: the current one is switched off
 							// first, which restores its parent before this panel takes over.
-							if (Application2.Instance.FullscreenPanel != null) {
-								Application2.Instance.FullscreenPanel.IsFullscreen = false;
+							if (TalnoNor.Workspaces.WorkspaceManager.Instance.FullscreenPanel != null) {
+								TalnoNor.Workspaces.WorkspaceManager.Instance.FullscreenPanel.IsFullscreen = false;
 							}
-							Application2.Instance.FullscreenPanel = this;
+							TalnoNor.Workspaces.WorkspaceManager.Instance.FullscreenPanel = this;
 							Screen a = Screen.FromControl(this);
 							// The dock parent is saved so that leaving fullscreen can put the
 							// panel back where it was.
@@ -431,8 +431,8 @@ namespace App.Panels {
 							Activate();
 							CreateQuitFullscreenControl();
 						} else {
-							if (Application2.Instance.FullscreenPanel == this) {
-								Application2.Instance.FullscreenPanel = null;
+							if (TalnoNor.Workspaces.WorkspaceManager.Instance.FullscreenPanel == this) {
+								TalnoNor.Workspaces.WorkspaceManager.Instance.FullscreenPanel = null;
 							}
 							if (DockHandler != null) {
 								DockHandler.AllowEndUserDocking = true;
@@ -599,7 +599,7 @@ namespace App.Panels {
 			bool e = Utils.UseAlternateShell ? global::Charting.AppContext.MainWindow.IsShown : MainForm.Instance.IsShown;
 			// The window stays hidden while the manager is hiding panels or while the main window
 			// is not shown.
-			Visible = (Application2.Instance.IsTrayMode || !e ? 0 : 1) != 0;
+			Visible = (TalnoNor.Workspaces.WorkspaceManager.Instance.IsTrayMode || !e ? 0 : 1) != 0;
 			MinimumSize = defaultSize;
 			WindowState = detachedWindowState;
 		}
@@ -626,7 +626,7 @@ namespace App.Panels {
 		protected virtual Rectangle CorrectDefaultDetachSize(Rectangle r) {
 			return r;
 		}
-		public PanelDockMode DockContainer {
+		public App.Panels.ResizeDirections DockContainer {
 			get {
 				return dockMode;
 			}
@@ -643,7 +643,7 @@ namespace App.Panels {
 			suppressLayout = true;
 			// isReattaching is true only for the duration of the AttachPanel call.
 			isReattaching = true;
-			Application2.Instance.ActiveWorkspace.AttachPanel(this, true, false);
+			TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.AttachPanel(this, true, false);
 			isReattaching = false;
 			suppressLayout = f;
 			ShowInTaskbar = false;

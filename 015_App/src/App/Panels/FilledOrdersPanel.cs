@@ -610,7 +610,7 @@ namespace App.Panels
             base.destroy();
         }
 
-        protected void RemoveTradesByOrderId(DataCache sender, string orderId)
+        protected void RemoveTradesByOrderId(TradeHistory.DataCache2 sender, string orderId)
         {
             if (this.PositionStore == null)
                 return;
@@ -632,7 +632,7 @@ namespace App.Panels
             }
         }
 
-        protected virtual void MultiDataCache_UpdateNewTradeEvent(DataCache sender, string tradeId)
+        protected virtual void MultiDataCache_UpdateNewTradeEvent(TradeHistory.DataCache2 sender, string tradeId)
         {
             if (this.PositionStore == null)
                 return;
@@ -654,7 +654,7 @@ namespace App.Panels
             }
         }
 
-        protected virtual void MultiDataCache_AddNewTradeEvent(DataCache sender, ITrade trade)
+        protected virtual void MultiDataCache_AddNewTradeEvent(TradeHistory.DataCache2 sender, ITrade trade)
         {
             if (this.PositionStore == null)
                 return;

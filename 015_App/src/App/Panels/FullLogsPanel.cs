@@ -222,7 +222,7 @@ namespace App.Panels
 			leftPos += info.Width;
 
 			//symbol filter checkbox
-			this.symbolFilterBox = new AdvancedSymbolLookup(null, ChartPane.SymbolAll, null);
+			this.symbolFilterBox = new AdvancedSymbolLookup(null, TradeHistory.SubscriptionFlags.SymbolAll, null);
 			this.symbolFilterBox.Location = new Point(leftPos, 0);
 			this.symbolFilterBox.Size = new Size(150, 21);
 			this.symbolFilterBox.SymbolChanged += this.symbolFilterBox_SymbolChanged;

@@ -44,8 +44,8 @@ namespace App.Panels
         private Panel panelMainHolder;
         private TableCell panelGainersHolder;
         private TableCell panelLosersHolder;
-        private BorderedPanel panelGainersTop;
-        private BorderedPanel panelLosersTop;
+        private AdvancedControls.AdvancedPanel panelGainersTop;
+        private AdvancedControls.AdvancedPanel panelLosersTop;
         private AdvancedLabel gainersLabel;
         private AdvancedLabel losersLabel;
         private AdvancedComboBox algorithmsCombobox;
@@ -113,14 +113,14 @@ namespace App.Panels
                 Visible = true,
             };
 
-            panelGainersTop = new BorderedPanel()
+            panelGainersTop = new AdvancedControls.AdvancedPanel()
             {
                 Dock = DockStyle.Top,
                 Visible = true,
                 Padding = new Padding(1, 1, 1, 0)
             };
 
-            panelLosersTop = new BorderedPanel()
+            panelLosersTop = new AdvancedControls.AdvancedPanel()
             {
                 Dock = DockStyle.Top,
                 Visible = true,

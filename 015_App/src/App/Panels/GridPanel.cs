@@ -245,7 +245,7 @@ namespace App.Panels
 			}
 			// Flag is raised only while new chart panels are constructed and cleared before
 			// SetDimension.
-			Application2.Instance.IsLayoutSuspended = true;
+			TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = true;
 			//add new
 			for(int i = alist.Count; i < size; i++)
 			{
@@ -278,7 +278,7 @@ namespace App.Panels
 				alist.Add(panel);
 			}
 
-			Application2.Instance.IsLayoutSuspended = false;
+			TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = false;
 
 			m_panel.SetDimension(rowQty, colQty, alist.ToArray());
 			mi_recreatePanel.Enabled = m_panel.CanRecreate();
@@ -294,7 +294,7 @@ namespace App.Panels
 			this.Refresh();
 			m_panel.Visible = true;
 			CollectGarbageAsync();
-			Application2.Instance.LayoutChanged = true;
+			TalnoNor.Workspaces.WorkspaceManager.Instance.LayoutChanged = true;
 			// New children start unlocked, so the grid's current lock state is pushed down after
 			// every rebuild.
 			SetPanelsLock(Locked);
@@ -405,7 +405,7 @@ namespace App.Panels
 			}
 			if(m_refreshButton != null)
 			{
-				ButtonStyle2 settings = ButtonStyle2.CreateNew(AdvancedButtonStyle.Standard);
+				AdvancedControls.ButtonStyleMap settings = AdvancedControls.ButtonStyleMap.CreateNew(AdvancedButtonStyle.Standard);
 
 				Bitmap imageEnabled = theme.GetBitmap("common_icons.icon_refresh.png", false),
 					   imageDisabled = theme.GetBitmap("common_icons.icon_refresh_disabled.png", false),

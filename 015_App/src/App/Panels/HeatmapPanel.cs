@@ -73,7 +73,7 @@ namespace App.Panels
                 TabIndex = 0,
                 TabItemsBackgroundColor = Color.Empty,
                 Text = "_toolbarTabStrip",
-                TooltipDirection = TooltipDirection2.Auto
+                TooltipDirection = AdvancedControls.TooltipPlacement.Auto
             };
             _toolbarTabStrip.AddButton.Visible = false;
             // The tabs are as wide as their texts (the strip's standard width).
@@ -277,7 +277,7 @@ namespace App.Panels
         {
             // When FeatureToggles is null, dc becomes null and an empty list is returned.
             // The session itself is read without a null check.
-            DataCache dc = FeatureToggles == null ? null : global::Charting.UserSession.Current.DCache;
+            TradeHistory.DataCache2 dc = FeatureToggles == null ? null : global::Charting.UserSession.Current.DCache;
             if (dc?.Instruments is UserDataLists udl)
                 return udl.StoredData.GetCustomListsOfKind();
             else
@@ -292,7 +292,7 @@ namespace App.Panels
         {
             _toolbarTabStrip.ClearTabItems();
 
-            DataCache dataCache = FeatureToggles == null ? null : global::Charting.UserSession.Current.DCache;
+            TradeHistory.DataCache2 dataCache = FeatureToggles == null ? null : global::Charting.UserSession.Current.DCache;
             // Отбор списков
             var listsArray = GetInstrumentLists();
             _toolbarPanel.Visible = listsArray.Count > 1;
@@ -382,7 +382,7 @@ namespace App.Panels
         /// map to different request ids; two lists served by the same algorithm keep the one
         /// subscription as it is.
         /// </summary>
-        private async void toolbarTabStrip_SelectAnotherItemByClosed(TabChangedEventArgs ev)
+        private async void toolbarTabStrip_SelectAnotherItemByClosed(AdvancedControls.TabItemPair ev)
         { 
             InstrumentList newInstrumentList = ev?.RightTab?.Tag as InstrumentList;
             InstrumentList oldInstrumentList = ev?.LeftTab?.Tag as InstrumentList;
@@ -431,7 +431,7 @@ namespace App.Panels
         {
             if (_toolbarTabStrip == null) return;
 
-            DataCache dataCache = FeatureToggles == null ? null : global::Charting.UserSession.Current.DCache;
+            TradeHistory.DataCache2 dataCache = FeatureToggles == null ? null : global::Charting.UserSession.Current.DCache;
             foreach (var tab in _toolbarTabStrip.TabItems)
             {
                 var userInstrumentList = tab.Tag as InstrumentList;

@@ -810,20 +810,20 @@ namespace App.Panels
 
         private void InitializeControls()
         {
-            mainPanel = new BorderedPanel();
-            toolbarPanel = new BorderedPanel();
+            mainPanel = new AdvancedControls.AdvancedPanel();
+            toolbarPanel = new AdvancedControls.AdvancedPanel();
             leftPanel = new AdvancedContainer();
             highPanel = new AdvancedContainer();
-            lowLabelPanel = new BorderedPanel();
+            lowLabelPanel = new AdvancedControls.AdvancedPanel();
             lowLabel = new AdvancedLabel();
             highLabel = new AdvancedLabel();
-            highLabelPanel = new BorderedPanel();
+            highLabelPanel = new AdvancedControls.AdvancedPanel();
             tableHigh = new QuickTable();
             tableLow = new QuickTable();
             exchangeComboBox = new MultiCheckBoxSelector(null, null, null);
             // The lookup is created in list mode. Its Instruments property and its all-selected
             // state drive the instrument filter in IsExchangeChecked.
-            symbolLookup = new AdvancedSymbolLookup(null, ChartPane.HighLowList, null);
+            symbolLookup = new AdvancedSymbolLookup(null, TradeHistory.SubscriptionFlags.HighLowList, null);
 
             mainPanel.SuspendLayout();
             toolbarPanel.SuspendLayout();
@@ -972,17 +972,17 @@ namespace App.Panels
         }
 
         private IContainer components = null;
-        private BorderedPanel mainPanel;
-        private BorderedPanel toolbarPanel;
+        private AdvancedControls.AdvancedPanel mainPanel;
+        private AdvancedControls.AdvancedPanel toolbarPanel;
         private MultiCheckBoxSelector exchangeComboBox;
         private QuickTable tableHigh;
         private QuickTable tableLow;
         private AdvancedSymbolLookup symbolLookup;
         private AdvancedContainer leftPanel;
         private AdvancedContainer highPanel;
-        private BorderedPanel lowLabelPanel;
+        private AdvancedControls.AdvancedPanel lowLabelPanel;
         private AdvancedLabel lowLabel;
-        private BorderedPanel highLabelPanel;
+        private AdvancedControls.AdvancedPanel highLabelPanel;
         private AdvancedLabel highLabel;
         private ToolStripMenuItem clearAll;
         private ToolStripMenuItem sep4;

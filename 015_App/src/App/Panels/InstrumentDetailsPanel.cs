@@ -51,7 +51,7 @@ namespace App.Panels
 
 		public static void OpenInstrumentDetailsPanel(InstrumentDescription instrumentName, Control parent, Account account = null)
 		{
-			Application2.Instance.IsLayoutSuspended = true;
+			TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = true;
 			InstrumentDetailsPanel panel = new InstrumentDetailsPanel(AppContext.Instance, account);
 			panel.SymbolLinking_In(instrumentName, null);
             Form form = GetParentForm(parent);
@@ -59,8 +59,8 @@ namespace App.Panels
 			// constructor, e.g. a 1000x600 form at (100,50) with a 400x300 panel places it at
 			// (400,200).
 			panel.Location = new Point(form.Location.X + (form.Width - panel.Width) / 2, form.Location.Y + (form.Height - panel.Height) / 2);
-			Application2.Instance.IsLayoutSuspended = false;
-			Application2.Instance.ActiveWorkspace.AddPanel(panel, false, false);
+			TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = false;
+			TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.AddPanel(panel, false, false);
 			bool showAsDialog = false;
 			AdvancedSymbolLookup symbolLookup = parent as AdvancedSymbolLookup;
 			if (symbolLookup != null)
@@ -76,7 +76,7 @@ namespace App.Panels
 				panel.ShowDialog(form);
 				return;
 			}
-			panel.Show(Application2.Instance.ActiveWorkspace.HostForm);
+			panel.Show(TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.HostForm);
 			ApplicationPanelBase parentPanel = form as ApplicationPanelBase;
 			if (parentPanel != null)
 			{

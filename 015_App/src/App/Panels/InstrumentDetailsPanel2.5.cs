@@ -47,7 +47,7 @@ namespace App.Panels
         {
             try
             {
-                var instrument = VerticalPanelDataProvider.Value as TradingInstrument;
+                var instrument = VerticalPanelDataProvider.Value as global::Trading.Orders.IInstrument;
                 var account = VerticalPanelDataProvider.Account;
                 if (instrument == null)
                     return string.Empty;
@@ -382,7 +382,7 @@ namespace App.Panels
                 var overnightMarginMultipliers = RiskPlan.GetOvernightMargin(account, instrument, productType);
                 var shortMarginMultipliers = RiskPlan.GetShortMargin(account, instrument, productType);
                 var overnightShortMarginMultipliers = RiskPlan.GetOvernightShortMargin(account, instrument, productType);
-                var graphInstr = VerticalPanelDataProvider.Value as TradingInstrument;
+                var graphInstr = VerticalPanelDataProvider.Value as global::Trading.Orders.IInstrument;
 
                 // Is variation margin calculate
                 var IsCalculateVarMargin = RiskPlan.GetCalculateMarginTypeNullable(account, instrument, productType);

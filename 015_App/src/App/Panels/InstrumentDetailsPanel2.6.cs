@@ -53,7 +53,7 @@ namespace App.Panels
             // This is a hard cast, so a data container that is not an InstrumentBase throws
             // InvalidCastException before the null check below. A null container still passes the
             // cast and returns the empty list.
-            InstrumentBase instrument = (InstrumentBase)VerticalPanelDataProvider.Value;
+            global::Trading.Orders.IInstrument instrument = (global::Trading.Orders.IInstrument)VerticalPanelDataProvider.Value;
             var account = VerticalPanelDataProvider.Account;
             
             if (instrument == null)
@@ -549,7 +549,7 @@ namespace App.Panels
         /// suffix, such as Normal, falls back to the bare key, so two such types would add the same
         /// key twice.
         /// </summary>
-        private static void AddProductTypeKeys(string key, Account account, InstrumentBase instrument, List<string> currentItems)
+        private static void AddProductTypeKeys(string key, Account account, global::Trading.Orders.IInstrument instrument, List<string> currentItems)
         {
             // GetAvailableProductTypes is called again in the loop below; both calls are expected
             // to return the same list.
@@ -578,7 +578,7 @@ namespace App.Panels
         /// </summary>
         private static void AddDayPeriodItems(List<string> itemsForTable, VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett)
         {
-            var timezones = ((InstrumentBase)VerticalPanelDataProvider.Value).Session.GetTodayDayPeriods();
+            var timezones = ((global::Trading.Orders.IInstrument)VerticalPanelDataProvider.Value).Session.GetTodayDayPeriods();
             for (int i = 0; i < timezones.Count; i++)
             {
                 var tzName = GetDayPeriodText(timezones[i]);
@@ -591,7 +591,7 @@ namespace App.Panels
         /// </summary>
         private static void AddMarginItems(List<string> itemsForTable, VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett)
         {
-            var instrument = (InstrumentBase)VerticalPanelDataProvider.Value;
+            var instrument = (global::Trading.Orders.IInstrument)VerticalPanelDataProvider.Value;
             var account = VerticalPanelDataProvider.Account;
 
             var availableProductTypes = RiskPlan.GetAvailableProductTypes(account, instrument);
@@ -607,7 +607,7 @@ namespace App.Panels
         /// the clean one, which falls back to the day row. A suffix is added to the keys only when
         /// more than one product type is available.
         /// </summary>
-        private static void AddMarginItems(List<string> itemsForTable, Account account, InstrumentBase instrument, ProductType productType)
+        private static void AddMarginItems(List<string> itemsForTable, Account account, global::Trading.Orders.IInstrument instrument, ProductType productType)
         {
             var productTypeLocKey = RiskPlan.GetAvailableProductTypes(account, instrument).Count > 1 ? GetProductTypeSuffix(productType) : string.Empty;
 
@@ -804,7 +804,7 @@ namespace App.Panels
         /// "key&lt;sep&gt;2" and so on, 1-based. An empty margin list adds no row. Every other type
         /// adds the plain key.
         /// </summary>
-        private static void AddMarginKey(string key, List<string> itemsForTable, Account account, InstrumentBase instrument, ProductType productType)
+        private static void AddMarginKey(string key, List<string> itemsForTable, Account account, global::Trading.Orders.IInstrument instrument, ProductType productType)
         {
             var type = RiskPlan.GetCalculateMarginType(account, instrument, productType);
             switch (type)
@@ -832,7 +832,7 @@ namespace App.Panels
             //комиссии и свопы
             if (itemsForTable == null || VerticalPanelDataProvider == null || sett == null) return;
             var account = VerticalPanelDataProvider.Account;
-            var instrument = ((InstrumentBase)VerticalPanelDataProvider.Value);
+            var instrument = ((global::Trading.Orders.IInstrument)VerticalPanelDataProvider.Value);
             if (IsTradableInstrumentFromProvider(VerticalPanelDataProvider) == false && account != null)
             {
                 // A short commission summary, when present, replaces the full per-plan commission
@@ -891,7 +891,7 @@ namespace App.Panels
         {
             if (itemsForTable == null || VerticalPanelDataProvider == null || sett == null) return;
             var account = VerticalPanelDataProvider.Account;
-            var instrument = (InstrumentBase)VerticalPanelDataProvider.Value;
+            var instrument = (global::Trading.Orders.IInstrument)VerticalPanelDataProvider.Value;
             if (account == null) return;
 
             var tables = new List<string>();

@@ -784,7 +784,7 @@ namespace App.Panels
         {
             if (VerticalPanelDataProvider != null && VerticalPanelDataProvider.Value is Instrument)
             {
-                (VerticalPanelDataProvider.Value as Instrument).UnsubscribeListener(this, ChartPane.IndexValue, QuoteSubscriptionMode.Default);
+                (VerticalPanelDataProvider.Value as Instrument).UnsubscribeListener(this, TradeHistory.SubscriptionFlags.IndexValue, TradeHistory.SubscriptionSource.Default);
             }
         }
 
@@ -796,7 +796,7 @@ namespace App.Panels
         {
             if (VerticalPanelDataProvider != null && VerticalPanelDataProvider.Value is Instrument)
             {
-                (VerticalPanelDataProvider.Value as Instrument).SubscribeListener(this, ChartPane.IndexValue, QuoteSubscriptionMode.Default, true);
+                (VerticalPanelDataProvider.Value as Instrument).SubscribeListener(this, TradeHistory.SubscriptionFlags.IndexValue, TradeHistory.SubscriptionSource.Default, true);
             }
         }
 

@@ -286,7 +286,7 @@ namespace App.Panels
         {
             try
             {
-                TradingInstrument instrument = (TradingInstrument)anyj.Value;
+                global::Trading.Orders.IInstrument instrument = (global::Trading.Orders.IInstrument)anyj.Value;
                 if (commissionPlan.GetCommissionItem(instrument) != null)
                     PopulateTable();
             }
@@ -299,7 +299,7 @@ namespace App.Panels
         /// Only sets a flag for the shown instrument. The rebuild is deferred to UpdateTotal, so a
         /// burst of changes costs at most one refresh per update pass.
         /// </summary>
-        private void OnInstrumentChanged(DataCache sender, TradingInstrument instr)
+        private void OnInstrumentChanged(TradeHistory.DataCache2 sender, global::Trading.Orders.IInstrument instr)
         {
             if ((object)instr != anyj.Value)
                 return;
@@ -334,7 +334,7 @@ namespace App.Panels
             }
         }
 
-        private void OnAccountChanged(DataCache sender, Account acc)
+        private void OnAccountChanged(TradeHistory.DataCache2 sender, Account acc)
         {
         }
 
@@ -420,7 +420,7 @@ namespace App.Panels
         /// </summary>
         private static string GetSessionPeriodTime(string key, VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett, bool showSessionTime, bool showSessionName)
         {
-            TradingInstrument instr = (TradingInstrument)VerticalPanelDataProvider.Value;
+            global::Trading.Orders.IInstrument instr = (global::Trading.Orders.IInstrument)VerticalPanelDataProvider.Value;
             int periodIndex = -1;
             int parsedIndex;
             if (key.Contains('.') && int.TryParse(key.Split('.')[0], out parsedIndex))
@@ -433,7 +433,7 @@ namespace App.Panels
         /// Returns an empty string for a null instrument and for trading modes other than ONLINE,
         /// ONLINE_MM and RFQ_ONLY.
         /// </summary>
-        public static string GetAllowedOperationsText(TradingInstrument currentInstrument, SessionSettings sett)
+        public static string GetAllowedOperationsText(global::Trading.Orders.IInstrument currentInstrument, SessionSettings sett)
         {
             string str = string.Empty;
 
@@ -474,7 +474,7 @@ namespace App.Panels
         /// <summary>
         /// return list of allowed order types
         /// </summary>
-        public static string GetAllowedOrderTypesText(TradingInstrument currentInstrument, SessionSettings sett)
+        public static string GetAllowedOrderTypesText(global::Trading.Orders.IInstrument currentInstrument, SessionSettings sett)
         {
             // The instrument must not be null, because TradingMode is read without a check. Modes
             // outside the three listed give an empty string.
@@ -528,7 +528,7 @@ namespace App.Panels
         /// </summary>
         private static string GetSessionDateText(VerticalPanelDataProvider2 VerticalPanelDataProvider)
         {
-            TradingInstrument instr = VerticalPanelDataProvider.Value as TradingInstrument;
+            global::Trading.Orders.IInstrument instr = VerticalPanelDataProvider.Value as global::Trading.Orders.IInstrument;
 
             string worktime = "";
 
@@ -647,10 +647,10 @@ namespace App.Panels
 
         private static bool IsTradableInstrumentFromProvider(VerticalPanelDataProvider2 VerticalPanelDataProvider)
         {
-            return IsTradableInstrument((TradingInstrument)VerticalPanelDataProvider.Value);
+            return IsTradableInstrument((global::Trading.Orders.IInstrument)VerticalPanelDataProvider.Value);
         }
 
-        internal static bool IsTradableInstrument(TradingInstrument instrument)
+        internal static bool IsTradableInstrument(global::Trading.Orders.IInstrument instrument)
         {
             Route route = instrument == null ? null : global::Charting.UserSession.Current.GetTradingCache().GetRoute(instrument.RouteName);
 
@@ -665,7 +665,7 @@ namespace App.Panels
         /// Otherwise a missing or NaN daily short amount counts as allowed, a positive amount is
         /// allowed, and zero or a negative amount is not.
         /// </summary>
-        internal static string GetShortPositionText(TradingInstrument instrument, ProductType productType, Account account)
+        internal static string GetShortPositionText(global::Trading.Orders.IInstrument instrument, ProductType productType, Account account)
         {
             if (!RiskPlan.IsShortable(account, instrument, productType))
             {

@@ -304,7 +304,7 @@ namespace App.Panels
                 Bitmap hoverImage = theme.GetBitmap("p_visual_trading.scalper_spread_colapse_hover.png", false);
                 Bitmap disabledImage = theme.GetBitmap("p_visual_trading.scalper_spread_colapse_disabled.png", false);
 
-                ButtonStyle2 advancedButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+                AdvancedControls.ButtonStyleMap advancedButtonStyle = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
                 advancedButtonStyle.SetRegularImages(defaultImage, hoverImage, defaultImage, disabledImage);
                 advancedButtonStyle.SetCheckedImages(checkedImage, checkedImage, checkedImage, disabledImage);
 
@@ -319,7 +319,7 @@ namespace App.Panels
                 Bitmap defaultImage = theme.GetBitmap("p_visual_trading.chart_trading_button_default.png", false);
                 Bitmap hoverImage = theme.GetBitmap("p_visual_trading.chart_trading_button_hover.png", false);
 
-                ButtonStyle2 advancedButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+                AdvancedControls.ButtonStyleMap advancedButtonStyle = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 
                 advancedButtonStyle.SetRegularImages(defaultImage, hoverImage, defaultImage, defaultImage);
                 advancedButtonStyle.SetCheckedImages(checkedImage, checkedImage, checkedImage, checkedImage);

@@ -193,7 +193,7 @@ namespace App.Panels
             }
         }
 
-        public override GAIB GetLinkingSymbol()
+        public override global::Trading.Orders.IInstrument GetLinkingSymbol()
         {
             // Returns null when no symbol selector exists, so linked panels receive no symbol.
             return managerControl.SymbolSelector != null ? managerControl.SymbolSelector.SelectedSymbol : null;

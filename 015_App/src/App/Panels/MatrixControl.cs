@@ -36,7 +36,7 @@ namespace App.Panels
         {
         }
 
-        public GAIB SelectedInstrument => owner?.getInstrument();
+        public global::Trading.Orders.IInstrument SelectedInstrument => owner?.getInstrument();
 
         public Account SelectedAccount => owner?.GetAccount();
     }

@@ -189,7 +189,7 @@ namespace App.Panels
                 var toggleOff = theme.GetBitmap("p_visual_trading.chart_trading_button_default.png", false);
                 var toggleHover = theme.GetBitmap("p_visual_trading.chart_trading_button_hover.png", false);
 
-                var state = ButtonStyle2.FromStyle(AdvancedButtonStyle.Standard);
+                var state = AdvancedControls.ButtonStyleMap.FromStyle(AdvancedButtonStyle.Standard);
 
                 // The unchecked image is used for normal, pressed and disabled backgrounds, with a
                 // distinct image only on hover; the checked image serves as the border in every

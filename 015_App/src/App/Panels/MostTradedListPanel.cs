@@ -152,7 +152,7 @@ namespace App.Panels
             base.RecalculateTotal();
         }
 
-        public override GAIB getInstrument()
+        public override global::Trading.Orders.IInstrument getInstrument()
         {
             if (this.PositionStore.SelectedRows.Count == 0) return null;
 
@@ -328,8 +328,8 @@ namespace App.Panels
             foreach (var updatedItem in message.GetItems())
             {
                 if (IsAllowedInAlgorithm(updatedItem) &&
-                    AccountFilterEvaluator.IsRouteVisibleToAccount(updatedItem.GetRouteId(), account) &&
-                    AccountFilterEvaluator.IsTradableAllowed(updatedItem.GetTradableId(), account))
+                    TradeHistory.TradeAllowance.IsRouteVisibleToAccount(updatedItem.GetRouteId(), account) &&
+                    TradeHistory.TradeAllowance.IsTradableAllowed(updatedItem.GetTradableId(), account))
                 {
                     if (!newExchanges.Contains(updatedItem.GetExchange()))
                     {

@@ -81,7 +81,7 @@ namespace App.Panels
 
         private static void CreatePanel(Rectangle workspaceFormBounds)
         {
-            Application2.Instance.IsLayoutSuspended = true;
+            TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = true;
             NotificationsPanel panel = new NotificationsPanel(global::Charting.AppContext.Instance);
             panel.ShowInTaskbar = false;
 
@@ -100,7 +100,7 @@ namespace App.Panels
             panel.MaximumSize = new Size(850, workspaceFormBounds.Height);
             panel.SetSizeLimited(0, workspaceFormBounds.Height);
 
-            Application2.Instance.IsLayoutSuspended = false;
+            TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = false;
             panel.UpdateItems();
 
             // Repeated after layout resumes, so the size still holds once the docked panels have
@@ -127,7 +127,7 @@ namespace App.Panels
                 
                 notificationList.Clear2();
 
-                DataCache dataCache = global::Charting.UserSession.Current.DCache;
+                TradeHistory.DataCache2 dataCache = global::Charting.UserSession.Current.DCache;
                 string userID = dataCache.OpenOrdersCache.GetActiveUser().Id;
                 // The return value is unused. Loaded messages reach the panel only through
                 // OnNotificationReceived, which fills pendingNotifications.

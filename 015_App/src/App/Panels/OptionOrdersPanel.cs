@@ -34,12 +34,12 @@ namespace App.Panels
             this._optionTrader = optionTrader;
             // Any external update to the trader's cache triggers a full repopulate.
             _optionTrader.PaperPositionCache.OrdersReloaded += new RefreshHandler(populate);
-            _optionTrader.PaperPositionCache.OrderTracked += new Action<DataCache, Order>(_optionTrader_OrderCreated);
+            _optionTrader.PaperPositionCache.OrderTracked += new Action<TradeHistory.DataCache2, Order>(_optionTrader_OrderCreated);
             _optionTrader.PaperPositionCache.OrderCancelled += new DataEventHandler(_optionTrader_OrderRemoved);
-            _optionTrader.PaperPositionCache.StopLossSet += new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded);
-            _optionTrader.PaperPositionCache.TakeProfitSet += new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded);
-            _optionTrader.PaperPositionCache.TakeProfitSet += new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved);
-            _optionTrader.PaperPositionCache.StopLossSet += new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved);
+            _optionTrader.PaperPositionCache.StopLossSet += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(_optionTrader_StopOrderAdded);
+            _optionTrader.PaperPositionCache.TakeProfitSet += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(_optionTrader_TakeOrderAdded);
+            _optionTrader.PaperPositionCache.TakeProfitSet += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(_optionTrader_TakeOrderRemoved);
+            _optionTrader.PaperPositionCache.StopLossSet += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(_optionTrader_StopOrderRemoved);
 
             IsShouldAutoSelectNextRow = false;
 
@@ -72,39 +72,39 @@ namespace App.Panels
             {
                 // Must mirror the subscriptions in the constructor one for one.
                 _optionTrader.PaperPositionCache.OrdersReloaded -= new RefreshHandler(populate);
-                _optionTrader.PaperPositionCache.OrderTracked -= new Action<DataCache, Order>(_optionTrader_OrderCreated);
+                _optionTrader.PaperPositionCache.OrderTracked -= new Action<TradeHistory.DataCache2, Order>(_optionTrader_OrderCreated);
                 _optionTrader.PaperPositionCache.OrderCancelled -= new DataEventHandler(_optionTrader_OrderRemoved);
-                _optionTrader.PaperPositionCache.StopLossSet -= new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded);
-                _optionTrader.PaperPositionCache.TakeProfitSet -= new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded);
-                _optionTrader.PaperPositionCache.TakeProfitSet -= new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved);
-                _optionTrader.PaperPositionCache.StopLossSet -= new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved);
+                _optionTrader.PaperPositionCache.StopLossSet -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(_optionTrader_StopOrderAdded);
+                _optionTrader.PaperPositionCache.TakeProfitSet -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(_optionTrader_TakeOrderAdded);
+                _optionTrader.PaperPositionCache.TakeProfitSet -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(_optionTrader_TakeOrderRemoved);
+                _optionTrader.PaperPositionCache.StopLossSet -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(_optionTrader_StopOrderRemoved);
                 _optionTrader = null;
             }
             base.destroy();
         }
-        private void _optionTrader_StopOrderRemoved(DataCache sender, IPosition position)
+        private void _optionTrader_StopOrderRemoved(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             HandlePositionRemovedStopOrder(sender, position);
         }
-        private void _optionTrader_TakeOrderRemoved(DataCache sender, IPosition position)
+        private void _optionTrader_TakeOrderRemoved(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             HandlePositionRemovedTakeOrder(sender, position);
         }
-        private void _optionTrader_TakeOrderAdded(DataCache sender, IPosition position)
+        private void _optionTrader_TakeOrderAdded(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             // Calls base directly because the override below is a no-op. Attached take and stop
             // orders arrive only through these handlers.
             base.BaseDataCache_AddOrderEvent(sender, position.GetTakeOrder());
         }
-        private void _optionTrader_StopOrderAdded(DataCache sender, IPosition position)
+        private void _optionTrader_StopOrderAdded(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
             base.BaseDataCache_AddOrderEvent(sender, position.GetStopOrder());
         }
-        private void _optionTrader_OrderRemoved(DataCache sender, Order order)
+        private void _optionTrader_OrderRemoved(TradeHistory.DataCache2 sender, Order order)
         {
             base.BaseDataCache_RemoveOrderEvent(sender, order);
         }
-        private void _optionTrader_OrderCreated(DataCache sender, Order order)
+        private void _optionTrader_OrderCreated(TradeHistory.DataCache2 sender, Order order)
         {
             base.BaseDataCache_AddOrderEvent(sender, order);
         }
@@ -145,7 +145,7 @@ namespace App.Panels
         /// <summary>
         /// Kept empty so shared session order events add no rows here.
         /// </summary>
-        protected override void BaseDataCache_AddOrderEvent(DataCache sender, Order order)
+        protected override void BaseDataCache_AddOrderEvent(TradeHistory.DataCache2 sender, Order order)
         {
 
         }

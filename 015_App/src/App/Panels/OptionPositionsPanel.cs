@@ -130,16 +130,16 @@ namespace App.Panels
             RefreshTableOptions();
         }
         #region Overrides
-        protected override List<IPosition> GetPositionList()
+        protected override List<OrderTypes.Position2> GetPositionList()
         {
             // Once destroy has cleared _optionTrader, an empty list comes back instead of a null
             // dereference.
             if (_optionTrader?.PaperPositionCache == null)
             {
-                return new List<IPosition>();
+                return new List<OrderTypes.Position2>();
             }
             List<Paper> paperList = _optionTrader.PaperPositionCache.ActivePapers;
-            List<IPosition> list = new List<IPosition>();
+            List<OrderTypes.Position2> list = new List<OrderTypes.Position2>();
             foreach (Paper paper in paperList)
             {
                 if (paper.Position != null)
@@ -153,7 +153,7 @@ namespace App.Panels
         {
             try
             {
-                List<IPosition> po = GetPositionList();
+                List<OrderTypes.Position2> po = GetPositionList();
                 // Every position must be a TradeItem for the cast. Any exception from building the
                 // list or showing the dialog is swallowed.
                 ClosePositionsForm.ShowCloseAllPositions(false, po.Cast<TradeItem>().ToList(), null, null);
@@ -165,11 +165,11 @@ namespace App.Panels
         /// Kept empty so shared session position events add no rows. Rows come only from the paper
         /// handlers above.
         /// </summary>
-        protected override void BaseDataCache_AddPositionEvent(DataCache sender, IPosition position)
+        protected override void BaseDataCache_AddPositionEvent(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
 
         }
-        protected override void BaseDataCache_RemovePositionEvent(DataCache sender, IPosition position)
+        protected override void BaseDataCache_RemovePositionEvent(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
 
         }

@@ -29,16 +29,16 @@ namespace App.Panels
     {
         private bool optionInfoVisible;
         private OptionTrader optionTrader;
-        private BorderedPanel panelInfo;
+        private AdvancedControls.AdvancedPanel panelInfo;
         private OptionTraderInfoControl infoControl;
-        private BorderedPanel panelOption;
-        private BorderedPanel panelOrder;
+        private AdvancedControls.AdvancedPanel panelOption;
+        private AdvancedControls.AdvancedPanel panelOrder;
         private OptionChainTable chainTable;
         private OptionTraderAnalyzerControl analyzerControl;
         private VolatilitySmilePanel volatilitySmilePanel;
         private AdvancedTabStrip tabStripOption;
         private AdvancedTabStrip tabStripOrder;
-        private BorderedPanel panelBottom;
+        private AdvancedControls.AdvancedPanel panelBottom;
         private AdvancedSplitter advancedSplitter1;
         private TopPanel topPanel;
         private OptionPositionsPanel positionsPanel;

@@ -200,7 +200,7 @@ namespace App.Panels
 			chainTable.Dock = DockStyle.Fill;
 			chainTable.Visible = false;
 			panelOption.Controls.Add( chainTable );
-			panelInfo = new BorderedPanel();
+			panelInfo = new AdvancedControls.AdvancedPanel();
 			panelInfo.Width = panelOption.Width - 4;
 			panelInfo.Height = 78;
 			// The info strip is docked to the bottom, so the location set here is overridden by
@@ -240,7 +240,7 @@ namespace App.Panels
 			tabStripOption.TabItems.AddTabItem(chainTab);
 			tabStripOption.TabItems.AddTabItem(analyzerTab);
 			tabStripOption.TabItems.AddTabItem(volatilityTab);
-			tabStripOption.SelectedTabChanged += delegate (TabChangedEventArgs ev)
+			tabStripOption.SelectedTabChanged += delegate (AdvancedControls.TabItemPair ev)
 			{
 				OnOptionTabChanged( ev );
 			};
@@ -258,7 +258,7 @@ namespace App.Panels
 			tabStripOrder.TabItems.AddTabItem(ordersTab);
 			testOnPaperTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.TestOnPaper, analyzerControl );
 			tabStripOrder.TabItems.AddTabItem(testOnPaperTab);
-			tabStripOrder.SelectedTabChanged += delegate (TabChangedEventArgs ev)
+			tabStripOrder.SelectedTabChanged += delegate (AdvancedControls.TabItemPair ev)
 			{
 				OnOrderTabChanged( ev );
 			};
@@ -319,7 +319,7 @@ namespace App.Panels
 		/// ReInitialize can call this with null. Any exception is swallowed so that a failed lookup
 		/// leaves the current instrument as it is.
 		/// </summary>
-		private void OnSymbolChanged( InstrumentBase ins )
+		private void OnSymbolChanged( global::Trading.Orders.IInstrument ins )
 		{
 			try
 			{
@@ -369,7 +369,7 @@ namespace App.Panels
 			if ( IsColumnManagerAvailable )
 			{
 				( (AdvancedButton)sender ).Checked = true;
-				PanelSettingsScreen.Show( this, ColumnsManagerMode.SettingsTab );
+				PanelSettingsScreen.Show( this, Screens.DefaultPage.SettingsTab );
 				PanelSettingsScreen.FindOpenPanelForm( this, out bool _ ).FormClosing += OnSettingsFormClosing;
 			}
 		}
@@ -384,7 +384,7 @@ namespace App.Panels
 		/// All three embedded panels are hidden first, so at most one is ever visible. A tab whose
 		/// Tag is not a known order tab leaves all of them hidden.
 		/// </summary>
-		private void OnOrderTabChanged( TabChangedEventArgs ev )
+		private void OnOrderTabChanged( AdvancedControls.TabItemPair ev )
 		{
 			tabStripOrder.Focus();
 			positionsPanel.Visible = false;
@@ -410,7 +410,7 @@ namespace App.Panels
 			}
 		}
 
-		private void OnOptionTabChanged( TabChangedEventArgs ev )
+		private void OnOptionTabChanged( AdvancedControls.TabItemPair ev )
 		{
 			ShowOptionTab( (OptionTab)ev.RightTab.Tag );
 		}
@@ -453,7 +453,7 @@ namespace App.Panels
 		/// </summary>
 		private Control EmbedPanel( string panelId, ApplicationPanelBase app )
 		{
-			Application2.Instance.IsLayoutSuspended = true;
+			TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = true;
 			app.ParentPanel = null;
 			app.ShowInTaskbar = true;
 			app.TopLevel = false;
@@ -470,7 +470,7 @@ namespace App.Panels
 			app.UpdatePadding();
 			app.IsChildPanel = true;
 			app.SaveDeafaultSettings( true );
-			Application2.Instance.IsLayoutSuspended = false;
+			TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = false;
 			app.populate();
 			app.Visible = false;
 			panelOrder.Controls.Add( app );
@@ -493,18 +493,18 @@ namespace App.Panels
 		/// Only the panel settings action is handled. The start page comes from a parameter stored
 		/// as a boxed int, and without it the settings tab opens.
 		/// </summary>
-		public object ShowScreen( ScreenAction type , Hashtable parameters)
+		public object ShowScreen( global::Charting.ScreenType type , Hashtable parameters)
 		{
 			switch ( type )
 			{
-			case ScreenAction.ShowPanelSettings:
+			case global::Charting.ScreenType.ShowPanelSettings:
 				if ( parameters != null && parameters[ "PanelSettingsDefaultPage" ] != null )
 				{
-					PanelSettingsScreen.Show( this, (ColumnsManagerMode)(int)parameters[ "PanelSettingsDefaultPage" ] );
+					PanelSettingsScreen.Show( this, (Screens.DefaultPage)(int)parameters[ "PanelSettingsDefaultPage" ] );
 				}
 				else
 				{
-					PanelSettingsScreen.Show( this, ColumnsManagerMode.SettingsTab );
+					PanelSettingsScreen.Show( this, Screens.DefaultPage.SettingsTab );
 				}
 				return null;
 			default:
@@ -554,10 +554,10 @@ namespace App.Panels
 		/// enabled, from the latest date settings. An empty strike list, a failed lookup or missing
 		/// settings all give null.
 		/// </summary>
-		public override InstrumentBase getInstrument()
+		public override global::Trading.Orders.IInstrument getInstrument()
 		{
 			string tradableId;
-			InstrumentBase optionInstrument = null;
+			global::Trading.Orders.IInstrument optionInstrument = null;
 			if ( instrDateSettings != null )
 			{
 				try
@@ -1085,10 +1085,10 @@ namespace App.Panels
 			_ = new ComponentResourceManager(typeof(OptionTraderPanel));
 			tabStripOption = new AdvancedTabStrip();
 			tabStripOrder = new AdvancedTabStrip();
-			panelOption = new BorderedPanel();
-			panelInfo = new BorderedPanel();
-			panelOrder = new BorderedPanel();
-			panelBottom = new BorderedPanel();
+			panelOption = new AdvancedControls.AdvancedPanel();
+			panelInfo = new AdvancedControls.AdvancedPanel();
+			panelOrder = new AdvancedControls.AdvancedPanel();
+			panelBottom = new AdvancedControls.AdvancedPanel();
 			advancedSplitter1 = new AdvancedSplitter();
 			panelBottom.SuspendLayout();
 			SuspendLayout();

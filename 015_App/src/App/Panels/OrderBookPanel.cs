@@ -280,12 +280,12 @@ namespace App.Panels
             AdvancedMessageBox.ShowErrorOnUiThread(global::Charting.Localization2.Translate("general.InstrumentIsNotAvailableNow"), null);
         }
 
-        public override TradingInstrument GetLinkingSymbol()
+        public override global::Trading.Orders.IInstrument GetLinkingSymbol()
         {
             return getInstrument();
         }
 
-        public override TradingInstrument getInstrument()
+        public override global::Trading.Orders.IInstrument getInstrument()
         {
             ArrayList at = PositionStore.SelectedRows;
             if (at != null && at.Count > 0)
@@ -394,7 +394,7 @@ namespace App.Panels
         {
             if (PositionStore.SelectedTableRows.Count > 0)
             {
-                TradingInstrument instrument = ((OrderBookRow)PositionStore.SelectedTableRows[0].Item).Order.Instrument;
+                global::Trading.Orders.IInstrument instrument = ((OrderBookRow)PositionStore.SelectedTableRows[0].Item).Order.Instrument;
                 SymbolLinking_Out(instrument != null ? instrument.InstrumentDescription : null);
             }
         }
@@ -573,7 +573,7 @@ namespace App.Panels
         }
 
 
-        private void OnOrderHistoryUpdated(DataCache sender, OrderHistory orderHistory)
+        private void OnOrderHistoryUpdated(TradeHistory.DataCache2 sender, OrderHistory orderHistory)
         {
             if (PositionStore == null)
             {
@@ -591,7 +591,7 @@ namespace App.Panels
             }
         }
 
-        protected void OnOrderNumberRemoved(DataCache sender, string orderNumber)
+        protected void OnOrderNumberRemoved(TradeHistory.DataCache2 sender, string orderNumber)
         {
             if (PositionStore == null)
             {
@@ -618,7 +618,7 @@ namespace App.Panels
         }
 
 
-        protected virtual void BaseDataCache_AddOrderHistoryEvent(DataCache sender, OrderHistory orderHistory)
+        protected virtual void BaseDataCache_AddOrderHistoryEvent(TradeHistory.DataCache2 sender, OrderHistory orderHistory)
         {
 
             if (PositionStore == null)

@@ -106,7 +106,7 @@ namespace App.Panels
         /// Empty on purpose, so general data cache order events are ignored and only OnOrderMessage
         /// adds orders.
         /// </summary>
-        protected override void BaseDataCache_AddOrderEvent(DataCache sender, Order order)
+        protected override void BaseDataCache_AddOrderEvent(TradeHistory.DataCache2 sender, Order order)
         {
         }
 

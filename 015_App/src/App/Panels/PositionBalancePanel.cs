@@ -118,7 +118,7 @@ namespace App.Panels
     {
       // A double-click opens the close-positions dialog, and only when the account filter allows
       // it and FIFO positions are not enabled, matching the rule used for the popup menu item.
-      if (AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed &&
+      if (TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed &&
             !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS"))
       {
         CloseAllPositions(null, null);
@@ -161,7 +161,7 @@ namespace App.Panels
           // This visibility replaces the one set when the menu was built, and is checked again on
           // each popup opening.
           MI.Visible = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS") &&
-                       AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed &&
+                       TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed &&
                        !Localizer.IsHidden("panel.PositionBalance.menu.CloseAllPositions");
         }
 
@@ -295,7 +295,7 @@ namespace App.Panels
         ArrayList rowList = PositionStore.SelectedRows;
         if (rowList.Count >= 1)
         {
-          var list = new List<TradableInstrument>();
+          var list = new List<global::Trading.Orders.IInstrument>();
           for (int i = 0; i < rowList.Count; i++)
           {
             if (rowList[i] is PositionBalanceRow balanceRow)
@@ -330,7 +330,7 @@ namespace App.Panels
       }
     }
 
-    private void OnPositionRemoved(DataCache sender, IPosition position)
+    private void OnPositionRemoved(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
     {
       try
       {
@@ -360,7 +360,7 @@ namespace App.Panels
       }
     }
 
-    private void OnPositionUpdated(DataCache sender, IPosition position)
+    private void OnPositionUpdated(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
     {
       try
       {
@@ -390,7 +390,7 @@ namespace App.Panels
           PositionBalanceRow balanceItem = null;
           if (!balanceRows.TryGetValue(key, out balanceItem))
           {
-            TradableInstrument instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(position.TradableId, position.RouteId);
+            global::Trading.Orders.IInstrument instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(position.TradableId, position.RouteId);
             // A position whose instrument is not in the instrument cache gets no row, and later
             // updates for it will try the lookup again.
             if (instrument != null)
@@ -534,7 +534,7 @@ namespace App.Panels
       return GetAccount()?.ToList();
     }
 
-    public override TradableInstrument GetLinkingSymbol()
+    public override global::Trading.Orders.IInstrument GetLinkingSymbol()
     {
       return getInstrument();
     }
@@ -584,7 +584,7 @@ namespace App.Panels
           // first load has finished.
           if (isLoaded)
           {
-            Utils.QueueJob(new BackgroundJob(ReloadPositions, null));
+            Utils.QueueJob(new global::Charting.WorkItem(ReloadPositions, null));
           }
         }
         else
@@ -665,7 +665,7 @@ namespace App.Panels
       // does not start a reload too early.
       if (IsPopulated)
       {
-        Utils.QueueJob(new BackgroundJob(ReloadPositions, null));
+        Utils.QueueJob(new global::Charting.WorkItem(ReloadPositions, null));
       }
     }
 
@@ -689,7 +689,7 @@ namespace App.Panels
     }
 
     // Does the passed position matches a linked account.
-    public bool MatchesAccountFilter(IPosition p)
+    public bool MatchesAccountFilter(OrderTypes.Position2 p)
     {
       if (linkedAccountLogins == null)
       { //when link is down the filter is null and all positions accepted as usual 
@@ -735,7 +735,7 @@ namespace App.Panels
       }
 
       PopulateUserSelector();
-      Utils.QueueJob(new BackgroundJob(ReloadPositions, null));
+      Utils.QueueJob(new global::Charting.WorkItem(ReloadPositions, null));
       base.populate();
     }
 
@@ -784,12 +784,12 @@ namespace App.Panels
       // Live-update mode is held for the whole replay and only turned off after the loop, so the
       // table repaints once rather than per position.
       PositionStore.IsLiveUpdating = true;
-      List<IPosition> positions = global::Charting.UserSession.Current.GetTradingCache().ActivePositions;
+      List<OrderTypes.Position2> positions = global::Charting.UserSession.Current.GetTradingCache().ActivePositions;
       // Aggregated positions are appended to the plain ones, and both go through the same update
       // path, so their rows share the key scheme set by aggregateBySymbol.
       positions.AddRange(global::Charting.UserSession.Current.GetTradingCache().GetAggregatedPositions());
 
-      foreach (IPosition position in positions)
+      foreach (OrderTypes.Position2 position in positions)
       {
         OnPositionUpdated(position.GetDataCache(), position);
         // A panel being closed stops mid-replay; in that case live updating stays on and isLoaded
@@ -809,7 +809,7 @@ namespace App.Panels
       return "BALANCEPANEL";
     }
 
-    public override TradableInstrument getInstrument()
+    public override global::Trading.Orders.IInstrument getInstrument()
     {
       var instruments = PositionStore.SelectedRows.GetEnumerator();
       if (instruments.MoveNext())

@@ -47,7 +47,7 @@ namespace App.Panels
                 return;
             }
 
-            IPosition position = global::Charting.UserSession.Current.DCache.OpenOrdersCache.FindPositionById(message.PositionId);
+            OrderTypes.Position2 position = global::Charting.UserSession.Current.DCache.OpenOrdersCache.FindPositionById(message.PositionId);
             if (position != null)
             {
                 // Calls the base handler directly because this class overrides it with an empty
@@ -74,7 +74,7 @@ namespace App.Panels
         /// <summary>
         /// Open positions come first, then closed ones, in a single list.
         /// </summary>
-        protected override List<IPosition> GetPositionList()
+        protected override List<OrderTypes.Position2> GetPositionList()
         {
             if (positionSource != null)
             {
@@ -82,13 +82,13 @@ namespace App.Panels
                 // the next line throws.
                 AccountDataCache cache = (AccountDataCache)((DataCacheBusinessObject)positionSource.BusinessObject).FDataCache?.OpenOrdersCache;
 
-                List<IPosition> list = cache.GetOpenPositions((IPerformAccount)positionSource);
-                List<IPosition> collection = cache.GetClosedPositions((IPerformAccount)positionSource);
+                List<OrderTypes.Position2> list = cache.GetOpenPositions((IPerformAccount)positionSource);
+                List<OrderTypes.Position2> collection = cache.GetClosedPositions((IPerformAccount)positionSource);
                 list.AddRange(collection);
                 return list;
             }
 
-            return new List<IPosition>();
+            return new List<OrderTypes.Position2>();
         }
 
         public override void preparePopup()
@@ -109,7 +109,7 @@ namespace App.Panels
         /// Empty on purpose, so data cache events do not add positions from other accounts; only
         /// OnPositionMessage adds them.
         /// </summary>
-        protected override void BaseDataCache_AddPositionEvent(DataCache sender, IPosition position)
+        protected override void BaseDataCache_AddPositionEvent(TradeHistory.DataCache2 sender, OrderTypes.Position2 position)
         {
         }
 

@@ -34,7 +34,7 @@ namespace App.Panels
         /// </summary>
         private Dictionary<CatalougeOperationType, Dictionary<string, bool>> categoryCollapseStates;
         private IContainer components;
-        private AdvancedControlPanel scrollablePanel;
+        private AdvancedControls.AdvancedScrollablePanel scrollablePanel;
         private Panel placeHolderPanel;
         private AdvancedControls.AdvancedPanel topPanel;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox filterComboBox;
@@ -405,7 +405,7 @@ namespace App.Panels
         #region Ui Init
         private void InitializeUi()
         {
-            scrollablePanel = new AdvancedControlPanel();
+            scrollablePanel = new AdvancedControls.AdvancedScrollablePanel();
             placeHolderPanel = new System.Windows.Forms.Panel();
             topPanel = new AdvancedControls.AdvancedPanel();
             filterComboBox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();

@@ -1121,7 +1121,7 @@ namespace App.Panels
 
 			// Loading goes through the dock manager before the panel is populated, so the report
 			// types load into a docked control.
-			Application2.Instance.LoadPanelIfNotExists(rep, true, false);
+			TalnoNor.Workspaces.WorkspaceManager.Instance.LoadPanelIfNotExists(rep, true, false);
 			if (rep != null)
 			{
 				rep.SetPanelMode();
@@ -1133,7 +1133,7 @@ namespace App.Panels
 		}
 
 
-		public static void QueueContractSpecReport(List<TradableInstrument> ins)
+		public static void QueueContractSpecReport(List<global::Trading.Orders.IInstrument> ins)
 		{
 			ThreadPool2.QueueUserWorkItem(new WaitCallback(BuildContractSpecReport), ins);
 		}
@@ -1142,13 +1142,13 @@ namespace App.Panels
 		{
 			try
 			{
-				List<TradableInstrument> ins = obj as List<TradableInstrument>;
+				List<global::Trading.Orders.IInstrument> ins = obj as List<global::Trading.Orders.IInstrument>;
 				if (ins == null) return;
 				if (ins.Count == 0)
 					return;
 				// Only the first instrument is used to find the data cache, so every instrument in
 				// the list is reported through that one connection.
-				DataCache dCache = ((CachedInstrument)global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(ins[0].TradableId, ins[0].RouteId)).DataCache;
+				TradeHistory.DataCache2 dCache = ((CachedInstrument)global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(ins[0].TradableId, ins[0].RouteId)).DataCache;
 				// A null cache or a missing report title ends the call quietly; the lookup is by
 				// the exact title string.
 				AllowedReport rep = dCache?.GetReportManager().FindReportByKey("_REPORTKEY_Contract Specification Report");

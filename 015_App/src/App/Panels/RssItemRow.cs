@@ -165,7 +165,7 @@ namespace App.Panels
             return null;
         }
 
-        public GAIB GetCurrentInstrument()
+        public global::Trading.Orders.IInstrument GetCurrentInstrument()
         {
             return null;
         }

@@ -141,7 +141,7 @@ namespace App.Panels
 
 			if (dynamicCompression != null)
 			{
-				ButtonStyle2 style = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap style = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				style.SetButtonIcon(adcnShow, adcnShowHover, adcnShow, adcnShowDisabled);
 				style.SetPopupButtonIcon(adcnHide, adcnHide, adcnHide, adcnShowDisabled);
 				dynamicCompression.ApplyStyles(style);
@@ -149,7 +149,7 @@ namespace App.Panels
 			}
 			if (autoCenter != null)
 			{
-				ButtonStyle2 style1 = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap style1 = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				style1.SetButtonIcon(atcShow, atcShowHover, atcShow, atcShowDisabled);
 				style1.SetPopupButtonIcon(atcHide, atcHide, atcHide, atcShowDisabled);
 				autoCenter.ApplyStyles(style1);
@@ -162,7 +162,7 @@ namespace App.Panels
 				var check = skin.GetBitmap("p_visual_trading.mouse_trading_button_checked.png");
 				var disabled = skin.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png");
 				var disablCheck = skin.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png");
-				ButtonStyle2 style2 = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap style2 = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				style2.SetButtonIcon(defalut, hover, defalut, disabled);
 				style2.SetPopupButtonIcon(check, check, check, disablCheck);
 				mouseTrading.ApplyStyles(style2);
@@ -170,7 +170,7 @@ namespace App.Panels
 			}
 			if (autoTrading != null)
 			{
-				ButtonStyle2 style3 = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap style3 = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				style3.SetButtonIcon(aktDefault, aktHover, aktDefault, aktDisabled);
 				style3.SetPopupButtonIcon(aktEnabled, aktEnabled, aktEnabled, aktDisabled);
 				autoTrading.ApplyStyles(style3);
@@ -178,7 +178,7 @@ namespace App.Panels
 			}
 			if (menuButton != null)
 			{
-				ButtonStyle2 style4 = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap style4 = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.ToolBar);
 				if (scalperControl.IsColumnsMode)
 				{
 					style4.SetButtonIcon(adsettingsDefault, adsettingsHover, adsettingsDefault, adsettingsDefault);
@@ -301,7 +301,7 @@ namespace App.Panels
 			buttonPanel.Rows = 1;
 			buttonPanel.Height = 26;
 
-			symbolLookup = new AdvancedSymbolLookup(null, ChartPane.Scalper, this);
+			symbolLookup = new AdvancedSymbolLookup(null, TradeHistory.SubscriptionFlags.Scalper, this);
 			symbolLookup.SetInstrumentTypeFilter(symbolLookup.DataProvider.InstrumentTypes);
 			symbolLookup.Size = new Size(200, 25);
 			ButtonPanel.SetToolbarPanelAlignment(symbolLookup, AutoHideToolstripPanelAlignment.Left);
@@ -555,7 +555,7 @@ namespace App.Panels
 			return scalperControl.TradingAccount?.ToList();
 		}
 
-		public override GAIB GetLinkingSymbol()
+		public override global::Trading.Orders.IInstrument GetLinkingSymbol()
 		{
 			return scalperControl.Instrument;
 		}
@@ -633,7 +633,7 @@ namespace App.Panels
 			return scalperControl.TradingAccount;
 		}
 
-		public override GAIB getInstrument()
+		public override global::Trading.Orders.IInstrument getInstrument()
 		{
 			return scalperControl.Instrument;
 		}
@@ -712,7 +712,7 @@ namespace App.Panels
 		{
 			try
 			{
-				GAIB instrument = null;
+				global::Trading.Orders.IInstrument instrument = null;
 				if (scalperControl.PendingInstrument != null)
 				{
 					instrument = await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(scalperControl.PendingInstrument);
@@ -727,7 +727,7 @@ namespace App.Panels
 			}
 		}
 
-		private bool IsTradableInstrument(GAIB instr)
+		private bool IsTradableInstrument(global::Trading.Orders.IInstrument instr)
 		{
 			return instr != null && instr.InstrType != InstrumentTypeEnum.INDICES;
 		}

@@ -32,7 +32,7 @@ namespace App.Panels
 	using InstrumentCache = App.DataSource.InstrumentCache;
 	internal abstract partial class ScalperPanelBase : ApplicationPanelBase
 	{
-		private GAIB CurrentInstrument
+		private global::Trading.Orders.IInstrument CurrentInstrument
 		{
 			get
 			{
@@ -115,7 +115,7 @@ namespace App.Panels
 			this.xfr.Height = 26;
 			// The symbol picker must exist before GetTopPanelButtons runs, because the buttons are
 			// added to the toolbar after both pickers.
-			this.xfs = new AccountLookup.AdvancedSymbolLookup(null, (ChartPane)33, this);
+			this.xfs = new AccountLookup.AdvancedSymbolLookup(null, (TradeHistory.SubscriptionFlags)33, this);
 			this.xfs.SetInstrumentTypeFilter(this.xfs.DataProvider.InstrumentTypeMask);
 			this.xfs.Size = new Size(200, 25);
 			ButtonPanel.SetToolbarPanelAlignment(this.xfs, AutoHideToolstripPanelAlignment.Left);
@@ -175,7 +175,7 @@ namespace App.Panels
 			if (this.xfw != null)
 			{
 				AdvancedButton advancedButton = this.xfw;
-				ButtonStyle2 autoCenterStyle = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap autoCenterStyle = AdvancedControls.ButtonStyleMap.__n529e2c5dd45c448939959769(AdvancedButtonStyle.ToolBar);
 				Bitmap bitmap = theme.GetBitmap("p_visual_trading.scalper_autoscale_toggle_16x16.png", false);
 				Bitmap bitmap2 = theme.GetBitmap("p_visual_trading.scalper_autoscale_default_16x16.png", false);
 				Bitmap bitmap3 = theme.GetBitmap("p_visual_trading.scalper_autoscale_hover_16x16.png", false);
@@ -192,7 +192,7 @@ namespace App.Panels
 				Bitmap bitmap7 = theme.GetBitmap("p_visual_trading.mouse_trading_button_hover.png", false);
 				Bitmap bitmap8 = theme.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png", false);
 				Bitmap bitmap9 = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png", false);
-				ButtonStyle2 mouseTradingStyle = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap mouseTradingStyle = AdvancedControls.ButtonStyleMap.__n529e2c5dd45c448939959769(AdvancedButtonStyle.ToolBar);
 				mouseTradingStyle.SetRegularImages(bitmap5, bitmap7, bitmap5, bitmap8);
 				mouseTradingStyle.SetCheckedImages(bitmap6, bitmap6, bitmap6, bitmap9);
 				this.xfx.ApplyStyles(mouseTradingStyle);
@@ -250,7 +250,7 @@ namespace App.Panels
 			base.SymbolLinking_In(newName, app);
 			// Resolves the linked description through the session instrument cache. When no match
 			// is found, the current symbol is kept.
-			GAIB gaib = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(newName);
+			global::Trading.Orders.IInstrument gaib = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(newName);
 			// Skips reselecting the same instrument, which would raise SymbolChanged and echo the
 			// link straight back out.
 			if (gaib != null && this.xfs.SelectedInstrument != gaib)
@@ -286,7 +286,7 @@ namespace App.Panels
 			return (this.xft?.SelectedItem as Account)?.ToList();
 		}
 
-		public override GAIB GetLinkingSymbol()
+		public override global::Trading.Orders.IInstrument GetLinkingSymbol()
 		{
 			AccountLookup.AdvancedSymbolLookup symbolLookup = this.xfs;
 			if (symbolLookup == null)
@@ -296,7 +296,7 @@ namespace App.Panels
 			return symbolLookup.SelectedInstrument;
 		}
 
-		public override GAIB getInstrument()
+		public override global::Trading.Orders.IInstrument getInstrument()
 		{
 			return this.CurrentInstrument;
 		}
@@ -377,7 +377,7 @@ namespace App.Panels
 			{
 				return;
 			}
-			GAIB gaib = null;
+			global::Trading.Orders.IInstrument gaib = null;
 			// A symbol restored from settings is consumed once. Without one, ResetLookup gets
 			// null.
 			if (this.xfv != null)
@@ -409,7 +409,7 @@ namespace App.Panels
 
 		private void OnSymbolChanged(object sender)
 		{
-			GAIB instrument = this.xfs.SelectedInstrument;
+			global::Trading.Orders.IInstrument instrument = this.xfs.SelectedInstrument;
 			if (this.ViewPanelContent != null)
 			{
 				this.ViewPanelContent.Instrument = instrument;

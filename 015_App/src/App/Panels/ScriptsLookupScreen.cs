@@ -510,13 +510,13 @@ namespace App.Panels
             this.buttonsPanel.AreaSeparator.SetBorder(cols.Window_SeparatorConfirmTopColor);
             this.buttonsPanel.AreaSeparator.BorderBottomColor = cols.Window_SeparatorConfirmBottomColor;
 
-            ButtonStyle2 style = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
+            AdvancedControls.ButtonStyleMap style = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.Standard);
             Bitmap collapseAllButtonImage = curTheme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_default.png", false);
             Bitmap collapseAllButtonImageHover = curTheme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_hover.png", false);
             style.SetImages(collapseAllButtonImage, collapseAllButtonImageHover, collapseAllButtonImageHover, null);
             btnCollapseAll.ApplyStyles(style);
 
-            ButtonStyle2 style2 = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
+            AdvancedControls.ButtonStyleMap style2 = AdvancedControls.ButtonStyleMap.Create(AdvancedButtonStyle.Standard);
             Bitmap expandAllButtonImage = curTheme.GetBitmap("components.advanced_symbol_lookup.icon_expand_exchanges_default.png", false);
             Bitmap expandAllButtonImageHover = curTheme.GetBitmap("components.advanced_symbol_lookup.icon_expand_exchanges_hover.png", false);
             style2.SetImages(expandAllButtonImage, expandAllButtonImageHover, expandAllButtonImageHover, null);

@@ -43,7 +43,7 @@ public partial class TotalPanel : PanelFormBase // 汇总信息弹出窗口
         if (instance != null) { instance.ClosePanel(CloseReason.None); } // 调用 ClosePanel 方法关闭之前的面板         
 
         // The dock manager treats panel creation between these two settings as a local change.
-        Application2.Instance.IsLayoutSuspended = true;  //设置为本地操作
+        TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = true;  //设置为本地操作
 
         instance = new TotalPanel(global::Charting.AppContext.Instance);    //创建一个新的实例
 
@@ -51,7 +51,7 @@ public partial class TotalPanel : PanelFormBase // 汇总信息弹出窗口
 
         MainForm.Instance.GuiTick6 += RefreshTotal;
 
-        Application2.Instance.IsLayoutSuspended = false; // 取消本地变化状态
+        TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutSuspended = false; // 取消本地变化状态
         instance.Location = location; // 设置新面板的位置  用户打开的窗口会更加靠近用户的光标location位置
         instance.Show(owner);         // 显示新面板，并传递所有者窗口
     }

@@ -99,7 +99,7 @@ namespace App.Panels
     public partial class TradingCentralLevelsRenderer : ChartElement
     {
         #region fields
-        private AdvancedChart _ac;
+        private global::Charting.AdvancedChartControl _ac;
         private com.TalnoNor.Trading.TradingCentral.ChartLevels _chartLevels;
         private Font _textFont;
         private StringFormat _stringFormat;
@@ -132,7 +132,7 @@ namespace App.Panels
         #endregion
 
         #region constructors
-        public TradingCentralLevelsRenderer(AdvancedChart advancedChart)
+        public TradingCentralLevelsRenderer(global::Charting.AdvancedChartControl advancedChart)
         {
             _stringFormat = new StringFormat
             {

@@ -23,7 +23,7 @@ namespace App.Panels
         private IContainer components = null;
         private ToolbarPanel toolbarPanel;
         private AdvancedComboBox comboBox;
-        private AdvancedControlPanel contentPanel;
+        private AdvancedControls.AdvancedScrollablePanel contentPanel;
         private PlaceholderPanel placeholderPanel;
 
         public event Action<DateTime> DataItemsChanged
@@ -243,7 +243,7 @@ namespace App.Panels
         {
 			toolbarPanel = new ToolbarPanel();
 			comboBox = new AdvancedComboBox();
-			contentPanel = new AdvancedControlPanel();
+			contentPanel = new AdvancedControls.AdvancedScrollablePanel();
 			placeholderPanel = new PlaceholderPanel();
 			toolbarPanel.SuspendLayout();
 			SuspendLayout();
@@ -267,7 +267,7 @@ namespace App.Panels
 			comboBox.TabIndex = 0;
 			comboBox.ToolStripItemGroupIndex = -1;
             comboBox.ToolStripItemText = "";
-            comboBox.TooltipDirection = TooltipDirection2.UseTheOppositeSideToSpawn;
+            comboBox.TooltipDirection = AdvancedControls.TooltipPlacement.UseTheOppositeSideToSpawn;
 			comboBox.UseVisualStyleBackColor = true;
 			comboBox.SelectedIndexChanged += comboBox_SelectedIndexChanged;
 			contentPanel.AutoScroll = true;

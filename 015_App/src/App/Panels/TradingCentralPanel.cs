@@ -736,7 +736,7 @@ namespace App.Panels
             pictureBox = new TextPictureBox();
             chartButton = new AdvancedButton();
             screenButton = new AdvancedButton();
-            symbolLookup = new AdvancedSymbolLookup(null, ChartPane.TradingCentral, null);
+            symbolLookup = new AdvancedSymbolLookup(null, TradeHistory.SubscriptionFlags.TradingCentral, null);
             chartButton.SuspendLayout();
             screenButton.SuspendLayout();
             symbolLookup.SuspendLayout();

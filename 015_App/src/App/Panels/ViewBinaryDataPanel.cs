@@ -27,7 +27,7 @@ namespace App.Panels
 				Height = 30,
 				Visible = true
 			};
-			wvf = new AccountLookup.AdvancedSymbolLookup(global::Charting.UserSession.Current, ChartPane.ScrollableComboBox, null);
+			wvf = new AccountLookup.AdvancedSymbolLookup(global::Charting.UserSession.Current, TradeHistory.SubscriptionFlags.ScrollableComboBox, null);
 			wvf.Size = new Size(150, 30);
 			wvf.Location = new Point(0, 0);
 			wvf.TabStop = false;
@@ -81,7 +81,7 @@ namespace App.Panels
 
 		private void OnGetClick(object sender, EventArgs e)
 		{
-			GAIB instrument = wvf.SelectedInstrument;
+			global::Trading.Orders.IInstrument instrument = wvf.SelectedInstrument;
 			if (instrument == null)
 			{
 				return;

@@ -157,7 +157,7 @@ namespace App.Portfolio
 
         private void ShowSettings()
         {
-            PanelSettingsScreen.Show(this, ColumnsManagerMode.Default);
+            PanelSettingsScreen.Show(this, Screens.DefaultPage.Default);
         }
 
         public void SetLevels(List<double> levels)
@@ -249,12 +249,12 @@ namespace App.Portfolio
         {
         }
 
-        public object ShowScreen(ScreenAction type, System.Collections.Hashtable parameters)
+        public object ShowScreen(global::Charting.ScreenType type, System.Collections.Hashtable parameters)
         {
             // Only simple message boxes are handled, and none are shown in read-only mode. The
             // table must hold the message, caption, yes and no texts and an Action under "action";
             // that action runs only on Yes.
-            if (type == ScreenAction.MESSAGE_BOX_SIMPLE && !com.TalnoNor.Trading.util.Utils.IsReadOnlyMode)
+            if (type == global::Charting.ScreenType.MESSAGE_BOX_SIMPLE && !com.TalnoNor.Trading.util.Utils.IsReadOnlyMode)
             {
                 bool showInFuture = false;
                 if (AdvancedMessageBox.ShowWithButtonTexts((string)parameters["message"],

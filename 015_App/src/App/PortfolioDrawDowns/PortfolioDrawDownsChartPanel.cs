@@ -124,7 +124,7 @@ namespace App.PortfolioDrawDowns
 
 		private void Action()
 		{
-			PanelSettingsScreen.Show(this, ColumnsManagerMode.Default);
+			PanelSettingsScreen.Show(this, Screens.DefaultPage.Default);
 		}
 
 		#endregion

@@ -50,7 +50,7 @@ namespace App.PortfolioDrawDowns
 		private readonly List<IItemListener> listeners;
 		private readonly string Id;
 		private readonly BalanceSeriesResult percentDayResult;
-		private readonly DataCache dataCache;
+		private readonly TradeHistory.DataCache2 dataCache;
 
 		#endregion
 
@@ -71,7 +71,7 @@ namespace App.PortfolioDrawDowns
 		{
 		}
 		
-		public PortfolioDrawDownsItem(BalanceSeriesResult percentDayResult, DataCache dataCache, SessionSettings sessionSettings)
+		public PortfolioDrawDownsItem(BalanceSeriesResult percentDayResult, TradeHistory.DataCache2 dataCache, SessionSettings sessionSettings)
 			:base(sessionSettings)
 		{
 			listeners = new List<IItemListener>();

@@ -14,8 +14,8 @@ namespace App.PortfolioManagement
     {
         private PortfolioGroupsPanel groupsPanel;
         private PortfolioAccountsPanel accountsPanel;
-        private BorderedPanel groupsContainer;
-        private BorderedPanel accountsContainer;
+        private AdvancedControls.AdvancedPanel groupsContainer;
+        private AdvancedControls.AdvancedPanel accountsContainer;
         private Controls2.AdvancedSplitter groupsSplitter;
 
         public PortfolioGroupsAndAccountsPanel(global::Charting.AppContext app)
@@ -50,13 +50,13 @@ namespace App.PortfolioManagement
             // The groups panel asks this panel for the current account through this callback, so
             // it can read the accounts panel's selection without holding a reference to it.
             groupsPanel.SelectedAccountProvider += ProvideSelectedAccount;
-            groupsContainer = new BorderedPanel
+            groupsContainer = new AdvancedControls.AdvancedPanel
             {
                 Dock = DockStyle.Left,
                 Padding = new Padding(1)
             };
             groupsContainer.Controls.Add(groupsPanel);
-            accountsContainer = new BorderedPanel
+            accountsContainer = new AdvancedControls.AdvancedPanel
             {
                 Dock = DockStyle.Fill,
                 Padding = new Padding(1)

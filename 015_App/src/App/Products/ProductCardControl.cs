@@ -283,7 +283,7 @@ namespace App.Products
                     );
             }
             actionButton.ApplyStyles(
-                ButtonStyle2.CreateStateStyles(@default, hover, pressed)
+                AdvancedControls.ButtonStyleMap.CreateStateStyles(@default, hover, pressed)
             );
         }
 
@@ -416,7 +416,7 @@ namespace App.Products
         protected override void OnSizeChanged(EventArgs e)
         {
             base.OnSizeChanged(e);
-            GraphicsPath path = AppHost.AppContext2.CreateRoundedPath(this.ClientRectangle, 7, RoundedCorners.All, true);
+            GraphicsPath path = AppHost.AppContext2.CreateRoundedPath(this.ClientRectangle, 7, AppHost.TextAnchor.All, true);
             this.Region = new Region(path);
         }
 
@@ -610,7 +610,7 @@ namespace App.Products
             this.actionButton.ToolStripItemGroupIndex = -1;
             this.actionButton.ToolStripItemText = "Action";
             this.actionButton.Tooltip = null;
-            this.actionButton.TooltipDirection = TooltipDirection2.Default;
+            this.actionButton.TooltipDirection = AdvancedControls.TooltipPlacement.Default;
             this.actionButton.Click += new EventHandler(this.ActionButton_Click);
             this.actionButton.MouseEnter += new EventHandler(this.ActionButton_MouseEnter);
             this.actionButton.MouseLeave += new EventHandler(this.ActionButton_MouseLeave);

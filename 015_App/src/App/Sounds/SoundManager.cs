@@ -132,7 +132,7 @@ public class SoundManager
 		// life of the process; later calls only set the pending path.
 		if (SoundManager.playbackThread == null)
 		{
-            SoundManager.playbackThread = ThreadPoolRunner.StartThread(PlaybackLoop, "");
+            SoundManager.playbackThread = Core2.ThreadPool2.StartThread(PlaybackLoop, "");
 			if (SoundManager.playbackThread != null)
 			{
 				SoundManager.playbackThread.Name = "Playing sounds";
@@ -232,7 +232,7 @@ public class SoundManager
 		catch (InvalidOperationException e)
 		{
 			com.TalnoNor.Trading.util.Utils.LogException(e);
-			MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("Properties.soundManager.SoundFileError.Message"), global::Charting.Localization2.Translate("Properties.soundManager.SoundFileError.Caption"));
+			OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("Properties.soundManager.SoundFileError.Message"), global::Charting.Localization2.Translate("Properties.soundManager.SoundFileError.Caption"));
 		}
 		catch (Exception e2)
 		{

@@ -34,11 +34,11 @@ namespace App.StrategyParams
         private IAccountPerformItems strat;
         private string strInstrument;
         private AdvancedTabItem tabAddStrat;
-        private AdvancedChart amchart;
+        private global::Charting.AdvancedChartControl amchart;
         private bool scrollButOnProps;
         private MetaClassInformation m_selectStrat;
 
-        internal DataCache DataCache { get { return UserSession.Current.DCache; } }
+        internal TradeHistory.DataCache2 DataCache { get { return UserSession.Current.DCache; } }
 
         /// <summary>The window the script picker opens over.</summary>
         internal IWin32Window OwnerPanel
@@ -106,7 +106,7 @@ namespace App.StrategyParams
         private AdvancedSymbolLookup instrumentsLookup;
         private AdvancedCheckBox chIsRemotingHosting;
         private AdvancedLabel labIsRemoteHost;
-        private AdvancedControlPanel scrollablePanelNew2;
+        private AdvancedControls.AdvancedScrollablePanel scrollablePanelNew2;
         private AccountLookup2 strategyLookup;
         /// <summary>
         /// One setter keeps the account label, lookup and button visible or hidden together.
@@ -208,7 +208,7 @@ namespace App.StrategyParams
         /// Opens the dialog for an existing strategy. Period, instrument and parameters are filled
         /// from it, and a null chart keeps any chart set earlier.
         /// </summary>
-        internal StrategyParamsScreen(IAccountPerformItems strategy, AdvancedChart chart)
+        internal StrategyParamsScreen(IAccountPerformItems strategy, global::Charting.AdvancedChartControl chart)
             : this()
         {
             strat = strategy;
@@ -515,14 +515,14 @@ namespace App.StrategyParams
             this.cancelButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.strategyParamsPanel = new System.Windows.Forms.Panel();
             this.groupPanel2 = new Controls2.GenericGroupPanel();
-            this.scrollablePanelNew2 = new AdvancedControlPanel();
+            this.scrollablePanelNew2 = new AdvancedControls.AdvancedScrollablePanel();
             this.strategyParams = new System.Windows.Forms.TableLayoutPanel();
             this.panel1 = new System.Windows.Forms.Panel();
             this.StratAmountButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
             this.strategyLookup = new AccountLookup2();
             this.labIsRemoteHost = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.chIsRemotingHosting = new AdvancedCheckBox();
-            this.instrumentsLookup = new AdvancedSymbolLookup(null, ChartPane.Default, this);
+            this.instrumentsLookup = new AdvancedSymbolLookup(null, TradeHistory.SubscriptionFlags.Default, this);
             this.labStrategyAccount = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.groupPanel1 = new Controls2.GenericGroupPanel();
             this.butStoreStrategy = new AdvancedButton();

@@ -497,7 +497,7 @@ namespace App.Trees
                 int emptyTreeMessageOffsetX = (this.Width - (int)gr.MeasureString(localizedEmptyTreeMessage, Font).Width - 42) / 2;
                 if (emptyTreeMessageOffsetX > 0)
                 {
-                    gr.DrawImageUnscaled(AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", ImageScale.Normal), emptyTreeMessageOffsetX, ClientRectangle.Height / 2 - 16);
+                    gr.DrawImageUnscaled(AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", App.Runtime.ScaleMode.Normal), emptyTreeMessageOffsetX, ClientRectangle.Height / 2 - 16);
                     gr.DrawString(localizedEmptyTreeMessage, Font, AppContext2.Instance.ThemeColors.Brushes.LabelForeBrush, emptyTreeMessageOffsetX + 42, ClientRectangle.Height / 2 - Font.Height / 2);
                     return;
                 }
@@ -758,7 +758,7 @@ namespace App.Trees
             }
 
             if (node.HasCheckbox)
-                AdvancedCheckBox.DrawCheckBox(gr, node.mainTitleExpandButtonArea, node.CheckState, true, false, false, ImageScale.Normal);
+                AdvancedCheckBox.DrawCheckBox(gr, node.mainTitleExpandButtonArea, node.CheckState, true, false, false, App.Runtime.ScaleMode.Normal);
 
             if (node.auxiliaryItemImage != null)
                 gr.DrawImageUnscaledAndClipped(node.auxiliaryItemImage, node.r_auxiliaryItemImageArea);
@@ -2298,14 +2298,14 @@ namespace App.Trees
             DragLinePen = BrushFactory.CreatePen(m.QuickTree_Node_DragDropLineColor);
 
             // preload icons
-            imgArrowRight16 = theme.GetBitmap("components.select.icon_arrow_right_default.png", ImageScale.Normal);
-            imgArrowRight16_Hover = theme.GetBitmap("components.select.icon_arrow_right_hover.png", ImageScale.Normal);
-            imgArrowRight16_Selected = theme.GetBitmap("components.select.icon_arrow_right_selected_default.png", ImageScale.Normal);
-            imgArrowRight16_Selected_Hover = theme.GetBitmap("components.select.icon_arrow_right_selected_hover.png", ImageScale.Normal);
-            imgArrowDown16 = theme.GetBitmap("components.select.icon_arrow_down_default.png", ImageScale.Normal);
-            imgArrowDown16_Hover = theme.GetBitmap("components.select.icon_arrow_down_hover.png", ImageScale.Normal);
-            imgArrowDown16_Selected = theme.GetBitmap("components.select.icon_arrow_down_selected_default.png", ImageScale.Normal);
-            imgArrowDown16_Selected_Hover = theme.GetBitmap("components.select.icon_arrow_down_selected_hover.png", ImageScale.Normal);
+            imgArrowRight16 = theme.GetBitmap("components.select.icon_arrow_right_default.png", App.Runtime.ScaleMode.Normal);
+            imgArrowRight16_Hover = theme.GetBitmap("components.select.icon_arrow_right_hover.png", App.Runtime.ScaleMode.Normal);
+            imgArrowRight16_Selected = theme.GetBitmap("components.select.icon_arrow_right_selected_default.png", App.Runtime.ScaleMode.Normal);
+            imgArrowRight16_Selected_Hover = theme.GetBitmap("components.select.icon_arrow_right_selected_hover.png", App.Runtime.ScaleMode.Normal);
+            imgArrowDown16 = theme.GetBitmap("components.select.icon_arrow_down_default.png", App.Runtime.ScaleMode.Normal);
+            imgArrowDown16_Hover = theme.GetBitmap("components.select.icon_arrow_down_hover.png", App.Runtime.ScaleMode.Normal);
+            imgArrowDown16_Selected = theme.GetBitmap("components.select.icon_arrow_down_selected_default.png", App.Runtime.ScaleMode.Normal);
+            imgArrowDown16_Selected_Hover = theme.GetBitmap("components.select.icon_arrow_down_selected_hover.png", App.Runtime.ScaleMode.Normal);
 
             // Brushes and icons are replaced, and a redraw is requested so the cached back buffer
             // picks them up.

@@ -19,7 +19,7 @@ namespace Builder.Panels
 
 		private QuickTree2 childTree;
 
-		private AdvancedControlPanel descriptionPanel;
+		private AdvancedControls.AdvancedScrollablePanel descriptionPanel;
 
 		private HtmlLabel descriptionLabel;
 
@@ -36,7 +36,7 @@ namespace Builder.Panels
 			leftPanel = new BackgroundPanel();
 			searchBox = new AdvancedTextBox();
 			mainSplitter = new SplitContainer();
-			descriptionPanel = new AdvancedControlPanel();
+			descriptionPanel = new AdvancedControls.AdvancedScrollablePanel();
 			leftPanel.SuspendLayout();
 			((ISupportInitialize)mainSplitter).BeginInit();
 			mainSplitter.Panel1.SuspendLayout();

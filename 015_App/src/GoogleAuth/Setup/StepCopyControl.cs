@@ -238,7 +238,7 @@ namespace GoogleAuth.Setup
         {
             // The tooltip names the action a click would do: while the key is visible it offers to
             // hide it.
-            TooltipTypes.ToolTipR.Instance().SetTooltip(showHidePictureBox, IsPasswordVisible ? showPasswordOffTooltip : showPasswordOnTooltip, TooltipDirection2.Auto, Rectangle.Empty, false, false);
+            TooltipTypes.ToolTipR.Instance().SetTooltip(showHidePictureBox, IsPasswordVisible ? showPasswordOffTooltip : showPasswordOnTooltip, AdvancedControls.TooltipPlacement.Auto, Rectangle.Empty, false, false);
             Image showHidePicture, defaultPicture;
             if (showHideHovered)
             {

@@ -92,7 +92,7 @@ namespace Omnibus.Blotter {
             usersLookup.TabIndex = 0;
             usersLookup.ToolStripItemGroupIndex = -1;
             usersLookup.ToolStripItemText = "Accounts lookup";
-            usersLookup.TooltipDirection = TooltipDirection2.None;
+            usersLookup.TooltipDirection = AdvancedControls.TooltipPlacement.None;
             usersLookup.UseVisualStyleBackColor = true;
             usersLookup.SelectedItemsChanged += OnUsersLookupSelectionChanged;
             refreshAllChartsButton = new AdvancedStyle.AdvancedButton();
@@ -163,7 +163,7 @@ Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel.TopPanel.R
         public void ThemeChanged() {
             if (refreshAllChartsButton != null){
                 var theme = AppContext2.Instance.ThemeColors;
-                var style = ButtonStyle2.Create(AdvancedStyle.AdvancedButtonStyle.Blue);
+                var style = AdvancedControls.ButtonStyleMap.Create(AdvancedStyle.AdvancedButtonStyle.Blue);
                 var icon_refresh = theme.GetBitmap("common_icons.icon_refresh.png", false);
                 var icon_refreshD = theme.GetBitmap("common_icons.icon_refresh_disabled.png", false);
                 var icon_refreshH = theme.GetBitmap("common_icons.icon_refresh_hover.png", false);

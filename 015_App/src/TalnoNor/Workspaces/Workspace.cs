@@ -327,7 +327,7 @@ namespace TalnoNor.Workspaces
 		{
 			if (!File.Exists(filePath) && !File.Exists(GetBackupFilePath(filePath)))
 			{
-				Utils.Log("Invalid workspace", "File " + filePath + " not exist.", MessageSeverity.Warning);
+				Utils.Log("Invalid workspace", "File " + filePath + " not exist.", OrderTypes.QuoteField2.Warning);
 				props = null;
 				return false;
 			}
@@ -1007,7 +1007,7 @@ namespace TalnoNor.Workspaces
 			return null;
 		}
 
-		public void PopulateAllPanels(DataCache dc)
+		public void PopulateAllPanels(TradeHistory.DataCache2 dc)
 		{
 			for (int i = 0; i < panels.Count; i++)
 			{
@@ -1087,7 +1087,7 @@ namespace TalnoNor.Workspaces
 			{
                 if (IsLocked)
 				{
-					MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("workspace.At first you should unlock workspace to rename it"), Charting.Localization2.Translate("workspace.newWorkspaceName"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
+					OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("workspace.At first you should unlock workspace to rename it"), Charting.Localization2.Translate("workspace.newWorkspaceName"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
 					return;
 				}
 				AdvancedTabItem val = null;
@@ -1112,7 +1112,7 @@ namespace TalnoNor.Workspaces
 					{
 						if (string.Equals(Path.GetFileNameWithoutExtension(used), newName, StringComparison.OrdinalIgnoreCase))
 						{
-							MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("workspace.newWorkspaceName"), Charting.Localization2.Translate("workspace.Rename"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning);
+							OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("workspace.newWorkspaceName"), Charting.Localization2.Translate("workspace.Rename"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning);
 							return;
 						}
 					}
@@ -1526,7 +1526,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(string.Format(Charting.Localization2.Translate("workspace.errorSave"), Name), ex.Message, MessageSeverity.Error);
+				Utils.Log(string.Format(Charting.Localization2.Translate("workspace.errorSave"), Name), ex.Message, OrderTypes.QuoteField2.Error);
 				return false;
 			}
 		}
@@ -1585,7 +1585,7 @@ namespace TalnoNor.Workspaces
 				{
 					// The tab can be closed only when the workspace is unlocked, the mode check
 					// passes and the tooltip resource check returns false.
-					val.AllowClose = !isLocked && !WorkspaceManager.IsEmbeddedMode && !LanguageManager.IsTranslationNotFound("workspace.CloseTab.Tooltip");
+					val.AllowClose = !isLocked && !WorkspaceManager.IsEmbeddedMode && !Localization.Localizer.IsTranslationNotFound("workspace.CloseTab.Tooltip");
 					WorkspaceManager.SetLockIcon(val, this);
 				}
 				Screens.MainForm.Instance.WorkspaceTabs.Refresh();

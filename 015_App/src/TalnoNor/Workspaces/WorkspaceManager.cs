@@ -341,7 +341,7 @@ namespace TalnoNor.Workspaces
             }
         }
 
-        public void RefreshData(DataCache dataCache)
+        public void RefreshData(TradeHistory.DataCache2 dataCache)
         {
             IsUpdatingData = true;
             for (int i = 0; i < Workspaces.Count; i++)
@@ -369,8 +369,8 @@ namespace TalnoNor.Workspaces
             {
                 if (string.IsNullOrEmpty(ws.FilePath))
                 {
-                    var result = MessageBoxHelper.ShowWithFocus(
-                        LanguageManager.GetString("workspace.save_ask", new string[] { ws.Name }, null),
+                    var result = OrderEntry2.AdvancedMessageBox.ShowWithFocus(
+                        Localization.Localizer.GetString("workspace.save_ask", new string[] { ws.Name }, null),
                         Charting.Localization2.Translate("workspace.close_wsp"), MessageBoxButtons.YesNoCancel, AdvancedMessageBoxIcon.Question);
 
                     if (result == DialogResult.Yes)
@@ -445,7 +445,7 @@ namespace TalnoNor.Workspaces
             {
                 var message = Charting.Localization2.Translate("workspace.ResetToDefault");
 
-                if (MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("workspace.ResetToDefault.Confirmation"), message, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question) != DialogResult.Yes)
+                if (OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("workspace.ResetToDefault.Confirmation"), message, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question) != DialogResult.Yes)
                     return;
 
                 // if ok then reset and reload
@@ -581,7 +581,7 @@ namespace TalnoNor.Workspaces
 
             Screens.WorkspaceStorageForm.ShowAt(parent, wrkFiles, (object sender, string workspaceFileName) =>
             {
-                var result = MessageBoxHelper.ShowWithFocus(
+                var result = OrderEntry2.AdvancedMessageBox.ShowWithFocus(
                                 Charting.Localization2.Translate("workspace.deleteConfirmation"),
                                 Charting.Localization2.Translate("workspace.information"), MessageBoxButtons.OKCancel);
 
@@ -655,9 +655,9 @@ namespace TalnoNor.Workspaces
 
             AdvancedTabItem wsp = new AdvancedTabItem(wrk.Name);
             wsp.Tag = wrk;
-            wsp.AllowActionButton = !WorkspaceManager.IsEmbeddedMode && !LanguageManager.IsTranslationNotFound("workspace.ActionTab.Tooltip");
-            wsp.AllowMoreActionsButton = !WorkspaceManager.IsEmbeddedMode && !LanguageManager.IsTranslationNotFound("workspace.MoreTab.Tooltip");
-            wsp.AllowClose = !WorkspaceManager.IsEmbeddedMode && !LanguageManager.IsTranslationNotFound("workspace.CloseTab.Tooltip");
+            wsp.AllowActionButton = !WorkspaceManager.IsEmbeddedMode && !Localization.Localizer.IsTranslationNotFound("workspace.ActionTab.Tooltip");
+            wsp.AllowMoreActionsButton = !WorkspaceManager.IsEmbeddedMode && !Localization.Localizer.IsTranslationNotFound("workspace.MoreTab.Tooltip");
+            wsp.AllowClose = !WorkspaceManager.IsEmbeddedMode && !Localization.Localizer.IsTranslationNotFound("workspace.CloseTab.Tooltip");
 
             SetLockIcon(wsp, wrk);
 
@@ -752,7 +752,7 @@ namespace TalnoNor.Workspaces
                         string message = currentWRK.PreviousFormatMessage;
                         if (message == null) message = string.Format(Charting.Localization2.Translate("workspace.errorLoad"), currentWRK.Name);
                         DeleteWorkspace(currentWRK);
-                        MessageBoxHelper.ShowWithFocus(message, Charting.Localization2.Translate("general.MessageBox.error"), MessageBoxButtons.OK);
+                        OrderEntry2.AdvancedMessageBox.ShowWithFocus(message, Charting.Localization2.Translate("general.MessageBox.error"), MessageBoxButtons.OK);
                     }
                     AdvancedTabItem wsTab = FindTabItem(currentWRK);
 
@@ -818,7 +818,7 @@ namespace TalnoNor.Workspaces
             {
                 if (!quietMode)
                 {
-                    MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("workspace.errorSavingFile"), Charting.Localization2.Translate("Error"), MessageBoxButtons.OK);
+                    OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("workspace.errorSavingFile"), Charting.Localization2.Translate("Error"), MessageBoxButtons.OK);
                 }
                 return false;
             }
@@ -839,7 +839,7 @@ namespace TalnoNor.Workspaces
 
         private void ShowWorkspaceLimitMessage()
         {
-            MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("workspace.numberOfWorkspace")
+            OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("workspace.numberOfWorkspace")
                                 , Charting.Localization2.Translate("workspace.information"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
         }
 
@@ -867,7 +867,7 @@ namespace TalnoNor.Workspaces
             int curPanelSaveCount = GetThrottleLimit(panelName, Utils.ThrottlingControlType.ROWS);
             if (curPanelSaveCount != -1 && curPanelSaveCount <= quickTable.RowCount)
             {
-                MessageBoxHelper.ShowWithFocus(LanguageManager.GetString("error.Throtling.Rows", new string[] { PanelDisplayName(panelName) }, null), "Info", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
+                OrderEntry2.AdvancedMessageBox.ShowWithFocus(Localization.Localizer.GetString("error.Throtling.Rows", new string[] { PanelDisplayName(panelName) }, null), "Info", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
                 return false;
             }
             return true;

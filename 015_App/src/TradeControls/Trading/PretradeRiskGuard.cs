@@ -38,7 +38,7 @@ namespace TradeControls.Trading
                 return true;
 
             // Any answer other than Yes, including closing the dialog, rejects the order.
-            if (MessageBoxHelper.ShowWithFocus(error, Charting.Localization2.Translate("screen.PriceLimits.Title"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.ConfimeationRegularSizeOne) != DialogResult.Yes)
+            if (OrderEntry2.AdvancedMessageBox.ShowWithFocus(error, Charting.Localization2.Translate("screen.PriceLimits.Title"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.ConfimeationRegularSizeOne) != DialogResult.Yes)
                 return false;
 
             // The accepted warning goes to the program's log at INFO level (Utils.Log).

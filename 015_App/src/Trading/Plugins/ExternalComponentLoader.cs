@@ -169,7 +169,7 @@ namespace Trading.Plugins
                     Utils.Log(e.Message);
                     if (!suppressNotification)
                     {
-                        MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.plugin.install.fail") + " " + Path.GetFileName(fileNames[i]), Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
+                        OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.plugin.install.fail") + " " + Path.GetFileName(fileNames[i]), Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
                     }
                     continue;
                 }
@@ -228,7 +228,7 @@ namespace Trading.Plugins
                                 {
                                     if (!suppressNotification)
                                     {
-                                        MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.plugin.install.fail") + " " + t.Name + e.Message, Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));                                      
+                                        OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.plugin.install.fail") + " " + t.Name + e.Message, Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));                                      
                                     }
                                     Utils.Log(e.Message);
                                 }
@@ -247,7 +247,7 @@ namespace Trading.Plugins
             if (!suppressNotification)
             {
                 if (!success)
-                    MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.interfacenotimplemented"), Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
+                    OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.interfacenotimplemented"), Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
             }
 
             return result.ToArray();
@@ -255,7 +255,7 @@ namespace Trading.Plugins
 
         private static void ShowExtensionLoadingError(string fileName, string mess)
         {
-            MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.plugin.install.fail") + " " + Path.GetFileName(fileName) + " , " + mess, Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
+            OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.plugin.install.fail") + " " + Path.GetFileName(fileName) + " , " + mess, Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
         }
 
         private void SubscribeOnFileChangedEvents(string folder)
@@ -326,7 +326,7 @@ namespace Trading.Plugins
             var component = FindExternalComponent(componentName);
             if (component == null)
             {
-                Utils.Log("Fail to find external component " + componentName, MessageSeverity.Error);
+                Utils.Log("Fail to find external component " + componentName, OrderTypes.QuoteField2.Error);
                 return null;
             }
             return GetComponentInstance(component.Constructor);
@@ -443,7 +443,7 @@ namespace Trading.Plugins
             }
         }
 
-        internal MainMenuSlot GetMenuSlot(IExternalComponentInMainMenu externalComponent, ActionItem tsa)
+        internal MainMenuSlot GetMenuSlot(IExternalComponentInMainMenu externalComponent, AccountLookup.RibbonCommand tsa)
         {
             switch (externalComponent.MainMenuPosition)
             {
@@ -499,12 +499,12 @@ namespace Trading.Plugins
                             }
                             catch
                             {
-                                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.archiveextraction.fail") + " " + sourceFiles[i], Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
+                                OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.archiveextraction.fail") + " " + sourceFiles[i], Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
                             }
                             var deepFolder = Path.Combine(tempFolder, "bin", UiHelper.Is64Bit ? "x64" : "x86");
                             if (!Directory.Exists(deepFolder) || Directory.GetFiles(deepFolder).Count() == 0)
                             {        
-                                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.archiveextraction.fail.structure") + " " + sourceFiles[i], Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
+                                OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.archiveextraction.fail.structure") + " " + sourceFiles[i], Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
                                 continue;
                             }
                             sourceFiles.RemoveAt(i);
@@ -538,14 +538,14 @@ namespace Trading.Plugins
             {
                 panelName = component.ComponentName;
             }
-            else if (componentClicked.Tag is ActionItem tsa)
+            else if (componentClicked.Tag is AccountLookup.RibbonCommand tsa)
             {
                 panelName = tsa.Id;
             }
 
             if (string.IsNullOrEmpty(panelName))
             {
-                Utils.Log("External componets", "External component not found", MessageSeverity.Error);
+                Utils.Log("External componets", "External component not found", OrderTypes.QuoteField2.Error);
                 return;
             }
             var localExtComponent = GetComponent(panelName);

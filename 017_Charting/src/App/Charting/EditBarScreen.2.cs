@@ -54,7 +54,7 @@ namespace App.Charting {
 			this.sourceCombo = new AdvancedComboBox();
 			this.closeNumeric = new AdvancedNumeric();
 			this.minNumeric = new AdvancedNumeric();
-			this.separatorPanel = new BorderedPanel();
+			this.separatorPanel = new AdvancedControls.AdvancedPanel();
 			this.infoLabel = new AdvancedLabel();
 			this.dateTimeLabel = new AdvancedLabel();
 			((ISupportInitialize)(this.okButton)).BeginInit();

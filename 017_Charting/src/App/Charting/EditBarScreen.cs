@@ -435,7 +435,7 @@ namespace App.Charting {
         #region Fields
 
         protected internal AdvancedChartControl chartControl;
-        protected internal BorderedPanel separatorPanel;
+        protected internal AdvancedControls.AdvancedPanel separatorPanel;
         /// <summary>The chart's main series (its bar store and edited bars).</summary>
         private ExtraDataSeries series;
         /// <summary>The edit of the bar being edited (stored in the series' edited bars).</summary>

@@ -58,7 +58,7 @@ namespace App.CumulativeCharts
         public override bool FindMinMax(out double min, out double max, ChartWindow window)
         {
             min = max = 0;
-            PointList sr = LineSeriesData;
+            global::Charting.DataSeries sr = LineSeriesData;
 
             if (sr == null || sr.Count == 0)
                 return false;

@@ -178,7 +178,7 @@ namespace App.Drawing
             // segment from entry to exit and says whether the exit was stop-loss, take-profit or
             // neither.
             bool hasTrade = this.FindOpenClosePoints(ww, param, out open, out close, out closePriceType);
-            TradingInstrument instrument = param.Instrument;
+            global::Trading.Orders.IInstrument instrument = param.Instrument;
             // The calculator is refreshed after the replay so its P&L uses the close type just
             // found. The replay itself reads the prices from the calculator's previous update.
             this.UpdateCalculator(param.Account, instrument, closePriceType, this.GetLastClosePrice(ww, param));
@@ -293,7 +293,7 @@ namespace App.Drawing
             // for this frame.
             AddPriceScaleMarkers(param, positionTool, instrument, calculator);
         }
-        private static void AddPriceScaleMarkers(DrawParams param, ChartTools2.LongShortPositionTool longShortPositionDataCacheTool, TradingInstrument instrument, PositionCalculator calculator)
+        private static void AddPriceScaleMarkers(DrawParams param, ChartTools2.LongShortPositionTool longShortPositionDataCacheTool, global::Trading.Orders.IInstrument instrument, PositionCalculator calculator)
         {
             if (!longShortPositionDataCacheTool.ShowPricesOnPriceScale)
             {
@@ -403,7 +403,7 @@ namespace App.Drawing
             base.UpdateAdditionalPoints(ww, pointNo, cashItemSeries);
             // Requires a series. A null cashItemSeries would throw here, because it is
             // dereferenced without a check.
-            TradingInstrument instrument = cashItemSeries.CashItem.GetInstrument();
+            global::Trading.Orders.IInstrument instrument = cashItemSeries.CashItem.GetInstrument();
             double topPrice = (double)instrument.RoundPriceToNearestPointSize(this.Tool.Points[3][1]);
             double openPrice = (double)instrument.RoundPriceToNearestPointSize(this.Tool.Points[0][1]);
             double bottomPrice = (double)instrument.RoundPriceToNearestPointSize(this.Tool.Points[1][1]);
@@ -489,7 +489,7 @@ namespace App.Drawing
         }
         private void ResetPoints(double time, double price, ChartWindow ww, DrawParams param)
         {
-            TradingInstrument instrument = param.Instrument;
+            global::Trading.Orders.IInstrument instrument = param.Instrument;
             double openPrice = (double)instrument.RoundPriceToNearestPointSize(price);
             // The fallback layout is one tick above and one tick below the entry, ending two bars
             // later.
@@ -602,7 +602,7 @@ namespace App.Drawing
             double profitPrice = price + offset;
             return (stopPrice, profitPrice);
         }
-        private void UpdateCalculator(Account account, TradingInstrument instrument, PositionCalculator.PositionPriceType closeType, double lastClosePrice)
+        private void UpdateCalculator(Account account, global::Trading.Orders.IInstrument instrument, PositionCalculator.PositionPriceType closeType, double lastClosePrice)
         {
             double stopPrice = this.IsLong ? this.Tool.Points[1][1] : this.Tool.Points[3][1];
             double profitPrice = this.IsLong ? this.Tool.Points[3][1] : this.Tool.Points[1][1];
@@ -730,7 +730,7 @@ namespace App.Drawing
             // A trade exists only when both an entry fill and an exit were found.
             return open != Point.Empty && close != Point.Empty;
         }
-        private string GetProfitText(TradingInstrument instrument)
+        private string GetProfitText(global::Trading.Orders.IInstrument instrument)
         {
             PositionCalculator calculator = ((ChartTools2.LongShortPositionTool)this.Tool).Calculator;
             return string.Format("{0}: {1} ({2}%) {3}, {4}: {5}", new object[]
@@ -743,7 +743,7 @@ namespace App.Drawing
                 calculator.GetTakeProfitAmount()
             });
         }
-        private string GetStopText(TradingInstrument instrument)
+        private string GetStopText(global::Trading.Orders.IInstrument instrument)
         {
             PositionCalculator calculator = ((ChartTools2.LongShortPositionTool)this.Tool).Calculator;
             return string.Format("{0}: {1} ({2}%) {3}, {4}: {5}", new object[]
@@ -756,7 +756,7 @@ namespace App.Drawing
                 calculator.GetStopLossAmount()
             });
         }
-        private string GetSummaryText(TradingInstrument instrument, Account account)
+        private string GetSummaryText(global::Trading.Orders.IInstrument instrument, Account account)
         {
             PositionCalculator calculator = ((ChartTools2.LongShortPositionTool)this.Tool).Calculator;
             double pnl = calculator.CalculatePnL(instrument, account, this.IsLong);
@@ -781,7 +781,7 @@ namespace App.Drawing
                 riskReward
             });
         }
-        private static AssetBalance GetAssetBalance(Account account, TradingInstrument instrument, bool isLong)
+        private static AssetBalance GetAssetBalance(Account account, global::Trading.Orders.IInstrument instrument, bool isLong)
         {
             if (account == null || instrument == null)
             {

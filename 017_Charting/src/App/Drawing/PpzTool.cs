@@ -17,7 +17,7 @@ namespace App.Drawing
 			BilletCount = 1;
 		}
 		
-		private void CalculateZones(Graphics gr, ChartWindow ww, DrawParams param, PriceProjectionZoneTool tool, GAIB inst)
+		private void CalculateZones(Graphics gr, ChartWindow ww, DrawParams param, PriceProjectionZoneTool tool, global::Trading.Orders.IInstrument inst)
 		{
 			tool.IsReady = false;
 			tool.HasIncorrectData = false;
@@ -336,7 +336,7 @@ namespace App.Drawing
 			}
 		}
 		
-		private void FilterBrokenZones(ChartWindow ww, PriceProjectionZoneTool tool, ChartSeries2 mainCashItemSeries, ZonePriceType priceType, GAIB inst)
+		private void FilterBrokenZones(ChartWindow ww, PriceProjectionZoneTool tool, ChartSeries2 mainCashItemSeries, ZonePriceType priceType, global::Trading.Orders.IInstrument inst)
 		{
 			List<ZonePointGroup> list = new List<ZonePointGroup>();
 			
@@ -385,7 +385,7 @@ namespace App.Drawing
 		{
 			try{
 			PriceProjectionZoneTool tool = Tool as PriceProjectionZoneTool;
-			GAIB byDescription = ((CalculatorCatalog)UserSession.Current.GetInstrumentCache()).FindInstrument(Tool.Instrument);
+			global::Trading.Orders.IInstrument byDescription = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(Tool.Instrument);
 			
 			if (tool == null || byDescription == null)
 			{

@@ -93,7 +93,7 @@ namespace App.DataSource
     public interface IInstrumentRegistry
     {
         bool IsLoaded { get; set; }
-        MultiInstrument FindByDescription(InstrumentDescription name);
+        global::Trading.Orders.PortfolioInstrument FindByDescription(InstrumentDescription name);
         /// <summary>
         /// Both lists are settable, so a caller can swap the whole list object and not just its
         /// contents.
@@ -104,19 +104,19 @@ namespace App.DataSource
         void Save();
         bool Contains(InstrumentDescription name);
         bool ContainsId(string tradableId);
-        void Register(MultiInstrument instr);
-        List<MultiInstrument> Instruments { get; }
+        void Register(global::Trading.Orders.PortfolioInstrument instr);
+        List<global::Trading.Orders.PortfolioInstrument> Instruments { get; }
         event Action<InstrumentDescription> InstrumentAdded;
         event Action<InstrumentDescription> InstrumentRemoved;
         event Action<InstrumentDescription, InstrumentDescription> InstrumentReplaced;
         event Action<InstrumentDescription> InstrumentUpdated;
         event Action RegistryChanged;
-        void Unregister(MultiInstrument instr);
-        Task<string> RenameInstrument(MultiInstrument mlt, string newName);
+        void Unregister(global::Trading.Orders.PortfolioInstrument instr);
+        Task<string> RenameInstrument(global::Trading.Orders.PortfolioInstrument mlt, string newName);
         /// <summary>
         /// The isHidden default of false is compiled into each call site. Changing it takes effect
         /// only in callers that are rebuilt.
         /// </summary>
-        MultiInstrument CreateInstrument(bool isHidden = false);
+        global::Trading.Orders.PortfolioInstrument CreateInstrument(bool isHidden = false);
     }
 }

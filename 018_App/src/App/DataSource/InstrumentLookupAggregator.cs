@@ -512,7 +512,7 @@ namespace App.DataSource
         /// </summary>
         public void RemoveInstrument(IInstrument instr)
         {
-            if (instr is MultiInstrument portfolio && _localStore.FindInstrument(portfolio.DisplayName) == portfolio)
+            if (instr is global::Trading.Orders.PortfolioInstrument portfolio && _localStore.FindInstrument(portfolio.DisplayName) == portfolio)
                 _localStore.Unregister(portfolio);
         }
 

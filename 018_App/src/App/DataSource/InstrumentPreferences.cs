@@ -27,17 +27,17 @@ namespace App.DataSource
         /// <summary>
         /// The portfolio instrument (its legs in Instruments), or null.
         /// </summary>
-        public MultiInstrument GetIndex(InstrumentDescription description)
+        public global::Trading.Orders.PortfolioInstrument GetIndex(InstrumentDescription description)
         {
             return description == null ? null : instruments.LocalInstruments?.FindByDescription(description);
         }
 
         public void Recalculate()
         {
-            List<MultiInstrument> list = instruments.LocalInstruments?.Instruments;
+            List<global::Trading.Orders.PortfolioInstrument> list = instruments.LocalInstruments?.Instruments;
             if (list == null)
                 return;
-            foreach (MultiInstrument instrument in list)
+            foreach (global::Trading.Orders.PortfolioInstrument instrument in list)
             {
                 instrument.Rebuild();
             }

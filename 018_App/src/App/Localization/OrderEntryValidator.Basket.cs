@@ -21,7 +21,7 @@ namespace App.Localization
         public void SetDisclosedQuantity(double value) => disclosedQuantity = value;
         public void SetCash(double? value) => cash = value;
 
-        public string Validate(bool onlyAdvanced, ConditionSet ocoParams, ArrayList advancedParameters, object context)
+        public string Validate(bool onlyAdvanced, global::Trading.Orders.OrderTemplate ocoParams, ArrayList advancedParameters, object context)
         {
             return GetValidationErrors(onlyAdvanced, ocoParams, advancedParameters);
         }

@@ -145,7 +145,7 @@ namespace App.Localization
             return !IsPositionsAdminEnabled || global::Charting.Localization2.IsHiddenLocale("general.trading.PositionAdmin.SLTPPriceValidationDisabled") || !double.IsNaN(operation == 10000 ? instr.Level1.getBid(acc) : instr.Level1.getAsk(acc));
         }
 
-        internal string GetValidationErrors(bool OnlyAdvancedModeArrors, ConditionSet OCOParams = null, ArrayList advancedOrderTypeParameters = null)
+        internal string GetValidationErrors(bool OnlyAdvancedModeArrors, global::Trading.Orders.OrderTemplate OCOParams = null, ArrayList advancedOrderTypeParameters = null)
         {
             // Without an instrument there is nothing to validate, so the method returns null
             // instead of an empty string.

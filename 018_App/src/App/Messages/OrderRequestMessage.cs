@@ -28,7 +28,7 @@ namespace App.Messages
         public int? Attempts;
         public List<OrderRequestMessage> ChildOrders;
         public bool IsStaged;
-        public ConditionSet Conditions;
+        public global::Trading.Orders.OrderTemplate Conditions;
         public string Footnote;
         public long? ExpiresTicks;
         public double? MinQuantity;

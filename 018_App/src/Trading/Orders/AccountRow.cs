@@ -41,7 +41,7 @@ namespace Trading.Orders
 
 		private Thread refreshThread;
 
-		private MultiDataCache multiDataCache;
+		private TradeHistory.TradingDataManager multiDataCache;
 
 		public string TradableId
 		{
@@ -74,7 +74,7 @@ namespace Trading.Orders
 
 		private string NotAvailableText => Charting.Localization2.Translate("general.N_A");
 
-		public AccountRow(MultiDataCache multiDataCache)
+		public AccountRow(TradeHistory.TradingDataManager multiDataCache)
 		{
 			this.multiDataCache = multiDataCache;
 		}

@@ -14,7 +14,7 @@ namespace Trading.Orders
     public class AdvancedParams
     {
         public bool IsEnabled = true;
-        public TradingInstrument Instrument;
+        public Trading.Orders.IInstrument Instrument;
         public Account Account;
         private ProductType productType;
         public int PositionType;

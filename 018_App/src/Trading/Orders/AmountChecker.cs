@@ -21,7 +21,7 @@ namespace Trading.Orders
         /// Minimum lot takes the risk plan value only when it is positive, then the instrument's
         /// MinimalLot, then the instrument type's MinimalAmount.
         /// </summary>
-        private static decimal? GetEffectiveMinLot(Account account, GAIB instrument, ProductType productType)
+        private static decimal? GetEffectiveMinLot(Account account, Trading.Orders.IInstrument instrument, ProductType productType)
         {
             if (instrument == null)
             {
@@ -42,7 +42,7 @@ namespace Trading.Orders
             return instrument.getInstrumentTypeSettings().MinimalAmount;
         }
 
-        private static int? GetEffectiveMaxLot(Account account, GAIB instrument, ProductType productType)
+        private static int? GetEffectiveMaxLot(Account account, Trading.Orders.IInstrument instrument, ProductType productType)
         {
             int? maxLot = RiskPlan.GetMaxLot(account, instrument, productType);
             // A positive risk plan maximum wins. Without an instrument maximum the risk plan value
@@ -67,7 +67,7 @@ namespace Trading.Orders
         /// Returns the number of decimals of the lot step; FormatVolume uses it as the
         /// number of decimals.
         /// </summary>
-        public static int GetRoundedLotAmount(GAIB ins, bool showLots, ProductType productType, Account account = null)
+        public static int GetRoundedLotAmount(Trading.Orders.IInstrument ins, bool showLots, ProductType productType, Account account = null)
         {
             if (ins == null)
             {
@@ -98,7 +98,7 @@ namespace Trading.Orders
             }
         }
 
-        public static double GetLotStepDouble(GAIB ins, ProductType productType, Account account = null)
+        public static double GetLotStepDouble(Trading.Orders.IInstrument ins, ProductType productType, Account account = null)
         {
             if (ins == null)
             {
@@ -108,7 +108,7 @@ namespace Trading.Orders
             return (double)GetLotStep(account, ins, productType);
         }
 
-        public static decimal GetLotStepDecimal(GAIB inst, ProductType productType, Account account = null)
+        public static decimal GetLotStepDecimal(Trading.Orders.IInstrument inst, ProductType productType, Account account = null)
         {
             if (inst == null)
             {
@@ -122,7 +122,7 @@ namespace Trading.Orders
         /// When settings.axxc is set the amount passes through; otherwise it is divided by the lot
         /// size.
         /// </summary>
-        public static double AmountInCash(double amount, GAIB inst, TradeHistory.SessionSettings settings)
+        public static double AmountInCash(double amount, Trading.Orders.IInstrument inst, TradeHistory.SessionSettings settings)
         {
             if (settings.IsQuantityInLots)
             {
@@ -134,7 +134,7 @@ namespace Trading.Orders
             }
         }
 
-        public static int GetLotSize(GAIB inst)
+        public static int GetLotSize(Trading.Orders.IInstrument inst)
         {
             if (inst == null)
             {
@@ -148,12 +148,12 @@ namespace Trading.Orders
 
         /// <summary>The two-rendering form with a number formatter where the product type goes: the same text as the
         /// plain form (the amount rounded to the instrument's lot decimals), the formatter adding nothing to it.</summary>
-        public static string FormatVolume(GAIB instr, double volume, bool showLots, TradeHistory.NumberFormatter format)
+        public static string FormatVolume(Trading.Orders.IInstrument instr, double volume, bool showLots, TradeHistory.NumberFormatter format)
         {
             return FormatVolume(instr, volume, showLots);
         }
 
-        public static string FormatVolume(GAIB instr, double volume, bool showLots, ProductType productType = ProductType.General)
+        public static string FormatVolume(Trading.Orders.IInstrument instr, double volume, bool showLots, ProductType productType = ProductType.General)
         {
             if (double.IsNaN(volume))
             {
@@ -184,7 +184,7 @@ namespace Trading.Orders
             }
         }
 
-        public static double GetMaxOrderLots(GAIB symbol, Account account, ProductType productType = ProductType.General)
+        public static double GetMaxOrderLots(Trading.Orders.IInstrument symbol, Account account, ProductType productType = ProductType.General)
         {
             // No symbol or no positive limit means no cap, reported as int.MaxValue.
             int max = int.MaxValue;
@@ -221,7 +221,7 @@ namespace Trading.Orders
             return (double)maxAmount;
         }
 
-        public static double GetMinOrderLots(GAIB symbol, Account account, ProductType productType = ProductType.General)
+        public static double GetMinOrderLots(Trading.Orders.IInstrument symbol, Account account, ProductType productType = ProductType.General)
         {
             int min = (int)1;
 
@@ -246,17 +246,17 @@ namespace Trading.Orders
             return (double)minAmount;
         }
 
-        public static double MaxAmount(GAIB symbol, ProductType productType = ProductType.General)
+        public static double MaxAmount(Trading.Orders.IInstrument symbol, ProductType productType = ProductType.General)
         {
             return GetMaxOrderLots(symbol, TradeHistory.TradeApplication.Instance.Session.SelectedAccount, productType);
         }
 
-        public static double GetMinLots(GAIB symbol, ProductType productType = ProductType.General)
+        public static double GetMinLots(Trading.Orders.IInstrument symbol, ProductType productType = ProductType.General)
         {
             return GetMinOrderLots(symbol, TradeHistory.TradeApplication.Instance.Session.SelectedAccount, productType);
         }
 
-        public static decimal GetLotStep(Account account, GAIB instrument, ProductType productType)
+        public static decimal GetLotStep(Account account, Trading.Orders.IInstrument instrument, ProductType productType)
         {
             decimal? lotStep = RiskPlan.GetLotStep(account, instrument, productType);
             // A risk plan step of -1 means no value, and the instrument's own LotStep is used.

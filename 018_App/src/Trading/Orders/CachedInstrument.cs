@@ -183,7 +183,7 @@ namespace Trading.Orders
         /// </summary>
         public const int SplitTradingBalance = 254;
         public const int MaxTradingBalance = 255;
-        private List<ExpDateSerieInfo> expDates = new List<ExpDateSerieInfo>();
+        private List<OrderTypes.ExpiryDate> expDates = new List<OrderTypes.ExpiryDate>();
         /// <summary>
         /// Ordered price bands. FindTick scans from the last band backwards, and GetNextTick and
         /// GetPreviousTick step by list index. MinimumPointSize reads the first band.
@@ -217,13 +217,13 @@ namespace Trading.Orders
         private string bondSubType;
         private FractionalSetting? fractionalTypes;
         private bool useUnspreadedPrice;
-        private OptionStrikesData optionExpDateStrikesData;
+        private App.Pricing.StrikeCacheLoader optionExpDateStrikesData;
         private QuotingType quotingType;
         private bool allExpDateLoaded = true;
         private bool allContractsLoaded = true;
         private ExerciseStyleOption? exerciseStyle;
         private OptionStyleKind optionTradingStyle;
-        private VolumeHistoryKind volumeHistoryMode;
+        private Charting3.VolumeHistoryMode volumeHistoryMode;
         private int tradeSessionStatusId;
         private string exchangeSessionName;
         private Action exchangeSessionNameUpdated;
@@ -1387,9 +1387,9 @@ namespace Trading.Orders
 
             if (InstrDateSettingsList != null && InstrDateSettingsList.Count > 0)
             {
-                expDates = new List<ExpDateSerieInfo>();
+                expDates = new List<OrderTypes.ExpiryDate>();
                 for (int i = 0; i < InstrDateSettingsList.Count; i++)
-                    expDates.Add(new ExpDateSerieInfo(
+                    expDates.Add(new OrderTypes.ExpiryDate(
                          InstrDateSettingsList[i].ContractMonthDate,
                          SeriesGroupName));
             }
@@ -2247,12 +2247,12 @@ namespace Trading.Orders
             return cache != null && cache.IsSubscribed(this != null ? InstrumentDescription : null, TypeMappings.ToHistoryType(HistoryType));
         }
 
-        public void SubscribeListener(IQuoteListener listener, QuoteFlag flag, SubscriptionSource source = default(SubscriptionSource), bool removeOnWorkspaceChange = true)
+        public void SubscribeListener(IQuoteListener listener, TradeHistory.SubscriptionFlags flag, SubscriptionSource source = default(SubscriptionSource), bool removeOnWorkspaceChange = true)
         {
             quoteCache?.SubscribeListener(instrumentDescription, listener, flag, source);
         }
 
-        public void UnsubscribeListener(IQuoteListener listener, QuoteFlag flag, SubscriptionSource source = default(SubscriptionSource))
+        public void UnsubscribeListener(IQuoteListener listener, TradeHistory.SubscriptionFlags flag, SubscriptionSource source = default(SubscriptionSource))
         {
             quoteCache?.UnsubscribeListener(instrumentDescription, listener, flag, source);
         }
@@ -2472,11 +2472,11 @@ namespace Trading.Orders
         /// For a futures base, only the contract months tied to that future's expiry are returned,
         /// sorted. Otherwise the cached list is returned.
         /// </summary>
-        public List<ExpDateSerieInfo> GetExpDates(IInstrument baseInstrumentForOptions)
+        public List<OrderTypes.ExpiryDate> GetExpDates(IInstrument baseInstrumentForOptions)
         {
             if (baseInstrumentForOptions != null && baseInstrumentForOptions.isFutureSymbol())
             {
-                var result = new List<ExpDateSerieInfo>();
+                var result = new List<OrderTypes.ExpiryDate>();
 
                 for (int i = 0; i < InstrDateSettingsList.Count; i++)
                 {
@@ -2484,7 +2484,7 @@ namespace Trading.Orders
                     if (InstrDateSettingsList[i].UnderlierDate == baseInstrumentForOptions.ExpDate)
                     {
                         result.Add(
-                            new ExpDateSerieInfo(
+                            new OrderTypes.ExpiryDate(
                                 InstrDateSettingsList[i].ContractMonthDate, SeriesGroupName));
                     }
                 }
@@ -2496,7 +2496,7 @@ namespace Trading.Orders
             return GetAllExpDates();
         }
 
-        public List<ExpDateSerieInfo> GetAllExpDates()
+        public List<OrderTypes.ExpiryDate> GetAllExpDates()
         {
             return expDates;
         }
@@ -2548,7 +2548,7 @@ namespace Trading.Orders
             return ExpDay + " " + Localization2.Translate(("general.month." + ExpMonth)) + " " + ExpYear;
         }
 
-        public List<StrikePriceSettings> GetAllStrikePricesSettings(ExpDateSerieInfo expDateSerieInfo)
+        public List<StrikePriceSettings> GetAllStrikePricesSettings(OrderTypes.ExpiryDate expDateSerieInfo)
         {
             List<StrikePriceSettings> result = new List<StrikePriceSettings>();
 
@@ -2559,7 +2559,7 @@ namespace Trading.Orders
             return new List<StrikePriceSettings>(dateSettings.StrikePricesList);
         }
 
-        public List<decimal> GetAllStrikePrices(ExpDateSerieInfo expDateSerieInfo)
+        public List<decimal> GetAllStrikePrices(OrderTypes.ExpiryDate expDateSerieInfo)
         {
             return GetAllStrikePricesSettings(expDateSerieInfo).Select(s => (decimal)s.StrikePrice).ToList();
         }
@@ -3225,7 +3225,7 @@ namespace Trading.Orders
             }
         }
 
-        public OptionStrikesData OptionExpDateStrikesData
+        public App.Pricing.StrikeCacheLoader OptionExpDateStrikesData
         {
             get
             {
@@ -3273,7 +3273,7 @@ namespace Trading.Orders
             }
         }
 
-        public VolumeHistoryKind VolumeHistoryMode
+        public Charting3.VolumeHistoryMode VolumeHistoryMode
         {
             get
             {

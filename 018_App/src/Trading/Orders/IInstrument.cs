@@ -257,14 +257,14 @@ namespace Trading.Orders
 
         string ForwardBaseInstrumentID { get; set; }
 
-        List<ExpirationSeriesInfo> GetAllExpDates();
+        List<OrderTypes.ExpiryDate> GetAllExpDates();
 
-        List<StrikePriceSettings> GetAllStrikePricesSettings(ExpirationSeriesInfo expDateSerieInfo);
+        List<StrikePriceSettings> GetAllStrikePricesSettings(OrderTypes.ExpiryDate expDateSerieInfo);
 
         /// <summary>
         /// The strike prices of the instrument's option series of that expiry.
         /// </summary>
-        List<decimal> GetAllStrikePrices(ExpirationSeriesInfo expDateSerieInfo);
+        List<decimal> GetAllStrikePrices(OrderTypes.ExpiryDate expDateSerieInfo);
 
         InstrumentTypeEnum InstrType { get; set; }
 
@@ -378,7 +378,7 @@ namespace Trading.Orders
 
         bool AllExpDateLoaded { get; }
 
-        OptionStrikesData OptionExpDateStrikesData { get; set; }
+        App.Pricing.StrikeCacheLoader OptionExpDateStrikesData { get; set; }
 
         bool AllContractsLoaded { get; }
 
@@ -400,7 +400,7 @@ namespace Trading.Orders
 
         OptionStyleKind OptionTradingStyle { get; set; }
 
-        VolumeHistoryKind VolumeHistoryMode { get; set; }
+        Charting3.VolumeHistoryMode VolumeHistoryMode { get; set; }
 
         int TradeSessionStatusId { get; set; }
 
@@ -424,13 +424,13 @@ namespace Trading.Orders
         /// default(SubscriptionMode) is that type's zero value, and removeOnWorkspaceChange
         /// defaults to true.
         /// </summary>
-        void SubscribeListener(IQuoteListener listener, InstrumentEvent flag, SubscriptionMode source = default(SubscriptionMode), bool removeOnWorkspaceChange = true);
+        void SubscribeListener(IQuoteListener listener, TradeHistory.SubscriptionFlags flag, SubscriptionMode source = default(SubscriptionMode), bool removeOnWorkspaceChange = true);
 
         /// <summary>
         /// Takes the same listener, flag and source as SubscribeListener, without the workspace
         /// option.
         /// </summary>
-        void UnsubscribeListener(IQuoteListener listener, InstrumentEvent flag, SubscriptionMode source = default(SubscriptionMode));
+        void UnsubscribeListener(IQuoteListener listener, TradeHistory.SubscriptionFlags flag, SubscriptionMode source = default(SubscriptionMode));
 
         void SubscribeQuoteRequestListener(IQuoteListener listener);
         

@@ -5,10 +5,10 @@ namespace Trading.Orders
 	/// </summary>
 	public class InstrumentLimit
     {
-        public readonly TradingInstrument Instrument;
+        public readonly Trading.Orders.IInstrument Instrument;
         public readonly decimal MaximalAmount;
 
-		public InstrumentLimit(TradingInstrument instrument, decimal maximal)
+		public InstrumentLimit(Trading.Orders.IInstrument instrument, decimal maximal)
         {
             Instrument = instrument;
             MaximalAmount = maximal;

@@ -11,7 +11,7 @@ namespace Trading.Orders;
 /// </summary>
 public partial class InstrumentQuoteState3
 {
-	private readonly GAIB instrument;
+	private readonly Trading.Orders.IInstrument instrument;
 	private static string notAvailableText;
 	private string askVenue;
 	private string bidVenue;
@@ -226,7 +226,7 @@ public partial class InstrumentQuoteState3
 			isFrozen = value;
 		}
 	}
-	public InstrumentQuoteState3(GAIB instrument)
+	public InstrumentQuoteState3(Trading.Orders.IInstrument instrument)
 	{
 		this.instrument = instrument;
 		DayStats = new QuoteDelaySettings();
@@ -584,7 +584,7 @@ public partial class InstrumentQuoteState3
 	/// Returns NaN for a null instrument; otherwise reads from the instrument's own day info with
 	/// the account's spread item and history type.
 	/// </summary>
-	public static double OpenPriceOf(Account acc, GAIB instr)
+	public static double OpenPriceOf(Account acc, Trading.Orders.IInstrument instr)
 	{
 		if (instr == null)
 		{
@@ -600,7 +600,7 @@ public partial class InstrumentQuoteState3
 	{
 		return HighPriceFor(FindSpreadItem(acc, instrument), type);
 	}
-	public static double HighPriceOf(Account acc, GAIB instr)
+	public static double HighPriceOf(Account acc, Trading.Orders.IInstrument instr)
 	{
 		if (instr == null)
 		{
@@ -616,7 +616,7 @@ public partial class InstrumentQuoteState3
 	{
 		return LowPriceFor(FindSpreadItem(acc, instrument), type);
 	}
-	public static double LowPriceOf(Account acc, GAIB instr)
+	public static double LowPriceOf(Account acc, Trading.Orders.IInstrument instr)
 	{
 		if (instr == null)
 		{
@@ -632,7 +632,7 @@ public partial class InstrumentQuoteState3
 	{
 		return ResolvePrice(instrument, spreadItem, type, bidPrevClose, askPrevClose, tradePrevClose);
 	}
-	public static double PrevClosePriceOf(Account acc, GAIB instr)
+	public static double PrevClosePriceOf(Account acc, Trading.Orders.IInstrument instr)
 	{
 		if (instr == null)
 		{
@@ -640,11 +640,11 @@ public partial class InstrumentQuoteState3
 		}
 		return instr.InstrumentDayInfo.PrevClosePriceFor(FindSpreadItem(acc, instr), instr.HistoryType);
 	}
-	public static double PrevClosePriceOfCurrentAccount(GAIB instr)
+	public static double PrevClosePriceOfCurrentAccount(Trading.Orders.IInstrument instr)
 	{
 		return PrevClosePriceOf(TradeHistory.TradeApplication.Instance.Session.SelectedAccount, instr);
 	}
-	public static double TodayClosePriceOf(Account acc, GAIB instr)
+	public static double TodayClosePriceOf(Account acc, Trading.Orders.IInstrument instr)
 	{
 		if (instr == null)
 		{
@@ -656,7 +656,7 @@ public partial class InstrumentQuoteState3
 	{
 		return ResolvePrice(instrument, spreadItem, type, bidTodayClose, askTodayClose, tradeTodayClose);
 	}
-	private static double ResolvePrice(GAIB instr, SpreadItem spreadItem, int type, double bid, double ask, double trade)
+	private static double ResolvePrice(Trading.Orders.IInstrument instr, SpreadItem spreadItem, int type, double bid, double ask, double trade)
 	{
 		if (spreadItem == null)
 		{
@@ -691,7 +691,7 @@ public partial class InstrumentQuoteState3
 	/// Returns null when there is no account, no plan, or the plan has no entry for this
 	/// instrument, so prices stay unadjusted.
 	/// </summary>
-	private static SpreadItem FindSpreadItem(Account acc, GAIB instr)
+	private static SpreadItem FindSpreadItem(Account acc, Trading.Orders.IInstrument instr)
 	{
 		SpreadPlan spreadPlan = acc?.SpreadPlan;
 		if (spreadPlan == null)

@@ -61,7 +61,7 @@ namespace Trading.Orders
         {
             get { return _dayBarTracker; }
         }
-        public InstrumentQuoteState2(GAIB instrument)
+        public InstrumentQuoteState2(Trading.Orders.IInstrument instrument)
         {
             _level1Calculator = new com.TalnoNor.Trading.cache.Level1Calculator(instrument);
             _dayBarTracker = new InstrumentQuoteState3(instrument);
@@ -131,7 +131,7 @@ namespace Trading.Orders
 
         public bool HasDayBarUpdates()
         {
-            return _dayBarTracker.DayStats.GetMaxDelay(InstrumentEvent.DayBars) > 0;
+            return _dayBarTracker.DayStats.GetMaxDelay(TradeHistory.SubscriptionFlags.DayBars) > 0;
         }
 
         public void SetDayBarUpdateMode(bool instrumentDayBarMessageUpdateMode)

@@ -10,7 +10,7 @@ namespace Trading.Orders
         /// price from its quote currency to the account's (1 without a data cache), as Utils.CalculateRiskForOrder
         /// values a price move. NaN when there is no price.
         /// </summary>
-        public static double GetConversionPrice(Account account, GAIB instrument, ProductType productType)
+        public static double GetConversionPrice(Account account, Trading.Orders.IInstrument instrument, ProductType productType)
         {
             if (instrument == null)
                 return double.NaN;

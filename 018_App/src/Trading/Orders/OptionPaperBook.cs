@@ -81,7 +81,7 @@ namespace Trading.Orders
 			}
 		}
 
-		public MarketInstrument Underlier
+		public Trading.Orders.IInstrument Underlier
 		{
 			get
 			{
@@ -567,7 +567,7 @@ namespace Trading.Orders
 		/// Each ready paper without a position is staged on the shared entry, then everything is
 		/// sent in one Submit. Papers leave the book only when that Submit succeeds.
 		/// </summary>
-		public void SubmitPapers(OrderEntry orderEntryBase, MarketInstrument fakeOption)
+		public void SubmitPapers(OrderEntry orderEntryBase, Trading.Orders.IInstrument fakeOption)
 		{
 			List<PaperOrder> list = new List<PaperOrder>();
 			OrderEntry.SubmitParameters parameters = new OrderEntry.SubmitParameters
@@ -690,7 +690,7 @@ namespace Trading.Orders
 			}
 		}
 
-		public void AddManualPaper(MarketInstrument underlier, int orderType, double price, double stopPrice, int tif, int operation, double amount, DateTime expireTime, DateTime manualDateLocalTime, com.TalnoNor.Trading.cache.ProductType productType, OrderRequest sltpHolder = null, short? leverage = null, double? cashQty = null, bool? isAllowOTHTrading = null)
+		public void AddManualPaper(Trading.Orders.IInstrument underlier, int orderType, double price, double stopPrice, int tif, int operation, double amount, DateTime expireTime, DateTime manualDateLocalTime, com.TalnoNor.Trading.cache.ProductType productType, OrderRequest sltpHolder = null, short? leverage = null, double? cashQty = null, bool? isAllowOTHTrading = null)
 		{
 			try
 			{
@@ -742,9 +742,9 @@ namespace Trading.Orders
 			return new PaperOrder(pos, this, this.OptionSeries, this.optionTrader);
 		}
 
-		private MarketInstrument underlier;
+		private Trading.Orders.IInstrument underlier;
 
-		public MarketInstrument OptionSeries;
+		public Trading.Orders.IInstrument OptionSeries;
 
 		private com.TalnoNor.Trading.cache.Account account;
 

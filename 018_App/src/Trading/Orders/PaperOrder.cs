@@ -72,9 +72,9 @@ namespace Trading.Orders
 
         private OptionTrader _optionTrader;
 
-        private GAIB _instrument;
+        private Trading.Orders.IInstrument _instrument;
 
-        private GAIB _forwardBaseInstrument;
+        private Trading.Orders.IInstrument _forwardBaseInstrument;
 
         private int _putCall;
         private double _strikePrice;
@@ -143,7 +143,7 @@ namespace Trading.Orders
         /// <summary>
         /// Инструмент
         /// </summary>
-        public GAIB Instrument
+        public Trading.Orders.IInstrument Instrument
         {
             get => Position != null ? Position.Instrument : _instrument;
             set => _instrument = value;
@@ -152,12 +152,12 @@ namespace Trading.Orders
         /// <summary>
         /// Инструмент в разрезе, которого производится торговля
         /// </summary>
-        private GAIB _realInstrument;
+        private Trading.Orders.IInstrument _realInstrument;
 
         /// <summary>
         /// Инструмент, в разрезе которого производится торговля
         /// </summary>
-        public GAIB RealInstrument
+        public Trading.Orders.IInstrument RealInstrument
         {
             // Resolution order is the position's instrument first, then the instrument itself when
             // it is not an option, and finally the resolved tradable instrument.
@@ -203,7 +203,7 @@ namespace Trading.Orders
             }
         }
 
-        public GAIB ForwardBaseInstrument
+        public Trading.Orders.IInstrument ForwardBaseInstrument
         {
             get => _forwardBaseInstrument;
             set => _forwardBaseInstrument = value;
@@ -261,7 +261,7 @@ namespace Trading.Orders
         /// resolved before the derived values, the quote subscription and the quote price are
         /// worked out, because all of these read RealInstrument.
         /// </summary>
-        public PaperOrder(GAIB instrument, GAIB forwardBaseInstrument, int putCall, int orderType, string strikeVersion,
+        public PaperOrder(Trading.Orders.IInstrument instrument, Trading.Orders.IInstrument forwardBaseInstrument, int putCall, int orderType, string strikeVersion,
                     double strikePrice, double price, double stopPrice, int tif,
                     int buySell, double amount, DateTime expDate,
                     DateTime gtdExpireTime = default(DateTime), OptionTrader optionTrader = null, bool instrumentAsRealInstrument = false,
@@ -729,7 +729,7 @@ namespace Trading.Orders
         /// task, so Instrument, the Greeks and the subscription are empty until that task finishes.
         /// Meanwhile the OrderType setter already runs ApplyChanges against a null instrument.
         /// </summary>
-        public PaperOrder(GAIB optionTicker, OptionTrader optionTrader, int putCall, int orderType, string strikeVersion,
+        public PaperOrder(Trading.Orders.IInstrument optionTicker, OptionTrader optionTrader, int putCall, int orderType, string strikeVersion,
             double strikePrice, double price, double stopPrice, int tif,
             int buySell, double amount, DateTime expDate,
             DateTime gtdExpireTime = default(DateTime))
@@ -780,7 +780,7 @@ namespace Trading.Orders
 
         private void SubscribeToQuotes()
         {
-            RealInstrument?.SubscribeListener(this, InstrumentEvent.Quotes, SubscriptionMode.Default, true);
+            RealInstrument?.SubscribeListener(this, TradeHistory.SubscriptionFlags.Quotes, SubscriptionMode.Default, true);
         }
 
         /// <summary>
@@ -790,7 +790,7 @@ namespace Trading.Orders
         /// <param name="paperPositionCache"></param>
         /// <param name="forwardBaseInstrument"> for stock is spot baseinstrument </param>
         /// <param name="optionTrader"></param>
-        public PaperOrder(OpenPosition pos, OptionPaperBook paperPositionCache, GAIB forwardBaseInstrument, OptionTrader optionTrader)
+        public PaperOrder(OpenPosition pos, OptionPaperBook paperPositionCache, Trading.Orders.IInstrument forwardBaseInstrument, OptionTrader optionTrader)
         {
             tradeId = pos.PositionId;
             _optionTrader = optionTrader;
@@ -838,7 +838,7 @@ namespace Trading.Orders
             else
             {
                 if (RealInstrument is CachedInstrument)
-                    RealInstrument.UnsubscribeListener(this, InstrumentEvent.Quotes, SubscriptionMode.Default);
+                    RealInstrument.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Quotes, SubscriptionMode.Default);
             }
         }
 

@@ -1,5 +1,5 @@
 namespace Trading.Orders {
-    public partial class PortfolioInstrument : SyntheticBasket, GAIB, App.Alerts.IQuoteListener, App.Alerts.IListenerBase, IDataCacheOwner, System.IDisposable {
+    public partial class PortfolioInstrument : SyntheticBasket, Trading.Orders.IInstrument, App.Alerts.IQuoteListener, App.Alerts.IListenerBase, IDataCacheOwner, System.IDisposable {
         public bool SkipSymbolRegistration;
         private readonly OrderTypes.CombinedSession session;
         /// <summary>
@@ -23,16 +23,16 @@ namespace Trading.Orders {
         private int countryId;
         private bool allowCustomSltpTriggerPrice;
         private bool allowExerciseForItmOption;
-        protected GAIB firstInstrument;
+        protected Trading.Orders.IInstrument firstInstrument;
         /// <summary>The first leg (its session stands for the whole instrument's).</summary>
-        public GAIB BaseInstrument => firstInstrument;
-        protected GAIB bestPrecisionInstrument;
-        public System.Collections.Generic.List<GAIB> instruments;
+        public Trading.Orders.IInstrument BaseInstrument => firstInstrument;
+        protected Trading.Orders.IInstrument bestPrecisionInstrument;
+        public System.Collections.Generic.List<Trading.Orders.IInstrument> instruments;
         /// <summary>
         /// These are the leg events mirrored into the portfolio; the subscribe and unsubscribe
         /// loops run over exactly this list.
         /// </summary>
-        private System.Collections.Generic.List<InstrumentEvent> subscriptionFlags = new System.Collections.Generic.List<InstrumentEvent>(){InstrumentEvent.Quote1, InstrumentEvent.Level2, InstrumentEvent.Trades, InstrumentEvent.DayBar};
+        private System.Collections.Generic.List<TradeHistory.SubscriptionFlags> subscriptionFlags = new System.Collections.Generic.List<TradeHistory.SubscriptionFlags>(){TradeHistory.SubscriptionFlags.Quote1, TradeHistory.SubscriptionFlags.Level2, TradeHistory.SubscriptionFlags.Trades, TradeHistory.SubscriptionFlags.DayBar};
         /// <summary>
         /// These are the bar types the portfolio builds, and the only chart defaults it accepts.
         /// </summary>
@@ -97,14 +97,14 @@ namespace Trading.Orders {
         private string bondType;
         private string bondSubType;
         private System.Nullable<global::Trading.Fractions.FractionalSetting> fractionalTypes;
-        private OptionStrikesData optionExpDateStrikesData;
+        private App.Pricing.StrikeCacheLoader optionExpDateStrikesData;
         private com.TalnoNor.Trading.cache.QuotingType quotingType;
         private System.Collections.Generic.List<com.TalnoNor.Trading.cache.VariableTick> variableTickList;
         private System.Nullable<com.TalnoNor.Trading.cache.ExerciseStyleOption> exerciseStyle;
         private OptionStyleKind optionTradingStyle;
         private string description;
         private string exchangeSessionName;
-        private VolumeHistoryKind volumeHistoryMode;
+        private Charting3.VolumeHistoryMode volumeHistoryMode;
         private int tradeSessionStatusId;
         private FlagMessageBuilder smFlags = new FlagMessageBuilder();
         private string seriesDescription;
@@ -119,12 +119,12 @@ namespace Trading.Orders {
         private CrossRateMode crossRateForPositionsType;
         private System.DateTime couponDatePrevUtc;
         private System.DateTime couponDateNextUtc;
-        public PortfolioInstrument(MultiDataCache multiCache, string name) : base(multiCache, name) {
+        public PortfolioInstrument(TradeHistory.TradingDataManager multiCache, string name) : base(multiCache, name) {
             level1Calculator = new com.TalnoNor.Trading.cache.Level1Calculator(this);
             limits = new InstrumentLimits.OrderPriceLimits(this);
             instrumentDayInfoHolder = new InstrumentQuoteState3(this);
             session = new OrderTypes.CombinedSession(this);
-            instruments = new System.Collections.Generic.List<GAIB>();
+            instruments = new System.Collections.Generic.List<Trading.Orders.IInstrument>();
             shortName = name;
         }
         /// <summary>
@@ -339,7 +339,7 @@ namespace Trading.Orders {
         /// again.
         /// </summary>
         private void AddInstrument(LorbeVik.Cache.Instruments.InstrumentDescription instrDescr) {
-            GAIB a = multiCache.PortfolioStore?.FindLoadedInstrument(instrDescr);
+            Trading.Orders.IInstrument a = multiCache.PortfolioStore?.FindLoadedInstrument(instrDescr);
             if (a != null) {
                 instruments.Add(a);
                 a.Update += new System.EventHandler(OnInstrumentUpdated);
@@ -348,7 +348,7 @@ namespace Trading.Orders {
         /// <summary>
         /// Removing a leg that isn't in the list does nothing and detaches no handler.
         /// </summary>
-        private void RemoveInstrument(GAIB instr) {
+        private void RemoveInstrument(Trading.Orders.IInstrument instr) {
             if (instruments.Contains(instr)) {
                 instr.Update -= new System.EventHandler(OnInstrumentUpdated);
                 instruments.Remove(instr);
@@ -414,7 +414,7 @@ namespace Trading.Orders {
                             // When no leg resolved, the first instrument of the whole cache stands
                             // in. It only supplies currencies, group and data cache, so the empty
                             // portfolio still has defaults to report.
-                            System.Collections.Generic.List<GAIB> h = multiCache.PortfolioStore?.GetAllInstruments() ?? new System.Collections.Generic.List<GAIB>();
+                            System.Collections.Generic.List<Trading.Orders.IInstrument> h = multiCache.PortfolioStore?.GetAllInstruments() ?? new System.Collections.Generic.List<Trading.Orders.IInstrument>();
                             if (h.Count > 0) {
                                 firstInstrument = h[0];
                             }
@@ -469,7 +469,7 @@ namespace Trading.Orders {
             if (a == null) {
                 return;
             }
-            foreach (InstrumentEvent c in subscriptionFlags) {
+            foreach (TradeHistory.SubscriptionFlags c in subscriptionFlags) {
                 if (!unsubscribeAll) {
                     if (a.IsSubscribed(InstrumentDescription, c)) {
                         continue;
@@ -490,7 +490,7 @@ namespace Trading.Orders {
             if (a == null) {
                 return;
             }
-            foreach (InstrumentEvent c in subscriptionFlags) {
+            foreach (TradeHistory.SubscriptionFlags c in subscriptionFlags) {
                 if (a.IsSubscribed(InstrumentDescription, c)) {
                     for (int d = 0; d < instruments.Count; d++) {
                         a.SubscribeListener(instruments[d]?.InstrumentDescription, this, c, SubscriptionMode.Default);
@@ -685,7 +685,7 @@ namespace Trading.Orders {
         /// </summary>
         public bool isForexSymbol() {
             lock (instruments) {
-                foreach (GAIB e in instruments) {
+                foreach (Trading.Orders.IInstrument e in instruments) {
                     if (e.isForexSymbol()) {
                         return true;
                     }
@@ -695,7 +695,7 @@ namespace Trading.Orders {
         }
         public bool isFutureOrOption() {
             lock (instruments) {
-                foreach (GAIB e in instruments) {
+                foreach (Trading.Orders.IInstrument e in instruments) {
                     if (e.isFutureOrOption()) {
                         return true;
                     }
@@ -705,7 +705,7 @@ namespace Trading.Orders {
         }
         public bool isFutureSymbol() {
             lock (instruments) {
-                foreach (GAIB e in instruments) {
+                foreach (Trading.Orders.IInstrument e in instruments) {
                     if (e.isFutureSymbol()) {
                         return true;
                     }
@@ -715,7 +715,7 @@ namespace Trading.Orders {
         }
         public bool isOptionSymbol() {
             lock (instruments) {
-                foreach (GAIB e in instruments) {
+                foreach (Trading.Orders.IInstrument e in instruments) {
                     if (e.isOptionSymbol()) {
                         return true;
                     }
@@ -725,7 +725,7 @@ namespace Trading.Orders {
         }
         public bool IsSubscribed() {
             lock (instruments) {
-                foreach (GAIB e in instruments) {
+                foreach (Trading.Orders.IInstrument e in instruments) {
                     if (e.IsSubscribed()) {
                         return true;
                     }
@@ -737,20 +737,20 @@ namespace Trading.Orders {
         /// Listeners subscribe under the portfolio's own description, not the legs', so they
         /// receive the combined messages.
         /// </summary>
-        public void SubscribeListener(App.Alerts.IQuoteListener listener, InstrumentEvent flag, SubscriptionMode source = default(SubscriptionMode), bool removeOnWorkspaceChange = true) {
+        public void SubscribeListener(App.Alerts.IQuoteListener listener, TradeHistory.SubscriptionFlags flag, SubscriptionMode source = default(SubscriptionMode), bool removeOnWorkspaceChange = true) {
             DataCache?.QuoteController?.SubscribeListener(InstrumentDescription, listener, flag, source);
         }
         /// <summary>
         /// The subscription mode passed in is not forwarded; 0 is always used.
         /// </summary>
-        public void UnsubscribeListener(App.Alerts.IQuoteListener listener, InstrumentEvent flag, SubscriptionMode source = default(SubscriptionMode)) {
+        public void UnsubscribeListener(App.Alerts.IQuoteListener listener, TradeHistory.SubscriptionFlags flag, SubscriptionMode source = default(SubscriptionMode)) {
             DataCache?.QuoteController?.UnsubscribeListener(InstrumentDescription, listener, flag, SubscriptionMode.Default);
         }
         public void SubscribeQuoteRequestListener(App.Alerts.IQuoteListener listener) {
-            DataCache?.QuoteController?.SubscribeListener(InstrumentDescription, listener, InstrumentEvent.Quote1);
+            DataCache?.QuoteController?.SubscribeListener(InstrumentDescription, listener, TradeHistory.SubscriptionFlags.Quote1);
         }
         public void UnsubscribeQuoteRequestListener(App.Alerts.IQuoteListener listener) {
-            DataCache?.QuoteController?.UnsubscribeListener(InstrumentDescription, listener, InstrumentEvent.Quote1);
+            DataCache?.QuoteController?.UnsubscribeListener(InstrumentDescription, listener, TradeHistory.SubscriptionFlags.Quote1);
         }
         /// <summary>
         /// The state comes from the legs. Empty gives FullyClosed. From the second leg on, a mode
@@ -830,7 +830,7 @@ namespace Trading.Orders {
             get {
                 decimal a = decimal.Zero;
                 lock (instruments) {
-                    foreach (GAIB e in instruments) {
+                    foreach (Trading.Orders.IInstrument e in instruments) {
                         if (e.LotStep > a) {
                             a = e.LotStep;
                         }
@@ -840,7 +840,7 @@ namespace Trading.Orders {
             }
             set {
                 lock (instruments) {
-                    foreach (GAIB d in instruments) {
+                    foreach (Trading.Orders.IInstrument d in instruments) {
                         d.LotStep = value;
                     }
                 }
@@ -856,7 +856,7 @@ namespace Trading.Orders {
                 }
                 double a = double.MaxValue;
                 lock (instruments) {
-                    foreach (GAIB e in instruments) {
+                    foreach (Trading.Orders.IInstrument e in instruments) {
                         if (e.MinDelta < a) {
                             a = e.MinDelta;
                         }
@@ -897,7 +897,7 @@ namespace Trading.Orders {
             get {
                 decimal a = decimal.MaxValue;
                 lock (instruments) {
-                    foreach (GAIB e in instruments) {
+                    foreach (Trading.Orders.IInstrument e in instruments) {
                         if (e.MinimumPointSize < a) {
                             a = e.MinimumPointSize;
                         }
@@ -915,7 +915,7 @@ namespace Trading.Orders {
         public decimal MinimumPipsSize(bool ignoreFrationalTicks = false) {
             decimal a = decimal.MaxValue;
             lock (instruments) {
-                foreach (GAIB e in instruments) {
+                foreach (Trading.Orders.IInstrument e in instruments) {
                     if (e.MinimumPipsSize(ignoreFrationalTicks) < a) {
                         a = e.MinimumPipsSize(ignoreFrationalTicks);
                     }
@@ -954,7 +954,7 @@ namespace Trading.Orders {
             get {
                 decimal a = new decimal(int.MaxValue);
                 lock (instruments) {
-                    foreach (GAIB e in instruments) {
+                    foreach (Trading.Orders.IInstrument e in instruments) {
                         if (e.PipsSize < a) {
                             a = e.PipsSize;
                         }
@@ -982,7 +982,7 @@ namespace Trading.Orders {
             get {
                 System.Collections.Generic.List<int> a = new System.Collections.Generic.List<int>();
                 lock (instruments) {
-                    foreach (GAIB g in instruments) {
+                    foreach (Trading.Orders.IInstrument g in instruments) {
                         foreach (int f in g.RoutesSupported) {
                             if (!a.Contains(f)) {
                                 a.Add(f);
@@ -1250,12 +1250,12 @@ namespace Trading.Orders {
         /// <summary>
         /// Both best-side instruments are the first leg, not chosen by price.
         /// </summary>
-        public virtual GAIB BestBidInstrument {
+        public virtual Trading.Orders.IInstrument BestBidInstrument {
             get {
                 return firstInstrument;
             }
         }
-        public virtual GAIB BestAskInstrument {
+        public virtual Trading.Orders.IInstrument BestAskInstrument {
             get {
                 return firstInstrument;
             }
@@ -1293,7 +1293,7 @@ namespace Trading.Orders {
         /// <summary>
         /// This comes only from the first leg.
         /// </summary>
-        public GAIB ForwardBaseInstrument {
+        public Trading.Orders.IInstrument ForwardBaseInstrument {
             get {
                 lock (instruments) {
                     if (instruments.Count > 0) {
@@ -1329,16 +1329,16 @@ namespace Trading.Orders {
                 swapType = value;
             }
         }
-        public System.Collections.Generic.List<ExpirationSeriesInfo> GetAllExpDates() {
+        public System.Collections.Generic.List<OrderTypes.ExpiryDate> GetAllExpDates() {
             if (firstInstrument == null) {
-                return new System.Collections.Generic.List<ExpirationSeriesInfo>();
+                return new System.Collections.Generic.List<OrderTypes.ExpiryDate>();
             }
             return firstInstrument.GetAllExpDates();
         }
-        public System.Collections.Generic.List<decimal> GetAllStrikePrices(ExpirationSeriesInfo expDateSerieInfo) {
+        public System.Collections.Generic.List<decimal> GetAllStrikePrices(OrderTypes.ExpiryDate expDateSerieInfo) {
             return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(GetAllStrikePricesSettings(expDateSerieInfo), s => (decimal)s.StrikePrice));
         }
-        public System.Collections.Generic.List<com.TalnoNor.Trading.cache.StrikePriceSettings> GetAllStrikePricesSettings(ExpirationSeriesInfo expDateSerieInfo) {
+        public System.Collections.Generic.List<com.TalnoNor.Trading.cache.StrikePriceSettings> GetAllStrikePricesSettings(OrderTypes.ExpiryDate expDateSerieInfo) {
             if (firstInstrument == null) {
                 return new System.Collections.Generic.List<com.TalnoNor.Trading.cache.StrikePriceSettings>();
             }
@@ -1477,7 +1477,7 @@ namespace Trading.Orders {
             // The timestamp is the newest of the triggering message and every leg's last quote.
             // For example, legs stamped 10:00:01 and 10:00:03 with a message at 10:00:02 give
             // 10:00:03.
-            foreach (GAIB c in instruments) {
+            foreach (Trading.Orders.IInstrument c in instruments) {
                 if (c.LastQuote != null && c.LastQuote.cTime > a.cTime) {
                     a.cTime = c.LastQuote.cTime;
                 }
@@ -1524,7 +1524,7 @@ namespace Trading.Orders {
             a[4] = b;
             a[1000] = c;
             a[1] = d;
-            foreach (GAIB i in instruments) {
+            foreach (Trading.Orders.IInstrument i in instruments) {
                 System.Collections.Generic.List<com.TalnoNor.Trading.message.InstrumentDayBarMessage> ci = i.InstrumentDayInfo.BuildDayBars();
                 // A null leg gives GetWeight a null description.
                 double k = GetWeight(i != null ? i.InstrumentDescription : null);
@@ -1774,7 +1774,7 @@ namespace Trading.Orders {
         public bool AllowUseFractinalTicksForForex {
             get {
                 lock (instruments) {
-                    foreach (GAIB e in instruments) {
+                    foreach (Trading.Orders.IInstrument e in instruments) {
                         if (e.AllowUseFractinalTicksForForex) {
                             return true;
                         }
@@ -1789,7 +1789,7 @@ namespace Trading.Orders {
         public bool RouteIsTradable {
             get {
                 bool a = true;
-                foreach (GAIB c in instruments) {
+                foreach (Trading.Orders.IInstrument c in instruments) {
                     a &= c != null && c.RouteIsTradable;
                 }
                 return a;
@@ -1798,7 +1798,7 @@ namespace Trading.Orders {
         public bool UseUnsprededPriceInMarketDepthOE {
             get {
                 lock (instruments) {
-                    foreach (GAIB e in instruments) {
+                    foreach (Trading.Orders.IInstrument e in instruments) {
                         if (e.UseUnsprededPriceInMarketDepthOE) {
                             return true;
                         }
@@ -1822,7 +1822,7 @@ namespace Trading.Orders {
                 return allContractsLoaded;
             }
         }
-        public OptionStrikesData OptionExpDateStrikesData {
+        public App.Pricing.StrikeCacheLoader OptionExpDateStrikesData {
             get {
                 return optionExpDateStrikesData;
             }
@@ -1878,7 +1878,7 @@ namespace Trading.Orders {
                 seriesDescription = value;
             }
         }
-        public VolumeHistoryKind VolumeHistoryMode {
+        public Charting3.VolumeHistoryMode VolumeHistoryMode {
             get {
                 return volumeHistoryMode;
             }
@@ -1913,7 +1913,7 @@ namespace Trading.Orders {
         public bool IsAllowTif(int tif) {
             return CachedInstrument.GetAllowedTifs(this).Contains(tif);
         }
-        public GAIB FirstInstrumentSource {
+        public Trading.Orders.IInstrument FirstInstrumentSource {
             get {
                 return firstInstrument;
             }

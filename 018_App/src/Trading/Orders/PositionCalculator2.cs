@@ -511,7 +511,7 @@ namespace Trading.Orders
         /// Returns the second item of the profit calculation, normalized to Precision. The action
         /// codes match the buy and sell constants in OrderBuilder.
         /// </summary>
-        public double GetMargin(TradingInstrument instrument, Account account, bool isLong)
+        public double GetMargin(Trading.Orders.IInstrument instrument, Account account, bool isLong)
         {
             int action = isLong ? 10000 : 10001;
             double volume = this.Quantity;

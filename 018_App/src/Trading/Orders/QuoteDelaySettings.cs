@@ -16,40 +16,40 @@ namespace Trading.Orders
 			// Levels other than these three are ignored, and their delays stay as they were.
 			switch (quoteLevel)
 			{
-				case (int) InstrumentEvent.VtspHtspFull:
+				case (int) TradeHistory.SubscriptionFlags.VtspHtspFull:
 					level1Delay = delay;
 					break;
 
-				case (int) InstrumentEvent.Level2:
+				case (int) TradeHistory.SubscriptionFlags.Level2:
 					level2Delay = delay;
 					break;
 
-				case (int) InstrumentEvent.VtspHtspLevel2DepthQuote:
+				case (int) TradeHistory.SubscriptionFlags.VtspHtspLevel2DepthQuote:
 					depthQuoteDelay = delay;
 					break;
 			}
 		}
 
-		public int GetMaxDelay(InstrumentEvent subscriptions = InstrumentEvent.BshServiceAggregated)
+		public int GetMaxDelay(TradeHistory.SubscriptionFlags subscriptions = TradeHistory.SubscriptionFlags.BshServiceAggregated)
 		{
 			int maxDelay = 0;
 
 			// Takes the largest delay among the aggregated kinds in the mask (TypeMappings.IterateFlags).
 			// Example: level 1 at 500 and level 2 at 1500 with both kinds present gives 1500. If
 			// no kind matches, the result is 0.
-			foreach (InstrumentEvent s in TradeHistory.TypeMappings.IterateFlags(subscriptions))
+			foreach (TradeHistory.SubscriptionFlags s in TradeHistory.TypeMappings.IterateFlags(subscriptions))
 			{
 				switch (s)
 				{
-					case InstrumentEvent.BshServiceAggregated:
+					case TradeHistory.SubscriptionFlags.BshServiceAggregated:
 						maxDelay = Math.Max(level1Delay, maxDelay);
 						break;
 
-					case InstrumentEvent.Level2Aggregated:
+					case TradeHistory.SubscriptionFlags.Level2Aggregated:
 						maxDelay = Math.Max(level2Delay, maxDelay);
 						break;
 
-					case InstrumentEvent.DepthQuoteAggregated:
+					case TradeHistory.SubscriptionFlags.DepthQuoteAggregated:
 						maxDelay = Math.Max(depthQuoteDelay, maxDelay);
 						break;
 				}
@@ -67,9 +67,9 @@ namespace Trading.Orders
 			// delay.
 			switch(quoteLevel)
 			{
-				case (int)InstrumentEvent.Level2:
+				case (int)TradeHistory.SubscriptionFlags.Level2:
 					return level2Delay;
-				case (int)InstrumentEvent.VtspHtspLevel2DepthQuote:
+				case (int)TradeHistory.SubscriptionFlags.VtspHtspLevel2DepthQuote:
 					return depthQuoteDelay;
 				default:
 					return level1Delay;

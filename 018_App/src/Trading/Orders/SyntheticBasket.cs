@@ -21,9 +21,9 @@ namespace Trading.Orders
             set { basketName = value; UpdateInstrumentDescription(); }
         }
 
-        protected MultiDataCache multiCache;
+        protected TradeHistory.TradingDataManager multiCache;
 
-        internal MultiDataCache MultiCache
+        internal TradeHistory.TradingDataManager MultiCache
         {
             get
             {
@@ -43,7 +43,7 @@ namespace Trading.Orders
 
         public abstract void Create();
 
-        protected SyntheticBasket(MultiDataCache multiCache, string name)
+        protected SyntheticBasket(TradeHistory.TradingDataManager multiCache, string name)
         {
             weights = new Dictionary<InstrumentDescription, double>();
             scale = 1d;

@@ -141,7 +141,7 @@ namespace Trading.Orders
             set { externalOrder = value; }
         }
         public double Exposure;
-        public GAIB Instrument;
+        public Trading.Orders.IInstrument Instrument;
         public com.TalnoNor.Trading.cache.Account Account;
 
         public bool IsNew;
@@ -197,7 +197,7 @@ namespace Trading.Orders
         /// </summary>
         public TradeExecution(DataCache2 cache, com.TalnoNor.Trading.message.TradeMessage message) : base(cache) => ApplyTradeMessage(message);
 
-        public TradeExecution(DataCache2 cache, string tradeID, string orderID, string tradableId, string accountID, double amount, double price, decimal comission, decimal pnl, DateTime time, string extID, int operation, int routeID, string exchange, int orderType, string positionID, double lastPositionAmount, string description, double rebates, GAIB instrument, int expYear = 0, int expMonth = 0, int expDay = 0, double strikePrice = 0.0, int putCall = -1, decimal openCrossPrise = 0, string externalOrderId = "", double exposure = -1, string bought = "", string sold = "", ProductType productType = ProductType.General) : base(cache)
+        public TradeExecution(DataCache2 cache, string tradeID, string orderID, string tradableId, string accountID, double amount, double price, decimal comission, decimal pnl, DateTime time, string extID, int operation, int routeID, string exchange, int orderType, string positionID, double lastPositionAmount, string description, double rebates, Trading.Orders.IInstrument instrument, int expYear = 0, int expMonth = 0, int expDay = 0, double strikePrice = 0.0, int putCall = -1, decimal openCrossPrise = 0, string externalOrderId = "", double exposure = -1, string bought = "", string sold = "", ProductType productType = ProductType.General) : base(cache)
         {
             IsNew = true;
             TradeId = tradeID;

@@ -274,7 +274,7 @@ namespace Trading.Orders
 			{
 				return;
 			}
-			dataSource.SubscribeListener(this.chart.InstrumentDescription, this, InstrumentEvent.Trades, SubscriptionMode.Default);
+			dataSource.SubscribeListener(this.chart.InstrumentDescription, this, TradeHistory.SubscriptionFlags.Trades, SubscriptionMode.Default);
 		}
 		
 		private void Unsubscribe()
@@ -288,7 +288,7 @@ namespace Trading.Orders
 			{
 				return;
 			}
-			dataSource.UnsubscribeListener(this.chart.InstrumentDescription, this, InstrumentEvent.Trades, SubscriptionMode.Default);
+			dataSource.UnsubscribeListener(this.chart.InstrumentDescription, this, TradeHistory.SubscriptionFlags.Trades, SubscriptionMode.Default);
 		}
 		
 		private void StartLoading()
@@ -324,7 +324,7 @@ namespace Trading.Orders
 					// In tick-count mode each interval counts as volume 1, and its side is
 					// inferred from the change in mid price. When the mid price is unchanged, or
 					// for the first interval, no side is set and the interval is skipped.
-					if (this.Instrument.VolumeHistoryMode == VolumeHistoryKind.TickCount)
+					if (this.Instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.TickCount)
 					{
 						volume = 1.0;
 						if (index > 0)
@@ -417,7 +417,7 @@ namespace Trading.Orders
 			// when LType equals Ask, so trades passing this filter are always recorded as sells.
 			if (quote3.LType == 0 || quote3.LType == com.TalnoNor.Trading.message.Quote3Message.AgressorFlagType.Bid)
 			{
-				double volume = (this.Instrument.VolumeHistoryMode == VolumeHistoryKind.TickCount) ? 1.0 : quote3.Size;
+				double volume = (this.Instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.TickCount) ? 1.0 : quote3.Size;
 				// When HistoryType is not 4, the trade price is replaced by the instrument's
 				// current mid quote, (Ask + Bid) / 2.
 				double price = (this.chart.HistoryType == 4) ? quote3.Price : ((this.Instrument.LastQuote.Ask + this.Instrument.LastQuote.Bid) / 2.0);
@@ -794,7 +794,7 @@ namespace Trading.Orders
 		{
 			if (this.settings.Instrument != null)
 			{
-				InstrumentEvent bTypeToSubscribe = ((this.settings.HistorySettings != null) ? this.settings.HistorySettings.Step : this.settings.Instrument.DefaultChartHistoryType) == 4 ? InstrumentEvent.Trades : InstrumentEvent.Quotes;
+				TradeHistory.SubscriptionFlags bTypeToSubscribe = ((this.settings.HistorySettings != null) ? this.settings.HistorySettings.Step : this.settings.Instrument.DefaultChartHistoryType) == 4 ? TradeHistory.SubscriptionFlags.Trades : TradeHistory.SubscriptionFlags.Quotes;
 				this.settings.Instrument.SubscribeListener(this, bTypeToSubscribe, SubscriptionMode.Default, true);
 			}
 		}
@@ -803,7 +803,7 @@ namespace Trading.Orders
 		{
 			if (this.settings.Instrument != null)
 			{
-				InstrumentEvent bTypeToSubscribe = ((this.settings.HistorySettings != null) ? this.settings.HistorySettings.Step : this.settings.Instrument.DefaultChartHistoryType) == 4 ? InstrumentEvent.Trades : InstrumentEvent.Quotes;
+				TradeHistory.SubscriptionFlags bTypeToSubscribe = ((this.settings.HistorySettings != null) ? this.settings.HistorySettings.Step : this.settings.Instrument.DefaultChartHistoryType) == 4 ? TradeHistory.SubscriptionFlags.Trades : TradeHistory.SubscriptionFlags.Quotes;
 				this.settings.Instrument.UnsubscribeListener(this, bTypeToSubscribe, SubscriptionMode.Default);
 			}
 		}

@@ -10,11 +10,11 @@ namespace App.Trading.Gateway
     /// </summary>
     internal abstract class StreamProcessorBase
     {
-        protected readonly IVendorStream stream;
+        protected readonly global::Connections.ConnectionEndpoint stream;
 
         protected readonly Dictionary<string, RiskSetting> loginStateInfo = new Dictionary<string, RiskSetting>();
 
-        protected StreamProcessorBase(IVendorStream stream)
+        protected StreamProcessorBase(global::Connections.ConnectionEndpoint stream)
         {
             this.stream = stream;
             this.ResetState();

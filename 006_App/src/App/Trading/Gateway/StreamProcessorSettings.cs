@@ -19,7 +19,7 @@ namespace App.Trading.Gateway
     internal class StreamProcessorSettings
         : StreamProcessorBase
     {
-        public StreamProcessorSettings(IVendorStream stream)
+        public StreamProcessorSettings(global::Connections.ConnectionEndpoint stream)
             :base(stream)
         {
             

@@ -58,7 +58,7 @@ namespace App.Trading.Gateway
         /// through MessageNotified, which the cluster processor filters and forwards (one block-transfer
         /// end for all streams, quotes only from quote streams).
         /// </summary>
-        private readonly IMessageListener parentListener = null;
+        private readonly App.Alerts.ConnectionBase parentListener = null;
 
         private readonly VendorGateway historyHost;
 
@@ -67,7 +67,7 @@ namespace App.Trading.Gateway
         /// <summary>
         /// What the last Connect was given, for Reconnect.
         /// </summary>
-        private ConnectParams lastParameters;
+        private global::Connections.ParamsBase lastParameters;
 
         private bool blockTransferActive;
 
@@ -79,9 +79,9 @@ namespace App.Trading.Gateway
 
         private GatewayMessageHandler messageNotified;
 
-        private MessageSndRcvHandler messageSndRcv;
+        private global::Connections.TraceMessageHandler messageSndRcv;
 
-        private VendorMessageHandler vendorMessage;
+        private global::Connections.ConnectionMessageHandler vendorMessage;
 
         /// <summary>
         /// Raised when the session has logged on (the cluster processor waits for its trade
@@ -122,7 +122,7 @@ namespace App.Trading.Gateway
         /// <summary>
         /// Logs on again with the parameters of the last Connect.
         /// </summary>
-        public ConnectResult Reconnect()
+        public global::Connections.StatusBase Reconnect()
         {
             return this.session.Connect(this.lastParameters);
         }

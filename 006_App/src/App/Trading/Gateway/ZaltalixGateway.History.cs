@@ -31,7 +31,7 @@ namespace App.Trading.Gateway
             this.CreateReportManager();
         }
 
-        partial void LoadHistory(HistoryParams historyParams, ref List<HistoryItem> history)
+        partial void LoadHistory(HistoryParams historyParams, ref List<Charting3.BaseInterval> history)
         {
             history = this.historyManager.LoadHistory(new LoaderParams(historyParams));
         }
@@ -48,7 +48,7 @@ namespace App.Trading.Gateway
         /// is waited for. An empty list when the logon does not come within the connection's
         /// time-out or the command is cancelled.
         /// </summary>
-        internal List<HistoryBar> CmdGetHistory(LoaderParams historyParams, Func<LoaderParams, CancellationToken, List<HistoryBar>> command, CancellationToken token)
+        internal List<Charting3.BaseInterval> CmdGetHistory(LoaderParams historyParams, Func<LoaderParams, CancellationToken, List<Charting3.BaseInterval>> command, CancellationToken token)
         {
             DateTime deadline = DateTime.UtcNow.AddMilliseconds(HistoryLogonTimeout);
             while (this.session.SessionHolder == null && DateTime.UtcNow < deadline && !token.IsCancellationRequested)
@@ -57,7 +57,7 @@ namespace App.Trading.Gateway
             }
             if (this.session.SessionHolder == null || token.IsCancellationRequested)
             {
-                return new List<HistoryBar>();
+                return new List<Charting3.BaseInterval>();
             }
             return command(historyParams, token);
         }

@@ -28,9 +28,9 @@ namespace App.Trading.Gateway
         /// <summary>
         /// The settings of the last Connect (null before it); their Timeout bounds the waits for answers.
         /// </summary>
-        internal ConnectionParameters Settings
+        internal App.Trading.Gateway.ConnectionSettings Settings
         {
-            get { return this.lastParameters as ConnectionParameters; }
+            get { return this.lastParameters as App.Trading.Gateway.ConnectionSettings; }
         }
 
         /// <summary>

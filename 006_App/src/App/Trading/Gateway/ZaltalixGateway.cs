@@ -50,7 +50,7 @@ using PropertiesRequest = Connections.PropertyBagMessage;
 
 namespace App.Trading.Gateway
 {
-    public partial class ZaltalixGateway : VendorProcessorBase, IMessageListener, Messages.IMessageSource, IVendorObject, IQuoteStream, IVendorStream, IDisposable, IVendorBase, IHistoryProvider, IHistoryCacheHost, App.Decoders.IAdvancedTableProvider
+    public partial class ZaltalixGateway : VendorProcessorBase, App.Alerts.ConnectionBase, Messages.IMessageSource, IVendorObject, global::Connections.IQuoteSession, global::Connections.ConnectionEndpoint, IDisposable, global::Connections.TradeSession, global::Connections.VendorConnection2, global::Trading.History.IReloadHistoryProvider, App.Decoders.IAdvancedTableProvider
     {
         /// <summary>
         /// Whether only instrument messages (code 2) were asked for; the instrument decoder then holds
@@ -130,9 +130,9 @@ namespace App.Trading.Gateway
             }
         }
 
-        public List<HistoryItem> GetHistory(HistoryParams historyParams)
+        public List<Charting3.BaseInterval> GetHistory(HistoryParams historyParams)
         {
-            List<HistoryItem> history = null;
+            List<Charting3.BaseInterval> history = null;
             LoadHistory(historyParams, ref history);
             return history;
         }
@@ -140,7 +140,7 @@ namespace App.Trading.Gateway
         /// <summary>
         /// The history manager stands in ZaltalixGateway.History.cs.
         /// </summary>
-        partial void LoadHistory(HistoryParams historyParams, ref List<HistoryItem> history);
+        partial void LoadHistory(HistoryParams historyParams, ref List<Charting3.BaseInterval> history);
 
         /// <summary>
         /// Admin and level-2 functions depend on the session property "AdditionalProperty.role". A
@@ -187,7 +187,7 @@ namespace App.Trading.Gateway
         /// Routes an outgoing request to its handler by message type. Types with no case here are
         /// ignored without any notice.
         /// </summary>
-        public void SendMessageToVendor(VendorMessageBase message)
+        public void SendMessageToVendor(global::Connections.TerminalMessage message)
         {
             // The session's property bag (login, password, host ...) and the ping time are answered
             // here, from the session and the heartbeat; the history reload id is asked of the server,
@@ -229,9 +229,9 @@ namespace App.Trading.Gateway
         /// <summary>
         /// The request handlers stand in ZaltalixGateway.Requests.cs.
         /// </summary>
-        partial void DispatchRequest(VendorMessageBase message);
+        partial void DispatchRequest(global::Connections.TerminalMessage message);
 
-        public ConnectResult Connect(ConnectParams connectionsParameters)
+        public global::Connections.StatusBase Connect(global::Connections.ParamsBase connectionsParameters)
         {
             this.lastParameters = connectionsParameters;
             return this.session.Connect(connectionsParameters);
@@ -655,12 +655,12 @@ namespace App.Trading.Gateway
             return orderManager.ReplaceOrder(replaceOrderMessage);
         }
 
-        public OrderResult CancelOrder(CancelOrderRequest cancelOrderMessage)
+        public OrderResult CancelOrder(App.Messages.GroupedOrderMessage cancelOrderMessage)
         {
             return orderManager.CancelOrder(cancelOrderMessage);
         }
 
-        public OrderResult ClosePosition(ClosePositionRequest closePositionMessage)
+        public OrderResult ClosePosition(App.Messages.OrderDetailsMessage closePositionMessage)
         {
             return orderManager.ClosePosition(closePositionMessage);
         }
@@ -670,7 +670,7 @@ namespace App.Trading.Gateway
             return orderManager.RollbackPosition(rollbackPositionMessage);
         }
 
-        void IMessageListener.newMessage(object sender, Message message)
+        void App.Alerts.ConnectionBase.newMessage(object sender, Message message)
         {
             Push(message);
         }
@@ -1294,16 +1294,16 @@ namespace App.Trading.Gateway
             messageSndRcv?.Invoke(this, msgType);
         }
 
-        public event MessageSndRcvHandler OnMessageSndRcv
+        public event global::Connections.TraceMessageHandler OnMessageSndRcv
         {
             add
             {
-                this.messageSndRcv = (MessageSndRcvHandler)Delegate.Combine(this.messageSndRcv, value);
+                this.messageSndRcv = (global::Connections.TraceMessageHandler)Delegate.Combine(this.messageSndRcv, value);
             }
             remove
             {
                 if (this.messageSndRcv != null)
-                    this.messageSndRcv = (MessageSndRcvHandler)Delegate.Remove(this.messageSndRcv, value);
+                    this.messageSndRcv = (global::Connections.TraceMessageHandler)Delegate.Remove(this.messageSndRcv, value);
             }
         }
 
@@ -1322,11 +1322,11 @@ namespace App.Trading.Gateway
         /// Both listener methods do nothing. Messages reach the single parentListener and the
         /// MessageNotified event instead.
         /// </summary>
-        public void AddListener(IMessageListener listener)
+        public void AddListener(App.Alerts.ConnectionBase listener)
         {
         }
 
-        public void RemoveListener(IMessageListener listener)
+        public void RemoveListener(App.Alerts.ConnectionBase listener)
         {
         }
 
@@ -1336,28 +1336,28 @@ namespace App.Trading.Gateway
                 this.vendorMessage(this, message);
         }
 
-        public event VendorMessageHandler VendorMessage
+        public event global::Connections.ConnectionMessageHandler VendorMessage
         {
             add
             {
-                VendorMessageHandler eventHandler = this.vendorMessage;
-                VendorMessageHandler eventHandler2;
+                global::Connections.ConnectionMessageHandler eventHandler = this.vendorMessage;
+                global::Connections.ConnectionMessageHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
-                    VendorMessageHandler value2 = (VendorMessageHandler)Delegate.Combine(eventHandler2, value);
+                    global::Connections.ConnectionMessageHandler value2 = (global::Connections.ConnectionMessageHandler)Delegate.Combine(eventHandler2, value);
                     eventHandler = Interlocked.CompareExchange(ref this.vendorMessage, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
             remove
             {
-                VendorMessageHandler eventHandler = this.vendorMessage;
-                VendorMessageHandler eventHandler2;
+                global::Connections.ConnectionMessageHandler eventHandler = this.vendorMessage;
+                global::Connections.ConnectionMessageHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
-                    VendorMessageHandler value2 = (VendorMessageHandler)Delegate.Remove(eventHandler2, value);
+                    global::Connections.ConnectionMessageHandler value2 = (global::Connections.ConnectionMessageHandler)Delegate.Remove(eventHandler2, value);
                     eventHandler = Interlocked.CompareExchange(ref this.vendorMessage, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
@@ -1426,7 +1426,7 @@ namespace App.Trading.Gateway
             this.OnLoggedOn?.Invoke(this);
         }
 
-        public ReloadHistoryIdCache GetReloadHistoryIdCache()
+        public global::Trading.History.ReloadRequestTracker GetReloadHistoryIdCache()
         {
             return this.historyHost?.GetReloadHistoryIdCache();
         }

@@ -2,7 +2,7 @@ namespace App.Grids.Sorting
 {
 	public class ColumnDisplayComparer
 	{
-		public int Compare(GridColumn x, GridColumn y)
+		public int Compare(QuickTableControls.QuickTableColumn x, QuickTableControls.QuickTableColumn y)
 		{
 			int r = x.DisplayIndex-y.DisplayIndex;
 			// Same position falls back to header text, compared under current culture.

@@ -14,11 +14,11 @@ namespace App.Trading.Protective
 
         private AdvancedLabel quantityLabel;
 
-        private NumericInput quantityInput;
+        private AdvancedControls.NumericControl quantityInput;
 
         private AdvancedLabel maxRiskLabel;
 
-        private NumericInput maxRiskInput;
+        private AdvancedControls.NumericControl maxRiskInput;
 
         private readonly ProtectiveOrdersMode panelMode;
 

@@ -136,7 +136,7 @@ namespace App.Trading.Protective
         /// <summary>
         /// Размер лота.
         /// </summary>
-        public double LotSize => IPosition.GetLotSize(CurrentOrder);
+        public double LotSize => OrderTypes.Position2.GetLotSize(CurrentOrder);
 
         /// <summary>
         /// Курс перевода прибыли в валюту депозита.
@@ -524,9 +524,9 @@ namespace App.Trading.Protective
             calculationModeLabel = new AdvancedLabel();
             calculationModeComboBox = new AdvancedComboBox();
             quantityLabel = new AdvancedLabel();
-            quantityInput = new NumericInput();
+            quantityInput = new AdvancedControls.NumericControl();
             maxRiskLabel = new AdvancedLabel();
-            maxRiskInput = new NumericInput();
+            maxRiskInput = new AdvancedControls.NumericControl();
             ((ISupportInitialize)maxRiskInput).BeginInit();
             SuspendLayout();
             ((Control)calculationModeLabel).AutoSize = true;
@@ -555,7 +555,7 @@ namespace App.Trading.Protective
             ((Control)calculationModeComboBox).TabIndex = 1;
             calculationModeComboBox.ToolStripItemGroupIndex = -1;
             calculationModeComboBox.ToolStripItemText = "";
-            calculationModeComboBox.TooltipDirection = TooltipDirection2.Bottom;
+            calculationModeComboBox.TooltipDirection = AdvancedControls.TooltipPlacement.Bottom;
             ((ButtonBase)calculationModeComboBox).UseVisualStyleBackColor = true;
             calculationModeComboBox.SelectedIndexChanged += OnCalculationModeChanged;
             ((Control)quantityLabel).AutoSize = true;
@@ -617,7 +617,7 @@ namespace App.Trading.Protective
             ((Control)maxRiskInput).TabIndex = 6;
             maxRiskInput.UseCustomStyle = true;
             maxRiskInput.SetDefaultValue(0m);
-            NumericInput numericInput = maxRiskInput;
+            AdvancedControls.NumericControl numericInput = maxRiskInput;
             numericInput.SetValueChangedHandler((EventHandler)Delegate.Combine(numericInput.GetValueChangedHandler(), new EventHandler(OnMaxRiskValueChanged)));
             base.AutoScaleDimensions = new SizeF(8f, 16f);
             AutoScaleMode = AutoScaleMode.Font;

@@ -115,8 +115,8 @@ namespace App.Trading.Ui {
             chlSltpgridActive.AllowUserToResizeRows = false;
             chlSltpgridActive.AllowColumnReorder = false;
             chlSltpgridActive.AfterEditItem += OnReorderRows;
-            GridColumn AdvGridSLColumn = chlSltpgridActive.Columns[0];
-            GridColumn AdvGridTPColumn = chlSltpgridActive.Columns[1];
+            QuickTableControls.QuickTableColumn AdvGridSLColumn = chlSltpgridActive.Columns[0];
+            QuickTableControls.QuickTableColumn AdvGridTPColumn = chlSltpgridActive.Columns[1];
             GridAlignment Alignment = GridAlignment.Center;
             AdvGridTPColumn.Alignment = Alignment;
             AdvGridSLColumn.Alignment = Alignment;
@@ -150,7 +150,7 @@ namespace App.Trading.Ui {
 
         private void OnResetToDefaultHandler(object sender, EventArgs e)
         {
-            if (MessageBoxHelper.ShowWithFocus(global::Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.ResetDefault"), global::Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Title"), MessageBoxButtons.OKCancel) == DialogResult.OK)
+            if (OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.ResetDefault"), global::Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Title"), MessageBoxButtons.OKCancel) == DialogResult.OK)
             {
                 // Clearing HotItems alone changes nothing; passing an empty list makes
                 // LoadSettings find no saved property and parse DefaultHotItems.
@@ -241,7 +241,7 @@ namespace App.Trading.Ui {
                     // value is allowed.
                     if (aoToCheck != ActiveList[searchFrom] && aoToCheck.SLTPType == ActiveList[searchFrom].SLTPType && ActiveList[searchFrom].Value == posToCheck)
                     {
-                        MessageBoxHelper.ShowWithFocus("Same value already exist", (string)null);
+                        OrderEntry2.AdvancedMessageBox.ShowWithFocus("Same value already exist", (string)null);
                         return;
                     }
                 }

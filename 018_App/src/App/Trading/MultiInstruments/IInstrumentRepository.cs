@@ -21,12 +21,12 @@ namespace App.Trading.MultiInstruments
         void Unsubscribe();
         DataSourceInfo GetInfo();
         event Action OnNewQuote;
-        GAIB Instrument { get; }
+        global::Trading.Orders.IInstrument Instrument { get; }
         /// <summary>
         /// The collapsed flag is passed with the instrument; the bool result reports whether the
         /// instrument was applied.
         /// </summary>
-        bool ApplyInstrument(GAIB inst, bool collapsed);
+        bool ApplyInstrument(global::Trading.Orders.IInstrument inst, bool collapsed);
         string CustomText { get; }
     }
 
@@ -36,34 +36,34 @@ namespace App.Trading.MultiInstruments
     /// </summary>
     public interface IInstrumentRepository : global::Charting.IInstrumentProvider
     {
-        GAIB GetInstrumentByTradableIdRouteId(string tradableID, int routeID);
-        List<GAIB> GetSourcesInstrumentsByTradableIdRouteId(string tradableID, int routeID);
-        LorbeVik.Cache.Instruments.InstrumentDescription GetCorrectInstrumentNameForContiniouseContract(GAIB underlier);
-        List<GAIB> GetInstrumentListByType();
-        GAIB FindUnderlier(string instrumentID, int routeID, string underlierTradableID);
+        global::Trading.Orders.IInstrument GetInstrumentByTradableIdRouteId(string tradableID, int routeID);
+        List<global::Trading.Orders.IInstrument> GetSourcesInstrumentsByTradableIdRouteId(string tradableID, int routeID);
+        LorbeVik.Cache.Instruments.InstrumentDescription GetCorrectInstrumentNameForContiniouseContract(global::Trading.Orders.IInstrument underlier);
+        List<global::Trading.Orders.IInstrument> GetInstrumentListByType();
+        global::Trading.Orders.IInstrument FindUnderlier(string instrumentID, int routeID, string underlierTradableID);
         event TradeHistory.InstrumentEventHandler OnUpdateInstrumentEvent;
         /// <summary>
         /// The result comes back through the out parameter from rows of string fields.
         /// </summary>
-        void GetInstrumentFromData(string[][] data, out GAIB instrument);
-        List<GAIB> GetInstrumentsByInstrumentId(string instrumentID);
-        List<GAIB> GetInstrumentsByInstrumentIdRouteId(string instrumentID, int routeID);
-        List<GAIB> GetInstrumentsByTradableId(string tradableID);
-        List<GAIB> GetNonFixedInstrumentsByTradableID(string tradableID);
+        void GetInstrumentFromData(string[][] data, out global::Trading.Orders.IInstrument instrument);
+        List<global::Trading.Orders.IInstrument> GetInstrumentsByInstrumentId(string instrumentID);
+        List<global::Trading.Orders.IInstrument> GetInstrumentsByInstrumentIdRouteId(string instrumentID, int routeID);
+        List<global::Trading.Orders.IInstrument> GetInstrumentsByTradableId(string tradableID);
+        List<global::Trading.Orders.IInstrument> GetNonFixedInstrumentsByTradableID(string tradableID);
         /// <summary>
         /// Batch form keyed by each requested tradable id; the async version can be stopped through
         /// the token.
         /// </summary>
-        Dictionary<string, List<GAIB>> GetNonFixedInstrumentsByTradableIDs(List<string> tradableIDs);
-        System.Threading.Tasks.Task<Dictionary<string, List<GAIB>>> GetNonFixedInstrumentsByTradableIDsAsync(List<string> tradableIDs, System.Threading.CancellationToken token);
-        List<GAIB> GetNonFixedInstrumentListByAssetName(string assetName);
-        void OnUpdateInstrument(GAIB instr);
-        List<GAIB> GetOptionInstruments(InstrumentCache.OptionFilter filter);
-        App.Messages.InstrumentInfo GetNonFixedInstrumentInfo(GAIB instrument);
-        bool UpdateYieldRate(GAIB instrument);
-        bool UpdateInstrument(GAIB instrument);
-        List<GAIB> GetInstrumentsByDisplayName(string pattern);
-        List<GAIB> GetOptionsInstrumentsByUnderlierInstrument(GAIB underlierInstrument);
+        Dictionary<string, List<global::Trading.Orders.IInstrument>> GetNonFixedInstrumentsByTradableIDs(List<string> tradableIDs);
+        System.Threading.Tasks.Task<Dictionary<string, List<global::Trading.Orders.IInstrument>>> GetNonFixedInstrumentsByTradableIDsAsync(List<string> tradableIDs, System.Threading.CancellationToken token);
+        List<global::Trading.Orders.IInstrument> GetNonFixedInstrumentListByAssetName(string assetName);
+        void OnUpdateInstrument(global::Trading.Orders.IInstrument instr);
+        List<global::Trading.Orders.IInstrument> GetOptionInstruments(InstrumentCache.OptionFilter filter);
+        App.Messages.InstrumentInfo GetNonFixedInstrumentInfo(global::Trading.Orders.IInstrument instrument);
+        bool UpdateYieldRate(global::Trading.Orders.IInstrument instrument);
+        bool UpdateInstrument(global::Trading.Orders.IInstrument instrument);
+        List<global::Trading.Orders.IInstrument> GetInstrumentsByDisplayName(string pattern);
+        List<global::Trading.Orders.IInstrument> GetOptionsInstrumentsByUnderlierInstrument(global::Trading.Orders.IInstrument underlierInstrument);
     }
 
     public enum DataTelroNexte

@@ -57,11 +57,11 @@ namespace App.Trading.MultiInstruments
         /// </summary>
         /// <param name="multiDataCache">The multiDataCache.</param>
         /// <param name="instruments">The instruments.</param>
-        public PortfolioInstrumentManager(MultiDataCache multiDataCache, InstrumentLookupAggregator instruments)
+        public PortfolioInstrumentManager(TradeHistory.TradingDataManager multiDataCache, InstrumentLookupAggregator instruments)
         {
             // Keys are display names. Renaming re-keys the entry, and the name helpers check this
             // dictionary for uniqueness.
-            this.instruments = new Dictionary<string, MultiInstrument>();
+            this.instruments = new Dictionary<string, global::Trading.Orders.PortfolioInstrument>();
             this.multiDataCache = multiDataCache;
             this.instrumentsResponseCache = instruments;
         }
@@ -93,7 +93,7 @@ namespace App.Trading.MultiInstruments
         /// <param name="mlt">MultyLegInstrument.</param>
         /// <param name="newName">New name.</param>
         /// <returns>Error text, or an empty string.</returns>
-        public async Task<string> RenameInstrument(MultiInstrument mlt, string newName)
+        public async Task<string> RenameInstrument(global::Trading.Orders.PortfolioInstrument mlt, string newName)
         {
             // Every outcome returns a string, and only two checks return text: a name already in
             // use and a forbidden symbol. Exceptions are swallowed and also give an empty string,
@@ -199,12 +199,12 @@ namespace App.Trading.MultiInstruments
         /// <summary>
         /// The instruments.
         /// </summary>
-        private Dictionary<string, MultiInstrument> instruments;
+        private Dictionary<string, global::Trading.Orders.PortfolioInstrument> instruments;
 
         /// <summary>
         /// The multi data cache.
         /// </summary>
-        private MultiDataCache multiDataCache;
+        private TradeHistory.TradingDataManager multiDataCache;
 
         /// <summary>
         /// The instruments response cache.
@@ -302,7 +302,7 @@ namespace App.Trading.MultiInstruments
                 {
                     // Operation, Summand and Multiplier from the snapshot are not applied here.
                     // Only the name, destination panel and legs are restored.
-                    MultiInstrument instrument = new MultiInstrument(this.multiDataCache, ibc.Name);
+                    global::Trading.Orders.PortfolioInstrument instrument = new global::Trading.Orders.PortfolioInstrument(this.multiDataCache, ibc.Name);
                     instrument.DestinationPanelValueProperty = ibc.DestinationPanel;
                     
                     foreach (SyntheticSymbol leg in ibc.Symbols)
@@ -332,7 +332,7 @@ namespace App.Trading.MultiInstruments
         /// SYNTHETIC_HIDDEN0 and so on when hidden. For example, if SYNTHETIC0 and SYNTHETIC1
         /// exist, the result is SYNTHETIC2.
         /// </summary>
-        public MultiInstrument CreateInstrument(bool isHidden = false)
+        public global::Trading.Orders.PortfolioInstrument CreateInstrument(bool isHidden = false)
         {
             // This is a copy of the keys, so the loop below is not affected by later changes to
             // the dictionary.
@@ -350,7 +350,7 @@ namespace App.Trading.MultiInstruments
                 i++;
             }
 
-            var instrument = new MultiInstrument(this.multiDataCache, creatingName + i.ToString());
+            var instrument = new global::Trading.Orders.PortfolioInstrument(this.multiDataCache, creatingName + i.ToString());
             // Hidden instruments are kept out of the ActiveInstruments snapshot and so are not saved.
             instrument.SkipSymbolRegistration = isHidden;
             instrument.Create();
@@ -360,7 +360,7 @@ namespace App.Trading.MultiInstruments
             return instrument;
         }
 
-        public MultiInstrument FindByDescription(InstrumentDescription instrDescr)
+        public global::Trading.Orders.PortfolioInstrument FindByDescription(InstrumentDescription instrDescr)
         {
             if (instrDescr == null)
             {
@@ -370,7 +370,7 @@ namespace App.Trading.MultiInstruments
             return this.FindInstrument(instrDescr.InstrumentName);
         }
 
-        public MultiInstrument FindInstrument(string instrumentName)
+        public global::Trading.Orders.PortfolioInstrument FindInstrument(string instrumentName)
         {
             // Throws if instrumentName is null, because Dictionary does not accept null keys.
             if(this.instruments.ContainsKey(instrumentName) == false)
@@ -407,7 +407,7 @@ namespace App.Trading.MultiInstruments
         /// Inserts or overwrites the entry keyed by DisplayName and subscribes to its symbol
         /// changes once, however often the instance registers.
         /// </summary>
-        public void Register(MultiInstrument instr)
+        public void Register(global::Trading.Orders.PortfolioInstrument instr)
         {
             // instr.DisplayName is read before the null checks below, so a null instr throws here.
             this.instruments[instr.DisplayName] = instr;
@@ -433,7 +433,7 @@ namespace App.Trading.MultiInstruments
         /// Drops the entry, raises InstrumentRemoved, unsubscribes and disposes the instance. The
         /// instance cannot be used afterwards.
         /// </summary>
-        public void Unregister(MultiInstrument instr)
+        public void Unregister(global::Trading.Orders.PortfolioInstrument instr)
         {
             // The entry is removed by name, even if that name belongs to a different instance.
             if (this.instruments.ContainsKey(instr.DisplayName))
@@ -455,11 +455,11 @@ namespace App.Trading.MultiInstruments
             instr.Dispose();
         }
 
-        public List<MultiInstrument> Instruments
+        public List<global::Trading.Orders.PortfolioInstrument> Instruments
         {
             get
             {
-                return new List<MultiInstrument>(this.instruments.Values);
+                return new List<global::Trading.Orders.PortfolioInstrument>(this.instruments.Values);
             }
         }
     }

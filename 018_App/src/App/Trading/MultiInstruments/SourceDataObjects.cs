@@ -219,7 +219,7 @@ namespace App.Trading.MultiInstruments
                 return;
             if (DataSourceAllowedState != DataTelroNexte.OK_SRC)
                 return;
-            inst.SubscribeListener(this, InstrumentEvent.Quote, SubscriptionMode.Request, true);
+            inst.SubscribeListener(this, TradeHistory.SubscriptionFlags.Quote, SubscriptionMode.Request, true);
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace App.Trading.MultiInstruments
                 return;
             if (!String.IsNullOrEmpty(this.CustomText))
                 return;
-            inst.UnsubscribeListener(this, InstrumentEvent.Quote, SubscriptionMode.Request);
+            inst.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Quote, SubscriptionMode.Request);
         }
 
         private DataSourceInfo mRow;

@@ -109,7 +109,7 @@ namespace com.TalnoNor.Trading.cache
 			if (instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
 			{
 				return account?.RiskPlan?.RiskPlanCache.GetRiskFeature<MarginTypes?>(
-					((MultiInstrument)instrument).BaseInstrument,
+					((global::Trading.Orders.PortfolioInstrument)instrument).BaseInstrument,
 					ColumnKind.CALCULATE_MARGIN,
 					productType);
 			}
@@ -150,7 +150,7 @@ namespace com.TalnoNor.Trading.cache
 			if (instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
 			{
 				return account?.RiskPlan?.RiskPlanCache.GetRiskFeature<bool?>(
-					((MultiInstrument)instrument).BaseInstrument,
+					((global::Trading.Orders.PortfolioInstrument)instrument).BaseInstrument,
 					ColumnKind.USE_SAME_CROSS_PRICE_FOR_OPEN_CLOSE,
 					productType);
 			}
@@ -192,7 +192,7 @@ namespace com.TalnoNor.Trading.cache
 			if (instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
 			{
 				return account?.RiskPlan?.RiskPlanCache.GetRiskFeature<MarginModes?>(
-					((MultiInstrument)instrument).BaseInstrument,
+					((global::Trading.Orders.PortfolioInstrument)instrument).BaseInstrument,
 					ColumnKind.MARGIN_MODE,
 					productType);
 			}
@@ -267,7 +267,7 @@ namespace com.TalnoNor.Trading.cache
 			if (instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
 			{
 				return account?.RiskPlan?.RiskPlanCache.GetRiskFeature<double?>(
-					((MultiInstrument) instrument).BaseInstrument,
+					((global::Trading.Orders.PortfolioInstrument) instrument).BaseInstrument,
 					ColumnKind.HEDGED_MARGIN_CALL_SIZE,
 					productType);
 			}
@@ -306,7 +306,7 @@ namespace com.TalnoNor.Trading.cache
 			// yields a number, never null, even when no leg is set.
 			if (instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
 			{
-				MultiInstrument p = (MultiInstrument)instrument;
+				global::Trading.Orders.PortfolioInstrument p = (global::Trading.Orders.PortfolioInstrument)instrument;
 				double k = 0.0;
 				// Locks the leg list so it cannot change while the sum is being taken. Code that
 				// changes instrList must take the same lock for this to hold.
@@ -354,7 +354,7 @@ namespace com.TalnoNor.Trading.cache
 
 			if (instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
 			{
-				MultiInstrument p = (MultiInstrument)instrument;
+				global::Trading.Orders.PortfolioInstrument p = (global::Trading.Orders.PortfolioInstrument)instrument;
 				int k = -1;
 				lock (p.instruments)
 				{
@@ -387,7 +387,7 @@ namespace com.TalnoNor.Trading.cache
 
 			if (instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
 			{
-				MultiInstrument p = (MultiInstrument)instrument;
+				global::Trading.Orders.PortfolioInstrument p = (global::Trading.Orders.PortfolioInstrument)instrument;
 				decimal k = 0;
 				lock (p.instruments)
 				{

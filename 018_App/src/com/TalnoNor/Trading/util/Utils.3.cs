@@ -204,7 +204,7 @@ namespace com.TalnoNor.Trading.util
 
                 bool isAllowableType = instrument.IsAllowOrderType(type);
                 // Multi-instruments are excluded even when every other check passes.
-                bool isAllGood = (!(instrument is MultiInstrument) && isAllowedSlTp && isAllowableTif && isAllowableType);
+                bool isAllGood = (!(instrument is global::Trading.Orders.PortfolioInstrument) && isAllowedSlTp && isAllowableTif && isAllowableType);
                 return isAllGood;
             }
             catch (Exception e)

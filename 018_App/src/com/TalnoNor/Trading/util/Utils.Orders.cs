@@ -81,7 +81,7 @@ namespace com.TalnoNor.Trading.util
         /// <param name="spread">the spread-order settings, or null</param>
         /// <param name="priceIsPrice">the trailing stop is given as a price, not as an offset</param>
         /// <param name="legs">the order type's extra properties, or null</param>
-        public static OrderConfirmation CreateConfirmation(int orderType, int side, double amount, int tif, string price, string stopPrice, string accounts, IInstrument instrument, ProductType productType, ConditionSet secondLeg, bool isGroup, SpreadSettings spread, bool priceIsPrice, ArrayList legs)
+        public static OrderConfirmation CreateConfirmation(int orderType, int side, double amount, int tif, string price, string stopPrice, string accounts, IInstrument instrument, ProductType productType, global::Trading.Orders.OrderTemplate secondLeg, bool isGroup, SpreadSettings spread, bool priceIsPrice, ArrayList legs)
         {
             var details = new OrderDetails
             {

@@ -451,7 +451,7 @@ namespace com.TalnoNor.Trading.controls.element
 		public override void AfterLastClientDetached()
 		{
 			base.AfterLastClientDetached();
-			Visible = !ModeChecks.EventLogIsHidden();
+			Visible = !FeatureToggles.EventLogIsHidden();
 		}
 
 		public override void OnPanelClick(MouseEventArgs e = null)

@@ -26,7 +26,7 @@ namespace com.TalnoNor.Trading.cache.FundingRateMarkupPlan
             _fundingRateMarkupDataDictionary[data.Key] = data.Markup;
         }
 
-        public MarkupData GetMarkupData(GAIB instrument)
+        public MarkupData GetMarkupData(global::Trading.Orders.IInstrument instrument)
         {
             if (instrument == null)
                 return null;

@@ -9,7 +9,7 @@ namespace com.TalnoNor.Trading.commons.messages
     [Obfuscation(ApplyToMembers = true, Exclude = true)]
     public abstract class InformationMessageContentBase
     {
-        public string Serialize() => MessageSerializer.Serialize(this);
+        public string Serialize() => Core.Json.JsonHelper.Serialize(this);
 
         public string version = "";
         public string code = "";

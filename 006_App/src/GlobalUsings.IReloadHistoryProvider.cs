@@ -1,2 +1,0 @@
-// Names the plug-in's files give Trading.History.IReloadHistoryProvider and that are declared nowhere under that name.
-global using IHistoryCacheHost = Trading.History.IReloadHistoryProvider;

@@ -1,2 +1,0 @@
-// Names the plug-in's files give Trading.History.ReloadRequestTracker and that are declared nowhere under that name.
-global using ReloadHistoryIdCache = Trading.History.ReloadRequestTracker;

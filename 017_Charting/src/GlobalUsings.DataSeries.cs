@@ -1,2 +1,0 @@
-// The renderers' name for the computed series they draw (Charting.DataSeries: a list of points by index and level).
-global using PointList = Charting.DataSeries;

@@ -1,2 +1,0 @@
-// The other names of Trading.PriceLimits.ResultCode.
-global using PriceLimitMeasureOption = Trading.PriceLimits.ResultCode;

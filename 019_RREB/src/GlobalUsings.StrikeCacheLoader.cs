@@ -1,2 +1,0 @@
-// The other names of App.Pricing.StrikeCacheLoader.
-global using OptionStrikesData = App.Pricing.StrikeCacheLoader;

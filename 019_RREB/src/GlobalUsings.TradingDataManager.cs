@@ -1,2 +1,0 @@
-// The other names of TradeHistory.TradingDataManager.
-global using MultiDataCache = TradeHistory.TradingDataManager;
