@@ -1,5 +1,3 @@
 // Names that mean ITableItem everywhere in the terminal and are declared nowhere under that name.
 global using ITableItem = ITableItem2.ITableItem;
 global using GridItem = ITableItem2.ITableItem;
-// the rows of the older rendering name the row interface IQuickTableItem.
-global using IQuickTableItem = ITableItem2.ITableItem;

@@ -23,7 +23,7 @@ namespace Dividends
 {
 	using GridRow = QuickTableControls.TableRow;
 	using InstrumentsCache = global::App.DataSource.InstrumentCache;
-	internal class DividendsTableItem : QuickTableRowBase, IQuickTableItem, IDisposable
+	internal class DividendsTableItem : QuickTableRowBase, ITableItem2.ITableItem, IDisposable
 	{
 		/// <summary>
 		/// Shared by all rows of this type. Each new row takes the next value as its ItemId, so ids
@@ -239,7 +239,7 @@ namespace Dividends
 }
 namespace MostTraded
 {
-	internal class MostTradedTableItem : QuickTableRowBase, IQuickTableItem
+	internal class MostTradedTableItem : QuickTableRowBase, ITableItem2.ITableItem
 	{
 		private static readonly QuickTableComparingType[] columnTypes = new QuickTableComparingType[4]
 		{
@@ -410,7 +410,7 @@ namespace MarketConsensus
 			return null;
 		}
 	}
-	public class MarketConsensusTableItem : QuickTableRowBase, IQuickTableItem
+	public class MarketConsensusTableItem : QuickTableRowBase, ITableItem2.ITableItem
 	{
 		private static readonly QuickTableComparingType[] columnTypes = new QuickTableComparingType[1]
 		{

@@ -11,7 +11,7 @@ using IEconomicCalendar = OrderTypes.EconomicEventMessage;
 
 namespace OrderEntry
 {
-    public class CalendarTableItem : Accounts.TableItemBase, IQuickTableItem, IDisposable
+    public class CalendarTableItem : Accounts.TableItemBase, ITableItem2.ITableItem, IDisposable
     {
 
         private static int instanceCounter;
