@@ -31,14 +31,14 @@ namespace bn
             if (panel == null)
                 return ApiResponse.PanelNotFound;
 
-            List<IQuickTable> tables = string.IsNullOrEmpty(param.QuickTableGuid)
-                ? panel.GetChildrenOfType<IQuickTable>().OfType<IQuickTable>().ToList()
-                : panel.GetChildrenOfType<IQuickTable>().OfType<IQuickTable>().Where(t => t.Guid == param.QuickTableGuid).ToList();
+            List<QuickTableControls.QuickTable> tables = string.IsNullOrEmpty(param.QuickTableGuid)
+                ? panel.GetChildrenOfType<QuickTableControls.QuickTable>().OfType<QuickTableControls.QuickTable>().ToList()
+                : panel.GetChildrenOfType<QuickTableControls.QuickTable>().OfType<QuickTableControls.QuickTable>().Where(t => t.Guid == param.QuickTableGuid).ToList();
             if (tables.Count == 0)
                 return ApiResponse.CreateErrorResponse("Quick table not found");
 
             var result = new List<object>();
-            foreach (IQuickTable table in tables)
+            foreach (QuickTableControls.QuickTable table in tables)
                 JsonHelper.tm((System.Windows.Forms.Control)table, () => result.Add(table.ToTableData()));
             return ApiResponse.CreateSuccessResponce(result);
         }

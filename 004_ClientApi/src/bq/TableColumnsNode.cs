@@ -33,7 +33,7 @@ namespace bq
             if (panel == null)
                 return ApiResponse.PanelNotFound;
 
-            IQuickTable table = panel.GetChildrenOfType<IQuickTable>().OfType<IQuickTable>()
+            QuickTableControls.QuickTable table = panel.GetChildrenOfType<QuickTableControls.QuickTable>().OfType<QuickTableControls.QuickTable>()
                 .FirstOrDefault(t => string.IsNullOrEmpty(param.QuickTableGuid) || t.Guid == param.QuickTableGuid);
             if (table == null)
                 return ApiResponse.CreateErrorResponse("Quick table not found");

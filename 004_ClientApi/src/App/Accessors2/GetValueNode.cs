@@ -23,7 +23,7 @@ namespace App.Accessors2
         {
             QuickTableRequest param = JsonHelper.Deserialize<QuickTableRequest>(request);
             ApiResponse error;
-            IQuickTable table = QuickTableLookup.FindTable(param, out error);
+            QuickTableControls.QuickTable table = QuickTableLookup.FindTable(param, out error);
             if (table == null)
                 return error;
             Dictionary<string, Dictionary<string, object>> filters = null;

@@ -610,15 +610,15 @@ namespace App.Commands
         internal static TablesContainer ToTablesContainer(this IGuidElement i, Func<object, Dictionary<string, string>> funk = null)
         {
             TablesContainer tablesContainer = new TablesContainer();
-            IQuickTable quickTable = i as IQuickTable;
+            QuickTableControls.QuickTable quickTable = i as QuickTableControls.QuickTable;
             if (quickTable != null)
             {
                 tablesContainer.Tables.Add(JsonHelper.tq(quickTable, funk));
                 return tablesContainer;
             }
-            foreach (IGuidElement element in i.GetChildrenOfType<IQuickTable>(false))
+            foreach (IGuidElement element in i.GetChildrenOfType<QuickTableControls.QuickTable>(false))
             {
-                tablesContainer.Tables.Add(JsonHelper.tq(element as IQuickTable, funk));
+                tablesContainer.Tables.Add(JsonHelper.tq(element as QuickTableControls.QuickTable, funk));
             }
             if (tablesContainer.Tables.Count <= 0)
             {
@@ -663,7 +663,7 @@ namespace App.Commands
             };
         }
 
-        internal static TableData ToTableData(this IQuickTable table)
+        internal static TableData ToTableData(this QuickTableControls.QuickTable table)
         {
             TableData tableData = new TableData();
             tableData.GUID = table.Guid;
@@ -677,7 +677,7 @@ namespace App.Commands
                     tableData.ColumnsData.Add(column.ToColumnData());
                 }
             }
-            foreach (ITableRow row in table.GetVisibleRows())
+            foreach (QuickTableControls.TableRow row in table.GetVisibleRows())
             {
                 if (row.Visible)
                 {
@@ -687,12 +687,12 @@ namespace App.Commands
             return tableData;
         }
 
-        internal static RowData ToRowData(this ITableRow row)
+        internal static RowData ToRowData(this QuickTableControls.TableRow row)
         {
             RowData rowData = new RowData();
             rowData.GUID = row.Guid;
             rowData.Selectable = row.Selectable;
-            IGroupRow groupRow = row as IGroupRow;
+            QuickTableControls.GroupRow groupRow = row as QuickTableControls.GroupRow;
             if (groupRow != null)
             {
                 // Group rows export only their group value and no cells.
@@ -711,7 +711,7 @@ namespace App.Commands
             return rowData;
         }
 
-        internal static CellData ToCellData(this ITableCell cell)
+        internal static CellData ToCellData(this QuickTableControls.QuickTableCell cell)
         {
             if (cell == null)
             {
@@ -727,7 +727,7 @@ namespace App.Commands
             };
         }
 
-        private static object GetCellValue(ITableCell cell)
+        private static object GetCellValue(QuickTableControls.QuickTableCell cell)
         {
             // Button cells with an empty Value fall back to their string form, and to an empty
             // string when that is null.

@@ -22,7 +22,7 @@ namespace App.Menus
         {
             QuickTableRequest param = JsonHelper.Deserialize<QuickTableRequest>(request);
             ApiResponse error;
-            IQuickTable table = QuickTableLookup.FindTable(param, out error);
+            QuickTableControls.QuickTable table = QuickTableLookup.FindTable(param, out error);
             if (table == null)
                 return error;
             if (string.IsNullOrEmpty(param.ColumnKey) || string.IsNullOrEmpty(param.FilterType))

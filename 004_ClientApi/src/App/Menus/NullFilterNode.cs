@@ -21,7 +21,7 @@ namespace App.Menus
         {
             QuickTableRequest param = JsonHelper.Deserialize<QuickTableRequest>(request);
             ApiResponse error;
-            IQuickTable table = QuickTableLookup.FindTable(param, out error);
+            QuickTableControls.QuickTable table = QuickTableLookup.FindTable(param, out error);
             if (table == null)
                 return error;
             QuickTableFilters.ClickResetToDefault(table);

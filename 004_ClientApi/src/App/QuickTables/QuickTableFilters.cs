@@ -82,13 +82,13 @@ namespace App.QuickTables
                     case global::AccountSelection.ValuesNeededMode.Checklist:
                         // Text columns take their keys and values straight from the returned
                         // entries; every key must be a string or the cast throws.
-                        val = ((IQuickTable)column.ParentTable).textBoxColumn_ValuesNeeded(((IQuickTable)column.ParentTable).columns.IndexOf(column), false).Cast<DictionaryEntry>().ToDictionary(kvp => (string)kvp.Key, kvp => kvp.Value);
+                        val = ((QuickTableControls.QuickTable)column.ParentTable).textBoxColumn_ValuesNeeded(((QuickTableControls.QuickTable)column.ParentTable).columns.IndexOf(column), false).Cast<DictionaryEntry>().ToDictionary(kvp => (string)kvp.Key, kvp => kvp.Value);
                         break;
 
                     case global::AccountSelection.ValuesNeededMode.NumericRange:
                         // Number columns expose two entries, less and more, whose keys are
                         // localized texts, so callers must use the current UI language.
-                        var valDrawer = ((IQuickTable)column.ParentTable).textBoxColumn_ValuesNeeded(column.Index, true);
+                        var valDrawer = ((QuickTableControls.QuickTable)column.ParentTable).textBoxColumn_ValuesNeeded(column.Index, true);
                         // A bound that is not set shows as an empty string instead of being left
                         // out.
                         val.Add(global::Charting.Localization2.Translate("panel.filterMenu.less"), valDrawer.ContainsKey(global::OrderTypes.ComparisonOperator.LessOrEqual) ? valDrawer[global::OrderTypes.ComparisonOperator.LessOrEqual] : "");
@@ -98,7 +98,7 @@ namespace App.QuickTables
                     case global::AccountSelection.ValuesNeededMode.DateRange:
                         // Date columns reuse the less-than and greater-than slots as before and
                         // after.
-                        var valPeriod = ((IQuickTable)column.ParentTable).textBoxColumn_ValuesNeeded(column.Index, true);
+                        var valPeriod = ((QuickTableControls.QuickTable)column.ParentTable).textBoxColumn_ValuesNeeded(column.Index, true);
                         val.Add(global::Charting.Localization2.Translate("panel.filterMenu.before"), valPeriod.ContainsKey(global::OrderTypes.ComparisonOperator.LessOrEqual) ? valPeriod[global::OrderTypes.ComparisonOperator.LessOrEqual] : "");
                         val.Add(global::Charting.Localization2.Translate("panel.filterMenu.after"), valPeriod.ContainsKey(global::OrderTypes.ComparisonOperator.GreaterOrEqual) ? valPeriod[global::OrderTypes.ComparisonOperator.GreaterOrEqual] : "");
                         break;
@@ -113,7 +113,7 @@ namespace App.QuickTables
         /// Reset filter conditions
         /// </summary>
         /// <param name="table"></param>
-        internal static void ClickResetToDefault(IQuickTable table)
+        internal static void ClickResetToDefault(QuickTableControls.QuickTable table)
         {
             // The menu item is found by its localized text; if none matches, PerformClick is
             // called on null and throws on the UI thread, not in the caller.

@@ -14,7 +14,7 @@ namespace App.QuickTables
     /// </summary>
     internal static class QuickTableLookup
     {
-        internal static IQuickTable FindTable(QuickTableRequest param, out ApiResponse error)
+        internal static QuickTableControls.QuickTable FindTable(QuickTableRequest param, out ApiResponse error)
         {
             error = null;
             if (param == null || string.IsNullOrEmpty(param.PanelGuid))
@@ -28,14 +28,14 @@ namespace App.QuickTables
                 error = ApiResponse.PanelNotFound;
                 return null;
             }
-            IQuickTable table = panel.GetChildrenOfType<IQuickTable>().OfType<IQuickTable>()
+            QuickTableControls.QuickTable table = panel.GetChildrenOfType<QuickTableControls.QuickTable>().OfType<QuickTableControls.QuickTable>()
                 .FirstOrDefault(t => string.IsNullOrEmpty(param.QuickTableGuid) || t.Guid == param.QuickTableGuid);
             if (table == null)
                 error = ApiResponse.CreateErrorResponse("Quick table not found");
             return table;
         }
 
-        internal static ITableColumn FindColumn(IQuickTable table, string columnKey)
+        internal static ITableColumn FindColumn(QuickTableControls.QuickTable table, string columnKey)
         {
             ITableColumn found = null;
             ClientApi.Parameters.JsonHelper.tm((System.Windows.Forms.Control)table, delegate

@@ -85,7 +85,7 @@ namespace ClientApi.Parameters
         /// row's item into its values; without funk a row gives each column's key with the text of
         /// its cell.
         /// </summary>
-        internal static helper.CommonContainers.TableData tq(IQuickTable table, Func<object, System.Collections.Generic.Dictionary<string, string>> funk)
+        internal static helper.CommonContainers.TableData tq(QuickTableControls.QuickTable table, Func<object, System.Collections.Generic.Dictionary<string, string>> funk)
         {
             var data = new helper.CommonContainers.TableData { Name = table.Name, GUID = table.Guid };
             tm(table, delegate
