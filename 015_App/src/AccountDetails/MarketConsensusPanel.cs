@@ -252,7 +252,7 @@ namespace AccountDetails
         private void PopulateAlgorithms()
         {
             InstrumentFilterTable.Clear();
-            AlgorithmCache cache = Core?.LogicManager?.DCache?.marketDepthCache;
+            AlgorithmCache cache = (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.marketDepthCache;
             if (cache == null)
             {
                 return;
@@ -298,17 +298,17 @@ namespace AccountDetails
 
         private void SubscribeToAlgorithm()
         {
-            if (selectedInstrument != null && Core?.LogicManager?.DCache?.marketDepthCache != null)
+            if (selectedInstrument != null && (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.marketDepthCache != null)
             {
-                Core.LogicManager.DCache.marketDepthCache.Subscribe(this, selectedInstrument.Id);
+                global::Charting.UserSession.Current.DCache.marketDepthCache.Subscribe(this, selectedInstrument.Id);
             }
         }
 
         private void UnsubscribeFromAlgorithm()
         {
-            if (selectedInstrument != null && Core?.LogicManager?.DCache?.marketDepthCache != null)
+            if (selectedInstrument != null && (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.marketDepthCache != null)
             {
-                Core.LogicManager.DCache.marketDepthCache.Unsubscribe(this, selectedInstrument.Id);
+                global::Charting.UserSession.Current.DCache.marketDepthCache.Unsubscribe(this, selectedInstrument.Id);
             }
         }
 
@@ -509,7 +509,7 @@ namespace AccountDetails
         /// </summary>
         private void FillTable(MarketConsensusMessage lastMessage, GridControl table)
         {
-            Account account = AppContext.Instance.LogicManager.GetAccountSelection().GetCurrentAccount();
+            Account account = global::Charting.UserSession.Current.GetAccountSelection().GetCurrentAccount();
             bool isTopLong = table == LongTable;
             // The maximum is taken over all entries, including ones filtered out below, so visible
             // bars may never reach full width.
@@ -524,7 +524,7 @@ namespace AccountDetails
                 // only if an instrument was already set on it.
                 if (long.TryParse(item.TradableId, out var result))
                 {
-                    item.Instrument = AppContext.Instance.LogicManager.GetInstrumentCache().GetInstrumentByTradableId(result, item.RouteId);
+                    item.Instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableId(result, item.RouteId);
                 }
                 if (item.Instrument != null && OrderValidator.IsAccountInstrumentVisible(account, item.Instrument))
                 {

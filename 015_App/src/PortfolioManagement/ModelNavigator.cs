@@ -13,7 +13,7 @@ namespace PortfolioManagement
         /// <summary>Shows the details of the model with that id; nothing when the portfolio manager has no such model.</summary>
         public static void aaww(Charting.AppContext app, int modelId)
         {
-            PortfolioSnapshot model = app?.AccountData?.DCache?.DepthCache?.GetModel(modelId);
+            PortfolioSnapshot model = (app == null ? null : global::Charting.UserSession.Current)?.DCache?.DepthCache?.GetModel(modelId);
             if (model == null)
                 return;
 

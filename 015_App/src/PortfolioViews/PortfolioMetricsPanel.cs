@@ -221,7 +221,7 @@ namespace PortfolioViews
             // cards.
             // The metrics are computed by the data cache's portfolio metrics calculator (the statistics requests of the
             // account, formatted for the cards).
-            var dataCache = Core?.AccountData.DCache;
+            var dataCache = (Core == null ? null : global::Charting.UserSession.Current.DCache);
             if (dataCache == null)
             {
                 return new List<PortfolioStatisticsBaseMessage>();

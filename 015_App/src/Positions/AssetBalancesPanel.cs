@@ -205,7 +205,7 @@ namespace Positions
 
       // Without secure functions available, import starts disabled. preparePopup later recomputes
       // its visibility and enables it each time the popup opens.
-      if (this.Core?.AccountData?.DCache?.Rules != null)
+      if ((this.Core == null ? null : global::Charting.UserSession.Current)?.DCache?.Rules != null)
       {
         this.importMenuItem.Enabled = global::Charting.UserSession.Current.DCache.Rules.isAllowedForMyUser("FUNCTION_FUNDING");
       }

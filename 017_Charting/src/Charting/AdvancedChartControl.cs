@@ -1294,7 +1294,7 @@ namespace Charting
                 // The refresh handler must be removed while ChartModel is still set. Its delegate
                 // is built from the model's method, so it would not match after the field is
                 // cleared.
-                global::TradeHistory.DataCache2 dataCache = this.AppContext?.AccountData.DCache;
+                global::TradeHistory.DataCache2 dataCache = (this.AppContext == null ? null : UserSession.Current.DCache);
                 if (dataCache != null)
                 {
                     dataCache.StaticDataChanged -= new EventHandler(this.ChartModel.OnDataRefreshed);

@@ -30,7 +30,7 @@ namespace Charting
             {
                 if (description == null)
                     return null;
-                Trading.Orders.IInstrument instrument = context?.AccountData?.GetInstrumentCache()?.FindInstrument(description);
+                Trading.Orders.IInstrument instrument = (context == null ? null : UserSession.Current)?.GetInstrumentCache()?.FindInstrument(description);
                 return instrument?.InstrumentDescription ?? description;
             }
         }

@@ -65,8 +65,6 @@ namespace Charting
 			}
 		}
 
-		public UserSession AccountData { get { return UserSession.Current; } }
-
 		/// <summary>
 		/// The user's connections (the application's connection list); null before it starts.
 		/// </summary>

@@ -5,8 +5,8 @@ using TradeHistory;
 namespace Charting
 {
 	/// <summary>
-	/// The logged-in user's session as the panels reach it through AppContext (AccountData, Session,
-	/// Cache, Connection ...): the application's TradingDataManager and its active DataCache2, and the
+	/// The logged-in user's session as the panels reach it through AppContext (Session, Cache,
+	/// Connection ...): the application's TradingDataManager and its active DataCache2, and the
 	/// function rights of the user. Every member reads the current state, so the object stays valid
 	/// across reconnects.
 	/// </summary>

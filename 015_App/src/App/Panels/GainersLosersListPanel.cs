@@ -1188,7 +1188,7 @@ namespace App.Panels
             algorithmsCombobox.SelectedIndex = -1;
             algorithmsCombobox.Items.Clear();
             int selectedIndex = 0;
-            AlgorithmCache algorithmsCache = this.Core?.AccountData?.DCache?.marketDepthCache;
+            AlgorithmCache algorithmsCache = (this.Core == null ? null : global::Charting.UserSession.Current)?.DCache?.marketDepthCache;
             if (algorithmsCache != null)
             {
                 List<Algorithm2> instances = algorithmsCache.GetAlgorithmsByType(AlgorithmType.Gainers);
@@ -1230,7 +1230,7 @@ namespace App.Panels
         /// </summary>
         private void AlgorithmsCombobox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            AlgorithmCache algorithmsCache = this.Core?.AccountData?.DCache?.marketDepthCache;
+            AlgorithmCache algorithmsCache = (this.Core == null ? null : global::Charting.UserSession.Current)?.DCache?.marketDepthCache;
             if (this.selectedAlgorithmId != -1)
             {
                 algorithmsCache?.Unsubscribe(this, this.selectedAlgorithmId);

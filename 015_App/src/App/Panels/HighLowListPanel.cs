@@ -403,7 +403,7 @@ namespace App.Panels
             try
             {
                 symbolLookup.SetInstrumentTypeFilter(InstrumentSortType.STOCK);
-                AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.marketDepthCache;
+                AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.marketDepthCache;
                 if (highVolAlgorithmCacheItemCollection != null)
                 {
                     foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetAlgorithmsByType(AlgorithmType.HighLowbyLogic))
@@ -526,7 +526,7 @@ namespace App.Panels
 
         public void SubscribeAlgorithms()
         {
-            AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.marketDepthCache;
+            AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.marketDepthCache;
             if (highVolAlgorithmCacheItemCollection != null)
             {
                 foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetAlgorithmsByType(AlgorithmType.HighLowbyLogic))
@@ -538,7 +538,7 @@ namespace App.Panels
 
         public void UnsubscribeAlgorithms()
         {
-            AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.marketDepthCache;
+            AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.marketDepthCache;
             if (highVolAlgorithmCacheItemCollection != null)
             {
                 foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetAlgorithmsByType(AlgorithmType.HighLowbyLogic))

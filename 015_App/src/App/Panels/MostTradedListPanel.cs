@@ -270,7 +270,7 @@ namespace App.Panels
 
         private void RegisterChangeListenerAlgorithm()
         {
-            AlgorithmCache algCache = Core?.AccountData?.DCache?.marketDepthCache;
+            AlgorithmCache algCache = (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.marketDepthCache;
             if (algCache != null && _lastAlgorithm != -1)
             {
                 algCache.Subscribe(this, _lastAlgorithm);
@@ -279,7 +279,7 @@ namespace App.Panels
 
         private void UnregisterChangeListenerAlgorithm()
         {
-            AlgorithmCache algCache = Core?.AccountData?.DCache?.marketDepthCache;
+            AlgorithmCache algCache = (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.marketDepthCache;
             if (algCache != null && _lastAlgorithm != -1)
             {
                 algCache.Unsubscribe(this, _lastAlgorithm);
@@ -294,7 +294,7 @@ namespace App.Panels
             algorithmComboBox.Items.Clear();
             var newIndex = 0;
 
-            AlgorithmCache algCache = Core?.AccountData?.DCache?.marketDepthCache;
+            AlgorithmCache algCache = (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.marketDepthCache;
             if (algCache != null)
             {
                 // Only rules of the system most-traded type are offered. They are sorted by name

@@ -102,7 +102,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 	/// </summary>
 	public void HandleResponse(EntitlementResponse responseMessage)
 	{
-		EntitlementCache dCache = Core?.AccountData?.DCache?.TradeRiskCache;
+		EntitlementCache dCache = (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.TradeRiskCache;
 		if (dCache == null)
 		{
 			return;
@@ -151,7 +151,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 	/// </summary>
 	private void UpdateRowStyle(TableRow row)
 	{
-		if (!(row?.Item is ProductRequestTableModel model) || !(Core?.AccountData?.DCache?.TradeRiskCache is EntitlementCache dCache))
+		if (!(row?.Item is ProductRequestTableModel model) || !((Core == null ? null : global::Charting.UserSession.Current)?.DCache?.TradeRiskCache is EntitlementCache dCache))
 		{
 			return;
 		}
@@ -208,7 +208,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 	/// </summary>
 	private async Task LoadHistoryAsync(DateTime from, DateTime to)
 	{
-		EntitlementCache dCache = Core?.AccountData?.DCache?.TradeRiskCache;
+		EntitlementCache dCache = (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.TradeRiskCache;
 		if (dCache == null)
 		{
 			return;
@@ -221,7 +221,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 
 	private Task CancelRequestAsync(int productId)
 	{
-		EntitlementCache dCache = Core?.AccountData?.DCache?.TradeRiskCache;
+		EntitlementCache dCache = (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.TradeRiskCache;
 		if (dCache != null)
 		{
 			return dCache.CancelAsync(productId);

@@ -270,7 +270,7 @@ namespace App.PortfolioDrawDowns
 			PositionStore.IsLiveUpdating = true;
 			foreach (BalanceSeriesResult drawDownResult in balanceSeries)
 			{
-				PositionStore.GetOrCreateRow(new PortfolioDrawDownsItem(drawDownResult, Core?.AccountData.DCache, Core?.GetSettings()));
+				PositionStore.GetOrCreateRow(new PortfolioDrawDownsItem(drawDownResult, (Core == null ? null : global::Charting.UserSession.Current.DCache), Core?.GetSettings()));
 			}
 			PositionStore.IsLiveUpdating = false;
 		}

@@ -134,7 +134,7 @@ string account)
             {
                 // Every step of the lookup may be null, so a missing app, cache or omnibus cache
                 // ends in an empty filter rather than an exception.
-                var cache = __appLink?.AccountData;
+                var cache = __appLink == null ? null : global::Charting.UserSession.Current;
                 var omnibus = cache?.DCache?.GetOmnibusCache()?.FindOmnibusAccount(account);
 
                 if (omnibus != null)

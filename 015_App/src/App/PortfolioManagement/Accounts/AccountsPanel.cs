@@ -56,7 +56,7 @@ namespace App.PortfolioManagement.Accounts
         public override void populate()
         {
             base.populate();
-            var group = app?.AccountData.DCache?.AccountCache?.GetGlobalContext().getCallingCtxGroup();
+            var group = (app == null ? null : global::Charting.UserSession.Current.DCache)?.AccountCache?.GetGlobalContext().getCallingCtxGroup();
             // Without a calling context group there is nothing to list and the grid is left
             // unchanged.
             if (group == null)
