@@ -1,3 +1,2 @@
-// The other names of Trading.Orders.IInstrument.
+// Trading.Orders.IInstrument under its name without the namespace.
 global using IInstrument = Trading.Orders.IInstrument;
-global using Instrument = Trading.Orders.IInstrument;

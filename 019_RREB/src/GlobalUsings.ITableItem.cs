@@ -1,3 +1,2 @@
-// Names that mean ITableItem everywhere in the terminal and are declared nowhere under that name.
+// ITableItem2.ITableItem under the name the terminal's files use without its namespace.
 global using ITableItem = ITableItem2.ITableItem;
-global using GridItem = ITableItem2.ITableItem;

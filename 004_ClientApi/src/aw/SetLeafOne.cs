@@ -22,7 +22,7 @@ namespace aw
             TimeFrameRequest param = JsonHelper.Deserialize<TimeFrameRequest>(request);
             if (param == null || string.IsNullOrEmpty(param.PanelGuid) || param.TimeFrame == null)
                 return ApiResponse.UseCorrectParameters;
-            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is ChartPanel panel))
+            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is App.Panels.AdvancedChartPanel2 panel))
                 return ApiResponse.PanelNotFound;
             Parties.TimeFrame timeFrame = ChartFactory.CreateChart(param.TimeFrame);
             if (timeFrame == null)

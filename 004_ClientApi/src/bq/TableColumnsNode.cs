@@ -41,7 +41,7 @@ namespace bq
             var result = new TableColumnData { PanelName = panel.Text, GUID = table.Guid };
             JsonHelper.tm((System.Windows.Forms.Control)table, delegate
             {
-                foreach (ITableColumn column in table.columns)
+                foreach (QuickTableControls.QuickTableColumn column in table.columns)
                     result.ColumnData.Add(column.ToColumnData());
                 result.ColumnData.Add(QuickTableFilters.BuildFilterValues(table.columns));
             });

@@ -494,7 +494,7 @@ namespace TradeCluster
 
 		public event Connections.TraceMessageHandler OnMessageSndRcv;
 
-		protected void RaiseMessageSndRcv(MessageKind msgType)
+		protected void RaiseMessageSndRcv(MessageFlow msgType)
 		{
 			if (this.OnMessageSndRcv != null)
 			{
@@ -778,7 +778,7 @@ namespace TradeCluster
 			return nDestStream.RollbackPosition(rollbackPositionMessage);
 		}
 
-		public OrderResult ReplaceOrder(ReplaceOrderRequest replaceOrderMessage)
+		public OrderResult ReplaceOrder(App.Messages.ModifyOrderMessage replaceOrderMessage)
 		{
 			Account account = replaceOrderMessage.Account;
 			Connections.TradeSession nDestStream;
@@ -816,7 +816,7 @@ namespace TradeCluster
 			this.ProcessMessage(sender, message);
 		}
 
-		private void OnStreamMessageSndRcv(Connections.ConnectionEndpoint sender, MessageKind messageType)
+		private void OnStreamMessageSndRcv(Connections.ConnectionEndpoint sender, MessageFlow messageType)
 		{
 			this.RaiseMessageSndRcv(messageType);
 		}

@@ -158,7 +158,7 @@ namespace TradingGateway
         {
             return _stream?.CancelOrder(cancelOrderMessage);
         }
-        public OrderResult ReplaceOrder(ReplaceOrderRequest replaceOrderMessage)
+        public OrderResult ReplaceOrder(App.Messages.ModifyOrderMessage replaceOrderMessage)
         {
             return _stream?.ReplaceOrder(replaceOrderMessage);
         }
@@ -242,7 +242,7 @@ namespace TradingGateway
                 OnConnect(sender);
             }
         }
-        private void _onMessageSndRcv(Connections.ConnectionEndpoint sender, MessageKind messageType)
+        private void _onMessageSndRcv(Connections.ConnectionEndpoint sender, com.TalnoNor.Trading.util.MessageFlow messageType)
         {
             OnMessageSndRcv?.Invoke(sender, messageType);
         }

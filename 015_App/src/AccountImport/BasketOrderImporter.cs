@@ -61,11 +61,11 @@ namespace AccountImport
                     columnValues[columnIndex] = importParams[columnName];
             }
 
-            List<Instrument> instruments = new List<Instrument>();
+            List<IInstrument> instruments = new List<IInstrument>();
             if (columnValues.ContainsKey(InstrumentColumn))
                 instruments = ColumnLookup.FindInstruments(columnValues[InstrumentColumn]);
 
-            Instrument instrument;
+            IInstrument instrument;
             // Route takes precedence over trading exchange for picking among same-named
             // instruments. With neither column present, the first search hit is used, and with no
             // instrument column the order gets a null instrument.
@@ -262,7 +262,7 @@ namespace AccountImport
             return false;
         }
 
-        private static bool ApplyInstrumentMatches(BasketOrder2 basketOrder, List<Instrument> matches)
+        private static bool ApplyInstrumentMatches(BasketOrder2 basketOrder, List<IInstrument> matches)
         {
             // The current instrument is kept when it is still among the matches, so re-applying a
             // route or exchange does not jump to another listing. Otherwise the first match is
@@ -274,12 +274,12 @@ namespace AccountImport
             return matches.Count > 0;
         }
 
-        private List<Instrument> FilterInstruments(string displayName, string route, string tradingExchange)
+        private List<IInstrument> FilterInstruments(string displayName, string route, string tradingExchange)
         {
             if (string.IsNullOrEmpty(displayName))
-                return new List<Instrument>();
+                return new List<IInstrument>();
 
-            List<Instrument> instruments = ColumnLookup.FindInstruments(displayName);
+            List<IInstrument> instruments = ColumnLookup.FindInstruments(displayName);
             if (!string.IsNullOrEmpty(route))
                 instruments = instruments.Where(item => item.RouteName == route).ToList();
             if (!string.IsNullOrEmpty(tradingExchange))

@@ -340,9 +340,9 @@ namespace AccountImport
                         }
                         // The value is converted to decimal to count its digits. For example,
                         // 1.2345678 has 7 decimal places and is rejected if MaxDecimalPlaces is lower.
-                        if (Utils.GetDecimalPlaces((decimal)crossRatePrice) > InstrumentFormatter.MaxDecimalPlaces)
+                        if (Utils.GetDecimalPlaces((decimal)crossRatePrice) > CachedInstrument.MaxDecimalPlaces)
                         {
-                            return new ItemUpdateResult(false, $"Max precision for Cross Rate is {InstrumentFormatter.MaxDecimalPlaces}");
+                            return new ItemUpdateResult(false, $"Max precision for Cross Rate is {CachedInstrument.MaxDecimalPlaces}");
                         }
 
                         // A negative rate is stored as positive. Zero was already rejected above.
@@ -490,7 +490,7 @@ namespace AccountImport
                 // The minimum-quantity check only applies to accounts that have a risk plan.
                 if (importedPosition.TradingAccount.RiskPlan != null)
                 {
-                    var orderQtyRestrictions = PriceFormatter.GetMinOrderLots(instrumentInfo, importedPosition.TradingAccount, Utils.DefaultProductType);
+                    var orderQtyRestrictions = Trading.Orders.LotLimits.GetMinOrderLots(instrumentInfo, importedPosition.TradingAccount, Utils.DefaultProductType);
                     if (quantity < orderQtyRestrictions)
                     {
                         return false;

@@ -13,7 +13,7 @@ namespace AccountLookup
         private App.Panels.ChartSymbol accountProvider;
         private Brush activeBrush;
         private Pen activePen;
-        private InstrumentFormatter allInstrument;
+        private CachedInstrument allInstrument;
         private bool allowAllItem;
         private Brush backgroundBrush;
         private Pen borderPen;

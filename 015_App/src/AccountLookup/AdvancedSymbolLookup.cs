@@ -366,8 +366,8 @@ namespace AccountLookup
                 instrMsg.ForwardBaseInstrument = "All";
                 instrMsg.Exp2 = "fakeNonFixedInstrument";
                 instrMsg.InstrDateSettingsList = new List<com.TalnoNor.Trading.cache.InstrDateSettings>();
-                InstrumentFormatter.AddTradingSessionMessage(instrMsg.Name, "");
-                allInstrument = new InstrumentFormatter(null, cache.DCache, instrMsg, "All", -1);
+                CachedInstrument.AddTradingSessionMessage(instrMsg.Name, "");
+                allInstrument = new CachedInstrument(null, cache.DCache, instrMsg, "All", -1);
             }
 
             SetLookupDataProvider(lookupDataProvider);

@@ -788,7 +788,7 @@ namespace AccountLookup
 			case InstrumentTypeEnum.EQUITIES:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Equities");
 			case InstrumentTypeEnum.FUTURES:
-				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Futures") || InstrumentFormatter.IsAggregatedProvider();
+				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Futures") || CachedInstrument.IsAggregatedProvider();
 			case InstrumentTypeEnum.OPTIONS:
 				// Options return true when there is no provider or options are not hidden by the
 				// provider. Only a provider with HideOptions set, combined with a visible label,
@@ -1671,7 +1671,7 @@ namespace AccountLookup
 			}
 			// The symbol is normalized first, so edits that only change formatting do not trigger
 			// a rebuild.
-			string text = InstrumentFormatter.NormalizeSymbol(searchbox.Text);
+			string text = CachedInstrument.NormalizeSymbol(searchbox.Text);
 			if (this.isGroupHeadersChangingNow || this.currentFilter == text)
 			{
 				return;

@@ -145,7 +145,7 @@ namespace AccountLookup
             return true;
         }
 
-        private void OnAfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+        private void OnAfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             ((CheckBoxListItem)item).boolItem.Checked = (bool)value;
             ((CheckBoxListItem)item).Row.RefreshColumns(item);

@@ -23,8 +23,8 @@ namespace AccountPerformance
 			}
 		}
 
-		private Instrument descriptor;
-		public Instrument Descriptor
+		private IInstrument descriptor;
+		public IInstrument Descriptor
 		{
 			get
 			{

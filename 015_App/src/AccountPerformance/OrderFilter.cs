@@ -4,7 +4,7 @@ namespace AccountPerformance
 {
     public class OrderFilter
     {
-        public Instrument Instrument;
+        public IInstrument Instrument;
         public Account TradingAccount;
         public double? Amount;
         public int? Quantity;

@@ -22,6 +22,6 @@ namespace AccountPerformance
 {
     partial class PanelManager
     {
-        private ApplicationContext app;
+        private AppContext app;
     }
 }

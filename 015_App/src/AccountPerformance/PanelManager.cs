@@ -95,7 +95,7 @@ namespace AccountPerformance
 		public static PanelManager Instance
 		{ get { return instance; } set { instance = value; } }
 
-		public ApplicationContext App { get { return app; } }
+		public AppContext App { get { return app; } }
 
 		public static bool IsPanelLocked;
 
@@ -144,15 +144,15 @@ typeof(TradeItem)
 			{
 				if (d is DragGroup)
 				{
-					Instrument p = ((DragGroup)d).GetCurrentInstrument();
+					IInstrument p = ((DragGroup)d).GetCurrentInstrument();
 					if (p != null)
 					{
 						sender.SymbolLinking_In(p.InstrumentDescription, null);
 					}
 				}
-				else if (d is Instrument)
+				else if (d is IInstrument)
 				{
-					Instrument i = (Instrument)d;
+					IInstrument i = (IInstrument)d;
 					sender.SymbolLinking_In(i.InstrumentDescription, null);
 				}
 				else if (d is string)
@@ -176,7 +176,7 @@ typeof(TradeItem)
 				{
 					// An OrderTicket whose order has no instrument still calls SymbolLinking_In,
 					// passing null.
-					Instrument k = ((OrderTicket)d).Order.Instrument;
+					IInstrument k = ((OrderTicket)d).Order.Instrument;
 					sender.SymbolLinking_In(k != null ? k.InstrumentDescription : null, null);
 				}
 			}
@@ -341,7 +341,7 @@ typeof(TradeItem)
 
 			if (p != null)
 			{
-				Instrument t = p.getInstrument();
+				IInstrument t = p.getInstrument();
 				if (t != null)
 				{
 					extInstrument = t.InstrumentDescription;
@@ -396,7 +396,7 @@ typeof(TradeItem)
 				TradePanel o = CreateLevel2Panel(true, true);
 				if (o != null)
 				{
-					Instrument i = p.getInstrument();
+					IInstrument i = p.getInstrument();
 					if (i != null)
 					{
 						o.SymbolLinking_In(i.InstrumentDescription, null);
@@ -423,7 +423,7 @@ typeof(TradeItem)
 				TradePanel o = CreateNewTradesPanel(true, true, false);
 				if (o != null)
 				{
-					Instrument i = p.getInstrument();
+					IInstrument i = p.getInstrument();
 					if (i != null)
 					{
 						o.SymbolLinking_In(i.InstrumentDescription, null);
@@ -483,7 +483,7 @@ typeof(TradeItem)
 
 		public OrderHistoryPanel CreateOrderHistoryPanel(bool populate, bool show)
 		{
-			OrderHistoryPanel b = new OrderHistoryPanel(ApplicationContext.Instance);
+			OrderHistoryPanel b = new OrderHistoryPanel(AppContext.Instance);
 			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
@@ -501,7 +501,7 @@ typeof(TradeItem)
 		/// <returns></returns>
 		public App.AutoTrading.AutoTradingPanel CreateAutoTradingPanel(bool populate, bool show)
 		{
-			App.AutoTrading.AutoTradingPanel b = new App.AutoTrading.AutoTradingPanel(ApplicationContext.Instance);
+			App.AutoTrading.AutoTradingPanel b = new App.AutoTrading.AutoTradingPanel(AppContext.Instance);
 			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
@@ -513,7 +513,7 @@ typeof(TradeItem)
 
 		public AssetsPanel CreateAssetsPanel(bool populate, bool show)
 		{
-			AssetsPanel b = new AssetsPanel(ApplicationContext.Instance);
+			AssetsPanel b = new AssetsPanel(AppContext.Instance);
 			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
@@ -542,7 +542,7 @@ typeof(TradeItem)
 
 		public virtual ExpositionPanel CreateExposurePanel(bool populate, bool show)
 		{
-			ExpositionPanel b = new ExpositionPanel(ApplicationContext.Instance);
+			ExpositionPanel b = new ExpositionPanel(AppContext.Instance);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
@@ -556,7 +556,7 @@ typeof(TradeItem)
 
 		public TradePanel CreateInstrumentDetailsPanel(bool populate, bool show)
 		{
-			TradePanel b = new InstrumentDetailsPanel(ApplicationContext.Instance, false);
+			TradePanel b = new InstrumentDetailsPanel(AppContext.Instance, false);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
@@ -570,7 +570,7 @@ typeof(TradeItem)
 
 		public virtual AccountBalanceTraderPanel CreateBalancePanel(bool populate, bool show)
 		{
-			AccountBalanceTraderPanel b = new AccountBalanceTraderPanel(ApplicationContext.Instance);
+			AccountBalanceTraderPanel b = new AccountBalanceTraderPanel(AppContext.Instance);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			if (populate)
@@ -674,12 +674,12 @@ typeof(TradeItem)
 		/// <summary>
 		/// This always returns null, so OpenPanelForSymbol always returns null and adds nothing.
 		/// </summary>
-		public TradePanel FindPanel(ApplicationContext app, LorbeVik.Cache.Instruments.InstrumentDescription symbol)
+		public TradePanel FindPanel(AppContext app, LorbeVik.Cache.Instruments.InstrumentDescription symbol)
 		{
 			return null;
 		}
 
-		public TradePanel OpenPanelForSymbol(ApplicationContext app, LorbeVik.Cache.Instruments.InstrumentDescription name, bool show, bool populate)
+		public TradePanel OpenPanelForSymbol(AppContext app, LorbeVik.Cache.Instruments.InstrumentDescription name, bool show, bool populate)
 		{
 			TradePanel p = FindPanel(app, name);
 			if (p != null)
@@ -700,15 +700,15 @@ typeof(TradeItem)
 
 		public virtual TradePanel CreateSymbolPanel(bool populate, bool show)
 		{
-			TradePanel p = new ResizableHostForm(ApplicationContext.Instance, null, false, true);
+			TradePanel p = new ResizableHostForm(AppContext.Instance, null, false, true);
 			return ShowPanel(populate, show, p, null);
 		}
 
 		public virtual TradePanel CreateOrderEntryPanel(bool populate, bool show, bool useDefaultSymbolLookupSelection = true, System.Windows.Forms.Screen parentScreen = null, LorbeVik.Cache.Instruments.InstrumentDescription defaultSymbol = null)
 		{
 			TradePanel p = global::Charting.UserSession.Current.HasFeatureFlag("PROTECTIVE_ORDERS")
-				? new RiskCalculatorPanel(ApplicationContext.Instance)
-				: new ResizableHostForm(ApplicationContext.Instance, null, false, useDefaultSymbolLookupSelection);
+				? new RiskCalculatorPanel(AppContext.Instance)
+				: new ResizableHostForm(AppContext.Instance, null, false, useDefaultSymbolLookupSelection);
 			// The symbol is linked before ShowPanel, so populate already sees it.
 			if (defaultSymbol != (LorbeVik.Cache.Instruments.InstrumentDescription)null)
 			{
@@ -861,7 +861,7 @@ typeof(TradeItem)
 				}
 				else if (name == "TRADING_IDEAS_PANEL_V2")
 				{
-					return InitializeStandardPanel(new TradingIdeasPanel(ApplicationContext.Instance), populate, show);
+					return InitializeStandardPanel(new TradingIdeasPanel(AppContext.Instance), populate, show);
 
 				}
 				else if (name == "EXPOSITIONPANEL")
@@ -967,7 +967,7 @@ typeof(TradeItem)
 				}
 				else if (name == "NAME_PRODUCTS_PANEL")
 				{
-					return InitializeStandardPanel(new ProductsPanel(ApplicationContext.Instance, false), populate, show);
+					return InitializeStandardPanel(new ProductsPanel(AppContext.Instance, false), populate, show);
 
 				}
 				else if (name == "NEWREPORTSPANEL")
@@ -1022,21 +1022,21 @@ typeof(TradeItem)
 				}
 				else if (name == "NAME_OMNIBUS_ACCOUNT_MANAGEMENT_PANEL")
 				{
-					return InitializeStandardPanel(new OmnibusAccountManagementPanel(ApplicationContext.Instance, false), populate, show);
+					return InitializeStandardPanel(new OmnibusAccountManagementPanel(AppContext.Instance, false), populate, show);
 
 				}
 				else if (name == "NAME_TRADING_CENTRAL_PANEL")
 				{
-					return InitializeStandardPanel(new TradingCentralPanel(ApplicationContext.Instance, false), populate, show);
+					return InitializeStandardPanel(new TradingCentralPanel(AppContext.Instance, false), populate, show);
 
 				}
 				else if (name == "NAME_PORTFOLIO_MANAGEMENT_ACCOUNTS_PANEL")
 				{
-					return InitializeStandardPanel(new PortfolioAccountsPanel(ApplicationContext.Instance, false), populate, show);
+					return InitializeStandardPanel(new PortfolioAccountsPanel(AppContext.Instance, false), populate, show);
 				}
 				else if (name == "NAME_PORTFOLIO_MANAGEMENT_MODELS_PANEL")
 				{
-					return InitializeStandardPanel(new PortfolioModelsPanel(ApplicationContext.Instance, false), populate, show);
+					return InitializeStandardPanel(new PortfolioModelsPanel(AppContext.Instance, false), populate, show);
 
 				}
 				else if (name == "NAME_VIEW_BINARY_DB_PANEL")
@@ -1046,35 +1046,35 @@ typeof(TradeItem)
 				}
 				else if (name == "NAME_ALGORITHM_MARKET_CONSENSUS_PANEL")
 				{
-					return InitializeStandardPanel(new MarketConsensusPanel(ApplicationContext.Instance), populate, show);
+					return InitializeStandardPanel(new MarketConsensusPanel(AppContext.Instance), populate, show);
 				}
 				else if (name == "NAME_ALGORITHM_HIGH_LOW_LIST_PANEL")
 				{
-					return InitializeStandardPanel(new HighLowListPanel(ApplicationContext.Instance), populate, show);
+					return InitializeStandardPanel(new HighLowListPanel(AppContext.Instance), populate, show);
 				}
 				else if (name == "NAME_ALGORITHM_GAINERS_LOSERS_LIST_PANEL")
 				{
-					return InitializeStandardPanel(new GainersLosersListPanel(ApplicationContext.Instance), populate, show);
+					return InitializeStandardPanel(new GainersLosersListPanel(AppContext.Instance), populate, show);
 				}
 				else if (name == "NAME_IPO_CALENDAR_PANEL")
 				{
-					return InitializeStandardPanel(new IpoCalendarPanel(ApplicationContext.Instance), populate, show);
+					return InitializeStandardPanel(new IpoCalendarPanel(AppContext.Instance), populate, show);
 				}
 				else if (name == "NAME_DIVIDENDS_CALENDAR_PANEL")
 				{
-					return InitializeStandardPanel(new DividendsCalendarPanel(ApplicationContext.Instance), populate, show);
+					return InitializeStandardPanel(new DividendsCalendarPanel(AppContext.Instance), populate, show);
 				}
 				else if (name == "NAME_HEATMAP_PANEL")
 				{
-					return InitializeStandardPanel(new HeatmapPanel(ApplicationContext.Instance), populate, show);
+					return InitializeStandardPanel(new HeatmapPanel(AppContext.Instance), populate, show);
 				}
 				else if (name == "NAME_RISK_CALCULATOR_PANEL")
 				{
-					return InitializeStandardPanel(new RiskCalculatorPanel(ApplicationContext.Instance), populate, show);
+					return InitializeStandardPanel(new RiskCalculatorPanel(AppContext.Instance), populate, show);
 				}
 				else if (name == "NAME_NOTIFICATIONS_PANEL")
 				{
-					return InitializeStandardPanel(new NotificationsPanel(ApplicationContext.Instance), populate, show);
+					return InitializeStandardPanel(new NotificationsPanel(AppContext.Instance), populate, show);
 
 				}
 				else
@@ -1233,7 +1233,7 @@ typeof(TradeItem)
 		/// <returns></returns>
 		public TradePanel CreateEventsPanel(bool populate, bool show)
 		{
-			EventsPanel b = new EventsPanel(ApplicationContext.Instance);
+			EventsPanel b = new EventsPanel(AppContext.Instance);
 			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)
@@ -1317,7 +1317,7 @@ typeof(TradeItem)
 
 		public TradePanel CreateUsersPanel(bool populate, bool show)
 		{
-			TradePanel b = new UsersPanel(ApplicationContext.Instance);
+			TradePanel b = new UsersPanel(AppContext.Instance);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
@@ -1331,7 +1331,7 @@ typeof(TradeItem)
 
 		public TradePanel CreateAssetBalancesPanel(bool populate, bool show)
 		{
-			TradePanel b = new UsersPanel(ApplicationContext.Instance);
+			TradePanel b = new UsersPanel(AppContext.Instance);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
@@ -1345,7 +1345,7 @@ typeof(TradeItem)
 
 		public TradePanel CreateAccountOperationPanel(bool populate, bool show)
 		{
-			TradePanel b = new AccountOperationPanel(ApplicationContext.Instance);
+			TradePanel b = new AccountOperationPanel(AppContext.Instance);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
@@ -1359,7 +1359,7 @@ typeof(TradeItem)
 
 		public TradePanel CreatePositionsPanel(bool populate, bool show, bool blotterPartPanel = false)
 		{
-			PositionsPanel b = new PositionsPanel(ApplicationContext.Instance, false);
+			PositionsPanel b = new PositionsPanel(AppContext.Instance, false);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, blotterPartPanel);
 			b.SetPanelMode(null);
@@ -1621,7 +1621,7 @@ typeof(TradeItem)
 
 		public TradePanel CreateAggressorBalancePanel(bool populate, bool show)
 		{
-			AggressorBalancePanel b = new AggressorBalancePanel(ApplicationContext.Instance, false);
+			AggressorBalancePanel b = new AggressorBalancePanel(AppContext.Instance, false);
 			b.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.AddPanel(b, show, false);
 			b.SetPanelMode(null);
@@ -1651,7 +1651,7 @@ typeof(TradeItem)
 			return p;
 		}
 
-		public PanelManager(ApplicationContext a)
+		public PanelManager(AppContext a)
 		{
 			app = a;
 			// The last PanelManager constructed becomes Instance, and the static routing methods

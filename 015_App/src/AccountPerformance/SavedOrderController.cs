@@ -54,9 +54,9 @@ namespace AccountPerformance
         private bool IsDisposed { get; set; }
         private BasketOrderManager basketManager;
         private ResizableHostForm orderDialog;
-        private ApplicationContext tradeApp;
+        private AppContext tradeApp;
 
-        public SavedOrderController(ApplicationContext app)
+        public SavedOrderController(AppContext app)
         {
             tradeApp = app;
             basketManager = new BasketOrderManager(app.Baskets);
@@ -149,15 +149,15 @@ namespace AccountPerformance
         {
             if (basketOrder == null)
                 return null;
-            Instrument instrument = basketOrder.Instrument
-                ?? ((IInstrumentCache)ApplicationContext.Instance.Baskets.Instruments).GetInstrument(basketOrder.Description);
+            IInstrument instrument = basketOrder.Instrument
+                ?? ((IInstrumentCache)AppContext.Instance.Baskets.Instruments).GetInstrument(basketOrder.Description);
             // When the session does not count in units, quantity is in lots: 3 lots with a LotSize
             // of 50 sends 150. For price type 10034 the first price is the raw number, otherwise
             // the instrument's formatted price.
             OrderRequest request = Utils.CreateConfirmation(
                 basketOrder.OrderType,
                 basketOrder.Operation,
-                basketOrder.Quantity * (ApplicationContext.Instance.GetSession().IsQuantityInUnits() ? 1 : instrument.LotSize),
+                basketOrder.Quantity * (AppContext.Instance.GetSession().IsQuantityInUnits() ? 1 : instrument.LotSize),
                 basketOrder.TimeInForce,
                 basketOrder.OrderType == 10034 ? basketOrder.Price.ToString() : instrument.formatPrice(basketOrder.Price, true),
                 instrument.formatPrice(basketOrder.Price, true),
@@ -192,7 +192,7 @@ namespace AccountPerformance
                 {
                     if (!AllowCreate)
                         return;
-                    basketOrder = new BasketOrder((Instrument)null, TradeHistory.TradeApplication.Instance);
+                    basketOrder = new BasketOrder((IInstrument)null, TradeHistory.TradeApplication.Instance);
                 }
                 basketOrder.Account = tradeApp.Baskets.GetTradingSession().SelectedAccount.AccountLogin;
                 ApplyParameters(basketOrder, orderParameters);
@@ -202,7 +202,7 @@ namespace AccountPerformance
             try
             {
                 bool isNewOrder = basketOrder == null || basketOrderParams?.Descriptor == null;
-                orderDialog = new ResizableHostForm(ApplicationContext.Instance, null, isNewOrder, true);
+                orderDialog = new ResizableHostForm(AppContext.Instance, null, isNewOrder, true);
                 orderDialog.RememberPosition = false;
                 // Default settings are saved only on the first show.
                 if (!orderDialog.HasSavedSettings)
@@ -241,7 +241,7 @@ namespace AccountPerformance
                 if (basketOrderParams != null)
                 {
                     Control hostedControl = basketOrderParams.HostedControl;
-                    Instrument descriptor = basketOrderParams.Descriptor;
+                    IInstrument descriptor = basketOrderParams.Descriptor;
                     if (hostedControl != null)
                     {
                         // Placed below the hosted control. Bounds are relative to the parent, so
@@ -289,7 +289,7 @@ namespace AccountPerformance
         {
             if (OrderCreated != null)
             {
-                BasketOrder basketOrder = new BasketOrder((Instrument)null, TradeHistory.TradeApplication.Instance);
+                BasketOrder basketOrder = new BasketOrder((IInstrument)null, TradeHistory.TradeApplication.Instance);
                 ApplyParameters(basketOrder, orderParameters);
                 OrderCreated.Invoke(basketOrder);
             }

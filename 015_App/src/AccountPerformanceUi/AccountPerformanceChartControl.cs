@@ -1302,7 +1302,7 @@ namespace AccountPerformanceUi
 
                 if (!String.IsNullOrEmpty(tradeMessageSymbol))
                 {
-                    InstrumentFormatter.SplitSymbol(tradeMessageSymbol, ref instrumentBase, ref instrumentQuoted);
+                    CachedInstrument.SplitSymbol(tradeMessageSymbol, ref instrumentBase, ref instrumentQuoted);
 
                     if (!String.IsNullOrEmpty(instrumentName))
                     {
@@ -1466,7 +1466,7 @@ namespace AccountPerformanceUi
                 {
                     string instrumentBase = "";
                     string instrumentQuoted = "";
-                    InstrumentFormatter.SplitSymbol(symbol, ref instrumentBase, ref instrumentQuoted);
+                    CachedInstrument.SplitSymbol(symbol, ref instrumentBase, ref instrumentQuoted);
                     symbolStats[symbol] = new SymbolStats() { TradeCount = 1, InstrumentKey = instrumentBase, InstrumentDisplay = instrumentQuoted };
                 }
                 else

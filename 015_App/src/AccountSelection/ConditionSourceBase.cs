@@ -15,7 +15,7 @@ namespace AccountSelection
         /// Yields one table row per condition, each built over the same owner; nothing is yielded
         /// when the list is empty.
         /// </summary>
-        public IEnumerable<GridItem> GetEnumerator()
+        public IEnumerable<ITableItem> GetEnumerator()
         {
             foreach (Condition<TValue> condition in conditions)
             {

@@ -170,7 +170,7 @@ namespace AccountSelection
 			return groupValue;
 		}
 
-		private void OnGridAfterEdit(object sender, GridItem item, int index, object value, int comboIndex)
+		private void OnGridAfterEdit(object sender, ITableItem item, int index, object value, int comboIndex)
 		{
 			UserActionRow userActionItem = item as UserActionRow;
 			if (userActionItem == null)
@@ -203,7 +203,7 @@ namespace AccountSelection
 			}
 		}
 
-		private void OnGridButtonClick(GridItem item, int index)
+		private void OnGridButtonClick(ITableItem item, int index)
 		{
 			UserActionRow userActionItem = item as UserActionRow;
 			// Indexes match the grid columns: 3 clear, 4 edit, 5 remove. userActionItem is only

@@ -35,7 +35,7 @@ namespace AccountSelection
         /// <summary>
         /// Event for dynamic adding of new items.
         /// </summary>
-        public event Action<object, GridItem> ItemAddedEvent;
+        public event Action<object, ITableItem> ItemAddedEvent;
 
         /// <summary>
         /// Event raised after an item is edited.
@@ -45,7 +45,7 @@ namespace AccountSelection
         /// <summary>
         /// Event for button click.
         /// </summary>
-        public event Action<object, GridItem, int> AfterButtonItemEvent;
+        public event Action<object, ITableItem, int> AfterButtonItemEvent;
 
         /// <summary>
         /// Gets the unique id of this control.
@@ -105,7 +105,7 @@ namespace AccountSelection
         /// </summary>
         private void HookUpItems()
         {
-            foreach (GridItem item in data.GetItems())
+            foreach (ITableItem item in data.GetItems())
                 HookUpItem(item);
         }
 
@@ -113,7 +113,7 @@ namespace AccountSelection
         /// Hooks up specific item.
         /// </summary>
         /// <param name="item">The item to hook up</param>
-        private void HookUpItem(GridItem item)
+        private void HookUpItem(ITableItem item)
         {
             TableRow row = table.GetOrCreateRow(item);
 
@@ -136,7 +136,7 @@ namespace AccountSelection
         /// <summary>
         /// Item button is clicked.
         /// </summary>
-        private void OnAfterButtonItem(GridItem item, int index)
+        private void OnAfterButtonItem(ITableItem item, int index)
         {
             // A true result from HandleButton means the item is dropped. The row is removed before
             // AfterButtonItemEvent fires, so handlers see the grid without it.
@@ -153,7 +153,7 @@ namespace AccountSelection
         /// <summary>
         /// Item is edited.
         /// </summary>
-        private void OnAfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+        private void OnAfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             // Cells are refreshed only when HandleEdit reports a change, and only for items
             // derived from TableItemBase; other items are not refreshed.

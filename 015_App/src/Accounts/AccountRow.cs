@@ -746,7 +746,7 @@ namespace Accounts
                 case AccountValueId.BeginBalance:
                     return Utils.FormatAssetValue(AssetField.BeginBalance, account, assetBalance, null);
                 case AccountValueId.TodayVolume:
-                    return assetBalance.TodayVolume.HasValue ? PriceFormatter.FormatVolume(null, assetBalance.TodayVolume.Value, false, ProductType.General) : Charting.Localization2.Translate("general.Calculating");
+                    return assetBalance.TodayVolume.HasValue ? Trading.Orders.LotLimits.FormatVolume(null, assetBalance.TodayVolume.Value, false, ProductType.General) : Charting.Localization2.Translate("general.Calculating");
                 case AccountValueId.TodayTrades:
                     return assetBalance.TodayTrades.HasValue ? assetBalance.TodayTrades.Value.ToString() : Charting.Localization2.Translate("general.Calculating");
                 case AccountValueId.StocksValue:

@@ -99,7 +99,7 @@ namespace Accounts
 					// present; otherwise it falls through to plain ToString.
 					if (this.instrument != null && ((CachedInstrument)this.instrument).DataCache != null && value is double)
 					{
-						return PriceFormatter.FormatVolume(this.instrument, (double)value, true, ProductType.General);
+						return Trading.Orders.LotLimits.FormatVolume(this.instrument, (double)value, true, ProductType.General);
 					}
 				}
 				else if (column == 5 && this.instrument != null && value is double)

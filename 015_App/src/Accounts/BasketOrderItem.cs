@@ -136,7 +136,7 @@ namespace Accounts
                 var quoteValid = basketOrder.GetCash();
                 if (quoteValid != null)
                 {
-                    if (!PriceFormatter.SupportsCash(_basketOrder.GetOrderType()))
+                    if (!Trading.Orders.LotLimits.SupportsCash(_basketOrder.GetOrderType()))
                         return Charting.Localization2.Translate("general.trading.cashIsForbiddenForOrderType");
 
                     if (!com.TalnoNor.Trading.cache.RiskPlan.GetIsCashTradingAllowed(basketOrder.GetAccount(),
@@ -181,8 +181,8 @@ namespace Accounts
             // Cash orders are checked against the asset's MinChange using the cash amount. Other
             // orders are checked against the account and instrument quantity step using the
             // quantity.
-            return PriceFormatter.ValidateQuantity(cash ? (decimal)asset.MinChange :
-                                                                                   PriceFormatter.GetLotStep(item.GetAccount(), item.GetInstrument(), item.ProductType),
+            return Trading.Orders.LotLimits.ValidateQuantity(cash ? (decimal)asset.MinChange :
+                                                                                   Trading.Orders.LotLimits.GetLotStep(item.GetAccount(), item.GetInstrument(), item.ProductType),
                                                                                    cash ? item.GetCash().Value : item.GetQuantity(), cash);
         }
 
@@ -643,7 +643,7 @@ namespace Accounts
                     if (_basketOrder.GetCash() != null)
                         return string.Empty;
                     if (value is double && _basketOrder != null && _basketOrder.GetInstrument() != null)
-                        return PriceFormatter.FormatVolume(_basketOrder.GetInstrument(),
+                        return Trading.Orders.LotLimits.FormatVolume(_basketOrder.GetInstrument(),
                                                                       (double)value, SessionSettings.IsQuantityInLots, _basketOrder.ProductType);
                     if (value is long)
                         return Utils.QuantityFormat.Format((long)value);
@@ -683,7 +683,7 @@ namespace Accounts
                             _basketOrder.GetTif(), _basketOrder.GetInstrument())))
                         return String.Empty;
                     if (value is double && _basketOrder != null && _basketOrder.GetInstrument() != null)
-                        return PriceFormatter.FormatVolume(_basketOrder.GetInstrument(), (double)value,
+                        return Trading.Orders.LotLimits.FormatVolume(_basketOrder.GetInstrument(), (double)value,
                                                                       SessionSettings.IsQuantityInLots, _basketOrder.ProductType);
                     if (value is long)
                         return Utils.QuantityFormat.Format((long)value);
@@ -731,7 +731,7 @@ namespace Accounts
                 case 34:
                     if (_basketOrder?.GetInstrument() == null)
                         return String.Empty;
-                    return InstrumentFormatter.FormatProductType(_basketOrder.GetInstrument(), (com.TalnoNor.Trading.cache.ProductType)value);
+                    return CachedInstrument.FormatProductType(_basketOrder.GetInstrument(), (com.TalnoNor.Trading.cache.ProductType)value);
 
                 case 40:
                     // A missing leverage shows as N/A rather than an empty cell.

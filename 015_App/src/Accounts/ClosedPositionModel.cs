@@ -243,7 +243,7 @@ namespace Accounts
           // otherwise the number is printed as is.
           if (((DataCacheBusinessObject)closedPosition).FDataCache != null)
           {
-            return PriceFormatter.FormatVolume(
+            return Trading.Orders.LotLimits.FormatVolume(
               global::Charting.UserSession.Current.GetInstrumentCache()
                 .GetInstrumentByTradableRoute(closedPosition.TradableId, closedPosition.RouteId),
               (double) value,

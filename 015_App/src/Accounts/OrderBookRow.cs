@@ -311,7 +311,7 @@ namespace Accounts
 
             case 25: // '\031'
                 if (orderHistory?.Instrument != null) {
-                    return InstrumentFormatter.GetProductTypeName(orderHistory.Instrument, orderHistory.ProductType);
+                    return CachedInstrument.GetProductTypeName(orderHistory.Instrument, orderHistory.ProductType);
                 } else {
                     return "";
                 }
@@ -374,7 +374,7 @@ namespace Accounts
                 if (orderHistory == null) {
                     return o.ToString();
                 } else if (orderHistory.Instrument != null && orderHistory.Instrument.IsHideRouteMode) {
-                    return InstrumentFormatter.RemoveRoute(o.ToString());
+                    return CachedInstrument.RemoveRoute(o.ToString());
                 } else {
                     return o.ToString();
                 }
@@ -408,7 +408,7 @@ namespace Accounts
             if (column == 8) {
                 double d = SessionSettings.IsQuantityInLots || orderHistory.Instrument == null ? orderHistory.Quantity : orderHistory.Quantity * orderHistory.Instrument.LotSize;
                 if (((DataCacheBusinessObject) orderHistory).FDataCache != null) {
-                    return PriceFormatter.FormatVolume(orderHistory.Instrument, d, SessionSettings.IsQuantityInLots, orderHistory.ProductType);
+                    return Trading.Orders.LotLimits.FormatVolume(orderHistory.Instrument, d, SessionSettings.IsQuantityInLots, orderHistory.ProductType);
                 } else {
                     return d.ToString();
                 }
@@ -498,7 +498,7 @@ namespace Accounts
                 }
 
                 if (o is double && orderHistory != null && ((DataCacheBusinessObject) orderHistory).FDataCache != null) {
-                    return PriceFormatter.FormatVolume(orderHistory.Instrument, (double) o, SessionSettings.IsQuantityInLots, orderHistory.ProductType);
+                    return Trading.Orders.LotLimits.FormatVolume(orderHistory.Instrument, (double) o, SessionSettings.IsQuantityInLots, orderHistory.ProductType);
                 } else if (o is int) {
                     return Utils.QuantityFormat.Format((int) o);
                 }

@@ -18,7 +18,7 @@ namespace Accounts
 
         private static List<string> menuOrder;
 
-        private Order currentOrder;
+        private OrderTypes.ProtectiveOrder currentOrder;
 
         private ArrayList itemListeners;
 

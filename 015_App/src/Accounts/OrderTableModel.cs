@@ -26,7 +26,7 @@ namespace Accounts
         /// The listener list and header keys are set before CurrentOrder so that the setter's
         /// handler hookup and balance lookup run on a fully set up object.
         /// </summary>
-        public OrderTableModel(TradeHistory.DataCache2 baseDataCache, Order order, SessionSettings sessionSettings) : base(sessionSettings)
+        public OrderTableModel(TradeHistory.DataCache2 baseDataCache, OrderTypes.ProtectiveOrder order, SessionSettings sessionSettings) : base(sessionSettings)
         {
             accountData = global::Charting.UserSession.Current;
             itemListeners = new ArrayList(10);
@@ -41,7 +41,7 @@ namespace Accounts
         /// dataCache stays null. GetColumnParams therefore uses the accountData branch for column
         /// 23.
         /// </summary>
-        public OrderTableModel(ApplicationHost multiCache, Order order, SessionSettings sessionSettings) : base(sessionSettings)
+        public OrderTableModel(ApplicationHost multiCache, OrderTypes.ProtectiveOrder order, SessionSettings sessionSettings) : base(sessionSettings)
         {
             accountData = global::Charting.UserSession.Current;
             itemListeners = new ArrayList(10);
@@ -93,7 +93,7 @@ namespace Accounts
             return null;
         }
 
-        public Order CurrentOrder {
+        public OrderTypes.ProtectiveOrder CurrentOrder {
             get {
                 return currentOrder;
             }
@@ -497,7 +497,7 @@ namespace Accounts
             }
         }
 
-        public static string GetOrderId(Order order)
+        public static string GetOrderId(OrderTypes.ProtectiveOrder order)
         {
             return order.GetId();
         }
@@ -622,7 +622,7 @@ namespace Accounts
                             // This uses the unsigned quantity, so the sign applied in getValue for
                             // sells is not displayed.
                             num = ((SessionSettings.IsQuantityInLots ? currentOrder.GetQuantity() : (currentOrder.GetQuantity() * currentOrder.GetInstrument().LotSize)));
-                            return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, num, SessionSettings.IsQuantityInLots, currentOrder.ProductCategory);
+                            return Trading.Orders.LotLimits.FormatVolume(currentOrder.BaseInstrument, num, SessionSettings.IsQuantityInLots, currentOrder.ProductCategory);
                         }
 
                         return num.ToString();
@@ -632,7 +632,7 @@ namespace Accounts
                     {
                         if (o is double && currentOrder != null)
                         {
-                            return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, (double)o, SessionSettings.IsQuantityInLots, currentOrder.ProductCategory);
+                            return Trading.Orders.LotLimits.FormatVolume(currentOrder.BaseInstrument, (double)o, SessionSettings.IsQuantityInLots, currentOrder.ProductCategory);
                         }
 
                         // getValue returns double for these columns, so the int branch applies
@@ -691,7 +691,7 @@ namespace Accounts
                         // Column 23 looks the id up first among live orders, then in history. It
                         // looks up the bind id only, so when getValue fell back to the linked
                         // order id the lookup most likely misses and the raw value is shown.
-                        Order linkedOrder = null;
+                        OrderTypes.ProtectiveOrder linkedOrder = null;
                         if (currentOrder != null && currentOrder.GetDataCache() != null)
                         {
                             linkedOrder = currentOrder.GetDataCache().OpenOrdersCache.FindOrder(currentOrder.GetBindToId());
@@ -756,7 +756,7 @@ namespace Accounts
 
                     if (o is double && currentOrder != null)
                     {
-                        return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, (double)o, SessionSettings.IsQuantityInLots, currentOrder.ProductCategory);
+                        return Trading.Orders.LotLimits.FormatVolume(currentOrder.BaseInstrument, (double)o, SessionSettings.IsQuantityInLots, currentOrder.ProductCategory);
                     }
 
                     // getValue returns double here, so the long branch applies only to values of

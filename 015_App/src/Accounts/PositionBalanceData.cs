@@ -23,7 +23,7 @@ namespace Accounts
 
 		/// <summary>The open orders of the session (the panel passes them all); the pending sizes count those
 		/// of the row's positions' instrument, route and account.</summary>
-		public List<Order> Orders { get; set; }
+		public List<OrderTypes.ProtectiveOrder> Orders { get; set; }
 
 		/// <summary>The session's "rounded average price" switch: the average prices are rounded to the
 		/// instrument's price step when it is on.</summary>
@@ -132,10 +132,10 @@ namespace Accounts
 			}
 
 			double pendingBuy = 0d, pendingSell = 0d;
-			List<Order> orders = Orders;
+			List<OrderTypes.ProtectiveOrder> orders = Orders;
 			if (orders != null && list.Count > 0)
 			{
-				foreach (Order order in orders.ToList())
+				foreach (OrderTypes.ProtectiveOrder order in orders.ToList())
 				{
 					if (order == null || !list.Any(p => p.TradableId == order.TradableId && p.RouteId == order.RouteId && p.Account == order.Account))
 						continue;

@@ -29,7 +29,7 @@ namespace Accounts
 
 		/// <summary>The instrument the row sums positions of, its listeners, its key (the text of the balance key) and
 		/// whether it aggregates the instrument's routes; the account its trading actions use (the panel's linked account).</summary>
-		private Instrument _instrument;
+		private IInstrument _instrument;
 		private ArrayList _listeners;
 		private string _keyItem;
 		private bool _aggregated;

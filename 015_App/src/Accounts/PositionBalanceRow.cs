@@ -25,7 +25,7 @@ namespace Accounts
   {
     #region Constructors
 
-    public PositionBalanceRow(Instrument instrument, SessionSettings sessionSettings) : base(sessionSettings)
+    public PositionBalanceRow(IInstrument instrument, SessionSettings sessionSettings) : base(sessionSettings)
     {
       // The listener list is synchronized because updates can come from other threads; fireUpdate
       // reads Count on each pass, so the list can change while it loops.
@@ -42,7 +42,7 @@ namespace Accounts
       priceCalculator = new PositionBalanceData(sessionSettings, _currentAccount);
     }
 
-    public PositionBalanceRow(Instrument instrument, SessionSettings sessionSettings, BalanceKey key, bool aggregate) : this(instrument, sessionSettings)
+    public PositionBalanceRow(IInstrument instrument, SessionSettings sessionSettings, BalanceKey key, bool aggregate) : this(instrument, sessionSettings)
     {
       _keyItem = key.ToString();
       _aggregated = aggregate;
@@ -104,7 +104,7 @@ namespace Accounts
     {
       return _selectedAccount;
     }
-    public override Instrument GetCurrentInstrument()
+    public override IInstrument GetCurrentInstrument()
     {
       return _instrument;
     }
@@ -200,7 +200,7 @@ namespace Accounts
       return positions.ContainsKey(key);
     }
 
-    public void SetOrders(List<Order> ordersList)
+    public void SetOrders(List<OrderTypes.ProtectiveOrder> ordersList)
     {
       priceCalculator.Orders = ordersList;
     }
@@ -271,7 +271,7 @@ namespace Accounts
             string name = pos != null ? OrderTypes.Position2.GetDisplayName(pos) : _instrument.DisplayName;
 
             if (priceCalculator.RoundMarketValue)
-              return InstrumentFormatter.FormatName(name);
+              return CachedInstrument.FormatName(name);
             else
               return name;
           }
@@ -303,7 +303,7 @@ namespace Accounts
         // A missing net P/L sorts and totals as 0, while its label reads "Calculating".
         case 17: return priceCalculator.Net_PL.HasValue ? priceCalculator.Net_PL.Value : 0d;
         case 18:
-          if (_instrument != null) return InstrumentFormatter.GetProductTypeName(_instrument, position_key_field); else return string.Empty;
+          if (_instrument != null) return CachedInstrument.GetProductTypeName(_instrument, position_key_field); else return string.Empty;
         case 19:
           return Utils.GetInstrumentTypeName(_instrument);
       }
@@ -349,7 +349,7 @@ namespace Accounts
         case 11:
         case 12:
           if (o is double && _instrument != null)
-            return PriceFormatter.GetQuantityText(_instrument, (double)o, SessionSettings.UsePendingDataFormat(), Utils.PrecisionKey);
+            return Trading.Orders.LotLimits.GetQuantityText(_instrument, (double)o, SessionSettings.UsePendingDataFormat(), Utils.PrecisionKey);
           break;
         case 13:
           {
@@ -358,7 +358,7 @@ namespace Accounts
             {
               if (_currentAccount != null && global::Charting.UserSession.Current.ShowBaseCurrency)
               {
-                return InstrumentFormatter.FormatDecimal((double)o, 2) + " " + _currentAccount.Currency;
+                return CachedInstrument.FormatDecimal((double)o, 2) + " " + _currentAccount.Currency;
               }
 
               return ((double)o).ToString();
@@ -426,7 +426,7 @@ namespace Accounts
     /// <summary>
     /// Call when update notification is received. This allows you to perform any post-update processing.
     /// </summary>
-    public virtual void updateItem(GridItem item)
+    public virtual void updateItem(ITableItem item)
     {
       Refresh();
     }
@@ -501,7 +501,7 @@ namespace Accounts
       if (asset != null)
         return asset.formatTruncatePrice(value);
 
-      return InstrumentFormatter.FormatDecimal(value, 2) + " " + PositionRow.GetSessionName();
+      return CachedInstrument.FormatDecimal(value, 2) + " " + PositionRow.GetSessionName();
     }
 
     private double AsTruncatedPrice(double price)

@@ -133,7 +133,7 @@ namespace Accounts
 			// close column enabled.
 			FValue=(FOESt2.GetValueOrDefault()==FOESt1 && FOESt2.HasValue);
 			Row.Cells[45,true].IsEnabled=FValue;
-			Row.Cells[45,true].DisabledReason=(FValue ? ValidationResult.Create(IsAllowedResponceReason.NotAllowedPendingForExercise).Message : null);
+			Row.Cells[45,true].DisabledReason=(FValue ? TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.NotAllowedPendingForExercise).Message : null);
 			// This overwrites the table-wide flag with this row's result, so the last row
 			// evaluated decides it.
 			table.HasDisabledCells=FValue;
@@ -594,7 +594,7 @@ namespace Accounts
 					{
 						return "";
 					}
-					return PriceFormatter.FormatVolume(position.InstrumentInfo,position.AmountAfterSellOrders*(sessionSettings.IsQuantityInLots==false ? position.GetInstrument().LotSize : 1),sessionSettings.IsQuantityInLots,position.ProductCategory);
+					return Trading.Orders.LotLimits.FormatVolume(position.InstrumentInfo,position.AmountAfterSellOrders*(sessionSettings.IsQuantityInLots==false ? position.GetInstrument().LotSize : 1),sessionSettings.IsQuantityInLots,position.ProductCategory);
 				}
 				// These return empty values; their cells are rendered as action columns by the
 				// table.
@@ -688,7 +688,7 @@ namespace Accounts
 					{
 						if(position!=null&&position.Instrument!=null)
 						{
-							return PriceFormatter.FormatVolume(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductCategory);
+							return Trading.Orders.LotLimits.FormatVolume(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductCategory);
 						}
 					}
 					// Falls back to plain ToString when quantity settings are missing. The
@@ -1015,7 +1015,7 @@ namespace Accounts
 					{
 						if(doubleValue!=0&&position!=null&&position.Instrument!=null)
 						{
-							return PriceFormatter.FormatVolume(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductCategory);
+							return Trading.Orders.LotLimits.FormatVolume(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductCategory);
 						}
 					}
 					return string.Empty;

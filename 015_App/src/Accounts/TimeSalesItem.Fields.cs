@@ -12,7 +12,7 @@ namespace Accounts
 	partial class TimeSalesItem
 	{
 		private string id;
-		private Instrument instrument;
+		private IInstrument instrument;
 		private DateTime time;
 		private string action;
 		private double price;

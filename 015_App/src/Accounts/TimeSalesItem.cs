@@ -46,7 +46,7 @@ namespace Accounts
 			return null;
 		}
 
-		public override Instrument GetCurrentInstrument()
+		public override IInstrument GetCurrentInstrument()
 		{
 			return this.instrument;
 		}
@@ -114,7 +114,7 @@ namespace Accounts
 			this.timeFormat = timeFormat;
 		}
 
-		public TimeSalesItem(string id, Instrument instrument, DateTime time, string action, double Price, double Size, string Exchange, string annotation, double Ask, double Bid, string AskBidSize, SessionSettings sessionSettings, int agressorFlag, Color foreColor, Color backColor) : base(sessionSettings)
+		public TimeSalesItem(string id, IInstrument instrument, DateTime time, string action, double Price, double Size, string Exchange, string annotation, double Ask, double Bid, string AskBidSize, SessionSettings sessionSettings, int agressorFlag, Color foreColor, Color backColor) : base(sessionSettings)
 		{
 			this.timeFormat = TimeSalesPanel.DefaultTimeFormat;
 			this.aggressorFlag = -1;
@@ -145,7 +145,7 @@ namespace Accounts
 		/// This overload has no row colours, so it passes Color.Empty. The sources are set through
 		/// the properties, so null sources keep "".
 		/// </summary>
-		public TimeSalesItem(string id, Instrument instrument, DateTime time, string action, double Price, double Size, string Exchange, string annotation, double Ask, double Bid, string AskBidSize, string AskSource, string BidSource, SessionSettings sessionSettings, int agressorFlag) : this(id, instrument, time, action, Price, Size, Exchange, annotation, Ask, Bid, AskBidSize, sessionSettings, agressorFlag, Color.Empty, Color.Empty)
+		public TimeSalesItem(string id, IInstrument instrument, DateTime time, string action, double Price, double Size, string Exchange, string annotation, double Ask, double Bid, string AskBidSize, string AskSource, string BidSource, SessionSettings sessionSettings, int agressorFlag) : this(id, instrument, time, action, Price, Size, Exchange, annotation, Ask, Bid, AskBidSize, sessionSettings, agressorFlag, Color.Empty, Color.Empty)
 		{
 			this.AskSource = AskSource;
 			this.BidSource = BidSource;
@@ -154,7 +154,7 @@ namespace Accounts
 		/// <summary>
 		/// Exchange is passed as null, so column 4 shows an empty label for rows built this way.
 		/// </summary>
-		public TimeSalesItem(string id, Instrument instrument, DateTime time, string action, double Price, double Size, string buyerSource, string sellerSource, string annotation, double Ask, double Bid, string AskBidSize, SessionSettings sessionSettings, int agressorFlag, Color foreColor, Color backColor) : this(id, instrument, time, action, Price, Size, null, annotation, Ask, Bid, AskBidSize, sessionSettings, agressorFlag, foreColor, backColor)
+		public TimeSalesItem(string id, IInstrument instrument, DateTime time, string action, double Price, double Size, string buyerSource, string sellerSource, string annotation, double Ask, double Bid, string AskBidSize, SessionSettings sessionSettings, int agressorFlag, Color foreColor, Color backColor) : this(id, instrument, time, action, Price, Size, null, annotation, Ask, Bid, AskBidSize, sessionSettings, agressorFlag, foreColor, backColor)
 		{
 			this.buyerSource = buyerSource;
 			this.sellerSource = sellerSource;
@@ -344,7 +344,7 @@ namespace Accounts
 				// go through FormatVolume after a cast to long, so 1500.0 prints as volume 1500.
 				if (this.Size - (double)((int)this.Size) > 0.0 && this.instrument != null && ((CachedInstrument)this.instrument).DataCache != null)
 				{
-					return PriceFormatter.FormatVolume(this.instrument, this.Size, SessionSettings.IsQuantityInLots, Utils.DefaultProductType);
+					return Trading.Orders.LotLimits.FormatVolume(this.instrument, this.Size, SessionSettings.IsQuantityInLots, Utils.DefaultProductType);
 				}
 				return Utils.GetNumberFormatter().FormatLong((long)this.Size);
 			}

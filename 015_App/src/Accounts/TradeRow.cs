@@ -351,7 +351,7 @@ namespace Accounts
                 case COL_PRODUCT_TYPE:
                     if (trade.Instrument != null)
                     {
-                        return InstrumentFormatter.GetProductTypeName(trade.Instrument, trade.ProductType);
+                        return CachedInstrument.GetProductTypeName(trade.Instrument, trade.ProductType);
                     }
                     return "";
                 case COL_COST_BASE:
@@ -453,7 +453,7 @@ namespace Accounts
                     // instrument formatting.
                     if (((DataCacheBusinessObject)trade).FDataCache != null)
                     {
-                        return PriceFormatter.FormatVolume(trade.Instrument, amountOfCont, SessionSettings.IsQuantityInLots, trade.ProductType);
+                        return Trading.Orders.LotLimits.FormatVolume(trade.Instrument, amountOfCont, SessionSettings.IsQuantityInLots, trade.ProductType);
                     }
                     return amountOfCont.ToString();
 

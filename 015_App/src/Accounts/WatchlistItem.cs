@@ -288,7 +288,7 @@ namespace Accounts
 				case ColumnKind.Panel_Watchlist_CurrentSession:
 					return Instrument == null ? Charting.Localization2.Translate("general.N_A") : Instrument.ExchangeSessionName;
 				case ColumnKind.Panel_Watchlist_TradingStatus:
-					return InstrumentFormatter.GetInstrumentStatusText(Instrument, SessionSettings);
+					return CachedInstrument.GetInstrumentStatusText(Instrument, SessionSettings);
 				case ColumnKind.Panel_Watchlist_Ticks:
 					return Instrument == null ? 0.0 : Utils.Round((double)Instrument.InstrumentDayInfo.GetTicks(), 0.0);
 				case ColumnKind.field_open_interest:
@@ -433,27 +433,27 @@ namespace Accounts
 					{
 						// The token comes from the instrument's named field "Token". If the field
 						// is absent, the value is 0 boxed as int.
-						return Instrument != null && InstrumentFormatter.TryGetAdditionalInt(Instrument, "Token", out int? token) ? token : 0;
+						return Instrument != null && CachedInstrument.TryGetAdditionalInt(Instrument, "Token", out int? token) ? token : 0;
 					}
 				case ColumnKind.field_display_range:
 					{
-						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : InstrumentFormatter.FormatPriceRange(Instrument);
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : CachedInstrument.FormatPriceRange(Instrument);
 					}
 				case ColumnKind.field_instrument_name:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Instrument name", out string instrumentName) ? string.Empty : instrumentName;
+						return Instrument == null || !CachedInstrument.TryGetAdditionalString(Instrument, "Instrument name", out string instrumentName) ? string.Empty : instrumentName;
 					}
 				case ColumnKind.field_market_name:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Market type", out string marketName) ? string.Empty : marketName;
+						return Instrument == null || !CachedInstrument.TryGetAdditionalString(Instrument, "Market type", out string marketName) ? string.Empty : marketName;
 					}
 				case ColumnKind.field_ext_symbol:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Symbol", out string extSymbol) ? string.Empty : extSymbol;
+						return Instrument == null || !CachedInstrument.TryGetAdditionalString(Instrument, "Symbol", out string extSymbol) ? string.Empty : extSymbol;
 					}
 				case ColumnKind.field_series:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Series", out string series) ? string.Empty : series;
+						return Instrument == null || !CachedInstrument.TryGetAdditionalString(Instrument, "Series", out string series) ? string.Empty : series;
 					}
 				case ColumnKind.field_remaining_qty:
 					return Instrument?.Level1.RemainingQuantity ?? 0.0;
@@ -616,7 +616,7 @@ namespace Accounts
 							{
 								return Utils.FormatNumber(
 									vol,
-									PriceFormatter.GetNumberFormat(
+									Trading.Orders.LotLimits.GetNumberFormat(
 										Instrument,
 										vol,
 										false,
@@ -660,7 +660,7 @@ namespace Accounts
 					if (Instrument != null)
 						return Instrument is SyntheticInstrument ? Charting.Localization2.Translate("panel.watchlist.NA") : Utils.FormatDate((DateTime)value);
 					else
-						return (contractYear >= Utils.ServerTime.Year) ? InstrumentFormatter.FormatExpirationDate(Instrument, contractDay, contractMonth, contractYear) : Charting.Localization2.Translate("panel.watchlist.No expiry date");
+						return (contractYear >= Utils.ServerTime.Year) ? CachedInstrument.FormatExpirationDate(Instrument, contractDay, contractMonth, contractYear) : Charting.Localization2.Translate("panel.watchlist.No expiry date");
 				case ColumnKind.Panel_Watchlist_Comment:
 					// Line breaks become spaces so a multi-line comment fits on one cell line. For
 					// example "a\nb" shows as "a b".
@@ -772,28 +772,28 @@ namespace Accounts
 					}
 				case ColumnKind.field_instrument_id:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetAdditionalInt(Instrument, "Token", out int? token) ?
+						return Instrument == null || !CachedInstrument.TryGetAdditionalInt(Instrument, "Token", out int? token) ?
 							string.Empty : token.ToString();
 					}
 				case ColumnKind.field_display_range:
 					{
-						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : InstrumentFormatter.FormatPriceRange(Instrument);
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : CachedInstrument.FormatPriceRange(Instrument);
 					}
 				case ColumnKind.field_instrument_name:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Instrument name", out string instrumentName) ? string.Empty : instrumentName;
+						return Instrument == null || !CachedInstrument.TryGetAdditionalString(Instrument, "Instrument name", out string instrumentName) ? string.Empty : instrumentName;
 					}
 				case ColumnKind.field_market_name:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Market type", out string marketName) ? string.Empty : marketName;
+						return Instrument == null || !CachedInstrument.TryGetAdditionalString(Instrument, "Market type", out string marketName) ? string.Empty : marketName;
 					}
 				case ColumnKind.field_ext_symbol:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Symbol", out string extSymbol) ? string.Empty : extSymbol;
+						return Instrument == null || !CachedInstrument.TryGetAdditionalString(Instrument, "Symbol", out string extSymbol) ? string.Empty : extSymbol;
 					}
 				case ColumnKind.field_series:
 					{
-						return Instrument == null || !InstrumentFormatter.TryGetAdditionalString(Instrument, "Series", out string series) ? string.Empty : series;
+						return Instrument == null || !CachedInstrument.TryGetAdditionalString(Instrument, "Series", out string series) ? string.Empty : series;
 					}
 				case ColumnKind.field_remaining_qty:
 					{
@@ -1062,7 +1062,7 @@ namespace Accounts
 				{
 					// Instruments that are InstrumentFormatter and persistent keep their quote
 					// subscriptions. Only the event handlers below are detached for them.
-					if (!(Instrument is InstrumentFormatter) || !((InstrumentFormatter)(object)Instrument).IsPersistent)
+					if (!(Instrument is CachedInstrument) || !((CachedInstrument)(object)Instrument).IsPersistent)
 					{
 						SetQuoteRequestSubscription(false);
 						// The quote stream is subscribed only while the row is displayed, so it is
@@ -1484,10 +1484,10 @@ namespace Accounts
 				// mode. The two filters differ only in the numeric code passed.
 				AccountFilter orderFilter = new AccountFilter((List<Account>)null, Instrument, 10030, Utils.DefaultProductType);
 				orderFilter.CheckOnly = true;
-				ValidationResult orderResult = TradeHistory.TradeAllowance.Evaluate(orderFilter);
+				TradeHistory.TradeAccessResult orderResult = TradeHistory.TradeAllowance.Evaluate(orderFilter);
 				AccountFilter marketOrderFilter = new AccountFilter((List<Account>)null, Instrument, 10031, Utils.DefaultProductType);
 				marketOrderFilter.CheckOnly = true;
-				ValidationResult marketOrderResult = TradeHistory.TradeAllowance.Evaluate(marketOrderFilter);
+				TradeHistory.TradeAccessResult marketOrderResult = TradeHistory.TradeAllowance.Evaluate(marketOrderFilter);
 				// A restricted result disables the cell and clears its Restriction. Otherwise the
 				// cell is enabled and the result's restriction is stored.
 				orderCell.IsEnabled = !orderResult.IsRestricted;

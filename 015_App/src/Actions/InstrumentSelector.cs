@@ -47,7 +47,7 @@ namespace Actions
             }
         }
 
-        public Instrument SelectedInstrument 
+        public IInstrument SelectedInstrument 
         {
             get
             {
@@ -64,11 +64,11 @@ namespace Actions
                 if(_selectedInstrumentDescriptions.Count == 1 && _selectedInstrumentDescriptions[0] == value) { return; }
                 if (value != null)
                 {
-                    SelectedInstruments = new List<Instrument>(new []{value});
+                    SelectedInstruments = new List<IInstrument>(new []{value});
                 }
                 else
                 {
-                    SelectedInstruments = new List<Instrument>();
+                    SelectedInstruments = new List<IInstrument>();
                 }
                 // Remembers the description so that a later ReloadAsync with no default can find
                 // the same instrument again. Setting null leaves the old description in place.
@@ -79,7 +79,7 @@ namespace Actions
             }
         }
 
-        public List<Instrument> SelectedInstruments 
+        public List<IInstrument> SelectedInstruments 
         {
             get => _selectedInstrumentDescriptions;
             set 
@@ -87,7 +87,7 @@ namespace Actions
                 CancelAutocomplete();
                 // The list is copied, so later changes to the caller's list do not change the
                 // selection. Null becomes an empty list.
-                _selectedInstrumentDescriptions = value != null ? new List<Instrument>(value) : new List<Instrument>();
+                _selectedInstrumentDescriptions = value != null ? new List<IInstrument>(value) : new List<IInstrument>();
                 // Multi-select is only considered on when more than one instrument is selected and
                 // the count equals the lookup list count. It compares counts, not contents.
                 SelectAllInstruments = _selectedInstrumentDescriptions.Count > 1 && _selectedInstrumentDescriptions.Count == _lookupedInstrumentDescriptions.Count;
@@ -95,7 +95,7 @@ namespace Actions
             }
         }
 
-        public List<Instrument> AllInstruments => _lookupedInstrumentDescriptions;
+        public List<IInstrument> AllInstruments => _lookupedInstrumentDescriptions;
 
         public event NotificationHandler SelectedInstrumentChanged;
         public event NotificationHandler LoadingStateChanged;
@@ -143,10 +143,10 @@ namespace Actions
             }
         }
 
-        protected List<Instrument> _lookupedInstrumentDescriptions = null;
-        protected List<Instrument> _selectedInstrumentDescriptions  = new List<Instrument>();
+        protected List<IInstrument> _lookupedInstrumentDescriptions = null;
+        protected List<IInstrument> _selectedInstrumentDescriptions  = new List<IInstrument>();
         protected InstrumentTypeFlags LookupInstrumentType = InstrumentTypeFlags.Future | InstrumentTypeFlags.Stock | InstrumentTypeFlags.COMBO_STRATEGY;
-        protected Predicate<Instrument> skipInstrumentPredicate;
+        protected Predicate<IInstrument> skipInstrumentPredicate;
 
         HashSet<LorbeVik.Cache.Instruments.InstrumentTypeEnum> exceptInstruments = null;
         protected IInstrumentCache DescriptionProvider = null;
@@ -159,7 +159,7 @@ namespace Actions
         public InstrumentSelector() : this((IInstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()) { }
         public InstrumentSelector(IInstrumentCache source) {
             this.DescriptionProvider = source;
-            _lookupedInstrumentDescriptions = new List<Instrument>();
+            _lookupedInstrumentDescriptions = new List<IInstrument>();
             SelectedDescription = null;
             // Listeners are registered here and only removed in Dispose. A selector that is never
             // disposed keeps getting cache events.
@@ -173,7 +173,7 @@ namespace Actions
             if (Utils.StandardOEMBacktest) { LookupInstrumentType &= ~InstrumentTypeFlags.Stock; }
         }
 
-        public async Task ReloadAsync(Instrument defaultInstrument = null) {
+        public async Task ReloadAsync(IInstrument defaultInstrument = null) {
             if (setdefaultinstrCancellationTokenSource != null)
             {
                 setdefaultinstrCancellationTokenSource.Cancel();
@@ -182,7 +182,7 @@ namespace Actions
             CancellationTokenSource reloadCts = new CancellationTokenSource();
             setdefaultinstrCancellationTokenSource = reloadCts;
             try {
-                Instrument defInstr = null;
+                IInstrument defInstr = null;
                 // Clearing both lists before refilling means SelectedInstrument is null until
                 // SetDefaultSelection runs. The refill goes through IsInstrAllowed with the
                 // current filters.
@@ -220,7 +220,7 @@ namespace Actions
         /// async void runs without the caller awaiting it, so ReloadAsync can finish before the
         /// selection is set. Any exception after the await is not seen by ReloadAsync's catch.
         /// </summary>
-        protected virtual async void SetDefaultSelection(Instrument defaultInstrument, Instrument previouseInstrument)
+        protected virtual async void SetDefaultSelection(IInstrument defaultInstrument, IInstrument previouseInstrument)
         {
             // Priority is the explicit default, then the previous instrument, then the provider's
             // default description. The third lookup is awaited only when both of the first two are
@@ -248,7 +248,7 @@ namespace Actions
 
         protected virtual void FillInstrumentsList()
         {
-            foreach(Instrument instr in DescriptionProvider.GetInstrumentDescriptions(LookupInstrumentType))
+            foreach(IInstrument instr in DescriptionProvider.GetInstrumentDescriptions(LookupInstrumentType))
             {
                 if(IsInstrAllowed(instr))
                 _lookupedInstrumentDescriptions.Add(instr);
@@ -269,7 +269,7 @@ namespace Actions
             }
             CancellationTokenSource findCts = new CancellationTokenSource();
             autocompleteCancellationTokenSource = findCts;
-            Instrument defInstrumentDescriptor = null;
+            IInstrument defInstrumentDescriptor = null;
             try
             {
                 try
@@ -324,7 +324,7 @@ namespace Actions
             }
             // When nothing is found, or the match is excluded by type or predicate, the list stays
             // empty. Otherwise it holds exactly one instrument.
-            res.LookupedInstruments = new List<Instrument>();
+            res.LookupedInstruments = new List<IInstrument>();
             // A null descriptor sets both skip flags false, so the Add below can insert a null
             // element. Callers testing Count > 0 may then read a null first item.
             bool skipInst = defInstrumentDescriptor != null && exceptInstruments != null && exceptInstruments.Contains(defInstrumentDescriptor.InstrType);
@@ -336,9 +336,9 @@ namespace Actions
             return res;
         }
 
-        private Task<Instrument> FindNonFixedInstrumentDescriptorAsync(InstrumentDescription instrDescr)
+        private Task<IInstrument> FindNonFixedInstrumentDescriptorAsync(InstrumentDescription instrDescr)
         {
-            return Task<Instrument>.Factory.StartNew(() => {
+            return Task<IInstrument>.Factory.StartNew(() => {
                 return GetNonFixedInstrument(instrDescr);
             });
         }
@@ -380,13 +380,13 @@ namespace Actions
             lookupCancellationTokenSource = autocompleteCts;
             try
             {
-                var task = Task<List<Instrument>>.Factory.StartNew(() =>
+                var task = Task<List<IInstrument>>.Factory.StartNew(() =>
                 {
                     // A null or whitespace-only pattern makes the task return null. A completed
                     // search can therefore put null into LookupedInstruments, not just an empty
                     // list.
                     if (pattern == null || pattern.Trim() == string.Empty) return null;
-                    List<Instrument> res = new List<Instrument>();
+                    List<IInstrument> res = new List<IInstrument>();
                     string paternUpperCase = SymbolFormatter.Normalize(pattern).ToUpper();
                     if (DescriptionProvider.IsLookupOnlyMode())
                     {
@@ -411,7 +411,7 @@ namespace Actions
                     {
                         autocompleteResult.IsActive = true;
                         autocompleteResult.LookupedInstruments = null;
-                        return new List<Instrument>();
+                        return new List<IInstrument>();
                     }
                     else    {
                         if(res != null)
@@ -466,7 +466,7 @@ namespace Actions
             }
         }
 
-        public bool TryRequestContractInstruments(Action<List<Instrument>> callback, Instrument instrument)
+        public bool TryRequestContractInstruments(Action<List<IInstrument>> callback, IInstrument instrument)
         {
             if(instrument is null)
             {
@@ -474,19 +474,19 @@ namespace Actions
             }
             return DescriptionProvider.LoadOptionChain(callback, instrument.ContractID, instrument);
         }
-        public List<Instrument> QueryInstruments(InstrumentQuery param)
+        public List<IInstrument> QueryInstruments(InstrumentQuery param)
         {
             return DescriptionProvider.FindInstrumentsByQuery(param);
         }
 
-        public List<Instrument> QueryAllInstruments(InstrumentQuery param)
+        public List<IInstrument> QueryAllInstruments(InstrumentQuery param)
         {
             return DescriptionProvider.GetInstrumentsByQuery(param);
         }
 
         public static InstrumentSelector GetStandardTradingAdvancedSymbolLookupDataProvider() { return GetStandardTradingAdvancedSymbolLookupDataProvider(InstrumentTypeFlags.Future | InstrumentTypeFlags.Stock); }
 
-        public static InstrumentSelector GetStandardTradingAdvancedSymbolLookupDataProvider(InstrumentTypeFlags lookupInstrumentType, Predicate<Instrument> skipInstrumentPredicate = null) {
+        public static InstrumentSelector GetStandardTradingAdvancedSymbolLookupDataProvider(InstrumentTypeFlags lookupInstrumentType, Predicate<IInstrument> skipInstrumentPredicate = null) {
             if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_INSTRUMENT_PORTFOLIO", null))
             {
                 lookupInstrumentType &= ~InstrumentTypeFlags.COMBO_STRATEGY;
@@ -507,7 +507,7 @@ namespace Actions
         /// The given list is added without IsInstrAllowed or FillInstrumentsList. Filters do not
         /// apply to these items until a ReloadAsync refills the list.
         /// </summary>
-        public static InstrumentSelector GetStandardTradingAdvancedSymbolLookupDataProvider(IEnumerable<Instrument> concreteList)
+        public static InstrumentSelector GetStandardTradingAdvancedSymbolLookupDataProvider(IEnumerable<IInstrument> concreteList)
         {
             InstrumentSelector lookupProvider = new InstrumentSelector();
             lookupProvider.AllInstruments.AddRange(concreteList);
@@ -524,9 +524,9 @@ namespace Actions
         /// The checks run from most to least specific: tradable id with route, then tradable id
         /// alone, then name, then continuous-contract id. The first match wins.
         /// </summary>
-        protected Instrument FindInstrument(InstrumentDescription instrDescr, bool skipSearchByName = false)
+        protected IInstrument FindInstrument(InstrumentDescription instrDescr, bool skipSearchByName = false)
         {
-            Instrument res = null;
+            IInstrument res = null;
             if (_lookupedInstrumentDescriptions.Count >0)
             {
                 //Try to find by TradableID and RouteId inside lookup list first
@@ -551,23 +551,23 @@ namespace Actions
             return res;
         }
 
-        protected virtual void GetNonFixedInstrumentList(string pattern, out List<Instrument> res, CancellationToken cancellationToken, List<string> exchanges = null, List<InstrumentTypeEnum> instrumentTypes = null, bool generateStrikes = true, byte? deliveryMethod = null)
+        protected virtual void GetNonFixedInstrumentList(string pattern, out List<IInstrument> res, CancellationToken cancellationToken, List<string> exchanges = null, List<InstrumentTypeEnum> instrumentTypes = null, bool generateStrikes = true, byte? deliveryMethod = null)
         {
             res = DescriptionProvider.SearchInstruments(null, cancellationToken, pattern, exchanges, instrumentTypes, generateStrikes, IsOptionMasterLookupMode, deliveryMethod);
         }
 
-        protected virtual Instrument GetNonFixedInstrument(InstrumentDescription instrDescr)
+        protected virtual IInstrument GetNonFixedInstrument(InstrumentDescription instrDescr)
         {
             return DescriptionProvider.FindInstrument(instrDescr);
         }
 
-        internal Task<Instrument> GetNonFixedInstrumentByNameAsync(string text, string id, string route, bool useDisplayName)
+        internal Task<IInstrument> GetNonFixedInstrumentByNameAsync(string text, string id, string route, bool useDisplayName)
         {
-            return Task<Instrument>.Factory.StartNew(() => {
+            return Task<IInstrument>.Factory.StartNew(() => {
                 return GetNonFixedInstrumentByName(text, id, useDisplayName);
             });
         }
-        protected virtual Instrument GetNonFixedInstrumentByName(string text, string id, bool useDisplayName = false)
+        protected virtual IInstrument GetNonFixedInstrumentByName(string text, string id, bool useDisplayName = false)
         {            
             return DescriptionProvider.GetInstrumentByName(text, useDisplayName);
         }
@@ -576,7 +576,7 @@ namespace Actions
         /// The event is ignored unless option-chain lookup is enabled. Instruments already present
         /// are skipped, which keeps repeated events from creating duplicates.
         /// </summary>
-        protected virtual void MultiDataCache_OnAddInstrumentEvent(TradeCacheIndex sender, Instrument[] instr)
+        protected virtual void MultiDataCache_OnAddInstrumentEvent(TradeCacheIndex sender, IInstrument[] instr)
         {
             if(!global::Charting.UserSession.Current.OptionChainInstrumentsLookup()) { return; }
             for (int i = 0; i < instr.Length; i++)
@@ -603,14 +603,14 @@ namespace Actions
 
         private void OnAddMainInstrument(InstrumentDescription s)        {
             if(!global::Charting.UserSession.Current.OptionChainInstrumentsLookup() || !AutoAddNewInstruments) { return; }
-            Instrument inst = global::Charting.UserSession.Current.MarketListenerProvider().FindByDescription(s);
+            IInstrument inst = global::Charting.UserSession.Current.MarketListenerProvider().FindByDescription(s);
             if (inst is not null) {
                 if (!IncludeDestinations)
                 {
                     IDestinationInstrument destination = inst as IDestinationInstrument;
                     if (destination is not null && destination.GetDestinationPanel() == DestinationPanel.Hidden) { return; }
                 }
-                List<Instrument> list = new() { inst };
+                List<IInstrument> list = new() { inst };
                 MultiDataCache_OnAddInstrumentEvent(null, list.ToArray());
                 // A re-added instrument that is still selected raises the change event, so views
                 // can redraw it with fresh data.
@@ -635,7 +635,7 @@ namespace Actions
 
         private void OnRemoveMainInstrument(InstrumentDescription s)
         {
-            Instrument removedInstrument = _lookupedInstrumentDescriptions.Find(x => x.InstrumentDescription.Equals(s));
+            IInstrument removedInstrument = _lookupedInstrumentDescriptions.Find(x => x.InstrumentDescription.Equals(s));
             if(removedInstrument != null ) 
             { 
                 _lookupedInstrumentDescriptions.Remove(removedInstrument);
@@ -662,7 +662,7 @@ namespace Actions
         /// Shared by list filling and the add events, so the type, delivery, predicate, destination
         /// and exclusion rules always stay the same for both.
         /// </summary>
-        private bool IsInstrAllowed(Instrument instrument)
+        private bool IsInstrAllowed(IInstrument instrument)
         {
             if(instrument == null)
             {

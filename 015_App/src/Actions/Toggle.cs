@@ -17,7 +17,7 @@ namespace Actions
         /// The instruments a symbol lookup found (InstrumentSelector's find and search results); null when the
         /// lookup was cancelled or failed.
         /// </summary>
-        public System.Collections.Generic.List<Instrument> LookupedInstruments;
+        public System.Collections.Generic.List<IInstrument> LookupedInstruments;
         public Toggle()
         {
         }

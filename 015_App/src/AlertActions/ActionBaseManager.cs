@@ -72,7 +72,7 @@ namespace AlertActions
 
         }
 
-        private void OnAfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+        private void OnAfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             // Column 1 is the State cell, edited as a toggle, so the action's Enabled flag is
             // flipped rather than set from value; the row is then refreshed so the cell shows the
@@ -139,7 +139,7 @@ namespace AlertActions
                 RaiseActionsChanged();
             }
         }
-        private void OnAfterButtonItem(GridItem item, int index)
+        private void OnAfterButtonItem(ITableItem item, int index)
         {
             // Column 4 is the Edit button: the property editor is opened on the action's own
             // Properties object, so edits apply straight to the action.

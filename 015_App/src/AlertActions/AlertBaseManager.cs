@@ -127,7 +127,7 @@ namespace AlertActions
         /// <summary>
         /// Handle edit of state and name cells
         /// </summary>
-        private void OnBooleanCellMouseDown(object sender, GridItem item, int index, object value, int comboIndex)
+        private void OnBooleanCellMouseDown(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             // Column 1 is the state check box. Each edit flips the flag rather than taking the
             // passed value, so one event per click keeps it in step with the cell.
@@ -158,7 +158,7 @@ namespace AlertActions
         /// <summary>
         /// Handle click event of last column cells
         /// </summary>
-        private void OnActionClick(GridItem item, int index)
+        private void OnActionClick(ITableItem item, int index)
         {
             // Only the remove column deletes a row; clicks on other button cells still raise
             // ChangesOccurred.

@@ -258,7 +258,7 @@ namespace QuickTableControls
 			}
 		}
 
-		private void OnAfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+		private void OnAfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
 		{
 			// Column 1 is the check box column, so its edited value is a bool.
 			if (index == 1)

@@ -311,7 +311,7 @@ namespace AlertActions
             return "OR";
         }
 
-        private void ComboChanged(object sender, GridItem item, int index, object value, int comboIndex)
+        private void ComboChanged(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             // Column 4 is the value cell: the edited text is stored as the condition's string
             // value and then applied so the typed value is updated from it; null becomes an empty
@@ -352,7 +352,7 @@ namespace AlertActions
             NotifyChanges();
         }
 
-        private void ContentCellClick(GridItem item, int index)
+        private void ContentCellClick(ITableItem item, int index)
         {
             // Column 5 holds the remove button. A group left with no conditions is taken out of
             // the alert as well, so the alert never keeps an empty group.

@@ -21,7 +21,7 @@ namespace AllocationModels
 
 		public ModelAllocation Allocation { get; private set; }
 
-		public Instrument Instrument { get; private set; }
+		public IInstrument Instrument { get; private set; }
 
 		public int SortIndex { get; set; }
 	}

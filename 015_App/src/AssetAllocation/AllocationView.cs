@@ -92,7 +92,7 @@ namespace AssetAllocation
 			ThemeChanged();
 		}
 
-		private void OnButtonClicked(GridItem item, int index)
+		private void OnButtonClicked(ITableItem item, int index)
 		{
 			ModelAllocation allocation = (item as AllocationRow)?.Allocation;
 			if (allocation == null)
@@ -109,7 +109,7 @@ namespace AssetAllocation
 			}
 		}
 
-		private void OnCellEdited(object sender, GridItem item, int index, object value, int comboIndex)
+		private void OnCellEdited(object sender, ITableItem item, int index, object value, int comboIndex)
 		{
 			if (!(item is AllocationRow allocationRow))
 			{
@@ -432,7 +432,7 @@ namespace AssetAllocation
 			ThemeChanged();
 		}
 
-		private void OnCellEdited(object sender, GridItem item, int index, object value, int comboIndex)
+		private void OnCellEdited(object sender, ITableItem item, int index, object value, int comboIndex)
 		{
 			if (!(item is ModelOverviewItem overviewItem))
 			{

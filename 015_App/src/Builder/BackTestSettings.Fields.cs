@@ -42,8 +42,8 @@ namespace Builder
         private TimeFrame timeFrame;
         private List<ScripItemBackTestingData> additionalInstruments;
         private List<OptimizedParameter> optimizedParameters;
-        private List<GridItem> resultList;
-        private List<GridItem> tradeList;
+        private List<ITableItem> resultList;
+        private List<ITableItem> tradeList;
         private Hashtable balances;
         private DateTime rangeEnd;
         private Interval<TimeSpan> sessionTimeInterval;

@@ -151,12 +151,12 @@ namespace Builder
 			}
 		}
 
-		internal List<GridItem> ResultList
+		internal List<ITableItem> ResultList
 		{
 			get { return resultList; }
 		}
 
-		internal List<GridItem> TradeList
+		internal List<ITableItem> TradeList
 		{
 			get { return tradeList; }
 		}
@@ -238,8 +238,8 @@ namespace Builder
 			Parameters = new List<OptimizedParameter>();
 			constrations = new List<ValueConstration>();
 			optimizerItems = new List<OptimizerItem>();
-			resultList = new List<GridItem>();
-			tradeList = new List<GridItem>();
+			resultList = new List<ITableItem>();
+			tradeList = new List<ITableItem>();
 
 			Trading.Orders.IInstrument defInstr = GetDefaultInstrument();
 			if (defInstr != null)

@@ -691,7 +691,7 @@ namespace Builder
 			try
 			{
 				runner.QuoteProcessor.ProcessQuote(message);
-				foreach (Order order in ((Core2.TradingState)runner.TradingAccount.GetState()).GetOrders())
+				foreach (OrderTypes.ProtectiveOrder order in ((Core2.TradingState)runner.TradingAccount.GetState()).GetOrders())
 				{
 					// An order or position is updated only when both its tradable id and its quote
 					// route match the quote.
@@ -2146,7 +2146,7 @@ namespace Builder
 			string[] headers;
 			if (app.PositionStore.Data != null)
 			{
-				GridItem cols = app.PositionStore.Data;
+				ITableItem cols = app.PositionStore.Data;
 				headers = new string[cols.ColumnCount()];
 				for (int i = 0; i < headers.Length; i++)
 					headers[i] = cols.GetColumnParams(i).HeaderKey;

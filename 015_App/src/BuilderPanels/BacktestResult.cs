@@ -786,7 +786,7 @@ public partial class BacktestResult : Indicators.IScriptRuntime
                                 // When the stored instrument is not known by its current
                                 // identifier, its text is converted to the newer instrument format
                                 // and looked up through auto-creation.
-                                string newInstrument = InstrumentFormatter.ConvertToNewInstrument(instrumentStr);
+                                string newInstrument = CachedInstrument.ConvertToNewInstrument(instrumentStr);
                                 orderHistory.Instrument = global::Charting.UserSession.Current.GetInstrumentAutoCreation().GetInstrumentByTradableRoute(newInstrument, orderHistory.RouteId);
                             }
                             orderHistory.Account = dataCache.AccountCache.GetAccountById(orderHistory.AccountStr);

@@ -35,11 +35,11 @@ namespace BuilderPanels
 		/// </summary>
 		public override bool FilterTrade(ITrade o)
 		{
-			return Account == null || InstrumentFormatter.SameAccount(o.Account, Account);
+			return Account == null || CachedInstrument.SameAccount(o.Account, Account);
 		}
 		public override bool FilterTrade(IOrderOrPosition ordOrPos)
 		{
-			return Account == null || InstrumentFormatter.SameAccount(ordOrPos.GetAccount(), Account);
+			return Account == null || CachedInstrument.SameAccount(ordOrPos.GetAccount(), Account);
 		}
 
 		/// <summary>
@@ -60,7 +60,7 @@ namespace BuilderPanels
 				for (int i = perfItem.TradeMessages.Count - 1; i >= 0; i--)
 				{
 					ITrade trade = new ITrade(((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache, perfItem.TradeMessages[i]);
-					if (Account == null || InstrumentFormatter.SameAccount(trade.Account, Account))
+					if (Account == null || CachedInstrument.SameAccount(trade.Account, Account))
 					{
 						count++;
 						if (count > 500)
@@ -91,7 +91,7 @@ namespace BuilderPanels
 			int count = 0;
 			for (int i = all.Count - 1; i >= 0; i--)
 			{
-				if (Account == null || InstrumentFormatter.SameAccount(((IOrderOrPosition)all[i]).GetAccount(), Account))
+				if (Account == null || CachedInstrument.SameAccount(((IOrderOrPosition)all[i]).GetAccount(), Account))
 				{
 					count++;
 					if (count > 500)
@@ -114,11 +114,11 @@ namespace BuilderPanels
 				return new System.Collections.ArrayList();
 			}
 
-			List<Order> all = ((Core2.TradingCache)((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache.GetTradingCache()).GetAccountOrders((Performance.IAccountPerformItems)perfItem, false);
+			List<OrderTypes.ProtectiveOrder> all = ((Core2.TradingCache)((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache.GetTradingCache()).GetAccountOrders((Performance.IAccountPerformItems)perfItem, false);
 			int count = 0;
 			for (int i = all.Count - 1; i >= 0; i--)
 			{
-				if (Account == null || InstrumentFormatter.SameAccount(((IOrderOrPosition)all[i]).GetAccount(), Account))
+				if (Account == null || CachedInstrument.SameAccount(((IOrderOrPosition)all[i]).GetAccount(), Account))
 				{
 					count++;
 					if (count > 500)

@@ -71,7 +71,7 @@ namespace BuilderPanels
         private QuickTable targetsTable;
         private QuickTable resultsTable;
         private QuickTable walkForwardTable;
-        private List<GridItem> changedLimits;
+        private List<ITableItem> changedLimits;
         private QuickTable limitsTable;
         private QuickTable variablesTable;
         private List<int> optimizationIndexes;

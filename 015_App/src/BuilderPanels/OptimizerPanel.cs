@@ -93,7 +93,7 @@ namespace BuilderPanels
         /// Besides dropping the row, the constraint is also taken out of scriptItem.Constraints
         /// when it is present there.
         /// </summary>
-        private void OnLimitRemoved(GridItem item, int index)
+        private void OnLimitRemoved(ITableItem item, int index)
         {
             changedLimits.Remove(item);
             SyncConstraints();
@@ -131,7 +131,7 @@ namespace BuilderPanels
         /// The edited limit is moved to the end of changedLimits and never appears twice. The
         /// constraint list in the current settings is rebuilt from the rows after every edit.
         /// </summary>
-        private void OnLimitEdited(object sender, GridItem item, int index, object value, int comboIndex)
+        private void OnLimitEdited(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             ConstraintItem constr = (ConstraintItem)item;
 
@@ -150,7 +150,7 @@ namespace BuilderPanels
         /// Every target edit pushes the whole target list into the current settings, then
         /// re-derives the "check all" state without firing its handler.
         /// </summary>
-        private void OnTargetEdited(object sender, GridItem item, int index, object value, int comboIndex)
+        private void OnTargetEdited(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             TargetRow targetRow = (TargetRow)item;
 
@@ -183,7 +183,7 @@ namespace BuilderPanels
         /// precision 2 gives 0.01, and precision 0 gives 1. The current Min and Max are then
         /// rounded to that precision.
         /// </summary>
-        private void OnVariableEdited(object sender, GridItem item, int index, object value, int comboIndex)
+        private void OnVariableEdited(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             OptimizerItem optimizerItem = (OptimizerItem)item;
 
@@ -295,7 +295,7 @@ namespace BuilderPanels
             this.appContext = Charting.AppContext.Instance;
             optimizationIndex = -1;
             optimizationIndexes = new List<int>();
-            changedLimits = new List<GridItem>();
+            changedLimits = new List<ITableItem>();
             guid = GuidFactory.NewGuid();
             InitializeComponent();
             parentPanel = panel;
@@ -655,7 +655,7 @@ namespace BuilderPanels
                 BackTestSettings settings = CurrentSettings;
                 List<OptimizationRow> list = new List<OptimizationRow>();
                 QuickTable table = ((viewMode != FilePerformanceType.Optimization) ? walkForwardTable : resultsTable);
-                List<GridItem> list2 = ((viewMode != FilePerformanceType.Optimization) ? settings.TradeList : settings.ResultList);
+                List<ITableItem> list2 = ((viewMode != FilePerformanceType.Optimization) ? settings.TradeList : settings.ResultList);
                 for (int i = 0; i < table.SelectedRows.Count; i++)
                 {
                     OptimizationRow optimizationRow = table.SelectedRows[i] as OptimizationRow;
@@ -858,7 +858,7 @@ namespace BuilderPanels
             alternateRow = false;
             QuickTable table = ((viewMode != FilePerformanceType.Optimization) ? walkForwardTable : resultsTable);
             BackTestSettings settings = CurrentSettings;
-            List<GridItem> list = null;
+            List<ITableItem> list = null;
             if (settings != null)
             {
                 list = ((viewMode != FilePerformanceType.Optimization) ? settings.TradeList : settings.ResultList);
@@ -1231,7 +1231,7 @@ namespace BuilderPanels
         {
             resultsTable.IsLiveUpdating = true;
             resultsTable.ResetRows();
-            List<GridItem> list = null;
+            List<ITableItem> list = null;
             // Stored optimization results are shown only when they were produced for the
             // instrument currently set on the script. Otherwise the table starts empty, but the
             // stored list is left in place.
@@ -1241,7 +1241,7 @@ namespace BuilderPanels
             }
             else
             {
-                list = new List<GridItem>();
+                list = new List<ITableItem>();
             }
 
             if (addResults)
@@ -1441,7 +1441,7 @@ namespace BuilderPanels
         /// 999999 in steps of 0.01, and a remove button. Target rows get an editable first cell, a
         /// read-only second cell, and a spinner from −1000 to 1000 in steps of 1.
         /// </summary>
-        private void SetupRowEditors(TableRow row, GridItem item)
+        private void SetupRowEditors(TableRow row, ITableItem item)
         {
             if (item is ConstraintItem)
             {
@@ -1760,7 +1760,7 @@ namespace BuilderPanels
                     return;
                 }
 
-                List<GridItem> list = scriptItem.ResultList;
+                List<ITableItem> list = scriptItem.ResultList;
                 for (int i = 0; i < list.Count; i++)
                 {
                     object value = list[i].getValue(33);

@@ -93,7 +93,7 @@ namespace BuilderPanels
 				PositionStore.IsLiveUpdating = true;
 				// Orders come from the account's own data cache, not the session cache, and only
 				// orders passing the source's currency filter are listed.
-				foreach (Order order in ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.OpenOrdersCache.Orders)
+				foreach (OrderTypes.ProtectiveOrder order in ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.OpenOrdersCache.Orders)
 				{
 					if (ShowSlTpOrders)
 					{
@@ -138,7 +138,7 @@ namespace BuilderPanels
 			PositionStore = new QuickTable();
 			// Template row with null order and settings; it only defines the columns used by the
 			// index-based settings below.
-			PositionStore.BindTable(new OrderTableModel(global::Charting.UserSession.Current, (Order)null, (SessionSettings)null), this);
+			PositionStore.BindTable(new OrderTableModel(global::Charting.UserSession.Current, (OrderTypes.ProtectiveOrder)null, (SessionSettings)null), this);
 			PositionStore.Dock = DockStyle.Fill;
 			PositionStore.AmountText = new QuickTable.AmountTextHandler(SetAmountText);
 			PositionStore.PopupMenu = PopupMenu;
@@ -227,7 +227,7 @@ namespace BuilderPanels
 
 			// The message only gives the ticket number; the full order is read from the account's
 			// cache, and unknown tickets are ignored.
-			Order rec = ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.OpenOrdersCache.GetOrderById(message.OrderNumber);
+			OrderTypes.ProtectiveOrder rec = ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.OpenOrdersCache.GetOrderById(message.OrderNumber);
 			if (rec == null)
 				return;
 			if (ShowSlTpOrders || (!rec.IsSLOrder && !rec.IsTPOrder))
@@ -236,7 +236,7 @@ namespace BuilderPanels
 			}
         }
 
-        void OnOrderRemoved(TradeHistory.DataCache2 sender, Order order)
+        void OnOrderRemoved(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
         {
             // While the runner is active and debugging has gone past validation, removals are
             // ignored so rows stay visible during a stepped run.

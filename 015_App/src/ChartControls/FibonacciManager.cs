@@ -371,14 +371,14 @@ namespace ChartControls
         }
         #endregion
 
-        private void OnButtonClicked(GridItem item, int index)
+        private void OnButtonClicked(ITableItem item, int index)
         {
             // The only button in a row is the remove button, so any button click deletes that row.
             quickTable.RemoveRow(item.ItemId);
             OnPropertiesChanged(null, null);
         }
 
-        private void OnAfterEdit(object sender, GridItem item, int index, object value, int comboIndex)
+        private void OnAfterEdit(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             FibonacciTableItem tItem = (FibonacciTableItem)item;
             FibonacciOptions tValue = tItem.Options.Clone();

@@ -93,7 +93,7 @@ namespace ChartControls
         /// Runs after a cell edit. Column 1 carries a local DateTime and column 2 a price; other
         /// columns only trigger the refresh and notification.
         /// </summary>
-        private void OnItemSelected(object sender, GridItem item, int index, object value, int comboIndex)
+        private void OnItemSelected(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             PointTableItem pointItem = (PointTableItem)item;
             if (index == 1)

@@ -232,7 +232,7 @@ namespace ControlLayout
         /// Any existing intervals are removed even when the instrument yields none, so the numeric
         /// then has no intervals.
         /// </summary>
-        public static void ApplyNumericIntervals(AdvancedNumeric numeric, Instrument instrument)
+        public static void ApplyNumericIntervals(AdvancedNumeric numeric, IInstrument instrument)
         {
             if (numeric != null)
             {
@@ -277,7 +277,7 @@ namespace ControlLayout
         /// VariableTickList. Returns null when the instrument has no variable ticks or only one, so
         /// callers leave the numeric's intervals empty.
         /// </summary>
-        public static List<AdvancedNumericInterval> BuildNumericIntervals(Instrument instrument, decimal maximum)
+        public static List<AdvancedNumericInterval> BuildNumericIntervals(IInstrument instrument, decimal maximum)
         {
             VariableTickSizeInstrument instrument2 = instrument as VariableTickSizeInstrument;
             if ((instrument2 == null) || ((instrument2.VariableTickList == null) || (instrument2.VariableTickList.Count <= 1)))
@@ -628,7 +628,7 @@ namespace ControlLayout
             return actualVersion;
         }
 
-        public static void ApplyNumericSettings(NumericEditor numericCtrl, Instrument instrument, SessionSettings SessionSettings, Account account)
+        public static void ApplyNumericSettings(NumericEditor numericCtrl, IInstrument instrument, SessionSettings SessionSettings, Account account)
         {
             try
             {
@@ -648,7 +648,7 @@ namespace ControlLayout
         /// account. Without an instrument or its data cache, it falls back to whole numbers from 0
         /// to 100000 in steps of 1.
         /// </summary>
-        public static void ApplyNumericSettings(AdvancedNumeric numericCtrl, Instrument instrument, SessionSettings SessionSettings, Account account)
+        public static void ApplyNumericSettings(AdvancedNumeric numericCtrl, IInstrument instrument, SessionSettings SessionSettings, Account account)
         {
             if (numericCtrl != null)
             {
@@ -752,7 +752,7 @@ namespace ControlLayout
             {
                 foreach (Positions.AggressorBalancePanel balancePanel in Enumerable.OfType<Positions.AggressorBalancePanel>(source))
                 {
-                    Instrument instrument = balancePanel.getInstrument();
+                    IInstrument instrument = balancePanel.getInstrument();
                     if ((instrument != null) && instrumentDescriptions.Contains(instrument.InstrumentDescription))
                     {
                         if (MainControl.InvokeRequired)

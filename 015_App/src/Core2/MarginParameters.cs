@@ -15,7 +15,7 @@ namespace Core2
     public class MarginParameters
     {
         private Account account;
-        private Instrument instrument;
+        private IInstrument instrument;
         private int side = 10000;
         private double quantity;
         private double executionPrice;
@@ -35,7 +35,7 @@ namespace Core2
 
         public void SetAccount(Account value) { account = value; }
 
-        public void SetInstrument(Instrument value) { instrument = value; }
+        public void SetInstrument(IInstrument value) { instrument = value; }
 
         public void SetSide(int value) { side = value; }
 
@@ -71,7 +71,7 @@ namespace Core2
 
         public Account Account => account;
 
-        public Instrument Instrument => instrument;
+        public IInstrument Instrument => instrument;
 
         public int DefaultSide => side;
 

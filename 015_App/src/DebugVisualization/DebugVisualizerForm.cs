@@ -80,7 +80,7 @@ namespace DebugVisualization
 
         }
 
-        private void RightArrowClicked(GridItem row, int index)
+        private void RightArrowClicked(ITableItem row, int index)
         {
             VisualizerListViewItem vitem = row as VisualizerListViewItem;
             if(vitem != null)

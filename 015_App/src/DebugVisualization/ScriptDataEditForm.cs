@@ -86,7 +86,7 @@ namespace DebugVisualization
 					GridRow row = null;
 					if (dataArray != null && dataArray.Length > i)
 					{
-						BackTestingRow val = new BackTestingRow(dataArray[i], ApplicationContext.Instance.GetSettings());
+						BackTestingRow val = new BackTestingRow(dataArray[i], AppContext.Instance.GetSettings());
 						row = GridData.GetOrCreateRow(val);
 					}
 					else
@@ -104,7 +104,7 @@ namespace DebugVisualization
 			}
 		}
 
-		private void OnRowCheckChanged(object sender, GridItem item, int index, object value, int comboIndex)
+		private void OnRowCheckChanged(object sender, ITableItem item, int index, object value, int comboIndex)
 		{
 			BackTestingRow val = item as BackTestingRow;
 			if (val != null)
@@ -127,7 +127,7 @@ namespace DebugVisualization
 		/// The image cell acts as a remove button: it clears the row's instrument, leaving the row
 		/// in place so the count stays at three.
 		/// </summary>
-		private void OnCellImageClick(GridItem item, int index)
+		private void OnCellImageClick(ITableItem item, int index)
 		{
 			BackTestingRow val = item as BackTestingRow;
 			if (val != null)

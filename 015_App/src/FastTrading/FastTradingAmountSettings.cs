@@ -19,7 +19,7 @@ namespace FastTrading
             sets[instrumentName] = set;
         }
 
-        public FastTradingAmountSet getClientSettingsInstrumentFastTradingAmountByLiquidity(Instrument instrument)
+        public FastTradingAmountSet getClientSettingsInstrumentFastTradingAmountByLiquidity(IInstrument instrument)
         {
             FastTradingAmountSet set;
             string name = instrument != null ? instrument.FullName : null;

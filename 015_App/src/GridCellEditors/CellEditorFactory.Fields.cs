@@ -10,7 +10,7 @@ namespace GridCellEditors
         public QuickTableControls.QuickTableCell Cell;
 
         /// <summary>Gives the value a value-list editor starts at for a row; null: the cell's value.</summary>
-        public Func<GridItem, object> ValueSelector;
+        public Func<ITableItem, object> ValueSelector;
 
         /// <summary>The steps of a numeric editor by value range.</summary>
         public List<AdvancedControls.NumericInterval> NumericIntervals;

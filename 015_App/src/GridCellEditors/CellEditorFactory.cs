@@ -70,7 +70,7 @@ namespace GridCellEditors
 		/// stores info in the control's Tag so every handler and DetachEditor can find the owning
 		/// grid. Returns null for an unknown kind, so callers must handle a null editor.
 		/// </summary>
-		public static Control CreateEditor(CellEditorFactory info, GridItem item)
+		public static Control CreateEditor(CellEditorFactory info, ITableItem item)
 		{
 			Control control = null;
 			switch (info.EditorKind)

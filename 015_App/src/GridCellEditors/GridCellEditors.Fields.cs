@@ -23,6 +23,6 @@ namespace GridCellEditors
     partial class ColumnCells
     {
         private ConcurrentDictionary<int, ColumnCell> cells;
-        private GridItem gridItem;
+        private ITableItem gridItem;
     }
 }

@@ -39,7 +39,7 @@ namespace GridCellEditors
    {
       private int columnCount;
 
-      public ColumnCells(GridItem item)
+      public ColumnCells(ITableItem item)
       {
          cells = new ConcurrentDictionary<int, ColumnCell>();
          gridItem = item;
@@ -337,7 +337,7 @@ namespace GridCellEditors
             ThemeManager.GetInstance().RemoveThemeChangedHandler(new ThemeChangedHandler(LoadImages));
         }
 
-        protected virtual bool IsTrStopEnabled(GridItem tableItem)
+        protected virtual bool IsTrStopEnabled(ITableItem tableItem)
         {
             if (tableItem is InstrumentRow)
             {

@@ -692,7 +692,7 @@ namespace IpoCalendar
         /// <summary>
         /// Support for checkbox column cell state changed determination.
         /// </summary>
-        private void exchangesQuickTable_CheckBoxColumnValueChanged(object sender, GridItem item, int index, object value, int comboIndex)
+        private void exchangesQuickTable_CheckBoxColumnValueChanged(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             ExchangeItemRow tableItem = item as ExchangeItemRow;
             if (tableItem != null)
@@ -763,7 +763,7 @@ namespace IpoCalendar
                     // Symbol info is enabled only for a single selected row that resolves to an
                     // instrument.
                     _tableSymbolInfoMenuItem.Enabled = _ipoListedQuickTable.SelectedRows.Count == 1 &&
-                        ((GridItem)_ipoListedQuickTable.SelectedRows[0]).GetCurrentInstrument() != null;
+                        ((ITableItem)_ipoListedQuickTable.SelectedRows[0]).GetCurrentInstrument() != null;
                 }
                 else
                 {
@@ -799,7 +799,7 @@ namespace IpoCalendar
             var table = tableInQuestion(sender as ToolStripMenuItem);
             if (table != null && table.SelectedRows.Count == 1)
             {
-                var tableItem = table.SelectedRows[0] as GridItem;
+                var tableItem = table.SelectedRows[0] as ITableItem;
                 if (tableItem != null)
                 {
                     SymbolInfoRequested?.Invoke(tableItem.GetCurrentInstrument()?.InstrumentDescription);

@@ -8,7 +8,7 @@ namespace ItemGrid {
 	/// Wraps a grid item and passes every call through to it, except column labels, which can be
 	/// replaced per column index.
 	/// </summary>
-	public class TableItemAdapter<T> : TableItemBase, ITableItem2.ITableItem where T : GridItem {
+	public class TableItemAdapter<T> : TableItemBase, ITableItem2.ITableItem where T : ITableItem {
 		private readonly T tableItem;
 		private readonly Dictionary<int, string> valueOverrides;
 

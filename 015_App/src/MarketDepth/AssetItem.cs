@@ -180,7 +180,7 @@ namespace MarketDepth
 				{
 					return null;
 				}
-				return InstrumentFormatter.RemoveSlash(Instrument.DisplayName);
+				return CachedInstrument.RemoveSlash(Instrument.DisplayName);
 			case 3:
 				if (Instrument == null)
 				{

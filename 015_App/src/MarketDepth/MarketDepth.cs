@@ -181,13 +181,13 @@ namespace MarketDepth
 				case 4:
 					return aoai.formatPricePrecision(aoam);
 				case 5:
-					return PriceFormatter.FormatVolume(aoai, (double)value, SessionSettings.IsQuantityInLots, Utils.DefaultProductType);
+					return Trading.Orders.LotLimits.FormatVolume(aoai, (double)value, SessionSettings.IsQuantityInLots, Utils.DefaultProductType);
 				case 8:
 					// With lots display switched on in the session settings, the day volume goes
 					// through the fractional formatter. Otherwise it is shown as a whole number.
 					if (Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
 					{
-						return PriceFormatter.FormatVolume(aoai, (double)value, SessionSettings.IsQuantityInLots, Utils.DefaultProductType);
+						return Trading.Orders.LotLimits.FormatVolume(aoai, (double)value, SessionSettings.IsQuantityInLots, Utils.DefaultProductType);
 					}
 					return aoai.formatPrice((int)aoag.DayTradeVolume);
 				case 9:
@@ -292,7 +292,7 @@ namespace MarketDepth
 					// 2.
 					if (Math.Abs(size) > (int)amount / Instrument.LotSize)
 					{
-						result = PriceFormatter.FormatVolume(Instrument, size, inLots, Utils.DefaultProductType);
+						result = Trading.Orders.LotLimits.FormatVolume(Instrument, size, inLots, Utils.DefaultProductType);
 					}
 					else
 					{
@@ -309,7 +309,7 @@ namespace MarketDepth
 				}
 				else
 				{
-					result = PriceFormatter.FormatVolume(Instrument, amount, inLots, Utils.DefaultProductType);
+					result = Trading.Orders.LotLimits.FormatVolume(Instrument, amount, inLots, Utils.DefaultProductType);
 				}
 			}
 			return result;
@@ -776,7 +776,7 @@ namespace Accounts
 				{
 					// Without an instrument, the price falls back to a formatter given 2, because
 					// there is no instrument precision to use.
-					return InstrumentFormatter.__n517f90cf668437fd0e2ffde0(ImportedPosition.OpenPrice, 2);
+					return CachedInstrument.__n517f90cf668437fd0e2ffde0(ImportedPosition.OpenPrice, 2);
 				}
 				return halksymb.formatPrice(ImportedPosition.OpenPrice, true);
 			}
@@ -810,7 +810,7 @@ namespace Accounts
 				{
 					return string.Empty;
 				}
-				return InstrumentFormatter.__n517f90cf668437fd0e2ffde0((double)ImportedPosition.OpenCrossRatePrice, InstrumentFormatter.MaxDecimalPlaces);
+				return CachedInstrument.__n517f90cf668437fd0e2ffde0((double)ImportedPosition.OpenCrossRatePrice, CachedInstrument.MaxDecimalPlaces);
 			}
 			// Case 15 returns empty when the value is null, but the earlier null check already
 			// covers that.

@@ -196,7 +196,7 @@ namespace Optimization
             {
                 return;
             }
-            GridItem a = (GridItem)(object)strat.OptimizationResult;
+            ITableItem a = (ITableItem)(object)strat.OptimizationResult;
             currentItem.ResultList.Add(a);
             RaiseOneEpochOptimize(currentItem, strat);
             if (Optimizer.Algorithm == null)

@@ -16,7 +16,7 @@ namespace Optimization
         internal TradingStrategy AlgorithmCopy { get; private set; }
 
         /// <summary>The results of the item under optimization (null between runs).</summary>
-        internal System.Collections.Generic.List<GridItem> ResultList
+        internal System.Collections.Generic.List<ITableItem> ResultList
         {
             get { return currentItem != null ? currentItem.ResultList : null; }
         }

@@ -244,15 +244,15 @@ namespace Optimization
         {
             testConnection = TestConnection.Create(RouteNames.TESTER.ToString(), RouteNames.TESTER.ToString());
             appContext.Connections.AddConnection(testConnection);
-            var t = new List<ClientConnection>();
-            foreach (ClientConnection conn in appContext.Connections.ActiveConnections)
+            var t = new List<Connections.VendorConnection>();
+            foreach (Connections.VendorConnection conn in appContext.Connections.ActiveConnections)
             {
                 if (conn.GetState() != ConnectionState.CONNECTED)
                 {
                     t.Add(conn);
                 }
             }
-            foreach (ClientConnection conn in t)
+            foreach (Connections.VendorConnection conn in t)
             {
                 appContext.Connections.ActiveConnections.Remove(conn);
             }
@@ -305,7 +305,7 @@ namespace Optimization
         /// Any exception while connecting counts as not connected, and the user gets the update
         /// message in that case too.
         /// </summary>
-        internal bool ConnectRoute(ClientConnection conn)
+        internal bool ConnectRoute(Connections.VendorConnection conn)
         {
             bool a;
             try
@@ -1028,7 +1028,7 @@ namespace Optimization
             }
             foreach (var instrument in instrumentDescriptions)
             {
-                Instrument instr = null;
+                IInstrument instr = null;
                 if (source != null) instr = source.Instruments.FindInstrument(instrument);
                 if (instr == null) instr = TradeHistory.TradeApplication.Instance.TradeManager.DCache.Instruments.FindInstrument(instrument);
                 // A description that neither cache knows ends the whole method, and instruments
@@ -1059,7 +1059,7 @@ namespace Optimization
                     tester.newMessage(null, instrMesCopy);
                     // The lookup goes by tradable id first, then by name, and a hit has its route
                     // hidden. A failure for one instrument is swallowed and the loop moves on.
-                    Instrument inst = tester.Instruments.FindInstrument(instrMesCopy.TradableId, (int)RouteNames.TESTER);
+                    IInstrument inst = tester.Instruments.FindInstrument(instrMesCopy.TradableId, (int)RouteNames.TESTER);
                     if (inst == null)
                     {
                         inst = tester.Instruments.GetInstrumentByName(name);
@@ -1927,7 +1927,7 @@ namespace Optimization
         /// </summary>
         internal ArrayList GetTestSettings()
         {
-            vendor = ((ClientConnection)testConnection).GetVendor();
+            vendor = ((Connections.VendorConnection)testConnection).GetVendor();
             TestSettingsRequest req = new TestSettingsRequest();
             ((ServerConnection)vendor).SendMessageToVendor(req);
             Hashtable users = req.GetServerProperties();
@@ -2762,7 +2762,7 @@ namespace Optimization
             int historyType,
             CacheManager md,
             QuoteCache quoteCashe,
-            Instrument ins, DateTime startTime, DateTime stopTIme,
+            IInstrument ins, DateTime startTime, DateTime stopTIme,
             bool customTimeRange, int daysCount,
             LoadingProgressHandler LoadingHistoryProgress)
         {
@@ -2833,7 +2833,7 @@ namespace Optimization
             int historyType,
             CacheManager md,
             QuoteCache quoteCashe,
-            Instrument ins, DateTime startTime, DateTime stopTIme,
+            IInstrument ins, DateTime startTime, DateTime stopTIme,
             bool customTimeRange, int daysCount,
             LoadingProgressHandler LoadingHistoryProgress, bool useOnlyTrades)
         {

@@ -161,7 +161,7 @@ namespace Optimization
 						optimizedResult.Save();
 						OnOptimizationCompleted();
 
-						algorithmTester.ResultList.Add((GridItem)optimizedResult.OptimizationResult);
+						algorithmTester.ResultList.Add((ITableItem)optimizedResult.OptimizationResult);
 
 						var bs=algorithmTester.CurrentTestStrategy;
 						bs.Reinitialize();
@@ -203,7 +203,7 @@ namespace Optimization
 
 						OnBacktestingCompleted(newStrat);
  
-						algorithmTester.ResultList.Add((GridItem)newStrat.OptimizationResult);
+						algorithmTester.ResultList.Add((ITableItem)newStrat.OptimizationResult);
  
 						optimizationCount++;
 					}

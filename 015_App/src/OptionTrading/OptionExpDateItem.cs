@@ -403,7 +403,7 @@ namespace OptionTrading
 				return "---";
 			}
 			// The number of decimals depends on the value itself, between 2 and 4.
-			return InstrumentFormatter.__n517f90cf668437fd0e2ffde0(greek, Utils.GetDecimalPlaces(greek, 2, 4));
+			return CachedInstrument.__n517f90cf668437fd0e2ffde0(greek, Utils.GetDecimalPlaces(greek, 2, 4));
 		}
 
 		public virtual string getColumnLabel(int column, out object value)
@@ -442,8 +442,8 @@ namespace OptionTrading
 				{
 					return num.ToString();
 				}
-				ProductType productType = (this.akin == null || num == 0.0) ? InstrumentFormatter.GetDefaultProductType(this.instrument, null) : this.akin.ProductType;
-				return PriceFormatter.FormatVolume(this.instrument, num, SessionSettings.IsQuantityInLots, productType);
+				ProductType productType = (this.akin == null || num == 0.0) ? CachedInstrument.GetDefaultProductType(this.instrument, null) : this.akin.ProductType;
+				return Trading.Orders.LotLimits.FormatVolume(this.instrument, num, SessionSettings.IsQuantityInLots, productType);
 			}
 			case 4:
 				return this.FormatGreek(num);

@@ -34,7 +34,7 @@ namespace OptionTrading
 		};
 
 		private readonly string itemId;
-		private readonly Instrument underlier;
+		private readonly IInstrument underlier;
 		private readonly StrikePriceSettings strikePriceSettings;
 
 		public decimal StrikePrice => (strikePriceSettings is null) ? 0m : (decimal)strikePriceSettings.StrikePrice;
@@ -56,7 +56,7 @@ namespace OptionTrading
 			}
 		}
 
-		public StrikePriceItem(Instrument underlier, StrikePriceSettings strikePriceSettings, SessionSettings sessionSettings)
+		public StrikePriceItem(IInstrument underlier, StrikePriceSettings strikePriceSettings, SessionSettings sessionSettings)
 		: base(sessionSettings)
 		{
 			// Ids start at "0" and count up for the life of the process; they are never reused.

@@ -456,7 +456,7 @@ namespace OrderEntry
                     {
                         // In cash-quantity mode, order types that PriceFormatter reports as not
                         // supporting cash are dropped before the availability check.
-                        bool flag3 = isCashTrading && !PriceFormatter.SupportsCash(keyValuePair.Value.OrderTypeId);
+                        bool flag3 = isCashTrading && !Trading.Orders.LotLimits.SupportsCash(keyValuePair.Value.OrderTypeId);
                         if (!flag3)
                         {
                             OrderValidationContext context = new OrderValidationContext
@@ -488,7 +488,7 @@ namespace OrderEntry
         /// </summary>
         public static void CancelNearestPricedOrders(Trading.Orders.IInstrument instrument, Account account, int buySell, PlacedFrom panel)
         {
-            Trading.Orders.IInstrument inst = InstrumentFormatter.Resolve(instrument);
+            Trading.Orders.IInstrument inst = CachedInstrument.Resolve(instrument);
             // A NaN last price means there is no reference point to measure distance from, so the
             // method returns without cancelling anything.
             double lastPrice = inst.Level1.getLastPrice(account, true);
@@ -498,7 +498,7 @@ namespace OrderEntry
                 // Orders are matched by reference equality on the resolved instrument and the
                 // account, so an order that holds a different instrument object for the same
                 // symbol is not picked up.
-                List<Order> list = global::Charting.UserSession.Current.GetTradingCache().GetOrders().Where(delegate(Order order)
+                List<OrderTypes.ProtectiveOrder> list = global::Charting.UserSession.Current.GetTradingCache().GetOrders().Where(delegate(OrderTypes.ProtectiveOrder order)
                 {
                     TradeOrder tradeOrder = (TradeOrder)order;
                     return tradeOrder.GetInstrument() == inst && tradeOrder.GetAccount() == account && tradeOrder.GetSide() == buySell;

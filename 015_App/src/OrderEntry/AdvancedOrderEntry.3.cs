@@ -65,7 +65,7 @@ namespace OrderEntry
             mp.SetInstrument(symbol);
             // When quantity is shown in units rather than lots, it is divided by the lot size;
             // with a lot size of 100, 500 units become 5 lots.
-            mp.SetQuantity((double)(!currentSessionSettings.IsQuantityInLots ? StopLossValue / (decimal)PriceFormatter.GetLotSize(SelectedSymbol) : StopLossValue));
+            mp.SetQuantity((double)(!currentSessionSettings.IsQuantityInLots ? StopLossValue / (decimal)Trading.Orders.LotLimits.GetLotSize(SelectedSymbol) : StopLossValue));
             mp.SetSide(OrderEntryState.Side);
             mp.SetExecutionPrice(adjusted_exec_price);
             mp.SetPrice((double)raw_price);

@@ -429,7 +429,7 @@ namespace OrderEntry
                 step = lotSize = 1;
             else
             {
-                step = PriceFormatter.GetLotStep(SelectedAccount, OrderEntryState.Instrument, OrderEntryState.ProductType);
+                step = Trading.Orders.LotLimits.GetLotStep(SelectedAccount, OrderEntryState.Instrument, OrderEntryState.ProductType);
                 lotSize = OrderEntryState.Instrument.LotSize;
             }
 
@@ -438,7 +438,7 @@ namespace OrderEntry
 
             return step;
         }
-        protected virtual ValidationResult ProcessIsTrading()
+        protected virtual TradeHistory.TradeAccessResult ProcessIsTrading()
         {
             return CheckOrderAllowed(SelectedSymbol, new List<Account> { SelectedAccount });
         }
@@ -727,12 +727,12 @@ namespace OrderEntry
             // default product type.
             if (prodTypes.Count == 0 || (prodTypes.Count == 1 && prodTypes[0] == ProductType.General))
             {
-                OrderEntryState.ProductType = InstrumentFormatter.GetDefaultProductType(OrderEntryState.Instrument, SelectedAccount);
+                OrderEntryState.ProductType = CachedInstrument.GetDefaultProductType(OrderEntryState.Instrument, SelectedAccount);
                 this.UpdateControls();
                 return;
             }
             foreach (var pT in prodTypes)
-                productTypeComboBox.Items.Add(new Utils.ComboItem(InstrumentFormatter.GetProductTypeName(OrderEntryState.Instrument, pT), pT));
+                productTypeComboBox.Items.Add(new Utils.ComboItem(CachedInstrument.GetProductTypeName(OrderEntryState.Instrument, pT), pT));
             // A single product type is shown but locked; with several the default is preselected
             // and can be changed.
             if (prodTypes.Count == 1)
@@ -743,7 +743,7 @@ namespace OrderEntry
             else
             {
                 productTypeComboBox.Enabled = true;
-                ComboBoxHelper.SelectValue(productTypeComboBox, InstrumentFormatter.GetDefaultProductType(OrderEntryState.Instrument, SelectedAccount));
+                ComboBoxHelper.SelectValue(productTypeComboBox, CachedInstrument.GetDefaultProductType(OrderEntryState.Instrument, SelectedAccount));
             }
             RaiseUpdateOrderParams();
             this.UpdateControls();

@@ -66,7 +66,7 @@ namespace OrderEntry
                 int lotsize = (int)Instrument.LotSize;
                 // Order type 10070 uses the default formatter precision instead of the
                 // instrument's precision.
-                int precision = OrderType != 10070 ? Instrument.getPrecision() : InstrumentFormatter.DefaultPrecision;
+                int precision = OrderType != 10070 ? Instrument.getPrecision() : CachedInstrument.DefaultPrecision;
                 decimal decimalInc = (decimal)Instrument.MinDelta;
                 decimal priceInc = instrumentLimits == null ? Instrument.getInstrumentTypeSettings().PriceIncKoef : (decimal)instrumentLimits.PriceIncrementTicks;
                 // For order type 10034, precision and the price step are overwritten with
@@ -102,9 +102,9 @@ namespace OrderEntry
                 noQuote = spread == 0;
 
 
-                decimal min = (decimal)PriceFormatter.GetMinOrderLots(Instrument, account, productType);
-                decimal max = (decimal)PriceFormatter.GetMaxOrderLots(Instrument, account, productType);
-                int decimalPlace = PriceFormatter.GetRoundedLotAmount(Instrument, IsAccountTradable, productType, account);
+                decimal min = (decimal)Trading.Orders.LotLimits.GetMinOrderLots(Instrument, account, productType);
+                decimal max = (decimal)Trading.Orders.LotLimits.GetMaxOrderLots(Instrument, account, productType);
+                int decimalPlace = Trading.Orders.LotLimits.GetRoundedLotAmount(Instrument, IsAccountTradable, productType, account);
 
                 double price = (double)min;
 
@@ -116,12 +116,12 @@ namespace OrderEntry
                     price = instrumentLimits.DefaultLots.Where(l => l.Selected && l.Lots >= (double)min).Select(l => l.Lots).DefaultIfEmpty((double)min).Min();
                 }
 
-                decimal qtyInc = PriceFormatter.GetLotStep(SelectedAccount, Instrument, productType);
+                decimal qtyInc = Trading.Orders.LotLimits.GetLotStep(SelectedAccount, Instrument, productType);
                 // With instrument defaults, their quantity increment multiplies the
                 // account/product increment from the line above. Without them, that value is
                 // replaced by the constant increment times the type settings' QtyInc, or times 1
                 // when the type settings are null.
-                qtyInc = instrumentLimits == null ? (decimal)PriceFormatter.GetLotStepDouble(Instrument, productType, SelectedAccount) * (Instrument.getInstrumentTypeSettings() != null ? Instrument.getInstrumentTypeSettings().QtyInc : 1) : (decimal)instrumentLimits.UserQuantityCoef * qtyInc;
+                qtyInc = instrumentLimits == null ? (decimal)Trading.Orders.LotLimits.GetLotStepDouble(Instrument, productType, SelectedAccount) * (Instrument.getInstrumentTypeSettings() != null ? Instrument.getInstrumentTypeSettings().QtyInc : 1) : (decimal)instrumentLimits.UserQuantityCoef * qtyInc;
 
                 // Rounding to the quantity increment can land below the minimum, so the result is
                 // clamped back to min right after.
@@ -216,15 +216,15 @@ namespace OrderEntry
         /// <summary>
         /// Validates data, that user is inputed.
         /// </summary>
-        protected ValidationResult CheckOrderAllowed(Trading.Orders.IInstrument symb, List<Account> accs)
+        protected TradeHistory.TradeAccessResult CheckOrderAllowed(Trading.Orders.IInstrument symb, List<Account> accs)
         {
             // Checks run in order, and each one runs only while the earlier ones still allow the
             // order, so the first failure's message is the one reported.
-            ValidationResult isAllowedResponce = TradeHistory.TradeAllowance.CheckSubscription(accs);
+            TradeHistory.TradeAccessResult isAllowedResponce = TradeHistory.TradeAllowance.CheckSubscription(accs);
 
             if (isAllowedResponce.IsAllowed && advancedOrderType == null)
             {
-                isAllowedResponce = ValidationResult.Create(Charting.Localization2.Translate("NoAllowedResponse.NotSelectedOrderType"));
+                isAllowedResponce = TradeHistory.TradeAccessResult.Create(Charting.Localization2.Translate("NoAllowedResponse.NotSelectedOrderType"));
             }
 
             if (isAllowedResponce.IsAllowed)
@@ -263,7 +263,7 @@ namespace OrderEntry
                 string tpslErrorMessage = _slTpPanel.CheckSLTPOrderParams();
                 if (!string.IsNullOrEmpty(tpslErrorMessage))
                 {
-                    isAllowedResponce = ValidationResult.Create(tpslErrorMessage);
+                    isAllowedResponce = TradeHistory.TradeAccessResult.Create(tpslErrorMessage);
                 }
             }
 
@@ -281,7 +281,7 @@ namespace OrderEntry
                     AdvancedTextBox commentCtrl = FindControlForParam(comment) as AdvancedTextBox;
                     if (commentCtrl != null && commentCtrl.State == AdvancedTextBoxState.Error)
                     {
-                        isAllowedResponce = ValidationResult.Create(commentCtrl.ErrorStateLabel);
+                        isAllowedResponce = TradeHistory.TradeAccessResult.Create(commentCtrl.ErrorStateLabel);
                     }
                 }
             }
@@ -292,7 +292,7 @@ namespace OrderEntry
             return isAllowedResponce;
         }
 
-        protected void ApplyAllowedState(ValidationResult isAllowedResponce)
+        protected void ApplyAllowedState(TradeHistory.TradeAccessResult isAllowedResponce)
         {
             if (isAllowedResponce == null)
                 return;
@@ -465,7 +465,7 @@ namespace OrderEntry
         protected void UpdateDisclosedValidation()
         {
             // The instrument type's minimum disclosed-quantity coefficient (CachedInstrument.GetDisclosedQuantityMin).
-            decimal? minRatio = InstrumentFormatter.GetDisclosedQuantityMin(SelectedSymbol);
+            decimal? minRatio = CachedInstrument.GetDisclosedQuantityMin(SelectedSymbol);
             string message = null;
             // Below the minimum ratio times the stop-loss value, the message shows that bound
             // rounded up to the box's increment. For example, ratio 0.1, value 1000 and increment

@@ -45,7 +45,7 @@ namespace OrderEntry
 				ArrayList    result = new ArrayList();
 				try
 				{
-					result.Add(new PropertyItem("Symbol", (object)((symbolSelector != null) && (symbolSelector.SelectedInstrument != null) ? InstrumentFormatter.Format(symbolSelector.SelectedInstrument) : ""), 3, "property.hidden"));
+					result.Add(new PropertyItem("Symbol", (object)((symbolSelector != null) && (symbolSelector.SelectedInstrument != null) ? CachedInstrument.Format(symbolSelector.SelectedInstrument) : ""), 3, "property.hidden"));
 					result.Add(new PropertyItem("Account", (object)(com.TalnoNor.Trading.cache.Account.GetAccountsNames(AccountList.SelectedItems)), 3, "property.hidden"));
 					if (vwapPanel != null)
 						result.Add(new PropertyItem("vwapPanelVisible", (object)vwapPanel.ToggleVisible, 4, "property.hidden"));
@@ -89,7 +89,7 @@ namespace OrderEntry
 				{
 					// The symbol is only stored here; Populate applies it to the selector once
 					// the data has loaded.
-					restoredSymbol = InstrumentFormatter.Parse(tmp.Value.ToString());
+					restoredSymbol = CachedInstrument.Parse(tmp.Value.ToString());
 				}
 				if (properties != null)
 					lotsInput.SetProperties(properties);
@@ -339,7 +339,7 @@ namespace OrderEntry
 			get
 			{
 				if (advancedOrderType == null) return isOnflyCurrencyExchange;
-				return PriceFormatter.SupportsCash(advancedOrderType.OrderTypeId) && isOnflyCurrencyExchange;
+				return Trading.Orders.LotLimits.SupportsCash(advancedOrderType.OrderTypeId) && isOnflyCurrencyExchange;
 			}
 			protected set
 			{

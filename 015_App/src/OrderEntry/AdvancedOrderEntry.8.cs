@@ -417,7 +417,7 @@ namespace OrderEntry
 				Invoke(new Action(UpdateControls));
 			}
 		}
-      private void OnInstrumentUpdated(TradeHistory.DataCache2 sender, Instrument instr)
+      private void OnInstrumentUpdated(TradeHistory.DataCache2 sender, IInstrument instr)
 		{
 			// Updates for other instruments are ignored. For the selected one only a flag is set,
 			// and nothing is refreshed here.

@@ -466,13 +466,13 @@ namespace OrderEntry
             lotsInputMode = lotsInput.DecimalPlaces;
         }
 
-        protected override ValidationResult ProcessIsTrading()
+        protected override TradeHistory.TradeAccessResult ProcessIsTrading()
         {
             // When this flag is set, trading is refused and the refusal is shown. Otherwise the
             // order is checked against the enabled accounts of the selected group.
             if (MamEnabled)
             {
-                ValidationResult accounts = ValidationResult.Create("MAM trading not allowed");
+                TradeHistory.TradeAccessResult accounts = TradeHistory.TradeAccessResult.Create("MAM trading not allowed");
                 ApplyAllowedState(accounts);
                 return accounts;
             }

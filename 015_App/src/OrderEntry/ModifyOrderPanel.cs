@@ -52,7 +52,7 @@ namespace OrderEntry
 			set{}
 		}
 		
-		public override Instrument SelectedSymbol
+		public override IInstrument SelectedSymbol
 		{
 			get{return orderPosition.GetInstrument();}
 		}
@@ -117,7 +117,7 @@ namespace OrderEntry
 		
 		protected override void InitializeSLTPControl(SltpMode mode)
 		{
-			Order order = orderPosition as Order;
+			OrderTypes.ProtectiveOrder order = orderPosition as OrderTypes.ProtectiveOrder;
 			
 			if (order != null && TradeHistory.TradeAllowance.AllowPowerOfAttorney(orderPosition.GetInstrument(), orderPosition.GetAccount()))
 			{
@@ -199,7 +199,7 @@ namespace OrderEntry
 		
 		public override void Populate()
 		{
-			Order order = orderPosition as Order;
+			OrderTypes.ProtectiveOrder order = orderPosition as OrderTypes.ProtectiveOrder;
 			// Positions have no order type of their own, so the constant 10031 stands in for it;
 			// for orders this line relies on orderPosition being an Order whenever isPosition is
 			// false.
@@ -227,7 +227,7 @@ namespace OrderEntry
 				expireTime = order.GetExpireTime() != Utils.GetEmptyDate() && order.GetExpireTime() != DateTime.MinValue ? Charting.AppContext.Instance.GetSettings().ToLocalTime(order.GetExpireTime(), global::Charting.UserSession.Current.DCache) : DateTime.MinValue;
 			}
 			
-			instrumentLabel.Text = InstrumentFormatter.FormatName(orderPosition.InstrumentRoute.DisplayName);
+			instrumentLabel.Text = CachedInstrument.FormatName(orderPosition.InstrumentRoute.DisplayName);
 			string orderer = orderPosition.GetOrderNumber();
 
 			// In group mode the panel shows the group id instead of a single order number.
@@ -236,7 +236,7 @@ namespace OrderEntry
 
 			orderNumberValue.Text = orderer;
 			routeNameLabel.Text = orderPosition.InstrumentRoute.RouteName;
-			productTypeLabel.Text = InstrumentFormatter.FormatProductType(orderPosition.GetInstrument(), orderPosition.ProductCategory);
+			productTypeLabel.Text = CachedInstrument.FormatProductType(orderPosition.GetInstrument(), orderPosition.ProductCategory);
 			// The side word (Buy/Sell, or Long/Short for a position), coloured by side below.
 			orderTypeLabel.Text = orderPosition.GetDescription(false, isPosition, null);
 
@@ -267,7 +267,7 @@ namespace OrderEntry
 				}
 			}
 
-			int productMult = PriceFormatter.GetProductMultiplier(orderPosition.InstrumentRoute);
+			int productMult = Trading.Orders.LotLimits.GetProductMultiplier(orderPosition.InstrumentRoute);
 			orderQuantity = orderPosition.GetQuantity();
 			// Disclosed quantity falls back to the full quantity when the order has none (zero) or
 			// this is a position, and is then capped at the open quantity. Example: quantity 100,
@@ -285,7 +285,7 @@ namespace OrderEntry
 				for (int i = 0; i < list.Count; i++)
 				{
 					orderQuantity += list[i].GetQuantity();
-					var tmpOrder = list[i] as Order;
+					var tmpOrder = list[i] as OrderTypes.ProtectiveOrder;
 					if (tmpOrder != null)
 						visibleQuantity += tmpOrder.GetDisplayQuantity();
 				}
@@ -374,7 +374,7 @@ namespace OrderEntry
 		{
 			try
 			{
-				int orderType = (orderPosition as Order)?.GetOrderType() ?? 0;
+				int orderType = (orderPosition as OrderTypes.ProtectiveOrder)?.GetOrderType() ?? 0;
 
 				if (ComboBoxHelper.UiThreadControl.InvokeRequired)
 				{
@@ -963,7 +963,7 @@ namespace OrderEntry
 			// Without a route the raw number is returned unformatted.
 			if (orderPosition != null && orderPosition.GetRoute() != null)
 			{
-				return PriceFormatter.FormatVolume(orderPosition.InstrumentRoute, quantity, settings.IsQuantityInLots, orderPosition.ProductCategory);
+				return Trading.Orders.LotLimits.FormatVolume(orderPosition.InstrumentRoute, quantity, settings.IsQuantityInLots, orderPosition.ProductCategory);
 			}
 			
 			return quantity.ToString();
@@ -1058,7 +1058,7 @@ namespace OrderEntry
 			}
 		}
 		
-		protected void OnOrderChanged(TradeHistory.DataCache2 sender, Order order)
+		protected void OnOrderChanged(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
 		{
 			// Waiting and releasing at once makes order updates block while a modify request is in
 			// flight, so a fill or cancel that arrives mid-send is checked only after requestState
@@ -1106,7 +1106,7 @@ namespace OrderEntry
 		/// <param name="isTPSelected">Ordem ou Posição com TP?</param>
 		public static OrderTriggerState BuildSltpParams(OrderTypes.PositionBase baseOrderPosition, bool isSLSelected, bool isTPSelected, double offset)
 		{
-			Instrument instrument = baseOrderPosition.GetInstrument();
+			IInstrument instrument = baseOrderPosition.GetInstrument();
 			bool isBuy = baseOrderPosition.GetSide() == 10000;
 			OrderTriggerState currentSlTp = baseOrderPosition.SlTpHolder;
 			double orderPosPrice = baseOrderPosition.GetPrice();

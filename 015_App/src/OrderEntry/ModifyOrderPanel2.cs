@@ -38,9 +38,9 @@ namespace OrderEntry
         /// The care comment appears only for care orders whose symbol allows comments.
         /// </summary>
         protected override bool IsCareCommentVisible => _modifyOrder != null && _modifyOrder.GetOrderType() == OrderTypeCare && SelectedSymbol.IsCommentEnabled;
-        private Order _modifyOrder => (Order)Position;
+        private OrderTypes.ProtectiveOrder _modifyOrder => (OrderTypes.ProtectiveOrder)Position;
 
-        public ModifyOrderPanel2(Order order, CancelRequest cancelRequestObject, bool isByGroup) : base(order, cancelRequestObject, isByGroup)
+        public ModifyOrderPanel2(OrderTypes.ProtectiveOrder order, CancelRequest cancelRequestObject, bool isByGroup) : base(order, cancelRequestObject, isByGroup)
         {
             // The screen hears when its order leaves the working orders (filled or cancelled). Dispose removes the handler.
             global::Charting.UserSession.Current.GetTradingCache().OrderRemoved += new DataEventHandler(OnOrderChanged);
@@ -93,7 +93,7 @@ namespace OrderEntry
                 // 8, 6 is sent.
                 decimal newQty = orderQty - (decimal)_modifyOrder.GetFilledQuantity();
                 decimal minQty = newQty < TakeProfitValue ? newQty : TakeProfitValue;
-                int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
+                int lotSize = Trading.Orders.LotLimits.GetLotSize(_modifyOrder.Symbol);
                 if(!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
                 {
                     // When quantities are shown in units, both values are divided by the lot size,
@@ -173,7 +173,7 @@ namespace OrderEntry
                 // appears once. Empty group ids are skipped below.
                 var existingLinkedOrderIds = new HashSet<string>();
 
-                foreach (Order order in _modifyOrder.GetConnection().OpenOrdersCache.GetOrders())
+                foreach (OrderTypes.ProtectiveOrder order in _modifyOrder.GetConnection().OpenOrdersCache.GetOrders())
                 {
                     if (order.GetAccount() == _modifyOrder.GetAccount())
                     {
@@ -217,16 +217,16 @@ namespace OrderEntry
             }
 
             var offsetMode = Charting.AppContext.Instance.GetSettings();
-            int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
-            decimal minAmount = (decimal)PriceFormatter.GetMinOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
-            decimal disclosedMinAmount = (decimal)PriceFormatter.GetMinOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
-            decimal maxAmount = (decimal)PriceFormatter.GetMaxOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
-            decimal disclosedMaxAmount = (decimal)PriceFormatter.GetMaxOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
+            int lotSize = Trading.Orders.LotLimits.GetLotSize(_modifyOrder.Symbol);
+            decimal minAmount = (decimal)Trading.Orders.LotLimits.GetMinOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
+            decimal disclosedMinAmount = (decimal)Trading.Orders.LotLimits.GetMinOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
+            decimal maxAmount = (decimal)Trading.Orders.LotLimits.GetMaxOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
+            decimal disclosedMaxAmount = (decimal)Trading.Orders.LotLimits.GetMaxOrderLots(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.ProductCategory);
             // This captures the instrument's minimum lot before the line below can raise
             // minAmount, and before any scaling to units.
             decimal minAmountInLots = minAmount;
-            decimal stepAmount = (decimal)PriceFormatter.GetLotStep(_modifyOrder.GetAccount(), _modifyOrder.Symbol, _modifyOrder.ProductCategory);
-            int digits = PriceFormatter.GetRoundedLotAmount(_modifyOrder.Symbol, offsetMode.IsQuantityInLots, _modifyOrder.ProductCategory, _modifyOrder.GetAccount());
+            decimal stepAmount = (decimal)Trading.Orders.LotLimits.GetLotStep(_modifyOrder.GetAccount(), _modifyOrder.Symbol, _modifyOrder.ProductCategory);
+            int digits = Trading.Orders.LotLimits.GetRoundedLotAmount(_modifyOrder.Symbol, offsetMode.IsQuantityInLots, _modifyOrder.ProductCategory, _modifyOrder.GetAccount());
 
             // The minimum quantity is never below the quantity already filled on the order. For
             // example, with a minimum lot of 1 and 3 filled, the minimum is 3.

@@ -242,7 +242,7 @@ namespace OrderEntry
             }
 
             List<string> orderIds = new List<string>();
-            List<Order> orders = global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor(SelectedSymbol, SelectedAccount, type, true);
+            List<OrderTypes.ProtectiveOrder> orders = global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor(SelectedSymbol, SelectedAccount, type, true);
             for (int i = 0; i < orders.Count; i++)
             {
                var order = orders[i];
@@ -270,7 +270,7 @@ namespace OrderEntry
       /// </summary>
       public void UpdateActionAvailability()
       {
-         Instrument sec = this.SelectedSymbol;
+         IInstrument sec = this.SelectedSymbol;
          Account account = this.SelectedAccount;
 
          List<OrderTypes.Position2> positions = global::Charting.UserSession.Current.GetTradingCache().GetPositions(sec, account);
@@ -282,15 +282,15 @@ namespace OrderEntry
 
          // Sell-side (10001) and buy-side (10000) active orders are checked separately, so each
          // cancel button can be enabled on its own.
-         List<Order> orders = global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor(sec, account, 10001, true);
-         Order[] sellOrdersA = new Order[orders.Count];
+         List<OrderTypes.ProtectiveOrder> orders = global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor(sec, account, 10001, true);
+         OrderTypes.ProtectiveOrder[] sellOrdersA = new OrderTypes.ProtectiveOrder[orders.Count];
          for (int i = 0; i < orders.Count; i++)
          {
             sellOrdersA[i] = orders[i];
          }
 
          orders = global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor(sec, account, 10000, true);
-         Order[] buyOrdersA = new Order[orders.Count];
+         OrderTypes.ProtectiveOrder[] buyOrdersA = new OrderTypes.ProtectiveOrder[orders.Count];
          for (int i = 0; i < orders.Count; i++)
          {
             buyOrdersA[i] = orders[i];
@@ -697,13 +697,13 @@ namespace OrderEntry
          chartQuantityBar.SetLeverageVisible(HasLeverages);
          chartQuantityBar.SetLeverages(AvailableLeverages);
       }
-      protected override void PopulateTifs(int orderType, Instrument instrument, string Account, int? currentTif = null, bool setExpireTime = true)
+      protected override void PopulateTifs(int orderType, IInstrument instrument, string Account, int? currentTif = null, bool setExpireTime = true)
       {
          // Combo contents must be changed on the UI thread, so calls from other threads are
          // marshalled and repeated there.
          if (InvokeRequired)
          {
-            Invoke(new Action<int, Instrument, string, int?, bool>(PopulateTifs),
+            Invoke(new Action<int, IInstrument, string, int?, bool>(PopulateTifs),
                orderType, instrument, Account, currentTif, setExpireTime);
             return;
          }
@@ -793,7 +793,7 @@ namespace OrderEntry
       /// Nothing is added when the order type is missing or not allowed for this instrument and
       /// account. A TIF is still offered when any of the main order types allows it.
       /// </summary>
-      public static void AddTifItems(List<Utils.ComboItem> tiffList, Instrument instrument, Account account, int orderType)
+      public static void AddTifItems(List<Utils.ComboItem> tiffList, IInstrument instrument, Account account, int orderType)
       {
          OrderParams orderParams = global::Charting.UserSession.Current.OrderTypes.GetOrderParams(orderType);
          if (orderParams == null || !orderParams.IsAvailable(new OrderValidationContext() { Request = instrument, TradingAccount = account }))
@@ -895,7 +895,7 @@ namespace OrderEntry
       {
       }
 
-      protected override ValidationResult ProcessIsTrading()
+      protected override TradeHistory.TradeAccessResult ProcessIsTrading()
       {
          // These flags are recomputed on every trading check. UpdateControls reads them, so layout
          // depends on this running first.
@@ -905,7 +905,7 @@ namespace OrderEntry
          isStopAllowed = IsOrderTypeAllowed(10073);
          isStopLimitAllowed = IsOrderTypeAllowed(10033);
 
-         ValidationResult tradingAllowed = ValidationResult.CreateAllowed();
+         TradeHistory.TradeAccessResult tradingAllowed = TradeHistory.TradeAccessResult.CreateAllowed();
 
          if (sellMarketButton != null)
          {
@@ -920,8 +920,8 @@ namespace OrderEntry
             tradingAllowed = TradeHistory.TradeAllowance.CheckTradePermissionAllSessions(new AccountFilter(new List<Account>() { SelectedAccount }, SelectedSymbol,
                    10030, OrderEntryState.ProductType));
 
-            ValidationResult tradingAllowedBuy = tradingAllowed;
-            ValidationResult tradingAllowedSell = tradingAllowed;
+            TradeHistory.TradeAccessResult tradingAllowedBuy = tradingAllowed;
+            TradeHistory.TradeAccessResult tradingAllowedSell = tradingAllowed;
             Account acc = SelectedAccount;
             if (tradingAllowed.IsAllowed && acc != null)
             {
@@ -1418,7 +1418,7 @@ namespace OrderEntry
                   break;
                }
             case VisualTradingAction.TrailingStopOnPosition:
-               OrderActions.ShowCancelOrder((Order)parentBaseOrderPosition, VisualPlacedFrom, null);
+               OrderActions.ShowCancelOrder((OrderTypes.ProtectiveOrder)parentBaseOrderPosition, VisualPlacedFrom, null);
                break;
             case VisualTradingAction.AllPositionsClose:
                ClosePositionsForm.ShowCloseAllPositions(true, null, new List<InstrumentDescription>() { parentBaseOrderPosition.Instrument?.InstrumentDescription }, null);
@@ -1436,7 +1436,7 @@ namespace OrderEntry
             case VisualTradingAction.TrailingStopOnOrder:
                // The task is discarded deliberately. Completion is reported through the callbacks
                // in the arguments.
-               _ = AdvancedChartChangeParentOrder((Order)parentBaseOrderPosition,
+               _ = AdvancedChartChangeParentOrder((OrderTypes.ProtectiveOrder)parentBaseOrderPosition,
                   AdvancedChartTradingOperationValues);
                break;
             case VisualTradingAction.ORDER_CANCEL:
@@ -1483,7 +1483,7 @@ namespace OrderEntry
             case VisualTradingAction.ChangeQuantity:
                {
                   // Null arguments end the action without sending anything.
-                  List<Order> Orders = AdvancedChartTradingOperationValues?.Items.Cast<Order>().ToList();
+                  List<OrderTypes.ProtectiveOrder> Orders = AdvancedChartTradingOperationValues?.Items.Cast<OrderTypes.ProtectiveOrder>().ToList();
                   if (Orders == null)
                      break;
 
@@ -1500,7 +1500,7 @@ namespace OrderEntry
                   break;
                }
             case VisualTradingAction.ORDER_PENDING_PRICE_MODIFY:
-               _ = AdvancedChartChangeOrderPrice((Order)parentBaseOrderPosition, AdvancedChartTradingOperationValues);
+               _ = AdvancedChartChangeOrderPrice((OrderTypes.ProtectiveOrder)parentBaseOrderPosition, AdvancedChartTradingOperationValues);
                break;
             case VisualTradingAction.Default:
                {
@@ -1525,7 +1525,7 @@ namespace OrderEntry
       private OrderTriggerState CalcSLTP_AddActiveSL(ITradeItem baseOrderPosition, double slPrice, bool isTrStop)
       {
          bool isPosition = baseOrderPosition is OrderTypes.Position2;
-         Instrument instrument = baseOrderPosition.GetInstrument();
+         IInstrument instrument = baseOrderPosition.GetInstrument();
          // Positions measure offsets from the open price, and orders from their own price.
          double origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
          // The holder is made from the item's SL/TP; it is changed and returned.
@@ -1591,7 +1591,7 @@ namespace OrderEntry
       }
       private OrderTriggerState CalcSLTP_AddActiveSLLocked(ITradeItem baseOrderPosition, double slPrice, bool isTrStop)
       {
-         Instrument instrument = baseOrderPosition.GetInstrument();
+         IInstrument instrument = baseOrderPosition.GetInstrument();
          bool isPosition = baseOrderPosition is OrderTypes.Position2;
          double origBase = isPosition ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
          OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
@@ -1669,7 +1669,7 @@ namespace OrderEntry
       }
       private OrderTriggerState CalcSLTP_SetActiveSLLimit(ITradeItem baseOrderPosition, double sllPrice)
       {
-         Instrument instrument = baseOrderPosition.GetInstrument();
+         IInstrument instrument = baseOrderPosition.GetInstrument();
          double origBase = baseOrderPosition is OrderTypes.Position2 ? baseOrderPosition.GetOpenPrice() : baseOrderPosition.GetPrice();
          OrderTriggerState sltp = baseOrderPosition.SlTpHolder;
 
@@ -1854,7 +1854,7 @@ namespace OrderEntry
          }
       }
       
-      private async Task AdvancedChartChangeOrderPrice(Order order, VisualTradingArgs AdvancedChartTradingOperationValues)
+      private async Task AdvancedChartChangeOrderPrice(OrderTypes.ProtectiveOrder order, VisualTradingArgs AdvancedChartTradingOperationValues)
       {
          OrderModifyRequest data = new OrderModifyRequest((ITradeItem)order, this.VisualPlacedFrom) { Callback = null };
          data.SetPrice(AdvancedChartTradingOperationValues.NewPrice);
@@ -1874,7 +1874,7 @@ namespace OrderEntry
          AdvancedChartTradingOperationValues.ActionFinished?.Invoke();
       }
 
-      private async Task AdvancedChartChangeParentOrder(Order parentOrder, VisualTradingArgs AdvancedChartTradingOperationValues)
+      private async Task AdvancedChartChangeParentOrder(OrderTypes.ProtectiveOrder parentOrder, VisualTradingArgs AdvancedChartTradingOperationValues)
       {
          ITradeItem parentItem = parentOrder;
          OrderModifyRequest data = new OrderModifyRequest(parentItem, this.VisualPlacedFrom);
@@ -1906,7 +1906,7 @@ namespace OrderEntry
 
          if (moveSl | moveTp)
          {
-            Instrument instrument = parentItem.GetInstrument();
+            IInstrument instrument = parentItem.GetInstrument();
             double oldPrice = parentItem.GetPrice();
             double newPrice = AdvancedChartTradingOperationValues.NewPrice;
             // GetPointsDistance is taken between the old and new price and then signed by

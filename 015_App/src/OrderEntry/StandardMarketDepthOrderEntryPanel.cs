@@ -169,9 +169,9 @@ namespace OrderEntry
             InformationTooltip.Instance().SetToolTip(sellButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.sellButton"), false, false);
         }
 
-        protected override ValidationResult ProcessIsTrading()
+        protected override TradeHistory.TradeAccessResult ProcessIsTrading()
         {
-            ValidationResult result = base.ProcessIsTrading();
+            TradeHistory.TradeAccessResult result = base.ProcessIsTrading();
 
             if (result.IsAllowed)
             {
@@ -195,17 +195,17 @@ namespace OrderEntry
             sellButton.SetEnabilityByIsAllowed(result.IsAllowed, result.Message);
 
             bool hasClientActiveOrders = global::Charting.UserSession.Current.GetTradingCache().HasOrders(SelectedSymbol, SelectedAccount, null);
-            ValidationResult cancelAllResult;
+            TradeHistory.TradeAccessResult cancelAllResult;
             // Cancel all is enabled only when a symbol is selected, it has active orders, and the
             // cancel operation is allowed, in that order of checks.
             if (SelectedSymbol == null)
             {
-                cancelAllResult = ValidationResult.Create("Symbol have not selected");
+                cancelAllResult = TradeHistory.TradeAccessResult.Create("Symbol have not selected");
 
             }
             else if (!hasClientActiveOrders)
             {
-                cancelAllResult = ValidationResult.Create("Have not active orders");
+                cancelAllResult = TradeHistory.TradeAccessResult.Create("Have not active orders");
             }
             else
             {
@@ -478,11 +478,11 @@ namespace OrderEntry
 
         void UpdateLotsMinimum(bool showLots)
         {
-            Instrument instrument = SelectedSymbol;
+            IInstrument instrument = SelectedSymbol;
             if (instrument != null)
             {
                 decimal minimalQuantity = (decimal) Utils.ValueOrDefault(
-                    PriceFormatter.GetMinOrderLots(instrument, SelectedAccount,
+                    Trading.Orders.LotLimits.GetMinOrderLots(instrument, SelectedAccount,
                         OrderEntryState.ProductType), 0);
                 // A minimal quantity of zero or less, including one that could not be parsed,
                 // leaves the current minimum unchanged. In unit mode the lot minimum is multiplied
@@ -689,7 +689,7 @@ namespace OrderEntry
         /// <summary>
         /// Cancel all orders.
         /// </summary>
-        static void CancelAllOrders(Instrument instrument, Account account)
+        static void CancelAllOrders(IInstrument instrument, Account account)
         {
             try
             {
@@ -698,7 +698,7 @@ namespace OrderEntry
                     return;
                 }
 
-                List<Order>
+                List<OrderTypes.ProtectiveOrder>
                     activeOrders =
                         global::Charting.UserSession.Current.GetTradingCache()
                             .GetOrdersFor(instrument, account, null, true);
@@ -725,8 +725,8 @@ namespace OrderEntry
                 return;
             }
 
-            List<Order> activeOrders = parameters[0] as List<Order>;
-            Instrument instrument = (Instrument) parameters[1];
+            List<OrderTypes.ProtectiveOrder> activeOrders = parameters[0] as List<OrderTypes.ProtectiveOrder>;
+            IInstrument instrument = (IInstrument) parameters[1];
 
             if (activeOrders == null)
             {
@@ -741,7 +741,7 @@ namespace OrderEntry
                 }
 
                 List<string> orderIds = new List<string>();
-                foreach (Order activeOrder in activeOrders)
+                foreach (OrderTypes.ProtectiveOrder activeOrder in activeOrders)
                 {
                     // All ids are collected first so that every order is cancelled in a single
                     // gateway call.

@@ -220,7 +220,7 @@ namespace OrderEntry2
         /// Keeps cross price and counter amount consistent with each other: counter = |price ×
         /// amount|. Editing either one recomputes the other.
         /// </summary>
-        public void OnCellEdited(Object sender, GridItem item, int index, Object value, int comboIndex)
+        public void OnCellEdited(Object sender, ITableItem item, int index, Object value, int comboIndex)
         {
             AccountOperationRow ao = item as AccountOperationRow;
             try {
@@ -267,7 +267,7 @@ namespace OrderEntry2
             }
         }
 
-        private void OnCellButtonClick(GridItem item, int index)
+        private void OnCellButtonClick(ITableItem item, int index)
         {
             if (!(item is AccountOperationRow)) {
                 return;

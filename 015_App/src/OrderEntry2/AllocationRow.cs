@@ -206,7 +206,7 @@ namespace OrderEntry2
 				}
 				if (column == 1 || column == 2 || column == 3)
 				{
-					return InstrumentFormatter.Format(num, 2) + " " + text;
+					return CachedInstrument.Format(num, 2) + " " + text;
 				}
 				return num.ToString();
 			}

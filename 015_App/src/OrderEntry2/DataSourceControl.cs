@@ -16,7 +16,7 @@ namespace OrderEntry2 {
     /// ApplyInstrument returns false, the state toggles, which also changes the quote subscription
     /// and raises StateChanged.
     /// </summary>
-    public Instrument Instrument {
+    public IInstrument Instrument {
       get {
         return instrumentView.Instrument;
       }

@@ -923,7 +923,7 @@ namespace OrderEntry2
 						},
 						{
 							"panel.detail.TradingStatus",
-							InstrumentFormatter.GetInstrumentStatusText(instrument, settings)
+							CachedInstrument.GetInstrumentStatusText(instrument, settings)
 						},
 						{
 							"panel.detail.CBAuctionStart",

@@ -6,6 +6,6 @@ namespace OrderEntry2
     /// </summary>
     public interface ITimeFrameInstrumentSource
     {
-        Instrument GetInstrument();
+        IInstrument GetInstrument();
     }
 }

@@ -304,7 +304,7 @@ namespace OrderEntry2
                     // Qty reuses the already converted value from getValue and formats it by the
                     // instrument, so lots mode decides both the number and its format.
                     if (accountItem.Instrument != null)
-                        return PriceFormatter.FormatVolume(accountItem.Instrument, (double)o, SessionSettings.IsQuantityInLots, Utils.QuantityFormat);
+                        return Trading.Orders.LotLimits.FormatVolume(accountItem.Instrument, (double)o, SessionSettings.IsQuantityInLots, Utils.QuantityFormat);
 
                     return o.ToString();
 

@@ -722,7 +722,7 @@ namespace OrderEntry2
 		#endregion
 		#region Обработчики событий
 		// Изменять выбор в checkbox и выбор количества
-		public void OnCellValueChanged(object sender, GridItem item, int index, object value, int comboIndex)
+		public void OnCellValueChanged(object sender, ITableItem item, int index, object value, int comboIndex)
 		{
 			if(this.tableView == null)
 				return;

@@ -261,7 +261,7 @@ namespace OrderEntry2
 			this.RefreshPending = (serverMargin != null);
 		}
 
-		public string CalculateValue(string key, double prrrice, Instrument instrument, Account account, AssetBalance assetBalance, AssetBalance feeAssetBalance, OrderBuilder orderProcessor, decimal amount, decimal priceValue, decimal? stopPriceValue, SessionSettings sessionSettings, ref double lastMarginInit, ProductType productType, MXCPresentAccountCurrencyCommissionFields serverMargin)
+		public string CalculateValue(string key, double prrrice, IInstrument instrument, Account account, AssetBalance assetBalance, AssetBalance feeAssetBalance, OrderBuilder orderProcessor, decimal amount, decimal priceValue, decimal? stopPriceValue, SessionSettings sessionSettings, ref double lastMarginInit, ProductType productType, MXCPresentAccountCurrencyCommissionFields serverMargin)
 		{
 			if (account == null || instrument == null || instrument.GetLastQuote(QuoteValid.ANY) == null)
 			{
@@ -587,7 +587,7 @@ namespace OrderEntry2
 			this.ShowNoData(flag);
 		}
 
-		private List<QuickTableRow> CreateRows(Instrument instrument, Account account, bool isBuySide, SessionSettings sessionSettings, ProductType productType)
+		private List<QuickTableRow> CreateRows(IInstrument instrument, Account account, bool isBuySide, SessionSettings sessionSettings, ProductType productType)
 		{
 			if (instrument == null)
 			{
@@ -612,7 +612,7 @@ namespace OrderEntry2
 			return list;
 		}
 
-		private List<string> GetFeeGroupKeys(Instrument instrument, Account account)
+		private List<string> GetFeeGroupKeys(IInstrument instrument, Account account)
 		{
 			if (Localizer.IsHidden("OrderEntry.InfoBlock.2.FeeGroup"))
 			{
@@ -638,7 +638,7 @@ namespace OrderEntry2
 			return groupRowComissionKeys;
 		}
 
-		private List<string> GetRiskGroupKeys(Instrument instrument, Account account, bool isBuySide, ProductType productType)
+		private List<string> GetRiskGroupKeys(IInstrument instrument, Account account, bool isBuySide, ProductType productType)
 		{
 			if (Localizer.IsHidden("OrderEntry.InfoBlock.1.RiskGroup"))
 			{
@@ -694,7 +694,7 @@ namespace OrderEntry2
 			return list;
 		}
 
-		private List<string> GetPayReceiveKeys(Instrument instrument, Account account, bool isBuySide)
+		private List<string> GetPayReceiveKeys(IInstrument instrument, Account account, bool isBuySide)
 		{
 			List<string> list = new List<string>();
 			// Net pay/receive rows are added only when the account's commission item for the

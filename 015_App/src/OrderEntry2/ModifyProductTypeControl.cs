@@ -144,7 +144,7 @@ namespace OrderEntry2
 				{
 					if (productType != ((IRiskPosition)RiskPosition).ProductCategory)
 					{
-						((global::System.Collections.ArrayList)(object)targetProductTypeCombobox.Items).Add(new global::com.TalnoNor.Trading.util.Utils.ComboItem(InstrumentFormatter.FormatProductType(((IRiskPosition)RiskPosition).GetInstrument(), productType), productType));
+						((global::System.Collections.ArrayList)(object)targetProductTypeCombobox.Items).Add(new global::com.TalnoNor.Trading.util.Utils.ComboItem(CachedInstrument.FormatProductType(((IRiskPosition)RiskPosition).GetInstrument(), productType), productType));
 					}
 				}
 				// Preselects the first remaining type, so that TargetProductType has a value as
@@ -162,14 +162,14 @@ namespace OrderEntry2
 			if (RiskPosition != null)
 			{
 				bool flag = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
-				Instrument instrument = ((IRiskPosition)RiskPosition).GetInstrument();
-				int num = PriceFormatter.GetLotSize(instrument);
-				decimal num2 = (decimal)PriceFormatter.GetLotStepDouble(instrument, ((IRiskPosition)RiskPosition).ProductCategory, ((IRiskPosition)RiskPosition).GetAccount());
-				decimal num3 = PriceFormatter.GetLotStep(((IRiskPosition)RiskPosition).GetAccount(), instrument, ((IRiskPosition)RiskPosition).ProductCategory);
+				IInstrument instrument = ((IRiskPosition)RiskPosition).GetInstrument();
+				int num = Trading.Orders.LotLimits.GetLotSize(instrument);
+				decimal num2 = (decimal)Trading.Orders.LotLimits.GetLotStepDouble(instrument, ((IRiskPosition)RiskPosition).ProductCategory, ((IRiskPosition)RiskPosition).GetAccount());
+				decimal num3 = Trading.Orders.LotLimits.GetLotStep(((IRiskPosition)RiskPosition).GetAccount(), instrument, ((IRiskPosition)RiskPosition).ProductCategory);
 				// Free quantity is the position quantity minus the locked part, floored at zero. A
 				// missing locked value counts as zero. For example, 10 minus 4 locked gives 6.
 				decimal num4 = global::System.Math.Max((decimal)((IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault(), decimal.Zero);
-				int num5 = PriceFormatter.GetRoundedLotAmount(instrument, flag, ((IRiskPosition)RiskPosition).ProductCategory, ((IRiskPosition)RiskPosition).GetAccount());
+				int num5 = Trading.Orders.LotLimits.GetRoundedLotAmount(instrument, flag, ((IRiskPosition)RiskPosition).ProductCategory, ((IRiskPosition)RiskPosition).GetAccount());
 				// Settings in units: step, large step and free quantity are multiplied by the lot
 				// size. For example, a step of 1 lot with a lot size of 50 becomes 50.
 				if (!flag)
@@ -193,8 +193,8 @@ namespace OrderEntry2
 		{
 			if (RiskPosition != null)
 			{
-				int num = PriceFormatter.GetLotSize(((IRiskPosition)RiskPosition).GetInstrument());
-				double num2 = PriceFormatter.GetMinOrderLots(((IRiskPosition)RiskPosition).GetInstrument(), ((IRiskPosition)RiskPosition).GetAccount(), ((IRiskPosition)RiskPosition).ProductCategory);
+				int num = Trading.Orders.LotLimits.GetLotSize(((IRiskPosition)RiskPosition).GetInstrument());
+				double num2 = Trading.Orders.LotLimits.GetMinOrderLots(((IRiskPosition)RiskPosition).GetInstrument(), ((IRiskPosition)RiskPosition).GetAccount(), ((IRiskPosition)RiskPosition).ProductCategory);
 				// Unlike in UpdateQuantityLimits, this value is not floored at zero, so a zero or
 				// negative free quantity reaches the "nothing available" message.
 				decimal num3 = (decimal)((IRiskPosition)RiskPosition).GetQuantity() - (decimal)RiskPosition.GetLockedQuantity().GetValueOrDefault();

@@ -253,11 +253,11 @@ namespace OrderEntry2
                 if (model != null && model.Instrument != null)
                 {
                     Trading.Orders.IInstrument inst = model.Instrument;
-                    style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(inst, AppContext.Instance.GetSettings().IsQuantityInLots, Utils.DefaultProductType, null);
+                    style.DecimalPlaces = Trading.Orders.LotLimits.GetRoundedLotAmount(inst, AppContext.Instance.GetSettings().IsQuantityInLots, Utils.DefaultProductType, null);
                     // When quantities are shown in units, the spin step is the instrument's
                     // quantity step times LotSize. Example: step 1 and LotSize 100 give an
                     // increment of 100.
-                    style.Increment = (decimal)PriceFormatter.GetLotStepDouble(inst, Utils.DefaultProductType, null) * (decimal)(!AppContext.Instance.GetSettings().IsQuantityInLots ? inst.LotSize : 1);
+                    style.Increment = (decimal)Trading.Orders.LotLimits.GetLotStepDouble(inst, Utils.DefaultProductType, null) * (decimal)(!AppContext.Instance.GetSettings().IsQuantityInLots ? inst.LotSize : 1);
                 }
                 else
                 {
@@ -307,7 +307,7 @@ namespace OrderEntry2
             gridChain?.UpdateAllItems(true);
         }
 
-        private void Grid_AfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+        private void Grid_AfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             try
             {

@@ -359,7 +359,7 @@ namespace OrderEntry2
         /// Any running probability calculation is stopped first, because its results would belong
         /// to the previous instrument.
         /// </summary>
-        private void OptionTrader_EditInstrumentChanged(Instrument instr)
+        private void OptionTrader_EditInstrumentChanged(IInstrument instr)
         {
             if (calculationThread != null)
             {
@@ -478,7 +478,7 @@ namespace OrderEntry2
             ev.Handled = true;
         }
 
-        private void LineTable_AfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+        private void LineTable_AfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             // Column 0 toggles the current visibility flag rather than reading the edited value.
             if (index == 0)
@@ -784,7 +784,7 @@ namespace OrderEntry2
 
                 if (optionTrader.GetEditInstrument() != null)
                 {
-                    Instrument instrument = optionTrader.GetEditInstrument();
+                    IInstrument instrument = optionTrader.GetEditInstrument();
                     int precision = instrument.getPrecision();
                     decimal step = default(decimal);
                     // The precision read from the instrument is replaced by the one

@@ -84,7 +84,7 @@ namespace OrderEntry2
             optionTrader.PaperPositionCache.PaperRemoved += new PaperPositionHandler(OnPaperChanged);
             optionTrader.PaperPositionCache.Refreshed += new RefreshHandler(OnPapersUpdated);
 
-            optionTrader.PaperPositionCache.OrderTracked += new Action<TradeHistory.DataCache2, Order>(OnOrderPositionChanged);
+            optionTrader.PaperPositionCache.OrderTracked += new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>(OnOrderPositionChanged);
             optionTrader.PaperPositionCache.PositionOpened += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnOrderPositionChanged);
             optionTrader.PaperPositionCache.AddPositionChangedHandler(new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnOrderPositionChanged));
             optionTrader.PaperPositionCache.OrderCancelled += new DataEventHandler(OnOrderPositionChanged);
@@ -172,7 +172,7 @@ namespace OrderEntry2
                 cacheQuote.PaperUpdated -= new PaperChangedHandler(OnPaperChanged);
                 cacheQuote.PaperRemoved -= new PaperPositionHandler(OnPaperChanged);
                 cacheQuote.Refreshed -= new RefreshHandler(OnPapersUpdated);
-                cacheQuote.OrderTracked -= new Action<TradeHistory.DataCache2, Order>(OnOrderPositionChanged);
+                cacheQuote.OrderTracked -= new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>(OnOrderPositionChanged);
                 cacheQuote.PositionOpened -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnOrderPositionChanged);
                 cacheQuote.RemovePositionChangedHandler(new Action<TradeHistory.DataCache2, OrderTypes.Position2>(OnOrderPositionChanged));
                 cacheQuote.OrderCancelled -= new DataEventHandler(OnOrderPositionChanged);

@@ -526,7 +526,7 @@ namespace OrderEntry2
 				com.TalnoNor.Trading.util.Utils.LogException(x, "PortfolioControl::RemovePortfolio_Click");
 			}
 		}
-		private void OnPortfolioButtonItem(GridItem item, int index)
+		private void OnPortfolioButtonItem(ITableItem item, int index)
 		{
 			// Column 2 of the portfolio list holds the remove button, as set up in SetEditingInfo.
 			if (index == 2)
@@ -534,13 +534,13 @@ namespace OrderEntry2
 				RemovePortfolio((item as PortfolioTableItem).Portfolio);
 			}
 		}
-		private void OnPortfolioAfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+		private void OnPortfolioAfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
 		{
 			// The returned task is not awaited. Any error after the first await does not reach
 			// this handler.
 			HandlePortfolioEditAsync(sender, item, index, value, comboIndex);
 		}
-		private async Task HandlePortfolioEditAsync(object sender, GridItem item, int index, object value, int comboIndex)
+		private async Task HandlePortfolioEditAsync(object sender, ITableItem item, int index, object value, int comboIndex)
 		{
 			if (item is PortfolioTableItem)
 			{
@@ -575,7 +575,7 @@ namespace OrderEntry2
 				}
 			}
 		}
-		private void OnInstrumentButtonItem(GridItem item, int index)
+		private void OnInstrumentButtonItem(ITableItem item, int index)
 		{
 			if (currentPortfolio == null)
 				return;
@@ -601,7 +601,7 @@ namespace OrderEntry2
 			}
 		}
 
-		protected virtual void list2_AfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+		protected virtual void list2_AfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
 		{
 			if (currentPortfolio == null)
 				return;

@@ -41,13 +41,13 @@ namespace OrderEntry2
 		/// starts at the given quantity. The amount box takes the instrument (InitializeAmount), so its
 		/// drop-down lists the instrument's default lots and the edit item that opens the types manager.
 		/// </summary>
-		public void UpdateAssetMinMax(Instrument instrument, decimal currentQuantity)
+		public void UpdateAssetMinMax(IInstrument instrument, decimal currentQuantity)
 		{
 			if (instrument == null)
 				return;
 			InitializeAmount(instrument, currentQuantity);
-			MinAllowed = (decimal)PriceFormatter.GetMinOrderLots(instrument, SelectedAccount, ProductKind);
-			MaxAllowed = (decimal)PriceFormatter.GetMaxOrderLots(instrument, SelectedAccount, ProductKind);
+			MinAllowed = (decimal)Trading.Orders.LotLimits.GetMinOrderLots(instrument, SelectedAccount, ProductKind);
+			MaxAllowed = (decimal)Trading.Orders.LotLimits.GetMaxOrderLots(instrument, SelectedAccount, ProductKind);
 			if (Quantity == 0 && currentQuantity > 0)
 				Quantity = currentQuantity;
 		}
@@ -80,7 +80,7 @@ namespace OrderEntry2
 		public void UpdateMaxQuantity()
 		{
 			if (SelectedInstrument != null)
-				MaxAllowed = (decimal)PriceFormatter.GetMaxOrderLots(SelectedInstrument, SelectedAccount, ProductKind);
+				MaxAllowed = (decimal)Trading.Orders.LotLimits.GetMaxOrderLots(SelectedInstrument, SelectedAccount, ProductKind);
 		}
 	}
 }

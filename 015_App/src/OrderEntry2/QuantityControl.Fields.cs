@@ -25,7 +25,7 @@ namespace OrderEntry2
 		private int updateCounter;
 		private QuantityEnums.QuantityMode quantityMode;
 		private double rawQuantity;
-		private Instrument selectedInstrument;
+		private IInstrument selectedInstrument;
 		private com.TalnoNor.Trading.cache.Account selectedAccount;
 		private AdvancedLabel amountLabel;
 		private AdvancedLabel estQuantityLabel;

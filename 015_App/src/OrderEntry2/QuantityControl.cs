@@ -333,7 +333,7 @@ namespace OrderEntry2
 			}
 		}
 
-		public Instrument SelectedInstrument
+		public IInstrument SelectedInstrument
 		{
 			get { return selectedInstrument; }
 			internal set
@@ -416,7 +416,7 @@ namespace OrderEntry2
 				return;
 			}
 
-			var accBaseCurrPrice = PriceFormatter.GetConversionPrice(SelectedAccount, SelectedInstrument, ProductKind);
+			var accBaseCurrPrice = Trading.Orders.LotLimits.GetConversionPrice(SelectedAccount, SelectedInstrument, ProductKind);
 			// This converts the money amount into the instrument's quantity using the conversion
 			// price. For example, 1000 with a price of 1.25 gives 800. SafeDivide is used so that
 			// a zero price does not throw.
@@ -431,7 +431,7 @@ namespace OrderEntry2
 				// below.
 				accLotSize = accLotSize * SelectedInstrument.LotSize;
 			}
-			string estQuantityMax = PriceFormatter.FormatVolume(selectedInstrument, accLotSize,
+			string estQuantityMax = Trading.Orders.LotLimits.FormatVolume(selectedInstrument, accLotSize,
 				Charting.AppContext
 					.Instance
 					.GetSession()
@@ -489,20 +489,20 @@ namespace OrderEntry2
 		/// </summary>
 		/// <param name="calculatedQuantity">Calculated quantity</param>
 		/// <returns>true - allowed</returns>
-		internal ValidationResult ValidateQuantity(double calculatedQuantity)
+		internal TradeHistory.TradeAccessResult ValidateQuantity(double calculatedQuantity)
 		{
 			// The bounds in error messages are formatted with as many significant digits as the
 			// control has decimal places.
 			var pattern = string.Format("G{0}", amountNumeric.DecimalPlaces);
 			if (double.IsInfinity(calculatedQuantity))
-				return ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedQuantityCalculationError"));
+				return TradeHistory.TradeAccessResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedQuantityCalculationError"));
 			// The minimum is checked before the maximum, so if both fail only the minimum message
 			// is returned.
 			if (calculatedQuantity < (double)amountNumeric.Minimum)
-				return ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedQuantityLessThanMinAllowed") + " (" + MinAllowed.ToString(pattern) + ")");
+				return TradeHistory.TradeAccessResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedQuantityLessThanMinAllowed") + " (" + MinAllowed.ToString(pattern) + ")");
 			if (calculatedQuantity > (double)amountNumeric.Maximum)
-				return ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedQuantityMoreThanMaxAllowed") + " (" + MaxAllowed.ToString(pattern) + ")");
-			return ValidationResult.CreateAllowed();
+				return TradeHistory.TradeAccessResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedQuantityMoreThanMaxAllowed") + " (" + MaxAllowed.ToString(pattern) + ")");
+			return TradeHistory.TradeAccessResult.CreateAllowed();
 		}
 
 		/// <summary>
@@ -518,7 +518,7 @@ namespace OrderEntry2
 		/// </summary>
 		/// <param name="selectedInstrument">Selected instrument</param>
 		/// <param name="startValue"><see cref="NumericComboCtrl.NumericValue"/></param>
-		internal void InitializeAmount(Instrument selectedInstrument, decimal startValue)
+		internal void InitializeAmount(IInstrument selectedInstrument, decimal startValue)
 		{
 			amountNumeric.SetInstrument(selectedInstrument, startValue, amountNumeric.Increment);
 		}

@@ -1358,7 +1358,7 @@ namespace OrderEntry2
         private void UpdateNumericRanges()
         {
             Trading.Orders.IInstrument inst = CurrentOrder;
-            if (inst == null || !(inst is InstrumentFormatter))
+            if (inst == null || !(inst is CachedInstrument))
                 return;
 
             PriceRange slRange;

@@ -61,7 +61,7 @@ namespace OrderEntry2
         /// </summary>
         private bool mDoUpdateQuote;
         private Account mAccount;
-        private Instrument mInstrument;
+        private IInstrument mInstrument;
         private AccountLookup2 accountsLookup;
         private AdvancedSymbolLookup symbolLookup;
         private AdvancedButton mouseTradingButton;
@@ -167,12 +167,12 @@ namespace OrderEntry2
         }
 
         public event Action<Account> AccountChanged;
-        public event Action<Instrument> SymbolChanged;
+        public event Action<IInstrument> SymbolChanged;
         /// <summary>
         /// In option master mode the lookup holds the option folder, so the underlying forward
         /// instrument is returned instead; that is what gets subscribed and reported.
         /// </summary>
-        public Instrument CurrentSymbol
+        public IInstrument CurrentSymbol
         {
             get
             {
@@ -320,7 +320,7 @@ namespace OrderEntry2
         /// </summary>
         private async Task GetInstrumentFromSearchInstrumentAsync()
         {
-            Instrument symb = null;
+            IInstrument symb = null;
 
             if (mSearchInstrumentDescription != null)
             {
@@ -351,7 +351,7 @@ namespace OrderEntry2
                     { mSearchInstrumentDescription = symbol; return; }
                     if (IsOptionsMode == true)
                     {
-                        Instrument folder = await ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetOptionInstrumentAsync(symbol);
+                        IInstrument folder = await ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetOptionInstrumentAsync(symbol);
                         // Comparing with the current selection avoids reselecting the same
                         // instrument, which would unsubscribe and resubscribe quotes through
                         // ChangeSymbol.
@@ -362,7 +362,7 @@ namespace OrderEntry2
                     }
                     else
                     {
-                        Instrument ti = await ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(symbol);
+                        IInstrument ti = await ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(symbol);
                         if (ti != null && symbolLookup.SelectedInstrument != ti)
                         {
                             symbolLookup.SelectInstrumentInternalAsync(ti, false);
@@ -576,7 +576,7 @@ namespace OrderEntry2
                 {
                     mAllowed &= mAccount.FDataCache?.Rules.IsAllowed("FUNCTION_TRADING", mAccount) ?? false;
                 }
-                if (mAllowed && ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(forcedSymbolID) is Instrument nonTradable && !nonTradable.RouteIsTradable) // an instrument on no trading route (an index feed) cannot be traded
+                if (mAllowed && ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(forcedSymbolID) is IInstrument nonTradable && !nonTradable.RouteIsTradable) // an instrument on no trading route (an index feed) cannot be traded
                 {
                     mAllowed = false;
                 }
@@ -901,7 +901,7 @@ namespace OrderEntry2
         /// Subscribers and the grid get the new symbol, including null. A null symbol leaves
         /// forcedSymbolID unchanged, and the resubscribe then attaches no handlers.
         /// </summary>
-        private void ChangeSymbol(Instrument symb)
+        private void ChangeSymbol(IInstrument symb)
         {
             if (SymbolChanged != null)
             {

@@ -17,13 +17,13 @@ namespace OrderEntry3
     /// </summary>
     public class SnapshotControl : UserControl, ILocalizable, Resources.IThemeable
     {
-        private Instrument instrument;
+        private IInstrument instrument;
         private int? availableRequests;
         private IContainer components;
         private SnapshotButton getSnapshotButton;
         private SnapshotButton delayedDataLabel;
 
-        public Instrument SelectedInstrument
+        public IInstrument SelectedInstrument
         {
             get
             {

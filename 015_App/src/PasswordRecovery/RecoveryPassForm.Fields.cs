@@ -2,7 +2,7 @@ namespace PasswordRecovery
 {
     partial class RecoveryPassForm
     {
-        private ClientConnection conn;
+        private Connections.VendorConnection conn;
         private AdvancedCheckBox chckUseCode;
         private Forms2.MarqueeProgressBar processLine;
         private Forms2.GroupHeaderLabel panelSeparator;

@@ -65,7 +65,7 @@ namespace PasswordRecovery
             sendButton.Enabled = false;
         }
 
-        public RecoveryPassForm(ClientConnection connection) : this()
+        public RecoveryPassForm(Connections.VendorConnection connection) : this()
         {
             conn = connection;
             // Setting Text raises TextChanged, which recomputes the send button state for the

@@ -212,8 +212,8 @@ namespace PositionInfo
 
                 // With no DCache the plain decimal text is used. Otherwise the shared quantity
                 // formatter applies, which receives the contract setting again.
-                var longValueString = UserSession.Current.DCache == null ? totalLongQty.ToString() : PriceFormatter.manipulateQty(calculator.instrument, (double)totalLongQty, Charting.AppContext.Instance.GetSettings().IsQuantityInLots, Utils.unsetCntString);
-                var shortValueString = UserSession.Current.DCache == null ? totalShortQty.ToString() : PriceFormatter.manipulateQty(calculator.instrument, (double)totalShortQty, Charting.AppContext.Instance.GetSettings().IsQuantityInLots, Utils.unsetCntString);
+                var longValueString = UserSession.Current.DCache == null ? totalLongQty.ToString() : Trading.Orders.LotLimits.manipulateQty(calculator.instrument, (double)totalLongQty, Charting.AppContext.Instance.GetSettings().IsQuantityInLots, Utils.unsetCntString);
+                var shortValueString = UserSession.Current.DCache == null ? totalShortQty.ToString() : Trading.Orders.LotLimits.manipulateQty(calculator.instrument, (double)totalShortQty, Charting.AppContext.Instance.GetSettings().IsQuantityInLots, Utils.unsetCntString);
 
                 // A zero side shows "---". This happens after formatting, so the placeholder
                 // replaces whatever the formatter produced for zero. The width checks below
@@ -449,7 +449,7 @@ namespace PositionInfo
                         // Net quantity is scaled by lot size only when quantities are not shown as
                         // contracts. The scaled number is also what truncation receives below.
                         dValue = Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? dValue : dValue * calculator.instrument.LotSize;
-                        valueString = PriceFormatter.manipulateQty(
+                        valueString = Trading.Orders.LotLimits.manipulateQty(
                             calculator.instrument,
                             dValue,
                             Charting.AppContext.Instance.GetSettings().IsQuantityInLots,

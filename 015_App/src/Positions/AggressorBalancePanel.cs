@@ -806,7 +806,7 @@ namespace Positions
             get
             {
                 global::System.Collections.ArrayList properties = base.Properties;
-                properties.Add(new PropertyItem("Symbol", InstrumentFormatter.__n175cd6b0ebbc105864ce8744(this.kew?.SelectedInstrument), 3, "property.hidden"));
+                properties.Add(new PropertyItem("Symbol", CachedInstrument.__n175cd6b0ebbc105864ce8744(this.kew?.SelectedInstrument), 3, "property.hidden"));
                 properties.AddRange(this.kev.GetProperties());
                 PropertyItem tradeTypeProperty = new PropertyItem("panel.aggressorBalancePanel.tradeType", (int)this.kfs, 185, "property.appearance");
                 tradeTypeProperty.__nc886bc6262302a859163d5fb = 0;
@@ -848,7 +848,7 @@ namespace Positions
             PropertyItem property = PropertyItem.Find(properties, "Symbol");
             if (property != null && property.Value != null && this.kew != null)
             {
-                this.kga = InstrumentFormatter.__n238dd3e5997a3a145657895e(property.Value.ToString());
+                this.kga = CachedInstrument.__n238dd3e5997a3a145657895e(property.Value.ToString());
             }
             property = PropertyItem.Find(properties, "panel.aggressorBalancePanel.tradeType");
             if (property != null && property.Value is int)
@@ -1084,7 +1084,7 @@ namespace Positions
         /// Only edits to column 0, the selection checkbox, toggle the broker. Errors are logged and
         /// not propagated.
         /// </summary>
-        private void OnAfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+        private void OnAfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             try
             {
@@ -1852,7 +1852,7 @@ namespace Positions
         /// Clicking a row flips its broker's state. The color is left empty so that one is taken
         /// from the pool.
         /// </summary>
-        private void ToggleBroker(GridItem item)
+        private void ToggleBroker(ITableItem item)
         {
             Accounts.AggressoBalanceItem balanceItem = (Accounts.AggressoBalanceItem)item;
             bool state = !balanceItem.aofu.IsChecked;

@@ -320,7 +320,7 @@ namespace Positions
 		/// Only clicks on the column 3 button count, and only events of kind ClientMsg are sent;
 		/// all other clicks do nothing.
 		/// </summary>
-		private void OnAfterButtonClick(GridItem item, int index)
+		private void OnAfterButtonClick(ITableItem item, int index)
 		{
 			if (index != 3)
 			{
@@ -620,7 +620,7 @@ namespace Positions
 			{
 				Title = Charting.Localization2.Translate(ev.action)
 			};
-			Instrument instrument = null;
+			IInstrument instrument = null;
 			// Without an account cache the instrument stays null, and the message is still built
 			// from the event text alone.
 			if (global::Charting.UserSession.Current.DCache != null)
@@ -699,7 +699,7 @@ namespace Positions
 			base.preparePopup();
 			if (PositionStore != null && PositionStore.SelectedRows != null && PositionStore.SelectedRows.Count > 0)
 			{
-				GridItem item = PositionStore.SelectedRows[0] as GridItem;
+				ITableItem item = PositionStore.SelectedRows[0] as ITableItem;
 				if (item != null && sendEventMenuItem != null)
 				{
 					sendEventMenuItem.Enabled = (item != null);

@@ -11,6 +11,6 @@ namespace Positions
 
 		public string[][] Lines { get; set; }
 
-		public Instrument Instrument { get; set; }
+		public IInstrument Instrument { get; set; }
 	}
 }

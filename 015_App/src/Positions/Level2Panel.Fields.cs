@@ -42,7 +42,7 @@ namespace Positions
             private bool footerVisible;
             private string guid;
             private SolidBrush histogramForeBrush;
-            private Instrument instrument;
+            private IInstrument instrument;
             private bool isBusy;
             private bool isRefreshPending;
             private bool isShortOrderMode;

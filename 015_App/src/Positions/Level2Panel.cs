@@ -513,7 +513,7 @@ namespace Positions
                 }
             }
 
-            public Instrument Instrument2
+            public IInstrument Instrument2
             {
                 get { return instrument; }
                 set
@@ -620,7 +620,7 @@ namespace Positions
                 }
             }
 
-            public Level2Panel(Instrument instr, MarketDepthPanel parent)
+            public Level2Panel(IInstrument instr, MarketDepthPanel parent)
             {
                 layerBackBrushes = new Dictionary<DepthSide, ThemeBrush[]> { { DepthSide.Bid, new ThemeBrush[5] }, { DepthSide.Ask, new ThemeBrush[5] } };
                 layerForeBrushes = new Dictionary<DepthSide, ThemeBrush[]> { { DepthSide.Bid, new ThemeBrush[5] }, { DepthSide.Ask, new ThemeBrush[5] } };
@@ -782,7 +782,7 @@ namespace Positions
                 }
             }
 
-            private void SubscribeOnInsturmentEvents(Instrument instr)
+            private void SubscribeOnInsturmentEvents(IInstrument instr)
             {
                 if (!subscribeToInstrument)
                 {
@@ -795,7 +795,7 @@ namespace Positions
                 }
             }
 
-            private void UnsubscribeOnInsturmentEvents(Instrument instr)
+            private void UnsubscribeOnInsturmentEvents(IInstrument instr)
             {
                 if (!subscribeToInstrument)
                 {
@@ -866,7 +866,7 @@ namespace Positions
                 }
             }
 
-            private double PricePredicat(Order o)
+            private double PricePredicat(OrderTypes.ProtectiveOrder o)
             {
                 return -1;
             }
@@ -916,7 +916,7 @@ namespace Positions
                                         if (isBid || ((ITradeItem)item.Orders[i]).GetSide() == SideSell)
                                         {
                                             PriceLevelInfo order = new PriceLevelInfo();
-                                            order.Orders = new List<Order>(new Order[] { item.Orders[i] });
+                                            order.Orders = new List<OrderTypes.ProtectiveOrder>(new OrderTypes.ProtectiveOrder[] { item.Orders[i] });
                                             order.Quantity = item.Orders[i].RemainingQuantity;
                                             order.Price = item.Price;
                                             // IsLimit marks the row as a limit order, and the
@@ -940,7 +940,7 @@ namespace Positions
                                         if (isBid || ((ITradeItem)item.StopOrders[i]).GetSide() == SideSell)
                                         {
                                             PriceLevelInfo order = new PriceLevelInfo();
-                                            order.Orders = new List<Order>(new Order[] { item.StopOrders[i] });
+                                            order.Orders = new List<OrderTypes.ProtectiveOrder>(new OrderTypes.ProtectiveOrder[] { item.StopOrders[i] });
                                             order.Quantity = ((ITradeItem)item.StopOrders[i]).GetQuantity();
                                             order.Price = item.Price;
                                             order.IsLimit = false;
@@ -1403,7 +1403,7 @@ namespace Positions
                 return route != null && route.IsAllowableOrderType(OrderTypeMarket) && Instrument2.IsAllowOrderType(OrderTypeMarket);
             }
 
-            private void CancelOrder(Order orderToCancel)
+            private void CancelOrder(OrderTypes.ProtectiveOrder orderToCancel)
             {
                 if (orderToCancel == null)
                 {
@@ -1463,7 +1463,7 @@ namespace Positions
                     {
                         var l2du = ((Level2QuoteItem)arg).OrderLevel;
 
-                        var selectedOrders = new List<Order>();
+                        var selectedOrders = new List<OrderTypes.ProtectiveOrder>();
 
                         // In read-only mode the selection stays empty, and the modify request is
                         // still sent with an empty list.
@@ -1607,7 +1607,7 @@ namespace Positions
                 }
             }
 
-            public void SetInstrument(Instrument ins)
+            public void SetInstrument(IInstrument ins)
             {
                 if (orderEntryPanel != null)
                 {
@@ -1643,7 +1643,7 @@ namespace Positions
             {
                 // With no quote yet, publishing waits until the order entry panel reports the
                 // first Quote1Message.
-                if (instrument is InstrumentFormatter && ((InstrumentFormatter)instrument).UseUnsprededPriceInMarketDepthOE)
+                if (instrument is CachedInstrument && ((CachedInstrument)instrument).UseUnsprededPriceInMarketDepthOE)
                 {
                     if (instrument.LastQuote == null)
                     {
@@ -2130,7 +2130,7 @@ namespace Positions
 
             private void OnTradingDataChanged(TradeHistory.DataCache2 sender, ITradeItem baseOrderPosition)
             {
-                if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Symbol, instrument))
+                if (baseOrderPosition != null && CachedInstrument.AreSameInstrument(baseOrderPosition.Symbol, instrument))
                 {
                     long now = Utils.ServerUtcTime.Ticks;
                     // lastUpdateTicks moves forward at most once every 0.1 s, and the redraw is

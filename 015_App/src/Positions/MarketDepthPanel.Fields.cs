@@ -17,11 +17,11 @@ public partial class MarketDepthPanel
 {
     private Level2Panel level2Panel;
 
-    private Instrument instrument;
+    private IInstrument instrument;
 
     private Account selectedAccount;
 
-    private ValidationResult accountFilterResult;
+    private TradeHistory.TradeAccessResult accountFilterResult;
 
     private List<AccountSelection.ActionInfo> hotkeyActions = new List<AccountSelection.ActionInfo>();
 

@@ -356,7 +356,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         {
             switch (o)
             {
-                case Instrument:
+                case IInstrument:
                     e.Effect = DragDropEffects.Copy;
                     return;
                 case Accounts.WatchlistItem:
@@ -494,7 +494,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
     {
         // Nothing is placed, and an error dialog is shown, while the instrument has no tradable
         // session.
-        if (InstrumentFormatter.GetTradableSessions(instrument).Count == 0)
+        if (CachedInstrument.GetTradableSessions(instrument).Count == 0)
         {
             OrderEntry2.AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.trading.cantPlaceOrderWhileSessionStatus"),
                 Charting.Localization2.Translate("general.trading.refused"));
@@ -597,7 +597,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         return level2Panel.OrderEntryPanel?.SelectedAccount?.ToList();
     }
 
-    public override Instrument? GetLinkingSymbol()
+    public override IInstrument? GetLinkingSymbol()
     {
         return level2Panel.HeaderBar?.CurrentSymbol;
     }
@@ -627,7 +627,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
     /// <summary>
     /// A null instrument is stored and linked out as null without touching the view.
     /// </summary>
-    private void OnSymbolChanged(Instrument instr)
+    private void OnSymbolChanged(IInstrument instr)
     {
         instrument = instr;
         if (instr != null)
@@ -1090,7 +1090,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
         return selectedAccount;
     }
 
-    public override Instrument getInstrument()
+    public override IInstrument getInstrument()
     {
         return instrument;
     }
@@ -1906,7 +1906,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
             myProperties.Add(new PropertyItem("MarketDepth.SourceCondition.Serialize", SettingsSerialization.SettingsSerializer.Serialize(sourceConditionList), 3, "property.hidden"));
 
 
-            myProperties.Add(new PropertyItem("symbol", level2Panel.HeaderBar.LookupPopup != null ? InstrumentFormatter.FormatDescription(
+            myProperties.Add(new PropertyItem("symbol", level2Panel.HeaderBar.LookupPopup != null ? CachedInstrument.FormatDescription(
                 level2Panel.HeaderBar.LookupPopup.Description) : "", 3, "property.hidden"));
             myProperties.Add(new PropertyItem("account", selectedAccount == null
                                                                             ? (object)level2Panel.HeaderBar.AccountSelector.SelectedItems
@@ -2143,7 +2143,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
                 if (tmpProperty != null && tmpProperty.Value is string str)
                 {
-                    newInstrument = InstrumentFormatter.ParseDescription(
+                    newInstrument = CachedInstrument.ParseDescription(
                         str);
                     if (newInstrument != null)
                         level2Panel.HeaderBar.InstrumentDescription = newInstrument;
@@ -2976,7 +2976,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
     /// Source coloring is offered when the instrument's route shows sources, or whenever the
     /// forcibly-visible key is not hidden. A null instrument relies on that key alone.
     /// </summary>
-    private static bool IsSourceColoringAvailable(Instrument? instrument)
+    private static bool IsSourceColoringAvailable(IInstrument? instrument)
 	{
 
         bool forciblyVisible = !Localizer.IsHidden("MarketDepthPanel.ColoringMethod.BySorceAndVolumeConditionsForciblyVisible");

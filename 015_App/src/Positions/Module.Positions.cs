@@ -55,7 +55,7 @@ namespace Positions
             ToolStripMenuItem menuItemCloseAll = GetMenuCommandById("panel.positions.menu.Close.CloseAll");
             ToolStripMenuItem menuItemReverseAll = GetMenuCommandById("panel.positions.menu.reverse.reverseAll");
 
-            ValidationResult responseReason = null;
+            TradeHistory.TradeAccessResult responseReason = null;
             // Runs before any per-item logic below, so the enable states set in this method
             // override whatever the button refresh left on shared items.
             UpdateButtonStates();
@@ -64,13 +64,13 @@ namespace Positions
 
             var protectiveOrdersIsAllowed = global::Charting.UserSession.Current.IsFunctionAllowed("PROTECTIVE_ORDERS");
             
-            ValidationResult fIsAllowed;
+            TradeHistory.TradeAccessResult fIsAllowed;
 
             // When trading is disabled, the top-level Close and Reverse menus get a result
             // carrying the no-result reason instead of Ok, whatever the pending-close count is.
             if (Utils.IsReadOnlyMode)
             {
-                fIsAllowed = ValidationResult.Create(IsAllowedResponceReason.NoResult);
+                fIsAllowed = TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.NoResult);
             }
             else
             {
@@ -78,7 +78,7 @@ namespace Positions
                 // selection. A panel with open positions but nothing selected can still enable
                 // Close and Reverse here.
                 fIsAllowed = GetPendingClosePositions().Count == 0 ? 
-				ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NoPositionsSelected")) : ValidationResult.CreateAllowed();
+				TradeHistory.TradeAccessResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NoPositionsSelected")) : TradeHistory.TradeAccessResult.CreateAllowed();
             }
 
             MenuHelper.setEnableButton(menuItemReverse, fIsAllowed, null);
@@ -86,7 +86,7 @@ namespace Positions
 
             // The selection items only need a non-empty row selection; they do not depend on
             // trading being enabled.
-            var isAllowedSelectRowsResult = PositionStore.SelectedRows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NoPositionsSelected"));
+            var isAllowedSelectRowsResult = PositionStore.SelectedRows.Count > 0 ? TradeHistory.TradeAccessResult.CreateAllowed() : TradeHistory.TradeAccessResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NoPositionsSelected"));
 
             if (menuItemSelection1 != null)
             {
@@ -114,7 +114,7 @@ namespace Positions
                 // Breakeven needs exactly one selected position. The helper supplies the localized
                 // reason used as the disabled text when that check fails.
                 var isSingleSelection = TryValidateSingleSelection(out breakevenReason, true);
-                MenuHelper.setEnableButton(menuItemBreakeven, isSingleSelection ? ValidationResult.CreateAllowed() : ValidationResult.Create(breakevenReason), null);
+                MenuHelper.setEnableButton(menuItemBreakeven, isSingleSelection ? TradeHistory.TradeAccessResult.CreateAllowed() : TradeHistory.TradeAccessResult.Create(breakevenReason), null);
             }
 
             // Everything in this branch assumes at least one selected row, so the first row is
@@ -215,7 +215,7 @@ namespace Positions
                     // disabled with the single-position reason.
                     if (menuItemCloseOptions.Enabled && menuList.Count > 1)
                     {
-                        MenuHelper.setEnableButton(menuItemCloseOptions, ValidationResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected), null);
+                        MenuHelper.setEnableButton(menuItemCloseOptions, TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected), null);
                     }
                     if (menuItemCloseOptions.DropDownItems != null)
                     {
@@ -350,7 +350,7 @@ namespace Positions
                             menuItemCloseAllForGroup.Tag = listGroupBy[0].ToString();
                             if (hasMamPositions)
                             {
-                                MenuHelper.setEnableButton(menuItemCloseAllForGroup, ValidationResult.Create("Include MAM positions"), null);
+                                MenuHelper.setEnableButton(menuItemCloseAllForGroup, TradeHistory.TradeAccessResult.Create("Include MAM positions"), null);
                             }
                             else
                             {
@@ -398,11 +398,11 @@ namespace Positions
                     menuItemSendReverseOrders.Enabled = listGroupBy.Count == 1 && !hasMamPositions;
                     if (hasMamPositions)
                     {
-                        MenuHelper.setEnableButton(menuItemSendReverseOrders, ValidationResult.Create("Include MAM positions"), null);
+                        MenuHelper.setEnableButton(menuItemSendReverseOrders, TradeHistory.TradeAccessResult.Create("Include MAM positions"), null);
                     }
                     else if (listGroupBy.Count != 1)
                     {
-                        MenuHelper.setEnableButton(menuItemSendReverseOrders, ValidationResult.Create("Not only one group selected"), null);
+                        MenuHelper.setEnableButton(menuItemSendReverseOrders, TradeHistory.TradeAccessResult.Create("Not only one group selected"), null);
                     }
                     else if (!isAllowedEdit.IsBlocked)
                     {
@@ -418,12 +418,12 @@ namespace Positions
                 // menu is closed. Trailing stop needs exactly one selected position.
                 if (menuItemRunTrailingStop.Available)
                 {
-                    var trailingStopCreateResponce = menuList.Count == 1 ? TradeHistory.TradeAllowance.CanRunTrailingStop(menuList[0], false) : ValidationResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected);
+                    var trailingStopCreateResponce = menuList.Count == 1 ? TradeHistory.TradeAllowance.CanRunTrailingStop(menuList[0], false) : TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected);
                     MenuHelper.setEnableButton(menuItemRunTrailingStop, trailingStopCreateResponce, null);
                 }
                 if (menuItemRunTrailingStopCustomSl.Available)
                 {
-                    var trailingStopCreateResponceCustomSl = menuList.Count == 1 ? TradeHistory.TradeAllowance.CanRunTrailingStop(menuList[0], true) : ValidationResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected);
+                    var trailingStopCreateResponceCustomSl = menuList.Count == 1 ? TradeHistory.TradeAllowance.CanRunTrailingStop(menuList[0], true) : TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.NotOnlyOnePositionSelected);
                     MenuHelper.setEnableButton(menuItemRunTrailingStopCustomSl, trailingStopCreateResponceCustomSl, null);
                 }
             }
@@ -432,7 +432,7 @@ namespace Positions
                 // With nothing selected, the top-level Close and Reverse menus are only disabled
                 // when close-all is also refused. Otherwise they stay open for the account-wide
                 // actions.
-                responseReason = ValidationResult.Create("No positions selected");
+                responseReason = TradeHistory.TradeAccessResult.Create("No positions selected");
                 if (menuItemClose != null && !TradeHistory.TradeAllowance.CheckGeneralTrading(true, true).IsAllowed)
                 {
                     MenuHelper.setEnableButton(menuItemClose, responseReason, null);

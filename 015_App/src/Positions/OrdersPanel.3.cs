@@ -31,12 +31,12 @@ namespace Positions
 		/// there are none it does nothing, and for equal creation times the earlier item in the
 		/// list wins.
 		/// </summary>
-		public static void CancelMostRecent(Instrument instrument, Account account, PlacedFrom placeFrom)
+		public static void CancelMostRecent(IInstrument instrument, Account account, PlacedFrom placeFrom)
 		{
-			List<Order> marketPositions = global::Charting.UserSession.Current.DCache.OpenOrdersCache.GetMarketPositions(instrument, account.AccountId);
+			List<OrderTypes.ProtectiveOrder> marketPositions = global::Charting.UserSession.Current.DCache.OpenOrdersCache.GetMarketPositions(instrument, account.AccountId);
 			if (marketPositions.Count == 0)
 				return;
-			Order latestPosition = marketPositions[0];
+			OrderTypes.ProtectiveOrder latestPosition = marketPositions[0];
 			for (int index = 1; index < marketPositions.Count; ++index)
 			{
 				var position = marketPositions[index];
@@ -48,7 +48,7 @@ namespace Positions
 			// Cancel type 8 goes with an explicit id list; the by-instrument path below uses type
 			// 1 and passes the positions instead.
 			int cancelType = 8;
-			Instrument instrument1 = instrument;
+			IInstrument instrument1 = instrument;
 			Account account1 = account;
 			List<string> stringList = new List<string>();
 			stringList.Add(latestPosition.GetId());
@@ -59,13 +59,13 @@ namespace Positions
 		/// Submits cancel type 1 with the whole market-position list for the instrument and account
 		/// and no id list. An empty list is still submitted.
 		/// </summary>
-		public static void CancelAllForInstrument(Instrument instrument, Account account, PlacedFrom placeFrom)
+		public static void CancelAllForInstrument(IInstrument instrument, Account account, PlacedFrom placeFrom)
 		{
-			List<Order> marketPositions = global::Charting.UserSession.Current.DCache.OpenOrdersCache.GetMarketPositions(instrument, account.AccountId);
+			List<OrderTypes.ProtectiveOrder> marketPositions = global::Charting.UserSession.Current.DCache.OpenOrdersCache.GetMarketPositions(instrument, account.AccountId);
 			int num = 1;
-			Instrument instrument1 = instrument;
+			IInstrument instrument1 = instrument;
 			Account account1 = account;
-			List<Order> positions = marketPositions;
+			List<OrderTypes.ProtectiveOrder> positions = marketPositions;
 			SubmitOrderAction(num, instrument1, account1, null, positions, OrderActions.DispatchClosedPositionNotice, placeFrom);
 		}
 
@@ -230,11 +230,11 @@ namespace Positions
 				if (PositionStore.SelectedRows.Count > 0)
 				{
 					ArrayList path2_1 = PositionStore.SelectedRows;
-					List<Order> pathr2_1 = GetVisibleOrders();
+					List<OrderTypes.ProtectiveOrder> pathr2_1 = GetVisibleOrders();
 					
 					if (PositionStore.SelectedRows[0] is OrderTableModel)
 					{
-						Order path2_2 = ((OrderTableModel)path2_1[0]).CurrentOrder;
+						OrderTypes.ProtectiveOrder path2_2 = ((OrderTableModel)path2_1[0]).CurrentOrder;
 						List<Account> account2 = new List<Account>();
 						account2.Add(path2_2.GetAccount());
 						this.toolBarButton9.Enabled = TradeHistory.TradeAllowance.CheckOrdersCancel(pathr2_1.ToArray()).IsBlocked;
@@ -244,7 +244,7 @@ namespace Positions
 						int num = this.CountSingleOrders(pathr2_1, out itemModifyMessage);
 						// When CountSingleOrders returns zero or less, the button takes the Value
 						// of a failure result and is never asked about conversion to market.
-						this.toolBarButton11.Enabled = num <= 0 ? ValidationResult.Create("Unable to modify order opened through MAM panel").IsAllowed : TradeHistory.TradeAllowance.CheckOrdersExecuteAtMarket(pathr2_1.ToArray()).IsBlocked;
+						this.toolBarButton11.Enabled = num <= 0 ? TradeHistory.TradeAccessResult.Create("Unable to modify order opened through MAM panel").IsAllowed : TradeHistory.TradeAllowance.CheckOrdersExecuteAtMarket(pathr2_1.ToArray()).IsBlocked;
 						string str1 = path2_2.GetInstrument()?.DisplayName ?? "";
 						// The button label gets the first selected order's instrument name; with
 						// no instrument it ends with a trailing space. The else branch puts back
@@ -274,7 +274,7 @@ namespace Positions
 					bool isAnySelected4 = false;
 					bool isAnySelected5 = false;
 					bool isAnySelected6 = false;
-					List<Order> path2_3 = GetAllOrders();
+					List<OrderTypes.ProtectiveOrder> path2_3 = GetAllOrders();
 					// Unlike the other flags, "cancel all" needs only one order of any kind; it is
 					// computed from the count, not from the loop.
 					isAnySelected = path2_3.Count > 0;
@@ -287,7 +287,7 @@ namespace Positions
 						{
 							break;
 						}
-						Order tags = path2_3[index];
+						OrderTypes.ProtectiveOrder tags = path2_3[index];
 						if (tags != null)
 						{
 							if (!isAnySelected1 && tags.GetSide() == 10000)

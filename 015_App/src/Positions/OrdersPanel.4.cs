@@ -134,8 +134,8 @@ namespace Positions
                                 {
                                     break;
                                 }
-                                List<Order> selectedOrders =
-                                    new List<Order>(
+                                List<OrderTypes.ProtectiveOrder> selectedOrders =
+                                    new List<OrderTypes.ProtectiveOrder>(
                                         PositionStore.SelectedRows.Cast<Accounts.OrderTableModel>().Select(s => s.CurrentOrder));
                                 // The selection is sorted with OrderComparer before the IDs are
                                 // taken, so IDs are submitted in that comparer's order and not in
@@ -143,7 +143,7 @@ namespace Positions
                                 selectedOrders.Sort(new OrderComparer());
 
                                 List<string> selectedOrderIDs = new List<string>();
-                                foreach (Order b in selectedOrders)
+                                foreach (OrderTypes.ProtectiveOrder b in selectedOrders)
                                 {
                                     // Rows whose model has no current order are skipped, so the ID
                                     // list can be shorter than the selection, or empty.
@@ -201,14 +201,14 @@ namespace Positions
         /// </summary>
         /// <param name="orders">the orders</param>
         /// <returns>a list of instruments, or empty array</returns>
-        public static List<LorbeVik.Cache.Instruments.InstrumentDescription> GetInstrumentDescriptions(List<Order> orders)
+        public static List<LorbeVik.Cache.Instruments.InstrumentDescription> GetInstrumentDescriptions(List<OrderTypes.ProtectiveOrder> orders)
         {
             List<LorbeVik.Cache.Instruments.InstrumentDescription> instrumentNameSymbols = new List<LorbeVik.Cache.Instruments.InstrumentDescription>();
             // An empty order list skips the scan and returns a new empty list; a null list throws
             // on Count.
             if (orders.Count >= 1)
             {
-                List<Instrument> instrumentObjects = new List<Instrument>();
+                List<IInstrument> instrumentObjects = new List<IInstrument>();
                 for (int i = 0; i < orders.Count; i++)
                 {
                     // Instruments are deduplicated with List.Contains, which uses the instrument's
@@ -229,7 +229,7 @@ namespace Positions
             return instrumentNameSymbols;
         }
 
-        public static List<com.TalnoNor.Trading.cache.Account> GetAccounts(List<Order> orders)
+        public static List<com.TalnoNor.Trading.cache.Account> GetAccounts(List<OrderTypes.ProtectiveOrder> orders)
         {
             List<com.TalnoNor.Trading.cache.Account> accountlist = new List<com.TalnoNor.Trading.cache.Account>();
             // An empty order list returns an empty account list; a null list throws on Count.

@@ -26,12 +26,12 @@ namespace Positions
             base.preparePopup();
 
             ArrayList allSelectedOrders = PositionStore.SelectedRows;
-            List<Order> visibleOrders = GetVisibleOrders();
+            List<OrderTypes.ProtectiveOrder> visibleOrders = GetVisibleOrders();
 
             // The first selected row supplies the order used for per-order captions and filters;
             // it stays null when nothing is selected, which sends the method to the disabled
             // branch below.
-            Order orderClicked = allSelectedOrders.Count > 0 ? (allSelectedOrders[0] as Accounts.OrderTableModel).CurrentOrder : null;
+            OrderTypes.ProtectiveOrder orderClicked = allSelectedOrders.Count > 0 ? (allSelectedOrders[0] as Accounts.OrderTableModel).CurrentOrder : null;
 
             ToolStripMenuItem ModifyMenuItem = GetMenuCommandById("panel.orders.menu.ModifyOrder");
             ToolStripMenuItem ExecuteMenuItem = GetMenuCommandById("panel.orders.menu.ExecuteAsMarket");
@@ -107,7 +107,7 @@ namespace Positions
 
             // Collects the order behind every selected row, not only the first, so the OCO link
             // and unlink items reflect the whole selection.
-            List<Order> selected = new List<Order>();
+            List<OrderTypes.ProtectiveOrder> selected = new List<OrderTypes.ProtectiveOrder>();
             foreach (object item in allSelectedOrders)
             {
                 selected.Add((item as Accounts.OrderTableModel).CurrentOrder);
@@ -118,13 +118,13 @@ namespace Positions
 
             // Any selection, even of orders that cannot be linked, enables the OCO add and remove
             // items; only an empty selection disables them, with a localized reason.
-            ValidationResult result = allSelectedOrders.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NoOrdersSelected"));
+            TradeHistory.TradeAccessResult result = allSelectedOrders.Count > 0 ? TradeHistory.TradeAccessResult.CreateAllowed() : TradeHistory.TradeAccessResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NoOrdersSelected"));
             if (AddOcoToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(AddOcoToolStripMenuItem, result, null);
             if (RemoveOcoToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(RemoveOcoToolStripMenuItem, result, null);
             if (AddOcoBracketToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(AddOcoBracketToolStripMenuItem, result, null);
             if (RemoveOcoBracketToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(RemoveOcoBracketToolStripMenuItem, result, null);
 
-            ValidationResult notAllowedResult = null;
+            TradeHistory.TradeAccessResult notAllowedResult = null;
             // Cancel-all depends on the total order count, not the selection; with zero orders it
             // is disabled with a reason rather than hidden.
             if (RemoveMenuItem != null)
@@ -136,14 +136,14 @@ namespace Positions
                 }
                 else
                 {
-                    Core2.MenuHelper.ApplyValidation(RemoveMenuItem, ValidationResult.Create("No orders"), null);
+                    Core2.MenuHelper.ApplyValidation(RemoveMenuItem, TradeHistory.TradeAccessResult.Create("No orders"), null);
                 }
             }
 
             // Execute-as-market is first checked against every order in the cache so the item has
             // a state even with no selection; inside the clicked-order branch it is checked again
             // against the visible orders only.
-            List<Order> allOrders = new List<Order>(from s in global::Charting.UserSession.Current.GetTradingCache().GetOrders(false).Cast<Order>() select s);
+            List<OrderTypes.ProtectiveOrder> allOrders = new List<OrderTypes.ProtectiveOrder>(from s in global::Charting.UserSession.Current.GetTradingCache().GetOrders(false).Cast<OrderTypes.ProtectiveOrder>() select s);
             AccountCheckResult executeAsMarketResult = TradeHistory.TradeAllowance.CheckOrdersExecuteAtMarket(allOrders.ToArray());
             Core2.MenuHelper.ApplyCheck(ExecuteMenuItem, executeAsMarketResult);
             // Per-order actions are evaluated only when a row is selected and the panel is not the
@@ -217,7 +217,7 @@ namespace Positions
                     // the add-OCO or remove-OCO check decide. A failing add-OCO check is applied
                     // first, then a failing remove-OCO check; when both pass, the add-OCO result
                     // enables the menu.
-                    ValidationResult isAllowedResult = ValidateSlTpModify();
+                    TradeHistory.TradeAccessResult isAllowedResult = ValidateSlTpModify();
                     if (isAllowedResult.IsAllowed)
                     {
                         AccountCheckResult cmdAddOCOOrder = TradeHistory.TradeAllowance.CheckOrdersSl(visibleOrders.ToArray());
@@ -265,7 +265,7 @@ namespace Positions
                     executeAsMarketResult = TradeHistory.TradeAllowance.CheckOrdersExecuteAtMarket(visibleOrders.ToArray());
                     if (groupCount <= 0)
                     {
-                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemSelected, ValidationResult.Create("Unable to modify order opened through MAM panel"), null);
+                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemSelected, TradeHistory.TradeAccessResult.Create("Unable to modify order opened through MAM panel"), null);
                     }
                     else
                     {
@@ -277,11 +277,11 @@ namespace Positions
                     ExecuteMenuItemMamTagToolStripMenuItem.Visible = orderGroups.Count > 0 && !Localization.Localizer.IsHidden("panel.orders.menu.ExecuteAsMarket");
                     if (orderGroups.Count <= 0)
                     {
-                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, ValidationResult.Create("listGroups.Count <= 0"), null);
+                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, TradeHistory.TradeAccessResult.Create("listGroups.Count <= 0"), null);
                     }
                     else
                     {
-                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, ValidationResult.CreateAllowed(), null);
+                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, TradeHistory.TradeAccessResult.CreateAllowed(), null);
                     }
 
                     // Submenu entries are rebuilt on every opening; clearing first keeps entries
@@ -323,7 +323,7 @@ namespace Positions
                     // The filter is built from the clicked order's account, instrument, side and
                     // route, so group cancel permission follows the first selected row, not each
                     // selected order.
-                    ValidationResult group0res = TradeHistory.TradeAllowance.Evaluate(
+                    TradeHistory.TradeAccessResult group0res = TradeHistory.TradeAllowance.Evaluate(
                         new Core2.AccountFilter(new List<Account>() { (orderClicked as TradeOrder).GetAccount() }, (orderClicked as TradeOrder).GetInstrument(), 
                             orderClicked.GetSide(), (orderClicked as TradeOrder).GetRoute()));
                     if (orderClicked != null && global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_MAM", null) && group0res.IsAllowed)
@@ -383,15 +383,15 @@ namespace Positions
             {
                 if (Utils.IsPro())
                 {
-                    notAllowedResult = ValidationResult.Create(IsAllowedResponceReason.ProOnly.ToString());
+                    notAllowedResult = TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.ProOnly.ToString());
                 }
                 else if (Utils.IsMAMPanel())
                 {
-                    notAllowedResult = ValidationResult.Create(IsAllowedResponceReason.MAMOpenedOrderCanNotBeChanged.ToString());
+                    notAllowedResult = TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.MAMOpenedOrderCanNotBeChanged.ToString());
                 }
                 else
                 {
-                    notAllowedResult = ValidationResult.Create("No orders selected");
+                    notAllowedResult = TradeHistory.TradeAccessResult.Create("No orders selected");
                 }
                 
                 Core2.MenuHelper.ApplyValidation(ModifyMenuItem, notAllowedResult, null);
@@ -429,21 +429,21 @@ namespace Positions
             // same pro-only, then MAM-panel precedence, then an empty order list.
             if (Utils.IsPro())
             {
-                notAllowedResult = ValidationResult.Create(IsAllowedResponceReason.ProOnly.ToString());
+                notAllowedResult = TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.ProOnly.ToString());
                 Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(subDropDownMenu, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(secondSubDropDownMenu, notAllowedResult, null);
             }
             else if (Utils.IsMAMPanel())
             {
-                notAllowedResult = ValidationResult.Create(IsAllowedResponceReason.MAMOpenedOrderCanNotBeChanged.ToString());
+                notAllowedResult = TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.MAMOpenedOrderCanNotBeChanged.ToString());
                 Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(subDropDownMenu, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(secondSubDropDownMenu, notAllowedResult, null);
             }
             else if (GetAllOrders().Count <= 0)
             {
-                notAllowedResult = ValidationResult.Create("No orders");
+                notAllowedResult = TradeHistory.TradeAccessResult.Create("No orders");
                 Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(subDropDownMenu, notAllowedResult, null);
             }
@@ -454,7 +454,7 @@ namespace Positions
                 // re-enabled below.
                 if (!TradeHistory.TradeAllowance.CheckGeneralTrading(false, true).IsAllowed && visibleOrders.Count == 0)
                 {
-                    notAllowedResult = ValidationResult.Create("No orders selected");
+                    notAllowedResult = TradeHistory.TradeAccessResult.Create("No orders selected");
                     Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);
                     Core2.MenuHelper.ApplyValidation(subDropDownMenu, notAllowedResult, null);
                     Core2.MenuHelper.ApplyValidation(secondSubDropDownMenu, notAllowedResult, null);

@@ -40,7 +40,7 @@ namespace Positions
         /// Checks a group SL/TP change before it is made, stopping at the first selected order that
         /// fails. An empty selection is allowed.
         /// </summary>
-        private ValidationResult ValidateSlTpModify()
+        private TradeHistory.TradeAccessResult ValidateSlTpModify()
         {
             ArrayList arrayList = PositionStore.SelectedRows;
             // flag records that some SL or TP leg uses a percent offset and flag2 that some leg
@@ -53,18 +53,18 @@ namespace Positions
                 var order = row.CurrentOrder;
                 if (order.IsSLOrder || order.IsTPOrder || (order.GetOrderType() == 10031 && order.getStopOrderType() != "-1" && order.getStopOrderType() != ""))
                 {
-                    return ValidationResult.Create("Selected no SLTP order");
+                    return TradeHistory.TradeAccessResult.Create("Selected no SLTP order");
                 }
 
                 OrderTriggerState sltpHolder = ((TradeOrder)order).SlTpHolder;
                 // An order that has an offset but no price on either leg is refused.
                 if ((!sltpHolder.IsStopPriceUnset && sltpHolder.StopTriggerType != OrderSide.Price) || (!sltpHolder.IsTrailingPriceUnset && sltpHolder.LimitTriggerType != OrderSide.Price))
                 {
-                    return ValidationResult.Create("To modify group of orders, each one has to take SL/TP values in offset");
+                    return TradeHistory.TradeAccessResult.Create("To modify group of orders, each one has to take SL/TP values in offset");
                 }
                 if (!sltpHolder.IsTrailingPriceUnset && sltpHolder.LimitTriggerType == OrderSide.Price && !sltpHolder.IsStopPriceUnset && !Utils.GetSltpOffsetMode())
                 {
-                    return ValidationResult.Create("To modify group of orders, the option Set SL/TP values in offset has to take value true");
+                    return TradeHistory.TradeAccessResult.Create("To modify group of orders, the option Set SL/TP values in offset has to take value true");
                 }
 
                 // Only legs with no fixed price add to the offset mode tally. A leg set by price
@@ -95,12 +95,12 @@ namespace Positions
                 // selection, even if across different orders.
                 if (flag & flag2)
                 {
-                    return ValidationResult.Create("To modify group of orders, each one has to take SL/TP values in same offset");
+                    return TradeHistory.TradeAccessResult.Create("To modify group of orders, each one has to take SL/TP values in same offset");
                 }
                 // A percent offset is only accepted for a single order.
                 if (flag && arrayList.Count > 1)
                 {
-                    return ValidationResult.Create("Not allow modify group of orders in percent offset");
+                    return TradeHistory.TradeAccessResult.Create("Not allow modify group of orders in percent offset");
                 }
             }
 
@@ -108,22 +108,22 @@ namespace Positions
             // own percent leg.
             if(Utils.OffsetMode == OffsetModeView.Percent && arrayList.Count > 1)
             {
-                return ValidationResult.Create("Not allow modify group of orders in percent offset");
+                return TradeHistory.TradeAccessResult.Create("Not allow modify group of orders in percent offset");
             }
-            return ValidationResult.CreateAllowed();
+            return TradeHistory.TradeAccessResult.CreateAllowed();
         }
 
         /// <summary>
         /// Counts the non-null orders where IsActiveOrder is false. singleOrderID gets the id of
         /// the last such order, or stays null when none is found.
         /// </summary>
-        private int CountSingleOrders(List<Order> ordersArray, out string singleOrderID)
+        private int CountSingleOrders(List<OrderTypes.ProtectiveOrder> ordersArray, out string singleOrderID)
 		{
 			int num = 0;
 			singleOrderID = null;
 			for (int i = 0; i < ordersArray.Count; i++)
 			{
-				Order order = ordersArray[i];
+				OrderTypes.ProtectiveOrder order = ordersArray[i];
 				if (order != null && !((TradeOrder)order).IsActiveOrder())
 				{
 					num++;
@@ -269,7 +269,7 @@ namespace Positions
 				{
 					return;
 				}
-				List<Order> list = new List<Order>();
+				List<OrderTypes.ProtectiveOrder> list = new List<OrderTypes.ProtectiveOrder>();
 				for (int i = 0; i < arrayList.Count; i++)
 				{
 					list.Add(((OrderTableModel)arrayList[i]).CurrentOrder);
@@ -287,13 +287,13 @@ namespace Positions
 		/// are gathered in selection order, and the loop returns at the first order whose account
 		/// differs from the first order's account by !=.
 		/// </summary>
-		public static void ModifyOrders(List<Order> orders, CloseCallback ModifyCallback)
+		public static void ModifyOrders(List<OrderTypes.ProtectiveOrder> orders, CloseCallback ModifyCallback)
 		{
 			if (orders.Count == 0)
 			{
 				return;
 			}
-			Order order = orders[0];
+			OrderTypes.ProtectiveOrder order = orders[0];
 			Account account = ((TradeOrder)order).GetAccount();
 			if (global::Charting.UserSession.Current.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
 			{
@@ -314,8 +314,8 @@ namespace Positions
 			}
 			else if (orders.Count == 2)
 			{
-				Order order2 = orders[0];
-				Order order3 = orders[1];
+				OrderTypes.ProtectiveOrder order2 = orders[0];
+				OrderTypes.ProtectiveOrder order3 = orders[1];
 				if (order2 != null && order3 != null)
 				{
 					ModifyOrder(order2, ((TradeOrder)order3).GetId(), ModifyCallback);
@@ -333,7 +333,7 @@ namespace Positions
 				{
 					return;
 				}
-				List<Order> list = new List<Order>();
+				List<OrderTypes.ProtectiveOrder> list = new List<OrderTypes.ProtectiveOrder>();
 				for (int i = 0; i < arrayList.Count; i++)
 				{
 					list.Add(((OrderTableModel)arrayList[i]).CurrentOrder);
@@ -349,13 +349,13 @@ namespace Positions
 		/// Sends "-1" as the bound id for each order. Without advanced OCO mode, this only happens
 		/// when exactly two orders are selected.
 		/// </summary>
-		public static void CancelBoundOrders(List<Order> orders, CloseCallback ModifyCallback)
+		public static void CancelBoundOrders(List<OrderTypes.ProtectiveOrder> orders, CloseCallback ModifyCallback)
 		{
 			if (orders.Count == 0)
 			{
 				return;
 			}
-			Order order = orders[0];
+			OrderTypes.ProtectiveOrder order = orders[0];
 			Account account = ((TradeOrder)order).GetAccount();
 			if (global::Charting.UserSession.Current.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
 			{
@@ -370,8 +370,8 @@ namespace Positions
 			}
 			else if (orders.Count == 2)
 			{
-				Order order2 = orders[0];
-				Order order3 = orders[1];
+				OrderTypes.ProtectiveOrder order2 = orders[0];
+				OrderTypes.ProtectiveOrder order3 = orders[1];
 				if (order2 != null && order3 != null)
 				{
 					ModifyOrder(order2, "-1", ModifyCallback);
@@ -402,7 +402,7 @@ namespace Positions
 		/// <summary>
 		/// Resends the order with its current fields and a new bound id.
 		/// </summary>
-		private static void ModifyOrder(Order order, string boundTo, CloseCallback ModifyCallback)
+		private static void ModifyOrder(OrderTypes.ProtectiveOrder order, string boundTo, CloseCallback ModifyCallback)
 		{
 			TradeOrder tradeOrder = (TradeOrder)order;
 			double num = tradeOrder.GetPrice();
@@ -469,9 +469,9 @@ namespace Positions
 		private void LoadOrderItems()
 		{
 			ResetCancellationToken();
-			List<Order> ordersList = GetOrdersList(activeOnly: true);
+			List<OrderTypes.ProtectiveOrder> ordersList = GetOrdersList(activeOnly: true);
             var token = _cancellationTokenSource.Token;
-            Action<Order> addOrder = delegate (Order order)
+            Action<OrderTypes.ProtectiveOrder> addOrder = delegate (OrderTypes.ProtectiveOrder order)
             {
                 TableRow row = PositionStore.GetOrCreateRow(CreateOrderItem(null, order, global::Charting.AppContext.Instance.GetSettings()));
                 PopulateRow(row);
@@ -510,7 +510,7 @@ namespace Positions
             PositionStore.ResetRows();
         }
 
-        protected virtual List<Order> GetOrdersList(bool activeOnly)
+        protected virtual List<OrderTypes.ProtectiveOrder> GetOrdersList(bool activeOnly)
         {
             return global::Charting.UserSession.Current.GetOrderCacheHandler().GetOrders(activeOnly);
         }
@@ -606,9 +606,9 @@ namespace Positions
 			ArrayList arrayList = PositionStore.SelectedRows;
 			if (arrayList.Count > 0)
 			{
-				Order order = ((OrderTableModel)arrayList[0]).CurrentOrder;
+				OrderTypes.ProtectiveOrder order = ((OrderTableModel)arrayList[0]).CurrentOrder;
 				bool flag = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_TRADING");
-				ValidationResult validationResult = TradeHistory.TradeAllowance.ValidateOrderBook(order, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false);
+				TradeHistory.TradeAccessResult validationResult = TradeHistory.TradeAllowance.ValidateOrderBook(order, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false);
 				// A validation failure message takes precedence over the missing trading
 				// permission message.
 				if (flag && validationResult.IsAllowed)
@@ -708,7 +708,7 @@ namespace Positions
 			// skipped.
 			if (arrayList.Count > 0 && arrayList[0] is OrderTableModel)
 			{
-				List<Order> list = new List<Order>();
+				List<OrderTypes.ProtectiveOrder> list = new List<OrderTypes.ProtectiveOrder>();
 				for (int i = 0; i < arrayList.Count; i++)
 				{
 					if (arrayList[i] is OrderTableModel)
@@ -725,7 +725,7 @@ namespace Positions
 			ArrayList arrayList = PositionStore.SelectedRows;
 			if (arrayList.Count > 0 && arrayList[0] is OrderTableModel)
 			{
-				List<Order> list = new List<Order>();
+				List<OrderTypes.ProtectiveOrder> list = new List<OrderTypes.ProtectiveOrder>();
 				for (int i = 0; i < arrayList.Count; i++)
 				{
 					if (arrayList[i] is OrderTableModel)

@@ -127,7 +127,7 @@ namespace Positions
             toolBarPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
         }
 
-        private void RefreshOrderItem(Order order)
+        private void RefreshOrderItem(OrderTypes.ProtectiveOrder order)
         {
             TableRow rw = PositionStore.FindRow(OrderTableModel.GetOrderId(order));
             if (rw != null)
@@ -168,7 +168,7 @@ namespace Positions
                 BaseDataCache_AddOrderEvent(null, position.GetStopOrder());
         }
 
-        protected void HandleOrderUpdated(TradeHistory.DataCache2 sender, Order order)
+        protected void HandleOrderUpdated(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
         {
             if (PositionStore == null)
                 return;
@@ -186,14 +186,14 @@ namespace Positions
                 BaseDataCache_AddOrderEvent(null, position.GetTakeOrder());
         }
 
-        protected void HandleOrderChanged(TradeHistory.DataCache2 sender, Order order)
+        protected void HandleOrderChanged(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
         {
             if (PositionStore == null)
                 return;
             RefreshOrderItem(order);
         }
 
-        protected virtual void BaseDataCache_RemoveOrderEvent(TradeHistory.DataCache2 sender, Order order)
+        protected virtual void BaseDataCache_RemoveOrderEvent(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
         {
             if (PositionStore == null)
                 return;
@@ -204,7 +204,7 @@ namespace Positions
             PositionStore.RemoveRow(orderId);
         }
 
-        protected virtual void BaseDataCache_AddOrderEvent(TradeHistory.DataCache2 sender, Order order)
+        protected virtual void BaseDataCache_AddOrderEvent(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
         {
             if (PositionStore == null)
                 return;
@@ -226,7 +226,7 @@ namespace Positions
             }
             else
             {
-                GridItem orderItem = rw.Item;
+                ITableItem orderItem = rw.Item;
                 if (orderItem is OrderTableModel)
                 {
                     OrderTableModel item = (OrderTableModel)orderItem;
@@ -411,7 +411,7 @@ namespace Positions
             ShowToolBar = false;
         }
 
-        public virtual OrderTableModel CreateOrderItem(ApplicationHost multiCache, Order order, SessionSettings sessionSettings)
+        public virtual OrderTableModel CreateOrderItem(ApplicationHost multiCache, OrderTypes.ProtectiveOrder order, SessionSettings sessionSettings)
         {
             return new OrderTableModel(multiCache, order, sessionSettings);
         }

@@ -173,7 +173,7 @@ namespace Positions
                             else
                             {
 
-                                Order cmd = row.CurrentOrder.DataCache.OpenOrdersCache.FindOrder(Status);
+                                OrderTypes.ProtectiveOrder cmd = row.CurrentOrder.DataCache.OpenOrdersCache.FindOrder(Status);
                                 if (cmd != null)
                                 {
                                     // The master order always opens with zero offset and quick
@@ -208,7 +208,7 @@ namespace Positions
                 }
                 if (PositionStore.SelectedRows != null)
                 {
-                    Dictionary<int, Order> execs = new Dictionary<int, Order>();
+                    Dictionary<int, OrderTypes.ProtectiveOrder> execs = new Dictionary<int, OrderTypes.ProtectiveOrder>();
                     // The menu item's Tag holds comma-separated order ids. Unparsable ids are
                     // skipped, and an id listed twice yields one entry.
                     String[] ids = ((String)((ToolStripMenuItem)sender).Tag).Split(',');
@@ -289,7 +289,7 @@ namespace Positions
 
         public void ExecuteAllOrders(object sender, EventArgs e)
         {
-            List<Order> Sls = new List<Order>();
+            List<OrderTypes.ProtectiveOrder> Sls = new List<OrderTypes.ProtectiveOrder>();
             ArrayList SlsP = PositionStore.SelectedRows;
             if (SlsP != null)
             {
@@ -340,13 +340,13 @@ namespace Positions
                 {
                     return;
                 }
-                List<Order> execs = new List<Order>();
+                List<OrderTypes.ProtectiveOrder> execs = new List<OrderTypes.ProtectiveOrder>();
 
                 // Empty entries are removed, but a non-numeric id makes Convert.ToInt32 throw.
                 // That is caught below, and nothing is executed.
                 foreach (string id in ((ToolStripMenuItem)sender).Tag.ToString().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    List<Order> possibleOrders = global::Charting.UserSession.Current.GetTradingCache().GetGroupOrders(Convert.ToInt32(id));
+                    List<OrderTypes.ProtectiveOrder> possibleOrders = global::Charting.UserSession.Current.GetTradingCache().GetGroupOrders(Convert.ToInt32(id));
                     if (possibleOrders.Count > 0)
                     {
                         // Only the first order found for each id is executed.
@@ -434,7 +434,7 @@ namespace Positions
 
                 // Requests go out one at a time, and each waits for its response before the next
                 // order is sent.
-                foreach (Order execution in (ArrayList)args[0])
+                foreach (OrderTypes.ProtectiveOrder execution in (ArrayList)args[0])
                 {
                     OrderModifyRequest execCloseReq = new OrderModifyRequest(execution, placed_from);
                     Quote1Message lastQuote = execution.GetInstrument().GetLastValidQuote(10031);
@@ -503,7 +503,7 @@ namespace Positions
             {
                 if (mdc != null)
                 {
-                    List<Order> execs = mdc.OpenOrdersCache.GetGroupOrders(groupId);
+                    List<OrderTypes.ProtectiveOrder> execs = mdc.OpenOrdersCache.GetGroupOrders(groupId);
                     if (execs.Count > 0)
                     {
                         // The request waits for a response, so it runs off the UI thread. Nothing
@@ -522,7 +522,7 @@ namespace Positions
         {
             try
             {
-                List<Order> orders = obj as List<Order>;
+                List<OrderTypes.ProtectiveOrder> orders = obj as List<OrderTypes.ProtectiveOrder>;
                 if (orders != null)
                 {
 
@@ -531,7 +531,7 @@ namespace Positions
                     {
                         // One cancel request covers the whole group. The first order supplies the
                         // group id, instrument and request cache.
-                        Order order = orders[0];
+                        OrderTypes.ProtectiveOrder order = orders[0];
                         var rsp = CancelRequestFactory.Create(null, null, null, PlacedFrom.ORDERS_PANEL_HOT_BTN);
                         rsp.SetBusinessEntity(order.GetGroupId().ToString());
                         rsp.SetInstrument(order.GetInstrument());
@@ -567,7 +567,7 @@ namespace Positions
 
             if (selectedRow != null)
             {
-                Order order_In = selectedRow.CurrentOrder;
+                OrderTypes.ProtectiveOrder order_In = selectedRow.CurrentOrder;
                 var p = AccessControl.Instance.OpenOrderEntry(true, true, true, null, null, false);
                 // Symbol linking is skipped when the order has no instrument spec, but account
                 // linking always runs.
@@ -635,9 +635,9 @@ namespace Positions
         /// The orders the table lists after its filters (the rows shown), in row order; the
         /// cancel buttons act on them.
         /// </summary>
-        private List<Order> GetFilterList()
+        private List<OrderTypes.ProtectiveOrder> GetFilterList()
         {
-            List<Order> orders = new List<Order>();
+            List<OrderTypes.ProtectiveOrder> orders = new List<OrderTypes.ProtectiveOrder>();
             foreach (TableRow row in PositionStore.Rows)
             {
                 OrderTableModel model = row.Item as OrderTableModel;
@@ -650,21 +650,21 @@ namespace Positions
         }
 
         /// <summary>The active orders of the cache, whether the table shows them or not.</summary>
-        private List<Order> GetAllOrders()
+        private List<OrderTypes.ProtectiveOrder> GetAllOrders()
         {
             return GetOrdersList(true);
         }
 
-        private List<Order> GetExpandedOrders()
+        private List<OrderTypes.ProtectiveOrder> GetExpandedOrders()
         {
-            List<Order> expandedOrders = new List<Order>();
+            List<OrderTypes.ProtectiveOrder> expandedOrders = new List<OrderTypes.ProtectiveOrder>();
             // Only top-level rows are scanned, so expanded rows nested deeper are not returned.
             foreach (TableRow row in PositionStore.ChildRows)
             {
                 var oBO = row.Item as OrderTableModel;
                 if (oBO != null && oBO.HasChildren && oBO.Row.IsExpanded)
                 {
-                    Order order = oBO.CurrentOrder;
+                    OrderTypes.ProtectiveOrder order = oBO.CurrentOrder;
                     if (order != null)
                     {
                         expandedOrders.Add(order);
@@ -676,7 +676,7 @@ namespace Positions
             return expandedOrders;
         }
 
-        private void OnRefreshConnectedOrders(Order order)
+        private void OnRefreshConnectedOrders(OrderTypes.ProtectiveOrder order)
         {
             TableRow row = PositionStore.GetOrCreateRow(CreateOrderItem(null, order, global::Charting.AppContext.Instance.GetSettings()));
             PopulateRow(row);

@@ -158,7 +158,7 @@ namespace Positions
                     else
                     {
                         List<OrderTypes.Position2> localPositions = global::Charting.UserSession.Current.getLocalStorageItem().getBordersForSelectedPositions();
-                        List<Order> localBorders = global::Charting.UserSession.Current.getLocalStorageItem().getSelectedPendingCashOrders();
+                        List<OrderTypes.ProtectiveOrder> localBorders = global::Charting.UserSession.Current.getLocalStorageItem().getSelectedPendingCashOrders();
 
                         // Either list being null counts the same as empty.
                         if ((localPositions != null && localPositions.Count > 0) || (localBorders != null && localBorders.Count > 0))

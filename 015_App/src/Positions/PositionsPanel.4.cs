@@ -132,7 +132,7 @@ namespace Positions
                                 container.Contract = pItPosition.Tradable;
                                 container.Instrument = pItPosition.GetInstrument().InstrumentDescription;
                                 container.Comment = pItPosition.GetPositionId();
-                                container.ProductType = InstrumentFormatter.GetDefaultProductType(pItPosition.GetInstrument(), pItPosition.GetAccount());
+                                container.ProductType = CachedInstrument.GetDefaultProductType(pItPosition.GetInstrument(), pItPosition.GetAccount());
                                 tOrders.Add(container);
                             }
 
@@ -209,7 +209,7 @@ namespace Positions
                         var orders = global::Charting.UserSession.Current.DCache.OpenOrdersCache.GetOrders();
                         var orderIds = new List<string>();
 
-                        var externalOrderList = new List<Order>();
+                        var externalOrderList = new List<OrderTypes.ProtectiveOrder>();
 
                         foreach (var order in orders)
                         {
@@ -564,7 +564,7 @@ namespace Positions
         /// <summary>
         /// Handle cell button click
         /// </summary>
-        public void OnContextMenuAction(GridItem item, int index)
+        public void OnContextMenuAction(ITableItem item, int index)
         {
             try
             {
@@ -577,7 +577,7 @@ namespace Positions
                     // and take-profit orders may be modified.
                     if (selPos.Count >= 1 &&
                         (TradeHistory.TradeAllowance.CheckPositionsSlTp(selPos.ToArray()).IsBlocked ||
-                        TradeHistory.TradeAllowance.CheckOrdersModify(new Order[] { selPos[0].GetStopLossOrder(), selPos[0].GetTakeProfitOrder() }).IsBlocked))
+                        TradeHistory.TradeAllowance.CheckOrdersModify(new OrderTypes.ProtectiveOrder[] { selPos[0].GetStopLossOrder(), selPos[0].GetTakeProfitOrder() }).IsBlocked))
                     {
                         bool isSL = false, isTP = false, isPTQty = false;
                         string hookname = string.Empty;

@@ -673,7 +673,7 @@ namespace Positions
             {
                 // Assumes the check result holds at least one response when a single position is
                 // refused.
-                ValidationResult isAllowedResp = closeAllowedResponce.Reasons.FirstOrDefault();
+                TradeHistory.TradeAccessResult isAllowedResp = closeAllowedResponce.Reasons.FirstOrDefault();
                 IsAllowedResponceReason reasonCode = isAllowedResp.Reason;
 
                 switch (reasonCode)
@@ -708,7 +708,7 @@ namespace Positions
             var rows = PositionStore.SelectedRows;
             if (rows.Count >= 1)
             {
-                List<Instrument> instruments = new List<Instrument>();
+                List<IInstrument> instruments = new List<IInstrument>();
 
                 for (int i = 0; i < rows.Count; i++)
                 {
@@ -716,7 +716,7 @@ namespace Positions
                     {
                         if (!instruments.Contains(((BasePosition)((PositionRow)rows[i]).Position).Instrument))
                         {
-                            Instrument instrument = ((BasePosition)((PositionRow)rows[i]).Position).GetInstrument();
+                            IInstrument instrument = ((BasePosition)((PositionRow)rows[i]).Position).GetInstrument();
 
                             instruments.Add(instrument);
                         }

@@ -219,12 +219,12 @@ namespace Positions
 			// only one reason is reported.
 			if (PositionStore.SelectedRows == null || PositionStore.SelectedRows.Count == 0)
 			{
-				message = ValidationResult.Create("No positions selected").Message;
+				message = TradeHistory.TradeAccessResult.Create("No positions selected").Message;
 				return false;
 			}
 			if (PositionStore.SelectedRows.Count > 1)
 			{
-				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_SelectedFew).Message;
+				message = TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.SetBreakeven_SelectedFew).Message;
 				return false;
 			}
 			PositionRow row = (PositionRow)PositionStore.SelectedRows[0];
@@ -244,7 +244,7 @@ namespace Positions
 				message = Charting.Localization2.Translate("panel.positions.breakeven.slOrderIsNotExists");
 				return false;
 			}
-			ValidationResult showMessage = TradeHistory.TradeAllowance.CheckOrderModify(row.Position.GetStopLossOrder());
+			TradeHistory.TradeAccessResult showMessage = TradeHistory.TradeAllowance.CheckOrderModify(row.Position.GetStopLossOrder());
 			if (!showMessage.IsAllowed)
 			{
 				message = showMessage.Message;
@@ -262,12 +262,12 @@ namespace Positions
 			// both the value and HasValue must match.
 			if (num.GetValueOrDefault() == optionExerciseStatus && num != null)
 			{
-				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_OPT_EXPIRE).Message;
+				message = TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.SetBreakeven_OPT_EXPIRE).Message;
 				return false;
 			}
 			if (((TradePosition)row.Position).ProductCategory == ProductType.WARRANTS)
 			{
-				message = ValidationResult.Create(IsAllowedResponceReason.SetBreakeven_WARR_OR_CFD).Message;
+				message = TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.SetBreakeven_WARR_OR_CFD).Message;
 				return false;
 			}
 			return true;

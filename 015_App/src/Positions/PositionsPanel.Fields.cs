@@ -188,7 +188,7 @@ namespace Positions
 		private AdvancedButton partialCloseButton = new AdvancedButton();
 		private ToolStripMenuItem partialCloseMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private ConcurrentDictionary<string, OrderTypes.Position2> pendingAdds;
-		private List<Order> pendingOrders;
+		private List<OrderTypes.ProtectiveOrder> pendingOrders;
 		private object pendingOrdersLock;
 		private ConcurrentDictionary<string, OrderTypes.Position2> pendingRemovals;
 		private ToolStripMenuItem placeOrderMenuItem = new ToolStripMenuItem { Tag = string.Empty };

@@ -50,7 +50,7 @@ namespace Positions
 			this.IsInitialLoad = true;
 			this.pendingAdds = new ConcurrentDictionary<string, OrderTypes.Position2>();
 			this.pendingRemovals = new ConcurrentDictionary<string, OrderTypes.Position2>();
-			this.pendingOrders = new List<Order>();
+			this.pendingOrders = new List<OrderTypes.ProtectiveOrder>();
 			this.pendingOrdersLock = new object();
 			this.searchPanel = new SearchStripPanel();
 			this.buttonsPanel = new Panel();
@@ -132,7 +132,7 @@ namespace Positions
 			global::Charting.UserSession.Current.DCache.BuyPositionTotalFloatingChanged -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowChanged);
 			global::Charting.UserSession.Current.DCache.SellPositionTotalFloatingChanged -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowUpdate);
 			global::Charting.UserSession.Current.DCache.ObjectModified -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowRefresh);
-			global::Charting.UserSession.Current.DCache.StopLossAndTakeProfitChanged -= new Action<TradeHistory.DataCache2, Order>(this.QueueOrderUpdate);
+			global::Charting.UserSession.Current.DCache.StopLossAndTakeProfitChanged -= new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>(this.QueueOrderUpdate);
 			global::Charting.UserSession.Current.DCache.ManualOrderModified -= new DataEventHandler(this.QueueOrderUpdate);
 			// Both action gate events trigger a full reload of the open panel.
 			ActionGate.StateChanged -= new Action(this.RefreshPanelIfVisible);
@@ -151,7 +151,7 @@ namespace Positions
 			global::Charting.UserSession.Current.DCache.BuyPositionTotalFloatingChanged += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowChanged);
 			global::Charting.UserSession.Current.DCache.SellPositionTotalFloatingChanged += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowUpdate);
 			global::Charting.UserSession.Current.DCache.ObjectModified += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(this.OnPositionRowRefresh);
-			global::Charting.UserSession.Current.DCache.StopLossAndTakeProfitChanged += new Action<TradeHistory.DataCache2, Order>(this.QueueOrderUpdate);
+			global::Charting.UserSession.Current.DCache.StopLossAndTakeProfitChanged += new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>(this.QueueOrderUpdate);
 			global::Charting.UserSession.Current.DCache.ManualOrderModified += new DataEventHandler(this.QueueOrderUpdate);
 			ActionGate.StateChanged += new Action(this.RefreshPanelIfVisible);
 			ActionGate.StateUpdated += new Action(this.RefreshPanelIfVisible);
@@ -175,7 +175,7 @@ namespace Positions
 			{
 				try
 				{
-					Order[] array = null;
+					OrderTypes.ProtectiveOrder[] array = null;
 					// Copy and clear under the lock so orders queued from the UI thread during the
 					// row refresh below are kept for the next pass and are not lost or refreshed
 					// twice.
@@ -183,7 +183,7 @@ namespace Positions
 					{
 						try
 						{
-							array = new Order[this.pendingOrders.Count];
+							array = new OrderTypes.ProtectiveOrder[this.pendingOrders.Count];
 							this.pendingOrders.CopyTo(array);
 							this.pendingOrders.Clear();
 						}
@@ -199,10 +199,10 @@ namespace Positions
 							bool flag2 = position != null;
 							if (flag2)
 							{
-								Order[] array2 = array;
+								OrderTypes.ProtectiveOrder[] array2 = array;
 								for (int i = 0; i < array2.Length; i++)
 								{
-									Order order = array2[i];
+									OrderTypes.ProtectiveOrder order = array2[i];
 									// An order matches a position only if it is a stop or limit
 									// order of type 10001 on the same instrument description and
 									// the very same symbol object, since the object casts make
@@ -233,7 +233,7 @@ namespace Positions
 				this.ApplyAccountCurrency();
 			}
 		}
-		private void QueueOrderUpdate(TradeHistory.DataCache2 sender, Order order)
+		private void QueueOrderUpdate(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
 		{
 			try
 			{
@@ -246,7 +246,7 @@ namespace Positions
 						// Events may arrive off the UI thread; this re-posts the same call to the
 						// table's thread and returns, so the queueing below always runs on the UI
 						// thread.
-						this.PositionStore.BeginInvoke(new Action<TradeHistory.DataCache2, Order>(this.QueueOrderUpdate), new object[]
+						this.PositionStore.BeginInvoke(new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>(this.QueueOrderUpdate), new object[]
 						{
 							sender,
 							order
@@ -474,7 +474,7 @@ namespace Positions
 			bool flag = positionRow?.Position == null;
 			// A row needs quotes when its position, or its stop or limit order, matches the
 			// account filter; rows with no position never do.
-			return !flag && (TradeHistory.TradeAllowance.EvaluatePosition(positionRow.Position).IsAllowed || TradeHistory.TradeAllowance.EvaluateOrders(new Order[]
+			return !flag && (TradeHistory.TradeAllowance.EvaluatePosition(positionRow.Position).IsAllowed || TradeHistory.TradeAllowance.EvaluateOrders(new OrderTypes.ProtectiveOrder[]
 			{
 				positionRow.Position.GetStopOrder(),
 				positionRow.Position.GetLimitOrder()

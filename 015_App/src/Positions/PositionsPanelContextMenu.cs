@@ -42,7 +42,7 @@ namespace Positions
                     // The account filter is checked against this position's own account,
                     // instrument and product type (a market order, 10031). A share only counts
                     // toward the share-based items when that check passes.
-                    ValidationResult validationResult = TradeHistory.TradeAllowance.Evaluate(new AccountFilter(new List<Account>
+                    TradeHistory.TradeAccessResult validationResult = TradeHistory.TradeAllowance.Evaluate(new AccountFilter(new List<Account>
                     {
                         item.Account
                     }, item.Security(), 10031, item.ProductCategory));

@@ -6,7 +6,7 @@ namespace Positions
 {
     internal partial class QuotePanel : Control, ILocalizable, Resources.IThemeable
     {
-        public Instrument Instrument
+        public IInstrument Instrument
         {
             get => (((Charting.IInstrumentView)presenter).Instrument);
             set

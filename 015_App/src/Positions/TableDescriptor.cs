@@ -5,7 +5,7 @@ namespace Positions {
 
         private string[][] rows;
 
-        private Instrument jrk;
+        private IInstrument jrk;
 
         public string Name
         {
@@ -34,7 +34,7 @@ namespace Positions {
         /// <summary>
         /// Category is stored in the jrk field.
         /// </summary>
-        public Instrument Category
+        public IInstrument Category
         {
             get
             {

@@ -1885,8 +1885,8 @@ namespace Positions
                         else
                         {
                             //трактуем объемы как штуки и переводим их в реальный объем
-                            string bidQty_ = PriceFormatter.FormatVolume(subscribedInstrument, bidQty / subscribedInstrument.LotSize, account, ProductType.General);
-                            string askQty_ = PriceFormatter.FormatVolume(subscribedInstrument, askQty / subscribedInstrument.LotSize, account, ProductType.General);
+                            string bidQty_ = Trading.Orders.LotLimits.FormatVolume(subscribedInstrument, bidQty / subscribedInstrument.LotSize, account, ProductType.General);
+                            string askQty_ = Trading.Orders.LotLimits.FormatVolume(subscribedInstrument, askQty / subscribedInstrument.LotSize, account, ProductType.General);
                             venue = bidQty_ + " x " + askQty_;
                         }
                     }
@@ -1898,7 +1898,7 @@ namespace Positions
                         }
                         else
                         {
-                            venue = PriceFormatter.FormatVolume(subscribedInstrument, bidQty, account, ProductType.General) + "x" + PriceFormatter.FormatVolume(subscribedInstrument, askQty, account, ProductType.General);
+                            venue = Trading.Orders.LotLimits.FormatVolume(subscribedInstrument, bidQty, account, ProductType.General) + "x" + Trading.Orders.LotLimits.FormatVolume(subscribedInstrument, askQty, account, ProductType.General);
                         }
                     }
 
@@ -2043,7 +2043,7 @@ namespace Positions
 
                 if (symbolsLookup.SelectedInstrument != null)
                 {
-                    property = new PropertyItem("symbol", InstrumentFormatter.__n175cd6b0ebbc105864ce8744(symbolsLookup.SelectedInstrument), 3, "property.hidden");
+                    property = new PropertyItem("symbol", CachedInstrument.__n175cd6b0ebbc105864ce8744(symbolsLookup.SelectedInstrument), 3, "property.hidden");
                     properties.Add(property);
                 }
                 return properties;
@@ -2122,7 +2122,7 @@ namespace Positions
                     {
                         // The stored symbol is kept and selected later by PopulateSymbols. It is
                         // not selected at once.
-                        instrumentDescriptionToSelect = InstrumentFormatter.__n238dd3e5997a3a145657895e(descrToSelect);
+                        instrumentDescriptionToSelect = CachedInstrument.__n238dd3e5997a3a145657895e(descrToSelect);
                     }
                 }
                 prop = PropertyItem.Find(properties, "property.ShowOnlyDifferentCounterparties");

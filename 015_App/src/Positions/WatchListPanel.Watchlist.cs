@@ -438,7 +438,7 @@ namespace Positions
 
         #region cellclick
 
-        void ItChartAdvancedLinkSetClicked(GridItem item, int index)
+        void ItChartAdvancedLinkSetClicked(ITableItem item, int index)
         {
             WatchlistItem row = item as WatchlistItem;
             if (row == null) return;
@@ -679,7 +679,7 @@ namespace Positions
 
             try
             {
-                var toDelete = new List<GridItem>();
+                var toDelete = new List<ITableItem>();
                 for (int i = 0; i < PositionStore.Rows.Count; i++)
                 {
                     var ivh = (WatchlistItem)PositionStore.Rows[i].Data;
@@ -703,7 +703,7 @@ namespace Positions
         {
             try
             {
-                List<Instrument> list = new List<Instrument>();
+                List<IInstrument> list = new List<IInstrument>();
                 foreach (WatchlistItem ivh in PositionStore.SelectedRows)
                 {
                     if (ivh.Instrument != null)
@@ -725,7 +725,7 @@ namespace Positions
                 // re-validated, and the list submenu is rebuilt from the list control, each time
                 // the popup opens.
                 PopupMenu.Items[0].Enabled = true;
-                ValidationResult selection = PositionStore.SelectedRows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create("Watchlist has no selected symbol");
+                TradeHistory.TradeAccessResult selection = PositionStore.SelectedRows.Count > 0 ? TradeHistory.TradeAccessResult.CreateAllowed() : TradeHistory.TradeAccessResult.Create("Watchlist has no selected symbol");
                 if (removeInstrumentMenuButton != null)
                 {
                     MenuHelper.ApplyValidation(removeInstrumentMenuButton, selection, null);
@@ -736,7 +736,7 @@ namespace Positions
                 }
                 if (clearAllButton != null)
                 {
-                    MenuHelper.ApplyValidation(clearAllButton, PositionStore.Rows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create("Watchlist is empty"), null);
+                    MenuHelper.ApplyValidation(clearAllButton, PositionStore.Rows.Count > 0 ? TradeHistory.TradeAccessResult.CreateAllowed() : TradeHistory.TradeAccessResult.Create("Watchlist is empty"), null);
                 }
                 if (instrumentListsMenuButton != null)
                 {
@@ -882,12 +882,12 @@ namespace Positions
             if (lst.Count > 0)
                 LookupInstruments(lst.Select(x => new InstrumentItem(x)).ToList(), false, SearchInstrumentType.Symbol);
         }
-        public virtual bool SkipInstrument(Instrument instrument)
+        public virtual bool SkipInstrument(IInstrument instrument)
         {
             return false;
         }
 
-        public override Instrument getInstrument()
+        public override IInstrument getInstrument()
         {
             if (PositionStore.SelectedRows.Count > 0 && ((WatchlistItem)PositionStore.SelectedRows[0]).Instrument != null)
                 return ((WatchlistItem)PositionStore.SelectedRows[0]).Instrument;
@@ -960,7 +960,7 @@ namespace Positions
                 List<InstrumentItem> restoredInstrumentItems = InstrumentItem.DeserializeInstrumentItemsList(temp.Value.ToString());
                 if (restoredInstrumentItems == null)
                 {
-                    restoredInstrumentItems = InstrumentFormatter.ParseSymbolList(temp.Value.ToString()).Select(x => new InstrumentItem(x)).ToList();
+                    restoredInstrumentItems = CachedInstrument.ParseSymbolList(temp.Value.ToString()).Select(x => new InstrumentItem(x)).ToList();
                 }
 
                 // Restored items are kept only if they have no expiry or expire after the day

@@ -411,7 +411,7 @@ namespace Positions
             _disableClosing = false;
         }
         #region Filter & Search
-        public void HandleColumnEdit(GridItem item, int index)
+        public void HandleColumnEdit(ITableItem item, int index)
         {
             try
             {
@@ -424,7 +424,7 @@ namespace Positions
                 // a parent.
                 if (!portfItem.CurrentOrder.HasParent() && (index == 5 || index == 21 || index == 22 || index == 41 || index == 49 || index == 42 || index == 43 || index == 50 || index == 44) || index == 6 || index == 7)
                 {                    
-                    List<Order> orders = GetVisibleOrders();
+                    List<OrderTypes.ProtectiveOrder> orders = GetVisibleOrders();
                     // The modify permission is checked against the whole selection, not just the
                     // edited row. An empty selection does nothing.
                     if (orders.Count >= 1 && TradeHistory.TradeAllowance.CheckOrdersModify(orders.ToArray()).IsBlocked)
@@ -488,12 +488,12 @@ namespace Positions
                 Utils.LogException(excp);
             }
         }
-        private List<Order> GetVisibleOrders()
+        private List<OrderTypes.ProtectiveOrder> GetVisibleOrders()
         {
             // Only rows of OrderTableModel are kept. A row whose order is null still adds a null
             // entry.
             ArrayList orders = this.PositionStore.SelectedRows;
-            List<Order> ordersList = new List<Order>();
+            List<OrderTypes.ProtectiveOrder> ordersList = new List<OrderTypes.ProtectiveOrder>();
             for (int i = 0; i < orders.Count; i++)
             {
                 if (orders[i] is OrderTableModel)
@@ -505,7 +505,7 @@ namespace Positions
 
         #endregion
 
-        public static void SubmitOrderAction(int mode, Instrument instrument, Account account, List<string> posIDs, List<Order> visibleInTableOrders, CloseCallback callBack, PlacedFrom PlacedFrom = PlacedFrom.ORDERS_PANEL_CONTEXT_MENU)
+        public static void SubmitOrderAction(int mode, IInstrument instrument, Account account, List<string> posIDs, List<OrderTypes.ProtectiveOrder> visibleInTableOrders, CloseCallback callBack, PlacedFrom PlacedFrom = PlacedFrom.ORDERS_PANEL_CONTEXT_MENU)
         {
             try
             {
@@ -525,7 +525,7 @@ namespace Positions
 					allOrders.AddRange(visibleInTableOrders);
 
                     
-                    foreach (Order order in allOrders)
+                    foreach (OrderTypes.ProtectiveOrder order in allOrders)
                     {
                         switch (mode)
                         {
@@ -537,7 +537,7 @@ namespace Positions
                             case 1:
                                 // Both an instrument and an account are required. If either is
                                 // null, no order matches in this mode.
-                                Instrument _instr = InstrumentFormatter.Normalize(instrument);
+                                IInstrument _instr = CachedInstrument.Normalize(instrument);
                                 if (instrument != null && ((TradeOrder)order).GetInstrument() == _instr &&
                                     account != null && ((TradeOrder)order).GetAccount() == account)
                                 {

@@ -10,10 +10,10 @@ namespace QuickTableControls
     /// </summary>
     public class CellCollection : IEnumerable<QuickTableCell>
     {
-        private readonly GridItem item;
+        private readonly ITableItem item;
         private QuickTableCell[] cells = new QuickTableCell[0];
 
-        public CellCollection(GridItem item)
+        public CellCollection(ITableItem item)
         {
             this.item = item;
         }

@@ -5,7 +5,7 @@ namespace QuickTableControls
     /// <summary>A cell about to be drawn, for a renderer or a DrawCell handler; Handled skips the default text.</summary>
     public class CellPaintEventArgs
     {
-        public CellPaintEventArgs(QuickTable table, GridItem item, int columnIndex, QuickTableCell cell, Font font,
+        public CellPaintEventArgs(QuickTable table, ITableItem item, int columnIndex, QuickTableCell cell, Font font,
             StringFormat format, SolidBrush brush, Rectangle bounds)
         {
             Table = table;
@@ -21,7 +21,7 @@ namespace QuickTableControls
 
         public QuickTable Table { get; private set; }
 
-        public GridItem Item { get; private set; }
+        public ITableItem Item { get; private set; }
 
         public int ColumnIndex { get; private set; }
 

@@ -118,7 +118,7 @@ namespace QuickTableControls
         }
 
         /// <summary>The control that edits a cell of this style, holding the cell's value.</summary>
-        public static Control CreateEditor(CellStyle style, GridItem item)
+        public static Control CreateEditor(CellStyle style, ITableItem item)
         {
             object value = style.EditingCell == null ? null : style.EditingCell.Value;
             string text = style.EditingCell == null ? "" : style.EditingCell.Text;

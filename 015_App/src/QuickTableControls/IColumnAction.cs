@@ -3,6 +3,6 @@ namespace QuickTableControls
     /// <summary>What a button column does when the button of a row is clicked.</summary>
     public interface IColumnAction
     {
-        void Action(GridItem item);
+        void Action(ITableItem item);
     }
 }

@@ -3,8 +3,8 @@ namespace QuickTableControls
     /// <summary>Gives the value of a formula column for a row, and its text.</summary>
     public interface IColumnValueAccessor
     {
-        object GetValue(GridItem item);
+        object GetValue(ITableItem item);
 
-        string FormatValue(object value, GridItem item);
+        string FormatValue(object value, ITableItem item);
     }
 }

@@ -29,7 +29,7 @@ namespace QuickTableControls
 		/// </summary>
 		/// <param name="item"></param>
 		/// <returns></returns>
-		public TableRow GetOrCreateRow(GridItem item)
+		public TableRow GetOrCreateRow(ITableItem item)
 		{
 			if (item == null)
 			{
@@ -244,7 +244,7 @@ namespace QuickTableControls
 			return startIndex;
 		}
 
-		public event Action<GridItem> ItemRemoved;
+		public event Action<ITableItem> ItemRemoved;
 
 		/// <summary>
 		/// Removes a row from the control.

@@ -23,9 +23,9 @@ namespace QuickTableControls
     /// </summary>
     public partial class QuickTable
     {
-        public delegate void AfterEditHandler(object sender, GridItem item, int index, object value, int comboIndex);
+        public delegate void AfterEditHandler(object sender, ITableItem item, int index, object value, int comboIndex);
 
-        public delegate void AfterButtonHandler(GridItem item, int index);
+        public delegate void AfterButtonHandler(ITableItem item, int index);
 
         public delegate void AmountTextHandler(string text, bool hasFilter, string filterStr);
 
@@ -108,7 +108,7 @@ namespace QuickTableControls
         private StringFormat wrapCenterFormat;
         private bool verticalScrollVisible;
         private SolidBrush textBrush;
-        private GridItem tableItem;
+        private ITableItem tableItem;
         private bool showGroupExpanders = true;
         private Color selectionBackColor;
         private bool isResetting;
@@ -149,7 +149,7 @@ namespace QuickTableControls
         private int firstColumnIndex;
         private int fadeLevel;
         private Control editorHost { get { return editorPanel; } }
-        private GridItem editingItem;
+        private ITableItem editingItem;
         private HitTestInfo2 dropTarget;
         private Color disabledForeColor;
         private Dictionary<string, ColumnSetting> columnSettings;

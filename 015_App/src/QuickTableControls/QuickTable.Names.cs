@@ -283,12 +283,12 @@ namespace QuickTableControls
 #region Rows
 
         /// <summary>The item of the first selected row, or null.</summary>
-        public GridItem CurrentItem
+        public ITableItem CurrentItem
         {
             get
             {
                 ArrayList selected = SelectedRows;
-                return selected.Count > 0 ? selected[0] as GridItem : null;
+                return selected.Count > 0 ? selected[0] as ITableItem : null;
             }
         }
 

@@ -115,7 +115,7 @@ namespace QuickTableControls
         }
 
         /// <summary>The item the table is bound to (BindTable).</summary>
-        public GridItem Data
+        public ITableItem Data
         {
             get { return tableItem; }
         }

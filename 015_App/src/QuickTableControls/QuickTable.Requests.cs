@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace QuickTableControls
 {
     /// <summary>A row's cell was clicked: the row's item and the column.</summary>
-    public delegate void RowSelectedHandler(GridItem item, int columnIndex);
+    public delegate void RowSelectedHandler(ITableItem item, int columnIndex);
 
     /// <summary>
     /// Table members under the names the positions, orders, time &amp; sales and alerts lists use.
@@ -91,7 +91,7 @@ namespace QuickTableControls
         /// The columns of the row type (its ColumnParams), then the saved column settings over them (null
         /// keeps the defaults).
         /// </summary>
-        public void InitColumns(GridItem prototypeRow, ArrayList savedColumns)
+        public void InitColumns(ITableItem prototypeRow, ArrayList savedColumns)
         {
             BindTable(prototypeRow, ParentApplicationPanelNew);
             if (savedColumns != null)

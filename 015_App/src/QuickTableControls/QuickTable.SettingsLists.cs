@@ -70,7 +70,7 @@ namespace QuickTableControls
         public Color SelectedGroupForeColor { get; set; }
 
         /// <summary>Adds the item as a group row of the table (a row the list selects as a group).</summary>
-        public TableRow AddGroup(GridItem item)
+        public TableRow AddGroup(ITableItem item)
         {
             TableRow row = GetOrCreateRow(item);
             if (row != null)

@@ -1106,7 +1106,7 @@ namespace QuickTableControls
 			}
 		}
 
-		public void BindTable(GridItem item, ApplicationPanelBase app)
+		public void BindTable(ITableItem item, ApplicationPanelBase app)
 		{
 			ParentApplicationPanelNew = app;
 			tableItem = item;

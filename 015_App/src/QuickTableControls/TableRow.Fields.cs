@@ -11,7 +11,7 @@ namespace QuickTableControls
     public partial class TableRow
     {
         internal QuickTable _table;
-        internal GridItem _item;
+        internal ITableItem _item;
         internal CellCollection _cells;
         internal List<TableRow> _children;
         internal TableRow _parent;
@@ -35,7 +35,7 @@ namespace QuickTableControls
         private bool _isMatch = true;
 
         /// <summary>The item the row shows; null for a group row.</summary>
-        public GridItem Item
+        public ITableItem Item
         {
             get { return _item; }
         }

@@ -6,7 +6,7 @@ namespace QuickTableControls
         internal bool IsGroupItemRow { get; set; }
 
         /// <summary>The item of a group row (the group it stands for); null for other rows.</summary>
-        public GridItem Group
+        public ITableItem Group
         {
             get { return IsGroupItemRow ? _item : null; }
         }

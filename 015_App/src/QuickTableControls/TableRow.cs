@@ -168,7 +168,7 @@ namespace QuickTableControls
             get { return new Rectangle(Bounds.Left + 8, Bounds.Top + (Bounds.Height - 11) / 2, 11, 11); }
         }
 
-        public TableRow(GridItem item, QuickTable table)
+        public TableRow(ITableItem item, QuickTable table)
         {
             _backColor = Color.Empty;
             _foreColor = Color.Empty;
@@ -223,7 +223,7 @@ namespace QuickTableControls
             }
         }
 
-        public void updateItem(GridItem item)
+        public void updateItem(ITableItem item)
         {
             _isDirty = true;
             _valuesChanged = true;
@@ -233,7 +233,7 @@ namespace QuickTableControls
                 _table.NeedsResort = true;
         }
 
-        public void RefreshColumns(GridItem item)
+        public void RefreshColumns(ITableItem item)
         {
             List<int> columns = new List<int>();
             for (int i = 0; i < _cells.ColumnCount; i++)
@@ -351,7 +351,7 @@ namespace QuickTableControls
             cell.HighlightColor = Color.Empty;
         }
 
-        public void RefreshColumns(GridItem item, int[] columnsToUpdate, bool checkAlerts)
+        public void RefreshColumns(ITableItem item, int[] columnsToUpdate, bool checkAlerts)
         {
             if (item == null)
                 return;

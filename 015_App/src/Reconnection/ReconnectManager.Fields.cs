@@ -4,7 +4,7 @@ namespace Reconnection
 {
     partial class ReconnectManager
     {
-        private Dictionary<ClientConnection, ReconnectState> statesByConnection;
+        private Dictionary<Connections.VendorConnection, ReconnectState> statesByConnection;
 
         /// <summary>The account sessions (the data caches) reset before a connection logs in again.</summary>
         private TradeHistory.TradingDataManager sessions;

@@ -22,7 +22,7 @@ namespace Reconnection
 {
 	internal partial class ReconnectManager
 	{
-		public Dictionary<ClientConnection, ReconnectState> StatesByConnection
+		public Dictionary<Connections.VendorConnection, ReconnectState> StatesByConnection
 		{
 			get 
 			{ 
@@ -57,13 +57,13 @@ namespace Reconnection
 
 		private ReconnectManager()
 		{
-			this.statesByConnection = new Dictionary<ClientConnection, ReconnectState>();
+			this.statesByConnection = new Dictionary<Connections.VendorConnection, ReconnectState>();
 			Charting.AppContext context = (Charting.AppContext)Charting.AppContext.Instance;
 			this.sessions = context.Sessions;
 			this.mainControl = UiHelper.MainInvokeControl;
 		}
 
-		public void TryStartReconnect(ClientConnection activeConnection, ConnectionList list)
+		public void TryStartReconnect(Connections.VendorConnection activeConnection, ConnectionList list)
 		{
 			try
 			{
@@ -228,7 +228,7 @@ namespace Reconnection
 			this.passwordDialogOpen = true;
 			try
 			{
-				ClientConnection connection = ((ReconnectState)info).Connection;
+				Connections.VendorConnection connection = ((ReconnectState)info).Connection;
 				var arrayList = connection.Properties;
 				ServerConnection server;
 				if (connection.VendorConnectionObject == null || !connection.VendorConnectionObject.Connected)
@@ -335,7 +335,7 @@ namespace Reconnection
 		public void CheckConnection()
 		{
 			ConnectionList connections = Charting.AppContext.Instance.GetConnections();
-			ClientConnection activeConnection = null;
+			Connections.VendorConnection activeConnection = null;
 			// Only the first connection in the list is checked. With an empty list, null is passed
 			// and TryStartReconnect returns early.
 			if (connections.Items.Count > 0)

@@ -3,6 +3,6 @@ namespace Reconnection
 	partial class ReconnectState
 	{
 		/// <summary>The connection being brought back.</summary>
-		public ClientConnection Connection;
+		public Connections.VendorConnection Connection;
 	}
 }

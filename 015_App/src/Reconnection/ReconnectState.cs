@@ -32,7 +32,7 @@ namespace Reconnection
 			}
 		}
 
-		public ReconnectState(ClientConnection conn)
+		public ReconnectState(Connections.VendorConnection conn)
 		{
 			this.Connection = conn;
 		}

@@ -106,7 +106,7 @@ namespace RssManagement
             return null;
         }
 
-        public Instrument GetCurrentInstrument()
+        public IInstrument GetCurrentInstrument()
         {
             return null;
         }

@@ -94,7 +94,7 @@ namespace RssManagement
         /// The column index maps onto the feed field: 0 active flag, 1 name, 2 address; other
         /// columns change nothing but still repaint and raise SettingsChanged.
         /// </summary>
-        private void HandleCheckBoxEnabled(object sender, GridItem item, int index, object value, int comboIndex)
+        private void HandleCheckBoxEnabled(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             FeedSourceInfo rss = (item as RssFeedRow).Feed;
 
@@ -124,7 +124,7 @@ namespace RssManagement
             }
         }
 
-        private void HandleTableEditBegin(GridItem item, int i)
+        private void HandleTableEditBegin(ITableItem item, int i)
         {
             // Column 3 holds the remove image, so a button click there deletes the feed from both
             // the list and the table.

@@ -283,7 +283,7 @@ namespace Scalper
             }
             else
             {
-                var order = (Order)baseOrderPosition;
+                var order = (OrderTypes.ProtectiveOrder)baseOrderPosition;
                 var orderType = order.GetOrderType();
                 // Orders of type 10076 get no tool, so null is returned for them.
                 if (orderType != 10076)

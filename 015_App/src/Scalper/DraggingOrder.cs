@@ -6,7 +6,7 @@ namespace Scalper
     /// </summary>
     public class DraggingOrder
     {
-        public Order Order { get; set; }
+        public OrderTypes.ProtectiveOrder Order { get; set; }
 
         public double TargetPrice { get; set; }
     }

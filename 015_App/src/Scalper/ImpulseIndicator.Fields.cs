@@ -19,7 +19,7 @@ namespace Scalper
         private SolidBrush sellBarBrush;
         private SolidBrush sellOverflowBrush;
         private Pen borderPen;
-        private Instrument dataSource;
+        private IInstrument dataSource;
         private Account account;
         private ImpulseIndicatorType indicatorType;
         private bool isEnabled;

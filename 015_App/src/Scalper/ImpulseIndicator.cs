@@ -65,7 +65,7 @@ namespace Scalper
             }
         }
 
-        public Instrument DataSource
+        public IInstrument DataSource
         {
             get
             {

@@ -13,11 +13,11 @@ namespace Scalper
 		private const int TimeInForceGtd = 11003;
 		private const int TimeInForceGtt = 11005;
 
-		protected Order Order;
+		protected OrderTypes.ProtectiveOrder Order;
 		// The pending-order tools and the tool group read the order as orderItem.
-		internal Order orderItem => Order;
+		internal OrderTypes.ProtectiveOrder orderItem => Order;
 		// The base's ParentBaseOrderPosition reads it as order.
-		internal Order order => Order;
+		internal OrderTypes.ProtectiveOrder order => Order;
 		// Set while the price change it requested awaits the answer; a decline clears it.
 		protected bool IsDragging { get; set; }
 		// Its own names of the icon tool's back brushes (the same colours PositionTool and ToolCollection set on
@@ -70,7 +70,7 @@ namespace Scalper
 				return 42;
 			}
 		}
-		public OrderTool(Order order, ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
+		public OrderTool(OrderTypes.ProtectiveOrder order, ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
 		{
             this.Order = order;
 			ThemeChanged();
@@ -276,7 +276,7 @@ namespace Scalper
 			// информация об объеме и сроке действия заявки
 			if (Order == null)
 				return string.Empty;
-			string quantityInfo = PriceFormatter.FormatVolume(((OrderTypes.PositionBase)this.Order).Instrument, OrderQty,
+			string quantityInfo = Trading.Orders.LotLimits.FormatVolume(((OrderTypes.PositionBase)this.Order).Instrument, OrderQty,
 				Charting.AppContext.Instance.GetSettings().IsQuantityInLots,
 				((OrderTypes.PositionBase)Order).ProductCategory);
 			if (isAbbreviate)

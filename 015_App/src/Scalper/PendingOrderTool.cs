@@ -28,7 +28,7 @@ namespace Scalper
         {
             // The parent is checked as an Order first. Any other parent is cast to IPosition, so
             // it must implement that interface.
-            Order obj = parentOrder as Order;
+            OrderTypes.ProtectiveOrder obj = parentOrder as OrderTypes.ProtectiveOrder;
             if (obj != null)
             {
                 return TradeHistory.TradeAllowance.CheckOrderModify(obj).IsAllowed;
@@ -86,7 +86,7 @@ namespace Scalper
 
         protected override OrderTypes.PositionBase ParentBaseOrderPosition => base.ParentBaseOrderPosition ?? parentOrder;
 
-        public PendingOrderTool(Order order, OrderTypes.PositionBase parent, MouseTradingRenderer traidingRenderer) : base(order, traidingRenderer)
+        public PendingOrderTool(OrderTypes.ProtectiveOrder order, OrderTypes.PositionBase parent, MouseTradingRenderer traidingRenderer) : base(order, traidingRenderer)
         {
             // NaN means no drag is in progress.
             pendingPrice = double.NaN;

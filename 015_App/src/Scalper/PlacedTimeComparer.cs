@@ -7,7 +7,7 @@ namespace Scalper
 	/// <summary>
 	/// Orders orders by placed time, earliest first.
 	/// </summary>
-	internal class PlacedTimeComparer : IComparer<Order>
+	internal class PlacedTimeComparer : IComparer<OrderTypes.ProtectiveOrder>
 	{
 		private static PlacedTimeComparer _backToFrontDateComparer;
 
@@ -27,7 +27,7 @@ namespace Scalper
 			}
 		}
 
-		public int Compare(Order x, Order y)
+		public int Compare(OrderTypes.ProtectiveOrder x, OrderTypes.ProtectiveOrder y)
 		{
 			return DateTime.Compare(x.GetCreationTime(), y.GetCreationTime());
 		}

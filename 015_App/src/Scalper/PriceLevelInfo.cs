@@ -10,8 +10,8 @@ namespace Scalper
     public class PriceLevelInfo
     {
         public double Price { get; set; }
-        public List<Order> LimitOrders { get; set; }
-        public List<Order> StopOrders { get; set; }
+        public List<OrderTypes.ProtectiveOrder> LimitOrders { get; set; }
+        public List<OrderTypes.ProtectiveOrder> StopOrders { get; set; }
         public double LimitQuantity { get; set; }
         public double StopQuantity { get; set; }
         public bool LimitPriceOverridden { get; set; }
@@ -31,13 +31,13 @@ namespace Scalper
         }
 
         /// <summary>The level's buy orders (shown on the bid side).</summary>
-        public List<Order> ViewedBidOrders
+        public List<OrderTypes.ProtectiveOrder> ViewedBidOrders
         {
             get { return OrdersOfSide(10000); }
         }
 
         /// <summary>The level's sell orders (shown on the ask side).</summary>
-        public List<Order> ViewedAskOrders
+        public List<OrderTypes.ProtectiveOrder> ViewedAskOrders
         {
             get { return OrdersOfSide(10001); }
         }
@@ -46,27 +46,27 @@ namespace Scalper
         /// A row of the level-2 table made for one working order: its orders, their quantity and whether they
         /// are limit (true) or stop orders.
         /// </summary>
-        public List<Order> Orders { get; set; }
+        public List<OrderTypes.ProtectiveOrder> Orders { get; set; }
         public double Quantity { get; set; }
         public bool IsLimit { get; set; }
 
-        private List<Order> OrdersOfSide(int side)
+        private List<OrderTypes.ProtectiveOrder> OrdersOfSide(int side)
         {
-            var result = new List<Order>();
-            foreach (Order order in GetAllOrders())
+            var result = new List<OrderTypes.ProtectiveOrder>();
+            foreach (OrderTypes.ProtectiveOrder order in GetAllOrders())
                 if (order.GetSide() == side)
                     result.Add(order);
             return result;
         }
 
         /// <summary>The limit orders, then the stop orders.</summary>
-        public IEnumerable<Order> GetAllOrders()
+        public IEnumerable<OrderTypes.ProtectiveOrder> GetAllOrders()
         {
             if (LimitOrders != null)
-                foreach (Order order in LimitOrders)
+                foreach (OrderTypes.ProtectiveOrder order in LimitOrders)
                     yield return order;
             if (StopOrders != null)
-                foreach (Order order in StopOrders)
+                foreach (OrderTypes.ProtectiveOrder order in StopOrders)
                     yield return order;
         }
     }

@@ -1070,7 +1070,7 @@ namespace Scalper
             flag2 = PropertyItem.Find(properties, "symbol");
             if (flag2 != null)
             {
-                symbol = InstrumentFormatter.Parse(flag2.Value.ToString());
+                symbol = CachedInstrument.Parse(flag2.Value.ToString());
             }
 
             flag2 = PropertyItem.Find(properties, "MARKET_DEPTH_CHART_WIDTH");

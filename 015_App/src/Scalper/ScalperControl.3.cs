@@ -171,7 +171,7 @@ namespace Scalper
 			// order book's (GetOrders()): OrderOpened, PositionOpened, PositionModified, OrderChanged
 			// (an order updated), PositionClosed, PositionUpdated, OrderRemoved; a position's removal is
 			// the data cache's RemovePositionEvent (the book's PositionClosed2).
-			global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderOpened += new Action<TradeHistory.DataCache2, Order>(HandleBaseOrderChanged);
+			global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderOpened += new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>(HandleBaseOrderChanged);
 			global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionOpened += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
 			global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionModified += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(HandleBaseOrderChanged);
 			global::Charting.UserSession.Current.DCache.OpenOrdersCache.OrderChanged += new TradeHistory.OrderEventHandler(HandleOrderUpdated);

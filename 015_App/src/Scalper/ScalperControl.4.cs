@@ -126,7 +126,7 @@ namespace Scalper
             var dataCache = global::Charting.UserSession.Current.DCache;
             // Each removal passes a fresh delegate for the same method and target; delegate
             // equality matches these against the handlers that were added.
-            dataCache.OpenOrdersCache.OrderOpened -= new Action<TradeHistory.DataCache2, Order>(HandleBaseOrderChanged);
+            dataCache.OpenOrdersCache.OrderOpened -= new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>(HandleBaseOrderChanged);
             dataCache.OpenOrdersCache.PositionOpened -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
             dataCache.OpenOrdersCache.PositionClosed -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
             dataCache.OpenOrdersCache.OrderChanged -= new TradeHistory.OrderEventHandler(HandleOrderUpdated);
@@ -433,7 +433,7 @@ namespace Scalper
                 // and the pointer is still inside the control.
                 if (mouseDownHit.Price != modifyToPrice && rcHover)
                 {
-                    var orderToModify = new List<Order>();
+                    var orderToModify = new List<OrderTypes.ProtectiveOrder>();
                     for (int i = 0; i < m_movementOrders.Count; ++i)
                         if (!m_movementOrders[i].Order.IsSLOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToLeft(((OrderBase)m_movementOrders[i].Order).TriggerPrice, ((OrderBase)m_movementOrders[i].Order).GetCurrentPrice()))
                             if (!m_movementOrders[i].Order.IsTPOrder || com.TalnoNor.Trading.util.Utils.IsPriceLessOrEqualToRight(((OrderBase)m_movementOrders[i].Order).TriggerPrice, ((OrderBase)m_movementOrders[i].Order).GetCurrentPrice()))

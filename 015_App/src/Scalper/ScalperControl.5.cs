@@ -71,9 +71,9 @@ namespace Scalper
             // Note that the type is read from the session's selected instrument and not from
             // currentInstrument.
             int step = Charting.AppContext.Instance.SelectedInstrument.IsShares() ? 1 : this.instrument.LotSize;
-            double bestbid = PriceFormatter.GetMinOrderLots(this.Instrument, this.TradingAccount, this.SelectedProductType);
-            double bestask = PriceFormatter.GetMaxOrderLots(this.Instrument, this.TradingAccount, this.SelectedProductType);
-            decimal tickSize = PriceFormatter.GetLotStep(this.TradingAccount, this.Instrument, this.SelectedProductType);
+            double bestbid = Trading.Orders.LotLimits.GetMinOrderLots(this.Instrument, this.TradingAccount, this.SelectedProductType);
+            double bestask = Trading.Orders.LotLimits.GetMaxOrderLots(this.Instrument, this.TradingAccount, this.SelectedProductType);
+            decimal tickSize = Trading.Orders.LotLimits.GetLotStep(this.TradingAccount, this.Instrument, this.SelectedProductType);
 
             ThemeManager.DrawShadowedText(this.quantityModels[0].GetDisplayText(step), this.regularFont, gr, bidPen, countPen, this.quantityRect1, RenderResources.DefaultFormat, ImageAlignment.Default);
             // The caption is drawn inside a 3-pixel inset so it does not touch the border. The

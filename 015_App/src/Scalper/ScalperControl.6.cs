@@ -235,7 +235,7 @@ namespace Scalper
 					m_movementSource = DragMode.None;
 					if (info.Count == 0)
 						return;
-					List<Order> orders = GetOrdersForClick(info[0], m_lastMovementInfo.IsLimitPart, SecondarySwitcher);
+					List<OrderTypes.ProtectiveOrder> orders = GetOrdersForClick(info[0], m_lastMovementInfo.IsLimitPart, SecondarySwitcher);
 					for (int i = 0; i < orders.Count; i++)
 					{
 						DraggingOrder movementInfo = new DraggingOrder();
@@ -317,7 +317,7 @@ namespace Scalper
 			set { m_secondarySwitcher = value; }
 		}
 
-		private List<Order> GetOrdersForClick(PriceLevelInfo info, bool limitPartClicked, CancelPopType switcher)
+		private List<OrderTypes.ProtectiveOrder> GetOrdersForClick(PriceLevelInfo info, bool limitPartClicked, CancelPopType switcher)
 		{
 			int slCount = 0;
 			int tpCount = 0;
@@ -333,7 +333,7 @@ namespace Scalper
 					tpCount = info.StopOrders.Count - 1;
 			}
 
-			List<Order> order = new List<Order>();
+			List<OrderTypes.ProtectiveOrder> order = new List<OrderTypes.ProtectiveOrder>();
 
 			// When a level has both limit and stop orders, limitPartClicked decides which group is
 			// used. ShowLastLine takes the whole group instead of a single order.
@@ -559,7 +559,7 @@ namespace Scalper
 		public static List<PriceLevelInfo> GroupOrdersByPrice(
 			Account account,
 			InstrumentInfo instrument,
-			Func<Order, double> orderProcessingHandler,
+			Func<OrderTypes.ProtectiveOrder, double> orderProcessingHandler,
 			double price = -1,
 			ScalperRenderer marketDepthChartRenderer = null,
 			ProductType? productType = null)
@@ -570,10 +570,10 @@ namespace Scalper
 			if ((account == null) || (instrument == null))
 				return info;
 
-			List<Order> orders = new List<Order>();
-			List<Order> allOrders = account.FDataCache?.OpenOrdersCache.GetOrders() ?? new List<Order>();
+			List<OrderTypes.ProtectiveOrder> orders = new List<OrderTypes.ProtectiveOrder>();
+			List<OrderTypes.ProtectiveOrder> allOrders = account.FDataCache?.OpenOrdersCache.GetOrders() ?? new List<OrderTypes.ProtectiveOrder>();
 
-			List<Order> orders_with_linked_orders = new List<Order>();
+			List<OrderTypes.ProtectiveOrder> orders_with_linked_orders = new List<OrderTypes.ProtectiveOrder>();
 
 			for (int i = 0; i < allOrders.Count; i++)
 			{
@@ -591,7 +591,7 @@ namespace Scalper
 
 			foreach (var item in orders_with_linked_orders)
 			{
-				if (InstrumentFormatter.AreSameInstrument(((OrderBase)item).Instrument, instrument) &&
+				if (CachedInstrument.AreSameInstrument(((OrderBase)item).Instrument, instrument) &&
 					((OrderBase)item).GetAccount() == account)
 				{
 					// A price match counts within half of MinDelta, so a rounding gap between the
@@ -619,7 +619,7 @@ namespace Scalper
 
 			for (int i = 0; i < orders.Count; i++)
 			{
-				Order order = orders[i];
+				OrderTypes.ProtectiveOrder order = orders[i];
 				Double orderPrice = (order.GetOrderType() == 10033) ? order.GetStopPrice() :
 					((OrderBase)order).GetOpenPrice();
 
@@ -638,8 +638,8 @@ namespace Scalper
 				if (!aggregatedOrders.TryGetValue((decimal)orderPrice, out entry))
 				{
 					entry = new PriceLevelInfo();
-					entry.LimitOrders = new List<Order>();
-					entry.StopOrders = new List<Order>();
+					entry.LimitOrders = new List<OrderTypes.ProtectiveOrder>();
+					entry.StopOrders = new List<OrderTypes.ProtectiveOrder>();
 					entry.Price = (Double)(Decimal)orderPrice;
 
 					aggregatedOrders[(decimal)orderPrice] = entry;
@@ -682,22 +682,22 @@ namespace Scalper
 			return info;
 		}
 
-		private static void AddSlTpOrders(Order mainOrder, Account account, List<Order> orders)
+		private static void AddSlTpOrders(OrderTypes.ProtectiveOrder mainOrder, Account account, List<OrderTypes.ProtectiveOrder> orders)
 		{
 			OrderTriggerState slTpHolder = ((OrderBase)mainOrder).SlTpHolder;
 			if (!slTpHolder.IsStopPriceUnset)
 			{
-				Order sl = CreateSlTpOrder(mainOrder, account, true);
+				OrderTypes.ProtectiveOrder sl = CreateSlTpOrder(mainOrder, account, true);
 				orders.Add(sl);
 			}
 			if (!slTpHolder.IsTrailingPriceUnset)
 			{
-				Order tp = CreateSlTpOrder(mainOrder, account, false);
+				OrderTypes.ProtectiveOrder tp = CreateSlTpOrder(mainOrder, account, false);
 				orders.Add(tp);
 			}
 		}
 
-		private static Order CreateSlTpOrder(Order mainOrder, Account account, bool isSl)
+		private static OrderTypes.ProtectiveOrder CreateSlTpOrder(OrderTypes.ProtectiveOrder mainOrder, Account account, bool isSl)
 		{
 			// The synthetic id is the parent id plus "-SL" or "-TP". The parent id is also passed
 			// as the last argument, which links the synthetic order to its parent.
@@ -706,12 +706,12 @@ namespace Scalper
 			double price = isSl ? mainOrder.GetStopLossPrice() : mainOrder.GetTakeProfitPrice();
 			// The synthetic order is on the side opposite to the parent order.
 			int side = ((OrderBase)mainOrder).GetSide() == 10000 ? 10001 : 10000;
-			return new Order(account.FDataCache, account.FDataCache?.QuoteController, id, orderType, side, price, ((OrderBase)mainOrder).GetQuantity(), ((OrderBase)mainOrder).GetAccount(), ((OrderBase)mainOrder).Instrument, ((OrderBase)mainOrder).GetId());
+			return new OrderTypes.ProtectiveOrder(account.FDataCache, account.FDataCache?.QuoteController, id, orderType, side, price, ((OrderBase)mainOrder).GetQuantity(), ((OrderBase)mainOrder).GetAccount(), ((OrderBase)mainOrder).Instrument, ((OrderBase)mainOrder).GetId());
 		}
 
 		private void HandleBaseOrderChanged(TradeHistory.DataCache2 sender, OrderBase baseOrderPosition)
 		{
-			if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Instrument, instrument))
+			if (baseOrderPosition != null && CachedInstrument.AreSameInstrument(baseOrderPosition.Instrument, instrument))
 			{
 				RemovePendingOrder(baseOrderPosition);
 				panelHost.NeedsRedraw = true;
@@ -719,7 +719,7 @@ namespace Scalper
 			}
 		}
 
-		private void HandleOrderUpdated(TradeHistory.DataCache2 sender, Order order)
+		private void HandleOrderUpdated(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
 		{
 			// A pending local id is swapped for its server id once the server assigns a real one,
 			// meaning anything that is not empty and not "-1".

@@ -300,12 +300,12 @@ namespace Scalper
                     {
                         // Cancelling uses only the first price level returned for the click. Left
                         // button only, and only when not locked.
-                        List<PriceLevelInfo> levels = GroupOrdersByPrice(account, instrument, new Func<Order, double>(GetOrderPrice), clickPrice, null, new ProductType?(SelectedProductType));
+                        List<PriceLevelInfo> levels = GroupOrdersByPrice(account, instrument, new Func<OrderTypes.ProtectiveOrder, double>(GetOrderPrice), clickPrice, null, new ProductType?(SelectedProductType));
                         if (levels.Count == 0)
                         {
                             return;
                         }
-                        List<Order> orders = GetOrdersForClick(levels[0], hit.IsLimitPart, PrimarySwitcher);
+                        List<OrderTypes.ProtectiveOrder> orders = GetOrdersForClick(levels[0], hit.IsLimitPart, PrimarySwitcher);
                         if (orders.Count > 0)
                         {
                             CancelOrders(orders);
@@ -493,14 +493,14 @@ namespace Scalper
         /// path with price 0.0 instead of being cancelled. All other orders are cancelled by id on
         /// the thread pool.
         /// </summary>
-        private void CancelOrders(List<Order> ordersToCancel)
+        private void CancelOrders(List<OrderTypes.ProtectiveOrder> ordersToCancel)
         {
             if (ordersToCancel != null)
             {
                 if (ordersToCancel.Count != 0)
                 {
                     List<string> list = new List<string>();
-                    List<Order> ordersToModify = new List<Order>();
+                    List<OrderTypes.ProtectiveOrder> ordersToModify = new List<OrderTypes.ProtectiveOrder>();
                     for (int i = 0; i < ordersToCancel.Count; i++)
                     {
                         string text = ((OrderTypes.PositionBase)ordersToCancel[i]).GetId();
@@ -561,7 +561,7 @@ namespace Scalper
         /// Returns the price the order is shown at. A dragged price wins over a pending
         /// modification, and -1.0 means the order has neither.
         /// </summary>
-        private double GetOrderPrice(Order o)
+        private double GetOrderPrice(OrderTypes.ProtectiveOrder o)
         {
             for (int i = 0; i < m_movementOrders.Count; i++)
             {

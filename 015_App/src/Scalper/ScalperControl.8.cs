@@ -58,9 +58,9 @@ namespace Scalper
                 // cancel, move) skip it, but they still go through the position-limit check below.
                 if (newAmount != 0)
                 {
-                    double buyMaxLots = PriceFormatter.GetMinOrderLots(Instrument, TradingAccount, SelectedProductType);
-                    double sellMaxLots = PriceFormatter.GetMaxOrderLots(Instrument, TradingAccount, SelectedProductType);
-                    decimal lotStep = PriceFormatter.GetLotStep(TradingAccount, Instrument, SelectedProductType);
+                    double buyMaxLots = Trading.Orders.LotLimits.GetMinOrderLots(Instrument, TradingAccount, SelectedProductType);
+                    double sellMaxLots = Trading.Orders.LotLimits.GetMaxOrderLots(Instrument, TradingAccount, SelectedProductType);
+                    decimal lotStep = Trading.Orders.LotLimits.GetLotStep(TradingAccount, Instrument, SelectedProductType);
 
                     // A non-empty string from ValidateLots means refusal. It is shown as raw text,
                     // not as a localization key.

@@ -299,14 +299,14 @@ namespace Scalper
 
 			if (maxLot > 0 && maxLot < highestLot)
 			{
-				return string.Format("{0} = {1}", PriceFormatter.QtyMoreMaxValueMessage, maxLot);
+				return string.Format("{0} = {1}", Trading.Orders.LotLimits.QtyMoreMaxValueMessage, maxLot);
 			}
 
-			if (!PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.Quantity, lotStep)
-				|| !PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.Quantity, lotStep)
-				|| !PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.Quantity, lotStep))
+			if (!Trading.Orders.LotLimits.IsMultipleOf((decimal)scalperWorkingSet.Quantity, lotStep)
+				|| !Trading.Orders.LotLimits.IsMultipleOf((decimal)scalperWorkingSet.Quantity, lotStep)
+				|| !Trading.Orders.LotLimits.IsMultipleOf((decimal)scalperWorkingSet.Quantity, lotStep))
 			{
-				return string.Format("{0} = {1}", PriceFormatter.WrongAmountMultiplicity, lotStep);
+				return string.Format("{0} = {1}", Trading.Orders.LotLimits.WrongAmountMultiplicity, lotStep);
 			}
 
 			return string.Empty;
@@ -320,17 +320,17 @@ namespace Scalper
 		{
 			if (minLot > 0 && minLot > quantity)
 			{
-				return string.Format("{0} = {1}", PriceFormatter.WrongMinValue, minLot);
+				return string.Format("{0} = {1}", Trading.Orders.LotLimits.WrongMinValue, minLot);
 			}
 
 			if (maxLot > 0 && maxLot < quantity)
 			{
-				return string.Format("{0} = {1}", PriceFormatter.QtyMoreMaxValueMessage, maxLot);
+				return string.Format("{0} = {1}", Trading.Orders.LotLimits.QtyMoreMaxValueMessage, maxLot);
 			}
 
-			if (!PriceFormatter.IsMultipleOf((decimal)quantity, lotStep))
+			if (!Trading.Orders.LotLimits.IsMultipleOf((decimal)quantity, lotStep))
 			{
-				return string.Format("{0} = {1}", PriceFormatter.WrongAmountMultiplicity, lotStep);
+				return string.Format("{0} = {1}", Trading.Orders.LotLimits.WrongAmountMultiplicity, lotStep);
 			}
 
 			return string.Empty;

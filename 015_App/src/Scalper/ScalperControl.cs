@@ -357,7 +357,7 @@ namespace Scalper
 						?? new List<OrderTypes.Position2>()
 					)
 					{
-						if (InstrumentFormatter.AreSameInstrument(task.InstrumentKey, instrument) &&
+						if (CachedInstrument.AreSameInstrument(task.InstrumentKey, instrument) &&
 						task.GetAccount() == account &&
 						task.ProductCategory == SelectedProductType) {
 							fallbackTask = task;

@@ -14,7 +14,7 @@ namespace Scalper
 		/// <summary>
 		/// Рабочий инструмент
 		/// </summary>
-		public virtual Instrument Instrument
+		public virtual IInstrument Instrument
 		{
 			set
 			{
@@ -518,7 +518,7 @@ namespace Scalper
 				FlagPendingUpdate();
 		}
 
-		private void UnsubscribeQuotesFrom(Instrument instrument)
+		private void UnsubscribeQuotesFrom(IInstrument instrument)
 		{
 			if (instrument != null)
 			{
@@ -526,7 +526,7 @@ namespace Scalper
 			}
 		}
 
-		private void SubscribeQuotesTo(Instrument instrument)
+		private void SubscribeQuotesTo(IInstrument instrument)
 		{
 			if (instrument != null)
 			{

@@ -36,7 +36,7 @@ namespace Scalper
 
 				// the arguments arrive packed in an object array to avoid delegate ambiguity
 				object[] args = (object[])obj;
-				List<Order> orders = args[0] as List<Order>;
+				List<OrderTypes.ProtectiveOrder> orders = args[0] as List<OrderTypes.ProtectiveOrder>;
 				double modifyToPrice = (double)args[1];
 				RemoveOrderCallback onRemove = null;
 				if (args.Length > 2)
@@ -52,7 +52,7 @@ namespace Scalper
 
 				for (int index = 0; index < orders.Count; index++)
 				{
-					Order order = orders[index];
+					OrderTypes.ProtectiveOrder order = orders[index];
 					double stopPrice = 0d;
 					bool isDirectionValid = true;
 					string externalId = order.GetExternalOrderId();
@@ -64,7 +64,7 @@ namespace Scalper
 						current = global::Charting.UserSession.Current.GetTrades().FindByExternalId(externalId);
 					}
 
-					Order linkedOrder = current as Order;
+					OrderTypes.ProtectiveOrder linkedOrder = current as OrderTypes.ProtectiveOrder;
 					// Two orders linked to each other are peers, such as an OCO pair, not a parent
 					// and child, so the order is handled as standalone.
 					if (linkedOrder != null && linkedOrder.GetBindToId() == ((ITrade)order).GetId() && order.GetBindToId() == ((ITrade)linkedOrder).GetId())
@@ -237,7 +237,7 @@ namespace Scalper
 							}
 							else
 							{
-								Order parentOrder = order.IsSLOrder ? current as Order : null;
+								OrderTypes.ProtectiveOrder parentOrder = order.IsSLOrder ? current as OrderTypes.ProtectiveOrder : null;
 								// A stop-loss on a pending stop-limit parent is checked against
 								// the parent's stop price, because the market price does not apply
 								// yet.

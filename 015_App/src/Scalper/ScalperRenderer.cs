@@ -1524,14 +1524,14 @@ namespace Scalper
             }
 
             double amountToConvert = isLot ? amount : amount * ins.LotSize;
-            return PriceFormatter.FormatVolume(ins, amountToConvert, isLot, Utils.DefaultProductType);
+            return Trading.Orders.LotLimits.FormatVolume(ins, amountToConvert, isLot, Utils.DefaultProductType);
         }
 
         /// <summary>
         /// A linked order counts as a stop loss when its link resolves in the order cache and this
         /// accessor's text contains "-SL".
         /// </summary>
-        private bool IsStopLossOrder(Order order)
+        private bool IsStopLossOrder(OrderTypes.ProtectiveOrder order)
         {
             if (order.IsSLOrder)
                 return true;
@@ -1552,7 +1552,7 @@ namespace Scalper
         /// A linked order counts as a take profit when its link resolves in the order cache and
         /// this accessor's text contains "-TP".
         /// </summary>
-        private bool IsTakeProfitOrder(Order order)
+        private bool IsTakeProfitOrder(OrderTypes.ProtectiveOrder order)
         {
             if (order.IsTPOrder)
                 return true;
@@ -1823,7 +1823,7 @@ namespace Scalper
 
             foreach (var curOrderInfo in ordersInfo)
             {
-                foreach (Order curOrder in curOrderInfo.GetAllOrders())
+                foreach (OrderTypes.ProtectiveOrder curOrder in curOrderInfo.GetAllOrders())
                 {
                     // When collapseSpread is set, orders priced strictly inside the spread go into
                     // neither list. They are not drawn.
@@ -1869,13 +1869,13 @@ namespace Scalper
             IList<PriceLevelInfo> sourceForSearching,
             HashSet<string> out_orderIds)
         {
-            foreach (Order curOrder in targetOrderInfo.GetAllOrders())
+            foreach (OrderTypes.ProtectiveOrder curOrder in targetOrderInfo.GetAllOrders())
             {
                 string orderId = curOrder.IsSLOrder || curOrder.IsTPOrder ? (curOrder.GetBindToId() == "-1" ? curOrder.GetPositionId() : curOrder.GetBindToId()) : ((__na7f8801c06be0fead0fb6cf4)curOrder).GetId();
 
                 foreach (var curOrderInfo in sourceForSearching)
                 {
-                    foreach (Order innerOrder in curOrderInfo.GetAllOrders())
+                    foreach (OrderTypes.ProtectiveOrder innerOrder in curOrderInfo.GetAllOrders())
                     {
                         if (innerOrder != null)
                         {
@@ -1896,12 +1896,12 @@ namespace Scalper
         /// partner's brush when that partner already has one; otherwise it takes the first free
         /// palette brush.
         /// </summary>
-        public void UpdateOrderBrushes(List<Order> filtration)
+        public void UpdateOrderBrushes(List<OrderTypes.ProtectiveOrder> filtration)
         {
             var unusedColor = new List<string>();
             foreach (var item in orderBrushes.Keys)
             {
-                Order cachedOrder = global::Charting.UserSession.Current.DCache.OpenOrdersCache.FindOrder(item);
+                OrderTypes.ProtectiveOrder cachedOrder = global::Charting.UserSession.Current.DCache.OpenOrdersCache.FindOrder(item);
                 if (cachedOrder == null || cachedOrder.GetBindToId() == "-1" || cachedOrder.IsSLOrder || cachedOrder.IsTPOrder)
                 {
                     // The fallback brush is shared and never enters the free pool. The Contains

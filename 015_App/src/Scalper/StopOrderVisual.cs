@@ -91,7 +91,7 @@ namespace Scalper
                 // Stop-limit shows the limit price; plain stop shows the stop price, or the
                 // activation price when the stop order type is 10033. Without a stop order, the
                 // parent order's price is used, and NaN when the parent is not an Order.
-                return this.isStopLimit ? ((this.order == null) ? (this.parentOrder as Order)?.GetStopLossLimitPrice() ?? double.NaN : this.order.GetPrice()) : ((this.order != null) ? ((this.order.GetOrderType() == 10033) ? this.order.GetStopPrice() : this.order.GetPrice()) : (this.parentOrder as Order)?.GetStopPrice() ?? double.NaN);
+                return this.isStopLimit ? ((this.order == null) ? (this.parentOrder as OrderTypes.ProtectiveOrder)?.GetStopLossLimitPrice() ?? double.NaN : this.order.GetPrice()) : ((this.order != null) ? ((this.order.GetOrderType() == 10033) ? this.order.GetStopPrice() : this.order.GetPrice()) : (this.parentOrder as OrderTypes.ProtectiveOrder)?.GetStopPrice() ?? double.NaN);
             }
         }
 
@@ -160,7 +160,7 @@ namespace Scalper
             }
         }
 
-        public StopLossOrderCell(Order order, OrderTypes.PositionBase parent, MouseTradingRenderer traidingRenderer) : base(order, parent, traidingRenderer)
+        public StopLossOrderCell(OrderTypes.ProtectiveOrder order, OrderTypes.PositionBase parent, MouseTradingRenderer traidingRenderer) : base(order, parent, traidingRenderer)
         {
             if (this.order != null)
             {
@@ -290,7 +290,7 @@ namespace Scalper
                 // Flips trailing mode while keeping the current stop price, so only the mode
                 // changes.
                 bool slMode = !this.IsTrailing;
-                double price = (this.order == null) ? (this.parentOrder as Order)?.GetStopPrice() ?? double.NaN : this.order.GetPrice();
+                double price = (this.order == null) ? (this.parentOrder as OrderTypes.ProtectiveOrder)?.GetStopPrice() ?? double.NaN : this.order.GetPrice();
                 visualTradingController.VisualTrading(this.parentOrder, VisualTradingAction.ModifyStopLoss, new ChartStyles.TradingContext
                 {
                     NewPrice = price,
@@ -406,7 +406,7 @@ namespace Scalper
         {
             get
             {
-                return TradeHistory.TradeAllowance.CheckOrderCancel((Order) this.parentOrder, false, false, false).IsAllowed;
+                return TradeHistory.TradeAllowance.CheckOrderCancel((OrderTypes.ProtectiveOrder) this.parentOrder, false, false, false).IsAllowed;
             }
         }
 
@@ -418,7 +418,7 @@ namespace Scalper
                 {
                     return String.Empty;
                 }
-                String str = PriceFormatter.FormatVolume(this.ParentOrder.Symbol, this.OrderQty, Charting.AppContext.Instance.GetSettings().IsQuantityInLots, this.ParentOrder.ProductCategory);
+                String str = Trading.Orders.LotLimits.FormatVolume(this.ParentOrder.Symbol, this.OrderQty, Charting.AppContext.Instance.GetSettings().IsQuantityInLots, this.ParentOrder.ProductCategory);
                 string key = "property." + ActiveTradeManager.GetTifName(this.ParentOrder.GetTimeInForce());
                 string str2 = Localization2.Translate(key);
                 // For TIF codes 11003 and 11005 the expiry is appended. Code 11005 always shows
@@ -433,11 +433,11 @@ namespace Scalper
             }
         }
 
-        private Order ParentOrder
+        private OrderTypes.ProtectiveOrder ParentOrder
         {
             get
             {
-            	return this.ParentBaseOrderPosition as Order;
+            	return this.ParentBaseOrderPosition as OrderTypes.ProtectiveOrder;
             }
         }
 
@@ -459,12 +459,12 @@ namespace Scalper
 
         protected override OrderTypes.PositionBase ParentBaseOrderPosition => this.parentOrder;
 
-        public void SetOrder(Order order)
+        public void SetOrder(OrderTypes.ProtectiveOrder order)
         {
             this.parentOrder = order;
         }
 
-        public StopLimitOrderCell(Order order, Order parent, MouseTradingRenderer traidingRenderer) : base(order, parent, traidingRenderer)
+        public StopLimitOrderCell(OrderTypes.ProtectiveOrder order, OrderTypes.ProtectiveOrder parent, MouseTradingRenderer traidingRenderer) : base(order, parent, traidingRenderer)
         {
             this.ThemeChanged();
         }

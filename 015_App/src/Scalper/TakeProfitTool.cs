@@ -47,14 +47,14 @@ namespace Scalper
         {
             get
             {
-                Order order = base.orderItem;
+                OrderTypes.ProtectiveOrder order = base.orderItem;
                 if (order != null)
                 {
                     return ((OrderTypes.PositionBase)order).GetPrice();
                 }
                 // Without an order, the parent order's TP price is used. For a position parent or
                 // a missing TP, the result is NaN.
-                return (parentOrder as Order)?.GetTpPrice() ?? double.NaN;
+                return (parentOrder as OrderTypes.ProtectiveOrder)?.GetTpPrice() ?? double.NaN;
             }
         }
 
@@ -69,7 +69,7 @@ namespace Scalper
                 }
                 double openPrice = parentBaseOrderPosition.GetPrice();
                 double price;
-                Instrument instrument = parentBaseOrderPosition.GetInstrument();
+                IInstrument instrument = parentBaseOrderPosition.GetInstrument();
                 // With no drag in progress, a missing take profit gets a preview price computed
                 // from its offset. If one exists, its price is used, falling back to the open
                 // price when that price is NaN.
@@ -99,7 +99,7 @@ namespace Scalper
             }
         }
 
-        public TakeProfitTool(Order order, OrderTypes.PositionBase parent, MouseTradingRenderer traidingRenderer)
+        public TakeProfitTool(OrderTypes.ProtectiveOrder order, OrderTypes.PositionBase parent, MouseTradingRenderer traidingRenderer)
             : base(order, parent, traidingRenderer)
         {
             ThemeChanged();

@@ -333,7 +333,7 @@ namespace Scalper2
 
         public double GetTickSize(double price, PriceDirection moveType = PriceDirection.None)
         {
-            if (!(this.amhn is InstrumentFormatter formatter))
+            if (!(this.amhn is CachedInstrument formatter))
                 return this.amhn == null || this.amhn.PointSize == 0.0 ? 0.1 : this.amhn.PointSize;
             decimal rounded = formatter.RoundPriceToNearestPointSize(price);
             VariableTick variableTick = formatter.FindTick((double)rounded);

@@ -105,7 +105,7 @@ namespace ScalperRenderers
             return null;
         }
 
-        public IComparer<Order> GetOrderComparer()
+        public IComparer<OrderTypes.ProtectiveOrder> GetOrderComparer()
         {
             if( Settings.OrdersSortType == PopUpType.Ascending )
                 return new AscendingKeyComparer();
@@ -166,7 +166,7 @@ namespace ScalperRenderers
             this.visualTradingController = visualTradingController;
             this.toolTipRenderer = toolTipRenderer;
 
-            global::Charting.UserSession.Current.GetTradingCache().AddOrderUpdatedHandler( new Action<TradeHistory.DataCache2, Order>( OnOrderUpdated ) );
+            global::Charting.UserSession.Current.GetTradingCache().AddOrderUpdatedHandler( new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>( OnOrderUpdated ) );
             global::Charting.UserSession.Current.GetTradingCache().AddOrderRemovedHandler( new DataEventHandler( OnOrderRemoved ) );
             global::Charting.UserSession.Current.GetTradingCache().AddPositionAddedHandler( new AccountChangedHandler( OnPositionUpdated ) );
             global::Charting.UserSession.Current.GetTradingCache().AddPositionUpdatedHandler( new AccountChangedHandler( OnPositionUpdated ) );
@@ -227,7 +227,7 @@ namespace ScalperRenderers
             RemoveOrderTool( baseOrderPosition );
         }
 
-        private void OnOrderUpdated( TradeHistory.DataCache2 sender, Order order )
+        private void OnOrderUpdated( TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order )
         {
             // Only orders in an active status are shown. Updates to filled or cancelled orders are
             // ignored here, and removal arrives through OnOrderRemoved.
@@ -683,7 +683,7 @@ namespace ScalperRenderers
             toolIdToToolCollection.Clear();
             toolIdToPriceCollection.Clear();
             FlushPendingTools( true );
-            foreach( Order order in global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor( Model.Instrument, Model.Account, null, false ) )
+            foreach( OrderTypes.ProtectiveOrder order in global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor( Model.Instrument, Model.Account, null, false ) )
             {
                 if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) )
                     PlaceOrderTool( order, null );
@@ -697,7 +697,7 @@ namespace ScalperRenderers
 
         public void RebuildTools()
         {
-            foreach( Order order in global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor( Model.Instrument, Model.Account, null, false ) )
+            foreach( OrderTypes.ProtectiveOrder order in global::Charting.UserSession.Current.GetTradingCache().GetOrdersFor( Model.Instrument, Model.Account, null, false ) )
             {
                 BaseTradingTool orderBaseTool;
                 if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) && scalperRenderer.toolIdToToolCollection.TryGetValue( order.GetId(), out orderBaseTool ) )
@@ -778,7 +778,7 @@ namespace ScalperRenderers
             if( Model.Account != baseOrderPosition.GetAccount() )
                 return null;
 
-            if( !InstrumentFormatter.AreSameInstrument( Model.Instrument, baseOrderPosition.Instrument ) )
+            if( !CachedInstrument.AreSameInstrument( Model.Instrument, baseOrderPosition.Instrument ) )
                 return null;
 
             // When a position is on the other side, its stale tool is removed, because a position
@@ -799,7 +799,7 @@ namespace ScalperRenderers
             if( !toolIdToToolCollection.TryGetValue( baseOrderPosition.GetId(), out tool ) &&
                     !toolIdToToolCollection.TryGetValue( String.Concat( baseOrderPosition.GetId(), "-STL" ), out tool ) )
             {
-                Order order = baseOrderPosition as Order;
+                OrderTypes.ProtectiveOrder order = baseOrderPosition as OrderTypes.ProtectiveOrder;
                 // A stop-limit order gets a second cell at its limit price: a StopLossOrderCell
                 // marked IsTeilOrder for SL orders, otherwise a StopLimitOrderCell. The main tool
                 // is then created for the trigger price.
@@ -869,7 +869,7 @@ namespace ScalperRenderers
                 }
             }
 
-            Order orderTmp = baseOrderPosition as Order;
+            OrderTypes.ProtectiveOrder orderTmp = baseOrderPosition as OrderTypes.ProtectiveOrder;
             // For a stop-limit order, the main tool is drawn at the stop price with the limit cell
             // as its only child, and the limit cell is drawn at the order's price. An activated
             // limit skips the main tool and places only the limit cell.
@@ -969,7 +969,7 @@ namespace ScalperRenderers
             }
             else
             {
-                Order order = (Order)baseOrderPosition;
+                OrderTypes.ProtectiveOrder order = (OrderTypes.ProtectiveOrder)baseOrderPosition;
                 price = order.GetOrderType() != PendingStatus ? order.Price : order.GetStopPrice();
             }
 
@@ -1422,7 +1422,7 @@ namespace ScalperRenderers
         public override void Dispose()
         {
             base.Dispose();
-            global::Charting.UserSession.Current.GetTradingCache().RemoveOrderUpdatedHandler( new Action<TradeHistory.DataCache2, Order>( OnOrderUpdated ) );
+            global::Charting.UserSession.Current.GetTradingCache().RemoveOrderUpdatedHandler( new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>( OnOrderUpdated ) );
             global::Charting.UserSession.Current.GetTradingCache().RemoveOrderRemovedHandler( new DataEventHandler( OnOrderRemoved ) );
             global::Charting.UserSession.Current.GetTradingCache().RemovePositionAddedHandler( new AccountChangedHandler( OnPositionUpdated ) );
             global::Charting.UserSession.Current.GetTradingCache().RemovePositionRemovedHandler( new PositionChangedHandler( OnOrderRemoved ) );

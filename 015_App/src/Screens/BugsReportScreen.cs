@@ -259,7 +259,7 @@ namespace Screens
             base.Close();
         }
 
-        private void OnRemoveButtonClick(GridItem item, int index)
+        private void OnRemoveButtonClick(ITableItem item, int index)
         {
             // Removes the row by the id AttachmentItem assigned, and does not rely on the row's
             // index.

@@ -18,14 +18,14 @@ namespace Screens
     /// </summary>
     public static class ChartAggregationSelectorControl
     {
-        public static void ShowChartTypeDataIntervalPopup(bool showAllTimeFrames, Instrument instrument, Action<List<TimeFrame>> savedListChanged,
+        public static void ShowChartTypeDataIntervalPopup(bool showAllTimeFrames, IInstrument instrument, Action<List<TimeFrame>> savedListChanged,
             Action<TimeFrame> timeFrameSelected, List<TimeFrame> timeFrames, TimeFrame selectedTimeFrame, Point location, Form parent)
         {
             global::App.ConnectionSetup.TimeFrameEditForm.ShowAtLocation(showAllTimeFrames, instrument, ToSelectorList(savedListChanged), ToSelector(timeFrameSelected),
                 ToFormList(timeFrames), location, parent);
         }
 
-        public static void ShowChartTypeDataIntervalPopup(bool showAllTimeFrames, Instrument instrument, Action<List<TimeFrame>> savedListChanged,
+        public static void ShowChartTypeDataIntervalPopup(bool showAllTimeFrames, IInstrument instrument, Action<List<TimeFrame>> savedListChanged,
             Action<TimeFrame> timeFrameSelected, List<TimeFrame> timeFrames, TimeFrame selectedTimeFrame, Form parent)
         {
             global::App.ConnectionSetup.TimeFrameEditForm.ShowCenteredOn(showAllTimeFrames, instrument, ToSelectorList(savedListChanged), ToSelector(timeFrameSelected),

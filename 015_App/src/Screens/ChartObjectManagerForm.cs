@@ -274,7 +274,7 @@ namespace Screens {
 				}
 			}
 		}
-		private void OnButtonItem(GridItem item, int index) {
+		private void OnButtonItem(ITableItem item, int index) {
 			ObjectManagerItem managerItem = item as ObjectManagerItem;
 			switch(index) {
 				case 3:
@@ -346,7 +346,7 @@ namespace Screens {
 		/// whatever value the table passes in. Drawn objects return early because they have no
 		/// visibility toggle here.
 		/// </summary>
-		private void OnEditItem(object sender, GridItem item, int index,object value,int comboIndex) {
+		private void OnEditItem(object sender, ITableItem item, int index,object value,int comboIndex) {
 			ObjectManagerItem managerItem = item as ObjectManagerItem;
 			switch(activeTab){
 				case ObjectManagerType.Indicators:

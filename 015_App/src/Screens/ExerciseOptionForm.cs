@@ -119,7 +119,7 @@ namespace Screens
         /// </summary>
         private void OnAccountChanged()
         {
-            ValidationResult status = this.m_accountChanger.Validate();
+            TradeHistory.TradeAccessResult status = this.m_accountChanger.Validate();
             if (this.m_exerciseButton.Enabled != status.IsAllowed)
             {
                 this.m_exerciseButton.SetEnabilityByIsAllowed(status.IsAllowed, status.Message);

@@ -16,7 +16,7 @@ namespace Screens
 			this.m_position = position;
 		}
 
-		public ValidationResult Validate()
+		public TradeHistory.TradeAccessResult Validate()
 		{
 			return TradeHistory.TradeAllowance.CheckPositionExercise(this.m_position, false);
 		}

@@ -128,7 +128,7 @@ namespace Screens {
 			AccountLookupComboBox<com.TalnoNor.Trading.cache.Account>.AccountLookupForm.Instance.Localize();
 			((AdvancedControls.AdvancedPopupForm)AdvancedControls.MonthCalendarPopup.Instance).Localize();
 			com.TalnoNor.Trading.util.Utils.ResetCache();
-			ValidationResult.LoadReasonMessages();
+			TradeHistory.TradeAccessResult.LoadReasonMessages();
 			AccountLookup.ActionRegistry.ActionDispatcher.RelocalizeActions();
 			PanelTitles.Refresh();
 			Alerts.AlertCenter.LocalizeTexts();

@@ -70,13 +70,13 @@ namespace Screens
                     decimal max = 1000000000.0m;
                     decimal min = 0m;
                     decimal inc = 1.0m;
-                    int decimals = PriceFormatter.GetRoundedLotAmount(mamGroup.Instrument, Charting.AppContext.Instance.GetSession().IsEnabled, mamGroup.Product, null);
+                    int decimals = Trading.Orders.LotLimits.GetRoundedLotAmount(mamGroup.Instrument, Charting.AppContext.Instance.GetSession().IsEnabled, mamGroup.Product, null);
 
                     if (Charting.AppContext.Instance.GetSession().IsEnabled)
                     {
-                        min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.Instrument, null, mamGroup.Product);
-                        max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.Instrument, null, mamGroup.Product);
-                        inc = (decimal)PriceFormatter.GetLotStepDouble(mamGroup.Instrument, mamGroup.Product, null);
+                        min = (decimal)Trading.Orders.LotLimits.GetMinOrderLots(mamGroup.Instrument, null, mamGroup.Product);
+                        max = (decimal)Trading.Orders.LotLimits.GetMaxOrderLots(mamGroup.Instrument, null, mamGroup.Product);
+                        inc = (decimal)Trading.Orders.LotLimits.GetLotStepDouble(mamGroup.Instrument, mamGroup.Product, null);
                     }
                     else
                     {
@@ -84,9 +84,9 @@ namespace Screens
                         // LotSize. For example, a minimum of 0.01 lots with LotSize 100000 becomes
                         // 1000 units. The increment is scaled the same way, so steps stay whole
                         // lots.
-                        min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.Instrument, null, mamGroup.Product) * (decimal)mamGroup.Instrument.LotSize;
-                        max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.Instrument, null, mamGroup.Product) * (decimal)mamGroup.Instrument.LotSize;
-                        inc = (decimal)PriceFormatter.GetLotStepDouble(mamGroup.Instrument, mamGroup.Product, null) * (decimal)mamGroup.Instrument.LotSize;
+                        min = (decimal)Trading.Orders.LotLimits.GetMinOrderLots(mamGroup.Instrument, null, mamGroup.Product) * (decimal)mamGroup.Instrument.LotSize;
+                        max = (decimal)Trading.Orders.LotLimits.GetMaxOrderLots(mamGroup.Instrument, null, mamGroup.Product) * (decimal)mamGroup.Instrument.LotSize;
+                        inc = (decimal)Trading.Orders.LotLimits.GetLotStepDouble(mamGroup.Instrument, mamGroup.Product, null) * (decimal)mamGroup.Instrument.LotSize;
                     }
                     // Maximum is set before Minimum. This keeps Minimum from ever being above
                     // Maximum while the range changes.

@@ -80,7 +80,7 @@ namespace Screens
             }
             else
             {
-                modifyPanel = new ModifyOrderPanel2((Order)baseOrderPosition, cancelRequest, isByGroup);
+                modifyPanel = new ModifyOrderPanel2((OrderTypes.ProtectiveOrder)baseOrderPosition, cancelRequest, isByGroup);
             }
             modifyPanel.IsByGroup = isByGroup;
             modifyPanel.ControlSizeChanged += new Action<Size>(OnControlSizeChanged);
@@ -176,7 +176,7 @@ namespace Screens
                 bool? tpOrderEffectiveValue = GetSltpAllowed(false, position, slTpHolder);
                 return Utils.CreateModifyActionData(position, slTpHolder, ((OrderTypes.PositionBase)position).IsLong(), null, slOrderEffectiveValue, tpOrderEffectiveValue, null);
             }
-            Order order = baseOrderPosition as Order;
+            OrderTypes.ProtectiveOrder order = baseOrderPosition as OrderTypes.ProtectiveOrder;
             if (order != null)
             {
                 double sL = order.GetPrice();
@@ -190,7 +190,7 @@ namespace Screens
                 string price = order.GetInstrument().formatPrice(sL, true);
                 string takeProfitPrice = order.GetInstrument().formatPrice(tp, true);
                 string accountLogin = order.GetAccount().AccountLogin;
-                Instrument instrument = order.GetInstrument();
+                IInstrument instrument = order.GetInstrument();
                 com.TalnoNor.Trading.cache.ProductType productType = order.ProductCategory;
                 OrderTriggerState sltpHolder = slTpHolder;
                 bool? effectiveValue = order.IfEffectiveValue();
@@ -217,7 +217,7 @@ namespace Screens
                 return null;
             }
             bool isSLTPExist = isSL ? !slTpHolder.IsStopPriceUnset : !slTpHolder.IsTrailingPriceUnset;
-            Order sLTPOrder = isSL ? position.GetStopLossOrder() : position.GetTakeProfitOrder();
+            OrderTypes.ProtectiveOrder sLTPOrder = isSL ? position.GetStopLossOrder() : position.GetTakeProfitOrder();
             bool? effectiveValue;
             if (isSLTPExist)
             {
@@ -301,7 +301,7 @@ namespace Screens
         public static void CancelSltpOrder(OrderTypes.Position2 pos, int type, PlacedFrom ModifyFromScreen = PlacedFrom.OTHER)
         {
             App.Messages.GroupedOrderMessage cancelOrderParams;
-            Order sltpOrder = type == 2 ? pos.GetStopLossOrder() : pos.GetTakeProfitOrder();
+            OrderTypes.ProtectiveOrder sltpOrder = type == 2 ? pos.GetStopLossOrder() : pos.GetTakeProfitOrder();
             if (sltpOrder != null)
             {
                 // With ModifyDoubleClick set, the user confirms the cancel through the dialog
@@ -379,7 +379,7 @@ namespace Screens
                 // both the error text and the button state.
                 if (receivedBy.HasValue)
                 {
-                    ValidationResult result = TradeHistory.TradeAllowance.CheckReceivedBy(receivedBy.Value);
+                    TradeHistory.TradeAccessResult result = TradeHistory.TradeAllowance.CheckReceivedBy(receivedBy.Value);
                     if (!result.IsAllowed)
                     {
                         errrr = result.Message;
@@ -425,7 +425,7 @@ namespace Screens
                 {
                     return TradeHistory.TradeAllowance.CanModifyPosition(position) && !Localizer.IsHidden("screen.modifyOrder.modifyPosition");
                 }
-                Order order = this.orderPosition as Order;
+                OrderTypes.ProtectiveOrder order = this.orderPosition as OrderTypes.ProtectiveOrder;
                 if (order != null)
                 {
                     return TradeHistory.TradeAllowance.CheckOrderModify(order).IsAllowed;

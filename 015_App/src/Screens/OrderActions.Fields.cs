@@ -28,7 +28,7 @@ namespace Screens
     partial class OrderActions
     {
         private CancelRequest tds;
-        private Order tdt;
+        private OrderTypes.ProtectiveOrder tdt;
         private PlacedFrom tdu;
     }
 }

@@ -10,7 +10,7 @@ namespace Screens
         /// the front when already open), with nothing preselected, the request marked as placed from the
         /// caller's place. The screen is a window of its own; the owner the callers pass is not needed for it.
         /// </summary>
-        public static void ModifyOrder(Order order, PlacedFrom placedFrom, IWin32Window owner = null)
+        public static void ModifyOrder(OrderTypes.ProtectiveOrder order, PlacedFrom placedFrom, IWin32Window owner = null)
         {
             ModifyOrderScreen.OpenModifyScreen(order, 0, false, false, false, false, null, placedFrom);
         }

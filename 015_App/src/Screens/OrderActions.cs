@@ -42,7 +42,7 @@ namespace Screens
         /// Builds a dialog around one order and its own CancelRequest; the request reports its
         /// state back through UpdateOkButton.
         /// </summary>
-        private OrderActions(Order order, ConfirmationParams<OrderConfirmationParameter> confirmationParams, string message, string caption, MessageBoxButtons buttons) : base(confirmationParams, message, caption, buttons)
+        private OrderActions(OrderTypes.ProtectiveOrder order, ConfirmationParams<OrderConfirmationParameter> confirmationParams, string message, string caption, MessageBoxButtons buttons) : base(confirmationParams, message, caption, buttons)
         {
             tdt = order;
             tds = new CancelRequest();
@@ -182,7 +182,7 @@ namespace Screens
             Utils.Log("Server", parameter.Message, global::OrderTypes.QuoteField2.Information, default(Trading.Orders.QuoteField), false);
         }
 
-        public static __n4e74aa5d6a9b20dc7c6b3f2c CreateConfirmationParameters(Order order)
+        public static __n4e74aa5d6a9b20dc7c6b3f2c CreateConfirmationParameters(OrderTypes.ProtectiveOrder order)
         {
             // flag is passed on into the parameters; only type 10034 without the rule gets the
             // computed distance below.
@@ -230,7 +230,7 @@ namespace Screens
 
         // The default source is the chart's own trading (an order cancelled on the chart); the
         // enum has no separate chart-screen value.
-        public static void ShowCancelOrder(Order order, PlacedFrom Placed_from = PlacedFrom.CHART_VISUAL, Form owner = null)
+        public static void ShowCancelOrder(OrderTypes.ProtectiveOrder order, PlacedFrom Placed_from = PlacedFrom.CHART_VISUAL, Form owner = null)
         {
             // A null order is ignored without any message.
             if (order == null)
@@ -242,7 +242,7 @@ namespace Screens
             if (Utils.ConfirmOrderCanceling || Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount()))
             {
                 string warningMessage = "";
-                List<Order> list = order.GetLinkedOrders();
+                List<OrderTypes.ProtectiveOrder> list = order.GetLinkedOrders();
                 if (list.Count > 0)
                 {
                     warningMessage = Utils.__n3243c8fe8e55962f22d9bad4(order, list);
@@ -258,7 +258,7 @@ namespace Screens
             Task.Run(() => ((__na7f8801c06be0fead0fb6cf4)order).DataCache.ConnectionManager.CancelOrder(cancelOrderParams));
         }
 
-        public static DialogResult ShowCancelConfirmation(Order order, PlacedFrom Placed_from, bool autoPressButtonOk, IWin32Window owner = null, string warningMessage = "")
+        public static DialogResult ShowCancelConfirmation(OrderTypes.ProtectiveOrder order, PlacedFrom Placed_from, bool autoPressButtonOk, IWin32Window owner = null, string warningMessage = "")
         {
             ConfirmationParams<OrderConfirmationParameter> confirmationParams = CreateConfirmationParameters(order).GetConfirmationParameters();
             confirmationParams.GetConfirmationParamsList()[OrderConfirmationParameter.OrderId] = ((__na7f8801c06be0fead0fb6cf4)order).GetId();

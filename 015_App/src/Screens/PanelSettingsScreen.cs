@@ -1159,7 +1159,7 @@ namespace Screens
 			// The header checkbox is recomputed from the rebuilt rows.
 			columnsGrid.RefreshHeaderCheckState(columnsGrid.tableColumns[1]);
 		}
-		void OnColumnButtonClicked(GridItem item, int index)
+		void OnColumnButtonClicked(ITableItem item, int index)
 		{
 			// Cell 4 holds the remove image, which StyleColumnRow sets only on formula columns.
 			// Removing a column refills the list and selects the first row.
@@ -1217,7 +1217,7 @@ namespace Screens
 				coloringAlertsTable.Width = 637;
 			}
 		}
-		void OnColumnEdited(object sender, GridItem item, int index, object value, int comboIndex)
+		void OnColumnEdited(object sender, ITableItem item, int index, object value, int comboIndex)
 		{
 			// Column 1 is the visibility checkbox.
 			if (index == 1)

@@ -83,7 +83,7 @@ namespace Screens {
 			return null;
 		}
 
-		public Instrument GetCurrentInstrument() {
+		public IInstrument GetCurrentInstrument() {
 			return null;
 		}
 

@@ -196,7 +196,7 @@ namespace Screens
 
                             if (tmpInstrumentInfo != null)
                             {
-                                instrument = InstrumentFormatter.RemoveBbgStrings(tmpInstrumentInfo.DisplayName);
+                                instrument = CachedInstrument.RemoveBbgStrings(tmpInstrumentInfo.DisplayName);
                             }
                         }
                     }
@@ -255,7 +255,7 @@ namespace Screens
                 if (!Charting.AppContext.Instance.GetSettings().IsQuantityInLots && !bRTTradeNotificationBodyCase 
                     && reportMessage.Instrument != null)
                 {
-                    amount = PriceFormatter.FormatVolume(reportMessage.Instrument, Utils.ParseNumber(amount) * reportMessage.Instrument.LotSize, false, productType); // (the quantity text in units; the amount is the notice's number text)
+                    amount = Trading.Orders.LotLimits.FormatVolume(reportMessage.Instrument, Utils.ParseNumber(amount) * reportMessage.Instrument.LotSize, false, productType); // (the quantity text in units; the amount is the notice's number text)
                 }
 
                 // A plain stop order shows its stop price after "@", while a stop-limit order

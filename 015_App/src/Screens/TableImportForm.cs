@@ -19,7 +19,7 @@ using com.TalnoNor.Trading.controls.element;
 namespace Screens
 {
     [ScreenName("ImportScreen")]
-    public class TableImportForm<T> : AdvancedForm, ILocalizable where T : GridItem
+    public class TableImportForm<T> : AdvancedForm, ILocalizable where T : ITableItem
     {
 		private System.ComponentModel.IContainer components;
 		private ItemImporter<T> importer;
@@ -40,7 +40,7 @@ namespace Screens
 		{
 			importer = tableImporter;
 			InitializeComponent();
-			quickTable.BindTable((GridItem)importer.CreateItem(null), null);
+			quickTable.BindTable((ITableItem)importer.CreateItem(null), null);
 			quickTable.tableColumns.ForEach(delegate (QuickTableColumn column)
 			{
 				column.Hidden = !importer.AllowedImportColumns.Contains(column.Index);
@@ -236,7 +236,7 @@ namespace Screens
 		/// value can make a previously rejected dependent value valid; each one that now applies
 		/// loses its override and red mark.
 		/// </summary>
-		private void OnAfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+		private void OnAfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
 		{
 			TableItemAdapter<T> importItem = (TableItemAdapter<T>)item;
 			TableRow row = quickTable.FindRow(importItem.ItemId);

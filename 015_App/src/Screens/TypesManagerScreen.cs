@@ -176,7 +176,7 @@ namespace Screens {
                 instance.Activate();
             } else {
                 if (!SettingsAudit.CanEditTypesSettings()) {
-                    AdvancedMessageBox.ShowErrorDialog(ValidationResult.Create(IsAllowedResponceReason.NoPermission).Message, null);
+                    AdvancedMessageBox.ShowErrorDialog(TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.NoPermission).Message, null);
                     return;
                 }
 
@@ -613,10 +613,10 @@ namespace Screens {
             };
 
         private void UpdateOkButton() {
-            var accessResult = ValidationResult.CreateAllowed();
+            var accessResult = TradeHistory.TradeAccessResult.CreateAllowed();
 
             if (!SettingsAudit.CanEditTypesSettings()) {
-                accessResult = ValidationResult.Create(IsAllowedResponceReason.NoPermission);
+                accessResult = TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.NoPermission);
             }
 
             this.btnOk.SetEnabilityByIsAllowed(accessResult.IsAllowed, accessResult.Message);

@@ -70,7 +70,7 @@ namespace Strategies
             {
                 // The time zone is set first so that everything loaded or computed afterwards uses
                 // the caller's zone.
-                ApplicationContext.Instance.GetSettings().SetTimeZone(data.CurrentTimeZoneId);
+                AppContext.Instance.GetSettings().SetTimeZone(data.CurrentTimeZoneId);
 
                 if (!File.Exists(data.FileName))
                 {

@@ -59,7 +59,7 @@ namespace TableAlerts {
                     return;
                 }
 
-                Order order = null;
+                OrderTypes.ProtectiveOrder order = null;
                 try {
                     order = global::Charting.UserSession.Current.DCache.FindOrder(posIDArray[i]);
                 } catch {
@@ -150,7 +150,7 @@ namespace TableAlerts {
 
                 List<Utils.ComboItem> listItems = new List<Utils.ComboItem>();
 
-                foreach (Order t in global::Charting.UserSession.Current.DCache.GetOrders(true))
+                foreach (OrderTypes.ProtectiveOrder t in global::Charting.UserSession.Current.DCache.GetOrders(true))
                 {
                     listItems.Add(new Utils.ComboItem(((ITradingEntity)t).GetId() + " " + ((ITradingEntity)t).GetInstrument().DisplayName, ((ITradingEntity)t).GetId()));
                 }

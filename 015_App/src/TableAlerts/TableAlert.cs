@@ -17,7 +17,7 @@ public partial class TableAlert : OrderTypes.Alert
 		bool result = false;
 		try
 		{
-			GridItem item = (GridItem)obj;
+			ITableItem item = (ITableItem)obj;
 			if (item == null)
 			{
 				return result;
@@ -80,7 +80,7 @@ public partial class TableAlert : OrderTypes.Alert
 		return result;
 	}
 
-	private static bool MatchesConditionGroups(GridItem item, System.Collections.Generic.List<OrderTypes.ConditionGroup> conditionGroups, bool isFilterAlert)
+	private static bool MatchesConditionGroups(ITableItem item, System.Collections.Generic.List<OrderTypes.ConditionGroup> conditionGroups, bool isFilterAlert)
 	{
 		try
 		{
@@ -321,7 +321,7 @@ public partial class TableAlert : OrderTypes.Alert
 		return result;
 	}
 
-	public void RerunAntiActions(GridItem item)
+	public void RerunAntiActions(ITableItem item)
 	{
 		for (int i = 0; i < this.Actions.Count; i++)
 		{

@@ -69,7 +69,7 @@ namespace TradingIdeas2
             currentProductType = OrderEntryState.ProductType;
             if (!isReadOnly && productTypeEventsEnabled)
             {
-                string text = string.Format(Charting.Localization2.Translate("panel.tradingIdeasV2.ModifyProductType"), InstrumentFormatter.FormatProductType(TradingIdea.Instrument, previousProductType), InstrumentFormatter.FormatProductType(TradingIdea.Instrument, currentProductType));
+                string text = string.Format(Charting.Localization2.Translate("panel.tradingIdeasV2.ModifyProductType"), CachedInstrument.FormatProductType(TradingIdea.Instrument, previousProductType), CachedInstrument.FormatProductType(TradingIdea.Instrument, currentProductType));
                 TotalPanel.ShortcutsEnabled = false;
                 if (AdvancedMessageBox.ShowWithFocus(text, Charting.Localization2.Translate("general.confirmation"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", default(OrderEntry2.MessageBoxOptions)) != DialogResult.Yes)
                 {
@@ -124,14 +124,14 @@ namespace TradingIdeas2
             finally { productTypeEventsEnabled = true; }
         }
 
-        protected override ValidationResult ProcessIsTrading()
+        protected override TradeHistory.TradeAccessResult ProcessIsTrading()
         {
-            ValidationResult result = base.ProcessIsTrading();
+            TradeHistory.TradeAccessResult result = base.ProcessIsTrading();
             // A removed idea blocks trading only when the base check would otherwise allow it, so
             // the base denial message takes precedence.
             if (result.IsAllowed && ideaWasRemoved)
             {
-                result = ValidationResult.Create(Charting.Localization2.Translate("panel.tradingIdeasV2.AnalystOE.Errors.IdeaWasRemoved"));
+                result = TradeHistory.TradeAccessResult.Create(Charting.Localization2.Translate("panel.tradingIdeasV2.AnalystOE.Errors.IdeaWasRemoved"));
             }
             if (btnBuySellOrder != null)
             {
@@ -232,7 +232,7 @@ namespace TradingIdeas2
             double slLimitPrice = slTp.LimitPrice;
             OrderSide slOffsetType = slTp.StopTriggerType;
             OrderSide tpOffsetType = slTp.LimitTriggerType;
-            Instrument instrument = TradingIdea.Instrument;
+            IInstrument instrument = TradingIdea.Instrument;
             Account account = SelectedAccount;
             int orderType = 10030;
             int side = TradingIdea.Side;
@@ -292,7 +292,7 @@ namespace TradingIdeas2
             bool offsetView = Utils.GetSltpOffsetMode() && Utils.OffsetMode != OffsetModeView.SPREAD;
             OrderSide tpOffsetType = TradingIdea.StopPriceKind;
             OrderSide slOffsetType = TradingIdea.StopLossKind;
-            Instrument instrument = TradingIdea.Instrument;
+            IInstrument instrument = TradingIdea.Instrument;
             Account account = SelectedAccount;
             int orderType = 10030;
             int side = TradingIdea.Side;

@@ -382,30 +382,30 @@ ThreadPool.QueueUserWorkItem(new WaitCallback(ExportService.CompleteAndRefresh),
 }
 break;
 case Charting.ChartActionType.CancelOrderItem:
-((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_CANCEL, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((OrderTypes.ProtectiveOrder)action.Details, VisualTradingAction.ORDER_CANCEL, null);
 break;
 case Charting.ChartActionType.CancelByAccount:
-((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CancelByAccount, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((OrderTypes.ProtectiveOrder)action.Details, VisualTradingAction.CancelByAccount, null);
 break;
 case Charting.ChartActionType.Breakeven:
 ((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Position)action.Details, VisualTradingAction.Breakeven, null);
 break;
 case Charting.ChartActionType.CancelByInstrument:
-((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CancelByInstrument, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((OrderTypes.ProtectiveOrder)action.Details, VisualTradingAction.CancelByInstrument, null);
 break;
 case Charting.ChartActionType.ClosePosition:
-((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.PositionClose, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((OrderTypes.ProtectiveOrder)action.Details, VisualTradingAction.PositionClose, null);
 break;
 case Charting.ChartActionType.CloseAll:
-((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CloseAll, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((OrderTypes.ProtectiveOrder)action.Details, VisualTradingAction.CloseAll, null);
 break;
 // Both modify commands send the same Modify request with Details read as an Order.
 case Charting.ChartActionType.ModifyOrder:
 case Charting.ChartActionType.ModifyPosition:
-((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_PENDING_PRICE_MODIFY, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((OrderTypes.ProtectiveOrder)action.Details, VisualTradingAction.ORDER_PENDING_PRICE_MODIFY, null);
 break;
 case Charting.ChartActionType.ExecuteAsMarket:
-((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_MOBILE_TO_MARKET, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((OrderTypes.ProtectiveOrder)action.Details, VisualTradingAction.ORDER_MOBILE_TO_MARKET, null);
 break;
 case Charting.ChartActionType.ZoomByRect:
 // Same force-or-flip rule as the eraser. Setting the value it already has reports no change.
@@ -1022,10 +1022,10 @@ chart.TerminalScreens.ShowScreen(ScreenType.PanelSettings, new Hashtable() { { "
 }
 break;
 case Charting.ChartActionType.CancelStopLoss:
-((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CancelStopLoss, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((OrderTypes.ProtectiveOrder)action.Details, VisualTradingAction.CancelStopLoss, null);
 break;
 case Charting.ChartActionType.CancelTakeProfit:
-((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((Order)action.Details, VisualTradingAction.CancelTakeProfit, null);
+((ChartStyles.IVisualTradingHost)chart.TerminalScreens).VisualTrading((OrderTypes.ProtectiveOrder)action.Details, VisualTradingAction.CancelTakeProfit, null);
 break;
 case Charting.ChartActionType.InfoWindowDisplayMode:
 {
@@ -1372,14 +1372,14 @@ advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorSettings";
 break;
 case Charting.ChartActionType.CancelOrder:
 advancedChartActionState.MenuKey = "chart.menu.cancelOrder";
-advancedChartActionState.IsEnabled = OrderValidator.CheckCancel(action.Details as Order, false, false, false).Allowed;
+advancedChartActionState.IsEnabled = OrderValidator.CheckCancel(action.Details as OrderTypes.ProtectiveOrder, false, false, false).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
 case Charting.ChartActionType.CancelOrderItem:
 // MenuKey here holds finished display text, not a resource key.
 advancedChartActionState.MenuKey = Localization2.Translate("chart.menu.cancelOrder") + " " +
 (action.Details is OrderTypes.PositionBase orderOrPosition ? orderOrPosition.GetDescription(false) : string.Empty);
-advancedChartActionState.IsEnabled = OrderValidator.CheckCancel(action.Details as Order, false, false, false).Allowed;
+advancedChartActionState.IsEnabled = OrderValidator.CheckCancel(action.Details as OrderTypes.ProtectiveOrder, false, false, false).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
 case Charting.ChartActionType.CancelByAccount:
@@ -1432,7 +1432,7 @@ Position position = action.Details as Position;
 if (position != null)
 advancedChartActionState.IsEnabled = TradingRules.CanModifyPosition(position).Allowed;
 else
-advancedChartActionState.IsEnabled = OrderValidator.CheckModifyPrice((Order)action.Details).Allowed;
+advancedChartActionState.IsEnabled = OrderValidator.CheckModifyPrice((OrderTypes.ProtectiveOrder)action.Details).Allowed;
 advancedChartActionState.IsVisible = true;
 }
 break;
@@ -1446,7 +1446,7 @@ advancedChartActionState.IsVisible = true;
 break;
 case Charting.ChartActionType.ExecuteAsMarket:
 advancedChartActionState.MenuKey = "panel.orders.menu.ExecuteAsMarket";
-advancedChartActionState.IsEnabled = OrderValidator.CheckChangeToMarket((Order)action.Details).Allowed;
+advancedChartActionState.IsEnabled = OrderValidator.CheckChangeToMarket((OrderTypes.ProtectiveOrder)action.Details).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
 case Charting.ChartActionType.ZoomByRect:

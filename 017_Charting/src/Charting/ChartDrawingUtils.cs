@@ -294,7 +294,7 @@ namespace Charting
         /// <param name="value"></param>
         /// <param name="fromAbsoluteToLots"></param>
         /// <returns></returns>
-        public static double ConvertLotsValue(Instrument inst, double value, bool fromAbsoluteToLots)
+        public static double ConvertLotsValue(IInstrument inst, double value, bool fromAbsoluteToLots)
         {
             // Without an instrument the value is returned unchanged. A LotSize of 0 makes the
             // division give infinity or NaN.
@@ -314,7 +314,7 @@ namespace Charting
         /// <param name="prec"></param>
         /// <param name="inc"></param>
         /// <param name="productType"></param>
-        public static void GetPrecisionAndIncrement(Instrument inst, out int prec, out double inc, ProductType productType)
+        public static void GetPrecisionAndIncrement(IInstrument inst, out int prec, out double inc, ProductType productType)
         {
             // Without an instrument the defaults are 2 decimals and an increment of 0.01.
             if (inst == null)

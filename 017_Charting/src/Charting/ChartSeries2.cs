@@ -150,7 +150,7 @@ namespace Charting
                 ChartBar profileRange = null;
                 int num6 = 0;
                 Account account = CashItem_self.GetAccount();
-                Instrument instrument = CashItem_self.GetInstrument();
+                IInstrument instrument = CashItem_self.GetInstrument();
                 bool isCFD = instrument != null && instrument.IsCfd;
                 PrefixBar prefixBar = null;
                 // Prefix bars are placed before the first real bar. Their times come from
@@ -330,7 +330,7 @@ namespace Charting
                 ChartBar profileRange = null;
                 int num5 = 0;
                 Account account = CashItem_self.GetAccount();
-                Instrument instrument = CashItem_self.GetInstrument();
+                IInstrument instrument = CashItem_self.GetInstrument();
                 bool isCFD = instrument != null && instrument.IsCfd;
                 if (Profiles.Count > 0)
                 {
@@ -464,7 +464,7 @@ namespace Charting
                 List<long> intervalsIndices = new List<long>();
                 long ticks = this.dateFrom.ToUniversalTime().Ticks;
                 long ticks2 = this.dateTo.ToUniversalTime().Ticks;
-                Instrument instrument = null;
+                IInstrument instrument = null;
                 if (this.CashItem_self != null)
                 {
                     if (this.CashItem_self.Quotes.GetVendorCatalog() != null)
@@ -689,7 +689,7 @@ namespace Charting
         /// times are extrapolated. Prefix bars are skipped. ProfileData is replaced only when at
         /// least one price was found.
         /// </summary>
-        public void BuildBarInfos(int start, int end, Instrument ins)
+        public void BuildBarInfos(int start, int end, IInstrument ins)
         {
             try
             {
@@ -1284,7 +1284,7 @@ namespace Charting
         /// next real bar after the view start. Otherwise it uses the first mapped bar. The value
         /// stays 0 when nothing applies.
         /// </summary>
-        private void UpdateSpecificSettingsForMode(int startIndexBar, Instrument ins)
+        private void UpdateSpecificSettingsForMode(int startIndexBar, IInstrument ins)
         {
             if (Settings == null)
             {
@@ -1475,7 +1475,7 @@ namespace Charting
             BarItem chartInterval = CashItem_self.GetInterval(index);
             info.UpdateLevels(chartInterval);
         }
-        private static string FormatInstrumentVolume(Instrument instrument, double volume, out double formattedVolume, ProductType productType)
+        private static string FormatInstrumentVolume(IInstrument instrument, double volume, out double formattedVolume, ProductType productType)
         {
             formattedVolume = volume;
             if (instrument == null)
@@ -1489,12 +1489,12 @@ namespace Charting
             formattedVolume = volume = volume / instrument.LotSize;
             return Utils.FormatVolume(volume, AccountMetrics.GetVolumeUnit(instrument, volume, true, productType), null);
         }
-        internal static string FormatVolume(double value, VolumeMode mode, Instrument instrument)
+        internal static string FormatVolume(double value, VolumeMode mode, IInstrument instrument)
         {
             double formattedVolume;
             return FormatVolumeWithValue(value, out formattedVolume, mode, instrument);
         }
-        internal static string FormatVolumeWithValue(double value, out double formattedVolume, VolumeMode mode, Instrument instrument)
+        internal static string FormatVolumeWithValue(double value, out double formattedVolume, VolumeMode mode, IInstrument instrument)
         {
             formattedVolume = value;
             switch (mode)
@@ -1549,7 +1549,7 @@ namespace Charting
             }
             return 0.0d;
         }
-        private BarInfo.PriceCluster ProfileHasMinMaxValues(Charting3.VolumeStatistics profile, VolumeMode mode, Instrument instrument)
+        private BarInfo.PriceCluster ProfileHasMinMaxValues(Charting3.VolumeStatistics profile, VolumeMode mode, IInstrument instrument)
         {
             if (((profile != null) ? profile.Levels : null) == null || instrument == null)
             {
@@ -1751,7 +1751,7 @@ namespace Charting
         /// Trades-count, volume and delta clusters are always computed because each shown cluster
         /// carries them as summaries.
         /// </summary>
-        private void UpdateCashItemProfileData(Instrument ins, Charting3.VolumeStatistics info, BarInfo cs)
+        private void UpdateCashItemProfileData(IInstrument ins, Charting3.VolumeStatistics info, BarInfo cs)
         {
             if (info == null)
             {
@@ -1798,7 +1798,7 @@ namespace Charting
                 }
             }
         }
-        private bool CompareProfileCaptionValueWithSettings(Instrument instrument, double sum)
+        private bool CompareProfileCaptionValueWithSettings(IInstrument instrument, double sum)
         {
             ComparingSymbols comparingSymbol = Settings.SumProfileCaptionComparingSymbol;
             double value = ChartDrawingUtils.ConvertLotsValue(instrument, Settings.SumProfileCaptionValue, false);
@@ -1847,7 +1847,7 @@ namespace Charting
             }
             return 0.0;
         }
-        private BarInfo.ProfileLevel UpdateAdvancedVPData(BarInfo cs, int index, ref int subProfileIndex, Instrument ins, CashItemSettings settings)
+        private BarInfo.ProfileLevel UpdateAdvancedVPData(BarInfo cs, int index, ref int subProfileIndex, IInstrument ins, CashItemSettings settings)
         {
             if (ProfileInfoList == null || CashItem_self == null || settings == null)
             {

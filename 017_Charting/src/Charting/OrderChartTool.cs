@@ -956,7 +956,7 @@ namespace Charting
             {
                 return;
             }
-            Instrument symbat = order.Instrument;
+            IInstrument symbat = order.Instrument;
             Trade orderTrade = order.SlTpHolder;
             double originalPrice = ParentOrder.GetPrice();
             // For a stop order the dragged line sits at the stop price, so the stop-to-limit gap
@@ -1009,7 +1009,7 @@ namespace Charting
             {
                 return;
             }
-            Instrument symbat = order.Instrument;
+            IInstrument symbat = order.Instrument;
             Trade orderTrade = order.SlTpHolder;
             // The original price is read from the order itself, not from the drag start, so the
             // shift is always relative to the price the server last reported.

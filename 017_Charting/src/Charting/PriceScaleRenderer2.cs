@@ -192,7 +192,7 @@ namespace Charting
                     // the scale height. Each label gets the font size plus 30 pixels.
                     double step = CalcStep(maxV, minV, scaleTop, scaleBottom, fntheight + 18 + 12);
 
-                    Instrument instrument = param.Instrument;
+                    IInstrument instrument = param.Instrument;
                     // Minumum of interval between ticks.
                     double minPointSize = instrument != null ? (double) instrument.MinimumPipsSize(true) : pipFallback;
 
@@ -356,7 +356,7 @@ namespace Charting
         /// </summary>
         public static string FormatScaleLabel(double vi, DrawParams advParamsObj, DataMode seriesDataType, PriceScaleRenderer2 scaleRenderer)
         {
-            Instrument instrument = advParamsObj.Instrument;
+            IInstrument instrument = advParamsObj.Instrument;
 
 			string labelMarkString = string.Empty;
             if (scaleRenderer.formatter != null)
@@ -405,7 +405,7 @@ namespace Charting
         /// The order matters: MinDelta floor, then pip floor, then rounding to whole pips for
         /// forex, and finally the optional MinAxisStepDelta floor.
         /// </summary>
-        public double AdjustStep(double step, Instrument instrument, double activeInstrumentPipSize, DataMode seriesDataType)
+        public double AdjustStep(double step, IInstrument instrument, double activeInstrumentPipSize, DataMode seriesDataType)
         {
 			//Проверка на минимальное расстояние между ценами - смотрится по инструменту. В зависимости от этого рисуются оцифровки. Т.е. есть предел плотности отметок по вертикали.
 			if (instrument != null && seriesDataType == DataMode.PRICES)
@@ -434,7 +434,7 @@ namespace Charting
         /// Width is taken from the widest label of min or max, with "-" added as room for a sign,
         /// and is never narrower than the "Manual" caption, plus 5 pixels.
         /// </summary>
-        public int MeasureLabelWidth(CashItemSettings settings, Graphics gr, Instrument instrument)
+        public int MeasureLabelWidth(CashItemSettings settings, Graphics gr, IInstrument instrument)
 		{
 			if (hasError)
 				return labelWidth;

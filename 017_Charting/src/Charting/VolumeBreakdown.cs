@@ -34,7 +34,7 @@ namespace Charting
         /// Writes one entry per non-NaN key in dictionary order. Slots left for NaN keys stay at
         /// their old or zero value.
         /// </summary>
-        public void Compute(Instrument instrument, com.TalnoNor.Trading.cash.VolumeMode volumeMode, double customAmount)
+        public void Compute(IInstrument instrument, com.TalnoNor.Trading.cash.VolumeMode volumeMode, double customAmount)
         {
             // With no usable keys, maxAbs stays double.MinValue rather than zero.
             var maxVol = double.MinValue;

@@ -9,13 +9,13 @@ namespace LogoFiles
     /// </summary>
     public static class LogoFileHelper
     {
-        public static bool HasLogo(IAddressRegistry instrumentsLogoProvider, Instrument instrument)
+        public static bool HasLogo(IAddressRegistry instrumentsLogoProvider, IInstrument instrument)
         {
             string instrumentLogoId = GetInstrumentLogoId(instrument);
             return instrumentsLogoProvider.Exists(instrumentLogoId);
         }
 
-        public static string GetLogoPath(IAddressRegistry instrumentsLogoProvider, Instrument instrument)
+        public static string GetLogoPath(IAddressRegistry instrumentsLogoProvider, IInstrument instrument)
         {
             string instrumentLogoId = GetInstrumentLogoId(instrument);
             return instrumentsLogoProvider.GetAddress(instrumentLogoId);
@@ -26,14 +26,14 @@ namespace LogoFiles
         /// pile up. This matches on the TradableId prefix, so another id that starts the same way
         /// would be deleted too.
         /// </summary>
-        public static void RefreshLogo(IAddressRegistry instrumentsLogoProvider, Instrument instrument)
+        public static void RefreshLogo(IAddressRegistry instrumentsLogoProvider, IInstrument instrument)
         {
             string logoId = GetInstrumentLogoId(instrument);
             instrumentsLogoProvider.RemoveByPrefix(instrument.TradableId);
             instrumentsLogoProvider.SetAddress(logoId, instrument.LogoAddress);
         }
 
-        private static string GetInstrumentLogoId(Instrument instrument)
+        private static string GetInstrumentLogoId(IInstrument instrument)
         {
             return $"{instrument.TradableId}_{ComputeSHA256HashFrom(instrument.LogoAddress)}";
         }

@@ -8,9 +8,9 @@ namespace Reporting
         public readonly double Percent;
 
         /// <summary>The instrument the weight is given to.</summary>
-        public readonly Instrument Instrument;
+        public readonly IInstrument Instrument;
 
-        public InstrumentWeight(Instrument instrument, double percent)
+        public InstrumentWeight(IInstrument instrument, double percent)
         {
             Instrument = instrument;
             Percent = percent;

@@ -14,15 +14,15 @@ namespace InstrumentSupport
     {
         public int Compare(object x, object y)
         {
-            return this.CompareInstruments((Instrument)x, (Instrument)y);
+            return this.CompareInstruments((IInstrument)x, (IInstrument)y);
         }
 
-        public int CompareInstruments(Instrument x, Instrument y)
+        public int CompareInstruments(IInstrument x, IInstrument y)
         {
             return CompareInstrumentKeys(x, y);
         }
 
-        public static int CompareInstrumentKeys(Instrument x, Instrument y)
+        public static int CompareInstrumentKeys(IInstrument x, IInstrument y)
         {
             // A mixed pair, future/option against another type, falls straight to display name
             // order.
@@ -44,9 +44,9 @@ namespace InstrumentSupport
         }
     }
 
-    internal class GenericInstrumentSortComparer : IComparer<Instrument>
+    internal class GenericInstrumentSortComparer : IComparer<IInstrument>
     {
-        public int Compare(Instrument x, Instrument y)
+        public int Compare(IInstrument x, IInstrument y)
         {
             return InstrumentSortComparer.CompareInstrumentKeys(x, y);
         }

@@ -554,7 +554,7 @@ namespace Reports
                                     // axqg.axsm.
                                     oh.RouteId = dataCache.RouteCache.FindRouteByName(route)?.RouteId ?? -1;
 
-                                    Instrument instrument = GetInstrument(oh.TradableId, oh.RouteId);
+                                    IInstrument instrument = GetInstrument(oh.TradableId, oh.RouteId);
                                     oh.Instrument = instrument;
                                     oh.ProductType = productType;
 
@@ -651,9 +651,9 @@ namespace Reports
         /// Returns null for an empty or non-numeric id; otherwise it tries an exact tradable id and
         /// route match, then the first instrument with that tradable id on any route.
         /// </summary>
-        private Instrument GetInstrument(string tradableIdStr, int routeId)
+        private IInstrument GetInstrument(string tradableIdStr, int routeId)
         {
-            Instrument instrument = null;
+            IInstrument instrument = null;
             if (! string.IsNullOrEmpty(tradableIdStr) && long.TryParse(tradableIdStr, out var tmp))
             {
                 instrument = this.dataCache.Instruments.GetInstrumentByIds(tmp, routeId);

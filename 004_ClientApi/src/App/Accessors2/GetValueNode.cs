@@ -29,7 +29,7 @@ namespace App.Accessors2
             Dictionary<string, Dictionary<string, object>> filters = null;
             JsonHelper.tm((System.Windows.Forms.Control)table, delegate
             {
-                List<ITableColumn> columns = table.columns.Cast<ITableColumn>()
+                List<QuickTableControls.QuickTableColumn> columns = table.columns.Cast<QuickTableControls.QuickTableColumn>()
                     .Where(c => string.IsNullOrEmpty(param.ColumnKey) || c.Key == param.ColumnKey).ToList();
                 filters = QuickTableFilters.BuildFilterValues(columns);
             });

@@ -45,7 +45,7 @@ namespace App.Actions
 
             if (string.IsNullOrEmpty(param.ColumnKey) || string.IsNullOrEmpty(param.FilterType))
                 return ApiResponse.UseCorrectParameters;
-            ITableColumn column = table.columns.FirstOrDefault(c => c.Key == param.ColumnKey);
+            QuickTableControls.QuickTableColumn column = table.columns.FirstOrDefault(c => c.Key == param.ColumnKey);
             if (column == null)
                 return ApiResponse.CreateErrorResponse("Column not found");
             if (!QuickTableFilters.TryApplyFilter(column, param.FilterType, param.Value))

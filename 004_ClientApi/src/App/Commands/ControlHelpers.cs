@@ -647,7 +647,7 @@ namespace App.Commands
             InputSimulator.aaj(f);
         }
 
-        internal static ColumnData ToColumnData(this ITableColumn column)
+        internal static ColumnData ToColumnData(this QuickTableControls.QuickTableColumn column)
         {
             if (column == null)
             {
@@ -668,7 +668,7 @@ namespace App.Commands
             TableData tableData = new TableData();
             tableData.GUID = table.Guid;
             tableData.Name = ((System.Windows.Forms.Control)table).Name;
-            foreach (ITableColumn column in table.columns)
+            foreach (QuickTableControls.QuickTableColumn column in table.columns)
             {
                 // Columns that are hidden or have a zero-size rectangle are dropped, so exported
                 // columns may not line up with cell indexes.

@@ -27,7 +27,7 @@ namespace App.Menus
                 return error;
             if (string.IsNullOrEmpty(param.ColumnKey) || string.IsNullOrEmpty(param.FilterType))
                 return ApiResponse.UseCorrectParameters;
-            ITableColumn column = QuickTableLookup.FindColumn(table, param.ColumnKey);
+            QuickTableControls.QuickTableColumn column = QuickTableLookup.FindColumn(table, param.ColumnKey);
             if (column == null)
                 return ApiResponse.CreateErrorResponse("Column not found");
             if (!QuickTableFilters.TryApplyFilter(column, param.FilterType, FilterValue(param)))

@@ -19,12 +19,12 @@ namespace App.QuickTables
         /// <param name="column"></param>
         /// <param name="filterType"></param>
         /// <returns></returns>
-        private static bool HasFilterType(ITableColumn column, string filterType)
+        private static bool HasFilterType(QuickTableControls.QuickTableColumn column, string filterType)
         {
             // Filter values are built for this one column only, keyed by the same column key used
             // below.
             Dictionary<string, object> filters;
-            if (!BuildFilterValues(new List<ITableColumn> { column })
+            if (!BuildFilterValues(new List<QuickTableControls.QuickTableColumn> { column })
                     .TryGetValue(column.Key, out filters))
             {
                 // Columns that are not filterable never get an entry, so they report no filter
@@ -44,7 +44,7 @@ namespace App.QuickTables
         /// <param name="filterType"></param>
         /// <param name="value"></param>
         /// <returns></returns>
-        internal static bool TryApplyFilter(ITableColumn column, string filterType, string value)
+        internal static bool TryApplyFilter(QuickTableControls.QuickTableColumn column, string filterType, string value)
         {
             // Unknown filter types are rejected here, before anything is queued on the UI thread.
             if (!HasFilterType(column, filterType))
@@ -67,7 +67,7 @@ namespace App.QuickTables
         /// Get the filter values of the filterable columns
         /// </summary>
         /// <param name="columns"></param>
-        internal static Dictionary<string, Dictionary<string, object>> BuildFilterValues(List<ITableColumn> columns)
+        internal static Dictionary<string, Dictionary<string, object>> BuildFilterValues(List<QuickTableControls.QuickTableColumn> columns)
         {
             var ret = new Dictionary<string, Dictionary<string, object>>();
             // Only columns passing this check get an entry in the result.

@@ -35,12 +35,12 @@ namespace App.QuickTables
             return table;
         }
 
-        internal static ITableColumn FindColumn(QuickTableControls.QuickTable table, string columnKey)
+        internal static QuickTableControls.QuickTableColumn FindColumn(QuickTableControls.QuickTable table, string columnKey)
         {
-            ITableColumn found = null;
+            QuickTableControls.QuickTableColumn found = null;
             ClientApi.Parameters.JsonHelper.tm((System.Windows.Forms.Control)table, delegate
             {
-                foreach (ITableColumn column in table.columns)
+                foreach (QuickTableControls.QuickTableColumn column in table.columns)
                 {
                     if (column.Key == columnKey)
                     {

@@ -19,7 +19,7 @@ namespace Menus.ActionAnalyseTools
             if (param == null || string.IsNullOrEmpty(param.PanelGuid))
                 return ApiResponse.UseCorrectParameters;
 
-            var control = App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) as ChartPanel;
+            var control = App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) as App.Panels.AdvancedChartPanel2;
             if (control is null)
                 return ApiResponse.PanelNotFound;
 

@@ -19,7 +19,7 @@ namespace Menus.ActionTemplates
             if (param == null || string.IsNullOrEmpty(param.PanelGuid))
                 return ApiResponse.UseCorrectParameters;
 
-            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is ChartPanel control))
+            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is App.Panels.AdvancedChartPanel2 control))
                 return ApiResponse.PanelNotFound;
 
             AnalyseToolService.CreateTemplate(control);

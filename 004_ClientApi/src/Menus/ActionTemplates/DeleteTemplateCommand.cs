@@ -19,7 +19,7 @@ namespace Menus.ActionTemplates
             if (param == null || string.IsNullOrEmpty(param.PanelGuid) || string.IsNullOrEmpty(param.TemplateName))
                 return ApiResponse.UseCorrectParameters;
 
-            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is ChartPanel control))
+            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is App.Panels.AdvancedChartPanel2 control))
                 return ApiResponse.PanelNotFound;
 
             if (!AnalyseToolService.ExecuteTemplateCommand(com.TalnoNor.Trading.controls.ChartsTemplatesExecutorCommand.Delete, control, param.TemplateName))

@@ -17,7 +17,7 @@ namespace Menus.DrawingTools
             if (param == null || string.IsNullOrEmpty(param.PanelGuid) || string.IsNullOrEmpty(param.ToolKey))
                 return ApiResponse.UseCorrectParameters;
 
-            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is ChartPanel control))
+            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is App.Panels.AdvancedChartPanel2 control))
                 return ApiResponse.PanelNotFound;
 
             var custom = control.ToolBarPanel;

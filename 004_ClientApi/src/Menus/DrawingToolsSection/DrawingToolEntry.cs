@@ -23,7 +23,7 @@ namespace Menus.DrawingToolsSection
             var param = JsonHelper.Deserialize<DrawingToolRequest>(request);
             if (param == null || string.IsNullOrEmpty(param.PanelGuid))
                 return ApiResponse.UseCorrectParameters;
-            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is ChartPanel control))
+            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is App.Panels.AdvancedChartPanel2 control))
                 return ApiResponse.PanelNotFound;
             ToolStrip toolbar = control.ToolBarPanel;
             if (toolbar == null || !toolbar.Visible)

@@ -23,7 +23,7 @@ namespace Menus.Indicators
             if (param == null || string.IsNullOrEmpty(param.PanelGuid) || string.IsNullOrEmpty(param.IndicatorGuid))
                 return ApiResponse.UseCorrectParameters;
 
-            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is ChartPanel control))
+            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is App.Panels.AdvancedChartPanel2 control))
                 return ApiResponse.PanelNotFound;
 
             var indicator = control.Chart.GetIndicatorRenderers().FirstOrDefault(renderer => renderer.Guid == param.IndicatorGuid);

@@ -19,7 +19,7 @@ namespace Menus.Templates
             if (param == null || string.IsNullOrEmpty(param.PanelGuid) || string.IsNullOrEmpty(param.TemplateName))
                 return ApiResponse.UseCorrectParameters;
 
-            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is ChartPanel control))
+            if (!(App.PanelGroups.WindowFinder.FindPanel(param.PanelGuid, false) is App.Panels.AdvancedChartPanel2 control))
                 return ApiResponse.PanelNotFound;
 
             if (!AnalyseToolService.ExecuteTemplateCommand(com.TalnoNor.Trading.controls.ChartsTemplatesExecutorCommand.SetActive, control, param.TemplateName))

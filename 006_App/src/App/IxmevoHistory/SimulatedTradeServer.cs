@@ -1171,7 +1171,7 @@ namespace App.IxmevoHistory
             return commandResult;
         }
 
-        public OrderResult ReplaceOrder(ReplaceOrderRequest replaceOrderMessage)
+        public OrderResult ReplaceOrder(App.Messages.ModifyOrderMessage replaceOrderMessage)
         {
             OrderResult commandResult = new OrderResult(replaceOrderMessage);
 

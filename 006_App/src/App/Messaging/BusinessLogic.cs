@@ -287,7 +287,7 @@ namespace App.Messaging
         #region OnReceiveHistoryBarsArrayMessage
         void OnReceiveHistoryBarsArrayMessage(ReceiveHistoryBarsArrayMessage message)
         {
-            Instrument instrument = message.GetInstrument();
+            global::Trading.Orders.IInstrument instrument = message.GetInstrument();
             var historyInfo = message.GetHistoryInfo();
             HistoryParams historyParams = message.GetHistoryParams();
 

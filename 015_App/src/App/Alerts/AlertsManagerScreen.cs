@@ -236,7 +236,7 @@ namespace App.Alerts
             }
         }
 
-        void HandleTableRowSelected(GridItem item, int index)
+        void HandleTableRowSelected(ITableItem item, int index)
         {
             InstrumentAlertRow alert = item as InstrumentAlertRow;
             if (alert != null)

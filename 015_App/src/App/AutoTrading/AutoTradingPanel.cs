@@ -2054,7 +2054,7 @@ namespace App.AutoTrading
 			if (trading == null || strat == null)
 				return false;
 
-			Order order = trading as Order;
+			OrderTypes.ProtectiveOrder order = trading as OrderTypes.ProtectiveOrder;
 			if (order != null)
 			{
 				// An order is matched by its comment first. The strategy id is used only when the

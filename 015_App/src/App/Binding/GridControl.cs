@@ -15,11 +15,11 @@ namespace App.Binding
     public class GridControl : UserControl
     {
         private readonly QuickTable table;
-        private readonly List<GridItem> items = new List<GridItem>();
+        private readonly List<ITableItem> items = new List<ITableItem>();
 
-        public event Action<object, GridItem> ItemActivated;
+        public event Action<object, ITableItem> ItemActivated;
 
-        public event Action<object, GridItem, int> ItemIndexChanged;
+        public event Action<object, ITableItem, int> ItemIndexChanged;
 
         public event QuickTable.AfterEditHandler ItemValueEdited;
 
@@ -34,7 +34,7 @@ namespace App.Binding
             table.HeaderVisible = true;
             if (model != null)
             {
-                foreach (GridItem item in model.GetEnumerator())
+                foreach (ITableItem item in model.GetEnumerator())
                 {
                     items.Add(item);
                 }
@@ -42,7 +42,7 @@ namespace App.Binding
             if (items.Count > 0)
             {
                 table.BindTable(items[0], null);
-                foreach (GridItem item in items)
+                foreach (ITableItem item in items)
                 {
                     table.GetOrCreateRow(item);
                 }
@@ -54,12 +54,12 @@ namespace App.Binding
         }
 
         /// <summary>The rows shown, in their order.</summary>
-        public List<GridItem> Items
+        public List<ITableItem> Items
         {
             get { return items; }
         }
 
-        private void OnItemDoubleClick(GridItem item, int index)
+        private void OnItemDoubleClick(ITableItem item, int index)
         {
             if (ItemActivated != null)
             {
@@ -69,14 +69,14 @@ namespace App.Binding
 
         private void OnSelectionChanged(object sender, EventArgs e)
         {
-            GridItem item = table.CurrentItem;
+            ITableItem item = table.CurrentItem;
             if (item != null && ItemIndexChanged != null)
             {
                 ItemIndexChanged(this, item, items.IndexOf(item));
             }
         }
 
-        private void OnAfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+        private void OnAfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             if (ItemValueEdited != null)
             {

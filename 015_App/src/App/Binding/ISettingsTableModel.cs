@@ -8,6 +8,6 @@ namespace App.Binding
     /// </summary>
     public interface ISettingsTableModel
     {
-        IEnumerable<GridItem> GetEnumerator();
+        IEnumerable<ITableItem> GetEnumerator();
     }
 }

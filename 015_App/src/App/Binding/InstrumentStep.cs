@@ -6,13 +6,13 @@ namespace App.Binding
     /// </summary>
     public class InstrumentStep
     {
-        public InstrumentStep(Instrument instrument, decimal step)
+        public InstrumentStep(IInstrument instrument, decimal step)
         {
             Instrument = instrument;
             Step = step;
         }
 
-        public Instrument Instrument { get; private set; }
+        public IInstrument Instrument { get; private set; }
 
         public decimal Step { get; private set; }
     }

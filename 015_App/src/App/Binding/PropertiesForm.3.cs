@@ -648,7 +648,7 @@ namespace App.Binding
 			case 55:
 			{
 				control = new InstrumentPicker(null, InstrumentSelectorMode.Settings);
-				Instrument instrument = null;
+				IInstrument instrument = null;
 				if (prop.Value != null)
 				{
 					InstrumentDescription description = prop.Value as InstrumentDescription;
@@ -666,13 +666,13 @@ namespace App.Binding
 					IsListModeEnabled = true
 				};
 				instrumentPicker.SelectInstrumentInternalAsync(null, false);
-				List<Instrument> instruments = new List<Instrument>();
+				List<IInstrument> instruments = new List<IInstrument>();
 				List<InstrumentDescription> descriptions = prop.Value as List<InstrumentDescription>;
 				if (descriptions != null)
 				{
 					foreach (InstrumentDescription description in descriptions)
 					{
-						Instrument instrument = ((IInstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(description);
+						IInstrument instrument = ((IInstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(description);
 						if (instrument != null)
 						{
 							instruments.Add(instrument);
@@ -897,8 +897,8 @@ namespace App.Binding
 			case 211:
 			{
 				GridControl gridControl = new GridControl(prop.Value as GridModel);
-				gridControl.ItemActivated += new Action<object, GridItem>(HandleItemActivated);
-				gridControl.ItemIndexChanged += new Action<object, GridItem, int>(HandleItemIndexChanged);
+				gridControl.ItemActivated += new Action<object, ITableItem>(HandleItemActivated);
+				gridControl.ItemIndexChanged += new Action<object, ITableItem, int>(HandleItemIndexChanged);
 				gridControl.ItemValueEdited += new QuickTable.AfterEditHandler(HandleItemValueEdited);
 				control = gridControl;
 				break;

@@ -214,7 +214,7 @@ namespace App.Binding
 
         }
 
-        private static void HandleCellValueChanged(object sender, GridItem item, int index, object value, int comboIndex)
+        private static void HandleCellValueChanged(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             // This is a hard cast, so a sender of another type throws instead of returning.
             QuickTable quickTable = (QuickTable)sender;
@@ -267,7 +267,7 @@ namespace App.Binding
             RaiseRelation(relation);
         }
 
-        private static void HandleItemActivated(object sender, GridItem item)
+        private static void HandleItemActivated(object sender, ITableItem item)
         {
             GridControl control = sender as GridControl;
             if (control == null || control.Tag == null)
@@ -278,7 +278,7 @@ namespace App.Binding
             RaiseRelation(control.Tag as BindingRelation);
         }
 
-        private static void HandleItemIndexChanged(object sender, GridItem item, int index)
+        private static void HandleItemIndexChanged(object sender, ITableItem item, int index)
         {
             GridControl control = sender as GridControl;
             if (control == null || control.Tag == null)
@@ -289,7 +289,7 @@ namespace App.Binding
             RaiseRelation(control.Tag as BindingRelation);
         }
 
-        private static void HandleItemValueEdited(object sender, GridItem item, int index, object value, int comboIndex)
+        private static void HandleItemValueEdited(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             GridControl control = sender as GridControl;
             if (control == null || control.Tag == null)
@@ -710,7 +710,7 @@ namespace App.Binding
             }
             else
             {
-                ((BindingRelation)control.Tag).Field.Value = (Double)ApplicationContext.Instance.GetSettings().ToServerTime(control.Value, global::Charting.UserSession.Current.DCache /* the session's cache; the picker's time back to UTC, the reverse of PropertiesForm.2's ConvertTime */, false).Ticks;
+                ((BindingRelation)control.Tag).Field.Value = (Double)AppContext.Instance.GetSettings().ToServerTime(control.Value, global::Charting.UserSession.Current.DCache /* the session's cache; the picker's time back to UTC, the reverse of PropertiesForm.2's ConvertTime */, false).Ticks;
             }
 
             RaiseRelation(((BindingRelation)control.Tag));

@@ -201,7 +201,7 @@ namespace App.Binding
         private bool IsConnectionInactive()
         {
             // A missing connection and any state other than 0 both count as inactive.
-            return ApplicationContext.Instance.GetConnection() == null || (int)ApplicationContext.Instance.GetConnection().GetState() != 0;
+            return AppContext.Instance.GetConnection() == null || (int)AppContext.Instance.GetConnection().GetState() != 0;
         }
 
         /// <summary>
@@ -356,7 +356,7 @@ namespace App.Binding
             this.groupTable.ArraySorted = true;
             // Sorting first gives the fields a stable order before groups are collected.
             this.properties.Sort(new PropertyComparer());
-            GroupingStrategy groupingStrategy = ApplicationContext.Instance.GetGroupingStrategy();
+            GroupingStrategy groupingStrategy = AppContext.Instance.GetGroupingStrategy();
             // The outer key is the section, and the inner dictionary is used only as a set of
             // category names. Null sections and null categories are both stored as "".
             Dictionary<string, Dictionary<string, bool>> dictionary = new Dictionary<string, Dictionary<string, bool>>();

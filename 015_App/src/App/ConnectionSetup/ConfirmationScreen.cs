@@ -94,7 +94,7 @@ namespace App.ConnectionSetup
         public static void ShowPopup(string title, object time, string[][] data,
                                                             SessionSettings sesSettings,
                                                             TradeHistory.DataCache2 dataCache,
-                                                            Instrument reportIns,
+                                                            IInstrument reportIns,
                                                             bool isTradeEvent = false)
 
         {
@@ -239,7 +239,7 @@ namespace App.ConnectionSetup
         public void Populate(string title, object time, string[][] data,
                                             SessionSettings sesSettings,
                                             TradeHistory.DataCache2 dataCache,
-                                            Instrument reportIns)
+                                            IInstrument reportIns)
 
         {
             EventAndPropHelper.PopulateAppPropertiesRoomToCompare(data, sesSettings, reportIns);
@@ -291,7 +291,7 @@ namespace App.ConnectionSetup
             {
                 try
                 {
-                    Instrument engine = EventAndPropHelper.FindInstrument(data);
+                    IInstrument engine = EventAndPropHelper.FindInstrument(data);
 
                     for (int countOne = 0; countOne < data.Length; countOne++)
                     {

@@ -5,9 +5,9 @@ namespace App.ConnectionSetup
     partial class SetupScreen
     {
         // The connection shown in the property grid, the connections the list shows and all of them.
-        private ClientConnection _cmp;
-        private List<ClientConnection> _connsToShow;
-        private List<ClientConnection> _conns;
+        private global::Connections.VendorConnection _cmp;
+        private List<global::Connections.VendorConnection> _connsToShow;
+        private List<global::Connections.VendorConnection> _conns;
 
         // The panels InitializeComponent makes.
         private AdvancedControls.AdvancedPanel _bottomPanel;

@@ -10,7 +10,7 @@ namespace App.ConnectionSetup
         /// </summary>
         private void _conntable_select(App.Trees.FunctionNode node, string text)
         {
-            ClientConnection connection = node != null ? node.Tag as ClientConnection : null;
+            global::Connections.VendorConnection connection = node != null ? node.Tag as global::Connections.VendorConnection : null;
             if (connection != null && !string.IsNullOrEmpty(text) && text.Trim().Length > 0)
             {
                 connection.Name = text.Trim();

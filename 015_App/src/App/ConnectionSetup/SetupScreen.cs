@@ -52,7 +52,7 @@ namespace App.ConnectionSetup
         private AdvancedButton _cancelButton;
         private AdvancedButton _newConlabel;
 
-		public ClientConnection SelectedConnection
+		public global::Connections.VendorConnection SelectedConnection
 		{
 			get
 			{
@@ -69,7 +69,7 @@ namespace App.ConnectionSetup
 				// connection's current name value, so a name changed in the grid also shows in the
 				// tree.
 				if (_gridCon != null && _gridCon.Tag != null)
-					_gridCon.Text = ((ClientConnection)_gridCon.Tag).Name;
+					_gridCon.Text = ((global::Connections.VendorConnection)_gridCon.Tag).Name;
 
 				// The node is remembered here so the next switch can update its text.
 				_gridCon = _conntable.SelectedNode;
@@ -78,7 +78,7 @@ namespace App.ConnectionSetup
 			}
 		}
 
-        public List<ClientConnection> SelectedConnections
+        public List<global::Connections.VendorConnection> SelectedConnections
         {
             get
             {
@@ -86,7 +86,7 @@ namespace App.ConnectionSetup
             }
         }
 
-        public List<ClientConnection> AllConnections
+        public List<global::Connections.VendorConnection> AllConnections
         {
             get
             {
@@ -96,8 +96,8 @@ namespace App.ConnectionSetup
 
         public SetupScreen(ConnectionList connList, global::Charting.AppContext baseApp) : base(false)
 		{
-            _connsToShow = new List<ClientConnection>();
-            _conns = new List<ClientConnection>();
+            _connsToShow = new List<global::Connections.VendorConnection>();
+            _conns = new List<global::Connections.VendorConnection>();
 
 			InitializeComponent();
 
@@ -194,7 +194,7 @@ namespace App.ConnectionSetup
                 {
                     // Sub connections can be added only under a connection without the flag; with
                     // no parent found the item is disabled.
-                    menuItem.Enabled = (currNode != null && !(currNode.Tag as ClientConnection).isDefaultConnection);
+                    menuItem.Enabled = (currNode != null && !(currNode.Tag as global::Connections.VendorConnection).isDefaultConnection);
                 }
 
             }
@@ -209,9 +209,9 @@ namespace App.ConnectionSetup
 		/// <param name="ev"></param>
         void oTable_RowAfterCheck(object sender, NodeEventArgs ev)
         {
-            if (ev.Node != null && ev.Node.Tag != null && ev.Node.Tag is ClientConnection)
+            if (ev.Node != null && ev.Node.Tag != null && ev.Node.Tag is global::Connections.VendorConnection)
             {
-                (ev.Node.Tag as ClientConnection).isChecked = ev.Node.IsChecked;
+                (ev.Node.Tag as global::Connections.VendorConnection).isChecked = ev.Node.IsChecked;
             }
         }
 
@@ -250,10 +250,10 @@ namespace App.ConnectionSetup
 		/// <param name="e"></param>
         void ContextMenuStrip_Opening(object sender, CancelEventArgs e)
         {
-            ClientConnection userSetting = null;
+            global::Connections.VendorConnection userSetting = null;
 
             if (_conntable.SelectedNode != null && _conntable.SelectedNode.Tag != null)
-                userSetting = _conntable.SelectedNode.Tag as ClientConnection;
+                userSetting = _conntable.SelectedNode.Tag as global::Connections.VendorConnection;
 
             if (userSetting == null)
             {
@@ -281,7 +281,7 @@ namespace App.ConnectionSetup
 		{
 			// The loop walks a range copy of the list, so a change to the source list during the
 			// loop does not break the enumeration.
-			foreach (ClientConnection cs in connList.Connections.GetRange(0, connList.Connections.Count))
+			foreach (global::Connections.VendorConnection cs in connList.Connections.GetRange(0, connList.Connections.Count))
 			{
 				if (cs != null)
 				{
@@ -293,7 +293,7 @@ namespace App.ConnectionSetup
 			_newConlabel.ShowSubItems = false;
 
             _connsToShow.Clear();
-			foreach (ClientConnection cs in connList.ActiveConnections.GetRange(0, connList.ActiveConnections.Count))
+			foreach (global::Connections.VendorConnection cs in connList.ActiveConnections.GetRange(0, connList.ActiveConnections.Count))
 			{
 				if (cs != null)
 				{
@@ -315,7 +315,7 @@ namespace App.ConnectionSetup
                 var parentCollection = findCollectionByConName(_connsToShow[0]);
                 for (int i = 0; i < parentCollection.Count; i++)
                 {
-                    if (parentCollection[i].Tag != null && (parentCollection[i].Tag as ClientConnection).Name == _connsToShow[0].Name)
+                    if (parentCollection[i].Tag != null && (parentCollection[i].Tag as global::Connections.VendorConnection).Name == _connsToShow[0].Name)
 					{
                         selectConnection(parentCollection[i], true);
                         selected = true;
@@ -329,7 +329,7 @@ namespace App.ConnectionSetup
                 {
                     for (int i = 0; i < _conntable.Nodes.Count; i++)
                     {
-                        if ((_conntable.Nodes[i].Tag as ClientConnection).Name == _connsToShow[0].Name)
+                        if ((_conntable.Nodes[i].Tag as global::Connections.VendorConnection).Name == _connsToShow[0].Name)
                         {
                             selectConnection(_conntable.Nodes[i], true);
                             selected = true;
@@ -450,7 +450,7 @@ namespace App.ConnectionSetup
                 // the choice.
                 _connsToShow.Clear();
 
-                _connsToShow.Add((ClientConnection)_conntable.SelectedNode.Tag);
+                _connsToShow.Add((global::Connections.VendorConnection)_conntable.SelectedNode.Tag);
             }
 
             // Only the connection shown in the grid is validated, against the full list for
@@ -477,7 +477,7 @@ namespace App.ConnectionSetup
         {
             foreach (var node in nodes)
             {
-                if (node.Tag != null && node.IsChecked && node.Tag is ClientConnection)
+                if (node.Tag != null && node.IsChecked && node.Tag is global::Connections.VendorConnection)
                 {
                     isChecked = true;
                     return;
@@ -498,10 +498,10 @@ namespace App.ConnectionSetup
 
             foreach(var node in nodes)
             {
-                if (node.Tag != null && node.Tag is ClientConnection)
+                if (node.Tag != null && node.Tag is global::Connections.VendorConnection)
                 {
-                    (node.Tag as ClientConnection).isChecked = node.IsChecked;
-                    (node.Tag as ClientConnection).connectionSortIndex = sortIndex++;
+                    (node.Tag as global::Connections.VendorConnection).isChecked = node.IsChecked;
+                    (node.Tag as global::Connections.VendorConnection).connectionSortIndex = sortIndex++;
                 }
                 setConnectionsOrder(node.Children, ref sortIndex);
             }
@@ -561,7 +561,7 @@ namespace App.ConnectionSetup
             _conntable.BeginRename(_conntable.SelectedNode);
         }
 
-        private void syncInnerTreeTableObjects(List<ClientConnection> cList)
+        private void syncInnerTreeTableObjects(List<global::Connections.VendorConnection> cList)
         {
             // The flag is raised while the node lists are rebuilt and cleared before the redraw at
             // the end.
@@ -576,7 +576,7 @@ namespace App.ConnectionSetup
 
             if (cList != null && cList.Count > 0)
             {
-                foreach (ClientConnection connection in cList)
+                foreach (global::Connections.VendorConnection connection in cList)
                     addConnectionNode(connection);
             }
 
@@ -606,7 +606,7 @@ namespace App.ConnectionSetup
             _conntable.RebuildAndRefresh();
         }
 
-        private List<App.Trees.FunctionNode> findCollectionByConName(ClientConnection connection)
+        private List<App.Trees.FunctionNode> findCollectionByConName(global::Connections.VendorConnection connection)
         {
             List<App.Trees.FunctionNode> collection = _conntable.Nodes;
 
@@ -620,7 +620,7 @@ namespace App.ConnectionSetup
             return collection;
         }
 
-        private void addConnectionNode(ClientConnection connection)
+        private void addConnectionNode(global::Connections.VendorConnection connection)
         {
             App.Trees.FunctionNode node = new App.Trees.FunctionNode(connection.Name);
             node.Tag = connection;
@@ -642,7 +642,7 @@ namespace App.ConnectionSetup
             findCollectionByConName(connection).Add(node);
         }
 
-        private App.Trees.FunctionNode createChildConnection(App.Trees.FunctionNode connectionNode, ClientConnection childConnection)
+        private App.Trees.FunctionNode createChildConnection(App.Trees.FunctionNode connectionNode, global::Connections.VendorConnection childConnection)
         {
             App.Trees.FunctionNode node = new App.Trees.FunctionNode(childConnection.Name);
             node.Tag = childConnection;
@@ -650,7 +650,7 @@ namespace App.ConnectionSetup
             node.Editable = true;
 
             // A child gets the remove button only when its parent is not flagged.
-            if (connectionNode.Tag != null && !((ClientConnection)connectionNode.Tag).isDefaultConnection)
+            if (connectionNode.Tag != null && !((global::Connections.VendorConnection)connectionNode.Tag).isDefaultConnection)
             {
                 node.Button = new __nb14a31754cb0a1fda3aa24c4()
                 {
@@ -666,7 +666,7 @@ namespace App.ConnectionSetup
 
         private void selectConnection(App.Trees.FunctionNode node, bool selectInTable = true)
         {
-            ClientConnection connection = node.Tag as ClientConnection;
+            global::Connections.VendorConnection connection = node.Tag as global::Connections.VendorConnection;
 
             if (connection == null)
                 return;
@@ -701,7 +701,7 @@ namespace App.ConnectionSetup
 
             if (currNode != null)
             {
-                if ((currNode.Tag as ClientConnection).isDefaultConnection)
+                if ((currNode.Tag as global::Connections.VendorConnection).isDefaultConnection)
                     return;
 
 				//create new sub connection
@@ -709,7 +709,7 @@ namespace App.ConnectionSetup
 				
 				string newConnectionName = global::Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 
-				ClientConnection newConnection = ClientConnection.Create(newConnectionName, _cmp != null ? _cmp.VendorName : null);
+				global::Connections.VendorConnection newConnection = global::Connections.VendorConnection.Create(newConnectionName, _cmp != null ? _cmp.VendorName : null);
                 newConnection.IsSubConnection = true;
 
                 selectConnection(createChildConnection(currNode, newConnection), true);
@@ -743,7 +743,7 @@ namespace App.ConnectionSetup
 
 			string newConnectionName = global::Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 			
-	        ClientConnection newConnection = ClientConnection.Create(newConnectionName, _cmp != null ? _cmp.VendorName : null);
+	        global::Connections.VendorConnection newConnection = global::Connections.VendorConnection.Create(newConnectionName, _cmp != null ? _cmp.VendorName : null);
 	        newConnection.IsSubConnection = false;
 	        // The new connection is appended after the sort, so after the rebuild it is the last
 	        // child, which the selection below relies on.
@@ -766,7 +766,7 @@ namespace App.ConnectionSetup
             // Removal goes ahead only when at least one selected node is not flagged.
             foreach (App.Trees.FunctionNode node in _conntable.SelectedNodes)
             {
-                if (node.Tag != null && !((ClientConnection)node.Tag).isDefaultConnection)
+                if (node.Tag != null && !((global::Connections.VendorConnection)node.Tag).isDefaultConnection)
                 {
                     removable = true;
                     break;
@@ -805,7 +805,7 @@ namespace App.ConnectionSetup
             if (args.Confirm && OrderEntry2.AdvancedMessageBox.ShowWithFocus(global::Charting.Localization2.Translate("screen.LoginScreen.Settings.removeconnection"), global::Charting.Localization2.Translate("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Cancel)
                 return;
 
-            ClientConnection uc = (ClientConnection)args.Node.Tag;
+            global::Connections.VendorConnection uc = (global::Connections.VendorConnection)args.Node.Tag;
 
             if (uc.isDefaultConnection)
                 return;
@@ -959,7 +959,7 @@ namespace App.ConnectionSetup
 		/// Example: current name "A", typed " A " trims to "A", one match, same as own name,
 		/// accepted.
 		/// </summary>
-		public static bool ValidateConnection(ClientConnection connection, List<ClientConnection> connectionsList, ArrayList fields)
+		public static bool ValidateConnection(global::Connections.VendorConnection connection, List<global::Connections.VendorConnection> connectionsList, ArrayList fields)
         {
             if (connection == null)
                 return true;
@@ -982,7 +982,7 @@ namespace App.ConnectionSetup
 
                 int equal = 0;
 
-                foreach (ClientConnection conn in connectionsList)
+                foreach (global::Connections.VendorConnection conn in connectionsList)
                 {
                     if (conn.Name == conName)
                         equal++;

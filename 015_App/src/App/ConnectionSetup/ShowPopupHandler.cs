@@ -21,5 +21,5 @@ namespace App.ConnectionSetup
     /// ConfirmationScreen.ShowPopup as a delegate: the form posts the call to the main thread with it.
     /// </summary>
     public delegate void ShowPopupHandler(string title, object time, string[][] data, SessionSettings sesSettings,
-        TradeHistory.DataCache2 dataCache, Instrument reportIns, bool isTradeEvent);
+        TradeHistory.DataCache2 dataCache, IInstrument reportIns, bool isTradeEvent);
 }

@@ -67,7 +67,7 @@ namespace App.ConnectionSetup
         /// single instance. savedTFInfoItems must not be null; it is read by index and by
         /// FirstOrDefault.
         /// </summary>
-        private TimeFrameEditForm(bool allowFavorites, Instrument instrument, Action<List<TimeFrameInfo>> savedListChanged, Action<TimeFrameInfo> selectedTFChanged, List<TimeFrameInfo> savedTFInfoItems)
+        private TimeFrameEditForm(bool allowFavorites, IInstrument instrument, Action<List<TimeFrameInfo>> savedListChanged, Action<TimeFrameInfo> selectedTFChanged, List<TimeFrameInfo> savedTFInfoItems)
         {
             favoritesAllowed = true;
             favoritesAllowed = allowFavorites;
@@ -127,7 +127,7 @@ namespace App.ConnectionSetup
         /// <summary>
         /// Ignored while another instance is open; the caller's callbacks are then not used.
         /// </summary>
-        public static void ShowAtLocation(bool allowFavorites, Instrument instrument, Action<List<TimeFrameInfo>> savedListChanged, Action<TimeFrameInfo> selectedTFChanged, List<TimeFrameInfo> savedTFInfoItems, Point location, System.Windows.Forms.Form parent)
+        public static void ShowAtLocation(bool allowFavorites, IInstrument instrument, Action<List<TimeFrameInfo>> savedListChanged, Action<TimeFrameInfo> selectedTFChanged, List<TimeFrameInfo> savedTFInfoItems, Point location, System.Windows.Forms.Form parent)
         {
             if (instance == null)
             {
@@ -142,7 +142,7 @@ namespace App.ConnectionSetup
         /// coordinates when that parent exists. Example: bounds at (100,100) size 800x600 with the
         /// form at 398x350 gives location (301,225).
         /// </summary>
-        public static void ShowCenteredOn(bool allowFavorites, Instrument instrument, Action<List<TimeFrameInfo>> savedListChanged, Action<TimeFrameInfo> selectedTFChanged, List<TimeFrameInfo> savedTFInfoItems, System.Windows.Forms.Form parent)
+        public static void ShowCenteredOn(bool allowFavorites, IInstrument instrument, Action<List<TimeFrameInfo>> savedListChanged, Action<TimeFrameInfo> selectedTFChanged, List<TimeFrameInfo> savedTFInfoItems, System.Windows.Forms.Form parent)
         {
             if (instance == null)
             {
@@ -165,7 +165,7 @@ namespace App.ConnectionSetup
 
             this.favoritesTable = new QuickTable();
             this.favoritesTable.qwv = GridAlignment.Stretch;
-            this.favoritesTable.BindTable(new TimeFrameRow(null, ApplicationContext.Instance.GetSettings()), null);
+            this.favoritesTable.BindTable(new TimeFrameRow(null, AppContext.Instance.GetSettings()), null);
             this.favoritesTable.rde = true;
             this.favoritesTable.qwl = false;
             this.favoritesTable.qwj = false;
@@ -262,7 +262,7 @@ namespace App.ConnectionSetup
             this.favoritesTable.ResetRows();
             for (var i = 0; i < savedTFInfoItems.Count; i++)
             {
-                var rowData = new TimeFrameRow(savedTFInfoItems[i], ApplicationContext.Instance.GetSettings())
+                var rowData = new TimeFrameRow(savedTFInfoItems[i], AppContext.Instance.GetSettings())
                 {
                     akve = this.timeFramePropertiesPanel.uuj(savedTFInfoItems[i]),
                 };

@@ -88,8 +88,8 @@ namespace App.ConnectionSetup {
             timeZoneGrid.ResetRows();
             timeZoneGrid.IsUpdating = true;
             // Works on a copy, so unchecked edits do not touch chart settings until OK.
-            string[] array = new string[ApplicationContext.Instance.GetSession().TimeZoneIds.Count];
-            ApplicationContext.Instance.GetSession().TimeZoneIds.CopyTo(array);
+            string[] array = new string[AppContext.Instance.GetSession().TimeZoneIds.Count];
+            AppContext.Instance.GetSession().TimeZoneIds.CopyTo(array);
             SelectedZoneIds = new System.Collections.Generic.List<string>(array);
             System.Collections.Generic.List<System.TimeZoneInfo> list = new System.Collections.Generic.List<System.TimeZoneInfo>(System.TimeZoneInfo.GetSystemTimeZones());
             // Zones are listed by base UTC offset, then by display name.
@@ -100,7 +100,7 @@ namespace App.ConnectionSetup {
                 GridCellEditors.CellEditorFactory editor = new GridCellEditors.CellEditorFactory();
                 // Only the terminal's own time zone is pre-checked, not the stored selection; with
                 // no terminal zone nothing is checked.
-                item.Row.Cells[0, true].Checked = ((ApplicationContext.Instance.GetSession().ActiveTimeZone != null) ? (ApplicationContext.Instance.GetSession().ActiveTimeZone.Id == timeZone.Id) : false);
+                item.Row.Cells[0, true].Checked = ((AppContext.Instance.GetSession().ActiveTimeZone != null) ? (AppContext.Instance.GetSession().ActiveTimeZone.Id == timeZone.Id) : false);
                 if (item.Row.Cells[0, true].Checked) {
                     item.Row.Cells[0, true].Text = "";
                 }
@@ -113,7 +113,7 @@ namespace App.ConnectionSetup {
             timeZoneGrid.ApplyLink();
         }
 
-        private void TimeZoneGrid_RowCheckChanged(object sender, GridItem item, int index, object value, int comboIndex) {
+        private void TimeZoneGrid_RowCheckChanged(object sender, ITableItem item, int index, object value, int comboIndex) {
             TimeZoneItem zoneItem = item as TimeZoneItem;
             // Checking a row can add the same id twice if it is already in the list; Remove drops
             // only one occurrence.
@@ -128,8 +128,8 @@ namespace App.ConnectionSetup {
 
         private void OkButton_Click(object sender, System.EventArgs e) {
             // Replaces the stored list with the selection only on OK; Cancel discards it.
-            ApplicationContext.Instance.GetSession().TimeZoneIds.Clear();
-            ApplicationContext.Instance.GetSession().TimeZoneIds.AddRange(SelectedZoneIds);
+            AppContext.Instance.GetSession().TimeZoneIds.Clear();
+            AppContext.Instance.GetSession().TimeZoneIds.AddRange(SelectedZoneIds);
             Close();
         }
 
@@ -138,13 +138,13 @@ namespace App.ConnectionSetup {
         }
 
         private void ResetButton_Click(object sender, System.EventArgs e) {
-            ApplicationContext.Instance.GetSession().TimeZoneIds.Clear();
+            AppContext.Instance.GetSession().TimeZoneIds.Clear();
             // Reset writes to settings at once, without waiting for OK.
-            ApplicationContext.Instance.GetSession().TimeZoneIds.AddRange(ApplicationContext.Instance.GetSession().DefaultTimeZoneIds);
+            AppContext.Instance.GetSession().TimeZoneIds.AddRange(AppContext.Instance.GetSession().DefaultTimeZoneIds);
             // The terminal time zone is always kept in the reset list even when the defaults omit
             // it.
-            if (ApplicationContext.Instance.GetSession().ActiveTimeZone != null && !ApplicationContext.Instance.GetSession().TimeZoneIds.Contains(ApplicationContext.Instance.GetSession().ActiveTimeZone.Id)) {
-                ApplicationContext.Instance.GetSession().TimeZoneIds.Add(ApplicationContext.Instance.GetSession().ActiveTimeZone.Id);
+            if (AppContext.Instance.GetSession().ActiveTimeZone != null && !AppContext.Instance.GetSession().TimeZoneIds.Contains(AppContext.Instance.GetSession().ActiveTimeZone.Id)) {
+                AppContext.Instance.GetSession().TimeZoneIds.Add(AppContext.Instance.GetSession().ActiveTimeZone.Id);
             }
 
             // Reload rebuilds the grid and the working copy from the just-reset settings.

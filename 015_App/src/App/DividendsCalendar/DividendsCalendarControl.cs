@@ -577,7 +577,7 @@ namespace App.DividendsCalendar
 			LoadDividendsAsync(loadCancellation.Token);
 		}
 
-		private void OnExchangeEdited(object sender, GridItem item, int index, object value, int comboIndex)
+		private void OnExchangeEdited(object sender, ITableItem item, int index, object value, int comboIndex)
 		{
 			if (item is ExchangeItemRow tableItem)
 			{
@@ -635,7 +635,7 @@ namespace App.DividendsCalendar
 		private void OnDividendsMenuOpening(object sender, CancelEventArgs e)
 		{
 			// Symbol info needs exactly one selected row that resolves to an instrument.
-			symbolInfoMenuItem.Enabled = dividendsTable.SelectedRows.Count == 1 && ((GridItem)dividendsTable.SelectedRows[0]).GetCurrentInstrument() != null;
+			symbolInfoMenuItem.Enabled = dividendsTable.SelectedRows.Count == 1 && ((ITableItem)dividendsTable.SelectedRows[0]).GetCurrentInstrument() != null;
 		}
 
 		private void OnFindClick(object sender, EventArgs e)
@@ -653,7 +653,7 @@ namespace App.DividendsCalendar
 			QuickTable table = dividendsTable;
 			// The menu item state is checked again here because the selection may change while the
 			// menu is open.
-			if (table.SelectedRows.Count == 1 && table.SelectedRows[0] is GridItem gridItem)
+			if (table.SelectedRows.Count == 1 && table.SelectedRows[0] is ITableItem gridItem)
 			{
 				SymbolInfoRequested?.Invoke(gridItem.GetCurrentInstrument()?.InstrumentDescription);
 			}

@@ -2,6 +2,6 @@ namespace App.Grid {
     partial class NamedItem
     {
         /// <summary>The grid item named by Id.</summary>
-        public GridItem jfk;
+        public ITableItem jfk;
     }
 }

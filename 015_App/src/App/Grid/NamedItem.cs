@@ -6,7 +6,7 @@ namespace App.Grid {
         /// <summary>
         /// Pairs a grid item with an identifier.
         /// </summary>
-        public NamedItem(GridItem item, string Id)
+        public NamedItem(ITableItem item, string Id)
         {
             this.jfk = item;
             this.Id = Id;

@@ -180,7 +180,7 @@ namespace App.MutualClosing
                 // The (double) unboxing requires getValue to return a boxed double for the
                 // quantity column.
                 if (position != null)
-                    return PriceFormatter.FormatVolume(((Position)position).Instrument, (double)o, SessionSettings.IsQuantityInLots, ((Position)position).ProductCategory);
+                    return global::Trading.Orders.LotLimits.FormatVolume(((Position)position).Instrument, (double)o, SessionSettings.IsQuantityInLots, ((Position)position).ProductCategory);
                 else if (SessionSettings.IsQuantityInLots)
                     return ((double)o).ToString();
                 else

@@ -103,7 +103,7 @@ namespace App.Panels
             return Account?.ToList();
         }
 
-        public override Instrument GetLinkingSymbol()
+        public override IInstrument GetLinkingSymbol()
         {
             return Instrument;
         }
@@ -150,7 +150,7 @@ namespace App.Panels
 
                         if (FeatureToggles != null && UserSession.Current != null)
                         {
-                            Instrument instrument = await ((InstrumentCache)UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(symbol);
+                            IInstrument instrument = await ((InstrumentCache)UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(symbol);
 
                             if (instrument != null)
                             {
@@ -168,7 +168,7 @@ namespace App.Panels
             }
         }
 
-        public override Instrument getInstrument()
+        public override IInstrument getInstrument()
         {
             return Instrument;
         }
@@ -660,7 +660,7 @@ namespace App.Panels
             {
                 // The saved symbol is only parked here, not applied, so the chart can pick it up
                 // later once it is ready to take a symbol.
-                _wastakenInstrumentId = InstrumentFormatter.Deserialize(property.Value.ToString());
+                _wastakenInstrumentId = CachedInstrument.Deserialize(property.Value.ToString());
             }
 
             property = PropertyItem.Find(properties, "account");

@@ -49,7 +49,7 @@ namespace App.Panels
 					for(int k=0;k<child.ChildNodes.Count;k++)
 						if(child.ChildNodes[k].Attributes["name"].Value=="instrument")
 						{
-							_wastakenInstrumentId = InstrumentFormatter.FromString(child.ChildNodes[k].Attributes["value"].Value);
+							_wastakenInstrumentId = CachedInstrument.FromString(child.ChildNodes[k].Attributes["value"].Value);
 							break;
 						}
 				// Sub-panel settings are only stored here and are applied when the sub-panels

@@ -251,7 +251,7 @@ namespace App.Panels
 					return !Utils.SingleOrderMode && !Utils.IsReadOnlyMode && Builder.BuilderManager.Instance != null &&
 					       UserSession.Current.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER");
 				case global::Charting.ScreenType.ShowEditOrderHandler:
-					var order = parameters["order"] as Order;
+					var order = parameters["order"] as OrderTypes.ProtectiveOrder;
 					var rectArea = parameters["rectArea"] as Rectangle?;
 					if (order != null && rectArea != null)
 					{

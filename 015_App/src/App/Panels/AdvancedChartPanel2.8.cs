@@ -398,7 +398,7 @@ namespace App.Panels
 
 		private void CommitInlineOrder()
 		{
-			Order order = ((Control)inlineQuantityEditor.Editor).Tag as Order;
+			OrderTypes.ProtectiveOrder order = ((Control)inlineQuantityEditor.Editor).Tag as OrderTypes.ProtectiveOrder;
 			// A request is sent only when an order is attached and the quantity actually changed.
 			if (order != null && ((OrderBase)order).GetQuantity() != (double)inlineQuantityEditor.GetEnteredQuantity())
 			{

@@ -88,7 +88,7 @@ namespace App.Panels
                         {
                             return value.ToString();
                         }
-                        return PriceFormatter.FormatVolume(this.symbolInfo, (double)value, SessionSettings.IsQuantityInLots, global::com.TalnoNor.Trading.cache.ProductType.General);
+                        return global::Trading.Orders.LotLimits.FormatVolume(this.symbolInfo, (double)value, SessionSettings.IsQuantityInLots, global::com.TalnoNor.Trading.cache.ProductType.General);
                     }
                 case 6:
                 case 7:

@@ -504,21 +504,21 @@ namespace App.Panels
 		{
 			if (accountLinkFilter?.SelectedRows == null || accountLinkFilter.SelectedRows.Count == 0)
 			{
-				MenuHelper.ApplyValidation(symbolInfoMenuItem, ValidationResult.Create(GetNoSelectionReason()), null);
+				MenuHelper.ApplyValidation(symbolInfoMenuItem, TradeHistory.TradeAccessResult.Create(GetNoSelectionReason()), null);
 				return;
 			}
 
 			InstrumentDescription prevDescription = null;
 			foreach (object item in accountLinkFilter.SelectedRows)
 			{
-				GridItem row = item as GridItem;
+				ITableItem row = item as ITableItem;
 				InstrumentDescription currDescription = (row as Accounts.TableItemBase)?.GetCurrentInstrument()?.InstrumentDescription;
 				// A mixed selection is found by reference comparison against the previous row's
 				// description. Rows that are not GridItem are skipped, and a null description
 				// after a non-null one also counts as a mismatch.
 				if (prevDescription != null && row != null && currDescription != prevDescription)
 				{
-					MenuHelper.ApplyValidation(symbolInfoMenuItem, ValidationResult.Create(GetMultipleSelectionReason()), null);
+					MenuHelper.ApplyValidation(symbolInfoMenuItem, TradeHistory.TradeAccessResult.Create(GetMultipleSelectionReason()), null);
 					return;
 				}
 
@@ -530,11 +530,11 @@ namespace App.Panels
 			// seen in the loop, which at this point equals every other non-null row's description.
 			if (global::Charting.UserSession.Current.GetInstrumentCache().PortfolioCache.Contains(prevDescription))
 			{
-				MenuHelper.ApplyValidation(symbolInfoMenuItem, ValidationResult.Create(global::Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic")), null);
+				MenuHelper.ApplyValidation(symbolInfoMenuItem, TradeHistory.TradeAccessResult.Create(global::Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic")), null);
 				return;
 			}
 
-			MenuHelper.ApplyValidation(symbolInfoMenuItem, ValidationResult.CreateAllowed(), null);
+			MenuHelper.ApplyValidation(symbolInfoMenuItem, TradeHistory.TradeAccessResult.CreateAllowed(), null);
 		}
         
 		private string GetNoSelectionReason()
@@ -571,7 +571,7 @@ namespace App.Panels
 		{
 			// This assumes at least one selected row; UpdateSymbolInfoMenu denies the item when
 			// nothing is selected.
-			GridItem row = accountLinkFilter.SelectedRows[0] as GridItem;
+			ITableItem row = accountLinkFilter.SelectedRows[0] as ITableItem;
 			if (row == null) return;
 			IInstrument instrument = (row as Accounts.TableItemBase)?.GetCurrentInstrument();
 			if (instrument != null)

@@ -874,7 +874,7 @@ namespace App.Panels
             return this.GetAccount()?.assetBalanceDefault;
         }
 
-        public virtual int getIdColumn(GridItem item)
+        public virtual int getIdColumn(ITableItem item)
         {
             // These numbers are the column index of the row id for each row type. Any other item
             // type gets 0.

@@ -653,7 +653,7 @@ namespace App.Panels
             PositionStore.AfterEditItem += new QuickTableControls.QuickTable.AfterEditHandler(_assetsDataGrid_AfterEditItem);
         }
 
-        private void _assetsDataGrid_AfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+        private void _assetsDataGrid_AfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             // Index 14 is the exchange combo. The chosen value becomes the exchange used for
             // selling this row.
@@ -666,7 +666,7 @@ namespace App.Panels
             }
         }
 
-        private void _assetsDataGrid_AfterButtonItem(GridItem tableItem, int index)
+        private void _assetsDataGrid_AfterButtonItem(ITableItem tableItem, int index)
         {
             // In read-only mode a click on the sell button is ignored. The table's pending updates
             // are still processed below.
@@ -715,26 +715,26 @@ namespace App.Panels
             hotkeysPanel.Visible = showHideMenu = FeatureToggles != null && global::Charting.UserSession.Current.GetAccountCache().HasMultipleAccounts();
         }
 
-        private ValidationResult CanSellAsset()
+        private TradeHistory.TradeAccessResult CanSellAsset()
         {
             if (Utils.IsEnabled)
             {
-                return ValidationResult.Create(IsAllowedResponceReason.LockTradingByPassword.ToString());
+                return TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.LockTradingByPassword.ToString());
             }
 
             if (Utils.IsReadOnlyMode)
             {
-                return ValidationResult.Create(IsAllowedResponceReason.ReadOnlyMode.ToString());
+                return TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.ReadOnlyMode.ToString());
             }
 
             if (PositionStore.SelectedTableRows.Count == 0)
             {
-                return ValidationResult.Create(_noAssetsSelectedReason);
+                return TradeHistory.TradeAccessResult.Create(_noAssetsSelectedReason);
             }
 
             if (PositionStore.SelectedTableRows.Count > 1)
             {
-                return ValidationResult.Create(_moreThanOneAssetIsSelectedReason);
+                return TradeHistory.TradeAccessResult.Create(_moreThanOneAssetIsSelectedReason);
             }
 
             var ai = PositionStore.SelectedTableRows[0].Item as MarketDepth.AssetItem;
@@ -743,10 +743,10 @@ namespace App.Panels
             // AssetItem passes this check.
             if (ai != null && string.IsNullOrEmpty(ai.ExchangeName))
             {
-                return ValidationResult.Create(_lockByExchangeReason);
+                return TradeHistory.TradeAccessResult.Create(_lockByExchangeReason);
             }
 
-            return ValidationResult.CreateAllowed();
+            return TradeHistory.TradeAccessResult.CreateAllowed();
         }
 
         public override void UpdateSettings(bool showLots)

@@ -197,7 +197,7 @@ namespace App.Panels
             _app = app;
             IsSymbolInfoEnabled = true;
             ViewMode = PanelViewMode.Table;
-            global::Charting.UserSession.Current.Manager.AddOrderListener(new Action<TradeHistory.DataCache2, Order>(OnOrderUpdated));
+            global::Charting.UserSession.Current.Manager.AddOrderListener(new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>(OnOrderUpdated));
             global::Charting.UserSession.Current.Manager.AddPositionListener(new AccountChangedHandler(OnPositionUpdated));
             global::Charting.UserSession.Current.Manager.AddPositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
             global::Charting.UserSession.Current.AddSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
@@ -313,7 +313,7 @@ namespace App.Panels
             UpdatePositions(position);
         }
 
-        private void OnOrderUpdated(TradeHistory.DataCache2 sender, Order order)
+        private void OnOrderUpdated(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
         {
             UpdatePositions(order);
         }
@@ -680,8 +680,8 @@ namespace App.Panels
                     {
                         var account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
 
-                        var lot = (decimal) PriceFormatter.GetMinOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
-                        var size = (decimal) PriceFormatter.GetMaxOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
+                        var lot = (decimal) global::Trading.Orders.LotLimits.GetMinOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
+                        var size = (decimal) global::Trading.Orders.LotLimits.GetMaxOrderLots(item.Order.GetInstrument(), account, item.Order.ProductType);
                         var amountLot = (decimal) item.Order.GetBaseQuantity() * sumAmount;
 
                         // Each quantity is clamped to [min lot, max lot] and then rounded to the
@@ -703,7 +703,7 @@ namespace App.Panels
                         }
                         else
                         {
-                            var step = (decimal) PriceFormatter.GetLotStepDouble(item.Order.GetInstrument(), item.Order.ProductType, account);
+                            var step = (decimal) global::Trading.Orders.LotLimits.GetLotStepDouble(item.Order.GetInstrument(), item.Order.ProductType, account);
                             amountLot = AdvancedNumeric.RoundTo(amountLot, step);
                         }
 
@@ -746,8 +746,8 @@ namespace App.Panels
                     var instrument = item.Order.GetInstrument();
                     var account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
 
-                    var lot = (decimal) PriceFormatter.GetMinOrderLots(instrument, account, item.Order.ProductType);
-                    var step = (decimal) PriceFormatter.GetLotStepDouble(instrument, item.Order.ProductType, account);
+                    var lot = (decimal) global::Trading.Orders.LotLimits.GetMinOrderLots(instrument, account, item.Order.ProductType);
+                    var step = (decimal) global::Trading.Orders.LotLimits.GetLotStepDouble(instrument, item.Order.ProductType, account);
                     lot *= (decimal) instrument.LotSize;
                     step *= (decimal) instrument.LotSize;
 
@@ -1088,7 +1088,7 @@ namespace App.Panels
         {
             if (_app != null)
             {
-                global::Charting.UserSession.Current.Manager.RemoveOrderListener(new Action<TradeHistory.DataCache2, Order>(OnOrderUpdated));
+                global::Charting.UserSession.Current.Manager.RemoveOrderListener(new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>(OnOrderUpdated));
                 global::Charting.UserSession.Current.Manager.RemovePositionListener(new AccountChangedHandler(OnPositionUpdated));
                 global::Charting.UserSession.Current.Manager.RemovePositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
                 global::Charting.UserSession.Current.RemoveSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
@@ -1324,7 +1324,7 @@ namespace App.Panels
                 if (item.Order.GetCash().HasValue)
                 {
                     quantityValid = true;
-                    if (error.Contains(PriceFormatter.GetCashForbiddenText()) ||
+                    if (error.Contains(global::Trading.Orders.LotLimits.GetCashForbiddenText()) ||
                         error.Contains(global::Charting.Localization2.Translate("general.trading.cashIsForbidden")) ||
                         error.Contains(global::Charting.Localization2.Translate("general.trading.cashIsForbiddenForOrderType")))
                     {
@@ -1338,7 +1338,7 @@ namespace App.Panels
                 {
                     var notMoreMax = !error.Contains(global::Charting.Localization2.Translate("general.trading.qtyMoreMaxQty"));
                     var notLessMin = !error.Contains(global::Charting.Localization2.Translate("general.trading.qtyLessMinQty"));
-                    var stepValid = !error.Contains(PriceFormatter.WrongAmountMultiplicity);
+                    var stepValid = !error.Contains(global::Trading.Orders.LotLimits.WrongAmountMultiplicity);
                     quantityValid = notMoreMax && notLessMin && stepValid;
                 }
 
@@ -1817,7 +1817,7 @@ namespace App.Panels
                 else
                 {
                     // A null entry also reaches this branch, and then the cast fails.
-                    _tradeList2.RemoveRow(((GridItem) data[i]).ItemId);
+                    _tradeList2.RemoveRow(((ITableItem) data[i]).ItemId);
                 }
             }
         }
@@ -2126,11 +2126,11 @@ namespace App.Panels
                                 if (order.GetInstrument() != null)
                                 {
                                     var calculateInSum = global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
-                                    style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
-                                    style.Increment = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
+                                    style.DecimalPlaces = global::Trading.Orders.LotLimits.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
+                                    style.Increment = (decimal) global::Trading.Orders.LotLimits.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                     var orderAccount = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(order.GetAccountName());
-                                    var instrumentLot = (decimal) PriceFormatter.GetMinOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
-                                    var instrumentSize = (decimal) PriceFormatter.GetMaxOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
+                                    var instrumentLot = (decimal) global::Trading.Orders.LotLimits.GetMinOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
+                                    var instrumentSize = (decimal) global::Trading.Orders.LotLimits.GetMaxOrderLots(order.GetInstrument(), orderAccount, order.ProductType);
                                     if (!global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
                                     {
                                         instrumentLot *= (decimal) order.GetInstrument().LotSize;
@@ -2338,8 +2338,8 @@ namespace App.Panels
                             if (order.GetInstrument() != null)
                             {
                                 var calculateInSum = global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
-                                style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
-                                style.Increment = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
+                                style.DecimalPlaces = global::Trading.Orders.LotLimits.GetRoundedLotAmount(order.GetInstrument(), calculateInSum, order.ProductType, account);
+                                style.Increment = (decimal) global::Trading.Orders.LotLimits.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                 // The max-quantity limits run from 10% of the quantity, rounded up
                                 // to the step, to the full quantity. For example, quantity 25 with
                                 // step 1 gives 3 to 25. A step of 0 would throw a divide-by-zero,
@@ -2428,7 +2428,7 @@ namespace App.Panels
                                     };
                             foreach (ProductType productType in order.GetProductTypes())
                             {
-                                style.ItemObjects.Add(new Utils.ComboItem(InstrumentFormatter.GetProductTypeName(order.GetInstrument(), productType),
+                                style.ItemObjects.Add(new Utils.ComboItem(CachedInstrument.GetProductTypeName(order.GetInstrument(), productType),
                                                                           productType));
                             }
 
@@ -2521,7 +2521,7 @@ namespace App.Panels
             }
         }
 
-        protected void SetCellEditable(GridItem item, int index, bool isEditable)
+        protected void SetCellEditable(ITableItem item, int index, bool isEditable)
         {
             try
             {
@@ -2652,7 +2652,7 @@ namespace App.Panels
                 var instrument = ((InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(item.Order.GetInstrumentDescription());
                 if (instrument != null && ((CachedInstrument) instrument).DataCache != null)
                 {
-                    var routeName = InstrumentFormatter.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
+                    var routeName = CachedInstrument.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
                     Route route = ((CachedInstrument) instrument).DataCache.RouteCache.FindRouteByName(routeName);
                     if (route != null)
                     {
@@ -2697,7 +2697,7 @@ namespace App.Panels
         /// finally block refreshes the row even after a failure or an early return. After a row
         /// removal the item's Row is expected to be null, which skips that refresh.
         /// </summary>
-        protected virtual void list2_AfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
+        protected virtual void list2_AfterEditItem(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             var basketItem = item as BasketOrderItem;
             if (basketItem == null)
@@ -3277,7 +3277,7 @@ namespace App.Panels
         /// the order type that uses them; Recalculate runs first so the order reflects the new
         /// mode.
         /// </summary>
-        private void UpdatePriceModeEditable(BasketOrderItem basketItem, QuickTable quickTable, GridItem item)
+        private void UpdatePriceModeEditable(BasketOrderItem basketItem, QuickTable quickTable, ITableItem item)
         {
             if (basketItem == null || quickTable == null || item == null)
             {
@@ -3332,7 +3332,7 @@ namespace App.Panels
             }
         }
 
-        private void OnAfterButtonItem(GridItem item, int index)
+        private void OnAfterButtonItem(ITableItem item, int index)
         {
             // Column 13 places just this row's order, and the row becomes _placingItem for status
             // messages. Column 25 removes the row.

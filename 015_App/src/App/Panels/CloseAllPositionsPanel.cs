@@ -128,7 +128,7 @@ namespace App.Panels
                         // The item is never null at this point, so the formatter branch is always
                         // the one taken.
                         return item != null
-                                   ? PriceFormatter.FormatVolume(
+                                   ? global::Trading.Orders.LotLimits.FormatVolume(
                                        item.Instrument, (double)_, SessionSettings.IsQuantityInLots,
                                        item.ProductCategory)
                                    : (SessionSettings.IsQuantityInLots
@@ -161,7 +161,7 @@ namespace App.Panels
                             if (item.GetConnection().Rules.IsAllowed("FUNCTION_SLTP",
                                 item.GetAccount()))
                             {
-                                var a = item as Order;
+                                var a = item as OrderTypes.ProtectiveOrder;
                                 if (a != null)
                                 {
                                     OrderTypes.PositionBase order = null;
@@ -200,14 +200,14 @@ namespace App.Panels
                             }
                             // Orders that are not bound stop-loss or take-profit orders show their
                             // own order type; positions get an empty string.
-                            var b = item as Order;
+                            var b = item as OrderTypes.ProtectiveOrder;
                             if (b != null)
                                 return OrderTypes.OrderTypeMapper.GetOrderTypeName(b.GetOrderType(), null);
 
                         }
                         return string.Empty;
                     case 10:
-                        return InstrumentFormatter.FormatProductType(item.GetInstrumentInfo(), item.ProductCategory);
+                        return CachedInstrument.FormatProductType(item.GetInstrumentInfo(), item.ProductCategory);
                     default:
                         return null;
                 }
@@ -264,7 +264,7 @@ namespace App.Panels
                         // total.
                         return 0.0d;
                     case 9:
-                        var oco = item as Order;
+                        var oco = item as OrderTypes.ProtectiveOrder;
                         // Non-orders return the integer -1, while orders return their type text,
                         // so this column mixes value types.
                         return oco != null ? (object)OrderTypes.OrderTypeMapper.GetOrderTypeName(oco.GetOrderType(), null) : -1;

@@ -451,7 +451,7 @@ namespace App.Panels
         {
             if (table != null)
             {
-                List<GridItem> list = new List<GridItem>();
+                List<ITableItem> list = new List<ITableItem>();
                 for (int i = 0; i < table.Rows.Count; i++)
                 {
                     HighLowItem highLowData = table.Rows[i].Item as HighLowItem;

@@ -35,7 +35,7 @@ namespace App.Panels
 
             List<VerticalPanelDataProviderItem> res = new List<VerticalPanelDataProviderItem>();
 
-            Instrument instrument = VerticalPanelDataProvider.Value as Instrument;
+            IInstrument instrument = VerticalPanelDataProvider.Value as IInstrument;
             com.TalnoNor.Trading.cache.Account account = VerticalPanelDataProvider.Account;
             if (instrument == null)
             {
@@ -467,7 +467,7 @@ namespace App.Panels
                 return GetDetailValue(key, VerticalPanelDataProvider, sett, ProductType.Short);
             }
 
-            List<ProductType> availableProductTypes = RiskPlan.GetAvailableProductTypes(VerticalPanelDataProvider.Account, (Instrument)VerticalPanelDataProvider.Value);
+            List<ProductType> availableProductTypes = RiskPlan.GetAvailableProductTypes(VerticalPanelDataProvider.Account, (IInstrument)VerticalPanelDataProvider.Value);
             if (availableProductTypes.Count == 1 || key == _CURRENT_SESSION)
                 return GetDetailValue(key, VerticalPanelDataProvider, sett, availableProductTypes[0]);
             return GetDetailValue(key, VerticalPanelDataProvider, sett, ProductType.None);
@@ -477,12 +477,12 @@ namespace App.Panels
         /// Formats the trade date for the session direction, shifted to the page and cache time
         /// setting. Only the day, month and year are passed on.
         /// </summary>
-        private static string GetShortTradeDate(DateTime dateTime, Instrument instrument, SessionDirection sessionDirection, SessionSettings sett)
+        private static string GetShortTradeDate(DateTime dateTime, IInstrument instrument, SessionDirection sessionDirection, SessionSettings sett)
         {
             var correctDateTimeUTC = instrument.Session.GetTradeDateCorrectedTimeUTC(dateTime, sessionDirection);
             correctDateTimeUTC = sett.ToLocalTime(correctDateTimeUTC, instrument.DataCache);
             DateTime sessDateTime;
-            InstrumentFormatter.GetSessionDate(instrument, correctDateTimeUTC.Day, correctDateTimeUTC.Month, correctDateTimeUTC.Year, out sessDateTime);
+            CachedInstrument.GetSessionDate(instrument, correctDateTimeUTC.Day, correctDateTimeUTC.Month, correctDateTimeUTC.Year, out sessDateTime);
             return sessDateTime.ToShortDateString();
         }
     }

@@ -67,9 +67,9 @@ namespace App.Panels
                 else if (key == InstrumentType)
                     return Utils.GetInstrumentTypeName(instrument);
                 else if (key == _BOND_TYPE)
-                    return InstrumentFormatter.GetBondTypeText(instrument.BondType);
+                    return CachedInstrument.GetBondTypeText(instrument.BondType);
                 else if (key == _BOND_SUB_TYPE)//BondSubType
-                    return InstrumentFormatter.GetBondTypeText(instrument.BondSubType);
+                    return CachedInstrument.GetBondTypeText(instrument.BondSubType);
                 else if (key == _FRACTIONAL_TYPES)//FractionalTypes
                     return global::Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.FractionalTypes.GetValueOrDefault()));
                 else if (key == _UNDERLIER)//BaseInstrument
@@ -134,7 +134,7 @@ namespace App.Panels
                 else if (key == _OPTION_EXERCISE_STYLE)
                     return global::Charting.Localization2.Translate(global::Core.Enums.EnumDescriptionExtensions.GetDescription(instrument.ExerciseStyle.Value));
                 else if (key == _TRADING_STATUS)
-                    return InstrumentFormatter.GetSessionInfoText(instrument, sett);
+                    return CachedInstrument.GetSessionInfoText(instrument, sett);
                 else if (key == _ALLOWED_OPERATIONS)
                 {
                     string centers = GetAllowedOperationsText(instrument, sett);
@@ -149,9 +149,9 @@ namespace App.Panels
                 {
                     var productTypes = RiskPlan.GetAvailableProductTypes(account, instrument);
                     if (productTypes.Count == 2)
-                        return string.Format("{0}/{1}", InstrumentFormatter.GetProductTypeName(instrument, productTypes[0]), InstrumentFormatter.GetProductTypeName(instrument, productTypes[1]));
+                        return string.Format("{0}/{1}", CachedInstrument.GetProductTypeName(instrument, productTypes[0]), CachedInstrument.GetProductTypeName(instrument, productTypes[1]));
                     else
-                        return productTypes.Count > 0 ? InstrumentFormatter.GetProductTypeName(instrument, productTypes[0]) : string.Empty;
+                        return productTypes.Count > 0 ? CachedInstrument.GetProductTypeName(instrument, productTypes[0]) : string.Empty;
                 }
                 else if (key == _DELIVERY_STATUS) // Delivery status
                 {
@@ -275,12 +275,12 @@ namespace App.Panels
                 }
                 else if (key == _MAX_LOT)
                 {
-                    var maxQty = PriceFormatter.GetMaxOrderLots(instrument, account, productType);
+                    var maxQty = global::Trading.Orders.LotLimits.GetMaxOrderLots(instrument, account, productType);
                     return maxQty.ToString();
                 }
                 else if (key == KeyMaxPositionQty)
                 {
-                    var maxQty = PriceFormatter.GetMaxPositionQty(instrument, account, productType);
+                    var maxQty = global::Trading.Orders.LotLimits.GetMaxPositionQty(instrument, account, productType);
                     // int.MaxValue means there is no position limit.
                     if (maxQty != int.MaxValue)
                         return maxQty.ToString();
@@ -327,7 +327,7 @@ namespace App.Panels
                 }
                 else if (key == KeyQtyPerOrder)
                 {
-                    decimal qtyPerOrder = (decimal)PriceFormatter.GetMaxOrderLots(instrument, account, productType);
+                    decimal qtyPerOrder = (decimal)global::Trading.Orders.LotLimits.GetMaxOrderLots(instrument, account, productType);
                     return qtyPerOrder.ToString();
                 }
                 else if (key == _LOW_LIMIT)
@@ -509,7 +509,7 @@ namespace App.Panels
                     return CommissionItem.GetFeeString(
                         instrument.formatPrice(priceChange.LeftPrice, includeSign: true),
                         double.IsPositiveInfinity(priceChange.RightPrice) ? "-1" : instrument.formatPrice(priceChange.RightPrice, includeSign: true),
-                        sign + InstrumentFormatter.FormatNumber(priceChange.LastChangePercent, decPer) + " %",
+                        sign + CachedInstrument.FormatNumber(priceChange.LastChangePercent, decPer) + " %",
                         true,
                         false,
                         Localizer.GetFeePlanCurrency(),

@@ -712,7 +712,7 @@ namespace App.Panels
         {
             // The container is cast to InstrumentFormatter here, while other methods cast it to
             // InstrumentBase, so the same object has to satisfy both casts.
-            var instrument = (InstrumentFormatter)VerticalPanelDataProvider.Value;
+            var instrument = (CachedInstrument)VerticalPanelDataProvider.Value;
 
 
             if (instrument.VariableTickList == null || instrument.VariableTickList.Count <= 1)
@@ -746,7 +746,7 @@ namespace App.Panels
         /// value, include-left flag and last flag, joined by GuiSeparator. Entry 0 is skipped by
         /// both loops.
         /// </summary>
-        private static void AddVariableTickItems(List<string> itemsForTable, InstrumentFormatter instrument, string key)
+        private static void AddVariableTickItems(List<string> itemsForTable, CachedInstrument instrument, string key)
         {
             // Tick cost per band is listed only for futures and options.
             if(key == _TICK_COST && instrument.isFutureOrOption())//не выводим для не фьюч/опционов
@@ -914,7 +914,7 @@ namespace App.Panels
             //плечо
             if (itemsForTable == null || VerticalPanelDataProvider == null || sett == null) return;
             var key = LeverageTable;
-            var instrument = (InstrumentFormatter)VerticalPanelDataProvider.Value;
+            var instrument = (CachedInstrument)VerticalPanelDataProvider.Value;
             var account = VerticalPanelDataProvider.Account;
 
             var availableProductTypes = RiskPlan.GetAvailableProductTypes(account, instrument);

@@ -41,7 +41,7 @@ namespace App.Panels
         /// </summary>
         private static List<string> RemoveForbiddenItems(List<string> list, VerticalPanelDataProvider2 VerticalPanelDataProvider)
         {
-            Instrument currentInstrument = (Instrument)VerticalPanelDataProvider.Value;
+            IInstrument currentInstrument = (IInstrument)VerticalPanelDataProvider.Value;
             Account account = VerticalPanelDataProvider.Account;
             var forbidden = new List<string>();
             // Instruments reported by this check hide every trading-limit, margin and swap row at
@@ -206,13 +206,13 @@ namespace App.Panels
         /// Adds keys of per-product rows that carry no information for this account and instrument:
         /// no available margin, flat-rate margin, or unlimited position size or value.
         /// </summary>
-        private static void CollectForbiddenKeys(Instrument instrument, Account account, List<string> forbidden)
+        private static void CollectForbiddenKeys(IInstrument instrument, Account account, List<string> forbidden)
         {
             List<ProductType> availableProductTypes2 = RiskPlan.GetAvailableProductTypes(account, instrument);
             foreach (ProductType productType in availableProductTypes2)
             {
                 List<string> list = new List<string>();
-                double num = PriceFormatter.GetAvailableMargin(instrument, account, productType);
+                double num = global::Trading.Orders.LotLimits.GetAvailableMargin(instrument, account, productType);
 
                 // Zero or negative available margin hides the row for this product type.
                 if (num <= 0.0)
@@ -409,7 +409,7 @@ namespace App.Panels
                     if (this.anyj.Value != null)
                     {
                         XmlElement xmlElement = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("Instrument");
-                        xmlElement.SetAttribute("Name", InstrumentFormatter.FormatName((Instrument)this.anyj.Value));
+                        xmlElement.SetAttribute("Name", CachedInstrument.FormatName((IInstrument)this.anyj.Value));
                         XmlElement xmlSettings = base.XmlSettings;
                         xmlSettings.AppendChild(xmlElement);
                         return xmlSettings;
@@ -437,7 +437,7 @@ namespace App.Panels
                         {
                             // Reads the first attribute by position, which is the Name attribute
                             // written by the getter.
-                            this.SymbolLinking_In(InstrumentFormatter.ParseName(xmlNode.Attributes[0].Value), null);
+                            this.SymbolLinking_In(CachedInstrument.ParseName(xmlNode.Attributes[0].Value), null);
                         }
                     }
                 }
@@ -527,7 +527,7 @@ namespace App.Panels
 
             try
             {
-                Instrument instrument = (Instrument)this.anyj.Value;
+                IInstrument instrument = (IInstrument)this.anyj.Value;
 
                 // Skips the cache lookup when the requested symbol is already shown, avoiding a
                 // redundant reselect and relink loop.
@@ -679,14 +679,14 @@ namespace App.Panels
         public override void ReInitialize()
         {
             base.ReInitialize();
-            Instrument instrument = this.instrumentsLookup.SelectedInstrument;
+            IInstrument instrument = this.instrumentsLookup.SelectedInstrument;
             this.UnsubscribeInstrumentUpdates(this.anyj);
             this.anyj.Value = instrument;
             this.SubscribeInstrumentUpdates(this.anyj);
             this.PopulateTable();
         }
 
-        public override Instrument getInstrument()
+        public override IInstrument getInstrument()
         {
             if (this.instrumentsLookup != null)
             {
@@ -695,7 +695,7 @@ namespace App.Panels
             return null;
         }
 
-        public override Instrument GetLinkingSymbol()
+        public override IInstrument GetLinkingSymbol()
         {
             if (this.instrumentsLookup != null)
             {
@@ -742,7 +742,7 @@ namespace App.Panels
         /// </summary>
         private void OnInstrumentChanged(object sender)
         {
-            Instrument instrument = this.instrumentsLookup.SelectedInstrument;
+            IInstrument instrument = this.instrumentsLookup.SelectedInstrument;
             this.PositionStore.CustomToolTip = (instrument is SyntheticInstrument) ? global::Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic") : (string)null;
             this.UnsubscribeInstrumentUpdates(this.anyj);
             this.anyj.Value = instrument;
@@ -782,9 +782,9 @@ namespace App.Panels
 
         private void UnsubscribeInstrumentUpdates(VerticalPanelDataProvider2 VerticalPanelDataProvider)
         {
-            if (VerticalPanelDataProvider != null && VerticalPanelDataProvider.Value is Instrument)
+            if (VerticalPanelDataProvider != null && VerticalPanelDataProvider.Value is IInstrument)
             {
-                (VerticalPanelDataProvider.Value as Instrument).UnsubscribeListener(this, TradeHistory.SubscriptionFlags.IndexValue, TradeHistory.SubscriptionSource.Default);
+                (VerticalPanelDataProvider.Value as IInstrument).UnsubscribeListener(this, TradeHistory.SubscriptionFlags.IndexValue, TradeHistory.SubscriptionSource.Default);
             }
         }
 
@@ -794,9 +794,9 @@ namespace App.Panels
 
         private void SubscribeInstrumentUpdates(VerticalPanelDataProvider2 VerticalPanelDataProvider)
         {
-            if (VerticalPanelDataProvider != null && VerticalPanelDataProvider.Value is Instrument)
+            if (VerticalPanelDataProvider != null && VerticalPanelDataProvider.Value is IInstrument)
             {
-                (VerticalPanelDataProvider.Value as Instrument).SubscribeListener(this, TradeHistory.SubscriptionFlags.IndexValue, TradeHistory.SubscriptionSource.Default, true);
+                (VerticalPanelDataProvider.Value as IInstrument).SubscribeListener(this, TradeHistory.SubscriptionFlags.IndexValue, TradeHistory.SubscriptionSource.Default, true);
             }
         }
 

@@ -54,7 +54,7 @@ namespace App.Panels
         {
             // The cast fails for any instrument that is not an InstrumentFormatter; the
             // null-conditional only covers a null instrument.
-            List<global::com.TalnoNor.Trading.cache.PretradeRiskInfo> pretradeRiskInfos = ((InstrumentFormatter)VerticalPanelDataProvider.Value)?.PretradeRiskInfos;
+            List<global::com.TalnoNor.Trading.cache.PretradeRiskInfo> pretradeRiskInfos = ((CachedInstrument)VerticalPanelDataProvider.Value)?.PretradeRiskInfos;
             if (itemsForTable.Contains(key)) { itemsForTable.Remove(key); }
             if (pretradeRiskInfos == null || pretradeRiskInfos.Count == 0) { return; }
             for (int i = 0; i < pretradeRiskInfos.Count; i++)

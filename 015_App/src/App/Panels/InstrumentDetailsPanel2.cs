@@ -443,8 +443,8 @@ namespace App.Panels
             if (currentInstrument.TradingMode == TradingMode.ONLINE
                 || currentInstrument.TradingMode == TradingMode.ONLINE_MM)
             {
-                SessionOpeartions so = InstrumentFormatter.GetOperations(currentInstrument);
-                bool onlyCloseOrder = InstrumentFormatter.CanTradeOnlyCloseOrders(currentInstrument);
+                SessionOpeartions so = CachedInstrument.GetOperations(currentInstrument);
+                bool onlyCloseOrder = CachedInstrument.CanTradeOnlyCloseOrders(currentInstrument);
 
                 // Sending is listed only when at least one order type is also allowed, so the
                 // panel never claims sending with nothing to send.

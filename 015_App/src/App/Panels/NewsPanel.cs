@@ -279,7 +279,7 @@ namespace App.Panels
 			}
 		}
 
-		private void OnAfterButtonItem(GridItem item, int index)
+		private void OnAfterButtonItem(ITableItem item, int index)
 		{
 			try
 			{
@@ -294,11 +294,11 @@ namespace App.Panels
 				// sent to the linked panel.
 				if (index == 5 && !string.IsNullOrEmpty(newsRow.Source.GetSymbol()))
 				{
-					List<Instrument> instruments = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentsByDisplayName(newsRow.Source.GetSymbol());
+					List<IInstrument> instruments = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentsByDisplayName(newsRow.Source.GetSymbol());
 
 					if (instruments != null && instruments.Count > 0)
 					{
-						Instrument instrument = instruments.First();
+						IInstrument instrument = instruments.First();
 						ApplicationPanelBase userControl = AccessControl.Instance.GetLinkedPanel(true, true);
 
 						if (userControl != null)
@@ -309,7 +309,7 @@ namespace App.Panels
 							{
 								int routeId = instrument.RoutesSupported[0];
 								Route route = instrument.DataCache?.RouteCache.FindRouteById(routeId);
-								Instrument foundInstrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(instrument.TradableId, route.RouteId);
+								IInstrument foundInstrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByTradableRoute(instrument.TradableId, route.RouteId);
 
 								if (foundInstrument != null)
 								{
@@ -472,7 +472,7 @@ namespace App.Panels
 		{
 			if (PositionStore != null)
 			{
-				foreach (GridItem item in PositionStore.SelectedRows)
+				foreach (ITableItem item in PositionStore.SelectedRows)
 				{
 					if (item != null)
 					{

@@ -34,7 +34,7 @@ namespace App.Panels
             this._optionTrader = optionTrader;
             // Any external update to the trader's cache triggers a full repopulate.
             _optionTrader.PaperPositionCache.OrdersReloaded += new RefreshHandler(populate);
-            _optionTrader.PaperPositionCache.OrderTracked += new Action<TradeHistory.DataCache2, Order>(_optionTrader_OrderCreated);
+            _optionTrader.PaperPositionCache.OrderTracked += new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>(_optionTrader_OrderCreated);
             _optionTrader.PaperPositionCache.OrderCancelled += new DataEventHandler(_optionTrader_OrderRemoved);
             _optionTrader.PaperPositionCache.StopLossSet += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(_optionTrader_StopOrderAdded);
             _optionTrader.PaperPositionCache.TakeProfitSet += new Action<TradeHistory.DataCache2, OrderTypes.Position2>(_optionTrader_TakeOrderAdded);
@@ -72,7 +72,7 @@ namespace App.Panels
             {
                 // Must mirror the subscriptions in the constructor one for one.
                 _optionTrader.PaperPositionCache.OrdersReloaded -= new RefreshHandler(populate);
-                _optionTrader.PaperPositionCache.OrderTracked -= new Action<TradeHistory.DataCache2, Order>(_optionTrader_OrderCreated);
+                _optionTrader.PaperPositionCache.OrderTracked -= new Action<TradeHistory.DataCache2, OrderTypes.ProtectiveOrder>(_optionTrader_OrderCreated);
                 _optionTrader.PaperPositionCache.OrderCancelled -= new DataEventHandler(_optionTrader_OrderRemoved);
                 _optionTrader.PaperPositionCache.StopLossSet -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(_optionTrader_StopOrderAdded);
                 _optionTrader.PaperPositionCache.TakeProfitSet -= new Action<TradeHistory.DataCache2, OrderTypes.Position2>(_optionTrader_TakeOrderAdded);
@@ -100,11 +100,11 @@ namespace App.Panels
         {
             base.BaseDataCache_AddOrderEvent(sender, position.GetStopOrder());
         }
-        private void _optionTrader_OrderRemoved(TradeHistory.DataCache2 sender, Order order)
+        private void _optionTrader_OrderRemoved(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
         {
             base.BaseDataCache_RemoveOrderEvent(sender, order);
         }
-        private void _optionTrader_OrderCreated(TradeHistory.DataCache2 sender, Order order)
+        private void _optionTrader_OrderCreated(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
         {
             base.BaseDataCache_AddOrderEvent(sender, order);
         }
@@ -113,16 +113,16 @@ namespace App.Panels
         /// With activeOnly true every order is returned. Otherwise orders flagged IsSLOrder or
         /// IsTPOrder are left out.
         /// </summary>
-        protected override List<Order> GetOrdersList(bool activeOnly)
+        protected override List<OrderTypes.ProtectiveOrder> GetOrdersList(bool activeOnly)
         {
             // No null-conditional here, so after destroy has cleared _optionTrader this line
             // throws instead of returning an empty list.
             if (_optionTrader.PaperPositionCache == null)
             {
-                return new List<Order>();
+                return new List<OrderTypes.ProtectiveOrder>();
             }
-            List<Order> list = new List<Order>();
-            foreach (Order order in _optionTrader.PaperPositionCache.Orders)
+            List<OrderTypes.ProtectiveOrder> list = new List<OrderTypes.ProtectiveOrder>();
+            foreach (OrderTypes.ProtectiveOrder order in _optionTrader.PaperPositionCache.Orders)
             {
                 if (activeOnly || (!order.IsSLOrder && !order.IsTPOrder))
                 {
@@ -135,7 +135,7 @@ namespace App.Panels
         {
             try
             {
-                List<Order> ordersInCurrentView = GetOrdersList(true);
+                List<OrderTypes.ProtectiveOrder> ordersInCurrentView = GetOrdersList(true);
                 // Passes true so the cancel dialog also receives the attached stop and take
                 // orders. Exceptions are swallowed.
                 ClosePositionsForm.ShowCloseAllPositions(true, ordersInCurrentView.Cast<TradeItem>().ToList(), null, null);
@@ -145,7 +145,7 @@ namespace App.Panels
         /// <summary>
         /// Kept empty so shared session order events add no rows here.
         /// </summary>
-        protected override void BaseDataCache_AddOrderEvent(TradeHistory.DataCache2 sender, Order order)
+        protected override void BaseDataCache_AddOrderEvent(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
         {
 
         }
@@ -202,7 +202,7 @@ namespace App.Panels
             }
 
             totalValue = total;
-            formatedTotalValue = InstrumentFormatter.FormatValue(totalValue, precCount);
+            formatedTotalValue = CachedInstrument.FormatValue(totalValue, precCount);
             return true;
         }
         #endregion

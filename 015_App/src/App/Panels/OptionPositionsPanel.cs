@@ -204,7 +204,7 @@ namespace App.Panels
                 }
                 else
                 {
-                    formatedTotalValue = InstrumentFormatter.FormatValue(parTotalValue, Utils.GetDecimalPlaces(parTotalValue, 2, 4));
+                    formatedTotalValue = CachedInstrument.FormatValue(parTotalValue, Utils.GetDecimalPlaces(parTotalValue, 2, 4));
                 }
                 return true;
             }
@@ -232,7 +232,7 @@ namespace App.Panels
             }
 
             totalValue = total;
-            formatedTotalValue = InstrumentFormatter.FormatValue(totalValue, precCount);
+            formatedTotalValue = CachedInstrument.FormatValue(totalValue, precCount);
 
             return true;
         }

@@ -324,7 +324,7 @@ namespace App.Panels
 			try
 			{
 				topPanel.LookupPopup.SelectIndex( 0 );
-				InstrumentFormatter formatter = topPanel.LookupPopup.SelectedInstrument as InstrumentFormatter;
+				CachedInstrument formatter = topPanel.LookupPopup.SelectedInstrument as CachedInstrument;
 				if ( formatter != null )
 				{
 					optionTrader.SetInstrument( formatter );
@@ -752,7 +752,7 @@ namespace App.Panels
 				}
 				if ( topPanel.LookupPopup.SelectedInstrument != null )
 				{
-					similarProperty = new PropertyItem( "MDTopPanel.symbolsLookup.SelectedItems", InstrumentFormatter.ToSettingsString( topPanel.LookupPopup.SelectedInstrument ), 3, "property.hidden" );
+					similarProperty = new PropertyItem( "MDTopPanel.symbolsLookup.SelectedItems", CachedInstrument.ToSettingsString( topPanel.LookupPopup.SelectedInstrument ), 3, "property.hidden" );
 					arrayList.Add( similarProperty );
 				}
 				similarProperty = new PropertyItem( "OptionsTrader.OptionInfoVisible", OptionInfoVisible, 4, "property.hidden" );
@@ -786,7 +786,7 @@ namespace App.Panels
 			PropertyItem similarProperty = PropertyItem.Find( properties, "MDTopPanel.symbolsLookup.SelectedItems" );
 			if ( similarProperty != null && similarProperty.Value is string text )
 			{
-				instrumentDescription = InstrumentFormatter.ParseDescription( text );
+				instrumentDescription = CachedInstrument.ParseDescription( text );
 			}
 			similarProperty = PropertyItem.Find( properties, "OptionsTrader.OptionInfoVisible" );
 			if ( similarProperty != null && similarProperty.Value is bool )

@@ -56,7 +56,7 @@ namespace App.Panels
         }
 
 
-        private OrderHistory GetOrderHistory(GridItem it)
+        private OrderHistory GetOrderHistory(ITableItem it)
         {
             return it != null && it is OrderBookRow ? ((OrderBookRow)it).Order : null;
         }

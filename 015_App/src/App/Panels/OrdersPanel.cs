@@ -64,7 +64,7 @@ namespace App.Panels
                 return;
             }
 
-            Order order = global::Charting.UserSession.Current.DCache.OpenOrdersCache.FindOrder(message.OrderNumber);
+            OrderTypes.ProtectiveOrder order = global::Charting.UserSession.Current.DCache.OpenOrdersCache.FindOrder(message.OrderNumber);
             if (order != null)
             {
                 // Calls the base handler directly because this class overrides it with an empty
@@ -76,17 +76,17 @@ namespace App.Panels
         /// <summary>
         /// The activeOnly argument is ignored; true is always passed to GetOrders.
         /// </summary>
-        protected override List<Order> GetOrdersList(bool activeOnly)
+        protected override List<OrderTypes.ProtectiveOrder> GetOrdersList(bool activeOnly)
         {
             if (orderSource == null)
             {
-                return new List<Order>();
+                return new List<OrderTypes.ProtectiveOrder>();
             }
 
             // A null FDataCache makes the cast result null and throws here; only a null list from
             // GetOrders falls back to an empty one.
             return ((AccountDataCache)((DataCacheBusinessObject)orderSource.BusinessObject).FDataCache?.OpenOrdersCache).GetOrders(
-                (IPerformAccount)orderSource, true) ?? new List<Order>();
+                (IPerformAccount)orderSource, true) ?? new List<OrderTypes.ProtectiveOrder>();
         }
 
         public override void preparePopup()
@@ -106,7 +106,7 @@ namespace App.Panels
         /// Empty on purpose, so general data cache order events are ignored and only OnOrderMessage
         /// adds orders.
         /// </summary>
-        protected override void BaseDataCache_AddOrderEvent(TradeHistory.DataCache2 sender, Order order)
+        protected override void BaseDataCache_AddOrderEvent(TradeHistory.DataCache2 sender, OrderTypes.ProtectiveOrder order)
         {
         }
 

@@ -167,7 +167,7 @@ namespace App.Panels
 
         // The chart, depth, trades and order-entry items need a selected row; with none, they are
         // given a failed result carrying the no-selection reason.
-        var reason = PositionStore.SelectedRows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create(global::Charting.Localization2.Translate("IsAllowedResponceReason.NoRowsSelected"));
+        var reason = PositionStore.SelectedRows.Count > 0 ? TradeHistory.TradeAccessResult.CreateAllowed() : TradeHistory.TradeAccessResult.Create(global::Charting.Localization2.Translate("IsAllowedResponceReason.NoRowsSelected"));
 
         //disable options based on permissions and the state of the selected position
         ToolStripMenuItem MI1 = chartMenuItem;

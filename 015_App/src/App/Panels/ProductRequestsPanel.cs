@@ -248,7 +248,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 	/// <summary>
 	/// Only clicks on column 4, the remove button column, cancel a request.
 	/// </summary>
-	private void OnCellButtonClick(GridItem item, int index)
+	private void OnCellButtonClick(ITableItem item, int index)
 	{
 		if (index != 4)
 		{

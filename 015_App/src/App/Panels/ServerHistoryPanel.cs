@@ -15,7 +15,7 @@ namespace App.Panels
 			: base(global::Charting.AppContext.Instance)
 		{
 			wvo = history;
-			GridItem gridItem = null;
+			ITableItem gridItem = null;
 			// The row type is picked from the first item only, and every later item is cast to
 			// that type in populate.
 			if (history.Count > 0)
@@ -35,7 +35,7 @@ namespace App.Panels
 					// otherwise as bid/ask quotes.
 					bool flag = first.GetData(0) == first.GetData(1);
 					wvq = (flag ? 4 : 1);
-					gridItem = ((!flag) ? ((GridItem)new QuoteTableModel()) : ((GridItem)new TradeTableModel()));
+					gridItem = ((!flag) ? ((ITableItem)new QuoteTableModel()) : ((ITableItem)new TradeTableModel()));
 				}
 			}
 			else

@@ -337,7 +337,7 @@ namespace App.PortfolioManagement
         /// Handles column 112 only. The row is removed from the table only when the group reports
         /// that it actually removed the account.
         /// </summary>
-        private void OnAfterViewCellValueChange(GridItem item, int index)
+        private void OnAfterViewCellValueChange(ITableItem item, int index)
         {
             var accountItem = item as AccountRow;
             PmAccount pmAccount = accountItem?.PortfolioAccount;
@@ -359,7 +359,7 @@ namespace App.PortfolioManagement
                 }
             }
         }
-        private void OnViewCellValueChange(object sender, GridItem item, int index, object value, int comboIndex)
+        private void OnViewCellValueChange(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             var accountItem = item as AccountRow;
             PmAccount pmAccount = accountItem?.PortfolioAccount;

@@ -236,7 +236,7 @@ namespace App.PortfolioManagement
             GroupChanged?.Invoke(null, null);
         }
         
-        private void SearchControlOnOnItemChanged(GridItem item, int index)
+        private void SearchControlOnOnItemChanged(ITableItem item, int index)
         {
             if (!(item is GroupTableItem row)) return;
             
@@ -277,7 +277,7 @@ namespace App.PortfolioManagement
             }
         }
 
-        private void SearchControlOnOnTotalChanged(object sender, GridItem item, int index, object value, int comboIndex)
+        private void SearchControlOnOnTotalChanged(object sender, ITableItem item, int index, object value, int comboIndex)
         {
             var row = item as GroupTableItem;
             var model = row?.Model;

@@ -17,13 +17,13 @@ namespace TradeControls.Trading
         /// price-limit info are checked. The user can override a breach by answering Yes, and that
         /// breach is then logged.
         /// </summary>
-        public static bool ValidatePretradeRisk(Instrument instrument, Account account, int orderType, int side, double price)
+        public static bool ValidatePretradeRisk(IInstrument instrument, Account account, int orderType, int side, double price)
         {
             // The confirmation dialog must run on the UI thread (the control the main form registers
             // as the UI thread's), so calls from other threads are marshalled there and block until
             // the user answers.
             if (Bindings2.ComboBoxHelper.UiThreadControl != null && Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
-                return (bool)Bindings2.ComboBoxHelper.UiThreadControl.Invoke(new Func<Instrument, Account, int, int, double, bool>(ValidatePretradeRisk), instrument, account, orderType, side, price);
+                return (bool)Bindings2.ComboBoxHelper.UiThreadControl.Invoke(new Func<IInstrument, Account, int, int, double, bool>(ValidatePretradeRisk), instrument, account, orderType, side, price);
             
             // A null instrument, or one with no price-limit data, is always allowed.
             if (instrument == null || instrument.PretradeRiskInfos.Count == 0)

@@ -218,7 +218,7 @@ namespace Trading.Plugins
                                 IExternalComponent linkCom = null;
                                 try
                                 {
-                                    _ = ApplicationContext.Instance;
+                                    _ = AppContext.Instance;
                                     if (UiHelper.MainInvokeControl != null && UiHelper.MainInvokeControl.InvokeRequired)
                                         linkCom = UiHelper.MainInvokeControl.Invoke(new Func<ConstructorInfo, IExternalComponent>(GetComponentInstance), ctorInfo) as IExternalComponent;
                                     else
@@ -291,7 +291,7 @@ namespace Trading.Plugins
             panel.Close();
 
             var newComponent = GetComponent(formName);
-            panel = new ExternalComponentPanel(ApplicationContext.Instance, newComponent);
+            panel = new ExternalComponentPanel(AppContext.Instance, newComponent);
             panel.populate();
             WorkspaceManager.Instance.ActiveWorkspace.AddPanel(panel, true, false);
 

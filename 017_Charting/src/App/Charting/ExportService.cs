@@ -298,7 +298,7 @@ namespace App.Charting
                     }
 
                     // The session's instrument of the bar store's description (its formatting of prices).
-                    Instrument instrument = UserSession.Current.GetInstrumentCache().FindInstrument(cfi.InstrumentDescription);
+                    IInstrument instrument = UserSession.Current.GetInstrumentCache().FindInstrument(cfi.InstrumentDescription);
 
                     // Uses the period-only field filter overload, unlike the bar path, which also
                     // passes PriceType.
@@ -551,7 +551,7 @@ namespace App.Charting
 						processInfo = new ExportProcessInfo();
 					}
 					InstrumentDescription instrumentDescription = cashItem.InstrumentDescription;
-					Instrument instrument = UserSession.Current.GetInstrumentCache().FindInstrument(instrumentDescription);
+					IInstrument instrument = UserSession.Current.GetInstrumentCache().FindInstrument(instrumentDescription);
 					List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.Period, cashItem.HistoryType).ConvertAll(f => (ExportField)f);
 					int exportedCount = 0;
 

@@ -29,7 +29,7 @@ namespace App.CumulativeCharts
 					return false;
 				if (!AlertServices.AlertPanelService.GetInstance().IsVisualTradingVisible())
 					return false;
-				Instrument instrument = advancedChart.CurrentInstrument;
+				IInstrument instrument = advancedChart.CurrentInstrument;
 				if (instrument != null && instrument.InstrType == InstrumentTypeEnum.FIXING)
 					return false;
 				return accessAccountCheck;
@@ -181,7 +181,7 @@ namespace App.CumulativeCharts
 		/// <param name="hoverWindowYValue">значение под курсором на текущий момент</param>
 		/// <param name="cashItemSeries">series с текущего окна</param>
 		/// <returns>Округленная цена или NaN</returns>
-		private double GetExperementalCrosshairValue(ChartWindow window, Instrument instrument, double hoverWindowYValue, ChartSeries2 cashItemSeries)
+		private double GetExperementalCrosshairValue(ChartWindow window, IInstrument instrument, double hoverWindowYValue, ChartSeries2 cashItemSeries)
 		{
 			if (cashItemSeries != null)
 			{

@@ -415,7 +415,7 @@ namespace App.Rendering
         /// <summary>
         /// Looks up by the instrument's original type, not by any type it may be displayed as.
         /// </summary>
-        public static Image GetInstrumentTypeImageFor(Instrument instrument, bool isHovered, UiThread callingThread)
+        public static Image GetInstrumentTypeImageFor(IInstrument instrument, bool isHovered, UiThread callingThread)
         {
             return InstrumentImageCache.GetInstrumentTypeImage(instrument.OriginalInstrType, isHovered, callingThread);
         }
@@ -460,7 +460,7 @@ namespace App.Rendering
         /// fails, the path still points to a file that does not exist, so callers must cope with
         /// that. An instrument with no logo address has no logo file: null.
         /// </summary>
-        private static string LogoAddress(Instrument instrument)
+        private static string LogoAddress(IInstrument instrument)
         {
             if (string.IsNullOrEmpty(instrument.LogoAddress))
             {
@@ -497,7 +497,7 @@ namespace App.Rendering
         /// character is used instead. The display name must be long enough for that index or this
         /// throws.
         /// </summary>
-        private static Bitmap CreateLogo(Instrument instrument, Size size)
+        private static Bitmap CreateLogo(IInstrument instrument, Size size)
         {
             string logoText;
             if (!string.IsNullOrEmpty(instrument.Description))
@@ -558,7 +558,7 @@ namespace App.Rendering
         /// Only a logo found on disk is cached. When there is no path, null is returned without
         /// drawing the letter badge, and the download is tried again on the next call.
         /// </summary>
-        public static Image GetInstrumentLogo(Instrument instrument, UiThread callingThread)
+        public static Image GetInstrumentLogo(IInstrument instrument, UiThread callingThread)
         {
             lock (locker)
             {
@@ -585,7 +585,7 @@ namespace App.Rendering
         /// Builds a fresh image on every call, with no caching, and falls back to the letter badge
         /// when no file loads.
         /// </summary>
-        public static Image GetInstrumentLogoOfSize(Instrument instrument, Size size)
+        public static Image GetInstrumentLogoOfSize(IInstrument instrument, Size size)
         {
             string logoImage = LogoAddress(instrument);
             Bitmap img = !string.IsNullOrEmpty(logoImage) ? CreateBitmapImageFromFile(logoImage, size) : null;

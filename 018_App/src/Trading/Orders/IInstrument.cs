@@ -424,13 +424,13 @@ namespace Trading.Orders
         /// default(SubscriptionMode) is that type's zero value, and removeOnWorkspaceChange
         /// defaults to true.
         /// </summary>
-        void SubscribeListener(IQuoteListener listener, TradeHistory.SubscriptionFlags flag, SubscriptionMode source = default(SubscriptionMode), bool removeOnWorkspaceChange = true);
+        void SubscribeListener(IQuoteListener listener, TradeHistory.SubscriptionFlags flag, SubscriptionSource source = default(SubscriptionSource), bool removeOnWorkspaceChange = true);
 
         /// <summary>
         /// Takes the same listener, flag and source as SubscribeListener, without the workspace
         /// option.
         /// </summary>
-        void UnsubscribeListener(IQuoteListener listener, TradeHistory.SubscriptionFlags flag, SubscriptionMode source = default(SubscriptionMode));
+        void UnsubscribeListener(IQuoteListener listener, TradeHistory.SubscriptionFlags flag, SubscriptionSource source = default(SubscriptionSource));
 
         void SubscribeQuoteRequestListener(IQuoteListener listener);
         

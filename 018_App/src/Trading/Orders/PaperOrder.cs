@@ -780,7 +780,7 @@ namespace Trading.Orders
 
         private void SubscribeToQuotes()
         {
-            RealInstrument?.SubscribeListener(this, TradeHistory.SubscriptionFlags.Quotes, SubscriptionMode.Default, true);
+            RealInstrument?.SubscribeListener(this, TradeHistory.SubscriptionFlags.Quotes, TradeHistory.SubscriptionSource.Default, true);
         }
 
         /// <summary>
@@ -838,7 +838,7 @@ namespace Trading.Orders
             else
             {
                 if (RealInstrument is CachedInstrument)
-                    RealInstrument.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Quotes, SubscriptionMode.Default);
+                    RealInstrument.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Quotes, TradeHistory.SubscriptionSource.Default);
             }
         }
 

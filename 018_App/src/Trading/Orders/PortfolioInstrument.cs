@@ -477,7 +477,7 @@ namespace Trading.Orders {
                 }
                 for (int d = 0; d < instruments.Count; d++) {
                     // A null leg passes a null description through the null-conditional.
-                    a.UnsubscribeListener(instruments[d]?.InstrumentDescription, this, c, SubscriptionMode.Default);
+                    a.UnsubscribeListener(instruments[d]?.InstrumentDescription, this, c, TradeHistory.SubscriptionSource.Default);
                 }
             }
         }
@@ -493,7 +493,7 @@ namespace Trading.Orders {
             foreach (TradeHistory.SubscriptionFlags c in subscriptionFlags) {
                 if (a.IsSubscribed(InstrumentDescription, c)) {
                     for (int d = 0; d < instruments.Count; d++) {
-                        a.SubscribeListener(instruments[d]?.InstrumentDescription, this, c, SubscriptionMode.Default);
+                        a.SubscribeListener(instruments[d]?.InstrumentDescription, this, c, TradeHistory.SubscriptionSource.Default);
                     }
                 }
             }
@@ -737,14 +737,14 @@ namespace Trading.Orders {
         /// Listeners subscribe under the portfolio's own description, not the legs', so they
         /// receive the combined messages.
         /// </summary>
-        public void SubscribeListener(App.Alerts.IQuoteListener listener, TradeHistory.SubscriptionFlags flag, SubscriptionMode source = default(SubscriptionMode), bool removeOnWorkspaceChange = true) {
+        public void SubscribeListener(App.Alerts.IQuoteListener listener, TradeHistory.SubscriptionFlags flag, TradeHistory.SubscriptionSource source = default(TradeHistory.SubscriptionSource), bool removeOnWorkspaceChange = true) {
             DataCache?.QuoteController?.SubscribeListener(InstrumentDescription, listener, flag, source);
         }
         /// <summary>
         /// The subscription mode passed in is not forwarded; 0 is always used.
         /// </summary>
-        public void UnsubscribeListener(App.Alerts.IQuoteListener listener, TradeHistory.SubscriptionFlags flag, SubscriptionMode source = default(SubscriptionMode)) {
-            DataCache?.QuoteController?.UnsubscribeListener(InstrumentDescription, listener, flag, SubscriptionMode.Default);
+        public void UnsubscribeListener(App.Alerts.IQuoteListener listener, TradeHistory.SubscriptionFlags flag, TradeHistory.SubscriptionSource source = default(TradeHistory.SubscriptionSource)) {
+            DataCache?.QuoteController?.UnsubscribeListener(InstrumentDescription, listener, flag, TradeHistory.SubscriptionSource.Default);
         }
         public void SubscribeQuoteRequestListener(App.Alerts.IQuoteListener listener) {
             DataCache?.QuoteController?.SubscribeListener(InstrumentDescription, listener, TradeHistory.SubscriptionFlags.Quote1);

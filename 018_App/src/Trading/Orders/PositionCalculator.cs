@@ -47,7 +47,7 @@ namespace Trading.Orders
 			return MarketValue(position.Instrument, position.Operation, (decimal)position.Amount, double.IsNaN(position.AveragePrice) ? decimal.Zero : (decimal)position.AveragePrice);
 		}
 
-		public static decimal MarketValue(Instrument instrument, int side, decimal amount, decimal closePrice)
+		public static decimal MarketValue(IInstrument instrument, int side, decimal amount, decimal closePrice)
 		{
 			// Without an instrument the close price is used unrounded and the lot size falls back
 			// to 1.
@@ -74,7 +74,7 @@ namespace Trading.Orders
 		public static (decimal grossPL, decimal commissionsAndSwaps, decimal? accountGrossPL, decimal? accountCommissionsAndSwaps) CalculateProfit(PositionValuationInput inputParams)
 		{
 			Account account = inputParams.Account;
-			Instrument instrument = inputParams.Instrument;
+			IInstrument instrument = inputParams.Instrument;
 			ProductType productType = inputParams.ProductType;
 			int side = inputParams.Side;
 			// Multi-asset accounts and a missing account always use a cross price of 1; a missing
@@ -150,7 +150,7 @@ namespace Trading.Orders
 
 		public static (decimal grossPL, decimal commissionsAndSwaps, decimal? accountGrossPL, decimal? accountCommissionsAndSwaps) CalculateProfit(OrderTypes.Position2 position)
 		{
-			Instrument instrument = position.Instrument;
+			IInstrument instrument = position.Instrument;
 			Account account = position.Account;
 			int side = position.Operation;
 			decimal amount = (decimal)position.Amount;

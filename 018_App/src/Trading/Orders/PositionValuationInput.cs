@@ -8,7 +8,7 @@ namespace Trading.Orders
 	/// </summary>
 	internal class PositionValuationInput
 	{
-		private Instrument instrument;
+		private IInstrument instrument;
 
 		private Account account;
 
@@ -38,7 +38,7 @@ namespace Trading.Orders
 
 		private ProductType productType;
 
-		public Instrument Instrument
+		public IInstrument Instrument
 		{
 			get
 			{
@@ -158,7 +158,7 @@ namespace Trading.Orders
 			}
 		}
 
-		public PositionValuationInput(Instrument instrument, Account account, int side, decimal amount, decimal openPrice, decimal openCrossPrice, decimal closePrice, decimal? swaps, decimal? commissions, ProductType productType)
+		public PositionValuationInput(IInstrument instrument, Account account, int side, decimal amount, decimal openPrice, decimal openCrossPrice, decimal closePrice, decimal? swaps, decimal? commissions, ProductType productType)
 		{
 			Instrument = instrument;
 			Account = account;

@@ -274,7 +274,7 @@ namespace Trading.Orders
 			{
 				return;
 			}
-			dataSource.SubscribeListener(this.chart.InstrumentDescription, this, TradeHistory.SubscriptionFlags.Trades, SubscriptionMode.Default);
+			dataSource.SubscribeListener(this.chart.InstrumentDescription, this, TradeHistory.SubscriptionFlags.Trades, TradeHistory.SubscriptionSource.Default);
 		}
 		
 		private void Unsubscribe()
@@ -288,7 +288,7 @@ namespace Trading.Orders
 			{
 				return;
 			}
-			dataSource.UnsubscribeListener(this.chart.InstrumentDescription, this, TradeHistory.SubscriptionFlags.Trades, SubscriptionMode.Default);
+			dataSource.UnsubscribeListener(this.chart.InstrumentDescription, this, TradeHistory.SubscriptionFlags.Trades, TradeHistory.SubscriptionSource.Default);
 		}
 		
 		private void StartLoading()
@@ -795,7 +795,7 @@ namespace Trading.Orders
 			if (this.settings.Instrument != null)
 			{
 				TradeHistory.SubscriptionFlags bTypeToSubscribe = ((this.settings.HistorySettings != null) ? this.settings.HistorySettings.Step : this.settings.Instrument.DefaultChartHistoryType) == 4 ? TradeHistory.SubscriptionFlags.Trades : TradeHistory.SubscriptionFlags.Quotes;
-				this.settings.Instrument.SubscribeListener(this, bTypeToSubscribe, SubscriptionMode.Default, true);
+				this.settings.Instrument.SubscribeListener(this, bTypeToSubscribe, TradeHistory.SubscriptionSource.Default, true);
 			}
 		}
 		
@@ -804,7 +804,7 @@ namespace Trading.Orders
 			if (this.settings.Instrument != null)
 			{
 				TradeHistory.SubscriptionFlags bTypeToSubscribe = ((this.settings.HistorySettings != null) ? this.settings.HistorySettings.Step : this.settings.Instrument.DefaultChartHistoryType) == 4 ? TradeHistory.SubscriptionFlags.Trades : TradeHistory.SubscriptionFlags.Quotes;
-				this.settings.Instrument.UnsubscribeListener(this, bTypeToSubscribe, SubscriptionMode.Default);
+				this.settings.Instrument.UnsubscribeListener(this, bTypeToSubscribe, TradeHistory.SubscriptionSource.Default);
 			}
 		}
 		

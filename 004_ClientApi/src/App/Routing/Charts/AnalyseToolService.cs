@@ -16,7 +16,7 @@ namespace App.Routing.Charts {
         /// The items of the panel's analyse tools menu (one for each tool; Checked while the tool
         /// is on the chart).
         /// </summary>
-        internal static List<ToolStripMenuItem> GetAnalyseTools(ChartPanel panel) {
+        internal static List<ToolStripMenuItem> GetAnalyseTools(App.Panels.AdvancedChartPanel2 panel) {
             var items = new List<ToolStripMenuItem>();
             JsonHelper.tm(panel, delegate {
                 if (panel.AnalyseToolsMenu?.GetToolstripItem() is ToolStripDropDownItem menu)
@@ -28,7 +28,7 @@ namespace App.Routing.Charts {
         /// <summary>
         /// Clicks the tool's item (button 0), its settings icon (1) or its additional icon (2).
         /// </summary>
-        internal static ApiResponse ClickAnalyseTool(ChartPanel panel, string toolName, int button) {
+        internal static ApiResponse ClickAnalyseTool(App.Panels.AdvancedChartPanel2 panel, string toolName, int button) {
             if (button < 0 || button > 2)
                 return ApiResponse.UseCorrectParameters;
             JsonHelper.tm(panel, () => panel.ProcessCommand(ChartsExecutorTarget.AnalyseTools, button, toolName));
@@ -38,7 +38,7 @@ namespace App.Routing.Charts {
         /// <summary>
         /// Creates a template from the chart, as the template menu's create item does.
         /// </summary>
-        internal static void CreateTemplate(ChartPanel panel) {
+        internal static void CreateTemplate(App.Panels.AdvancedChartPanel2 panel) {
             JsonHelper.tm(panel, () => new ChartTemplates.ChartTemplateMenu(panel).ProcessCommand(ChartsTemplatesExecutorCommand.Create));
         }
 
@@ -46,7 +46,7 @@ namespace App.Routing.Charts {
         /// Runs a template command (apply, delete) on the chart with the template of that name;
         /// false when there is no such template.
         /// </summary>
-        internal static bool ExecuteTemplateCommand(ChartsTemplatesExecutorCommand command, ChartPanel panel, string templateName) {
+        internal static bool ExecuteTemplateCommand(ChartsTemplatesExecutorCommand command, App.Panels.AdvancedChartPanel2 panel, string templateName) {
             var template = Accounts.TemplateStore.Instance.Templates.FirstOrDefault(t => t.name == templateName);
             if (template == null)
                 return false;

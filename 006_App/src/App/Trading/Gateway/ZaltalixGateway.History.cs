@@ -112,6 +112,6 @@ namespace App.Trading.Gateway
         /// <summary>
         /// Raised with the bars the server pushes for an instrument's history.
         /// </summary>
-        internal Action<ZaltalixGateway, Instrument, HistoryDescription, LoaderParams> tickReceived = delegate { };
+        internal Action<ZaltalixGateway, global::Trading.Orders.IInstrument, HistoryDescription, LoaderParams> tickReceived = delegate { };
     }
 }

@@ -375,7 +375,7 @@ namespace App.Trading.Gateway
 
                 if (lastInstrumentIsUnique)
                 {
-                    CallOnMsgSndRcv(MessageKind.MessageSent);
+                    CallOnMsgSndRcv(MessageFlow.MessageSent);
                     // The id is produced as a long and narrowed to int on the request. The wrapper
                     // keeps the full long value.
                     long long_Request_Id = ioFsComposite.ReadRequestId();
@@ -448,7 +448,7 @@ namespace App.Trading.Gateway
 
             QuoteReloadRequest reloadRequest = new QuoteReloadRequest();
             reloadRequest.SetContractType((Switch)(byte)SubscriptionAction.Subscribe);
-            provider.CallOnMsgSndRcv(MessageKind.MessageSent);
+            provider.CallOnMsgSndRcv(MessageFlow.MessageSent);
             provider.SendRequest(reloadRequest);
         }
 
@@ -490,7 +490,7 @@ namespace App.Trading.Gateway
 
                 if (last_Instrument_Is_Unique)
                 {
-                    CallOnMsgSndRcv(MessageKind.MessageSent);
+                    CallOnMsgSndRcv(MessageFlow.MessageSent);
                     SendRequest(ioFsComposite);
                 }
                 return true;
@@ -650,7 +650,7 @@ namespace App.Trading.Gateway
             return orderManager.PlaceOrder(placeOrderMessage);
         }
 
-        public OrderResult ReplaceOrder(ReplaceOrderRequest replaceOrderMessage)
+        public OrderResult ReplaceOrder(App.Messages.ModifyOrderMessage replaceOrderMessage)
         {
             return orderManager.ReplaceOrder(replaceOrderMessage);
         }
@@ -1208,7 +1208,7 @@ namespace App.Trading.Gateway
         /// </summary>
         public override void NotifyListeners(Message msg)
         {
-            CallOnMsgSndRcv(MessageKind.MessagePrimaryReceived);
+            CallOnMsgSndRcv(MessageFlow.MessagePrimaryReceived);
 
             if (Mode == ServerConnectionMode.CROSS)
             {
@@ -1289,7 +1289,7 @@ namespace App.Trading.Gateway
             }
         }
 
-        protected override void CallOnMsgSndRcv(MessageKind msgType)
+        protected override void CallOnMsgSndRcv(MessageFlow msgType)
         {
             messageSndRcv?.Invoke(this, msgType);
         }

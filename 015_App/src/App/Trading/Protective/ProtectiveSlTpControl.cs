@@ -146,7 +146,7 @@ namespace App.Trading.Protective
             get
             {
                 Account account = Account;
-                Instrument instrument = CurrentOrder;
+                IInstrument instrument = CurrentOrder;
                 // With no data cache, a multi-asset account (it holds the quote currency) or no
                 // instrument, no conversion is done and a rate of 1 is used.
                 if (account.DataCache == null || account.AccountType == AccountType.MultiAsset || instrument == null)
@@ -163,7 +163,7 @@ namespace App.Trading.Protective
         /// </summary>
         public decimal RoundPrice(double price)
         {
-            Instrument instrument = CurrentOrder;
+            IInstrument instrument = CurrentOrder;
             if (instrument == null)
             {
                 // With no instrument there is no point size, so the price is returned unrounded.
@@ -441,7 +441,7 @@ namespace App.Trading.Protective
             // are rounded at the lot precision, then turned into units unless settings show quantity
             // in lots. Example: 12.345 lots, 12.35 at precision 2, returned as 12 350 units of a
             // 1000 lot.
-            int directParameter = PriceFormatter.GetRoundedLotAmount(CurrentOrder, true, Product, Account);
+            int directParameter = global::Trading.Orders.LotLimits.GetRoundedLotAmount(CurrentOrder, true, Product, Account);
             double result = Utils.Round(num, directParameter);
             if (!global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
             {

@@ -111,11 +111,11 @@ namespace App.Trading.MultiInstruments
 
     internal sealed class InstrumentDataSourceWatcher : IQuoteSource, IDisposable, IQuoteListener
     {
-        private Instrument mInstrument;
+        private IInstrument mInstrument;
         /// <summary>
         /// Instrument
         /// </summary>
-        public Instrument Instrument
+        public IInstrument Instrument
         {
             get { return mInstrument; }
         }
@@ -183,7 +183,7 @@ namespace App.Trading.MultiInstruments
         /// <param name="inst">New instrument</param>
         /// <param name="collapsed">Whether the source selection form is folded</param>
         /// <returns> whether it is necessary to wait for update from the source</returns>
-        public bool ApplyInstrument(Instrument inst, bool collapsed)
+        public bool ApplyInstrument(IInstrument inst, bool collapsed)
         {
             // Reference comparison; reapplying the same instrument keeps the current subscription
             // and state.
@@ -208,7 +208,7 @@ namespace App.Trading.MultiInstruments
         /// </summary>
         public void Subscribe()
         {
-            Instrument inst = this.Instrument;
+            IInstrument inst = this.Instrument;
             if (inst == null)
                 return;
             if (!IsAllowDataSource)
@@ -219,7 +219,7 @@ namespace App.Trading.MultiInstruments
                 return;
             if (DataSourceAllowedState != DataTelroNexte.OK_SRC)
                 return;
-            inst.SubscribeListener(this, TradeHistory.SubscriptionFlags.Quote, SubscriptionMode.Request, true);
+            inst.SubscribeListener(this, TradeHistory.SubscriptionFlags.Quote, TradeHistory.SubscriptionSource.Request, true);
         }
 
         /// <summary>
@@ -227,12 +227,12 @@ namespace App.Trading.MultiInstruments
         /// </summary>
         public void Unsubscribe()
         {
-            Instrument inst = this.Instrument;
+            IInstrument inst = this.Instrument;
             if (inst == null)
                 return;
             if (!String.IsNullOrEmpty(this.CustomText))
                 return;
-            inst.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Quote, SubscriptionMode.Request);
+            inst.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Quote, TradeHistory.SubscriptionSource.Request);
         }
 
         private DataSourceInfo mRow;

@@ -323,7 +323,7 @@ namespace com.TalnoNor.Trading.controls.element
                 case TooltiperType.ORDER:
                     // The ORDER type is assumed to be a GridsMessage. Any other type gives null
                     // here.
-                    App.Panels.AccessControl.Instance?.HandleReportMessage((tooltiper as GridsMessage).ReportMessage, ApplicationContext.MainWindow, global::Charting.UserSession.Current.DCache);
+                    App.Panels.AccessControl.Instance?.HandleReportMessage((tooltiper as GridsMessage).ReportMessage, AppContext.MainWindow, global::Charting.UserSession.Current.DCache);
                     break;
                 case TooltiperType.ERROR:
                 case TooltiperType.ERROR_REMOTE:

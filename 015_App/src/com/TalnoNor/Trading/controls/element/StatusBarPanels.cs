@@ -59,7 +59,7 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			// The date tooltip is refreshed on every mouse move over the bar, not just over this
 			// panel, so the date stays current between redraws.
-			var serverTime = ApplicationContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, global::Charting.UserSession.Current.DCache);
+			var serverTime = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, global::Charting.UserSession.Current.DCache);
 			SetTooltip(serverTime);
 		}
 
@@ -71,7 +71,7 @@ namespace com.TalnoNor.Trading.controls.element
 				TimeZoneSelectorForm.Instance.Show();
 			else
 			{
-				ApplicationContext.Instance.GetSettings().SetTimeZone(((Utils.ComboItem)ZoneComboBox.SelectedItem).value.ToString());
+				AppContext.Instance.GetSettings().SetTimeZone(((Utils.ComboItem)ZoneComboBox.SelectedItem).value.ToString());
 				WorkspaceManager.Instance.UpdateAllSettings();
 
 				// Focus goes back to the status bar so the drop-down list closes and stops taking
@@ -88,10 +88,10 @@ namespace com.TalnoNor.Trading.controls.element
 
 		public override bool DrawPanel(Graphics gr, int leftBorder, bool shouldUpdateLocations)
 		{
-			var serverTime = ApplicationContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, global::Charting.UserSession.Current.DCache);
+			var serverTime = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, global::Charting.UserSession.Current.DCache);
 			SetTooltip(serverTime);
 			// The label is the time plus the zone prefix, for example "14:05:09 (UTC+01:00)".
-			var time = String.Concat(serverTime.ToString("HH:mm:ss"), GetTimeZoneLabel(ApplicationContext.Instance.GetSettings().GetTimeZone()));
+			var time = String.Concat(serverTime.ToString("HH:mm:ss"), GetTimeZoneLabel(AppContext.Instance.GetSettings().GetTimeZone()));
 			SizeF size = gr.MeasureString(time, _parent.Font);
 			// Centers the text in the 128 px panel: text 100 px wide gives an offset of 14.
 			var leftOffset = (_width - size.Width) / 2;
@@ -127,7 +127,7 @@ namespace com.TalnoNor.Trading.controls.element
 				ZoneComboBox.Items.Add(info);
 			}
 
-			UiHelper.SelectComboItem(ZoneComboBox, ApplicationContext.Instance.GetSettings().GetTimeZoneId());
+			UiHelper.SelectComboItem(ZoneComboBox, AppContext.Instance.GetSettings().GetTimeZoneId());
 
 			ZoneComboBox.DroppedDown = true;
 			ZoneComboBox.Focus();
@@ -144,7 +144,7 @@ namespace com.TalnoNor.Trading.controls.element
 			items.Add(new Utils.ComboItem(Charting.Localization2.Translate("screen.TimeZoneSelector.TIMEZONE_SERVER"), "server"));
 			var tzInfo = new List<TimeZoneInfo>();
 
-			foreach (var id in ApplicationContext.Instance.GetSettings().TimeZonesIds)
+			foreach (var id in AppContext.Instance.GetSettings().TimeZonesIds)
 			{
 				// FindSystemTimeZoneById throws for an id that is not known on this machine, so a
 				// single unknown configured id stops the list from being built.
@@ -277,8 +277,8 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			_connectionState = BrokerResponses.ConnectionState.Disconnected;
 			_width = 32;
-			ApplicationContext.Instance.GetConnections().StateChanged += LockTradingPanelForStatusBar_ConnectionOnConnectionDown;
-			ApplicationContext.Instance.GetConnections().DataChanged += LockTradingPanelForStatusBar_ConnectionOnConnectionApplied;
+			AppContext.Instance.GetConnections().StateChanged += LockTradingPanelForStatusBar_ConnectionOnConnectionDown;
+			AppContext.Instance.GetConnections().DataChanged += LockTradingPanelForStatusBar_ConnectionOnConnectionApplied;
 			LoadTooltip();
 			UpdateTooltip();
 			LoadIcons();
@@ -302,7 +302,7 @@ namespace com.TalnoNor.Trading.controls.element
 			Utils.TryToLockWhenDisabled(false);
 			// Only the first connection's state is read. The list must not be empty or the indexer
 			// throws.
-			BrokerResponses.ClientConnection connetionState = ApplicationContext.Instance.GetConnections().ConnectionStatesList[0];
+			BrokerResponses.ClientConnection connetionState = AppContext.Instance.GetConnections().ConnectionStatesList[0];
 			if (connetionState != null)
 			{
 				_connectionState = connetionState.StateValue();

@@ -23,7 +23,7 @@ namespace com.TalnoNor.Trading.controls.builder.screens
         /// </summary>
         public static string AllItemsDescription(PanelType PanelType)
         {
-            GridItem item = GetItemForPanelType(PanelType);
+            ITableItem item = GetItemForPanelType(PanelType);
             if (item != null)
             {
                 StringBuilder str_builder = new StringBuilder();
@@ -67,7 +67,7 @@ namespace com.TalnoNor.Trading.controls.builder.screens
         /// Creates a throwaway row only to read its column layout; rows are given null data objects
         /// because only column parameters are queried.
         /// </summary>
-        private static GridItem GetItemForPanelType(PanelType panelType)
+        private static ITableItem GetItemForPanelType(PanelType panelType)
         {
             // The template row of each panel kind is the row type that panel shows (Runtime.Script.PanelType):
             // orders, positions, order history, time and sales and the event log. Every other kind, like

@@ -1,2 +1,0 @@
-// The other names of TradeHistory.SubscriptionSource.
-global using SubscriptionMode = TradeHistory.SubscriptionSource;
