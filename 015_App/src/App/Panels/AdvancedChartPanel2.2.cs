@@ -58,19 +58,19 @@ namespace App.Panels
             Controls.Add(panel1);
 
             // The chart has to exist before the callbacks, the view model and the context menu
-            // below, since all of them are taken from ichartVM.
-            ichartVM = new global::Charting.AdvancedChartControl(this, FeatureToggles);
+            // below, since all of them are taken from chartControl.
+            chartControl = new global::Charting.AdvancedChartControl(this, FeatureToggles);
 
-            ichartVM.Dock = DockStyle.Fill;
+            chartControl.Dock = DockStyle.Fill;
 
-            ichartVM.ViewSettings.ModelItemChanged += new ChartItems.ItemChangedHandler<ChartPropertyKey>(MVCModelItemChanged);
+            chartControl.ViewSettings.ModelItemChanged += new ChartItems.ItemChangedHandler<ChartPropertyKey>(MVCModelItemChanged);
 
-            ichartVM.LoadHistoryNewFinished += new Action<ChartDataCollection>(ApplyCashUpdate);
-            ichartVM.AddRefreshCallback(new RefreshHandler(InvokePopulateCallback));
-            ichartVM.Resize += new EventHandler(OnContentPanelResized);
-            this._remoteModel = new ChartViewModel(ichartVM.ViewSettings);
+            chartControl.LoadHistoryNewFinished += new Action<ChartDataCollection>(ApplyCashUpdate);
+            chartControl.AddRefreshCallback(new RefreshHandler(InvokePopulateCallback));
+            chartControl.Resize += new EventHandler(OnContentPanelResized);
+            this._remoteModel = new ChartViewModel(chartControl.ViewSettings);
             this.accountService = new AccountProvider();
-            ichartVM.ContextMenuOverride = AdvancedChartContextMenu.GetInstance(ichartVM);
+            chartControl.ContextMenuOverride = AdvancedChartContextMenu.GetInstance(chartControl);
 
             InitializeLayout();
 
@@ -79,9 +79,9 @@ namespace App.Panels
                 // Only action types with an "AdvancedChartActionEnum.<name>" localizer key get a
                 // slot, and an existing entry is kept, so running this twice adds no duplicates;
                 // slots start as null.
-                if (Localizer.HasKey("AdvancedChartActionEnum." + actionEnum.ToString()) && !ichartVM.ActionButtons.ContainsKey(actionEnum))
+                if (Localizer.HasKey("AdvancedChartActionEnum." + actionEnum.ToString()) && !chartControl.ActionButtons.ContainsKey(actionEnum))
                 {
-                    ichartVM.ActionButtons.Add(actionEnum, null);
+                    chartControl.ActionButtons.Add(actionEnum, null);
                 }
             }
             //顶部按钮工具栏
@@ -167,7 +167,7 @@ namespace App.Panels
                 styleControl.Bounds = new Rectangle(0, 0, 98, 25);
                 styleControl.Width = 150;
                 styleControl.TabStop = false;
-                styleControl.parent = this.ichartVM;
+                styleControl.parent = this.chartControl;
                 toolStrip.Buttons.Add(styleControl);
             }
 
@@ -464,7 +464,7 @@ namespace App.Panels
         {
             // The click is sent as a ToggleMouseTradeMenu chart action, so the toggle goes through
             // the chart's own action handling.
-            ichartVM.ActionProcessor.ProcessAdvancedChartAction(ChartAction.CreateInstance(ChartActionType.ToggleMouseTradeMenu, null, true), false);
+            chartControl.ActionProcessor.ProcessAdvancedChartAction(ChartAction.CreateInstance(ChartActionType.ToggleMouseTradeMenu, null, true), false);
         }
 
         /// <summary>

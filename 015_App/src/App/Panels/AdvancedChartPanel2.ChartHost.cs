@@ -15,7 +15,7 @@ namespace App.Panels
     /// </summary>
     partial class AdvancedChartPanel2
     {
-        private ChartHost Host => ichartVM;
+        private ChartHost Host => chartControl;
 
         void ChartHost.addIndicator(ScriptIndicator newIndicator) { Host.addIndicator(newIndicator); }
         void ChartHost.addIndicator(IndicatorBase newIndicator) { Host.addIndicator(newIndicator); }

@@ -6,8 +6,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 namespace App.Panels
 {
     /// <summary>
-    /// The chart panel's state. Its pieces name the chart differently (ichartVM where jbInit creates it, chart,
-    /// chartControl, _chart, advancedChart, graphPanelControl elsewhere): one chart, held in ichartVM.
+    /// The chart panel's state; its chart is chartControl.
     /// </summary>
     partial class AdvancedChartPanel2
     {
@@ -30,14 +29,12 @@ namespace App.Panels
             oe,
         }
 
-        private global::Charting.AdvancedChartControl ichartVM;
-
-        internal global::Charting.AdvancedChartControl chartControl { get { return ichartVM; } set { ichartVM = value; } }
+        internal global::Charting.AdvancedChartControl chartControl;
 
         /// <summary>The panel's chart, as the object manager, the back-tester panel and the client API reach it.</summary>
-        public global::Charting.AdvancedChartControl Chart { get { return ichartVM; } }
+        public global::Charting.AdvancedChartControl Chart { get { return chartControl; } }
         /// <summary>The chart's model (its settings: instrument, selection, the actions it allows), as the panel settings screen reads it.</summary>
-        public global::Charting.ChartSettings ChartSettings { get { return ichartVM?.ViewSettings; } }
+        public global::Charting.ChartSettings ChartSettings { get { return chartControl?.ViewSettings; } }
 
         internal static Color[] SmileLineColors;
 

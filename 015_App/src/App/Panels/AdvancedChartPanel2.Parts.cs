@@ -13,7 +13,7 @@ namespace App.Panels
         /// role: the chart itself stays and is destroyed next under its own name.
         /// </summary>
         private bool widgetReleased;
-        private global::Charting.AdvancedChartControl widget { get { return widgetReleased ? null : ichartVM; } set { widgetReleased = value == null; } }
+        private global::Charting.AdvancedChartControl widget { get { return widgetReleased ? null : chartControl; } set { widgetReleased = value == null; } }
 
         /// <summary>
         /// Parts of the panel's header that restyle and relabel themselves: the instrument info, the chart style strip and
@@ -46,7 +46,7 @@ namespace App.Panels
         }
 
         private ChartDataContext dataContext;
-        private ChartDataContext _dataContext { get { return ichartVM == null ? null : dataContext ?? (dataContext = new ChartDataContext(this)); } }
+        private ChartDataContext _dataContext { get { return chartControl == null ? null : dataContext ?? (dataContext = new ChartDataContext(this)); } }
 
         /// <summary>
         /// What the panel reads of its chart's data: the series the chart shows (the main series) with their state, and the
@@ -77,7 +77,7 @@ namespace App.Panels
                 get
                 {
                     var list = new List<SeriesState>();
-                    var chart = panel.ichartVM;
+                    var chart = panel.chartControl;
                     if (chart != null && chart.CurrentSeries != null)
                     {
                         list.Add(new SeriesState(chart));
