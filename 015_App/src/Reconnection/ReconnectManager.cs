@@ -59,7 +59,7 @@ namespace Reconnection
 		{
 			this.statesByConnection = new Dictionary<Connections.VendorConnection, ReconnectState>();
 			Charting.AppContext context = (Charting.AppContext)Charting.AppContext.Instance;
-			this.sessions = context.Sessions;
+			this.sessions = context.Baskets;
 			this.mainControl = UiHelper.MainInvokeControl;
 		}
 
