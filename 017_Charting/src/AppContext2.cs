@@ -31,10 +31,6 @@ public partial class AppContext2
 	public void SetTheme(com.TalnoNor.Trading.ThemeCode code, bool resetLayouts) { global::App.Runtime.ThemeManager.Instance.ApplyTheme(code, resetLayouts); }
 
 	public Drawing.AppFonts GetFonts() { return global::App.Runtime.ThemeManager.Instance.ThemeState; }
-	/// <summary>The chart's font set (its label font: GetThemeSettings().GetLabelFont()).</summary>
-	public global::AppHost.FontSet GetThemeSettings() { return global::AppHost.AppContext2.GetInstance().FontList; }
-	/// <summary>The chart font set under its hashed name (as AppHost.AppContext2 has it).</summary>
-	public global::AppHost.FontSet __nfaa755ef422f60b294179d41() { return global::AppHost.AppContext2.GetInstance().FontList; }
 
 	/// <summary>
 	/// The handler (any parameterless delegate) runs each time the theme changes.

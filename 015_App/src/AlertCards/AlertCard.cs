@@ -170,7 +170,7 @@ namespace AlertCards
 
         public void ThemeChanged()
 		{
-            var ft = AppContext2.Instance.GetThemeSettings();
+            var ft = global::AppHost.AppContext2.GetInstance().FontList;
             symbolLabel.Font = ft.GetLabelFont();
             descriptionLabel.Font = ft.GetSmallFont();
             commentLabel.Font = ft.GetLabelFont();

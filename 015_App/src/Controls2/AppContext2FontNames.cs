@@ -11,7 +11,7 @@ namespace Controls2
         /// </summary>
         public static Font CurrentTradeFont(this global::AppContext2 context)
         {
-            return context.__nfaa755ef422f60b294179d41().GetLabelFont();
+            return global::AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
         }
     }
 }

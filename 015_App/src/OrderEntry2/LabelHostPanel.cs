@@ -241,7 +241,7 @@ namespace OrderEntry2
         {
             get
             {
-                return AppContext2.Instance.GetThemeSettings().GetLabelFont();
+                return global::AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
             }
         }
 

@@ -34,7 +34,7 @@ namespace OrderEntry2 {
             dragDropGuid = GuidFactory.NewGuid();
             InitializeComponent();
             AutoScaleMode = AutoScaleMode.None;
-            linkLabel1.Font = AppContext2.Instance.__nfaa755ef422f60b294179d41().GetDefaultFont();
+            linkLabel1.Font = global::AppHost.AppContext2.GetInstance().FontList.GetDefaultFont();
             linkLabel1.LinkColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
             linkLabel1.ActiveLinkColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;
             linkLabel1.DisabledLinkColor = AppContext2.Instance.ThemeColors.Colors.ContentColor;

@@ -692,7 +692,7 @@ namespace Scalper
         /// </summary>
         public void ThemeChanged()
         {
-            TextFont = AppContext2.Instance.__nfaa755ef422f60b294179d41().__ndc8c91e615d59441d478f8bf();
+            TextFont = global::AppHost.AppContext2.GetInstance().FontList.__ndc8c91e615d59441d478f8bf();
 
             AskBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
             BidBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
@@ -1060,15 +1060,15 @@ namespace Scalper
 
                     Rectangle tRect = HeaderRect;
                     tRect.Width = column2_X - column1_X;
-                    gr.DrawString(sizeHeader, AppContext2.Instance.__nfaa755ef422f60b294179d41().HeaderFont(), AppContext2.Instance.ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
+                    gr.DrawString(sizeHeader, global::AppHost.AppContext2.GetInstance().FontList.HeaderFont(), AppContext2.Instance.ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
 
                     tRect.X = column2_X;
                     tRect.Width = column3_X - column2_X;
-                    gr.DrawString(priceHeader, AppContext2.Instance.__nfaa755ef422f60b294179d41().HeaderFont(), AppContext2.Instance.ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
+                    gr.DrawString(priceHeader, global::AppHost.AppContext2.GetInstance().FontList.HeaderFont(), AppContext2.Instance.ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
 
                     tRect.X = column3_X;
                     tRect.Width = column4_X - column3_X;
-                    gr.DrawString(ordersHeader, AppContext2.Instance.__nfaa755ef422f60b294179d41().HeaderFont(), AppContext2.Instance.ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
+                    gr.DrawString(ordersHeader, global::AppHost.AppContext2.GetInstance().FontList.HeaderFont(), AppContext2.Instance.ThemeColors.Brushes.TableHeaderForeBrush, tRect, RenderResources.CenterFormat);
                 }
 
                 // With nothing hovered and nothing being dragged, the method stops here, so no

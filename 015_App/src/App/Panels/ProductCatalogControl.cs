@@ -134,7 +134,7 @@ namespace App.Panels
         public void Localize()
         {
             emptyText = global::Charting.Localization2.Translate("panel.Products.EmptyCatalougePlaceholder");
-            emptyFont = AppContext2.Instance.__nfaa755ef422f60b294179d41().GetLabelFont();
+            emptyFont = global::AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
 
             for (int i = 0; i < filterComboBox.Items.Count; i++)
             {

@@ -274,7 +274,7 @@ namespace App.Panels
 
             if (noDataPictureBox != null)
             {
-                noDataPictureBox.Font = AppContext2.Instance.__nfaa755ef422f60b294179d41().GetLabelFont();
+                noDataPictureBox.Font = global::AppHost.AppContext2.GetInstance().FontList.GetLabelFont();
                 noDataPictureBox.Text = "No data";
             }
         }
