@@ -32,17 +32,6 @@ public partial class AppContext2
 
 	public Drawing.AppFonts GetFonts() { return global::App.Runtime.ThemeManager.Instance.ThemeState; }
 
-	/// <summary>
-	/// The handler (any parameterless delegate) runs each time the theme changes.
-	/// </summary>
-	public void AddThemeChangedHandler(System.Delegate handler) { global::App.Runtime.ThemeManager.Instance.AddThemeChangedHandler(handler); }
-	public void RemoveThemeChangedHandler(System.Delegate handler) { global::App.Runtime.ThemeManager.Instance.RemoveThemeChangedHandler(handler); }
-	/// <summary>A panel's icon loader, run again on every theme change (the instrument details panel registers its icons so).</summary>
-	public void AddStockerBack(System.Action loader) { this.AddThemeChangedHandler((System.Delegate)loader); }
-	public void AddThemeChangedHandler(RefreshCallback handler) { this.AddThemeChangedHandler((System.Delegate)handler); }
-	public void RemoveThemeChangedHandler(RefreshCallback handler) { this.RemoveThemeChangedHandler((System.Delegate)handler); }
-	public void RegisterPalette(System.Delegate handler, bool baseType = false) { global::App.Runtime.ThemeManager.Instance.AddThemeChangedHandler(handler, baseType); }
-
 	#endregion
 
 	#region placing images and rounded outlines (the panels' names of AppHost.AppContext2's helpers)

@@ -462,7 +462,7 @@ namespace AccountLookup
             static AccountLookupForm()
             {
                 LoadIcons();
-                AppContext2.Instance.AddThemeChangedHandler(LoadIcons);
+                ThemeManager.Instance.AddThemeChangedHandler(LoadIcons);
             }
             public AccountLookupForm()
             {

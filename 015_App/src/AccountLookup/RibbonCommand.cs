@@ -17,7 +17,7 @@ namespace AccountLookup
 
             // The subscription comes after the first InitControls, so icons exist before any
             // change fires. Each theme change reloads every icon from the current ThemeColors.
-            AppContext2.Instance.AddThemeChangedHandler((System.Delegate)new System.Action(InitControls));
+            ThemeManager.Instance.AddThemeChangedHandler((System.Delegate)new System.Action(InitControls));
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace AccountMenu {
             };
             // Brushes are rebuilt on every theme load so open menus pick up the new colours; the
             // direct call fills them before first use.
-            AppContext2.Instance.AddThemeChangedHandler(new App.Runtime.RefreshCallback(ApplyThemeColors));
+            ThemeManager.Instance.AddThemeChangedHandler(new App.Runtime.RefreshCallback(ApplyThemeColors));
             ApplyThemeColors();
         }
        

@@ -124,7 +124,7 @@ namespace AccountSelection
 
         protected override void Dispose(bool disposing)
         {
-			AppContext2.Instance.RemoveThemeChangedHandler(new ThemeChangedHandler(ThemeChanged));
+			ThemeManager.Instance.RemoveThemeChangedHandler(new ThemeChangedHandler(ThemeChanged));
 
 			if( disposing && components != null )
 			{

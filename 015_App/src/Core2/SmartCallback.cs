@@ -1,5 +1,5 @@
 namespace Core2
 {
-    /// <summary>A callback the theme calls after it changes (registered with AppContext2.RegisterPalette).</summary>
+    /// <summary>A callback the theme calls after it changes (registered with ThemeManager.AddThemeChangedHandler).</summary>
     public delegate void SmartCallback();
 }

@@ -57,7 +57,7 @@ namespace LiveStreams
         {
             // The handler is registered before the first load, so the bitmaps follow later
             // resource changes too.
-            AppContext2.Instance.AddThemeChangedHandler(new App.Runtime.RefreshCallback(InitializeLiveRelatedBitmaps));
+            ThemeManager.Instance.AddThemeChangedHandler(new App.Runtime.RefreshCallback(InitializeLiveRelatedBitmaps));
             InitializeLiveRelatedBitmaps();
         }
 

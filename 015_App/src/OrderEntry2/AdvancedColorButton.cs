@@ -34,7 +34,7 @@ namespace OrderEntry2
         static AdvancedColorButton()
         {
             LoadThemeResources();
-            AppContext2.Instance.RegisterPalette(new Core2.SmartCallback(LoadThemeResources), true);
+            ThemeManager.Instance.AddThemeChangedHandler(new Core2.SmartCallback(LoadThemeResources), true);
         }
 
         public void ThemeChanged()

@@ -87,7 +87,7 @@ namespace OrderEntry2
 
         static CollapsiblePanel()
         {
-            AppContext2.Instance.RegisterPalette(new Core2.SmartCallback(InitializeImages));
+            ThemeManager.Instance.AddThemeChangedHandler(new Core2.SmartCallback(InitializeImages));
             InitializeImages();
         }
 

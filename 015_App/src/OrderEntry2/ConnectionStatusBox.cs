@@ -107,7 +107,7 @@ namespace OrderEntry2
 		static ConnectionStatusBox()
 		{
 			LoadImages();
-			AppContext2.Instance.AddThemeChangedHandler(new Action(LoadImages));
+			ThemeManager.Instance.AddThemeChangedHandler(new Action(LoadImages));
 		}
 
 		private static void LoadImages()
@@ -279,7 +279,7 @@ namespace OrderEntry2
 				connection.Connected -= UpdateState;
 				connection.Disconnected -= UpdateState;
 			}
-			var obj = AppContext2.Instance;
+			var obj = ThemeManager.Instance;
 			// This removes the static LoadImages handler that the static constructor registered
 			// once, so disposing any one instance removes it for all instances.
 			obj.RemoveThemeChangedHandler(new Action(LoadImages));

@@ -121,7 +121,7 @@ namespace OrderEntry2
         static NewTradeSelector()
         {
             LoadBitmaps();
-            AppContext2.Instance.RegisterPalette(new ThemeChangedHandler(LoadBitmaps), true);
+            ThemeManager.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadBitmaps), true);
         }
 
         public void ThemeChanged()

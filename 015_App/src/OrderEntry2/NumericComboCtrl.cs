@@ -397,7 +397,7 @@ namespace OrderEntry2
 		static NumericComboCtrl()
 		{
 			LoadBrushes();
-			AppContext2.Instance.RegisterPalette(new Action(LoadBrushes), true);
+			ThemeManager.Instance.AddThemeChangedHandler(new Action(LoadBrushes), true);
 		}
 
 		/// <summary>

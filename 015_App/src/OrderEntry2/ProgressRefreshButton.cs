@@ -116,7 +116,7 @@ namespace OrderEntry2
         static ProgressRefreshButton()
         {
 
-            AppContext2.Instance.RegisterPalette(new Core2.SmartCallback(ThemeChanged));
+            ThemeManager.Instance.AddThemeChangedHandler(new Core2.SmartCallback(ThemeChanged));
 
             ThemeChanged();
 

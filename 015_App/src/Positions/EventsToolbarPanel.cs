@@ -38,7 +38,7 @@ namespace Positions {
 			this.showTitleBar = false;
 			ShowInTaskbar = false;
 			this.initializing = false;
-			AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(ThemeChanged));
+			ThemeManager.Instance.AddThemeChangedHandler(new ThemeChangedHandler(ThemeChanged));
 		}
 
 		public static void ShowAt(System.Drawing.Point location, System.Windows.Forms.Form owner) {

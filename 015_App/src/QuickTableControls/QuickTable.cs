@@ -867,7 +867,7 @@ namespace QuickTableControls
 		static QuickTable()
 		{
 			LoadThemeResources();
-			AppContext2.Instance.AddThemeChangedHandler(new AppHost.ThemeChangedHandler(LoadThemeResources));
+			ThemeManager.Instance.AddThemeChangedHandler(new AppHost.ThemeChangedHandler(LoadThemeResources));
 		}
 
 		public void ShowTooltip(string newToolTip, Rectangle tooltipArea = default(Rectangle), AdvancedControls.TooltipPlacement direction = AdvancedControls.TooltipPlacement.Below)

@@ -226,7 +226,7 @@ namespace Scalper
         static BaseTradingTool()
         {
             LoadImages();
-            AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadImages));
+            ThemeManager.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadImages));
         }
 
         public BaseTradingTool(ScalperRenderers.MouseTradingRenderer traidingRenderer)

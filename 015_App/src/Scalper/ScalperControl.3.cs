@@ -199,7 +199,7 @@ namespace Scalper
 			groupActionCursor = System.Windows.Forms.Cursors.SizeNESW;
 			ocoCursor = System.Windows.Forms.Cursors.UpArrow;
 			LoadCursorsAndBrushes();
-			AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadCursorsAndBrushes));
+			ThemeManager.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadCursorsAndBrushes));
 		}
 		
 		/// <summary>

@@ -257,7 +257,7 @@ namespace Screens
 					// defaults from construction stay.
 					WorkspaceState = xmlNode;
 				}
-				AppContext2.Instance.AddThemeChangedHandler(ThemeChanged);
+				ThemeManager.Instance.AddThemeChangedHandler(ThemeChanged);
 				// "workspaseMgr" and "AccoutDetailsWidget" are the stored settings keys as
 				// written; renaming them would stop existing settings from loading.
 				dockManager.SavedSettings = Charting.SettingsXmlStore.GetNode("workspaseMgr");

@@ -48,7 +48,7 @@ namespace Screens
             // queued entry may replace it.
             maxTicks = (int)Math.Ceiling(700 / 245.0);
             // The handler is kept in a field so OnClosed can remove the same instance.
-            AppContext2.Instance.AddThemeChangedHandler(themeChangedHandler = new AppHost.ThemeChangedHandler(ThemeChanged));
+            ThemeManager.Instance.AddThemeChangedHandler(themeChangedHandler = new AppHost.ThemeChangedHandler(ThemeChanged));
             ThemeChanged();
         }
 
@@ -60,7 +60,7 @@ namespace Screens
 
         protected override void OnClosed(EventArgs e)
         {
-            AppContext2.Instance.RemoveThemeChangedHandler(themeChangedHandler);
+            ThemeManager.Instance.RemoveThemeChangedHandler(themeChangedHandler);
             base.OnClosed(e);
         }
 

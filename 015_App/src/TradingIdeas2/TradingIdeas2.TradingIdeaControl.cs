@@ -252,7 +252,7 @@ namespace TradingIdeas2
     
     static TradingIdeaControl()
     {
-      AppContext2.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadThemeColors));
+      ThemeManager.Instance.AddThemeChangedHandler(new ThemeChangedHandler(LoadThemeColors));
       LoadThemeColors();
     }
     

@@ -265,7 +265,7 @@ namespace App.Panels
         {
             ChartTemplates.ChartTemplateMenu.Placeholder();
             LoadChartIcons();
-            AppContext2.Instance.AddThemeChangedHandler(new Core2.ThemeChangedCallback(LoadChartIcons));
+            ThemeManager.Instance.AddThemeChangedHandler(new Core2.ThemeChangedCallback(LoadChartIcons));
         }
 
         /// <summary>

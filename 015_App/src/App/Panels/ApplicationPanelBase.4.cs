@@ -199,7 +199,7 @@ namespace App.Panels
             isPopupSuppressed = false;
 
             LoadThemeResources();
-            AppContext2.Instance.AddThemeChangedHandler(new AppHost.ThemeChangedHandler(LoadThemeResources));
+            ThemeManager.Instance.AddThemeChangedHandler(new AppHost.ThemeChangedHandler(LoadThemeResources));
         }
         
 

@@ -274,7 +274,7 @@ namespace App.Panels
         static InstrumentDetailsPanel2()
         {
             LoadIcons2();
-            AppContext2.Instance.AddStockerBack(LoadIcons2);
+            ThemeManager.Instance.AddThemeChangedHandler(LoadIcons2);
         }
 
         /// <summary>

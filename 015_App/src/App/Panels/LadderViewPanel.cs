@@ -77,7 +77,7 @@ namespace App.Panels
         static LadderViewPanel()
         {
             ApplicationPanelBase.LoadThemeResources();
-            AppContext2.Instance.RegisterPalette(ApplicationPanelBase.LoadThemeResources, true);
+            ThemeManager.Instance.AddThemeChangedHandler(ApplicationPanelBase.LoadThemeResources, true);
         }
 
         public LadderViewPanel(global::Charting.AppContext app)

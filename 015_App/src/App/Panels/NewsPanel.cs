@@ -131,7 +131,7 @@ namespace App.Panels
 		static NewsPanel()
 		{
 			ApplicationPanelBase.LoadThemeResources();
-			AppContext2.Instance.AddThemeChangedHandler(
+			ThemeManager.Instance.AddThemeChangedHandler(
 				new Core2.ThemeChangedHandler(ApplicationPanelBase.LoadThemeResources));
 		}
 

@@ -70,7 +70,7 @@ namespace App.Panels
 		static ScalperPanel()
 		{
 			LoadIcons3();
-			AppContext2.Instance.RegisterPalette(new Action(LoadIcons3), true); // reloads the icons on a theme switch, before the other handlers
+			ThemeManager.Instance.AddThemeChangedHandler(new Action(LoadIcons3), true); // reloads the icons on a theme switch, before the other handlers
 		}
 
         protected override Rectangle CorrectDefaultDetachSize(Rectangle r)

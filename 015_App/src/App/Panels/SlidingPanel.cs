@@ -80,7 +80,7 @@ namespace App.Panels
         /// </summary>
         static SlidingPanel()
         {
-            AppContext2.Instance.RegisterPalette(OnAppThemeChanged);
+            ThemeManager.Instance.AddThemeChangedHandler(OnAppThemeChanged);
             OnAppThemeChanged();
         }
 
