@@ -185,7 +185,7 @@ namespace Tests.OrderEntry015
                 dialogDriver.Start();
                 panel.GetMenuCommandById("panel.BasketOrder.menu.AddBasket").PerformClick();
                 Assert.Equal(1, shown);
-                Accounts.BasketOrderItem row = grid.Rows.Cast<QuickTableControls.TableRow>().Select(r => r.Data).OfType<Accounts.BasketOrderItem>().Single();
+                Accounts.BasketOrderItem row = grid.Rows.Cast<QuickTableControls.TableRow>().Select(r => r.Item).OfType<Accounts.BasketOrderItem>().Single();
                 Assert.Equal(eurUsd, row.Order.GetInstrument());
                 Assert.Equal(account, row.Order.GetAccountName());
 
@@ -194,7 +194,7 @@ namespace Tests.OrderEntry015
                 dialogDriver.Start();
                 panel.GetMenuCommandById("panel.BasketOrder.menu.EditOrder").PerformClick();
                 Assert.Equal(2, shown);
-                Assert.Same(row, grid.Rows.Cast<QuickTableControls.TableRow>().Single().Data);
+                Assert.Same(row, grid.Rows.Cast<QuickTableControls.TableRow>().Single().Item);
                 Assert.Equal(gbpUsd, row.Order.GetInstrument());
                 Assert.Equal(account, row.Order.GetAccountName());
                 Assert.True(PositionTests.WaitFor(() =>
@@ -258,7 +258,7 @@ namespace Tests.OrderEntry015
                 dialogDriver.Start();
                 panel.GetMenuCommandById("panel.BasketOrder.menu.AddBasket").PerformClick();
                 QuickTableControls.TableRow tableRow = grid.Rows.Cast<QuickTableControls.TableRow>().Single();
-                Accounts.BasketOrderItem row = (Accounts.BasketOrderItem)tableRow.Data;
+                Accounts.BasketOrderItem row = (Accounts.BasketOrderItem)tableRow.Item;
                 QuickTableControls.QuickTableCell symbolCell = tableRow.Cells[2, true];
                 // (a double click on the symbol cell, "gbp/usd" typed, Enter)
                 AccountLookup.AdvancedSymbolLookup lookup = Assert.IsType<AccountLookup.AdvancedSymbolLookup>(grid.BeginCellEdit(symbolCell.Style, symbolCell, tableRow));
@@ -266,7 +266,7 @@ namespace Tests.OrderEntry015
                 System.Threading.Tasks.Task confirmed = lookup.ConfirmSearchAsync();
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return confirmed.IsCompleted && !grid.IsEditing; }), "the edit did not end");
                 Application.DoEvents();
-                Assert.Same(row, grid.Rows.Cast<QuickTableControls.TableRow>().Single().Data);
+                Assert.Same(row, grid.Rows.Cast<QuickTableControls.TableRow>().Single().Item);
                 Assert.Equal(gbpUsd, row.Order.GetInstrument());
             }
             finally

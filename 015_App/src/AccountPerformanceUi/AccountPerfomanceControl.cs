@@ -270,7 +270,7 @@ namespace AccountPerformanceUi
             {
                 for (int i = 0; i < table.Rows.Count; i++)
                 {
-                    AccountPerformanceRow perfomanceData = table.Rows[i].Data as AccountPerformanceRow;
+                    AccountPerformanceRow perfomanceData = table.Rows[i].Item as AccountPerformanceRow;
                     if (perfomanceData != null)
                     {
                         perfomanceData.Values2 = statistics.GetCalculateByNetPLType(perfomanceData.DataType);
@@ -375,7 +375,7 @@ namespace AccountPerformanceUi
         {
             for (int i = 0; i < table.Rows.Count; i++)
             {
-                AccountPerformanceRow perfomanceData = table.Rows[i].Data as AccountPerformanceRow;
+                AccountPerformanceRow perfomanceData = table.Rows[i].Item as AccountPerformanceRow;
                 if (perfomanceData != null && perfomanceData.DataType == dataTypeId)
                 {
                     perfomanceData.Values2 = statistics.GetCalculateByNetPLType(dataTypeId);
@@ -643,7 +643,7 @@ namespace AccountPerformanceUi
         }
         public Charting.TooltipInfo GetToolTipPrams(TableRow row)
         {
-            AccountPerformanceRow data = row.Data as AccountPerformanceRow;
+            AccountPerformanceRow data = row.Item as AccountPerformanceRow;
             if (data != null)
             {
                 // The tooltip key is built from the row's type name plus ".Tooltip", so every enum

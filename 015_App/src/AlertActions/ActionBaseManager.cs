@@ -234,7 +234,7 @@ namespace AlertActions
             // are loaded again for every bound row.
             foreach (TableRow row in actionGrid.Rows)
             {
-                if (row.Data != null)
+                if (row.Item != null)
                 {
                     row.Cells[4, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_edit_default.png");
                     row.Cells[4, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_edit_hover.png");

@@ -138,7 +138,7 @@ namespace Positions
 				{
 					foreach (TableRow item2 in PositionStore.Rows)
 					{
-						OrderTableModel item = item2.Data as OrderTableModel;
+						OrderTableModel item = item2.Item as OrderTableModel;
 						if (item != null)
 						{
 							this.UpdateInstrumentColumn(item);

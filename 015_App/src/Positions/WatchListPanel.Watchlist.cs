@@ -189,7 +189,7 @@ namespace Positions
                 WatchlistItem row;
                 for (int i = 0; i < PositionStore.Rows.Count; i++)
                 {
-                    row = PositionStore.Rows[i].Data as WatchlistItem;
+                    row = PositionStore.Rows[i].Item as WatchlistItem;
                     if (row != null)
                     {
                         list.Add(new InstrumentItem(row.Description, row.Comment));
@@ -332,7 +332,7 @@ namespace Positions
             // collected.
             foreach (TableRow tr in PositionStore.SelectedTableRows)
             {
-                WatchlistItem row = tr.Data as WatchlistItem;
+                WatchlistItem row = tr.Item as WatchlistItem;
                 if (row == null || row.Instrument == null)
                     continue;
                 list.Append(row.Instrument.DisplayName);
@@ -387,7 +387,7 @@ namespace Positions
                 return null;
             return PositionStore.Rows.FirstOrDefault(row =>
             {
-                WatchlistItem handler = row.Data as WatchlistItem;
+                WatchlistItem handler = row.Item as WatchlistItem;
                 if (handler == null || handler.Description == null)
                 {
                     return false;
@@ -644,7 +644,7 @@ namespace Positions
             List<WatchlistItem> rowHandlers = new List<WatchlistItem>();
             for (int i = 0; i < PositionStore.Rows.Count; i++)
             {
-                if (PositionStore.Rows[i].Data is WatchlistItem row && row.IsUserEditable)
+                if (PositionStore.Rows[i].Item is WatchlistItem row && row.IsUserEditable)
                 {
                     rowHandlers.Add(row);
                 }
@@ -682,7 +682,7 @@ namespace Positions
                 var toDelete = new List<ITableItem>();
                 for (int i = 0; i < PositionStore.Rows.Count; i++)
                 {
-                    var ivh = (WatchlistItem)PositionStore.Rows[i].Data;
+                    var ivh = (WatchlistItem)PositionStore.Rows[i].Item;
                     if (ivh.Description.InstrumentType == InstrumentTypeEnum.TRADABLEINSTRUMENT && ivh.Description.InstrumentName == s.InstrumentName)
                     {
                         toDelete.Add(PositionStore.Rows[i].Item);
@@ -842,7 +842,7 @@ namespace Positions
                 {
                     wc.Rows.ForEach(row =>
                     {
-                        if (row.Data is WatchlistItem ivh)
+                        if (row.Item is WatchlistItem ivh)
                         {
                             ivh.RefreshOrderLimits();
                         }
@@ -983,7 +983,7 @@ namespace Positions
 
                 if (hit.RowIndex > -1)
                 {
-                    WatchlistItem ivh = PositionStore.Rows[hit.RowIndex].Data as WatchlistItem;
+                    WatchlistItem ivh = PositionStore.Rows[hit.RowIndex].Item as WatchlistItem;
                     // Order entry opens from a double click only when the trades rule allows it
                     // and the row has a resolved instrument.
                     if (ivh == null || ivh.Instrument == null || !Rules.isAllowedRule("FUNCTION_TRADES", null))

@@ -22,12 +22,6 @@ namespace QuickTableControls
             RequestRepaint();
         }
 
-        /// <summary>The columns menu (its last items reset the columns to default and open the columns manager).</summary>
-        public System.Windows.Forms.ToolStrip __nc6a2939769822e202a6dac21
-        {
-            get { return columnMenu; }
-        }
-
         /// <summary>Turns a group's key into the text its group row shows (the details panels localize their group keys).</summary>
         public System.Func<string, string> GroupTextProvider
         {

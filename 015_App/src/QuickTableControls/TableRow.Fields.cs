@@ -5,8 +5,7 @@ using Accounts;
 namespace QuickTableControls
 {
     /// <summary>
-    /// The state of a table row, and the names under which the table's pieces and the panels
-    /// reach it (Item is also RowItem, Data, DataSource, Tag ...; Cells is also cells).
+    /// The state of a table row as the table's pieces and the panels reach it (its Item and its Cells).
     /// </summary>
     public partial class TableRow
     {
@@ -36,11 +35,6 @@ namespace QuickTableControls
 
         /// <summary>The item the row shows; null for a group row.</summary>
         public ITableItem Item
-        {
-            get { return _item; }
-        }
-
-        public object Data
         {
             get { return _item; }
         }

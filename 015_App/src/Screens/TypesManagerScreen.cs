@@ -581,7 +581,7 @@ namespace Screens {
         }
 
         private void SetupLotRow(TableRow row) {
-            var defLot = (row.Data as QuickTableRow).Item;
+            var defLot = (row.Item as QuickTableRow).Item;
 
             var checkWidget = new CellStyle();
             checkWidget.Kind = 4;
@@ -594,7 +594,7 @@ namespace Screens {
             decWidget.Kind = 1;
             // Column 0 is the enable checkbox and column 1 the lot value, whose step is the lot's
             // minimum lot size.
-            decWidget.OriginalValue = decWidget.Value = Convert.ToDecimal((row.Data as QuickTableRow).Item.GetLot());
+            decWidget.OriginalValue = decWidget.Value = Convert.ToDecimal((row.Item as QuickTableRow).Item.GetLot());
             decWidget.Increment = defLot.GetMinLot();
             decWidget.Maximum = 9999999.0m;
             row.Cells[1, true].Style = decWidget;

@@ -98,7 +98,7 @@ namespace ClientApi.Parameters
                 {
                     var values = new helper.CommonContainers.TableSimpleRows();
                     if (funk != null)
-                        values.Values = funk(row.Data);
+                        values.Values = funk(row.Item);
                     else
                         for (int i = 0; i < table.columns.Count && i < row.Cells.Count; i++)
                             values.Values[table.columns[i].Key] = row.Cells[i].FormattedText;

@@ -124,7 +124,7 @@ namespace App.Panels
             {
                 foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
-                    if (row.Data is BasketOrderItem item)
+                    if (row.Item is BasketOrderItem item)
                     {
                         UpdateInstrumentToolTip(item);
                     }
@@ -235,7 +235,7 @@ namespace App.Panels
 
                                              for (var i = 0; i < _tradeList2.Rows.Count; i++)
                                              {
-                                                 var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                                                 var item = _tradeList2.Rows[i].Item as BasketOrderItem;
                                                  if (item != null && item.Order != null)
                                                  {
                                                      orders.Add(item.Order);
@@ -295,7 +295,7 @@ namespace App.Panels
 
             foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
             {
-                var item = row.Data as BasketOrderItem;
+                var item = row.Item as BasketOrderItem;
                 if (item != null && item.Order.OrderNumbers().Contains(orderHistory.OrderNumber))
                 {
                     item.Order.SetComment(global::Charting.Localization2.Translate("Error") + ": " + orderHistory.Message);
@@ -419,7 +419,7 @@ namespace App.Panels
                 {
                     foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                     {
-                        var item = row.Data as BasketOrderItem;
+                        var item = row.Item as BasketOrderItem;
                         if (item != null && item.Order.RequestTag == position.GetComment().Trim())
                         {
                             item.Order.SetComment((position is OrderTypes.Position2
@@ -474,7 +474,7 @@ namespace App.Panels
         {
             var index = 0;
             var selectedRows = _tradeList2.SelectedTableRows;
-            if (selectedRows.Count > 0 && selectedRows[0].Data is BasketOrderItem selected && selected.Order != null &&
+            if (selectedRows.Count > 0 && selectedRows[0].Item is BasketOrderItem selected && selected.Order != null &&
                 !string.IsNullOrEmpty(selected.ValidationError))
             {
                 // FindIndex gives -1 when the selection is no longer in Rows, so +1 restarts the
@@ -484,7 +484,7 @@ namespace App.Panels
 
             for (; index < _tradeList2.Rows.Count; index++)
             {
-                if (_tradeList2.Rows[index].Data is BasketOrderItem item && !string.IsNullOrEmpty(item.ValidationError))
+                if (_tradeList2.Rows[index].Item is BasketOrderItem item && !string.IsNullOrEmpty(item.ValidationError))
                 {
                     _tradeList2.ClearSelectedItems();
                     _tradeList2.SelectItem(_tradeList2.Rows[index]);
@@ -494,7 +494,7 @@ namespace App.Panels
 
             foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
             {
-                if (row.Data is BasketOrderItem item && item.Order != null && !string.IsNullOrEmpty(item.ValidationError))
+                if (row.Item is BasketOrderItem item && item.Order != null && !string.IsNullOrEmpty(item.ValidationError))
                 {
                     _tradeList2.ClearSelectedItems();
                     _tradeList2.SelectItem(row);
@@ -555,7 +555,7 @@ namespace App.Panels
                 {
                     try
                     {
-                        var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                        var item = _tradeList2.Rows[i].Item as BasketOrderItem;
                         if (item == null || item.Order == null || item.Row == null)
                         {
                             continue;
@@ -637,7 +637,7 @@ namespace App.Panels
                 {
                     foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                     {
-                        var item = row.Data as BasketOrderItem;
+                        var item = row.Item as BasketOrderItem;
                         if (item != null && item.Order.IsSelected())
                         {
                             item.Order.SetQuantity((double) totalAmount * item.Order.GetBaseQuantity());
@@ -658,7 +658,7 @@ namespace App.Panels
                 decimal sumAmount = 0;
                 foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
-                    var item = row.Data as BasketOrderItem;
+                    var item = row.Item as BasketOrderItem;
                     if (item != null && item.Order.IsSelected())
                     {
                         sumAmount += (decimal) item.Order.GetBaseQuantity();
@@ -675,7 +675,7 @@ namespace App.Panels
                 sumAmount = totalAmount / sumAmount;
                 foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
-                    var item = row.Data as BasketOrderItem;
+                    var item = row.Item as BasketOrderItem;
                     if (item != null && item.Order.IsSelected())
                     {
                         var account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
@@ -737,7 +737,7 @@ namespace App.Panels
                 decimal minLot = 0, minStep = 0;
                 for (var i = 0; i < _tradeList2.Rows.Count; i++)
                 {
-                    var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                    var item = _tradeList2.Rows[i].Item as BasketOrderItem;
                     if (item == null || item.Order == null || item.Order.GetInstrument() == null)
                     {
                         continue;
@@ -801,7 +801,7 @@ namespace App.Panels
                 {
                     for (var i = 0; i < _tradeList2.Rows.Count; i++)
                     {
-                        var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                        var item = _tradeList2.Rows[i].Item as BasketOrderItem;
                         if (item != null && item.Row != null && item.Order == basketOrder)
                         {
                             item.Row.updateItem(item);
@@ -1006,7 +1006,7 @@ namespace App.Panels
                     basketList.SetAttribute("Name", "BasketOrders");
                     for (var i = 0; i < _tradeList2.Rows.Count; i++)
                     {
-                        var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                        var item = _tradeList2.Rows[i].Item as BasketOrderItem;
                         if (item != null)
                         {
                             var orderElement = item.Order.ToXml();
@@ -1292,7 +1292,7 @@ namespace App.Panels
             string selectedError = null;
             foreach (QuickTableControls.TableRow row in _tradeList2.SelectedTableRows)
             {
-                if (row.Data is BasketOrderItem selected && selected.Order != null)
+                if (row.Item is BasketOrderItem selected && selected.Order != null)
                 {
                     selectedError = selected.ValidationError;
                     break;
@@ -1302,7 +1302,7 @@ namespace App.Panels
             var errorCount = 0;
             foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
             {
-                if (!(row.Data is BasketOrderItem item) || item.Order == null)
+                if (!(row.Item is BasketOrderItem item) || item.Order == null)
                 {
                     continue;
                 }
@@ -1495,7 +1495,7 @@ namespace App.Panels
             {
                 foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
-                    var item = row.Data as BasketOrderItem;
+                    var item = row.Item as BasketOrderItem;
                     if (item != null && item.Order != null)
                     {
                         item.Order.RefreshState();
@@ -1550,7 +1550,7 @@ namespace App.Panels
                         var currentOrders = new List<BasketOrder2>();
                         for (var i = 0; i < _tradeList2.Rows.Count; i++)
                         {
-                            var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                            var item = _tradeList2.Rows[i].Item as BasketOrderItem;
                             if (item != null && item.Order != null)
                             {
                                 currentOrders.Add(item.Order);
@@ -1604,7 +1604,7 @@ namespace App.Panels
                 var stopsModeChanged = _useOffsetStops != Utils.GetSltpOffsetMode();
                 for (var i = 0; i < _tradeList2.Rows.Count; i++)
                 {
-                    var item = _tradeList2.Rows[i].Data as BasketOrderItem;
+                    var item = _tradeList2.Rows[i].Item as BasketOrderItem;
                     if (item != null && item.Order != null)
                     {
                         UpdateGridViewRow(13, item.Row);
@@ -1653,7 +1653,7 @@ namespace App.Panels
                 var data = new object[_tradeList2.Rows.Count];
                 for (var i = 0; i < _tradeList2.Rows.Count; i++)
                 {
-                    data[i] = _tradeList2.Rows[i].Data;
+                    data[i] = _tradeList2.Rows[i].Item;
                 }
 
                 var items = new List<BasketOrderItem>();
@@ -1803,7 +1803,7 @@ namespace App.Panels
             var data = new object[_tradeList2.Rows.Count];
             for (var i = 0; i < _tradeList2.Rows.Count; i++)
             {
-                data[i] = _tradeList2.Rows[i].Data;
+                data[i] = _tradeList2.Rows[i].Item;
             }
 
             for (var i = 0; i < data.Length; i++)
@@ -1952,12 +1952,12 @@ namespace App.Panels
         {
             try
             {
-                if (_tradeList2 == null || row == null || !(row.Data is BasketOrderItem))
+                if (_tradeList2 == null || row == null || !(row.Item is BasketOrderItem))
                 {
                     return;
                 }
 
-                var order = ((BasketOrderItem) row.Data).Order;
+                var order = ((BasketOrderItem) row.Item).Order;
                 if (order == null)
                 {
                     return;
@@ -2003,7 +2003,7 @@ namespace App.Panels
                             break;
                         case 2:
                             style = new CellStyle {Format = 55};
-                            UpdateInstrumentToolTip(row.Data as BasketOrderItem);
+                            UpdateInstrumentToolTip(row.Item as BasketOrderItem);
                             break;
                         case 3:
                             style = new CellStyle {Format = 27};
@@ -2482,9 +2482,9 @@ namespace App.Panels
 
                 // Editability is applied in this order; each step can override flags set by the
                 // column loop and by the previous step.
-                UpdateLinkedEditable((BasketOrderItem) row.Data);
-                UpdateStopsEditable((BasketOrderItem) row.Data);
-                UpdateTrailingStopEnabled((BasketOrderItem) row.Data, false);
+                UpdateLinkedEditable((BasketOrderItem) row.Item);
+                UpdateStopsEditable((BasketOrderItem) row.Item);
+                UpdateTrailingStopEnabled((BasketOrderItem) row.Item, false);
             }
             catch (Exception ex)
             {
@@ -2497,13 +2497,13 @@ namespace App.Panels
 
         private void UpdateSideColor(QuickTableControls.TableRow row)
         {
-            if (row == null || !(row.Data is BasketOrderItem))
+            if (row == null || !(row.Item is BasketOrderItem))
             {
                 return;
             }
 
             // Buy (10000) is shown in the up colour; 10001 and 10002 in the down colour.
-            var side = ((BasketOrderItem) row.Data).Order.GetSide();
+            var side = ((BasketOrderItem) row.Item).Order.GetSide();
             switch (side)
             {
                 case 10000:
@@ -2555,9 +2555,9 @@ namespace App.Panels
             {
                 foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
                 {
-                    if (row.Data is BasketOrderItem)
+                    if (row.Item is BasketOrderItem)
                     {
-                        items.Add(row.Data);
+                        items.Add(row.Item);
                     }
                 }
 

@@ -593,7 +593,7 @@ namespace App.Panels
                     tableControlGainers.ClearSelectedItems();
                 }
 
-                GainersLosersItem capitalMarketData = tableControl.SelectedTableRows[0].Data as GainersLosersItem;
+                GainersLosersItem capitalMarketData = tableControl.SelectedTableRows[0].Item as GainersLosersItem;
                 if (capitalMarketData != null)
                 {
                     if (this.m_linking == SymbolLinkGroup.None)
@@ -1053,7 +1053,7 @@ namespace App.Panels
             }
             foreach (TableRow item  in table.Rows)
             {
-                GainersLosersItem dataItem = item.Data as GainersLosersItem;
+                GainersLosersItem dataItem = item.Item as GainersLosersItem;
                 if (dataItem != null && instrumentName.Equals(dataItem.Tradable.InstrumentDescription) &&  item.Visible)
                 {
                     table.SelectItem(item);
@@ -1070,7 +1070,7 @@ namespace App.Panels
         {
             if (table.SelectedTableRows.Count > 0)
             {
-                GainersLosersItem capitalMarketData = table.SelectedTableRows[0].Data as GainersLosersItem;
+                GainersLosersItem capitalMarketData = table.SelectedTableRows[0].Item as GainersLosersItem;
                 if (capitalMarketData != null)
                 {
                     return capitalMarketData.Tradable.InstrumentDescription;

@@ -154,7 +154,7 @@ namespace App.Panels
             // fills the table, possibly on another thread.
             if (smartLoadingEnabled)
             {
-                global::Charting.UserSession.Current.Allowed().GetOrderBook(prms.StartTime, prms.EndTime, (x) =>
+                global::Charting.UserSession.Current.GetReportManager().GetOrderBook(prms.StartTime, prms.EndTime, (x) =>
                 {
                     PopulateOrderBook(x);
                 });
