@@ -90,18 +90,28 @@ namespace Tests.Panels015
                 Assert.Equal(row, orders.Orders[0].Price, 5);
 
                 // The order's close button, shown while the pointer rests on the order's row (scrolled back to it
-                // when the ladder has centred on the market again).
+                // when the ladder has centred on the market again). The ladder lays out its order cells anew as the
+                // order's updates come in: the pointer leaves the column and comes back until it rests on the cell
+                // the ladder holds for the order now.
                 MouseEventArgs close = null;
+                MethodInfo move = typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance);
+                System.Collections.IDictionary cells = (System.Collections.IDictionary)typeof(ScalperRenderers.MouseTradingRenderer).GetField("toolsCollection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(buy);
+                FieldInfo hovered = typeof(ScalperRenderers.MouseTradingRenderer).GetField("hoverTool", BindingFlags.NonPublic | BindingFlags.Instance);
                 Assert.True(PositionTests.WaitFor(() =>
                 {
                     Application.DoEvents();
-                    close = new MouseEventArgs(MouseButtons.Left, 1, buy.Bounds.Right - 7, ladder.ScalperParam.GetPixelByPrice(buy.Bounds.Y, orders.Orders[0].Price) + 2, 0);
-                    if (close.Y > buy.Bounds.Y + 30 && close.Y < buy.Bounds.Bottom - 10)
-                        return true;
-                    Scroll(ladder, buy, orders.Orders[0].Price);
-                    return false;
+                    double price = orders.Orders[0].Price;
+                    close = new MouseEventArgs(MouseButtons.Left, 1, buy.Bounds.Right - 7, ladder.ScalperParam.GetPixelByPrice(buy.Bounds.Y, price) + 2, 0);
+                    if (close.Y <= buy.Bounds.Y + 30 || close.Y >= buy.Bounds.Bottom - 10)
+                    {
+                        Scroll(ladder, buy, price);
+                        return false;
+                    }
+                    move.Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.None, 0, close.X, buy.Bounds.Y - 5, 0) });
+                    move.Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.None, 0, close.X, close.Y, 0) });
+                    Scalper.BaseTradingTool cell = (Scalper.BaseTradingTool)hovered.GetValue(buy);
+                    return cell != null && cell.State == Scalper.ToolState.Active_ButtonEnable && ReferenceEquals(cells[price], cell);
                 }), "the order's row does not show");
-                typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.None, 0, close.X, close.Y, 0) });
                 down.Invoke(ladder, new object[] { close });
                 click.Invoke(ladder, new object[] { close });
                 up.Invoke(ladder, new object[] { close });
