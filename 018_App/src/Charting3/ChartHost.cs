@@ -278,12 +278,6 @@ namespace Charting3
         /// </summary>
         internal List<BaseInterval> b => bars;
 
-        protected int cashCount
-        {
-            get { return barsCount; }
-            set { barsCount = value; }
-        }
-
         /// <summary>
         /// Open time of bar index in ticks; -1 for an index outside the bars (the pattern renderer
         /// stops on a negative answer).

@@ -257,7 +257,7 @@ namespace Charting3
         protected virtual bool reload(int count, EventHandler callBack, bool forceDownload, HistoryRequest historyParams, bool async)
         {
             // The floor applies only when growing beyond the cached count.
-            if (count > cashCount)
+            if (count > barsCount)
             {
                 count = Math.Max(count, MinReloadCount);
             }
@@ -276,7 +276,7 @@ namespace Charting3
 
                 // Enough bars cached and no forced download: the callback runs at once with no
                 // fetch.
-                if (count <= cashCount && !forceDownload)
+                if (count <= barsCount && !forceDownload)
                 {
                     if (callBack != null)
                         callBack(this, new EventArgs());
@@ -554,7 +554,7 @@ namespace Charting3
         {
             // Full rebuild: clears all bars, then starts from the latest first open time among
             // components, so every component has data from that point.
-            this.cashCount = 0;
+            this.barsCount = 0;
             this.b.Clear();
 
             var cashItems = GetCashItems();
@@ -577,7 +577,7 @@ namespace Charting3
 
             lock (cashItemsSource)
             {
-                prevBarCount = cashCount;
+                prevBarCount = barsCount;
 
                 cashItems = GetCashItems();
                 if (this.period < 0)
@@ -587,16 +587,16 @@ namespace Charting3
                     foreach (var bar in HistoryProcessor.ResampleHistory(cashItems[0].b, GetInstrument(), this.period, HistoryType, true))
                     {
                         b.Add(bar);
-                        cashCount = b.Count;
+                        barsCount = b.Count;
                         this.RefreshWithNewBar(true);
                         for (int i = 0; i < Indicators.Count; i++)
                             Indicators[i].OnQuote(this, true, false);
                     }
 
-                    if (cashCount > 0)
+                    if (barsCount > 0)
                         this.serverOffset = b[0].LeftTime.Ticks;
 
-                    return cashCount - prevBarCount;
+                    return barsCount - prevBarCount;
                 }
 
                 indxs = new int[cashItems.Length];
@@ -618,7 +618,7 @@ namespace Charting3
                     // First fill aligns all components to the latest of their starting bar times;
                     // the first component steps to that time, others take the bar just before it
                     // when none matches exactly.
-                    if (cashCount == 0)
+                    if (barsCount == 0)
                     {
                         for (int i = 0; i < cashItems.Length; i++)
                         {
@@ -704,7 +704,7 @@ namespace Charting3
                     else
                     {
                         b.Add(bar);
-                        cashCount = b.Count;
+                        barsCount = b.Count;
 
                         OnNextBar(bar);
                         this.RefreshWithNewBar(true);
@@ -786,11 +786,11 @@ namespace Charting3
                     }
                 }
 
-                if (cashCount > 0)
+                if (barsCount > 0)
                     this.serverOffset = b[0].LeftTime.Ticks;
 
                 // Returns how many bars were added, or -1 when alignment failed.
-                return this.cashCount - prevBarCount;
+                return this.barsCount - prevBarCount;
             }
         }
 
@@ -808,7 +808,7 @@ namespace Charting3
             // Quotes are ignored during component loading.
             if (this.LoadingCashItemSource || ci == null) return;
 
-            int preLastBarIndx = this.cashCount;
+            int preLastBarIndx = this.barsCount;
             try
             {
                 lock (syncRoot)
@@ -838,13 +838,13 @@ namespace Charting3
                         return;
                     }
 
-                    var lastBi = GetInterval(cashCount - 1);
+                    var lastBi = GetInterval(barsCount - 1);
                     // With no bars yet, the merge starts from the quote's time.
                     long lastBartime = lastBi == null ? quote.cTime.Ticks : lastBi.LeftTime.Ticks;
 
                     int barCount = CalculationData(lastBartime);
                     if (barCount > 0)
-                        OnHistoryExpanded(cashCount - barCount, cashCount);
+                        OnHistoryExpanded(barsCount - barCount, barsCount);
 
 
                     // The merged quote goes to the chart's quote listeners.
@@ -857,10 +857,10 @@ namespace Charting3
             {
                 // Runs even when the merge throws: same bar count means the last bar was updated,
                 // otherwise a new bar was appended.
-                if (cashCount != 0)
+                if (barsCount != 0)
                 {
-                    int index = cashCount - 1;
-                    if (preLastBarIndx == cashCount)
+                    int index = barsCount - 1;
+                    if (preLastBarIndx == barsCount)
                         OnQuote(b[index]);
                     else
                         OnNextBar(b[index]);
@@ -903,7 +903,7 @@ namespace Charting3
 
         private void TruncateToPoint()
         {
-            if (cashCount == 0)
+            if (barsCount == 0)
                 return;
 
             // Components are cut back to two bars before this chart's open time.

@@ -1111,7 +1111,7 @@ namespace Indicators
 			}
 
 			bool changed = false;
-			InstrumentDescription newSymbol = symbolProperty == null ? CurrentInstrument : symbolProperty.Value as InstrumentDescription;
+			InstrumentDescription newSymbol = symbolProperty == null ? InstrumentDescription : symbolProperty.Value as InstrumentDescription;
 			int newPeriod = periodProperty == null ? Period : (int)periodProperty.Value;
 			string newAddKey = additionalKeyProperty == null ? TimeFrameInfo.AdditionalKey : (string)additionalKeyProperty.Value;
 			ChartDataType newDataType = dataTypeProperty == null ? TimeFrameInfo.ChartDataType : (ChartDataType)(int)dataTypeProperty.Value;

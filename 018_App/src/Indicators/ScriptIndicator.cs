@@ -610,11 +610,6 @@ namespace Indicators
         private static int lastScriptId;
 
         /// <summary>
-        /// The instrument the indicator runs on.
-        /// </summary>
-        protected LorbeVik.Cache.Instruments.InstrumentDescription CurrentInstrument => InstrumentDescription;
-
-        /// <summary>
         /// Number of the running script, unique in the program until it is set from saved settings.
         /// </summary>
         public int ScriptId { get; set; } = System.Threading.Interlocked.Increment(ref lastScriptId);

@@ -492,9 +492,9 @@ namespace App.Panels
             return false;
         }
         public virtual void DisableAccountLinking() {
-            if (accountLinkFilter != null && accountLinkFilter.HasFilter)
+            if (PositionStore != null && PositionStore.HasFilter)
             {
-                accountLinkFilter.ApplyFilter(null, false, true);
+                PositionStore.ApplyFilter(null, false, true);
             }
         }
         public virtual void DisableSymbolLinking() {
@@ -515,7 +515,7 @@ namespace App.Panels
         protected List<Condition2> BuildAccountFilters(List<Account> accounts,int columnIndex) {
             // The column's existing filter is cleared first, so account conditions from an earlier
             // link do not build up.
-            accountLinkFilter?.ClearColumnFilter(columnIndex,true);
+            PositionStore?.ClearColumnFilter(columnIndex,true);
             var filterConditions = new List<Condition2>();
             // For the all-accounts lookup the result is null rather than an empty list, meaning no
             // account conditions at all. Otherwise there is one Equals condition per account

@@ -499,7 +499,7 @@ namespace App.Panels
                 ((TabbedPanelROTabs)PanelWindow.panelTabsHolder).ThemeChanged();
             }
 
-            if (accountLinkFilter != null) accountLinkFilter.ThemeChanged();
+            if (PositionStore != null) PositionStore.ThemeChanged();
             if (findTarget != null) findTarget.ApplyTheme();
         }
 

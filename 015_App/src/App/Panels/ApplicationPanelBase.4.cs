@@ -159,7 +159,7 @@ namespace App.Panels
 
         public virtual void ResetToDefaults()
 		{
-			if (accountLinkFilter == null)
+			if (PositionStore == null)
 				return;
 			
 			// ToString() is the key for template lookup. Default and auto layouts are both applied
@@ -169,15 +169,15 @@ namespace App.Panels
 			var el = Accounts.TemplateStore.Instance.GetDefaultLayout(ToString());
 			var elAuto = Accounts.TemplateStore.Instance.GetAutoLayout(ToString());
 			if (el != null)
-				accountLinkFilter.LoadLayoutFromXMLNode(el, true);
+				PositionStore.LoadLayoutFromXMLNode(el, true);
 			if(elAuto != null)
-				accountLinkFilter.LoadLayoutFromXMLNode(elAuto, true);
+				PositionStore.LoadLayoutFromXMLNode(elAuto, true);
 			if (el != null || elAuto != null)
 			{
-				accountLinkFilter.RefreshAlerts();
-				accountLinkFilter.Invalidate();
-				accountLinkFilter.SortRows();
-				accountLinkFilter.RefreshColumns();
+				PositionStore.RefreshAlerts();
+				PositionStore.Invalidate();
+				PositionStore.SortRows();
+				PositionStore.RefreshColumns();
 			}
 		}
         static ApplicationPanelBase()
@@ -502,14 +502,14 @@ namespace App.Panels
 
 		private void UpdateSymbolInfoMenu()
 		{
-			if (accountLinkFilter?.SelectedRows == null || accountLinkFilter.SelectedRows.Count == 0)
+			if (PositionStore?.SelectedRows == null || PositionStore.SelectedRows.Count == 0)
 			{
 				MenuHelper.ApplyValidation(symbolInfoMenuItem, TradeHistory.TradeAccessResult.Create(GetNoSelectionReason()), null);
 				return;
 			}
 
 			InstrumentDescription prevDescription = null;
-			foreach (object item in accountLinkFilter.SelectedRows)
+			foreach (object item in PositionStore.SelectedRows)
 			{
 				ITableItem row = item as ITableItem;
 				InstrumentDescription currDescription = (row as Accounts.TableItemBase)?.GetCurrentInstrument()?.InstrumentDescription;
@@ -571,7 +571,7 @@ namespace App.Panels
 		{
 			// This assumes at least one selected row; UpdateSymbolInfoMenu denies the item when
 			// nothing is selected.
-			ITableItem row = accountLinkFilter.SelectedRows[0] as ITableItem;
+			ITableItem row = PositionStore.SelectedRows[0] as ITableItem;
 			if (row == null) return;
 			IInstrument instrument = (row as Accounts.TableItemBase)?.GetCurrentInstrument();
 			if (instrument != null)
@@ -596,7 +596,7 @@ namespace App.Panels
 
 		protected virtual void ShowExportScreen(object sender, EventArgs e)
 		{
-			App.MutualClosing.ExportHelper.ShowExportDialog(App.MutualClosing.ExportStructureType.csv, (IQuickTableHost)accountLinkFilter, VisName, this, this, !Localizer.IsHidden("panel.menu.Print") && AllowPrintMenuPoint);
+			App.MutualClosing.ExportHelper.ShowExportDialog(App.MutualClosing.ExportStructureType.csv, (IQuickTableHost)PositionStore, VisName, this, this, !Localizer.IsHidden("panel.menu.Print") && AllowPrintMenuPoint);
 		}
 		
 
@@ -645,17 +645,17 @@ namespace App.Panels
 			if (syncMenuItem != null)
 				syncMenuItem.Checked = IsLinkingEnabled;
 
-			if (accountLinkFilter != null)
+			if (PositionStore != null)
 			{
                 if (groupByMenuItem != null)
                 {
-					if (accountLinkFilter.AllowGrouping)
+					if (PositionStore.AllowGrouping)
 					{
 						int visibleGroupColumnCount = 0;
-						for (int i = 0; i < accountLinkFilter.tableColumns.Count; i++)
+						for (int i = 0; i < PositionStore.tableColumns.Count; i++)
 						{
 
-                            if (accountLinkFilter.tableColumns[i].Groupable && !accountLinkFilter.tableColumns[i].Hidden)
+                            if (PositionStore.tableColumns[i].Groupable && !PositionStore.tableColumns[i].Hidden)
 							{
 								visibleGroupColumnCount++;
 							}
@@ -684,9 +684,9 @@ namespace App.Panels
             ToolStripMenuItem TSmnFilter = GetMenuCommandById("panel.menu.filter.Manager");
             if (TSmnFilter != null)
             {
-                if (accountLinkFilter != null)
+                if (PositionStore != null)
                 {
-                    TSmnFilter.Visible = accountLinkFilter.ShowFilterRow;
+                    TSmnFilter.Visible = PositionStore.ShowFilterRow;
                 }
                 else
                 {
@@ -723,7 +723,7 @@ namespace App.Panels
                 }
 
 				if (alertsMenuItem != null)
-					alertsMenuItem.Available = FeatureToggles.IsAdvancedGridEnabled() && accountLinkFilter != null && accountLinkFilter.CanShowExceptions;
+					alertsMenuItem.Available = FeatureToggles.IsAdvancedGridEnabled() && PositionStore != null && PositionStore.CanShowExceptions;
 				if (exportMenuItem != null)
 					exportMenuItem.Available = isExportAvailable;
 		}
@@ -744,15 +744,15 @@ namespace App.Panels
 		{
 			GroupByTag tag = e.ClickedItem.Tag as GroupByTag;
 			if (tag == null) return;
-			if (accountLinkFilter == null) return;
+			if (PositionStore == null) return;
 			// Clicking the column that is already grouped toggles grouping off by setting -1. The
 			// table is then refreshed on a background job, and exceptions from it are logged
 			// rather than thrown to the UI thread.
-			if (accountLinkFilter.SortColumnIndex2 == tag.ColumnIndex)
-				accountLinkFilter.SortColumnIndex2 = -1;
+			if (PositionStore.SortColumnIndex2 == tag.ColumnIndex)
+				PositionStore.SortColumnIndex2 = -1;
 			else
-				accountLinkFilter.SortColumnIndex2 = tag.ColumnIndex;
-            Utils.QueueJob(new global::Charting.WorkItem(new WaitCallback(accountLinkFilter.RebuildGroups), null));
+				PositionStore.SortColumnIndex2 = tag.ColumnIndex;
+            Utils.QueueJob(new global::Charting.WorkItem(new WaitCallback(PositionStore.RebuildGroups), null));
 		}
 
         public void InvalidateGroupByMenu()
@@ -761,7 +761,7 @@ namespace App.Panels
         }
         private void OnGroupByOpening(object sender, EventArgs e)
         {
-            if (accountLinkFilter != null)
+            if (PositionStore != null)
             {
                 int count;
                 // The dropdown is built once and reused until InvalidateGroupByMenu resets the
@@ -771,9 +771,9 @@ namespace App.Panels
                     // Clearing also removes the "None" entry added in BuildPopupMenu, so once the
                     // list has been rebuilt only column entries remain.
                     groupByMenuItem.DropDownItems.Clear();
-                    for (int i = 0; i < accountLinkFilter.tableColumns.Count; i++)
+                    for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                     {
-                        QuickTableColumn prop = accountLinkFilter.tableColumns[i];
+                        QuickTableColumn prop = PositionStore.tableColumns[i];
                         if (!prop.IsFormulaColumn && prop.Groupable)
                         {
                             ChartMenuItem mi = new ChartMenuItem(prop.HeaderText);
@@ -788,9 +788,9 @@ namespace App.Panels
                 }
 
                 count = 0;
-                for (int i = 0; i < accountLinkFilter.tableColumns.Count; i++)
+                for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                 {
-                    QuickTableColumn prop = accountLinkFilter.tableColumns[i];
+                    QuickTableColumn prop = PositionStore.tableColumns[i];
                     if (!prop.IsFormulaColumn && prop.Groupable)
                     {
                         // This walk must apply the same filter as the build loop, not formula and
@@ -809,7 +809,7 @@ namespace App.Panels
                         // The check compares GroupedColumn with the loop position i, while the tag
                         // stores prop.Index. Both match only when each column's Index equals its
                         // position in tableColumns.
-                        mi.Checked = (accountLinkFilter.SortColumnIndex2 == i);
+                        mi.Checked = (PositionStore.SortColumnIndex2 == i);
 
                     }
                 }

@@ -46,9 +46,9 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
         {
             // Returns true only when a filter host exists and its alert panel was asked to open,
             // so callers can try another route on false.
-            if (accountLinkFilter != null)
+            if (PositionStore != null)
             {
-                accountLinkFilter.ActivateAlertPanel(captionText, null);
+                PositionStore.ActivateAlertPanel(captionText, null);
                 return true;
             }
             return false;
@@ -62,7 +62,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
         {
             // The filter host also serves as the column source for the column manager. Null means
             // the panel has no table.
-            return accountLinkFilter;
+            return PositionStore;
         }
 
         /// <summary>
@@ -71,8 +71,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
         /// <param name="columns">columns which define the changes</param>
         public virtual void ApplyColumns(List<ColumnDefinition> columns)
         {
-            if (accountLinkFilter != null)
-                accountLinkFilter.ApplyColumns(columns);
+            if (PositionStore != null)
+                PositionStore.ApplyColumns(columns);
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
         /// <param name="alerts">list of alerts</param>
         public virtual void ApplyAlerts(List<Alert> alerts)
         {
-            if (accountLinkFilter != null)
+            if (PositionStore != null)
             {
                 // This assumes the column host is a QuickTable. Overriding GetColumns to return
                 // another host type makes col null.
@@ -91,8 +91,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 // The alert list is positional: index 0 must be the row filter and index 1 the
                 // text filter. A list with fewer than two entries throws here, after the alerts
                 // have already been assigned and reset.
-                accountLinkFilter.RowFilter = (TableAlert)alerts[0];
-                accountLinkFilter.TextFilter = (TextFilterAlert)alerts[1];
+                PositionStore.RowFilter = (TableAlert)alerts[0];
+                PositionStore.TextFilter = (TextFilterAlert)alerts[1];
                 // The refresh comes last so that it sees both the reset alerts and the two newly
                 // assigned filters.
                 col.RefreshAlerts();
@@ -132,12 +132,12 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
         {
             // The alert panel is hidden only when row colouring is enabled and the column manager
             // is available. The alertsManagerClicked event below fires in every case.
-            if ((accountLinkFilter != null) &&
+            if ((PositionStore != null) &&
                 IsColumnManagerAvailable &&
-                accountLinkFilter.ColoringRowsEnabled &&
-                (accountLinkFilter != null))
+                PositionStore.ColoringRowsEnabled &&
+                (PositionStore != null))
             {
-                accountLinkFilter.HideAlertPanel(captionText);
+                PositionStore.HideAlertPanel(captionText);
             }
             if (alertsManagerClicked != null)
                 alertsManagerClicked();
@@ -152,8 +152,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             object sender,
             EventArgs e)
         {
-            if (accountLinkFilter != null)
-                accountLinkFilter.ResetRows();
+            if (PositionStore != null)
+                PositionStore.ResetRows();
         }
 
         /// <summary>
@@ -231,14 +231,14 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             object sender,
             EventArgs e)
         {
-            if (accountLinkFilter == null) return;
+            if (PositionStore == null) return;
 
             // Deactivating the filter and clearing its groups also removes whatever showSel or
             // showNonSel built. rowsA and rowsB are not cleared here.
-            var filter = accountLinkFilter.RowFilter;
+            var filter = PositionStore.RowFilter;
             filter.Enabled = false;
             filter.ConditionGroups.Clear();
-            accountLinkFilter.RefreshAlerts();
+            PositionStore.RefreshAlerts();
         }
 
         /// <summary>
@@ -250,12 +250,12 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             object sender,
             EventArgs e)
         {
-            if (accountLinkFilter == null) return;
+            if (PositionStore == null) return;
 
             ArrayList ar = null;
-            if (accountLinkFilter != null)
+            if (PositionStore != null)
             {
-                ar = accountLinkFilter.SelectedRows;
+                ar = PositionStore.SelectedRows;
             }
 
             // With no selection the current filter is left untouched, so the click does nothing.
@@ -279,7 +279,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             // scratch on each call.
             rowsA.Clear();
             TableAlert td = null;
-            td = accountLinkFilter.RowFilter;
+            td = PositionStore.RowFilter;
             td.ConditionGroups.Clear();
             // Every selected row gets its own single-condition group. For three selected rows this
             // gives three groups of one Equal condition each.
@@ -294,7 +294,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             // The filter is activated only after all groups are in place, then the table
             // re-evaluates its rows.
             td.Enabled = true;
-            accountLinkFilter.RefreshAlerts();
+            PositionStore.RefreshAlerts();
         }
 
         /// <summary>
@@ -306,12 +306,12 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             object sender,
             EventArgs e)
         {
-            if (accountLinkFilter == null) return;
+            if (PositionStore == null) return;
 
             ArrayList ar = null;
-            if (accountLinkFilter != null)
+            if (PositionStore != null)
             {
-                ar = accountLinkFilter.SelectedRows;
+                ar = PositionStore.SelectedRows;
             }
 
             if ((ar == null) || (ar.Count == 0))
@@ -320,7 +320,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             }
 
             TableAlert td = null;
-            td = accountLinkFilter.RowFilter;
+            td = PositionStore.RowFilter;
 
             object value;
             var temp = new ArrayList();
@@ -348,7 +348,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             rowsB.Add(elem);
 
             td.Enabled = true;
-            accountLinkFilter.RefreshAlerts();
+            PositionStore.RefreshAlerts();
         }
 
         /// <summary>
@@ -521,9 +521,9 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 // appended. The output order is the table alerts first, then properties.
                 var temp = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("panel");
                 temp.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("name"));
-                if (accountLinkFilter != null)
+                if (PositionStore != null)
                 {
-                    temp.AppendChild(accountLinkFilter.AlertsXml);
+                    temp.AppendChild(PositionStore.AlertsXml);
                 }
                 // The stored xmlProperties node itself is appended, not a copy.
                 temp.AppendChild(this.xmlProperties);
@@ -553,9 +553,9 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 {
                     if ((value.ChildNodes[i].NodeType == XmlNodeType.Element) && (value.ChildNodes[i].Name.Trim() == "table"))
                     {
-                        if (accountLinkFilter != null)
+                        if (PositionStore != null)
                         {
-                            accountLinkFilter.AlertsXml = (XmlElement)value.ChildNodes[i];
+                            PositionStore.AlertsXml = (XmlElement)value.ChildNodes[i];
                         }
                     }
                 }
@@ -704,9 +704,9 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             result.Attributes.Append(global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateAttribute("name"));
             result.Attributes["name"].Value = this.ToString();
 
-            if (accountLinkFilter != null)
+            if (PositionStore != null)
             {
-                result.AppendChild(accountLinkFilter.BuildXml(isCommon));
+                result.AppendChild(PositionStore.BuildXml(isCommon));
             }
 
             // Colour properties are written only into style settings and come before the other
@@ -772,17 +772,17 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
 
             this.callBack(properties);
 
-            if (accountLinkFilter != null)
+            if (PositionStore != null)
             {
                 // The first child node is handed over whatever its name or type, so the table
                 // element has to come first in the saved XML.
-                accountLinkFilter.LoadXml((XmlElement)element.ChildNodes[0]);
+                PositionStore.LoadXml((XmlElement)element.ChildNodes[0]);
             }
 
             // Alerts are reset after loading so the table re-evaluates its rows with the restored
             // settings.
-            if (accountLinkFilter != null)
-                accountLinkFilter.ResetAlerts(true);
+            if (PositionStore != null)
+                PositionStore.ResetAlerts(true);
         }
 
         /// <summary>
@@ -799,26 +799,26 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
         /// </summary>
         protected virtual void AddQuickTableProperties()
         {
-            if (accountLinkFilter != null)
+            if (PositionStore != null)
             {
                 // Autosize is always added but goes to the hidden category when the table cannot
                 // autosize, so it is kept in saves but not shown.
-                legacyItems.Add(new PropertyItem("property.autosize", accountLinkFilter.IsInteractive, 4, accountLinkFilter.AutoSizeColumns ? "property.appearance" : "property.hidden")
+                legacyItems.Add(new PropertyItem("property.autosize", PositionStore.IsInteractive, 4, PositionStore.AutoSizeColumns ? "property.appearance" : "property.hidden")
                 {
                     SortIndex = 1
                 });
 
                 // AutoSort is shown only when a sort exists, either a default one or a chosen
                 // column, where -1 means none.
-                bool avail = accountLinkFilter.AutoSortAvailable && (accountLinkFilter.HasDefaultSort || accountLinkFilter.SortColumnIndex != -1);
-                legacyItems.Add(new PropertyItem("property.AutoSort", accountLinkFilter.AutoSort, 4, avail ? "property.appearance" : "property.hidden")
+                bool avail = PositionStore.AutoSortAvailable && (PositionStore.HasDefaultSort || PositionStore.SortColumnIndex != -1);
+                legacyItems.Add(new PropertyItem("property.AutoSort", PositionStore.AutoSort, 4, avail ? "property.appearance" : "property.hidden")
                 {
                     SortIndex = 2
                 });
 
                 // The combo labels map to stored grid-line values out of order: none is 3, all is
                 // 2, vertical is 0 and horizontal is 1.
-                legacyItems.Add(new PropertyItem("property.gridShow", (int)accountLinkFilter.GridLines, 185, "property.appearance")
+                legacyItems.Add(new PropertyItem("property.gridShow", (int)PositionStore.GridLines, 185, "property.appearance")
                     {
                         Items = new object[4]{
                     new com.TalnoNor.Trading.util.Utils.ComboItem(global::Charting.Localization2.Translate("property.gridType.none"), 3),
@@ -830,27 +830,27 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     SortIndex = -10
                     });
                 // The total-row option exists only for tables that allow a total row.
-                if (accountLinkFilter.AllowTotal)
+                if (PositionStore.AllowTotal)
                 {
-                    legacyItems.Add(new PropertyItem("property.totalShow", accountLinkFilter.AllowReorder, 4, "property.appearance")
+                    legacyItems.Add(new PropertyItem("property.totalShow", PositionStore.AllowReorder, 4, "property.appearance")
                     {
                         SortIndex = 4
                     });
 
                 }
 
-                legacyItems.Add(new PropertyItem("Font", accountLinkFilter.Font, 26, "property.appearance")
+                legacyItems.Add(new PropertyItem("Font", PositionStore.Font, 26, "property.appearance")
                 {
                     SortIndex = -15
                 });
 
-                legacyItems.Add(new PropertyItem("sortLocked", accountLinkFilter.SortLocked, 4, "property.hidden")
+                legacyItems.Add(new PropertyItem("sortLocked", PositionStore.SortLocked, 4, "property.hidden")
                 {
                     SortIndex = 3
                 });
 
                 // The table's saved state is added last, after the named properties.
-                legacyItems.Add(accountLinkFilter.SaveState());
+                legacyItems.Add(PositionStore.SaveState());
             }
         }
 
@@ -863,14 +863,14 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             {
                 var list = new ArrayList();
                 //Отображение цветов в панели
-                if (accountLinkFilter != null)
+                if (PositionStore != null)
                 {
                     // Order starts at -10 and goes up by one for each entry. Because the
                     // parent-row entry is conditional, the order values after it shift by one
                     // depending on HasParentRows.
                     int i = -10;
 
-                    var color_ = accountLinkFilter.HeaderBackColor;
+                    var color_ = PositionStore.HeaderBackColor;
                     // ColorPair takes the fore colour first and the back colour second.
                     // Single-colour entries leave the fore colour empty and carry the value as the
                     // back colour.
@@ -885,7 +885,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     };
                     list.Add(prop);
 
-                    color_ = accountLinkFilter.BorderColor;
+                    color_ = PositionStore.BorderColor;
                     colorProperties = new ColorPair(Color.Empty, color_);
                     colorProperties.SetSingleColor(true);
                     prop = new PropertyItem(
@@ -896,8 +896,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     };
                     list.Add(prop);
 
-                    if (accountLinkFilter.HasParentRows) {
-                        color_ = accountLinkFilter.HoverBackColor;
+                    if (PositionStore.HasParentRows) {
+                        color_ = PositionStore.HoverBackColor;
                         colorProperties = new ColorPair(Color.Empty, color_);
                         colorProperties.SetSingleColor(true);
                         prop = new PropertyItem(
@@ -909,8 +909,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         list.Add(prop);
                     }
 
-                    var color00 = accountLinkFilter.AlternateRowBackColor;
-                    var color01 = accountLinkFilter.GroupHeaderBackColor;
+                    var color00 = PositionStore.AlternateRowBackColor;
+                    var color01 = PositionStore.GroupHeaderBackColor;
                     prop = new PropertyItem(
                         "property.rowColors", 
                         new ColorPair(color01, color00), 183, 
@@ -920,13 +920,13 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     };
                     list.Add(prop);
 
-                    color00 = accountLinkFilter.FooterBackColor;
-                    color01 = accountLinkFilter.TotalRowBackColor;
+                    color00 = PositionStore.FooterBackColor;
+                    color01 = PositionStore.TotalRowBackColor;
                     prop = new PropertyItem(
                         "property.alternativeBackColors", 
                         new ColorPair(color01, color00), 
                         183, 
-                        accountLinkFilter.AlternateRowsEnabled ? "property.colors_param" : "property.hidden")
+                        PositionStore.AlternateRowsEnabled ? "property.colors_param" : "property.hidden")
                         {
                             SortIndex = i++
                         };
@@ -935,38 +935,38 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     prop.Tag = "allowEmptyForeC";
                     list.Add(prop);
 
-                    color00 = accountLinkFilter.SelectionBackColor;
-                    color01 = accountLinkFilter.SelectionForeColor;
+                    color00 = PositionStore.SelectionBackColor;
+                    color01 = PositionStore.SelectionForeColor;
                     prop = new PropertyItem(
                         "property.selectedRowColors", 
                         new ColorPair(color01, color00), 
                         183,
-                        (int)accountLinkFilter.DisplayMode == 0 ? "property.hidden" : "property.colors_param")
+                        (int)PositionStore.DisplayMode == 0 ? "property.hidden" : "property.colors_param")
                         {
                             SortIndex = i++
                         };
                     
                     list.Add(prop);
 
-                    color00 = accountLinkFilter.SelectedRowBackColor;
-                    color01 = accountLinkFilter.ColorLabelColor;
+                    color00 = PositionStore.SelectedRowBackColor;
+                    color01 = PositionStore.ColorLabelColor;
                     prop = new PropertyItem(
                         "property.headerColors", 
                         new ColorPair(color01, color00), 
                         183, 
-                        accountLinkFilter.HeaderVisible ? "property.colors_param" : "property.hidden")
+                        PositionStore.HeaderVisible ? "property.colors_param" : "property.hidden")
                         {
                             SortIndex = i++
                         };
                     list.Add(prop);
 
-                    color00 = accountLinkFilter.HoverTextColor;
-                    color01 = accountLinkFilter.GroupBackColor;
+                    color00 = PositionStore.HoverTextColor;
+                    color01 = PositionStore.GroupBackColor;
                     prop = new PropertyItem(
                         "property.totalColors", 
                         new ColorPair(color01, color00), 
                         183, 
-                        accountLinkFilter.AllowTotal ? "property.colors_param" : "property.hidden")
+                        PositionStore.AllowTotal ? "property.colors_param" : "property.hidden")
                         {
                             SortIndex = i++
                         };
@@ -984,7 +984,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
         /// <param name="properties">input property values</param>
         public virtual void CallbackColorProperties(ArrayList properties)
         {
-            if (accountLinkFilter != null)
+            if (PositionStore != null)
             {
                 // Each name here maps the pair back to the same fields that ColorProperties read,
                 // with fore and back kept in the same roles. Names missing from the list leave
@@ -995,8 +995,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     if (property.Value is ColorPair)
                     {
                         var color = (ColorPair)property.Value;
-                        accountLinkFilter.GroupHeaderBackColor = color.FirstColor;
-                        accountLinkFilter.AlternateRowBackColor = color.SecondColor;
+                        PositionStore.GroupHeaderBackColor = color.FirstColor;
+                        PositionStore.AlternateRowBackColor = color.SecondColor;
                     }
                 }
 
@@ -1006,8 +1006,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     if (property.Value is ColorPair)
                     {
                         var color = (ColorPair)property.Value;
-                        accountLinkFilter.SelectionForeColor = color.FirstColor;
-                        accountLinkFilter.SelectionBackColor = color.SecondColor;
+                        PositionStore.SelectionForeColor = color.FirstColor;
+                        PositionStore.SelectionBackColor = color.SecondColor;
                     }
                 }
 
@@ -1017,8 +1017,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     if (property.Value is ColorPair)
                     {
                         var color = (ColorPair)property.Value;
-                        accountLinkFilter.ColorLabelColor = color.FirstColor;
-                        accountLinkFilter.SelectedRowBackColor = color.SecondColor;
+                        PositionStore.ColorLabelColor = color.FirstColor;
+                        PositionStore.SelectedRowBackColor = color.SecondColor;
                     }
                 }
 
@@ -1028,8 +1028,8 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     if (property.Value is ColorPair)
                     {
                         var color = (ColorPair)property.Value;
-                        accountLinkFilter.GroupBackColor = color.FirstColor;
-                        accountLinkFilter.HoverTextColor = color.SecondColor;
+                        PositionStore.GroupBackColor = color.FirstColor;
+                        PositionStore.HoverTextColor = color.SecondColor;
                     }
                 }
 
@@ -1039,7 +1039,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     if (property.Value is ColorPair)
                     {
                         var color = (ColorPair)property.Value;
-                        accountLinkFilter.BorderColor = color.SecondColor;
+                        PositionStore.BorderColor = color.SecondColor;
                     }
                 }
 
@@ -1049,7 +1049,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     if (property.Value is ColorPair)
                     {
                         var color = (ColorPair)property.Value;
-                        accountLinkFilter.HeaderBackColor = color.SecondColor;
+                        PositionStore.HeaderBackColor = color.SecondColor;
                     }
                 }
 
@@ -1060,7 +1060,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     {
                         var backColor = ((ColorPair)property.Value).SecondColor;
                         var foreColor = ((ColorPair)property.Value).FirstColor;
-                        accountLinkFilter.FooterBackColor = backColor;
+                        PositionStore.FooterBackColor = backColor;
                         // An empty fore colour clears TotalRowBackColor only if the property
                         // carries the allowEmptyForeC tag. Otherwise the existing colour is kept.
                         if (foreColor.IsEmpty)
@@ -1068,12 +1068,12 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                             if (!string.IsNullOrEmpty(property.Tag as string)
                                 && (property.Tag as string) == "allowEmptyForeC")
                             {
-                                accountLinkFilter.TotalRowBackColor = foreColor;
+                                PositionStore.TotalRowBackColor = foreColor;
                             }
                         }
                         else
                         {
-                            accountLinkFilter.TotalRowBackColor = foreColor;
+                            PositionStore.TotalRowBackColor = foreColor;
                         }
                     }
                 }
@@ -1084,7 +1084,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                     var parentRowColors = property.Value as ColorPair;
                     if (parentRowColors != null)
                     {
-                        accountLinkFilter.HoverBackColor = parentRowColors.SecondColor;
+                        PositionStore.HoverBackColor = parentRowColors.SecondColor;
                     }
                 }
             }

@@ -53,13 +53,13 @@ namespace App.Panels
             {
             }
 
-            if (this.accountLinkFilter != null)
-                this.accountLinkFilter.callBack(properties);
+            if (this.PositionStore != null)
+                this.PositionStore.callBack(properties);
 
             this.CallbackColorProperties(properties);
 
-            if (this.accountLinkFilter != null)
-                this.accountLinkFilter.ColorColumns();
+            if (this.PositionStore != null)
+                this.PositionStore.ColorColumns();
 
             // Each GetValue call passes the current value as the default, so a key missing from
             // the saved settings leaves the field unchanged.
@@ -271,9 +271,9 @@ namespace App.Panels
 
         public virtual void ReInitialize()
         {
-            if (accountLinkFilter != null)
-                accountLinkFilter.ReinitializeColumns();
-            accountLinkFilter?.ApplyColumnParams();
+            if (PositionStore != null)
+                PositionStore.ReinitializeColumns();
+            PositionStore?.ApplyColumnParams();
         }
 
         public event System.EventHandler OnDestroy;
@@ -296,8 +296,8 @@ namespace App.Panels
         {
             try
             {
-                if (accountLinkFilter != null)
-                    ExportColumnsToReport(accountLinkFilter, accountLinkFilter.VisibleColumnsForExcelSynchronization, this.VisName, this.GetAccount());
+                if (PositionStore != null)
+                    ExportColumnsToReport(PositionStore, PositionStore.VisibleColumnsForExcelSynchronization, this.VisName, this.GetAccount());
             }
             catch (Exception ex)
             {
@@ -698,12 +698,12 @@ namespace App.Panels
 
         public virtual void UpdateTotal()
         {
-            if (accountLinkFilter != null)
+            if (PositionStore != null)
             {
-                if (accountLinkFilter.IsDirty)
+                if (PositionStore.IsDirty)
                 {
-                    accountLinkFilter.IsDirty = false;
-                    accountLinkFilter.UpdateCountLabel();
+                    PositionStore.IsDirty = false;
+                    PositionStore.UpdateCountLabel();
                 }
             }
             findTarget?.UpdateResults();
@@ -955,9 +955,9 @@ namespace App.Panels
 
         public virtual void CheckFormulaWorker(string fileName)
         {
-            if (accountLinkFilter != null)
+            if (PositionStore != null)
             {
-                accountLinkFilter.SaveToFile(fileName);
+                PositionStore.SaveToFile(fileName);
             }
         }
 
@@ -968,7 +968,7 @@ namespace App.Panels
         public virtual void InitializeSearchControl(QuickTable table = null, System.Windows.Forms.Control control = null)
         {
             if (table == null)
-                table = accountLinkFilter;
+                table = PositionStore;
 
             if (table == null)
                 return;

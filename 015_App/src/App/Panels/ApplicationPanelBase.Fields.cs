@@ -12,8 +12,7 @@ namespace App.Panels
     /// <summary>
     /// The state of the panel base that its pieces (ApplicationPanelBase.cs, .2 to .7,
     /// FXTER.ApplicationPanelNew.cs) share, and the members they call that none of them declares.
-    /// The panel's table is PositionStore (the panels' name); the pieces reach it also as
-    /// accountLinkFilter and ActiveTable.
+    /// The panel's table is PositionStore.
     /// </summary>
     public abstract partial class ApplicationPanelBase
     {
@@ -70,7 +69,6 @@ namespace App.Panels
 
         public event Action alertsManagerClicked;
 
-        private QuickTable accountLinkFilter { get { return PositionStore; } set { PositionStore = value; } }
         protected SearchControl findTarget;
         protected ChartActionToolStrip popupMenu;
 

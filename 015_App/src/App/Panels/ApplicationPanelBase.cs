@@ -222,8 +222,8 @@ namespace App.Panels
 			{
 				var isStripAccountValue = app.isAccountLinkable
 											 && MultiBrokerManager.IsMultiBrokerModeOn();
-				if (app.accountLinkFilter is { IsEnabled: true }
-					&& app.accountLinkFilter.RowFilter.Enabled
+				if (app.PositionStore is { IsEnabled: true }
+					&& app.PositionStore.RowFilter.Enabled
 					&& !isStripAccountValue)
 				{
 					displayedText += app.selectedKey;
@@ -525,8 +525,8 @@ namespace App.Panels
 				bool isStripAccountValue = app.isAccountLinkable && MultiBrokerManager.IsMultiBrokerModeOn();
 				// This test also accepts a set Secondary account. MeasureHeaderWidth checks only
 				// Primary, so the measured width and the drawn text can differ.
-				if (app.accountLinkFilter != null && app.accountLinkFilter.IsEnabled
-					&& (app.accountLinkFilter.RowFilter.Enabled || app.accountLinkFilter.Secondary.Enabled2)
+				if (app.PositionStore != null && app.PositionStore.IsEnabled
+					&& (app.PositionStore.RowFilter.Enabled || app.PositionStore.Secondary.Enabled2)
 					&& app.isCloseable && !isStripAccountValue
 				)
 				{

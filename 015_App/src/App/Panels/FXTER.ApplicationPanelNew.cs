@@ -19,8 +19,8 @@ namespace App.Panels {
 			try {
 				notAllowedText = global::Charting.Localization2.Translate(CaptionKey);
 				loadingText = global::Charting.Localization2.Translate("panel.selector.loading_data");
-				if (accountLinkFilter != null) {
-					accountLinkFilter.Localize();
+				if (PositionStore != null) {
+					PositionStore.Localize();
 				}
 				if (linkEmptyMenuItem != null) {
 					linkEmptyMenuItem.Text = global::Charting.Localization2.Translate("ribbon.linking.linkEmpty");
@@ -39,8 +39,8 @@ namespace App.Panels {
 				}
 				LocalizeMenuStrip();
 				UpdatePanelName();
-				if (accountLinkFilter != null) {
-					accountLinkFilter.UpdateTexts(false);
+				if (PositionStore != null) {
+					PositionStore.UpdateTexts(false);
 				}
 				// Menu item texts are refreshed only once pendingCallback has been set.
 				if (pendingCallback != null) {
@@ -217,20 +217,20 @@ namespace App.Panels {
 		}
 		public bool IsLinked {
 			get {
-				return accountLinkFilter != null && accountLinkFilter.IsLinked;
+				return PositionStore != null && PositionStore.IsLinked;
 			}
 			set {
-				if (accountLinkFilter != null) {
-					accountLinkFilter.IsLinked = value;
-					accountLinkFilter.ApplyLink();
+				if (PositionStore != null) {
+					PositionStore.IsLinked = value;
+					PositionStore.ApplyLink();
 				}
 			}
 		}
 		public virtual void UpdateGraphics() {
 		}
 		public virtual void UpdateItemsAsync() {
-			if (accountLinkFilter != null) {
-				accountLinkFilter.UpdateItems();
+			if (PositionStore != null) {
+				PositionStore.UpdateItems();
 			}
 		}
 		public virtual void ActivatePanel() {
@@ -242,8 +242,8 @@ namespace App.Panels {
 			}
 		}
 		public virtual void RecalculateTotal() {
-			if (accountLinkFilter != null) {
-				accountLinkFilter.UpdateAggregates();
+			if (PositionStore != null) {
+				PositionStore.UpdateAggregates();
 			}
 		}
 		public virtual bool NewCreatedPanel {

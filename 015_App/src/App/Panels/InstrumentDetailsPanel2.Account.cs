@@ -4,9 +4,6 @@ namespace App.Panels
 {
     partial class InstrumentDetailsPanel2
     {
-        /// <summary>The account the details are shown for (GetAccount: the linked one, else the current one, else the user's first).</summary>
-        private Account CurrentAccount => GetAccount();
-
         /// <summary>
         /// The session settings the panel was made with (the base keeps them): what the data provider is built
         /// with, as the account details panel builds its provider with the same settings.

@@ -691,8 +691,8 @@ namespace App.Panels
         {
             anyj = new VerticalPanelDataProvider2(DefInstrument)
             {
-                Account = CurrentAccount,
-                AssetBalance = CurrentAccount?.assetBalanceDefault
+                Account = GetAccount(),
+                AssetBalance = GetAccount()?.assetBalanceDefault
             };
 
             List<VerticalPanelDataProviderItem> vpdpis = GetPanelItems();

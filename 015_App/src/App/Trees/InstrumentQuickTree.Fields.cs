@@ -10,12 +10,6 @@ namespace App.Trees
 {
     partial class InstrumentQuickTree
     {
-        /// <summary>The top-level nodes: the base tree's list (hierarchiedNodesList), which it lists, lays out and draws.</summary>
-        private NodeCollection<InstrumentTreeNode> roots
-        {
-            get { return hierarchiedNodesList; }
-            set { hierarchiedNodesList = value; }
-        }
         private bool isInstrumentDefaultsMode;
 
         // The header column whose image button the pointer is over (hovered while the pointer stays

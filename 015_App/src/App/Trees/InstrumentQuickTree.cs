@@ -48,7 +48,7 @@ namespace App.Trees
         {
             this.Guid = GuidFactory.NewGuid();
             this.isInstrumentDefaultsMode = isInstrumentDefaultsMode;
-            roots = new NodeCollection<InstrumentTreeNode>();
+            hierarchiedNodesList = new NodeCollection<InstrumentTreeNode>();
             HeaderOffset = 5;
             SubscribeNodesCleared();
         }
@@ -57,7 +57,7 @@ namespace App.Trees
         {
             get
             {
-                return roots;
+                return hierarchiedNodesList;
             }
         }
 
