@@ -61,8 +61,9 @@ namespace Tests.Scripts014
                 for (int attempt = 0; ; attempt++)
                 {
                     Assert.True(attempt < 20, missing ?? "the book never held still over a paint");
-                    List<double> asks = depth.DepthAsk().Select(l => l.Price).ToList();
-                    List<double> bids = depth.DepthBid().Select(l => l.Price).ToList();
+                    // A book step may leave a side empty for a moment: the levels are taken once both hold some.
+                    List<double> asks = null, bids = null;
+                    Assert.True(ChartScriptTests.WaitFor(() => (asks = depth.DepthAsk().Select(l => l.Price).ToList()).Count > 0 & (bids = depth.DepthBid().Select(l => l.Price).ToList()).Count > 0), "the book lost a side");
                     window.AutoScale = false;
                     window.SetMinMaxScale(asks.Max() + 3 * tick, bids.Min() - 3 * tick);
                     using (Bitmap picture = Picture(chart))
