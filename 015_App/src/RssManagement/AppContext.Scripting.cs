@@ -18,6 +18,7 @@ namespace Charting
 		private BuildMode buildMode = BuildMode.Default;
 		private bool autoSwitchMode = true;
 		private Builder.BackTestSettings activeItem;
+		private EditorsPanel activeEditor;
 		private readonly List<EditorsPanel> editors = new List<EditorsPanel>();
 		private readonly Dictionary<string, bool> explorerExpandedFolders = new Dictionary<string, bool>();
 		private bool breakPointsEnabled = true;
@@ -187,11 +188,13 @@ namespace Charting
 		public bool stopFormatChart { get; set; }
 
 		/// <summary>
-		/// The active editor (the active panel of the editors' workspace, when it is one).
+		/// The current document: the editor last made the active panel of a workspace (it stays so while the find
+		/// panel or a result list is active), while the editors' workspace holds it.
 		/// </summary>
 		public EditorsPanel ActiveEditorsPanel
 		{
-			get { return MainDockPanel != null ? MainDockPanel.ActivePanel as EditorsPanel : null; }
+			get { return MainDockPanel != null && MainDockPanel.PanelList.Contains(activeEditor) ? activeEditor : null; }
+			set { activeEditor = value; }
 		}
 
 		public EditorPanel Editor

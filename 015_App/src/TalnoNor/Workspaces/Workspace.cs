@@ -1052,6 +1052,9 @@ namespace TalnoNor.Workspaces
 			set
 			{
 					lko = value;
+					// An editor made active is the script IDE's current document until another editor is.
+					if (value is BuilderPanels.EditorsPanel editor && Charting.AppContext.Instance != null)
+						Charting.AppContext.Instance.ActiveEditorsPanel = editor;
 			}
 		}
 
