@@ -71,5 +71,64 @@ namespace Tests.Panels015
                 TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// The instruments info panel written to a workspace and read back (the workspace keeps a panel's settings by
+        /// GetXmlSettings and SetXmlSettings), then the session start: it shows the instrument it showed.
+        /// </summary>
+        [Fact]
+        public void InstrumentDetailsComeBackWithTheirInstrument()
+        {
+            UseTheme();
+            App.Panels.InstrumentDetailsPanel2 panel = null;
+            App.Panels.InstrumentDetailsPanel2 restored = null;
+            try
+            {
+                Tests.Core018.PositionTests.Connect(server.Address);
+                var instruments = (App.DataSource.InstrumentCache)Charting.UserSession.Current.GetInstrumentCache();
+                panel = (App.Panels.InstrumentDetailsPanel2)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("INSTRUMENTDETAILSPANEL");
+                panel.SymbolLinking_In(instruments.GetInstrumentByName("XYZ").InstrumentDescription);
+                Assert.True(PumpUntil(() => panel.getInstrument()?.InstrumentDescription.InstrumentName == "XYZ"), "the panel does not show XYZ");
+
+                System.Xml.XmlElement saved = panel.GetXmlSettings(true, true, false);
+                restored = (App.Panels.InstrumentDetailsPanel2)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("INSTRUMENTDETAILSPANEL");
+                restored.SetXmlSettings(saved);
+                restored.ReInitialize();
+
+                Assert.True(PumpUntil(() => restored.getInstrument()?.InstrumentDescription.InstrumentName == "XYZ"), "the restored panel shows " + restored.getInstrument()?.InstrumentDescription.InstrumentName);
+            }
+            finally
+            {
+                restored?.Dispose();
+                panel?.Dispose();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static void UseTheme()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            ThemeManager.Grids = new CultureProvider(Localization2.GetCulture);
+            AdvancedForm.myDesignMode = false;
+        }
+
+        /// <summary>
+        /// Runs the UI thread's messages until the condition holds (false after the time).
+        /// </summary>
+        private static bool PumpUntil(Func<bool> condition, int milliseconds = 10000)
+        {
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > milliseconds)
+                    return false;
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return true;
+        }
     }
 }

@@ -589,6 +589,12 @@ namespace App.Panels
                 {
                     arrayList.Add(new PropertyItem(CommissionItem.Rebate[index], this.rebateItems[CommissionItem.Rebate[index]].Properties, 221, "property.hidden"));
                 }
+                // The workspace keeps the panels' settings from these properties (not from XmlSettings), so the
+                // shown instrument goes with them, as the other symbol panels' does.
+                if (this.anyj.Value != null)
+                {
+                    arrayList.Add(new PropertyItem("symbol", CachedInstrument.FormatName((IInstrument)this.anyj.Value), 3, "property.hidden"));
+                }
                 return arrayList;
             }
             set
@@ -667,6 +673,12 @@ namespace App.Panels
                         VerticalPanelDataProviderItem dataProviderItem = property.TypeCode == 221 ? new VerticalPanelDataProviderItem((System.Collections.ArrayList)property.Value) : (PropertySerializer.Deserialize(property.Value.ToString()) as VerticalPanelDataProviderItem);
                         this.rebateItems[CommissionItem.Rebate[index]].Apply(dataProviderItem);
                     }
+                }
+
+                PropertyItem symbol = PropertyItem.Find(properties, "symbol");
+                if (symbol != null)
+                {
+                    this.SymbolLinking_In(CachedInstrument.ParseName(symbol.Value.ToString()), null);
                 }
             }
             catch { }
