@@ -105,6 +105,47 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The sidebar's alerts button shows the number of alerts: an alert deleted (the alerts manager's delete
+        /// command) repaints it with the count that is left.
+        /// </summary>
+        [Fact]
+        public void AlertsBadgeIsRepaintedWhenAnAlertIsDeleted()
+        {
+            UseTheme();
+            Form form = null;
+            try
+            {
+                Tests.Core018.PositionTests.Connect(server.Address);
+                AlertManagement.AlertManager alerts = AlertManagement.AlertManager.Instance;
+                var instruments = (App.DataSource.InstrumentCache)Charting.UserSession.Current.GetInstrumentCache();
+                var sidebar = new OrderEntry2.SidebarControl { Dock = DockStyle.Left, Width = 49 };
+                form = new Form { ShowInTaskbar = false, Size = new System.Drawing.Size(200, 500) };
+                form.Controls.Add(sidebar);
+                form.Show();
+                sidebar.UpdateVisibility();
+                Control button = sidebar.Controls.Find("Alerts", true).Single();
+                Assert.True(button.Visible, "the sidebar shows no alerts button");
+
+                int count = alerts.AlertCount;
+                alerts.SendCreateRequest(instruments.GetInstrumentByName("XYZ").InstrumentDescription, Charting.UserSession.Current.DCache.AccountCache.FindUserByLogin("demo").Accounts.Single(), alerts.DefaultSettings, 98.5, com.TalnoNor.Trading.Alerts.AlertType.Last, com.TalnoNor.Trading.Alerts.AlertCondition.More);
+                Assert.True(PumpUntil(() => alerts.AlertCount == count + 1), "the alert was not created");
+                PumpUntil(() => false, 1000);
+
+                bool painted = false;
+                button.Paint += (sender, e) => painted = alerts.AlertCount == count;
+                alerts.SendCommand(alerts.Alerts.Max(a => a.AlertID), com.TalnoNor.Trading.Alerts.AlertCommand.Delete);
+                Assert.True(PumpUntil(() => alerts.AlertCount == count), "the alert was not deleted");
+
+                Assert.True(PumpUntil(() => painted), "the alerts button was not repainted after the delete");
+            }
+            finally
+            {
+                form?.Close();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         private static void UseTheme()
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);

@@ -100,6 +100,8 @@ namespace OrderEntry2 {
 
       global::Charting.UserSession.Current.Manager.CountChanged += new EventHandler<int>(OnTradingIdeasCountChanged);
       global::Charting.UserSession.Current.Manager.CountNotified += new Action<int>(OnNotificationsCountChanged);
+      AlertManagement.AlertManager.Instance.AlertCreated += OnAlertsCountChanged;
+      AlertManagement.AlertManager.Instance.AlertDeleted += OnAlertsCountChanged;
 
       topPanel.AddButton(liveStreamsButton);
       topPanel.AddButton(notificationsButton);
@@ -230,6 +232,19 @@ namespace OrderEntry2 {
       tradingIdeasButton.SetBadgeCount(count);
 
       Invalidate();
+    }
+
+    /// <summary>
+    /// The alerts button's badge reads the alert manager's count as it paints: a created or deleted alert
+    /// repaints it. The manager raises its events on its own thread.
+    /// </summary>
+    private void OnAlertsCountChanged(com.TalnoNor.Trading.Alerts.InstrumentAlert alert) {
+      if (InvokeRequired) {
+        BeginInvoke(new Action<com.TalnoNor.Trading.Alerts.InstrumentAlert>(OnAlertsCountChanged), alert);
+        return;
+      }
+
+      alertsButton.Invalidate();
     }
 
     private void OnNotificationsCountChanged(int count) {
