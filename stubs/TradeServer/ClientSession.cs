@@ -1,6 +1,7 @@
 // Stand-in for the broker's trading server: one terminal connection. It answers hello (75), logon
 // (42, or the reject 56), ping (57), subscribe (71), history (403), new order (73), cancel (46),
-// replace (47), the close-account request (511), logout (56), the history reload subscription (433, no notice follows), the history's
+// replace (47), an account operation (76: a withdrawal, or a transfer between the user's accounts), the
+// close-account request (511), the change of the password (64) and of the trading password (440), logout (56), the history reload subscription (433, no notice follows), the history's
 // last change (437), the dividends of a date range (497), the user's price alerts (484-486), the models of the user's
 // portfolio management system (465 create, 466 list, 468 remove) and its metadata (482) and an account's portfolio statistics (479, also on a
 // connection without logon), and streams quotes of the subscribed instruments and the cross rates into USD.
@@ -13,7 +14,9 @@ namespace TradeServer
 {
     internal class ClientSession
     {
-        private static readonly Dictionary<string, TradingAccount> accounts = new Dictionary<string, TradingAccount>();
+        // The accounts of each user (by login), its main account first.
+        private static readonly Dictionary<string, List<TradingAccount>> accounts = new Dictionary<string, List<TradingAccount>>();
+        private static int accountCount;
 
         private readonly TcpClient client;
         private readonly Market market;
@@ -25,6 +28,7 @@ namespace TradeServer
         /// </summary>
         private readonly Dictionary<long, HashSet<int>> subscriptions = new Dictionary<long, HashSet<int>>();
         private TradingAccount account;
+        private List<TradingAccount> userAccounts;
         private bool closed;
 
         public ClientSession(TcpClient client, Market market, ServerOptions options)
@@ -54,8 +58,9 @@ namespace TradeServer
             {
                 closed = true;
                 market.Stepped -= OnStepped;
-                if (account != null && account.Send == (Action<FieldSet>)Send)
-                    account.Send = null;
+                foreach (TradingAccount owned in userAccounts ?? new List<TradingAccount>())
+                    if (owned.Send == (Action<FieldSet>)Send)
+                        owned.Send = null;
                 client.Close();
             }
         }
@@ -84,17 +89,36 @@ namespace TradeServer
                     History(request, requestId);
                     break;
                 case 73:
-                    account?.Place(request, requestId);
+                    AccountOf(request)?.Place(request, requestId);
                     break;
                 case 46:
-                    account?.Cancel(request.GetLong(f.OrderId), requestId);
+                    AccountOf(request)?.Cancel(request.GetLong(f.OrderId), requestId);
                     break;
                 case 478:
-                    account?.Exercise(request, requestId);
+                    AccountOf(request)?.Exercise(request, requestId);
                     break;
                 case 76:
-                    account?.Operate(request);
+                    // A transfer goes to the user's account the request names as its counter account.
+                    short kind = request.HasField(f.FieldOperationType2) ? request.GetShort(f.FieldOperationType2) : request.GetByte(f.OperationType);
+                    if (kind == TradingAccount.TransferKind)
+                        AccountOf(request)?.Transfer(request, requestId, userAccounts.Find(x => x.AccountId == request.GetLong(f.CounterId)));
+                    else
+                        AccountOf(request)?.Operate(request);
                     break;
+                case 64:
+                    if (account != null)
+                    {
+                        ChangePassword(request, requestId);
+                        break;
+                    }
+                    goto default;
+                case 440:
+                    if (account != null)
+                    {
+                        ChangeTradingPassword(request, requestId);
+                        break;
+                    }
+                    goto default;
                 case 511:
                     if (account != null)
                     {
@@ -103,7 +127,7 @@ namespace TradeServer
                     }
                     goto default;
                 case 47:
-                    account?.Replace(request, requestId);
+                    AccountOf(request)?.Replace(request, requestId);
                     break;
                 case 56:
                     closed = true;
@@ -139,7 +163,7 @@ namespace TradeServer
                     // An account's portfolio statistics, asked on a connection of its own (no logon).
                     TradingAccount statisticsAccount;
                     lock (accounts)
-                        statisticsAccount = new List<TradingAccount>(accounts.Values).Find(x => x.AccountId == request.GetInt(f.AccountId));
+                        statisticsAccount = new List<List<TradingAccount>>(accounts.Values).ConvertAll(x => x.Find(y => y.AccountId == request.GetInt(f.AccountId))).Find(x => x != null);
                     FieldSet statistics = statisticsAccount == null ? null : PortfolioStatistics.Answer(request, statisticsAccount, requestId);
                     if (statistics != null)
                     {
@@ -199,6 +223,57 @@ namespace TradeServer
             }
         }
 
+        /// <summary>
+        /// The user's account a request names (its AccountId), or its main account when it names none of them.
+        /// </summary>
+        private TradingAccount AccountOf(FieldSet request)
+        {
+            TradingAccount named = request.HasField(f.AccountId) ? userAccounts?.Find(x => x.AccountId == request.GetInt(f.AccountId)) : null;
+            return named ?? account;
+        }
+
+        // The status of a password change (CHANGE_PWD_STATUS) as the terminal reads it (Connections.RequestRoute).
+        private const byte PasswordChanged = 0;
+        private const byte WrongOldOrNewPassword = 7;
+
+        /// <summary>
+        /// A change of the user's password (64): the old password (Password) must be the user's, and the new one
+        /// (NewPassword) is its password from then on (the next logon needs it). The answer (64) holds the change's
+        /// status: changed, or wrong old or new password.
+        /// </summary>
+        private void ChangePassword(FieldSet request, int requestId)
+        {
+            bool changed = UserPasswords.Change(options, account.Login, request.GetStringOrNull(f.Password), request.GetStringOrNull(f.NewPassword));
+            FieldSet answer = TradingAccount.Message(64, requestId);
+            answer.SetByte(f.ChangePwdStatus, changed ? PasswordChanged : WrongOldOrNewPassword);
+            Send(answer);
+            Console.WriteLine((changed ? "password changed: " : "password change refused: ") + account.Login);
+        }
+
+        /// <summary>
+        /// A change of the user's trading password (440): the old one (Password) must be its trading password, and
+        /// the new one (NewPassword) is kept as it. The answer is the request's message (440, changed), or its
+        /// reject (49, the password invalid).
+        /// </summary>
+        private void ChangeTradingPassword(FieldSet request, int requestId)
+        {
+            if (!UserPasswords.ChangeTrading(options, account.Login, request.GetStringOrNull(f.Password), request.GetStringOrNull(f.NewPassword)))
+            {
+                FieldSet reject = TradingAccount.Message(49, requestId);
+                reject.SetLong(f.Id, requestId);
+                reject.SetString(f.Comment, "The old trading password is wrong");
+                // Its reason: the password is invalid (BusinessReject.RejectReason.PasswordInvalid).
+                reject.SetShort(f.ErrorCode, 339);
+                Send(reject);
+                Console.WriteLine("trading password change refused: " + account.Login);
+                return;
+            }
+            FieldSet answer = TradingAccount.Message(440, requestId);
+            answer.SetByte(f.ChangePwdStatus, PasswordChanged);
+            Send(answer);
+            Console.WriteLine("trading password changed: " + account.Login);
+        }
+
         private void Hello()
         {
             // No encryption key: the terminal then sends the password as it is.
@@ -214,7 +289,7 @@ namespace TradeServer
             string password = request.GetString(f.Password);
             string token = request.GetStringOrNull(f.AccessToken);
             bool tokenValid = token != null && token == Token(login);
-            if (!tokenValid && !options.Accepts(login, password))
+            if (!tokenValid && !UserPasswords.Accepts(options, login, password))
             {
                 FieldSet reject = TradingAccount.Message(56, requestId);
                 reject.SetString(f.Text, "Login/password combination is not valid.");
@@ -252,13 +327,17 @@ namespace TradeServer
                 return;
             }
 
+            // A user's accounts: its main account, named by its login, and the further ones named by the login
+            // and their number; all of the user (the main account's id).
             lock (accounts)
             {
-                if (!accounts.TryGetValue(login, out account))
+                if (!accounts.TryGetValue(login, out userAccounts))
                 {
-                    account = new TradingAccount(accounts.Count + 1, login, market);
-                    accounts[login] = account;
+                    accounts[login] = userAccounts = new List<TradingAccount>();
+                    for (int n = 1; n <= options.Accounts; n++)
+                        userAccounts.Add(new TradingAccount(++accountCount, n == 1 ? accountCount : userAccounts[0].UserId, n == 1 ? login : login + "-" + n, login, market));
                 }
+                account = userAccounts[0];
             }
             FieldSet answer = TradingAccount.Message(42, requestId);
             answer.SetString(f.SessionId, Guid.NewGuid().ToString("N"));
@@ -278,7 +357,8 @@ namespace TradeServer
                 return;
             bool trades = (streamMode & 2) != 0 || (streamMode & (1 | 4)) == 0;
             if (trades)
-                account.Send = Send;
+                foreach (TradingAccount owned in userAccounts)
+                    owned.Send = Send;
             SendInitialData(trades);
         }
 
@@ -391,8 +471,9 @@ namespace TradeServer
                 plan.SetString(f.Name, "Standard");
                 Send(plan);
 
-                foreach (FieldSet m in account.Snapshot())
-                    Send(m);
+                foreach (TradingAccount owned in userAccounts)
+                    foreach (FieldSet m in owned.Snapshot())
+                        Send(m);
                 SendCrossRates(market.StepAt(DateTime.UtcNow));
                 SendUserAccounts();
                 SendPortfolioSystem();
@@ -640,7 +721,9 @@ namespace TradeServer
             "FUNCTION_DIVIDENDS",
             // The account's operations (its deposit and withdrawal requests) and the products it offers (none);
             // a reserved withdrawal, taken from the balance at once.
-            "FUNCTION_FUNDING", "FUNCTION_PRODUCTS", "FUNCTION_RESERVER_WITHDRAWAL"
+            "FUNCTION_FUNDING", "FUNCTION_PRODUCTS", "FUNCTION_RESERVER_WITHDRAWAL",
+            // Transfers between the user's accounts, and the change of its password and trading password.
+            "FUNCTION_PART_IN_TRANSFER", "ALLOW_CHANGE_PASSWORD"
         };
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace TradeServer
 {
     internal class ServerOptions
     {
-        public const string Usage = "usage: TradeServer.exe --port N [--users user:password,...] [--seed N] [--interval ms]";
+        public const string Usage = "usage: TradeServer.exe --port N [--users user:password,...] [--accounts N] [--seed N] [--interval ms]";
 
         public int Port;
 
@@ -14,6 +14,11 @@ namespace TradeServer
         /// Null: any user and password log in.
         /// </summary>
         public Dictionary<string, string> Users;
+
+        /// <summary>
+        /// The accounts each user holds (its main account first).
+        /// </summary>
+        public int Accounts = 2;
 
         public int Seed = 1;
 
@@ -45,6 +50,10 @@ namespace TradeServer
                         }
                         i++;
                         break;
+                    case "--accounts":
+                        options.Accounts = int.Parse(Need(args[i], value));
+                        i++;
+                        break;
                     case "--seed":
                         options.Seed = int.Parse(Need(args[i], value));
                         i++;
@@ -59,6 +68,8 @@ namespace TradeServer
             }
             if (options.Port <= 0)
                 throw new ArgumentException("--port is required");
+            if (options.Accounts < 1)
+                throw new ArgumentException("--accounts wants 1 or more");
             return options;
         }
 

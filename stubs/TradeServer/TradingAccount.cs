@@ -1,10 +1,11 @@
-// Stand-in for the broker's trading server: one user's account, its working orders and open
+// Stand-in for the broker's trading server: one account of a user, its working orders and open
 // positions. Market orders fill at once at the current quote (buy at the ask, sell at the bid); limit
 // and stop orders fill when the walk crosses their price; stop-limit orders become limit orders when
 // the stop is crossed. A working order keeps the stop loss and take profit it was sent with, and the order
 // it is bound to: of two orders linked one-cancels-other, a fill cancels the other. The stop loss and take
 // profit of an opening order are placed as its position's stop and limit orders when it fills.
-// Positions are netted first in, first out against the opposite side.
+// Positions are netted first in, first out against the opposite side. A transfer moves money from its
+// balance to another account of the user.
 using System;
 using System.Collections.Generic;
 using FieldModel;
@@ -35,6 +36,7 @@ namespace TradeServer
 
         public readonly int AccountId;
         public readonly int UserId;
+        public readonly string Name;
         public readonly string Login;
         public double Balance = 100000;
         // The close-account request's status, as the terminal reads it: 0 none sent, 1 cancelled, 2 created, 3 confirmed.
@@ -60,10 +62,11 @@ namespace TradeServer
         private static long nextId = 1;
         private readonly object sync = new object();
 
-        public TradingAccount(int accountId, string login, Market market)
+        public TradingAccount(int accountId, int userId, string name, string login, Market market)
         {
             AccountId = accountId;
-            UserId = accountId;
+            UserId = userId;
+            Name = name;
             Login = login;
             this.market = market;
             market.Stepped += OnStepped;
@@ -158,6 +161,50 @@ namespace TradeServer
                 Send(AccountMessage());
             }
         }
+
+        /// <summary>
+        /// A transfer (76, an account operation of the transfer kind) to another account of the user: its amount
+        /// (negative, the money leaving this account) goes from this balance to the other's, and each account's
+        /// message carries its new balance; the answer is the account operation (78, done) naming both accounts.
+        /// A transfer to no other account of the user, or beyond this balance, is rejected.
+        /// </summary>
+        public void Transfer(FieldSet request, int requestId, TradingAccount to)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            double amount = -request.GetDouble(f.Amount);
+            lock (sync)
+            {
+                if (to == null || to == this || to.UserId != UserId || amount <= 0 || amount > Balance)
+                {
+                    Send(Reject(requestId, "The transfer of " + amount + " from account " + AccountId + " cannot be made"));
+                    return;
+                }
+                Balance -= amount;
+                Send(AccountMessage());
+            }
+            lock (to.sync)
+            {
+                to.Balance += amount;
+                to.Send(to.AccountMessage());
+            }
+            FieldSet operation = Message(78, requestId);
+            operation.SetLong(f.OrderId, NextId());
+            operation.SetInt(f.AccountId, AccountId);
+            operation.SetLong(f.CounterId, to.AccountId);
+            operation.SetDouble(f.Amount, -amount);
+            // The operation's status (AccountOperationRecord): done (2).
+            operation.SetInt(f.Mode, 2);
+            operation.SetDateTime(f.Date, DateTime.UtcNow);
+            operation.SetShort(f.FieldOperationType2, TransferKind);
+            operation.SetInt(f.AssetId, 1);
+            operation.SetString(f.Comment, "Transfer to " + to.Name);
+            Send(operation);
+        }
+
+        /// <summary>
+        /// The account operation kind of a transfer (AccountOperationType.Transfer).
+        /// </summary>
+        public const short TransferKind = 17;
 
         /// <summary>
         /// A close-account request (511): the status asked for (2 the request created, 1 cancelled) when the
@@ -570,7 +617,7 @@ namespace TradeServer
             ProtocolFields f = ProtocolFields.Instance;
             FieldSet m = Message(14, -1);
             m.SetInt(f.AccountId, AccountId);
-            m.SetString(f.Name, Login);
+            m.SetString(f.Name, Name);
             m.SetInt(f.UserId, UserId);
             m.SetString(f.Login, Login);
             m.SetString(f.Currency, "USD");

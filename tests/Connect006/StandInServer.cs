@@ -9,7 +9,7 @@ namespace Tests.Connect006
 {
     /// <summary>
     /// The stand-in trading server (stubs/TradeServer) as a process of its own on a free port,
-    /// seeded, with one user demo:demo; killed in Dispose.
+    /// seeded, with one user demo:demo holding one account (or the accounts asked); killed in Dispose.
     /// </summary>
     public sealed class StandInServer : IDisposable
     {
@@ -26,13 +26,26 @@ namespace Tests.Connect006
         /// The stand-in on a given port (a server started again where a lost one listened).
         /// </summary>
         internal StandInServer(int port)
+            : this(port, 1)
+        {
+        }
+
+        /// <summary>
+        /// The stand-in whose user holds the given number of accounts.
+        /// </summary>
+        internal static StandInServer WithAccounts(int accounts)
+        {
+            return new StandInServer(FreePort(), accounts);
+        }
+
+        private StandInServer(int port, int accounts)
         {
             Port = port;
 
             string tests = Path.GetDirectoryName(typeof(StandInServer).Assembly.Location);
             string exe = Path.GetFullPath(Path.Combine(tests, "..", "..", "..", "stubs", "TradeServer", "bin", "Debug", "TradeServer.exe"));
             Assert(File.Exists(exe), "no " + exe);
-            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" --port " + Port + " --users demo:demo --seed 1 --interval 100")
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" --port " + Port + " --users demo:demo --accounts " + accounts + " --seed 1 --interval 100")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,

@@ -70,7 +70,7 @@ namespace Screens
 			// With no "password" item in the settings the stored value stays empty, so only an
 			// empty old-password entry passes the check below.
 			string passwordOnPropFile = string.Empty;
-			PropertyItem passwordItem = PropertyItem.Find(pTable, "password");
+			Charting.DynProperty passwordItem = Charting.DynProperty.FindProperty(pTable, "password");
 			if (passwordItem != null)
 			{
 				passwordOnPropFile = (string)passwordItem.Value;
@@ -235,8 +235,9 @@ namespace Screens
 		}
 
 		/// <summary>
-		/// This runs off the UI thread, so the success dialog and Close are marshalled through
-		/// Invoke.
+		/// This runs off the UI thread, so the success dialog, the dialog result and Close are
+		/// marshalled through Invoke (the result closes the modal screen, whose OnClosed stops this
+		/// thread).
 		/// </summary>
 		private void waitingRunnableChangePassword(object obj)
 		{
@@ -261,13 +262,13 @@ namespace Screens
 				ShowResult(text);
 				return;
 			}
-			DialogResult = DialogResult.OK;
 			Invoke((Action)delegate
 			{
 				AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.changepass.changed"), Charting.Localization2.Translate("screen.changepass.title"));
 			});
 			Invoke((Action)delegate
 			{
+				DialogResult = DialogResult.OK;
 				Close();
 			});
 		}

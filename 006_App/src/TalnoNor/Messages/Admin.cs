@@ -361,6 +361,24 @@ namespace TalnoNor.Messages
             get { return GetField(fieldIds.AccessToken) as string; }
             set { SetField(fieldIds.AccessToken, value); }
         }
+
+        /// <summary>
+        /// The change of the user's password (the change-password dialog's request): the old and the new password, and
+        /// the confirmation code when the user typed one. Waits for the server's answer: its status (the change's status
+        /// as Connections.RequestRoute numbers it) becomes the request's reply, a reject's text its error.
+        /// </summary>
+        internal static void ChangePassword(App.Trading.Gateway.ZaltalixGateway processor, global::Screens.PasswordChangeRequest message)
+        {
+            PasswordChange request = new PasswordChange();
+            request.SetPassword(message.OldPassword);
+            request.SetNewPassword(message.NewPassword);
+            if (!string.IsNullOrEmpty(message.ConfirmCode))
+                request.SetVerificationPassword(message.ConfirmCode);
+            processor.OrderCache.SendAndGetSingle<PasswordChange>(request, message);
+            PasswordChange answer = message.SourceMessage as PasswordChange;
+            if (answer != null)
+                message.azpf = (global::Connections.RequestRoute)answer.GetStatus();
+        }
     }
 
     internal partial class LoginRequest : TradeMessageBase
@@ -400,6 +418,18 @@ namespace TalnoNor.Messages
         public byte GetStatus()
         {
             return (byte)GetField(fieldIds.ChangePwdStatus);
+        }
+
+        /// <summary>
+        /// The change of the user's trading password (the trading-password screen's request): the old and the new
+        /// password. Waits for the server's answer; a reject's text becomes the request's error.
+        /// </summary>
+        internal static void ChangeTradingPassword(App.Trading.Gateway.ZaltalixGateway processor, global::Screens.TradingPasswordChangeRequest message)
+        {
+            LoginRequest request = new LoginRequest();
+            request.SetPassword(message.OldPassword);
+            request.SetNewPassword(message.NewPassword);
+            processor.OrderCache.SendAndGetSingle<LoginRequest>(request, message);
         }
 
     }

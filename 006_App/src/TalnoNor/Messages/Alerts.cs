@@ -1059,6 +1059,27 @@ namespace TalnoNor.Messages
             processor.SendRequest(msg);
         }
 
+        /// <summary>
+        /// A transfer of the transfer window as this account operation request: the account the money leaves, the
+        /// account it goes to (the counter id), its kind, amount (negative) and asset. Waits for the server's account
+        /// operation (78) that answers it; a reject's text becomes the request's error.
+        /// </summary>
+        public static void SendTransfer(App.Trading.Gateway.ZaltalixGateway processor, global::Transfers.TransferRequest transfer)
+        {
+            var msg = new OrderPlacementMessage();
+            int.TryParse(transfer.AccountId, out int accountId);
+            long.TryParse(transfer.CounterAccountId, out long counterId);
+            msg.SetAccountId(accountId);
+            msg.SetCounterId(counterId);
+            msg.SetAmount(transfer.Amount);
+            msg.SetOperationType(transfer.OperationType, processor.Session.ProtocolVersion);
+            if (transfer.AssetId != -1)
+            {
+                msg.SetAssetId(transfer.AssetId);
+            }
+            processor.OrderCache.SendAndGetSingle<App.Alerts.PositionMessage2>(msg, transfer);
+        }
+
     }
 
     internal partial class CrossOrderMessage : TradeMessageBase

@@ -197,7 +197,8 @@ namespace App.Trading.Gateway
             // model's removal and a metadata message (the portfolio's account groups) are sent as they are; an
             // option position's exercise (or its cancel) goes as the order requests go, waiting for the answer; a
             // reserved withdrawal goes as the server's account operation request; a close-account request waits for
-            // the request's status.
+            // the request's status; a password or trading-password change waits for the server's answer, and a transfer
+            // goes as the server's account operation request, waiting for the operation that answers it.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
@@ -222,6 +223,12 @@ namespace App.Trading.Gateway
                 TalnoNor.Messages.OrderPlacementMessage.SendOperation(this, withdrawal);
             else if (message is global::Connections.AccountStateRequest closeAccountRequest)
                 TalnoNor.Messages.CloseAccountRequestMessage.Process(this, closeAccountRequest);
+            else if (message is global::Screens.TradingPasswordChangeRequest tradingPasswordChange)
+                TalnoNor.Messages.LoginRequest.ChangeTradingPassword(this, tradingPasswordChange);
+            else if (message is global::Screens.PasswordChangeRequest passwordChange)
+                TalnoNor.Messages.PasswordChange.ChangePassword(this, passwordChange);
+            else if (message is global::Transfers.TransferRequest transfer)
+                TalnoNor.Messages.OrderPlacementMessage.SendTransfer(this, transfer);
             else
                 DispatchRequest(message);
         }
