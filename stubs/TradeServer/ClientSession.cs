@@ -545,9 +545,10 @@ namespace TradeServer
             flag.SetInt(f.OwnerType, 3);
             flag.SetLong(f.Id, account.UserId);
             Send(flag);
-            // The reports this server answers (472), by key and id: the open positions, and the account
-            // performance's trades (149) and balance operations (150).
-            string[][] reports = { new[] { "_REPORTKEY_Positions Report", "1" }, new[] { "_TECHNICALREPORTKEY_Trades history", "149" }, new[] { "_TECHNICALREPORTKEY_Account operations", "150" } };
+            // The reports this server answers (472), by key and id: the open positions, the account
+            // performance's trades (149) and balance operations (150), and the order history's order book.
+            string[][] reports = { new[] { "_REPORTKEY_Positions Report", "1" }, new[] { "_TECHNICALREPORTKEY_Trades history", "149" }, new[] { "_TECHNICALREPORTKEY_Account operations", "150" },
+                new[] { "_TECHNICALREPORTKEY_Order Book Report", TradingAccount.OrderBookReportId.ToString() } };
             foreach (string[] key in reports)
             {
                 FieldSet report = TradingAccount.Message(68, -1);

@@ -2,9 +2,11 @@
 // positions. Market orders fill at once at the current quote (buy at the ask, sell at the bid); limit
 // and stop orders fill when the walk crosses their price; stop-limit orders become limit orders when
 // the stop is crossed. A working order keeps the stop loss and take profit it was sent with, and the order
-// it is bound to: of two orders linked one-cancels-other, a fill cancels the other. The stop loss and take
+// it is bound to: of two orders linked one-cancels-other, a fill or a cancel of one cancels the other; an OCO order
+// is placed as two such orders, a limit at its price and a stop at its stop price. The stop loss and take
 // profit of an opening order are placed as its position's stop and limit orders when it fills.
-// Positions are netted first in, first out against the opposite side.
+// Positions are netted first in, first out against the opposite side. The day's fills are sent again as
+// trades at each logon, and each order event is kept for the order book report.
 using System;
 using System.Collections.Generic;
 using FieldModel;
@@ -19,6 +21,7 @@ namespace TradeServer
         public const int Limit = 10030;
         public const int Stop = 10073;
         public const int StopLimit = 10033;
+        public const int Oco = 10076;
         public const int Buy = 10000;
         public const int StatusNew = 10;
         public const int StatusReplaced = 11;
@@ -32,6 +35,17 @@ namespace TradeServer
         public const byte ExecutionFilled = 31;
         public const byte ExecutionCancelled = 40;
         public const byte ExecutionRefused = 41;
+        // The order book report (its id as announced): each order event with the names the terminal's report reader
+        // takes for the event (OrderStatusMapper.ParseExecutionType) and the validity (ActiveTradeManager.TifNames).
+        public const int OrderBookReportId = 151;
+        private static readonly Dictionary<byte, string> EventNames = new Dictionary<byte, string>
+        {
+            { ExecutionNew, "Created" }, { ExecutionReplaced, "Modified" }, { ExecutionFilled, "Filled" }, { ExecutionCancelled, "Cancelled" }, { ExecutionRefused, "Rejected" }
+        };
+        private static readonly Dictionary<int, string> TifNames = new Dictionary<int, string>
+        {
+            { 10011, "Day" }, { 10008, "GTC" }, { 10010, "IOC" }, { 11000, "FOK" }, { 11003, "GTD" }
+        };
 
         public readonly int AccountId;
         public readonly int UserId;
@@ -57,6 +71,10 @@ namespace TradeServer
         private readonly List<KeyValuePair<DateTime, double>> results = new List<KeyValuePair<DateTime, double>>();
         // The fills, for the reports of the account's trades (149) and of its balance operations (150).
         private readonly List<FillRecord> fills = new List<FillRecord>();
+        // The trade messages (50) of the fills, sent again at each logon.
+        private readonly List<FieldSet> trades = new List<FieldSet>();
+        // Each order event it reported, at its time, as a row of the order book report.
+        private readonly List<KeyValuePair<DateTime, List<string>>> orderBook = new List<KeyValuePair<DateTime, List<string>>>();
         private static long nextId = 1;
         private readonly object sync = new object();
 
@@ -79,6 +97,8 @@ namespace TradeServer
                 // Working orders come as pending new (1): listed again at each logon, not reported again.
                 foreach (WorkingOrder order in orders)
                     result.Add(OrderMessage(order, StatusNew, 1, 0, 0, DateTime.UtcNow));
+                // The day's (UTC) fills come again as trades, for the terminal's trades while it loads (it takes them into no balance then).
+                result.AddRange(trades.FindAll(x => x.GetDateTime(ProtocolFields.Instance.Date) >= DateTime.UtcNow.Date));
                 return result;
             }
         }
@@ -135,14 +155,30 @@ namespace TradeServer
             lock (sync)
             {
                 order.Closes = order.BoundTo > 0 && positions.Exists(x => x.PositionId == order.BoundTo);
-                if (instrument == null || order.Amount <= 0 || (order.Type != Market && order.Type != Limit && order.Type != Stop && order.Type != StopLimit))
+                if (instrument == null || order.Amount <= 0 || (order.Type != Market && order.Type != Limit && order.Type != Stop && order.Type != StopLimit && order.Type != Oco))
                 {
                     Send(OrderMessage(order, StatusRejected, ExecutionRefused, 0, 0, DateTime.UtcNow));
                     return;
                 }
+                // An OCO order works as two orders of its side, amount and validity: a limit at its price and a stop at
+                // its stop price, bound to the limit, so that the fill or cancel of either cancels the other.
+                WorkingOrder stop = null;
+                if (order.Type == Oco)
+                {
+                    order.Type = Limit;
+                    stop = order.Leg(NextId(), Stop, order.StopPrice);
+                    order.StopPrice = 0;
+                }
                 orders.Add(order);
                 Send(OrderMessage(order, StatusNew, ExecutionNew, 0, 0, DateTime.UtcNow));
+                if (stop != null)
+                {
+                    orders.Add(stop);
+                    Send(OrderMessage(stop, StatusNew, ExecutionNew, 0, 0, DateTime.UtcNow));
+                }
                 TryFill(order, market.StepAt(DateTime.UtcNow));
+                if (stop != null && orders.Contains(stop))
+                    TryFill(stop, market.StepAt(DateTime.UtcNow));
             }
         }
 
@@ -204,6 +240,12 @@ namespace TradeServer
                 orders.Remove(order);
                 order.RequestId = requestId;
                 Send(OrderMessage(order, StatusCancelled, ExecutionCancelled, 0, 0, DateTime.UtcNow));
+                // The order linked to it one-cancels-other (bound either way) is cancelled with it.
+                foreach (WorkingOrder linked in orders.FindAll(x => x.BoundTo == order.OrderId || x.OrderId == order.BoundTo))
+                {
+                    orders.Remove(linked);
+                    Send(OrderMessage(linked, StatusCancelled, ExecutionCancelled, 0, 0, DateTime.UtcNow));
+                }
             }
         }
 
@@ -388,7 +430,9 @@ namespace TradeServer
             fills.Add(new FillRecord { Time = time, TradeId = tradeId, OrderId = order.OrderId, PositionId = positionId, Instrument = order.Instrument.Name, Side = order.Side, Amount = order.Amount, Result = result, Balance = Balance, Status = status });
             // A fill's execution type (31, filled): the terminal makes the order's state message of it.
             Send(OrderMessage(order, StatusFilled, ExecutionFilled, order.Amount, price, time));
-            Send(TradeMessage(order, tradeId, positionId, price, pnl, time));
+            FieldSet trade = TradeMessage(order, tradeId, positionId, price, pnl, time);
+            trades.Add(trade);
+            Send(trade);
             Send(AccountMessage());
         }
 
@@ -507,6 +551,12 @@ namespace TradeServer
             m.SetDateTime(f.Timestamp, time);
             foreach (KeyValuePair<int, object> field in order.Protection)
                 m.SetValue(field.Key, field.Value);
+            // A reported event (all but the pending new of the logon's working orders) is a row of the order book report, at
+            // the order's creation time, as the terminal lists an order's events in its order history (OrderHistory.FromMessage).
+            if (executionType != 1)
+                orderBook.Add(new KeyValuePair<DateTime, List<string>>(time, new List<string> { AccountId.ToString(), order.Instrument?.Name ?? "", order.Instrument?.TradableId.ToString() ?? "",
+                    TradeServer.Market.RouteName, order.OrderId.ToString(), EventNames[executionType], order.Side == Buy ? "Buy" : "Sell", order.Type.ToString(),
+                    TifNames.ContainsKey(order.Validity) ? TifNames[order.Validity] : "", Number(order.Amount), Number(order.Price), Number(order.StopPrice), "0", Millis(order.Created), Login }));
             return m;
         }
 
@@ -649,8 +699,10 @@ namespace TradeServer
         /// The answer to a report request (472): one part (473) that ends the answer, holding one table. The
         /// report it names (its id): 149 the account's trades of the period (time, instrument, the position's
         /// status after the trade, side, amount, result), 150 its balance operations of the period (the
-        /// opening deposit, and the result of each trade that closed a position, with the balance after it);
-        /// any other, the account's open positions (account, instrument, side, amount, open price).
+        /// opening deposit, and the result of each trade that closed a position, with the balance after it),
+        /// 151 its order book of the period (each order event it reported: account, instrument, order, event, side,
+        /// type, validity, amount, prices, time); any other, the account's open positions (account, instrument, side,
+        /// amount, open price).
         /// </summary>
         public FieldSet Report(FieldSet request, int requestId)
         {
@@ -681,6 +733,14 @@ namespace TradeServer
                     foreach (FillRecord fill in fills.FindAll(x => x.Time >= from && x.Time <= to))
                         rows.Add(new List<string> { Millis(fill.Time), fill.Instrument, fill.Status, fill.PositionId.ToString(), fill.Side == Buy ? "Buy" : "Sell", Number(fill.Amount), Number(fill.Result), "0", "", "" });
                 }
+                else if (reportId == OrderBookReportId)
+                {
+                    names = new[] { "order_book_account", "order_book_symbol", "tradableinstrumentid", "order_book_route", "order_book_orderid", "order_book_event", "order_book_side", "order_book_type",
+                        "order_book_tif", "order_book_quantity", "order_book_price", "order_book_stop_price", "order_book_disclosed_qty", "order_book_datetime", "order_book_modified_by" };
+                    types = new byte[] { 0, 0, 0, 0, 0, 0, 0, 0, 0, 1, 1, 1, 1, 3, 0 };
+                    foreach (KeyValuePair<DateTime, List<string>> row in orderBook.FindAll(x => x.Key >= from && x.Key <= to))
+                        rows.Add(row.Value);
+                }
                 else if (reportId == 150)
                 {
                     names = new[] { "account", "login", "createdat", "accountoperationid", "orderid", "positionid", "tradeid", "operationtype", "value", "currency", "comments", "balance" };
@@ -700,7 +760,7 @@ namespace TradeServer
                 }
             }
             FieldSet table = new FieldSet(75);
-            table.SetString(f.Name, reportId == 149 ? "trades" : reportId == 150 ? "operations" : "positions");
+            table.SetString(f.Name, reportId == 149 ? "trades" : reportId == 150 ? "operations" : reportId == OrderBookReportId ? "orders" : "positions");
             FieldSet columns = new FieldSet(76);
             for (int i = 0; i < names.Length; i++)
             {
@@ -768,6 +828,19 @@ namespace TradeServer
             // The stop loss (and its limit) and take profit the order carries, with their kinds, and
             // its product type, as the request sent them.
             public readonly Dictionary<int, object> Protection = new Dictionary<int, object>();
+
+            /// <summary>
+            /// The other leg of an OCO order: an order of the type at the price given, with this order's instrument, side,
+            /// amount, validity, comment, request and protection, bound to this order.
+            /// </summary>
+            public WorkingOrder Leg(long orderId, int type, double price)
+            {
+                WorkingOrder leg = new WorkingOrder { OrderId = orderId, Instrument = Instrument, Side = Side, Type = type, Amount = Amount, Price = price, StopPrice = price,
+                    Validity = Validity, Comment = Comment, Created = Created, RequestId = RequestId, BoundTo = OrderId };
+                foreach (KeyValuePair<int, object> field in Protection)
+                    leg.Protection[field.Key] = field.Value;
+                return leg;
+            }
 
             public void KeepProtection(FieldSet request)
             {
