@@ -287,7 +287,8 @@ namespace Tests.OrderEntry015
                 Assert.True(Changed(empty, withLine) > 500, "the order line was not painted");
 
                 cache.ConnectionManager.CancelOrderList(new List<string> { orders.Orders[0].PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.Count == 0; }), "the cancelled order's line stayed");
+                // Only the markers of the day's trades (the fills of earlier tests, sent again at logon) stay.
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.All(t => t is TradeMarker); }), "the cancelled order's line stayed");
                 Assert.True(Changed(withLine, Tests.Chart017.ChartTests.Paint(chart)) > 500, "the cancelled order's line is still painted");
             }
             finally
@@ -367,7 +368,7 @@ namespace Tests.OrderEntry015
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.OfType<SlTpOrderTool>().Any(t => t.Price == 0.47); }), "the modified stop loss's line did not move");
 
                 cache.ConnectionManager.CancelOrderList(new List<string> { orders.Orders[0].PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.Count == 0; }), "the cancelled order's lines stayed");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.All(t => t is TradeMarker); }), "the cancelled order's lines stayed");
             }
             finally
             {
@@ -406,7 +407,7 @@ namespace Tests.OrderEntry015
 
                 var alert = AlertManagement.AlertManager.Instance.Alerts.Single();
                 AlertManagement.AlertManager.Instance.SendCommand(alert.AlertID, alert.AccountId, com.TalnoNor.Trading.Alerts.AlertCommand.Delete);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.Count == 0; }), "the removed alert's line stayed");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.OrdersRenderer.Tools.All(t => t is TradeMarker); }), "the removed alert's line stayed");
             }
             finally
             {
@@ -464,7 +465,7 @@ namespace Tests.OrderEntry015
 
                 var alert = AlertManagement.AlertManager.Instance.Alerts.Single();
                 AlertManagement.AlertManager.Instance.SendCommand(alert.AlertID, com.TalnoNor.Trading.Alerts.AlertCommand.Delete);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return list.Rows.Count == 0 && chart.OrdersRenderer.Tools.Count == 0; }), "the removed alert stayed");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return list.Rows.Count == 0 && chart.OrdersRenderer.Tools.All(t => t is TradeMarker); }), "the removed alert stayed");
             }
             finally
             {
