@@ -263,6 +263,9 @@ namespace App.Trading.Ui {
         static public void PopulateMenu(ToolStripMenuItem quickSLTPItem, ModifyScreenCallback showModifyScreen, bool removeSLVisible, bool removeTPVisible, bool slTpVisible, PlacedFrom ModifyFromScreen, bool usePointSize = false, double? pointSize = null, OrderTypes.ProtectiveOrder orderToChangeSlTp = null)
         {
             Instance._showModifyScreen = showModifyScreen;
+            // The remove and customize items are shared by the panels' menus: they leave the menu that held them
+            // last (Mono's collections do not, and draw an item only in the menu that laid it out last).
+            menu_NoStop.Owner = menu_NoTarget.Owner = menu_Customize.Owner = null;
             quickSLTPItem.DropDownItems.Clear();
             quickSLTPItem.DropDownItems.AddRange(GetQuickSLTPMenu(removeSLVisible, removeTPVisible, slTpVisible, ModifyFromScreen, usePointSize, pointSize, orderToChangeSlTp).ToArray());
         }
