@@ -193,7 +193,7 @@ namespace AccountSelection
                 return;
             }
 
-            progressBarX1.Value = progressBarX1.Value + 1;
+            progressBarX1.SetProgress(progressBarX1.Value + 1);
             // The status replaces the bar only when the count reaches exactly the Maximum passed
             // to BeginProcessing; fewer calls leave IsProcessing true and the button disabled.
             if (progressBarX1.Value == progressBarX1.Maximum)
