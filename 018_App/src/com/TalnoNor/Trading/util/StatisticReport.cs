@@ -9,7 +9,7 @@ namespace com.TalnoNor.Trading.util
     /// The statistics of a strategy run or of an account's history: the rows (StatisticItem) as they
     /// come, and the figures over them: profit, counts and extremes of the winning and losing trades,
     /// their runs, and the drawdowns of the balance from the initial balance on. A trade is a
-    /// closing row; every row adds its result and commission to the net profit.
+    /// closing row; every row but a balance operation (Total) adds its result and commission to the net profit.
     /// </summary>
     [Serializable]
     public partial class StatisticReport : IDisposable
@@ -334,8 +334,12 @@ namespace com.TalnoNor.Trading.util
         {
             double net = item.profit + item.commission;
             int side = PositionSide(item);
-            NetProfit.Add(side, net);
-            Commission.Add(side, item.commission);
+            // A balance operation (a deposit or withdrawal, a row of type Total) only moves the balance.
+            if (item.type != AccountPerformanceRowsType.Total)
+            {
+                NetProfit.Add(side, net);
+                Commission.Add(side, item.commission);
+            }
 
             if (item.isClosed && item.type == AccountPerformanceRowsType.Closed)
             {
