@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using App.Runtime;
+using Charting;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using com.TalnoNor.Trading.util;
+using Tests.Connect006;
+using Tests.Core018;
+using TradeHistory;
+using Xunit;
+using Timer = System.Windows.Forms.Timer;
+
+namespace Tests.Panels015
+{
+    public class PanelFaultsBTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public PanelFaultsBTests(StandInServer server)
+        {
+            this.server = server;
+            MarketPanelsTests.SetUpThemes();
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+        }
+
+        /// <summary>
+        /// The positions panel's row menu fills its Quick SL/TP submenu with the shared Remove SL, Remove TP and
+        /// Customize entries; opened after it, the working orders panel's row menu shows them in its own Quick SL/TP
+        /// submenu (each entry of the open submenu is drawn: it is visible there), with their texts.
+        /// </summary>
+        [Fact]
+        public void OrdersQuickSltpSubmenuShowsItsRemoveAndCustomizeEntriesAfterThePositionsMenu()
+        {
+            Positions.PositionsPanel positions = null;
+            Positions.OrdersPanel orders = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
+
+                positions = new Positions.PositionsPanel(Charting.AppContext.Instance, false);
+                positions.Show();
+                positions.SetPanelMode(FormActivation.PanelState.Normal);
+                positions.populate();
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return positions.PositionStore.Rows.Count > 0; }), "the position is not listed");
+                positions.PositionStore.SelectRow((QuickTableControls.TableRow)positions.PositionStore.Rows[0]);
+                ((ToolStripDropDown)OpenQuickSltp(positions, positions.GetMenuCommandById("panel.positions.menu.Quick_SLTP")).Owner).Close();
+                Application.DoEvents();
+
+                orders = new Positions.OrdersPanel(Charting.AppContext.Instance);
+                orders.Show();
+                orders.SetPanelMode(FormActivation.PanelState.Normal);
+                orders.populate();
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.PositionStore.Rows.Count > 0; }), "the working order is not listed");
+                orders.PositionStore.SelectRow((QuickTableControls.TableRow)orders.PositionStore.Rows[0]);
+                ToolStripMenuItem quickSltp = OpenQuickSltp(orders, orders.GetMenuCommandById("panel.orders.menu.Quick_SLTP"));
+
+                List<ToolStripItem> entries = quickSltp.DropDownItems.Cast<ToolStripItem>().Where(i => !(i is ToolStripSeparator)).ToList();
+                string remove = Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Remove");
+                Assert.Subset(new HashSet<string>(entries.Select(i => i.Text)), new HashSet<string> { remove + " " + Localization2.Translate("panel.orders.SL"),
+                    remove + " " + Localization2.Translate("panel.orders.TP"), Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Customize") });
+                Assert.Equal(new string[0], entries.Where(i => !i.Visible).Select(i => i.Text));
+                ((ToolStripDropDown)quickSltp.Owner).Close();
+            }
+            finally
+            {
+                orders?.Dispose();
+                positions?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>The panel's row menu shown with its Quick SL/TP submenu open, as the pointer opens it.</summary>
+        private static ToolStripMenuItem OpenQuickSltp(Control panel, ToolStripMenuItem quickSltp)
+        {
+            ((ToolStripDropDown)quickSltp.Owner).Show(panel, new System.Drawing.Point(10, 10));
+            Application.DoEvents();
+            quickSltp.ShowDropDown();
+            Application.DoEvents();
+            return quickSltp;
+        }
+
+        /// <summary>
+        /// Place all of a basket of two rows (made in the basket's order dialog) sends both orders, and each order's
+        /// callback moves the basket's progress without an error: the two positions open and no callback logs a failure.
+        /// </summary>
+        [Fact]
+        public void BasketPlaceAllOfTwoRowsEndsWithoutACallbackError()
+        {
+            App.Panels.BasketPanel panel = null;
+            Timer dialogDriver = new Timer { Interval = 200 };
+            Timer answer = new Timer { Interval = 200 };
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                int before = positions.Positions2.Count;
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                Trading.Orders.IInstrument gbpUsd = cache.Instruments.GetInstrumentByTradableRoute("1002", 1);
+                panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("BASKETPANEL");
+                panel.Show();
+                panel.SetPanelMode(null);
+                panel.populate();
+                Application.DoEvents();
+                // (the user picks the symbol in the order dialog and presses its button)
+                Trading.Orders.IInstrument symbol = eurUsd;
+                dialogDriver.Tick += (sender, e) =>
+                {
+                    OrderEntry.AdvancedOrderEntry entry = Application.OpenForms.OfType<AccountPerformance.ResizableDialog>()
+                        .SelectMany(Descendants).OfType<OrderEntry.AdvancedOrderEntry>().FirstOrDefault();
+                    if (entry == null)
+                        return;
+                    dialogDriver.Stop();
+                    entry.SetSymbol(symbol);
+                    entry.SubmitOrder();
+                };
+                dialogDriver.Start();
+                panel.GetMenuCommandById("panel.BasketOrder.menu.AddBasket").PerformClick();
+                symbol = gbpUsd;
+                dialogDriver.Start();
+                panel.GetMenuCommandById("panel.BasketOrder.menu.AddBasket").PerformClick();
+                QuickTableControls.QuickTable grid = Descendants(panel).OfType<QuickTableControls.QuickTable>().Single();
+                Assert.Equal(2, grid.Rows.Count);
+
+                long logged = new FileInfo(Utils.TraceFilePath).Length;
+                // (the confirmation of Place all is answered Yes)
+                answer.Tick += (s, e) =>
+                {
+                    foreach (OrderEntry2.AdvancedMessageBox box in Application.OpenForms.OfType<OrderEntry2.AdvancedMessageBox>().ToList())
+                        box.DialogResult = DialogResult.Yes;
+                };
+                answer.Start();
+                Descendants(panel).OfType<AdvancedButton>().Single(b => b.Name == "placeAllActiveOrdersButton").PerformClick();
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return positions.Positions2.Count == before + 2; }), "the basket's two orders did not both open");
+                // (the orders' callbacks come after their fills)
+                DateTime settled = DateTime.UtcNow.AddSeconds(2);
+                while (DateTime.UtcNow < settled)
+                    Application.DoEvents();
+
+                string log;
+                using (FileStream stream = new FileStream(Utils.TraceFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    stream.Seek(logged, SeekOrigin.Begin);
+                    log = new StreamReader(stream).ReadToEnd();
+                }
+                Assert.DoesNotContain("OrderEntryBase::OrderCallBack()", log);
+            }
+            finally
+            {
+                dialogDriver.Dispose();
+                answer.Dispose();
+                foreach (Form open in Application.OpenForms.OfType<AccountPerformance.ResizableDialog>().ToList())
+                    open.Dispose();
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+    }
+
+    public class AccountPerformanceNoTradeTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public AccountPerformanceNoTradeTests(StandInServer server)
+        {
+            this.server = server;
+            MarketPanelsTests.SetUpThemes();
+        }
+
+        /// <summary>
+        /// With no trade yet, the account performance panel's data of today (the server's balance operations
+        /// report: the opening deposit) has a net P/L of 0: the deposit moves the balance, it is no profit.
+        /// </summary>
+        [Fact]
+        public void OpeningDepositIsNoNetProfit()
+        {
+            AccountPerformance.AccountPerformancePanel provider = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                provider = new AccountPerformance.AccountPerformancePanel(new App.Panels.BacktestContext());
+                provider.Accounts = new List<Account> { account };
+                ManualResetEventSlim loaded = new ManualResetEventSlim();
+                provider.ReloadDataFinished += loaded.Set;
+                Assert.True(provider.ReloadData(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1), false, true));
+                Assert.True(loaded.Wait(20000), "the reload did not end");
+
+                StatisticReport report = provider.Item.Report;
+                Assert.Contains(report.ReportHistory.Cast<StatisticItem>(), item => item.type == AccountPerformanceRowsType.Total && item.profit > 0);
+                Assert.Equal(0, report.NetProfit[StatisticRowType.Total]);
+            }
+            finally
+            {
+                provider?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+    }
+}
