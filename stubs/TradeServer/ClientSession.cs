@@ -3,7 +3,8 @@
 // replace (47), the close-account request (511), logout (56), the history reload subscription (433, no notice follows), the history's
 // last change (437), the dividends of a date range (497), the user's price alerts (484-486), the models of the user's
 // portfolio management system (465 create, 466 list, 468 remove) and its metadata (482) and an account's portfolio statistics (479, also on a
-// connection without logon), and streams quotes of the subscribed instruments and the cross rates into USD.
+// connection without logon) and the market algorithms (453: MarketAlgorithms), and streams quotes of the subscribed
+// instruments and the cross rates into USD.
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
@@ -26,6 +27,7 @@ namespace TradeServer
         private readonly Dictionary<long, HashSet<int>> subscriptions = new Dictionary<long, HashSet<int>>();
         private TradingAccount account;
         private bool closed;
+        private readonly MarketAlgorithms algorithms;
 
         public ClientSession(TcpClient client, Market market, ServerOptions options)
         {
@@ -34,6 +36,7 @@ namespace TradeServer
             this.options = options;
             client.NoDelay = true;
             channel = new FrameChannel(client.GetStream());
+            algorithms = new MarketAlgorithms(market);
         }
 
         public void Run()
@@ -184,6 +187,11 @@ namespace TradeServer
                 case 497:
                     Dividends(request, requestId);
                     break;
+                case 453:
+                    // A market algorithm's subscription (or its end).
+                    foreach (FieldSet figures in algorithms.Subscribe(request))
+                        Send(figures);
+                    break;
                 case 433:
                     // The subscription to history reload notices: the walk's history never changes
                     // afterwards, so none follows.
@@ -301,6 +309,18 @@ namespace TradeServer
             // validity,...): market and limit for day, GTC, IOC and FOK; stop and stop-limit for day and GTC.
             route.SetString(f.TifsForOrderTypes, "1:1,2,3,4;3:1,2,3,4;2:1,2;4:1,2");
             Send(route);
+            // The route's brokers (91: one source, 55, each; its name and external id), which its trades name.
+            FieldSet brokers = TradingAccount.Message(91, -1);
+            brokers.SetInt(f.RouteId, Market.RouteId);
+            for (short broker = 1; broker < Market.Brokers.Length; broker++)
+            {
+                FieldSet source = new FieldSet(55);
+                source.SetShort(f.SourceId, broker);
+                source.SetString(f.Source, Market.Brokers[broker]);
+                source.SetString(f.SourceExtId, Market.Brokers[broker]);
+                brokers.AddGroup(source);
+            }
+            Send(brokers);
 
             // The trading-session status its instruments are in (119, id 1), as the terminal's trading
             // checks read it: opening, modifying and cancelling orders are allowed (its operations: open;
@@ -345,6 +365,9 @@ namespace TradeServer
                 m.SetInt(f.TradeSessionStatusId, SessionStatusId);
                 m.SetValue(f.RouteIds, new[] { Market.RouteId });
                 m.SetValue(f.TradeRouteIds, new[] { Market.RouteId });
+                // A stock's market capitalization: its shares at the previous day's close.
+                if (instrument.Shares > 0)
+                    m.SetDouble(f.FieldMarketCap, instrument.Shares * market.Day(instrument, market.StepAt(DateTime.UtcNow)).PreviousClose);
                 Send(m);
                 SendOptions(instrument);
             }
@@ -399,6 +422,8 @@ namespace TradeServer
                 SendRights();
                 foreach (FieldSet alert in UserAlerts.Of(account.Login).Snapshot())
                     Send(alert);
+                foreach (FieldSet announcement in algorithms.Announcements())
+                    Send(announcement);
             }
 
             FieldSet finish = TradingAccount.Message(68, -1);
@@ -627,14 +652,14 @@ namespace TradeServer
             // to modify (type, amount, price, validity).
             "VISIBILITY_ROUTE=$ALL$", "VISIBILITY_INSTRUMENT_TYPE=$ALL$",
             "FUNCTION_MODIFY_ORDERTYPE", "FUNCTION_MODIFY_AMOUNT", "FUNCTION_MODIFY_PRICE", "FUNCTION_MODIFY_TIF",
-            // The market panels over what it serves: the aggressor balance of the trades it answers (they carry no
-            // brokers), the trading ideas and portfolio instruments it sends (none), the high/low and gainers/losers
-            // lists of the algorithms it announces (none).
+            // The market panels over what it serves: the aggressor balance of the trades it answers (each names its
+            // buyer's and seller's broker), the trading ideas and portfolio instruments it sends (none), the high/low
+            // and gainers/losers lists of the algorithms it announces.
             "FUNCTION_AGGRESSOR_BALANCE", "FUNCTION_MARKET_SIGNALS", "FUNCTION_INSTRUMENT_PORTFOLIO",
             "FUNCTION_HIGH_LOW_ALGORITHM", "FUNCTION_GAINERS_LOSERS_ALGORITHM",
             // Stop loss and take profit of orders and positions, kept with the order (and as orders bound to a position).
             "FUNCTION_SLTP",
-            // The heatmap of the instruments it sends (none with a market capitalization: an empty map).
+            // The heatmap of its stocks' list, each stock with its market capitalization.
             "FUNCTION_HEATMAP",
             // The dividends calendar of the equities it sends.
             "FUNCTION_DIVIDENDS",
@@ -709,15 +734,17 @@ namespace TradeServer
                     quote.SetDateTime(f.Date, time);
                     Send(quote);
 
-                    // Every fourth step also trades, at the mid, bought or sold as the mid moved.
+                    // Every fourth step also trades, at the mid, bought or sold as the mid moved, between two of the
+                    // route's brokers.
                     if (step % 4 == 0)
                     {
                         FieldSet trade = TradingAccount.Message(103, -1);
                         trade.SetLong(f.TradableInstrumentId, instrument.TradableId);
                         trade.SetInt(f.RouteId, Market.RouteId);
                         trade.SetDouble(f.Price, instrument.Round((bid + ask) / 2));
-                        trade.SetDouble(f.Volume, 100000);
+                        trade.SetDouble(f.Volume, Market.TradeVolume);
                         trade.SetByte(f.Type, market.TradeSide(instrument, step));
+                        trade.SetInt(f.SourceBuyerSellerId, market.TradeBrokers(instrument, step));
                         trade.SetDateTime(f.Date, time);
                         Send(trade);
                     }
@@ -745,6 +772,8 @@ namespace TradeServer
                     }
                     Send(depth);
                 }
+                foreach (FieldSet figures in algorithms.Step(step))
+                    Send(figures);
             }
             catch (Exception)
             {
@@ -828,7 +857,7 @@ namespace TradeServer
         /// <summary>
         /// The ticks of the walk in a range (period 0), at most the latest 5000: every step's quote
         /// (bid, ask and their sizes), or for the trades history every fourth step's trade at the
-        /// mid, as the quotes and trades are streamed.
+        /// mid with its brokers, as the quotes and trades are streamed.
         /// </summary>
         private void Ticks(FieldSet answer, StandInInstrument instrument, DateTime from, DateTime to, bool trades)
         {
@@ -845,8 +874,9 @@ namespace TradeServer
                 if (trades)
                 {
                     tick.SetDouble(f.Price, instrument.Round((bid + ask) / 2));
-                    tick.SetDouble(f.Volume, 100000);
+                    tick.SetDouble(f.Volume, Market.TradeVolume);
                     tick.SetByte(f.Type, market.TradeSide(instrument, step));
+                    tick.SetInt(f.SourceBuyerSellerId, market.TradeBrokers(instrument, step));
                 }
                 else
                 {

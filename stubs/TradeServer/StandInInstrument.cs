@@ -41,6 +41,11 @@ namespace TradeServer
         /// </summary>
         public double Dividend;
 
+        /// <summary>
+        /// An equity's shares outstanding (0: none): its market capitalization is their value at the price.
+        /// </summary>
+        public long Shares;
+
         public double Round(double price)
         {
             return System.Math.Round(System.Math.Round(price / PointSize) * PointSize, 8);

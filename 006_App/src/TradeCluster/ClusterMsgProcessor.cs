@@ -526,13 +526,14 @@ namespace TradeCluster
 		{
 			// The session's property bag, the ping time, the history reload id, the alert requests and the
 			// portfolio statistics, portfolio model and account groups (metadata) requests, the dividends requests, an
-			// option position's exercise, a reserved withdrawal and a close-account request go to the first (trade)
-			// stream, as any request of no account or node.
+			// option position's exercise, a reserved withdrawal, a close-account request and an algorithm's subscription
+			// go to the first (trade) stream, as any request of no account or node.
 			if (message is Connections.PropertyBagMessage || message is Connections.PingRequest || message is Connections.TradeMessage2
 				|| message is Connections.AlertRaisedMessage || message is Connections.AlertChangedMessage || message is Connections.AlertCancelCommand
 				|| message is Connections.PortfolioStatisticsRequest || message is Connections.SystemModelMessage || message is Connections.OutputEnvelope
 				|| message is Connections.HistoryRangeRequest || message is Connections.PositionStatusMessage
-				|| message is global::Connection.ReserveWithdrawOperation || message is Connections.AccountStateRequest)
+				|| message is global::Connection.ReserveWithdrawOperation || message is Connections.AccountStateRequest
+				|| message is Connections.AlgorithmSubscribeMessage)
 				this._firstConnectionProcessor?.SendMessageToVendor(message);
 			else
 				this.RouteRequest(message);

@@ -22,6 +22,7 @@ namespace Algorithms
 
         public List<int> RouteIds = new List<int>();
 
+        /// <summary>The instrument group ids the algorithm runs on (the algorithm message's instrument group ids).</summary>
         public List<int> ExcludedIds = new List<int>();
 
         /// <summary>The algorithm's id under the names the subscribers pass to AlgorithmCache.Subscribe/Unsubscribe.</summary>
@@ -36,11 +37,6 @@ namespace Algorithms
         public List<AlgorithmDataRange> GetDataRanges() => DataRanges;
 
         public List<int> Routes() => RouteIds;
-
-        /// <summary>The instrument group ids the algorithm runs on (empty while the algorithm message names none).</summary>
-        public List<int> InstrumentGroupIds = new List<int>();
-
-        public List<int> InstrumentGroups() => InstrumentGroupIds;
 
         public AlgorithmInfo(long AlgorithmId, AlgorithmType AlgorithmType, string AlgorithmName, AlgorithmStatus AlgorithmStatus)
         {

@@ -3342,8 +3342,10 @@ namespace TradeHistory
 		}
 
 		/// <summary>
-		/// A message for a known route adds its instruments to the existing collection; the first
-		/// message for a route creates the collection.
+		/// A message for a known route adds its instruments (the route's sources: its brokers) to the
+		/// existing collection; the first message for a route creates the collection. The route's
+		/// brokers (GetBrokers, GetSeriesEntry) are the collection's sources: the broker's name is the
+		/// source's external id, its text the source's name.
 		/// </summary>
 		private void ApplyInstrumentsMessage(InstrumentsMessage msg)
 		{
@@ -3356,8 +3358,9 @@ namespace TradeHistory
 				}
 				else
 				{
-					instrumentCollections.TryAdd(msg.RequestId, new InstrumentCollection(msg.Instruments));
+					instrumentCollections.TryAdd(msg.RequestId, value = new InstrumentCollection(msg.Instruments));
 				}
+				SetBrokers(msg.RequestId, value.InstrumentsById.Values.Select(source => new BrokerEntry(source.Id, source.ExternalId, source.Name)));
 			}
 		}
 

@@ -82,7 +82,8 @@ namespace TradeHistory
         AggressorBalance = Flag33,
         AdvancedToolStrip = Flag33,
         DelayedData = Flag33,
-        NoteMessage = Flag33,
+        // The aggressor balance's subscription: the trades it counts (Quote3Message, as Trade).
+        NoteMessage = Flag36,
         IPOCalendar = Flag33,
         Scalper = Flag33,
         AFPSUB = Flag33

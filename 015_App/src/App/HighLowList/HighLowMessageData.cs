@@ -5,11 +5,11 @@ using HighLowEvents;
 namespace App.HighLowList
 {
     /// <summary>
-    /// The high / low list's entries of a high-low algorithm message (AlgorithmHighLowMessage.Entries). The
-    /// message's events carry the symbol, the price, the previous price, the time and the event's kind; the
-    /// change is price - previous and the change in percent is taken against the previous price (0 when no
-    /// previous price came). The events carry no instrument ids, exchange, market, volume or monthly flag:
-    /// those stay empty / 0 / false, so the list resolves the instrument by its symbol row only.
+    /// The high / low list's entries of a high-low algorithm message (AlgorithmHighLowMessage.Entries), from the
+    /// fields the decoder (HighLowDecoder) reads into each event: the symbol (Symbol), the tradable id (Id) on its
+    /// quote route (Offset, the route id), the trading exchange (Description), the last price (Bottom), the change
+    /// (Next) and the change in percent (Previous), the volume (Score), the time and the event's kind. The events
+    /// carry no market or monthly flag: those stay empty / false.
     /// </summary>
     public static class HighLowMessageData
     {
@@ -26,14 +26,17 @@ namespace App.HighLowList
                 {
                     continue;
                 }
-                double change = entry.Previous != 0 ? entry.Price - entry.Previous : 0;
                 result.Add(new HighLowData
                 {
                     Symbol = entry.Symbol,
+                    TradableId = entry.Id,
+                    QuoteRouteId = entry.Offset,
+                    Exchange = entry.Description,
                     EventType = entry.EventType,
-                    Last = entry.Price,
-                    Change = change,
-                    ChangePercentage = entry.Previous != 0 ? change / entry.Previous * 100.0 : 0,
+                    Last = entry.Bottom,
+                    Change = entry.Next,
+                    ChangePercentage = entry.Previous,
+                    Volume = entry.Score,
                     Time = entry.Time,
                 });
             }

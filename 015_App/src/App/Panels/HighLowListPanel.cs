@@ -409,7 +409,7 @@ namespace App.Panels
                     foreach (Algorithm2 cacheItem in highVolAlgorithmCacheItemCollection.GetAlgorithmsByType(AlgorithmType.HighLowbyLogic))
                     {
                         availableRoutes.AddRange(cacheItem.Routes());
-                        availableInstrumentGroups.AddRange(cacheItem.InstrumentGroups());
+                        availableInstrumentGroups.AddRange(cacheItem.ExcludedIds);
                     }
                 }
                 // An instrument is hidden from the lookup unless both its group and its quote

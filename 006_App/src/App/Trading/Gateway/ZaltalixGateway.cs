@@ -197,7 +197,8 @@ namespace App.Trading.Gateway
             // model's removal and a metadata message (the portfolio's account groups) are sent as they are; an
             // option position's exercise (or its cancel) goes as the order requests go, waiting for the answer; a
             // reserved withdrawal goes as the server's account operation request; a close-account request waits for
-            // the request's status.
+            // the request's status; an algorithm's subscription (or its end) goes as the server's algorithm subscribe
+            // request.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
@@ -222,6 +223,8 @@ namespace App.Trading.Gateway
                 TalnoNor.Messages.OrderPlacementMessage.SendOperation(this, withdrawal);
             else if (message is global::Connections.AccountStateRequest closeAccountRequest)
                 TalnoNor.Messages.CloseAccountRequestMessage.Process(this, closeAccountRequest);
+            else if (message is global::Connections.AlgorithmSubscribeMessage algorithmRequest)
+                SendRequest(new TalnoNor.Messages.AlgorithmSubscribeRequest { SubscriptionId = algorithmRequest.AlgorithmId, SubscribeType = algorithmRequest.SubscribeType });
             else
                 DispatchRequest(message);
         }
@@ -1043,9 +1046,18 @@ namespace App.Trading.Gateway
                 case 101:
                     NotifyListeners(message);
                     return;
+                // Also the market algorithms (announced, their lists, the heatmap) and the custom lists, as the
+                // other version of this processor (App/Messaging/VendorConnection.cs) hands them on.
                 case 121:
                 case 443:
                 case 449:
+                case 454:
+                case 455:
+                case 456:
+                case 501:
+                case 505:
+                case 510:
+                case 494:
                     NotifyListeners(message);
                     return;
                 case 123:

@@ -1,0 +1,120 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using App.Runtime;
+using Charting;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using QuickTableControls;
+using Tests.Connect006;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    /// <summary>
+    /// The market panels over the stand-in's simulated market: the lists of its market algorithms (high/low), the
+    /// heatmap of its stocks, the aggressor balance of its trades' brokers and the dividends calendar.
+    /// </summary>
+    public class MarketListsTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public MarketListsTests(StandInServer server)
+        {
+            this.server = server;
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            ThemeManager.Grids = new CultureProvider(Localization2.GetCulture);
+            AdvancedForm.myDesignMode = false;
+            com.TalnoNor.Trading.util.Utils.PrepareCulture();
+        }
+
+        /// <summary>
+        /// The high/low list, with XYZ picked in its symbol lookup (which offers the instruments the server's
+        /// high/low algorithm runs on), subscribes to the algorithm and lists XYZ's high of the day and its low,
+        /// each at its price.
+        /// </summary>
+        [Fact]
+        public void HighLowListShowsTheDaysHighAndLow()
+        {
+            App.Panels.HighLowListPanel panel = null;
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            try
+            {
+                Scripts014.ChartScriptTests.Connect(server);
+                panel = new App.Panels.HighLowListPanel(Charting.AppContext.Instance);
+                panel.Show();
+                panel.populate();
+                var lookup = (AccountLookup.AdvancedSymbolLookup)typeof(App.Panels.HighLowListPanel).GetField("symbolLookup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                Trading.Orders.IInstrument xyz = Assert.Single(lookup.DataProvider.AllInstruments, x => x.ShortName == "XYZ");
+                lookup.DataProvider.SelectedInstruments = new System.Collections.Generic.List<Trading.Orders.IInstrument> { xyz };
+                panel.populate();
+                QuickTable high = Find<QuickTable>(panel, "highTable"), low = Find<QuickTable>(panel, "lowTable");
+                Assert.True(Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return high.Rows.Count > 0 && low.Rows.Count > 0; }), "no high or low row came");
+                Assert.Equal("XYZ", high.Rows[0].Cells[0, true].Text);
+                Assert.Equal("XYZ", low.Rows[0].Cells[0, true].Text);
+                Assert.True(double.Parse(high.Rows[0].Cells[3, true].Text) > double.Parse(low.Rows[0].Cells[3, true].Text));
+            }
+            finally
+            {
+                panel?.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The aggressor balance of XYZ counts its trades by the brokers they name: the buyers' table lists a row
+        /// for each buying broker, by the route's broker name.
+        /// </summary>
+        [Fact]
+        public void AggressorBalanceListsTheTradesBrokers()
+        {
+            Positions.AggressorBalancePanel panel = null;
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            try
+            {
+                Scripts014.ChartScriptTests.Connect(server);
+                panel = new Positions.AggressorBalancePanel(Charting.AppContext.Instance, false);
+                panel.Show();
+                panel.populate();
+                var lookup = (AccountLookup.AdvancedSymbolLookup)Field(panel, "kew");
+                lookup.DataProvider.SelectedInstrument = UserSession.Current.GetInstrumentCache().GetInstrumentsByTradableId("1004").First();
+                QuickTable buyers = (QuickTable)Field(panel, "keg");
+                Assert.True(Core018.PositionTests.WaitFor(() => { Application.DoEvents(); panel.RecalculateTotal(); return buyers.Rows.Count > 0; }), "no buyer row came");
+                Assert.Contains(buyers.Rows[0].Cells[1, true].Text, new[] { "ALPHA", "BRAVO", "CHARLIE", "DELTA", "ECHO" });
+            }
+            finally
+            {
+                panel?.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        private static T Find<T>(Control parent, string name) where T : Control
+        {
+            foreach (Control child in parent.Controls)
+            {
+                T found = child as T != null && child.Name == name ? (T)child : Find<T>(child, name);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+    }
+}
