@@ -583,9 +583,10 @@ namespace TradeServer
         }
 
         /// <summary>
-        /// The dividends (498) that have a date in the request's range, of one instrument (level 0) or of
-        /// all: each equity pays its dividend every quarter, ex-dividend on the 15th of March, June,
-        /// September and December, declared 30 days before, on record the next day, paid 15 days after.
+        /// The dividends (498) that have a date (declared, ex-dividend, on record or paid) in the request's
+        /// range, of one instrument (level 0) or of all: each equity pays its dividend every quarter,
+        /// ex-dividend on the 15th of March, June, September and December, declared 30 days before, on
+        /// record the next day, paid 15 days after.
         /// </summary>
         private void Dividends(FieldSet request, int requestId)
         {
@@ -599,7 +600,7 @@ namespace TradeServer
                 for (DateTime ex = new DateTime(from.Year - 1, 3, 15); ex <= to.AddDays(30); ex = ex.AddMonths(3))
                 {
                     DateTime declared = ex.AddDays(-30), record = ex.AddDays(1), paid = ex.AddDays(15);
-                    if (paid < from || declared > to)
+                    if (!Array.Exists(new[] { declared, ex, record, paid }, date => date >= from && date <= to))
                         continue;
                     FieldSet dividend = new FieldSet(102);
                     dividend.SetDateTime(f.FieldAnnouncementDate, declared);

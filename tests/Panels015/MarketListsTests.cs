@@ -70,6 +70,38 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The heatmap opens on the server's stocks' list, which its heatmap algorithm runs on, and lays out a tile
+        /// for XYZ sized by the market capitalization the server sends with it.
+        /// </summary>
+        [Fact]
+        public void HeatmapLaysOutTheStocksList()
+        {
+            App.Panels.HeatmapPanel panel = null;
+            try
+            {
+                Scripts014.ChartScriptTests.Connect(server);
+                panel = new App.Panels.HeatmapPanel(Charting.AppContext.Instance);
+                panel.Show();
+                panel.populate();
+                GradationScale.HeatmapAreaControl area = Find<GradationScale.HeatmapAreaControl>(panel, "HeatmapAreaControl");
+                Heatmap2.StockTile tile = null;
+                Assert.True(Core018.PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    tile = area.MapContainer?.Sectors.SelectMany(sector => sector.Items).SelectMany(industry => industry.Items).FirstOrDefault();
+                    return tile != null;
+                }), "no tile was laid out");
+                Assert.Equal("XYZ", tile.HeatmapData.Symbol);
+                Assert.True(tile.Scale > 0 && tile.Area.Width * tile.Area.Height > 0);
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The aggressor balance of XYZ counts its trades by the brokers they name: the buyers' table lists a row
         /// for each buying broker, by the route's broker name.
         /// </summary>
@@ -97,6 +129,36 @@ namespace Tests.Panels015
             {
                 panel?.Dispose();
                 Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The dividends calendar, on the week of XYZ's next ex-dividend or payment date picked in its calendar,
+        /// lists XYZ's dividend of 0.25 USD as the server answers it.
+        /// </summary>
+        [Fact]
+        public void DividendsCalendarListsTheWeeksDividend()
+        {
+            App.Panels.DividendsCalendarPanel panel = null;
+            try
+            {
+                Scripts014.ChartScriptTests.Connect(server);
+                panel = new App.Panels.DividendsCalendarPanel(Charting.AppContext.Instance);
+                panel.Show();
+                panel.populate();
+                DateTime today = DateTime.UtcNow.Date, ex = new DateTime(today.Year, 3, 15);
+                while (ex.AddDays(15) < today)
+                    ex = ex.AddMonths(3);
+                Find<IpoCalendar.IpoMonthCalendarView>(panel, "monthCalendar").SelectedDate = ex >= today ? ex : ex.AddDays(15);
+                QuickTable dividends = Find<QuickTable>(panel, "dividendsQuickTable");
+                Assert.True(Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return dividends.Rows.Count > 0; }), "no dividend row came");
+                Assert.Equal("XYZ", dividends.Rows[0].Cells[0, true].Text);
+                Assert.Equal("0.25 USD", dividends.Rows[0].Cells[8, true].Text);
+            }
+            finally
+            {
+                panel?.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
