@@ -3,8 +3,9 @@
 // instruments, one account with the user's accounts list and rights, and the end of the initial
 // transfer, streams quotes from a seeded random walk, answers history requests from the same walk
 // (bars, or ticks of quotes or trades) and the history's last change, lets a connection log in again
-// with its access token, and fills the orders it is sent. It speaks the terminal's protocol through
-// the terminal's own codec (VeldeVo.dll: FieldSet, BinaryBuffer).
+// with its access token, fills the orders it is sent and runs its market algorithms (high/low,
+// gainers/losers, heatmap) on the same walk. It speaks the terminal's protocol through the terminal's
+// own codec (VeldeVo.dll: FieldSet, BinaryBuffer).
 //
 //   mono TradeServer.exe --port 5151 [--users demo:demo,trader:secret] [--seed 1] [--interval 500]
 using System;

@@ -13,8 +13,9 @@ using Xunit;
 namespace Tests.Panels015
 {
     /// <summary>
-    /// The market panels over the stand-in's simulated market: the lists of its market algorithms (high/low), the
-    /// heatmap of its stocks, the aggressor balance of its trades' brokers and the dividends calendar.
+    /// The market panels over the stand-in's simulated market: the lists of its market algorithms (high/low,
+    /// gainers/losers), the heatmap of its stocks, the aggressor balance of its trades' brokers and the dividends
+    /// calendar.
     /// </summary>
     public class MarketListsTests : IClassFixture<StandInServer>
     {
@@ -65,6 +66,33 @@ namespace Tests.Panels015
             {
                 panel?.Dispose();
                 Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The gainers/losers list subscribes to the server's gainers/losers algorithm and takes its list: the
+        /// instruments that rose since the previous close as gainers, those that fell as losers. (Its tables show
+        /// only the instruments the user's product entitlements cover, which this server cannot send.)
+        /// </summary>
+        [Fact]
+        public void GainersLosersListTakesTheDaysChanges()
+        {
+            App.Panels.GainersLosersListPanel panel = null;
+            try
+            {
+                Scripts014.ChartScriptTests.Connect(server);
+                panel = new App.Panels.GainersLosersListPanel(Charting.AppContext.Instance);
+                panel.Show();
+                panel.populate();
+                App.Alerts.AlgorithmListMessage list = null;
+                Assert.True(Core018.PositionTests.WaitFor(() => (list = (App.Alerts.AlgorithmListMessage)Field(panel, "lastAlgoMessage")) != null), "no gainers/losers list came");
+                Assert.NotEmpty(list.Legs);
+                Assert.All(list.Legs, leg => Assert.Equal(leg.Threshold > 0, leg.GainersLosersMode == com.TalnoNor.Trading.commons.cache.Algorithm.GainersLosers.Behavior.Winning));
+            }
+            finally
+            {
+                panel?.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
