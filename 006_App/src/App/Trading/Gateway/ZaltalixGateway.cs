@@ -198,7 +198,8 @@ namespace App.Trading.Gateway
             // option position's exercise (or its cancel) goes as the order requests go, waiting for the answer; a
             // reserved withdrawal goes as the server's account operation request; a close-account request waits for
             // the request's status; a password or trading-password change waits for the server's answer, and a transfer
-            // goes as the server's account operation request, waiting for the operation that answers it.
+            // goes as the server's account operation request, waiting for the operation that answers it; an algorithm's
+            // subscription (or its end) goes as the server's algorithm subscribe request.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
@@ -229,6 +230,8 @@ namespace App.Trading.Gateway
                 TalnoNor.Messages.PasswordChange.ChangePassword(this, passwordChange);
             else if (message is global::Transfers.TransferRequest transfer)
                 TalnoNor.Messages.OrderPlacementMessage.SendTransfer(this, transfer);
+            else if (message is global::Connections.AlgorithmSubscribeMessage algorithmRequest)
+                SendRequest(new TalnoNor.Messages.AlgorithmSubscribeRequest { SubscriptionId = algorithmRequest.AlgorithmId, SubscribeType = algorithmRequest.SubscribeType });
             else
                 DispatchRequest(message);
         }
@@ -1050,9 +1053,18 @@ namespace App.Trading.Gateway
                 case 101:
                     NotifyListeners(message);
                     return;
+                // Also the market algorithms (announced, their lists, the heatmap) and the custom lists, as the
+                // other version of this processor (App/Messaging/VendorConnection.cs) hands them on.
                 case 121:
                 case 443:
                 case 449:
+                case 454:
+                case 455:
+                case 456:
+                case 501:
+                case 505:
+                case 510:
+                case 494:
                     NotifyListeners(message);
                     return;
                 case 123:
