@@ -617,14 +617,14 @@ namespace Charting3
         {
             HistoryRequest loadParams = new HistoryRequest(historyParams);
             loadParams.IsPinned = true;
-            // The local path calls applyBuiltBarsOnHistory without a null check, so it requires a
-            // subscriber. The remote path replays bars one at a time through ApplyHistory.
+            // Both paths replay the bars one at a time through ApplyHistory: the local history (of
+            // Renko charts) holds the base period's bars, from which the series builds its own.
             if (HistoryLoader.ShouldUseLocalHistory(historyParams))
             {
                 List<BaseInterval> bis = LoadHistorySmart(historyParams);
                 if (bis.Count > 0)
                 {
-                    this.applyBuiltBarsOnHistory(bis);
+                    this.ApplyHistory(bis);
                 }
             }
             else
