@@ -183,10 +183,8 @@ namespace Charting
         ClearDrawings = 172,
         Compare = 173,
         CopyImage = 174,
-        CrosshairTool = 175,
         // The chart panel's time-frame buttons send the time frame under this name.
         DAILY_INTERVAL = TimeFrame,
-        DeleteAllDrawings = 177,
         DepthOfMarket = 178,
         Detach = 179,
         Drawing = 180,
@@ -204,7 +202,6 @@ namespace Charting
         InsiderOverlay = 192,
         Linking = 193,
         Lookup = 194,
-        MagnetMode = 195,
         MarketProfile = 196,
         MarketProfileSettings = 197,
         MouseTrade = 198,
@@ -245,7 +242,6 @@ namespace Charting
         Scanner = 233,
         // The chart panel's study button opens the indicators under this name.
         ScreenCommand = Indicators,
-        SelectionTool = 235,
         Share = 236,
         ShiftOffsetByLongPress = 237,
         ShowDrawObjectPropertiesWindow = 238,
