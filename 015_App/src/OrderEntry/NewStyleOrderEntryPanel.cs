@@ -945,8 +945,8 @@ namespace OrderEntry
       {
          base.GetDataFromForm();
 
-         // The chart bar's quantity, expiry and leverage are used only for orders started from
-         // visual trading while the bar is shown. Other orders keep the panel's expiry.
+         // The chart bar's quantity, time in force, expiry and leverage are used only for orders
+         // started from visual trading while the bar is shown. Other orders keep the panel's expiry.
          if (chartQuantityBar != null
             && chartQuantityBar.ControlVisible 
             && OrderEntryState.GetPlacedFrom() == com.TalnoNor.Trading.util.PlacedFrom.CHART_VISUAL)
@@ -962,6 +962,7 @@ namespace OrderEntry
             OrderEntryState.Quantity = quantity;
             OrderEntryState.DisplayAmount = quantity;
             
+            OrderEntryState.TimeInForce = chartQuantityBar.SelectedTif;
             OrderEntryState.ExpireDate = chartQuantityBar.ExpireDate;
             OrderEntryState.SetLeverage(chartQuantityBar.Leverage);
          }
@@ -1516,7 +1517,7 @@ namespace OrderEntry
                   if (ticket.StopPrice != null)
                      SetStopPrice((decimal)ticket.StopPrice.Value);
                   ApplyOperation();
-                  OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
+                  OrderEntryState.SetPlacedFrom(VisualPlacedFrom);
                   OnSubmitClicked(placeOrderButton, EventArgs.Empty);
                   break;
                }
