@@ -1,0 +1,199 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using App.Panels;
+using Charting;
+using Charting3;
+using com.TalnoNor.Trading.cache.Tools;
+using com.TalnoNor.Trading.cash;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Chart017
+{
+    /// <summary>
+    /// Chart jobs a new user meets first, on the chart (and the chart panel) of EUR/USD at the stand-in
+    /// trading server: a Renko chart, the drawing toolbar's first buttons, and the quick-trade bar's time in force.
+    /// </summary>
+    public class ChartFaultsTests : IClassFixture<Tests.Connect006.StandInServer>
+    {
+        private readonly Tests.Connect006.StandInServer server;
+
+        public ChartFaultsTests(Tests.Connect006.StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// Renko on ticks with the time-frame editor's default settings (the panel's reset-time-frame request):
+        /// the chart builds its bricks from the tick history, each brick (the forming last one left out) moving
+        /// 10 points with its high and low at its open and close, and follows a live quote 40 points higher with
+        /// bricks up to it.
+        /// </summary>
+        [Fact]
+        public void RenkoOnTicksBuildsBricksAndFollowsTheMarket()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            Form form = null;
+            try
+            {
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(Pumped(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                ChartHost timeBars = chart.CurrentSeries.CashItem;
+
+                // The editor's Renko: built from 1 tick (period 0), box 10, classic, extension and inversion 50, no wicks, current bar built.
+                var renko = new RenkoSettings(RenkoStyle.Classic, 10, 50, 50, false, true, false);
+                chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(0, -1, renko, null, false));
+                Assert.True(Pumped(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars && chart.CurrentSeries.Count > 10), "no renko bricks reached the chart");
+                ChartHost bricks = chart.CurrentSeries.CashItem;
+                double point = chart.ChartModel.Instrument.PointSize;
+                Func<int, PriceType, double> v = (i, price) => Math.Round(bricks[i, price] / point);
+                for (int i = 0; i < bricks.Count - 1; i++)
+                {
+                    double open = v(i, PriceType.Open), close = v(i, PriceType.Close);
+                    Assert.Equal(10, Math.Abs(close - open));
+                    Assert.True(v(i, PriceType.High) == Math.Max(open, close) && v(i, PriceType.Low) == Math.Min(open, close), "brick " + i + " high/low " + v(i, PriceType.High) + "/" + v(i, PriceType.Low));
+                }
+
+                double last = bricks[bricks.Count - 1, PriceType.Close];
+                bricks.newQuote(new com.TalnoNor.Trading.message.Quote1Message { Bid = last + 40 * point, Ask = last + 40 * point, cTime = DateTime.UtcNow.AddSeconds(1) });
+                Assert.True(bricks[bricks.Count - 1, PriceType.Close] >= last + 30 * point, "the bricks stay at " + bricks[bricks.Count - 1, PriceType.Close] + " under a quote at " + (last + 40 * point));
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The chart panel's drawing toolbar: its first button (selection) puts an armed drawing tool away,
+        /// the second switches the cross-hair, the third the drawings' magnet (snap to the bars), and the
+        /// fourth deletes all drawings.
+        /// </summary>
+        [Fact]
+        public void DrawingToolbarFirstButtonsSelectCrosshairMagnetAndDeleteAll()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            try
+            {
+                DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+                panel = OpenPanel(form, cache);
+                AdvancedChartControl chart = panel.Chart;
+                var toolbar = (ToolStrip)typeof(AdvancedChartPanel2).GetField("chartToolBar", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                Action<int> click = index => typeof(ToolStripItem).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(toolbar.Items[index], new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+                ChartTests.Paint(chart);
+
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Line, true));
+                click(0);
+                Assert.Null(chart.ToolCreator.CurrentTool);
+                Assert.True(chart.ActionProcessor.GetAdvancedChartActionState(((OrderEntry2.DrawingToolbarButton)toolbar.Items[0].Tag).Action).IsChecked, "the selection button is not shown checked");
+
+                bool crosshair = chart.GridRenderer.ShowHorizontal;
+                click(1);
+                Assert.NotEqual(crosshair, chart.GridRenderer.ShowHorizontal);
+
+                bool magnet = chart.SnapModeEnabled;
+                click(2);
+                Assert.NotEqual(magnet, chart.SnapModeEnabled);
+
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Line, true));
+                ChartTests.Click(chart, 100, 100);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 300, 200);
+                ChartTests.Click(chart, 400, 250);
+                Assert.Single(chart.MainWindow2.Tools.Tools);
+                click(3);
+                Assert.Empty(chart.MainWindow2.Tools.Tools);
+            }
+            finally
+            {
+                if (panel != null)
+                    foreach (ChartDrawing drawing in panel.Chart.MainWindow2.Tools.Tools.ToList())
+                        ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// With the chart's mouse trading on, the order of a click in the chart takes the time in force that
+        /// the quick-trade bar shows (GTC), not the one of the panel's order entry (Day).
+        /// </summary>
+        [Fact]
+        public void MouseTradingOrderTakesTheQuickTradeBarsTif()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            DataCache2 cache = null;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                cache = Tests.Core018.PositionTests.Connect(server.Address);
+                var orders = (PositionOrderCache)cache.OpenOrdersCache;
+                panel = OpenPanel(form, cache);
+                AdvancedChartControl chart = panel.Chart;
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.CreateInstance(ChartActionType.ToggleMouseTradeMenu, null, true), false);
+                ChartTests.Paint(chart);
+                var bar = (OrderEntry2.ChartQuantityBarControl)typeof(AdvancedChartPanel2).GetField("_quantityBar", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                var entry = (OrderEntry.NewStyleOrderEntryPanel)typeof(AdvancedChartPanel2).GetField("_orderEntry", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                int tif = bar.SelectedTif;
+                Assert.NotEqual(entry.Duration, tif);
+
+                int count = orders.Orders.Count;
+                ChartTests.Click(chart, 300, chart.MainWindow2.ClientRectangle.Top + 80);
+                ChartTests.Mouse(chart, "OnMouseClick", MouseButtons.Left, 300, chart.MainWindow2.ClientRectangle.Top + 80);
+                Assert.True(Pumped(() => orders.Orders.Count > count), "the click placed no order");
+                Assert.Equal(tif, orders.Orders.Last().TimeInForce);
+            }
+            finally
+            {
+                if (cache != null && ((PositionOrderCache)cache.OpenOrdersCache).Orders.Count > 0)
+                    cache.ConnectionManager.CancelOrderList(((PositionOrderCache)cache.OpenOrdersCache).Orders.Select(o => o.PositionId).ToList(), null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>The chart panel of EUR/USD, with its bars loaded and its order entry shown.</summary>
+        private static AdvancedChartPanel2 OpenPanel(Form form, DataCache2 cache)
+        {
+            var panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+            form.Controls.Add(panel);
+            panel.Show();
+            panel.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+            panel.populate();
+            panel.ShowOrderEntry = true;
+            Assert.True(Pumped(() => panel.Chart.CurrentSeries != null && panel.Chart.CurrentSeries.Count > 50 && !panel.Chart.IsLoading), "no bars");
+            return panel;
+        }
+
+        /// <summary>Waits for the condition, pumping the chart's thread's messages meanwhile.</summary>
+        private static bool Pumped(Func<bool> condition)
+        {
+            return Tests.Core018.PositionTests.WaitFor(() =>
+            {
+                Application.DoEvents();
+                return condition();
+            });
+        }
+    }
+}
