@@ -16,7 +16,7 @@ namespace Charting3
     /// MultiInstrumentChart, DirectChartSource) and tell the indicators of each new bar and quote:
     /// a new bar is NextBar(…) on every indicator, a quote OnQuote(this, …).
     /// </summary>
-    public abstract class ChartHost : IBarCollection
+    public abstract class ChartHost : IBarCollection, App.Alerts.IQuoteListener
     {
         /// <summary>
         /// Most bars one history request asks the server for: the console's least and first value of

@@ -115,12 +115,11 @@ namespace Trading.Orders
                 var quote = repo[count];
 
                 // A series of the main session only is added only when the current session is the
-                // main day period. A null session leaves those quotes out. Series built from another
-                // series (renko, kagi ...) take their quotes through it and are no listeners.
-                if (quote is App.Alerts.IQuoteListener listener && (!quote.TimeFrame.OnlyMainSession ||
-                    (currentSession != null && currentSession.DayPeriod == com.TalnoNor.Trading.cache.DayPeriods.MAIN)))
+                // main day period. A null session leaves those quotes out.
+                if (!quote.TimeFrame.OnlyMainSession ||
+                    (currentSession != null && currentSession.DayPeriod == com.TalnoNor.Trading.cache.DayPeriods.MAIN))
                 {
-                    notifyList.Add(listener);
+                    notifyList.Add(quote);
                 }
             }
         }
