@@ -29,7 +29,7 @@ namespace Tests.Chart017
         /// Renko on ticks with the time-frame editor's default settings (the panel's reset-time-frame request):
         /// the chart builds its bricks from the tick history, each brick (the forming last one left out) moving
         /// 10 points with its high and low at its open and close, and follows a live quote 40 points higher with
-        /// bricks up to it.
+        /// bricks up to it (handed to the chart by the connection's quote cache).
         /// </summary>
         [Fact]
         public void RenkoOnTicksBuildsBricksAndFollowsTheMarket()
@@ -58,8 +58,10 @@ namespace Tests.Chart017
                     Assert.True(v(i, PriceType.High) == Math.Max(open, close) && v(i, PriceType.Low) == Math.Min(open, close), "brick " + i + " high/low " + v(i, PriceType.High) + "/" + v(i, PriceType.Low));
                 }
 
+                // A quote as the connection's quote cache takes it from the server and hands it to the chart's series.
                 double last = bricks[bricks.Count - 1, PriceType.Close];
-                bricks.newQuote(new com.TalnoNor.Trading.message.Quote1Message { Bid = last + 40 * point, Ask = last + 40 * point, cTime = DateTime.UtcNow.AddSeconds(1) });
+                var instrument = chart.ChartModel.Instrument;
+                bricks.Quotes.ProcessQuote(new com.TalnoNor.Trading.message.Quote1Message { TradableId = instrument.TradableId, QuoteRouteId = instrument.QuoteRouteId, Bid = last + 40 * point, Ask = last + 40 * point, cTime = DateTime.UtcNow.AddSeconds(1) });
                 Assert.True(bricks[bricks.Count - 1, PriceType.Close] >= last + 30 * point, "the bricks stay at " + bricks[bricks.Count - 1, PriceType.Close] + " under a quote at " + (last + 40 * point));
             }
             finally
