@@ -571,13 +571,13 @@ namespace Charting
         #region Fields the code above uses
 
         public bool IsLocked { get; set; }
-        public bool ShowHorizontal { get; set; }
+        public bool ShowHorizontal { get => _drawHorizontalLine; set => _drawHorizontalLine = value; }
 
         #endregion
 
         #region Fields the code above uses
 
-        public bool ShowVertical { get; set; }
+        public bool ShowVertical { get => _drawVerticalLine; set => _drawVerticalLine = value; }
 
         #endregion
     }
