@@ -99,9 +99,19 @@ namespace Tests.Chart017
                 Assert.Null(chart.ToolCreator.CurrentTool);
                 Assert.True(chart.ActionProcessor.GetAdvancedChartActionState(((OrderEntry2.DrawingToolbarButton)toolbar.Items[0].Tag).Action).IsChecked, "the selection button is not shown checked");
 
-                bool crosshair = chart.GridRenderer.ShowHorizontal;
+                // The cross-hair's lines through the pointer are drawn, and after the click they are not.
+                typeof(Control).GetMethod("OnMouseEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(chart, new object[] { EventArgs.Empty });
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 300, 200);
+                Func<int> crosshair = () =>
+                {
+                    var colours = ChartTests.Paint(chart);
+                    return ChartTests.Count(colours, chart.GridRenderer.HorizontalLineColor) + ChartTests.Count(colours, chart.GridRenderer.VerticalLineColor);
+                };
+                int shown = crosshair();
+                Assert.True(shown > 100, "no cross-hair drawn");
                 click(1);
-                Assert.NotEqual(crosshair, chart.GridRenderer.ShowHorizontal);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 300, 200);
+                Assert.True(crosshair() < shown / 2, "the cross-hair's lines are drawn in " + crosshair() + " pixels, before in " + shown);
 
                 bool magnet = chart.SnapModeEnabled;
                 click(2);
