@@ -16,16 +16,6 @@ namespace EntitlementSubscriptions
         /// <summary>Raised after an entitlement answer changed a product's request state.</summary>
         public event Action<ProductEntitlement> ProductStatusChanged;
 
-        /// <summary>
-        /// The user's products entitle him to the instrument's gainers / losers data (delayed or live) on the
-        /// exchange (= IsInstrumentAllowed; the record names no instrument group, so none matches by group).
-        /// The currency does not enter the entitlement.
-        /// </summary>
-        public bool IsExistGainersAndLosersData(bool delayed, string exchange, int instrumentId, string currency)
-        {
-            return IsInstrumentAllowed(delayed, instrumentId.ToString(), -1, exchange);
-        }
-
         public void Unsubscribe(int productId)
         {
             Task.Run(() => UnsubscribeAsync(productId));

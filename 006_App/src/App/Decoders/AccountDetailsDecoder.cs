@@ -9,32 +9,35 @@ namespace App.Decoders
     public Message[] ConvertFields(FieldSet fieldSet)
     {
       ProtocolFields fields = ProtocolFields.Instance;
-      Messages2.ProductMessage product = new Messages2.ProductMessage();
-      product.SetId(fieldSet.GetInt(fields.FieldProductId));
-      product.SetName(fieldSet.GetString(fields.Name));
-      product.SetColorInFront(fieldSet.GetString(fields.FieldColorInFront));
-      product.SetSummary(fieldSet.GetString(fields.Description));
-      product.SetCategory(fieldSet.GetString(fields.FieldProductCategory));
-      product.SetCurrencyId(fieldSet.GetInt(fields.FieldCurrencyId));
-      product.SetProPrice(fieldSet.GetDouble(fields.FieldProductProPrice));
-      product.SetNonProPrice(fieldSet.GetDouble(fields.FieldProductNonProPrice));
-      product.SetHasDocuments(fieldSet.GetBool(fields.FieldProductHasDocuments));
-      product.SetImage(fieldSet.GetBytes(fields.FieldImage));
-      product.SetProductType(fieldSet.GetByte(fields.ProductType));
-      // Optional flags get defaults when missing: IsDefault and IsFeatured default to false, and
-      // IsActive defaults to true.
-      product.SetIsDefault(fieldSet.GetNullableBool(fields.FieldProductIsDefault).GetValueOrDefault(false));
-      product.SetIsActive(fieldSet.GetValueAs<bool?>(fields.FieldIsActive).GetValueOrDefault(true));
-      product.SetIsFeatured(fieldSet.GetValueAs<bool?>(fields.FieldIsFeatured).GetValueOrDefault(false));
+      App.Alerts.InstrumentDetailsMessage product = new App.Alerts.InstrumentDetailsMessage();
+      product.Number = fieldSet.GetInt(fields.FieldProductId);
+      product.Symbol = fieldSet.GetString(fields.Name);
+      // The category (the catalogue's group, ProductEntitlement.Exchange), the colour and the summary.
+      product.Isin = fieldSet.GetString(fields.FieldProductCategory);
+      product.Cusip = fieldSet.GetString(fields.FieldColorInFront);
+      product.LongName = fieldSet.GetString(fields.Description);
+      // The currency's asset id (ProductEntitlement.Decimals).
+      product.Decimals = fieldSet.GetInt(fields.FieldCurrencyId);
+      // The non-professional and the professional fee (ProductEntitlement.MinPrice and MaxPrice).
+      product.TickSize = fieldSet.GetDouble(fields.FieldProductNonProPrice);
+      product.LotSize = fieldSet.GetDouble(fields.FieldProductProPrice);
+      product.IsActive = fieldSet.GetBool(fields.FieldProductHasDocuments);
+      // The logo comes as raw bytes, as a custom list's image does.
+      product.Image = fieldSet.GetBytes(fields.RawBytes);
+      product.Kind = fieldSet.GetByte(fields.ProductType);
+      // Optional flags get defaults when missing: IsDefault defaults to false and IsActive to true. The
+      // featured flag (IsMarginable) has no tag in this protocol's table, so it stays false.
+      product.IsTradable = fieldSet.GetNullableBool(fields.FieldProductIsDefault).GetValueOrDefault(false);
+      product.IsShortable = fieldSet.GetValueAs<bool?>(fields.FieldIsActive).GetValueOrDefault(true);
       // Both lists are created empty before being filled, so a product with no groups still has
       // empty, non-null lists.
-      product.SetSettings(new List<EntitlementModels.ProductSetting>());
-      product.SetStatuses(new List<EntitlementModels.ProductStatus>());
+      product.Sessions = new List<EntitlementSubscriptions.InstrumentFilter>();
+      product.Holidays = new List<EntitlementSubscriptions.FilterOptions>();
       // Group 93 holds settings and group 99 holds statuses.
       foreach (TalnoNor.Messages.InstrumentSettings setting in fieldSet.GetGroups<TalnoNor.Messages.InstrumentSettings>(93))
-        product.GetSettings().Add(setting.ToSettings());
+        product.Sessions.Add(setting.ToSettings());
       foreach (TalnoNor.Messages.StatusResponse status in fieldSet.GetGroups<TalnoNor.Messages.StatusResponse>(99))
-        product.GetStatuses().Add(status.ToMessage());
+        product.Holidays.Add(status.ToMessage());
       return new Message[1]{ product };
     }
   }

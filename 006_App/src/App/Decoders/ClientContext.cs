@@ -256,6 +256,7 @@ namespace App.Decoders
             decoders[124] = new AccountLoginDecoder();
             decoders[490] = new QuoteSnapshotDecoder();
             decoders[127] = new ItemListDecoder();
+            decoders[125] = new AccountDetailsDecoder();
             decoders[129] = new RequestResponseDecoder();
             decoders[492] = new ExternalLinkDecoder();
             decoders[493] = new SimpleStatusDecoder();

@@ -8,7 +8,7 @@ namespace TalnoNor.Messages
         public InstrumentSettings() : base(93) { }
         public InstrumentSettings(App.Messaging.BinaryBuffer buffer) : base(93, buffer) { }
         /// <summary>
-        /// Type is cast straight to ResultType in ToSettings, with no range check.
+        /// Type is cast straight to FilterKind in ToSettings, with no range check.
         /// </summary>
         public byte Type { get { return GetByte(Schema.FieldProductBasisType); } }
         public int[] BrokerIds { get { return GetInts(Schema.FieldInstrumentIds); } }
@@ -22,27 +22,27 @@ namespace TalnoNor.Messages
         public bool AllowCancel { get { return GetValueAs<bool>(Schema.FieldIsL3); } }
 
         /// <summary>
-        /// Builds a TradeRegisteredResponse from the fields. Absent id arrays or label lists become
-        /// empty lists, so the response never carries null collections.
+        /// Builds the product's price level (an InstrumentFilter) from the fields. Absent id arrays or
+        /// label lists become empty lists, so the filter never carries null collections.
         /// </summary>
-        public TradeProtocol.TradeRegisteredResponse ToSettings()
+        public EntitlementSubscriptions.InstrumentFilter ToSettings()
         {
-            var response = new TradeProtocol.TradeRegisteredResponse();
-            response.SetResult((TradeProtocol.TradeRegisteredResponse.ResultType)Type);
-            // BrokerIds feeds SetAccountIds and AccountIds feeds SetManagerIds; the property names
-            // do not match the targets, so keep this pairing as it is.
-            response.SetAccountIds(BrokerIds?.ToList() ?? new System.Collections.Generic.List<int>());
-            response.SetManagerIds(AccountIds?.ToList() ?? new System.Collections.Generic.List<int>());
-            response.SetRequestedTrades(Labels ?? new System.Collections.Generic.List<string>());
-            response.SetActiveStateIndicator(IsEnabled);
+            var filter = new EntitlementSubscriptions.InstrumentFilter();
+            filter.Kind = (EntitlementSubscriptions.InstrumentFilter.FilterKind)Type;
+            // BrokerIds (the instrument ids) feeds InstrumentIds and AccountIds (the instrument group
+            // ids) feeds GroupIds; the property names do not match the targets, so keep this pairing as it is.
+            filter.InstrumentIds = BrokerIds?.ToList() ?? new System.Collections.Generic.List<int>();
+            filter.GroupIds = AccountIds?.ToList() ?? new System.Collections.Generic.List<int>();
+            filter.Exchanges = Labels ?? new System.Collections.Generic.List<string>();
+            filter.Enabled = IsEnabled;
             // The six flags map one to one in declaration order; reordering them swaps meanings on
-            // the response.
-            response.SetPartial(IsVisible);
-            response.SetAllTradesAreKnown(IsLocked);
-            response.SetAsyncAccountRequestsComplete(AllowPartial);
-            response.SetAsyncManagerRequestsComplete(AllowSplit);
-            response.SetAsyncAssetRequestsComplete(AllowCancel);
-            return response;
+            // the filter (the delayed flag allows delayed data, the last one live data).
+            filter.Inverted = IsVisible;
+            filter.AllowsAll = IsLocked;
+            filter.UseCache = AllowPartial;
+            filter.IsLoaded = AllowSplit;
+            filter.IsDirty = AllowCancel;
+            return filter;
         }
     }
 }

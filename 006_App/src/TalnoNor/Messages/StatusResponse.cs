@@ -4,7 +4,7 @@ namespace TalnoNor.Messages
     internal class StatusResponse : FieldModel.FieldSet
     {
         /// <summary>
-        /// Kind is read as a raw byte and cast to SessionStatus in ToMessage, so any byte value
+        /// Kind is read as a raw byte and cast to FilterRule in ToMessage, so any byte value
         /// passes through unchecked.
         /// </summary>
         public byte Kind { get { return GetValueAs<byte>(Schema.Type); } }
@@ -14,16 +14,16 @@ namespace TalnoNor.Messages
         public StatusResponse(App.Messaging.BinaryBuffer buffer) : base(99, buffer) { }
 
         /// <summary>
-        /// Copies the three fields into a SubscribeTradeRequest; a missing tag list becomes an
-        /// empty list, never null.
+        /// Copies the three fields into a FilterOptions; a missing tag list becomes an empty list,
+        /// never null.
         /// </summary>
-        public TradeProtocol.SubscribeTradeRequest ToMessage()
+        public EntitlementSubscriptions.FilterOptions ToMessage()
         {
-            var response = new TradeProtocol.SubscribeTradeRequest();
-            response.SetStatus((TradeProtocol.SessionStatus) Kind);
-            response.SetPropertiesUpdateInterval(Count);
-            response.SetRequestedTrades(Tags ?? new System.Collections.Generic.List<string>());
-            return response;
+            var options = new EntitlementSubscriptions.FilterOptions();
+            options.Filter = (EntitlementSubscriptions.FilterRule) Kind;
+            options.Priority = Count;
+            options.Names = Tags ?? new System.Collections.Generic.List<string>();
+            return options;
         }
     }
 }

@@ -1162,19 +1162,19 @@ namespace App.Panels
         /// </summary>
         private bool CanShowItem(GainersLosersData gainerLoserData)
         {
-            // The exchange code is used here, while filtering and grouping use item.Exchange.
+            // The record's instrument id, instrument group (type) and market data exchange, as the
+            // user's product entitlements match them, while filtering and grouping use item.Market.
             var instrumentDescriptionsCache = global::Charting.UserSession.Current.DCache.TradeRiskCache;
-            string exchange = gainerLoserData.Interval.ToString();
-            int instrumentId = (int)gainerLoserData.AlgorithmId;
-            string curreancy = gainerLoserData.Category;
-            // When DataValidation is set, the item is shown only if the instrument data exists
-            // with the true flag and does not exist with the false flag. Otherwise it needs the
-            // data with the false flag.
+            string instrumentId = gainerLoserData.Interval.ToString();
+            int instrumentGroupId = gainerLoserData.Limit;
+            string exchange = gainerLoserData.Category;
+            // A delayed item is shown only if the user is entitled to the instrument's delayed data
+            // and not to its live data. A live item needs the live data.
             if (gainerLoserData.IsEnabled)
             {
-                return !instrumentDescriptionsCache.IsExistGainersAndLosersData(false, exchange, instrumentId, curreancy) && instrumentDescriptionsCache.IsExistGainersAndLosersData(true, exchange, instrumentId, curreancy);
+                return !instrumentDescriptionsCache.IsInstrumentAllowed(false, instrumentId, instrumentGroupId, exchange) && instrumentDescriptionsCache.IsInstrumentAllowed(true, instrumentId, instrumentGroupId, exchange);
             }
-            return instrumentDescriptionsCache.IsExistGainersAndLosersData(false, exchange, instrumentId, curreancy);
+            return instrumentDescriptionsCache.IsInstrumentAllowed(false, instrumentId, instrumentGroupId, exchange);
         }
 
         /// <summary>

@@ -174,7 +174,7 @@ namespace App.Products
             // logoPictureBox.Image.
             UpdateShadowImages();
 
-            priceObject = new ProductPrices(product.MaxPrice, product.MinPrice, cache?.FindAssetByName(product.Currency));
+            priceObject = new ProductPrices(product.MaxPrice, product.MinPrice, cache?.FindAsset(product.Decimals));
 
             UpdateProductPriceBrush();
 

@@ -1070,6 +1070,11 @@ namespace App.Trading.Gateway
                 case 123:
                     NotifyListeners(message);
                     return;
+                // The user's market data products and the entitlement answers on them (the product manager's).
+                case 125:
+                case 129:
+                    NotifyListeners(message);
+                    return;
                 case 473:
                 case 498:
                     orderCache.TryDispatch(message);
