@@ -373,7 +373,7 @@ namespace TradeServer
         /// <summary>
         /// What the server sends after a logon: the route, the trading-session status, the instrument type and the
         /// instruments, on the stream that trades the account's risk and commission plans and the account with its
-        /// balance, its positions and working orders,
+        /// balance, its positions and working orders, the user's rights and market data products,
         /// and the property that ends the initial transfer.
         /// </summary>
         private void SendInitialData(bool trades)
@@ -501,6 +501,8 @@ namespace TradeServer
                 SendUserAccounts();
                 SendPortfolioSystem();
                 SendRights();
+                foreach (FieldSet product in UserProducts.Of(account.Login).Snapshot())
+                    Send(product);
                 foreach (FieldSet alert in UserAlerts.Of(account.Login).Snapshot())
                     Send(alert);
                 foreach (FieldSet announcement in algorithms.Announcements())
@@ -746,7 +748,7 @@ namespace TradeServer
             "FUNCTION_HEATMAP",
             // The dividends calendar of the equities it sends.
             "FUNCTION_DIVIDENDS",
-            // The account's operations (its deposit and withdrawal requests) and the products it offers (none);
+            // The account's operations (its deposit and withdrawal requests) and the products it offers (UserProducts);
             // a reserved withdrawal, taken from the balance at once.
             "FUNCTION_FUNDING", "FUNCTION_PRODUCTS", "FUNCTION_RESERVER_WITHDRAWAL",
             // Transfers between the user's accounts, and the change of its password and trading password.

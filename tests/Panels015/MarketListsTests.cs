@@ -71,9 +71,9 @@ namespace Tests.Panels015
         }
 
         /// <summary>
-        /// The gainers/losers list subscribes to the server's gainers/losers algorithm and takes its list: the
-        /// instruments that rose since the previous close as gainers, those that fell as losers. (Its tables show
-        /// only the instruments the user's product entitlements cover, which this server cannot send.)
+        /// The gainers/losers list subscribes to the server's gainers/losers algorithm and lists the instruments the
+        /// user's market data product covers (the live data of the server's exchange): those that rose since the
+        /// previous close as gainers, those that fell as losers, each with its change.
         /// </summary>
         [Fact]
         public void GainersLosersListTakesTheDaysChanges()
@@ -85,10 +85,10 @@ namespace Tests.Panels015
                 panel = new App.Panels.GainersLosersListPanel(Charting.AppContext.Instance);
                 panel.Show();
                 panel.populate();
-                App.Alerts.AlgorithmListMessage list = null;
-                Assert.True(Core018.PositionTests.WaitFor(() => (list = (App.Alerts.AlgorithmListMessage)Field(panel, "lastAlgoMessage")) != null), "no gainers/losers list came");
-                Assert.NotEmpty(list.Legs);
-                Assert.All(list.Legs, leg => Assert.Equal(leg.Threshold > 0, leg.GainersLosersMode == com.TalnoNor.Trading.commons.cache.Algorithm.GainersLosers.Behavior.Winning));
+                QuickTable gainers = Find<QuickTable>(panel, "gainersTable"), losers = Find<QuickTable>(panel, "losersTable");
+                Assert.True(Core018.PositionTests.WaitFor(() => { Application.DoEvents(); panel.RecalculateTotal(); return gainers.Rows.Count + losers.Rows.Count > 0; }), "no gainer or loser row came");
+                Assert.All(gainers.Rows, row => Assert.True(double.Parse(row.Cells[1, true].Text) > 0));
+                Assert.All(losers.Rows, row => Assert.True(double.Parse(row.Cells[1, true].Text) < 0));
             }
             finally
             {
