@@ -342,6 +342,10 @@ namespace OrderEntry2 {
         components.Dispose();
       }
 
+      // The alert manager outlives the sidebar: its events no longer reach a disposed one.
+      AlertManagement.AlertManager.Instance.AlertCreated -= OnAlertsCountChanged;
+      AlertManagement.AlertManager.Instance.AlertDeleted -= OnAlertsCountChanged;
+
       base.Dispose(disposing);
     }
 
