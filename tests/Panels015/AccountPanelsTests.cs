@@ -213,6 +213,8 @@ namespace Tests.Panels015
         [Fact]
         public void ProductsOpenInAWindowOfTheirOwnAndComeBack()
         {
+            // The product cards draw their icons from the theme's resources, as the program's start sets them.
+            App.Runtime.ThemeManager.StatusBars = new App.Runtime.StreamLoader(Charting.Localization2.GetResourceStream);
             PositionTests.Connect(server.Address);
             TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
             Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
@@ -349,7 +351,16 @@ namespace Tests.Panels015
                 Assert.True(control.Visible);
                 Assert.True(numeric.Parent.Visible);
                 Assert.Equal(label.Top, numeric.Parent.Top);
-                Assert.Equal(account.Balance * 0.005 / ((price - stopLoss) * control.LotSize), control.CalculateQuantity(), 2);
+                // The order's price follows the quotes: the quantity is taken between two equal readings of it.
+                double quantity;
+                do
+                {
+                    Application.DoEvents();
+                    price = control.OrderPrice;
+                    quantity = control.CalculateQuantity();
+                }
+                while (price != control.OrderPrice);
+                Assert.Equal(account.Balance * 0.005 / ((price - stopLoss) * control.LotSize), quantity, 2);
             }
             finally
             {
