@@ -106,7 +106,8 @@ namespace Tests.Chart017
 
                 // Hidden, its colours are gone (a live bar may still bring a few pixels of a new shade).
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeProfile, null, true));
-                Assert.True(added(ChartTests.Paint(chart)) < 100, "the hidden profile is still drawn");
+                int hidden = added(ChartTests.Paint(chart));
+                Assert.True(hidden < 100, "the hidden profile is still drawn in " + hidden + " pixels");
             }
             finally
             {
