@@ -97,16 +97,17 @@ namespace Tests.Chart017
                     period = bars.GetRange(0, bars.Count - 1).FindAll(bar => bar.LeftTicks >= profile.StartDate.Ticks && bar.LeftTicks < profile.EndDate.Ticks);
                     return period.Count > 10 && period.TrueForAll(bar => bar.Info != null);
                 }), "the profile's period has bars without their trades");
-                int shown = added(ChartTests.Paint(chart));
+                Dictionary<int, int> withProfile = ChartTests.Paint(chart);
+                int shown = added(withProfile);
                 Assert.True(shown > 1000);
                 // On the logarithmic price scale its rows are drawn as well, about as wide and as many.
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.YAxisScale, DataMode.Logarithmic, true));
                 int onLog = added(ChartTests.Paint(chart));
                 Assert.True(onLog > shown * 3 / 4, "the profile is drawn on the log scale in " + onLog + " pixels, on the plain one in " + shown);
 
-                // Hidden, its colours are gone (a live bar may still bring a few pixels of a new shade).
+                // Hidden, its colours are gone (a live bar may still bring a few pixels of a new shade, or of one of them).
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeProfile, null, true));
-                int hidden = added(ChartTests.Paint(chart));
+                int hidden = added(ChartTests.Paint(chart).Where(c => withProfile.ContainsKey(c.Key)).ToDictionary(c => c.Key, c => c.Value));
                 Assert.True(hidden < 100, "the hidden profile is still drawn in " + hidden + " pixels");
             }
             finally
