@@ -29,7 +29,8 @@ namespace Tests.Chart017
         /// Renko on ticks with the time-frame editor's default settings (the panel's reset-time-frame request):
         /// the chart builds its bricks from the tick history, each brick (the forming last one left out) moving
         /// 10 points with its high and low at its open and close, and follows a live quote 40 points higher with
-        /// bricks up to it (handed to the chart by the connection's quote cache).
+        /// bricks up to it (handed to the chart by the connection's quote cache); each brick's volume is the sum of
+        /// its ticks' sizes.
         /// </summary>
         [Fact]
         public void RenkoOnTicksBuildsBricksAndFollowsTheMarket()
@@ -58,11 +59,24 @@ namespace Tests.Chart017
                     Assert.True(v(i, PriceType.High) == Math.Max(open, close) && v(i, PriceType.Low) == Math.Min(open, close), "brick " + i + " high/low " + v(i, PriceType.High) + "/" + v(i, PriceType.Low));
                 }
 
-                // A quote as the connection's quote cache takes it from the server and hands it to the chart's series.
+                // A quote as the connection's quote cache takes it from the server (of the size of the server's quotes) and
+                // hands it to the chart's series.
                 double last = bricks[bricks.Count - 1, PriceType.Close];
                 var instrument = chart.ChartModel.Instrument;
-                bricks.Quotes.ProcessQuote(new com.TalnoNor.Trading.message.Quote1Message { TradableId = instrument.TradableId, QuoteRouteId = instrument.QuoteRouteId, Bid = last + 40 * point, Ask = last + 40 * point, cTime = DateTime.UtcNow.AddSeconds(1) });
+                double size = instrument.Level1.getBidSize(false);
+                bricks.Quotes.ProcessQuote(new com.TalnoNor.Trading.message.Quote1Message { TradableId = instrument.TradableId, QuoteRouteId = instrument.QuoteRouteId, Bid = last + 40 * point, Ask = last + 40 * point, BidSize = size, AskSize = size, cTime = DateTime.UtcNow.AddSeconds(1) });
                 Assert.True(bricks[bricks.Count - 1, PriceType.Close] >= last + 30 * point, "the bricks stay at " + bricks[bricks.Count - 1, PriceType.Close] + " under a quote at " + (last + 40 * point));
+
+                // The data box's volume of each brick, the forming one too, is the sum of its ticks' sizes, as the tick chart shows them.
+                Func<int, double> excess = i =>
+                {
+                    double? volume;
+                    long? ticks;
+                    bricks.GetVolumeAndTicks(i, out volume, out ticks);
+                    return (volume ?? 0) - (ticks ?? 0) * size;
+                };
+                Func<int> wrong = () => Enumerable.Range(0, bricks.Count).Where(i => excess(i) != 0).DefaultIfEmpty(-1).First();
+                Assert.True(size > 0 && Pumped(() => wrong() < 0), "brick " + wrong() + " of " + bricks.Count + " has a volume of " + excess(Math.Max(0, wrong())) + " over its ticks of " + size);
             }
             finally
             {

@@ -399,13 +399,12 @@ namespace Charting3
         }
 
         /// <summary>
-        /// Adds the quote's volume to the bar it falls in.
+        /// Adds the quote's trade to the volume at price of the bar it falls in (its statistics, by
+        /// the brokers of a cluster time frame); the bar's volume is counted by the series itself.
         /// </summary>
         public void UpdateVolume(QuoteMessage message, BaseInterval interval)
         {
-            var trade = message as Quote3Message;
-            if (trade != null && interval != null && !double.IsNaN(trade.Size))
-                interval.Volume = double.IsNaN(interval.Volume) ? trade.Size : interval.Volume + trade.Size;
+            interval?.UpdateInfo(message, (timeFrameInfo?.Mode as ClusterAnalysis)?.Broker ?? CashFilter.Default);
         }
 
         /// <summary>
