@@ -584,7 +584,7 @@ namespace TradeServer
         }
 
         /// <summary>
-        /// The accounts of the user (416, keyed by the user id): one, with no management fee.
+        /// The accounts of the user (416, keyed by the user id): each account it holds, with no management fee.
         /// </summary>
         private void SendUserAccounts()
         {
@@ -594,12 +594,15 @@ namespace TradeServer
             m.SetInt(f.AssetId, 1);
             m.SetInt(f.CounterAccountId, account.AccountId);
             m.SetBool(f.ActivateMamFee, false);
-            FieldSet allocation = new FieldSet(42);
-            allocation.SetInt(f.AccountId, account.AccountId);
-            allocation.SetByte(f.MamAccountManagementFeeType, 0);
-            allocation.SetDouble(f.MamAccountManagementFee, 0);
-            allocation.SetDouble(f.MamAccountPerformanceFee, 0);
-            m.AddGroup(allocation);
+            foreach (TradingAccount owned in userAccounts)
+            {
+                FieldSet allocation = new FieldSet(42);
+                allocation.SetInt(f.AccountId, owned.AccountId);
+                allocation.SetByte(f.MamAccountManagementFeeType, 0);
+                allocation.SetDouble(f.MamAccountManagementFee, 0);
+                allocation.SetDouble(f.MamAccountPerformanceFee, 0);
+                m.AddGroup(allocation);
+            }
             Send(m);
         }
 

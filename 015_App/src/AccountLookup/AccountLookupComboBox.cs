@@ -1293,7 +1293,10 @@ namespace AccountLookup
                         sharedForm.Location = correctedLocation;
                     }
                     sharedForm.suppressEvents = false;
-                    sharedForm.Owner = lookup.FindForm();
+                    // The popup keeps one owner, the main window: under Mono a change of a form's owner
+                    // (Form.RemoveOwnedForm) moves its window under a hidden parent, which would leave
+                    // the popup unviewable at its next showing.
+                    sharedForm.Owner = MainForm.Instance;
                     sharedForm.TopMost = true;
                     sharedForm.ShowInTaskbar = false;
                     sharedForm.Show();
@@ -1504,8 +1507,10 @@ namespace AccountLookup
             private void OnChildLostFocus(object sender, EventArgs e)
             {
                 // The non-modal popup hides once focus leaves all of its own controls. The modal
-                // dialog ignores this and is closed only by OK, Cancel or Escape.
-                if (!this.Modal && !filterTextBox.ContainsFocus && !accountTree.Focused && !multiSelectCheckBox.Focused && !selectAllCheckBox.Focused && !okButton.Focused && !cancelButton.Focused)
+                // dialog ignores this and is closed only by OK, Cancel or Escape. The tree is asked
+                // whether it holds the window focus (ContainsFocus): under Mono its Focused turns
+                // true only after the filter box has lost the focus to it.
+                if (!this.Modal && !filterTextBox.ContainsFocus && !accountTree.ContainsFocus && !multiSelectCheckBox.Focused && !selectAllCheckBox.Focused && !okButton.Focused && !cancelButton.Focused)
                 {
                     HideForm();
                 }
@@ -1517,14 +1522,6 @@ namespace AccountLookup
                     accountTree.Focus();
                 }
             }
-            public override void HideForm(object parameter = null)
-            {
-                // The owner is cleared on hide, so the next ShowForm can attach the popup to a
-                // different lookup's form.
-                this.Owner = null;
-                base.HideForm(parameter);
-            }
-
             protected override void OnClosed(EventArgs e)
             {
                 // The tick handler is removed before the shared reference is cleared, so a
