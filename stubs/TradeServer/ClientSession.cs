@@ -144,10 +144,11 @@ namespace TradeServer
                     Send(change);
                     break;
                 case 472:
-                    // A report: the trading stream's account answers it.
+                    // A report: the user's account its login parameter names answers it (the trading stream's account
+                    // when it names none of them).
                     if (account != null)
                     {
-                        Send(account.Report(request, requestId));
+                        Send(ReportAccountOf(request).Report(request, requestId));
                         break;
                     }
                     goto default;
@@ -238,6 +239,18 @@ namespace TradeServer
         {
             TradingAccount named = request.HasField(f.AccountId) ? userAccounts?.Find(x => x.AccountId == request.GetInt(f.AccountId)) : null;
             return named ?? account;
+        }
+
+        /// <summary>
+        /// The user's account a report request's login parameter (a key/value group 11, as the terminal's ReportService
+        /// sends its filter) names by the account's name, or its main account when it names none of them.
+        /// </summary>
+        private TradingAccount ReportAccountOf(FieldSet request)
+        {
+            foreach (FieldSet parameter in request.GetGroups(11))
+                if (parameter.GetString(f.Key) == "login")
+                    return userAccounts.Find(x => x.Name == parameter.GetString(f.Value)) ?? account;
+            return account;
         }
 
         // The status of a password change (CHANGE_PWD_STATUS) as the terminal reads it (Connections.RequestRoute).

@@ -965,6 +965,9 @@ namespace App.Panels
             string selectedAccountLogin = SelectedAccounts == null || SelectedAccounts.Count == 0 ? Utils.AllAccountsString : SelectedAccounts[0].AccountLogin;
             accountsList.PopulateAccounts(selectedAccountLogin, loolupAccounts);
 
+            // The list's "All" entry is set through the lookup, which is single-select: it takes "All"
+            // as its first account (AccountLookupComboBox.SelectedItems), whose data the provider reports.
+            accountsList.SelectedAccounts = accountsList.SelectedAccounts;
             SelectedAccounts = accountsList.SelectedAccounts;
         }
         #endregion

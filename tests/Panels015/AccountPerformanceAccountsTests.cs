@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using App.Runtime;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+using Tests.Connect006;
+using Tests.Core018;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    public class AccountPerformanceAccountsTests
+    {
+        public AccountPerformanceAccountsTests()
+        {
+            MarketPanelsTests.SetUpThemes();
+            ThemeManager.Menus = new ResourceExistsCheck(Localization.Localizer.IsHidden);
+            Utils.PrepareCulture();
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+        }
+
+        /// <summary>
+        /// The account performance panel (as the panel factory makes it) of a user with two accounts: its account list
+        /// starts on its "All" entry, which the single-select list takes as its first account, and the panel shows that
+        /// account's figures of the day (the opening deposit: start capital 0, final capital 100000, net P/L 0); for the
+        /// other account, after a trade closed in it, it shows that account's final capital and the trade's result as net P/L.
+        /// </summary>
+        [Fact]
+        public void PanelShowsTheFiguresOfItsAccount()
+        {
+            App.Panels.AccountPerformancePanel panel = null;
+            using (StandInServer server = StandInServer.WithAccounts(2))
+            {
+                try
+                {
+                    DataCache2 cache = PositionTests.Connect(server.Address);
+                    List<Account> accounts = cache.AccountCache.FindUserByLogin("demo").Accounts.OrderBy(x => x.AccountLogin).ToList();
+                    panel = new App.Panels.AccountPerformancePanel(Charting.AppContext.Instance) { Size = new System.Drawing.Size(900, 600) };
+                    panel.SetPanelMode(null);
+                    App.Panels.BacktestContext figures = (App.Panels.BacktestContext)panel.CurrentPerformItems;
+                    Reload(panel, panel.populate);
+                    Assert.Same(accounts[0], panel.SelectedAccounts.Single());
+                    Assert.Equal(new[] { 0, 100000d, 0 }, new[] { figures.StartPrice, figures.EndPrice, figures.Report.NetProfit[StatisticRowType.Total] });
+
+                    Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                    int trades = cache.TradeCache.Items.Count;
+                    Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, accounts[1])).Success);
+                    Assert.True(PositionTests.WaitFor(() => cache.TradeCache.Items.Count == trades + 1), "the buy was not filled");
+                    Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, accounts[1])).Success);
+                    Assert.True(PositionTests.WaitFor(() => cache.TradeCache.Items.Count == trades + 2 && accounts[1].Balance != 100000), "the sell was not filled");
+                    panel.SetAccounts(accounts[1].ToList());
+                    Reload(panel, panel.populate);
+                    Assert.Same(accounts[1], panel.SelectedAccounts.Single());
+                    Assert.Equal(new[] { 0, accounts[1].Balance, accounts[1].Balance - 100000 }, new[] { figures.StartPrice, figures.EndPrice, Math.Round(figures.Report.NetProfit[StatisticRowType.Total], 2) });
+                }
+                finally
+                {
+                    panel?.Dispose();
+                    TradeApplication.Instance.Connections.DisconnectAll();
+                }
+            }
+        }
+
+        /// <summary>Runs the step that reloads the panel's data (its period selector's reload) and waits for the reload's end.</summary>
+        private static void Reload(App.Panels.AccountPerformancePanel panel, Action step)
+        {
+            ManualResetEventSlim loaded = new ManualResetEventSlim();
+            AdvancedControls.RefreshHandler done = loaded.Set;
+            AccountPerformance.AccountPerformancePanel provider = (AccountPerformance.AccountPerformancePanel)typeof(App.Panels.AccountPerformancePanel)
+                .GetField("accountsData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel);
+            provider.ReloadDataFinished += done;
+            try
+            {
+                step();
+                Assert.True(loaded.Wait(20000), "the reload did not end");
+            }
+            finally
+            {
+                provider.ReloadDataFinished -= done;
+            }
+        }
+    }
+}
