@@ -2199,10 +2199,11 @@ namespace AccountLookup
 				this.InstrumentTypesToIgnore = lookup.InstrumentTypes;
 				// A small lookup waits for the data before showing. The full lookup shows at once
 				// and fills in as loading completes. The small lookup shows its rows alone (UpdateLocation
-				// sizes it to them), without the filter and info strips or the tree panel's margin.
+				// sizes it to them), without the filter, info and buttons strips (a list-mode lookup's pick is
+				// taken by Enter or a double click there) or the tree panel's margin.
 				if (this.quickTree.IsSmallLookup)
 				{
-					this.topPanel.Visible = this.infoPanel.Visible = false;
+					this.topPanel.Visible = this.infoPanel.Visible = this.panelButtons.Visible = false;
 					this.treePanel.Padding = Padding.Empty;
 					await this.ReloadDataAsync();
 				}

@@ -350,11 +350,12 @@ namespace App.Panels
         /// </summary>
         private void AddExchangesToSymbolLookup()
         {
-            // This is called both from the UI thread and from populate. It marshals to the combo
-            // box's thread with a blocking Invoke before touching its values.
+            // This is called both from the UI thread and from populate. It posts itself to the combo
+            // box's thread before touching its values, without waiting: the caller may hold locker,
+            // which the filter pass at the end takes on that thread.
             if (exchangeComboBox.InvokeRequired)
             {
-                exchangeComboBox.Invoke(new Action(AddExchangesToSymbolLookup));
+                exchangeComboBox.BeginInvoke(new Action(AddExchangesToSymbolLookup));
                 return;
             }
 
@@ -426,7 +427,8 @@ namespace App.Panels
 
         private void SymbolLookup_SymbolChanged(object sender)
         {
-            SymbolLookup_ItemChecked();
+            // The list subscribes again (populate), so the server's first answer lists the picked instruments.
+            populate();
         }
 
         private void SymbolLookup_ItemChecked(object sender, EventArgs e)
