@@ -427,8 +427,7 @@ namespace App.Panels
 
         private void SymbolLookup_SymbolChanged(object sender)
         {
-            // The list subscribes again (populate), so the server's first answer lists the picked instruments.
-            populate();
+            SymbolLookup_ItemChecked();
         }
 
         private void SymbolLookup_ItemChecked(object sender, EventArgs e)
