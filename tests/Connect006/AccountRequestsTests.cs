@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Charting3;
 using com.TalnoNor.Trading.cache;
 using Connections;
 using Screens;
@@ -52,6 +53,41 @@ namespace Tests.Connect006
 
                     Assert.Equal(Connections.VendorConnection.DisconnectedStatus, Logon(server, "demo"));
                     Assert.Equal(Connections.VendorConnection.ConnectedOkStatus, Logon(server, "newpw1"));
+                }
+                finally
+                {
+                    TradeApplication.Instance.Connections.DisconnectAll();
+                }
+            }
+        }
+
+        /// <summary>
+        /// After the dialog's password change the session logs on with the new password: a chart's history request (one
+        /// minute bars of EUR/USD, asked of the first connection as the chart asks them) opens its stream with it and
+        /// gets the server's bars.
+        /// </summary>
+        [Fact]
+        public void HistoryAfterAPasswordChangeLogsOnWithTheNewPassword()
+        {
+            using (StandInServer server = new StandInServer())
+            {
+                PositionTests.Connect(server.Address);
+                try
+                {
+                    Connections.VendorConnection current = Charting.AppContext.Instance.GetCurrentConnection().TradingAccounts[0];
+                    DialogPasswordChangeRequest change = Change(new DialogPasswordChangeRequest(), "demo", "newpw1");
+                    ((TradeSession)current.VendorConnectionObject).SendMessageToVendor(change);
+                    Assert.Equal(ChangeResult.Success, change.GetErr());
+
+                    HistoryRequest request = new HistoryRequest();
+                    request.SetInstrument(TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                    request.EndTicks = System.DateTime.UtcNow.Ticks;
+                    request.StartTicks = request.EndTicks - System.TimeSpan.FromHours(1).Ticks;
+                    request.Options = new TimeFrameInfo(1, 1001);
+                    List<BaseInterval> bars = TradeApplication.Instance.FirstConnection.GetHistory2(request);
+
+                    Assert.NotNull(bars);
+                    Assert.NotEmpty(bars);
                 }
                 finally
                 {

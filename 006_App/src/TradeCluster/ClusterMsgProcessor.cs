@@ -538,6 +538,11 @@ namespace TradeCluster
 				this._firstConnectionProcessor?.SendMessageToVendor(message);
 			else
 				this.RouteRequest(message);
+			// A changed login password (not the trading password) is the one the session's later connections (history
+			// streams, a reconnect) log on with.
+			if (message is global::Screens.PasswordChangeRequest passwordChange && !(message is global::Screens.TradingPasswordChangeRequest)
+				&& passwordChange.GetErr() == global::Screens.ChangeResult.CHPWD_OK)
+				this._savedParameters.Protocol = passwordChange.NewPassword;
 		}
 
 		/// <summary>

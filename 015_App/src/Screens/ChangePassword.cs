@@ -54,7 +54,13 @@ namespace Screens
 			using (ChangePasswordDialog current2 = new ChangePasswordDialog(current.Properties, (VendorConnection)current.VendorConnectionObject))
 			{
 				current2.TopMost = true;
-				return current2.ShowDialog() == DialogResult.OK;
+				if (current2.ShowDialog() != DialogResult.OK)
+				{
+					return false;
+				}
+				// The connection keeps the changed password: its next logon and the dialog's next check use it.
+				current.Password = current2.tbxNewPw1.Text;
+				return true;
 			}
 		}
 
