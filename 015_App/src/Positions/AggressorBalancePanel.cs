@@ -1019,9 +1019,16 @@ namespace Positions
             return com.TalnoNor.Trading.util.Utils.ServerUtcTime;
         }
 
+        /// <summary>
+        /// The blocks stay hidden until a history load has shown them. A restored panel in a
+        /// background tab loads its history before it is first shown, so that load's blocks stay.
+        /// </summary>
         private void OnPanelLoad(object sender, global::System.EventArgs e)
         {
-            this.HideCharts();
+            if (!this.kfy)
+            {
+                this.HideCharts();
+            }
         }
 
         /// <summary>
