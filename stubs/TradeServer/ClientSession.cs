@@ -384,7 +384,7 @@ namespace TradeServer
         }
 
         /// <summary>
-        /// What the server sends after a logon: the route, the trading-session status, the instrument type and the
+        /// What the server sends after a logon: the route, the trading-session status and calendar, the instrument type and the
         /// instruments, on the stream that trades the account's risk and commission plans and the account with its
         /// balance, its positions and working orders, the user's rights and market data products,
         /// and the property that ends the initial transfer.
@@ -426,6 +426,7 @@ namespace TradeServer
             session.SetString(f.SessionAllowedOperations, "1;1;1");
             session.SetString(f.SessionAllowedOrderTypes, "0;1;1;1;1");
             Send(session);
+            SendCalendar(DateTime.UtcNow);
 
             FieldSet type = TradingAccount.Message(31, -1);
             type.SetString(f.Name, "Forex");
@@ -456,6 +457,7 @@ namespace TradeServer
                 m.SetByte(f.TradeMode, 1);
                 m.SetInt(f.BaseInstrumentId, -1);
                 m.SetInt(f.TradeSessionStatusId, SessionStatusId);
+                m.SetInt(f.TradeSessionId, CalendarId);
                 m.SetValue(f.RouteIds, new[] { Market.RouteId });
                 m.SetValue(f.TradeRouteIds, new[] { Market.RouteId });
                 // A stock's market capitalization: its shares at the previous day's close.
@@ -556,6 +558,7 @@ namespace TradeServer
             m.SetInt(f.BaseInstrumentId, underlying.InstrumentId);
             // Its options may be exercised on any day up to the expiration (American, 1).
             m.SetByte(f.ExerciseStyle, 1);
+            m.SetInt(f.TradeSessionId, CalendarId);
             m.SetValue(f.RouteIds, new[] { Market.RouteId });
             m.SetValue(f.TradeRouteIds, new[] { Market.RouteId });
             long contractId = 0;
@@ -723,6 +726,53 @@ namespace TradeServer
         // The id of the trading-session status its instruments are in.
         private const int SessionStatusId = 1;
 
+        // The id of the trading calendar its instruments trade by, and of the calendar's one period.
+        private const int CalendarId = 1;
+        private const int MainPeriodId = 1;
+
+        // The day (UTC) the last calendar sent begins.
+        private DateTime calendarDay;
+
+        /// <summary>
+        /// The trading calendar (85) its instruments trade by (their TradeSessionId): the walk trades round the
+        /// clock, so its day is the market's UTC day, begun at midnight, and every day of the week (31, by day
+        /// index) is one main continuous period (20) from midnight to midnight, the current one, in which opening,
+        /// modifying and cancelling orders of the route's types are allowed as in its trading-session status.
+        /// </summary>
+        private void SendCalendar(DateTime now)
+        {
+            calendarDay = now.Date;
+            FieldSet calendar = TradingAccount.Message(85, -1);
+            calendar.SetLong(f.Id, CalendarId);
+            calendar.SetString(f.Name, Market.RouteName);
+            calendar.SetString(f.TimeZoneId, "UTC");
+            calendar.SetDateTime(f.BeginDayDate, calendarDay);
+            calendar.SetBool(f.BlockTrading, false);
+            calendar.SetInt(f.TradeSessionCurrentPeriodId, MainPeriodId);
+            FieldSet period = new FieldSet(20);
+            period.SetLong(f.Id, MainPeriodId);
+            period.SetString(f.Name, "Main");
+            // Day period 1 (main), period type 1 (main continuous), sub-period type 2 (continuous).
+            period.SetByte(f.SessionDayPeriod, 1);
+            period.SetByte(f.SessionPeriodType, 1);
+            period.SetByte(f.SessionSubPeriodType, 2);
+            period.SetBool(f.IsDecreaseOnlyPositionCount, false);
+            period.SetString(f.SessionAllowedOperations, "1;1;1");
+            period.SetString(f.SessionAllowedOrderTypes, "0;1;1;1;1");
+            // Its times as offsets from 1970-01-01: 00:00 to 24:00.
+            DateTime midnight = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            for (int day = 0; day < 7; day++)
+            {
+                FieldSet times = new FieldSet(31);
+                times.SetInt(f.DayIndex, day);
+                times.SetDateTime(f.SessionBegin, midnight);
+                times.SetDateTime(f.SessionEnd, midnight.AddDays(1));
+                period.AddGroup(times);
+            }
+            calendar.AddGroup(period);
+            Send(calendar);
+        }
+
         private static readonly string[] UserRules =
         {
             "FUNCTION_TRADING", "SELF_TRADING", "FUNCTION_CHART", "FUNCTION_WATCHLIST", "FUNCTION_LEVEL2", "FUNCTION_ORDER_BOOK",
@@ -817,6 +867,9 @@ namespace TradeServer
             long step = market.StepAt(time);
             try
             {
+                // The calendar again at the change of the UTC day, begun at the new day's midnight.
+                if (calendarDay != default(DateTime) && time.Date != calendarDay)
+                    SendCalendar(time);
                 if (account != null && step % 10 == 0)
                     SendCrossRates(step);
                 foreach (KeyValuePair<long, HashSet<int>> item in subscribed)

@@ -1,6 +1,6 @@
 // Stand-in for the broker's trading server. The real server cannot be had here, so this console
 // program plays its part on 127.0.0.1: it answers the terminal's hello, logon and ping, sends a few
-// instruments, the user's accounts (two unless --accounts says otherwise) with its rights, the user's
+// instruments and their trading calendar, the user's accounts (two unless --accounts says otherwise) with its rights, the user's
 // market data products and the end of the initial transfer, streams quotes from a seeded random walk,
 // answers history requests from the same walk (bars, or ticks of quotes or trades) and the history's
 // last change, lets a connection log in again with its access token, fills the orders it is sent, moves

@@ -14,7 +14,7 @@ namespace Tests.Panels015
 {
     /// <summary>
     /// The aggressor balance over the stand-in's trades of XYZ: a panel restored from the saved workspace in a
-    /// background tab.
+    /// background tab and the header of its evolution block.
     /// </summary>
     public class AggressorBalanceRestoreTests : IClassFixture<StandInServer>
     {
@@ -71,6 +71,36 @@ namespace Tests.Panels015
             {
                 restored?.Dispose();
                 saved?.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// With a broker ticked, the evolution block's header names the date of the session the trading calendar
+        /// of the server gives XYZ (its UTC day), not an unset date.
+        /// </summary>
+        [Fact]
+        public void EvolutionHeaderNamesTheSessionsDate()
+        {
+            Positions.AggressorBalancePanel panel = null;
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            try
+            {
+                panel = Open();
+                QuickTable buyers = (QuickTable)Field(panel, "keg");
+                Invoke(panel, "OnAfterEditItem", buyers, buyers.Rows[0].Item, 0, true, 0);
+                string header = ((OrderEntry2.CollapsiblePanel)Field(panel, "kfj")).ahnt;
+                string date = header.Substring(header.LastIndexOf('(') + 1).TrimEnd(')');
+                DateTime shown = DateTime.Parse(date);
+                Assert.True(Math.Abs((shown - DateTime.UtcNow.Date).TotalDays) <= 1, "the header reads " + header);
+            }
+            finally
+            {
+                panel?.Dispose();
                 Bindings2.ComboBoxHelper.UiThreadControl = previous;
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
