@@ -14,7 +14,7 @@ namespace Tests.Panels015
 {
     /// <summary>
     /// The aggressor balance over the stand-in's trades of XYZ: a panel restored from the saved workspace in a
-    /// background tab and the header of its evolution block.
+    /// background tab, the header of its evolution block and the trades of its history load.
     /// </summary>
     public class AggressorBalanceRestoreTests : IClassFixture<StandInServer>
     {
@@ -97,6 +97,34 @@ namespace Tests.Panels015
                 string date = header.Substring(header.LastIndexOf('(') + 1).TrimEnd(')');
                 DateTime shown = DateTime.Parse(date);
                 Assert.True(Math.Abs((shown - DateTime.UtcNow.Date).TotalDays) <= 1, "the header reads " + header);
+            }
+            finally
+            {
+                panel?.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The panel's history load counts the trades of XYZ's session so far by their brokers: at its first rows
+        /// the buyers' quantity is that of many more trades than the live stream brings in the seconds of the test
+        /// (a trade every fourth step of 100 ms).
+        /// </summary>
+        [Fact]
+        public void HistoryTradesCountByTheirBrokers()
+        {
+            Positions.AggressorBalancePanel panel = null;
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            try
+            {
+                panel = Open();
+                var statistics = (OrderTypes.InstrumentStatistics)Field(panel, "kfq");
+                double bought = statistics.GetBuyerStatistics().Sum(x => x.Quantity);
+                Assert.True(bought >= 100 * 100000, "the buyers hold " + bought);
             }
             finally
             {

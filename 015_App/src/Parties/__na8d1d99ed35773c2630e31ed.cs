@@ -12,6 +12,10 @@ namespace Parties
     {
         public __na8d1d99ed35773c2630e31ed(BaseInterval trade) : base(trade)
         {
+            Values = trade.Values;
+            Volume = trade.Volume;
+            AgressorFlag = trade.AgressorFlag;
+            Brokers = trade.Brokers;
         }
 
         /// <summary>The trade's price value of that index (0 = the print's price, 1 = the last price of a summed print).</summary>
