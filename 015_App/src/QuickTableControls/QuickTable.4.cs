@@ -911,7 +911,7 @@ namespace QuickTableControls
                 }
                 else
                 {
-                    solidBrush = groupBrush;
+                    solidBrush = groupBackBrush;
                     pen = groupPen;
                 }
 

@@ -223,6 +223,9 @@ namespace QuickTableControls
             gridPen = new Pen(colors.TableGridColor);
             BorderColor = colors.QuickTable_BorderColor;
             GroupBackColor = colors.TableGroupRowDefaultBackgroundColor;
+            groupHotBrush = new SolidBrush(colors.TableGroupRowHoverBackgroundColor);
+            groupPen = new Pen(colors.TableGroupRowDefaultBorderColor);
+            groupHotPen = new Pen(colors.TableGroupRowHoverBorderColor);
             GroupHeaderBackColor = colors.TableGroupRowDefaultBackgroundColor;
             TotalRowBackColor = colors.TableTotalBackColor;
             FooterBackColor = colors.TableTotalBackColor;

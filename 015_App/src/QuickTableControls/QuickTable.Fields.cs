@@ -308,7 +308,6 @@ namespace QuickTableControls
         private Brush groupHotBrush;
         private SolidBrush groupHeaderBackBrush;
         private bool groupByDate;
-        private Brush groupBrush;
         private GridLineStyle gridLineStyle;
         private Color gridLineColor;
         private List<QuickTableColumn> frozenColumns;
