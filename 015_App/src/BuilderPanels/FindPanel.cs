@@ -114,6 +114,8 @@ namespace BuilderPanels
 			suppressTabChange = false;
 			suppressTextChange = false;
 			suppressRefresh = false;
+			// A find panel read back from a workspace is the one the find keys show.
+			current = this;
 			
 		}		
 		
@@ -887,6 +889,11 @@ namespace BuilderPanels
 		
 		
 		
+		public override string ToString()
+		{
+			return "BUILDERFINDPANEL";
+		}
+
 		public String PanelName		
 		{
 			get {return ToString();}			

@@ -1,0 +1,189 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using AccountSelection;
+using com.TalnoNor.Trading.util;
+using QuickTableControls;
+using Tests.Connect006;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    /// <summary>
+    /// A grouped table's paint, and the panels of a workspace read back as at a restart, against the stand-in server.
+    /// </summary>
+    public class TableAndRestoreTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public TableAndRestoreTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>A row of a symbol list grouped by exchange, as the gainers/losers list groups its rows.</summary>
+        private class ExchangeRow : Accounts.TableItemBase, ITableItem2.ITableItem
+        {
+            private static readonly ColumnParams[] columns =
+            {
+                new ColumnParams("symbol", 100),
+                new ColumnParams("exchange", 100)
+            };
+
+            private readonly string symbol;
+            private readonly string exchange;
+
+            public ExchangeRow(string symbol, string exchange)
+                : base(null)
+            {
+                this.symbol = symbol;
+                this.exchange = exchange;
+            }
+
+            public string ItemId => symbol;
+
+            public int ColumnCount() => columns.Length;
+
+            public void addItemListener(IItemListener listener)
+            {
+            }
+
+            public void removeItemListener(IItemListener listener)
+            {
+            }
+
+            public object getValue(int column) => column == 0 ? symbol : exchange;
+
+            public string getColumnLabel(int column, out object value)
+            {
+                value = getValue(column);
+                return value.ToString();
+            }
+
+            public ColumnParams GetColumnParams(int i) => columns[i];
+
+            public override QuickTableComparingType GetDataType(int columnIndex)
+            {
+                return QuickTableComparingType.String;
+            }
+        }
+
+        /// <summary>
+        /// A table grouped by a column (SortColumnIndex2, as the group-by menus set it) paints its group's bar in the
+        /// theme's group colours: the bar is filled with the group back colour, and the rows below it are painted too.
+        /// </summary>
+        [Fact]
+        public void GroupedTablePaintsItsGroupBar()
+        {
+            using (Form form = new Form { Size = new Size(400, 300) })
+            {
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill };
+                form.Controls.Add(table);
+                table.BindTable(new ExchangeRow("", ""), null);
+                table.SortColumnIndex2 = 1;
+                form.Show();
+                table.GetOrCreateRow(new ExchangeRow("EUR/USD", "STANDIN"));
+                table.GetOrCreateRow(new ExchangeRow("XYZ", "STANDIN"));
+                Application.DoEvents();
+
+                using (Bitmap picture = new Bitmap(table.Width, table.Height))
+                {
+                    table.DrawToBitmap(picture, new Rectangle(0, 0, table.Width, table.Height));
+                    QuickTableControls.GroupRow group = table.rows.OfType<QuickTableControls.GroupRow>().Single();
+                    Assert.True(group.Bounds.Height > 0, "the group's bar was not laid out");
+                    Color bar = picture.GetPixel(group.Bounds.Right - 60, group.Bounds.Top + group.Bounds.Height / 2);
+                    Assert.Equal(table.GroupBackColor.ToArgb(), bar.ToArgb());
+                }
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// A workspace holding the heatmap and the builder's find panel, written (BuildXmlDocument, as the close does)
+        /// and read back into a workspace as the start does (its panels made by their saved names, their settings set,
+        /// then populated with their modes): each panel comes back allowed, the find panel as the one the find keys
+        /// show, and the heatmap draws its map.
+        /// </summary>
+        [Fact]
+        public void HeatmapAndFindPanelComeBackAllowedFromTheWorkspace()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            if (Builder.BuilderManager.Instance == null)
+                Builder.BuilderManager.Startup();
+            new App.Panels.AccessControl(Charting.AppContext.Instance);
+            // The control the panels send their UI work to (the main window, in the program): one of this thread.
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            TalnoNor.Workspaces.Workspace restored = null;
+            try
+            {
+                App.Panels.AccessControl.Instance.OpenPanel("NAME_HEATMAP_PANEL");
+                BuilderPanels.FindPanel.ShowPanel(Charting.AppContext.Instance, workspace);
+                XmlDocument saved = workspace.BuildXmlDocument();
+                Close(workspaces, workspace);
+                workspace = null;
+
+                workspaces.AddNewWorkspace();
+                restored = workspaces.ActiveWorkspace;
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    saved.Save(stream);
+                    Assert.True(restored.LoadFromStream(stream, "restored.wrk"));
+                }
+                restored.ApplyXmlSettings();
+                restored.PopulateAllPanels(null);
+
+                App.Panels.ApplicationPanelBase[] panels = restored.PanelList.Cast<App.Panels.ApplicationPanelBase>().ToArray();
+                Assert.Equal(new[] { "NAME_HEATMAP_PANEL", "BUILDERFINDPANEL" }, panels.Select(p => p.ToString()).ToArray());
+                Assert.All(panels, p => Assert.Equal(FormActivation.PanelState.Enabled, p.m_panelMode));
+                Assert.Same(panels[1], BuilderPanels.FindPanel.Current);
+                var area = (GradationScale.HeatmapAreaControl)panels[0].Controls.Find("HeatmapAreaControl", true).Single();
+                Assert.True(PumpUntil(() => area.MapContainer.Sectors.Count > 0), "the heatmap shows no map");
+            }
+            finally
+            {
+                if (workspace != null)
+                    Close(workspaces, workspace);
+                if (restored != null)
+                    Close(workspaces, restored);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static void Close(TalnoNor.Workspaces.WorkspaceManager workspaces, TalnoNor.Workspaces.Workspace workspace)
+        {
+            foreach (App.Panels.ApplicationPanelBase panel in workspace.PanelList.Cast<object>().OfType<App.Panels.ApplicationPanelBase>().ToList())
+            {
+                workspace.RemovePanel(panel);
+                panel.Dispose();
+            }
+            workspaces.CloseWorkspace(workspace, false);
+        }
+
+        /// <summary>
+        /// Runs the UI thread's messages until the condition holds (false after the time).
+        /// </summary>
+        private static bool PumpUntil(Func<bool> condition, int milliseconds = 10000)
+        {
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > milliseconds)
+                    return false;
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return true;
+        }
+    }
+}
