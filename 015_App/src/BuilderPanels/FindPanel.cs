@@ -46,7 +46,6 @@ namespace BuilderPanels
 
 			#region Настройка формы
 			
-			Owner = Charting.AppContext.MainWindow;
 			findPanelIcon = Localizer.GetIcon("resources.Builder.Panels.findResultsPanel.ico");
 			findPanelIconSmall = Localizer.GetImage("resources.Builder.Panels.findResultsPanel.ico");
 			findPanelIconInverse = Localizer.GetImage("resources.Builder.Panels.Inverse.findResultsPanel.png");
