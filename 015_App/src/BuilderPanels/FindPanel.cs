@@ -46,7 +46,6 @@ namespace BuilderPanels
 
 			#region Настройка формы
 			
-			Owner = Charting.AppContext.MainWindow;
 			findPanelIcon = Localizer.GetIcon("resources.Builder.Panels.findResultsPanel.ico");
 			findPanelIconSmall = Localizer.GetImage("resources.Builder.Panels.findResultsPanel.ico");
 			findPanelIconInverse = Localizer.GetImage("resources.Builder.Panels.Inverse.findResultsPanel.png");
@@ -114,6 +113,8 @@ namespace BuilderPanels
 			suppressTabChange = false;
 			suppressTextChange = false;
 			suppressRefresh = false;
+			// A find panel read back from a workspace is the one the find keys show.
+			current = this;
 			
 		}		
 		
@@ -887,6 +888,11 @@ namespace BuilderPanels
 		
 		
 		
+		public override string ToString()
+		{
+			return "BUILDERFINDPANEL";
+		}
+
 		public String PanelName		
 		{
 			get {return ToString();}			
