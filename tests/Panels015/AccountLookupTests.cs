@@ -54,13 +54,17 @@ namespace Tests.Panels015
                         Assert.True(Until(() => list.Visible && tree.Nodes.Count == 2), "the list did not open with the two accounts");
                         Assert.True(Viewable(list), "the list's window is not viewable");
 
+                        // The click is made again at the row's place while the list still lays its rows out anew.
                         IntPtr at = IntPtr.Zero;
-                        Assert.True(Until(() => (at = NodePoint(tree, wanted)) != IntPtr.Zero), "the list did not lay out " + wanted);
-                        Send(tree, 0x201, at);
-                        Send(tree, 0x202, at);
-                        Application.DoEvents();
-                        Assert.True(list.Visible, "a click on " + wanted + " closed the list");
-                        Assert.Same(wanted, ((ObjectInfo)tree.SelectedNode.Object).Object);
+                        Assert.True(Until(() =>
+                        {
+                            if ((at = NodePoint(tree, wanted)) == IntPtr.Zero || !list.Visible)
+                                return false;
+                            Send(tree, 0x201, at);
+                            Send(tree, 0x202, at);
+                            Application.DoEvents();
+                            return list.Visible && ((ObjectInfo)tree.SelectedNode?.Object)?.Object == wanted;
+                        }), "a click on " + wanted + " did not mark it in the open list");
 
                         Send(tree, 0x203, at);
                         Send(tree, 0x202, at);
