@@ -72,11 +72,12 @@ namespace Tests.Panels015
         }
 
         /// <summary>
-        /// A table grouped by a column (SortColumnIndex2, as the group-by menus set it) paints its group's bar in the
-        /// theme's group colours: the bar is filled with the group back colour, and the rows below it are painted too.
+        /// A table grouped by a column (SortColumnIndex2, as the group-by menus set it) paints each group's bar in the
+        /// theme's group colours: every bar is filled with the group back colour (a group that threw stopped the paint
+        /// before the next group's bar).
         /// </summary>
         [Fact]
-        public void GroupedTablePaintsItsGroupBar()
+        public void GroupedTablePaintsItsGroupBars()
         {
             using (Form form = new Form { Size = new Size(400, 300) })
             {
@@ -86,16 +87,20 @@ namespace Tests.Panels015
                 table.SortColumnIndex2 = 1;
                 form.Show();
                 table.GetOrCreateRow(new ExchangeRow("EUR/USD", "STANDIN"));
-                table.GetOrCreateRow(new ExchangeRow("XYZ", "STANDIN"));
+                table.GetOrCreateRow(new ExchangeRow("XYZ", "OTHER"));
                 Application.DoEvents();
 
                 using (Bitmap picture = new Bitmap(table.Width, table.Height))
                 {
                     table.DrawToBitmap(picture, new Rectangle(0, 0, table.Width, table.Height));
-                    QuickTableControls.GroupRow group = table.rows.OfType<QuickTableControls.GroupRow>().Single();
-                    Assert.True(group.Bounds.Height > 0, "the group's bar was not laid out");
-                    Color bar = picture.GetPixel(group.Bounds.Right - 60, group.Bounds.Top + group.Bounds.Height / 2);
-                    Assert.Equal(table.GroupBackColor.ToArgb(), bar.ToArgb());
+                    QuickTableControls.GroupRow[] groups = table.rows.OfType<QuickTableControls.GroupRow>().ToArray();
+                    Assert.Equal(2, groups.Length);
+                    foreach (QuickTableControls.GroupRow group in groups)
+                    {
+                        Assert.True(group.Bounds.Height > 0, "the group's bar was not laid out");
+                        Color bar = picture.GetPixel(group.Bounds.Right - 60, group.Bounds.Top + group.Bounds.Height / 2);
+                        Assert.Equal(table.GroupBackColor.ToArgb(), bar.ToArgb());
+                    }
                 }
                 form.Close();
             }

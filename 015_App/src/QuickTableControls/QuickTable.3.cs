@@ -161,7 +161,7 @@ namespace QuickTableControls
 					{
 						group = new GroupRow(this);
 						group.GroupName = row.Cells[scrollDirection, true].GroupLabel ?? row.Cells[scrollDirection, true].Text;
-						group.GroupKey = row.Cells[scrollDirection, true].GroupValue;
+						group.GroupKey = groupKey;
 						visibleRows[groupKey] = group;
 						if (autoExpandGroups)
 						{

@@ -479,7 +479,7 @@ namespace QuickTableControls
                         groupRow.GroupName = text;
                         // GroupName is the comparison key and GroupKey is the cell's display text.
                         // Saved expansion state is looked up by GroupName.
-                        groupRow.GroupKey = baseRow.Cells[scrollDirection, true].DisplayValue;
+                        groupRow.GroupKey = baseRow.Cells[scrollDirection, true].FormattedText;
                         dictionary[text] = groupRow;
                         list2.Add(groupRow);
                     }
