@@ -79,6 +79,12 @@ namespace Tests.Panels015
                     TradeApplication.Instance.Connections.DisconnectAll();
                 }
             }
+            // The session's caches keep the second account until a user of one account logs on again.
+            using (StandInServer one = new StandInServer())
+            {
+                PositionTests.Connect(one.Address);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
         }
 
         /// <summary>The client point (as a mouse message's lParam) of the account's row, once the tree has laid it out.</summary>
