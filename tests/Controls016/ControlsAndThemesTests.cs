@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using App.Runtime;
@@ -120,6 +121,44 @@ namespace Tests.Controls016
             }
             finally
             {
+                form.Close();
+            }
+        }
+
+        private class FocusButton : AdvancedButton
+        {
+            public void TakeAndLoseFocus()
+            {
+                OnGotFocus(EventArgs.Empty);
+                OnLostFocus(EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// A captioned button (the builder find panel's find-all) takes and loses the focus while Shift is held, as
+        /// it does when Ctrl+Shift+F gives the find panel back its last focused control: its focus handlers pass.
+        /// </summary>
+        [Fact]
+        public void ButtonTakesTheFocusWithShiftHeld()
+        {
+            TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
+            // Mono's X11 driver reads Shift from its keyboard's key state table (0x80 at VK_SHIFT while it is down).
+            Type driver = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
+            object keyboard = driver.GetField("Keyboard", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            byte[] keys = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(keyboard);
+            try
+            {
+                FocusButton findAll = new FocusButton { Text = "builder.findall", Location = new Point(200, 100), Size = new Size(80, 25) };
+                form.Controls.Add(findAll);
+                Application.DoEvents();
+                keys[0x10] = 0x80;
+                Assert.Equal(Keys.Shift, Control.ModifierKeys);
+
+                findAll.TakeAndLoseFocus();
+            }
+            finally
+            {
+                keys[0x10] = 0;
                 form.Close();
             }
         }

@@ -41,12 +41,15 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 
         // Mono's LinkLabel keeps its links in order in sorted_links, drops that order whenever the links are
         // cleared (the LinkArea the constructor sets) and makes it again only while it lays out a non-empty
-        // text; the mouse and focus handlers then read it. .NET's LinkLabel has neither member.
+        // text; the mouse and focus handlers then read it. .NET's LinkLabel has neither member. Its focus handler
+        // passes over a missing order, but with Shift held it takes the end of an empty one (a captioned button's)
+        // for the focused link and fails there, and again when the focus leaves: OnGotFocus hands it none.
         private static readonly FieldInfo linkOrderField = typeof(LinkLabel).GetField("sorted_links", BindingFlags.Instance | BindingFlags.NonPublic);
         private static readonly MethodInfo orderLinksMethod = typeof(LinkLabel).GetMethod("SortLinks", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 
         /// <summary>
-        /// An image-only button (no text) gets its link order made before the base mouse handlers read it.
+        /// An image-only button (no text) gets its link order made before the base mouse handlers read it, and
+        /// every button gets it back after the base focus handler.
         /// </summary>
         private void EnsureLinkOrder() {
             if (linkOrderField != null && orderLinksMethod != null && linkOrderField.GetValue(this) == null) {

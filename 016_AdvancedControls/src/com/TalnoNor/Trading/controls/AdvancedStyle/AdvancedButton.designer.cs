@@ -923,7 +923,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
         }
 
         protected override void OnGotFocus(EventArgs e) {
+            linkOrderField?.SetValue(this, null);
             base.OnGotFocus(e);
+            EnsureLinkOrder();
 
             SetCurrentImage();
         }
