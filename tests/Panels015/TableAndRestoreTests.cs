@@ -165,6 +165,58 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// A find panel read back from a workspace (made while no editor is active) and shown by the find key once an
+        /// editor is the active panel offers that editor's document in its look-in list.
+        /// </summary>
+        [Fact]
+        public void RestoredFindPanelOffersTheCurrentDocument()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            if (Builder.BuilderManager.Instance == null)
+                Builder.BuilderManager.Startup();
+            var access = new App.Panels.AccessControl(Charting.AppContext.Instance);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            TalnoNor.Workspaces.Workspace restored = null;
+            try
+            {
+                BuilderPanels.FindPanel.ShowPanel(Charting.AppContext.Instance, workspace);
+                XmlDocument saved = workspace.BuildXmlDocument();
+                Close(workspaces, workspace);
+                workspace = null;
+
+                workspaces.AddNewWorkspace();
+                restored = workspaces.ActiveWorkspace;
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    saved.Save(stream);
+                    Assert.True(restored.LoadFromStream(stream, "restored.wrk"));
+                }
+                restored.ApplyXmlSettings();
+                restored.PopulateAllPanels(null);
+                BuilderPanels.FindPanel find = BuilderPanels.FindPanel.Current;
+                var editor = (BuilderPanels.EditorsPanel)access.CreatePanel("BUILDEREDITORSPANEL");
+                restored.AddPanel(editor, true);
+                restored.ActivePanel = editor;
+
+                BuilderPanels.FindPanel.ShowPanel(Charting.AppContext.Instance, restored);
+
+                Assert.Same(find, BuilderPanels.FindPanel.Current);
+                var lookIn = find.Controls.Find("lookinComboBox", true).OfType<com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox>().Single();
+                Assert.Contains(Charting.Localization2.Translate("builder.findform.current_doc"), lookIn.Items.Cast<object>().Select(i => i.ToString()));
+            }
+            finally
+            {
+                if (workspace != null)
+                    Close(workspaces, workspace);
+                if (restored != null)
+                    Close(workspaces, restored);
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         private static void Close(TalnoNor.Workspaces.WorkspaceManager workspaces, TalnoNor.Workspaces.Workspace workspace)
         {
             foreach (App.Panels.ApplicationPanelBase panel in workspace.PanelList.Cast<object>().OfType<App.Panels.ApplicationPanelBase>().ToList())

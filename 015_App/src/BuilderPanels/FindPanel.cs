@@ -198,6 +198,8 @@ namespace BuilderPanels
 					current = new FindPanel(app, null);
 				}
 				wrk.AddPanel(current, true, false);
+				// A panel read back from a workspace was made before any editor was active.
+				current.UpdateLookInOptions();
 				current.FillFindTextFromSelection();
 				current.ActivatePanel();
 				current.FocusFindBox();
