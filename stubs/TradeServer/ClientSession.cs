@@ -106,7 +106,7 @@ namespace TradeServer
                     if (kind == TradingAccount.TransferKind)
                         AccountOf(request)?.Transfer(request, requestId, userAccounts.Find(x => x.AccountId == request.GetLong(f.CounterId)));
                     else
-                        AccountOf(request)?.Operate(request);
+                        AccountOf(request)?.Operate(request, kind);
                     break;
                 case 64:
                     if (account != null)

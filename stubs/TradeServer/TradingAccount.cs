@@ -77,6 +77,8 @@ namespace TradeServer
         private readonly List<FieldSet> trades = new List<FieldSet>();
         // Each order event it reported, at its time, as a row of the order book report.
         private readonly List<KeyValuePair<DateTime, List<string>>> orderBook = new List<KeyValuePair<DateTime, List<string>>>();
+        // Each account operation it took (a withdrawal, a transfer out or in), at its time, as a row of the balance operations report (150).
+        private readonly List<KeyValuePair<DateTime, List<string>>> operations = new List<KeyValuePair<DateTime, List<string>>>();
         private static long nextId = 1;
         private readonly object sync = new object();
 
@@ -186,16 +188,29 @@ namespace TradeServer
         }
 
         /// <summary>
-        /// An account operation (76, the terminal's reserved withdrawal): its amount (negative for a withdrawal)
-        /// goes to the balance at once, and the account's message carries the new balance.
+        /// An account operation (76, the terminal's reserved withdrawal) of the kind given: its amount (negative for a
+        /// withdrawal) goes to the balance at once, and the account's message carries the new balance.
         /// </summary>
-        public void Operate(FieldSet request)
+        public void Operate(FieldSet request, short kind)
         {
+            double amount = request.GetDouble(ProtocolFields.Instance.Amount);
             lock (sync)
             {
-                Balance += request.GetDouble(ProtocolFields.Instance.Amount);
+                Balance += amount;
+                KeepOperation(kind, amount, request.GetStringOrNull(ProtocolFields.Instance.Comment) ?? "");
                 Send(AccountMessage());
             }
+        }
+
+        /// <summary>
+        /// An account operation taken, as the row of the balance operations report (150): its kind as the terminal names
+        /// it (AccountOperationType), the value it added to the balance, its comment and the balance after it.
+        /// </summary>
+        private void KeepOperation(short kind, double value, string comment)
+        {
+            DateTime time = DateTime.UtcNow;
+            operations.Add(new KeyValuePair<DateTime, List<string>>(time, new List<string> { AccountId.ToString(), Login, Millis(time), NextId().ToString(), "N/A", "N/A", "N/A",
+                ((com.TalnoNor.Trading.message.AccountOperationType)kind).ToString(), Number(value), "USD", comment, Number(Balance) }));
         }
 
         /// <summary>
@@ -216,11 +231,13 @@ namespace TradeServer
                     return;
                 }
                 Balance -= amount;
+                KeepOperation(TransferKind, -amount, "Transfer to " + to.Name);
                 Send(AccountMessage());
             }
             lock (to.sync)
             {
                 to.Balance += amount;
+                to.KeepOperation(TransferKind, amount, "Transfer from " + Name);
                 to.Send(to.AccountMessage());
             }
             FieldSet operation = Message(78, requestId);
@@ -746,7 +763,8 @@ namespace TradeServer
         /// The answer to a report request (472): one part (473) that ends the answer, holding one table. The
         /// report it names (its id): 149 the account's trades of the period (time, instrument, the position's
         /// status after the trade, side, amount, result), 150 its balance operations of the period (the
-        /// opening deposit, and the result of each trade that closed a position, with the balance after it),
+        /// opening deposit, the result of each trade that closed a position, and each withdrawal and transfer, with the
+        /// balance after it),
         /// 151 its order book of the period (each order event it reported: account, instrument, order, event, side,
         /// type, validity, amount, prices, time); any other, the account's open positions (account, instrument, side,
         /// amount, open price).
@@ -797,6 +815,8 @@ namespace TradeServer
                     foreach (FillRecord fill in fills.FindAll(x => x.Status != "OPEN" && x.Time >= from && x.Time <= to))
                         rows.Add(new List<string> { AccountId.ToString(), Login, Millis(fill.Time), fill.TradeId.ToString(), fill.OrderId.ToString(), fill.PositionId.ToString(), fill.TradeId.ToString(), "Trading", Number(fill.Result), "USD",
                             "side=" + (fill.Side == Buy ? "buy" : "sell") + " amt=" + Number(fill.Amount) + " smb=" + fill.Instrument, Number(fill.Balance) });
+                    foreach (KeyValuePair<DateTime, List<string>> row in operations.FindAll(x => x.Key >= from && x.Key <= to))
+                        rows.Add(row.Value);
                 }
                 else
                 {

@@ -9,6 +9,7 @@ using com.TalnoNor.Trading.util;
 using Tests.Connect006;
 using Tests.Core018;
 using TradeHistory;
+using Transfers;
 using Xunit;
 
 namespace Tests.Panels015
@@ -61,6 +62,45 @@ namespace Tests.Panels015
                     Reload(panel, panel.populate);
                     Assert.Same(accounts[1], panel.SelectedAccounts.Single());
                     Assert.Equal(new[] { 0, accounts[1].Balance, accounts[1].Balance - 100000 }, new[] { figures.StartPrice, figures.EndPrice, Math.Round(figures.Report.NetProfit[StatisticRowType.Total], 2) });
+                }
+                finally
+                {
+                    panel?.Dispose();
+                    TradeApplication.Instance.Connections.DisconnectAll();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The panel's final capital is the account's balance after a withdrawal (as the withdrawal window sends it) and a
+        /// transfer to the user's other account (as the transfer window sends it): both are the account's balance operations.
+        /// </summary>
+        [Fact]
+        public void FinalCapitalFollowsWithdrawalsAndTransfers()
+        {
+            App.Panels.AccountPerformancePanel panel = null;
+            using (StandInServer server = StandInServer.WithAccounts(2))
+            {
+                try
+                {
+                    DataCache2 cache = PositionTests.Connect(server.Address);
+                    List<Account> accounts = cache.AccountCache.FindUserByLogin("demo").Accounts.OrderBy(x => x.AccountLogin).ToList();
+                    Connection.ReserveWithdrawOperation withdrawal = new Connection.ReserveWithdrawOperation { OperationTypeId = 3, TransferAmount = -250, AccountId = accounts[0].AccountId, RequestId = Guid.NewGuid().ToString() };
+                    cache.SendToVendor(withdrawal);
+                    Assert.True(PositionTests.WaitFor(() => accounts[0].Balance == 99750), "the balance is " + accounts[0].Balance);
+                    cache.GetTransferManager().PerformTransfer(accounts[0], accounts[1], -100, accounts[0].assetBalanceDefault.Asset);
+                    Assert.True(PositionTests.WaitFor(() => accounts[0].Balance == 99650), "the balance is " + accounts[0].Balance);
+
+                    panel = new App.Panels.AccountPerformancePanel(Charting.AppContext.Instance) { Size = new System.Drawing.Size(900, 600) };
+                    panel.SetPanelMode(null);
+                    App.Panels.BacktestContext figures = (App.Panels.BacktestContext)panel.CurrentPerformItems;
+                    Reload(panel, panel.populate);
+                    // The program sends a report request before it waits for the answer (ReportService.SendReportRequest), so
+                    // an answer that comes first is missed and the reload shows no figures (0): the panel reloads again then.
+                    for (int again = 0; again < 3 && figures.EndPrice == 0; again++)
+                        Reload(panel, panel.populate);
+                    Assert.Same(accounts[0], panel.SelectedAccounts.Single());
+                    Assert.Equal(99650, figures.EndPrice);
                 }
                 finally
                 {
