@@ -624,7 +624,7 @@ namespace TradeServer
 
         /// <summary>
         /// The user's portfolio management system (463, created; named by the user's login, as the terminal
-        /// looks it up), the account in it, in no model yet (464, model -1), the system's models (467) and its
+        /// looks it up), each of the user's accounts in it, in no model yet (464, model -1), the system's models (467) and its
         /// metadata (482: the account groups the terminal saved).
         /// </summary>
         private void SendPortfolioSystem()
@@ -636,13 +636,16 @@ namespace TradeServer
             system.SetString(f.Name, account.Login);
             system.SetInt(f.OrderLinkType, 0);
             Send(system);
-            FieldSet investor = TradingAccount.Message(464, -1);
-            investor.SetInt(f.FieldPortfolioSystemId, account.UserId);
-            investor.SetInt(f.FieldPortfolioModelId, -1);
-            investor.SetInt(f.AccountId, account.AccountId);
-            // The account's state in the system: out of any model (1).
-            investor.SetInt(f.FieldStatus, 1);
-            Send(investor);
+            foreach (TradingAccount owned in userAccounts)
+            {
+                FieldSet investor = TradingAccount.Message(464, -1);
+                investor.SetInt(f.FieldPortfolioSystemId, account.UserId);
+                investor.SetInt(f.FieldPortfolioModelId, -1);
+                investor.SetInt(f.AccountId, owned.AccountId);
+                // The account's state in the system: out of any model (1).
+                investor.SetInt(f.FieldStatus, 1);
+                Send(investor);
+            }
             foreach (FieldSet model in PortfolioModels.Of(account.UserId).Snapshot(-1))
                 Send(model);
             foreach (FieldSet item in PortfolioModels.Of(account.UserId).Metadata())

@@ -68,6 +68,31 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// Each account of a user with two accounts is in his portfolio system: the accounts the PM Accounts panel's add
+        /// button offers (the free accounts of the current group) are both.
+        /// </summary>
+        [Fact]
+        public void EachAccountOfTheUserCanBeAdded()
+        {
+            using (StandInServer twoAccounts = StandInServer.WithAccounts(2))
+            {
+                try
+                {
+                    DataCache2 cache = PositionTests.Connect(twoAccounts.Address);
+                    Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentGroup != null), "no portfolio system");
+                    string[] accounts = cache.AccountCache.FindUserByLogin("demo").Accounts.Select(x => x.AccountId).OrderBy(x => x).ToArray();
+                    Assert.Equal(2, accounts.Length);
+                    Assert.True(PositionTests.WaitFor(() => cache.GetFreeAccounts().GetAccounts().Select(x => x.AccountId).OrderBy(x => x).SequenceEqual(accounts)),
+                        "offered: " + string.Join(", ", cache.GetFreeAccounts().GetAccounts().Select(x => x.AccountId)));
+                }
+                finally
+                {
+                    TradeApplication.Instance.Connections.DisconnectAll();
+                }
+            }
+        }
+
+        /// <summary>
         /// A group added to the user's portfolio system (as the PM Accounts panel's add button adds it) is
         /// saved on the server and listed again after connecting again.
         /// </summary>
