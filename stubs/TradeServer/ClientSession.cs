@@ -826,11 +826,12 @@ namespace TradeServer
 
         /// <summary>
         /// Subscribe or unsubscribe (action 1) the instruments of the request's groups; the answer
-        /// (84) lists them back, and a subscribed instrument gets its quote at once.
+        /// (84) lists them back, and a newly subscribed instrument gets its quote at once.
         /// </summary>
         private void Subscribe(FieldSet request, int requestId)
         {
             bool unsubscribe = request.GetByte(f.SubscriptionAction) == 1;
+            HashSet<long> added = new HashSet<long>();
             FieldSet answer = TradingAccount.Message(84, requestId);
             answer.SetInt(f.DelayPeriod, 0);
             foreach (FieldSet item in request.GetGroups(2))
@@ -842,8 +843,8 @@ namespace TradeServer
                         subscriptions[tradableId] = services = new HashSet<int>();
                     if (unsubscribe)
                         services.Remove(item.GetInt(f.SubscriptionType));
-                    else
-                        services.Add(item.GetInt(f.SubscriptionType));
+                    else if (services.Add(item.GetInt(f.SubscriptionType)))
+                        added.Add(tradableId);
                     if (services.Count == 0)
                         subscriptions.Remove(tradableId);
                 }
@@ -857,23 +858,33 @@ namespace TradeServer
             }
             Send(answer);
             if (!unsubscribe)
-                OnStepped(DateTime.UtcNow);
+                SendStep(DateTime.UtcNow, added);
         }
 
         private void OnStepped(DateTime time)
+        {
+            SendStep(time, null);
+        }
+
+        /// <summary>
+        /// The market's step to the subscribed instruments: each one's quote, trade (every fourth step) and depth, and the
+        /// algorithms' figures; or, to a new subscription, only the current quote and depth of the instruments it added
+        /// (the step's trade and figures went out with the step).
+        /// </summary>
+        private void SendStep(DateTime time, HashSet<long> added)
         {
             if (closed)
                 return;
             KeyValuePair<long, HashSet<int>>[] subscribed;
             lock (subscriptions)
-                subscribed = new List<KeyValuePair<long, HashSet<int>>>(subscriptions).ToArray();
+                subscribed = new List<KeyValuePair<long, HashSet<int>>>(subscriptions).FindAll(x => added == null || added.Contains(x.Key)).ToArray();
             long step = market.StepAt(time);
             try
             {
                 // The calendar again at the change of the UTC day, begun at the new day's midnight.
-                if (calendarDay != default(DateTime) && time.Date != calendarDay)
+                if (added == null && calendarDay != default(DateTime) && time.Date != calendarDay)
                     SendCalendar(time);
-                if (account != null && step % 10 == 0)
+                if (added == null && account != null && step % 10 == 0)
                     SendCrossRates(step);
                 foreach (KeyValuePair<long, HashSet<int>> item in subscribed)
                 {
@@ -895,7 +906,7 @@ namespace TradeServer
 
                     // Every fourth step also trades, at the mid, bought or sold as the mid moved, between two of the
                     // route's brokers.
-                    if (step % 4 == 0)
+                    if (added == null && step % 4 == 0)
                     {
                         FieldSet trade = TradingAccount.Message(103, -1);
                         trade.SetLong(f.TradableInstrumentId, instrument.TradableId);
@@ -931,8 +942,9 @@ namespace TradeServer
                     }
                     Send(depth);
                 }
-                foreach (FieldSet figures in algorithms.Step(step))
-                    Send(figures);
+                if (added == null)
+                    foreach (FieldSet figures in algorithms.Step(step))
+                        Send(figures);
             }
             catch (Exception)
             {

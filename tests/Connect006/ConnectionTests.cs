@@ -86,6 +86,34 @@ namespace Tests.Connect006
         }
 
         /// <summary>
+        /// Subscribes made while the market trades (the option chain's ten options one after the other, twice, as the
+        /// option trader subscribes its chain) send no trade again: each print of the subscribed instruments comes once,
+        /// one a step of the walk (here 100 ms), while each newly subscribed option gets its quote.
+        /// </summary>
+        [Fact]
+        public void SubscribesSendNoTradeAgain()
+        {
+            using (Session session = Connect("demo"))
+            {
+                Assert.True(WaitForQuoteRoute(session));
+                Assert.True(session.Connection.Connection.SubscribeQuote(Subscription()));
+                Assert.True(WaitFor(() => session.Received.OfType<Quote3Message>().Any(q => q.TradableId == "1001")));
+                for (int round = 0; round < 2; round++)
+                    for (int option = 0; option < 10; option++)
+                    {
+                        App.Messages.SubscriptionList chain = new App.Messages.SubscriptionList();
+                        chain.Add(new App.Messages.SubscribeItem(LorbeVik.Cache.Instruments.InstrumentDescription.CreateInstrumentDescription(default, (11 + option).ToString(), "option", (2001 + option).ToString(), 1), 0));
+                        Assert.True(session.Connection.Connection.SubscribeQuote(chain));
+                        Thread.Sleep(100);
+                    }
+
+                Assert.True(WaitFor(() => Enumerable.Range(2001, 10).All(id => session.Received.OfType<QuoteMessage>().Any(q => !(q is Quote3Message) && q.TradableId == id.ToString()))), "an option got no quote");
+                var prints = session.Received.OfType<Quote3Message>().GroupBy(q => q.TradableId + " " + q.cTime.Ticks / TimeSpan.FromMilliseconds(100).Ticks).ToList();
+                Assert.True(prints.All(x => x.Count() == 1), "prints sent again: " + string.Join(", ", prints.Where(x => x.Count() > 1).Select(x => x.Key + " x" + x.Count())));
+            }
+        }
+
+        /// <summary>
         /// Orders through the session (TradeSession). A market order is filled: the order result succeeds with the server's order number, and
         /// the order, its position and its trade come back as messages. A limit order far from the
         /// market rests (working order message), can be modified to another price and cancelled.
