@@ -95,10 +95,6 @@ namespace Tests.Panels015
                     panel.SetPanelMode(null);
                     App.Panels.BacktestContext figures = (App.Panels.BacktestContext)panel.CurrentPerformItems;
                     Reload(panel, panel.populate);
-                    // The program sends a report request before it waits for the answer (ReportService.SendReportRequest), so
-                    // an answer that comes first is missed and the reload shows no figures (0): the panel reloads again then.
-                    for (int again = 0; again < 3 && figures.EndPrice == 0; again++)
-                        Reload(panel, panel.populate);
                     Assert.Same(accounts[0], panel.SelectedAccounts.Single());
                     Assert.Equal(99650, figures.EndPrice);
                 }

@@ -81,12 +81,11 @@ namespace App.Messaging
                 reportPackage.AddField(pair.Key, pair.Value);
             }
 
-            // The request is sent before the collector is registered, so a very fast reply may
-            // arrive before anything is waiting for it.
-            _parent.SendRequest(reportPackage);
-
             ResultCollector messageFromServer = new ResultCollector();
             messageFromServer.ReferenceId = reportPackage.RequestId;
+            // Registered before the send, so a reply that comes at once still finds it.
+            _wrapperManager.Register(messageFromServer);
+            _parent.SendRequest(reportPackage);
 
             // A timeout given in the params takes precedence over the parent's default.
             int maxWaitingTimeout = reportParams.PageSize.HasValue ? reportParams.PageSize.Value : _parent.Settings.Timeout;
@@ -153,13 +152,13 @@ namespace App.Messaging
                 reportPackage.AddField(pair.Key, pair.Value);
             }
 
-            _parent.SendRequest(reportPackage);
-
             EntryCollector messageFromServer = new EntryCollector();
             // The collector takes its wait-for-completion setting from the request's IsEnabled
             // flag, so a multi-part reply is gathered in full.
             messageFromServer.WaitForCompletion = reportPackage.IsEnabled;
             messageFromServer.ReferenceId = reportPackage.RequestId;
+            _wrapperManager.Register(messageFromServer);
+            _parent.SendRequest(reportPackage);
 
             int maxWaitingTimeout = reportParams.PageSize.HasValue ? reportParams.PageSize.Value : _parent.Settings.Timeout;
 
