@@ -273,6 +273,39 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// An empty table wide enough for its empty text and the image beside it (the high/low list's tables, which
+        /// wait for data) draws the text in its middle.
+        /// </summary>
+        [Fact]
+        public void EmptyWideTableDrawsItsEmptyText()
+        {
+            using (Form form = new Form { Size = new Size(600, 300) })
+            {
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill };
+                form.Controls.Add(table);
+                table.BindTable(new PriceRow("0", "", 0), null);
+                table.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
+                form.Show();
+                Application.DoEvents();
+
+                using (Bitmap picture = new Bitmap(table.Width, table.Height))
+                {
+                    table.DrawToBitmap(picture, new Rectangle(0, 0, table.Width, table.Height));
+                    HashSet<int> colours = new HashSet<int>();
+                    for (int x = table.Width / 2; x < table.Width; x++)
+                    {
+                        for (int y = table.Height / 2 - 8; y < table.Height / 2 + 8; y++)
+                        {
+                            colours.Add(picture.GetPixel(x, y).ToArgb());
+                        }
+                    }
+                    Assert.True(colours.Count > 2, "the empty table shows no text");
+                }
+                form.Close();
+            }
+        }
+
         private static List<string> Symbols(QuickTable table)
         {
             List<string> symbols = new List<string>();

@@ -241,7 +241,7 @@ namespace QuickTableControls
         }
 
         /// <summary>
-        /// The shared images and pens of all tables: sort arrows, filter mark, group expanders.
+        /// The shared images and pens of all tables: sort arrows, filter mark, group expanders, the empty table's image.
         /// The images are blank placeholders.
         /// </summary>
         private static void LoadThemeResources()
@@ -257,6 +257,7 @@ namespace QuickTableControls
             expandedHotImage = new Bitmap(9, 9);
             collapsedImage = new Bitmap(9, 9);
             collapsedHotImage = new Bitmap(9, 9);
+            emptyImage = new Bitmap(32, 32);
             expanderPen = new Pen(colors.TableParentRowExpandCollapseDefaultColor);
             expanderHotPen = new Pen(colors.TableParentRowExpandCollapseHoverColor);
             dragPen = new Pen(colors.QuickTable_ColumnResizeActiveColor);

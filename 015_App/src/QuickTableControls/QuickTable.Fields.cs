@@ -325,7 +325,7 @@ namespace QuickTableControls
         private static Bitmap expandedHotImage;
         private static SolidBrush expandedGroupTextBrush;
         private bool expandNewGroups;
-        private Image emptyImage;
+        private static Bitmap emptyImage;
         private Control editor;
         private List<Type> draggableTypes = new List<Type>();
         private static Pen dragTargetPen;
