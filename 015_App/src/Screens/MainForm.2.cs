@@ -201,6 +201,7 @@ namespace Screens {
 			base.OnLoad(e);
 
 			RefreshPanelBounds();
+			bUpRecalcOnResize = true;
 
 			foreach (DockPanel mdiWindow in Docking.Workspaces) {
 				// Only windows marked open are shown, but every window restores its layout.
