@@ -153,6 +153,50 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// With the magnet on (as the chart panel starts), a horizontal line placed 5 px below a bar's low is placed
+        /// on the low, as a dragged drawing snaps.
+        /// </summary>
+        [Fact]
+        public void MagnetSnapsANewlyPlacedHorizontalLineToTheBarsLow()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            try
+            {
+                DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+                panel = OpenPanel(form, cache);
+                AdvancedChartControl chart = panel.Chart;
+                ChartTests.Paint(chart);
+                Assert.True(chart.SnapModeEnabled, "the magnet is off");
+                ChartHost bars = chart.CurrentSeries.CashItem;
+                int bar = bars.Count - 20;
+                ICoordinateMapper converter = chart.MainWindow2.PointsConverter;
+                int x = (int)converter.TimeToPixel((decimal)(bars.GetOpenTime(bar) + bars.GetCloseTime(bar)) / 2);
+                int low = (int)converter.PriceToValue(bars[bar, PriceType.Low]);
+
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.HorizontalLine, true));
+                ChartTests.Click(chart, x, low + 5);
+
+                double placed = chart.MainWindow2.Tools.Tools.Single().Tool.Points[0][1];
+                Assert.True(Math.Abs(converter.PriceToValue(placed) - low) < 1, "the line is at " + placed + " (y " + converter.PriceToValue(placed) + "), the bar's low at " + bars[bar, PriceType.Low] + " (y " + low + ")");
+            }
+            finally
+            {
+                if (panel != null)
+                    foreach (ChartDrawing drawing in panel.Chart.MainWindow2.Tools.Tools.ToList())
+                        ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// With the chart's mouse trading on, the order of a click in the chart takes the time in force that
         /// the quick-trade bar shows (GTC), not the one of the panel's order entry (Day).
         /// </summary>

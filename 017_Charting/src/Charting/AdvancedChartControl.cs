@@ -219,9 +219,9 @@ namespace Charting
                 // by CreateOverlayWindow are not reached here.
                 foreach (ChartIndicatorBase renderer in this.MainWindow2.Renderers)
                 {
-                    if (renderer is IToolsOwner)
+                    if (renderer is ISnapHandler)
                     {
-                        ((IToolsOwner)renderer).ApplyNewSnapMode(this.SnapModeValue);
+                        ((ISnapHandler)renderer).ApplyNewSnapMode(this.SnapModeValue);
                     }
                 }
             }

@@ -22,7 +22,7 @@ namespace Charting
     /// <summary>
     /// Extension of Chart control with ability to draw trends.
     /// </summary>
-    public partial class ChartToolManager : ChartIndicatorBase, IAutoscaleSource, IToolsOwner
+    public partial class ChartToolManager : ChartIndicatorBase, IAutoscaleSource, ISnapHandler
     {
         #region ToolAdded
 

@@ -16,7 +16,7 @@ namespace Charting
     /// Shows the tool being placed and passes mouse clicks and moves to the ToolsRenderer while a
     /// tool is selected.
     /// </summary>
-    public partial class ToolPlacementHandler : ChartIndicatorBase, IToolsOwner
+    public partial class ToolPlacementHandler : ChartIndicatorBase, ISnapHandler
     {
         #region Constructor
         internal ToolPlacementHandler(ToolsRenderer strategy)
@@ -205,7 +205,7 @@ namespace Charting
         #region Settings ans snap
         public void ApplyNewSnapMode(bool useSnap)
         {
-            IToolsOwner renderer = Strategy as IToolsOwner;
+            ISnapHandler renderer = Strategy as ISnapHandler;
             renderer?.ApplyNewSnapMode(useSnap);
         }
 
