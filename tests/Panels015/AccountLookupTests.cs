@@ -87,6 +87,137 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The basket's order dialog (modal) opened again, after its account list was shown in the first one: a click on
+        /// the user's second account in the list, made through the window system, marks it, and a double-click chooses it
+        /// for the dialog's order (the list, an open form of the earlier showing, was left disabled by the modal dialog).
+        /// </summary>
+        [Fact]
+        public void BasketOrderDialogsListTakesAClickWhenShownAgain()
+        {
+            using (StandInServer server = StandInServer.WithAccounts(2))
+            {
+                MarketPanelsTests.SetUpThemes();
+                App.Runtime.ThemeManager.Menus = new App.Runtime.ResourceExistsCheck(Localization.Localizer.IsHidden);
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                _ = MainForm.Instance.Handle;
+                com.TalnoNor.Trading.util.Utils.StartQuickTableProcessor();
+                App.Panels.BasketPanel panel = null;
+                Timer dialogDriver = new Timer { Interval = 200 };
+                try
+                {
+                    List<Account> accounts = TransferForm.TransferableAccounts;
+                    Assert.Equal(2, accounts.Count);
+                    Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                    panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("BASKETPANEL");
+                    panel.Show();
+                    panel.SetPanelMode(null);
+                    panel.populate();
+                    Application.DoEvents();
+                    AccountList list = AccountList.Instance;
+                    QuickTree2 tree = (QuickTree2)typeof(AccountList).GetField("accountTree", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+                    int shown = 0;
+                    bool opened = false;
+                    object marked = null;
+                    // (in each dialog the user opens the account list; in the first he closes it again, in the second he
+                    // clicks the second account and double-clicks it; then he picks the symbol and presses the dialog's button)
+                    dialogDriver.Tick += (sender, e) =>
+                    {
+                        OrderEntry.AdvancedOrderEntry entry = Application.OpenForms.OfType<AccountPerformance.ResizableDialog>()
+                            .SelectMany(Descendants).OfType<OrderEntry.AdvancedOrderEntry>().FirstOrDefault();
+                        if (entry == null)
+                            return;
+                        dialogDriver.Stop();
+                        shown++;
+                        AccountLookup2 box = Descendants(entry).OfType<AccountLookup2>().First();
+                        typeof(AccountLookup2).GetMethod("OnDropDownButtonClicked", BindingFlags.Instance | BindingFlags.NonPublic)
+                            .Invoke(box, new object[] { new MouseEventArgs(MouseButtons.Left, 1, box.Width - 10, 10, 0) });
+                        opened = Until(() => list.Visible && tree.Nodes.Count == 2);
+                        if (opened && shown == 1)
+                            list.HideForm();
+                        else if (opened)
+                        {
+                            IntPtr at = IntPtr.Zero;
+                            Until(() =>
+                            {
+                                if ((at = NodePoint(tree, accounts[1])) == IntPtr.Zero || !list.Visible)
+                                    return false;
+                                XClick(tree, at);
+                                Application.DoEvents();
+                                return (marked = ((ObjectInfo)tree.SelectedNode?.Object)?.Object) == accounts[1];
+                            });
+                            Send(tree, 0x203, at);
+                            Send(tree, 0x202, at);
+                            Application.DoEvents();
+                        }
+                        entry.SetSymbol(eurUsd);
+                        entry.SubmitOrder();
+                    };
+                    foreach (int dialog in new[] { 1, 2 })
+                    {
+                        dialogDriver.Start();
+                        panel.GetMenuCommandById("panel.BasketOrder.menu.AddBasket").PerformClick();
+                        Assert.True(opened, "the account list of dialog " + dialog + " did not open");
+                    }
+                    Assert.Same(accounts[1], marked);
+                    QuickTableControls.QuickTable grid = Descendants(panel).OfType<QuickTableControls.QuickTable>().Single();
+                    Assert.Equal(new[] { accounts[0].ToString(), accounts[1].ToString() },
+                        grid.Rows.Cast<QuickTableControls.TableRow>().Select(r => ((Accounts.BasketOrderItem)r.Item).Order.GetAccountName()).OrderBy(n => n));
+                }
+                finally
+                {
+                    dialogDriver.Dispose();
+                    foreach (Form open in Application.OpenForms.OfType<AccountPerformance.ResizableDialog>().ToList())
+                        open.Dispose();
+                    panel?.Dispose();
+                    TradeApplication.Instance.Connections.DisconnectAll();
+                }
+            }
+            using (StandInServer one = new StandInServer())
+            {
+                PositionTests.Connect(one.Address);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
+        /// <summary>
+        /// A left click at the client point of the control's window made through the X server (a button press and release
+        /// sent to its window), so that Mono's driver hands it on as it hands on the pointer's: a disabled window's input
+        /// goes to its nearest enabled parent.
+        /// </summary>
+        private static void XClick(Control control, IntPtr point)
+        {
+            Assembly forms = typeof(Control).Assembly;
+            Type driver = forms.GetType("System.Windows.Forms.XplatUIX11");
+            Type hwndType = forms.GetType("System.Windows.Forms.Hwnd");
+            Type eventType = forms.GetType("System.Windows.Forms.XEvent");
+            Type buttonType = forms.GetType("System.Windows.Forms.XButtonEvent");
+            BindingFlags member = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            object hwnd = hwndType.GetMethod("ObjectFromHandle", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, new object[] { control.Handle });
+            IntPtr window = (IntPtr)hwndType.GetProperty("ClientWindow", member).GetValue(hwnd);
+            IntPtr display = (IntPtr)driver.GetField("DisplayHandle", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            foreach (string kind in new[] { "ButtonPress", "ButtonRelease" })
+            {
+                object button = Activator.CreateInstance(buttonType);
+                buttonType.GetField("type", member).SetValue(button, Enum.Parse(forms.GetType("System.Windows.Forms.XEventName"), kind));
+                buttonType.GetField("display", member).SetValue(button, display);
+                buttonType.GetField("window", member).SetValue(button, window);
+                buttonType.GetField("x", member).SetValue(button, (int)point & 0xffff);
+                buttonType.GetField("y", member).SetValue(button, (int)point >> 16);
+                buttonType.GetField("button", member).SetValue(button, 1);
+                buttonType.GetField("same_screen", member).SetValue(button, true);
+                object xevent = Activator.CreateInstance(eventType);
+                eventType.GetField("ButtonEvent", member).SetValue(xevent, button);
+                driver.GetMethod("XSendEvent", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { display, window, false, IntPtr.Zero, xevent });
+            }
+            driver.GetMethod("XFlush", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { display });
+        }
+
         /// <summary>The client point (as a mouse message's lParam) of the account's row, once the tree has laid it out.</summary>
         private static IntPtr NodePoint(QuickTree2 tree, Account account)
         {
@@ -101,7 +232,7 @@ namespace Tests.Panels015
         }
 
         /// <summary>A mouse message as the window system hands it to the control (its window procedure).</summary>
-        private static void Send(Control control, int msg, IntPtr point)
+        internal static void Send(Control control, int msg, IntPtr point)
         {
             object message = Message.Create(control.Handle, msg, (IntPtr)(msg == 0x202 ? 0 : 1), point);
             typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new[] { message });

@@ -1299,6 +1299,9 @@ namespace AccountLookup
                     sharedForm.Owner = MainForm.Instance;
                     sharedForm.TopMost = true;
                     sharedForm.ShowInTaskbar = false;
+                    // Under Mono a modal dialog (the basket's order dialog) disables every open form while it runs,
+                    // the hidden popup of an earlier showing too: the popup is enabled again as it opens.
+                    sharedForm.Enabled = true;
                     sharedForm.Show();
                     base.ShowForm(correctedLocation, parameter);
                     sharedForm.filterTextBox.Focus();
