@@ -169,6 +169,103 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// A click on a basket row's select cell unticks it, the next click ticks it again and a third unticks it; the row
+        /// read back from the basket's list stays unticked, and Place all then sends only the ticked row's order.
+        /// </summary>
+        [Fact]
+        public void BasketSelectCellTogglesByClickAndPlaceAllSkipsTheUntickedRow()
+        {
+            App.Panels.BasketPanel panel = null;
+            Timer dialogDriver = new Timer { Interval = 200 };
+            Timer answer = new Timer { Interval = 200 };
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                Trading.Orders.IInstrument gbpUsd = cache.Instruments.GetInstrumentByTradableRoute("1002", 1);
+                int eurBefore = positions.Positions2.Count(p => p.Instrument == eurUsd);
+                int gbpBefore = positions.Positions2.Count(p => p.Instrument == gbpUsd);
+                panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("BASKETPANEL");
+                panel.Show();
+                panel.SetPanelMode(null);
+                panel.populate();
+                Application.DoEvents();
+                Trading.Orders.IInstrument symbol = eurUsd;
+                dialogDriver.Tick += (sender, e) =>
+                {
+                    OrderEntry.AdvancedOrderEntry entry = Application.OpenForms.OfType<AccountPerformance.ResizableDialog>()
+                        .SelectMany(Descendants).OfType<OrderEntry.AdvancedOrderEntry>().FirstOrDefault();
+                    if (entry == null)
+                        return;
+                    dialogDriver.Stop();
+                    entry.SetSymbol(symbol);
+                    entry.SubmitOrder();
+                };
+                dialogDriver.Start();
+                panel.GetMenuCommandById("panel.BasketOrder.menu.AddBasket").PerformClick();
+                symbol = gbpUsd;
+                dialogDriver.Start();
+                panel.GetMenuCommandById("panel.BasketOrder.menu.AddBasket").PerformClick();
+                QuickTableControls.QuickTable grid = Descendants(panel).OfType<QuickTableControls.QuickTable>().Single();
+                QuickTableControls.TableRow eurRow = grid.Rows.Cast<QuickTableControls.TableRow>().Single(r => ((Accounts.BasketOrderItem)r.Item).Order.GetInstrument() == eurUsd);
+                Accounts.BasketOrder2 eurOrder = ((Accounts.BasketOrderItem)eurRow.Item).Order;
+
+                // (the user clicks the EUR/USD row's select cell three times)
+                foreach (bool ticked in new[] { false, true, false })
+                {
+                    Application.DoEvents();
+                    IntPtr at = SelectCellPoint(grid, grid.Rows.IndexOf(eurRow));
+                    Assert.NotEqual(IntPtr.Zero, at);
+                    AccountLookupTests.Send(grid, 0x201, at);
+                    AccountLookupTests.Send(grid, 0x202, at);
+                    Application.DoEvents();
+                    Assert.Equal(ticked, eurOrder.IsSelected());
+                    Assert.Equal(ticked, eurRow.Cells[0, true].Value);
+                }
+                // (the rows are kept in the basket's list and read back from it, as at the next start)
+                Descendants(panel).OfType<OrderEntry2.OrderBasketList>().Single().RefreshList();
+                panel.LoadSelectedNameList();
+                Assert.False(grid.Rows.Cast<QuickTableControls.TableRow>().Select(r => ((Accounts.BasketOrderItem)r.Item).Order).Single(o => o.GetInstrument() == eurUsd).IsSelected());
+
+                answer.Tick += (s, e) =>
+                {
+                    foreach (OrderEntry2.AdvancedMessageBox box in Application.OpenForms.OfType<OrderEntry2.AdvancedMessageBox>().ToList())
+                        box.DialogResult = DialogResult.Yes;
+                };
+                answer.Start();
+                Descendants(panel).OfType<AdvancedButton>().Single(b => b.Name == "placeAllActiveOrdersButton").PerformClick();
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return positions.Positions2.Count(p => p.Instrument == gbpUsd) == gbpBefore + 1; }), "the ticked row's order did not open");
+                DateTime settled = DateTime.UtcNow.AddSeconds(2);
+                while (DateTime.UtcNow < settled)
+                    Application.DoEvents();
+                Assert.Equal(eurBefore, positions.Positions2.Count(p => p.Instrument == eurUsd));
+            }
+            finally
+            {
+                dialogDriver.Dispose();
+                answer.Dispose();
+                foreach (Form open in Application.OpenForms.OfType<AccountPerformance.ResizableDialog>().ToList())
+                    open.Dispose();
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>The client point (as a mouse message's lParam) inside the select cell (column 0) of the table's row.</summary>
+        private static IntPtr SelectCellPoint(QuickTableControls.QuickTable grid, int row)
+        {
+            for (int y = 0; y < grid.Height; y++)
+                for (int x = 0; x < grid.Width; x += 2)
+                {
+                    QuickTableControls.HitTestInfo2 hit = grid.HitTest(new System.Drawing.Point(x, y));
+                    if (hit.Area == QuickTableControls.HitArea.Body && hit.RowIndex == row && hit.ColumnIndex == 0)
+                        return (IntPtr)((y << 16) | x);
+                }
+            return IntPtr.Zero;
+        }
+
         private static IEnumerable<Control> Descendants(Control control)
         {
             return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));

@@ -110,7 +110,7 @@ namespace AccountImport
                 case 0:
                     if (ColumnLookup.TryParseBool(value, out bool active))
                     {
-                        basketOrder.SetActive(active);
+                        basketOrder.SetSelected(active);
                         return true;
                     }
                     break;

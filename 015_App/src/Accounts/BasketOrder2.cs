@@ -16,7 +16,7 @@ namespace Accounts
     /// <summary>
     /// One order of the basket panel (a BasketOrderItem row): instrument and account, side, type,
     /// quantity (in lots; the basket's amount times the order's base quantity), prices, time in
-    /// force, SL/TP, the price link, and the state the panel shows (active, selected, status,
+    /// force, SL/TP, the price link, and the state the panel shows (selected, status,
     /// comment, the numbers of the orders it placed). Any change tells the row through the
     /// updated handlers; the order is saved in the panel's layout as XML.
     /// </summary>
@@ -30,7 +30,6 @@ namespace Accounts
         private IInstrument _defaultInstrument;
         private InstrumentDescription _instrumentDescription;
         private string _accountName;
-        private bool _active = true;
         private bool _selected = true;
         private int _side = 10000;
         private string _action;
@@ -421,14 +420,6 @@ namespace Accounts
 
         #region State shown in the row
 
-        public bool GetIsActive() => _active;
-
-        public void SetActive(bool active)
-        {
-            _active = active;
-            RaiseUpdated();
-        }
-
         public bool IsSelected() => _selected;
 
         public void SetSelected(bool selected)
@@ -518,6 +509,7 @@ namespace Accounts
             other._defaultInstrument = _defaultInstrument;
             other._instrumentDescription = _instrumentDescription;
             other._accountName = _accountName;
+            other._selected = _selected;
             other._side = _side;
             other._action = _action;
             other._orderType = _orderType;
@@ -581,7 +573,7 @@ namespace Accounts
             if (description != null)
                 element.SetAttribute("Instrument", description.Serialize());
             element.SetAttribute("Account", _accountName ?? string.Empty);
-            element.SetAttribute("Active", _active.ToString());
+            element.SetAttribute("Active", _selected.ToString());
             element.SetAttribute("Side", _side.ToString(CultureInfo.InvariantCulture));
             element.SetAttribute("OrderType", _orderType.ToString(CultureInfo.InvariantCulture));
             element.SetAttribute("Quantity", _quantity.ToString("R", CultureInfo.InvariantCulture));
@@ -619,7 +611,7 @@ namespace Accounts
                 instrument = FindInstrument(context, InstrumentDescription.Deserialize(text));
             var order = new BasketOrder2(instrument, context);
             order._accountName = NullIfEmpty(element.GetAttribute("Account"));
-            order._active = ReadBool(element, "Active", true);
+            order._selected = ReadBool(element, "Active", true);
             order._side = (int)ReadDouble(element, "Side", 10000);
             order._action = Charting.ActiveTradeManager.GetOperationName(order._side);
             order._orderType = (int)ReadDouble(element, "OrderType", 10031);

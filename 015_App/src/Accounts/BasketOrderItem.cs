@@ -336,7 +336,7 @@ namespace Accounts
             {
                 case 0:
                     // Column 18 has no case here and gets the default empty string.
-                    return _basketOrder.GetIsActive();
+                    return _basketOrder.IsSelected();
                 case 1:
                     return _basketOrder.GetAccountName();
                 case 2:

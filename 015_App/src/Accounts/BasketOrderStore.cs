@@ -18,7 +18,7 @@ namespace Accounts
                 return null;
             var stored = new OrderTypes.BasketOrder(order.GetInstrument(), TradeHistory.TradeApplication.Instance);
             stored.Account = order.GetAccountName();
-            stored.Active = order.GetIsActive();
+            stored.Active = order.IsSelected();
             stored.Operation = order.GetSide();
             stored.OrderType = order.GetOrderType();
             stored.Quantity = order.GetQuantity();
@@ -47,7 +47,7 @@ namespace Accounts
             if (stored.Description != null)
                 order.SetInstrumentDescription(stored.Description);
             order.SetAccountName(stored.Account);
-            order.SetActive(stored.Active);
+            order.SetSelected(stored.Active);
             order.SetSide(stored.Operation);
             order.SetOrderType(stored.OrderType);
             order.SetQuantity(stored.Quantity);

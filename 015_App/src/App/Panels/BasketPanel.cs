@@ -1981,7 +1981,7 @@ namespace App.Panels
                     switch (i)
                     {
                         case 0:
-                            style = new CellStyle {Format = 4};
+                            style = new CellStyle {Kind = 4};
                             break;
                         case 1:
                             var accounts = global::Charting.UserSession.Current.GetAccountCache().GetFilteredAccounts(true, true, false);
@@ -2199,7 +2199,7 @@ namespace App.Panels
                             enabled = orderAllowed;
                             break;
                         case 16:
-                            style = new CellStyle {Format = 4};
+                            style = new CellStyle {Kind = 4};
                             enabled = order.IsTrailingStop();
                             break;
                         case 17:
