@@ -299,6 +299,44 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The risk calculator's order entry lays its inputs out in the 342 pixels its rules leave, in a narrow and in a
+        /// wide dock: the symbol, order type, stop-loss and quantity boxes end left of the rules (they lay under them).
+        /// </summary>
+        [Fact]
+        public void RiskCalculatorInputsEndLeftOfItsRules()
+        {
+            App.Panels.AdvancedOrderEntryPanel panel = null;
+            try
+            {
+                PositionTests.Connect(server.Address);
+                panel = new App.Panels.RiskCalculatorPanel(Charting.AppContext.Instance);
+                OrderEntry.AdvancedOrderEntry entry = (OrderEntry.AdvancedOrderEntry)panel.EntryControl;
+                Control rules = (Control)typeof(App.Trading.Protective.ProtectiveOrdersPanel).GetField("commonParamsControl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(entry);
+
+                foreach (int width in new[] { 400, 1090 })
+                {
+                    panel.Width = width;
+                    entry.UpdateControls();
+                    foreach (string name in new[] { "symbolsLookup", "ADVANCED_OE_ORDER_TYPE_NAME", "slEnabilityControl", "_tbxQuantity" })
+                    {
+                        Control input = entry.Controls.Find(name, true).First();
+                        int right = input.Width;
+                        for (Control c = input; c != entry; c = c.Parent)
+                        {
+                            right += c.Left;
+                        }
+                        Assert.True(right <= rules.Left, name + " ends at " + right + ", the rules start at " + rules.Left + " (dock " + width + ")");
+                    }
+                }
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The risk calculator's rules (the account's risk rule table, as its rules column lists them) give each stop-loss
         /// range's most risk per trade as its percent of the account's balance: 0.5 % of the balance for the first.
         /// </summary>

@@ -35,7 +35,7 @@ namespace OrderEntry
             int x = 10;
             int num = LeftControlWidth;
             int yPos = 14;
-            int w = 0;
+            int w = RightPanelWidth;
             if (sidePanel != null) {
                 sidePanel.UpdateLayout(Width, IsOrderEntryReadOnly);
                 w = sidePanel.Width;

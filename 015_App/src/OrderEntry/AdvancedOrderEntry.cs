@@ -51,6 +51,9 @@ namespace OrderEntry
         /// <summary>Left control panel width</summary>
         protected virtual int LeftControlWidth => 102;
 
+        /// <summary>The width a panel of the derived entry takes at its right (the inputs are laid out beside it, as beside the side panel)</summary>
+        protected virtual int RightPanelWidth => 0;
+
         /// <summary> SL/TP mode. This mode enables new price fields
         /// to be shown for SL and TP in newOrderEntry
         /// </summary>

@@ -53,6 +53,9 @@ namespace App.Trading.Protective
 
         protected override int LeftControlWidth => 120;
 
+        // The rules take the width the entry's first 342 pixels leave (UpdateLayout, before the entry lays out).
+        protected override int RightPanelWidth => commonParamsControl?.Width ?? 0;
+
         public override void UpdateControls()
         {
             ((Control)lotsInput).Visible = false;
