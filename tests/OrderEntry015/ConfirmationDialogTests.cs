@@ -72,6 +72,49 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// An order confirmation with a warning (OCO with swapped prices) keeps its height when its texts are set again
+        /// (the warnings the order's checks add later), and its Yes/No buttons lie inside the form below the warning.
+        /// </summary>
+        [Fact]
+        public void WarningConfirmationKeepsItsButtonsInside()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+
+            ConfirmationParams<OrderConfirmationParameter> parameters = new ConfirmationParams<OrderConfirmationParameter>();
+            parameters.SetDictParameterText(new SortedDictionary<OrderConfirmationParameter, string>
+            {
+                { OrderConfirmationParameter.Amount, "0.01" },
+                { OrderConfirmationParameter.LimitPrice, "1.08700" },
+            });
+
+            using (ConfirmationDialog<OrderConfirmationParameter> dialog = new ConfirmationDialog<OrderConfirmationParameter>(parameters, "Place the order?", "Place order", MessageBoxButtons.YesNo))
+            {
+                // As ConfirmationDialog.ShowConfirmation sets them.
+                dialog.CommissionInfo = "";
+                dialog.AdditionalErrors = null;
+                dialog.Warnings = "general.trading.limitBuyLessAsk";
+                int height = dialog.Height;
+                dialog.Warnings = "general.trading.limitBuyLessAsk";
+                dialog.AdditionalErrors = null;
+                Assert.Equal(height, dialog.Height);
+
+                dialog.StartPosition = FormStartPosition.Manual;
+                dialog.Location = new Point(0, 0);
+                dialog.Show();
+                Application.DoEvents();
+                Control warning = All(dialog).Single(c => c.Name == "additionalErrorPanel");
+                Control yes = All(dialog).Single(c => c.Name == "okButton");
+                Rectangle yesBounds = dialog.RectangleToClient(yes.RectangleToScreen(yes.ClientRectangle));
+                Assert.True(dialog.ClientRectangle.Contains(yesBounds), "the Yes button lies at " + yesBounds + ", outside " + dialog.ClientRectangle);
+                Assert.False(dialog.RectangleToClient(warning.RectangleToScreen(warning.ClientRectangle)).IntersectsWith(yesBounds), "the warning covers the Yes button");
+                dialog.Close();
+            }
+        }
+
+        /// <summary>
         /// The order confirmation's "show next time" box, unticked, stays unticked after a restart: the main window's
         /// saved settings carry it and give it back when they are read at the next start.
         /// </summary>

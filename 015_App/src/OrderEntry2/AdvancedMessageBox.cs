@@ -136,9 +136,9 @@ namespace OrderEntry2
 
         /// <summary>
         /// Recomputes the form height from the visible sections. Every setter that changes text
-        /// calls it, so the order in which properties are set does not matter. The panel heights
-        /// feed back into the next call: _informationPanel.Height is both read and written, so it
-        /// can only grow.
+        /// calls it, so the order in which properties are set does not matter. The heights start
+        /// from the information panel's designed 99 pixels, not from its current height, so each
+        /// call gives the same height for the same texts.
         /// </summary>
         private void Resize()
         {
@@ -153,16 +153,19 @@ namespace OrderEntry2
             // The warning label is stretched to fill whatever space the information panel leaves
             // after the errors and the 8-pixel top and bottom padding. Example: panel 99, errors
             // 40 gives at least 99 - 40 - 16 = 43.
-            var additionalWarningHeight = isAdditionalWarningsVisible ? Math.Max(GetLabelHeight(_additionalWarningLabel), _informationPanel.Height - additionalErrorHeight - 8 * 2) : 0;
+            var additionalWarningHeight = isAdditionalWarningsVisible ? Math.Max(GetLabelHeight(_additionalWarningLabel), 99 - additionalErrorHeight - 8 * 2) : 0;
             var additionalTextHeight = isAdditionalTextVisible ? Math.Max(_additionalErrorsPanel.MinimumSize.Height, additionalErrorHeight + additionalWarningHeight) : 0;
             // Example: a 30-pixel label in the default 99-pixel panel gives max(30, 99) + 16 =
-            // 115. Each later call starts from 115, so calling Resize repeatedly adds 16 every
-            // time.
-            var informationLabelHeightHeight = Math.Max(GetLabelHeight(_textLabel), _informationPanel.Height) + 8 * 2;
+            // 115, on every call.
+            var informationLabelHeightHeight = Math.Max(GetLabelHeight(_textLabel), 99) + 8 * 2;
             _informationPanel.Height = informationLabelHeightHeight;
             // The 30 pixels allow for the caption bar area. The result is still bounded by
             // MaximumSize (1000) and MinimumSize (188) from InitializeComponent.
             Height = 30 + informationLabelHeightHeight + additionalTextHeight + _bottomPanel.Height + AdditionalHeight;
+            // The errors panel is docked below the information panel with the height counted for
+            // it (filling, it got no room in the form's auto-sized content panel under Mono and lay
+            // over the buttons).
+            _additionalErrorsPanel.Height = additionalTextHeight;
             _additionalWarningLabel.Height = additionalWarningHeight;
 
             // The link label and the plain text label share the same fill area, so exactly one of
@@ -1018,7 +1021,7 @@ namespace OrderEntry2
             _additionalErrorsPanel.Controls.Add(_additionalErrorsLabelsPanel);
             _additionalErrorsPanel.Controls.Add(_additionalErrorsPictureBoxPanel);
 			_additionalErrorsPanel.Name = "additionalErrorPanel";
-			_additionalErrorsPanel.Dock = DockStyle.Fill;
+			_additionalErrorsPanel.Dock = DockStyle.Top;
 			_additionalErrorsPanel.Visible = false;
 			_additionalErrorsPanel.MinimumSize = new Size(0, 48);
 			//
