@@ -33,14 +33,15 @@ namespace Tests.Panels015
         }
 
         /// <summary>
-        /// A panel saved with XYZ and a ticked broker, restored (its saved properties, populated) and first shown
-        /// only after its history load has shown the diagrams and evolution blocks, as a background tab is, keeps
-        /// the blocks shown.
+        /// A panel saved with XYZ, a ticked broker and its blocks' heights, restored (its saved properties, populated)
+        /// and loaded before it is first shown, as a background tab can be, shows the blocks again at their saved
+        /// heights once it is shown at the saved panel's size.
         /// </summary>
         [Fact]
-        public void RestoredPanelShownAfterItsLoadKeepsTheBlocks()
+        public void RestoredPanelShownAfterItsLoadShowsTheBlocksAtTheirSavedHeights()
         {
             Positions.AggressorBalancePanel saved = null, restored = null;
+            Form form = null;
             Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
             Control uiThread = new Control();
             uiThread.CreateControl();
@@ -50,27 +51,66 @@ namespace Tests.Panels015
                 saved = Open();
                 QuickTable buyers = (QuickTable)Field(saved, "keg");
                 Invoke(saved, "OnAfterEditItem", buyers, buyers.Rows[0].Item, 0, true, 0);
+                // The heights of the blocks as a panel of the docked size saves them.
+                System.Collections.ArrayList properties = saved.Properties;
+                ChartStyles.PropertyItem.Find(properties, "LastSplitter1Distance").Value = 300;
+                ChartStyles.PropertyItem.Find(properties, "LastSplitter2Distance").Value = 120;
                 restored = new Positions.AggressorBalancePanel(Charting.AppContext.Instance, false);
-                restored.callBack(saved.Properties);
+                restored.callBack(properties);
                 restored.populate();
-                // The workspace's timer runs the restored panel before its tab is first shown (the panel has no
-                // window yet, and the timer logs what that throws).
+                // The workspace's timer runs the restored panel before its tab is first shown (the panel has no window
+                // and not its size yet).
                 Assert.True(Core018.PositionTests.WaitFor(() =>
                 {
                     Application.DoEvents();
-                    try { restored.RecalculateTotal(); } catch (InvalidOperationException) { }
+                    restored.RecalculateTotal();
                     return (bool)Field(restored, "kfy") && ((QuickTable)Field(restored, "keg")).Rows.Count > 0;
                 }), "the restored panel loaded no history");
                 var blocks = (SplitContainer)Field(restored, "kfe");
+                var charts = (SplitContainer)Field(restored, "kff");
                 Assert.False(blocks.Panel2Collapsed, "the load left the blocks hidden");
-                restored.Show();
-                Application.DoEvents();
+                form = Dock(restored);
+                Core018.PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    restored.RecalculateTotal();
+                    return !blocks.Panel2Collapsed && blocks.SplitterDistance == 300 && charts.SplitterDistance == 120;
+                });
                 Assert.False(blocks.Panel2Collapsed, "the blocks were hidden when the panel was first shown");
+                Assert.Equal("300/120", blocks.SplitterDistance + "/" + charts.SplitterDistance);
             }
             finally
             {
                 restored?.Dispose();
                 saved?.Dispose();
+                form?.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The workspace's timer runs a restored panel before its window exists: the bar layout of every second call
+        /// waits for the window instead of throwing.
+        /// </summary>
+        [Fact]
+        public void RecalculateTotalBeforeThePanelHasAWindowThrowsNothing()
+        {
+            Positions.AggressorBalancePanel panel = null;
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            try
+            {
+                Scripts014.ChartScriptTests.Connect(server);
+                panel = new Positions.AggressorBalancePanel(Charting.AppContext.Instance, false);
+                panel.RecalculateTotal();
+                panel.RecalculateTotal();
+            }
+            finally
+            {
+                panel?.Dispose();
                 Bindings2.ComboBoxHelper.UiThreadControl = previous;
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
@@ -151,6 +191,19 @@ namespace Tests.Panels015
                 return (bool)Field(panel, "kfy") && buyers.Rows.Count > 0;
             }), "no buyer row came");
             return panel;
+        }
+
+        /// <summary>The panel docked in a window of its own at a fixed size, as the workspace docks a panel.</summary>
+        private static Form Dock(Positions.AggressorBalancePanel panel)
+        {
+            var form = new Form { ClientSize = new System.Drawing.Size(1000, 600) };
+            panel.TopLevel = false;
+            panel.Dock = DockStyle.Fill;
+            form.Controls.Add(panel);
+            form.Show();
+            panel.Show();
+            Application.DoEvents();
+            return form;
         }
 
         private static object Field(object owner, string name)

@@ -318,9 +318,11 @@ namespace Positions
             this.kfd.Controls.Add(this.kfe);
             this.ProcessHotkeysMenu();
             this.Load += this.OnPanelLoad;
-            // Splitter distances start at -1, meaning that no saved position exists yet.
+            // Splitter distances start at -1, meaning that no saved position exists yet. The blocks
+            // count as hidden until a load shows them, so a load before that keeps the restored ones.
             this.kgd = -1;
             this.kge = -1;
+            this.kfz = true;
             this.kgg = false;
             this.kgh = false;
             this.kgi = false;
@@ -447,13 +449,14 @@ namespace Positions
 
         /// <summary>
         /// This is called periodically. Table sorting, bar layout and chart refresh run only on
-        /// every second call, which batches the bursts of updates coming from live trades.
+        /// every second call, which batches the bursts of updates coming from live trades, and
+        /// only once the panel has its window (they are invoked on it).
         /// </summary>
         public override void RecalculateTotal()
         {
             this.kgb++;
             this.kgf++;
-            if (this.kgb >= 2)
+            if (this.kgb >= 2 && this.IsHandleCreated)
             {
                 this.kgb = 0;
                 this.SortTables();
@@ -1021,13 +1024,15 @@ namespace Positions
 
         /// <summary>
         /// The blocks stay hidden until a history load has shown them. A restored panel in a
-        /// background tab loads its history before it is first shown, so that load's blocks stay.
+        /// background tab can load its history before it is first shown and has its size; that
+        /// load is run again, so that its end shows the blocks at their saved heights.
         /// </summary>
         private void OnPanelLoad(object sender, global::System.EventArgs e)
         {
-            if (!this.kfy)
+            this.HideCharts();
+            if (this.kfy)
             {
-                this.HideCharts();
+                this.ScheduleReload(false, null);
             }
         }
 
