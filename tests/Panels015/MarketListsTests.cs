@@ -71,6 +71,49 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The high/low and gainers/losers lists, each in a tab behind another when the workspace is saved, save their
+        /// toolbar as shown (the high/low list's symbol lookup, the gainers/losers list's exchange bar), so that the list
+        /// restored from those settings shows it.
+        /// </summary>
+        [Fact]
+        public void ListsInABackgroundTabKeepTheirToolbar()
+        {
+            Form host = new Form { Width = 900, Height = 500 };
+            Panel backTab = new Panel { Dock = DockStyle.Fill, Visible = false };
+            host.Controls.Add(backTab);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = host;
+            try
+            {
+                Scripts014.ChartScriptTests.Connect(server);
+                host.Show();
+                foreach (var (create, toolbar) in new (Func<App.Panels.ApplicationPanelBase>, string)[]
+                {
+                    (() => new App.Panels.HighLowListPanel(Charting.AppContext.Instance), "toolbarPanel"),
+                    (() => new App.Panels.GainersLosersListPanel(Charting.AppContext.Instance), "panelMain")
+                })
+                {
+                    using (App.Panels.ApplicationPanelBase hidden = create(), restored = create())
+                    {
+                        hidden.Dock = restored.Dock = DockStyle.Fill;
+                        backTab.Controls.Add(hidden);
+                        hidden.Show();
+                        restored.callBack(hidden.Properties);
+                        host.Controls.Add(restored);
+                        restored.Show();
+                        Assert.True(((Control)Field(restored, toolbar)).Visible, restored.GetType().Name + " came back without its toolbar");
+                    }
+                }
+            }
+            finally
+            {
+                host.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The gainers/losers list subscribes to the server's gainers/losers algorithm and lists the instruments the
         /// user's market data product covers (the live data of the server's exchange): those that rose since the
         /// previous close as gainers, those that fell as losers, each with its change.

@@ -411,11 +411,11 @@ namespace App.Panels
         {
             get
             {
-                return this.panelMain.Visible;
+                return base.ShowToolBar;
             }
             set
             {
-                this.panelMain.Visible = value;
+                this.panelMain.Visible = base.ShowToolBar = value;
             }
         }
 

@@ -154,11 +154,11 @@ namespace App.Panels
         {
             get
             {
-                return toolbarPanel.Visible;
+                return base.ShowToolBar;
             }
             set
             {
-                toolbarPanel.Visible = value;
+                toolbarPanel.Visible = base.ShowToolBar = value;
             }
         }
 
