@@ -64,6 +64,86 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The heatmap panel in a tab behind another (laid out at its small default size, where the bottom strip stacks
+        /// its colour scale over its info strip), once its tab is shown, has the bottom strip under the map.
+        /// </summary>
+        [Fact]
+        public void PanelShownFromABackgroundTabHasItsBottomStrip()
+        {
+            Form host = new Form { Width = 1000, Height = 500 };
+            Panel backTab = new Panel { Dock = DockStyle.Fill, Visible = false };
+            host.Controls.Add(backTab);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = host;
+            try
+            {
+                _ = host.Handle;
+                Scripts014.ChartScriptTests.Connect(server);
+                var panel = new App.Panels.HeatmapPanel(Charting.AppContext.Instance) { TopLevel = false, Dock = DockStyle.Fill };
+                backTab.Controls.Add(panel);
+                host.Show();
+                panel.Show();
+                Settle();
+                backTab.Visible = true;
+                Settle();
+                Control map = panel.Controls.Find("HeatMapControl", true).Single(), strip = map.Controls.Find("HeatMapBottomControl", false).Single();
+                Assert.Equal(map.Height - strip.Height, strip.Top);
+            }
+            finally
+            {
+                host.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The heatmap panel laid out at its size before it has a window (as a tab behind another is at a start), once
+        /// shown, has its colour scale's cells drawn (in the scale's back buffer, which its window shows).
+        /// </summary>
+        [Fact]
+        public void PanelLaidOutBeforeItsWindowDrawsItsScale()
+        {
+            Form host = new Form { Width = 1000, Height = 500 };
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = host;
+            try
+            {
+                _ = host.Handle;
+                Scripts014.ChartScriptTests.Connect(server);
+                var panel = new App.Panels.HeatmapPanel(Charting.AppContext.Instance) { TopLevel = false, Size = host.ClientSize };
+                panel.PerformLayout();
+                host.Controls.Add(panel);
+                host.Show();
+                panel.Show();
+                Settle();
+                Control scale = panel.Controls.Find("GradationScaleControl", true).Single();
+                Assert.Equal(255, ((Bitmap)Field(Field(scale, "buffer"), "buffer")).GetPixel(1, 1).A);
+            }
+            finally
+            {
+                host.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>Handles the window's messages for a while (the window system's answers to the layout come later).</summary>
+        private static void Settle()
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
         private static void Raise(Control control, string handler, MouseEventArgs args)
         {
             typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { handler == "OnClick" ? typeof(System.EventArgs) : typeof(MouseEventArgs) }, null)

@@ -196,6 +196,13 @@ namespace GradationScale
                 }
             }
         }
+        protected override void OnHandleCreated(System.EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            // The cells are drawn on a redraw asked while the scale has its window (the host drops one asked before): a
+            // scale laid out before it had one (a tab behind another at a start) asks for it here.
+            buffer.NeedsRedraw = true;
+        }
         protected override void OnResize(System.EventArgs e)
         {
             try

@@ -67,7 +67,9 @@ namespace GradationScale
 
         private void OnBottomSizeChanged(object sender, EventArgs e)
         {
-            LayoutChildren();
+            // Laid out once the strip's resize is done (the strip changes its height inside it): under Mono a move made
+            // from inside it would be undone by that resize, and the strip would keep the place it had before.
+            Bindings2.ComboBoxHelper.UiThreadControl?.BeginInvoke(new Action(LayoutChildren));
         }
 
         private void OnAreaMouseLeave(object sender, EventArgs e)
