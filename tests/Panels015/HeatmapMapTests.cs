@@ -129,6 +129,38 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The info strip shows the hovered tile's stock; when the map loads its stocks anew (as a reconnect loads them),
+        /// it shows the figures of the tile then under the mouse, here the stock's new market capitalization.
+        /// </summary>
+        [Fact]
+        public void InfoStripFollowsTheHoveredTileAtAReload()
+        {
+            Scripts014.ChartScriptTests.Connect(server);
+            Trading.Orders.IInstrument xyz = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByTradableRoute("1004", 1);
+            try
+            {
+                xyz.MarketCap = 100;
+                using (var map = new GradationScale.HeatMapControl(new Heatmap2.HeatmapSettingsHolder()) { Size = new Size(400, 400) })
+                {
+                    map.SetFilter(new Heatmap.HeatmapGroup(Layout2.LayoutModeC.Sector, new List<Heatmap.HeatmapItem> { new Heatmap.HeatmapItem(xyz, new HeatmapCaching.HeatmapCacheKey(1, 1)) }));
+                    var area = (GradationScale.HeatmapAreaControl)map.Controls.Find("HeatmapAreaControl", false).Single();
+                    Heatmap2.StockTile tile = area.MapContainer.Sectors.Single().Items.Single().Items.Single();
+                    Point inTile = Point.Round(tile.Area.Location + new SizeF(3, 3));
+                    Raise(area, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, inTile.X, inTile.Y, 0));
+
+                    xyz.MarketCap = 5000000;
+                    map.SetFilter(new Heatmap.HeatmapGroup(Layout2.LayoutModeC.Sector, new List<Heatmap.HeatmapItem> { new Heatmap.HeatmapItem(xyz, new HeatmapCaching.HeatmapCacheKey(1, 1)) }));
+                    Assert.Equal(com.TalnoNor.Trading.util.Utils.AbbreviateVolume(5000000d, 2).Item2, map.Controls.Find("marketCapValueLabel", true).Single().Text);
+                }
+            }
+            finally
+            {
+                xyz.MarketCap = 0;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>Handles the window's messages for a while (the window system's answers to the layout come later).</summary>
         private static void Settle()
         {

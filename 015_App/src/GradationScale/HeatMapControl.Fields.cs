@@ -13,5 +13,7 @@ namespace GradationScale
         private HeatmapBottomControl _bottomControl;
         private HeatmapAreaControl _areaControl;
         private Heatmap2.StockTile _selectedItem;
+        /// <summary>Where the mouse last moved on the map (the hovered tile is found there again when the map reloads).</summary>
+        private System.Drawing.Point _mouseLocation;
     }
 }

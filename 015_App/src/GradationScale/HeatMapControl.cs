@@ -87,6 +87,7 @@ namespace GradationScale
 
         private void OnAreaMouseMove(object sender, MouseEventArgs e)
         {
+            _mouseLocation = e.Location;
             var item = _areaControl.HitTest(e.Location);
             
             SelectItem(item as Heatmap2.StockTile);
@@ -177,6 +178,9 @@ namespace GradationScale
         private void UpdateData()
         {
             _areaControl.GetDimensions();
+            // A reload makes the map's tiles anew: the strip shows the tile now under the mouse (where it last moved on the map).
+            if (_selectedItem != null)
+                _selectedItem = _areaControl.HitTest(_mouseLocation) as Heatmap2.StockTile;
             _bottomControl.SetHeatmapData(GetSelectedData());
         }
 
