@@ -67,7 +67,9 @@ namespace GradationScale
 
         private void OnBottomSizeChanged(object sender, EventArgs e)
         {
-            LayoutChildren();
+            // Laid out once the strip's resize is done (the strip changes its height inside it): under Mono a move made
+            // from inside it would be undone by that resize, and the strip would keep the place it had before.
+            Bindings2.ComboBoxHelper.UiThreadControl?.BeginInvoke(new Action(LayoutChildren));
         }
 
         private void OnAreaMouseLeave(object sender, EventArgs e)
@@ -85,6 +87,7 @@ namespace GradationScale
 
         private void OnAreaMouseMove(object sender, MouseEventArgs e)
         {
+            _mouseLocation = e.Location;
             var item = _areaControl.HitTest(e.Location);
             
             SelectItem(item as Heatmap2.StockTile);
@@ -175,6 +178,9 @@ namespace GradationScale
         private void UpdateData()
         {
             _areaControl.GetDimensions();
+            // A reload makes the map's tiles anew: the strip shows the tile now under the mouse (where it last moved on the map).
+            if (_selectedItem != null)
+                _selectedItem = _areaControl.HitTest(_mouseLocation) as Heatmap2.StockTile;
             _bottomControl.SetHeatmapData(GetSelectedData());
         }
 
