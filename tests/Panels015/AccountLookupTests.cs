@@ -82,7 +82,8 @@ namespace Tests.Panels015
             // The session's caches keep the second account until a user of one account logs on again.
             using (StandInServer one = new StandInServer())
             {
-                PositionTests.Connect(one.Address);
+                DataCache2 cache = PositionTests.Connect(one.Address);
+                PositionTests.WaitFor(() => cache.AccountCache.FindUserByLogin("demo").Accounts.Count == 1);
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
@@ -175,7 +176,8 @@ namespace Tests.Panels015
             }
             using (StandInServer one = new StandInServer())
             {
-                PositionTests.Connect(one.Address);
+                DataCache2 cache = PositionTests.Connect(one.Address);
+                PositionTests.WaitFor(() => cache.AccountCache.FindUserByLogin("demo").Accounts.Count == 1);
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
