@@ -48,16 +48,20 @@ namespace Tests.Panels015
                     AccountList list = AccountList.Instance;
                     foreach (Account wanted in new[] { accounts[1], accounts[0] })
                     {
-                        typeof(AccountLookup2).GetMethod("OnDropDownButtonClicked", BindingFlags.Instance | BindingFlags.NonPublic)
+                        Action open = () => typeof(AccountLookup2).GetMethod("OnDropDownButtonClicked", BindingFlags.Instance | BindingFlags.NonPublic)
                             .Invoke(from, new object[] { new MouseEventArgs(MouseButtons.Left, 1, from.Width - 10, 10, 0) });
+                        open();
                         QuickTree2 tree = (QuickTree2)typeof(AccountList).GetField("accountTree", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
                         Assert.True(Until(() => list.Visible && tree.Nodes.Count == 2), "the list did not open with the two accounts");
                         Assert.True(Viewable(list), "the list's window is not viewable");
 
-                        // The click is made again at the row's place while the list still lays its rows out anew.
+                        // The click is made again at the row's place while the list still lays its rows out anew, and the
+                        // list is opened again where a late loss of the window focus (the transfer window's showing) hid it.
                         IntPtr at = IntPtr.Zero;
                         Assert.True(Until(() =>
                         {
+                            if (!list.Visible)
+                                open();
                             if ((at = NodePoint(tree, wanted)) == IntPtr.Zero || !list.Visible)
                                 return false;
                             Send(tree, 0x201, at);
