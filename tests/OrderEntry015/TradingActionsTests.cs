@@ -333,6 +333,43 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// The positions panel's row menu offers Modify and Quick SL/TP for a selected position while its instrument
+        /// trades (the stand-in's trading calendar gives it an open session).
+        /// </summary>
+        [Fact]
+        public void PositionsMenuOffersModifyAndQuickSltpWhileTheMarketTrades()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            Positions.PositionsPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                panel = new Positions.PositionsPanel(Charting.AppContext.Instance, false);
+                panel.Show();
+                panel.SetPanelMode(FormActivation.PanelState.Normal);
+                panel.populate();
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return panel.PositionStore.Rows.Count == 1 && eurUsd.Session?.CurrentSessionPeriod != null; }), "the position or its session is not there");
+
+                panel.PositionStore.SelectRow((QuickTableControls.TableRow)panel.PositionStore.Rows[0]);
+                panel.OnPopupOpening(panel, new System.ComponentModel.CancelEventArgs());
+                System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                Assert.True(((ToolStripMenuItem)typeof(Positions.PositionsPanel).GetField("modifyMenuItem", flags).GetValue(panel)).Available, "Modify is not offered");
+                Assert.True(((ToolStripMenuItem)typeof(Positions.PositionsPanel).GetField("quickSltpMenuItem", flags).GetValue(panel)).Available, "Quick SL/TP is not offered");
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the position stayed");
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A filled take profit closes the position it belongs to, not an older position of the same instrument.
         /// </summary>
         [Fact]

@@ -53,10 +53,13 @@ namespace TradeHistory
         /// <summary>The order's price may be set, by its action and state flags: only while no restriction is flagged (0).</summary>
         public static bool HasSetPriceFlag(int actionFlags, int stateFlags) => actionFlags == 0;
 
-        /// <summary>The instrument's session is open for trading now (it has a tradable session period).</summary>
+        /// <summary>
+        /// The instrument's market is closed to trading now: it has no tradable session period (the positions panel's
+        /// menu negates it, offering place order, Modify and Quick SL/TP only while the market trades).
+        /// </summary>
         public static bool IsMarketOpen(IInstrument instrument, Account account)
         {
-            return instrument != null && global::Trading.Orders.CachedInstrument.GetTradableSessions(instrument).Count > 0;
+            return instrument == null || global::Trading.Orders.CachedInstrument.GetTradableSessions(instrument).Count == 0;
         }
 
         /// <summary>An order of the account on the instrument may be bound to another order or position (wherever both are known).</summary>
