@@ -181,5 +181,69 @@ namespace Tests.Chart017
                 TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// The stop-loss label of a sold position, dragged up on the chart while quotes come in, moves the position's
+        /// stop loss to the dropped price, and the label stands at the new stop-loss order.
+        /// </summary>
+        [Fact]
+        public void PositionsStopLossLabelDraggedMovesTheStopLoss()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            TradeHistory.DataCache2 cache = null;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                cache = Tests.Core018.PositionTests.Connect(server.Address);
+                var account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                panel.Instrument = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                panel.populate();
+                panel.ShowOrderEntry = true;
+                AdvancedChartControl chart = panel.Chart;
+                var eurUsd = panel.Instrument;
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading && eurUsd.LastQuote != null; }), "no bars");
+                var stopLoss = new HistoryRequests2.OrderTriggerState { StopPrice = Math.Round(eurUsd.LastQuote.Ask + 0.003, 5) };
+                cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, Tests.Core018.PositionTests.Sell, 1, double.NaN, double.NaN, 10008, 10031, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false, sltpHolder: stopLoss));
+                VisualTradingChartTool trading = chart.MainWindow2.AllRenderers.OfType<VisualTradingChartTool>().Single();
+                var positions = (TradeHistory.PositionOrderCache)cache.OpenOrdersCache;
+                SlTpOrderTool line = null;
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return positions.Positions2.Count == 1 && (line = trading.Tools.OfType<SlTpOrderTool>().FirstOrDefault()) != null; }), "the position's stop loss has no line");
+                var position = positions.Positions2[0];
+                double price = position.GetStopLossOrder().Price;
+                ChartTests.Paint(chart);
+                var label = (System.Drawing.Rectangle)typeof(SlTpOrderTool).GetField("fwq", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(line);
+                int x = label.X + label.Width / 2, y = label.Y + label.Height / 2;
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, x, y);
+                ChartTests.Mouse(chart, "OnMouseDown", MouseButtons.Left, x, y);
+                // A quote reaching the stop-loss order while the label is held (each quote raises its change).
+                position.GetStopLossOrder().RaiseChanged();
+                for (int step = 10; step <= 60; step += 10)
+                    ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.Left, x, y - step);
+                ChartTests.Mouse(chart, "OnMouseUp", MouseButtons.Left, x, y - 60);
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); var order = position.GetStopLossOrder(); return order != null && order.Price > price && trading.Tools.OfType<SlTpOrderTool>().Any(t => t.Price == order.Price); }), "the stop loss was not moved with its label");
+            }
+            finally
+            {
+                if (cache != null && ((TradeHistory.PositionOrderCache)cache.OpenOrdersCache).Positions2.Count > 0)
+                {
+                    cache.ConnectionManager.PlaceOrder(Tests.Core018.PositionTests.MarketOrder(cache, cache.Instruments.GetInstrumentByTradableRoute("1001", 1), Tests.Core018.PositionTests.Buy, cache.AccountCache.FindUserByLogin("demo").Accounts[0]));
+                    Tests.Core018.PositionTests.WaitFor(() => ((TradeHistory.PositionOrderCache)cache.OpenOrdersCache).Positions2.Count == 0);
+                }
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
     }
 }

@@ -1457,7 +1457,7 @@ namespace OrderEntry
             case VisualTradingAction.NotTrackPositions:
                ClosePositionsForm.ShowCloseAllPositions(false, null, null, null);
                break;
-            case VisualTradingAction.TEMPActiveSlPrice:
+            case VisualTradingAction.ORDER_SL:
             case VisualTradingAction.TEMPsetActiveTP1:
             case VisualTradingAction.TEMPActiveSlPriceLocked:
             case VisualTradingAction.TEMPsetActiveTP:
@@ -1782,7 +1782,7 @@ namespace OrderEntry
 
          switch (operation)
          {
-            case VisualTradingAction.TEMPActiveSlPrice:
+            case VisualTradingAction.ORDER_SL:
             case VisualTradingAction.TEMPActiveSlPriceLocked:
             case VisualTradingAction.TEMPDeleteSlPrice:
             case VisualTradingAction.TEMPActiveSlLimitPrice:
@@ -1803,7 +1803,7 @@ namespace OrderEntry
 
          switch (operation)
          {
-            case VisualTradingAction.TEMPActiveSlPrice:
+            case VisualTradingAction.ORDER_SL:
                sltpCaculated = CalcSLTP_AddActiveSL(dataOrder, AdvancedChartTradingOperationValues.NewPrice,
                   AdvancedChartTradingOperationValues.IsTrailingStop);
                break;

@@ -34,7 +34,6 @@ namespace ChartStyles
         OrderAndSimiliarPositionsClose = 23,
         CloseByMarket = 24,
         NotTrackPositions = 25,
-        TEMPActiveSlPrice = 26,
         TEMPActiveSlPriceLocked = 27,
         TEMPActiveSlLimitPrice = 28,
         TEMPDeleteSlPrice = 29,

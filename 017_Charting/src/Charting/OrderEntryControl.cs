@@ -65,6 +65,7 @@ namespace Charting
                 followed.PositionOpened -= OnPositionChanged;
                 followed.PositionUpdated -= OnPositionChanged;
                 followed.PositionClosed -= OnPositionClosed;
+                followed.PositionStopChanged -= OnStopLossChanged;
             }
             followed = book;
             if (followed != null)
@@ -75,6 +76,7 @@ namespace Charting
                 followed.PositionOpened += OnPositionChanged;
                 followed.PositionUpdated += OnPositionChanged;
                 followed.PositionClosed += OnPositionClosed;
+                followed.PositionStopChanged += OnStopLossChanged;
             }
         }
 
@@ -91,6 +93,16 @@ namespace Charting
                 owner.AddOrderPosition(position);
                 owner.AddSLOrder(position);
                 owner.AddTPOrder(position);
+            });
+        }
+
+        /// <summary>A position of the chart whose stop-loss order is set or replaced gets its SL line at that order.</summary>
+        private void OnStopLossChanged(DataCache2 cache, Position2 position)
+        {
+            OnChartThread(() =>
+            {
+                if (GetPositions().Contains(position))
+                    owner.AddSLOrder(position);
             });
         }
 

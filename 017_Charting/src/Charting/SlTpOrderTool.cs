@@ -309,14 +309,8 @@ namespace Charting
             // Only a real attached order raises update events; a marker built from the parent's
             // offsets alone is refreshed when Updated is called directly.
             if(fte != null)
-                fte.AddChangedHandler(OnOrderChanged);
+                fte.Updated += Updated;
         }
-
-		/// <summary>The attached SL/TP order changed: re-read it.</summary>
-		private void OnOrderChanged(object sender, EventArgs e)
-		{
-			Updated();
-		}
 
 		public override void Updated()
 		{
@@ -978,7 +972,7 @@ namespace Charting
         {
             if(fte != null)
             {
-                fte.RemoveChangedHandler(OnOrderChanged);
+                fte.Updated -= Updated;
                 fte = null;
             }
 

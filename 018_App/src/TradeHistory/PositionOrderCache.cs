@@ -213,11 +213,12 @@ namespace TradeHistory
     }
 
     /// <summary>
-    /// A stop loss, take profit or trailing stop loss placed for a position.
+    /// A stop loss, take profit or trailing stop loss placed for a position (of those types, or a stop or limit
+    /// order attached to its position, as the server's order messages name a position's stop loss and take profit).
     /// </summary>
     public bool IsSlOrTpOrder(ProtectiveOrder order)
     {
-      return order != null && (order.OrderType == 10072 || order.OrderType == 10071 || order.OrderType == 10075);
+      return order != null && (order.OrderType == 10072 || order.OrderType == 10071 || order.OrderType == 10075 || order.IsSLOrder || order.IsTPOrder);
     }
 
     public void Refresh()
