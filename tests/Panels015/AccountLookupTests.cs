@@ -224,16 +224,25 @@ namespace Tests.Panels015
             driver.GetMethod("XFlush", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { display });
         }
 
-        /// <summary>The client point (as a mouse message's lParam) of the account's row, once the tree has laid it out.</summary>
+        /// <summary>
+        /// The client point (as a mouse message's lParam) of the account's row, once the tree has laid it out; none while
+        /// the list's loader job (a background thread) fills the tree anew.
+        /// </summary>
         private static IntPtr NodePoint(QuickTree2 tree, Account account)
         {
-            for (int y = 0; y < tree.Height; y++)
-                for (int x = 0; x < tree.Width; x += 4)
-                {
-                    NodeTree<FunctionNode>.HitTestInfo2 hit = tree.HitTest(x, y);
-                    if (hit.Area == HitArea.Node && (hit.Node.Object as ObjectInfo)?.Object == account)
-                        return (IntPtr)((y << 16) | x);
-                }
+            try
+            {
+                for (int y = 0; y < tree.Height; y++)
+                    for (int x = 0; x < tree.Width; x += 4)
+                    {
+                        NodeTree<FunctionNode>.HitTestInfo2 hit = tree.HitTest(x, y);
+                        if (hit.Area == HitArea.Node && (hit.Node.Object as ObjectInfo)?.Object == account)
+                            return (IntPtr)((y << 16) | x);
+                    }
+            }
+            catch (Exception e) when (e is NullReferenceException || e is ArgumentOutOfRangeException || e is InvalidOperationException)
+            {
+            }
             return IntPtr.Zero;
         }
 

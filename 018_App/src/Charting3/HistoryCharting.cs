@@ -122,11 +122,12 @@ namespace Charting3
 		Idle = 0,
 		Loading = 1,
 		// The names the bar series give it: quotes are merged into the bars (real time) until a
-		// history load starts, which disables them (the past).
-		MERGE = Idle,
-		Реальное = Idle,
-		DISABLE_QUOTES = Loading,
-		Прошлое = Loading,
+		// history load starts, which disables them (the past). The line-break series reads the
+		// value 0 as the disabled state (QueueChart.newQuote).
+		MERGE = 1,
+		Реальное = MERGE,
+		DISABLE_QUOTES = 0,
+		Прошлое = DISABLE_QUOTES,
 	}
 
 	internal interface IHistoryChartSource : App.Alerts.IQuoteListener
