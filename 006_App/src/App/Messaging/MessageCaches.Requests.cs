@@ -26,11 +26,13 @@ namespace App.Messaging
             where T : Message, Messages2.IMessageContract
         {
             long stampId = messageToSend.AssignRequestId();
-            this._parent.SendRequest(messageToSend);
             // The generic collector's eww list holds the entries gathered for this request; an
-            // empty list falls back to the reject or timeout result.
+            // empty list falls back to the reject or timeout result. It is registered before the
+            // send, so a reply that comes at once still finds it.
             au<T> messageFromServer = new au<T>();
             messageFromServer.ReferenceId = stampId;
+            Register(messageFromServer);
+            this._parent.SendRequest(messageToSend);
 
             WaitForResponse(messageFromServer, timeout);
 

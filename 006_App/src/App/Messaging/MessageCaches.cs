@@ -109,9 +109,11 @@ namespace App.Messaging
             where T : Message
         {
             long stampId = messageToSend.AssignRequestId();
-            this._parent.SendRequest(messageToSend);
             OrderMatcher messageFromServer = new OrderMatcher();
             messageFromServer.ReferenceId = stampId;
+            // Registered before the send, so a reply that comes at once still finds it.
+            Register(messageFromServer);
+            this._parent.SendRequest(messageToSend);
 
             // Fixed 10 second wait. A reply of another type that is not a reject is reported as
             // "Timout".
