@@ -1458,7 +1458,7 @@ namespace OrderEntry
                ClosePositionsForm.ShowCloseAllPositions(false, null, null, null);
                break;
             case VisualTradingAction.ORDER_SL:
-            case VisualTradingAction.TEMPsetActiveTP1:
+            case VisualTradingAction.ORDER_TP:
             case VisualTradingAction.TEMPActiveSlPriceLocked:
             case VisualTradingAction.TEMPsetActiveTP:
             case VisualTradingAction.TEMPDeleteSlPrice:
@@ -1788,7 +1788,7 @@ namespace OrderEntry
             case VisualTradingAction.TEMPActiveSlLimitPrice:
                data.SetSlAllowOtherTrading(isAllowOTHTrading);
                break;
-            case VisualTradingAction.TEMPsetActiveTP1:
+            case VisualTradingAction.ORDER_TP:
             case VisualTradingAction.TEMPsetActiveTP:
             case VisualTradingAction.TEMPDeleteTP:
                data.SetTpAllowOtherTrading(isAllowOTHTrading);
@@ -1817,7 +1817,7 @@ namespace OrderEntry
             case VisualTradingAction.TEMPDeleteSlPrice:
                sltpCaculated = CalcSLTP_RemoveActiveSL(dataOrder);
                break;
-            case VisualTradingAction.TEMPsetActiveTP1:
+            case VisualTradingAction.ORDER_TP:
                sltpCaculated = CalcSLTP_AddActiveTP(dataOrder, AdvancedChartTradingOperationValues.NewPrice);
                break;
             case VisualTradingAction.TEMPsetActiveTP:

@@ -38,7 +38,6 @@ namespace ChartStyles
         TEMPActiveSlLimitPrice = 28,
         TEMPDeleteSlPrice = 29,
         TEMPsetActiveTP = 30,
-        TEMPsetActiveTP1 = 31,
         TEMPDeleteTP = 32,
         BreakevenPointSetup = 33,
         ChangeQuantity = 34,

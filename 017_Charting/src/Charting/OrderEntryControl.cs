@@ -66,6 +66,7 @@ namespace Charting
                 followed.PositionUpdated -= OnPositionChanged;
                 followed.PositionClosed -= OnPositionClosed;
                 followed.PositionStopChanged -= OnStopLossChanged;
+                followed.PositionLimitChanged -= OnTakeProfitChanged;
             }
             followed = book;
             if (followed != null)
@@ -77,6 +78,7 @@ namespace Charting
                 followed.PositionUpdated += OnPositionChanged;
                 followed.PositionClosed += OnPositionClosed;
                 followed.PositionStopChanged += OnStopLossChanged;
+                followed.PositionLimitChanged += OnTakeProfitChanged;
             }
         }
 
@@ -103,6 +105,16 @@ namespace Charting
             {
                 if (GetPositions().Contains(position))
                     owner.AddSLOrder(position);
+            });
+        }
+
+        /// <summary>A position of the chart whose take-profit order is set or replaced gets its TP line at that order.</summary>
+        private void OnTakeProfitChanged(DataCache2 cache, Position2 position)
+        {
+            OnChartThread(() =>
+            {
+                if (GetPositions().Contains(position))
+                    owner.AddTPOrder(position);
             });
         }
 

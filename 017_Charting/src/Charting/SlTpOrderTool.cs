@@ -105,12 +105,6 @@ namespace Charting
                 // keeps stop, trailing and limit markers of one parent distinct.
                 if (fte == null)
                     return string.Concat(ftd.PositionId, "-", ftk.ToString());
-                else
-                    switch (ftk)
-                    {
-                        case SLTPOrder.TP:
-                            return string.Concat(((FXOrder)fte).PositionId, "-", ftk.ToString());
-                    }
 
                 return ((FXOrder)fte).PositionId;
             }
