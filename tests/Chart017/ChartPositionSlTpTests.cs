@@ -43,6 +43,17 @@ namespace Tests.Chart017
             });
         }
 
+        /// <summary>A position closed by its close request (the positions panel's) takes its SL and TP labels off the chart.</summary>
+        [Fact]
+        public void ClosedPositionsStopLossAndTakeProfitLabelsGo()
+        {
+            Run((cache, chart, trading, position) =>
+            {
+                Assert.True(cache.SendClosePosition(Indicators.OrderExecutor.CreateClosePositionMessage(position, ActiveTradeManager.PlacedFrom.OTHER)).Success);
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return ((TradeHistory.PositionOrderCache)cache.OpenOrdersCache).Positions2.Count == 0 && !trading.Tools.OfType<SlTpOrderTool>().Any(); }), "the closed position's SL/TP labels stayed");
+            });
+        }
+
         /// <summary>
         /// Opens a chart panel of EUR/USD with its order entry, sells one lot with a stop loss above and a take profit
         /// below the market, waits for both labels and runs the check; the position is closed afterwards.

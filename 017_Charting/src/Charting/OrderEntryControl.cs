@@ -67,6 +67,8 @@ namespace Charting
                 followed.PositionClosed -= OnPositionClosed;
                 followed.PositionStopChanged -= OnStopLossChanged;
                 followed.PositionLimitChanged -= OnTakeProfitChanged;
+                followed.RemoveStopLossRemovedHandler(OnStopLossRemoved);
+                followed.RemoveTakeProfitRemovedHandler(OnTakeProfitRemoved);
             }
             followed = book;
             if (followed != null)
@@ -79,6 +81,8 @@ namespace Charting
                 followed.PositionClosed += OnPositionClosed;
                 followed.PositionStopChanged += OnStopLossChanged;
                 followed.PositionLimitChanged += OnTakeProfitChanged;
+                followed.AddStopLossRemovedHandler(OnStopLossRemoved);
+                followed.AddTakeProfitRemovedHandler(OnTakeProfitRemoved);
             }
         }
 
@@ -116,6 +120,17 @@ namespace Charting
                 if (GetPositions().Contains(position))
                     owner.AddTPOrder(position);
             });
+        }
+
+        /// <summary>A position's stop-loss / take-profit order that is removed, or whose position closes, loses its line.</summary>
+        private void OnStopLossRemoved(DataCache2 cache, Position2 position)
+        {
+            OnChartThread(() => owner.RemoveSLOrder(position));
+        }
+
+        private void OnTakeProfitRemoved(DataCache2 cache, Position2 position)
+        {
+            OnChartThread(() => owner.RemoveTPOrder(position));
         }
 
         private void OnPositionClosed(DataCache2 cache, Position2 position)
