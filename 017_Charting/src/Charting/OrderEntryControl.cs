@@ -66,6 +66,9 @@ namespace Charting
                 followed.PositionUpdated -= OnPositionChanged;
                 followed.PositionClosed -= OnPositionClosed;
                 followed.PositionStopChanged -= OnStopLossChanged;
+                followed.PositionLimitChanged -= OnTakeProfitChanged;
+                followed.RemoveStopLossRemovedHandler(OnStopLossRemoved);
+                followed.RemoveTakeProfitRemovedHandler(OnTakeProfitRemoved);
             }
             followed = book;
             if (followed != null)
@@ -77,6 +80,9 @@ namespace Charting
                 followed.PositionUpdated += OnPositionChanged;
                 followed.PositionClosed += OnPositionClosed;
                 followed.PositionStopChanged += OnStopLossChanged;
+                followed.PositionLimitChanged += OnTakeProfitChanged;
+                followed.AddStopLossRemovedHandler(OnStopLossRemoved);
+                followed.AddTakeProfitRemovedHandler(OnTakeProfitRemoved);
             }
         }
 
@@ -104,6 +110,27 @@ namespace Charting
                 if (GetPositions().Contains(position))
                     owner.AddSLOrder(position);
             });
+        }
+
+        /// <summary>A position of the chart whose take-profit order is set or replaced gets its TP line at that order.</summary>
+        private void OnTakeProfitChanged(DataCache2 cache, Position2 position)
+        {
+            OnChartThread(() =>
+            {
+                if (GetPositions().Contains(position))
+                    owner.AddTPOrder(position);
+            });
+        }
+
+        /// <summary>A position's stop-loss / take-profit order that is removed, or whose position closes, loses its line.</summary>
+        private void OnStopLossRemoved(DataCache2 cache, Position2 position)
+        {
+            OnChartThread(() => owner.RemoveSLOrder(position));
+        }
+
+        private void OnTakeProfitRemoved(DataCache2 cache, Position2 position)
+        {
+            OnChartThread(() => owner.RemoveTPOrder(position));
         }
 
         private void OnPositionClosed(DataCache2 cache, Position2 position)
