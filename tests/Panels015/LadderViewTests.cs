@@ -67,7 +67,9 @@ namespace Tests.Panels015
                 MethodInfo up = typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance);
                 // A row of the buy column well below the market (the ladder scrolled to it as the panel's mouse wheel
                 // does), pressed with no event run between this check and the press, so the walk of the stand-in's
-                // price does not reach the order during the test.
+                // price does not reach the order during the test. Clear of the order buttons' block in the ladder's
+                // bottom corner, which takes the clicks on it.
+                ScalperRenderers.OrderPanelRenderer buttons = (ScalperRenderers.OrderPanelRenderer)typeof(ScalperElements.ScalperControl).GetField("newOrderRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ladder);
                 MouseEventArgs press = null;
                 double row = 0;
                 Assert.True(PositionTests.WaitFor(() =>
@@ -76,7 +78,7 @@ namespace Tests.Panels015
                     row = System.Math.Round(eurUsd.GetLastValidQuote(10031).Bid - 0.002, 5);
                     int y = ladder.ScalperParam.GetPixelByPrice(buy.Bounds.Y, row) + 2;
                     press = new MouseEventArgs(MouseButtons.Left, 1, buy.Bounds.X + 20, y, 0);
-                    if (y > buy.Bounds.Y + 30 && y < buy.Bounds.Bottom - 10 && ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, y) == row)
+                    if (y > buy.Bounds.Y + 30 && y < buy.Bounds.Bottom - 10 && !buttons.ContainsPoint(press.X, y) && ladder.ScalperParam.GetPriceByPixel(buy.Bounds.Y, y) == row)
                         return true;
                     Scroll(ladder, buy, row);
                     return false;
@@ -102,7 +104,7 @@ namespace Tests.Panels015
                     Application.DoEvents();
                     double price = orders.Orders[0].Price;
                     close = new MouseEventArgs(MouseButtons.Left, 1, buy.Bounds.Right - 7, ladder.ScalperParam.GetPixelByPrice(buy.Bounds.Y, price) + 2, 0);
-                    if (close.Y <= buy.Bounds.Y + 30 || close.Y >= buy.Bounds.Bottom - 10)
+                    if (close.Y <= buy.Bounds.Y + 30 || close.Y >= buy.Bounds.Bottom - 10 || buttons.ContainsPoint(close.X, close.Y))
                     {
                         Scroll(ladder, buy, price);
                         return false;
