@@ -28,14 +28,6 @@ namespace Tests.Panels015
         private static void Initialize()
         {
             SetUpThemes();
-            // The window thread's control, which the main window marks only at its first handle (made by an earlier
-            // test that may have set a control of its own meanwhile).
-            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
-            {
-                Control uiThread = new Control();
-                uiThread.CreateControl();
-                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
-            }
             TradeApplication app = TradeApplication.Instance ?? new TradeApplication();
             if (app.Session == null)
                 app.Initialize();
