@@ -340,6 +340,50 @@ namespace Tests.Panels015
         }
     }
 
+    public class MarketPanelReconnectTests : IClassFixture<Connect006.StandInServer>
+    {
+        private readonly Connect006.StandInServer server;
+
+        public MarketPanelReconnectTests(Connect006.StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// Time &amp; sales on GBP/USD lists the stand-in's trades; after the session is connected again (new instrument
+        /// objects, the quote listeners dropped) and the panel populated and reinitialized as the main window does at a
+        /// session restart, it lists them again.
+        /// </summary>
+        [Fact]
+        public void TimeSalesListsTradesAgainAfterTheSessionRestarts()
+        {
+            Scripts014.ChartScriptTests.Connect(server);
+            MarketPanelsTests.SetUpThemes();
+            _ = Screens.MainForm.Instance.Handle;
+            var panel = new TimeSalesPanel(Charting.AppContext.Instance, false, false, false);
+            try
+            {
+                panel.SetPanelMode();
+                panel.populate();
+                panel.SymbolLinking_In(UserSession.Current.GetInstrumentCache().GetInstrumentByName("GBP/USD", false).InstrumentDescription);
+                Assert.True(Scripts014.ChartScriptTests.WaitFor(() => panel.PositionStore.Rows.Count > 0), "no trade listed");
+
+                TradeApplication.Instance.Connections.DisconnectAll();
+                Scripts014.ChartScriptTests.Connect(server);
+                panel.SetPanelMode();
+                panel.populate();
+                panel.ReInitialize();
+
+                Assert.True(Scripts014.ChartScriptTests.WaitFor(() => panel.PositionStore.Rows.Count > 0), "no trade listed after the session restarted");
+            }
+            finally
+            {
+                panel.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+    }
+
     public class MarketPanelRightsTests : IClassFixture<Connect006.StandInServer>
     {
         private readonly Connect006.StandInServer server;

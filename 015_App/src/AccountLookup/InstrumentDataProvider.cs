@@ -173,10 +173,18 @@ namespace AccountLookup
         /// <summary>Instruments for which this gives true are not offered (null: none excluded).</summary>
         public Func<IInstrument, bool> ExcludeFilter { get; set; }
 
-        /// <summary>Reloads the lookup's list (the instruments it offers) and selects the given instrument, if any.</summary>
+        /// <summary>
+        /// Reloads the lookup's list (the instruments it offers) and selects the given instrument; with none, the one
+        /// instrument selected is taken again from the session's instrument cache (a new session's object after a
+        /// reconnect, so the lookup's owner subscribes it again).
+        /// </summary>
         public Task ResetAsync(IInstrument lastInstrument)
         {
             ResetSearch();
+            if (lastInstrument == null && selectedInstrument != null && selectedInstruments.Count == 1 && !isAllSelected)
+            {
+                lastInstrument = DataStore?.FindInstrument(selectedInstrument.InstrumentDescription);
+            }
             if (lastInstrument != null)
             {
                 SelectedInstrument = OptionRootOf(lastInstrument);
