@@ -408,6 +408,45 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The risk calculator on EUR/USD in a 400 px dock shows its rows (the stop loss's trigger, the calculation mode,
+        /// the stop loss price, the quantity) uncovered: no visible control of its SL/TP control lies over another (the
+        /// base's take profit, risk and trigger panels lay at 0,0 over the rows' labels and the left of their boxes).
+        /// </summary>
+        [Fact]
+        public void RiskCalculatorRowsLieUncovered()
+        {
+            App.Panels.AdvancedOrderEntryPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                panel = new App.Panels.RiskCalculatorPanel(Charting.AppContext.Instance) { Width = 400 };
+                panel.Show();
+                panel.SetPanelMode(null);
+                panel.populate();
+                ((OrderEntry.AdvancedOrderEntry)panel.EntryControl).SetSymbol(cache.Instruments.GetInstrumentByTradableRoute("1001", 1));
+                Application.DoEvents();
+                ((OrderEntry.AdvancedOrderEntry)panel.EntryControl).UpdateControls();
+                var control = (Control)typeof(OrderEntry.AdvancedOrderEntry).GetField("_slTpPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel.EntryControl);
+
+                // Controls lists the topmost first; a row's box lies over the right of its label, not over its start.
+                Control[] shown = control.Controls.Cast<Control>().Where(c => c.Visible).ToArray();
+                Assert.Contains(shown, c => c.Name == "slEnabilityControl");
+                for (int i = 0; i < shown.Length; i++)
+                {
+                    for (int above = 0; above < i; above++)
+                    {
+                        Assert.False(shown[above].Bounds.Contains(shown[i].Location), shown[above].Name + " " + shown[above].Bounds + " covers " + shown[i].Name + " " + shown[i].Bounds);
+                    }
+                }
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// An open position balance panel follows the fills of an instrument it lists: a second buy of EUR/USD
         /// raises the row's net quantity from 2 to 4 lots, on the main window's timer ticks.
         /// </summary>

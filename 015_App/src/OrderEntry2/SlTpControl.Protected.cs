@@ -23,5 +23,16 @@ namespace OrderEntry2
 		protected AdvancedLabel slTypeLabel => slTriggerLabel;
 		protected Control slTypeSelector => slTriggerPanel;
 		protected AccountLookup.EnabilityControl slPricePanel => slEnabilityControl;
+
+		/// <summary>
+		/// Hides the rows the other rendering has no names for (breakeven, the SL's risk and overnight rows, the TP's
+		/// rows), which its subclasses neither lay out nor hide: unplaced, they lie at 0,0 over the rows they lay out.
+		/// </summary>
+		protected void HideUnmappedRows()
+		{
+			foreach (Control row in new Control[] { breakevenLabel, breakevenButton, breakevenCurrentPrice, slPriceRiskLabel, slRiskPanel, slOvernightExecutionControl,
+				tpEnabilityControl, tpPriceRiskLabel, tpRiskPanel, tpTriggerLabel, tpTriggerPanel, tpOvernightExecutionControl })
+				row.Visible = false;
+		}
 	}
 }

@@ -239,6 +239,7 @@ namespace App.Trading.Protective
             else if (isVisibleSLTP && (AllowSL || AllowTP))
             {
                 slPriceInput.SetButtonVisible(false);
+                HideUnmappedRows();
                 ((Control)trailingStopPanel).Visible = false;
                 ((Control)trailingStopLabel).Visible = false;
                 ((Control)trailingStopButton).Visible = false;
