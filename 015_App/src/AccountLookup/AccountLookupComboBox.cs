@@ -37,6 +37,11 @@ namespace AccountLookup
         private string customToolStripText;
 
         public event Action AccountLookupFormShown;
+        /// <summary>
+        /// The selection the user applied in the lookup's list: the checked entries taken over with OK, or one entry
+        /// chosen with a double-click or Return. The lookup's own selections (its filling) do not raise it.
+        /// </summary>
+        public event Action<List<T>> SelectionApplied;
 
         protected override string MainTextKey
         {
@@ -555,7 +560,7 @@ namespace AccountLookup
                 if (footerVisible && ActiveLookup != null)
                 {
                     var users = GetCheckedItems();
-                    if (users.Count > 0) { ActiveLookup.SelectedItems = users; }
+                    if (users.Count > 0) { ActiveLookup.SelectedItems = users; ActiveLookup.SelectionApplied?.Invoke(ActiveLookup.SelectedItems); }
                 }
                 accountChosen = true;
                 HideForm();
@@ -925,6 +930,7 @@ namespace AccountLookup
                     {
                         ActiveLookup.SelectedItem = (accountTree.SelectedNode.Object as ObjectInfo).Object;
                         ActiveLookup.SelectAll();
+                        ActiveLookup.SelectionApplied?.Invoke(ActiveLookup.SelectedItems);
                         ActiveLookup.RaiseEditingFinish(true);
                     }
                     ClearActiveLookup();
@@ -1426,6 +1432,7 @@ namespace AccountLookup
                     {
                         ActiveLookup.SelectedItem = (accountTree.SelectedNode.Object as ObjectInfo).Object;
                         ActiveLookup.SelectAll();
+                        ActiveLookup.SelectionApplied?.Invoke(ActiveLookup.SelectedItems);
                     }
                     ClearActiveLookup();
                 }

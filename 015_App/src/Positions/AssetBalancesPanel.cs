@@ -1194,7 +1194,7 @@ namespace Positions
       this.userGroupLookup = new UserGroupLookup();
       this.userGroupLookup.Margin = Padding.Empty;
       this.userGroupLookup.Width = 150;
-      this.userGroupLookup.SelectedItemsChanged += this.OnUserGroupsSelected;
+      this.userGroupLookup.SelectionApplied += this.OnUserGroupsSelected;
       this.userGroupLookup.AllowMultyFilterSaving = false;
       this.userGroupLookup.AllowMultySelect = true;
       this.userGroupLookup.AllowEmptySelection = false;
@@ -1204,7 +1204,7 @@ namespace Positions
       this.accountLookup = new AccountLookup2();
       this.accountLookup.Margin = Padding.Empty;
       this.accountLookup.Width = 150;
-      this.accountLookup.SelectedItemsChanged += this.OnAccountsSelected;
+      this.accountLookup.SelectionApplied += this.OnAccountsSelected;
       this.accountLookup.AllowMultyFilterSaving = true;
       this.accountLookup.AllowMultySelect = true;
       this.accountLookup.AllowSearch = false;
