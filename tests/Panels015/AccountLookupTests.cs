@@ -186,6 +186,82 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The asset balances panel opened (as the account widget opens it) for the user's two accounts lists both: the
+        /// lookup's own choice of its first account while the panel fills it filters nothing. The user's choice in the
+        /// lookup's list filters the table: a double-click on the second account shows its row alone, and OK over all the
+        /// accounts checked shows both again.
+        /// </summary>
+        [Fact]
+        public void AssetBalancesFilterToTheAccountsTheUserChose()
+        {
+            using (StandInServer server = StandInServer.WithAccounts(2))
+            {
+                MarketPanelsTests.SetUpThemes();
+                App.Runtime.ThemeManager.Menus = new App.Runtime.ResourceExistsCheck(Localization.Localizer.IsHidden);
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                _ = MainForm.Instance.Handle;
+                com.TalnoNor.Trading.util.Utils.StartQuickTableProcessor();
+                Positions.AssetBalancesPanel panel = null;
+                try
+                {
+                    List<Account> accounts = cache.AccountCache.FindUserByLogin("demo").Accounts.ToList();
+                    Assert.Equal(2, accounts.Count);
+                    // As the panel factory makes it (PanelManager.CreateAssetBalancesPanel).
+                    panel = new Positions.AssetBalancesPanel(Charting.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
+                    panel.SetPanelMode(null);
+                    panel.populate();
+                    AccountLookup2 lookup = (AccountLookup2)typeof(Positions.AssetBalancesPanel).GetField("accountLookup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                    Func<string> shown = () => string.Join(",", panel.PositionStore.Rows.ToArray().Where(row => row.Visible)
+                        .Select(row => ((Accounts.AccountRow)row.Item).GetCurrentAccount().AccountLogin).OrderBy(login => login));
+                    string both = string.Join(",", accounts.Select(account => account.AccountLogin).OrderBy(login => login));
+                    Assert.True(Until(() => panel.PositionStore.Rows.Count == 2 && lookup.SelectedItem != null), "the panel was not filled");
+                    System.Threading.Thread.Sleep(300);
+                    Assert.True(Until(() => shown() == both), "the opened panel shows " + shown());
+
+                    AccountList list = AccountList.Instance;
+                    QuickTree2 tree = (QuickTree2)typeof(AccountList).GetField("accountTree", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+                    Action open = () => typeof(AccountLookup2).GetMethod("OnDropDownButtonClicked", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(lookup, new object[] { new MouseEventArgs(MouseButtons.Left, 1, lookup.Width - 10, 10, 0) });
+                    open();
+                    IntPtr at = IntPtr.Zero;
+                    Assert.True(Until(() =>
+                    {
+                        if ((at = NodePoint(tree, accounts[1])) == IntPtr.Zero || !list.Visible)
+                            return false;
+                        Send(tree, 0x201, at);
+                        Send(tree, 0x202, at);
+                        return ((ObjectInfo)tree.SelectedNode?.Object)?.Object == accounts[1];
+                    }), "the lookup's list did not open with " + accounts[1]);
+                    Send(tree, 0x203, at);
+                    Send(tree, 0x202, at);
+                    Assert.True(Until(() => shown() == accounts[1].AccountLogin), "a double-click on " + accounts[1] + " shows " + shown());
+
+                    // (the list is filled anew, its nodes made again, as it opens)
+                    object earlier = tree.Nodes[0];
+                    open();
+                    Assert.True(Until(() => list.Visible && tree.Nodes.Count == 2 && tree.Nodes[0] != earlier && tree.SelectedNode != null), "the lookup's list did not open again");
+                    Func<string, CheckBox> box = name => (CheckBox)typeof(AccountList).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+                    box("multiSelectCheckBox").Checked = true;
+                    box("selectAllCheckBox").Checked = true;
+                    typeof(AccountList).GetMethod("OnOkClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { null, EventArgs.Empty });
+                    Assert.True(Until(() => shown() == both), "OK over all the accounts shows " + shown());
+                }
+                finally
+                {
+                    AccountList.Instance.HideForm();
+                    panel?.Dispose();
+                    TradeApplication.Instance.Connections.DisconnectAll();
+                }
+            }
+            using (StandInServer one = new StandInServer())
+            {
+                DataCache2 cache = PositionTests.Connect(one.Address);
+                PositionTests.WaitFor(() => cache.AccountCache.FindUserByLogin("demo").Accounts.Count == 1);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         private static IEnumerable<Control> Descendants(Control control)
         {
             return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
