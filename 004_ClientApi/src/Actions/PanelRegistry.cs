@@ -67,7 +67,6 @@ namespace Actions
                     return;
                 reference = new WeakReference(panel);
                 panel.Close();
-                panel.Dispose();
             });
             return reference;
         }
