@@ -81,6 +81,53 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// A closed working orders panel takes no more order changes: an order placed and then modified at the
+        /// server after the close comes into no row of the closed panel's table.
+        /// </summary>
+        [Fact]
+        public void ClosedPanelTakesNoOrderChanges()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                var panel = new Positions.OrdersPanel(Charting.AppContext.Instance);
+                panel.Show();
+                panel.SetPanelMode(FormActivation.PanelState.Normal);
+                panel.populate();
+                QuickTableControls.QuickTable grid = panel.PositionStore;
+                panel.Close();
+
+                cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 1; }), "the working order is not in the book");
+                ProtectiveOrder order = orders.Orders[0];
+                cache.ConnectionManager.ReplaceOrder(Indicators.OrderExecutor.CreateModifyOrderMessage(order.PositionId, order.Instrument, 1, order.OrderType, order.TimeInForce, 0.6, 0, "-1", order.Account, order.Operation, null, DateTime.MinValue, false, Charting.ActiveTradeManager.PlacedFrom.OTHER));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 1 && Math.Abs(orders.Orders[0].Price - 0.6) < 1e-9; }), "the order was not modified");
+                Application.DoEvents();
+                Assert.Equal(0, grid.Rows.Count);
+                cache.ConnectionManager.CancelOrderList(new List<string> { order.PositionId }, null, null, Charting.ActiveTradeManager.PlacedFrom.OTHER);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 0; }), "the order was not cancelled");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// An open position listed in the positions panel and selected, closed by the handler of the item
         /// "Close", asks its confirmation in the close dialog; confirmed, it is closed at market: the position
         /// leaves the cache and its row the panel.

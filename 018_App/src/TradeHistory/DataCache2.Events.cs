@@ -14,7 +14,7 @@ namespace TradeHistory
 		/// The handler as a delegate of another type with the same signature; made from its target
 		/// and method, so the one made on removal equals the one made on adding.
 		/// </summary>
-		private static T Relay<T>(Delegate handler) where T : class
+		internal static T Relay<T>(Delegate handler) where T : class
 		{
 			if (handler == null)
 			{
@@ -31,8 +31,8 @@ namespace TradeHistory
 
 		public event PositionEventHandler PositionOpenedEvent
 		{
-			add { positionOrderCache.PositionOpened += Relay<OrderUpdateHandler>(value); }
-			remove { positionOrderCache.PositionOpened -= Relay<OrderUpdateHandler>(value); }
+			add { positionOrderCache.PositionOpened2 += value; }
+			remove { positionOrderCache.PositionOpened2 -= value; }
 		}
 
 		public event PositionEventHandler UpdatePositionEvent
@@ -43,8 +43,8 @@ namespace TradeHistory
 
 		public event PositionEventHandler PositionModifiedEvent
 		{
-			add { positionOrderCache.PositionModified += Relay<Action<DataCache2, Position2>>(value); }
-			remove { positionOrderCache.PositionModified -= Relay<Action<DataCache2, Position2>>(value); }
+			add { positionOrderCache.PositionUpdated2 += value; }
+			remove { positionOrderCache.PositionUpdated2 -= value; }
 		}
 
 		public event OrderUpdateHandler RemovePositionEvent

@@ -2664,14 +2664,14 @@ namespace TradeHistory
 
     public event OrderEventHandler OrderChanged
     {
-      add { this.OrderUpdated += new Action<DataCache2, ProtectiveOrder>(value); }
-      remove { this.OrderUpdated -= new Action<DataCache2, ProtectiveOrder>(value); }
+      add { this.OrderUpdated += DataCache2.Relay<Action<DataCache2, ProtectiveOrder>>(value); }
+      remove { this.OrderUpdated -= DataCache2.Relay<Action<DataCache2, ProtectiveOrder>>(value); }
     }
 
     public event OrderUpdateHandler PositionOpened
     {
-      add { this.PositionOpened2 += new PositionEventHandler(value); }
-      remove { this.PositionOpened2 -= new PositionEventHandler(value); }
+      add { this.PositionOpened2 += DataCache2.Relay<PositionEventHandler>(value); }
+      remove { this.PositionOpened2 -= DataCache2.Relay<PositionEventHandler>(value); }
     }
 
     public event OrderUpdateHandler PositionClosed
@@ -2682,14 +2682,14 @@ namespace TradeHistory
 
     public event Action<DataCache2, Position2> PositionUpdated
     {
-      add { this.PositionUpdated2 += new PositionEventHandler(value); }
-      remove { this.PositionUpdated2 -= new PositionEventHandler(value); }
+      add { this.PositionUpdated2 += DataCache2.Relay<PositionEventHandler>(value); }
+      remove { this.PositionUpdated2 -= DataCache2.Relay<PositionEventHandler>(value); }
     }
 
     public event Action<DataCache2, Position2> PositionModified
     {
-      add { this.PositionUpdated2 += new PositionEventHandler(value); }
-      remove { this.PositionUpdated2 -= new PositionEventHandler(value); }
+      add { this.PositionUpdated2 += DataCache2.Relay<PositionEventHandler>(value); }
+      remove { this.PositionUpdated2 -= DataCache2.Relay<PositionEventHandler>(value); }
     }
 
     public event Action<DataCache2, Position2> PositionLimitChanged
