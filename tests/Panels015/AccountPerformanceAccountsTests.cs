@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using App.Runtime;
 using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.element.AccountPerfomanceControl;
 using com.TalnoNor.Trading.util;
 using Tests.Connect006;
 using Tests.Core018;
@@ -103,6 +104,71 @@ namespace Tests.Panels015
                     panel?.Dispose();
                     TradeApplication.Instance.Connections.DisconnectAll();
                 }
+            }
+        }
+
+        /// <summary>
+        /// The performance table's Drawdowns rows follow the rule of the panel's drawdown chart over an account's balance
+        /// operations of a period after its opening deposit: a withdrawal of 250, a transfer of 300 in from the user's other
+        /// account and a withdrawal of 100 (100,000 → 99,750 → 100,050 → 99,950) fall 250, then 100, still open at the end:
+        /// maximal 250, average 175 and absolute (the first balance less the last) 50, as the chart's figures.
+        /// </summary>
+        [Fact]
+        public void DrawdownRowsFollowTheDrawdownChart()
+        {
+            Form form = null;
+            AccountPerformance.AccountPerformancePanel provider = null;
+            using (StandInServer server = StandInServer.WithAccounts(2))
+            {
+                try
+                {
+                    DataCache2 cache = PositionTests.Connect(server.Address);
+                    List<Account> accounts = cache.AccountCache.FindUserByLogin("demo").Accounts.OrderBy(x => x.AccountLogin).ToList();
+                    Thread.Sleep(1000);
+                    DateTime start = DateTime.Now;
+                    cache.SendToVendor(new Connection.ReserveWithdrawOperation { OperationTypeId = 3, TransferAmount = -250, AccountId = accounts[0].AccountId, RequestId = Guid.NewGuid().ToString() });
+                    Assert.True(PositionTests.WaitFor(() => accounts[0].Balance == 99750), "the balance is " + accounts[0].Balance);
+                    cache.GetTransferManager().PerformTransfer(accounts[1], accounts[0], -300, accounts[1].assetBalanceDefault.Asset);
+                    Assert.True(PositionTests.WaitFor(() => accounts[0].Balance == 100050), "the balance is " + accounts[0].Balance);
+                    cache.SendToVendor(new Connection.ReserveWithdrawOperation { OperationTypeId = 3, TransferAmount = -100, AccountId = accounts[0].AccountId, RequestId = Guid.NewGuid().ToString() });
+                    Assert.True(PositionTests.WaitFor(() => accounts[0].Balance == 99950), "the balance is " + accounts[0].Balance);
+
+                    provider = new AccountPerformance.AccountPerformancePanel(new App.Panels.BacktestContext());
+                    provider.Accounts = new List<Account> { accounts[0] };
+                    ManualResetEventSlim loaded = new ManualResetEventSlim();
+                    provider.ReloadDataFinished += loaded.Set;
+                    Assert.True(provider.ReloadData(start, DateTime.Now.AddDays(1), false, true));
+                    Assert.True(loaded.Wait(20000), "the reload did not end");
+                    form = new Form { Size = new System.Drawing.Size(700, 450), StartPosition = FormStartPosition.Manual, Location = new System.Drawing.Point(0, 0) };
+                    AccountPerformanceUi.AccountPerformancePanel view = new AccountPerformanceUi.AccountPerformancePanel(Charting.AppContext.Instance, Charting.AppContext.Instance.GetSettings()) { Dock = DockStyle.Fill };
+                    form.Controls.Add(view);
+                    form.Show();
+                    Application.DoEvents();
+                    view.UpdateData2(provider);
+
+                    List<AccountPerformanceUi.AccountPerformanceRow> table = Descendants(view).OfType<QuickTableControls.QuickTable>().Single().Rows
+                        .Select(x => x.Item).OfType<AccountPerformanceUi.AccountPerformanceRow>().ToList();
+                    double[] rows = new[] { AccountPerfomanceDataType.DrawdownsMaximal, AccountPerfomanceDataType.DrawdownsAverage, AccountPerfomanceDataType.DrawdownsAbsolute }
+                        .Select(x => Math.Round(table.Single(y => y.DataType == x).Values2.MainValue, 2)).ToArray();
+                    Assert.Equal(new[] { 250d, 175, 50 }, rows);
+                    Assert.Equal(new[] { provider.samples[0], provider.samples[2], provider.samples[4] }.Select(x => Math.Round(x, 2)), rows);
+                }
+                finally
+                {
+                    form?.Close();
+                    provider?.Dispose();
+                    TradeApplication.Instance.Connections.DisconnectAll();
+                }
+            }
+        }
+
+        private static IEnumerable<Control> Descendants(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control descendant in Descendants(child))
+                    yield return descendant;
             }
         }
 

@@ -149,13 +149,17 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The largest fall of the balance from a peak.</summary>
         public double MaximalDrawdown { get; private set; }
 
-        /// <summary>How far the balance fell below the initial balance at its lowest.</summary>
+        /// <summary>How far the last balance lies below the initial balance (0 when it is not below).</summary>
         public double AbsoluteDrawdown { get; private set; }
 
-        /// <summary>The mean depth of the falls of the balance from its peaks.</summary>
+        /// <summary>The mean depth of the falls of the balance from its peaks; a fall still open at the last row counts too.</summary>
         public double AverageDrawdown
         {
-            get { return drawdownCount > 0 ? drawdownSum / drawdownCount : 0; }
+            get
+            {
+                int count = drawdownCount + (currentDrawdown > 0 ? 1 : 0);
+                return count > 0 ? (drawdownSum + currentDrawdown) / count : 0;
+            }
         }
 
         /// <summary>The net profit over the maximal drawdown.</summary>
@@ -391,7 +395,7 @@ namespace com.TalnoNor.Trading.util
                 if (peak > 0)
                     RelativeDrawdown = Math.Max(RelativeDrawdown, (peak - equity) / peak * 100.0);
             }
-            AbsoluteDrawdown = Math.Max(AbsoluteDrawdown, initialBalance - equity);
+            AbsoluteDrawdown = Math.Max(0, initialBalance - equity);
             lowestBalance = Math.Min(lowestBalance, equity);
         }
 
