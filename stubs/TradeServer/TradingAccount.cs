@@ -538,19 +538,29 @@ namespace TradeServer
         }
 
         /// <summary>
-        /// A replace naming a position (the terminal's modify of a position's stop loss and take profit): each leg
-        /// the request carries replaces the position's stop (stop loss) or limit (take profit) order bound to it,
-        /// good till cancelled, as the terminal places a position's protection.
+        /// A replace naming a position (the terminal's modify of a position's stop loss and take profit) states its
+        /// whole protection, as the terminal sends the legs the position keeps: the position's stop (stop loss) or
+        /// limit (take profit) order bound to it that the request does not carry is cancelled, one it carries at
+        /// another price is replaced by a new order, good till cancelled, as the terminal places a position's
+        /// protection, and one it carries at the order's own price stays (reported replaced).
         /// </summary>
         private void ProtectPosition(OpenPosition position, FieldSet request, int requestId)
         {
             ProtocolFields f = ProtocolFields.Instance;
             WorkingOrder change = new WorkingOrder { Instrument = position.Instrument, Validity = OrderEntryMessage.ToValidityCode(2), RequestId = requestId };
             change.KeepProtection(request);
-            foreach (WorkingOrder leg in orders.FindAll(x => x.Closes && x.BoundTo == position.PositionId && change.Protection.ContainsKey(x.Type == Stop ? f.SlPrice : f.TpPrice)))
+            int away = position.Side == Buy ? 1 : -1;
+            foreach (WorkingOrder leg in orders.FindAll(x => x.Closes && x.BoundTo == position.PositionId))
             {
-                orders.Remove(leg);
+                bool stopLoss = leg.Type == Stop;
                 leg.RequestId = requestId;
+                if (ProtectionPrice(change, stopLoss ? f.SlPrice : f.TpPrice, stopLoss ? f.SlPriceType : f.TpPriceType, position.OpenPrice, stopLoss ? -away : away) == leg.Price)
+                {
+                    change.Protection.Remove(stopLoss ? f.SlPrice : f.TpPrice);
+                    Send(OrderMessage(leg, StatusReplaced, ExecutionReplaced, 0, 0, DateTime.UtcNow));
+                    continue;
+                }
+                orders.Remove(leg);
                 Send(OrderMessage(leg, StatusCancelled, ExecutionCancelled, 0, 0, DateTime.UtcNow));
             }
             PlaceProtection(change, position);

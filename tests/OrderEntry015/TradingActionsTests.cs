@@ -252,6 +252,41 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// Remove TP of a position's Quick SL/TP (as the positions panel's menu dispatches it) takes the position's take
+        /// profit away and keeps its stop loss: the change carries the stop loss alone.
+        /// </summary>
+        [Fact]
+        public void PositionsRemoveTakeProfitKeepsOnlyTheStopLoss()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                cache.ConnectionManager.PlaceOrder(Protected(cache, eurUsd, account, 1.5));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1 && positions.Positions2[0].GetStopLossOrder() != null && positions.Positions2[0].GetTakeProfitOrder() != null), "the position or its protection is not there");
+                Position2 position = positions.Positions2[0];
+
+                Positions.ActionDispatcher.Dispatch(new Positions.PositionActionArgs { Position = position, Offset = 0, SltpSelection = new OrderEntry.QuickSlTpParams(true, false, true), PlacedFrom = com.TalnoNor.Trading.util.PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU });
+
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return position.GetTakeProfitOrder() == null; }), "the take profit stayed");
+                Assert.Equal(0.5, position.GetStopLossOrder().Price, 5);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0 && positions.Orders.Count == 0), "the position or its stop loss stayed");
+            }
+            finally
+            {
+                CloseModifyScreens();
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The ladder moving a take profit onto a position that has only a stop loss (ScalperControl.ModifyPositionAction)
         /// sends the position's change with its legs as they stand: the take profit is placed and the stop loss stays.
         /// </summary>
