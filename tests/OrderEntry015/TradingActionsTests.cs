@@ -287,6 +287,60 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// Breakeven (the positions panel's row menu) on a position in profit moves its stop loss to the position's open
+        /// price (its breakeven price: the stand-in takes no fees) and keeps its take profit. A buy and a sell are opened
+        /// in two accounts, so that one of them comes 20 points into profit as the market moves either way.
+        /// </summary>
+        [Fact]
+        public void PositionsBreakevenMovesTheStopLossToTheOpenPrice()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            Positions.PositionsPanel panel = null;
+            bool warnings = com.TalnoNor.Trading.util.Utils.ShowWarningsSetting;
+            using (StandInServer twoAccounts = StandInServer.WithAccounts(2))
+            {
+                try
+                {
+                    com.TalnoNor.Trading.util.Utils.ShowWarningsSetting = false;
+                    DataCache2 cache = PositionTests.Connect(twoAccounts.Address);
+                    PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                    List<Account> accounts = cache.AccountCache.FindUserByLogin("demo").Accounts;
+                    Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                    panel = new Positions.PositionsPanel(Charting.AppContext.Instance, false);
+                    panel.Show();
+                    panel.SetPanelMode(FormActivation.PanelState.Normal);
+                    panel.populate();
+                    cache.ConnectionManager.PlaceOrder(Protected(cache, eurUsd, accounts[0], 1.5));
+                    var sellSlTp = new HistoryRequests2.OrderTriggerState { StopPrice = 1.5, TrailingPrice = 0.5 };
+                    cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Sell, 2, double.NaN, double.NaN, 10008, 10031, accounts[1], eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false, sltpHolder: sellSlTp));
+                    Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return panel.PositionStore.Rows.Count == 2 && positions.Positions2.All(p => p.GetStopLossOrder() != null && p.GetTakeProfitOrder() != null); }), "the positions or their protection are not listed");
+
+                    QuickTableControls.TableRow row = null;
+                    Func<bool> inProfit = () =>
+                    {
+                        Application.DoEvents();
+                        row = panel.PositionStore.Rows.Cast<QuickTableControls.TableRow>().FirstOrDefault(r => { Position2 p = ((Accounts.PositionRow)r.Item).Position; return com.TalnoNor.Trading.util.Utils.IsOpenPriceValid(p.Instrument.LastQuote, p.Operation, p.Price + (p.Operation == PositionTests.Buy ? 0.0002 : -0.0002), p.Account, p.Instrument); });
+                        return row != null;
+                    };
+                    Assert.True(PositionTests.WaitFor(inProfit) || PositionTests.WaitFor(inProfit), "neither position came into profit");
+                    Position2 position = ((Accounts.PositionRow)row.Item).Position;
+                    double takeProfit = position.GetTakeProfitOrder().Price;
+                    panel.PositionStore.SelectRow(row);
+                    panel.OnBreakevenClick(null, EventArgs.Empty);
+
+                    Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return position.GetStopLossOrder()?.Price == position.Price; }), "the stop loss did not move to the open price");
+                    Assert.Equal(takeProfit, position.GetTakeProfitOrder().Price);
+                }
+                finally
+                {
+                    com.TalnoNor.Trading.util.Utils.ShowWarningsSetting = warnings;
+                    panel?.Dispose();
+                    TradeApplication.Instance.Connections.DisconnectAll();
+                }
+            }
+        }
+
+        /// <summary>
         /// The ladder moving a take profit onto a position that has only a stop loss (ScalperControl.ModifyPositionAction)
         /// sends the position's change with its legs as they stand: the take profit is placed and the stop loss stays.
         /// </summary>

@@ -283,8 +283,10 @@ namespace Positions
 			this.ModifyPositions(false, false, isProductTypeQty, isByGroup, false, 0.0, placed_from, null);
 		}
 
-		// Breakeven: the stop loss of the one selected position moves to its open price (a quick
-		// stop-loss change with no offset).
+		// Breakeven: the stop loss of the one selected position moves to its breakeven price
+		// (Utils.GetBreakevenPrice, the price the modify screen's breakeven button puts in its stop
+		// loss), sent as a price with the take profit the position keeps, after the position's modify
+		// confirmation.
 		public void OnBreakevenClick(object sender, EventArgs e)
 		{
 			string message;
@@ -293,7 +295,21 @@ namespace Positions
 				AdvancedMessageBox.ShowWithFocus(message, Charting.Localization2.Translate("panel.positions.menu.Breakeven"), MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning);
 				return;
 			}
-			this.ModifyPositions(true, false, false, false, true, 0.0, PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU, null);
+			PositionRow row = (PositionRow)PositionStore.SelectedRows[0];
+			if (!AccountFilter.ConfirmForeignAccount(row.GetCurrentAccount()))
+			{
+				return;
+			}
+			TradePosition position = row.Position;
+			HistoryRequests2.OrderTriggerState slTp = position.SlTpHolder;
+			slTp.StopTriggerType = App.Alerts.OffsetType.Price;
+			slTp.StopPrice = Utils.GetBreakevenPrice(position);
+			if (Utils.ShowWarningsSetting && ConfirmationDialog<LorbeVik.Cache.Orders.OrderConfirmationParameter>.ShowConfirmation(ModifyOrderScreen.BuildConfirmationParams(position, slTp).GetConfirmationParameters(), Charting.Localization2.Translate("screen.confirmation.ModifyPosition.Message"),
+				Charting.Localization2.Translate("screen.confirmation.ModifyPosition"), MessageBoxButtons.YesNo, ref Utils.ShowWarningsSetting, null, null, true, "", com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question, "") != DialogResult.Yes)
+			{
+				return;
+			}
+			_ = new OrderEntry.OrderModifyRequest(position, PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU) { SlTpHolder = slTp }.SendAsync();
 		}
 
 		public static bool CanClosePosition(OrderTypes.Position2 p)
