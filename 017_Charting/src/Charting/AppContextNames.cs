@@ -19,12 +19,13 @@ namespace Charting
         extension(DataCache2 cache)
         {
             /// <summary>
-            /// The history types a chart of the period can ask for: trades, bid and ask for ticks;
-            /// bid, ask, trades and the middle of bid and ask for bars.
+            /// The history types a chart of the period can ask for: trades, bid and ask for ticks and
+            /// for price ranges (period 2011, built from ticks); bid, ask, trades and the middle of
+            /// bid and ask for bars.
             /// </summary>
             public int[] GetHistoryTypes(int periodMinutes)
             {
-                return periodMinutes == 0
+                return periodMinutes == 0 || periodMinutes == 2011
                     ? new[] { HistoryMapper.Trades, HistoryMapper.Bid, HistoryMapper.Ask }
                     : new[] { HistoryMapper.Bid, HistoryMapper.Ask, HistoryMapper.Trades, HistoryMapper.BidAskMiddle };
             }

@@ -82,10 +82,17 @@ namespace Trading.Orders
                     if (isMonExchange) list.Insert(0, quote);
                     else list.Add(quote);
                 }
+                else if (timeFrameInfo.Period == 2011)
+                {
+                    // A price-range time frame (period 2011) gets the range series, which closes a
+                    // bar once its high minus its low reaches the range.
+                    quote = new PointAndFigureSeries(instrumentDescription, quoteCache, timeFrameInfo, true);
+
+                    if (isMonExchange) list.Insert(0, quote);
+                    else list.Add(quote);
+                }
                 else
                 {
-                    // A price-range time frame (period 2011) is built by the plain series too
-                    // (BaseInterval's range bars).
                     quote = new DirectChartSource(instrumentDescription, quoteCache.vendorCatalog?.Instruments.GetInstrument(instrumentDescription), quoteCache, timeFrameInfo);
 
                     if (isMonExchange) list.Insert(0, quote);

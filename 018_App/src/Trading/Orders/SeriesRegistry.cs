@@ -64,7 +64,7 @@ namespace Trading.Orders
                 // Both branches build a portfolio series from a derived time frame that is not
                 // stored or returned here. The stored series comes from
                 // ForwardingChart.CreateChartSource for time frames other than a price range
-                // (period 2011); a price range is the plain portfolio series.
+                // (period 2011); a price range is the range series.
                 if (timeFrameInfo.Period != 2011)
                 {
                     TimeFrameInfo orbt = timeFrameInfo.CopyWith(ChartDataType.Default, "");
@@ -79,7 +79,7 @@ namespace Trading.Orders
                     TimeFrameInfo df = timeFrameInfo.CopyWith(0, ChartDataType.Default, "");
                     MultiInstrumentChart conv = new MultiInstrumentChart(instr2, marketDataSource, df, true);
 
-                    quote = new MultiInstrumentChart(instr2, marketDataSource, timeFrameInfo, true);
+                    quote = new PointAndFigureSeries(instr2?.InstrumentDescription, marketDataSource, timeFrameInfo, true);
                 }
 
                 SeriesByKey[quoteName] = quote;
