@@ -652,9 +652,10 @@ namespace Charting3
 
         /// <summary>
         /// The time left until the current bar closes ("mm:ss", "h:mm:ss" past an hour); empty for
-        /// tick charts, without bars or once the bar's time is over.
+        /// tick charts, without bars or once the bar's time is over. A series of bars of another
+        /// kind (range, renko, kagi ...) tells its own: what is left to its next bar.
         /// </summary>
-        public string GetTimeToNext()
+        public virtual string GetTimeToNext()
         {
             long openTicks;
             lock (syncRoot)

@@ -158,20 +158,6 @@ namespace Charting3
         }
 
         /// <summary>
-        /// The time left until the last bar of a time period closes, as the chart shows it
-        /// ("mm:ss"); empty for the other kinds of bars.
-        /// </summary>
-        public virtual string GetTimeToNext()
-        {
-            if (period <= 0 || barsCount == 0)
-                return string.Empty;
-            TimeSpan left = new DateTime(bars[barsCount - 1].RightTicks) - DateTime.UtcNow;
-            if (left < TimeSpan.Zero)
-                return string.Empty;
-            return left.TotalHours >= 1 ? left.ToString(@"h\:mm\:ss") : left.ToString(@"mm\:ss");
-        }
-
-        /// <summary>
         /// Every state change re-arms the bar-limit warning, so it is shown at most once per load
         /// phase, not once per chart lifetime.
         /// </summary>
