@@ -248,6 +248,41 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A price range chosen in the chart panel's time-frame selector (the panel's reset-time-frame request with
+        /// period 2011 and a range of 11 points, as the time-frame editor makes it) builds range bars from the
+        /// server's ticks: each bar the chart shows, but the forming last, spans 11 points from its low to its high,
+        /// and the countdown the chart draws tells the points still to go up and down.
+        /// </summary>
+        [Fact]
+        public void PriceRangeBuildsBarsOfTheRange()
+        {
+            Connect();
+            Form form = null;
+            try
+            {
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                ChartHost timeBars = chart.CurrentSeries.CashItem;
+
+                chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(2011, -1, new Charting3.RangeSettings("") { RangeSize = 11 }, null, false));
+                Assert.True(WaitFor(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars && chart.CurrentSeries.Count > 10), "no range bars reached the chart");
+                ChartHost bars = chart.CurrentSeries.CashItem;
+                int count = bars.Count;
+                double point = chart.ChartModel.Instrument.PointSize;
+                for (int i = 0; i < count - 1; i++)
+                    Assert.Equal(11, Math.Round((bars[i, PriceType.High] - bars[i, PriceType.Low]) / point));
+                Assert.Matches(@"^-?\d+t / -?\d+t$", bars.GetTimeToNext());
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The grid panel (Terminal > grid) shows four charts in cells of a quarter of its size: the controls of a cell's
         /// tool strip, narrower than in a chart panel, do not stand over each other (the order entry button, placed from
         /// the right edge, stood over the range combo), and EUR/USD picked in a cell's symbol box brings the server's
