@@ -88,5 +88,45 @@ namespace Tests.ClientApi004
                 }
             }
         }
+
+        /// <summary>A window of the main window's class name, which mainwindow/click/menu takes for the main window.</summary>
+        private class MainForm : Form
+        {
+        }
+
+        /// <summary>
+        /// mainwindow/click/menu with no menu named clicks the point in the main window's menus, whose click runs its
+        /// command (Level 2), not the like-named button of the window's hidden toolbar, added before the menus as the main
+        /// window adds them (InitializeToolbars, InitializeMenuStrip).
+        /// </summary>
+        [Fact]
+        public void MainWindowMenuClickWithoutMenuRunsTheMenusCommand()
+        {
+            AdvancedForm.myDesignMode = false;
+            AccountLookup.RibbonCommand level2 = AccountLookup.RibbonCommand.commandsById["PANELS_LEVEL2PANEL"];
+            var toolbar = new AccountLookup.AdvancedToolStrip { Visible = false, ButtonKeys = new List<string> { level2.Id } };
+            var terminal = new AccountLookup.MenuGroup("Terminal", "ribbon.tradingTerminal");
+            terminal.Items.Add(level2);
+            var menus = new AccountLookup.GroupedMenuStrip { Groups = new List<AccountLookup.MenuGroup> { terminal } };
+            var run = new List<string>();
+            toolbar.ButtonClicked += command => run.Add(command.Id);
+            menus.ButtonClicked += command => run.Add(command.Id);
+            var window = new MainForm { ShowInTaskbar = false };
+            window.Controls.Add(toolbar);
+            window.Controls.Add(menus);
+            window.Show();
+            try
+            {
+                var tree = new List<Command> { new Model.RootCommand() };
+                ApiResponse r = Command.Execute(tree, "mainwindow/click/menu({\"menuPoint\":\"" + Localization2.Translate(level2.TitleKey) + "\"})");
+                Assert.True(r.Success, r.Message);
+                Assert.Equal(new[] { level2.Id }, run);
+            }
+            finally
+            {
+                window.Close();
+                window.Dispose();
+            }
+        }
     }
 }

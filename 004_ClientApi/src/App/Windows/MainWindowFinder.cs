@@ -7,7 +7,7 @@ namespace App.Windows
 {
     /// <summary>
     /// The program's main window (the open form of the main window's class, else the first open form) and the items of
-    /// its menus and tool strips.
+    /// its menus.
     /// </summary>
     internal static class MainWindowFinder
     {
@@ -19,7 +19,8 @@ namespace App.Windows
 
         /// <summary>
         /// The item named (or titled) point under the main menu named (or titled) menu; with no menu (or Empty) the
-        /// first such item of any of the window's strips. Read on the window's thread.
+        /// first such item of any of the window's menu strips (its toolbar's like-named buttons run their command only
+        /// from their strip's item click, which a click of the item does not raise). Read on the window's thread.
         /// </summary>
         internal static ToolStripItem FindMenuItem(Form window, string menu, string point)
         {
@@ -48,7 +49,7 @@ namespace App.Windows
         {
             foreach (Control child in control.Controls)
             {
-                if (child is ToolStrip strip)
+                if (child is MenuStrip strip)
                     yield return strip;
                 foreach (ToolStrip inner in Strips(child))
                     yield return inner;
