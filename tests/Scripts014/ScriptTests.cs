@@ -369,6 +369,21 @@ namespace Tests.Scripts014
         }
 
         /// <summary>
+        /// A script input's limits ([SimpleNumeric(1, 999, precision: 2, step: 1)] of RVOLBS' volume length) reach the
+        /// number box the settings form builds from the input's saved form, as the strategy dialog does.
+        /// </summary>
+        [Fact]
+        public void InputEditorTakesTheScriptsLimits()
+        {
+            BuiltInIndicator ind = scripts.Run("022_Volume/src/RVOL.cs", "Volume.RVOLBS", FiveBars());
+            System.Collections.ArrayList properties = ((Indicators.ScriptIndicator)ind.indicator).Properties;
+            var field = new AppPaths.ConnectionField(properties.OfType<Charting.DynProperty>().Single(p => p.Name.EndsWith(".volumeLength")).ToXmlNode());
+            var editor = (Forms2.NumericWrapper)App.Binding.PropertiesForm.CreateControl(field, properties, null, null);
+            Assert.Equal(1m, editor.InnerNumeric.Minimum);
+            Assert.Equal(999m, editor.InnerNumeric.Maximum);
+        }
+
+        /// <summary>
         /// Ibov without the exchange's Bovespa feed: its due date, Selic and rolling points set through the
         /// chart's indicator properties reach the program's Bovespa store, and while the store is not loaded
         /// none of its four levels is drawn.

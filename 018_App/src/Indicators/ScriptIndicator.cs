@@ -914,8 +914,9 @@ namespace Indicators
 
         /// <summary>
         /// The chart's editor of a script input, named by the input, shown by its comment: a list
-        /// input (27) shows the name of its value; whole number 0, number 1, colour 2, text 3,
-        /// check box 4, date 5. Inputs of other types have no editor on the chart.
+        /// input (27) shows the name of its value; whole number 0, number 1 (within the input's
+        /// limits when it has them), colour 2, text 3, check box 4, date 5. Inputs of other types
+        /// have no editor on the chart.
         /// </summary>
         private static global::ChartStyles.PropertyItem CreateInputProperty(Bytecode.InputItem input)
         {
@@ -931,6 +932,8 @@ namespace Indicators
                 if (input.DataType < ScriptDataTypes.Int || input.DataType > ScriptDataTypes.DateTime)
                     return null;
                 item = new global::ChartStyles.PropertyItem(input.Address, input.Value, codes[(int)input.DataType], Charting.DynProperty.ParametersKey);
+                if (input.Max > input.Min)
+                    item.SetDoubleLimits(input.Min, input.Max);
             }
             item.Caption = input.GetDisplayName();
             return item;
