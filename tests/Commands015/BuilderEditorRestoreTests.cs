@@ -70,5 +70,77 @@ namespace Tests.Commands015
                 TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// Two editors saved with the first one's tab selected: after the workspace is read back and its panels are made
+        /// visible as the main window's load does (the editor behind the tab too, which that activates), the builder's
+        /// current document, the one find in the current document searches, is the editor the dock shows.
+        /// </summary>
+        [Fact]
+        public void RestoredEditorShownByTheDockIsTheCurrentDocument()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            if (BuilderManager.Instance == null)
+                BuilderManager.Startup();
+            new App.Panels.AccessControl(Charting.AppContext.Instance);
+            Control uiThread = Bindings2.ComboBoxHelper.UiThreadControl;
+            Form hidden = new Form();
+            IntPtr handle = hidden.Handle;
+            Bindings2.ComboBoxHelper.UiThreadControl = hidden;
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            TalnoNor.Workspaces.Workspace restored = null;
+            try
+            {
+                var editors = new BuilderPanels.EditorsPanel[2];
+                for (int i = 0; i < editors.Length; i++)
+                    using (var wizard = new ProjectWizard.CreateProjectForm())
+                    {
+                        wizard.Controls.Find("rbTradingSystem", true).OfType<RadioButton>().Single().Checked = true;
+                        wizard.Controls.Find("textSaveTo", true).OfType<com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTextBox>().Single().Text = Path.Combine(Path.GetTempPath(), "shown015-" + Guid.NewGuid().ToString("N"));
+                        wizard.Controls.Find("butCreate", true).OfType<IButtonControl>().Single().PerformClick();
+                        editors[i] = BuilderManager.Instance.OpenModuleEditor(wizard);
+                    }
+                editors[0].Activate();
+                string shown = editors[0].ProjectModule.FileName;
+                XmlDocument saved = workspace.BuildXmlDocument();
+                Close(workspaces, workspace);
+                workspace = null;
+
+                workspaces.AddNewWorkspace();
+                restored = workspaces.ActiveWorkspace;
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    saved.Save(stream);
+                    Assert.True(restored.LoadFromStream(stream, "restored.wrk"));
+                }
+                restored.ApplyXmlSettings();
+                foreach (App.Panels.ApplicationPanelBase panel in restored.Panels)
+                    panel.Visible = true;
+
+                Assert.Equal(shown, BuilderManager.Instance.CurrentEditor.ProjectModule.FileName);
+            }
+            finally
+            {
+                if (workspace != null)
+                    Close(workspaces, workspace);
+                if (restored != null)
+                    Close(workspaces, restored);
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+                hidden.Dispose();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static void Close(TalnoNor.Workspaces.WorkspaceManager workspaces, TalnoNor.Workspaces.Workspace workspace)
+        {
+            foreach (App.Panels.ApplicationPanelBase panel in workspace.Panels)
+            {
+                workspace.RemovePanel(panel);
+                panel.Dispose();
+            }
+            workspaces.CloseWorkspace(workspace, false);
+        }
     }
 }

@@ -1052,8 +1052,9 @@ namespace TalnoNor.Workspaces
 			set
 			{
 					lko = value;
-					// An editor made active is the script IDE's current document until another editor is.
-					if (value is BuilderPanels.EditorsPanel editor && Charting.AppContext.Instance != null)
+					// An editor made active is the script IDE's current document until another editor is: one its dock pane
+					// shows (the main window's load makes every restored panel visible, and so active, the tabs behind too).
+					if (value is BuilderPanels.EditorsPanel editor && editor.Pane?.ActiveContent == editor && Charting.AppContext.Instance != null)
 						Charting.AppContext.Instance.ActiveEditorsPanel = editor;
 			}
 		}
