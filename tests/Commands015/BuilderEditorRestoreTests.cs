@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using Builder;
@@ -129,6 +130,47 @@ namespace Tests.Commands015
                     Close(workspaces, restored);
                 Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
                 hidden.Dispose();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// Editors restored at once load their modules each on a thread of its own (EditorsPanel.LoadModuleAsynx), all adding
+        /// to the builder's solution at the same time: every module so added is kept, none fails or is lost.
+        /// </summary>
+        [Fact]
+        public void ModulesAddedAtOnceByRestoredEditorsAreAllKept()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            if (BuilderManager.Instance == null)
+                BuilderManager.Startup();
+            App.Scripting.Solution solution = BuilderManager.Instance.Solution;
+            string folder = Path.Combine(Path.GetTempPath(), "atonce015-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string[] files = Enumerable.Range(0, 200).Select(i => Path.Combine(folder, "Script" + i + ".cs")).ToArray();
+            foreach (string file in files)
+                File.WriteAllText(file, "public class " + Path.GetFileNameWithoutExtension(file) + " : NETStrategy { }");
+            try
+            {
+                // Many rounds of many loaders, as one collision of two is enough to drop a module.
+                for (int round = 0; round < 20; round++)
+                {
+                    var modules = new App.Scripting.ProjectModule[files.Length];
+                    Thread[] loaders = Enumerable.Range(0, 8).Select(t => new Thread(() =>
+                    {
+                        for (int i = t; i < files.Length; i += 8)
+                            try { modules[i] = solution.AddModule(files[i], false); } catch { }
+                    })).ToArray();
+                    Array.ForEach(loaders, loader => loader.Start());
+                    Array.ForEach(loaders, loader => loader.Join());
+                    int kept = files.Count(file => solution.GetModule(file) != null);
+                    foreach (App.Scripting.ProjectModule module in modules.Where(module => module != null))
+                        solution.RemoveModule(module);
+                    Assert.Equal(files.Length, kept);
+                }
+            }
+            finally
+            {
                 TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }

@@ -176,9 +176,13 @@ namespace App.Scripting
 		public bool AddModule(ProjectModule newMod)
 		{
 			// A module whose file name is already present is rejected and no event is raised.
-			if (moduleTable.ContainsKey(newMod.FileName))
-				return false;
-			moduleTable[newMod.FileName] = newMod;
+			// Editors restored at once add their modules from threads of their own, so under the table's lock.
+			lock (moduleTable)
+			{
+				if (moduleTable.ContainsKey(newMod.FileName))
+					return false;
+				moduleTable[newMod.FileName] = newMod;
+			}
 			// The event fires only after the module is in the table, so handlers can already look
 			// it up.
 			if (moduleAdded != null)
