@@ -243,6 +243,33 @@ namespace Tests.Chart017
             }
         }
 
+        /// <summary>
+        /// The chart panel's title (built at its populate and at a symbol change) names the instrument and then the
+        /// kind of chart drawn, "EUR/USD Candle", not a type of the program.
+        /// </summary>
+        [Fact]
+        public void PanelTitleNamesTheInstrumentAndTheChartsKind()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            try
+            {
+                panel = OpenPanel(form, Tests.Core018.PositionTests.Connect(server.Address));
+                Assert.EndsWith(" EUR/USD Candle", panel.VisName);
+            }
+            finally
+            {
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The chart panel of EUR/USD, with its bars loaded and its order entry shown.</summary>
         private static AdvancedChartPanel2 OpenPanel(Form form, DataCache2 cache)
         {

@@ -174,8 +174,8 @@ namespace Charting
             this.GetVisibleTimeRange(out begin, out end);
             return new ChartStyles.ValueRange<double>(begin.Ticks, end.Ticks);
         }
-        /// <summary>The kind of chart the current time frame draws (the panel writes it after the instrument in its header).</summary>
-        public Charting3.ChartMode GetChartMode() { return this.CurrentTimeFrame?.Mode; }
+        /// <summary>The kind of chart drawn (candles, bars, line, renko ...; the panel writes its name after the instrument in its header).</summary>
+        public com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType GetChartMode() { return this.ChartModel.DrawingType; }
         /// <summary>The drawing type of the main series (candles, bars, line ...), as the panel's style combo shows it.</summary>
         public com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType GetDrawingType() { return this.ChartModel.DrawingType; }
 
