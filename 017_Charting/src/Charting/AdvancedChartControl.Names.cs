@@ -174,9 +174,8 @@ namespace Charting
             this.GetVisibleTimeRange(out begin, out end);
             return new ChartStyles.ValueRange<double>(begin.Ticks, end.Ticks);
         }
-        /// <summary>The kind of chart drawn (candles, bars, line, renko ...; the panel writes its name after the instrument in its header).</summary>
-        public com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType GetChartMode() { return this.ChartModel.DrawingType; }
-        /// <summary>The drawing type of the main series (candles, bars, line ...), as the panel's style combo shows it.</summary>
+        /// <summary>The drawing type of the main series (candles, bars, line, renko ...), as the panel's style combo shows it and its
+        /// header names it after the instrument.</summary>
         public com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType GetDrawingType() { return this.ChartModel.DrawingType; }
 
         /// <summary>

@@ -83,9 +83,9 @@ namespace App.Panels
 
                 string chartModeText = string.Empty;
 
-                if (chartControl != null && chartControl.GetChartMode() != null)
+                if (chartControl != null && chartControl.GetDrawingType() != null)
                 {
-                    chartModeText = $" {chartControl.GetChartMode().ToString()}";
+                    chartModeText = $" {chartControl.GetDrawingType().ToString()}";
                 }
 
                 // Example: header "Chart", instrument "EURUSD", mode "Candles" gives "Chart EURUSD
