@@ -192,5 +192,17 @@ namespace Tests.Core018
             }
             return true;
         }
+
+        /// <summary>
+        /// The table's rows as they are now, copied under the lock the table's own readers take: its panel may add rows
+        /// from other threads (its history load, the connection's events) while a test reads them.
+        /// </summary>
+        internal static QuickTableControls.TableRow[] RowsOf(QuickTableControls.QuickTable table)
+        {
+            lock (table.positionsMap)
+            {
+                return table.Rows.ToArray();
+            }
+        }
     }
 }

@@ -75,7 +75,7 @@ namespace Tests.OrderEntry015
                 OrderTypes.Position2 position = positions.Positions2.Single();
                 double balance = account.Balance;
 
-                grid.SelectRow((QuickTableControls.TableRow)grid.Rows[0]);
+                grid.SelectRow(PositionTests.RowsOf(grid)[0]);
                 panel.OnPopupOpening(panel, new CancelEventArgs());
                 ToolStripMenuItem exercise = (ToolStripMenuItem)typeof(Positions.PositionsPanel).GetField("exerciseOptionMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 Assert.True(exercise.Available, "the call offers no exercise");

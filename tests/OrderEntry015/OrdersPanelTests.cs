@@ -69,7 +69,7 @@ namespace Tests.OrderEntry015
                 cache.ConnectionManager.ReplaceOrder(Indicators.OrderExecutor.CreateModifyOrderMessage(order.PositionId, order.Instrument, 1, order.OrderType, order.TimeInForce, 0.6, 0, "-1", order.Account, order.Operation, null, DateTime.MinValue, false, Charting.ActiveTradeManager.PlacedFrom.OTHER));
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Texts(grid).Contains("0.60000") && repainted; }), "the modified order's row does not show its new price: " + string.Join("|", Texts(grid)));
 
-                grid.SelectRow(grid.Rows.Cast<QuickTableControls.TableRow>().First(r => Enumerable.Range(0, r.Cells.ColumnCount).Any(i => r.Cells[i, true].Text == "0.60000")));
+                grid.SelectRow(PositionTests.RowsOf(grid).First(r => Enumerable.Range(0, r.Cells.ColumnCount).Any(i => r.Cells[i, true].Text == "0.60000")));
                 panel.GetMenuCommandById("panel.orders.menu.CancelOrder").PerformClick();
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return !orders.Orders.Contains(order) && !Texts(grid).Contains("0.60000"); }), "the order cancelled from the menu stayed");
             }
@@ -164,7 +164,7 @@ namespace Tests.OrderEntry015
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return grid.Rows.Count == 1; }), "the position is not listed");
 
-                grid.SelectRow((QuickTableControls.TableRow)grid.Rows[0]);
+                grid.SelectRow(PositionTests.RowsOf(grid)[0]);
                 // (the handler's own check, which else reports its refusal in a modal message box)
                 Assert.True(TradeAllowance.CheckPositionsClose(panel.GetSelectedPositions().ToArray()).IsBlocked, "the selected position may not be closed");
                 panel.OnClosePositionsMarket(panel, EventArgs.Empty);
@@ -371,8 +371,8 @@ namespace Tests.OrderEntry015
                 cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Texts(grid).Contains("EUR/USD"); }), "the open panel did not add the new position");
                 // The row's current price (9) follows the quotes, as the main window's timer updates the panel.
-                string opened = grid.Rows[0].Cells[9, true].Text;
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); panel.UpdateItems(); return grid.Rows[0].Cells[9, true].Text != opened; }), "the position's current price stayed");
+                string opened = PositionTests.RowsOf(grid)[0].Cells[9, true].Text;
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); panel.UpdateItems(); return PositionTests.RowsOf(grid)[0].Cells[9, true].Text != opened; }), "the position's current price stayed");
                 cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account));
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return grid.Rows.Count == 0; }), "the closed position stayed");
             }
@@ -385,18 +385,7 @@ namespace Tests.OrderEntry015
 
         private static string[] Texts(QuickTableControls.QuickTable grid)
         {
-            // The panel's timer may change the rows while they are read: read again.
-            for (int attempt = 0; ; attempt++)
-            {
-                try
-                {
-                    return grid.Rows.Cast<QuickTableControls.TableRow>().SelectMany(r => Enumerable.Range(0, r.Cells.ColumnCount).Select(i => r.Cells[i, true].Text)).ToArray();
-                }
-                catch (System.InvalidOperationException) when (attempt < 20)
-                {
-                    System.Threading.Thread.Sleep(10);
-                }
-            }
+            return PositionTests.RowsOf(grid).SelectMany(r => Enumerable.Range(0, r.Cells.ColumnCount).Select(i => r.Cells[i, true].Text)).ToArray();
         }
     }
 }

@@ -319,7 +319,7 @@ namespace Tests.OrderEntry015
                     Func<bool> inProfit = () =>
                     {
                         Application.DoEvents();
-                        row = panel.PositionStore.Rows.Cast<QuickTableControls.TableRow>().FirstOrDefault(r => { Position2 p = ((Accounts.PositionRow)r.Item).Position; return com.TalnoNor.Trading.util.Utils.IsOpenPriceValid(p.Instrument.LastQuote, p.Operation, p.Price + (p.Operation == PositionTests.Buy ? 0.0002 : -0.0002), p.Account, p.Instrument); });
+                        row = PositionTests.RowsOf(panel.PositionStore).FirstOrDefault(r => { Position2 p = ((Accounts.PositionRow)r.Item).Position; return com.TalnoNor.Trading.util.Utils.IsOpenPriceValid(p.Instrument.LastQuote, p.Operation, p.Price + (p.Operation == PositionTests.Buy ? 0.0002 : -0.0002), p.Account, p.Instrument); });
                         return row != null;
                     };
                     Assert.True(PositionTests.WaitFor(inProfit) || PositionTests.WaitFor(inProfit), "neither position came into profit");
@@ -400,7 +400,7 @@ namespace Tests.OrderEntry015
                 cache.ConnectionManager.PlaceOrder(Protected(cache, eurUsd, account, 1.5));
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return panel.PositionStore.Rows.Count == 1 && positions.Positions2[0].GetStopLossOrder() != null; }), "the position or its stop loss is not listed");
 
-                panel.PositionStore.SelectRow((QuickTableControls.TableRow)panel.PositionStore.Rows[0]);
+                panel.PositionStore.SelectRow(PositionTests.RowsOf(panel.PositionStore)[0]);
                 panel.OnPopupOpening(panel, new System.ComponentModel.CancelEventArgs());
                 ToolStripMenuItem modify = (ToolStripMenuItem)typeof(Positions.PositionsPanel).GetField("modifyMenuItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
                 Assert.True(panel.ValidateSelection().IsBlocked, "the selection may not be modified");
@@ -443,7 +443,7 @@ namespace Tests.OrderEntry015
                 cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return panel.PositionStore.Rows.Count == 1 && eurUsd.Session?.CurrentSessionPeriod != null; }), "the position or its session is not there");
 
-                panel.PositionStore.SelectRow((QuickTableControls.TableRow)panel.PositionStore.Rows[0]);
+                panel.PositionStore.SelectRow(PositionTests.RowsOf(panel.PositionStore)[0]);
                 panel.OnPopupOpening(panel, new System.ComponentModel.CancelEventArgs());
                 System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
                 Assert.True(((ToolStripMenuItem)typeof(Positions.PositionsPanel).GetField("modifyMenuItem", flags).GetValue(panel)).Available, "Modify is not offered");

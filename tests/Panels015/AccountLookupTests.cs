@@ -212,7 +212,7 @@ namespace Tests.Panels015
                     panel.SetPanelMode(null);
                     panel.populate();
                     AccountLookup2 lookup = (AccountLookup2)typeof(Positions.AssetBalancesPanel).GetField("accountLookup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
-                    Func<string> shown = () => string.Join(",", panel.PositionStore.Rows.ToArray().Where(row => row.Visible)
+                    Func<string> shown = () => string.Join(",", PositionTests.RowsOf(panel.PositionStore).Where(row => row.Visible)
                         .Select(row => ((Accounts.AccountRow)row.Item).GetCurrentAccount().AccountLogin).OrderBy(login => login));
                     string both = string.Join(",", accounts.Select(account => account.AccountLogin).OrderBy(login => login));
                     Assert.True(Until(() => panel.PositionStore.Rows.Count == 2 && lookup.SelectedItem != null), "the panel was not filled");

@@ -82,7 +82,7 @@ namespace Tests.Panels015
                 panel = new Positions.AssetBalancesPanel(Charting.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
                 panel.SetPanelMode(null);
                 panel.populate();
-                string Cell(AccountColumns.AccountValueId id) => panel.PositionStore.Rows.ToArray().FirstOrDefault()?.Cells.ToArray()[(int)id].Text;
+                string Cell(AccountColumns.AccountValueId id) => PositionTests.RowsOf(panel.PositionStore).FirstOrDefault()?.Cells.ToArray()[(int)id].Text;
                 int before = -1;
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return int.TryParse(Cell(AccountColumns.AccountValueId.TodayTrades), out before); }), "TodayTrades shows " + Cell(AccountColumns.AccountValueId.TodayTrades));
                 Assert.NotEqual(Localization2.Translate("general.Calculating"), Cell(AccountColumns.AccountValueId.TodayVolume));
@@ -122,7 +122,7 @@ namespace Tests.Panels015
                 {
                     Application.DoEvents();
                     Tick(panel);
-                    row = panel.PositionStore.Rows.ToArray().Select(r => r.Cells.Select(cell => cell.Text).ToArray()).FirstOrDefault(cells => cells.Contains("XYZ"));
+                    row = PositionTests.RowsOf(panel.PositionStore).Select(r => r.Cells.Select(cell => cell.Text).ToArray()).FirstOrDefault(cells => cells.Contains("XYZ"));
                     return row != null && row[12] == "2";
                 }), "the panel lists no XYZ holding: " + string.Join("|", row ?? new string[0]));
                 Assert.Equal(new[] { "0", "2" }, new[] { row[4], row[7] });
@@ -132,7 +132,7 @@ namespace Tests.Panels015
                 {
                     Application.DoEvents();
                     Tick(panel);
-                    row = panel.PositionStore.Rows.ToArray().Select(r => r.Cells.Select(cell => cell.Text).ToArray()).FirstOrDefault(cells => cells.Contains("XYZ"));
+                    row = PositionTests.RowsOf(panel.PositionStore).Select(r => r.Cells.Select(cell => cell.Text).ToArray()).FirstOrDefault(cells => cells.Contains("XYZ"));
                     return row != null && row[12] == "0";
                 }), "the panel keeps the old holding: " + string.Join("|", row ?? new string[0]));
             }
@@ -463,7 +463,7 @@ namespace Tests.Panels015
                 panel = new App.Panels.PositionBalancePanel(Charting.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
                 panel.SetPanelMode(null);
                 panel.populate();
-                string Net() => panel.PositionStore.Rows.ToArray().FirstOrDefault()?.Cells.ToArray()[1].Text;
+                string Net() => PositionTests.RowsOf(panel.PositionStore).FirstOrDefault()?.Cells.ToArray()[1].Text;
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return Net() == 2.0.ToString("N2"); }), "the net shows " + Net());
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
@@ -505,7 +505,7 @@ namespace Tests.Panels015
                 {
                     Application.DoEvents();
                     cache.Syncronizer();
-                    Accounts.PositionBalanceRow row = panel.PositionStore.Rows.ToArray().Select(r => r.Item).OfType<Accounts.PositionBalanceRow>().FirstOrDefault();
+                    Accounts.PositionBalanceRow row = PositionTests.RowsOf(panel.PositionStore).Select(r => r.Item).OfType<Accounts.PositionBalanceRow>().FirstOrDefault();
                     if (row == null)
                         return false;
                     row.Refresh();
@@ -513,7 +513,7 @@ namespace Tests.Panels015
                     return yen != 0 && Math.Abs((double)row.getValue(17) - yen) <= Math.Abs(yen) * 0.01 + 0.5;
                 }), "the net result is not the position's yen result");
                 // The net quantity of its 2 lots, as the session shows quantities (lots, with the lot's two decimals).
-                Accounts.PositionBalanceRow balance = panel.PositionStore.Rows.ToArray().Select(r => r.Item).OfType<Accounts.PositionBalanceRow>().Single();
+                Accounts.PositionBalanceRow balance = PositionTests.RowsOf(panel.PositionStore).Select(r => r.Item).OfType<Accounts.PositionBalanceRow>().Single();
                 Assert.Equal(2.0.ToString("N2"), balance.getColumnLabel(1, out object net));
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, usdJpy, PositionTests.Sell, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the position stayed");
@@ -546,7 +546,7 @@ namespace Tests.Panels015
 
         private static string[] Texts(App.Panels.ApplicationPanelBase panel)
         {
-            return panel.PositionStore.Rows.ToArray().SelectMany(row => row.Cells.Select(cell => cell.Text)).ToArray();
+            return PositionTests.RowsOf(panel.PositionStore).SelectMany(row => row.Cells.Select(cell => cell.Text)).ToArray();
         }
     }
 }

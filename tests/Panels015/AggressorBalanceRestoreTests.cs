@@ -50,7 +50,7 @@ namespace Tests.Panels015
             {
                 saved = Open();
                 QuickTable buyers = (QuickTable)Field(saved, "keg");
-                Invoke(saved, "OnAfterEditItem", buyers, buyers.Rows[0].Item, 0, true, 0);
+                Invoke(saved, "OnAfterEditItem", buyers, Core018.PositionTests.RowsOf(buyers)[0].Item, 0, true, 0);
                 // The heights of the blocks as a panel of the docked size saves them.
                 System.Collections.ArrayList properties = saved.Properties;
                 ChartStyles.PropertyItem.Find(properties, "LastSplitter1Distance").Value = 300;
@@ -132,7 +132,7 @@ namespace Tests.Panels015
             {
                 panel = Open();
                 QuickTable buyers = (QuickTable)Field(panel, "keg");
-                Invoke(panel, "OnAfterEditItem", buyers, buyers.Rows[0].Item, 0, true, 0);
+                Invoke(panel, "OnAfterEditItem", buyers, Core018.PositionTests.RowsOf(buyers)[0].Item, 0, true, 0);
                 string header = ((OrderEntry2.CollapsiblePanel)Field(panel, "kfj")).ahnt;
                 string date = header.Substring(header.LastIndexOf('(') + 1).TrimEnd(')');
                 DateTime shown = DateTime.Parse(date);

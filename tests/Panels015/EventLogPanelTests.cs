@@ -127,7 +127,7 @@ namespace Tests.Panels015
                 System.Threading.Tasks.Task.WaitAll(System.Threading.Tasks.Task.Run(() => load.Invoke(panel, new object[] { range, System.Threading.CancellationToken.None })),
                     System.Threading.Tasks.Task.Run(() => load.Invoke(panel, new object[] { range, System.Threading.CancellationToken.None })));
                 Application.DoEvents();
-                Assert.Equal(1, panel.PositionStore.Rows.ToArray().Count(row => row.Cells.Any(cell => cell.Text != null && cell.Text.Contains(action))));
+                Assert.Equal(1, PositionTests.RowsOf(panel.PositionStore).Count(row => row.Cells.Any(cell => cell.Text != null && cell.Text.Contains(action))));
             }
             finally
             {
@@ -139,7 +139,7 @@ namespace Tests.Panels015
         /// <summary>The texts of the panel's rows since the start (of one order's, given its number).</summary>
         private static string[] Reports(App.Panels.ApplicationPanelBase panel, DateTime start, string orderNumber)
         {
-            return panel.PositionStore.Rows.ToArray()
+            return PositionTests.RowsOf(panel.PositionStore)
                 .Where(row => row.Cells.Any(cell => DateTime.TryParseExact(cell.Text, "MM/dd/yyyy HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime time) && time >= start))
                 .Where(row => orderNumber == null || row.Cells.Any(cell => cell.Text != null && cell.Text.Contains("Order number:" + orderNumber + ";")))
                 .SelectMany(row => row.Cells.Select(cell => cell.Text)).ToArray();

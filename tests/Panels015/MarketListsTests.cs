@@ -194,7 +194,7 @@ namespace Tests.Panels015
                 lookup.DataProvider.SelectedInstrument = UserSession.Current.GetInstrumentCache().GetInstrumentsByTradableId("1004").First();
                 QuickTable buyers = (QuickTable)Field(panel, "keg");
                 Assert.True(Core018.PositionTests.WaitFor(() => { Application.DoEvents(); panel.RecalculateTotal(); return buyers.Rows.Count > 0; }), "no buyer row came");
-                Assert.Contains(buyers.Rows[0].Cells[1, true].Text, new[] { "ALPHA", "BRAVO", "CHARLIE", "DELTA", "ECHO" });
+                Assert.Contains(Core018.PositionTests.RowsOf(buyers)[0].Cells[1, true].Text, new[] { "ALPHA", "BRAVO", "CHARLIE", "DELTA", "ECHO" });
             }
             finally
             {
@@ -224,8 +224,9 @@ namespace Tests.Panels015
                 Find<IpoCalendar.IpoMonthCalendarView>(panel, "monthCalendar").SelectedDate = ex >= today ? ex : ex.AddDays(15);
                 QuickTable dividends = Find<QuickTable>(panel, "dividendsQuickTable");
                 Assert.True(Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return dividends.Rows.Count > 0; }), "no dividend row came");
-                Assert.Equal("XYZ", dividends.Rows[0].Cells[0, true].Text);
-                Assert.Equal("0.25 USD", dividends.Rows[0].Cells[8, true].Text);
+                TableRow dividend = Core018.PositionTests.RowsOf(dividends)[0];
+                Assert.Equal("XYZ", dividend.Cells[0, true].Text);
+                Assert.Equal("0.25 USD", dividend.Cells[8, true].Text);
             }
             finally
             {

@@ -56,7 +56,7 @@ namespace Tests.Panels015
                 positions.SetPanelMode(FormActivation.PanelState.Normal);
                 positions.populate();
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return positions.PositionStore.Rows.Count > 0; }), "the position is not listed");
-                positions.PositionStore.SelectRow((QuickTableControls.TableRow)positions.PositionStore.Rows[0]);
+                positions.PositionStore.SelectRow(PositionTests.RowsOf(positions.PositionStore)[0]);
                 ((ToolStripDropDown)OpenQuickSltp(positions, positions.GetMenuCommandById("panel.positions.menu.Quick_SLTP")).Owner).Close();
                 Application.DoEvents();
 
@@ -65,7 +65,7 @@ namespace Tests.Panels015
                 orders.SetPanelMode(FormActivation.PanelState.Normal);
                 orders.populate();
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.PositionStore.Rows.Count > 0; }), "the working order is not listed");
-                orders.PositionStore.SelectRow((QuickTableControls.TableRow)orders.PositionStore.Rows[0]);
+                orders.PositionStore.SelectRow(PositionTests.RowsOf(orders.PositionStore)[0]);
                 ToolStripMenuItem quickSltp = OpenQuickSltp(orders, orders.GetMenuCommandById("panel.orders.menu.Quick_SLTP"));
 
                 List<ToolStripItem> entries = quickSltp.DropDownItems.Cast<ToolStripItem>().Where(i => !(i is ToolStripSeparator)).ToList();
