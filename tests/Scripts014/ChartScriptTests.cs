@@ -87,6 +87,55 @@ namespace Tests.Scripts014
         }
 
         /// <summary>
+        /// EMA cross on the EUR/USD chart of price-range bars of 11 points (as the time-frame editor makes them)
+        /// or of line breaks follows the quotes that the connection's quote cache hands to the chart: after a quote
+        /// 40 points higher (which completes the forming range bar) it has a value for every bar, and a quote 5 points lower, which only moves the forming
+        /// bar, changes its last value. Meanwhile the series' lock holds off the stand-in's own quotes.
+        /// </summary>
+        [Theory]
+        [InlineData("range")]
+        [InlineData("lineBreak")]
+        public void StudyFollowsTheNewAndFormingBarsOfRangeAndLineBreak(string type)
+        {
+            Connect(server);
+            Form form = null;
+            try
+            {
+                AdvancedChartControl chart = Tests.Chart017.ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                ChartHost timeBars = chart.CurrentSeries.CashItem;
+                var frame = type == "range" ? new Parties.TimeFrame(2011, -1, new RangeSettings("") { RangeSize = 11 }, null, false) : new Parties.TimeFrame(1, -1, new ThreeLineBreakSettings(""), null, false);
+                chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), frame);
+                Assert.True(WaitFor(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars && chart.CurrentSeries.Count > 10), "no " + type + " bars reached the chart");
+                ChartHost bars = chart.CurrentSeries.CashItem;
+                ScriptIndicator indicator = ScriptIndicator.FromScript((ICSharpScript)Activator.CreateInstance(scripts.Assemblies["005_Valnolor/src/EmaCross.cs"].GetType("Valnolor.EMACross")));
+                Assert.True(chart.AddIndicator(indicator, false, true, false, true));
+                Assert.True(WaitFor(() => indicator.BarCount > 0 && indicator.BarCount >= bars.Count), "the script did not run over the chart's bars");
+
+                var instrument = chart.ChartModel.Instrument;
+                double point = instrument.PointSize, size = instrument.Level1.getBidSize(false), price = bars[bars.Count - 1, com.TalnoNor.Trading.cash.PriceType.Close] + 40 * point;
+                Action<double> quote = bid => bars.Quotes.ProcessQuote(new com.TalnoNor.Trading.message.Quote1Message { TradableId = instrument.TradableId, QuoteRouteId = instrument.QuoteRouteId, Bid = bid, Ask = bid, BidSize = size, AskSize = size, cTime = DateTime.UtcNow });
+                lock (typeof(ChartHost).GetField("syncRoot", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bars))
+                {
+                    quote(price);
+                    Assert.True(indicator.BarCount == bars.Count, "the study has " + indicator.BarCount + " of " + bars.Count + " bars");
+                    int count = bars.Count;
+                    double last = indicator[0][count - 1];
+                    quote(price - 5 * point);
+                    Assert.Equal(count, bars.Count);
+                    Assert.NotEqual(last, indicator[0][count - 1]);
+                }
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// An oscillator (022 OBV, a script for a window of its own) registered from its library by the
         /// session's script store and taken from it as the chart's script picker does: added to the
         /// EUR/USD chart it opens a pane below the prices, whose own scale holds its line and is dragged

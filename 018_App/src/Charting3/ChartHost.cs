@@ -533,7 +533,7 @@ namespace Charting3
         }
 
         /// <summary>
-        /// A quote changed the last bar: every indicator runs on it, then QuoteReceived is raised.
+        /// A quote changed the last bar, and the series ran its indicators on it: QuoteReceived is raised.
         /// </summary>
         protected void RaiseQuote(QuoteMessage message)
         {

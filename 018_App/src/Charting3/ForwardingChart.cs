@@ -116,11 +116,6 @@ namespace Charting3
             }
         }
 
-        protected void RaiseQuoteChanged(QuoteMessage message)
-        {
-            RaiseQuote(message);
-        }
-
         protected void NotifyBarsChanged()
         {
             RefreshBars(true);
@@ -146,11 +141,6 @@ namespace Charting3
         protected new IInstrument Instrument => instrument;
 
         protected new object SyncRoot => syncRoot;
-
-        protected void ProcessQuote(QuoteMessage message)
-        {
-            RaiseQuote(message);
-        }
 
         protected void RefreshHistory(bool all)
         {
@@ -453,7 +443,7 @@ namespace Charting3
         /// The listener count is re-read after a listener throws, so a listener that removes itself
         /// or others does not push the loop past the end of the list.
         /// </summary>
-        private void HandleQuoteProcessed(QuoteMessage qm)
+        protected void HandleQuoteProcessed(QuoteMessage qm)
         {
             int num = this.listeners.Count;
 

@@ -814,15 +814,16 @@ namespace Charting3 {
                     interval = this.AppendMessage(message, lastInterval, BuildStage.Последний);
                 }
 
-                // A completed bar adds a new one and expands the history by one. Otherwise the
-                // forming bar has only been updated, so listeners are told about the change and
-                // the quote is passed on.
+                // A completed bar adds a new one and expands the history by one, and the
+                // indicators are computed again over the bars. Otherwise the forming bar has only
+                // been updated, so listeners are told about the change and the quote is passed on.
                 if (interval != null) {
                     this.AddBar(interval, BuildStage.Последний);
                     base.OnHistoryExpanded(this.BarCount - 1, this.BarCount);
+                    this.RefreshIndicators();
                 } else {
                     this.NotifyBarsChanged();
-                    base.ProcessQuote(message);
+                    base.HandleQuoteProcessed(message);
                 }
 
             }

@@ -309,7 +309,7 @@ namespace Charting3
                         currentBar.SetBorders(currentBar.LeftTicks, message.cTime.Ticks);
                         currentBar.ApplyMessage(message, this.QuoteType, this.Spread, this.BasePeriod);
                         this.UpdateRightBorder();
-                        this.RaiseQuoteChanged(message);
+                        this.HandleQuoteProcessed(message);
                     }
                 }
                 else
@@ -318,7 +318,7 @@ namespace Charting3
                     {
                         currentBar.ApplyMessage(message, this.QuoteType, this.Spread, this.BasePeriod);
                         this.UpdateRightBorder();
-                        this.RaiseQuoteChanged(message);
+                        this.HandleQuoteProcessed(message);
                     }
                 }
 
