@@ -186,9 +186,10 @@ namespace App.Panels
                 }
                 this.isFloating = value;
 
-                // Assigning Visible to itself is skipped while a workspace's layout loads: a panel
-                // restored then is not shown yet (nor is the host of an embedded one), so it would hide.
-                if (!value && !TalnoNor.Workspaces.WorkspaceManager.Instance.IsLayoutLoading) 
+                // Assigning Visible to itself is skipped while the panel's host is hidden (a workspace tab not
+                // shown, or not shown yet while its layout loads, as the host of an embedded one): the panel's
+                // Visible reads false then, so it would hide.
+                if (!value && (Parent == null || Parent.Visible)) 
                     this.Visible = this.Visible;
             }
         }

@@ -1,0 +1,69 @@
+using System.Windows.Forms;
+using App.Runtime;
+using com.TalnoNor.Trading;
+using Tests.Connect006;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    public class WorkspaceThemeTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public WorkspaceThemeTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// A colour scheme changed while another workspace tab is shown: the settings' OK saves the workspaces and switches the
+        /// theme, and the main window gives each tab's panels their saved settings of the new scheme
+        /// (WorkspaceManager.ApplyTabTheme); the panel of the tab not shown is shown again with its tab.
+        /// </summary>
+        [Fact]
+        public void PanelOfAWorkspaceTabNotShownDuringASchemeChangeShowsAgain()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace first = workspaces.ActiveWorkspace;
+            TalnoNor.Workspaces.Workspace second = null;
+            try
+            {
+                first.HostForm.Show();
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
+                // The panel's settings saved in the dark scheme and in the light one.
+                workspaces.CloseAllWorkspaces(false);
+                ThemeManager.Instance.ApplyTheme(ThemeCode.Light, false);
+                workspaces.CloseAllWorkspaces(false);
+
+                workspaces.AddNewWorkspace();
+                second = workspaces.ActiveWorkspace;
+                // The first tab is not shown (Workspace.IsVisible hides its window).
+                first.HostForm.Visible = false;
+                ThemeManager.Instance.ApplyTheme(ThemeCode.Dark, false);
+                TalnoNor.Workspaces.WorkspaceManager.ApplyTabTheme(workspaces.FindTabItem(first), first);
+                first.HostForm.Visible = true;
+
+                Assert.True(panel.Visible, "the positions panel is hidden");
+            }
+            finally
+            {
+                ThemeManager.Instance.ApplyTheme(ThemeCode.Dark, false);
+                if (second != null)
+                    workspaces.CloseWorkspace(second, true);
+                workspaces.CloseWorkspace(first, true);
+                System.IO.File.Delete(first.FilePath);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+    }
+}
