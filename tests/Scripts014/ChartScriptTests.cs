@@ -90,7 +90,7 @@ namespace Tests.Scripts014
         /// EMA cross on the EUR/USD chart of price-range bars of 11 points (as the time-frame editor makes them)
         /// or of line breaks follows the quotes that the connection's quote cache hands to the chart: after a quote
         /// 40 points higher (which completes the forming range bar) it has a value for every bar, and a quote 5 points lower, which only moves the forming
-        /// bar, changes its last value. Meanwhile the series' lock holds off the stand-in's own quotes.
+        /// bar, changes its last value. Meanwhile the locks hold off the stand-in's own quotes.
         /// </summary>
         [Theory]
         [InlineData("range")]
@@ -117,6 +117,8 @@ namespace Tests.Scripts014
                 var instrument = chart.ChartModel.Instrument;
                 double point = instrument.PointSize, size = instrument.Level1.getBidSize(false), price = bars[bars.Count - 1, com.TalnoNor.Trading.cash.PriceType.Close] + 40 * point;
                 Action<double> quote = bid => bars.Quotes.ProcessQuote(new com.TalnoNor.Trading.message.Quote1Message { TradableId = instrument.TradableId, QuoteRouteId = instrument.QuoteRouteId, Bid = bid, Ask = bid, BidSize = size, AskSize = size, cTime = DateTime.UtcNow });
+                // A new range bar's study is computed once the bars' lock is released: the study's lock is taken first there.
+                lock (type == "range" ? ((IVectorCollection)indicator).AccessSync : new object())
                 lock (typeof(ChartHost).GetField("syncRoot", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bars))
                 {
                     quote(price);

@@ -777,6 +777,7 @@ namespace Charting3 {
 
             // Bars are read and changed under SyncRoot, because quotes can arrive alongside other
             // users of Bars.
+            bool barAdded = false;
             lock (this.SyncRoot) {
 
                 BaseInterval lastInterval = this.BarCount > 0 ? this.Bars[this.BarCount - 1] : null;
@@ -820,13 +821,17 @@ namespace Charting3 {
                 if (interval != null) {
                     this.AddBar(interval, BuildStage.Последний);
                     base.OnHistoryExpanded(this.BarCount - 1, this.BarCount);
-                    this.RefreshIndicators();
+                    barAdded = true;
                 } else {
                     this.NotifyBarsChanged();
                     base.HandleQuoteProcessed(message);
                 }
 
             }
+            // Outside SyncRoot: a study computed elsewhere (the chart adding it) holds its own lock
+            // while it reads the bars under SyncRoot.
+            if (barAdded)
+                this.RefreshIndicators();
         }
         #endregion
 
