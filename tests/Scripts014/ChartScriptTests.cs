@@ -262,6 +262,58 @@ namespace Tests.Scripts014
         }
 
         /// <summary>
+        /// A colour scheme change gives the chart panel of a workspace its settings saved for the new scheme
+        /// (Workspace.ApplyThemeToPanels), whose common part reads the chart's studies again: ATR Bands of the
+        /// session's script store on the EUR/USD chart are computed over the chart's bars again, and its price pane
+        /// finds their range.
+        /// </summary>
+        [Fact]
+        public void StudyReadAgainByASchemeChangeComputesOverTheChartsBars()
+        {
+            Connect(server);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            AdvancedChartControl chart = null;
+            try
+            {
+                workspace.HostForm.Show();
+                var panel = (App.Panels.AdvancedChartPanel2)new App.Panels.AccessControl(null).OpenPanel("NAME_TERCERACHART_PANEL");
+                chart = panel.Chart;
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                string library = scripts.Assemblies["001_ATRBands/src/ATRBands.cs"].Location, study = Path.ChangeExtension(library, ".class");
+                TradeApplication.Instance.TradeManager.ModuleStore.LoadFile(library, false);
+                Assert.True(chart.AddIndicator((ScriptIndicator)UserSession.Current.GetIndicatorModule(study), false, true, false, true));
+
+                // The workspace file as the settings' OK saves it: the study in the panel's common settings, a style of the scheme (written
+                // here, as the test runner has no program folder to save the study's path against).
+                File.WriteAllText(workspace.FilePath, "<settings><panels><panel name=\"NAME_TERCERACHART_PANEL\" id=\"" + panel.InternalName + "\"><common><indicators><indicator name=\"" + study +
+                    "\" /></indicators></common><style theme=\"" + App.Runtime.ThemeManager.Instance.ThemeCode + "\" /></panel></panels></settings>");
+                workspace.ApplyThemeToPanels();
+
+                AdvancedChartBaseIndicatorRenderer plate = chart.IndicatorRenderers.Single();
+                double min, max;
+                Assert.True(WaitFor(() => ((ScriptIndicator)plate.Indicator).BarCount >= chart.CurrentCashItem.Count && plate.FindMinMax(out min, out max, chart.MainWindow2)), "the study read again has no values on the chart");
+            }
+            finally
+            {
+                chart?.RemoveAllIndicators();
+                workspaces.CloseWorkspace(workspace, true);
+                File.Delete(workspace.FilePath);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The program's start steps that a login needs: the vendor plug-in found beside the program,
         /// the application set up, its connection list from the settings' connection node, the active
         /// one connected; waits until the session's data is loaded.

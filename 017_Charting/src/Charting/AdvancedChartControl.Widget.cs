@@ -163,6 +163,13 @@ namespace Charting
             if (list != null)
                 this.callBack(list);
             this.LoadSettings(root);
+            // Studies read on a chart that has its bars (the common settings a colour scheme change gives again) are put on them as a load puts them.
+            if (this.CurrentCashItemRef != null)
+            {
+                foreach (AdvancedChartBaseIndicatorRenderer renderer in this.IndicatorRenderers)
+                    renderer.Series = this.CurrentSeriesRenderer.Series;
+                this.ReattachIndicators(this.CurrentCashItemRef, this.CreateHistoryParams());
+            }
         }
 
         /// <summary>The settings of the panel type's chart model (its history, sessions, empty bars) under a "chartModelProperties" element.</summary>
