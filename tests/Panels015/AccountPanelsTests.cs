@@ -463,6 +463,7 @@ namespace Tests.Panels015
                 panel = new App.Panels.PositionBalancePanel(Charting.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
                 panel.SetPanelMode(null);
                 panel.populate();
+                WaitForReload(panel);
                 string Net() => PositionTests.RowsOf(panel.PositionStore).FirstOrDefault()?.Cells.ToArray()[1].Text;
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return Net() == 2.0.ToString("N2"); }), "the net shows " + Net());
@@ -498,6 +499,7 @@ namespace Tests.Panels015
                 panel = new App.Panels.PositionBalancePanel(Charting.AppContext.Instance) { Size = new System.Drawing.Size(800, 300) };
                 panel.SetPanelMode(null);
                 panel.populate();
+                WaitForReload(panel);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, usdJpy, PositionTests.Buy, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1 && positions.Positions2[0].HasQuote), "the fill made no position with a quote");
                 OrderTypes.Position2 position = positions.Positions2[0];
@@ -522,6 +524,23 @@ namespace Tests.Panels015
             {
                 panel?.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// Waits until the panel's populate has queued its reloads of the positions and the table worker has run them:
+        /// a fill that came during a reload could be given a row by both the reload and the fill's update.
+        /// </summary>
+        private static void WaitForReload(App.Panels.PositionBalancePanel panel)
+        {
+            var populating = typeof(App.Panels.PositionBalancePanel).GetField("IsPopulating", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return !(bool)populating.GetValue(panel); }), "the panel's populate did not end");
+            using (var reloaded = new System.Threading.ManualResetEventSlim())
+            {
+                // The table worker, as the program starts it (WorkerManager).
+                com.TalnoNor.Trading.util.Utils.StartQuickTableProcessor();
+                com.TalnoNor.Trading.util.Utils.QueueJob(new WorkItem(_ => reloaded.Set(), null));
+                Assert.True(reloaded.Wait(TimeSpan.FromSeconds(30)), "the table worker did not run the reloads");
             }
         }
 
