@@ -105,10 +105,11 @@ namespace Tests.Chart017
                 int onLog = added(ChartTests.Paint(chart));
                 Assert.True(onLog > shown * 3 / 4, "the profile is drawn on the log scale in " + onLog + " pixels, on the plain one in " + shown);
 
-                // Hidden, its colours are gone (a live bar may still bring a few pixels of a new shade, or of one of them).
+                // Hidden, the colours its rows are filled with (the volumes' and the largest's) are gone; the chart's bars, the live one too, have neither.
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeProfile, null, true));
-                int hidden = added(ChartTests.Paint(chart).Where(c => withProfile.ContainsKey(c.Key)).ToDictionary(c => c.Key, c => c.Value));
-                Assert.True(hidden < 100, "the hidden profile is still drawn in " + hidden + " pixels");
+                Dictionary<int, int> hidden = ChartTests.Paint(chart);
+                int left = ChartTests.Count(hidden, profile.positiveBrush.Color) + ChartTests.Count(hidden, profile.maxValueBrush.Color);
+                Assert.True(left == 0, "the hidden profile is still drawn in " + left + " pixels");
             }
             finally
             {
