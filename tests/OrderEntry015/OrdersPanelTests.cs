@@ -81,6 +81,59 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// A working order's row opens its modify screen on a double click of the left button only: a double click of
+        /// the right button (Mono's X11 driver makes one of two right presses on one point within half a second, while
+        /// the first press's row menu is open) opens none.
+        /// </summary>
+        [Fact]
+        public void RightDoubleClickOnAnOrderRowOpensNoModifyScreen()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            Positions.OrdersPanel panel = null;
+            DataCache2 cache = null;
+            try
+            {
+                cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                panel = new Positions.OrdersPanel(Charting.AppContext.Instance);
+                panel.Show();
+                panel.SetPanelMode(FormActivation.PanelState.Normal);
+                panel.populate();
+                QuickTableControls.QuickTable grid = panel.PositionStore;
+                cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Texts(grid).Contains("0.50000"); }), "the working order is not listed");
+                QuickTableControls.TableRow row = PositionTests.RowsOf(grid)[0];
+                grid.SelectRow(row);
+                // the instrument's cell (no button cell), as the window gets a double click there
+                System.Drawing.Rectangle cell = row.Cells[0, true].Bounds;
+                IntPtr point = (IntPtr)((cell.Y + cell.Height / 2) << 16 | (cell.X + cell.Width / 2));
+                System.Reflection.MethodInfo wndProc = typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                foreach (int msg in new[] { 0x206, 0x205 }) // WM_RBUTTONDBLCLK, WM_RBUTTONUP
+                    wndProc.Invoke(grid, new object[] { Message.Create(grid.Handle, msg, (IntPtr)(msg == 0x206 ? 2 : 0), point) });
+                Application.DoEvents();
+                Assert.False(Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Any(), "a right double click opened the modify screen");
+
+                foreach (int msg in new[] { 0x203, 0x202 }) // WM_LBUTTONDBLCLK, WM_LBUTTONUP
+                    wndProc.Invoke(grid, new object[] { Message.Create(grid.Handle, msg, (IntPtr)(msg == 0x203 ? 1 : 0), point) });
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Application.OpenForms.OfType<Screens.ModifyOrderScreen>().Any(); }), "a left double click opened no modify screen");
+            }
+            finally
+            {
+                foreach (Form open in Application.OpenForms.OfType<Screens.ModifyOrderScreen>().ToList())
+                    open.Close();
+                panel?.Dispose();
+                if (cache != null)
+                {
+                    PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                    cache.ConnectionManager.CancelOrderList(orders.Orders.Select(o => o.PositionId).ToList(), null, null, Charting.ActiveTradeManager.PlacedFrom.OTHER);
+                    PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 0; });
+                }
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A closed working orders panel takes no more order changes: an order placed and then modified at the
         /// server after the close comes into no row of the closed panel's table.
         /// </summary>

@@ -272,7 +272,7 @@ namespace QuickTableControls
         {
             base.OnMouseDoubleClick(e);
             HitTestInfo2 hit = HitTest(e.Location);
-            if (hit != null && hit.Area == HitArea.Body && hit.RowIndex >= 0 && hit.RowIndex < rows.Count)
+            if (e.Button == MouseButtons.Left && hit != null && hit.Area == HitArea.Body && hit.RowIndex >= 0 && hit.RowIndex < rows.Count)
             {
                 RowDoubleClicked?.Invoke(this, rows[hit.RowIndex]);
                 ItemDoubleClick?.Invoke(rows[hit.RowIndex].Item, hit.ColumnIndex);
