@@ -65,5 +65,48 @@ namespace Tests.Panels015
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// A panel docked back after its "keep on top" was switched on (the panel menu's TopMost, then Attach) keeps the
+        /// flag, and a colour scheme change on its tab gives it again (topMostApplicationLevel: Workspace.ApplyThemeToPanels);
+        /// owned by its workspace's form, as the shown tab makes it (WorkspaceManager.AttachWorkspaceForm), it stays in its
+        /// dock pane.
+        /// </summary>
+        [Fact]
+        public void PanelDockedBackAfterKeepOnTopStaysInItsPaneThroughASchemeChange()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace first = workspaces.ActiveWorkspace;
+            try
+            {
+                first.HostForm.Show();
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
+                panel.IsDetached = true;
+                panel.IsFloating = !panel.IsFloating;
+                panel.IsDetached = false;
+                workspaces.AttachWorkspaceForm(first);
+                Control pane = panel.Parent;
+                // The settings' OK saves the workspaces, then gives the panels their saved settings.
+                workspaces.CloseAllWorkspaces(false);
+                TalnoNor.Workspaces.WorkspaceManager.ApplyTabTheme(workspaces.FindTabItem(first), first);
+
+                Assert.Same(pane, panel.Parent);
+            }
+            finally
+            {
+                workspaces.CloseWorkspace(first, true);
+                System.IO.File.Delete(first.FilePath);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
     }
 }

@@ -173,10 +173,10 @@ namespace App.Panels
             {
                 if (value)
                 {
-                    // Clearing Owner lets a floating panel stay above other windows without being
-                    // tied to the main form. Turning floating off hands the panel back to the main
-                    // form through the dock manager.
-                    this.Owner = null;
+                    // TopMost keeps a floating panel above other windows; its Owner stays, as Mono's
+                    // clearing of it takes the panel out of its host (its dock pane, or the screen of a
+                    // detached one) to the hidden parking window. Turning floating off hands the panel
+                    // back to the main form through the dock manager.
                     TopMost = true;
                 }
                 else
