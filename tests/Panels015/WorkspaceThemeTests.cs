@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using App.Runtime;
 using com.TalnoNor.Trading;
@@ -65,6 +68,65 @@ namespace Tests.Panels015
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// A docked panel detached (panel.caption.Detach) holds in its window only its controls' windows: none left from
+        /// its dock over its header and body (ShowInTaskbar's handle recreation under Mono left them, at the docked size).
+        /// </summary>
+        [Fact]
+        public void DetachedPanelKeepsNoWindowOfItsDock()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace first = workspaces.ActiveWorkspace;
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            try
+            {
+                first.HostForm.Show();
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
+                Application.DoEvents();
+                panel.IsDetached = true;
+                // Shown as the detach shows it beside a main window on the screen.
+                panel.Visible = true;
+                Application.DoEvents();
+
+                // Each control's window lies in a frame window of Mono's X11 driver, a child of the panel's window.
+                long[] frames = panel.Controls.Cast<Control>().Where(c => c.IsHandleCreated).Select(c => { XChildren(display, c.Handle, out IntPtr frame); return (long)frame; }).OrderBy(w => w).ToArray();
+                Assert.Equal(frames, XChildren(display, panel.Handle, out _).Select(w => (long)w).OrderBy(w => w).ToArray());
+            }
+            finally
+            {
+                XCloseDisplay(display);
+                workspaces.CloseWorkspace(first, true);
+                System.IO.File.Delete(first.FilePath);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static IntPtr[] XChildren(IntPtr display, IntPtr window, out IntPtr parent)
+        {
+            XQueryTree(display, window, out _, out parent, out IntPtr children, out uint count);
+            IntPtr[] found = new IntPtr[count];
+            for (int i = 0; i < count; i++)
+                found[i] = Marshal.ReadIntPtr(children, i * IntPtr.Size);
+            if (children != IntPtr.Zero)
+                XFree(children);
+            return found;
+        }
+
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+
+        [DllImport("libX11.so.6")]
+        private static extern int XCloseDisplay(IntPtr display);
+
+        [DllImport("libX11.so.6")]
+        private static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out uint count);
+
+        [DllImport("libX11.so.6")]
+        private static extern int XFree(IntPtr data);
 
         /// <summary>
         /// A panel docked back after its "keep on top" was switched on (the panel menu's TopMost, then Attach) keeps the

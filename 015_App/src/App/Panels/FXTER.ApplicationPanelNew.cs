@@ -552,6 +552,9 @@ namespace App.Panels {
 		private void ApplyDetachedBounds() {
 			Visible = false;
 			DockPanel = null;
+			// The docked window is destroyed first and made anew when the panel is shown, as at a start:
+			// ShowInTaskbar recreates a live handle, which under Mono leaves the controls' docked windows.
+			DestroyHandle();
 			ShowInTaskbar = true;
 			Rectangle a = MainForm.Instance.Bounds;
 			if (Owner != null) {
