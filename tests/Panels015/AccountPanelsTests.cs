@@ -207,7 +207,7 @@ namespace Tests.Panels015
         /// <summary>
         /// The products panel (NAME_PRODUCTS_PANEL, which the server grants), opened as the account widget's item opens
         /// it, floats: its dock state stays Unknown, so it opens detached in a window of its own, one of the workspace's
-        /// floating panels; its saved settings, given to a new products panel as the workspace loads them at the next
+        /// detached panels; its saved settings, given to a new products panel as the workspace loads them at the next
         /// start, detach it again.
         /// </summary>
         [Fact]
@@ -231,7 +231,7 @@ namespace Tests.Panels015
 
                 restored = new App.Panels.AccessControl(null).CreatePanel("NAME_PRODUCTS_PANEL");
                 restored.SetXmlSettings(panel.GetXmlSettings(true, true, false));
-                Assert.True(restored.IsDetached && restored.IsFloating);
+                Assert.True(restored.IsDetached);
             }
             finally
             {

@@ -166,6 +166,53 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A panel detached by its caption menu (panel.caption.Detach) with keep on top left off, written and read back into
+        /// a workspace as at a restart, comes back detached, one of the panels its workspace tab shows and hides.
+        /// </summary>
+        [Fact]
+        public void PanelDetachedWithoutKeepOnTopComesBackDetached()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            TalnoNor.Workspaces.Workspace restored = null;
+            try
+            {
+                new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL").IsDetached = true;
+                XmlDocument saved = workspace.BuildXmlDocument();
+                Close(workspaces, workspace);
+                workspace = null;
+
+                workspaces.AddNewWorkspace();
+                restored = workspaces.ActiveWorkspace;
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    saved.Save(stream);
+                    Assert.True(restored.LoadFromStream(stream, "restored.wrk"));
+                }
+                restored.ApplyXmlSettings();
+
+                App.Panels.ApplicationPanelBase panel = Assert.Single(restored.ShownPanels);
+                Assert.True(panel.IsDetached && !panel.IsFloating);
+            }
+            finally
+            {
+                if (workspace != null)
+                    Close(workspaces, workspace);
+                if (restored != null)
+                    Close(workspaces, restored);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A find panel read back from a workspace (made while no editor is active) and shown by the find key once an
         /// editor is the active panel offers that editor's document in its look-in list.
         /// </summary>

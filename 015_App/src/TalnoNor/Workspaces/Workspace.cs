@@ -546,7 +546,7 @@ namespace TalnoNor.Workspaces
                 // A locked workspace forces new panels to float and discards the placement.
                 if ((val == DockState.Unknown && FloatingPlacement == null) || IsLocked)
                 {
-                    panel.IsFloating = true;
+                    panel.IsDetached = true;
                     FloatingPlacement = null;
                 }
                 if (FloatingPlacement != null)
@@ -577,7 +577,7 @@ namespace TalnoNor.Workspaces
                     // CorrectPopupLocation.
                     if (!FloatingPlacement.div.IsEmpty)
                     {
-                        panel.IsFloating = true;
+                        panel.IsDetached = true;
                         panel.Location = FloatingPlacement.div.Location;
                         panel.Location = AdvancedComboBox.CorrectPopupLocation(null, panel.Bounds);
                     }
@@ -617,12 +617,7 @@ namespace TalnoNor.Workspaces
                         FloatingPlacement = null;
                     }
                 }
-                else if (!panel.yvj && val == DockState.Unknown)
-                {
-                    // Unknown floats: the panel opens detached, in its own window.
-                    panel.IsDetached = true;
-                }
-                else if (!panel.yvj)
+                else if (!panel.yvj && !panel.IsDetached)
                 {
                     if (FallbackDockPanel != null)
                     {
@@ -640,7 +635,7 @@ namespace TalnoNor.Workspaces
             {
                 panel.OnDestroy += OnPanelClosed;
                 panels.Add(panel);
-                if (isLocked && !panel.IsFloating)
+                if (isLocked && !panel.IsDetached)
                 {
                     panel.Locked = true;
                 }
@@ -721,7 +716,7 @@ namespace TalnoNor.Workspaces
 		}
 
 		/// <summary>
-		/// Keeps BUILDEREDITORSPANEL, panels with ashf set, and panels whose asgy appears in the
+		/// Keeps BUILDEREDITORSPANEL, detached panels, and panels whose asgy appears in the
 		/// attached list; all others are removed from the list. Removal is collected first so the
 		/// list is not modified while it is being iterated.
 		/// </summary>
@@ -731,7 +726,7 @@ namespace TalnoNor.Workspaces
 			for (int i = 0; i < panels.Count; i++)
 			{
 				TradePanel val = (TradePanel)panels[i];
-				if (val.ToString() == "BUILDEREDITORSPANEL" || val.IsFloating || attachedPanelsGUIDs.Contains(val.PersistId.ToString()))
+				if (val.ToString() == "BUILDEREDITORSPANEL" || val.IsDetached || attachedPanelsGUIDs.Contains(val.PersistId.ToString()))
 				{
 					continue;
 				}
@@ -920,7 +915,7 @@ namespace TalnoNor.Workspaces
                         }
                         // Every panel of the file joins the list: the dock layout restore finds the
                         // docked ones in it by their saved index (asgy), and RemoveDetachedPanels then
-                        // drops those neither floating nor placed by the layout.
+                        // drops those neither detached nor placed by the layout.
                         if (!panels.Contains(val))
                         {
                             val.OnDestroy += OnPanelClosed;
@@ -969,7 +964,7 @@ namespace TalnoNor.Workspaces
 				List<TradePanel> list = new List<TradePanel>();
 				foreach (TradePanel item in PanelList)
 				{
-					if (item.IsFloating)
+					if (item.IsDetached)
 					{
 						list.Add(item);
 					}
@@ -1595,7 +1590,7 @@ namespace TalnoNor.Workspaces
 				Screens.MainForm.Instance.WorkspaceTabs.Refresh();
 				foreach (TradePanel item in panels)
 				{
-					if (!item.IsFloating)
+					if (!item.IsDetached)
 					{
 						item.Locked = value;
 					}
