@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using App.Runtime;
 using com.TalnoNor.Trading;
@@ -56,6 +57,55 @@ namespace Tests.Panels015
             finally
             {
                 ThemeManager.Instance.ApplyTheme(ThemeCode.Dark, false);
+                if (second != null)
+                    workspaces.CloseWorkspace(second, true);
+                workspaces.CloseWorkspace(first, true);
+                System.IO.File.Delete(first.FilePath);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// An order entry given its symbol sets its SL/TP boxes' ranges one by one, so a box checks its value against the
+        /// step it had before, opens its error bubble and hides it again (InfoPopupForm.HideInfo) once the value is right.
+        /// The bubble is owned by the workspace's form; coming back to the tab (as after a scheme change set on another
+        /// tab) leaves it hidden, not shown by the tab's return (a box left at the screen's top left).
+        /// </summary>
+        [Fact]
+        public void ReturnToATabLeavesTheOrderEntrysHiddenErrorBubblesHidden()
+        {
+            DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace first = workspaces.ActiveWorkspace;
+            TalnoNor.Workspaces.Workspace second = null;
+            try
+            {
+                first.HostForm.Show();
+                App.Panels.AdvancedOrderEntryPanel panel = (App.Panels.AdvancedOrderEntryPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).OpenPanel("NAME_ADVANCED_ORDER_ENTRY_PANEL");
+                ((OrderEntry.AdvancedOrderEntry)panel.EntryControl).SetSymbol(cache.Instruments.GetInstrumentByTradableRoute("1001", 1));
+                Application.DoEvents();
+                AdvancedControls.InfoPopupForm[] bubbles = first.HostForm.OwnedForms.OfType<AdvancedControls.InfoPopupForm>().ToArray();
+                Assert.NotEmpty(bubbles);
+                int shown = 0;
+                foreach (AdvancedControls.InfoPopupForm bubble in bubbles)
+                    bubble.VisibleChanged += (sender, e) => shown++;
+
+                workspaces.AddNewWorkspace();
+                second = workspaces.ActiveWorkspace;
+                workspaces.SelectWorkspace(first, true);
+
+                Assert.Equal(0, shown);
+            }
+            finally
+            {
                 if (second != null)
                     workspaces.CloseWorkspace(second, true);
                 workspaces.CloseWorkspace(first, true);

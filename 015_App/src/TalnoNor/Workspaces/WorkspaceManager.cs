@@ -832,7 +832,7 @@ namespace TalnoNor.Workspaces
 
             foreach (Form wsForm in activeWorkspace.HostForm.OwnedForms)
             {
-                if (!(wsForm is TradePanel))
+                if (!(wsForm is TradePanel || wsForm is AdvancedControls.InfoPopupForm { shouldShow: false }))
                     wsForm.Visible = show;
             }
         }
