@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using App.Runtime;
 using com.TalnoNor.Trading;
@@ -64,6 +67,66 @@ namespace Tests.Panels015
                 uiThread.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
+        }
+
+        /// <summary>
+        /// A docked panel's full-screen button (HeaderButton.Linking: IsFullscreen) makes it a window of the screen (a child
+        /// of the display's root window, not of Mono's hidden parking window, where losing its dock parent puts it); pressed
+        /// again, it puts the panel back in its pane, with no window of its full-screen children left there.
+        /// </summary>
+        [Fact]
+        public void FullscreenPanelIsAWindowOfTheScreenAndGoesBackToItsPane()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace first = workspaces.ActiveWorkspace;
+            try
+            {
+                first.HostForm.Show();
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
+                Control pane = panel.Parent;
+                panel.IsFullscreen = true;
+                IntPtr fullscreenParent = XParent(panel, out _);
+                panel.IsFullscreen = false;
+                XParent(panel, out int windows);
+
+                Type driver = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
+                Assert.Equal(driver.GetField("RootWindow", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null), fullscreenParent);
+                Assert.Same(pane, panel.Parent);
+                Assert.Equal(panel.Controls.Cast<Control>().Count(c => c.IsHandleCreated), windows);
+            }
+            finally
+            {
+                workspaces.CloseWorkspace(first, true);
+                System.IO.File.Delete(first.FilePath);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>The X parent of the control's window, and the count of the X windows in its client area (Mono's driver).</summary>
+        private static IntPtr XParent(Control control, out int windows)
+        {
+            Assembly forms = typeof(Control).Assembly;
+            Type driver = forms.GetType("System.Windows.Forms.XplatUIX11");
+            Type hwndType = forms.GetType("System.Windows.Forms.Hwnd");
+            BindingFlags member = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            object hwnd = hwndType.GetMethod("ObjectFromHandle", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, new object[] { control.Handle });
+            object display = driver.GetField("DisplayHandle", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            MethodInfo query = driver.GetMethod("XQueryTree", BindingFlags.Static | BindingFlags.NonPublic);
+            object[] whole = { display, hwndType.GetProperty("WholeWindow", member).GetValue(hwnd), IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, 0 };
+            object[] client = { display, hwndType.GetProperty("ClientWindow", member).GetValue(hwnd), IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, 0 };
+            query.Invoke(null, whole);
+            query.Invoke(null, client);
+            windows = (int)client[5];
+            return (IntPtr)whole[3];
         }
 
         /// <summary>

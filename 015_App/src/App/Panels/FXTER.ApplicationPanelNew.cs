@@ -420,6 +420,10 @@ namespace App.Panels {
 							// The panel must lose its parent before TopLevel can be set to true.
 							Parent = null;
 							TopLevel = true;
+							// Its window is then made anew, as a top-level one: Mono leaves the window
+							// it had where losing the parent put it, in its hidden parking window.
+							DestroyHandle();
+							CreateControl();
 							Rectangle b = a.Bounds;
 							Location = b.Location;
 							Width = b.Width;
@@ -440,9 +444,11 @@ namespace App.Panels {
 							RemoveQuitFullscreenControl();
 							// The panel is hidden while it changes from a top-level window back
 							// into a child, and shown again only after the saved parent is
-							// restored.
+							// restored, which makes its window anew in the pane (Mono's remaking of
+							// it for ShowInTaskbar would keep the full-screen children's windows).
 							Visible = false;
 							TopLevel = false;
+							DestroyHandle();
 							Parent = parentBeforeFullscreen;
 							parentBeforeFullscreen = null;
 							ShowInTaskbar = false;
