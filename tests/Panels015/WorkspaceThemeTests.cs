@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using System.Runtime.InteropServices;
+using System.Reflection;
 using System.Windows.Forms;
 using App.Runtime;
 using com.TalnoNor.Trading;
@@ -70,6 +70,66 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A docked panel's full-screen button (HeaderButton.Linking: IsFullscreen) makes it a window of the screen (a child
+        /// of the display's root window, not of Mono's hidden parking window, where losing its dock parent puts it); pressed
+        /// again, it puts the panel back in its pane, with no window of its full-screen children left there.
+        /// </summary>
+        [Fact]
+        public void FullscreenPanelIsAWindowOfTheScreenAndGoesBackToItsPane()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace first = workspaces.ActiveWorkspace;
+            try
+            {
+                first.HostForm.Show();
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
+                Control pane = panel.Parent;
+                panel.IsFullscreen = true;
+                IntPtr fullscreenParent = XParent(panel, out _);
+                panel.IsFullscreen = false;
+                XParent(panel, out int windows);
+
+                Type driver = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
+                Assert.Equal(driver.GetField("RootWindow", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null), fullscreenParent);
+                Assert.Same(pane, panel.Parent);
+                Assert.Equal(panel.Controls.Cast<Control>().Count(c => c.IsHandleCreated), windows);
+            }
+            finally
+            {
+                workspaces.CloseWorkspace(first, true);
+                System.IO.File.Delete(first.FilePath);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>The X parent of the control's window, and the count of the X windows in its client area (Mono's driver).</summary>
+        private static IntPtr XParent(Control control, out int windows)
+        {
+            Assembly forms = typeof(Control).Assembly;
+            Type driver = forms.GetType("System.Windows.Forms.XplatUIX11");
+            Type hwndType = forms.GetType("System.Windows.Forms.Hwnd");
+            BindingFlags member = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            object hwnd = hwndType.GetMethod("ObjectFromHandle", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, new object[] { control.Handle });
+            object display = driver.GetField("DisplayHandle", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            MethodInfo query = driver.GetMethod("XQueryTree", BindingFlags.Static | BindingFlags.NonPublic);
+            object[] whole = { display, hwndType.GetProperty("WholeWindow", member).GetValue(hwnd), IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, 0 };
+            object[] client = { display, hwndType.GetProperty("ClientWindow", member).GetValue(hwnd), IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, 0 };
+            query.Invoke(null, whole);
+            query.Invoke(null, client);
+            windows = (int)client[5];
+            return (IntPtr)whole[3];
+        }
+
+        /// <summary>
         /// A docked panel detached (panel.caption.Detach) holds in its window only its controls' windows: none left from
         /// its dock over its header and body (ShowInTaskbar's handle recreation under Mono left them, at the docked size).
         /// </summary>
@@ -81,7 +141,6 @@ namespace Tests.Panels015
             Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
             workspaces.AddNewWorkspace();
             TalnoNor.Workspaces.Workspace first = workspaces.ActiveWorkspace;
-            IntPtr display = XOpenDisplay(IntPtr.Zero);
             try
             {
                 first.HostForm.Show();
@@ -92,13 +151,11 @@ namespace Tests.Panels015
                 panel.Visible = true;
                 Application.DoEvents();
 
-                // Each control's window lies in a frame window of Mono's X11 driver, a child of the panel's window.
-                long[] frames = panel.Controls.Cast<Control>().Where(c => c.IsHandleCreated).Select(c => { XChildren(display, c.Handle, out IntPtr frame); return (long)frame; }).OrderBy(w => w).ToArray();
-                Assert.Equal(frames, XChildren(display, panel.Handle, out _).Select(w => (long)w).OrderBy(w => w).ToArray());
+                XParent(panel, out int windows);
+                Assert.Equal(panel.Controls.Cast<Control>().Count(c => c.IsHandleCreated), windows);
             }
             finally
             {
-                XCloseDisplay(display);
                 workspaces.CloseWorkspace(first, true);
                 System.IO.File.Delete(first.FilePath);
                 TradeApplication.Instance.Connections.DisconnectAll();
@@ -153,29 +210,6 @@ namespace Tests.Panels015
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
-
-        private static IntPtr[] XChildren(IntPtr display, IntPtr window, out IntPtr parent)
-        {
-            XQueryTree(display, window, out _, out parent, out IntPtr children, out uint count);
-            IntPtr[] found = new IntPtr[count];
-            for (int i = 0; i < count; i++)
-                found[i] = Marshal.ReadIntPtr(children, i * IntPtr.Size);
-            if (children != IntPtr.Zero)
-                XFree(children);
-            return found;
-        }
-
-        [DllImport("libX11.so.6")]
-        private static extern IntPtr XOpenDisplay(IntPtr name);
-
-        [DllImport("libX11.so.6")]
-        private static extern int XCloseDisplay(IntPtr display);
-
-        [DllImport("libX11.so.6")]
-        private static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out uint count);
-
-        [DllImport("libX11.so.6")]
-        private static extern int XFree(IntPtr data);
 
         /// <summary>
         /// A panel docked back after its "keep on top" was switched on (the panel menu's TopMost, then Attach) keeps the
