@@ -213,6 +213,51 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A detached high/low list (its own start position is CenterScreen) moved and resized, written and read back into
+        /// a workspace as at a restart, shows again at the place and size it had when its tab shows it.
+        /// </summary>
+        [Fact]
+        public void DetachedPanelComesBackWhereItWas()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            TalnoNor.Workspaces.Workspace restored = null;
+            Rectangle place = new Rectangle(40, 60, 500, 340);
+            try
+            {
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("NAME_ALGORITHM_HIGH_LOW_LIST_PANEL");
+                panel.IsDetached = true;
+                panel.Bounds = place;
+                XmlDocument saved = workspace.BuildXmlDocument();
+                Close(workspaces, workspace);
+                workspace = null;
+
+                workspaces.AddNewWorkspace();
+                restored = workspaces.ActiveWorkspace;
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    saved.Save(stream);
+                    Assert.True(restored.LoadFromStream(stream, "restored.wrk"));
+                }
+                restored.ApplyXmlSettings();
+                panel = Assert.Single(restored.ShownPanels);
+                panel.Visible = true;
+
+                Assert.Equal(place, panel.Bounds);
+            }
+            finally
+            {
+                if (workspace != null)
+                    Close(workspaces, workspace);
+                if (restored != null)
+                    Close(workspaces, restored);
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A find panel read back from a workspace (made while no editor is active) and shown by the find key once an
         /// editor is the active panel offers that editor's document in its look-in list.
         /// </summary>

@@ -191,10 +191,6 @@ namespace App.Panels
         private Pen headerBottomPen;
         private bool groupByItemsBuilt;
         private ResizeDirections dockMode;
-        private int detachedY;
-        private int detachedX;
-        private int detachedWidth;
-        private int detachedHeight;
         private int detachW;
         private int detachH;
         private bool destroyed;

@@ -565,7 +565,7 @@ namespace App.Panels {
 			FormBorderStyle = FormBorderStyle.FixedSingle;
 			TopLevel = true;
 			FormBorderStyle = FormBorderStyle.None;
-			Rectangle b = new Rectangle(detachedX, detachedY, detachedWidth, detachedHeight);
+			Rectangle b = new Rectangle(firstIndex, secondIndex, detachW, detachH);
 			Rectangle c = AllScreensBounds;
 			// A saved rectangle that overlaps any screen at all is treated as still usable.
 			bool d = c.Contains(b) || c.IntersectsWith(b);
@@ -575,7 +575,7 @@ namespace App.Panels {
 				// 0,0 that is 1000 by 800 and a panel of 400 by 300, the panel is placed at
 				// 300,250.
 				if (d) {
-					a = new Rectangle(detachedX, detachedY, Width, Height);
+					a = new Rectangle(firstIndex, secondIndex, Width, Height);
 				} else {
 					a = new Rectangle(a.X + (a.Width / 2) - (Width / 2), a.Y + (a.Height / 2) - (Height / 2), Width, Height);
 				}
@@ -583,8 +583,8 @@ namespace App.Panels {
 				// When drag is locked, the saved bounds are used only if they are on screen and
 				// have a non-zero size. Otherwise the limited size is centred, and failing that
 				// the owner bounds are shrunk by 50 on each side.
-				if (d && detachedWidth != 0 && detachedHeight != 0) {
-					a = new Rectangle(detachedX, detachedY, detachedWidth, detachedHeight);
+				if (d && detachW != 0 && detachH != 0) {
+					a = new Rectangle(firstIndex, secondIndex, detachW, detachH);
 				} else {
 					if (limitedWidth != 0 && limitedHeight != 0) {
 						a = new Rectangle(a.X + (a.Width / 2) - (limitedWidth / 2), a.Y + (a.Height / 2) - (limitedHeight / 2), limitedWidth, limitedHeight);
@@ -594,6 +594,9 @@ namespace App.Panels {
 					}
 				}
 			}
+			// The window shows where it is placed here, not where the panel's own start position (the
+			// high/low list's CenterScreen) would put it.
+			StartPosition = FormStartPosition.Manual;
 			Bounds = a;
 			if (useCompactPadding) {
 				HasHeader = true;
