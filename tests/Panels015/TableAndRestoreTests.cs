@@ -213,6 +213,38 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A detached panel (panel.caption.Detach) goes with its workspace's window when the main window disposes that
+        /// at exit, instead of being left to Mono's finalizers (where its error bubbles, owned by it, laid it out again
+        /// and its Invoke met a main window already gone).
+        /// </summary>
+        [Fact]
+        public void DetachedPanelGoesWithItsWorkspaceWindow()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            try
+            {
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
+                panel.IsDetached = true;
+                workspace.HostForm.Dispose();
+                Assert.True(panel.IsDisposed);
+            }
+            finally
+            {
+                Close(workspaces, workspace);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A find panel read back from a workspace (made while no editor is active) and shown by the find key once an
         /// editor is the active panel offers that editor's document in its look-in list.
         /// </summary>

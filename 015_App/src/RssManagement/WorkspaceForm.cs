@@ -167,6 +167,13 @@ namespace RssManagement
 
         protected override void Dispose(bool disposing)
         {
+            // The workspace's detached panels are windows of their own, not its children: they go with
+            // it, as a closed workspace tab closes them (WorkspaceManager.DeleteWorkspace).
+            if (disposing && dockPanel != null)
+            {
+                foreach (ApplicationPanelBase panel in dockPanel.ShownPanels)
+                    panel.Dispose();
+            }
             dockPanel = null;
 
             if (disposing && (null != components))
