@@ -130,6 +130,40 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A detached panel attached again (panel.caption.Attach) holds in its pane only its controls' windows: none left
+        /// from its floating window (the dock's ShowInTaskbar and parent changes recreated its handle, and under Mono the
+        /// recreation left them, at the floating size).
+        /// </summary>
+        [Fact]
+        public void AttachedPanelKeepsNoWindowOfItsFloatingWindow()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace first = workspaces.ActiveWorkspace;
+            try
+            {
+                first.HostForm.Show();
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
+                panel.IsDetached = true;
+                // Shown as the detach shows it beside a main window on the screen.
+                panel.Visible = true;
+                Application.DoEvents();
+                panel.IsDetached = false;
+
+                XParent(panel, out int windows);
+                Assert.Equal(panel.Controls.Cast<Control>().Count(c => c.IsHandleCreated), windows);
+            }
+            finally
+            {
+                workspaces.CloseWorkspace(first, true);
+                System.IO.File.Delete(first.FilePath);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A docked panel detached (panel.caption.Detach) holds in its window only its controls' windows: none left from
         /// its dock over its header and body (ShowInTaskbar's handle recreation under Mono left them, at the docked size).
         /// </summary>

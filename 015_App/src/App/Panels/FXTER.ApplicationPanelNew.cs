@@ -653,6 +653,10 @@ namespace App.Panels {
 			// suppression that is already in place survives the attach.
 			bool f = suppressLayout;
 			suppressLayout = true;
+			// The floating window is destroyed first and made anew in the pane when shown: the dock's
+			// ShowInTaskbar and parent changes recreate a live handle, which under Mono leaves the controls'
+			// floating windows.
+			DestroyHandle();
 			// isReattaching is true only for the duration of the AttachPanel call.
 			isReattaching = true;
 			TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.AttachPanel(this, true, false);
