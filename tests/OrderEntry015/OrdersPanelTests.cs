@@ -160,7 +160,8 @@ namespace Tests.OrderEntry015
                 var panel = new Positions.OrdersPanel(Charting.AppContext.Instance);
                 panel.Show();
                 panel.SetPanelMode(FormActivation.PanelState.Normal);
-                panel.populate();
+                // The populate, which runs on the thread pool, ends before the close: run late, it would list the order.
+                ((System.Threading.Tasks.Task)typeof(Positions.OrdersPanel).GetMethod("StartPopulateTask", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(panel, null)).Wait();
                 QuickTableControls.QuickTable grid = panel.PositionStore;
                 panel.Close();
 
