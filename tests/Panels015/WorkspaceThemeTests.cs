@@ -71,8 +71,9 @@ namespace Tests.Panels015
 
         /// <summary>
         /// A docked panel's full-screen button (HeaderButton.Linking: IsFullscreen) makes it a window of the screen (a child
-        /// of the display's root window, not of Mono's hidden parking window, where losing its dock parent puts it); pressed
-        /// again, it puts the panel back in its pane, with no window of its full-screen children left there.
+        /// of the display's root window, not of Mono's hidden parking window, where losing its dock parent puts it), which
+        /// keeps the screen's bounds when a new title lays its pane out again; pressed again, it puts the panel back in its
+        /// pane, at the pane's size, with no window of its full-screen children left there.
         /// </summary>
         [Fact]
         public void FullscreenPanelIsAWindowOfTheScreenAndGoesBackToItsPane()
@@ -91,14 +92,20 @@ namespace Tests.Panels015
                 first.HostForm.Show();
                 App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
                 Control pane = panel.Parent;
+                System.Drawing.Rectangle docked = panel.Bounds;
                 panel.IsFullscreen = true;
                 IntPtr fullscreenParent = XParent(panel, out _);
+                // A new title lays the pane out again, as a chart's symbol change does.
+                panel.Text = "EUR/USD";
+                System.Drawing.Rectangle fullscreen = panel.Bounds;
                 panel.IsFullscreen = false;
                 XParent(panel, out int windows);
 
                 Type driver = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
                 Assert.Equal(driver.GetField("RootWindow", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null), fullscreenParent);
+                Assert.Equal(Screen.FromControl(panel).Bounds, fullscreen);
                 Assert.Same(pane, panel.Parent);
+                Assert.Equal(docked, panel.Bounds);
                 Assert.Equal(panel.Controls.Cast<Control>().Count(c => c.IsHandleCreated), windows);
             }
             finally

@@ -428,6 +428,7 @@ namespace App.Panels {
 							Location = b.Location;
 							Width = b.Width;
 							Height = b.Height;
+							// With its docking off, the panel also keeps these bounds from its pane (SetBoundsCore).
 							if (DockHandler != null) {
 								DockHandler.AllowEndUserDocking = false;
 							}
@@ -513,6 +514,15 @@ namespace App.Panels {
 				Controls.Remove(quitFullscreenLabel);
 				quitFullscreenLabel = null;
 			}
+		}
+		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified) {
+			// A fullscreen panel stays its pane's active content, and the pane gives it the pane's rectangle
+			// each time it lays itself out (DockPane.SetContentBounds), as on a new title: once the setter has
+			// sized it to the screen and turned its docking off, it keeps those bounds until it leaves.
+			if (isFullscreen && !DockHandler.AllowEndUserDocking) {
+				return;
+			}
+			base.SetBoundsCore(x, y, width, height, specified);
 		}
 		protected override void OnSizeChanged(EventArgs e) {
 			base.OnSizeChanged(e);
