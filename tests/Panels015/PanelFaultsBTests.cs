@@ -83,6 +83,41 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The positions panel fills its table on the thread pool (PopulatePositionsAsync) and the table is repainted on
+        /// its own thread only: invalidated from the pool thread, Mono disposed the table's invalid region while the UI
+        /// thread painted (a native crash in GdipDeleteRegion).
+        /// </summary>
+        [Fact]
+        public void PositionsPopulateOnThePoolInvalidatesTheTableOnlyOnItsThread()
+        {
+            Positions.PositionsPanel positions = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                PositionOrderCache book = (PositionOrderCache)cache.OpenOrdersCache;
+                int before = book.Positions2.Count;
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, cache.Instruments.GetInstrumentByTradableRoute("1001", 1), PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => book.Positions2.Count > before), "the fill made no position");
+
+                positions = new Positions.PositionsPanel(Charting.AppContext.Instance, false);
+                positions.Show();
+                positions.SetPanelMode(FormActivation.PanelState.Normal);
+                QuickTableControls.QuickTable grid = positions.PositionStore;
+                bool offThread = false, onThread = false;
+                grid.Invalidated += (sender, e) => { if (grid.InvokeRequired) offThread = true; else onThread = true; };
+                ((System.Threading.Tasks.Task)typeof(Positions.PositionsPanel).GetMethod("PopulatePositionsAsync", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(positions, null)).Wait();
+                Assert.False(offThread, "the populate's pool thread invalidated the table");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return onThread && grid.Rows.Count > 0; }), "the filled table was not repainted");
+            }
+            finally
+            {
+                positions?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The panel's row menu shown with its Quick SL/TP submenu open, as the pointer opens it.</summary>
         private static ToolStripMenuItem OpenQuickSltp(Control panel, ToolStripMenuItem quickSltp)
         {

@@ -75,7 +75,8 @@ namespace QuickTableControls
         }
 
         /// <summary>
-        /// After an update: the selection keeps only the items whose rows are still in the table.
+        /// After an update: the selection keeps only the items whose rows are still in the table, which is
+        /// repainted on its own thread (the positions panel calls it from its populate's pool thread).
         /// </summary>
         public void UpdateActualSelection(object state)
         {
@@ -84,7 +85,7 @@ namespace QuickTableControls
                 return;
             }
             selectedItemIds.RemoveAll(id => !rowsByItemId.ContainsKey(id));
-            Invalidate();
+            RequestRepaint();
         }
 
         /// <summary>
