@@ -70,6 +70,50 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The full log's table takes each colour scheme the settings' OK chooses: the OK gives the open windows' tables
+        /// the colours of the scheme still active (GridColorUpdater), the scheme is switched after it, and the panels of
+        /// each tab then take the new one (WorkspaceManager.ApplyTabTheme), the full log panel its table too.
+        /// </summary>
+        [Fact]
+        public void FullLogTableTakesEachSchemeChosenInTheSettings()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace first = workspaces.ActiveWorkspace;
+            try
+            {
+                first.HostForm.Show();
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("NAME_FULL_LOGS_PANEL");
+                QuickTableControls.QuickTable grid = (QuickTableControls.QuickTable)typeof(App.Panels.FullLogsPanel).GetField("logGrid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                foreach (ThemeCode scheme in new[] { ThemeCode.Light, ThemeCode.Dark })
+                {
+                    App.Grid.GridColorUpdater.GetInstance().ApplyColors();
+                    ThemeManager.Instance.ApplyTheme(scheme, false);
+                    TalnoNor.Workspaces.WorkspaceManager.ApplyTabTheme(workspaces.FindTabItem(first), first);
+
+                    ThemeColors colors = ThemeManager.Instance.ActiveTheme.Colors;
+                    Assert.Equal(new[] { colors.TableHeaderBackColor, colors.TableHeaderForeColor, colors.TableForeColor, colors.TableAlternativeRowBackColor },
+                        new[] { grid.HeaderBackColor, grid.HeaderForeColor, grid.ForeColor, grid.AlternateRowBackColor });
+                }
+            }
+            finally
+            {
+                ThemeManager.Instance.ApplyTheme(ThemeCode.Dark, false);
+                workspaces.CloseWorkspace(first, true);
+                System.IO.File.Delete(first.FilePath);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A docked panel's full-screen button (HeaderButton.Linking: IsFullscreen) makes it a window of the screen (a child
         /// of the display's root window, not of Mono's hidden parking window, where losing its dock parent puts it), which
         /// keeps the screen's bounds when a new title lays its pane out again; pressed again, it puts the panel back in its

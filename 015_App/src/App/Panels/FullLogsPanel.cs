@@ -67,6 +67,8 @@ namespace App.Panels
 			this.messageFilterTextBox.ThemeChanged();
 			if (this.symbolFilterBox != null)
 				this.symbolFilterBox.LoadThemeResources();
+			if (this.logGrid != null)
+				this.logGrid.ThemeChanged();
 			this.addFilterButton.ApplyImages(
 				AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_plus_default.png", false),
 				AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_plus_hover.png", false),
