@@ -134,6 +134,54 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// A left click on the price cell of a position's take profit (the limit order the server binds to the position)
+        /// opens the position's modify screen, as a click on a plain working order's price cell opens the order's.
+        /// </summary>
+        [Fact]
+        public void ClickOnAPositionsTakeProfitPriceOpensItsModifyScreen()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            Positions.OrdersPanel panel = null;
+            DataCache2 cache = null;
+            try
+            {
+                cache = PositionTests.Connect(server.Address);
+                PositionOrderCache book = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                panel = new Positions.OrdersPanel(Charting.AppContext.Instance);
+                panel.Show();
+                panel.SetPanelMode(FormActivation.PanelState.Normal);
+                panel.populate();
+                QuickTableControls.QuickTable grid = panel.PositionStore;
+                var slTp = new HistoryRequests2.OrderTriggerState { StopPrice = 0.5, TrailingPrice = 1.5 };
+                cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, double.NaN, double.NaN, 10008, 10031, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false, sltpHolder: slTp));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return PositionTests.RowsOf(grid).Any(r => ((Accounts.OrderTableModel)r.Item).CurrentOrder.IsTPOrder); }), "the take profit is not listed");
+                int row = grid.Rows.IndexOf(PositionTests.RowsOf(grid).First(r => ((Accounts.OrderTableModel)r.Item).CurrentOrder.IsTPOrder));
+                Application.DoEvents();
+                System.Drawing.Point cell = Enumerable.Range(0, grid.Height).SelectMany(y => Enumerable.Range(0, grid.Width / 2).Select(x => new System.Drawing.Point(x * 2, y)))
+                    .First(p => { var hit = grid.HitTest(p); return hit.Area == QuickTableControls.HitArea.Body && hit.RowIndex == row && hit.ColumnIndex == 6; });
+                foreach (int msg in new[] { 0x201, 0x202 })
+                    Panels015.AccountLookupTests.Send(grid, msg, (IntPtr)(cell.Y << 16 | cell.X));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Screens.ModifyOrderScreen.ActivateExisting(book.Positions2[0].PositionId); }), "the click opened no modify screen of the position");
+            }
+            finally
+            {
+                foreach (Form open in Application.OpenForms.OfType<Screens.ModifyOrderScreen>().ToList())
+                    open.Close();
+                panel?.Dispose();
+                if (cache != null)
+                {
+                    PositionOrderCache book = (PositionOrderCache)cache.OpenOrdersCache;
+                    foreach (Position2 open in book.Positions2.ToList())
+                        cache.SendClosePosition(Indicators.OrderExecutor.CreateClosePositionMessage(open, Charting.ActiveTradeManager.PlacedFrom.OTHER));
+                    PositionTests.WaitFor(() => { Application.DoEvents(); return book.Positions2.Count == 0 && book.Orders.Count == 0; });
+                }
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A closed working orders panel takes no more order changes: an order placed and then modified at the
         /// server after the close comes into no row of the closed panel's table.
         /// </summary>

@@ -434,7 +434,7 @@ namespace Positions
                         // A child order takes its stop-loss/take-profit from its parent's holder.
                         // Otherwise the order's own holder is used.
                         var sltpholder = portfItem.CurrentOrder.HasParent() ?
-                            ((TradeOrder)portfItem.CurrentOrder.GetParent()).SlTpHolder : ((TradeOrder)portfItem.CurrentOrder).SlTpHolder;
+                            portfItem.CurrentOrder.GetParent().SlTpHolder : ((TradeOrder)portfItem.CurrentOrder).SlTpHolder;
                         // This is true only when stop-loss is permitted and either an SL column
                         // (41 or 43) was edited or no stop-loss exists yet. The same rule applies
                         // to take-profit on the next line.
