@@ -182,6 +182,51 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// A position's take profit (the limit order the server binds to the position) modified at the server, as its own
+        /// modify screen sends it, shows its new price in its row at once: the book tells the panel through the position's
+        /// take-profit change, whose handler updates the order's existing row.
+        /// </summary>
+        [Fact]
+        public void PositionsTakeProfitRowFollowsItsModify()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            Positions.OrdersPanel panel = null;
+            DataCache2 cache = null;
+            try
+            {
+                cache = PositionTests.Connect(server.Address);
+                PositionOrderCache book = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                panel = new Positions.OrdersPanel(Charting.AppContext.Instance);
+                panel.Show();
+                panel.SetPanelMode(FormActivation.PanelState.Normal);
+                panel.populate();
+                QuickTableControls.QuickTable grid = panel.PositionStore;
+                var slTp = new HistoryRequests2.OrderTriggerState { StopPrice = 0.5, TrailingPrice = 1.5 };
+                cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, double.NaN, double.NaN, 10008, 10031, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false, sltpHolder: slTp));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Texts(grid).Contains("1.50000"); }), "the take profit is not listed");
+                ProtectiveOrder tp = book.Orders.First(o => o.IsTPOrder);
+
+                cache.ConnectionManager.ReplaceOrder(Indicators.OrderExecutor.CreateModifyOrderMessage(tp.PositionId, tp.Instrument, tp.Amount, tp.OrderType, tp.TimeInForce, 1.6, 0, tp.BoundOrderId, tp.Account, tp.Operation, null, DateTime.MinValue, true, Charting.ActiveTradeManager.PlacedFrom.OTHER));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Math.Abs(tp.Price - 1.6) < 1e-9; }), "the take profit was not modified");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Texts(grid).Contains("1.60000") && !Texts(grid).Contains("1.50000"); }), "the take profit's row kept its old price: " + string.Join("|", Texts(grid)));
+            }
+            finally
+            {
+                panel?.Dispose();
+                if (cache != null)
+                {
+                    PositionOrderCache book = (PositionOrderCache)cache.OpenOrdersCache;
+                    foreach (Position2 open in book.Positions2.ToList())
+                        cache.SendClosePosition(Indicators.OrderExecutor.CreateClosePositionMessage(open, Charting.ActiveTradeManager.PlacedFrom.OTHER));
+                    PositionTests.WaitFor(() => { Application.DoEvents(); return book.Positions2.Count == 0 && book.Orders.Count == 0; });
+                }
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A closed working orders panel takes no more order changes: an order placed and then modified at the
         /// server after the close comes into no row of the closed panel's table.
         /// </summary>

@@ -235,7 +235,7 @@ namespace Positions
                     // lambdas read it.
                     if (object.ReferenceEquals(item.CurrentOrder, order) == false)
                         item.CurrentOrder = order;
-                    rw.updateItem(orderItem);
+                    rw.RefreshColumns(orderItem);
                 }
             }
             PopulateRow(rw);
