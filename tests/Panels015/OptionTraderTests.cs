@@ -114,10 +114,11 @@ namespace Tests.Panels015
         }
 
         /// <summary>
-        /// An option trader panel on XYZ, opened into a workspace as the menu opens it, shows the chain's quotes
-        /// once the workspaces have started (WorkspaceManager.RestoreWorkspaces, as the main window's start runs
-        /// it): the workspaces' update thread has the chain's tables take the values of the drawn rows that the
-        /// quotes marked changed, and the row keeps following its option's streamed quotes.
+        /// An option trader panel on XYZ, opened into a workspace as the menu opens it, shows its calls beside their
+        /// strikes, both scrolled to the centred strike, and the chain's quotes once the workspaces have started
+        /// (WorkspaceManager.RestoreWorkspaces, as the main window's start runs it): the workspaces' update thread has
+        /// the chain's tables take the values of the drawn rows that the quotes marked changed, and the row keeps
+        /// following its option's streamed quotes.
         /// </summary>
         [Fact]
         public void ChainFollowsQuotesOnceTheWorkspacesStart()
@@ -155,7 +156,13 @@ namespace Tests.Panels015
                     typeof(Control).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic)
                         .Invoke(calls, new object[] { new PaintEventArgs(graphics, new Rectangle(0, 0, 800, 300)) });
                 }
-                QuickTableControls.TableRow row = ((List<QuickTableControls.TableRow>)typeof(QuickTableControls.QuickTable).GetField("cachedRows", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(calls)).First();
+                // The chain, two rows high, centres its selected strike (100, the third): the calls follow the strikes'
+                // scroll place after their next paint.
+                QuickTableControls.QuickTable strikes = (QuickTableControls.QuickTable)typeof(OptionChainTable).GetField("strikeTable", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chain);
+                Func<QuickTableControls.TableRow> drawn = () => ((List<QuickTableControls.TableRow>)typeof(QuickTableControls.QuickTable).GetField("cachedRows", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(calls)).First();
+                Assert.True(ChartScriptTests.WaitFor(() => strikes.GetBorderWidth() > 0 && calls.GetBorderWidth() == strikes.GetBorderWidth() && calls.rows.IndexOf(drawn()) == calls.GetBorderWidth()),
+                    "the calls stay at row " + calls.GetBorderWidth() + ", the strikes at " + strikes.GetBorderWidth());
+                QuickTableControls.TableRow row = drawn();
                 Func<string> shown = () => string.Join("|", Enumerable.Range(0, calls.tableColumns.Count).Select(i => row.Cells[i, true]?.FormattedText));
                 string first = shown();
 

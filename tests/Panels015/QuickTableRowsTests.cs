@@ -306,6 +306,55 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// A table wheel-scrolled to its end shows its first row again once it is made taller, and one scrolled to its
+        /// end that loses rows (a cancel of all orders) shows every row left: the size change and the removal clamp the
+        /// scroll place after the table's next paint (ScrollToCurrent).
+        /// </summary>
+        [Fact]
+        public void ScrolledTableShowsItsFirstRowWhenMadeTallerOrWhenRowsLeave()
+        {
+            using (Form form = new Form { Size = new Size(400, 200) })
+            {
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill };
+                form.Controls.Add(table);
+                table.BindTable(new PriceRow("0", "", 0), null);
+                form.Show();
+                for (int i = 1; i <= 17; i++)
+                    table.GetOrCreateRow(new PriceRow(i.ToString(), "S" + i, i));
+                LetRepaintsRun();
+                MethodInfo wheel = typeof(QuickTable).GetMethod("OnMouseWheel", BindingFlags.NonPublic | BindingFlags.Instance);
+                wheel.Invoke(table, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 50, -1200) });
+                LetRepaintsRun();
+                Assert.True(table.GetBorderWidth() > 0, "the wheel did not scroll the table");
+
+                form.Size = new Size(400, 700);
+                LetRepaintsRun();
+                Assert.Equal(0, table.GetBorderWidth());
+
+                form.Size = new Size(400, 200);
+                LetRepaintsRun();
+                wheel.Invoke(table, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 50, -1200) });
+                LetRepaintsRun();
+                Assert.True(table.GetBorderWidth() > 0, "the wheel did not scroll the smaller table");
+                for (int i = 1; i <= 15; i++)
+                    table.RemoveRow(i.ToString());
+                LetRepaintsRun();
+                Assert.Equal(0, table.GetBorderWidth());
+                form.Close();
+            }
+        }
+
+        /// <summary>Lets the table's queued repaints and what runs after them run.</summary>
+        private static void LetRepaintsRun()
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
         private static List<string> Symbols(QuickTable table)
         {
             List<string> symbols = new List<string>();

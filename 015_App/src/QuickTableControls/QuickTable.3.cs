@@ -289,7 +289,7 @@ namespace QuickTableControls
 							selectedItemIds.Remove(id);
 							RaiseSelectionChanged();
 						}
-						pendingAction = ScrollToCurrent;
+						tableView.AfterRefresh = ScrollToCurrent;
 						tableView.NeedsRedraw = true;
 						isDirty = true;
 					}

@@ -224,7 +224,7 @@ namespace QuickTableControls {
 
 								// Expanding or collapsing changes the row count, so the scroll
 								// position is clamped again after the next paint.
-								handleAfterPainting = ScrollToCurrent;
+								firstPaintCallback = ScrollToCurrent;
 							}
 						}
 						else if (rows[HU.RowIndex].Selectable)
@@ -395,8 +395,8 @@ namespace QuickTableControls {
 			// Only false is ever stored here, so passing true leaves the earlier setting
 			// unchanged.
 			if(!deletePaintCall)
-				deletingPaintCall	= deletePaintCall;
-			handleAfterPainting		= AfterPaintingCall;
+				firstPaintDone	= deletePaintCall;
+			firstPaintCallback		= AfterPaintingCall;
 		}
 		private void ScrollToCurrent()
 		{

@@ -415,7 +415,7 @@ namespace QuickTableControls
                 this.isDirty = true;
                 // The view scrolls back to the current row on the next pass, because filtering may
                 // have removed rows above it.
-                this.pendingAction = ScrollToCurrent;
+                this.tableView.AfterRefresh = ScrollToCurrent;
                 this.tableView.NeedsRedraw = true;
 
                 CollectUpdateColumns();

@@ -187,14 +187,20 @@ namespace QuickTableControls
             return null;
         }
 
-        /// <summary>Takes the row height and the client size again after the font or the size changed.</summary>
+        /// <summary>
+        /// Takes the row height and the client size again after the font or the size changed; the scroll place is
+        /// clamped after the next paint, as after a removal, so a taller table shows its first rows again.
+        /// </summary>
         private void RecalculateVisibleRows()
         {
             clientWidth = ClientSize.Width;
             clientHeight = ClientSize.Height;
             visibleRowCount = rowHeight > 0 ? Math.Max(0, clientHeight / rowHeight - (showHeader ? 1 : 0)) : 0;
             if (tableView != null)
+            {
+                tableView.AfterRefresh = ScrollToCurrent;
                 tableView.HasToUpdateSize = true;
+            }
         }
 
         protected override void OnSizeChanged(EventArgs e)

@@ -172,7 +172,6 @@ namespace QuickTableControls
         private bool rowDragEnabled;
         private RowReorderMode reorderMode;
         private bool reopenEditor;
-        private Action pendingAction;
         private ApplicationPanelBase parentPanel;
         private LayoutState layoutState;
         private bool isSortActive;
@@ -185,7 +184,6 @@ namespace QuickTableControls
         private SolidBrush hoverTextBrush;
         private int horizontalScale;
         private bool hasHorizontalScroll;
-        private Action<QuickTable> handleAfterPainting;
         private string guid;
         private Brush groupTextBrush;
         private Rectangle groupButtonBounds;
@@ -340,7 +338,6 @@ namespace QuickTableControls
         private bool disposed;
         private SolidBrush disabledForeBrush;
         private List<int> dirtyColumnIndexes = new List<int>();
-        private bool deletingPaintCall;
         private Alert currentAlert;
         private string countText;
         private bool countLabelEnabled;
