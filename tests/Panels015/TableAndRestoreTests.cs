@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using AccountSelection;
@@ -74,7 +75,7 @@ namespace Tests.Panels015
         /// <summary>
         /// A table grouped by a column (SortColumnIndex2, as the group-by menus set it) paints each group's bar in the
         /// theme's group colours: every bar is filled with the group back colour (a group that threw stopped the paint
-        /// before the next group's bar).
+        /// before the next group's bar), and a collapsed group's bar shows its name.
         /// </summary>
         [Fact]
         public void GroupedTablePaintsItsGroupBars()
@@ -88,6 +89,7 @@ namespace Tests.Panels015
                 form.Show();
                 table.GetOrCreateRow(new ExchangeRow("EUR/USD", "STANDIN"));
                 table.GetOrCreateRow(new ExchangeRow("XYZ", "OTHER"));
+                table.CollapseAllGroups();
                 Application.DoEvents();
 
                 using (Bitmap picture = new Bitmap(table.Width, table.Height))
@@ -100,9 +102,85 @@ namespace Tests.Panels015
                         Assert.True(group.Bounds.Height > 0, "the group's bar was not laid out");
                         Color bar = picture.GetPixel(group.Bounds.Right - 60, group.Bounds.Top + group.Bounds.Height / 2);
                         Assert.Equal(table.GroupBackColor.ToArgb(), bar.ToArgb());
+                        bool label = false;
+                        for (int x = group.Bounds.Left + 26; x < group.Bounds.Left + 60; x++)
+                            for (int y = group.Bounds.Top; y < group.Bounds.Bottom; y++)
+                                label |= picture.GetPixel(x, y).ToArgb() != bar.ToArgb();
+                        Assert.True(label, "the collapsed group's name is not drawn");
                     }
                 }
                 form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The positions panel grouped by symbol (its group-by menu): a click on a group row collapses the group and a
+        /// second click expands it again, collapsing all (a ctrl+click) hides every group's rows, and a workspace written
+        /// and read back as at a restart brings the groups back as they were left (the table's groupsState).
+        /// </summary>
+        [Fact]
+        public void GroupRowClickTogglesItsGroupAndTheGroupsComeBackAfterARestart()
+        {
+            var cache = Tests.Core018.PositionTests.Connect(server.Address);
+            var account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+            var book = (TradeHistory.PositionOrderCache)cache.OpenOrdersCache;
+            int before = book.Positions2.Count;
+            foreach (string tradable in new[] { "1001", "1002" })
+                cache.ConnectionManager.PlaceOrder(Tests.Core018.PositionTests.MarketOrder(cache, cache.Instruments.GetInstrumentByTradableRoute(tradable, 1), Tests.Core018.PositionTests.Buy, account));
+            Assert.True(Tests.Core018.PositionTests.WaitFor(() => book.Positions2.Count >= before + 2), "the fills made no positions");
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            TalnoNor.Workspaces.Workspace restored = null;
+            try
+            {
+                workspace.HostForm.Show();
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
+                panel.populate();
+                QuickTable table = panel.PositionStore;
+                Assert.True(PumpUntil(() => !table.IsUpdating && table.Rows.Count >= 2), "the positions are not listed");
+                table.SortColumnIndex2 = 0;
+                table.RebuildGroups(null);
+                QuickTableControls.GroupRow[] groups = table.rows.OfType<QuickTableControls.GroupRow>().ToArray();
+                Assert.True(groups.Length >= 2, "the positions are not grouped by symbol");
+                QuickTableControls.GroupRow group = groups[0];
+                Assert.True(PumpUntil(() => group.Bounds.Height > 0), "the group row is not laid out");
+                MethodInfo mouseDown = typeof(QuickTable).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+                MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, group.Bounds.Left + 150, group.Bounds.Top + group.Bounds.Height / 2, 0);
+                mouseDown.Invoke(table, new object[] { click });
+                Assert.False(group.IsExpanded || group.ChildRows.Any(r => r.ParentExpanded), "the click did not collapse the group");
+                mouseDown.Invoke(table, new object[] { click });
+                Assert.True(group.IsExpanded && group.ChildRows.All(r => r.ParentExpanded), "the second click did not expand the group");
+                table.CollapseAllGroups();
+                Assert.DoesNotContain(groups, g => g.IsExpanded);
+                table.ExpandAllGroups();
+                mouseDown.Invoke(table, new object[] { click });
+
+                XmlDocument saved = workspace.BuildXmlDocument();
+                Close(workspaces, workspace);
+                workspace = null;
+                workspaces.AddNewWorkspace();
+                restored = workspaces.ActiveWorkspace;
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    saved.Save(stream);
+                    Assert.True(restored.LoadFromStream(stream, "restored.wrk"));
+                }
+                restored.ApplyXmlSettings();
+                restored.PopulateAllPanels(null);
+                table = Assert.Single(restored.PanelList.Cast<App.Panels.ApplicationPanelBase>()).PositionStore;
+                Func<string, QuickTableControls.GroupRow> find = name => table.rows.OfType<QuickTableControls.GroupRow>().FirstOrDefault(g => g.GroupName == name);
+                Assert.True(PumpUntil(() => !table.IsUpdating && find(group.GroupName) != null && find(groups[1].GroupName) != null), "the positions are not grouped after the restart");
+                Assert.False(find(group.GroupName).IsExpanded || find(group.GroupName).ChildRows.Any(r => r.ParentExpanded), "the collapsed group came back expanded");
+                Assert.True(find(groups[1].GroupName).IsExpanded, "the expanded group came back collapsed");
+            }
+            finally
+            {
+                if (workspace != null)
+                    Close(workspaces, workspace);
+                if (restored != null)
+                    Close(workspaces, restored);
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
 

@@ -138,6 +138,8 @@ namespace Positions
             // cancelled.
             PositionStore.BeginUpdate();
             PositionStore.IsUpdating = true;
+            // Group expansion is saved before ResetRows so that EndUpdate can restore it after reloading.
+            PositionStore.SaveGroupExpansion();
             PositionStore.ResetRows();
         }
 

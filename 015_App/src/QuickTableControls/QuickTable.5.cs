@@ -197,14 +197,14 @@ namespace QuickTableControls {
 					if (HU.RowIndex != -1)
 					{
 						GroupRow HC = rows[HU.RowIndex] as GroupRow;
-						if (HC != null && isGrouped)
+						if (HC != null && groupingEnabled)
 						{
 							ItemInfo pp;
 							if (groupLinkRect.Contains(mouseDownLocation) && ColumnSettingsByName.TryGetValue(HC.GroupName, out pp))
 							{
 								OnGroupLinkClicked(pp.ProductId);
 							}
-							else if (isGrouped)
+							else if (groupingEnabled)
 							{
 								if (!selectionMode.HasFlag(TableSelectionMode.KeepSelection))
 								{
@@ -542,7 +542,7 @@ namespace QuickTableControls {
 
 		public void CollapseAllGroups()
 		{
-			if (isGrouped)
+			if (groupingEnabled)
 			{
 				foreach (KeyValuePair<string, GroupRow> i in visibleRows)
 				{

@@ -518,10 +518,10 @@ namespace QuickTableControls
             {
                 lock (rowsByItemId)
                 {
-                    rememberGroupByCollapse = new Dictionary<string, bool>();
+                    groupsExpanded = new Dictionary<string, bool>();
                     foreach (KeyValuePair<string, GroupRow> keyValuePair in visibleRows)
                     {
-                        rememberGroupByCollapse[keyValuePair.Value.GroupName] = keyValuePair.Value.IsExpanded;
+                        groupsExpanded[keyValuePair.Value.GroupName] = keyValuePair.Value.IsExpanded;
                     }
                 }
             }
@@ -531,20 +531,20 @@ namespace QuickTableControls
         {
             if (visibleRows != null && visibleRows.Count > 0)
             {
-                if (rememberGroupByCollapse != null && rememberGroupByCollapse.Count > 0)
+                if (groupsExpanded != null && groupsExpanded.Count > 0)
                 {
                     foreach (var group in visibleRows)
                     {
-                        if (rememberGroupByCollapse.ContainsKey(group.Value.GroupName))
+                        if (groupsExpanded.ContainsKey(group.Value.GroupName))
                         {
                             // Saved state only overrides a group whose current state differs, so
                             // Expand and Collapse never run on a group that is already in the
                             // asked-for state.
-                            if (!group.Value.IsExpanded && rememberGroupByCollapse[group.Value.GroupName])
+                            if (!group.Value.IsExpanded && groupsExpanded[group.Value.GroupName])
                             {
                                 group.Value.Expand();
                             }
-                            else if (group.Value.IsExpanded && !rememberGroupByCollapse[group.Value.GroupName])
+                            else if (group.Value.IsExpanded && !groupsExpanded[group.Value.GroupName])
                             {
                                 group.Value.Collapse();
                             }

@@ -662,7 +662,7 @@ namespace QuickTableControls
 				return false;
 			else if (this.checkedOnly && (row.Item != null) && ((Accounts.TableItemBase) (object)row.Item).CheckedState != System.Windows.Forms.CheckState.Checked)
 				return false;
-			else if (this.isGrouped && (row.ParentRow != null) && !this.includeGroupedRows)
+			else if (this.groupingEnabled && (row.ParentRow != null) && !this.includeGroupedRows)
 				return false;
 			else
 				return true;

@@ -232,6 +232,7 @@ namespace QuickTableControls
             groupHotBrush = new SolidBrush(colors.TableGroupRowHoverBackgroundColor);
             groupPen = new Pen(colors.TableGroupRowDefaultBorderColor);
             groupHotPen = new Pen(colors.TableGroupRowHoverBorderColor);
+            groupTextBrush = new SolidBrush(colors.TableGroupForeColor);
             GroupHeaderBackColor = colors.TableGroupRowDefaultBackgroundColor;
             TotalRowBackColor = colors.TableTotalBackColor;
             FooterBackColor = colors.TableTotalBackColor;

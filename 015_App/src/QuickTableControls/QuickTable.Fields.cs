@@ -80,7 +80,6 @@ namespace QuickTableControls
         private bool IsHoverActive;
         private int visibleRowCount;
         private Rectangle verticalThumb;
-        private Dictionary<string, bool> rememberGroupByCollapse;
         private Rectangle horizontalThumb;
         private bool horizontalScrollVisible;
         private Dictionary<string, bool> groupsExpanded;
@@ -112,7 +111,6 @@ namespace QuickTableControls
         private bool showGroupExpanders = true;
         private Color selectionBackColor;
         private bool isResetting;
-        private bool isGrouped;
         private Pen hoverRowPen;
         private bool hideScrollBars;
         public string emptyText;

@@ -327,11 +327,15 @@ namespace QuickTableControls
             isBatchUpdating = true;
         }
 
-        /// <summary>Ends a batch of row changes: the rows are sorted and the table repainted.</summary>
+        /// <summary>
+        /// Ends a batch of row changes: the rows are sorted, the groups the batch made take their saved expansion
+        /// again (RestoreGroupExpansion, as after RebuildGroups) and the table is repainted.
+        /// </summary>
         public void EndUpdate(object state)
         {
             isBatchUpdating = false;
             SortRows();
+            RestoreGroupExpansion();
             RequestRepaint();
         }
 #endregion

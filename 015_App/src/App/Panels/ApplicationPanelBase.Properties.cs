@@ -12,7 +12,8 @@ namespace App.Panels
         /// dock layout ("guid", PersistId), by which the layout finds the panel again on load, and its symbol link
         /// colour ("SymbolLinkColor"), so that linked panels stay linked, and whether it floats ("topMostApplicationLevel")
         /// and is detached ("isDetached"), so that a panel in a window of its own comes back in one, and that window's
-        /// place and size ("detachX", "detachY", "detachW", "detachH"), at which the detach puts it again.
+        /// place and size ("detachX", "detachY", "detachW", "detachH"), at which the detach puts it again; then its table's
+        /// items (AddQuickTableProperties), the state of its groups among them.
         /// </summary>
         private void ListCommonProperties()
         {
@@ -33,6 +34,7 @@ namespace App.Panels
                 new PropertyItem("detachW", detachW, 0, "property.hidden"),
                 new PropertyItem("detachH", detachH, 0, "property.hidden")
             };
+            AddQuickTableProperties();
         }
     }
 }
