@@ -136,13 +136,12 @@ namespace Tests.Panels015
             {
                 workspace.HostForm.Show();
                 App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
-                panel.populate();
                 QuickTable table = panel.PositionStore;
-                Assert.True(PumpUntil(() => !table.IsUpdating && table.Rows.Count >= 2), "the positions are not listed");
+                Assert.True(PumpUntil(() => !table.IsUpdating && new[] { "EUR/USD", "GBP/USD" }.All(s => table.Rows.Any(r => r.Cells[0, true].Text == s))), "the positions are not listed");
                 table.SortColumnIndex2 = 0;
                 table.RebuildGroups(null);
-                QuickTableControls.GroupRow[] groups = table.rows.OfType<QuickTableControls.GroupRow>().ToArray();
-                Assert.True(groups.Length >= 2, "the positions are not grouped by symbol");
+                QuickTableControls.GroupRow[] groups = table.rows.OfType<QuickTableControls.GroupRow>().Where(g => g.GroupName.EndsWith("/USD")).ToArray();
+                Assert.Equal(2, groups.Length);
                 QuickTableControls.GroupRow group = groups[0];
                 Assert.True(PumpUntil(() => group.Bounds.Height > 0), "the group row is not laid out");
                 MethodInfo mouseDown = typeof(QuickTable).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -173,6 +172,10 @@ namespace Tests.Panels015
                 Assert.True(PumpUntil(() => !table.IsUpdating && find(group.GroupName) != null && find(groups[1].GroupName) != null), "the positions are not grouped after the restart");
                 Assert.False(find(group.GroupName).IsExpanded || find(group.GroupName).ChildRows.Any(r => r.ParentExpanded), "the collapsed group came back expanded");
                 Assert.True(find(groups[1].GroupName).IsExpanded, "the expanded group came back collapsed");
+                // The regrouping the restored layout queues, run over groups as the populate makes them (expanded).
+                table.ExpandAllGroups();
+                table.RebuildGroups(null);
+                Assert.False(find(group.GroupName).ChildRows.Any(r => r.ParentExpanded), "the regrouping showed the collapsed group's rows");
             }
             finally
             {

@@ -537,14 +537,13 @@ namespace QuickTableControls
                     {
                         if (groupsExpanded.ContainsKey(group.Value.GroupName))
                         {
-                            // Saved state only overrides a group whose current state differs, so
-                            // Expand and Collapse never run on a group that is already in the
-                            // asked-for state.
-                            if (!group.Value.IsExpanded && groupsExpanded[group.Value.GroupName])
+                            // A group made anew by RebuildGroups is not expanded while its rows are
+                            // still shown, so the saved state is applied whatever the group's flag.
+                            if (groupsExpanded[group.Value.GroupName])
                             {
                                 group.Value.Expand();
                             }
-                            else if (group.Value.IsExpanded && !groupsExpanded[group.Value.GroupName])
+                            else
                             {
                                 group.Value.Collapse();
                             }
