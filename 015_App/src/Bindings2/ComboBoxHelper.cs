@@ -107,7 +107,8 @@ namespace Bindings2
                     return string.Equals(a.ToString(), b.ToString(), StringComparison.Ordinal);
                 }
             }
-            return false;
+            // A value given by its text (a font family by its name) stands for the item whose value shows that text.
+            return b is string && string.Equals(a.ToString(), (string)b, StringComparison.Ordinal);
         }
 
         private static int IndexOfValue(object combo, object value)

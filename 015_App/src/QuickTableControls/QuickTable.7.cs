@@ -435,6 +435,9 @@ namespace QuickTableControls
                         // Group rows from the last build are taken out of the flat row list before
                         // rebuilding, so old headers never stay next to the new ones.
                         rows.Remove(keyValuePair.Value);
+                        // Ungrouped, a collapsed group's rows are shown again (a tree row as its parent has it).
+                        if (scrollDirection == -1)
+                            keyValuePair.Value.Expand();
                     }
                     visibleRows.Clear();
                 }

@@ -68,7 +68,7 @@ namespace QuickTableControls
         private int totalColumnWidth;
         private bool showHeader = true;
         private Panel editorPanel;
-        private CellBorderStyle2 borderStyle;
+        private CellBorderStyle2 borderStyle = CellBorderStyle2.None;
         private int clientWidth;
         private int totalRowCount;
         private QuickTableComparingType[] comparingTypes = new QuickTableComparingType[0];

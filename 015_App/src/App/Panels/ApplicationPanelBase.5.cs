@@ -818,7 +818,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
 
                 // The combo labels map to stored grid-line values out of order: none is 3, all is
                 // 2, vertical is 0 and horizontal is 1.
-                legacyItems.Add(new PropertyItem("property.gridShow", (int)PositionStore.GridLines, 185, "property.appearance")
+                legacyItems.Add(new PropertyItem("property.gridShow", (int)PositionStore.CellBorder, 185, "property.appearance")
                     {
                         Items = new object[4]{
                     new com.TalnoNor.Trading.util.Utils.ComboItem(global::Charting.Localization2.Translate("property.gridType.none"), 3),
