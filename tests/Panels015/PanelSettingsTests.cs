@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
 using App.Runtime;
 using Charting;
@@ -144,6 +148,66 @@ namespace Tests.Panels015
 
                 Assert.Contains("ScalperTradingModel", settings.OuterXml);
                 Assert.Equal(4, ((System.Collections.IList)DynProperty.GetValue(restored.Properties, "ScalperTradingModel", null)).Count);
+            }
+        }
+
+        /// <summary>
+        /// A watchlist's settings window (its row menu's panel.menu.ColumnsManager), page View: the Font item shows the
+        /// table's family, and bold changed alone and applied makes the table's font bold, in the same family and size.
+        /// </summary>
+        [Fact]
+        public void TableFontItemShowsTheFamilyAndAppliesBoldAlone()
+        {
+            OpenPanel().Dispose();
+            // The session's data cache, as the connection's after logon (the watchlist listens to its instruments).
+            if (TradeApplication.Instance.TradeManager.DCache == null)
+            {
+                TradeApplication.Instance.TradeManager.AddVendor("Local");
+                TradeApplication.Instance.TradeManager.ApplyActiveConnections(new List<Connections.VendorConnection> { new Connections.VendorConnection { Name = "Local" } });
+            }
+            // The settings window asks the builder whether the panel is one of its own.
+            if (Builder.BuilderManager.Instance == null)
+                Builder.BuilderManager.Startup();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            var form = new Form { ShowInTaskbar = false, Size = new System.Drawing.Size(500, 400) };
+            var panel = new Positions.WatchlistPanel(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+            Form settings = null;
+            try
+            {
+                form.Controls.Add(panel);
+                form.Show();
+                panel.Show();
+                System.Drawing.Font before = panel.PositionStore.Font;
+                panel.preparePopup();
+                panel.GetMenuCommandById("panel.menu.ColumnsManager").PerformClick();
+                settings = Application.OpenForms.OfType<Screens.PanelSettingsScreen>().Single();
+                BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+                PropertyInfo category = typeof(Screens.PanelSettingsScreen).GetProperty("SelectedCategory", flags);
+                category.SetValue(settings, Enum.Parse(category.PropertyType, "View"));
+                var page = (Control)typeof(Screens.PanelSettingsScreen).GetField("categoryScrollablePanel", flags).GetValue(settings);
+                var editor = (AccountSelection.FontSelector)page.Controls.Find("Font", true).Single();
+                var family = (AdvancedComboBox)typeof(AccountSelection.FontSelector).GetField("fontComboBox", flags).GetValue(editor);
+                Assert.Equal(before.FontFamily.Name, family.SelectedItem?.ToString());
+
+                ((AdvancedButton)typeof(AccountSelection.FontSelector).GetField("boldButton", flags).GetValue(editor)).Checked = true;
+                typeof(Screens.PanelSettingsScreen).GetMethod("OnApplyClick", flags).Invoke(settings, new object[] { null, EventArgs.Empty });
+
+                System.Drawing.Font after = panel.PositionStore.Font;
+                Assert.True(after.Bold, "the table's font is not bold");
+                Assert.Equal(before.FontFamily.Name, after.FontFamily.Name);
+                Assert.Equal(before.SizeInPoints, after.SizeInPoints, 1);
+            }
+            finally
+            {
+                settings?.Close();
+                panel.destroy();
+                form.Close();
+                form.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
             }
         }
     }
