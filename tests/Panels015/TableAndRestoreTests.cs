@@ -188,6 +188,52 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The positions panel grouped by symbol with its groups collapsed, then ungrouped by its group-by item on the
+        /// same column (ApplicationPanelBase.OnGroupByItemClicked, whose rebuild runs on the tables' worker): every
+        /// position row is shown again, not only those of the groups that were expanded.
+        /// </summary>
+        [Fact]
+        public void UngroupingWithACollapsedGroupShowsItsRows()
+        {
+            var cache = Tests.Core018.PositionTests.Connect(server.Address);
+            var account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+            cache.ConnectionManager.PlaceOrder(Tests.Core018.PositionTests.MarketOrder(cache, cache.Instruments.GetInstrumentByTradableRoute("1001", 1), Tests.Core018.PositionTests.Buy, account));
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            try
+            {
+                workspace.HostForm.Show();
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
+                QuickTable table = panel.PositionStore;
+                Assert.True(PumpUntil(() => !table.IsUpdating && table.Rows.Any(r => r.Cells[0, true].Text == "EUR/USD")), "the position is not listed");
+                MethodInfo groupBy = typeof(App.Panels.ApplicationPanelBase).GetMethod("OnGroupByItemClicked", BindingFlags.NonPublic | BindingFlags.Instance);
+                ToolStripItemClickedEventArgs bySymbol = new ToolStripItemClickedEventArgs(new ToolStripMenuItem { Tag = new App.Panels.GroupByTag(0, 0) });
+                Utils.StartQuickTableProcessor();
+                void ClickGroupBy()
+                {
+                    groupBy.Invoke(panel, new object[] { null, bySymbol });
+                    // The worker runs its jobs in turn, so one queued after the rebuild has run once the rebuild is done.
+                    bool rebuilt = false;
+                    Utils.QueueJob(new Charting.WorkItem(state => rebuilt = true, null));
+                    Assert.True(PumpUntil(() => rebuilt), "the tables' worker did not rebuild the groups");
+                }
+
+                ClickGroupBy();
+                Assert.Contains(table.Rows, r => r is QuickTableControls.GroupRow);
+                table.CollapseAllGroups();
+                ClickGroupBy();
+                Assert.Equal(-1, table.SortColumnIndex2);
+                Assert.DoesNotContain(table.Rows, r => r is QuickTableControls.GroupRow || !r.ParentExpanded);
+            }
+            finally
+            {
+                Close(workspaces, workspace);
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A workspace holding the heatmap and the builder's find panel, written (BuildXmlDocument, as the close does)
         /// and read back into a workspace as the start does (its panels made by their saved names, their settings set,
         /// then populated with their modes): each panel comes back allowed, the find panel as the one the find keys
