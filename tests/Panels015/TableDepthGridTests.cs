@@ -1,13 +1,25 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using com.TalnoNor.Trading.util;
+using QuickTableControls;
+using Tests.Connect006;
 using Xunit;
 
 namespace Tests.Panels015
 {
-    public class TableDepthGridTests
+    public class TableDepthGridTests : IClassFixture<StandInServer>
     {
+        private readonly StandInServer server;
+
+        public TableDepthGridTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
         /// <summary>
         /// The market-depth grid (App.Tables.QuickTable) draws its content into its back buffer and copies it to the
         /// screen in its paint (a memory context, the buffer selected into it, BitBlt): on screen its header row
@@ -49,6 +61,67 @@ namespace Tests.Panels015
                 }
                 Assert.True(colours.Count > 2, "the grid's header is not drawn: " + colours.Count + " colour(s)");
                 form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The positions panel's grid lines item (property.gridShow, as the panel lists it for its settings dialog): its
+        /// combo entry "all" applied through the panel's callBack (as the dialog's OK) makes the table draw a vertical line
+        /// after its first column and a horizontal one under a row, "none" neither, and the item listed again shows the
+        /// entry picked.
+        /// </summary>
+        [Fact]
+        public void GridLinesItemDrawsThePickedLinesAndShowsThePick()
+        {
+            var cache = Tests.Core018.PositionTests.Connect(server.Address);
+            var account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+            cache.ConnectionManager.PlaceOrder(Tests.Core018.PositionTests.MarketOrder(cache, cache.Instruments.GetInstrumentByTradableRoute("1001", 1), Tests.Core018.PositionTests.Buy, account));
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            try
+            {
+                workspace.HostForm.Show();
+                workspace.HostForm.Size = new Size(800, 600);
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
+                QuickTable table = panel.PositionStore;
+                System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                while ((table.IsUpdating || table.Rows.Count == 0 || table.Rows[0].Bounds.Height == 0) && watch.ElapsedMilliseconds < 10000)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Assert.True(table.Rows.Count > 0 && table.Rows[0].Bounds.Height > 0, "the position is not listed");
+
+                foreach (var pick in new[] { new { Key = "property.gridType.all", Lines = true }, new { Key = "property.gridType.none", Lines = false } })
+                {
+                    ArrayList properties = panel.Properties;
+                    Charting.DynProperty item = Charting.DynProperty.FindProperty(properties, "property.gridShow");
+                    Utils.ComboItem entry = item.Items.Cast<Utils.ComboItem>().Single(i => i.Text == Charting.Localization2.Translate(pick.Key));
+                    item.Value = entry.value;
+                    panel.callBack(properties);
+
+                    using (Bitmap picture = new Bitmap(table.Width, table.Height))
+                    {
+                        table.DrawToBitmap(picture, new Rectangle(0, 0, table.Width, table.Height));
+                        Rectangle row = table.Rows[0].Bounds;
+                        Rectangle first = table.Columns.Where(c => c.HeaderBounds.Width > 0).OrderBy(c => c.HeaderBounds.Left).First().HeaderBounds;
+                        int grid = table.SeparatorColor.ToArgb();
+                        Assert.True(pick.Lines == (picture.GetPixel(first.Right, row.Top + row.Height / 2).ToArgb() == grid), pick.Key + ": the vertical line is " + (pick.Lines ? "not drawn" : "drawn"));
+                        Assert.True(pick.Lines == (picture.GetPixel(first.Left + 3, row.Bottom - 1).ToArgb() == grid), pick.Key + ": the horizontal line is " + (pick.Lines ? "not drawn" : "drawn"));
+                    }
+                    Assert.Equal(entry.value, Charting.DynProperty.FindProperty(panel.Properties, "property.gridShow").Value);
+                }
+            }
+            finally
+            {
+                foreach (App.Panels.ApplicationPanelBase panel in workspace.PanelList.Cast<object>().OfType<App.Panels.ApplicationPanelBase>().ToList())
+                {
+                    workspace.RemovePanel(panel);
+                    panel.Dispose();
+                }
+                workspaces.CloseWorkspace(workspace, false);
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
     }
