@@ -124,5 +124,61 @@ namespace Tests.Panels015
                 TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// The market depth's grid lines item on EUR/USD: "all" applied through the panel's callBack draws its tables'
+        /// lines below the header in the depth's grid colour (the theme's, as a new panel gets it), "none" none.
+        /// </summary>
+        [Fact]
+        public void DepthGridLinesItemDrawsThePickedLines()
+        {
+            new Tests.Chart017.ChartHistoryTests(server).Connect();
+            App.Runtime.ThemeManager.Colors = new App.Runtime.BitmapLoader(Charting.Localization2.GetBitmap);
+            App.Runtime.ThemeManager.CursorSource = new App.Runtime.CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            App.Runtime.ThemeManager.Buttons = new App.Runtime.IconLoader(Charting.Localization2.GetIcon);
+            App.Runtime.ThemeManager.Lookup = new App.Runtime.StringLoader(Charting.Localization2.Translate);
+            com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm.myDesignMode = false;
+            _ = Screens.MainForm.Instance.Handle;
+            using (var panel = new Positions.MarketDepthPanel(Charting.AppContext.Instance) { StartPosition = FormStartPosition.Manual, Location = new Point(50, 50), Size = new Size(500, 600) })
+            {
+                panel.Show();
+                typeof(Positions.MarketDepthPanel).GetMethod("OnSymbolChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(panel, new object[] { TradeHistory.TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD") });
+                int grid = panel.DepthView.FocusedItemForeColor.ToArgb();
+                foreach (var pick in new[] { new { Key = "property.gridType.all", Lines = true }, new { Key = "property.gridType.none", Lines = false } })
+                {
+                    ArrayList properties = panel.Properties;
+                    Charting.DynProperty item = Charting.DynProperty.FindProperty(properties, "property.gridShow");
+                    item.Value = item.Items.Cast<Utils.ComboItem>().Single(i => i.Text == Charting.Localization2.Translate(pick.Key)).value;
+                    panel.callBack(properties);
+
+                    int drawn = 0;
+                    System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                    while (watch.ElapsedMilliseconds < (pick.Lines && drawn == 0 ? 15000 : 1500))
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(50);
+                        drawn = 0;
+                        foreach (App.Tables.QuickTable table in MarketDepthTests.Descendants(panel).OfType<App.Tables.QuickTable>().Where(t => t.Visible && t.Height > 100))
+                        {
+                            // Below the header (25 pixels), which draws its own column separators.
+                            Rectangle rows = table.RectangleToScreen(new Rectangle(0, 26, table.Width, 75));
+                            using (Bitmap screen = new Bitmap(rows.Width, rows.Height))
+                            {
+                                using (Graphics graphics = Graphics.FromImage(screen))
+                                {
+                                    graphics.CopyFromScreen(rows.Location, Point.Empty, rows.Size);
+                                }
+                                for (int x = 0; x < screen.Width; x++)
+                                    for (int y = 0; y < screen.Height; y++)
+                                        drawn += screen.GetPixel(x, y).ToArgb() == grid ? 1 : 0;
+                            }
+                        }
+                    }
+                    Assert.True(pick.Lines ? drawn > 200 : drawn == 0, pick.Key + ": " + drawn + " pixel(s) of the grid colour");
+                }
+                panel.Close();
+            }
+            TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+        }
     }
 }

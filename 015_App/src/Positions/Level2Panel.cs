@@ -1701,6 +1701,7 @@ namespace Positions
                 var colors = AppContext2.Instance.ThemeColors.Colors;
 
                 FocusedItemColor = colors.MarketDepth_focused_item_color;
+                FocusedItemForeColor = colors.TableGridColor;
 
                 var bidBackBrushes = layerBackBrushes[DepthSide.Bid];
 
