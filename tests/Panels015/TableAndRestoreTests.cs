@@ -207,22 +207,10 @@ namespace Tests.Panels015
                 App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
                 QuickTable table = panel.PositionStore;
                 Assert.True(PumpUntil(() => !table.IsUpdating && table.Rows.Any(r => r.Cells[0, true].Text == "EUR/USD")), "the position is not listed");
-                MethodInfo groupBy = typeof(App.Panels.ApplicationPanelBase).GetMethod("OnGroupByItemClicked", BindingFlags.NonPublic | BindingFlags.Instance);
-                ToolStripItemClickedEventArgs bySymbol = new ToolStripItemClickedEventArgs(new ToolStripMenuItem { Tag = new App.Panels.GroupByTag(0, 0) });
-                Utils.StartQuickTableProcessor();
-                void ClickGroupBy()
-                {
-                    groupBy.Invoke(panel, new object[] { null, bySymbol });
-                    // The worker runs its jobs in turn, so one queued after the rebuild has run once the rebuild is done.
-                    bool rebuilt = false;
-                    Utils.QueueJob(new Charting.WorkItem(state => rebuilt = true, null));
-                    Assert.True(PumpUntil(() => rebuilt), "the tables' worker did not rebuild the groups");
-                }
-
-                ClickGroupBy();
+                ClickGroupBy(panel, 0);
                 Assert.Contains(table.Rows, r => r is QuickTableControls.GroupRow);
                 table.CollapseAllGroups();
-                ClickGroupBy();
+                ClickGroupBy(panel, 0);
                 Assert.Equal(-1, table.SortColumnIndex2);
                 Assert.DoesNotContain(table.Rows, r => r is QuickTableControls.GroupRow || !r.ParentExpanded);
             }
@@ -231,6 +219,53 @@ namespace Tests.Panels015
                 Close(workspaces, workspace);
                 TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
+        }
+
+        /// <summary>
+        /// The positions panel grouped by its open price, a column of doubles, by its group-by item: one group row for
+        /// each price shown, holding the positions of that price (the rebuild's key read a double as an int, threw, and
+        /// made no group).
+        /// </summary>
+        [Fact]
+        public void GroupingByANumberColumnMakesAGroupForEachValue()
+        {
+            var cache = Tests.Core018.PositionTests.Connect(server.Address);
+            var account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+            foreach (string tradable in new[] { "1001", "1002" })
+                cache.ConnectionManager.PlaceOrder(Tests.Core018.PositionTests.MarketOrder(cache, cache.Instruments.GetInstrumentByTradableRoute(tradable, 1), Tests.Core018.PositionTests.Buy, account));
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            try
+            {
+                workspace.HostForm.Show();
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
+                QuickTable table = panel.PositionStore;
+                Assert.True(PumpUntil(() => !table.IsUpdating && new[] { "EUR/USD", "GBP/USD" }.All(s => table.Rows.Any(r => r.Cells[0, true].Text == s))), "the positions are not listed");
+                ClickGroupBy(panel, 3);
+                TableRow[] positions = table.Rows.Where(r => !(r is QuickTableControls.GroupRow)).ToArray();
+                QuickTableControls.GroupRow[] groups = table.Rows.OfType<QuickTableControls.GroupRow>().ToArray();
+                Assert.Equal(positions.Select(r => r.Cells[3, true].Text).Distinct().OrderBy(t => t), groups.Select(g => g.GroupName).OrderBy(t => t));
+                Assert.All(groups, g => Assert.All(g.ChildRows, r => Assert.Equal(g.GroupName, r.Cells[3, true].Text)));
+                Assert.Equal(positions.Length, groups.Sum(g => g.ChildRows.Count));
+            }
+            finally
+            {
+                Close(workspaces, workspace);
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>Clicks the panel's group-by item of a column and waits for the tables' worker to rebuild the groups.</summary>
+        private static void ClickGroupBy(App.Panels.ApplicationPanelBase panel, int column)
+        {
+            MethodInfo groupBy = typeof(App.Panels.ApplicationPanelBase).GetMethod("OnGroupByItemClicked", BindingFlags.NonPublic | BindingFlags.Instance);
+            Utils.StartQuickTableProcessor();
+            groupBy.Invoke(panel, new object[] { null, new ToolStripItemClickedEventArgs(new ToolStripMenuItem { Tag = new App.Panels.GroupByTag(0, column) }) });
+            // The worker runs its jobs in turn, so one queued after the rebuild has run once the rebuild is done.
+            bool rebuilt = false;
+            Utils.QueueJob(new Charting.WorkItem(state => rebuilt = true, null));
+            Assert.True(PumpUntil(() => rebuilt), "the tables' worker did not rebuild the groups");
         }
 
         /// <summary>

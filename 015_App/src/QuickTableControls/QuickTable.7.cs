@@ -462,7 +462,7 @@ namespace QuickTableControls
                 List<TableRow> list2 = new List<TableRow>();
                 Dictionary<string, GroupRow> dictionary = new Dictionary<string, GroupRow>();
                 string text = null;
-                bool flag2 = ColumnDataTypes[scrollDirection] == QuickTableComparingType.Numeric;
+                bool flag2 = ColumnDataTypes[scrollDirection] == QuickTableComparingType.Int;
                 for (int j = 0; j < list.Count; j++)
                 {
                     TableRow baseRow = list[j];
