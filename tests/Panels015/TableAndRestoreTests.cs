@@ -256,6 +256,46 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The orders panel grouped by symbol by its group-by item, then a colour scheme change, which the main window
+        /// gives each docked panel in turn (MainForm.ApplyTheme): the panel's theme loop passes over the group rows, which
+        /// have no remove cell (its throw there ended the change for the panels after it), and each order row takes the
+        /// new remove icon.
+        /// </summary>
+        [Fact]
+        public void SchemeChangeWithTheOrdersGroupedGivesEachOrderRowItsIcon()
+        {
+            var cache = Tests.Core018.PositionTests.Connect(server.Address);
+            var account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+            var eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+            cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, Tests.Core018.PositionTests.Buy, 1, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            try
+            {
+                workspace.HostForm.Show();
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("ORDERSPANEL");
+                QuickTable table = panel.PositionStore;
+                Assert.True(PumpUntil(() => !table.IsUpdating && table.Rows.Any(r => r.Cells[0, true].Text == "EUR/USD")), "the order is not listed");
+                ClickGroupBy(panel, 0);
+                Assert.Contains(table.Rows, r => r is QuickTableControls.GroupRow);
+                TableRow[] orders = table.Rows.Where(r => r.Item != null).ToArray();
+                Image[] before = orders.Select(r => r.Cells[46, true].Style.Image).ToArray();
+
+                App.Runtime.ThemeManager.Instance.ApplyTheme(com.TalnoNor.Trading.ThemeCode.Light, false);
+                panel.ThemeChanged();
+
+                Assert.All(orders.Zip(before, (row, old) => new { row, old }), o => Assert.NotSame(o.old, o.row.Cells[46, true].Style.Image));
+            }
+            finally
+            {
+                App.Runtime.ThemeManager.Instance.ApplyTheme(com.TalnoNor.Trading.ThemeCode.Dark, false);
+                Close(workspaces, workspace);
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>Clicks the panel's group-by item of a column and waits for the tables' worker to rebuild the groups.</summary>
         private static void ClickGroupBy(App.Panels.ApplicationPanelBase panel, int column)
         {

@@ -116,8 +116,10 @@ namespace Positions
                 foreach (TableRow row in PositionStore.Rows)
                 {
                     // Column 46 holds the remove icon, and its bitmaps are theme-specific, so
-                    // every existing row is given the new images before the grid repaints; new
-                    // rows get them from PopulateRow.
+                    // every order row is given the new images before the grid repaints (group
+                    // rows have no item and no cell style); new rows get them from PopulateRow.
+                    if (row.Item == null || row.Cells[46, true].Style == null)
+                        continue;
                     row.Cells[46, true].Style.Image = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
                     row.Cells[46, true].Style.HoverImage = AppContext2.Instance.ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                 }
