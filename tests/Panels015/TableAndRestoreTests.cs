@@ -222,9 +222,10 @@ namespace Tests.Panels015
         }
 
         /// <summary>
-        /// The positions panel grouped by its open price, a column of doubles, by its group-by item: one group row for
-        /// each price shown, holding the positions of that price (the rebuild's key read a double as an int, threw, and
-        /// made no group).
+        /// The positions panel grouped by its open price, a column of doubles, by its group-by item after the symbol (its
+        /// groups' state saved): one group row for each price shown, holding the positions of that price (the rebuild's
+        /// key read a double as an int, threw, and made no group), and the groups stay open through a save of the
+        /// table's state and a rebuild (the new groups were left unexpanded, so that state closed them).
         /// </summary>
         [Fact]
         public void GroupingByANumberColumnMakesAGroupForEachValue()
@@ -242,12 +243,18 @@ namespace Tests.Panels015
                 App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
                 QuickTable table = panel.PositionStore;
                 Assert.True(PumpUntil(() => !table.IsUpdating && new[] { "EUR/USD", "GBP/USD" }.All(s => table.Rows.Any(r => r.Cells[0, true].Text == s))), "the positions are not listed");
+                ClickGroupBy(panel, 0);
+                table.SaveState();
                 ClickGroupBy(panel, 3);
                 TableRow[] positions = table.Rows.Where(r => !(r is QuickTableControls.GroupRow)).ToArray();
                 QuickTableControls.GroupRow[] groups = table.Rows.OfType<QuickTableControls.GroupRow>().ToArray();
                 Assert.Equal(positions.Select(r => r.Cells[3, true].Text).Distinct().OrderBy(t => t), groups.Select(g => g.GroupName).OrderBy(t => t));
                 Assert.All(groups, g => Assert.All(g.ChildRows, r => Assert.Equal(g.GroupName, r.Cells[3, true].Text)));
                 Assert.Equal(positions.Length, groups.Sum(g => g.ChildRows.Count));
+                // The groups' state saved (as a scheme change or the workspace's save does), then the groups made again.
+                table.SaveState();
+                table.RebuildGroups(null);
+                Assert.All(positions, r => Assert.True(r.ParentExpanded));
             }
             finally
             {

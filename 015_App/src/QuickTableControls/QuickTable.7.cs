@@ -553,10 +553,11 @@ namespace QuickTableControls
                         }
                         else
                         {
-                            // A group with no saved entry is new since the last save. It is
-                            // expanded only when expandNewGroups is set and otherwise keeps its
-                            // default state.
-                            if (expandNewGroups)
+                            // A group with no saved entry is new since the last save (a grouping by
+                            // another column, for one). Its rows are shown, so it opens as a group
+                            // made for an added row does (autoExpandGroups): left unexpanded, the
+                            // next save of the state would close it.
+                            if (expandNewGroups || autoExpandGroups)
                             {
                                 group.Value.Expand();
                             }
