@@ -241,6 +241,8 @@ namespace QuickTableControls
                 groupsExpanded[part[0]] = bool.Parse(part[1]);
             }
 
+            // Under the rows' lock, as the groups' rebuild (a background job of LoadXml's) swaps them.
+            lock (rowsByItemId)
             foreach (KeyValuePair<string, GroupRow> groupRow in this.visibleRows)
             {
                 // When collapseGroups is false every group is expanded, whatever was saved. Saved

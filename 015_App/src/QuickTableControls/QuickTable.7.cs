@@ -694,6 +694,8 @@ namespace QuickTableControls
         {
             try
             {
+                // Under the rows' lock, as the groups' rebuild (a background job) swaps them.
+                lock (rowsByItemId)
                 for (int index = 0; index < columns.Count; index++)
                 {
                     if (tableColumns[index].Visible)
