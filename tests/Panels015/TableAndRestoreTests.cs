@@ -187,6 +187,62 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>The positions panel, whose second row of its first populate starts another populate, as a second
+        /// populate at the start (PopulateAllPanels) can while the first still fills the table on the pool.</summary>
+        private class RepopulatedPositionsPanel : Positions.PositionsPanel
+        {
+            private int made;
+
+            public RepopulatedPositionsPanel()
+                : base(Charting.AppContext.Instance, false)
+            {
+            }
+
+            public override Accounts.PositionRow CreatePositionItem(OrderTypes.Position2 pos, TradeHistory.SessionSettings sessionSettings)
+            {
+                if (pos != null && ++made == 2)
+                    typeof(Positions.PositionsPanel).GetMethod("PopulatePositions", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this, null);
+                return base.CreatePositionItem(pos, sessionSettings);
+            }
+        }
+
+        /// <summary>
+        /// The positions panel grouped by symbol with its groups collapsed, its table's state (groupsState) read back by a
+        /// new panel as at a restart, and a second populate started while the first fills the table: the groups come back
+        /// collapsed (the second populate saved the groups the first had just made, open, over the restored state).
+        /// </summary>
+        [Fact]
+        public void APopulateStartedDuringAnotherKeepsTheRestoredCollapsedGroups()
+        {
+            var cache = Tests.Core018.PositionTests.Connect(server.Address);
+            var account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+            var book = (TradeHistory.PositionOrderCache)cache.OpenOrdersCache;
+            int before = book.Positions2.Count;
+            foreach (string tradable in new[] { "1001", "1002" })
+                cache.ConnectionManager.PlaceOrder(Tests.Core018.PositionTests.MarketOrder(cache, cache.Instruments.GetInstrumentByTradableRoute(tradable, 1), Tests.Core018.PositionTests.Buy, account));
+            Assert.True(Tests.Core018.PositionTests.WaitFor(() => book.Positions2.Count >= before + 2), "the fills made no positions");
+            MethodInfo populate = typeof(Positions.PositionsPanel).GetMethod("PopulatePositions", BindingFlags.NonPublic | BindingFlags.Instance);
+            Positions.PositionsPanel closed = new Positions.PositionsPanel(Charting.AppContext.Instance, false), restored = new RepopulatedPositionsPanel();
+            try
+            {
+                closed.PositionStore.SortColumnIndex2 = 0;
+                populate.Invoke(closed, null);
+                closed.PositionStore.CollapseAllGroups();
+                restored.PositionStore.SortColumnIndex2 = 0;
+                restored.PositionStore.callBack(new System.Collections.ArrayList { closed.PositionStore.SaveState() });
+                populate.Invoke(restored, null);
+                QuickTableControls.GroupRow[] groups = restored.PositionStore.rows.OfType<QuickTableControls.GroupRow>().ToArray();
+                Assert.True(groups.Length >= 2, "the positions are not grouped");
+                Assert.DoesNotContain(groups, g => g.IsExpanded);
+            }
+            finally
+            {
+                closed.Dispose();
+                restored.Dispose();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>
         /// The positions panel grouped by symbol with its groups collapsed, then ungrouped by its group-by item on the
         /// same column (ApplicationPanelBase.OnGroupByItemClicked, whose rebuild runs on the tables' worker): every

@@ -134,12 +134,14 @@ namespace Positions
             }
             _populateCancellationTokenSource = new CancellationTokenSource();
 
+            // Group expansion is saved before ResetRows so that EndUpdate can restore it after reloading,
+            // unless an earlier populate is still filling the store: its groups are new and open.
+            if (!PositionStore.IsUpdating)
+                PositionStore.SaveGroupExpansion();
             // The store stays in update mode until PopulatePositions finishes without being
             // cancelled.
             PositionStore.BeginUpdate();
             PositionStore.IsUpdating = true;
-            // Group expansion is saved before ResetRows so that EndUpdate can restore it after reloading.
-            PositionStore.SaveGroupExpansion();
             PositionStore.ResetRows();
         }
 
