@@ -60,12 +60,18 @@ namespace Tests.Chart017
                 }
 
                 // A quote as the connection's quote cache takes it from the server (of the size of the server's quotes) and
-                // hands it to the chart's series.
+                // hands it to the chart's series; the bricks are read as that quote leaves them (the server's next live
+                // quote, on the quote cache's thread, may bring them back to the market right after).
                 double last = bricks[bricks.Count - 1, PriceType.Close];
                 var instrument = chart.ChartModel.Instrument;
                 double size = instrument.Level1.getBidSize(false);
-                bricks.Quotes.ProcessQuote(new com.TalnoNor.Trading.message.Quote1Message { TradableId = instrument.TradableId, QuoteRouteId = instrument.QuoteRouteId, Bid = last + 40 * point, Ask = last + 40 * point, BidSize = size, AskSize = size, cTime = DateTime.UtcNow.AddSeconds(1) });
-                Assert.True(bricks[bricks.Count - 1, PriceType.Close] >= last + 30 * point, "the bricks stay at " + bricks[bricks.Count - 1, PriceType.Close] + " under a quote at " + (last + 40 * point));
+                var quote = new com.TalnoNor.Trading.message.Quote1Message { TradableId = instrument.TradableId, QuoteRouteId = instrument.QuoteRouteId, Bid = last + 40 * point, Ask = last + 40 * point, BidSize = size, AskSize = size, cTime = DateTime.UtcNow.AddSeconds(1) };
+                double followed = double.NaN;
+                Action<ChartHost, com.TalnoNor.Trading.message.QuoteMessage> received = (series, message) => { if (message == quote) followed = series[series.Count - 1, PriceType.Close]; };
+                bricks.QuoteReceived += received;
+                bricks.Quotes.ProcessQuote(quote);
+                bricks.QuoteReceived -= received;
+                Assert.True(followed >= last + 30 * point, "the bricks stay at " + followed + " under a quote at " + (last + 40 * point));
 
                 // The data box's volume of each brick, the forming one too, is the sum of its ticks' sizes, as the tick chart shows them.
                 Func<int, double> excess = i =>
