@@ -359,6 +359,48 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The orders panel grouped by the price by its group-by item, two limit orders at one price, one of them moved
+        /// to another price (its row stays in the group it was made in), then both cancelled: no group row is left
+        /// without its orders (the removal looked the group up by the moved row's new price, found none, and the old
+        /// group kept its header).
+        /// </summary>
+        [Fact]
+        public void CancelledOrdersLeaveNoGroupOfTheirPrice()
+        {
+            var cache = Tests.Core018.PositionTests.Connect(server.Address);
+            var account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+            var eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+            var orders = (TradeHistory.PositionOrderCache)cache.OpenOrdersCache;
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            try
+            {
+                workspace.HostForm.Show();
+                App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("ORDERSPANEL");
+                QuickTable table = panel.PositionStore;
+                Assert.True(PumpUntil(() => !table.IsUpdating), "the orders are not listed");
+                ClickGroupBy(panel, 6);
+                int count = orders.Orders.Count;
+                foreach (double quantity in new[] { 1, 2 })
+                    cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, Tests.Core018.PositionTests.Buy, quantity, 0.31, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
+                Assert.True(PumpUntil(() => orders.Orders.Count == count + 2 && table.Rows.Count(r => r.Item != null && r.Cells[6, true].Text.StartsWith("0.31")) == 2), "the orders are not listed");
+                OrderTypes.ProtectiveOrder[] placed = orders.Orders.Where(o => o.Price == 0.31).ToArray();
+                OrderTypes.ProtectiveOrder moved = placed[1];
+                cache.ConnectionManager.ReplaceOrder(Indicators.OrderExecutor.CreateModifyOrderMessage(moved.PositionId, moved.Instrument, moved.Amount, moved.OrderType, moved.TimeInForce, 0.32, 0, moved.BoundOrderId, account, moved.Operation, null, DateTime.MinValue, false, Charting.ActiveTradeManager.PlacedFrom.OTHER));
+                Assert.True(PumpUntil(() => table.Rows.Any(r => r.Item != null && r.Cells[6, true].Text.StartsWith("0.32"))), "the order's new price is not shown");
+                cache.ConnectionManager.CancelOrderList(placed.Select(o => o.PositionId).ToList(), null, null, Charting.ActiveTradeManager.PlacedFrom.OTHER);
+                Assert.True(PumpUntil(() => orders.Orders.Count == count && !table.Rows.Any(r => r.Item != null && r.Cells[6, true].Text.StartsWith("0.3"))), "the cancelled orders are still listed");
+                Assert.DoesNotContain(table.Rows.OfType<QuickTableControls.GroupRow>(), g => !g.ChildRows.Any(table.Rows.Contains));
+            }
+            finally
+            {
+                Close(workspaces, workspace);
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>Clicks the panel's group-by item of a column and waits for the tables' worker to rebuild the groups.</summary>
         private static void ClickGroupBy(App.Panels.ApplicationPanelBase panel, int column)
         {

@@ -141,8 +141,7 @@ namespace QuickTableControls
 				}
 				if (scrollDirection != -1)
 				{
-					// The key falls back from label, to value, to text. RemoveRow builds the same
-					// key, and the two must stay identical or groups leak.
+					// The key falls back from label, to value, to text.
 					string groupKey = row.Cells[scrollDirection, true].GroupLabel ?? row.Cells[scrollDirection, true].GroupValue ?? row.Cells[scrollDirection, true].Text;
 					if (groupKey == null)
 					{
@@ -263,7 +262,8 @@ namespace QuickTableControls
 					ItemRemoved?.Invoke(row.Item);
 					if (scrollDirection != -1)
 					{
-						string groupKey = row.Cells[scrollDirection, true].GroupLabel ?? row.Cells[scrollDirection, true].GroupValue ?? row.Cells[scrollDirection, true].Text;
+						// The group that holds the row, whatever its cell shows by now.
+						string groupKey = visibleRows.FirstOrDefault(g => g.Value.ChildRows.Contains(row)).Key;
 						if (groupKey == null)
 						{
 							groupKey = "";
