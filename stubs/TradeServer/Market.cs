@@ -49,7 +49,7 @@ namespace TradeServer
         public const double TradeVolume = 100000;
 
         /// <summary>
-        /// Raised after every step with the step's time.
+        /// Raised after every step with the step's time, once a step.
         /// </summary>
         public event Action<DateTime> Stepped;
 
@@ -59,6 +59,7 @@ namespace TradeServer
         private readonly Dictionary<int, Walk> mids = new Dictionary<int, Walk>();
         private readonly Dictionary<int, DayFigures> days = new Dictionary<int, DayFigures>();
         private Timer timer;
+        private long sentStep = -1;
 
         public Market(int seed, int interval)
         {
@@ -70,7 +71,14 @@ namespace TradeServer
 
         public void Start()
         {
-            timer = new Timer(_ => Stepped?.Invoke(DateTime.UtcNow), null, interval, interval);
+            // A late callback can fall in the next step with that step's own callback: only the first of them raises it.
+            timer = new Timer(_ =>
+            {
+                DateTime now = DateTime.UtcNow;
+                long step = StepAt(now), sent = Interlocked.Read(ref sentStep);
+                if (step > sent && Interlocked.CompareExchange(ref sentStep, step, sent) == sent)
+                    Stepped?.Invoke(now);
+            }, null, interval, interval);
         }
 
         public StandInInstrument Find(long tradableId)

@@ -393,13 +393,15 @@ namespace Tests.Connect006
         }
 
         /// <summary>
-        /// The instrument's quote route (id 1) has been announced. The connection subscribes a route's quotes on the
+        /// The instrument's quote route (id 1) is known to the quote stream. The connection subscribes a route's quotes on the
         /// stream that serves it, learnt from the server's route messages that follow the logon; a subscription
-        /// made before that is only logged (as the program subscribes once it knows the instruments, it never is).
+        /// made before that is only logged. The trade stream's route message can come before the quote stream has
+        /// joined, so this waits, as the program's quote cache does, for the connection's one finishblocktransfer,
+        /// passed on once every stream (the quote stream after its route messages) has ended its initial transfer.
         /// </summary>
         private static bool WaitForQuoteRoute(Session session)
         {
-            return WaitFor(() => session.Received.OfType<App.Alerts.RouteMessage>().Any(r => r.RouteId == 1));
+            return WaitFor(() => session.Received.OfType<App.Messages2.PropertyMessage>().Any(p => p.name == "finishblocktransfer"));
         }
 
         private static bool WaitFor(Func<bool> condition)
