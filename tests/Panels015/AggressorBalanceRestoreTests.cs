@@ -20,6 +20,9 @@ namespace Tests.Panels015
     {
         private readonly StandInServer server;
 
+        /// <summary>The history load last read from a panel (its kfm).</summary>
+        private System.Threading.Thread load;
+
         public AggressorBalanceRestoreTests(StandInServer server)
         {
             this.server = server;
@@ -63,8 +66,7 @@ namespace Tests.Panels015
                 Assert.True(Core018.PositionTests.WaitFor(() =>
                 {
                     Application.DoEvents();
-                    restored.RecalculateTotal();
-                    return (bool)Field(restored, "kfy") && ((QuickTable)Field(restored, "keg")).Rows.Count > 0;
+                    return RecalculateTotal(restored) && (bool)Field(restored, "kfy") && ((QuickTable)Field(restored, "keg")).Rows.Count > 0;
                 }), "the restored panel loaded no history");
                 var blocks = (SplitContainer)Field(restored, "kfe");
                 var charts = (SplitContainer)Field(restored, "kff");
@@ -73,8 +75,7 @@ namespace Tests.Panels015
                 Core018.PositionTests.WaitFor(() =>
                 {
                     Application.DoEvents();
-                    restored.RecalculateTotal();
-                    return !blocks.Panel2Collapsed && blocks.SplitterDistance == 300 && charts.SplitterDistance == 120;
+                    return RecalculateTotal(restored) && !blocks.Panel2Collapsed && blocks.SplitterDistance == 300 && charts.SplitterDistance == 120;
                 });
                 Assert.False(blocks.Panel2Collapsed, "the blocks were hidden when the panel was first shown");
                 Assert.Equal("300/120", blocks.SplitterDistance + "/" + charts.SplitterDistance);
@@ -187,10 +188,21 @@ namespace Tests.Panels015
             Assert.True(Core018.PositionTests.WaitFor(() =>
             {
                 Application.DoEvents();
-                panel.RecalculateTotal();
-                return (bool)Field(panel, "kfy") && buyers.Rows.Count > 0;
+                return RecalculateTotal(panel) && (bool)Field(panel, "kfy") && buyers.Rows.Count > 0;
             }), "no buyer row came");
             return panel;
+        }
+
+        /// <summary>
+        /// The workspace timer's call on the panel, and whether the history load the panel keeps (kfm, read right after
+        /// the call that may start it) has ended: the load's finally block shows the blocks by Invoke on this thread, and
+        /// a load left waiting there after its test keeps the test run from ending (no abort ends a finally block).
+        /// </summary>
+        private bool RecalculateTotal(Positions.AggressorBalancePanel panel)
+        {
+            panel.RecalculateTotal();
+            this.load = (System.Threading.Thread)Field(panel, "kfm") ?? this.load;
+            return this.load != null && !this.load.IsAlive;
         }
 
         /// <summary>The panel docked in a window of its own at a fixed size, as the workspace docks a panel.</summary>

@@ -1629,6 +1629,11 @@ namespace Positions
         /// </summary>
         private void UpdateEvolutionHeader()
         {
+            if (this.kfj.InvokeRequired)
+            {
+                this.kfj.Invoke(new global::System.Action(this.UpdateEvolutionHeader));
+                return;
+            }
             if (this.kft.Count > 0)
             {
                 this.kfj.ahnt = string.Concat(new string[]
