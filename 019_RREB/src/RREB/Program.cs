@@ -170,6 +170,12 @@ namespace RREB
                     MessageBox.Show("An error occured during starting application. Error message: " + eddd.Message + " Inner exception: " + eddd.InnerException, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
+            finally
+            {
+                // The integrity watcher's thread waits in a read that Mono's shutdown does not
+                // always break: it ends here, with Main, so that the process ends too.
+                IntegrityMonitor.Stop();
+            }
 
             // Failures caught below still return 0. Only the explicit checks above return -1.
             return 0;
