@@ -3354,13 +3354,21 @@ namespace TradeHistory
 				InstrumentCollection value = null;
 				if (instrumentCollections.TryGetValue(msg.RequestId, out value))
 				{
-					value.AddAll(msg.Instruments);
+					// Each stream's messages come on its own thread: the route's brokers are added and
+					// read under the collection's lock, so one message does not read them while another adds.
+					lock (value)
+					{
+						value.AddAll(msg.Instruments);
+					}
 				}
 				else
 				{
 					instrumentCollections.TryAdd(msg.RequestId, value = new InstrumentCollection(msg.Instruments));
 				}
-				SetBrokers(msg.RequestId, value.InstrumentsById.Values.Select(source => new BrokerEntry(source.Id, source.ExternalId, source.Name)));
+				lock (value)
+				{
+					SetBrokers(msg.RequestId, value.InstrumentsById.Values.Select(source => new BrokerEntry(source.Id, source.ExternalId, source.Name)));
+				}
 			}
 		}
 
