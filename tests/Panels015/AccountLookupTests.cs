@@ -302,7 +302,7 @@ namespace Tests.Panels015
 
         /// <summary>
         /// The client point (as a mouse message's lParam) of the account's row, once the tree has laid it out; none while
-        /// the list's loader job (a background thread) fills the tree anew.
+        /// the list's loader job fills the tree anew.
         /// </summary>
         private static IntPtr NodePoint(QuickTree2 tree, Account account)
         {

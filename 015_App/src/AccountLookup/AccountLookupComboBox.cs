@@ -1178,10 +1178,10 @@ namespace AccountLookup
             /// </summary>
             private void BeginLoadData(List<T> data, ArrayList selectedObjects)
             {
-                // Loading runs as a queued background job, so callers return before the tree is
-                // filled. RunSelectionDialog and ShowForm therefore show the form first, and the
-                // nodes appear once LoadData has run.
-                Utils.QueueJob(new Charting.WorkItem(LoadData, new object[] { data, selectedObjects }));
+                // Loading is queued to the UI thread, which alone changes and paints the tree's
+                // nodes, so callers return before the tree is filled. RunSelectionDialog and ShowForm
+                // therefore show the form first, and the nodes appear once LoadData has run.
+                ComboBoxHelper.UiThreadControl.BeginInvoke(new Action(() => LoadData(new object[] { data, selectedObjects })));
             }
             public static List<T> RunSelectionDialog(List<T> allAccounts, Form parentForm, bool allowMultiSelect, bool mamMode = false)
             {
