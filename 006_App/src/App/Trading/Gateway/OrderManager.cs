@@ -259,9 +259,10 @@ namespace App.Trading.Gateway
 
             RequestWrapper wrapper = new RequestWrapper();
             wrapper.ReferenceId = request.ReadRequestId();
+            // The wrapper matches by the sequence id alone: a client order id (the account's id, for the executor's
+            // orders) is shared by other orders, whose reports would answer this request with their numbers.
             if (!string.IsNullOrEmpty(clientOrderId))
             {
-                wrapper.ClientOrderId = clientOrderId;
                 result.SetClientOrderId(clientOrderId);
             }
             // Registered before the send, so an answer that comes at once still finds it.
