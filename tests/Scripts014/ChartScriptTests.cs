@@ -117,8 +117,8 @@ namespace Tests.Scripts014
                 var instrument = chart.ChartModel.Instrument;
                 double point = instrument.PointSize, size = instrument.Level1.getBidSize(false), price = bars[bars.Count - 1, com.TalnoNor.Trading.cash.PriceType.Close] + 40 * point;
                 Action<double> quote = bid => bars.Quotes.ProcessQuote(new com.TalnoNor.Trading.message.Quote1Message { TradableId = instrument.TradableId, QuoteRouteId = instrument.QuoteRouteId, Bid = bid, Ask = bid, BidSize = size, AskSize = size, cTime = DateTime.UtcNow });
-                // A new range bar's study is computed once the bars' lock is released: the study's lock is taken first there.
-                lock (type == "range" ? ((IVectorCollection)indicator).AccessSync : new object())
+                // A new range bar's or line's study is computed once the bars' lock is released: the study's lock is taken first there.
+                lock (((IVectorCollection)indicator).AccessSync)
                 lock (typeof(ChartHost).GetField("syncRoot", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bars))
                 {
                     quote(price);

@@ -273,6 +273,7 @@ namespace Charting3
                 return;
             }
 
+            bool lineAdded = false;
             lock (this.SyncRoot)
             {
                 var currentBar = this.BarsCount > 0 ? this.Bars[this.BarsCount - 1] : null;
@@ -301,7 +302,8 @@ namespace Charting3
                         double low = open > close ? close : open;
                         currentBar.SetOhlc(open, high, low, close, 0d);
                         var qb = this.CreateBar(message, this.BasePeriod, currentBar.Data[1]);
-                        this.ImproveInterval(qb, BuildStage.SuperQuoteChange);
+                        this.ImproveInterval(qb, BuildStage.History);
+                        lineAdded = true;
                     }
                     else
                     {
@@ -324,6 +326,14 @@ namespace Charting3
 
                 // Volume is always cleared because this chart does not show volume.
                 currentBar.Volume = currentBar.Volume = currentBar.Volume = 0d;
+            }
+            // The new line is told of and the studies computed outside SyncRoot: a study computed
+            // elsewhere (the chart adding it) holds its own lock while it reads the bars under SyncRoot.
+            if (lineAdded)
+            {
+                this.OnHistoryExpanded(this.BarsCount - 1, this.BarsCount);
+                this.RefreshBars(false);
+                this.RefreshIndicators();
             }
         }
 
