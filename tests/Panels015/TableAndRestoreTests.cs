@@ -385,14 +385,15 @@ namespace Tests.Panels015
                 int count = orders.Orders.Count;
                 foreach (double quantity in new[] { 1, 2 })
                     cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, Tests.Core018.PositionTests.Buy, quantity, 0.31, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
-                Assert.True(PumpUntil(() => orders.Orders.Count == count + 2 && table.Rows.Count(r => r.Item != null && r.Cells[6, true].Text.StartsWith("0.31")) == 2), "the orders are not listed");
+                Assert.True(PumpUntil(() => orders.Orders.Count == count + 2 && Tests.Core018.PositionTests.RowsOf(table).Count(r => r.Item != null && r.Cells[6, true].Text.StartsWith("0.31")) == 2), "the orders are not listed");
                 OrderTypes.ProtectiveOrder[] placed = orders.Orders.Where(o => o.Price == 0.31).ToArray();
                 OrderTypes.ProtectiveOrder moved = placed[1];
                 cache.ConnectionManager.ReplaceOrder(Indicators.OrderExecutor.CreateModifyOrderMessage(moved.PositionId, moved.Instrument, moved.Amount, moved.OrderType, moved.TimeInForce, 0.32, 0, moved.BoundOrderId, account, moved.Operation, null, DateTime.MinValue, false, Charting.ActiveTradeManager.PlacedFrom.OTHER));
-                Assert.True(PumpUntil(() => table.Rows.Any(r => r.Item != null && r.Cells[6, true].Text.StartsWith("0.32"))), "the order's new price is not shown");
+                Assert.True(PumpUntil(() => Tests.Core018.PositionTests.RowsOf(table).Any(r => r.Item != null && r.Cells[6, true].Text.StartsWith("0.32"))), "the order's new price is not shown");
                 cache.ConnectionManager.CancelOrderList(placed.Select(o => o.PositionId).ToList(), null, null, Charting.ActiveTradeManager.PlacedFrom.OTHER);
-                Assert.True(PumpUntil(() => orders.Orders.Count == count && !table.Rows.Any(r => r.Item != null && r.Cells[6, true].Text.StartsWith("0.3"))), "the cancelled orders are still listed");
-                Assert.DoesNotContain(table.Rows.OfType<QuickTableControls.GroupRow>(), g => !g.ChildRows.Any(table.Rows.Contains));
+                Assert.True(PumpUntil(() => orders.Orders.Count == count && !Tests.Core018.PositionTests.RowsOf(table).Any(r => r.Item != null && r.Cells[6, true].Text.StartsWith("0.3"))), "the cancelled orders are still listed");
+                TableRow[] rows = Tests.Core018.PositionTests.RowsOf(table);
+                Assert.DoesNotContain(rows.OfType<QuickTableControls.GroupRow>(), g => !g.ChildRows.Any(rows.Contains));
             }
             finally
             {

@@ -2258,8 +2258,8 @@ advancedChartActionState.ButtonKey = "chart.mainlayer.vwap.Tooltip";
 if (chart != null)
 {
 advancedChartActionState.IsChecked = chart.CrosshairRenderer.Visible;
-if (advancedChartActionState.IsChecked && !string.IsNullOrEmpty(chart.CrosshairRenderer.ErrorMessage))
-advancedChartActionState.Payload = chart.CrosshairRenderer.ErrorMessage;
+if (advancedChartActionState.IsChecked && !string.IsNullOrEmpty(chart.CrosshairRenderer.StatusText))
+advancedChartActionState.Payload = chart.CrosshairRenderer.StatusText;
 advancedChartActionState.IsVisible = UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VWAP");
 }
 break;

@@ -64,7 +64,9 @@ namespace Charting
             set
             {
                 statusText = value;
-                chart?.Invalidate();
+                // The chart redraws on its own window's thread (its render timer), whichever thread sets the text.
+                if (chart != null)
+                    chart.RenderTimer.Invalidated = true;
             }
         }
 
@@ -1164,7 +1166,6 @@ namespace Charting
 
         #region Fields the code above uses
 
-        public string ErrorMessage { get; set; }
         protected internal Trading.Orders.IInstrument instrument;
 
         #endregion
