@@ -77,7 +77,7 @@ namespace App.Panels
             actionPairs.Add(ChartAction.Create(ChartActionType.MarketProfile, null, true), ChartAction.Create(ChartActionType.MarketProfileSettings, null, true));
             actionPairs.Add(ChartAction.Create(ChartActionType.MultiTimeFrameVolumeProfile, null, true), ChartAction.Create(ChartActionType.MultiTimeFrameVolumeProfileSettings, null, true));
             actionPairs.Add(ChartAction.Create(ChartActionType.Heatmap, null, true), ChartAction.Create(ChartActionType.HeatmapSettings, null, true));
-            actionPairs.Add(ChartAction.Create(ChartActionType.VolumeWeightedAveragePrice, null, true), ChartAction.Create(ChartActionType.VolumeWeightedAveragePriceSettings, null, true));
+            actionPairs.Add(ChartAction.Create(ChartActionType.Vwap, null, true), ChartAction.Create(ChartActionType.VwapSettings, null, true));
         }
 
         private void OnProcessorStateChanged(object sender, EventArgs e)
