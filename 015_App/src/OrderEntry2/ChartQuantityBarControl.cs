@@ -183,6 +183,12 @@ namespace OrderEntry2
 
         private void OnChartLayoutChanged()
         {
+            // The chart lays its windows out on its history load thread too: the bar is redrawn on its own thread.
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action(this.OnChartLayoutChanged));
+                return;
+            }
             // The chart has no float windows (a float price scale would reserve space above the bar),
             // so the bar keeps its offset of 15.
             var nextFloatWindowReservedSpace = 0;
