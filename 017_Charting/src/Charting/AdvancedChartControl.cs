@@ -4091,7 +4091,7 @@ namespace Charting
                         vwapPlate = toolbar.GetVwapPlate(this.CrosshairRenderer);
                         vwapPlate.ResetLayout();
                     }
-                    toolbar?.SetVwapPlate(vwapPlate);
+                    toolbar?.SetVwapPlate(this.VwapPlate = vwapPlate);
                 }
                 List<global::IndicatorPlate> indicatorPlates = new List<global::IndicatorPlate>();
                 for (int k = 0; k < this.WindowsContainer.Windows2[i].SeriesGroup.Indicators.Count; k++)
@@ -5369,6 +5369,8 @@ namespace Charting
         protected internal DataBoxWindow ChartSession;
         protected internal BrokerInfoWindow ProfileScaleRenderer;
         protected internal VwapRenderer CrosshairRenderer;
+        // The VWAP's plate on the main window while the VWAP is shown (UpdatePlates sets it).
+        protected internal VwapPlate VwapPlate;
         protected internal VolumeDotsRenderer MarkerRenderer;
         internal DividendsInfoWindow TimeLabelRenderer;
         protected internal IndicatorsRenderer IndicatorsRenderer;

@@ -537,7 +537,7 @@ public partial class IndicatorPlate : Charting.RendererPlate
 
 namespace Charting
 {
-    /// <summary>The plate of the chart's VWAP study: its name.</summary>
+    /// <summary>The plate of the chart's VWAP study: its name, and its status text (as the not-supported key) while it has one.</summary>
     public partial class VwapPlate : PlateBase
     {
         private VwapRenderer renderer;
@@ -557,10 +557,18 @@ namespace Charting
         }
 
         public override string getTextName() { return "VWAP"; }
-        public override string getTextValue(int lastMouseHoverBarIndex, int lineNumber, ChartSettings seriesSettings = null) { return string.Empty; }
+        public override string getTextValue(int lastMouseHoverBarIndex, int lineNumber, ChartSettings seriesSettings = null) { return renderer?.StatusText == null ? null : Localization2.Translate(renderer.StatusText); }
         public override Brush getBrush(int lineNumber) { return brush; }
-        public override int getLinesCount() { return 0; }
+        public override int getLinesCount() { return string.IsNullOrEmpty(renderer?.StatusText) ? 0 : 1; }
         public override void Dispose() { renderer = null; }
+
+        /// <summary>The status text changed, on whatever thread: the plate is measured again and the chart redrawn on its window's thread (its render timer).</summary>
+        public void UpdatePlate()
+        {
+            ResetLayout();
+            if (renderer?.chart != null)
+                renderer.chart.RenderTimer.Invalidated = true;
+        }
     }
 }
 

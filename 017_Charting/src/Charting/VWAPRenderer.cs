@@ -64,9 +64,7 @@ namespace Charting
             set
             {
                 statusText = value;
-                // The chart redraws on its own window's thread (its render timer), whichever thread sets the text.
-                if (chart != null)
-                    chart.RenderTimer.Invalidated = true;
+                chart?.VwapPlate?.UpdatePlate();
             }
         }
 
@@ -223,9 +221,9 @@ namespace Charting
         /// </summary>
         private void CheckAggregationSupport()
         {
-            // VWAP is drawn on time bars (and Heikin-Ashi bars, which keep the bar times) of any
-            // period, ticks included; range, Renko, Kagi, line-break and volume bars have no
-            // fixed time and are not supported.
+            // VWAP is drawn on bars of the default type (time bars of any period, ticks included,
+            // and price-range bars, whose mode reports that type) and Heikin-Ashi bars, which keep
+            // the bar times; Renko, Kagi, line-break and volume bars have no fixed time and are not supported.
             Charting3.TimeFrameInfo seriesInterval = ChartSeries?.CashItem?.TimeFrame;
             bool isSupport = seriesInterval != null
                 && (seriesInterval.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Default
