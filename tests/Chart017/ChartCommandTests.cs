@@ -448,6 +448,68 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A click on the second template entry's remove button, handed on as Mono's drop-down does (its own mouse
+        /// event, the place in the whole drop-down), removes that template after the Yes, keeps the first, and
+        /// clears the menu for its next opening.
+        /// </summary>
+        [Fact]
+        public void TemplateMenusRemoveButtonOnTheSecondEntryRemovesThatTemplate()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            string prefix = "ChartCommandTests " + Guid.NewGuid().ToString("N");
+            Timer answer = new Timer { Interval = 200 };
+            answer.Tick += (s, e) =>
+            {
+                foreach (OrderEntry2.AdvancedMessageBox box in Application.OpenForms.OfType<OrderEntry2.AdvancedMessageBox>().ToList())
+                    box.DialogResult = DialogResult.Yes;
+            };
+            try
+            {
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                Application.DoEvents();
+                foreach (string name in new[] { prefix + " 1", prefix + " 2" })
+                    Accounts.TemplateStore.Instance.SaveTemplate(name, panel.GetXmlSettings(true, true, true), panel.GetXmlSettings(false, true, true));
+
+                ChartTemplates.ChartTemplateMenu.ShowMenu(panel, panel, null);
+                var menu = (ToolStripDropDown)typeof(ChartTemplates.ChartTemplateMenu).GetField("templateMenu", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                Application.DoEvents();
+                List<ToolStripItem> entries = menu.Items.Cast<ToolStripItem>().Where(item => item.Text.StartsWith(prefix)).ToList();
+                ToolStripItem kept = entries[0], removed = entries[1];
+                Assert.True(menu.Items.IndexOf(removed) >= 1);
+                System.Drawing.Rectangle button = (System.Drawing.Rectangle)typeof(ChartActionMenuItem).GetMethod("ButtonBounds", Hidden).Invoke(removed, new object[] { 0 });
+                System.Drawing.Point place = new System.Drawing.Point(removed.Bounds.Left + button.Left + button.Width / 2, removed.Bounds.Top + button.Top + button.Height / 2);
+                Cursor.Position = menu.PointToScreen(place);
+                MouseEventArgs mouse = new MouseEventArgs(MouseButtons.Left, 1, place.X, place.Y, 0);
+                answer.Start();
+                typeof(ToolStrip).GetMethod("OnMouseMove", Hidden).Invoke(menu, new object[] { mouse });
+                typeof(ToolStrip).GetMethod("OnMouseDown", Hidden).Invoke(menu, new object[] { mouse });
+                typeof(ToolStrip).GetMethod("OnMouseUp", Hidden).Invoke(menu, new object[] { mouse });
+                Application.DoEvents();
+
+                List<string> names = Accounts.TemplateStore.Instance.Templates.Select(template => template.name).ToList();
+                Assert.DoesNotContain(removed.Text, names);
+                Assert.Contains(kept.Text, names);
+                Assert.DoesNotContain(menu.Items.Cast<ToolStripItem>(), item => item.Tag is ChartTemplates.TemplateDescription);
+            }
+            finally
+            {
+                answer.Dispose();
+                foreach (ChartTemplates.TemplateDescription template in Accounts.TemplateStore.Instance.Templates.Where(template => template.name.StartsWith(prefix)).ToList())
+                    Accounts.TemplateStore.Instance.RemoveTemplate(template.name);
+                ChartTemplates.ChartTemplateMenu.ClearMenu();
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+
+        /// <summary>
         /// A press on the link-colour button of a chart panel's header (where its painter puts the menu button)
         /// is the press its mouse-down handler opens the link-colour menu for; the colour picked stays over a restart.
         /// </summary>

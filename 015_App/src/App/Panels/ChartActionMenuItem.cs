@@ -163,7 +163,7 @@ namespace App.Panels
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            int button = ButtonAt(e.Location);
+            int button = ButtonAt(PointerLocation);
             if (button != hoverButton)
             {
                 hoverButton = button;
@@ -198,12 +198,14 @@ namespace App.Panels
 
         protected override void OnClick(EventArgs e)
         {
-            MouseEventArgs mouse = e as MouseEventArgs;
-            Point location = mouse != null ? mouse.Location : (Owner != null ? ToItem(Owner.PointToClient(Cursor.Position)) : Point.Empty);
+            Point location = PointerLocation;
             int button = ButtonAt(location);
             if (button >= 0 && handlers[button] != null)
             {
-                handlers[button](this, e);
+                // The drop-down closes as on the item's own click (under Mono only ToolStripMenuItem.OnClick closes it).
+                EventHandler handler = handlers[button];
+                (Owner as ToolStripDropDown)?.Close(ToolStripDropDownCloseReason.ItemClicked);
+                handler(this, e);
                 return;
             }
             if (iconRectClick != null && ShowIcon && ImageBounds.Contains(location))
@@ -212,6 +214,15 @@ namespace App.Panels
                 return;
             }
             base.OnClick(e);
+        }
+
+        /// <summary>
+        /// The pointer's place in the item. The mouse event's place is not used: Mono hands the item its strip's
+        /// own event, with the place in the whole strip.
+        /// </summary>
+        private Point PointerLocation
+        {
+            get { return Owner != null ? ToItem(Owner.PointToClient(Cursor.Position)) : Point.Empty; }
         }
 
         private Point ToItem(Point ownerPoint)
