@@ -1,33 +1,37 @@
 namespace Screens
 {
-    /// <summary>The page a panel's settings screen opens on (its column manager and alerts are pages too).</summary>
+    /// <summary>
+    /// The page a panel's settings screen opens on (its column manager and alerts are pages too). The chart's actions
+    /// name a page by its number (ChartActionProcessor: 8 the info window, 9 all-price, 10 the volume profile,
+    /// 11 bar statistics, 12 volume, 13 seasonality, 14 time and sales, 15 bar pattern, 18 the VWAP).
+    /// </summary>
     public enum DefaultPage
     {
         General,
         Alerts,
-        AllPrice,
-        BarPattern,
-        BarStatistics,
         ChartOE,
         ChartTSGroup,
-        ChartTimeAndSales,
         Colors,
         DataBox,
         Filters,
-        InfoWindow,
         OptionChain,
-        Options,
+        InfoWindow = 8,
+        AllPrice = 9,
+        VolumeProfile = 10,
+        BarStatistics = 11,
+        Volume = 12,
+        Seasonality = 13,
+        ChartTimeAndSales = 14,
+        BarPattern = 15,
+        Options = 16,
+        Sizes = 17,
+        VWAP = 18,
+        View = 19,
         OptionsAnalyzer,
         PredefinedFilters,
-        Seasonality,
-        Sizes,
-        VWAP,
-        View,
         VisualTrading,
         VolatilityLab,
-        Volume,
         VolumeDots,
-        VolumeProfile,
         Default = General,
         Sesonality = Seasonality,
         SettingsTab = General,
