@@ -448,6 +448,51 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A template saved from a docked chart and picked from the template menu of the chart after it was detached
+        /// sets the template's line and leaves the chart detached.
+        /// </summary>
+        [Fact]
+        public void TemplateFromADockedChartLeavesADetachedChartDetached()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            string name = "ChartCommandTests " + Guid.NewGuid().ToString("N");
+            try
+            {
+                var panel = (AdvancedChartPanel2)new App.Panels.AccessControl(null).OpenPanel("NAME_TERCERACHART_PANEL");
+                ChartAction Style(ChartStyleKind kind) => ChartAction.Create(ChartActionType.ChartStyle, new ChartStyleOption(kind), true);
+                panel.Chart.ActionProcessor.ProcessAdvancedChartAction(Style(ChartStyleKind.Line), false);
+                Accounts.TemplateStore.Instance.SaveTemplate(name, panel.GetXmlSettings(true, true, true), panel.GetXmlSettings(false, true, true));
+                panel.Chart.ActionProcessor.ProcessAdvancedChartAction(Style(ChartStyleKind.Candles), false);
+                panel.IsDetached = true;
+
+                ChartTemplates.ChartTemplateMenu.ShowMenu(panel, panel, null);
+                var menu = (ToolStripDropDown)typeof(ChartTemplates.ChartTemplateMenu).GetField("templateMenu", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                ToolStripItem entry = menu.Items.Cast<ToolStripItem>().Single(item => item.Text == name);
+                menu.Close();
+                entry.PerformClick();
+                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, panel.Chart.MainPriceRenderer.dhv);
+                Assert.True(panel.IsDetached);
+            }
+            finally
+            {
+                Accounts.TemplateStore.Instance.RemoveTemplate(name);
+                workspaces.CloseWorkspace(workspace, true);
+                System.IO.File.Delete(workspace.FilePath);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A click on the second template entry's remove button, handed on as Mono's drop-down does (its own mouse
         /// event, the place in the whole drop-down), removes that template after the Yes, keeps the first, and
         /// clears the menu for its next opening.

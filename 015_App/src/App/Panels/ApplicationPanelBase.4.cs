@@ -184,7 +184,7 @@ namespace App.Panels
         {
             // The static constructor registers LoadThemeResources as a theme listener once per
             // process for all panels, after the first load.
-            DefaultColumnNames = new List<string> { "symbol", "account" };
+            DefaultColumnNames = new List<string> { "symbol", "account", "guid", "SymbolLinkColor", "topMostApplicationLevel", "isDetached" };
             TextFormat = new StringFormat()
             {
                 LineAlignment = StringAlignment.Center,

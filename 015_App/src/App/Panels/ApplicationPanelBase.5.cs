@@ -657,7 +657,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         continue;
                     }
 
-                    // For templates, the default column names are skipped.
+                    // For templates, the default column names and the panel's place and links are skipped.
                     if (skipDefaults && DefaultColumnNames.Contains(property.Name))
                     {
                         continue;
