@@ -166,10 +166,17 @@ namespace Tests.Panels015
                     Assert.True(restored.LoadFromStream(stream, "restored.wrk"));
                 }
                 restored.ApplyXmlSettings();
+                // The settings read back start a populate (a fill on the pool) and queue the groups' rebuild on the tables'
+                // worker: both end before the start's populate fills the table again, and the groups are read after that fill.
+                panel = Assert.Single(restored.PanelList.Cast<App.Panels.ApplicationPanelBase>());
+                Utils.StartQuickTableProcessor();
+                bool regrouped = false;
+                Utils.QueueJob(new Charting.WorkItem(state => regrouped = true, null));
+                Assert.True(PumpUntil(() => regrouped && !Populating(panel)), "the restored settings' populate or regrouping did not end");
                 restored.PopulateAllPanels(null);
-                table = Assert.Single(restored.PanelList.Cast<App.Panels.ApplicationPanelBase>()).PositionStore;
-                Func<string, QuickTableControls.GroupRow> find = name => table.rows.OfType<QuickTableControls.GroupRow>().FirstOrDefault(g => g.GroupName == name);
-                Assert.True(PumpUntil(() => !table.IsUpdating && find(group.GroupName) != null && find(groups[1].GroupName) != null), "the positions are not grouped after the restart");
+                table = panel.PositionStore;
+                Func<string, QuickTableControls.GroupRow> find = name => Tests.Core018.PositionTests.RowsOf(table).OfType<QuickTableControls.GroupRow>().FirstOrDefault(g => g.GroupName == name);
+                Assert.True(PumpUntil(() => !Populating(panel) && !table.IsUpdating && find(group.GroupName) != null && find(groups[1].GroupName) != null), "the positions are not grouped after the restart");
                 Assert.False(find(group.GroupName).IsExpanded || find(group.GroupName).ChildRows.Any(r => r.ParentExpanded), "the collapsed group came back expanded");
                 Assert.True(find(groups[1].GroupName).IsExpanded, "the expanded group came back collapsed");
                 // The regrouping the restored layout queues, run over groups as the populate makes them (expanded).
@@ -662,7 +669,7 @@ namespace Tests.Panels015
         /// <summary>
         /// Runs the UI thread's messages until the condition holds (false after the time).
         /// </summary>
-        private static bool PumpUntil(Func<bool> condition, int milliseconds = 10000)
+        internal static bool PumpUntil(Func<bool> condition, int milliseconds = 10000)
         {
             System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
             while (!condition())
@@ -673,6 +680,15 @@ namespace Tests.Panels015
                 System.Threading.Thread.Sleep(20);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Whether the positions panel's populate is under way: set when it starts, on the caller's thread, and cleared once
+        /// its fill on the pool has ended (the table's IsUpdating is set only when that fill begins).
+        /// </summary>
+        internal static bool Populating(App.Panels.ApplicationPanelBase panel)
+        {
+            return (bool)typeof(Positions.PositionsPanel).GetField("_populating", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
         }
     }
 }

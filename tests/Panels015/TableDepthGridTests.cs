@@ -86,7 +86,7 @@ namespace Tests.Panels015
                 App.Panels.ApplicationPanelBase panel = new App.Panels.AccessControl(null).OpenPanel("POSITIONSPANEL");
                 QuickTable table = panel.PositionStore;
                 System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-                while ((table.IsUpdating || table.Rows.Count == 0 || table.Rows[0].Bounds.Height == 0) && watch.ElapsedMilliseconds < 10000)
+                while ((table.IsUpdating || TableAndRestoreTests.Populating(panel) || table.Rows.Count == 0 || table.Rows[0].Bounds.Height == 0) && watch.ElapsedMilliseconds < 10000)
                 {
                     Application.DoEvents();
                     Thread.Sleep(20);
@@ -100,11 +100,13 @@ namespace Tests.Panels015
                     Utils.ComboItem entry = item.Items.Cast<Utils.ComboItem>().Single(i => i.Text == Charting.Localization2.Translate(pick.Key));
                     item.Value = entry.value;
                     panel.callBack(properties);
+                    // The callBack's populate (its zero positions item) fills the table again on the pool: read after that fill.
+                    Assert.True(TableAndRestoreTests.PumpUntil(() => !TableAndRestoreTests.Populating(panel)), pick.Key + ": the populate did not end");
 
                     using (Bitmap picture = new Bitmap(table.Width, table.Height))
                     {
                         table.DrawToBitmap(picture, new Rectangle(0, 0, table.Width, table.Height));
-                        Rectangle row = table.Rows[0].Bounds;
+                        Rectangle row = Tests.Core018.PositionTests.RowsOf(table)[0].Bounds;
                         Rectangle first = table.Columns.Where(c => c.HeaderBounds.Width > 0).OrderBy(c => c.HeaderBounds.Left).First().HeaderBounds;
                         int grid = table.SeparatorColor.ToArgb();
                         Assert.True(pick.Lines == (picture.GetPixel(first.Right, row.Top + row.Height / 2).ToArgb() == grid), pick.Key + ": the vertical line is " + (pick.Lines ? "not drawn" : "drawn"));
