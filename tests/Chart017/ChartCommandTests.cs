@@ -407,7 +407,8 @@ namespace Tests.Chart017
 
         /// <summary>
         /// A template saved from a candle chart and picked from the template menu after the chart was switched to a
-        /// line brings the candles back.
+        /// line and, in the toolbar's time-frame box, to 15 minutes brings the candles back, and the box reads the
+        /// template's time frame.
         /// </summary>
         [Fact]
         public void TemplateAppliedBringsItsChartStyleBack()
@@ -429,6 +430,10 @@ namespace Tests.Chart017
                 Accounts.TemplateStore.Instance.SaveTemplate(name, panel.GetXmlSettings(true, true, true), panel.GetXmlSettings(false, true, true));
                 panel.Chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ChartStyle, new ChartStyleOption(ChartStyleKind.Line), true), false);
                 Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, panel.Chart.MainPriceRenderer.dhv);
+                var box = (OrderEntry2.TimeFrameSelector)typeof(AdvancedChartPanel2).GetField("styleControl", Hidden).GetValue(panel);
+                int saved = panel.Chart.CurrentTimeFrame.Period;
+                typeof(OrderEntry2.TimeFrameSelector).GetMethod("OnTimeFrameSelected", Hidden).Invoke(box, new object[] { new Parties.TimeFrame(15, 1) });
+                Assert.Equal(15, panel.Chart.CurrentTimeFrame.Period);
 
                 // Picked from the template menu: under Mono the drop-down closes before the entry's click is raised.
                 ChartTemplates.ChartTemplateMenu.ShowMenu(panel, panel, null);
@@ -437,6 +442,7 @@ namespace Tests.Chart017
                 menu.Close();
                 entry.PerformClick();
                 Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Candle, panel.Chart.MainPriceRenderer.dhv);
+                Assert.Equal(saved, box.SelectedTimeFrame.Period);
             }
             finally
             {

@@ -20,7 +20,7 @@ namespace Charting
         ShowEmptyBars = 13,
         ShowAllSessions = 14,
 
-        // The chart panel's names for the changes it follows: its title shows the instrument, its period combo the
+        // The chart panel's names for the changes it follows: its title shows the instrument, its time-frame box the
         // selected time frame (the model's Selection), its drawing combo the allowed drawing types, and its tool
         // buttons the functions the account allows.
         Title = Instrument,

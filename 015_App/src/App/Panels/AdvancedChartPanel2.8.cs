@@ -210,20 +210,9 @@ namespace App.Panels
 					}
 					break;
 				case AdvancedChartModelItem.Periods:
-					if (periodComboBox != null)
+					if (timeFrameToolStripMenu != null)
 					{
-						((ArrayList)periodComboBox.Items).Clear();
-						foreach (ChartPeriod period in chartControl.ViewSettings.AvailablePeriods)
-						{
-							((ArrayList)periodComboBox.Items).Add((object)new Utils.ComboItem(((object)period).ToString(), (object)period));
-						}
-						ComboBoxHelper.SelectValue(periodComboBox, (object)chartControl.GetSelectedPeriod());
-						// If the selected period is not in the new list, the first period is
-						// selected, so the combo never stays blank while it has items.
-						if (periodComboBox.Items != null && ((ArrayList)periodComboBox.Items).Count > 0 && periodComboBox.SelectedIndex == -1)
-						{
-							periodComboBox.SelectedIndex = 0;
-						}
+						timeFrameToolStripMenu.SelectedTimeFrame = chartControl.CurrentTimeFrame;
 					}
 					break;
 				case AdvancedChartModelItem.Functions:

@@ -104,7 +104,6 @@ namespace App.Panels
         private AdvancedButton btnTimeSales;
         private AdvancedButton btnAllPrice;
         private AdvancedComboBox _timeframeComboBox;
-        private AdvancedComboBox periodComboBox;
 
         /// <summary>What PopulateWaitFinish was handed: run once, after the chart has been populated.</summary>
         private System.Action populateCallback;
