@@ -448,6 +448,46 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// The settings screen's set as default on a line chart, then candles, then its reset to default brings the line back.
+        /// </summary>
+        [Fact]
+        public void SettingsScreensResetToDefaultBringsBackWhatSetAsDefaultSaved()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            Form settings = null;
+            try
+            {
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                if (Builder.BuilderManager.Instance == null)
+                    Builder.BuilderManager.Startup();
+                ChartAction Style(ChartStyleKind kind) => ChartAction.Create(ChartActionType.ChartStyle, new ChartStyleOption(kind), true);
+                panel.Chart.ActionProcessor.ProcessAdvancedChartAction(Style(ChartStyleKind.Line), false);
+                panel.ShowScreen(ScreenType.ShowSettings, null);
+                Application.DoEvents();
+                settings = Application.OpenForms.OfType<Screens.PanelSettingsScreen>().Single();
+                void Click(string handler) => typeof(Screens.PanelSettingsScreen).GetMethod(handler, Hidden).Invoke(settings, new object[] { null, EventArgs.Empty });
+                Click("OnSetAsDefaultClick");
+                panel.Chart.ActionProcessor.ProcessAdvancedChartAction(Style(ChartStyleKind.Candles), false);
+                Click("OnResetToDefaultClick");
+                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, panel.Chart.MainPriceRenderer.dhv);
+            }
+            finally
+            {
+                Accounts.TemplateStore.Instance.RemoveTemplate(panel?.ToString());
+                settings?.Close();
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+
+        /// <summary>
         /// A template saved from a docked chart and picked from the template menu of the chart after it was detached
         /// sets the template's line and leaves the chart detached.
         /// </summary>

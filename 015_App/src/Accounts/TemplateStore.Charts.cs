@@ -49,6 +49,21 @@ namespace Accounts
 			return LoadPart(path, "Instruments");
 		}
 
+		/// <summary>
+		/// The common settings that the panel settings screen's set as default saved under the panel's name (the
+		/// first child of its main part); for the factory reset, or when none was saved, the program's default.
+		/// </summary>
+		public XmlElement GetCommonTemplate(string panelName, bool isFactory)
+		{
+			return (isFactory ? null : LoadMainSettings(TemplatePath(panelName))?.FirstChild as XmlElement) ?? getColumnsProperty(panelName, !isFactory);
+		}
+
+		/// <summary>The panel's other settings saved with them (the instruments part), as GetCommonTemplate.</summary>
+		public XmlElement GetTemplate(string panelName, bool isFactory)
+		{
+			return (isFactory ? null : LoadInstrumentsSettings(TemplatePath(panelName))?.FirstChild as XmlElement) ?? getProperty(panelName, !isFactory);
+		}
+
 		/// <summary>Saves the template under that name, over a template of the same name.</summary>
 		public void SaveTemplate(string name, XmlElement main, XmlElement instruments)
 		{

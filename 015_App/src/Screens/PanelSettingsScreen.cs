@@ -1776,17 +1776,19 @@ namespace Screens
 		}
 		void ResetSettings(bool isFactory)
 		{
-			// The common template is applied before the panel-specific one, and the screen is then
+			// The common template is applied before the panel-specific one, a chart loads its bars
+			// again for the time frame they set (as a chart template does), and the screen is then
 			// rebuilt from the panel.
 			ApplyXmlSettings(GetDefaultSettings(true, isFactory));
 			ApplyXmlSettings(GetDefaultSettings(false, isFactory));
+			(targetPanel as AdvancedChartPanel2)?.Chart.ReloadChart(false, false, false);
 			Reload();
 		}
 		System.Xml.XmlElement GetDefaultSettings(bool isCommon, bool isFactory)
 		{
 			// If no stored template exists, the panel's own table or properties element is used
 			// instead.
-			System.Xml.XmlElement node = isCommon ? TemplateStore.Instance.getColumnsProperty(targetPanel.ToString(), !isFactory) : TemplateStore.Instance.getProperty(targetPanel.ToString(), !isFactory);
+			System.Xml.XmlElement node = isCommon ? TemplateStore.Instance.GetCommonTemplate(targetPanel.ToString(), isFactory) : TemplateStore.Instance.GetTemplate(targetPanel.ToString(), isFactory);
 			if (node != null)
 			{
 				return node;
