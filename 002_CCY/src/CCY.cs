@@ -22,7 +22,7 @@ namespace CCY
             Version = "";
             Password = "<password-hash>";
             base.ProjectName = "CCY";
-            base.CustomColumnType = CustomColumnType.Numeric;
+            base.CustomColumnType = CustomColumnType.Text;
             base.CustomSortType = CustomSortType.Normal;
         }
 
