@@ -11,6 +11,8 @@ using AdvancedComboBox = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedCom
 using AdvancedDateTimePicker = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedDateTimePicker;
 using AdvancedForm = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm;
 using AdvancedTextBox = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTextBox;
+using AdvancedTabItem = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem;
+using AdvancedTabStrip = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStrip;
 using ApiResponse = ClientApi.api.ResponseModel.ApiResponse;
 using Command = Model.Command;
 
@@ -94,6 +96,44 @@ namespace Tests.ClientApi004
                 r = Command.Execute(tree, "panels/get/visible" + p + "})");
                 Assert.True(r.Success, r.Message);
                 Assert.True(((ClientApi.api.ResponseModel.StatusValue<bool>)r.Data).Status);
+            }
+            finally
+            {
+                form.Close();
+                form.Dispose();
+            }
+        }
+        /// <summary>
+        /// get/tree of a window holding a tab strip with no tab (which cannot be described, its
+        /// selected tab being none) still lists the window's other controls, and action/select of a
+        /// tab name that no tab has is answered with an error and keeps the selected tab.
+        /// </summary>
+        [Fact]
+        public void TreeAndTabSelectionSkipWhatIsNotThere()
+        {
+            var form = new Window { ShowInTaskbar = false };
+            var button = new AdvancedButton { Text = "Go" };
+            var emptyStrip = new AdvancedTabStrip();
+            var strip = new AdvancedTabStrip();
+            var first = new AdvancedTabItem("first");
+            strip.TabItems.AddTabItem(first);
+            strip.TabItems.AddTabItem(new AdvancedTabItem("second"));
+            strip.SelectedTabItem = first;
+            form.Controls.Add(button);
+            form.Controls.Add(emptyStrip);
+            form.Controls.Add(strip);
+            string formGuid = Identify(form), buttonGuid = Identify(button), stripGuid = Identify(strip);
+            form.Show();
+            try
+            {
+                var tree = new List<Command> { new Model.RootCommand() };
+                string p = "({\"GUID\":\"" + formGuid + "\"";
+                ApiResponse r = Command.Execute(tree, "get/tree" + p + "})");
+                Assert.True(r.Success, r.Message);
+                Assert.Contains(buttonGuid, Newtonsoft.Json.JsonConvert.SerializeObject(r.Data));
+                r = Command.Execute(tree, "action/select" + p + ",\"controlGUID\":\"" + stripGuid + "\",\"itemName\":\"third\"})");
+                Assert.False(r.Success);
+                Assert.Same(first, strip.SelectedTabItem);
             }
             finally
             {

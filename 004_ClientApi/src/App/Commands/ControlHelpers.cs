@@ -113,15 +113,22 @@ namespace App.Commands
         /// </summary>
         internal static ApiControl BuildApiTree(this System.Windows.Forms.Control i, bool onlyVisible = false)
         {
-            // A child whose description fails comes back as null from CreateApiControl, and the
-            // recursion then fails on its Controls list; the Visible read in the loop also happens
-            // on the calling thread.
+            // A child whose description fails comes back as null from CreateApiControl and is left
+            // out of the tree; the Visible read in the loop also happens on the calling thread.
             ApiControl apiControl = i.CreateApiControl();
+            if (apiControl == null)
+            {
+                return null;
+            }
             foreach (System.Windows.Forms.Control control in i.Controls)
             {
                 if (!onlyVisible || control.Visible)
                 {
-                    apiControl.Controls.Add(control.BuildApiTree(onlyVisible));
+                    ApiControl childControl = control.BuildApiTree(onlyVisible);
+                    if (childControl != null)
+                    {
+                        apiControl.Controls.Add(childControl);
+                    }
                 }
             }
             return apiControl;
@@ -134,6 +141,10 @@ namespace App.Commands
         internal static ApiControl BuildApiTree(this System.Windows.FrameworkElement element, bool onlyVisible = false)
         {
             ApiControl apiControl = element.CreateApiControl();
+            if (apiControl == null)
+            {
+                return null;
+            }
             // The child count is read through the dispatcher on every pass, so the bound follows
             // changes to the tree made between iterations.
             for (int i = 0; i < element.Dispatcher.Invoke(() => VisualTreeHelper.GetChildrenCount(element)); i++)
@@ -144,9 +155,13 @@ namespace App.Commands
                 if (frameworkElement != null)
                 {
                     // Collapsed and Hidden both count as not visible.
-                    if (!onlyVisible || frameworkElement.Visibility == Visibility.Visible)
+                    if (!onlyVisible || element.Dispatcher.Invoke(() => frameworkElement.Visibility) == Visibility.Visible)
                     {
-                        apiControl.Controls.Add(frameworkElement.BuildApiTree(onlyVisible));
+                        ApiControl childControl = frameworkElement.BuildApiTree(onlyVisible);
+                        if (childControl != null)
+                        {
+                            apiControl.Controls.Add(childControl);
+                        }
                     }
                 }
             }
@@ -364,9 +379,12 @@ namespace App.Commands
             {
                 try
                 {
-                    // tabItem may be null when no tab has that text, and the null is still
-                    // assigned and reported as success.
+                    // tabItem is null when no tab has that text, which gives false.
                     AdvancedTabItem tabItem = tabStrip.TabItems.FirstOrDefault((AdvancedTabItem i) => i.Text == itemName);
+                    if (tabItem == null)
+                    {
+                        return false;
+                    }
                     JsonHelper.tm(tabStrip, delegate
                     {
                         tabStrip.SelectedTabItem = tabItem;
