@@ -58,8 +58,9 @@ namespace Menus.Get
                 }
                 return ApiResponse.CreateSuccessResponce(result);
             }
-            catch
+            catch (System.Exception ex)
             {
+                JsonHelper.tp("Error::GetChartBars::" + ex);
             }
 
             return ApiResponse.CreateErrorResponse("Data weren't got");
