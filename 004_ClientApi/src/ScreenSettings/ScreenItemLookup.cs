@@ -124,7 +124,7 @@ namespace ScreenSettings
         {
             try
             {
-                Action select = () => { table.BeginUpdate(); table.SelectRow(((TableRowBase)item).Name); table.EndUpdate(); };
+                Action select = () => { table.BeginUpdate(); try { table.SelectRow(((TableRowBase)item).Name); } finally { table.EndUpdate(); } };
                 // The table is a Windows Forms control, so selection is marshalled onto its UI
                 // thread when called from another thread.
                 if (((Control)table).InvokeRequired)
