@@ -54,7 +54,7 @@ namespace Valnolor {
             this.Lines.Set("EMATrend2");
             this.Lines["EMATrend2"].Color = Color.Yellow;
 
-            // The cloud colours are read here, in the constructor, from the field initialisers.
+            // Default cloud colours are set here; Init applies the colours chosen in the inputs.
             this.Clouds.Set("EMACloud", GradientMode.FirstOverSecond, this.DownTrendColor, this.UpTrendColor);
 
             this.SeparateWindow = false;
@@ -63,8 +63,9 @@ namespace Valnolor {
         public override void Init() {
             // With the defaults the short name reads "EMA(9) EMA(26)".
             this.ScriptShortName = string.Format("EMA({0}) EMA({1})", this.MAPeriod1, this.MAPeriod2);
-            this._EMA = this.IndicatorsManager.BuildIn.MA(this.HistoryDataSeries, this.MAPeriod1, TradeApi.Indicators.MAMode.EMA);
-            this._EMA1 = this.IndicatorsManager.BuildIn.MA(this.HistoryDataSeries, this.MAPeriod2, TradeApi.Indicators.MAMode.EMA);
+            this.Clouds.Set("EMACloud", GradientMode.FirstOverSecond, this.DownTrendColor, this.UpTrendColor);
+            this._EMA = this.IndicatorsManager.BuildIn.MA(this.HistoryDataSeries, this.MAPeriod1, TradeApi.Indicators.MAMode.EMA, 0, this.SourcePrices);
+            this._EMA1 = this.IndicatorsManager.BuildIn.MA(this.HistoryDataSeries, this.MAPeriod2, TradeApi.Indicators.MAMode.EMA, 0, this.SourcePrices);
         }
 
         public override void Update(TickStatus args) {
