@@ -194,9 +194,9 @@ namespace Valnolor
             if (args == TickStatus.NewBar && !this.isProcessing) {
                 
                 this.isProcessing = true;
-                // The request covers the time of bar 0 up to the current UTC time.
+                // The request covers the time of the oldest bar up to the current UTC time.
                 var interval = new TradeApi.History.Interval(
-                    this.HistoryDataSeries.GetTimeUtc(0),
+                    this.HistoryDataSeries.GetTimeUtc(this.HistoryDataSeries.Count - 1),
                     DateTime.UtcNow);
                 // If the chosen timeframe equals the chart's own, no second series is requested
                 // and "EMATrendMulti" copies the main line.
