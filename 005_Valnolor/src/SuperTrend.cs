@@ -53,6 +53,7 @@ namespace Valnolor {
 
         public override void Init() {
             this._ATR = this.IndicatorsManager.BuildIn.ATR(this.HistoryDataSeries, this.AtrPeriod);
+            this.Clouds.Set("SupertrendCloud", GradientMode.FirstOverSecond, this.DownTrendColor, this.UpTrendColor);
         }
 
         public override void Update(TickStatus args) {
