@@ -200,8 +200,9 @@ namespace Valnolor
                     DateTime.UtcNow);
                 // If the chosen timeframe equals the chart's own, no second series is requested
                 // and "EMATrendMulti" copies the main line.
-                if (this.Timeframe == (this.HistoryDataSeries.HistoricalRequest as TimeHistoricalRequest).Period &&
-                    this.PeriodValue == (this.HistoryDataSeries.HistoricalRequest as TimeHistoricalRequest).Value) {
+                var timeRequest = this.HistoryDataSeries.HistoricalRequest as TimeHistoricalRequest;
+                if (timeRequest != null && this.Timeframe == timeRequest.Period &&
+                    this.PeriodValue == timeRequest.Value) {
                     isSameTF = true;
                     
                 }

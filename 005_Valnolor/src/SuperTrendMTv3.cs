@@ -98,6 +98,7 @@ namespace Valnolor {
         }
 
         public override void Init() {
+            this.Clouds.Set("SuperTrendMTClouds", GradientMode.FirstOverSecond, this.DownTrendColor, this.UpTrendColor);
             
             if (!isSameTF) {
                 // The main ATR is built in Init. The higher-timeframe ATR waits for the loaded
@@ -145,12 +146,13 @@ namespace Valnolor {
             if (args == TickStatus.NewBar && !this.isProcessing) {
                 this.isProcessing = true;
                 var interval = new TradeApi.History.Interval(
-                    this.HistoryDataSeries.GetTimeUtc(0),
+                    this.HistoryDataSeries.GetTimeUtc(this.HistoryDataSeries.Count - 1),
                     DateTime.UtcNow);
                 // When the chosen timeframe equals the chart's, no extra series is loaded and the
                 // multi line copies the main one.
-                if (this.Timeframe == (this.HistoryDataSeries.HistoricalRequest as TimeHistoricalRequest).Period &&
-                    this.PeriodValue == (this.HistoryDataSeries.HistoricalRequest as TimeHistoricalRequest).Value) {
+                var timeRequest = this.HistoryDataSeries.HistoricalRequest as TimeHistoricalRequest;
+                if (timeRequest != null && this.Timeframe == timeRequest.Period &&
+                    this.PeriodValue == timeRequest.Value) {
                     isSameTF = true;
                     
                 }
@@ -261,11 +263,11 @@ namespace Valnolor {
 
                 var Priceg =
                     (this.timeFrameData.GetHigh(intervalIndex) + this.timeFrameData.GetLow(intervalIndex)) / 2;
-                // The ATR value at index 0 is used for every interval, not the value at
-                // intervalIndex. Example: a median of 200, an ATR of 4 and a DigitM of 3 give 212
+                // The ATR value at intervalIndex is used for each interval. Example: a median of
+                // 200, an ATR of 4 and a DigitM of 3 give 212
                 // and 188.
-                _down1 = Priceg + DigitM * this._ATR1.GetValue(0, 0);
-                _up1 = Priceg - DigitM * this._ATR1.GetValue(0, 0);
+                _down1 = Priceg + DigitM * this._ATR1.GetValue(intervalIndex, 0);
+                _up1 = Priceg - DigitM * this._ATR1.GetValue(intervalIndex, 0);
 
                 if (this.timeFrameData.GetClose(intervalIndex) > _prevUP1) {
                     _currTrend1 = 1;
