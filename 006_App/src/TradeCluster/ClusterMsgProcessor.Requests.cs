@@ -276,11 +276,9 @@ namespace TradeCluster
 						account = ((Order)archivedOrder).GetAccount();
 					}
 				}
-				if (account == null && dataCache.DCache != null)
+				if (account == null && dataCache.DCache != null && long.TryParse(orderId, out long order_intId))
 				{
-					// Assumes the order id is numeric; long.Parse throws on any other id, and that
-					// exception reaches the caller.
-					long order_intId = long.Parse(orderId);
+					// A non-numeric order id skips this step, and the cancel goes to the default stream.
 					List<Order> list = MainCache.Instance().Cache.GetOrderStore().GetOrders(order_intId, false);
 					if (list != null && list.Count > 0 && list[0] != null)
 					{

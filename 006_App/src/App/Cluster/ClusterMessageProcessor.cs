@@ -36,6 +36,8 @@ namespace App.Cluster
 
     internal partial class ClusterMessageProcessor : IVendorStream, IQuoteDataProvider, DataStream, IDisposable, ITradeDataProvider, IHistoryDataProvider
     {
+        private readonly object streamReadyLock = new object();
+
         internal string Token
         {
             get
@@ -124,7 +126,16 @@ namespace App.Cluster
             // returning whatever the outcome, and the node streams are created later in
             // ConnectToNodes.
             var initProcessor = CreateProcessor("FirstConnectProccessor", ServerConnectionMode.Undefined);
-            var ret = (ConnectionFailedArgs)initProcessor.Connect(args);
+            ConnectionFailedArgs ret;
+            try
+            {
+                ret = (ConnectionFailedArgs)initProcessor.Connect(args);
+            }
+            catch
+            {
+                ReleaseProcessor(initProcessor);
+                throw;
+            }
 
             // Credentials are kept for ProcessChangePassword, which sends to this same address and
             // SSL setting.
@@ -179,10 +190,10 @@ namespace App.Cluster
 
         public IDataResult Reconnect()
         {
+            RefreshTokenIfNeeded();
             // Streams are closed without raising OnDisconnect, because this is a planned
             // reconnect.
             CloseAllStreams(false);
-            RefreshTokenIfNeeded();
             var loginInfo = clusterInfo?.Session;
             // An expired session is dropped so Connect performs a fresh login instead of
             // presenting a dead token.
@@ -425,6 +436,10 @@ namespace App.Cluster
                 // primaryStream is reset so the loop below can pick the first successful trade
                 // stream in sorted server order. Until then, sends that fall back to the primary
                 // go nowhere.
+                if (this.primaryStream != null)
+                {
+                    ReleaseProcessor(this.primaryStream);
+                }
                 this.primaryStream = null;
 
                 List<ProcessorTask> list = new List<ProcessorTask>();
@@ -569,16 +584,19 @@ namespace App.Cluster
         {
             // Only the first trade stream to become ready promotes itself to primary and raises
             // Connected. Later ready streams, or non-trade streams, change nothing.
-            if (isConnected)
+            lock (streamReadyLock)
             {
-                return;
+                if (isConnected)
+                {
+                    return;
+                }
+
+                if (selviFenMsgProcessor.Mode != ServerConnectionMode.TradeStream)
+                    return;
+
+                this.primaryStream = selviFenMsgProcessor;
+                this.isConnected = true;
             }
-
-            if (selviFenMsgProcessor.Mode != ServerConnectionMode.TradeStream)
-                return;
-
-            this.primaryStream = selviFenMsgProcessor;
-            this.isConnected = true;
 
             this.onConnect?.Invoke(this, ConnectionState.Connected);
         }
@@ -1360,7 +1378,7 @@ namespace App.Cluster
             // provider's default is kept.
             int? startHistoryRouteId = processorPool.AllStreams.Keys.Select(x => x as VeldeVoConnection)
                                     .Where(y => y != null && y.ServerSessionId != int.MaxValue)
-                                    .Select(z => z.ServerSessionId)
+                                    .Select(z => (int?)z.ServerSessionId)
                                     .FirstOrDefault();
 
             if (startHistoryRouteId.HasValue)
@@ -1428,11 +1446,10 @@ namespace App.Cluster
                     }
                 }
 
-                if (account == null && dCache.DCache != null)
+                if (account == null && dCache.DCache != null && long.TryParse(orderId, out long lOrderId))
                 {
-                    // long.Parse throws on a non-numeric order id. This step is reached only when
+                    // A non-numeric order id skips this step. This step is reached only when
                     // every earlier lookup failed.
-                    long lOrderId = long.Parse(orderId);
                     var orderList = ClientSession.Current().DataCache.GetOrders().FindOrdersById(lOrderId);
                     if (orderList != null && orderList.Count > 0 && orderList[0] != null)
                     {
