@@ -26,8 +26,12 @@ namespace App.Decoders
 				message.Reason = fieldSet.GetInt(fields.AssetId);
 				message.StopOutKind = ((StopOutType)fieldSet.GetInt(fields.StopoutType));
 			}
-			catch
+			catch (System.Exception ex)
 			{
+				// A field that fails to read drops the whole event, so no half-filled stop-out
+				// is passed on.
+				Utils.LogException(ex);
+				return new Message[0];
 			}
 			return new Message[]
 			{
