@@ -7,6 +7,7 @@ namespace App.Decoders
   internal class DialogRegisteringDecoder : IMessageConverter
   {
     private IRouteDirectory routeDirectory;
+    private static int nextDialogId;
 
     public DialogRegisteringDecoder(IRouteDirectory parentDecoder)
     {
@@ -17,9 +18,8 @@ namespace App.Decoders
     {
       ProtocolFields fields = ProtocolFields.Instance;
       TalnoNor.Messages.OrderRequest2 request = new TalnoNor.Messages.OrderRequest2(fieldSet);
-      // The dialog id is derived from the request's hash code, so it is not guaranteed to be
-      // unique. Math.Abs throws OverflowException if the hash code is int.MinValue.
-      int dialogId = System.Math.Abs(request.GetHashCode());
+      // The dialog id is taken from a shared counter, so each request gets its own id.
+      int dialogId = System.Threading.Interlocked.Increment(ref nextDialogId);
       DialogRegistry.Instance.SetDialog(request.GetOrderId(), dialogId);
       request.GetInstrumentId().ToString();
       return new Message[1]{ request };
