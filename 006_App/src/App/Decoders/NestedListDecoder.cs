@@ -28,7 +28,10 @@ namespace App.Decoders
 			nestedList.Version = fieldSet.GetInt(fieldName.CounterAccountId);
 			nestedList.Description = fieldSet.GetString(fieldName.Description);
 			nestedList.PlanName = fieldSet.GetString(fieldName.Name);
-			FillEntries(nestedList, fieldSet);
+			if (!FillEntries(nestedList, fieldSet))
+			{
+				return new Message[0];
+			}
 			return new Message[]
 			{
 				nestedList
@@ -36,9 +39,10 @@ namespace App.Decoders
 		}
 
 		/// <summary>
-		/// Appends one entry per group 48 element, giving its asset id and interest rate.
+		/// Appends one entry per group 48 element, giving its asset id and interest rate. Returns
+		/// false when an entry fails to read, so the plan is not passed on with a cut list.
 		/// </summary>
-		private void FillEntries(App.Alerts.InterestsOnBalanceMessage message, FieldSet fieldSet)
+		private bool FillEntries(App.Alerts.InterestsOnBalanceMessage message, FieldSet fieldSet)
 		{
 			try
 			{
@@ -62,7 +66,9 @@ namespace App.Decoders
 			catch (Exception ex)
 			{
 				Utils.LogException(ex);
+				return false;
 			}
+			return true;
 		}
 	
     }
