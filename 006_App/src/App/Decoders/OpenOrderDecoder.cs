@@ -197,8 +197,7 @@ namespace App.Decoders
 				orderDialogMessage5.OrderId = value3.ToString();
 				orderDialogMessage4.CancelTime = fieldSet.GetDateTime(fieldName.Timestamp);
 				OrderDialogMessage orderDialogMessage7 = orderDialogMessage4;
-				value3 = fieldSet.GetLong(fieldName.BoundToOrderId);
-				orderDialogMessage7.BoundToOrderId = value3.ToString();
+				orderDialogMessage7.BoundToOrderId = openOrderMessage.BoundToOrderId;
 				orderDialogMessage4.Comment = fieldSet.GetString(fieldName.Comment);
 				orderDialogMessage4.OrderType = OrderEntryMessage.ToOrderTypeCode(value);
 				OrderDialogMessage orderDialogMessage8 = orderDialogMessage4;
