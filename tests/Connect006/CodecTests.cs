@@ -98,6 +98,26 @@ namespace Tests.Connect006
             }
         }
 
+        /// <summary>
+        /// A trading calendar (85) whose session period allows operations by a list of two parts ("1;0",
+        /// opening allowed, modifying not) decodes, and its period allows opening only.
+        /// </summary>
+        [Fact]
+        public void CalendarPeriodWithTwoAllowedOperationsDecodes()
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            FieldSet calendar = new FieldSet();
+            calendar.SetShort(f.MsgType, 85);
+            calendar.SetLong(f.Id, 1);
+            FieldSet period = new FieldSet(20);
+            period.SetLong(f.Id, 2);
+            period.SetString(f.SessionAllowedOperations, "1;0");
+            calendar.AddGroup(period);
+
+            var message = (App.Alerts.SessionCalendarMessage)new App.Decoders.TradingCalendarDecoder().ConvertFields(calendar)[0];
+            Assert.Equal(com.TalnoNor.Trading.cache.SessionOpeartions.Open, message.Periods[0].AllowedOperations);
+        }
+
         private static byte[] Frame(FieldSet message)
         {
             BinaryBuffer buffer = new BinaryBuffer();

@@ -565,8 +565,7 @@ namespace App.Decoders
 				sessionPeriod.SubType = (com.TalnoNor.Trading.cache.SubTypes)(int)current.GetByte(fields.SessionSubPeriodType);
 				sessionPeriod.isIntraday = current.GetBool(fields.SessiosnIsIntraday);
 				// The allowed-operations string is read positionally as "buy;sell;change". Any
-				// non-"0" value turns the flag on. A non-empty string with fewer than three parts
-				// throws.
+				// non-"0" value turns the flag on. Missing parts leave their flags off.
 				string[] array5 = current.GetString(fields.SessionAllowedOperations).Split(new char[]
 				{
 					';'
@@ -577,11 +576,11 @@ namespace App.Decoders
 					{
 						sessionPeriod.AllowedOperations |= com.TalnoNor.Trading.cache.SessionOpeartions.Open;
 					}
-					if (array5[1] != "0")
+					if (array5.Length > 1 && array5[1] != "0")
 					{
 						sessionPeriod.AllowedOperations |= com.TalnoNor.Trading.cache.SessionOpeartions.Modify;
 					}
-					if (array5[2] != "0")
+					if (array5.Length > 2 && array5[2] != "0")
 					{
 						sessionPeriod.AllowedOperations |= com.TalnoNor.Trading.cache.SessionOpeartions.Cancel;
 					}
