@@ -538,10 +538,14 @@ internal partial class MessageProcessor : IDisposable
             LogonApplied.Reset();
             if (!this.SendHello(connectionsParameters, connectionResult))
             {
+                waitingForAnswer = false;
+                socketConnector.Disconnect();
                 return connectionResult;
             }
             if (!this.SendLogon(connectionsParameters, connectionResult))
             {
+                waitingForAnswer = false;
+                socketConnector.Disconnect();
                 return connectionResult;
             }
             waitingForAnswer = false;
