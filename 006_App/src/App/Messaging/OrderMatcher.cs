@@ -238,13 +238,19 @@ namespace App.Messaging
             }
             try
             {
+                if (this.TextSelector != null)
+                {
+                    this.ResultText = this.TextSelector(message);
+                }
+            }
+            catch
+            {
+            }
+            try
+            {
                 if (this.CompletionSignal != null)
                 {
                     this.CompletionSignal.Set();
-                }
-                if (this.TextSelector != null)
-                {
-                    this.TextSelector(message);
                 }
             }
             catch
