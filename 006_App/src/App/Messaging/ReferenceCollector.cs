@@ -46,7 +46,7 @@ namespace App.Messaging
                 return true;
             }
             this.collected.Add(item);
-            return true;
+            return false;
         }
 
         internal List<NewsListResponse> Collected
