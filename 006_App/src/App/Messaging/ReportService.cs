@@ -235,9 +235,10 @@ namespace App.Messaging
                     return OrderReport.FromXml(OrderReport.ConvertReportToTable(xmlDoc));
                 }                
             }
-            catch (Exception)
+            catch (Exception e)
             {
                 // XML string to XML structure convertion falled
+                Utils.LogException(e);
             }
 
             return null;
