@@ -555,7 +555,7 @@ namespace App.Messaging
 			for (int i = 0; i < subscribeVendorMessage.GetCount(); i++)
 			{
 				SubscribeItem requestForSubscribe = subscribeVendorMessage.GetItem(i);
-				result |= SubscribeInstrument(requestForSubscribe, sync: false);
+				result &= SubscribeInstrument(requestForSubscribe, sync: false);
 			}
 			return result;
 		}
@@ -650,7 +650,7 @@ namespace App.Messaging
 			for (int i = 0; i < subscribeVendorMessage.GetCount(); i++)
 			{
 				SubscribeItem requestForSubscribe = subscribeVendorMessage.GetItem(i);
-				result |= UnsubscribeInstrument(requestForSubscribe);
+				result &= UnsubscribeInstrument(requestForSubscribe);
 			}
 			return result;
 		}
@@ -744,6 +744,7 @@ namespace App.Messaging
 						if (elapsedTicks > 500000000)
 						{
 							UntrackRequest(tracked);
+							i--;
 							continue;
 						}
 						// First match is on the client order id, either the single one or any in
