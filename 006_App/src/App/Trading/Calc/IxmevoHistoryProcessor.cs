@@ -120,15 +120,15 @@ namespace App.Trading.Calc {
                     if((lParameterOption != null) && (lParameterOption.GetValue() != null)) {
                         modellingMode = lParameterOption.GetValue().ToString();
                     }
-                    // Only the scheme is read from the user. The folder properties are overwritten
-                    // with the current folder, so user edits to them are not applied here.
+                    // The folder is also read from the user. A folder property with a non-null
+                    // value replaces the current folder.
                     lParameterOption = PropertyItem.FindByName(lParams, "offlineDir");
-                    if(lParameterOption != null) {
-                        lParameterOption.setValue(this.data_dir);
+                    if((lParameterOption != null) && (lParameterOption.GetValue() != null)) {
+                        this.data_dir = lParameterOption.GetValue().ToString();
                     }
                     lParameterOption = PropertyItem.FindByName(lParams, offline_directory[0]);
-                    if(lParameterOption != null) {
-                        lParameterOption.setValue(this.data_dir);
+                    if((lParameterOption != null) && (lParameterOption.GetValue() != null)) {
+                        this.data_dir = lParameterOption.GetValue().ToString();
                     }
                     break;
                 case ClassID.MSG_REQUEST: {
@@ -266,7 +266,10 @@ namespace App.Trading.Calc {
         }
 
         public void Dispose() {
-
+            IDisposable lDisposable = (object)this.dataSource as IDisposable;
+            if(lDisposable != null)
+                lDisposable.Dispose();
+            this.dataSource = null;
         }
 
 
