@@ -873,14 +873,14 @@ namespace TradeEmulation
 					if (isStopLoss)
 					{
 						value.Status = OrderStatus.REPLACED;
-						PostSystemMessage(27, value, quoteHolder);
 						value.SlTp.StopLossPrice = (value.SlTp.StopLossLimitPrice = double.NaN);
+						PostSystemMessage(27, value, quoteHolder);
 					}
 					else
 					{
 						value.Status = OrderStatus.REPLACED;
-						PostSystemMessage(27, value, quoteHolder);
 						value.SlTp.TakeProfitPrice = double.NaN;
+						PostSystemMessage(27, value, quoteHolder);
 					}
 				}
 				else
@@ -1196,7 +1196,7 @@ namespace TradeEmulation
 			}
 			else
 			{
-				existing.Price = replaceOrderMessage.GetPrice().Value;
+				existing.Price = existing.Instrument.RoundFloatPrice(replaceOrderMessage.GetPrice().Value);
 				if (replaceOrderMessage.GetStopPrice().HasValue)
 				{
 					existing.StopPrice = existing.Instrument.RoundFloatPrice(replaceOrderMessage.GetStopPrice().Value);

@@ -767,7 +767,7 @@ namespace App.IxmevoHistory
                 bookClose.CloseTime = lastQuote.cTime;
                 bookClose.ClosePnL = pnl;
                 bookClose.TradeCommission = swaps;
-                closingOrder.CommissionSum += closingOrder.TradeCommission;
+                closingOrder.CommissionSum += bookClose.TradeCommission;
 
                 var stats = activeUser.DailyStats[0];
                 stats.TodayVolume += closingLots;
@@ -1259,7 +1259,7 @@ namespace App.IxmevoHistory
                 editingOrder.StopLevel = editingOrder.Instrument.RoundFloatPrice(replaceOrderMessage.StopPrice.Value);
             else
             {
-                editingOrder.LimitLevel = replaceOrderMessage.StopPrice.Value;
+                editingOrder.LimitLevel = editingOrder.Instrument.RoundFloatPrice(replaceOrderMessage.StopPrice.Value);
                 if (replaceOrderMessage.LimitPrice.HasValue)
                     editingOrder.StopLevel = editingOrder.Instrument.RoundFloatPrice(replaceOrderMessage.LimitPrice.Value);
             }

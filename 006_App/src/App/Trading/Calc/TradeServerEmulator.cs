@@ -816,7 +816,7 @@ namespace App.Trading.Calc
 				partialOrder.ewk = quote1Message.cTime;
 				partialOrder.ewl = profit;
 				partialOrder.ewm = commission;
-				closingOrder.ewn = closingOrder.ewn + closingOrder.ewm;
+				closingOrder.ewn = closingOrder.ewn + partialOrder.ewm;
 				AssetEntry assetEntry = activeUser.erp[0];
 				assetEntry.__n51cb2352b5877c496e60a514(assetEntry.__nf9711d66d3678c41a20ccf4c() + closingLots);
 				assetEntry.__n3d12bb6ab8ff189fb60e69fd(assetEntry.__n0bfd0a505b16063e5bd5385c() + 1);
@@ -889,14 +889,14 @@ namespace App.Trading.Calc
 					if (isStopLoss)
 					{
 						order.ewr = OrderStatus.REPLACED;
-						PostSystemMessage(__naa85be9cad1e8c0594a3c461.ORDER_UPDATED, order, quoteHolder);
 						order.ewc.__n81ec1bb84a8d25449bfd47d9 = (order.ewc.__nd525bf7a0368b4c5e89d86bc = double.NaN);
+						PostSystemMessage(__naa85be9cad1e8c0594a3c461.ORDER_UPDATED, order, quoteHolder);
 					}
 					else
 					{
 						order.ewr = OrderStatus.REPLACED;
-						PostSystemMessage(__naa85be9cad1e8c0594a3c461.ORDER_UPDATED, order, quoteHolder);
 						order.ewc.__n7c953fdfdf518064c2f326b7 = double.NaN;
+						PostSystemMessage(__naa85be9cad1e8c0594a3c461.ORDER_UPDATED, order, quoteHolder);
 					}
 				}
 				else
@@ -1241,7 +1241,7 @@ namespace App.Trading.Calc
 			}
 			else
 			{
-				order.evs = replaceOrderMessage.__n6f52a8b3e53f75240b006b37().Value;
+				order.evs = order.ewp.RoundFloatPrice(replaceOrderMessage.__n6f52a8b3e53f75240b006b37().Value);
 				if (replaceOrderMessage.__nc5e78f46388987e354e814ca() != null)
 				{
 					order.evt = order.ewp.RoundFloatPrice(replaceOrderMessage.__nc5e78f46388987e354e814ca().Value);
