@@ -343,7 +343,7 @@ namespace App.Trading.Gateway
             for (int i = 0; i < subscribeVendorMessage.Count; i++)
             {
                 var si = subscribeVendorMessage[i];
-                res = res | SubscribeQuoteSymbol(si, false);
+                res = res & SubscribeQuoteSymbol(si, false);
             }
 
             return res;
@@ -473,7 +473,7 @@ namespace App.Trading.Gateway
             for (int i = 0; i < subscribeVendorMessage.Count; i++)
             {
                 var si = subscribeVendorMessage[i];
-                res = res | this.UnSubscribeQuoteSymbol(si);
+                res = res & this.UnSubscribeQuoteSymbol(si);
 
             }
             return res;
