@@ -50,6 +50,47 @@ namespace Tests.Connect006
             return new BaseInterval { LeftTicks = open.Ticks, RightTicks = open.AddMinutes(1).Ticks, Values = new[] { price, price, price, price }, Volume = 10 };
         }
 
+        /// <summary>
+        /// The replay of tick series (period 0) of the bid, the ask and the trades moves them in
+        /// step by time: a series on its last tick waits there while the others go on, and once
+        /// every series is on its last tick all move past their end, which ends the replay.
+        /// </summary>
+        [Fact]
+        public void TickSeriesOfUnequalLengthMoveInStepToTheirEnd()
+        {
+            DateTime start = new DateTime(2024, 3, 4, 10, 0, 0, DateTimeKind.Utc);
+            var grid = new List<ChartHost>();
+            foreach (var (historyType, count) in new[] { (1, 3), (1000, 3), (4, 2) })
+            {
+                var ticks = Enumerable.Range(0, count).Select(i => Bar(start.AddSeconds(i), 1.1 + i * 0.0001)).ToList();
+                grid.Add(new ExportedHistorySeries(null, null, new TimeFrameInfo(0, historyType), ticks, 0));
+            }
+            try
+            {
+                CashPricing.CashItemGroup group = CashPricing.QuoteAggregator.GroupCashItems(grid).Single();
+                group.Prepare();
+                Assert.True(group.hasAllItems);
+                group.itemIndices = new[] { 0, 0, 0 };
+                group.UpdateCurrent();
+
+                group.Advance();
+                Assert.Equal(new[] { 1, 1, 1 }, group.itemIndices);
+                // The trades are on their last tick: they wait, the bid and the ask go on.
+                group.Advance();
+                Assert.Equal(new[] { 2, 2, 1 }, group.itemIndices);
+                group.Advance();
+                Assert.Equal(new[] { 3, 3, 2 }, group.itemIndices);
+                Assert.Equal(-1, group.currentItem.GetOpenTime(group.currentIndex));
+            }
+            finally
+            {
+                foreach (ExportedHistorySeries series in grid)
+                {
+                    series.Dispose();
+                }
+            }
+        }
+
         [Fact]
         public void TesterFillsAMarketOrderAtTheReplayedAsk()
         {

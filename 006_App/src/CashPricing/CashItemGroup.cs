@@ -110,13 +110,10 @@ namespace CashPricing
                 if (pos != -1 && pos < items[i].Count)
                 {
                     // The next step is the earliest upcoming open time across positioned slots.
-                    minTime = Math.Min(items[i].GetOpenTime(pos + 1), minTime);
+                    long next = items[i].GetOpenTime(pos + 1);
+                    if (next != -1) minTime = Math.Min(next, minTime);
                 }
             }
-
-            long ol = minTime;
-            // No slot has a next candle, so indices stay as they are.
-            if (ol == DateTime.MaxValue.Ticks) return;
 
             for (int i = 0; i < items.Length; i++)
             {
@@ -124,8 +121,10 @@ namespace CashPricing
                 if (pos != -1 && pos < items[i].Count)
                 {
                     // Every slot whose next candle opens at that earliest time moves together,
-                    // keeping them aligned.
-                    if (items[i].GetOpenTime(pos + 1) <= minTime)
+                    // keeping them aligned. A slot on its last candle stays there until no slot has
+                    // a next candle; then all move past their end, which ends the replay.
+                    long next = items[i].GetOpenTime(pos + 1);
+                    if (next != -1 ? next <= minTime : minTime == DateTime.MaxValue.Ticks)
                     {
                         itemIndices[i]++;
                     }
