@@ -157,9 +157,12 @@ namespace CashPricing
         }
         public virtual void Dispose()
         {
-            // Only active sources are disposed here; finished ones are left as they are.
+            // Both active and finished sources are disposed here.
             for (int i = 0; i < activeSources.Count; i++)
                 activeSources[i].Dispose();
+            if (finishedSources != null)
+                for (int i = 0; i < finishedSources.Count; i++)
+                    finishedSources[i].Dispose();
         }
     }
 }
