@@ -114,7 +114,16 @@ namespace ClusterConnection
 			// exchange.
 			clusterConnectInfo.AccessToken = workingServers?.Owner?.AccessToken;
 			MessageProcessor2 connection = CreateDataStreamConnection("FirstConnectProccessor", ServerConnectionMode.None);
-			ConnectionHandler connectResult = (ConnectionHandler)connection.Connect(clusterConnectInfo);
+			ConnectionHandler connectResult;
+			try
+			{
+				connectResult = (ConnectionHandler)connection.Connect(clusterConnectInfo);
+			}
+			catch
+			{
+				ReleaseConnection(connection);
+				throw;
+			}
 			// Kept for processChangePassword, which sends outside any stream to the address that
 			// issued the user id.
 			passwordChangeContext = new SubscriptionInfo
@@ -159,12 +168,12 @@ namespace ClusterConnection
 
 		/// <summary>
 		/// Streams are dropped without raising OnDisconnect, so listeners see a reconnect, not a
-		/// logout.
+		/// logout. The token is refreshed first, while the session still counts as connected.
 		/// </summary>
 		public ConnectParams Reconnect()
 		{
-			DisconnectStreams(false);
 			RefreshToken();
+			DisconnectStreams(false);
 			AccessTokens tokens = workingServers?.Owner;
 			// An expired access token is discarded so Connect does a full login instead of
 			// offering a stale token.
@@ -348,6 +357,12 @@ namespace ClusterConnection
 				{
 					// With several Trade nodes the last one in sort order becomes
 					// primaryProcessor. Unrouted orders, reports and margin calls go to it.
+					// A primary that is no registered stream (the one made in the constructor, or
+					// the last session's, released already) is released as it is replaced.
+					if (primaryProcessor != null && !streamRegistry.AllStreams.ContainsKey(primaryProcessor))
+					{
+						ReleaseConnection(primaryProcessor);
+					}
 					primaryProcessor = connection;
 				}
 				list2.Add(new ConnectionInfo(text, token, serverConnectionMode, connection));
@@ -391,6 +406,10 @@ namespace ClusterConnection
 					connectTraceErrorMsg = "Cluster configuration error";
 				}
 				PrintErrors(connectTraceErrorMsg, stringAddressList);
+				if (!isConnected)
+				{
+					DisconnectStreams(false);
+				}
 				ConnectResult connectResult3 = new ConnectResult(false);
 				connectResult3.SetError(connectTraceErrorMsg);
 				connectResult3.SetResultCode(resultType);
@@ -415,15 +434,18 @@ namespace ClusterConnection
 		/// </summary>
 		private void BasicConnection_ConnectionInit(MessageProcessor2 selviFenMsgProcessor)
 		{
-			if (isConnected)
+			lock (syncRoot)
 			{
-				return;
+				if (isConnected)
+				{
+					return;
+				}
+				if (selviFenMsgProcessor.Mode != ServerConnectionMode.Trade)
+				{
+					return;
+				}
+				isConnected = true;
 			}
-			if (selviFenMsgProcessor.Mode != ServerConnectionMode.Trade)
-			{
-				return;
-			}
-			isConnected = true;
 			OnConnect?.Invoke(this);
 		}
 
@@ -569,6 +591,10 @@ namespace ClusterConnection
 				{
 					Account account3 = CacheAccess.OrderCacheProvider().DataCache.getAccountInfo().getAccount(item.GetAccount());
 					IOrderMsgProcessor key2 = (account3 == null) ? primaryProcessor : GetStreamByClusterNode(account3.ClusterNode);
+					if (key2 == null)
+					{
+						continue;
+					}
 					List<GroupItem> items;
 					if (!dictionary.ContainsKey(key2))
 					{
@@ -852,7 +878,7 @@ namespace ClusterConnection
 			MessageProcessor2 connection2 = CreateDataStreamConnection("HistoryStream::" + text, ServerConnectionMode.Historical);
 			// Reuses the server timeout of the first stream that reported one. int.MaxValue counts
 			// as not reported.
-			int? timeOut = streamRegistry.AllStreams.Keys.Select((IMsgProcessor x) => x as MessageProcessor2).Where((MessageProcessor2 y) => y != null && y.ServerTimeOut != int.MaxValue).Select((MessageProcessor2 z) => z.ServerTimeOut)
+			int? timeOut = streamRegistry.AllStreams.Keys.Select((IMsgProcessor x) => x as MessageProcessor2).Where((MessageProcessor2 y) => y != null && y.ServerTimeOut != int.MaxValue).Select((MessageProcessor2 z) => (int?)z.ServerTimeOut)
 				.FirstOrDefault();
 			if (timeOut.HasValue)
 			{
@@ -899,11 +925,10 @@ namespace ClusterConnection
 						account = processedOrder.getAccount();
 					}
 				}
-				if (account == null && tradeData.DCache != null)
+				if (account == null && tradeData.DCache != null && long.TryParse(s, out long pOrderID))
 				{
-					// long.Parse throws on a non-numeric order id. This path is only reached when
+					// A non-numeric order id skips this step. This path is only reached when
 					// the caches above found no account.
-					long pOrderID = long.Parse(s);
 					List<NewOrder> processedOrders = CacheAccess.OrderCacheProvider().DataCache.getTradeData().getProcessedOrders(pOrderID);
 					if (processedOrders != null && processedOrders.Count > 0 && processedOrders[0] != null)
 					{

@@ -43,6 +43,8 @@ namespace TradeCluster
 			this.StartTokenTimer();
 		}
 
+		private readonly object m_loggedOnLock = new object();
+
 		private ZaltalixGateway CreateProcessor(string name, ServerConnectionMode mode)
 		{
 			ZaltalixGateway processor = new ZaltalixGateway(name, mode, this._parent);
@@ -392,15 +394,18 @@ namespace TradeCluster
 		{
 			// Only the first Trade stream to log on raises OnConnect. Later logons, and logons of
 			// non-Trade streams, are ignored until CloseStreams resets m_bInited.
-			if (this.m_bInited)
-			{
-				return;
-			}
 			if (selviFenMsgProcessor.Mode != ServerConnectionMode.Trade)
 			{
 				return;
 			}
-			this.m_bInited = true;
+			lock (this.m_loggedOnLock)
+			{
+				if (this.m_bInited)
+				{
+					return;
+				}
+				this.m_bInited = true;
+			}
 			if (this.OnConnect != null)
 			{
 				this.OnConnect(this);
