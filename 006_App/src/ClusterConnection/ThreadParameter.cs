@@ -77,7 +77,10 @@ namespace ClusterConnection
                 ClusterNode tp = null;
                 if (stream != null)
                 {
-                    allStreams.TryGetValue(stream, out tp);
+                    lock (allStreams)
+                    {
+                        allStreams.TryGetValue(stream, out tp);
+                    }
                 }
                 return tp;
             }
@@ -139,15 +142,21 @@ namespace ClusterConnection
         }
 
         /// <summary>
-        /// Only the allStreams lock is held here, while AddStream and RemoveStream lock each map on
+        /// Each map is cleared under its own lock, as AddStream and RemoveStream lock each map on
         /// its own object.
         /// </summary>
         internal void ClearStreams()
         {
             lock (allStreams)
             {
-                primaryStreams.Clear();
-                secondaryStreams.Clear();
+                lock (primaryStreams)
+                {
+                    primaryStreams.Clear();
+                }
+                lock (secondaryStreams)
+                {
+                    secondaryStreams.Clear();
+                }
                 allStreams.Clear();
             }
         }
