@@ -113,7 +113,7 @@ namespace Connectivity {
 
         /// <summary>
         /// In cluster mode each Connect builds a new cluster processor and attaches handlers to it.
-        /// Handlers on a processor created by an earlier call are not removed here.
+        /// A processor created by an earlier call is disposed and its handlers are removed first.
         /// </summary>
         public ConnectionResult Connect(ConnectionParameters parameters) {
             switch (_mode) {
@@ -267,6 +267,8 @@ namespace Connectivity {
 
         private void createClusterProvider() {
             if (_mode == ConnectionMode.GARRIVIK_LEGACY) {
+                (_client as IDisposable)?.Dispose();
+                removeListeners();
                 // The processor gets this hub, which lets it refer back to the hub that owns it.
                 DataStream clusterProcessor = new ClusterMessageProcessor(this);
                 _client = (IPFSClient) clusterProcessor;
@@ -365,8 +367,8 @@ namespace Connectivity {
 
                     if (isCommonWorkMode) {
                         quoteBuilders.Add(quotesFromCommonProvider);
-                        // In common work mode the result is the last builder seen, or null if that
-                        // builder is not ready, so an earlier ready builder is replaced.
+                        // In common work mode the result is the last ready builder seen, or null
+                        // if no builder is ready.
                         fromLegacyQuoteBuilder = quotesFromCommonProvider.IsReady
                             ? quotesFromCommonProvider
                             : null;
@@ -386,8 +388,8 @@ namespace Connectivity {
                                     return null;
                                 if (isCommonWorkMode) {
                                     quoteBuilders.Add(fromLegacyQuotes);
-                                    fromLegacyQuoteBuilder =
-                                        fromLegacyQuotes.IsReady ? fromLegacyQuotes : null;
+                                    if (fromLegacyQuotes.IsReady)
+                                        fromLegacyQuoteBuilder = fromLegacyQuotes;
                                 }
                             }
                         }

@@ -323,8 +323,8 @@ namespace TradingGateway
                     if (lazy)
                     {
                         proclist.Add(cStreamingDataProcessor);
-                        // Each qualifying processor overwrites proc, so the last one seen decides
-                        // the result; an inactive later one resets it to null.
+                        // The result is the last processor seen whose block transfer is active, or
+                        // null if none is.
                         proc = cStreamingDataProcessor.IsBlockTransferActive ? cStreamingDataProcessor : null;
                     }
                 }
@@ -346,7 +346,8 @@ namespace TradingGateway
                                 if (lazy)
                                 {
                                     proclist.Add(pr);
-                                    proc = pr.IsBlockTransferActive ? pr : null;
+                                    if (pr.IsBlockTransferActive)
+                                        proc = pr;
                                 }
                             }
                         }
