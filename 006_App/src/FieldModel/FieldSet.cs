@@ -787,7 +787,7 @@ namespace FieldModel
                 {
                     string item = string.Concat(ProtocolFields.GetFieldName(field.FieldId), "=");
 
-                    if (field.FieldId == Schema.Password || field.FieldId == Schema.VerificationPassword)
+                    if (field.FieldId == Schema.Password || field.FieldId == Schema.VerificationPassword || field.FieldId == Schema.BrandingKey)
                     {
                         item += string.Format("'{0}'", field.Value != null ? new string('*', field.Value.ToString().Length) : "null");
                     }
