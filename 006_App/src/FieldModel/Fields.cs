@@ -244,7 +244,7 @@ namespace FieldModel
 
         public PackedDateField(short fieldId) : base(fieldId)
         {
-            Value = 0L;
+            Value = new PackedDate(0, 0, 0, 0);
         }
 
         public PackedDateField(short fieldId, BinaryBuffer buffer) : base(fieldId, buffer)
@@ -253,7 +253,7 @@ namespace FieldModel
 
         public PackedDateField(short fieldId, int value) : base(fieldId)
         {
-            this.Value = value;
+            this.Value = new PackedDate((short)(value >> 16), (byte)((value >> 9) & _shiftedKindMask), (byte)((value >> 4) & _shiftedDayMask), (byte)(value & _shiftedMonthMask));
         }
 
         public override void ReadValue(BinaryBuffer buffer)
@@ -324,7 +324,7 @@ namespace FieldModel
 
         public DoubleField(short fieldId, int value) : base(fieldId)
         {
-            this.Value = value;
+            this.Value = (double)value;
         }
 
         public double Number
@@ -403,7 +403,7 @@ namespace FieldModel
 
         public FloatField(short fieldId, int value) : base(fieldId)
         {
-            this.Value = value;
+            this.Value = (float)value;
         }
 
         public float FloatValue
@@ -497,7 +497,7 @@ namespace FieldModel
 
         public IntArrayField(short fieldId, byte[] value) : base(fieldId)
         {
-            this.Value = value;
+            this.Value = value == null ? null : Array.ConvertAll(value, b => (int)b);
         }
 
         public int[] Ints
