@@ -118,6 +118,29 @@ namespace Tests.Connect006
             Assert.Equal(com.TalnoNor.Trading.cache.SessionOpeartions.Open, message.Periods[0].AllowedOperations);
         }
 
+        /// <summary>
+        /// A byte block (tag 2) written ahead of another field reads back as it was written: its
+        /// lead byte, its two length bytes and its payload; and the field after it keeps its value.
+        /// </summary>
+        [Fact]
+        public void ByteBlockReadsBackWithItsHeaderAndTheFieldAfterIt()
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            // Lead byte 2: a two-byte length follows (little-endian, 3), then the 3 payload bytes.
+            byte[] block = { 2, 3, 0, 0xA1, 0xA2, 0xA3 };
+            FieldSet message = new FieldSet();
+            message.SetValue(f.GarrivikMessage, block);
+            message.SetString(f.Login, "demo");
+
+            BinaryBuffer buffer = new BinaryBuffer();
+            message.Write(buffer, int.MaxValue);
+            FieldSet read = new FieldSet();
+            read.Read(new BinaryBuffer(buffer.ToArray()));
+
+            Assert.Equal(block, (byte[])read.GetValue(f.GarrivikMessage));
+            Assert.Equal("demo", read.GetString(f.Login));
+        }
+
         private static byte[] Frame(FieldSet message)
         {
             BinaryBuffer buffer = new BinaryBuffer();

@@ -33,9 +33,8 @@ namespace FieldModel
         /// </summary>
         public LongArrayField(short fieldId, byte[] value) : base(fieldId)
         {
-            // The byte[] passed here is stored as is, so the LongArray getter throws an invalid
-            // cast and WriteValue writes nothing until a long[] is assigned.
-            Value = value;
+            // Each byte passed here becomes one long element.
+            Value = value == null ? null : value.Select(b => (long)b).ToArray();
         }
 
         public long[] LongArray
@@ -358,9 +357,8 @@ namespace FieldModel
             byte[] array = new byte[num + buffer2.Length + 1];
 
             array[0] = value;
-            // This assumes the slice left the parent's position before the length bytes; otherwise
-            // the header would be copied from the wrong place.
-            buffer.ReadBytes(buffer2.Length, array, 0);
+            // The length bytes are copied from the rewound slice, right after the lead byte.
+            buffer2.ReadBytes(buffer2.Length, array, 1);
             int num3 = buffer2.Length + 1;
             buffer.ReadBytes(num, array, num3);
             Value = array;
@@ -559,9 +557,8 @@ namespace FieldModel
         /// </summary>
         public StringListField(short fieldId) : base(fieldId)
         {
-            // Starts out as a string, not a list, so StringList and WriteValue throw until a list
-            // is set or read.
-            Value = string.Empty;
+            // Starts out as an empty list.
+            Value = new System.Collections.Generic.List<string>();
         }
 
         /// <summary>
@@ -576,7 +573,7 @@ namespace FieldModel
         /// </summary>
         public StringListField(short fieldId, string value) : base(fieldId)
         {
-            Value = value;
+            Value = new System.Collections.Generic.List<string> { value };
         }
 
         public System.Collections.Generic.List<string> StringList
