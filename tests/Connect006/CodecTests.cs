@@ -141,6 +141,36 @@ namespace Tests.Connect006
             Assert.Equal("demo", read.GetString(f.Login));
         }
 
+        /// <summary>
+        /// The plug-in's socket reader reports the connection lost as soon as the server closes it
+        /// (a read of no bytes), without waiting for a ping to fail.
+        /// </summary>
+        [Fact]
+        public void ReaderReportsTheLossWhenTheServerCloses()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                Socket client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                client.Connect((IPEndPoint)listener.LocalEndpoint);
+                Socket server = listener.AcceptSocket();
+                using (ManualResetEventSlim lost = new ManualResetEventSlim())
+                using (SocketConnection reader = new SocketConnection(client, new NetworkStream(client, true), "codec"))
+                {
+                    reader.Proc = new Bodies();
+                    reader.ConnectionLost += sender => lost.Set();
+                    server.Shutdown(SocketShutdown.Both);
+                    server.Close();
+                    Assert.True(lost.Wait(5000));
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
         private static byte[] Frame(FieldSet message)
         {
             BinaryBuffer buffer = new BinaryBuffer();

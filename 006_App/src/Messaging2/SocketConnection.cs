@@ -61,6 +61,8 @@ namespace Messaging2
             }
             catch (Exception)
             {
+                ReleaseSocket();
+                RaiseConnectionLost();
             }
         }
 
@@ -89,8 +91,8 @@ namespace Messaging2
             {
                 try
                 {
-                    // A zero-byte read is followed by a 10 ms sleep before the next read is
-                    // posted, instead of treating it as end of stream.
+                    // A zero-byte read is treated as end of stream: the connection is closed,
+                    // loss is reported and no further read is posted.
                     int bytesRead = dataStream.EndRead(ar);
                     if (bytesRead > 0)
                     {
@@ -104,7 +106,9 @@ namespace Messaging2
                     }
                     else
                     {
-                        Thread.Sleep(10);
+                        Disconnect();
+                        RaiseConnectionLost();
+                        return;
                     }
                 }
                 catch
@@ -301,7 +305,14 @@ namespace Messaging2
                 {
                     if (processor != null)
                     {
-                        processor.Push(data);
+                        try
+                        {
+                            processor.Push(data);
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine("Frame processing error! {0} ", ex.Message);
+                        }
                     }
                 } else
                 {
@@ -322,6 +333,7 @@ namespace Messaging2
             receivedData = new ByteBuffer(16384);
             connectionState = ConnectionState.Closed;
             dataStream = stream;
+            shutdownThread = new Thread(ShutdownSocket);
             if (socket != null && socket.Connected)
             {
                 Connected = true;

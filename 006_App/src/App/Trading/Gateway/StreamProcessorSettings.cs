@@ -106,6 +106,8 @@ namespace App.Trading.Gateway
             }
             catch (Exception)
             {
+                CloseClient();
+                RaiseConnectionLost();
             }
         }
 
@@ -117,7 +119,7 @@ namespace App.Trading.Gateway
         /// </summary>
         private void CloseClient()
         {
-            // Only runs when closeHandle is non-null, and nothing in this class ever assigns it.
+            // Only runs while closeHandle is set; it is cleared first, so a second call does nothing.
             if (closeHandle != null)
             {
                 closeHandle = null;
@@ -153,9 +155,11 @@ namespace App.Trading.Gateway
                     }
                     else
                     {
-                        // A zero-byte read means the stream returned no data; the short pause
-                        // keeps the rearmed read from spinning at full speed.
-                        Thread.Sleep(10);
+                        // A zero-byte read is the end of the stream: the connection is closed,
+                        // its loss is reported and no further read is posted.
+                        Disconnect();
+                        RaiseConnectionLost();
+                        return;
                     }
                 }
                 catch
@@ -322,7 +326,14 @@ namespace App.Trading.Gateway
                 {
                     if (readData != null)
                     {
-                        readData.Push(messageData);
+                        try
+                        {
+                            readData.Push(messageData);
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine("Frame processing error! {0} ", ex.Message);
+                        }
                     }
                 }
                 else
@@ -350,6 +361,7 @@ namespace App.Trading.Gateway
             readBuffer = new ByteBuffer(16384);
             state = ConnectionState.Closed;
             readStream = stream;
+            closeHandle = new object();
             if (socket != null && socket.Connected)
             {
                 Connected = true;
