@@ -360,7 +360,7 @@ namespace Messaging2
             for (int i = 0; i < subscribeVendorMessage.GetCount(); i++)
             {
                 Instrument si = subscribeVendorMessage.GetItem(i);
-                result |= SubscribeInstrument(si, false);
+                result &= SubscribeInstrument(si, false);
             }
 
             return result;
@@ -506,7 +506,7 @@ namespace Messaging2
             for (int i = 0; i < subscribeVendorMessage.GetCount(); i++)
             {
                 Instrument si = subscribeVendorMessage.GetItem(i);
-                result |= UnsubscribeInstrument(si);
+                result &= UnsubscribeInstrument(si);
             }
 
             return result;
@@ -605,6 +605,7 @@ namespace Messaging2
                         if (sw > 500000000L)
                         {
                             ReleasePendingRequest(w);
+                            i--;
                         }
                         else if ((msg.ClientOrderId == w.ClientOrderId)
                                  || (w.DependentClientOrderIds != null && w.DependentClientOrderIds.Contains(msg.ClientOrderId)))
