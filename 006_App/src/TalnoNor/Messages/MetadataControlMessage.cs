@@ -39,7 +39,7 @@ namespace TalnoNor.Messages
       get
       {
         // A missing Type field reads as 0, so the getter never returns null.
-        return new Nullable<byte>(this.HasField(this.fieldIds.Type) ? (byte) this.GetField(this.fieldIds.Type) : (byte) 0);
+        return new Nullable<byte>(this.HasField(this.fieldIds.Type) ? ((byte?) this.GetField(this.fieldIds.Type) ?? (byte) 0) : (byte) 0);
       }
       set
       {
