@@ -40,6 +40,8 @@ namespace TradeClient
 
 		private Timer refreshTokenTimer;
 
+		private readonly object authLock = new object();
+
 		internal string Token => connectionInfo?.TokenInfo?.Token;
 
 		private bool Connected2 => connectionManager.AreAnyConnected();
@@ -102,7 +104,16 @@ namespace TradeClient
 			fIXConnectionParameters.AdditionalVerificationInfo = additionlVerificationInfo;
 			fIXConnectionParameters.Token = connectionInfo?.TokenInfo?.Token;
 			FixMsgProcessor fixMsgProcessor = GenerateProccessor("FirstConnectProccessor", ServerConnectionMode.None);
-			FixConnectResult connRes = (FixConnectResult)fixMsgProcessor.Connect(fIXConnectionParameters);
+			FixConnectResult connRes;
+			try
+			{
+				connRes = (FixConnectResult)fixMsgProcessor.Connect(fIXConnectionParameters);
+			}
+			catch
+			{
+				DestroyProccessor(fixMsgProcessor);
+				throw;
+			}
 			connChangePasswordModel = new ChangePasswordModel
 			{
 				NodeFixAddress = address,
@@ -144,14 +155,14 @@ namespace TradeClient
 		}
 
 		/// <summary>
-		/// Drops all streams, then refreshes the token. Refresh only runs while authSuccessfully is
-		/// set, which the disconnect clears, so an expired token is dropped here and Connect starts
-		/// a fresh login.
+		/// Refreshes the token, then drops all streams. Refresh only runs while authSuccessfully is
+		/// set, which the disconnect clears, so it runs first; a token expired all the same is
+		/// dropped here and Connect starts a fresh login.
 		/// </summary>
 		public IConnection Reconnect()
 		{
-			Disconnect(false);
 			RefreshToken();
+			Disconnect(false);
 			TokenInfo tokenInfo = connectionInfo?.TokenInfo;
 			if (tokenInfo != null && tokenInfo.ExpirationTime < DateTime.UtcNow)
 			{
@@ -357,6 +368,12 @@ namespace TradeClient
 				connectionManager[tempTradeProccessor].ConnectTo = address;
 				if (serverConnectionMode == ServerConnectionMode.Trade)
 				{
+					// A trade processor that is no managed stream (the one made in the constructor,
+					// or the last session's, destroyed already) is destroyed as it is replaced.
+					if (tradeStreamProccessor != null && !connectionManager.AllStreams.Keys.Contains(tradeStreamProccessor))
+					{
+						DestroyProccessor(tradeStreamProccessor);
+					}
 					tradeStreamProccessor = tempTradeProccessor;
 				}
 				list.Add(new ConnectTask(address, token, serverConnectionMode, tempTradeProccessor));
@@ -398,7 +415,7 @@ namespace TradeClient
 				{
 					text = "Cluster configuration error";
 				}
-				Disconnect(DisconnectReason.CLUSTER_ERROR);
+				Disconnect(IsConnectedOrWaitLogon);
 				LogError(text, clusterConnectAddressList);
 				ConnectionResult result = new ConnectionResult(text);
 				result.SetServerError(serverConnectionError);
@@ -424,15 +441,18 @@ namespace TradeClient
 		/// </summary>
 		private void PreventClearTradeProccessor(FixMsgProcessor selviFenMsgProcessor)
 		{
-			if (authSuccessfully)
-			{
-				return;
-			}
 			if (selviFenMsgProcessor.Mode != ServerConnectionMode.Trade)
 			{
 				return;
 			}
-			authSuccessfully = true;
+			lock (authLock)
+			{
+				if (authSuccessfully)
+				{
+					return;
+				}
+				authSuccessfully = true;
+			}
 			OnConnect?.Invoke(this, ConnectionState.CONNECTED);
 		}
 
@@ -923,9 +943,9 @@ namespace TradeClient
 			}
 			FixMsgProcessor localProc = GenerateProccessor("HistoryStream::" + historyConnectionAdress, ServerConnectionMode.History);
 			// Tags the session with the node id of the first managed processor whose NodeId is not
-			// int.MaxValue. FirstOrDefault over int values always yields a value, 0 when none
-			// match.
-			int? historyConnectionId = connectionManager.AllStreams.Keys.Select((IDataProvider x) => x as FixMsgProcessor).Where((FixMsgProcessor y) => y != null && y.NodeId != int.MaxValue).Select((FixMsgProcessor z) => z.NodeId).FirstOrDefault();
+			// int.MaxValue. When none match, FirstOrDefault yields null and the session keeps its
+			// own id.
+			int? historyConnectionId = connectionManager.AllStreams.Keys.Select((IDataProvider x) => x as FixMsgProcessor).Where((FixMsgProcessor y) => y != null && y.NodeId != int.MaxValue).Select((FixMsgProcessor z) => (int?)z.NodeId).FirstOrDefault();
 			if (historyConnectionId.HasValue)
 			{
 				localProc.Session.AddressId = historyConnectionId.Value;
@@ -983,9 +1003,9 @@ namespace TradeClient
 				}
 				if (account == null && instance.DCache != null)
 				{
-					// long.Parse throws here if the order id is not numeric.
-					long num = long.Parse(orderId);
-					List<Order> list = instance.GetOrderCache().GetOrdersByExternalId(num);
+					// An order id that is not numeric skips the external id lookup.
+					long num;
+					List<Order> list = long.TryParse(orderId, out num) ? instance.GetOrderCache().GetOrdersByExternalId(num) : null;
 					if (list != null && list.Count > 0 && list[0] != null)
 					{
 						order = list[0];
