@@ -83,7 +83,16 @@ namespace TradeCluster
 			// A token from an earlier session is passed along, so a re-login can reuse it.
 			connectionSettings.Token = this.m_addressAndAuthorizationData?.m_authAndAddresses?.AccessToken;
 			ZaltalixGateway processor = this.CreateProcessor("FirstConnectProccessor", ServerConnectionMode.None);
-			LoginResponse loginResponse = (LoginResponse)processor.Connect(connectionSettings);
+			LoginResponse loginResponse;
+			try
+			{
+				loginResponse = (LoginResponse)processor.Connect(connectionSettings);
+			}
+			catch
+			{
+				this.ReleaseProcessor(processor);
+				throw;
+			}
 			this.m_connectReconnectInfo = new ClusterLoginInfo
 			{
 				Address = address,
@@ -131,9 +140,10 @@ namespace TradeCluster
 		public Connections.StatusBase Reconnect()
 		{
 			// Streams are closed with needDisconnect false, so listeners get no OnDisconnect
-			// during a reconnect. The token is then refreshed before the new login uses it.
-			this.CloseStreams(false);
+			// during a reconnect. The token is refreshed first, while the session is still
+			// marked as logged on, so the new login uses the refreshed token.
 			this.RefreshToken();
+			this.CloseStreams(false);
 			// The saved ClusterConnectParams are used; if the last Connect was given a different
 			// ConnectParams type, this value is null.
 			ClusterConnectResult connectResult = (ClusterConnectResult)this.Connect(this._savedParameters);
@@ -319,6 +329,13 @@ namespace TradeCluster
 					where x.GetConnectionMode() != ServerConnectionMode.History
 					select x).ToList<SubscriptionEntry>();
 			list.Sort();
+			// The first trade stream takes the place of a default processor that is not connected
+			// (ConnectToNode), so that one is released here: the processor made in the constructor,
+			// or the last session's trade stream, which CloseStreams has released already.
+			if (this._firstConnectionProcessor != null && !this._firstConnectionProcessor.Connected)
+			{
+				this.ReleaseProcessor(this._firstConnectionProcessor);
+			}
 			bool success = false;
 			this.m_pMessagesProcessorSelector.ExpectedStreams = list.Count;
 			List<NodeConnectTask> list3 = new List<NodeConnectTask>();
@@ -373,6 +390,10 @@ namespace TradeCluster
 				if (!this.m_bInited && item_error == "connect.connection.datastream.error")
 				{
 					item_error = "Cluster configuration error";
+				}
+				if (!this.m_bInited)
+				{
+					this.CloseStreams(false);
 				}
 				this.LogConnectError(item_error, array, null);
 				ClusterConnectResult connectResult4 = new ClusterConnectResult(false);
@@ -688,8 +709,8 @@ namespace TradeCluster
 			int? num = this.m_pMessagesProcessorSelector.m_vendorStreamsList.Keys
 				.Select((IVendorObject x) => x as ZaltalixGateway)
 				.Where((ZaltalixGateway y) => y != null && y.SessionId != int.MaxValue)
-				.Select((ZaltalixGateway z) => z.SessionId)
-				.FirstOrDefault<int>();
+				.Select((ZaltalixGateway z) => (int?)z.SessionId)
+				.FirstOrDefault<int?>();
 			if (num.HasValue)
 			{
 				processor.Session.SessionId = num.Value;
