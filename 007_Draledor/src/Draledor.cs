@@ -87,7 +87,8 @@ namespace Draledor
                 Lines[0].SetValue(short_handle.GetValue(HistoryDataSeries.GetValue(PriceType.Close, 1)) / average_handle.GetValue(HistoryDataSeries.GetValue(PriceType.Close, 1)), 0);
                 // The slow line stays at 1 until the bar count minus one reaches Slow, so it sits
                 // on the reference level instead of showing an unsettled ratio.
-                Lines[1].SetValue(HistoryDataSeries.Count - 1 < Slow ? 1 : long_handle.GetValue(HistoryDataSeries.GetValue(PriceType.Close, 1)) / average_handle.GetValue(HistoryDataSeries.GetValue(PriceType.Close, 1)), 0);
+                double slow_value = long_handle.GetValue(HistoryDataSeries.GetValue(PriceType.Close, 1));
+                Lines[1].SetValue(HistoryDataSeries.Count - 1 < Slow ? 1 : slow_value / average_handle.GetValue(HistoryDataSeries.GetValue(PriceType.Close, 1)), 0);
             }
             else
             {

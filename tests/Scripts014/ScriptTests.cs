@@ -221,16 +221,15 @@ namespace Tests.Scripts014
             var bars = ScriptCompileFixture.Bars(closes.Select(c => new double[] { c, c, c, c, 1 }).ToArray());
             BuiltInIndicator ind = scripts.Run("007_Draledor/src/Draledor.cs", "Draledor.Draledor", bars,
                 Tuple.Create("Fast", (object)2), Tuple.Create("Media", (object)3), Tuple.Create("Slow", (object)4), Tuple.Create("MA_type", (object)SmoothMath.SmoothMode.SMA));
-            // From bar 4 (Count - 1 >= 3) the fast and media averages get the previous close: 12, 14, 13, 15, 16;
-            // the slow one from bar 5: 14, 13, 15, 16.
-            // bar 6: fast (14+13)/2 = 13.5, media (12+14+13)/3 = 13, slow (14+13)/2 = 13.5.
-            // bar 7: fast 14, media 14, slow (14+13+15)/3 = 14. bar 8: fast 15.5, media 44/3, slow 58/4 = 14.5.
+            // From bar 4 (Count - 1 >= 3) the fast, media and slow averages get the previous close: 12, 14, 13, 15, 16.
+            // bar 6: fast (14+13)/2 = 13.5, media (12+14+13)/3 = 13, slow (12+14+13)/3 = 13.
+            // bar 7: fast 14, media 14, slow (12+14+13+15)/4 = 13.5. bar 8: fast 15.5, media 44/3, slow 58/4 = 14.5.
             Assert.Equal(15.5 * 3 / 44, ind.GetValue(0, 0), 9);
             Assert.Equal(14.5 * 3 / 44, ind.GetValue(0, 1), 9);
             Assert.Equal(1, ind.GetValue(1, 0), 9);
-            Assert.Equal(1, ind.GetValue(1, 1), 9);
+            Assert.Equal(13.5 / 14, ind.GetValue(1, 1), 9);
             Assert.Equal(13.5 / 13, ind.GetValue(2, 0), 9);
-            Assert.Equal(13.5 / 13, ind.GetValue(2, 1), 9);
+            Assert.Equal(1, ind.GetValue(2, 1), 9);
             // bar 4 (offset 4): the slow line is pinned to 1.
             Assert.Equal(1, ind.GetValue(4, 1), 9);
         }
