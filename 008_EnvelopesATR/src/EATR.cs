@@ -82,17 +82,15 @@ namespace EnvelopesATR
             Lines.Set("Lower bottom line");
             Lines["Lower bottom line"].Color = Color.Orange;
 
-            //clouds
-            Clouds.Set("Ascending", GradientMode.Horizontal, UpperBandColor, UpperBandColor);
-            Clouds.Set("Descending", GradientMode.Horizontal, LowerBandColor, LowerBandColor);
-            Clouds.Set("Envelope channel", GradientMode.Horizontal, EnvBandColor, EnvBandColor);
-
             this.SeparateWindow = false;
         }
 
         public override void Init() 
         {
             ScriptShortName = string.Format("EATR ({0}; {1})", ATRPeriod, SmoothMode.ToString());
+            Clouds.Set("Ascending", GradientMode.Horizontal, UpperBandColor, UpperBandColor);
+            Clouds.Set("Descending", GradientMode.Horizontal, LowerBandColor, LowerBandColor);
+            Clouds.Set("Envelope channel", GradientMode.Horizontal, EnvBandColor, EnvBandColor);
             _ATR = IndicatorsManager.BuildIn.ATR(HistoryDataSeries, ATRPeriod);
             customIndicator = SmoothManager.CreateIndicator(HistoryDataSeries, SmoothMode, Lenght, Phase);
         }
