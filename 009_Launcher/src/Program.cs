@@ -29,8 +29,7 @@ namespace Launcher
         [STAThread]
         private static void Main(string[] args)
         {
-            // Any exception during startup is swallowed, so a failure ends the process without a
-            // message.
+            // Any exception during startup is shown in an error message before the process ends.
             try
             {
                 // Visual styles and text rendering must be set before any control is created, or
@@ -154,8 +153,9 @@ namespace Launcher
                 UiDispatcher.Invoke(() => FormsManager.Instance.ExecuteCommand("ENVIROMENT_LOGIN"));
                 ((IStartupWindow)mainForm)?.ShowWindow(false);
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.ToString(), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
