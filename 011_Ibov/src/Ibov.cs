@@ -14,6 +14,10 @@ namespace Ibov
     public class Ibov : IndicatorBuilder
     {
         private BovespaIndicator.BovespaIndicatorDataCache _bovespaIndicatorDataCache;
+        private DateTime? _dueDate;
+        private double? _selic;
+        private double? _rollingPoints;
+        private int? _updatePeriodHours;
         /// <summary>
         /// These strings are the keys for the thresholds, used both in the constructor and in
         /// UpdateData, so each must stay identical in both places.
@@ -31,13 +35,13 @@ namespace Ibov
         [DateTimeItem(isPortable: true)]
         public DateTime DueDate
         {
-            // Before Init the cache is null, so this reports DateTime.MinValue rather than
-            // throwing.
-            get { return _bovespaIndicatorDataCache?.DueDate ?? DateTime.MinValue; }
+            // Before Init the cache is null, so this reports the value kept for Init, or
+            // DateTime.MinValue, rather than throwing.
+            get { return _bovespaIndicatorDataCache?.DueDate ?? _dueDate ?? DateTime.MinValue; }
             set
             {
-                // Until Init creates the cache, assigned values are dropped rather than stored, so
-                // inputs only take effect once it exists.
+                // Until Init creates the cache, assigned values are kept and applied to it in Init.
+                _dueDate = value;
                 if (_bovespaIndicatorDataCache != null)
                     _bovespaIndicatorDataCache.DueDate = value;
             }
@@ -49,10 +53,11 @@ namespace Ibov
         [SimpleNumeric(min: 0.01, max: 100.00, decimals: 2, increment: 0.01)]
         public double Selic
         {
-            // Before Init this reports 0.
-            get { return _bovespaIndicatorDataCache?.Selic ?? 0; }
+            // Before Init this reports the value kept for Init, or 0.
+            get { return _bovespaIndicatorDataCache?.Selic ?? _selic ?? 0; }
             set
             {
+                _selic = value;
                 if (_bovespaIndicatorDataCache != null)
                     _bovespaIndicatorDataCache.Selic = value;
             }
@@ -65,10 +70,11 @@ namespace Ibov
         [SimpleNumeric(min: 0.00, max: 99999, decimals: 0, increment: 1)]
         public double RollingPoints
         {
-            // Before Init this reports 0.
-            get { return _bovespaIndicatorDataCache?.RollingPoints ?? 0; }
+            // Before Init this reports the value kept for Init, or 0.
+            get { return _bovespaIndicatorDataCache?.RollingPoints ?? _rollingPoints ?? 0; }
             set
             {
+                _rollingPoints = value;
                 if (_bovespaIndicatorDataCache != null)
                     _bovespaIndicatorDataCache.RollingPoints = value;
             }
@@ -85,10 +91,12 @@ namespace Ibov
         [ComboboxItem("24 Hours", 24)]
         public int UpdatePeriodHours
         {
-            // Before Init this reports 0, which is not one of the combobox values.
-            get { return _bovespaIndicatorDataCache?.UpdatePeriodHours ?? 0; }
+            // Before Init this reports the value kept for Init, or 0, which is not one of the
+            // combobox values.
+            get { return _bovespaIndicatorDataCache?.UpdatePeriodHours ?? _updatePeriodHours ?? 0; }
             set
             {
+                _updatePeriodHours = value;
                 if (_bovespaIndicatorDataCache != null)
                     _bovespaIndicatorDataCache.UpdatePeriodHours = value;
             }
@@ -142,6 +150,14 @@ namespace Ibov
             // UpdateData is passed to the cache, so the cache can push new levels itself as well
             // as through Update.
             _bovespaIndicatorDataCache = new BovespaIndicator.BovespaIndicatorDataCache(UpdateData);
+            if (_dueDate.HasValue)
+                _bovespaIndicatorDataCache.DueDate = _dueDate.Value;
+            if (_selic.HasValue)
+                _bovespaIndicatorDataCache.Selic = _selic.Value;
+            if (_rollingPoints.HasValue)
+                _bovespaIndicatorDataCache.RollingPoints = _rollingPoints.Value;
+            if (_updatePeriodHours.HasValue)
+                _bovespaIndicatorDataCache.UpdatePeriodHours = _updatePeriodHours.Value;
         }
 
         /// <summary>
