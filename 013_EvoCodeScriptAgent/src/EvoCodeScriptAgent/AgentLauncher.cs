@@ -84,6 +84,7 @@ namespace EvoCodeScriptAgent
             }
             catch (Exception e)
             {
+                Utils.LogAppStartupException(e, "scriptagent startup failed");
             }
         }
 
@@ -110,7 +111,7 @@ namespace EvoCodeScriptAgent
 
             try
             {
-                // Any failure while building the stores is swallowed, so later steps can run with
+                // Any failure while building the stores is logged, and later steps can run with
                 // some stores unset.
                 PersistentStore.Store = new PersistentStoreXML(StoreSettings.AppConfigPath);
                 PersistentStore.Manager = new PersistentStoreManager(AppEnvironment.AppPath);
@@ -122,8 +123,9 @@ namespace EvoCodeScriptAgent
                 PersistentStore.OSLTradingClientSettings = new PersistentStoreOSLTradingClientSettings(StoreSettings.PersistentStoreOSLTradingClientSettings);
                 WorkSpaceSettings.Manager = new WorkSpaceManagerXMLConfig(WorkSpaceDefaults.DataSource);
             }
-            catch
+            catch (Exception e)
             {
+                Utils.LogAppStartupException(e, "scriptagent can't create persistent stores");
             }
 
             AppState.WriteLogValue = new Action<string>(LogWriter.WriteLog);
