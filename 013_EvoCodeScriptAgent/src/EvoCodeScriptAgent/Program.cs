@@ -16,7 +16,7 @@ namespace EvoCodeScriptAgent
         [STAThread]
         static void Main(string[] args)
         {
-            // Every startup failure is swallowed, so the process just exits without an error
+            // Every startup failure is logged, and the process then exits without an error
             // dialog.
             try                                                     
             {
@@ -81,7 +81,10 @@ namespace EvoCodeScriptAgent
                 Program.Initialize(evoCodeScriptAgentApp);
                 Application.Run(evoCodeScriptAgentApp);
             }                                                           
-            catch { }
+            catch (Exception e)
+            {
+                Utils.LogException(e, "scriptagent startup failed");
+            }
         }
         /// <summary>
         /// Settings are optional and not read here.
@@ -94,7 +97,7 @@ namespace EvoCodeScriptAgent
             SharpConnect.ConnectionFactory.SetSyncConnection(com.TalnoNor.Trading.TerminalApplication.I());
             com.TalnoNor.Trading.TerminalApplication.I().Initialize();
 
-            // Any failure creating the reference-data loaders is ignored, leaving whichever
+            // Any failure creating the reference-data loaders is logged, leaving whichever
             // loaders were set before it.
             try
             {
@@ -108,7 +111,10 @@ namespace EvoCodeScriptAgent
                 com.TalnoNor.Trading.RefDataLoader.InfoBoardLoader = new com.TalnoNor.Trading.InfoBoardLoader(com.TalnoNor.Trading.ConnectionTypes.ExtInfoBoardLoader);
                 com.TalnoNor.Trading.StateCategorySubscribers.DataCacheSubscribers = new com.TalnoNor.Trading.DataCacheSubscribers(com.TalnoNor.Trading.ConnectionTypes.CacheDataLoader);
             }
-            catch { }
+            catch (Exception e)
+            {
+                Utils.LogException(e, "scriptagent can't create reference data loaders");
+            }
             com.TalnoNor.Trading.ApplicationStarter.LoadApplicationSettingsAction = new Action<string>(ApplicationControls.ApplicationStarterServices.LoadApplicationSettings);
 
 

@@ -352,7 +352,7 @@ namespace ScriptAgent.Core {
         /// </summary>
         [STAThread]
         static void Main(string[] args) {
-            // Any startup failure is swallowed and the process ends without a message.
+            // Any startup failure is logged and the process ends without a message.
             try {
                 Application.SetCompatibleTextRenderingDefault(false);
                 ConfigureRuntime();
@@ -396,7 +396,9 @@ namespace ScriptAgent.Core {
                 // pumped until initialization ends.
                 InitializeApplication(app, null);
                 Application.Run(app);
-            } catch { }
+            } catch (Exception e) {
+                Utils.LogException(e, "scriptagent startup failed");
+            }
         }
 
         internal static void InitializeApplication(EvoCodeScriptAgentApp evoCodeScriptAgentApp,
