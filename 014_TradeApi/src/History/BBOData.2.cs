@@ -78,7 +78,7 @@ namespace TradeApi.History
         /// Column mapping: 1 Open, 2 Close, 3 High, 4 Low; any other column or out-of-range
         /// position yields 0.
         /// </summary>
-        public override double this[int index, int priceType] { get { var new_index = Count - 1 - index; if (new_index >= 0 && new_index < Count) { var ncd = customData[new_index]; switch (priceType) { case 1: return ncd.Open; case 3: return ncd.High; case 4: return ncd.Low; case 2: return ncd.Close; default: return 0; } } else return 0; } }
+        public override double this[int index, int priceType] { get { var new_index = Count - 1 - index; if (new_index >= 0 && new_index < Count) { var ncd = customData[index]; switch (priceType) { case 1: return ncd.Open; case 3: return ncd.High; case 4: return ncd.Low; case 2: return ncd.Close; default: return 0; } } else return 0; } }
 
         void CashItem_HistoryReload(object sender, EventArgs e)
         {
