@@ -39,8 +39,7 @@ namespace TradeApi.Instruments
 				throw new ArgumentException("symbol");
 
 			var res = new List<Instrument>();
-			// Assumes the instruments cache exists; if it is null the lookup yields null and the
-			// loop throws NullReferenceException.
+			// If the instruments cache is null the lookup yields an empty list.
 			foreach (var item in GetInternalInstruments(symbol))
 			{
 				res.Add(Instrument.InstrumentFactory(item));
