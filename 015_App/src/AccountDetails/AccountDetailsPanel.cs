@@ -111,10 +111,8 @@ namespace AccountDetails
                         rightItem = item;
                     }
                 }
-                // The loop stops early once left and right are found. The center row may then stay
-                // null and fall back to the second visible row, even if its key appears later in
-                // the grid.
-                if (leftItem != null && rightItem != null)
+                // The loop stops early once the left, center and right rows are all found.
+                if (leftItem != null && centerItem != null && rightItem != null)
                 {
                     break;
                 }
@@ -1145,9 +1143,8 @@ namespace AccountDetails
                             // Column 14 is the sum of column 42 over all rows divided by the total
                             // current balance. For example, 42 values of 200 and 300 against
                             // balances of 4000 and 6000 give 500 / 10000 * 100 = 5 %. A total
-                            // balance of zero is not guarded here, so the result can be infinity
-                            // or NaN.
-                            double percent = sum / totalBalance * 100.0;
+                            // balance of zero gives 0 %, as in column 15.
+                            double percent = (totalBalance != 0.0) ? sum / totalBalance * 100.0 : 0.0;
                             if (!needFormat)
                             {
                                 return percent;
@@ -1178,8 +1175,8 @@ namespace AccountDetails
                                 sum += (double)rows[j].getValue(59);
                             }
                             // This uses the same formula as column 14 but sums column 59. It has
-                            // the same unguarded division by the total balance.
-                            double percent = sum / totalBalance * 100.0;
+                            // the same guard against a zero total balance.
+                            double percent = (totalBalance != 0.0) ? sum / totalBalance * 100.0 : 0.0;
                             if (!needFormat)
                             {
                                 return percent;
