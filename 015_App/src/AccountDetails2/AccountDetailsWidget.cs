@@ -172,7 +172,7 @@ namespace AccountDetails2
         {
             get
             {
-                return IsMouseOver || IsDragging || DropDownMenu.Visible || toolTipForm.Visible;
+                return IsMouseOver || IsDragging || DropDownMenu.Visible || (toolTipForm != null && toolTipForm.Visible);
             }
         }
 
@@ -430,7 +430,7 @@ namespace AccountDetails2
                 return;
             }
 
-            if (!RectangleToScreen(Bounds).Contains(System.Windows.Forms.Cursor.Position))
+            if (!RectangleToScreen(ClientRectangle).Contains(System.Windows.Forms.Cursor.Position))
             {
                 if (!RectangleToScreen(accountCompactLabel).Contains(System.Windows.Forms.Cursor.Position))
                 {
@@ -826,7 +826,10 @@ namespace AccountDetails2
                     }
                 }
 
-                DrawWidgetItem(e.Graphics, rightWidgetItem, rightWidgetItemButton);
+                if (displayThird)
+                {
+                    DrawWidgetItem(e.Graphics, rightWidgetItem, rightWidgetItemButton);
+                }
             }
 
             e.Graphics.ResetClip();
@@ -1399,17 +1402,17 @@ namespace AccountDetails2
         #region IXmlable methods
 
         /// <summary>
-        /// Writing fails with a null reference if a slot has not been built yet, because the
-        /// DescriptionKey of all three slots is read without a check.
+        /// A slot that has not been built yet writes the key last restored for it, so the
+        /// DescriptionKey is read only from slots that exist.
         /// </summary>
         public XmlElement SavedState
         {
             get
             {
                 XmlElement xml = Globals.XmlStore.Document.CreateElement("AccoutDetailsWidget");
-                xml.SetAttribute("leftWidgetRowKey", leftWidgetItem.DescriptionKey);
-                xml.SetAttribute("centerWidgetRowKey", centerWidgetItem.DescriptionKey);
-                xml.SetAttribute("rightWidgetRowKey", rightWidgetItem.DescriptionKey);
+                xml.SetAttribute("leftWidgetRowKey", leftWidgetItem != null ? leftWidgetItem.DescriptionKey : widgetLeftValueId);
+                xml.SetAttribute("centerWidgetRowKey", centerWidgetItem != null ? centerWidgetItem.DescriptionKey : widgetMiddleValueId);
+                xml.SetAttribute("rightWidgetRowKey", rightWidgetItem != null ? rightWidgetItem.DescriptionKey : widgetRightValueId);
 
                 if (SelectedAccount != null)
                 {
@@ -1596,6 +1599,11 @@ namespace AccountDetails2
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                MainWindow.Events.AccountsChanged -= OnAccountsChanged;
+                MainWindow.Events.TotalsRecalculationRequested -= ToolTipFormOnTickTimer;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();

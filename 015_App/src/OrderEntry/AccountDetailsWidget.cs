@@ -1011,10 +1011,11 @@ namespace OrderEntry
 			get
 			{
 				var element = Localization.XmlDocumentFactory.Document.CreateElement("AccoutDetailsWidget");
-				// Writes the same description keys that a drop stores. The account id is written
-				// only when the panel has an account.
-				element.SetAttribute("leftWidgetRowKey", leftRow.DescriptionKey);
-				element.SetAttribute("rightWidgetRowKey", rightRow.DescriptionKey);
+				// Writes the same description keys that a drop stores; a row not built yet writes
+				// the key last restored for it. The account id is written only when the panel has
+				// an account.
+				element.SetAttribute("leftWidgetRowKey", leftRow != null ? leftRow.DescriptionKey : leftRowKey);
+				element.SetAttribute("rightWidgetRowKey", rightRow != null ? rightRow.DescriptionKey : rightRowKey);
 				if (Account != null)
 					element.SetAttribute("account", Account.AccountId);
 				return element;

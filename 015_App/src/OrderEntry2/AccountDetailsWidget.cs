@@ -82,7 +82,7 @@ namespace OrderEntry2 {
 
         private Boolean IsHighlighted {
             get {
-                return IsMouseOver || IsDragging || AccountsMenu.Visible || panel.Visible;
+                return IsMouseOver || IsDragging || AccountsMenu.Visible || (panel != null && panel.Visible);
             }
         }
 
@@ -289,7 +289,7 @@ namespace OrderEntry2 {
                     return;
                 }
             }
-            if (!RectangleToScreen(Bounds).Contains(Cursor.Position)) {
+            if (!RectangleToScreen(ClientRectangle).Contains(Cursor.Position)) {
                 if (!RectangleToScreen(accountNameBounds).Contains(Cursor.Position)) {
                     CurrentHover = HoverArea.None;
                     IsMouseOver = false;
@@ -613,7 +613,7 @@ namespace OrderEntry2 {
                         DrawSeparator(e.Graphics, centerItemBounds.Right);
                     }
                 }
-                if (rightItem.ValueId != null) {
+                if (hasDailyProfitMetric && rightItem.ValueId != null) {
                     DrawWidgetItem(e.Graphics, rightItem, rightItemBounds);
                 }
             }
