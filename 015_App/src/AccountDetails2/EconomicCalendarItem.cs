@@ -117,12 +117,13 @@ namespace AccountDetails2
             {
                 return;
             }
-            // The loop runs by index and rereads Count on each pass. A listener that removes
-            // itself during updateItem makes the next listener be skipped, and a listener added
-            // during the loop is notified in this same pass.
-            for (var i = 0; i < listeners.Count; i++)
+            // The loop runs over a copy taken before the first call. A listener that removes
+            // itself during updateItem does not make the next listener be skipped, and a listener
+            // added during the loop is first notified on the next update.
+            var snapshot = listeners.ToArray();
+            for (var i = 0; i < snapshot.Length; i++)
             {
-                listeners[i].updateItem(this);
+                snapshot[i].updateItem(this);
             }
         }
 
