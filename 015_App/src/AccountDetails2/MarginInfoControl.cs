@@ -19,7 +19,7 @@ namespace AccountDetails2
 
     /// <summary>
     /// Side panel listing funds, margin, fees and swaps for the order being entered. Rows are
-    /// rebuilt on a thread-pool call to QueueRefresh, and their values are refreshed on the
+    /// rebuilt on the UI thread after a call to QueueRefresh, and their values are refreshed on the
     /// marshaller tick, on the refresh button, or when a new order context is set.
     /// </summary>
     public class MarginInfoControl : UserControl, IThemeLocalizable, ILocalizableScreen
@@ -472,8 +472,8 @@ namespace AccountDetails2
         /// </summary>
         public void QueueRefresh()
         {
-            // The row list is rebuilt off the UI thread. Only the synthetic-instrument panel
-            // switch is marshalled back through Invoke.
+            // The refresh is queued on the thread pool, and CalculateGroups marshals its work
+            // back to the UI thread through Invoke.
             ThreadPoolRunner.QueueUserWorkItem(CalculateGroups);
         }
 
@@ -484,6 +484,12 @@ namespace AccountDetails2
         {
             if (grid == null)
                 return;
+
+            if (InvokeRequired)
+            {
+                Invoke(new Action<object>(CalculateGroups), obj);
+                return;
+            }
            
             // The fee currency from the plan is only an initial value. UpdateGroup replaces it
             // when the server margin names a commission currency.
