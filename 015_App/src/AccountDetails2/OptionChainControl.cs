@@ -173,7 +173,7 @@ namespace AccountDetails2
                         layout.SymbolLinking_In(optionsMarketItem?.InstrumentDescription, null);
                     if (layout != null && optionTrader.GetAccounts() != null)
                         layout.AccountLinking_In(optionTrader.GetAccounts().ToList(), null);
-                    OrderEntry.AdvancedOrderEntry popup = ((AccountDetails.TradeWindowHost)layout).OrderEntryPanel;
+                    OrderEntry.AdvancedOrderEntry popup = ((AccountDetails.TradeWindowHost)layout)?.OrderEntryPanel;
                     if (popup != null)
                         popup.SetPrice((decimal)sellPriceValue);
                 }
@@ -271,11 +271,11 @@ namespace AccountDetails2
                 }
 
                 // Column 3 is the quantity column. This template is applied only when the strike
-                // exists, so Disabled is always false here, and rows without a strike keep
-                // whatever settings they already had.
+                // exists; rows without a strike keep whatever settings they already had but are
+                // marked disabled.
                 row.Cells[3, true].Settings = qSpinBoxTemplate;
-                row.Cells[3, true].Disabled = !strikeExist;
             }
+            row.Cells[3, true].Disabled = !strikeExist;
         }
 
         public void ApplyPaperOrder(Orders2.Order paper, bool remove = false)
