@@ -129,18 +129,24 @@ namespace AccountImport {
 			case 5:
 				data.SetCounterSumm(value);
 				return true;
-			// Values that do not match dd-MM-yyyy HH:mm are still stored as given; the parsed form
-			// is overwritten by the raw value on the next line.
+			// Values that do not match dd-MM-yyyy HH:mm are rejected; a matching value, or an empty
+			// cell, is stored as given.
 			case 6:
 				if (DateTime.TryParseExact(value, "dd-MM-yyyy HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
 				{
 					data.SetCreatedAt(date.ToString("dd-MM-yyyy HH:mm"));
+				}
+				else if (!string.IsNullOrEmpty(value))
+				{
+					return false;
 				}
 				data.SetCreatedAt(value);
 				return true;
 			case 7:
 				if(DateTime.TryParseExact(value, "dd-MM-yyyy HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime chek_date)) {
 					data.SetSettlementDate(chek_date.ToString("dd-MM-yyyy HH:mm"));
+				} else if(!string.IsNullOrEmpty(value)) {
+					return false;
 				}
 				data.SetSettlementDate(value);
 				return true;
