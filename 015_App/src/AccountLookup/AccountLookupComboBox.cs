@@ -887,7 +887,7 @@ namespace AccountLookup
                     }
                     // An account placed directly under a group, not under a user node, becomes the
                     // entry for its user id, so the next account of that user is nested under it.
-                    if (optimizationStructure != null && groupNode != null && (groupNode.Object as ObjectInfo).UserID == null)
+                    if (optimizationStructure != null && groupNode != null && account.UserID != null && (groupNode.Object as ObjectInfo).UserID == null)
                     {
                         optimizationStructure[account.UserID] = accountNode;
                     }
@@ -1236,7 +1236,8 @@ namespace AccountLookup
                         if (!sharedForm.ShowSelectionFooter)
                         {
                             result = new List<T>();
-                            result.Add(sharedForm.GetSelectedItem());
+                            var selectedItem = sharedForm.GetSelectedItem();
+                            if (selectedItem != null) result.Add(selectedItem);
                         }
                         else
                         {
@@ -1246,9 +1247,9 @@ namespace AccountLookup
                     }
                     #endregion
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    Utils.LogException(ex);
                 }
                 finally
                 {
@@ -1314,7 +1315,11 @@ namespace AccountLookup
 
                     return;
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    Utils.LogException(ex);
+                    ClearActiveLookup();
+                }
                 finally
                 {
                     sharedForm.suppressEvents = false;
