@@ -1226,8 +1226,8 @@ namespace AccountLookup
                     enabledForms.ForEach(f => f.Enabled = true);
 
                     #region getting result
-                    // A result is produced only if OK or a double-click set accountChosen. Cancel,
-                    // Escape or closing the dialog gives an empty list.
+                    // A result is produced only if OK, a double-click or Return set accountChosen.
+                    // Cancel, Escape or closing the dialog gives an empty list.
                     if (sharedForm.accountChosen)
                     {
                         List<T> result;
@@ -1431,8 +1431,13 @@ namespace AccountLookup
                     {
                         return;
                     }
+                    // Without checkboxes Return picks the node as a double-click does; in dialog mode
+                    // there is no active lookup, so the dialog reads the highlighted node.
+                    if (!footerVisible)
+                    {
+                        accountChosen = true;
+                    }
                     HideForm();
-                    // In dialog mode there is no active lookup, so Return only hides the form.
                     if (ActiveLookup != null && accountTree.SelectedNode != null && accountTree.SelectedNode.Object is ObjectInfo)
                     {
                         ActiveLookup.SelectedItem = (accountTree.SelectedNode.Object as ObjectInfo).Object;

@@ -710,7 +710,7 @@ namespace AccountLookup
 						treeView.RootNodes.Add(targetNode);
 					else
 						parent.Nodes.Add(targetNode);
-					if (optimizationStructure != null && parent != null && ((Panels.LookupItem) parent.Data).UserId == null)
+					if (optimizationStructure != null && parent != null && account.UserID != null && ((Panels.LookupItem) parent.Data).UserId == null)
 						optimizationStructure[account.UserID] = targetNode;
 					if (selectAll || selectedIds != null && selectedIds.Contains(targetNode.Text))
 						nodesToCheck.Add(targetNode);
@@ -800,6 +800,8 @@ namespace AccountLookup
 			{
 				List<object> objectList = (List<object>) ((object[]) obj)[0];
 				ArrayList arrayList = (ArrayList) ((object[]) obj)[1];
+				lock (groupNodes)
+				{
 				AppContext2.AppContext.CurrentUser().EnsureInitialized();
 				groupByUserGroups = AppContext2.AppContext.CurrentUser().Session.HasRule("TERMINAL_HTML");
 				try
@@ -928,6 +930,7 @@ namespace AccountLookup
 				// them.
 				items = objectList;
 				accountTree.IsLoading = false;
+				}
 			}
 
 			private void BeginLoadTree(List<object> data, ArrayList selectedObjects)
@@ -1129,6 +1132,8 @@ namespace AccountLookup
 					// CallEditingFinish.
 					if (e.KeyCode != Keys.Return || accountTree.SelectedNode == null || !(accountTree.SelectedNode.Data is Panels.LookupItem))
 						return;
+					if (!isExpanded)
+						confirmed = true;
 					HideForm((object) null);
 					if (currentLookup != null && accountTree.SelectedNode != null && accountTree.SelectedNode.Data is Panels.LookupItem)
 					{
