@@ -327,7 +327,12 @@ namespace AccountLookup
 				{
 					base.SyncTextBoxWithSelectedIndex();
 				}
-				this.ApplyCurrentText();
+				// Matching text is applied without raising the enter event; editing is finished once.
+				bool flag2 = this.multySelectedItemIndex.Count == 0 && this.FindItemIndex(this.comboTextBox.Text) != -1;
+				if (flag2)
+				{
+					this.SelectedItems = this.comboTextBox.Text;
+				}
 				this.CallEditingFinish(true);
 			}
 			catch

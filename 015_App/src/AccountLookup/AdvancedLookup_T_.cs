@@ -371,8 +371,12 @@ public partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, IContai
         base.SyncTextBoxWithSelectedIndex();
       }
 
-      ApplyCurrentText();
-      RaiseEditingFinish(true);
+      // ApplyCurrentText finishes editing itself when the text matches, so editing is finished
+      // once.
+      if (!ApplyCurrentText())
+      {
+        RaiseEditingFinish(true);
+      }
     }
     catch
     {
