@@ -195,7 +195,7 @@ public partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, IContai
       // flag is true only when the primary index is unchanged. A changed primary index raises the
       // event through OnSelectedIndexChanged, so the event is raised here only when just the
       // extras changed, which avoids raising it twice.
-      bool flag = num2 == base.selectedIndex;
+      bool flag = num2 == -1 || num2 == base.selectedIndex;
       if (num2 != -1)
       {
         SelectedIndex = num2;
