@@ -540,7 +540,7 @@ namespace AccountLookup
         {
             // The text box is hidden only in compact mode with more than one instrument selected
             // and not "All"; in that case OnPaint draws the "N Items (...)" summary instead.
-            bool mustVisible = !isCompact || LookupDataProvider.SelectedInstruments.Count <= 1 || LookupDataProvider != null && LookupDataProvider.IsAllSelected;
+            bool mustVisible = !isCompact || LookupDataProvider == null || LookupDataProvider.SelectedInstruments.Count <= 1 || LookupDataProvider.IsAllSelected;
             txtSymbol.Visible = mustVisible;
         }
 
@@ -1639,7 +1639,7 @@ namespace AccountLookup
             {
                 try
                 {
-                    Graphics graphics = this.CreateGraphics();
+                    using (Graphics graphics = this.CreateGraphics())
                     for (int i = 0; i < AutocompleteItemsProperty.Count; i++)
                     {
                         Instrument2 instrument = AutocompleteItemsProperty[i] as Instrument2;
