@@ -1405,9 +1405,9 @@ namespace AccountLookup
 
             AutocompleteItemsProperty = new ArrayListCustom();
             // The "All" pseudo-instrument is offered only in compact mode with all-symbols
-            // allowed, and only when the typed pattern is a substring of "All" (an empty pattern,
-            // "A", "LL"); the text box is upper-cased, so "ALL" itself does not match here.
-            if (isCompact && allowAllSymbols && "All".Contains(patern) && allSymbolsInstrument != null)
+            // allowed, and only when the typed pattern is a substring of "All" in any case (an
+            // empty pattern, "A", "LL", "ALL"), as the text box is upper-cased.
+            if (isCompact && allowAllSymbols && "All".IndexOf(patern, StringComparison.OrdinalIgnoreCase) >= 0 && allSymbolsInstrument != null)
             {
                 AutocompleteItemsProperty.Add(allSymbolsInstrument);
             }

@@ -510,7 +510,7 @@ namespace AccountLookup
         {
             // In list mode the text box hides once more than one instrument is selected, and
             // OnPaint draws the "N Items (...)" summary instead. Showing "All" keeps it visible.
-            var visible = !isListMode || DataProvider.SelectedInstruments.Count <= 1 || DataProvider != null && DataProvider.IsAllSelected;
+            var visible = !isListMode || DataProvider == null || DataProvider.SelectedInstruments.Count <= 1 || DataProvider.IsAllSelected;
             textBox.Visible = visible;
         }
 
@@ -1482,7 +1482,7 @@ namespace AccountLookup
 
                 // The "All" entry is offered whenever the typed pattern is a substring of "All",
                 // including an empty pattern.
-                if (isListMode && allowAllItem && "All".Contains(patern) && allInstrument != null)
+                if (isListMode && allowAllItem && "All".IndexOf(patern, StringComparison.OrdinalIgnoreCase) >= 0 && allInstrument != null)
                 {
                     response.Instruments.Add(allInstrument);
                 }
