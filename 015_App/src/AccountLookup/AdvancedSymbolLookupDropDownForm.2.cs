@@ -321,9 +321,12 @@ namespace AccountLookup
             // future itself. The exchange always comes from the instrument passed in.
             var baseInstr = instrument.InstrType == InstrumentTypeEnum.FixedOption ? instrument.ForwardBaseInstrument : instrument;
             var dates = await Task<List<Instrument2>>.Factory.StartNew(() => dataProvider.GetExpirationDates(new ContractRequest(baseInstr, instrument.TradingExchange)));
-            // A null result leaves the children already expanded and the loading picture shown.
+            // A null result leaves the children already expanded and hides the loading picture.
             if (dates == null)
+            {
+                NetTrader.MainForm.Instance.BeginInvoke(new Action(() => WindowIsLoading = false));
                 return;
+            }
 
             quickTreeNode.TreeNodes.Clear();
             foreach (var instr in dates)
@@ -1409,9 +1412,9 @@ namespace AccountLookup
 
                 // Counts are computed bottom up after the tree is complete. RefreshQuickTreeCount
                 // reads the finished child lists.
-                foreach (InstrumentTreeNode node in instance.quickTree.RootNodes)
+                foreach (InstrumentTreeNode node in quickTree.RootNodes)
                 {
-                    instance.RefreshQuickTreeCount(node);
+                    RefreshQuickTreeCount(node);
                 }
 
                 if (quickTree.SelectedNodes.Count > 0)
@@ -1489,10 +1492,12 @@ namespace AccountLookup
                 NetTrader.MainForm.Instance.BeginInvoke(new Action(() => WindowIsLoading = true));
                 LookupResult result = await dataProvider.SearchAsync(currentFilter, exchanges, instrumentTypes, !string.IsNullOrEmpty(currentFilter), true,
                     currentLookup != null ? currentLookup.LookupMode : AdvancedSymbolLookupMode.Default);
-                // A cancelled or null search leaves the tree as it was. WindowIsLoading stays true
-                // until a later populate clears it through UpdateFilterComponent.
+                // A cancelled or null search leaves the tree as it was and clears WindowIsLoading.
                 if (result == null || result.IsCancelled)
+                {
+                    NetTrader.MainForm.Instance.BeginInvoke(new Action(() => WindowIsLoading = false));
                     return;
+                }
 
                 filteredList = result.Instruments ?? new List<Instrument2>();
                 fullList = new List<Instrument2>(dataProvider.Instruments);
@@ -1522,7 +1527,7 @@ namespace AccountLookup
         /// Returns the number of leaves under a node. A node whose children count to zero returns
         /// its direct child count, so a lazy node holding one placeholder child counts as 1.
         /// </summary>
-        private int RefreshQuickTreeCount(InstrumentTreeNode node)
+        private static int RefreshQuickTreeCount(InstrumentTreeNode node)
         {
             int count = 0;
             foreach (InstrumentTreeNode child in node.TreeNodes)

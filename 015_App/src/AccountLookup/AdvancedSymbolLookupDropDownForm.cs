@@ -301,10 +301,11 @@ namespace AccountLookup
 			// else, for the instrument itself.
 			Trading.Orders.IInstrument baseInstr = (instrument.InstrType == InstrumentTypeEnum.OPTIONS) ? instrument.ForwardBaseInstrument : instrument;
 			List<Trading.Orders.IInstrument> expirations = await Task<List<Trading.Orders.IInstrument>>.Factory.StartNew(() => this.provider.GetExpirations(new InstrumentRequest(baseInstr, instrument.TradingExchange)));
-			// A null result leaves the loading indicator on and the marker in Name, so a later
+			// A null result hides the loading indicator and leaves the marker in Name, so a later
 			// expand can retry.
 			if (expirations == null)
 			{
+				MainForm.Instance.BeginInvoke(new Action(() => this.IsLoading = false));
 				return;
 			}
 			quickTreeNode.Childs.Clear();
@@ -1473,7 +1474,7 @@ namespace AccountLookup
 				}
 				// Counts must be refreshed after all nodes are attached, because CountNodeItems
 				// sums the finished subtree.
-				foreach (InstrumentTreeNode rootNode in this.quickTree.RootNodes)
+				foreach (InstrumentTreeNode rootNode in quickTree.RootNodes)
 				{
 					this.CountNodeItems(rootNode);
 				}
@@ -1552,10 +1553,11 @@ namespace AccountLookup
 				{
 					lookupResult = await this.provider.SearchAsync(filter, exchanges, instrumentTypes, !string.IsNullOrEmpty(filter), true, (this.ActiveLookup != null) ? this.ActiveLookup.InstrumentTypeFilter : SmartInputMode.Default);
 				}
-				// A cancelled or missing search returns without populating and leaves the loading
-				// flag set until the next rebuild.
+				// A cancelled or missing search returns without populating and clears the loading
+				// flag, so the next filter change rebuilds.
 				if (lookupResult == null || lookupResult.IsCancelled)
 				{
+					MainForm.Instance.BeginInvoke(new Action(() => this.IsLoading = false));
 					return;
 				}
 				filteredList = lookupResult.Instruments ?? new List<Trading.Orders.IInstrument>();
