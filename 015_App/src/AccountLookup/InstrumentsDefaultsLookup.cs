@@ -71,6 +71,7 @@ namespace AccountLookup
             // instead of one per character.
             filterTimer = new System.Timers.Timer(100);
             filterTimer.Elapsed += FilterTimer_Elapsed;
+            filterTimer.SynchronizingObject = this;
             filterTimer.Start();
 
             instrumentsByName = new Dictionary<string, Trading.Orders.IInstrument>();
@@ -198,7 +199,12 @@ namespace AccountLookup
 
                 RefreshTree();
             }
-            catch { }
+            catch (OperationCanceledException) { }
+            catch
+            {
+                IsLoading = false;
+                RefreshTree();
+            }
         }
 
         public void SetDefaultInstrument(Trading.Orders.IInstrument instrument)
@@ -309,7 +315,7 @@ namespace AccountLookup
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            if (keyData == Keys.Delete)
+            if (keyData == Keys.Delete && !((Control)tbSymbolSearch).ContainsFocus)
             {
                 // The selection is copied because deleting nodes changes the tree and the
                 // selection while this loop runs.
@@ -343,16 +349,15 @@ namespace AccountLookup
         /// </summary>
         private void FilterTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            // The timer raises Elapsed on a pool thread and ticks can overlap; the lock lets only
-            // one refresh run at a time.
+            // The timer raises Elapsed through its synchronizing object on the UI thread; the lock
+            // lets only one refresh run at a time.
             lock (filterLock)
             {
                 if (searchTextChanged)
                 {
+                    searchTextChanged = false;
                     RefreshTree();
                 }
-
-                searchTextChanged = false;
             }
         }
 
@@ -484,7 +489,7 @@ namespace AccountLookup
 
         private void Tree_SelectionChanged(object sender, EventArgs e)
         {
-            // RefreshTree can run on the timer thread, so the handler re-posts itself to the UI
+            // The handler can be reached off the UI thread, so it re-posts itself to the UI
             // thread before it touches the tree.
             if (InvokeRequired)
             {
