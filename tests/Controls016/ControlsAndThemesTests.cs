@@ -240,6 +240,35 @@ namespace Tests.Controls016
         }
 
         /// <summary>
+        /// A number field with a refresh button (the option analyzer's strike and volatility settings) whose value cannot
+        /// be worked out (its calculation fails): the refresh shows zero and the field takes input again.
+        /// </summary>
+        [Fact]
+        public void RefreshWhoseValueFailsShowsZero()
+        {
+            TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
+            try
+            {
+                AccountLookup.NumericButtonPanel field = new AccountLookup.NumericButtonPanel { Location = new Point(200, 60) };
+                field.ValueProvider = () => throw new InvalidOperationException("no quote of the underlier");
+                form.Controls.Add(field);
+                field.NumericBox.Maximum = 100;
+                field.NumericBox.Value = 7;
+                Application.DoEvents();
+                // The refresh button's job, which the button hands to the thread pool, run here on the test's thread.
+                typeof(AccountLookup.NumericButtonPanel).GetMethod("butRefreshAcc_Click", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(object) }, null)
+                    .Invoke(field, new object[] { null });
+                Application.DoEvents();
+                Assert.Equal(0m, field.NumericBox.Value);
+                Assert.True(field.NumericBox.Enabled, "the field stayed disabled");
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// A number typed over the shown one is the field's value once the focus moves on (to an OK button, say).
         /// </summary>
         [Fact]

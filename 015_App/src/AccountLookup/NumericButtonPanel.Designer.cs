@@ -75,18 +75,28 @@ namespace AccountLookup
                     value = (decimal)o;
                 }
             }
+            catch (Exception)
+            {
+                value = 0.0m;
+            }
             finally
             {
-                this.BeginInvoke((MethodInvoker)delegate
+                try
                 {
-                    if (NumericBox == null || NumericBox.IsDisposed || NumericBox.Disposing)
+                    this.BeginInvoke((MethodInvoker)delegate
                     {
-                        return;
-                    }
+                        if (NumericBox == null || NumericBox.IsDisposed || NumericBox.Disposing)
+                        {
+                            return;
+                        }
 
-                    NumericBox.Enabled = advancedButton.Enabled = true;
-                    NumericBox.Value = value;
-                });
+                        NumericBox.Enabled = advancedButton.Enabled = true;
+                        NumericBox.Value = value;
+                    });
+                }
+                catch (InvalidOperationException)
+                {
+                }
             }
         }
 
