@@ -65,19 +65,30 @@ namespace AccountLookup
                 if (result != null && result is decimal)
                     value = (decimal)result;
             }
+            catch (Exception)
+            {
+                // A failed fetch leaves the value at 0.
+            }
             finally
             {
-                // Runs even when the fetch throws, so the controls are re-enabled; the value is
-                // then still set to 0 before the exception leaves the worker thread.
-                BeginInvoke(new Action(() =>
+                // Runs even when the fetch fails, so the controls are re-enabled; the value is
+                // then set to 0.
+                try
                 {
-                    if (NumericInput is null || NumericInput.IsDisposed || NumericInput.Disposing)
-                        return;
+                    BeginInvoke(new Action(() =>
+                    {
+                        if (NumericInput is null || NumericInput.IsDisposed || NumericInput.Disposing)
+                            return;
 
-                    NumericInput.Enabled = refreshButton.Enabled = true;
+                        NumericInput.Enabled = refreshButton.Enabled = true;
 
-                    NumericInput.Value = value;
-                }));
+                        NumericInput.Value = value;
+                    }));
+                }
+                catch (InvalidOperationException)
+                {
+                    // The panel's handle is gone once its form has closed; nothing is left to update.
+                }
             }
         }
 
