@@ -142,9 +142,9 @@ namespace AccountMenu
         public static int MeasureAccountTypeWidth(Graphics gr, string accountType, Font accountTypeFont)
         {
             int initialWidth = (int)gr.MeasureString(accountType, accountTypeFont).Width;
-            // The minimum check subtracts 4 while the result adds 4, so widths of 35 to 42 px jump
-            // from 39 to 39-46 rather than growing smoothly.
-            if (initialWidth - 4 < 39)
+            // The minimum check uses the same padded width as the result, so the badge grows
+            // smoothly once the text needs more than 39 px.
+            if (initialWidth + 4 < 39)
             {
                 return 39;
             }
