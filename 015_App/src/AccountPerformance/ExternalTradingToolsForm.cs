@@ -78,6 +78,7 @@ namespace AccountPerformance
                 control.MouseEnter -= LinkControl_MouseEnter;
                 control.MouseLeave -= LinkControl_MouseLeave;
                 contentPanel.Controls.Remove(control);
+                control.Dispose();
             }
             linkItems.Clear();
             imageOriginal.Clear();
