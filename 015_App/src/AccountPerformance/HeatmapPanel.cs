@@ -150,6 +150,7 @@ namespace AccountPerformance
     {
       // On close, the subscription for the tab that is showing is released. Only one group is ever
       // subscribed at a time, the one for the selected tab.
+      _selectionVersion++;
       var selectedTab = _toolbarTabStrip?.SelectedTabItem?.Tag;
       if (selectedTab is InstrumentList instrumentList && instrumentList != null)
       {
@@ -284,6 +285,7 @@ namespace AccountPerformance
     /// </summary>
     private async void _toolbarTabStrip_OnTabSelectionChanged(Forms2.TabSelectionChangedEventArgs ev)
     {
+        int version = ++_selectionVersion;
         var newInstrumentList = ev?.eventData?.Tag as InstrumentList;
         var oldInstrumentList = ev?.oldEventData?.Tag as InstrumentList;
 
@@ -317,6 +319,10 @@ namespace AccountPerformance
             // The subscription is made only after the initial load has finished. This means pushed
             // updates arrive after the snapshot instead of racing with it.
             await heatmapPanel.LoadHeatmapAsync(newInstrumentList, args);
+            if (version != _selectionVersion)
+            {
+              return;
+            }
 
             cache.Subscribe(this, groupId);
           }
@@ -427,6 +433,7 @@ namespace AccountPerformance
     private Panel toolbarPanel;
     private HeatmapSettings.HeatmapSettings2 View_Heatmap_panel;
     private HeatmapSettings.CustomListSettings groupControler;
+    private int _selectionVersion;
     private ToolStripMenuItem _setting_infoWindowModeAttachedToCursorToolStripMenuItem;
     private ToolStripMenuItem _setting_infoWindowModeHiddenToolStripMenuItem;
     private ToolStripMenuItem _setting_gradingScaleToolStripMenuItem;
