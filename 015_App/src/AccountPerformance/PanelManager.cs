@@ -109,6 +109,8 @@ namespace AccountPerformance
 			// HandleDroppedItems must also be added here, or the drop is refused before it
 			// arrives.
 			p.singleTypes = new Type[] {
+typeof(DragGroup),
+typeof(Trading.Orders.CachedInstrument),
 typeof(DescriptionRow),
 typeof(SymbolDescription),
 typeof(InstrumentRow),
@@ -441,8 +443,7 @@ typeof(TradeItem)
 		public virtual void OnTradesPanelRequested(object sender, EventArgs e)
 		{
 
-			// Any exception while opening the trades panel is swallowed, so a failure leaves no
-			// panel and shows no message.
+			// Any exception while opening the trades panel is caught and logged.
 			try
 			{
 				LorbeVik.Cache.Instruments.InstrumentDescription extInstrument = (sender as TradePanel)?.getInstrument()?.InstrumentDescription;
@@ -454,7 +455,10 @@ typeof(TradeItem)
 					o.SymbolLinking_In(extInstrument, null);
 				}
 			}
-			catch (Exception) { }
+			catch (Exception ee)
+			{
+				Utils.LogException(ee, "PanelManager.OnTradesPanelRequested");
+			}
 		}
 
 		/// <summary>
@@ -1204,7 +1208,7 @@ typeof(TradeItem)
 		public InformerPanel CreateInformerPanel(bool populate, bool show, bool ignoreDefLayout, bool isSatelite)
 		{
 			InformerPanel panel = null;
-			// Construction errors are swallowed. The result may be null, or a panel that was only
+			// Construction errors are logged. The result may be null, or a panel that was only
 			// partly set up.
 			try
 			{
@@ -1216,7 +1220,10 @@ typeof(TradeItem)
 					panel.populate();
 				}
 			}
-			catch { }
+			catch (Exception ee)
+			{
+				Utils.LogException(ee, "PanelManager.CreateInformerPanel");
+			}
 			return panel;
 		}
 
