@@ -132,6 +132,50 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The builder's performance panel shows a back test's final capital as its start capital plus its net result, its
+        /// losses included: a win of 50 and a loss of 20 on 1000 end at 1030.
+        /// </summary>
+        [Fact]
+        public void BacktestResultFinalCapitalCountsItsLosses()
+        {
+            PositionTests.Connect(server.Address);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            Form form = new Form { ShowInTaskbar = false, Size = new Size(700, 450) };
+            BuilderPanels.PerformancePanel panel = null;
+            try
+            {
+                panel = new BuilderPanels.PerformancePanel(Charting.AppContext.Instance, true) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                form.Show();
+                panel.Show();
+                Application.DoEvents();
+
+                BuilderPanels.BacktestResult result = new BuilderPanels.BacktestResult(null);
+                result.Report = new com.TalnoNor.Trading.util.StatisticReport();
+                result.Report.InitialBalance = 1000;
+                DateTime time = new DateTime(2026, 12, 1, 10, 0, 0);
+                result.Report.AddToStatisticReport(PositionTests.Buy, 50, 0, 1050, true, time, com.TalnoNor.Trading.util.AccountPerformanceRowsType.Closed, 1, "Trading", "1001", 1);
+                result.Report.AddToStatisticReport(PositionTests.Sell, -20, 0, 1030, true, time.AddHours(1), com.TalnoNor.Trading.util.AccountPerformanceRowsType.Closed, 1, "Trading", "1001", 1);
+                panel.CurrentPerformItems = result;
+                Application.DoEvents();
+
+                Assert.Equal("1030", Find<PerformanceSummaryStrip>(panel).Cells[1].Data.Text);
+            }
+            finally
+            {
+                panel?.destroy();
+                form.Close();
+                form.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The chart's balance line is drawn in its colour in the top and the bottom quarter of the view.</summary>
         private static void AssertLineOverTheHeight(AdvancedCharts.CumulativePlChart chart)
         {

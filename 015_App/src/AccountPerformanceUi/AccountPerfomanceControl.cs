@@ -294,8 +294,8 @@ namespace AccountPerformanceUi
             StatisticReport report = cache.Report;
             double startCapital = report.InitialBalance;
             // Final capital starts as the initial balance. For a BacktestContext both figures come
-            // from its start and end values. Otherwise gross profit total is added, and a missing
-            // gross profit counts as 0.
+            // from its start and end values. Otherwise net profit total is added, and a missing
+            // net profit counts as 0.
             double finalCapital = startCapital;
             BacktestContext extendedReport = cache as BacktestContext;
             if (extendedReport != null)
@@ -305,7 +305,7 @@ namespace AccountPerformanceUi
             }
             else
             {
-                finalCapital = finalCapital + (report.GrossProfit?.Total ?? 0);
+                finalCapital = finalCapital + (report.NetProfit?[StatisticRowType.Total] ?? 0);
             }
             
             if (column != null)
