@@ -39,14 +39,15 @@ namespace AccountSelection
 			{
 				if (value)
 					trueRadioButton.Checked = true; //this will call changed calback
+				else
+					trueRadioButton.Checked = false; //the false button is checked by the changed calback
 
 				//still call this callback even if value is unchanged
 				//because of this, we need to call callback stuff here and bypass callback method to not create a loop
 				if (ValueChanged != null)
 					ValueChanged(this, new EventArgs());
 
-				// The buttons are set after handlers run. For false, handlers therefore run before
-				// the false button is checked.
+				// The buttons are set again after handlers run.
 				if (value)
 					trueRadioButton.Checked = true;
 				else

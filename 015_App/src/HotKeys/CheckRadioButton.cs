@@ -61,13 +61,15 @@ namespace HotKeys
             get { return trueCheckBox.Checked; }
             set
             {
-                // Checking trueCheckBox first means handlers see Value as true on a true set.
+                // Setting trueCheckBox first means handlers see the new Value. On a false set,
+                // unchecking it runs OnCheckedChanged, which checks falseCheckBox.
                 if (value)
                     trueCheckBox.Checked = true;
+                else
+                    trueCheckBox.Checked = false;
 
 
-                // Raised on every set, even when the value does not change. On a false set,
-                // handlers run before falseCheckBox is checked.
+                // Raised on every set, even when the value does not change.
                 if (ValueModified != null)
                     ValueModified(this, new EventArgs());
 
