@@ -358,15 +358,18 @@ namespace AccountSelection
                     // are then cleared and the paint is run again, so the no-data message is
                     // drawn. Note that the angles at index 0 are already adjusted before this
                     // check; that relies on Data.Count being at least one.
-                    if (summPersents.ToString() == "NaN")
+                    if (Double.IsNaN(summPersents))
                     {
                         ClearSlices();
                         OnPaint(e);
                         return;
                     }
 
-                    e.Graphics.FillRectangle(new SolidBrush(_backGroundColor), legendRect);
+                    using (SolidBrush legendBrush = new SolidBrush(_backGroundColor))
+                        e.Graphics.FillRectangle(legendBrush, legendRect);
 
+                    foreach (GraphicsPath oldPath in Pathes.Values)
+                        oldPath.Dispose();
                     Pathes.Clear();
 
                     for (int i = 0; i < Data.Count; i++)
@@ -384,6 +387,7 @@ namespace AccountSelection
                         // palette 0 it is one of the extra colors.
                         if (_colorScheme < 4 && Data[i].Label == "other")
                         {
+                            b.Dispose();
                             b = new SolidBrush(Colors[6]);
                         }
                         //Look for data currently being hovered, so we can highlight it and display info
@@ -517,6 +521,7 @@ namespace AccountSelection
 
                             valueStart.Y += 18;
                         }
+                        b.Dispose();
                     }
 
                     if (_selectedData != null)

@@ -501,7 +501,7 @@ namespace HotKeys
 
                     // A NaN sum discards the data. ClearItems empties items, and the nested
                     // OnPaint then finds no items and draws the empty message.
-                    if (fractionSum.ToString() == "NaN")
+                    if (double.IsNaN(fractionSum))
                     {
                         ClearItems();
                         OnPaint(e);
@@ -511,9 +511,12 @@ namespace HotKeys
 
                     #region Отрисовка прямоугольника с данными
                     /*Создаем прямоугольник  для TooltipText легенды*/
-                    e.Graphics.FillRectangle(new SolidBrush(backgroundColor), legendRect);
+                    using (SolidBrush legendBrush = new SolidBrush(backgroundColor))
+                        e.Graphics.FillRectangle(legendBrush, legendRect);
 
                     //Очищаем список, в котором хранятся сегменты диаграммы(хранит в себе фигуру и координаты)
+                    foreach (GraphicsPath oldPath in itemPaths.Values)
+                        oldPath.Dispose();
                     itemPaths.Clear();
                     #endregion
 
@@ -531,7 +534,10 @@ namespace HotKeys
 
                         //Подвязка цветов к режимам отображения
                         if (colorScheme < 4 && items[index].Name == "other")
+                        {
+                            brush.Dispose();
                             brush = new SolidBrush(palette[6]);
+                        }
 
                         GraphicsPath path;
                         if (items[index] == hoveredItem)
@@ -643,6 +649,7 @@ namespace HotKeys
                             textPoint.Y += 18;
                         }
                         #endregion
+                        brush.Dispose();
                     }
                     #endregion
 
