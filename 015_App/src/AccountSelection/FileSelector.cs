@@ -72,6 +72,7 @@ namespace AccountSelection
 			// button. The text box is read-only, so it changes only through the dialog or code.
 			filePathCheckBox.Checked = !string.IsNullOrEmpty(value);
 			fileNameTextBox.Text = value;
+			Text = value;
 			if (!useCheckBox)
 			{
 				filePathCheckBox.Checked = true;
@@ -132,6 +133,7 @@ namespace AccountSelection
 						FilePath = openFileDialog1.FileName;
 						fileNameTextBox.Text = FilePath;
 					}
+					openFileDialog1.Dispose();
 					break;
 				case FileFolderSelectorType.FileSave:
 					SaveFileDialog saveFileDialog1 = new SaveFileDialog();
@@ -142,6 +144,7 @@ namespace AccountSelection
 						FilePath = saveFileDialog1.FileName;
 						fileNameTextBox.Text = FilePath;
 					}
+					saveFileDialog1.Dispose();
 					break;
 				case FileFolderSelectorType.Folder:
 					FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
@@ -151,6 +154,7 @@ namespace AccountSelection
 						FilePath = folderBrowserDialog.SelectedPath;
 						fileNameTextBox.Text = FilePath;
 					}
+					folderBrowserDialog.Dispose();
 					break;
 			}
 		}
