@@ -24,10 +24,12 @@ namespace AccountSelection
 		}
 
 		private Font font;
+		private bool settingFont;
 		public Font SelectedFont
 		{
 			set
 			{
+				settingFont = true;
 				if (value != null)
 				{
 					SetControlsEnabled(true);
@@ -43,9 +45,12 @@ namespace AccountSelection
 					SetControlsEnabled(false);
 				}
 
-				// Setting the combo, bold and size above fires Selection_Changed, which rebuilds
-				// font. Assigning last keeps the exact object that was passed in.
+				// Setting the combo, bold and size above fires Selection_Changed, which is ignored
+				// while settingFont is set. Assigning last keeps the exact object that was passed in.
+				settingFont = false;
 				font = value;
+				if (ValueChanged != null)
+					ValueChanged(this, null);
 			}
 			get { return font; }
 		}
@@ -91,6 +96,8 @@ namespace AccountSelection
 		/// </summary>
 		void Selection_Changed(object sender, EventArgs e)
 		{
+			if (settingFont)
+				return;
 			try
 			{
 				if ((ComboItem)(fontComboBox.SelectedItem) != null)
@@ -103,10 +110,10 @@ namespace AccountSelection
 					else
 					{
 						SetControlsEnabled(true);
-						// The rebuilt font is only Bold or Regular and is always measured in
-						// pixels.
+						// The rebuilt font is only Bold or Regular and keeps the current font's
+						// unit, or pixels when there is none.
 						font = new Font(((FontView)((ComboItem)(fontComboBox.SelectedItem)).value).Family, (float)((NumericUpDown)fontSizeNumeric).Value,
-							(boldButton.Checked) ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel);
+							(boldButton.Checked) ? FontStyle.Bold : FontStyle.Regular, (font != null) ? font.Unit : GraphicsUnit.Pixel);
 					}
 				}
 				if (ValueChanged != null)
