@@ -36,8 +36,8 @@ namespace AccountSelection
         public override string SelectedValue
         {
             // Returns the string form of the first selected user; with nothing selected
-            // FirstOrDefault yields null and ToString throws.
-            get { return userSelector.SelectedItems.FirstOrDefault().ToString(); }
+            // it returns null.
+            get { return userSelector.SelectedItems.FirstOrDefault()?.ToString(); }
         }
 
         public override int Count
