@@ -221,9 +221,10 @@ namespace Accounts
 
         public void ClearPositions()
         {
-            // Clears without positionLock and without recalculating, so the totals keep their old
-            // values until RecalculateTotals runs.
-            positions.Clear();
+            // Clears without recalculating, so the totals keep their old values until
+            // RecalculateTotals runs.
+            lock (positionLock)
+                positions.Clear();
         }
 
         public virtual bool ContainsPosition(string orderNumber)
@@ -290,9 +291,9 @@ namespace Accounts
                 }
 
                 string currency = PositionRow.GetSessionName();
-                var dataCache = ((DataCacheBusinessObject)info.Account).FDataCache;
+                var dataCache = ((DataCacheBusinessObject)info.Account)?.FDataCache;
 
-                // A missing data cache gives a rate of 1, which leaves amounts unconverted.
+                // A missing account or data cache gives a rate of 1, which leaves amounts unconverted.
                 double coefToCurrency = dataCache?.CrossRates.GetCrossPriceForPositionType(
                         order, currency, info.GetSide(), info.Account) ?? 1.0;
 
@@ -340,7 +341,7 @@ namespace Accounts
 
         public virtual void fireUpdate()
         {
-            foreach (object o in fListeners)
+            foreach (object o in fListeners.ToArray())
             {
                 ((IItemListener)o).updateItem(this);
             }
@@ -386,10 +387,10 @@ namespace Accounts
                     return Charting.Localization2.Translate("panel.exposition.route.fewRoutes");
                 case 3:
                     // Uses the session currency's asset when it can be found, else the row's own;
-                    // both null throws.
-                    return (GetAsset() ?? fAsset).formatTruncatePrice(fPL);
+                    // with neither, plain number formatting is used.
+                    return FormatMoney(fPL);
                 case 4:
-                    return (GetAsset() ?? fAsset).formatTruncatePrice(fPL_XE);
+                    return FormatMoney(fPL_XE);
                 case 5:
                     return fAsset == null ? fc.FormatNumber(fPL_XE_Close) + " " + fCurrency : fAsset.formatTruncatePrice(fPL_XE_Close);
                 case 6:
@@ -417,9 +418,9 @@ namespace Accounts
                 case 2:
                     return fAggregateByCurrency ? null : fRoute;
                 case 3:
-                    return (GetAsset() ?? fAsset).TruncatePrice(fPL);
+                    return TruncateMoney(fPL);
                 case 4:
-                    return (GetAsset() ?? fAsset).TruncatePrice(fPL_XE);
+                    return TruncateMoney(fPL_XE);
                 case 5:
                     // The sort value for column 5 is the converted total, while the label shows
                     // the unconverted fPL_XE_Close.
@@ -460,6 +461,18 @@ namespace Accounts
                 column.Hidden = !global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", (Account)null);
             }
             return column;
+        }
+
+        private string FormatMoney(double value)
+        {
+            var asset = GetAsset() ?? fAsset;
+            return asset == null ? fc.FormatNumber(value) + " " + fCurrency : asset.formatTruncatePrice(value);
+        }
+
+        private object TruncateMoney(double value)
+        {
+            var asset = GetAsset() ?? fAsset;
+            return asset != null ? asset.TruncatePrice(value) : value;
         }
 
         private com.TalnoNor.Trading.cache.Asset GetAsset()
