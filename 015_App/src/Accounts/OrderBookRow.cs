@@ -367,7 +367,7 @@ namespace Accounts
                 if (orderHistory.Account != null) {
                     return orderHistory.Account.AccountLogin ?? String.Empty;
                 } else {
-                    return String.Empty;
+                    return orderHistory.AccountStr ?? String.Empty;
                 }
             }
             if (column == 1) {
@@ -489,9 +489,8 @@ namespace Accounts
                 if ((orderHistory != null)) {
                     // Disclosed quantity is blanked unless the order is type 10031 or a limit
                     // type, and TIF is 10011 on an instrument that is neither futures, stock nor
-                    // CFD. This dereferences Instrument, so it needs a non-null instrument
-                    // whenever orderHistory is set.
-                    if ((orderHistory.OrderType != 10031 && !OrderExecutionHelper.IsLimitOrderType(orderHistory.OrderType)) || !(orderHistory.TimeInForce == 10011 &&
+                    // CFD. An unresolved instrument also blanks the cell.
+                    if ((orderHistory.OrderType != 10031 && !OrderExecutionHelper.IsLimitOrderType(orderHistory.OrderType)) || !(orderHistory.TimeInForce == 10011 && orderHistory.Instrument != null &&
                             orderHistory.Instrument.InstrType != InstrumentTypeEnum.FUTURES  && orderHistory.Instrument.InstrType!= InstrumentTypeEnum.EQUITIES  && !orderHistory.Instrument.IsCfd)) {
                         return "";
                     }

@@ -340,13 +340,12 @@ namespace AccountsPanel
                 return extraLabels[column];
             }
 
-            // The value is computed first because most branches below format it. Column 0 still
-            // ignores it and shows blank when there is no Account object, even if AccountStr is
-            // set.
+            // The value is computed first because most branches below format it. Column 0 shows
+            // the raw AccountStr when there is no Account object.
             o = getValue(column);
             if (column == 0)
             {
-                return orderHistory.Account == null ? "" : orderHistory.Account.ToString();
+                return orderHistory.Account == null ? orderHistory.AccountStr ?? "" : orderHistory.Account.ToString();
             }
             else if (column == 1)
             {
@@ -574,10 +573,10 @@ namespace AccountsPanel
                     if (orderHistory != null)
                     {
                         // Disclosed quantity shows only for order types 10030/10031 with time in
-                        // force 10011, and never for futures, option-on-future or CFD rows. This
-                        // check dereferences Instrument, which is not null-checked.
+                        // force 10011, and never for futures, option-on-future or CFD rows. An
+                        // unresolved instrument also blanks the cell.
                         if (orderHistory.OrderType != 10031 && orderHistory.OrderType != 10030 ||
-                            orderHistory.TimeInForce != 10011 ||
+                            orderHistory.TimeInForce != 10011 || orderHistory.Instrument == null ||
                             orderHistory.Instrument.InstrType == InstrumentTypeEnum.IT_FUTURES ||
                             orderHistory.Instrument.InstrType == InstrumentTypeEnum.IT_OPTFUT || orderHistory.Instrument.CFD)
                         {
