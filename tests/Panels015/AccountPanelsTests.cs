@@ -528,6 +528,32 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The positions panel's realized result in the instrument's currency (column 36) of a USD/JPY position is its
+        /// realized result in the account's dollars converted into yen, not the dollar figure under the yen format.
+        /// </summary>
+        [Fact]
+        public void PositionRealizedResultInTheInstrumentCurrencyIsInYen()
+        {
+            OrderTypes.Position2 position = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Trading.Orders.IInstrument usdJpy = cache.Instruments.GetInstrumentByTradableRoute("1003", 1);
+                Assert.True(PositionTests.WaitFor(() => cache.crossRatesCache.GetCrossPrice(usdJpy) < 0.1), "no cross rate for JPY");
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                position = new OrderTypes.Position2(cache, "realized", null, usdJpy.TradableId, 1, 150, PositionTests.Buy, DateTime.Now, "0", DateTime.MinValue, 1, account, 10.0);
+                double yen = 10.0 / cache.crossRatesCache.GetCrossPrice(usdJpy);
+                double shown = (double)new Accounts.PositionRow(position, Charting.AppContext.Instance.GetSettings()).getValue(36);
+                Assert.True(Math.Abs(shown - yen) <= yen * 0.01, "the realized result in yen shows " + shown);
+            }
+            finally
+            {
+                position?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// Waits until the panel's populate has queued its reloads of the positions and the table worker has run them:
         /// a fill that came during a reload could be given a row by both the reload and the fill's update.
         /// </summary>

@@ -222,7 +222,7 @@ namespace Accounts
 			// Signed quantity: negative when the side code is 10001. Delta starts at 1, so without
 			// pricing data the delta column equals this value. For example, 3 units on side 10001
 			// give -3 here and -3 for delta.
-			double FMargin=GetSideSign(position)*position.GetQuantity();
+			double FMargin=GetSideSign(position)*(position?.GetQuantity() ?? 0);
 			if(pricingModel!=null&&position!=null&&position.GetInstrument()!=null)
 			{
 				Trading.Orders.IInstrument FTempInstr=position.GetInstrument();
@@ -546,7 +546,7 @@ namespace Accounts
 				}
 				case 34:
 				{
-					return position.TruncateToAssetPrecision(InBaseCurrency==false && Position.GetAccount()!=null ? (CalculateStopLossValue()/Position.GetAccount().getCrossPrice()) : CalculateStopLossValue());
+					return (position != null ? position.TruncateToAssetPrecision(InBaseCurrency==false && Position.GetAccount()!=null ? (CalculateStopLossValue()/Position.GetAccount().getCrossPrice()) : CalculateStopLossValue()) : 0d);
 				}
 				case 35:
 				{
@@ -554,7 +554,7 @@ namespace Accounts
 				}
 				case 36:
 				{
-					return (position != null ? position.GetRealizedProfit() : 0);
+					return (position != null ? position.GetRealizedProfit()/position.GetConnection().CrossRates.GetCrossPrice(position.GetInstrument().Exp2,position.GetSide(),position.GetInstrument().CrossRateForPositionsType,position.GetInstrument().CrossRateKey) : 0);
 				}
 				case 37:
 				
@@ -1435,7 +1435,13 @@ namespace Accounts
 				QuickTableComparingType.STRING,
 				QuickTableComparingType.DOUBLE,
 				QuickTableComparingType.DOUBLE,
-				QuickTableComparingType.DOUBLE
+				QuickTableComparingType.DOUBLE,
+				QuickTableComparingType.STRING,
+				QuickTableComparingType.DOUBLE,
+				QuickTableComparingType.DOUBLE,
+				QuickTableComparingType.DOUBLE,
+				QuickTableComparingType.STRING,
+				QuickTableComparingType.STRING
 			};
 			// Array order is the column index everywhere in this class: the getValue and
 			// getColumnLabel switches, GetColumnParams, FormatTotal, dataTypes and the column 45
