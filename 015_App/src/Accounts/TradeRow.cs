@@ -474,7 +474,7 @@ namespace Accounts
                     return value.ToString();
 
                 case COL_COMMISSION:
-                    if ((double)value == double.MaxValue)
+                    if (trade.Commission == decimal.MaxValue)
                     {
                         return Charting.Localization2.Translate("general.N_A");
                     }
