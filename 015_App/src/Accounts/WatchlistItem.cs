@@ -920,6 +920,9 @@ namespace Accounts
 				// this row.
 				if (Instrument != null)
 				{
+					SetQuoteRequestSubscription(false);
+					if (IsDisplayed)
+						SetQuoteSubscription(false);
 					SyntheticInstrument synthetic = Instrument as SyntheticInstrument;
 					if (synthetic != null)
 						((IPortfolioEditor)synthetic).RemoveUpdateHandler(new InstrumentChangedHandler(RefreshInstrument));
@@ -1001,6 +1004,8 @@ namespace Accounts
 				if (Instrument != null && IsSubscribed)
 				{
 					SetQuoteRequestSubscription(true);
+					if (IsDisplayed)
+						SetQuoteSubscription(true);
 					SyntheticInstrument synthetic = Instrument as SyntheticInstrument;
 					if (synthetic != null)
 					{
@@ -1231,8 +1236,8 @@ namespace Accounts
 			QuickTableComparingType.STRING, //ITAdvancedChart
 			QuickTableComparingType.STRING, //ExchangeTrading
 			QuickTableComparingType.STRING, //LastSource
-			QuickTableComparingType.DOUBLE, //BidSource
-			QuickTableComparingType.DOUBLE, //AskSource
+			QuickTableComparingType.STRING, //BidSource
+			QuickTableComparingType.STRING, //AskSource
 			QuickTableComparingType.DOUBLE, //LPPHighLow
 			QuickTableComparingType.DOUBLE, //CurrentFundingRate
 			QuickTableComparingType.DATE, //NextFundingSettlement
