@@ -852,14 +852,13 @@ namespace Accounts
                     return assetBalance.formatTruncatePrice(assetBalance.MinMargin + assetBalance.BlockedForOrders);
                 case AccountValueId.FundsUsedPercent:
                     {
-                        if (account.BalancePlusAllRisks == 0)
+                        if ((account.AccountType == AccountType.MultiAsset ? assetBalance.BalancePlusAllRisks : account.BalancePlusAllRisks) == 0)
                         {
                             return "0 %";
                         }
 
-                        // For trading accounts the denominator comes from the asset balance, but
-                        // the zero check above tests the account total. A zero balance total on
-                        // the asset can therefore still reach this division.
+                        // For trading accounts the denominator comes from the asset balance; the
+                        // zero check above tests the same total that is divided by.
                         return Math.Round(((assetBalance.MinMargin + assetBalance.BlockedForOrders) / (account.AccountType == AccountType.MultiAsset ? assetBalance.BalancePlusAllRisks : account.BalancePlusAllRisks) * 100), 2) + " %";
                     }
 

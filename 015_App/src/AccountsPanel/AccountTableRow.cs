@@ -833,12 +833,12 @@ public partial class AccountTableRow : ItemBase, IQuickTableItem, IDisposable, I
             case 59:
                 return grp.formatTruncatePrice(grp.MinMargin + grp.BlockedForOrders);
             case 60:
-                if (gro.BalancePlusAllRisks == 0.0)
+                if (((gro.AccountType == AccountType.SUB_ACCOUNT) ? grp.BalancePlusAllRisks : gro.BalancePlusAllRisks) == 0.0)
                 {
                     return "0 %";
                 }
                 // Sub-accounts divide by the balance's total, other accounts by the account's
-                // total. The zero check above only looks at the account's total.
+                // total. The zero check above looks at the same total that is divided by.
                 return Math.Round((grp.MinMargin + grp.BlockedForOrders) / ((gro.AccountType == AccountType.SUB_ACCOUNT) ? grp.BalancePlusAllRisks : gro.BalancePlusAllRisks) * 100.0, 2) + " %";
             case 61:
                 return Utils.__n3a5dee89f7efa910a14b4dbf(RowKey.CreditValue, gro, grp, null);
@@ -1324,7 +1324,7 @@ public partial class AccountTableRow : ItemBase, IQuickTableItem, IDisposable, I
         {
             bVar.iri = true;
         }
-        // Columns 105 and 110 are unflagged only for sub-accounts. The FUNCTION_EXT_RISK rule
+        // Columns 105 and 110 are flagged only for sub-accounts. The FUNCTION_EXT_RISK rule
         // below can still flag them.
         if (i == 110 || i == 105)
         {

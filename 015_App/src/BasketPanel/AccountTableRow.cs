@@ -786,13 +786,13 @@ namespace BasketPanel
 			case 59:
 				return assetBalance.formatTruncatePrice(assetBalance.MinMargin + assetBalance.BlockedForOrders);
 			case 60:
-				if (account.BalancePlusAllRisks == 0.0)
+				if (((account.AccountType == com.TalnoNor.Trading.cache.AccountType.Asset) ? assetBalance.BalancePlusAllRisks : account.BalancePlusAllRisks) == 0.0)
 				{
 					return "0 %";
 				}
 				// Unlike getValue case 60, the label divides by the asset balance's
-				// BalancePlusAllRisks for asset-type accounts. The zero check, however, tests only
-				// the account figure.
+				// BalancePlusAllRisks for asset-type accounts. The zero check tests the same
+				// figure.
 				return Math.Round((assetBalance.MinMargin + assetBalance.BlockedForOrders) / ((account.AccountType == com.TalnoNor.Trading.cache.AccountType.Asset) ? assetBalance.BalancePlusAllRisks : account.BalancePlusAllRisks) * 100.0, 2).ToString() + " %";
 			case 61:
 				return com.TalnoNor.Trading.util.Utils.FormatAccountValue(Orders2.AccountField.CreditValue, account, assetBalance);
