@@ -589,14 +589,13 @@ namespace AccountsPanel
                         return swaps.Value - netProfit;
                     }
                 case 34:
-                    // Stop-loss value. Unlike the neighbouring columns, this does not check
-                    // whether pos is null.
-                    return TruncatePrice(!IsEnabledForUser && Position.GetAccount() != null ? CalculatePL() / Position.GetAccount().getCrossPrice() : CalculatePL());
+                    // Stop-loss value. Like the neighbouring columns, a missing pos gives 0.
+                    return pos != null ? TruncatePrice(!IsEnabledForUser && Position.GetAccount() != null ? CalculatePL() / Position.GetAccount().getCrossPrice() : CalculatePL()) : 0d;
 
                 case 35:
                     return pos != null ? pos.GetRealizedPnL() : 0;
                 case 36:
-                    return pos != null ? pos.GetRealizedPnL() : 0;
+                    return pos != null ? pos.GetRealizedPnL() / pos.DataCache.CrossRates.GetCrossPrice(pos.GetProfitCurrency(), Calendar.PriceType.Bid) : 0;
                 case 37:
                     return delta;
                 case 38:
@@ -886,6 +885,8 @@ namespace AccountsPanel
 
         private string FormatInProfitCurrency(object value)
         {
+            if (value == null)
+                return Localization.Localizer.GetString("general.Calculating");
             Asset asset = AppContext2.AppContext.CurrentUser().CurrentServer.DCache.GetAsset(pos.GetProfitCurrency());
             if (asset != null)
                 return asset.formatPrice((double)value);
