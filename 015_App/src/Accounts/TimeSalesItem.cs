@@ -356,9 +356,7 @@ namespace Accounts
 					{
 						if (this.instrument != null)
 						{
-							// The out argument overwrites this.bid with the value strBid returns.
-							// Showing the label can therefore change the stored bid.
-							return this.instrument.Level1.strBid(global::Charting.UserSession.Current.GetSettings().GetPriceFormat(), out this.bid);
+							return this.instrument.formatPrice(this.bid, true);
 						}
 						return Utils.GetNumberFormatter().FormatNumber(this.bid);
 					}
@@ -373,9 +371,7 @@ namespace Accounts
 					{
 						if (this.instrument != null)
 						{
-							// As with the bid, showing the label can overwrite this.ask through
-							// the out argument.
-							return this.instrument.Level1.strAsk(global::Charting.UserSession.Current.GetSettings().GetPriceFormat(), out this.ask);
+							return this.instrument.formatPrice(this.ask, true);
 						}
 						return Utils.GetNumberFormatter().FormatNumber(this.ask);
 					}

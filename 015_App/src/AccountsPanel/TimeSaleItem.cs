@@ -304,7 +304,7 @@ namespace AccountsPanel
                 }
                 if(instrument != null)
                 {
-                    return instrument.Level1.strBid(DateFormatter.PriceFormat, out this.bid);
+                    return instrument.formatPrice(this.bid, true);
                 }
                 return Utils.dcFormater.FormatDecimal(this.bid);
             }
@@ -316,7 +316,7 @@ namespace AccountsPanel
                 }
                 if (instrument != null)
                 {
-                    return instrument.Level1.strAsk(DateFormatter.PriceFormat, out this.ask);
+                    return instrument.formatPrice(this.ask, true);
                 }
                 return Utils.dcFormater.FormatDecimal(this.ask);
             }
@@ -344,7 +344,7 @@ namespace AccountsPanel
                 }
                 if (this.agressorFlag == 4)
                 {
-                    return Localizer.GetString("panel.timeSales.AgressorFlag.RLP");
+                    return Localizer.GetString("panel.timeSales.AgressorFlag.RLP", editableColumnHandler != null ? editableColumnHandler.LanguageType : AppContext2.AppContext.CurrentUser().GetConfigType().LanguageType);
                 }
                 return Localizer.GetString("panel.timeSales.AgressorFlag.Auction", editableColumnHandler != null ? editableColumnHandler.LanguageType : AppContext2.AppContext.CurrentUser().GetConfigType().LanguageType);
             }
