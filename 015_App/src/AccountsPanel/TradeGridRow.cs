@@ -475,7 +475,7 @@ namespace AccountsPanel
             if (column == 7) // Commission
             {
                 // This is checked before formatting so the sentinel shows as N/A.
-                if ((double)value == double.MaxValue)
+                if (Trade.__n0a131c5454b35d161ffd3530 == decimal.MaxValue)
                 {
                     return  Localization.Localizer.__n8d65d341c7c2363f50df522e("general.N_A");
                 }
@@ -971,7 +971,7 @@ namespace AccountsPanel
                 com.TalnoNor.Trading.util.QuickTableComparingType.Other,
                 com.TalnoNor.Trading.util.QuickTableComparingType.Other,
                 com.TalnoNor.Trading.util.QuickTableComparingType.Other,
-                com.TalnoNor.Trading.util.QuickTableComparingType.String,
+                com.TalnoNor.Trading.util.QuickTableComparingType.Other,
                 com.TalnoNor.Trading.util.QuickTableComparingType.String,
                 com.TalnoNor.Trading.util.QuickTableComparingType.String,
                 com.TalnoNor.Trading.util.QuickTableComparingType.Other,
