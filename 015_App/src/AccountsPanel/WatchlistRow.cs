@@ -359,7 +359,7 @@ namespace AccountsPanel
         public override QuickTableComparingType GetDataType(int columnIndex)
         {
             // Columns beyond the fixed table, the extra columns, are compared as doubles.
-            return columnIndex < m_dataType.Length ? m_dataType[columnIndex] : QuickTableComparingType.DOUBLE;
+            return columnIndex < sColumnNames.Length ? m_dataType[columnIndex] : QuickTableComparingType.DOUBLE;
         }
 
         public virtual String ItemId { get { return _id; } }
@@ -950,7 +950,8 @@ namespace AccountsPanel
                         }
                     }
 
-                    advMess = Instrument.DataCache.GetLastQuotesHandler().GetLastTrade(Instrument?.InstrumentDescription);
+                    if (Instrument.DataCache != null && Instrument.DataCache.GetLastQuotesHandler() != null)
+                        advMess = Instrument.DataCache.GetLastQuotesHandler().GetLastTrade(Instrument?.InstrumentDescription);
 
                     // The value is kept only when the field exists; otherwise any earlier value
                     // stays.
@@ -1111,13 +1112,13 @@ namespace AccountsPanel
                 case 85:
                     // Column 85 is hidden whenever advanced-chart options exist. When the English
                     // resource "ITAdvancedChart.AllowOnly4Users" reads "true", hiding is instead
-                    // decided by the login: it must be non-empty and start with "4". A shown
+                    // decided by the login: only a login that starts with "4" shows it. A shown
                     // column is always received.
                     bool hideColumn = ConfigurationOptions.AdvancedChartOptions != null;
                     if (hideColumn && Localizer.GetForLanguage("ITAdvancedChart.AllowOnly4Users", "en") == "true")
                     {
                         string userLogin = AppContext2.AppContext.CurrentUser().GetSessionSettings().Account?.UserLogin;
-                        hideColumn = !string.IsNullOrEmpty(userLogin) && userLogin.StartsWith("4");
+                        hideColumn = string.IsNullOrEmpty(userLogin) || !userLogin.StartsWith("4");
                     }
                     parameters.AlwaysReceive = !hideColumn;
                     parameters.Hidden = hideColumn;
