@@ -69,7 +69,7 @@ namespace AccountsPanel
 			route = "";
 			positionCurrencies = new List<string>();
 
-			DataCache dataCache = AppContext2.AppContext.CurrentUser().Session.DCache;
+			DataCache dataCache = AppContext2.AppContext.CurrentUser().Session?.DCache;
 			if (dataCache != null)
 			{
 				defaultDataCache = dataCache.DefaultCache;
@@ -217,7 +217,10 @@ namespace AccountsPanel
 
 		public void ClearPositions()
 		{
-			positions.Clear();
+			lock (syncRoot)
+			{
+				positions.Clear();
+			}
 		}
 
 		/// <summary>
@@ -345,8 +348,8 @@ namespace AccountsPanel
 
 				// crossOpen converts quote-currency amounts and crossClose converts base-currency
 				// amounts into the calculation currency.
-				double crossOpen = ((DataCacheBusinessObject)((Order)position).GetAccount()).FDataCache.Quotes.GetCrossPrice(((Order)position).GetInstrument().Exp2, PositionItem.GetCurrencyName(), default(PriceType));
-				double crossClose = ((DataCacheBusinessObject)((Order)position).GetAccount()).FDataCache.Quotes.GetCrossPrice(((Order)position).GetInstrument().Exp1, PositionItem.GetCurrencyName(), default(PriceType));
+				double crossOpen = ((Order)position).GetAccount() == null ? 1 : ((DataCacheBusinessObject)((Order)position).GetAccount()).FDataCache.Quotes.GetCrossPrice(((Order)position).GetInstrument().Exp2, PositionItem.GetCurrencyName(), default(PriceType));
+				double crossClose = ((Order)position).GetAccount() == null ? 1 : ((DataCacheBusinessObject)((Order)position).GetAccount()).FDataCache.Quotes.GetCrossPrice(((Order)position).GetInstrument().Exp1, PositionItem.GetCurrencyName(), default(PriceType));
 				// A missing or non-positive cross price falls back to 1, so the value is summed
 				// unconverted rather than dropped; for example, an amount of 500 with no price
 				// adds 500.
@@ -382,7 +385,7 @@ namespace AccountsPanel
 
 		public virtual void fireUpdate()
 		{
-			foreach (object obj in itemListeners)
+			foreach (object obj in itemListeners.ToArray())
 			{
 				((IItemListener)obj).updateItem(this);
 			}
@@ -436,10 +439,11 @@ namespace AccountsPanel
 					}
 				case 3:
 					// Exposure and profit use the calculation-currency asset when it exists and
-					// fall back to the row currency's asset.
-					return (richCurrency() ?? asset).formatTruncatePrice(exposition);
+					// fall back to the row currency's asset; with neither, the plain number and the row
+					// currency code are shown.
+					return (richCurrency() ?? asset)?.formatTruncatePrice(exposition) ?? numberFormatter.Format(exposition) + " " + currency;
 				case 4:
-					return (richCurrency() ?? asset).formatTruncatePrice(profitLoss);
+					return (richCurrency() ?? asset)?.formatTruncatePrice(profitLoss) ?? numberFormatter.Format(profitLoss) + " " + currency;
 				case 5:
 					// Without an asset the label shows the unconverted net amount with the
 					// currency code, while getValue returns the converted amount, so sorting and
@@ -472,10 +476,10 @@ namespace AccountsPanel
 					if (aggregateByCurrency) return null;
 					else return route;
 				case 3:
-					object result = (richCurrency() ?? asset).TruncatePrice(exposition);
+					object result = (richCurrency() ?? asset)?.TruncatePrice(exposition) ?? exposition;
 					return result;
 				case 4:
-					object result2 = (richCurrency() ?? asset).TruncatePrice(profitLoss);
+					object result2 = (richCurrency() ?? asset)?.TruncatePrice(profitLoss) ?? profitLoss;
 					return result2;
 				case 5:
 					if (null != asset)
