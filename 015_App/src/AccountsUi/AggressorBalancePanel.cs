@@ -578,6 +578,7 @@ namespace AccountsUi
                     tablesDirty = false;
                     RefreshTables();
                 }
+                EndTablesUpdate();
             }
 
             // A reload runs only once at least two ticks have passed since ScheduleReload reset
@@ -1627,12 +1628,10 @@ namespace AccountsUi
                 time.Year, time.Month, time.Day,
                 session.End.Hours, session.End.Minutes, session.End.Seconds);
 
-            // A session counts as current only while now lies strictly between today's begin and
-            // end; at any other moment, before the open, after the close or exactly on either
-            // edge, the previous day's begin is returned. Example: begin 10:00, end 18:45, now
-            // 09:30 gives yesterday 10:00; now 12:00 gives today 10:00. A session whose end is
-            // earlier than its begin never tests as current, so it always yields the previous day.
-            if (!(Utils.GetNow() > time && Utils.GetNow() < endTime))
+            // Today's begin is returned once now has reached it; before the open, the previous
+            // day's begin is returned. Example: begin 10:00, end 18:45, now 09:30 gives yesterday
+            // 10:00; now 12:00 or 20:00 gives today 10:00.
+            if (Utils.GetNow() < time)
             {
                 time = time.AddDays(-1);
             }
@@ -1749,6 +1748,11 @@ namespace AccountsUi
         {
             try
             {
+                if (barsTable.InvokeRequired)
+                {
+                    barsTable.Invoke(new Action(RestoreSelectedBrokers));
+                    return;
+                }
                 foreach (var pair in selectedBrokers)
                 {
                     pair.Value.id = dispatcher.GetBrokerId(pair.Key);
@@ -1973,7 +1977,7 @@ namespace AccountsUi
                     List<HistoryTrade> trades = CoreApp.GetHistoryClient()?.LoadAggressorTrades(request);
 
                     // If the client is missing, trades is null and this throws; the catch below
-                    // swallows it and the finally block still replays queued quotes and restores
+                    // reports it and the finally block still replays queued quotes and restores
                     // the brokers.
                     if (trades.Count >= 400000)
                     {
@@ -2001,8 +2005,12 @@ namespace AccountsUi
 
                 RefreshTables();
             }
-            catch (Exception)
+            catch (ThreadAbortException)
             {
+            }
+            catch (Exception ex)
+            {
+                Utils.Notify(ex.Message);
             }
             finally
             {
@@ -2020,9 +2028,16 @@ namespace AccountsUi
                 }
                 // This flag is set only after the queue has been drained, so newQuote keeps
                 // queueing until then and live quotes are not processed ahead of older queued
-                // ones. A quote queued after the drain loop ends but before the flag flips stays
-                // in the queue until the next load.
+                // ones. A quote queued after the drain loop ends but before the flag flips is
+                // picked up by a second drain once the flag is set.
                 historyLoaded = true;
+                while (pendingQuotes.TryDequeue(out var lateMessage))
+                {
+                    if (lateMessage.cTime.Ticks > newestDateTime)
+                    {
+                        this.processNewQuote(lateMessage);
+                    }
+                }
 
                 loadingOverlay?.StopWaiting();
                 loadThread = null;
@@ -2077,6 +2092,10 @@ namespace AccountsUi
 
         private void AbortLoad(object obj)
         {
+            if (!ReferenceEquals(obj, loadThread))
+            {
+                return;
+            }
             try
             {
                 loadThread?.Abort();
@@ -2101,7 +2120,7 @@ namespace AccountsUi
         {
             // The abort runs on a pool thread, so StopLoad returns before the load thread is
             // actually stopped and before ClearData runs.
-            AppContext2.ThreadPoolHelper.Start(new WaitCallback(AbortLoad));
+            AppContext2.ThreadPoolHelper.Start(new WaitCallback(AbortLoad), loadThread);
         }
 
         private void CreatePeriodSelector()

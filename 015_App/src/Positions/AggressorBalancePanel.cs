@@ -1831,6 +1831,11 @@ namespace Positions
         {
             try
             {
+                if (this.kel.InvokeRequired)
+                {
+                    this.kel.Invoke(new global::System.Action(this.RestoreSelectedBrokers));
+                    return;
+                }
                 foreach (global::System.Collections.Generic.KeyValuePair<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair> keyValuePair in this.kft)
                 {
                     keyValuePair.Value.id = this.kfq.GetInstrumentId(keyValuePair.Key);
@@ -2138,8 +2143,16 @@ namespace Positions
                     }
                 }
                 // The live-processing flag is set back only after the queue is drained. From here
-                // on newQuote applies trades directly instead of queuing them.
+                // on newQuote applies trades directly instead of queuing them; a message queued
+                // after the drain but before the flag flips is picked up by a second drain.
                 this.kfy = true;
+                while (this.kgl.TryDequeue(out quoteMessage))
+                {
+                    if (quoteMessage.cTime.Ticks > lastTradeTime)
+                    {
+                        this.ProcessQuote(quoteMessage);
+                    }
+                }
                 WaitingController overlay = this.kek;
                 if (overlay != null)
                 {
@@ -2209,6 +2222,10 @@ namespace Positions
 
         private void AbortLoading(object state)
         {
+            if (!ReferenceEquals(state, this.kfm))
+            {
+                return;
+            }
             try
             {
                 // Aborting the loading thread lands in LoadHistory's finally block. That block
@@ -2237,7 +2254,7 @@ namespace Positions
         /// </summary>
         private void StopLoading()
         {
-            Core2.ThreadPool2.StartThread(new global::System.Threading.WaitCallback(this.AbortLoading));
+            Core2.ThreadPool2.StartThread(new global::System.Threading.WaitCallback(this.AbortLoading), this.kfm);
         }
 
         private void CreateTradeSelector()
