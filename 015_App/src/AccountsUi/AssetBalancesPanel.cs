@@ -498,7 +498,7 @@ namespace AccountsUi
 				{
 					treeRow.updateItem(treeRow.tfy);
 				}
-				else if (kdk || !assetBalance.IsEmpty)
+				else if (acc.AccountType != AccountType.Real || kdk || !assetBalance.IsEmpty)
 				{
 					SelectionState.snh(new AccountTableRow(acc, FeatureFlags.__ne4c9b87fb64783130bfcac02(), assetBalance, assetBalance.Asset));
 				}
@@ -571,7 +571,7 @@ namespace AccountsUi
 				}
 				for (int i = 0; i < list.Count; i++)
 				{
-					if (list[i] != null && AppContext2.AppContext.CurrentUser().__ne4c9b87fb64783130bfcac02().__n5ceb4c5d938dc80220447bfb().IndexOf(list[i] + ";") == -1)
+					if (list[i] != null && (";" + AppContext2.AppContext.CurrentUser().__ne4c9b87fb64783130bfcac02().__n5ceb4c5d938dc80220447bfb()).IndexOf(";" + list[i] + ";") == -1)
 					{
 						SessionSettings settings = AppContext2.AppContext.CurrentUser().__ne4c9b87fb64783130bfcac02();
 						settings.__nfaabc4385958554705872f22(settings.__n5ceb4c5d938dc80220447bfb() + list[i] + ";");
@@ -594,10 +594,10 @@ namespace AccountsUi
 				}
 				for (int i = 0; i < list.Count; i++)
 				{
-					if (list[i] != null && AppContext2.AppContext.CurrentUser().__ne4c9b87fb64783130bfcac02().__n5ceb4c5d938dc80220447bfb().IndexOf(list[i] + ";") > -1)
+					if (list[i] != null && (";" + AppContext2.AppContext.CurrentUser().__ne4c9b87fb64783130bfcac02().__n5ceb4c5d938dc80220447bfb()).IndexOf(";" + list[i] + ";") > -1)
 					{
-						// Removes every occurrence of "account;" from the stored string.
-						AppContext2.AppContext.CurrentUser().__ne4c9b87fb64783130bfcac02().__nfaabc4385958554705872f22(AppContext2.AppContext.CurrentUser().__ne4c9b87fb64783130bfcac02().__n5ceb4c5d938dc80220447bfb().Replace(list[i] + ";", ""));
+						// Removes the whole "account;" entries from the stored string.
+						AppContext2.AppContext.CurrentUser().__ne4c9b87fb64783130bfcac02().__nfaabc4385958554705872f22((";" + AppContext2.AppContext.CurrentUser().__ne4c9b87fb64783130bfcac02().__n5ceb4c5d938dc80220447bfb()).Replace(";" + list[i] + ";", ";").Substring(1));
 					}
 				}
 				// Only the favourites view is rebuilt at once; the full view keeps its rows.

@@ -860,10 +860,10 @@ namespace Positions
                 }
                 
                 // Add row
-                if (showEmptyBalances || !assetBalance.IsEmpty)
+                if (acc.AccountType != AccountType.COMMOD_DEAL || showEmptyBalances || !assetBalance.IsEmpty)
                 {
-                    // Empty balances are skipped unless showEmptyBalances is set. Here this
-                    // applies to every account type, unlike in PopulateAccount.
+                    // Empty balances are skipped unless showEmptyBalances is set. As in
+                    // PopulateAccount, this applies only to COMMOD_DEAL accounts.
                     table.AddItem(new AssetBalanceRow(acc, Context.GetCrossPositionDataProvider(),
                         assetBalance, assetBalance.Asset));
                 }

@@ -911,8 +911,8 @@ namespace Positions
 
     /// <summary>
     /// In the reporting plugin, accounts hidden by the mode or a predefined filter get no rows.
-    /// Existing rows are refreshed in place. When showEmptyBalances is off, empty balances are
-    /// skipped regardless of account type.
+    /// Existing rows are refreshed in place. When showEmptyBalances is off, empty balances of
+    /// multi-asset accounts are skipped, as in AddAccountRows.
     /// </summary>
     protected virtual void MultiDataCache_OnAddAccountEvent(
       TradeHistory.DataCache2 sender,
@@ -946,7 +946,7 @@ namespace Positions
         }
         else
         {
-          if (this.showEmptyBalances || !assetBalance.IsEmpty)
+          if (acc.AccountType != AccountType.MultiAsset || this.showEmptyBalances || !assetBalance.IsEmpty)
           {
             this.PositionStore.GetOrCreateRow(new AccountRow(acc,
               global::Charting.AppContext.Instance.GetSettings(), assetBalance, assetBalance.Asset));

@@ -536,9 +536,9 @@ namespace Trading.Panels
                 }
                 else
                 {
-                    // The Deposit check used in AssetBalancesUpdateTable is absent here, so an
-                    // empty balance is skipped for any account type unless old colors are on.
-                    if (useOldColors || !assetBalance.IsEmpty)
+                    // As in AssetBalancesUpdateTable, an empty balance is skipped only for a
+                    // Deposit account, unless old colors are on.
+                    if (acc.AccountType != AccountType.Deposit || useOldColors || !assetBalance.IsEmpty)
                         myTable.AddItem(new AssetBalancesFormulirovator(acc, shell.GetDataCache(), assetBalance,
                             assetBalance.Asset));
                     // Here the opposite test from the balance-change handler applies: a new row
