@@ -1298,10 +1298,11 @@ namespace AccountsUi
 		
 		private void RedrawTables()
 		{
-			// While paused, the pending redraw flag is still cleared by the timer, so updates
-			// received during the pause are not shown until the next change.
+			// While paused, the pending redraw flag is kept set, so updates received during the
+			// pause are shown once updates resume.
 			if (this.IsUpdatesPaused)
 			{
+				this.NeedsRedraw = true;
 				return;
 			}
 			try
@@ -1322,8 +1323,9 @@ namespace AccountsUi
 					this.UpdateScrollBar(true);
 				}
 			}
-			catch
+			catch (System.Exception ex)
 			{
+				Utils.Log(ex, "Level2Panel::RedrawTables");
 				return;
 			}
 		}
@@ -2152,6 +2154,9 @@ namespace AccountsUi
 			this.LimitOrderForeBrush = AppContext2.BrushCache.FromColor(AppContext2.ThemeManager.Current2().ThemePalette.LimitOrderColorFore);
 			this.StopOrderBackBrush = AppContext2.BrushCache.FromColor(AppContext2.ThemeManager.Current2().ThemePalette.StopOrderColorBack);
 			this.StopOrderForeBrush = AppContext2.BrushCache.FromColor(AppContext2.ThemeManager.Current2().ThemePalette.StopOrderColorFore);
+			if (this.rowBackBrush != null) this.rowBackBrush.Dispose();
+			if (this.sizeBarBrush != null) this.sizeBarBrush.Dispose();
+			if (this.histogramForeBrush != null) this.histogramForeBrush.Dispose();
 			this.rowBackBrush = new System.Drawing.SolidBrush(AppContext2.ThemeManager.Current2().ThemePalette.TableRowBackColor);
 			this.sizeBarBrush = new System.Drawing.SolidBrush(AppContext2.ThemeManager.Current2().ThemePalette.ScalperSizeRendererSizeBarColor);
 			this.histogramForeBrush = new System.Drawing.SolidBrush(AppContext2.ThemeManager.Current2().ThemePalette.MarketDepth_SizeHistogram_DefaultForeColor);
@@ -2456,10 +2461,10 @@ namespace AccountsUi
 			this.tickCounter++;
 			if (this.NeedsRedraw)
 			{
-				this.RedrawTables();
-				// Cleared after the redraw. A quote arriving during RedrawTables sets the flag and
-				// is then lost until the next change.
+				// Cleared before the redraw. A quote arriving during RedrawTables sets the flag
+				// again and is drawn on the next tick.
 				this.NeedsRedraw = false;
+				this.RedrawTables();
 			}
 			// Totals are recalculated on every fourth tick, about every 800 ms at the 200 ms
 			// period.
@@ -2750,6 +2755,9 @@ namespace AccountsUi
 					// Clearing the instrument on dispose also clears the tables and the status bar
 					// instrument.
 					this.Instrument2 = null;
+					if (this.rowBackBrush != null) this.rowBackBrush.Dispose();
+					if (this.sizeBarBrush != null) this.sizeBarBrush.Dispose();
+					if (this.histogramForeBrush != null) this.histogramForeBrush.Dispose();
 				}
 				if (this.topPanel != null)
 				{

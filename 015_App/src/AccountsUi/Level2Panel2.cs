@@ -1209,8 +1209,9 @@ namespace AccountsUi
 					this.RefreshGrids(true);
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				Utils.__n78510eb8c502b5d74fec6973(ex, "Level2Panel::RefreshLevel2Data");
 			}
 		}
 

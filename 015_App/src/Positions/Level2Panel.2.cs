@@ -1248,7 +1248,10 @@ namespace Positions
 					RefreshScrollBar(waitForTableRedraw: true);
 				}
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				Utils.__n93ab36ab64f21d2f8564a0ae(ex, "Level2Panel::RefreshOrders");
+			}
 			finally
 			{
 				bidsTable.arqh = false;

@@ -861,8 +861,9 @@ namespace Positions
                         UpdateDepthBar(true);
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Utils.LogException(ex, "Level2Panel::RebuildOrderBook");
                 }
             }
 
@@ -1768,6 +1769,9 @@ namespace Positions
                 AskOrderBackBrush = ThemeBrushFactory.FromColor(colors.StopOrderColorBack);
                 AskOrderForeBrush = ThemeBrushFactory.FromColor(colors.StopOrderColorFore);
 
+                rowBackBrush?.Dispose();
+                sizeBarBrush?.Dispose();
+                histogramForeBrush?.Dispose();
                 rowBackBrush = new SolidBrush(colors.TableRowBackColor);
 
                 sizeBarBrush = new SolidBrush(colors.ScalperSizeRendererSizeBarColor);
@@ -2113,10 +2117,10 @@ namespace Positions
 
                 if (NeedsRedraw)
                 {
-                    RebuildOrderBook();
-                    // The flag is cleared after the rebuild, so a change flagged during the
-                    // rebuild is lost until the next change sets it again.
+                    // The flag is cleared before the rebuild, so a change flagged during the
+                    // rebuild sets it again and is drawn on the next tick.
                     NeedsRedraw = false;
+                    RebuildOrderBook();
                 }
 
                 // The status refresh runs on every fourth tick, about every 800 ms.
@@ -2421,6 +2425,9 @@ namespace Positions
                     {
                         // Clearing the instrument through the setter also clears the rows.
                         Instrument2 = null;
+                        rowBackBrush?.Dispose();
+                        sizeBarBrush?.Dispose();
+                        histogramForeBrush?.Dispose();
                     }
 
                     if (topPanel != null)
