@@ -530,8 +530,8 @@ namespace AccountsUi
 				this.kod++;
 				if (this.kpy)
 				{
-					this.RefreshLevel2Data();
 					this.kpy = false;
+					this.RefreshLevel2Data();
 				}
 				if (this.kod > 3)
 				{
@@ -1051,8 +1051,8 @@ namespace AccountsUi
 				{
 					return;
 				}
-				this.kom = table;
-				((this.knb == table) ? this.knc : this.knb).smw(comparers, useOrRules);
+				this.kom = (this.knb == table) ? this.knc : this.knb;
+				this.kom.smw(comparers, useOrRules);
 			}
 			catch (Exception)
 			{
@@ -2574,7 +2574,10 @@ namespace AccountsUi
 			// column in kqd, and only when quick trading is off.
 			if (!this.QuickTradingEnabled && table.shi != null && ((App.Assets.Level2QuoteRow)ev.tfb).Quote != null && table.shi.tby != -1 && table.shi.tby == table.apsh.IndexOf(((AccountsPanel.ItemBase)ev.tfb).gpf) && table.shi.tbx != -1 && Level2Panel2.kqd.ContainsKey(table.shi.tbx) && Level2Panel2.kqd[table.shi.tbx].Contains(ev.tfc) && table.apsw != Color.Empty)
 			{
-				gr.DrawRectangle(new Pen(table.apsw), ev.tez.suq.X + 1, ev.tez.suq.Y + 1, ev.tez.suq.Width - 2, ev.tez.suq.Height - 2);
+				using (Pen pen = new Pen(table.apsw))
+				{
+					gr.DrawRectangle(pen, ev.tez.suq.X + 1, ev.tez.suq.Y + 1, ev.tez.suq.Width - 2, ev.tez.suq.Height - 2);
+				}
 			}
 		}
 

@@ -650,10 +650,10 @@ namespace Positions
 			tickCounter++;
 			if (refreshPending)
 			{
-				RefreshOrders();
-				// Cleared after the refresh. A request that arrives while RefreshOrders is running
-				// is therefore absorbed into this pass rather than queued.
+				// Cleared before the refresh. A request that arrives while RefreshOrders is running
+				// sets it again and is applied on the next tick.
 				refreshPending = false;
+				RefreshOrders();
 			}
 
 			// The counter resets at 4, so this runs on ticks 4, 8, 12 and so on.
@@ -1107,8 +1107,8 @@ namespace Positions
 				{
 					return;
 				}
-				syncingTable = table;
-				((table == bidsTable) ? asksTable : bidsTable).rhi(comparers, useOrRules);
+				syncingTable = (table == bidsTable) ? asksTable : bidsTable;
+				syncingTable.rhi(comparers, useOrRules);
 			}
 			catch (Exception)
 			{
@@ -2697,7 +2697,10 @@ namespace Positions
 			// the columns listed for the focus key, and only when a header colour is set.
 			if (!IsQuickTradingEnabled && table.rbk != null && ((aej)ev.sak).arjg != null && table.rbk.Column != -1 && table.rbk.Column == table.arqf.IndexOf(((OrderEntry.AlertRowBase)ev.sak).akvl) && table.rbk.Row != -1 && focusFrameColumns.ContainsKey(table.rbk.Row) && focusFrameColumns[table.rbk.Row].Contains(ev.ColumnIndex) && table.arqw != Color.Empty)
 			{
-				gr.DrawRectangle(new Pen(table.arqw), ev.sai.rpg.X + 1, ev.sai.rpg.Y + 1, ev.sai.rpg.Width - 2, ev.sai.rpg.Height - 2);
+				using (Pen pen = new Pen(table.arqw))
+				{
+					gr.DrawRectangle(pen, ev.sai.rpg.X + 1, ev.sai.rpg.Y + 1, ev.sai.rpg.Width - 2, ev.sai.rpg.Height - 2);
+				}
 			}
 		}
 
