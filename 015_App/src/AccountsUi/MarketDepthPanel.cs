@@ -544,8 +544,10 @@ namespace AccountsUi
                     ThreadPoolHelper.QueueWork(new WaitCallback(((DataCacheBusinessObject)account).DataCache.GetAccountQueries().PlaceOrder), new object[] { request, orderType, null });
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.OutputException(ex);
+                AdvancedMessageBox.ShowError(ex.Message, Localizer.GetString("general.trading.refused"));
             }
         }
 
@@ -586,8 +588,10 @@ namespace AccountsUi
                     int orderType = ((IClosePositionsRequest)request).GetOrderType().Value;
                     ThreadPoolHelper.QueueWork(new WaitCallback(((DataCacheBusinessObject)account).DataCache.GetAccountQueries().PlaceOrder), new object[] { request, orderType, new ResultCallback(OnOrderResult) });
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Utils.OutputException(ex);
+                    AdvancedMessageBox.ShowError(ex.Message, Localizer.GetString("general.trading.refused"));
                 }
             }
         }
@@ -913,7 +917,7 @@ namespace AccountsUi
         {
             base.RecalculateTotal();
             long deltaSeries;
-            if (level2Grid != null && level2Grid.NeedsRedraw)
+            if (level2Grid != null && !level2Grid.NeedsRedraw)
             {
                 if (level2Grid.IsRefreshDue(true, out deltaSeries))
                 {

@@ -461,7 +461,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 
     /// <summary>
     /// Uses the position quantity from order entry, converted to lots when the session does not use
-    /// lots. All exceptions are swallowed, so a failed placement is silent.
+    /// lots. A failed placement is logged and shown.
     /// </summary>
     public void PlaceOrderFromSelection(bool isBuy, int? selectedOrderType)
     {
@@ -481,8 +481,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                 SubmitOrderAsync(orderParameters, isBuy, amount, account, orderType, null);
             }
         }
-        catch
+        catch (Exception ex)
         {
+            Utils.LogException(ex);
+            OrderEntry2.AdvancedMessageBox.ShowErrorDialog(ex.Message, Charting.Localization2.Translate("general.trading.refused"));
         }
     }
 
@@ -533,8 +535,10 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                SubmitOrderAsync(orderParameters, isBuy, amount, account, orderParameters.GetOrderType().Value,
                     OnOrderSubmitted);
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.LogException(ex);
+                OrderEntry2.AdvancedMessageBox.ShowErrorDialog(ex.Message, Charting.Localization2.Translate("general.trading.refused"));
             }
         }
     }
@@ -871,7 +875,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
     public override void RecalculateTotal()
     {
         base.RecalculateTotal();
-        if (level2Panel != null && level2Panel.NeedsRedraw)
+        if (level2Panel != null && !level2Panel.NeedsRedraw)
         {
             if (level2Panel.IsRefreshDue(true, out _))
             {
