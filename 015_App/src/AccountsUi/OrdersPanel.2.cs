@@ -120,6 +120,7 @@ namespace AccountsUi
             }
             catch (Exception e)
             {
+                Utils.ShowMessageBox(e.Message, "");
             }
         }
 

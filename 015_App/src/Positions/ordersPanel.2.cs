@@ -520,8 +520,8 @@ namespace Positions
                 else
                 {
 					ArrayList allOrders = new ArrayList();
-					// A null order list throws here. The outer catch swallows it and nothing is
-					// cancelled.
+					// A null order list throws here. The outer catch shows the error and nothing
+					// is cancelled.
 					allOrders.AddRange(visibleInTableOrders);
 
                     
@@ -596,7 +596,10 @@ namespace Positions
                 // surrounding try.
                 System.Threading.Tasks.Task.Run(() => global::Charting.UserSession.Current.DCache.ConnectionManager.CancelOrderList(IDs, callBack, null, (ActiveTradeManager.PlacedFrom)(int)PlacedFrom));
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Utils.ShowError(ex.Message);
+            }
         }        
         #endregion
     }
