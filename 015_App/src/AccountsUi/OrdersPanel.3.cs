@@ -181,7 +181,7 @@ namespace AccountsUi
                     // Tag holds the localization key set in WireButtonEvents, and the switch
                     // matches on that key, so a key renamed there must be renamed in the cases
                     // below too. A non-string Tag makes the cast throw, and the catch below then
-                    // ends the click with no action.
+                    // ends the click after showing the error.
                     string tag = (string)btn.Tag;
                     switch (tag)
                     {
@@ -256,8 +256,9 @@ namespace AccountsUi
                             break;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(this, ex.Message);
                 }
             }
         }

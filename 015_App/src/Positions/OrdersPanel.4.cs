@@ -188,7 +188,10 @@ namespace Positions
                             break;
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    Utils.ShowError(ex.Message);
+                }
             }
         }
 
