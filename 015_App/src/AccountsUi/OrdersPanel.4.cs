@@ -442,16 +442,15 @@ namespace AccountsUi
                         }
                         else if (listGroups.Count == 1)
                         {
-                            // Visibility depends on the Tag value left from the previous opening,
-                            // read before the Tag is overwritten just below. This line and line
-                            // 395 both compute visibility that way.
-                            this.menuCancelAllByGroup.Visible = this.menuCancelAllByGroup.Visible = (hasCloseMarket && ((this.menuCancelAllByGroup.Tag != null) ? (!Localizer.IsMenuCommandDisabled(this.menuCancelAllByGroup.Tag.ToString())) : false));
+                            // Visibility follows the item's own command id, not the group id
+                            // stored in the Tag just below. The multi-group branch does the same.
+                            this.menuCancelAllByGroup.Visible = (hasCloseMarket && !Localizer.IsMenuCommandDisabled("panel.orders.menu.CancelAllByGroup"));
                             this.menuCancelAllByGroup.Text = Localizer.GetString("panel.orders.menu.CancelAllByGroup") + " [" + listGroups[0].ToString() + "]";
                             this.menuCancelAllByGroup.Tag = listGroups[0].ToString();
                         }
                         else if (listGroups.Count > 1)
                         {
-                            this.menuCancelAllByGroup.Visible = (hasCloseMarket && ((this.menuCancelAllByGroup.Tag != null) ? (!Localizer.IsMenuCommandDisabled(this.menuCancelAllByGroup.Tag.ToString())) : false));
+                            this.menuCancelAllByGroup.Visible = (hasCloseMarket && !Localizer.IsMenuCommandDisabled("panel.orders.menu.CancelAllByGroup"));
                             this.menuCancelAllByGroup.Text = Localizer.GetString("panel.orders.menu.CancelAllByGroup");
                             this.menuCancelAllByGroup.Tag = null;
                             // The same id list format as the execute-by-group "All" entry, with a

@@ -385,16 +385,15 @@ namespace Positions
                         }
                         else if (listGroups.Count == 1)
                         {
-                            // Visibility depends on the current Tag still being a non-localization
-                            // tag. The Tag is then replaced with the group ID, which affects this
-                            // check the next time the menu opens.
-                            miCancelAllOrdersByGroup.Visible = miCancelAllOrdersByGroup.Visible = bHasManagedAccounts && (miCancelAllOrdersByGroup.Tag != null ? !Language.isLocalizationTag(miCancelAllOrdersByGroup.Tag.ToString()) : false);
+                            // Visibility follows the item's own command id, not the group ID stored
+                            // in the Tag just below. The multi-group branch does the same.
+                            miCancelAllOrdersByGroup.Visible = bHasManagedAccounts && !Language.isLocalizationTag("panel.orders.menu.CancelAllByGroup");
                             miCancelAllOrdersByGroup.Text = Language.getLocalizedStringOrOriginal("panel.orders.menu.CancelAllByGroup") + " [" + listGroups[0].ToString() + "]";
                             miCancelAllOrdersByGroup.Tag = listGroups[0].ToString();
                         }
                         else if (listGroups.Count > 1)
                         {
-                            miCancelAllOrdersByGroup.Visible = bHasManagedAccounts && (miCancelAllOrdersByGroup.Tag != null ? !Language.isLocalizationTag(miCancelAllOrdersByGroup.Tag.ToString()) : false);
+                            miCancelAllOrdersByGroup.Visible = bHasManagedAccounts && !Language.isLocalizationTag("panel.orders.menu.CancelAllByGroup");
                             miCancelAllOrdersByGroup.Text = Language.getLocalizedStringOrOriginal("panel.orders.menu.CancelAllByGroup");
                             miCancelAllOrdersByGroup.Tag = null;
                             string strAll = "";
