@@ -484,10 +484,13 @@ namespace AccountsUi
 				{
 
 					WatchlistRow droppedGroup = (WatchlistRow)droppedItem;
-					filters.Add(new ColumnCondition(0, FilterMode.Undefined,
-						droppedGroup.Instrument != null && droppedGroup.Instrument.IsHideRouteMode 
-							? droppedGroup.Instrument.ShortName
-							: droppedGroup.Instrument.ShortName));
+					if (droppedGroup.Instrument != null)
+					{
+						filters.Add(new ColumnCondition(0, FilterMode.Undefined,
+							droppedGroup.Instrument != null && droppedGroup.Instrument.IsHideRouteMode 
+								? droppedGroup.Instrument.ShortName
+								: droppedGroup.Instrument.ShortName));
+					}
 
 				}
 				else if (droppedItem is User)
