@@ -229,6 +229,7 @@ namespace AccountsUi {
                 // set up for the table.
                 for (var i = 0; i < ahmt.tableColumns.Count; i++) {
                     CellFormat tempSettings = null;
+                    var cellHasLinkedOrders = hasLinkedOrders;
                     switch (i) {
                         case 0:
                             RefreshInstrumentName(item);
@@ -291,9 +292,8 @@ namespace AccountsUi {
                                 tdv = AppContext2.ThemeManager.Current2().__n80f9cd063983ebe8384d12d0.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
                             };
 
-                            // Setting this after the loop has already passed columns 0 to 45
-                            // affects only column 46 and any later columns in this pass.
-                            hasLinkedOrders = true;
+                            // Setting this affects only column 46 in this pass.
+                            cellHasLinkedOrders = true;
                             break;
                     }
 
@@ -310,7 +310,7 @@ namespace AccountsUi {
                         else {
                             // A formatted cell is disabled while the order has linked orders;
                             // cells whose format is cleared to null are re-enabled.
-                            row.tfs[i].IsEnabled = !hasLinkedOrders || tempSettings == null;
+                            row.tfs[i].IsEnabled = !cellHasLinkedOrders || tempSettings == null;
                         }
                     }
                 }
