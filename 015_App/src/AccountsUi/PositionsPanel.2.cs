@@ -46,7 +46,7 @@ namespace AccountsUi
                
             }
 
-            bool override_value = false;
+            bool override_value = FeatureFlags.FunctionAccess.IsAdmin("FUNCTION_FIFO_POSITIONS");
 
             // True only if at least one selected item has a position that belongs to the current
             // user.
@@ -100,7 +100,7 @@ namespace AccountsUi
                 }
 
                 // Runs after the tag loop, so only commands that passed their access check reach
-                // here; without trading rights they are disabled, hidden and unchecked, which also
+                // here; without trading rights they are disabled and hidden, which also
                 // removes their toolbar buttons below.
                 foreach (ToolStripMenuItem menu in new ToolStripMenuItem[] { mnuCloseAll, mnuReverseAndCloseAll, mnuCloseOpen, mnuReverseAll, mnuCloseNegative, mnuClosePositive, mnuCloseShort, mnuCloseLong })
                 {
@@ -111,7 +111,7 @@ namespace AccountsUi
                             menu.Enabled = flag;
                             if (!flag)
                             {
-                                menu.Available = menu.Checked = false;
+                                menu.Available = false;
                             }
                         }
                     }
@@ -311,11 +311,11 @@ namespace AccountsUi
             }
 
             tbReverseAll.Text = Localizer.GetTranslatedResource("panels.positions.buttons.reverseAll")  + filtered;
-            tbCloseAll.Text = Localizer.GetTranslatedResource("panels.positions.buttons.closeAll") + " " + filtered;
-            tbCloseNegative.Text = Localizer.GetTranslatedResource("panels.positions.buttons.closeNegative") + " " + filtered;
-            tbClosePositive.Text = Localizer.GetTranslatedResource("panels.positions.buttons.closePositive") + " " + filtered;
-            tbCloseShort.Text = Localizer.GetTranslatedResource("panels.positions.buttons.closeShort") + " " + filtered;
-            tbCloseLong.Text = Localizer.GetTranslatedResource("panels.positions.buttons.closeLong") + " " + filtered;
+            tbCloseAll.Text = Localizer.GetTranslatedResource("panels.positions.buttons.closeAll") + filtered;
+            tbCloseNegative.Text = Localizer.GetTranslatedResource("panels.positions.buttons.closeNegative") + filtered;
+            tbClosePositive.Text = Localizer.GetTranslatedResource("panels.positions.buttons.closePositive") + filtered;
+            tbCloseShort.Text = Localizer.GetTranslatedResource("panels.positions.buttons.closeShort") + filtered;
+            tbCloseLong.Text = Localizer.GetTranslatedResource("panels.positions.buttons.closeLong") + filtered;
         }
     }
 }

@@ -189,14 +189,13 @@ namespace Positions
                 })
                 {
                     // Only toggles that are currently available are touched. When the session
-                    // disallows the action, the toggle is both hidden and unchecked, so its
-                    // toolbar button stays hidden below even after the session allows it again,
-                    // until the user re-checks it.
+                    // disallows the action, the toggle is hidden, so its toolbar button stays
+                    // hidden below until the session allows it again; the toggle stays checked.
                     if (menuItem != null)
                         if (menuItem.Available)
                         {
                             menuItem.Enabled = isExerciseOption;
-                            if (!isExerciseOption) menuItem.Available = menuItem.Checked = false;
+                            if (!isExerciseOption) menuItem.Available = false;
                         }
                 }
 
@@ -235,8 +234,8 @@ namespace Positions
         public override void SetAmountText(string text, bool hasFilter, string filterStr)
         {
             base.SetAmountText(text, hasFilter, filterStr);
-            // filterAppend is either empty or a space followed by the filtered label. The
-            // reverse-all label gets it directly, while the others add an extra space first.
+            // filterAppend is either empty or a space followed by the filtered label, which each
+            // label gets directly.
             string filterAppend = "";
 
             if (hasFilter)
@@ -245,11 +244,11 @@ namespace Positions
             }
 
             reverseAllButton.Text = Resources.Instance.GetText("panels.positions.buttons.reverseAll") + filterAppend;
-            closeAllButton.Text = Resources.Instance.GetText("panels.positions.buttons.closeAll") + " "+ filterAppend;
-            closeNegativeButton.Text = Resources.Instance.GetText("panels.positions.buttons.closeNegative") + " " + filterAppend;
-            closePositiveButton.Text = Resources.Instance.GetText("panels.positions.buttons.closePositive") + " " + filterAppend;
-            closeShortButton.Text =Resources.Instance.GetText("panels.positions.buttons.closeShort") + " " + filterAppend;
-            closeLongButton.Text =Resources.Instance.GetText("panels.positions.buttons.closeLong") + " " + filterAppend;
+            closeAllButton.Text = Resources.Instance.GetText("panels.positions.buttons.closeAll") + filterAppend;
+            closeNegativeButton.Text = Resources.Instance.GetText("panels.positions.buttons.closeNegative") + filterAppend;
+            closePositiveButton.Text = Resources.Instance.GetText("panels.positions.buttons.closePositive") + filterAppend;
+            closeShortButton.Text =Resources.Instance.GetText("panels.positions.buttons.closeShort") + filterAppend;
+            closeLongButton.Text =Resources.Instance.GetText("panels.positions.buttons.closeLong") + filterAppend;
         }
 
         /// <summary>

@@ -117,14 +117,14 @@ namespace Positions
                 {
                     ToolStripMenuItem toolStripMenuItem = array[k];
                     // Entries already hidden are skipped. When trading is not allowed, each
-                    // remaining entry is disabled, hidden and unchecked, so its button stays
-                    // hidden below even after trading returns, until the user checks it again.
+                    // remaining entry is disabled and hidden, so its button stays hidden below
+                    // until trading returns; the entry keeps its checked setting.
                     if (toolStripMenuItem != null && toolStripMenuItem.Available)
                     {
                         toolStripMenuItem.Enabled = tradingAllowed;
                         if (!tradingAllowed)
                         {
-                            toolStripMenuItem.Available = (toolStripMenuItem.Checked = false);
+                            toolStripMenuItem.Available = false;
                         }
                     }
                 }
@@ -389,11 +389,11 @@ namespace Positions
             }
 
             reverseAllButton.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseAll") + filterSuffix;
-            closeAllButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeAll") + " " + filterSuffix;
-            closeNegativeButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeNegative") + " " + filterSuffix;
-            closePositiveButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closePositive") + " " + filterSuffix;
-            closeShortButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeShort") + " " + filterSuffix;
-            closeLongButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeLong") + " " + filterSuffix;
+            closeAllButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeAll") + filterSuffix;
+            closeNegativeButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeNegative") + filterSuffix;
+            closePositiveButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closePositive") + filterSuffix;
+            closeShortButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeShort") + filterSuffix;
+            closeLongButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeLong") + filterSuffix;
         }
     }
 }
