@@ -205,13 +205,13 @@ namespace AccountsUi
                     btnClosePositive.Enabled = showPositivePosition;
                     btnCloseLong.Enabled = showLongPosition;
                     btnCloseShort.Enabled = showShortPosition;
-                    // The selection test comes first, so the service call and the contextPosition
-                    // lookup run only when rows are selected.
-                    btnMarkOrCancel.Enabled = SelectionState.Rows.Count > 0 && OrderService.CheckFunctionAvailabilityForInstrument(((Order)contextPosition[0]).GetInstrument(), null).Result;
-                    btnCloseSelectedOrder.Enabled = SelectionState.Rows.Count > 0 && OrderService.CheckFunctionAvailabilityForInstrument(((Order)contextPosition[0]).GetInstrument(), null).Result;
-                    btnReverseSelectedOrder.Enabled = SelectionState.Rows.Count > 0 && OrderService.CheckFunctionAvailabilityForPosition(contextPosition[0], true, false).Result;
-                    btnReverseLayer.Enabled = SelectionState.Rows.Count > 0 && OrderService.CheckFunctionAvailabilityForPositions(contextPosition.ToArray(), false).Result;
-                    btnCloseLayer.Enabled = SelectionState.Rows.Count > 0 && OrderService.CheckCloseAvailabilityForPositions(contextPosition.ToArray(), true).Result;
+                    // The context test comes first, so the service call and the contextPosition
+                    // lookup run only when a position row is selected.
+                    btnMarkOrCancel.Enabled = contextPosition.Count > 0 && OrderService.CheckFunctionAvailabilityForInstrument(((Order)contextPosition[0]).GetInstrument(), null).Result;
+                    btnCloseSelectedOrder.Enabled = contextPosition.Count > 0 && OrderService.CheckFunctionAvailabilityForInstrument(((Order)contextPosition[0]).GetInstrument(), null).Result;
+                    btnReverseSelectedOrder.Enabled = contextPosition.Count > 0 && OrderService.CheckFunctionAvailabilityForPosition(contextPosition[0], true, false).Result;
+                    btnReverseLayer.Enabled = contextPosition.Count > 0 && OrderService.CheckFunctionAvailabilityForPositions(contextPosition.ToArray(), false).Result;
+                    btnCloseLayer.Enabled = contextPosition.Count > 0 && OrderService.CheckCloseAvailabilityForPositions(contextPosition.ToArray(), true).Result;
                     // The breakeven check is run only to get its boolean result. Its out value is
                     // discarded.
                     btnMoveStopOtoBreakEven.Enabled = ValidateBreakevenSl(out var _, false);

@@ -175,17 +175,16 @@ namespace Positions
                 btnCloseLong.Enabled = openEnable;
                 btnCloseShort.Enabled = isClxEnable;
                 // These checks index foundSelectedOrders[0]. That list is filled only when the
-                // first selected row is an OrderRow, so a selection that starts with any other row
-                // type throws here, and the catch then stops the remaining updates.
-                btnClxForInstrument.Enabled = PanelDatagrid.selectedItems.Count > 0 &&
+                // first selected row is an OrderRow, so they test it before indexing.
+                btnClxForInstrument.Enabled = foundSelectedOrders.Count > 0 &&
                                               TradingPermissions.CanClosePositionsForInstrument(foundSelectedOrders[0].GetInstrument(), null).IsAllowed;
-                btnCloseForInstrument.Enabled = PanelDatagrid.selectedItems.Count > 0 &&
+                btnCloseForInstrument.Enabled = foundSelectedOrders.Count > 0 &&
                                                 TradingPermissions.CanClosePositionsForInstrument(foundSelectedOrders[0].GetInstrument(), null).IsAllowed;
-                btnReverseForInstrument.Enabled = PanelDatagrid.selectedItems.Count > 0 &&
+                btnReverseForInstrument.Enabled = foundSelectedOrders.Count > 0 &&
                                                   TradingPermissions.CanReversePosition(foundSelectedOrders[0], true, false).IsAllowed;
-                btnReverseSelected.Enabled = PanelDatagrid.selectedItems.Count > 0 &&
+                btnReverseSelected.Enabled = foundSelectedOrders.Count > 0 &&
                                              TradingPermissions.CanReversePositions(foundSelectedOrders.ToArray(), false).IsAllowed;
-                btnCloseSelected.Enabled = PanelDatagrid.selectedItems.Count > 0 &&
+                btnCloseSelected.Enabled = foundSelectedOrders.Count > 0 &&
                                            TradingPermissions.CanClosePositions(foundSelectedOrders.ToArray()).IsAllowed;
                 btnBreakeven.Enabled = IsBreakEvenEnable(out var tooltip, false);
                 // The processing-orders label is shown only when no other toolbar child is

@@ -205,15 +205,13 @@ namespace Positions
                     // 10001, not by position side.
                     closeLongToolStripButton.Enabled = hasBE;
                     closeShortToolStripButton.Enabled = hasTSL;
-                    // Each of these checks the row count before indexing poss[0]. If sortedPos is
-                    // non-empty but its first row is not a PositionRow, poss is empty, and the
-                    // IndexOutOfRange exception is caught by the outer catch. The remaining
-                    // buttons then stay unchanged.
-                    clxForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && TradeHistory.TradeAllowance.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
-                    closeForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && TradeHistory.TradeAllowance.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
-                    reverseForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && TradeHistory.TradeAllowance.CanReverse(poss[0], true, false).IsAllowed;
-                    reverseSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && TradeHistory.TradeAllowance.CanReversePositions(poss.ToArray(), false).IsBlocked;
-                    closeSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && TradeHistory.TradeAllowance.CanClosePositions(poss.ToArray(), true).IsBlocked;
+                    // Each of these checks poss before indexing poss[0], so a first row that is
+                    // not a PositionRow disables them.
+                    clxForInstrumentToolStripButton.Enabled = poss.Count > 0 && TradeHistory.TradeAllowance.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
+                    closeForInstrumentToolStripButton.Enabled = poss.Count > 0 && TradeHistory.TradeAllowance.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
+                    reverseForInstrumentToolStripButton.Enabled = poss.Count > 0 && TradeHistory.TradeAllowance.CanReverse(poss[0], true, false).IsAllowed;
+                    reverseSelectedToolStripButton.Enabled = poss.Count > 0 && TradeHistory.TradeAllowance.CanReversePositions(poss.ToArray(), false).IsBlocked;
+                    closeSelectedToolStripButton.Enabled = poss.Count > 0 && TradeHistory.TradeAllowance.CanClosePositions(poss.ToArray(), true).IsBlocked;
                     string message;
                     // The validation message is discarded. Only the boolean result drives the
                     // button.
