@@ -231,8 +231,9 @@ namespace AccountsUi
                }
             }
          }
-         catch
+         catch (Exception ex)
          {
+            Utils.LogException(ex);
          }
       }
 
@@ -264,8 +265,9 @@ namespace AccountsUi
             ClosePositionsByIds(positionIds);
             AppContext2.AppContext.CurrentUser().Cache.DCache.GetAccountQueries().ClosePositions(positionIds, null, null, PlacedFrom.PositionsPanel, null, null);
          }
-         catch
+         catch (Exception ex)
          {
+            Utils.LogException(ex);
          }
       }
 
@@ -282,8 +284,9 @@ namespace AccountsUi
             }
             AppContext2.AppContext.CurrentUser().Cache.DCache.GetAccountQueries().CancelOrders(orderIds, ReportCallbackResult, null, PlacedFrom.PositionsPanel);
          }
-         catch
+         catch (Exception ex)
          {
+            Utils.LogException(ex);
          }
       }
 

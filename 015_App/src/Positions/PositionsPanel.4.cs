@@ -254,8 +254,9 @@ namespace Positions
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.LogException(ex);
             }
         }
 
