@@ -292,7 +292,7 @@ namespace AccountsUi
 		}
 
 		/// <summary>
-		/// async void: exceptions are swallowed by the catch below, and the flag is reset in
+		/// async void: exceptions are logged by the catch below, and the flag is reset in
 		/// finally so totals resume even after a failure.
 		/// </summary>
 		public override async void populate()
@@ -329,8 +329,9 @@ namespace AccountsUi
 				RefreshButtons();
 				return;
 			}
-			catch
+			catch (Exception ex)
 			{
+				com.TalnoNor.Trading.util.Utils.__n78510eb8c502b5d74fec6973(ex);
 				return;
 			}
 			finally

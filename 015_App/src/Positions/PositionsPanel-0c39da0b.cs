@@ -132,7 +132,9 @@ namespace Positions {
 				FinishPopulate();
 				return;
 			}
-			catch { }
+			catch (Exception ex) {
+				Utils.LogException(ex);
+			}
 			finally {
 				isPopulating = false;
 				OnPopulateFinished();

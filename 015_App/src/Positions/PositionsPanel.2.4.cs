@@ -222,8 +222,9 @@ namespace Positions
                 }
                 RefreshButtonStates();
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.LogException(ex);
             }
             finally
             {

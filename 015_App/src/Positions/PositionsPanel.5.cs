@@ -247,9 +247,9 @@ namespace Positions
                 RefreshCommandButtons();
 
             }
-            catch
+            catch (Exception ex)
             {
-                // ignored
+                Utils.LogException(ex);
             }
             finally
             {
