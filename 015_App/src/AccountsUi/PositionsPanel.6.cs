@@ -329,6 +329,7 @@ namespace AccountsUi
             if (qsf == null)
             {
                 qsf = new MutualClosingForm(posList);
+                positionsWindows[owner] = qsf;
                 qsf.Closed += OnPositionsWindowClosed;
                 qsf.Open();
             }

@@ -428,6 +428,7 @@ namespace Positions
 			if (mutualClosingForm == null)
 			{
 				mutualClosingForm = new MutualClosingForm(posList);
+				PositionsPanel.mutualClosingForms[owner] = mutualClosingForm;
 				mutualClosingForm.Closed += PositionsPanel.OnPositionsDialogClosed;
 				mutualClosingForm.OpenIfPermitted();
 			}
