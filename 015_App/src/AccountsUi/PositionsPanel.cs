@@ -171,9 +171,9 @@ namespace AccountsUi
             // recalculation instead of being lost.
             if (_slTPOrdersToPopulate.Count > 0)
             {
+                Order[] slTPOrders = null;
                 try
                 {
-                    Order[] slTPOrders = null;
                     lock (_slTPOrdersToPopulateLocker)
                     {
                         try
@@ -211,7 +211,15 @@ namespace AccountsUi
                         }
                     }
                 }
-                catch { }
+                catch (Exception e)
+                {
+                    Utils.LogException(e);
+                    if (slTPOrders != null)
+                        lock (_slTPOrdersToPopulateLocker)
+                        {
+                            _slTPOrdersToPopulate.AddRange(slTPOrders);
+                        }
+                }
             }
         }
 
@@ -342,12 +350,15 @@ namespace AccountsUi
                 ApplyPositionNote(gridRow, position);
                 UpdateRowCells(gridRow);
             }
-            catch (Exception)
-            { }
+            catch (Exception e)
+            {
+                Utils.LogException(e);
+            }
 		}
 
         protected virtual void BaseDataCache_UpdatePositionEvent(DataCache sender, IPosition position)
         {
+            if (rowHeaders == null) return;
             // A position that needs a rebuild has its old row removed first. The add call that
             // follows then creates a fresh row instead of leaving the stale one beside it.
             if (((Order)position).IsRebuildRequired())
@@ -403,7 +414,7 @@ namespace AccountsUi
                             break;
 
                         // When there is no take-profit order and one is not allowed, the cell
-                        // value is always true here. The stop-loss columns above use false in the
+                        // value is always false here, as in the stop-loss columns above in the
                         // same situation.
                         case 11: // TP
                             cell = new CellFormat();
@@ -411,7 +422,7 @@ namespace AccountsUi
                             cell.CellTradingControlsVisible = false;
                             if (((Order)position).GetTakeProfitOrder() == null
                                 && !Utils.IsTakeProfitAllowed(((Order)position).GetUpdatedInstrument(), ((Order)position).GetAccount()))
-                                row.CellsData[i].CellValueFunction = () => { return true; };
+                                row.CellsData[i].CellValueFunction = () => { return false; };
                             else
                                 row.CellsData[i].CellValueFunction = TPPanelTrueCondition;
                             break;
@@ -423,7 +434,7 @@ namespace AccountsUi
                             cell.CellTradingControlsImageToInfoButton = ThemeManager.Current2().ThemePalette.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", IconSize.Medium);
                             cell.CellTradingControlsImageToInfoButtonHover = ThemeManager.Current2().ThemePalette.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", IconSize.Medium);
                             // Setting this to true makes the close button column, and any later
-                            // column with controls, disabled by the IsEnabled assignment below.
+                            // column with controls, enabled by the IsEnabled assignment below.
                             forceVisibleBtns = true;
                             break;
                     }
@@ -432,7 +443,7 @@ namespace AccountsUi
                     // assigned only to columns that received a format in the switch above.
                     if (cell != null && !rowHeaders.tableColumns[i].Sticky)
                     {
-                        row.CellsData[i].IsEnabled = !forceVisibleBtns;
+                        row.CellsData[i].IsEnabled = forceVisibleBtns;
                         row.CellsData[i].CellTradingControls = cell;
                     }
                 }

@@ -173,9 +173,9 @@ namespace Positions
 			bool flag = this.pendingOrders.Count > 0;
 			if (flag)
 			{
+				OrderTypes.ProtectiveOrder[] array = null;
 				try
 				{
-					OrderTypes.ProtectiveOrder[] array = null;
 					// Copy and clear under the lock so orders queued from the UI thread during the
 					// row refresh below are kept for the next pass and are not lost or refreshed
 					// twice.
@@ -219,8 +219,16 @@ namespace Positions
 						}
 					}
 				}
-				catch
+				catch (Exception ex)
 				{
+					Utils.LogException(ex);
+					if (array != null)
+					{
+						lock (this.pendingOrdersLock)
+						{
+							this.pendingOrders.AddRange(array);
+						}
+					}
 				}
 			}
 			// The first recalculation after a load ends the initial-load phase and applies the
@@ -434,8 +442,9 @@ namespace Positions
 								}
 							}
 						}
-						catch (Exception)
+						catch (Exception ex)
 						{
+							Utils.LogException(ex);
 						}
 					}
 				}
