@@ -568,8 +568,8 @@ namespace AccountsUi
 
         /// <summary>
         /// Switches the panel to history mode. The listener event follows the instrument's volume
-        /// mode: QUOTE for SUM and PRINT otherwise. The same rule is applied when unsubscribing
-        /// from the previous instrument.
+        /// mode: QUOTE for SUM and PRINT otherwise. Both events are unsubscribed from the
+        /// previous instrument.
         /// </summary>
         public void LoadInstrument(Instrument2 newInstrument, DateTime dt1, DateTime dt2, ClusterFilter brokerFilter)
         {
@@ -582,7 +582,8 @@ namespace AccountsUi
             m_RealTime = false;
             if (m_mTableInstrument != newInstrument)
             {
-                m_mTableInstrument?.UnsubscribeListener(this, m_mTableInstrument.VolumeHistoryMode == VolumeHistoryMode.SUM ? QuoteEvent.QUOTE : QuoteEvent.PRINT);
+                m_mTableInstrument?.UnsubscribeListener(this, QuoteEvent.QUOTE);
+                m_mTableInstrument?.UnsubscribeListener(this, QuoteEvent.PRINT);
                 m_mTableInstrument = newInstrument;
                 m_mTableInstrument?.SubscribeListener(this, m_mTableInstrument.VolumeHistoryMode == VolumeHistoryMode.SUM ? QuoteEvent.QUOTE : QuoteEvent.PRINT);
             }
@@ -687,6 +688,7 @@ namespace AccountsUi
                 long MDNowTicks = Utils.GetNow().Ticks;
                 if (rEnd > Utils.GetNow().Ticks)
                     rEnd = MDNowTicks;
+                props.RangeEndTime = rEnd;
 
                 try
                 {
@@ -704,12 +706,17 @@ namespace AccountsUi
                         Thread.Sleep(100);
                     }
                 }
-                catch
+                catch (ThreadAbortException)
                 {
+                    throw;
+                }
+                catch (Exception ex)
+                {
+                    Utils.manageException(ex);
                     response = null;
                 }
 
-                if (response.Count > 0)
+                if (response != null && response.Count > 0)
                 {
                     int N = response.Count;
                     QuoteTable quotesBidAsk = FeatureFlags.FunctionAccess.DCache.getQuotesByInstrument(instr);
@@ -792,7 +799,7 @@ namespace AccountsUi
             if (isAborting)
             {
                 SelectionState.SetLoadingMode();
-                messagesMock.Clear();
+                lock (messagesMock) messagesMock.Clear();
                 if (IsLoading)
                     SelectionState.NoDataString = StrLoading;
                 else
@@ -823,9 +830,12 @@ namespace AccountsUi
         /// </summary>
         protected virtual void ProcessCachedTrades()
         {
-            while (messagesMock.Count > 0)
+            lock (messagesMock)
             {
-                AddTrade(messagesMock.Dequeue(), m_mTableInstrument);
+                while (messagesMock.Count > 0)
+                {
+                    AddTrade(messagesMock.Dequeue(), m_mTableInstrument);
+                }
             }
         }
 
@@ -1709,13 +1719,16 @@ namespace AccountsUi
             {
                 // In the embedded chart view, live trades are queued while history loads and
                 // replayed in FinishLoading, so they are not mixed into the history rows.
-                if (_IsIntegratedChart && IsLoading)
+                lock (messagesMock)
                 {
-                    messagesMock.Enqueue((Quote3Message)message);
-                }
-                else
-                {
-                    AddTrade((Quote3Message)message, m_mTableInstrument);
+                    if (_IsIntegratedChart && IsLoading)
+                    {
+                        messagesMock.Enqueue((Quote3Message)message);
+                    }
+                    else
+                    {
+                        AddTrade((Quote3Message)message, m_mTableInstrument);
+                    }
                 }
             }
 
@@ -1733,13 +1746,16 @@ namespace AccountsUi
                     {
                         Quote3Message item = quote1.GetQuote3Message(lastPrint != null ? lastPrint.Bid : -1);
 
-                        if (IsLoading)
+                        lock (messagesMock)
                         {
-                            messagesMock.Enqueue(item);
-                        }
-                        else
-                        {
-                            AddTrade(item, m_mTableInstrument);
+                            if (IsLoading)
+                            {
+                                messagesMock.Enqueue(item);
+                            }
+                            else
+                            {
+                                AddTrade(item, m_mTableInstrument);
+                            }
                         }
                         lastPrint = quote1;
                         return;

@@ -19,7 +19,7 @@ namespace Positions
 		public void Reset()
 		{
 			PositionStore?.ResetRows();
-			cachedTrades.Clear();
+			lock (cachedTrades) cachedTrades.Clear();
 		}
 	}
 }

@@ -482,9 +482,10 @@ namespace Positions
 
             if (subscribedInstrument != newInstrument)
             {
-                // The tick channel depends on the volume mode. Unsubscribe uses the old
-                // instrument's mode, so it undoes the subscription that instrument actually made.
-                subscribedInstrument?.UnsubscribeListener(this, subscribedInstrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeWSingleTick ? TradeHistory.SubscriptionFlags.Tick3 : TradeHistory.SubscriptionFlags.Tick2, 0);
+                // The tick channel depends on the volume mode. Both channels are unsubscribed from
+                // the old instrument, as the symbol lookup may have subscribed it to both.
+                subscribedInstrument?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Tick2, 0);
+                subscribedInstrument?.UnsubscribeListener(this, TradeHistory.SubscriptionFlags.Tick3, 0);
                 subscribedInstrument = newInstrument;
                 subscribedInstrument?.SubscribeListener(this, subscribedInstrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeWSingleTick ? TradeHistory.SubscriptionFlags.Tick3 : TradeHistory.SubscriptionFlags.Tick2, 0, true);
             }
@@ -599,6 +600,7 @@ namespace Positions
                 long epochNowDST = Utils.ServerUtcTime.Ticks;
                 if (dt22 > Utils.ServerUtcTime.Ticks)
                     dt22 = epochNowDST;
+                data.EndTicks = dt22;
 
                 try
                 {
@@ -612,8 +614,13 @@ namespace Positions
                     while (tradeData.Loading)
                         Thread.Sleep(100);
                 }
-                catch
+                catch (ThreadAbortException)
                 {
+                    throw;
+                }
+                catch (Exception ex)
+                {
+                    Utils.LogException(ex);
                     tradeData = null;
                 }
 
@@ -704,7 +711,7 @@ namespace Positions
             if (isAborting)
             {
                 PositionStore.ResetRows();
-                cachedTrades.Clear();
+                lock (cachedTrades) cachedTrades.Clear();
 
                 if (IsLoading)
                     PositionStore.EmptyText = loadingText;
@@ -731,8 +738,11 @@ namespace Positions
 
         protected virtual void ProcessCachedTrades()
         {
-            while (cachedTrades.Count > 0)
-                AddTradeItem(cachedTrades.Dequeue(), subscribedInstrument);
+            lock (cachedTrades)
+            {
+                while (cachedTrades.Count > 0)
+                    AddTradeItem(cachedTrades.Dequeue(), subscribedInstrument);
+            }
         }
 
         /// <summary>
@@ -1770,10 +1780,13 @@ namespace Positions
             {
                 // While a chart-integrated load runs, live trades are queued. FinishLoading adds
                 // them after the history, so the table order stays chronological.
-                if (chartIntegrated && IsLoading)
-                    cachedTrades.Enqueue((Quote3Message)message);
-                else
-                    AddTradeItem((Quote3Message)message, subscribedInstrument);
+                lock (cachedTrades)
+                {
+                    if (chartIntegrated && IsLoading)
+                        cachedTrades.Enqueue((Quote3Message)message);
+                    else
+                        AddTradeItem((Quote3Message)message, subscribedInstrument);
+                }
             }
 
             if (message.Type == 1)
@@ -1790,10 +1803,13 @@ namespace Positions
                         // must be updated after every such quote.
                         Quote3Message mes = info.GetQuote3Message(previousQuote != null ? previousQuote.Bid : -1);
 
-                        if (IsLoading)
-                            cachedTrades.Enqueue(mes);
-                        else
-                            AddTradeItem(mes, subscribedInstrument);
+                        lock (cachedTrades)
+                        {
+                            if (IsLoading)
+                                cachedTrades.Enqueue(mes);
+                            else
+                                AddTradeItem(mes, subscribedInstrument);
+                        }
 
                         previousQuote = info;
                     }
