@@ -121,6 +121,43 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The watchlist menu's clear all removes the rows a load, a paste or an add put in (made, as LookupInstruments
+        /// makes them, not user-editable).
+        /// </summary>
+        [Fact]
+        public void WatchlistClearAllRemovesTheLoadedRows()
+        {
+            Initialize();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            var form = new Form { ShowInTaskbar = false, Size = new Size(500, 400) };
+            var panel = new WatchlistPanel(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+            try
+            {
+                form.Controls.Add(panel);
+                form.Show();
+                panel.Show();
+                QuickTable table = panel.PositionStore;
+                foreach (string symbol in new[] { "EUR/USD", "XYZ" })
+                    table.GetOrCreateRow(new WatchlistItem(InstrumentDescription.CreateInstrumentDescription(default, symbol, symbol, symbol, 1), null) { IsUserEditable = false });
+
+                typeof(WatchlistPanel).GetMethod("clearAll_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
+
+                Assert.Empty(table.Rows);
+            }
+            finally
+            {
+                panel.destroy();
+                form.Close();
+                form.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+            }
+        }
+
+        /// <summary>
         /// The watchlists' symbols are kept in the favourite lists, saved with the program's settings as JSON: read back,
         /// a list holds the same instruments.
         /// </summary>

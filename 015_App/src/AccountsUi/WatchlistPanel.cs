@@ -610,9 +610,9 @@ namespace AccountsUi
             for (int i = 0; i < this.SelectionState.rows.Count; i++)
             {
                 WatchlistRow row = SelectionState.rows[i].DataRow as WatchlistRow;
-                // Only rows marked isFreeRow are removed. Rows are collected first so deleting
+                // Rows marked isFreeRow are kept. Rows are collected first so deleting
                 // does not shift the indexes being scanned.
-                if (row != null && row.isFreeRow)
+                if (row != null && !row.isFreeRow)
                 {
                     rowsToDel.Add(row);
                 }
@@ -1192,6 +1192,9 @@ namespace AccountsUi
                     {
                         if (token.IsCancellationRequested)
                         {
+                            SelectionState.IsUpdating = false;
+                            SelectionState.showSheet = oldSheet;
+                            unblockUI();
                             return;
                         }
                         // Once prior rows plus newly added resolved instruments reach the limit,

@@ -636,15 +636,15 @@ namespace Positions
 
         /// <summary>
         /// Rows are collected first and removed afterwards, because removing while indexing Rows
-        /// would shift the indexes. Only rows marked user-editable are removed, and groups are
-        /// rebuilt once after the batch.
+        /// would shift the indexes. Rows marked user-editable are kept, and groups are rebuilt
+        /// once after the batch.
         /// </summary>
         private void clearAll_Click(object sender, EventArgs e)
         {
             List<WatchlistItem> rowHandlers = new List<WatchlistItem>();
             for (int i = 0; i < PositionStore.Rows.Count; i++)
             {
-                if (PositionStore.Rows[i].Item is WatchlistItem row && row.IsUserEditable)
+                if (PositionStore.Rows[i].Item is WatchlistItem row && !row.IsUserEditable)
                 {
                     rowHandlers.Add(row);
                 }
@@ -1238,6 +1238,8 @@ namespace Positions
                     {
                         if (token.IsCancellationRequested)
                         {
+                            PositionStore.IsLiveUpdating = false;
+                            PositionStore.currentPopulatedTableRow = pop;
                             return;
                         }
 

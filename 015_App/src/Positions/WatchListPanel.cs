@@ -566,12 +566,12 @@ namespace Positions
         private void miClearAll_Click(object sender, EventArgs e)
         {
             // Rows are collected first and removed afterwards, so the datasource is not changed
-            // while it is being iterated. Rows with DoRemove false are kept.
+            // while it is being iterated. Rows with DoRemove set are kept.
             List<IQuoteSink> itemIds = new List<IQuoteSink>();
             for (int i = 0; i < wt.datasource.Count; i++)
             {
                 WatchlistItem item = wt.datasource[i].RowData as WatchlistItem;
-                if (item == null || !item.DoRemove)
+                if (item == null || item.DoRemove)
                     continue;
                 itemIds.Add(item);
             }
@@ -1080,6 +1080,8 @@ namespace Positions
                     {
                         if (token.IsCancellationRequested)
                         {
+                            wt.BlockTable = false;
+                            wt.displayIndex = prevDisplayIndex;
                             return;
                         }
                         // The check runs before each item, and once the limit is met it stays met
