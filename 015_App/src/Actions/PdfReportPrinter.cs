@@ -135,6 +135,8 @@ namespace Actions
             doc.PrintPage += OnPrintPage;
 
             printPreviewDialog.ShowDialog();
+            printPreviewDialog.Dispose();
+            doc.Dispose();
         }
 
         /// <summary>
@@ -163,9 +165,9 @@ namespace Actions
                 if (!e.HasMorePages)
                     posY = cg;   
 
-                // Tables sit side by side: each shifts by the previous layout's width times its
-                // index plus 6 paddings per index.
-                posX = marginLeft + pageLayouts[tableIndex].Width * tableIndex + cellPadding * 6 * tableIndex;
+                // Tables sit side by side: each shifts by the summed widths of the tables before it
+                // plus 6 paddings per index.
+                posX = marginLeft + pageLayouts.Take(tableIndex).Sum(p => p.Width) + cellPadding * 6 * tableIndex;
 
 
                 if (!String.IsNullOrEmpty(currentTable.Name) && rowIndex == 0)
@@ -178,10 +180,10 @@ namespace Actions
                 if (canPrint)
                 {
 
-                    posX = marginLeft + pageLayouts[tableIndex].Width * tableIndex + cellPadding * 6 * tableIndex;
+                    posX = marginLeft + pageLayouts.Take(tableIndex).Sum(p => p.Width) + cellPadding * 6 * tableIndex;
                     PrintRows(e.Graphics, currentTable.Rows);
 
-                    posX = marginLeft + pageLayouts[tableIndex].Width * tableIndex + cellPadding * 6 * tableIndex;
+                    posX = marginLeft + pageLayouts.Take(tableIndex).Sum(p => p.Width) + cellPadding * 6 * tableIndex;
                     if ((currentTable.Rows.Count == rowIndex)  && (currentTable.Footers.Count != 0))
                         PrintFooters(e.Graphics);
                 }
@@ -502,10 +504,10 @@ namespace Actions
         {
             List<string> formattedString = new List<string>();
 
-            // Splits into pieces of at most 100 characters ending before whitespace or the end;
-            // empty matches are dropped.
-            Regex regex = new Regex(".{0,"+100.ToString()+"}(?=\\s|$)", RegexOptions.Singleline);
-            MatchCollection matches = regex.Matches(cellValue);
+            // Splits into pieces of at most 100 characters ending before whitespace or the end,
+            // or exactly 100 characters of a longer word; empty matches are dropped.
+            Regex regex = new Regex(".{0,"+100.ToString()+"}(?=\\s|$)|.{"+100.ToString()+"}", RegexOptions.Singleline);
+            MatchCollection matches = regex.Matches(cellValue ?? "");
 
             foreach (Match match in matches)
             {
