@@ -328,8 +328,13 @@ namespace AdvancedCharts
                     this.actionBar.hvi();
                 }
             }
-            catch
+            catch (Exception exception)
             {
+                if (!(exception is ThreadAbortException))
+                {
+                    com.TalnoNor.Trading.util.Utils.LogException(exception);
+                    this.actionBar?.hvi();
+                }
             }
             finally
             {
@@ -549,6 +554,7 @@ namespace AdvancedCharts
                 {
                     decimal amount = 0M;
                     decimal num2 = 0M;
+                    bool first = true;
                     for (int i = 0; i < this.ypj.aumh.Count; i++)
                     {
                         dx.BasketItem reg = this.ypj.aumh[i].reg as dx.BasketItem;
@@ -562,10 +568,11 @@ namespace AdvancedCharts
                             // them in units, not lots.
                             num4 *= (decimal) instrument.LotSize;
                             num5 *= (decimal) instrument.LotSize;
-                            // Both running values are taken from row 0 only. If row 0 is skipped
-                            // by the check above, they stay at zero unless a later row is smaller.
-                            if (i == 0)
+                            // Both running values start from the first row that passes the check
+                            // above.
+                            if (first)
                             {
+                                first = false;
                                 amount = num4;
                                 num2 = num5;
                             }
@@ -1557,7 +1564,7 @@ namespace AdvancedCharts
             }
             catch (Exception exception)
             {
-                Console.WriteLine(exception.Message);
+                com.TalnoNor.Trading.util.Utils.LogException(exception);
             }
         }
 

@@ -442,8 +442,8 @@ namespace App.Panels
 
         /// <summary>
         /// Runs on a worker thread with the list built in SubmitBasketOrders. The progress bar is
-        /// advanced here only when SubmitOrders returns false; in the other case progress is driven
-        /// through OnPlacingStateChanged. The thread field is cleared in all cases so the next
+        /// advanced here only when SubmitOrders returns false or throws (an abort excepted); in the
+        /// other case progress is driven through OnPlacingStateChanged. The thread field is cleared in all cases so the next
         /// Place All does not ask about a running request.
         /// </summary>
         private void SubmitOrdersInBackground(object obj)
@@ -456,8 +456,13 @@ namespace App.Panels
                     _submitPanel.UpdateProgress();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                if (!(ex is ThreadAbortException))
+                {
+                    Utils.LogException(ex);
+                    _submitPanel.UpdateProgress();
+                }
             }
             finally
             {
@@ -735,6 +740,7 @@ namespace App.Panels
                 }
 
                 decimal minLot = 0, minStep = 0;
+                bool first = true;
                 for (var i = 0; i < _tradeList2.Rows.Count; i++)
                 {
                     var item = _tradeList2.Rows[i].Item as BasketOrderItem;
@@ -751,11 +757,10 @@ namespace App.Panels
                     lot *= (decimal) instrument.LotSize;
                     step *= (decimal) instrument.LotSize;
 
-                    // The first row initialises the minimums. If row 0 is skipped (no order or
-                    // instrument), they start at 0 and a positive lot can never lower them, so
-                    // nothing is applied.
-                    if (i == 0)
+                    // The first row with an order and instrument initialises the minimums.
+                    if (first)
                     {
+                        first = false;
                         minLot = lot;
                         minStep = step;
                     }
@@ -1932,9 +1937,7 @@ namespace App.Panels
             }
             catch (Exception ex)
             {
-                // Import failures are only written to the console, and no message is shown to the
-                // user.
-                Console.WriteLine(ex.Message);
+                Utils.LogException(ex);
             }
         }
 
