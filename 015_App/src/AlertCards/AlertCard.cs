@@ -269,6 +269,7 @@ namespace AlertCards
             base.OnMouseClick(e);
 
             OnEditButtonClick(this, EventArgs.Empty);
+            suppressClick = false;
         }
 
         /// <summary>
