@@ -199,7 +199,9 @@ namespace AlertActions
             // table still ends up empty because of the reset above.
             if (alert != null && !(alert is TextFilterAlert))
             {
+                advancedCheckBox1.CheckedChanged -= CheckAllChanged;
                 advancedCheckBox1.Checked = alert.Enabled2;
+                advancedCheckBox1.CheckedChanged += CheckAllChanged;
 
                 for (var index = 0; index < alert.ConditionGroups.Count; index++)
                 {
@@ -232,6 +234,16 @@ namespace AlertActions
             //Alert summary
             // The preset (system) condition groups a table alert carries beside the user's, e.g.
             // a scanner preset's quick filters; they are shown as labels, not edited as rows.
+            quickFiltersPanel.Visible = false;
+            for (int k = quickFiltersPanel.Controls.Count - 1; k >= 0; k--)
+            {
+                Control oldLabel = quickFiltersPanel.Controls[k];
+                if (oldLabel != advancedGroupPanel1)
+                {
+                    quickFiltersPanel.Controls.Remove(oldLabel);
+                    oldLabel.Dispose();
+                }
+            }
             if (alert is TableAlert && alert.SystemConditionGroups.Count > 0)
             {
                 try

@@ -394,7 +394,9 @@ namespace AlertConditions {
             this.conditionTable.GroupColumnIndex = -1;
             AppContext2.SessionSettings session = AppContext2.AppContext.CurrentUser().GetSessionSettings();
             if (alert != null && !(alert is Alerts.FilterAlert)) {
+                ((CheckBox)this.checkAllBox).CheckedChanged -= this.OnCheckAllChanged;
                 ((CheckBox)this.checkAllBox).Checked = alert.MatchAll;
+                ((CheckBox)this.checkAllBox).CheckedChanged += this.OnCheckAllChanged;
                 for (int i = 0; i < alert.ConditionGroups.Count; i++) {
                     Calendar.ConditionGroup group = alert.ConditionGroups[i];
                     for (int j = 0; j < group.Conditions.Count; j++) {
@@ -416,6 +418,14 @@ namespace AlertConditions {
             // Only a ConditionalAlert with at least one system filter group shows the quick
             // filters panel, and only the first group's conditions are listed, as read-only
             // labels.
+            this.quickFiltersPanel.Visible = false;
+            for (int k = this.quickFiltersPanel.Controls.Count - 1; k >= 0; k--) {
+                Control oldLabel = this.quickFiltersPanel.Controls[k];
+                if (oldLabel is com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel) {
+                    this.quickFiltersPanel.Controls.Remove(oldLabel);
+                    oldLabel.Dispose();
+                }
+            }
             if (alert is Alerts.ConditionalAlert && alert.SystemFilterGroups.Count > 0) {
                 try {
                     this.quickFiltersPanel.Visible = true;
