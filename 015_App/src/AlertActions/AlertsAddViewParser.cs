@@ -147,7 +147,7 @@ namespace AlertActions
 				// failed and returned "", which would throw here.
 				return Condition2.GetOperatorText((ConditionOperator)o, false);
 			}
-			if (column == 2 && condition is ColumnCondition)
+			if (column == 2)
 			{
 				// Finds the combo item whose int value equals the condition's ColumnIndex and
 				// shows its text. With no row, style, items or match, the empty-condition text is

@@ -130,7 +130,7 @@ namespace AlertConditions
 			{
 				return Calendar.ConditionBase.GetConditionTypeName((Calendar.ConditionType)o, false);
 			}
-			if (column == 2 && this.condition is Alerts.ColumnCondition)
+			if (column == 2)
 			{
 				// The label comes from the combo item whose int value equals the condition's
 				// column index; with no such item, the empty-condition text is shown.
