@@ -96,32 +96,41 @@ namespace AlertUi
         /// </summary>
         private AlertScreen(bool isEdit, InstrumentAlert alert, Form owner, bool allowMove) : this(owner, allowMove)
         {
-            isEditMode = isEdit;
-            originalAlert = alert;
-            editedAlert = (InstrumentAlert)alert.Clone();
-            ApplyColorTheme();
-            ApplyHeaderText(isEdit);
-            // This must run before LayoutFields, because LayoutFields reads the action that this
-            // step loads into the combo and the alert.
-            InitializeFields();
-            LayoutFields();
-            ApplyImportanceStyle();
-            // Without an instrument, the symbol handler runs once by hand so the defaults derived
-            // from the lookup are applied. A new alert also starts with no message.
-            if (alert.Instrument == null)
+            try
             {
-                OnInstrumentChanged(null);
-                if (!isEdit)
+                isEditMode = isEdit;
+                originalAlert = alert;
+                editedAlert = (InstrumentAlert)alert.Clone();
+                ApplyColorTheme();
+                ApplyHeaderText(isEdit);
+                // This must run before LayoutFields, because LayoutFields reads the action that this
+                // step loads into the combo and the alert.
+                InitializeFields();
+                LayoutFields();
+                ApplyImportanceStyle();
+                // Without an instrument, the symbol handler runs once by hand so the defaults derived
+                // from the lookup are applied. A new alert also starts with no message.
+                if (alert.Instrument == null)
                 {
-                    editedAlert.MessageText = null;
-                    messageTextBox.Text = editedAlert.MessageText;
+                    OnInstrumentChanged(null);
+                    if (!isEdit)
+                    {
+                        editedAlert.MessageText = null;
+                        messageTextBox.Text = editedAlert.MessageText;
+                    }
+                }
+                else
+                {
+                    // Subscribing here starts live quotes for an alert that already has an instrument.
+                    // No symbol-changed event is raised for it.
+                    QuotedInstrument = alert.Instrument;
                 }
             }
-            else
+            catch
             {
-                // Subscribing here starts live quotes for an alert that already has an instrument.
-                // No symbol-changed event is raised for it.
-                QuotedInstrument = alert.Instrument;
+                MainForm.Instance.GuiTimerTick6Elapsed -= new ActionCallback(OnGuiTimerTick);
+                QuotedInstrument = null;
+                throw;
             }
         }
 
@@ -164,7 +173,7 @@ namespace AlertUi
             // The message is cleared only when the instrument really changes. Choosing the same
             // symbol again keeps the user's text.
             var oldInstrumentDescription = editedAlert.InstrumentDescription;
-            editedAlert.InstrumentDescription = QuotedInstrument.InstrumentDescription;
+            editedAlert.InstrumentDescription = QuotedInstrument?.InstrumentDescription;
             if (oldInstrumentDescription != editedAlert.InstrumentDescription)
             {
                 ClearMessage();
@@ -576,7 +585,7 @@ namespace AlertUi
                         increment = 0.01M;
                         valueNumeric.SetIncrement(increment);
                         valueNumeric.SetLinearIncrement(increment);
-                        valueNumeric.SetValue((decimal)QuotedInstrument.Level1.getChangePercent(AppContext2.AppContext.CurrentUser().GetConnection().ServerTimeZone, false).GetValueOrDefault(0.01));
+                        valueNumeric.SetValue((decimal)(editedAlert.Instrument?.Level1.getChangePercent(AppContext2.AppContext.CurrentUser().GetConnection().ServerTimeZone, false)).GetValueOrDefault(0.01));
                         valueNumeric.Editor.Intervals.Clear();
                         break;
                     }
