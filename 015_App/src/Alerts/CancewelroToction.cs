@@ -45,6 +45,7 @@ namespace Alerts
 
 			for (int i = 0; i < posIDArray.Length; i++)
 			{
+				posIDArray[i] = posIDArray[i].Trim();
 				SendNotification("Cancel order started...");
 
 				if (string.IsNullOrEmpty(posIDArray[i]) || posIDArray[i] == "<None>")

@@ -48,11 +48,12 @@ namespace TableAlerts {
             string[] posIDArray = new string[0];
             if (!string.IsNullOrEmpty(orderIds)) {
                 // RemoveEmptyEntries drops blanks, so "a,,b" yields two IDs. Spaces around an ID
-                // are kept and would make FindOrder miss it.
+                // are trimmed in the loop.
                 posIDArray = orderIds.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
             }
 
             for (var i = 0; i < posIDArray.Length; i++) {
+                posIDArray[i] = posIDArray[i].Trim();
                 this.ShowAlertMessage("Cancel order started...");
                 if (string.IsNullOrEmpty(posIDArray[i]) || posIDArray[i] == "<None>") {
                     this.ShowAlertMessage("Order ID not set!");
