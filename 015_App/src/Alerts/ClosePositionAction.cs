@@ -125,9 +125,9 @@ namespace Alerts
 				}
 			}
 
-			// This check reads parameter.Result without the null guard used above. IndexOf > 0
+			// This check uses the same null guard as above. IndexOf > 0
 			// requires "symbol" past the first character.
-			if (Utils.ConfirmationEnabled && parameter.Result.IndexOf("symbol") > 0 )
+			if (Utils.ConfirmationEnabled && parameter != null && parameter.Result != null && parameter.Result.IndexOf("symbol") > 0 )
 			{
 				var symbolGzn = XmlHelpers.XmlHelper.GetElementAttribute(parameter.Result, "position-closed", "symbol");
 				var AccountGzn = XmlHelpers.XmlHelper.GetElementAttribute(parameter.Result, "position-closed", "account");
