@@ -207,8 +207,8 @@ namespace Alerts
                             case QuickTableComparingType.CT_LONG:
                                 return !((long)cell.rawValue == condition.GetValue().LongValue);
                             case QuickTableComparingType.CT_TIME:
-                                // Exactly one second apart counts as both equal and not equal.
-                                return Math.Abs((((DateTime)cell.rawValue) - condition.GetValue().DateValue).TotalSeconds) >= 1.0;
+                                // Only times more than one second apart count as not equal.
+                                return Math.Abs((((DateTime)cell.rawValue) - condition.GetValue().DateValue).TotalSeconds) > 1.0;
                             default:
                                 break;
                         }

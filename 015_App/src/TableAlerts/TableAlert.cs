@@ -219,8 +219,8 @@ public partial class TableAlert : OrderTypes.Alert
 			case com.TalnoNor.Trading.util.QuickTableComparingType.Long:
 				return (long)cell.Value != condition.Value.LongValue;
 			case com.TalnoNor.Trading.util.QuickTableComparingType.DateTime:
-				// A difference of exactly one second counts as both equal and not equal.
-				return System.Math.Abs(((System.DateTime)cell.Value - condition.Value.DateValue).TotalSeconds) >= 1.0;
+				// Only times more than one second apart count as not equal.
+				return System.Math.Abs(((System.DateTime)cell.Value - condition.Value.DateValue).TotalSeconds) > 1.0;
 			}
 			break;
 		// Ordering operators have no String branch, so for text columns they fall through to the
