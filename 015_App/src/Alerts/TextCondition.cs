@@ -29,7 +29,8 @@ namespace Alerts
         {
             return new TextCondition(this.GetValue().StringValue)
             {
-                Link = this.Link
+                Link = this.Link,
+                Operation = this.Operation
             };
         }
     }

@@ -19,7 +19,8 @@ public class TextCondition : OrderTypes.Condition
 	{
 		return new TextCondition(this.Value.Text)
 		{
-			Label = this.Label
+			Label = this.Label,
+			OperatorType = this.OperatorType
 		};
 	}
 }
