@@ -141,15 +141,15 @@ namespace App.AccountDetailsWidgets {
             Trading.Shell.EventHub.MainForm.DataRefreshed += OnDataRefreshed;
             Trading.Shell.EventHub.MainForm.Timer1Backgr6Fired += OnBackgroundTimer;
             Trading.Shell.EventHub.MainForm.GuiTimerTick6Fired += OnGuiTimerTick;
-            // These two connection handlers are removed only in the finalizer below. The other
-            // three event hub subscriptions are never removed here.
+            // All five subscriptions are removed in Dispose. The finalizer below also removes
+            // the two connection handlers.
             Ui.AppContext.GetCurrent().Connection.AddTradingIdeasCountHandler(OnTradingIdeasCountChanged);
             Ui.AppContext.GetCurrent().Connection.AddNotificationsCountHandler(OnNotificationsCountChanged);
         }
 
         /// <summary>
-        /// Toggles the blink flag on each GUI tick while unseen notifications exist. Refresh paints
-        /// at once rather than waiting for the next idle paint.
+        /// Toggles the blink flag on each GUI tick while unseen notifications exist. Only the
+        /// notifications button is repainted, at once rather than at the next idle paint.
         /// </summary>
         private void OnGuiTimerTick() {
             var invalidate = false;
@@ -158,12 +158,13 @@ namespace App.AccountDetailsWidgets {
                 invalidate = true;
             }
             if (invalidate) {
-                Refresh();
+                Invalidate(notificationsBounds);
+                Update();
             }
         }
 
         /// <summary>
-        /// The finalizer only detaches the connection count handlers. Dispose does not detach them.
+        /// The finalizer only detaches the connection count handlers. Dispose detaches them too.
         /// </summary>
         ~AccountDetailsWidget() {
             Ui.AppContext.GetCurrent().Connection.RemoveTradingIdeasCountHandler(OnTradingIdeasCountChanged);
@@ -418,9 +419,9 @@ namespace App.AccountDetailsWidgets {
                         // drawn in that 10 px gap, at leftItemBounds.Right + 5.
                         rightItemBounds = new Rectangle(leftItemBounds.Right + 10, Padding.Top, Math.Min((int)maximumLength, 168), Height - Padding.Top - Padding.Bottom);
                     }
-                    // This width leaves out the 10 px gap, so the hover fill does not cover the
-                    // full right value area. The menu still starts right after it.
-                    itemsBounds = new Rectangle(tradingIdeasBounds.Right, 0, leftItemBounds.Width + rightItemBounds.Width, ClientRectangle.Height);
+                    // This width includes the 10 px gap, so the hover fill covers the full right
+                    // value area. The menu starts right after it.
+                    itemsBounds = new Rectangle(tradingIdeasBounds.Right, 0, leftItemBounds.Width + rightItemBounds.Width + 10, ClientRectangle.Height);
 
                     var tradingSize = Math.Max(75, gr.MeasureString(menuText, Font).ToSize().Width + 10);
                     menuBounds.Location = new Point(itemsBounds.Right, 0);
@@ -595,6 +596,10 @@ namespace App.AccountDetailsWidgets {
                     break;
             }
 
+            // While unseen notifications exist, the icon is hidden in the off phase of the blink.
+            if (hasNewNotifications && !notificationsBlink)
+                notificationsButtonImage = null;
+
             if (itemsBackground != null)
                 e.Graphics.FillRectangle(itemsBackground, itemsBounds);
 
@@ -748,12 +753,12 @@ namespace App.AccountDetailsWidgets {
 
         /// <summary>
         /// A click while the panel is shown only closes it. Otherwise the hovered area opens its
-        /// popup. This assumes the panel exists.
+        /// popup.
         /// </summary>
         protected override void OnClick(EventArgs e) {
             base.OnClick(e);
 
-            if (panel.Visible) {
+            if (panel != null && panel.Visible) {
                 panel.Visible = false;
                 return;
             }
@@ -773,7 +778,7 @@ namespace App.AccountDetailsWidgets {
                 case WidgetHitArea.RightItem:
                 case WidgetHitArea.InfoIcon:
 
-                    var location = PointToScreen(new Point(itemsBounds.X, Location.Y + Height));
+                    var location = PointToScreen(new Point(itemsBounds.X, Height));
                     panel.Location = location;
                     panel.Width = 336;
                     panel.ShowPanel();
@@ -809,7 +814,8 @@ namespace App.AccountDetailsWidgets {
         }
 
         protected override void OnDoubleClick(EventArgs e) {
-            panel.Visible = false;
+            if (panel != null)
+                panel.Visible = false;
         }
 
         /// <summary>
@@ -1009,15 +1015,21 @@ namespace App.AccountDetailsWidgets {
         public XmlElement SavedState {
             get {
                 var root = Core.SettingsStore.Document.CreateElement("AccoutDetailsWidget");
-                // Both items must exist by the time state is saved. Null items here would throw.
-                root.SetAttribute("leftWidgetRowKey", leftItem.DescriptionKey);
-                root.SetAttribute("rightWidgetRowKey", rightItem.DescriptionKey);
+                // Before the items exist, the keys restored earlier are saved instead.
+                root.SetAttribute("leftWidgetRowKey", leftItem?.DescriptionKey ?? leftItemKey ?? string.Empty);
+                root.SetAttribute("rightWidgetRowKey", rightItem?.DescriptionKey ?? rightItemKey ?? string.Empty);
                 if (CurrentAccount!=null) {
                     root.SetAttribute("account", CurrentAccount.AccountId);
                 }
                 if (panel != null) {
                     root.SetAttribute("nameColumnWidth", panel.Table.tableColumns[0].Width.ToString());
                     root.SetAttribute("valueColumnWidth", panel.Table.tableColumns[1].Width.ToString());
+                }
+                else {
+                    if (nameColumnWidth != null)
+                        root.SetAttribute("nameColumnWidth", nameColumnWidth.Value.ToString());
+                    if (valueColumnWidth != null)
+                        root.SetAttribute("valueColumnWidth", valueColumnWidth.Value.ToString());
                 }
                 return root;
             }
@@ -1149,6 +1161,25 @@ namespace App.AccountDetailsWidgets {
         }
 
         protected override void Dispose(bool disposing) {
+            if (disposing) {
+                Trading.Shell.EventHub.MainForm.DataRefreshed -= OnDataRefreshed;
+                Trading.Shell.EventHub.MainForm.Timer1Backgr6Fired -= OnBackgroundTimer;
+                Trading.Shell.EventHub.MainForm.GuiTimerTick6Fired -= OnGuiTimerTick;
+                Ui.AppContext.GetCurrent().Connection.RemoveTradingIdeasCountHandler(OnTradingIdeasCountChanged);
+                Ui.AppContext.GetCurrent().Connection.RemoveNotificationsCountHandler(OnNotificationsCountChanged);
+                valueUpBrush.Dispose();
+                valueDownBrush.Dispose();
+                dragPopup.Dispose();
+                centerFormat.Dispose();
+                leftFormat.Dispose();
+                rightFormat.Dispose();
+                MenuToolStrip?.Dispose();
+                if (panel != null) {
+                    Trading.Shell.MainFormBase.OpenPanels.Remove(panel);
+                    panel.Dispose();
+                    panel = null;
+                }
+            }
             if (disposing && (components != null)) {
                 components.Dispose();
             }
