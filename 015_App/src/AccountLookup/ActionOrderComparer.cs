@@ -30,9 +30,8 @@ namespace AccountLookup
                 {
                     num2 = this.actionGroups.IndexOf(y.Group) + 1;
                 }
-                // Two different groups that are both unlisted compare equal, so the order between
-                // them is not fixed.
-                return num.CompareTo(num2);
+                // Two different groups that are both unlisted are then ordered by group name.
+                return num != num2 ? num.CompareTo(num2) : string.CompareOrdinal(x.Group, y.Group);
             }
             return x.Order.CompareTo(y.Order);
         }

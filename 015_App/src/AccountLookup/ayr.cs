@@ -72,7 +72,8 @@ namespace AccountLookup
                     randering_y = ActionGroups.IndexOf(y.GroupID) + 1;
                 }
 
-                return randering_x.CompareTo(randering_y);
+                // Two different unlisted groups both rank 0, so they are then ordered by group ID.
+                return randering_x != randering_y ? randering_x.CompareTo(randering_y) : string.CompareOrdinal(x.GroupID, y.GroupID);
             }
             else
             {

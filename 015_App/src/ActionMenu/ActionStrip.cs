@@ -74,9 +74,8 @@ namespace ActionMenu
                 if (groupOrder.Contains(y.GroupName)) {
                     pos_y = groupOrder.IndexOf(y.GroupName) + 1;
                 }
-                // Two different unlisted groups both get 0 and compare equal, so their items may
-                // interleave.
-                return pos_x.CompareTo(pos_y);
+                // Two different unlisted groups both get 0 and are then ordered by group name.
+                return pos_x != pos_y ? pos_x.CompareTo(pos_y) : string.CompareOrdinal(x.GroupName, y.GroupName);
             }
             else {
                 return x.Position.CompareTo(y.Position);

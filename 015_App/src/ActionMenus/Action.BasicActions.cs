@@ -59,9 +59,9 @@ namespace ActionMenus
                 {
                     diffy = IN_AdvancedStripActionGroups.IndexOf(y.OUT_Category) + 1;
                 }
-                // Items whose categories differ never fall through to priority, so two unlisted
-                // categories compare equal here and their relative order is left to the sort.
-                return diffx.CompareTo(diffy);
+                // Items whose categories differ never fall through to priority; two unlisted
+                // categories are then ordered by category name.
+                return diffx != diffy ? diffx.CompareTo(diffy) : string.CompareOrdinal(x.OUT_Category, y.OUT_Category);
             }
             else
             {

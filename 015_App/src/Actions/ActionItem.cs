@@ -41,7 +41,7 @@ namespace Actions
             {
                 // Values not in _groupOrder score 0 and listed ones score index plus one, so
                 // unlisted values sort before every listed one. Two different unlisted values both
-                // score 0 and compare equal, without falling through to Rendering.
+                // score 0 and are then ordered by GroupID.
                 int num = 0;
                 if (_groupOrder.Contains(x.GroupID))
                 {
@@ -54,7 +54,7 @@ namespace Actions
                     value = _groupOrder.IndexOf(y.GroupID) + 1;
                 }
 
-                return num.CompareTo(value);
+                return num != value ? num.CompareTo(value) : string.CompareOrdinal(x.GroupID, y.GroupID);
             }
 
             // Equal GroupID values are ordered by Rendering alone.

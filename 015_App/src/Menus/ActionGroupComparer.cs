@@ -30,9 +30,8 @@ namespace Menus
                 {
                     grpy = ActionGroupOrder.IndexOf(y.ActionGroup)+1;
                 }
-                // Two different unlisted groups compare equal here, so their relative order is
-                // left to the sort.
-                return grpx.CompareTo(grpy);
+                // Two different unlisted groups are then ordered by group name.
+                return grpx != grpy ? grpx.CompareTo(grpy) : string.CompareOrdinal(x.ActionGroup, y.ActionGroup);
             }
             return x.Order.CompareTo(y.Order);
         }

@@ -29,9 +29,13 @@ namespace App.Actions
                 // gives 2 and "Other" gives 0.
                 int xx = this._AdvancedStripActionGroups.Contains(x.ActionGroup) ? this._AdvancedStripActionGroups.IndexOf(x.ActionGroup) + 1 : 0;
                 int yy = this._AdvancedStripActionGroups.Contains(y.ActionGroup) ? this._AdvancedStripActionGroups.IndexOf(y.ActionGroup) + 1 : 0;
-                // Two different unlisted groups both give 0 and compare equal, and their action
-                // order is never consulted.
-                return xx.CompareTo(yy);
+                // Two different unlisted groups both give 0, so they are then ordered by group name.
+                int result = xx.CompareTo(yy);
+                if (result != 0)
+                {
+                    return result;
+                }
+                return string.CompareOrdinal(x.ActionGroup, y.ActionGroup);
             }
             return x.ActionOrder.CompareTo(y.ActionOrder);
         }

@@ -50,9 +50,8 @@ namespace App.Menus
                 {
                     y1 = actionGroups.IndexOf(y.ActionGroup) + 1;
                 }
-                // Two different unlisted groups both rank 0 and compare equal here, so their
-                // relative order is left to the sort.
-                return x1.CompareTo(y1);
+                // Two different unlisted groups both rank 0 and are then ordered by group name.
+                return x1 != y1 ? x1.CompareTo(y1) : string.CompareOrdinal(x.ActionGroup, y.ActionGroup);
             }
             return x.Order.CompareTo(y.Order);
         }
