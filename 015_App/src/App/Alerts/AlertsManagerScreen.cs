@@ -352,6 +352,12 @@ namespace App.Alerts
 
         void HandleAlertUpdated(InstrumentAlert alert)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<InstrumentAlert>(HandleAlertUpdated), alert);
+                return;
+            }
+
             foreach (GridRow item in quickTable.Rows)
             {
                 InstrumentAlertRow trigger = item.Item as InstrumentAlertRow;
