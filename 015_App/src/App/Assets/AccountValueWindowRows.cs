@@ -292,8 +292,8 @@ namespace App.Assets
                     case 2:
                         return FormatSize(Size, mdLotsMode, roundedPrecision, roundedPrecisionValue, instrument);
                     case 3:
-                        // These casts expect getValue to return a DateTime, double or TimeSpan for
-                        // the column; a different type throws InvalidCastException.
+                        // These casts expect getValue to return a DateTime or double for the
+                        // column; a different type throws InvalidCastException.
                         return ((DateTime)value).ToLongTimeString();
                     case 4:
                         return instrument.formatPricePrecision(AveragePriceBorder);
@@ -316,7 +316,7 @@ namespace App.Assets
                     case 10:
                         return exp2.formatPrice((double)value);
                     case 11:
-                        return ((TimeSpan)value).ToString("hh\\:mm\\:ss");
+                        return TimeSpan.FromMilliseconds(Convert.ToDouble(value)).ToString("hh\\:mm\\:ss");
                     case 12:
                         return quoteMessage.NumberOfOrders.ToString();
                 }
