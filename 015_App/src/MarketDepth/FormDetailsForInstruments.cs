@@ -114,7 +114,7 @@ namespace MarketDepth
         private static readonly com.TalnoNor.Trading.util.QuickTableComparingType[] dataTypes = new com.TalnoNor.Trading.util.QuickTableComparingType[]
         {
             com.TalnoNor.Trading.util.QuickTableComparingType.Alpha,
-            com.TalnoNor.Trading.util.QuickTableComparingType.Default
+            com.TalnoNor.Trading.util.QuickTableComparingType.Numeric
         };
 
         private static readonly ColumnParams[] columns = new ColumnParams[]

@@ -16,8 +16,8 @@ namespace App.Assets
     {
         private static readonly QuickTableComparingType[] _dataTypes = new QuickTableComparingType[]
         {
-            QuickTableComparingType.INT,
-            QuickTableComparingType.STRING
+            QuickTableComparingType.STRING,
+            QuickTableComparingType.DOUBLE
         };
 
         private static readonly ColumnParams[] _headers = new ColumnParams[]
