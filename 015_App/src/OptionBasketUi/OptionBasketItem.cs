@@ -516,7 +516,7 @@ namespace OptionBasketUi
 			{
 				// Zero or negative prices and fees show as blank; the fee is negated in getValue,
 				// so a positive fee ends up blank here.
-				if ((double)o <= 0.0)
+				if (o == null || (double)o <= 0.0)
 				{
 					return "";
 				}

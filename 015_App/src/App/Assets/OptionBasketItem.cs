@@ -577,7 +577,7 @@ namespace App.Assets
             // is stop price for type 10034, which is an offset and may be handled below.
             if (column == 5 || (column == 6 && this.paper.OrderType != 10034) || column == 16)
             {
-                if ((double)o <= 0.0)
+                if (o == null || (double)o <= 0.0)
                 {
                     return "";
                 }
