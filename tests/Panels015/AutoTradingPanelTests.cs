@@ -58,6 +58,51 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The remove button of a strategy's row, pressed while another strategy is the selected one, asks about and
+        /// removes the strategy of that row; the selected one stays.
+        /// </summary>
+        [Fact]
+        public void RemoveButtonOfARowRemovesThatRowsStrategy()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TradingDataManager manager = TradeApplication.Instance.TradeManager;
+            System.Windows.Forms.Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            var panel = (App.AutoTrading.AutoTradingPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("AUTOTRADINGPANEL");
+            var selected = new Indicators.CustomColumnFactory();
+            var clicked = new Indicators.CustomColumnFactory();
+            // The user answers the confirmation with Yes.
+            var user = new System.Windows.Forms.Timer { Interval = 200 };
+            user.Tick += (s, e) => { foreach (OrderEntry2.AdvancedMessageBox box in System.Windows.Forms.Application.OpenForms.OfType<OrderEntry2.AdvancedMessageBox>().ToList()) box.DialogResult = System.Windows.Forms.DialogResult.Yes; };
+            try
+            {
+                manager.ChangeStrategy(selected, ItemAction.Add, ChangeType.All);
+                manager.ChangeStrategy(clicked, ItemAction.Add, ChangeType.All);
+                Assert.Same(selected, panel.CurrentStrategy);
+                int row = Enumerable.Range(0, panel.PositionStore.Rows.Count).Single(i => ((App.Panels.AutoTradingItem)panel.PositionStore.Rows[i].Item).Strategy == clicked);
+                user.Start();
+                // Cell 4 of a row is its remove button.
+                typeof(App.AutoTrading.AutoTradingPanel).GetMethod("OnCellClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(panel, new object[] { panel.PositionStore, 4, row });
+                Assert.Same(selected, ((App.Panels.AutoTradingItem)Assert.Single(panel.PositionStore.Rows).Item).Strategy);
+            }
+            finally
+            {
+                user.Dispose();
+                manager.skipRemoveConfirm = true;
+                foreach (var strategy in new[] { selected, clicked })
+                    manager.ChangeStrategy(strategy, ItemAction.Remove, ChangeType.All);
+                manager.skipRemoveConfirm = false;
+                panel?.destroy();
+                panel?.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The auto trader's job: a strategy written against TradeApi.Trading, compiled by the program's compiler, added
         /// on the demo account (the add dialog's steps) and started: its limit and market orders reach the stand-in and
         /// come back as the strategy's own working order and position, and the market order's fill is listed in the strategy's

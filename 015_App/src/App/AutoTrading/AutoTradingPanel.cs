@@ -1594,6 +1594,7 @@ namespace App.AutoTrading
 			}
 			else if (index == 4)
 			{
+				CurrentStrategy = autoTradeItem.Strategy;
 				OnRemoveStrategyClick();
 			}
 		}
