@@ -38,7 +38,7 @@ namespace AccountImport
 
         public BasketOrderImporter()
         {
-            allowedImportColumns = new List<int>() { 0, 1, 2, 3, 5, 6, 16, 17, 28, 10, 11, 30, 31, 32, 33, 34, 35, 38, 39 };
+            allowedImportColumns = new List<int>() { 0, 1, 2, 3, 5, 6, 16, 17, 28, 24, 10, 11, 30, 31, 32, 33, 34, 35, 38, 39 };
             defaultHeaders = new List<string>();
             templateItem = new BasketOrderItem(null, null, null);
         }

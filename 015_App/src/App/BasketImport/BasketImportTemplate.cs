@@ -25,6 +25,7 @@ namespace App.BasketImport
                 16,
                 17,
                 28,
+                24,
                 10,
                 11,
                 30,
@@ -290,7 +291,7 @@ namespace App.BasketImport
                     {
                         basketOrder.advancedParams = new ISlTpHolder();
                     }
-                    basketOrder.advancedParams.imbanalce_down_limit_price = value2;
+                    basketOrder.advancedParams.imbanalce_up_limit_price = value2;
                     basketOrder.advancedParams.ref_price = (basketOrder.IsPeg() ? IOrderEntry.AccountState.q_imag_last : IOrderEntry.AccountState.q_imag_ask);
                     return true;
                 }
