@@ -314,8 +314,8 @@ namespace App.Binding {
                         }
                     }
 
-                    if (tDefinit.Flags.HasFlag(AppPaths.PropertyFlags.HideLabel)
-                        || tDefinit.Flags.HasFlag(AppPaths.PropertyFlags.StretchToLabel)) {
+                    if (label != null && (tDefinit.Flags.HasFlag(AppPaths.PropertyFlags.HideLabel)
+                        || tDefinit.Flags.HasFlag(AppPaths.PropertyFlags.StretchToLabel))) {
                         // StretchToLabel or HideLabel moves the label far above the visible area
                         // instead of removing it, so its position still anchors the editor. With
                         // StretchToLabel the editor then grows leftward to start where the label
