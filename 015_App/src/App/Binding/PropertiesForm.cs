@@ -755,10 +755,13 @@ namespace App.Binding
                 return false;
             }
             // Only OK counts as success; closing by Escape or Cancel returns false.
-            return new PropertiesForm(parameter)
+            using (PropertiesForm form = new PropertiesForm(parameter)
             {
                 TopMost = true
-            }.ShowDialog() == DialogResult.OK;
+            })
+            {
+                return form.ShowDialog() == DialogResult.OK;
+            }
         }
 
         public static bool ShowAtLocation(ButtonBarInfo parameter, Form parentFont, Point screenLocation, bool showWarningOnClose)
@@ -767,7 +770,8 @@ namespace App.Binding
             {
                 return false;
             }
-            PropertiesForm form = new PropertiesForm(parameter);
+            using (PropertiesForm form = new PropertiesForm(parameter))
+            {
             // The form opens at the given screen point, cannot be moved, and does not appear in
             // the taskbar.
             form.StartPosition = FormStartPosition.Manual;
@@ -788,6 +792,7 @@ namespace App.Binding
                 return true;
             }
             return false;
+            }
         }
 
         private static Control CreateInfoLabel(Rectangle controlRect, string infoText)
