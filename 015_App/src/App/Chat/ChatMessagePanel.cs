@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Calendar;
 using com.TalnoNor.Trading.util;
@@ -33,6 +34,9 @@ namespace App.Chat
         private Drawing.Image _wrongConnectionImage;
         private string _wrongConnectionText;
         private WinForms.ContextMenuStrip _contextMenuStrip;
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteDC(IntPtr hdc);
 
         public ChatMessagePanel()
         {
@@ -220,7 +224,7 @@ namespace App.Chat
             var memDc = AppContext2.GDI32.CreateCompatibleDC(dc);
             Win32.GdiNative.SelectObject(memDc, _multiDrawer.HBitmap);
             AppContext2.GDI32.BitBlt(dc, 0, 0, _multiDrawWidth, _multiDrawHeight, memDc, 0, 0, AppContext2.GDI32.TernaryRasterOperations.SRCCOPY);
-            AppContext2.GDI32.DeleteObject(memDc);
+            DeleteDC(memDc);
             g.ReleaseHdc(dc);
 
         }
@@ -500,9 +504,9 @@ namespace App.Chat
                 }
                 currentHeight += _items[i].height;
             }
-            // A y beyond all items falls back to index 0 and leaves the scrolling offset
+            // A y beyond all items returns the item count and leaves the scrolling offset
             // unchanged.
-            return 0;
+            return _items.Count;
         }
 
         public void ThemeChanged()
@@ -539,7 +543,7 @@ namespace App.Chat
             if (string.IsNullOrEmpty(text)) return;
             // Lone "\n" characters are normalised to the platform newline so pasted text keeps its
             // line breaks.
-            text = text.Replace("\n", Environment.NewLine);
+            text = text.Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
             WinForms.Clipboard.Clear();
             WinForms.Clipboard.SetText(text);
         }
