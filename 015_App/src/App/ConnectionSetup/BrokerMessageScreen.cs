@@ -135,7 +135,7 @@ namespace App.ConnectionSetup
             }
             if (Utils.IsDebugMode)
             {
-                Utils.Log("BrokerMessageScreen", brokerResponceCaseMessage.HasMessage() ? "OK" : brokerResponceCaseMessage.GetMessage(), MessageSeverity.Info);
+                Utils.Log("BrokerMessageScreen", brokerResponceCaseMessage.HasMessage() ? brokerResponceCaseMessage.GetMessage() : "OK", MessageSeverity.Info);
             }
             DialogResult = DialogResult.OK;
         }
@@ -187,8 +187,8 @@ namespace App.ConnectionSetup
             IsDialogOpen = true;
             using (BrokerMessageScreen form = new BrokerMessageScreen(messageInfo))
             {
-                form.CenterToScreen();
                 form.Size = new Size(defaultWidth, defaultHeight);
+                form.CenterToScreen();
                 form.ShowDialog();
             }
 
@@ -244,7 +244,7 @@ namespace App.ConnectionSetup
                         }
                         else if (inputType?.ToLower() == "checkbox")
                         {
-                            string s = await input.GetAttributeAsync<string>("checked"); 
+                            string s = await input.GetCheckedAsync() ? "true" : "false";
                             if (message.radioButtonsValue.Contains(s))
                             {
                                 selectedValue = s;
@@ -262,7 +262,7 @@ namespace App.ConnectionSetup
                         await Task.Run(() => ApplicationContext.TerminalContext().Connection.DCache?.SendBrokerResponse(responseCase));
                         if (Utils.IsDebugMode)
                         {
-                            Utils.Log("BrokerMessageScreen", responseCase.HasMessage() ? "OK" : responseCase.GetMessage(), MessageSeverity.Info);
+                            Utils.Log("BrokerMessageScreen", responseCase.HasMessage() ? responseCase.GetMessage() : "OK", MessageSeverity.Info);
                         }
                     }
                     else if (Utils.IsDebugMode)
