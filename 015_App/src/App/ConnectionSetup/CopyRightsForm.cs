@@ -104,7 +104,6 @@ namespace App.ConnectionSetup
             Name = "CopyRightsScreen";
             Text = global::Charting.Localization2.Translate("screen.about.copyrightLinkLabel");
 
-            ResumeLayout(false);
             SuspendLayout();
 
             separatorScreen = new SeparatorScreen();
@@ -120,6 +119,9 @@ namespace App.ConnectionSetup
 
             separatorScreen.GetContentControls().Add(textArea);
             Controls.Add(separatorScreen);
+
+            ResumeLayout(false);
+            PerformLayout();
         }
     }
 }
