@@ -38,7 +38,7 @@ namespace App.ConnectionSetup {
             string text = null;
             using (RenameDialog dialog = new RenameDialog()) {
                 if (form != null) {
-                    dialog.Parent = form;
+                    dialog.Owner = form;
                 }
 
                 // oldName is kept so the check handler can compare the new name against it.
