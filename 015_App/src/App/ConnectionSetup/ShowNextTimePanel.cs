@@ -76,7 +76,7 @@ namespace App.ConnectionSetup
 
         protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
         {
-            if(checkBoxPanel != null)
+            if(checkBoxPanel != null && height != Height)
             {
                 // The checkbox strip is added on top of the requested size, so the content keeps
                 // its space. For example, a requested height of 200 becomes 235.
