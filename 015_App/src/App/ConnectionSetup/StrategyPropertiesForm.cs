@@ -88,6 +88,7 @@ namespace App.ConnectionSetup
 			// ShowDialog blocks until this dialog closes, so Show returns only after Apply, Cancel
 			// or close.
 			dialog.ShowDialog(owner);
+			dialog.Dispose();
 		}
 
 		protected override void OnFormClosed(FormClosedEventArgs e)
@@ -127,7 +128,7 @@ namespace App.ConnectionSetup
 
 			// A tab with no parameters is hidden; its panel is left without controls.
 			tiMainParams.Visible = hasMainParams;
-			tiInputParams.visible = hasInputs;
+			tiInputParams.Visible = hasInputs;
 
 			if (hasMainParams)
 			{
