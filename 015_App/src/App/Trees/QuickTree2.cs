@@ -127,7 +127,7 @@ namespace App.Trees
             TreeNode lastNode = lastNodeOver;
             base.OnMouseMove(e);
 
-            if (lastNodeOver != null && lastNode != null && lastNode.BoundNodeGraphics != null && lastNode.BoundNodeGraphics.actionButtons != null && !lastNode.BoundNodeGraphics.actionButtons.BoundsActionButtons.Contains(e.X, e.Y))
+            if (lastNode != null && lastNode.BoundNodeGraphics != null && lastNode.BoundNodeGraphics.actionButtons != null && !lastNode.BoundNodeGraphics.actionButtons.BoundsActionButtons.Contains(e.X, e.Y))
             {
                 lastNode.BoundNodeGraphics.actionButtons.HideButtons();
             }
@@ -157,6 +157,9 @@ namespace App.Trees
             // place the box in this control's client area.
             if (!FlattenedNodes.Contains(node))
                 throw new InvalidOperationException("Node from another tree!");
+
+            if (editingTextBox != null)
+                editNodeFinish(true);
 
             editingTextBox = new AdvancedTextBox();
             editingTextBox.Bounds = node.Bounds;

@@ -153,10 +153,13 @@ namespace App.Controls.Trees
             // lets the old node get MouseLeave when the pointer has left its background.
             m_move_node = m_sel_node;
             base.OnMouseMove(e);
-            if (m_sel_node != null)
+            if (m_move_node != null)
             {
-                if (m_move_node != null && m_move_node.Window != null && m_move_node.Window.Elements != null && !m_move_node.Window.Elements.Background.Contains(e.X, e.Y))
+                if (m_move_node.Window != null && m_move_node.Window.Elements != null && !m_move_node.Window.Elements.Background.Contains(e.X, e.Y))
+                {
                     m_move_node.Window.Elements.MouseLeave();
+                    Animation.ElementChanged = true;
+                }
             }
             if (m_sel_node != null && m_sel_node.Window != null && m_sel_node.Window.Elements != null)
             {
@@ -195,6 +198,10 @@ namespace App.Controls.Trees
             if (!AllNodes.Contains(node))
             {
                 throw new InvalidOperationException("Node from another tree!");
+            }
+            if (m_edit_tbox != null)
+            {
+                SaveNodeName(true);
             }
             m_edit_tbox = new AdvancedTextBox
             {
