@@ -80,7 +80,7 @@ namespace App.Controls.Trees
 
             // The previous node's panel is hidden only when the pointer is outside it; a pointer
             // inside the panel keeps it open.
-            if (m_selectedNode != null && m_oldSelectedNode != null &&
+            if (m_oldSelectedNode != null &&
                 m_oldSelectedNode.m_child != null && m_oldSelectedNode.m_child.m_drilldown != null &&
                 !m_oldSelectedNode.m_child.m_drilldown.Bounds.Contains(e.X, e.Y))
             {
