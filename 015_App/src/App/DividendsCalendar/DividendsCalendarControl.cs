@@ -568,13 +568,22 @@ namespace App.DividendsCalendar
 			}
 		}
 
-		private void OnSelectedDateChanged(object sender, EventArgs e)
+		private async void OnSelectedDateChanged(object sender, EventArgs e)
 		{
 			// Cancelling the previous source makes any load still awaiting its response return
 			// without touching the tables; only the latest selection fills them.
 			loadCancellation?.Cancel();
 			loadCancellation = new CancellationTokenSource();
-			LoadDividendsAsync(loadCancellation.Token);
+			CancellationToken token = loadCancellation.Token;
+			try
+			{
+				await LoadDividendsAsync(token);
+			}
+			catch (Exception) when (!token.IsCancellationRequested)
+			{
+				SetLoadingState(isLoading: false);
+				throw;
+			}
 		}
 
 		private void OnExchangeEdited(object sender, ITableItem item, int index, object value, int comboIndex)
