@@ -67,7 +67,8 @@ namespace App.DividendsCalendar
                 case 5:
                 case 6:
                 case 7: return QuickTableComparingType.DATE;
-                case 8: return QuickTableComparingType.NUMERIC;
+                case 8:
+                case 9: return QuickTableComparingType.NUMERIC;
                 default: return QuickTableComparingType.STRING;
             }
         }
@@ -200,7 +201,8 @@ namespace App.DividendsCalendar
                     return item.Amount;
 
                 case 9:
-                    return item.Rate;
+                    // A missing taxation sorts as NaN, since the numeric column type casts the value.
+                    return item.Rate ?? double.NaN;
 
                 default:
                     return null;
@@ -214,13 +216,12 @@ namespace App.DividendsCalendar
         public bool MatchesFilter(List<string> allowedExchanges, DividendsDayType dividendsDayType, DayOfWeek? dayOfWeek)
         {
             bool res = allowedExchanges.Contains(item.Remarks);
-            // Record date has no case here, so it falls to the default arm like any unmatched
-            // type.
             var date = dividendsDayType switch
             {
                 DividendsDayType.Announcement => item.AnnouncementDate,
                 DividendsDayType.Declaration => item.DeclarationDate,
                 DividendsDayType.Ex => item.ExDate,
+                DividendsDayType.Record => item.RecordDate,
                 DividendsDayType.Payment => item.PaymentDate,
                 _ => default
             };

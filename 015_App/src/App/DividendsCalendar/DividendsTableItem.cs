@@ -208,10 +208,9 @@ namespace App.DividendsCalendar
                 case 7:
                     return QuickTableComparingType.DateTime;
                 case 8:
+                case 9:
                     return QuickTableComparingType.Double;
                 default:
-                    // Taxation (column 9) falls here and sorts as a string, even though getValue
-                    // returns a nullable number for it.
                     return QuickTableComparingType.String;
             }
         }
@@ -315,7 +314,8 @@ namespace App.DividendsCalendar
                 case 8:
                     return dividend.GetDividend();
                 case 9:
-                    return dividend.GetTaxation();
+                    // A missing taxation sorts as NaN, since the Double column type casts the value.
+                    return dividend.GetTaxation() ?? double.NaN;
             }
             // Any index outside 0 to 9 gives null. getColumnLabel turns that into an empty string
             // in its default case.
@@ -347,9 +347,11 @@ namespace App.DividendsCalendar
                 case DividendsDayType.PaymentDate:
                     checkedDate = dividend.GetPaymentDate(); break;
 
-                // Day types with no case here, such as a record date, check default(DateTime). Its
-                // weekday is Monday, so these rows pass only when no weekday is set or Monday is
-                // chosen.
+                case DividendsDayType.RecordDate:
+                    checkedDate = dividend.GetRecordDate(); break;
+
+                // Day types with no case here check default(DateTime). Its weekday is Monday, so
+                // these rows pass only when no weekday is set or Monday is chosen.
                 default:
                     checkedDate = new DateTime();  break;
             }
