@@ -56,10 +56,10 @@ namespace App.GainersLosers {
         public object getValue(int column) {
             switch (column) {
                 case 0: return sourceRow.getInstrument();
-                case 1: return sourceRow.getVolume();
                 // A null value becomes NaN so getColumnLabel can show the localized "not
                 // available" text.
-                case 2: return sourceRow.getDailyChange() ?? Double.NaN;
+                case 1: return sourceRow.getDailyChange() ?? Double.NaN;
+                case 2: return sourceRow.getVolume();
                 case 3: return sourceRow.gePrimaryExchange();
                 case 4: return sourceRow.getMarketPrice() ?? Double.NaN;
                 // Any column outside 0 to 4 yields an empty string rather than throwing.
@@ -71,7 +71,7 @@ namespace App.GainersLosers {
             value = getValue(column);
 
             switch (column) {
-            	case 2:
+            	case 1:
                 	// Double.Equals treats NaN as equal to NaN, unlike ==, so this test does catch
                 	// the missing value.
                 	if (!value.Equals(double.NaN)) {
