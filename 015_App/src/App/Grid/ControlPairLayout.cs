@@ -46,8 +46,9 @@ namespace App.Grid
                 Lookup1.Location = new Point(left, Lookup1.Location.Y);
                 Lookup1.Size = new Size(width, Lookup1.Height);
                 // The second control starts after the first control's width plus the 5 pixel gap,
-                // even when the first one is hidden.
-                left += width + 5;
+                // unless the first one is hidden and the second one is visible.
+                if (Lookup1.Visible || Lookup2 == null || !Lookup2.Visible)
+                    left += width + 5;
             }
             if (Lookup2 != null)
             {
