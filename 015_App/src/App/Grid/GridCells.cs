@@ -355,10 +355,11 @@ namespace App.Grid
             if (index >= 0)
             {
                 // A bitmap is loaded and made transparent on every draw; nothing here caches it.
-                Bitmap img = LoadSymbolBitmap(GetImageFileName(index), "small");
-
-                int wCenter = rect.Width / 2 - img.Width / 2;
-                gr.DrawImage(img, rect.Left + wCenter, rect.Top);
+                using (Bitmap img = LoadSymbolBitmap(GetImageFileName(index), "small"))
+                {
+                    int wCenter = rect.Width / 2 - img.Width / 2;
+                    gr.DrawImage(img, rect.Left + wCenter, rect.Top);
+                }
             }
         }
 
@@ -369,7 +370,9 @@ namespace App.Grid
             Rectangle argets = cellBounds;
 
             argets.Y += 2;
-            // Value must be a non-null int; a null or other type makes this cast throw.
+            // A null value draws no symbol; any other non-int type makes this cast throw.
+            if (value == null)
+                return;
             int x = (int)value;
             DrawValue(graphics, x, argets, cellStyle.ForeColor, x);
         }
