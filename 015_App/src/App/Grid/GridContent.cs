@@ -205,7 +205,7 @@ namespace App.Grid
 					// Own reads the reference from row ValueColumn in this same column. Only
 					// double, int and long values are used. Any other type leaves the reference at
 					// 0, which means no bar is drawn.
-					obj = grid[base.ColumnIndex, maximumIndex].Value;
+					obj = DataGridView[base.ColumnIndex, maximumIndex].Value;
 					if (obj is double)
 					{
 						num2 = (double)obj;
@@ -264,9 +264,9 @@ namespace App.Grid
 						rect.Y--;
 						rect.Inflate(0, -4);
 						rect.Width = num4;
-						LinearGradientBrush brush = new LinearGradientBrush(rect, Color.Green, Color.FromArgb(128, 255, 128), LinearGradientMode.Horizontal);
-						graphics.FillRectangle(brush, rect);
-						graphics.DrawRectangle(new Pen(Color.Green), rect);
+						using (LinearGradientBrush brush = new LinearGradientBrush(rect, Color.Green, Color.FromArgb(128, 255, 128), LinearGradientMode.Horizontal))
+							graphics.FillRectangle(brush, rect);
+						graphics.DrawRectangle(Pens.Green, rect);
 						if (cellType == ValueDisplayType.PercentagesWithSpace)
 						{
 							rect.Y++;
@@ -275,11 +275,11 @@ namespace App.Grid
 							// drawn across the whole cell in the bar's colour.
 							if (graphics.MeasureString(text, SpaceFont).Width <= (float)rect.Width)
 							{
-								graphics.DrawString(text, SpaceFont, new SolidBrush(Color.White), rect, stringFormatBalanceSeries);
+								graphics.DrawString(text, SpaceFont, Brushes.White, rect, stringFormatBalanceSeries);
 							}
 							else
 							{
-								graphics.DrawString(text, SpaceFont, new SolidBrush(Color.Green), cellBounds, stringFormatBalanceSeries);
+								graphics.DrawString(text, SpaceFont, Brushes.Green, cellBounds, stringFormatBalanceSeries);
 							}
 						}
 					}
@@ -298,9 +298,9 @@ namespace App.Grid
 						{
 							rect2.Width = 1;
 						}
-						LinearGradientBrush brush2 = new LinearGradientBrush(rect2, Color.Green, Color.FromArgb(128, 255, 128), LinearGradientMode.Horizontal);
-						graphics.FillRectangle(brush2, rect2);
-						graphics.DrawRectangle(new Pen(Color.Green), rect2);
+						using (LinearGradientBrush brush2 = new LinearGradientBrush(rect2, Color.Green, Color.FromArgb(128, 255, 128), LinearGradientMode.Horizontal))
+							graphics.FillRectangle(brush2, rect2);
+						graphics.DrawRectangle(Pens.Green, rect2);
 						bool flag = false;
 						string text2 = null;
 						if (cellType == ValueDisplayType.PercentagesWithSpace)
@@ -309,7 +309,7 @@ namespace App.Grid
 							text2 = Label;
 							if (graphics.MeasureString(text2, SpaceFont).Width <= (float)rect2.Width)
 							{
-								graphics.DrawString(text2, SpaceFont, new SolidBrush(Color.White), rect2, stringFormatBalanceSeries);
+								graphics.DrawString(text2, SpaceFont, Brushes.White, rect2, stringFormatBalanceSeries);
 								flag = true;
 							}
 							rect2.Y--;
@@ -322,14 +322,14 @@ namespace App.Grid
 						{
 							rect2.Width = 1;
 						}
-						LinearGradientBrush brush3 = new LinearGradientBrush(rect2, Color.FromArgb(255, 128, 128), Color.Red, LinearGradientMode.Horizontal);
-						graphics.FillRectangle(brush3, rect2);
-						graphics.DrawRectangle(new Pen(Color.Red), rect2);
+						using (LinearGradientBrush brush3 = new LinearGradientBrush(rect2, Color.FromArgb(255, 128, 128), Color.Red, LinearGradientMode.Horizontal))
+							graphics.FillRectangle(brush3, rect2);
+						graphics.DrawRectangle(Pens.Red, rect2);
 						// If the label did not fit inside the green part, it is drawn across the
 						// whole cell over both parts.
 						if (cellType == ValueDisplayType.PercentagesWithSpace && !flag)
 						{
-							graphics.DrawString(text2, SpaceFont, new SolidBrush(Color.White), cellBounds, stringFormatBalanceSeries);
+							graphics.DrawString(text2, SpaceFont, Brushes.White, cellBounds, stringFormatBalanceSeries);
 						}
 					}
 				}
@@ -355,19 +355,19 @@ namespace App.Grid
 						{
 							rect3.Width = 1;
 						}
-						LinearGradientBrush brush4 = new LinearGradientBrush(rect3, Color.LightSteelBlue, Color.Blue, LinearGradientMode.Horizontal);
-						graphics.FillRectangle(brush4, rect3);
-						graphics.DrawRectangle(new Pen(Color.Blue), rect3);
+						using (LinearGradientBrush brush4 = new LinearGradientBrush(rect3, Color.LightSteelBlue, Color.Blue, LinearGradientMode.Horizontal))
+							graphics.FillRectangle(brush4, rect3);
+						graphics.DrawRectangle(Pens.Blue, rect3);
 						if (cellType == ValueDisplayType.PercentagesWithSpace)
 						{
 							string text3 = Label;
 							if (graphics.MeasureString(text3, SpaceFont).Width <= (float)rect3.Width)
 							{
-								graphics.DrawString(text3, SpaceFont, new SolidBrush(Color.White), rect3, stringFormatBalanceSeries);
+								graphics.DrawString(text3, SpaceFont, Brushes.White, rect3, stringFormatBalanceSeries);
 							}
 							else
 							{
-								graphics.DrawString(text3, SpaceFont, new SolidBrush(Color.Blue), cellBounds, stringFormatBalanceSeries);
+								graphics.DrawString(text3, SpaceFont, Brushes.Blue, cellBounds, stringFormatBalanceSeries);
 							}
 						}
 					}
@@ -387,22 +387,22 @@ namespace App.Grid
 						{
 							rect4.Width = 1;
 						}
-						LinearGradientBrush brush5 = new LinearGradientBrush(rect4, Color.Red, Color.FromArgb(255, 128, 128), LinearGradientMode.Horizontal);
-						graphics.FillRectangle(brush5, rect4);
-						graphics.DrawRectangle(new Pen(Color.Red), rect4);
+						using (LinearGradientBrush brush5 = new LinearGradientBrush(rect4, Color.Red, Color.FromArgb(255, 128, 128), LinearGradientMode.Horizontal))
+							graphics.FillRectangle(brush5, rect4);
+						graphics.DrawRectangle(Pens.Red, rect4);
 						rect4.X += rect4.Width + 2;
 						rect4.Width = (int)((double)cellBounds.Width * num6) - 8;
 						if (rect4.Width == 0)
 						{
 							rect4.Width = 1;
 						}
-						LinearGradientBrush brush6 = new LinearGradientBrush(rect4, Color.LightSteelBlue, Color.Blue, LinearGradientMode.Horizontal);
-						graphics.FillRectangle(brush6, rect4);
-						graphics.DrawRectangle(new Pen(Color.Blue), rect4);
+						using (LinearGradientBrush brush6 = new LinearGradientBrush(rect4, Color.LightSteelBlue, Color.Blue, LinearGradientMode.Horizontal))
+							graphics.FillRectangle(brush6, rect4);
+						graphics.DrawRectangle(Pens.Blue, rect4);
 						if (cellType == ValueDisplayType.PercentagesWithSpace)
 						{
 							string text4 = Label;
-							graphics.DrawString(text4, SpaceFont, new SolidBrush(Color.White), rect4, stringFormatBalanceSeries);
+							graphics.DrawString(text4, SpaceFont, Brushes.White, rect4, stringFormatBalanceSeries);
 						}
 					}
 				}
@@ -435,6 +435,7 @@ namespace App.Grid
 				graphics.DrawString(numberParts[1], AccentFont, brush7, rect5, stringFormatBalanceSeries);
 				rect5.X += (int)graphics.MeasureString(numberParts[1], AccentFont, cellBounds.Width, stringFormatSpaces).Width + 2;
 				graphics.DrawString(numberParts[2], cellStyle.Font, brush8, rect5, stringFormatBalanceSeries);
+				brush8.Dispose();
 				graphics.SetClip(clipBounds);
 			}
 		}
@@ -616,11 +617,15 @@ namespace App.Grid
 				base.Paint(graphics, clipBounds, cellBounds, rowIndex, elementState, value, formattedValue, errorText, cellStyle, advancedBorderStyle, DataGridViewPaintParts.Background | DataGridViewPaintParts.Border | DataGridViewPaintParts.ContentBackground | DataGridViewPaintParts.Focus | DataGridViewPaintParts.SelectionBackground);
 				checkBoxControl.BackColor = (Selected ? cellStyle.SelectionBackColor : cellStyle.BackColor);
 				checkBoxControl.Enabled = !ReadOnly;
-				// A value that is not a bool, such as null or an indeterminate state, keeps
-				// whatever Checked state the last painted cell left on the shared control.
+				// A value that is not a bool, such as null or an indeterminate state, is shown
+				// unchecked.
 				if (value is bool)
 				{
 					checkBoxControl.Checked = (bool)value;
+				}
+				else
+				{
+					checkBoxControl.Checked = false;
 				}
 				checkBoxControl.DrawToBitmap(checkBoxImage, checkBoxControl.Bounds);
 				Rectangle destRect = new Rectangle(cellBounds.X + cellBounds.Width / 2 - checkBoxImage.Width / 2, cellBounds.Y + cellBounds.Height / 2 - checkBoxImage.Height / 2, checkBoxImage.Width, checkBoxImage.Height);
@@ -684,6 +689,10 @@ namespace App.Grid
 				{
 					checkBoxControl.Checked = (bool)value;
 				}
+				else
+				{
+					checkBoxControl.Checked = false;
+				}
 				checkBoxControl.DrawToBitmap(checkBoxImage, checkBoxControl.Bounds);
 				// The image is drawn at the cell's top-left corner, 1 pixel down. The label starts
 				// 20 pixels to the right, past the 16-pixel box.
@@ -699,7 +708,8 @@ namespace App.Grid
 				{
 					text = ((RowTag)Tag).Name;
 				}
-				graphics.DrawString(text, cellStyle.Font, new SolidBrush((elementState & DataGridViewElementStates.Selected) == DataGridViewElementStates.Selected ? cellStyle.SelectionForeColor : cellStyle.ForeColor), rect, LabeledCheckBoxCell.textFormat);
+				using (SolidBrush textBrush = new SolidBrush((elementState & DataGridViewElementStates.Selected) == DataGridViewElementStates.Selected ? cellStyle.SelectionForeColor : cellStyle.ForeColor))
+					graphics.DrawString(text, cellStyle.Font, textBrush, rect, LabeledCheckBoxCell.textFormat);
 			}
 			catch
 			{
