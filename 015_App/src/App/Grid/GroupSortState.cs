@@ -67,9 +67,9 @@ namespace App.Grid {
         public void ClearGrouping(ItemSelectionMode groupLevel)
         {
             int num = (int)groupLevel;
-            // The loop runs from num up to 3 - num, so for num 0 all three slots clear, for 1 only
-            // slot 1, and for 2 or more none.
-            for (int i = num; i < 3 - num; i++)
+            // The loop runs from num up to the last slot, so the given level and every deeper
+            // level clear.
+            for (int i = num; i < 3; i++)
             {
                 this.GroupColumns[i] = -1;
             }
