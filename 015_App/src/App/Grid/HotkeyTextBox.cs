@@ -194,6 +194,7 @@ namespace App.Grid
         {
             // Escape cancels and Enter completes, but the key is still handled below, so the text
             // may change after the event is raised.
+            enterPressed = false;
             if(EditCanceled != null)
             {
                 if(e.KeyCode == Keys.Escape)
