@@ -98,6 +98,79 @@ namespace Tests.Connect006
             }
         }
 
+        /// <summary>
+        /// A trading calendar (85) whose session period allows operations by a list of two parts ("1;0",
+        /// opening allowed, modifying not) decodes, and its period allows opening only.
+        /// </summary>
+        [Fact]
+        public void CalendarPeriodWithTwoAllowedOperationsDecodes()
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            FieldSet calendar = new FieldSet();
+            calendar.SetShort(f.MsgType, 85);
+            calendar.SetLong(f.Id, 1);
+            FieldSet period = new FieldSet(20);
+            period.SetLong(f.Id, 2);
+            period.SetString(f.SessionAllowedOperations, "1;0");
+            calendar.AddGroup(period);
+
+            var message = (App.Alerts.SessionCalendarMessage)new App.Decoders.TradingCalendarDecoder().ConvertFields(calendar)[0];
+            Assert.Equal(com.TalnoNor.Trading.cache.SessionOpeartions.Open, message.Periods[0].AllowedOperations);
+        }
+
+        /// <summary>
+        /// A byte block (tag 2) written ahead of another field reads back as it was written: its
+        /// lead byte, its two length bytes and its payload; and the field after it keeps its value.
+        /// </summary>
+        [Fact]
+        public void ByteBlockReadsBackWithItsHeaderAndTheFieldAfterIt()
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            // Lead byte 2: a two-byte length follows (little-endian, 3), then the 3 payload bytes.
+            byte[] block = { 2, 3, 0, 0xA1, 0xA2, 0xA3 };
+            FieldSet message = new FieldSet();
+            message.SetValue(f.GarrivikMessage, block);
+            message.SetString(f.Login, "demo");
+
+            BinaryBuffer buffer = new BinaryBuffer();
+            message.Write(buffer, int.MaxValue);
+            FieldSet read = new FieldSet();
+            read.Read(new BinaryBuffer(buffer.ToArray()));
+
+            Assert.Equal(block, (byte[])read.GetValue(f.GarrivikMessage));
+            Assert.Equal("demo", read.GetString(f.Login));
+        }
+
+        /// <summary>
+        /// The plug-in's socket reader reports the connection lost as soon as the server closes it
+        /// (a read of no bytes), without waiting for a ping to fail.
+        /// </summary>
+        [Fact]
+        public void ReaderReportsTheLossWhenTheServerCloses()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                Socket client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                client.Connect((IPEndPoint)listener.LocalEndpoint);
+                Socket server = listener.AcceptSocket();
+                using (ManualResetEventSlim lost = new ManualResetEventSlim())
+                using (SocketConnection reader = new SocketConnection(client, new NetworkStream(client, true), "codec"))
+                {
+                    reader.Proc = new Bodies();
+                    reader.ConnectionLost += sender => lost.Set();
+                    server.Shutdown(SocketShutdown.Both);
+                    server.Close();
+                    Assert.True(lost.Wait(5000));
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
         private static byte[] Frame(FieldSet message)
         {
             BinaryBuffer buffer = new BinaryBuffer();

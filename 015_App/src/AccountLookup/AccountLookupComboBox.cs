@@ -887,7 +887,7 @@ namespace AccountLookup
                     }
                     // An account placed directly under a group, not under a user node, becomes the
                     // entry for its user id, so the next account of that user is nested under it.
-                    if (optimizationStructure != null && groupNode != null && (groupNode.Object as ObjectInfo).UserID == null)
+                    if (optimizationStructure != null && groupNode != null && account.UserID != null && (groupNode.Object as ObjectInfo).UserID == null)
                     {
                         optimizationStructure[account.UserID] = accountNode;
                     }
@@ -1226,8 +1226,8 @@ namespace AccountLookup
                     enabledForms.ForEach(f => f.Enabled = true);
 
                     #region getting result
-                    // A result is produced only if OK or a double-click set accountChosen. Cancel,
-                    // Escape or closing the dialog gives an empty list.
+                    // A result is produced only if OK, a double-click or Return set accountChosen.
+                    // Cancel, Escape or closing the dialog gives an empty list.
                     if (sharedForm.accountChosen)
                     {
                         List<T> result;
@@ -1236,7 +1236,8 @@ namespace AccountLookup
                         if (!sharedForm.ShowSelectionFooter)
                         {
                             result = new List<T>();
-                            result.Add(sharedForm.GetSelectedItem());
+                            var selectedItem = sharedForm.GetSelectedItem();
+                            if (selectedItem != null) result.Add(selectedItem);
                         }
                         else
                         {
@@ -1246,9 +1247,9 @@ namespace AccountLookup
                     }
                     #endregion
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    Utils.LogException(ex);
                 }
                 finally
                 {
@@ -1314,7 +1315,11 @@ namespace AccountLookup
 
                     return;
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    Utils.LogException(ex);
+                    ClearActiveLookup();
+                }
                 finally
                 {
                     sharedForm.suppressEvents = false;
@@ -1426,8 +1431,13 @@ namespace AccountLookup
                     {
                         return;
                     }
+                    // Without checkboxes Return picks the node as a double-click does; in dialog mode
+                    // there is no active lookup, so the dialog reads the highlighted node.
+                    if (!footerVisible)
+                    {
+                        accountChosen = true;
+                    }
                     HideForm();
-                    // In dialog mode there is no active lookup, so Return only hides the form.
                     if (ActiveLookup != null && accountTree.SelectedNode != null && accountTree.SelectedNode.Object is ObjectInfo)
                     {
                         ActiveLookup.SelectedItem = (accountTree.SelectedNode.Object as ObjectInfo).Object;

@@ -540,7 +540,7 @@ namespace AccountLookup
         {
             // The text box is hidden only in compact mode with more than one instrument selected
             // and not "All"; in that case OnPaint draws the "N Items (...)" summary instead.
-            bool mustVisible = !isCompact || LookupDataProvider.SelectedInstruments.Count <= 1 || LookupDataProvider != null && LookupDataProvider.IsAllSelected;
+            bool mustVisible = !isCompact || LookupDataProvider == null || LookupDataProvider.SelectedInstruments.Count <= 1 || LookupDataProvider.IsAllSelected;
             txtSymbol.Visible = mustVisible;
         }
 
@@ -1405,9 +1405,9 @@ namespace AccountLookup
 
             AutocompleteItemsProperty = new ArrayListCustom();
             // The "All" pseudo-instrument is offered only in compact mode with all-symbols
-            // allowed, and only when the typed pattern is a substring of "All" (an empty pattern,
-            // "A", "LL"); the text box is upper-cased, so "ALL" itself does not match here.
-            if (isCompact && allowAllSymbols && "All".Contains(patern) && allSymbolsInstrument != null)
+            // allowed, and only when the typed pattern is a substring of "All" in any case (an
+            // empty pattern, "A", "LL", "ALL"), as the text box is upper-cased.
+            if (isCompact && allowAllSymbols && "All".IndexOf(patern, StringComparison.OrdinalIgnoreCase) >= 0 && allSymbolsInstrument != null)
             {
                 AutocompleteItemsProperty.Add(allSymbolsInstrument);
             }
@@ -1639,7 +1639,7 @@ namespace AccountLookup
             {
                 try
                 {
-                    Graphics graphics = this.CreateGraphics();
+                    using (Graphics graphics = this.CreateGraphics())
                     for (int i = 0; i < AutocompleteItemsProperty.Count; i++)
                     {
                         Instrument2 instrument = AutocompleteItemsProperty[i] as Instrument2;
