@@ -32,7 +32,7 @@ namespace App.Grid
         }
         protected override void OnEnter(int rowIndex, bool throughMouseClick)
         {
-            savedValue = (bool)base.Value;
+            savedValue = base.Value is bool && (bool)base.Value;
             base.OnEnter(rowIndex, throughMouseClick);
         }
         public LabeledCheckBoxCell()
@@ -67,6 +67,7 @@ namespace App.Grid
             SolidBrush brush = new SolidBrush(((elementState & DataGridViewElementStates.Selected) == DataGridViewElementStates.Selected) ? cellStyle.SelectionForeColor : cellStyle.ForeColor);
 
             graphics.DrawString(text, cellStyle.Font, brush, layoutRectangle, textFormat);
+            brush.Dispose();
         }
         public string caption = "";
         protected override void OnContentClick(DataGridViewCellEventArgs e)
