@@ -402,6 +402,7 @@ namespace App.Grid
             {
                 linkColor = value;
                 // A new brush is created on every set, so LinkBrush always matches LinkColor.
+                if (linkBrush != null) linkBrush.Dispose();
                 linkBrush = new SolidBrush(value);
             }
         }
@@ -688,7 +689,12 @@ namespace App.Grid
             {
                 // The menu is rebuilt on every show, so items and text boxes from an earlier show
                 // are discarded.
+                ToolStripItem[] _oldItems = new ToolStripItem[filterDropDown.Items.Count];
+                filterDropDown.Items.CopyTo(_oldItems, 0);
                 filterDropDown.Items.Clear();
+                foreach (ToolStripItem _oldItem in _oldItems) _oldItem.Dispose();
+                lessTextBox = null;
+                moreTextBox = null;
                 System.Windows.Forms.ToolStripMenuItem _toolStripMenuItem;
                 switch (CurrentFilterMode)
                 {
@@ -901,9 +907,9 @@ namespace App.Grid
             if (_tstb != null)
             {
                 double _val;
-                // Text that does not parse as a double returns early without marking the filter as
-                // changed or recolouring the label.
-                if (!string.IsNullOrEmpty(_tstb.Text) && !double.TryParse(_tstb.Text, out _val))
+                // Outside Date mode, text that does not parse as a double returns early without
+                // marking the filter as changed or recolouring the label.
+                if (CurrentFilterMode != ValueFormat.Date && !string.IsNullOrEmpty(_tstb.Text) && !double.TryParse(_tstb.Text, out _val))
                 {
                     allowFilterUpdate = true;
                     return;
