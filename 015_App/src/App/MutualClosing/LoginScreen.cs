@@ -512,10 +512,10 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 				errorLabel.Visible = true;
 				loginIdTextBox.Enabled = (passwordTextBox.Enabled = (tokenTextBox.Enabled = false));
 				customerNoTextBox.Enabled = false;
-				// With no active connection the picker is hidden and disabled, and only the
-				// disabled login button remains.
-				connectionsComboBox.Visible = false;
-				connectionsComboBox.Enabled = false;
+				// With no active connection the picker stays shown and enabled, so a connection
+				// can be picked.
+				connectionsComboBox.Visible = connectionsComboBox.Items.Count > 0;
+				connectionsComboBox.Enabled = true;
 				connectingLabel.Visible = false;
 				break;
 			case LoginStatus.NoConnections:
@@ -676,7 +676,9 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		// left outside the new list.
 		DisconnectActive();
 		connections = TradeHistory.TradeApplication.Instance.Connections;
+		isUpdating = true;
 		LoadConnections();
+		isUpdating = false;
 	}
 
 	private void ShowActiveConnection()
@@ -705,6 +707,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 				break;
 			case LoginScreenMode.Token:
 				loginIdTextBox.Visible = (passwordTextBox.Visible = false);
+				tokenTextBox.Visible = true;
 				break;
 			case LoginScreenMode.None:
 				loginIdTextBox.Visible = (passwordTextBox.Visible = (tokenTextBox.Visible = false));
@@ -919,7 +922,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			}
 			// This check runs after the code mapping, so a localised text from that mapping can
 			// also be replaced here if it contains the phrase.
-			if (reason.ToLower().Contains("terminal type error"))
+			if (reason != null && reason.ToLower().Contains("terminal type error"))
 			{
 				reason = global::Charting.Localization2.Translate("screen.login.wrong_terminal");
 			}

@@ -488,10 +488,10 @@ namespace App.Gui.Login
                             processLine1.Visible = false;
                             errorLabel.Visible = brandingLoginMessageLabel.Visible = !processLine1.Visible;
                             LoginNameBox.Enabled = PasswordBox.Enabled = securityTokenBox.Enabled = false;
-                            // NotSelected hides the selector right after enabling it, so the final
-                            // state is hidden and disabled.
-                            connectionsComboBox.Visible = false;
-                            connectionsComboBox.Enabled = false;
+                            // NotSelected keeps the selector shown and enabled, so a connection
+                            // can be picked.
+                            connectionsComboBox.Visible = connectionsComboBox.Items.Count > 0;
+                            connectionsComboBox.Enabled = true;
                             connectingLabel.Visible = false;
                             break;
                         }
@@ -632,7 +632,9 @@ namespace App.Gui.Login
         {
             DisconnectIfNeeded();
             connectionList = AppContext.CurrentUser().GetConnectionList();
+            isConnectionsComboBoxChanging = true;
             InitConnectionsComboBox();
+            isConnectionsComboBoxChanging = false;
         }
 
         /// <summary>
@@ -667,6 +669,7 @@ namespace App.Gui.Login
                     case LoginScreenMode.WithToken:
                         {
                             this.LoginNameBox.Visible = this.PasswordBox.Visible = false;
+                            this.securityTokenBox.Visible = true;
                             break;
                         }
                     case LoginScreenMode.NoCredential:
@@ -935,11 +938,15 @@ namespace App.Gui.Login
                 connection = connectionList.Connect();
             }, tocken);
 
-            // If cancelled, the method returns without touching controls, because the form may
-            // already be closing. Cancellation that happens before the task starts makes the await
-            // throw instead, and that exception escapes this async void method.
+            // If cancelled, the cancel flag is reset and the form returns to its idle state unless
+            // it has already been disposed. Cancellation that happens before the task starts makes
+            // the await throw instead, and that exception escapes this async void method.
             if (tocken.IsCancellationRequested)
+            {
+                cancelRequested = false;
+                if (!IsDisposed) SetStatus(LoginStatus.Ready);
                 return;
+            }
             // The source is cleared only after a successful await, so cancelButton_Click and
             // FormClosing can still cancel an attempt that is in flight.
             loginCancellation = null;
@@ -1063,7 +1070,7 @@ namespace App.Gui.Login
                             // This matches case-insensitively on a fragment of the server text, so
                             // it also applies to JSON errors whose code is not one of the three
                             // above.
-                            if (res.ToLower().Contains("terminal type error"))
+                            if (res != null && res.ToLower().Contains("terminal type error"))
                             {
                                 res = Localizer.GetString("screen.login.wrong_terminal");
                             }
