@@ -71,9 +71,8 @@ namespace App.Gui.Login
             ApplyLocalization();
 
             // Each optional row moves everything below it down. Power of attorney adds 24 to
-            // offset. Received-by adds another 24, and panel1 grows by the running offset each
-            // time. With both enabled, the form and the lower controls move 48 and panel1 grows 24
-            // + 48 = 72.
+            // offset. Received-by adds another 24, and panel1 grows by 24 each time. With both
+            // enabled, the form and the lower controls move 48 and panel1 grows 24 + 24 = 48.
             int offset = 0;
             bool powerOfAttorneyEnabled = ChannelFeatures.IsEnabled();
             if (powerOfAttorneyEnabled)
@@ -101,7 +100,7 @@ namespace App.Gui.Login
                 receivedByLabel.Location = new Point(receivedByLabel.Location.X, receivedByLabel.Location.Y + offset);
                 receivedByList.Location = new Point(receivedByList.Location.X, receivedByList.Location.Y + offset);
                 offset += 24;
-                panel1.Height += offset;
+                panel1.Height += 24;
             }
             else
             {
@@ -209,7 +208,7 @@ namespace App.Gui.Login
             bool hasSell = false;
             string accountId = "-1";
             string instrumentName = "";
-            double netAmount = 0d;
+            decimal netAmount = 0m;
             // The product type is taken from the first element, so the loop compares every
             // position against it, the first one included.
             ProductType productType = ((Order)list[0]).ProductType;
@@ -250,11 +249,11 @@ namespace App.Gui.Login
                 }
                 if (order.GetSide() == 10000)
                 {
-                    netAmount += order.Amount;
+                    netAmount += (decimal)order.Amount;
                 }
                 if (order.GetSide() == 10001)
                 {
-                    netAmount -= order.Amount;
+                    netAmount -= (decimal)order.Amount;
                 }
             }
 
@@ -265,7 +264,7 @@ namespace App.Gui.Login
                 return hasBuy && hasSell;
             }
 
-            return hasBuy && hasSell && netAmount == 0d;
+            return hasBuy && hasSell && netAmount == 0m;
         }
 
         /// <summary>
