@@ -50,6 +50,10 @@ namespace App.Heatmap {
             symbolFont = ThemeManager.Instance().GetFonts().GetLargeFont();
             descriptionFont = ThemeManager.Instance().GetFonts().GetMediumFont();
             bottomFont = ThemeManager.Instance().GetFonts().GetHeaderFont();
+            sectorBackgroundBrush?.Dispose();
+            sectorFontBrush?.Dispose();
+            symbolFontBrush?.Dispose();
+            backgroundBrush?.Dispose();
             sectorBackgroundBrush = new SolidBrush(viewSettings.SectorLevelBackgroundColor);
             sectorFontBrush = new SolidBrush(viewSettings.SectorLevelFontColor);
             symbolFontBrush = new SolidBrush(viewSettings.SymbolLevelFontColor);
@@ -190,13 +194,11 @@ namespace App.Heatmap {
         /// </summary>
         private void DrawRow(Graphics gr, Rectangle rectangle, int arc, Brush brush, InfoRow curRectInfo, InfoRow topRectInfo, InfoRow bottomRectInfo) {
             CornerStyle e315 = CornerStyle.None;
-            if (topRectInfo == curRectInfo || bottomRectInfo == curRectInfo) {
-                if (topRectInfo == InfoRow.Sector) {
-                    e315 |= CornerStyle.Top;
-                }
-                if (bottomRectInfo == InfoRow.MarketCap) {
-                    e315 |= CornerStyle.Bottom;
-                }
+            if (topRectInfo == curRectInfo && topRectInfo == InfoRow.Sector) {
+                e315 |= CornerStyle.Top;
+            }
+            if (bottomRectInfo == curRectInfo && bottomRectInfo == InfoRow.MarketCap) {
+                e315 |= CornerStyle.Bottom;
             }
             rectangle.Height += 1; //否則可能會露出基底螢幕顏色(ToolsUIConsumer的背景)
             ThemeManager.DrawRoundedRectangle(gr, rectangle, arc, null, brush, Color.Empty, null, false, null, null, e315, Point.Empty, 2, 0);
