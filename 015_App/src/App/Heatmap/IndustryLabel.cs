@@ -73,7 +73,9 @@ namespace App.Heatmap
         public override void ApplySettings()
         {
             labelFont = ThemeManager.GetCurrentTheme().GetFonts().GetIndustryFont();
-            // New brushes are made on every call and the old ones are not disposed here.
+            // New brushes are made on every call; the ones made by an earlier call are disposed first.
+            fillBrush?.Dispose();
+            textBrush?.Dispose();
             fillBrush = new SolidBrush(settings.IndustryLevelBackgroundColor);
             textBrush = new SolidBrush(settings.IndustryLevelFontColor);
         }

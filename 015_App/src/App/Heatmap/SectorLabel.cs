@@ -57,8 +57,13 @@ namespace App.Heatmap
         public override void ApplySettings()
         {
             this.labelFont = ThemeManager.GetCurrentTheme().GetFonts().GetSectorFont();
+            if (this.fillBrush != null)
+            {
+                textBrush?.Dispose();
+                this.fillBrush.Dispose();
+            }
             textBrush = new SolidBrush(settings.SectorLevelFontColor);
-            // New brushes are made on every call and the old ones are not disposed here.
+            // New brushes are made on every call; the ones made by an earlier call are disposed first.
             this.fillBrush = new SolidBrush(settings.SectorLevelBackgroundColor);
         }
     }
