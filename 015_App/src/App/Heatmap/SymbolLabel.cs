@@ -129,6 +129,8 @@ namespace App.Heatmap
 			// Background comes from the company item, not from settings, so this needs to run
 			// again when that colour changes.
 			var backgroundColor = companyItem.GetBackgroundColor();
+			backgroundBrush?.Dispose();
+			textBrush?.Dispose();
 			backgroundBrush = new SolidBrush(backgroundColor);
 			textBrush = new SolidBrush(settings.SymbolLevelFontColor);
 		}
