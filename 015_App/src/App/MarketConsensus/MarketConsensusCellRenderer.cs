@@ -41,8 +41,11 @@ namespace App.MarketConsensus
             set
             {
                 barColor = value;
-                // A new SolidBrush is made on each set. The old one is not disposed.
+                // A new SolidBrush is made on each set. The old one is disposed.
+                var oldBrush = barBrush;
                 barBrush = new SolidBrush(value);
+                if (oldBrush != null)
+                    oldBrush.Dispose();
             }
         }
 
@@ -265,6 +268,15 @@ namespace App.MarketConsensus
         {
             if (!disposed)
             {
+                if (disposing)
+                {
+                    if (barBrush != null)
+                        barBrush.Dispose();
+                    if (valueFormat != null)
+                        valueFormat.Dispose();
+                    if (nameFormat != null)
+                        nameFormat.Dispose();
+                }
                 disposed = true;
             }
         }
