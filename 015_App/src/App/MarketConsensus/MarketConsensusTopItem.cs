@@ -29,6 +29,11 @@ namespace App.MarketConsensus
         /// </summary>
         private static ColumnParams[] columns;
 
+        /// <summary>
+        /// The column items for this quick table when it lists short rows.
+        /// </summary>
+        private static ColumnParams[] shortColumns;
+
         private string itemId;
         /// <summary>
         /// Chooses the header label: top long or top short.
@@ -57,6 +62,22 @@ namespace App.MarketConsensus
             };
 
             columns = new ColumnParams[]
+            {
+                new ColumnParams("",
+                                 105,
+                                 ColumnKind.CENTER,
+                                 false,
+                                 true,
+                                 false,
+                                 false,
+                                 false,
+                                 0.0,
+                                 30,
+                                 ColumnAlignment.Default,
+                                 true)
+            };
+
+            shortColumns = new ColumnParams[]
             {
                 new ColumnParams("",
                                  105,
@@ -105,10 +126,9 @@ namespace App.MarketConsensus
         /// <param name="i">The column index.</param>
         public ColumnParams GetColumnParams(int i)
         {
-            // ColumnParams is used here as a reference type, so setting Label changes the shared
-            // static column. Long and short rows overwrite it in turn, and the last one asked
-            // wins.
-            ColumnParams qtd = columns[i];
+            // ColumnParams is used here as a reference type, so long and short rows each use
+            // their own static column and always set the same label on it.
+            ColumnParams qtd = isLongItem ? columns[i] : shortColumns[i];
             if (isLongItem)
             {
                 qtd.Label = "panel.Algorithm.MarketConsensus.TopLong";
