@@ -39,13 +39,13 @@ namespace Screens
                     additionalErrorPanel.Visible = true;
                     additionalErrorLabel.Text = additionalError;
                     additionalErrorPanel.Height = additionalErrorLabel.Height + additionalErrorLabel.Top;
-                    // The panel is kept at least 40 px high. The icon is centred using a height of
-                    // 22, so a 40 px panel puts it at (40 - 22) / 2 = 9.
+                    // The panel is kept at least 40 px high. The icon is centred using its own height
+                    // of 32, so a 40 px panel puts it at (40 - 32) / 2 = 4.
                     if (additionalErrorPanel.Height < 40)
                     {
                         additionalErrorPanel.Height = 40;
                     }
-                    additionalErrorsPictureBox.Top = (additionalErrorPanel.Height - 22) / 2;
+                    additionalErrorsPictureBox.Top = (additionalErrorPanel.Height - additionalErrorsPictureBox.Height) / 2;
                 }
                 else
                 {
@@ -100,7 +100,7 @@ namespace Screens
         public static void OpenModifyScreen(OrderTypes.PositionBase order, double offset, bool slSelected, bool tpSelected, bool isByGroup, bool isQuickSLTP, string focusedControl = null, PlacedFrom placedFrom = PlacedFrom.OTHER /* not given: the enum's default, as the modify panel's own */)
         {
             // A null order leaves the id empty, which ActivateExisting compares against each open
-            // screen's order id.
+            // screen's id (its group id for a group screen, else its order id).
             string currentID = "";
             if (order != null)
             {
@@ -155,7 +155,7 @@ namespace Screens
                 if (Application.OpenForms[i] is ModifyOrderScreen)
                 {
                     ModifyOrderScreen screen = Application.OpenForms[i] as ModifyOrderScreen;
-                    if (CurrentID == screen.modifyPanel.Position.GetOrderID())
+                    if (CurrentID == (screen.modifyPanel.IsByGroup ? screen.modifyPanel.Position.GetGroupId().ToString() : screen.modifyPanel.Position.GetOrderID()))
                     {
                         screen.Activate();
                         screen.Focus();

@@ -30,12 +30,12 @@ namespace App.ModifyOrders {
                     errorPanel.Visible = true;
                     errorLabel.Text = errorText;
                     errorPanel.Height = errorLabel.Height + errorLabel.Top;
-                    // The panel is kept at least 40 pixels high so the 22-pixel icon fits, and the
-                    // icon is centred vertically: for a height of 40 its top is 9.
+                    // The panel is kept at least 40 pixels high so the 32-pixel icon fits, and the
+                    // icon is centred vertically: for a height of 40 its top is 4.
                     if (errorPanel.Height < 40) {
                         errorPanel.Height = 40;
                     }
-                    errorPictureBox.Top = (errorPanel.Height - 22) / 2;
+                    errorPictureBox.Top = (errorPanel.Height - errorPictureBox.Height) / 2;
                 } else {
                     errorPanel.Visible = false;
                 }
@@ -115,10 +115,9 @@ namespace App.ModifyOrders {
             for (int i = 0; i < Application.OpenForms.Count; i++) {
                 if (Application.OpenForms[i] is ModifyOrderForm) {
                     ModifyOrderForm mod = Application.OpenForms[i] as ModifyOrderForm;
-                    // For a group dialog CurrentID holds the group id, but it is compared with the
-                    // order id of the open panel, so a group dialog is matched only when the two
-                    // strings happen to be equal.
-                    if (CurrentID == mod.modifyPanel.OrderPosition.GetId()) {
+                    // For a group dialog CurrentID holds the group id, so it is compared with the
+                    // group id of an open group panel and with the order id otherwise.
+                    if (CurrentID == (mod.modifyPanel.IsByGroup ? mod.modifyPanel.OrderPosition.GetGroupId().ToString() : mod.modifyPanel.OrderPosition.GetId())) {
                         mod.Activate();
                         mod.Focus();
                         mod.BringToFront();
