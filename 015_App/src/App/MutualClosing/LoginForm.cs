@@ -46,7 +46,7 @@ public class LoginForm : Form, CellBase
     /// </summary>
     protected override void WndProc(ref Message m)
     {
-        if (m.Msg == 274 && m.WParam.ToInt32() == 61488)
+        if (m.Msg == 274 && (m.WParam.ToInt32() & 0xFFF0) == 61488)
         {
             return;
         }

@@ -111,7 +111,7 @@ namespace App.Gui.Login
             if (m.Msg == 274)
             {
                 int num = m.WParam.ToInt32();
-                if (num == 61488)
+                if ((num & 0xFFF0) == 61488)
                 {
                     return;
                 }
