@@ -93,9 +93,9 @@ namespace App.MutualClosing
 					
 					yAdd += 25;
 					
-					// panel1 grows by the running yAdd, not just 25. With both features on it
-					// grows 25 + 50, which is 75 in total.
-					panel1.Height += yAdd;
+					// panel1 grows by this row's 25. With both features on it grows 25 + 25,
+					// which is 50 in total.
+					panel1.Height += 25;
 				}
 				else
 				{
@@ -694,13 +694,13 @@ namespace App.MutualClosing
 			}
 
 			/// <summary>
-			/// The dialog closes as soon as the request is sent. OnPositionsClosed later shows the
-			/// result status and calls Close again.
+			/// The dialog is hidden as soon as the request is sent. OnPositionsClosed later shows the
+			/// result status and calls Close.
 			/// </summary>
 			private void closeButton_Click(object sender, System.EventArgs e)
 			{
 				SubmitSelected();
-				Close();
+				Hide();
 			}
 
 			private void cancelButton_Click(object sender, System.EventArgs e)
