@@ -417,7 +417,10 @@ namespace App.Panels
             // The first status item shows only its icon and no text.
             if (!eApt.IsEditArea)
             {
-                e.Graphics.DrawString(itemVe.Text, font, new SolidBrush(e.ForeColor), rect, StringFormat.GenericDefault);
+                using (var brush = new SolidBrush(e.ForeColor))
+                {
+                    e.Graphics.DrawString(itemVe.Text, font, brush, rect, StringFormat.GenericDefault);
+                }
             }
         }
 
