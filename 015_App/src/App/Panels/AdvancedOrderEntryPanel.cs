@@ -226,11 +226,15 @@ namespace App.Panels
             // The order entry is read-only when detached or when zfn is set.
             var isDocked = IsDetached || zfn;
 
-            // The padding is only set here when isDocked is true. It is never reset when that
-            // turns false.
+            // The header padding is set while isDocked is true and goes back to the default padding
+            // when that turns false.
             if (isDocked)
             {
                 SetPanelPadding(new System.Windows.Forms.Padding(1, 30, 1, 1));
+            }
+            else
+            {
+                SetPanelPadding(new System.Windows.Forms.Padding(1, 1, 1, 1));
             }
 
             if (advancedOE != null)
