@@ -113,7 +113,7 @@ namespace App.Panels
                         // Dragging starts only after the pointer has moved more than 1 pixel on
                         // either axis from the press point, so a plain click on the caption does
                         // not begin a native move.
-                        if (Math.Abs(app.PointToScreen(ptt).X - clickPoint.X) > 1 || Math.Abs(app.PointToScreen(ptt).Y - clickPoint.Y) > 1)
+                        if (Math.Abs(ptt.X - clickPoint.X) > 1 || Math.Abs(ptt.Y - clickPoint.Y) > 1)
                         {
                             // The panel is moved under the cursor first, and mouse capture and the
                             // start point are cleared, so the system move loop that follows begins
@@ -347,9 +347,9 @@ namespace App.Panels
                         item.isPropagatingAccounts = true;
                         item.AccountLinking_In(accounts, app);
                     }
-                    catch
+                    catch (Exception exc)
                     {
-
+                        Utils.LogException(exc);
                     }
                     finally
                     {
@@ -396,9 +396,9 @@ namespace App.Panels
                             item.isPropagatingSymbols = true;
                             item.SymbolLinking_In(symbolDescr, null);
                         }
-                        catch
+                        catch (Exception exc)
                         {
-
+                            Utils.LogException(exc);
                         }
                         finally
                         {
