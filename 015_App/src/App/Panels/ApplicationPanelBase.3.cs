@@ -215,10 +215,10 @@ namespace App.Panels
 		private bool UpdateMenuAvailability()
 		{
 			bool shown = false;
+            bool visibleItem = false;
 			for(int i=0;i < pendingCallback.Items.Count;i++)
 			{
 				ChartMenuItem element=pendingCallback.Items[i] as ChartMenuItem;
-                bool visibleItem = false;
 				if(element != null && element.Tag != null)
 				{
 					PanelCommand action=(PanelCommand)element.Tag;
@@ -262,7 +262,7 @@ namespace App.Panels
 					if (element.Available)
 					{
 						shown = true;
-                        if (action != PanelCommand.ShowToolBar && element.Visible) visibleItem = true;
+                        if (action != PanelCommand.ShowToolBar) visibleItem = true;
 					}
 				}
                 var separator = pendingCallback.Items[i] as ToolStripSeparator;
@@ -270,15 +270,15 @@ namespace App.Panels
                 {
                     // Show the separator only when the toolbar item can appear and some earlier
                     // command item is visible, so it never sits alone at the top or the bottom.
-                    // visibleItem is reset for every item, so only a command just before the
-                    // separator can make it visible.
+                    // visibleItem stays set once any command item before the separator is
+                    // available (Visible reads false while the menu is closed).
                     separator.Visible = toolBarAvailable & visibleItem;
                     separator.Available = toolBarAvailable & visibleItem;
                 }
 			}	
             // While the shared menu is open, isPopupSuppressed stays true; OnMenuClosed clears it
             // when the menu closes.
-            isPopupSuppressed = true;
+            if (shown) isPopupSuppressed = true;
             return shown;            
 		}
 
