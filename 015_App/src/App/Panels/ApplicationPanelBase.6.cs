@@ -1001,6 +1001,7 @@ namespace App.Panels
 
                 this.findTarget.SearchRequested += new SearchHandler(table.FindAndSelect);
                 this.findTarget.SearchCleared += new RefreshHandler(table.ClearSearch);
+                this.findTarget.NavigateRequested += new NavigateHandler(table.NavigateMatch);
                 this.findTarget.LayoutRequested += new LayoutHandler(SetUpSearchControl);
             }
 
