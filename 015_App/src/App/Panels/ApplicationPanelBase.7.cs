@@ -223,9 +223,9 @@ namespace App.Panels {
 
         filterChanged(this, EventArgs.Empty);
       } 
-      catch
+      catch (Exception ex)
       {
-
+        Utils.ShowException(ex);
       } 
     }
 
@@ -346,10 +346,9 @@ namespace App.Panels {
                                 + spliter
                                 + (aggregateByCurrency ? "" : ((Position)position).GetAccount().Currency);
         if (((Position)position).GetInstrument().isForexSymbol()) {
-          // ContainsKey and the indexer run outside the lock, so a bucket removed in between makes
-          // the indexer throw; only the insert below is locked.
-          if (exposureBuckets.ContainsKey(bommitingKey)) {
-            CurrencyExposure account = exposureBuckets[bommitingKey];
+          // The lookup runs outside the lock as a single TryGetValue; only the insert below is
+          // locked.
+          if (exposureBuckets.TryGetValue(bommitingKey, out CurrencyExposure account)) {
             account.addPosition(position);
             account.fireUpdate();
           } 
@@ -368,11 +367,10 @@ namespace App.Panels {
         }
         // The Exp2 bucket is updated for every relevant position, whether or not the instrument is
         // a forex symbol.
-        if (exposureBuckets.ContainsKey(commmittingVal)) 
+        if (exposureBuckets.TryGetValue(commmittingVal, out CurrencyExposure fxAccount)) 
         {
-          CurrencyExposure account = exposureBuckets[commmittingVal];
-          account.addPosition(position);
-          account.fireUpdate();
+          fxAccount.addPosition(position);
+          fxAccount.fireUpdate();
         } 
         else {
           CurrencyExposure fxItem = new CurrencyExposure(exp2,
