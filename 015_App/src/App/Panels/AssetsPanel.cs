@@ -63,7 +63,7 @@ namespace App.Panels
             // dropped before the remaining assets are added or refreshed.
             lock (_lock)
             {
-                for (int i = 0; i < PositionStore.Rows.Count; ++i)
+                for (int i = PositionStore.Rows.Count - 1; i >= 0; --i)
                 {
                     var assetsItem = PositionStore.Rows[i].Item as MarketDepth.AssetItem;
 
@@ -287,13 +287,16 @@ namespace App.Panels
             if (PositionStore == null)
                 return;
 
-            foreach (var row in PositionStore.Rows)
+            lock (_lock)
             {
-                var assetsItem = row.Item as MarketDepth.AssetItem;
-                if (assetsItem != null && assetsItem.Asset == asset)
+                foreach (var row in PositionStore.Rows)
                 {
-                    row.updateItem(assetsItem);
-                    ColorBlockRow(row);
+                    var assetsItem = row.Item as MarketDepth.AssetItem;
+                    if (assetsItem != null && assetsItem.Asset == asset)
+                    {
+                        row.updateItem(assetsItem);
+                        ColorBlockRow(row);
+                    }
                 }
             }
         }
@@ -529,14 +532,14 @@ namespace App.Panels
                 // localized string.
                 waitIndicator.ShowLoading(() => _waitText);
 
-                // This lock serializes concurrent populate runs. The accounts are queued before
-                // the table is reset, and then the queue is drained on this task instead of
+                // This lock serializes concurrent populate runs. The table is reset before the
+                // accounts are queued, and then the queue is drained on this task instead of
                 // waiting for the timer.
                 lock (_updateLock)
                 {
-                    accountsList.ForEach(x => _acccountsToUpdateQueue.TryAdd(x));
-
                     PositionStore.ResetRows();
+
+                    accountsList.ForEach(x => _acccountsToUpdateQueue.TryAdd(x));
                     ProcessAccountsQueue();
                 }
 
