@@ -101,7 +101,7 @@ namespace App.Panels
 
         void mi_Click(object sender, EventArgs e)
         {
-            this.webBrowser.Refresh();
+            this.webBrowser.CoreWebView2?.Reload();
         }
 
         
