@@ -512,6 +512,7 @@ namespace App.Panels {
 				quitFullscreenLabel.MouseEnter -= new EventHandler(OnExitButtonMouseEnter);
 				quitFullscreenLabel.MouseLeave -= new EventHandler(OnExitButtonMouseLeave);
 				Controls.Remove(quitFullscreenLabel);
+				quitFullscreenLabel.Dispose();
 				quitFullscreenLabel = null;
 			}
 		}
@@ -603,7 +604,8 @@ namespace App.Panels {
 					a = new Rectangle(firstIndex, secondIndex, detachW, detachH);
 				} else {
 					if (limitedWidth != 0 && limitedHeight != 0) {
-						a = new Rectangle(a.X + (a.Width / 2) - (limitedWidth / 2), a.Y + (a.Height / 2) - (limitedHeight / 2), limitedWidth, limitedHeight);
+						int w = limitedWidth == -1 ? Width : limitedWidth;
+						a = new Rectangle(a.X + (a.Width / 2) - (w / 2), a.Y + (a.Height / 2) - (limitedHeight / 2), w, limitedHeight);
 					} else {
 						a.Inflate(-50, -50);
 						a = CorrectDefaultDetachSize(a);
