@@ -40,10 +40,9 @@ namespace App.Panels
             searchParameters = new FixedIncomeSearcherParameters();
             instruments = new List<BondInstrument>();
 
-            // The subscription happens before jbInit, so the cache may call
-            // UpdateFilterButtonsVisibility before the buttons exist.
+            // The subscription happens after jbInit, so the buttons exist before the cache can
+            // call UpdateFilterButtonsVisibility.
             fixedIncomeCache = app.AccountData.DCache.GetFixedIncomeCache();
-            fixedIncomeCache.Subscribe(UpdateFilterButtonsVisibility);
 
             Name = "FixedIncomePanel";
             HelpTopic = "panel.FixedIncome.helpIndex";
@@ -54,6 +53,7 @@ namespace App.Panels
             UsingAutoHideTabs = true;
             ToolBarVisibilityChanged += OnToolBarVisibilityChanged;
             jbInit();
+            fixedIncomeCache.Subscribe(UpdateFilterButtonsVisibility);
             Localize();
             ThemeChanged();
         }
@@ -514,17 +514,26 @@ namespace App.Panels
 
         /// <summary>
         /// The two buttons are disabled while the search runs, so a reset or a second search cannot
-        /// overlap it. If SearchAsync throws, they stay disabled, because nothing re-enables them
-        /// outside the normal path.
+        /// overlap it. They are enabled again when the search ends, whether or not it succeeds.
         /// </summary>
         private async void searchButton_MouseUp(object sender, EventArgs e)
         {
             searchButton.Enabled = resetButton.Enabled = false;
-            // The result replaces the full list. The text box then only narrows what FillTable
-            // shows, and no new request is sent.
-            instruments = await fixedIncomeCache.SearchAsync(searchParameters);
-            FillTable();
-            searchButton.Enabled = resetButton.Enabled = true;
+            try
+            {
+                // The result replaces the full list. The text box then only narrows what FillTable
+                // shows, and no new request is sent.
+                instruments = await fixedIncomeCache.SearchAsync(searchParameters);
+                FillTable();
+            }
+            catch (Exception)
+            {
+                // The previous results stay in the table.
+            }
+            finally
+            {
+                searchButton.Enabled = resetButton.Enabled = true;
+            }
         }
 
         /// <summary>
@@ -658,17 +667,15 @@ namespace App.Panels
 
             var chain = Core2.AppContext.AppSession().GetSettings();
 
-            // The search text is lowered with the invariant culture, but ISIN and symbol use the
-            // current culture. Under some cultures, such as Turkish dotted i, the two can
-            // disagree.
+            // The search text, ISIN and symbol are all lowered with the invariant culture.
             string text = searchTextBox.Text.ToLowerInvariant();
             bool textIsEmpty = string.IsNullOrEmpty(text);
 
             for (int i = 0; i < instruments.Count; i++)
             {
                 var instrument = instruments[i];
-                string isin = instrument.GetIsin().ToLower();
-                string symbol = instrument.GetSymbol().ToLower();
+                string isin = instrument.GetIsin().ToLowerInvariant();
+                string symbol = instrument.GetSymbol().ToLowerInvariant();
 
                 if (textIsEmpty || isin.Contains(text) || symbol.Contains(text))
                 {
