@@ -116,7 +116,7 @@ namespace App.Panels
 		public string getColumnLabel(int column, out object value)
 		{
 			value = getValue(column);
-			if (column == 0)
+			if (column == 0 && wut != null)
 			{
 				// Column 0 shows the time converted through the account date cache first, then the
 				// raw stored time in brackets.
