@@ -1122,9 +1122,9 @@ namespace App.Panels
         {
             // With no top count, the items are returned as they are, without exchange or range
             // filtering and without sorting.
-            if (!top.HasValue)
+            if (items == null || !top.HasValue)
             {
-                return items;
+                return items ?? new List<GainersLosersData>();
             }
 
             // The range is read from the combo box rather than from selectedRange. If no range is
