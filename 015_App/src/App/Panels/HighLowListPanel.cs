@@ -318,10 +318,9 @@ namespace App.Panels
                 {
                     return;
                 }
-                // currentSymbol holds an InstrumentDescription while instrument is an
-                // InstrumentDesc, so this comparison depends on how Equals is defined for those
-                // types.
-                if (currentSymbol == null || !currentSymbol.Equals(instrument))
+                // currentSymbol holds an InstrumentDescription, so it is compared with the
+                // instrument's InstrumentDescription.
+                if (currentSymbol == null || !currentSymbol.Equals(instrument.InstrumentDescription))
                 {
                     SymbolLinking_Out(instrument.InstrumentDescription);
                 }
