@@ -371,7 +371,9 @@ namespace App.Panels
                     // The fixed-part fee row is skipped so it keeps the tooltip set when it was
                     // built. Rows with an empty key are continuation rows of a repeated type and
                     // get no tooltip.
-                    if (!string.IsNullOrEmpty(p.localizationKey) && p.localizationKey != "InstrumentDetailsPanel.OrderPerLotFixedPart")
+                    // Fee rows that were given a specific commission tooltip also keep it.
+                    if (!string.IsNullOrEmpty(p.localizationKey) && p.localizationKey != "InstrumentDetailsPanel.OrderPerLotFixedPart"
+                        && !(p.Group == SYMBOL_CATEGORY_FEES && p.tooltipKey != Utils.GetDescriptionKey(p.localizationKey)))
                     {
                         p.tooltipKey = Utils.GetDescriptionKey(p.localizationKey);
                         if (p.tooltipKey == "InstrumentDetailsPanel.ShortComissionInfo")
