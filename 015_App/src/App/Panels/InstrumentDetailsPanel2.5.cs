@@ -235,7 +235,7 @@ namespace App.Panels
                         else if (key == _LOT_SIZE_CONTRACT_MULTIPLIER)
                         {
                             if (instrument.QuotingType == QuotingType.Qty)
-                                return instrument.LotSize.ToString() + (instrument.InstrType == InstrumentTypeEnum.VT_Equity ? " " + instrument.Exp2 : string.Empty);
+                                return instrument.LotSize.ToString() + (instrument.InstrType == InstrumentTypeEnum.VT_EquityCFD ? " " + instrument.Exp2 : string.Empty);
                         }
                         return "";
                     }
