@@ -145,7 +145,10 @@ namespace Panels
                 base.RecalculateTotal();
                 Toolbar?.RecalculateTotal();
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Utils.LogError(ex.Message);
+            }
         }
 
         public override Account getAccount()

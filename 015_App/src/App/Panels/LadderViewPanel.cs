@@ -202,8 +202,8 @@ namespace App.Panels
         }
 
         /// <summary>
-        /// Any exception from recalculation or the availability update is discarded, so nothing
-        /// from here reaches the caller.
+        /// Any exception from recalculation or the availability update is logged and not rethrown,
+        /// so nothing from here reaches the caller.
         /// </summary>
         public override void RecalculateTotal()
         {
@@ -213,7 +213,10 @@ namespace App.Panels
 
                 advancedOrderEntryPanel?.UpdateActionAvailability();
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Utils.LogError(ex.Message);
+            }
         }
 
         /// <summary>
