@@ -125,6 +125,7 @@ namespace App.Panels
         public override void destroy()
         {
             Core2.AppContext.AppSession().AccountData.UnsubscribeAccountOperations(accountChanged);
+            searchCancellationToken?.Cancel();
             if(dateSearchControl != null)
                 dateSearchControl.ReloadRequested -= OnSearchTriggered;
             dateSearchControl?.DetachFromHost();
@@ -160,8 +161,8 @@ namespace App.Panels
         }
 
         /// <summary>
-        /// Each new search cancels the previous one. Inside the task, the current source is read,
-        /// and the cancellation checks stop an older search from filling the table after a newer
+        /// Each new search cancels the previous one. The current source is captured before the task
+        /// starts, and the cancellation checks stop an older search from filling the table after a newer
         /// one has started.
         /// </summary>
         private void OnSearchTriggered(DateRangeChangedArgs search)
@@ -172,9 +173,9 @@ namespace App.Panels
 
             searchCancellationToken?.Cancel();
             searchCancellationToken = new CancellationTokenSource();
+            var currentSearchToken = searchCancellationToken;
             Task.Run(() =>
             {
-                var currentSearchToken = searchCancellationToken;
                 // Clears the table between BuildBegin and BuildEnd. An early return on
                 // cancellation skips BuildEnd and leaves IsLiveUpdating set; the newer search that
                 // caused the cancellation calls both again.
@@ -198,11 +199,12 @@ namespace App.Panels
                 {
                     if (currentSearchToken.IsCancellationRequested)
                         return;
-                    // Sets global uniqueness only around each row insert, and turns it off again
-                    // afterwards.
+                    // Sets global uniqueness around each row insert, and restores the previous
+                    // value afterwards.
+                    bool wasGloballyUnique = table.isGloballyUnique;
                     table.isGloballyUnique = true;
                     ProcessManagedAccountStatistic(managedAccountStatistics[i]);
-                    table.isGloballyUnique = false;
+                    table.isGloballyUnique = wasGloballyUnique;
                 }
 
                 table.IsLiveUpdating = false;
