@@ -4,6 +4,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using __n526beabe682690151d6b06d2;
 using __n7992e2b1a1bd041d6d7a80ca;
@@ -145,8 +146,10 @@ namespace App.Panels
             {
                 if (_msgPending)
                 {
-                    ApplyMostTradedOrder(_updates);
+                    // Cleared first: the lock is let go while the exchange list is updated, and a
+                    // message stored meanwhile stays pending.
                     _msgPending = false;
+                    ApplyMostTradedOrder(_updates);
                 }
             }
             base.RecalculateTotal();
@@ -311,9 +314,10 @@ namespace App.Panels
                     }
                 }
             }
-            // Falls back to index 0 when the saved rule is missing. With an empty list, setting
-            // index 0 throws in WinForms, so this relies on at least one rule existing.
-            algorithmComboBox.SelectedIndex = newIndex;
+            // Falls back to index 0 when the saved rule is missing. With an empty list, no
+            // selection is made.
+            if (algorithmComboBox.Items.Count > 0)
+                algorithmComboBox.SelectedIndex = newIndex;
         }
 
         /// <summary>
@@ -353,8 +357,17 @@ namespace App.Panels
             if (exchangesCombobox.InvokeRequired)
             {
                 // Messages are applied off the UI thread, so the combo box is updated through a
-                // synchronous Invoke while the caller still holds _orderLock.
-                exchangesCombobox.Invoke(new Action<List<string>>(PopulateExchangeList), new object[] { newExchanges });
+                // synchronous Invoke. The caller's _orderLock is released for the duration of the
+                // Invoke so the UI thread can take it meanwhile.
+                Monitor.Exit(_orderLock);
+                try
+                {
+                    exchangesCombobox.Invoke(new Action<List<string>>(PopulateExchangeList), new object[] { newExchanges });
+                }
+                finally
+                {
+                    Monitor.Enter(_orderLock);
+                }
             }
             else
             {
