@@ -296,8 +296,11 @@ namespace Panels
             {
                 // While set, new notifications go into the list instead of straight to the
                 // control.
-                isPopulating = true;
-                notifications.Clear();
+                lock (notifications)
+                {
+                    isPopulating = true;
+                    notifications.Clear();
+                }
 
                 base.populate();
 
@@ -323,9 +326,13 @@ namespace Panels
 
                 // These are notifications that arrived while loading, buffered by
                 // OnNewNotification. They are added in arrival order, each at the bottom.
-                foreach(var notificationInfo in notifications)
+                lock (notifications)
                 {
-                    notificationsControl.AddNotification(notificationInfo, addTop: false);
+                    foreach(var notificationInfo in notifications)
+                    {
+                        notificationsControl.AddNotification(notificationInfo, addTop: false);
+                    }
+                    isPopulating = false;
                 }
                 notificationsControl.EndPopulate();
                 
@@ -410,10 +417,13 @@ namespace Panels
             var notificationInfo = new NotificationInfo(messageInfo, product);
             // During loading, the notification is buffered. It is added to the control at the end
             // of populate.
-            if (isPopulating)
+            lock (notifications)
             {
-                notifications.Add(notificationInfo);
-                return;
+                if (isPopulating)
+                {
+                    notifications.Add(notificationInfo);
+                    return;
+                }
             }
 
             //Добавить новое уведомление

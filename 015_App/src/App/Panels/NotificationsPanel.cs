@@ -119,9 +119,12 @@ namespace App.Panels
             {
                 // Set before clearing, so messages received from here on are buffered rather than
                 // added to a list about to be cleared.
-                isPopulating = true;
-                // Prevents a repeated populate from replaying messages buffered by an earlier one.
-                pendingNotifications.Clear();
+                lock (pendingNotifications)
+                {
+                    isPopulating = true;
+                    // Prevents a repeated populate from replaying messages buffered by an earlier one.
+                    pendingNotifications.Clear();
+                }
                
                 base.populate();
                 
@@ -133,7 +136,11 @@ namespace App.Panels
                 // OnNotificationReceived, which fills pendingNotifications.
                 await Task.Run(() => { dataCache.EventCache.LoadUserNotifications(userID); });
                 while (isDataLoading) await Task.Delay(50);
-                foreach (NotificationInfo notificationInfo in pendingNotifications) notificationList.UpdateNotification(notificationInfo, false);
+                lock (pendingNotifications)
+                {
+                    foreach (NotificationInfo notificationInfo in pendingNotifications) notificationList.UpdateNotification(notificationInfo, false);
+                    isPopulating = false;
+                }
                 notificationList.EnsureProductSelected();
                 UpdateEmptyState();
             }
@@ -191,7 +198,10 @@ namespace App.Panels
             NotificationInfo notificationInfo = new NotificationInfo(messageInfo, product);
             // During a populate, messages are buffered and replayed once loading ends. Otherwise
             // the call is marshalled to the UI thread with BeginInvoke.
-            if (isPopulating) pendingNotifications.Add(notificationInfo); else BeginInvoke((Action)(() => { notificationList.UpdateNotification(notificationInfo, true); }));
+            lock (pendingNotifications)
+            {
+                if (isPopulating) pendingNotifications.Add(notificationInfo); else BeginInvoke((Action)(() => { notificationList.UpdateNotification(notificationInfo, true); }));
+            }
             UpdateEmptyState();
         }
 
