@@ -233,7 +233,7 @@ namespace Panels
         }
         public override void UpdateItemsAsync()
         {
-            base.RecalculateTotal();
+            base.UpdateItemsAsync();
             accountsControl.RefreshGrid();
             blotterControl.UpdateAllItemsAsync();
         }

@@ -268,11 +268,11 @@ namespace App.Panels
         }
 
         /// <summary>
-        /// Calls the base RecalculateTotal rather than the base UpdateItemsAsync.
+        /// Calls the base UpdateItemsAsync before updating the child controls.
         /// </summary>
         public override void UpdateItemsAsync()
         {
-            base.RecalculateTotal();
+            base.UpdateItemsAsync();
 
             xei.UpdateView();
             xej.UpdateAllItemsAsync();
