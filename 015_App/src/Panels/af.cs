@@ -124,7 +124,7 @@ namespace Panels
 
         /// <summary>
         /// Only positions that are also Order instances reach the close dialog. Any exception from
-        /// building the list or from the dialog is swallowed.
+        /// building the list or from the dialog is shown to the user.
         /// </summary>
         public override void closeAllPositions(object event_sender, EventArgs e)
         {
@@ -133,7 +133,10 @@ namespace Panels
                 List<IPosition> positionList = GetPositionList();
                 ClosePositionsForm.ShowCloseDialog(false, new List<Order>(positionList.OfType<Order>()), null, null);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         /// <summary>

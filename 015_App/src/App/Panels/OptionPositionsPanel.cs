@@ -155,10 +155,13 @@ namespace App.Panels
             {
                 List<OrderTypes.Position2> po = GetPositionList();
                 // Every position must be a TradeItem for the cast. Any exception from building the
-                // list or showing the dialog is swallowed.
+                // list or showing the dialog is shown to the user.
                 ClosePositionsForm.ShowCloseAllPositions(false, po.Cast<TradeItem>().ToList(), null, null);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         /// <summary>
