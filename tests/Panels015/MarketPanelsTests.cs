@@ -65,6 +65,23 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A feed's item that names no source feed of its own (most feeds' items) is listed, its source column empty.
+        /// </summary>
+        [Fact]
+        public void RssPanelListsAnItemWithoutASourceFeed()
+        {
+            Initialize();
+            using (App.Panels.RssPanel panel = new App.Panels.RssPanel())
+            {
+                var loaded = (App.Panels.RssFeedLoader.FeedsLoadedCallback)System.Delegate.CreateDelegate(typeof(App.Panels.RssFeedLoader.FeedsLoadedCallback), panel, "OnFeedsLoaded");
+                var item = new System.ServiceModel.Syndication.SyndicationItem("Rates unchanged", "The bank keeps its rate.", null) { Id = "n1" };
+                loaded(new List<KeyValuePair<string, List<System.ServiceModel.Syndication.SyndicationItem>>> { new KeyValuePair<string, List<System.ServiceModel.Syndication.SyndicationItem>>("News", new List<System.ServiceModel.Syndication.SyndicationItem> { item }) });
+                Assert.Equal(1, panel.PositionStore.Rows.Count);
+                Assert.Equal("", panel.PositionStore.Rows[0].Cells[2, true].Text);
+            }
+        }
+
+        /// <summary>
         /// The watchlist's column filter, edited as the settings screen's filter page edits it (its enable box ticked,
         /// Instrument = xyz) and applied, leaves the XYZ row alone, also after the table's settings were saved and read
         /// back as a workspace keeps them.

@@ -669,6 +669,10 @@ namespace Panels
                 case 1:
                     return feedName;
                 case 2:
+                    if (FeedItem.SourceFeed == null || FeedItem.SourceFeed.Title == null || FeedItem.SourceFeed.Title.Text == null)
+                    {
+                        return string.Empty;
+                    }
                     return FeedItem.SourceFeed.Title.Text;
                 case 3:
                     return FeedItem.Title.Text;

@@ -133,8 +133,12 @@ namespace App.Panels
                 case 1:
                     return feedName;
                 case 2:
-                    // This throws when the item carries no source feed or title, which some feeds
+                    // This is empty when the item carries no source feed or title, which some feeds
                     // omit.
+                    if (SyndicationItem.SourceFeed == null || SyndicationItem.SourceFeed.Title == null || SyndicationItem.SourceFeed.Title.Text == null)
+                    {
+                        return string.Empty;
+                    }
                     return SyndicationItem.SourceFeed.Title.Text;
                 case 3:
                     return SyndicationItem.Title.Text;
