@@ -234,7 +234,10 @@ namespace Panels
                     scalperKeyboardTrading.SetMasterVolume();
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Utils.LogException(ex);
+            }
         }
 
         public override void UpdateItemsAsync()

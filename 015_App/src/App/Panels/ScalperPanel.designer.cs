@@ -275,7 +275,10 @@ namespace App.Panels
 				if (scalperControl != null)
 					scalperControl.UpdateLadder();
 			}
-            catch { }
+            catch (Exception ex)
+            {
+                Utils.LogException(ex);
+            }
         }
 		public override void UpdateItemsAsync()
 		{
