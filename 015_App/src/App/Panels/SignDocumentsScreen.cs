@@ -27,12 +27,14 @@ namespace App.Panels
 		/// </summary>
 		public static List<SignDocumentsItem> Show(List<SignDocumentsItem> documents)
 		{
-			SignDocumentsScreen screen = new SignDocumentsScreen(documents);
-			if (screen.ShowDialog() == DialogResult.OK)
+			using (SignDocumentsScreen screen = new SignDocumentsScreen(documents))
 			{
-				return screen.documents;
+				if (screen.ShowDialog() == DialogResult.OK)
+				{
+					return screen.documents;
+				}
+				return new List<SignDocumentsItem> { };
 			}
-			return new List<SignDocumentsItem> { };
 		}
 
 		/// <summary>
@@ -86,7 +88,10 @@ namespace App.Panels
 		{
 			await webViewHost.InitializeAsync();
 			CurrentIndex = 0;
-			webBrowser.NavigateToString(documents[CurrentIndex].GetHtmlContent());
+			if (documents.Count > 0)
+			{
+				webBrowser.NavigateToString(documents[CurrentIndex].GetHtmlContent());
+			}
 			base.OnShown(e);
 		}
 
