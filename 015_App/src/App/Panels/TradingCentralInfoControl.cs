@@ -236,6 +236,16 @@ namespace App.Panels
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                // Labels of dates not on screen are held only by the dictionary, so they are
+                // disposed here as well.
+                foreach (var labels in labelsByDate)
+                {
+                    labels.Value.ForEach((label) => label.Dispose());
+                }
+                labelsByDate.Clear();
+            }
             base.Dispose(disposing);
         }
 
