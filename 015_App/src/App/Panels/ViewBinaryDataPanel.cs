@@ -56,7 +56,7 @@ namespace App.Panels
 			wvi.MinDate = DateTime.MinValue.AddYears(1950);
 			wvi.MaxDate = DateTime.MinValue.AddYears(2030);
 			wvi.Format = DateTimePickerFormat.Custom;
-			wvi.CustomFormat = "dd.MM.yyyy hh:mm:ss";
+			wvi.CustomFormat = "dd.MM.yyyy HH:mm:ss";
 			// The default range covers the whole current day, from 00:00:00 to 23:59:59.
 			wvi.Value = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0);
 			wvi.ToValue = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
