@@ -100,6 +100,7 @@ namespace App.PortfolioManagement.Orders
             Account = account;
             Instrument = instrument;
             Quantity = orderData.__n2f8dacb0ce92d9fac07219d6();
+            ProductType = orderData.__n867c9f4f202553861135ad0a();
 
             // The subscription keeps this row receiving quotes; Dispose must be called to release
             // it.
