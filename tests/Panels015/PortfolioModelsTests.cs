@@ -93,6 +93,39 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A model chosen in a group's model cell (the groups panel's table edit) marks that group as needing a
+        /// rebalance, not the group that was selected before.
+        /// </summary>
+        [Fact]
+        public void ModelChosenForAGroupMarksThatGroup()
+        {
+            App.PortfolioManagement.PortfolioGroupsPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Assert.True(PositionTests.WaitFor(() => cache.DepthCache.CurrentGroup != null), "no portfolio system");
+                string first = cache.DepthCache.CurrentGroup.EventSource.AddNumberedGroup().Id.ToString();
+                string second = cache.DepthCache.CurrentGroup.EventSource.AddNumberedGroup().Id.ToString();
+                panel = new App.PortfolioManagement.PortfolioGroupsPanel(Charting.AppContext.Instance);
+                panel.SelectedAccountProvider += () => null;
+                panel.populate();
+                QuickTableControls.TableRow selected = panel.PositionStore.FindRow(first), edited = panel.PositionStore.FindRow(second);
+                panel.PositionStore.SelectRow(selected);
+
+                typeof(App.PortfolioManagement.PortfolioGroupsPanel).GetMethod("SearchControlOnOnTotalChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(panel, new object[] { panel.PositionStore, edited.Item, 2, 7, -1 });
+
+                Assert.Equal(System.Drawing.Color.FromArgb(255, 179, 0), edited.BackColor);
+                Assert.NotEqual(System.Drawing.Color.FromArgb(255, 179, 0), selected.BackColor);
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A group added to the user's portfolio system (as the PM Accounts panel's add button adds it) is
         /// saved on the server and listed again after connecting again.
         /// </summary>

@@ -302,9 +302,8 @@ namespace App.PortfolioManagement
                         if (modelId == model.ModelId) return;
                         
                         model.SetModel(modelId);
-                        // ModelHasBeenChanged styles the first selected row, not necessarily the
-                        // edited one, and then clears the selection.
-                        ModelHasBeenChanged();
+                        // ModelHasBeenChanged styles the edited row and then clears the selection.
+                        ModelHasBeenChanged(row.Row);
                     }
                     break;
             }
@@ -417,9 +416,8 @@ namespace App.PortfolioManagement
             row.BackColor = Color.Empty;
         }
 
-        private void ModelHasBeenChanged()
+        private void ModelHasBeenChanged(TableRow row)
         {
-            var row = PositionStore.SelectedTableRows.FirstOrDefault();
             if (row == null) return;
 
             var col = new CellStyle
