@@ -62,6 +62,7 @@ namespace App.Products
                 // ProductActionClick through this control.
                 card.ActionButtonClick -= CardControl_OnClick;
                 scrollerPanel.GetControlsCollection().Remove(card);
+                card.Dispose();
                 UpdateCategoryControlHeaderText();
             }
         }
