@@ -159,7 +159,7 @@ namespace App.Products
             e.Graphics.FillRectangle(bkg_color, e.ClipRectangle);
             
             // Draw border
-            GraphicsUtils.DrawRoundedRectangle(e.Graphics, border_color, e.ClipRectangle, 0, 0, 0, 0);
+            GraphicsUtils.DrawRoundedRectangle(e.Graphics, border_color, new Rectangle(0, 0, Width - 1, Height - 1), 0, 0, 0, 0);
             
             // Draw icon
             Image iconImage = IsCollapsed ? img_closed_category : img_open_category;
