@@ -396,6 +396,7 @@ namespace App.ResultPanels
                 // Empty is set to true on filled rows and to false on hidden rows; keep this
                 // pairing in step with how ItemBase reads it.
                 modelItem.Empty = true;
+                quickTable.Rows[i].IsVisible = true;
 
                 quickTable.Rows[i].updateItem(modelItem);
             }
