@@ -9,6 +9,7 @@ namespace App.ResultPanels
         private static int idCounter;
         private static ColumnParams[] columnParams;
         internal SynolioData rowData;
+        private readonly int itemId;
 
         /// <summary>
         /// Gets the item id.
@@ -16,9 +17,9 @@ namespace App.ResultPanels
         /// <value>The item id.</value>
         public string ItemId
         {
-            // Returns the shared static counter, so every item reports the same id: the number of
-            // items created so far.
-            get { return idCounter.ToString(); }
+            // Returns the id taken from the shared counter when this item was created, so each
+            // item keeps its own id.
+            get { return itemId.ToString(); }
         }
         /// <summary>
         /// Initializes a new instance of the <see cref="QuickTableItem"/> class.
@@ -36,7 +37,7 @@ namespace App.ResultPanels
         {
             // Only the constructor that takes data increments the counter; model items made with
             // the parameterless constructor do not.
-            idCounter++;
+            itemId = ++idCounter;
             rowData = data;
         }
 
@@ -110,7 +111,7 @@ namespace App.ResultPanels
             switch (column)
             {
                 case 1:
-                    if (rowData.ChangePercent.HasValue)
+                    if (rowData != null && rowData.ChangePercent.HasValue)
                     {
                         // Shows one decimal followed by a percent sign, for example 2.345 becomes
                         // "2.3%" under the current culture.
