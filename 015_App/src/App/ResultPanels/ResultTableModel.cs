@@ -21,10 +21,12 @@ namespace App.ResultPanels
 		{
 		}
 
+		private static int nextResultItemNumber;
+
 		public ResultTableModel(BovespaDataCache bovespaDataCache)
 			: base(null)
 		{
-			itemNumber = itemNumber++;
+			itemNumber = nextResultItemNumber++;
 			this.bovespaDataCache = bovespaDataCache;
 		}
 
