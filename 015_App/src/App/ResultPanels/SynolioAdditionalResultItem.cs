@@ -72,9 +72,9 @@ namespace App.ResultPanels
         public virtual string getColumnLabel(int column, out object value)
         {
             value = getValue(column);
-            // The value is cast to double directly, so any non-double column value, including the
-            // "" returned on error, throws here.
-            if (double.IsNaN((double)value))
+            // Any non-double column value, including the "" returned on error, is shown as not
+            // available.
+            if (!(value is double) || double.IsNaN((double)value))
             {
                 return Localization.Localizer.GetString("general.N_A");
             }
