@@ -72,7 +72,7 @@ namespace App.ResultPanels
             // Item1 is the count of business days and Item2 the list of holidays in the period.
             ShowBusinessDays(bovespaDataCache.GetBusinessDays().Item1, bovespaDataCache.GetBusinessDays().Item2);
             atAuctionLabel.DescriptionValueText = bovespaDataCache.GetAtAuctionCount().ToString();
-            acceleratorLabel.DescriptionValueText = bovespaDataCache.GetAccelerator().ToString();
+            acceleratorLabel.DescriptionValueText = FormatAccelerator(bovespaDataCache.GetAccelerator());
         }
 		/// <summary>
 		/// Sets current date according to specified date time
