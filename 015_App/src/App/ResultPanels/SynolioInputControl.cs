@@ -66,7 +66,16 @@ namespace App.ResultPanels
             _bovespaDataCache = bovespaDataCache;
             // Registers before the child controls exist. OnCacheUpdated only posts to the UI
             // thread, so the refresh runs later, after InitializeComponent.
-            _bovespaDataCache.AddUpdateListener(new Action(OnCacheUpdated));
+            // The listener holds the control weakly, so the cache does not keep it alive.
+            var weakSelf = new WeakReference(this);
+            _bovespaDataCache.AddUpdateListener(new Action(() =>
+            {
+                var self = weakSelf.Target as SynolioInputControl;
+                if (self != null && !self.IsDisposed)
+                {
+                    self.OnCacheUpdated();
+                }
+            }));
             InitializeComponent();
             Localize();
         }
@@ -147,7 +156,13 @@ namespace App.ResultPanels
         {
             // The cache raises updates through a plain Action, so the refresh is marshalled onto
             // the UI thread with BeginInvoke before it touches any control.
-            ComboHelper.MainControl.BeginInvoke(new Action(RefreshFromCache));
+            ComboHelper.MainControl.BeginInvoke(new Action(() =>
+            {
+                if (!IsDisposed)
+                {
+                    RefreshFromCache();
+                }
+            }));
         }
 
         #endregion
