@@ -20,9 +20,9 @@ namespace Scalper
             set
             {
                 bidColor = value;
-                // A colour change replaces the pen, which resets its width to 1 until BidLineWidth
-                // is set again.
+                // A colour change replaces the pen and reapplies the width set through BidLineWidth.
                 bidPen = new Pen(bidColor);
+                bidPen.Width = bidLineWidth;
             }
         }
 
@@ -33,6 +33,7 @@ namespace Scalper
             {
                 askColor = value;
                 askPen = new Pen(askColor);
+                askPen.Width = askLineWidth;
             }
         }
 

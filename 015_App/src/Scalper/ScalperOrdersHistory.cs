@@ -12,7 +12,7 @@ namespace Scalper
     public partial class BidAskLinePainter : Globals.IThemeLocalizable
     {
         /// <summary>
-        /// Setting a color replaces the pen, so its width resets; set widths after colors.
+        /// Setting a color replaces the pen and reapplies the line width.
         /// </summary>
         public Color BidColor
         {
@@ -21,6 +21,7 @@ namespace Scalper
             {
                 bidColor = value;
                 bidPen = new Pen(bidColor);
+                bidPen.Width = (float)bidLineWidth;
             }
         }
 
@@ -31,6 +32,7 @@ namespace Scalper
             {
                 askColor = value;
                 askPen = new Pen(askColor);
+                askPen.Width = (float)askLineWidth;
             }
         }
 

@@ -11,12 +11,13 @@ namespace App.Scalper
 		public Color BidColor
 		{
 			get { return bidColor; }
-			// Creates a new pen, so the width set through BidLineWidth is lost until ThemeChanged
-			// runs. AskColor works the same way.
+			// Creates a new pen and reapplies the width set through BidLineWidth.
+			// AskColor works the same way.
 			set
 			{
 				this.bidColor = value;
 				bidPen = new Pen(this.bidColor);
+				bidPen.Width = bidLineWidth;
 			}
 		}
 
@@ -27,6 +28,7 @@ namespace App.Scalper
 			{
 				this.askColor = value;
 				askPen = new Pen(this.askColor);
+				askPen.Width = askLineWidth;
 			}
 		}
 
