@@ -208,7 +208,7 @@ namespace App.Scalper
 
                 AggressorSide num = ScalperControl.ClassifyAggressor(quote3Message, this.bidPrice, this.askPrice);
                 // Trades with no clear aggressor side count as buys.
-                if (num == AggressorSide.Unkown)
+                if (num == AggressorSide.Buy || num == AggressorSide.Unkown)
                 {
                     // ByAmount counts trades; any other type adds trade size.
                     if (this.indicatorType == ImpulseIndicatorType.ByAmount)
