@@ -1012,8 +1012,9 @@ namespace Scalper
 
                     // This is the hover colour at alpha 70, giving a translucent fill under the
                     // hover outline.
-                    gr.FillRectangle(new SolidBrush(Color.FromArgb(70,
-                        hoverPen.Color)), backRect);
+                    using (var ocoBrush = new SolidBrush(Color.FromArgb(70,
+                        hoverPen.Color)))
+                        gr.FillRectangle(ocoBrush, backRect);
                     gr.DrawRectangle(hoverPen, backRect);
 
                 }
@@ -1293,6 +1294,7 @@ namespace Scalper
                             separator,
                             buyRect.Left + 4, buyRect.Y + 1,
                             buyRect.Left + 4, buyRect.Bottom - 2);
+                        separator.Dispose();
 
                         buyRect.Width = buyRect.Width - 3;
                         buyRect.X = buyRect.X + 3;
@@ -1398,6 +1400,7 @@ namespace Scalper
                             separatorLeft,
                             sellRect.Left + 4, sellRect.Y + 2,
                             sellRect.Left + 4, sellRect.Bottom - 3);
+                        separatorLeft.Dispose();
 
                         sellRect.Width = sellRect.Width - 3;
                         sellRect.X = sellRect.X + 3;
@@ -1593,6 +1596,7 @@ namespace Scalper
             SolidBrush priceBrushToUse = null;
             SolidBrush vollumeBrushToUse = null;
             SolidBrush valueBrushToUse = null;
+            bool ownsBrushes = false;
 
             bool drawSpreadMarker;
             // With an account, the spread test uses the account's level-1 quotes instead of the
@@ -1613,6 +1617,7 @@ namespace Scalper
             {
                 if (curLevelItem.SizeRatio != 0)
                 {
+                    ownsBrushes = true;
                     backgroundBrushToUse = new SolidBrush(curLevelItem.BackColor);
                     priceBrushToUse = new SolidBrush(curLevelItem.ForeColor);
                     vollumeBrushToUse = new SolidBrush(curLevelItem.BackColor);
@@ -1797,6 +1802,13 @@ namespace Scalper
                     gr.FillRectangle(backBrush, profitRect);
                     gr.DrawString(txtxPos, textFont, textBrush, profitRect, RenderResources.CenterFormat);
                 }
+            }
+            if (ownsBrushes)
+            {
+                backgroundBrushToUse.Dispose();
+                priceBrushToUse.Dispose();
+                vollumeBrushToUse.Dispose();
+                valueBrushToUse.Dispose();
             }
         }
 

@@ -794,7 +794,8 @@ namespace App.Scalper
                 {
                     int y = acey.__n391a040aeeddeaf092302453(ocoFirstOrder, rect.Top);
                     Rectangle rect3 = new Rectangle(column1_X, y, column3_X - column1_X, acey.__na17ce0120628abe29eef3f3f);
-                    gr.FillRectangle(new SolidBrush(Color.FromArgb(70, achb.Color)), rect3);
+                    using (var ocoBrush = new SolidBrush(Color.FromArgb(70, achb.Color)))
+                        gr.FillRectangle(ocoBrush, rect3);
                     gr.DrawRectangle(achb, rect3);
                 }
                 #endregion
@@ -973,9 +974,11 @@ namespace App.Scalper
                     // main background colour, and the text is moved right by 3 px to clear them.
                     if (orderInfo.__n6044c740ebe7568fceaef531.Count > 1)
                     {
-                        var linePen = new Pen(acht);
-                        gr.DrawLine(linePen, orderRect.Left + 2, orderRect.Y + 1, orderRect.Left + 2, orderRect.Bottom - 2);
-                        gr.DrawLine(linePen, orderRect.Left + 4, orderRect.Y + 1, orderRect.Left + 4, orderRect.Bottom - 2);
+                        using (var linePen = new Pen(acht))
+                        {
+                            gr.DrawLine(linePen, orderRect.Left + 2, orderRect.Y + 1, orderRect.Left + 2, orderRect.Bottom - 2);
+                            gr.DrawLine(linePen, orderRect.Left + 4, orderRect.Y + 1, orderRect.Left + 4, orderRect.Bottom - 2);
+                        }
                         orderRect.Width -= 3;
                         orderRect.X += 3;
                         gr.DrawString(str, achd, orderFontBrush, orderRect, Utils.__ndafb4a18b12cc9698f707f55);
@@ -1041,9 +1044,11 @@ namespace App.Scalper
                     var str = FormatAmount(ins, orderInfo.__n76a55feaabef8e40e1c7aa66);
                     if (orderInfo.__n30daa477aeee4c8bdea069a1.Count > 1)
                     {
-                        var linePen = new Pen(acht);
-                        gr.DrawLine(linePen, overallOrderRect.Left + 2, overallOrderRect.Y + 2, overallOrderRect.Left + 2, overallOrderRect.Bottom - 3);
-                        gr.DrawLine(linePen, overallOrderRect.Left + 4, overallOrderRect.Y + 2, overallOrderRect.Left + 4, overallOrderRect.Bottom - 3);
+                        using (var linePen = new Pen(acht))
+                        {
+                            gr.DrawLine(linePen, overallOrderRect.Left + 2, overallOrderRect.Y + 2, overallOrderRect.Left + 2, overallOrderRect.Bottom - 3);
+                            gr.DrawLine(linePen, overallOrderRect.Left + 4, overallOrderRect.Y + 2, overallOrderRect.Left + 4, overallOrderRect.Bottom - 3);
+                        }
                         overallOrderRect.Width -= 3;
                         overallOrderRect.X += 3;
 
@@ -1191,6 +1196,7 @@ namespace App.Scalper
             double curTickValue)
         {
             SolidBrush backBrush = null, volumeBackBrush = null, volumeTextBrush = null, priceTextBrush = null;
+            bool ownsBrushes = false;
 
             bool isSpread;
             if (ins != null && account != null)
@@ -1208,6 +1214,7 @@ namespace App.Scalper
             {
                 // The brushes created here are not cached; they are made again for every coloured
                 // row on each paint.
+                ownsBrushes = true;
                 backBrush = new SolidBrush(curLevelItem.acmx);
                 priceTextBrush = new SolidBrush(curLevelItem.acmy);
 
@@ -1377,6 +1384,13 @@ namespace App.Scalper
                 }
             }
             #endregion
+            if (ownsBrushes)
+            {
+                backBrush.Dispose();
+                priceTextBrush.Dispose();
+                volumeBackBrush.Dispose();
+                volumeTextBrush.Dispose();
+            }
         }
 
         #region Actions
