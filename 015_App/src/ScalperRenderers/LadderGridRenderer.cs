@@ -12,7 +12,7 @@ namespace ScalperRenderers
 		/// Setting the colour also rebuilds the pen, so assign through this property or the old
 		/// colour keeps being drawn.
 		/// </summary>
-		private global::System.Drawing.Color GridColor { get { return this.gridColor; } set { this.gridColor = value; this.gridPen = new global::System.Drawing.Pen (this.gridColor, 1f); } }
+		private global::System.Drawing.Color GridColor { get { return this.gridColor; } set { this.gridColor = value; this.gridPen?.Dispose (); this.gridPen = new global::System.Drawing.Pen (this.gridColor, 1f); } }
 		
 		public LadderGridRenderer (Scalper2.ScalperLadder model) : base (model)
 		{
@@ -43,9 +43,9 @@ namespace ScalperRenderers
 				for (global::System.Int32 i = 0; i < this.Model.Levels.Count; i++)
 				{
 					global::System.Int32 y = this.Bounds.Y + i * this.Model.rowHeight;
-					// This loop draws with gridPen without a null check, so GridColor must be set
-					// before a horizontal grid is drawn.
-					gr.DrawLine (this.gridPen, this.Bounds.Left, y, this.Bounds.Right, y);
+					// As in the vertical pass, the line is skipped while the pen is still null.
+					if (this.gridPen != null)
+						gr.DrawLine (this.gridPen, this.Bounds.Left, y, this.Bounds.Right, y);
 				}
 			}
 		}

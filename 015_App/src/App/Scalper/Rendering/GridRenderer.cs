@@ -19,7 +19,10 @@ namespace App.Scalper.Rendering
             set
             {
                 _gridPenColor = value;
+                Pen oldPen = _gridPen;
                 _gridPen = new Pen(_gridPenColor, 1);
+                if (oldPen != null)
+                    oldPen.Dispose();
             }
         }
 
@@ -54,8 +57,9 @@ namespace App.Scalper.Rendering
                     // Row i starts i row heights below the top, e.g. with RowHeight 20 the third
                     // row (i = 2) is at Y + 40.
                     int y = _bounds.Y + i * _model.RowHeight;
-                    // Unlike the vertical pass, this call is not guarded against a null pen.
-                    gr.DrawLine(_gridPen, _bounds.Left, y, _bounds.Right, y);
+                    // As in the vertical pass, the line is skipped while the pen is still null.
+                    if (_gridPen != null)
+                        gr.DrawLine(_gridPen, _bounds.Left, y, _bounds.Right, y);
                 }
         }
 
