@@ -11,8 +11,8 @@ namespace ScalperRenderers
 		/// <summary>
 		/// Assigning the colour rebuilds the brush; the same goes for the separator pen below.
 		/// </summary>
-		private global::System.Drawing.Color FontColor { get { return this.fontColor; } set { this.fontColor = value; this.fontBrush = new global::System.Drawing.SolidBrush (this.fontColor); } }
-		private global::System.Drawing.Color SeparatorColor { get { return this.separatorColor; } set { this.separatorColor = value; this.separatorPen = new global::System.Drawing.Pen (this.separatorColor); } }
+		private global::System.Drawing.Color FontColor { get { return this.fontColor; } set { this.fontColor = value; this.fontBrush?.Dispose (); this.fontBrush = new global::System.Drawing.SolidBrush (this.fontColor); } }
+		private global::System.Drawing.Color SeparatorColor { get { return this.separatorColor; } set { this.separatorColor = value; this.separatorPen?.Dispose (); this.separatorPen = new global::System.Drawing.Pen (this.separatorColor); } }
 		
 		public bool IsResizing { get { return this.isResizing; } private set { this.isResizing = value; } }
 
@@ -45,6 +45,7 @@ namespace ScalperRenderers
 
 			this.headerFormat = RenderResources.HeaderFormat;
 
+			this.headerFont?.Dispose ();
 			this.headerFont = new global::System.Drawing.Font (AppContext2.Instance.GetFonts ().GetDefaultFont (), global::System.Drawing.FontStyle.Regular);
 
 			this.FontColor = AppContext2.Instance.ThemeColors.Colors.ScalperHeaderRendererFontColor;

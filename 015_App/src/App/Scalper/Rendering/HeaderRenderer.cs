@@ -18,6 +18,8 @@ namespace App.Scalper.Rendering
             set
             {
                 _fontPenColor = value;
+                if (_fontBrush != null)
+                    _fontBrush.Dispose();
                 _fontBrush = new SolidBrush(_fontPenColor);
             }
         }
@@ -31,6 +33,8 @@ namespace App.Scalper.Rendering
             set
             {
                 _sepPenColor = value;
+                if (_sepPen != null)
+                    _sepPen.Dispose();
                 _sepPen = new Pen(_sepPenColor);
             }
         }
@@ -65,6 +69,8 @@ namespace App.Scalper.Rendering
             base.ThemeChanged();
 
             _generalStringFormat = Utils.GeneralStringFormat;
+            if (_font != null)
+                _font.Dispose();
             _font = new Font(ThemeManager.Current2().ThemePalette.Font_11_25px_regular, FontStyle.Regular);
             _fontColor = ThemeManager.Current2().ThemePalette.ScalperHeaderRendererFontColor;
             Color = ThemeManager.Current2().ThemePalette.ScalperHeaderRendererBackColor;
