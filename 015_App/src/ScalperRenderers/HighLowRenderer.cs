@@ -11,6 +11,7 @@ namespace ScalperRenderers
 			set
 			{
 				this.backColor = value;
+				this.backBrush?.Dispose();
 				this.backBrush = new SolidBrush(this.backColor);
 			}
 		}
@@ -21,6 +22,7 @@ namespace ScalperRenderers
 			set
 			{
 				this.spreadColor = value;
+				this.spreadBrush?.Dispose();
 				this.spreadBrush = new SolidBrush(this.spreadColor);
 			}
 		}
@@ -31,6 +33,7 @@ namespace ScalperRenderers
 			set
 			{
 				this.barColor = value;
+				this.barBrush?.Dispose();
 				this.barBrush = new SolidBrush(this.barColor);
 			}
 		}

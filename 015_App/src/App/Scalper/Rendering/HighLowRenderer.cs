@@ -12,6 +12,7 @@ namespace App.Scalper.Rendering
             get { return _backBrushColor; }
             set {
                 _backBrushColor = value;
+                if (_backBrush != null) _backBrush.Dispose();
                 _backBrush = new SolidBrush(_backBrushColor);
             }
         }
@@ -21,6 +22,7 @@ namespace App.Scalper.Rendering
             set
             {
                 _spreadBrushColor = value;
+                if (_spreadBrush != null) _spreadBrush.Dispose();
                 _spreadBrush = new SolidBrush(_spreadBrushColor);
             }
         }
@@ -30,6 +32,7 @@ namespace App.Scalper.Rendering
             set
             {
                 _barBrushColor = value;
+                if (_barBrush != null) _barBrush.Dispose();
                 _barBrush = new SolidBrush(_barBrushColor);
             }
         }
