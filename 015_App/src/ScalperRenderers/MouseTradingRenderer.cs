@@ -213,14 +213,15 @@ namespace ScalperRenderers
             if( draggingTool != null )
             {
                 // A drag is abandoned if the removed order or any of its
-                // TP/SL/stop-limit/activated-limit cells is the tool being dragged. The partner
-                // renderer's held cells are then dropped without re-placing them (false).
+                // TP/SL/stop-limit/activated-limit cells is the tool being dragged. The held cells
+                // of both renderers are then dropped without re-placing them (false).
                 if( draggingTool.Id == baseOrderPosition.GetId() || draggingTool.Id == takeProfitId || draggingTool.Id == stopLossId ||
                     draggingTool.Id == stopLossLimitId || draggingTool.Id == activatedLimitId )
                 {
                     draggingTool = null;
                     hoverTool = null;
                     scalperRenderer.FlushPendingTools( false );
+                    FlushPendingTools( false );
                 }
             }
 
@@ -1191,8 +1192,19 @@ namespace ScalperRenderers
             }
 
             currentMousePrice = Double.NaN;
-            // Leaving the control cancels the press and the drag state without re-placing the tool
-            // or flushing the held children.
+            // Leaving the control cancels the press and the drag: the dragged tool and its held
+            // children go back to the rows they were lifted from.
+            if( draggingTool != null )
+            {
+                Double delta = draggingInitialPrice - draggingPrice;
+                scalperRenderer.ShiftPendingTools( delta );
+                ShiftPendingTools( delta );
+                PlaceTool( draggingInitialPrice, draggingTool );
+                if( draggingTool is PendingOrderTool pendingTool )
+                    pendingTool.pendingPrice = draggingInitialPrice;
+                scalperRenderer.FlushPendingTools( true );
+                FlushPendingTools( true );
+            }
             draggingInitialPrice = 0d;
             draggingTool = null;
             return true;

@@ -184,7 +184,7 @@ namespace App.Scalper.Rendering
 			if (pendingMovingTool != null)
 			{
 				// A drag in progress of this order or any of its derived markers is abandoned, and
-				// the linked side's pending markers are thrown away instead of put back.
+				// the pending markers of both sides are thrown away instead of put back.
 				if (pendingMovingTool.Id == order.Id
 				|| pendingMovingTool.Id == takeProfitId
 				|| pendingMovingTool.Id == stopLossId
@@ -194,6 +194,7 @@ namespace App.Scalper.Rendering
 					pendingMovingTool = null;
 					m_capturedTool = null;
 					m_linkedRenderer.ApplyPendingTools(false);
+					ApplyPendingTools(false);
 				}
 			}
 
@@ -1162,6 +1163,7 @@ namespace App.Scalper.Rendering
 				m_capturedTool = null;
 			}
 
+			CancelDrag();
 			m_tradeThroughHoverPrice = double.NaN;
 			m_currentDragY = 0;
 			pendingMovingTool = null;
