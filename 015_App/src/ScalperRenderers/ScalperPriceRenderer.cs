@@ -170,7 +170,7 @@ namespace ScalperRenderers
 				{
 					// When a flag is set but its option is off, this transparent brush fills the
 					// cell, so the row keeps the plain price colour.
-					Brush brush2 = new SolidBrush(Color.Transparent);
+					Brush brush2 = Brushes.Transparent;
 					if (level.amgw.HasFlag(LevelFlags.HighestBid))
 					{
 						brush2 = bestBidCellBrush;
@@ -239,10 +239,10 @@ namespace ScalperRenderers
 			priceFormat = RenderResources.CenterFormat;
 			labelFormat = RenderResources.NearFormat;
 			// The theme sets the best ask, settlement and previous settlement font colours from
-			// the theme's best-bid entry, and the best bid from the best-ask entry. Line 225 then
+			// the theme's best-ask entry, and the best bid from the best-bid entry. Line 225 then
 			// overwrites both settlement font colours with the price font colour.
-			BestAskFontColor = (settlementFontColor = (prevSettlementFontColor = AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestBidFontColor));
-			BestBidFontColor = AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestAskFontColor;
+			BestAskFontColor = (settlementFontColor = (prevSettlementFontColor = AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestAskFontColor));
+			BestBidFontColor = AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestBidFontColor;
 			BestAskCellColor = AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestAskCellColor;
 			BestBidCellColor = AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererBestBidCellColor;
 			PriceFontColor = (SettlementFontColor = (PrevSettlementFontColor = AppContext2.Instance.ThemeColors.Colors.ScalperPriceRendererPriceFontColor));

@@ -135,7 +135,7 @@ namespace App.Scalper.Rendering
                 {
                     // If no case matches, for instance the matching mark is hidden, a transparent
                     // fill is painted and the row looks unmarked.
-                    Brush backBrush = new SolidBrush(Color.Transparent);
+                    Brush backBrush = Brushes.Transparent;
                     if (data.Level2Type.HasFlag(LevelFlag.MyBuyOrder))
                     {
                         backBrush = _bestBidCellBrush;
@@ -210,8 +210,8 @@ namespace App.Scalper.Rendering
             // The chained assignment writes the two settlement values to backing fields only;
             // their brushes come from the next line, which sets the same settlement colours
             // through the properties.
-            _bestAskFontColor = _settlementPriceFontPenColor = _prevSettlementPriceFontPenColor = ThemeManager.Current2().ThemePalette.ScalperPriceRendererBestBidFontColor;
-            _bestBidFontColor = ThemeManager.Current2().ThemePalette.ScalperPriceRendererBestAskFontColor;
+            _bestAskFontColor = _settlementPriceFontPenColor = _prevSettlementPriceFontPenColor = ThemeManager.Current2().ThemePalette.ScalperPriceRendererBestAskFontColor;
+            _bestBidFontColor = ThemeManager.Current2().ThemePalette.ScalperPriceRendererBestBidFontColor;
             _bestAskCellColor = ThemeManager.Current2().ThemePalette.ScalperPriceRendererBestAskCellColor;
             _bestBidCellColor = ThemeManager.Current2().ThemePalette.ScalperPriceRendererBestBidCellColor;
             _priceCellFontColor = _settlementPriceFontColor = _prevSettlementPriceFontColor = ThemeManager.Current2().ThemePalette.ScalperPriceRendererPriceFontColor;
