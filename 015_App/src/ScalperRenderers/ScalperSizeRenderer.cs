@@ -21,6 +21,7 @@ namespace ScalperRenderers
 			set
 			{
 				askFontColor = value;
+				askFontBrush?.Dispose();
 				askFontBrush = new SolidBrush(askFontColor);
 			}
 		}
@@ -34,6 +35,7 @@ namespace ScalperRenderers
 			set
 			{
 				bidFontColor = value;
+				bidFontBrush?.Dispose();
 				bidFontBrush = new SolidBrush(bidFontColor);
 			}
 		}
@@ -47,6 +49,7 @@ namespace ScalperRenderers
 			set
 			{
 				sizeBarColor = value;
+				sizeBarBrush?.Dispose();
 				sizeBarBrush = new SolidBrush(sizeBarColor);
 			}
 		}

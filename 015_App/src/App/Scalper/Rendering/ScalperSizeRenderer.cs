@@ -49,6 +49,7 @@ namespace App.Scalper.Rendering
             set
             {
                 _askColor1 = value;
+                _askBrush?.Dispose();
                 _askBrush = new SolidBrush(_askColor1);
             }
         }
@@ -59,6 +60,7 @@ namespace App.Scalper.Rendering
             set
             {
                 _bidColor1 = value;
+                _bidBrush?.Dispose();
                 _bidBrush = new SolidBrush(_bidColor1);
             }
         }
@@ -69,6 +71,7 @@ namespace App.Scalper.Rendering
             set
             {
                 _sizebarColor1 = value;
+                _sizebarBrush?.Dispose();
                 _sizebarBrush = new SolidBrush(_sizebarColor1);
             }
         }
