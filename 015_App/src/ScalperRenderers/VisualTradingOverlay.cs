@@ -43,6 +43,10 @@ namespace ScalperRenderers
         /// </summary>
         public void AttachTool(MouseTradingRenderer traidingToolsRenderer, BaseTradingTool tradingTool, Rectangle tradingToolRect)
         {
+            if (activeToolGroup != null)
+            {
+                activeToolGroup.OnComplete -= DetachTool;
+            }
             activeToolGroup = tradingTool as IconTool;
             if (activeToolGroup == null)
             {
@@ -50,8 +54,8 @@ namespace ScalperRenderers
             }
             toolsRenderer = traidingToolsRenderer;
             toolRect = tradingToolRect;
-            // Subscribed here and removed in DetachTool, so each attach must be paired with a
-            // detach or the handler is added twice.
+            // Subscribed here and removed in DetachTool or by the next attach, so a tool never
+            // keeps the handler after another one is shown.
             activeToolGroup.OnComplete += DetachTool;
             // Clearing the press point stops a press made before attaching from turning into a
             // drag.
@@ -139,7 +143,9 @@ namespace ScalperRenderers
         public override void ThemeChanged()
         {
             base.ThemeChanged();
+            buyBrush?.Dispose();
             buyBrush = new SolidBrush(Color.FromArgb(83, 167, 255));
+            sellBrush?.Dispose();
             sellBrush = new SolidBrush(Color.FromArgb(250, 88, 88));
             panelBackground = ToolInfoFormatter.PopupLabelBackground;
             messageFont = AppContext2.Instance.GetFonts().GetBoldFont();
@@ -276,11 +282,14 @@ namespace ScalperRenderers
 
         private BaseTradingTool GetToolByLocation(Point eLocation)
         {
+            if (!toolsArea.Contains(eLocation))
+            {
+                return null;
+            }
             Point pointToolLocalPosition = new Point(eLocation.X - toolsArea.Left, eLocation.Y - toolsArea.Top);
-            // Row index from the vertical offset; negative offsets between -Height and 0 still
-            // give 0 through integer division.
-            int ind = pointToolLocalPosition.Y / toolRect.Height;
-            if (ind <= activeToolGroup.Count && ind >= 0)
+            // Row index from the vertical offset; each row is the tool height plus a one-pixel gap.
+            int ind = pointToolLocalPosition.Y / (toolRect.Height + 1);
+            if (ind < activeToolGroup.Count && ind >= 0)
             {
                 return activeToolGroup.GetToolByIndex(ind);
             }

@@ -58,6 +58,9 @@ namespace App.Scalper.Rendering
         /// </summary>
         public void Show(MouseTradingRenderer traidingToolsRenderer, VisualToolBase tradingTool, Rectangle tradingToolRect)
         {
+            if (_visTrading != null)
+                _visTrading.Closed -= Hide;
+
             _visTrading = tradingTool as ButtonedToolBase;
             if (_visTrading == null)
                 return;
@@ -178,8 +181,10 @@ namespace App.Scalper.Rendering
         {
             base.ThemeChanged();
 
+            if (_cell4Brush != null) _cell4Brush.Dispose();
             _cell4Brush = new SolidBrush(Color.FromArgb(83, 167, 255));
 
+            if (_cell6Brush != null) _cell6Brush.Dispose();
             _cell6Brush = new SolidBrush(Color.FromArgb(250, 88, 88));
 
             _collapseBtnBrush = WidgetKit.Palette.ButtonBrush;
@@ -328,13 +333,15 @@ namespace App.Scalper.Rendering
 
         private VisualToolBase GetToolByLoc(Point eLocation)
         {
+            if (!_tool_collapseRect.Contains(eLocation)) return null;
+
             Point newLoc = new Point(eLocation.X - _tool_collapseRect.Left, eLocation.Y - _tool_collapseRect.Top);
 
-            // Row index comes from integer division by the tool height. Points above the list give
-            // a negative index and return null.
-            int index = newLoc.Y / _traidingToolRect.Height;
+            // Row index comes from integer division by the tool height plus the 1 px gap. Points
+            // outside the list return null.
+            int index = newLoc.Y / (_traidingToolRect.Height + 1);
 
-            if (index > _visTrading.Count || index < 0) return null;
+            if (index >= _visTrading.Count || index < 0) return null;
 
             return _visTrading.GetToolByIndex(index);
         }
