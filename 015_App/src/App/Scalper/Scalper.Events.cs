@@ -513,13 +513,12 @@ namespace App.Scalper
 
             // get volume to open
             double amount = CurrentLevel.Amount;
-            // Here the limit is checked with the level amount before useSelectedAmount may replace
-            // it, so the amount checked can differ from the amount sent.
-            if (!CheckPositionLimit(amount, SideSell))
-                return;
-
             if (selectedPosition != null && useSelectedAmount)
                 amount = ((Order)selectedPosition).Amount;
+
+            // Here the limit is checked with the amount that is sent.
+            if (!CheckPositionLimit(amount, SideSell))
+                return;
 
             orderProcessor.SetPlacedFrom(isDomPanelMode ? PlacedFrom.DOM_PANEL_SCALPER : PlacedFrom.X_TRADER_SCALPER);
             PlaceOrder(orderProcessor, instrument, account, OrderTypeLimit, sellLimitPrice,
@@ -756,12 +755,15 @@ namespace App.Scalper
                     // multiplied by ten. A stop offset of 3 becomes 30.
                     if (panelInstrument != null && panelInstrument.AllowUseFractinalTicksForForex && Utils.OffsetMode == OffsetModeView.POINTS)
                     {
-                        // The multiplication runs on every read, even when the offsets were not
-                        // reloaded above, so they can keep growing by ten.
-                        stopLossOffset = stopLossOffset * 10;
-                        if (stopLossLimitOffset.HasValue)
-                            stopLossLimitOffset *= 10;
-                        takeProfitOffset = takeProfitOffset * 10;
+                        // Only the offsets reloaded above are multiplied, so each is scaled once.
+                        if (IsBidEnabled)
+                        {
+                            stopLossOffset = stopLossOffset * 10;
+                            if (stopLossLimitOffset.HasValue)
+                                stopLossLimitOffset *= 10;
+                        }
+                        if (IsAskEnabled)
+                            takeProfitOffset = takeProfitOffset * 10;
                     }
                 }
                 else
