@@ -44,10 +44,11 @@ namespace App.Scalper
 
 				bool iscfdInstrument = Utils.IsCfdMode();
 
-				// iPrice is reassigned inside the loop, so with more than one order, later orders
-				// start from the value derived for an earlier one rather than the price passed in.
+				// iPrice is reassigned inside the loop, so each order starts again from the price
+				// passed in.
 				for (int i = 0; i < parentOrders.Count; i++)
 				{
+					iPrice = (double)extensionParameters[1];
 					Order order = parentOrders[i];
 
 					double oldpice = 0;
@@ -80,7 +81,7 @@ namespace App.Scalper
 					if (order.OrderType() == 10034) //TPSL
 					{
 						double riskprice = order.ReferencePrice;
-						if (order.IsStopLoss())
+						if (order.IsStopLoss() && parentOrder != null)
 							riskprice = (parentOrder is IPosition) ? parentOrder.AverageOpenPrice() : parentOrder.Price;
 
 						// Decimal arithmetic avoids binary rounding, so 1.2050 − 1.2000 gives
