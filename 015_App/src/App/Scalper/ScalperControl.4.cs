@@ -296,6 +296,7 @@ namespace App.Scalper
         {
             var palette = ThemeManager.Current2().ThemePalette;
 
+            if (_centerFormat != null) { _centerFormat.Dispose(); }
             _centerFormat = new StringFormat();
             _centerFormat.FormatFlags = StringFormatFlags.NoWrap;
             _centerFormat.Trimming = StringTrimming.EllipsisCharacter;
@@ -313,8 +314,13 @@ namespace App.Scalper
 
             RebuildPriceSteps();
 
+            if (_infoGridPen != null) { _infoGridPen.Dispose(); }
             _infoGridPen = new Pen(palette.Scalper_Info_GridColor);
 
+            if (_infoGridBrush != null) { _infoGridBrush.Dispose(); }
+            if (_infoBackBrush != null) { _infoBackBrush.Dispose(); }
+            if (_infoLabelBrush != null) { _infoLabelBrush.Dispose(); }
+            if (_infoValueBrush != null) { _infoValueBrush.Dispose(); }
             _infoGridBrush = new SolidBrush(palette.Scalper_Info_GridColor);
             _infoBackBrush = new SolidBrush(palette.Scalper_Info_BackGrountColor);
             _infoLabelBrush = new SolidBrush(palette.Scalper_Info_TextLabelColor);
@@ -367,6 +373,10 @@ namespace App.Scalper
             TargetColor = palette.Scalper_PositionInfo_Loss_BackGrountColor;
             SpreadColor = palette.Scalper_PositionInfo_Loss_TextColor;
 
+            if (_buySellBackBrush != null) { _buySellBackBrush.Dispose(); }
+            if (_buySellTextBrush != null) { _buySellTextBrush.Dispose(); }
+            if (_noPnlBackBrush != null) { _noPnlBackBrush.Dispose(); }
+            if (_noPnlTextBrush != null) { _noPnlTextBrush.Dispose(); }
             _buySellBackBrush = new SolidBrush(palette.Scalper_PositionInfo_BuySell_BackGrountColor);
             _buySellTextBrush = new SolidBrush(palette.Scalper_PositionInfo_BuySell_TextColor);
             _noPnlBackBrush = new SolidBrush(palette.Scalper_PositionInfo_NonePnL_BackGrountColor);
