@@ -231,7 +231,7 @@ namespace Scalper
                 // 150.
                 infoCell4Rect = new Rectangle(infoPanelRect.X, infoPanelRect.Y + halfFieldsHeight, wideFieldsWidth / 2, halfFieldsHeight);
                 infoCell5Rect = new Rectangle(infoPanelRect.X + wideFieldsWidth / 2, infoPanelRect.Y + halfFieldsHeight, infoCell1Rect.Right - (infoPanelRect.X + wideFieldsWidth / 2), halfFieldsHeight);
-                infoCell6Rect = new Rectangle(infoPanelRect.X + 2 * wideFieldsWidth / 2, infoPanelRect.Y + halfFieldsHeight, 2 * wideFieldsWidth / 2, halfFieldsHeight);
+                infoCell6Rect = new Rectangle(infoPanelRect.X + 2 * wideFieldsWidth / 2, infoPanelRect.Y + halfFieldsHeight, wideFieldsWidth / 2, halfFieldsHeight);
                 infoCell7Rect = new Rectangle(infoPanelRect.X + 3 * wideFieldsWidth / 2, infoPanelRect.Y + halfFieldsHeight, infoCell2Rect.Right - (infoPanelRect.X + 3 * wideFieldsWidth / 2), halfFieldsHeight);
                 var fieldWidth1 = (infoPanelRect.Width - 2 * wideFieldsWidth) / 2;
                 infoCell8Rect = new Rectangle(infoPanelRect.X + 2 * wideFieldsWidth, infoPanelRect.Y + halfFieldsHeight, fieldWidth1, halfFieldsHeight);

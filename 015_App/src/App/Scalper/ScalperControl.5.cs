@@ -156,7 +156,7 @@ namespace App.Scalper
                 settingsGroupVolumeCapture = new Rectangle(settingsCaptureRect.X, settingsCaptureRect.Y + settingHeight, settingWidth / 2, settingHeight);
                 settingsQTYAndVolumeCapture = new Rectangle(settingsCaptureRect.X + settingWidth / 2, settingsCaptureRect.Y + settingHeight, settingsGroupVolumeCaptureHeader.Right - (settingsCaptureRect.X + settingWidth / 2), settingHeight);
 
-                settingsGroupMarketActionsCapture = new Rectangle(settingsCaptureRect.X + 2 * settingWidth / 2, settingsCaptureRect.Y + settingHeight, 2 * settingWidth / 2, settingHeight);
+                settingsGroupMarketActionsCapture = new Rectangle(settingsCaptureRect.X + 2 * settingWidth / 2, settingsCaptureRect.Y + settingHeight, settingWidth / 2, settingHeight);
                 settingsEmptyDOMActionsCapture = new Rectangle(settingsCaptureRect.X + 3 * settingWidth / 2, settingsCaptureRect.Y + settingHeight, settingsGroupMarketActionsCaptureHeader.Right - (settingsCaptureRect.X + 3 * settingWidth / 2), settingHeight);
 
                 int alertsHeaderWidth = (settingsCaptureRect.Width - 2 * settingWidth) / 2;
