@@ -130,7 +130,8 @@ namespace Scalper
 			set
 			{
 				bidColor = value;
-				// A new brush is made on every set; the previous one is not disposed here.
+				// A new brush is made on every set; the previous one is disposed here.
+				if (bidBrush != null) bidBrush.Dispose();
 				bidBrush = new SolidBrush(bidColor);
 			}
 		}
@@ -143,6 +144,7 @@ namespace Scalper
 			set
 			{
 				askColor = value;
+				if (askBrush != null) askBrush.Dispose();
 				askBrush = new SolidBrush(askColor);
 			}
 		}
@@ -155,6 +157,7 @@ namespace Scalper
 			set
 			{
 				lastTradeColor = value;
+				if (lastTradeBrush != null) lastTradeBrush.Dispose();
 				lastTradeBrush = new SolidBrush(lastTradeColor);
 			}
 		}
@@ -167,6 +170,7 @@ namespace Scalper
 			set
 			{
 				positionColor = value;
+				if (positionBrush != null) positionBrush.Dispose();
 				positionBrush = new SolidBrush(positionColor);
 			}
 		}
@@ -179,6 +183,7 @@ namespace Scalper
 			set
 			{
 				buyOrderColor = value;
+				if (buyOrderBrush != null) buyOrderBrush.Dispose();
 				buyOrderBrush = new SolidBrush(buyOrderColor);
 			}
 		}
@@ -191,6 +196,7 @@ namespace Scalper
 			set
 			{
 				sellOrderColor = value;
+				if (sellOrderBrush != null) sellOrderBrush.Dispose();
 				sellOrderBrush = new SolidBrush(sellOrderColor);
 			}
 		}
@@ -203,6 +209,7 @@ namespace Scalper
 			set
 			{
 				stopColor = value;
+				if (stopBrush != null) stopBrush.Dispose();
 				stopBrush = new SolidBrush(stopColor);
 			}
 		}
@@ -215,6 +222,7 @@ namespace Scalper
 			set
 			{
 				targetColor = value;
+				if (targetBrush != null) targetBrush.Dispose();
 				targetBrush = new SolidBrush(targetColor);
 			}
 		}

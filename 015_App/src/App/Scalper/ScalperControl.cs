@@ -130,6 +130,7 @@ namespace App.Scalper
 			set
 			{
 				_lastPriceColor = value;
+				if (_lastPriceBrush != null) _lastPriceBrush.Dispose();
 				_lastPriceBrush = new SolidBrush(_lastPriceColor);
 			}
 		}
@@ -144,6 +145,7 @@ namespace App.Scalper
 			set
 			{
 				_positionColor = value;
+				if (_positionBrush != null) _positionBrush.Dispose();
 				_positionBrush = new SolidBrush(_positionColor);
 			}
 		}
@@ -158,6 +160,7 @@ namespace App.Scalper
 			set
 			{
 				_profitColor = value;
+				if (_profitBrush != null) _profitBrush.Dispose();
 				_profitBrush = new SolidBrush(_profitColor);
 			}
 		}
@@ -172,6 +175,7 @@ namespace App.Scalper
 			set
 			{
 				_lossColor = value;
+				if (_lossBrush != null) _lossBrush.Dispose();
 				_lossBrush = new SolidBrush(_lossColor);
 			}
 		}
@@ -186,6 +190,7 @@ namespace App.Scalper
 			set
 			{
 				_orderColor = value;
+				if (_orderBrush != null) _orderBrush.Dispose();
 				_orderBrush = new SolidBrush(_orderColor);
 			}
 		}
@@ -200,6 +205,7 @@ namespace App.Scalper
 			set
 			{
 				_stopColor = value;
+				if (_stopBrush != null) _stopBrush.Dispose();
 				_stopBrush = new SolidBrush(_stopColor);
 			}
 		}
@@ -214,6 +220,7 @@ namespace App.Scalper
 			set
 			{
 				_targetColor = value;
+				if (_targetBrush != null) _targetBrush.Dispose();
 				_targetBrush = new SolidBrush(_targetColor);
 			}
 		}
@@ -228,6 +235,7 @@ namespace App.Scalper
 			set
 			{
 				_spreadColor = value;
+				if (_spreadBrush != null) _spreadBrush.Dispose();
 				_spreadBrush = new SolidBrush(_spreadColor);
 			}
 		}
