@@ -146,8 +146,8 @@ namespace Scalper
 			this.ScalperParam = new Scalper2.ScalperLadder();
 			VisualTradingController = visualTradingController;
 			InitRenderers();
-			// The control subscribes to the main form's background tick here, and the public
-			// Dispose unsubscribes, so that Dispose must run to release the control.
+			// The control subscribes to the main form's background tick here, and Dispose
+			// unsubscribes, so that Dispose must run to release the control.
 			Screens.MainForm.Instance.BackgrTick += new RefreshHandler(InstanceOnTimer1BackgrEvent);
 		}
 		/// <summary>
@@ -319,6 +319,8 @@ namespace Scalper
 				{
 				}
 			}
+			if (handled)
+				MarkDirty();
 			UpdateCursor();
 		}
 
@@ -342,8 +344,12 @@ namespace Scalper
 
 		protected override void Dispose(bool disposing)
 		{
-			// Dispose(bool) frees only the graphics buffer. The quote subscription and the timer
-			// handler are released in the public Dispose.
+			// The quote subscription and the timer handler are released with the graphics buffer.
+			if (disposing)
+			{
+				UnsubscribeQuotesFrom(ScalperParam.Instrument);
+				Screens.MainForm.Instance.BackgrTick -= new RefreshHandler(InstanceOnTimer1BackgrEvent);
+			}
 			Core2.ChartPanelHost.Unregister(GraphicsBuffer);
 			GraphicsBuffer?.Dispose();
 			base.Dispose(disposing);
@@ -678,14 +684,6 @@ namespace Scalper
 		public void FlagPendingUpdate()
 		{
 			IsMouseOn = true;
-		}
-
-		public void Dispose()
-		{
-			UnsubscribeQuotesFrom(ScalperParam.Instrument);
-			Screens.MainForm.Instance.BackgrTick -= new RefreshHandler(InstanceOnTimer1BackgrEvent);
-			base.Dispose();
-
 		}
 	}
 }

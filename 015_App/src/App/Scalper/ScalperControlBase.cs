@@ -136,7 +136,7 @@ namespace App.Scalper
 		/// <summary>
 		/// Paint goes through a native double-buffer canvas: renderers draw into its bitmap and
 		/// OnPaint copies that bitmap to the screen. The control subscribes to the main form's
-		/// background timer here and unsubscribes in Dispose().
+		/// background timer here and unsubscribes when disposed.
 		/// </summary>
 		protected ScalperControlBase(VisualTradingController visualTradingController)
 		{
@@ -313,6 +313,10 @@ namespace App.Scalper
 				{
 				}
 			}
+			if (flag)
+			{
+				MarkNeedsRender();
+			}
 			UpdateCursor();
 		}
 
@@ -339,8 +343,17 @@ namespace App.Scalper
 			Cursor = Cursors.Default;
 		}
 
+		/// <summary>
+		/// Drops the quote subscription and the timer handler so the instrument and main form stop
+		/// calling into a disposed control.
+		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				UnsubscribeQuotes(ladder.Instrument);
+				MainForm.Instance.BackgroundTimerElapsed -= InstanceOnTimer1BackgrEvent;
+			}
 			TerminalNativeGDI.UnregisterCanvas(canvas);
 			canvas?.Dispose();
 			base.Dispose(disposing);
@@ -686,17 +699,6 @@ namespace App.Scalper
 		public void ForceRefresh()
 		{
 			centerRequested = true;
-		}
-
-		/// <summary>
-		/// Drops the quote subscription and the timer handler so the instrument and main form stop
-		/// calling into a disposed control.
-		/// </summary>
-		public void Dispose()
-		{
-			UnsubscribeQuotes(ladder.Instrument);
-			MainForm.Instance.BackgroundTimerElapsed -= InstanceOnTimer1BackgrEvent;
-			base.Dispose();
 		}
 	}
 }
