@@ -343,7 +343,8 @@ namespace Scalper
 
         public virtual void Dispose()
         {
-           
+            textBrush?.Dispose();
+            textFormat?.Dispose();
         }
     }
     internal partial class SplitTool : BaseTradingTool
@@ -371,10 +372,10 @@ namespace Scalper
         {
             base.Draw(gr, cellRect, advParam);
             // Example: a width of 101 gives halfWidth 50, so orders take X 0 to 49 and positions
-            // start at X 52 with width 50, leaving a 2 px gap.
+            // start at X 52 with the width left, 49, leaving a 2 px gap.
             var halfWidth = cellRect.Width / 2;
             var leftRect = new Rectangle(cellRect.X, cellRect.Y, halfWidth, cellRect.Height);
-            var rightRect = new Rectangle(cellRect.X + halfWidth + 2, cellRect.Y, halfWidth, cellRect.Height);
+            var rightRect = new Rectangle(cellRect.X + halfWidth + 2, cellRect.Y, cellRect.Width - halfWidth - 2, cellRect.Height);
             orderTools.Draw(gr, leftRect, advParam);
             positionTools.Draw(gr, rightRect, advParam);
         }
@@ -428,16 +429,18 @@ namespace Scalper
         public override BaseTradingTool ProcessAdditionalButtonClick(Point location, Rectangle cellRect, Resources.VisualTradingController visualTradingController)
         {
             var leftRect = cellRect;
-            leftRect.Width = cellRect.Width / 2 - 2;
+            leftRect.Width = cellRect.Width / 2;
 
             // The left half is the order group. For the right half, X is shifted by the left
-            // half's width so that the position group sees coordinates relative to its own area.
+            // half's width and the 2-pixel gap, as drawn, so that the position group sees
+            // coordinates relative to its own area.
             if (location.X < leftRect.Width)
             {
                 return orderTools.ProcessAdditionalButtonClick(location, leftRect, null);
             }
 
-            var correctedLocation = new Point(location.X - leftRect.Width, location.Y);
+            var correctedLocation = new Point(location.X - leftRect.Width - 2, location.Y);
+            leftRect.Width = cellRect.Width - leftRect.Width - 2;
             return positionTools.ProcessAdditionalButtonClick(correctedLocation, leftRect, null);
         }
 
@@ -445,14 +448,14 @@ namespace Scalper
         {
             // The same split is used as in ProcessAdditionalButtonClick: the left half goes to
             // orders, and the rest goes to positions with X rebased.
-            var leftRect = cellRectWidth / 2 - 2;
+            var leftRect = cellRectWidth / 2;
             if (location.X < leftRect)
             {
                 return orderTools.ProcessButtonXClick(location, leftRect, visualTradingController);
             }
 
-            var correctedLocation = new Point(location.X - leftRect, location.Y);
-            return positionTools.ProcessButtonXClick(correctedLocation, leftRect, visualTradingController);
+            var correctedLocation = new Point(location.X - leftRect - 2, location.Y);
+            return positionTools.ProcessButtonXClick(correctedLocation, cellRectWidth - leftRect - 2, visualTradingController);
         }
     }
     internal abstract partial class IconTool : BaseTradingTool
@@ -497,7 +500,7 @@ namespace Scalper
             var restWitdh = cellRect.Width;
             if (isGrayed)
             {
-                backBrush = new SolidBrush(Color.Gray);
+                backBrush = (SolidBrush)Brushes.Gray;
             }
 
             DrawXButton(gr, cellRect, backBrush, ref restWitdh);
@@ -525,9 +528,9 @@ namespace Scalper
                     if (!string.IsNullOrEmpty(text))
                     {
                         var typingSize = gr.MeasureString(text, renderer.TextFont);
-                        if (typingSize.Width > toolInfoRect.Width && State == ToolState.Normal)
+                        if (typingSize.Width > toolInfoRect.Width && State == ToolState.Normal && IconWidth < cellRect.Width)
                         {
-                            toolInfoRect.Width = cellRect.Width = cellRect.Width - (IconWidth + 1);
+                            toolInfoRect.Width = Math.Min(toolInfoRect.Width, cellRect.Width = cellRect.Width - (IconWidth + 1));
                         }
 
                         gr.DrawString(text, renderer.TextFont, textBrush, toolInfoRect, textFormat);

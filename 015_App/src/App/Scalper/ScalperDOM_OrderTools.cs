@@ -187,7 +187,8 @@ namespace App.Scalper
 		}
 
 		public virtual void Dispose() {
-
+			this.textBrush?.Dispose();
+			this.textFormat?.Dispose();
 		}
 	}
 
@@ -216,12 +217,12 @@ namespace App.Scalper
 		public override void Draw(Graphics gr, Rectangle cellRect, DrawContext advParam) {
 			base.Draw(gr, cellRect, advParam);
 
-			// Each half takes half the width. The right half starts 2 pixels further on, so it
-			// runs 2 pixels past the cell when the width is even, for example 100 gives 0..50 and
-			// 52..102.
+			// The left half takes half the width. The right half starts 2 pixels further on and
+			// takes what is left of the cell, for example 100 gives 0..50 and
+			// 52..100.
 			int widthForOne = cellRect.Width / 2;
 			Rectangle compositeRect = new Rectangle(cellRect.X, cellRect.Y, widthForOne, cellRect.Height);
-			Rectangle stopRect = new Rectangle(cellRect.X + widthForOne + 2, cellRect.Y, widthForOne, cellRect.Height);
+			Rectangle stopRect = new Rectangle(cellRect.X + widthForOne + 2, cellRect.Y, cellRect.Width - widthForOne - 2, cellRect.Height);
 
 			this.primaryTool.Draw(gr, compositeRect, advParam);
 			this.secondaryTool.Draw(gr, stopRect, advParam);
@@ -268,28 +269,29 @@ namespace App.Scalper
 
 		public override VisualToolBase ProcessAdditionalButtonClick(Point location, Rectangle cellRect, VisualTradingController visualTradingController) {
 			Rectangle widthForOne = cellRect;
-			// Click areas use half the width minus the 2-pixel gap, for example 100 gives 48;
-			// clicks on the right are shifted left by that amount into the secondary group's
-			// coordinates.
-			widthForOne.Width=cellRect.Width / 2 - 2;
+			// Click areas match the drawn halves, for example 100 gives 0..50 and 52..100;
+			// clicks on the right are shifted left by half the width plus the 2-pixel gap into
+			// the secondary group's coordinates.
+			widthForOne.Width=cellRect.Width / 2;
 
 			if(location.X<widthForOne.Width) {
 				return this.primaryTool.ProcessAdditionalButtonClick(location, widthForOne, null);
 			}
 
-			Point retarted = new Point(location.X - widthForOne.Width, location.Y);
+			Point retarted = new Point(location.X - widthForOne.Width - 2, location.Y);
+			widthForOne.Width=cellRect.Width - widthForOne.Width - 2;
 			return this.secondaryTool.ProcessAdditionalButtonClick(retarted, widthForOne, null);
 		}
 
 		public override bool ProcessButtonXClick(Point location, int cellRectWidth, VisualTradingController visualTradingController) {
-			int widthForOne = cellRectWidth / 2 - 2;
+			int widthForOne = cellRectWidth / 2;
 
 			if(location.X<widthForOne) {
 				return this.primaryTool.ProcessButtonXClick(location, widthForOne, visualTradingController);
 			}
 
-			Point retarded = new Point(location.X - widthForOne, location.Y);
-			return this.secondaryTool.ProcessButtonXClick(retarded, widthForOne, visualTradingController);
+			Point retarded = new Point(location.X - widthForOne - 2, location.Y);
+			return this.secondaryTool.ProcessButtonXClick(retarded, cellRectWidth - widthForOne - 2, visualTradingController);
 		}
 	}
 
@@ -338,7 +340,7 @@ namespace App.Scalper
 			int restWidth = cellRect.Width;
 
 			if(this.isDisabled) {
-				backBrush=new SolidBrush(Color.Gray);
+				backBrush=(SolidBrush)Brushes.Gray;
 			}
 
 			// Buttons are drawn from the right edge inward and each one reduces restWidth, so the
@@ -365,10 +367,10 @@ namespace App.Scalper
 
 				if(!string.IsNullOrEmpty(infoText)) {
 					if(gr.MeasureString(infoText, this.renderer.SummaryFont).Width>restRect.Width) {
-						// When the text overflows while idle, both widths shrink by the icon
-						// width, so the text is clipped before it reaches the buttons.
-						if(this.State==ToolButtonState.NONE) {
-							restRect.Width=cellRect.Width=cellRect.Width-(this.IconWidth + 1);
+						// When the text overflows while idle, the text width never grows past
+						// the space left, so the text is clipped before it reaches the buttons.
+						if(this.State==ToolButtonState.NONE && this.IconWidth<cellRect.Width) {
+							restRect.Width=Math.Min(restRect.Width, cellRect.Width=cellRect.Width-(this.IconWidth + 1));
 						}
 					}
 
