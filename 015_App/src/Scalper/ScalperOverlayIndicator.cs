@@ -64,9 +64,9 @@ namespace Scalper
                 if (priceSource != value)
                 {
                     priceSource = value;
-                    InitializeFromInstrument(instrument);
-                   
                     ResetState();
+                   
+                    InitializeFromInstrument(instrument);
                 }
             }
         }
@@ -85,9 +85,9 @@ namespace Scalper
                 {
                     Unsubscribe();
                     instrument = value;
-                    InitializeFromInstrument(instrument);
-                    
                     ResetState();
+                    
+                    InitializeFromInstrument(instrument);
                     Subscribe();
                 }
             }
@@ -146,7 +146,10 @@ namespace Scalper
         private void UpdateDrawingTools()
         {
             // New pens and brushes are created on every colour, width or dash change, and the old
-            // ones are not disposed here.
+            // ones are disposed here.
+            linePen?.Dispose();
+            labelBackBrush?.Dispose();
+            labelTextBrush?.Dispose();
             linePen = new Pen(OverlayColor, LineWidth);
             linePen = com.TalnoNor.Trading.util.Utils.ApplyLineStyle(linePen, LineDash);
             labelBackBrush = new SolidBrush(OverlayColor);
@@ -181,7 +184,11 @@ namespace Scalper
                 r -= (int)(rightMarginPercent / 100.0 * rect.Width);
                 var points = new List<Point>();
 
-                PricePoint[] pts = pricePoints.ToArray();
+                PricePoint[] pts;
+                lock (pricePoints)
+                {
+                    pts = pricePoints.ToArray();
+                }
 
                 // Recentring needs a tick size, a known anchor and an established centre;
                 // recenterDone keeps the queue from being refilled while earlier steps are still
@@ -443,6 +450,9 @@ namespace Scalper
         {
             // Setting the instrument to null unsubscribes from quotes and clears the stored state.
             Instrument = null;
+            linePen?.Dispose();
+            labelBackBrush?.Dispose();
+            labelTextBrush?.Dispose();
         }
     }
 }

@@ -51,10 +51,10 @@ namespace App.Scalper
 				if (priceSource != value)
 				{
 					priceSource = value;
-					// The scale is reset first, then the history is cleared; the new source takes
+					// The history is cleared first, then the scale is reset; the new source takes
 					// its starting price from the security's last quote.
-					acor(security);
 					acoo();
+					acor(security);
 				}
 			}
 		}
@@ -70,8 +70,8 @@ namespace App.Scalper
 					// new one after its state is reset.
 					acov();
 					security = value;
-					acor(security);
 					acoo();
+					acor(security);
 					acou();
 				}
 			}
@@ -122,6 +122,9 @@ namespace App.Scalper
 
 		private void acop()
 		{
+			linePen?.Dispose();
+			labelBackBrush?.Dispose();
+			labelTextBrush?.Dispose();
 			linePen = new System.Drawing.Pen(Color, PenWidth);
 			linePen = Utils.ApplyDashStyle(linePen, LineStyle);
 			labelBackBrush = new SolidBrush(Color);
@@ -153,7 +156,11 @@ namespace App.Scalper
 				// point 50 pixels left.
 				x -= (int)((double)rightMarginPercent / 100.0 * (double)rect.Width);
 				List<Point> list = new List<Point>();
-				PriceLevel[] array = levels.ToArray();
+				PriceLevel[] array;
+				lock (levels)
+				{
+					array = levels.ToArray();
+				}
 				if (scale.PointSize != 0.0 && !scrolling && lastPrice != 0.0 && scale.GetTopPrice() != 0.0)
 				{
 					double targetTop = scale.GetCenteredTopPrice(rect, lastPrice);
@@ -349,6 +356,9 @@ namespace App.Scalper
 		{
 			// Setting the security to null unsubscribes this listener and resets the scale.
 			Security = null;
+			linePen?.Dispose();
+			labelBackBrush?.Dispose();
+			labelTextBrush?.Dispose();
 		}
 	}
 }
