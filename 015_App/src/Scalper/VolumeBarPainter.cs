@@ -22,7 +22,7 @@ namespace Scalper
             {
                 // Each colour setter rebuilds its brush, so setting a colour is what makes a brush
                 // available for painting.
-                askBackgroundColor = value; askBackgroundBrush = new SolidBrush(askBackgroundColor);
+                askBackgroundColor = value; askBackgroundBrush?.Dispose(); askBackgroundBrush = new SolidBrush(askBackgroundColor);
             }
         }
 
@@ -34,7 +34,7 @@ namespace Scalper
             }
             set
             {
-                bidBackgroundColor = value; bidBackgroundBrush = new SolidBrush(bidBackgroundColor);
+                bidBackgroundColor = value; bidBackgroundBrush?.Dispose(); bidBackgroundBrush = new SolidBrush(bidBackgroundColor);
             }
         }
 
@@ -46,7 +46,7 @@ namespace Scalper
             }
             set
             {
-                askTextColor = value; askTextBrush = new SolidBrush(askTextColor);
+                askTextColor = value; askTextBrush?.Dispose(); askTextBrush = new SolidBrush(askTextColor);
             }
         }
 
@@ -58,7 +58,7 @@ namespace Scalper
             }
             set
             {
-                bidTextColor = value; bidTextBrush = new SolidBrush(bidTextColor);
+                bidTextColor = value; bidTextBrush?.Dispose(); bidTextBrush = new SolidBrush(bidTextColor);
             }
         }
 
@@ -70,7 +70,7 @@ namespace Scalper
             }
             set
             {
-                askFullSumColor = value; askFullSumBrush = new SolidBrush(askFullSumColor);
+                askFullSumColor = value; askFullSumBrush?.Dispose(); askFullSumBrush = new SolidBrush(askFullSumColor);
             }
         }
 
@@ -82,7 +82,7 @@ namespace Scalper
             }
             set
             {
-                bidFullSumColor = value; bidFullSumBrush = new SolidBrush(bidFullSumColor);
+                bidFullSumColor = value; bidFullSumBrush?.Dispose(); bidFullSumBrush = new SolidBrush(bidFullSumColor);
             }
         }
 
@@ -154,15 +154,14 @@ namespace Scalper
                 }
 
                 // Both total bars are scaled against the larger sum, so the larger side always
-                // spans the full width. If both sums are zero the division yields NaN, and the
-                // cast to int gives an undefined width.
+                // spans the full width. If both sums are zero both bars are empty.
                 var maxs = Math.Max(bidFullSum, askFullSum);
 
                 var rowHeight = scale.PixelsPerTick;
                 var bidFullSumString = Level2QuoteItem.FormatVolume(bidFullSum, mdLotsMode, RoundSizeWithPrecision, RoundSizeWithPrecision_Value, instrument);
                 var askFullSumString = Level2QuoteItem.FormatVolume(askFullSum, mdLotsMode, RoundSizeWithPrecision, RoundSizeWithPrecision_Value, instrument);
 
-                var fsw = (int)((bidFullSum / maxs) * width);
+                var fsw = maxs > 0 ? (int)((bidFullSum / maxs) * width) : 0;
                 // The bid total bar sits in the bottom row, measured from rect.Height rather than
                 // rect.Bottom; its height is one pixel short of a row.
                 var fsr = new Rectangle(rect.Right - fsw, rect.Height - rowHeight, fsw, rowHeight - 1);
@@ -180,7 +179,7 @@ namespace Scalper
                     gr.DrawString(bidFullSumString, valueFont, overflowBidBrush, (float)(fsr.Left - 2), (float)(fsr.Y + (int)Math.Round((double)fsr.Height / 2d)), RenderResources.RightCenterFormat);
                 }
 
-                fsw = (int)((askFullSum / maxs) * width);
+                fsw = maxs > 0 ? (int)((askFullSum / maxs) * width) : 0;
                 // The ask total bar is placed at the top, one pixel down from y = 0.
                 fsr = new Rectangle(rect.Right - fsw, 1, fsw, rowHeight - 1);
                 gr.FillRectangle(askFullSumBrush, fsr);

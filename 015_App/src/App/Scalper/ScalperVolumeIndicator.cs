@@ -21,6 +21,7 @@ namespace App.Scalper
             set
             {
                 _askBackgroundColor = value;
+                if (_askBackgroundBrush != null) _askBackgroundBrush.Dispose();
                 _askBackgroundBrush = new SolidBrush(_askBackgroundColor);
             }
         }
@@ -30,6 +31,7 @@ namespace App.Scalper
             set
             {
                 _bidBackgroundColor = value;
+                if (_bidBackgroundBrush != null) _bidBackgroundBrush.Dispose();
                 _bidBackgroundBrush = new SolidBrush(_bidBackgroundColor);
             }
         }
@@ -39,6 +41,7 @@ namespace App.Scalper
             set
             {
                 _askTextColor = value;
+                if (_askTextBrush != null) _askTextBrush.Dispose();
                 _askTextBrush = new SolidBrush(_askTextColor);
             }
         }
@@ -48,6 +51,7 @@ namespace App.Scalper
             set
             {
                 _bidTextColor = value;
+                if (_bidTextBrush != null) _bidTextBrush.Dispose();
                 _bidTextBrush = new SolidBrush(_bidTextColor);
             }
         }
@@ -57,6 +61,7 @@ namespace App.Scalper
             set
             {
                 _askFullSumColor = value;
+                if (_askFullSumBrush != null) _askFullSumBrush.Dispose();
                 _askFullSumBrush = new SolidBrush(_askFullSumColor);
             }
         }
@@ -66,6 +71,7 @@ namespace App.Scalper
             set
             {
                 _bidFullSumColor = value;
+                if (_bidFullSumBrush != null) _bidFullSumBrush.Dispose();
                 _bidFullSumBrush = new SolidBrush(_bidFullSumColor);
             }
         }
@@ -141,7 +147,7 @@ namespace App.Scalper
                 var bidBsFullSum = App.Assets.Level2QuoteRow.FormatSize(bidFullSum, mdLotsMode, RoundSizeWithPrecision, RoundSizeWithPrecision_Value, instrument);
                 var askBsFullSum = App.Assets.Level2QuoteRow.FormatSize(askFullSum, mdLotsMode, RoundSizeWithPrecision, RoundSizeWithPrecision_Value, instrument);
 
-                int bidItemW = (int)((bidFullSum / maxSum) * itemW);
+                int bidItemW = maxSum > 0 ? (int)((bidFullSum / maxSum) * itemW) : 0;
                 // The bid total bar sits on the bottom row, measured from rect.Height rather than
                 // rect.Y. Its height is itemH - 1, which leaves a one-pixel gap.
                 Rectangle rectItemBidBSFullSum = new Rectangle(rect.Right - bidItemW, rect.Height - itemH, bidItemW, itemH - 1);
@@ -159,7 +165,7 @@ namespace App.Scalper
                     gr.DrawString(bidBsFullSum, _font, overflowBidBrush, rectItemBidBSFullSum.Left - 2, rectItemBidBSFullSum.Y + (int)Math.Round(rectItemBidBSFullSum.Height / 2.0), Utils.RightMiddleStringFormat);
                 }
 
-                int askItemW = (int)((askFullSum / maxSum) * itemW);
+                int askItemW = maxSum > 0 ? (int)((askFullSum / maxSum) * itemW) : 0;
                 // The ask total bar sits at the top (Y = 1) and reuses the rectangle variable.
                 rectItemBidBSFullSum = new Rectangle(rect.Right - askItemW, 1, askItemW, itemH - 1);
                 gr.FillRectangle(_askFullSumBrush, rectItemBidBSFullSum);
