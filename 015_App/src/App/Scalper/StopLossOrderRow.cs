@@ -207,7 +207,7 @@ namespace App.Scalper
       {
         this.isMoving = false;
         this.movePrice = double.NaN;
-        if (!(this.linkedTools?[0] is PricedTool firstTool))
+        if (!(this.linkedTools?.Count > 0 && this.linkedTools[0] is PricedTool firstTool))
           return;
         firstTool.movePrice = double.NaN;
       });
