@@ -15,6 +15,7 @@ namespace App.Scalper
 			set
 			{
 				this.sellBackColor = value;
+				if (this.sellBackBrush != null) this.sellBackBrush.Dispose();
 				this.sellBackBrush = new SolidBrush(this.sellBackColor);
 			}
 		}
@@ -25,6 +26,7 @@ namespace App.Scalper
 			set
 			{
 				this.buyBackColor = value;
+				if (this.buyBackBrush != null) this.buyBackBrush.Dispose();
 				this.buyBackBrush = new SolidBrush(this.buyBackColor);
 			}
 		}
@@ -35,6 +37,7 @@ namespace App.Scalper
 			set
 			{
 				this.spreadBackColor = value;
+				if (this.spreadBackBrush != null) this.spreadBackBrush.Dispose();
 				this.spreadBackBrush = new SolidBrush(this.spreadBackColor);
 			}
 		}
@@ -45,6 +48,7 @@ namespace App.Scalper
 			set
 			{
 				this.sellTextColor = value;
+				if (this.sellTextBrush != null) this.sellTextBrush.Dispose();
 				this.sellTextBrush = new SolidBrush(this.sellTextColor);
 			}
 		}
@@ -55,6 +59,7 @@ namespace App.Scalper
 			set
 			{
 				this.buyTextColor = value;
+				if (this.buyTextBrush != null) this.buyTextBrush.Dispose();
 				this.buyTextBrush = new SolidBrush(this.buyTextColor);
 			}
 		}
@@ -65,6 +70,7 @@ namespace App.Scalper
 			set
 			{
 				this.spreadTextColor = value;
+				if (this.spreadTextBrush != null) this.spreadTextBrush.Dispose();
 				this.spreadTextBrush = new SolidBrush(this.spreadTextColor);
 			}
 		}
