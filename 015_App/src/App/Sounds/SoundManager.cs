@@ -225,9 +225,12 @@ public class SoundManager
 		}
 		try
 		{
-			SoundManager.player.Stop();
-			SoundManager.player.SoundLocation = path;
-			SoundManager.player.Play();
+			lock (SoundManager.syncLock)
+			{
+				SoundManager.player.Stop();
+				SoundManager.player.SoundLocation = path;
+				SoundManager.player.Play();
+			}
 		}
 		catch (InvalidOperationException e)
 		{
