@@ -258,8 +258,8 @@ namespace App.StrategyParams
                        prop.Name == "Trade24" || prop.Name == "StartTime" || prop.Name == "StopTime" || prop.Name == "Period" ||
                        prop.Name == "Symbol" || prop.Name == "Account")
                     {
-                        // This removes the entry from the list the strategy itself returns, so the
-                        // excluded properties are no longer in that list afterwards.
+                        // This removes the entry from a local copy, so the strategy's own list
+                        // still holds the excluded properties afterwards.
                         props.Remove(prop);
                         // Without this decrement two adjacent excluded properties would leave the
                         // second one in the list.
@@ -322,8 +322,11 @@ namespace App.StrategyParams
                     ((PropertyHelper)strat).callBack(props);
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                Utils.ShowException(ex);
+                this.DialogResult = DialogResult.None;
+            }
         }
 
         private void strategyTypeCombo_SelectedIndexChanged(object sender, EventArgs e)
