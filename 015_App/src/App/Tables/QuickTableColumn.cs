@@ -34,7 +34,7 @@ namespace App.Tables {
                 // Each attribute is applied only if present and parseable, so a partial or
                 // malformed element leaves the other settings unchanged.
                 string attribute = value.GetAttribute("HeaderText");
-                if (attribute != null) HeaderText = attribute;
+                if (value.HasAttribute("HeaderText")) HeaderText = attribute;
                 string attribute2 = value.GetAttribute("Width");
                 int num;
                 // Saved widths below 10 are raised to 10, so a restored column never shrinks to
