@@ -109,6 +109,10 @@ namespace App.Trading.Protective
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                AccountList.SelectedItemsChanged -= OnAccountsChanged;
+            }
             if (disposing && components != null)
             {
                 components.Dispose();
