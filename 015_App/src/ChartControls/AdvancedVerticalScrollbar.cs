@@ -347,7 +347,10 @@ namespace ChartControls
             if (settings.HideWidth)
                 WidthComboBox.Visible = false;
             else
-                WidthComboBox.SelectedIndex = settings.width - 1;
+            {
+                int widthIndex = WidthComboBox.Items.IndexOf(settings.width);
+                WidthComboBox.SelectedIndex = widthIndex < 0 ? 0 : widthIndex;
+            }
             if (settings.ShowCheckBox)
             {
                 checkBox.Checked = settings.visible;

@@ -271,7 +271,10 @@ namespace App.Trading.Ui
       if (currentStyle.borderWidthNull)
         countComboBox.Visible = false;
       else
-        countComboBox.SelectedIndex = currentStyle.border_width - 1;
+      {
+        int widthIndex = countComboBox.Items.IndexOf(currentStyle.border_width);
+        countComboBox.SelectedIndex = widthIndex < 0 ? 0 : widthIndex;
+      }
 
       // Setting Checked raises CheckedChanged only if the value really changes.
       if (currentStyle.visible)
