@@ -116,7 +116,7 @@ namespace App.Trading.Ui
 			if (needsMenuUpdate)
 				UpdateOverflowMenu();
 			if (overflowStrip.Visible)
-				overflowStrip.Location = new Point(Bounds.Right - overflowButton.Width, 0);
+				overflowStrip.Location = new Point(ClientSize.Width - overflowButton.Width, 0);
 		}
 
 		/// <summary>
@@ -264,7 +264,7 @@ namespace App.Trading.Ui
 						{
 							// Relocate all other elements
 							for (int jj = 0; jj < rightControls.Count; jj++)
-								rightRelocation[jj] = new Point(rightRelocation[jj].X - (Children[ii].Width + ItemSpacing));
+								rightRelocation[jj] = new Point(rightRelocation[jj].X - (Children[ii].Width + ItemSpacing), rightRelocation[jj].Y);
 						}
 						if (Children[ii].Top == Height)
 							needsMenuUpdate = true;
@@ -358,7 +358,7 @@ namespace App.Trading.Ui
 			if (needsMenuUpdate)
 				UpdateOverflowMenu();
 			if (overflowStrip.Visible)
-				overflowStrip.Location = new Point(Bounds.Right - overflowButton.Width, 0);
+				overflowStrip.Location = new Point(ClientSize.Width - overflowButton.Width, 0);
 			// Stores the width for the next ResizeStretchControls to compare against. It starts at
 			// -1, so the first pass counts as growth.
 			previousWidth = Width;
