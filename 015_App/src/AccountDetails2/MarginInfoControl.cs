@@ -451,9 +451,9 @@ namespace AccountDetails2
             if (grid != null && IsPanelVisible)
             {
                 // The panel takes whatever width the parent has beyond 342 px. A detached window
-                // whose width comes out at exactly 0 falls back to 334 px.
+                // whose width comes out at 0 or less falls back to 334 px.
                 int width = parentWidth - 342;
-                if (isDetached && width == 0)
+                if (isDetached && width <= 0)
                 {
                     width = 334;
                 }
@@ -734,7 +734,7 @@ namespace AccountDetails2
             // that need it show "---".
             var marginRateCacheData = account.DataCache.GetMarginRate(tmp); //из кэша
 
-            UpdateFeeCurrency(marginRateCacheData, ref feeCurrency, orderProcessor.GetTradingMode() == 10000);
+            UpdateFeeCurrency(marginRateCacheData, ref feeCurrency, buySide);
 
             // -1 marks an unknown after-trade figure, and GetInfoValue tests for it in the impact
             // and after-trade rows.

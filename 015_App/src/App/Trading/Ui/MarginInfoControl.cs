@@ -410,10 +410,10 @@ namespace App.Trading.Ui
 			if (grdFields != null && PanelVisible)
 			{
 				// The panel takes what is left of the parent after a fixed 342 pixels. A detached
-				// window that leaves exactly 0 falls back to 334 pixels.
+				// window that leaves 0 or less falls back to 334 pixels.
 				int width = parentWidth - 342;
 
-				if(isDetached && width == 0)
+				if(isDetached && width <= 0)
 				{
 					width = 334;
 				}
@@ -432,9 +432,16 @@ namespace App.Trading.Ui
 		/// </summary>
 		public void RefreshAsync()
 		{
-			// The rebuild runs on a thread-pool thread, so the grid and currency fields are
-			// changed off the UI thread.
-			ThreadPoolRunner.Run(ReloadControlValue);
+			// The rebuild is queued on the UI thread, so the grid and currency fields are
+			// changed only there.
+			if (IsHandleCreated)
+			{
+				BeginInvoke(new Action(() => ReloadControlValue(null)));
+			}
+			else
+			{
+				ReloadControlValue(null);
+			}
 		}
 		/// <summary>
 		/// ReloadControlValue.
@@ -708,7 +715,7 @@ namespace App.Trading.Ui
 
 			// The fee currency caption changes only when the server lists broker commission data
 			// with a non-empty currency. Otherwise the previous value stays.
-			FormatFeeCurrency(serverMargin, ref this.feeCurrencyForFormatGroup, orderProcessor.GetCurrencyTypeIndex() == OtcCurrencyType);
+			FormatFeeCurrency(serverMargin, ref this.feeCurrencyForFormatGroup, buySide);
 
 			// -1 marks missing server margin for the after-trade and impact rows.
 			afterTradeFunds = serverMargin?.QuickMarginPrice(orderProcessor.GetCurrencyTypeIndex()) ?? -1;
@@ -914,7 +921,7 @@ namespace App.Trading.Ui
 		/// <param name="isBuy"></param>
 		private static void FormatFeeCurrency(CommissionForInstrument serverMargin, ref string feeCurrencyForFormatGroup, bool isBuy)
 		{
-			// The isBuy argument receives whether the currency type is OTC, not the order side.
+			// The isBuy argument receives the order side.
 			// True reads the long commission list and false reads the short one.
 			var brokerageDataLong = !isBuy ? serverMargin?.BrokerCommissionListPartialDataShort() : serverMargin?.BrokerCommissionListPartialDataLong();
 			string payVal = brokerageDataLong != null && brokerageDataLong.Count > 0 ? brokerageDataLong.FirstOrDefault().Currency() : null;
