@@ -154,10 +154,16 @@ namespace App.Trading.Ui {
             {
                 // Clearing HotItems alone changes nothing; passing an empty list makes
                 // LoadSettings find no saved property and parse DefaultHotItems.
+                List<SltpItem> savedHotList = new List<SltpItem>(SLHotList);
+                string savedHotItems = HotItems;
                 HotItems = DefaultHotItems;
                 LoadSettings(new ArrayList());
                 // Rebuilds the grid from the reloaded defaults.
                 OnChangeSLTPClickHandler(sender, e);
+                // The defaults now live only in the working copy; the saved list changes on OK.
+                SLHotList.Clear();
+                SLHotList.AddRange(savedHotList);
+                HotItems = savedHotItems;
             }
 
         }
