@@ -215,8 +215,8 @@ namespace ChartControls
         readonly static QuickTableComparingType[] colTypes = new QuickTableComparingType[]
         {
             QuickTableComparingType.Int,
-            QuickTableComparingType.Double,
-            QuickTableComparingType.Byte
+            QuickTableComparingType.DateTime,
+            QuickTableComparingType.Double
         };
 
         readonly static AccountSelection.ColumnParams[] _columns = new AccountSelection.ColumnParams[]

@@ -306,7 +306,7 @@ namespace App.Trading.Ui
 
         static PointTableItem()
         {
-            dataTypes = new QuickTableComparingType[] { QuickTableComparingType.Date, QuickTableComparingType.Double, QuickTableComparingType.String };
+            dataTypes = new QuickTableComparingType[] { QuickTableComparingType.Int, QuickTableComparingType.Date, QuickTableComparingType.Double };
             columns = new ColumnParams[] { new ColumnParams("panel.chart.pointsManager.Point", 10, ColumnAlignment.Right, false, true, false, false, false, 0.0, 30, ColumnFormat.None, true), new ColumnParams("panel.chart.pointsManager.Time", 40, ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, ColumnFormat.None, true), new ColumnParams("panel.chart.pointsManager.Price", 0x19, ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, ColumnFormat.None, true) };
         }
 
