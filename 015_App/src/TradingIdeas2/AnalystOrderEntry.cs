@@ -69,7 +69,7 @@ namespace TradingIdeas2
             expireDateEditbox = new DateTimePicker(isUserFormat: true);
             expireDateEditbox.DateTimePickerType = DateTimePickerType.Custom;
             expireDateEditbox.Format = DateTimePickerFormat.Custom;
-            expireDateEditbox.CustomFormat = "dd.MM.yyyy hh:mm";
+            expireDateEditbox.CustomFormat = "dd.MM.yyyy HH:mm";
             // The earliest expiry is now in the account's time zone. The latest is 31.12 23:59 of
             // the following year. Example: now in year Y gives a max of 31.12.(Y+1) 23:59.
             var minDateTime = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetServerTimeUtc(), AppContext.AppSession().AccountData.DCache);

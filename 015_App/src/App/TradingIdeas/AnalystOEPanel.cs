@@ -185,7 +185,7 @@ namespace App.TradingIdeas
 
 			expirationPicker
 			.CustomFormat =
-			"dd.MM.yyyy hh:mm"
+			"dd.MM.yyyy HH:mm"
 			;
 
 			//устанавливаем минимальное и максимальное значения календаря
@@ -617,7 +617,7 @@ namespace App.TradingIdeas
 			(screenshotForm != null)
 			{
 				screenshotForm
-				.FormClosing += OnScreenshotFormClosing;
+				.FormClosing -= OnScreenshotFormClosing;
 
 				screenshotForm = null;
 			}
@@ -2027,6 +2027,7 @@ namespace App.TradingIdeas
 				true
 			))
 			{
+				screenImg?.Dispose();
 				return;
 			}
 
@@ -2089,6 +2090,8 @@ namespace App.TradingIdeas
 			.StartNew(
 			(() =>
 			{
+				try
+				{
 				// A non-null result means the signal was created and then found. A null result
 				// shows no message.
 				if
@@ -2131,6 +2134,11 @@ namespace App.TradingIdeas
 						)
 					)
 					;
+				}
+				}
+				finally
+				{
+					screenImg?.Dispose();
 				}
 			}
 			)
