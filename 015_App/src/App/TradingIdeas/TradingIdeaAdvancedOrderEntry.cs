@@ -266,8 +266,8 @@ namespace App.TradingIdeas
                     : SelectedSymbol.CaclulateTicks(idea.Price, (decimal)idea.Price - (decimal)idea.GetStopLoss(), true);
             }
 
-            double risksTpOffsetInst = risksTpValue.HasValue ? (double)SelectedSymbol.CalculateOffset(idea.Price, risksTpValue.Value, true) : 0d;
-            double risksSlOffsetInst = risksSlValue.HasValue ? (double)SelectedSymbol.CalculateOffset(idea.Price, risksSlValue.Value, true) : 0d;
+            double risksTpOffsetInst = risksTpValue.HasValue ? (double)risksTpValue.Value : 0d;
+            double risksSlOffsetInst = risksSlValue.HasValue ? (double)risksSlValue.Value : 0d;
 
             OrderValidator validator = new OrderValidator();
             validator.SetInstrument(SelectedSymbol);
