@@ -74,10 +74,11 @@ namespace TradingIdeas2
                 return;
             }
 
+            Bitmap screenShot = null;
             try
             {
                 string name = Path.GetFileName(path);
-                Bitmap screenShot = new Bitmap(im);
+                screenShot = new Bitmap(im);
 
                 // The format follows the file extension, and any extension other than .jpg, .bmp
                 // or .png is saved as JPEG.
@@ -111,6 +112,10 @@ namespace TradingIdeas2
                 // Any failure while saving or notifying shows a localized error and leaves the
                 // panel open.
                 OrderEntry2.AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("file_store_error"), null);
+            }
+            finally
+            {
+                screenShot?.Dispose();
             }
         }
 

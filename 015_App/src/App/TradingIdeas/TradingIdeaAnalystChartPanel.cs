@@ -85,12 +85,13 @@ namespace App.TradingIdeas
             // With no image, nothing is saved, no event is raised and the panel stays open.
             if (im == null) return;
 
+            Bitmap image = null;
             try
             {
                 String fileName = Path.GetFileName(path);
                 // The captured image is copied into a new Bitmap, and the copy is what gets
                 // written.
-                Bitmap image = new Bitmap(im);
+                image = new Bitmap(im);
 
                 switch (Path.GetExtension(fileName))
                 {
@@ -118,6 +119,10 @@ namespace App.TradingIdeas
                 // If the save fails, only an error is shown. SnapshotSaved is not raised and the
                 // panel stays open.
                 AdvancedMessageBox.ShowError(Localizer.ResolveTerm("file_store_error"), null);
+            }
+            finally
+            {
+                image?.Dispose();
             }
         }
 
