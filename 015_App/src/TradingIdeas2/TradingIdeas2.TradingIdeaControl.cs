@@ -520,13 +520,13 @@ namespace TradingIdeas2
     
     public void SetAttachmentPath(string path)
     {
-      if (fileAttachment != null)
+      if (fileAttachment != null && !this.IsDisposed && this.IsHandleCreated)
         this.Invoke(new Action(() => fileAttachment.AttachmentPath = path));
     }
     
     public void SetScreenPath(string path)
     {
-      if (screenAttachment != null)
+      if (screenAttachment != null && !this.IsDisposed && this.IsHandleCreated)
         this.Invoke(new Action(() => screenAttachment.AttachmentPath = path));
     }
     
@@ -651,11 +651,9 @@ namespace TradingIdeas2
         labelTitle.Width = ((this.Width >= num2) ? (num10 - labelTitle.Location.X) : (this.Width - (num8 + 80)));
         labelComment.Width = ((this.Width > num2) ? (num2 - 9) : (this.Width - 17));
         labelName.Width = labelCompanyName.Width = labelComment.Width - ideaCreatorPictureBox.Width - 16;
-        int num9 = labelLifeTime.Width + 5;
         labelLifeTime.Location = new Point(num3, ((Height - collapsePanel.Height) - 18) - labelLifeTime.Height);
         if ((idea != null))
         {
-          labelLifeTime.Width = num9;
           btnRemoveIdea.Width = num2;
           btnRemoveIdea.Location = new Point(num3, labelLifeTime.Top - 14 - btnRemoveIdea.Height);
         }

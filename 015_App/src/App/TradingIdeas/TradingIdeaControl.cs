@@ -482,7 +482,7 @@ namespace App.TradingIdeas
 
         public void SetAttachmentPath(string path)
         {
-            if (tradingIdeaAttachment != null)
+            if (tradingIdeaAttachment != null && !this.IsDisposed && this.IsHandleCreated)
                 this.Invoke(new Action(() =>
                 {
                     tradingIdeaAttachment.ImagePath = path;
@@ -490,7 +490,7 @@ namespace App.TradingIdeas
         }
         public void SetScreenPath(string path)
         {
-            if (tradingIdeaLink != null)
+            if (tradingIdeaLink != null && !this.IsDisposed && this.IsHandleCreated)
                 this.Invoke(new Action(() =>
                 {
                     tradingIdeaLink.ImagePath = path;
@@ -658,8 +658,7 @@ namespace App.TradingIdeas
                 labelLifetime.Location = new Point(((collapsed) ? titleX : ((this.Width < labelLifetime.Width + 5) ? 54 : (this.Width - controlWidth) / 2 + controlWidth / 2 - (labelLifetime.Width + 5) / 2)), this.Height - panelSeparator.Height - 23);
                 if (tradingIdea != null)
                 {
-                    labelLifetime.Width = labelLifetime.Width + 5;
-                    btnRemoveIdea.Location = new Point(labelLifetime.Location.X + labelLifetime.Width,
+                    btnRemoveIdea.Location = new Point(labelLifetime.Location.X + labelLifetime.Width + 5,
                         this.Height - panelSeparator.Height - 26);
                     btnRemoveIdea.Width = 60;
                 }
@@ -845,6 +844,7 @@ namespace App.TradingIdeas
             backgroundAlt = ThemeManager.Current2().ThemePalette.ContentBackGroundColor;
             backgroundHover = ThemeManager.Current2().ThemePalette.TradingIdeas_TradingIdeaControl_NotSeenBackgroundColor;
             backgroundHoverColor = ThemeManager.Current2().ThemePalette.TradingIdeas_TradingIdeaControl_HoverBackColor;
+            borderPen?.Dispose();
             borderPen = new Pen(ThemeManager.Current2().ThemePalette.ContentBackGroundColor, 2f);
             AttForeColor = ThemeManager.Current2().ThemePalette.TradingIdeas_TradingIdeaControl_AttachmentForeColor;
             HoverExtColor = ThemeManager.Current2().ThemePalette.TradingIdeas_TradingIdeaControl_AttachmentExtHoverForeColor;
