@@ -76,7 +76,7 @@ namespace App.Trees
             // its button.
             fRestoreColumn = fOldCapturedColumn;
             base.OnMouseMove(e);
-            if (fOldCapturedColumn != null && fRestoreColumn != null && fRestoreColumn.wrp != null && fRestoreColumn.wrp.ImgButton != null && !fRestoreColumn.wrp.ImgButton.Bounds.Contains(e.X, e.Y))
+            if (fRestoreColumn != null && fRestoreColumn.wrp != null && fRestoreColumn.wrp.ImgButton != null && !fRestoreColumn.wrp.ImgButton.Bounds.Contains(e.X, e.Y))
                 fRestoreColumn.wrp.ImgButton.SetNormalState();
 
             // After the base call this is the column captured now: its button shows hover while
