@@ -1450,7 +1450,7 @@ namespace BasketPanel
 			// Additional info entries are added after the columns. A key whose localized text
 			// equals a column label makes Add throw. Each value must be an AdditionalInfoItem, or
 			// the cast fails.
-			foreach (KeyValuePair<string, Orders2.IAdditionalInfo> assetAdditionalInfo in row.assetBalance.AssetAdditionalInfo)
+			foreach (KeyValuePair<string, Orders2.IAdditionalInfo> assetAdditionalInfo in row.assetBalance.AssetAdditionalInfo ?? Enumerable.Empty<KeyValuePair<string, Orders2.IAdditionalInfo>>())
 			{
 				dictionary.Add(Globals.Localization.GetString(assetAdditionalInfo.Key), ((com.TalnoNor.Trading.util.AdditionalInfoItem)assetAdditionalInfo.Value).Value.ToString());
 			}
