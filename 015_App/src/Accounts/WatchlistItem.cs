@@ -205,11 +205,15 @@ namespace Accounts
 					currListener = itemListeners[i];
 					// Listeners that are controls created on another thread are updated through
 					// BeginInvoke on their own UI thread. Others are called directly on the
-					// calling thread.
+					// calling thread. One listener's exception does not keep the update from the rest.
+					try
+					{
 					if (currListener is Control && ((Control)currListener).InvokeRequired)
 						((Control)currListener).BeginInvoke(new ItemUpdateCallback(currListener.updateItem), new object[] { this });
 					else
 						currListener.updateItem(this);
+					}
+					catch { }
 				}
 			}
 			catch { }
@@ -1089,6 +1093,8 @@ namespace Accounts
 					Instrument.Level1.OnCbAuctionStartChanged -= OnNewQuote;
 				if (Instrument != null)
 					Instrument.ExchangeSessionNameUpdated -= OnExchangeSessionNameUpdated;
+				if (Instrument != null)
+					Instrument.Update -= OnInstrumentUpdate;
 			}
 			catch { }
 		}

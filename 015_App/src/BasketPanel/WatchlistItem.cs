@@ -437,11 +437,13 @@ namespace BasketPanel
             try
             {
 
-                // Notifies listeners in the order they were added. Any exception ends the loop
-                // silently, so listeners after the failing one miss that update.
+                // Notifies listeners in the order they were added. An exception from one listener
+                // does not stop the remaining listeners from getting the update.
                 for (int i = 0; i < listeners.Count; i++)
                 {
                     listener = listeners[i];
+                    try
+                    {
                     // Listeners that are controls created on another thread are reached through
                     // BeginInvoke, which queues updateItem on their UI thread and returns without
                     // waiting. Other listeners are called directly on the caller's thread.
@@ -453,6 +455,8 @@ namespace BasketPanel
                     {
                         listener.updateItem(this);
                     }
+                    }
+                    catch { }
                 }
             }
             catch { };
@@ -1346,6 +1350,10 @@ namespace BasketPanel
                 {
                     Instrument.ExchangeSessionNameUpdated -= new Action(exchangeSessionChanged);
                 }
+                if (instrument != null)
+                {
+                    instrument.Update -= new EventHandler(OnInstrumentUpdate);
+                }
 
 
             }
@@ -1456,12 +1464,12 @@ namespace BasketPanel
                 var actionLV = OrderValidator.RequestPositiveLongShort(reqLongVol);
 
                 actionGross.Enabled = !actionLG.ActionIsForbidden;
-                // A tooltip is set only when the action is allowed. A forbidden action gets a
-                // disabled button with no tooltip.
-                actionGross.ToolTip = actionLG.ActionIsForbidden ? null : actionLG.GetErrorToolTip();
+                // A tooltip is set only when the action is forbidden, explaining why the button
+                // is disabled. An allowed action gets no tooltip.
+                actionGross.ToolTip = actionLG.ActionIsForbidden ? actionLG.GetErrorToolTip() : null;
 
                 actionVol.Enabled = !actionLV.ActionIsForbidden;
-                actionVol.ToolTip = actionLV.ActionIsForbidden ? null : actionLV.GetErrorToolTip();
+                actionVol.ToolTip = actionLV.ActionIsForbidden ? actionLV.GetErrorToolTip() : null;
                 return;
             }
         }
