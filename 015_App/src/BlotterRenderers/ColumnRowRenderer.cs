@@ -59,8 +59,8 @@ namespace BlotterRenderers
 					brush = valueBrush;
 					break;
 				case ColumnKind.Panel_Watchlist_Change_Pr:
-					// The percent sign is added only when drawing, so measured width excludes it
-					// and the text may exceed its slot.
+					// The percent sign is added here and in UpdateSize, so the measured width
+					// includes it.
 					text += "%";
 					// Text starting with "-" uses the negative brush; anything else, including
 					// zero, uses the positive one.
@@ -93,6 +93,10 @@ namespace BlotterRenderers
 			foreach (int current in infoSetts.AdditionalParams)
 			{
 				string text2 = tableItem.getColumnLabel(current, out value);
+				if ((ColumnKind)current == ColumnKind.Panel_Watchlist_Change_Pr)
+				{
+					text2 += "%";
+				}
 				itemDataSizes.Add((int)gr.MeasureString(text2.ToString(), secondaryValueFont, fSize, format).Width);
 			}
 			// Width is margins plus all texts plus 10 pixels between each, e.g. name 50 and two
@@ -106,7 +110,10 @@ namespace BlotterRenderers
 			if (!disposed)
 			{
 				disposed = true;
-				tableItem?.Dispose();
+				if (disposing)
+				{
+					tableItem?.Dispose();
+				}
 			}
 		}
 
