@@ -122,9 +122,10 @@ namespace BlotterRenderers
 			Dispose(false);
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			Dispose(true);
+			base.Dispose();
 			GC.SuppressFinalize(this);
 		}
 	}

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Core2;
@@ -8,7 +9,7 @@ namespace BlotterRenderers
 	/// <summary>
 	/// Base renderer for one info bar item; fonts come from the theme and subclasses set brushes.
 	/// </summary>
-	public class DataRenderer<TData> : IThemeable
+	public class DataRenderer<TData> : IThemeable, IDisposable
 	{
 		protected TData itemData;
 		private Rectangle bounds;
@@ -60,6 +61,15 @@ namespace BlotterRenderers
 
 		public virtual void Draw(Graphics gr)
 		{
+		}
+
+		public virtual void Dispose()
+		{
+			if (format != null)
+			{
+				format.Dispose();
+				format = null;
+			}
 		}
 
 		public virtual void ThemeChanged()
