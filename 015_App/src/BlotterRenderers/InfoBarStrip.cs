@@ -478,7 +478,7 @@ namespace BlotterRenderers
 
         /// <summary>
         /// Runs on a pool thread every 25 ms and moves the tape one pixel left while rolling is on;
-        /// ScrollBy marshals the repaint to the UI thread through RefreshSafe.
+        /// the scroll itself is posted to the UI thread with BeginInvoke.
         /// </summary>
         private void MoveThreadProc(object state)
         {
@@ -489,7 +489,7 @@ namespace BlotterRenderers
                     var num = GetAutoScrollDelta();
                     if (num != 0)
                     {
-                        ScrollBy(num);
+                        BeginInvoke(new Action(() => ScrollBy(num)));
                     }
                 }
                 catch (Exception)
@@ -535,6 +535,8 @@ namespace BlotterRenderers
                 moveThread = null;
             }
             contentBitmap?.Dispose();
+            leftFadeBrush?.Dispose();
+            rightFadeBrush?.Dispose();
             base.Dispose(disposing);
         }
 
