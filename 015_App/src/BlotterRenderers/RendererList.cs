@@ -77,11 +77,14 @@ namespace BlotterRenderers
 		{
 			if (!disposed)
 			{
-				infoItemsList.ForEach(delegate(InfoItemRenderer renderer)
+				if (disposing)
 				{
-					renderer.Dispose();
-				});
-				infoItemsList.Clear();
+					infoItemsList.ForEach(delegate(InfoItemRenderer renderer)
+					{
+						renderer.Dispose();
+					});
+					infoItemsList.Clear();
+				}
 				disposed = true;
 			}
 		}
@@ -120,11 +123,11 @@ namespace BlotterRenderers
 			int num2 = Math.Max(infoItemsList.Select((InfoItemRenderer i) => i.Bounds.Width).Sum() + (infoItemsList.Count((InfoItemRenderer g) => g.ItemWidth > 0) - 1) * 2, 0);
 			InfoItemRenderer lastRenderer = infoItemsList.LastOrDefault((InfoItemRenderer r) => r.ItemWidth > 0);
 			// When the items are narrower than the bar, the last visible item is stretched to the
-			// full bar width, so the returned width is at least infoRectangleWidth.
+			// bar's right edge, so the returned width is at least infoRectangleWidth.
 			if (lastRenderer != null && num2 < infoRectangleWidth)
 			{
 				num2 = infoRectangleWidth;
-				lastRenderer.Bounds = new Rectangle(lastRenderer.Bounds.Location, new Size(num2, lastRenderer.Bounds.Height));
+				lastRenderer.Bounds = new Rectangle(lastRenderer.Bounds.Location, new Size(num2 - lastRenderer.Bounds.X, lastRenderer.Bounds.Height));
 			}
 			return num2;
 		}
