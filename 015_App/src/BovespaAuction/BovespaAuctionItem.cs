@@ -242,18 +242,23 @@ namespace BovespaAuction
         }
 
         /// <summary>
-        /// Exceptions from any listener are swallowed, and the remaining listeners after the
-        /// failing one get no update for that round.
+        /// Exceptions from any listener are traced, and the remaining listeners after the
+        /// failing one still get the update for that round.
         /// </summary>
         public override void fireUpdate()
         {
-            try
+            // iterate through the listeners and send out the items to be updated...
+            for (int i = 0; i < listeners.Count; i++)
             {
-                // iterate through the listeners and send out the items to be updated...
-                for (int i = 0; i < listeners.Count; i++)
+                try
+                {
                     listeners[i].updateItem(this);
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Trace.WriteLine(ex);
+                }
             }
-            catch  {}
         }
     }
 }
