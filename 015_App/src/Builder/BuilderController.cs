@@ -259,14 +259,14 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
     }
 
     /// <summary>
-    /// A failed insert still opens an editor, with an empty file name and no module; a null module
-    /// then throws when its debug mode is set.
+    /// A failed insert still opens an editor, with an empty file name and no module; its debug mode
+    /// is then left unset.
     /// </summary>
     internal ChartPanel CreateModuleFromInfo(IProjectModule information){
         ProjectModule module = solution.Insert(information);
         ChartPanel panel = CreateEditorPanel(module != null ? module.FileName : "");
         panel.Module = module as ScriptModule;
-        if (AppState.Current != null) {
+        if (AppState.Current != null && panel.Module != null) {
             ((ProjectModule)panel.Module).DebugMode = AppState.Current.GetDebugMode();
         }
         if (AppState.Current != null && AppState.Current.ActiveItem != null && !AppState.Current.ActiveItem.IsActive) {
@@ -386,7 +386,7 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
     }
 
     internal bool BrowseFolder(ref string folder){
-        FolderBrowserDialog dialog = new FolderBrowserDialog();
+        using FolderBrowserDialog dialog = new FolderBrowserDialog();
         dialog.ShowNewFolderButton = true;
         dialog.SelectedPath = folder != null && folder != "" && Directory.Exists(folder) ? folder : settings.LastFolder;
         if (dialog.ShowDialog() == DialogResult.OK) {
@@ -399,11 +399,12 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
 
     internal bool ShowSaveDialog(ref string fileName, string filter){
         string[] fileNames = null;
-        return ShowFileDialog(new SaveFileDialog(), ref fileName, out fileNames, filter);
+        using SaveFileDialog saveDialog = new SaveFileDialog();
+        return ShowFileDialog(saveDialog, ref fileName, out fileNames, filter);
     }
 
     internal bool ShowOpenMultiDialog(ref string fileName, string filter, out string[] fileNames){
-        OpenFileDialog o = new OpenFileDialog();
+        using OpenFileDialog o = new OpenFileDialog();
         o.ShowReadOnly = false;
         o.Multiselect = true;
         o.CheckFileExists = true;
@@ -632,7 +633,7 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
             ChartSeries series;
             scriptItem.GetActiveInstrument(out instrument, out series);
             // IsUpdating wraps the instrument, series, history type and period changes as one
-            // batch. An exception leaves it true because the catch block does not reset it.
+            // batch. The catch block resets it if an exception is thrown.
             btPanel.Chart.State.IsUpdating = true;
             btPanel.Chart.Controller.SetInstrument(instrument);
             btPanel.Chart.Controller.SetSeries(series);
@@ -663,6 +664,9 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
             btPanel.Chart.Controller.SetPeriod(period);
             btPanel.Chart.State.IsUpdating = false;
         } catch (Exception ex) {
+            if (btPanel != null && btPanel.Chart != null && btPanel.Chart.State != null) {
+                btPanel.Chart.State.IsUpdating = false;
+            }
             Utils.Log(ex);
         }
     }
@@ -697,8 +701,8 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
     /// <summary>
     /// Returns true when at least one file did not fail. A single tab over the 15-tab limit aborts
     /// the whole batch in Open mode, but other modes go on. Opening more than one file turns tab
-    /// refresh off until the finally block turns it back on. Exceptions are swallowed, so a failure
-    /// part-way still returns a count-based result.
+    /// refresh off until the finally block turns it back on. An exception is logged and returns
+    /// false.
     /// </summary>
     public static bool OpenFiles(string[] filesArray, AdvancedTabStrip tabStrip = null, FileOpenMode checkType = FileOpenMode.Open){
         int failedCount = 0;
@@ -802,7 +806,9 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
                 }
                 ShowFileTypeError(kind, text.ToString(), failedCount);
             }
-        } catch {
+        } catch (Exception ex) {
+            Utils.Log(ex);
+            return false;
         } finally {
             if (AppState.Current != null && filesArray.Length > 1) {
                 AppState.Current.RefreshAllowed = true;
@@ -934,7 +940,9 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
                 // The browser panel is created on first use, so this getter never returns null
                 // when creation succeeds.
                 BrowserPanel browser = (BrowserPanel) CreatePanel("BROWSERPANEL", true, true, "");
-                browser.ResizePanel(600, 450);
+                if (browser != null) {
+                    browser.ResizePanel(600, 450);
+                }
                 return browser;
             }
             return (BrowserPanel) panels[0];
@@ -1271,6 +1279,9 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
         switch (options.FindPlace) {
             case FindPlace.Selection: {
                 panel = CurrentEditor;
+                if (panel == null) {
+                    return;
+                }
                 // After a wrap-around report the search scope is initialised again, so the next
                 // call starts over instead of reporting again.
                 if (!IsSameSearch(panel, what, options) || findWrapped) {
@@ -1401,7 +1412,7 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
                 // the loop without being added; the other modes stop only on -1.
                 while (position >= 0) {
                     position = panel.Editor.Find(what, options, true);
-                    if (position != -1) {
+                    if (position >= 0) {
                         results.Add(CreateFindResult(panel, position, what));
                     }
                 }
@@ -1524,7 +1535,7 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
         if (panel.FilePath == null) {
             return false;
         }
-        if (!string.IsNullOrEmpty(specificFolder)) {
+        if (!string.IsNullOrEmpty(specificFolder) && panel.Editor != null && panel.Editor.Module != null) {
             panel.Editor.Module.OutputDirectory = specificFolder;
         }
         if (panel.Editor != null && panel.Editor.Module != null) {
@@ -1586,6 +1597,10 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
             }
             if (isShowEditor) {
                 wrk.AddPanel(panel, true, false);
+            } else {
+                panel.ClosePanel(ClosePanelReason.Default);
+                panel.destroy();
+                panel = null;
             }
             return false;
         } catch (Exception ex) {
@@ -1736,7 +1751,7 @@ public partial class BuilderController : ISettingsHolder, IDisposable, IThemeabl
         if (Debugger != null && Debugger.IsPaused) {
             // An edited module cannot keep running its old compiled code, so resuming from a pause
             // becomes a restart with a fresh compile.
-            if (ActiveModule.IsChanged) {
+            if (ActiveModule != null && ActiveModule.IsChanged) {
                 RestartDebugging();
                 return;
             }

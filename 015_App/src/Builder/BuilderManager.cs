@@ -469,7 +469,7 @@ namespace Builder
 
 		internal bool ShowFolderDialog(ref string folder)
 		{
-			FolderBrowserDialog file = new FolderBrowserDialog();
+			using FolderBrowserDialog file = new FolderBrowserDialog();
 			file.ShowNewFolderButton = true;
 			file.SelectedPath = (folder != null && folder != "" && Directory.Exists(folder)) ? folder : settings.LastFolder;
 
@@ -485,12 +485,13 @@ namespace Builder
 		{
 			string[] fileNames = null;
 			
-			return ShowFileDialog(new SaveFileDialog(), ref fileName, out fileNames, filter);
+			using SaveFileDialog file = new SaveFileDialog();
+			return ShowFileDialog(file, ref fileName, out fileNames, filter);
 		}
 
 		internal bool ShowOpenFileDialog(ref string fileName, string filter, out string[] fileNames)
 		{
-			OpenFileDialog file = new OpenFileDialog();
+			using OpenFileDialog file = new OpenFileDialog();
 			file.ShowReadOnly = false;
 			file.Multiselect = true;
 			file.CheckFileExists = true;
