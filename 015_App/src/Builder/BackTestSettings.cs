@@ -724,9 +724,8 @@ namespace Builder
 				ArrayList list = new ArrayList();
 
 				ValidateInstrument();
-				// Instrument is assumed to be non-null here. If it is null this throws, and the
-				// caller's handler logs it.
-				PropertyItem prop = new PropertyItem("Symbol", Instrument.InstrumentDescription, 55, "property.General");
+				// When Instrument is null the Symbol entry carries a null value.
+				PropertyItem prop = new PropertyItem("Symbol", Instrument?.InstrumentDescription, 55, "property.General");
 				prop.Caption = Localization2.Translate("builder.panel.properties.Symbol");
 				prop.Description = Localization2.Translate("builder.panel.properties.Symbol.Info");
 				prop.DependentNames = new List<string> { "OrderTriggerMode" };
@@ -1624,7 +1623,8 @@ namespace Builder
 				prop = PropertyItem.Find(properties, "Balances");
 				if (prop != null)
 				{
-					balances.Clear();
+					if (!ReferenceEquals(balances, prop.Value))
+						balances.Clear();
 					balances = (Hashtable)prop.Value;
 				}
 

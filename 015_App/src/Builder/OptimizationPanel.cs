@@ -558,9 +558,8 @@ namespace Builder
 			{
 				ArrayList arrayList = new ArrayList();
 				ValidateMainInstrument();
-				// MainInstrument is dereferenced here without a check, so any exception reaches
-				// the caller.
-				DynProperty dynProperty = new DynProperty("Symbol", (object)MainInstrument.InstrumentDescription, 55, "property.General")
+				// When MainInstrument is null the Symbol entry carries a null value.
+				DynProperty dynProperty = new DynProperty("Symbol", (object)MainInstrument?.InstrumentDescription, 55, "property.General")
 				{
 					PropertyComment = Localizer.Translate("builder.panel.properties.Symbol"),
 					InfoText = Localizer.Translate("builder.panel.properties.Symbol.Info"),
@@ -1224,9 +1223,10 @@ namespace Builder
 				dynProperty = DynProperty.FindProperty(properties, "Balances");
 				if (dynProperty != null)
 				{
-					balances.Clear();
-					// The grid's table replaces the field, and clearing the old table first has no
-					// effect on the new one.
+					if (!ReferenceEquals(balances, dynProperty.Value))
+						balances.Clear();
+					// The grid's table replaces the field. The old table is cleared first only
+					// when it is a different object from the new one.
 					balances = (Hashtable)dynProperty.Value;
 				}
 				dynProperty = DynProperty.FindProperty(properties, "isOptimize");
