@@ -671,9 +671,10 @@ namespace BuilderPanels
                 ind.Parent.Detach(ind, -1, -1);
 
             Chart.OrdersRenderer.RemoveAllTools();
-            // DetachIndicator casts to ScriptIndicator and calls into backTester, so a null module
-            // or a null runner makes this throw.
-            DetachIndicator(sea.Module);
+            // DetachIndicator casts to ScriptIndicator and calls into backTester, so a null runner
+            // makes this throw.
+            if (ind != null)
+                DetachIndicator(ind);
         }
 
         internal void ClearPendingState()
@@ -774,10 +775,9 @@ namespace BuilderPanels
                     {
                         symbolComboBox.Items.AddRange(testItem.DescribeSymbols().Distinct().ToArray());
 
-                        // Indices up to Count-1 are accepted, so a SymbolIndex of Count-1 gives
-                        // SelectedIndex Count; the combo throws and the outer catch leaves the
-                        // list without a selection.
-                        if (testItem.SymbolIndex < symbolComboBox.Items.Count)
+                        // Indices up to Count-2 are accepted, so the mapped slot always lies
+                        // within the combo.
+                        if (testItem.SymbolIndex + 1 < symbolComboBox.Items.Count)
                         {
                             // Combo slot 0 stands for SymbolIndex -1, so each SymbolIndex n maps
                             // to slot n+1. With three entries, SymbolIndex 1 selects slot 2.
@@ -816,12 +816,10 @@ namespace BuilderPanels
                                     {
                                         symbolComboBox.Items.Add(new TcTr.util.Utils.ComboItem(comboboxText, inst[i]));
 
-                                        // This compares the position in inst, not in the combo.
-                                        // Once a duplicate name is skipped the two indexes drift
-                                        // apart, so idx can point at a different item or past the
-                                        // end.
+                                        // idx takes the position of the entry just added to the
+                                        // combo, not its position in inst.
                                         if (inst[i] == selectedInstrument.InstrumentDescription)
-                                            idx = i;
+                                            idx = symbolComboBox.Items.Count - 1;
                                     }
                                 }
 
