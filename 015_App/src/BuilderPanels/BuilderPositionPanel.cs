@@ -146,6 +146,13 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
 
     public override void destroy()
     {
+        if (performItems != null)
+        {
+            performItems.PositionClosed -= new Indicators.PositionEventHandler(OnPositionMessage);
+            performItems.ClosedPositionEvent -= new Indicators.ClosedPositionEventHandler(OnClosedPosition);
+            global::Charting.UserSession.Current.DCache.OpenOrdersCache.PositionClosed -= new TradeHistory.OrderUpdateHandler(OnPositionFlattened);
+            performItems = null;
+        }
         runner = null;
         base.destroy();
     }
