@@ -176,6 +176,10 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
 
     public override void destroy()
     {
+        if (performItems != null)
+        {
+            performItems.ClosedPositionEvent -= new Indicators.ClosedPositionEventHandler(OnClosedPosition);
+        }
         base.destroy();
     }
 
