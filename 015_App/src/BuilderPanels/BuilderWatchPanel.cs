@@ -541,7 +541,11 @@ namespace BuilderPanels
 						System.String name = row.Cells[0].Value.ToString();
 						System.String value = row.Cells[1].Value.ToString();
 
-						Session.SetRuntimeValue(name, value);
+						var session = Session;
+						if (session != null)
+						{
+							session.SetRuntimeValue(name, value);
+						}
 						RefreshAll(false);
 					}
 				}
