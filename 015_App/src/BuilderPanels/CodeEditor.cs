@@ -51,6 +51,7 @@ namespace BuilderPanels
         internal string GetPrecedingUnit()
         {
             int pos = TextUtilities.GetNextCaretPosition((global::ICSharpCode.NRefactory.Editor.ITextSource)Document, TextArea.Caret.Offset, LogicalDirection.Backward, CaretPositioningMode.WordStart);
+            if (pos < 0) pos = 0;
             return Document.GetText(pos, TextArea.Caret.Offset - pos);
         }
         /// <summary>
@@ -62,6 +63,8 @@ namespace BuilderPanels
             int wordStart = TextUtilities.GetNextCaretPosition((global::ICSharpCode.NRefactory.Editor.ITextSource)Document, TextArea.Caret.Offset, LogicalDirection.Backward, CaretPositioningMode.WordStart);
             int sub_wordStart = TextUtilities.GetNextCaretPosition((global::ICSharpCode.NRefactory.Editor.ITextSource)Document, wordStart, LogicalDirection.Backward, CaretPositioningMode.WordStart);
             int lastWordStart = TextUtilities.GetNextCaretPosition((global::ICSharpCode.NRefactory.Editor.ITextSource)Document, sub_wordStart, LogicalDirection.Backward, CaretPositioningMode.WordStart);
+            if (sub_wordStart < 0) sub_wordStart = 0;
+            if (lastWordStart < 0) lastWordStart = 0;
             return Document.GetText(lastWordStart, sub_wordStart - lastWordStart);
         }
         internal char GetCharBeforeCaret()
@@ -77,6 +80,7 @@ namespace BuilderPanels
         private int RemovePrecedingUnit()
         {
             int pos = TextUtilities.GetNextCaretPosition((global::ICSharpCode.NRefactory.Editor.ITextSource)Document, TextArea.Caret.Offset, LogicalDirection.Backward, CaretPositioningMode.WordStart);
+            if (pos < 0) pos = 0;
             Document.Remove(pos, TextArea.Caret.Offset - pos);
             return pos;
         }
