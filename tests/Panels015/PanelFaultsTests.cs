@@ -73,6 +73,51 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The find panel's replace all (Ctrl+H) in the current document puts in the replacement as it was typed, a
+        /// dollar sign with it.
+        /// </summary>
+        [Fact]
+        public void ReplaceAllPutsInADollarSignAsTyped()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            if (BuilderManager.Instance == null)
+                BuilderManager.Startup();
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            try
+            {
+                BuilderPanels.EditorsPanel editor;
+                using (var wizard = new ProjectWizard.CreateProjectForm())
+                {
+                    wizard.Controls.Find("rbTradingSystem", true).OfType<RadioButton>().Single().Checked = true;
+                    wizard.Controls.Find("textSaveTo", true).OfType<com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTextBox>().Single().Text = Path.Combine(Path.GetTempPath(), "replace015-" + Guid.NewGuid().ToString("N"));
+                    wizard.Controls.Find("butCreate", true).OfType<IButtonControl>().Single().PerformClick();
+                    editor = BuilderManager.Instance.OpenModuleEditor(wizard);
+                }
+                Application.DoEvents();
+                Screens.MainForm.ProcessHotkey(workspace, new KeyEventArgs(Keys.Control | Keys.H), editor);
+                BuilderPanels.FindPanel find = BuilderPanels.FindPanel.Current;
+
+                find.Controls.Find("findComboBox", true).Single().Text = "Update";
+                find.Controls.Find("replaceComboBox", true).Single().Text = "On$0";
+                find.Controls.Find("replaceAllButton", true).OfType<IButtonControl>().Single().PerformClick();
+
+                Assert.Contains("On$0", editor.Editor.DocumentText);
+            }
+            finally
+            {
+                foreach (App.Panels.ApplicationPanelBase panel in workspace.PanelList.Cast<object>().OfType<App.Panels.ApplicationPanelBase>().ToList())
+                {
+                    workspace.RemovePanel(panel);
+                    panel.Dispose();
+                }
+                workspaces.CloseWorkspace(workspace, false);
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The instruments info panel written to a workspace and read back (the workspace keeps a panel's settings by
         /// GetXmlSettings and SetXmlSettings), then the session start: it shows the instrument it showed.
         /// </summary>

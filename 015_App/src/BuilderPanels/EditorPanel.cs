@@ -109,8 +109,8 @@ namespace BuilderPanels
 
                 if (!string.IsNullOrEmpty(filePath))
                 {
-                    string vExtension = Path.GetExtension(filePath);
-                    // Compiled files are not loaded as text. The comparison is case-sensitive.
+                    string vExtension = Path.GetExtension(filePath).ToLowerInvariant();
+                    // Compiled files are not loaded as text. The comparison ignores case.
                     if (vExtension != ".pcm")
                         if (vExtension != ".exe")
                             if (vExtension != ".dll")
@@ -289,11 +289,12 @@ namespace BuilderPanels
 
             try
             {
-                var vText = GetText();
-                // Without a module, the text is written straight to filePath. GetText clears
-                // IsChanged before the write happens. Encoding.Default is the fallback passed to
+                var vText = DocumentText;
+                // Without a module, the text is written straight to filePath. IsChanged is
+                // cleared only after the write succeeds. Encoding.Default is the fallback passed to
                 // DetectEncoding.
                 File.WriteAllText(filePath, vText, ProgModule.DetectEncoding(vText, Encoding.Default));
+                SetChanged(false);
             }
             catch (Exception ex)
             {
@@ -494,7 +495,7 @@ namespace BuilderPanels
             {
                 var vLines = new List<DocumentLine>(textEditor.Document.Lines);
 
-                if (line >= 0 && line < vLines.Count)
+                if (line >= 1 && line <= vLines.Count)
                 {
                     var vDocumentLine = vLines[line - 1];
 
@@ -622,9 +623,9 @@ namespace BuilderPanels
         internal IMarker ToggleBreakPointAtLine(int line)
         {
             var vPoint = getLineBorders(line);
-            // (0, 0) from getLineBorders, a zero offset, or a zero length all give noBreakPoint
-            // without touching the marker list.
-            if (vPoint.X > 0 && vPoint.Y > 0)
+            // (0, 0) from getLineBorders or a zero length gives noBreakPoint without touching the
+            // marker list.
+            if (vPoint.X >= 0 && vPoint.Y > 0)
                 return createBreakPoint(vPoint.X, vPoint.Y, line);
 
             return noBreakPoint;
@@ -732,9 +733,9 @@ namespace BuilderPanels
             vMarker.ForegroundColor = AdapterUtils.convertHTMLToColor(textBreakPointHighlightColor);
             vMarker.BackgroundColor = AdapterUtils.convertHTMLToColor(breakPointColor);
 
-            // unfold the section that holds the caret
-            var vFoldings = textEditor.FoldingManager.GetFoldingsContaining(textEditor.TextArea.Caret.Offset);
-            // Only the last folding returned for the caret offset is unfolded.
+            // unfold the section that holds the current line
+            var vFoldings = textEditor.FoldingManager.GetFoldingsContaining(vPoint.X);
+            // Only the last folding returned for the current line offset is unfolded.
             if (vFoldings != null && vFoldings.Count != 0)
                 vFoldings[vFoldings.Count - 1].IsFolded = false;
 
@@ -1399,7 +1400,7 @@ namespace BuilderPanels
         {
             get
             {
-                return EditorTextArea.Selection != null;
+                return !EditorTextArea.Selection.IsEmpty;
             }
         }
 
@@ -1491,8 +1492,8 @@ namespace BuilderPanels
 
         private void AddLineMarker(int lineNumber, Color color, string toolTip)
         {
-            // lineNumber must be below Lines.Count; otherwise nothing is marked.
-            if (lineNumber < textEditor.Document.Lines.Count)
+            // lineNumber must not exceed Lines.Count; otherwise nothing is marked.
+            if (lineNumber <= textEditor.Document.Lines.Count)
             {
                 var l = textEditor.Document.GetLineByNumber(lineNumber);
 
@@ -1764,11 +1765,11 @@ namespace BuilderPanels
             {
                 StringComparison vMode = options.MatchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
 
-                // LastIndexOf starts at toIndex - 1 and scans toIndex characters, so an upward
-                // search covers all of [0, toIndex) and does not use fromIndex. toIndex must be
-                // above 0; FindNext checks this before calling.
+                // LastIndexOf starts at toIndex - 1 and scans toIndex - fromIndex characters, so an
+                // upward search covers [fromIndex, toIndex). toIndex must be above 0; FindNext
+                // checks this before calling.
                 if (options.SearchUp)
-                    return text.LastIndexOf(what, toIndex - 1, toIndex, vMode);
+                    return text.LastIndexOf(what, toIndex - 1, toIndex - fromIndex, vMode);
                 else
                     return text.IndexOf(what, fromIndex, toIndex - fromIndex, vMode);
 
@@ -1809,21 +1810,20 @@ namespace BuilderPanels
             string vReplMatchIn0 = inSelection ? EditorTextArea.Selection.GetText() : textEditor.Document.Text;
 
             string vSearched = System.Text.RegularExpressions.Regex.Escape(what);
-            // to is passed as a regex replacement pattern, so "$" sequences in it are treated as
-            // substitutions, while what is escaped and matched literally.
+            // Every "$" in to is doubled so it is inserted literally, and what is escaped and
+            // matched literally.
             string vReplaceRes = System.Text.RegularExpressions.Regex.Replace(vReplMatchIn0
                                                 , options.WholeWord ? @"\b" + vSearched + @"\b" : vSearched
-                                                , to
+                                                , to.Replace("$", "$$")
                                                 , options.MatchCase ? RegexOptions.None : RegexOptions.IgnoreCase
                                                 );
 
             if (vReplaceRes != vReplMatchIn0)
             {
-                // For a selection, the target range is found by the first IndexOf of the selected
-                // text in the whole document, and vReplMatchIn0.Length characters there are
-                // replaced.
+                // For a selection, vReplMatchIn0.Length characters from the start of the
+                // selection are replaced.
                 if (inSelection)
-                    textEditor.Document.Replace(textEditor.Document.Text.IndexOf(EditorTextArea.Selection.GetText()), vReplMatchIn0.Length, vReplaceRes);
+                    textEditor.Document.Replace(EditorTextArea.Selection.SurroundingSegment.Offset, vReplMatchIn0.Length, vReplaceRes);
                 else
                     textEditor.Document.Replace(0, vReplMatchIn0.Length, vReplaceRes);
             }
