@@ -61,7 +61,7 @@ namespace BuilderPanels
             }
             Controls.Add(grid);
 
-            // Every compile result on this module rebuilds the list. IDisposable.Dispose removes
+            // Every compile result on this module rebuilds the list. Dispose removes
             // this listener so the module does not keep the control alive.
             module.ModuleStatusChanged += new CompileChangedEventHandler(module_compilerDelegate);
 
@@ -300,6 +300,11 @@ namespace BuilderPanels
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && compilerModule != null)
+            {
+                compilerModule.ModuleStatusChanged -= new CompileChangedEventHandler(module_compilerDelegate);
+                compilerModule = null;
+            }
             if (disposing && components != null)
             {
                 components.Dispose();
