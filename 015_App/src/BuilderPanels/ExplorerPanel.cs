@@ -205,6 +205,7 @@ namespace BuilderPanels
 				// is the one current when this pass started, even if the user selects another node
 				// meanwhile.
 				string text = lastSelectedPath;
+				addedBackupNames.Clear();
 				FunctionNode item = BuildDirectoryNode(WorkingDirectory);
 				bool value = true;
 				// A folder with no remembered state keeps value at true only if TryGetValue leaves
@@ -232,9 +233,8 @@ namespace BuilderPanels
 				// abort a thread that has already finished its directory scan.
 				populateThread = null;
 				object parameter = new object[2] { list, text };
-				// Called directly on the worker thread; the tree swap and reselection run there,
-				// not through a control Invoke.
-				ApplyPopulatedTree(parameter);
+				// Marshalled to the UI thread so the tree swap and reselection run there.
+				BeginInvoke(new Action<object>(ApplyPopulatedTree), parameter);
 			}
 			catch
 			{
@@ -338,9 +338,8 @@ namespace BuilderPanels
 					else if (IsBackupFile(array2[j], directory))
 					{
 						string key = Path.GetFileNameWithoutExtension(array2[j].Name);
-						// addedBackupNames lives across the whole build and is reset only by
-						// ClearTree, so a name already added in an earlier pass suppresses the
-						// node in later ones.
+						// addedBackupNames lives across the whole build and is reset at the start
+						// of each build, so a backup name is added once per build.
 						if (!addedBackupNames.ContainsKey(key))
 						{
 							FunctionNode item3 = new FunctionNode(key);
@@ -679,6 +678,10 @@ namespace BuilderPanels
 				try
 				{
 					object item = clipboard.Item;
+					if (item is string && Directory.Exists(item.ToString()))
+					{
+						item = new DirectoryInfo(item.ToString());
+					}
 					FileInfo sourceFile = item as FileInfo;
 					// Pasting a file into its own folder is refused rather than copied over
 					// itself.
@@ -710,6 +713,14 @@ namespace BuilderPanels
 						{
 							return;
 						}
+						// A folder pasted into itself or one of its subfolders is refused, as a file
+						// pasted into its own folder is.
+						string sourcePrefix = sourceDirectory.FullName.TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
+						if ((Path.GetFullPath(text).TrimEnd('\\', '/') + Path.DirectorySeparatorChar).StartsWith(sourcePrefix, StringComparison.OrdinalIgnoreCase))
+						{
+							MessageBox.Show(Charting.Localization2.Translate("builder.scriptNavigator.cantCopyFileInYourself"), global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+							return;
+						}
 						// Answering No to the merge question copies only files missing from the
 						// target and leaves existing ones as they are.
 						bool overwrite = true;
@@ -730,7 +741,7 @@ namespace BuilderPanels
 							// Replace swaps every occurrence of the source path, so a path that
 							// repeats that text further down is rewritten there too.
 							string newFileName = file.FullName.Replace(sourceDirectory.FullName, targetDirectory);
-							CopyFile(file, newFileName, overwrite, isCopy: true);
+							CopyFile(file, newFileName, overwrite, isCopy: overwrite || clipboard.IsCopy);
 						}
 						// Recreates subfolders that held no files, since the file copy above only
 						// creates folders that contain something.
@@ -747,10 +758,10 @@ namespace BuilderPanels
 						{
 							Directory.CreateDirectory(targetDirectory);
 						}
-						if (!clipboard.IsCopy)
+						if (!clipboard.IsCopy && overwrite)
 						{
-							// A cut folder is deleted recursively even when some files were
-							// skipped because the merge question was answered No.
+							// A cut folder is deleted recursively only when no files were
+							// skipped; otherwise moved files were removed one by one.
 							sourceDirectory.Delete(recursive: true);
 							if (clipboard.SourceNode != null)
 							{
@@ -791,6 +802,10 @@ namespace BuilderPanels
 				else
 				{
 					DirectoryInfo directoryInfo = selectedNode.Tag as DirectoryInfo;
+					if (directoryInfo == null && selectedNode.Tag is string && Directory.Exists(selectedNode.Tag.ToString()))
+					{
+						directoryInfo = new DirectoryInfo(selectedNode.Tag.ToString());
+					}
 					if (directoryInfo != null && AdvancedMessageBox.ShowWithFocus(Localizer.GetString("builder.scriptNavigator.deldirquestion", new string[1] { directoryInfo.FullName }, null), global::Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
 					{
 						directoryInfo.Delete(recursive: true);
