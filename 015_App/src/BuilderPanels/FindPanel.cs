@@ -87,14 +87,18 @@ namespace BuilderPanels
 			
 			UpdateLookInOptions();
 			
-			// FindHistory grows by appending, so its last entry is the newest. Selecting Count - 1
-			// shows the most recent text first.
-			findComboBox.Items.AddRange(FindHistory.ToArray());
-			replaceComboBox.Items.AddRange(ReplaceHistory.ToArray());
+			// FindHistory grows by appending, so its last entry is the newest. The combos are
+			// loaded newest first, so selecting index 0 shows the most recent text first.
+			List<string> findItems = new List<string>(FindHistory);
+			findItems.Reverse();
+			List<string> replaceItems = new List<string>(ReplaceHistory);
+			replaceItems.Reverse();
+			findComboBox.Items.AddRange(findItems.ToArray());
+			replaceComboBox.Items.AddRange(replaceItems.ToArray());
 			if (findComboBox.Items.Count > 0)
-				findComboBox.SelectedIndex = findComboBox.Items.Count - 1;
+				findComboBox.SelectedIndex = 0;
 			if (replaceComboBox.Items.Count > 0)
-				replaceComboBox.SelectedIndex = replaceComboBox.Items.Count - 1;
+				replaceComboBox.SelectedIndex = 0;
 			
 			findNextButton.Focus();
 			findNextButton.Select();
@@ -740,7 +744,7 @@ namespace BuilderPanels
 			{
 				this.findComboBox.Items.Insert(0, this.findComboBox.Text);
 				// The combo puts new entries first, but the static history appends them at the
-				// end. That is why the constructor selects the last history item.
+				// end. That is why the constructor loads the history in reverse order.
 				FindHistory.Add(this.findComboBox.Text);
 			}
 			// Find Next leaves the replace history unchanged. Every other sender, including the
