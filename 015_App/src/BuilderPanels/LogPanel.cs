@@ -265,7 +265,8 @@ namespace BuilderPanels
 				// later populate brings them back.
 				if (dssi != null)
 					dssi.PrintMessages.Clear();
-                pendingAlerts.Clear();
+                lock (pendingAlerts)
+                    pendingAlerts.Clear();
 			}
 			catch (Exception exc) {
 				Utils.LogException(exc);
