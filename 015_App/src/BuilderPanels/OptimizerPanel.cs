@@ -96,8 +96,8 @@ namespace BuilderPanels
         private void OnLimitRemoved(ITableItem item, int index)
         {
             changedLimits.Remove(item);
-            SyncConstraints();
             limitsTable.RemoveRow(item.ItemId);
+            SyncConstraints();
 
             if (item is ConstraintItem constr && constr.Constraint != null && scriptItem.Constraints.Contains(constr.Constraint))
             {
@@ -763,12 +763,18 @@ namespace BuilderPanels
         }
 
         /// <summary>
-        /// Runs as a background job. It re-sorts the rows, then repeats the same run-by-run
+        /// Queued as a background job and carried out on the UI thread. It re-sorts the rows, then repeats the same run-by-run
         /// alternation as OnWalkForwardResult over every row. Group rows are skipped and keep their
         /// own color.
         /// </summary>
         private void RecolorWalkForwardRows(object obj)
         {
+            if (ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                ComboBoxHelper.UiThreadControl.BeginInvoke(new WaitCallback(RecolorWalkForwardRows), obj);
+                return;
+            }
+
             try
             {
                 walkForwardTable.SortRowsAsync(null);
@@ -787,8 +793,9 @@ namespace BuilderPanels
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.LogException(ex);
             }
         }
 
