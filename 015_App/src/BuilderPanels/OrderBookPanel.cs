@@ -55,7 +55,7 @@ namespace BuilderPanels
 		{
 			base.populate();
 			PositionStore.ResetRows();
-			if (CurrentPerformItems != null && CurrentPerformItems.TradeMessages != null)
+			if (CurrentPerformItems != null && CurrentPerformItems.OrderBookMessages != null)
 			{
                 List<OrderBookRow> senders = new List<OrderBookRow>();
                 bool done = false;
