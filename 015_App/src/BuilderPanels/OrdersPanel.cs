@@ -56,7 +56,10 @@ namespace BuilderPanels
 						cache.OpenOrdersCache.NetPositionClosed += PositionNett_RemoveOrderEvent;
 					}
 				}
-				catch { }
+				catch (Exception ex)
+				{
+					Utils.LogException(ex);
+				}
 			}
 		}
 		
@@ -191,6 +194,14 @@ namespace BuilderPanels
 		public override void destroy()
 		{
 			runner = null;
+			if (currentPerformItems != null)
+			{
+				currentPerformItems.AddOrderEvent -= AddOrderEvent;
+				TradeHistory.DataCache2 cache = global::Charting.UserSession.Current.DCache;
+				cache.OpenOrdersCache.OrderRemoved -= OnOrderRemoved;
+				cache.OpenOrdersCache.HedgePositionClosed -= PositionHs_RemoveOrderEvent;
+				cache.OpenOrdersCache.NetPositionClosed -= PositionNett_RemoveOrderEvent;
+			}
 			base.destroy();
 		}
 
@@ -230,7 +241,7 @@ namespace BuilderPanels
 			OrderTypes.ProtectiveOrder rec = ((DataCacheBusinessObject)currentPerformItems.BusinessObject).DataCache.OpenOrdersCache.GetOrderById(message.OrderNumber);
 			if (rec == null)
 				return;
-			if (ShowSlTpOrders || (!rec.IsSLOrder && !rec.IsTPOrder))
+			if (currentPerformItems.FilterByCurrency(((IKeyedItem)rec).GetId()) && (ShowSlTpOrders || (!rec.IsSLOrder && !rec.IsTPOrder)))
 			{
 				PositionStore.GetOrCreateRow(new OrderTableModel((ApplicationHost)null, rec, global::Charting.AppContext.Instance.GetSettings()));
 			}
