@@ -103,9 +103,9 @@ namespace BuilderPanels
 
             if (column == 0)
             {
-                // Column 0 is cast to DateTime, which holds only while getValue returns a
-                // converted time; its "" fallback would make the cast throw.
-                return ((DateTime)o).ToLongTimeString();
+                // Column 0 is formatted as a time only when getValue returns a converted time;
+                // its "" fallback gives an empty label.
+                return o is DateTime ? ((DateTime)o).ToLongTimeString() : "";
             }
 
             return o == null ? "" : o.ToString();
