@@ -25,7 +25,7 @@ namespace BuilderPanels
     {
         /// <summary>
         /// Build and script handlers are registered only when a builder manager exists; destroy
-        /// removes them under a stricter check that also needs a runner.
+        /// removes them under the same check.
         /// </summary>
         internal OutputPanel(Charting.AppContext application) : base(application)
         {
@@ -121,7 +121,7 @@ namespace BuilderPanels
 
         public override void destroy()
         {
-            if (BuilderManager.Instance != null && BuilderManager.Instance.Runner != null)
+            if (BuilderManager.Instance != null)
             {
                 BuilderManager.Instance.Solution.ModuleChanged -= OnBuildStarted;
                 BuilderManager.Instance.Solution.ModuleMessage -= OnBuildFinished;
