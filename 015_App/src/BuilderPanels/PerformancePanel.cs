@@ -157,15 +157,16 @@ namespace BuilderPanels
                                 {
                                     // Net P/L and Fee take the value !isAlgo, while Gross P/L,
                                     // Projected balance and Open P/L take isAlgo; the chained
-                                    // assignment gives Hidden, HasData and calc the same value.
-                                    table.Rows[i].Hidden = row.HasData = row.calc = !isAlgo;
+                                    // assignment gives HasData and calc the same value, and
+                                    // Hidden the opposite one.
+                                    table.Rows[i].Hidden = !(row.HasData = row.calc = !isAlgo);
                                 }
                                 break;
                             case AccountPerfomanceControl.AccountPerfomanceDataType.GrossPL:
                             case AccountPerfomanceControl.AccountPerfomanceDataType.ProjectedBalance:
                             case AccountPerfomanceControl.AccountPerfomanceDataType.OpenPLFor100:
                                 {
-                                    table.Rows[i].Hidden = row.HasData = row.calc = isAlgo;
+                                    table.Rows[i].Hidden = !(row.HasData = row.calc = isAlgo);
                                 }
                                 break;
                         }
