@@ -105,6 +105,8 @@ namespace BuilderPanels
             {
                 case 2:
                     // Working time is shown as a time span of ticks, percent with two decimals.
+                    if (!(o is long))
+                        return o == null ? "" : o.ToString();
                     return Utils.FormatValueToTimeSpan(new TimeSpan((long)o), EchoMode.Full);
                 case 3: return ((double)o).ToString("N2") + "%";
                 default:
