@@ -121,8 +121,9 @@ namespace ChartControls
                 colorMiddleSelector.SelectedColor != Color.Empty ||
                 colorMaximumSelector.SelectedColor != Color.Empty)
             {
-                // A new brush replaces the old one on each change; the old brush is not disposed
-                // here.
+                // A new brush replaces the old one on each change; the old brush is disposed
+                // first.
+                _colorBrush?.Dispose();
                 _colorBrush = new LinearGradientBrush(_colorRectangle, colorMinimumSelector.SelectedColor, colorMaximumSelector.SelectedColor, LinearGradientMode.Horizontal);
                 // Create and set up the ColorBlend object.
                 System.Drawing.Drawing2D.ColorBlend cblend = new System.Drawing.Drawing2D.ColorBlend(3);
@@ -140,6 +141,7 @@ namespace ChartControls
             if (disposing)
             {
                 components?.Dispose();
+                _colorBrush?.Dispose();
             }
             base.Dispose(disposing);
         }
