@@ -31,7 +31,9 @@ namespace ChartControls
             int width = (variantsPanel.Width / 3) - 5;
             int column = 0;
             int row = 0;
-            // Old boxes are removed first so repeated calls do not stack duplicates.
+            // Old boxes are disposed and removed first so repeated calls do not stack duplicates.
+            for (int i = variantsPanel.Controls.Count - 1; i >= 0; i--)
+                variantsPanel.Controls[i].Dispose();
             variantsPanel.Controls.Clear();
             for (int i = 0; i < variants.Length; i++)
             {
@@ -96,7 +98,7 @@ namespace ChartControls
                 }
                 return res;
             }
-            // Null or an empty list selects all. Other names only tick matching boxes and never
+            // Null, an empty list or the all text selects all. Other names only tick matching boxes and never
             // untick others; unknown names are ignored.
             set
             {
@@ -106,7 +108,7 @@ namespace ChartControls
                     return;
                 }
                 var selectedVariants = new List<string>(value.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
-                if (selectedVariants.Count == 0)
+                if (selectedVariants.Count == 0 || selectedVariants.Contains(Charting.Localization2.Translate("property.chart.stickToPeriod.all")))
                 {
                     allCheckBox.Checked = true;
                     return;
