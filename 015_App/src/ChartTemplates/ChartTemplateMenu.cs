@@ -125,10 +125,11 @@ namespace ChartTemplates
             // picked entry's Click is raised.
             templateMenu.BeginInvoke((Action)ClearMenu);
 
-            // Cleared after invoking so a later close cannot fire a callback that belongs to an
-            // earlier showing.
-            closeCallback?.Invoke();
+            // Cleared before invoking so a later close cannot fire a callback that belongs to an
+            // earlier showing, while a showing started by the callback keeps its own.
+            Action callback = closeCallback;
             closeCallback = null;
+            callback?.Invoke();
         }
         private static void OnChartTemplateChanged(object sender, EventArgs e)
         {
@@ -312,6 +313,8 @@ namespace ChartTemplates
             // the loop walks it.
             List<ToolStripItem> items = templateMenu.Items.Cast<ToolStripItem>().ToList();
             templateMenu.Items.Clear();
+            createTemplateItem.AutoSize = true;
+            separator.AutoSize = true;
             foreach (object item in items)
             {
                 // The create item and separator are kept for reuse with their handlers in place.
