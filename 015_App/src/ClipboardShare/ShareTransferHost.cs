@@ -38,11 +38,11 @@ namespace ClipboardShare
         }
 
         /// <summary>
-        /// Calls ShowShareUIForWindow for the window this host was created with.
+        /// Releases the DataTransferManager obtained for the window this host was created with.
         /// </summary>
         public void Unregister()
         {
-            interop.ShowShareUIForWindow(windowHandle);
+            TransferManager = null;
         }
     }
 }
