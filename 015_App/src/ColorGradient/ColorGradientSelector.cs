@@ -98,7 +98,8 @@ namespace ColorGradient
             // The brush is rebuilt only when some colour is set; otherwise the old brush stays.
             if (minimumSelector.SelectedColor != Color.Empty || middleSelector.SelectedColor != Color.Empty || maximumSelector.SelectedColor != Color.Empty)
             {
-                // Each rebuild makes a new brush, and the earlier one is not disposed here.
+                // Each rebuild makes a new brush, and the earlier one is disposed first.
+                gradientBrush?.Dispose();
                 gradientBrush = new System.Drawing.Drawing2D.LinearGradientBrush(previewBounds, minimumSelector.SelectedColor, maximumSelector.SelectedColor,
                     System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
                 System.Drawing.Drawing2D.ColorBlend blend = new System.Drawing.Drawing2D.ColorBlend(3);
@@ -116,6 +117,11 @@ namespace ColorGradient
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                gradientBrush?.Dispose();
+                gradientBrush = null;
             }
             base.Dispose(disposing);
         }
