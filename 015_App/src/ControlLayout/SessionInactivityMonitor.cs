@@ -161,8 +161,8 @@ namespace ControlLayout
                 return;
             }
 
-            // A timeout of zero always passes this test, so any connected check opens the dialog.
-            if (DateTime.UtcNow - LastCheckTime < SessionTimeout)
+            // A timeout of zero means no limit, so no dialog opens.
+            if (SessionTimeout <= TimeSpan.Zero || DateTime.UtcNow - LastCheckTime < SessionTimeout)
             {
                 return;
             }
