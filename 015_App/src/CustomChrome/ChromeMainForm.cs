@@ -174,6 +174,7 @@ namespace CustomChrome
             base.OnMouseUp(e);
             m_mouse_action = WinAPI.MouseAction.None;
             this.Cursor = Cursors.Default;
+            m_local_mouse_action = WinAPI.MouseAction.None;
         }
 
         public void ToggleMaximize()
@@ -506,6 +507,7 @@ namespace CustomChrome
             {
                 m_mouse_action = WinAPI.MouseAction.None;
                 this.Cursor = Cursors.Default;
+                m_local_mouse_action = WinAPI.MouseAction.None;
             }
             base.WndProc(ref m);
         }

@@ -145,6 +145,7 @@ namespace App.Windows
             base.OnMouseUp(e);
             captionAction = HitTestArea.None;
             this.Cursor = Cursors.Default;
+            oldAction = HitTestArea.None;
         }
 
         public void ToggleMaximize()
@@ -437,6 +438,7 @@ namespace App.Windows
             {
                 captionAction = HitTestArea.None;
                 this.Cursor = Cursors.Default;
+                oldAction = HitTestArea.None;
             }
             
             base.WndProc(ref m);
