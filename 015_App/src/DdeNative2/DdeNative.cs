@@ -138,7 +138,19 @@ namespace DdeNative2
 		public static extern bool DdeAbandonTransaction(uint idInst, IntPtr hConv, uint idTransaction);
 
 		[DllImport("user32.dll", EntryPoint = "DdeAccessData", CharSet = CharSet.Ansi)]
-		public static extern byte[] DdeAccessData(IntPtr hData, ref uint pcbDataSize);
+		private static extern IntPtr DdeAccessDataNative(IntPtr hData, ref uint pcbDataSize);
+
+		public static byte[] DdeAccessData(IntPtr hData, ref uint pcbDataSize)
+		{
+			IntPtr p = DdeAccessDataNative(hData, ref pcbDataSize);
+			if (p == IntPtr.Zero)
+			{
+				return null;
+			}
+			byte[] data = new byte[pcbDataSize];
+			Marshal.Copy(p, data, 0, (int)pcbDataSize);
+			return data;
+		}
 
 		/// <summary>
 		/// The data may be reallocated. Keep using the returned handle in place of hData.
