@@ -366,6 +366,24 @@ namespace Tests.Backtest015
             }
         }
 
+        /// <summary>
+        /// The watch's visualizer opened on a whole number shows it whole: 100, not 1.
+        /// </summary>
+        [Fact]
+        public void WatchVisualizerShowsAWholeNumberWhole()
+        {
+            DebugVisualization.DebugVisualizerForm.ShowVisualizer(100, "bars");
+            var form = System.Windows.Forms.Application.OpenForms.OfType<DebugVisualization.DebugVisualizerForm>().Last();
+            try
+            {
+                Assert.EndsWith(" 100", form.Controls.Find("emptyLabel", true).Single().Text);
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
         // A module's text as the editor holds it, with one breakpoint.
         private class BreakpointDocument : App.Scripting.IEditorDocument
         {

@@ -152,6 +152,7 @@ namespace DebugVisualization
             if (m_visObject == null || (m_visObject is string && m_visObject.ToString() == ""))
             {
                 m_grid.Visible = false;
+                emptyLabel.Text = Charting.Localization2.Translate("builder.DebugVisualizer.Empty value");
                 emptyLabel.Visible = true;
                 return;
             }
@@ -212,16 +213,10 @@ namespace DebugVisualization
             else
             {
                 m_grid.Visible = false;
-                char[] trimChars = new char[]
-                {
-                    '0',
-                    ',',
-                    '.'
-                };
                 // Formats with two decimals and trims trailing zeros, commas and dots, e.g. 2.50
-                // becomes "2.5" and 3.00 becomes "3". Trailing zeros of whole numbers are also
-                // trimmed, so 100 becomes "1".
-                string value = string.Format("{0:f}", m_visObject).TrimEnd(trimChars);
+                // becomes "2.5" and 3.00 becomes "3". Zeros of the integer part are kept, so 100
+                // becomes "100".
+                string value = string.Format("{0:f}", m_visObject).TrimEnd('0').TrimEnd(',', '.');
                 textBoxX.Visible = false;
                 emptyLabel.Text = Charting.Localization2.Translate("builder.DebugVisualizer.Value:") + " " + value;
                 emptyLabel.Visible = true;
