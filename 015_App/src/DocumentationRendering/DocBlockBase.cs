@@ -276,8 +276,8 @@ namespace DocumentationRendering
             string elementTemplate = $@"
                 <div class='argument-block'>
                     <div class='argument-block-line1'>
-                        <span class='argument-type'>{varName}</span> — 
-                        <span class='argument-name'>{varType}</span>
+                        <span class='argument-type'>{varType}</span> — 
+                        <span class='argument-name'>{varName}</span>
                     </div>
                     <div class='argument-block-line2'>
                         <span class='argument-description'>{description}</span>
