@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Xml;
 using Themes;
 
@@ -102,14 +103,13 @@ namespace DocumentationRendering
             XmlNode returns = rootNode.SelectSingleNode("returns");
             string returnMsg = returns != null ? returns.InnerText : String.Empty;
 
-            // The return type and description are inserted into the HTML as they are, without
-            // escaping.
+            // The return type and description are HTML-encoded before being inserted into the HTML.
             string html = String.Format(@"
                 <div id='method-result-block'>
                     <span id='method-return-type'>{0}</span> 
                     <span id='method-return-description'>{1}</span>
                 </div>",
-                returnType, returnMsg);
+                WebUtility.HtmlEncode(returnType), WebUtility.HtmlEncode(returnMsg));
 
             RawAppendHtml(html);
         }
