@@ -312,16 +312,18 @@ namespace ExchangeControls
 
         /// <summary>
         /// Sets the field directly so no SelectionChanged is raised and no sibling pass runs again;
-        /// that would recurse through OnCardSelected. It also does not invalidate, so the card
-        /// keeps its old look until it is next repainted.
+        /// that would recurse through OnCardSelected. It invalidates the card so its selection
+        /// border is removed on the next paint.
         /// </summary>
         public void ClearSelection()
         {
             isSelected = false;
+            Invalidate();
         }
 
         private void UpdateBrushes()
         {
+            unreadGradient?.Dispose();
             // Brushes exist only when both this card and its parent have a real, non-transparent
             // back color and the card has a nonzero size; otherwise all three are cleared and the
             // background draws nothing extra.
