@@ -94,9 +94,10 @@ namespace ExchangeControls
 
         private void ClearButtons()
         {
-            foreach (AdvancedButton button in buttonsPanel.Controls.OfType<AdvancedButton>())
+            foreach (AdvancedButton button in buttonsPanel.Controls.OfType<AdvancedButton>().ToList())
             {
                 button.Click -= OnButtonClick;
+                button.Dispose();
             }
             buttonsPanel.Controls.Clear();
         }
@@ -160,10 +161,27 @@ namespace ExchangeControls
 
         private async Task LoadHtmlAsync(string html, bool isResetDefaultStyle)
         {
-            await webBrowser.ansh(html);
-            if (isResetDefaultStyle)
+            BrokerMessageInfo message = currentMessage;
+            try
             {
-                await webBrowser.ansl();
+                await webBrowser.ansh(html);
+                if (isResetDefaultStyle)
+                {
+                    await webBrowser.ansl();
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.LogException(ex);
+                if (currentMessage == message)
+                {
+                    webBrowser.Visible = false;
+                }
+                return;
+            }
+            if (currentMessage != message)
+            {
+                return;
             }
             webBrowser.Visible = !string.IsNullOrEmpty(html);
         }
