@@ -197,6 +197,12 @@ namespace GoogleAuthUi
                 authenticator.RemoveSecretChangedHandler(OnSecretChanged);
             if (disposing && (components != null))
                 components.Dispose();
+            if (disposing)
+            {
+                stepDownloadControl.Dispose();
+                stepCopyControl.Dispose();
+                stepEnterControl.Dispose();
+            }
             base.Dispose(disposing);
         }
 
