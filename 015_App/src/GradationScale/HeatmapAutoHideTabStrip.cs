@@ -132,6 +132,7 @@ namespace GradationScale
             foreach (ToolStripItem dropDownItem in this.menuButton.DropDownItems)
                 dropDownItem.Click -= this.OnMenuItemClick;
             this.menuButton.ClearDropDownItems();
+            this.menuButton.Visible = false;
         }
 
         public void ReselectTab()
