@@ -44,6 +44,8 @@ namespace GradationScale
         
         public void SetRootItem(object data)
         {
+            foreach (AdvancedLabel oldLabel in this.labels)
+                oldLabel.Dispose();
             this.labels.Clear();
             // The root label is created without the width and height corrections that path labels
             // get.
@@ -55,9 +57,8 @@ namespace GradationScale
                 Dock = DockStyle.Left
             });
             this.RebuildLabels();
-            // Throws if nothing has subscribed to NodeSelected, because the event is raised
-            // without a null check.
-            this.NodeSelected(data);
+            // Nothing is raised if no handler has subscribed to NodeSelected.
+            this.NodeSelected?.Invoke(data);
         }
         
         /// <summary>
@@ -109,12 +110,15 @@ namespace GradationScale
         private void SelectLabel(AccountLookup.NavigationLabel label)
         {
             // Subscribers are notified before the trailing labels are removed.
-            this.NodeSelected(label.Tag);
+            this.NodeSelected?.Invoke(label.Tag);
             this.selectedLabel = label;
             var num = this.labels.IndexOf(this.selectedLabel) + 1;
             // Everything after the chosen label is dropped, including separators, and every
             // remaining item label becomes a link except the selected one.
+            List<AdvancedLabel> removedLabels = this.labels.GetRange(num, this.labels.Count - num);
             this.labels.RemoveRange(num, this.labels.Count - num);
+            foreach (AdvancedLabel removedLabel in removedLabels)
+                removedLabel.Dispose();
             foreach (AccountLookup.NavigationLabel item in this.labels.OfType<AccountLookup.NavigationLabel>())
                 item.IsLink = true;
             this.selectedLabel.IsLink = false;
