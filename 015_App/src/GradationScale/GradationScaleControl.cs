@@ -280,6 +280,7 @@ namespace GradationScale
         {
             buffer.ThemeChanged();
             textFont = AppContext2.Instance.GetFonts().GetFont();
+            textBrush?.Dispose();
             textBrush = new SolidBrush(settings.SymbolLevelFontColor);
             buffer.NeedsRedraw = true;
         }
@@ -343,6 +344,7 @@ namespace GradationScale
             {
                 components.Dispose();
                 DisposeLoadable();
+                textBrush?.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -43,8 +43,9 @@ namespace HeatMap {
         public void UpdateLayout() {
             int tempNum = intervalManager.GetCount();
             Visible = tempNum > 0;
-            Graphics gr = CreateGraphics();
-            cellWidth = tempNum > 0 ? (int)intervalManager.Max(x => gr.MeasureString(x.GetText(), font).Width) + 2 : 52;
+            using (Graphics gr = CreateGraphics()) {
+                cellWidth = tempNum > 0 ? (int)intervalManager.Max(x => gr.MeasureString(x.GetText(), font).Width) + 2 : 52;
+            }
             Width = (cellWidth + 2) * tempNum;
             renderer.NeedsRedraw = true;
         }
@@ -179,7 +180,9 @@ namespace HeatMap {
         public void ApplyTheme() {
             renderer.ClearCache();
             font = ThemeManager.Instance().GetFonts().GetSmallFont();
+            textBrush?.Dispose();
             textBrush = new SolidBrush(viewSettings.SymbolLevelFontColor);
+            selectionPen?.Dispose();
             selectionPen = new Pen(viewSettings.SymbolLevelFontColor);
             renderer.NeedsRedraw = true;
         }
@@ -243,6 +246,8 @@ namespace HeatMap {
             if (disposing && components != null) {
                 components.Dispose();
                 ReleaseRenderer();
+                textBrush?.Dispose();
+                selectionPen?.Dispose();
             }
             base.Dispose(disposing);
         }
