@@ -161,6 +161,30 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The heatmap panel's strip of list tabs, with more than five lists, leaves its right end to the button that
+        /// lists the others: the tabs end where the button starts.
+        /// </summary>
+        [Fact]
+        public void ListTabsLeaveTheMenuButtonItsPlace()
+        {
+            Scripts014.ChartScriptTests.Connect(server);
+            try
+            {
+                using (var strip = new GradationScale.HeatmapAutoHideTabStrip { Size = new Size(400, 41) })
+                {
+                    for (int i = 0; i < 6; i++)
+                        strip.AddTabItem(new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabItem("List " + i));
+                    strip.PerformLayout();
+                    Assert.True(((Control)Field(strip, "tabStrip")).Right <= ((Control)Field(strip, "menuButton")).Left);
+                }
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>Handles the window's messages for a while (the window system's answers to the layout come later).</summary>
         private static void Settle()
         {

@@ -104,10 +104,10 @@ namespace GradationScale
             this.menuButton.DontDrawAutoExpandArrow = true;
             this.menuButton.Style = AdvancedButtonStyle.HeatmapToolbar;
             this.menuButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
-            // The menu button is added before the docked-fill tab strip so that the strip fills
+            // The menu button is added after the docked-fill tab strip so that the strip fills
             // only the space the right-docked button leaves.
-            this.Controls.Add(this.menuButton);
             this.Controls.Add(this.tabStrip);
+            this.Controls.Add(this.menuButton);
             this.ThemeChanged();
         }
         

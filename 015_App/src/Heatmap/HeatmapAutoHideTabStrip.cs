@@ -127,10 +127,10 @@ namespace HeatMap
             menuButton.Style = AdvancedButtonStyle.ComplexWithBorder;
             menuButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.AutoExpandPart;
             
-            // Added before the tab strip so the right-docked button keeps its edge and the
+            // Added after the tab strip so the right-docked button keeps its edge and the
             // fill-docked strip takes the remaining width.
-            Controls.Add(menuButton);
             Controls.Add(tabStrip);
+            Controls.Add(menuButton);
 
             this.ThemeChanged();
         }
@@ -144,6 +144,7 @@ namespace HeatMap
             // The menu entry is appended after the tab, keeping menu index i matched to tab index
             // i, which Localize, highlightMenuItem and the click handler rely on.
             addMenuItem(item);
+            highlightMenuItem(tabStrip.SelectedTabIndex);
         }
 
         public void ClearTabItems()
