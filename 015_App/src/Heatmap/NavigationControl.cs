@@ -55,7 +55,7 @@ namespace HeatMap
                 Dock = DockStyle.Left,
             });
             restore();
-            ItemSelected(data);
+            ItemSelected?.Invoke(data);
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace HeatMap
         {
             // Listeners are notified before the trail is trimmed, and they receive the level's
             // Tag.
-            ItemSelected(label.Tag);
+            ItemSelected?.Invoke(label.Tag);
             selectedLabel = label;
 
             // Everything after the clicked level is removed, so clicking an earlier crumb drops
