@@ -48,10 +48,8 @@ namespace AccountSelection
 					ValueChanged(this, new EventArgs());
 
 				// The buttons are set again after handlers run.
-				if (value)
-					trueRadioButton.Checked = true;
-				else
-					falseRadioButton.Checked = true;
+				trueRadioButton.Checked = value;
+				falseRadioButton.Checked = !value;
 			}
 		}
 
@@ -88,11 +86,11 @@ namespace AccountSelection
 		}
 
 		/// <summary>
-		/// Both buttons route here, and the result is read from the true button alone.
+		/// Both buttons route here, and the result is read from the button that changed.
 		/// </summary>
 		void RadioButton_CheckedChanged(object sender, EventArgs e)
 		{
-			Value = trueRadioButton.Checked;
+			Value = sender == falseRadioButton ? !falseRadioButton.Checked : trueRadioButton.Checked;
 		}
 		protected override void Dispose(bool disposing)
 		{

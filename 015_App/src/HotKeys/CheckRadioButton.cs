@@ -73,10 +73,8 @@ namespace HotKeys
                 if (ValueModified != null)
                     ValueModified(this, new EventArgs());
 
-                if (value)
-                    trueCheckBox.Checked = true;
-                else
-                    falseCheckBox.Checked = true;
+                trueCheckBox.Checked = value;
+                falseCheckBox.Checked = !value;
             }
         }
 
@@ -92,9 +90,9 @@ namespace HotKeys
         /// <param name="e">Подробная информация о нажатии</param>
         private void OnCheckedChanged(object sender, EventArgs e)
         {
-            // Both boxes report here. The state is re-derived from trueCheckBox and pushed through
+            // Both boxes report here. The state is derived from the box that changed and pushed through
             // Value, which raises ValueModified.
-            Value = trueCheckBox.Checked;
+            Value = sender == falseCheckBox ? !falseCheckBox.Checked : trueCheckBox.Checked;
         }
 
         /// <summary>
