@@ -88,9 +88,9 @@ namespace HotKeys
                 // FUNCTION_SLTP right. Otherwise NaN marks them as unset.
                 if (AppContext.CurrentUser().CacheManager.DCache.GetAccess().isAllowedForMyUser("FUNCTION_SLTP"))
                 {
-                    orderSender.StopLossPrice = (double)orderParams["slPrice"];
-                    orderSender.StopLossLimitPrice = (double)orderParams["slLimitPrice"];
-                    orderSender.TakeProfitPrice = (double)orderParams["tpPrice"];
+                    orderSender.StopLossPrice = orderParams.ContainsKey("slPrice") ? (double)orderParams["slPrice"] : double.NaN;
+                    orderSender.StopLossLimitPrice = orderParams.ContainsKey("slLimitPrice") ? (double)orderParams["slLimitPrice"] : double.NaN;
+                    orderSender.TakeProfitPrice = orderParams.ContainsKey("tpPrice") ? (double)orderParams["tpPrice"] : double.NaN;
                 }
                 else
                 {
@@ -358,7 +358,7 @@ namespace HotKeys
                     IPriceEditable edited = fp.PanelContent as IPriceEditable;
                     if (edited != null)
                     {
-                        orderParams = edited.OrderParams;
+                        OrderParams = edited.OrderParams;
                     }
                     result = true;
                 }
@@ -421,6 +421,7 @@ namespace HotKeys
         public void Dispose()
         {
             AppContext.CurrentUser().CacheManager.ConnectionChanged -= ConnectionChanged;
+            UnsubscribeInstrument();
         }
     }
 }
