@@ -201,7 +201,8 @@ namespace HotKeys
                 ToolStripMenuItem mi3 = lastGroupByMenuItem.DropDownItems[i + 1] as ToolStripMenuItem;
                 bool visible = false;
 
-                if (((ManagedGridColumn)grid.Columns[i]).AlwaysHidden || !((ManagedGridColumn)grid.Columns[i]).CanGroupBy)
+                ManagedGridColumn managedColumn = grid.Columns[i] as ManagedGridColumn;
+                if (managedColumn != null && (managedColumn.AlwaysHidden || !managedColumn.CanGroupBy))
                 {
                     mi1.Visible = false;
                     mi2.Visible = false;
