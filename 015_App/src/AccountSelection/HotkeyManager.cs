@@ -410,6 +410,8 @@ namespace AccountSelection
 				list = ((PropertyHelper)dm).Properties;
 				dm.Dispose();
 			}
+			else if (dm != null)
+				dm.Dispose();
 
 			IndicatorAction userIndicator = new IndicatorAction(null);
 			userIndicator.IndicatorId = id;

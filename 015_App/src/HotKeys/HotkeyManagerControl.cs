@@ -397,6 +397,8 @@ namespace HotKeys
                 properties = ((Orders2.InputVariableHelper)indicatorModule).Properties;
                 indicatorModule.Dispose();
             }
+            else if (indicatorModule != null)
+                indicatorModule.Dispose();
 
             QuickAddIndicatorUserAction newUserAction = new QuickAddIndicatorUserAction(null);
             newUserAction.ClassName = userActionClassName;
