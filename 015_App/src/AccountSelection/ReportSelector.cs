@@ -596,6 +596,10 @@ namespace AccountSelection
 			}
 			catch (Exception)
 			{
+				reportThread = null;
+				SetControlsEnabled(enabled: true);
+				ReportReceived?.Invoke(null, null);
+				reportLoader.HideLoading();
 			}
 		}
 
@@ -666,7 +670,12 @@ namespace AccountSelection
 			AllowedReport report = ((reportTypeCombo.SelectedItem == null) ? null : ((ReportItem)reportTypeCombo.SelectedItem).Report);
 			// The group and summary state is saved from the old selectors before they are cleared.
 			SaveParamsState();
+			Control[] oldParamControls = paramsPanel.Controls.Cast<Control>().ToArray();
 			paramsPanel.Controls.Clear();
+			foreach (Control oldParamControl in oldParamControls)
+			{
+				oldParamControl.Dispose();
+			}
 			if (report?.ReportParams == null)
 			{
 				paramsPanel.Visible = false;
@@ -710,7 +719,7 @@ namespace AccountSelection
 					paramsPanel.Controls.Add(c);
 					// The x of 91 matches the fixed control column that UpdateLayout keeps.
 					c.Bounds = new Rectangle(91, paramY, 200, 25);
-					if (p.Name == "IsShowLots")
+					if (p.Name == "IsShowLots" && c is AdvancedCheckBox)
 					{
 						((AdvancedCheckBox)c).Checked = Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
 						c.Visible = false;

@@ -441,8 +441,7 @@ namespace HotKeys
             catch { } 
 
             // From here the wait indicator runs until InvokeWithResponseAndNvlMethod stops it, or
-            // until the date-range error path stops it. Any exception caught at the bottom of this
-            // method leaves it running.
+            // until the date-range error path or the catch at the bottom of this method stops it.
             waitIndicator.Start();
 
             ReportStarted?.Invoke(true);
@@ -456,7 +455,7 @@ namespace HotKeys
                 ReportRequest reportRequest = new ReportRequest();
                 reportRequest.Fields.SetAccount(SelectedAccount);
                 // This cast runs before the null check below, so a null selected report makes the
-                // cast throw, and the empty catch then swallows it.
+                // cast throw, and the catch at the bottom then ends the request.
                 reportTable[((DataCacheBusinessObject)allowedReport).FDataCache] = reportRequest;
                 int reportTypeID = 0;
                 string reportTypeKey = "";
@@ -589,7 +588,13 @@ namespace HotKeys
 
                 reportThread.Start();
             }
-            catch (Exception) {}
+            catch (Exception)
+            {
+                reportThread = null;
+                controlConfigChanged(true);
+                ReportReceived?.Invoke(null, null);
+                waitIndicator.Stop();
+            }
         }
 
         private void OnReportResponse(ReportRequest pTable, ResponseList responce)
@@ -679,7 +684,12 @@ namespace HotKeys
             // The group and summary choices must be saved from the old AccountSelector before
             // Clear removes it.
             saveUserGroupState();
+            Control[] oldParamControls = paramsPanel.Controls.Cast<Control>().ToArray();
             paramsPanel.Controls.Clear();
+            foreach (Control oldParamControl in oldParamControls)
+            {
+                oldParamControl.Dispose();
+            }
             if(allowedReport?.ReportParams == null) {
                 paramsPanel.Visible = false;
                 this.bottomPanel.Visible = true;
@@ -731,7 +741,7 @@ namespace HotKeys
                     // A CheckBox is never created for a param, because CreateParamControl builds
                     // none. This branch therefore depends on a control type that the factory does
                     // not produce.
-                    if (param.Name == "IsShowLots")
+                    if (param.Name == "IsShowLots" && control is AdvancedCheckBox)
                     {
                         ((AdvancedCheckBox)control).Checked =
                             AppContext2.AppContext.CurrentUser().GetSettings().IsShowLots();
