@@ -265,8 +265,9 @@ namespace HotKeys
         public void RefreshUsers(bool addMAM = false)
         {
             // Captures the selection before PopulateUsers clears and refills the lookup, so it can
-            // be restored afterwards.
-            var selectedUsers = GetSelectedAccounts(addMAM).ToList();
+            // be restored afterwards. "All" is expanded with the MAM accounts, as the refilled list
+            // holds them.
+            var selectedUsers = GetSelectedAccounts(true).ToList();
             PopulateUsers(null);
             var selectedUserAccounts = Lookup.Items
                 .OfType<Account>()
