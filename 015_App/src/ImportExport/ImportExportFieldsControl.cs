@@ -280,7 +280,10 @@ public class ImportExportFieldsControl : UserControl, IImportExportFieldsCtrl, I
             List<ImportExportSystemFields> availableFields = ExportDataSettings.GetAvailableFields(displayMode, Settings.DateAndTimeInSameField);
             for (int i = 0; i < table.tableColumns.Count; i++)
             {
-                table.tableColumns[i].Hidden = !availableFields.Contains((ImportExportSystemFields)i);
+                if (!availableFields.Contains((ImportExportSystemFields)i))
+                {
+                    table.tableColumns[i].Hidden = true;
+                }
             }
 
             table.SortColumns();
@@ -316,7 +319,7 @@ public class ImportExportFieldsControl : UserControl, IImportExportFieldsCtrl, I
             {
                 int num = (int)fieldsOrder[j];
                 table.tableColumns[num].Hidden = false;
-                table.tableColumns[num].DisplayIndex = (int)fieldsOrder[j];
+                table.tableColumns[num].DisplayIndex = j;
             }
 
             ApplyDisplayMode();
