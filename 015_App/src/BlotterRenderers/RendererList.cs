@@ -118,9 +118,9 @@ namespace BlotterRenderers
 					num += current.Bounds.Width + 2;
 				}
 			}
-			// Total width counts the 2-pixel gaps between visible items, e.g. widths 100 and 50
+			// Total width counts the visible items and the 2-pixel gaps between them, e.g. widths 100 and 50
 			// give 152; Max keeps it at 0 when no item is visible.
-			int num2 = Math.Max(infoItemsList.Select((InfoItemRenderer i) => i.Bounds.Width).Sum() + (infoItemsList.Count((InfoItemRenderer g) => g.ItemWidth > 0) - 1) * 2, 0);
+			int num2 = Math.Max(infoItemsList.Where((InfoItemRenderer i) => i.ItemWidth > 0).Select((InfoItemRenderer i) => i.Bounds.Width).Sum() + (infoItemsList.Count((InfoItemRenderer g) => g.ItemWidth > 0) - 1) * 2, 0);
 			InfoItemRenderer lastRenderer = infoItemsList.LastOrDefault((InfoItemRenderer r) => r.ItemWidth > 0);
 			// When the items are narrower than the bar, the last visible item is stretched to the
 			// bar's right edge, so the returned width is at least infoRectangleWidth.

@@ -64,8 +64,11 @@ namespace InfoBarRenderers
             }
 
             // This runs from the finalizer too, where the renderers may already be finalized.
-            renderers.ForEach(delegate(axj renderer) { renderer.Dispose(); });
-            renderers.Clear();
+            if (disposing)
+            {
+                renderers.ForEach(delegate(axj renderer) { renderer.Dispose(); });
+                renderers.Clear();
+            }
             isDisposed = true;
         }
 
@@ -100,17 +103,17 @@ namespace InfoBarRenderers
                 }
             }
 
-            // The total sums every renderer's width, even hidden ones, plus 2-pixel gaps between
+            // The total sums the visible renderers' widths, plus 2-pixel gaps between
             // visible ones. With 3 visible widths of 100 it is 300 + 4 = 304; with none visible,
             // Max clamps it to 0.
-            var num2 = Math.Max(renderers.Select(i => i.aquo.Width).Sum() + (renderers.Count(g => g.aqun > 0) - 1) * 2, 0);
+            var num2 = Math.Max(renderers.Where(i => i.aqun > 0).Select(i => i.aquo.Width).Sum() + (renderers.Count(g => g.aqun > 0) - 1) * 2, 0);
             var lastVisible = renderers.LastOrDefault(r => r.aqun > 0);
             // When the content is narrower than the bar, the last visible renderer is stretched to
-            // the full bar width.
+            // the end of the bar.
             if (lastVisible != null && num2 < infoRectangleWidth)
             {
                 num2 = infoRectangleWidth;
-                lastVisible.aquo = new Rectangle(lastVisible.aquo.Location, new Size(num2, lastVisible.aquo.Height));
+                lastVisible.aquo = new Rectangle(lastVisible.aquo.Location, new Size(num2 - lastVisible.aquo.X, lastVisible.aquo.Height));
             }
 
             return num2;
