@@ -93,7 +93,10 @@ namespace InfoBarRenderers
             if (!isDisposed)
             {
                 isDisposed = true;
-                columnProvider?.Dispose();
+                if (disposing)
+                {
+                    columnProvider?.Dispose();
+                }
             }
         }
 
