@@ -120,6 +120,7 @@ namespace InfoBars
         {
             foreach (InfoBarItem item in Items)
                 item.ThemeChanged();
+            SeparatorPen?.Dispose();
             SeparatorPen = ThemeManager.GetCurrentTheme().ThemeBrushes.Brushes.CreateSeparatorPen();
             // Width is forced to 1 whatever the theme pen has.
             SeparatorPen.Width = 1;
