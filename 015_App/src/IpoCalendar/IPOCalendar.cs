@@ -95,8 +95,8 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
         // Rows that are already destroyed send no further updates.
         if (disposed) return;
         IItemListener listener = null;
-        try {
-            for (var i = 0; i < listeners.Count; i++) {
+        for (var i = 0; i < listeners.Count; i++) {
+            try {
                 listener = listeners[i];
                 // Listeners that are controls on another thread get the update posted to their UI
                 // thread; all others are called directly on this thread.
@@ -105,8 +105,10 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
                 } else {
                     listener.updateItem(this);
                 }
+            } catch (Exception ex) {
+                System.Diagnostics.Debug.WriteLine(ex);
             }
-        } catch { }
+        }
     }
 
     public override Trading.Orders.IInstrument GetCurrentInstrument() => Instrument;
