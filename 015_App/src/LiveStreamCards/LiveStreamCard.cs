@@ -150,6 +150,13 @@ namespace LiveStreamCards
                 components.Dispose();
             }
 
+            if (disposing && _channelImagePictureBox?.Image != null)
+            {
+                Image channelImage = _channelImagePictureBox.Image;
+                _channelImagePictureBox.Image = null;
+                channelImage.Dispose();
+            }
+
             base.Dispose(disposing);
         }
 

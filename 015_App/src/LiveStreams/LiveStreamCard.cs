@@ -144,6 +144,12 @@ namespace LiveStreams
             {
                 components.Dispose();
             }
+            if (disposing && _channelImagePictureBox?.Image != null)
+            {
+                System.Drawing.Image channelImage = _channelImagePictureBox.Image;
+                _channelImagePictureBox.Image = null;
+                channelImage.Dispose();
+            }
             base.Dispose(disposing);
         }
 
