@@ -73,12 +73,12 @@ namespace LiveStreams
             // Images are loaded only when a URL is given. Otherwise the picture boxes stay empty.
             if (!string.IsNullOrEmpty(liveStreamInfo.ImageUrl))
             {
-                thumbnailPictureBox.Load(liveStreamInfo.ImageUrl);
+                thumbnailPictureBox.LoadAsync(liveStreamInfo.ImageUrl);
             }
 
             if (!string.IsNullOrEmpty(liveStreamInfo.ChannelImageUrl))
             {
-                channelImagePictureBox.Load(liveStreamInfo.ChannelImageUrl);
+                channelImagePictureBox.LoadAsync(liveStreamInfo.ChannelImageUrl);
             }
 
             // Child controls take the mouse events, so they are forwarded to the card. Without
