@@ -93,6 +93,7 @@ namespace LiveStreams
             instance.Location = Ui2.ComboHelper.GetWindowPosition(allScreens);
             // ShowDialog blocks until the user joins or dismisses.
             instance.ShowDialog();
+            instance.Dispose();
         }
         
         private void InitComponents()
