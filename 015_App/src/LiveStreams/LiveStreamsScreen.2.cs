@@ -113,7 +113,7 @@ namespace LiveStreams
                 liveStream.Title = matches.Groups[1].Value;
 
                 // Splits an ISO stamp such as "2024-01-05T18:30:00+00:00" into date, time and
-                // offset parts. The offset is added, not subtracted, and the result has an
+                // offset parts. The offset is subtracted, and the result has an
                 // unspecified kind, so ToLocalTime treats it as UTC.
                 regex = new Regex(@"""startTimestamp"":""([^T]*)T([^\+]*)\+([^""]*)""");
                 matches = regex.Match(response);
@@ -129,7 +129,7 @@ namespace LiveStreams
                     TimeSpan zone = TimeSpan.Parse(matches.Groups[3].Value);
 
                     dt = dt.Add(time);
-                    dt = dt.Add(zone);
+                    dt = dt.Subtract(zone);
 
                     liveStream.StartTime = dt.ToLocalTime();
                     liveStream.StartTimeText = dt.ToLocalTime().ToString();
@@ -194,7 +194,7 @@ namespace LiveStreams
 
                         // A failed fetch returns null and is left out, so the next refresh tries
                         // that link again.
-                        if (!streamCache.TryGetValue(link.Link, out liveStream))
+                        if (!streamCache.TryGetValue(link.Link, out liveStream) || !liveStream.IsFinished)
                         {
                             // download new
                             liveStream = FetchStreamInfo(link.Link.Url);
@@ -207,8 +207,8 @@ namespace LiveStreams
                     }
 
                     // The cache is swapped whole, so links no longer in the list drop out and
-                    // readers never see a half-built dictionary. Only links missing from the old
-                    // cache are downloaded; cached entries are reused as they are.
+                    // readers never see a half-built dictionary. Only finished entries from the old
+                    // cache are reused as they are; other links are downloaded.
                     streamCache = refreshed;
 
                     NotifyNewLiveStreams();
