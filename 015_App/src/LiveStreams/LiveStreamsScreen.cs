@@ -151,7 +151,7 @@ namespace LiveStreams
                     return null;
                 }
 
-                HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);
+                HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(youtubeUrlRegex.Match(url).Groups[1].Success ? url : "https://" + url);
 
                 webRequest.Method = "GET";
 
@@ -246,9 +246,9 @@ namespace LiveStreams
         }
 
         /// <summary>
-        /// Expects groups date, time and the offset after '+'. The offset is added to the time, and
+        /// Expects groups date, time and the offset after '+'. The offset is subtracted from the time, and
         /// the result is then converted with ToLocalTime. Example: date "2024-01-02", time
-        /// "10:00:00", offset "01:00" gives 11:00 before the conversion.
+        /// "10:00:00", offset "01:00" gives 09:00 before the conversion.
         /// </summary>
         internal static DateTime ParseTimestamp(Match match)
         {
@@ -256,7 +256,7 @@ namespace LiveStreams
             var time = TimeSpan.Parse(match.Groups[2].Value);
             var timezone = TimeSpan.Parse(match.Groups[3].Value);
             date = date.Add(time);
-            date = date.Add(timezone);
+            date = date.Subtract(timezone);
             return date.ToLocalTime();
         }
 
@@ -278,7 +278,10 @@ namespace LiveStreams
                 {
                     using (var memoryStream = new MemoryStream(webClient.DownloadData(url)))
                     {
-                        return Image.FromStream(memoryStream);
+                        using (var image = Image.FromStream(memoryStream))
+                        {
+                            return new Bitmap(image);
+                        }
                     }
                 }
             }
@@ -316,11 +319,11 @@ namespace LiveStreams
                         LiveStreamInfo info = null;
 
                         // Fetch when the link is valid and not yet cached, or whenever it is
-                        // marked for timer updates. In the timer case the cached info (if any) is
-                        // passed in and refreshed in place, so a failed fetch drops the entry.
+                        // marked for timer updates. In the timer case a new info object is filled
+                        // instead of the cached one, so a failed fetch drops the entry.
                         if ((liveStream.IsValid && !liveStreamInfoCache.TryGetValue(liveStream, out info)) || liveStream.UpdateOnTimer)
                         {
-                            info = FetchStreamInfo(liveStream, info);
+                            info = FetchStreamInfo(liveStream, null);
 
                             if (info == null)
                             {

@@ -183,7 +183,7 @@ namespace App.LiveStreams
 					return null;
 				}
 
-				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(YoutubeRegex.Match(url).Groups[1].Success ? url : "https://" + url);
 				request.Method = "GET";
 				response = request.GetResponse();
 				readStream = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -309,7 +309,7 @@ namespace App.LiveStreams
 								// is cached or marked invalid.
 								if (liveStream.IsValid && !liveStreamInfoCache.TryGetValue(liveStream, out info) || liveStream.UpdateOnTimer)
 								{
-									info = FetchStreamInfo(liveStream, info);
+									info = FetchStreamInfo(liveStream, null);
 									if (info == null)
 									{
 										// A failed fetch or parse clears both flags, so this link
@@ -567,7 +567,7 @@ namespace App.LiveStreams
 
 		/// <summary>
 		/// Groups are date, time-of-day and offset from a value shaped like
-		/// "2024-01-02T10:30:00+00:00". The offset is added to the time before the result is
+		/// "2024-01-02T10:30:00+00:00". The offset is subtracted from the time before the result is
 		/// converted to local time.
 		/// </summary>
 		internal static DateTime ParseTimestamp(Match match)
@@ -576,7 +576,7 @@ namespace App.LiveStreams
 			TimeSpan localTime = TimeSpan.Parse(match.Groups[2].Value);
 			TimeSpan utcOffset = TimeSpan.Parse(match.Groups[3].Value);
 			date = date.Add(localTime);
-			date = date.Add(utcOffset);
+			date = date.Subtract(utcOffset);
 
 			return date.ToLocalTime();
 		}
@@ -598,7 +598,10 @@ namespace App.LiveStreams
 				{
 					using (MemoryStream ms = new MemoryStream(webClient.DownloadData(url)))
 					{
-						return Image.FromStream(ms);
+						using (Image image = Image.FromStream(ms))
+						{
+							return new Bitmap(image);
+						}
 					}
 				}
 			}
