@@ -31,6 +31,7 @@ namespace LoginForms
 				loginForm.Dispose();
 				return true;
 			}
+			loginForm.Dispose();
 			return false;
 		}
 	}
