@@ -413,7 +413,7 @@ namespace NetTrader
 			tablePanel.Visible = tablePanel.Height > 1;
             // 405 is the designed client height; the extra 10 is spacing below a visible table.
             // With no attachments the form returns to 405.
-            Height = 405 + tablePanel.Height + (tablePanel.Visible ? 10 : 0);
+            ClientSize = new Size(ClientSize.Width, 405 + tablePanel.Height + (tablePanel.Visible ? 10 : 0));
             tablePanel.BringToFront();
         }
         #endregion

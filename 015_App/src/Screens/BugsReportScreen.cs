@@ -316,8 +316,8 @@ namespace Screens
             tablePanel.Visible = tablePanel.Height > 1;
             // The base 405 matches the ClientSize height set in InitializeComponent, and 10 more
             // pixels of margin are added only while the panel shows. Example: with a 61-pixel
-            // panel the form height is 405+61+10 = 476.
-            base.Height = 405 + tablePanel.Height + (((tablePanel.Visible)) ? 10 : 0);
+            // panel the client height is 405+61+10 = 476.
+            base.ClientSize = new System.Drawing.Size(base.ClientSize.Width, 405 + tablePanel.Height + (((tablePanel.Visible)) ? 10 : 0));
             tablePanel.BringToFront();
         }
 
