@@ -90,7 +90,7 @@ namespace NetTrader
                 string result = change.getMessage();
                 if (result == null)
                 {
-                    OrderEntry.AdvancedMessageBox.ShowWithOptions(Localizer.GetString(result), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true);
+                    OrderEntry.AdvancedMessageBox.ShowWithOptions(Localizer.GetString("screen.changepass.not_changed"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true);
                 }
                 else
                 {
@@ -250,8 +250,8 @@ namespace NetTrader
         {
             TradingPasswordChangeRequest scp = new TradingPasswordChangeRequest();
 
-            scp.setCurrentPassword(txtPwdBef.Text);
-            scp.setPreviousPassword(txtPwdNew1.Text);
+            scp.setCurrentPassword((string)Invoke(new Func<string>(() => txtPwdBef.Text)));
+            scp.setPreviousPassword((string)Invoke(new Func<string>(() => txtPwdNew1.Text)));
 
             if (myTrader?.GetVendorConnection() != null)
             {
@@ -275,7 +275,7 @@ namespace NetTrader
             else
             {
                 DialogResult = DialogResult.OK;
-                Invoke(new Action(() => OrderEntry.AdvancedMessageBox.ShowError(Localizer.GetString("screen.changepass.changed"), Localizer.GetString("screen.changepass.title"))));
+                Invoke(new Action(() => OrderEntry.AdvancedMessageBox.ShowWithOptions(Localizer.GetString("screen.changepass.changed"), Localizer.GetString("screen.changepass.title"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true)));
                 Invoke(new Action(() => this.Close()));
             }
         }

@@ -241,15 +241,15 @@ namespace Screens
 		}
 
 		/// <summary>
-		/// This runs off the UI thread, so the success dialog, the dialog result and Close are
+		/// This runs off the UI thread, so the password boxes, the success dialog, the dialog result and Close are
 		/// marshalled through Invoke (the result closes the modal screen, whose OnClosed stops this
 		/// thread).
 		/// </summary>
 		private void waitingRunnableChangePassword(object obj)
 		{
 			TradingPasswordChangeRequest request = new TradingPasswordChangeRequest();
-			request.SetOldPassword(tbxOldpw.Text);
-			request.SetNewPassword(tbxNewPw1.Text);
+			request.SetOldPassword((string)Invoke(new Func<string>(() => tbxOldpw.Text)));
+			request.SetNewPassword((string)Invoke(new Func<string>(() => tbxNewPw1.Text)));
 			if (connection?.VendorConnectionObject != null)
 			{
 				// The vendor is read again here, so it may already be gone by this call; in that
