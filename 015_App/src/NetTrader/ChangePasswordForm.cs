@@ -139,7 +139,7 @@ namespace NetTrader
       this.okButton.DialogResult = System.Windows.Forms.DialogResult.None;
       this.okButton.Image = null;
       this.okButton.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
-      this.okButton.Location = new System.Drawing.Point(22, 277);
+      this.okButton.Location = new System.Drawing.Point(22, 180);
       this.okButton.MinimumDropDownSize = new System.Drawing.Size(0, 0);
       this.okButton.Name = "OKButton";
       this.okButton.Size = new System.Drawing.Size(98, 25);
@@ -159,7 +159,7 @@ namespace NetTrader
       this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
       this.cancelButton.Image = null;
       this.cancelButton.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
-      this.cancelButton.Location = new System.Drawing.Point(124, 277);
+      this.cancelButton.Location = new System.Drawing.Point(124, 180);
       this.cancelButton.MinimumDropDownSize = new System.Drawing.Size(0, 0);
       this.cancelButton.Name = "CancelButton2";
       this.cancelButton.Size = new System.Drawing.Size(98, 25);
@@ -361,14 +361,12 @@ namespace NetTrader
         // server text; only known keys are translated.
         if (Localizer.IsLocalized(msg)) msg = Localizer.GetMessage(msg);
 
-        // CreatePasswordChangeRequest rewrites "accepted" to "OK", so this branch matches only if
-        // that rewrite did not happen. Otherwise success reaches the user through the
-        // "screen.changepass.changed" message and the form stays open.
-        if (status != null && status == "accepted")
+        // CreatePasswordChangeRequest rewrites "accepted" to "OK", so success is matched on "OK".
+        if (status != null && status == "OK")
         {
           OnPasswordChanged();
         }
-        else if (status == "needVerification")
+        else if (status == "Error" && message.StatusMessage == "needVerification")
         {
           if (PasswordVerifier.Verify(message))
           {

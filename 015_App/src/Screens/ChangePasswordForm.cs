@@ -127,7 +127,7 @@ namespace Screens
 			okButton.DialogResult = DialogResult.None;
 			okButton.Image = null;
 			((Label)okButton).ImageAlign = ContentAlignment.MiddleLeft;
-			((Control)okButton).Location = new Point(14, 261);
+			((Control)okButton).Location = new Point(14, 147);
 			okButton.MinimumDropDownSize = new Size(0, 0);
 			((Control)okButton).Name = "OKButton";
 			((Control)okButton).Size = new Size(182, 25);
@@ -144,7 +144,7 @@ namespace Screens
 			cancelButton.DialogResult = DialogResult.Cancel;
 			cancelButton.Image = null;
 			((Label)cancelButton).ImageAlign = ContentAlignment.MiddleLeft;
-			((Control)cancelButton).Location = new Point(201, 261);
+			((Control)cancelButton).Location = new Point(201, 147);
 			cancelButton.MinimumDropDownSize = new Size(0, 0);
 			((Control)cancelButton).Name = "CancelButton2";
 			((Control)cancelButton).Size = new Size(182, 25);
