@@ -31,7 +31,10 @@ namespace NetTrader
 			messageWidth = 400;
 			// Message height is measured at a fixed 400 pixel width, plus a 15 pixel margin, so
 			// long text wraps and grows the dialog.
-			messageHeight = (int)CreateGraphics().MeasureString(message, Font, messageWidth).Height + 15;
+			using (Graphics graphics = CreateGraphics())
+			{
+				messageHeight = (int)graphics.MeasureString(message, Font, messageWidth).Height + 15;
+			}
 			// Height is header, one 20 pixel row per field and the message, plus the footer; 3
 			// fields and a 40 pixel message give 45 + 60 + 40 + 82 = 227.
 			base.Height = 45 + fields.Count * 20 + messageHeight + 82;

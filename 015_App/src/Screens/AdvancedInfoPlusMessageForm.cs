@@ -36,7 +36,10 @@ namespace Screens
             _textWidth = 400;
             // Message height is measured at the fixed 400 px text width plus 15 px for the red
             // headline line above it.
-            _messageHeight = (int)CreateGraphics().MeasureString(message, Font, _textWidth).Height + 15;
+            using (Graphics graphics = CreateGraphics())
+            {
+                _messageHeight = (int)graphics.MeasureString(message, Font, _textWidth).Height + 15;
+            }
             // Form height is 45 px of header, 20 px per field row, the message and 82 px for the
             // divider, list padding and buttons; with 3 fields and a 40 px message that gives 45 +
             // 60 + 55 + 82 = 242.
