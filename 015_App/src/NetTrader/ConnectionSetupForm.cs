@@ -1071,7 +1071,6 @@ namespace NetTrader
             try
             {
                 stream.SendMessageToVendor(req);
-                stream.Dispose();
                 m_TestSucceeded = req.isSuccess();
                 // This default stands unless the request writes a failReason property.
                 m_TestFailReason = "Unexpected error during connect";
@@ -1086,6 +1085,11 @@ namespace NetTrader
                 m_TestSucceeded = false;
                 m_TestFailReason = ex.Message;
             }
+            finally
+            {
+                if (stream != null)
+                    stream.Dispose();
+            }
         }
 
         /// <summary>
@@ -1096,7 +1100,13 @@ namespace NetTrader
         {
             if (this.InvokeRequired)
             {
-                BeginInvoke(new WaitCallback(ShowTestResult), new object[] { obj });
+                Thread caller = Thread.CurrentThread;
+                BeginInvoke(new Action(() =>
+                {
+                    // A result from a test that has since been replaced is dropped.
+                    if (m_TestThread == caller)
+                        ShowTestResult(obj);
+                }));
                 return;
             }
 

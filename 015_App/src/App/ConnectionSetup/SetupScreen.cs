@@ -886,7 +886,6 @@ namespace App.ConnectionSetup
             try
             {
                 ((ServerConnection)usSelviFen).SendMessageToVendor(usmReq);
-                ((IDisposable)usSelviFen).Dispose();
                 _connect_result = usmReq.IsSuccess();
                 // This default message is kept only when neither a "failReason" field nor a
                 // message from the request is found.
@@ -904,6 +903,10 @@ namespace App.ConnectionSetup
                 _connect_result = false;
                 _err_Msg = exception.Message;
             }
+            finally
+            {
+                ((IDisposable)usSelviFen)?.Dispose();
+            }
         }
 
         private void doCheckConnect(object obj)
@@ -911,7 +914,13 @@ namespace App.ConnectionSetup
             // The result is shown on the UI thread, because this is first called from the worker.
             if (InvokeRequired)
             { 
-                BeginInvoke(new WaitCallback(doCheckConnect), obj);
+                Thread caller = Thread.CurrentThread;
+                BeginInvoke(new Action(() =>
+                {
+                    // A result from a test that has since been stopped or replaced is dropped.
+                    if (_thConnect == caller)
+                        doCheckConnect(obj);
+                }));
                 return;
             }
             azk node = obj as azk;
