@@ -258,7 +258,7 @@ namespace NetTrader
     {
       NumericInput numeric = sender as NumericInput;
       // Clearing the source field releases the pairing: the other field is reset to its minimum,
-      // re-hooked and re-enabled, and either field can become the source again. isUpdating blocks
+      // re-hooked if it was unhooked and re-enabled, and either field can become the source again. isUpdating blocks
       // RecalculateDividends during these writes.
       if (numeric.GetText() == string.Empty)
       {
@@ -266,14 +266,16 @@ namespace NetTrader
         if (numeric == dividendsNumeric)
         {
           dividendYieldNumeric.SetValue(dividendYieldNumeric.GetMinimum());
-          dividendYieldNumeric.SetValueChangedHandler(dividendYieldNumeric.GetValueChangedHandler() + new EventHandler(this.RecalculateDividends));
+          if (sourceNumeric != null)
+            dividendYieldNumeric.SetValueChangedHandler(dividendYieldNumeric.GetValueChangedHandler() + new EventHandler(this.RecalculateDividends));
           dividendYieldNumeric.Enabled = true;
           dividendYieldNumeric.ResetText();
         }
         else
         {
           dividendsNumeric.SetValue(dividendsNumeric.GetMinimum());
-          dividendsNumeric.SetValueChangedHandler(dividendsNumeric.GetValueChangedHandler() + new EventHandler(this.RecalculateDividends));
+          if (sourceNumeric != null)
+            dividendsNumeric.SetValueChangedHandler(dividendsNumeric.GetValueChangedHandler() + new EventHandler(this.RecalculateDividends));
           dividendsNumeric.Enabled = true;
           dividendsNumeric.ResetText();
         }
@@ -286,7 +288,7 @@ namespace NetTrader
         // from it.
         if (sourceNumeric != null || !numeric.IsInvalid())
           return;
-        RecalculateDividends((object) numeric, System.EventArgs.Empty);
+        RecalculateDividends((object) numeric.InnerNumeric, System.EventArgs.Empty);
       }
     }
 

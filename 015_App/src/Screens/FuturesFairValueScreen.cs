@@ -227,7 +227,7 @@ namespace Screens
             AdvancedControls.NumericControl nm = sender as AdvancedControls.NumericControl;
 
             // Clearing either dividend box releases the pair. The other box is re-enabled,
-            // rehooked and cleared, and no input stays active. suppressUpdates stops these
+            // rehooked if it was unhooked, and cleared, and no input stays active. suppressUpdates stops these
             // assignments from re-entering UpdateDividends.
             if (nm.InputText == String.Empty)
             {
@@ -236,14 +236,16 @@ namespace Screens
                 if (nm == dividendsNumeric)
                 {
                     dividendYieldNumeric.Value = dividendYieldNumeric.MinimumLimit;
-                    dividendYieldNumeric.ValueChangedHandler += this.UpdateDividends;
+                    if (activeDividendInput != null)
+                        dividendYieldNumeric.ValueChangedHandler += this.UpdateDividends;
                     dividendYieldNumeric.Enabled = true;
                     dividendYieldNumeric.ResetText();
                 }
                 else
                 {
                     dividendsNumeric.Value = dividendsNumeric.MinimumLimit;
-                    dividendsNumeric.ValueChangedHandler += this.UpdateDividends;
+                    if (activeDividendInput != null)
+                        dividendsNumeric.ValueChangedHandler += this.UpdateDividends;
                     dividendsNumeric.Enabled = true;
                     dividendsNumeric.ResetText();
                 }
@@ -257,7 +259,7 @@ namespace Screens
             // that box the active one.
             if (activeDividendInput == null && nm.HasValue)
             {
-                UpdateDividends(sender, EventArgs.Empty);
+                UpdateDividends(nm.InnerNumeric, EventArgs.Empty);
             }
         }
 
