@@ -264,7 +264,7 @@ namespace NetTrader
 			{
 				if (AppState.BackTestController != null && AppState.BackTestController.IsBackTestActive)
 				{
-					DialogResult dlgResult = AdvancedMessageBox.ShowWithOptions(Localizer.GetTranslatedMessage(Localizer.GetTranslatedMessage("general.youHaveActiveBackTesting")+"\n"+Localizer.GetTranslatedMessage("general.areYouShureExit")), ProductInfo.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Exclamation, true, null, null, true);
+					DialogResult dlgResult = AdvancedMessageBox.ShowWithOptions(Localizer.GetTranslatedMessage("general.youHaveActiveBackTesting")+"\n"+Localizer.GetTranslatedMessage("general.areYouShureExit"), ProductInfo.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Exclamation, true, null, null, true);
 					// Both No and Cancel keep the application open. Returning early skips stopping
 					// the simulator and saving the session.
 					if(dlgResult == DialogResult.No || dlgResult == DialogResult.Cancel)
@@ -381,8 +381,10 @@ namespace NetTrader
 
 				AppContext3.StopWorker();
 			}
-			catch
-			{}
+			catch(Exception ex)
+			{
+				Utils.Log(ex);
+			}
 		}
 
 		protected override void OnActivated(EventArgs e)
@@ -562,9 +564,10 @@ namespace NetTrader
 				FloatingWindow.Instance.dockMgr.ActiveContent.DockHandler.AllowedAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.Document | WeifenLuo.WinFormsUI.Docking.DockAreas.Float
 					|WeifenLuo.WinFormsUI.Docking.DockAreas.DockLeft | WeifenLuo.WinFormsUI.Docking.DockAreas.DockRight
 					| WeifenLuo.WinFormsUI.Docking.DockAreas.DockTop| WeifenLuo.WinFormsUI.Docking.DockAreas.DockBottom ;
-			// This assumes the active content exists and that its dock handler is a
-			// TableDockHandler. The guard above does not cover this line.
-			FloatingWindow.Instance.dockMgr.tableList.addTable((TableDockHandler)FloatingWindow.Instance.dockMgr.ActiveContent.DockHandler);
+			// This assumes that the active content's dock handler is a TableDockHandler.
+			// It is skipped when there is no active content.
+			if( FloatingWindow.Instance.dockMgr.ActiveContent != null )
+				FloatingWindow.Instance.dockMgr.tableList.addTable((TableDockHandler)FloatingWindow.Instance.dockMgr.ActiveContent.DockHandler);
 			FloatingWindow.Instance.UpdateLayout();
 		}
 

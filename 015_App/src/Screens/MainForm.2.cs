@@ -318,7 +318,7 @@ namespace Screens {
 			// BackTesting
 			try {
 				if (Charting.AppContext.BackTesting != null && Charting.AppContext.BackTesting.IsRunning) {
-					var dlgResult = OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate(Charting.Localization2.Translate("general.youHaveActiveBackTesting") + "\n" + Charting.Localization2.Translate("general.areYouShureExit")), Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					var dlgResult = OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("general.youHaveActiveBackTesting") + "\n" + Charting.Localization2.Translate("general.areYouShureExit"), Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					// No or Cancel keeps the application open and skips all saving; only Yes stops
 					// the running back-test.
 					if (dlgResult == DialogResult.No || dlgResult == DialogResult.Cancel) {
@@ -420,7 +420,9 @@ namespace Screens {
 				Save(false);
 				Charting.AppContext.Instance.Shutdown();
 			}
-			catch { }
+			catch (Exception ex) {
+				Utils.LogException(ex);
+			}
 		}
 
 		protected override void OnActivated(EventArgs e)
@@ -590,8 +592,8 @@ namespace Screens {
 			{
 				FloatingWindow.Instance.DockPanel.ActiveContent.DockHandler.DockAreas = DockAreas.Float | DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | 
 																DockAreas.DockBottom | DockAreas.Document;
+				FloatingWindow.Instance.DockPanel.ActiveContent.DockHandler.DockState = DockState.Float;
 			}
-			FloatingWindow.Instance.DockPanel.ActiveContent.DockHandler.DockState = DockState.Float;
 			FloatingWindow.Instance.Activate();
 		}
 
