@@ -489,7 +489,7 @@ namespace NetTrader
 				AsyncState instance = BuilderController.Instance?.Host;
 				if (instance != null)
 				{
-					instance.StopAllMonitors = true;
+					instance.StopAllMonitors = false;
 					instance.PriceMonitorActive = true;
 				}
 				this.RaiseBackgroundTimer();
