@@ -170,7 +170,7 @@ namespace NetTrader
 					}
 					if (this.m_ProfitFromOpenedPositionsStripLabelContainer != null)
 					{
-						this.m_ProfitFromOpenedPositionsStripLabelContainer.Enabled = (AppContext2.AppContext.CurrentUser().Session.GetTradingData().GetPendingOrders(true).Count > 0);
+						this.m_ProfitFromOpenedPositionsStripLabelContainer.Enabled = (AppContext2.AppContext.CurrentUser().Session.GetTradingData().GetOpenPositions().Count > 0);
 					}
 					if (Instance.MainWindowHost.SyncPanels)
 					{
