@@ -138,18 +138,19 @@ namespace NetTrader
                     return;
                 }
 
-                var starter = new System.Diagnostics.Process() {
+                using (var starter = new System.Diagnostics.Process() {
                     StartInfo = {
                         FileName = evoCodePath,
                         Arguments = evoCodeCommandLineArgs,
                     }
-                };
-
-                bool pickuped = starter.Start();
-
-                if (!pickuped)
+                })
                 {
-                    Utils.Debug("Fail to start EvoCode.");
+                    bool pickuped = starter.Start();
+
+                    if (!pickuped)
+                    {
+                        Utils.Debug("Fail to start EvoCode.");
+                    }
                 }
             }
             catch (Exception ex)
@@ -251,7 +252,7 @@ namespace NetTrader
         {
             // The panel marked as handled by the last key press is kept in a static. It is cleared
             // on every key down, so a key up can only reset the flag this key press set.
-            _processedDetachPanel = null;
+            ClearHotkeyFlag(e);
             
             // Alt+F4 closes the active panel, or the detached panel if one was passed, instead of
             // the whole window. The event is marked handled only when a panel was found. If the

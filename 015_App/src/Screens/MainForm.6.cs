@@ -114,8 +114,11 @@ namespace Screens
           Utils.Log("Fail to start EvoCode: file " + Charting.AppConfig.MainExeName + " is absent", Array.Empty<object>());
           return;
         }
-        if (!new Process() { StartInfo = { FileName = evoCodePath, Arguments = evoCodeCommandLineArgs } }.Start())
-          Utils.Log("Fail to start EvoCode.", Array.Empty<object>());
+        using (Process starter = new Process() { StartInfo = { FileName = evoCodePath, Arguments = evoCodeCommandLineArgs } })
+        {
+          if (!starter.Start())
+            Utils.Log("Fail to start EvoCode.", Array.Empty<object>());
+        }
       }
       catch (Exception ex)
       {
@@ -214,9 +217,9 @@ namespace Screens
     /// </summary>
     public static void ProcessHotkey(DockPanel w, KeyEventArgs e, ApplicationPanelBase detachPanel = null)
     {
-      // Cleared first so a key that no gesture handles leaves no panel flagged for
-      // ResetHotkeyState on key-up.
-      MainForm.hotkeyPanel = (ApplicationPanelBase) null;
+      // The panel flagged by an earlier key is reset first, so a key that no gesture handles
+      // leaves no panel flagged.
+      MainForm.ResetHotkeyState(e);
       // Alt+F4 closes the active panel rather than the window. A locked dock panel closes nothing,
       // but the key is still swallowed whenever it has an active panel.
       if (e.KeyCode == Keys.F4 && Control.ModifierKeys == Keys.Alt)
