@@ -26,7 +26,7 @@ namespace NetTrader
     {
         /// <summary>
         /// Startup runs as async void, so no caller can await it or see its errors. Every failure
-        /// is swallowed here, and the finally block always marks startup as finished.
+        /// is reported to the user here, and the finally block always marks startup as finished.
         /// </summary>
         private async void RunStartupSequence()
         {
@@ -101,9 +101,10 @@ namespace NetTrader
                     RssFeedManager.Refresh(false);
                 });
             }
-            catch
+            catch (Exception ex)
             {
-                //swallow all exceptions
+                //report the failure so the user knows startup did not complete
+                MessageBox.Show(ex.Message, "Startup", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
