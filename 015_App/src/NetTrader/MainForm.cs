@@ -488,6 +488,7 @@ namespace NetTrader
             // The forms hook that Initialize turned on is turned off first, before the base class
             // tears down the form.
             Ui2.FormsHook.Enable(false);
+            SystemEvents.DisplaySettingsChanged -= new EventHandler(OnDisplaySettingsChanged);
 
             base.Destroy();
 

@@ -459,6 +459,7 @@ namespace Screens
 		{
 			// Hooks are released first so no global input reaches a form that is being torn down.
 			AccountSelection.KeyGestureParser.ShortcutsEnabled = false;
+			SystemEvents.DisplaySettingsChanged -= OnDisplaySettingsChanged;
 			base.Destroy();
 			if (notifyIcon != null)
 			{
