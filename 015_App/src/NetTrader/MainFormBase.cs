@@ -53,6 +53,7 @@ namespace NetTrader
         private System.Windows.Forms.Timer guiTimer;
         private int autoSaveCounter = 0;
         private bool isRefreshing;
+        private readonly object refreshLock = new object();
         private int guiTickCount = 0;
         private ArrayList propertyList;
         private bool inTray;
@@ -176,14 +177,18 @@ namespace NetTrader
         {
             // Threading timer callbacks can overlap when a refresh takes longer than the 500 ms
             // period. A tick that arrives while a refresh is still in progress is skipped.
-            if (isRefreshing)
+            lock (refreshLock)
             {
-                return;
+                if (isRefreshing)
+                {
+                    return;
+                }
+
+                isRefreshing = true;
             }
 
             try
             {
-                isRefreshing = true;
                 AppContext2.AppContext.CurrentUser().State.Refresh();
             }
             catch (Exception ex)
@@ -205,6 +210,8 @@ namespace NetTrader
         protected virtual void GuiTimer_Tick(object sender, EventArgs e)
         {
             // The status display is refreshed only after more than 6 ticks have been counted.
+            if (guiTickCount <= 6)
+                guiTickCount++;
             if (guiTickCount > 6 && connectionStatusPanel != null)
             {
                 connectionStatusPanel.RefreshDisplay();
@@ -692,18 +699,21 @@ namespace NetTrader
                 // An infinite due time stops further callbacks; a callback already running may
                 // still finish.
                 asyncTimer.Change(Timeout.Infinite, Timeout.Infinite);
+                asyncTimer.Dispose();
                 asyncTimer = null;
             }
 
             if (slowAsyncTimer != null)
             {
                 slowAsyncTimer.Change(Timeout.Infinite, Timeout.Infinite);
+                slowAsyncTimer.Dispose();
                 slowAsyncTimer = null;
             }
 
             if (userRefreshTimer != null)
             {
                 userRefreshTimer.Change(Timeout.Infinite, Timeout.Infinite);
+                userRefreshTimer.Dispose();
                 userRefreshTimer = null;
             }
 
@@ -719,6 +729,11 @@ namespace NetTrader
             // Timers are stopped before the controls are disposed, so timer callbacks find fewer
             // disposed controls.
             Destroy();
+            BrandingSettings brandingSettings = BrandingSettings.Instance();
+            if (brandingSettings != null)
+            {
+                brandingSettings.SetRulesUpdated(brandingSettings.GetRulesUpdated() - new Action<List<string>>(OnUpdateBrandingRules));
+            }
             if (disposing && components != null)
             {
                 components.Dispose();

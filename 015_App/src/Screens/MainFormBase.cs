@@ -137,11 +137,14 @@ namespace Screens
 
         private void ProcessProgramIniAutoSave(object sender)
         {
-            if (inTimerCallback)
-                return;
+            lock (timerCallbackLock)
+            {
+                if (inTimerCallback)
+                    return;
+                inTimerCallback = true;
+            }
             try
             {
-                inTimerCallback = true;
                 global::Charting.UserSession.Current.ProcessProgramIniAutoSave();
                 Reconnection.ReconnectManager.Instance.CheckConnection();
             }
@@ -195,6 +198,8 @@ namespace Screens
 
         protected virtual void GuiTimer_Tick(object sender, EventArgs e)
         {
+            if (guiTickCount <= 6)
+                guiTickCount++;
             if (guiTickCount > 6) // определям, что значения до 6 на итнервале > 100 мс - отвечают за первичный старт и инициализацию.
                 connectionPanel?.Redraw();
         }
@@ -636,18 +641,21 @@ namespace Screens
             if (fastTimer != null)
             {
                 fastTimer.Change(-1, -1);
+                fastTimer.Dispose();
                 fastTimer = null;
             }
 
             if (slowTimer != null)
             {
                 slowTimer.Change(-1, -1);
+                slowTimer.Dispose();
                 slowTimer = null;
             }
 
             if (autoRefreshTimer != null)
             {
                 autoRefreshTimer.Change(-1, -1);
+                autoRefreshTimer.Dispose();
                 autoRefreshTimer = null;
             }
 
@@ -903,6 +911,7 @@ namespace Screens
         private int slowTickCount = 0;
         private System.Threading.Timer autoRefreshTimer = null;
         private bool inTimerCallback = false;
+        private readonly object timerCallbackLock = new object();
 
         #endregion
 
