@@ -174,6 +174,8 @@ namespace NetTrader
             {
                 // Quick mode applies the offsets directly without ever showing the window.
                 modifyWindow.modifyControl.ApplySlTpSelection(slSelected, tpSelected, tickOffset);
+                modifyWindow.ModifyOrderScreen_FormClosing(modifyWindow, new FormClosingEventArgs(CloseReason.None, false));
+                modifyWindow.Dispose();
             }
         }
 
@@ -185,7 +187,9 @@ namespace NetTrader
                 {
                     var form = Application.OpenForms[i] as ModifyOrderScreen;
 
-                    if (CurrentID == form.modifyControl.localOrder.ID)
+                    var formOrder = form.modifyControl.localOrder;
+                    string formID = form.modifyControl.IsByGroup ? formOrder.GroupID.ToString() : formOrder.ID;
+                    if (CurrentID == formID)
                     {
                         form.Activate();
                         form.Focus();
