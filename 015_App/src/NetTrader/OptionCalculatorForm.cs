@@ -563,6 +563,7 @@ namespace NetTrader {
 					resultsTable.IsUpdating = false;
 					resultsTable.RefreshTable(true);
 				} catch {
+					ClearResults();
 					return;
 				}
 			} else
@@ -581,6 +582,9 @@ namespace NetTrader {
 		protected override void Dispose(bool disposing) {
 			if(disposing && (components != null))
 				components.Dispose();
+
+			if(disposing && (separatorBrush != null))
+				separatorBrush.Dispose();
 
 			base.Dispose(disposing);
 		}

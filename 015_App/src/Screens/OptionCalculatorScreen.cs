@@ -454,6 +454,7 @@ namespace Screens
                 }
                 catch
                 {
+                    ClearResults();
                 }
             }
             else
@@ -477,6 +478,11 @@ namespace Screens
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                cellBrush.Dispose();
+                cellPen.Dispose();
             }
             base.Dispose(disposing);
         }
