@@ -958,8 +958,7 @@ namespace NetTrader
                 return;
             }
 
-            // Restored at the end of the method; applyButton.Enabled is not restored, so it can
-            // stay enabled after a rebuild.
+            // Restored at the end of the method, together with applyButton.Enabled.
             bool lastChanges = hasChanges;
 
             if (currentCategory == PropertyCategory.Filters)
@@ -1125,7 +1124,7 @@ namespace NetTrader
                 // GetFirstEditor return nothing to select.
                 categoryScrollablePanel.GetFirstEditor().Select();
             }
-            hasChanges = lastChanges;
+            applyButton.Enabled = hasChanges = lastChanges;
         }
 
         /// <summary>
@@ -1222,17 +1221,23 @@ namespace NetTrader
                     // by position.
                     var alertConditions = alertList.GetAlerts();
                     // filterAlert and defaultAlert are only set in Init when the grid already has
-                    // such alerts; when either is missing, Clone here throws.
-                    var clonedFilter = (Alert)filterAlert.Clone();
-                    // A filter alert with no conditions is disabled on the applied copy, while the
-                    // editor's own filterAlert keeps its flag.
-                    if (!clonedFilter.HaveAnyConditions)
+                    // such alerts; a missing one is left out of the list.
+                    if (filterAlert != null)
                     {
-                        clonedFilter.Enabled = false;
+                        var clonedFilter = (Alert)filterAlert.Clone();
+                        // A filter alert with no conditions is disabled on the applied copy, while the
+                        // editor's own filterAlert keeps its flag.
+                        if (!clonedFilter.HaveAnyConditions)
+                        {
+                            clonedFilter.Enabled = false;
+                        }
+                        alertConditions.Insert(0, clonedFilter);
                     }
-                    alertConditions.Insert(0, clonedFilter);
-                    var clonedDefault = (Alert)defaultAlert.Clone();
-                    alertConditions.Insert(1, clonedDefault);
+                    if (defaultAlert != null)
+                    {
+                        var clonedDefault = (Alert)defaultAlert.Clone();
+                        alertConditions.Insert(filterAlert != null ? 1 : 0, clonedDefault);
+                    }
                     alertConditions.AddRange(coloringView.GetAlerts().ToArray());
                     currentPanel.ApplyAlerts(alertConditions);
                 }
@@ -1650,7 +1655,7 @@ namespace NetTrader
             }
             rowsView.GroupLevel = 0;
             rowsView.RebuildGroups(null);
-            if (rowsView.SelectedRows.Count == 0)
+            if (rowsView.SelectedRows.Count == 0 && rowsView.VisibleRows.Count > 0)
             {
                 SelectRowHardCode();
             }
@@ -2184,7 +2189,8 @@ namespace NetTrader
                 // theme palette.
                 foreach (TreeRow tRow in columnsView.VisibleRows)
                 {
-                    SetGridRowAction(tRow);
+                    var columnInfo = ((CheckBoxRowItem)tRow.Item).Tag as TableColumnInfo;
+                    SetGridRowAction(tRow, columnInfo == null || columnInfo.VisibilityCanBeChanged);
                 }
             }
             if (rowsView != null)

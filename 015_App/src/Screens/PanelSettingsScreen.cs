@@ -764,8 +764,9 @@ namespace Screens
 			{
 				return;
 			}
-			// Building editors can raise change callbacks. The pending-changes flag is put back to
-			// its earlier value at the end, so only showing a page does not count as an edit.
+			// Building editors can raise change callbacks. The pending-changes flag and the apply
+			// button are put back to their earlier state at the end, so only showing a page does
+			// not count as an edit.
 			bool isEnableApplyButton = hasPendingChanges;
 			if (selectedCategory == PropertyCategory.Filters)
 			{
@@ -941,7 +942,7 @@ namespace Screens
         alertFiltersTable.Visible = false;
         categoryScrollablePanel.GetFirstControl().Select();
       }
-			hasPendingChanges = isEnableApplyButton;
+			applyButton.Enabled = hasPendingChanges = isEnableApplyButton;
 		}
 		bool HasPropertyGroup(string dynPropGroup)
 		{
