@@ -306,9 +306,9 @@ public partial class TimeFramePropertiesPanel : AdvancedPanel
                         // reversal third.
                         pnfBoxConstant.Increase(Convert.ToInt32(value.sizeType().Split('$')[0]));
                         pnfReversalConstant.Increase((Convert.ToInt32(value.sizeType().Split('$')[2])));
-                        // The style field is cast to RenkoStyle, while the getter reads the combo
+                        // The style field is cast to PNFStyle, as the getter reads the combo
                         // value as PNFStyle.
-                        ComboHelper.SetComboBoxItem(pnfStyleComboBox, (RenkoStyle)Convert.ToInt32(value.sizeType().Split('$')[1]));
+                        ComboHelper.SetComboBoxItem(pnfStyleComboBox, (PNFStyle)Convert.ToInt32(value.sizeType().Split('$')[1]));
                         ComboHelper.SetComboBoxItem(mainPanelComboBox, "pnf");
                         break;
                     case ChartDataType.VolumeRange:
