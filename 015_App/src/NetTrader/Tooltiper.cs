@@ -95,6 +95,8 @@ namespace NetTrader
             closeHoverIcon = ThemeManager.Current2().ThemePalette.GetBitmap("components.window_header.16_16_close_hover.png", false);
             closeHoverBrush = ThemeManager.Current2().ThemePalette.Window_HeaderCloseButtonHoverStateBackgroundBrush;
             backgroundBrush = ThemeManager.Current2().ThemePalette.Window_BackgroundColorBrush;
+            headerBrush?.Dispose();
+            textBrush?.Dispose();
             headerBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.DealTicket_MarginTitleColor);
             textBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.DealTicket_MessageColor);
             currentCloseIcon = closeIcon;
@@ -126,9 +128,6 @@ namespace NetTrader
                 {
                     current = pendingQueue.Dequeue();
                     needsRedraw = true;
-
-                    if (!Visible)
-                        Visible = true;
                 }
                 else if (Visible)
                 {
@@ -195,8 +194,10 @@ namespace NetTrader
 
             // Buffer is null until OnResize has run with a positive size; the Graphics object is
             // created on every paint.
-            Graphics offscreenGraphics = Graphics.FromImage(buffer);
-            drawTooltip(offscreenGraphics);
+            using (Graphics offscreenGraphics = Graphics.FromImage(buffer))
+            {
+                drawTooltip(offscreenGraphics);
+            }
             e.Graphics.DrawImageUnscaled(buffer, 0, 0);
         }
         
@@ -434,6 +435,8 @@ namespace NetTrader
                 {
                     components.Dispose();
                 }
+                headerBrush?.Dispose();
+                textBrush?.Dispose();
             }
             base.Dispose(disposing);
         }

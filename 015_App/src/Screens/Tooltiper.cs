@@ -78,6 +78,7 @@ namespace Screens
             closeHoverImage = AppContext2.Instance.ThemeColors.GetBitmap("components.window_header.16_16_close_hover.png", false);
             hoverBackgroundBrush = AppContext2.Instance.ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush;
             backgroundBrush = AppContext2.Instance.ThemeColors.Brushes.WindowBackgroundBrush;
+            DisposeTextBrushes();
             defaultTextBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DealTicket_MarginTitleColor);
             messageBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DealTicket_MessageColor);
             infoBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.CloseAccountDealTicket_MessageColor_Info);
@@ -87,6 +88,19 @@ namespace Screens
             currentCloseImage = closeImage;
             needsRedraw = true;
             base.Invalidate();
+        }
+
+        /// <summary>
+        /// Releases the text brushes that ThemeChanged creates; the theme's own brushes are left alone.
+        /// </summary>
+        private void DisposeTextBrushes()
+        {
+            defaultTextBrush?.Dispose();
+            messageBrush?.Dispose();
+            infoBrush?.Dispose();
+            approveBrush?.Dispose();
+            cancelledBrush?.Dispose();
+            rejectedBrush?.Dispose();
         }
 
         /// <summary>
@@ -113,10 +127,6 @@ namespace Screens
                 {
                     currentTooltip = pendingTooltips.Dequeue();                            
                     needsRedraw = true;                            
-                    if (!base.Visible)                            
-                    {
-                        base.Visible = true;                            
-                    }
                 }
                 else
                 {
@@ -435,6 +445,10 @@ namespace Screens
             if (disposing && components != null)
             {
                 components.Dispose();                                
+            }
+            if (disposing)
+            {
+                DisposeTextBrushes();
             }
             base.Dispose(disposing);                                
         }
