@@ -664,8 +664,7 @@ namespace NetTrader
         /// </summary>
         public void ExecuteTransfer(object b)
         {
-            // Reset before the call so that an early return or an exception reads as a failure
-            // with no log text.
+            // Reset before the call so that an early return reads as a failure with no log text.
             transferResult = false;
             transferLog = "";
             try
@@ -695,9 +694,10 @@ namespace NetTrader
                     transferLog = Utils.OptimizeTag(result);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 transferResult = false;
+                transferLog = ex.Message;
             }
             BeginInvoke(new Localization.ActionCallback(OnTransferCompleted));
         }

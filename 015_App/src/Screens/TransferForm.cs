@@ -847,9 +847,10 @@ namespace Screens
                     transferMessage = Utils.FormatServerMessage(response);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 transferAccepted = false;
+                transferMessage = ex.Message;
             }
             // This runs after the try/catch on every path, including the zero-amount return and an
             // exception. OnTransferCompleted therefore always runs on the UI thread, clears IsBusy
@@ -861,8 +862,8 @@ namespace Screens
         {
             transferThread = null;
             IsBusy = false;
-            // A message box appears only for a rejection that carries a server message. Accepted
-            // transfers and silent failures show nothing.
+            // A message box appears only for a rejection or a failure that carries a message.
+            // Accepted transfers and silent failures show nothing.
             if (!transferAccepted && !string.IsNullOrEmpty(transferMessage))
             {
                 WithdrawalOperationForm.ShowResponseMessage(transferMessage, this.Text);
