@@ -153,6 +153,8 @@ namespace NetTrader
         /// <param name="e">Аргументы события.</param>
         protected override void OnClosed(EventArgs e)
         {
+            AppContext2.ThemeManager.Current2().RemoveThemeChangedHandler(new AppContext2.ThemeChangedHandler(ThemeChanged));
+
             if (definitionsPanel != null)
             {
                 definitionsPanel.SelectionChanged -= definitionsPanel_SelectionChanged;
@@ -225,10 +227,14 @@ namespace NetTrader
             {
                 // Other types keep whole ticks: the minimum and step are 1 and no decimals are
                 // shown.
+                numSLOffset.ValueChanged -= numSLOffsetValueChanged;
+                numTPOffset.ValueChanged -= numTPOffsetValueChanged;
                 numSLOffset.Minimum
                     = numTPOffset.Minimum
                     = numSLOffset.Increment
                     = numTPOffset.Increment = 1;
+                numSLOffset.ValueChanged += numSLOffsetValueChanged;
+                numTPOffset.ValueChanged += numTPOffsetValueChanged;
 
                 numSLOffset.DecimalPlaces
                     = numTPOffset.DecimalPlaces = 0;

@@ -464,7 +464,13 @@ namespace Screens {
                 AdvancedNumeric.SetNumericValue(this.numSLOffset.InnerNumeric, this.currentDefaults.GetSLOffset() / 10);
                 AdvancedNumeric.SetNumericValue(this.numTPOffset.InnerNumeric, this.currentDefaults.GetTPOffset() / 10);
             } else {
+                // Raising the minimum clamps a shown tenth such as 0.5; the handlers are off so the
+                // clamped value is not written into the item before its own offset is shown.
+                this.numSLOffset.ValueChanged -= this.OnSLOffsetChanged;
+                this.numTPOffset.ValueChanged -= this.OnTPOffsetChanged;
                 this.numSLOffset.Minimum = this.numTPOffset.Minimum = 1m;
+                this.numSLOffset.ValueChanged += this.OnSLOffsetChanged;
+                this.numTPOffset.ValueChanged += this.OnTPOffsetChanged;
                 this.numSLOffset.Increment = this.numTPOffset.Increment = 1m;
                 this.numSLOffset.DecimalPlaces = this.numTPOffset.DecimalPlaces = 0;
                 AdvancedNumeric.SetNumericValue(this.numSLOffset.InnerNumeric, this.currentDefaults.GetSLOffset());
