@@ -230,16 +230,17 @@ namespace OmnibusControls
         }
 
         /// <summary>
-        /// Every reload resets the selection to "All", which replaces any user choice or restored
-        /// setting whenever the cache reports an account update.
+        /// Every reload keeps the current selection, and selects "All" only when nothing is
+        /// selected yet.
         /// </summary>
         private void ReloadUsers()
         {
+            var previousSelection = usersLookup.SelectedItems;
             var cacheUsers = application.TradingApiModel.Cache().Accounts().GetAccounts().ToArray();
 
             usersLookup.AddItemsWithClear(new List<object>(cacheUsers), true, null);
 
-            usersLookup.SelectedItems = "All";
+            usersLookup.SelectedItems = string.IsNullOrEmpty(previousSelection) ? "All" : previousSelection;
         }
         private void OnCacheUsersChanged()
         {

@@ -83,6 +83,7 @@ namespace Omnibus.Blotter {
             usersLookup.MaxDropDownWidth = 400;
             usersLookup.MinDropDownWidth = 20;
             usersLookup.AllowMultySelect = true;
+            usersLookup.AllowMultyFilterSaving = true;
             usersLookup.Name = "usersLookup";
             // The lookup allows several selections and starts with nothing selected until
             // populateAccounts picks "all".
@@ -238,10 +239,12 @@ Value;
         /// </summary>
         void populateAccounts() {
             var accounts = global::Charting.UserSession.Current.DCache.GetOmnibusCache().GetAccounts();
-            // Filling the list always resets the selection to "all", so a cache update drops any
-            // selection the user made.
+            // The first fill selects "all"; later fills keep the accounts the user or the saved
+            // settings selected.
+            bool firstFill = usersLookup.SelectedItems.Count == 0;
             usersLookup.AddItems(accounts, true, null, true);
-            usersLookup.SelectedItems = AccountLookup.
+            if (firstFill)
+                usersLookup.SelectedItems = AccountLookup.
 AccountLookup2.AllAccountItem.ToList();
         }
     }
