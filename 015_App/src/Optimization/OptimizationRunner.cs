@@ -155,21 +155,17 @@ namespace Optimization
             parameters.Iteration = 0;
             ((ScriptProcess)parameters.Strategy).RuntimeMode = ScriptRuntimeMode.Optimization;
             parameters.IsCancelled = false;
-            try
+            algo.Refresh();
+            // Start produces the first epoch, which is reported before the loop.
+            RaiseEpochCompleted(algo);
+            while (algo.IsReady())
             {
-                algo.Refresh();
-                // Start produces the first epoch, which is reported before the loop.
                 RaiseEpochCompleted(algo);
-                while (algo.IsReady())
-                {
-                    RaiseEpochCompleted(algo);
-                    // Checked after each report, so the last epoch is always reported before
-                    // stopping.
-                    if (tester == null || tester.AlgorithmCopy == null || !com.TalnoNor.Trading.util.Utils.IsOptimizing || parameters.IsCancelled)
-                        break;
-                }
+                // Checked after each report, so the last epoch is always reported before
+                // stopping.
+                if (tester == null || tester.AlgorithmCopy == null || !com.TalnoNor.Trading.util.Utils.IsOptimizing || parameters.IsCancelled)
+                    break;
             }
-            catch (Exception) { }
             // Not finished here when canceled, because the stop path already ran, or in batch
             // mode.
             if (tester != null && !parameters.IsCancelled && !tester.IsWalkForward)
