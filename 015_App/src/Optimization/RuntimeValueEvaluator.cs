@@ -265,7 +265,7 @@ namespace Optimization
                 {
                     string m = keys[i].ToString();
                     string l = m.ToLower();
-                    if (l != m)
+                    if (l != m && !runtimeData.ContainsKey(l))
                         runtimeData[l] = runtimeData[m];
                 }
             }
