@@ -85,9 +85,6 @@ namespace OptionBasketUi
 				{
 					((Position3)order.Position).RemoveChangedHandler(OnPositionChanged);
 				}
-				// Clears the position on the shared order as well, so the order no longer points
-				// at the position it was shown with.
-				order.Position = null;
 				order = null;
 			}
 		}

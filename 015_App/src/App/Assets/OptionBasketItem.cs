@@ -160,8 +160,8 @@ namespace App.Assets
         }
 
         /// <summary>
-        /// Unsubscribes from the paper and its position, then clears both. After this call, any
-        /// member that dereferences paper will throw.
+        /// Unsubscribes from the paper and its position, then drops the paper. The shared paper keeps
+        /// its position. After this call, any member that dereferences paper will throw.
         /// </summary>
         public void Detach()
         {
@@ -174,7 +174,6 @@ namespace App.Assets
                 {
                     ((Order)this.paper.Position).removeItemTrailingStopListener(new EventHandler(this.OnTrailingStopChanged));
                 }
-                this.paper.Position = null;
                 this.paper = null;
             }
         }
