@@ -192,6 +192,7 @@ namespace OptionTrader.Ui
 					// If there is no aggregate, account or default balance, only the analysed
 					// column shows "---". The current column keeps whatever it showed before.
 					analyzedAvailableMarginCell.Value = (analyzedInitReqCell.Value = (analyzedFreeMarginCell.Value = (analyzedMaintReqCell.Value = "---")));
+					Invalidate();
 					return;
 				}
 				currentAvailableMarginCell.Value = Utils.FormatAccountValue(ValueKind.AvailableMargin, account, account.assetBalanceDefault, null);
@@ -218,6 +219,7 @@ namespace OptionTrader.Ui
 				// Any failure in the aggregation leaves the analysed cells showing "---" rather
 				// than stale numbers. The current column is left as it was.
 				analyzedAvailableMarginCell.Value = (analyzedInitReqCell.Value = (analyzedFreeMarginCell.Value = (analyzedMaintReqCell.Value = "---")));
+				Invalidate();
 			}
 		}
 
@@ -276,6 +278,7 @@ namespace OptionTrader.Ui
 				gammaCell.Value = Math.Round(num2, Utils.GetDecimals((double)num2, 2, 4)).ToString("0.#########");
 				vegaCell.Value = Math.Round(num3, Utils.GetDecimals((double)num3, 2, 4)).ToString("0.#########");
 				thetaCell.Value = Math.Round(num4, Utils.GetDecimals((double)num4, 2, 4)).ToString("0.#########");
+				Invalidate();
 			}
 			catch (Exception ex)
 			{
@@ -371,18 +374,18 @@ namespace OptionTrader.Ui
 			// The greeks header starts one pixel left of two thirds, which keeps the header row
 			// touching the right edge after truncation to int.
 			greeksHeaderBounds = new Rectangle((int)(2f * num) - 1, 0, (int)num, 25);
-			PlaceCell(ref currentAvailableMarginCell, 0, num2, num3, num3);
-			PlaceCell(ref currentFreeMarginCell, 0, num2, num3 * 2, num3);
-			PlaceCell(ref currentInitReqCell, 1, num2, num3, num3);
-			PlaceCell(ref currentMaintReqCell, 1, num2, num3 * 2, num3);
-			PlaceCell(ref analyzedAvailableMarginCell, 2, num2, num3, num3);
-			PlaceCell(ref analyzedFreeMarginCell, 2, num2, num3 * 2, num3);
-			PlaceCell(ref analyzedInitReqCell, 3, num2, num3, num3);
-			PlaceCell(ref analyzedMaintReqCell, 3, num2, num3 * 2, num3);
-			PlaceCell(ref deltaCell, 4, num2, num3, num3);
-			PlaceCell(ref vegaCell, 4, num2, num3 * 2, num3);
-			PlaceCell(ref gammaCell, 5, num2, num3, num3);
-			PlaceCell(ref thetaCell, 5, num2, num3 * 2, num3);
+			PlaceCell(ref currentAvailableMarginCell, 0, num2, 25, num3);
+			PlaceCell(ref currentFreeMarginCell, 0, num2, 25 + num3, num3);
+			PlaceCell(ref currentInitReqCell, 1, num2, 25, num3);
+			PlaceCell(ref currentMaintReqCell, 1, num2, 25 + num3, num3);
+			PlaceCell(ref analyzedAvailableMarginCell, 2, num2, 25, num3);
+			PlaceCell(ref analyzedFreeMarginCell, 2, num2, 25 + num3, num3);
+			PlaceCell(ref analyzedInitReqCell, 3, num2, 25, num3);
+			PlaceCell(ref analyzedMaintReqCell, 3, num2, 25 + num3, num3);
+			PlaceCell(ref deltaCell, 4, num2, 25, num3);
+			PlaceCell(ref vegaCell, 4, num2, 25 + num3, num3);
+			PlaceCell(ref gammaCell, 5, num2, 25, num3);
+			PlaceCell(ref thetaCell, 5, num2, 25 + num3, num3);
 			// The repaint is queued rather than run inside the resize handler.
 			ComboHelper.Owner.BeginInvoke(new Resources.VoidHandler(Refresh));
 		}
