@@ -122,10 +122,10 @@ namespace OptionTrader.Ui
             {
                 if (orderType != value)
                 {
-                    // Numerics are reconfigured only when switching into or out of type 10076.
-                    // That type changes IsOffsetMode, and ConfigureNumerics resets the fields to
-                    // their minimum for it.
-                    bool num = value == 10076 || orderType == 10076;
+                    // Numerics are reconfigured only when switching into or out of type 10076 or 10034.
+                    // These types change IsOffsetMode, and ConfigureNumerics resets the fields to
+                    // their minimum for them.
+                    bool num = value == 10076 || orderType == 10076 || value == 10034 || orderType == 10034;
                     orderType = value;
                     if (num)
                     {
