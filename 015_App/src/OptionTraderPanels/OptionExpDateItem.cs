@@ -92,11 +92,10 @@ namespace OptionTraderPanels
                 }
                 else
                 {
-                    if (optionTrader.GetPriceSource() == PriceSource.Mid && ((num != 0.0 && !double.IsNaN(num)) || (num2 != 0.0 && !double.IsNaN(num2))))
+                    if (optionTrader.GetPriceSource() == PriceSource.Mid && ((num != 0.0 && !double.IsNaN(num)) && (num2 != 0.0 && !double.IsNaN(num2))))
                     {
-                        // Entered when either side is present, so a one-sided book averages with
-                        // NaN (giving NaN) or with 0 (giving half the quote); for example ask 2.0
-                        // with bid 0 yields 1.0.
+                        // Entered only when both sides are present; a one-sided book falls through
+                        // and the result stays NaN.
                         result = (num + num2) / 2.0;
                         return result;
                     }
@@ -416,7 +415,7 @@ namespace OptionTraderPanels
                     result = Utils.NaNToValue(AskSize, 0.0);
                     break;
                 case 8:
-                    result = Utils.NaNToValue(LastBid, 0.0);
+                    result = Utils.NaNToValue((level1Quote != null) ? level1Quote.BidSize : double.NaN, 0.0);
                     break;
                 case 9:
                     result = CalculateGreeks().Item2;

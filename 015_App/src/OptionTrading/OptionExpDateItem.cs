@@ -33,11 +33,9 @@ namespace OptionTrading
 				{
 					result = ask;
 				}
-				else if (this.optionTrader.PriceSource == PriceSource.Mid && ((ask != 0.0 && !double.IsNaN(ask)) || (bid != 0.0 && !double.IsNaN(bid))))
+				else if (this.optionTrader.PriceSource == PriceSource.Mid && (ask != 0.0 && !double.IsNaN(ask)) && (bid != 0.0 && !double.IsNaN(bid)))
 				{
-					// Mid needs only one valid side. If the other side is NaN the result is NaN,
-					// and if it is zero the result is half the valid side, e.g. ask 2.0 with bid
-					// 0.0 gives 1.0.
+					// Mid needs both sides; a one-sided book leaves the result NaN.
 					result = (ask + bid) / 2.0;
 				}
 				else if (this.optionTrader.PriceSource == PriceSource.Bid && bid != 0.0)
