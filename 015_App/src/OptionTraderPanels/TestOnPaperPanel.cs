@@ -106,18 +106,10 @@ namespace OptionTraderPanels
 
         public override void RecalculateTotal()
         {
-            // Any exception from the base total or the child recalculation is swallowed here, so a
-            // failure leaves totals stale without reaching the caller.
-            try
+            base.UpdateTotal();
+            if (optionChainControl != null)
             {
-                base.UpdateTotal();
-                if (optionChainControl != null)
-                {
-                    optionChainControl.adyk();
-                }
-            }
-            catch
-            {
+                optionChainControl.adyk();
             }
         }
 

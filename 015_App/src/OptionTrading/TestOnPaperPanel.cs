@@ -99,18 +99,10 @@ namespace OptionTrading
 
 		public override void RecalculateTotal()
 		{
-			// Any exception from the base total or the child's intermediate total is swallowed
-			// here, so a failed recalculation leaves old totals on screen.
-			try
+			base.UpdateTotal();
+			if (panel != null)
 			{
-				base.UpdateTotal();
-				if (panel != null)
-				{
-					panel.UpdateTotalButton();
-				}
-			}
-			catch
-			{
+				panel.UpdateTotalButton();
 			}
 		}
 
