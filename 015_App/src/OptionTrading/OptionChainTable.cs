@@ -242,7 +242,7 @@ namespace OptionTrading
             putTable.ContextMenu = OptionTraderPanel.CreateContextMenu();
             putTable.agvq.ColumnVisibleChanged += CallsPutsTable_OnColumnMoved;
             putTable.agvq.ColumnWidthChanged += CallsPutsTable_OnColumnMoved;
-            putTable.agvq.ColumnWidthChanged += CallsPutsTable_OnColumnMoved;
+            putTable.agvq.ColumnDisplayIndexChanged += Table_OnColumnDisplayIndexChanged;
             putTable.agvq.ResetRequested += CallsPutsTable_OnReset;
             putTable.agvq.MouseWheel += TableStrikes_MouseWheel;
             putTable.agvq.SelectionChanged += new EventHandler(Table_SelectionChanged);
