@@ -181,8 +181,9 @@ namespace OrderEntry
                     session.ClosePositions(ids, PositionsPanel.SendClosePositions, (List<RequestTag>)null, PlacedFrom, null, null);
                 });
             }
-            catch
+            catch (Exception ee)
             {
+                Utils.LogError(ee, "AdvancedChartOrderEntryPanel::CloseAllPositions");
             }
         }
 
@@ -271,8 +272,9 @@ namespace OrderEntry
                     });
                 }
             }
-            catch
+            catch (Exception ee)
             {
+                Utils.LogError(ee, "AdvancedChartOrderEntryPanel::CancelOrders");
             }
         }
 
@@ -713,8 +715,9 @@ namespace OrderEntry
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ee)
             {
+                Utils.LogError(ee, "AdvancedChartOrderEntryPanel::PopulateTifs");
             }
             finally
             {

@@ -181,9 +181,9 @@ namespace OrderEntry
             PositionsPanel.ClosePositionsByIds(ids, com.TalnoNor.Trading.util.PlacedFrom.OTHER, null);
             Task.Run(() => multiDataCache.DCache.GetTradingGateway().ClosePositions(ids, PositionsPanel.ShowOrderResult, null, PlacedFrom, null, null));
          }
-         catch
+         catch (Exception ex)
          {
-
+            Utils.LogException(ex, "NewStyleOrderEntryPanel::OnClosePositionsClick");
          }
       }
       private void OnReversePositionsClick(object sender, EventArgs e)
@@ -259,9 +259,9 @@ namespace OrderEntry
                Task.Run(() => global::Charting.UserSession.Current.DCache.GetTradingGateway().CancelOrders(orderIds, ShowParameterMessage, null, PlacedFrom));
             }
          }
-         catch
+         catch (Exception ex)
          {
-
+            Utils.LogException(ex, "NewStyleOrderEntryPanel::OnCancelOrdersClick");
          }
       }
       /// <summary>
@@ -774,8 +774,9 @@ namespace OrderEntry
                }
             }
          }
-         catch (Exception)
+         catch (Exception ex)
          {
+            Utils.LogException(ex, "NewStyleOrderEntryPanel::PopulateTifs");
          }
          finally
          {
