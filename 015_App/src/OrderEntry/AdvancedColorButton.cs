@@ -56,7 +56,17 @@ namespace OrderEntry
 			else
 			{
 				// When disabled, the disabled brush replaces the real color.
-				gr.FillRectangle((state == AdvancedButtonState.Disable) ? disabledBrush : new SolidBrush(color), rectangle);
+				if (state == AdvancedButtonState.Disable)
+				{
+					gr.FillRectangle(disabledBrush, rectangle);
+				}
+				else
+				{
+					using (SolidBrush fillBrush = new SolidBrush(color))
+					{
+						gr.FillRectangle(fillBrush, rectangle);
+					}
+				}
 			}
 			Pen pen = ((state == AdvancedButtonState.Hover) ? hoverPen : ((state == AdvancedButtonState.Disable) ? disabledPen : defaultPen));
 			// The size is reduced by the pen width so the right and bottom edges stay inside
@@ -66,7 +76,10 @@ namespace OrderEntry
 			// horizontally and 5 pixels from the top.
 			if (text != null && !(color == Color.Transparent) && !(color == Color.Empty) && (int)color.A != 0)
 			{
-				gr.DrawString(text, labelFont, new SolidBrush(color.getTextColorAccuordingToBackgroud(false)), (float)(displayRect.Left + displayRect.Width / 2) - gr.MeasureString(text, labelFont).Width / 2f, displayRect.Top + 5);
+				using (SolidBrush textBrush = new SolidBrush(color.getTextColorAccuordingToBackgroud(false)))
+				{
+					gr.DrawString(text, labelFont, textBrush, (float)(displayRect.Left + displayRect.Width / 2) - gr.MeasureString(text, labelFont).Width / 2f, displayRect.Top + 5);
+				}
 			}
 		}
 
@@ -75,6 +88,7 @@ namespace OrderEntry
 		/// </summary>
 		protected override void OnMouseLeave(EventArgs e)
 		{
+			base.OnMouseLeave(e);
 			mouseIn = false;
 			mouseSplitIn = false;
 			mouseDown = false;

@@ -66,7 +66,17 @@ namespace OrderEntry2
             }
             else
             {
-                gr.FillRectangle(state == AdvancedButtonState.Disabled ? disableBrush : new SolidBrush(color), displayRectNoBorder);
+                if (state == AdvancedButtonState.Disabled)
+                {
+                    gr.FillRectangle(disableBrush, displayRectNoBorder);
+                }
+                else
+                {
+                    using (var fillBrush = new SolidBrush(color))
+                    {
+                        gr.FillRectangle(fillBrush, displayRectNoBorder);
+                    }
+                }
             }
             Pen borderPen = state == AdvancedButtonState.Hover ? hoverBorderPen : (state == AdvancedButtonState.Disabled ? disableBorderPen : defaultBorderPen);
             // The border shrinks by the pen width so its right and bottom lines stay inside. For
@@ -76,15 +86,19 @@ namespace OrderEntry2
             {
                 // Text is centered horizontally, 5 pixels from the top, in a color that contrasts
                 // with the fill (black or white by the fill's luminance).
-                gr.DrawString(text, textFont, new SolidBrush(ChartStyles.ColorHelper.GetContrastColor(color)), displayRect.Left + displayRect.Width / 2 - gr.MeasureString(text, textFont).Width / 2, displayRect.Top + 5);
+                using (var textBrush = new SolidBrush(ChartStyles.ColorHelper.GetContrastColor(color)))
+                {
+                    gr.DrawString(text, textFont, textBrush, displayRect.Left + displayRect.Width / 2 - gr.MeasureString(text, textFont).Width / 2, displayRect.Top + 5);
+                }
             }
         }
 
         /// <summary>
-        /// Clears all hover and press flags without calling base, then repaints right away.
+        /// Clears all hover and press flags, then repaints right away.
         /// </summary>
         protected override void OnMouseLeave(EventArgs e)
         {
+            base.OnMouseLeave(e);
             mouseIn = false;
             mouseSplitIn = false;
             mouseDown = false;
