@@ -584,9 +584,9 @@ namespace OrderEntry
 
 		public static DialogResult ShowError(string message, string caption = null)
 		{
-            // The icon passed is None, so the error box keeps the info icon and does not trigger
-            // the error sound in OnShown.
-            return ShowWithOptions(message, caption == null ? Localizer.GetString("screen.error.title") : caption, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true);
+            // The icon passed is Hand, so the error box shows the error icon and triggers the
+            // alert sound in OnShown.
+            return ShowWithOptions(message, caption == null ? Localizer.GetString("screen.error.title") : caption, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Hand, true);
         }
         public static void ShowErrorMessage(string message, string caption = null)
         {

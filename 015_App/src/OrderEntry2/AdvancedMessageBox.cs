@@ -587,7 +587,7 @@ namespace OrderEntry2
 
         public static DialogResult ShowErrorDialog(string message, string caption = null)
         {
-            return ShowWithFocus(message, caption ?? Charting.Localization2.Translate("screen.error.title"));
+            return ShowWithFocus(message, caption ?? Charting.Localization2.Translate("screen.error.title"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error);
         }
 
         #region excepiton message boxes
