@@ -65,10 +65,22 @@ namespace OrderEntry
 
         private void Timer_Tick(object state)
         {
+            if (this.IsDisposed || this.Disposing || !this.IsHandleCreated)
+                return;
+
             if (this.InvokeRequired)
             {
                 // Invoke blocks the timer thread until the UI thread has run this tick.
-                this.Invoke(new Action(() => this.Timer_Tick(state)));
+                try
+                {
+                    this.Invoke(new Action(() => this.Timer_Tick(state)));
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+                catch (InvalidOperationException)
+                {
+                }
                 return;
             }
 
