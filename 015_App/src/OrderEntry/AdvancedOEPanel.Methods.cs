@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls;
@@ -81,7 +82,7 @@ namespace OrderEntry
                 double val = CalculateRoundedQuantity();
                 // The limits are formatted with the control's decimal count, so 0.01 with Decimals
                 // 2 shows as "0.01" in the message.
-                string format = string.Format("G{0}", quantityControl.Decimals);
+                string format = "0." + new string('#', quantityControl.Decimals);
 
                 // An infinite quantity means the risk-based calculation failed, for example a
                 // division by a zero price distance. It is reported separately so it does not show
@@ -383,10 +384,10 @@ namespace OrderEntry
 
         public virtual void Tick()
         {
-            if (pendingQuote != null)
+            var quote = Interlocked.Exchange(ref pendingQuote, null);
+            if (quote != null)
             {
-                newQuoteAction(pendingQuote);
-                pendingQuote = null;
+                newQuoteAction(quote);
             }
 
             if (slTpPanel != null)
@@ -868,8 +869,10 @@ namespace OrderEntry
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.LogError(ex);
+                AccountDetails2.MessageBox.ShowError(ex.Message, null);
             }
 
         }

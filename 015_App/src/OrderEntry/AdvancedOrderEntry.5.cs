@@ -526,12 +526,12 @@ namespace OrderEntry
 
         public virtual void Tick()
         {
-            if (pendingQuote != null)
+            // Only the latest quote stored since the last tick is applied. It is taken and cleared
+            // in one step, so it is not applied twice and a quote stored meanwhile is kept.
+            var quote = System.Threading.Interlocked.Exchange(ref pendingQuote, null);
+            if (quote != null)
             {
-                // Only the latest quote stored since the last tick is applied, and it is cleared
-                // so it is not applied twice.
-                newQuoteAction(pendingQuote);
-                pendingQuote = null;
+                newQuoteAction(quote);
             }
             if (_slTpPanel != null)
                 _slTpPanel.Tick();

@@ -491,9 +491,9 @@ namespace OrderEntry2
 		/// <returns>true - allowed</returns>
 		internal TradeHistory.TradeAccessResult ValidateQuantity(double calculatedQuantity)
 		{
-			// The bounds in error messages are formatted with as many significant digits as the
-			// control has decimal places.
-			var pattern = string.Format("G{0}", amountNumeric.DecimalPlaces);
+			// The bounds in error messages are formatted with at most as many decimals as the
+			// control has, without trailing zeros: 50 shows as "50" and 100000 as "100000".
+			var pattern = "0." + new string('#', amountNumeric.DecimalPlaces);
 			if (double.IsInfinity(calculatedQuantity))
 				return TradeHistory.TradeAccessResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedQuantityCalculationError"));
 			// The minimum is checked before the maximum, so if both fail only the minimum message
