@@ -405,6 +405,7 @@ namespace OrderEntry
 					// the first quote after a request can trigger the refresh.
 					quoteRequestTime = null;
 				}
+				pendingQuote = message;
 			}
 			else
 			{
@@ -563,7 +564,11 @@ namespace OrderEntry
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Utils.LogException(ex);
+                AdvancedMessageBox.ShowErrorDialog(ex.Message, null);
+            }
         }
 
 		public virtual void ThemeChanged()
