@@ -672,7 +672,7 @@ namespace OrderEntry
 			// is absent or not in column layout.
 			int scrollBarWidth = ((IsHostedInVisibleTab == true) && ((sidePanel == null) || (sidePanel.IsExpanded == false))) ? 6 : 0;
 
-			OrderEntryParametersControl.Bounds = new Rectangle(this.Width - ctrlsWidth - OrderEntryParametersControl.Width - scrollBarWidth + 1, 0, 10, this.Height);
+			OrderEntryParametersControl.Bounds = new Rectangle(this.Width - ctrlsWidth - OrderEntryParametersControl.Width - scrollBarWidth + 1, 0, OrderEntryParametersControl.Width, this.Height);
 
 			if (sidePanel != null)
 			{
