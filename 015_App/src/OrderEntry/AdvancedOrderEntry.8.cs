@@ -119,8 +119,9 @@ namespace OrderEntry
 					UpdateControls();
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				Utils.LogException(ex);
 			}
 		}
       protected void ApplyAccountChange(List<com.TalnoNor.Trading.cache.Account> accounts)
@@ -177,8 +178,9 @@ namespace OrderEntry
 				PopulateLeverages();
 				RaiseUpdateOrderParams();
 			}
-			catch
+			catch (Exception ex)
 			{
+				Utils.LogException(ex);
 			}
 		}
       private void OnBuyOperationChecked(object sender, EventArgs e)
@@ -431,10 +433,10 @@ namespace OrderEntry
 		{
 			if (advancedEditor != null)
 			{
-				advancedEditor.IsExpanded = !advancedEditor.IsExpanded;
-				// Pending editor changes are applied right after the toggle, before the
+				// Pending editor changes are applied right before the toggle, before the
 				// recalculation and the layout update.
 				CommitAndHideEditor();
+				advancedEditor.IsExpanded = !advancedEditor.IsExpanded;
 				RequestRecalculation(true);
 				UpdateControls();
 				ArrangeCareButton();
@@ -461,7 +463,7 @@ namespace OrderEntry
 		}
       private void OnSubmitStateChanged(object sender, EventArgs e)
 		{
-			if (lotsInput.HasValue)
+			if (lotsInput.HasValue && (isSellAllowed || TradeHistory.TradeAllowance.IsProxyInstrument(SelectedSymbol, SelectedAccount)))
 			{
 				submitPanel.SellEnabled = true;
 			}
