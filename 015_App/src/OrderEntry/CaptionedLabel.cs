@@ -64,8 +64,8 @@ namespace OrderEntry
             set
             {
                 _rightWidth = value;
-                // Changing the trailing width resizes the canvas and moves the hosted control, so
-                // a control must already be hosted.
+                // Changing the trailing width resizes the canvas and moves the hosted control, if
+                // one is hosted.
                 recalcPositionAndSize();
             }
         }
@@ -163,6 +163,7 @@ namespace OrderEntry
                     return;
                 // A new brush is created on every set, and painting uses it ahead of the theme
                 // label color.
+                labelTextBrush?.Dispose();
                 labelTextBrush = new SolidBrush(value.Value);
 
                 priceImage.Invalidate();
@@ -345,8 +346,8 @@ namespace OrderEntry
             priceImage.Size = new Size(LabelAreaWidth + _rightWidth, this.Height);
             priceImage.Invalidate();
 
-            // Assumes _control is set. A resize before a control is hosted throws a
-            // NullReferenceException.
+            // The hosted control is laid out only once one is set.
+            if (_control == null) return;
             if (this.Width < _minWidthToShowPriceLabel)
             {
                 _control.Location = new System.Drawing.Point(0, 0);
@@ -394,6 +395,11 @@ namespace OrderEntry
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                labelTextBrush?.Dispose();
+                labelTextBrush = null;
             }
             base.Dispose(disposing);
         }
