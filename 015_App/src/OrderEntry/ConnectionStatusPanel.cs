@@ -35,18 +35,22 @@ namespace OrderEntry
 			{
 				return state;
 			}
-			// Can be set from a connection event on another thread. The icon is updated before the
-			// repaint is marshalled, and subscribers are notified on the calling thread.
+			// Can be set from a connection event on another thread. The icon update and the
+			// repaint are marshalled together, and subscribers are notified on the calling thread.
 			set
 			{
 				state = value;
-				UpdateStatusIcon();
 				if (InvokeRequired)
 				{
-					BeginInvoke(new Action(Refresh));
+					BeginInvoke(new Action(() =>
+					{
+						UpdateStatusIcon();
+						Refresh();
+					}));
 				}
 				else
 				{
+					UpdateStatusIcon();
 					Refresh();
 				}
 				ConnectionStatusChanged?.Invoke(state);
@@ -228,7 +232,6 @@ namespace OrderEntry
 				connection.RemoveConnectionLostHandler(OnConnectionStateChanged);
 				connection.RemoveReconnectingHandler(OnConnectionStateChanged);
 			}
-			ThemeManager.Current2().RemoveThemeChangedHandler(LoadImages);
 			base.Dispose(disposing);
 		}
 
@@ -343,7 +346,7 @@ namespace OrderEntry
 				// converting to screen coordinates.
 				rect.X += 13;
 				rect.Y += 13;
-				return Parent?.RectangleToScreen(rect) ?? RectangleToScreen(rect);
+				return RectangleToScreen(rect);
 			}
 		}
 	}

@@ -279,10 +279,6 @@ namespace OrderEntry2
 				connection.Connected -= UpdateState;
 				connection.Disconnected -= UpdateState;
 			}
-			var obj = ThemeManager.Instance;
-			// This removes the static LoadImages handler that the static constructor registered
-			// once, so disposing any one instance removes it for all instances.
-			obj.RemoveThemeChangedHandler(new Action(LoadImages));
 			base.Dispose(disposing);
 		}
 
@@ -407,11 +403,11 @@ namespace OrderEntry2
 			get
 			{
 				Rectangle rectangle = tooltipArea;
-				// The tooltip area is offset by 13 px before it is converted to screen
-				// coordinates.
+				// The tooltip area (in this control's coordinates) is offset by 13 px before it is
+				// converted to screen coordinates.
 				rectangle.X += 13;
 				rectangle.Y += 13;
-				return Parent?.RectangleToScreen(rectangle) ?? RectangleToScreen(rectangle);
+				return RectangleToScreen(rectangle);
 			}
 		}
 	}
