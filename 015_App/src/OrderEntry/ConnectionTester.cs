@@ -72,13 +72,13 @@ namespace OrderEntry
 
 		private void TestButton_Click(object sender, EventArgs e)
 		{
-			if (string.IsNullOrEmpty(ConnectionStringBox.Text))
+			if (string.IsNullOrWhiteSpace(ConnectionStringBox.Text.Replace(",", "")))
 			{
 				AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.testConnection.HostNameEmpty"), Text);
 				return;
 			}
 			// Removes whitespace, then commas, from both ends: " a,b, " becomes "a,b".
-			// Whitespace-only input passes the empty check and is sent as "".
+			// Input made only of whitespace and commas is rejected by the empty check above.
 			string text = ConnectionStringBox.Text.Trim().Trim(',');
 			if (handler != null)
 			{
