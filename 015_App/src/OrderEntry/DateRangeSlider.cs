@@ -127,11 +127,12 @@ namespace OrderEntry
 				location.X = Width - datePicker.Width;
 			}
 			datePicker.Location = location;
-			// MinDate is set before Value and MaxDate after it; SelectedDate is already clamped
-			// into this range.
+			// The bounds are widened, then narrowed to the range before Value is set; SelectedDate
+			// is already clamped into this range.
+			datePicker.MinDate = DateTimePicker.MinimumDateTime;
+			datePicker.MaxDate = EndDate;
 			datePicker.MinDate = StartDate;
 			datePicker.Value = SelectedDate;
-			datePicker.MaxDate = EndDate;
 			datePicker.Focus();
 			datePicker.SelectDay();
 		}
