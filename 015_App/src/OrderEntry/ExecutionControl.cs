@@ -76,8 +76,9 @@ namespace OrderEntry
                     {
                         _onBehalfOf.Items.Add(x);
                     });
-                // Same as above: an empty on-behalf-of list makes index 0 invalid.
-                _onBehalfOf.SelectedIndex = 0;
+                // An empty on-behalf-of list leaves nothing selected.
+                if (_onBehalfOf.Items.Count > 0)
+                    _onBehalfOf.SelectedIndex = 0;
             }
         }
 
