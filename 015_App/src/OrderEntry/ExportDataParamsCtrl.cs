@@ -91,7 +91,11 @@ namespace OrderEntry
 			comboSeparator.Items.Add(".");
 			// Items hold display text, so a stored separator that matches no item leaves the
 			// selection null, and the first entry (Comma) is chosen instead.
-			comboSeparator.SelectedItem = settings.Separator;
+			comboSeparator.SelectedItem = settings.Separator == "\t"
+				? Localizer.GetString("screen.ImportDataMgrScreen.Tab")
+				: settings.Separator == " "
+					? Localizer.GetString("screen.ImportDataMgrScreen.Space")
+					: settings.Separator;
 			if (comboSeparator.SelectedItem == null)
 			{
 				comboSeparator.SelectedIndex = 0;
@@ -224,7 +228,11 @@ namespace OrderEntry
 				// The box reflects whether the tick format carries milliseconds. When the format
 				// is null, the designer default (checked) stays.
 				if (exportSettings.TickTimeFormat != null)
+				{
+					chUseTickMs.CheckedChanged -= OnUseTickMsCheckedChanged;
 					chUseTickMs.Checked = exportSettings.TickTimeFormat.Contains(".FFF");
+					chUseTickMs.CheckedChanged += OnUseTickMsCheckedChanged;
+				}
 			}
 			catch (Exception ex)
 			{
