@@ -110,6 +110,10 @@ namespace OrderEntry {
             }
 
             ownerPanel = null;
+            if ((accountList) != (null)) {
+                accountList.RemoveChangedHandler(OnAccountGroupChanged);
+            }
+
             accountList = null;
         }
         public void NoOp() {
@@ -298,6 +302,7 @@ namespace OrderEntry {
                 accountList.ActiveCount = 0;
                 accountList.HasMixedAccountTypes = false;
                 bool accType = false;
+                bool accTypeSet = false;
                 for (int i = 0; (i < table.Rows.Count); i++) {
                     QuickTables.TreeRow row = table.Rows[i];
                     if ((row.Item is MamAccountTableModel)) {
@@ -334,7 +339,7 @@ namespace OrderEntry {
                                         // Funds left after the trade are available margin minus
                                         // initial margin. For example, 5000 available and 1200
                                         // initial leaves 3800.
-                                        double afterTradeFunds = (item.Account.MarginInfo.AvailableMargin - initialMargin);
+                                        double afterTradeFunds = ((item.Account.MarginInfo) != (null)) ? (item.Account.MarginInfo.AvailableMargin - initialMargin) : item.Account.AfterTradeFunds;
                                         // When the expected margin comes back as 0, the four
                                         // figures keep their previous values rather than being
                                         // overwritten.
@@ -355,7 +360,6 @@ namespace OrderEntry {
 
                                 }
 
-                                accountList.HasMixedAccountTypes = false;
                                 item.Account.HasError = false;
                                 string error = null;
                                 // Only selected rows count as active, and only selected rows are
@@ -380,7 +384,7 @@ namespace OrderEntry {
                                     }
 
                                     if (((doCheckMargin == true) 
-                                                && (item.Account.InitialMargin < 0))) {
+                                                && (item.Account.AfterTradeFunds < 0))) {
                                         row.Cells[14].TextColour = Color.Red;
                                         item.Account.HasError = true;
                                         error = "panel.MamAccountMrg.Warning.AfterTradeFunds<0";
@@ -401,12 +405,13 @@ namespace OrderEntry {
                                 }
 
                                 if ((account != null)) {
-                                    // The first row sets the reference type, which is whether it
-                                    // is a TYPE_LEAS account. Every later row whose type differs
-                                    // is marked red in column 4 and flagged. Only the first row
-                                    // ever serves as the reference.
-                                    if ((i == 0)) {
+                                    // The first row with a bound account sets the reference type,
+                                    // which is whether it is a TYPE_LEAS account. Every later row
+                                    // whose type differs is marked red in column 4 and flagged.
+                                    // Only that first bound row ever serves as the reference.
+                                    if ((accTypeSet == false)) {
                                         accType = (account.AccountType == com.TalnoNor.Trading.cache.AccountType.TYPE_LEAS);
+                                        accTypeSet = true;
                                     }
                                     else {
                                         bool currentType = (account.AccountType == com.TalnoNor.Trading.cache.AccountType.TYPE_LEAS);
@@ -433,7 +438,7 @@ namespace OrderEntry {
                                     // to the colour of column 0.
                                     row.Cells[1].TextColour = row.Cells[0].TextColour;
                                     row.Cells[4].TextColour = row.Cells[0].TextColour;
-                                    row.Cells[10].TextColour = row.Cells[0].TextColour;
+                                    row.Cells[11].TextColour = row.Cells[0].TextColour;
                                     row.Cells[14].TextColour = row.Cells[0].TextColour;
                                     item.Account.ErrorText = ((string)(null));
                                 }

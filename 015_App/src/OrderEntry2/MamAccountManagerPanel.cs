@@ -242,6 +242,10 @@ namespace OrderEntry2
 			// Dropping these references keeps later callbacks on this panel from working on a
 			// detached group. Handlers that test accountGroup for null return early.
 			parentPanel = null;
+			if (accountGroup != null)
+			{
+				accountGroup.Changed -= new Action(ToUpdateAccounts);
+			}
 			accountGroup = null;
 		}
 
@@ -447,6 +451,7 @@ namespace OrderEntry2
 				accountGroup.ActiveCount = 0;
 				accountGroup.HasTypeMismatch = false;
 				bool wasActiveUsd = false;
+				bool referenceTypeSet = false;
 				for(int i = 0; i < tableView.Rows.Count; i++ )
 				{
 					TableRow row = tableView.Rows[i];
@@ -490,7 +495,7 @@ namespace OrderEntry2
 										// diff is the available funds minus the funds after the
 										// trade. For example, 1000 available and 700 after the
 										// trade gives 300.
-										double diff = accountMember.AccountItem.Balance.AvailableMargin - finInst;
+										double diff = accountMember.AccountItem.Balance != null ? accountMember.AccountItem.Balance.AvailableMargin - finInst : accountMember.AccountItem.ImpactOnPortfolio;
 										// When the enabling cost is zero, the values from the
 										// previous calculation stay in place.
 										if (del.CostForEnabling != 0d)
@@ -513,7 +518,6 @@ namespace OrderEntry2
 								#endregion
 
 								#region Проверка полей на корректность
-								accountGroup.HasTypeMismatch = false;
 								accountMember.AccountItem.HasError = false;
 								string errorMessageTooltip = null;
 								if (accountMember.AccountItem.IsActive)
@@ -559,14 +563,15 @@ namespace OrderEntry2
 								}
 								if (account != null)
 								{
-									// Each account's type is compared with the type of the account
-									// in row 0. Any row whose multi-asset status differs from row 0
+									// Each account's type is compared with the type of the first
+									// linked account. Any row whose multi-asset status differs from it
 									// is marked as a type mismatch (the other version split the
 									// exchange (MMVB) accounts off here; this version's accounts
 									// split into multi-asset and single-currency ones).
-									if (i == 0)
+									if (!referenceTypeSet)
 									{
 										wasActiveUsd = (account.AccountType == AccountType.MultiAsset);
+										referenceTypeSet = true;
 									}
 									else
 									{
@@ -592,7 +597,7 @@ namespace OrderEntry2
 								{
 									row.Cells[1, true].FillColor = row.Cells[0, true].FillColor;
 									row.Cells[4, true].FillColor = row.Cells[0, true].FillColor;
-									row.Cells[10, true].FillColor = row.Cells[0, true].FillColor;
+									row.Cells[11, true].FillColor = row.Cells[0, true].FillColor;
 									row.Cells[14, true].FillColor = row.Cells[0, true].FillColor;
 									accountMember.AccountItem.ErrorText = null;
 								}
