@@ -238,14 +238,15 @@ namespace OrderEntry
 			case 8:
 				if (this.accountGroupItem != null && this.accountGroupItem.GetAccount() != null)
 				{
+					var balance8 = (this.accountGroupItem.AssetBalance != null) ? this.accountGroupItem.AssetBalance.Balance : this.accountGroupItem.GetAccount().Balance;
 					if (this.sessionSettings.Connection.GetCurrencySettings().UseAccountCurrency)
 					{
 						// Current balance is open profit plus asset balance; outside account
 						// currency the sum is multiplied by the cross price, e.g. (50 + 1000) *
 						// 1.1 = 1155.
-						return this.accountGroupItem.GetAccount().Profit + this.accountGroupItem.AssetBalance.Balance;
+						return this.accountGroupItem.GetAccount().Profit + balance8;
 					}
-					return (this.accountGroupItem.GetAccount().Profit + this.accountGroupItem.AssetBalance.Balance) * this.accountGroupItem.AssetBalance.getCrossPrice();
+					return (this.accountGroupItem.GetAccount().Profit + balance8) * (this.accountGroupItem.AssetBalance ?? this.accountGroupItem.GetAccount().assetBalanceDefault).getCrossPrice();
 				}
 				else
 				{
@@ -257,7 +258,8 @@ namespace OrderEntry
 					// A ShowInAccountCurrency multiplier of 1.0 keeps the account currency;
 					// otherwise the value is converted by the asset's cross price. Columns 11 to
 					// 14 use the same pattern.
-					return this.accountGroupItem.AssetBalance.AvailableMargin * (AppContext.CurrentUser().Connection.ShowInAccountCurrency ? 1.0 : this.accountGroupItem.AssetBalance.getCrossPrice());
+					var assetBalance9 = this.accountGroupItem.AssetBalance ?? this.accountGroupItem.GetAccount().assetBalanceDefault;
+					return assetBalance9.AvailableMargin * (AppContext.CurrentUser().Connection.ShowInAccountCurrency ? 1.0 : assetBalance9.getCrossPrice());
 				}
 				return 0.0;
 			case 10:
@@ -267,15 +269,16 @@ namespace OrderEntry
 					// order-blocked margin are always converted by the cross price; other account
 					// types pick either plain or precomputed cross-price figures depending on
 					// ShowInAccountCurrency.
+					var assetBalance10v = this.accountGroupItem.AssetBalance ?? this.accountGroupItem.GetAccount().assetBalanceDefault;
 					if (this.accountGroupItem.GetAccount().AccountType == AccountType.MARGIN)
 					{
-						return (this.accountGroupItem.AssetBalance.BalancePlusAllRisks - (this.accountGroupItem.AssetBalance.MaintanceMargin + this.accountGroupItem.AssetBalance.BlockedForOrders)) * this.accountGroupItem.AssetBalance.getCrossPrice();
+						return (assetBalance10v.BalancePlusAllRisks - (assetBalance10v.MaintanceMargin + assetBalance10v.BlockedForOrders)) * assetBalance10v.getCrossPrice();
 					}
 					if (this.sessionSettings.Connection.ShowInAccountCurrency)
 					{
-						return this.accountGroupItem.GetAccount().BalancePlusAllRisks - (this.accountGroupItem.AssetBalance.MaintanceMargin + this.accountGroupItem.AssetBalance.BlockedForOrders);
+						return this.accountGroupItem.GetAccount().BalancePlusAllRisks - (assetBalance10v.MaintanceMargin + assetBalance10v.BlockedForOrders);
 					}
-					return this.accountGroupItem.GetAccount().BalancePlusAllRisksCrossPrice - (this.accountGroupItem.AssetBalance.MaintMarginForPositionCrossPrice + this.accountGroupItem.AssetBalance.BlockedForOrdersCrossPrice);
+					return this.accountGroupItem.GetAccount().BalancePlusAllRisksCrossPrice - (assetBalance10v.MaintMarginForPositionCrossPrice + assetBalance10v.BlockedForOrdersCrossPrice);
 				}
 				else
 				{
@@ -284,38 +287,49 @@ namespace OrderEntry
 			case 11:
 				if (this.accountGroupItem != null && this.accountGroupItem.GetAccount() != null)
 				{
-					return this.accountGroupItem.InitialMargin * (AppContext.CurrentUser().Connection.ShowInAccountCurrency ? 1.0 : this.accountGroupItem.AssetBalance.getCrossPrice());
+					return this.accountGroupItem.InitialMargin * (AppContext.CurrentUser().Connection.ShowInAccountCurrency ? 1.0 : (this.accountGroupItem.AssetBalance ?? this.accountGroupItem.GetAccount().assetBalanceDefault).getCrossPrice());
 				}
 				return 0.0;
 			case 12:
 				if (this.accountGroupItem != null && this.accountGroupItem.GetAccount() != null)
 				{
-					return this.accountGroupItem.MaintenanceMargin * (AppContext.CurrentUser().Connection.ShowInAccountCurrency ? 1.0 : this.accountGroupItem.AssetBalance.getCrossPrice());
+					return this.accountGroupItem.MaintenanceMargin * (AppContext.CurrentUser().Connection.ShowInAccountCurrency ? 1.0 : (this.accountGroupItem.AssetBalance ?? this.accountGroupItem.GetAccount().assetBalanceDefault).getCrossPrice());
 				}
 				return 0.0;
 			case 13:
 				if (this.accountGroupItem != null && this.accountGroupItem.GetAccount() != null)
 				{
-					return this.accountGroupItem.ImpactOnPortfolio * (AppContext.CurrentUser().Connection.ShowInAccountCurrency ? 1.0 : this.accountGroupItem.AssetBalance.getCrossPrice());
+					return this.accountGroupItem.ImpactOnPortfolio * (AppContext.CurrentUser().Connection.ShowInAccountCurrency ? 1.0 : (this.accountGroupItem.AssetBalance ?? this.accountGroupItem.GetAccount().assetBalanceDefault).getCrossPrice());
 				}
 				return 0.0;
 			case 14:
 				if (this.accountGroupItem != null && this.accountGroupItem.GetAccount() != null)
 				{
-					return this.accountGroupItem.AfterTradeFunds * (AppContext.CurrentUser().Connection.ShowInAccountCurrency ? 1.0 : this.accountGroupItem.AssetBalance.getCrossPrice());
+					return this.accountGroupItem.AfterTradeFunds * (AppContext.CurrentUser().Connection.ShowInAccountCurrency ? 1.0 : (this.accountGroupItem.AssetBalance ?? this.accountGroupItem.GetAccount().assetBalanceDefault).getCrossPrice());
 				}
 				return 0.0;
 			case 15:
 				// Column 15 holds no data value and always sorts as an empty string.
 				return "";
-			// The fee columns do not check accountGroupItem for null, unlike the columns before
-			// them.
+			// The fee columns check only accountGroupItem for null.
 			case 16:
-				return this.accountGroupItem.ManagementFeeType.ToString();
+				if (this.accountGroupItem != null)
+				{
+					return this.accountGroupItem.ManagementFeeType.ToString();
+				}
+				return "";
 			case 17:
-				return this.accountGroupItem.ManagementFee;
+				if (this.accountGroupItem != null)
+				{
+					return this.accountGroupItem.ManagementFee;
+				}
+				return 0.0;
 			case 18:
-				return this.accountGroupItem.PerformanceFee;
+				if (this.accountGroupItem != null)
+				{
+					return this.accountGroupItem.PerformanceFee;
+				}
+				return 0.0;
 			case 19:
 				if (this.accountGroupItem != null && this.accountGroupItem.GetAccount() != null && this.accountGroupItem.AssetBalance != null)
 				{
@@ -338,7 +352,7 @@ namespace OrderEntry
 			switch (column)
 			{
 			case 1:
-				if (this.accountGroupItem.GetInstrument() != null)
+				if (this.accountGroupItem != null && this.accountGroupItem.GetInstrument() != null)
 				{
 					return ((ICachedInstrument)this.accountGroupItem.GetInstrument()).DataCache.FormatQuantity(this.accountGroupItem.GetInstrument(), (double)o, DateFormatter.ShowInLots(), Utils.QuantityFormat);
 				}
@@ -362,18 +376,23 @@ namespace OrderEntry
 			case 8:
 				if (this.accountGroupItem != null && this.accountGroupItem.GetAccount() != null)
 				{
-					double num = this.accountGroupItem.GetAccount().Profit + this.accountGroupItem.AssetBalance.Balance;
-					return this.accountGroupItem.AssetBalance.formatTruncatePrice(num);
+					double num = this.accountGroupItem.GetAccount().Profit + ((this.accountGroupItem.AssetBalance != null) ? this.accountGroupItem.AssetBalance.Balance : this.accountGroupItem.GetAccount().Balance);
+					if (this.accountGroupItem.AssetBalance != null)
+					{
+						return this.accountGroupItem.AssetBalance.formatTruncatePrice(num);
+					}
+					return this.Account.GetAccount().formatTruncatePrice(num);
 				}
 				return "0.0";
 			case 9:
 				if (this.accountGroupItem != null && this.accountGroupItem.GetAccount() != null)
 				{
-					a = this.accountGroupItem.AssetBalance.AvailableMargin;
 					if (this.accountGroupItem.AssetBalance == null)
 					{
+						a = this.accountGroupItem.GetAccount().assetBalanceDefault.AvailableMargin;
 						return this.accountGroupItem.GetAccount().assetBalanceDefault.formatTruncatePrice(a);
 					}
+					a = this.accountGroupItem.AssetBalance.AvailableMargin;
 					return this.accountGroupItem.AssetBalance.formatTruncatePrice(a);
 				}
 				else
@@ -383,7 +402,8 @@ namespace OrderEntry
 			case 10:
 				if (this.accountGroupItem != null && this.accountGroupItem.GetAccount() != null)
 				{
-					double num = (this.Account.GetAccount().AccountType == AccountType.MARGIN) ? (this.accountGroupItem.AssetBalance.BalancePlusAllRisks - (this.accountGroupItem.AssetBalance.MaintanceMargin + this.accountGroupItem.AssetBalance.BlockedForOrders)) : (this.Account.GetAccount().BalancePlusAllRisks - (this.accountGroupItem.AssetBalance.MaintanceMargin + this.accountGroupItem.AssetBalance.BlockedForOrders));
+					var assetBalance10 = this.accountGroupItem.AssetBalance ?? this.Account.GetAccount().assetBalanceDefault;
+					double num = (this.Account.GetAccount().AccountType == AccountType.MARGIN) ? (assetBalance10.BalancePlusAllRisks - (assetBalance10.MaintanceMargin + assetBalance10.BlockedForOrders)) : (this.Account.GetAccount().BalancePlusAllRisks - (assetBalance10.MaintanceMargin + assetBalance10.BlockedForOrders));
 					if (this.accountGroupItem.AssetBalance == null)
 					{
 						return this.Account.GetAccount().formatTruncatePrice(num);
