@@ -177,6 +177,10 @@ namespace OrderEntry {
 		}
 
 		private void RefreshGroupMembers() {
+			if(panelGroupTable.InvokeRequired) {
+				panelGroupTable.BeginInvoke(new Action(this.RefreshGroupMembers));
+				return;
+			}
 			if(selectedGroup != null && selectedGroup.Members() != null) {
 				foreach(GroupMember member in selectedGroup.Members()) {
 					// Recomputes each member's margin whenever the session reports a margin
@@ -597,9 +601,9 @@ namespace OrderEntry {
 				} else if(orderPanel != null) {
 					if(selectedGroup != null) {
 						// Trading is disabled when any account fails the condition, when the group
-						// is empty, or when the instrument is a mutual fund. currentInstrument
-						// must not be null here, or the exception is only logged.
-						orderPanel.IsMamDisableTrading = (selectedGroup.WrongAccountsCount > 0 || selectedGroup.AccountsCount == 0 || currentInstrument.InstrType == InstrumentTypeEnum.MutualFund);
+						// is empty, or when the instrument is a mutual fund. With no instrument
+						// chosen yet, the mutual fund test does not apply.
+						orderPanel.IsMamDisableTrading = (selectedGroup.WrongAccountsCount > 0 || selectedGroup.AccountsCount == 0 || (currentInstrument != null && currentInstrument.InstrType == InstrumentTypeEnum.MutualFund));
 					} else {
 						orderPanel.IsMamDisableTrading = true;
 					}
@@ -778,7 +782,7 @@ namespace OrderEntry {
 							break;
 						case 5:
 							try {
-								if(this.SelectedGroup != null) {
+								if(groupItem.Group != null) {
 									List<Utils.ComboItem> list2 = new List<Utils.ComboItem>();
 									// The same four allocation items, in the same order, as in
 									// SetupGroupRowCells case 5. The combo returns display text,
@@ -790,21 +794,21 @@ namespace OrderEntry {
 									if(value != null && value is string) {
 										for(int j = 0; j < list2.Count; j++) {
 											if(list2[j].ToString() == (string)value) {
-												this.SelectedGroup.AllocationType = (AllocationType)list2[j].value;
+												groupItem.Group.AllocationType = (AllocationType)list2[j].value;
 												// The choice is copied onto the session's copy of
 												// the group, found by name, in case it is a
-												// different object from SelectedGroup.
-												AccountGroup accountGroup = AppContext.CurrentUser().Session.AccountGroups().FindGroup(this.SelectedGroup.GetName());
+												// different object from the row's group.
+												AccountGroup accountGroup = AppContext.CurrentUser().Session.AccountGroups().FindGroup(groupItem.Group.GetName());
 												if(accountGroup == null) {
 													break;
 												}
-												accountGroup.AllocationType = this.SelectedGroup.AllocationType;
+												accountGroup.AllocationType = groupItem.Group.AllocationType;
 												break;
 											}
 										}
 									}
 									this.UpdateAllocationColumns();
-									selectedGroup.SetModified(true);
+									groupItem.Group.SetModified(true);
 								}
 							} catch(Exception ex) {
 								Utils.LogException(ex);

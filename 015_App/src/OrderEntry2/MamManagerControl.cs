@@ -732,9 +732,8 @@ namespace OrderEntry2
                     {
                         // The order-entry panel is enabled when the group has at least one valid
                         // account, when it has no accounts at all, or when the instrument is
-                        // crypto. Reading InstrType here requires a selected instrument once the
-                        // first two tests fail.
-                        this.orderEntry.MamEnabled = (this.selectedGroup.ValidAccountsCount > 0 || this.selectedGroup.AccountsCount == 0 || this.selectedInstrument.InstrType == InstrumentTypeEnum.CRYPTO_CCY);
+                        // crypto. With no instrument chosen yet, the crypto test does not apply.
+                        this.orderEntry.MamEnabled = (this.selectedGroup.ValidAccountsCount > 0 || this.selectedGroup.AccountsCount == 0 || (this.selectedInstrument != null && this.selectedInstrument.InstrType == InstrumentTypeEnum.CRYPTO_CCY));
                     }
                     else
                     {
@@ -994,7 +993,7 @@ namespace OrderEntry2
                     case 5:
                         try
                         {
-                            if (this.SelectedGroup != null)
+                            if (row.Group != null)
                             {
                                 // The list is rebuilt in the same order and with the same
                                 // localized texts as the combo in SetupGroupRowCells. The edited
@@ -1011,22 +1010,22 @@ namespace OrderEntry2
                                     {
                                         if (list[j].ToString() == (string)value)
                                         {
-                                            this.SelectedGroup.Allocation = (AllocationType)list[j].value;
+                                            row.Group.Allocation = (AllocationType)list[j].value;
                                             // The type is also written to the manager's instance,
                                             // found by name, so the change reaches the stored
                                             // group even if the row holds a different object.
-                                            AccountGroup group = global::Charting.UserSession.Current.AccountGroups.FindGroup(this.SelectedGroup.Name);
+                                            AccountGroup group = global::Charting.UserSession.Current.AccountGroups.FindGroup(row.Group.Name);
                                             if (group == null)
                                             {
                                                 break;
                                             }
-                                            group.Allocation = this.SelectedGroup.Allocation;
+                                            group.Allocation = row.Group.Allocation;
                                             break;
                                         }
                                     }
                                 }
                                 this.UpdateAllocationColumns();
-                                this.selectedGroup.NotifyChanged();
+                                row.Group.NotifyChanged();
                             }
                         }
                         catch (Exception ex)
