@@ -468,9 +468,9 @@ namespace OrderEntry
 
         protected override TradeHistory.TradeAccessResult ProcessIsTrading()
         {
-            // When this flag is set, trading is refused and the refusal is shown. Otherwise the
+            // When this flag is not set, trading is refused and the refusal is shown. Otherwise the
             // order is checked against the enabled accounts of the selected group.
-            if (MamEnabled)
+            if (!MamEnabled)
             {
                 TradeHistory.TradeAccessResult accounts = TradeHistory.TradeAccessResult.Create("MAM trading not allowed");
                 ApplyAllowedState(accounts);
