@@ -197,13 +197,19 @@ namespace OrderEntry
         }
 
         /// <summary>
-        /// This runs on a thread-pool thread through RefreshAsync. It reads fields that SetOrder
-        /// may change at the same moment, and it works the grid from that thread.
+        /// This is queued on a thread-pool thread through RefreshAsync and then moved to the UI
+        /// thread, where it reads the order fields and works the grid.
         /// </summary>
         private void CalculateMarginInfo(object obj)
         {
             if (helpGrid == null)
                 return;
+
+            if (InvokeRequired)
+            {
+                BeginInvoke(new WaitCallback(CalculateMarginInfo), obj);
+                return;
+            }
 
             // Tab code 10000 is passed as the flag that picks the fee target currency. The same
             // comparison appears in BuildInfoRows.
@@ -310,9 +316,9 @@ namespace OrderEntry
                 }
                 if (isInstantDeliveryInstr)
                 {
-                    // This line runs only for instant-delivery instruments. It expects a non-null
-                    // Account, even though the group 2 and group 3 steps check for null.
-                    bool isComission = !Account.CommissionPlan.GetCommissionItem(Instrument).IsEmpty;
+                    // This line runs only for instant-delivery instruments. A null Account counts
+                    // as no commission item, as the group 2 and group 3 steps also check for null.
+                    bool isComission = Account != null && !Account.CommissionPlan.GetCommissionItem(Instrument).IsEmpty;
                     // Tab code 10001 selects the receive rows. Any other code selects the pay
                     // rows. The net row is added only when a commission item exists.
                     if (orderProcessor.GetTabCode() == 10001)
