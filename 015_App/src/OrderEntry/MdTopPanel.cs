@@ -415,13 +415,13 @@ namespace OrderEntry
     }
 
     /// <summary>
-    /// The height is the header height plus, when shown, the quote panel height and a 5 px gap. For
+    /// The height is the header height plus, when shown outside options mode, the quote panel height and a 5 px gap. For
     /// example, 25 + 40 + 5 = 70.
     /// </summary>
     public void UpdateHeight()
     {
       int num = this.HeaderVisible && this.headerPanel != null ? this.headerPanel.Height : 0;
-      if (this.ItemsPanelVisible && this.quotePanel != null)
+      if (this.ItemsPanelVisible && this.quotePanel != null && !this.OptionsMode)
         num += this.quotePanel.Height + 5;
       this.Height = num;
     }
