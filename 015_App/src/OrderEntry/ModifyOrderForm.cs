@@ -1376,6 +1376,7 @@ namespace OrderEntry
             controlVerticalPositions.Add(ControlRow.OrderNumber, 0);
 
             mainGroupBox.Controls.Add(AmountLabel);
+            mainGroupBox.Controls.Add(AmountValueLabel);
             controlVerticalPositions.Add(ControlRow.Amount, 0);
 
             if (!Localization.IsHidden("screen.modifyOrder.disclosedQty"))
@@ -1520,14 +1521,23 @@ namespace OrderEntry
         }
 
         /// <summary>
-        /// The Wait/Release pair does not return until any in-flight submit has released the
+        /// Handling is deferred to a worker until any in-flight submit has released the
         /// semaphore, so a status change is not shown mid-submit. Quick-mode edits close silently.
         /// Any other status change is reported as cancelled or, for every non-cancelled status, as
         /// filled, and the form then closes.
         /// </summary>
         protected void OnOrderStatusChanged(IDataCache sender, Order2 order)
         {
-            semaphore.Wait();
+            if (!semaphore.Wait(0))
+            {
+                Task.Run(() =>
+                {
+                    semaphore.Wait();
+                    semaphore.Release();
+                    OnOrderStatusChanged(sender, order);
+                });
+                return;
+            }
             semaphore.Release();
             if ((order == mOrder) && !quickParams.IsQuickMode())
             {
