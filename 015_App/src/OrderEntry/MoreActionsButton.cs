@@ -98,7 +98,7 @@ namespace OrderEntry
             var agItems = new List<RibbonItem>();
             for (Int32 i = 0; i < trackedItems.Count; i++)
 			{
-				if (trackedItems[i].GetCurrentParent().ClientRectangle.Contains(trackedItems[i].Bounds) == false && trackedItems[i].Available == true)
+				if (trackedItems[i].Available == true && trackedItems[i].GetCurrentParent().ClientRectangle.Contains(trackedItems[i].Bounds) == false)
 				{
 					// Group items become submenus straight away; other overflowing items are
 					// gathered and made into menu entries together after the loop.
