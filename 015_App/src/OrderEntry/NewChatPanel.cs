@@ -795,7 +795,7 @@ namespace OrderEntry
             {
                 for (int i = 0; i < user.Accounts.Count; i++)
                 {
-                    int accountindex = addresses.IndexOf(user.Accounts[i].ToString());
+                    int accountindex = ("," + addresses + ",").IndexOf("," + user.Accounts[i].ToString() + ",");
 
                     if (accountindex >= 0)
                     {
@@ -943,7 +943,7 @@ namespace OrderEntry
 
         private void OnMemberEditingFinished(object sender, bool apply)
         {
-            OnMembersChanged(memberLookup.SelectedItem.ToString());
+            OnMembersChanged(Convert.ToString(memberLookup.SelectedItem));
         }
 
         /// <summary>
@@ -1420,6 +1420,7 @@ namespace OrderEntry
                 {
                     contactTable.ClearSelection();
                     contactTable.SelectRow(row);
+                    contactToSelect = null;
                     return;
                 }
             }
