@@ -252,14 +252,22 @@ namespace OrderEntry
         {
             // The brushes are static and shared by every status bar. This replaces them with the
             // current palette's colours and then lets each panel reload its own images.
+            defaultTextBrush?.Dispose();
             defaultTextBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.StatusBar_DefaultTextColor);
+            defaultTextHoverBrush?.Dispose();
             defaultTextHoverBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.StatusBar_DefaultTextHoverColor);
             backgroundBrush = ThemeManager.Current2().ThemePalette.AppWindow_BackgroundColorBrush;
+            dealTicketTitleBrush?.Dispose();
             dealTicketTitleBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.StatusBar_DealTicket_NormalTitleColor);
+            dealTicketTitleHoverBrush?.Dispose();
             dealTicketTitleHoverBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.StatusBar_DealTicket_NormalTitleHoverColor);
+            rejectTitleBrush?.Dispose();
             rejectTitleBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.StatusBar_DealTicket_RejectTitleColor);
+            rejectTitleHoverBrush?.Dispose();
             rejectTitleHoverBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.StatusBar_DealTicket_RejectTitleHoverColor);
+            ideaTitleBrush?.Dispose();
             ideaTitleBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.StatusBar_Trading_Idea_DealTicket_NormalTitleColorBrush);
+            ideaTitleHoverBrush?.Dispose();
             ideaTitleHoverBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.StatusBar_Trading_Idea_DealTicket_NormalTitleHoverColorBrush);
             chatPanel?.LoadImages();
             lockPanel?.LoadImages();
@@ -370,6 +378,15 @@ namespace OrderEntry
             lastPaintBounds = Rectangle.Empty;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                ThemeManager.Current2().GetTimer().Tick -= OnTimer;
+            }
+            base.Dispose(disposing);
+        }
+
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
@@ -436,8 +453,8 @@ namespace OrderEntry
             {
                 NewStatusBarPanelBase p = visiblePanels[i];
                 // Hit testing uses the Bounds set on the last paint and skips panels the user has
-                // hidden. The first match in list order wins.
-                if (p.IsVisible && p.Bounds.Contains(pt))
+                // hidden or that are unavailable. The first match in list order wins.
+                if (p.IsVisible && p.IsAvailable && p.Bounds.Contains(pt))
                 {
                     return p;
                 }

@@ -398,6 +398,15 @@ namespace OrderEntry2
 			ThemeChanged();
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				AppContext2.Instance.GetTimer().Tick -= NewStatusBar_Tick;
+			}
+			base.Dispose(disposing);
+		}
+
 		private void NewStatusBar_Tick(object sender, EventArgs e)
 		{
 			// The clock's time and date texts both lie in the time panel.
@@ -437,6 +446,14 @@ namespace OrderEntry2
 		private static void CreateBrushes()
 		{
 			var colors = AppContext2.Instance.ThemeColors.Colors;
+			defaultTextBrush?.Dispose();
+			defaultTextHoverBrush?.Dispose();
+			dealTicketTitleBrush?.Dispose();
+			dealTicketTitleHoverBrush?.Dispose();
+			rejectTitleBrush?.Dispose();
+			rejectTitleHoverBrush?.Dispose();
+			tradingIdeaTitleBrush?.Dispose();
+			tradingIdeaTitleHoverBrush?.Dispose();
 			defaultTextBrush = new SolidBrush(colors.StatusBar_DefaultTextColor);
 			defaultTextHoverBrush = new SolidBrush(colors.StatusBar_DefaultTextHoverColor);
 			backgroundBrush = colors.AppWindow_BackgroundColorBrush; // the window background, as the other status bar takes it
@@ -617,14 +634,14 @@ namespace OrderEntry2
 			base.OnMouseLeave(e);
 		}
 		/// <summary>
-		/// The first visible panel whose last painted bounds contain the point wins. Before the
+		/// The first visible, drawn panel whose last painted bounds contain the point wins. Before the
 		/// first paint, bounds may not be set.
 		/// </summary>
 		private NewStatusBarPanelBase GetPanelAt(Point pt)
 		{
 			for (var i = 0; i < panels.Count; i++)
 			{
-				if (panels[i].IsVisible && panels[i].Bounds.Contains(pt))
+				if (panels[i].IsVisible && panels[i].CanDraw && panels[i].Bounds.Contains(pt))
 				{
 					return panels[i];
 				}
