@@ -18,14 +18,20 @@ namespace OrderEntry {
                 return dowJonesVisible;
             }
             set {
+                bool wasVisible = dowJonesVisible;
                 dowJonesVisible = value;
                 dowJonesPicture.Visible = dowJonesVisible;
 
-                // Outside future mode, showing the logo removes the first period entry each time
-                // the property is set to true. Repeated sets therefore keep removing items, and
-                // RemoveAt throws if the list is empty.
-                if (dowJonesVisible && !IsFutureMode) {
+                // Outside future mode, showing the logo removes the first period entry when the
+                // property changes to true. RemoveAt throws if the list is empty.
+                if (dowJonesVisible && !wasVisible && !IsFutureMode) {
+                    bool reselect = periodComboBox.SelectedIndex == 0;
+                    periodComboBox.SelectedIndexChanged -= OnPeriodChanged;
                     periodComboBox.Items.RemoveAt(0);
+                    periodComboBox.SelectedIndexChanged += OnPeriodChanged;
+                    if (reselect) {
+                        periodComboBox.SelectedIndex = 0;
+                    }
                 }
             }
         }
@@ -381,6 +387,7 @@ namespace OrderEntry {
 
             // This throws if nothing is selected. FillPeriodItems always selects index 0, so an
             // empty item list passed to it would fail at this point.
+            string previousPeriod = selectedPeriod;
             selectedPeriod = item.value as string;
 
             switch (selectedPeriod) {
@@ -469,8 +476,10 @@ namespace OrderEntry {
                         // In this mode choosing Range resets both picker bounds to the current
                         // user-local time, so the first reload after switching covers a
                         // zero-length span until the user applies a new range.
-                        RangePicker.Value = AppContext2.AppContext.CurrentUser().GetTimeConverter().ConvertFromServer(Utils.GetServerTime(), AppContext2.AppContext.CurrentUser().TimeSettings.DCache);
-                        RangePicker.ToValue = AppContext2.AppContext.CurrentUser().GetTimeConverter().ConvertFromServer(Utils.GetServerTime(), AppContext2.AppContext.CurrentUser().TimeSettings.DCache);
+                        if (previousPeriod != selectedPeriod) {
+                            RangePicker.Value = AppContext2.AppContext.CurrentUser().GetTimeConverter().ConvertFromServer(Utils.GetServerTime(), AppContext2.AppContext.CurrentUser().TimeSettings.DCache);
+                            RangePicker.ToValue = AppContext2.AppContext.CurrentUser().GetTimeConverter().ConvertFromServer(Utils.GetServerTime(), AppContext2.AppContext.CurrentUser().TimeSettings.DCache);
+                        }
 
                         start = RangePicker.Value;
                         end = RangePicker.ToValue;

@@ -381,6 +381,7 @@ namespace OrderEntry2
             // The period key is stored as the combo item's value, not its localized text. The
             // switch below therefore matches the untranslated keys, and an unknown key falls
             // through with the default "now to end of today" bounds.
+            string previousPeriodKey = selectedPeriodKey;
             selectedPeriodKey = comboItem.value as string;
             switch (selectedPeriodKey)
             {
@@ -446,11 +447,13 @@ namespace OrderEntry2
                     }
                 case "panel.selector.DC.FutureMode.Range":
                     flag = true;
-                    // Choosing the future-mode range resets both picker ends to the current
-                    // terminal time before reading them, so any earlier pick is discarded on each
-                    // selection.
-                    RangePicker.Value = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
-                    RangePicker.ToValue = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
+                    // Switching to the future-mode range resets both picker ends to the current
+                    // terminal time before reading them; a later reload keeps the applied range.
+                    if (previousPeriodKey != selectedPeriodKey)
+                    {
+                        RangePicker.Value = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
+                        RangePicker.ToValue = AppContext.Instance.GetSettings().ToLocalTime(Utils.ServerUtcTime, global::Charting.UserSession.Current.DCache);
+                    }
                     dateTime = RangePicker.Value;
                     dateTime2 = RangePicker.ToValue;
                     if (RangePicker.Format == DateTimePickerFormat.Short)
