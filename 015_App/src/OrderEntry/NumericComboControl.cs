@@ -615,8 +615,9 @@ namespace OrderEntry
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				Utils.LogException(ex);
 			}
 		}
 
