@@ -330,8 +330,9 @@ public partial class OptionChainControl : System.Windows.Forms.Control, Localiza
 			optionItem.gpf.RefreshAllCells(optionItem);
 			table.skx();
 		}
-		catch (System.Exception)
+		catch (System.Exception ex)
 		{
+			com.TalnoNor.Trading.util.Utils.__n78510eb8c502b5d74fec6973("OptionChainControl::OnCellEdited::" + ex.Message);
 		}
 	}
 

@@ -360,7 +360,10 @@ namespace OrderEntry2
                 gridItem.Row.RefreshColumns(gridItem);
                 gridChain.RequestRepaint();
             }
-            catch (Exception) { }
+            catch (Exception e)
+            {
+                Utils.LogError("OptionChainControl::Grid_AfterEditItem::" + e.Message);
+            }
         }
 
         private void Grid_Opening(object sender, CancelEventArgs e)
