@@ -214,6 +214,9 @@ namespace OrderEntry {
         {
             base.ThemeChanged();
 
+            this.hoverBackgroundBrush?.Dispose();
+            this.defaultForegroundBrush?.Dispose();
+            this.hoverForegroundBrush?.Dispose();
             this.hoverBackgroundBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.DrawingToolsToolBar_HoverBackgroundColor);
             this.defaultForegroundBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.DrawingToolsToolBar_DefaultForegroundColor);
             this.hoverForegroundBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.DrawingToolsToolBar_HoverForegroundColor);
@@ -269,7 +272,7 @@ namespace OrderEntry {
             {
                 location = new Point(topLeftStripPoint.X + tsButtonBounds.X, topLeftStripPoint.Y + parentStrip.Height + padding);
                 if (location.Y + popupFrom.Height > workingArea.Bottom)
-                    location.Y = topLeftStripPoint.Y - padding;
+                    location.Y = topLeftStripPoint.Y - popupFrom.Height - padding;
             }
             else if (dockSide == DockStyle.Bottom)
             {
@@ -281,7 +284,7 @@ namespace OrderEntry {
             {
                 location = new Point(topLeftStripPoint.X + parentStrip.Width + padding, topLeftStripPoint.Y + tsButtonBounds.Y);
                 if (location.X + popupFrom.Width > workingArea.Right)
-                    location.X = topLeftStripPoint.X - padding;
+                    location.X = topLeftStripPoint.X - popupFrom.Width - padding;
             }
             else // Right
             {

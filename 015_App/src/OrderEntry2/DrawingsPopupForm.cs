@@ -217,7 +217,10 @@ namespace OrderEntry2
         {
             base.ThemeChanged();
             // New brushes are made on each theme change to pick up the theme colours; the earlier
-            // brushes are not disposed.
+            // brushes are disposed first.
+            hoverBackgroundBrush?.Dispose();
+            defaultForegroundBrush?.Dispose();
+            hoverForegroundBrush?.Dispose();
             hoverBackgroundBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DrawingToolsToolBar_HoverBackgroundColor);
             defaultForegroundBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DrawingToolsToolBar_DefaultForegroundColor);
             hoverForegroundBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DrawingToolsToolBar_HoverForegroundColor);
@@ -259,15 +262,13 @@ namespace OrderEntry2
             var buttonBound = tsButton.Bounds;
             Point p;
             // The popup opens on the far side of the docked toolbar and flips to the near side
-            // when it would run past the screen's bottom or right edge. In the flipped Top case
-            // the popup's top sits at the toolbar's top minus padding, so the popup overlaps the
-            // toolbar.
+            // when it would run past the screen's bottom or right edge.
             if (currentDock == DockStyle.Top)
             {
                 p = new Point(screenCoord.X + buttonBound.X, screenCoord.Y + defaultOwner.Height + padding);
                 if (p.Y + popupFrom.Height > screenBound.Bottom)
                 {
-                    p.Y = screenCoord.Y - padding;
+                    p.Y = screenCoord.Y - popupFrom.Height - padding;
                 }
             }
             else if (currentDock == DockStyle.Bottom)
@@ -283,7 +284,7 @@ namespace OrderEntry2
                 p = new Point(screenCoord.X + defaultOwner.Width + padding, screenCoord.Y + buttonBound.Y);
                 if (p.X + popupFrom.Width > screenBound.Right)
                 {
-                    p.X = screenCoord.X - padding;
+                    p.X = screenCoord.X - popupFrom.Width - padding;
                 }
             }
             else
