@@ -90,7 +90,7 @@ namespace OrderEntry
             if (mouseDownPending)
                 holdTicks++;
 
-            if (holdTicks > 2 && mouseDownButton != null)
+            if (holdTicks > 2 && mouseDownButton != null && (mouseDownButton.Tag as DrawingToolbarItem)?.IsToolGroup == true)
             {
                 holdTicks = 0;
                 mouseDownPending = false;
