@@ -204,6 +204,8 @@ namespace OrderEntry
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Name = "OEMarketDataControl";
             this.Size = new System.Drawing.Size(290, 34);
+            mainInfoPanel.ResumeLayout(false);
+            additionalInfoPanel.ResumeLayout(false);
         }
 
         #endregion
