@@ -191,7 +191,7 @@ namespace OrderEntry
 
         /// <summary>
         /// Fills the VWAP row. Any failure inside the calculation is swallowed, and the labels then
-        /// keep their previous text.
+        /// show "-".
         /// </summary>
         private void UpdateVwapLabels()
         {
@@ -207,8 +207,15 @@ namespace OrderEntry
             try
             {
                 Calendar.Instrument2 quotableEntity = instrument;
-                double ask = quotableEntity?.Level1.getAsk(account) ?? double.NaN;
-                double bid = quotableEntity?.Level1.getBid(account) ?? double.NaN;
+                // The same account rule is used in UpdatePriceLabels. The current
+                // account-manager account wins when the panel is highlighted, when
+                // the order already carries an account id, or when no account is
+                // set. Only otherwise is the local account used.
+                Account selectedAccount = highlighted || !string.IsNullOrEmpty(orderProcessor.GetAccountId()) || account == null
+                    ? AppContext2.AppContext.CurrentUser().AccountManager.GetCurrentAccountInfo().Account
+                    : account;
+                double ask = quotableEntity?.Level1.getAsk(selectedAccount) ?? double.NaN;
+                double bid = quotableEntity?.Level1.getBid(selectedAccount) ?? double.NaN;
                 // A NaN or zero Level1 price is replaced by 0. Because of that, the spread check
                 // further down can reject it with "> 0".
                 double buyPrice = ask.IsNaNOrZero(0);
@@ -241,13 +248,6 @@ namespace OrderEntry
                                     volume *= quotableEntity.LotSize;
                                 }
 
-                                // The same account rule is used in UpdatePriceLabels. The current
-                                // account-manager account wins when the panel is highlighted, when
-                                // the order already carries an account id, or when no account is
-                                // set. Only otherwise is the local account used.
-                                Account selectedAccount = highlighted || !string.IsNullOrEmpty(orderProcessor.GetAccountId()) || account == null
-                                    ? AppContext2.AppContext.CurrentUser().AccountManager.GetCurrentAccountInfo().Account
-                                    : account;
                                 var directionInfo = level2Cash.GetDirectionInfo(selectedAccount);
                                 var oppDirectionInfo = level2Cash.GetOppositeDirectionInfo(selectedAccount);
 
@@ -316,7 +316,7 @@ namespace OrderEntry
             }
             catch
             {
-                // ignored
+                vwapSellValue.Text = vwapBuyValue.Text = vwapSpread.Text = "-";
             }
         }
 
@@ -340,6 +340,7 @@ namespace OrderEntry
             {
                 lastQuote = null;
                 quoteDirty = true;
+                return;
             }
 
             // A Quote2 message only marks the VWAP row for recalculation. A Quote1 message

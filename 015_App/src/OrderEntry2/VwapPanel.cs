@@ -223,8 +223,12 @@ namespace OrderEntry2
 			try
 			{
 				var currentOrder = _orderAccessor;
-				var rawAsk = ((currentOrder != null) ? currentOrder.Level1.getAsk(_account) : System.Double.NaN);
-				var rawBid = ((currentOrder != null) ? currentOrder.Level1.getBid(_account) : System.Double.NaN);
+				// Compact mode, an account already set on the order builder, or no local account
+				// all fall back to the primary account; the same rule is used in UpdateQuotePrices
+				// so the top-of-book prices and the VWAP price against one account.
+				var targetAccount = (_isCompact || !string.IsNullOrEmpty(_orderProcessor.AccountName) || _account == null) ? global::Charting.UserSession.Current.GetCurrentUser()?.Account : _account;
+				var rawAsk = ((currentOrder != null) ? currentOrder.Level1.getAsk(targetAccount) : System.Double.NaN);
+				var rawBid = ((currentOrder != null) ? currentOrder.Level1.getBid(targetAccount) : System.Double.NaN);
 				var askValue = Utils.NaNToValue(rawAsk, 0d);
 				var bidValue = Utils.NaNToValue(rawBid, 0d);
 				var dataCache = ((currentOrder != null) ? ((CachedInstrument)currentOrder).DataCache : null);
@@ -243,10 +247,6 @@ namespace OrderEntry2
 							{
 								totalQuantity *= currentOrder.LotSize;
 							}
-							// Compact mode, an account already set on the order builder, or no
-							// local account all fall back to the primary account; the same rule is
-							// used in UpdateQuotePrices so both rows price against one account.
-							var targetAccount = (_isCompact || !string.IsNullOrEmpty(_orderProcessor.AccountName) || _account == null) ? global::Charting.UserSession.Current.GetCurrentUser()?.Account : _account;
 							var buyCostResult = level2Data.GetAskBook(targetAccount);
 							var sellCostResult = level2Data.GetBidBook(targetAccount);
 							// For limit kinds each side is priced from the opposite book side,
