@@ -749,13 +749,14 @@ namespace OrderEntry
             try
             {
                 AppContext.CurrentUser().TradingCache.GetPortfolioManager().DeletePortfolio(portfolio);
-                // If the deletion or the row lookup throws, the exception is swallowed and the
+                // If the deletion or the row lookup throws, the exception is logged and the
                 // table may no longer match the manager.
                 portfoliosTable.RemoveItem(portfoliosTable.Rows.Find((m) => (m.Item as PortfolioGroupItem).Portfolio == portfolio).Item
                     .ItemId);
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.LogException(ex, "PortfolioControl::RemovePortfolio");
             }
             finally
             {
@@ -821,22 +822,23 @@ namespace OrderEntry
                 if (portfoliosTable != null && portfoliosTable.SelectedRows.Count > 0)
                 {
                     // Only the first selected row drives the instrument table when several are
-                    // selected. Any exception while the instrument table is rebuilt is swallowed
-                    // here, and that also skips the update to the lookup button.
+                    // selected. Any exception while the instrument table is rebuilt is logged
+                    // here.
                     CurrentPortfolio = (portfoliosTable.SelectedRows[0].Item as PortfolioGroupItem).Portfolio;
                 }
                 else
                 {
                     CurrentPortfolio = null;
                 }
-
-                // Instruments can be added from the lookup button only while a portfolio is
-                // selected.
-                lookupButton.Enabled = CurrentPortfolio != null;
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.LogException(ex, "PortfolioControl::PortfoliosTable_SelectedRowsChanged");
             }
+
+            // Instruments can be added from the lookup button only while a portfolio is
+            // selected.
+            lookupButton.Enabled = CurrentPortfolio != null;
         }
 
         private void PortfoliosTable_ColumnsChanged(object sender, System.EventArgs e)

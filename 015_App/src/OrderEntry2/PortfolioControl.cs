@@ -721,12 +721,13 @@ namespace OrderEntry2
 			try
 			{
 				global::Charting.UserSession.Current.Portfolios().Unregister(portfolio);
-				// The row is matched by portfolio reference. Any exception here is swallowed, so a
+				// The row is matched by portfolio reference. Any exception here is logged, and a
 				// missing row leaves the list unchanged.
 				portfoliosTable.RemoveRow(portfoliosTable.Rows.Find(m => (m.Item as PortfolioTableItem).Portfolio == portfolio).Item.ItemId);
 			}
-			catch
+			catch (Exception x)
 			{
+				com.TalnoNor.Trading.util.Utils.LogException(x, "PortfolioControl::RemovePortfolio");
 			}
 			finally
 			{
@@ -787,12 +788,14 @@ namespace OrderEntry2
 				{
 					SelectedPortfolio = null;
 				}
-
-				// Adding from the list button needs a selected portfolio.
-				listButton.Enabled = SelectedPortfolio != null;
 			}
-			catch
-			{ }
+			catch (Exception x)
+			{
+				com.TalnoNor.Trading.util.Utils.LogException(x, "PortfolioControl::OnPortfolioSelectionChanged");
+			}
+
+			// Adding from the list button needs a selected portfolio.
+			listButton.Enabled = SelectedPortfolio != null;
 		}
 		private void OnPortfoliosReset(object sender, EventArgs e)
 		{
