@@ -72,9 +72,10 @@ namespace OrderEntry
         }
         public void Dispose()
         {
-            // Unsubscribes from the legs _instrument holds at disposal time.
-            foreach (var instr in _instrument.Instruments)
-                instr?.UnsubscribeListener(this, QuoteEvent.Quote);
+            // Unsubscribes from the legs tracked at the last subscription refresh.
+            if (_instruments != null)
+                foreach (var instr in _instruments)
+                    instr?.UnsubscribeListener(this, QuoteEvent.Quote);
         }
         public virtual int ColumnCount()
         {
