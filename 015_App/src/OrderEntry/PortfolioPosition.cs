@@ -40,7 +40,7 @@ namespace OrderEntry
 		{
 			get
 			{
-				return base.Amount;
+				return (base.BuySell == 10001) ? (0.0 - base.Amount) : base.Amount;
 			}
 			set
 			{
