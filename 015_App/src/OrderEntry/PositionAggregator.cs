@@ -310,8 +310,8 @@ namespace OrderEntry {
             _sellAmount = buyAmount;
             _sellValue = IsSellSide ? sellUSDAmountLive : buyUSDAmountLive;
             _buyValue = IsSellSide ? newTotalSellSumByPos : newTotalBuySumByPos;
-            _buyPositionSize = netBuySum * (isBond ? 1 : instrument.LotSize);
-            _sellPositionSize = netSellSum * (isBond ? 1 : instrument.LotSize);
+            _buyPositionSize = netBuySum * (isBond || instrument == null ? 1 : instrument.LotSize);
+            _sellPositionSize = netSellSum * (isBond || instrument == null ? 1 : instrument.LotSize);
             _strikePrice = instrument != null && instrument.StrikePrice > 0 ? instrument.StrikePrice : 0;
             // Expiry is set only for dates after year 2000, adjusted by the session settings.
             // Otherwise it is MinValue.
