@@ -165,10 +165,12 @@ namespace OrderEntry {
 			// is a small triangle 5 to 10 pixels left of the label, from y+5 to y+11.
 			if (selected && _compactLayout)
 			{
-				GraphicsPath gPath = new GraphicsPath();
-
-				gPath.AddPolygon(new Point[] { new Point(ptnlabel_propertyTextLabel.Bounds.X - 10, ptnlabel_propertyTextLabel.Bounds.Y + 5), new Point(ptnlabel_propertyTextLabel.Bounds.X - 5, ptnlabel_propertyTextLabel.Bounds.Y + 8), new Point(ptnlabel_propertyTextLabel.Bounds.X - 10, ptnlabel_propertyTextLabel.Bounds.Y + 11) });
-				e.Graphics.FillPath(new SolidBrush(Color.FromArgb(54, 177, 238)), gPath);
+				using (GraphicsPath gPath = new GraphicsPath())
+				using (SolidBrush brush = new SolidBrush(Color.FromArgb(54, 177, 238)))
+				{
+					gPath.AddPolygon(new Point[] { new Point(ptnlabel_propertyTextLabel.Bounds.X - 10, ptnlabel_propertyTextLabel.Bounds.Y + 5), new Point(ptnlabel_propertyTextLabel.Bounds.X - 5, ptnlabel_propertyTextLabel.Bounds.Y + 8), new Point(ptnlabel_propertyTextLabel.Bounds.X - 10, ptnlabel_propertyTextLabel.Bounds.Y + 11) });
+					e.Graphics.FillPath(brush, gPath);
+				}
 			}
 		}
 		
