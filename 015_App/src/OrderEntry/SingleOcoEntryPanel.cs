@@ -40,6 +40,7 @@ namespace OrderEntry
 		private DateTime expireTimeValue;
 		private bool ocoEnabled;
 		private bool isFirstPlacement;
+		private Control subscribedParent;
 		public event EventHandler OcoCheckedChanged;
 		public bool PanelVisible
 		{
@@ -177,8 +178,9 @@ namespace OrderEntry
 					ExpireTime = defaultDateTime;
 				}
 			}
-			catch (Exception)
+			catch (Exception exception)
 			{
+				Utils.LogException(exception);
 			}
 			finally
 			{
@@ -223,7 +225,7 @@ namespace OrderEntry
 			}
 			int num = 10;
 			quantityCombo.Location = new System.Drawing.Point(Padding.Left, Padding.Top);
-			((Control)tifCombo).Location = new System.Drawing.Point(quantityCombo.Right + (ocoEnabled ? num : 0), Padding.Top);
+			((Control)tifCombo).Location = new System.Drawing.Point(quantityCombo.Right + num, Padding.Top);
 			orderModePanel.Location = new System.Drawing.Point(((Control)tifCombo).Right + (ocoEnabled ? num : 0), Padding.Top);
 			// In single-order mode the mode panel collapses to zero width and the gaps around it
 			// are dropped, so the settings button sits right after the TIF combo.
@@ -240,10 +242,10 @@ namespace OrderEntry
 			using GraphicsPath graphicsPath = new GraphicsPath();
 			// Rounded 7 px corners are built from arcs and become the control's Region, clipping
 			// both painting and hit-testing; it is rebuilt on every resize.
-			graphicsPath.AddArc(r.X, r.Y, num, num, 180f, 100f);
-			graphicsPath.AddArc(r.X + r.Width - num, r.Y, num, num, 270f, 100f);
+			graphicsPath.AddArc(r.X, r.Y, num, num, 180f, 90f);
+			graphicsPath.AddArc(r.X + r.Width - num, r.Y, num, num, 270f, 90f);
 			graphicsPath.AddArc(r.X + r.Width - num, r.Y + r.Height - num, num, num, 0f, 90f);
-			graphicsPath.AddArc(r.X, r.Y + r.Height - num, num, num, 90f, 100f);
+			graphicsPath.AddArc(r.X, r.Y + r.Height - num, num, num, 90f, 90f);
 			graphicsPath.CloseAllFigures();
 			Region = new System.Drawing.Region(graphicsPath);
 			Invalidate();
@@ -340,6 +342,11 @@ namespace OrderEntry
 			// Re-parenting triggers a fresh centred placement on the next reposition.
 			isFirstPlacement = true;
 			BringToFront();
+			if (subscribedParent != null)
+			{
+				subscribedParent.ClientSizeChanged -= Parent_ClientSizeChanged;
+			}
+			subscribedParent = base.Parent;
 			if (base.Parent != null)
 			{
 				base.Parent.ClientSizeChanged += Parent_ClientSizeChanged;
@@ -465,10 +472,11 @@ namespace OrderEntry
 				empty.Y = ((ChartPane)chart.MainPane).Bounds.Y;
 				// Usable width is the narrower of the main pane and the parent, less the left and
 				// right price-scale widths, so the strip never covers either scale.
-				empty.Width = Math.Min(((ChartPane)chart.MainPane).Bounds.Width, base.Parent.ClientRectangle.Width) - layoutInfo.LeftWidth - layoutInfo.RightWidth;
+				empty.Width = Math.Min(((ChartPane)chart.MainPane).Bounds.Width, base.Parent?.ClientRectangle.Width ?? ((ChartPane)chart.MainPane).Bounds.Width) - layoutInfo.LeftWidth - layoutInfo.RightWidth;
 				// Height stops at the top of the price-scale sub-pane when there is one, otherwise
 				// at the chart's client height, and never goes past the parent's height.
-				empty.Height = Math.Min(priceScalePane?.Bounds.Top ?? ((Control)chart).ClientRectangle.Height, base.Parent.ClientRectangle.Height);
+				int paneHeight = priceScalePane?.Bounds.Top ?? ((Control)chart).ClientRectangle.Height;
+				empty.Height = Math.Min(paneHeight, base.Parent?.ClientRectangle.Height ?? paneHeight);
 			}
 			else if (base.Parent != null)
 			{
