@@ -1149,11 +1149,11 @@ namespace OrderEntry {
                 riskOrderType = 10030;
                 trailingOffset = ((IPosition)this.sourceOrder).TrailingOffset;
             }
-            // The spread is looked up only for trailing stops on order type 10031. A position
-            // quotes from its own instrument, account, type and side, and reads the spread of the
+            // The spread is looked up only for trailing stops on order type 10031 or on a position.
+            // A position quotes from its own instrument, account, type and side, and reads the spread of the
             // opposite book to the one a new order would use. -1 tells the risk calculation that
             // no spread was found.
-            if (this.TrailingStopEnabled && riskOrderType == 10031) {
+            if (this.TrailingStopEnabled && (flag || riskOrderType == 10031)) {
                 Instrument2 quoteInstrument = flag ? this.sourceOrder.GetInstrument() : this.instrument;
                 Account quoteAccount = flag ? this.sourceOrder.GetAccount() : this.account;
                 int quoteOrderType = flag ? this.sourceOrder.GetOrderType() : riskOrderType;
