@@ -409,7 +409,7 @@ namespace OrderEntry
             // A row that is still partly filled has not yet added its 29 pixels, so they are added
             // here before the buttons; with no optional controls the buttons sit straight under
             // the grid.
-            paddingDelta = rowY + (anyRowPlaced ? 29 : 0);
+            paddingDelta = rowY + (anyRowPlaced && initdTblCellsCol != 0 ? 29 : 0);
 
             // Trading buttons
             if (buyButton != null)
