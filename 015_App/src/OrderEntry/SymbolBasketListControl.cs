@@ -107,7 +107,10 @@ namespace OrderEntry
                 var items = BuildListItems();
                 SetItems(items);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                com.TalnoNor.Trading.util.Utils.LogException(ex, "SymbolBasketListControl::Repopulate");
+            }
 		}
 
         public void OnListRenamed(string oldName, string newName)

@@ -145,9 +145,9 @@ namespace OrderEntry2
                         SelectedListName = api.ToString();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                com.TalnoNor.Trading.util.Utils.LogException(ex, "SymbolBasketOrderList::Repopulate");
             }
         }
 
