@@ -268,7 +268,7 @@ namespace OrderEntry
             // capped at the parent's height, so a longer list scrolls.
             _floatingCatalogForm.MaximumSize = new Size(
                 _floatingCatalogForm.catalogWindow.Width + _floatingCatalogForm.scrollPanel.GetScrollBar().Width + 10, parent.Height);
-            _floatingCatalogForm.Location = parent.PointToScreen(new Point(parent.Top, parent.Left));
+            _floatingCatalogForm.Location = parent.PointToScreen(new Point(parent.Left, parent.Top));
 
             _floatingCatalogForm.BackColor = ThemeManager.Current2().ThemePalette.XmppChatUserPanelColor;
 
