@@ -136,6 +136,12 @@ namespace OrderEntry
 		
 		public void ThemeChanged()
 		{
+			if (this.backBrush != null)
+				this.backBrush.Dispose();
+			if (this.borderPen != null)
+				this.borderPen.Dispose();
+			if (this.textBrush != null)
+				this.textBrush.Dispose();
 			this.backBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.DiagramBackColor);
 			this.borderPen = new Pen(Color.Black);
 			// The bar color is set only on the first call, so a later theme change leaves it
@@ -144,6 +150,21 @@ namespace OrderEntry
 				this.barBrush = new SolidBrush(Color.FromArgb(0x77,0x33,0xc0));
 			this.textFont = ThemeManager.Current2().ThemePalette.Font_12px_bold;
 			this.textBrush = new SolidBrush(ThemeManager.Current2().ThemePalette.DiagramFontColor);
+		}
+		
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing) {
+				if (this.backBrush != null)
+					this.backBrush.Dispose();
+				if (this.borderPen != null)
+					this.borderPen.Dispose();
+				if (this.textBrush != null)
+					this.textBrush.Dispose();
+				if (this.barBrush != null)
+					this.barBrush.Dispose();
+			}
+			base.Dispose(disposing);
 		}
 	}
 }

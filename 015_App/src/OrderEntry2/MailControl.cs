@@ -554,6 +554,9 @@ namespace OrderEntry2
 
         public void ThemeChanged()
         {
+            backBrush?.Dispose();
+            borderPen?.Dispose();
+            textBrush?.Dispose();
             backBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DiagramBackColor);
             borderPen = new Pen(Color.Black);
 
@@ -565,6 +568,18 @@ namespace OrderEntry2
             }
             textFont = AppContext2.Instance.GetFonts().GetDefaultFont();
             textBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.DiagramFontColor);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                backBrush?.Dispose();
+                borderPen?.Dispose();
+                textBrush?.Dispose();
+                barBrush?.Dispose();
+            }
+            base.Dispose(disposing);
         }
     }
 }
