@@ -67,6 +67,16 @@ namespace OrderEntry2
                 return MeasurePairSize(gr, font, firstValue, secondValue);
             }
 
+            // Zero size means this renderer will not draw the value. This matches when
+            // TryDrawFormattedText returns false.
+            string firstFormattedValue, secondFormattedValue;
+            SolidBrush firstValueBrush, secondValueBrush;
+            if (!TryGetColoredValue(valueId, out firstFormattedValue, out secondFormattedValue, out firstValueBrush, out secondValueBrush, useAlternativeColoring) &&
+                GetValueBrush(valueId, useAlternativeColoring) == null)
+            {
+                return SizeF.Empty;
+            }
+
             return MeasureSingleSize(gr, font, firstValue, useAlternativeColoring);
         }
 
@@ -85,10 +95,9 @@ namespace OrderEntry2
                 SolidBrush firstValueBrush, secondValueBrush, slashBrush;
                 GetPairBrushes(valueId, out firstValueBrush, out secondValueBrush, out slashBrush, useAlternativeColoring);
 
-                // The partner value is drawn first in bold, followed by the slash and then the
-                // primary value. This order is the reverse of MeasurePairSize, so the measured
-                // width can differ from the drawn width.
-                DrawPair(gr, font, cellRect, secondValue, firstValue, format, secondValueBrush, slashBrush, firstValueBrush);
+                // The primary value is drawn first in bold, followed by the slash and then the
+                // partner value, in the same order as MeasurePairSize.
+                DrawPair(gr, font, cellRect, firstValue, secondValue, format, firstValueBrush, slashBrush, secondValueBrush);
                 return true;
             }
 
@@ -174,12 +183,19 @@ namespace OrderEntry2
                 return SizeF.Empty;
             }
 
-            StringFormat stringFormatForMeasure = (StringFormat)StringFormat.GenericTypographic.Clone();
-            stringFormatForMeasure.SetMeasurableCharacterRanges(new CharacterRange[] { new CharacterRange(0, text.Length) });
-            var rectangleForMeasure = new RectangleF(0, 0, int.MaxValue, int.MaxValue);
-            RectangleF boundsFirstAng = (gr.MeasureCharacterRanges(text, font, rectangleForMeasure, stringFormatForMeasure)[0]).GetBounds(gr);
+            using (StringFormat stringFormatForMeasure = (StringFormat)StringFormat.GenericTypographic.Clone())
+            {
+                stringFormatForMeasure.SetMeasurableCharacterRanges(new CharacterRange[] { new CharacterRange(0, text.Length) });
+                var rectangleForMeasure = new RectangleF(0, 0, int.MaxValue, int.MaxValue);
+                Region[] regions = gr.MeasureCharacterRanges(text, font, rectangleForMeasure, stringFormatForMeasure);
+                RectangleF boundsFirstAng = regions[0].GetBounds(gr);
+                foreach (Region region in regions)
+                {
+                    region.Dispose();
+                }
 
-            return new SizeF(boundsFirstAng.Width, boundsFirstAng.Height);
+                return new SizeF(boundsFirstAng.Width, boundsFirstAng.Height);
+            }
         }
 
         private SizeF MeasurePairSize(Graphics gr, Font font, string firstValue, string secondValue)
@@ -205,20 +221,13 @@ namespace OrderEntry2
         }
 
         /// <summary>
-        /// Zero size means this renderer will not draw the value. This matches when
-        /// TryDrawFormattedText returns false, except that the brush lookup here receives the
-        /// formatted text rather than the id.
+        /// Measures a single value plus padding. The caller decides whether the value is drawn.
         /// </summary>
         private SizeF MeasureSingleSize(Graphics gr, Font font, string value, bool isForWidget)
         {
-            if (GetValueBrush(value, isForWidget) != null)
-            {
-                SizeF valueSize = MeasureText(gr, value, font, StringFormat.GenericTypographic);
+            SizeF valueSize = MeasureText(gr, value, font, StringFormat.GenericTypographic);
 
-                return new SizeF(valueSize.Width + 10f, valueSize.Height + 5f);
-            }
-
-            return SizeF.Empty;
+            return new SizeF(valueSize.Width + 10f, valueSize.Height + 5f);
         }
 
         private void DrawPair(
