@@ -66,7 +66,12 @@ namespace OrderEntry2
             // through Invoke.
             if (InvokeRequired)
             {
-                Invoke(new Action(() => { OnCountdownTick(state); }));
+                try
+                {
+                    Invoke(new Action(() => { OnCountdownTick(state); }));
+                }
+                catch (ObjectDisposedException) { }
+                catch (InvalidOperationException) { }
                 return;
             }
 
