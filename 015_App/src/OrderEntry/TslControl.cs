@@ -516,6 +516,7 @@ namespace OrderEntry
             this.strategyListPanel.ResumeLayout(false);
             this.strategyListLabelPanel.ResumeLayout(false);
             this.addStrategyButtonPanel.ResumeLayout(false);
+            this.strategyListLabel.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.addStrategyButton)).EndInit();
             this.mainFillPanel.ResumeLayout(false);
             this.topPanel.ResumeLayout(false);
