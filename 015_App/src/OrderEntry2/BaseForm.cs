@@ -118,7 +118,7 @@ namespace OrderEntry2
                     Activate();
                     // Captured before the hit test starts a move or resize, so drag offsets are
                     // measured from this point.
-                    dragOrigin = cursorPosition;
+                    dragOrigin = new Point((int)(short)Win32Helper.LOWORD((int)m.LParam) - Left, (int)(short)Win32Helper.HIWORD((int)m.LParam) - Top);
                     if (OnNCHitTest((int)m.WParam))
                     {
                         // Returning true keeps NCLBUTTONDOWN from the base, so Windows' own
@@ -295,8 +295,8 @@ namespace OrderEntry2
             // Y+Height. X=21 means no left or top target within range yet.
             resizeSnap.X = stickDistance + 1;
             resizeSnap.Y = stickDistance + 1;
-            resizeSnap.Height = 0;
-            resizeSnap.Width = 0;
+            resizeSnap.Height = stickDistance + 1;
+            resizeSnap.Width = stickDistance + 1;
 
             foreach (Rectangle rectTo in stickTargets)
                 MakeStickyAffectResize(rectTo, true);
@@ -379,9 +379,9 @@ namespace OrderEntry2
 
                 if ((resizeDirection & ResizeDirection.Bottom) == ResizeDirection.Bottom)
                 {
-                    if (Math.Abs(workingBounds.Bottom - toRect.Top) <= Math.Abs(resizeSnap.Bottom) & bInsideStick)
+                    if (Math.Abs(workingBounds.Bottom - toRect.Top) <= Math.Abs(resizeSnap.Height) & bInsideStick)
                         resizeSnap.Height = toRect.Top - workingBounds.Bottom;
-                    else if (Math.Abs(workingBounds.Bottom - toRect.Bottom) <= Math.Abs(resizeSnap.Bottom))
+                    else if (Math.Abs(workingBounds.Bottom - toRect.Bottom) <= Math.Abs(resizeSnap.Height))
                         resizeSnap.Height = toRect.Bottom - workingBounds.Bottom;
                 }
             }
@@ -389,9 +389,9 @@ namespace OrderEntry2
             {
                 if ((resizeDirection & ResizeDirection.Right) == ResizeDirection.Right)
                 {
-                    if (Math.Abs(workingBounds.Right - toRect.Left) <= Math.Abs(resizeSnap.Right) & bInsideStick)
+                    if (Math.Abs(workingBounds.Right - toRect.Left) <= Math.Abs(resizeSnap.Width) & bInsideStick)
                         resizeSnap.Width = toRect.Left - workingBounds.Right;
-                    else if (Math.Abs(workingBounds.Right - toRect.Right) <= Math.Abs(resizeSnap.Right))
+                    else if (Math.Abs(workingBounds.Right - toRect.Right) <= Math.Abs(resizeSnap.Width))
                         resizeSnap.Width = toRect.Right - workingBounds.Right;
                 }
                 if ((resizeDirection & ResizeDirection.Left) == ResizeDirection.Left)
