@@ -602,6 +602,7 @@ namespace OrderEntry
                 this.collapsedContent.Height = collapsedContent.Height;
                 this.collapsedContent.Cursor = Cursors.Default;
                 Controls.Add(this.collapsedContent);
+                this.collapsedContent.Visible = false;
                 hasCollapsedContent = true;
                 Cursor = Cursors.Hand;
             }

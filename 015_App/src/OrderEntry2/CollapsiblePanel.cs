@@ -128,6 +128,7 @@ namespace OrderEntry2
                 notCollapsingPanel.Height = collapsedContent.Height;
                 notCollapsingPanel.Cursor = Cursors.Default;
 				this.Controls.Add(notCollapsingPanel);
+                notCollapsingPanel.Visible = false;
                 SubPanelExist = true;
                 Cursor = Cursors.Hand;
             }
@@ -149,6 +150,22 @@ namespace OrderEntry2
             ThemeChanged();
 
             Title = "Header";
+        }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && borderPen != null)
+            {
+                borderPen.Dispose();
+                collapsedBorderPen.Dispose();
+                headerBrush.Dispose();
+                headerHoverBrush.Dispose();
+                headerPen.Dispose();
+                headerHoverPen.Dispose();
+                headerBorderPen.Dispose();
+                headerTextColor.Dispose();
+                headerHoverTextColor.Dispose();
+            }
+            base.Dispose(disposing);
         }
         protected override void OnMouseClick(MouseEventArgs e)
         {
