@@ -268,6 +268,7 @@ namespace OrderEntry2
             // Rows are mirrored in right-to-left: the ask/buy group goes above the middle
             // separator in left-to-right layouts and below it in right-to-left ones. Each button
             // takes 34px (26 tall plus 8 gap).
+            int cancelTop = _LocationY, cancelBottom = _LocationY;
             if (Utils.IsRightToLeft == false)
             {
                 if (lb_AddAsk == true)
@@ -280,6 +281,7 @@ namespace OrderEntry2
                     sellAskButton.Bounds = new Rectangle(_XGrid, _LocationY, _RightWidth, 26);
                     _LocationY += 34;
                 }
+                cancelTop = _LocationY;
                 if (lb_Buy == true)
                 {
                     buyMarketButton.Bounds = new Rectangle(_XGrid, _LocationY, _RightWidth, 26);
@@ -317,6 +319,7 @@ namespace OrderEntry2
                     addBidButton.Bounds = new Rectangle(_XGrid, _LocationY, _RightWidth, 26);
                     _LocationY += 34;
                 }
+                cancelBottom = _LocationY;
             }
             else
             {
@@ -355,6 +358,7 @@ namespace OrderEntry2
                     buyMarketButton.Bounds = new Rectangle(_XGrid, _LocationY, _RightWidth, 26);
                     _LocationY += 34;
                 }
+                cancelBottom = _LocationY;
                 if (lb_SellAsk == true)
                 {
                     sellAskButton.Bounds = new Rectangle(_XGrid, _LocationY, _RightWidth, 26);
@@ -394,9 +398,9 @@ namespace OrderEntry2
                 cancelRequestButton.Bounds = new Rectangle(_LeftWidth + tmpW + 2, 0, tmpW - 4, 25);
 
                 cancelRequestButton.Visible = true;
-                // The cancel overlay spans from the buy market button top to the add bid button
-                // bottom; both must be non-null here and should have been laid out this pass.
-                cancelRequestPanel.Bounds = new Rectangle(0, buyMarketButton.Top, _Height, addBidButton.Bottom - buyMarketButton.Top);
+                // The cancel overlay spans the rows from the buy market row to the add bid row,
+                // in either layout direction, as laid out this pass.
+                cancelRequestPanel.Bounds = new Rectangle(0, cancelTop, _Height, cancelBottom - cancelTop);
                 cancelRequestPanel.Visible = !cancelInProgress;
                 _LocationY += (cancelInProgress==true? 0 : _HeightGrid + _AdditionalSpace);
             }
@@ -475,9 +479,9 @@ namespace OrderEntry2
                 }
             }
 
-            // Reports the current Height, not _LocationY, so the computed layout height does not
-            // change the reported size here.
-            RaiseHeightChanged(new Size(_Height + 2, Height));
+            // Reports the computed layout height, _LocationY, so the reported size follows the
+            // rows laid out here.
+            RaiseHeightChanged(new Size(_Height + 2, _LocationY));
         }
 
 		#endregion
