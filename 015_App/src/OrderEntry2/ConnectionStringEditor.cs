@@ -142,7 +142,7 @@ namespace OrderEntry2
         {
             // An empty field shows an error dialog and stops, so the handler is never called with
             // an empty address.
-            if (String.IsNullOrEmpty(ConnectionTextBox.Text))
+            if (String.IsNullOrWhiteSpace(ConnectionTextBox.Text?.Trim().Trim(',')))
             {
                 AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.testConnection.HostNameEmpty"), this.Text);
                 return;
