@@ -50,7 +50,7 @@ namespace OrderEntry2 {
 
     public bool IsExpanded {
       get {
-        return isCollapsed;
+        return !isCollapsed;
       }
     }
 
