@@ -96,7 +96,7 @@ namespace OrderEntry2
             {
                 holdTicks = 0;
                 isMouseDown = false;
-                PopupOpenedByHold = true;
+                PopupOpenedByHold = (pressedButton.Tag as DrawingToolbarButton)?.IsGroup == true;
                 ShowPopupFor(pressedButton);
             }
         }
