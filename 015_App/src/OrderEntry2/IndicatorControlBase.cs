@@ -130,13 +130,13 @@ namespace OrderEntry2
 
         /// <summary>
         /// Both children are centred vertically. The lookup stays at the left edge and the button
-        /// is placed against Right.
+        /// is placed against the right edge.
         /// </summary>
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
             ((Control)accountLookup).Location = new Point(0, Height / 2 - ((Control)accountLookup).Height / 2);
-            ((Control)linkButton).Location = new Point(Right - ((Control)linkButton).Width, Height / 2 - ((Control)linkButton).Height / 2);
+            ((Control)linkButton).Location = new Point(Width - ((Control)linkButton).Width, Height / 2 - ((Control)linkButton).Height / 2);
         }
 
         private void OnLinkButtonCheckedChanged()
@@ -465,8 +465,11 @@ namespace OrderEntry2
             // brush still follows only the checked state.
             Image image = ((isHovered || isChecked) ? CheckedImage : NormalImage);
             Brush background = (isChecked ? CheckedBrush : NormalBrush);
-            DrawButton(e.Graphics, image, background, null, null,
-                ButtonText, ClientRectangle, Font);
+            using (SolidBrush foreground = BrushFactory.CreateSolidBrush(ForeColor))
+            {
+                DrawButton(e.Graphics, image, background, foreground, null,
+                    ButtonText, ClientRectangle, Font);
+            }
         }
 
         protected override void OnClick(EventArgs e)
