@@ -154,12 +154,16 @@ namespace OrderEntry2
         private bool disposed = false; // To detect redundant calls
 
         /// <summary>
-        /// Holds no unmanaged resources; this only records that disposal happened.
+        /// Releases the cloned string format and records that disposal happened.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             if (!disposed)
             {
+                if (disposing)
+                {
+                    textFormat?.Dispose();
+                }
                 disposed = true;
             }
         }
