@@ -54,9 +54,11 @@ namespace OrderEntry2
                 {
                     ((IStatefulImage)_labeledControl).StateChanged -= SettingHaveThemeChanged_StateChanged;
                     this.Controls.Remove(_control);
+                    _control = null;
+                    _labeledControl = null;
                 }
-                // Assigning null only removes the old control; the _control and _labeledControl
-                // fields keep their old values.
+                // Assigning null only removes the old control and clears the _control and
+                // _labeledControl fields.
                 if (value != null)
                 {
                     _control = value;
@@ -70,6 +72,7 @@ namespace OrderEntry2
                     // height after ResizeLabel runs from OnSizeChanged.
                     _pictureBox.Height = panelBorder.Height - 1;
                     ((IStatefulImage)_labeledControl).StateChanged += SettingHaveThemeChanged_StateChanged;
+                    ResizeLabel();
                 }
             }
         }
@@ -200,6 +203,7 @@ namespace OrderEntry2
                 // once set.
                 if (value != null)
                 {
+                    _customLabelBrush?.Dispose();
                     _customLabelBrush = new SolidBrush((Color)value);
                     panelBorder.Invalidate();
                 }
@@ -319,7 +323,7 @@ namespace OrderEntry2
             {
                 return;
             }
-            _labeledControl.OnLabelClick();
+            _labeledControl?.OnLabelClick();
             panelBorder.Invalidate();
         }
 
@@ -328,7 +332,7 @@ namespace OrderEntry2
         private void PanelBorder_Paint(object sender, PaintEventArgs e)
         {
             // A label width of zero or less draws nothing, not even the background.
-            if (this._left <= 0)
+            if (this._left <= 0 || _labeledControl == null)
             {
                 return;
             }
@@ -425,9 +429,13 @@ namespace OrderEntry2
         /// </summary>
         private void ResizeLabel()
         {
-            // ResizeLabel dereferences _control, so resizing before Content is set throws.
+            // Before Content is set only the overlay is sized.
             panelBorder.Size = new Size(ContentLeft + _left, this.Height);
             panelBorder.Invalidate();
+            if (_control == null)
+            {
+                return;
+            }
             if (Width < _width)
             {
                 _control.Location = new Point(0, 0);
@@ -473,6 +481,10 @@ namespace OrderEntry2
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                _customLabelBrush?.Dispose();
             }
             base.Dispose(disposing);
         }
