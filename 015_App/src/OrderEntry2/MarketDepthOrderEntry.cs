@@ -259,7 +259,7 @@ namespace OrderEntry2
 
 	            // Leaves space for one 25 px row plus 2 px when buy/sell labels or an allowed,
 	            // visible product combo box take the row above.
-	            row4 = row2 + ((showBuySellLabels || (productComboBox.Visible && IsProductAllowed)) ? (25 + 2) : 2);
+	            row4 = row2 + ((showBuySellLabels || (accountComboBox.Items.Count > 0 && orderModel.GetPanelLayout() == AccountProductCombosLayout && IsProductAllowed)) ? (25 + 2) : 2);
 	            row5 = bounds.Y;
 	            row6 = row4 + 25 + 2;
 	        }
