@@ -204,7 +204,7 @@ namespace OrderEntry
 			// for orders this line relies on orderPosition being an Order whenever isPosition is
 			// false.
 			int orderType = isPosition ? 10031 : order.GetOrderType();
-			advancedOrderType = global::Charting.UserSession.Current.OrderTypes.FindOrderType(orderType).CreateAdvanced();
+			advancedOrderType = global::Charting.UserSession.Current.OrderTypes.FindOrderType(orderType)?.CreateAdvanced();
 			
 			if (advancedOrderType != null)
 			{
@@ -1063,7 +1063,22 @@ namespace OrderEntry
 			// Waiting and releasing at once makes order updates block while a modify request is in
 			// flight, so a fill or cancel that arrives mid-send is checked only after requestState
 			// has been updated by that send.
-			sendLock.Wait();
+			// On the UI thread a busy lock is waited for on a worker, because the send's
+			// continuation that releases it needs the UI thread.
+			if (InvokeRequired)
+			{
+				sendLock.Wait();
+			}
+			else if (!sendLock.Wait(0))
+			{
+				Task.Run(() =>
+				{
+					sendLock.Wait();
+					sendLock.Release();
+					OnOrderChanged(sender, order);
+				});
+				return;
+			}
 			sendLock.Release();
 
 			// Only a change to this exact order counts, and only while no request from this panel

@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 using LorbeVik.Cache.Routing;
@@ -240,7 +241,7 @@ namespace OrderEntry2
 
             // The cached order type is cloned so SetOrder and LoadFromOrder below do not change
             // the shared cache entry.
-            this.currentOrderType = AppContext2.AppContext.CurrentUser().Cache.OrderTypes.Get(order_type).Clone();
+            this.currentOrderType = AppContext2.AppContext.CurrentUser().Cache.OrderTypes.Get(order_type)?.Clone();
 
             if (this.currentOrderType != null)
             {
@@ -359,8 +360,9 @@ namespace OrderEntry2
             // existing SL/TP orders and the configured levels.
             UpdateSlTpDefaults(false, false, 0);
 
-            // The market price colour follows the closing side: for a position the side is
-            // flipped, so a buy position shows the sell colour.
+            // The market price colour follows the quote shown, the closing side for a position
+            // (its side flipped): the bid, shown for a sell or a buy position, takes the buy
+            // colour and the ask the sell colour, as the chart's bid and ask lines do.
             if ((this.currentOrder is IPosition ? (this.currentOrder.GetSide() == 10000 ? 10001 : 10000) : this.currentOrder.GetSide()) == 10001)
                 this.marketPriceValue.CustomForeColor = ThemeManager.Current2().ThemePalette.BuyColor;
             else
@@ -1348,7 +1350,20 @@ namespace OrderEntry2
         {
             // Wait-then-release acts as a barrier: this handler does not inspect the order while a
             // modify request is in flight, so the form is not closed under a running send.
-            modifySemaphore.Wait();
+            if (this.InvokeRequired)
+            {
+                modifySemaphore.Wait();
+            }
+            else if (!modifySemaphore.Wait(0))
+            {
+                Task.Run(() =>
+                {
+                    modifySemaphore.Wait();
+                    modifySemaphore.Release();
+                    OnOrderChanged(sender, order);
+                });
+                return;
+            }
             modifySemaphore.Release();
 
             // Only the exact cached instance counts; a different object with the same order number
