@@ -30,9 +30,14 @@ namespace OrderEntry2
             order.setMamGroupMode(ShowMAMGroupName);
             order.setGroupId(currentOrder.getGroupId());
             // A non-position order, or one without an open price, sends 0 as its open price.
-            order.setOpenPrice(Utils.GetValueOrDefault((currentOrder as IPosition).getOpenPrice(), 0d));
+            order.setOpenPrice(Utils.GetValueOrDefault((currentOrder as IPosition)?.getOpenPrice(), 0d));
             order.setPrice(currentOrder.getPrice());
             order.setAmount(currentOrder.Amount);
+            if (slTpPanel != null)
+            {
+                // SL/TP panel edits are committed before the asynchronous send starts.
+                slTpPanel.CommitChanges();
+            }
             order.setStopLossPrice(currentOrder.getStopLossPrice());
             order.setTakeProfitPrice(currentOrder.getTakeProfitPrice());
             order.setBindTo(currentOrder.BindTo);
@@ -43,11 +48,6 @@ namespace OrderEntry2
                 // Only when the combo is both visible and enabled is its selection read; in every
                 // other case the request carries the fixed value 8.
                 order.setReceivedBy(new int?((receivedByCombo.Visible && receivedByCombo.Enabled) ? (int)((Utils.ComboItem) receivedByCombo.SelectedItem).value : 8));
-            }
-            if (slTpPanel != null)
-            {
-                // SL/TP panel edits are committed before the asynchronous send starts.
-                slTpPanel.CommitChanges();
             }
             SendModifyAsync(order, showConfirm);
         }
