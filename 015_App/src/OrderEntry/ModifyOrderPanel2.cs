@@ -91,9 +91,11 @@ namespace OrderEntry
                 // minus the order's filled quantity (what is left to work), and the disclosed
                 // field. For example, entered 10 with 4 filled gives 6; with a disclosed field of
                 // 8, 6 is sent.
-                decimal newQty = orderQty - (decimal)_modifyOrder.GetFilledQuantity();
-                decimal minQty = newQty < TakeProfitValue ? newQty : TakeProfitValue;
+                // The filled quantity is in lots, so it is taken in units when quantities are shown
+                // in units.
                 int lotSize = Trading.Orders.LotLimits.GetLotSize(_modifyOrder.Symbol);
+                decimal newQty = orderQty - (decimal)_modifyOrder.GetFilledQuantity() * (Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? 1 : lotSize);
+                decimal minQty = newQty < TakeProfitValue ? newQty : TakeProfitValue;
                 if(!Charting.AppContext.Instance.GetSettings().IsQuantityInLots)
                 {
                     // When quantities are shown in units, both values are divided by the lot size,
@@ -126,8 +128,9 @@ namespace OrderEntry
                 modifyParam.SetOvernight(_modifyOrder.IsOvernight());
                 SendModifyOrderAsync(modifyParam, showConfirm);
             }
-            catch
+            catch (Exception ex)
             {
+                AdvancedMessageBox.ShowErrorDialog(ex.Message, Charting.Localization2.Translate("screen.modifyOrder.modifyingOrder"));
             }
         }
 
@@ -648,9 +651,9 @@ namespace OrderEntry
             {
                 // An activated stop limit edits its limit price, otherwise its stop price.
                 f = PropertyItem.Find(advancedParamList, _modifyOrder.IsActivatedLimit ? "Price" : "StopPrice");
-                if (f != null && !string.IsNullOrEmpty(marketPriceValue.Text))
+                if (f != null && !string.IsNullOrEmpty(marketPriceValue.Text) && double.TryParse(marketPriceValue.Text, out double stopPrice))
                 {
-                    f.Value = double.Parse(marketPriceValue.Text);
+                    f.Value = stopPrice;
                 }
             }
             else

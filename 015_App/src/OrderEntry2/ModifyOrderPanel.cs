@@ -50,9 +50,12 @@ namespace OrderEntry2
 				// displayed quantity sent is the smaller of that difference and the user's
 				// displayed value. Example: amount 500, remaining 200, displayed 400 gives a
 				// difference of 300, so 300 is sent.
-				decimal diff = (amount - (decimal)Order.getRemainingQty());
-				decimal displayAmount = (diff < DisplayableAmount) ? (diff) : DisplayableAmount;
 				int lotSize = Order.DataCache.getLotSize(Order.InstrumentDescr?.InstrumentDescription);
+				decimal remaining = (decimal)Order.getRemainingQty();
+				if (!AppContext.CurrentUser().getSessionSettings().isByUnitsInstrument())
+					remaining *= lotSize;
+				decimal diff = (amount - remaining);
+				decimal displayAmount = (diff < DisplayableAmount) ? (diff) : DisplayableAmount;
 
 				// When the session is not in units mode, the panel holds quantities in units while
 				// the request carries lots. Both values are divided by the lot size here, so 500
@@ -81,9 +84,9 @@ namespace OrderEntry2
 
 				SendModifyAsync(orderModify, showConfirm);
 			}
-			catch
+			catch (Exception ex)
 			{
-				// ignored
+				MessageBox.Show(this, ex.Message);
 			}
 		}
 
@@ -632,8 +635,9 @@ namespace OrderEntry2
 				// For 10033 the target is "Price" when the order is an activated limit, otherwise
 				// "StopPrice".
 				property = DynProperty.FindProperty(prProperties, Order.IsActivatedLimit ? "Price" : "StopPrice");
-				if (property != null && !String.IsNullOrEmpty(marketPriceValue.Text))
-					property.Value = double.Parse(marketPriceValue.Text);
+				double parsed;
+				if (property != null && !String.IsNullOrEmpty(marketPriceValue.Text) && double.TryParse(marketPriceValue.Text, out parsed))
+					property.Value = parsed;
 			}
 			else // market price for "price" property
 			{
