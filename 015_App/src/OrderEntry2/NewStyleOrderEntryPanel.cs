@@ -102,13 +102,14 @@ namespace OrderEntry2 {
                         positionIds.Add (position.GetPositionId ());
                     }
                 }
-                // Closing is requested twice with the same ids: once through the positions panel
-                // and once directly through the account queries, with the result reported through
-                // the positions panel callback.
+                // The positions panel closes whole groups and leaves only the other ids in the list,
+                // which are then closed directly through the account queries, with the result
+                // reported through the positions panel callback.
                 PositionsPanel.ClosePositionsByIds (positionIds, PlacedFrom.Unknown, null);
                 Orders2.AccountQueries queries = AppContext2.AppContext.CurrentUser ().DataCache.DCache.GetAccountQueries ();
                 queries.CloseByIds (positionIds, new Dispatch.ResultCallback (PositionsPanel.ReportCallbackResult), null, PlacedFrom, null, null);
-            } catch {
+            } catch (Exception ex) {
+                Utils.LogException (ex, "NewStyleOrderEntryPanel::ClosePositions");
             }
         }
         private void ReversePositionsButton_Click (object sender, EventArgs e) {
@@ -165,7 +166,8 @@ namespace OrderEntry2 {
                     Orders2.AccountQueries cache = AppContext2.AppContext.CurrentUser ().DataCache.DCache.GetAccountQueries ();
                     cache.CancelOrders (orderIds, new Dispatch.ResultCallback (NewStyleOrderEntryPanel2.ShowMessageOnUiThread), null, PlacedFrom);
                 }
-            } catch {
+            } catch (Exception ex) {
+                Utils.LogException (ex, "NewStyleOrderEntryPanel::CancelOrders");
             }
         }
         public override void RecalculateTotal () {
@@ -813,8 +815,8 @@ namespace OrderEntry2 {
                 }
                 sellBidButton.SetEnabilityByIsAllowed (advRightsSellChart.IsAllowed && spreadPlan != null, advRightsSellChart.GetReason ());
                 buyAskButton.SetEnabilityByIsAllowed (advRightsBuyChart.IsAllowed && spreadPlan != null, advRightsBuyChart.GetReason ());
-                // The add-ask button shares buy-side rights and the add-bid button shares
-                // sell-side rights, which is the reverse of what their clicks send.
+                // The add-ask button shares the buy-side check and the add-bid button the sell-side
+                // one: these check the ask and the bid quote, the price each click sends.
                 addAskButton.SetEnabilityByIsAllowed (advRightsBuyChart.IsAllowed && spreadPlan != null, advRightsBuyChart.GetReason ());
                 addBidButton.SetEnabilityByIsAllowed (advRightsSellChart.IsAllowed && spreadPlan != null, advRightsSellChart.GetReason ());
             }
