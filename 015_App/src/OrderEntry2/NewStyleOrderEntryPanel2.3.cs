@@ -442,9 +442,9 @@ namespace OrderEntry2
                     UpdateControls();
                 }
             }
-            catch
+            catch (Exception e)
             {
-
+                Utils.LogException(e, "NewStyleOrderEntryPanel::OnInstrumentChanged");
 			}
         }
 
@@ -746,9 +746,9 @@ namespace OrderEntry2
                 // Fix for ALT orders potentially throwing exceptions
                 RefreshPanelValues();
             }
-            catch
+            catch (Exception e)
             {
-
+                Utils.LogException(e, "NewStyleOrderEntryPanel::ApplyAccountChange");
             }
         }
 
@@ -1029,12 +1029,12 @@ namespace OrderEntry2
             }
 
             var currentInstrument = SelectedSymbol;
-            if (currentInstrument != null)
+            if (tradingTools != null && currentInstrument != null)
             {
-                // tradingTools is used here without the null check made a few lines below.
+                // tradingTools is checked here as it is a few lines below.
                 tradingTools.SetQuote(currentInstrument.LastQuote);
             }
-            else
+            else if (tradingTools != null)
             {
                 tradingTools.SetQuote(null);
             }
@@ -1080,11 +1080,11 @@ namespace OrderEntry2
             }
 
             var currentInstrument = SelectedSymbol;
-            if (currentInstrument != null)
+            if (tradingTools != null && currentInstrument != null)
             {
                 tradingTools.SetQuote(currentInstrument.LastQuote);
             }
-            else
+            else if (tradingTools != null)
             {
                 tradingTools.SetQuote(null);
             }
