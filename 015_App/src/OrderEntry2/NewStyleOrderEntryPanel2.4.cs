@@ -273,7 +273,7 @@ namespace OrderEntry2
 
             // place buttons 
 
-            int layout_margin_width = (IsHostVisible == true && !marginInfoControl.IsVisible ? 6 : 0);
+            int layout_margin_width = (IsHostVisible == true && (marginInfoControl == null || !marginInfoControl.IsVisible) ? 6 : 0);
             // The button panel width excludes the float panel and a 6-pixel margin when the host
             // is visible but the margin info is not.
             int layout_float_width = (this.floatPanel?.Width ?? 0);
@@ -382,7 +382,7 @@ namespace OrderEntry2
             AdvancedNumeric.SetNumericValue(this.disclosedQtyControl.Numeric, quantity);
             this.RefreshDependentProperties(null);
             var instr = SelectedSymbol;
-            if (instr != null)
+            if (instr != null && sltpPanel != null)
             {
                 // The SL/TP panel is notified twice: once with the instrument's last quote, and
                 // again at the end with the panel's own last or previous quote after the values
@@ -516,7 +516,7 @@ namespace OrderEntry2
                     }
                     catch
                     {
-                        
+                        throw;
                     }
                     double StopPrice = 0;
                     if (table.ContainsKey("dStopPrice") && table["dStopPrice"] is double)
@@ -644,7 +644,8 @@ namespace OrderEntry2
                     // Runs after order type, prices, quantity and trailing flag are applied, so
                     // the SL/TP panel sees the final state. The price handed over depends on the
                     // order type chosen above.
-                    sltpPanel.LoadParams(table, price);
+                    if (sltpPanel != null)
+                        sltpPanel.LoadParams(table, price);
 
                     // Placement happens last, so the order goes out with every value from this
                     // table already in the controls. It is skipped in read-only mode and when
@@ -746,7 +747,7 @@ namespace OrderEntry2
             }
 
             // SL/TP defaults are applied only for users who have the SLTP function.
-            if (AppContext2.AppContext.CurrentUser().Profile.HasFunction("FUNCTION_SLTP", null))
+            if (AppContext2.AppContext.CurrentUser().Profile.HasFunction("FUNCTION_SLTP", null) && sltpPanel != null)
             {
                 ApplySltpDefaults(controlsParams, selectedInstrument, updateToDefaultValue, sltpPanel.CreateValueHolder());
             }
