@@ -496,8 +496,7 @@ namespace OrderEntry2
         public void SelectOrderTypeItem(int OrderType)
         {
             // An item with a null value is selected at once and the loop stops there. A match on
-            // order type does not stop the loop, so a later null item or a later match takes the
-            // selection instead.
+            // order type is also selected at once and stops the loop.
             for (int i = 0; i < advancedComboOrderType.Items.Count; i++)
             {
                 Utils.ComboItem ComboItem = advancedComboOrderType.Items[i] as Utils.ComboItem;
@@ -516,6 +515,7 @@ namespace OrderEntry2
                         if ((ComboItem.value as OrderType2).getOrderType() == OrderType)
                         {
                             advancedComboOrderType.SelectedIndex = i;
+                            return;
                         }
                     }
                 }
