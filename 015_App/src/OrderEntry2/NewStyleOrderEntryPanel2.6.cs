@@ -340,8 +340,11 @@ namespace OrderEntry2
                 Instrument2 transaction = SelectedSymbol;
                 if (transaction != null)
                 {
-                    // sltpPanel is used without a null check here, unlike elsewhere in this class.
-                    sltpPanel.UpdateQuote(transaction.LastQuote);
+                    // sltpPanel is null-checked here, as elsewhere in this class.
+                    if (sltpPanel != null)
+                    {
+                        sltpPanel.UpdateQuote(transaction.LastQuote);
+                    }
                 }
                 PushParamsToControl();
             }
