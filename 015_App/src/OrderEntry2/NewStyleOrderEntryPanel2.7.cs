@@ -261,7 +261,7 @@ namespace OrderEntry2
                     }
                     else if (slNumericInOffset)
                     {                       
-                        positionSLFromOrderBeforeSubmit = Utils.GetSLTPPriceFromOrderBeforeSubmit(OrderType, isBuy, slNumericInOffset, stopLossNumericValue, lastInstrument, account, priceToCalculate, stopPriceNumericValue, orderTypeAdvancedParams);
+                        positionSLFromOrderBeforeSubmit = Utils.GetSLTPPriceFromOrderBeforeSubmit(OrderType, isBuy, slNumericInOffset, stopLossNumericValue, lastInstrument, account, priceNumericValue, stopPriceNumericValue, orderTypeAdvancedParams);
                         slPriceRisk_priceText = lastInstrument.formatPrice((double)positionSLFromOrderBeforeSubmit, true);                       
                     }
                     else
