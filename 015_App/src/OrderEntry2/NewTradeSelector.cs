@@ -180,6 +180,7 @@ namespace OrderEntry2
                 actionButton.StandartContextMenuBehaviour = false;
                 actionButton.ImageAlign = ContentAlignment.MiddleCenter;
                 mainPanel.Controls.Add(actionButton);
+                ThemeChanged();
                 ArrayList properties = criteriaControl.BuildProperties();
                 ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem();
                 toolStripMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.propertiesForTemplate.Exception");
@@ -423,12 +424,12 @@ namespace OrderEntry2
                     {
                         DateTime dateTime4 = new DateTime(dateTime3.Year, dateTime3.Month, dateTime3.Day, 0, 0, 0);
                         // Week start: DayOfWeek counts Sunday as 0 and Monday as 1, so subtracting
-                        // (day - 1) goes back to Monday. On a Wednesday (3) the start is midnight
+                        // (day + 6) % 7 goes back to Monday. On a Wednesday (3) the start is midnight
                         // two days earlier.
-                        dateTime = dateTime4.AddDays(-((int)dateTime3.DayOfWeek - 1));
-                        // Week end: adding (7 - day) reaches the following Sunday. On a Wednesday
+                        dateTime = dateTime4.AddDays(-(((int)dateTime3.DayOfWeek + 6) % 7));
+                        // Week end: adding (7 - day) % 7 reaches the week's Sunday. On a Wednesday
                         // that is four days ahead, and the next line moves it to 23:59:59.
-                        dateTime2 = dateTime3.AddDays(7 - (int)dateTime3.DayOfWeek);
+                        dateTime2 = dateTime3.AddDays((7 - (int)dateTime3.DayOfWeek) % 7);
                         dateTime2 = new DateTime(dateTime2.Year, dateTime2.Month, dateTime2.Day, 23, 59, 59);
                         break;
                     }
