@@ -30,6 +30,9 @@ namespace OrderEntry2
             var minimum = rangeParameters.From ?? parameters.Minimum;
             var maximum = rangeParameters.To ?? parameters.Maximum;
             
+            fromNumeric.SetMaximum(rangeParameters.Maximum);
+            toNumeric.SetMaximum(rangeParameters.Maximum);
+            
             fromNumeric.SetMinimum(rangeParameters.Minimum);
             // The lower bound of "to" is the larger of the starting "from" and Minimum, e.g. From
             // 5 with Minimum 0 gives 5.
