@@ -472,8 +472,9 @@ namespace OrderEntry2
 
             // The swatch is a 3 px high bar, inset 5 px on each side and 7 px from the top of the
             // cell.
-            gr.FillRectangle(new SolidBrush(((DoubleItem)ev.Item).LineColor),
-                new Rectangle(ev.Cell.Bounds.X + 5, ev.Cell.Bounds.Y + 7, ev.Cell.Bounds.Width - 10, 3));
+            using (var brush = new SolidBrush(((DoubleItem)ev.Item).LineColor))
+                gr.FillRectangle(brush,
+                    new Rectangle(ev.Cell.Bounds.X + 5, ev.Cell.Bounds.Y + 7, ev.Cell.Bounds.Width - 10, 3));
 
             ev.Handled = true;
         }
@@ -1149,6 +1150,12 @@ namespace OrderEntry2
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (calculationThread != null)
+            {
+                calculationThread.Abort();
+                calculationThread = null;
+            }
+
             if (optionChart != null)
             {
                 ((OptionAnalyzerControl)optionChart.GetAnalyzerControl()).RangePricesChanged -= OnRangePricesChanged;
