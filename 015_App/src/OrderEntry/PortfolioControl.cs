@@ -567,10 +567,9 @@ namespace OrderEntry
 
             if (index == 0)
             {
-                TreeRow row = groupItem.Row;
-                // Row is read from groupItem, which is the same item, so the duplicate-name branch
-                // cannot trigger here. Name conflicts surface only as the error string returned by
-                // RenamePortfolioAsync.
+                // Row is the listed portfolio that already has the new name (in any case); a row
+                // other than the edited one refuses the rename.
+                TreeRow row = portfoliosTable.Rows.Find((m) => (m.Item as PortfolioGroupItem)?.Portfolio != null && string.Equals((m.Item as PortfolioGroupItem).Portfolio.DisplayName, value.ToString(), StringComparison.OrdinalIgnoreCase));
                 if (value.ToString() == "" || row != null && row != (item as PortfolioGroupItem).Row)
                 {
                     AdvancedMessageBox.ShowError("This Portfolio name alredy exists, or is empty.", Localizer.GetText("panel.portfolioInstruments"));

@@ -551,7 +551,7 @@ namespace OrderEntry2
 					if (index == 0)
 					{
 						PortfolioTableItem group = item as PortfolioTableItem;
-						QuickTableControls.TableRow edittingRow = group.Row;
+						QuickTableControls.TableRow edittingRow = portfoliosTable.Rows.Find(m => (m.Item as PortfolioTableItem)?.Portfolio != null && string.Equals((m.Item as PortfolioTableItem).Portfolio.DisplayName, value.ToString(), StringComparison.OrdinalIgnoreCase));
 						if (value.ToString() == "" || edittingRow != null && edittingRow != (item as PortfolioTableItem).Row)
 						{
 							AdvancedMessageBox.ShowErrorDialog("This Portfolio name alredy exists, or is empty.", Charting.Localization2.Translate("panel.portfolioInstruments"));
