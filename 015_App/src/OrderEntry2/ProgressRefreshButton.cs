@@ -54,7 +54,7 @@ namespace OrderEntry2
             }
             set
             {
-                if (AA_Value > BB_MaxValue)
+                if (value > BB_MaxValue)
                 {
                     AA_Value = 0;
                 }
