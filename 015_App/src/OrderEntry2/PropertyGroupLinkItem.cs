@@ -158,8 +158,8 @@ namespace OrderEntry2 {
         }
 
         /// <summary>
-        /// Locking disables the link and its underline and cursor. Setting false only clears the
-        /// flag, so an unlocked item still has a disabled link.
+        /// Locking disables the link and its underline and cursor. Setting false enables the link
+        /// again, with its hover underline and hand cursor.
         /// </summary>
         public bool IsLocked
         {
@@ -176,6 +176,11 @@ namespace OrderEntry2 {
                     linkLabel1.LinkBehavior = LinkBehavior.NeverUnderline;
                     Cursor = Cursors.Default;
                 }
+                else
+                {
+                    linkLabel1.Links[0].Enabled = true;
+                    linkLabel1.LinkBehavior = LinkBehavior.HoverUnderline;
+                }
             }
         }
 
@@ -191,13 +196,16 @@ namespace OrderEntry2 {
             // x from -10 to -5, y from +5 to +11, tip at +8.
             if(selected && specialMode)
             {
-                GraphicsPath p = new GraphicsPath();
-                p.AddPolygon(new Point[] {
-                    new Point(linkLabel1.Bounds.X - 10, linkLabel1.Bounds.Y + 5),
-                    new Point(linkLabel1.Bounds.X - 5, linkLabel1.Bounds.Y + 8),
-                    new Point(linkLabel1.Bounds.X - 10, linkLabel1.Bounds.Y + 11)
-                });
-                e.Graphics.FillPath(new SolidBrush(Color.FromArgb(54, 177, 238)), p);
+                using (GraphicsPath p = new GraphicsPath())
+                using (SolidBrush b = new SolidBrush(Color.FromArgb(54, 177, 238)))
+                {
+                    p.AddPolygon(new Point[] {
+                        new Point(linkLabel1.Bounds.X - 10, linkLabel1.Bounds.Y + 5),
+                        new Point(linkLabel1.Bounds.X - 5, linkLabel1.Bounds.Y + 8),
+                        new Point(linkLabel1.Bounds.X - 10, linkLabel1.Bounds.Y + 11)
+                    });
+                    e.Graphics.FillPath(b, p);
+                }
             }
         }
 
