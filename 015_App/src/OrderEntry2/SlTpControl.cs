@@ -1193,9 +1193,9 @@ namespace OrderEntry2
                     // Leaving trailing mode in price mode turns the cached offset back into an
                     // absolute stop price measured from SlBasePrice.
                     var expandedSL = PriceCalculator.CalculatePositionSlTp(inst, Operation == OperationBuy, true, SlBasePrice, (double)cachedSL, OrderSide.Ticks);
-                    // The limit price is measured from the cached SL offset, not from the new stop
-                    // price, so it keeps the same distance the limit had while trailing.
-                    var bracketSL = PriceCalculator.CalculatePositionSlTp(inst, Operation == OperationBuy, true, (double)cachedSL, (double)cachedBracketSL, OrderSide.Price);
+                    // The limit price is measured from the new stop price, so it keeps the same
+                    // distance the limit had while trailing.
+                    var bracketSL = PriceCalculator.CalculatePositionSlTp(inst, Operation == OperationBuy, true, expandedSL, (double)cachedBracketSL, OrderSide.Ticks);
                     AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), expandedSL);
                     AdvancedNumeric.SetNumericValue(slLimitNumeric.InnerNumeric, bracketSL);
                 }
@@ -1216,6 +1216,10 @@ namespace OrderEntry2
                     // entered in ticks mode.
                     int slInTicks = PriceCalculator.CalculateTicks(SlBasePrice, (double)cachedSL, inst);
                     AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), PriceCalculator.ExpandValue((double)slInTicks, inst, PriceCalculator.GetTicksMode(CurrentOrder)));
+                    // The stop-limit price likewise becomes its distance in ticks from the stop
+                    // price, which leaving trailing mode measures again from the new stop price.
+                    int slLimitInTicks = PriceCalculator.CalculateTicks((double)cachedSL, (double)cachedBracketSL, inst);
+                    AdvancedNumeric.SetNumericValue(slLimitNumeric.InnerNumeric, PriceCalculator.ExpandValue((double)slLimitInTicks, inst, PriceCalculator.GetTicksMode(CurrentOrder)));
                 }
 
                 TooltipTypes.ToolTipR.Instance().SetToolTip(slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
