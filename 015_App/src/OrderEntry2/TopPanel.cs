@@ -554,7 +554,7 @@ namespace OrderEntry2
         {
             int height = HeaderVisible && headerPanel != null ? headerPanel.Height : 0;
 
-            if (IsExpanded && mQuoteDesign != null)
+            if (IsExpanded && mQuoteDesign != null && !IsOptionsMode)
             {
                 height = height + mQuoteDesign.Height + 5;
             }
