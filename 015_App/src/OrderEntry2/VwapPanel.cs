@@ -303,6 +303,7 @@ namespace OrderEntry2
 			}
 			catch
 			{
+				vwapSellValue.Text = (vwapBuyValue.Text = (wvapSpread.Text = "-"));
 			}
 		}
 		public void newQuote(QuoteMessage message)
@@ -436,14 +437,14 @@ namespace OrderEntry2
 			_tickCounter = 0;
 			if (_refreshRequested)
 			{
-				// Each flag is cleared only after its update has run.
-				UpdateVwapPrices();
+				// Each flag is cleared before its update runs, so a request made meanwhile is kept.
 				_refreshRequested = false;
+				UpdateVwapPrices();
 			}
 			if (VwapQuoteUpdateRequest)
 			{
-				UpdateQuotePrices();
 				VwapQuoteUpdateRequest = false;
+				UpdateQuotePrices();
 			}
 			snapshotControl.RefreshSnapshotButton();
 		}
