@@ -200,6 +200,7 @@ namespace OrdersPreview
             if (index == 9)
             {
                 _grid.RemoveItem(previewItem.ItemId);
+                UpdateButtonState();
             }
         }
 
@@ -232,6 +233,7 @@ namespace OrdersPreview
             
             previewItem.Owner.UpdateGridRow(previewItem);
             _grid.RefreshRow();
+            UpdateButtonState();
         }
 
         private void Localize()
@@ -332,11 +334,19 @@ namespace OrdersPreview
         }
 
         /// <summary>
-        /// New rows are appended to the grid. Any missing instrument or account shows a message,
-        /// closes the form and stops adding rows.
+        /// Existing rows are cleared and new rows are added to the grid. Any missing instrument or
+        /// account shows a message, closes the form and stops adding rows.
         /// </summary>
         public void Reload()
         {
+            foreach (GridRow existing in _grid.Rows.ToList())
+            {
+                OrderPreviewItem oldItem = existing.ItemSource as OrderPreviewItem;
+                if (oldItem != null)
+                {
+                    _grid.RemoveItem(oldItem.ItemId);
+                }
+            }
             _grid.ShowLoading();
             List<PMOrder> orders = GetAllOrdersPreviewPortfolios();
 
@@ -378,6 +388,7 @@ namespace OrdersPreview
 
             // Column 8 is shown only when JWT ordering is off and no row needs product types.
             _grid.columns[8].IsVisibleDueToTradingSettings = !Utils.JwtOrderingEnabled && !isMultiAccount;
+            UpdateButtonState();
         }
 
         private void SetRowColors(GridRow row)
@@ -503,6 +514,11 @@ namespace OrdersPreview
                 instance.TopMost = true;
                 instance.StartPosition = FormStartPosition.CenterScreen;
                 instance.Reload();
+                if (instance == null || instance.IsDisposed)
+                {
+                    instance = null;
+                    return;
+                }
                 instance.Show();
                 return;
             }
