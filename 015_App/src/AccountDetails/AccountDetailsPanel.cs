@@ -866,9 +866,8 @@ namespace AccountDetails
                     {
                         if (row.Account.AccountType == AccountType.Forex)
                         {
-                            // The cast assumes the account has a balance in that asset. If the
-                            // lookup yields null, the next line throws.
-                            AssetBalance assetBalance = (asset != null && row.Account.AccountType == AccountType.Forex) ? row.Account.GetAssetBalanceByName(asset.Name) : row.AssetBalance;
+                            // An account without a balance in that asset keeps its own balance.
+                            AssetBalance assetBalance = (asset != null && row.Account.AccountType == AccountType.Forex) ? row.Account.GetAssetBalanceByName(asset.Name) ?? row.AssetBalance : row.AssetBalance;
                             row.AssetBalance = assetBalance;
                             row.Asset = assetBalance.Asset;
                         }
@@ -952,7 +951,7 @@ namespace AccountDetails
                         {
                             id = i.ToString(),
                             Hidden = columnParams.IsHidden,
-                            visible = (!columnParams.IsHidden && (AccountDetailsPanel.IsDefaultVisibleColumn(i.ToString()) || previousItem == null || previousItem.visible)),
+                            visible = (!columnParams.IsHidden && (previousItem == null ? AccountDetailsPanel.IsDefaultVisibleColumn(i.ToString()) : previousItem.visible)),
                             localizationKey = columnParams.HeaderKey,
                             tooltipKey = Utils.GetTooltipKey(columnParams.HeaderKey, null),
                             Group = group,

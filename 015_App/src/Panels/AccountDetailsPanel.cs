@@ -808,7 +808,7 @@ namespace Panels
                         if (account.Account.AccountType == AccountType.SECURITIES)
                         {
                             AssetBalance assetBalance = asset != null && account.Account.AccountType == AccountType.SECURITIES
-                                ? account.Account.GetAssetBalanceByName(asset.Name)
+                                ? account.Account.GetAssetBalanceByName(asset.Name) ?? account.AssetBalance
                                 : account.AssetBalance;
                             account.AssetBalance = assetBalance;
                             account.Asset = assetBalance.Asset;
@@ -908,8 +908,9 @@ namespace Panels
                     Hidden = hdata.Hidden,
                     visible =
                     !hdata.Hidden
-                    && (IsVisibleColumnKey(i.ToString())
-                        || (existingConfigProp == null || existingConfigProp.visible)),
+                    && (existingConfigProp == null
+                        ? IsVisibleColumnKey(i.ToString())
+                        : existingConfigProp.visible),
                     localizationKey = hdata.LocalizationKey,
                     tooltipKey = com.TalnoNor.Trading.util.Utils.GetTooltipKey(hdata.LocalizationKey),
                     Group = departmentName,
@@ -1110,9 +1111,9 @@ namespace Panels
 
                             // Percent of summed absolute limits over summed current balances. For
                             // example, limits 50 and 150 against balances 1000 and 3000 give 200 /
-                            // 4000 * 100 = 5. There is no zero check, so a zero balance total
-                            // yields infinity or NaN here.
-                            var value = totalMaxPositionQtyAbsoluteValue / maxPositionQtyValueForAllAccounts * 100;
+                            // 4000 * 100 = 5. A zero balance total
+                            // yields 0 here.
+                            var value = maxPositionQtyValueForAllAccounts != 0 ? totalMaxPositionQtyAbsoluteValue / maxPositionQtyValueForAllAccounts * 100 : 0;
 
                             return needFormat ? com.TalnoNor.Trading.util.Utils.GetFormatter().FormatDouble(value) + " %" : (object)value;
                         }
@@ -1138,8 +1139,8 @@ namespace Panels
                             }
 
                             // Same ratio as column 14 but over the daily loss limits in column 59,
-                            // again with no zero-balance guard.
-                            var value = totalMaxDailyLossAbsoluteValue / maxPositionQtyValueForAllAccounts * 100;
+                            // again yielding 0 for a zero balance total.
+                            var value = maxPositionQtyValueForAllAccounts != 0 ? totalMaxDailyLossAbsoluteValue / maxPositionQtyValueForAllAccounts * 100 : 0;
 
                             return needFormat ? com.TalnoNor.Trading.util.Utils.GetFormatter().FormatDouble(value) + " %" : (object)value;
                         }

@@ -839,7 +839,7 @@ namespace App.Panels {
                         // keep their current balance.
                         if (assetBalanceItem.GetCurrentAccount().AccountType == AccountType.MultiAsset)
                         {
-                            AssetBalance assetBalance = asset != null && assetBalanceItem.GetCurrentAccount().AccountType == AccountType.MultiAsset ? assetBalanceItem.GetCurrentAccount().GetAssetBalanceByName(asset.Name) : assetBalanceItem.currentAssetBalance;
+                            AssetBalance assetBalance = asset != null && assetBalanceItem.GetCurrentAccount().AccountType == AccountType.MultiAsset ? assetBalanceItem.GetCurrentAccount().GetAssetBalanceByName(asset.Name) ?? assetBalanceItem.currentAssetBalance : assetBalanceItem.currentAssetBalance;
                             assetBalanceItem.currentAssetBalance = assetBalance;
                             assetBalanceItem.currentAsset = assetBalance.Asset;
                         }
@@ -924,8 +924,7 @@ namespace App.Panels {
                     id = i.ToString(),
                         Hidden = colParams.Hidden,
                         visible = !colParams.Hidden &&
-                        (IsDefaultVisibleColumn(i.ToString()) ||
-                            (item==null || item.visible)),
+                        (item==null ? IsDefaultVisibleColumn(i.ToString()) : item.visible),
                         localizationKey = colParams.HeaderKey,
                         tooltipKey = Utils.GetDescriptionKey(colParams.HeaderKey, null),
                         Group = key,
