@@ -359,7 +359,10 @@ namespace Panels //NewAccountPerfomance
                 // Returns without writing when there is no performance data.
                 Orders2.PerformanceItem pitem = accountPerformPresenter.Display;
                 if (pitem == null)
+                {
+                    success = false;
                     return;
+                }
                 NullBacktestResults reportItem = pitem as NullBacktestResults;
 
                 StatisticReport report = pitem.Report;
@@ -455,8 +458,8 @@ namespace Panels //NewAccountPerfomance
                     sb.Append("<td class='string_cell'>" + "&nbsp; </td>");
                     sb.Append("<td class='string_cell'>" + "&nbsp; </td>");
                     sb.Append("</tr>");
-                    sb.Append("</table>");
                 }
+                sb.Append("</table>");
 
                 sb.Append("</div></div></div>");
                 sb.Append("</td>"); //0005--------end------
@@ -470,10 +473,10 @@ namespace Panels //NewAccountPerfomance
                           + "<div class='panel-content'>");
                 // The report-info block shows only the first selected account, even when several
                 // are selected.
-                Account acc = SelectedAccounts[0];
+                Account acc = SelectedAccounts != null && SelectedAccounts.Count > 0 ? SelectedAccounts[0] : null;
                 sb.Append("<table  width='100%' class ='table' >");
                 sb.Append("<tr><td>" + Localizer.TranslateString("panel.AutoTrading.Account") + "</td><td>&nbsp;" +
-                          acc.AccountLogin + "</td></tr>");
+                          (acc != null ? acc.AccountLogin : Utils.ALL_ACCOUNTS_STR) + "</td></tr>");
                 // Start and end times come from the display and are converted from local time to
                 // server time through the current user's time source.
                 sb.Append("<tr><td>" + Localizer.TranslateString("panel.AutoTrading.From") + "</td><td>&nbsp;" +

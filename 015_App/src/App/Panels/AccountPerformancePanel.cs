@@ -455,10 +455,10 @@ namespace App.Panels
                 html.Append("<div class='panel' style='width: 100%;'><div class='panel-frame'><div class='panel-title' style='text-align: center;'>" + global::Charting.Localization2.Translate("panel.AccountPerformance.Report.TableHeader.ReportInfo") + "</div><div class='panel-content'>");
 
                 // Reads the first selected account. SelectedAccounts is null when "all accounts"
-                // is chosen, and it may be empty.
-                Account account = SelectedAccounts[0];
+                // is chosen, and it may be empty; the report then names all accounts.
+                Account account = SelectedAccounts != null && SelectedAccounts.Count > 0 ? SelectedAccounts[0] : null;
                 html.Append("<table  width='100%' class ='table' >");
-                html.Append("<tr><td>" + global::Charting.Localization2.Translate("panel.AutoTrading.Account") + "</td><td>&nbsp;" + account.AccountLogin + "</td></tr>");
+                html.Append("<tr><td>" + global::Charting.Localization2.Translate("panel.AutoTrading.Account") + "</td><td>&nbsp;" + (account != null ? account.AccountLogin : Utils.AllAccountsString) + "</td></tr>");
                 html.Append("<tr><td>" + global::Charting.Localization2.Translate("panel.AutoTrading.From") + "</td><td>&nbsp;" + FormatReportTime(context.StartDate) + "</td></tr>");
                 html.Append("<tr><td>" + global::Charting.Localization2.Translate("panel.AutoTrading.To") + "</td><td>&nbsp;" + FormatReportTime(context.EndDate) + "</td></tr>");
                 html.Append("</table>");
