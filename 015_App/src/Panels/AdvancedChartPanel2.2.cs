@@ -313,7 +313,8 @@ namespace Panels
             // Compact mode draws only the icon. The bounds adjusted above are then unused.
             if (drawItemEventArgs.IsCompact())
                 return;
-            e.Graphics.DrawString(comboItem.Text, bold, (Brush)new SolidBrush(e.ForeColor), (RectangleF)bounds, StringFormat.GenericDefault);
+            using (SolidBrush foreBrush = new SolidBrush(e.ForeColor))
+                e.Graphics.DrawString(comboItem.Text, bold, (Brush)foreBrush, (RectangleF)bounds, StringFormat.GenericDefault);
         }
 
         private void UpdateAccountLookupVisibility()
