@@ -529,8 +529,8 @@ namespace Panels
             // instrument, only the read-only check applies.
             bool mayTrade = !Utils.IsReadOnlyMode()
                             && (Instrument == null || Instrument.InstrType != LorbeVik.Cache.Instruments.InstrumentTypeEnum.INDICES);
-            // RepresentedItem is not checked for null here, unlike in destroy().
-            if (chartView != null && chartView.RepresentedItem.GetDataCache() != null)
+            // RepresentedItem is checked for null here, as in destroy().
+            if (chartView != null && chartView.RepresentedItem != null && chartView.RepresentedItem.GetDataCache() != null)
             {
                 // When a data cache exists, the user needs the FUNCTION_TRADING right for that
                 // cache and the session's trading rules have to allow trading.
