@@ -422,7 +422,7 @@ namespace Panels
                 property = DynProperty.FindProperty(properties, "OE_ShowSLTP");
                 if (property != null && property.Value != null)
                 {
-                    chartControl.OrderEntryEnabled = (bool)property.Value;
+                    chartControl.ShowStopLossTakeProfit = (bool)property.Value;
                 }
 
                 property = DynProperty.FindProperty(properties, "property.OE_ShowBuyMarketSellMarket");
