@@ -354,11 +354,14 @@ namespace Panels
                     }
                     else if (panel is GridPanel && panel != this)
                     {
-                        // Every child of a grid is cast to the chart type; a child of another type
-                        // throws, and the empty catch then silently stops the remaining broadcast.
+                        // Only children of a grid that are of the chart type receive the
+                        // crosshair; children of other types are skipped.
                         foreach (ApplicationPanel advancedChartPanel in ((GridPanel)panel).Panels)
                         {
-                            ((AdvancedChartPanel2)advancedChartPanel).ahcn.__n680f6f570d4620547dcc2ac3(time, price);
+                            if (advancedChartPanel is AdvancedChartPanel2)
+                            {
+                                ((AdvancedChartPanel2)advancedChartPanel).ahcn.__n680f6f570d4620547dcc2ac3(time, price);
+                            }
                         }
                     }
                 }

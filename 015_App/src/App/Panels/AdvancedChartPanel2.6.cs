@@ -358,12 +358,14 @@ namespace App.Panels
 					}
 					else if (panel is GridPanel group && panel != this)
 					{
-						// Every child of a grid panel is cast to AdvancedChartPanel2, so any other
-						// child type throws. The empty catch below swallows that, and the
-						// remaining panels are then not scrolled.
+						// Only the chart children of a grid panel are scrolled; children of other
+						// types are skipped.
 						foreach (ApplicationPanelBase child in group.ChildPanels)
 						{
-							((AdvancedChartPanel2)child).chartControl.ScrollTo(time, price);
+							if (child is AdvancedChartPanel2 childChart)
+							{
+								childChart.chartControl.ScrollTo(time, price);
+							}
 						}
 					}
 				}
