@@ -137,7 +137,7 @@ namespace Panels
                 return;
             }
 
-            this.chartView.ProcessModifierKeys(KeysPressed, keyDown);
+            this.chartView?.ProcessModifierKeys(KeysPressed, keyDown);
             RefreshBindingCheck();
         }
 
