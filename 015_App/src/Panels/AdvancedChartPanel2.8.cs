@@ -351,7 +351,7 @@ namespace Panels
                     // The range is then shifted by the distance from the nearer bound, keeping its
                     // height. For example, with a range from 90 to 110 and an adjusted price of
                     // 105, the shift is -5 and the new range is 85 to 105.
-                    double localSpan = newP <= distance ? newP - distance : newP - distanceBot;
+                    double localSpan = newP <= distance && newP >= distanceBot ? newP - distance : newP - distanceBot;
                     // Auto scaling is switched off first, so the manual range is not overwritten
                     // at once.
                     chartView.Graph.AutoScale = false;
