@@ -152,7 +152,7 @@ namespace Panels
 			advancedOEControl.MouseDown += HandleMouseDownClick;
 			panel1.ContextMenuStrip = advancedOEControl.ContextMenuStrip;
 			(advancedOEControl as NewStyleOrderEntryPanel2).DefaultSet += HandleSettingsSaved;
-			(advancedOEControl as NewStyleOrderEntryPanel2).ShowTotals = _useDefualtSymbolLookupSelection;
+			(advancedOEControl as NewStyleOrderEntryPanel2).IsComboSelected = _useDefualtSymbolLookupSelection;
 			
 			// The first layout pass is run by hand with the default height. HeightChanged only
 			// fires on later changes, so without this a detached window would keep its constructor
@@ -203,7 +203,7 @@ namespace Panels
 
 		/// <summary>
 		/// The top padding of 26 leaves room for the 25-pixel toolbar plus the 1-pixel border. This
-		/// padding is only ever added here; once the panel is re-attached it is not reset to 1.
+		/// padding is set back to 1 once the panel is re-attached.
 		/// </summary>
 		protected override void OnDetachedChanged()
 		{
@@ -211,6 +211,10 @@ namespace Panels
 			if (toolbar)
 			{
 				SetPanelPadding(new Padding(1, 25 + 1, 1, 1));
+			}
+			else
+			{
+				SetPanelPadding(new Padding(1, 1, 1, 1));
 			}
 			if (advancedOEControl is NewStyleOrderEntryPanel2 )
 			{
