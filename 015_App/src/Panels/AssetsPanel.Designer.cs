@@ -190,13 +190,16 @@ namespace Panels
                 return;
             }
             
-            foreach (var row in SelectionState.allRows)
+            lock (tableUpdateLock)
             {
-                var assetsItem = row.tableItem as AssetTableItem;
-                if (assetsItem != null && assetsItem.AssetsData == asset)
+                foreach (var row in SelectionState.allRows)
                 {
-                    row.updateItem(assetsItem);
-                    UpdateRow(row);
+                    var assetsItem = row.tableItem as AssetTableItem;
+                    if (assetsItem != null && assetsItem.AssetsData == asset)
+                    {
+                        row.updateItem(assetsItem);
+                        UpdateRow(row);
+                    }
                 }
             }
         }
@@ -218,9 +221,16 @@ namespace Panels
 
         private void FlushAccountsQueueAsync(object obj)
         {
-            if (!isFlushingQueue)
+            if (!isFlushingQueue && Monitor.TryEnter(flushLock))
             {
-                FlushAccountsQueue();
+                try
+                {
+                    FlushAccountsQueue();
+                }
+                finally
+                {
+                    Monitor.Exit(flushLock);
+                }
             }
         }
 
@@ -411,7 +421,7 @@ namespace Panels
             }
             
             var assetsItem = SelectionState.selectedRows[0].tableItem as AssetTableItem;
-            if (assetsItem != null && String.IsNullOrEmpty(assetsItem.SellExchange))
+            if (assetsItem == null || String.IsNullOrEmpty(assetsItem.SellExchange))
             {
                 return MenuState.Denied(lockedText);
             }
@@ -474,7 +484,7 @@ namespace Panels
                     {
                         key = "IsAllowedResponceReason.LockTradingByPassword";
                     }
-                    else if (Utils.allowLockTrading)
+                    else if (Utils.IsTradingLocked())
                     {
                         key = "IsAllowedResponceReason.LockTrading";
                     }

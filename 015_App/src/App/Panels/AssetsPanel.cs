@@ -328,11 +328,18 @@ namespace App.Panels
 
         private void OnUpdateTimer(object state)
         {
-            // A tick that arrives while a drain is still running skips its turn rather than
-            // starting a second drain.
-            if (!_isUpdating)
+            // A tick that arrives while a drain is still running (its own or populate's) skips its
+            // turn rather than starting a second drain.
+            if (!_isUpdating && System.Threading.Monitor.TryEnter(_updateLock))
             {
-                ProcessAccountsQueue();
+                try
+                {
+                    ProcessAccountsQueue();
+                }
+                finally
+                {
+                    System.Threading.Monitor.Exit(_updateLock);
+                }
             }
         }
 
@@ -742,9 +749,9 @@ namespace App.Panels
 
             var ai = PositionStore.SelectedTableRows[0].Item as MarketDepth.AssetItem;
 
-            // A selected row with no chosen exchange blocks selling. A row whose item is not an
-            // AssetItem passes this check.
-            if (ai != null && string.IsNullOrEmpty(ai.ExchangeName))
+            // A selected row with no chosen exchange, or whose item is not an AssetItem, blocks
+            // selling.
+            if (ai == null || string.IsNullOrEmpty(ai.ExchangeName))
             {
                 return TradeHistory.TradeAccessResult.Create(_lockByExchangeReason);
             }
