@@ -187,9 +187,9 @@ namespace Panels
             if (_bovespaDataCache != null)
             {
                 _totalQtyLabel.Caption = NumberFormat.FormatNumberGroupSeparator(_bovespaDataCache.GetTotalQty(), com.TalnoNor.Trading.util.Utils.CountDigitsDecimalForTotalQty((decimal)_bovespaDataCache.GetTotalQty()));
-                // Unlike populate, the reducer is formatted here with the total-quantity digit
-                // rule and without truncation.
-                _indexLabel.Caption = NumberFormat.FormatNumberGroupSeparator(_bovespaDataCache.GetIndex(), Utils.CountDigitsDecimalForTotalQty((decimal)_bovespaDataCache.GetIndex()));
+                // As in populate, the reducer is truncated to 2 decimals before the N2 format is
+                // applied.
+                _indexLabel.Caption = String.Format("{0:N2}", Utils.FormatNumberTruncateDecimal(_bovespaDataCache.GetIndex(), 2));
             }
             else
             {
@@ -252,7 +252,8 @@ namespace Panels
             _renewDataMenu = new ToolStripMenuItem(Localizer.getMessage("panel.Ibov.menu.UpdateFile"));
             _renewDataMenu.Tag = "panel.Ibov.menu.UpdateFile";
             // Runs while the constructor is still building the panel, so _loadingString is
-            // probably still null at this point.
+            // filled here before the loading state is shown.
+            _loadingString = Localizer.getMessage("panel.selector.loading_data");
             ShowLoading();
             _renewDataMenu.Click += (obj, sender) =>
             {
