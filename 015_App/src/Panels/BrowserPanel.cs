@@ -72,7 +72,7 @@ public partial class BrowserPanel : ApplicationPanel
 
     private void OnRefreshClick(object sender, EventArgs e)
     {
-        webView.Refresh();
+        webView.CoreWebView2?.Reload();
     }
 
     private static string PrepareHtml(string t)
@@ -88,6 +88,10 @@ public partial class BrowserPanel : ApplicationPanel
         if (t.StartsWith("<![CDATA["))
         {
             t = t.Remove(0, "<![CDATA[".Length).TrimEnd(']');
+            if (t.EndsWith("]]>"))
+            {
+                t = t.Remove(t.Length - "]]>".Length);
+            }
         }
         // Newlines become <BR> so plain text keeps its line breaks when rendered as HTML.
         return t.Replace("\n", "<BR>");

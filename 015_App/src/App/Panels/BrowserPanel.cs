@@ -113,7 +113,7 @@ namespace App.Panels
 
         /// <summary>
         /// Strips a CDATA wrapper with or without its leading "&lt;", then trims every trailing
-        /// "]". Null or empty input gives an empty string.
+        /// "]" and the closing "]]&gt;". Null or empty input gives an empty string.
         /// </summary>
         private static string NormalizeEols(string t)
         {
@@ -129,6 +129,10 @@ namespace App.Panels
             if (t.StartsWith("<![CDATA["))
             {
                 t = t.Remove(0, "<![CDATA[".Length).TrimEnd(']');
+                if (t.EndsWith("]]>"))
+                {
+                    t = t.Remove(t.Length - "]]>".Length);
+                }
             }
 
             // Only "\n" is replaced, so in CRLF text the "\r" stays in front of each <BR>.
