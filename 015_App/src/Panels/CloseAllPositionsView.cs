@@ -182,9 +182,9 @@ public class CloseAllPositionsView : UserControl, System.IDisposable {
                     // Plain orders have no profit or loss and show a blank cell; getValue returns
                     // 0 for them so totals still add up.
                     if (this.order is IPosition) {
-                        // Passes true for the FIFO flag, whereas getValue uses the user's cache
-                        // setting, so the label and the sorted value can differ.
-                        return this.order.GetAccount().formatTruncatePrice(((IPosition)this.order).GetProfitLoss(true));
+                        // Uses the user's cache FIFO setting, the same as getValue, so the label
+                        // and the sorted value agree.
+                        return this.order.GetAccount().formatTruncatePrice(((IPosition)this.order).GetProfitLoss(AppContext2.AppContext.CurrentUser().Cache.isFIFO));
                     }return "";
                 case 9:
                     // The stop loss, take profit and trailing stop labels are only shown when that
