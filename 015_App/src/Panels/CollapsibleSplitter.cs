@@ -269,7 +269,13 @@ namespace Panels
             if (isCollapsed != null)
             {
                 // Присваиваем true или false
+                int restoredDistance = _savedSplitterDistance;
                 collapsed = (bool)isCollapsed.Value;
+                _savedSplitterDistance = restoredDistance;
+                if (!collapsed && splitPosition != null)
+                {
+                    SplitPosition = (int)splitPosition.Value;
+                }
             }
         }
         
