@@ -268,12 +268,13 @@ namespace Panels
                 // e.g. "EUR$"; with it off, account 17 gets "EUR$17".
                 hindex = ((Order)position).GetCommoditySymbol().Exp1 + "$" + (this.aggregateByCurrency ? "" : ((Order)position).GetAccountId().ToString());
                 hindex2 = ((Order)position).GetCommoditySymbol().Exp2 + "$" + (this.aggregateByCurrency ? "" : ((Order)position).GetAccountId().ToString());
+                lock (lockObject)
+                {
                 // Only forex symbols count toward their first currency; every other instrument
                 // adds exposure to its second currency alone.
                 if (((Order)position).GetCommoditySymbol().isForexSymbol())
                 {
-                    // ContainsKey and the insert below are separate steps, and only the insert
-                    // holds lockObject.
+                    // ContainsKey and the insert below both run while lockObject is held.
                     if (cExposuresPositions.ContainsKey(hindex))
                     {
                         CurrencyExposureItem el1 =
@@ -288,8 +289,7 @@ namespace Panels
                                                       FeatureFlags.GetDataContainer(), ((Order)position).GetAccount(),
                                                       aggregateByCurrency);
                         el1.addPosition(position);
-                        // The row is stored under the lock, but it is added to the grid only after
-                        // the lock is released.
+                        // The row is stored and added to the grid while the lock is held.
                         lock (lockObject)
                         {
                             cExposuresPositions[hindex] = el1;
@@ -315,6 +315,7 @@ namespace Panels
                         cExposuresPositions[hindex2] = el2;
                     }
                     SelectionState.AddPositionList(el2);
+                }
                 }
 
             }
@@ -500,6 +501,8 @@ namespace Panels
         /// </summary>
         private void ReloadPositions(object obj)
         {
+            lock (lockObject)
+            {
             canRepopulate = false;
             // Refresh is suspended while rows are cleared and re-added, so the grid redraws once
             // when ResumeRefresh runs at the end.
@@ -525,6 +528,7 @@ namespace Panels
             SelectionState.Loading = false;
             SelectionState.RefreshView();
             canRepopulate = true;
+            }
         }
 
         public override string ToString()
@@ -549,9 +553,10 @@ namespace Panels
             // This is set while PopulateThread refills the combo. Without it, the UserChanged
             // events raised by that refill would rebuild the account list and queue extra reloads.
             if (debounceFilter) return;
+            List<string> accounts = null;
             if (selectedFilterAccounts != null)
             {
-                selectedFilterAccounts.Clear();
+                accounts = new List<string>();
             }
 
             string userFilterStr = this.tredableFilterCombo.SelectedLogins;
@@ -569,20 +574,21 @@ namespace Panels
                 string[] args = userFilterStr.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < args.Length; i++)
                 {
-                    if (selectedFilterAccounts == null)
-                        selectedFilterAccounts = new List<string>();
+                    if (accounts == null)
+                        accounts = new List<string>();
 
                     if (args[i].StartsWith("["))//is validgroup selected
                     {
                         string[] elements = FeatureFlags.FunctionAccess.GetSecurityGroupFactory().ConvertExtUIToString(args[i].TrimStart('[').TrimEnd(']'));
                         for (int j = 0; j < elements.Length; j++)
                         {
-                            selectedFilterAccounts.Add(elements[j]);                           
+                            accounts.Add(elements[j]);                           
                         }
                     }
                     else
-                        selectedFilterAccounts.Add(args[i]);
+                        accounts.Add(args[i]);
                 }
+                selectedFilterAccounts = accounts;
             }
             // No reload is queued before the panel has populated, because the first populate
             // already queues one.

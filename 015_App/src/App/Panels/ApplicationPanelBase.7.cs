@@ -345,9 +345,9 @@ namespace App.Panels {
         string commmittingVal = mappingExp2
                                 + spliter
                                 + (aggregateByCurrency ? "" : ((Position)position).GetAccount().Currency);
+        lock (lockObject) {
         if (((Position)position).GetInstrument().isForexSymbol()) {
-          // The lookup runs outside the lock as a single TryGetValue; only the insert below is
-          // locked.
+          // The lookup and the insert below both run while lockObject is held.
           if (exposureBuckets.TryGetValue(bommitingKey, out CurrencyExposure account)) {
             account.addPosition(position);
             account.fireUpdate();
@@ -382,6 +382,7 @@ namespace App.Panels {
             exposureBuckets[commmittingVal] = fxItem;
           }
           exposureGrid.GetOrCreateRow(fxItem);
+        }
         }
       }
     }
@@ -579,6 +580,7 @@ namespace App.Panels {
     /// </summary>
     private void updateListTimerCallback(object obj) 
     {
+      lock (lockObject) {
       if (!needsRefresh) return;
       if (!isIdle) return;
 
@@ -617,6 +619,7 @@ namespace App.Panels {
       exposureGrid.IsLiveUpdating = false;
       exposureGrid.RequestRepaint();
       isIdle = true;
+      }
     }
 
     #endregion
@@ -652,9 +655,10 @@ namespace App.Panels {
     /// </summary>
     private void SetAccountFilter(List<Account> accountCollection) 
     {
+      List<string> logins = null;
       if (selectedAccountLogins != null) 
       {
-        selectedAccountLogins.Clear();
+        logins = new List<string>();
       }
       // Selecting "all" clears the filter to null, which means no filtering, instead of listing
       // every login.
@@ -667,12 +671,13 @@ namespace App.Panels {
         // An empty collection leaves a list that was cleared but not nulled, so every position is
         // filtered out; a list that was already null stays null.
         for (int i = 0; i < accountCollection.Count; i++) {
-          if (selectedAccountLogins == null) 
+          if (logins == null) 
           {
-            selectedAccountLogins = new List<string>();
+            logins = new List<string>();
           }
-          selectedAccountLogins.Add(accountCollection[i].AccountLogin);
+          logins.Add(accountCollection[i].AccountLogin);
         }
+        selectedAccountLogins = logins;
       }
       // A rebuild is requested only once the panel has been populated; before that, populateWork
       // sets the flag.
