@@ -190,6 +190,7 @@ namespace Panels
             {
                 ToolStripMenuItem clear_all = new ToolStripMenuItem(Localizer.GetString("popup.clearall")) { Tag = "popup.clearall" };
                 clear_all.Click += new EventHandler(clickClearall);
+                TableMenu.Items.Add(clear_all);
             }
             BuildPopupMenu(AddMenuNew);
             HelpTopic = "tradesPanel.helpIndex";
@@ -221,6 +222,8 @@ namespace Panels
 
             // The range travels inside the hashtable because LoadTrades receives a single state
             // object.
+            if (par == null)
+                par = new Hashtable();
             par["dateRange"] = new DateTime[] { startTime, endTime };
             loadThread = ThreadPoolHelper.QueueUserWorkItem(new WaitCallback(LoadTrades), par);
         }

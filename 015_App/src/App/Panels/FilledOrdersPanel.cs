@@ -205,6 +205,7 @@ namespace App.Panels
                 var clearAllMenuPoint = new ToolStripMenuItem(global::Charting.Localization2.Translate("popup.clearall"))
                     {Tag = "popup.clearall"};
                 clearAllMenuPoint.Click += clickClearall;
+                this.PopupMenu.Items.Add(clearAllMenuPoint);
             }
 
             BuildPopupMenu(this.AddMenuNew);
