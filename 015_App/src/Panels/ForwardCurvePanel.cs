@@ -237,7 +237,7 @@ namespace Panels
 
                 Dictionary<DateTime, Dictionary<int, double>> mergedData = new Dictionary<DateTime, Dictionary<int, double>>();
 
-                foreach (var pair in instrumentSettings)
+                foreach (var pair in new Dictionary<int, InstrumentSettings>(instrumentSettings))
                 {
                     if (pair.Value.instrumentPriceList != null)
                     {
@@ -391,7 +391,10 @@ namespace Panels
                     lineChart.InvalidateChartListBox();
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Utils.ProcessException(ex);
+            }
         }
 
         #endregion
@@ -1712,9 +1715,17 @@ namespace Panels
         /// <param name="settings">Line settings</param>
         private void ApplyLineSettings(int index, LineSettings settings)
         {
+            if (this.chartSettings.ContainsKey(index) && this.chartSettings[index].colorIndex != -1)
+            {
+                this.colors[this.chartSettings[index].colorIndex].isUsed = false;
+            }
+
             this.chartSettings[index] = settings.Copy();
-            // The color slot is marked by the instrument index, not by the saved colorIndex.
-            this.colors[index].isUsed = settings.colorIndex != -1;
+            // The color slot is marked by the saved colorIndex.
+            if (settings.colorIndex != -1)
+            {
+                this.colors[settings.colorIndex].isUsed = true;
+            }
         }
 
         /// <summary>
