@@ -220,17 +220,16 @@ namespace Panels
 			set
 			{
 				// The sub-panels are restored before the base call gets the same element. Here,
-				// unlike the template path, the whole wrapper element is passed on, not its first
-				// child.
+				// as in the template path, the first child of each wrapper element is passed on.
 				for (int i = 0; i < value.ChildNodes.Count; i++)
 				{
 					if (value.ChildNodes[i].Name == "SynolioPanelSettings")
 					{
-						synolioPanel.XmlSettings = (XmlElement)value.ChildNodes[i];
+						synolioPanel.XmlSettings = (XmlElement)value.ChildNodes[i].ChildNodes[0];
 					}
 					else if (value.ChildNodes[i].Name == "BovespaPanelSettings")
 					{
-						bovespaPanel.XmlSettings = (XmlElement)value.ChildNodes[i];
+						bovespaPanel.XmlSettings = (XmlElement)value.ChildNodes[i].ChildNodes[0];
 					}
 				}
 				base.XmlSettings = value;
