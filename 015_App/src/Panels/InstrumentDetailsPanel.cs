@@ -1596,7 +1596,7 @@ namespace Panels
                     var mgn = shortMargin[index];
                     return mgn.GetStringMgn(instr, marginType, AccountCurrencyPostfix.GetPostfix(), useVarInd[index], varCoeffsApplyingTypes[index], varCoeffs[index], false);
                 }
-                if (key.StartsWith(MarginKey))
+                if (key.StartsWith(MarginKey) && key != courMarginInAccountCurrency_key)
                 {
                     int index = GetKeyValueExCorrectStart(key, MarginKey);
                     var mgn = margin[index];
@@ -1787,7 +1787,7 @@ namespace Panels
                 sectionKeys = new List<string>() {SymbolKey, DescriptionKey, ExchangeTradingKey, ExchangeMarketDataKey, AssetClassKey,
                 DeliveryMethodKey, TradingStatusKey, AllowedOperationsKey, AllowedOrderTypesKey, ProductTypeKey,
                 TradingBalanceKey, MaturityDateKey, DeliveryStatusKey, CurrentSession, SessionStatusKey,
-                NextHolidayKey, QuotiongCurrencyKey, LotStep, HighLimitKey, LowLimitKey, TradingBalanceKey,
+                NextHolidayKey, QuotiongCurrencyKey, LotStep, HighLimitKey, LowLimitKey,
                 TradindBlockedOnSessionKey, NormalMarketSizeKey};
                 if (!string.IsNullOrEmpty(instrument.ISIN))
                 {
