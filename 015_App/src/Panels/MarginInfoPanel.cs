@@ -1113,7 +1113,7 @@ namespace Panels
         {
             try
             {
-                if (table.HitTest(new Point(e.X, e.Y)).Area == HitTestArea.Empty)
+                if (portfolioTable.HitTest(new Point(e.X, e.Y)).Area == HitTestArea.Empty)
                     OnAddPositionClick(sender, e);
             }
             catch (Exception ex)
