@@ -1061,8 +1061,8 @@ namespace Panels
 
                 clickClearall(null, null);
 
-                // An inverted period is ignored after the table has already been cleared and the
-                // indicator started, so the table stays empty.
+                // An inverted period is ignored after the table has already been cleared, so the
+                // table stays empty and the indicator is stopped again.
                 if (startTime <= endTime)
                 {
                     par["fromDate"] = startTime;
@@ -1071,6 +1071,10 @@ namespace Panels
                     // The returned handle is what a later selector reload checks to tell that a
                     // search is still in flight.
                     newsSubscriber = ThreadPoolHelper.RunAsync(new WaitCallback(this.RunSearchInBackground), par);
+                }
+                else
+                {
+                    loadingIndicator.stopAnimation();
                 }
             }
             else
@@ -1123,6 +1127,12 @@ namespace Panels
                     newTradeSelector1.BeginInvoke(new System.Threading.WaitCallback(AddNewsItems), new object[] { obj });
                     return;
                 }                
+                return;
+            }
+
+            if (newTradeSelector1.InvokeRequired)
+            {
+                newTradeSelector1.BeginInvoke(new System.Threading.WaitCallback(AddNewsItems), new object[] { obj });
                 return;
             }
 
