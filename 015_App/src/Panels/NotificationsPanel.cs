@@ -408,6 +408,13 @@ namespace Panels
         /// <param name="messageInfo">Сообщение с описанием уведомления</param>
         private void OnNewNotification(MessageInfo messageInfo)
         {
+            // Re-posts itself to the UI thread when called from another thread.
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new Action<MessageInfo>(OnNewNotification), messageInfo);
+                return;
+            }
+
             MessageProduct product = null;
             if (messageInfo.ProductId != null)
             {
