@@ -161,7 +161,7 @@ namespace Panels
             // is the first day of the month, each converted to exchange time.
             DateTime dateTime = AppContext2.AppContext.CurrentUser().GetInstrumentSettings().GetExchangeTime(new DateTime(date.Year, date.Month, date.Day, 0, 0, 0), AppContext2.AppContext.CurrentUser().FunctionAccess.DCache, false);
             //Weekday enumeration starts with Sunday for muricans, thus we need to correct this nonsense.
-            int num = (int)date.DayOfWeek == 0 ? 7 : (int)date.DayOfWeek - 1;
+            int num = (int)date.DayOfWeek == 0 ? 6 : (int)date.DayOfWeek - 1;
             DateTime dateTime2 = AppContext2.AppContext.CurrentUser().GetInstrumentSettings().GetExchangeTime(date.AddDays(-num).Date, AppContext2.AppContext.CurrentUser().FunctionAccess.DCache, false);
             DateTime dateTime3 = AppContext2.AppContext.CurrentUser().GetInstrumentSettings().GetExchangeTime(new DateTime(date.Year, date.Month, 1, 0, 0, 0), AppContext2.AppContext.CurrentUser().FunctionAccess.DCache, false);
             closedPositions.Sort(new BarsDataTimeComparer());
