@@ -231,15 +231,16 @@ namespace Panels
 			try
 			{
 				// Acts only when the lookup holds a NumberFormat. Any exception from setting the
-				// instrument is swallowed, and the panel name is then not updated.
+				// instrument is traced, and the panel name is then not updated.
 				if (ToolBar.SymbolLookup.SelectedItems is Calendar.NumberFormat ins2)
 				{
 					OptionMasterController.SetInstrument((Calendar.Instrument2)ins2);
 					UpdatePanelName();
 				}
 			}
-			catch
+			catch (Exception e)
 			{
+				Utils.TraceErrorStackUnhandled(e);
 			}
 		}
 

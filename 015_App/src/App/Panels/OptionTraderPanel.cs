@@ -316,7 +316,7 @@ namespace App.Panels
 
 		/// <summary>
 		/// Whatever instrument is passed in, the first entry of the lookup list is always used, so
-		/// ReInitialize can call this with null. Any exception is swallowed so that a failed lookup
+		/// ReInitialize can call this with null. Any exception is logged, and a failed lookup
 		/// leaves the current instrument as it is.
 		/// </summary>
 		private void OnSymbolChanged( global::Trading.Orders.IInstrument ins )
@@ -332,8 +332,9 @@ namespace App.Panels
 					UpdatePanelName();
 				}
 			}
-			catch
+			catch ( Exception exObj )
 			{
+				Utils.LogException( exObj );
 			}
 		}
 
