@@ -179,11 +179,11 @@ namespace Panels
 		public static void PickExpireTime(AdvancedComboBox tifsCombo, Form ParentForm, Calendar.IOrderProcessor orderProcessor, Instrument2 instr, ref DateTime expireTime)
 		{
 			DateTime? maxDate = null;
-			if (orderProcessor != null &&  orderProcessor.GetInstrument().isFutureSymbol())
+			if (orderProcessor != null && orderProcessor.GetInstrument() != null && orderProcessor.GetInstrument().isFutureSymbol())
 				maxDate = orderProcessor.GetInstrument().LastTradeDate;
 			else
 			{
-				if (orderProcessor != null && (orderProcessor.GetInstrument().InstrType == InstrumentTypeEnum.Warrant ||
+				if (orderProcessor != null && orderProcessor.GetInstrument() != null && (orderProcessor.GetInstrument().InstrType == InstrumentTypeEnum.Warrant ||
 												orderProcessor.GetInstrument().InstrType == InstrumentTypeEnum.CorporateBond)
 					&& orderProcessor.GetInstrument().MaturityDate != default(DateTime))
 				{
@@ -883,8 +883,8 @@ namespace Panels
 		{
 			if (multiDataCache != null && orderProcessor!=null)
 			{
-				buyButtonText = Localization.Localizer.GetString("general.trading.Buy") + " " + orderProcessor.GetInstrument().DisplayName;
-				sellButtonText = Localization.Localizer.GetString("general.trading.Sell") + " " + orderProcessor.GetInstrument().DisplayName;
+				buyButtonText = Localization.Localizer.GetString("general.trading.Buy") + " " + insSymbol.DisplayName;
+				sellButtonText = Localization.Localizer.GetString("general.trading.Sell") + " " + insSymbol.DisplayName;
 			}
 			else {
 				buyButtonText = "";
