@@ -155,9 +155,9 @@ namespace Panels
         // Update the grid
         public void DisplayOrders(object obj)
         {
-            // A bool argument marks the end of a load, so the pending work item is released before
-            // anything else, even when the grid is already gone.
-            if (obj is bool)
+            // A bool or Hashtable argument marks the end of a load, so the pending work item is
+            // released before anything else, even when the grid is already gone.
+            if (obj is bool || obj is Hashtable)
                 this.loadWorkItem = null;
 
             if (this.quickTable == null)
@@ -176,12 +176,11 @@ namespace Panels
                 }
                 else
                 {
-                    // Only a true result triggers the partial grid refresh; false (cancel) just
-                    // hides the indicator.
-                    if (obj is bool)
-                        if (obj is bool)
-                            if ((bool)obj)
-                                this.quickTable.partialUpdateGrid(null);
+                    // Only a true result or the returned Hashtable triggers the partial grid
+                    // refresh; false (cancel) just hides the indicator.
+                    if (obj is bool || obj is Hashtable)
+                        if (obj is Hashtable || (bool)obj)
+                            this.quickTable.partialUpdateGrid(null);
                     this.loadingIndicator.HideWarning();
                 }
                 return;
