@@ -422,7 +422,7 @@ public partial class PositionBalancePanel : ApplicationPanel
 					value.addPosition(position);
 				}
 				// Runs for both new and existing items so the row shows the merged totals.
-				value.fireUpdate();
+				value?.fireUpdate();
 			}
 		}
 		catch (global::System.Exception ex)
