@@ -294,11 +294,11 @@ namespace Panels
 					fileName = ExportToCsv(report, pTable);
 					break;
 			}
-			// Excel never yields a file name, so only HTML and CSV reach this point. CSV returns
-			// the chosen path before its background write finishes.
+			// Excel never yields a file name. CSV opens its file itself once its background write
+			// finishes, so only HTML is opened here.
 			if (!string.IsNullOrEmpty(fileName))
 			{
-				if (reportsView.Format == ExportFormat.HTML || reportsView.Format == ExportFormat.CSV)
+				if (reportsView.Format == ExportFormat.HTML)
 				{
 					MainShell.OpenFile(fileName, reportState.Message, null);
 				}
@@ -480,9 +480,9 @@ namespace Panels
 			{
 				// Excel is made visible even after a failure, so a partly written workbook stays
 				// open to the user.
-				brp.SetVisible(true);
 				if (brp != null)
 				{
+					brp.SetVisible(true);
 					brp.Release();
 				}
 				brp = null;
@@ -514,8 +514,8 @@ namespace Panels
 		{
 			if (!string.IsNullOrEmpty(errorFromServer))
 			{ // Handle error from server 
-				// A server error is shown as its own message, but the status is set to succeed.
-				reportState.Status = ReportStatus.succeed;
+				// A server error is shown as its own message, with a failed status.
+				reportState.Status = ReportStatus.failed;
 				reportState.Message = errorFromServer;
 			}
 			else
@@ -950,14 +950,14 @@ namespace Panels
 						if (!hidenPositions.Contains(colIndex))
 						{
 							var text = RTable.Rows[rowIndex].Cells[colIndex].Text;
-							// The &amp;lt; and &amp;gt; pairs are collapsed first, and the angle
-							// brackets are escaped last. As a result a "<BR>" inserted for a
-							// newline is itself escaped and shows as literal text.
+							// The &amp;lt; and &amp;gt; pairs are collapsed first, then the angle
+							// brackets are escaped, and newlines become "<BR>" last so that tag
+							// stays intact.
 							text = text.Replace("&amp;lt;", "&lt;")
 									   .Replace("&amp;gt;", "&gt;")
-									   .Replace("\n", "<BR>")
 									   .Replace("<", "&lt;")
-									   .Replace(">", "&gt;");
+									   .Replace(">", "&gt;")
+									   .Replace("\n", "<BR>");
 							// Log value or Standard value in context of isEmptyHeader
 							if (isEmptyHeader)
 							{
@@ -1037,7 +1037,7 @@ namespace Panels
 				string repName;
 				int countRecords;
 				BuildReportName(report, repParams, out repName, out countRecords);
-				repName.ToUpper();
+				repName = repName.ToUpper();
 				fileName = repName + ".htm";
 				
 				fileName = fileName.Replace("/", "-");
@@ -1125,7 +1125,7 @@ namespace Panels
 				{
 					repName = repName.Substring(0, 30);
 				}
-				repName.ToUpper();
+				repName = repName.ToUpper();
 				
 				// The name carries the current short date and time; slashes and colons are turned
 				// into dashes below so that Windows accepts it.
@@ -1174,6 +1174,7 @@ namespace Panels
 					ThreadPoolHelper.QueueUserWorkItem(state =>
 					 {
 						 MainShell.ExportTablesToCsv(toExportTable, fileName);
+						 statusLabel.BeginInvoke(new Action(() => MainShell.OpenFile(fileName, reportState.Message, null)));
 						 OnCsvExportFinished(result);
 					 });
 				}
@@ -1185,9 +1186,9 @@ namespace Panels
 			}
 			catch (Exception e)
 			{
-				// Exceptions before the write are reported through OnExportResult with "ERROR",
-				// which shows the PDF error text rather than the CSV one.
-				OnExportResult(result);
+				// Exceptions before the write are reported through OnCsvExportFinished with "ERROR",
+				// which shows the CSV error text.
+				OnCsvExportFinished(result);
 				Utils.Log("ReportPanel::VizualizeCSVReport() error: " + e.Message);
 			}
 			return fileName;
@@ -1377,7 +1378,20 @@ namespace Panels
 				
 
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				Utils.Log("ReportPanel::GenerateContractSpecifications() error: " + ex.Message);
+				Ui2.ComboHelper.Invoker.BeginInvoke(new AccountChangedHandler(ShowContractError), ex.Message);
+			}
+		}
+
+		private static void ShowContractError(string text)
+		{
+			AdvancedMessageBox.ShowWithOptions(text,
+									   Localizer.GetString("screen.exportTable.Warning"),
+									   MessageBoxButtons.OK,
+									   AdvancedMessageBoxIcon.Exclamation,
+									   true, null, null, true);
 		}
 
 		private static void ShowContractReport(Report report, ReportParameters pTable)

@@ -256,7 +256,8 @@ namespace App.Panels
 			}
 			// Only HTML and CSV return a path here. Excel runs asynchronously and returns nothing,
 			// and a cancelled dialog returns null or empty, so no folder is opened in those cases.
-			if (!string.IsNullOrEmpty(exportedFilePath) && (m_newReportsControl.ExportFormat == ExportType.Html || m_newReportsControl.ExportFormat == ExportType.Csv))
+			// CSV opens its folder itself once its background write finishes.
+			if (!string.IsNullOrEmpty(exportedFilePath) && m_newReportsControl.ExportFormat == ExportType.Html)
 			{
 				ExportUtils.OpenFolder(exportedFilePath, prvStatus.Description, null);
 			}
@@ -432,10 +433,11 @@ namespace App.Panels
 			{
 				// The finally block makes Excel visible and then disconnects, and the result is
 				// reported after the worker is released.
-				_excel.SetVisible(true);
-
 				if (_excel != null)
+				{
+					_excel.SetVisible(true);
 					_excel.Disconnect();
+				}
 				_excel = null;
 
 			}
@@ -459,9 +461,8 @@ namespace App.Panels
 		{
 			if (!string.IsNullOrEmpty(errorFromServer))
 			{
-				// Server error text takes priority and is shown with a finished status rather than
-				// an error status.
-				prvStatus.StatusType = StatusType.finished;
+				// Server error text takes priority and is shown with an error status.
+				prvStatus.StatusType = StatusType.error;
 				prvStatus.Description = errorFromServer;
 			}
 			else if (result == "OK")
@@ -809,9 +810,9 @@ namespace App.Panels
 
 						string cellVal = tbl.Rows[i].Cells[j].Text;
 						// Already-escaped angle brackets are unwrapped first and then every
-						// bracket is escaped again, so the "<BR>" inserted for newlines ends up
-						// escaped as text as well.
-						cellVal = cellVal.Replace("&amp;lt;", "&lt;").Replace("&amp;gt;", "&gt;").Replace("\n", "<BR>").Replace("<", "&lt;").Replace(">", "&gt;");
+						// bracket is escaped again; newlines become "<BR>" last so that tag stays
+						// intact.
+						cellVal = cellVal.Replace("&amp;lt;", "&lt;").Replace("&amp;gt;", "&gt;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\n", "<BR>");
 
 						// Single-column tables translate each cell as a key, and other tables use
 						// the default-prefix lookup.
@@ -871,8 +872,7 @@ namespace App.Panels
 				string repName;
 				int countRecords;
 				BuildReportTitle(report, repParams, out repName, out countRecords);
-				// ToUpper's result is discarded, so the name keeps its case.
-				repName.ToUpper();
+				repName = repName.ToUpper();
 				getFilePath = repName + ".htm";
 				getFilePath = getFilePath.Replace("/", "-");
 				// A colon preceded by at least two characters becomes a dash, e.g. "Report 10:30"
@@ -955,7 +955,7 @@ namespace App.Panels
 				{
 					m_repName = m_repName.Substring(0, 30);
 				}
-				m_repName.ToUpper();
+				m_repName = m_repName.ToUpper();
 				// The current UTC date and time go into the file name. Slashes and colons are
 				// turned into dashes below so that the name is a valid file name.
 				fileName = m_repName + "_" + Utils.ServerUtcTime.ToShortDateString() + "_" + Utils.ServerUtcTime.ToShortTimeString() + ".csv";
@@ -1011,19 +1011,19 @@ namespace App.Panels
 				}
 
 				result = "OK";
-				// The CSV is written on a pool thread after the dialog closes. The returned path
-				// is used at once to open the folder, possibly before the file exists.
+				// The CSV is written on a pool thread after the dialog closes; its folder is
+				// opened once the file is written.
 				ThreadPool2.QueueUserWorkItem(new WaitCallback(t =>
 					{
 						ExportUtils.ExportToCSV(toExportTable, fileName);
+						ExportUtils.OpenFolder(fileName, prvStatus.Description, null);
 						FinishCSVReportVisualization(result);
 					}));
 			}
 			catch (Exception ex)
 			{
-				// Failures before the write is queued are reported through the HTML finisher.
-				// "ERROR" gives the PDF error text, and "OK" reports a finished status.
-				FinishHTMLVizualization(result);
+				// Failures before the write is queued are reported with the CSV error text.
+				FinishCSVReportVisualization(result);
 				Utils.Log("ReportPanel::VizualizeCSVReport() error: " + ex.Message);
 			}
 			return fileName;
@@ -1177,9 +1177,16 @@ namespace App.Panels
 				// UI thread through a shared control.
 				Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new ReportReceivedHandler(OpenContractSpecificationReport), ret, param);
 			}
-			catch
+			catch (Exception ex)
 			{
+				Utils.Log("ReportPanel::BuildContractSpecReport() error: " + ex.Message);
+				Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new VizualizationCallback(ShowContractSpecError), ex.Message);
 			}
+		}
+
+		private static void ShowContractSpecError(string text)
+		{
+			AdvancedMessageBox.ShowWithFocus(text, global::Charting.Localization2.Translate("screen.exportTable.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Exclamation, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 		}
 
 		private static void OpenContractSpecificationReport(Report report, ReportGenerationParams pTable)
