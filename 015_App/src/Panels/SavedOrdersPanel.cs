@@ -312,17 +312,28 @@ namespace Panels
                 List<BasketEntry> orders = (List<BasketEntry>)obj;
                 for (int i = 0; i < orders.Count; i++)
                 {
-                    controller.PlaceOrder(orders[i], true, PlacedFrom.PanelBasket);
+                    try
+                    {
+                        controller.PlaceOrder(orders[i], true, PlacedFrom.PanelBasket);
+                    }
+                    catch (Exception ex)
+                    {
+                        Utils.LogException(ex);
+                    }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.LogException(ex);
             }
             finally
             {
                 // Cleared in finally, so SubmitAllOrders only sees a running placement while the
                 // loop is active.
-                placingThread_ = null;
+                lock (obj)
+                {
+                    placingThread_ = null;
+                }
             }
         }
 
@@ -373,8 +384,8 @@ namespace Panels
                     return;
                 }
 
-                // Aborting only runs when the user agrees. If they refuse, a second placing run is
-                // still started next to the first.
+                // Aborting only runs when the user agrees. If they refuse, no second placing run is
+                // started.
                 if (placingThread_ != null && AdvancedMessageBox.ShowWithOptions("Previous request did not finished yet. Cancel it?", BasketPlacementUtils.GetApplicationTitle(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.None, true, null, null, true) == DialogResult.Yes)
                 {
                     try
@@ -385,6 +396,10 @@ namespace Panels
                     catch
                     {
                     }
+                }
+                else if (placingThread_ != null)
+                {
+                    return;
                 }
 
                 // Place cells are made read-only while the orders are collected, and editable
@@ -442,7 +457,10 @@ namespace Panels
                     manager_.StartSubmit(orders.Count);
                     // Placing runs on a pool thread. The placing routine clears placingThread_
                     // when it ends.
-                    placingThread_ = ThreadPoolHelper.QueueWork(new WaitCallback(placeOrder), orders);
+                    lock (orders)
+                    {
+                        placingThread_ = ThreadPoolHelper.QueueWork(new WaitCallback(placeOrder), orders);
+                    }
                 }
                 else
                 {
@@ -560,6 +578,7 @@ namespace Panels
                 {
                     decimal minAmount = 0;
                     decimal amountStep = 0;
+                    bool seeded = false;
                     for (int i = 0; i < INTTable.rows.Count; i++)
                     {
                         BasketOrderItem row = INTTable.rows[i].tag as BasketOrderItem;
@@ -572,11 +591,11 @@ namespace Panels
                             // works in the same scale.
                             tempMinAmount *= (decimal)instrument.LotSize;
                             tempAmountStep *= (decimal)instrument.LotSize;
-                            // The first row seeds the values and later rows keep the smallest. If
-                            // row 0 has no instrument, nothing is seeded and a zero stays the
-                            // minimum.
-                            if (i == 0)
+                            // The first row with an instrument seeds the values and later rows
+                            // keep the smallest.
+                            if (!seeded)
                             {
+                                seeded = true;
                                 minAmount = tempMinAmount;
                                 amountStep = tempAmountStep;
                             }
@@ -1189,10 +1208,11 @@ namespace Panels
                 }
             }
 
-            // When a selected row's own error is shown, the method returns without redrawing the
-            // table.
+            // When a selected row's own error is shown, the table is redrawn and the method
+            // returns early.
             if (!string.IsNullOrEmpty(error))
             {
+                INTTable.reDraw();
                 manager_.ErrorMessage = error;
                 // The error button reads "Next" when more than one error exists, so it steps
                 // through them.
@@ -1749,12 +1769,11 @@ namespace Panels
                             {
                                 format = new CellFormat();
                                 format.cellType = 27;
-                                // Portfolio instruments offer a single order type. In that branch
-                                // descriptionData is never set, so the combo keeps whatever the
-                                // new format defaults to.
+                                // Portfolio instruments offer a single order type.
                                 if (order.GetInstrument() is IPortfolio)
                                 {
                                     types = OrderFormatter.GetOrderTypeNames(new int[] { 10031 });
+                                    format.descriptionData = new List<string>(types);
                                 }
                                 else
                                 {
@@ -2656,8 +2675,9 @@ namespace Panels
                             // then rebuilt from it, the same way UpdateRowCells does: the maximum
                             // is the amount, and the minimum is 10% of it rounded up to the step.
                             placement.basket.SetSourceAmount(placement.basket.GetAmount());
-                            placement.basketRow.cells[29].cellFormat.cellMaxValue = (decimal)placement.basket.GetAmount();
-                            placement.basketRow.cells[29].cellFormat.cellMinValue = Math.Ceiling((decimal)placement.basket.GetAmount() * 0.1m / placement.basketRow.cells[29].cellFormat.cellIncrement) * placement.basketRow.cells[29].cellFormat.cellIncrement;
+                            decimal lotScale = !tradingForm_.GetSessionSettings().IsLotMode() ? (decimal)placement.basket.GetInstrument().LotSize : 1m;
+                            placement.basketRow.cells[29].cellFormat.cellMaxValue = (decimal)placement.basket.GetAmount() * lotScale;
+                            placement.basketRow.cells[29].cellFormat.cellMinValue = Math.Ceiling((decimal)placement.basket.GetAmount() * lotScale * 0.1m / placement.basketRow.cells[29].cellFormat.cellIncrement) * placement.basketRow.cells[29].cellFormat.cellIncrement;
                         }
                         break;
 
@@ -2673,6 +2693,7 @@ namespace Panels
                                 tifTypes.Add(new Utils.ComboItem(Localizer.GetString("property." + BasketPlacementUtils.getTIFName(BasketPlacementUtils.AllowedTifTypes[i])), BasketPlacementUtils.AllowedTifTypes[i]));
                             }
 
+                            int previousTif = placement.basket.GetTif();
                             for (int i = 0; i < tifTypes.Count; i++)
                             {
                                 if (tifTypes[i].ToString() == (string)value)
@@ -2686,9 +2707,11 @@ namespace Panels
                                 bool showTime = AppContext.CurrentUser().DataCacheInstance.IsAllowed("FUNCTION_SHOW_TIME_FOR_GTD", (Account)null) || placement.basket.GetTif() == 11005;
                                 DateTime initialDate = placement.basket.GetExpireDate() != DateTime.MinValue ? placement.basket.GetExpireDate() : Utils.GetDefaultValidityDate();
                                 DateTime? selectedDate = DateSelector.Show(initialDate, true, Localizer.GetString("screen.DaySelector.SpecifyDate"), Localizer.GetString("screen.DaySelector.GTDDate"), null, true, null, showTime);
-                                // Value is read without a null check, so a dialog closed without a
-                                // date throws here and is caught by the outer handler.
-                                placement.basket.SetExpireDate(selectedDate.Value);
+                                // A dialog closed without a date keeps the previous validity.
+                                if (selectedDate.HasValue)
+                                    placement.basket.SetExpireDate(selectedDate.Value);
+                                else
+                                    placement.basket.SetTif(previousTif);
                             }
 
                             List<int> bigTifTypes = BasketOrderItem.GetAllowedTIFTypes(placement.basket);

@@ -466,7 +466,10 @@ namespace App.Panels
             }
             finally
             {
-                _submitThread = null;
+                lock (obj)
+                {
+                    _submitThread = null;
+                }
             }
         }
 
@@ -546,6 +549,10 @@ namespace App.Panels
                     {
                     }
                 }
+                else if (_submitThread != null)
+                {
+                    return;
+                }
 
                 // Single-row Place buttons (column 13) are locked while the list is collected, so
                 // a click cannot start a single placement for an order that is being tagged. They
@@ -607,7 +614,10 @@ namespace App.Panels
                     // Progress starts at 1 step for the whole basket, whatever the number of
                     // orders.
                     _submitPanel.BeginProcessing(1);
-                    _submitThread = ThreadPool2.StartThread(new WaitCallback(SubmitOrdersInBackground), submittingOrderList);
+                    lock (submittingOrderList)
+                    {
+                        _submitThread = ThreadPool2.StartThread(new WaitCallback(SubmitOrdersInBackground), submittingOrderList);
+                    }
                 }
                 else
                 {
@@ -1439,14 +1449,14 @@ namespace App.Panels
             }
 
             // With a selected erroneous row, its text is shown, and the button reads "Next" only
-            // when there is another error to move to. This path returns without requesting a
-            // repaint.
+            // when there is another error to move to.
             if (!string.IsNullOrEmpty(selectedError))
             {
                 _submitPanel.ErrorText = selectedError;
                 _submitPanel.ViewNextText = errorCount > 1
                                                 ? global::Charting.Localization2.Translate("panel.basketPanel.Next")
                                                 : global::Charting.Localization2.Translate("panel.basketPanel.View");
+                _tradeList2.RequestRepaint();
                 return;
             }
 
@@ -2035,6 +2045,7 @@ namespace App.Panels
                                 if (order.GetInstrument() is PreIpoInstrument)
                                 {
                                     strItems = OrderTypeText.GetNames(new[] {10031});
+                                    style.Items = new List<string>(strItems);
                                 }
                                 else
                                 {
@@ -2901,8 +2912,9 @@ namespace App.Panels
                                                   : (double) value);
                             order.SetMaxQuantity(order.GetQuantity());
                             var quantityStyle = basketItem.Row.Cells[29, true].Style;
-                            quantityStyle.Maximum = (decimal) order.GetQuantity();
-                            quantityStyle.Minimum = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / quantityStyle.Increment) * quantityStyle.Increment;
+                            var lotScale = !_app.GetSettings().IsQuantityInLots ? (decimal) order.GetInstrument().LotSize : 1M;
+                            quantityStyle.Maximum = (decimal) order.GetQuantity() * lotScale;
+                            quantityStyle.Minimum = Math.Ceiling((decimal) order.GetQuantity() * lotScale * 0.1M / quantityStyle.Increment) * quantityStyle.Increment;
                         }
 
                         break;
@@ -2916,6 +2928,7 @@ namespace App.Panels
                                                                  global::Charting.ActiveTradeManager.TifValues[i]));
                             }
 
+                            var previousTif = order.GetTif();
                             for (var i = 0; i < tifItems.Count; i++)
                             {
                                 if (tifItems[i].ToString() == (string) value)
@@ -2924,8 +2937,8 @@ namespace App.Panels
                                 }
                             }
 
-                            // GTD-style TIFs ask for a date; a cancelled dialog gives a null
-                            // value, and reading .Value then throws.
+                            // GTD-style TIFs ask for a date; a cancelled dialog keeps the previous
+                            // validity.
                             if (order.GetTif() == 11003 || order.GetTif() == 11005)
                             {
                                 var showTime = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null) ||
@@ -2938,7 +2951,14 @@ namespace App.Panels
                                 var caption = global::Charting.Localization2.Translate("screen.DaySelector.GTDDate");
                                 var isShowIcon = true;
                                 var date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(selectedDate, enabled, info, caption, null, isShowIcon, null, showTime);
-                                order.SetExpireTime(date.Value);
+                                if (date.HasValue)
+                                {
+                                    order.SetExpireTime(date.Value);
+                                }
+                                else
+                                {
+                                    order.SetTif(previousTif);
+                                }
                             }
 
                             var tifs = BasketOrderItem.GetApplicableTifs(order);
