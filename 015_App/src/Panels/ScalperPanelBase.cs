@@ -84,7 +84,7 @@ namespace Panels
 		{
 			topToolstrip.Dock = System.Windows.Forms.DockStyle.Top;
 			// The right padding is taken from the old left value and the bottom is fixed at 2.
-			topToolstrip.Padding = new System.Windows.Forms.Padding(topToolstrip.Padding.Left, topToolstrip.Padding.Top, 2, topToolstrip.Padding.Right);
+			topToolstrip.Padding = new System.Windows.Forms.Padding(topToolstrip.Padding.Left, topToolstrip.Padding.Top, topToolstrip.Padding.Left, 2);
 			topToolstrip.LineCount = 1;
 			topToolstrip.Height = 26;
 			symbolLookup = new AccountLookup.AdvancedSymbolLookup(null);
@@ -524,7 +524,7 @@ namespace Panels
 			var accProp = DynProperty.FindProperty(properties, "account");
 			if (accProp != null)
 			{
-				pendingAccount = accProp.Value.ToString();
+				pendingAccount = accProp.Value?.ToString();
 			}
 
 			var symProp = DynProperty.FindProperty(properties, "symbol");

@@ -542,7 +542,7 @@ namespace App.Panels
 			PropertyItem item = PropertyItem.Find(properties, "account");
 			if (item != null)
 			{
-				this.xfu = item.Value.ToString();
+				this.xfu = item.Value?.ToString();
 			}
 			item = PropertyItem.Find(properties, "symbol");
 			if (item != null)
