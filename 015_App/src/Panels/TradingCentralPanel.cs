@@ -87,6 +87,7 @@ namespace Panels
 					label.Padding = new Padding(6);
 					label.SetTitle(Localizer.GetString(item.Title));
 					label.SetValue(item.Value);
+					label.Tag = item.ValueColor;
 					ApplyLabelTheme(label);
 					// Color.Empty means the row has no color of its own, so the white value color
 					// set by ApplyLabelTheme stays.
@@ -158,9 +159,9 @@ namespace Panels
 			label.SetTitleFont(colorScheme.Font_12px_bold);
 			label.SetValueFont(colorScheme.Font_12px_bold);
 			label.SetTitleColor(colorScheme.TableTotalForeColor);
-			// This resets any per-row value color, so a theme change also removes colors that came
-			// from InfoRow.ValueColor.
-			label.SetValueColor(Color.White);
+			// The per-row value color from InfoRow.ValueColor is kept across theme changes;
+			// rows without one use white.
+			label.SetValueColor(label.Tag is Color valueColor && valueColor != Color.Empty ? valueColor : Color.White);
 			label.SetBorderPen(colorScheme.AppWindow_BackgroundColorPen);
 		}
 		private void OnComboboxSelectedIndexChanged(object sender, EventArgs e)
@@ -195,6 +196,16 @@ namespace Panels
 			if (disposing && disposableResource != null)
 			{
 				disposableResource.Dispose();
+			}
+			if (disposing)
+			{
+				foreach (List<QuoteLabel> labels in labelsByDate.Values)
+				{
+					labels.ForEach(delegate(QuoteLabel label)
+					{
+						label.Dispose();
+					});
+				}
 			}
 			base.Dispose(disposing);
 		}
@@ -337,9 +348,9 @@ namespace Panels
 			base.UpdateSettings(showLots);
 			// Reports are reloaded only when the permission value has actually changed. Because of
 			// the nullable comparison, a change from null also counts.
-			if (tradingCentralAllowed != AppContext2.AppContext.CurrentUser().Permissions().TradingCentralAllowed())
+			if (tradingCentralAllowed != AppContext2.AppContext.CurrentUser().Permissions()?.TradingCentralAllowed())
 			{
-				tradingCentralAllowed = AppContext2.AppContext.CurrentUser().Permissions().TradingCentralAllowed();
+				tradingCentralAllowed = AppContext2.AppContext.CurrentUser().Permissions()?.TradingCentralAllowed();
 				tradingCentralView.RefreshReportsInBackground();
 			}
 		}

@@ -113,15 +113,9 @@ namespace App.Panels
 
                 label.Update(global::Charting.Localization2.Translate(labelParam.Title));
                 label.SetValue(labelParam.Value);
+                label.Tag = labelParam.AssetClassColor;
 
                 ApplyLabelTheme(label);
-
-                // ApplyLabelTheme has just set AssetClassColor to white; a non-empty colour from
-                // the parameters overrides it, and Color.Empty keeps the white default.
-                if (labelParam.AssetClassColor != System.Drawing.Color.Empty)
-                {
-                    label.AssetClassColor = labelParam.AssetClassColor;
-                }
 
                 label.ResumeLayout(false);
 
@@ -193,9 +187,9 @@ namespace App.Panels
             label.HollowForeColor = AppContext2.Instance.GetTheme().GetAccentColor();
             label.SetAccentColor(AppContext2.Instance.GetTheme().GetAccentColor());
             label.ValueForeColor = AppContext2.Instance.ThemeColors.Colors.TableTotalForeColor;
-            // Resets to white on every theme change, which also replaces any colour a label got
-            // from its parameters.
-            label.AssetClassColor = System.Drawing.Color.White;
+            // A colour the label got from its parameters is kept on every theme change;
+            // Color.Empty gives the white default.
+            label.AssetClassColor = label.Tag is System.Drawing.Color color && color != System.Drawing.Color.Empty ? color : System.Drawing.Color.White;
             label.SetSeparatorBrush(AppContext2.Instance.ThemeColors.Brushes.GetSeparatorBrush());
         }
 
