@@ -173,7 +173,7 @@ namespace Panels
 					}});
 					maximumCount = 7;
 				}
-				else if (blotterControl.ActiveControl == technicalAlertsPanel)
+				else if (blotterControl.SelectedTabContent == technicalAlertsPanel)
 					activeRequest = callbackRequests.TechnicalAlertManager;
 				else
 					activeRequest = callbackRequests.CandlestickPatternManager;
@@ -286,7 +286,10 @@ namespace Panels
 			ChartImageEntry image;
 			// A date with no entry clears the image and levels and shows the no-data message on
 			// the chart.
-			if (entriesByDate.TryGetValue(dateTime, out image))
+			bool found;
+			lock (entriesByDate)
+				found = entriesByDate.TryGetValue(dateTime, out image);
+			if (found)
 			{
 				pictureBox.LoadAsync(image.ImageLink);
 				chartPanel.LevelsOverlay.Levels = image.ChartLevels;
@@ -401,16 +404,19 @@ namespace Panels
 						// stays unique. Dictionary.Add would throw otherwise. The adjusted value
 						// is also the label key passed to AddLabels, so selecting a row maps back
 						// to this entry.
-						while (entriesByDate.ContainsKey(dateTime))
-							dateTime = dateTime.AddTicks(1);
+						lock (entriesByDate)
+						{
+							while (entriesByDate.ContainsKey(dateTime))
+								dateTime = dateTime.AddTicks(1);
 
-						Term term = default;
-						// If the report's term string does not parse as a Term, the term currently
-						// configured on the technical-analysis manager is used instead.
-						if (!EnumHelper.TryParseEnum<Term>(header.Term, ref term))
-							term = callbackRequests.TechnicalAnalysisManager.GetTerm();
+							Term term = default;
+							// If the report's term string does not parse as a Term, the term currently
+							// configured on the technical-analysis manager is used instead.
+							if (!EnumHelper.TryParseEnum<Term>(header.Term, ref term))
+								term = callbackRequests.TechnicalAnalysisManager.GetTerm();
 
-						entriesByDate.Add(dateTime, new ChartImageEntry(header.Media.Link, term, header.Option.Chartlevels));
+							entriesByDate.Add(dateTime, new ChartImageEntry(header.Media.Link, term, header.Option.Chartlevels));
+						}
 					}
 					blotter.AddLabels(dateTime, BuildInfoItems(dataType, dateTime, report));
 				}
@@ -670,6 +676,11 @@ namespace Panels
 
 		private void ResetChartImage(bool isNoDataMode)
 		{
+			if (pictureBox.InvokeRequired)
+			{
+				pictureBox.Invoke(new Action<bool>(ResetChartImage), isNoDataMode);
+				return;
+			}
 			chartPanel.LevelsOverlay.Levels = null;
 			if (pictureBox.Image != null)
 			{
@@ -680,7 +691,8 @@ namespace Panels
 				if (img != Icons.NoData.GetImage(IconSize.Small))
 					img.Dispose();
 			}
-			entriesByDate.Clear();
+			lock (entriesByDate)
+				entriesByDate.Clear();
 			// FillBlotter runs on background tasks, so the picture-box text and image are changed
 			// on the UI thread.
 			if (pictureBox.InvokeRequired)

@@ -201,7 +201,7 @@ namespace App.Panels
 
                     termIndex = 7;
                 }
-                else if (blotterControl.ActiveControl == alertsInfoControl)
+                else if (blotterControl.SelectedTabContent == alertsInfoControl)
                 {
                     currentRequest = service.AlertsQuery;
                 }
@@ -328,7 +328,11 @@ namespace App.Panels
         /// </summary>
         private void ShowDailyReport(DateTime dateTime)
         {
-            if (dailyData.TryGetValue(dateTime, out var data))
+            DailyReportData data;
+            bool found;
+            lock (dailyData)
+                found = dailyData.TryGetValue(dateTime, out data);
+            if (found)
             {
                 pictureBox.LoadAsync(data.ImageUrl);
                 chartPanel.LevelsIndicator.Levels = data.Levels;
@@ -442,13 +446,16 @@ namespace App.Panels
                     var key = ParseDate(header.Date, header.Hour);
                     if (dataType == DataType.TechnicalAnalysis)
                     {
-                        while (dailyData.ContainsKey(key)) key = key.AddTicks(1);
-                        // When the header term does not parse, the term from the current daily
-                        // request is used instead.
-                        if (!EnumParser.TryParse(header.Term, ref term))
-                            term = service.TechnicalAnalysisQuery.Term;
+                        lock (dailyData)
+                        {
+                            while (dailyData.ContainsKey(key)) key = key.AddTicks(1);
+                            // When the header term does not parse, the term from the current daily
+                            // request is used instead.
+                            if (!EnumParser.TryParse(header.Term, ref term))
+                                term = service.TechnicalAnalysisQuery.Term;
 
-                        dailyData.Add(key, new DailyReportData(header.Media.Link, term, header.Option.Chartlevels));
+                            dailyData.Add(key, new DailyReportData(header.Media.Link, term, header.Option.Chartlevels));
+                        }
                     }
 
                     dailyControl.AddLabels(key, CreateLabels(dataType, key, report));
@@ -681,6 +688,13 @@ namespace App.Panels
         /// </summary>
         private void ResetScreen(Boolean isNoDataMode)
         {
+            // ShowReports can run on a worker thread; the image is swapped and disposed on the UI
+            // thread only.
+            if (pictureBox.InvokeRequired)
+            {
+                pictureBox.Invoke(new Action<Boolean>(ResetScreen), new Object[] { isNoDataMode });
+                return;
+            }
             chartPanel.LevelsIndicator.Levels = null;
             if (pictureBox.Image is not null)
             {
@@ -688,14 +702,10 @@ namespace App.Panels
                 pictureBox.Image = null;
                 if (!ReferenceEquals(image, ChartHost.Images.GetImage(AppImage.TradingCentralPlaceholder))) image.Dispose();
             }
-            dailyData.Clear();
+            lock (dailyData)
+                dailyData.Clear();
 
-            // ShowReports can run on a worker thread, so the picture box is updated through
-            // Invoke.
-            if (pictureBox.InvokeRequired)
-                pictureBox.Invoke(new Action<Boolean>(SetNoDataMode), new Object[] { isNoDataMode });
-            else
-                SetNoDataMode(isNoDataMode);
+            SetNoDataMode(isNoDataMode);
         }
 
         private void SetNoDataMode(Boolean isNoDataMode)
