@@ -101,7 +101,7 @@ namespace Panels
 
         public void RefreshChatList()
         {
-            streamingMessages1.CreateRoom();
+            streamingMessages1.RefreshChatList();
         }
 		
         public void CloseChatRoom()
