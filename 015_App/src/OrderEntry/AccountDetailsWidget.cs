@@ -434,7 +434,7 @@ namespace OrderEntry
 				accountItemsRect = new Rectangle(
 					tradingIdeasRect.Right,
 					0,
-					leftItemRect.Width + rightItemRect.Width,
+					leftItemRect.Width + rightItemRect.Width + 10,
 					ClientRectangle.Height);
 
 				dropdownRect.Location = new Point(accountItemsRect.Right, 0);
@@ -737,7 +737,7 @@ namespace OrderEntry
 			base.OnClick(e);
 			// A click closes an open panel. Otherwise it opens the popup for the area under the
 			// mouse.
-			if (accountPanel.Visible) accountPanel.Visible = false;
+			if (accountPanel != null && accountPanel.Visible) accountPanel.Visible = false;
 			else ShowAreaPopup(hoveredArea);
 		}
 
@@ -777,7 +777,7 @@ namespace OrderEntry
 
 		protected override void OnDoubleClick(EventArgs e)
 		{
-			accountPanel.Visible = false;
+			if (accountPanel != null) accountPanel.Visible = false;
 		}
 
 		private void DrawAccountItem(Graphics gr, WidgetRow item, bool isLeft)
@@ -1118,6 +1118,15 @@ namespace OrderEntry
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				NetTrader.MainForm.Instance.RepopulateRequested -= OnDataRefreshed;
+				NetTrader.MainForm.Instance.BackgroundTimer6Elapsed -= RecalculateTotals;
+				NetTrader.MainForm.Instance.GuiTimerTick6Elapsed -= OnGuiTimerTick;
+				AppContext2.AppContext.CurrentUser().Session.DCache.TradingIdeas.ActiveCountChanged -= OnTradingIdeasCountChanged;
+				Configuration.ConfigurationHolder.Current2().RemoveAlertCreatedHandler(OnAlertAdded);
+				Configuration.ConfigurationHolder.Current2().RemoveAlertRemovedHandler(OnAlertRemoved);
+			}
 			if (disposing && (components != null))
 			{
 				components.Dispose();

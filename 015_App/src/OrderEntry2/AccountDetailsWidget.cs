@@ -661,7 +661,7 @@ namespace OrderEntry2 {
             base.OnMouseLeave(e);
 
             if (AccountsMenu.Visible && AccountsMenu.Bounds.Contains(Cursor.Position) ||
-                panel.Visible && panel.Bounds.Contains(Cursor.Position)) {
+                panel != null && panel.Visible && panel.Bounds.Contains(Cursor.Position)) {
                 return;
             }
 
@@ -673,7 +673,7 @@ namespace OrderEntry2 {
             base.OnMouseClick(e);
 
             if (CurrentHover == HoverArea.LinkIcon) {
-                if (!Instruments2.ActionGate.IsEnabled()) {
+                if (panel != null && !Instruments2.ActionGate.IsEnabled()) {
                     panel.IsLinkChecked = !panel.IsLinkChecked;
                 }
             }
@@ -706,11 +706,11 @@ namespace OrderEntry2 {
             }
 
             if (!toolTipShown && AccountsMenu.Visible) { AccountsMenu.Hide(); }
-            if (!panelsShown && panel.Visible) { panel.Visible = false; }
+            if (!panelsShown && panel != null && panel.Visible) { panel.Visible = false; }
 
             if (toolTipShown && !AccountsMenu.Visible) {
                 ShowMenuDelayed();
-            } else if (panelsShown && !panel.Visible) {
+            } else if (panelsShown && panel != null && !panel.Visible) {
                 ShowPanelDelayed();
             }
 
@@ -1202,6 +1202,10 @@ namespace OrderEntry2 {
             // The details popup is a window of its own, not a child control: it goes with the
             // widget that made it.
             if (disposing) {
+                if (Screens.MainForm.HasInstance) {
+                    Screens.MainForm.Instance.Repopulated -= OnAccountsChanged;
+                    Screens.MainForm.Instance.Backgr6Tick -= OnBackgroundTick;
+                }
                 panel?.Dispose();
             }
             base.Dispose(disposing);
