@@ -130,6 +130,22 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The main window's account widget takes the mouse leaving it before the first data refresh has made its
+        /// details panel (as at the start, before the session's accounts have come).
+        /// </summary>
+        [Fact]
+        public void AccountWidgetTakesTheMouseBeforeItsPanelIsMade()
+        {
+            Setup();
+            using (OrderEntry2.AccountDetailsWidget widget = new OrderEntry2.AccountDetailsWidget())
+            {
+                MethodInfo leave = typeof(Control).GetMethod("OnMouseLeave", BindingFlags.Instance | BindingFlags.NonPublic);
+                Exception error = Record.Exception(() => leave.Invoke(widget, new object[] { EventArgs.Empty }));
+                Assert.Null(error?.InnerException ?? error);
+            }
+        }
+
+        /// <summary>
         /// A table left to the finalizer (at exit, after the window system is gone) leaves its menus to
         /// their own finalizers instead of closing them through the window system.
         /// </summary>
