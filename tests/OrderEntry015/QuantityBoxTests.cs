@@ -99,5 +99,27 @@ namespace Tests.OrderEntry015
                 form.Close();
             }
         }
+
+        /// <summary>
+        /// A limit with more digits than the box has decimals is named in full in the refusal (not in
+        /// exponent notation): a maximum of 100000 shows as "100000".
+        /// </summary>
+        [Fact]
+        public void LargeLimitIsNamedInFull()
+        {
+            QuantityControl box = OpenBox(out Form form);
+            try
+            {
+                box.DecimalPlaces = 2;
+                box.MinAllowed = 0.1m;
+                box.MaxAllowed = 100000m;
+
+                Assert.EndsWith("(100000)", box.ValidateQuantity(200000).Message);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
     }
 }
