@@ -570,6 +570,21 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The account widget's link control, laid out right of its menu's margin (its left not 0), puts its link button
+        /// against its own right edge, inside the control.
+        /// </summary>
+        [Fact]
+        public void AccountLinkButtonLiesInsideTheLinkControl()
+        {
+            using (var link = new OrderEntry2.AccountLinkControl { Dock = DockStyle.None })
+            {
+                link.Location = new System.Drawing.Point(12, 0);
+                link.Size = new System.Drawing.Size(200, 38);
+                Assert.Equal(200, link.Controls.Find("accountLinkButton", false).Single().Right);
+            }
+        }
+
         /// <summary>The main window's timers: the panels' totals, then their items (of the rows the table drew).</summary>
         private static void Tick(App.Panels.ApplicationPanelBase panel)
         {
