@@ -159,6 +159,43 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A slow click on the drawing toolbar's magnet button, a button without a group popup, held for three GUI ticks
+        /// before it is let go, still switches the magnet.
+        /// </summary>
+        [Fact]
+        public void DrawingToolbarPlainButtonHeldBeforeItsReleaseStillActs()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            try
+            {
+                DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+                panel = OpenPanel(form, cache);
+                var toolbar = (OrderEntry2.DrawingToolbar)typeof(AdvancedChartPanel2).GetField("chartToolBar", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                var press = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
+                bool magnet = panel.Chart.SnapModeEnabled;
+
+                typeof(ToolStripItem).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(toolbar.Items[2], new object[] { press });
+                for (int tick = 0; tick < 3; tick++)
+                    typeof(OrderEntry2.DrawingToolbar).GetMethod("OnGuiTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(toolbar, null);
+                typeof(ToolStripItem).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(toolbar.Items[2], new object[] { press });
+
+                Assert.NotEqual(magnet, panel.Chart.SnapModeEnabled);
+            }
+            finally
+            {
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// With the magnet on (as the chart panel starts), a horizontal line placed 5 px below a bar's low is placed
         /// on the low, as a dragged drawing snaps.
         /// </summary>
