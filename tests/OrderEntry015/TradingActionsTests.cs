@@ -549,6 +549,32 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// The modify screen of a working buy limit at 0.5 with a stop limit (stop 0.4995, limit 0.4990): its trailing stop
+        /// button turned on and off again gives back the stop at 0.4995 and the limit 5 ticks below it, at 0.4990.
+        /// </summary>
+        [Fact]
+        public void ModifyScreensTrailingStopButtonKeepsTheStopLimitPrice()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            try
+            {
+                ProtectiveOrder order = OpenModifyScreenOfAnOrderWithStopLoss(0.4995, 0.4990);
+                OrderEntry2.SlTpControl slTp = ModifyScreenSlTp();
+
+                slTp.IsSlTrailingStop = true;
+                slTp.IsSlTrailingStop = false;
+                Assert.Equal(0.4995, slTp.GetSlTpHolder().StopPrice, 5);
+                Assert.Equal(0.4990, slTp.GetSlTpHolder().LimitPrice, 5);
+                Cancel(order);
+            }
+            finally
+            {
+                CloseModifyScreens();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The modify screen's quantity step is the order instrument's lot step: the modify panel's order state holds the
         /// order's instrument, from which AdvancedOrderEntry.CalculateQuantityStep takes it for the quantity boxes.
         /// </summary>
@@ -732,8 +758,8 @@ namespace Tests.OrderEntry015
             }
         }
 
-        /// <summary>A working buy limit at 0.5 with the stop loss at the price given, and its modify screen opened as the orders panel's Modify opens it.</summary>
-        private ProtectiveOrder OpenModifyScreenOfAnOrderWithStopLoss(double stopLoss)
+        /// <summary>A working buy limit at 0.5 with the stop loss at the price given (a stop limit with the limit price given), and its modify screen opened as the orders panel's Modify opens it.</summary>
+        private ProtectiveOrder OpenModifyScreenOfAnOrderWithStopLoss(double stopLoss, double stopLimit = double.NaN)
         {
             if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
@@ -745,7 +771,7 @@ namespace Tests.OrderEntry015
             PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
             Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
             App.Messages.OrderRequestMessage limit = Limit(cache, eurUsd, cache.AccountCache.FindUserByLogin("demo").Accounts[0], 0.5);
-            limit.ExecutionStyle = new HistoryRequests2.OrderTriggerState { StopPrice = stopLoss };
+            limit.ExecutionStyle = new HistoryRequests2.OrderTriggerState { StopPrice = stopLoss, LimitPrice = stopLimit };
             cache.ConnectionManager.PlaceOrder(limit);
             Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 1 && orders.Orders[0].HasSL), "the order with its stop loss is not working");
             Screens.ModifyOrderScreen.OpenModifyScreen(orders.Orders[0], 0, false, false, false, false);
