@@ -1,3 +1,4 @@
+using System.Linq;
 using App.Runtime;
 using Charting;
 using com.TalnoNor.Trading.cache;
@@ -61,6 +62,25 @@ namespace Tests.Core018
             {
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
+        }
+
+        /// <summary>
+        /// A row the user hid in the account details stays hidden when the panel builds its rows again over
+        /// the earlier ones (CreateProviderItems, as ReInitialize does), a row shown by default too.
+        /// </summary>
+        [Fact]
+        public void HiddenDefaultRowStaysHiddenWhenTheRowsAreBuiltAgain()
+        {
+            SessionSettings settings = Charting.AppContext.Instance.GetSettings();
+            VerticalPanelProviders.VerticalPanelDataProvider2 provider = new VerticalPanelProviders.VerticalPanelDataProvider2(settings);
+            provider.AllItems = App.Panels.AccountDetailsPanel.CreateProviderItems(provider, settings);
+            com.TalnoNor.Trading.controls.cache.VerticalPanelDataProviderItem row =
+                provider.AllItems.First(x => x.visible && App.Panels.AccountDetailsPanel.IsDefaultVisibleColumn(x.Id));
+            row.visible = false;
+
+            provider.AllItems = App.Panels.AccountDetailsPanel.CreateProviderItems(provider, settings);
+
+            Assert.False(provider.AllItems.Single(x => x.Id == row.Id).visible);
         }
     }
 }
