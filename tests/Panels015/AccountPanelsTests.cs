@@ -144,6 +144,26 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The trades panel (FilledOrdersPanel, as the panel factory makes it) offers its clear all in its menu.
+        /// </summary>
+        [Fact]
+        public void TradesPanelMenuOffersItsClearAll()
+        {
+            App.Panels.FilledOrdersPanel panel = null;
+            try
+            {
+                PositionTests.Connect(server.Address);
+                panel = new App.Panels.FilledOrdersPanel(Charting.AppContext.Instance);
+                Assert.Contains(panel.PopupMenu.Items.OfType<ToolStripMenuItem>(), x => "popup.clearall".Equals(x.Tag));
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The account widget's withdrawal (ACCOUNT_WITHDRAWAL, through the program's action registry) opens its form for
         /// the account, whose commission plan the server sends; its Withdraw of 250 takes them from the account's balance.
         /// </summary>
