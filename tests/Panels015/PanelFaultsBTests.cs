@@ -288,6 +288,21 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// A Trading Central row shown with a trend colour of its own (green for a rising trend) keeps that colour when
+        /// the theme changes.
+        /// </summary>
+        [Fact]
+        public void TradingCentralRowKeepsItsTrendColourAfterAThemeChange()
+        {
+            using (App.Panels.TradingCentralInfoControl info = new App.Panels.TradingCentralInfoControl())
+            {
+                info.AddLabels(DateTime.Today, new List<App.Panels.LabelParams> { new App.Panels.LabelParams("panel.tradingCentral.Info.Trend", "+", System.Drawing.Color.Green) });
+                info.ThemeChanged();
+                Assert.Equal(System.Drawing.Color.Green, Descendants(info).OfType<App.Panels.InfoLabel2>().Single().AssetClassColor);
+            }
+        }
+
         /// <summary>The client point (as a mouse message's lParam) inside the select cell (column 0) of the table's row.</summary>
         private static IntPtr SelectCellPoint(QuickTableControls.QuickTable grid, int row)
         {
