@@ -130,6 +130,37 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// A ladder view whose settings were taken while no account was picked in it (its saved account is empty) is
+        /// restored from them, as a workspace restores it.
+        /// </summary>
+        [Fact]
+        public void LadderSavedWithNoAccountPickedIsRestored()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            App.Panels.LadderViewPanel panel = null;
+            App.Panels.LadderViewPanel restored = null;
+            try
+            {
+                PositionTests.Connect(server.Address);
+                _ = Screens.MainForm.Instance.Handle;
+                panel = new App.Panels.LadderViewPanel(Charting.AppContext.Instance);
+                System.Collections.ArrayList saved = panel.Properties;
+                restored = new App.Panels.LadderViewPanel(Charting.AppContext.Instance);
+                Assert.Null(Record.Exception(() => restored.callBack(saved)));
+            }
+            finally
+            {
+                restored?.Dispose();
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         // Scrolls the ladder's rows towards a price (as its mouse wheel does) and lays them out again.
         private static void Scroll(ScalperElements.ScalperControl ladder, ScalperRenderers.MouseTradingRenderer column, double price)
         {
