@@ -144,6 +144,26 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The trades panel (FilledOrdersPanel, as the panel factory makes it) offers its clear all in its menu.
+        /// </summary>
+        [Fact]
+        public void TradesPanelMenuOffersItsClearAll()
+        {
+            App.Panels.FilledOrdersPanel panel = null;
+            try
+            {
+                PositionTests.Connect(server.Address);
+                panel = new App.Panels.FilledOrdersPanel(Charting.AppContext.Instance);
+                Assert.Contains(panel.PopupMenu.Items.OfType<ToolStripMenuItem>(), x => "popup.clearall".Equals(x.Tag));
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The account widget's withdrawal (ACCOUNT_WITHDRAWAL, through the program's action registry) opens its form for
         /// the account, whose commission plan the server sends; its Withdraw of 250 takes them from the account's balance.
         /// </summary>
@@ -567,6 +587,21 @@ namespace Tests.Panels015
                 com.TalnoNor.Trading.util.Utils.StartQuickTableProcessor();
                 com.TalnoNor.Trading.util.Utils.QueueJob(new WorkItem(_ => reloaded.Set(), null));
                 Assert.True(reloaded.Wait(TimeSpan.FromSeconds(30)), "the table worker did not run the reloads");
+            }
+        }
+
+        /// <summary>
+        /// The account widget's link control, laid out right of its menu's margin (its left not 0), puts its link button
+        /// against its own right edge, inside the control.
+        /// </summary>
+        [Fact]
+        public void AccountLinkButtonLiesInsideTheLinkControl()
+        {
+            using (var link = new OrderEntry2.AccountLinkControl { Dock = DockStyle.None })
+            {
+                link.Location = new System.Drawing.Point(12, 0);
+                link.Size = new System.Drawing.Size(200, 38);
+                Assert.Equal(200, link.Controls.Find("accountLinkButton", false).Single().Right);
             }
         }
 

@@ -567,10 +567,9 @@ namespace OrderEntry
 
             if (index == 0)
             {
-                TreeRow row = groupItem.Row;
-                // Row is read from groupItem, which is the same item, so the duplicate-name branch
-                // cannot trigger here. Name conflicts surface only as the error string returned by
-                // RenamePortfolioAsync.
+                // Row is the listed portfolio that already has the new name (in any case); a row
+                // other than the edited one refuses the rename.
+                TreeRow row = portfoliosTable.Rows.Find((m) => (m.Item as PortfolioGroupItem)?.Portfolio != null && string.Equals((m.Item as PortfolioGroupItem).Portfolio.DisplayName, value.ToString(), StringComparison.OrdinalIgnoreCase));
                 if (value.ToString() == "" || row != null && row != (item as PortfolioGroupItem).Row)
                 {
                     AdvancedMessageBox.ShowError("This Portfolio name alredy exists, or is empty.", Localizer.GetText("panel.portfolioInstruments"));
@@ -749,13 +748,14 @@ namespace OrderEntry
             try
             {
                 AppContext.CurrentUser().TradingCache.GetPortfolioManager().DeletePortfolio(portfolio);
-                // If the deletion or the row lookup throws, the exception is swallowed and the
+                // If the deletion or the row lookup throws, the exception is logged and the
                 // table may no longer match the manager.
                 portfoliosTable.RemoveItem(portfoliosTable.Rows.Find((m) => (m.Item as PortfolioGroupItem).Portfolio == portfolio).Item
                     .ItemId);
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.LogException(ex, "PortfolioControl::RemovePortfolio");
             }
             finally
             {
@@ -821,22 +821,23 @@ namespace OrderEntry
                 if (portfoliosTable != null && portfoliosTable.SelectedRows.Count > 0)
                 {
                     // Only the first selected row drives the instrument table when several are
-                    // selected. Any exception while the instrument table is rebuilt is swallowed
-                    // here, and that also skips the update to the lookup button.
+                    // selected. Any exception while the instrument table is rebuilt is logged
+                    // here.
                     CurrentPortfolio = (portfoliosTable.SelectedRows[0].Item as PortfolioGroupItem).Portfolio;
                 }
                 else
                 {
                     CurrentPortfolio = null;
                 }
-
-                // Instruments can be added from the lookup button only while a portfolio is
-                // selected.
-                lookupButton.Enabled = CurrentPortfolio != null;
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.LogException(ex, "PortfolioControl::PortfoliosTable_SelectedRowsChanged");
             }
+
+            // Instruments can be added from the lookup button only while a portfolio is
+            // selected.
+            lookupButton.Enabled = CurrentPortfolio != null;
         }
 
         private void PortfoliosTable_ColumnsChanged(object sender, System.EventArgs e)
