@@ -353,7 +353,7 @@ namespace Panels
             List<Order> result = new List<Order>();
             foreach (Order order in optionTrader.TradeCache.GetOrders())
             {
-                if (activeOnly || (!order.IsFinished() && !order.IsCancelled()))
+                if (!activeOnly || (!order.IsFinished() && !order.IsCancelled()))
                     result.Add(order);
             }
             return result;
@@ -442,13 +442,14 @@ namespace Panels
 
     /// <summary>
     /// Instrument events are subscribed on the portfolio that is active when jbInit runs. destroy
-    /// removes them from the portfolio that is active at that time.
+    /// removes them from that same portfolio.
     /// </summary>
     [ControlName("OptionTraderPanel")]
     public class PortfolioInstrumentPanel : ApplicationPanel
     {
         private PortfolioControl portfolioControl;
         private LorbeVik.Cache.Instruments.InstrumentDescription selectedInstrument;
+        private Action removeInstrumentHandlers;
 
         public override bool ShowToolBar
         {
@@ -480,9 +481,16 @@ namespace Panels
 
         public override void jbInit()
         {
-            AppContext2.AppContext.CurrentUser().PortfolioManager.GetActivePortfolio().AddInstrumentAddedHandler(new Action<LorbeVik.Cache.Instruments.InstrumentDescription>(this.OnInstrumentAdded));
-            AppContext2.AppContext.CurrentUser().PortfolioManager.GetActivePortfolio().AddInstrumentRemovedHandler(new Action<LorbeVik.Cache.Instruments.InstrumentDescription>(this.OnInstrumentRemoved));
-            AppContext2.AppContext.CurrentUser().PortfolioManager.GetActivePortfolio().AddInstrumentReplacedHandler(new Action<LorbeVik.Cache.Instruments.InstrumentDescription, LorbeVik.Cache.Instruments.InstrumentDescription>(this.OnInstrumentReplaced));
+            var portfolio = AppContext2.AppContext.CurrentUser().PortfolioManager.GetActivePortfolio();
+            portfolio.AddInstrumentAddedHandler(new Action<LorbeVik.Cache.Instruments.InstrumentDescription>(this.OnInstrumentAdded));
+            portfolio.AddInstrumentRemovedHandler(new Action<LorbeVik.Cache.Instruments.InstrumentDescription>(this.OnInstrumentRemoved));
+            portfolio.AddInstrumentReplacedHandler(new Action<LorbeVik.Cache.Instruments.InstrumentDescription, LorbeVik.Cache.Instruments.InstrumentDescription>(this.OnInstrumentReplaced));
+            this.removeInstrumentHandlers = () =>
+            {
+                portfolio.RemoveInstrumentAddedHandler(new Action<LorbeVik.Cache.Instruments.InstrumentDescription>(this.OnInstrumentAdded));
+                portfolio.RemoveInstrumentRemovedHandler(new Action<LorbeVik.Cache.Instruments.InstrumentDescription>(this.OnInstrumentRemoved));
+                portfolio.RemoveInstrumentReplacedHandler(new Action<LorbeVik.Cache.Instruments.InstrumentDescription, LorbeVik.Cache.Instruments.InstrumentDescription>(this.OnInstrumentReplaced));
+            };
 
             this.CreatePortfolioControl();
             portfolioControl.Dock = DockStyle.Fill;
@@ -550,9 +558,11 @@ namespace Panels
         public override void destroy()
         {
             base.destroy();
-            AppContext2.AppContext.CurrentUser().PortfolioManager.GetActivePortfolio().RemoveInstrumentAddedHandler(new Action<LorbeVik.Cache.Instruments.InstrumentDescription>(this.OnInstrumentAdded));
-            AppContext2.AppContext.CurrentUser().PortfolioManager.GetActivePortfolio().RemoveInstrumentRemovedHandler(new Action<LorbeVik.Cache.Instruments.InstrumentDescription>(this.OnInstrumentRemoved));
-            AppContext2.AppContext.CurrentUser().PortfolioManager.GetActivePortfolio().RemoveInstrumentReplacedHandler(new Action<LorbeVik.Cache.Instruments.InstrumentDescription, LorbeVik.Cache.Instruments.InstrumentDescription>(this.OnInstrumentReplaced));
+            if (this.removeInstrumentHandlers != null)
+            {
+                this.removeInstrumentHandlers();
+                this.removeInstrumentHandlers = null;
+            }
         }
 
         private void OnInstrumentReplaced(LorbeVik.Cache.Instruments.InstrumentDescription oldInstrDescr, LorbeVik.Cache.Instruments.InstrumentDescription newInstrDescr)
