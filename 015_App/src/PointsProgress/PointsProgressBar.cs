@@ -155,6 +155,8 @@ namespace PointsProgress
 
             Bitmap btnBack = AppStyle.GetInstance().GlobalTheme.GetBitmap("entitlementSystem.EntitlementProgressBarControl.back_button_arrow.png", false);
             backButton.Image = btnBack;
+            // Clears the text so the Next/Done image is reloaded for the new theme.
+            nextButton.Text = null;
             SetNextButtonAppearance();
         }
 
