@@ -41,8 +41,9 @@ namespace PortfolioViews
             // Cards are created only here, after the constructor has already sized the form from
             // the metric count.
             form.PopulateCards();
-            form.ShowDialog();
-            if (form.DialogResult != DialogResult.OK)
+            DialogResult result = form.ShowDialog();
+            form.Dispose();
+            if (result != DialogResult.OK)
             {
                 return new List<PortfolioMetrics>();
             }
@@ -144,13 +145,13 @@ namespace PortfolioViews
             return false;
         }
         /// <summary>
-        /// Hit-testing uses the cursor position against the cards panel, so a press anywhere in the
-        /// application toggles whichever card lies under that point.
+        /// Hit-testing uses the cursor position against the cards panel, so a press within the
+        /// visible area of the scrollable panel toggles whichever card lies under that point.
         /// </summary>
         private void ToggleCardSelection()
         {
             MetricCard obj = cardsPanel.GetChildAtPoint(cardsPanel.PointToClient(Cursor.Position)) as MetricCard;
-            if (obj != null)
+            if (obj != null && scrollablePanel.RectangleToScreen(scrollablePanel.ClientRectangle).Contains(Cursor.Position))
             {
                 obj.IsSelected = !obj.IsSelected;
             }
