@@ -634,7 +634,7 @@ namespace Positions
 
     /// <summary>
     /// Runs on thread-pool threads. Group expansion is saved before the rows are cleared and
-    /// restored by RebuildGroups afterwards. Because load errors are swallowed, IsLiveUpdating is
+    /// restored by RebuildGroups afterwards. Because load errors are caught and logged, IsLiveUpdating is
     /// always switched off again. In e-mail mode nothing is added while the search is incomplete.
     /// </summary>
     private void ReloadTable()
@@ -667,7 +667,11 @@ namespace Positions
 
         this.totalsDirty = true;
       }
-      catch { }
+      catch (Exception ex)
+      {
+        Utils.LogException(ex, "AssetBalancesPanel::ReloadTable");
+        this.totalsDirty = true;
+      }
 
       this.PositionStore.RebuildGroups(null);
       this.PositionStore.IsLiveUpdating = false;
@@ -995,7 +999,7 @@ namespace Positions
         }
 
         // A summary appears only when at least one record succeeded: the full-success text, or the
-        // "n of m" form. Exceptions are only written to the console.
+        // "n of m" form. Exceptions are logged and shown to the user.
         if (successOpsCount > 0)
         {
           if (successOpsCount == acctBalanceOperationRecs.Count)
@@ -1010,7 +1014,8 @@ namespace Positions
       }
       catch (Exception ex)
       {
-        Console.WriteLine(ex.Message);
+        Utils.LogException(ex, "AssetBalancesPanel::ImportAccountOperations");
+        OrderEntry2.AdvancedMessageBox.ShowWithFocus(ex.Message, this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
       }
     }
 
@@ -1165,7 +1170,7 @@ namespace Positions
             break;
           case PanelMode.UserGroup:
             properties.Add(new PropertyItem("selectedUserGroup",
-              this.userGroupLookup != null
+              this.userGroupLookup != null && this.selectedGroupIds != null
                 ? string.Join(",", this.selectedGroupIds)
                 : string.Empty, 3, "property.hidden"));
             break;
