@@ -156,7 +156,7 @@ namespace Positions
 					// and mirrored order to the bids table.
 					this.asksTable.tableColumns[i].TextAlignment = (this.rightAlignNumbers ? System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft : System.Windows.Forms.DataGridViewContentAlignment.MiddleRight);
 				}
-				this.SyncColumns(this.bidsTable, 0);
+				this.SyncColumns(this.asksTable, 0);
 			}
 		}
 
@@ -662,8 +662,8 @@ namespace Positions
 			this.tickCounter++;
 			if (this.isDirty)
 			{
-				this.RebuildLevel2Rows();
 				this.isDirty = false;
+				this.RebuildLevel2Rows();
 			}
 			if (this.tickCounter > 3)
 			{
@@ -1195,8 +1195,8 @@ namespace Positions
 				}
 				// The guard stops the other table's filter update from re-applying the filter to
 				// the first table.
-				this.syncingTable = table;
 				QuickTable otherTable = (table == this.bidsTable) ? this.asksTable : this.bidsTable;
+				this.syncingTable = otherTable;
 				otherTable.ApplyFilter(comparers, useOrRules);
 			}
 			catch (System.Exception)
@@ -2769,7 +2769,10 @@ namespace Positions
 			// column, and only for quote rows outside quick trading.
 			if (!this.QuickTradingEnabled && table.HoverInfo != null && ((Level2QuoteItem)ev.Item).Quote != null && table.HoverInfo.RowIndex != -1 && table.HoverInfo.RowIndex == table.Rows.IndexOf(((TableItemBase)ev.Item).Row) && table.HoverInfo.ColumnIndex != -1 && focusColumns.ContainsKey(table.HoverInfo.ColumnIndex) && focusColumns[table.HoverInfo.ColumnIndex].Contains(ev.ColumnIndex) && table.SelectionBackColor != System.Drawing.Color.Empty)
 			{
-				gr.DrawRectangle(new System.Drawing.Pen(table.SelectionBackColor), ev.Cell.Bounds.X + 1, ev.Cell.Bounds.Y + 1, ev.Cell.Bounds.Width - 2, ev.Cell.Bounds.Height - 2);
+				using (System.Drawing.Pen pen = new System.Drawing.Pen(table.SelectionBackColor))
+				{
+					gr.DrawRectangle(pen, ev.Cell.Bounds.X + 1, ev.Cell.Bounds.Y + 1, ev.Cell.Bounds.Width - 2, ev.Cell.Bounds.Height - 2);
+				}
 			}
 		}
 
