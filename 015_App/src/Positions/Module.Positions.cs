@@ -342,8 +342,8 @@ namespace Positions
                         // handlers are never attached twice to old items.
                         menuItemCloseAllForGroup.DropDownItems.Clear();
                         // With exactly one group, the item acts directly and its Tag holds that
-                        // group id. With no groups, the item is left untouched apart from the
-                        // cleared submenu.
+                        // group id. With no groups, the item is reset to its plain text, with no
+                        // Tag, and disabled.
                         if (listGroupBy.Count == 1)
                         {
                             menuItemCloseAllForGroup.Text = $"{Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllForGroup")} [{listGroupBy[0]}]";
@@ -382,6 +382,12 @@ namespace Positions
                             menuItemCloseAllForGroup.DropDownItems.Add(groupAll);
                             groupAll.Visible = closePositionsEnable;
                             menuItemCloseAllForGroup.Enabled = true;
+                        }
+                        else
+                        {
+                            menuItemCloseAllForGroup.Text = Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllForGroup");
+                            menuItemCloseAllForGroup.Tag = null;
+                            menuItemCloseAllForGroup.Enabled = false;
                         }
                     }
                     else
