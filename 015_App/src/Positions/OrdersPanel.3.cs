@@ -148,6 +148,10 @@ namespace Positions
 				catch
 				{
 				}
+				finally
+				{
+					PositionStore.EndUpdate(null);
+				}
 			}
 			
 			// The base localization runs last, after the panel's own labels and grid text.
