@@ -566,7 +566,7 @@ namespace Positions
                             (selectedOrders[0].GetTPPriceType() == StopLevelMode.PriceType.Absolute
                             || double.IsNaN(selectedOrders[0].GetTPPrice())) ||
                             index == 44 &&
-                            (selectedOrders[0].GetTPPriceType() == StopLevelMode.PriceType.Offset
+                            (selectedOrders[0].GetTPPriceType() != StopLevelMode.PriceType.Absolute
                             || double.IsNaN(selectedOrders[0].GetTPPrice())));
 
                         if (index == 6 || index == 7)
