@@ -113,7 +113,7 @@ namespace Positions
                     {
                         // Keys come from GetGroupId(), so each key maps back to the single row
                         // kept for that group.
-                        int id = (int)groupId;
+                        long id = groupId;
                         selectedRows.Add(orders[(long)id]);
                     }
                 }
@@ -410,7 +410,7 @@ namespace Positions
         {
             if (!Utils.ConfirmOnExecuteAtMarket)
             {
-                return DialogResult.No;
+                return DialogResult.Yes;
             }
 
             return AdvancedMessageBox.ShowMessage(message, caption, MessageBoxButtons.YesNo,
