@@ -97,8 +97,10 @@ namespace Positions
                     Build();
                 UpdateAccountComboBox();
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.TraceError(ex.ToString());
+            }
             finally
             {
                 lockList = false;
