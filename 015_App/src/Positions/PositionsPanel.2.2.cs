@@ -570,13 +570,14 @@ namespace Positions
 					}
 				}
 
-				foreach (Position2 position in reverseable_positions)
+				foreach (Position2 position in reverseable_positions.ToArray())
 				{
-					// Positions that pass CanReverse but fail IsReversible are still sent below.
-					// They only add to the error count.
+					// Positions that pass CanReverse but fail IsReversible are not sent below.
+					// They are removed and add to the error count.
 					if (!IsReversible(position))
 					{
 						hookedPositionsCount++;
+						reverseable_positions.Remove(position);
 					}
 				}
 
