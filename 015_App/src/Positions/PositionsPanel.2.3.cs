@@ -544,7 +544,7 @@ namespace Positions
                 {
                     // The loop stops at the first usable record, so only one symbol and account
                     // pair is reversed even when several rows are selected.
-                    if ((alSelectedRecords[i] is PositionItem) && (((PositionItem)alSelectedRecords[i]).Record.IsTradeable()) && ((PositionItem)alSelectedRecords[i]).Record != null && ((BaseOrderPosition)((PositionItem)alSelectedRecords[i]).Record).Instrument() != null)
+                    if ((alSelectedRecords[i] is PositionItem) && ((PositionItem)alSelectedRecords[i]).Record != null && (((PositionItem)alSelectedRecords[i]).Record.IsTradeable()) && ((BaseOrderPosition)((PositionItem)alSelectedRecords[i]).Record).Instrument() != null)
                     {
                         eq.Add(new string[] { ((BaseOrderPosition)((PositionItem)alSelectedRecords[i]).Record).GetInstrumentName(), ((BaseOrderPosition)((PositionItem)alSelectedRecords[i]).Record).Account().AccountLogin });
                         break;

@@ -112,8 +112,8 @@ namespace Positions
                 List<string[]> instruments = new List<string[]>();
                 for (int i = 0; i < selRows.Count; i++)
                     if (selRows[i] is PositionRow
-                        && ((PositionRow)selRows[i]).Position.IsMine()
                         && ((PositionRow)selRows[i]).Position != null
+                        && ((PositionRow)selRows[i]).Position.IsMine()
                         && ((Position)((PositionRow)selRows[i]).Position).GetInstrument() != null)
                     {
                         instruments.Add(new string[] { ((Position)((PositionRow)selRows[i]).Position).GetInstrumentFullName(), ((Position)((PositionRow)selRows[i]).Position).GetAccount().AccountLogin });
