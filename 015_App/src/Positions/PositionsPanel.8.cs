@@ -122,7 +122,7 @@ namespace Positions
             // A non-PositionRow entry, or a null position or wgYB, does nothing.
             if (row == null || row.Position is null || row.Position.wgYB() is null) return;
 
-            await ClosePositionAsync(row.Position, PlacedFrom.PositionsPanel);
+            await ModifyStopLossAsync(row.Position, PlacedFrom.PositionsPanel);
         }
 
         private async Task PopulateAsync()
