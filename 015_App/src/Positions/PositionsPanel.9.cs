@@ -322,6 +322,12 @@ public partial class PositionsPanel : ChartPanelBase
 						item.Visible = closeAllowed;
 						menuCloseGroup.Enabled = true;
 					}
+					else
+					{
+						menuCloseGroup.Text = Globals.Lang.getString("panel.positions.menu.Close.CloseAllForGroup");
+						menuCloseGroup.Tag = null;
+						menuCloseGroup.Enabled = false;
+					}
 				}
 				else
 				{
