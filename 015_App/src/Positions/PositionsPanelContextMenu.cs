@@ -313,8 +313,11 @@ namespace Positions
             }
             catch (Exception ex)
             {
-                // Import errors are written to the console only, and the user sees no message.
+                // Import errors are written to the console and shown to the user.
                 Console.WriteLine(ex.Message);
+                AdvancedMessageBox.ShowWithFocus(ex.Message,
+                    Charting.Localization2.Translate("screen.ImportPositions.Title"), MessageBoxButtons.OK,
+                    AdvancedMessageBoxIcon.Information, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
             }
         }
 
