@@ -204,6 +204,11 @@ namespace Positions
             _viewMenu?.DropDownItems?.Clear();
             _viewMenu = null;
 
+            if (StatementsLoader != null)
+            {
+                StatementsLoader.Abort();
+                StatementsLoader = null;
+            }
             ((Component)_waitingControler)?.Dispose();
             _waitingControler = null;
             
@@ -257,8 +262,7 @@ namespace Positions
         public void OnStatementsLoaded(object obj)
         {
             // This callback gets two kinds of argument: a list of reports from the loader, or a
-            // bool completion flag. Only the non-list path marshals to the UI thread here. A list
-            // is handled on the calling thread.
+            // bool completion flag. Both kinds are marshalled to the UI thread here.
             List<StatementReport> statements = obj as List<StatementReport>;
             if (statements == null)
             {
@@ -283,6 +287,14 @@ namespace Positions
 
                 return;
             }
+
+            if (_searcher != null && _searcher.InvokeRequired)
+            {
+                _searcher.BeginInvoke(new WaitCallback(OnStatementsLoaded), new object[] { obj });
+                return;
+            }
+            if (_waitingControler == null)
+                return;
 
             // An empty result stops the indicator but keeps existing rows. The no-data message
             // appears only when the table has no rows at all.
@@ -318,7 +330,7 @@ namespace Positions
                 List<StatementReport> statements = StatementReport.LoadForPeriod((DateTime) prms[0], (DateTime) prms[1]);
 
                     OnStatementsLoaded(statements);
-                
+                    OnStatementsLoaded(false);
 
             }
             else
@@ -327,7 +339,7 @@ namespace Positions
               
                     // The full load sends the list first and then true. The flag clears
                     // StatementsLoader on the UI thread and rebuilds groups; the period load sends
-                    // only the list.
+                    // the list and then false.
                     OnStatementsLoaded(statements);
                     OnStatementsLoaded(true);
 
