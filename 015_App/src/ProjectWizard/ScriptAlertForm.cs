@@ -139,8 +139,8 @@ namespace ProjectWizard
                 tablePanel.Visible = false;
 
                 // With the history hidden, the window shrinks to end just below the link row plus
-                // the button bar, e.g. 90 + 40 + 45 = 175 at designer sizes.
-                Height = panel1.Bottom + panel2.Height;
+                // the button bar and the form's caption and border padding, e.g. 90 + 40 + 45 + 32 = 207.
+                Height = panel1.Bottom + panel2.Height + Padding.Vertical;
             }
         }
 
