@@ -117,7 +117,7 @@ namespace QuickTableColumns
                 // keeps whatever LoadFromType or an earlier set gave it, e.g. Width="abc" leaves
                 // the width unchanged.
                 string tmpStr = value.GetAttribute("HeaderText");
-                if (tmpStr != null)
+                if (value.HasAttribute("HeaderText"))
                     HeaderText = tmpStr;
 
                 tmpStr = value.GetAttribute("Width");
