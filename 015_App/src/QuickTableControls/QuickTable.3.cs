@@ -239,8 +239,8 @@ namespace QuickTableControls
 					return i;
 				}
 			}
-			rows.Insert(startIndex, row);
-			return startIndex;
+			rows.Add(row);
+			return rows.Count - 1;
 		}
 
 		public event Action<ITableItem> ItemRemoved;
