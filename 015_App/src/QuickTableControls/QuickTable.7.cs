@@ -351,8 +351,10 @@ namespace QuickTableControls
                 }
                 tableView.HasToUpdateSize = true;
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.LogException(ex);
+                tableView.HasToUpdateSize = true;
             }
         }
 
@@ -503,8 +505,9 @@ namespace QuickTableControls
                 RefreshGroupAlerts();
                 RestoreGroupExpansion();
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.LogException(ex);
                 
             }
             finally
