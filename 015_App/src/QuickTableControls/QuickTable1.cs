@@ -48,8 +48,7 @@ namespace QuickTableControls
         internal void UpdateRowValues(List<TableRow> rows)
         {
             // lastValue is declared outside the row loop, so a row skipped by the continue below
-            // keeps the previous row's value. Reset rows also write this carried value as their
-            // raw value.
+            // keeps the previous row's value. Reset rows clear it before writing their raw value.
             object lastValue = null;
             string formatedLastValue = "";
 
@@ -84,6 +83,7 @@ namespace QuickTableControls
                 {
                     if (isFilterDeleted)
                     {
+                        lastValue = null;
                         formatedLastValue = "N/A";
                     }
                     else
