@@ -82,10 +82,10 @@ namespace QuickTableControls
                         result = Math.Abs((double)cellX.Value).CompareTo(Math.Abs((double)cellY.Value));
                         break;
                     case QuickTableComparingType.Int:
-                        result = (int)cellX.Value - (int)cellY.Value;
+                        result = ((int)cellX.Value).CompareTo((int)cellY.Value);
                         break;
                     case QuickTableComparingType.Long:
-                        result = (long)cellX.Value - (long)cellY.Value;
+                        result = ((long)cellX.Value).CompareTo((long)cellY.Value);
                         break;
                     case QuickTableComparingType.DateTime:
                         result = DateTime.Compare((DateTime)cellX.Value, (DateTime)cellY.Value);
