@@ -200,7 +200,7 @@ namespace QuickTableControls
         {
             if (_item != null)
             {
-                TableItemBase tableItem = (TableItemBase)_item;
+                TableItemBase tableItem = _item as TableItemBase;
                 if (tableItem != null)
                 {
                     tableItem.Row = null;
@@ -412,7 +412,9 @@ namespace QuickTableControls
             if (checkAlerts)
             {
                 _table.AlertSettings.Apply(item);
-                TableItemBase tableItem = (TableItemBase)item;
+                TableItemBase tableItem = item as TableItemBase;
+                if (tableItem == null)
+                    return;
                 bool isAllowed = tableItem.AlertVisible;
                 bool matchesFilter = tableItem.FilterVisible;
                 // The row passes only if it is allowed and also matches the filter. A change
