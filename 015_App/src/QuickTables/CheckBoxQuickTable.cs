@@ -41,12 +41,13 @@ namespace QuickTables
 			}
 			catch
 			{
+				throw;
 			}
 			finally
 			{
 				this.suppressEvents = false;
+				this.IsUpdating = false;
 			}
-			this.IsUpdating = false;
 			// The header checkbox is recomputed only after every row exists, so it reflects the
 			// final checked states.
 			this.UpdateHeaderCheckState(base.tableColumns[1]);
