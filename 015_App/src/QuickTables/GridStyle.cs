@@ -37,6 +37,7 @@ namespace QuickTables
                     return;
                     }
                 backgroundColor = value;
+                backgroundBrush?.Dispose();
                 // Color.Empty means no fill; the brush becomes null and drawing code must allow
                 // for that.
                 if (value != Color.Empty)
@@ -58,6 +59,7 @@ namespace QuickTables
                 if (foregroundColor != value)
                     {
                     foregroundColor = value;
+                    foregroundBrush?.Dispose();
                     // As with the background, Color.Empty leaves no foreground brush.
                     if (value != Color.Empty)
                         {
