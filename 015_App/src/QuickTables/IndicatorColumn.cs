@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.util;
@@ -122,11 +123,10 @@ namespace QuickTables
 				return;
 			}
 			// Recalculation runs on a task so the dialog handler returns without waiting for it.
-			Task.Factory.StartNew(new Action(() => this.RecalculateIndicator(sender, indicatorItem)));
+			Task.Factory.StartNew(new Action(() => indicatorItem.Recalculate())).ContinueWith(t => this.RecalculateIndicator(sender, indicatorItem), CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 		private void RecalculateIndicator(object sender, Orders2.IndicatorItem indicatorItem)
 		{
-			indicatorItem.Recalculate();
 			IndicatorColumn.ApplyIndicatorToColumns(this.ownerTable as QuickTable2, indicatorItem);
 			if (sender is Control)
 			{
