@@ -457,9 +457,9 @@ namespace QuickTableControls
 								}
 							}
 							else if (this.reorderMode == RowReorderMode.Move) {
-								// targInd is already known not to be -1 here, so the Add branch
-								// never runs.
-								if (orgInd != -1 && targInd != -1 && orgInd != targInd) {
+								// With no target row, a drop below the last row, the row goes to
+								// the end.
+								if (orgInd != -1 && orgInd != targInd) {
 									TableRow s = this.rows[orgInd];
 									this.rows.Remove(s);
 									if (targInd == -1)

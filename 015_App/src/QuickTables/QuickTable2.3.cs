@@ -473,7 +473,7 @@ namespace QuickTables
 											}
 										}
 									}
-									else if (this.reorderMode == SortMode.ByRow && i2 != -1 && num != -1 && i2 != num)
+									else if (this.reorderMode == SortMode.ByRow && i2 != -1 && i2 != num)
 									{
 										TreeRow movedRow = this.rows[i2];
 										this.rows.Remove(movedRow);
@@ -741,9 +741,9 @@ namespace QuickTables
 										if (column.GroupCounts.ContainsKey(key))
 										{
 											column.GroupCounts[key]++;
-											// Group sums skip EmptyValue but not NaN, unlike the
+											// Group sums skip EmptyValue and NaN, like the
 											// column-wide sums above.
-											if (num3 != column.EmptyValue)
+											if (num3 != column.EmptyValue && !double.IsNaN(num3))
 											{
 												column.GroupSums[key]    = (double)((decimal)column.GroupSums[key] + (decimal)num3);
 												column.GroupAbsSums[key] = (double)((decimal)column.GroupAbsSums[key] + (decimal)Math.Abs(num3));
@@ -796,9 +796,9 @@ namespace QuickTables
 			{
 				return false;
 			}
-			// When only checked rows are counted, an item that is not a SelectableRow would make
-			// this cast throw.
-			if (this.countOnlyChecked && row.Item != null && ((SelectableRow)row.Item).CheckedState != CheckState.Checked)
+			// When only checked rows are counted, an item that is not a SelectableRow is not
+			// filtered by its checked state.
+			if (this.countOnlyChecked && row.Item is SelectableRow && ((SelectableRow)row.Item).CheckedState != CheckState.Checked)
 			{
 				return false;
 			}
@@ -847,6 +847,7 @@ namespace QuickTables
 								// this pass. It is evaluated on the next refresh.
 								if (flag)
 								{
+									obj  = null;
 									text = "N/A";
 								}
 								else
