@@ -544,16 +544,18 @@ namespace QuickTableControls
 
                                                 cell.Style.HitRegions[0] = rectangle6;
 
-                                                // A new underlined Font is made for each hovered
-                                                // paint and is never disposed here.
-                                                ThemeManager.DrawShadowedText(cell.Text,
-                                                    rectangle6.Contains(mouseLocation)
+                                                // The underlined Font made for a hovered paint is
+                                                // disposed once the text is drawn.
+                                                Font linkFont = rectangle6.Contains(mouseLocation)
                                                         ? new Font(font3, FontStyle.Underline)
-                                                        : font3,
+                                                        : null;
+                                                ThemeManager.DrawShadowedText(cell.Text,
+                                                    linkFont ?? font3,
                                                     gr,
                                                     ThemeManager.Instance.ActiveTheme.Brushes.LinkBrush,
                                                     ThemeManager.Instance.ActiveTheme.Brushes.LinkShadowBrush,
                                                     rectangle1, stringFormat, App.Runtime.ImageAlignment.None);
+                                                linkFont?.Dispose();
                                             }
                                             else if (cell.Style.Kind == 208 && cell.Value != null)
                                             {
@@ -643,7 +645,7 @@ namespace QuickTableControls
                                                             RenderResources.CenteredFormat);
                                                 }
                                             }
-                                            else if (cell.Style.Kind == 2)
+                                            else if (cell.Style.Kind == 2 && cell.Value != null)
                                             {
                                                 // The colour value can be a packed ARGB int or a
                                                 // Color. Any other type fails on the cast.
@@ -750,6 +752,8 @@ namespace QuickTableControls
                                         if (HighlightSearchMatches)
                                             HighlightMatches(gr, solidBrush4, solidBrush5, cell.Text, searchText,
                                                 font3, r, stringFormat, true);
+                                        if (flag4 && tableColumn.Alignment != 0)
+                                            stringFormat.Dispose();
                                     }
 
                                     // The column advance here is not rounded, the same as in the
@@ -757,6 +761,8 @@ namespace QuickTableControls
                                     // positions.
                                     num5 += tableColumn.Width * (tableColumn.IsFixedWidth ? 1 : num6);
                                 }
+                                else if (tableColumn != null && tableColumn.Visible && !tableColumn.Hidden)
+                                    num5 += tableColumn.Width * (tableColumn.IsFixedWidth ? 1 : num6);
                             }
 
                             num4 += rowHeight;

@@ -296,6 +296,10 @@ namespace QuickTables
 						TableColumn column = allColumns[c];
 						if (column == null || !column.Visible || column.Hidden || column.columnIndex >= row.Cells.Count)
 						{
+							if (column != null && column.Visible && !column.Hidden)
+							{
+								left += column.ColumnWidth * (column.IsPercentWidth ? 1.0 : scale);
+							}
 							continue;
 						}
 						GridStyle cell = row.Cells[column.columnIndex];
@@ -478,7 +482,9 @@ namespace QuickTables
 									SizeF linkSize = gr.MeasureString(cell.Text, cellFont);
 									Rectangle linkRect = new Rectangle(textRect.X, textRect.Y, (int)linkSize.Width + 2, textRect.Height);
 									cellFormat.LinkBounds[0] = linkRect;
-									ThemeManager.DrawShadowText(cell.Text, linkRect.Contains(mousePosition) ? new Font(cellFont, FontStyle.Underline) : cellFont, gr, ThemeManager.Current2().ThemePalette.LinkColorBrush, ThemeManager.Current2().ThemePalette.LinkShadowColorBrush, textRect, format, TextAlignment.Left);
+									Font linkFont = linkRect.Contains(mousePosition) ? new Font(cellFont, FontStyle.Underline) : null;
+									ThemeManager.DrawShadowText(cell.Text, linkFont ?? cellFont, gr, ThemeManager.Current2().ThemePalette.LinkColorBrush, ThemeManager.Current2().ThemePalette.LinkShadowColorBrush, textRect, format, TextAlignment.Left);
+									linkFont?.Dispose();
 								}
 								else if (cellFormat.ControlKind == 208 && cell.Value != null)
 								{
@@ -549,7 +555,7 @@ namespace QuickTables
 										}
 									}
 								}
-								else if (cellFormat.ControlKind == 2)
+								else if (cellFormat.ControlKind == 2 && cell.Value != null)
 								{
 									// The colour may be stored as an ARGB int or as a Color; any
 									// other type throws on the cast.
@@ -623,6 +629,10 @@ namespace QuickTables
 							// The search highlight is drawn inside highlightRect, which tracks
 							// where the text was actually placed.
 							ThemeManager.DrawSearchHighlight(gr, matchBrush, matchBackBrush, cell.Text, searchText, cellFont, highlightRect, format, true);
+							if (rightToLeft && column.Alignment != ColumnAlignment.left)
+							{
+								format.Dispose();
+							}
 						}
 						// This advance has to match the header layout above, or cells drift away
 						// from their headers.
@@ -829,9 +839,9 @@ namespace QuickTables
 					{
 						if (column.ShowFooterValue && column.HasFooterValue)
 						{
-							// Footer width always uses the scale, even for percent columns, while
-							// the advance below does not.
-							Rectangle valueRect = new Rectangle((int)Math.Round(left), footerTop, (int)Math.Round(column.ColumnWidth * scale), rowHeight);
+							// Footer width uses the scale only for fixed-width columns, like the
+							// advance below.
+							Rectangle valueRect = new Rectangle((int)Math.Round(left), footerTop, (int)Math.Round(column.IsPercentWidth ? column.ColumnWidth : (column.ColumnWidth * scale)), rowHeight);
 							valueRect.Inflate(-cellPadding, 0);
 							StringFormat footerStringFormat = defaultFormat;
 							if (column.FooterFormat != null)
@@ -861,6 +871,7 @@ namespace QuickTables
 				resizePen.Width = 2f;
 				resizePen.DashStyle = DashStyle.Dash;
 				gr.DrawLine(resizePen, columnsByIndex[dragColumnIndex].HeaderBounds.Right, 0, columnsByIndex[dragColumnIndex].HeaderBounds.Right, bodyHeight);
+				resizePen.Dispose();
 				// Snaps the offset back to 0 when a resize has removed the need to scroll.
 				if (!horizontalScrollVisible && horizontalOffset > 0)
 				{
@@ -918,6 +929,8 @@ namespace QuickTables
 					}
 					gr.DrawLine(targetPen, markerX, rowHeight, markerX, tableHeight);
 				}
+				samePlacePen.Dispose();
+				targetPen.Dispose();
 			}
 			if (dragState == DragState.RowMove)
 			{
@@ -937,6 +950,7 @@ namespace QuickTables
 					{
 						gr.DrawLine(rowPen, targetBounds.Left, targetBounds.Bottom, targetBounds.Right, targetBounds.Bottom);
 					}
+					rowPen.Dispose();
 				}
 			}
 			if (hoverHit != null && hoverHit.Area == HitTestArea.Cell && hoverHit.RowIndex != -1 && hoverHit.ColumnIndex != -1 && hoverHit.RowIndex < rows.Count && !(rows[hoverHit.RowIndex] is TopLevelRow))
@@ -954,6 +968,7 @@ namespace QuickTables
 					Pen focusPen = new Pen(ThemeManager.Current2().ThemePalette.LinkColor);
 					focusPen.DashStyle = DashStyle.Dash;
 					gr.DrawRectangle(focusPen, hoverCell.Bounds.X + 1, hoverCell.Bounds.Y, hoverCell.Bounds.Width - 2, hoverCell.Bounds.Height - 2);
+					focusPen.Dispose();
 				}
 			}
 			if (tableDisabled)
