@@ -128,9 +128,8 @@ namespace QuickTables
             {
             try
                 {
-                // Index 0 and disabled scrolling both clear the selection, so row 0 is never
-                // selected through this path.
-                if (isScrollEnabled && newScrollPos > 0)
+                // A negative index and disabled scrolling both clear the selection.
+                if (isScrollEnabled && newScrollPos >= 0)
                     {
                     // An index past the end throws here and is swallowed below, leaving the
                     // earlier selection as it was.
