@@ -413,7 +413,8 @@ namespace QuickTables
 			if(checkAlerts)
 			{
 				ownerTable.AlertChecker.CheckItem(item);
-				bool newBl = (item as AccountsPanel.SelectableRow).HasAlert && (item as AccountsPanel.SelectableRow).IsAlertActive;
+				AccountsPanel.SelectableRow alertRow = item as AccountsPanel.SelectableRow;
+				bool newBl = alertRow != null && alertRow.HasAlert && alertRow.IsAlertActive;
 				// A change in alert state asks the table to repaint, except while it initializes;
 				// the new state is stored either way.
 				if(alertState != newBl && !ownerTable.IsInitializing)
@@ -577,10 +578,9 @@ namespace QuickTables
 						val = ((double)x.Cells[sortColumn].Value).CompareTo((double)y.Cells[sortColumn].Value); 
 						break;
 					case com.TalnoNor.Trading.util.QuickTableComparingType.Int:
-						// Subtraction cannot overflow here: it is done in int, but when the two
-						// values have opposite signs and a large gap it wraps and flips the order,
-						// for example int.MaxValue minus -1.
-						val = (int)x.Cells[sortColumn].Value - (int)y.Cells[sortColumn].Value;
+						// CompareTo gives only the order, so values of opposite sign and a large
+						// gap, for example int.MaxValue and -1, keep their order.
+						val = ((int)x.Cells[sortColumn].Value).CompareTo((int)y.Cells[sortColumn].Value);
 						break;
 					case com.TalnoNor.Trading.util.QuickTableComparingType.Long:
 						// The long difference is stored in a double, so only its sign counts after
