@@ -173,6 +173,7 @@ namespace QuickTableControls {
                 // The brush is rebuilt on every set. Color.Empty leaves foreBrush null, so
                 // painting code must null-check it.
                 columnForeColor = value;
+                foreBrush?.Dispose();
                 if (value == Color.Empty)
                     foreBrush = null;
                 else foreBrush = new SolidBrush(value);
@@ -192,6 +193,7 @@ namespace QuickTableControls {
             {
                 // The brush is rebuilt on every set. Color.Empty leaves backBrush null.
                 backColor = value;
+                backBrush?.Dispose();
                 if (value == Color.Empty)
                     backBrush = null;
                 else backBrush = new SolidBrush(value);
@@ -511,7 +513,11 @@ namespace QuickTableControls {
                 // turn it off.
                 filterMenu.AutoSize = true;
                 filterMenu.Tag = column;
+                ToolStripItem[] oldItems = new ToolStripItem[filterMenu.Items.Count];
+                filterMenu.Items.CopyTo(oldItems, 0);
                 filterMenu.Items.Clear();
+                foreach (ToolStripItem oldItem in oldItems)
+                    oldItem.Dispose();
 
                 switch (column.filterMode)
                 {
@@ -1296,6 +1302,10 @@ namespace QuickTableControls {
             // parentTable is cleared after that.
             (resourceHandle as IDisposable)?.Dispose();
             resourceHandle = null;
+            foreBrush?.Dispose();
+            foreBrush = null;
+            backBrush?.Dispose();
+            backBrush = null;
             ColumnScript = null;
             parentTable = null;
             CellRenderer = null;

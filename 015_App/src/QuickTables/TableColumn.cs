@@ -107,6 +107,7 @@ namespace QuickTables
 			set
 			{
 				_backColor = value;
+				_backBrush?.Dispose();
 				if (value == Color.Empty)
 				{
 					_backBrush = null;
@@ -129,6 +130,7 @@ namespace QuickTables
 			set
 			{
 				_foreColor = value;
+				_foreBrush?.Dispose();
 				if (value == Color.Empty)
 				{
 					_foreBrush = null;
@@ -444,7 +446,11 @@ namespace QuickTables
 					return;
 
 				filterMenu.Tag = column;
+				ToolStripItem[] oldItems = new ToolStripItem[filterMenu.Items.Count];
+				filterMenu.Items.CopyTo(oldItems, 0);
 				filterMenu.Items.Clear();
+				foreach (ToolStripItem oldItem in oldItems)
+					oldItem.Dispose();
 
 				ToolStripMenuItem menuItem;
 
@@ -963,7 +969,7 @@ namespace QuickTables
 			column.downBackColor = downBackColor;
 			column.downForeColor = downForeColor;
 			column._tableDependedColumnSetting = _tableDependedColumnSetting;
-			column._font = _font;
+			column._font = (Font)_font?.Clone();
 			column._columnFormat = _columnFormat;
 			column.VisibilityCanBeChanged = VisibilityCanBeChanged;
 
@@ -1162,6 +1168,10 @@ namespace QuickTables
 		public void Dispose()
 		{
 
+			_backBrush?.Dispose();
+			_backBrush = null;
+			_foreBrush?.Dispose();
+			_foreBrush = null;
 			_font?.Dispose();
 			_font = null;
 			// Goes through the setter so that the script runner is disposed.
