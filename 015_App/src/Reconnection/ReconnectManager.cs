@@ -209,8 +209,10 @@ namespace Reconnection
 					state.Connection.ResetConnection();
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				Utils.Log("Reconnect failed", ex.Message, OrderTypes.QuoteField2.Warning);
+				state.CountdownSeconds = 5.0;
 			}
 			finally
 			{
