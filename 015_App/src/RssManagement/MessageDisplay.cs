@@ -172,6 +172,7 @@ namespace RssManagement {
             // Input is re-enabled before the message box, so after a failure the user can edit the
             // fields and send again.
             SetControlsEnabled(true);
+            Text = Charting.Localization2.Translate("screen.email.title");
             if (ShowSendResult(table, Charting.Localization2.Translate("screen.email.success"),
                 Charting.Localization2.Translate("screen.email.info")))
                 Close();
