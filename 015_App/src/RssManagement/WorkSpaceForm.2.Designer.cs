@@ -79,9 +79,9 @@ namespace RssManagement {
             set {
                 isLocked = value;
                 
-                wrkLockBI.Text = viewWorkspace.IsLocked ? Localizer.GetString("workspace.Unlock") : Localizer.GetString("workspace.Lock"); 
+                wrkLockBI.Text = isLocked ? Localizer.GetString("workspace.Unlock") : Localizer.GetString("workspace.Lock"); 
 
-                if (viewWorkspace.IsLocked) {
+                if (isLocked) {
                     wrkLockBI.Tooltip = Localizer.GetString("workspace.Unlock.tooltip");
                     wrkLockBI.Image = Localizer.GetImage("resources.main.wrkLock.png");
                 } else {
