@@ -488,17 +488,16 @@ namespace Scalper
                 return;
             }
 
-            // The check uses WorkingSet.Quantity even when the sent volume below becomes the
-            // position size.
-            if (!CheckCanTrade(WorkingSet.Quantity, 10001))
-            {
-                return;
-            }
-
+            // The check uses the same volume that is sent, including the position size.
             double volume = WorkingSet.Quantity;
             if (CurrentPosition != null && usePositionQuantity)
             {
                 volume = ((Position3)CurrentPosition).GetQuantity();
+            }
+
+            if (!CheckCanTrade(volume, 10001))
+            {
+                return;
             }
 
             Processor.SetPlacedFrom(isPanelMode ? PlacedFrom.BookAndTime : PlacedFrom.ErrorDialog);

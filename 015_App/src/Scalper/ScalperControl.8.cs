@@ -671,17 +671,17 @@ namespace Scalper
                 return;
             }
 
-            // The limit check uses the configured quantity, but the order below may instead send
-            // the full position amount when usePositionAmount is set.
-            if (!ValidateOrder(CurrentModel.Quantity, 10001))
-            {
-                return;
-            }
-
+            // The limit check uses the amount that is sent, the full position amount when
+            // usePositionAmount is set.
             double amount = CurrentModel.Quantity;
             if (currentPosition != null && usePositionAmount)
             {
                 amount = ((TradeItem)currentPosition).GetAmount();
+            }
+
+            if (!ValidateOrder(amount, 10001))
+            {
+                return;
             }
 
             orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
