@@ -43,6 +43,7 @@ namespace Scalper
 				for (int i = 0; i < updatedOrders.Count; i++)
 				{
 					Orders2.Order2 ix = updatedOrders[i];
+					updatedEntryPrice = (double)args[1];
 					double fallbackPrice_forSettingToBePlacedAsOrderWithAnewticketNo = 0.0;
 					bool isPriceValid = true;
 					string positionId = ix.GetPositionId();

@@ -53,6 +53,7 @@ namespace Scalper
 				for (int index = 0; index < orders.Count; index++)
 				{
 					OrderTypes.ProtectiveOrder order = orders[index];
+					modifyToPrice = (double)args[1];
 					double stopPrice = 0d;
 					bool isDirectionValid = true;
 					string externalId = order.GetExternalOrderId();
