@@ -95,9 +95,9 @@ namespace Scalper
             }
             else
             {
-                // A GTD time-in-force is sent with DateTime.MinValue as its expiry. Any other
-                // time-in-force gets an expiry one year after the end of the current day.
-                OrderParameters oparam = omanager.CreateOrderParameters(position.Instrument, side, 0, price, 0, ResolveTimeInForce(position, orderType), orderType, position.getAccount(), position.getStrategy(), 0L, "", BookIDTxt, position.getOrderID(), -1, null, ResolveTimeInForce(position, orderType) == TIF_GTD ? DateTime.MinValue : Utils.getDateDayEnd().AddYears(1), false, false, ModifyFromScreen, null, -1, null, null, null, null, position.ProductType, "-1", null, null, null, null, null, null, null, null);
+                // A GTD time-in-force gets an expiry one year after the end of the current day.
+                // Any other time-in-force is sent with DateTime.MinValue as its expiry.
+                OrderParameters oparam = omanager.CreateOrderParameters(position.Instrument, side, 0, price, 0, ResolveTimeInForce(position, orderType), orderType, position.getAccount(), position.getStrategy(), 0L, "", BookIDTxt, position.getOrderID(), -1, null, ResolveTimeInForce(position, orderType) == TIF_GTD ? Utils.getDateDayEnd().AddYears(1) : DateTime.MinValue, false, false, ModifyFromScreen, null, -1, null, null, null, null, position.ProductType, "-1", null, null, null, null, null, null, null, null);
                 rtn = omanager.PlaceNewOrder(oparam).Message;
             }
             return rtn;
