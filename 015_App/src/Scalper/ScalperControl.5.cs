@@ -642,17 +642,20 @@ namespace Scalper
         {
             if (this.needsRebuild)
             {
+                bool built = false;
                 try
                 {
-                    // Build errors are swallowed, and the previous ladder is kept. The highlights
-                    // still decay and a redraw is still requested.
+                    // Build errors are swallowed, the previous ladder is kept and the build is
+                    // retried on the next tick. The highlights still decay and a redraw is still
+                    // requested.
                     this.ladderItems = this.BuildLadderItems(ref this.totalBidVolume, ref this.totalAskVolume, this.ladderItems);
+                    built = true;
                 }
                 catch
                 {
                 }
                 this.DecayHighlights();
-                this.needsRebuild = false;
+                this.needsRebuild = !built;
                 this.panelHost.NeedsRedraw = true;
                 return;
             }
