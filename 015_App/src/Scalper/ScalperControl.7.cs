@@ -142,7 +142,7 @@ namespace Scalper
                                 {
                                     return;
                                 }
-                                if (!IsPriceCrossed(firstClickPrice, clickPrice, ask, bid))
+                                if (!IsPriceCrossed(firstClickPrice, clickPrice, ask, (e.Button == System.Windows.Forms.MouseButtons.Left) ? ask : bid))
                                 {
                                     return;
                                 }
