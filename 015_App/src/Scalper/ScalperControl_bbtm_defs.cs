@@ -99,7 +99,7 @@ namespace Scalper
 					if (order.GetOrderType() == 10034)
 					{
 						double basePrice = order.BasePrice;
-						if (order.IsSLOrder)
+						if (order.IsSLOrder && current != null)
 						{
 							// A stop-loss measures from the parent's open price when the parent is
 							// a position, and from its price otherwise.
