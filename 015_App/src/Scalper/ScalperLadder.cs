@@ -481,13 +481,11 @@ namespace Scalper {
         /// Calculates the bottom visible price from the top price and the visible row count.
         /// </summary>
         public double ComputeAnchorPrice() {
-            // spreadTicks starts at zero, so the first CalculatePrice call ignores the spread. The
-            // result of that call is used only to cap the spread's lower bound.
             decimal spreadTicks = 0;
             if (collapseSpread && bidPrice != 0 && askPrice != 0) {
                 double spreadTop = Math.Min(topCenterPrice, askPrice);
-                double spreadBottom = (double) tradeGraphics.CalculatePrice(topCenterPrice, -((decimal) VisibleRowCount + spreadTicks), true);
-                spreadBottom = Math.Min(spreadBottom, bidPrice);
+                // The hidden spread runs from the ask, or the top when it is lower, down to the bid.
+                double spreadBottom = Math.Min(spreadTop, bidPrice);
                 // With the spread collapsed, the rows between ask and bid are not drawn. The
                 // bottom price moves down by that many ticks so the row count still fills the
                 // panel.
@@ -670,9 +668,9 @@ namespace Scalper {
             decimal b = tradeGraphics.RoundPriceToNearestPointSize(topCenterPrice);
             double y = OffsetPriceFromCenter(PanelHeight, newCenter);
 
-            // The distance from the current top to the target top is counted in ticks. Its sign
-            // sets the number of loop passes, so a negative count queues nothing.
-            long maxSteps = (long) tradeGraphics.CaclulateTicks((double) b, b - (decimal) y, true);
+            // The distance from the current top to the target top is counted in ticks. Its size
+            // sets the number of loop passes in either direction.
+            long maxSteps = Math.Abs((long) tradeGraphics.CaclulateTicks((double) b, b - (decimal) y, true));
 
             int pixelStep = 1;
 
