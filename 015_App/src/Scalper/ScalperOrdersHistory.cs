@@ -20,6 +20,7 @@ namespace Scalper
             set
             {
                 bidColor = value;
+                if (bidPen != null) bidPen.Dispose();
                 bidPen = new Pen(bidColor);
                 bidPen.Width = (float)bidLineWidth;
             }
@@ -31,6 +32,7 @@ namespace Scalper
             set
             {
                 askColor = value;
+                if (askPen != null) askPen.Dispose();
                 askPen = new Pen(askColor);
                 askPen.Width = (float)askLineWidth;
             }
@@ -123,14 +125,18 @@ namespace Scalper
                 }
 
                 // DrawLines needs at least two points, so a single tick throws and is swallowed by
-                // the catch, leaving the clip set.
+                // the catch, which restores the clip and smoothing mode.
                 gr.DrawLines(askPen, pointsAsk.ToArray());
                 gr.DrawLines(bidPen, pointsBid.ToArray());
                 gr.SmoothingMode = SmoothingMode.None;
 
                 gr.ResetClip();
             }
-            catch { }
+            catch
+            {
+                gr.SmoothingMode = SmoothingMode.None;
+                gr.ResetClip();
+            }
         }
     }
 
@@ -142,6 +148,7 @@ namespace Scalper
             set
             {
                 sellBackColor = value;
+                if (sellBackBrush != null) sellBackBrush.Dispose();
                 sellBackBrush = new SolidBrush(sellBackColor);
             }
         }
@@ -152,6 +159,7 @@ namespace Scalper
             set
             {
                 buyBackColor = value;
+                if (buyBackBrush != null) buyBackBrush.Dispose();
                 buyBackBrush = new SolidBrush(buyBackColor);
             }
         }
@@ -162,6 +170,7 @@ namespace Scalper
             set
             {
                 spreadBackColor = value;
+                if (spreadBackBrush != null) spreadBackBrush.Dispose();
                 spreadBackBrush = new SolidBrush(spreadBackColor);
             }
         }
@@ -172,6 +181,7 @@ namespace Scalper
             set
             {
                 sellTextColor = value;
+                if (sellTextBrush != null) sellTextBrush.Dispose();
                 sellTextBrush = new SolidBrush(sellTextColor);
             }
         }
@@ -182,6 +192,7 @@ namespace Scalper
             set
             {
                 buyTextColor = value;
+                if (buyTextBrush != null) buyTextBrush.Dispose();
                 buyTextBrush = new SolidBrush(buyTextColor);
             }
         }
@@ -192,6 +203,7 @@ namespace Scalper
             set
             {
                 spreadTextColor = value;
+                if (spreadTextBrush != null) spreadTextBrush.Dispose();
                 spreadTextBrush = new SolidBrush(spreadTextColor);
             }
         }
