@@ -15,25 +15,25 @@ namespace Scalper
         private Color HighFontColor
         {
             get { return _highFontColor; }
-            set { _highFontColor = value; _highBrush = new SolidBrush(_highFontColor); }
+            set { _highFontColor = value; _highBrush?.Dispose(); _highBrush = new SolidBrush(_highFontColor); }
         }
 
         private Color LowFontColor
         {
             get { return _lowFontColor; }
-            set { _lowFontColor = value; _lowBrush = new SolidBrush(_lowFontColor); }
+            set { _lowFontColor = value; _lowBrush?.Dispose(); _lowBrush = new SolidBrush(_lowFontColor); }
         }
 
         private Color HighColor
         {
             get { return _highColor; }
-            set { _highColor = value; _highBrushBorder = new SolidBrush(_highColor); }
+            set { _highColor = value; _highBrushBorder?.Dispose(); _highBrushBorder = new SolidBrush(_highColor); }
         }
 
         private Color LowColor
         {
             get { return _lowColor; }
-            set { _lowColor = value; _lowBrushBorder = new SolidBrush(_lowColor); }
+            set { _lowColor = value; _lowBrushBorder?.Dispose(); _lowBrushBorder = new SolidBrush(_lowColor); }
         }
 
         /// <summary>
@@ -198,6 +198,7 @@ namespace Scalper
             // Called again on a theme switch, this replaces any font, pen and colours the user
             // chose with the theme defaults.
             _mainTextFont = AppContext2.ThemeManager.Current2().ThemePalette.Font_11px_regular;
+            _newOrderPen?.Dispose();
             _newOrderPen = new Pen(AppContext2.ThemeManager.Current2().ThemePalette.ScalperGeneralSettingNewOrderPenColor, 2);
             _newOrderPen.Alignment = PenAlignment.Inset; 
 
@@ -206,6 +207,7 @@ namespace Scalper
             this.LowColor = AppContext2.ThemeManager.Current2().ThemePalette.ScalperGeneralSettingLowColor;
             this.HighFontColor = AppContext2.ThemeManager.Current2().ThemePalette.ScalperGeneralSettingHighFontColor;
             this.LowFontColor = AppContext2.ThemeManager.Current2().ThemePalette.ScalperGeneralSettingLowFontColor;
+            _spreadSpaceBrush?.Dispose();
             _spreadSpaceBrush = new SolidBrush(AppContext2.ThemeManager.Current2().ThemePalette.ScalperGeneralSettingSpreadSpaceColor);
         }
     }

@@ -22,6 +22,7 @@ namespace Scalper2
             set
             {
                 highColor = value;
+                highBrush?.Dispose();
                 highBrush = new SolidBrush(highColor);
             }
         }
@@ -32,6 +33,7 @@ namespace Scalper2
             set
             {
                 lowColor = value;
+                lowBrush?.Dispose();
                 lowBrush = new SolidBrush(lowColor);
             }
         }
@@ -42,6 +44,7 @@ namespace Scalper2
             set
             {
                 highFontColor = value;
+                highFontBrush?.Dispose();
                 highFontBrush = new SolidBrush(highFontColor);
             }
         }
@@ -52,6 +55,7 @@ namespace Scalper2
             set
             {
                 lowFontColor = value;
+                lowFontBrush?.Dispose();
                 lowFontBrush = new SolidBrush(lowFontColor);
             }
         }
@@ -73,6 +77,7 @@ namespace Scalper2
         {
             textFont = AppContext2.Instance.GetFonts().GetDefaultFont();
             var colors = AppContext2.Instance.ThemeColors.Colors;
+            newOrderPen?.Dispose();
             newOrderPen = new Pen(colors.ScalperGeneralSettingNewOrderPenColor, 2f);
             // Inset keeps the 2-pixel outline inside the order rectangle, so it does not bleed
             // into neighbouring rows; callBack sets it again after swapping the pen.
@@ -81,6 +86,7 @@ namespace Scalper2
             LowColor = colors.ScalperGeneralSettingLowColor;
             HighFontColor = colors.ScalperGeneralSettingHighFontColor;
             LowFontColor = colors.ScalperGeneralSettingLowFontColor;
+            spreadSpaceBrush?.Dispose();
             spreadSpaceBrush = new SolidBrush(colors.ScalperGeneralSettingSpreadSpaceColor);
             BidAskThemeChanged();
         }
