@@ -40,7 +40,7 @@ namespace Scalper
         /// A stop-limit can only be cancelled after its limit has been activated; order must be
         /// non-null in that case.
         /// </summary>
-        public override bool AllowClose => (isStopLimit == false || order.IsActivatedLimit) && base.AllowClose;
+        public override bool AllowClose => (isStopLimit == false || (order != null && order.IsActivatedLimit)) && base.AllowClose;
 
         public override double ValidPrice
         {
@@ -196,7 +196,7 @@ namespace Scalper
             {
                 isMoving = false;
                 dragPrice = double.NaN;
-                var linked = linkedCells?[0] as ChildOrderCellBase;
+                var linked = linkedCells != null && linkedCells.Count > 0 ? linkedCells[0] as ChildOrderCellBase : null;
                 if (linked != null)
                     linked.dragPrice = double.NaN;
             };
@@ -301,8 +301,9 @@ namespace Scalper
 
                 // The distance is taken from the current stop price, so toggling keeps the level
                 // the trader sees.
-                double tmpPx = order?.GetPrice()
-                             ?? (parentPosition as Orders2.Order2)?.GetStopLossPrice() ?? double.NaN;
+                double tmpPx = order != null
+                             ? (order.GetOrderType() == StopOrderType ? order.GetStopPrice() : order.GetPrice())
+                             : (parentPosition as Orders2.Order2)?.GetStopLossPrice() ?? double.NaN;
 
                 double newPriceForMsg = tmpPx;
                 if (isLimitSL)

@@ -78,9 +78,9 @@ namespace Scalper
         {
             get
             {
-                // A stop-limit cell can be cancelled only after its limit is activated; this cast
-                // assumes stopOrder is set whenever isStopLimit is true.
-                return  (!this.isStopLimit || ((OrderTypes.PositionBase) this.order).IsActivatedLimit) && base.AllowClose;
+                // A stop-limit cell can be cancelled only after its limit is activated; a
+                // stop-limit cell without its own stop order cannot be cancelled here.
+                return  (!this.isStopLimit || (this.order != null && ((OrderTypes.PositionBase) this.order).IsActivatedLimit)) && base.AllowClose;
             }
         }
 
