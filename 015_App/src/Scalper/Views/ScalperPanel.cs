@@ -378,7 +378,7 @@ namespace Scalper.Views
                 5;
             
             if (Display != null)
-                Display.ScreenBounds = this.RectangleToScreen(this.Bounds); 
+                Display.ScreenBounds = this.RectangleToScreen(this.ClientRectangle); 
         }
 
         protected override void ProcessMouseLeave(EventArgs e)
