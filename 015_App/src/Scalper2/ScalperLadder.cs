@@ -140,7 +140,7 @@ namespace Scalper2
             this.lastPrice = amhn.Level1.getLastPrice(amho, true);
             // A locked or crossed-equal book would put bid and ask on the same row, so the ask is
             // pushed one tick up.
-            if (this.bestBid == this.bestAsk)
+            if (this.bestBid == this.bestAsk && this.bestAsk != 0d)
                 this.bestAsk = (double)amhn.CalculatePrice(this.bestAsk, decimal.One, true);
 
             int index = 0;
@@ -166,6 +166,8 @@ namespace Scalper2
                         index++;
                         entry = asks[index];
                     }
+                    else if (entry.QuoteMessage.Price > price)
+                        break;
                     else
                     {
                         if (size == 0d)
@@ -267,6 +269,8 @@ namespace Scalper2
                         index++;
                         entry = bids[index];
                     }
+                    else if (entry.QuoteMessage.Price < price)
+                        break;
                     else
                     {
                         if (size == 0d)
@@ -320,14 +324,14 @@ namespace Scalper2
                 pricesByRow[k] = level.amgt;
                 rowsByPrice[level.amgt] = k;
             }
-            // The new maps and level list are swapped in together under the old list's lock.
+            // The new maps and level contents are swapped in together under the list's lock.
             // Readers that lock on levels therefore see one build or the other, never a mix.
             lock (this.levels)
             {
                 this.priceRows = rowsByPrice;
                 this.rowPrices = pricesByRow;
                 this.levels.Clear();
-                this.levels = result;
+                this.levels.AddRange(result);
             }
         }
 
@@ -355,10 +359,8 @@ namespace Scalper2
             if (this.collapseSpread && this.bestBid != 0.0 && this.bestAsk != 0.0)
             {
                 double num2 = Math.Min(this.topPrice, this.bestAsk);
-                // The bottom price is the top price minus CenterRowOffset ticks. num1 is still 0
-                // at this point.
-                double num3 = (double)amhn.CalculatePrice(this.topPrice, -((decimal)this.CenterRowOffset + num1), true);
-                num3 = Math.Min(num3, this.bestBid);
+                // The hidden spread runs from the ask, or the top when it is lower, down to the bid.
+                double num3 = Math.Min(num2, this.bestBid);
                 num1 = (long)amhn.CaclulateTicks(num2, (decimal)num2 - (decimal)num3, true);
             }
             return (double)amhn.CalculatePrice(this.topPrice, -((decimal)this.CenterRowOffset + num1), true);
