@@ -62,8 +62,8 @@ namespace ScalperRenderers
                 x = Bounds.Left;
             }
 
-            // The clamped x coordinate is passed on as the requested width.
-            int newWidth = x;
+            // The clamped x offset from the column's left edge is passed on as the requested width.
+            int newWidth = x - Bounds.Left;
             Resized?.Invoke(new ResizeEventArgs(this, newWidth));
             return true;
         }
