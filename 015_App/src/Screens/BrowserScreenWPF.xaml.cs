@@ -76,12 +76,18 @@ namespace Screens
             {
                 // The WebView2 core may already exist; it is initialized only when missing so that
                 // Navigate has a CoreWebView2 to call.
-                if (instance.browser.CoreWebView2 == null)
+                var window = (BrowserScreenWPF)sender;
+                if (window.browser.CoreWebView2 == null)
                 {
-                    await instance.browser.EnsureCoreWebView2Async(null);
+                    await window.browser.EnsureCoreWebView2Async(null);
                 }
 
-                instance.browser.CoreWebView2.Navigate(url);
+                if (instance != window)
+                {
+                    return;
+                }
+
+                window.browser.CoreWebView2.Navigate(url);
             };
             // ShowDialog blocks until close, so the await that follows finishes straight after.
             instance.ShowDialog();
