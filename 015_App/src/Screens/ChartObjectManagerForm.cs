@@ -631,13 +631,11 @@ namespace Screens {
 
 		/// <summary>
 		/// Each command key is first passed to OnKeyDown so that Alt+F4 and application hotkeys
-		/// work in this window. The method then always returns true, marking every key as handled.
+		/// work in this window. The method then returns the base result, so unhandled keys reach the focused control.
 		/// </summary>
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
 			this.OnKeyDown(new System.Windows.Forms.KeyEventArgs(keyData));
-			base.ProcessCmdKey(ref msg, keyData);
-
-			return true;
+			return base.ProcessCmdKey(ref msg, keyData);
 		}
 		protected override void OnKeyDown(System.Windows.Forms.KeyEventArgs e) {
 			base.OnKeyDown(e);
