@@ -91,9 +91,9 @@ namespace Screens
     /// </summary>
     protected override bool NeedOneClickActivation()
     {
-      if (this.captionLeftControl != null && this.captionLeftControl.Bounds.Contains(this.captionLeftControl.PointToClient(Cursor.Position)))
+      if (this.captionLeftControl != null && this.captionLeftControl.ClientRectangle.Contains(this.captionLeftControl.PointToClient(Cursor.Position)))
         return true;
-      if (this.captionRightControl != null && this.captionRightControl.Bounds.Contains(this.captionRightControl.PointToClient(Cursor.Position)))
+      if (this.captionRightControl != null && this.captionRightControl.ClientRectangle.Contains(this.captionRightControl.PointToClient(Cursor.Position)))
         return true;
       return base.NeedOneClickActivation();
     }
