@@ -228,9 +228,9 @@ namespace Screens {
                 return;
             }
             List<ListData.UserListItem> lists = response.GetResults().Cast<ListData.UserListItem>().ToList();
-            // When the server returns more than one basket, none of them is stored; a single empty
-            // default basket is added instead and the method returns.
-            if (listType == UserLists.UserListType.Basket && lists.Count > 1) {
+            // When the server returns no basket, a single empty default basket is added instead
+            // and the method returns.
+            if (listType == UserLists.UserListType.Basket && lists.Count == 0) {
                 Charting.AppContext.Instance.GetUserLists().AddList(
                     Charting.Localization2.Translate("Panels.BasketOrders.BasketList.Default"),
                     new List<com.TalnoNor.Trading.cache.instruments.InstrumentItem>(),
