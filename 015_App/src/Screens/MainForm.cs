@@ -486,9 +486,9 @@ namespace Screens
 		}
 		public void CloseIfNoChildForms()
 		{
-			// Returns only when there are no child forms and the form is visible; in every other
-			// case the form closes.
-			if (!childForms.Any() && base.Visible)
+			// Closes only when there are no child forms and the form is visible; in every other
+			// case the form stays open.
+			if (childForms.Any() || !base.Visible)
 			{
 				return;
 			}
