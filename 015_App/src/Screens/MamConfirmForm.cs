@@ -188,13 +188,16 @@ namespace Screens
 
         /// <summary>
         /// Enter and Escape are handled here before the focused control sees them. Enter runs the
-        /// OK path and Escape runs Cancel.
+        /// OK path when OK is enabled and Escape runs Cancel.
         /// </summary>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
             if (keyData == Keys.Return)
             {
-                butOK_Click(this, EventArgs.Empty);
+                if (advancedButton1.Enabled)
+                {
+                    butOK_Click(this, EventArgs.Empty);
+                }
 
                 return true;
             }
