@@ -131,6 +131,14 @@ namespace Screens
 
         private void OnCloseResult(CloseRequest parameter)
         {
+            if (ComboBoxHelper.UiThreadControl != null && ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                ComboBoxHelper.UiThreadControl.BeginInvoke(new CloseCallback(OnCloseResult), new object[]
+                {
+                    parameter
+                });
+                return;
+            }
             // The text must not be null. The check only passes when "symbol" is found after the
             // first character. It shows the localized message plus " EURUSD on 12345" for symbol
             // EURUSD and account 12345.
