@@ -1553,6 +1553,7 @@ namespace Screens
 			{
 				settingsScreen.ShowDialog(null);
 				settingsScreen.Close();
+				settingsScreen.Dispose();
 			}
 			else
 			{
@@ -1612,7 +1613,7 @@ namespace Screens
 					SelectGroup(generalTab, "property.Visual Trading");
 					tabStrip.SelectedTabItem = generalTab;
 					propertyGrid.ClearSelectedItems();
-					propertyGrid.SelectItem(propertyGrid.Rows[3]);
+					propertyGrid.SelectItem(propertyGrid.Rows.FirstOrDefault((TableRow x) => { return ((DataItem)x.Item).Name == "property.Visual Trading"; }));
 					propertyGrid.MarkColumnsDirty();
 					propertyGrid.RefreshOnUiThread();
 					break;
@@ -1653,7 +1654,7 @@ namespace Screens
 					SelectGroup(generalTab, "property.VolumeDots");
 					break;
 				case DefaultPage.VolatilityLab:
-					SelectGroup(generalTab, "property.Visual Trading");
+					SelectGroup(generalTab, "property.Volatility lab");
 					break;
 				case DefaultPage.PredefinedFilters:
 					SelectGroup(generalTab, "property.PredefinedFilters");
