@@ -152,13 +152,13 @@ namespace Screens
             value = getValue(column);
             // Balance columns get their label from the asset's own price formatting instead of
             // value.ToString(), so the text can differ from the raw value used for sorting and
-            // totals. Column 4's label always formats the account-currency Balance, even when the
-            // value is the cross-price figure.
+            // totals. Column 4's label formats the same Balance or BalanceCrossPrice figure that
+            // getValue returns.
             if (column == 4)
             {
                 if (assetBalance != null && ((Position)tradePosition).GetAccount() != null)
                 {
-                    return assetBalance.formatTruncatePrice(assetBalance.Balance);
+                    return assetBalance.formatTruncatePrice(useAccountCurrency ? assetBalance.Balance : assetBalance.BalanceCrossPrice);
                 }
                 return "0.0";
             }
@@ -166,7 +166,7 @@ namespace Screens
             {
                 if (assetBalance != null && ((Position)tradePosition).GetAccount() != null)
                 {
-                    return com.TalnoNor.Trading.util.Utils.FormatAssetValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null);
+                    return useAccountCurrency ? com.TalnoNor.Trading.util.Utils.FormatAssetValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null) : assetBalance.formatTruncatePrice((double)value);
                 }
                 return "0.0";
             }
