@@ -454,12 +454,13 @@ namespace Screens
         }
 
         /// <summary>
-        /// Rebuilds from the stored message so the texts follow the current language. _header,
-        /// _text and _time are not reset first, so branches that append with += (login failure,
-        /// risk rules) repeat their text on each rebuild.
+        /// Rebuilds from the stored message so the texts follow the current language. _text is
+        /// reset first, so branches that append with += (login failure, risk rules) start from an
+        /// empty body on each rebuild.
         /// </summary>
         public void Localize()
         {
+            _text = string.Empty;
             Build();
         }
     }
