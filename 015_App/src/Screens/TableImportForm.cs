@@ -270,12 +270,14 @@ namespace Screens
 		/// </summary>
 		public static List<T> ShowImportDialog(ItemImporter<T> importer)
 		{
-			TableImportForm<T> form = new TableImportForm<T>(importer);
-			if (form.ShowDialog() == DialogResult.OK)
+			using (TableImportForm<T> form = new TableImportForm<T>(importer))
 			{
-				return form.quickTable.Rows.Where((TableRow row) => row.Item is TableItemAdapter<T>).Select((TableRow row) => ((TableItemAdapter<T>)row.Item).ItemData).ToList();
+				if (form.ShowDialog() == DialogResult.OK)
+				{
+					return form.quickTable.Rows.Where((TableRow row) => row.Item is TableItemAdapter<T>).Select((TableRow row) => ((TableItemAdapter<T>)row.Item).ItemData).ToList();
+				}
+				return new List<T>();
 			}
-			return new List<T>();
 		}
 
 		protected override void Dispose(bool disposing)
