@@ -421,7 +421,7 @@ namespace Screens
 
         private void StartUpdateTimer()
         {
-            var cachedAvailable = (decimal)cacheAssetBalance.GetWithdrawalAvailable();
+            var cachedAvailable = cacheAssetBalance != null ? (decimal)cacheAssetBalance.GetWithdrawalAvailable() : Decimal.Zero;
             // The rules below need a cached balance. Without one the button stays disabled.
             if (cacheAssetBalance != null)
             {
@@ -441,6 +441,7 @@ namespace Screens
                 errorTextLabel.Text = Charting.Localization2.Translate("screen.withdrawal.errorLabel");
             else
                 errorTextLabel.Text = string.Empty;
+            errorTextLabel.Visible = !string.IsNullOrEmpty(errorTextLabel.Text);
         }
 
         private void UpdateExecButton(bool resetSelectedWithdraw)
@@ -502,11 +503,11 @@ namespace Screens
                 // that value, and the amount follows as available - remains - fee.
                 double fee = CalculateFeeWithdrawalWithRevd();
                 feeLabel.Text = cacheAssetBalance.formatTruncatePrice(fee);
-                finalSum = amount + (decimal)fee;
-                requiredAmountLabel.Text = cacheAssetBalance.formatTruncatePrice((double)finalSum);
                 // This assignment raises withdrawlAmountChanges. recursion is already set, so that
                 // handler only refreshes cachedValue and does not recompute the fee.
                 amount = (decimal)cacheAssetBalance.GetWithdrawalAvailable() - avaliabeValue - (decimal)fee;
+                finalSum = amount + (decimal)fee;
+                requiredAmountLabel.Text = cacheAssetBalance.formatTruncatePrice((double)finalSum);
                 StartUpdateTimer();
             }
             catch (Exception exc)
