@@ -517,8 +517,7 @@ namespace Optimization
                 {
                     switch (v.Name)
                     {
-                        // Company is shown in the editor but has no case here, so edits to it are
-                        // never written back.
+                        // Each field shown in the editor is written back by its name.
                         case "Name":
                             setInfo.Name = (string)v.Value;
                             break;
@@ -529,6 +528,10 @@ namespace Optimization
 
                         case "property.Author":
                             setInfo.Author = (string)v.Value;
+                            break;
+
+                        case "property.Company":
+                            setInfo.Company = (string)v.Value;
                             break;
 
                         case "Comments":

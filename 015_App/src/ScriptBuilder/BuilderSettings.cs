@@ -623,8 +623,7 @@ namespace ScriptBuilder
 			foreach (DynProperty dynProperty2 in dynPropertiesForm.Properties)
 			{
 				string name;
-				// Company is shown in the dialog but has no case here, so edits to it are not
-				// written back.
+				// Each field shown in the dialog is written back by its name.
 				switch (name = dynProperty2.Name)
 				{
 				case "Name":
@@ -635,6 +634,9 @@ namespace ScriptBuilder
 					break;
 				case "property.Author":
 					setInfo.Author = (string)dynProperty2.Value;
+					break;
+				case "property.Company":
+					setInfo.Company = (string)dynProperty2.Value;
 					break;
 				case "Comments":
 					setInfo.Comments = (string)dynProperty2.Value;
