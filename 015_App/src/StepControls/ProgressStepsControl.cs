@@ -185,6 +185,7 @@ namespace StepControls
                 textForeColor = pastStepColor;
 
             }
+            using (stringFormat)
             using (SolidBrush textBrush = new SolidBrush(textForeColor))
             {
                 graphics.DrawString(step.GetStepName(), AppContext2.Instance.GetFonts().GetTutorialFont(), textBrush, labelRect, stringFormat);
