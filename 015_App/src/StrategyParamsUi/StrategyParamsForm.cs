@@ -215,8 +215,8 @@ namespace StrategyParamsUi
 
         public void OkClicked(Object sender, EventArgs e)
         {
-            // Any exception is swallowed. A failure part-way keeps the values written so far,
-            // skips callBack, and does not stop the dialog closing with OK.
+            // Any exception is reported and keeps the dialog open. A failure part-way keeps the
+            // values written so far and skips callBack.
             try
             {
                 // Only the first tab writes values. With any other tab selected, OK just closes.
@@ -287,8 +287,10 @@ namespace StrategyParamsUi
                     ((InputVariableHelper)this.currentStrategy).callBack(props);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.ProcessException(ex);
+                this.DialogResult = DialogResult.None;
             }
         }
 
