@@ -78,7 +78,7 @@ public partial class SubscribeTradingStrategyScreen : AdvancedForm, IThemeChange
 
 	public static void ShowScreen(TradingStrategy strategy, SubscriptionMode mode = SubscriptionMode.Subscribe)
 	{
-		SubscribeTradingStrategyScreen screen = new SubscribeTradingStrategyScreen(strategy, null, mode);
+		using SubscribeTradingStrategyScreen screen = new SubscribeTradingStrategyScreen(strategy, null, mode);
 		screen.ShowDialog();
 	}
 
@@ -96,10 +96,10 @@ public partial class SubscribeTradingStrategyScreen : AdvancedForm, IThemeChange
 		base.OnClosed(e);
 		MainForm.Instance.GuiTimerTick1Elapsed -= UpdateNextButton;
 		ServiceLocator.CurrentUser().Connections().RemoveHandler(OnCloseRequested);
-		Connection2 connection = ServiceLocator.CurrentUser().Connections().GetConnections()[0];
+		Connection2 connection = ServiceLocator.CurrentUser().Connections().GetConnections().FirstOrDefault();
 		// On close, a Standard-level account that reached this dialog in Prompted mode without
 		// subscribing dismisses the strategy for the session's current account. Only the first
-		// connection is checked, and an empty list throws at the index before the null test.
+		// connection is checked, and an empty list yields null.
 		if (connection != null && connection.GetAccountLevel() == AccountLevel.Standard && mode == SubscriptionMode.Prompted && !isSubscribed)
 		{
 			await SubscriptionService.DismissAsync(strategy, ServiceLocator.CurrentUser().Session.CurrentAccount().Account);
@@ -245,13 +245,13 @@ public partial class SubscribeTradingStrategyScreen : AdvancedForm, IThemeChange
 
 	private void btnAction2_Click(object sender, EventArgs e)
 	{
-		// A step that is not allowed to advance goes straight to Subscribe instead of doing
-		// nothing, and so does Modify mode and the last step.
-		if (IsModifyMode || IsLastStep || !IsNextStepAllowed())
+		// Modify mode and the last step go to Subscribe; a step that is not allowed to advance
+		// does nothing.
+		if (IsModifyMode || IsLastStep)
 		{
 			Subscribe();
 		}
-		else
+		else if (IsNextStepAllowed())
 		{
 			ShowStep(++currentStep);
 		}
