@@ -180,6 +180,11 @@ namespace TabOrdering
                     if (ctrlIndex >= 0)
                     {
                         selectedIndex = GetNextTabbedElement(ctrlIndex, tabOrder);
+                        if (!this.AllowWrapAround &&
+                            (tabOrder == TabDirection.BACKWARD ? selectedIndex >= ctrlIndex : selectedIndex <= ctrlIndex))
+                        {
+                            return false;
+                        }
                         break;
                     }
                 }
