@@ -29,9 +29,8 @@ namespace TalnoNor.Workspaces {
                 boundControl = value;
 
                 BindControlLocationChanged();
-                // This calls the base UpdateBounds, not the private handler, so it does not copy
-                // the new control's bounds yet.
-                this.UpdateBounds();
+                // Copies the new control's bounds right away.
+                UpdateBounds(null, null);
             }
         }
 
