@@ -192,8 +192,8 @@ namespace TradeSelectors
             int secondLevelVisibleCount = 0;
             int thirdLevelVisibleCount = 0;
             int fourthLevelVisibleCount = 0;
-            // Assumes every column is a KeyValueColumn; any other column type throws on the cast
-            // below.
+            // A column that is not a KeyValueColumn is treated as not groupable and is hidden at
+            // every level.
             for (int itemStripIndex = 0; itemStripIndex < dataGridView.Columns.Count; itemStripIndex++)
             {
                 var stripItem1 = firstLevel.DropDownItems[itemStripIndex + 1] as ToolStripMenuItem;
@@ -205,7 +205,8 @@ namespace TradeSelectors
 
                 // A column shows up at every level only when it allows group sorting and is not
                 // blocked from it.
-                if (((KeyValueColumn)this.dataGridView.Columns[itemStripIndex]).CannotSortByGroup || !((KeyValueColumn)this.dataGridView.Columns[itemStripIndex]).CanSortByGroup)
+                KeyValueColumn keyValueColumn = this.dataGridView.Columns[itemStripIndex] as KeyValueColumn;
+                if (keyValueColumn == null || keyValueColumn.CannotSortByGroup || !keyValueColumn.CanSortByGroup)
                 {
                     stripItem1.Visible = false;
                     stripItem2.Visible = false;
