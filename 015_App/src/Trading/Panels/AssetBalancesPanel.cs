@@ -285,7 +285,7 @@ namespace Trading.Panels
 
             base.populate();
 
-            Task.Run(() => AssetBalancesUpdateTable());
+            Task.Run(() => AssetBalancesUpdateTable()).Wait();
             if (console != null)
                 console.UpdateColors();
             if (accountChoose != null)
@@ -339,8 +339,9 @@ namespace Trading.Panels
                 // added rows.
                 setUsdEquivalentTotal = true;
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.PrintException(ex, "AssetBalancesPanel::UpdateTable");
             }
 
             myTable.PopulateFreezed(null);
@@ -599,9 +600,12 @@ namespace Trading.Panels
             }
             catch (Exception ex)
             {
-                // Import failures outside the per-entry errors are only written to the console;
-                // the user sees no message.
+                // Import failures outside the per-entry errors are written to the console and
+                // shown to the user.
                 System.Console.WriteLine(ex.Message);
+                MessageBoxEx.Show(ex.Message, this.Text, MessageBoxButtons.OK,
+                                  AdvancedMessageBoxIcon.None, true,
+                                  null, null, true, "", AdvancedMessageBoxStyle.WhiteBlue);
             }
         }
 
