@@ -199,6 +199,7 @@ namespace PositionInfo
         {
             // A new brush is created on each theme change, so the grid picks up the current theme
             // colour.
+            gridBrush?.Dispose();
             gridBrush = new SolidBrush(AppContext2.Instance.ThemeColors.Colors.Scalper_Info_GridColor);
             foreach (PositionInfoItem item in items)
             {

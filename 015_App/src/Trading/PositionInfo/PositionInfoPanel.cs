@@ -172,6 +172,7 @@ namespace Trading.PositionInfo
         {
             // A new brush is created on every theme change; items then re-read their own theme
             // colours.
+            _backgroundBrush?.Dispose();
             _backgroundBrush = new SolidBrush(AppContext2.ThemeManager.Current2().ThemePalette.Scalper_Info_GridColor);
             foreach (var c in _items)
             {
