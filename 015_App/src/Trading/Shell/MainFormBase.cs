@@ -516,12 +516,12 @@ namespace Trading.Shell
 			}
 			if (this.loginItem != null && this.logoutItem != null)
 			{
-				// Login is shown only while connected and logout only while not, so exactly one of
-				// the two is ever available; the caption is then re-measured because the strip
-				// width changed.
+				// Login is shown only while not connected and logout only while connected, so
+				// exactly one of the two is ever available; the caption is then re-measured because
+				// the strip width changed.
 				bool flag = ConnectionStatusControl.ConnectionStatus.Connected != connectionStatus;
-				this.loginItem.Available = !flag;
-				this.logoutItem.Available = flag;
+				this.loginItem.Available = flag;
+				this.logoutItem.Available = !flag;
 				this.ResizeCaptionControls();
 			}
 		}
