@@ -44,7 +44,7 @@ namespace TradingCentralSignals
 
         public void RepositionOpenAllButton()
         {
-	        openAllSignalsButton.Location = AppContext2.ThemeManager.CenterInBounds(Bounds, openAllSignalsButton.Size);
+	        openAllSignalsButton.Location = AppContext2.ThemeManager.CenterInBounds(ClientRectangle, openAllSignalsButton.Size);
         }
 
         private void OnOpenAllSignalsClick(object sender, EventArgs e)
