@@ -162,7 +162,7 @@ namespace TradingIdeas2
 
 			removeButton = new AdvancedButton()
 			{
-				Bounds = new Rectangle(attachButton.Right + 1, 0, width - attachmentButtonWidth, height),
+				Bounds = new Rectangle(attachButton.Right + 1, 0, width - attachmentButtonWidth - 1, height),
 			};
 			removeButton.Click += RemoveButton_Click;
 
