@@ -64,12 +64,13 @@ namespace TradingIdeas2
 			}
 			else
 			{
-				// The first item to arrive is marked selected, but SelectedItem stays null and
-				// SelectionChanged is not raised.
+				// The first item to arrive is selected once it is in the list, which sets
+				// SelectedItem; SelectionChanged is not raised, as filling the strip is no pick.
 				if (items.Count == 0) item.Selected = true;
 				items.Add(item);
 
 				Relayout();
+				if (items.Count == 1) SelectedItem = item;
 			}
 		}
 
@@ -116,6 +117,10 @@ namespace TradingIdeas2
 					SelectItem(items.First());
 
 					scrollOffset = 0;
+				}
+				else
+				{
+					SelectedItem = null;
 				}
 			}
 
@@ -311,7 +316,7 @@ namespace TradingIdeas2
 		{
 			// Scrolling right keeps going while some later item is hidden or the last shown item
 			// is cut short.
-			if (visibleItems.Count > 0 && visibleItems.Values.Max(x => items.IndexOf(x)) < items.Count - 1 || !IsLastItemFullyVisible())
+			if (visibleItems.Count > 0 && (visibleItems.Values.Max(x => items.IndexOf(x)) < items.Count - 1 || !IsLastItemFullyVisible()))
 			{
 				scrollOffset++;
 				Relayout();
@@ -344,8 +349,8 @@ namespace TradingIdeas2
 		private void UpdateArrowBounds()
 		{
 			leftArrowBounds = new Rectangle(6, (this.Height - 11) / 2, 6, 11);
-			// Uses Right, which is in the parent's coordinates, not the control's own width.
-			rightArrowBounds = new Rectangle(this.Right - 6 - 6, (this.Height - 11) / 2, 6, 11);
+			// Uses the control's own width, so the arrow stays in client coordinates.
+			rightArrowBounds = new Rectangle(this.Width - 6 - 6, (this.Height - 11) / 2, 6, 11);
 
 			this.Invalidate();
 		}
@@ -376,9 +381,9 @@ namespace TradingIdeas2
 
 			if (item.Selected && !HideText)
 			{ //Draws the item's line at either the bottom of the control or at the bottom of the item's rect
-				// With AlignBottom the line uses Bottom, which is in parent coordinates, like the
-				// arrow bounds.
-				var y = AlignBottom ? this.Bottom - item.SelectedLineThickness : rect.Bottom - item.SelectedLineThickness;
+				// With AlignBottom the line uses the control's own height, in client coordinates
+				// like the arrow bounds.
+				var y = AlignBottom ? this.Height - item.SelectedLineThickness : rect.Bottom - item.SelectedLineThickness;
 				gr.FillRectangle(brush, new Rectangle(rect.X, y, rect.Width, item.SelectedLineThickness));
 				
 			}
@@ -420,9 +425,10 @@ namespace TradingIdeas2
 		public void SelectFirst()
 		{
 			SelectItem(items.FirstOrDefault());
-			// scrollOffset is reset after selection but Relayout is not called here, so the view
-			// moves at the next relayout.
+			// scrollOffset is reset after selection and the view is relaid out so the first item
+			// is shown.
 			scrollOffset = 0;
+			Relayout();
 		}
 
 		/// <summary>Called by the ThemeManager to reflect a theme change.</summary>
