@@ -49,6 +49,7 @@ namespace TradingIdeas2
             set
             {
                 linkColor = value;
+                _linkBrush?.Dispose();
                 _linkBrush = new SolidBrush(linkColor);
             }
         }
@@ -159,7 +160,12 @@ namespace TradingIdeas2
             // Dictionary.Equals compares references, so the freshly measured regions always
             // replace the old ones on every draw.
             if(!_processedLinks.Equals(foundLinks))
+            {
+                Dictionary<Region, string> oldLinks = _processedLinks;
                 _processedLinks = foundLinks;
+                foreach(Region oldRegion in oldLinks.Keys)
+                    oldRegion.Dispose();
+            }
         }
 
         private void DrawLinearGradient(Graphics gr)
