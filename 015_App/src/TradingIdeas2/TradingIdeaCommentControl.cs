@@ -31,6 +31,7 @@ namespace TradingIdeas2
         public TradingIdeaCommentControl(TradingIdeaInfo signal)
         {
             this.guid = GuidFactory.NewGuid();
+            this.signal = signal;
 
             this.commentPanel = new CommentPanel(
                 signal.Description) { Dock = DockStyle.Fill };
