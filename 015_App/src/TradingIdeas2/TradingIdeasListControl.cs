@@ -194,7 +194,7 @@ namespace TradingIdeas2
 
         private void InsertIntoList(int index, T value)
         {
-            int widthIndex = index == 0 || index < items.Count ? index : items.Count - 1;
+            int widthIndex = index < items.Count ? index : items.Count;
 
             if (index < items.Count)
                 items.Insert(index, value);
@@ -468,9 +468,9 @@ namespace TradingIdeas2
 
         protected override void Dispose(bool disposing)
         {
-            // Cards are removed and disposed on every Dispose call, including when disposing is
-            // false.
-            RemoveAllItems();
+            // Cards are removed and disposed only when disposing is true.
+            if (disposing)
+                RemoveAllItems();
 
             if (disposing && components != null)
                 components.Dispose();
