@@ -40,7 +40,7 @@ namespace VerticalPanelProviders
                 // ValueChanged fires before the new value is stored and only when an old value
                 // exists, so handlers still see the old Value; setting the first value raises
                 // nothing.
-                if (this.Value != null)
+                if (this.Value != null && this.ValueChanged != null)
                     this.ValueChanged(this);
 
                 this.currentValue = value;
