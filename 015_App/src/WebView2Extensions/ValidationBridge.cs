@@ -172,11 +172,12 @@ namespace WebView2Extensions
 
             var inputs = await context.QuerySelectorAllAsync<HtmlInputElement>(_inputSelector);
 
-            foreach (var input in inputs)
+            for (int i = 0; i < inputs.Length; i++)
             {
+                var input = inputs[i];
                 if (isUpdateMarkup)
                 {
-                    await updateMarkup(input);
+                    await updateMarkup(input, i);
                 }
 
                 // No early exit, so markup is updated on every input even after one fails.
@@ -195,7 +196,7 @@ namespace WebView2Extensions
             return validation(true);
         }
 
-        private async Task updateMarkup(HtmlInputElement input)
+        private async Task updateMarkup(HtmlInputElement input, int index)
         {
             var type = await input.GetAttributeAsync<string>(_tagAttributeType);
 
@@ -218,17 +219,15 @@ namespace WebView2Extensions
                 case ValidationType.Radio:
                     var isChecked = await input.GetCheckedAsync();
 
-                    var inputId = await input.GetIdAsync();
-                    
                     if (isChecked)
                     {
                         await input.SetAttributeAsync(_tagAttributeChecked, _tagAttributeChecked);
                     }
                     else
                     {
-                        // The checked attribute is removed by element id, which JsonConvert turns
-                        // into a quoted, escaped script string.
-                        await browser.ExecuteScriptAsync($"document.getElementById({JsonConvert.SerializeObject(inputId)}).removeAttribute('{_tagAttributeChecked}')");
+                        // The checked attribute is removed from the input at the same place in
+                        // the document, so an input without an id is found too.
+                        await browser.ExecuteScriptAsync($"document.querySelectorAll('{_inputSelector}')[{index}].removeAttribute('{_tagAttributeChecked}')");
                     }
                     break;
             }
