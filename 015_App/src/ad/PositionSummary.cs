@@ -64,7 +64,7 @@ namespace ad
 
 
         double? quantity;
-        var decQuantity = this.instrument.PositionsTotalInfo.GetPositionsTotalPL( this.account.AccountId );
+        var decQuantity = this.instrument.PositionsTotalInfo.GetPositionsTotalLots( this.account.AccountId );
         if ( decQuantity.HasValue ) {
           quantity = (double)decQuantity.Value;
         }
