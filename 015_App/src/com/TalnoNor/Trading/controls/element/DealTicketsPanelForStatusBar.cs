@@ -143,7 +143,7 @@ namespace com.TalnoNor.Trading.controls.element
                 _scrollMessage = true;
             }
             //when this time come - forget about this tooltipper
-            else if (_waitBeforeDeletingContent == 50)
+            else if (_waitBeforeDeletingContent >= WAITING_TIME_FOR_DELETING_CONTENT)
             {
                 _currenlyDisplayedTooltiper = null;
                 _scrollMessage = false;
@@ -371,7 +371,9 @@ namespace com.TalnoNor.Trading.controls.element
         {
             if (_currenlyDisplayedTooltiper != null)
             {
+                Bitmap previousContent = _printedContent;
                 _printedContent = PrintErrorContent(_currenlyDisplayedTooltiper);
+                previousContent?.Dispose();
             }
         }
 
