@@ -236,6 +236,8 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
                 // Leaving the closing page stops its animation.
                 _gifAnimateControl?.Dispose();
                 _current--;
+                if (_current == 0)
+                    StartButton.Visibility = Visibility.Visible;
                 UpdateButtonsVisibility();
                 PagingControl.SetPageNumber(_current, _items.Count);
                 UpdatePictureCanvas();
@@ -329,7 +331,16 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
                     else
                         bitmap = AppContext2.Instance.ThemeColors.GetBitmap($"{imageName}.Validity{extension}", false) ?? AppContext2.Instance.ThemeColors.GetBitmap(Items[index].Path(), false);
 
-                    BitmapSource source = Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    IntPtr hBitmap = bitmap.GetHbitmap();
+                    BitmapSource source;
+                    try
+                    {
+                        source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                    }
 
                     // Sized to the whole canvas. The Image keeps the picture's aspect ratio, which
                     // leaves the bands that AddText subtracts.
@@ -406,7 +417,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
             else if (item.Alignment() == OnBoardingAlignment.Left)
                 canvasLeft = 0;
             else if (item.Alignment() == OnBoardingAlignment.Right)
-                canvasLeft = PictureCanvas.ActualWidth;
+                canvasLeft = PictureCanvas.ActualWidth - MeasureString(text, TextFontFamily, FontStyles.Normal, FontWeight.FromOpenTypeWeight(FONT_WEIGHT), FontStretches.Normal, K * item.FontSize()).Width;
 
             if (item.IsUnderlined())
             {
@@ -467,6 +478,9 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
                 StartButtonfontSize = START_BUTTON_FONT_SIZE * K;
             }
         }
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         private Size MeasureString(string text, FontFamily fam, FontStyle st, FontWeight weight, FontStretch stretch, double fontSize)
         {
             var formattedText = new FormattedText(text, System.Globalization.CultureInfo.CurrentCulture, System.Windows.FlowDirection.LeftToRight, new Typeface(fam, st, weight, stretch), fontSize, Brushes.Black, new NumberSubstitution(), 1);
@@ -538,6 +552,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
         }
         private void CreateAnimatedControl(System.Drawing.Bitmap bitMap, double k)
         {
+            _gifAnimateControl?.Dispose();
             _gifAnimateControl = new GifAnimateControl();
             _gifAnimateControl.Delay = 2;
             _gifAnimateControl.Source = bitMap;
