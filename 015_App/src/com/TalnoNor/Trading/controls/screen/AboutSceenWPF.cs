@@ -140,16 +140,18 @@ namespace com.TalnoNor.Trading.controls.screen
             {
                 // This is a WinForms form opened modally from WPF. TopMost keeps it above this
                 // dialog.
-                var trustedSites = new AdvancedForm2
+                using (var trustedSites = new AdvancedForm2
                 {
                     StartPosition = System.Windows.Forms.FormStartPosition.CenterParent,
                     TopMost = true
-                };
-                trustedSites.ShowDialog();
+                })
+                {
+                    trustedSites.ShowDialog();
+                }
             }
             catch (Exception exception)
             {
-
+                MessageBox.Show(this, exception.Message, Caption, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
