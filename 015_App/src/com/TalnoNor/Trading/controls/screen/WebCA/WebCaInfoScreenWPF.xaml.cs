@@ -140,7 +140,15 @@ namespace com.TalnoNor.Trading.controls.screen.WebCA
             if (result == System.Windows.Forms.DialogResult.OK)
             {
                 // The window stays open until the delete finishes, then closes in both cases.
-                await Core2.AppContext.AppSession().GetConnection().DeleteCertAsync();
+                try
+                {
+                    await Core2.AppContext.AppSession().GetConnection().DeleteCertAsync();
+                }
+                catch (Exception ex)
+                {
+                    OrderEntry2.AdvancedMessageBox.ShowWithFocus(ex.Message,
+                        AppTitles.GetTitle(), System.Windows.Forms.MessageBoxButtons.OK, AdvancedMessageBoxIcon.NONE, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                }
             }
             Close();
         }
