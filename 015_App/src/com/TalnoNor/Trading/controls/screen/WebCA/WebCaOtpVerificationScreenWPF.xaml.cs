@@ -164,10 +164,10 @@ namespace com.TalnoNor.Trading.controls.screen.WebCA
 
         private void Timer_Tick(object sender, EventArgs e)
         {
-            // Minutes is the minutes component of the interval and drops seconds, so 59 seconds
-            // left counts as 0 and closes the window. Expiry is only checked on ticks, so it can
+            // The whole remaining interval is compared, so the window closes only once the code
+            // has expired. Expiry is only checked on ticks, so it can
             // be noticed up to ten seconds late.
-            if ((_otpExpirationTime - DateTime.Now).Minutes <= 0)
+            if ((_otpExpirationTime - DateTime.Now).TotalSeconds <= 0)
             {
                 // Expiry is reported as a cancel with success left unset.
                 Result.SetCanceled(true);
