@@ -136,6 +136,7 @@ namespace com.TalnoNor.Trading.controls.screen.WebCA
 
             // Preselects the first contact so OK returns one without a click. With no contacts,
             // nothing is selected.
+            VerificationContactsList.ItemsSource = items;
             VerificationContactsList.SelectedIndex = 0;
         }
 
