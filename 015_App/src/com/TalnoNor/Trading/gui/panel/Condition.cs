@@ -46,6 +46,7 @@ namespace com.TalnoNor.Trading.gui.panel {
             set
             {
                 this.textColor = value;
+                this.ForeColorBrush?.Dispose();
                 // Color.Empty means no colour, so the brush is cleared rather than made
                 // transparent.
                 if (value == Color.Empty)
@@ -67,6 +68,7 @@ namespace com.TalnoNor.Trading.gui.panel {
             set
             {
                 this.backColor = value;
+                this.BackColorBrush?.Dispose();
                 if (value == Color.Empty)
                 {
                     this.BackColorBrush = null;
