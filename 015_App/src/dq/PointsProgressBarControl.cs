@@ -162,6 +162,10 @@ namespace dq
             Bitmap button_bitmap = AppContext2.Instance.ThemeColors.GetBitmap("entitlementSystem.EntitlementProgressBarControl.back_button_arrow.png", false);
             _backButtonControl.Image = button_bitmap;
             UpdateNextButtonControl();
+            bool lastPoint = CurrentPoint >= _lastViewPointNumber - 1;
+            _nextButtonControl.Image = lastPoint ?
+                AppContext2.Instance.ThemeColors.GetBitmap("entitlementSystem.EntitlementProgressBarControl.done_button_koma.png", false) :
+                AppContext2.Instance.ThemeColors.GetBitmap("entitlementSystem.EntitlementProgressBarControl.next_button_arrow.png", false);
         }
 
         private void UpdateNextButtonControl()
@@ -170,7 +174,7 @@ namespace dq
             bool last = CurrentPoint >= _lastViewPointNumber - 1;
             string new_value = last ? _doneButtonControlText : _nextButtonControlText;
             // This returns early when the text is unchanged, so the image is not reloaded. Because
-            // of that, ThemeChanged only swaps the Next image when the text differs.
+            // of that, ThemeChanged reloads the Next image itself.
             if (_nextButtonControl.Text == new_value) { return; }
 
             _nextButtonControl.Text = new_value;
