@@ -112,6 +112,7 @@ public class AdvancedCheckBox : CheckBox, IIdentifiedItem
         set
         {
             _customColor = value;
+            _customBrush?.Dispose();
             // Empty or Transparent clears the custom brush, so the theme text colour is used
             // again.
             if (_customColor == Color.Empty || _customColor == Color.Transparent)
