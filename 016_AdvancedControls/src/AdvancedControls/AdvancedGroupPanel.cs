@@ -38,6 +38,7 @@ namespace AdvancedControls {
 				} else {
 					if (captionLabel != null && Controls.Contains(captionLabel))
 						Controls.Remove(captionLabel);
+					captionLabel?.Dispose();
 					captionLabel = null;
 
 					Height = 8;
@@ -74,12 +75,18 @@ namespace AdvancedControls {
 		protected override void Dispose(bool disposing) {
 			ThemeManager.Instance.RemoveThemeHandler(ApplyTheme);
 
+			if (disposing) {
+				borderPen?.Dispose();
+				borderPen = null;
+			}
+
 			base.Dispose(disposing);
 		}
 
 		public void ApplyTheme() {
 			var theme = ThemeManager.Instance.ActiveTheme.Colors;
 			// A new pen is created on every theme change.
+			borderPen?.Dispose();
 			borderPen = ColorExtensions.ToPen(theme.GroupPanelBorderColor);
 			ForeColor = theme.GroupPanelForegroundColor;
 		}
