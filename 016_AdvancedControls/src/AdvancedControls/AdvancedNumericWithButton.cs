@@ -386,8 +386,8 @@ namespace AdvancedControls
 
 		protected override void Dispose(Boolean disposing)
 		{
-			// Unhooks item click handlers on every call, including finalizer-driven disposal.
-			ReleaseDropDownItems();
+			// Unhooks item click handlers only on explicit disposal, not from the finalizer.
+			if (disposing) ReleaseDropDownItems();
 			if ((disposing) && (components != null))
 				components.Dispose();
 			base.Dispose(disposing);
