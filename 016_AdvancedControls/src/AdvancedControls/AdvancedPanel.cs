@@ -149,31 +149,31 @@ namespace AdvancedControls {
 
 			if (TopBorder.Visible) {
 				if (TopBorder.OuterColor != Color.Empty)
-					gr.DrawLine(new Pen(TopBorder.OuterColor), area.X, area.Y, area.Right, area.Y);
+					using (var pen = new Pen(TopBorder.OuterColor)) gr.DrawLine(pen, area.X, area.Y, area.Right, area.Y);
 				// The inner line is drawn one pixel inside the outer line, here and on every side.
 				if (TopBorder.InnerColor != Color.Empty)
-					gr.DrawLine(new Pen(TopBorder.InnerColor), area.X, area.Y + 1, area.Right, area.Y + 1);
+					using (var pen = new Pen(TopBorder.InnerColor)) gr.DrawLine(pen, area.X, area.Y + 1, area.Right, area.Y + 1);
 			}
 
 			if (BottomBorder.Visible) {
 				if (BottomBorder.OuterColor != Color.Empty)
-					gr.DrawLine(new Pen(BottomBorder.OuterColor), area.X, area.Bottom, area.Right, area.Bottom);
+					using (var pen = new Pen(BottomBorder.OuterColor)) gr.DrawLine(pen, area.X, area.Bottom, area.Right, area.Bottom);
 				if (BottomBorder.InnerColor != Color.Empty)
-					gr.DrawLine(new Pen(BottomBorder.InnerColor), area.X, area.Bottom - 1, area.Right, area.Bottom - 1);
+					using (var pen = new Pen(BottomBorder.InnerColor)) gr.DrawLine(pen, area.X, area.Bottom - 1, area.Right, area.Bottom - 1);
 			}
 
 			if (LeftBorder.Visible) {
 				if (LeftBorder.OuterColor != Color.Empty)
-					gr.DrawLine(new Pen(LeftBorder.OuterColor), area.X, area.Y, area.X, area.Bottom);
+					using (var pen = new Pen(LeftBorder.OuterColor)) gr.DrawLine(pen, area.X, area.Y, area.X, area.Bottom);
 				if (LeftBorder.InnerColor != Color.Empty)
-					gr.DrawLine(new Pen(LeftBorder.InnerColor), area.X + 1, area.Y, area.X + 1, area.Bottom);
+					using (var pen = new Pen(LeftBorder.InnerColor)) gr.DrawLine(pen, area.X + 1, area.Y, area.X + 1, area.Bottom);
 			}
 
 			if (RightBorder.Visible) {
 				if (RightBorder.OuterColor != Color.Empty)
-					gr.DrawLine(new Pen(RightBorder.OuterColor), area.Right, area.Y, area.Right, area.Bottom);
+					using (var pen = new Pen(RightBorder.OuterColor)) gr.DrawLine(pen, area.Right, area.Y, area.Right, area.Bottom);
 				if (RightBorder.InnerColor != Color.Empty)
-					gr.DrawLine(new Pen(RightBorder.InnerColor), area.Right - 1, area.Y, area.Right - 1, area.Bottom);
+					using (var pen = new Pen(RightBorder.InnerColor)) gr.DrawLine(pen, area.Right - 1, area.Y, area.Right - 1, area.Bottom);
 			}
 
 			// Text is drawn only when TextShadow is true: first the shadow 1 px lower, then the
