@@ -98,9 +98,9 @@ namespace AdvancedControls
 		{
 			isShown = true;
 			Point corrected = AdvancedComboBox.CorrectPopupLocation(null, new Rectangle(Location, Size), false);
-			// Position with (IntPtr)(-2) before showing; flag 16 is used instead of 4 when the
+			// Position with (IntPtr)(-1) before showing; flag 16 is used instead of 4 when the
 			// popup must not take activation.
-			NativeMethods.SetWindowPos(Handle, (IntPtr)(-2), corrected.X, corrected.Y, Width, Height, (uint)(ActivateOnShow ? 4 : 16));
+			NativeMethods.SetWindowPos(Handle, (IntPtr)(-1), corrected.X, corrected.Y, Width, Height, (uint)(ActivateOnShow ? 4 : 16));
 			NativeMethods.ShowWindow(Handle, 4);
 			if (ActivateOnShow)
 				AdvancedForm.IAmActiveForm(this);
