@@ -86,6 +86,12 @@ namespace AdvancedControls
 			set
 			{
 				maxValue = value;
+
+				if (barStyle == ProgressBarStyle.Continuous && maxValue > minValue)
+				{
+					ProrgessFilledRectRounds();
+					Refresh();
+				}
 			}
 
 			get
@@ -99,6 +105,12 @@ namespace AdvancedControls
 			set
 			{
 				minValue = value;
+
+				if (barStyle == ProgressBarStyle.Continuous && maxValue > minValue)
+				{
+					ProrgessFilledRectRounds();
+					Refresh();
+				}
 			}
 
 			get
@@ -248,9 +260,8 @@ namespace AdvancedControls
 
 		~AdvancedProgressBar()
 		{
-			// Must unsubscribe from the shared timer, which would otherwise keep this control
-			// reachable.
-			Dispose(!disposed);
+			// Runs on the finalizer thread, so managed members and the timer are left alone.
+			Dispose(false);
 		}
 
 		protected virtual void ThemeChanged()
@@ -289,6 +300,10 @@ namespace AdvancedControls
 					prectangle.Width - shiftFrom, prectangle.Y);
 				e.Graphics.DrawLine(outlinePen, prectangle.Width - shiftFrom * 3, prectangle.Height,
 					prectangle.Width - shiftFrom * 2, prectangle.Y);
+			}
+			else if (barStyle == ProgressBarStyle.Marquee && prectangle.Width != 0)
+			{
+				e.Graphics.FillRectangle(filledBrush, prectangle);
 			}
 
 			if (!string.IsNullOrEmpty(text))
@@ -359,9 +374,10 @@ namespace AdvancedControls
 		{
 			if (disposing)
 			{
-				// Calls the public Dispose, which only stops the marquee before the base control
-				// disposes.
-				Dispose();
+				// Stops the marquee before the base control disposes.
+				IsMarquee = false;
+
+				disposed = true;
 			}
 
 			base.Dispose(disposing);
@@ -372,6 +388,8 @@ namespace AdvancedControls
 			IsMarquee = false;
 
 			disposed = true;
+
+			base.Dispose();
 		}
 	}
 }
