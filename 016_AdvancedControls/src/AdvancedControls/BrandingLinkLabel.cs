@@ -175,6 +175,18 @@ namespace AdvancedControls
 
 
 
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+
+            if (this.TextAlign == ContentAlignment.MiddleRight)
+            {
+                Size sz = TextRenderer.MeasureText(Text, Font);
+                Rectangle linkRect = new Rectangle(this.ClientRectangle.Right - sz.Width, 0, sz.Width, sz.Height);
+                Cursor = linkRect.Contains(e.Location) ? Cursors.Hand : Cursors.Default;
+            }
+        }
+
         public void ResetActiveLinkColor()
 
         {
