@@ -101,11 +101,15 @@ namespace AdvancedControls
                 this.targetControl.GotFocus -= this.UpdatePosition;
                 this.targetControl.LostFocus -= this.UpdatePosition;
             }
+            if ( this.parentControl != null )
+                this.parentControl.LocationChanged -= this.UpdatePosition;
             this.parentForm = null;
             this.targetControl = null;
             this.parentControl = null;
             if ( disposing && ( components != null ) )
                 components.Dispose( );
+            if ( disposing && ( this.transparentBrush != null ) )
+                this.transparentBrush.Dispose( );
             base.Dispose( disposing );
         }
 
@@ -284,8 +288,11 @@ namespace AdvancedControls
                     clR.Height -= 5;
                     break;
             }
-            GraphicsPath gp = BuildBubblePath( clR, arrowPosition );
-            this.Region = new Region( gp );
+            Region oldRegion = this.Region;
+            using ( GraphicsPath gp = BuildBubblePath( clR, arrowPosition ) )
+                this.Region = new Region( gp );
+            if ( oldRegion != null )
+                oldRegion.Dispose( );
             this.Refresh( );
         }
 
