@@ -52,6 +52,7 @@ namespace AdvancedControls
         private static Bitmap timeActiveImage;
         private static Bitmap timeInactiveImage;
         private bool isRange;
+        private bool isTradingIdeasPicker;
         private IContainer components;
 
         /// <summary>
@@ -253,6 +254,7 @@ namespace AdvancedControls
             if (dateTimePicker != null)
             {
                 IsRange = dateTimePicker.DateTimePickerType == DateTimePickerType.Range;
+                isTradingIdeasPicker = dateTimePicker.DateTimePickerType == DateTimePickerType.TradingIdeas;
                 // Range binds both calendars (true marks the from side). TradingIdeas binds only
                 // the to calendar. Any other type binds the from calendar alone.
                 if (isRange)
@@ -287,7 +289,7 @@ namespace AdvancedControls
         }
 
         /// <summary>
-        /// Both calendars and, if enabled, both time selectors write back; the callback runs once
+        /// The calendars and, if enabled, the time selectors bound to the picker write back; the callback runs once
         /// and is then cleared, so a later apply without a new ShowAt does not repeat it.
         /// </summary>
         /// <summary>The GTD pop-up's name for ShowAt: the picker's calendar shown at that place.</summary>
@@ -298,12 +300,21 @@ namespace AdvancedControls
 
         public void OnApplyClick(object sender, EventArgs e)
         {
-            FromCalendar.ApplySelectionToPicker(true);
-            ToCalendar.ApplySelectionToPicker(false);
+            if (!isTradingIdeasPicker)
+            {
+                FromCalendar.ApplySelectionToPicker(true);
+            }
+            if (isRange || isTradingIdeasPicker)
+            {
+                ToCalendar.ApplySelectionToPicker(false);
+            }
             if (timeEnabled)
             {
                 fromTimeSelector.WriteToPicker(true);
-                toTimeSelector.WriteToPicker(false);
+                if (isRange || isTradingIdeasPicker)
+                {
+                    toTimeSelector.WriteToPicker(false);
+                }
             }
             if (applyAction != null)
             {
@@ -333,7 +344,7 @@ namespace AdvancedControls
             ToCalendar.Left = toTimeSelector.Left = (isTradingIdeas ? 16 : 215);
             toPanel.Left = (isTradingIdeas ? 17 : 216);
             toTimeSelector.Visible = fromTimeSelector.Visible = false;
-            ToCalendar.Visible = (isRange || timeEnabled);
+            ToCalendar.Visible = (isRange || timeEnabled || isTradingIdeas);
             FromCalendar.Visible = fromPanel.Visible = !isTradingIdeas;
             // Two columns need 422 px and one needs 223. Heights: 311 for a range, 319 for a
             // single date with time, 245 for a plain single date.
