@@ -25,7 +25,7 @@ namespace AdvancedControls
         /// remainingTicks of -1 means hidden and idle; any other value counts down on the shared
         /// refresh timer until the window hides.
         /// </summary>
-        private int remainingTicks = 10;
+        private int remainingTicks = -1;
         private static NotificationWindow instance;
         private IContainer components;
 
