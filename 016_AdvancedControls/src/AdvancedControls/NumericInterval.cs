@@ -55,7 +55,7 @@ namespace AdvancedControls
 				case UpDownType.Down:
 					return value > LowerBound && value <= UpperBound;
 				default:
-					return value >= LowerBound && value < UpperBound;
+					return IsInRange(value);
 			}
 		}
 
