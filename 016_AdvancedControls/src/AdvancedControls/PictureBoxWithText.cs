@@ -28,7 +28,7 @@ namespace AdvancedControls {
 		};
 
 		/// <summary>
-		/// The brush starts as Color.Empty, so text is transparent until ForeColor is assigned.
+		/// The brush starts as Color.Empty; its color is taken from ForeColor before each paint.
 		/// </summary>
 		private readonly SolidBrush textBrush = new SolidBrush(Color.Empty);
 
@@ -160,6 +160,7 @@ namespace AdvancedControls {
 
 			if (textArea != Rectangle.Empty) {
 				pe.Graphics.TextRenderingHint = TextRenderingHint.SystemDefault;
+				textBrush.Color = ForeColor;
 				pe.Graphics.DrawString(Text, Font, textBrush, textArea, textFormat);
 			}
 		}
@@ -178,6 +179,22 @@ namespace AdvancedControls {
 					ToolTipForm.Instance.RemoveTip(this);
 				}
 			}
+		}
+
+		protected override void OnMouseLeave(EventArgs e) {
+			base.OnMouseLeave(e);
+			if (mouseOverImage) {
+				mouseOverImage = false;
+				ToolTipForm.Instance.RemoveTip(this);
+			}
+		}
+
+		protected override void Dispose(bool disposing) {
+			if (disposing) {
+				textBrush.Dispose();
+				textFormat.Dispose();
+			}
+			base.Dispose(disposing);
 		}
 	}
 }
