@@ -33,9 +33,9 @@ namespace AdvancedControls {
             // input over the whole screen.
             Opacity = 0.01;
             AllowTransparency = true;
-            // The fill colour equals the transparency key, so painted pixels are keyed out.
+            // The fill colour differs from the transparency key, so painted pixels are not keyed out.
             TransparencyKey = transparentColor;
-            fillBrush.Color = transparentColor;
+            fillBrush.Color = Color.Black;
             ShowInTaskbar = false;
             TopMost = true;
             FormBorderStyle = FormBorderStyle.None;
