@@ -263,10 +263,13 @@ namespace AdvancedControls
                     Location = new Point( Cursor.Position.X, toolTipTopPos );
                 }
 
-                var gr = Graphics.FromHwnd( Handle );
-                // Text is wrapped at MaxWidth, then padded by 18 px horizontally and 16 px
-                // vertically. A 100x14 text gives a 118x30 window.
-                SizeF textSize = gr.MeasureString( currentText, ThemeManager.Instance.ThemeState.TooltipFont, tooltips[currentControl].MaxWidth );
+                SizeF textSize;
+                using ( var gr = Graphics.FromHwnd( Handle ) )
+                {
+                    // Text is wrapped at MaxWidth, then padded by 18 px horizontally and 16 px
+                    // vertically. A 100x14 text gives a 118x30 window.
+                    textSize = gr.MeasureString( currentText, ThemeManager.Instance.ThemeState.TooltipFont, tooltips[currentControl].MaxWidth );
+                }
                 textSize.Width += 18;
                 textSize.Height += 16;
                 Size = new Size( ( int )textSize.Width, ( int )textSize.Height );
@@ -393,11 +396,14 @@ namespace AdvancedControls
             textRectangle.X += 8;
             textRectangle.Width -= 8;
 
+            Region oldRegion = Region;
             using ( var path = new System.Drawing.Drawing2D.GraphicsPath( ) )
             {
                 path.AddPolygon( pointsArray );
                 Region = new Region( path );
             }
+            if ( oldRegion != null )
+                oldRegion.Dispose( );
         }
 
         /// <summary>
@@ -654,7 +660,7 @@ namespace AdvancedControls
                     {
                         instance.HideTip( );
                     }
-                    else if ( wParam.ToInt32( ) == 0xA2 )
+                    else if ( wParam.ToInt32( ) == 0xA1 )
                     {
                         instance.HideTip( );
                     }
