@@ -112,7 +112,7 @@ namespace App.Runtime
                 // repaints on every set, even when the value is unchanged.
                 if (value > Maximum - LargeChange)
                 {
-                    scrollValue = Maximum - LargeChange;
+                    scrollValue = Math.Max(Minimum, Maximum - LargeChange);
                 }
                 else if (value < Minimum)
                 {
@@ -223,10 +223,10 @@ namespace App.Runtime
                 else
                     scrollTop = X - delta;
                 //получаем процент
-                float f = ((float)scrollTop / (float)_Height) * (Maximum - LargeChange);
-                // The thumb offset maps linearly to 0..Maximum-LargeChange. Example: width 200,
-                // thumb 40 gives 160 px of travel. Offset 80 with Maximum 100 and LargeChange 10
-                // gives 0.5*90=45.
+                float f = Minimum + ((float)scrollTop / (float)_Height) * (Maximum - Minimum - LargeChange);
+                // The thumb offset maps linearly to Minimum..Maximum-LargeChange. Example: width 200,
+                // thumb 40 gives 160 px of travel. Offset 80 with Minimum 0, Maximum 100 and
+                // LargeChange 10 gives 0.5*90=45.
                 Value = (int)f;
             }
         }
@@ -254,7 +254,7 @@ namespace App.Runtime
         {
             // An out-of-range value is pushed back through the clamping setter. That setter
             // refreshes, so this pass stops here.
-            if (Value < Minimum || Value > Maximum - LargeChange)
+            if (Value < Minimum || Value > Math.Max(Minimum, Maximum - LargeChange))
             {
                 Value = scrollValue;
                 return;
@@ -268,7 +268,7 @@ namespace App.Runtime
             float scrollTopPercent = 0f;
             // With no scrollable range the thumb stays at the start, avoiding a division by zero.
             if (_Data > 0)
-                scrollTopPercent = (float)Value / (float)_Data;
+                scrollTopPercent = (float)(Value - Minimum) / (float)_Data;
 
             float scrollTopf = scrollTopPercent * maxTop;
             scrollTop = (int)scrollTopf;
