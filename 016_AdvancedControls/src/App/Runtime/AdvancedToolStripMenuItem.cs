@@ -264,7 +264,7 @@ namespace App.Runtime
             {
                 if (rightImageRect.Contains(mea.Location))
                 {
-                    rightImage = rightImageHover;
+                    rightImage = rightImageHover ?? rightImageNormal;
                     if (!string.IsNullOrEmpty(RightIconTooltip))
                         ToolTipForm.Instance.ShowTip(Owner, RightIconTooltip, true, false);
                 }
@@ -277,7 +277,7 @@ namespace App.Runtime
             {
                 if (middleImageRect.Contains(mea.Location))
                 {
-                    middleImage = middleImageHover;
+                    middleImage = middleImageHover ?? middleImageNormal;
                     if (!string.IsNullOrEmpty(MiddleIconTooltip))
                         ToolTipForm.Instance.ShowTip(Owner, MiddleIconTooltip, true, false);
                 }
@@ -290,7 +290,7 @@ namespace App.Runtime
             {
                 if (leftImageRect.Contains(mea.Location))
                 {
-                    leftImage = leftImageHover;
+                    leftImage = leftImageHover ?? leftImageNormal;
                     if (!string.IsNullOrEmpty(LeftIconTooltip))
                         ToolTipForm.Instance.ShowTip(Owner, LeftIconTooltip, true, false);
                 }
@@ -315,6 +315,7 @@ namespace App.Runtime
         protected override void OnMouseLeave(EventArgs e)
         {
             base.OnMouseLeave(e);
+            MouseLocation = new Point(int.MinValue, int.MinValue);
             resetImages();
         }
 
@@ -366,6 +367,7 @@ namespace App.Runtime
 
         protected override void OnDropDownHide(EventArgs e)
         {
+            base.OnDropDownHide(e);
             resetImages();
         }
 
