@@ -47,11 +47,17 @@ namespace App.Runtime
         {
             if (state == ThumbState.Normal)
             {
-                ThemeManager.DrawRoundedPanelCorners(gr, scrollActiveRect, 7, "", new SolidBrush(Color.FromArgb(alpha, scrollThumbColor)), Color.Empty, null, false, null, null, false, false);
+                using (SolidBrush thumbBrush = new SolidBrush(Color.FromArgb(alpha, scrollThumbColor)))
+                {
+                    ThemeManager.DrawRoundedPanelCorners(gr, scrollActiveRect, 7, "", thumbBrush, Color.Empty, null, false, null, null, false, false);
+                }
             }
             else
             {
-                ThemeManager.DrawRoundedPanelCorners(gr, scrollActiveRect, 7, "", new SolidBrush(Color.FromArgb(alpha, scrollThumbHoverColor)), Color.Empty, null, false, null, null, false, false);
+                using (SolidBrush thumbBrush = new SolidBrush(Color.FromArgb(alpha, scrollThumbHoverColor)))
+                {
+                    ThemeManager.DrawRoundedPanelCorners(gr, scrollActiveRect, 7, "", thumbBrush, Color.Empty, null, false, null, null, false, false);
+                }
             }
         }
 
@@ -59,11 +65,17 @@ namespace App.Runtime
         {
             if (state == ThumbState.Normal)
             {
-                ThemeManager.DrawRoundedPanelCorners(gr, scrollActiveRect, 7, "", new SolidBrush(scrollThumbColor), Color.Empty, null, false, null, null, false, false);
+                using (SolidBrush thumbBrush = new SolidBrush(scrollThumbColor))
+                {
+                    ThemeManager.DrawRoundedPanelCorners(gr, scrollActiveRect, 7, "", thumbBrush, Color.Empty, null, false, null, null, false, false);
+                }
             }
             else
             {
-                ThemeManager.DrawRoundedPanelCorners(gr, scrollActiveRect, 7, "", new SolidBrush(scrollThumbHoverColor), Color.Empty, null, false, null, null, false, false);
+                using (SolidBrush thumbBrush = new SolidBrush(scrollThumbHoverColor))
+                {
+                    ThemeManager.DrawRoundedPanelCorners(gr, scrollActiveRect, 7, "", thumbBrush, Color.Empty, null, false, null, null, false, false);
+                }
             }
         }
 
