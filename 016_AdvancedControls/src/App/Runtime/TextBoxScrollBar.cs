@@ -691,8 +691,8 @@ namespace App.Runtime
 				{
 					thumbTop = y - thumbGrabOffset;
 				}
-				double num4 = (float)thumbTop / (float)num2 * (float)(maximum - LargeChange);
-				Value = (int)num4;
+				double num4 = (float)thumbTop / (float)num2 * (float)(maximum - minimum - LargeChange);
+				Value = minimum + (int)num4;
 			}
 		}
 
@@ -729,7 +729,7 @@ namespace App.Runtime
 			{
 				LargeChange = maximum;
 			}
-			if (Value < minimum || Value > maximum - minimum - LargeChange)
+			if (Value < minimum || Value > maximum - LargeChange)
 			{
 				// An out-of-range value is pushed back through the setter, which clamps it and
 				// repaints. That later paint positions the thumb.
@@ -742,7 +742,7 @@ namespace App.Runtime
 			double num3 = 0.0;
 			if (num2 != 0)
 			{
-				num3 = (float)Value / (float)num2;
+				num3 = (float)(Value - minimum) / (float)num2;
 			}
 			double num4 = num3 * (float)num;
 			// With Value 45, range 100 minus page 10, a 200-pixel bar and a 20-pixel thumb, this
