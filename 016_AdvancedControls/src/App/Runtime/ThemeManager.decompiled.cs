@@ -154,11 +154,17 @@ namespace App.Runtime
                 // other point anchors the text there, so (0,0) cannot be used as a real anchor.
                 if (textCoords == Point.Empty)
                 {
-                    gr.DrawString(text, f, new SolidBrush(textColor), rect, sf);
+                    using (SolidBrush textBrush = new SolidBrush(textColor))
+                    {
+                        gr.DrawString(text, f, textBrush, rect, sf);
+                    }
                 }
                 else
                 {
-                    gr.DrawString(text, f, new SolidBrush(textColor), textCoords, sf);
+                    using (SolidBrush textBrush = new SolidBrush(textColor))
+                    {
+                        gr.DrawString(text, f, textBrush, textCoords, sf);
+                    }
                 }
             }
         }
@@ -405,13 +411,20 @@ namespace App.Runtime
             // Works on a copy so the caller's StringFormat keeps its own character ranges.
             using (StringFormat stringFormat = new StringFormat(sf))
             {
-                List<CharacterRange> ranges = new List<CharacterRange>();
-                for (int i = 0; i < positions.Count; i++)
+                // GDI+ accepts at most 32 character ranges per measurement, so matches are
+                // measured in batches.
+                List<Region> measuredList = new List<Region>();
+                for (int start = 0; start < positions.Count; start += 32)
                 {
-                    ranges.Add(new CharacterRange(positions[i], searchString.Length));
+                    List<CharacterRange> ranges = new List<CharacterRange>();
+                    for (int i = start; i < positions.Count && i < start + 32; i++)
+                    {
+                        ranges.Add(new CharacterRange(positions[i], searchString.Length));
+                    }
+                    stringFormat.SetMeasurableCharacterRanges(ranges.ToArray());
+                    measuredList.AddRange(gr.MeasureCharacterRanges(measureString, stringFont, layoutRect, stringFormat));
                 }
-                stringFormat.SetMeasurableCharacterRanges(ranges.ToArray());
-                Region[] measured = gr.MeasureCharacterRanges(measureString, stringFont, layoutRect, stringFormat);
+                Region[] measured = measuredList.ToArray();
                 for (int k = 0; k < measured.Length; k++)
                 {
                     regions.Add(measured[k]);
@@ -518,7 +531,7 @@ namespace App.Runtime
                         using (TextureBrush lineBrush = new TextureBrush(image, new Rectangle(0, middleY, 1, 1)))
                         {
                             lineBrush.TranslateTransform((float)rect.X, (float)rect.Y);
-                            gr.FillRectangle(lineBrush, new Rectangle(rect.Right - 1, 0, 1, image.Height - 1));
+                            gr.FillRectangle(lineBrush, new Rectangle(rect.Right - 1, rect.Y, 1, image.Height - 1));
                         }
                     }
                     if (groupLocation == AdvancedButtonGroupLocation.First || groupLocation == AdvancedButtonGroupLocation.None)
@@ -588,6 +601,7 @@ namespace App.Runtime
                             gr.FillRectangle(rightBrush, rect.Right - sideWidth, rect.Y, sideWidth, rect.Height - 1);
                         }
                     }
+                    solidBrush.Dispose();
                     using (TextureBrush topBrush = new TextureBrush(image, new Rectangle(sideWidth, 0, 1, sideHeight)))
                     {
                         topBrush.TranslateTransform((float)rect.X, (float)rect.Y);
