@@ -249,6 +249,11 @@ namespace App.Runtime
                     ThemeManager.DrawShadowedText(e.Item.Text, e.Item.Font, e.Graphics, brush, null, e.Item.ContentRectangle, centerFormat, default(ImageAlignment));
                 }
 
+                if (!(info != null && info.UseCustomImages))
+                {
+                    brush.Dispose();
+                }
+
                 return;
             }
 
