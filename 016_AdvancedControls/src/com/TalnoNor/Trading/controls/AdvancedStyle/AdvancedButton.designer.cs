@@ -69,7 +69,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 
         public AdvancedButtonState SplitButtonState {
             get {
-                if (!_enabled || !EnabledMainButton) {
+                if (!_enabled) {
                     return AdvancedButtonState.Disabled;
                 }
 
@@ -456,7 +456,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
                 if (ApplyImagesDrawBackground || IsCustomBackgroundStyle) {
                     ButtonStyleMap std = _styles[AdvancedButtonStyle.Standard];
                     Brush buttonBackground = IsCustomBackgroundStyle ? CustomnormalStateBackgroundBrush : std[AdvancedButtonState.Normal].BackgroundBrush;
-                    if (MainButtonState == AdvancedButtonState.Disabled) {
+                    if (MainButtonState == AdvancedButtonState.Disabled || MainButtonState == AdvancedButtonState.CheckedDisabled) {
                         buttonBackground = IsCustomBackgroundStyle ? CustomdisabledStateBackgroundBrush : std[AdvancedButtonState.Disabled].BackgroundBrush;
                     } else if (MainButtonState == AdvancedButtonState.Pressed) {
                         if (IsCustomBackgroundStyle) {
@@ -1073,7 +1073,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
             get {
                 Rectangle rect = (mouseSplitIn) ? dropDownButtonRect : this.Bounds;
 
-                return this.Parent == null ? RectangleToScreen(rect) : this.Parent.RectangleToScreen(rect);
+                return (mouseSplitIn || this.Parent == null) ? RectangleToScreen(rect) : this.Parent.RectangleToScreen(rect);
             }
         }
 
