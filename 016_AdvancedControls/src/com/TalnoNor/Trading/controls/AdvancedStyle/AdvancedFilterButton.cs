@@ -108,6 +108,12 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             IsHoveredImage = imageRectangle.Contains(e.Location);
         }
 
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            IsHoveredImage = false;
+            base.OnMouseLeave(e);
+        }
+
         /// <summary>
         /// A left click on the icon of an active filter raises RemoveClick instead of the normal
         /// click; any other click, or a click on a disabled button, goes to the base handler.
