@@ -220,7 +220,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         footerPanel.Dock = DockStyle.Fill;
         base.Controls.Add(footerPanel);
       }
-      // The handler is removed again in OnClosed; forms that are never closed stay registered.
+      // The handler is removed again in OnClosed, or in Dispose for forms that are never closed.
       ThemeManager.Instance.AddThemeHandler(new RefreshCallback(this.ThemeChanged));
     }
 
@@ -293,10 +293,13 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
     protected override void OnVisibleChanged(EventArgs e)
     {
-      // Modeless forms return here without calling base.OnVisibleChanged, so the VisibleChanged
-      // event is not raised for them.
+      // Modeless forms call base.OnVisibleChanged and return here, so only modal forms manage the
+      // shell hook.
       if (!Modal)
+      {
+        base.OnVisibleChanged(e);
         return;
+      }
 
       if (this.Visible)
       {
@@ -343,6 +346,16 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
       if (propogatedFormBorderStyle != System.Windows.Forms.FormBorderStyle.Sizable &&
         propogatedFormBorderStyle != System.Windows.Forms.FormBorderStyle.SizableToolWindow &&
         action != NativeMethods.MouseAction.Caption)
+        action = NativeMethods.MouseAction.None;
+
+      // Edges and corners whose resize direction is not allowed by ResizeMode start nothing.
+      if (((action == NativeMethods.MouseAction.TopLeft || action == NativeMethods.MouseAction.TopRight ||
+            action == NativeMethods.MouseAction.BottomLeft || action == NativeMethods.MouseAction.BottomRight) &&
+           ResizeMode != ToolStripFlags.Both) ||
+          ((action == NativeMethods.MouseAction.Top || action == NativeMethods.MouseAction.Bottom) &&
+           !ResizeMode.HasFlag(ToolStripFlags.Vertical)) ||
+          ((action == NativeMethods.MouseAction.Left || action == NativeMethods.MouseAction.Right) &&
+           !ResizeMode.HasFlag(ToolStripFlags.Horizontal)))
         action = NativeMethods.MouseAction.None;
 
       if (action == NativeMethods.MouseAction.Caption && !AllowMove)
@@ -1059,6 +1072,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
     {
       // Runs whether disposing is true or false; RemoveHookShell does nothing for non-modal forms.
       RemoveHookShell();
+      if (disposing)
+        ThemeManager.Instance.RemoveThemeHandler(new RefreshCallback(ThemeChanged));
       if (disposing && (components != null))
       {
         components.Dispose();
