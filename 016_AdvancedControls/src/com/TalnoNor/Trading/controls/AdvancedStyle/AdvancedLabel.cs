@@ -405,7 +405,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
             if (this.CustomBackColor != Color.Empty)
 
-                e.Graphics.FillRectangle(new SolidBrush(this.CustomBackColor), rect);
+                using (SolidBrush backBrush = new SolidBrush(this.CustomBackColor))
+                    e.Graphics.FillRectangle(backBrush, rect);
 
 
 
@@ -438,9 +439,10 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
             {
 
-                e.Graphics.DrawString(this.Text, this.Font, new SolidBrush(this.CustomForeColor), rect,
+                using (SolidBrush foreBrush = new SolidBrush(this.CustomForeColor))
+                    e.Graphics.DrawString(this.Text, this.Font, foreBrush, rect,
 
-                    this.WordWrap ? this.sf : this.noWrapSf);
+                        this.WordWrap ? this.sf : this.noWrapSf);
 
             }
 
@@ -448,7 +450,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
             {
 
-                ThemeManager.DrawShadowedText(Text, this.Font, e.Graphics, new SolidBrush(this.CustomForeColor), null, rect, WordWrap ? sf : noWrapSf, ImageAlignment.None);
+                using (SolidBrush foreBrush = new SolidBrush(this.CustomForeColor))
+                    ThemeManager.DrawShadowedText(Text, this.Font, e.Graphics, foreBrush, null, rect, WordWrap ? sf : noWrapSf, ImageAlignment.None);
 
             }
 
@@ -614,6 +617,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                 if (needToolTip)
 
                     ToolTipForm.Instance.ShowTip(this, Text, false, false);
+                else
+                    ToolTipForm.Instance.ShowTip(this, "", false, false);
 
             }
 
