@@ -130,6 +130,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         protected override void Dispose(bool disposing)
         {
             ThemeManager.Instance.RefreshTimer.Tick -= pressedtimer_Tick;
+            if (disposing) customDisabledForeColorBrush?.Dispose();
 
             base.Dispose(disposing);
         }
@@ -154,7 +155,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             // half.
             rectUp.X = rectDown.X = rectUpDown.X = Width - UpDownButtons.Width - CONTROL_PADDING;
             rectUp.Y = rectUpDown.Y = UpDownButtons.Location.Y;
-            rectDown.Y = rectUp.Y + rectUp.Height;
+            rectDown.Y = rectUp.Y + UpDownButtons.Height / 2;
             rectUp.Width = rectDown.Width = rectUpDown.Width = UpDownButtons.Width;
             rectUpDown.Height = UpDownButtons.Height;
             rectDown.Height = rectUp.Height = UpDownButtons.Height / 2;
@@ -175,7 +176,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                 base.OnLostFocus(e);
 
                 if (LostFocusAction.HasFlag(HitArea.Correct)) RoundToIncrement();
-                if (LostFocusAction.HasFlag(HitArea.ResetText)) upDownEdit.Text = Value.ToString($"N{DecimalPlaces}");
+                if (LostFocusAction.HasFlag(HitArea.ResetText)) upDownEdit.Text = Value.ToString($"N{DecimalPlaces}").Replace(CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator, "");
 
                 
                 mouseIn = focusIn = false;
@@ -187,6 +188,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                 // Any held-button or key repeat stops when focus leaves, so the timer never keeps
                 // stepping an unfocused control.
                 ChangePressedTimer(TimerMode.None);
+                currentKey = Keys.None;
                 CorrectionValueInEvenOddMode(true);
             }
             catch { }
@@ -324,6 +326,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
                 // Transparent or empty falls back to the theme brush that OnPaint uses for
                 // disabled text.
+                customDisabledForeColorBrush?.Dispose();
                 if (_customDisabledForeColor != Color.Transparent && _customDisabledForeColor != Color.Empty)
                     customDisabledForeColorBrush = new SolidBrush(_customDisabledForeColor);
                 else
@@ -528,6 +531,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
+            base.OnMouseUp(e);
             if (!hideUpDownButtons && e.Button == MouseButtons.Left)
             {
                 if (timerMode == TimerMode.MouseTimer)
@@ -599,7 +603,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                 if (CorrectValue) this.errorText = string.Empty;
 
                 CustomErrorText = errorText;
-                CorrectValue = string.IsNullOrEmpty(CustomErrorText) && correctValue;
+                CorrectValue = string.IsNullOrEmpty(CustomErrorText) && (correctValue || string.IsNullOrEmpty(this.errorText));
             }
         }
 
