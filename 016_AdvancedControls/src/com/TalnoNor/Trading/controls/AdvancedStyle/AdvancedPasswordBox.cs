@@ -143,6 +143,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             _showPasswordOnImageHovered = Terminal.Instance.AppTheme.GetBitmap("components.passwordbox.show_password_on_hovered.png", false);
             _showPasswordOffImageDefault = Terminal.Instance.AppTheme.GetBitmap("components.passwordbox.show_password_off_default.png", false);
             _showPasswordOffImageHovered = Terminal.Instance.AppTheme.GetBitmap("components.passwordbox.show_password_off_hovered.png", false);
+            _showPasswordPictureBox.Image = ShowPassword
+                ? (_isShowPasswordImageHovered ? _showPasswordOffImageHovered : _showPasswordOffImageDefault)
+                : (_isShowPasswordImageHovered ? _showPasswordOnImageHovered : _showPasswordOnImageDefault);
         }
 
         protected override void OnResize(EventArgs e)
