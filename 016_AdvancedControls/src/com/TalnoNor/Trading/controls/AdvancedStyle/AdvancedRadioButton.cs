@@ -36,8 +36,16 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 		{
 			ThemeColors c = ThemeManager.Instance.ActiveTheme.Colors;
 
-			// New pens and brushes are created on every theme change; the previous ones are not
-			// disposed.
+			// New pens and brushes are created on every theme change; the previous ones are
+			// disposed first.
+			disabledBorder?.Dispose();
+			defaultBorder?.Dispose();
+			hoverBorder?.Dispose();
+			checkedDefaultBackground?.Dispose();
+			checkedDisabledBackground?.Dispose();
+			defaultForegroundBrush?.Dispose();
+			disabledForegroundBrush?.Dispose();
+
 			disabledBorder = new Pen(c.RadioButton_DisabledBorderColor);
 			defaultBorder = new Pen(c.RadioButton_DefaultBorderColor);
 			hoverBorder = new Pen(c.RadioButton_HoverBorderColor);
@@ -88,6 +96,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 				customForeColor = value;
 				// Each assignment creates a new brush; Color.Empty or Transparent make OnPaint use
 				// the theme brush instead.
+				customForeColorBrush?.Dispose();
 				customForeColorBrush = new System.Drawing.SolidBrush(customForeColor);
 			}
 		}
