@@ -567,7 +567,10 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                     // The first tab that does not fit ends the row; it and all later tabs are
                     // marked not displayed, which is what makes them show in the more menu.
                     for (int j = i; j < TabItems.Count; j++)
+                    {
                         TabItems[j].Displayed = false;
+                        TabItems[j].DisplayRectangle = Rectangle.Empty;
+                    }
                     break;
                 }
             }
@@ -605,9 +608,11 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                         newmoveY = TabItems[n - 1].DisplayRectangle.Top;
                     }
 
-                    Pen p = new Pen(ThemeManager.Instance.ActiveTheme.Colors.QuickTable_ColumnResizeActiveColor);
-                    p.Width = 3;
-                    e.Graphics.DrawLine(p, newmoveX, newmoveY, newmoveX, newmoveY + 21);
+                    using (Pen p = new Pen(ThemeManager.Instance.ActiveTheme.Colors.QuickTable_ColumnResizeActiveColor))
+                    {
+                        p.Width = 3;
+                        e.Graphics.DrawLine(p, newmoveX, newmoveY, newmoveX, newmoveY + 21);
+                    }
                 }
             }
 
@@ -1236,7 +1241,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                 }
 
                 // A middle click anywhere on the tab counts as a close.
-                if (closeClicked || e.Button == MouseButtons.Middle)
+                if (selectedTab == tab && (closeClicked || e.Button == MouseButtons.Middle))
                 {
                     OnRemoveTabItem?.Invoke(selectedTab);
                     movedItem = null;
@@ -1246,7 +1251,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                     ActionTabItem?.Invoke(selectedTab);
                     movedItem = null;
                 }
-                else if (this.TabItemContextMenuStrip != null)
+                else if (this.TabItemContextMenuStrip != null && selectedTab == tab)
                 {
                     // A right click opens the tab menu only on tabs without a more button; those
                     // tabs use the more button for it.
@@ -1339,10 +1344,10 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
                         if (movedItem != before)
                         {
-                            // RemoveTabItem disposes the item and can move the selection, and the
-                            // same object is then inserted again. The catch swallows any error, so
-                            // a failed drop only ends the drag.
-                            TabItems.RemoveTabItem(movedItem);
+                            // The item is taken out of the list, and the same object is then
+                            // inserted again. The catch swallows any error, so a failed drop only
+                            // ends the drag.
+                            TabItems.Remove(movedItem);
 
                             if (before == null)
                                 TabItems.Insert(0, movedItem);
@@ -1580,7 +1585,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             // Mirror of ScrollNext: -1 clears the selection first, then it wraps to the last tab
             // and searches left.
             int index = SelectedTabIndex - 1;
-            SelectedTabIndex = index;
+            SelectedTabIndex = Math.Max(index, -1);
             if (index < 0)
                 index = TabItems.Count - 1;
             for (int i = index; i >= 0; i--)
@@ -1606,6 +1611,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                     TabItems.RemoveAt(0);
                 }
             }
+            if (disposing)
+                tabsContextMenu?.Dispose();
             base.Dispose(disposing);
         }
         #endregion Dispose
@@ -1624,14 +1631,16 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             }
 
             /// <summary>
-            /// The item is disposed even if it was not in this list; reselection runs after
-            /// removal, so the nearest index is taken from the list without the tab.
+            /// The item is disposed even if it was not in this list; reselection runs before
+            /// removal, so the nearest index is taken from the list that still holds the tab.
             /// </summary>
             public bool RemoveTabItem(AdvancedTabItem item)
             {
-                bool result = Remove(item);
                 if (item.Selected)
                     tabStrip.GoingToHideOrRemoveSelectedTab();
+                if (item.Selected && Count == 1)
+                    tabStrip.SelectedTabIndex = -1;
+                bool result = Remove(item);
                 item.Dispose();
                 return result;
             }
