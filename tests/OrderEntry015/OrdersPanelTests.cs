@@ -530,6 +530,55 @@ namespace Tests.OrderEntry015
             }
         }
 
+        /// <summary>
+        /// The working orders panel translated again (a change of language) goes on repainting: an order placed
+        /// afterwards is listed in a repainted table.
+        /// </summary>
+        [Fact]
+        public void OrderRowRepaintsAfterALanguageChange()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            Positions.OrdersPanel panel = null;
+            DataCache2 cache = null;
+            try
+            {
+                cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                panel = new Positions.OrdersPanel(Charting.AppContext.Instance);
+                panel.Show();
+                panel.SetPanelMode(FormActivation.PanelState.Normal);
+                panel.populate();
+                QuickTableControls.QuickTable grid = panel.PositionStore;
+                panel.Localize();
+
+                DateTime faded = DateTime.UtcNow.AddSeconds(4);
+                while (DateTime.UtcNow < faded)
+                    Application.DoEvents();
+                bool repainted = false;
+                grid.Invalidated += (sender, e) => repainted = true;
+                cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Texts(grid).Contains("0.50000") && repainted; }), "after the language change the new order's row was not repainted");
+            }
+            finally
+            {
+                panel?.Dispose();
+                if (cache != null)
+                {
+                    PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                    cache.ConnectionManager.CancelOrderList(orders.Orders.Select(o => o.PositionId).ToList(), null, null, Charting.ActiveTradeManager.PlacedFrom.OTHER);
+                    PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 0; });
+                }
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         private static string[] Texts(QuickTableControls.QuickTable grid)
         {
             return PositionTests.RowsOf(grid).SelectMany(r => Enumerable.Range(0, r.Cells.ColumnCount).Select(i => r.Cells[i, true].Text)).ToArray();
