@@ -579,6 +579,62 @@ namespace Tests.OrderEntry015
             }
         }
 
+        /// <summary>
+        /// A working order selected in the panel and executed at market from its menu while the
+        /// execute-at-market question is turned off is executed: it leaves the working orders and fills.
+        /// </summary>
+        [Fact]
+        public void SelectedOrderExecutesAtMarketWhenTheQuestionIsOff()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            bool ask = com.TalnoNor.Trading.util.Utils.ConfirmOnExecuteAtMarket;
+            com.TalnoNor.Trading.util.Utils.ConfirmOnExecuteAtMarket = false;
+            Positions.OrdersPanel panel = null;
+            DataCache2 cache = null;
+            Account account = null;
+            Trading.Orders.IInstrument eurUsd = null;
+            try
+            {
+                cache = PositionTests.Connect(server.Address);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                panel = new Positions.OrdersPanel(Charting.AppContext.Instance);
+                panel.Show();
+                panel.SetPanelMode(FormActivation.PanelState.Normal);
+                panel.populate();
+                QuickTableControls.QuickTable grid = panel.PositionStore;
+                cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 2, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Texts(grid).Contains("0.50000"); }), "the working order is not listed");
+
+                grid.SelectRow(PositionTests.RowsOf(grid)[0]);
+                ToolStripMenuItem execute = panel.GetMenuCommandById("panel.orders.menu.ExecuteAsMarket_selected");
+                Assert.NotNull(execute);
+                panel.ExecuteAllOrders(execute, EventArgs.Empty);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 0 && orders.Positions2.Count == 1; }), "the order executed at market stayed working");
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.ConfirmOnExecuteAtMarket = ask;
+                panel?.Dispose();
+                if (cache != null)
+                {
+                    PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                    cache.ConnectionManager.CancelOrderList(orders.Orders.Select(o => o.PositionId).ToList(), null, null, Charting.ActiveTradeManager.PlacedFrom.OTHER);
+                    if (orders.Positions2.Count > 0)
+                        cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account));
+                    PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 0 && orders.Positions2.Count == 0; });
+                }
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         private static string[] Texts(QuickTableControls.QuickTable grid)
         {
             return PositionTests.RowsOf(grid).SelectMany(r => Enumerable.Range(0, r.Cells.ColumnCount).Select(i => r.Cells[i, true].Text)).ToArray();
