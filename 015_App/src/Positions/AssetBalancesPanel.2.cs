@@ -254,9 +254,9 @@ namespace Positions
         /// <param name="e">аргументы события</param>
         private void table_SelectionChanged(object sender, EventArgs e)
         {
-            // Any non-empty selection, several rows included, goes to onOneRowSelected, which uses
-            // the first selected row.
-            if (table != null && table.SelectedItems.Count > 0)
+            // Exactly one selected row goes to onOneRowSelected. No selection or several rows go
+            // to onZeroOrMoreThanOneRowsSelected.
+            if (table != null && table.SelectedItems.Count == 1)
             {
                 onOneRowSelected();
                 return;
@@ -553,9 +553,9 @@ namespace Positions
                 // value, but RecalculateTotals below still runs.
                 totalNeedsToBeRecalculated = true;
             }
-            catch
+            catch (Exception ex)
             {
-                // ignored
+                Utils.ExceptionLog(ex, "AssetBalancesPanel::PopulateData");
             }
 
             // Selection is restored and totals recalculated only after callbacks are back on.
@@ -636,8 +636,11 @@ namespace Positions
             visibleItems.ForEach(visibleItem => visibleItem.UseAccountCurrency = useAccountCurrency);
             // The first item of the table carries the total currency, and TotalUsesAccountCurrency
             // reads the flag back from it.
-            firstVisibleItem.TotalCurrency = accountCurrency;
-            firstVisibleItem.UseAccountCurrency = useAccountCurrency;
+            if (firstVisibleItem != null)
+            {
+                firstVisibleItem.TotalCurrency = accountCurrency;
+                firstVisibleItem.UseAccountCurrency = useAccountCurrency;
+            }
         }
 
         /// <summary>
@@ -924,8 +927,9 @@ namespace Positions
             }
             catch (Exception er)
             {
-                // Any exception goes only to the console.
+                // Any exception is written to the console and shown to the user.
                 Console.WriteLine(er.Message);
+                MessageDialog.ShowMessage(er.Message, Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None);
             }
         }
 
@@ -1177,10 +1181,10 @@ namespace Positions
             lastEmailValid = emailIsValid;
             var filterDataProvider = Context.Cache.GetFilterDataProvider();
             filterDataProvider.SetSearchText(emailControl.Text);
-            // Both tasks are started without awaiting. The total is flagged once PopulateData has
-            // finished or failed.
-            Task.Run(() => filterDataProvider.CalculateFilteredAccountsAndAssets());
-            Task.Run(PopulateData)
+            // PopulateData runs once the filter calculation has finished. The total is flagged
+            // once PopulateData has finished or failed.
+            Task.Run(() => filterDataProvider.CalculateFilteredAccountsAndAssets())
+                .ContinueWith(_ => PopulateData())
                 .ContinueWith(t => totalNeedsToBeRecalculated = true);
 
             // With filtering enabled, the accounts for the text are linked only when no row is
@@ -1247,10 +1251,9 @@ namespace Positions
         /// </summary>
         private void userGroupControl_SelectionChanged(List<UserGroup> userGroups)
         {
-            // RefreshGroupsAsync is started but not awaited, and PopulateData starts right after
-            // it.
-            RefreshGroupsAsync();
-            Task.Run(PopulateData)
+            // PopulateData runs once RefreshGroupsAsync has finished.
+            RefreshGroupsAsync()
+                .ContinueWith(_ => PopulateData())
                 .ContinueWith(_ =>
                 {
                     var accounts = !userGroups.Any(group => group.GetName() == "All")
