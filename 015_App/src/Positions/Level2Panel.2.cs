@@ -2849,7 +2849,7 @@ namespace Positions
 							asksTable.qvw.__nf9c500d62f1a022795203787(blockElement, false);
 							asksTable.rku(asksTable.qvw.__n4d1e4f815965d6395d329e4a);
 							bidsTable.qvw.__nf9c500d62f1a022795203787(blockElement, false);
-							bidsTable.rku(asksTable.qvw.__n4d1e4f815965d6395d329e4a);
+							bidsTable.rku(bidsTable.qvw.__n4d1e4f815965d6395d329e4a);
 						}
 					}
 				}

@@ -2904,7 +2904,7 @@ namespace Positions
 							this.asksTable.RuleManager.FromXml(alertsElement, false);
 							this.asksTable.SetAlerts(this.asksTable.RuleManager.Rules);
 							this.bidsTable.RuleManager.FromXml(alertsElement, false);
-							this.bidsTable.SetAlerts(this.asksTable.RuleManager.Rules);
+							this.bidsTable.SetAlerts(this.bidsTable.RuleManager.Rules);
 						}
 					}
 				}
