@@ -621,8 +621,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
 		}
 		else
 		{
-			DepthView.LoadSettings(element1, true);
-			DepthView.LoadSettings(element2, true);
+			// The program's template first, then the user's over it; a missing one is skipped.
+			if (element2 != null)
+				DepthView.LoadSettings(element2, true);
+			if (element1 != null)
+				DepthView.LoadSettings(element1, true);
 			UpdateColumnsVisibility();
 		}
 
