@@ -275,6 +275,8 @@ namespace Positions {
 						messages.Add(cpm);
 					}
 				}
+				if (firstMessage == null)
+					return;
 				// All close messages go as one batch carried by the first message, which gets the
 				// result callback.
 				if (firstMessage != null) {
