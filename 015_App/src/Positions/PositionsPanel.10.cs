@@ -75,7 +75,7 @@ namespace Positions
                 }
             }
 
-            bool isExerciseOption = false;
+            bool isExerciseOption = SessionsRef.GetSessionSettings(true, false).Allowed;
 
             // Only the first selected item that has a position decides the result. An empty or
             // null selection gives false, which hides close, algotrading and metadata.
@@ -118,8 +118,7 @@ namespace Positions
             closeAllMenuItem.Available = SessionsRef.GetSessionSettings(true, true).Allowed &&
                 !FunctionAccess.IsAccountsAvailable("FUNCTION_CLOSE_POSITIONS_DISABLE") &&
                 (!Resources.Instance.CheckNAHidden(closeAllMenuItem.Tag.ToString()) ) && !Utils.HaveOpenFIFOAccounts(); 
-            // isExerciseOption is still false at this point because it is only assigned further
-            // down, so the mutual rebalance item is always hidden by this assignment.
+            // The mutual rebalance item follows the session setting held in isExerciseOption.
             mutualRebalanceMenuItem.Available = isExerciseOption &&
                                                 !Resources.Instance.CheckNAHidden(mutualRebalanceMenuItem.Tag.ToString());
 
@@ -168,7 +167,7 @@ namespace Positions
                 return;
             }
 
-            // Assigned only after every context menu Available flag above is set. The toolbar
+            // Read again here. The toolbar
             // toggle loop below reads it, so it must run before that loop.
             isExerciseOption = SessionsRef.GetSessionSettings(true, false).Allowed;
             
@@ -207,10 +206,10 @@ namespace Positions
                     showClosePositiveButtonItem.Available = showCloseNegativeButtonItem.Available = showCloseTypeButtonItem.Available = showReverseTypeButtonItem.Available = false;
                 }
 
-                showAdjustStopsButtonItem.Available = FunctionAccess.IsAccountsAvailable("FUNCTION_SLTP") && !Resources.Instance.CheckNAHidden(metadataItem.Tag.ToString());
+                showAdjustStopsButtonItem.Available = FunctionAccess.IsAccountsAvailable("FUNCTION_SLTP") && !Resources.Instance.CheckNAHidden(adjustStopsMenuItem.Tag.ToString());
                 // A toolbar button is shown only when its toggle is both checked by the user and
                 // currently available. Hiding the toggle therefore hides the button without
-                // changing the user's checked choice, except where the loop above clears Checked.
+                // changing the user's checked choice.
                 adjustStopsButton.Visible = showAdjustStopsButtonItem.Checked && showAdjustStopsButtonItem.Available;
                 closeAllButton.Visible = showCloseAllButtonItem.Checked && showCloseAllButtonItem.Available;
                 closeSelectedButton.Visible = showCloseSelectedButtonItem.Checked && showCloseSelectedButtonItem.Available;
@@ -352,6 +351,7 @@ namespace Positions
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                MessageBoxes.Show(ex.Message, Resources.Instance.GetText("screen.ImportPositions.Title"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
             }
         }
 
