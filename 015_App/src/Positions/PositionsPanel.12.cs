@@ -570,7 +570,7 @@ namespace Positions
                 {
                     var instruments = new List<string>();
                     for (var i = 0; i < selectedItems.Count; i++)
-                        instruments.Add((selectedItems[i] as OrderRow).Order.GetInstrumentGuid());
+                        if (selectedItems[i] is OrderRow row) instruments.Add(row.Order.GetInstrumentGuid());
                     UpdatePositions(DepthField.CloseSelected, null, instruments, false,
                                     GetSelectedPositions(), GetActivePositions(), PlacedFrom.PositionsPanel, AppContext);
                 }
