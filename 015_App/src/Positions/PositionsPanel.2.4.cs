@@ -448,6 +448,8 @@ namespace Positions
                     ClosePositionRequest tmpPacket = mainPacket;
                     ((TradeRequest)tmpPacket).ResponseHandler = new ResponseCallback(PositionCloseHelper.OnCloseResponse);
                 }
+                else
+                    return;
 
                 // The connection is taken from the first position's owner context, so all
                 // positions in one call go through that single connection whatever their own
