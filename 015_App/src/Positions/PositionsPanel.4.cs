@@ -268,8 +268,8 @@ namespace Positions
         /// <returns></returns>
         public static DialogResult ConfirmAction(string message, string caption)
         {
-            // When confirmations are turned off, No is returned without showing a dialog.
-            if (!Utils.ShowConfirmation) return DialogResult.No;
+            // When confirmations are turned off, Yes is returned without showing a dialog.
+            if (!Utils.ShowConfirmation) return DialogResult.Yes;
             return AdvancedMessageBox.ShowMessage(message, caption, MessageBoxButtons.YesNo,
                 ref Utils.ShowConfirmation, AdvancedMessageBoxIcon.Warning, null, true);
         }
