@@ -598,10 +598,10 @@ namespace Positions
                 List<IQuoteSink> rowsToDelete = new List<IQuoteSink>();
                 for (int i = 0; i < wt.datasource.Count; i++)
                 {
-                    WatchlistItem wl = (WatchlistItem)wt.datasource[i].RowData;
+                    WatchlistItem wl = wt.datasource[i].RowData as WatchlistItem;
                     // Only futures whose name matches the removed description are dropped. Other
                     // instrument types stay.
-                    if (wl.InstrumentInfo.InstrumentType == InstrumentTypeEnum.FUTURE && wl.InstrumentInfo.InstrumentName == s.InstrumentName)
+                    if (wl != null && wl.InstrumentInfo != null && wl.InstrumentInfo.InstrumentType == InstrumentTypeEnum.FUTURE && wl.InstrumentInfo.InstrumentName == s.InstrumentName)
                     {
                         rowsToDelete.Add(wt.datasource[i].RowData);
                     }
