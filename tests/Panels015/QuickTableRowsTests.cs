@@ -146,6 +146,38 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A row added to a group that sorts after every row already in it goes to the group's end: rows added
+        /// in their sort order keep it (InsertRowSorted).
+        /// </summary>
+        [Fact]
+        public void GroupedRowAddedLastInOrderGoesToTheGroupsEnd()
+        {
+            using (Form form = new Form { Size = new Size(400, 300) })
+            {
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill };
+                form.Controls.Add(table);
+                table.BindTable(new OrderedRow("", "", 0), null);
+                table.SortColumnIndex = 2;
+                table.SortAscending = true;
+                table.SortColumnIndex2 = 1;
+                form.Show();
+
+                table.GetOrCreateRow(new OrderedRow("Balance", "Account", 0));
+                table.GetOrCreateRow(new OrderedRow("Equity", "Account", 1));
+                table.GetOrCreateRow(new OrderedRow("Margin", "Account", 2));
+
+                List<string> names = new List<string>();
+                foreach (TableRow row in table.rows)
+                {
+                    if (!(row is QuickTableControls.GroupRow))
+                        names.Add(row.Cells[0, true].Text);
+                }
+                Assert.Equal(new[] { "Balance", "Equity", "Margin" }, names);
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// Rows added to a table (GetOrCreateRow, as the panels add their items) take their cells' values and
         /// texts from the item, and the table's sort (SortRowsAsync, as its refresh runs it) puts them in the
         /// order of the sort column: descending by price.
