@@ -115,6 +115,25 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// With confirmations turned off (the box's "show next time" unticked), the positions panel's question
+        /// (ConfirmAction, as the chart's breakeven action asks it) answers Yes without a dialog, so the action goes on.
+        /// </summary>
+        [Fact]
+        public void ConfirmActionWithConfirmationsOffAnswersYes()
+        {
+            bool shown = com.TalnoNor.Trading.util.Utils.ShowConfirmation;
+            com.TalnoNor.Trading.util.Utils.ShowConfirmation = false;
+            try
+            {
+                Assert.Equal(DialogResult.Yes, Positions.PositionsPanel.ConfirmAction("Move the stop to breakeven?", "Breakeven"));
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.ShowConfirmation = shown;
+            }
+        }
+
+        /// <summary>
         /// The order confirmation's "show next time" box, unticked, stays unticked after a restart: the main window's
         /// saved settings carry it and give it back when they are read at the next start.
         /// </summary>
