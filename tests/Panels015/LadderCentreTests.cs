@@ -71,5 +71,44 @@ namespace Tests.Panels015
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// The ladder view panel centred on the market (its spread collapsed, as it starts) builds the rows its view
+        /// shows and no more: its bottom moves down only by the ticks of the spread it hides.
+        /// </summary>
+        [Fact]
+        public void CentredLadderBuildsTheRowsOfItsView()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            App.Panels.LadderViewPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                _ = Screens.MainForm.Instance.Handle;
+                panel = new App.Panels.LadderViewPanel(Charting.AppContext.Instance) { Size = new Size(600, 900) };
+                panel.Show();
+                panel.populate();
+                ScalperElements.ScalperControl ladder = (ScalperElements.ScalperControl)typeof(App.Panels.ScalperPanelBase).GetField("ViewPanelContent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+                panel.SymbolLinking_In(cache.Instruments.GetInstrumentByTradableRoute("1001", 1).InstrumentDescription);
+                Scalper2.ScalperLadder rows = ladder.ScalperParam;
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    return rows.CenterRowOffset > 10 && rows.BestBid > 0 && rows.BestAsk < rows.CurrentPrice && rows.BestBid > rows.ComputeBottomPrice() && rows.Levels.Count > 0;
+                }), "the ladder does not show the market");
+                Application.DoEvents();
+                // The rows from the top down to the ask and from the bid down to the bottom, both ends counted.
+                Assert.True(rows.Levels.Count <= rows.CenterRowOffset + 2, "the ladder builds " + rows.Levels.Count + " rows for a view of " + rows.CenterRowOffset);
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
     }
 }
