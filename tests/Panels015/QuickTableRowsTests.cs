@@ -387,6 +387,42 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// A row of a table whose rows can be dragged (AllowRowDrag, as the watch list sets it) dragged below the
+        /// last row and dropped there goes to the end of the table.
+        /// </summary>
+        [Fact]
+        public void RowDroppedBelowTheLastRowGoesToTheEnd()
+        {
+            using (Form form = new Form { Size = new Size(400, 300) })
+            {
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill, AllowRowDrag = true };
+                form.Controls.Add(table);
+                table.BindTable(new PriceRow("0", "", 0), null);
+                form.Show();
+
+                table.GetOrCreateRow(new PriceRow("1", "EURUSD", 1.1));
+                table.GetOrCreateRow(new PriceRow("2", "GOLD", 2400.5));
+                table.GetOrCreateRow(new PriceRow("3", "OIL", 78.2));
+                Application.DoEvents();
+                using (Bitmap picture = new Bitmap(table.Width, table.Height))
+                    table.DrawToBitmap(picture, new Rectangle(0, 0, table.Width, table.Height));
+                List<string> before = Symbols(table);
+                TableRow first = table.rows[0];
+                TableRow last = table.rows[2];
+
+                // The drag of the first row over the table's empty part below the last row, and its drop there.
+                Point below = table.PointToScreen(new Point(first.Bounds.Left + 10, last.Bounds.Bottom + 20));
+                DataObject data = new DataObject(new object[] { first });
+                DragEventArgs drag = new DragEventArgs(data, 0, below.X, below.Y, DragDropEffects.Copy, DragDropEffects.Copy);
+                typeof(Control).GetMethod("OnDragOver", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(table, new object[] { drag });
+                typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(table, new object[] { drag });
+
+                Assert.Equal(new[] { before[1], before[2], before[0] }, Symbols(table));
+                form.Close();
+            }
+        }
+
         private static List<string> Symbols(QuickTable table)
         {
             List<string> symbols = new List<string>();
