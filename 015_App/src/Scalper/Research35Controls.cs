@@ -21,6 +21,7 @@ namespace Scalper
             {
                 bidColor = value;
                 // A colour change replaces the pen and reapplies the width set through BidLineWidth.
+                if (bidPen != null) bidPen.Dispose();
                 bidPen = new Pen(bidColor);
                 bidPen.Width = bidLineWidth;
             }
@@ -32,6 +33,7 @@ namespace Scalper
             set
             {
                 askColor = value;
+                if (askPen != null) askPen.Dispose();
                 askPen = new Pen(askColor);
                 askPen.Width = askLineWidth;
             }
@@ -63,10 +65,12 @@ namespace Scalper
         {
             bidColor = AppContext2.Instance.ThemeColors.Colors.Scalper_Tick_BidColor;
             // The width is applied again because a new pen starts at width 1.
+            if (bidPen != null) bidPen.Dispose();
             bidPen = new Pen(bidColor);
             bidPen.Width = bidLineWidth;
 
             askColor = AppContext2.Instance.ThemeColors.Colors.Scalper_Tick_AskColor;
+            if (askPen != null) askPen.Dispose();
             askPen = new Pen(askColor);
             askPen.Width = askLineWidth;
         }
@@ -121,13 +125,18 @@ namespace Scalper
                 if (askPoints.Count > 1) gr.DrawLines(askPen, askPoints.ToArray());
                 if (bidPoints.Count > 1) gr.DrawLines(bidPen, bidPoints.ToArray());
 
-                // Smoothing and clip are reset only on the normal path; an exception is swallowed
-                // and leaves both set on the Graphics.
+                // Smoothing and clip are reset on the normal path and again when an exception is
+                // swallowed.
                 gr.SmoothingMode = SmoothingMode.None;
                 gr.ResetClip();
             }
             catch
             {
+                if (gr != null)
+                {
+                    gr.SmoothingMode = SmoothingMode.None;
+                    gr.ResetClip();
+                }
             }
         }
     }
@@ -140,6 +149,7 @@ namespace Scalper
             set
             {
                 sellBackColor = value;
+                if (sellBackBrush != null) sellBackBrush.Dispose();
                 sellBackBrush = new SolidBrush(sellBackColor);
             }
         }
@@ -150,6 +160,7 @@ namespace Scalper
             set
             {
                 buyBackColor = value;
+                if (buyBackBrush != null) buyBackBrush.Dispose();
                 buyBackBrush = new SolidBrush(buyBackColor);
             }
         }
@@ -160,6 +171,7 @@ namespace Scalper
             set
             {
                 spreadBackColor = value;
+                if (spreadBackBrush != null) spreadBackBrush.Dispose();
                 spreadBackBrush = new SolidBrush(spreadBackColor);
             }
         }
@@ -170,6 +182,7 @@ namespace Scalper
             set
             {
                 sellTextColor = value;
+                if (sellTextBrush != null) sellTextBrush.Dispose();
                 sellTextBrush = new SolidBrush(sellTextColor);
             }
         }
@@ -180,6 +193,7 @@ namespace Scalper
             set
             {
                 buyTextColor = value;
+                if (buyTextBrush != null) buyTextBrush.Dispose();
                 buyTextBrush = new SolidBrush(buyTextColor);
             }
         }
@@ -190,6 +204,7 @@ namespace Scalper
             set
             {
                 spreadTextColor = value;
+                if (spreadTextBrush != null) spreadTextBrush.Dispose();
                 spreadTextBrush = new SolidBrush(spreadTextColor);
             }
         }
@@ -299,6 +314,11 @@ namespace Scalper
             }
             catch
             {
+                if (gr != null)
+                {
+                    gr.SmoothingMode = SmoothingMode.None;
+                    gr.ResetClip();
+                }
             }
         }
     }
