@@ -162,9 +162,9 @@ namespace Scalper
                 var askFullSumString = Level2QuoteItem.FormatVolume(askFullSum, mdLotsMode, RoundSizeWithPrecision, RoundSizeWithPrecision_Value, instrument);
 
                 var fsw = maxs > 0 ? (int)((bidFullSum / maxs) * width) : 0;
-                // The bid total bar sits in the bottom row, measured from rect.Height rather than
-                // rect.Bottom; its height is one pixel short of a row.
-                var fsr = new Rectangle(rect.Right - fsw, rect.Height - rowHeight, fsw, rowHeight - 1);
+                // The bid total bar sits in the bottom row, measured from rect.Bottom; its height
+                // is one pixel short of a row.
+                var fsr = new Rectangle(rect.Right - fsw, rect.Bottom - rowHeight, fsw, rowHeight - 1);
                 gr.FillRectangle(bidFullSumBrush, fsr);
 
                 // The label goes inside the bar only if its rounded width plus 5 px fits;
@@ -180,8 +180,8 @@ namespace Scalper
                 }
 
                 fsw = maxs > 0 ? (int)((askFullSum / maxs) * width) : 0;
-                // The ask total bar is placed at the top, one pixel down from y = 0.
-                fsr = new Rectangle(rect.Right - fsw, 1, fsw, rowHeight - 1);
+                // The ask total bar is placed at the top, one pixel down from rect.Y.
+                fsr = new Rectangle(rect.Right - fsw, rect.Y + 1, fsw, rowHeight - 1);
                 gr.FillRectangle(askFullSumBrush, fsr);
 
                 if ((Math.Round(gr.MeasureString(askFullSumString, valueFont).Width) + 5d) <= fsw)
