@@ -22,6 +22,7 @@ namespace ScalperRenderers
 			set
 			{
 				priceFontColor = value;
+				priceFontBrush?.Dispose();
 				priceFontBrush = new SolidBrush(priceFontColor);
 			}
 		}
@@ -35,6 +36,7 @@ namespace ScalperRenderers
 			set
 			{
 				bestBidFontColor = value;
+				bestBidFontBrush?.Dispose();
 				bestBidFontBrush = new SolidBrush(bestBidFontColor);
 			}
 		}
@@ -48,6 +50,7 @@ namespace ScalperRenderers
 			set
 			{
 				bestAskFontColor = value;
+				bestAskFontBrush?.Dispose();
 				bestAskFontBrush = new SolidBrush(bestAskFontColor);
 			}
 		}
@@ -61,6 +64,7 @@ namespace ScalperRenderers
 			set
 			{
 				bestBidCellColor = value;
+				bestBidCellBrush?.Dispose();
 				bestBidCellBrush = new SolidBrush(bestBidCellColor);
 			}
 		}
@@ -74,6 +78,7 @@ namespace ScalperRenderers
 			set
 			{
 				bestAskCellColor = value;
+				bestAskCellBrush?.Dispose();
 				bestAskCellBrush = new SolidBrush(bestAskCellColor);
 			}
 		}
@@ -87,6 +92,7 @@ namespace ScalperRenderers
 			set
 			{
 				settlementCellColor = value;
+				settlementCellBrush?.Dispose();
 				settlementCellBrush = new SolidBrush(settlementCellColor);
 			}
 		}
@@ -100,6 +106,7 @@ namespace ScalperRenderers
 			set
 			{
 				settlementFontColor = value;
+				settlementFontBrush?.Dispose();
 				settlementFontBrush = new SolidBrush(settlementFontColor);
 			}
 		}
@@ -113,6 +120,7 @@ namespace ScalperRenderers
 			set
 			{
 				prevSettlementCellColor = value;
+				prevSettlementCellBrush?.Dispose();
 				prevSettlementCellBrush = new SolidBrush(prevSettlementCellColor);
 			}
 		}
@@ -126,6 +134,7 @@ namespace ScalperRenderers
 			set
 			{
 				prevSettlementFontColor = value;
+				prevSettlementFontBrush?.Dispose();
 				prevSettlementFontBrush = new SolidBrush(prevSettlementFontColor);
 			}
 		}
