@@ -43,15 +43,16 @@ namespace ScalperRenderers
         /// </summary>
         public void AttachTool(MouseTradingRenderer traidingToolsRenderer, BaseTradingTool tradingTool, Rectangle tradingToolRect)
         {
+            IconTool group = tradingTool as IconTool;
+            if (group == null)
+            {
+                return;
+            }
             if (activeToolGroup != null)
             {
                 activeToolGroup.OnComplete -= DetachTool;
             }
-            activeToolGroup = tradingTool as IconTool;
-            if (activeToolGroup == null)
-            {
-                return;
-            }
+            activeToolGroup = group;
             toolsRenderer = traidingToolsRenderer;
             toolRect = tradingToolRect;
             // Subscribed here and removed in DetachTool or by the next attach, so a tool never
