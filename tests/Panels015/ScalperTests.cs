@@ -220,6 +220,37 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// Two working buy stop-limit orders of one ladder level (stop 1.5, limit 1.501, well above the market), moved
+        /// together to a stop of 1.6 as the scalper's drag of that level sends them, both work on with the stop at 1.6 and
+        /// the limit 0.001 above it.
+        /// </summary>
+        [Fact]
+        public void ScalperMovesBothStopLimitOrdersOfALevelToTheDroppedPrice()
+        {
+            DataCache2 cache = PositionTests.Connect(server.Address);
+            PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+            try
+            {
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                var account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                for (int i = 0; i < 2; i++)
+                    cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, 1.501, 1.5, 10008, 10033, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, System.DateTime.MinValue, false, false));
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 2), "the stop-limit orders are not working");
+
+                Scalper.ScalperControl.RunModifyOrdersAsync(new object[] { new System.Collections.Generic.List<OrderTypes.ProtectiveOrder>(orders.Orders), 1.6 }).Wait();
+
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.TrueForAll(o => System.Math.Abs(o.GetStopPrice() - 1.6) < 1e-6 && System.Math.Abs(o.GetPrice() - 1.601) < 1e-6)),
+                    "the orders work at " + string.Join(", ", orders.Orders.ConvertAll(o => o.GetStopPrice() + " / " + o.GetPrice())));
+            }
+            finally
+            {
+                cache.ConnectionManager.CancelOrderList(orders.Orders.ConvertAll(o => o.PositionId), null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                PositionTests.WaitFor(() => orders.Orders.Count == 0);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The ladder's best bid (as its rows are built) is set and then changes with the stand-in's quotes.</summary>
         private static void AssertBidMoves(Scalper.ScalperControl ladder)
         {
