@@ -131,6 +131,68 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A working buy limit below the market with a stop-limit stop loss shows in the ladder, with mouse trading on, a
+        /// cell at the stop loss's limit price that has no order of its own; a click on that cell's close button is taken,
+        /// and the stop loss stays, as its limit is not activated.
+        /// </summary>
+        [Fact]
+        public void LadderStopLimitCellTakesAClickOnItsCloseButton()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            App.Panels.LadderViewPanel panel = null;
+            DataCache2 cache = PositionTests.Connect(server.Address);
+            PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+            try
+            {
+                _ = Screens.MainForm.Instance.Handle;
+                panel = new App.Panels.LadderViewPanel(Charting.AppContext.Instance) { Size = new Size(600, 1400) };
+                panel.Show();
+                panel.populate();
+                ScalperElements.ScalperControl ladder = (ScalperElements.ScalperControl)typeof(App.Panels.ScalperPanelBase).GetField("ViewPanelContent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                panel.SymbolLinking_In(eurUsd.InstrumentDescription);
+                panel.UpdateTotal();
+                ScalperRenderers.MouseTradingRenderer buy = (ScalperRenderers.MouseTradingRenderer)typeof(ScalperElements.ScalperControl).GetField("buyMouseTraidingRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ladder);
+                ScalperRenderers.MouseTradingRenderer sell = (ScalperRenderers.MouseTradingRenderer)typeof(ScalperElements.ScalperControl).GetField("sellMouseTraidingRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ladder);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return buy.Account != null && buy.Bounds.Height > 100; }), "the ladder shows no prices");
+                typeof(App.Panels.ScalperPanelBase).GetMethod("OnMouseTradingClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
+
+                double bid = eurUsd.GetLastValidQuote(10031).Bid;
+                App.Messages.OrderRequestMessage limit = cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, System.Math.Round(bid - 0.002, 5), double.NaN, 10008, 10030, cache.AccountCache.FindUserByLogin("demo").Accounts[0], eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, System.DateTime.MinValue, false, false);
+                limit.ExecutionStyle = new HistoryRequests2.OrderTriggerState { StopPrice = System.Math.Round(bid - 0.003, 5), LimitPrice = System.Math.Round(bid - 0.0035, 5) };
+                cache.ConnectionManager.PlaceOrder(limit);
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 1 && orders.Orders[0].HasSL), "the order with its stop loss is not working");
+
+                FieldInfo tools = typeof(ScalperRenderers.MouseTradingRenderer).GetField("toolsCollection", BindingFlags.NonPublic | BindingFlags.Instance);
+                Scalper.StopLossOrderCell cell = null;
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    foreach (ScalperRenderers.MouseTradingRenderer column in new[] { buy, sell })
+                        foreach (object tool in ((System.Collections.IDictionary)tools.GetValue(column)).Values)
+                            if (tool is Scalper.StopLossOrderCell stop && stop.IsTeilOrder)
+                                cell = stop;
+                    return cell != null;
+                }), "the ladder shows no cell at the stop loss's limit price");
+
+                // The close button at the right edge of the cell.
+                Assert.True(cell.ProcessButtonXClick(new Point(buy.Bounds.Width - 5, 5), buy.Bounds.Width, null));
+                Assert.True(orders.Orders[0].HasSL);
+            }
+            finally
+            {
+                cache.ConnectionManager.CancelOrderList(orders.Orders.ConvertAll(o => o.PositionId), null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                PositionTests.WaitFor(() => orders.Orders.Count == 0);
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A ladder view whose settings were taken while no account was picked in it (its saved account is empty) is
         /// restored from them, as a workspace restores it.
         /// </summary>
