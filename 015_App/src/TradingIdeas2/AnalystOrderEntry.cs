@@ -361,7 +361,10 @@ namespace TradingIdeas2
             }
 
             if (!ValidateInput(false, false, OrderEntryState.GetOrderMode() != SkipValidationMode, true))
+            {
+                screenImg?.Dispose();
                 return;
+            }
 
             var now = Utils.GetServerTimeUtc();
             // The expiry is converted to server time and compared with the server clock cut down
@@ -376,14 +379,25 @@ namespace TradingIdeas2
             // If the user declines the confirmation, nothing is sent. The files already read above
             // are not used.
             if (!OrderConfirmation.Confirm(OrderEntryState.GetInstrument(), SelectedAccount, ConfirmedRequestResult, OrderEntryState.GetQuantity(), OrderEntryState.GetPrice()))
+            {
+                screenImg?.Dispose();
                 return;
+            }
 
             // Sending runs off the UI thread because CreateTradingIdea blocks while it polls. All
             // values it uses were read from the controls before this point, so the worker never
             // touches a control.
             _ = Task.Factory.StartNew(() =>
             {
-                var signal = CreateTradingIdea(lifeTimeInMinutes, title, description, screenImg, attachedFile, attachedFileExt);
+                TradingSignal signal;
+                try
+                {
+                    signal = CreateTradingIdea(lifeTimeInMinutes, title, description, screenImg, attachedFile, attachedFileExt);
+                }
+                finally
+                {
+                    screenImg?.Dispose();
+                }
                 // The message is shown only when the idea is registered. A refused request or a
                 // timed-out poll ends silently.
                 if (signal != null)
