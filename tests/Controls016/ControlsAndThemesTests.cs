@@ -327,6 +327,43 @@ namespace Tests.Controls016
         }
 
         /// <summary>
+        /// The date pop-up is shared by every picker: a range's end day moved in it and left without
+        /// Apply, then a single date with time applied in it, leaves the range's end date as it was.
+        /// </summary>
+        [Fact]
+        public void ApplyingASingleDateLeavesAnEarlierRangesEndAlone()
+        {
+            // The culture source the pickers read their date format from, as the program's start sets it.
+            ThemeManager.Grids = new CultureProvider(Charting.Localization2.GetCulture);
+            TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
+            AdvancedControls.MonthCalendarPopup popup = AdvancedControls.MonthCalendarPopup.Instance;
+            try
+            {
+                AdvancedDateTimePicker range = new AdvancedDateTimePicker(false) { DateTimePickerType = DateTimePickerType.Range, Location = new Point(200, 60) };
+                AdvancedDateTimePicker single = new AdvancedDateTimePicker(true) { Location = new Point(200, 100) };
+                form.Controls.Add(range);
+                form.Controls.Add(single);
+                range.Value = new DateTime(2024, 1, 10);
+                range.ToValue = new DateTime(2024, 1, 20);
+                single.Value = new DateTime(2024, 3, 5, 12, 0, 0);
+
+                popup.ShowAt(new Point(60, 60), range, null, form, false);
+                popup.ToCalendar.SelectedDate = new DateTime(2024, 1, 25);
+                popup.HideForm();
+                popup.ShowAt(new Point(60, 60), single, null, form, true);
+                popup.OnApplyClick(null, EventArgs.Empty);
+
+                Assert.Equal(new DateTime(2024, 1, 20, 23, 59, 59), range.ToValue);
+                Assert.Equal(new DateTime(2024, 3, 5), single.Value.Date);
+            }
+            finally
+            {
+                popup.HideForm();
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// No images ship with the program: a theme image the loaders do not find is a blank, plainly visible
         /// (opaque) tile of the size its name gives (16x16 when it gives none), so the code that draws or
         /// measures it goes on and an image-only button can be seen; a lookup in the theme's own images only
