@@ -217,6 +217,37 @@ namespace Tests.Controls016
             }
         }
 
+        /// <summary>
+        /// A middle click on a tab that cannot be selected (disabled) closes nothing: the selected tab stays open.
+        /// </summary>
+        [Fact]
+        public void MiddleClickOnADisabledTabClosesNoOtherTab()
+        {
+            TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
+            try
+            {
+                ClickableTabStrip strip = new ClickableTabStrip { AdvancedTabStripStyle = AdvancedTabStripStyle.Workspace, Location = new Point(0, 150), Size = new Size(400, 30) };
+                AdvancedTabItem first = new AdvancedTabItem("one");
+                AdvancedTabItem second = new AdvancedTabItem("two") { Enabled = false };
+                form.Controls.Add(strip);
+                strip.TabItems.AddTabItem(first);
+                strip.TabItems.AddTabItem(second);
+                strip.SelectedTabItem = first;
+                AdvancedTabItem closing = null;
+                strip.OnRemoveTabItem += tab => closing = tab;
+                strip.Refresh();
+
+                Rectangle tab2 = second.DisplayRectangle;
+                strip.Press(MouseButtons.Middle, new Point(tab2.X + 3, tab2.Y + tab2.Height / 2));
+                Assert.Null(closing);
+                Assert.Same(first, strip.SelectedTabItem);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
         [Fact]
         public void NumericFieldStepsWithinItsLimits()
         {
