@@ -248,6 +248,20 @@ namespace Tests.Controls016
             }
         }
 
+        /// <summary>
+        /// A horizontal scroll bar whose page is wider than its range (content that fits in view) keeps its value at
+        /// the minimum.
+        /// </summary>
+        [Fact]
+        public void ScrollBarWhoseContentFitsStaysAtItsMinimum()
+        {
+            using (AdvancedHorisontalScrollbar bar = new AdvancedHorisontalScrollbar { Minimum = 0, Maximum = 100, LargeChange = 150 })
+            {
+                bar.Value = 0;
+                Assert.Equal(0, bar.Value);
+            }
+        }
+
         [Fact]
         public void NumericFieldStepsWithinItsLimits()
         {
