@@ -403,6 +403,7 @@ namespace Screens
 
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
+            base.OnKeyPress(e);
             try
             {
                 keyBuffer.Enqueue(e.KeyChar);
