@@ -195,6 +195,35 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The withdrawal form's remaining balance, typed as 250 under what can be withdrawn, makes the amount 250, and
+        /// the required amount the form shows is that amount (the plan has no fees), not the amount it held before.
+        /// </summary>
+        [Fact]
+        public void WithdrawalRequiredAmountFollowsTheRemainingBalance()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                Assert.True(PositionTests.WaitFor(() => account.CommissionPlan != null), "the account has no commission plan");
+                new AccountLookup.ActionRegistry(null).Execute("ACCOUNT_WITHDRAWAL", account);
+                Screens.WithdrawalOperationForm form = Application.OpenForms.OfType<Screens.WithdrawalOperationForm>().SingleOrDefault();
+                Assert.NotNull(form);
+                object Field(string name) => typeof(Screens.WithdrawalOperationForm).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
+                var remains = (AdvancedControls.NumericControl)Field("avaliableNumeric");
+                remains.Value = remains.Maximum - 250;
+                Application.DoEvents();
+                Assert.Equal(250m, ((AdvancedControls.NumericControl)Field("withdrawalNumeric")).Value);
+                Assert.Equal(((AssetBalance)Field("cacheAssetBalance")).formatTruncatePrice(250.0), ((Control)Field("requiredAmountLabel")).Text);
+                form.Close();
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The account widget's close account (ACCOUNT_CLOSEACCOUNT, through the program's action registry) opens the
         /// close-account screen: its send button creates the request on the server and the screen then offers the
         /// cancel, which cancels it; a new session (as after a restart) reads the cancelled request from the server.
