@@ -697,6 +697,43 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A key the object manager's window has no use for (Space on its Close button) is left to the focused control:
+        /// the window does not report it handled before the control gets it.
+        /// </summary>
+        [Fact]
+        public void ObjectManagerLeavesKeysToItsControls()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            Screens.ChartObjectManagerForm manager = null;
+            try
+            {
+                panel = new AdvancedChartPanel2(Charting.AppContext.Instance, false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                Control button = (Control)typeof(AdvancedChartPanel2).GetField("objectManagerButton", Hidden).GetValue(panel);
+                typeof(Control).GetMethod("OnClick", Hidden).Invoke(button, new object[] { EventArgs.Empty });
+                manager = Application.OpenForms.OfType<Screens.ChartObjectManagerForm>().Single();
+                Control closeButton = (Control)typeof(Screens.ChartObjectManagerForm).GetField("closeButton", Hidden).GetValue(manager);
+                // The window hands each key to the main window's hotkeys, which ask the builder about the panel.
+                if (Builder.BuilderManager.Instance == null)
+                    Builder.BuilderManager.Startup();
+                Message space = Message.Create(closeButton.Handle, 0x100, (IntPtr)Keys.Space, IntPtr.Zero);
+                Assert.False(closeButton.PreProcessMessage(ref space), "the window took the key from its Close button");
+            }
+            finally
+            {
+                manager?.Close();
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+
+        /// <summary>
         /// The mouse over the empty scroll track under the time scale (as when a dialog's OK button closes over it)
         /// shows the timeline preview at the bar under the cursor and leaves the chart's view where it was.
         /// </summary>
