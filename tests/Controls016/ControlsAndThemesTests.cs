@@ -217,6 +217,51 @@ namespace Tests.Controls016
             }
         }
 
+        /// <summary>
+        /// A middle click on a tab that cannot be selected (disabled) closes nothing: the selected tab stays open.
+        /// </summary>
+        [Fact]
+        public void MiddleClickOnADisabledTabClosesNoOtherTab()
+        {
+            TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
+            try
+            {
+                ClickableTabStrip strip = new ClickableTabStrip { AdvancedTabStripStyle = AdvancedTabStripStyle.Workspace, Location = new Point(0, 150), Size = new Size(400, 30) };
+                AdvancedTabItem first = new AdvancedTabItem("one");
+                AdvancedTabItem second = new AdvancedTabItem("two") { Enabled = false };
+                form.Controls.Add(strip);
+                strip.TabItems.AddTabItem(first);
+                strip.TabItems.AddTabItem(second);
+                strip.SelectedTabItem = first;
+                AdvancedTabItem closing = null;
+                strip.OnRemoveTabItem += tab => closing = tab;
+                strip.Refresh();
+
+                Rectangle tab2 = second.DisplayRectangle;
+                strip.Press(MouseButtons.Middle, new Point(tab2.X + 3, tab2.Y + tab2.Height / 2));
+                Assert.Null(closing);
+                Assert.Same(first, strip.SelectedTabItem);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// A horizontal scroll bar whose page is wider than its range (content that fits in view) keeps its value at
+        /// the minimum.
+        /// </summary>
+        [Fact]
+        public void ScrollBarWhoseContentFitsStaysAtItsMinimum()
+        {
+            using (AdvancedHorisontalScrollbar bar = new AdvancedHorisontalScrollbar { Minimum = 0, Maximum = 100, LargeChange = 150 })
+            {
+                bar.Value = 0;
+                Assert.Equal(0, bar.Value);
+            }
+        }
+
         [Fact]
         public void NumericFieldStepsWithinItsLimits()
         {
@@ -322,6 +367,43 @@ namespace Tests.Controls016
             finally
             {
                 AdvancedControls.ToolTipForm.Instance.HideTip();
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The date pop-up is shared by every picker: a range's end day moved in it and left without
+        /// Apply, then a single date with time applied in it, leaves the range's end date as it was.
+        /// </summary>
+        [Fact]
+        public void ApplyingASingleDateLeavesAnEarlierRangesEndAlone()
+        {
+            // The culture source the pickers read their date format from, as the program's start sets it.
+            ThemeManager.Grids = new CultureProvider(Charting.Localization2.GetCulture);
+            TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
+            AdvancedControls.MonthCalendarPopup popup = AdvancedControls.MonthCalendarPopup.Instance;
+            try
+            {
+                AdvancedDateTimePicker range = new AdvancedDateTimePicker(false) { DateTimePickerType = DateTimePickerType.Range, Location = new Point(200, 60) };
+                AdvancedDateTimePicker single = new AdvancedDateTimePicker(true) { Location = new Point(200, 100) };
+                form.Controls.Add(range);
+                form.Controls.Add(single);
+                range.Value = new DateTime(2024, 1, 10);
+                range.ToValue = new DateTime(2024, 1, 20);
+                single.Value = new DateTime(2024, 3, 5, 12, 0, 0);
+
+                popup.ShowAt(new Point(60, 60), range, null, form, false);
+                popup.ToCalendar.SelectedDate = new DateTime(2024, 1, 25);
+                popup.HideForm();
+                popup.ShowAt(new Point(60, 60), single, null, form, true);
+                popup.OnApplyClick(null, EventArgs.Empty);
+
+                Assert.Equal(new DateTime(2024, 1, 20, 23, 59, 59), range.ToValue);
+                Assert.Equal(new DateTime(2024, 3, 5), single.Value.Date);
+            }
+            finally
+            {
+                popup.HideForm();
                 form.Close();
             }
         }

@@ -53,6 +53,7 @@ namespace Scalper
 				for (int index = 0; index < orders.Count; index++)
 				{
 					OrderTypes.ProtectiveOrder order = orders[index];
+					modifyToPrice = (double)args[1];
 					double stopPrice = 0d;
 					bool isDirectionValid = true;
 					string externalId = order.GetExternalOrderId();
@@ -98,7 +99,7 @@ namespace Scalper
 					if (order.GetOrderType() == 10034)
 					{
 						double basePrice = order.BasePrice;
-						if (order.IsSLOrder)
+						if (order.IsSLOrder && current != null)
 						{
 							// A stop-loss measures from the parent's open price when the parent is
 							// a position, and from its price otherwise.
