@@ -47,11 +47,13 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                         base.WndProc(ref m);
                         if (!base.ContainsFocus && string.IsNullOrEmpty(this.Text))
                         {
-                            Graphics g = this.CreateGraphics();
-                            System.Drawing.StringFormat sf = new System.Drawing.StringFormat();
-                            sf.Alignment = System.Drawing.StringAlignment.Near;
-                            g.DrawString(Placeholder, this.Font, new System.Drawing.SolidBrush(
-                                    PlaceholderColor), this.ClientRectangle, sf);
+                            using (Graphics g = this.CreateGraphics())
+                            using (System.Drawing.StringFormat sf = new System.Drawing.StringFormat())
+                            using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(PlaceholderColor))
+                            {
+                                sf.Alignment = System.Drawing.StringAlignment.Near;
+                                g.DrawString(Placeholder, this.Font, brush, this.ClientRectangle, sf);
+                            }
                         }
                     }
                     else
