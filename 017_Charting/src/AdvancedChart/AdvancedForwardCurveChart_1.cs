@@ -37,10 +37,18 @@ namespace AdvancedChart
 				{
 					if (!string.IsNullOrEmpty(backgroundImagePath) && File.Exists(backgroundImagePath))
 					{
-						backgroundImageBrush = new TextureBrush(Image.FromFile(backgroundImagePath));
+						using (Image image = Image.FromFile(backgroundImagePath))
+						{
+							TextureBrush brush = new TextureBrush(image);
+							if (backgroundImageBrush != null)
+								backgroundImageBrush.Dispose();
+							backgroundImageBrush = brush;
+						}
 					}
 					else
 					{
+						if (backgroundImageBrush != null)
+							backgroundImageBrush.Dispose();
 						backgroundImageBrush = null;
 					}
 				}
@@ -55,6 +63,8 @@ namespace AdvancedChart
 			set
 			{
 				backgroundColor = value;
+				if (backgroundBrush != null)
+					backgroundBrush.Dispose();
 				backgroundBrush = new SolidBrush(value);
 			}
 			get { return backgroundColor; }
@@ -204,6 +214,12 @@ namespace AdvancedChart
 			if (scrollButtonRenderer != null)
 				scrollButtonRenderer.Dispose();
 			scrollButtonRenderer = null;
+			if (backgroundBrush != null)
+				backgroundBrush.Dispose();
+			backgroundBrush = null;
+			if (backgroundImageBrush != null)
+				backgroundImageBrush.Dispose();
+			backgroundImageBrush = null;
 			base.Dispose(disposing);
 		}
 
@@ -608,6 +624,11 @@ namespace AdvancedChart
 			// The current view is clamped inside the new default range.
 			window.fYMin = Math.Max(window.fYMin, window.fYMinDf);
 			window.fYMax = Math.Min(window.fYMax, window.fYMaxDf);
+			if (window.fYMin > window.fYMax)
+			{
+				window.fYMin = window.fYMinDf;
+				window.fYMax = window.fYMaxDf;
+			}
 		}
 	}
 

@@ -2190,6 +2190,8 @@ namespace Charting
 			set
 			{
 				backgroundColor = value;
+				if (backgroundBrush != null)
+					backgroundBrush.Dispose();
 				backgroundBrush = new SolidBrush(value);
 			}
 			get

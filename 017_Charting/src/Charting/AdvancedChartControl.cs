@@ -82,12 +82,18 @@ namespace Charting
                 {
                     if (!string.IsNullOrEmpty(this.BackgroundImagePathValue) && File.Exists(this.BackgroundImagePathValue))
                     {
-                        // Image.FromFile keeps the file open for the life of the Image, and a new
-                        // brush is created on every set.
-                        this.BackgroundTexture = new TextureBrush(Image.FromFile(this.BackgroundImagePathValue));
+                        // The brush keeps its own copy of the image, so the file is closed once
+                        // the brush is made, and the previous brush is released.
+                        using (Image image = Image.FromFile(this.BackgroundImagePathValue))
+                        {
+                            TextureBrush texture = new TextureBrush(image);
+                            this.BackgroundTexture?.Dispose();
+                            this.BackgroundTexture = texture;
+                        }
                     }
                     else
                     {
+                        this.BackgroundTexture?.Dispose();
                         this.BackgroundTexture = null;
                     }
                 }
@@ -1266,6 +1272,10 @@ namespace Charting
                 this.ClickOverlay.Dispose();
                 this.ClickOverlay = null;
             }
+            this.BackgroundBrush?.Dispose();
+            this.BackgroundBrush = null;
+            this.BackgroundTexture?.Dispose();
+            this.BackgroundTexture = null;
             if (this.ChartActions != null)
             {
                 this.ChartActions.Stop();
@@ -2635,8 +2645,9 @@ namespace Charting
             set
             {
                 this.BackgroundColor = value;
-                // A new brush is created on every set; DrawBitmap fills with it when no texture is
-                // set.
+                // DrawBitmap fills with this brush when no texture is set; the previous one is
+                // released.
+                this.BackgroundBrush?.Dispose();
                 this.BackgroundBrush = new SolidBrush(value);
             }
             get
