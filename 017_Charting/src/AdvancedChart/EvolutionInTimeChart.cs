@@ -76,6 +76,8 @@ namespace AdvancedChart
         {
             hasData = historyList.Count > 0;
             List<PriceSeries> seriesList = new List<PriceSeries>();
+            foreach (LineSeries oldLine in mainPlate.Elements.OfType<LineSeries>())
+                oldLine.LinePen?.Dispose();
             mainPlate.Elements.RemoveAll(element => element is LineSeries);
 
             bool onlyTwoPoints = true;
