@@ -302,6 +302,7 @@ namespace AdvancedCharts
             // new X range.
             this.UpdateWindowRange(this.Window, series);
             this.aro.gxu = new SeriesScaler(series);
+            this.aol.gxu = this.aro.gxu;
             this.ZeroLineSeries.cyh = series[0];
             this.ZeroLineSeries.gxu = this.aro.gxu;
             this.aoa |= (series[0].Count > 0);
