@@ -404,6 +404,13 @@ namespace AdvancedCharts
             }
             window.ewy = Math.Max(window.ewy, window.exa);
             window.ewz = Math.Min(window.ewz, window.exb);
+
+            // A view that does not overlap the data range falls back to the full data range.
+            if (window.ewy > window.ewz)
+            {
+                window.ewy = window.exa;
+                window.ewz = window.exb;
+            }
         }
 
         public override bool CheckAndSeti1(double newI1, bool allowChangeBarsToRight, ChartWindow2 window = null, PriceSeries series = null, bool allowAddNewBars = false)

@@ -430,6 +430,13 @@ namespace AdvancedCharts
 
             window.ViewMin = Math.Max(window.ViewMin, window.MinValue);
             window.ViewMax = Math.Min(window.ViewMax, window.MaxValue);
+
+            // A view that does not overlap the data range falls back to the full data range.
+            if (window.ViewMin > window.ViewMax)
+            {
+                window.ViewMin = window.MinValue;
+                window.ViewMax = window.MaxValue;
+            }
         }
 
         #endregion
