@@ -42,11 +42,10 @@ namespace AdvancedCharts
             }
 
             Image icon = m_isHovered ? m_hoverIcon : m_defaultIcon;
-            // The position uses the width and height of the previous rectangle, so the first draw
-            // places the icon slightly off until the size has been set once.
+            // The position uses the width and height of the current icon.
             m_buttonArea = new Rectangle(
-                window.ClientRectangle.Right - m_buttonArea.Width - 3,
-                window.ClientRectangle.Bottom - m_buttonArea.Height - 3,
+                window.ClientRectangle.Right - icon.Width - 3,
+                window.ClientRectangle.Bottom - icon.Height - 3,
                 icon.Width,
                 icon.Height);
 
