@@ -72,7 +72,7 @@ namespace AdvancedCharts
             // Behavior decides whether Fibonacci features start enabled; it is only set when the
             // sender has a chart control.
             DrawingTool ct = DrawingTool.CreateTool(ToolTypeMapper.ToToolType(type), false);
-            if (cform != null) ct.fibo_enable = cform.Behavior == DrawingBehavior.Expert;
+            if (cform != null && ct != null) ct.fibo_enable = cform.Behavior == DrawingBehavior.Expert;
 
             // A fourth zero slot pads both arrays; only the first three are copied into
             // ExtremumsCoordinates.
@@ -517,7 +517,7 @@ namespace AdvancedCharts
             if (wcd != null)
             {
                 // Int32.MinValue and -1 both mean "keep the current colour".
-                if (textColor != Int32.MinValue && textColor != -1 && obj.Tool.Color != Color.FromArgb(textColor)) obj.Tool.Color = Color.FromArgb(textColor);
+                if (textColor != Int32.MinValue && textColor != -1 && obj.Tool.Color != Color.FromArgb(ScriptConvert.FromRGB(textColor))) obj.Tool.Color = Color.FromArgb(ScriptConvert.FromRGB(textColor));
                 if (fontSize > 0)
                 {
                     Font old_font = wcd.Tool.TextFont;
@@ -1056,8 +1056,13 @@ namespace AdvancedCharts
             double endPrice = obj.Tool.ExtremumsScreenCoordinates[1][1];
             // Linear interpolation of time from price along the line through the first two points.
             // Example: a start at t=100, p=1.0 and an end at t=200, p=2.0 with a target of 1.5
-            // gives t=150. Equal start and end prices divide by zero and give an infinite or NaN
-            // time.
+            // gives t=150. Equal start and end prices have no single time for a price, so they
+            // are reported as an error rather than dividing by zero.
+            if (endPrice == startPrice)
+            {
+                ((ScriptRuntime)sender).SetRuntimeError(ErrorCodes.ERR_WRONG_PARAMETERS_COUNT);
+                return -1;
+            }
             double predictedTime =
                  (endTime - startTime) * (targetPrice - startPrice) / (endPrice - startPrice) + startTime;
             // The predicted time is in local ticks, the same scale the screen coordinates use, and
