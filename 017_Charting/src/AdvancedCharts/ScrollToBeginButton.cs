@@ -22,11 +22,10 @@ namespace AdvancedCharts
             if (!Visible)
                 return;
             Image img = isHovered ? beginIconHover : beginIconNormal;
-            // Width and height in the position come from the previous frame's rectangle, so the
-            // first draw can be misplaced by the image size.
+            // Width and height in the position come from the current image.
             buttonRect = new
-                Rectangle(window.ContentRectangle.Right - buttonRect.Width - 3,
-                window.ContentRectangle.Bottom - buttonRect.Height - 3,
+                Rectangle(window.ContentRectangle.Right - img.Width - 3,
+                window.ContentRectangle.Bottom - img.Height - 3,
                 img.Width, img.Height);
             // Moves the button up when a volume panel docked at the bottom overlaps it.
             if (window.RelativeLayout.Panels.mVolumePanel.Docked == InfoWindow.DockState.Bottom
