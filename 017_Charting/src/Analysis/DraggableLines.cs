@@ -203,7 +203,7 @@ namespace Analysis
             gr.DrawLine(pen, (float) num1, (float) bounds.Top, (float) num1, (float) bounds.Bottom);
             int num2 = bounds.Top;
             // For the second line, if its labels would overlap those of the first, its labels move
-            // down by bounds.Left px.
+            // down by the height of the label font.
             if (index == 1)
             {
               int num3 = (int) window.fie.__n84cfae9b5d274466348d3427((Decimal) this.Lines[0].bhg, (ConversionOptions) null);
@@ -213,7 +213,7 @@ namespace Analysis
               // 54 px plus half the pen width is kept between the line and the right-aligned left
               // label.
               if (num1 - this.Style.__n739f906d556e1f467ee202f8 / 2 - 54 < num5 && num6 > num3 - this.Style.__n739f906d556e1f467ee202f8 / 2 - 54)
-                num2 += bounds.Left;
+                num2 += this.labelFont.Height;
             }
             // The left label is right-aligned in a rectangle ending just before the line; the
             // right label starts 4 px past half the pen width.

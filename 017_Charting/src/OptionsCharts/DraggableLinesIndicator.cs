@@ -172,7 +172,7 @@ namespace OptionsCharts
                     gr.DrawLine(pen, yCoord, area.Top, yCoord, area.Bottom);
                     Int32 topCoord = area.Top;
                     // Only the second line is checked against the first. When their label boxes
-                    // overlap, its labels are moved down by area.Left pixels.
+                    // overlap, its labels are moved down by the height of the label font.
                     if (i == 1)
                     {
                         // Уточняем координату области который будет выводится нам подпись через область, потмоу 
@@ -182,7 +182,7 @@ namespace OptionsCharts
                         Int32 leftText = p1 + xOffset1;
                         Int32 rightText = yCoord + xOffset1;
 
-                        if (yCoord - SplitLineStyle.Width / 2 - 54 < leftText && rightText > p1 - SplitLineStyle.Width / 2 - 54) topCoord += area.Left;
+                        if (yCoord - SplitLineStyle.Width / 2 - 54 < leftText && rightText > p1 - SplitLineStyle.Width / 2 - 54) topCoord += LabelFont.Height;
                     }
 
                     // The first text is right-aligned so it ends 54 px left of the line. The
