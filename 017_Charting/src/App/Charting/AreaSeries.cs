@@ -134,9 +134,11 @@ namespace App.Charting
 
             // Fills use alpha 180 so grid lines show through the area.
             var q = Color.FromArgb(180, AppCore.ThemeProvider.ThemeManager().Colors.TableValueUpForeColor.R, AppCore.ThemeProvider.ThemeManager().Colors.TableValueUpForeColor.G, AppCore.ThemeProvider.ThemeManager().Colors.TableValueUpForeColor.B);
+            if (upBrush != null) upBrush.Dispose();
             upBrush = new SolidBrush(q);
 
             q = Color.FromArgb(180, AppCore.ThemeProvider.ThemeManager().Colors.TableValueDownForeColor.R, AppCore.ThemeProvider.ThemeManager().Colors.TableValueDownForeColor.G, AppCore.ThemeProvider.ThemeManager().Colors.TableValueDownForeColor.B);
+            if (downBrush != null) downBrush.Dispose();
             downBrush = new SolidBrush(q);
         }
     }
