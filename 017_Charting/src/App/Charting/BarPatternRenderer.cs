@@ -219,6 +219,7 @@ namespace App.Charting
 					ChartModel.AggregationOptions instrument = ((Localization.Level2Instrument)AppCore.ServiceLocator.__n88ab9878d443cf91a51bc8a9().__n9da5bb750a8199ca7dc13853.__n3c0722cb62edbfa459e07457()).__nfd7b26c009fd9c4803a1583d(series.__n1b32495baa51f098776234bc());
 					if (instrument == null)
 					{
+						gr.ResetClip();
 						return;
 					}
 					// x is the close time of the last bar. Both result lines start there and run
@@ -326,14 +327,18 @@ namespace App.Charting
 				{
 					return;
 				}
-				moves[0] = new List<double>();
-				moves[1] = new List<double>();
-				__n0c183cfbaa51540f9579ccf3.__n5d50633e569b8b9a00bd6b95 parms = new __n0c183cfbaa51540f9579ccf3.__n5d50633e569b8b9a00bd6b95(closePrices, moves[1], moves[0], correlation, predictionBars, examplesCount);
+				List<double>[] target = moves;
+				target[0] = new List<double>();
+				target[1] = new List<double>();
+				__n0c183cfbaa51540f9579ccf3.__n5d50633e569b8b9a00bd6b95 parms = new __n0c183cfbaa51540f9579ccf3.__n5d50633e569b8b9a00bd6b95(closePrices, target[1], target[0], correlation, predictionBars, examplesCount);
 				// History is searched from the Unix epoch up to the close of the range's first
 				// bar, so the pattern is never matched against itself.
 				new __n7fcb77d7df02f850cf374b92.__n87fd39c5a972d6a440f00a79(application).__n9aec27e3eddb044981cdca10(CurrentSeries, parms, chart.CurrentInstrument, new DateTime(1970, 1, 1).Ticks, CurrentSeries.GetCloseTime(firstBarIndex));
-				calculationThread = null;
-				isCalculated = true;
+				if (target == moves)
+				{
+					calculationThread = null;
+					isCalculated = true;
+				}
 				chart.egw.eqf();
 			}
 			catch
@@ -371,7 +376,7 @@ namespace App.Charting
 			{
 				return base.ProcessMouseDown(e);
 			}
-			if (upAddLineRect.Contains(e.Location))
+			if (isCalculated && HasEnoughData && upAddLineRect.Contains(e.Location))
 			{
 				ChartDrawingTool upTool = ChartDrawingTool.Create(DataCacheToolToolType.HorizontalLine);
 				upTool.ahn = (chart.eho == cv.SUBWINDOW);
@@ -385,7 +390,7 @@ namespace App.Charting
 				DrawingToolsCache.Instance.AddTool(upTool);
 				return true;
 			}
-			if (downAddLineRect.Contains(e.Location))
+			if (isCalculated && HasEnoughData && downAddLineRect.Contains(e.Location))
 			{
 				ChartDrawingTool downTool = ChartDrawingTool.Create(DataCacheToolToolType.HorizontalLine);
 				downTool.ahn = (chart.eho == cv.SUBWINDOW);

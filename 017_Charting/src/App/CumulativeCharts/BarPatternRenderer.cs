@@ -303,19 +303,23 @@ namespace App.CumulativeCharts
                 if (barData == null)
                     return;
 
-                moves[0] = new List<double>();
-                moves[1] = new List<double>();
+                List<double>[] target = moves;
+                target[0] = new List<double>();
+                target[1] = new List<double>();
 
-                IndicatorPatternCalculator calc = new IndicatorPatternCalculator(pattern, moves[1], moves[0], correlation, predictionBars, examplesCount);
+                IndicatorPatternCalculator calc = new IndicatorPatternCalculator(pattern, target[1], target[0], correlation, predictionBars, examplesCount);
 
                 Backtester_BarPattern backtester = new Backtester_BarPattern(hostApplication);
 
                 backtester.Run(BarData, calc, chartControl.CurrentInstrument, chartControl.CurrentAccount, new DateTime(1970, 1, 1).Ticks, BarData.GetCloseTime(startIndex));
 
                 // calculated is set only after Run finishes, because Draw reads moves whenever
-                // calculated is true.
-                calculationThread = null;
-                calculated = true;
+                // calculated is true; a worker whose moves were replaced by a newer start leaves it.
+                if (target == moves)
+                {
+                    calculationThread = null;
+                    calculated = true;
+                }
 
                 chartControl.RequestRedraw();
             }
