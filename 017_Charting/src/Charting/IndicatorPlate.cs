@@ -710,6 +710,7 @@ namespace Charting {
                         Color colorFrom = y1Local < y2Local ? color1 : color2;
                         Pen lTarget2 = new Pen(Color.FromArgb(128, colorFrom));
                         gr.DrawLine(lTarget2, i, y1Local, i, y2Local);
+                        lTarget2.Dispose();
                     }
                 }
                 else {
@@ -747,6 +748,7 @@ namespace Charting {
                         num = red + (int) (i * num4);
                         num2 = green + (int) (i * num5);
                         num1 = blue + (int) (i * num6);
+                        lTarget1.Dispose();
                         lTarget1 = new Pen(Color.FromArgb(128, num, num2, num1));
                         int num11 = index + size - 1;
                         if (size == 1) {
@@ -760,6 +762,7 @@ namespace Charting {
                             gr.DrawLine(lTarget1, num9, i1, num10, i1);
                         }
                     }
+                    lTarget1.Dispose();
                 }
             }
             else {
@@ -779,6 +782,7 @@ namespace Charting {
                         // is drawn instead.
                         if (num12 == num13) {
                             gr.DrawLine(pen, i, num12, i + 1, num13);
+                            pen.Dispose();
                             continue;
                         }
                         int red = colorFrom.R;
@@ -801,6 +805,7 @@ namespace Charting {
                             num14 = red + (int) (j*num18);
                             num16 = green + (int) (j*num19);
                             num15 = blue + (int) (j*num20);
+                            pen.Dispose();
                             pen = new Pen(Color.FromArgb(128, num14, num16, num15));
                             int num22 = index + size - 1;
                             if (size == 1) {
@@ -812,6 +817,7 @@ namespace Charting {
                             gr.DrawLine(pen, i, index, i, num22);
                         }
                     }
+                    pen.Dispose();
                 }
             }
         }

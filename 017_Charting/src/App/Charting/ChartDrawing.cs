@@ -118,8 +118,8 @@ namespace App.Charting
 			if (xdx1_xdy1 != 0)
 			{
 				int p0_y = (dy1 * dy2 * (x3 - x1) - xdy1 * y3 + xdx1 * y1) / xdx1_xdy1;
-				// This divides by dy1, so a horizontal first segment throws DivideByZeroException.
-				int p0_x = (dx1 * (p0_y - y1)) / dy1 + x1;
+				// A horizontal first segment takes x from the second segment instead of dividing by dy1.
+				int p0_x = dy1 != 0 ? (dx1 * (p0_y - y1)) / dy1 + x1 : (dx2 * (p0_y - y3)) / dy2 + x3;
 				// The point must fall inside the bounding box of both segments; integer division
 				// can move it by one pixel and so reject points near an end.
 				if ((x1 < x2 ? x1 <= p0_x && !(p0_x > x2) : x2 <= p0_x && !(p0_x > x1))
@@ -244,11 +244,11 @@ namespace App.Charting
 		//вычисляет расстояние от точки (х,у) ДО прямой, представленной точками [c1, c2]
 		public static double DistanceToLine(double[] c1, double[] c2, double x, double y)
 		{
-			// This uses the line form x/dx - y/dy + const = 0, so a line with a zero dx or dy
-			// divides by zero and yields an infinite or NaN distance.
-			double a = 1 / (c2[0] - c1[0]);
-			double c = -1 / (c2[1] - c1[1]);
-			double b = c1[1] / (c2[1] - c1[1]) - c1[0] / (c2[0] - c1[0]);
+			// This uses the line form dy*x - dx*y + const = 0, which also holds for horizontal
+			// and vertical lines.
+			double a = c2[1] - c1[1];
+			double c = -(c2[0] - c1[0]);
+			double b = -(a * c1[0] + c * c1[1]);
 			return Math.Abs(a * x + c * y + b) / Math.Sqrt(a * a + c * c);
 		}
 
@@ -264,16 +264,20 @@ namespace App.Charting
 
 			Rectangle rect = new Rectangle(x0, y0, width, height);
 			// The 90 degree angle runs the gradient from top to bottom, color1 at the top.
-			LinearGradientBrush brush = new LinearGradientBrush(rect, color1, color2, 90f);
-			gr.FillRectangle(brush, rect);
+			using (LinearGradientBrush brush = new LinearGradientBrush(rect, color1, color2, 90f))
+			{
+				gr.FillRectangle(brush, rect);
+			}
 		}
 
 		public static void DrawPixel(Graphics gr, Pen penn, double x0, double y0)
 		{
-			Bitmap bitmap = new Bitmap(1, 1, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-			Graphics g = Graphics.FromImage(bitmap);
-			g.DrawEllipse(penn, 0, 0, 1, 1);
-			gr.DrawImage(bitmap, (int)x0, (int)y0, 1, 1);
+			using (Bitmap bitmap = new Bitmap(1, 1, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+			using (Graphics g = Graphics.FromImage(bitmap))
+			{
+				g.DrawEllipse(penn, 0, 0, 1, 1);
+				gr.DrawImage(bitmap, (int)x0, (int)y0, 1, 1);
+			}
 		}
 
 		public static void DrawPoint(Graphics gr, Pen penn, double x0, double y0, int width)
@@ -316,10 +320,12 @@ namespace App.Charting
 							col1 = color2;
 							col2 = color1;
 						}
-						Pen p = new System.Drawing.Pen(Color.FromArgb(128,
-							col1));
-						gr.DrawLine(p,
-							x, y_top, x, y_bottom);
+						using (Pen p = new System.Drawing.Pen(Color.FromArgb(128,
+							col1)))
+						{
+							gr.DrawLine(p,
+								x, y_top, x, y_bottom);
+						}
 					}
 					return;
 				}
@@ -364,6 +370,7 @@ namespace App.Charting
 					var G = c1_G + (int)(i * x_step_G);
 					var B = c1_B + (int)(i * x_step_B);
 
+					p2.Dispose();
 					p2 = new System.Drawing.Pen(Color.FromArgb(128, R, G, B));
 					int end = rest + BLOCK_SIZE - 1;
 					if (BLOCK_SIZE == 1)
@@ -380,6 +387,7 @@ namespace App.Charting
 							startX, j, finiX, j);
 					}
 				}
+				p2.Dispose();
 				return;
 			}
 			else
@@ -410,6 +418,7 @@ namespace App.Charting
 					{
 						gr.DrawLine(p,
 							i, y_center, i, y_prim);
+						p.Dispose();
 						continue;
 					}
 					
@@ -419,6 +428,7 @@ namespace App.Charting
 					{
 						gr.DrawLine(p,
 							i, y_center, i + 1, y_prim);
+						p.Dispose();
 						continue;
 					}
 					
@@ -441,6 +451,7 @@ namespace App.Charting
 						int intXc2 = c1_G + (int)(j * x_step_G);
 						int intXc3 = c1_B + (int)(j * x_step_B);
 
+						p.Dispose();
 						p = new System.Drawing.Pen(Color.FromArgb(128, intXc1, intXc2, intXc3));
 						int end = rest + BLOCK_SIZE - 1;
 						if (BLOCK_SIZE == 1)
@@ -454,6 +465,7 @@ namespace App.Charting
 						gr.DrawLine(p,
 							i, rest, i, end);
 					}
+					p.Dispose();
 				}
 			}
 		}
