@@ -383,7 +383,7 @@ namespace App.Charting {
 				// changed it in place. The entry added to series.editedDates stays in the
 				// dictionary.
 				editedBar.Values[0] = originalValues[0];
-				editedBar.Values[1] = originalValues[1];
+				editedBar.Values[3] = (editedBar.Values[1] = originalValues[1]);
 			} else {
 				editedBar.Values[0] = originalValues[0];
 				editedBar.Values[1] = originalValues[1];
@@ -394,16 +394,19 @@ namespace App.Charting {
 		}
 
 		private void sourceCombo_SelectedIndexChanged(object sender, EventArgs e) {
-			// Index 0 (None) reloads the fields from editedBar's current values rather than from
-			// the snapshot.
+			// Index 0 (None) reloads the fields from the snapshot taken when the dialog opened.
 			bool keepCurrent = this.sourceCombo.SelectedIndex == 0;
 			if (keepCurrent) {
 				bool hasOriginal = originalValues != null;
 				if (hasOriginal) {
-					this.openNumeric.Value = (decimal)editedBar.Values[0];
-					this.maxNumeric.Value = (decimal)editedBar.Values[1];
-					this.minNumeric.Value = (decimal)editedBar.Values[2];
-					this.closeNumeric.Value = (decimal)editedBar.Values[3];
+					this.openNumeric.Value = (decimal)originalValues[0];
+					if (isTickData) {
+						this.closeNumeric.Value = (decimal)originalValues[1];
+					} else {
+						this.maxNumeric.Value = (decimal)originalValues[1];
+						this.minNumeric.Value = (decimal)originalValues[2];
+						this.closeNumeric.Value = (decimal)originalValues[3];
+					}
 				}
 			}
 			bool usePrevious = this.sourceCombo.SelectedIndex == 1;
@@ -411,12 +414,16 @@ namespace App.Charting {
 				bool hasPrevious = previousValues != null;
 				if (hasPrevious) {
 					// Assigning Value fires the ValueChanged handlers, so each field is stored
-					// into editedBar and redrawn one by one. Four slots are read, which tick-data
-					// arrays of length 2 don't have.
+					// into editedBar and redrawn one by one. For tick data only the bid and ask
+					// slots are read.
 					this.openNumeric.Value = (decimal)previousValues[0];
-					this.maxNumeric.Value = (decimal)previousValues[1];
-					this.minNumeric.Value = (decimal)previousValues[2];
-					this.closeNumeric.Value = (decimal)previousValues[3];
+					if (isTickData) {
+						this.closeNumeric.Value = (decimal)previousValues[1];
+					} else {
+						this.maxNumeric.Value = (decimal)previousValues[1];
+						this.minNumeric.Value = (decimal)previousValues[2];
+						this.closeNumeric.Value = (decimal)previousValues[3];
+					}
 				}
 			}
 			bool useNext = this.sourceCombo.SelectedIndex == 2;
@@ -424,9 +431,13 @@ namespace App.Charting {
 				bool hasNext = nextValues != null;
 				if (hasNext) {
 					this.openNumeric.Value = (decimal)nextValues[0];
-					this.maxNumeric.Value = (decimal)nextValues[1];
-					this.minNumeric.Value = (decimal)nextValues[2];
-					this.closeNumeric.Value = (decimal)nextValues[3];
+					if (isTickData) {
+						this.closeNumeric.Value = (decimal)nextValues[1];
+					} else {
+						this.maxNumeric.Value = (decimal)nextValues[1];
+						this.minNumeric.Value = (decimal)nextValues[2];
+						this.closeNumeric.Value = (decimal)nextValues[3];
+					}
 				}
 			}
 			this.UpdateChart();
