@@ -191,8 +191,8 @@ namespace Charting
 
         /// <summary>
         /// Hover is mirrored onto the attached stop-loss and take-profit tools. The tool id is the
-        /// child order's id for a position, or the order id plus a suffix otherwise. The lookup
-        /// result is used without a null check, so any non-empty level must have a registered tool.
+        /// child order's id for a position, or the order id plus a suffix otherwise. A level whose
+        /// tool is not registered yet is skipped.
         /// </summary>
         public override bool Hovered
         {
@@ -212,12 +212,14 @@ namespace Charting
                         // When the holder is not a position, or has no stop-loss order, the id
                         // falls back to the suffixed form used for plain orders.
                         string toolId = PositionHolder?.GetStopLossOrder()?.PositionId ?? order.PositionId + "-SL";
-                        renderer.FindTool(toolId, typeof(SlTpOrderTool)).Hovered = base.Hovered;
+                        TradingChartTool slTool = renderer.FindTool(toolId, typeof(SlTpOrderTool));
+                        if (slTool != null) slTool.Hovered = base.Hovered;
                     }
                     if (!trades.IsNoTakeProfit())
                     {
                         string toolId = PositionHolder?.GetTakeProfitOrder()?.PositionId ?? order.PositionId + "-TP";
-                        renderer.FindTool(toolId, typeof(SlTpOrderTool)).Hovered = base.Hovered;
+                        TradingChartTool tpTool = renderer.FindTool(toolId, typeof(SlTpOrderTool));
+                        if (tpTool != null) tpTool.Hovered = base.Hovered;
                     }
                 }
             }

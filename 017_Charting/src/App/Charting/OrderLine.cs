@@ -149,20 +149,24 @@ namespace App.Charting
 
                     if (Position?.GetStopLossOrder() != null)
                     {
-                        renderer.FindTool(Position.GetStopLossOrder().GetId(), typeof(StopLossTakeProfitTool)).Hovered = base.Hovered;
+                        VisualTradingTool t = renderer.FindTool(Position.GetStopLossOrder().GetId(), typeof(StopLossTakeProfitTool));
+                        if (t != null) t.Hovered = base.Hovered;
                     }
                     else if (ActiveOrder != null && !double.IsNaN(ActiveOrder.GetStopLossPrice()))
                     {
-                        renderer.FindTool(SourceOrder.GetId() + "-SL", typeof(StopLossTakeProfitTool)).Hovered = base.Hovered;
+                        VisualTradingTool t = renderer.FindTool(SourceOrder.GetId() + "-SL", typeof(StopLossTakeProfitTool));
+                        if (t != null) t.Hovered = base.Hovered;
                     }
 
                     if (Position?.GetTakeProfitOrder() != null)
                     {
-                        renderer.FindTool(Position.GetTakeProfitOrder().GetId(), typeof(StopLossTakeProfitTool)).Hovered = base.Hovered;
+                        VisualTradingTool t = renderer.FindTool(Position.GetTakeProfitOrder().GetId(), typeof(StopLossTakeProfitTool));
+                        if (t != null) t.Hovered = base.Hovered;
                     }
                     else if (ActiveOrder != null && !double.IsNaN(ActiveOrder.GetTakeProfitPrice()))
                     {
-                        renderer.FindTool(SourceOrder.GetId() + "-TP", typeof(StopLossTakeProfitTool)).Hovered = base.Hovered;
+                        VisualTradingTool t = renderer.FindTool(SourceOrder.GetId() + "-TP", typeof(StopLossTakeProfitTool));
+                        if (t != null) t.Hovered = base.Hovered;
                     }
                 }
             }
@@ -412,10 +416,9 @@ namespace App.Charting
                         }
 
                         marketButtonRect = amountRect;
-                        // The width is half of cancelRect's height, and cancelRect is whatever
-                        // remained from the previous paint. On the first paint cancelRect is
-                        // empty, so the market button gets zero width.
-                        marketButtonRect.Width = cancelRect.Height / 2;
+                        // The width is half of the cancel button's height, which is one pixel
+                        // taller than the amount box.
+                        marketButtonRect.Width = (amountRect.Height + 1) / 2;
                         marketButtonRect.Height += 1;
                         marketButtonRect.Y -= 1;
                         marketButtonRect.X = leverageEndPosition;
@@ -1244,8 +1247,11 @@ namespace App.Charting
             gr.FillRectangle(VisualTradingTool.BuyPenBrush, rectText);
             gr.DrawString(tickMessage, VisualTradingTool.ChartSettings, Brushes.White, rectText.X + 5, rectText.Y + rectText.Height / 2, TextFormats.LeftCenter);
             gr.DrawString(valueMessage, VisualTradingTool.ChartSettings, Brushes.White, rectText.X + indentForSecondPart + 5, rectText.Y + rectText.Height / 2, TextFormats.LeftCenter);
-            gr.DrawLine(new Pen(Color.DarkGray), rectText.Right + 5, rectText.Top + rectText.Height / 2, (int)gr.ClipBounds.Right, rectText.Top + rectText.Height / 2);
-            gr.DrawLine(new Pen(Color.DarkGray), sltpRect.Left - 5, rectText.Top + rectText.Height / 2, 0, rectText.Top + rectText.Height / 2);
+            using (Pen grayLinePen = new Pen(Color.DarkGray))
+            {
+                gr.DrawLine(grayLinePen, rectText.Right + 5, rectText.Top + rectText.Height / 2, (int)gr.ClipBounds.Right, rectText.Top + rectText.Height / 2);
+                gr.DrawLine(grayLinePen, sltpRect.Left - 5, rectText.Top + rectText.Height / 2, 0, rectText.Top + rectText.Height / 2);
+            }
         }
 
         private static void DrawSlTpCircle(Graphics gr, Brush background, bool isSl, Rectangle sltpRect)
