@@ -97,7 +97,7 @@ namespace App.Charting
 					case 4:
 						// Source 4: the median is (high+low)/2 with this layout, e.g. (12+8)/2 =
 						// 10.
-						result = (data[3][i] + data[4][i]) / 2.0;
+						result = (data[2][i] + data[3][i]) / 2.0;
 						break;
 					case 5:
 						result = (data[3][i] + data[4][i] + data[2][i]) / 3.0;
@@ -161,7 +161,7 @@ namespace App.Charting
 					result = data[4];
 					break;
 				case 4:
-					result = (data[3] + data[4]) / 2.0;
+					result = (data[2] + data[3]) / 2.0;
 					break;
 				case 5:
 					result = (data[3] + data[4] + data[2]) / 3.0;
@@ -252,14 +252,14 @@ namespace App.Charting
 
 		/// <summary>
 		/// Skips leading zeros starting at beg, then takes the maximum up to end, exclusive. If
-		/// every value is zero, the loop runs until beg equals the length.
+		/// every value in the range is zero, the skip stops at end and the result is 0.
 		/// </summary>
 		public static double MaxInRange(PriceRow mas, int beg, int end)
 		{
 			double result = mas[beg];
 			// mas[beg++] reads the current element before advancing. The first nonzero value
 			// therefore leaves beg one past it, and the scan below starts after it.
-			while (result == 0.0 && mas.Length > beg)
+			while (result == 0.0 && mas.Length > beg && beg < end)
 			{
 				result = mas[beg++];
 			}
