@@ -190,11 +190,11 @@ namespace App.Charting
 					double minPrice = prices.Min();
 					double maxY = (double)pc.__nb1b9867f6b74830f1d1a6602(maxPrice) - halfRowHeight;
 					double minY = (double)pc.__nb1b9867f6b74830f1d1a6602(minPrice) + halfRowHeight + 1.0;
-					if (maxY > highY)
+					if (maxY < highY)
 					{
 						highY = (int)pc.__nb1b9867f6b74830f1d1a6602(maxPrice);
 					}
-					if (minY < lowY)
+					if (minY > lowY)
 					{
 						lowY = (int)pc.__nb1b9867f6b74830f1d1a6602(minPrice);
 					}
@@ -226,16 +226,16 @@ namespace App.Charting
 		{
 			if (!Visible)
 			{
-				return base.ProcessMouseMove(e);
+				return base.ProcessMouseDown(e);
 			}
 			if (e.eww == null || e.eww.fee == null)
 			{
-				return base.ProcessMouseMove(e);
+				return base.ProcessMouseDown(e);
 			}
 			// Clicks outside the content area leave the selection as it is.
 			if (!e.eww.ContentRectangle.Contains(e.X, e.Y))
 			{
-				return base.ProcessMouseMove(e);
+				return base.ProcessMouseDown(e);
 			}
 			BarIndex = FindBarAt(e.eww.fee, CashItemSeries, e.X, e.Y, maxBarTimeToSelect);
 			return base.ProcessMouseDown(e);
@@ -318,6 +318,7 @@ namespace App.Charting
 				graphicsPath.AddLine(centerX, top, centerX - arrowSize / 2, top - arrowSize);
 				graphicsPath.CloseFigure();
 				gr.FillPath(brushSmall, graphicsPath);
+				graphicsPath.Dispose();
 				graphicsPath = new GraphicsPath();
 				// Moves from the upper arrow's tip (5 px above the box) to 5 px below the box
 				// bottom, where the lower arrow's tip goes.
@@ -327,6 +328,7 @@ namespace App.Charting
 				graphicsPath.AddLine(centerX, top, centerX - arrowSize / 2, top + arrowSize);
 				graphicsPath.CloseFigure();
 				gr.FillPath(brushSmall, graphicsPath);
+				graphicsPath.Dispose();
 				gr.SmoothingMode = smoothingMode;
 			}
 		}

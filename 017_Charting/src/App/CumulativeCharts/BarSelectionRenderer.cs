@@ -213,7 +213,7 @@ namespace App.CumulativeCharts
         public override bool ProcessMouseDown(ChartHitMouseEventArgs e)
         {
             if (!Visible || e.CursorInObject == null || e.CursorInObject.Scale == null || !e.CursorInObject.ClientRectangle.Contains(e.X, e.Y))
-                return base.ProcessMouseMove(e);
+                return base.ProcessMouseDown(e);
 
             // A miss returns -1, which the SelectedBar setter ignores, so the previous selection
             // stays.
@@ -313,6 +313,7 @@ namespace App.CumulativeCharts
             path.CloseFigure();
 
             gr.FillPath(brushSmall, path);
+            path.Dispose();
 
             path = new System.Drawing.Drawing2D.GraphicsPath();
             // This moves y1 to 7 px below the rectangle bottom, where the lower triangle's tip
@@ -324,6 +325,7 @@ namespace App.CumulativeCharts
             path.CloseFigure();
 
             gr.FillPath(brushSmall, path);
+            path.Dispose();
 
             gr.SmoothingMode = mode;
         }
