@@ -67,7 +67,7 @@ namespace App.Charting
                 selection = Rectangle.Empty;
             }
 
-            return base.ProcessMouseDown(e);
+            return base.ProcessMouseUp(e);
         }
 
         public override void Draw(Graphics gr, ChartWindow2 window, WindowsContainer windowsContainer, object advParams = null)
