@@ -826,7 +826,7 @@ namespace Charting
                     else
                         action = VisualTradingAction.ORDER_TP;
 
-                    ((IVisualTradingHost)ftj).VisualTrading(ftd, action, new TradingContext { NewPrice = price, SquareUp = IsBreakeven, OnSuccess = new UpdateCallback(Updated), OnCancel = new UpdateCallback(ResetDragState) });
+                    ((IVisualTradingHost)ftj).VisualTrading(ftd, action, new TradingContext { NewPrice = price, SquareUp = IsBreakeven, OnSuccess = new UpdateCallback(OnModifySuccess), OnCancel = new UpdateCallback(ResetDragState) });
                 }
             }
             catch
@@ -872,6 +872,12 @@ namespace Charting
 
 			ResetMouse();
 		}
+
+        private void OnModifySuccess()
+        {
+            ResetDragState();
+            Updated();
+        }
 
         protected void ResetDragState()
         {

@@ -614,9 +614,9 @@ namespace App.Charting
                                             brush3 = (flag7 ? VisualTradingTool.BuyTextBrush : VisualTradingTool.SellTextBrush);
                                         }
                                         this.breakevenRect = this.textRect;
-                                        // The breakeven button width is half the cancel rectangle
-                                        // height from the previous paint.
-                                        this.breakevenRect.Width = this.cancelRect.Height / 2;
+                                        // The breakeven button width is half the cancel button
+                                        // height.
+                                        this.breakevenRect.Width = (this.textRect.Height + 1) / 2;
                                         this.breakevenRect.Height++;
                                         this.breakevenRect.Y--;
                                         this.breakevenRect.X = num7;
@@ -1028,13 +1028,13 @@ namespace App.Charting
                                 action = ChartTradingAction.ChangeStopLimitOrder;
                             }
                         }
-                        // On success the tool re-reads the order; on failure the move state is
-                        // cleared so the line returns to its stored level.
+                        // On success the move state is cleared and the tool re-reads the order; on
+                        // failure the move state is cleared so the line returns to its stored level.
                         this.panelContext.ChartVisualTrading(this.orderOrPosition, action, new VisualTradingArgs
                         {
                             Value = num2,
                             IsOffset = isTrailingStop,
-                            OnSuccess = new UpdateCallback(this.Updated),
+                            OnSuccess = new UpdateCallback(this.OnModifySuccess),
                             OnFailure = new UpdateCallback(this.ResetMoveState)
                         });
                     }
@@ -1112,6 +1112,12 @@ namespace App.Charting
                 }
             }
             this.ResetMouse();
+        }
+
+        private void OnModifySuccess()
+        {
+            this.ResetMoveState();
+            this.Updated();
         }
 
         protected void ResetMoveState()
