@@ -271,11 +271,14 @@ namespace Charting {
                             }
                             Rectangle rect = new Rectangle(items[n].dsl - (markerWidth / 2), this.ScaleRegion.Y + 1, markerWidth, this.ScaleRegion.Height - 2);
                             AppHost.AppContext2.DrawRoundedRectangle(gr, rect, 4, "", color, color, this.drx.dth, tickPen, false, (StringFormat) null, (Font) null, false, false);
-                            gr.DrawString(labelText, this.drx.dck, new SolidBrush(this.drx.dth), rect, Localization.TextFormats.CenterCenter);
+                            using (SolidBrush labelBrush = new SolidBrush(this.drx.dth)) {
+                                gr.DrawString(labelText, this.drx.dck, labelBrush, rect, Localization.TextFormats.CenterCenter);
+                            }
                         }
                     }
                 }
             }
+            format.Dispose();
             gr.ResetClip();
         }
 

@@ -178,12 +178,12 @@ namespace App.Charting
                     // day-start bars whose day number fits the step are labelled.
                     flag = ((periodEndData.Day % (MyIntrScale / 1440)) == 0 && periodBar.efg == BarPeriodType.Day);
                 }
-                // From a one-day step upward, every bar without a period type is marked as a day
-                // bar. The bar object is changed in place, so the mark is still there on later
-                // draws.
-                if (MyIntrScale >= 1440 && periodBar.efg == 0)
+                // From a one-day step upward, every bar without a period type is treated as a day
+                // bar. Only a local copy is changed, so the bar object keeps its own type.
+                var barType = periodBar.efg;
+                if (MyIntrScale >= 1440 && barType == 0)
                 {
-                    periodBar.efg = BarPeriodType.Day;
+                    barType = BarPeriodType.Day;
                 }
                 if (flag)
                 {
@@ -193,7 +193,7 @@ namespace App.Charting
                     // A Week, Month or Quarter change whose separator is turned off is shown as a
                     // lower-level change instead. This can move the label into a different list
                     // and font.
-                    var changeType = this.GetVisibleChangeType(periodBar.efg);
+                    var changeType = this.GetVisibleChangeType(barType);
                     switch (changeType)
                     {
                         case BarPeriodType.Bar:
@@ -369,15 +369,20 @@ namespace App.Charting
                             Rectangle dtb = new Rectangle(labels[k].dsf - scaleSpan / 2, Rectangle_.Y + 1, scaleSpan, Rectangle_.Height - 2);
 
                             ugg.ArrowBoxInverse(gr, dtb, 4, string.Empty, dateSeparateColor, dateSeparateColor, this.drr.dtb, boxPen, false, null, null);
-                            gr.DrawString(separatorLetter, this.drr.dce, new SolidBrush(this.drr.dtb), dtb, new StringFormat
+                            using (var separatorBrush = new SolidBrush(this.drr.dtb))
+                            using (var separatorFormat = new StringFormat
                             {
                                 Alignment = StringAlignment.Center,
                                 LineAlignment = StringAlignment.Center
-                            });
+                            })
+                            {
+                                gr.DrawString(separatorLetter, this.drr.dce, separatorBrush, dtb, separatorFormat);
+                            }
                         }
                     }
                 }
             }
+            stringFormat.Dispose();
             gr.ResetClip();
         }
 
