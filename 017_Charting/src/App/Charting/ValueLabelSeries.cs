@@ -107,6 +107,7 @@ namespace App.Charting
         {
             // Clears the delegate so the series does not keep the object that supplied it alive.
             priceFormatFunc = null;
+            labelFormat?.Dispose();
             base.Dispose();
         }
     }

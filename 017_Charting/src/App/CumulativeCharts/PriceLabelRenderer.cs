@@ -133,6 +133,7 @@ namespace App.CumulativeCharts
         public override void Dispose()
         {
             _priceFormatFunc = null;
+            _stringFormat.Dispose();
 
             base.Dispose();
         }
