@@ -59,6 +59,25 @@ namespace Charting
         /// </summary>
         public static void InitializeResources()
         {
+            grayPen?.Dispose();
+            grayBrush?.Dispose();
+            buyBrush?.Dispose();
+            sellBrush?.Dispose();
+            buyLabelImageFaded?.Dispose();
+            sellLabelImageFaded?.Dispose();
+            sellTextBrush?.Dispose();
+            sellTextActiveBrush?.Dispose();
+            sellHoverBrush?.Dispose();
+            buyBorderPen?.Dispose();
+            sellBorderPen?.Dispose();
+            buyBorderBrush?.Dispose();
+            sellBorderBrush?.Dispose();
+            buyTextBrush?.Dispose();
+            buyTextActiveBrush?.Dispose();
+            buyHoverBrush?.Dispose();
+            separatorBrush?.Dispose();
+            trailingIcon?.Dispose();
+            menuButtonImage?.Dispose();
             grayPen = new Pen(Color.Gray);
 
             grayBrush = new SolidBrush(Color.Gray);
@@ -85,6 +104,7 @@ namespace Charting
             Graphics grN = Graphics.FromImage(sellLabelImageFaded);
             grN.DrawImage(sellLabelImage, new Rectangle(0, 0, sellLabelImage.Width, sellLabelImage.Height), 0, 0, sellLabelImage.Width, sellLabelImage.Height, GraphicsUnit.Pixel, imageAttributes);
             grN.Dispose();
+            imageAttributes.Dispose();
             hoverCursor = ThemeManager.Instance.ActiveTheme.GetCursor(ThemeManager.Instance.ActiveTheme.Chart_BilletHoverCursor);
             sellBackgroundActive = ChartStyles.ColorUtils.Convert(ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor);
             sellBackgroundDefault = ChartStyles.ColorUtils.Convert(ThemeManager.Instance.ActiveTheme.Colors.ChartVisualTrading_sellBackgroundDefaultColor);

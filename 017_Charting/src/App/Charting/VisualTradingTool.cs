@@ -30,8 +30,26 @@ namespace App.Charting
 			return new VisualTradingTool.SelectionState(this);
 		}
 
+		private static void DisposeResource(IDisposable resource)
+		{
+			if (resource != null)
+			{
+				resource.Dispose();
+			}
+		}
+
 		public static void InitializeResources()
 		{
+			DisposeResource(GrayPen);
+			DisposeResource(GrayBrush);
+			DisposeResource(BuyBrush);
+			DisposeResource(SellBrush);
+			DisposeResource(BuyLabelBitmap);
+			DisposeResource(SellLabelBitmap);
+			DisposeResource(SellPen);
+			DisposeResource(BuyPen);
+			DisposeResource(SlTpImage);
+			DisposeResource(ThreeDotsImage);
 			GrayPen = new Pen(Color.Gray);
 			GrayBrush = new SolidBrush(Color.Gray);
 			BuyBrush = new SolidBrush(__n22a05ba3399ef1818feb1383.__nac80680fb670ddd05ad95656.__n1726a305706235c2965a0b20().__n499ae4182ea2f0d852ea6133.Colors.BuyColor);
@@ -55,6 +73,7 @@ namespace App.Charting
 			Graphics graphics2 = Graphics.FromImage(SellLabelBitmap);
 			graphics2.DrawImage(SellLabelImage, new Rectangle(0, 0, SellLabelImage.Width, SellLabelImage.Height), 0, 0, SellLabelImage.Width, SellLabelImage.Height, GraphicsUnit.Pixel, imageAttributes);
 			graphics2.Dispose();
+			imageAttributes.Dispose();
 			HoverCursor = __n22a05ba3399ef1818feb1383.__nac80680fb670ddd05ad95656.__n1726a305706235c2965a0b20().__n499ae4182ea2f0d852ea6133.GetCursor(__n22a05ba3399ef1818feb1383.__nac80680fb670ddd05ad95656.__n1726a305706235c2965a0b20().__n499ae4182ea2f0d852ea6133.Chart_BilletHoverCursor);
 			SellActiveBackground = __n5edd23df8ede3d68730c487d.__n8b681d88d4d2aa027b330e6f.__nc40f237ecb5d282d7e79b498(__n22a05ba3399ef1818feb1383.__nac80680fb670ddd05ad95656.__n1726a305706235c2965a0b20().__n499ae4182ea2f0d852ea6133.Colors.ChartVisualTrading_sellBackgroundActiveColor);
 			SellDefaultBackground = __n5edd23df8ede3d68730c487d.__n8b681d88d4d2aa027b330e6f.__nc40f237ecb5d282d7e79b498(__n22a05ba3399ef1818feb1383.__nac80680fb670ddd05ad95656.__n1726a305706235c2965a0b20().__n499ae4182ea2f0d852ea6133.Colors.ChartVisualTrading_sellBackgroundDefaultColor);
