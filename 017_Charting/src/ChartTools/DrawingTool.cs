@@ -423,6 +423,10 @@ namespace ChartTools
             set
             {
                 backColor = value;
+                if (this.backBrush != null)
+                    this.backBrush.Dispose();
+                if (this.backBrushHigh != null)
+                    this.backBrushHigh.Dispose();
 
                 // An empty colour gives fully transparent fill brushes. Any other colour gives a
                 // fill at alpha 127 (about half) and a highlight at the colour's own alpha.
@@ -1239,12 +1243,12 @@ namespace ChartTools
 
                         if (prop1 != null)
                         {
-                            // Only appearance, colour, visibility, point-group, level, arc, "K"
-                            // and "Reverse" entries go into a template. Hidden entries such as
-                            // IdNumber, chartID, State and WinNum are left out, so applying a
-                            // template never moves a tool to another chart or changes its
-                            // identity.
-                            if (prop1.Group == "property.appearance"
+                            // Only appearance (minus lock and sync), colour, visibility,
+                            // point-group, level, arc, "K" and "Reverse" entries go into a
+                            // template. Hidden entries such as IdNumber, chartID, State and WinNum
+                            // are left out, so applying a template never moves a tool to another
+                            // chart or changes its identity.
+                            if ((prop1.Group == "property.appearance" && prop1.Name != "IsLockLocation" && prop1.Name != "property.IsSyncActive")
                                 || prop1.Group == "property.colors_param"
                                 || prop1.Name == "chart.tools.points"
                                 || prop1.Name.Contains("Level")

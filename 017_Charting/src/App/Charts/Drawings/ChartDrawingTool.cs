@@ -160,6 +160,8 @@ namespace App.Charts.Drawings
 
             BilletForeColor = ThemeProvider.ThemeManager().CurrentTheme.Chart_BilletForeColor;
             BilletBackColor = ThemeProvider.ThemeManager().CurrentTheme.Chart_BilletBackColor;
+            if (billetFont != null)
+                billetFont.Dispose();
             billetFont = new System.Drawing.Font(ThemeProvider.ThemeManager().CurrentTheme.Font_11_25px_regular, FontStyle.Regular);
             billetAlpha = 128;
 
@@ -426,11 +428,19 @@ namespace App.Charts.Drawings
             // An async void method: the setter that calls it does not wait for it, and an
             // exception here is not seen by the caller. Until it finishes, the previous increment
             // and precision remain.
-            AggregationOptions options = await ((Level2Instrument)ServiceLocator.Instance().InstrumentCache.GetProvider()).GetAggregationOptionsAsync(Symbol);
-            if (options != null)
+            InstrumentDescription requested = symbol;
+            try
             {
-                priceIncrement = options.MinDelta;
-                pricePrecision = options.getPrecision();
+                AggregationOptions options = await ((Level2Instrument)ServiceLocator.Instance().InstrumentCache.GetProvider()).GetAggregationOptionsAsync(requested);
+                if (options != null && ReferenceEquals(requested, symbol))
+                {
+                    priceIncrement = options.MinDelta;
+                    pricePrecision = options.getPrecision();
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.Log(ex);
             }
         }
 
@@ -657,6 +667,10 @@ namespace App.Charts.Drawings
             set
             {
                 billetBackColor = value;
+                if (billetBackBrush != null)
+                    billetBackBrush.Dispose();
+                if (billetSolidBrush != null)
+                    billetSolidBrush.Dispose();
                 // An empty colour gives fully transparent brushes instead of brushes built from
                 // the empty colour.
                 if (BilletBackColor.IsEmpty)
@@ -1164,11 +1178,11 @@ namespace App.Charts.Drawings
                         var tmpProp = propList[i] as DynProperty;
                         if(tmpProp != null)
                         {
-                            // Only appearance, colour and visibility groups plus level, arc and
+                            // Only appearance (minus lock and sync), colour and visibility groups plus level, arc and
                             // coefficient-style entries go into the template. Ids, chart, points,
                             // symbol and state never do, so applying a template does not move the
                             // drawing or change its identity.
-                            if (tmpProp.Group == "property.appearance" ||
+                            if ((tmpProp.Group == "property.appearance" && tmpProp.Name != "IsLockLocation" && tmpProp.Name != "property.IsSyncActive") ||
                                 tmpProp.Group == "property.colors_param" ||
                                 tmpProp.Name == "chart.tools.points" ||
                                 tmpProp.Name.Contains("Level") ||
