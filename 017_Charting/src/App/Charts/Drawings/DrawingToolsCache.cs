@@ -235,14 +235,14 @@ namespace App.Charts.Drawings
         /// </summary>
         public void RemoveToolsNotInCharts(List<long> chartsID)
         {
-            for (int i = 0; i < Instance.m_tools.Count; ++i)
+            for (int i = 0; i < m_tools.Count; ++i)
             {
-                var tool = Instance.m_tools[i];
+                var tool = m_tools[i];
                 if (!tool.ChartId.HasValue)
                     continue;
                 if (!chartsID.Contains(tool.ChartId.Value))
                 {
-                    Instance.RemoveTool(tool);
+                    RemoveTool(tool);
                     --i;
                 }
             }
