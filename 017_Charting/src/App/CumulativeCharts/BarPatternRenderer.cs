@@ -190,7 +190,10 @@ namespace App.CumulativeCharts
 
                     var instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(barData.InstrumentDescription);
                     if (instrument == null)
+                    {
+                        gr.ResetClip();
                         return;
+                    }
 
                     // The result lines start at the close time of the last bar.
                     int x = (int)window.Scale.TimeToPixel((decimal)barData.GetCloseTime(endIndex), null);
@@ -361,7 +364,7 @@ namespace App.CumulativeCharts
             if(!Visible)
                 return base.ProcessMouseDown(e);
 
-            if(upButtonRect.Contains(e.Location))
+            if(upButtonRect.Contains(e.Location) && calculated && HasEnoughSamples)
             {
                 // The line uses the raw price level, not passed through TransformValue, at the
                 // last bar's close time.
@@ -375,7 +378,7 @@ namespace App.CumulativeCharts
                 ToolManager.Instance.AddTool(x);
                 return true;
             }
-            if(downButtonRect.Contains(e.Location))
+            if(downButtonRect.Contains(e.Location) && calculated && HasEnoughSamples)
             {
                 DrawingTool x = DrawingTool.CreateTool(DataCacheToolToolType.HorizontalLine, false);
                 x.IsLinked = chartControl.SyncDrawingsMode == DrawingBehavior.Linked;
@@ -473,6 +476,14 @@ namespace App.CumulativeCharts
                 dateRange.RangeChanged -= new Action<double, double>(dateRange_RangeChanged);
                 dateRange = null;
             }
+
+            textBrush.Dispose();
+            separatorPen.Dispose();
+            upPen.Dispose();
+            upBrush.Dispose();
+            downPen.Dispose();
+            downBrush.Dispose();
+            daySeparatorPen.Dispose();
 
             base.Dispose();
         }
