@@ -91,11 +91,18 @@ namespace App.CumulativeCharts
                     gr.SmoothingMode = SmoothingMode.HighQuality;
                     try
                     {
-                        // In StepMode the points are joined by a low-tension cardinal curve (0.15)
+                        // In StepMode the points are joined by horizontal then vertical segments
                         // instead of straight segments.
                         if (StepMode)
                         {
-                            gr.DrawCurve(_pen, points, 0.15f);
+                            PointF[] steps = new PointF[points.Length * 2 - 1];
+                            for (int i = 0; i < points.Length; i++)
+                            {
+                                steps[2 * i] = points[i];
+                                if (i + 1 < points.Length)
+                                    steps[2 * i + 1] = new PointF(points[i + 1].X, points[i].Y);
+                            }
+                            gr.DrawLines(_pen, steps);
                         }
                         else
                         {
@@ -171,6 +178,11 @@ namespace App.CumulativeCharts
         {
             lock (_drawMutex)
             {
+                if (_pen != null)
+                {
+                    _pen.Dispose();
+                    _pen = null;
+                }
                 base.Dispose();
             }
         }
