@@ -75,15 +75,16 @@ namespace App.CumulativeCharts
         public override bool ProcessMouseUp(ChartHitMouseEventArgs e)
         {
             // Dragging stops on any button release, but selection happens only on a left release.
+            bool wasDrawing = _drawBorder;
             _drawBorder = false;
 
-            if (_enableSettings && e.Button == MouseButtons.Left)
+            if (_enableSettings && wasDrawing && e.Button == MouseButtons.Left)
             {
                 SelectInRegion();
                 _bordRect = Rectangle.Empty;
             }
 
-            return base.ProcessMouseDown(e);
+            return base.ProcessMouseUp(e);
         }
 
         public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)
