@@ -699,7 +699,7 @@ namespace App.CumulativeCharts
                 arrayList.Add(typedProperty);
                 typedProperty = new ChartStyles.PropertyItem("property.tickLevel2.NumberOfLevels", this.numberOfLevels, 0, "property.Data Style");
                 typedProperty.setMinValue(1.0);
-                typedProperty.setMaxValue(1.0);
+                typedProperty.setMaxValue((double)int.MaxValue);
                 typedProperty.enableIndicator = 10;
                 typedProperty.visible = this.chart.Level2Visible;
                 arrayList.Add(typedProperty);
