@@ -143,12 +143,14 @@ namespace App.CumulativeCharts
             Color b = Color.FromArgb(180, ThemeManager.Instance.ActiveTheme.Colors.TableValueUpForeColor.R,
                       ThemeManager.Instance.ActiveTheme.Colors.TableValueUpForeColor.G,
                       ThemeManager.Instance.ActiveTheme.Colors.TableValueUpForeColor.B);
+            if (_pgbrush != null) _pgbrush.Dispose();
             _pgbrush = new SolidBrush(b);
 
              b = Color.FromArgb(180, ThemeManager.Instance.ActiveTheme.Colors.TableValueDownForeColor.R,
                       ThemeManager.Instance.ActiveTheme.Colors.TableValueDownForeColor.G,
                       ThemeManager.Instance.ActiveTheme.Colors.TableValueDownForeColor.B);
 
+            if (_plbrush != null) _plbrush.Dispose();
             _plbrush = new SolidBrush(b);
         }
     }
