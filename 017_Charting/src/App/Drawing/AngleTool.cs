@@ -31,7 +31,7 @@ namespace App.Drawing
 		public AngleTool(DrawingTool dcTool)
 			: base(dcTool)
 		{
-			billetAnchors = new Point[7];
+			billetAnchors = new Point[(Tool as FibonacciPhiChannelTool).Levels.Length];
 			BilletCount = (Tool as FibonacciPhiChannelTool).Levels.Length;
 			angle = 0.0;
 		}
@@ -40,6 +40,10 @@ namespace App.Drawing
 		{
 			FibonacciPhiChannelTool tool = Tool as FibonacciPhiChannelTool;
 			FibonacciLevel[] levels = tool.Levels;
+			if (billetAnchors.Length != levels.Length)
+			{
+				billetAnchors = new Point[levels.Length];
+			}
 			double x1 = ScreenPoints[0][0];
 			double y1 = ScreenPoints[0][1];
 			double x2 = ScreenPoints[1][0];
@@ -105,10 +109,14 @@ namespace App.Drawing
 					}
 					double endX = startX + (x2 - x1);
 					double endY = 0.0;
-					// A vertical base line leaves endY at 0, which avoids dividing by zero.
+					// A vertical base line takes the Y delta directly, which avoids dividing by zero.
 					if (x2 - x1 != 0.0)
 					{
 						endY = startY + (endX - startX) * (y2 - y1) / (x2 - x1);
+					}
+					else
+					{
+						endY = startY + (y2 - y1);
 					}
 					double offsetY = y1 - baseY;
 					double offsetX = x1 - baseX;
@@ -302,9 +310,9 @@ namespace App.Drawing
 
 		public override bool BilletIsSelectCheck(int x, int y)
 		{
-			// BilletRects and billetAnchors are indexed together. billetAnchors is fixed at 7
-			// entries in the constructor, so more than 7 levels would overflow it.
-			for (int i = 0; i < BilletRects.Count(); i++)
+			// BilletRects and billetAnchors are indexed together. billetAnchors follows the level
+			// count when the levels are drawn.
+			for (int i = 0; i < BilletRects.Count() && i < billetAnchors.Length; i++)
 			{
 				if (IsRotatedRectangleHit(BilletRects[i], (int)angle, new Point(x, y), billetAnchors[i]))
 				{
