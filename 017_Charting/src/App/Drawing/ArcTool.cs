@@ -64,6 +64,11 @@ namespace App.Drawing
 				parallelEnd = new System.Drawing.Point((int)(num19 - num22), (int)(num20 - num21));
 				ChartDrawing.DrawRayLine(gr, ww, parallelStart.X, parallelStart.Y, parallelEnd.X, parallelEnd.Y, Tool.RayMode, Tool.BorderPen, Tool.SelectionPen, highlight, Tool.HandlePen);
 			}
+			else
+			{
+				parallelStart = System.Drawing.Point.Empty;
+				parallelEnd = System.Drawing.Point.Empty;
+			}
 		}
 		
 		public override void UpdateScreenPoints(ChartWindow ww, ChartSeries2 cashItemSeries = null)
@@ -108,7 +113,7 @@ namespace App.Drawing
 			
 			// Selection hits the main segment or the last drawn parallel segment. The parallel
 			// line's endpoints are set only in DrawLines.
-			if (IsPointNearSegment(new Point(ScreenPoints[0][0], ScreenPoints[0][1]), new Point(ScreenPoints[1][0], ScreenPoints[1][1]), screenRect, x, y) || IsPointNearSegment(parallelStart, parallelEnd, screenRect, x, y))
+			if (IsPointNearSegment(new Point(ScreenPoints[0][0], ScreenPoints[0][1]), new Point(ScreenPoints[1][0], ScreenPoints[1][1]), screenRect, x, y) || (parallelStart != parallelEnd && IsPointNearSegment(parallelStart, parallelEnd, screenRect, x, y)))
 			{
 				return true;
 			}
