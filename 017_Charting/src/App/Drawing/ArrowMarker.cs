@@ -52,6 +52,7 @@ namespace App.Drawing
                     DrawText(gr, false, x + gap, y - size.Height);
                 }
 
+                pen.Dispose();
                 return;
             }
 
