@@ -53,8 +53,8 @@ namespace App.Drawing
                     // its anchor is not drawn twice.
                     if (Math.Abs(p2Screen.X - this.fqo[2][0]) > 2
                     || Math.Abs(p2Screen.Y - this.fqo[2][1]) > 2
-                    || Math.Abs(p3Screen.Y - this.fqo[2][1]) > 2
-                    || Math.Abs(p3Screen.X - this.fqo[2][0]) > 2)
+                    || Math.Abs(p3Screen.Y - this.fqo[3][1]) > 2
+                    || Math.Abs(p3Screen.X - this.fqo[3][0]) > 2)
                     {
                         var screenPoints = new List<Point>();
                         for (int i = 0; i < ellipsePoints.Count; i++)
@@ -162,7 +162,7 @@ namespace App.Drawing
                     points[3] = point3;
                 // Samples fill slots from BasePointsCount onward; the loop stops when the point
                 // array has no room left, so extra samples are dropped.
-                for (var i = 0; i < additionalPoints.Count && points.Length > 3 + i; ++i)
+                for (var i = 0; i < additionalPoints.Count && points.Length > this.fqr.BasePointsCount + i; ++i)
                 {
                     points[this.fqr.BasePointsCount + i] = additionalPoints[i];
                 }
