@@ -32,7 +32,8 @@ namespace App.Drawing
 		/// </summary>
 		public override bool IsSelectCheck(int x, int y, Rectangle screenRect)
 		{
-			GraphicsPath gp = new GraphicsPath(); 
+			using (GraphicsPath gp = new GraphicsPath())
+			{
 
 			global::Charting.FibonacciLevel[] genLines = ((FibonacciEllipseTool)Tool).Levels;
 
@@ -49,6 +50,7 @@ namespace App.Drawing
 					(int)((ScreenPoints[0][1] - ScreenPoints[1][1])*(genLines[p].Level)/100.0)*2));
 
 			return gp.IsVisible(x, y);
+			}
 		}
 
 		void DrawLevels(Graphics gr, ChartWindow ww, bool highlight)
