@@ -334,7 +334,7 @@ namespace App.Drawing
             {
                 if (location == Charting.LabelAlignment.TopFit && isVertical)
                 {
-                    if ((coords.Y - billetrect.Height) >= ww.ClientRectangle.Bottom)
+                    if ((coords.Y + billetrect.Height) >= ww.ClientRectangle.Bottom)
                     {
                         coords = intersections.Length > 1 ? Point.Round(intersections[1]) : Point.Round(intersections[0]);
                         coords.Y = coords.Y - billetrect.Height;
@@ -468,10 +468,8 @@ namespace App.Drawing
                 // Flipping the sign of the vertical radius when the first anchor is above keeps
                 // sample 0 to 20 on the side where the half arc is drawn.
                 var height = length * (fqo[1][1] > fqo[0][1] ? -1 : 1) * value.Level / 100;
-                // Zero-radius levels add no samples. That shifts every later level's 40-sample
-                // block, which DrawArcs reads by index.
-                if (item == 0 || height == 0)
-                    continue;
+                // Zero-radius levels still add their samples, all at the centre, so every later
+                // level keeps the 40-sample block that DrawArcs reads by index.
                 for (delta = 0; delta < 6.28; delta += delta2)
                 {
                     var x = item * Math.Cos(delta) * Math.Cos(startAngle)
