@@ -39,11 +39,10 @@ namespace App.Drawing
             pairs.Add(new LineSegment(p1, new Point(this.drawScreenPoints[1][0] + r.Width*2, this.drawScreenPoints[1][1])));
             pairs.Add(new LineSegment(p1, new Point(this.drawScreenPoints[1][0] + r.Width, this.drawScreenPoints[1][1])));
             pairs.Add(new LineSegment(p1, new Point(this.drawScreenPoints[1][0], this.drawScreenPoints[1][1])));
-            // There is no Height*2 step, so the vertical-side lines use the multipliers 1, 3 and 4
-            // while the horizontal side uses 1, 2 and 3.
+            // The vertical-side lines use the multipliers 1, 2 and 3, matching the horizontal side.
             pairs.Add(new LineSegment(p1, new Point(this.drawScreenPoints[1][0], this.drawScreenPoints[1][1] + r.Height)));
+            pairs.Add(new LineSegment(p1, new Point(this.drawScreenPoints[1][0], this.drawScreenPoints[1][1] + r.Height*2)));
             pairs.Add(new LineSegment(p1, new Point(this.drawScreenPoints[1][0], this.drawScreenPoints[1][1] + r.Height*3)));
-            pairs.Add(new LineSegment(p1, new Point(this.drawScreenPoints[1][0], this.drawScreenPoints[1][1] + r.Height*4)));
 
             foreach (var np in pairs)
             {
@@ -75,8 +74,8 @@ namespace App.Drawing
             Point p4 = new Point(this.drawScreenPoints[1][0] + r.Width, this.drawScreenPoints[1][1]);
             Point p5 = new Point(this.drawScreenPoints[1][0], this.drawScreenPoints[1][1]);
             Point p6 = new Point(this.drawScreenPoints[1][0], this.drawScreenPoints[1][1] + r.Height);
-            Point p7 = new Point(this.drawScreenPoints[1][0], this.drawScreenPoints[1][1] + r.Height * 3);
-            Point p8 = new Point(this.drawScreenPoints[1][0], this.drawScreenPoints[1][1] + r.Height * 4);
+            Point p7 = new Point(this.drawScreenPoints[1][0], this.drawScreenPoints[1][1] + r.Height * 2);
+            Point p8 = new Point(this.drawScreenPoints[1][0], this.drawScreenPoints[1][1] + r.Height * 3);
 
             // The size of the widest label text is measured once and used to shrink the clip
             // rectangle, so labels at the ray ends stay fully on screen.
