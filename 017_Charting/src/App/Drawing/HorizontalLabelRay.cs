@@ -75,7 +75,7 @@ namespace App.Drawing
                             // the line when the chart scrolls instead of sticking to the right
                             // edge.
                             if (rulesTextSize <= 0)
-                                rulesTextSize = Math.Abs(drawScreenPoints[0][0] - (r.Right - (int)gr.MeasureString(text, DCTool.defaultDrawFont).Width - 11));
+                                rulesTextSize = (r.Right - (int)gr.MeasureString(text, DCTool.defaultDrawFont).Width - 11) - drawScreenPoints[0][0];
                             labelX = drawScreenPoints[0][0] + rulesTextSize;
                             break;
                         case LabelLocation.Right:
