@@ -374,8 +374,8 @@ namespace App.Drawing
                         // The entry is clamped to lie strictly between the top and bottom edges
                         // and left of the end. The top and bottom points then follow its X, so the
                         // zones stay rectangles.
-                        newY = Math.Min(newY, (double)(this.ScreenPoints[1][1] + 1));
-                        newY = Math.Max(newY, (double)(this.ScreenPoints[3][1] - 1));
+                        newY = Math.Min(newY, (double)(this.ScreenPoints[1][1] - 1));
+                        newY = Math.Max(newY, (double)(this.ScreenPoints[3][1] + 1));
                         if (this.ScreenPoints[3][0] != (int)newX || this.ScreenPoints[1][0] != (int)newX)
                         {
                             this.ScreenPoints[3][0] = (this.ScreenPoints[1][0] = (int)newX);
@@ -615,9 +615,9 @@ namespace App.Drawing
             PositionCalculator calculator = ((ChartTools2.LongShortPositionTool)this.Tool).Calculator;
             AssetBalance assetBalance = GetAssetBalance(account, instrument, this.IsLong);
             Asset asset = ((CacheInstrument)instrument).DataCache?.FindAssetByName(instrument.Exp2);
-            // Without the instrument's Exp2 asset, the calculator keeps its previous values, and
-            // labels may show stale figures.
-            if (asset == null)
+            // Without the instrument's Exp2 asset or a balance, the calculator keeps its previous
+            // values, and labels may show stale figures.
+            if (asset == null || assetBalance == null)
             {
                 return;
             }
