@@ -118,12 +118,18 @@ namespace App.Drawing
 
             ((ChartTools2.TextTool)dc).Text = textBox.Text;
 
+            TextBox box = textBox;
+            box.KeyDown -= new KeyEventHandler(textBox_KeyDown);
+            box.LostFocus -= new EventHandler(textBox_LostFocus);
+            box.TextChanged -= new EventHandler(textBox_TextChanged);
+
             if (textBox.Parent != null)
                 textBox.Parent.Controls.Remove(textBox);
 
             // The box is cleared before the refresh callback runs, so the redraw paints the
             // committed text.
             textBox = null;
+            box.Dispose();
             TextTool.IsEditing = false;
 
             if (rtRefreshHandler != null)
