@@ -235,7 +235,7 @@ namespace App.Rendering
         static void DrawDashedLine(Graphics g, Pen pen, Rectangle rect)
         {
             int start = rect.X + 10;
-            int end = rect.Width - 10;
+            int end = rect.X + rect.Width - 10;
             int start1 = rect.Y + rect.Height / 3;
             int start2 = rect.Y + 2 * rect.Height / 3;
             ZigzagStep prev = ZigzagStep.Top;
@@ -368,9 +368,12 @@ namespace App.Rendering
             {
                 try
                 {
-                    for (int i = 0; i < graphicPanels.Count; i++)
+                    RenderSurface[] panels;
+                    lock (graphicPanels)
+                        panels = graphicPanels.ToArray();
+                    for (int i = 0; i < panels.Length; i++)
                     {
-                        RenderSurface panel = graphicPanels[i];
+                        RenderSurface panel = panels[i];
                         // Busy lets WaitForIdle on other threads hold off while this surface is
                         // being drawn.
                         panel.Busy = true;
@@ -523,7 +526,7 @@ namespace App.Rendering
             DestInvert = 0x00550009,
             Blackness = 0x00000042,
             Whiteness = 0x00FF0062,
-            NoMirrorBitmap = 0x40000000
+            NoMirrorBitmap = 0x80000000
         }
     }
 
@@ -567,12 +570,16 @@ namespace App.Rendering
                     return;
 
                 //dispose of old bitmaps later on the render thread
-                RetiredBuffers.Add(BackBuffer);
-                RetiredBuffers.Add(FrontBuffer);
+                lock (RetiredBuffers)
+                {
+                    RetiredBuffers.Add(BackBuffer);
+                    RetiredBuffers.Add(FrontBuffer);
+                }
                 // The overlay is recreated at the new size only if one existed before.
                 bool hasFadeMap = OverlayBitmap != null;
                 if (hasFadeMap)
-                    RetiredBuffers.Add(OverlayBitmap);
+                    lock (RetiredBuffers)
+                        RetiredBuffers.Add(OverlayBitmap);
 
                 BackBuffer = new Bitmap(width, height, PixelFormat.Format24bppRgb);
                 FrontBuffer = new Bitmap(width, height, PixelFormat.Format24bppRgb);
