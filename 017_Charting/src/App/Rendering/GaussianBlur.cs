@@ -30,8 +30,9 @@ namespace App.Rendering
 
 			using (Graphics G = Graphics.FromImage(b))
 			{
-				G.DrawImage(bitmap, new Rectangle(0, 0, bitmap.Width + 2 * radius, bitmap.Height + 2 * radius), 0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel, attributes);
+				G.DrawImage(bitmap, new Rectangle(radius, radius, bitmap.Width, bitmap.Height), 0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel, attributes);
 			}
+			attributes.Dispose();
 
 			// The clone serves as scratch space for the two-pass box blur.
 			Bitmap b1 = b.Clone() as Bitmap;
@@ -50,6 +51,7 @@ namespace App.Rendering
 
 			b.UnlockBits(bitmapData);
 			b1.UnlockBits(bitmapData1);
+			b1.Dispose();
 			return b;
 		}
 
