@@ -570,7 +570,7 @@ namespace App.Rendering
 
                 string logoImage = LogoAddress(instrument);
 
-                if (!string.IsNullOrEmpty(logoImage))
+                if (!string.IsNullOrEmpty(logoImage) && LogoFileHelper.HasLogo(m_logosProvider, instrument))
                 {
                     CachedBitmap img = new CachedBitmap(CreateBitmapImageFromFile(logoImage, new Size()));
                     logosBitmaps.TryAdd(instrument.TradableId, img);
