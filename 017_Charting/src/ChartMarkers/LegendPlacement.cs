@@ -19,7 +19,7 @@ namespace ChartMarkers
                 Int32 dx = (Int32)(LegendMargin.Width / 2d);
                 Int32 dy = (Int32)(LegendMargin.Height / 2d);
                 area.Offset(dx, dy);
-                area.Inflate(-dx, -dy);
+                area.Inflate(-dx, 0);
                 return new Point(Rectangle.X + 85, area.Top);
             }
 
