@@ -45,9 +45,8 @@ namespace ChartMarkers {
             {
                 if (lineBrush != null) lineBrush.Dispose();
                 lineBrush = new SolidBrush(value);
-                // The old pen is disposed only while titles are visible; otherwise the previous
-                // pen is replaced without being disposed.
-                if (isTitleVisible && titlePen != null) titlePen.Dispose();
+                // The old pen is disposed before it is replaced.
+                if (titlePen != null) titlePen.Dispose();
                 titlePen = new Pen(value);
             }
         }
@@ -159,6 +158,9 @@ namespace ChartMarkers {
 
         public override void Dispose() {
             lock (lockObj) {
+                if (lineBrush != null) lineBrush.Dispose();
+                if (titlePen != null) titlePen.Dispose();
+                if (foreColorBrush != null) foreColorBrush.Dispose();
                 base.Dispose();
             }
         }
