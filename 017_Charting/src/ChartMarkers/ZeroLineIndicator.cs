@@ -97,7 +97,8 @@ namespace ChartMarkers
         {
             base.ThemeChanged();
 
-            // A new pen is created on each theme change; the old one is not disposed.
+            // A new pen is created on each theme change; the old one is disposed first.
+            if (barGreenPen != null) barGreenPen.Dispose();
             barGreenPen = new Pen(ThemeProvider.ThemeManager().Resources.AccountPerformance_AgregatePlChartZeroLineColor, 1);
         }
     }
