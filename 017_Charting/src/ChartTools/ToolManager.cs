@@ -91,9 +91,18 @@ namespace ChartTools
 		/// </summary>
 		public void RemoveAllTools()
 		{
-			while (this.tools.Count > 0)
+			while (true)
 			{
-				this.RemoveTool(this.tools[0]);
+				DrawingTool tool;
+				lock (this.toolsLock)
+				{
+					if (this.tools.Count == 0)
+					{
+						return;
+					}
+					tool = this.tools[0];
+				}
+				this.RemoveTool(tool);
 			}
 		}
 
@@ -125,11 +134,14 @@ namespace ChartTools
 			{
 				return null;
 			}
-			foreach (DrawingTool tool in this.tools)
+			lock (this.toolsLock)
 			{
-				if (tool.DisplayName == id)
+				foreach (DrawingTool tool in this.tools)
 				{
-					return tool;
+					if (tool.DisplayName == id)
+					{
+						return tool;
+					}
 				}
 			}
 			return null;
@@ -273,13 +285,13 @@ namespace ChartTools
 		/// </summary>
 		public void RemoveToolsNotOnCharts(List<long> chartsID)
 		{
-			for (int i = Instance.tools.Count - 1; i >= 0; i--)
+			for (int i = this.tools.Count - 1; i >= 0; i--)
 			{
-				DrawingTool tool = Instance.tools[i];
+				DrawingTool tool = this.tools[i];
 				long? chartId = tool.ChartId;
 				if (chartId != null && !chartsID.Contains((long)chartId))
 				{
-					Instance.RemoveTool(tool);
+					this.RemoveTool(tool);
 				}
 			}
 		}
