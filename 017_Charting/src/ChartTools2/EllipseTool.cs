@@ -17,9 +17,9 @@ namespace ChartTools2
             {
                 double dx = points[1][0] - points[0][0];
                 double dy = points[1][1] - points[0][1];
-                // Divides by dx, so a vertical 0-1 axis (dx = 0) gives no finite result.
-                double rdy = Math.Sqrt((dx * dx + dy * dy) / (4 * value * value * (1 + dy * dy / dx / dx)));
-                double rdx = -dy * rdy / dx;
+                // Offset along the perpendicular (-dy, dx), oriented so that its y component is not negative.
+                double rdy = Math.Abs(dx) / (2 * Math.Abs(value));
+                double rdx = (dx < 0 ? dy : -dy) / (2 * Math.Abs(value));
                 points[2][0] = rdx + (points[0][0] + points[1][0]) / 2;
                 points[2][1] = rdy + (points[0][1] + points[1][1]) / 2;
             }
