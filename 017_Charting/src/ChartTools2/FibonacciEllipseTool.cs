@@ -46,8 +46,6 @@ namespace ChartTools2
                 {
                     SortIndex = 32
                 });
-                // The same item is added a second time, so the list holds it twice.
-                properties.Add(propEnableNegative);
                 var cp = new ChartStyles.PropertyItem("LableColors", new global::Charting.ColorPair(this.ForeColor, this.BackColor), 183, "property.appearance");
                 cp.Caption = Charting.Localization2.Translate("chart.tools.labelcolors");
                 cp.SortIndex = 33;
