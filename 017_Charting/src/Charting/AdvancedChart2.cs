@@ -41,14 +41,19 @@ namespace Charting
 				backgroundImagePath = value;
 				try
 				{
+					Brush oldBrush = backgroundImageBrush;
 					if (!string.IsNullOrEmpty(backgroundImagePath) && File.Exists(backgroundImagePath))
 					{
-						backgroundImageBrush = new TextureBrush(Image.FromFile(backgroundImagePath));
+						using (Image image = Image.FromFile(backgroundImagePath))
+						{
+							backgroundImageBrush = new TextureBrush(image);
+						}
 					}
 					else
 					{
 						backgroundImageBrush = null;
 					}
+					oldBrush?.Dispose();
 				}
 				catch
 				{
@@ -865,8 +870,11 @@ namespace Charting
 			string s = string.Empty.PadLeft(tick, '.');
 			float x = (float)(rect.X + rect.Width / 2 - (size.Width + size2.Width) / 2);
 			float y = rect.Y + rect.Height / 2 - size.Height / 2 + 1;
-			gr.DrawString(text, font, new SolidBrush(foreColor), x, y);
-			gr.DrawString(s, font, new SolidBrush(foreColor), x + (float)size.Width + 2f, y);
+			using (SolidBrush foreBrush = new SolidBrush(foreColor))
+			{
+				gr.DrawString(text, font, foreBrush, x, y);
+				gr.DrawString(s, font, foreBrush, x + (float)size.Width + 2f, y);
+			}
 			return rect.Height;
 		}
 		/// <summary>
@@ -1159,7 +1167,7 @@ namespace Charting
 				}
 				else if (chartParams.GetKind() == SelectionKind.Regular || (chartParams.GetKind() == SelectionKind.Cluster && ServiceLocator.Instance().Manager.IsFeatureEnabled("FUNCTION_CHART_CLUSTER")) || (chartParams.GetKind() == SelectionKind.MarketProfile && ServiceLocator.Instance().Manager.IsFeatureEnabled("FUNCTION_CHART_MARKET_PROFILE")))
 				{
-					if (cashItem != null)
+					if (cashItem != null && cashItemSource == CashItemSource.Owned)
 					{
 						cashItem.Remove();
 					}
@@ -1170,6 +1178,7 @@ namespace Charting
 					}
 					Debugging.ChartTrace.Write("Start create CashItem and LoadHistory");
 					cashItem = newCashItem = DepthSeries.CreateAndLoad(instrument, historyParams.GetSelection(), quoteHub, !quiteLoad, false, true);
+					cashItemSource = CashItemSource.Owned;
 					if (flag)
 					{
 						cashItem.Reload(0, null, true, historyParams);
@@ -2740,7 +2749,7 @@ namespace Charting
 				try
 				{
 					string fileName = Path.GetFileName(text);
-					string name = new DirectoryInfo(Path.GetDirectoryName(text)).Name;
+					string name = string.IsNullOrEmpty(Path.GetDirectoryName(text)) ? string.Empty : new DirectoryInfo(Path.GetDirectoryName(text)).Name;
 					text = Path.Combine(SettingsFile.GetIndicatorsFolder(), fileName);
 					indicator = services.Manager.GetIndicatorModule(text) as IndicatorSeries;
 					if (indicator == null)
@@ -3353,8 +3362,11 @@ namespace Charting
 				else if (indicator is IndicatorSeries series)
 				{
 					newIndicator = ServiceLocator.Instance().Manager.GetIndicatorModule(((Processing.IndicatorProcessor)series).GetModuleName()) as IndicatorSeries;
-					((IndicatorSeries)newIndicator).callBack(series.Properties);
-					((IndicatorSeries)newIndicator).MethodName = "newIndicator";
+					if (newIndicator != null)
+					{
+						((IndicatorSeries)newIndicator).callBack(series.Properties);
+						((IndicatorSeries)newIndicator).MethodName = "newIndicator";
+					}
 				}
 				if (newIndicator == null)
 				{
@@ -3377,7 +3389,7 @@ namespace Charting
 					{
 						continue;
 					}
-					PlateBase plate = plates.GetIndicatorPlate(renderer, false) as LinePlate;
+					PlateBase plate = plates.GetIndicatorPlate(renderer, false);
 					if (plate is LinePlate)
 					{
 						((LinePlate)plate).Indicator = (IndicatorSeries)newIndicator;
@@ -3407,6 +3419,7 @@ namespace Charting
 						continue;
 					}
 					layout.Windows[i].ChildHost.Renderers.Remove(renderer);
+					j--;
 					while (renderer.WindowIndex >= layout.Windows.Count)
 					{
 						AddWindow();
@@ -3905,7 +3918,7 @@ namespace Charting
 					{
 						instrument = ((IInstrumentSource)array[0]).GetCurrentInstrument();
 					}
-					else if (array[0] is string)
+					else if (array[0] is InstrumentDescription)
 					{
 						instrument = ((Level2Instrument)services.Manager.GetInstrumentCache()).GetInstrument((InstrumentDescription)array[0]);
 					}
@@ -3946,7 +3959,7 @@ namespace Charting
 			IndicatorPlot2 plot = FindIndicatorRenderer(processor);
 			if (plot != null)
 			{
-				RemoveIndicatorRenderer(plot, dispose, true, false);
+				RemoveIndicatorRenderer(plot, true, dispose, false);
 				return true;
 			}
 			return false;
@@ -4243,7 +4256,7 @@ namespace Charting
 			{
 				return false;
 			}
-			List<ChildRenderer> list2 = IndicatorRenderers;
+			List<ChildRenderer> list2 = list[index].ChildHost.Renderers;
 			foreach (ChildRenderer item in list2)
 			{
 				if (item.Visible)

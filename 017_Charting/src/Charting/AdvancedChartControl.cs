@@ -1154,9 +1154,11 @@ namespace Charting
             // right of the text.
             int num4 = rectangle.X + rectangle.Width / 2 - (size.Width + size2.Width) / 2;
             int num5 = rectangle.Y + rectangle.Height / 2 - size.Height / 2 + 1;
-            // A new brush is created for each string drawn.
-            gr.DrawString(text, font, new SolidBrush(foreColor), (float)num4, (float)num5);
-            gr.DrawString(value, font, new SolidBrush(foreColor), (float)(num4 + size.Width + 2), (float)num5);
+            using (SolidBrush foreBrush = new SolidBrush(foreColor))
+            {
+                gr.DrawString(text, font, foreBrush, (float)num4, (float)num5);
+                gr.DrawString(value, font, foreBrush, (float)(num4 + size.Width + 2), (float)num5);
+            }
             return rectangle.Height;
         }
 
@@ -1500,9 +1502,8 @@ namespace Charting
                 }
                 else if (timeFrame.GetAnalysisKind() == SelectionKind.Standard || (timeFrame.GetKind() == SelectionKind.Cluster && UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_CLUSTER")) || (timeFrame.GetKind() == SelectionKind.Profile && UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE")))
                 {
-                    if (this.CurrentCashItemRef != null)
+                    if (this.CurrentCashItemRef != null && this.CashItemState == CashItemSource.Own)
                     {
-                        // The previous item is removed before being replaced, whatever its source.
                         this.CurrentCashItemRef.Remove();
                     }
                     QuoteSubscriptionService subscriptionService = null;
@@ -1512,6 +1513,7 @@ namespace Charting
                     }
                     NativeGdi.Trace("Start create CashItem and LoadHistory");
                     this.CurrentCashItemRef = cashItem = CashItem.GetOrCreate(instrDescription, request.Options, subscriptionService, !quiteLoad, false, true);
+                    this.CashItemState = CashItemSource.Own;
                     if (reloadHistory)
                     {
                         this.CurrentCashItemRef.Reload(0, null, true, request);
@@ -3254,7 +3256,7 @@ namespace Charting
                 try
                 {
                     string fileName = Path.GetFileName(text);
-                    string name = new DirectoryInfo(Path.GetDirectoryName(text)).Name;
+                    string name = string.IsNullOrEmpty(Path.GetDirectoryName(text)) ? string.Empty : new DirectoryInfo(Path.GetDirectoryName(text)).Name;
                     text = Path.Combine(AppPaths.IndicatorsFolder, fileName);
                     indicatorModule = UserSession.Current.GetIndicatorModule(text) as ChartObject;
                     if (indicatorModule == null)
@@ -3933,8 +3935,11 @@ namespace Charting
                     {
                         ChartObject chartObject = indicator as ChartObject;
                         newIndicator = UserSession.Current.GetIndicatorModule(((IScriptProcessor)chartObject).FilePath) as ChartObject;
-                        ((ChartObject)newIndicator).callBack(chartObject.Properties);
-                        ((ChartObject)newIndicator).SetupProperties = "newIndicator";
+                        if (newIndicator != null)
+                        {
+                            ((ChartObject)newIndicator).callBack(chartObject.Properties);
+                            ((ChartObject)newIndicator).SetupProperties = "newIndicator";
+                        }
                     }
                     if (newIndicator != null)
                     {
@@ -3955,7 +3960,7 @@ namespace Charting
                             PlateToolbar toolbar = this.WindowsContainer.Windows2[j].FindPrimaryRenderer<PlateToolbar>();
                             if (toolbar != null)
                             {
-                                global::IndicatorPlate plate = toolbar.GetIndicatorPlate(renderer, false) as IndicatorPlateItem;
+                                global::IndicatorPlate plate = toolbar.GetIndicatorPlate(renderer, false);
                                 if (plate is IndicatorPlateItem)
                                 {
                                     ((IndicatorPlateItem)plate).Indicator = (ChartObject)newIndicator;
@@ -3987,6 +3992,7 @@ namespace Charting
                     if (renderer != null && renderer.WindowIndex != i)
                     {
                         this.WindowsContainer.Windows2[i].SeriesGroup.Indicators.Remove(renderer);
+                        j--;
                         // Windows are created until the target index exists. For example, index 4
                         // with 2 windows creates windows 2, 3 and 4.
                         while (renderer.WindowIndex >= this.WindowsContainer.Windows2.Count)
@@ -4541,10 +4547,8 @@ namespace Charting
                     {
                         dragInstrument = ((IInstrumentSource)array[0]).GetCurrentInstrument();
                     }
-                    else if (array[0] is string)
+                    else if (array[0] is InstrumentDescription)
                     {
-                        // This cast to InstrumentDescription throws if the string is not an
-                        // InstrumentDescription. The exception is not caught here.
                         dragInstrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument((InstrumentDescription)array[0]);
                     }
                     this.RenderTimer.Invalidated = true;
@@ -4605,12 +4609,10 @@ namespace Charting
         /// <returns></returns>
         public bool RemoveIndicator(IScriptProcessor processor, bool dispose)
         {
-            // dispose is passed as the second argument, which is callCorrectIndicatorWindows, and
-            // dispose is always true.
             IndicatorPlate plate = this.FindIndicatorRenderer(processor);
             if (plate != null)
             {
-                this.RemoveIndicator(plate, dispose, true, false);
+                this.RemoveIndicator(plate, true, dispose, false);
                 return true;
             }
             return false;
@@ -4992,9 +4994,7 @@ namespace Charting
             {
                 return false;
             }
-            // Returns true if any indicator on any window is visible; it does not check which
-            // window each one is in.
-            foreach (AdvancedChartBaseIndicatorRenderer renderer in this.IndicatorRenderers)
+            foreach (AdvancedChartBaseIndicatorRenderer renderer in windows[index].SeriesGroup.Indicators)
             {
                 if (renderer.Visible)
                 {
