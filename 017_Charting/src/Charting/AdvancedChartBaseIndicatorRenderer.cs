@@ -130,6 +130,7 @@ namespace Charting
                     var y = window.Converter.PriceToValue(val);
                     if (double.IsNaN(y))
                     {
+                        Right -= window.ScaleX;
                         continue;
                     }
 
@@ -210,6 +211,7 @@ namespace Charting
                     {
                         gr.DrawLines(pen, pointsToDraw.ToArray());
                     }
+                    pen.Dispose();
                     pointsToDraw.Clear();
                     pointsToDraw.Add(curvePoints[pointIndex]._point);
                     drawColor = curvePoints[pointIndex]._pointColor == Color.Empty ? baseColor : curvePoints[pointIndex]._pointColor;
