@@ -547,6 +547,8 @@ namespace Charting
 			Pen pen10 = chartColoringInited(window, dojiPen, 153);
 			Pen pen11 = chartColoringInited(window, (_drawingType == AdvancedChartDrawingType.LinesBreak) ? downBorderPen : wickDownPen, 153);
 			Pen pen12 = chartColoringInited(window, (_drawingType == AdvancedChartDrawingType.LinesBreak) ? upBorderPen : wickUpPen, 153);
+			try
+			{
 			int leftBorder = 0;
 			int barW = 1;
 			CalculateBarWidths(window, out barW, out leftBorder);
@@ -758,6 +760,22 @@ namespace Charting
 					gr.FillRectangle(pen13.Brush, rectangle);
 				}
 			}
+			}
+			finally
+			{
+				pen.Dispose();
+				pen2.Dispose();
+				pen3.Dispose();
+				pen4.Dispose();
+				pen5.Dispose();
+				pen6.Dispose();
+				pen7.Dispose();
+				pen8.Dispose();
+				pen9.Dispose();
+				pen10.Dispose();
+				pen11.Dispose();
+				pen12.Dispose();
+			}
 		}
 
 		/// <summary>
@@ -821,13 +839,15 @@ namespace Charting
 			for (int num2 = cashItems.Count - 1; num2 >= 0; num2--)
 			{
 				// An empty bar breaks the line. The run collected so far is drawn and a new run
-				// starts, so no curve is bridged across a gap. The second point list and the
-				// direction flags are not cleared here.
+				// starts, so no curve is bridged across a gap. The second point list is not
+				// cleared here.
 				if (cashItems[num2].IsEmpty)
 				{
 					DrawCurvedLines(gr, window, list, list2, period, list3, list4, num, flag, -1);
 					list.Clear();
 					list3.Clear();
+					list4.Clear();
+					hoveredDotIndex = -1;
 				}
 				else if (!flag && cashItems[num2].Index == cashItemSeries.CurrentCount - cashItemSeries.RequestBarsCount)
 				{
@@ -900,7 +920,7 @@ namespace Charting
 				}
 				curX -= scX;
 			}
-			DrawCurvedLines(gr, window, list, list2, period, list3, list4, num, flag, hoveredDotIndex);
+			DrawCurvedLines(gr, window, list, list2, period, list3, list4, num, flag, (hoveredDotIndex < list.Count) ? hoveredDotIndex : -1);
 		}
 
 		/// <summary>
@@ -1107,7 +1127,7 @@ namespace Charting
 					double lowPrice = cashItems[num].Low;
 					int num4 = (int)curX;
 					int num5 = (int)Math.Round((num3 - lowPrice) / boxSize);
-					int num6 = (int)(curX + leftBorder) + barW / 2;
+					int num6 = (int)curX + barW / 2;
 					for (int i = 0; i < num5; i++)
 					{
 						// Box edges are computed in decimal so repeated subtraction of the box
@@ -1241,7 +1261,7 @@ namespace Charting
 							flag = flag2;
 						}
 						int num9 = (int)(curX + leftBorder);
-						if (MousePosition.X >= num9 && MousePosition.X <= num9 + barW)
+						if (!isNeedStopChecking && MousePosition.X >= num9 && MousePosition.X <= num9 + barW)
 						{
 							if (num4 - num6 > 0)
 							{
@@ -1669,14 +1689,15 @@ namespace Charting
 					graphicsPath.AddLine(num2 + scX - 5f, num3 + 3f, num2 + scX - 10f, num3);
 					graphicsPath.CloseFigure();
 					gr.FillPath(pocMarkerBrush, graphicsPath);
+					graphicsPath.Dispose();
 					gr.SmoothingMode = smoothingMode;
 				}
 				if (profileSettings.ValueArea != IChartSettings.ValueAreaType.None)
 				{
 					// Value-area bounds extend half a text height beyond the VAL and VAH prices,
 					// so they enclose the letter rows.
-					float num4 = (float)window.PriceScale.PriceToY(barProperties.ValueAreaLow) - height / 2f;
-					float num5 = (float)window.PriceScale.PriceToY(barProperties.ValueAreaHigh) + height / 2f;
+					float num4 = (float)window.PriceScale.PriceToY(barProperties.ValueAreaLow) + height / 2f;
+					float num5 = (float)window.PriceScale.PriceToY(barProperties.ValueAreaHigh) - height / 2f;
 					switch (profileSettings.ValueArea)
 					{
 						case IChartSettings.ValueAreaType.Vertical:
@@ -1697,7 +1718,8 @@ namespace Charting
 					if (profileSettings.ValueArea == IChartSettings.ValueAreaType.Horizontal || profileSettings.ValueArea == IChartSettings.ValueAreaType.ToNextProfile)
 					{
 						LinearGradientBrush linearGradientBrush = new LinearGradientBrush(new PointF(num2, num4), new PointF(num2 + scX, num4), vaGradientColor, Color.FromArgb(0, vaGradientColor));
-						gr.FillRectangle(linearGradientBrush, num2, num4, scX, num5 - num4);
+						gr.FillRectangle(linearGradientBrush, num2, num5, scX, num4 - num5);
+						linearGradientBrush.Dispose();
 					}
 				}
 				if (barProperties.SingleTradeLevels != null && barProperties.SingleTradeLevels.Count > 0)

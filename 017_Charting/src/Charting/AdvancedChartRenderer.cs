@@ -1155,7 +1155,7 @@ namespace Charting
                             isUp = currUp;
                         }
                         int barMiddle = (int)(curX + leftBorder);
-                        if (CursorLocation.X >= barMiddle && CursorLocation.X <= barMiddle + barW)
+                        if (!IsHoverSuppressed && CursorLocation.X >= barMiddle && CursorLocation.X <= barMiddle + barW)
                         {
                             if (openY - highY > 0)
                             {
