@@ -391,6 +391,7 @@ namespace Charting
 
             if (!ClipToRect(window.ClientRectangle, ref closeY, ref openY, ref highY, ref lowY))
             {
+                DisposePens(dojiPenScaled, downPen, upPen, downWickPen, upWickPen, alfaPen_Down, alfaPen_Up, white_Down, white_Up, white_Pen, body_BordersPen_Down, body_BordersPen_Up);
                 return;
             }
 
@@ -618,6 +619,16 @@ namespace Charting
                     }
                 }
             }
+
+            DisposePens(dojiPenScaled, downPen, upPen, downWickPen, upWickPen, alfaPen_Down, alfaPen_Up, white_Down, white_Up, white_Pen, body_BordersPen_Down, body_BordersPen_Up);
+        }
+
+        private static void DisposePens(params Pen[] pens)
+        {
+            foreach (Pen pen in pens)
+            {
+                pen?.Dispose();
+            }
         }
 
         private bool IsHovered(Rectangle barRect)
@@ -672,15 +683,18 @@ namespace Charting
             }
 
             bool isLastBarVisible = false;
+            hoveredDotIndex = -1;
             for (int i = priceData.Count - 1; i >= 0; i--)
             {
                 if (priceData[i].IsEmpty)
                 {
                     // A separator ends the current run. The collected points are drawn as their
                     // own curve so the line does not join across the gap.
-                    DrawLinePoints(gr, window, mainPoints, mainVolumePoints, dataPeriod, mainRects, mainDirections, dotWidth, isLastBarVisible, -1);
+                    DrawLinePoints(gr, window, mainPoints, mainVolumePoints, dataPeriod, mainRects, mainDirections, dotWidth, isLastBarVisible, hoveredDotIndex);
+                    hoveredDotIndex = -1;
                     mainPoints.Clear();
                     mainRects.Clear();
+                    mainDirections.Clear();
                 }
                 // The series' last bar (the newest bar of its store; Index is the bar's source
                 // index) is among the drawn bars: its dot is then drawn as the live one.
@@ -733,8 +747,8 @@ namespace Charting
                     mainVolumePoints.Add(new Point(barMiddle, volumeY));
                 }
 
-                // hoveredDotIndex indexes mainPoints in the current run. It is kept from earlier
-                // frames and reset to -1 only when hover is suppressed.
+                // hoveredDotIndex indexes mainPoints in the current run. It is reset to -1 at the
+                // start of each frame, at each run's end, and when hover is suppressed.
                 if (IsHovered(barMiddle, barW))
                 {
                     hoveredDotIndex = mainPoints.Count - 1;
@@ -1007,7 +1021,7 @@ namespace Charting
                     // Number of boxes between high and low. For example, high 105, low 100 and
                     // step 1 give 5 boxes.
                     int count = (int)Math.Round((highPrice - lowPrice) / step);
-                    int middle = (int)(curX + leftBorder) + (barW / 2);
+                    int middle = (int)curX + (barW / 2);
                     for (int j = 0; j < count; j++)
                     {
                         // Box edges are computed in decimal so repeated subtraction of the step
@@ -1605,6 +1619,7 @@ namespace Charting
                     trianglePath.AddLine(dX + scX - 5, Y + 3, dX + scX - 10, Y);
                     trianglePath.CloseFigure();
                     gr.FillPath(pocMarkerBrush, trianglePath);
+                    trianglePath.Dispose();
 
                     gr.SmoothingMode = sm;
                 }
@@ -1640,6 +1655,7 @@ namespace Charting
                     {
                         LinearGradientBrush v = new LinearGradientBrush(new PointF(dX, valueAreaY0), new PointF(dX + scX, valueAreaY0), valueAreaGradientColor, Color.FromArgb(0, valueAreaGradientColor));
                         gr.FillRectangle(v, dX, valueAreaY0, scX, valueAreaY1 - valueAreaY0);
+                        v.Dispose();
                     }
                 }
 
