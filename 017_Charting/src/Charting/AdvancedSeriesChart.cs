@@ -44,7 +44,7 @@ namespace Charting
 			set
 			{
 				this.mainWindow.SetZoomScale(value);
-				this.CheckAndSeti1(this.chartSeries.Count - 1, false);
+				this.CheckAndSeti1(this.chartSeries != null ? this.chartSeries.Count - 1 : 0, false);
 			}
 		}
 
