@@ -18,6 +18,7 @@ namespace Charting {
         public static void LoadSharedResources() {
             // The pen is cloned, presumably because its colour is changed below; the other pens
             // are changed in place through the theme's own objects.
+            rightArrowPen?.Dispose();
             rightArrowPen = (Pen)AppCore.ThemeProvider.ThemeManager().Theme.ChartVisualTrading_graySeparatorPen.Clone();
             borderBrush = AppCore.ThemeProvider.ThemeManager().Theme.Chart_BackgroundColorBrush;
             highPriorityPen = AppCore.ThemeProvider.ThemeManager().Theme.AlertScreen_ImportanceHigh_DefaultPen;
@@ -165,7 +166,7 @@ namespace Charting {
                 removeRect = Rectangle.Empty;
                 rightRect = Rectangle.Empty;
                 cancelRect = Rectangle.Empty;
-                debugRect = new Rectangle(padding2, y, bellRect.Right - padding2, height);
+                debugRect = new Rectangle(padding2, y, mainCaptionRect.Right - padding2, height);
             }
 
             // Hover over the grip or the bell together highlights both.
