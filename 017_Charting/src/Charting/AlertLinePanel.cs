@@ -198,7 +198,7 @@ namespace Charting
                 this.editRect = Rectangle.Empty;
                 this.separatorRect = Rectangle.Empty;
                 this.removeRect = Rectangle.Empty;
-                this.labelRect = new Rectangle(left, top, this.grabRect.Right - left, buttonSize);
+                this.labelRect = new Rectangle(left, top, this.bellRect.Right - left, buttonSize);
             }
             // The grip and bell share one brush, chosen by hovering anywhere over their combined
             // width, so they highlight together.
