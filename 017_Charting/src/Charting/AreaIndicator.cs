@@ -50,6 +50,7 @@ namespace Charting
                 gr.SmoothingMode = mode;
             }
 
+            pen.Dispose();
             gr.ResetClip();
         }
 
@@ -68,11 +69,13 @@ namespace Charting
             int middleX = window.ContentRectangle.Left + window.ContentRectangle.Width / 2;
             // The gradient spans from the topmost point to the bottom. It reuses the colours of
             // the current brush, so ThemeChanged must run first.
+            var oldBrush = _gradientBrush;
             _gradientBrush = new LinearGradientBrush(
                 new PointF(middleX, minY),
                 new PointF(middleX, screenY0),
-                _gradientBrush.LinearColors[0],
-                _gradientBrush.LinearColors[1]);
+                oldBrush.LinearColors[0],
+                oldBrush.LinearColors[1]);
+            oldBrush.Dispose();
 
             if (_gradientBrush != null)
             {
@@ -100,9 +103,11 @@ namespace Charting
         {
             base.ThemeChanged();
 
+            _pen?.Dispose();
             _pen = new Pen(ThemeProvider.ThemeManager().ApplicationColors.Chart_SolidPriceColor, 2);
             _startColor = Color.FromArgb(127, ThemeProvider.ThemeManager().ApplicationColors.Chart_SolidPriceColor);
             _endColor = Color.FromArgb(25, ThemeProvider.ThemeManager().ApplicationColors.Chart_SolidPriceColor);
+            _gradientBrush?.Dispose();
             _gradientBrush = new LinearGradientBrush(new Point(0, 0), new Point(1, 1), _startColor, _endColor);
         }
 
