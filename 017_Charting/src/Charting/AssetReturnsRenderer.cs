@@ -105,6 +105,7 @@ namespace Charting
 				positiveColor = value;
 				// Each color setter builds a new brush or pen at once, so Draw always paints with
 				// the current color.
+				positiveBrush?.Dispose();
 				positiveBrush = new SolidBrush(positiveColor);
 			}
 		}
@@ -118,6 +119,7 @@ namespace Charting
 			set
 			{
 				negativeColor = value;
+				negativeBrush?.Dispose();
 				negativeBrush = new SolidBrush(negativeColor);
 			}
 		}
@@ -131,6 +133,7 @@ namespace Charting
 			set
 			{
 				gridColor = value;
+				gridPen?.Dispose();
 				gridPen = new Pen(gridColor);
 			}
 		}
@@ -144,6 +147,7 @@ namespace Charting
 			set
 			{
 				headerFontColor = value;
+				headerFontBrush?.Dispose();
 				headerFontBrush = new SolidBrush(headerFontColor);
 			}
 		}
@@ -157,6 +161,7 @@ namespace Charting
 			set
 			{
 				headerGridColor = value;
+				headerGridPen?.Dispose();
 				headerGridPen = new Pen(headerGridColor);
 			}
 		}
@@ -179,19 +184,19 @@ namespace Charting
 				properties.Add(value);
 				value = new PropertyItem("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.GridColor", GridColor.ToArgb(), 2, "panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets")
 				{
-					Enabled = Visible,
+					Enabled = AssetReturnsVisible,
 					SortIndex = 5
 				};
 				properties.Add(value);
 				value = new PropertyItem("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.HeaderFontColor", HeaderFontColor.ToArgb(), 2, "panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets")
 				{
-					Enabled = Visible,
+					Enabled = AssetReturnsVisible,
 					SortIndex = 10
 				};
 				properties.Add(value);
 				value = new PropertyItem("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.HeaderGridColor", HeaderGridColor.ToArgb(), 2, "panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets")
 				{
-					Enabled = Visible,
+					Enabled = AssetReturnsVisible,
 					SortIndex = 15
 				};
 				properties.Add(value);
@@ -203,7 +208,7 @@ namespace Charting
 				{
 					ParentGroup = Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.SeparatorGroup"),
 					SortIndex = 20,
-					Enabled = Visible
+					Enabled = AssetReturnsVisible
 				};
 				properties.Add(value);
 				string text = "#2#" + Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.SeparatorGroup.AssetReturn");
@@ -402,6 +407,10 @@ namespace Charting
 		{
 			instrumentSeries = instrumentInfoSeries;
 			legendBrushes = legend;
+			foreach (Brush fadedBrush in fadedLegendBrushes.Values)
+			{
+				fadedBrush.Dispose();
+			}
 			fadedLegendBrushes.Clear();
 			foreach (KeyValuePair<Trading.Orders.IInstrument, Brush> item in legendBrushes)
 			{
@@ -417,6 +426,10 @@ namespace Charting
 		{
 			instrumentSeries = null;
 			legendBrushes = null;
+			foreach (Brush fadedBrush in fadedLegendBrushes.Values)
+			{
+				fadedBrush.Dispose();
+			}
 			fadedLegendBrushes.Clear();
 			maxInstrumentCount = 1;
 		}
