@@ -72,6 +72,7 @@ namespace Charting
                 }
             }
             gr.ResetClip();
+            pen.Dispose();
         }
 
         #region Fields
