@@ -138,8 +138,11 @@ namespace Charting
                     }
 
                     var x = this.GetX(i, j, widthCandle, distBetweenCandles, window);
-                    // A new brush is created for each bar and is never disposed here.
-                    gr.FillRectangle(new System.Drawing.SolidBrush(lineSeries.GetColor(j)), x, y, widthCandle, height);
+                    // A new brush is created for each bar and is disposed after the fill.
+                    using (var brush = new System.Drawing.SolidBrush(lineSeries.GetColor(j)))
+                    {
+                        gr.FillRectangle(brush, x, y, widthCandle, height);
+                    }
                 }
             }
         }
