@@ -98,7 +98,9 @@ namespace Charting {
 
         public SizeF TextSize {
             get {
-                return chart.CreateGraphics().MeasureString("...", textFont);
+                using (Graphics g = chart.CreateGraphics()) {
+                    return g.MeasureString("...", textFont);
+                }
             }
         }
         public CancellationToken CancelToken {
@@ -298,9 +300,15 @@ namespace Charting {
         /// </summary>
         public override void Dispose() {
             removeCashLoaded();
+            CancelUpdate();
             chartBars = null;
             cashSettings = null;
             cash = null;
+            backPen.Dispose();
+            backTextBrush.Dispose();
+            foreGridPen.Dispose();
+            foreTextBrush.Dispose();
+            headBackBrush.Dispose();
             base.Dispose();
         }
         /// <summary>
@@ -417,6 +425,7 @@ namespace Charting {
                         CellContent tc = func(info, mode, gr, r.Width, cashItemSerie);
                         if (tc.sb != null) {
                             gr.FillRectangle(tc.sb, r.X, r.Y, r.Width, r.Height);
+                            tc.sb.Dispose();
                         }
                         gr.DrawString(tc.text, textFont, backTextBrush, r, textFormat);
                     }
@@ -538,11 +547,11 @@ namespace Charting {
                     if (max != min) {
                         // The opacity is the color's alpha times the value's share of the range.
                         // Positive example: with alpha 200, a value of 50 and the range 0..100,
-                        // the result is 100. For values of 0 or below the share is inverted.
+                        // the result is 100. In two-colour rows, for values of 0 or below the share is inverted.
                         // Negative example: with a value of -50 and the range -200..0, 1 -
                         // (150/200) gives 0.25, which is an alpha of 50. The result is clamped to
                         // 0..255 because values can fall outside the range.
-                        int alpha = dvalue > 0 ? (int)Math.Round((double)color.A * ((dvalue - min) / (max - min)), 0) : (int)Math.Round((double)color.A * (1.0d - (dvalue - min) / (max - min)), 0);
+                        int alpha = dvalue > 0 || !mode2Color[mode].DoubleColor ? (int)Math.Round((double)color.A * ((dvalue - min) / (max - min)), 0) : (int)Math.Round((double)color.A * (1.0d - (dvalue - min) / (max - min)), 0);
                         if (alpha > 255) alpha = 255;
                         else if (alpha < 0) alpha = 0;
                         _tc.sb = new SolidBrush(Color.FromArgb(alpha, color));
@@ -612,13 +621,13 @@ namespace Charting {
                             value = info.AvgSellTotalSize();
                             break;
                         case VolumeMode.CustomTotalVolumePercent:
-                            value = info == null ? 0 : info.CustomTotalVolumePercent(CashItemSeries.Settings.CustomTotalAmount);
+                            value = info == null ? 0 : info.CustomTotalVolumePercent(RectangleHelper.ScaleAmount(cash, CashItemSeries.Settings.CustomTotalAmount, false));
                             break;
                         case VolumeMode.CustomBuyVolumePercent:
-                            value = info == null ? 0 : info.CustomBuyVolumePercent(CashItemSeries.Settings.CustomBuyAmount);
+                            value = info == null ? 0 : info.CustomBuyVolumePercent(RectangleHelper.ScaleAmount(cash, CashItemSeries.Settings.CustomBuyAmount, false));
                             break;
                         case VolumeMode.CustomSellVolumePercent:
-                            value = info == null ? 0 : info.CustomSellVolumePercent(CashItemSeries.Settings.CustomSellAmount);
+                            value = info == null ? 0 : info.CustomSellVolumePercent(RectangleHelper.ScaleAmount(cash, CashItemSeries.Settings.CustomSellAmount, false));
                             break;
                     }
                     // The first bar seeds both Min and Max with its value. Later bars only widen
@@ -651,12 +660,13 @@ namespace Charting {
         /// first bar's open time to the current time and observes tokenCalc.
         /// </summary>
         private void barCalc(object obj) {
-            if (chartBars == null) {
+            DepthSeries _chartBars = chartBars;
+            if (_chartBars == null) {
                 return;
             }
             CashAcked acked = getCashAcked();
             if (acked != null) {
-                acked.BarStatisticCalculated(chartBars, chartBars.GetOpenTime(0)
+                acked.BarStatisticCalculated(_chartBars, _chartBars.GetOpenTime(0)
                     ,Utils.CurrentTime().Ticks, tokenCalc, false);
             }
             // Clears the handle so that CancelUpdate does not abort a thread that has already
