@@ -48,7 +48,12 @@ namespace Charting
             var pen = new Pen(source.GetColor(ColorIndex), 2);
 
             var points = GetPoints(window);
-            if (points.Length == 0) return;
+            if (points.Length == 0)
+            {
+                pen.Dispose();
+                gr.ResetClip();
+                return;
+            }
 
             // The zero line is clamped into the content area, so a range entirely above or below
             // zero fills to the edge.
@@ -106,6 +111,7 @@ namespace Charting
             }
 
             gr.DrawLine(Pens.Red, Rectangle.Left, screenY0, Rectangle.Right, screenY0);
+            pen.Dispose();
             gr.ResetClip();
         }
 
@@ -131,6 +137,7 @@ namespace Charting
 
             if (lowest.Y > screenY)
             {
+                if (_gradientBrush != null) _gradientBrush.Dispose();
                 _gradientBrush = new LinearGradientBrush(lowest, new PointF(lowest.X, screenY), _startColor, _endColor);
                 if (_gradientBrush != null)
                 {
@@ -140,6 +147,7 @@ namespace Charting
             }
             else if (highest.Y < screenY)
             {
+                if (_gradientBrush != null) _gradientBrush.Dispose();
                 _gradientBrush = new LinearGradientBrush(highest, new PointF(highest.X, screenY), _startColor, _endColor);
                 if (_gradientBrush != null)
                 {
