@@ -418,17 +418,18 @@ namespace Charting
                 IndexEntry gap = null;
                 int barslen = 0;
 
-                // Continues numbering from the position after the last segment's bar.
-                if (segments.Count > 0)
-                    barslen = segments[segments.Count - 1].BarIndex + 1;
+                // Continues numbering from the position after the last mapped bar.
+                barslen = tindices.Count;
 
                 int chaIndex = currentItem.Count - 1;
                 // Assumes the series is not empty. On an empty series the indexer throws and the
                 // catch leaves the maps unchanged.
                 DepthInterval lastInterval = currentItem.GetIntervalBars()[currentItem.Count - 1];
-                // LastGap is the newest bar inside the range. Once the new bar has been appended
-                // it can be the same bar as lastInterval, in which case no hole is found.
-                var lastGap = LastGap();
+                // The previous bar is the last real bar already in indexMap, so a hole before the
+                // newly appended bar is found.
+                var lastGap = tindices.Count > 0 && tindices[tindices.Count - 1] >= 0
+                    ? currentItem.GetIntervalBars()[tindices[tindices.Count - 1]]
+                    : null;
 
                 if (settings.ShowEmptyBars)
                 {
@@ -975,8 +976,8 @@ namespace Charting
                             bar.Volume = GetVolume(index);
                             if (settings.BarVolumeMode == VolumeMode.BuySellVolume)
                             {
-                                bar.BuyVolume = GetVolumeForMode(index, VolumeMode.BaseBuyVolume);
-                                bar.SellVolume = GetVolumeForMode(index, VolumeMode.BaseSellVolume);
+                                bar.BuyVolume = GetVolumeForMode(GetIndex(index), VolumeMode.BaseBuyVolume);
+                                bar.SellVolume = GetVolumeForMode(GetIndex(index), VolumeMode.BaseSellVolume);
                             }
 
                             if (settings.ShowVolumeProfile)
@@ -1541,7 +1542,7 @@ namespace Charting
                 return;
             double volumedVar = 0;
 
-            int firstDataIndex = indexMap.Count > 0 ? indexMap[0] : -1;
+            int firstDataIndex = GetIndex(0, SearchMode.NextValid);
             switch (settings.ScalingBase)
             {
                 case PriceScalingFormat.PriceScalingFormatPrev:
@@ -1829,8 +1830,15 @@ namespace Charting
             // 0.0005, pips 0.0001 gives 5 steps and a final step of 0.0006.
             if (priceStep < settings.MinVolumeStep)
             {
-                int steps = (int) ((decimal) settings.MinVolumeStep / instrument.PipsSize);
-                priceStep += (double) (instrument.PipsSize * steps);
+                if (instrument == null)
+                {
+                    priceStep = (double) settings.MinVolumeStep;
+                }
+                else
+                {
+                    int steps = (int) ((decimal) settings.MinVolumeStep / instrument.PipsSize);
+                    priceStep += (double) (instrument.PipsSize * steps);
+                }
             }
 
             settings.EffectiveVolumeStep = priceStep;
@@ -2681,6 +2689,14 @@ namespace Charting
             }
 
             var oldcashdata = cashItem.Selection.WithInterval(sessionPrecision);
+            if (loadedItem != null)
+            {
+                var oldInf = GetDataProvider();
+                if (oldInf != null)
+                {
+                    oldInf.UnregisterProvider(this, loadedItem);
+                }
+            }
             loadedItem = cashItem.Owner.CreateBarSeries(cashItem.GetSymbol(), oldcashdata);
             if (!disposed && NeedsSubProfileVolume(settings))
             {
