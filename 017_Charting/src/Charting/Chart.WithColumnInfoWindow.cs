@@ -56,6 +56,8 @@ namespace Charting
             {
                 foreach (var key in keys)
                 {
+                    if (columns.ContainsKey(key))
+                        continue;
                     var item = new MultiLineItem();
                     item.ValueBrush = Color.Gray;
                     // Each column gets its own default font object; the Font setter later replaces
