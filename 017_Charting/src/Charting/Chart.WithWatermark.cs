@@ -43,6 +43,7 @@ namespace Charting
             set
             {
                 watermarkColor = value;
+                watermarkBrush?.Dispose();
                 watermarkBrush = new SolidBrush(value);
             }
             get
@@ -203,12 +204,14 @@ namespace Charting
 
 
             gr.DrawString(mainText, font, watermarkBrush, mainTextLocation);
+            var mainFontHeight = font.Height;
+            font.Dispose();
 
             if (String.IsNullOrEmpty(minorText))
                 return;
 
             // The minor text starts one font line below the main text.
-            var minorTextLocationY = mainTextLocation.Y + font.Height;
+            var minorTextLocationY = mainTextLocation.Y + mainFontHeight;
 
             // The minor font is 2.5 times smaller than the main font but never below 8 px; for 66
             // px that is 26.4 px.
@@ -220,6 +223,7 @@ namespace Charting
             if (fitMinorTextIntoOneLine(minorText, chartRect, minorTextSize))
             {
                 DrawMinorLine(gr, minorText, fontMinor, chartRect, ref minorTextLocationY);
+                fontMinor.Dispose();
                 return;
             }
 
@@ -231,9 +235,8 @@ namespace Charting
             {
                 foreach (var word in Enumerable.Reverse(words))
                 {
-                    // Replace removes every occurrence of the word, not just the last one, so
-                    // repeated words can disappear from partOne.
-                    partOne = partOne.Replace(word, String.Empty).TrimEnd();
+                    // Only the trailing occurrence of the word is cut from the end of partOne.
+                    partOne = partOne.Substring(0, partOne.Length - word.Length).TrimEnd(' ');
                     partTwo = (word + " " + partTwo).TrimEnd();
 
                     minorTextSize = gr.MeasureString(partOne, fontMinor).ToSize();
@@ -249,6 +252,7 @@ namespace Charting
                 {
                     DrawMinorLine(gr, partOne, fontMinor, chartRect, ref minorTextLocationY);
                     DrawMinorLine(gr, partTwo, fontMinor, chartRect, ref minorTextLocationY);
+                    fontMinor.Dispose();
                     return;
                 }
             }
@@ -260,6 +264,7 @@ namespace Charting
             do
             {
                 fontMinorSize = Math.Max(8, fontMinorSize - 0.5f);
+                fontMinor.Dispose();
                 fontMinor = new Font(ChartFonts.DefaultFamily, fontMinorSize, GraphicsUnit.Pixel);
                 minorTextSize = gr.MeasureString(minorText, fontMinor).ToSize();
             } while (fontMinorSize > 8 && !fitMinorTextIntoOneLine(minorText, chartRect, minorTextSize));
@@ -267,6 +272,7 @@ namespace Charting
             if (fitMinorTextIntoOneLine(minorText, chartRect, minorTextSize))
             {
                 DrawMinorLine(gr, minorText, fontMinor, chartRect, ref minorTextLocationY);
+                fontMinor.Dispose();
                 return;
             }
 
@@ -280,6 +286,7 @@ namespace Charting
 
             // Put second part of text.
             DrawMinorLine(gr, partTwo, fontMinor, chartRect, ref minorTextLocationY);
+            fontMinor.Dispose();
         }
 
         /// <summary>
@@ -298,11 +305,11 @@ namespace Charting
         /// <summary>
         /// The text fits when the spare width exceeds two average character widths. Example: a
         /// width of 300 with a 10-character text 250 px wide leaves 50 &gt; 2*25, so it fits. An
-        /// empty text would divide by zero.
+        /// empty text never fits.
         /// </summary>
         private static bool fitMinorTextIntoOneLine(string minorText, Rectangle chartRect, Size minorTextSize)
         {
-            return chartRect.Width - minorTextSize.Width > 2*(minorTextSize.Width/minorText.Length);
+            return minorText.Length > 0 && chartRect.Width - minorTextSize.Width > 2*(minorTextSize.Width/minorText.Length);
         }
 
         /// <summary>
@@ -328,7 +335,10 @@ namespace Charting
             var minWidth = Math.Min(newRect.Width, logo.Width);
             var minHeight = Math.Min(newRect.Height, logo.Height);
 
-            gr.DrawImage(logo, newRect, 0, 0, minWidth, minHeight, GraphicsUnit.Pixel, CreateAlphaAttributes(WatermarkColor.A));
+            using (var alphaAttributes = CreateAlphaAttributes(WatermarkColor.A))
+            {
+                gr.DrawImage(logo, newRect, 0, 0, minWidth, minHeight, GraphicsUnit.Pixel, alphaAttributes);
+            }
         }
 
         public override System.Collections.ArrayList Properties
