@@ -170,8 +170,7 @@ namespace Charting
 								ActionState iaca = GetAdvancedChartActionState(MenuItemFactory.Create(MenuItemKind.ChartScale, DragDirection.ResetZoom, true));
 								if (!chart.MainWindow.CanZoomIn && iaca.IsSelected)
 								{
-									ProcessAdvancedChartAction(MenuItemFactory.Create(MenuItemKind.ChartScale, DragDirection.ResetZoom, true));
-									ZoomInWasReset = true;
+									ZoomInWasReset = ProcessAdvancedChartAction(MenuItemFactory.Create(MenuItemKind.ResetChart, true, true), true);
 								}
 								retval = true;
 								break;
