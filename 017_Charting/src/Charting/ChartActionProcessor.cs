@@ -711,8 +711,8 @@ case CursorMode.OrderEntry:
 chart.TerminalScreens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }, { "toolBarType", (CursorMode)action.Details } });
 break;
 case CursorMode.PreviousCloseLine:
-// First needs a PreviousCloseLine in the price window. Without one it throws, and the empty catch
-// swallows the error.
+// First needs a PreviousCloseLine in the price window. Without one it throws, and the catch logs
+// the error.
 chartObject = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine);
 (chartObject as PreviousCloseLine).ShowPrevCloseLine = !(chartObject as PreviousCloseLine).ShowPrevCloseLine;
 break;
@@ -1061,8 +1061,9 @@ case Charting.ChartActionType.CancelOrder:
 break;
 }
 }
-catch
+catch (Exception ex)
 {
+Utils.LogException(ex);
 }
 finally
 {
@@ -2810,7 +2811,7 @@ Utils.LogException(ex);
 public void Dispose()
 {
 // Drops the chart reference. Later calls reach a null chart, and most cases then fail inside the
-// empty catch.
+// catch, which logs the error.
 chart = null;
 }
 
