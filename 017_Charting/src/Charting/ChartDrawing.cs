@@ -967,6 +967,7 @@ namespace Charting
             var matrix = new System.Drawing.Drawing2D.Matrix();
             matrix.RotateAt(angle, rotationPoint, System.Drawing.Drawing2D.MatrixOrder.Append);
             gr.Transform = matrix;
+            matrix.Dispose();
             const int paddingTB = 3;
             var m = gr.MeasureString(Text, font);
             var x = coords.X;
@@ -993,10 +994,11 @@ namespace Charting
                 brush = drawingTool.FillBrush;
             }
 
-            AppHost.AppContext2.GradientRectWithText(gr, bounds, 5, Text, brush, drawingTool.ForeColor, null, false,
-                    new StringFormat(), font, AppHost.TextAnchor.BackgroundIsColor | AppHost.TextAnchor.TextVCenter |
-                    AppHost.TextAnchor.TextHCenter | AppHost.TextAnchor.ApplyDrawingAngle, new Point(bounds.X + 3, bounds.Y + 2),
-                    TextRenderingHint.SingleBitPerPixelGridFit, 0);
+            using (var format = new StringFormat())
+                AppHost.AppContext2.GradientRectWithText(gr, bounds, 5, Text, brush, drawingTool.ForeColor, null, false,
+                        format, font, AppHost.TextAnchor.BackgroundIsColor | AppHost.TextAnchor.TextVCenter |
+                        AppHost.TextAnchor.TextHCenter | AppHost.TextAnchor.ApplyDrawingAngle, new Point(bounds.X + 3, bounds.Y + 2),
+                        TextRenderingHint.SingleBitPerPixelGridFit, 0);
 
             gr.Restore(state);
 
@@ -1279,7 +1281,7 @@ namespace Charting
             var v2 = Vector.CrossProduct(ab, ad);
             // A zero cross product counts as having either sign, so segments that only touch at an
             // end point or lie on the same line are treated as not crossing here and give null.
-            if (ValuesIsSameSign(v1, v2)) return null;
+            if (v1 == 0 && v2 == 0 || ValuesIsSameSign(v1, v2)) return null;
 
             var v3 = Vector.CrossProduct(cd, ca);
             var v4 = Vector.CrossProduct(cd, cb);
