@@ -82,7 +82,7 @@ namespace Charting
                 gp.AddRectangle(rect);
 
             //there is top or bottom clipping processing
-            else if (LocationY > wr.Bottom)
+            else if (LocationY >= wr.Bottom)
             {
                 // A price below the panel draws a box pinned 5 pixels above the bottom with a
                 // 5-pixel arrow tip pointing down toward the offscreen value.
@@ -124,8 +124,8 @@ namespace Charting
                 });
             }
 
-            // When LocationY equals wr.Bottom exactly, none of the three branches adds a figure,
-            // so nothing is filled or outlined.
+            // Every LocationY falls into one of the three branches, so one figure is always
+            // added before it is filled or outlined.
             gp.CloseFigure();
 
             if (br != null)
@@ -133,6 +133,8 @@ namespace Charting
 
             if (borderPen != null)
                 gr.DrawPath(borderPen, gp);
+
+            gp.Dispose();
 
             // Text needs the fill brush, because its colour comes from the fill colour.
             if (br != null && !String.IsNullOrEmpty(text))
@@ -150,6 +152,8 @@ namespace Charting
                     f,
                     textBrush,
                     rect, sf);
+
+                textBrush.Dispose();
             }
 
 
