@@ -113,6 +113,7 @@ namespace Charting {
             }
             set {
                 color = value;
+                this.brush?.Dispose();
                 this.brush = new System.Drawing.SolidBrush(color);
                 this.pen.Color = color;
             }
