@@ -32,7 +32,7 @@ namespace Charting
                         Overlay.Visible = true;
                         // Extends upward by HeaderHeight to cover the header. E.g. frame.Y=50,
                         // Height=300, HeaderHeight=20 gives Y=30, height 304.
-                        Overlay.Rectangle = new Rectangle(0, frame.Y - HeaderHeight, info.EndIndex, frame.Height + HeaderHeight - 12 - 4);
+                        Overlay.Rectangle = new Rectangle(0, frame.Y - HeaderHeight, frame.Width, frame.Height + HeaderHeight - 12 - 4);
                     }
                     else
                     {
