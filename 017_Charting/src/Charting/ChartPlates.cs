@@ -374,7 +374,7 @@ namespace Charting {
 
 			// While the more button is hovered, plate hover flags are not updated and the event is
 			// handled.
-			handled = isMoreHovered = moreButtonBounds.Contains(e.Location);
+			handled = isMoreHovered = HasHiddenPlates && moreButtonBounds.Contains(e.Location);
 			if (isMoreHovered) {
 				return true;
 			}
@@ -464,7 +464,7 @@ namespace Charting {
 		// Calls when monitor is left
 		//---------------------------------------------------------------------------------------------------------------------------
 		public override void ProcessMouseLeave(EventArgs e) {
-			base.ProcessMouseEnter(e);
+			base.ProcessMouseLeave(e);
 
 			// Reset all hovers
 			for (int i = 0; i < allPlates.Count; i++) {
