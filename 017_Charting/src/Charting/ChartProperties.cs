@@ -468,8 +468,8 @@ namespace Charting
 
 				DateTime dt = Utils.GetNow();
 				// Outside Fixed and Custom ranges the session date follows the clock, moving to
-				// 23:59:59 of today once the day number changes.
-				if (dt.Day != _sessionDate.Day)
+				// 23:59:59 of today once the date changes.
+				if (dt.Date != _sessionDate.Date)
 				{
 					_sessionDate = new DateTime(dt.Year, dt.Month, dt.Day, 23, 59, 59);
 				}
@@ -484,6 +484,11 @@ namespace Charting
 		public void ApplyPeriod(PeriodDesc descr)
 		{
 			DataCacheBase dataCache = (_chart != null && ((FutureChartManager)_chart).DataCache != null) ? ((FutureChartManager)_chart).DataCache : ServiceLocator.GetInstance().Session.DCache;
+
+			if (ServiceLocator.GetInstance().GetTradingSession() == null)
+			{
+				return;
+			}
 
 			DateTime startDate = ServiceLocator.GetInstance().GetTradingSession().GetSessionStart(SessionDate, dataCache, false);
 

@@ -358,7 +358,7 @@ namespace Charting
         // The base is stored as midnight, one second past 23:59:59, so subtracting one second
         // gives the day it belongs to. For example, a base of 00:00:00 on the 6th maps to the 5th,
         // and a clock reading on the 6th then triggers a move to 00:00:00 on the 7th.
-        if (now.Day != this.historyBaseDate.AddSeconds(-1.0).Day)
+        if (now.Date != this.historyBaseDate.AddSeconds(-1.0).Date)
           this.historyBaseDate = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59).AddSeconds(1.0);
         return this.historyBaseDate;
       }
