@@ -22,10 +22,10 @@ namespace Charting {
         }
 
         /// <summary>
-        /// Track pixels per bar over all bars plus the right margin. A value of exactly 1 means
-        /// there is no series or everything fits, and CalcScrollPosition then uses the whole track.
+        /// Track pixels per bar over all bars plus the right margin. It returns 1 when there is
+        /// no series or everything fits, and CalcScrollPosition then uses the whole track.
         /// For example, a track width of 501 with 400 bars plus 100 to the right gives 1.0, which
-        /// also takes the full-track path.
+        /// is still mapped bar by bar.
         /// </summary>
         private double PixelsPerBar {
             get {
@@ -88,7 +88,7 @@ namespace Charting {
                 return false;
             }
             double coeff = PixelsPerBar;
-            if (coeff == 1) {
+            if (Series.Count == 0 || chart.MainWindow.VisibleBarCount > Series.Count + chart.BarsToRight) {
                 rightX = trackRect.Right;
                 leftX = trackRect.Left;
             } else {
@@ -135,11 +135,11 @@ namespace Charting {
                 return chart.MainWindow.LastBar;
             }
             // A wheel notch of 120 scrolls about 1/30 of the scrollable bars, and at least one.
-            // Partial notches that round to 0 still move by +1, even when the delta is negative.
+            // Partial notches that round to 0 still move by one bar in the wheel's direction.
             int shift = (int)((Series.Count + chart.BarsToRight - chart.MainWindow.VisibleBarCount)/30d);
             int sh = (shift != 0 ? shift : 1)*delta/120;
             if (sh == 0) {
-                sh = 1;
+                sh = delta < 0 ? -1 : 1;
             }
             return chart.MainWindow.LastBar + sh;
         }
