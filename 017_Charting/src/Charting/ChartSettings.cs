@@ -370,6 +370,8 @@ namespace Charting
 
     public void ApplyHistoryInterval(ChartScale descr)
     {
+      if (AppContext.Instance.GetTradingServer() == null)
+        return;
       TradeHistory.DataCache2 target = this.instrument == null || ((CacheInstrument) this.instrument).DataCache == null ? UserSession.Current.DCache : ((CacheInstrument) this.instrument).DataCache;
       DateTime dateTime = AppContext.Instance.GetTradingServer().AdjustDate(this.HistoryStartDate, target, false);
       // When the server cannot adjust the start date, the previous from-date is readjusted
