@@ -162,9 +162,9 @@ namespace Charting
         /// <param name="offset">Смещение</param>
         private void EnsurePointCapacity(int offset)
         {
-            // A point is added only when every existing point is already fixed, and never the last
-            // allowed one. Example: MaxPointsCount 3, offset 2 gives no new point.
-            if (offset != tool.PointsCount || offset + 1 >= tool.MaxPointsCount)
+            // A point is added only when every existing point is already fixed, and never beyond
+            // the allowed count. Example: MaxPointsCount 3, offset 3 gives no new point.
+            if (offset != tool.PointsCount || offset >= tool.MaxPointsCount)
                 return;
             tool.AddPoints(1);
         }
