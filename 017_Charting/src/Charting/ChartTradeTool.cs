@@ -89,6 +89,7 @@ namespace Charting
 			Graphics graphics2 = Graphics.FromImage(ChartTradeTool.sellLabelImageFaded);
 			graphics2.DrawImage(ChartTradeTool.sellLabelImage, new Rectangle(0, 0, ChartTradeTool.sellLabelImage.Width, ChartTradeTool.sellLabelImage.Height), 0, 0, ChartTradeTool.sellLabelImage.Width, ChartTradeTool.sellLabelImage.Height, GraphicsUnit.Pixel, imageAttr);
 			graphics2.Dispose();
+			imageAttr.Dispose();
 			ChartTradeTool.moveCursor = ThemeProvider.ThemeManager().ThemePack.GetCursor(ThemeProvider.ThemeManager().ThemePack.Chart_BilletHoverCursor);
 			ChartTradeTool.sellBrushActive = ThemeProvider.ThemeManager().ThemePack.ChartVisualTrading_sellBackgroundActiveBrush;
 			ChartTradeTool.sellBrushEntered = ThemeProvider.ThemeManager().ThemePack.ChartVisualTrading_sellBackgroundDefaultBrush;
@@ -154,7 +155,7 @@ namespace Charting
 			double crossPrice = !isPLinQuoteCurrency ? ((DataCacheBusinessObject)order).DataCache.QuoteCrossRatesManager.GetCrossPrice(order.BaseCurrency.Exp2, order.GetTradingAccount().BaseCurrency, PriceSource.Default) : 1d;
             // A nonzero cross price stored on an open position replaces the live one. Zero means
             // none is stored.
-            if (order is OpenPosition miniOrder && miniOrder.requestQuoteCrossPrice != 0d)
+            if (!isPLinQuoteCurrency && order is OpenPosition miniOrder && miniOrder.requestQuoteCrossPrice != 0d)
             {
                 crossPrice = miniOrder.requestQuoteCrossPrice;
             }

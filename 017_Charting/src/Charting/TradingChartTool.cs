@@ -173,11 +173,11 @@ namespace Charting
             var assetBalance = loadProfitInQuoteCurrency && instrument != null && account != null
                                    ? account.GetAssetBalanceByName(instrument.Exp2)
                                    : null;
-            // A position's own nonzero cross-price coefficient wins; otherwise the coefficient is
-            // 1 in quote-currency mode, since no conversion is needed, or the order's cross rate
-            // to the account currency.
+            // The coefficient is 1 in quote-currency mode, since no conversion is needed.
+            // Otherwise a position's own nonzero cross-price coefficient wins over the order's
+            // cross rate to the account currency.
             double amountCalcCoef;
-            if (ordOrPos is PositionItem java && java.OpenCrossPrice != 0d)
+            if (!loadProfitInQuoteCurrency && ordOrPos is PositionItem java && java.OpenCrossPrice != 0d)
                 amountCalcCoef = java.OpenCrossPrice;
             else
                 amountCalcCoef = loadProfitInQuoteCurrency ? 1d : ordOrPos.GetCrossRate();
