@@ -29,6 +29,7 @@ namespace Charting
             set
             {
                 _BackColor = value;
+                _BackBrush?.Dispose();
                 _BackBrush = new SolidBrush(value);
             }
             get { return _BackColor; }
@@ -170,12 +171,14 @@ namespace Charting
             Point point = new Point(location.Width / 2 - size.Width / 2 + location.X, location.Height / 2 - size.Height / 2);
 
             gr.DrawString(mainText, font, _BackBrush, point);
+            int mainFontHeight = font.Height;
+            font.Dispose();
 
             if (string.IsNullOrEmpty(minorText))
                 return;
 
             // The description starts one font line below the symbol's top edge.
-            int rectPosX = point.Y + font.Height;
+            int rectPosX = point.Y + mainFontHeight;
 
             Font fontAdditionalText;
             // The description font is 1/2.5 of the symbol size but never under 8 px; e.g. 100 px
@@ -205,21 +208,20 @@ namespace Charting
                 {
                     foreach (string sign in strs.Reverse())
                     {
-                        // Replace removes every occurrence of the word, not only the last one, so
-                        // repeated words can vanish from the first line.
-                        text0 = text0.Replace(sign, string.Empty).TrimEnd();
+                        // Only the trailing occurrence of the word is removed from the first line.
+                        text0 = text0.Substring(0, Math.Max(0, text0.Length - sign.Length)).TrimEnd();
                         text1 = (sign + ' ' + text1).TrimEnd();
 
                         Size size1 = gr.MeasureString(text0, fontAdditionalText).ToSize();
 
-                        if (CorrectMinorTextByRect(text0, location, size1))
+                        if (text0.Length > 0 && CorrectMinorTextByRect(text0, location, size1))
                             break;
                     }
 
                     // The loop may end without a fit, so the split is measured again before it is
                     // used.
                     Size splitSize = gr.MeasureString(text0, fontAdditionalText).ToSize();
-                    if (CorrectMinorTextByRect(text0, location, splitSize))
+                    if (text0.Length > 0 && CorrectMinorTextByRect(text0, location, splitSize))
                     {
                         DrawAdditionalText(gr, text0, fontAdditionalText, location, ref rectPosX);
                         DrawAdditionalText(gr, text1, fontAdditionalText, location, ref rectPosX);
@@ -233,6 +235,7 @@ namespace Charting
             do
             {
                 size_change = Math.Max(8f, size_change - 0.5f);
+                fontAdditionalText.Dispose();
                 fontAdditionalText = new Font(ThemeProvider.FontName, size_change, GraphicsUnit.Pixel);
             }
             while (size_change > 8f && !CorrectMinorTextByRect(minorText, location, gr.MeasureString(minorText, fontAdditionalText).ToSize()));
