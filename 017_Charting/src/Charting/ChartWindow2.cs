@@ -398,9 +398,9 @@ namespace Charting
             Rectangle windowRect = ContentRectangle;
             // Each offset is the gap between the content edge and the tools edge.
             Rectangle toolsRect = DockLayoutManager.ArrangeDockables(windowRect, allTools);
-            toolsOffsetTop += windowRect.Top - toolsRect.Top;
+            toolsOffsetTop += toolsRect.Top - windowRect.Top;
             toolsOffsetBottom += windowRect.Bottom - toolsRect.Bottom;
-            toolsOffsetLeft += windowRect.Left - toolsRect.Left;
+            toolsOffsetLeft += toolsRect.Left - windowRect.Left;
             toolsOffsetRight += windowRect.Right - toolsRect.Right;
         }
 
