@@ -218,13 +218,12 @@ namespace Charting
         {
             if (!this.Visible || e.Button != MouseButtons.Left || !this.active)
             {
-                // Mouse up is forwarded to the base mouse-down handler on both paths.
-                return base.ProcessMouseDown(e);
+                return base.ProcessMouseUp(e);
             }
 
             e.CursorChanged = true;
 
-            return base.ProcessMouseDown(e);
+            return base.ProcessMouseUp(e);
         }
 
         /// <summary>
@@ -255,7 +254,7 @@ namespace Charting
         {
             // Shift-clicks are ignored here because Shift builds a range through mouse moves and
             // is committed on key up.
-            if (!this.Visible || e.Button != MouseButtons.Left || (Control.ModifierKeys & Keys.Shift) == Keys.Shift)
+            if (!this.Visible || e.Button != MouseButtons.Left || !this.active || (Control.ModifierKeys & Keys.Shift) == Keys.Shift)
             {
                 return base.ProcessMouseClick(e);
             }
@@ -347,6 +346,7 @@ namespace Charting
         {
             // The highlight colour is the theme's tool colour at alpha 128, so bars stay visible
             // beneath it.
+            this.brush?.Dispose();
             this.brush = new SolidBrush(Color.FromArgb(128, ThemeManager.Instance.ActiveTheme.Colors.Chart_ToolsDefaultColor));
         }
 
@@ -357,6 +357,7 @@ namespace Charting
         {
             this.advancedChart = null;
             this.Instrument = null;
+            this.brush?.Dispose();
             base.Dispose();
         }
 

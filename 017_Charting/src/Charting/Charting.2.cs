@@ -333,11 +333,11 @@ namespace Charting
                 || e.Button != MouseButtons.Left
                 || !IsEditing)
             {
-                return base.ProcessMouseDown(e);
+                return base.ProcessMouseUp(e);
             }
 
             e.AffinedHandled = true;
-            return base.ProcessMouseDown(e);
+            return base.ProcessMouseUp(e);
         }
 
         public override bool ProcessMouseDoubleClick(ChartMouseEventArgs e)
@@ -362,6 +362,7 @@ namespace Charting
         {
             if (!Visible
              || e.Button != MouseButtons.Left
+             || !IsEditing
              || (Control.ModifierKeys & Keys.Shift) == Keys.Shift
              || !advancedChart.MainWindow.ContentRectangle.Contains(e.Location))
             {
@@ -442,6 +443,11 @@ namespace Charting
         {
             // Highlight uses the theme tools color at alpha 128 (about half opacity) so the bars
             // stay visible underneath.
+            if (highlightBrush != null)
+            {
+                highlightBrush.Dispose();
+            }
+
             highlightBrush =
               new SolidBrush(
                  Color.FromArgb(
@@ -453,6 +459,12 @@ namespace Charting
         {
             advancedChart = null;
             instrumentInfo = null;
+            if (highlightBrush != null)
+            {
+                highlightBrush.Dispose();
+                highlightBrush = null;
+            }
+
             base.Dispose();
         }
 

@@ -964,10 +964,10 @@ namespace Charting
         public override bool ProcessMouseUp(ChartHitMouseEventArgs e)
         {
             if (displayVariants == DisplayVariant.Hidden || e.Button != System.Windows.Forms.MouseButtons.Left || !this.Visible)
-                return base.ProcessMouseDown(e);
+                return base.ProcessMouseUp(e);
 
             nm_mousePosition = DragState.Chart;
-            return base.ProcessMouseDown(e);
+            return base.ProcessMouseUp(e);
         }
 
         /// <include file='doc\TAInfoWindow.uex' path='docs/doc[@for="TAInfoWindow.ProcessMouseDoubleClick$1"]/*' />
