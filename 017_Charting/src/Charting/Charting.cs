@@ -57,10 +57,8 @@ namespace Charting
                         {
                             dayOfWeek = 7;
                         }
-                        // This offset is applied to DateTime.Today (local date), not to the
-                        // zone-adjusted midnight built above, so near midnight the two days can
-                        // differ.
-                        result = DateTime.Today.AddDays((double)(-dayOfWeek + 1));
+                        // This offset is applied to the zone-adjusted midnight built above.
+                        result = result.AddDays((double)(-dayOfWeek + 1));
                         break;
                     case DateTimePeriodType.LastWeek:
                         result = new DateTime(dcache.Year, dcache.Month, dcache.Day, 0, 0, 0);
@@ -71,7 +69,7 @@ namespace Charting
                         }
                         // Monday of the previous week: -dayOfWeek + 1 - 7. On a Wednesday (3) that
                         // is 9 days back.
-                        result = DateTime.Today.AddDays((double)(-dayOfWeek - 6));
+                        result = result.AddDays((double)(-dayOfWeek - 6));
                         break;
                     case DateTimePeriodType.CurrentMonth:
                         result = new DateTime(dcache.Year, dcache.Month, 1, 0, 0, 0);
@@ -332,8 +330,8 @@ namespace Charting
                 item.DecimalPlaces = 5;
                 item.MaxValue = 9.99999999E+08;
                 // This replaces the IsVisible set in the initializer, so the custom step shows
-                // when PriceStep is Custom even while the panel is hidden.
-                item.IsVisible = (this.priceStep == PriceStepMode.Custom);
+                // only when the panel is visible and PriceStep is Custom.
+                item.IsVisible = (this.visible && this.priceStep == PriceStepMode.Custom);
                 item.DefaultValue = 1;
                 item.JsonIndex = 8;
                 int pipsNumbersAfterDecimal;
