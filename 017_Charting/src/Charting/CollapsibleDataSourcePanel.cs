@@ -81,7 +81,8 @@ namespace Charting
                 // If the instrument cannot be applied, the panel is forced through the toggle
                 // without the hover check. When it is expanded, this collapses it and
                 // unsubscribes.
-                TryCollapse();
+                if (!IsCollapsed)
+                    TryCollapse();
                 return false;
             }
 
@@ -157,7 +158,7 @@ namespace Charting
         private void DrawExpanded(Graphics gr)
         {
             // Текст сворачивания
-            gr.DrawString(headerText, Font, textBrush, Bounds.X + 8, Bounds.Y + 8);
+            gr.DrawString(headerText, Font, textBrush, Bounds.X + 8, expandedBounds.Y + 5);
             // Изображение сворачивания
             gr.DrawImage(GetCollapseSourceRect(), expandedArrowBounds);
         }
@@ -200,14 +201,22 @@ namespace Charting
             base.ThemeChanged();
             var theme = ThemeManager.Instance.ActiveTheme;
             // All images are cloned, so this panel owns them and disposes them in Dispose.
+            collapsedArrow?.Dispose();
+            collapsedArrowHover?.Dispose();
+            expandedArrow?.Dispose();
+            expandedArrowHover?.Dispose();
+            expandedArrowDisabled?.Dispose();
             collapsedArrow = (Image)theme.GetBitmap("components.DataSource.16x16_arow_collapse_default.png", false).Clone();
             collapsedArrowHover = (Image)theme.GetBitmap("components.DataSource.16x16_arow_collapse_hover.png", false).Clone();
             expandedArrow = (Image)theme.GetBitmap("components.DataSource.16x16_arow_expand_default.png", false).Clone();
             expandedArrowHover = (Image)theme.GetBitmap("components.DataSource.16x16_arow_expand_hover.png", false).Clone();
             expandedArrowDisabled = (Image)theme.GetBitmap("components.DataSource.16x16_arow_expand_disabled.png", false).Clone();
 
-            // New brushes are created on each theme change. The previous ones are not disposed
+            // New brushes are created on each theme change. The previous ones are disposed
             // here.
+            hoveredBrush?.Dispose();
+            disabledBrush?.Dispose();
+            backgroundBrush?.Dispose();
             hoveredBrush = new SolidBrush(theme.Colors.DataSourceHoveredTextColor);
             disabledBrush = new SolidBrush(theme.Colors.DataSourceDisabledTextColor);
             backgroundBrush = new SolidBrush(theme.Colors.DataSourceBackGroundColor);
