@@ -186,9 +186,10 @@ namespace Charting
             ChartIndicator drawItemPointsIndicator = indicator as ChartIndicator;
             if(drawItemPointsIndicator == null)
                 return;
-            // The old chart link is handed to the new indicator before it replaces cob, then the
+            // The old chart link, if any, is handed to the new indicator before it replaces cob, then the
             // host is set on it again.
-            indicator.MainChart = cob.MainChart;
+            if (cob != null)
+                indicator.MainChart = cob.MainChart;
             cob = drawItemPointsIndicator;
             cob.MainChart = (ChartHost) cne;
 
