@@ -107,7 +107,7 @@ namespace Charting
             // A negative index means no candle was found near the cursor, so nothing is drawn.
             int i = (int)Math.Round(window.Scale.FindNearestCandle(window.Scale.XToValue(scx)));
 
-            if (i < 0) return;
+            if (i < 0) { gr.ResetClip(); return; }
 
             var income = DataProvider.GetValue(i, 1);
             var volume = DataProvider.GetValue(i, 2);
@@ -119,9 +119,9 @@ namespace Charting
             // that is, over the filled area. Above both it is always skipped. Below both it is
             // skipped only when UseColor is set.
             if (scy < valueY && scy < mainValueY)
-                return;
+            { gr.ResetClip(); return; }
             else if (UseColor && (scy > valueY && scy > mainValueY))
-                return;
+            { gr.ResetClip(); return; }
             string date = FormatSeriesValue(3, DataProvider.GetValue(i, 3));
             string valueAbsolute = FormatSeriesValue(1, income);
             // The lots suffix is added only when the app settings report forex.
@@ -166,7 +166,7 @@ namespace Charting
             // The balloon is centred on the point and sits 9 pixels above it.
             var crosshair = new Rectangle(valueX - crosshairW / 2, valueY - crosshairH - 9, crosshairW, crosshairH);
             // Without boundToCandle, the first point never gets a tooltip.
-            if (!boundToCandle && i == 0) return;
+            if (!boundToCandle && i == 0) { gr.ResetClip(); return; }
 
             var oldSmoothingMode = gr.SmoothingMode;
             gr.SmoothingMode = SmoothingMode.HighQuality;
@@ -242,6 +242,7 @@ namespace Charting
             path.CloseFigure();
 
             gr.FillPath(FillBrush, path);
+            path.Dispose();
 
             // The padding is stripped first, then the text is indented 10 more pixels.
             crosshair.X += padding;
