@@ -120,7 +120,7 @@ namespace Charting
                     DrawIcon(gr, iconRectangle, clientRectangle, isHovered);
                     if (isSelected)
                     {
-                        Rectangle infoWindowClientRectangle = new Rectangle(x, clientRectangle.Top, clientRectangle.Right - x, iconRectangle.Top);
+                        Rectangle infoWindowClientRectangle = new Rectangle(x, clientRectangle.Top, clientRectangle.Right - x, iconRectangle.Top - clientRectangle.Top);
                         bka = bar.Time;
                         DrawInfoWindow(gr, infoWindowClientRectangle, entry.Value);
                         noneSelected = false;
