@@ -47,7 +47,7 @@ namespace Charting
             menuRect = Rectangle.Empty;
             var xscaleHeight = GetXScaleHeight(windowsContainer);
             var priceScaleLayoutInfo = GetPriceScaleLayoutInfo(gr);
-            layoutArea = new Rectangle(priceScaleLayoutInfo.epp, windowsContainer.fvs.X,
+            layoutArea = new Rectangle(priceScaleLayoutInfo.epp, windowsContainer.fvs.Y,
                                 windowsContainer.fvs.Width - priceScaleLayoutInfo.epo - priceScaleLayoutInfo.epp, xscaleHeight);
             // Hit-test maps are rebuilt during drawing, so hover lookups only see what the last
             // frame drew.
@@ -192,7 +192,8 @@ namespace Charting
 		private void DrawMenuArrow(Graphics gr, int buttonCenter, int topPoint, bool isUp)
 		{
 			var num = 4;
-			var path = new GraphicsPath();
+			using (var path = new GraphicsPath())
+			{
 			if (isUp)
 			{
 				path.AddLine(buttonCenter - num, topPoint, buttonCenter + num, topPoint);
@@ -206,6 +207,7 @@ namespace Charting
 			}
 
 			gr.FillPath(defaultBrush, path);
+			}
 		}
 
 		public override bool ProcessMouseDown(ChartMouseEventArgs e)
@@ -328,6 +330,10 @@ namespace Charting
         {
             draggerImage = AppCore.ThemeProvider.ThemeManager().__n80f9cd063983ebe8384d12d0.GetBitmap("b_toolbar.dragger_vertical.png", false);
             menuTriangleImage = AppCore.ThemeProvider.ThemeManager().__n80f9cd063983ebe8384d12d0.GetBitmap("h_chart.new_toolbar.menu_triangle.png", false);
+            activeHoverBrush?.Dispose();
+            activeDefaultBrush?.Dispose();
+            hoverBrush?.Dispose();
+            defaultBrush?.Dispose();
             activeHoverBrush = new SolidBrush(AppCore.ThemeProvider.ThemeManager().__n80f9cd063983ebe8384d12d0.DrawingToolBar_ActiveHoverButtonBackgroundColor);
             activeDefaultBrush = new SolidBrush(AppCore.ThemeProvider.ThemeManager().__n80f9cd063983ebe8384d12d0.DrawingToolBar_ActiveDefaultButtonBackgroundColor);
             hoverBrush = new SolidBrush(AppCore.ThemeProvider.ThemeManager().__n80f9cd063983ebe8384d12d0.DrawingToolBar_HoverButtonBackgroundColor);

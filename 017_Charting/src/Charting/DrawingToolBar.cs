@@ -101,7 +101,7 @@ namespace Charting
 
             // The toolbar is confined to the plot area between the price scales and above the time
             // scale.
-            _drawingRectangle = new Rectangle(advChartPriceScaleLayout.PriceScaleWidth, windowsContainer.LayoutRect.Location.X, windowsContainer.LayoutRect.Width - advChartPriceScaleLayout.LeftAxisWidth - advChartPriceScaleLayout.PriceScaleWidth, xAxisHeight);
+            _drawingRectangle = new Rectangle(advChartPriceScaleLayout.PriceScaleWidth, windowsContainer.LayoutRect.Location.Y, windowsContainer.LayoutRect.Width - advChartPriceScaleLayout.LeftAxisWidth - advChartPriceScaleLayout.PriceScaleWidth, xAxisHeight);
 
             // Cleared before the inactive check so a hidden toolbar leaves no stale hit areas.
             _availableButtons.Clear();
@@ -275,6 +275,7 @@ namespace Charting
             }
 
             gr.FillPath(_defaultBrush, menuTriangle);
+            menuTriangle.Dispose();
         }
 
         public override bool ProcessMouseDown(ChartHitMouseEventArgs e)
