@@ -13,7 +13,7 @@ namespace Charting
         {
             // A single point would divide by zero, since the spacing is the width over the gaps,
             // Count - 1.
-            if (Series == null || Series.Count == 1)
+            if (Series == null || Series.Count <= 1)
             {
                 return;
             }
