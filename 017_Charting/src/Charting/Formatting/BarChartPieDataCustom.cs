@@ -25,10 +25,10 @@ namespace Charting.Formatting
         /// </summary>
         public override System.Drawing.Color GetColor(int level)
         {
-            // The multiplication is unchecked int arithmetic and may wrap; FromArgb takes the
-            // result, alpha byte included, as it stands.
+            // The multiplication is unchecked int arithmetic and may wrap; the colour is taken from
+            // the result with its alpha byte forced to opaque.
             if (level >= _Colors.Count)
-                return System.Drawing.Color.FromArgb(123413124 * level * 75100);
+                return System.Drawing.Color.FromArgb(255, System.Drawing.Color.FromArgb(123413124 * level * 75100));
             return _Colors[level];
         }
 
@@ -181,9 +181,8 @@ namespace Charting.Formatting
         {
             base.AppendMissingValues(serie);
             TextSeries pieDataItem = serie as TextSeries;
-            // If the source has fewer labels than this series, the negative count makes GetRange
-            // throw.
-            if (pieDataItem != null)
+            // If the source has no more labels than this series, nothing is added.
+            if (pieDataItem != null && pieDataItem.labels.Count > labels.Count)
                 labels.AddRange(pieDataItem.labels.GetRange(labels.Count, pieDataItem.labels.Count - labels.Count));
         }
     }
