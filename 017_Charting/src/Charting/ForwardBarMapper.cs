@@ -13,7 +13,7 @@ namespace Charting
             // Subtracting 0.5 puts bar centres on whole indices, and rounding to 7 places absorbs
             // floating error so a centre maps exactly. E.g. X 0, width 10, offset 0, x 25 gives
             // 2.0, bar 2.
-            double d = Math.Round((x - c.X) / ChartState2.BarWidth - ChartState2.BarOffset - 0.5, 7);
+            double d = Math.Round((x - c.X) / ChartState2.BarWidth + ChartState2.BarOffset - 0.5, 7);
             int e = (int)d;
             if (e < 0 || e >= PriceMatrix.Count)
             {
