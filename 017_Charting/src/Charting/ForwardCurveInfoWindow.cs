@@ -16,6 +16,8 @@ namespace Charting
 
         private IInfoWindowDataProvider _dataProvider;
 
+        private Font _ownedBoldFont;
+
         /// <summary> Provides info window specific data (displaying them) </summary>
         public ForwardCurveInfoWindow(ChartWindow2 window, IInfoWindowDataProvider dataProvider) : base(window)
         {
@@ -38,6 +40,8 @@ namespace Charting
         {
             _dataProvider = null;
             base.Dispose();
+            _ownedBoldFont?.Dispose();
+            _ownedBoldFont = null;
         }
 
         /// <summary>
@@ -61,9 +65,11 @@ namespace Charting
                     return;
                 }
                 _chartFont = value;
-                // A bold copy is created on every set and the previous font objects are not
-                // disposed here.
-                _chartBoldFont = new Font(value, FontStyle.Bold);
+                // A bold copy is created on every set; the previous copy made here is
+                // disposed.
+                _ownedBoldFont?.Dispose();
+                _ownedBoldFont = new Font(value, FontStyle.Bold);
+                _chartBoldFont = _ownedBoldFont;
                 foreach (string key in _itemsContent.Keys)
                 {
                     _itemsContent[key].Font = _chartFont;
