@@ -86,6 +86,7 @@ namespace Charting {
                 gr.SmoothingMode = mode;
             }
             gr.DrawLine(Pens.Red, Rectangle.Left, y, Rectangle.Right, y);
+            p.Dispose();
             gr.ResetClip();
         }
         void GradientFillAndDrawLines(Graphics gr, ChartWindow window, List<PointF> points, System.Drawing.Pen pen, int screenY) {
@@ -99,11 +100,13 @@ namespace Charting {
             // entirely below the baseline fades from that extreme toward zero, and one above from
             // its highest point.
             if (topPoint.Y > screenY) {
+                GradientBrush?.Dispose();
                 GradientBrush = new LinearGradientBrush(topPoint, new PointF(topPoint.X, screenY), GradientStartColor, GradientEndColor);
                 if (GradientBrush != null)
                     gr.FillPolygon(GradientBrush, points.ToArray());
             }
             else if (bottomPoint.Y < screenY) {
+                GradientBrush?.Dispose();
                 GradientBrush = new LinearGradientBrush(bottomPoint, new PointF(bottomPoint.X, screenY), GradientStartColor, GradientEndColor);
                 if (GradientBrush != null)
                     gr.FillPolygon(GradientBrush, points.ToArray());

@@ -31,6 +31,7 @@ namespace Charting {
                 this.GradientFillAndDrawLines(gr, window, points.ToList(), p);
                 gr.SmoothingMode = mode;
             }
+            p.Dispose();
             gr.ResetClip();
         }
         /// <summary>
@@ -45,7 +46,9 @@ namespace Charting {
             int centerX = window.ClientRectangle.Left + window.ClientRectangle.Width / 2;
             // The gradient runs vertically from the highest point to the bottom and reuses the
             // colours of the previous brush. Its X is fixed at the centre, so only Y varies.
-            GradientBrush = new LinearGradientBrush(new PointF(centerX, minY), new PointF(centerX, bottomY), GradientBrush.LinearColors[0], GradientBrush.LinearColors[1]);
+            var oldBrush = GradientBrush;
+            GradientBrush = new LinearGradientBrush(new PointF(centerX, minY), new PointF(centerX, bottomY), oldBrush.LinearColors[0], oldBrush.LinearColors[1]);
+            oldBrush.Dispose();
             if (GradientBrush != null) {
                 gr.FillPolygon(GradientBrush, points.ToArray());
             }
@@ -64,10 +67,14 @@ namespace Charting {
         /// </summary>
         public override void ThemeChanged() {
             base.ThemeChanged();
+            if (this.LinePen != null)
+                this.LinePen.Dispose();
             this.LinePen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor, 2);
             // The fill fades from alpha 127 down to 25 in the price colour.
             this.GradientStartColor = Color.FromArgb(127, ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor);
             this.GradientEndColor = Color.FromArgb(25, ThemeManager.Instance.ActiveTheme.Colors.Chart_SolidPriceColor);
+            if (this.GradientBrush != null)
+                this.GradientBrush.Dispose();
             this.GradientBrush = new LinearGradientBrush(new Point(), new Point(1, 1), this.GradientStartColor, this.GradientEndColor);
         }
         #endregion
