@@ -125,7 +125,9 @@ namespace Charting
             set
             {
                 // The line pen is always rebuilt with width 2; the fill brush uses the same color.
+                drawing.dhx?.Dispose();
                 drawing.dhx = new Pen( value, 2 );
+                fillBrush?.Dispose();
                 fillBrush = new SolidBrush( value );
             }
         }
