@@ -138,6 +138,7 @@ namespace Charting {
 		/// through callBack.
 		/// </summary>
 		public override void ThemeChanged() {
+			DisposeDrawingObjects();
 			highLowBrush = new SolidBrush(ThemeProvider.ThemeManager().ActiveTheme.Chart_HighLow);
 			highLowPen = new Pen(ThemeProvider.ThemeManager().ActiveTheme.Chart_HighLow);
 			Utils.lineType2Pen(highLowPen, highLowLineStyle);
@@ -490,7 +491,7 @@ namespace Charting {
 				num = 179;
 			}
 
-			StringFormat stringFormat = new StringFormat();
+			using (StringFormat stringFormat = new StringFormat()) {
 			stringFormat.Alignment = StringAlignment.Center;
 			stringFormat.LineAlignment = StringAlignment.Center;
 			highLowBrush.Color = Color.FromArgb(num, (int)highLowBrush.Color.R, (int)highLowBrush.Color.G, (int)highLowBrush.Color.B);
@@ -530,6 +531,7 @@ namespace Charting {
 					break;
 				}
 			}
+			}
 		}
 
 		/// <summary>
@@ -560,8 +562,8 @@ namespace Charting {
 
 		/// <summary>
 		/// Returns the day range in the units of the active display mode, so autoscale compares it
-		/// with the other series on the same scale. It always reports success, even when the day
-		/// values are unknown.
+		/// with the other series on the same scale. It reports failure when either day value is
+		/// unknown (-1 or NaN).
 		/// </summary>
 		public override bool FindMinMax(out double min, out double max, ChartWindow2 window) {
 			switch (parentChart.ScaleSettings.DisplayMode) {
@@ -583,12 +585,24 @@ namespace Charting {
 					break;
 			}
 
-			return true;
+			return parentChart.DayHighLow.Low != -1 && !double.IsNaN(parentChart.DayHighLow.Low) && parentChart.DayHighLow.High != -1 && !double.IsNaN(parentChart.DayHighLow.High);
 		}
 
 		public override void Dispose() {
+			DisposeDrawingObjects();
 			parentChart = null;
 			base.Dispose();
+		}
+
+		private void DisposeDrawingObjects() {
+			if (highLowBrush != null) highLowBrush.Dispose();
+			if (highLowPen != null) highLowPen.Dispose();
+			if (prevCloseBrush != null) prevCloseBrush.Dispose();
+			if (prevClosePen != null) prevClosePen.Dispose();
+			if (settlementBrush != null) settlementBrush.Dispose();
+			if (settlementPen != null) settlementPen.Dispose();
+			if (prevSettlementBrush != null) prevSettlementBrush.Dispose();
+			if (prevSettlementPen != null) prevSettlementPen.Dispose();
 		}
 
 		/// <summary>
@@ -668,6 +682,8 @@ namespace Charting {
 		public override void callBack(ArrayList properties) {
 			DynProperty propertyByName = DynProperty.FindProperty(properties, "ShowHighLow");
 			if (propertyByName != null && propertyByName.Value is LineStyle) {
+				highLowBrush.Dispose();
+				highLowPen.Dispose();
 				highLowBrush = new SolidBrush(((LineStyle)propertyByName.Value).Color);
 				highLowLineStyle = ((LineStyle)propertyByName.Value).LineType;
 				highLowLineWidth = ((LineStyle)propertyByName.Value).Width;
@@ -677,6 +693,8 @@ namespace Charting {
             
 			propertyByName = DynProperty.FindProperty(properties, "ShowPrevCloseLine");
 			if (propertyByName != null && propertyByName.Value is LineStyle) {
+				prevCloseBrush.Dispose();
+				prevClosePen.Dispose();
 				prevCloseBrush = new SolidBrush(((LineStyle)propertyByName.Value).Color);
 				prevCloseLineStyle = ((LineStyle)propertyByName.Value).LineType;
 				prevCloseLineWidth = ((LineStyle)propertyByName.Value).Width;
@@ -686,6 +704,8 @@ namespace Charting {
 
 			propertyByName = DynProperty.FindProperty(properties, "ShowSettlementPrice");
 			if (propertyByName != null && propertyByName.Value is LineStyle) {
+				settlementBrush.Dispose();
+				settlementPen.Dispose();
 				settlementBrush = new SolidBrush(((LineStyle)propertyByName.Value).Color);
 				settlementLineStyle = ((LineStyle)propertyByName.Value).LineType;
 				settlementLineWidth = ((LineStyle)propertyByName.Value).Width;
@@ -695,6 +715,8 @@ namespace Charting {
 
 			propertyByName = DynProperty.FindProperty(properties, "ShowPrevSettlementPrice");
 			if (propertyByName != null && propertyByName.Value is LineStyle) {
+				prevSettlementBrush.Dispose();
+				prevSettlementPen.Dispose();
 				prevSettlementBrush = new SolidBrush(((LineStyle)propertyByName.Value).Color);
 				prevSettlementLineStyle = ((LineStyle)propertyByName.Value).LineType;
 				prevSettlementLineWidth = ((LineStyle)propertyByName.Value).Width;

@@ -143,6 +143,7 @@ namespace Charting {
         ///     当换肤时，部分所用样式发生改变，需要重设，以适应新皮肤。
         /// </summary>
         public override void ThemeChanged() {
+            this.DisposeDrawingObjects();
             // 设置最高价/最低价画笔。
             this.highLowBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_HighLow);
             this.highLowPen = new Pen(ThemeManager.Instance.ActiveTheme.Colors.Chart_HighLow);
@@ -638,6 +639,7 @@ namespace Charting {
                     break;
                 }
             }
+            format.Dispose();
         }
         /// <summary>
         ///     判断指定坐标是否位于标签内，并记录鼠标是否悬停在最高/最低价标签上。
@@ -676,8 +678,8 @@ namespace Charting {
         /// <param name="max">最大值。</param>
         /// <param name="window">图表窗口。</param>
         public override bool FindMinMax(out double min, out double max, ChartWindow window) {
-            // Returns the renderer's price range in the current axis units. It always reports
-            // success, even when the range is the -1 or NaN sentinel.
+            // Returns the renderer's price range in the current axis units. It reports failure
+            // while either bound is still the -1 or NaN sentinel.
             switch (this.chart.ScaleSettings.ScaleType) {
                 case DataMode.Price: {
                     min = this.chart.Renderer.MinPrice;
@@ -700,7 +702,7 @@ namespace Charting {
                     break;
                 }
             }
-            return true;
+            return this.chart.Renderer.MinPrice != -1 && !double.IsNaN(this.chart.Renderer.MinPrice) && this.chart.Renderer.MaxPrice != -1 && !double.IsNaN(this.chart.Renderer.MaxPrice);
         }
         /// <summary>
         ///     释放对象。
@@ -709,7 +711,19 @@ namespace Charting {
             // The chart is released here. Anything that reads this.chart, including Visible and
             // the Show properties, must not run afterwards.
             this.chart = null;
+            this.DisposeDrawingObjects();
             base.Dispose();
+        }
+
+        private void DisposeDrawingObjects() {
+            if (this.highLowBrush != null) this.highLowBrush.Dispose();
+            if (this.highLowPen != null) this.highLowPen.Dispose();
+            if (this.prevCloseBrush != null) this.prevCloseBrush.Dispose();
+            if (this.prevClosePen != null) this.prevClosePen.Dispose();
+            if (this.settlementBrush != null) this.settlementBrush.Dispose();
+            if (this.settlementPen != null) this.settlementPen.Dispose();
+            if (this.prevSettlementBrush != null) this.prevSettlementBrush.Dispose();
+            if (this.prevSettlementPen != null) this.prevSettlementPen.Dispose();
         }
         /// <summary>
         ///     指定属性面板要显示的内容。
@@ -802,6 +816,8 @@ namespace Charting {
             // current style is kept.
             PropertyItem property = PropertyItem.Find(properties, "ShowHighLow");
             if (property != null && property.Value is LineStyle) {
+                this.highLowBrush.Dispose();
+                this.highLowPen.Dispose();
                 this.highLowBrush = new SolidBrush(((LineStyle)property.Value).lineColor);
                 this.highLowDashStyle = ((LineStyle)property.Value).dashStyle;
                 this.highLowLineWidth = ((LineStyle)property.Value).width;
@@ -815,6 +831,8 @@ namespace Charting {
             #region 昨收
             property = PropertyItem.Find(properties, "ShowPrevCloseLine");
             if (property != null && property.Value is LineStyle) {
+                this.prevCloseBrush.Dispose();
+                this.prevClosePen.Dispose();
                 this.prevCloseBrush = new SolidBrush(((LineStyle)property.Value).lineColor);
                 this.prevCloseDashStyle = ((LineStyle)property.Value).dashStyle;
                 this.prevCloseLineWidth = ((LineStyle)property.Value).width;
@@ -826,6 +844,8 @@ namespace Charting {
             #region 结算价
             property = PropertyItem.Find(properties, "ShowSettlementPrice");
             if (property != null && property.Value is LineStyle) {
+                this.settlementBrush.Dispose();
+                this.settlementPen.Dispose();
                 this.settlementBrush = new SolidBrush(((LineStyle)property.Value).lineColor);
                 this.settlementDashStyle = ((LineStyle)property.Value).dashStyle;
                 this.settlementLineWidth = ((LineStyle)property.Value).width;
@@ -839,6 +859,8 @@ namespace Charting {
             #region 昨结价
             property = PropertyItem.Find(properties, "ShowPrevSettlementPrice");
             if (property != null && property.Value is LineStyle) {
+                this.prevSettlementBrush.Dispose();
+                this.prevSettlementPen.Dispose();
                 this.prevSettlementBrush = new SolidBrush(((LineStyle)property.Value).lineColor);
                 this.prevSettlementDashStyle = ((LineStyle)property.Value).dashStyle;
                 this.prevSettlementLineWidth = ((LineStyle)property.Value).width;
