@@ -119,7 +119,7 @@ namespace Charting
             DateTime endHistoryTime = new DateTime(chartBox.CashSeriesMain.DataObtainedAt - GetLoadRange(chartBox.Model.TimeFrame, chartBox.CashSeriesMain.DataObtainedAt - chartBox.CashSeriesMain.DataStartedAt, context), DateTimeKind.Utc);
 
             cashItemsObtainParameters.EndTime = endHistoryTime.Ticks;
-            cashItemsObtainParameters.BarsToObtain = chartBox.CashSeriesMain.DataObtainedAt;
+            cashItemsObtainParameters.BarsToObtain = pendingBarCount;
 
             chartBox.CashItemsLoader.GetMainInstrumentHistory(chartBox.Model.MainCashSeriesFromServer?.InstrumentDescription, chartBox.CurrentData.GetXPosition(), 0, null, false, cashItemsObtainParameters);
 
@@ -390,6 +390,7 @@ namespace Charting
         {
             // Unhooks the resize handler so the chart no longer calls into this object; the
             // indicator stays in the chart's controls.
+            CancelLoadThread();
             if (chartBox != null)
             {
                 chartBox.Resize -= OnResizeChart;
