@@ -252,7 +252,7 @@ namespace Charting
                     iSeriesIndices[ i ] = c;
                     c--;
 
-                    if ( c < 0 )
+                    if ( iSeriesIndices[ i ] < 0 )
                     {
                         iSeriesIndices[ i ] = -1;
                     }
@@ -279,7 +279,8 @@ namespace Charting
                     parentSeries.GetSeriesIndex( i, SearchMode.Exact );
                     long dParent = (long)parentSeries.GetValue( i, 0 );
 
-                    long dCurrent = (long)CashItem[ c, 0 ];
+                    // Past the last child bar there is nothing left to match, so the parent date is recorded as missing.
+                    long dCurrent = c < CashItem.Count ? (long)CashItem[ c, 0 ] : -1L;
 
                     if ( AlignToDays )
                     {
@@ -296,8 +297,8 @@ namespace Charting
                     if ( dCurrent < dParent )
                     {
                         // Advances c until the child bar reaches the parent date; CashItem[c, 0]
-                        // is read after the increment, so c can reach CashItem.Count on that read.
-                        while ( c < CashItem.Count )
+                        // is read after the increment, so c stops at the last child bar.
+                        while ( c < CashItem.Count - 1 )
                         {
                             c++;
                             dCurrent = (long)CashItem[ c, 0 ];
