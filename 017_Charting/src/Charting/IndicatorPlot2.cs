@@ -254,6 +254,7 @@ namespace Charting
                             if (dashStyle >= 0)
                                 Utils.SetDashStyle(pen, dashStyle);
                             gr.DrawLine(pen, lineX, valueY, lineX, priceY);
+                            pen.Dispose();
                             barX -= window.BarPixelWidth;
                         }
                     }
@@ -415,11 +416,17 @@ namespace Charting
                     double low = cashItem[bar, PriceType.low];
                     // The shared candle renderer gets new pens and a new brush for each styled
                     // bar, so border and fill follow that bar's style.
-                    candleRenderer.UpOutlinePen = candleRenderer.UpShadowPen = candleRenderer.DownShadowPen = new Pen(candleStyle.BorderColor);
-                    candleRenderer.DownOutlinePen = candleRenderer.DojiPen = new Pen(candleStyle.BorderColor);
-                    candleRenderer.UpBodyBrush = candleRenderer.DownBodyBrush = new SolidBrush(candleStyle.FillColor);
+                    Pen borderPen = new Pen(candleStyle.BorderColor);
+                    Pen outlinePen = new Pen(candleStyle.BorderColor);
+                    SolidBrush bodyBrush = new SolidBrush(candleStyle.FillColor);
+                    candleRenderer.UpOutlinePen = candleRenderer.UpShadowPen = candleRenderer.DownShadowPen = borderPen;
+                    candleRenderer.DownOutlinePen = candleRenderer.DojiPen = outlinePen;
+                    candleRenderer.UpBodyBrush = candleRenderer.DownBodyBrush = bodyBrush;
                     candleRenderer.UpdateHoverState(window, advParamsObj);
                     candleRenderer.DrawCandle(gr, window, barX, close, open, high, low);
+                    borderPen.Dispose();
+                    outlinePen.Dispose();
+                    bodyBrush.Dispose();
                 }
 
                 if (textRemarkFeatures != null)
@@ -493,9 +500,11 @@ namespace Charting
                                     points[index].Y += offsetY;
                                 }
 
-                                gr.DrawPath(pen, new GraphicsPath(points, graphicsPath.PathTypes));
+                                using (GraphicsPath shiftedPath = new GraphicsPath(points, graphicsPath.PathTypes))
+                                    gr.DrawPath(pen, shiftedPath);
                             }
                         }
+                        pen.Dispose();
                     }
 
                     gr.SmoothingMode = smoothingMode;
