@@ -37,7 +37,7 @@ namespace Charting
             settings.View = View;
 
             if (Indicators != null)
-                settings.Indicators = new List<PricePointer>();
+                settings.Indicators = new List<PricePointer>(Indicators);
 
             // The dictionary is new, so adding or removing keys in the clone does not change the
             // original. The stored values themselves stay shared.
