@@ -48,6 +48,7 @@ namespace Charting
                 if (font == value)
                     return;
                 font = value;
+                titleFont?.Dispose();
                 titleFont = new Font(value, FontStyle.Bold);
                 foreach (InfoWindowItemType key in drawItems.Keys)
                     drawItems[key].Font = font;
@@ -61,7 +62,7 @@ namespace Charting
         public System.Drawing.Color BackColor
         {
             get { return backColor; }
-            set { backColor = value; backBrush = new SolidBrush(value); }
+            set { backColor = value; backBrush?.Dispose(); backBrush = new SolidBrush(value); }
         }
 
         /// <include file='doc\TAInfoWindow.uex' path='docs/doc[@for="TAInfoWindow.ValueForeColor"]/*' />
@@ -75,7 +76,7 @@ namespace Charting
         public System.Drawing.Color KeyForeColor
         {
             get { return keyForeColor; }
-            set { keyForeColor = value; keyForeBrush = new SolidBrush(value); }
+            set { keyForeColor = value; keyForeBrush?.Dispose(); keyForeBrush = new SolidBrush(value); }
         }
 
 
@@ -390,7 +391,7 @@ namespace Charting
 
             // The Close row becomes a settlement row only for whole-day bars (period divisible by
             // 1440) on futures or options, and only when the account permits that function.
-            bool isDaily = cashItemSeries.CashItem.Period % 1440 == 0 && (this.instrument.InstrType == InstrumentTypeEnum.FUTURES || this.instrument.InstrType == InstrumentTypeEnum.OPTIONS) && UserSession.Current.DCache.Rules.IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE");
+            bool isDaily = cashItemSeries.CashItem.Period != 0 && cashItemSeries.CashItem.Period % 1440 == 0 && (this.instrument.InstrType == InstrumentTypeEnum.FUTURES || this.instrument.InstrType == InstrumentTypeEnum.OPTIONS) && UserSession.Current.DCache.Rules.IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE");
             // The label is rewritten only when the state flips, so it is not re-localized on every
             // frame.
             if (isCloseSettlement != isDaily)
@@ -1073,6 +1074,10 @@ namespace Charting
         {
             this.instrument = null;
             this.chartWindow = null;
+            backBrush?.Dispose();
+            valueForeBrush?.Dispose();
+            keyForeBrush?.Dispose();
+            titleFont?.Dispose();
             base.Dispose();
         }
 

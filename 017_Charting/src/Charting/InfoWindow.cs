@@ -27,6 +27,7 @@ namespace Charting
 					return;
 				}
 				font = value;
+				boldFont?.Dispose();
 				boldFont = new Font(value, FontStyle.Bold);
 				foreach (InfoWindowItemType key in items.Keys)
 				{
@@ -76,6 +77,7 @@ namespace Charting
 			set
 			{
 				infoBackColor = value;
+				backBrush?.Dispose();
 				backBrush = new SolidBrush(value);
 			}
 
@@ -90,6 +92,7 @@ namespace Charting
 			set
 			{
 				infoForeColor = value;
+				foreBrush?.Dispose();
 				foreBrush = new SolidBrush(value);
 			}
 
@@ -339,7 +342,7 @@ namespace Charting
 			}
 
 			gr.DrawString(item.Label, item.Font, item.LabelBrush ?? foreBrush, rect, stringFormat);
-			curX += ((Docked != DockState.Floating || Docked == DockState.Right) ? item.LabelWidth : maxLabelWidth);
+			curX += ((Docked != DockState.Floating && Docked != DockState.Right) ? item.LabelWidth : maxLabelWidth);
 			rect.X = curX;
 			rect.Width = item.ValueWidth;
 			// The 2 px allowance lets a value that starts just past the edge still be skipped
@@ -387,7 +390,7 @@ namespace Charting
 			// Settlement is used only for daily-multiple periods (1440 minutes) on SP or FT
 			// instruments when the permission is granted. The Close label is refreshed only when
 			// this changes.
-			bool useSettlement = series.Source.GetPeriod() % 1440 == 0 && (instrument.InstrType == InstrumentTypeEnum.SP || instrument.InstrType == InstrumentTypeEnum.FT) && AppCore.ServiceLocator.Instance().Connection.DCache.GetPermissions()
+			bool useSettlement = series.Source.GetPeriod() != 0 && series.Source.GetPeriod() % 1440 == 0 && (instrument.InstrType == InstrumentTypeEnum.SP || instrument.InstrType == InstrumentTypeEnum.FT) && AppCore.ServiceLocator.Instance().Connection.DCache.GetPermissions()
 					.IsAllowed("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE", (com.TalnoNor.Trading.cache.Account)null);
 			if (useSettlementPrice != useSettlement)
 			{
@@ -1031,6 +1034,9 @@ namespace Charting
 		{
 			instrument = null;
 			chartWindow = null;
+			backBrush?.Dispose();
+			foreBrush?.Dispose();
+			boldFont?.Dispose();
 			base.Dispose();
 		}
 
