@@ -65,7 +65,10 @@ namespace Charting {
             set {
                 // The overlay line is always drawn 2 pixels wide, and the fill brush is rebuilt so
                 // it matches the new colour.
+                System.Drawing.Pen oldPen = Renderer.LinePen;
                 Renderer.LinePen = new System.Drawing.Pen(value, 2f);
+                oldPen?.Dispose();
+                this.lineBrush?.Dispose();
                 this.lineBrush = new System.Drawing.SolidBrush(value);
             }
         }
@@ -104,6 +107,9 @@ namespace Charting {
             // Going through the Instrument setter unsubscribes from history and clears the level-2
             // reference and the window price range.
             this.Instrument = null;
+            this.lineBrush?.Dispose();
+            this.lineBrush = null;
+            Renderer.LinePen?.Dispose();
         }
 
         public void newQuote(QuoteMessage message) {
