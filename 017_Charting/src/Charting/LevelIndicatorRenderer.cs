@@ -46,6 +46,8 @@ namespace Charting
 			set
 			{
 				indicatorColor = value;
+				indicatorPen?.Dispose();
+				indicatorBrush?.Dispose();
 				indicatorPen = new Pen(value);
 				indicatorBrush = new SolidBrush(value);
 			}
