@@ -25,7 +25,7 @@ namespace Charting {
             PointF[] points = this.GetPoints(window);
             if (points.Length == 1) {
                 gr.DrawLine(p, points[0], points[0]);
-            } else {
+            } else if (points.Length > 1) {
                 SmoothingMode mode = gr.SmoothingMode;
                 gr.SmoothingMode = SmoothingMode.HighQuality;
                 this.GradientFillAndDrawLines(gr, window, points.ToList(), p);

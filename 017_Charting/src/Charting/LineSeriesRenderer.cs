@@ -101,18 +101,24 @@ namespace Charting
                 return;
             }
 
-            var pen = new System.Drawing.Pen(lineSeries.GetColor(this.lineIndex));
-
-            PointF[] points = GetPoints(window);
-            // DrawLines needs at least two points, so a lone point is drawn as a zero-length line.
-            // An empty array still reaches DrawLines.
-            if (points.Length == 1)
+            using (var pen = new System.Drawing.Pen(lineSeries.GetColor(this.lineIndex)))
             {
-                gr.DrawLine(pen, points[0], points[0]);
-                return;
-            }
+                PointF[] points = GetPoints(window);
+                // DrawLines needs at least two points, so a lone point is drawn as a zero-length line.
+                // An empty array draws nothing.
+                if (points.Length == 0)
+                {
+                    return;
+                }
 
-            gr.DrawLines(pen, points);
+                if (points.Length == 1)
+                {
+                    gr.DrawLine(pen, points[0], points[0]);
+                    return;
+                }
+
+                gr.DrawLines(pen, points);
+            }
         }
 
         #region Fields
