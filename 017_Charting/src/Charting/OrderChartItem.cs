@@ -598,7 +598,7 @@ namespace Charting
             base.ProcessMoveStart(x, y);
             if (this.order.GetTakeProfitOrder() == null)
             {
-                this.takeProfitTool = (this.order.GetTakeProfitOffset() == -1 ? null : (SlTpOrderTool)this.visualTool.FindTool(string.Concat(this.order.Id, "-TP"), typeof(SlTpOrderTool)));
+                this.takeProfitTool = (double.IsNaN(this.order.GetTakeProfitPrice()) ? null : (SlTpOrderTool)this.visualTool.FindTool(string.Concat(this.order.Id, "-TP"), typeof(SlTpOrderTool)));
             }
             else
             {
@@ -1178,8 +1178,8 @@ namespace Charting
                 gr.FillRectangle(ChartTradeTool.SlTpBrush, valueRect);
                 gr.DrawString(priceText, ChartTradeTool.LabelFont, Brushes.White, (float)(valueRect.X + 5), (float)(valueRect.Y + valueRect.Height / 2), Utils.LeftCenterFormat);
                 gr.DrawString(offsetText, ChartTradeTool.LabelFont, Brushes.White, (float)(valueRect.X + priceWidth + 5), (float)(valueRect.Y + valueRect.Height / 2), Utils.LeftCenterFormat);
-                gr.DrawLine(new Pen(Color.DarkGray), valueRect.Right + 5, valueRect.Top + valueRect.Height / 2, (int)gr.ClipBounds.Right, valueRect.Top + valueRect.Height / 2);
-                gr.DrawLine(new Pen(Color.DarkGray), sltpRect.Left - 5, valueRect.Top + valueRect.Height / 2, 0, valueRect.Top + valueRect.Height / 2);
+                gr.DrawLine(Pens.DarkGray, valueRect.Right + 5, valueRect.Top + valueRect.Height / 2, (int)gr.ClipBounds.Right, valueRect.Top + valueRect.Height / 2);
+                gr.DrawLine(Pens.DarkGray, sltpRect.Left - 5, valueRect.Top + valueRect.Height / 2, 0, valueRect.Top + valueRect.Height / 2);
             }
         }
         private static void DrawSlTpBadge(Graphics gr, Brush background, bool isSl, Rectangle sltpRect)
