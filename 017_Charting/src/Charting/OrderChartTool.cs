@@ -1194,7 +1194,7 @@ namespace Charting
         /// </summary>
         protected void ResetMoveState()
         {
-            if (isNewPosOutOfGraph)
+            if (isNewPosOutOfGraph || isSlNewPosSet || isTpNewPosSet)
             {
                 isSlNewPosSet = false;
                 isTpNewPosSet = false;
@@ -1544,10 +1544,13 @@ namespace Charting
                     new PointF(path.X + 5, path.Y + path.Height / 2),
                     TextFormats.LeftCenter);
 
-                gr.DrawLine(new Pen(Color.DarkGray), path.Right + 5, path.Top + path.Height / 2,
-                    (int)gr.ClipBounds.Right, path.Top + path.Height / 2);
-                gr.DrawLine(new Pen(Color.DarkGray), originalRect.Left - 5,
-                    path.Top + path.Height / 2, 0, path.Top + path.Height / 2);
+                using (Pen guidePen = new Pen(Color.DarkGray))
+                {
+                    gr.DrawLine(guidePen, path.Right + 5, path.Top + path.Height / 2,
+                        (int)gr.ClipBounds.Right, path.Top + path.Height / 2);
+                    gr.DrawLine(guidePen, originalRect.Left - 5,
+                        path.Top + path.Height / 2, 0, path.Top + path.Height / 2);
+                }
             }
         }
 
