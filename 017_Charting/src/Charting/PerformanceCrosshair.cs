@@ -83,8 +83,10 @@ namespace Charting {
             gr.SetClip(r1);
             window.Converter.PixelToTime(x);
             int index = (int)Math.Round(window.Converter.TimeToBar(window.Converter.PixelToTime(x)));
-            if (index < 0)
+            if (index < 0) {
+                gr.ResetClip();
                 return;
+            }
             double value = this.Series.GetValue(index, 1);
             double volume = this.Series.GetValue(index, 2);
             int y1 = (int)window.Converter.PriceToValue(value);
@@ -92,8 +94,10 @@ namespace Charting {
             int y2 = (int)window.Converter.PriceToValue(0);
             // The tooltip shows only while the cursor lies between the point and the zero line.
             // Below both counts only when ReverseSideLabels is set.
-            if ((y < y1 && y < y2) || (this.ReverseSideLabels && y > y1 && y > y2))
+            if ((y < y1 && y < y2) || (this.ReverseSideLabels && y > y1 && y > y2)) {
+                gr.ResetClip();
                 return;
+            }
             string time = this.FormatLabel(3, this.Series.GetValue(index, 3));
             string s1 = this.FormatLabel(1, value);
             // The lots suffix follows the global settings at draw time, not the series data.
@@ -131,7 +135,7 @@ namespace Charting {
             Rectangle rect = new Rectangle(x1 - width / 2, y1 - height - 9, width, height);
             // Index 0 shows nothing unless ShowAtFirstBar is set. The check comes after sizing but
             // before any drawing.
-            if (!this.ShowAtFirstBar && index == 0) return;
+            if (!this.ShowAtFirstBar && index == 0) { gr.ResetClip(); return; }
             //*** Draw plot
             SmoothingMode mode = gr.SmoothingMode;
             gr.SmoothingMode = SmoothingMode.HighQuality;
@@ -194,6 +198,7 @@ namespace Charting {
             }
             gp.CloseFigure();
             gr.FillPath(this.BackgroundBrush, gp);
+            gp.Dispose();
             // Text is inset by the corner radius on every side, plus 10 px on the left.
             rect.X += radius;
             rect.Y += radius;
