@@ -129,6 +129,7 @@ namespace Charting
 		/// </summary>
 		public override void ThemeChanged()
 		{
+			DisposeAll(_SpreadBackgroundBrush, _AskPen, _BidPen, _LastPen, _AskBrush, _BidBrush, _LastBrush);
 			_SpreadBackgroundBrush = new SolidBrush(Color.FromArgb(40,ThemeProvider.ThemeManager().Current.Chart_TimeScaleCursorBackColor));
 			_IncorrectSpreadBackgroundBrush = ThemeProvider.ThemeManager().Current.Chart_SpreadIncorrectBackBrush;
 
@@ -271,12 +272,18 @@ namespace Charting
 
 			// Line chart, with no LAST price
 			if (pricesAreLines && double.IsNaN(yLast))
+			{
+				gr.ResetClip();
 				return;
+			}
 			// Bid/ask charts need priceA; OHLC candle charts also need priceB. A NaN skips drawing
 			// altogether.
 			if (!pricesAreLines)
 				if (((ispricesAreUpDown) && ((double.IsNaN(priceA)) || (double.IsNaN(priceB)))) || (double.IsNaN(priceA)))
+				{
+					gr.ResetClip();
 					return;
+				}
 
 			if (_PriceIndicatorDrawingType != PriceIndicatorMode.None)
 			{
@@ -285,12 +292,14 @@ namespace Charting
 				// still draws.
 				if (!_AdvancedChart.IsRealTime)
 				{
-					// Because this return comes before gr.ResetClip, the clip set above is left on
-					// the Graphics.
+					// The clip set above is reset before this return.
 					MainTypes? entrySessionFlag = pricesAreLines ? lfl : fl;
 					// If the current session is closed - do not draw indicators
 					if (entrySessionFlag != null && !TradingSession.IsMainType(entrySessionFlag.Value))
+					{
+						gr.ResetClip();
 						return;
+					}
 				}
 
 				// The labels are only queued here; the price scale draws them later, with -1 as
@@ -374,9 +383,9 @@ namespace Charting
 						gr.DrawString(s, _LabelFont, pricesAreClassic ? _AskBrush : _BidBrush, windowBounds.Right - gr.MeasureString(s,_LabelFont).Width, (int) (pricesAreClassic ? yBInWindow : yAInWindow) + (pricesAreClassic ? -(_LabelFont.Height + 2) : 2));
 						if (pricesAreLines)
 						{
-							// This second label is formatted only as a price or as a percent. In
-							// InPoints mode it shows the converted value with a % sign.
-							s = (_AdvancedChart.ChartSettings.baseShowPriceType == PriceDisplayMode.Classic) ? instr.formatPrice(pricesAreClassic ? yB : yA, true) : (pricesAreClassic ? yB : yA).ToString("N2") + "%";
+							// This second label is formatted as a price, as a points price or as a
+							// percent, following the price display mode.
+							s = (_AdvancedChart.ChartSettings.baseShowPriceType == PriceDisplayMode.Classic) ? instr.formatPrice(pricesAreClassic ? yB : yA, true) : (_AdvancedChart.ChartSettings.baseShowPriceType == PriceDisplayMode.InPoints) ? instr.formatPrice(tc.Scales.Points.InPoints(pricesAreClassic ? yB : yA), true) : (pricesAreClassic ? yB : yA).ToString("N2") + "%";
 							gr.DrawString(s, _LabelFont, pricesAreClassic ? _BidBrush : _AskBrush, windowBounds.Right - gr.MeasureString(s,_LabelFont).Width, (int) (pricesAreClassic ? yAInWindow : yBInWindow) + (pricesAreClassic ? 2 : -(_LabelFont.Height + 2)));
 						}
 					}
@@ -468,8 +477,16 @@ namespace Charting
 		#region Dispose()
 		public override void Dispose()
 		{
+			DisposeAll(_SpreadBackgroundBrush, _AskPen, _BidPen, _LastPen, _AskBrush, _BidBrush, _LastBrush, _LabelFont);
 			_AdvancedChart = null;
 			base.Dispose();
+		}
+
+		private static void DisposeAll(params IDisposable[] items)
+		{
+			foreach (IDisposable d in items)
+				if (d != null)
+					d.Dispose();
 		}
 		#endregion
 	}
