@@ -104,9 +104,10 @@ namespace Charting
             // Y-same rectangle, but for profit scale
             if (secondaryScaler != null)
             {
-                // The secondary-scale label always goes in the left margin, whatever the dock
-                // setting.
-                cursorRect = new Rectangle(0, y_cursor - cursorHeight / 2 - 1, windowPlot.X - 1, cursorHeight + 2);
+                // The secondary-scale label goes in the margin opposite the main price label.
+                cursorRect = dock == DockStyle.Left ?
+                    new Rectangle(windowPlot.X + windowPlot.Width, y_cursor - cursorHeight / 2 - 1, windowsContainer.Bounds.Width - windowPlot.Right, cursorHeight + 2) :
+                    new Rectangle(0, y_cursor - cursorHeight / 2 - 1, windowPlot.X - 1, cursorHeight + 2);
                 var y_value2 = secondaryScaler.PriceToPixel(y_cursor);
                 var text3 = this.GetFormattedY(2, y_value2, instrument);
                 if (!string.IsNullOrEmpty(text3))
