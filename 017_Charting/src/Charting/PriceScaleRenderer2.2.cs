@@ -176,7 +176,7 @@ namespace Charting
 
                         // A hard cap on the tick count guards against a tiny step. Returning here
                         // skips the label and switcher drawing for this frame.
-                        if (len > 1000) return;
+                        if (len > 1000) { gr.ResetClip(); return; }
                     }
 
                     overflowFlag = false;
@@ -196,7 +196,7 @@ namespace Charting
                 //y axis bg & line
                 gr.SetClip(Rectangle);
                 gr.FillRectangle(rendererSettings.czg, labelRect);
-                gr.DrawRectangle(rendererSettings.cze, x, labelRect.Top, x, labelRect.Bottom);
+                gr.DrawLine(rendererSettings.cze, x, labelRect.Top, x, labelRect.Bottom);
 
                 DrawSwitcher(gr);
                 //scale name
@@ -211,11 +211,11 @@ namespace Charting
                         // overlay windows use opposite conditions.
                         case ma.ChartWindow :
                             if(chartOwner.eia != null)
-                                gr.FillRectangle(new SolidBrush(Color.FromArgb(100, rendererSettings.czg.Color)), Rectangle);
+                                using (var overlayBrush = new SolidBrush(Color.FromArgb(100, rendererSettings.czg.Color))) gr.FillRectangle(overlayBrush, Rectangle);
                             break;
                         case ma.OverlayWindow :
                             if(chartOwner.eia == null)
-                                gr.FillRectangle(new SolidBrush(Color.FromArgb(100, rendererSettings.czg.Color)), Rectangle);
+                                using (var overlayBrush = new SolidBrush(Color.FromArgb(100, rendererSettings.czg.Color))) gr.FillRectangle(overlayBrush, Rectangle);
                             break;
                     }
                 }
@@ -406,7 +406,7 @@ namespace Charting
             int txtWith = maxWith + 5;
 
             // In percentage mode the width only grows while the same instrument stays. A new
-            // instrument resets it. Here instrument must be non-null, or line 589 throws.
+            // instrument resets it. With no instrument the stored description is kept.
             if (seriesDataType == PriceDisplayMode.SeriesPercentageChange && settings != null && settings.edt == 0 )
             {
                 if (instrument != null && dlt != instrument.InstrumentDescription)
@@ -415,7 +415,8 @@ namespace Charting
                 }
                 txtWith = Math.Max(dls, txtWith);
                 dls = txtWith;
-                dlt = instrument.InstrumentDescription;
+                if (instrument != null)
+                    dlt = instrument.InstrumentDescription;
             }
             return txtWith;
         }
@@ -594,10 +595,10 @@ namespace Charting
                 {
                     // Shrinks or grows both ends equally by half of the scaled span. Dragging down
                     // widens the range. Leaving auto mode stops autoscale from undoing the drag.
-                    dragDelta = dragRatio * (dks.fdn - dks.fdm) / 2.0;
+                    dragDelta = dragRatio * (dragMinStart - dragMaxStart) / 2.0;
                     dks.fdy = false;
-                    // ActiveSeriesSettings must be non-null here, or this throws.
-                    dks.SetMinMaxScale(dragMinStart + dragDelta, dragMaxStart - dragDelta, this.ActiveSeriesSettings.eds == PriceDisplayMode.SeriesLog ? this.ActiveSeriesSettings.edv : null, false);
+                    // Without series settings no log mapping is passed.
+                    dks.SetMinMaxScale(dragMinStart + dragDelta, dragMaxStart - dragDelta, this.ActiveSeriesSettings != null && this.ActiveSeriesSettings.eds == PriceDisplayMode.SeriesLog ? this.ActiveSeriesSettings.edv : null, false);
                     e.ewx = true;
                 }
             }
