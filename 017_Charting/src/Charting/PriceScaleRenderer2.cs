@@ -283,7 +283,7 @@ namespace Charting
 
                         // Caps the loop at 1000 marks so a tiny step cannot hang drawing.
                         if (markCount > 1000)
-                            return;
+                            break;
                     }
                     hasError = false;
                 }
@@ -303,7 +303,7 @@ namespace Charting
                 gr.SetClip(Rectangle);
 
                 gr.FillRectangle(settings.BgBrush, scaleRect);
-                gr.DrawRectangle(settings.BorderLine, X, scaleRect.Top, X, scaleRect.Bottom);
+                gr.DrawLine(settings.BorderLine, X, scaleRect.Top, X, scaleRect.Bottom);
 
                 RedrawMove(gr);
 
@@ -318,7 +318,8 @@ namespace Charting
                     if ((((windowType == WindowType.ChartWindow) && advancedChart.YAxisSelectedWindow != null)) ||
                          ((windowType == WindowType.IndicatorWindow) && advancedChart.YAxisSelectedWindow == null))
                     {
-                        gr.FillRectangle(new SolidBrush(Color.FromArgb(100, settings.BgBrush.Color)), Rectangle);
+                        using (var dimBrush = new SolidBrush(Color.FromArgb(100, settings.BgBrush.Color)))
+                            gr.FillRectangle(dimBrush, Rectangle);
                     }
                 }
             }
@@ -663,7 +664,7 @@ namespace Charting
 				{
 					// Half the delta is applied to each end, so the range shrinks or grows
 					// symmetrically; e.g. ratio 0.1 on a range of 20 moves each end by 1.
-					dragDelta = dragRatio * (parentWindow.MaxValueForRediwie - parentWindow.MinValueForRediwie) / 2;
+					dragDelta = dragRatio * (dragStartMin - dragStartMax) / 2;
                     // Manual zoom switches the window out of auto mode.
                     parentWindow.Auto = false;
                     parentWindow.SetMinMaxScale(dragStartMin + dragDelta, dragStartMax - dragDelta,
