@@ -108,9 +108,9 @@ namespace Charting
                 // 1.
                 series[serie].Values2.Add(series[serie].Values[0]);
 
-                // Example: with 10 raw values and tradesInPx 3, i takes the values 1 and 4. That
-                // gives the buckets [1..3] and [4..6], so Values2 holds 3 entries.
-                for (int i = 1; i < series[serie].Values.Count - tradesInPx; i += tradesInPx)
+                // Example: with 10 raw values and tradesInPx 3, i takes the values 1, 4 and 7. That
+                // gives the buckets [1..3], [4..6] and [7..9], so Values2 holds 4 entries.
+                for (int i = 1; i <= series[serie].Values.Count - tradesInPx; i += tradesInPx)
                 {
                     if (serie == 0 || serie == 1 || serie == 3)
                     {
@@ -131,9 +131,9 @@ namespace Charting
 
 
             gro = 0;
-            granularity = series[0].Values.Count % tradesInPx;
+            granularity = (series[0].Values.Count - 1) % tradesInPx;
 
-            for (int i = series[0].Values.Count - granularity - 1; i < granularity; i++)
+            for (int i = series[0].Values.Count - granularity; i < series[0].Values.Count; i++)
             {
                 gro += series[2].Values[i];
             }
