@@ -10,9 +10,11 @@ namespace Charting
         public override decimal PixelToTime(double x)
         {
             Rectangle c = ChartState2.PlotRectangle;
-            // Indices count back from the right edge, which sits at BarOffset. E.g. offset 50,
+            // Indices count back from the right edge, which sits at BarOffset unless bars are shifted left. E.g. offset 50,
             // width 10, x 25 px left of Right gives 47.5, halfway between bars 47 and 48.
-            double d = Math.Round(ChartState2.BarOffset - (c.Right - x) / ChartState2.BarWidth, 7);
+            double s = (ChartState2.VisibleBarsCount - ChartState2.BarOffset) * ChartState2.BarWidth;
+            if (s < 0) { s = 0; }
+            double d = Math.Round(ChartState2.BarOffset - (c.Right - x - s) / ChartState2.BarWidth, 7);
             int e = (int)d;
             if (e < 0 || e >= PriceMatrix.Count)
             {
