@@ -60,7 +60,10 @@ namespace Charting
             TextColor = AppCore.ThemeProvider.ThemeManager().__n80f9cd063983ebe8384d12d0.TableForeColor;
             GridColor = AppCore.ThemeProvider.ThemeManager().__n80f9cd063983ebe8384d12d0.Chart_GridPriceColor;
             ScaleColor = AppCore.ThemeProvider.ThemeManager().__n80f9cd063983ebe8384d12d0.Chart_GridPriceColor;
+            Font oldFont = scaleFont;
             scaleFont = new Font(AppCore.ThemeProvider.ThemeManager().__n80f9cd063983ebe8384d12d0.Font_11_25px_regular, FontStyle.Regular);
+            if (oldFont != null)
+                oldFont.Dispose();
         }
 
         /// <summary>
