@@ -85,7 +85,7 @@ namespace Charting
         {
             // Must match the axis placement in LayoutWindows so the reserved height equals the
             // space below the windows.
-            if (scrollBar.mgrIsExtended)
+            if (scrollBar.Visible && scrollBar.mgrIsExtended)
             {
                 // half the scroll bar plus the height of the axis window
                 return scrollBar.mgrRectangle.Height / 2 + xAxisWindow.Rectangle.Height + 2;
