@@ -71,9 +71,9 @@ namespace Charting
                 }
             }
 
-            // Returns true even when nothing was found; min and max then stay at their seed
+            // Returns false when nothing was found; min and max then stay at their seed
             // values.
-            return true;
+            return min <= max;
         }
 
         /// <summary>
