@@ -635,10 +635,10 @@ namespace Charting
             this.movingY = (double)y;
             if (this.order is ChartModel.OpenPosition)
             {
-                // Break-even state is read from sltpOrder with no null check. The check requires
+                // Break-even state is read from sltpOrder when one exists. The check requires
                 // the SL to stay on the loss side of the open price. Without break-even, any price
                 // on the loss side is invalid.
-                if (this.sltpOrder.IsBreakEvenActive())
+                if (this.sltpOrder != null && this.sltpOrder.IsBreakEvenActive())
                 {
                     if (this.sltpType == SLTPOrder.SL)
                     {
@@ -940,7 +940,7 @@ namespace Charting
                 return Localizer.GetString("chart.visualTrading.Invalid price");
             }
             // An SLL linked to a stop shows no label text. The stop's label carries the distance.
-            if (this.linkedLimitTool != null)
+            if (this.linkedStopTool != null)
             {
                 return string.Empty;
             }

@@ -987,8 +987,8 @@ namespace Charting
             if (ftf)
                 return Localization2.Translate("chart.visualTrading.Invalid price");
 
-            // A marker with a linked follower shows no description.
-            if (ftl != null)
+            // A follower linked to its leader shows no description; the leader's label carries the distance.
+            if (ftm != null)
                 return string.Empty;
 
             var assetClass = ftd.GetInstrument();
