@@ -304,8 +304,6 @@ namespace Charting
                 // close.
                 texpandBounds.Location = new Point(window.fds.X, window.fds.Bottom - texpandBounds.Height);
                 trectHeader.Location = new Point(texpandBounds.X, texpandBounds.Y - trectHeader.Height - 1);
-                trectClose.Location = new Point(trectHeader.Right - trectClose.Width, trectHeader.Y);
-                trectPin.Location = new Point(trectClose.X - trectPin.Width, trectClose.Y);
 
                 var tsbNames = string.Join(Environment.NewLine, trow.Values.Select(item => item.Header));
                 var tsbValues = string.Join(Environment.NewLine, trow.Values.Select(item => item.Value));
@@ -317,6 +315,8 @@ namespace Charting
                 // Header and body share one width, 3 px more than the two padded columns. For
                 // example, names 90 and values 60 give 95 + 65 + 3 = 163.
                 trectHeader.Width = texpandBounds.Width = tnNamesWidth + tnValuesWidth + 3;
+                trectClose.Location = new Point(trectHeader.Right - trectClose.Width, trectHeader.Y);
+                trectPin.Location = new Point(trectClose.X - trectPin.Width, trectClose.Y);
 
                 var trHeaderValues = trectHeader;
                 // Keeps the title text 4 px clear of the header's left and right edges.
@@ -453,7 +453,7 @@ namespace Charting
                 return true;
             }
 
-            if (trectPin.Contains(e.Location))
+            if (IsCollapsed == false && trectPin.Contains(e.Location))
             {
                 isPinned = !isPinned;
 
@@ -470,7 +470,7 @@ namespace Charting
                 return true;
             }
 
-            if (texpandBounds.Contains(e.Location) || tcollapsedBounds.Contains(e.Location))
+            if (IsCollapsed ? tcollapsedBounds.Contains(e.Location) : (texpandBounds.Contains(e.Location) || trectHeader.Contains(e.Location)))
             {
                 return true;
             }
