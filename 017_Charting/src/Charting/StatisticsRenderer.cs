@@ -152,8 +152,6 @@ namespace Charting
 				// header's right edge.
 				this.statisticsRect.Location = new Point(window.ChartArea.X, window.ChartArea.Bottom - this.statisticsRect.Height);
 				this.headerRect.Location = new Point(this.statisticsRect.X, this.statisticsRect.Y - this.headerRect.Height - 1);
-				this.closeRect.Location = new Point(this.headerRect.Right - this.closeRect.Width, this.headerRect.Y);
-				this.pinRect.Location = new Point(this.closeRect.X - this.pinRect.Width, this.closeRect.Y);
 				// Descriptions and values are drawn as two multi-line columns; both joins walk the
 				// same dictionary, so row N of one column lines up with row N of the other.
 				string descriptions = string.Join(Environment.NewLine, from item in this.rows.Values
@@ -166,6 +164,8 @@ namespace Charting
 				// extra. With columns of 120 and 60 px the panel is 125 + 65 + 3 = 193 px wide,
 				// and the header is resized to match.
 				this.headerRect.Width = (this.statisticsRect.Width = descriptionsWidth + valuesWidth + 3);
+				this.closeRect.Location = new Point(this.headerRect.Right - this.closeRect.Width, this.headerRect.Y);
+				this.pinRect.Location = new Point(this.closeRect.X - this.pinRect.Width, this.closeRect.Y);
 				Rectangle headerTextRect = this.headerRect;
 				headerTextRect.Inflate(-4, 0);
 				gr.FillRectangle(this.backgroundBrush, this.headerRect);
@@ -272,20 +272,20 @@ namespace Charting
 				return true;
 			}
 			// The pin and close rectangles keep their last drawn positions while collapsed, so
-			// these checks can still match at those positions then.
-			if (this.pinRect.Contains(e.Location))
+			// these checks apply only while the panel is expanded.
+			if (!this.IsCollapsed && this.pinRect.Contains(e.Location))
 			{
 				this.isPinned = !this.isPinned;
 				return true;
 			}
-			if (this.closeRect.Contains(e.Location))
+			if (!this.IsCollapsed && this.closeRect.Contains(e.Location))
 			{
 				this.IsCollapsed = true;
 				this.isHovered = (this.isPinHovered = (this.isCloseHovered = false));
 				return true;
 			}
-			// Clicks inside the panel or marker are consumed so they do not reach the chart.
-			return this.statisticsRect.Contains(e.Location) || this.collapsedRect.Contains(e.Location) || base.ProcessMouseClick(e);
+			// Clicks inside the shown panel or its header are consumed so they do not reach the chart.
+			return (!this.IsCollapsed && (this.statisticsRect.Contains(e.Location) || this.headerRect.Contains(e.Location))) || base.ProcessMouseClick(e);
 		}
 
 		internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
