@@ -33,11 +33,11 @@ namespace Charting
             int right = Rectangle.X + Rectangle.Width;
             int left = Rectangle.X;
             // Asking for the step over a range of 1 gives the label fraction, and its inverse is
-            // how many labels fit. If that count is 0, the next line divides by zero.
+            // how many labels fit. If that count is 0, at least one label is kept.
             int labelCount = (int)(1d / CalcStep(1d, 0d, right, left, 38));
-            // The step is worked out from Series.Count, but it is applied to the values that fell
-            // inside the range.
-            int step = Series.Count / labelCount;
+            // The step is worked out from the values that fell inside the range, and applied to
+            // them.
+            int step = values.Count / (labelCount > 0 ? labelCount : 1);
             if (step <= 1)
             {
                 return values;
