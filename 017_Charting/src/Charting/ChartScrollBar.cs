@@ -194,7 +194,7 @@ namespace Charting {
             mouseDownLocation = e.Location;
             // Measured from the right edge because i1 is the last visible bar; ProcessMouseMove
             // subtracts this offset.
-            dragOffset = e.Location.X - thumbRect.Right;
+            dragOffset = e.Location.X - (thumbRect.Right - 1);
             // A click on the track outside the thumb jumps so that the clicked bar becomes i1,
             // with no drag.
             if (trackRect.Contains(e.Location) && !clickOnScrollBar) {

@@ -31,8 +31,8 @@ namespace Charting
             get
             {
                 // Returns exactly 1 when there are no bars or the visible window is wider than all
-                // bars plus the right margin. CalcScrollPosition treats 1 as the signal to stretch
-                // the slider over the whole bar.
+                // bars plus the right margin. CalcScrollPosition checks the same condition to
+                // stretch the slider over the whole bar.
                 if (Bars == null || Bars.Count == 0 || chart.MainWindow.BarWidth > Bars.Count + chart.BarsToRight)
                     return 1;
                 // Width minus one pixel spread over all bars plus the empty bars on the right.
@@ -59,8 +59,8 @@ namespace Charting
 
             double scaleWX = this.scaleWX;
 
-            // Any ratio of exactly 1 also takes this path, not only the fallback.
-            if (scaleWX == 1)
+            // Only the fallback case takes this path, not a real ratio of exactly 1.
+            if (Bars.Count == 0 || chart.MainWindow.BarWidth > Bars.Count + chart.BarsToRight)
             {
                 rightX = rect.Right;
                 leftX = rect.Left;
@@ -197,9 +197,10 @@ namespace Charting
             // bars, 20 to the right, 120 visible gives 30 per notch; delta -240 gives -60.
             int step = (int)((Bars.Count + chart.BarsToRight - chart.MainWindow.BarWidth) / 30d);
 			step = (step != 0 ? step : 1) * delta / 120;
-			// A result of zero is replaced by one bar, so a wheel event always moves the window.
+			// A result of zero is replaced by one bar in the wheel's direction, so a wheel event
+			// always moves the window.
 			if (step == 0)
-				step = 1;
+				step = delta < 0 ? -1 : 1;
             return chart.MainWindow.LastBarIndex + step;
 		}
 
@@ -268,7 +269,7 @@ namespace Charting
 
 			// Measured from the right edge because, while dragging, calci1 of the adjusted x
 			// becomes the last visible bar index.
-			mouseDragXOffset = e.Location.X - scrollRect.Right;
+			mouseDragXOffset = e.Location.X - (scrollRect.Right - 1);
 
             // A click on the track outside the slider jumps straight there and never starts a
             // drag.
