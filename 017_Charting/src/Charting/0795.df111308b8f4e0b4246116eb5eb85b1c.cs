@@ -29,6 +29,7 @@ namespace Charting
             // The font and brush are only created here, so Draw relies on ThemeChanged having run
             // first. If it has not, the failure is swallowed by the catch.
             timeFont = AppHost.AppContext2.GetInstance().FontList.GetTimeToNextBarFont();
+            timeBrush?.Dispose();
             timeBrush = new SolidBrush(ThemeManager.Instance.ActiveTheme.Colors.Chart_TimeToNextBar);
         }
 
@@ -139,6 +140,7 @@ namespace Charting
             // The reference is cleared before the base disposal runs, and Properties must not be
             // read after that.
             chartControl = null!;
+            timeBrush?.Dispose();
             base.Dispose();
         }
 

@@ -25,6 +25,8 @@ namespace Charting
 		{
 			base.ThemeChanged();
 			timeFont = ThemeProvider.ThemeManager().CurrentTheme.Font_12px_bold;
+			if (timeBrush != null)
+				timeBrush.Dispose();
 			timeBrush = new SolidBrush(ThemeProvider.ThemeManager().CurrentTheme.Chart_TimeToNextBar);
 		}
 
@@ -139,6 +141,11 @@ namespace Charting
 		{
 			// Drops the chart reference; Properties must not be read after this.
 			chart = null;
+			if (timeBrush != null)
+			{
+				timeBrush.Dispose();
+				timeBrush = null;
+			}
 			base.Dispose();
 		}
 	}
