@@ -36,6 +36,8 @@ namespace Charting
 			}
 		}
 
+		private Font previewClusterFont;
+
 		public TimelinePreview(AdvancedChart2 chart, int width = 150, int height = 104)
 		{
 			backgroundBrush = new SolidBrush(Color.Empty);
@@ -65,7 +67,15 @@ namespace Charting
 			textBounds.Height = textFont.Height;
 			// Cluster text is forced to 4pt to fit the miniature chart, and this is reapplied
 			// after property callbacks.
-			clusterRenderer.ClusterFont = new Font(clusterRenderer.ClusterFont.FontFamily, 4f);
+			ApplyPreviewClusterFont();
+		}
+
+		private void ApplyPreviewClusterFont()
+		{
+			Font previous = previewClusterFont;
+			previewClusterFont = new Font(clusterRenderer.ClusterFont.FontFamily, 4f);
+			clusterRenderer.ClusterFont = previewClusterFont;
+			previous?.Dispose();
 		}
 
 		public override void Draw(Graphics gr, ChartWindow2 window, WindowsContainer windowsContainer, object advParams = null)
@@ -155,6 +165,9 @@ namespace Charting
 			ownerChart = null;
 			previewWindow = null;
 			clusterRenderer = null;
+			backgroundBrush?.Dispose();
+			textFormat?.Dispose();
+			previewClusterFont?.Dispose();
 			base.Dispose();
 		}
 
@@ -181,7 +194,7 @@ namespace Charting
 				previewEnabled = (bool)propertyByName.Value;
 			}
 			clusterRenderer.callBack(properties);
-			clusterRenderer.ClusterFont = new Font(clusterRenderer.ClusterFont.FontFamily, 4f);
+			ApplyPreviewClusterFont();
 			base.callBack(properties);
 		}
 
@@ -316,9 +329,9 @@ namespace Charting
 					periodTicks = 600000000L;
 					break;
 				case TimePeriods.Week:
-					// Moves back to Monday by subtracting DayOfWeek and adding 1, then converts to
+					// Moves back to Monday, counting Sunday as the seventh day, then converts to
 					// session time like the day case.
-					dateTime = ServiceLocator.GetInstance().GetTimeConverter().ToSessionTime(new DateTime(dateTime.Year, dateTime.Month, dateTime.Day).AddDays(-(int)dateTime.DayOfWeek + 1.0), ServiceLocator.GetInstance().Session.DCache, false);
+					dateTime = ServiceLocator.GetInstance().GetTimeConverter().ToSessionTime(new DateTime(dateTime.Year, dateTime.Month, dateTime.Day).AddDays(-(((int)dateTime.DayOfWeek + 6) % 7)), ServiceLocator.GetInstance().Session.DCache, false);
 					periodTicks = 6048000000000L;
 					break;
 			}
@@ -347,7 +360,7 @@ namespace Charting
 				// to the grid.
 				dateTime = dateTime.AddTicks(-stepTicks);
 			}
-			while (dateTime > series.StartTime);
+			while (dateTime.AddTicks(stepTicks) > series.StartTime);
 		}
 
 		protected override void LoadData(object obj)

@@ -665,9 +665,9 @@ namespace Charting
                     period = 600000000;
                     break;
                 case TimePeriods.Week:
-                    // Moves back to Monday of the current week, since DayOfWeek counts Sunday as
-                    // 0. On a Sunday this gives the following Monday, because -0 + 1 is +1.
-                    start = Charting.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(start.Year, start.Month, start.Day).AddDays(-(int)start.DayOfWeek + 1),
+                    // Moves back to Monday of the current week, counting Sunday as the seventh
+                    // day.
+                    start = Charting.AppContext.Instance.GetSettings().ToLocalTime(new DateTime(start.Year, start.Month, start.Day).AddDays(-(((int)start.DayOfWeek + 6) % 7)),
                         UserSession.Current.DCache);
                     // One week is 6048000000000 ticks, which is 7 times the day period.
                     period = 6048000000000;
@@ -702,7 +702,7 @@ namespace Charting
                 // The next bin ends exactly where this one started, so the bins tile time without
                 // gaps.
                 start = start.AddTicks(-deltaPeriod);
-            } while (start > volumeProfile.StartTime);
+            } while (start.AddTicks(deltaPeriod) > volumeProfile.StartTime);
         }
         protected override void LoadData(Object obj)
         {
