@@ -51,9 +51,10 @@ namespace Charting.Tools
                                    };
 
                     // The preview is drawn only when the recomputed minor-axis ends are more than
-                    // 2 px off the third point, meaning the ellipse was changed.
+                    // 2 px off the third point and its reflection through the center, meaning the
+                    // ellipse was changed.
                     if (System.Math.Abs(arbPoint[0].X - screenPoints[2][0]) > 2 || System.Math.Abs(arbPoint[0].Y - screenPoints[2][1]) > 2 ||
-                        System.Math.Abs(arbPoint[1].Y - screenPoints[2][1]) > 2 || System.Math.Abs(arbPoint[1].X - screenPoints[2][0]) > 2)
+                        System.Math.Abs(arbPoint[1].Y - (screenPoints[0][1] + screenPoints[1][1] - screenPoints[2][1])) > 2 || System.Math.Abs(arbPoint[1].X - (screenPoints[0][0] + screenPoints[1][0] - screenPoints[2][0])) > 2)
                     {
                         List<Point> arShapes = new List<Point>();
 
@@ -148,7 +149,7 @@ namespace Charting.Tools
                     ShapePoints[3] = arc;
 
                 // Samples that do not fit the preallocated point array are dropped.
-                for (Int32 cnt = 0; cnt < (arShapePoints.Count) && (ShapePoints.Length > 3 + cnt); cnt++)
+                for (Int32 cnt = 0; cnt < (arShapePoints.Count) && (ShapePoints.Length > dcTool.VisiblePointsCount + cnt); cnt++)
                 {
                     ShapePoints[dcTool.VisiblePointsCount + cnt] = arShapePoints[cnt];
                 }
