@@ -216,6 +216,7 @@ namespace Charting.Tools
                                     // next draw.
                                     if (fdt.ManualValueTextPosition == LabelMode.Manual)
                                         billetRects[cnt] = DrawBackGround(gr, text, lvlex.CaptionFont, coord);
+                                    gr.DrawString(text, lvlex.CaptionFont, brush, coord);
                                 }
                             }
                         }
@@ -297,7 +298,7 @@ namespace Charting.Tools
             {
                 if (location == LabelLocation.TrBrBlBcContTc && isVertical)
                 {
-                    if (coords.Y - billetrect.Height >= ww.ContentRectangle.Bottom)
+                    if (coords.Y + billetrect.Height >= ww.ContentRectangle.Bottom)
                     {
                         if (p1.Length > 1)
                             coords = Point.Round(p1[1]);
@@ -429,9 +430,8 @@ namespace Charting.Tools
             {
                 Double radius = (radiusScreenvalue * lvls[cnt1].GetLevelValue() / 100.00);
                 Double radius1 = radiusScreenvalue * (screenPoints[1][1] > screenPoints[0][1] ? -1 : 1) * lvls[cnt1].GetLevelValue() / 100.00;
-                // A zero radius, from a zero level or coincident anchors, adds no samples for that
-                // level, which shifts the blocks of 40 used when drawing.
-                if (radius != 0 && radius1 != 0)
+                // A zero radius, from a zero level or coincident anchors, still adds its samples at
+                // the centre, so every level keeps its block of 40 used when drawing.
                 {
                     alpha = 0;
                     while (alpha < 6.28)
