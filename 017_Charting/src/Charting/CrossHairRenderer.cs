@@ -141,9 +141,10 @@ namespace Charting
             set
             {
                 verticalLineWidth = value;
-                // Width changes do not clear the cache; the new width reaches cachedHorizontalLine
-                // only when the client rectangle changes or a style or colour setter runs.
+                // The cache is cleared so the next draw rebuilds cachedHorizontalLine at the new
+                // width.
                 UpdateVerticalPen();
+                cachedClientRect = Rectangle.Empty;
             }
         }
 
@@ -214,6 +215,7 @@ namespace Charting
                 {
                     if (cacheBitmapType == CacheBitmapType.All)
                     {
+                        cachedHorizontalLineDash?.Dispose();
                         cachedHorizontalLineDash = new Bitmap(clientR.Width, 1);
                         Graphics g = Graphics.FromImage(cachedHorizontalLineDash);
                         // The end point at twice the width overshoots the one-pixel-high bitmap so
@@ -221,11 +223,13 @@ namespace Charting
                         g.DrawLine(horizontalCursorPenLine, 0, 0, 2 * width, 1);
                         g.Dispose();
 
+                        cachedTimeLineDash?.Dispose();
                         cachedTimeLineDash = new Bitmap(clientR.Width, 1);
                         Graphics g2 = Graphics.FromImage(cachedTimeLineDash);
                         g2.DrawLine(timeCursorPenLine, 0, 0, 2 * width, 1);
                         g2.Dispose();
 
+                        cachedVerticalLineDash?.Dispose();
                         cachedVerticalLineDash = new Bitmap(1, height);
                         Graphics g3 = Graphics.FromImage(cachedVerticalLineDash);
                         // The line stops 13 pixels short of the bottom of the bitmap.
@@ -234,6 +238,7 @@ namespace Charting
 
                         // Image height comes from VerticalLineWidth, paired with verticalLinePen,
                         // so the horizontal line thickness follows the vertical setting.
+                        cachedHorizontalLine?.Dispose();
                         cachedHorizontalLine = new Bitmap(clientR.Width, VerticalLineWidth);
                         Graphics g4 = Graphics.FromImage(cachedHorizontalLine);
                         g4.DrawLine(verticalLinePen, 0, 0, 2 * width, 1);
@@ -241,6 +246,7 @@ namespace Charting
                     }
                     else if (cacheBitmapType == CacheBitmapType.Vertical)
                     {
+                        cachedVerticalLine?.Dispose();
                         cachedVerticalLine = new Bitmap(HorizontalLineWidth, height);
                         Graphics g = Graphics.FromImage(cachedVerticalLine);
                         g.DrawLine(horizontalLinePen, 0, 0, 0, height);

@@ -171,6 +171,7 @@ namespace Charting
             {
                 dan = value;
                 ApplyHorizontalPen();
+                czw = Rectangle.Empty;
             }
         }
         public int VerticalLineWidth
@@ -465,6 +466,7 @@ namespace Charting
                     return;
                 if (cacheBitmapType == BitmapCacheKind.gim)
                 {
+                    if (czx != null) czx.Dispose();
                     czx = new Bitmap(clientR.Width, 1);
                     // These helper bitmaps are one pixel tall or wide. The horizontal strokes run
                     // to 2 * width, past the bitmap edge, so the line always spans the full bitmap
@@ -472,16 +474,19 @@ namespace Charting
                     var graphics1 = Graphics.FromImage(czx);
                     graphics1.DrawLine(dac, 0, 0, 2 * width, 1);
                     graphics1.Dispose();
+                    if (czy != null) czy.Dispose();
                     czy = new Bitmap(clientR.Width, 1);
                     var graphics2 = Graphics.FromImage(czy);
                     graphics2.DrawLine(dad, 0, 0, 2 * width, 1);
                     graphics2.Dispose();
+                    if (czz != null) czz.Dispose();
                     czz = new Bitmap(1, height);
                     var graphics3 = Graphics.FromImage(czz);
                     graphics3.DrawLine(dai, 0, 0, 0, height - 13);
                     graphics3.Dispose();
                     // The bitmap is HorizontalLineWidth tall, so the line is thickened by the
                     // bitmap height and not only by the pen.
+                    if (dab != null) dab.Dispose();
                     dab = new Bitmap(clientR.Width, HorizontalLineWidth);
                     var graphics4 = Graphics.FromImage(dab);
                     graphics4.DrawLine(dae, 0, 0, 2 * width, 1);
@@ -493,6 +498,7 @@ namespace Charting
                         return;
                     // This is rebuilt for every window on every draw, because each window in the
                     // container can have a different height.
+                    if (daa != null) daa.Dispose();
                     daa = new Bitmap(VerticalLineWidth, height);
                     var graphics3 = Graphics.FromImage(daa);
                     graphics3.DrawLine(daf, 0, 0, 0, height);
