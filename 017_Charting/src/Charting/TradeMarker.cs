@@ -72,7 +72,7 @@ namespace Charting
 
         /// <summary>
         /// Registers this marker in its bar's list; only the first marker in a bar draws the arrow
-        /// image, and labels stack by the list length.
+        /// image, and labels stack by their position in the list.
         /// </summary>
         public override void Draw(Graphics gr, ChartWindow window, DrawParams param)
         {
@@ -128,7 +128,7 @@ namespace Charting
             {
                 // Buy labels move down and sell labels move up, 18 px for each marker in the bar;
                 // for example, a third buy marker sits 54 px below.
-                int horizontalShift = (isBuyTrade ? 18 : -18) * cur.Count;
+                int horizontalShift = (isBuyTrade ? 18 : -18) * (cur.IndexOf(this) + 1);
 
                 Rectangle descriptionPoint = new Rectangle(this.labelX, this.labelY + horizontalShift, (int)gr.MeasureString(this.DescriptionText(), TradingChartTool.LabelFont).Width + 10, 16);
                 
