@@ -819,7 +819,7 @@ namespace Charting
 			/// <summary>
 			/// ClearValues(true) leaves the parent's status message untouched during disposal.
 			/// </summary>
-			public void Dispose() { UnloadLine(); ClearValues(true); }
+			public void Dispose() { UnloadLine(); ClearValues(true); pen?.Dispose(); brush?.Dispose(); }
         }
 	}
 }

@@ -1107,6 +1107,8 @@ namespace Charting
             {
                 Unsubscribe();
                 ClearValues(true);
+                pen?.Dispose();
+                brush?.Dispose();
             }
 
             #endregion
