@@ -26,7 +26,7 @@ namespace Charting
             {
                 Unsubscribe();
                 Series = value;
-                if (ChartSeries.CashItem == null)
+                if (ChartSeries?.CashItem == null)
                 {
                     return;
                 }
@@ -236,13 +236,11 @@ namespace Charting
         }
 
         /// <summary>
-        /// This only clears the flag when an instrument exists; it never sets it back to true.
+        /// The flag is set when no instrument exists and cleared when one does.
         /// </summary>
         private void CheckInstrument()
         {
-            if (instrument == null)
-                return;
-            instrumentMissing = false;
+            instrumentMissing = instrument == null;
         }
 
         public void ReloadLines(bool forceReload)
