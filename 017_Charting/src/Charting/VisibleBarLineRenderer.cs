@@ -54,6 +54,7 @@ namespace Charting
                 }
             }
             gr.ResetClip();
+            pen.Dispose();
         }
     }
 }
