@@ -624,6 +624,7 @@ namespace Charting
                                 if (trades[i].Status == TradeStatus.Full)
                                 {
                                     gr.DrawPath(pen, path);
+                                    path.Dispose();
                                     path = new GraphicsPath();
                                 }
                                 else
@@ -636,6 +637,7 @@ namespace Charting
                                 order = trades[i].Side;
                             }
                             gr.DrawPath(pen, path);
+                            path.Dispose();
                         }
                     }
                 }
@@ -701,7 +703,7 @@ namespace Charting
                             // Label width is the measured text plus 10 px, at least 50 px.
                             // Example: text measuring 70 px gives an 80 px label, and text
                             // measuring 20 px gives 50 px.
-                            int hwidth = (int)Math.Max(gr.MeasureString(buytxt, TradingChartTool.LabelFont).Width + 10, 50);
+                            int hwidth = (int)Math.Max(gr.MeasureString(Instrument.formatPrice(_quickTransactionValue, true), TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(window.ClientRectangle.Right - hwidth - 3, lineY - 18, hwidth, 16);
                             ThemeManager.DrawButtonFrame(gr, _quickTradeInfo.Side == SideBuy ? TradingChartTool.BuyLineBrush : TradingChartTool.SellLineBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
                             gr.DrawString(Instrument.formatPrice(_quickTransactionValue, true), TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.CenterCenter);

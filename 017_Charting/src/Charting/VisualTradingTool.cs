@@ -571,6 +571,7 @@ namespace Charting
                                 if (items[i].ExecutionType == ExecutionType.FX_OFFSET)//draw each pair connection offset->operation separately - break previous path
                                 {
                                     gr.DrawPath(activePen, bPath); // draw previous path
+                                    bPath.Dispose();
                                     bPath = new GraphicsPath();
                                 }
                                 else
@@ -581,6 +582,7 @@ namespace Charting
                                 type = items[i].Side;
                             }
                             gr.DrawPath(activePen, bPath);
+                            bPath.Dispose();
                         }
                     }
                 }
@@ -637,7 +639,7 @@ namespace Charting
                                 activePen = orderSellPen;
                             gr.DrawLine(activePen, window.GridRectangle.X, realY, window.GridRectangle.Right, realY);
 
-                            int width = (int)Math.Max(gr.MeasureString(BuyString, ChartTradeTool.LabelFont).Width + 10.0f, 50.0f);
+                            int width = (int)Math.Max(gr.MeasureString(Instrument.formatPrice(quickOrderPrice, true), ChartTradeTool.LabelFont).Width + 10.0f, 50.0f);
                             rect = new Rectangle(window.GridRectangle.Right - width - 3, realY - 18, width, 16);
                             ThemeProvider.DrawRichButton(gr, quickOrderResult.BuySell == SideBuy ? ChartTradeTool.BuyLineBrush : ChartTradeTool.SellLineBrush, null, rect, null, default(AdvancedButtonGroupLocation), true, 7);
                             gr.DrawString(Instrument.formatPrice(quickOrderPrice, true), ChartTradeTool.LabelFont, Brushes.White, rect, Utils.CenteredFormat);
