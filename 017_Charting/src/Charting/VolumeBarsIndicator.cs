@@ -122,6 +122,7 @@ namespace Charting
         private LineStyle m_lineColor;
         private Pen m_movingAverageLinePen;
         private Dictionary<int, double> m_movingAveragePoints;
+        private readonly object m_movingAverageLock = new object();
         private double m_SummaryVolume;
         #endregion
 
@@ -204,7 +205,8 @@ namespace Charting
                     double tempVolValue = volumeData.GetVolume(volumeData.Count - 1);
                     int tmpIndex = volumeData.GetIntervalIndex(volumeData.Count - 1, SearchMode.Exact);
                     CalculateVolume(ref tempVolValue, tmpIndex, param.m_cashItemSeries, volumeData);
-                    m_movingAveragePoints[tmpIndex] = (m_SummaryVolume + tempVolValue) / m_movingAveragePeriod;
+                    lock (m_movingAverageLock)
+                        m_movingAveragePoints[tmpIndex] = (m_SummaryVolume + tempVolValue) / m_movingAveragePeriod;
                 }
 
                 double currentVolume = 0, previousVolume = 0;
@@ -275,6 +277,8 @@ namespace Charting
                     if (param != null)
                     {
                         CalculateVolume(ref value, lastIdx, param.m_cashItemSeries, volumeData);
+                        if (lastIdx > 0)
+                            CalculateVolume(ref previousVolume, lastIdx - 1, param.m_cashItemSeries, volumeData);
 
                         var textForRect = IChartSettings.DefaultUseTicksDataValue && cashSettings.UseTicksData ? CashSeries.FormatVolume(value, cashSettings.VolumeMode, param.m_cashItemSeries) : Utils.GetFormatedData(value, ((InstrumentDescriptor)param.m_cashItemSeries).DataCache.GetDataInfo(param.m_cashItemSeries, value, true, Utils.CurrentCulture), null);
 
@@ -378,22 +382,25 @@ namespace Charting
 
             AggregationOptions dataSource = ((Level2Instrument)ServiceLocator.GetInstance().Market.GetLevel2()).FindInstrument(candleSeries.Source.GetInstrumentId());
 
-            if (dataSource == null || m_movingAveragePoints.ContainsKey(newLength - 1))
-                return;
-
-            m_SummaryVolume = 0d;
-            // Covers positions Count-2 down to Count-period, that is period-1 bars. For example,
-            // with Count 30 and period 21 it covers 28 down to 9, which is 20 bars.
-            for (int i = candleSeries.Count - 2; i > candleSeries.Count - 1 - m_movingAveragePeriod; i--)
+            lock (m_movingAverageLock)
             {
-                double v = candleSeries.GetVolume(i);
-                CalculateVolume(ref v, candleSeries.GetIntervalIndex(i, SearchMode.Exact), dataSource, candleSeries);
-                m_SummaryVolume += v;
-            }
+                if (dataSource == null || m_movingAveragePoints.ContainsKey(newLength - 1))
+                    return;
 
-            // Add throws if the key appeared after the ContainsKey check above; the check and the
-            // Add are not under the lock taken by the cache builder.
-            m_movingAveragePoints.Add(newLength - 1, 0d);            
+                m_SummaryVolume = 0d;
+                // Covers positions Count-2 down to Count-period, that is period-1 bars. For example,
+                // with Count 30 and period 21 it covers 28 down to 9, which is 20 bars.
+                for (int i = candleSeries.Count - 2; i > candleSeries.Count - 1 - m_movingAveragePeriod; i--)
+                {
+                    double v = candleSeries.GetVolume(i);
+                    CalculateVolume(ref v, candleSeries.GetIntervalIndex(i, SearchMode.Exact), dataSource, candleSeries);
+                    m_SummaryVolume += v;
+                }
+
+                // The ContainsKey check above and this Add run under the same lock as the cache
+                // builder, so the key cannot appear in between.
+                m_movingAveragePoints.Add(newLength - 1, 0d);
+            }
         }
 
         void m_chartData_IntervalPrepared()
@@ -433,7 +440,7 @@ namespace Charting
             if (dataSource == null || m_movingAveragePeriod >= candleSeries.Count)
                 return;
 
-            lock (m_movingAveragePoints)
+            lock (m_movingAverageLock)
             {
                 m_movingAveragePoints.Clear();
                 m_SummaryVolume = 0d;
@@ -539,6 +546,8 @@ namespace Charting
 
         public override void Dispose()
         {
+            if (m_cashItemSeries != null)
+                ItemSeries.VolumeReloadFinished -= m_chartData_IntervalPrepared;
             if (m_cashItemSeries != null && ItemSeries.Source != null)
                 ItemSeries.Source.RemoveDepthChangedHandler(new DepthChangedHandler(FullUpdate));
             // The cache thread is aborted so it does not write into a disposed element.
@@ -553,6 +562,9 @@ namespace Charting
             // Brushes are recreated from the current theme on every theme change; the user colour
             // changes in callBack then modify these same brush instances.
             base.ThemeChanged();
+            volumeFixedBrush?.Dispose();
+            volumeUpBrush?.Dispose();
+            volumeDownBrush?.Dispose();
             volumeFixedBrush = new SolidBrush(ThemeProvider.ThemeManager().CurrentTheme.Chart_VolumeFixedColor);
             volumeUpBrush = new SolidBrush(ThemeProvider.ThemeManager().CurrentTheme.Chart_VolumeUpColor);
             volumeDownBrush = new SolidBrush(ThemeProvider.ThemeManager().CurrentTheme.Chart_VolumeDownColor);

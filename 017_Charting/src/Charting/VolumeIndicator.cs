@@ -267,6 +267,8 @@ namespace Charting
                         if (curAdvParams != null)
                         {
                             ModifyDataBySettingsFilter(ref currentVolume, curIndex, curAdvParams.Instrument, cashSeries);
+                            if (curIndex != 0)
+                                ModifyDataBySettingsFilter(ref currentGraphVolume, curIndex - 1, curAdvParams.Instrument, cashSeries);
                             string volumeText = CashItemSettings.isOptionEnabled && cashSettings.DrawTicks ?
                                 ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, curAdvParams.Instrument) :
                                 Utils.FormatVolume(currentVolume, AccountMetrics.GetVolumeUnit(curAdvParams.Instrument, currentVolume, true, global::com.TalnoNor.Trading.cache.ProductType.General), null);
@@ -354,24 +356,27 @@ namespace Charting
             ChartSeries2 cashItemSeries = CashSeries;
             IInstrument instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
 
-            if (instrument == null || movingAverageCache.ContainsKey(newLength - 1))
-                return;
-
-            movingAverageSum = 0;
-            // Sums the volumes of the bars before the newest one, up to movingAveragePeriod - 1 of
-            // them. Example with period 21 and Count 100: i runs from 98 down to 80, which is 19
-            // bars. Indexes 98 down to 79 would have been 20 bars.
-            for (int i = cashItemSeries.Count - 2; i > cashItemSeries.Count - 1 - movingAveragePeriod; i--)
+            lock (movingAverageLock)
             {
-                double currentVolume = cashItemSeries.GetVolumeValue(i);
-                ModifyDataBySettingsFilter(ref currentVolume, cashItemSeries.GetIndex(i, CompareMode.Exact), instrument, cashItemSeries);
-                movingAverageSum += currentVolume;
-            }
+                if (instrument == null || movingAverageCache.ContainsKey(newLength - 1))
+                    return;
 
-            // The zero is a placeholder. QuoteReceived returns early until the newest index has a
-            // cache entry, so this Add is what lets the live average start updating. The
-            // ContainsKey check above keeps a repeated event from throwing on a duplicate key.
-            movingAverageCache.Add(newLength - 1, 0);
+                movingAverageSum = 0;
+                // Sums the volumes of the bars before the newest one, up to movingAveragePeriod - 1 of
+                // them. Example with period 21 and Count 100: i runs from 98 down to 80, which is 19
+                // bars. Indexes 98 down to 79 would have been 20 bars.
+                for (int i = cashItemSeries.Count - 2; i > cashItemSeries.Count - 1 - movingAveragePeriod; i--)
+                {
+                    double currentVolume = cashItemSeries.GetVolumeValue(i);
+                    ModifyDataBySettingsFilter(ref currentVolume, cashItemSeries.GetIndex(i, CompareMode.Exact), instrument, cashItemSeries);
+                    movingAverageSum += currentVolume;
+                }
+
+                // The zero is a placeholder. QuoteReceived returns early until the newest index has a
+                // cache entry, so this Add is what lets the live average start updating. The
+                // ContainsKey check above keeps a repeated event from throwing on a duplicate key.
+                movingAverageCache.Add(newLength - 1, 0);
+            }
         }
 
         void QuoteReceived(Charting3.ChartHost arg1, QuoteMessage arg2)
@@ -397,7 +402,8 @@ namespace Charting
                 // The live moving average is the precomputed sum of the earlier bars plus the
                 // still-changing current volume, divided by the period. Example: a sum of 2000, a
                 // current volume of 100 and a period of 21 give 100.
-                movingAverageCache[itemId] = (movingAverageSum + currentVolume) / movingAveragePeriod;
+                lock (movingAverageLock)
+                    movingAverageCache[itemId] = (movingAverageSum + currentVolume) / movingAveragePeriod;
             }
         }
 
@@ -437,7 +443,7 @@ namespace Charting
             if (instrument == null || movingAveragePeriod >= cashItemSeries.Count)
                 return;
 
-            lock (movingAverageCache)
+            lock (movingAverageLock)
             {
                 movingAverageCache.Clear();
                 movingAverageSum = 0;
@@ -541,6 +547,8 @@ namespace Charting
 
         public override void Dispose()
         {
+            if (Series != null)
+                CashSeries.VolumeReloadFinished -= CashSeriesUpdateEnd;
             if (Series != null && CashSeries.CashItem != null)
             {
                 CashSeries.CashItem.backupedModified -= IntervalChanged;
@@ -562,6 +570,9 @@ namespace Charting
         {
             base.ThemeChanged();
             ThemeColors currentThemeColors = ThemeManager.Instance.ActiveTheme.Colors;
+            fixedColorBrush?.Dispose();
+            upBrush?.Dispose();
+            downBrush?.Dispose();
             // New brushes are created for the current theme colours. callBack later edits the
             // colours of these same brush objects.
             fixedColorBrush = ChartStyles.BrushFactory.CreateSolidBrush(currentThemeColors.Chart_VolumeFixedColor);
@@ -783,6 +794,7 @@ namespace Charting
         protected internal SolidBrush fixedColorBrush;
         protected internal double maxVolume;
         protected internal Dictionary<int, double> movingAverageCache;
+        private readonly object movingAverageLock = new object();
         protected internal ChartStyles.LineStyle movingAverageLineStyle;
         protected internal Pen movingAveragePen;
         protected internal int movingAveragePeriod;
