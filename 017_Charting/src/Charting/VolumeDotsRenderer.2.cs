@@ -263,6 +263,11 @@ namespace Charting
         {
             aggregator.__nce31fc1b2f0051682fd885bc((TimeUtils.DepthSeries)null);
 
+            buyHoverBrush.Dispose();
+            sellHoverBrush.Dispose();
+            buyBrush.Dispose();
+            sellBrush.Dispose();
+
             base.Dispose();
         }
 

@@ -158,6 +158,10 @@ namespace Charting
 		public override void Dispose()
 		{
 			this.calculator.Chart = null;
+			this.buyHoverBrush.Dispose();
+			this.sellHoverBrush.Dispose();
+			this.buyBrush.Dispose();
+			this.sellBrush.Dispose();
 			base.Dispose();
 		}
 
