@@ -663,7 +663,7 @@ namespace Charting
 				{
 					// The row is centred on its price: half a row above and half below.
 					yTemp = (float)window.Coordinates.ToScrY(doChartTypeRelValue(dataPoint)) - min2;
-					if (yTemp <= yTop && yBottom <= yTemp + min1)
+					if (!(yTop <= yTemp && yTemp + min1 <= yBottom))
 						continue;
 
 					barHeigth = min1;
@@ -739,7 +739,7 @@ namespace Charting
 					textLeft = rect.Right - (int)gr.MeasureString(totalSumStr, m_font).Width;
 				}
 
-				gr.DrawString(totalSumStr, m_font, new SolidBrush(FontColor), textLeft, maxTotalLabelGlobalOffset + 1);
+				gr.DrawString(totalSumStr, m_font, m_sumStringBrush, textLeft, maxTotalLabelGlobalOffset + 1);
 			}
 		}
 
@@ -850,14 +850,13 @@ namespace Charting
 
 		protected virtual void ClearData()
 		{
-			// The arrays are replaced before the lock, and only the dictionary is cleared under
-			// it.
-			m_prices = new double[0];
-			m_amounts = new double[0];
-			m_askVolumesArray = new double[0];
-			m_bidVolumesArray = new double[0];
+			// The arrays are replaced and the dictionary is cleared under the same lock.
 			lock (this.m_items)
 			{
+				m_prices = new double[0];
+				m_amounts = new double[0];
+				m_askVolumesArray = new double[0];
+				m_bidVolumesArray = new double[0];
 				m_items.Clear();
 			}
 		}
@@ -983,10 +982,12 @@ namespace Charting
 				{
 					ClearData();
 
-					m_items = VPPointInfo.GetVPItems(
+					var items = VPPointInfo.GetVPItems(
 						(VolumeSeries)DataSource,
 						RangeStart, RangeEnd,
 						m_profilePriceStep, ref m_min, ref m_max);
+					foreach (var item in items)
+						m_items[item.Key] = item.Value;
 					// Drawing rebuilds the arrays from the new dictionary on its next pass.
 					m_needUpdateCacheBar = true;
 				}
@@ -1363,9 +1364,10 @@ namespace Charting
 			prop.DynPropertyRelationType = DynPropertyRelation.ParentEditorItem;
 			prop.AssignedProperty = new List<string>() 
 			{
-				prefix + "VolumeProfile.CalculatingPeriod",
-				m_renderer.Window.BasePropertyPrefix + ".KeepRange"
+				prefix + "VolumeProfile.CalculatingPeriod"
 			};
+			if (m_renderer != null && m_renderer.Window != null)
+				prop.AssignedProperty.Add(m_renderer.Window.BasePropertyPrefix + ".KeepRange");
 			prop.ObjectVariants = new object[] 
 			{
 					new Utils.ComboItem(

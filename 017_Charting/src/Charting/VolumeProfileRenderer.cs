@@ -627,9 +627,8 @@ namespace Charting
 				{
 					float centerY = (float)window.Scale.PriceToValue(TransformValue(price));
 					barTop = centerY - halfBarHeight;
-					// A bar that covers the whole window height is skipped, as are custom-renderer
-					// bars that fall partly outside.
-					if ((IsCustomVolumeProfileRenderer && (centerY - halfBarHeight < rectTop || centerY + halfBarHeight > rectBottom)) || (barTop <= rectTop && rectBottom <= barTop + (double)barHeight))
+					// As above, a bar is drawn only if both of its edges fall inside the window.
+					if ((IsCustomVolumeProfileRenderer && (centerY - halfBarHeight < rectTop || centerY + halfBarHeight > rectBottom)) || !(rectTop <= barTop && barTop + (double)barHeight <= rectBottom))
 					{
 						continue;
 					}
