@@ -111,7 +111,7 @@ namespace Charting
                 CacheData(advCore.Instrument);
             }
 
-            DrawBars(gr, window, Rectangle, _levelPrices, _levelVolumes, _cachedPoints.Count, _levelStep, advCore.Instrument, _maxValue, _minValue);
+            DrawBars(gr, window, Rectangle, _levelPrices, _levelVolumes, _cachedPoints.Count, _levelStep, advCore.Instrument, _minValue, _maxValue);
         }
 
         public override void Dispose()

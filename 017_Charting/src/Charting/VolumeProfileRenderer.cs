@@ -481,6 +481,11 @@ namespace Charting
 				dateRangeRenderer = null;
 			}
 			cashItemSettings = null;
+			fontBrush?.Dispose();
+			positiveBrush?.Dispose();
+			negativeBrush?.Dispose();
+			maxValueBrush?.Dispose();
+			maxValueHalfBrush?.Dispose();
 			base.Dispose();
 		}
 		public override bool ProcessMouseDown(ChartHitMouseEventArgs e)
@@ -539,12 +544,12 @@ namespace Charting
 			}
 			Rectangle clientRectangle = window.ClientRectangle;
 			gr.SetClip(clientRectangle);
-			DrawBars(gr, window, clientRectangle, prices, values, count, maxValueCache, drawParams.Instrument, maxValue, minValue);
+			DrawBars(gr, window, clientRectangle, prices, values, count, maxValueCache, drawParams.Instrument, minValue, maxValue);
 			gr.ResetClip();
 		}
 		protected void DrawBars(Graphics gr, ChartWindow window, Rectangle rect, double[] prices, double[] values, int count, double maxValue, Trading.Orders.IInstrument instrument, double min, double max)
 		{
-			if (count > prices.Length || count > values.Length)
+			if (count > prices.Length || count > values.Length || (volumeMode == VolumeMode.trades_B_S && (count > buyValues.Length || count > sellValues.Length)))
 			{
 				return;
 			}
@@ -723,7 +728,7 @@ namespace Charting
 				{
 					textX = rect.Right - (int)gr.MeasureString(text, font).Width;
 				}
-				gr.DrawString(text, font, new SolidBrush(FontColor), (float)textX, (float)(closestToBottomPanelCoordY + 1));
+				gr.DrawString(text, font, fontBrush, (float)textX, (float)(closestToBottomPanelCoordY + 1));
 			}
 		}
 		/// <summary>
@@ -881,17 +886,17 @@ namespace Charting
 			// double.MinValue.
 			double maxAbsValue = double.MinValue;
 			int count = volumeData.Count;
-			// Arrays are resized only when the level count changes. Buy and sell arrays are sized
+			// Arrays are resized only when their length differs from the level count. Buy and sell arrays are sized
 			// only in buy/sell mode, which is the only mode that reads them.
 			if (prices.Length != count)
 			{
 				Array.Resize(ref prices, count);
 				Array.Resize(ref values, count);
-				if (volumeMode == VolumeMode.trades_B_S)
-				{
-					Array.Resize(ref buyValues, count);
-					Array.Resize(ref sellValues, count);
-				}
+			}
+			if (volumeMode == VolumeMode.trades_B_S && (buyValues.Length != count || sellValues.Length != count))
+			{
+				Array.Resize(ref buyValues, count);
+				Array.Resize(ref sellValues, count);
 			}
 			int index = 0;
 			foreach (KeyValuePair<double, Charting3.VolumeStatistics> item in volumeData)
@@ -1011,8 +1016,9 @@ namespace Charting
 			catch (ThreadAbortException)
 			{
 			}
-			catch (Exception)
+			catch (Exception error)
 			{
+				Utils.LogException(error);
 				IsLoading = false;
 			}
 		}
