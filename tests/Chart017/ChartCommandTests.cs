@@ -91,6 +91,44 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A Fibonacci phi channel whose base line is drawn straight up draws each level parallel
+        /// to that base line: every level line spans the same rows as the base line does.
+        /// </summary>
+        [Fact]
+        public void PhiChannelOnAVerticalBaseLineDrawsItsLevelsAlongIt()
+        {
+            ControlLayout.UiHelper.Noop();
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                chart.ViewSettings.Instrument = ChartTests.EurUsd();
+                ChartTests.Paint(chart);
+                // The base line runs straight up from (200, 300) to (200, 150); the third point sets the
+                // channel's width to the right.
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.FibonacciPhiChannel, true), false);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 200, 300);
+                ChartTests.Mouse(chart, "OnMouseDown", MouseButtons.Left, 200, 300);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.Left, 200, 150);
+                ChartTests.Mouse(chart, "OnMouseUp", MouseButtons.Left, 200, 150);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 350, 250);
+                ChartTests.Click(chart, 350, 250);
+                ChartDrawing channel = chart.MainWindow2.Tools.Tools.Single();
+                ChartTests.Paint(chart);
+                int rise = channel.ScreenPoints[1][1] - channel.ScreenPoints[0][1];
+                Assert.NotEqual(0, rise);
+                foreach (var level in ((ChartTools2.FibonacciPhiChannelTool)channel.Tool).Levels)
+                    Assert.InRange(level.ExtraValues[3] - level.ExtraValues[1], rise - 1, rise + 1);
+            }
+            finally
+            {
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.MainWindow2.Tools.Tools))
+                    ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// The drawings saved at exit (the tool manager's settings in program.ini) come back at the
         /// next start: read from that XML, the trend line stands again at its two points.
         /// </summary>
