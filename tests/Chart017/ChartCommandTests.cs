@@ -91,6 +91,36 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A Gann fan's steep rays rise two, three and four times as fast as its 1/1 ray, as their
+        /// labels say: a click on the end of the 3/1 ray, one width right of and three heights below
+        /// the first point, picks the fan.
+        /// </summary>
+        [Fact]
+        public void GannFanSteepRaysFollowTheirLabels()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                chart.ViewSettings.Instrument = ChartTests.EurUsd();
+                ChartTests.Paint(chart);
+                Draw(chart, DataCacheToolToolType.GannFan, 100, 80, 340, 120);
+                ChartDrawing fan = chart.MainWindow2.Tools.Tools.Single();
+                ChartTests.Paint(chart);
+                int[][] points = fan.ScreenPoints;
+                int width = points[1][0] - points[0][0], height = points[1][1] - points[0][1];
+                Assert.True(width > 200 && height > 30, "the fan spans " + width + " by " + height);
+                Assert.True(fan.IsSelectCheck(points[0][0] + width, points[0][1] + 3 * height, chart.MainWindow2.ClientRectangle), "the 3/1 ray misses its end");
+            }
+            finally
+            {
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.MainWindow2.Tools.Tools))
+                    ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// A Fibonacci phi channel whose base line is drawn straight up draws each level parallel
         /// to that base line: every level line spans the same rows as the base line does.
         /// </summary>
