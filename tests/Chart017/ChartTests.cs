@@ -163,6 +163,42 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// The line style's hover dot: the mouse passed over the bars at the right and then moved
+        /// onto the price scale leaves the picture drawn with the mouse there from the start, with
+        /// no dot on a bar hovered before.
+        /// </summary>
+        [Fact]
+        public void LineHoverDotGoesWhenTheMouseLeavesTheBars()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(Bars(200, 0.5));
+                chart.ViewSettings.DrawingType = AdvancedChartDrawingType.Line;
+                Paint(chart);
+                Rectangle area = chart.MainWindow2.ClientRectangle;
+                int y = area.Top + area.Height / 2;
+                Mouse(chart, "OnMouseMove", MouseButtons.None, area.Right + 10, y);
+                Dictionary<int, int> away = Paint(chart);
+
+                for (int x = area.Right - 1; x > area.Right - 10 * (int)chart.MainWindow.BarSpacing; x--)
+                {
+                    Mouse(chart, "OnMouseMove", MouseButtons.None, x, y);
+                    chart.RenderTimer.Invalidated = true;
+                    chart.RenderTimer.RedrawIfNeeded();
+                }
+                Mouse(chart, "OnMouseMove", MouseButtons.None, area.Right + 10, y);
+                Dictionary<int, int> back = Paint(chart);
+                int changed = away.Keys.Union(back.Keys).Sum(c => Math.Abs((away.TryGetValue(c, out int a) ? a : 0) - (back.TryGetValue(c, out int b) ? b : 0)));
+                Assert.True(changed == 0, changed + " pixels differ from the picture with the mouse on the price scale");
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// A chart's settings as the panel saves them with the workspace (its property list) and
         /// hands back to a new chart when the workspace opens (callBack): the style and the volume
         /// study come back.
