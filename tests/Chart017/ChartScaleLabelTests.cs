@@ -164,5 +164,39 @@ namespace Tests.Chart017
                 form.Close();
             }
         }
+
+        /// <summary>
+        /// A price label whose price stands on the bottom pixel row of the price scale is drawn: its
+        /// box, pinned just above the scale's bottom edge, is filled with the label's colour.
+        /// </summary>
+        [Fact]
+        public void PriceLabelOnTheScalesBottomRowIsDrawn()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                ChartTests.Paint(chart);
+                ChartWindow window = chart.MainWindow;
+                System.Drawing.Rectangle scale = (window.PriceScale ?? window.LeftPriceScale).Rectangle;
+                System.Drawing.Color fill = System.Drawing.Color.FromArgb(255, 200, 30, 30);
+                int filled = 0;
+                using (var bitmap = new System.Drawing.Bitmap(chart.Width, chart.Height))
+                using (var gr = System.Drawing.Graphics.FromImage(bitmap))
+                using (var brush = new System.Drawing.SolidBrush(fill))
+                {
+                    ChartDrawingUtils.DrawPriceLabel(gr, window, 0, brush, "100.00", null, null, null, scale.Bottom);
+                    for (int x = scale.Left; x < scale.Right; x++)
+                        for (int y = scale.Top; y < scale.Bottom; y++)
+                            if (bitmap.GetPixel(x, y).ToArgb() == fill.ToArgb())
+                                filled++;
+                }
+                Assert.True(filled > 100, "label pixels: " + filled);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
     }
 }
