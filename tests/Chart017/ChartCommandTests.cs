@@ -828,6 +828,30 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A short backward turn of the wheel over the scroll track (a delta under one notch, as
+        /// touch pads send) scrolls the chart one bar back, not forward.
+        /// </summary>
+        [Fact]
+        public void ShortBackwardWheelTurnScrollsOneBarBack()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(600, 0.1));
+                chart.ScrollToEnd();
+                ChartTests.Paint(chart);
+                int last = chart.MainWindow2.LastBar;
+                MethodInfo wheel = typeof(ChartScrollBar).GetMethod("calcShiftByWheel", BindingFlags.Instance | BindingFlags.NonPublic);
+                Assert.Equal(last - 1, (double)wheel.Invoke(chart.Navigator, new object[] { -5 }));
+                Assert.Equal(last + 1, (double)wheel.Invoke(chart.Navigator, new object[] { 5 }));
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// A chart panel saved while it lies in a tab behind another (hidden) keeps its tool bar: read back at the next
         /// start, its settings show the tool bar again.
         /// </summary>
