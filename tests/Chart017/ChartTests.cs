@@ -383,6 +383,56 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// On a tick chart of a future, with the function that shows the settlement in place of the
+        /// close allowed, the data box still names the last price of a bar Close: only whole-day
+        /// bars end at a settlement.
+        /// </summary>
+        [Fact]
+        public void DataBoxNamesTheCloseOfATickChartClose()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            com.TalnoNor.Trading.cache.Rules rules = UserSession.Current.DCache.Rules;
+            try
+            {
+                rules.AddGlobalRule("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE", "1");
+                List<BaseInterval> ticks = new List<BaseInterval>();
+                DateTime start = new DateTime(2026, 12, 1, 10, 0, 0, DateTimeKind.Utc);
+                for (int i = 0; i < 60; i++)
+                {
+                    double price = 100 + 0.5 * i;
+                    ticks.Add(new BaseInterval { Values = new[] { price, price, price, price }, LeftTicks = start.AddSeconds(i).Ticks, RightTicks = start.AddSeconds(i).Ticks, Volume = 1 });
+                }
+                InstrumentDescription description = InstrumentDescription.CreateInstrumentDescription(InstrumentTypeEnum.FUTURES, "1002", "ESZ6", "1002", 1);
+                chart.ApplyCashItem(new ExportedHistorySeries(description, null, new TimeFrameInfo(0, 1), ticks, 0));
+                Assert.Equal(0, chart.CurrentSeries.CashItem.Period);
+                TradingDataManager manager = TradeApplication.Instance.TradeManager;
+                com.TalnoNor.Trading.message.InstrumentMessage message = new com.TalnoNor.Trading.message.InstrumentMessage { Name = "ESZ6", Descr = "E-mini", Precision = 2, PointSize = 0.25, LotSize = 1, InstrType = InstrumentTypeEnum.FUTURES };
+                Trading.Orders.CachedInstrument future = new Trading.Orders.CachedInstrument(manager.ActiveCache, manager.DCache, message, "1002", 1);
+                chart.ViewSettings.Instrument = future;
+                chart.ChartSession.Instrument = future;
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.InfoWindowDisplayMode, null, true));
+                Mouse(chart, "OnMouseMove", MouseButtons.None, 300, 200);
+                Paint(chart);
+                System.Collections.IDictionary items = (System.Collections.IDictionary)typeof(DataBoxWindow).GetField("drawItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(chart.ChartSession);
+                string label = null;
+                foreach (System.Collections.DictionaryEntry entry in items)
+                {
+                    if (entry.Key.ToString() == "Close")
+                    {
+                        label = (string)entry.Value.GetType().GetProperty("Label").GetValue(entry.Value);
+                    }
+                }
+                Assert.NotNull(label);
+                Assert.NotEqual(Localization2.Translate("chart.infoWindow.Items.Settlement"), label);
+            }
+            finally
+            {
+                rules.AddGlobalRule("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE", null);
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// Zoom by rectangle (the chart's zoom command, through the action processor) and a drag
         /// over part of the bars: the window then shows about the dragged bars, wider, ending at the
         /// drag's right edge; the scroll command (a drag of the time scale to the right) shows older
