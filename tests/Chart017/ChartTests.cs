@@ -499,6 +499,40 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A drag down the price scale widens the price range by the dragged share of the scale's
+        /// height, measured from the range at the press, however many mouse moves the drag takes.
+        /// </summary>
+        [Fact]
+        public void PriceScaleDragZoomsByTheDragsLength()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(Bars(100, 0.5));
+                Paint(chart);
+                PriceScaleRenderer2 scale = new[] { chart.MainWindow.PriceScale, chart.MainWindow.LeftPriceScale }.First(s => s.Visible && s.Rectangle.Width > 0);
+                Rectangle bounds = scale.Rectangle;
+                int x = bounds.X + bounds.Width / 2, y = bounds.Y + bounds.Height / 3;
+                double range = chart.MainWindow.MaxValueForRediwie - chart.MainWindow.MinValueForRediwie;
+
+                Mouse(chart, "OnMouseMove", MouseButtons.None, x, y);
+                Mouse(chart, "OnMouseDown", MouseButtons.Left, x, y);
+                for (int dy = 0; dy <= 60; dy += 20)
+                {
+                    Mouse(chart, "OnMouseMove", MouseButtons.Left, x, y + dy);
+                }
+                Mouse(chart, "OnMouseUp", MouseButtons.Left, x, y + 60);
+
+                double expected = range * (1 + 60.0 / bounds.Height);
+                Assert.Equal(expected, chart.MainWindow.MaxValueForRediwie - chart.MainWindow.MinValueForRediwie, 6);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// A line-style setting of the chart (the cross-hair's) written as the workspace writes the
         /// chart's settings and read back as it restores them gives the chart the saved colour and width.
         /// </summary>
