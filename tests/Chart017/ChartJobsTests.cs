@@ -119,6 +119,44 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// The volume profile of the EUR/USD chart at the stand-in, set (as its properties editor
+        /// sets it) to a custom price step of two ticks: its rows are still drawn beside the bars,
+        /// in more than 500 pixels of the volumes' and the largest's colours.
+        /// </summary>
+        [Fact]
+        public void VolumeProfileDrawsItsRowsWithACustomPriceStep()
+        {
+            Form form = null;
+            try
+            {
+                DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(Pumped(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Tools, DataCacheToolToolType.VolumeProfile, true));
+                VolumeProfileRenderer profile = chart.RightVolumeProfile;
+                Assert.True(Pumped(() => chart.VolumeProfileActive && profile.HasData && !profile.IsLoading), "the profile got no data");
+
+                double step = 2 * (double)chart.CurrentInstrument.MinimumPipsSize(false);
+                profile.callBack(new System.Collections.ArrayList
+                {
+                    new ChartStyles.PropertyItem("RightVolumeProfile.PriceStep", 1, 185, "property.VolumeProfile"),
+                    new ChartStyles.PropertyItem("RightVolumeProfile.CustomStep", step, 0, "property.VolumeProfile")
+                });
+                Assert.True(Pumped(() => profile.HasData && !profile.IsLoading), "the profile got no data at the custom step");
+                Dictionary<int, int> painted = ChartTests.Paint(chart);
+                int rows = ChartTests.Count(painted, profile.positiveBrush.Color) + ChartTests.Count(painted, profile.maxValueBrush.Color);
+                Assert.True(rows > 500, "the profile's rows are drawn in " + rows + " pixels");
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The volume profile shown on a chart panel comes back, with the profile of the visible bars, in the
         /// panel opened from its saved settings (as the workspace saves and reads them at a restart).
         /// </summary>
