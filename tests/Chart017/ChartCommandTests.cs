@@ -91,6 +91,74 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A Gann fan's steep rays rise two, three and four times as fast as its 1/1 ray, as their
+        /// labels say: a click on the end of the 3/1 ray, one width right of and three heights below
+        /// the first point, picks the fan.
+        /// </summary>
+        [Fact]
+        public void GannFanSteepRaysFollowTheirLabels()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                chart.ViewSettings.Instrument = ChartTests.EurUsd();
+                ChartTests.Paint(chart);
+                Draw(chart, DataCacheToolToolType.GannFan, 100, 80, 340, 120);
+                ChartDrawing fan = chart.MainWindow2.Tools.Tools.Single();
+                ChartTests.Paint(chart);
+                int[][] points = fan.ScreenPoints;
+                int width = points[1][0] - points[0][0], height = points[1][1] - points[0][1];
+                Assert.True(width > 200 && height > 30, "the fan spans " + width + " by " + height);
+                Assert.True(fan.IsSelectCheck(points[0][0] + width, points[0][1] + 3 * height, chart.MainWindow2.ClientRectangle), "the 3/1 ray misses its end");
+            }
+            finally
+            {
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.MainWindow2.Tools.Tools))
+                    ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// A Fibonacci phi channel whose base line is drawn straight up draws each level parallel
+        /// to that base line: every level line spans the same rows as the base line does.
+        /// </summary>
+        [Fact]
+        public void PhiChannelOnAVerticalBaseLineDrawsItsLevelsAlongIt()
+        {
+            ControlLayout.UiHelper.Noop();
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                chart.ViewSettings.Instrument = ChartTests.EurUsd();
+                ChartTests.Paint(chart);
+                // The base line runs straight up from (200, 300) to (200, 150); the third point sets the
+                // channel's width to the right.
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.FibonacciPhiChannel, true), false);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 200, 300);
+                ChartTests.Mouse(chart, "OnMouseDown", MouseButtons.Left, 200, 300);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.Left, 200, 150);
+                ChartTests.Mouse(chart, "OnMouseUp", MouseButtons.Left, 200, 150);
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 350, 250);
+                ChartTests.Click(chart, 350, 250);
+                ChartDrawing channel = chart.MainWindow2.Tools.Tools.Single();
+                ChartTests.Paint(chart);
+                int rise = channel.ScreenPoints[1][1] - channel.ScreenPoints[0][1];
+                Assert.NotEqual(0, rise);
+                foreach (var level in ((ChartTools2.FibonacciPhiChannelTool)channel.Tool).Levels)
+                    Assert.InRange(level.ExtraValues[3] - level.ExtraValues[1], rise - 1, rise + 1);
+            }
+            finally
+            {
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.MainWindow2.Tools.Tools))
+                    ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// The drawings saved at exit (the tool manager's settings in program.ini) come back at the
         /// next start: read from that XML, the trend line stands again at its two points.
         /// </summary>
@@ -752,6 +820,30 @@ namespace Tests.Chart017
                 Assert.True(chart.InfoRenderer.Visible);
                 Assert.Equal(last, chart.MainWindow2.LastBar);
                 Assert.True(chart.InfoRenderer.PreviewWindow.LastBar < last / 2, "preview at " + chart.InfoRenderer.PreviewWindow.LastBar);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// A short backward turn of the wheel over the scroll track (a delta under one notch, as
+        /// touch pads send) scrolls the chart one bar back, not forward.
+        /// </summary>
+        [Fact]
+        public void ShortBackwardWheelTurnScrollsOneBarBack()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(600, 0.1));
+                chart.ScrollToEnd();
+                ChartTests.Paint(chart);
+                int last = chart.MainWindow2.LastBar;
+                MethodInfo wheel = typeof(ChartScrollBar).GetMethod("calcShiftByWheel", BindingFlags.Instance | BindingFlags.NonPublic);
+                Assert.Equal(last - 1, (double)wheel.Invoke(chart.Navigator, new object[] { -5 }));
+                Assert.Equal(last + 1, (double)wheel.Invoke(chart.Navigator, new object[] { 5 }));
             }
             finally
             {

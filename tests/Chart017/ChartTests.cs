@@ -163,6 +163,42 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// The line style's hover dot: the mouse passed over the bars at the right and then moved
+        /// onto the price scale leaves the picture drawn with the mouse there from the start, with
+        /// no dot on a bar hovered before.
+        /// </summary>
+        [Fact]
+        public void LineHoverDotGoesWhenTheMouseLeavesTheBars()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(Bars(200, 0.5));
+                chart.ViewSettings.DrawingType = AdvancedChartDrawingType.Line;
+                Paint(chart);
+                Rectangle area = chart.MainWindow2.ClientRectangle;
+                int y = area.Top + area.Height / 2;
+                Mouse(chart, "OnMouseMove", MouseButtons.None, area.Right + 10, y);
+                Dictionary<int, int> away = Paint(chart);
+
+                for (int x = area.Right - 1; x > area.Right - 10 * (int)chart.MainWindow.BarSpacing; x--)
+                {
+                    Mouse(chart, "OnMouseMove", MouseButtons.None, x, y);
+                    chart.RenderTimer.Invalidated = true;
+                    chart.RenderTimer.RedrawIfNeeded();
+                }
+                Mouse(chart, "OnMouseMove", MouseButtons.None, area.Right + 10, y);
+                Dictionary<int, int> back = Paint(chart);
+                int changed = away.Keys.Union(back.Keys).Sum(c => Math.Abs((away.TryGetValue(c, out int a) ? a : 0) - (back.TryGetValue(c, out int b) ? b : 0)));
+                Assert.True(changed == 0, changed + " pixels differ from the picture with the mouse on the price scale");
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// A chart's settings as the panel saves them with the workspace (its property list) and
         /// hands back to a new chart when the workspace opens (callBack): the style and the volume
         /// study come back.
@@ -347,6 +383,56 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// On a tick chart of a future, with the function that shows the settlement in place of the
+        /// close allowed, the data box still names the last price of a bar Close: only whole-day
+        /// bars end at a settlement.
+        /// </summary>
+        [Fact]
+        public void DataBoxNamesTheCloseOfATickChartClose()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            com.TalnoNor.Trading.cache.Rules rules = UserSession.Current.DCache.Rules;
+            try
+            {
+                rules.AddGlobalRule("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE", "1");
+                List<BaseInterval> ticks = new List<BaseInterval>();
+                DateTime start = new DateTime(2026, 12, 1, 10, 0, 0, DateTimeKind.Utc);
+                for (int i = 0; i < 60; i++)
+                {
+                    double price = 100 + 0.5 * i;
+                    ticks.Add(new BaseInterval { Values = new[] { price, price, price, price }, LeftTicks = start.AddSeconds(i).Ticks, RightTicks = start.AddSeconds(i).Ticks, Volume = 1 });
+                }
+                InstrumentDescription description = InstrumentDescription.CreateInstrumentDescription(InstrumentTypeEnum.FUTURES, "1002", "ESZ6", "1002", 1);
+                chart.ApplyCashItem(new ExportedHistorySeries(description, null, new TimeFrameInfo(0, 1), ticks, 0));
+                Assert.Equal(0, chart.CurrentSeries.CashItem.Period);
+                TradingDataManager manager = TradeApplication.Instance.TradeManager;
+                com.TalnoNor.Trading.message.InstrumentMessage message = new com.TalnoNor.Trading.message.InstrumentMessage { Name = "ESZ6", Descr = "E-mini", Precision = 2, PointSize = 0.25, LotSize = 1, InstrType = InstrumentTypeEnum.FUTURES };
+                Trading.Orders.CachedInstrument future = new Trading.Orders.CachedInstrument(manager.ActiveCache, manager.DCache, message, "1002", 1);
+                chart.ViewSettings.Instrument = future;
+                chart.ChartSession.Instrument = future;
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.InfoWindowDisplayMode, null, true));
+                Mouse(chart, "OnMouseMove", MouseButtons.None, 300, 200);
+                Paint(chart);
+                System.Collections.IDictionary items = (System.Collections.IDictionary)typeof(DataBoxWindow).GetField("drawItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(chart.ChartSession);
+                string label = null;
+                foreach (System.Collections.DictionaryEntry entry in items)
+                {
+                    if (entry.Key.ToString() == "Close")
+                    {
+                        label = (string)entry.Value.GetType().GetProperty("Label").GetValue(entry.Value);
+                    }
+                }
+                Assert.NotNull(label);
+                Assert.NotEqual(Localization2.Translate("chart.infoWindow.Items.Settlement"), label);
+            }
+            finally
+            {
+                rules.AddGlobalRule("FUNCTION_USE_SETTLEMENT_PRICE_INSTEAD_CLOSE", null);
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// Zoom by rectangle (the chart's zoom command, through the action processor) and a drag
         /// over part of the bars: the window then shows about the dragged bars, wider, ending at the
         /// drag's right edge; the scroll command (a drag of the time scale to the right) shows older
@@ -405,6 +491,40 @@ namespace Tests.Chart017
                 wheel.Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.None, 0, 300, 200, -120) });
                 Paint(chart);
                 Assert.Equal(shown, chart.MainWindow.VisibleBarCount, 1);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// A drag down the price scale widens the price range by the dragged share of the scale's
+        /// height, measured from the range at the press, however many mouse moves the drag takes.
+        /// </summary>
+        [Fact]
+        public void PriceScaleDragZoomsByTheDragsLength()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(Bars(100, 0.5));
+                Paint(chart);
+                PriceScaleRenderer2 scale = new[] { chart.MainWindow.PriceScale, chart.MainWindow.LeftPriceScale }.First(s => s.Visible && s.Rectangle.Width > 0);
+                Rectangle bounds = scale.Rectangle;
+                int x = bounds.X + bounds.Width / 2, y = bounds.Y + bounds.Height / 3;
+                double range = chart.MainWindow.MaxValueForRediwie - chart.MainWindow.MinValueForRediwie;
+
+                Mouse(chart, "OnMouseMove", MouseButtons.None, x, y);
+                Mouse(chart, "OnMouseDown", MouseButtons.Left, x, y);
+                for (int dy = 0; dy <= 60; dy += 20)
+                {
+                    Mouse(chart, "OnMouseMove", MouseButtons.Left, x, y + dy);
+                }
+                Mouse(chart, "OnMouseUp", MouseButtons.Left, x, y + 60);
+
+                double expected = range * (1 + 60.0 / bounds.Height);
+                Assert.Equal(expected, chart.MainWindow.MaxValueForRediwie - chart.MainWindow.MinValueForRediwie, 6);
             }
             finally
             {

@@ -826,7 +826,7 @@ namespace Charting
                     else
                         action = VisualTradingAction.ORDER_TP;
 
-                    ((IVisualTradingHost)ftj).VisualTrading(ftd, action, new TradingContext { NewPrice = price, SquareUp = IsBreakeven, OnSuccess = new UpdateCallback(Updated), OnCancel = new UpdateCallback(ResetDragState) });
+                    ((IVisualTradingHost)ftj).VisualTrading(ftd, action, new TradingContext { NewPrice = price, SquareUp = IsBreakeven, OnSuccess = new UpdateCallback(OnModifySuccess), OnCancel = new UpdateCallback(ResetDragState) });
                 }
             }
             catch
@@ -872,6 +872,12 @@ namespace Charting
 
 			ResetMouse();
 		}
+
+        private void OnModifySuccess()
+        {
+            ResetDragState();
+            Updated();
+        }
 
         protected void ResetDragState()
         {
@@ -981,8 +987,8 @@ namespace Charting
             if (ftf)
                 return Localization2.Translate("chart.visualTrading.Invalid price");
 
-            // A marker with a linked follower shows no description.
-            if (ftl != null)
+            // A follower linked to its leader shows no description; the leader's label carries the distance.
+            if (ftm != null)
                 return string.Empty;
 
             var assetClass = ftd.GetInstrument();

@@ -190,7 +190,10 @@ namespace App.CumulativeCharts
 
                     var instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(barData.InstrumentDescription);
                     if (instrument == null)
+                    {
+                        gr.ResetClip();
                         return;
+                    }
 
                     // The result lines start at the close time of the last bar.
                     int x = (int)window.Scale.TimeToPixel((decimal)barData.GetCloseTime(endIndex), null);
@@ -303,19 +306,23 @@ namespace App.CumulativeCharts
                 if (barData == null)
                     return;
 
-                moves[0] = new List<double>();
-                moves[1] = new List<double>();
+                List<double>[] target = moves;
+                target[0] = new List<double>();
+                target[1] = new List<double>();
 
-                IndicatorPatternCalculator calc = new IndicatorPatternCalculator(pattern, moves[1], moves[0], correlation, predictionBars, examplesCount);
+                IndicatorPatternCalculator calc = new IndicatorPatternCalculator(pattern, target[1], target[0], correlation, predictionBars, examplesCount);
 
                 Backtester_BarPattern backtester = new Backtester_BarPattern(hostApplication);
 
                 backtester.Run(BarData, calc, chartControl.CurrentInstrument, chartControl.CurrentAccount, new DateTime(1970, 1, 1).Ticks, BarData.GetCloseTime(startIndex));
 
                 // calculated is set only after Run finishes, because Draw reads moves whenever
-                // calculated is true.
-                calculationThread = null;
-                calculated = true;
+                // calculated is true; a worker whose moves were replaced by a newer start leaves it.
+                if (target == moves)
+                {
+                    calculationThread = null;
+                    calculated = true;
+                }
 
                 chartControl.RequestRedraw();
             }
@@ -357,7 +364,7 @@ namespace App.CumulativeCharts
             if(!Visible)
                 return base.ProcessMouseDown(e);
 
-            if(upButtonRect.Contains(e.Location))
+            if(upButtonRect.Contains(e.Location) && calculated && HasEnoughSamples)
             {
                 // The line uses the raw price level, not passed through TransformValue, at the
                 // last bar's close time.
@@ -371,7 +378,7 @@ namespace App.CumulativeCharts
                 ToolManager.Instance.AddTool(x);
                 return true;
             }
-            if(downButtonRect.Contains(e.Location))
+            if(downButtonRect.Contains(e.Location) && calculated && HasEnoughSamples)
             {
                 DrawingTool x = DrawingTool.CreateTool(DataCacheToolToolType.HorizontalLine, false);
                 x.IsLinked = chartControl.SyncDrawingsMode == DrawingBehavior.Linked;
@@ -469,6 +476,14 @@ namespace App.CumulativeCharts
                 dateRange.RangeChanged -= new Action<double, double>(dateRange_RangeChanged);
                 dateRange = null;
             }
+
+            textBrush.Dispose();
+            separatorPen.Dispose();
+            upPen.Dispose();
+            upBrush.Dispose();
+            downPen.Dispose();
+            downBrush.Dispose();
+            daySeparatorPen.Dispose();
 
             base.Dispose();
         }
