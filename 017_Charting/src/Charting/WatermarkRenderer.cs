@@ -34,6 +34,8 @@ namespace Charting
 
         private static void UpdateThemeResources()
         {
+            if (pen != null) pen.Dispose();
+            if (brush != null) brush.Dispose();
             pen = new System.Drawing.Pen(ResourceProvider.GetInstance().CurrentTheme.Colors.Chart_Watermark_ForegroundColor, 4);
             brush = new System.Drawing.SolidBrush(ResourceProvider.GetInstance().CurrentTheme.Colors.Chart_Watermark_ForegroundColor);
         }
@@ -92,8 +94,12 @@ namespace Charting
                 // positive size keeps the previous fonts.
                 if (maxSize > 0 && maxSize != messageFont.Size)
                 {
+                    var oldMessageFont = messageFont;
+                    var oldMarkFont = markFont;
                     messageFont = new System.Drawing.Font(messageFont.FontFamily, maxSize, System.Drawing.GraphicsUnit.Pixel);
                     markFont = new System.Drawing.Font(markFont.FontFamily, maxSize, System.Drawing.GraphicsUnit.Pixel);
+                    oldMessageFont.Dispose();
+                    oldMarkFont.Dispose();
                 }
 
                 var sz = gr.MeasureString(message, messageFont).ToSize();
