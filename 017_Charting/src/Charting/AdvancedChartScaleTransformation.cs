@@ -32,7 +32,7 @@ namespace Charting
         {
             if (window.YScale == 0)
                 return 0;
-            return (window.IsInverted ? window.ClientRectangle.Top + y : window.ClientRectangle.Bottom - y) / window.YScale + window.MinPrice;
+            return (window.IsInverted ? y - window.ClientRectangle.Top : window.ClientRectangle.Bottom - y) / window.YScale + window.MinPrice;
         }
 
         public double TimeToPixel(decimal timeX, RenderSettings settings = null)

@@ -88,7 +88,7 @@ namespace Charting
                 return 0;
 
             return ((Window.IsVerticalUp ?
-                Window.ClientRectangle.Top + y :
+                y - Window.ClientRectangle.Top :
                 Window.ClientRectangle.Bottom - y)
                 / Window.Scale2D + Window.Min2D);
         }

@@ -32,7 +32,7 @@ namespace Charting
 				return 0;
 
 			if (Window.IsVerticalUp)
-				return Window.PlotBounds.Top + y / Window.Scale2D + Window.Min2D;
+				return (y - Window.PlotBounds.Top) / Window.Scale2D + Window.Min2D;
 
 			return (Window.PlotBounds.Bottom - y) / Window.Scale2D + Window.Min2D;
 		}
