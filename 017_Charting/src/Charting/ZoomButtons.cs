@@ -397,9 +397,8 @@ namespace Charting
 			    (Utils.ActionsOnMouseWheel == WheelScrollMode.Zoom && Control.ModifierKeys == Keys.Shift))
 				return false;
 
-			// Integer division by 120 means a positive delta below one notch counts as zoom out,
-			// as do zero and negative deltas.
-			if (e.Delta / 120 > 0)
+			// Any positive delta zooms in; zero and negative deltas zoom out.
+			if (e.Delta > 0)
 				this._actionProcessor.ProcessAdvancedChartAction(MenuItemFactory.CreateAction(MenuItemKind.ChartFlatButton, DragDirection.ZoomInButton, true), false);
 			else
 				this._actionProcessor.ProcessAdvancedChartAction(MenuItemFactory.CreateAction(MenuItemKind.ChartFlatButton, DragDirection.ScaleResetButton, true), false);
