@@ -444,9 +444,9 @@ namespace Charting
 			if (loc != _mouseOnButton)
 			{
 				_mouseOnButton = loc;
-				// Hover state changes the drawing, so the caller is flagged on every change of the
+				// Hover state changes the drawing, so a redraw is requested on every change of the
 				// hovered button.
-				e.SkipRender = true;
+				e.NeedRedraw = true;
 			}
 
 			// While any button is hovered, the move is consumed and the base class never sees it.
@@ -467,9 +467,9 @@ namespace Charting
 				|| Utils.chartMouseWheelAction == ChartStyles.WheelZoomMode.WithoutShift && Control.ModifierKeys == Keys.Shift)
 				return false;
 			
-			// Integer division: a delta smaller than one notch, such as 60 with a notch of 120,
-			// gives 0 and so zooms out, as does any negative delta.
-			if (e.Delta / SystemInformation.MouseWheelScrollDelta > 0)
+			// Any positive delta, even one smaller than a notch, zooms in. A zero or negative
+			// delta zooms out.
+			if (e.Delta > 0)
 			{
 				_chartActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.Zoom, new ChartActionArgs(ChartDragDirection.Plus, e.Location), true), false);
 			}
