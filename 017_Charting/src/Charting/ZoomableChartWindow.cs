@@ -160,7 +160,8 @@ namespace Charting
             double minX = ScaleConverter.RelationshipPixelsUnitsX(rect.X);
             double maxX = ScaleConverter.RelationshipPixelsUnitsX(rect.Right);
 
-            SetXRange(minX, maxX, false);
+            if (!SetXRange(minX, maxX, false))
+                return;
 
             updatingOnlyY = false;
             // Screen Y grows downward, so the bottom pixel maps to the lower value.
@@ -196,7 +197,11 @@ namespace Charting
 
         public override bool CanZoomIn
         {
-            get { return CanZoomToXRange(gcMinFloatX, gcMaxFloatX); }
+            get
+            {
+                double len = (gcMaxFloatX - gcMinFloatX) / 4;
+                return CanZoomToXRange(gcMinFloatX + len, gcMaxFloatX - len);
+            }
         }
 
         public bool CanZoomToXRange(double newMinX, double newMaxX)
