@@ -100,6 +100,10 @@ namespace Charting2
             List<ChartSeries> longNaturalAreas = new List<ChartSeries>();
 
 			// clear all instruments
+			foreach (var oldSeries in MainLayer.Elements.OfType<App.CumulativeCharts.LineSeriesRenderer>())
+			{
+				oldSeries.Pen?.Dispose();
+			}
 			MainLayer.Elements.RemoveAll(x => x is App.CumulativeCharts.LineSeriesRenderer);
 
 			bool isMinAndMaxYEqual = true;
