@@ -40,9 +40,8 @@ namespace Charts
         if (this.markerBrush != null)
           this.markerBrush.Dispose();
         this.markerBrush = new SolidBrush(value);
-        // The old pen is disposed only while labels are shown; otherwise the old pen is simply
-        // replaced.
-        if (this.showLabels && this.markerPen != null)
+        // The old pen is disposed before it is replaced.
+        if (this.markerPen != null)
           this.markerPen.Dispose();
         this.markerPen = new Pen(value);
       }
@@ -182,7 +181,15 @@ namespace Charts
     public override void Dispose()
     {
       lock (this.syncLock)
+      {
+        if (this.markerBrush != null)
+          this.markerBrush.Dispose();
+        if (this.markerPen != null)
+          this.markerPen.Dispose();
+        if (this.labelBrush != null)
+          this.labelBrush.Dispose();
         base.Dispose();
+      }
     }
 
         #region Fields
