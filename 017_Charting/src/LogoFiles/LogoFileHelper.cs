@@ -23,13 +23,13 @@ namespace LogoFiles
 
         /// <summary>
         /// Old files are removed before the download so that logos from earlier addresses do not
-        /// pile up. This matches on the TradableId prefix, so another id that starts the same way
-        /// would be deleted too.
+        /// pile up. This matches on the TradableId followed by the separator, so only this
+        /// instrument's files are removed.
         /// </summary>
         public static void RefreshLogo(IAddressRegistry instrumentsLogoProvider, IInstrument instrument)
         {
             string logoId = GetInstrumentLogoId(instrument);
-            instrumentsLogoProvider.RemoveByPrefix(instrument.TradableId);
+            instrumentsLogoProvider.RemoveByPrefix(instrument.TradableId + "_");
             instrumentsLogoProvider.SetAddress(logoId, instrument.LogoAddress);
         }
 
