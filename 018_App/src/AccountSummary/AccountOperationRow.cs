@@ -376,9 +376,9 @@ namespace AccountSummary
 
                 foreach (QuickTable singleReportResult in dataCache.analytics.GetReport(query).Tables)
                 {
-                    try
+                    for (int i = 0; i < singleReportResult.Rows.Count; i++)
                     {
-                        for (int i = 0; i < singleReportResult.Rows.Count; i++)
+                        try
                         {
                             // Summary rows hold totals, not operations, so they are skipped.
                             if (!singleReportResult.Rows[i].IsSummary)
@@ -410,9 +410,10 @@ namespace AccountSummary
                                 rows.Add(account);
                             }
                         }
-                    }
-                    catch
-                    {
+                        catch (Exception ex)
+                        {
+                            Utils.LogError(ex, "GetMamAccountSummaryReport");
+                        }
                     }
                 }
 
