@@ -113,7 +113,8 @@ namespace Accounts2
             accountsByNumber.Clear();
             omnibusCache.Reset();
             HasMixedCurrencies = false;
-            // The sorted cache is not cleared here, but accountsSorted is also left as it is.
+            // The sorted cache is not cleared here, but accountsSorted is reset so it is rebuilt.
+            accountsSorted = false;
             currency = null;
         }
 
@@ -237,8 +238,8 @@ namespace Accounts2
                 {
                     isRemovedAccount = true;
                     accounts.TryRemove(message.OrderId, out _);
-                    // The number index is not touched on removal, so FindAccountByNumber can still
-                    // return the removed account.
+                    // The account is also dropped from the number index on removal.
+                    if (account.AccountId != null) accountsByNumber.TryRemove(account.AccountId, out _);
                     accountsByFullName.TryRemove(message.ClientReference, out _);
                     accountsSorted = false;
                 }
@@ -369,7 +370,7 @@ namespace Accounts2
             var user = acc.User;
             if (user == null)
             {
-                user = GetUserById(mess.Instrument);
+                user = mess.Instrument != null ? GetUserById(mess.Instrument) : null;
                 if (user == null)
                 {
                     string login = mess.Portfolio;
@@ -382,7 +383,7 @@ namespace Accounts2
                     int clientType = mess.PageSize.Value;
 
                     user = new User(userId, status, login, permissionLevel, username, clientType, "", acc.DataCache);
-                    SetUser(mess.Instrument, user);
+                    SetUser(userId, user);
                     UserAdded?.Invoke(dataCache, acc);
                 }
                 user.Accounts.Add(acc);
