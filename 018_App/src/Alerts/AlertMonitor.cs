@@ -214,10 +214,16 @@ namespace Alerts
                 {
                     IInstrument inst = dataManager.PortfolioStore.GetInstrument(conditions[i].Instrument);
 
+                    if ((inst == null || inst.LastQuote == null) && combination == AlertStateA.And)
+                    {
+                        ret = false;
+                        break;
+                    }
+
                     if (inst != null)
                     {
-                        // An instrument with no quote yet, or not found in the store, is skipped
-                        // rather than counted as false.
+                        // An instrument with no quote yet, or not found in the store, counts as
+                        // false.
                         if (inst.LastQuote == null) condition = false;
                         else
                         {
@@ -337,7 +343,7 @@ namespace Alerts
         #region ICloneable Members
 
         /// <summary>
-        /// Conditions are copied field by field, except AccountName, which stays unset on the copy;
+        /// Conditions are copied field by field;
         /// actions are cloned with the new rule as owner.
         /// </summary>
         public object Clone()
@@ -351,6 +357,7 @@ namespace Alerts
             {
                 AlertCondition2 newItem = new AlertCondition2(conditions[i].Instrument, conditions[i].PriceType, conditions[i].Price, conditions[i].Comparison);
                 newItem.IsAccount = conditions[i].IsAccount;
+                newItem.AccountName = conditions[i].AccountName;
                 newItem.AccountAlarmType = conditions[i].AccountAlarmType;
                 ret.conditions.Add(newItem);
             }
