@@ -24,6 +24,8 @@ namespace Algorithms
 
         private readonly ConcurrentDictionary<long, List<IMessageHandler>> subscribers = new ConcurrentDictionary<long, List<IMessageHandler>>();
 
+        private readonly object subscribersLock = new object();
+
         private readonly ConcurrentDictionary<long, AlgorithmBaseMessage> lastMessages = new ConcurrentDictionary<long, AlgorithmBaseMessage>();
 
         private readonly ConcurrentDictionary<AlgorithmType, List<AlgorithmInfo>> algorithmsByType = new ConcurrentDictionary<AlgorithmType, List<AlgorithmInfo>>();
@@ -45,6 +47,7 @@ namespace Algorithms
         /// </summary>
         public void Subscribe(IMessageHandler subscriber, long algorithmId)
         {
+            lock (subscribersLock)
             if (algorithms.TryGetValue(algorithmId, out var value))
             {
                 if (subscribers.TryGetValue(value.Id, out var value2))
@@ -76,6 +79,7 @@ namespace Algorithms
 
         public void Unsubscribe(IMessageHandler subscriber, long algorithmId)
         {
+            lock (subscribersLock)
             if (algorithms.TryGetValue(algorithmId, out var value) && subscribers.TryGetValue(value.Id, out var value2))
             {
                 if (value2.Contains(subscriber))
@@ -168,7 +172,13 @@ namespace Algorithms
                             lastMessages.TryAdd(algorithmMessage.RequestId, algorithmMessage);
                         }
 
-                        value.ForEach(delegate (IMessageHandler subscriber)
+                        List<IMessageHandler> handlers;
+                        lock (subscribersLock)
+                        {
+                            handlers = new List<IMessageHandler>(value);
+                        }
+
+                        handlers.ForEach(delegate (IMessageHandler subscriber)
                         {
                             subscriber.ProcessMessage(algorithmMessage);
                         });
