@@ -799,6 +799,7 @@ namespace App.DataSource
 		    }
 
 		    storedData.Clear();
+		    allInstrumentsValid = false;
 	    }	
 	internal List<InstrumentMessage> GetInstrumentMessages()
 		{
