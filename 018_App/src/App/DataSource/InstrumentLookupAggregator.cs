@@ -242,7 +242,7 @@ namespace App.DataSource
             return instrs;
         }
 
-        public bool InstrumentsReady => _dataManager.DCache.Instruments.IsLoaded;
+        public bool InstrumentsReady => _dataManager.DCache?.Instruments.IsLoaded == true;
 
         public List<IInstrument> GetAllInstruments()
         {
