@@ -14,13 +14,13 @@ namespace App.MarketHistory
 
         public DateTime Start {
             get {
-                return new DateTime(StartTicks);
+                return new DateTime(Math.Min(Math.Max(StartTicks, DateTime.MinValue.Ticks), DateTime.MaxValue.Ticks));
             }
         }
 
         public DateTime End {
             get {
-                return new DateTime(EndTicks);
+                return new DateTime(Math.Min(Math.Max(EndTicks, DateTime.MinValue.Ticks), DateTime.MaxValue.Ticks));
             }
         }
 
