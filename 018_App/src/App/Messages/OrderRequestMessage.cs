@@ -60,6 +60,7 @@ namespace App.Messages
             a.Sequence = this.Sequence;
             a.Account = this.Account;
             a.Commission = this.Commission;
+            a.Rounding = this.Rounding;
             a.ExchangeOrderId = this.ExchangeOrderId;
             a.Description = this.Description;
             a.Summary = this.Summary;
@@ -76,6 +77,7 @@ namespace App.Messages
             a.ChildOrders = this.ChildOrders;
             a.Route = this.Route;
             a.IsStaged = this.IsStaged;
+            a.Footnote = this.Footnote;
             a.Conditions = this.Conditions;
             a.MinQuantity = this.MinQuantity;
             a.ReverseSide = this.ReverseSide;
