@@ -45,6 +45,7 @@ namespace App.Operations
             }
             catch (Exception)
             {
+                throw;
             }
 
             return operationIdAndName;
