@@ -84,8 +84,10 @@ namespace App.Portfolio {
         public void ApplyAccountChange(PortfolioInvestorMessage message) {
             int modelId = message.Status;
             if (!accountsByModel.TryGetValue(modelId, out var value)) {
-                accountsByModel[modelId] = value = new HashSet<string> { message.Name };
-            } else if (message.Investor == AccountStatus.Exclude && !value.Contains(message.Name)) {
+                accountsByModel[modelId] = value = new HashSet<string>();
+            }
+
+            if (message.Investor == AccountStatus.Exclude && !value.Contains(message.Name)) {
                 AccountIds.Remove(message.Name);
                 value.Add(message.Name);
             } else if (message.Investor == AccountStatus.Include && value.Contains(message.Name)) {
