@@ -16,6 +16,7 @@ namespace App.Portfolio {
                     PortfolioStatisticsItem item = message.StatisticItems.First();
                     if (string.IsNullOrEmpty(item.Label) && !item.Count.HasValue) {
                         accountAllocations[message.StatisticsKey] = item;
+                        this.StatisticsChanged?.Invoke();
                         return;
                     }
                 }
