@@ -878,7 +878,7 @@ public class VannaVolgaModel : ActionBase
 			property.Items = new object[1] { (Func<decimal>)CalculateDeltaCallStrike };
 			property.SearchText = Localization2.Translate("property.OptionsVolatilityModel.VannaVolga.DcallStrike.ToolTip");
 			result.Add(property);
-			volatilityPercent = (decimal)DeltaCallVolatility * 100m;
+			volatilityPercent = (!double.IsNaN(DeltaCallVolatility) && !double.IsInfinity(DeltaCallVolatility) ? ((decimal)DeltaCallVolatility * 100m) : minVolatility);
 			property = new DynProperty(propertyPrefix + "DcallVola", (double)volatilityPercent, 200, "property.Volatility lab");
 			property.MinValue = (double)minVolatility;
 			property.Increment = (double)minVolatility;
@@ -897,7 +897,7 @@ public class VannaVolgaModel : ActionBase
 			property.Items = new object[1] { (Func<decimal>)CalculateDeltaPutStrike };
 			property.SearchText = Localization2.Translate("property.OptionsVolatilityModel.VannaVolga.DputStrike.ToolTip");
 			result.Add(property);
-			volatilityPercent = (decimal)DeltaPutVolatility * 100m;
+			volatilityPercent = (!double.IsNaN(DeltaPutVolatility) && !double.IsInfinity(DeltaPutVolatility) ? ((decimal)DeltaPutVolatility * 100m) : minVolatility);
 			property = new DynProperty(propertyPrefix + "DputVola", (double)volatilityPercent, 200, "property.Volatility lab");
 			property.MinValue = (double)minVolatility;
 			property.Increment = (double)minVolatility;
