@@ -50,8 +50,8 @@ namespace App.Pricing
 	}
 
 	/// <summary>
-	/// Execute is 3, the same bits as Read | Write, so a HasFlag(Execute) test is also true for any
-	/// value holding both Read and Write.
+	/// Each member is a distinct bit, so a HasFlag(Execute) test is true only for a value
+	/// that holds Execute.
 	/// </summary>
 	[Flags]
 	public enum PermissionFlags
@@ -59,13 +59,13 @@ namespace App.Pricing
 		None = 0,
 		Read = 1,
 		Write = 2,
-		Execute = 3,
+		Execute = 8,
 		Administer = 4,
 		// The names the option series visibility uses for its two sources (SeriesSelector,
 		// RiskAnalysisSettingsModel): the option table and the chart, each a bit, ALL both.
 		OPTION_TABLE = Read,
 		CHART_TERMINAL = Write,
-		ALL = Execute,
+		ALL = OPTION_TABLE | CHART_TERMINAL,
 		Execution = OPTION_TABLE,
 		Internal = CHART_TERMINAL,
 	}
