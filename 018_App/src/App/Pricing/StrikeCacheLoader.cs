@@ -82,6 +82,16 @@ namespace App.Pricing
             List<IInstrument> list = this.GetFilteredInstruments(BaseInstrument, loadingParams);
             if (list == null || list.Count == 0)
             {
+                if (loadingParams != null && loadingParams.RequiredSeries != null)
+                {
+                    lock (this.syncRoot)
+                    {
+                        foreach (ExpiryDate key in loadingParams.RequiredSeries)
+                        {
+                            this.StrikesByExpiry.Remove(key);
+                        }
+                    }
+                }
                 return;
             }
             // ExpiryDates is built only from the first non-empty load, so expiries first appearing
@@ -126,13 +136,16 @@ namespace App.Pricing
                     dictionary[expDate] = list2;
                 }
             }
-            foreach (KeyValuePair<ExpiryDate, List<StrikePriceSettings>> keyValuePair in dictionary)
+            lock (this.syncRoot)
             {
-                // Empty lists are not written, so placeholders added earlier stay empty rather
-                // than being replaced.
-                if (keyValuePair.Value.Count > 0)
+                foreach (KeyValuePair<ExpiryDate, List<StrikePriceSettings>> keyValuePair in dictionary)
                 {
-                    this.StrikesByExpiry[keyValuePair.Key] = keyValuePair.Value;
+                    // Empty lists are not written, so placeholders added earlier stay empty rather
+                    // than being replaced.
+                    if (keyValuePair.Value.Count > 0)
+                    {
+                        this.StrikesByExpiry[keyValuePair.Key] = keyValuePair.Value;
+                    }
                 }
             }
             this.FirstInstrument = list[0];
