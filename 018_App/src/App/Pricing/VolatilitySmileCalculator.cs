@@ -934,9 +934,9 @@ namespace App.Pricing
 
             com.TalnoNor.Trading.message.QuoteMessage quote = null;
 
-            // putCall 1 selects the call tradable id. The rate is fixed at 0. Any other calcType
+            // putCall 0 selects the call tradable id. The rate is fixed at 0. Any other calcType
             // leaves the price at 0.
-            string tradableId = putCall == 1 ? strikePriceSett.TradableIdCall : strikePriceSett.TradableIdPut;
+            string tradableId = putCall == 0 ? strikePriceSett.TradableIdCall : strikePriceSett.TradableIdPut;
             int routeId = forwardBaseInstrument.RouteId;
 
             quote = qc.GetLastQuote(tradableId, routeId);
