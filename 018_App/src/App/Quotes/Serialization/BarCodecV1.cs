@@ -123,9 +123,8 @@ namespace App.Quotes.Serialization {
                     long date = System.BitConverter.ToInt64(bytes, index1);
                     index1 = index1 + 8;
                     date = com.TalnoNor.Trading.util.Utils.tomilliseconds(date);
-                    // A record with a time outside this range is not parsed. The offset has
-                    // already moved past only the 8-byte time, so the next read starts inside that
-                    // record's body.
+                    // A record with a time outside this range is not parsed. Its body is skipped
+                    // using the record size, so the next read starts at the following record.
                     if (date >= 624511296000000000L && date <= 662380416000000000L) {
                         switch (period) {
                             case 0:
@@ -181,9 +180,9 @@ namespace App.Quotes.Serialization {
                                     tradeTotal = ReadOhlcRow(bytes, precision, ref index1);
                                     dailyOpenInterest = System.BitConverter.ToInt32(bytes, index1);
                                     index1 += 4;
-                                    // Both daily layouts read 4 more bytes here than the sizes
-                                    // reported by the size method (92 and 100).
-                                    reserved = ReadScaledValue(bytes, precision, ref index1);
+                                    // The daily layouts store no reserved value (sizes 92 and
+                                    // 100), so it reads back as zero.
+                                    reserved = 0.0;
                                     // The record is skipped only when all eight trade values are
                                     // negative. A single negative field does not drop it.
                                     if (tradeRow.Open < 0.0 && tradeRow.High < 0.0 && tradeRow.Low < 0.0 && tradeRow.Close < 0.0 && tradeTotal.Open < 0.0 && tradeTotal.High < 0.0 && tradeTotal.Low < 0.0 && tradeTotal.Close < 0.0) break;
@@ -200,7 +199,7 @@ namespace App.Quotes.Serialization {
                                     ReadInt64Triple(bytes, precision, ref index1, ticks);
                                     dailyOpenInterest = System.BitConverter.ToInt32(bytes, index1);
                                     index1 += 4;
-                                    reserved = ReadScaledValue(bytes, precision, ref index1);
+                                    reserved = 0.0;
                                     if (bidRow.Open < 0.0 && bidRow.High < 0.0 && bidRow.Low < 0.0 && bidRow.Close < 0.0 && askRow.Open < 0.0 && askRow.High < 0.0 && askRow.Low < 0.0 && askRow.Close < 0.0 && bidTotal.Open < 0.0 && bidTotal.High < 0.0 && bidTotal.Low < 0.0 && bidTotal.Close < 0.0 && askTotal.Open < 0.0 && askTotal.High < 0.0 && askTotal.Low < 0.0 && askTotal.Close < 0.0) break;
                                 }
                                 System.DateTime dateTime = System.DateTime.MaxValue;
@@ -251,6 +250,8 @@ namespace App.Quotes.Serialization {
                                 barsList.Add(item2);
                                 break;
                         }
+                    } else {
+                        index1 += ((IBarCodec)this).GetRecordSize(period, fullBar ? 1 : 0) - 8;
                     }
                 }
                 return barsList;
