@@ -108,7 +108,7 @@ namespace App.Quotes.Serialization {
                     long date = System.BitConverter.ToInt64(bytes, index1);
                     index1 = index1 + 8;
                     date = com.TalnoNor.Trading.util.Utils.tomilliseconds(date);
-                    // A time outside this range skips only the 8 time bytes, not the record body.
+                    // A time outside this range skips the whole record, body included.
                     if (date >= 624511296000000000L && date <= 662380416000000000L) {
                         switch (period) {
                             case 0:
@@ -238,6 +238,8 @@ namespace App.Quotes.Serialization {
                                 barsList.Add(item2);
                                 break;
                         }
+                    } else {
+                        index1 += ((IBarCodec)this).GetRecordSize(period, fullBar ? 1 : 0) - 8;
                     }
                 }
                 return barsList;
