@@ -146,9 +146,10 @@ namespace HistoryBuilders
 					long ticks = System.BitConverter.ToInt64(bytes, i);
 					i = (i + (BinaryHistoryCodec.TimestampSize));
 
-					// Out-of-range records are skipped without advancing past their payload, as in
-					// the codec reader.
+					// Out-of-range records are skipped together with their payload, as in the codec
+					// reader.
 					if (ticks < 624511296000000000L || ticks > 662380416000000000L) {
+						i = (i + ((App.MarketHistory.IBarCodec)this).GetRecordSize(basePeriod, isTrade ? (1) : (0)) - (BinaryHistoryCodec.TimestampSize));
 						continue;
 					}
 

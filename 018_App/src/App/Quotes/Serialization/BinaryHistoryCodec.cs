@@ -76,9 +76,12 @@ namespace App.Quotes.Serialization
 					long ticks = BitConverter.ToInt64(bytes, i);
 					i = (i + (TimestampSize));
 					// Records whose timestamp falls outside the accepted tick range are skipped
-					// without advancing past their payload, so the next read starts at what was
-					// the payload.
-					if (ticks < 624511296000000000L || ticks > 662380416000000000L) continue;
+					// by advancing past their payload, so the next read starts at the next
+					// record.
+					if (ticks < 624511296000000000L || ticks > 662380416000000000L) {
+						i = (i + ((IBarCodec)this).GetRecordSize(period, isTrade ? (1) : (0)) - (TimestampSize));
+						continue;
+					}
 
 					if (period == (0)) {
 						TickQuote bid = null;
