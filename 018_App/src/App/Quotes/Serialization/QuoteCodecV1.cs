@@ -87,11 +87,13 @@ namespace App.Quotes.Serialization
                     offset += 8;
                     nowtime = Utils.tomilliseconds(nowtime);
 
-                    // A record with a timestamp outside 1980 to 2100 is skipped after only its 8
-                    // time bytes, so the next read starts inside its payload, not at the next
-                    // record.
+                    // A record with a timestamp outside 1980 to 2100 is skipped together with its
+                    // payload, so the next read starts at the next record.
                     if (nowtime < new DateTime(1980, 1, 1).Ticks || nowtime > new DateTime(2100, 1, 1).Ticks)
+                    {
+                        offset += (period == 0 ? 12 : 24) * (ismatch ? 1 : 2);
                         continue;
+                    }
 
                     if (period != 0)
                     {
