@@ -113,7 +113,7 @@ namespace App.Quotes.Serialization
 
         /// <summary>
         /// Same header and time rules as the first layout: flag at byte 21, precision at 22,
-        /// records from 23, and out-of-range timestamps skip only their 8 time bytes.
+        /// records from 23, and out-of-range timestamps skip their whole record.
         /// </summary>
         System.Collections.Generic.List<HistoryRecord> IBarCodec.Decode(byte[] bytes, int period, int serveroffset)
         {
@@ -137,7 +137,10 @@ namespace App.Quotes.Serialization
                     offset += 8;
                     nowtime = Utils.tomilliseconds(nowtime);
                     if (nowtime < new DateTime(1980, 1, 1).Ticks || nowtime > new DateTime(2100, 1, 1).Ticks)
+                    {
+                        offset += ((IBarCodec)this).GetRecordSize(period, ismatch ? 1 : 0) - 8;
                         continue;
+                    }
 
 
                     if (period == 0)
