@@ -127,10 +127,12 @@ namespace App.Quotes.Serialization
                     long nowtime = BitConverter.ToInt64(bytes, offset);
                     offset += 8;
                     nowtime = Utils.tomilliseconds(nowtime);
-                    // A timestamp outside 1980 to 2100 skips only its 8 bytes, leaving the rest of
-                    // that record to be read as the next one.
+                    // A timestamp outside 1980 to 2100 skips the whole record.
                     if (nowtime < new DateTime(1980, 1, 1).Ticks || nowtime > new DateTime(2100, 1, 1).Ticks)
+                    {
+                        offset += ((IBarCodec)this).GetRecordSize(period, ismatch ? 1 : 0) - 8;
                         continue;
+                    }
 
 
                     if (period == 0)
