@@ -31,8 +31,7 @@ namespace App.Scripting
         /// <param name="fileName"></param>
         internal override bool Load(string fileName, bool isTestingMode = false)
         {
-            // Takes the first constructor found. When none is found, testModule keeps any earlier
-            // value, so a prior script can make Load return true.
+            // Takes the first constructor found. When none is found, Load returns false.
             List<ConstructorInfo> constructors = ScriptHost.FindScriptConstructors(fileName, false, isTestingMode);
             if (constructors.Count > 0)
             {
@@ -40,14 +39,16 @@ namespace App.Scripting
                 var constructor = constructors[0];
                 testModule = ScriptHost.CreateScript(constructor, out ex);
             }
+            else
+                return false;
 
             if (testModule == null)
                 return false;
 
-            // Copies project type and credential fields from the script. This runs before label is
-            // set, so outputDirectory comes from the previous label, if any.
-            ApplyCredentials(testModule);
+            // Copies project type and credential fields from the script. This runs after label is
+            // set, so outputDirectory comes from the new file name.
             label = fileName;
+            ApplyCredentials(testModule);
             return true;
         }
         /// <summary>
