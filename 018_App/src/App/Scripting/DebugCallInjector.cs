@@ -341,7 +341,10 @@ namespace App.Scripting
                         {
                             block = new BlockStatement();
                             st1 = new ExpressionStatement(new InvocationExpression(GetOnDebugCall(methodDecl, data), new List<Expression> { new PrimitiveExpression(ifElseStmt.TrueStatement[0].StartLocation.Line), new PrimitiveExpression(ifElseStmt.TrueStatement[0].StartLocation.Column), new PrimitiveExpression(signature) }));
-                            block.Children.Add(st1);
+                            if (insertDebugCommand)
+                            {
+                                block.Children.Add(st1);
+                            }
                             block.Children.Add(ifElseStmt.TrueStatement[0]);
                             ifElseStmt.TrueStatement[0] = block;
                         }
@@ -351,7 +354,10 @@ namespace App.Scripting
                         {
                             block = new BlockStatement();
                             st1 = new ExpressionStatement(new InvocationExpression(GetOnDebugCall(methodDecl, data), new List<Expression> { new PrimitiveExpression(ifElseStmt.FalseStatement[0].StartLocation.Line), new PrimitiveExpression(ifElseStmt.FalseStatement[0].StartLocation.Column), new PrimitiveExpression(signature) }));
-                            block.Children.Add(st1);
+                            if (insertDebugCommand)
+                            {
+                                block.Children.Add(st1);
+                            }
                             block.Children.Add(ifElseStmt.FalseStatement[0]);
                             ifElseStmt.FalseStatement[0] = block;
                         }
@@ -367,7 +373,10 @@ namespace App.Scripting
                                 {
                                     block = new BlockStatement();
                                     st1 = new ExpressionStatement(new InvocationExpression(GetOnDebugCall(methodDecl, data), new List<Expression> { new PrimitiveExpression(stmt.EmbeddedStatement.StartLocation.Line), new PrimitiveExpression(stmt.EmbeddedStatement.StartLocation.Column), new PrimitiveExpression(signature) }));
-                                    block.Children.Add(st1);
+                                    if (insertDebugCommand)
+                                    {
+                                        block.Children.Add(st1);
+                                    }
                                     block.Children.Add(stmt.EmbeddedStatement);
                                     stmt.EmbeddedStatement = block;
                                 }
@@ -390,7 +399,10 @@ namespace App.Scripting
                         {
                             BlockStatement newBlock = new BlockStatement();
                             ExpressionStatement st1 = new ExpressionStatement(new InvocationExpression(GetOnDebugCall(methodDecl, data), new List<Expression> { new PrimitiveExpression(forStmt.EmbeddedStatement.StartLocation.Line), new PrimitiveExpression(forStmt.EmbeddedStatement.StartLocation.Column), new PrimitiveExpression(signature) }));
-                            newBlock.Children.Add(st1);
+                            if (insertDebugCommand)
+                            {
+                                newBlock.Children.Add(st1);
+                            }
                             newBlock.Children.Add(forStmt.EmbeddedStatement);
                             forStmt.EmbeddedStatement = newBlock;
                         }
@@ -453,7 +465,10 @@ namespace App.Scripting
                         {
                             BlockStatement newBlock = new BlockStatement();
                             ExpressionStatement st1 = new ExpressionStatement(new InvocationExpression(GetOnDebugCall(methodDecl, data), new List<Expression> { new PrimitiveExpression(stmt.EmbeddedStatement.StartLocation.Line), new PrimitiveExpression(stmt.EmbeddedStatement.StartLocation.Column), new PrimitiveExpression(signature) }));
-                            newBlock.Children.Add(st1);
+                            if (insertDebugCommand)
+                            {
+                                newBlock.Children.Add(st1);
+                            }
                             newBlock.Children.Add(stmt.EmbeddedStatement);
                             stmt.EmbeddedStatement = newBlock;
                         }
@@ -504,7 +519,10 @@ namespace App.Scripting
                         {
                             BlockStatement newBlock = new BlockStatement();
                             ExpressionStatement st1 = new ExpressionStatement(new InvocationExpression(GetOnDebugCall(methodDecl, data), new List<Expression> { new PrimitiveExpression(stmt.EmbeddedStatement.StartLocation.Line), new PrimitiveExpression(stmt.EmbeddedStatement.StartLocation.Column), new PrimitiveExpression(signature) }));
-                            newBlock.Children.Add(st1);
+                            if (insertDebugCommand)
+                            {
+                                newBlock.Children.Add(st1);
+                            }
                             newBlock.Children.Add(stmt.EmbeddedStatement);
                             stmt.EmbeddedStatement = newBlock;
                         }
@@ -635,9 +653,9 @@ namespace App.Scripting
                 // use Types enum rather than try to find the name of the type
                 Type type = Type.GetType(param.TypeReference.Type);
                 ScriptDataTypes t = type == null ? ScriptDataTypes.Unknown : ScriptUtilities.GetScriptDataType(type);
-                // When the mapping yields Void, the parameter's raw type name is written instead
-                // of the enum name.
-                if (t != ScriptDataTypes.Void)
+                // When the mapping yields Unknown or Void, the parameter's raw type name is written
+                // instead of the enum name.
+                if (t != ScriptDataTypes.Unknown && t != ScriptDataTypes.Void)
                 {
                     signature += "." + t.ToString();
                 }
