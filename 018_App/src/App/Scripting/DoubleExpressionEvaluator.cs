@@ -202,7 +202,7 @@ namespace App.Scripting
             {
                 int x = lastCodeError.startChar;
                 int y = lastCodeError.charsCount;
-                int psevdo_length = generatedText.IndexOf(text);
+                int psevdo_length = generatedText.LastIndexOf(text + ");};");
                 if (psevdo_length > -1)
                     x -= psevdo_length;
                 errorPosition = new Point(x, y);
