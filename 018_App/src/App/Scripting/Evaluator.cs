@@ -86,9 +86,9 @@ namespace App.Scripting
                         }
                         else if (tp == typeof(float))
                         {
-                            // The invariant culture keeps '.' as the decimal separator, so 1.5f is
-                            // written as "1.5".
-                            varValue = ((float)identifierValue).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                            // The invariant culture keeps '.' as the decimal separator and the f
+                            // suffix keeps it a float literal, so 1.5f is written as "1.5f".
+                            varValue = ((float)identifierValue).ToString(System.Globalization.CultureInfo.InvariantCulture) + "f";
                         }
                         else
                         {
