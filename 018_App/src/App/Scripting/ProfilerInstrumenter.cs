@@ -336,8 +336,15 @@ namespace App.Scripting
         /// </summary>
         private BlockStatement MethodBlockEmbededStatement(IVisualNode embededStatement, string methodSignature)
         {
-            // Wraps the statement in a new block: the start declaration, then the statement, then
-            // the end call, all with one id. The location values come from the original statement.
+            // Wraps the statement in a new block: unless it is a return, throw or break, the
+            // start declaration, then the statement, then the end call, all with one id. The
+            // location values come from the original statement.
+            if (embededStatement is ReturnStatement || embededStatement is ThrowStatement || embededStatement is BreakStatement)
+            {
+                var jumpBlock = new BlockStatement();
+                jumpBlock.Children.Add(embededStatement);
+                return jumpBlock;
+            }
             var InvocationId = id++;
 
             //Start Block insertion
