@@ -196,10 +196,11 @@ namespace App.Scripting
             // A return value of 0 from LoadXmlDocument means the document loaded.
             if (ScriptUtilities.LoadXmlDocument(fileName, ref xmlDocument) == 0)
             {
-                // The directory is passed with a trailing backslash because Initialize combines it
+                // A non-empty directory is passed with a trailing backslash because Initialize combines it
                 // with the project name. outputDirectory is derived inside Initialize, before
                 // label is overwritten below.
-                Initialize(System.IO.Path.GetDirectoryName(fileName) + @"\", xmlDocument);
+                string dirName = System.IO.Path.GetDirectoryName(fileName);
+                Initialize(String.IsNullOrEmpty(dirName) ? "" : dirName + @"\", xmlDocument);
                 label = fileName;
                 return true;
             }
