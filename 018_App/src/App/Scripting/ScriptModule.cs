@@ -32,6 +32,7 @@ namespace App.Scripting
         private ICSharpScript script;
         private ProjectContent projectContent;
         private static ProjectContentRegistry contentRegistry;
+        private static readonly object registrySync = new object();
         #endregion
 
         /// <summary>
@@ -266,11 +267,12 @@ namespace App.Scripting
             {
                 Encoding encoding = DetectEncoding(this.SourceCode, GetDefaultEncoding());
 
-                // If Write throws, this writer is not closed. The exception is caught below and
+                // If Write throws, this writer is still closed. The exception is caught below and
                 // reported as false.
-                StreamWriter fs = new StreamWriter(fileName, false, encoding);
-                fs.Write(SourceCode);
-                fs.Close();
+                using (StreamWriter fs = new StreamWriter(fileName, false, encoding))
+                {
+                    fs.Write(SourceCode);
+                }
 
                 IsChanged = false;
 
@@ -484,7 +486,7 @@ namespace App.Scripting
                     return new Tuple<bool, List<CompilerError>>(false, errors);
 
                 // GetExeFileName is called again after loading. If the name has changed, the built
-                // .dll and its .pdb are renamed to match. Errors during this move are ignored.
+                // .dll and its .pdb are renamed to match. If the .dll cannot be moved, the built one is kept.
                 string prevDLLFileName = GetExeFileName();
             
                 LoadScript(prevDLLFileName);
@@ -513,6 +515,8 @@ namespace App.Scripting
                     }
                     catch (Exception)
                     {
+                        if (File.Exists(prevDLLFileName))
+                            ExeFilePath = prevDLLFileName;
                     }
                 }
             }
@@ -569,6 +573,10 @@ namespace App.Scripting
             Encoding encoding = DetectEncoding(File.ReadAllBytes(fileName), Encoding.Default);
 
             IParser cs = ParserFactory.CreateParser(fileName, encoding);
+            string debugFileName;
+            Formatter f;
+            try
+            {
             cs.Parse();
             System.Collections.IList l = cs.CompilationUnit.Children;
 
@@ -587,20 +595,24 @@ namespace App.Scripting
 
             // OutputDirectory is joined by plain concatenation, so it must end with a path
             // separator.
-            string debugFileName = OutputDirectory + Path.GetFileNameWithoutExtension(fileName) + "_debug" + Path.GetExtension(fileName);
+            debugFileName = OutputDirectory + Path.GetFileNameWithoutExtension(fileName) + "_debug" + Path.GetExtension(fileName);
 
-            Formatter f = new Formatter();
+            f = new Formatter();
             f.Execute(cs.CompilationUnit, null);
-
-            cs.Dispose();
+            }
+            finally
+            {
+                cs.Dispose();
+            }
 
             try
             {
                 string text = f.FormattedSource;
 
-                StreamWriter fs = new StreamWriter(debugFileName, false, encoding);
-                fs.Write(text);
-                fs.Close();
+                using (StreamWriter fs = new StreamWriter(debugFileName, false, encoding))
+                {
+                    fs.Write(text);
+                }
             }
             catch (Exception)
             {
@@ -660,9 +672,10 @@ namespace App.Scripting
             {
                 if (contentRegistry == null)
                 {
-                    lock (syncRoot)
+                    lock (registrySync)
                     {
-                        contentRegistry = new ProjectContentRegistry();
+                        if (contentRegistry == null)
+                            contentRegistry = new ProjectContentRegistry();
                     }
                 }
 
