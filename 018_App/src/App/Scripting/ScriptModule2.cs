@@ -487,7 +487,8 @@ namespace App.Scripting
 				// The text is written in the default encoding only if it round-trips unchanged.
 				// Otherwise UTF-16 is used, which Load recognises by its zero bytes.
 				Encoding encoding = DetectEncoding(this.SourceCode, Encoding.Default);
-				StreamWriter streamWriter = new StreamWriter(fileName, false, encoding);
+				using (StreamWriter streamWriter = new StreamWriter(fileName, false, encoding))
+				{
 				// For this language the file holds source only. On reload it has no metadata tag
 				// and takes the .prj/base-information path.
 				if (LanguageInfo.Language == ProgramLanguage.MIKAEL_NOV)
@@ -501,6 +502,7 @@ namespace App.Scripting
 					streamWriter.Write("<metadata>\n" + CryptoHelper.EncryptToHex(xmlDocument.OuterXml) + "\n</metadata>\n" + this.SourceCode);
 				}
 				streamWriter.Close();
+				}
 				IsChanged = false;
 				return true;
 			}
@@ -584,9 +586,9 @@ namespace App.Scripting
 			{
 				byte[] bytes = File.ReadAllBytes(fileName);
 				Encoding encoding = DetectEncoding(bytes, Encoding.Default);
-				string @string = encoding.GetString(bytes);
-				// This branch runs when the file starts exactly with the tag. A byte-order mark or
-				// leading whitespace sends the file to the .prj branch.
+				string @string = encoding.GetString(bytes).TrimStart('\uFEFF');
+				// This branch runs when the file starts exactly with the tag. Leading whitespace
+				// sends the file to the .prj branch.
 				if (@string.StartsWith("<metadata>"))
 				{
 					string text;
@@ -923,7 +925,7 @@ namespace App.Scripting
 			{
 				return dir;
 			}
-			if (dir.IndexOfAny(Path.GetInvalidFileNameChars()) > -1)
+			if (dir.IndexOfAny(Path.GetInvalidPathChars()) > -1)
 			{
 				return this.GetOutputDirectoryPath();
 			}
