@@ -209,8 +209,10 @@ namespace App.Scripting
 			{
 				mod = ScriptModule.Open3(fileName, this);
 			}
-			if (mod != null)
-				AddModule(mod);
+			// A file already in the table gives the module registered under its name.
+			if (mod != null && !AddModule(mod))
+				lock (moduleTable)
+					return GetModule(mod.FileName);
 			return mod;
 		}
 
