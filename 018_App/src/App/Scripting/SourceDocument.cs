@@ -45,8 +45,9 @@ namespace App.Scripting
                 // The encoding is detected from the bytes, with the module's own encoding as
                 // fallback.
                 string text = ScriptModule2.DetectEncoding(bytes, GetEncoding()).GetString(bytes);
-                // Any byte order mark left in the decoded text is replaced by a space rather than
-                // removed, which keeps character offsets the same.
+                // A leading byte order mark is removed; any other left in the decoded text is
+                // replaced by a space rather than removed, which keeps character offsets the same.
+                if (text.Length > 0 && text[0] == '\uFEFF') text = text.Substring(1);
                 text = text.Replace('\uFEFF'.ToString(), " ");
 
                 // split off metadata
@@ -114,9 +115,8 @@ namespace App.Scripting
                 // Label changes before writing, so a failed write still leaves the module pointing
                 // at the new name.
                 label = fileName;
-                // The text is encoded with the module encoding and decoded with the target
-                // encoding before being written. When the two differ, characters can change.
-                byte[] bytes = GetEncoding().GetBytes(SourceCode);
+                // The text is encoded and decoded with the target encoding before being written.
+                byte[] bytes = encoding.GetBytes(SourceCode);
                 string text = encoding.GetString(bytes);
 
                 using (var writer = new StreamWriter(fileName, false, encoding))
