@@ -27,6 +27,7 @@ namespace App.Security
          }
          catch (Exception)
          {
+            throw;
          }
       }
 
@@ -73,7 +74,8 @@ namespace App.Security
       /// <returns>returns</returns>
       public string EncryptRsa(string inputString, int dwKeySize, string xmlString)
       {
-         RSACryptoServiceProvider rsaCryptoServiceProvider = new RSACryptoServiceProvider(dwKeySize);
+         using (RSACryptoServiceProvider rsaCryptoServiceProvider = new RSACryptoServiceProvider(dwKeySize))
+         {
          rsaCryptoServiceProvider.FromXmlString(xmlString);
          int keySize = dwKeySize / 8;
          byte[] bytes = Encoding.UTF32.GetBytes(inputString);
@@ -95,6 +97,7 @@ namespace App.Security
             sb.Append(Convert.ToBase64String(encryptedBytes));
          }
          return sb.ToString();
+         }
       }
 
       /// <summary>
@@ -107,7 +110,8 @@ namespace App.Security
       public string DecryptRsa(string inputString, int dwKeySize, string xmlString)
       {
 
-         RSACryptoServiceProvider rsaCryptoServiceProvider = new RSACryptoServiceProvider(dwKeySize);
+         using (RSACryptoServiceProvider rsaCryptoServiceProvider = new RSACryptoServiceProvider(dwKeySize))
+         {
          rsaCryptoServiceProvider.FromXmlString(xmlString);
          int base64BlockSize = ((dwKeySize / 8) % 3 != 0) ?
              (((dwKeySize / 8) / 3) * 4) + 4 : ((dwKeySize / 8) / 3) * 4;
@@ -121,6 +125,7 @@ namespace App.Security
             arrayList.AddRange(rsaCryptoServiceProvider.Decrypt(encryptedBytes, true));
          }
          return Encoding.UTF32.GetString(arrayList.ToArray(Type.GetType("System.Byte")) as byte[]);
+         }
       }
 
       /// <summary>
