@@ -72,8 +72,8 @@ namespace App.Storage
             // The edge is one tick before the end, the last instant inside the range; its file is
             // added when the stepping stopped short of it, for example with an unaligned start.
             DateTime edge = new DateTime(loadTo.Ticks - 1, DateTimeKind.Utc);
-            if ((period == HourlyFilePeriod && prevTemp.Hour != edge.Hour) ||
-                (period == DailyFilePeriod && prevTemp.Day != edge.Day) || prevTemp.Month != edge.Month)
+            if (loadFrom < loadTo && ((period == HourlyFilePeriod && prevTemp.Hour != edge.Hour) ||
+                (period == DailyFilePeriod && prevTemp.Day != edge.Day) || prevTemp.Month != edge.Month))
             {
                 string edgeFile = GetFileName(edge, period);
                 if (!result.Contains(edgeFile))
