@@ -129,7 +129,10 @@ namespace App.Storage
 
             var historyFolder = pathGenerator.GetPath(rhp);
 
-            // A single quote skips the grouping loop; an empty list would fail at quotes[0].
+            // An empty list writes nothing; a single quote skips the grouping loop.
+            if (quotes.Count == 0)
+                return;
+
             if (quotes.Count == 1)
             {
                 WriteToFile(quotes, serializer, historyFolder, rhp);
