@@ -131,10 +131,9 @@ namespace App.Symbols
                                   27, "property.General");
                     break;
                 case "Oanda":
-                    // This property is named "Connection", but GetConnectionType reads lowercase
-                    // "connection" for "Oanda", so a value written here is not found when read
-                    // back.
-                    property = new DynProperty("Connection", connectionType == ConnectionType.Live ? "Real" : "Demo",
+                    // This property is named "connection", matching the lowercase key that
+                    // GetConnectionType reads for "Oanda".
+                    property = new DynProperty("connection", connectionType == ConnectionType.Live ? "Real" : "Demo",
                                   27, "property.General");
                     break;
             }
