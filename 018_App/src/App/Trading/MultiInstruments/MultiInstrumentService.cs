@@ -447,6 +447,8 @@ public class MultiInstrumentService : IInstrumentRepository, bq.IInstrumentProvi
       List<string> tradableIDs,
       CancellationToken token)
     {
+        if (DataCache == null)
+            return new Dictionary<string, List<TradingInstrument>>();
         Dictionary<string, List<TradingInstrument>> result = await DataCache
           ?.Instruments.GetNonFixedInstrumentsByTradableIDsAsync(tradableIDs,
             token);
