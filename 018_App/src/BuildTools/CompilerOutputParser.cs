@@ -32,7 +32,7 @@ namespace BuildTools
 					var tail = output[i].Substring(m.Index);
 					// Takes the text before the character in front of the match, so for
 					// "a.cs(12,5)" the "(" is dropped and "a.cs" remains.
-					clippedFilename = output[i].Substring(0, m.Index - 1);
+					clippedFilename = output[i].Substring(0, Math.Max(m.Index - 1, 0));
 					var index = tail.IndexOf(":");
 					if (index == -1)
 					{
@@ -85,7 +85,7 @@ namespace BuildTools
 				clippedFilename = Path.GetFileName(clippedFilename);
 				// Messages from another file lose their position and are prefixed with that file's
 				// name.
-				if (string.Compare(clippedFilename, Path.GetFileName(fileName), true) != 0)
+				if (clippedFilename.Length > 0 && string.Compare(clippedFilename, Path.GetFileName(fileName), true) != 0)
 				{
 					lineNumber = -1;
 					column = -1;
