@@ -71,9 +71,12 @@ namespace BuildTools
             //执行编译
             var (ret, output) = await DoExecute(compilerParams.Options, sb);
             string outputStr = output;
-            // A failed launch returns no errors at all, so callers see false with an empty list.
+            // A failed launch reports its cause as a single error entry.
             if (!ret)
+            {
+                errors.Add(new CompilerError(compilerParams.Options.FileName, outputStr));
                 return Tuple.Create(false, errors);
+            }
 
             //分析编译错误
             var parser = GetErrorParser(ext);
@@ -212,20 +215,22 @@ namespace BuildTools
                         process.StartInfo.CreateNoWindow = true;
                         process.Start();
 
-                        // Standard output is read fully before waiting, so a full pipe cannot
-                        // stall the compiler; standard error is redirected but never read.
+                        // Standard output and standard error are read fully before waiting, so a
+                        // full pipe cannot stall the compiler; standard error is appended to output.
+                        var errorTask = process.StandardError.ReadToEndAsync();
                         output = process.StandardOutput.ReadToEnd();
 
                         process.WaitForExit();
+                        output += errorTask.Result;
 
                         // Success here only means the compiler ran; its exit code is not checked.
                         return Tuple.Create(true, output);
                     }
                 });
             }
-            catch
+            catch (Exception ex)
             {
-                return Tuple.Create(false, (string)null);
+                return Tuple.Create(false, ex.Message);
             }
         }
 
@@ -250,7 +255,7 @@ namespace BuildTools
             var filename = Path.GetFileNameWithoutExtension(item.OriginalFileName);
             // The library is named after the original file, not the compiled file, e.g.
             // OutputDirectory plus Foo.dll for Foo.cs.
-            var compileOutputFileFullPath = Path.ChangeExtension(Path.Combine(item.OutputDirectory, filename), ".dll");
+            var compileOutputFileFullPath = Path.Combine(item.OutputDirectory, filename + ".dll");
 
             return await Compile(new CompileJob(item, new string[] { item.FileName }, compileOutputFileFullPath));
         }

@@ -36,12 +36,12 @@ namespace App.Scripting
         #endregion
 
         /// <summary>
-        /// The compiled output is always a library, so whatever extension the base class chooses is
-        /// replaced with ".dll".
+        /// The compiled output is always a library, named as the compiler names it after the whole
+        /// base file name, so Foo.Bar.cs gives Foo.Bar.dll.
         /// </summary>
         protected override string GetExeFileName()
         {
-            return Path.ChangeExtension(base.GetExeFileName(), ".dll");
+            return Path.Combine(Path.GetDirectoryName(base.GetExeFileName()), BaseFileName + ".dll");
         }
 
         public override object TestModule
