@@ -27,7 +27,7 @@ namespace BuildTools
 				if (line.StartsWith(fileName))
 				{
 					line = line.Remove(0, fileName.Length);
-					var sourceParts = line.Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
+					var sourceParts = line.Split(new char[] { ':' }, 3, StringSplitOptions.RemoveEmptyEntries);
 					// Expects at least three colon-separated parts after the file name: line,
 					// code, message.
 					var message = sourceParts[2];
@@ -52,7 +52,7 @@ namespace BuildTools
 
 							// Each tab before the column counts as four marker spaces, so three
 							// are taken off per tab; for one tab and 8 spaces the column is 6.
-							if (lineNum < lines.Length - 1)
+							if (lineNum <= lines.Length)
 							{
 								var strLine = lines[lineNum - 1];
 								for (int j = 0; j < blankCount; j++)
