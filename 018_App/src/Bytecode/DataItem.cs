@@ -46,11 +46,10 @@ namespace Bytecode
 			}
 			if (this.DataStruct == ScriptVarStruct.DynamicArray)
 			{
-				// A dynamic array keeps only the number of dimensions; for "[][]" that is... the
-				// bracket split yields no entries, so the count comes from the bracketed sizes
-				// that are present.
-				string[] array3 = ((string)this.Value).Split("][".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-				return new ScriptArray(this.DataType, array3.Length);
+				// A dynamic array keeps only the number of dimensions; for "[][]" that is 2,
+				// counted from the opening brackets, since the sizes between them may be empty.
+				int num = ((string)this.Value).Count((char c) => c == '[');
+				return new ScriptArray(this.DataType, num);
 			}
 			return null;
 		}
