@@ -37,9 +37,8 @@ namespace Bytecode
             {
                 // A missing "set" attribute means a getter, so the name gets the "get_" prefix.
                 bool isSet = (node.Attributes["set"] != null) ? bool.Parse(node.Attributes["set"].Value) : false;
-                // The "size" attribute is parsed before the null check below, so a variable
-                // without "size" throws here rather than skipping the ".Int" suffixes.
-                int varSize = int.Parse(node.Attributes["size"].Value);
+                // A variable without "size" is treated as scalar and gets no ".Int" suffixes.
+                int varSize = (node.Attributes["size"] != null) ? int.Parse(node.Attributes["size"].Value) : 0;
                 System.Text.StringBuilder str = new System.Text.StringBuilder(isSet ? "set_" : "get_");
                 str.Append(moduleName);
                 str.Append(".");
@@ -162,8 +161,6 @@ namespace Bytecode
                         Delegate.CreateDelegate(dat, mi) :
                         Delegate.CreateDelegate(dat, binder, mi));
                         List<int> hashes = new List<int>();
-                        lock (bindingCache)
-                            bindingCache[GetMethodKey(mi)] = hashes;
 
                         for (int count2 = 0; count2 < atts.Length; count2++)
                         {
@@ -195,6 +192,9 @@ namespace Bytecode
                                 //else if variable set skip it
                             }
                         }
+
+                        lock (bindingCache)
+                            bindingCache[GetMethodKey(mi)] = hashes;
                     }
                 }
             }
@@ -263,7 +263,7 @@ namespace Bytecode
             if (!System.IO.File.Exists(file))
                 return;
 
-            string cs = System.IO.File.ReadAllText(file, System.Text.Encoding.ASCII);
+            string cs = System.IO.File.ReadAllText(file, System.Text.Encoding.UTF8);
 
             // Collapses all runs of spaces to one so the fixed keyword searches below match
             // regardless of spacing. IndexOf > 0 ignores a double space at position 0.
@@ -371,7 +371,7 @@ namespace Bytecode
                         if (cf == "get_")
                             gd += string.Format("{0}._invoke{1} = new WrapperDelegate{1}<{2}>(get_{0});\n", varname, cnt, vartype);
                         else
-                            gd += string.Format("{0}._set{1} = new WrapperDelegateSet{1}<double>(set_{0});\n", varname, cnt - 1, vartype);
+                            gd += string.Format("{0}._set{1} = new WrapperDelegateSet{1}<{2}>(set_{0});\n", varname, cnt - 1, vartype);
 
                         result += "private " + ndef;
                     }
@@ -466,7 +466,7 @@ namespace Bytecode
             result = result.Replace("<datetime>", "<long>");
 
             string fileName = System.IO.Path.GetFileName(file);
-            System.IO.File.WriteAllText(@"C:\" + fileName, result, System.Text.Encoding.ASCII);
+            System.IO.File.WriteAllText(@"C:\" + fileName, result, System.Text.Encoding.UTF8);
         }
     }//class
 }
