@@ -340,22 +340,23 @@ namespace Bytecode
                     num *= count[i];
                 }
                 // Every flat index of the old shape is visited. An element is kept only when all
-                // of its coordinates fit the new shape, so shrinking drops the trailing elements
-                // and growing pads with defaults.
+                // of its physical coordinates fit the new shape, so shrinking drops the trailing
+                // elements and growing pads with defaults.
                 for (int j = 0; j < num; j++)
                 {
                     int[] indexes = ScriptUtilities.ComputeIndices(j, count);
+                    int[] physical = ApplyReversing((int[])indexes.Clone(), count, reversing);
                     bool flag = true;
                     for (int k = 0; k < indexes.Length; k++)
                     {
-                        flag = (flag && indexes[k] < count2[k]);
+                        flag = (flag && physical[k] < count2[k]);
                     }
                     if (flag)
                     {
                         // When reversing is on, both the read and the write flip the first index
-                        // against the old counts. The two flips cancel, so each element lands at
-                        // the same physical position.
-                        object value = GetValueAt(indexes);
+                        // against the old counts. Both flips map the same logical index, so each
+                        // element lands at the same physical position.
+                        object value = GetValueAt((int[])indexes.Clone());
                         SetValueInList(arrayList, indexes, value, true);
                     }
                 }
@@ -432,7 +433,7 @@ namespace Bytecode
             while (j < length)
             {
                 int[] indexes = ScriptUtilities.ComputeIndices(j, count);
-                object value = GetValueAt(indexes);
+                object value = GetValueAt((int[])indexes.Clone());
                 array.SetValue(value, indexes);
                 j++;
             }
@@ -980,7 +981,7 @@ namespace Bytecode
             while (j < length)
             {
                 int[] indexes = ScriptUtilities.ComputeIndices(j, count);
-                object value = GetValueAt(indexes);
+                object value = GetValueAt((int[])indexes.Clone());
                 copy.SetValueAt(indexes, value);
                 j++;
             }
@@ -988,8 +989,8 @@ namespace Bytecode
         }
         /// <summary>
         /// Produces a copy whose physical order is the logical order. Note that
-        /// ArrayList.Reverse(index, count) reverses only a range of the top-level list, one call
-        /// per dimension.
+        /// ArrayList.Reverse(index, count) reverses only a range of the top-level list, which holds
+        /// the only dimension that reversal flips.
         /// </summary>
         ScriptArray CloneOrdered()
         {
@@ -997,10 +998,7 @@ namespace Bytecode
             if (reversing)
             {
                 int[] count = GetCount();
-                for (int num = 0; num < Dimensions; num++)
-                {
-                    copy.items.Reverse(num, count[num]);
-                }
+                copy.items.Reverse(0, count[0]);
             }
             return copy;
         }
@@ -1055,8 +1053,7 @@ namespace Bytecode
             }
         }
         /// <summary>
-        /// Under reversal both indices are flipped against their own dimension's count, whereas
-        /// GetValue flips only the first.
+        /// Under reversal only the first index is flipped, as GetValue does.
         /// </summary>
         public object this[int index1, int index2]
         {
@@ -1077,10 +1074,6 @@ namespace Bytecode
                 }
                 ArrayList arrayList = (ArrayList)items[index1];
                 int count2 = arrayList.Count;
-                if (reversing)
-                {
-                    index2 = count2 - index2 - 1;
-                }
                 if (checkBounds && (index2 < 0 || index2 >= count2))
                 {
                     return defaultValue;
@@ -1102,10 +1095,6 @@ namespace Bytecode
                     }
                     ArrayList arrayList = (ArrayList)items[index1];
                     int count2 = arrayList.Count;
-                    if (reversing)
-                    {
-                        index2 = count2 - index2 - 1;
-                    }
                     if (checkBounds && (index2 < 0 || index2 >= count2))
                     {
                         return;
@@ -1246,10 +1235,14 @@ namespace Bytecode
             }
             return 0.0;
         }
+        int PhysicalIndex(int index)
+        {
+            return reversing ? items.Count - index - 1 : index;
+        }
         /// <summary>
         /// Quicksort over the inclusive range [start, finish] of logical indices, with the
-        /// arguments in the order finish then start. Swaps act on physical items, while comparisons
-        /// go through GetNumeric, which is reversed.
+        /// arguments in the order finish then start. Swaps map logical indices to physical items
+        /// the same way GetNumeric does.
         /// </summary>
         public void SortAsc(int finish, int start)
         {
@@ -1277,9 +1270,9 @@ namespace Bytecode
                     double num7 = GetNumeric(num4);
                     if (num6 > num7)
                     {
-                        object value = items[num2];
-                        items[num2] = items[num4];
-                        items[num4] = value;
+                        object value = items[PhysicalIndex(num2)];
+                        items[PhysicalIndex(num2)] = items[PhysicalIndex(num4)];
+                        items[PhysicalIndex(num4)] = value;
                     }
                     num2++;
                     num4--;
@@ -1318,9 +1311,9 @@ namespace Bytecode
                     double num7 = GetNumeric(num4);
                     if (num6 < num7)
                     {
-                        object value = items[num2];
-                        items[num2] = items[num4];
-                        items[num4] = value;
+                        object value = items[PhysicalIndex(num2)];
+                        items[PhysicalIndex(num2)] = items[PhysicalIndex(num4)];
+                        items[PhysicalIndex(num4)] = value;
                     }
                     num2++;
                     num4--;
