@@ -59,18 +59,18 @@ namespace Caching
         public bool ContainsKey(TKey key)
         {
             WeakReference r;
-            if (!entries.TryGetValue(key, out r))
+            lock (entries)
             {
-                return false;
-            }
-            // A dead entry is dropped when it is looked up, so the store shrinks as it is queried.
-            if (r.IsAlive == false)
-            {
-                lock (entries)
+                if (!entries.TryGetValue(key, out r))
+                {
+                    return false;
+                }
+                // A dead entry is dropped when it is looked up, so the store shrinks as it is queried.
+                if (r.IsAlive == false)
                 {
                     entries.Remove(key);
+                    return false;
                 }
-                return false;
             }
             return true;
         }
@@ -140,25 +140,29 @@ namespace Caching
         /// <returns></returns>
         public bool TryGetValue(TKey key, out TValue value)
         {
-            WeakReference r;
-            if (!entries.TryGetValue(key, out r))
+            lock (entries)
             {
-                value = default(TValue);
-                return false;
-            }
-            if (r.IsAlive == false)
-            {
-                lock (entries)
+                WeakReference r;
+                if (!entries.TryGetValue(key, out r))
                 {
-                    entries.Remove(key);
+                    value = default(TValue);
+                    return false;
                 }
-                value = default(TValue);
-                return false;
-            }
-            else
-            {
-                value = (TValue)r.Target;
-                return true;
+                object target = r.Target;
+                if (target == null)
+                {
+                    lock (entries)
+                    {
+                        entries.Remove(key);
+                    }
+                    value = default(TValue);
+                    return false;
+                }
+                else
+                {
+                    value = (TValue)target;
+                    return true;
+                }
             }
         }
 
@@ -174,7 +178,11 @@ namespace Caching
                 {
                     foreach (WeakReference r in entries.Values)
                     {
-                        list.Add((TValue)r.Target);
+                        TValue target = (TValue)r.Target;
+                        if (target != null)
+                        {
+                            list.Add(target);
+                        }
                     }
                 }
                 return list;
@@ -188,24 +196,28 @@ namespace Caching
                 WeakReference r;
                 // A missing key throws KeyNotFoundException from the inner dictionary. A key whose
                 // object is gone is dropped and reported the same way.
-                r = entries[key];
-                if (r.IsAlive == false)
+                lock (entries)
                 {
-                    lock (entries)
+                    r = entries[key];
+                    object target = r.Target;
+                    if (target == null)
                     {
                         entries.Remove(key);
+                        throw new KeyNotFoundException("The specified key is not exist in the WeakDictionary");
                     }
-                    throw new KeyNotFoundException("The specified key is not exist in the WeakDictionary");
-                }
-                else
-                {
-                    return (TValue)r.Target;
+                    else
+                    {
+                        return (TValue)target;
+                    }
                 }
             }
             set
             {
                 // This replaces any existing entry, live or dead, without throwing.
-                entries[key] = new WeakReference(value);
+                lock (entries)
+                {
+                    entries[key] = new WeakReference(value);
+                }
             }
         }
 
