@@ -81,7 +81,7 @@ namespace Certificates
             }
 
             if (sigPtr != System.IntPtr.Zero)
-                System.Runtime.InteropServices.Marshal.FreeHGlobal(sigPtr);
+                sigPtr = System.IntPtr.Zero;
 
             if (resultPtr != System.IntPtr.Zero)
                 resultPtr = System.IntPtr.Zero;
