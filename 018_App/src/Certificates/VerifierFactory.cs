@@ -72,8 +72,9 @@ namespace Certificates
                 return false;
 
             //getting big-ending
-            System.Array.Reverse(signature);
-            return SignatureNative.VerifySign(_ptr, message, (uint)message.Length, signature, (uint)signature.Length);
+            byte[] reversed = (byte[])signature.Clone();
+            System.Array.Reverse(reversed);
+            return SignatureNative.VerifySign(_ptr, message, (uint)message.Length, reversed, (uint)reversed.Length);
         }
     }
 }
