@@ -349,7 +349,7 @@ namespace ChartHistory {
                         continue;
                     }
 
-                    while (num < baseHistory.Count && GetBarReferenceTime(baseHistory[num], newPeriod) <= newBar.RightTime) {
+                    while (num < baseHistory.Count && (baseHistory[num] == bar || GetBarReferenceTime(baseHistory[num], newPeriod) <= newBar.RightTime)) {
                         newBar.MergeFrom(baseHistory[num++], itemType);
                     }
 
@@ -373,7 +373,7 @@ namespace ChartHistory {
         }
 
         private static DateTime AlignToSession(DateTime timeUtc, DateTime sessionTime, int newPeriod) {
-            double num = (double)(timeUtc.Ticks - sessionTime.Ticks) / ((double)newPeriod * com.TalnoNor.Trading.util.Utils.LastMessageId * 60.0);
+            double num = (double)(timeUtc.Ticks - sessionTime.Ticks) / ((double)newPeriod * TimeSpan.TicksPerSecond * 60.0);
             int num2 = (int)Math.Round((num - Math.Truncate(num)) * (double)newPeriod);
             timeUtc = timeUtc.AddMinutes(-num2);
             return timeUtc;
