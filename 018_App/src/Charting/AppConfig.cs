@@ -442,14 +442,14 @@ namespace Charting
                         string nowSettingsPath = Path.Combine(new FileInfo(Assembly.GetEntryAssembly().Location).Directory.FullName, settingsInfo.ConfigFileName);
                         string onSettingsPath = Path.Combine(appDataPath, dirName, settingsInfo.ConfigFileName);
                         // A default file is created only when neither the AppData copy nor the
-                        // copy beside the executable exists. Otherwise the executable copy
-                        // overwrites the AppData one, and File.Copy throws if only the AppData
-                        // copy exists.
+                        // copy beside the executable exists. Otherwise the executable copy, when
+                        // present, overwrites the AppData one, and an AppData copy alone is kept
+                        // as it is.
                         if (!File.Exists(onSettingsPath) && !File.Exists(nowSettingsPath))
                         {
                             SettingsXmlStore.CreateDefault(onSettingsPath);
                         }
-                        else
+                        else if (File.Exists(nowSettingsPath))
                         {
                             File.Copy(nowSettingsPath, onSettingsPath, true);
                         }
@@ -470,8 +470,9 @@ namespace Charting
                         Utils.NoProxy = noProxy;
                         Utils.UseProxy = useProxy;
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
+                        Utils.LogException(e, "AppConfig::LoadSettings");
                     }
                 }
                 else
@@ -512,12 +513,12 @@ namespace Charting
                 xmlDoc.LoadXml(SettingsXmlStore.LoadDocument(SettingsXmlStore.FilePath).OuterXml);
                 XmlNodeList nodeList = xmlDoc.GetElementsByTagName("settings")[0].ChildNodes;
 
-                // Casting each child to XmlElement throws on comment or text nodes under
-                // <settings>, which ends the scan early.
-                foreach (XmlElement node in nodeList)
+                // Only element children are scanned, so comment or text nodes under
+                // <settings> are skipped.
+                foreach (XmlElement node in nodeList.OfType<XmlElement>())
                 {
                     if (node.Name != "properties") continue;
-                    foreach (XmlElement nodeItem in node.ChildNodes)
+                    foreach (XmlElement nodeItem in node.ChildNodes.OfType<XmlElement>())
                     {
                         if (nodeItem.Name == "property" && nodeItem.Attributes["name"] != null)
                         {
@@ -525,21 +526,23 @@ namespace Charting
                             {
                                 var property = new DynProperty(nodeItem);
                                 // The value of ShowLanguageSelectorOnLoginScreenProgramIni drives
-                                // ConfirmOnCancel. The cast throws if the property is not a bool,
-                                // and the empty catch then skips every property after it.
-                                Utils.ConfirmOnCancel = (bool)property.Value;
+                                // ConfirmOnCancel. A value that is not a bool is ignored.
+                                if (property.Value is bool)
+                                    Utils.ConfirmOnCancel = (bool)property.Value;
                             }
                             if (nodeItem.Attributes["name"].Value == "PingTimeOut")
                             {
                                 var property = new DynProperty(nodeItem);
                                 // PingTimeOut feeds PingInterval and PingPeriod feeds PingPeriod.
-                                // The casts require int values, or the rest of the loop is lost.
-                                PingMonitor.PingInterval = (int)property.Value;
+                                // Values that are not int are ignored.
+                                if (property.Value is int)
+                                    PingMonitor.PingInterval = (int)property.Value;
                             }
                             if (nodeItem.Attributes["name"].Value == "PingPeriod")
                             {
                                 var property = new DynProperty(nodeItem);
-                                PingMonitor.PingPeriod = (int)property.Value;
+                                if (property.Value is int)
+                                    PingMonitor.PingPeriod = (int)property.Value;
                             }
 
                         }
@@ -724,7 +727,7 @@ namespace Charting
                 DirectoryInfo[] dirs = dir.GetDirectories();
 
                 // Errors here are logged but not rethrown, so the copies below may throw. The
-                // outer catch then stops the copy silently, part way through.
+                // outer catch then logs the error and stops the copy part way through.
                 EnsureDirectory(destination);
 
                 FileInfo[] files = dir.GetFiles();
@@ -733,10 +736,10 @@ namespace Charting
                     if (filePredicate == null || filePredicate(file))
                     {
                         string tempPath = Path.Combine(destination, file.Name);
-                        // Existing files are never overwritten. The first name clash throws and
-                        // the empty catch quietly ends the copy of this folder and all later
-                        // siblings.
-                        file.CopyTo(tempPath, false);
+                        // Existing files are never overwritten. A file whose name already exists
+                        // in the destination is skipped and the copy goes on.
+                        if (!File.Exists(tempPath))
+                            file.CopyTo(tempPath, false);
                     }
                 }
 
@@ -752,8 +755,9 @@ namespace Charting
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Utils.LogException(e);
             }
         }
 
