@@ -444,6 +444,7 @@ namespace Charting
             {
                 var str = Subject.IndexOf("CN=");
                 var ip2 = Subject.IndexOf(',', str);
+                if (ip2 < 0) ip2 = Subject.Length;
                 SubjectName = Subject.Substring(str + 3, ip2 - str - 3);
             }
             catch (Exception)
@@ -454,6 +455,7 @@ namespace Charting
             {
                 var str = Issuer.IndexOf("CN=");
                 var ip2 = Issuer.IndexOf(',', str);
+                if (ip2 < 0) ip2 = Issuer.Length;
                 IssuerName = Issuer.Substring(str + 3, ip2 - str - 3);
             }
             catch (Exception)
@@ -532,7 +534,7 @@ namespace Charting
             try
             {
                 var cert = (Certificate as X509Certificate2) ?? new X509Certificate2(Certificate);
-                _IsVerified = cert.Verify();
+                _IsVerified = cert.Verify() && PolicyErrors == SslPolicyErrors.None;
                 if (!String.IsNullOrEmpty(Certificate.Issuer))
                     Details = new CertificateDetails(cert, PolicyErrors, IsValid);
             }
@@ -617,7 +619,7 @@ namespace Charting
         public override void Remove(object key)
         {
             base.Remove(key);
-            wasChanges = Count > 0;
+            wasChanges = true;
         }
 
         public bool wasChanges = false;
