@@ -520,7 +520,7 @@ namespace Charting
                                 {
                                     fontStyle |= FontStyle.Italic;
                                 }
-                                this.value = new Font(fontFamily, emSize, fontStyle, unit);
+                                this.value = new Font(fontFamily, emSize, fontStyle, unit, gdiCharSet);
                                 break;
                             }
                         case 50:
@@ -990,7 +990,7 @@ namespace Charting
                 Hashtable hashtable = (Hashtable)this.value;
                 foreach (object key in hashtable.Keys)
                 {
-                    if (hashtable[key] is DynProperty)
+                    if (hashtable[key] is DynProperty && !((DynProperty)hashtable[key]).NotSerialize)
                     {
                         DynProperty dp = (DynProperty)hashtable[key];
                         xmlElement.AppendChild(global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(dp.ToXmlNode(), true));
@@ -1006,7 +1006,7 @@ namespace Charting
                         foreach (object item in (ArrayList)hashtable[key])
                         {
                             DynProperty dp2 = item as DynProperty;
-                            if (dp2 != null)
+                            if (dp2 != null && !dp2.NotSerialize)
                             {
                                 parentNode.AppendChild(global::Charting.SettingsXmlStore.XmlDocumentProvider.ImportNode(dp2.ToXmlNode(), true));
                             }
@@ -1069,7 +1069,7 @@ namespace Charting
                 foreach (object item in arrayList)
                 {
                     DynProperty dp3 = item as DynProperty;
-                    if (dp3 != null)
+                    if (dp3 != null && !dp3.NotSerialize)
                     {
                         xmlElement2.AppendChild(dp3.ToXmlNode());
                     }
@@ -1253,7 +1253,10 @@ namespace Charting
                             XmlElement xmlElement13 = global::Charting.SettingsXmlStore.XmlDocumentProvider.CreateElement("FibLevelOptions");
                             foreach (DynProperty property in fibonacciLevel.Properties)
                             {
-                                xmlElement13.AppendChild(property.ToXmlNode());
+                                if (!property.NotSerialize)
+                                {
+                                    xmlElement13.AppendChild(property.ToXmlNode());
+                                }
                             }
                             xmlElement2.AppendChild(xmlElement13);
                         }
@@ -1965,14 +1968,14 @@ namespace Charting
                         // flag.
                         if (mainProp.Value is int && assigned.CompareValue is int)
                         {
-                            bool flag3 = (int)mainProp.Value == (int)assigned.CompareValue && flag2;
+                            bool flag3 = (int)mainProp.Value == (int)assigned.CompareValue;
                             if (mainProp.IsInverted)
                             {
-                                value = !flag3;
+                                value = !flag3 && flag2;
                             }
                             else
                             {
-                                value = flag3;
+                                value = flag3 && flag2;
                             }
                         }
                         // With an array, any matching element counts. For example, a value of 2
@@ -1985,11 +1988,11 @@ namespace Charting
                             {
                                 if ((int)mainProp.Value == array[j])
                                 {
-                                    flag4 = flag2;
+                                    flag4 = true;
                                     break;
                                 }
                             }
-                            value = (mainProp.IsInverted ? !flag4 : flag4);
+                            value = (mainProp.IsInverted ? !flag4 : flag4) && flag2;
                         }
                         // A PenStyle main value overrides the comparisons above and uses its own
                         // visible flag.
