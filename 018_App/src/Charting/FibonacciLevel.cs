@@ -35,7 +35,7 @@ namespace Charting {
 			this.UseCustom = false;
 			// When a provider is null, Color.Empty is used.
 			this.Line = new PenStyle(Utils.ColorProvider?.Invoke() ?? Color.Empty, 0, 2);
-			this.CaptionFont = new System.Drawing.Font(Utils.FontProvider?.Invoke(), FontStyle.Regular);
+			this.CaptionFont = new System.Drawing.Font(Utils.FontProvider?.Invoke() ?? SystemFonts.DefaultFont, FontStyle.Regular);
 			this.CaptionFontColor = Utils.BackColorProvider?.Invoke() ?? Color.Empty;
 			this.ExtraValues = new int[4];
 		}
