@@ -14,9 +14,10 @@ namespace Charting
         public void Remove(T listener)
         {
             this.Listeners.Remove(listener);
-            // Removing from the hashtable drops the key even when the list still holds another
+            // The key is dropped from the hashtable only once the list holds no other
             // copy of the same listener.
-            this.ListenerIndex.Remove((object)listener);
+            if (!this.Listeners.Contains(listener))
+                this.ListenerIndex.Remove((object)listener);
         }
 
         public void Add(T listener)
