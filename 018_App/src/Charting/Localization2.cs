@@ -784,9 +784,8 @@ namespace Charting
 		{
 			string[] array = Localization2.GetVisibleLanguageNames();
 			string[] array2 = Localization2.GetVisibleLocales();
-			// Walks localeCodes.Length entries of the visible arrays. If hidden locales shorten
-			// those arrays, this can run past their end.
-			for (int i = 0; i < Localization2.localeCodes.Length; i++)
+			// Walks the entries that both visible arrays have.
+			for (int i = 0; i < array2.Length && i < array.Length; i++)
 			{
 				if (array2[i] == loc)
 				{
@@ -847,7 +846,7 @@ namespace Charting
 				stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("com.TalnoNor.Trading.properties.application_" + locale + ".properties");
 				if (stream != null)
 				{
-					StreamReader streamReader = new StreamReader(stream);
+					using (StreamReader streamReader = new StreamReader(stream))
 					for (string text = null; ((text = streamReader.ReadLine()) != null);)
 					{
 						// Trims trailing NUL characters only. A line is split at its first '=',
@@ -881,7 +880,7 @@ namespace Charting
 				Stream stream2 = Localization2.OpenLocaleStream(locale);
 				if (stream2 != null && stream2 != stream)
 				{
-					StreamReader streamReader2 = new StreamReader(stream2);
+					using (StreamReader streamReader2 = new StreamReader(stream2))
 					for (string text3 = null; ((text3 = streamReader2.ReadLine()) != null);)
 					{
 						text3 = text3.TrimEnd(new char[1]);
@@ -1048,9 +1047,9 @@ namespace Charting
 					num = str.IndexOf(" ", num2);
 					if (num < 0)
 					{
-						// With no space after the last '$', the final character is left outside
-						// the key. For example, "a $xy" yields the key "$x".
-						num = str.Length - 1;
+						// With no space after the last '$', the key runs to the end of the
+						// string. For example, "a $xy" yields the key "$xy".
+						num = str.Length;
 					}
 					string key = str.Substring(num2, num - num2);
 					string text = Localization2.Translate("AdditionalProperty." + key);
@@ -1061,10 +1060,11 @@ namespace Charting
 					string str2 = str.Substring(0, num2);
 					string str3 = str.Substring(num, str.Length - num);
 					string expanded = str2 + text + str3;
-					// Stops when an empty key is found or nothing changed, so an untranslated
-					// "$key" does not loop forever.
-					flag = (num2 == num || expanded == str);
+					// Stops when an empty key is found. The search resumes after the inserted
+					// text, so an untranslated "$key" does not loop forever.
+					flag = (num2 == num);
 					str = expanded;
+					num = num2 + text.Length;
 				}
 			}
 			catch
