@@ -7,11 +7,13 @@ namespace Charting {
         /// gives "N3".
         /// </summary>
         public static string FormatNumber(int precision, string format = "") {
-            // The builder is one static instance shared by every caller, so calls from several
-            // threads at once can mix their output.
-            NumberFormatter.builder.Remove(0, NumberFormatter.builder.Length);
-            NumberFormatter.builder.Append(string.IsNullOrEmpty(format) ? "F" : format).Append(precision);
-            return NumberFormatter.builder.ToString();
+            // The builder is one static instance shared by every caller, so access to it is
+            // serialised with a lock.
+            lock (NumberFormatter.builder) {
+                NumberFormatter.builder.Remove(0, NumberFormatter.builder.Length);
+                NumberFormatter.builder.Append(string.IsNullOrEmpty(format) ? "F" : format).Append(precision);
+                return NumberFormatter.builder.ToString();
+            }
         }
 
         /// <summary>
