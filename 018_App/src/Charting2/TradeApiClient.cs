@@ -136,7 +136,7 @@ namespace Charting2
             // default(DateTime) is year 1, so the overload without a date never sends createdAt.
             // Any date after 1970 is sent as "dd-MM-yyyy HH:mm".
             if (createAt.Year > 1970)
-                request += "&createdAt=" + createAt.ToString("dd-MM-yyyy HH:mm");
+                request += "&createdAt=" + EncodeValue(createAt.ToString("dd-MM-yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture));
             string result = SendRequest(request, server, connDescr);
             result = ParseSoapReponse(result, "accountOperationReturn");
             return result;
