@@ -566,10 +566,11 @@ namespace Charting3
                 return ticks;
             if (period == 2011)
                 return ticks;
-            if (period % 10093 == 0 || period >= 1 && period < 43200)
+            if (period % 10093 == 0 || period >= 1 && period < 43200 && period % 2011 != 0)
             {
                 // Fixed-length periods align by plain modulo from tick 0. A period of 0 ticks is
-                // never reached here: values of 0 or less returned above, and 2011 returned too.
+                // never reached here: values of 0 or less and 2011 returned above, and other
+                // multiples of 2011 are kept out by the condition.
                 return ticks - ticks % GetPeriodTicks(period);
             }
             if (period == 43200)
@@ -593,7 +594,7 @@ namespace Charting3
                 return -1;
             if (period == 2011)
                 return -1;
-            if (period % 10093 == 0 || period >= 1 && period < 43200)
+            if (period % 10093 == 0 || period >= 1 && period < 43200 && period % 2011 != 0)
             {
                 var num = GetPeriodTicks(period);
                 return ticks - ticks % num + num;
