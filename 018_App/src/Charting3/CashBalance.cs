@@ -486,16 +486,15 @@ namespace Charting3
         #region IComparer<HistoryFile> Members
 
         /// <summary>
-        /// Two files are ordered by whether one ends before the other starts. This returns 0 only
-        /// when the first file's end equals the second's start and its start equals the second's
-        /// end, so overlapping spans are ordered by the end-versus-start comparison alone.
+        /// Two files are ordered by start time, then by end time. This returns 0 only when both
+        /// files have the same start and the same end.
         /// </summary>
         public int Compare(HistoryFile file1, HistoryFile file2)
         {
-            int result = DateTime.Compare(file1.EndTime, file2.StartTime);
+            int result = DateTime.Compare(file1.StartTime, file2.StartTime);
             if (result == 0)
             {
-                result = DateTime.Compare(file1.StartTime, file2.EndTime);
+                result = DateTime.Compare(file1.EndTime, file2.EndTime);
             }
             return result;
         }
@@ -929,26 +928,24 @@ namespace Charting3
                 baseAsk = rawAsk[0].QuoteMessage.Price;
             }
 
-            if (rawBid != null)
             {
                 foreach (var inner in _spreadP.Values)
                 {
                     inner.Reset();
 
-                    for (int i = 0; i < rawBid.Count; i++)
+                    for (int i = 0; rawBid != null && i < rawBid.Count; i++)
                     {
                         inner.ApplyQuote(CurrentQuote(rawBid[i].QuoteMessage, inner.SpreadItem, baseBid, baseAsk));
                     }
                 }
             }
 
-            if (rawAsk != null)
             {
                 foreach (var inner in _spreadO.Values)
                 {
                     inner.Reset();
 
-                    for (int i = 0; i < rawAsk.Count; i++)
+                    for (int i = 0; rawAsk != null && i < rawAsk.Count; i++)
                     {
                         inner.ApplyQuote(CurrentQuote(rawAsk[i].QuoteMessage, inner.SpreadItem, baseBid, baseAsk));
                     }
@@ -963,6 +960,10 @@ namespace Charting3
         /// </summary>
         private void UpdateQuote2(Quote2Message q2Msg, bool calcSpread = true)
         {
+            bool hasSpread = calcSpread && ((_spreadP.Count > 0) || (_spreadO.Count > 0));
+            double prev_bid = hasSpread && _cacheClean.Count > 0 ? _cacheClean.GetSortedItems(GridFlags.None)[0].QuoteMessage.Price : 0;
+            double prev_ask = hasSpread && _cacheAsks.Count > 0 ? _cacheAsks.GetSortedItems(GridFlags.None)[0].QuoteMessage.Price : 0;
+
             if (q2Msg.Side == 1)
             {
                 _cacheClean.ApplyQuote(q2Msg);
@@ -992,11 +993,16 @@ namespace Charting3
                         best_ask = bestAskQuote.Price;
                     }
 
-                    // If the changed row is not the best bid, only that row is re-priced into each
-                    // spread bid book, using the current best bid and ask as reference. If it is
-                    // the best bid, or the raw bid book is empty, the reference prices may have
-                    // moved, so every spread level on both sides is rebuilt through UpdateQuote.
-                    if (q2Msg.Side == 1) //BID
+                    // When the best bid or ask price moved, every spread book is rebuilt from scratch.
+                    // Otherwise, if the changed row is not the best bid, only that row is re-priced
+                    // into each spread bid book, using the current best bid and ask as reference. If
+                    // it is the best bid, every spread level on both sides is re-applied through
+                    // UpdateQuote.
+                    if (best_bid != prev_bid || best_ask != prev_ask)
+                    {
+                        MDCacheChanged();
+                    }
+                    else if (q2Msg.Side == 1) //BID
                     {
                         // Reference comparison: bestBidQuote is the object held at the top of the
                         // raw book, so this checks whether the incoming message itself became the
