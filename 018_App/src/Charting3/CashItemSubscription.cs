@@ -100,7 +100,8 @@ namespace Charting3
 		void IQuoteListener.newQuote(QuoteMessage message)
 		{
 			// Quotes that arrive after Dispose, or before the item has any bars, are dropped.
-			if (cashItem == null || cashItem.Count == 0)
+			var item = cashItem;
+			if (item == null || item.Count == 0)
 			{
 				return;
 			}
@@ -114,9 +115,12 @@ namespace Charting3
 			lock (listeners)
 				foreach (var listener in listeners)
 					listener.newQuote(message);
-			var intr = cashItem.GetInterval(cashItem.Count - 1);
-            cashItem.UpdateVolume(message, intr);
-            cashItem.aipm(intr);
+			var item = cashItem;
+			if (item == null)
+				return;
+			var intr = item.GetInterval(item.Count - 1);
+            item.UpdateVolume(message, intr);
+            item.aipm(intr);
 		}
 	}
 
