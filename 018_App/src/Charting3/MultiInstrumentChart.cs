@@ -39,6 +39,10 @@ namespace Charting3
         /// </summary>
         private bool allowRefreshMultiCashItemHimself;
         /// <summary>
+        /// Callback of a reload that fetched data; run once all components have finished and merged.
+        /// </summary>
+        private EventHandler pendingReloadCallBack;
+        /// <summary>
         /// Reloads asked for while a load was running, started one at a time after each merge.
         /// </summary>
         private readonly List<HistoryRequest> reloadHistoryParamsQueue = new List<HistoryRequest>();
@@ -286,6 +290,8 @@ namespace Charting3
             // Set before component reloads so their bar-added events do not trigger a merge per
             // component.
             LoadingCashItemSource = true;
+            if (callBack != null)
+                pendingReloadCallBack = callBack;
             bool result = true;
             try
             {
@@ -389,6 +395,13 @@ namespace Charting3
                     reloadHistoryParamsQueue.RemoveAt(0);
                     ThreadRunner.StartBackground(new WaitCallback(ReloadHistoryCallback), r);
                 }
+            }
+
+            EventHandler cb = pendingReloadCallBack;
+            if (cb != null && !GetCashItems().Any(c => c.Loading))
+            {
+                pendingReloadCallBack = null;
+                cb(this, new EventArgs());
             }
         }
 
