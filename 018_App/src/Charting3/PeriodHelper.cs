@@ -126,9 +126,9 @@ namespace Charting3
                 if (tictype <= OneHour)
                     tSign = String.Format("{0:dd MMM yyyy}", sesSett.ToLocalTime(t, dataCache));
                 else if (tictype > OneHour && tictype <= _1day)
-                    tSign = String.Format("{0:yyyy}", sesSett.ToLocalTime(t, dataCache));
-                else
                     tSign = String.Format("{0:MMM yyyy}", sesSett.ToLocalTime(t, dataCache));
+                else
+                    tSign = String.Format("{0:yyyy}", sesSett.ToLocalTime(t, dataCache));
             }
             return tSign;
         }
@@ -232,7 +232,7 @@ namespace Charting3
                 {
                     // A tick base is missing, but second data can still be used directly if the
                     // period or the plain second period is supported.
-                    if (period % SecondPeriod == 0 && (supportedPeriods.ContainsPeriod(period) || supportedPeriods.ContainsPeriod(SecondPeriod)))
+                    if (period > 0 && period % SecondPeriod == 0 && (supportedPeriods.ContainsPeriod(period) || supportedPeriods.ContainsPeriod(SecondPeriod)))
                     {
                         return true;
                     }
@@ -349,7 +349,7 @@ namespace Charting3
             {
                 basePeriod = 0;
             }
-            else if (period % _Range == 0)
+            else if (period > 0 && period % _Range == 0)
             {
                 basePeriod = _Range;
             }
@@ -910,7 +910,7 @@ namespace Charting3
                 }
                 // A third unit letter overflows the two-slot arrays and the exception is rethrown
                 // as a format error.
-                if (c == 'H' || c == 'm' || c == 'M' || c == 'D' || c == 'B' || c == 'W' || c == 'Y' || c == 'S')
+                if (c == 'H' || c == 'm' || c == 'M' || c == 'D' || c == 'B' || c == 'W' || c == 'Y' || c == 'S' || c == 's')
                 {
                     chArray[index] = c;
                     index++;
@@ -950,6 +950,7 @@ namespace Charting3
                         break;
 
                     case 'S':
+                    case 's':
                         num3 = 10093 * int.Parse(strArray[0]);
                         break;
 
@@ -1022,6 +1023,12 @@ namespace Charting3
                         label += (extra == 1) ? (extra.ToString() + " Minute") : (extra.ToString() + " Minutes");
                     }
                     return label;
+                }
+
+                if (tic % SecondPeriod == 0)
+                {
+                    per = tic / SecondPeriod;
+                    return per.ToString() + " Seconds";
                 }
 
                 per = tic / 1440;
