@@ -544,7 +544,7 @@ namespace Charting3
             }
             else
             {
-                return string.Format("{0}t", System.Math.Round((down + (double)this.boxSize * (reverseBoxes + 1) - low) / (double)this.Instrument.PipsSize));
+                return string.Format("{0}t", System.Math.Round((down + (double)this.boxSize * reverseBoxes - low) / (double)this.Instrument.PipsSize));
             }
         }
 
