@@ -137,7 +137,7 @@ namespace Charting3
                         var newLlQuote = new QuoteItem(llMsg, tempRoundPrice, false);
 
                         newLlQuote.RoundedPrice = tempItem.RoundedPrice;
-                        newLlQuote.Timestamp = tempTime;
+                        newLlQuote.Timestamp = AggregateMethod == AxisSide.Unaggregated ? item.Timestamp : tempTime;
 
                         if (AggregateMethod == AxisSide.AggregateSameLevel)
                         {
@@ -167,6 +167,9 @@ namespace Charting3
             if (llItems.Count == 0 || Utils.ValueOrDefault(tempPrice, 0d) != Utils.ValueOrDefault(llItems[llItems.Count - 1].QuoteMessage.Price, 0d)) 
             {
                 if (lastRemovedLlSpreadItem == null) 
+                    return llItems;
+
+                if (numberOfLevels != -1 && llItems.Count >= numberOfLevels)
                     return llItems;
                     
                 var llMsg = new Quote2Message();
