@@ -70,6 +70,7 @@ namespace Charting3
       this._currentBarLow = this._barLow = Decimal.MaxValue;
       this._tvr = 0.0;
       this._tcount = 0L;
+      this._lastTrend = RenkoBarSeries.Trend2.None;
     }
 
     protected override void OnBaseHistoryBar(BaseInterval bi)
