@@ -23,10 +23,10 @@ namespace Charting3
         /// <param name="additionalKey">Minimal volume size</param>
         public VolumeRangeSettings(string additionalKey = "")
         {
-            // An empty key keeps the default of 10; a non-integer key makes Convert.ToInt32 throw,
-            // so only whole volumes can be restored from a key.
+            // An empty key keeps the default of 10; otherwise the key is read back
+            // as a decimal volume, so fractional volumes are restored too.
             if (!string.IsNullOrEmpty(additionalKey))
-                minimalVolume = (decimal)Convert.ToInt32(additionalKey);
+                minimalVolume = Convert.ToDecimal(additionalKey);
         }
         
         public VolumeRangeSettings(decimal volume): base()
@@ -39,8 +39,8 @@ namespace Charting3
         public override ChartDataType ChartDataType => ChartDataType.VolumeRange;
 
         /// <summary>
-        /// This string feeds the single-string constructor, so a fractional Volume written here
-        /// cannot be read back by it.
+        /// This string feeds the single-string constructor, which reads it back as the Volume,
+        /// fractional part included.
         /// </summary>
         public override string AdditionalKey => Volume.ToString();
 
