@@ -340,8 +340,9 @@ namespace Connections
                 OnConnectionSelecting(c);
                 if (c.Connect() == "connected.ok")
                 {
-                    // ConnectionSelected is not raised for c here; it is raised only by
-                    // StartConnectedTasks for the connections it connects.
+                    // ConnectionSelected is raised for c here; StartConnectedTasks raises it for
+                    // the other connections it connects.
+                    OnConnectionSelected(c);
                     StartConnectedTasks();
                     return null;
                 }
