@@ -624,10 +624,8 @@ namespace Connections {
                 XmlElement node = SettingsXmlStore.XmlDocumentProvider.CreateElement("properties");
 
                 ArrayList props = Properties;
-                // The password written to XML comes from the stored raw list, not from the
-                // Password field. For example, a set-properties call with passwordNew="b" and
-                // password="a" persists "a" under the password key.
-                String effectivePassword = rawProperties.ToArray().OfType<DynProperty>().FirstOrDefault(p => p.Name == PasswordKey)?.Value?.ToString();
+                // The password written to XML comes from the current Password field.
+                String effectivePassword = Password;
 
                 for (int i = 0; i < props.Count; i++) {
                     DynProperty prop = props[i] as DynProperty;
@@ -698,9 +696,8 @@ namespace Connections {
                         }
                     }
                 }
-                // The node is appended only when settings has no children at all. A settings
-                // element that has other children but no connectionList is left without one.
-                if (connectionRootNode.ChildNodes.Count == 0) {
+                // The node is appended when settings has no connectionList element.
+                if (connectionRootNode.SelectSingleNode("connectionList") == null) {
                     // 如果没节点则直接导入
                     connectionRootNode.AppendChild(vsettings.ImportNode(node, true));
                 }
