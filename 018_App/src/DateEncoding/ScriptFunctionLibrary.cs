@@ -461,7 +461,7 @@ namespace DateEncoding {
         
         [PlatformFunction(@"	<function name=""StringToDate"" type=""DateTime"" comment=""Group: Convert; Type: All; Converts string datetime value to datetime datatype and reperesnts date only;"" >		<arg name=""value"" type=""String"" size=""0"" mode=""ParamByVal"" />	</function>	")]
         private static object StringToDate(object[] args) {
-            return System.DateTime.Parse(((string)(args[0]))).Ticks;
+            return System.DateTime.Parse(((string)(args[0]))).Date.Ticks;
         }
         
         [PlatformFunction(@"	<function name=""StringToTime"" type=""DateTime"" comment=""Group: Convert; Type: All; Converts string datetime value to datetime datatype and reperesnts time only;"" >		<arg name=""value"" type=""String"" size=""0"" mode=""ParamByVal"" />	</function>	")]
@@ -1244,7 +1244,7 @@ namespace DateEncoding {
                     start = 0;
                 }
                 int ret = start;
-                if ((count > lastIndex)) {
+                if (((start + count) > arraySize)) {
                     count = ((lastIndex + 1) - start);
                 }
                 if ((direction == 1)) {
@@ -1366,7 +1366,8 @@ namespace DateEncoding {
             System.Collections.ArrayList argList = new System.Collections.ArrayList(args);
             argList.Insert(0, string.Empty);
             argList.Insert(1, 0);
-            argList.Insert(3, (((string)(args[0])).ToLower()));
+            argList.Insert(2, 0);
+            argList.Insert(4, (((string)(args[0])).ToLower()));
             return this.UserfunctionWithOffset(argList.ToArray());
         }
         
