@@ -189,6 +189,7 @@ namespace Descriptors
 			set
 			{
 				base.Name = value;
+				keyCache = null;
                 
 				// change base value
 				for(int i=0;i<dimensions.Count;i++)
