@@ -118,11 +118,14 @@ namespace Descriptors
         }
 
 		/// <summary>
-		/// Overwrites the key slot without removing an older entry from the list, so a repeated key
-		/// leaves the older descriptor reachable by index.
+		/// Overwrites the key slot and removes an older entry with the same key from the list, so a
+		/// repeated key leaves only the newer descriptor.
 		/// </summary>
 		private void SetDescriptor(Descriptor descriptor)
 		{
+			Descriptor old = (Descriptor)descriptorsByKey[descriptor.Key];
+			if (old != null)
+				descriptorList.Remove(old);
 			descriptorsByKey[descriptor.Key] = descriptor;
 			descriptorList.Add(descriptor);
 		}
@@ -940,11 +943,13 @@ namespace Descriptors
             os.ReturnParameter = retVal;
 
             // Child nodes are read last to first so the stored order is reversed, matching what
-            // BuildKey and BuildDisplayText expect. Every child must carry type, name, mode and
-            // size attributes.
+            // BuildKey and BuildDisplayText expect. Every element child must carry type, name,
+            // mode and size attributes.
             for (int k = xmlNode.ChildNodes.Count - 1; k >= 0; k--)
             {
                 System.Xml.XmlNode subNode = xmlNode.ChildNodes[k];
+                if (subNode.NodeType != System.Xml.XmlNodeType.Element)
+                    continue;
                 ParameterDescriptor descr = new ParameterDescriptor();
 
                 descr.DataType = (ScriptDataTypes)Enum.Parse(typeof(ScriptDataTypes), subNode.Attributes["type"].Value);
@@ -1053,8 +1058,17 @@ namespace Descriptors
 			// Names are matched to the stored (reversed) list by index; fewer names than
 			// parameters throws IndexOutOfRange.
 			string[] parNames = paramNames.Split(";".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+			List<ParameterDescriptor> pars = new List<ParameterDescriptor>();
 			for (int i = 0; i < ParamsCount; i++)
-				this.parameters[i].Name = parNames[i];
+			{
+				ParameterDescriptor p = this.GetParameter(i);
+				p.Name = parNames[i];
+				pars.Add(p);
+			}
+			this.parameters.Clear();
+			foreach (ParameterDescriptor p in pars)
+				this.parameters.Add(p);
+			this.BuildKey();
 		}
 
 
@@ -1185,9 +1199,9 @@ namespace Descriptors
                 parDescr.Owner = clone;
                 parDescr.Module = descr.Module;
                 parDescr.Name = descr.Name;
-                // The clone takes VarType from the source LinkType; this matches only when the two
-                // were set equal, as the XML loader does.
-                parDescr.LinkType = parDescr.VarType = descr.LinkType;
+                // The clone takes LinkType and VarType each from the matching source property.
+                parDescr.LinkType = descr.LinkType;
+                parDescr.VarType = descr.VarType;
                 parDescr.SetArrayRank(descr.ArrayRank);
 
                 clone.AddParameter(parDescr);
