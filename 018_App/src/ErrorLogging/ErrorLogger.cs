@@ -181,46 +181,50 @@ namespace ErrorLogging
 
         private static void SendToServer()
         {
-            List<ErrorEntry> items = ReadLogFile();
-            if (items == null || items.Count < 1) return;
-            // Entries are merged again because the file may hold repeats written by several
-            // flushes.
-            items = MergeDuplicates(items);
-
-            List<InformationMessageContent> contentList = new List<InformationMessageContent>();
-            int sizeCounter = 0;
-            List<ErrorEntry> itemInPostponedFile = new List<ErrorEntry>();
-            foreach (ErrorEntry item in items)
+            lock (fileLock)
             {
-                // The size estimate keeps a running total, so once it passes the limit every later
-                // entry is postponed. For example, 300000 characters counts as 600000, which is
-                // not under 500000, so that entry is postponed.
-                sizeCounter = sizeCounter + item.Serialize(false).Length * 2; // 2 bytes per symbol
-                if (sizeCounter < 500000)
-                {
-                    InformationMessageContent content = CreateContent(item);
-                    contentList.Add(content);
-                }
-                else itemInPostponedFile.Add(item);
-            }
+                List<ErrorEntry> items = ReadLogFile();
+                if (items == null || items.Count < 1) return;
+                // Entries are merged again because the file may hold repeats written by several
+                // flushes.
+                items = MergeDuplicates(items);
 
-            // SendMessage also returns true when no vendor stream exists, so in that case the file
-            // is still deleted.
-            if (SendMessage(contentList))
-            {
-                lock (fileLock)
+                List<InformationMessageContent> contentList = new List<InformationMessageContent>();
+                int sizeCounter = 0;
+                List<ErrorEntry> itemInPostponedFile = new List<ErrorEntry>();
+                foreach (ErrorEntry item in items)
                 {
-                    // remove file of sent items
-                    try { File.Delete(AppConfig.ErrorsFilePath); }
-                    catch { }
+                    // The size estimate keeps a running total of the entries being sent, and an entry
+                    // that would take it past the limit is postponed. For example, 300000 characters
+                    // counts as 600000, which is not under 500000, so that entry is postponed.
+                    int itemSize = item.Serialize(false).Length * 2; // 2 bytes per symbol
+                    if (sizeCounter + itemSize < 500000)
+                    {
+                        sizeCounter = sizeCounter + itemSize;
+                        InformationMessageContent content = CreateContent(item);
+                        contentList.Add(content);
+                    }
+                    else itemInPostponedFile.Add(item);
                 }
 
-                if (itemInPostponedFile.Count > 0)
+                // SendMessage also returns true when no vendor stream exists, so in that case the file
+                // is still deleted.
+                if (SendMessage(contentList))
                 {
-                    SaveToFile(itemInPostponedFile);
+                    lock (fileLock)
+                    {
+                        // remove file of sent items
+                        try { File.Delete(AppConfig.ErrorsFilePath); }
+                        catch { }
+                    }
+
+                    if (itemInPostponedFile.Count > 0)
+                    {
+                        SaveToFile(itemInPostponedFile);
+                    }
                 }
+                else Utils.WriteTrace("Send errors to server failed");
             }
-            else Utils.WriteTrace("Send errors to server failed");
         }
 
         private static bool SendMessage(List<InformationMessageContent> contentList)
