@@ -97,7 +97,7 @@ public class MutationOperator
         {
             gene    = random.Next(0, Src.Length);
             r       = random.NextDouble();
-            pw      = Math.Min(Src[gene] - Src.MinimumBounds[gene], 
+            pw      = Math.Min((Src[gene] - Src.MinimumBounds[gene]) / (Src.MaximumBounds[gene] - Src.MinimumBounds[gene]), 
                 (Src.MaximumBounds[gene] - Src[gene]) / (Src.MaximumBounds[gene] - Src.MinimumBounds[gene]));
             pw      = Math.Pow(1.0 - pw, n);
             // At r = 0.5 both branches give delta 0, so the gene is left unchanged.
