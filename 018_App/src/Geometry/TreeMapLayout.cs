@@ -148,9 +148,9 @@ namespace Geometry
                     if (rowBottom != itemBottom)
                     {
                         decimal height = rowBottom - itemBottom;
-                        // This uses the original area's width, so if both edges were adjusted,
-                        // only the height correction survives.
-                        current.Area = new RectangleF(area.X, area.Y, area.Width, (float)((decimal)area.Height + height));
+                        // This keeps the width set above, so if both edges were adjusted,
+                        // both corrections survive.
+                        current.Area = new RectangleF(area.X, area.Y, current.Area.Width, (float)((decimal)area.Height + height));
                     }
                 }
             }
