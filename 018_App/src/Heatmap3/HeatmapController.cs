@@ -385,6 +385,7 @@ namespace Heatmap3
 				if (disposing)
 				{
 					Reset();
+					_intervalManager.Changed -= OnIntervalsCollectionChanged;
 				}
 
 				_isDisposed = true;
