@@ -54,6 +54,7 @@ namespace History
             catch (Exception ex)
             {
                 Utils.aaqm(ex);
+                throw;
             }
             var mode = ExportDataSettings.GetDisplayMode(settings.Period, settings.SourceType);
             if (mode == ViewMode.Bars)
