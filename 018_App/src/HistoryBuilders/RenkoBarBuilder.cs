@@ -96,7 +96,7 @@ namespace HistoryBuilders
 				bi = (Charting3.RenkoBar)listBI[listBI.Count - (1)];
 				if (!bi.IsClosed) {
 					lastBi = bi;
-					if (listBI.Count > (1)) bi = (Charting3.RenkoBar)(listBI[listBI.Count - (2)]);
+					bi = listBI.Count > (1) ? (Charting3.RenkoBar)(listBI[listBI.Count - (2)]) : null;
 				}
 				if (bi != null) {
 					double p1 = bi.Values[1];
