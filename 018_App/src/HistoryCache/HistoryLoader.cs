@@ -122,20 +122,13 @@ namespace HistoryCache
         }
 
         /// <summary>
-        /// The check and the insert are two separate steps, so two threads racing on a new key can
-        /// each get a different lock object for a short time.
+        /// The lookup and the insert are one atomic step, so threads racing on a new key all get
+        /// the same lock object.
         /// </summary>
         private object GetLock(HistoryRequest rhp)
         {
             var key = GetLockKey(rhp);
-            object result;
-            if (locks.TryGetValue(key, out result))
-            {
-                return result;
-            }
-
-            locks[key] = result = new object();
-            return result;
+            return locks.GetOrAdd(key, k => new object());
         }
 
         private string GetLockKey(HistoryRequest rhp)
