@@ -150,10 +150,10 @@ namespace HistoryRequests2
       orderConfrimation.StopLossPrice = stopText;
       orderConfrimation.StopLossLimitPrice = limitText;
       orderConfrimation.TakeProfitPrice = trailingText;
-      // The IsOffset flag gets the Trailing check and IsTrailing gets the stop component; keep
-      // this mapping as it is when changing either side.
-      orderConfrimation.StopLossIsOffset = isStopLimit;
-      orderConfrimation.StopLossIsTrailing = hasStopComponent;
+      // The IsOffset flag gets a stop component that is not trailing and IsTrailing gets the
+      // Trailing check; keep this mapping as it is when changing either side.
+      orderConfrimation.StopLossIsOffset = hasStopComponent && !isStopLimit;
+      orderConfrimation.StopLossIsTrailing = isStopLimit;
       orderConfrimation.TakeProfitIsOffset = hasLimitComponent;
       orderConfrimation.OffsetMode = offsetModeView;
       orderConfrimation.StopLossTriggerPrice = StopTriggerPrice;
