@@ -98,9 +98,9 @@ namespace Indicators {
         }
         public override string Key {
             get {
-                // Only forward shifts enter the key, so two gators that differ only in negative
-                // shifts produce the same key.
-                return base.Key + jawPeriod.ToString() + jawForwardShift.ToString() + teethPeriod.ToString() + teethForwardShift.ToString() + lipsPeriod.ToString() + lipsForwardShift.ToString() + maMode.ToString() + priceType.ToString();
+                // The signed shifts enter the key, so gators that differ only in negative
+                // shifts produce different keys.
+                return base.Key + jawPeriod.ToString() + JawShift.ToString() + teethPeriod.ToString() + TeethShift.ToString() + lipsPeriod.ToString() + LipsShift.ToString() + maMode.ToString() + priceType.ToString();
             }
         }
         public override Charting3.ChartHost Parent {
