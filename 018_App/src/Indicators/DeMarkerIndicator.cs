@@ -110,8 +110,10 @@ namespace Indicators
 
 		public override void Dispose()
 		{
-			this.maxValues.Dispose();
-			this.minValues.Dispose();
+			if (this.maxValues != null)
+				this.maxValues.Dispose();
+			if (this.minValues != null)
+				this.minValues.Dispose();
 			base.Dispose();
 		}
 	}
