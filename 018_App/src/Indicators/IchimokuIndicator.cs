@@ -77,7 +77,9 @@ namespace Indicators {
                 SetLineValue(1, 0, MidPrice(kijunSen, 0));
                 // The close of the current bar is written kijunSen bars back, so line 4 lags the
                 // price.
-                SetLineValue(4, kijunSen, GetPrice(com.TalnoNor.Trading.cash.PriceType.Close, 0));
+                if (barCount > kijunSen) {
+                    SetLineValue(4, kijunSen, GetPrice(com.TalnoNor.Trading.cash.PriceType.Close, 0));
+                }
             }
             // Span A averages lines 0 and 1 of the current bar, so it needs both to have been set
             // first above.
