@@ -150,7 +150,7 @@ namespace Indicators
 					for (int i = 0; i < lines.Length; i++)
 					{
 						TradeHistory.VectorBase t = lines[i] as TradeHistory.VectorBase;
-						if (t.GetType() == typeof(TradeHistory.VectorBase))
+						if (t != null && t.GetType() == typeof(TradeHistory.VectorBase))
 						{
 							lines[i] = Charting3.ChartHost.CreateDataVector(value);
 							// Dispose original object - we swaped out for a mmf backed array instead
