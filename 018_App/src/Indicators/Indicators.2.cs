@@ -930,9 +930,12 @@ namespace Indicators {
 			// back, and each switch re-runs the cache lookups and clears the aliases.
 			string previousVendor = this.VendorName;
 			this.VendorName = vendorName;
-			object property = this.GetProperty( sender, key );
-			this.VendorName = previousVendor;
-			return property;
+			try {
+				return this.GetProperty( sender, key );
+			}
+			finally {
+				this.VendorName = previousVendor;
+			}
 		}
 		public void SetPropertyForVendor( string vendorName, ProjectModel.ErrorReporter sender, string key, object value ) {
 			string previousVendor = this.VendorName;
