@@ -99,8 +99,8 @@ namespace Indicators {
             double slowValue = slowMa.GetValue();
             double macd = fastValue - slowValue;
             macdValues[macdValues.Length - 1] = macd;
-            // Line 0 is written only once the chart holds more bars than the signal period.
-            if (signalPeriod < ci.Count) {
+            // Line 0 is written only once more bars than the signal period have been processed.
+            if (signalPeriod < barCount) {
                 SetLineValue(0, 0, macd);
             }
             if (barCount >= signalPeriod) {
