@@ -61,6 +61,8 @@ namespace Indicators {
             double typical = GetPrice(com.TalnoNor.Trading.cash.PriceType.Typical, 0);
             double previousTypical = GetPrice(com.TalnoNor.Trading.cash.PriceType.Typical, 1);
             // An unchanged typical price adds no flow to either side.
+            positiveFlow[barCount - 1] = 0d;
+            negativeFlow[barCount - 1] = 0d;
             if (typical > previousTypical) {
                 positiveFlow[barCount - 1] = typical * Parent.GetVolume(barCount - 1);
             } else if (typical < previousTypical) {
