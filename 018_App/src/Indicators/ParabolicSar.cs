@@ -75,12 +75,14 @@ namespace Indicators {
                     highest = high;
                 }
                 if (high > GetPrice(com.TalnoNor.Trading.cash.PriceType.High, 1) && low > GetPrice(com.TalnoNor.Trading.cash.PriceType.Low, 1)) {
+                    extremePoint = high;
                     SetLineValue(0, 0, GetPrice(com.TalnoNor.Trading.cash.PriceType.Low, 1));
                     isFirst = false;
                     return;
                 }
                 if (high < GetPrice(com.TalnoNor.Trading.cash.PriceType.High, 1) && low < GetPrice(com.TalnoNor.Trading.cash.PriceType.Low, 1)) {
                     isLong = false;
+                    extremePoint = low;
                     SetLineValue(0, 0, GetPrice(com.TalnoNor.Trading.cash.PriceType.High, 1));
                     isFirst = false;
                     return;
