@@ -83,8 +83,8 @@ namespace Indicators {
                     sumLoss = (prevAvgLoss * (RsiPeriod - 1) - change) / RsiPeriod;
                 }
             }
-            // With no loss the smoothed branch yields 0, while the simple one yields 100.
-            rsi = sumLoss != 0d ? 100d - 100d / (1d + sumGain / sumLoss) : 0d;
+            // With no loss the smoothed branch yields 100, as the simple one does.
+            rsi = sumLoss != 0d ? 100d - 100d / (1d + sumGain / sumLoss) : 100d;
             SetLineValue(0, 0, rsi);
         }
         public override void Refresh(int count, bool newThread) {
