@@ -51,8 +51,8 @@ namespace Indicators
             var k = 0;
             var weight = 1.0 / period;
             // The loop stops early once the blended result is no longer positive, and also once
-            // back reaches the vector length.
-            while (k < period && back < vector.Length && result > 0)
+            // back passes shift.
+            while (k < period && back <= shift && result > 0)
             {
                 result = vector[shift - back] * weight + result * (1 - weight);
                 k++; back++;
@@ -209,9 +209,11 @@ namespace Indicators
             double high = GetPrice(PriceType.High, 0);
             double low = GetPrice(PriceType.Low, 0);
             double vol = GetVolumeAt(0);
-            // On a bar with high equal to low the value is left unset to avoid dividing by zero.
+            // On a bar with high equal to low the previous total is carried to avoid dividing by zero.
             if (high != low)
                 SetValue((2 * close - high - low) * vol / (high - low) + GetValue(1));
+            else
+                SetValue(GetValue(1));
         }
     }
 
@@ -235,6 +237,9 @@ namespace Indicators
         private double adx;
         private double plusDi;
         private double minusDi;
+        private double prevAdx;
+        private double prevPlusDi;
+        private double prevMinusDi;
         
         public override string Name { get { return "iADX"; } set { } }
 
@@ -254,7 +259,19 @@ namespace Indicators
             adx = 0;
             plusDi = 0;
             minusDi = 0;
+            prevAdx = 0;
+            prevPlusDi = 0;
+            prevMinusDi = 0;
             base.Refresh(newThread);
+        }
+
+        public override void NextBar(bool callBound, bool isHistory)
+        {
+            // The values reached by the closing bar become the base the new bar smooths from.
+            prevAdx = adx;
+            prevPlusDi = plusDi;
+            prevMinusDi = minusDi;
+            base.NextBar(callBound, isHistory);
         }
 
         public override void OnQuote(ChartHost ci, bool callBound, bool callFromRefresh = false)
@@ -283,19 +300,19 @@ namespace Indicators
             double range = Math.Max(high0 - low0, Math.Max(Math.Abs(priceThis - high0), Math.Abs(priceThis - low0)));
             if (range != 0)
             {
-                plusDi += alpha * (100.0 * diffp / range - plusDi);
-                minusDi += alpha * (100.0 * diffn / range - minusDi);
+                plusDi = prevPlusDi + alpha * (100.0 * diffp / range - prevPlusDi);
+                minusDi = prevMinusDi + alpha * (100.0 * diffn / range - prevMinusDi);
             }
             else
             {
-                plusDi += alpha * (0.0 - plusDi);
-                minusDi += alpha * (0.0 - minusDi);
+                plusDi = prevPlusDi + alpha * (0.0 - prevPlusDi);
+                minusDi = prevMinusDi + alpha * (0.0 - prevMinusDi);
             }
             double diff = plusDi + minusDi;
             if (diff != 0)
-                adx += alpha * (100.0 * Math.Abs((plusDi - minusDi) / diff) - adx);
+                adx = prevAdx + alpha * (100.0 * Math.Abs((plusDi - minusDi) / diff) - prevAdx);
             else
-                adx += alpha * (0.0 - adx);
+                adx = prevAdx + alpha * (0.0 - prevAdx);
             // Output lines: 0 is ADX, 1 is -DI, 2 is +DI.
             SetLineValue(0, 0, adx);
             SetLineValue(2, 0, plusDi);
@@ -342,6 +359,9 @@ namespace Indicators
             {
                 // The series are recreated for each new parent, so they exist only after Parent
                 // has been set.
+                if (directionalSeries != null)
+                    foreach (var series in directionalSeries)
+                        series.Dispose();
                 directionalSeries = new VectorBase[3];
                 for (int index = 0; index < directionalSeries.Length; ++index)
                     directionalSeries[index] = ChartHost.CreateDataVector(value);
@@ -396,17 +416,25 @@ namespace Indicators
             if (barCount < minBars)
                 return;
             // begin is period bars back, so the exponential and smoothed averages are seeded
-            // there; this index can be negative on early bars.
-            double pdi = MovingAverageCalculator.CalculateByMode(adxMaMode, directionalSeries[0], adxPeriod, barCount - 1, barCount - 1 - adxPeriod);
-            double ndi = MovingAverageCalculator.CalculateByMode(adxMaMode, directionalSeries[1], adxPeriod, barCount - 1, barCount - 1 - adxPeriod);
+            // there; on early bars it is clamped at 0.
+            double pdi = MovingAverageCalculator.CalculateByMode(adxMaMode, directionalSeries[0], adxPeriod, barCount - 1, Math.Max(0, barCount - 1 - adxPeriod));
+            double ndi = MovingAverageCalculator.CalculateByMode(adxMaMode, directionalSeries[1], adxPeriod, barCount - 1, Math.Max(0, barCount - 1 - adxPeriod));
             double diff = pdi + ndi;
             // With +DI plus -DI equal to zero, DX stays at its 0.0 default for this bar.
             if (diff != 0)
                 directionalSeries[2][barCount - 1] = 100.0 * Math.Abs((pdi - ndi) / diff);
-            double adx = MovingAverageCalculator.CalculateByMode(adxMaMode, directionalSeries[2], adxPeriod, barCount - 1, barCount - 1 - adxPeriod);
+            double adx = MovingAverageCalculator.CalculateByMode(adxMaMode, directionalSeries[2], adxPeriod, barCount - 1, Math.Max(0, barCount - 1 - adxPeriod));
             SetLineValue(0, 0, adx);
             SetLineValue(1, 0, ndi);
             SetLineValue(2, 0, pdi);
+        }
+
+        public override void Dispose()
+        {
+            if (directionalSeries != null)
+                foreach (var series in directionalSeries)
+                    series.Dispose();
+            base.Dispose();
         }
 
         internal override void SetOffset(int offset)
