@@ -35,22 +35,25 @@ namespace Indicators
         protected virtual void CallInit()
         {
             InitModules();
-            CallEntryFunction(new System.Action(column.Init));
+            CallEntryFunction(() => column.Init());
         }
 
         public virtual void Init(IGridColumn columnScript)
         {
             try
             {
-                // A previous row is disposed before a new one replaces it when Init runs again.
-                if (row != null)
+                lock (syncRoot)
                 {
-                    row.Dispose();
-                }
+                    // A previous row is disposed before a new one replaces it when Init runs again.
+                    if (row != null)
+                    {
+                        row.Dispose();
+                    }
 
-                // A null Value, or one that is not ColumnFields, passes null field names to the
-                // row.
-                row = new Runtime.Script.Row(null, (columnScript.Value as ColumnFields)?.FieldNames);
+                    // A null Value, or one that is not ColumnFields, passes null field names to the
+                    // row.
+                    row = new Runtime.Script.Row(null, (columnScript.Value as ColumnFields)?.FieldNames);
+                }
                 column = Script as ICustomColumn;
                 CallInit();
             }
@@ -62,9 +65,12 @@ namespace Indicators
 
         public virtual void Reinitialize()
         {
-            if (row != null)
+            lock (syncRoot)
             {
-                row.Dispose();
+                if (row != null)
+                {
+                    row.Dispose();
+                }
             }
 
             CallInit();
