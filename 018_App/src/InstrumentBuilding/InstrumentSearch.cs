@@ -36,16 +36,25 @@ namespace InstrumentBuilding
         }
 
         /// <summary>
-        /// Clears every request and result cache. After this, names and ids that failed before are
+        /// Clears every finished request and every result cache. After this, names and ids that failed before are
         /// asked of the vendor again.
         /// </summary>
         internal void ClearCaches()
         {
-            nameRequests.Clear();
-            tradableIdRequests.Clear();
-            instrumentIdRequests.Clear();
+            ClearCompletedRequests(nameRequests);
+            ClearCompletedRequests(tradableIdRequests);
+            ClearCompletedRequests(instrumentIdRequests);
             filterResults.Clear();
             assetInstruments.Clear();
+        }
+
+        private static void ClearCompletedRequests(Dictionary<string, CacheEntry> dict)
+        {
+            lock (dict)
+            {
+                foreach (var key in dict.Where(p => p.Value.Result.HasValue).Select(p => p.Key).ToList())
+                    dict.Remove(key);
+            }
         }
 
         /// <summary>
@@ -433,12 +442,16 @@ namespace InstrumentBuilding
         private void AddOptions(System.Collections.Generic.List<IInstrument> result, InstrumentMessage im, InstrDateSettings ds, int route, bool generateStrikes, System.Threading.CancellationToken cancellationToken)
         {
             // When strikes are not generated, or the list is empty, exactly one hidden-strikes
-            // option is added for the date instead. That entry is added even if CreateOption
+            // option is added for the date instead. That entry is skipped if CreateOption
             // returned null.
             var strikePrices = generateStrikes ? ds.StrikePricesList : new List<StrikePriceSettings>();
             if (strikePrices.Count == 0)
             {
-                result.Add(CreateOption(im, ds, route, -1, -1, true));
+                var hiddenOption = CreateOption(im, ds, route, -1, -1, true);
+                if (hiddenOption != null)
+                {
+                    result.Add(hiddenOption);
+                }
             }
 
             foreach (var price in strikePrices)
