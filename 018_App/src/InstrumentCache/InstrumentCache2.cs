@@ -49,12 +49,23 @@ namespace InstrumentCache
         /// </summary>
         internal void ClearCaches()
         {
-            this.nameRequests.Clear();
-            this.tradableIdRequests.Clear();
-            this.complexRequests.Clear();
+            ClearSettledRequests(this.nameRequests);
+            ClearSettledRequests(this.tradableIdRequests);
+            ClearSettledRequests(this.complexRequests);
             this.filterCache.Clear();
             this.assetCache.Clear();
             this.strikeCache.Clear();
+        }
+
+        private static void ClearSettledRequests(Dictionary<string, OptionalFlag> dictionary)
+        {
+            lock (dictionary)
+            {
+                foreach (string key in dictionary.Where(p => p.Value.Flag.HasValue).Select(p => p.Key).ToList())
+                {
+                    dictionary.Remove(key);
+                }
+            }
         }
 
         /// <summary>
@@ -530,10 +541,14 @@ namespace InstrumentCache
         private List<GAIB> GenerateStrikeInstruments(string filter, InstrumentMessage im, InstrDateSettings ds, int route, bool generateStrikes, CancellationToken cancellationToken)
         {
             List<GAIB> list = new List<GAIB>();
-            List<StrikePriceSettings> list2 = generateStrikes ? ds.StrikePricesList : new List<StrikePriceSettings>();
+            List<StrikePriceSettings> list2 = (generateStrikes && (ds.StrikePricesList != null)) ? ds.StrikePricesList : new List<StrikePriceSettings>();
             if (list2.Count == 0)
             {
                 GAIB gaib = this.CreateOptionInstrument(im, ds, route, string.Empty, -1.0, -1, true);
+                if (gaib == null)
+                {
+                    return list;
+                }
                 StrikeSet strikesUpperBounds;
                 if (this.strikeCache.TryGetValue(im.Id, out var existedStrike) && existedStrike.TryGetValue(ds.ContractID, out strikesUpperBounds))
                 {
@@ -647,7 +662,7 @@ namespace InstrumentCache
                 if (!this.strikeCache.TryGetValue(baseOptInstrument.InstrumentId, out var conDict))
                 {
                     conDict = new ConcurrentDictionary<long, StrikeSet>();
-                    this.strikeCache.TryAdd(baseOptInstrument.InstrumentId, conDict);
+                    conDict = this.strikeCache.GetOrAdd(baseOptInstrument.InstrumentId, conDict);
                 }
                 // A set already cached for this contract is kept, so the result just fetched only
                 // fills an empty slot.
@@ -675,6 +690,10 @@ namespace InstrumentCache
                     // Only the date settings whose expiry equals the base instrument's get the
                     // server strikes applied. Other expiries produce nothing.
                     OptionContract.AssignToSettings(settings, findedStrikes.afji);
+                    if ((settings.StrikePricesList == null) || (settings.StrikePricesList.Count == 0))
+                    {
+                        continue;
+                    }
                     list.AddRange(this.GenerateStrikeInstruments(filter, im, settings, baseOptInstrument.RouteId, true, CancellationToken.None));
                 }
             }
