@@ -135,6 +135,10 @@ namespace InstrumentCache {
       for (int i = 0; i < parentInstrument.InstrDateSettingsList.Count; i++) {
         string tradableId = parentInstrument.InstrDateSettingsList[i].TradableID;
         GAIB underlier = dataCache.Instruments.FindUnderlier(parentInstrument.InstrumentId.ToString(), option.RouteId, tradableId);
+        if (underlier == null) {
+          continue;
+        }
+
         options.Add(CreateContractOption(option, underlier));
       }
 
@@ -287,13 +291,8 @@ namespace InstrumentCache {
         fakeInstrument.SetHideRouteMode(true);
       }
 
-      ConcurrentDictionary<int, GAIB> instruments;
-      if (!instrumentsById.TryGetValue(id, out instruments)) {
-        instruments = new ConcurrentDictionary<int, GAIB>();
-        // A concurrent add for the same id can replace this map, and a route added to the other
-        // map is then lost.
-        instrumentsById[id] = instruments;
-      }
+      // A concurrent add for the same id shares the map already stored for it.
+      ConcurrentDictionary<int, GAIB> instruments = instrumentsById.GetOrAdd(id, _ => new ConcurrentDictionary<int, GAIB>());
 
       // Replaces any instrument already stored for this route without disposing it.
       instruments[route] = fakeInstrument;
