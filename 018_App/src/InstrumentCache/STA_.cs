@@ -64,14 +64,17 @@ namespace InstrumentCache
 					// No underlier yet: the message is parked under the underlier id and route,
 					// and an empty list is returned instead of options with no base. A second
 					// message for the same id and route is ignored, so the first one wins.
-					if (!pendingOptions.TryGetValue(underlierId, out var pendingRoutes))
+					lock (pendingOptions)
 					{
-						pendingRoutes = new System.Collections.Concurrent.ConcurrentDictionary<int, InstrumentMessage>();
-						pendingOptions.TryAdd(underlierId, pendingRoutes);
-					}
-					if (!pendingRoutes.TryGetValue(route, out var _))
-					{
-						pendingRoutes.TryAdd(route, mess);
+						if (!pendingOptions.TryGetValue(underlierId, out var pendingRoutes))
+						{
+							pendingRoutes = new System.Collections.Concurrent.ConcurrentDictionary<int, InstrumentMessage>();
+							pendingOptions.TryAdd(underlierId, pendingRoutes);
+						}
+						if (!pendingRoutes.TryGetValue(route, out var _))
+						{
+							pendingRoutes.TryAdd(route, mess);
+						}
 					}
 					return new List<Instrument>();
 				}
@@ -90,8 +93,8 @@ namespace InstrumentCache
 			// Runs for every non-option load, so a futures or plain underlier that arrives after
 			// its options releases the options parked under its message id for this route. The
 			// parked options attach to list[0], the first instrument built here; an underlier
-			// message that yields no instruments leaves an empty list, and list[0] then throws.
-			if (!isOptions && pendingOptions.TryGetValue(mess.Id, out var waitingRoutes) && waitingRoutes.TryGetValue(route, out var pendingMessage))
+			// message that yields no instruments leaves its options parked.
+			if (!isOptions && list.Count > 0 && pendingOptions.TryGetValue(mess.Id, out var waitingRoutes) && waitingRoutes.TryGetValue(route, out var pendingMessage))
 			{
 				List<Instrument> options = CreateOptionInstruments(dataCache, pendingMessage, route, list[0], cancellationToken);
 				for (var i = 0; i < options.Count; i++)
@@ -101,11 +104,14 @@ namespace InstrumentCache
 				// The route entry is removed only after its options are built, so an exception or
 				// cancellation while building leaves the message parked for the next load.
 				waitingRoutes.TryRemove(route, out var _);
-				if (waitingRoutes.Values.Count == 0)
+				lock (pendingOptions)
 				{
-					// The outer entry is dropped only once no route for this underlier is still
-					// waiting, so options parked for other routes stay queued.
-					pendingOptions.TryRemove(mess.Id, out waitingRoutes);
+					if (waitingRoutes.Values.Count == 0)
+					{
+						// The outer entry is dropped only once no route for this underlier is still
+						// waiting, so options parked for other routes stay queued.
+						pendingOptions.TryRemove(mess.Id, out waitingRoutes);
+					}
 				}
 			}
 			return list;
