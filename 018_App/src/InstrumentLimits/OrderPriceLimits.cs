@@ -165,6 +165,9 @@ namespace InstrumentLimits {
           return CalculateLimitPrice(type, instrument.InstrumentDayInfo.PrevSettlementPrice, limitPrice);
 
         case QuoteFeedState.Authenticated:
+          if (double.IsNaN(limitPrice)) {
+            return null;
+          }
           return limitPrice;
 
         case QuoteFeedState.Ready:
@@ -278,13 +281,15 @@ namespace InstrumentLimits {
     /// </summary>
     public bool IsWithinLimits(double price) {
       if (CheckUpperLimit) {
-        if (!double.IsNaN(UpperLimit) && price > UpperLimit) {
+        double? upperPrice = GetUpperLimitPrice();
+        if (!double.IsNaN(UpperLimit) && upperPrice.HasValue && price > upperPrice.Value) {
           return false;
         }
       }
 
       if (CheckLowerLimit) {
-        if (!double.IsNaN(LowerLimit) && price < LowerLimit) {
+        double? lowerPrice = GetLowerLimitPrice();
+        if (!double.IsNaN(LowerLimit) && lowerPrice.HasValue && price < lowerPrice.Value) {
           return false;
         }
       }
