@@ -777,12 +777,15 @@ namespace Trading.CustomLists
 			{
 				return null;
 			}
-			// The stream is disposed when the using block ends, but GDI+ Bitmap expects its stream
-			// to stay open for the life of the image.
+			// The returned Bitmap is a copy that holds its own pixels, so the stream can be
+			// disposed when the using block ends.
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
 				memoryStream.Write(array, 0, array.Length);
-				return new Bitmap(memoryStream, useIcm: false);
+				using (Bitmap bitmap = new Bitmap(memoryStream, useIcm: false))
+				{
+					return new Bitmap(bitmap);
+				}
 			}
 		}
 	}

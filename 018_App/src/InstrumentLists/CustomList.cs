@@ -156,11 +156,13 @@ namespace InstrumentLists {
         return null;
       }
 
-      // The stream is disposed on return. With GDI+, a Bitmap may need its source stream to stay
-      // open, so use of the returned image should be watched.
+      // The stream is disposed on return, so the returned image is a copy that does not depend on
+      // it.
       using (MemoryStream ms = new MemoryStream()) {
         ms.Write(imageBytes, 0, imageBytes.Length);
-        return new Bitmap(ms, false);
+        using (Bitmap decoded = new Bitmap(ms, false)) {
+          return new Bitmap(decoded);
+        }
       }
     }
   }
