@@ -798,12 +798,9 @@ namespace Trading.CustomLists
 		{
 			if (!_lists.TryGetValue(ilm.ListId, out var value))
 			{
-				_lists[ilm.ListId] = new CustomList(ilm);
+				value = _lists.GetOrAdd(ilm.ListId, _ => new CustomList(ilm));
 			}
-			else
-			{
-				value.Update(ilm);
-			}
+			value.Update(ilm);
 		}
 
 		public void Clear()

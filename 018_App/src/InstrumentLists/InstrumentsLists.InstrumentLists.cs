@@ -192,12 +192,15 @@ namespace InstrumentLists
             {
                 return null;
             }
-            // Disposing the stream right after building the Bitmap relies on the bytes having been
-            // loaded already.
+            // The returned Bitmap is a copy that holds its own pixels, so the stream can be
+            // disposed right after building it.
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 memoryStream.Write(array, 0, array.Length);
-                return new Bitmap(memoryStream, useIcm: false);
+                using (Bitmap bitmap = new Bitmap(memoryStream, useIcm: false))
+                {
+                    return new Bitmap(bitmap);
+                }
             }
         }
     }
@@ -212,8 +215,7 @@ namespace InstrumentLists
             // place, so references to it stay current.
             if (!lists.TryGetValue(ilm.ayyx, out var value))
             {
-                lists[ilm.ayyx] = new InstrumentList(ilm);
-                return;
+                value = lists.GetOrAdd(ilm.ayyx, _ => new InstrumentList(ilm));
             }
 
             value.Update(ilm);

@@ -26,12 +26,9 @@ namespace InstrumentLists
             // references held elsewhere stay valid.
             if (!lists.TryGetValue(ilm.ayvh, out var value))
             {
-                lists[ilm.ayvh] = new CustomList(ilm);
+                value = lists.GetOrAdd(ilm.ayvh, _ => new CustomList(ilm));
             }
-            else
-            {
-                value.LoadFrom(ilm);
-            }
+            value.LoadFrom(ilm);
         }
 
         public void Clear()
