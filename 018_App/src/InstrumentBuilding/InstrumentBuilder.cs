@@ -41,8 +41,8 @@ namespace InstrumentBuilding
 							futureInstr.HaveContiniousContract = true;
 							// The continuous twin is keyed by the tradable id with a "-" prefix,
 							// so it never collides in the cache with the dated contract; it is
-							// built without the caller's context.
-							list.Add(InstrumentBuilder.CreateDateInstrument(dataCache, mess, futDs, "-" + futDs.TradableID, route, true, default(ServiceState)));
+							// built in the same context as the dated contract.
+							list.Add(InstrumentBuilder.CreateDateInstrument(dataCache, mess, futDs, "-" + futDs.TradableID, route, true, context));
 						}
 						cancellationToken.ThrowIfCancellationRequested();
 					}

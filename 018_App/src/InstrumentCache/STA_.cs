@@ -43,9 +43,9 @@ namespace InstrumentCache
 							item.HaveContiniousContract = true;
 							// The continuous contract is a separate instrument whose tradable id
 							// is the series id with a leading "-", for example "-123" for "123",
-							// so both can sit in the cache side by side. Unlike the series
-							// instrument, it is always built with the default BuildMode.
-							list.Add(CreateSeriesInstrument(dataCache, mess, ds, "-" + ds.TradableID, route, true));
+							// so both can sit in the cache side by side. It is built in the same
+							// BuildMode as the series instrument.
+							list.Add(CreateSeriesInstrument(dataCache, mess, ds, "-" + ds.TradableID, route, true, context));
 						}
 						// Cancellation is checked once per dated series, so instruments already
 						// built for this message are discarded when it throws.

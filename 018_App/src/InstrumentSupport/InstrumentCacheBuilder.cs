@@ -60,16 +60,15 @@ namespace InstrumentSupport
                             // leading "-", so both live in the cache under distinct keys on the
                             // same route.
                             discreteContract.HaveContiniousContract = true;
-                            // This call passes no load mode, so the continuous contract always
-                            // gets the UpdateCache default even when the caller asked for a
-                            // different mode.
+                            // The continuous contract is built in the same load mode as its
+                            // discrete twin.
                             resultInstruments.Add(
                                 BuildSeriesInstrument(
                                      dataCache,
                                      mess,
                                      date,
                                     "-" + date.TradableID,
-                                     route, true));
+                                     route, true, context));
                         }
                         cancellationToken.ThrowIfCancellationRequested();
                     }
