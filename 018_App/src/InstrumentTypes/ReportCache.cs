@@ -237,8 +237,8 @@ namespace InstrumentTypes
                         return false;
                     foreach(var reportTable in res.Tables)
                     {
-                        // A row that throws abandons the rest of its table silently. Rows already
-                        // added from that table are kept.
+                        // A row that throws abandons the rest of its table and the error is logged.
+                        // Rows already added from that table are kept.
                         try
                         {
                             for (int i = 0; i < reportTable.Rows.Count; i++)
@@ -367,8 +367,10 @@ namespace InstrumentTypes
                                 }
                             }
                         }
-                        catch(Exception)
-                        { }
+                        catch(Exception e)
+                        {
+                            Utils.abmf(e, "BeginGetHistoryNewTrades::Table");
+                        }
                     }
                 }
                 // Newest trades come first. Order history below uses the opposite, oldest-first
@@ -593,9 +595,9 @@ namespace InstrumentTypes
             double discs = Utils.abmt(GetColumnValue(reportTable, "order_book_disclosed_qty", rowIndex));
             
             DateTime tims = GetTypedColumnValue(reportTable, "order_book_datetime", rowIndex, DateTime.MinValue);
-            // An empty side cell splits into zero parts, so [0] throws and the rest of the table
-            // is lost in ProcessReportTable.
-            int side = BindingRules.aanz(GetColumnValue(reportTable, "order_book_side", rowIndex, string.Empty).Split(new[]{' '}, StringSplitOptions.RemoveEmptyEntries)[0]);
+            // An empty side cell splits into zero parts and leaves side at 0.
+            string[] sideParts = GetColumnValue(reportTable, "order_book_side", rowIndex, string.Empty).Split(new[]{' '}, StringSplitOptions.RemoveEmptyEntries);
+            int side = sideParts.Length > 0 ? BindingRules.aanz(sideParts[0]) : 0;
             int typei = OrderStatusMapper.IAUB(GetTypedColumnValue(reportTable, "order_book_type", rowIndex, string.Empty));
             
             // This value is kept when the report has no TIF column.
@@ -745,8 +747,9 @@ namespace InstrumentTypes
 						    }
 					    }
 				    }
-				    catch
+				    catch (Exception ex)
 				    {
+					    Utils.abmf(ex, "GetOmnibusAccountsStatisticsReport::Table");
 				    }
 			    }
 			    return sysAccounts;
@@ -800,13 +803,14 @@ namespace InstrumentTypes
 									UnrealizedPnl = (double)(reportTable.GetCell("cash_balance", i)?.Value ?? 0.0),
 									RealizedPnl = (double)(reportTable.GetCell("opengrosspnl", i)?.Value ?? 0.0),
 									DayPnl = (double)(reportTable.GetCell("gi.today_released_pnl", i)?.Value ?? 0.0),
-									TradableId = (string)(reportTable.GetCell("accountcurrency", i)?.Value ?? 0.0)
+									TradableId = (string)(reportTable.GetCell("accountcurrency", i)?.Value ?? string.Empty)
 								};
 							}
 					    }
 				    }
-				    catch
+				    catch (Exception ex)
 				    {
+					    Utils.abmf(ex, "GetOmnibusAccountBalancesReport::Table");
 				    }
 			    }
 			    return sysAccounts;

@@ -268,7 +268,7 @@ namespace Reports
                     foreach (ReportTable table2 in reportTable.Tables)
                     {
                         // An exception in any row drops that row and every later row of the same
-                        // table, with no log; other tables are still read.
+                        // table and is logged; other tables are still read.
                         try
                         {
                             for (int i = 0; i < table2.Rows.Count; i++)
@@ -398,8 +398,9 @@ namespace Reports
                                 }
                             }
                         }
-                        catch (Exception)
+                        catch (Exception exception)
                         {
+                            Utils.LogException(exception, "BeginGetHistoryNewTrades::Table");
                         }
                     }
                 }
@@ -505,8 +506,9 @@ namespace Reports
                                     double disclosedQty = table2.GetCell("order_book_disclosed_qty", i).Text.toDouble();
                                     DateTime time = (DateTime) table2.GetCell("order_book_datetime", i).Value;
                                     // Only the first word of the side text is parsed; an empty
-                                    // side throws and ends this table's rows.
-                                    int buySell = OrderParser.ParseOrderSide(table2.GetCell("order_book_side", i).Text.Split(new char[]{' '}, StringSplitOptions.RemoveEmptyEntries)[0]);
+                                    // side leaves buySell at 0.
+                                    string[] sideParts = table2.GetCell("order_book_side", i).Text.Split(new char[]{' '}, StringSplitOptions.RemoveEmptyEntries);
+                                    int buySell = sideParts.Length > 0 ? OrderParser.ParseOrderSide(sideParts[0]) : 0;
                                     int orderType = ReportConverter.GetOrderTypeCode(table2.GetCell("order_book_type", i).Value?.ToString());
 
                                     // Used as the time-in-force code when the report has no tif
@@ -734,8 +736,9 @@ namespace Reports
                             }
                         }
                     }
-                    catch
+                    catch (Exception exception)
                     {
+                        Utils.LogException(exception, "GetOmnibusStatistics::Table");
                     }
                 }
                 return dictR;
@@ -803,8 +806,9 @@ namespace Reports
                             }
                         }
                     }
-                    catch
+                    catch (Exception exception)
                     {
+                        Utils.LogException(exception, "GetOmnibusStatements::Table");
                     }
                 }
                 return dictR;
