@@ -22,7 +22,7 @@ namespace Interop
         /// <summary>
         /// Проверяет является ли план по умолчанию
         /// </summary>
-        public bool IsEmpty { get => instrumentRates.Count == 0 && groupRates.Count == 0 && defaultRate != null && defaultRate.Rate == default && defaultRate?.Tier == null && defaultRate?.Code == null; }
+        public bool IsEmpty { get { lock (sync) return instrumentRates.Count == 0 && groupRates.Count == 0 && defaultRate != null && defaultRate.Rate == default && defaultRate?.Tier == null && defaultRate?.Code == null; } }
 
         /// <summary>
         /// Описание
@@ -42,21 +42,25 @@ namespace Interop
 
             MarkupRow comission;
 
-            //Ищем по инструменту
-            if (instrumentRates.TryGetValue(instr.InstrumentId, out comission))
-                return comission;
+            lock (sync)
+            {
+                //Ищем по инструменту
+                if (instrumentRates.TryGetValue(instr.InstrumentId, out comission))
+                    return comission;
 
-            //Ищем по группе
-            if (groupRates.TryGetValue(instr.GroupId, out comission))
-                return comission;
+                //Ищем по группе
+                if (groupRates.TryGetValue(instr.GroupId, out comission))
+                    return comission;
 
-            // May return null when the plan has no default row.
-            return defaultRate;
+                // May return null when the plan has no default row.
+                return defaultRate;
+            }
         }
 
         private ConcurrentDictionary<string, MarkupRow> instrumentRates = new ConcurrentDictionary<string, MarkupRow>();
         private ConcurrentDictionary<int, MarkupRow> groupRates = new ConcurrentDictionary<int, MarkupRow>();
         private MarkupRow defaultRate;
+        private readonly object sync = new object();
 
         public PlanRates(long id)
         {
@@ -67,15 +71,18 @@ namespace Interop
         {
             PlanName = message.PlanName;
 
-            // Load replaces the previous rates completely; rows from an earlier message do not
-            // survive.
-            instrumentRates.Clear();
-            groupRates.Clear();
-            defaultRate = null;
+            lock (sync)
+            {
+                // Load replaces the previous rates completely; rows from an earlier message do not
+                // survive.
+                instrumentRates.Clear();
+                groupRates.Clear();
+                defaultRate = null;
 
-            // Rows are applied in message order, so a later row with the same key overwrites an
-            // earlier one.
-            message.Items.ForEach(AddRate);
+                // Rows are applied in message order, so a later row with the same key overwrites an
+                // earlier one.
+                message.Items.ForEach(AddRate);
+            }
         }
 
         private void AddRate(MarkupRow data)
