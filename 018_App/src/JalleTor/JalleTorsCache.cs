@@ -63,6 +63,7 @@ public class JalleTorsCache
             
             // Cleared so that the next AttachIndicator builds a new cache.
             ptaxData = null;
+            initialized = false;
         }
     }
     
@@ -214,7 +215,7 @@ public class JalleTorsCache
         }
         else
         {
-            p5 = sum / cnt;
+            p5 = cnt > 0 ? sum / cnt : 0;
         }
 
         ret.max   = isMaxOffset ? PtaxCache.GetRoundedPrice(max, instrument) : max;
