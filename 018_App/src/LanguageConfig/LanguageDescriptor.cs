@@ -447,11 +447,9 @@ namespace LanguageConfig
 								{
 									func.BuildKey();
 								}
-								// This break sits inside the function branch, so for constants the
-								// loop keeps going and the last reference entry with a matching
-								// name wins.
-								break;
 							}
+							// The first reference entry with a matching name wins.
+							break;
 						}
 					}
 				}
@@ -502,12 +500,14 @@ namespace LanguageConfig
 
         internal static XmlDocument LoadXmlResource(String fullName)
         {
-            StreamReader stre = OpenResource(fullName);
-            if (stre != null)
+            using (StreamReader stre = OpenResource(fullName))
             {
-                XmlDocument doc = new XmlDocument();
-                doc.Load(stre);
-                return doc;
+                if (stre != null)
+                {
+                    XmlDocument doc = new XmlDocument();
+                    doc.Load(stre);
+                    return doc;
+                }
             }
             // Null means the resource was not found. An XML parse error is not caught and is
             // thrown from doc.Load.
@@ -516,10 +516,12 @@ namespace LanguageConfig
 
         internal static string ReadResourceText(String fullName)
         {
-            StreamReader stre = OpenResource(fullName);
-            if (stre != null)
+            using (StreamReader stre = OpenResource(fullName))
             {
-                return stre.ReadToEnd();
+                if (stre != null)
+                {
+                    return stre.ReadToEnd();
+                }
             }
             return null;
         }
