@@ -153,7 +153,7 @@ namespace LorbeVik.Cache.Instruments
                 foreach (var listWart in newSerializationList.Values)
                 {
                     favoritesList.AddList(listWart.Name,
-                                          listWart.Instruments.Where(x => !string.IsNullOrEmpty(x.InstrumentDescription?.TradableId))
+                                          (listWart.Instruments ?? new List<InstrumentItem>()).Where(x => !string.IsNullOrEmpty(x.InstrumentDescription?.TradableId))
                                                   .ToList());
                 }
 
