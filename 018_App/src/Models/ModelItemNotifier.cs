@@ -39,9 +39,10 @@ namespace Models
         }
         public void NotifyChanged(ModelItem<T> modelItemBase)
         {
-            // The field is read twice, so a handler removed between the null check and the call
-            // can still run or leave a null delegate.
-            if (modelItemChanged != null) { modelItemChanged(modelItemBase); }
+            // The field is read once into a local, so the null check and the call see the same
+            // delegate.
+            ModelItemChangedHandler<T> handler = modelItemChanged;
+            if (handler != null) { handler(modelItemBase); }
         }
         public virtual void Dispose() { }
     }
