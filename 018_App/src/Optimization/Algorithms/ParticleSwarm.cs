@@ -164,6 +164,8 @@ namespace Optimization.Algorithms
             {
                 // Changing the count here does not resize the particle array.
                 particleCount = value.ContainsKey("Particles count") ? (int)value["Particles count"] : ParticleSwarm.defaultParticleCount;
+                if (particles != null && particleCount > particles.Length)
+                    particleCount = particles.Length;
                 inertia = value.ContainsKey("Inertia") ? (double)value["Inertia"] : ParticleSwarm.DefaultInertia;
                 globalGravity = value.ContainsKey("Global gravity factor") ? (double)value["Global gravity factor"] : ParticleSwarm.DefaultGlobalGravity;
                 localGravity = value.ContainsKey("Local gravity factor")  ? (double)value["Local gravity factor"] : ParticleSwarm.DefaultLocalGravity;
