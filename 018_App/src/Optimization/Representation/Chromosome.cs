@@ -95,6 +95,8 @@ namespace Optimization.Representation
         /// <param name="src">  instance to be copied. </param>
         internal Chromosome(Chromosome src):this(src.GeneCount, src.MinBounds, src.MaxBounds, src.Precisions)
         {
+            for (int i = 0; i < GeneCount; i++)
+                Genes[i] = src.Genes[i];
         }
 
         /// <summary>
@@ -316,8 +318,7 @@ namespace Optimization.Representation
         /// </summary>
         public static Chromosome Add(Chromosome chr1, Chromosome chr2)
         {
-            // The copy constructor gives random genes, so the result starts from a random point,
-            // not from chr1's genes.
+            // The copy constructor copies chr1's genes, so the result starts from chr1's point.
             Chromosome res = new Chromosome(chr1);
             for (int i = 0; i < res.Genes.Length; i++)
                 res[i] += chr2[i];                       
@@ -329,8 +330,7 @@ namespace Optimization.Representation
         /// </summary>
         public static Chromosome Scale(double mul, Chromosome chr)
         {
-            // As in Add, the result starts from random genes within the bounds, not from chr's
-            // genes.
+            // As in Add, the result starts from chr's genes.
             Chromosome res = new Chromosome(chr);
             for (int i = 0; i < res.Genes.Length; i++)
                 res[i] *= mul;
