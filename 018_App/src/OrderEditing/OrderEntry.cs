@@ -270,11 +270,13 @@ namespace OrderEditing
         }
 
         /// <summary>
-        /// Reads confirmationData without a null check, so it depends on Prepare having succeeded
-        /// before Confirm.
+        /// Returns an empty text when confirmationData is null, i.e. when Prepare has not
+        /// succeeded before Confirm.
         /// </summary>
         private string GetAdvancedConfirmation( bool OnlyAdvancedModeArrors )
         {
+            if( this.confirmationData == null )
+                return string.Empty;
             var settings = AdvancedOptions;
             bool chkWarnLess = false, chkWarnMore = false;
             var amountText = 0D;

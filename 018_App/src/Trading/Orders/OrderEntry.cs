@@ -332,8 +332,10 @@ namespace Trading.Orders
                 aysx = DisclosedQuantity,
                 aysz = CashQuantity
             };
-            // Needs confirmation to be non-null; it is set by PrepareRequest, which must succeed
-            // before this runs.
+            // Without confirmation (PrepareRequest failed or was not called) there is no
+            // validation text, and Confirm shows the wrong-order message instead.
+            if (confirmation == null)
+                return string.Empty;
             var error = policy.aeet(OnlyAdvancedModeArrors, Conditions, null, confirmation.GetConfirmParameters().ayiz);
             return error;
         }
