@@ -1365,7 +1365,7 @@ namespace OrderEditing
             {
                 if (ReferenceEquals(cxk.baxr, this.Instrument)
                     && (this.orderSide == -1 || cxk.baxw == this.orderSide)
-                    && (this.currentPrice == -1.0 || this.currentPrice == this.CurrentPrice)
+                    && (this.currentPrice == -1.0 || (decimal)cxk.baxx == (decimal)this.currentPrice)
                     && (this.goodTillTicks == -1L || be.ServiceHub.axom.DateNormalizer.wsc(cxk.bayd, cxk.baxs) == new DateTime(this.GoodTillTicks)))
                 {
                     orderChanged = false;

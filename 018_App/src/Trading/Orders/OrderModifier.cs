@@ -1158,10 +1158,9 @@ namespace Trading.Orders
 
             if (Order is OpenPosition position)
             {
-                // For a position, a field left at -1 counts as unchanged. Quantity is compared
-                // with its own getter, which returns the stored quantity once it is set, so that
-                // term is always true. The instrument is compared by reference.
-                if (ReferenceEquals(position.baxo, Instrument) && (side == -1 || position.baxt == side) && (quantity == -1.0 || quantity == Quantity) && (expiryTicks == -1 || hv.AppContext.axjs.ListService.wxt(position.baya, position.baxp) == new DateTime(ExpiryTicks)))
+                // For a position, a field left at -1 counts as unchanged. An edited quantity is
+                // compared with the position's amount. The instrument is compared by reference.
+                if (ReferenceEquals(position.baxo, Instrument) && (side == -1 || position.baxt == side) && (quantity == -1.0 || (decimal)position.baxu == (decimal)quantity) && (expiryTicks == -1 || hv.AppContext.axjs.ListService.wxt(position.baya, position.baxp) == new DateTime(ExpiryTicks)))
                 {
                     flag = false;
                 }
