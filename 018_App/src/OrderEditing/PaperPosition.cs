@@ -566,7 +566,7 @@ namespace OrderEditing
                 // a positive quote the result is 0.
                 if (OrderType == 10034)
                 {
-                    double quotePrice = BuySell == 10000 ? RealInstrument.Level1.getAsk(Account) : RealInstrument.Level1.getBid(Account);
+                    double quotePrice = RealInstrument == null ? 0 : (BuySell == 10000 ? RealInstrument.Level1.getAsk(Account) : RealInstrument.Level1.getBid(Account));
                     if (quotePrice <= 0)
                     {
                         return 0;
@@ -1068,6 +1068,8 @@ namespace OrderEditing
                 return;
             }
             updatingPrice = true;
+            try
+            {
             bool hasQuote = realInstrument.LastQuote != null;
             if (hasQuote)
             {
@@ -1131,9 +1133,12 @@ namespace OrderEditing
                     PaperPosition.UpdateOffsets(this, slOffset, tpOffset);
                 }
             }
-            // The flag is cleared only here. An exception thrown between the set above and this
-            // line leaves it true, and every later UpdatePrice call then returns at once.
-            this.updatingPrice = false;
+            }
+            finally
+            {
+                // The flag is cleared here on every exit, including when an exception is thrown.
+                this.updatingPrice = false;
+            }
         }
 
         public static void UpdateOffsets(PaperPosition paper, bool slOffset, bool tpOffset)
@@ -1221,7 +1226,7 @@ namespace OrderEditing
                 {
                     paper.StopLossPrice = (paper.StopLossTicks = double.NaN);
                 }
-                if (!double.IsNaN(paper.StopLimitPrice))
+                if (!double.IsNaN(paper.StopLimitPrice) && !double.IsNaN(paper.StopLossPrice))
                 {
                     // The distance is measured so that a stop limit beyond the stop price in the
                     // loss direction is positive. The sign is put back on afterwards, because the

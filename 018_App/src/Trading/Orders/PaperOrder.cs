@@ -932,10 +932,11 @@ namespace Trading.Orders
       var instrument = RealInstrument;
       if (instrument == null)
         return;
-      // An exception in this method leaves the flag set, and after that every later update is
-      // skipped.
+      // The flag is cleared on every exit, so an exception here does not skip later updates.
       if (_updatingPrice) return;
       _updatingPrice = true;
+      try
+      {
       var lastQuote = instrument.LastQuote;
       if (lastQuote != null)
       {
@@ -969,7 +970,11 @@ namespace Trading.Orders
           }
         }
       }
-      _updatingPrice = false;
+      }
+      finally
+      {
+        _updatingPrice = false;
+      }
     }
     }
 }
