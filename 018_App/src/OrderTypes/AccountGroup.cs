@@ -270,8 +270,8 @@ namespace OrderTypes
         {
             // Основной расчет
             var dataManager = TradeApplication.Instance.TradeManager;
-            // Only active accounts that have a linked account count toward the totals. Multi-asset
-            // and multi-currency paths read AssetBalance without a null check.
+            // Only active accounts that have a linked account count toward the totals. The
+            // multi-asset path reads AssetBalance without a null check.
             TotalBalance = TotalEquity = TotalFreeMargin = 0;
             for (int i = 0; i < Accounts.Count; i++)
             {
@@ -283,12 +283,12 @@ namespace OrderTypes
                     if (dataManager.StrategyInfo.IsSingle)
                         TotalEquity += Utils.GetAccountValue(HotKeyAction.BalancePlusMtm, ac.LinkedAccount, ac.AssetBalance, null);
                     else
-                        TotalEquity += Utils.GetAccountValue(HotKeyAction.BalancePlusMtm, ac.LinkedAccount, ac.AssetBalance, null) * ac.AssetBalance.getCrossPrice();
+                        TotalEquity += Utils.GetAccountValue(HotKeyAction.BalancePlusMtm, ac.LinkedAccount, ac.AssetBalance, null) * (ac.AssetBalance != null ? ac.AssetBalance.getCrossPrice() : ac.LinkedAccount.getCrossPrice());
 
                     TotalFreeMargin += ac.LinkedAccount.AccountType == AccountType.MultiAsset ?
                         (ac.AssetBalance.BalancePlusAllRisks - (ac.AssetBalance.MaintanceMargin + ac.AssetBalance.BlockedForOrders)) * ac.AssetBalance.getCrossPrice() :
-                        dataManager.isSingleVendorMode ? ac.LinkedAccount.BalancePlusAllRisks - (ac.AssetBalance.MaintanceMargin + ac.AssetBalance.BlockedForOrders) :
-                        ac.LinkedAccount.BalancePlusAllRisksCrossPrice - (ac.AssetBalance.MaintMarginForPositionCrossPrice + ac.AssetBalance.BlockedForOrdersCrossPrice);
+                        dataManager.isSingleVendorMode ? ac.LinkedAccount.BalancePlusAllRisks - (ac.AssetBalance != null ? ac.AssetBalance.MaintanceMargin + ac.AssetBalance.BlockedForOrders : 0) :
+                        ac.LinkedAccount.BalancePlusAllRisksCrossPrice - (ac.AssetBalance != null ? ac.AssetBalance.MaintMarginForPositionCrossPrice + ac.AssetBalance.BlockedForOrdersCrossPrice : 0);
                 }
             }
 
@@ -365,9 +365,9 @@ namespace OrderTypes
                         else if (AllocationType == AllocationType.ProportionalByBalance)
                         {
                             if (klc.AssetBalance != null)
-                                totalKoef += (decimal)Math.Round(klc.AssetBalance.Balance, klc.AssetBalance.Asset.Point);
+                                totalKoef += (decimal)Math.Round(klc.AssetBalance.BalanceCrossPrice, klc.LinkedAccount.point);
                             else
-                                totalKoef += (decimal)Math.Round(klc.LinkedAccount.Balance, klc.LinkedAccount.point);
+                                totalKoef += (decimal)Math.Round(klc.LinkedAccount.BalanceCrossPrice, klc.LinkedAccount.point);
                         }
                         else if (AllocationType == AllocationType.ProportionalByEquity)
                             totalKoef += (decimal)Math.Round(klc.MarketValue, klc.LinkedAccount != null ? klc.LinkedAccount.point : 2);
@@ -384,8 +384,8 @@ namespace OrderTypes
                             tk = y.Ratio.CompareTo(x.Ratio);
                         else if (AllocationType == AllocationType.ProportionalByBalance)
                         {
-                            decimal xa = y.AssetBalance != null ? (decimal)y.AssetBalance.Balance : (decimal)y.LinkedAccount.Balance;
-                            tk = xa.CompareTo(x.AssetBalance != null ? (decimal)x.AssetBalance.Balance : (decimal)x.LinkedAccount.Balance);
+                            decimal xa = y.AssetBalance != null ? (decimal)y.AssetBalance.BalanceCrossPrice : (decimal)y.LinkedAccount.BalanceCrossPrice;
+                            tk = xa.CompareTo(x.AssetBalance != null ? (decimal)x.AssetBalance.BalanceCrossPrice : (decimal)x.LinkedAccount.BalanceCrossPrice);
                         }
                         else if (AllocationType == AllocationType.ProportionalByEquity)
                             tk = y.MarketValue.CompareTo(x.MarketValue);
