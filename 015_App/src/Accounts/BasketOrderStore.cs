@@ -20,11 +20,12 @@ namespace Accounts
             stored.Account = order.GetAccountName();
             stored.Active = order.IsSelected();
             stored.Operation = order.GetSide();
+            // The time in force goes first: setting the type builds a 10076 order's second leg from it.
+            stored.TimeInForce = order.GetTif();
             stored.OrderType = order.GetOrderType();
             stored.Quantity = order.GetQuantity();
             stored.Price = order.GetPrice();
             stored.StopPrice = order.GetStopPrice();
-            stored.TimeInForce = order.GetTif();
             stored.DisclosedQty = order.GetDisclosedQuantity();
             stored.LinkType = order.GetLink();
             stored.Offset = order.GetOffset();

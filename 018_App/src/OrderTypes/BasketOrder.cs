@@ -663,10 +663,13 @@ namespace OrderTypes
 				Instrument = _application.TradeManager.DCache.Instruments.GetInstrument(newInstrumentDescription);
 				if (newInstrumentDescription != null)
 				{
-					if (Instrument == null || !newInstrumentDescription.Equals(_instrumentDescription))
+					if (Instrument == null || !newInstrumentDescription.Equals(_oldInstrumentDescription))
 					{
-						// Passes the new description, not the old one, to UnsubscribeFromQuotes.
-						UnsubscribeFromQuotes(newInstrumentDescription);
+						// Drops the listener registered for the previous description.
+						if (_oldInstrumentDescription != null)
+						{
+							UnsubscribeFromQuotes(_oldInstrumentDescription);
+						}
 					}
 				}
 				_instrumentDescription = newInstrumentDescription;
@@ -1293,6 +1296,10 @@ namespace OrderTypes
 				if (xml.Attributes["TIF"] != null && int.TryParse(xml.Attributes["TIF"].Value, out var result4))
 				{
 					basketOrder.TimeInForce = result4;
+					if (basketOrder.StopSettings != null)
+					{
+						basketOrder.StopSettings.FirstIndex = result4;
+					}
 				}
 				if (xml.Attributes["Percent"] != null)
 				{

@@ -694,11 +694,10 @@ namespace Trading.Orders
                 previousDescription = currentDescription;
                 Instrument = application.Cache.Instruments.GetByDescription(newInstrumentDescription);
 
-                if (newInstrumentDescription != null && (Instrument == null || (newInstrumentDescription.Equals(currentDescription) == false)))
+                if (newInstrumentDescription != null && previousDescription != null && (Instrument == null || (newInstrumentDescription.Equals(previousDescription) == false)))
                 {
-                    // The listener is removed for the new description before Subscribe runs, so
-                    // reselecting a symbol does not leave a second registration.
-                    Unsubscribe(newInstrumentDescription);
+                    // The listener registered for the previous description is removed.
+                    Unsubscribe(previousDescription);
                 }
 
                 currentDescription = newInstrumentDescription;
@@ -1130,6 +1129,10 @@ namespace Trading.Orders
                 if (xml.Attributes["TIF"] != null && int.TryParse(xml.Attributes["TIF"].Value, out var result4))
                 {
                     basketOrder.TimeInForce = result4;
+                    if (basketOrder.OrderTemplateProperty != null)
+                    {
+                        basketOrder.OrderTemplateProperty.FirstIndex = result4;
+                    }
                 }
                 if (xml.Attributes["Percent"] != null)
                 {
