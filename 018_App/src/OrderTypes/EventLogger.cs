@@ -29,8 +29,8 @@ namespace OrderTypes
 
         public const string HiddenMarker = "#hidden#";
         /// <summary>
-        /// Ids come from a process-wide counter that is not synchronized, so concurrent
-        /// constructors may hand out the same id.
+        /// Ids come from a process-wide counter that is incremented atomically, so concurrent
+        /// constructors hand out distinct ids.
         /// </summary>
         static int eventCounter;
         public QuoteField2 eventType;
@@ -62,8 +62,7 @@ namespace OrderTypes
         private string id = "";
         public LogEntry(DateTime dateTime, String action, String description, QuoteField2 eventType)
         {
-            eventCounter++;
-            id = eventCounter.ToString();
+            id = Interlocked.Increment(ref eventCounter).ToString();
 
             this.dateTime = dateTime;
             this.action = action;
@@ -272,7 +271,7 @@ namespace OrderTypes
                 {
                     if (instrument != null && instrument.InstrType == InstrumentTypeEnum.FORWARD)
                     {
-                        info = Localization2.Translate($"AdditionalProperty.{info}Forward") + ":";
+                        info = Localization2.Translate($"{info}Forward");
                     }
                 }
 

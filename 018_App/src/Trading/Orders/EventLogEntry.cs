@@ -15,8 +15,8 @@ namespace Trading.Orders
         public const string RouteIdKey = "RouteId";
         public const string TradableIdKey = "TradableId";
         /// <summary>
-        /// Static, unsynchronized counter used for ids; ids are unique only within one process, and
-        /// concurrent constructors can produce the same id.
+        /// Static counter used for ids, incremented atomically; ids are unique only within one
+        /// process.
         /// </summary>
         private static int _counter = 0;
         public string Id
@@ -54,8 +54,7 @@ namespace Trading.Orders
             bool useSimpleDescription = false)
         {
             // Every construction, including the parameterless one, consumes an id.
-            _counter++;
-            _id = _counter.ToString();
+            _id = System.Threading.Interlocked.Increment(ref _counter).ToString();
             Time = dateTime;
             Action = action;
             EventType = eventType;
@@ -267,7 +266,7 @@ namespace Trading.Orders
                     && instrument != null
                     && instrument.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.FORWARD)
                 {
-                    rowItem0 = bq.Localizer.aaqt("AdditionalProperty." + rowItem0 + "Forward") + ":";
+                    rowItem0 = bq.Localizer.aaqt(rowItem0 + "Forward");
                 }
 
                 // TranslateEntry is called here without session settings, so no date or lot
