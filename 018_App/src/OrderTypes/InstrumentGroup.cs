@@ -50,14 +50,17 @@ namespace OrderTypes
                 }
 
                 // Every remaining group is inserted directly after its parent, so children
-                // registered later end up before earlier siblings. A group whose parent has not
-                // yet been placed falls back to index 0 and lands after the first root.
+                // registered later end up before earlier siblings. A group is placed only once its
+                // parent has been placed; if none can be, it falls back to index 0 and lands after the first root.
                 while (list.Count > 0)
                 {
-                    int ind = this.FindParentIndex(result, list[0]);
+                    int k = list.FindIndex(g => result.Exists(r => r.GroupId == g.SuperGroupId));
+                    if (k < 0)
+                        k = 0;
+                    int ind = this.FindParentIndex(result, list[k]);
                     ind = ind + 1;
-                    result.Insert(ind, list[0]);
-                    list.RemoveAt(0);
+                    result.Insert(ind, list[k]);
+                    list.RemoveAt(k);
                 }
                 return result;
             }
@@ -95,9 +98,8 @@ namespace OrderTypes
     {
         public int Compare(GroupMessage x, GroupMessage y)
         {
-            // Subtracts long ids and casts to int, so the sort order is only correct while the
-            // difference between ids fits in an int.
-            return (int)(x.GroupId - y.GroupId);
+            // Compares the long ids directly.
+            return x.GroupId.CompareTo(y.GroupId);
         }
     }
 }

@@ -5,12 +5,11 @@ namespace Trading.Orders
     internal class GroupIdComparer : IComparer<App.Alerts.GroupMessage>
     {
         /// <summary>
-        /// Orders groups by GroupId. The long difference is cast to int, so ids more than
-        /// int.MaxValue apart can wrap and sort the wrong way.
+        /// Orders groups by GroupId, comparing the long ids directly.
         /// </summary>
         public int Compare(App.Alerts.GroupMessage x, App.Alerts.GroupMessage y)
         {
-            return (int)(x.GroupId - y.GroupId);
+            return x.GroupId.CompareTo(y.GroupId);
         }
     }
 }

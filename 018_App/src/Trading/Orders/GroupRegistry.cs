@@ -52,14 +52,17 @@ namespace Trading.Orders
                 }
 
                 // Each remaining group goes right after its parent, so children of one parent come
-                // out in reverse id order. A group whose parent is not yet in the result lands
-                // after index 0.
+                // out in reverse id order. A group is placed only once its parent is in the
+                // result; if none can be, it lands after index 0.
                 while (list.Count > 0)
                 {
-                    int num = this.FindParentIndex(result, list[0]);
+                    int k = list.FindIndex(g => result.Exists(r => (long) r.bajw == (long) g.bajv));
+                    if (k < 0)
+                        k = 0;
+                    int num = this.FindParentIndex(result, list[k]);
                     int index2 = num + 1;
-                    result.Insert(index2, list[0]);
-                    list.RemoveAt(0);
+                    result.Insert(index2, list[k]);
+                    list.RemoveAt(k);
                 }
 
                 return result;
