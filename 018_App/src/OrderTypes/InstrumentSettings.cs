@@ -152,7 +152,7 @@ namespace OrderTypes
 				{
 					// E.g. min 0.25 with step 0.1 becomes ceil(2.5) * 0.1 = 0.3. A zero step would
 					// divide by zero.
-					min = (decimal)Math.Ceiling((double)min / (double)lotStep) * lotStep;
+					min = Math.Ceiling(min / lotStep) * lotStep;
 				}
 			}
 			if (max != decimal.MinusOne && lotStep != decimal.MinusOne)
@@ -165,7 +165,7 @@ namespace OrderTypes
 				{
 					// E.g. max 1.27 with step 0.1 becomes 1.2; a max at or below the step becomes
 					// the step.
-					max = (decimal)Math.Truncate((double)max / (double)lotStep) * lotStep;
+					max = Math.Truncate(max / lotStep) * lotStep;
 				}
 			}
 			if (min != decimal.MinusOne)
