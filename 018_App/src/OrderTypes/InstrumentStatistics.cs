@@ -91,7 +91,7 @@ namespace OrderTypes
             List<InstrumentStatisticData> list = new List<InstrumentStatisticData>();
             this.maxQuantity = 0.0;
             this.minQuantity = 0.0;
-            foreach (int num in this.brokerIds)
+            foreach (int num in this.SnapshotBrokerIds())
             {
                 BrokerVolume sellItem;
                 if (!this.sellers.TryGetValue(num, out sellItem))
@@ -112,7 +112,7 @@ namespace OrderTypes
         {
             List<InstrumentStatisticData> list = new List<InstrumentStatisticData>();
             // Brokers seen on only one side get an empty entry for the other side.
-            foreach (int num in this.brokerIds)
+            foreach (int num in this.SnapshotBrokerIds())
             {
                 BrokerVolume sellItem;
                 if (!this.sellers.TryGetValue(num, out sellItem))
@@ -349,15 +349,19 @@ namespace OrderTypes
             seller.SessionQuantity += num2;
             this.buyers[buyerId] = buyer;
             this.sellers[sellerId] = seller;
-            this.brokerIds.Add(buyerId);
-            this.brokerIds.Add(sellerId);
+            lock (this.brokerIdsLock)
+            {
+                this.brokerIds.Add(buyerId);
+                this.brokerIds.Add(sellerId);
+            }
             if (!isUpdateSessionHistory)
             {
                 return;
             }
-            // The buyer's session quantity minus the seller's, and the same value is stored in
-            // both histories. A later trade at the same time overwrites the earlier point.
-            double value = buyer.SessionQuantity - seller.SessionQuantity;
+            // Each broker's history stores its own bought session quantity minus its sold one.
+            // A later trade at the same time overwrites the earlier point.
+            double buyerValue = buyer.SessionQuantity - this.GetBrokerItem(this.sellers, buyerId).SessionQuantity;
+            double sellerValue = this.GetBrokerItem(this.buyers, sellerId).SessionQuantity - seller.SessionQuantity;
             ConcurrentDictionary<DateTime, double> buyerHistory;
             if (!this.sessionHistory.TryGetValue(buyerId, out buyerHistory))
             {
@@ -368,8 +372,8 @@ namespace OrderTypes
             {
                 sellerHistory = new ConcurrentDictionary<DateTime, double>();
             }
-            buyerHistory[date] = value;
-            sellerHistory[date] = value;
+            buyerHistory[date] = buyerValue;
+            sellerHistory[date] = sellerValue;
             this.sessionHistory[buyerId] = buyerHistory;
             this.sessionHistory[sellerId] = sellerHistory;
         }
@@ -391,6 +395,16 @@ namespace OrderTypes
         private ConcurrentDictionary<int, ConcurrentDictionary<DateTime, double>> sessionHistory;
 
         private HashSet<int> brokerIds;
+
+        private readonly object brokerIdsLock = new object();
+
+        private int[] SnapshotBrokerIds()
+        {
+            lock (this.brokerIdsLock)
+            {
+                return this.brokerIds.ToArray();
+            }
+        }
     }
 
     /// <summary>
