@@ -516,10 +516,11 @@ namespace OrderEditing
                     {
                         int i = parameter.agqm.IndexOf( "<order-id>" );
                         int j = parameter.agqm.IndexOf( "</order-id>" );
-                        // The tag length is added before the check, so a missing start tag gives i
-                        // = 9 and only the j check protects Substring; the surrounding catch
+                        // The tag length is added only when the start tag was found, so a missing
+                        // start tag keeps i at -1 and fails the check; the surrounding catch
                         // absorbs bad ranges.
-                        i += "<order-id>".Length;
+                        if( i > -1 )
+                            i += "<order-id>".Length;
                         if( i > -1 && j > -1 )
                         {
                             orderId = parameter.agqm.Substring( i, j - i );
@@ -581,9 +582,9 @@ namespace OrderEditing
             List<crm> accounts = new List<crm>();
             if( string.IsNullOrEmpty( AccountNames ) )
             {
-                // A null login falls back to Utils.aarq if it is a known account, then to the
+                // An empty login falls back to Utils.aarq if it is a known account, then to the
                 // first listed account, and finally to an empty login so the list is never empty.
-                if( AccountLogin == null )
+                if( string.IsNullOrEmpty( AccountLogin ) )
                 {
                     bool otherTrade = cache.axsl.ywYB(Utils.aarq) != null;
                     if( otherTrade )

@@ -828,15 +828,16 @@ namespace OrderTypes
 				{
 					if (parameter != null && !string.IsNullOrEmpty(parameter.Message))
 					{
-						// Both tags are searched before the start index is moved past
-						// "<order-id>". So if the opening tag is missing, i1 becomes -1 plus the
-						// tag length and the i1 > -1 test still passes. The empty catch below
+						// Both tags are searched, and the start index is moved past
+						// "<order-id>" only when that tag is found. So if the opening tag is
+						// missing, i1 stays -1 and the i1 > -1 test fails. The empty catch below
 						// swallows any Substring failure, and the id suffix is then left empty.
 						// Example: "<order-id>42</order-id>" gives i1 = 10, i2 = 12, so the suffix
 						// is " #42".
 						int i1 = parameter.Message.IndexOf("<order-id>");
 						int i2 = parameter.Message.IndexOf("</order-id>");
-						i1 += "<order-id>".Length;
+						if (i1 > -1)
+							i1 += "<order-id>".Length;
 
 						if (i1 > -1 && i2 > -1)
 						{
@@ -914,9 +915,9 @@ namespace OrderTypes
 				// With no account name, the preferred account (Utils.ImagesFolder) is used if it
 				// exists. Otherwise the first account from the store is used, and as a last resort
 				// an empty name, so the list is never empty here.
-				if (AccountName == null)
+				if (string.IsNullOrEmpty(AccountName))
 				{
-					if (dataManager.AccountsStore.FindAccount(Utils.ImagesFolder) != null)
+					if (Utils.ImagesFolder != null && dataManager.AccountsStore.FindAccount(Utils.ImagesFolder) != null)
 					{
 						accounts.Add(new GroupOperation(Utils.ImagesFolder, null, Side));
 					}

@@ -479,14 +479,14 @@ namespace Trading.Orders
                 {
                     if (parameter != null && !String.IsNullOrEmpty(parameter.ahqq))
                     {
-                        // IndexOf returns -1 when the opening tag is missing, and adding the tag
-                        // length turns that into a positive number, so this check only protects
-                        // the end index; a text holding "</order-id>" without "<order-id>" makes
-                        // Substring start mid-string or throw, which the empty catch below absorbs
-                        // and leaves the id blank.
+                        // IndexOf returns -1 when the opening tag is missing, and the tag length
+                        // is added only when it was found, so this check protects both indexes;
+                        // a Substring failure is absorbed by the empty catch below and leaves the
+                        // id blank.
                         int orderIdStartPoint = parameter.ahqq.IndexOf("<order-id>");
                         int orderIdEndPoint = parameter.ahqq.IndexOf("</order-id>");
-                        orderIdStartPoint += "<order-id>".Length;
+                        if (orderIdStartPoint > -1)
+                            orderIdStartPoint += "<order-id>".Length;
                         if (orderIdStartPoint > -1 && orderIdEndPoint > -1)
                         {
                             orderID = parameter.ahqq.Substring(orderIdStartPoint, orderIdEndPoint - orderIdStartPoint);
@@ -539,7 +539,7 @@ namespace Trading.Orders
             if (string.IsNullOrEmpty(GroupNames))
             {
                 //Single account provided by MAM
-                if (AccountName == null)
+                if (string.IsNullOrEmpty(AccountName))
                 {
                     //do not know for which user order we are beeing called
                     if (dataCache.axnk.lQwB(Utils.aaye) != null)
