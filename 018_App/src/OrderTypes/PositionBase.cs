@@ -684,7 +684,7 @@ namespace OrderTypes
 			if (value == 0.0 && order != null)
 			{
 				GroupedOrderMessage cancelMessage = OrderExecutor.CreateCancelOrderMessage(order, null, null, ActiveTradeManager.PlacedFrom.OTHER);
-				if (this.dataCache.TradeConnection != null)
+				if (this.dataCache.VendorStream != null)
 				{
 					this.dataCache.VendorStream.CancelOrder(cancelMessage);
 				}
