@@ -92,9 +92,13 @@ namespace OrderTypes
                     InstrumentId = values.InstrumentId
                 });
             }
-            // This is raised on the worker thread, and it throws when nobody has subscribed.
-            this.accountsLoaded(list);
-            this.loadThread = null;
+            // This is raised on the worker thread, and it is skipped when nobody has subscribed.
+            var handler = this.accountsLoaded;
+            if (handler != null)
+            {
+                handler(list);
+            }
+            Interlocked.CompareExchange<Thread>(ref this.loadThread, null, Thread.CurrentThread);
         }
         private void StopLoading()
         {

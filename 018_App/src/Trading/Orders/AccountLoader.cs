@@ -107,7 +107,8 @@ namespace Trading.Orders
 			{
 				handler(list2);
 			}
-			this.loaderThread = null;
+			// Cleared only while it still holds this worker, so a newer load is not lost.
+			Interlocked.CompareExchange<Thread>(ref this.loaderThread, null, Thread.CurrentThread);
 		}
 
 		private void StopLoader()
