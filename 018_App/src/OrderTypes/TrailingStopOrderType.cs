@@ -166,7 +166,7 @@ namespace OrderTypes
 							spread = lastQuote.BidSpread(baseOrderPosition.Account, baseOrderPosition.Instrument);
 						}
 					}
-					double ticks = (double)baseOrderPosition.Instrument.CaclulateTicks(spread, (decimal)baseOrderPosition.Price - (decimal)spread, false);
+					double ticks = (double)baseOrderPosition.Instrument.CaclulateTicks(spread, (decimal)protectiveOrder.TrailingOffset, false);
 					// Ticks are converted to points by multiplying by the point size. For example,
 					// 25 ticks with point size 0.0001 gives 0.0025.
 					property.Value = ((!usePoints) ? ticks : (ticks * baseOrderPosition.Instrument.PointSize));
@@ -254,7 +254,7 @@ namespace OrderTypes
 							offset = 0.0;
 						}
 					}
-					else if (Utils.OffsetMode == OffsetModeView.TicksFractionalForForex && advParams.Request.AllowUseFractinalTicksForForex)
+					else if (advParams.Request != null && Utils.OffsetMode == OffsetModeView.TicksFractionalForForex && advParams.Request.AllowUseFractinalTicksForForex)
 					{
 						offset = (double)property.Value * 10.0;
 					}

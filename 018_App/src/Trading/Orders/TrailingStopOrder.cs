@@ -100,9 +100,9 @@ namespace Trading.Orders
             Quote1Message quote1Message = baseOrderPosition.QuoteInstrument.LastQuote;
             if (quote1Message != null)
                 num = baseOrderPosition.PositionType == 10000 ? quote1Message.AskSpread(baseOrderPosition.Account, baseOrderPosition.QuoteInstrument) : quote1Message.BidSpread(baseOrderPosition.Account, baseOrderPosition.QuoteInstrument);
-            // Converts the distance between the position price and the current side price into
-            // ticks. Example: price 1.1050 against an ask of 1.1000 gives the ticks for 0.0050.
-            double val = (double)(decimal)baseOrderPosition.Instrument.CaclulateTicks(num, (decimal)baseOrderPosition.Price - (decimal)num);
+            // Converts the stored trailing offset into ticks from the current side price.
+            // Example: an offset of 0.0050 against an ask of 1.1000 gives the ticks for 0.0050.
+            double val = (double)(decimal)baseOrderPosition.Instrument.CaclulateTicks(num, (decimal)protectiveOrder.TrailingOffset);
             property.Value = (object)(pixelOffset ? val * baseOrderPosition.Instrument.PointSize : val);
         }
 
