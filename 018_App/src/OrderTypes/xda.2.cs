@@ -162,8 +162,7 @@ namespace OrderTypes
             }
         }
         /// <summary>
-        /// Unlike the other overrides, this one neither calls OnChanged nor copies the base fields,
-        /// so subscribers are not notified.
+        /// Like the other overrides, this one calls OnChanged but does not copy the base fields.
         /// </summary>
         public override void CopyFrom(MarketMessageBase message)
         {
@@ -176,6 +175,7 @@ namespace OrderTypes
             weekChange = newMsg.weekChange;
             monthChange = newMsg.monthChange;
             quarterChange = newMsg.quarterChange;
+            OnChanged();
         }
     }
 
@@ -773,7 +773,7 @@ namespace OrderTypes
                     XmlNode node = elem.ChildNodes[i];
                     // Only this element name is compared without case. All the other names must
                     // match exactly.
-                    if (node.Name.ToLower() == "sirketkodu")
+                    if (node.Name.ToLowerInvariant() == "sirketkodu")
                     {
                         sirketKodu = node.InnerXml;
                     }
