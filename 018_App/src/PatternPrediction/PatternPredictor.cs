@@ -56,7 +56,7 @@ namespace PatternPrediction
                 // A window counts only when its correlation is at or beyond ±|CorrelationCoef|.
                 // With a coefficient of 0.8, correlations of 0.8 and -0.85 count, but 0.5 does
                 // not.
-                if (!(correlation < Math.Abs(CorrelationCoef)) || !(correlation > 0.0 - Math.Abs(CorrelationCoef)))
+                if (correlation >= Math.Abs(CorrelationCoef) || correlation <= 0.0 - Math.Abs(CorrelationCoef))
                 {
                     // The future price is the last bar of the prediction span. The entry price is
                     // the first bar after the pattern.
