@@ -13,8 +13,17 @@ namespace PlanCaching
         /// True only when there are no code or group rules and a default exists with zero amount,
         /// no group id and no code; a null default alone does not count as empty.
         /// </summary>
-        public bool IsEmpty => _rules.Count == 0 && _rulesByGroup.Count == 0 && _defaultRule != null
-            && _defaultRule.Amount == 0d && _defaultRule.OptionalId == null && _defaultRule.Code == null;
+        public bool IsEmpty
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _rules.Count == 0 && _rulesByGroup.Count == 0 && _defaultRule != null
+                        && _defaultRule.Amount == 0d && _defaultRule.OptionalId == null && _defaultRule.Code == null;
+                }
+            }
+        }
 
         public long PlanId { get; private set; }
 
@@ -29,15 +38,18 @@ namespace PlanCaching
             if (instr == null)
                 return null;
 
-            AmountEntry rule;
+            lock (_sync)
+            {
+                AmountEntry rule;
 
-            if (_rules.TryGetValue(instr.InstrumentId, out rule))
-                return rule;
+                if (_rules.TryGetValue(instr.InstrumentId, out rule))
+                    return rule;
 
-            if (_rulesByGroup.TryGetValue(instr.GroupId, out rule))
-                return rule;
+                if (_rulesByGroup.TryGetValue(instr.GroupId, out rule))
+                    return rule;
 
-            return _defaultRule;
+                return _defaultRule;
+            }
         }
 
         public PlanCache(long id)
@@ -51,12 +63,15 @@ namespace PlanCaching
         /// </summary>
         public void ApplyMessage(hr.PlanMessage message)
         {
-            PlanName = message.ayus;
-            _rules.Clear();
-            _rulesByGroup.Clear();
-            _defaultRule = null;
+            lock (_sync)
+            {
+                PlanName = message.ayus;
+                _rules.Clear();
+                _rulesByGroup.Clear();
+                _defaultRule = null;
 
-            message.ayut.ForEach(AddRule);
+                message.ayut.ForEach(AddRule);
+            }
         }
 
         /// <summary>
@@ -83,5 +98,7 @@ namespace PlanCaching
         private readonly ConcurrentDictionary<int, AmountEntry> _rulesByGroup = new ConcurrentDictionary<int, AmountEntry>();
 
         private AmountEntry _defaultRule;
+
+        private readonly object _sync = new object();
     }
 }
