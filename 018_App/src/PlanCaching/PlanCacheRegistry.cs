@@ -24,10 +24,9 @@ namespace PlanCaching
         {
             PlanCache userPlan;
 
-            // The lookup and the insert are separate steps, so two concurrent first messages for
-            // one id can each build a cache and the later one stays stored.
-            if (!_plans.TryGetValue(message.ayur, out userPlan))
-                userPlan = _plans[message.ayur] = new PlanCache(message.ayur);
+            // The lookup and the insert are one step, so concurrent first messages for
+            // one id share the single stored cache.
+            userPlan = _plans.GetOrAdd(message.ayur, id => new PlanCache(id));
 
             userPlan.ApplyMessage(message);
 
