@@ -394,7 +394,7 @@ namespace Trading.PriceLimits
 				com.TalnoNor.Trading.cache.Account account = TradeHistory.TradeApplication.Instance?.Session?.SelectedAccount;
 				double closePrice = _instrument.InstrumentDayInfo.GetPrevClosePrice(account);
 				double settlementPrice = global::Trading.Orders.InstrumentQuoteState3.TodayClosePriceOf(account, _instrument);
-				if (double.IsNaN(settlementPrice) && double.IsNaN(closePrice))
+				if (double.IsNaN(limitPrice) || (double.IsNaN(settlementPrice) && double.IsNaN(closePrice)))
 				{
 					return null;
 				}

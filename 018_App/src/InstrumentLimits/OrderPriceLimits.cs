@@ -175,7 +175,7 @@ namespace InstrumentLimits {
           com.TalnoNor.Trading.cache.Account account = TradeHistory.TradeApplication.Instance.Session.SelectedAccount;
           double dayClose = instrument.InstrumentDayInfo.GetPrevClosePrice(account);
           double accountClose = global::Trading.Orders.InstrumentQuoteState3.TodayClosePriceOf(account, instrument);
-          if (double.IsNaN(accountClose) && double.IsNaN(dayClose)) {
+          if (double.IsNaN(limitPrice) || (double.IsNaN(accountClose) && double.IsNaN(dayClose))) {
             return null;
           }
           // The account-specific close takes priority, and the day close is used only when it is
