@@ -125,9 +125,9 @@ namespace ProjectModel
                         {
                             throw new IOException("Module \"" + name + "\" not found!");
                         }
-                        // The uncloned instance stays in the cache as the template and is also
+                        // A clone stays in the cache as the template; the original instance is
                         // returned to this first caller.
-                        threadsCache[fullThreadFileName] = result;
+                        threadsCache[fullThreadFileName] = (ScriptModule)result.Clone();
                     }
                 }
 
@@ -278,7 +278,16 @@ namespace ProjectModel
                         mangledParams[i] = args[i];
                     }
                 }
-                object result = dll.Invoke(funcName, mangledParams);
+                object result = null;
+                Exception callError = null;
+                try
+                {
+                    result = dll.Invoke(funcName, mangledParams);
+                }
+                catch (Exception ex)
+                {
+                    callError = ex;
+                }
 
                 // After the call, results flow back: references and arrays are refreshed from
                 // native memory, and string arguments are replaced in args by the native text,
@@ -304,14 +313,10 @@ namespace ProjectModel
                         Marshal.FreeHGlobal(lparam);
                         lparam = IntPtr.Zero;
                     }
-                    else if (mangledParams[i] is IntPtr)
-                    {
-                        try
-                        {
-                            Marshal.FreeCoTaskMem((IntPtr)mangledParams[i]);
-                        }
-                        catch (Exception) { }
-                    }
+                }
+                if (callError != null)
+                {
+                    throw callError;
                 }
                 return result;
             }
@@ -381,7 +386,7 @@ namespace ProjectModel
                 cachedFunction = new ExternalFunctionInfo();
                 functionsCache[fullName] = cachedFunction;
                 // "dll.<id>.Lib.Method" marks a native call; the id segment, with its dot, is
-                // stripped here and re-prepended to Name.
+                // stripped here.
                 cachedFunction.IsDll = fullName.StartsWith("dll.");
 
                 string idstr = "";
@@ -394,7 +399,7 @@ namespace ProjectModel
 
                 cachedFunction.LibName = fullName.Substring(0, fullName.IndexOf("."));
                 cachedFunction.ParamsCount = ScriptUtilities.SplitFunctionName(fullName).Length;
-                cachedFunction.Name = idstr + fullName;
+                cachedFunction.Name = fullName;
             }
 
             // Arguments were pushed left to right, so popping fills the array from the end; e.g.
