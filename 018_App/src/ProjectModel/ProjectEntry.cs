@@ -193,9 +193,10 @@ namespace ProjectModel
             }
 
             // Entries whose file lies under the directory of the running assembly count as
-            // built-in; the prefix match is case-sensitive.
+            // built-in; the prefix match ignores case and requires a full directory component.
             string directoryName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            if (fileName != null && fileName.StartsWith(directoryName))
+            string directoryPrefix = directoryName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            if (fileName != null && fileName.StartsWith(directoryPrefix, StringComparison.OrdinalIgnoreCase))
             {
                 this.IsBuiltIn = true;
             }
