@@ -146,9 +146,8 @@ namespace ProjectModel
             if (isSpecial)
             {
                 XmlNodeList elementsByTagName = indProg.GetElementsByTagName("projectType");
-                // GetElementsByTagName never returns null, so an absent projectType element makes
-                // the [0] index yield null and the Attributes access throw.
-                if (elementsByTagName != null)
+                // An absent projectType element leaves the list empty, and null is returned.
+                if (elementsByTagName != null && elementsByTagName.Count > 0)
                 {
                     XmlAttribute xmlAttribute = (XmlAttribute)elementsByTagName[0].Attributes.GetNamedItem(name);
                     if (xmlAttribute != null)
@@ -282,6 +281,10 @@ namespace ProjectModel
             lock (itemsByType)
             {
                 string value = (string)ProjectRegistry.GetXmlValue(descr, "projectType", false);
+                if (value == null)
+                {
+                    return;
+                }
                 // Groups are created on demand; a later entry with the same lower-cased path
                 // replaces the earlier one.
                 Hashtable hashtable = (Hashtable)this.itemsByType[value];
