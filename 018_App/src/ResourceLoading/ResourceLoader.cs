@@ -43,9 +43,8 @@ namespace ResourceLoading
 
                 if (stream == null)
                 {
-                    // The theme fallback receives the same name the caller passed, including any
-                    // prefix.
-                    stream = ThemeLoader.LoadResourceStream(name);
+                    // The theme fallback receives the name without the default resource prefix.
+                    stream = ThemeLoader.LoadResourceStream(name.StartsWith(GetResourcePrefix()) ? name.Substring(GetResourcePrefix().Length) : name);
                 }
 
                 if (stream == null)
@@ -53,8 +52,11 @@ namespace ResourceLoading
                     return null;
                 }
 
-                // The icon is built from the stream; the stream is not disposed in this method.
-                return new Icon(stream);
+                // The icon is built from the stream; the stream is disposed afterwards.
+                using (stream)
+                {
+                    return new Icon(stream);
+                }
             }
             catch (Exception e)
             {
