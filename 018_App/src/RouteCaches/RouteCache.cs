@@ -69,7 +69,12 @@ namespace RouteCaches
 
         public Route FindRouteByAlias(string name)
         {
-            // Unlike the name lookup there is no null check, so a null name throws.
+            // A null name finds no alias.
+            if (name == null)
+            {
+                return null;
+            }
+
             aliasRoutesByName.TryGetValue(name, out Route result);
             return result;
         }
