@@ -72,6 +72,8 @@ namespace ScriptEngine
                 string fullName;
                 // 基础路径下有files路径，且该路径下存在文件，返回，否则拼接上路径
                 string path = ScriptUtilities.DefaultPassword;
+                if (!String.IsNullOrEmpty(path))
+                    path += Path.DirectorySeparatorChar;
                 // The base path is tried first; a match there wins over a match under the working
                 // directory's "files\\" folder.
                 if (!String.IsNullOrEmpty(path) && TryFindFile(path + "files\\", fileName, out fullName))
