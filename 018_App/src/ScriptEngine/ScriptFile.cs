@@ -66,7 +66,7 @@ namespace ScriptEngine
             this.IsAppend = (mode & 4) > 0;
             string dir = Path.GetDirectoryName(FileName);
             // Missing parent directories are created before the file is opened.
-            if (!Directory.Exists(dir))
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
             }
