@@ -723,9 +723,19 @@ namespace ScriptHosting
                         return;
                     }
                     Type type2 = property.PropertyType.IsEnum ? typeof(int) : property.PropertyType;
-                    // The DateTime, TimeSpan and interval conversions applied to fields are not
-                    // applied to properties.
-                    property.SetValue(ob, Convert.ChangeType(val, type2), null);
+                    // The interval conversion applied to fields is not applied to properties.
+                    if (type2.Name == "DateTime")
+                    {
+                        property.SetValue(ob, new DateTime(Convert.ToInt64(val)), null);
+                    }
+                    else if (type2.Name == "TimeSpan")
+                    {
+                        property.SetValue(ob, new TimeSpan(Convert.ToInt64(val)), null);
+                    }
+                    else
+                    {
+                        property.SetValue(ob, Convert.ChangeType(val, type2), null);
+                    }
                 }
             }
         }
