@@ -698,9 +698,9 @@ namespace TradeHistory
 				string configurationRule = BrandingManager.GetConfigurationRuleName();
 				string hashKey = configurationRule + "_HASH";
 				string hash = dictionary.ContainsKey(hashKey) ? ((string)dictionary[hashKey]) : null;
-				string rule = (string)dictionary[configurationRule];
+				string rule = dictionary.ContainsKey(configurationRule) ? ((string)dictionary[configurationRule]) : null;
 				string downloadPath = AppConfig.ProgramIniTempPath;
-				if (!BrandingManager.IsFileHashValid(downloadPath, hash))
+				if (rule != null && !BrandingManager.IsFileHashValid(downloadPath, hash))
 				{
 					try
 					{
@@ -951,7 +951,7 @@ namespace TradeHistory
 
 		public static bool IsFileHashValid(string fileName, string hash)
 		{
-			return BrandingManager.ComputeFileHash(fileName) == hash || hash == null;
+			return BrandingManager.ComputeFileHash(fileName) == hash || (hash == null && File.Exists(fileName));
 		}
 
 		public static string ComputeFileHash(string fileName)
