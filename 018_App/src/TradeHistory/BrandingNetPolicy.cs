@@ -56,7 +56,8 @@ namespace TradeHistory
         }
 
         /// <summary>
-        /// Matching is a plain case-sensitive suffix check on the host after the port is removed.
+        /// Matching is a case-sensitive check that the host, after the port is removed, equals a
+        /// name or ends with it at a dot boundary.
         /// With no domain names loaded, every host is rejected.
         /// </summary>
         public bool IsHostAllowed(string host)
@@ -68,7 +69,8 @@ namespace TradeHistory
             foreach (var name in _branding_net_domain_names)
             {
                 // EndsWith with a string uses culture-sensitive comparison.
-                if (hostWithoutWidth.EndsWith(name))
+                if (hostWithoutWidth == name || hostWithoutWidth.EndsWith("." + name)
+                    || (name.StartsWith(".") && hostWithoutWidth.EndsWith(name)))
                     return true;
             }
 
