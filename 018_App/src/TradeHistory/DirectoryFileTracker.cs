@@ -21,7 +21,10 @@ namespace TradeHistory
             {
                 // Returns a copy, so callers can iterate it while watcher events change the
                 // underlying list.
-                return this.onTickFiles.ToList();
+                lock (this.onTickFiles)
+                {
+                    return this.onTickFiles.ToList();
+                }
             }
         }
 
@@ -29,7 +32,10 @@ namespace TradeHistory
         {
             get
             {
-                return this.onTickFiles.Select(file => Path.GetFileName(file)).ToList();
+                lock (this.onTickFiles)
+                {
+                    return this.onTickFiles.Select(file => Path.GetFileName(file)).ToList();
+                }
             }
         }
 
@@ -37,7 +43,10 @@ namespace TradeHistory
         {
             get
             {
-                return this.onTickFiles.Select(file => Path.GetFileNameWithoutExtension(file)).ToList();
+                lock (this.onTickFiles)
+                {
+                    return this.onTickFiles.Select(file => Path.GetFileNameWithoutExtension(file)).ToList();
+                }
             }
         }
 
@@ -46,12 +55,11 @@ namespace TradeHistory
             this.onTickFiles = new List<string>();
 
             Charting.AppConfig.EnsureDirectory(path);
-            // The snapshot lists every file in the folder, while the watcher reports only names
-            // that match the search pattern, so the two sets can differ.
+            // The snapshot lists the files that match the search pattern, as the watcher does.
             if (Directory.Exists(path))
             {
                 // Take a snapshot of the file system.
-                string[] files = Directory.GetFiles(path);
+                string[] files = Directory.GetFiles(path, string.IsNullOrEmpty(searchPattern) ? "*" : searchPattern);
 
                 // List the names of all files in the specified directory.
                 if (files != null)
@@ -70,8 +78,8 @@ namespace TradeHistory
 
                 // Add event handlers.
                 this.watcher_c_tick.Created += new FileSystemEventHandler(this.OnFileTick_Created);
-                // Watcher handlers run on thread-pool threads and change a plain List without a
-                // lock, so they can race with the getters.
+                // Watcher handlers run on thread-pool threads and change the list under a lock
+                // shared with the getters.
                 this.watcher_c_tick.Deleted += new FileSystemEventHandler(this.OnFileTick_Deleted);
                 // A rename is handled as removing the old path and adding the new one, which keeps
                 // the list at the same size.
@@ -87,20 +95,29 @@ namespace TradeHistory
         private void OnFileTick_Renamed(object sender, RenamedEventArgs e)
         {
             // Specify what is done when a file is renamed.
-            this.onTickFiles.Remove(e.OldFullPath);
-            this.onTickFiles.Add(e.FullPath);
+            lock (this.onTickFiles)
+            {
+                this.onTickFiles.Remove(e.OldFullPath);
+                this.onTickFiles.Add(e.FullPath);
+            }
         }
 
         private void OnFileTick_Deleted(object sender, FileSystemEventArgs e)
         {
             // Specify what is done when a file is deleted.
-            this.onTickFiles.Remove(e.FullPath);
+            lock (this.onTickFiles)
+            {
+                this.onTickFiles.Remove(e.FullPath);
+            }
         }
 
         private void OnFileTick_Created(object sender, FileSystemEventArgs e)
         {
             // Specify what is done when a file is created.
-            this.onTickFiles.Add(e.FullPath);
+            lock (this.onTickFiles)
+            {
+                this.onTickFiles.Add(e.FullPath);
+            }
         }
 
         #endregion
