@@ -153,9 +153,11 @@ namespace TradeHistory
 			get {return realSize+SkippedCount;}
 			set{
 					Clear ();
-					// Sets only the count, so the new elements read from the file that Clear has
-					// just emptied.
+					// Sizes the file that Clear has just emptied to the count, so the new
+					// elements read as zeros.
+					fs.SetLength((long)value*sizeof(double));
 					realSize = value;
+					Load();
 			}
 		}
 
