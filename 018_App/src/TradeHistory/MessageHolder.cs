@@ -632,9 +632,9 @@ namespace TradeHistory
 
                 // In Percent mode the rate is applied to the previous close; 0.01 turns the limit
                 // figure into a fraction. Example: tickCost 10, close 50 gives price 5, so
-                // margLong 3 yields an initial value of 15. Only Maintenance is also multiplied by
-                // margLong; Warning is not.
-                return FormatValues(new MarginRequirement(margLong*price, margLong * Maintenance * price, Warning * price), exp2);
+                // margLong 3 yields an initial value of 15. Maintenance and Warning are also
+                // multiplied by margLong.
+                return FormatValues(new MarginRequirement(margLong*price, margLong * Maintenance * price, margLong * Warning * price), exp2);
             }
 
             if (currentInstrument.Limits.CalcType == ResultCode.Money)
