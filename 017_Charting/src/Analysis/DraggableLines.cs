@@ -217,7 +217,7 @@ namespace Analysis
             }
             // The left label is right-aligned in a rectangle ending just before the line; the
             // right label starts 4 px past half the pen width.
-            gr.DrawString(this.Lines[index].bhe, this.labelFont, (Brush) solidBrush, (RectangleF) new Rectangle(bounds.Left, num2, num1 - this.Style.__n739f906d556e1f467ee202f8 / 2 - 54, bounds.Height), this.labelFormat);
+            gr.DrawString(this.Lines[index].bhe, this.labelFont, (Brush) solidBrush, (RectangleF) new Rectangle(bounds.Left, num2, num1 - this.Style.__n739f906d556e1f467ee202f8 / 2 - 54 - bounds.Left, bounds.Height), this.labelFormat);
             gr.DrawString(this.Lines[index].bhf, this.labelFont, (Brush) solidBrush, (PointF) new Point(num1 + this.Style.__n739f906d556e1f467ee202f8 / 2 + 4, num2));
           }
         }

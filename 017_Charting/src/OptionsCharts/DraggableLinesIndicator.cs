@@ -188,7 +188,7 @@ namespace OptionsCharts
                     // The first text is right-aligned so it ends 54 px left of the line. The
                     // second text starts 4 px right of the line's half-width.
                     gr.DrawString(Lines[i].FirstString, LabelFont, brusch,
-                        new Rectangle(area.Left, topCoord, yCoord - SplitLineStyle.Width / 2 - 54, area.Height), textFormat);
+                        new Rectangle(area.Left, topCoord, yCoord - SplitLineStyle.Width / 2 - 54 - area.Left, area.Height), textFormat);
                     gr.DrawString(Lines[i].SecondString, LabelFont, brusch,
                         new Point(yCoord + SplitLineStyle.Width / 2 + 4, topCoord));
                 }
