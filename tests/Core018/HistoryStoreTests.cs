@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using App.MarketHistory;
 using Charting3;
 using TradeHistory;
 using Xunit;
@@ -57,6 +58,47 @@ namespace Tests.Core018
             finally
             {
                 store.ClearAll();
+                try { Directory.Delete(dir, true); } catch { }
+            }
+        }
+
+        /// <summary>
+        /// A daily chunk file of the first bar layout (format 112) with several trade bars is read
+        /// back bar by bar, each with its own prices, counts, volumes and open interest.
+        /// </summary>
+        [Fact]
+        public void DailyBarsOfTheFirstBarLayoutAreReadBackRecordByRecord()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "core018-history-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                DateTime day = new DateTime(2026, 1, 5);
+                HistorySeries series = new HistorySeries(4, 1440);
+                series.Header = new HistoryCatalog(dir) { Depth = 112, Width = 1440, Version = 1, Offset = 2, LastWrite = day, FirstTime = day.AddDays(1) };
+                for (int i = 0; i < 2; i++)
+                {
+                    OhlcRow row = new OhlcRow(10 + i, 12 + i, 9 + i, 11 + i);
+                    series.Records.Add(new HistoryRecord(OhlcRow.Empty, OhlcRow.Empty, row, OhlcRow.Empty, OhlcRow.Empty, row,
+                        day.AddDays(i), new double[] { 100 + i, 200 + i, 300 + i }, new long[] { 5 + i, 6 + i, 7 + i }, 40 + i));
+                }
+                string path = Path.Combine(dir, "daily.pfq");
+                File.WriteAllBytes(path, series.Serialize());
+
+                List<HistoryRecord> read = HistoryFiles.ReadBarsFromFile(path, "pfq", 1440);
+
+                Assert.Equal(2, read.Count);
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.Equal(day.AddDays(i), read[i].Time);
+                    Assert.Equal(new double[] { 10 + i, 12 + i, 9 + i, 11 + i }, new[] { read[i].TradeRow.Open, read[i].TradeRow.High, read[i].TradeRow.Low, read[i].TradeRow.Close });
+                    Assert.Equal(5 + i, read[i].Ticks);
+                    Assert.Equal(300 + i, read[i].TradeVolume);
+                    Assert.Equal(40 + i, read[i].OpenInterest);
+                }
+            }
+            finally
+            {
                 try { Directory.Delete(dir, true); } catch { }
             }
         }
