@@ -102,5 +102,45 @@ namespace Tests.Core018
                 try { Directory.Delete(dir, true); } catch { }
             }
         }
+
+        /// <summary>
+        /// A chunk file of the current layout whose first bar carries a time before 1980 still
+        /// gives the bars after it, whole and in order.
+        /// </summary>
+        [Fact]
+        public void BarsAfterARecordWithAnOutOfRangeTimeAreReadBack()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "core018-history-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                DateTime start = new DateTime(2026, 1, 5, 10, 0, 0);
+                HistorySeries series = new HistorySeries(0, 1);
+                series.Header = new HistoryCatalog(dir) { Depth = HistoryFormatFactory.LatestVersion, Width = 1, Version = 0, Offset = 2, LastWrite = start, FirstTime = start };
+                DateTime[] times = { new DateTime(1975, 6, 2), start, start.AddMinutes(1) };
+                for (int i = 0; i < times.Length; i++)
+                {
+                    series.Records.Add(new HistoryRecord(new OhlcRow(1 + i, 2 + i, 0.5 + i, 1.5 + i), new OhlcRow(1.25 + i, 2.25 + i, 0.75 + i, 1.75 + i), OhlcRow.Empty, times[i], 100 * (i + 1), 10 * (i + 1), i));
+                }
+                string path = Path.Combine(dir, "bars.pfq");
+                File.WriteAllBytes(path, series.Serialize());
+
+                List<HistoryRecord> read = HistoryFiles.ReadBarsFromFile(path, "pfq", 1);
+
+                Assert.Equal(2, read.Count);
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.Equal(times[i + 1], read[i].Time);
+                    Assert.Equal(2 + i, read[i].BidRow.Open);
+                    Assert.Equal(2.75 + i, read[i].AskRow.Close);
+                    Assert.Equal(100 * (i + 2), read[i].Volume);
+                    Assert.Equal(10 * (i + 2), read[i].Ticks);
+                }
+            }
+            finally
+            {
+                try { Directory.Delete(dir, true); } catch { }
+            }
+        }
     }
 }
