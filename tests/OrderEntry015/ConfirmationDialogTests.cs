@@ -171,5 +171,39 @@ namespace Tests.OrderEntry015
                 com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
             }
         }
+
+        /// <summary>
+        /// The confirmation the order ticket builds for a market buy (Utils.CreateConfirmation, then its bracket
+        /// settings applied, as OrderTicket does) lists a stop loss given as an offset as an offset, and one given
+        /// as trailing as a trailing stop.
+        /// </summary>
+        [Fact]
+        public void BracketStopLossIsConfirmedAsTheKindItWasGivenAs()
+        {
+            TradeHistory.TradeApplication app = TradeHistory.TradeApplication.Instance ?? new TradeHistory.TradeApplication();
+            if (app.Session == null)
+            {
+                app.Initialize();
+            }
+            if (app.TradeManager.DCache == null)
+            {
+                app.TradeManager.AddVendor("Local");
+                app.TradeManager.ApplyActiveConnections(new List<Connections.VendorConnection> { new Connections.VendorConnection { Name = "Local" } });
+            }
+            com.TalnoNor.Trading.message.InstrumentMessage message = new com.TalnoNor.Trading.message.InstrumentMessage { Name = "EURUSD", Descr = "Euro", Precision = 5, PointSize = 0.00001, LotSize = 1, InstrType = LorbeVik.Cache.Instruments.InstrumentTypeEnum.FOREX };
+            Trading.Orders.IInstrument eurUsd = new Trading.Orders.CachedInstrument(app.TradeManager.ActiveCache, app.TradeManager.DCache, message, "1001", 1);
+
+            OrderTypes.OrderConfirmation offset = com.TalnoNor.Trading.util.Utils.CreateConfirmation(10031, 10000, 1, 0, string.Empty, string.Empty, "demo", eurUsd, com.TalnoNor.Trading.cache.ProductType.General, null, false, null, false, null);
+            new HistoryRequests2.OrderTriggerState { StopPrice = 20, StopTriggerType = App.Alerts.OffsetType.Offset }.ApplyToConfirmation(offset, eurUsd, com.TalnoNor.Trading.util.OffsetModeView.Points);
+            SortedDictionary<OrderConfirmationParameter, string> offsetRows = offset.CollectParameters();
+            Assert.True(offsetRows.ContainsKey(OrderConfirmationParameter.SLOffset), "the offset stop loss is not confirmed as an offset");
+            Assert.False(offsetRows.ContainsKey(OrderConfirmationParameter.SLTrailing), "the offset stop loss is confirmed as trailing");
+
+            OrderTypes.OrderConfirmation trailing = com.TalnoNor.Trading.util.Utils.CreateConfirmation(10031, 10000, 1, 0, string.Empty, string.Empty, "demo", eurUsd, com.TalnoNor.Trading.cache.ProductType.General, null, false, null, false, null);
+            new HistoryRequests2.OrderTriggerState { StopPrice = 20, StopTriggerType = App.Alerts.OffsetType.Trailing }.ApplyToConfirmation(trailing, eurUsd, com.TalnoNor.Trading.util.OffsetModeView.Points);
+            SortedDictionary<OrderConfirmationParameter, string> trailingRows = trailing.CollectParameters();
+            Assert.True(trailingRows.ContainsKey(OrderConfirmationParameter.SLTrailing), "the trailing stop loss is not confirmed as trailing");
+            Assert.False(trailingRows.ContainsKey(OrderConfirmationParameter.SLOffset), "the trailing stop loss is confirmed as an offset");
+        }
     }
 }
