@@ -64,5 +64,45 @@ namespace Tests.Core018Facades
                 try { Directory.Delete(Path.GetDirectoryName(path), true); } catch { }
             }
         }
+
+        /// <summary>
+        /// The connections the login screen saves (VendorConnection.SaveConnectionSettings) are written into a
+        /// settings file that holds other parts but no connection list yet, so they are found at the next start.
+        /// </summary>
+        [Fact]
+        public void ConnectionsAreSavedIntoSettingsThatHoldNoConnectionListYet()
+        {
+            TradeHistory.TradeApplication app = TradeHistory.TradeApplication.Instance ?? new TradeHistory.TradeApplication();
+            if (app.Connections == null)
+            {
+                app.LoadConnections(null);
+            }
+            string path = Path.Combine(Path.GetTempPath(), "core018-facades-" + Guid.NewGuid().ToString("N"), "program.ini");
+            string previous = SettingsXmlStore.FilePath;
+            try
+            {
+                // the main window's own properties only, as AppConfig.SaveSettingsOnExit builds the file
+                XmlDocument file = new XmlDocument();
+                file.LoadXml(SettingsXmlStore.GetTemplate(SettingsTemplate.Default));
+                XmlElement properties = file.CreateElement("properties");
+                properties.SetAttribute("owner", "main window");
+                file.DocumentElement.AppendChild(properties);
+                Assert.True(SettingsXmlStore.SaveDocument(file, path));
+                SettingsXmlStore.FilePath = path;
+
+                Connections.VendorConnection.SaveConnectionSettings();
+
+                XmlNode saved = SettingsXmlStore.LoadDocument(path).DocumentElement["connectionList"];
+                Assert.NotNull(saved);
+                XmlNode current = app.Connections.ConnectionsNode;
+                Assert.Equal(current.Attributes["activeConnection"].Value, saved.Attributes["activeConnection"].Value);
+                Assert.Equal(current.SelectNodes("connection").Count, saved.SelectNodes("connection").Count);
+            }
+            finally
+            {
+                SettingsXmlStore.FilePath = previous;
+                try { Directory.Delete(Path.GetDirectoryName(path), true); } catch { }
+            }
+        }
     }
 }
