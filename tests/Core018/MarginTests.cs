@@ -80,6 +80,33 @@ namespace Tests.Core018
         }
 
         /// <summary>
+        /// The margin text of an instrument under the price-limit margin in percent mode (the instrument details' margin
+        /// row): every level is the limit band (upper plus lower limit) times the level's rate of the previous close, the
+        /// warning level as the maintenance level.
+        /// </summary>
+        [Fact]
+        public void PriceLimitMarginScalesEveryLevelByTheLimitBand()
+        {
+            DataCache2 cache = PositionTests.Connect(server.Address);
+            try
+            {
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                eurUsd.InstrumentDayInfo.Update(new com.TalnoNor.Trading.message.InstrumentDayBarMessage { InstrumentBarType = eurUsd.HistoryType, PreviousClosePrice = 1.1, TodayClosePrice = 1.2 });
+                eurUsd.Limits.LimitMeasure = Trading.PriceLimits.ResultCode.Percent;
+                eurUsd.Limits.UpperLimit = 2;
+                eurUsd.Limits.LowerLimit = 1;
+                double price = eurUsd.LotSize * eurUsd.InstrumentDayInfo.GetPrevClosePrice(null) * 0.01;
+                Assert.False(double.IsNaN(price), "the instrument has no previous close");
+                string text = new MarginRequirement(1, 0.5, 0.25).FormatMargin(eurUsd, MarginTypes.MARGIN_PRICE_LIMIT, Charting.LocalizationProvider.Instance, false, 0, 0);
+                Assert.Equal(string.Format("{0} {1} / {2} {1} / {3} {1}", 3 * price, eurUsd.Exp2, 3 * 0.25 * price, 3 * 0.5 * price), text);
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The data cache's periodic recalculation, until the position shows a result (it opens at
         /// the ask and is valued at the bid, so it does at once); the position's profit it used.
         /// </summary>
