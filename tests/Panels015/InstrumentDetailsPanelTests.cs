@@ -49,5 +49,29 @@ namespace Tests.Panels015
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// An instrument whose price limits are taken off the previous close (its limit kind) shows "None" for the side
+        /// the server set no limit on (NaN), not a limit price of 0, beside the limit of the side that has one.
+        /// </summary>
+        [Fact]
+        public void SideWithoutALimitShowsNone()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                eurUsd.InstrumentDayInfo.Update(new com.TalnoNor.Trading.message.InstrumentDayBarMessage { InstrumentBarType = eurUsd.HistoryType, PreviousClosePrice = 1.1, TodayClosePrice = 1.2 });
+                eurUsd.Limits.LimitKind = InstrumentLimits.QuoteFeedState.Ready;
+                eurUsd.Limits.UpperLimit = double.NaN;
+                eurUsd.Limits.LowerLimit = 10;
+                Assert.NotEqual(Localization2.Translate("InstrumentDetailsPanel.None"), eurUsd.Limits.FormatLowerLimit());
+                Assert.Equal(Localization2.Translate("InstrumentDetailsPanel.None"), eurUsd.Limits.FormatUpperLimit());
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
     }
 }
