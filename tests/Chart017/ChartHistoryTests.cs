@@ -283,6 +283,25 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// Five-second bars made from one-second bars, as the history provider merges a loaded history
+        /// into the asked period (HistoryProcessor.ProcessHistory with a step of 5): each starts on its
+        /// five-second border of the bars' own day and holds the seconds up to the next border.
+        /// </summary>
+        [Fact]
+        public void FiveSecondBarsStartOnTheirFiveSecondBorders()
+        {
+            DateTime start = new DateTime(2024, 3, 5, 10, 0, 3);
+            var seconds = new List<BaseInterval>();
+            for (int i = 0; i < 12; i++)
+                seconds.Add(new BaseInterval(new double[] { start.AddSeconds(i).Ticks, 1.1 + i, 1.1 + i, 1.1 + i, 1.1 + i, 1 }, 10093, 0));
+
+            List<BaseInterval> bars = ChartHistory.HistoryProcessor.ProcessHistory(seconds, 5, 5 * 10093, new HistoryRequest { Options = new TimeFrameInfo(5 * 10093, 1) });
+
+            Assert.Equal(new[] { start.AddSeconds(-3), start.AddSeconds(2), start.AddSeconds(7) }, bars.Select(b => b.LeftTime));
+            Assert.Equal(new double[] { 2, 5, 5 }, bars.Select(b => b.Volume));
+        }
+
+        /// <summary>
         /// The grid panel (Terminal > grid) shows four charts in cells of a quarter of its size: the controls of a cell's
         /// tool strip, narrower than in a chart panel, do not stand over each other (the order entry button, placed from
         /// the right edge, stood over the range combo), and EUR/USD picked in a cell's symbol box brings the server's
