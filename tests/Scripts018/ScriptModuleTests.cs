@@ -43,6 +43,31 @@ namespace Tests.Scripts018
         }
 
         /// <summary>
+        /// A script whose file name holds a dot builds into a library named after the whole file name, which the
+        /// module then loads and points at, so two such scripts sharing the first part do not overwrite each other's
+        /// library.
+        /// </summary>
+        [Fact]
+        public void ScriptWithADottedNameBuildsALibraryOfItsWholeName()
+        {
+            string work = Path.Combine(Path.GetTempPath(), "scripts018-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(work);
+            string dotted = Path.Combine(work, "ATRBands.Copy.cs");
+            File.Copy(Path.Combine(Root, "001_ATRBands", "src", "ATRBands.cs"), dotted);
+
+            string programBin = Path.Combine(Root, "019_RREB", "bin", "Debug");
+            var solution = new Solution(new ImportsResolver(programBin), new ModuleNameResolver("ATRBands.Copy"), false);
+            var module = solution.AddModule(dotted, false) as ScriptModule2;
+            module.OutputDirectory = work;
+
+            Assert.True(solution.BuildAsync(module).GetAwaiter().GetResult());
+            Assert.True(File.Exists(Path.Combine(work, "ATRBands.Copy.dll")));
+            Assert.False(File.Exists(Path.Combine(work, "ATRBands.dll")));
+            Assert.NotNull(module.TestModule);
+            Assert.False(module.NeedCompilation);
+        }
+
+        /// <summary>
         /// The script editor's debug build: the module's source is copied with the debugger's calls put in
         /// (DebugCallInjector: OnDebug before statements, the method dumps and local variables) and that copy is built;
         /// the plain build has none of them.
