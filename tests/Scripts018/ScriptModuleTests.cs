@@ -68,6 +68,28 @@ namespace Tests.Scripts018
         }
 
         /// <summary>
+        /// Opening a script that the solution already holds (a second editor, a second run of the same strategy)
+        /// gives the module the solution holds, not a new one left outside it.
+        /// </summary>
+        [Fact]
+        public void OpeningAnOpenScriptAgainGivesTheModuleTheSolutionHolds()
+        {
+            string work = Path.Combine(Path.GetTempPath(), "scripts018-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(work);
+            string source = Path.Combine(work, "ATRBands.cs");
+            File.Copy(Path.Combine(Root, "001_ATRBands", "src", "ATRBands.cs"), source);
+            string programBin = Path.Combine(Root, "019_RREB", "bin", "Debug");
+            var solution = new Solution(new ImportsResolver(programBin), new ModuleNameResolver("ATRBands"), false);
+
+            ProjectModule first = solution.AddModule(source, false);
+            ProjectModule second = solution.AddModule(source, false);
+
+            Assert.NotNull(first);
+            Assert.Same(first, second);
+            Assert.Same(solution.GetModule(source), second);
+        }
+
+        /// <summary>
         /// The script editor's debug build: the module's source is copied with the debugger's calls put in
         /// (DebugCallInjector: OnDebug before statements, the method dumps and local variables) and that copy is built;
         /// the plain build has none of them.
