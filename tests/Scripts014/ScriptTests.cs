@@ -89,6 +89,27 @@ namespace Tests.Scripts014
             Assert.Equal(100.0 * 11950 / 15670, ind.GetValue(1, 0), 9);
         }
 
+        /// <summary>
+        /// A built-in indicator made as a script makes one (IndicatorsManager.BuildIn on its
+        /// HistoryDataSeries), here by the VOLUME script once it has run over the bars.
+        /// </summary>
+        private BuiltInIndicator BuiltIn(List<ITestHistoryData> bars, Func<BuiltInIndicators, HistoricalData, BuiltInIndicator> make)
+        {
+            var host = (IndicatorBuilder)Activator.CreateInstance(scripts.Assemblies["022_Volume/src/VOLUME.cs"].GetType("Volume.VOLUME", true));
+            TradeApi.UnitTest.TestIndicator.Test(host, new TimeHistoricalRequest(null, DataType.Trade, Period.Minute, 1), bars);
+            return make(host.IndicatorsManager.BuildIn, host.HistoryDataSeries);
+        }
+
+        /// <summary>Smoothed RSI (period 2) of closes that only rise has no loss and reads 100, as the simple RSI does.</summary>
+        [Fact]
+        public void SmoothedRsiOfRisingClosesIsHundred()
+        {
+            var bars = ScriptCompileFixture.Bars(Enumerable.Range(0, 5).Select(i => new double[] { 10 + i, 10.5 + i, 9.5 + i, 10 + i, 10 }).ToArray());
+            BuiltInIndicator rsi = BuiltIn(bars, (b, data) => b.RSI(data, 2, RSIMode.Exponential));
+            // bar 3 seeds the averages with gain 1 and loss 0; bars 4 and 5 keep the loss at 0.
+            Assert.Equal(new double[] { 100, 100, 100 }, Enumerable.Range(0, 3).Select(i => rsi.GetValue(i, 0)).ToArray());
+        }
+
         /// <summary>ATR Bands (simple ATR over 3 bars, weight 1): low - ATR, high + ATR, middle = close.</summary>
         [Fact]
         public void AtrBandsWidenTheBarByTheAverageTrueRange()
