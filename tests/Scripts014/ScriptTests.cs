@@ -110,6 +110,25 @@ namespace Tests.Scripts014
             Assert.Equal(new double[] { 100, 100, 100 }, Enumerable.Range(0, 3).Select(i => rsi.GetValue(i, 0)).ToArray());
         }
 
+        /// <summary>
+        /// Exponential ADX (period 2, alpha 2/3) smooths +DI and ADX once per bar, however often the bar's
+        /// quote comes again (a built-in indicator re-applies the last quote each time it is read).
+        /// </summary>
+        [Fact]
+        public void ExponentialAdxSmoothsOncePerBar()
+        {
+            var bars = ScriptCompileFixture.Bars(
+                new double[] { 9, 10, 8, 9, 1 }, new double[] { 9, 12, 9, 11, 1 }, new double[] { 11, 13, 11, 12, 1 });
+            BuiltInIndicator adx = BuiltIn(bars, (b, data) => b.ADX(data, 2, MAMode.EMA));
+            // bar 2: +DM 2 over true range 3, +DI = 2/3 * 200/3 = 400/9, ADX = 2/3 * 100 = 200/3.
+            // bar 3: +DM 1 over 2, +DI = 400/9 + 2/3 * (50 - 400/9) = 1300/27, ADX = 200/3 + 2/3 * (100 - 200/3) = 800/9.
+            Assert.Equal(800.0 / 9, adx.GetValue(0, 0), 9);
+            Assert.Equal(1300.0 / 27, adx.GetValue(0, 2), 9);
+            Assert.Equal(800.0 / 9, adx.GetValue(0, 0), 9);
+            Assert.Equal(200.0 / 3, adx.GetValue(1, 0), 9);
+            Assert.Equal(400.0 / 9, adx.GetValue(1, 2), 9);
+        }
+
         /// <summary>ATR Bands (simple ATR over 3 bars, weight 1): low - ATR, high + ATR, middle = close.</summary>
         [Fact]
         public void AtrBandsWidenTheBarByTheAverageTrueRange()
