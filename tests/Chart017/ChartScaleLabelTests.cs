@@ -42,6 +42,36 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// On the inverted price scale the price read at a pixel (the cursor's price) is the price
+        /// an indicator pane draws at that pixel.
+        /// </summary>
+        [Fact]
+        public void PriceAtAPixelOnTheInvertedScaleIsDrawnAtThatPixel()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                ChartWindow pane = chart.CreateOverlayWindow();
+                chart.WindowsContainer.LayoutWindows();
+                pane.AutoScale = false;
+                pane.SetMinMaxScale(200, 100, null, true);
+                ChartTests.Paint(chart);
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.InvertScale, pane, true), false);
+                ChartTests.Paint(chart);
+                Assert.True(pane.IsInverted);
+                Assert.True(pane.ClientRectangle.Top > 0);
+                int y = pane.ClientRectangle.Top + pane.ClientRectangle.Height / 3;
+                double price = pane.Axes.PriceToPixel(y);
+                Assert.InRange(pane.Axes.PriceToValue(price), y - 0.5, y + 0.5);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// A text drawing saved at exit (the tool manager's settings in program.ini) comes back at the
         /// next start as a text drawing with its text and its place.
         /// </summary>
