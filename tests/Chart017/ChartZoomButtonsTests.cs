@@ -41,5 +41,28 @@ namespace Tests.Chart017
                 form.Close();
             }
         }
+
+        /// <summary>
+        /// A touchpad's wheel step smaller than one notch (delta 60) forward over the chart zooms in,
+        /// as a full notch does.
+        /// </summary>
+        [Fact]
+        public void WheelStepBelowOneNotchForwardZoomsIn()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(600, 0.1));
+                ChartTests.Paint(chart);
+                double before = chart.MainWindow2.VisibleBarCount;
+                typeof(Control).GetMethod("OnMouseWheel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.None, 0, 200, 200, 60) });
+                Assert.True(chart.MainWindow2.VisibleBarCount < before, "the wheel step did not zoom in");
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
     }
 }
