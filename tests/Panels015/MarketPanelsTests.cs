@@ -193,6 +193,24 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// Favourite lists saved while one of them held no instruments (null in the saved text) are read back with
+        /// every list: the others keep their instruments and that one comes back empty.
+        /// </summary>
+        [Fact]
+        public void FavouriteListsComeBackWhenOneWasSavedWithoutInstruments()
+        {
+            FavoritesList lists = new FavoritesList();
+            lists.AddList("Default", new List<InstrumentItem> { new InstrumentItem(InstrumentDescription.CreateInstrumentDescription(InstrumentTypeEnum.EQUITIES, "4", "XYZ", "1004", 1)) });
+            lists.AddList("Empty", null);
+
+            FavoritesList read = FavoritesList.Deserialize(lists.Serialize());
+
+            Assert.Equal(2, read.Count);
+            Assert.Equal("1004", read["Default"].Instruments.Single().InstrumentDescription.TradableId);
+            Assert.Empty(read["Empty"].Instruments);
+        }
+
+        /// <summary>
         /// Time &amp; sales saved with a workspace and read back keeps its settings after its lots rounding (a checked
         /// amount, type 186), so the rest of them (its symbol) is read too.
         /// </summary>
