@@ -289,6 +289,45 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// An OCO basket order (10076) whose time in force is not the default keeps it for its second leg when the saved
+        /// basket lists are read back (the session's basket XML, as at the next start), and so does the order the basket
+        /// panel places from the row it shows for it.
+        /// </summary>
+        [Fact]
+        public void SavedOcoBasketOrderKeepsItsSecondLegsTimeInForce()
+        {
+            bool heartbeat = Utils.IsHeartbeatOk;
+            TradingDataManager manager = null;
+            System.Xml.XmlNode before = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                manager = TradeApplication.Instance.TradeManager;
+                before = manager.BasketOrderXml;
+                Utils.IsHeartbeatOk = true;
+                string account = cache.AccountCache.FindUserByLogin("demo").Accounts[0].AccountLogin;
+                var order = new OrderTypes.BasketOrder(eurUsd, TradeApplication.Instance) { Account = account, Operation = PositionTests.Buy, TimeInForce = ActiveTradeManager.GtdTifCode, OrderType = 10076 };
+                Assert.Equal(ActiveTradeManager.GtdTifCode, order.StopSettings.FirstIndex);
+                manager.SetBasket("OCO", new List<OrderTypes.BasketOrder> { order });
+
+                manager.BasketOrderXml = manager.BasketOrderXml;
+
+                OrderTypes.BasketOrder read = manager.GetBasket("OCO").Single();
+                Assert.Equal(ActiveTradeManager.GtdTifCode, read.StopSettings.FirstIndex);
+                Accounts.BasketOrder2 row = Accounts.BasketOrderStore.FromStored(read, Charting.AppContext.Instance);
+                Assert.Equal(ActiveTradeManager.GtdTifCode, Accounts.BasketOrderStore.ToStored(row).StopSettings.FirstIndex);
+            }
+            finally
+            {
+                Utils.IsHeartbeatOk = heartbeat;
+                if (before != null)
+                    manager.BasketOrderXml = before;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A Trading Central row shown with a trend colour of its own (green for a rising trend) keeps that colour when
         /// the theme changes.
         /// </summary>
