@@ -394,7 +394,7 @@ namespace Trading.PriceLimits
 				com.TalnoNor.Trading.cache.Account account = TradeHistory.TradeApplication.Instance?.Session?.SelectedAccount;
 				double closePrice = _instrument.InstrumentDayInfo.GetPrevClosePrice(account);
 				double settlementPrice = global::Trading.Orders.InstrumentQuoteState3.TodayClosePriceOf(account, _instrument);
-				if (double.IsNaN(settlementPrice) && double.IsNaN(closePrice))
+				if (double.IsNaN(limitPrice) || (double.IsNaN(settlementPrice) && double.IsNaN(closePrice)))
 				{
 					return null;
 				}
@@ -777,12 +777,15 @@ namespace Trading.CustomLists
 			{
 				return null;
 			}
-			// The stream is disposed when the using block ends, but GDI+ Bitmap expects its stream
-			// to stay open for the life of the image.
+			// The returned Bitmap is a copy that holds its own pixels, so the stream can be
+			// disposed when the using block ends.
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
 				memoryStream.Write(array, 0, array.Length);
-				return new Bitmap(memoryStream, useIcm: false);
+				using (Bitmap bitmap = new Bitmap(memoryStream, useIcm: false))
+				{
+					return new Bitmap(bitmap);
+				}
 			}
 		}
 	}
@@ -795,12 +798,9 @@ namespace Trading.CustomLists
 		{
 			if (!_lists.TryGetValue(ilm.ListId, out var value))
 			{
-				_lists[ilm.ListId] = new CustomList(ilm);
+				value = _lists.GetOrAdd(ilm.ListId, _ => new CustomList(ilm));
 			}
-			else
-			{
-				value.Update(ilm);
-			}
+			value.Update(ilm);
 		}
 
 		public void Clear()

@@ -165,6 +165,9 @@ namespace InstrumentLimits {
           return CalculateLimitPrice(type, instrument.InstrumentDayInfo.PrevSettlementPrice, limitPrice);
 
         case QuoteFeedState.Authenticated:
+          if (double.IsNaN(limitPrice)) {
+            return null;
+          }
           return limitPrice;
 
         case QuoteFeedState.Ready:
@@ -172,7 +175,7 @@ namespace InstrumentLimits {
           com.TalnoNor.Trading.cache.Account account = TradeHistory.TradeApplication.Instance.Session.SelectedAccount;
           double dayClose = instrument.InstrumentDayInfo.GetPrevClosePrice(account);
           double accountClose = global::Trading.Orders.InstrumentQuoteState3.TodayClosePriceOf(account, instrument);
-          if (double.IsNaN(accountClose) && double.IsNaN(dayClose)) {
+          if (double.IsNaN(limitPrice) || (double.IsNaN(accountClose) && double.IsNaN(dayClose))) {
             return null;
           }
           // The account-specific close takes priority, and the day close is used only when it is
@@ -278,13 +281,15 @@ namespace InstrumentLimits {
     /// </summary>
     public bool IsWithinLimits(double price) {
       if (CheckUpperLimit) {
-        if (!double.IsNaN(UpperLimit) && price > UpperLimit) {
+        double? upperPrice = GetUpperLimitPrice();
+        if (!double.IsNaN(UpperLimit) && upperPrice.HasValue && price > upperPrice.Value) {
           return false;
         }
       }
 
       if (CheckLowerLimit) {
-        if (!double.IsNaN(LowerLimit) && price < LowerLimit) {
+        double? lowerPrice = GetLowerLimitPrice();
+        if (!double.IsNaN(LowerLimit) && lowerPrice.HasValue && price < lowerPrice.Value) {
           return false;
         }
       }
