@@ -95,9 +95,9 @@ namespace TradeHistory
 		}
 		public void SetPercentDecimals(int t)
 		{
-			// This compares against lastDecimals, and both setters write the same
+			// This compares against lastPercentDecimals, and both setters write the same
 			// NumberDecimalDigits, so price and percent precision overwrite each other.
-			if (lastDecimals!=t)
+			if (lastPercentDecimals!=t)
 			{
 				numberFormat.NumberDecimalDigits = t;
 				lastPercentDecimals = t;
