@@ -391,9 +391,8 @@ namespace TradeHistory
 
         public Gateway.VendorConnection FirstConnection
         {
-            // Count is checked on the full list but the item is taken from activeConnections, so
-            // this assumes at least one active connection whenever the list is non-empty.
-            get => (this.Connections == null || this.Connections.Count <= 0)
+            // Returns null when there is no list or no active connection yet.
+            get => (this.Connections == null || this.Connections.Count <= 0 || this.Connections.activeConnections.Count <= 0)
                          ? null
                          : this.Connections.activeConnections[0];
         }
