@@ -535,11 +535,14 @@ namespace TradeHistory
               }
             }
           }
+          if (num >= objArray.Length)
+            Array.Resize<object>(ref objArray, num + 1);
           objArray[num++] = (object) account;
         }
       }
-      catch
+      catch (Exception ex)
       {
+        Utils.LogException(ex, "BaseDataCache::RecalculateAccountTotals");
       }
       // updatedInstruments is rebuilt from scratch and lists only instruments that have balances
       // in this pass.
@@ -1343,7 +1346,6 @@ namespace TradeHistory
           if (openOrderMessage.TradableId == symbols.TradableId)
           {
             list2.Add(openOrderMessage);
-            break;
           }
         }
       }
@@ -1978,7 +1980,7 @@ namespace TradeHistory
             {
               if (posMsg.OpenTime.HasValue)
                 openOrder.LastUpdateTime = posMsg.OpenTime.Value;
-              OrderDialogMessage dialogMessage = new OrderDialogMessage() { OrderId = posMsg.PositionId };
+              OrderDialogMessage dialogMessage = new OrderDialogMessage() { OrderId = posMsg.OpenOrderId };
               if (posMsg.OpenTime.HasValue)
                 dialogMessage.CloseTime = posMsg.OpenTime.Value;
               this.CancelOrder(dialogMessage, true);
@@ -2485,7 +2487,7 @@ namespace TradeHistory
       {
         foreach (ProtectiveOrder order in list)
         {
-          if (order.Account == account && order.Symbol.InstrumentId == instrument.InstrumentId && order.Symbol.RouteId == instrument.RouteId)
+          if ((!buySell.HasValue || buySell.Value == order.Operation) && order.Account == account && order.Symbol.InstrumentId == instrument.InstrumentId && order.Symbol.RouteId == instrument.RouteId)
             return true;
         }
       }
