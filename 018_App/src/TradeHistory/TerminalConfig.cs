@@ -73,23 +73,23 @@ namespace TradeHistory
             ((!string.IsNullOrEmpty(this.AppDataPath) && !string.IsNullOrEmpty(this.BrandingServer)) && !string.IsNullOrEmpty(this.BrandingKey));
 
         /// <summary>
-        /// Values are written without XML escaping, so a value containing '&lt;' or '&amp;'
-        /// produces text LoadXml will reject.
+        /// Values are XML-escaped, so a value containing '&lt;' or '&amp;'
+        /// still produces text LoadXml accepts.
         /// </summary>
         public string ToXml()
         {
             StringBuilder builder = new StringBuilder();
             builder.AppendLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
             builder.AppendLine("<config>");
-            builder.AppendLine("  <appDataPath>" + this.AppDataPath + "</appDataPath>");
-            builder.AppendLine("  <brendingServer>" + this.BrandingServer + "</brendingServer>");
-            builder.AppendLine("  <brendingKey>" + this.BrandingKey + "</brendingKey>");
+            builder.AppendLine("  <appDataPath>" + System.Security.SecurityElement.Escape(this.AppDataPath) + "</appDataPath>");
+            builder.AppendLine("  <brendingServer>" + System.Security.SecurityElement.Escape(this.BrandingServer) + "</brendingServer>");
+            builder.AppendLine("  <brendingKey>" + System.Security.SecurityElement.Escape(this.BrandingKey) + "</brendingKey>");
             // The mode is written as its enum name, which Load reads back with Enum.TryParse.
             builder.AppendLine(string.Format("  <{0}>{1}</{2}>", "appMode", this.Mode, "appMode"));
             // The customer element is left out when empty, and Load then leaves CustomerId null.
             if (!string.IsNullOrEmpty(this.CustomerId))
             {
-                builder.AppendLine("  <customer_id>" + this.CustomerId + "</customer_id>");
+                builder.AppendLine("  <customer_id>" + System.Security.SecurityElement.Escape(this.CustomerId) + "</customer_id>");
             }
             builder.Append("</config>");
             return builder.ToString();
