@@ -44,7 +44,10 @@ namespace TradeHistory
             {
                 // Clears the references once the callback ends, even if it threw; the returned
                 // Thread object stays valid for callers.
-                this.Dispose();
+                lock (this)
+                {
+                    this.Dispose();
+                }
             }
         }
 
@@ -79,8 +82,11 @@ namespace TradeHistory
         public static Thread StartBackground(WaitCallback callBack, object state, ApartmentState apartmentState, ThreadPriority priority, bool isBackground)
         {
             ThreadRunner runner = new ThreadRunner(callBack, state);
-            runner.Start(apartmentState, priority, isBackground);
-            return runner.thread;
+            lock (runner)
+            {
+                runner.Start(apartmentState, priority, isBackground);
+                return runner.thread;
+            }
         }
 
         public static bool PollUntil(int interval, int maxCount, ConditionCheck canExit) => 
