@@ -170,7 +170,7 @@ namespace TradeHistory
         private static bool IsTrailingStopAllowed(List<Account> accs)
         {
             // With no trade manager, rights cannot be looked up, so the trailing stop is allowed.
-            if (TradeApplication.Instance.TradeManager == null)
+            if (TradeApplication.Instance.TradeManager == null || accs == null)
                 return true;
 
             foreach (var acc in accs)
@@ -190,7 +190,7 @@ namespace TradeHistory
 
         private static bool IsBinpriviTecllowed(List<Account> accs)
         {
-            if (TradeApplication.Instance.TradeManager == null)
+            if (TradeApplication.Instance.TradeManager == null || accs == null)
                 return true;
 
             foreach (var acc in accs)
@@ -232,7 +232,7 @@ namespace TradeHistory
 
             if (account != null)
             {
-                if (!IsAccountTradingAllowed(account) || account.AccountTradeStatus == TradingStatus.AllowedTrading)
+                if (!IsAccountTradingAllowed(account) || account.AccountTradeStatus != TradingStatus.AllowedTrading)
                     return TradeAccessResult.Create(IsAllowedResponceReason.RuleFunctionTrading);
             }
 
