@@ -57,12 +57,16 @@ namespace TradeHistory {
 				}
 			} else {
 				// Ask bars are matched to bid bars by LeftTicks while walking both lists forward.
-				// A bid bar with no ask at the same start is left unchanged, and the ask index
-				// does not advance.
+				// Ask bars that start before the bid bar are skipped; a bid bar with no ask at the
+				// same start is left unchanged.
 				int indexForAsk = 0;
 				if (historyParams.Options.Plan != null) {
 					for (int i = 0; i < bidBaseIntervals.Count; i++) {
 						Charting3.BaseInterval interval = bidBaseIntervals[i];
+						while (interval != null && askBaseIntervals.Count > indexForAsk && askBaseIntervals[indexForAsk] != null && askBaseIntervals[indexForAsk].LeftTicks < interval.LeftTicks) {
+							indexForAsk++;
+						}
+
 						Charting3.BaseInterval intervalAsk = askBaseIntervals.Count > indexForAsk ? askBaseIntervals[indexForAsk] : null;
 						if (interval != null && intervalAsk != null && interval.LeftTicks == intervalAsk.LeftTicks) {
 							interval.ApplyPlan(spreadPlan, instr, period, 1, intervalAsk);
@@ -77,6 +81,11 @@ namespace TradeHistory {
 			try {
 				if (this.IsConnected) {
 					this.CloseDatabases();
+				}
+
+				if (this.processor != null) {
+					this.processor.Dispose();
+					this.processor = null;
 				}
 
 				this.ConnectionId = connectionId;
