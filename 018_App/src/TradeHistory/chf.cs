@@ -225,7 +225,7 @@ namespace TradeHistory
 
 		/// <summary>
 		/// The vendor is asked to subscribe only when the first listener for a route appears. The
-		/// listener list itself is changed outside the lock.
+		/// listener list itself is changed under the same lock.
 		/// </summary>
 		private void Subscribe(INewsListener listener, RouteKey item)
 		{
@@ -238,11 +238,11 @@ namespace TradeHistory
 					listeners[item] = (list = new List<INewsListener>());
 					SendSubscription(item, true);
 				}
-			}
-			bool flag3 = !list.Contains(listener);
-			if (flag3)
-			{
-				list.Add(listener);
+				bool flag3 = !list.Contains(listener);
+				if (flag3)
+				{
+					list.Add(listener);
+				}
 			}
 		}
 
@@ -474,12 +474,18 @@ namespace TradeHistory
 		}
 
 		/// <summary>
-		/// Listeners are cleared without taking the lock and with no unsubscribe sent to the
-		/// vendor.
+		/// Listeners are cleared under the lock and the vendor is asked to unsubscribe each route.
 		/// </summary>
 		public void ClearAll()
 		{
-			listeners.Clear();
+			lock (listeners)
+			{
+				foreach (RouteKey key in listeners.Keys)
+				{
+					SendSubscription(key, false);
+				}
+				listeners.Clear();
+			}
 			routes.Clear();
 		}
 
@@ -692,13 +698,14 @@ namespace com.TalnoNor.Trading
 								string text2 = text.Substring(text.LastIndexOf('(') + 1);
 								int value = int.Parse(text2.Substring(0, text2.IndexOf(':')));
 								string text3 = text2.Substring(text2.IndexOf(':') + 1);
-								allowedReportParam.AddValue(text3, value);
-								int num = array.Length;
+								bool flag9 = text3.Contains(")");
+								allowedReportParam.AddValue(text3.Replace(")", ""), value);
+								int num = flag9 ? i : array.Length;
 								// Later entries continue the same list until one holds ')'. For
 								// "Acc=3(1:All", "2:Mine)" the loop adds "Mine" with value 2,
 								// stops there, and jumps i past it so those entries are not read
 								// again as parameters.
-								for (int j = i + 1; j < array.Length; j++)
+								for (int j = i + 1; !flag9 && j < array.Length; j++)
 								{
 									// Only brackets are trimmed here, not spaces, so a value text
 									// keeps any spaces around it.
