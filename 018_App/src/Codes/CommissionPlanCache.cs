@@ -60,8 +60,9 @@ namespace Codes
                 {
                     if (!commissionPlans.TryGetValue(message.ajur, out var value))
                     {
-                        commissionPlans[message.ajur] = value = new CommissionPlan(cache);
+                        value = new CommissionPlan(cache);
                         value.InitBy(message);
+                        commissionPlans[message.ajur] = value;
                         // Copies the accounts into an array so the loop does not walk the live
                         // collection while accounts change.
                         Account[] array = new Account[cache.axlq.__ndc447361cb5b30f2520f5def().Count];

@@ -72,9 +72,11 @@ namespace Commissions
                     // see the new values.
                     if (!plans.TryGetValue(message.aios, out com.TalnoNor.Trading.cache.Comissions.CommissionPlan instance))
                     {
-                        plans[message.aios] = instance = new com.TalnoNor.Trading.cache.Comissions.CommissionPlan(dataCache);
+                        instance = new com.TalnoNor.Trading.cache.Comissions.CommissionPlan(dataCache);
 
                         instance.InitBy(message);
+
+                        plans[message.aios] = instance;
 
                         // The accounts are copied to an array first so the loop runs over a
                         // snapshot of the collection.

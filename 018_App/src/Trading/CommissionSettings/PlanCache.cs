@@ -74,10 +74,11 @@ namespace Trading.CommissionSettings
                     CommissionPlan comissionPlan;
                     if (!plans.TryGetValue(message.planId, out comissionPlan))
                     {
-                        // The plan is put into the dictionary before InitBy runs, so if InitBy
-                        // throws, a plan that is not fully initialised stays in the cache.
-                        plans[message.planId] = comissionPlan = new CommissionPlan(dataCache);
+                        // The plan is put into the dictionary only after InitBy succeeds, so a
+                        // failed initialisation leaves nothing in the cache.
+                        comissionPlan = new CommissionPlan(dataCache);
                         comissionPlan.InitBy(message);
+                        plans[message.planId] = comissionPlan;
 
                         // Takes a snapshot with ToArray so the loop does not run over a collection
                         // that may change while it iterates.
