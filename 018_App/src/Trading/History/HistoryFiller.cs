@@ -83,7 +83,7 @@ namespace Trading.History
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
                 finally
                 {
@@ -92,6 +92,7 @@ namespace Trading.History
             }
             catch
             {
+                throw;
             }
         }
 
