@@ -358,8 +358,10 @@ namespace Trading.History
 				List<BaseInterval> history = stream.GetHistory(historyParams);
 				data.ProcessBars(history, instrument);
 			}
-			catch
+			catch (Exception ex)
             {
+				ChartLogger.WriteChartLog("Load stream history failed: " + ex.Message);
+				throw;
 			}
 		}
 
