@@ -130,9 +130,10 @@ namespace Trading.Orders
             }
             catch (Exception)
             {
-                // When a failure happens partway through, this still tries to finish. The lock is
-                // released only if the counters are already zero.
-                AddPendingNodes(0);
+                // When a failure happens partway through, this still tries to finish. The counters
+                // are cleared first so the lock is released.
+                pendingGroups = 0;
+                pendingNodes = 0;
                 TryFinishRefresh();
             }
         }
@@ -557,7 +558,7 @@ namespace Trading.Orders
 
             if (provider.SelectedAccounts.Count == 0) return false;
 
-            return !provider.IsAccountSelected(account);
+            return provider.IsAccountSelected(account);
         }
 
         internal static void RegisterProvider(AccountFilterProvider provider)
