@@ -274,6 +274,7 @@ namespace Trading.Orders
 
             if (mess.ForwardBaseInstrumentID != null)
                 instrumentDescription.SetUnderlierInstrumentId(mess.ForwardBaseInstrumentID.Value.ToString());
+            FullName = mess.Name;
             RouteId = routeId;
             UpdateByMessage(mess);
             // A route id of -1 means no route, so no lookup is made and no error is logged.
@@ -713,14 +714,15 @@ namespace Trading.Orders
         }
 
         /// <summary>
-        /// The handler is read twice, so a concurrent removal between the check and the call could
-        /// leave it null.
+        /// The handler is read once into a local, so a concurrent removal between the check and the
+        /// call cannot leave it null.
         /// </summary>
         protected void OnUpdate()
         {
-            if (this.updateHandler != null)
+            var handler = this.updateHandler;
+            if (handler != null)
             {
-                this.updateHandler(this, System.EventArgs.Empty);
+                handler(this, System.EventArgs.Empty);
             }
         }
 
@@ -2512,9 +2514,9 @@ namespace Trading.Orders
         /// </summary>
         public static string FormatExpirationDate(IInstrument ins, int ExpDay, int ExpMonth, int ExpYear, out DateTime datetime)
         {
-            // Throws for an invalid date, including all zeros, before the all-zero check in the
-            // overload below is reached.
-            datetime = new DateTime(ExpYear, ExpMonth, ExpDay);
+            // Throws for an invalid date other than all zeros, which is left to the all-zero check
+            // in the overload below.
+            datetime = (ExpDay == 0 && ExpMonth == 0 && ExpYear == 0) ? DateTime.MinValue : new DateTime(ExpYear, ExpMonth, ExpDay);
             if (ins == null)
                 return "";
 
@@ -3047,9 +3049,9 @@ namespace Trading.Orders
             else
             {
                 decimal newBasisPrice = moveType == PriceMode.Up ? (decimal)tick.RightBorder : (decimal)tick.LeftBorder;
-                // Unlike the first step, this division ignores ignoreFractionalTicks, so a
-                // fractional-forex instrument can count differently when crossing a border.
-                decimal usedTickDist = Math.Abs(newBasisPrice - basisPrice) / AdjustPipsForForex((decimal)tick.PointSize);
+                // Like the first step, this division honours ignoreFractionalTicks, so a
+                // fractional-forex instrument counts the same way when crossing a border.
+                decimal usedTickDist = Math.Abs(newBasisPrice - basisPrice) / AdjustPipsForForex((decimal)tick.PointSize, ignoreFractionalTicks);
                 numberOfTicks -= usedTickDist;
                 basisPrice = newBasisPrice;
             }
@@ -3310,7 +3312,10 @@ namespace Trading.Orders
                 // Entering the "CB Auction" session stamps the start time on Level1. Any other
                 // session clears it.
                 if(exchangeSessionName == "CB Auction")
-                    Level1.CbAuctionStart = Utils.ServerTime;
+                {
+                    if(Level1.CbAuctionStart == DateTime.MinValue)
+                        Level1.CbAuctionStart = Utils.ServerTime;
+                }
                 else if(Level1.CbAuctionStart != DateTime.MinValue)
                     Level1.CbAuctionStart = DateTime.MinValue;
 
