@@ -13,7 +13,7 @@ namespace Trading.Orders
         {
             // If the account, its data cache or its rules are missing, the order is treated as
             // allowed.
-            bool num = advancedParams.Account?.DataCache?.Rules.IsAllowed("FUNCTION_CARE_ORDERS", advancedParams.Account) ?? true;
+            bool num = advancedParams.Account?.DataCache?.Rules?.IsAllowed("FUNCTION_CARE_ORDERS", advancedParams.Account) ?? true;
             return base.IsOrderTypeAllowed(advancedParams) && num;
         }
     }
