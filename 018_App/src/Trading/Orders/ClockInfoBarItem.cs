@@ -89,9 +89,9 @@ namespace Trading.Orders
 					LocalTime = TimeZoneInfo.ConvertTime(Utils.ServerTime, TimeZone);
 					// Uses the base offset, so daylight-saving shifts are not shown.
 					var offset = TimeZone.BaseUtcOffset;
-					// Sign comes from Hours; for -3:30 the Minutes part is -30, so it prints
-					// -03:-30, while +5:30 prints +05:30.
-					DisplayText = string.Format("{0} (UTC {1}{2}:{3})", TimeZoneName, 0 > offset.Hours ? "-" : "+", Math.Abs(offset.Hours).ToString("D2"), offset.Minutes.ToString("D2"));
+					// Sign comes from the whole offset and both parts are shown unsigned, so
+					// -3:30 prints -03:30, while +5:30 prints +05:30.
+					DisplayText = string.Format("{0} (UTC {1}{2}:{3})", TimeZoneName, offset < TimeSpan.Zero ? "-" : "+", Math.Abs(offset.Hours).ToString("D2"), Math.Abs(offset.Minutes).ToString("D2"));
 				}
 			}
 			catch(Exception e)
