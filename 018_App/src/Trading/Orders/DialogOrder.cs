@@ -101,11 +101,12 @@ namespace Trading.Orders
 
         public virtual void OnUpdate()
         {
-            // The field is read twice, so a handler removed on another thread between check and
-            // call can leave it null at invocation.
-            if (this.updated != null)
+            // The field is read once into a local, so a handler removed on another thread between
+            // check and call cannot leave it null at invocation.
+            EventHandler handler = this.updated;
+            if (handler != null)
             {
-                this.updated(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
             }
         }
 
