@@ -85,10 +85,8 @@ namespace Trading.Orders
 
         internal bool AddListener(IQuoteListener listener, int service, bool removeOnWorkspaceChange)
         {
-            // Two threads that both miss here can each store a new inner dictionary. The later
-            // store replaces the earlier one, and a listener added to the replaced one is lost.
-            if (!listenersByService.TryGetValue(service, out var listeners))
-                listenersByService[service] = listeners = new ConcurrentDictionary<IQuoteListener, bool>();
+            // Threads that race here all receive the same single inner dictionary for the service.
+            var listeners = listenersByService.GetOrAdd(service, _ => new ConcurrentDictionary<IQuoteListener, bool>());
 
             // Returns false when the listener is already registered for this service, and the
             // stored flag is left as it was. The flag marks listeners to drop on a workspace
