@@ -26,11 +26,14 @@ namespace Trading.Orders
             timestamps.Enqueue(now);
             // Prune old entries
             var cutoff = now.AddTicks(-windowSizeSeconds * TimeSpan.TicksPerSecond);
-            // Assumes timestamps are queued in time order. Another thread can dequeue between the
-            // peek and the dequeue, so an entry newer than the cutoff may be removed.
-            while (timestamps.TryPeek(out var oldest) && oldest < cutoff)
+            // Assumes timestamps are queued in time order. Pruning is serialized so the peek and
+            // the dequeue act on the same entry.
+            lock (timestamps)
             {
-                timestamps.TryDequeue(out _);
+                while (timestamps.TryPeek(out var oldest) && oldest < cutoff)
+                {
+                    timestamps.TryDequeue(out _);
+                }
             }
         }
 
