@@ -192,11 +192,12 @@ namespace Trading.Orders
 
                 if (message.Direction == BasketMode.Outgoing)
                 {
-                    // A target of "-1" means a broadcast: it is rewritten to "all" on the source
-                    // message and the item counts as handled.
-                    if (textMessage.TargetPin == "-1") { textMessage.TargetPin = "all"; message.IsHandled = true; }
-                    key = textMessage.TargetPin;
-                    message.TargetPin = textMessage.TargetPin;
+                    // A target of "-1" means a broadcast: the item is filed under "all" and counts
+                    // as handled.
+                    string target = textMessage.TargetPin;
+                    if (target == "-1") { target = "all"; message.IsHandled = true; }
+                    key = target;
+                    message.TargetPin = target;
                     message.Sender = "Me";
                 }
 
