@@ -60,7 +60,7 @@ namespace OrderTypes
             // taken from advancedParams or the mapper.
             if (advancedParams.TimeInForce != null)
             {
-                orderType = advancedParams.TimeInForce.FourthIndex == -1 ? OrderTypeMapper.GetOrderTypeName(10073) : OrderTypeMapper.GetOrderTypeName(advancedParams.TimeInForce.FourthIndex);
+                orderType = advancedParams.TimeInForce.FourthIndex == -1 ? OrderTypeMapper.GetOrderTypeName(10030) : OrderTypeMapper.GetOrderTypeName(advancedParams.TimeInForce.FourthIndex);
                 secondOrderOperation = advancedParams.TimeInForce.SecondIndex == -1 ? advancedParams.Comment : Localization2.Translate("general.trading." + ActiveTradeManager.GetOrderSideName(advancedParams.TimeInForce.SecondIndex));
                 // A set second-leg time in force is shown in parentheses, for example "(GTC)", so
                 // it reads as a suffix after the order type.

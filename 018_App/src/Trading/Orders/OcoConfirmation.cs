@@ -48,7 +48,7 @@ namespace Trading.Orders
 			string secondPrice = this.advancedParams.QuantityText;
 			if (this.advancedParams.OrderSideType != null)
 			{
-				firstOrderType = ((this.advancedParams.OrderSideType.WAgB == -1) ? OrderTypeCatalog.OQUB(10073, null) : OrderTypeCatalog.OQUB(this.advancedParams.OrderSideType.WAgB, null));
+				firstOrderType = ((this.advancedParams.OrderSideType.WAgB == -1) ? OrderTypeCatalog.OQUB(10030, null) : OrderTypeCatalog.OQUB(this.advancedParams.OrderSideType.WAgB, null));
 				secondOperation = ((this.advancedParams.OrderSideType.VggB == -1) ? this.advancedParams.Note : Localizer.aaqt("general.trading." + BindingRules.aany(this.advancedParams.OrderSideType.VggB)));
 				secondTif = ((this.advancedParams.OrderSideType.VQgB == -1) ? this.advancedParams.Description : ("(" + BindingRules.aaoa(this.advancedParams.OrderSideType.VQgB) + ")"));
 				secondOrderType = ((this.advancedParams.OrderSideType.VwgB == -1) ? OrderTypeCatalog.OQUB(10073, null) : OrderTypeCatalog.OQUB(this.advancedParams.OrderSideType.VwgB, null));
