@@ -637,6 +637,7 @@ namespace Trading.Orders
             }
 
             RealizedPL = realizedPL;
+            Amount = amount;
         }
 
         public double GetAmountValueByAccount(bool useAccountCurr)
