@@ -56,7 +56,7 @@ namespace Trading.Orders
                 // after-trade cash figure is read.
                 var isBuy = data.atye == 10000;
                 var comission = CommissionPlan.GetComission(CommissionTypes.TotalFee, dataCache, isBuy);
-                var afterTradeCash = dataCache.vwr(isBuy ? 10000 : 10001);
+                var afterTradeCash = dataCache?.vwr(isBuy ? 10000 : 10001);
 
                 var defaultAsset = account.assetBalanceDefault;
                 // A null amount shows the localized "Calculating" text instead of a number, so the
