@@ -858,11 +858,11 @@ namespace Trading.Orders
             {
                 if (isSl)
                 {
-                    data.StatusReporter("screen.modifyOrder.settingSLOrder");
+                    data.StatusReporter(bq.Localizer.aaqt("screen.modifyOrder.settingSLOrder"));
                 }
                 else if (orderSLTP == com.TalnoNor.Trading.cache.SLTPOrder.TP)
                 {
-                    data.StatusReporter("screen.modifyOrder.settingTPOrder");
+                    data.StatusReporter(bq.Localizer.aaqt("screen.modifyOrder.settingTPOrder"));
                 }
             }
             dz.SltpOrderRequest sltpRequest = OrderModifier.BuildSltpRequest(orderSLTP, data, slTpHolder);
@@ -1412,7 +1412,7 @@ namespace Trading.Orders
             {
                 if (res.IndexOf("<error code") != -1)
                 {
-                    throw new System.Exception((Kind == com.TalnoNor.Trading.cache.SLTPOrder.SL) ? "SL" : "TP was not cancelled");
+                    throw new System.Exception(((Kind == com.TalnoNor.Trading.cache.SLTPOrder.SL) ? "SL" : "TP") + " was not cancelled");
                 }
                 if (!string.IsNullOrEmpty(orderId))
                 {
