@@ -133,6 +133,7 @@ namespace Trading.Orders {
         /// </summary>
         public void Rebuild() {
             lastQuoteValue = null;
+            UnsubscribeInstruments(true);
             Clear();
             Create();
         }
@@ -1447,7 +1448,7 @@ namespace Trading.Orders {
             // Leg subscriptions are removed before the list is cleared, because the unsubscribe
             // walks the current legs.
             UnsubscribeInstruments(true);
-            instruments.Clear();
+            Clear();
             base.Dispose(disposing);
             disposed = true;
         }
@@ -1557,11 +1558,11 @@ namespace Trading.Orders {
                     if (!n.TodayClosePrice.HasValue) {
                         n.TodayClosePrice = 0d;
                     }
-                    n.Open = AddWeighted(n.Open, n.Open, k);
-                    n.High = AddWeighted(n.High, n.High, k);
-                    n.Low = AddWeighted(n.Low, n.Low, k);
-                    n.PreviousClosePrice = AddWeighted(n.PreviousClosePrice, n.PreviousClosePrice, k);
-                    n.TodayClosePrice = AddWeighted(n.TodayClosePrice, n.TodayClosePrice, k);
+                    n.Open = AddWeighted(n.Open, m.Open, k);
+                    n.High = AddWeighted(n.High, m.High, k);
+                    n.Low = AddWeighted(n.Low, m.Low, k);
+                    n.PreviousClosePrice = AddWeighted(n.PreviousClosePrice, m.PreviousClosePrice, k);
+                    n.TodayClosePrice = AddWeighted(n.TodayClosePrice, m.TodayClosePrice, k);
                 }
             }
             // Every bar type is published, including ones no leg contributed to.
