@@ -68,9 +68,9 @@ namespace Trading.Orders
             }
             else if (num < num2)
             {
-                // Values below the minimum are raised to at least 1. For example, minQty 0.1 and
-                // step 0.1 still return 1.
-                num = Math.Max(num2, 1d);
+                // Values below the minimum are raised to the snapped minimum. For example, minQty 0.1
+                // and step 0.1 return 0.1.
+                num = num2;
             }
             return num;
         }
@@ -520,7 +520,7 @@ namespace Trading.Orders
             double price = this.SelectedPrice;
 
             // With no size or no prices there is nothing to value, so the result is 0.
-            if (this.Quantity == 0 || double.IsNaN(this.ReferencePrice) || double.IsNaN(this.SelectedPrice))
+            if (this.Quantity == 0 || double.IsNaN(this.ReferencePrice) || double.IsNaN(this.SelectedPrice) || double.IsNaN(takeProfitMult))
             {
                 return 0;
             }
