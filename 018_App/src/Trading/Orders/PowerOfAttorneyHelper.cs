@@ -53,8 +53,8 @@ namespace Trading.Orders
 			}
 
 			var dictionary = GetUserIdsByLogin(selectedAccount);
-			var key = (hv.FeatureFlags.UseAccountManager ? hv.AppContext.MainConnection.Value.AccountManager?.PrimaryAccount : hv.AppContext.MainConnection.Value.AccountStore.GetPrimaryAccount()).User.ToString();
-			if (dictionary.ContainsKey(key))
+			var key = (hv.FeatureFlags.UseAccountManager ? hv.AppContext.MainConnection.Value.AccountManager?.PrimaryAccount : hv.AppContext.MainConnection.Value.AccountStore.GetPrimaryAccount())?.User.ToString();
+			if (key != null && dictionary.ContainsKey(key))
 			{
 				return dictionary[key];
 			}
