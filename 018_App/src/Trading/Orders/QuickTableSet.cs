@@ -109,9 +109,8 @@ namespace Trading.Orders
                         }
                         value = dt;
                         // The display text is replaced by the parsed date, except for the totals
-                        // label, which is kept. Unparsed text therefore shows as the MinValue
-                        // date.
-                        if (strValue != QuickTableRow.TotalsLabel)
+                        // label, which is kept. Unparsed text is also kept as it is.
+                        if (strValue != QuickTableRow.TotalsLabel && dt != DateTime.MinValue)
                             strValue = dt.ToString();
                         break;
                     }
@@ -264,11 +263,11 @@ namespace Trading.Orders
                         {
                             string tdValue = td.InnerText;
                             QuickTableComparingType tdType = QuickTableComparingType.String;
-                            // Any type other than FLOAT, NUMBER, INTEGER or DATE falls back to
-                            // string. That includes the "double" written by GetValueType, which is
-                            // in lower case.
+                            // Any type other than FLOAT, NUMBER, "double" (as written by
+                            // GetValueType), INTEGER or DATE falls back to string.
                             switch (td.Attributes["type"].Value)
                             {
+                                case "double":
                                 case "FLOAT":
                                 case "NUMBER": tdType = QuickTableComparingType.Double; break;
                                 case "INTEGER": tdType = QuickTableComparingType.Int; break;
@@ -350,12 +349,12 @@ namespace Trading.Orders
                     for (int i = 0; i < reportNode.ChildNodes[0].ChildNodes.Count; i++) //header element
                     {
                         var headerElement = reportNode.ChildNodes[0].ChildNodes[i];
-                        // Each column type is guessed from the first data row only, and that row
-                        // must have at least as many cells as the header.
+                        // Each column type is guessed from the first data row only; a missing
+                        // cell in that row gives STRING.
                         var contentElement = reportNode.ChildNodes[1].ChildNodes[i];
                         var th = transformedXmlDoc.CreateElement("td");
                         th.Attributes.Append(transformedXmlDoc.CreateAttribute("type"));
-                        th.Attributes["type"].Value = GetValueType(contentElement.InnerText);
+                        th.Attributes["type"].Value = GetValueType(contentElement?.InnerText);
                         th.InnerText = headerElement.InnerText;
                         header.AppendChild(th);
                     }
