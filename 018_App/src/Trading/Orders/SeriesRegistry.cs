@@ -17,9 +17,9 @@ namespace Trading.Orders
         {
             //  Rename quote and all related resources
             List<string> keys = new List<string>();
-            // Matches by prefix, so renaming "AB" also takes keys that start with "ABC".
+            // Matches keys whose part before the first '$' equals oldName.
             foreach (var key in SeriesByKey.Keys)
-                if (key.StartsWith(oldName))
+                if (key.StartsWith(oldName + "$"))
                     keys.Add(key);
 
             if (keys.Count == 0)
@@ -27,10 +27,8 @@ namespace Trading.Orders
 
             for (int i = 0; i < keys.Count; ++i)
             {
-                // Keys must contain '$', otherwise IndexOf returns -1 and Substring throws.
-                // Replace swaps every occurrence of the part before the first '$', not only the
-                // leading one.
-                string newKey = keys[i].Replace(keys[i].Substring(0, keys[i].IndexOf('$')), newName);
+                // Only the leading part before the first '$' is swapped for the new name.
+                string newKey = newName + keys[i].Substring(oldName.Length);
 
                 lock (SeriesByKey)
                 {
