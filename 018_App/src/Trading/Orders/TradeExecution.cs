@@ -256,9 +256,8 @@ namespace Trading.Orders
             AccountId = message.AccountId;
             Amount = message.Amount;
             Price = message.Price;
-            // Commission is divided by the open cross price; a zero price throws
-            // DivideByZeroException on decimal.
-            Commission = (decimal)message.Comission / (decimal)message.OpenCrossPrise;
+            // Commission is divided by the open cross price; a zero price leaves it as sent.
+            Commission = message.OpenCrossPrise != 0 ? (decimal)message.Comission / (decimal)message.OpenCrossPrise : (decimal)message.Comission;
             Rebates = message.Rebates;
             PnL = (decimal)message.PnL;
             Time = message.Time;
