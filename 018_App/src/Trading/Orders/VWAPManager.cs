@@ -17,6 +17,7 @@ namespace Trading.Orders
         private static VwapManager instance;
         private readonly ConcurrentDictionary<int, VwapIndicator> calculators;
         private readonly DataProvider dataProvider;
+        private readonly object idLock = new object();
 
         /// <summary>
         /// Lazy creation without a lock; two threads calling first at the same time may each build
@@ -39,15 +40,19 @@ namespace Trading.Orders
             if (renderer == null)
                 return null;
 
-            var calculatorId = GetFreeId();
             var calculator = new VwapIndicator(renderer, dataProvider);
-            if (calculators.TryAdd(calculatorId, calculator))
+            lock (idLock)
             {
-                calculator.Phase = calculatorId;
-                Push(calculator);
-                return calculator;
+                var calculatorId = GetFreeId();
+                if (calculators.TryAdd(calculatorId, calculator))
+                {
+                    calculator.Phase = calculatorId;
+                    Push(calculator);
+                    return calculator;
+                }
             }
 
+            calculator.Dispose();
             return null;
         }
 
