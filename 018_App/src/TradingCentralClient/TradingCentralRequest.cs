@@ -45,9 +45,8 @@ namespace TradingCentralClient
 
                 foreach (string key in nvc.AllKeys)
                 {
-                    // Values are joined without URL encoding, so a value holding '&' or '='
-                    // changes the query; a null value gives "key=" with nothing after it.
-                    parametersUrl += key + "=" + nvc[key] + "&";
+                    // Values are URL encoded before joining; a null value gives "key=" with nothing after it.
+                    parametersUrl += key + "=" + Uri.EscapeDataString(nvc[key] ?? String.Empty) + "&";
                 }
 
                 if (!String.IsNullOrEmpty(parametersUrl) && parametersUrl.Length > 0)
