@@ -99,7 +99,8 @@ namespace TradingIdeas
                 return ingotImage;
             }
 
-            using (MemoryStream ms = new MemoryStream(byteArrayIn))
+            // The stream stays open for the lifetime of the decoded image, which reads from it.
+            MemoryStream ms = new MemoryStream(byteArrayIn);
             {
                 // Any decoding failure is swallowed and leaves the result null.
                 try
