@@ -12,14 +12,18 @@ namespace Utilities
         public static byte[] Encrypt(byte[] clearData, byte[] Key, byte[] IV)
         {
             MemoryStream memoryStream = new MemoryStream();
-            Rijndael rijndael = Rijndael.Create();
+            using (Rijndael rijndael = Rijndael.Create())
+            {
+                rijndael.Key = Key;
+                rijndael.IV = IV;
 
-            rijndael.Key = Key;
-            rijndael.IV = IV;
-
-            CryptoStream cryptoStream = new CryptoStream(memoryStream, rijndael.CreateEncryptor(), CryptoStreamMode.Write);
-            cryptoStream.Write(clearData, 0, clearData.Length);
-            cryptoStream.Close();
+                using (ICryptoTransform transform = rijndael.CreateEncryptor())
+                using (CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write))
+                {
+                    cryptoStream.Write(clearData, 0, clearData.Length);
+                    cryptoStream.Close();
+                }
+            }
 
             return memoryStream.ToArray();
         }
@@ -37,15 +41,18 @@ namespace Utilities
         public static byte[] Decrypt(byte[] cipherData, byte[] Key, byte[] IV)
         {
             MemoryStream memoryStream = new MemoryStream();
-            Rijndael rijndael = Rijndael.Create();
+            using (Rijndael rijndael = Rijndael.Create())
+            {
+                rijndael.Key = Key;
+                rijndael.IV = IV;
 
-            rijndael.Key = Key;
-            rijndael.IV = IV;
-
-            CryptoStream cryptoStream = new CryptoStream(memoryStream, rijndael.CreateDecryptor(), CryptoStreamMode.Write);
-
-            cryptoStream.Write(cipherData, 0, cipherData.Length);
-            cryptoStream.Close();
+                using (ICryptoTransform transform = rijndael.CreateDecryptor())
+                using (CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write))
+                {
+                    cryptoStream.Write(cipherData, 0, cipherData.Length);
+                    cryptoStream.Close();
+                }
+            }
 
             return memoryStream.ToArray();
         }
