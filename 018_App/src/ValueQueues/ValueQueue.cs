@@ -90,13 +90,13 @@ namespace ValueQueues
 			{
 				foreach(object v in queue)
 				{
-				    if(size-j<maxSize)
+				    if(size-j<=maxSize)
 						list.Add(v);
 					j++;
 				}
 			}
 
-			if(current!=null && size-j<maxSize)
+			if(current!=null && size-j<=maxSize)
 				list.Add(current);
 	
 			return list;
