@@ -101,7 +101,7 @@ namespace VeldeVo.Emulator.Reports
                     }
                     else if (pTable.ContainsKey("advancedParams"))
                     {
-                        user = com.TalnoNor.Trading.AllowedReport.GetParameterValue((string)pTable["advancedParams"], "login");
+                        user = com.TalnoNor.Trading.AllowedReport.GetParameterValue((string)pTable["advancedParams"], "login")?.ToLower();
                     }
 
                     begin = ParseTime(pTable["begin"].ToString());
