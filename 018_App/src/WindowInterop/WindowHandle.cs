@@ -142,7 +142,14 @@ namespace WindowInterop
         {
             set
             {
-                NativeMethods.SendMessage(handle, NativeMethods.WmSysCommand, (IntPtr)NativeMethods.ScMinimize, IntPtr.Zero);
+                if (value)
+                {
+                    NativeMethods.SendMessage(handle, NativeMethods.WmSysCommand, (IntPtr)NativeMethods.ScMinimize, IntPtr.Zero);
+                }
+                else if (Minimized)
+                {
+                    NativeMethods.SendMessage(handle, NativeMethods.WmSysCommand, (IntPtr)NativeMethods.ScRestore, IntPtr.Zero);
+                }
             }
 
             get
@@ -155,7 +162,14 @@ namespace WindowInterop
         {
             set
             {
-                NativeMethods.SendMessage(handle, NativeMethods.WmSysCommand, (IntPtr)NativeMethods.ScMaximize, IntPtr.Zero);
+                if (value)
+                {
+                    NativeMethods.SendMessage(handle, NativeMethods.WmSysCommand, (IntPtr)NativeMethods.ScMaximize, IntPtr.Zero);
+                }
+                else if (Maximized)
+                {
+                    NativeMethods.SendMessage(handle, NativeMethods.WmSysCommand, (IntPtr)NativeMethods.ScRestore, IntPtr.Zero);
+                }
             }
 
             get
