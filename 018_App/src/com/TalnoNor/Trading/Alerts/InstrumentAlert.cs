@@ -70,6 +70,8 @@ namespace com.TalnoNor.Trading.Alerts
                 // default instead of freezing today's wording.
                 if (value == null || !DefaultMessage.Equals(value))
                     _messageText = value;
+                else
+                    _messageText = null;
             }
         }
 
