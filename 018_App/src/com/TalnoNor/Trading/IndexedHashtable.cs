@@ -189,8 +189,9 @@ namespace com.TalnoNor.Trading
         // Query Methods
         private int _IndexOfKey(object key)
         {
-            // The cast throws for a key that is absent, because the lookup then gives null.
-            return (int)this.FKeyToIndex[key];
+            // A key that is absent gives -1, because the lookup then gives null.
+            object index = this.FKeyToIndex[key];
+            return index == null ? -1 : (int)index;
         }
 
         private int _IndexOfValue(object value)
