@@ -252,8 +252,8 @@ namespace com.TalnoNor.Trading.TradingCentral
             }
             set
             {
-                // Assigning null throws here, since the filter runs on the value without a check.
-                _paragraph = value.Where((str) => !string.IsNullOrEmpty(str)).ToArray();
+                // Assigning null keeps null; otherwise empty paragraphs are filtered out.
+                _paragraph = value == null ? null : value.Where((str) => !string.IsNullOrEmpty(str)).ToArray();
             }
         }
     }
