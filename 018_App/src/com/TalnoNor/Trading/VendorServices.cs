@@ -97,10 +97,11 @@ namespace com.TalnoNor.Trading
                     {
                         response = httpRequest.GetResponse();
 
-                        result = new System.IO.StreamReader(response.GetResponseStream()).ReadToEnd();
+                        using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
+                            result = reader.ReadToEnd();
                     }
                     catch { if (response != null) { response.Close(); response = null; } }
-                    finally { httpRequest = null; }
+                    finally { if (response != null) response.Close(); httpRequest = null; }
 
                     System.Net.IPAddress parsedAddress;
                                        
@@ -234,7 +235,7 @@ namespace com.TalnoNor.Trading
                 Utils.Log("Url: " + addr);
 
             if (useSSL || addr.StartsWith("https://"))
-                ServicePointManager.ServerCertificateValidationCallback += delegate (object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors error)
+                httpRequest.ServerCertificateValidationCallback = delegate (object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors error)
                 {
                     if (!CertificatePinningValidator.Validate(addr, cert, chain))
                     {
@@ -336,7 +337,12 @@ namespace com.TalnoNor.Trading
             }
             catch (Exception)
             {
-
+                responseStream.Close();
+                if (Utils.ActiveRequest == httpRequest)
+                {
+                    Utils.ActiveRequest = null;
+                }
+                return "";
             }
 
             responseStream.Close();
@@ -436,7 +442,10 @@ namespace com.TalnoNor.Trading
             }
             catch
             {
-
+                responseStream.Close();
+                contentLength = "";
+                lastModified = "";
+                return null;
             }
 
             responseStream.Close();
