@@ -326,6 +326,7 @@ namespace com.TalnoNor.Trading.cache.Comissions
 							result += value.Value;
 						else if (commissionOpearationType == CommissionOpearationType.OPENBUY || 
                             commissionOpearationType == CommissionOpearationType.OPENSELL || 
+                            commissionOpearationType == CommissionOpearationType.OPENSHORT ||
                             commissionOpearationType == CommissionOpearationType.CLOSEBUY ||
 							commissionOpearationType == CommissionOpearationType.CLOSESELL)
 						{
