@@ -68,7 +68,11 @@ namespace com.TalnoNor.Trading.cache
                         tempS = tempS.Remove(tempS.Length - 1);
                     }
                 }
-                // With no separator, dotOrCommaInd is -1 and the whole string length is returned.
+                // With no separator, dotOrCommaInd is -1 and an integer step needs 0 decimal places.
+                if (dotOrCommaInd < 0)
+                {
+                    return 0;
+                }
                 return tempS.Length - dotOrCommaInd - 1;
             }
         }
