@@ -799,9 +799,8 @@ namespace com.TalnoNor.Trading.cache
 
         public string strOffExchangeVolume(bool showLots)
         {
-            // The raw value is formatted and the lot flag does not divide it here, unlike
-            // getOffExchangeVolume.
-            return getFormatVolume(this.offExchangeVolume, showLots, Utils.ActiveProductType);
+            // The value is divided by the lot size in lot mode, as in getOffExchangeVolume.
+            return getFormatVolume(getOffExchangeVolume(showLots), showLots, Utils.ActiveProductType);
         }
 
         public string getNormalMarketSize
