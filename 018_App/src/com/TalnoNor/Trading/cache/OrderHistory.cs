@@ -433,7 +433,7 @@ namespace com.TalnoNor.Trading.cache
                     && (oh.FTimeInForce == TimeInForce) && (oh.FTraderId == TraderId)
                     && (oh.FExpYear == FExpYear || (oh.FExpYear == 1 && FExpYear == 0) || (oh.FExpYear == 0 && FExpYear == 1)) && (oh.FExpMonth == FExpMonth || (oh.FExpMonth == 1 && FExpMonth == 0) || (oh.FExpMonth == 0 && FExpMonth == 1)) && (oh.FExpDay == FExpDay || (oh.FExpDay == 1 && FExpDay == 0) || (oh.FExpDay == 0 && FExpDay == 1))
                     && (oh.FStrikePrice == FStrikePrice)
-                    && (oh.FPutCall == PutCall || (oh.FPutCall == -1 && FPutCall == 0) || (oh.FPutCall == 0 && FPutCall == -1))
+                    && (oh.FPutCall == FPutCall || (oh.FPutCall == -1 && FPutCall == 0) || (oh.FPutCall == 0 && FPutCall == -1))
                     && (oh.DisclosedQty == DisclosedQty) && (oh.FilledQuantity == FilledQuantity)
                     && (oh.RemainingQuantity == RemainingQuantity)
                     && (oh.InstrumentType == InstrumentType) && (oh.Bought == Bought) && (oh.Sold == Sold) &&
