@@ -355,7 +355,7 @@ namespace com.TalnoNor.Trading.cache
 			if (instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
 			{
 				global::Trading.Orders.PortfolioInstrument p = (global::Trading.Orders.PortfolioInstrument)instrument;
-				int k = -1;
+				int? k = null;
 				lock (p.instruments)
 				{
 					foreach (IInstrument instr in p.instruments)
@@ -363,7 +363,7 @@ namespace com.TalnoNor.Trading.cache
 						int? x = GetMaxLot(account, instr, productType);
 						if (x != null)
 						{
-							k = Math.Min((int)x, k);
+							k = k == null ? x : Math.Min((int)x, (int)k);
 						}
 					}
 				}
@@ -388,7 +388,7 @@ namespace com.TalnoNor.Trading.cache
 			if (instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
 			{
 				global::Trading.Orders.PortfolioInstrument p = (global::Trading.Orders.PortfolioInstrument)instrument;
-				decimal k = 0;
+				decimal? k = null;
 				lock (p.instruments)
 				{
 					foreach (IInstrument instr in p.instruments)
@@ -396,7 +396,7 @@ namespace com.TalnoNor.Trading.cache
 						decimal? x = GetMinLot(account, instr, productType);
 						if (x != null)
 						{
-							k = Math.Min((decimal)x, k);
+							k = k == null ? x : Math.Min((decimal)x, (decimal)k);
 						}
 					}
 				}
