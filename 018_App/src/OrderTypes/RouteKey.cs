@@ -54,8 +54,7 @@ namespace OrderTypes
             // A null route is shown as DEFAULT.
             string str = this.RouteId?.ToString() ?? "DEFAULT";
             string text2 = text + str + "; ";
-            // A null InstrumentType also differs from -1, so it prints as "InstrumentType: ; ".
-            if (this.InstrumentType != -1)
+            if (this.InstrumentType != null)
             {
                 text2 += string.Format("InstrumentType: {0}; ", this.InstrumentType);
             }

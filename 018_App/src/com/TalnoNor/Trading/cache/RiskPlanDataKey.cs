@@ -59,7 +59,7 @@ namespace com.TalnoNor.Trading.cache
         {
             string str = $"RouteId: {(RouteId!=null?RouteId.ToString():"DEFAULT")}; ";
 
-            if (GroupId != -1)
+            if (GroupId != null)
             {
                 str += $"InstrumentType: {GroupId}; ";
             }
