@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.Threading.Tasks;
 using Core.Json;
 using App.Messages2;
@@ -230,7 +231,7 @@ namespace com.TalnoNor.Trading.cache
             
             // A value that does not parse gives 0 rather than null, so only a missing rule returns
             // null.
-            double.TryParse(ruleValue, out var result);
+            double.TryParse(ruleValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result);
             return result;
         }
 
@@ -266,9 +267,8 @@ namespace com.TalnoNor.Trading.cache
             }
             else if (ruleName == "ALLOW_USE_CERT")
             {
-                // This reads the rule through the normal lookup before the new value is stored
-                // just below, so it sees the previous state.
-                Utils.IsSplitterLocked = IsAllowed("ALLOW_USE_CERT");
+                // The splitter lock is updated through the normal lookup once the new value has
+                // been stored below.
             }
             else if (ruleName == "VALUE_RISK_ID")
             {
@@ -302,6 +302,9 @@ namespace com.TalnoNor.Trading.cache
             }
             else
                 globalRules[ruleName] = accountValue;
+
+            if (ruleName == "ALLOW_USE_CERT")
+                Utils.IsSplitterLocked = IsAllowed("ALLOW_USE_CERT");
         }
 
         /// <summary>
