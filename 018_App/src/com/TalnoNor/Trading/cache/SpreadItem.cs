@@ -133,7 +133,7 @@ namespace com.TalnoNor.Trading.cache
                     case SPREAD_TYPE__PERCENTS:
                         if (bInstr)
                         {
-                            Double bidWithShift = (Double)futInst.CalculatePrice(bid, (Decimal)(bid * this.BidShift), false);
+                            Double bidWithShift = (Double)futInst.CalculatePrice(bid, (Decimal)(-bid * this.BidShift), false);
                             result = Double.IsNaN(bid) == false ? Utils.RoundToNearestStep(bidWithShift, futInst.PointSizeOption(bidWithShift)) : 0.0;
                         }
                         else
