@@ -106,6 +106,7 @@ namespace com.TalnoNor.Trading.cache
 			List<CommissionRow> list = new List<CommissionRow>();
 			Dictionary<int, CommissionRow> dictionary = new Dictionary<int, CommissionRow>();
 			Dictionary<string, CommissionRow> dictionary2 = new Dictionary<string, CommissionRow>();
+			CommissionRow newDefault = null;
 			foreach (CommissionRow row in message.Steps)
 			{
 				if (string.IsNullOrEmpty(row.InstrumentId))
@@ -128,7 +129,7 @@ namespace com.TalnoNor.Trading.cache
 					CommissionRow item = enumerator.Current;
 					if (item.InstrumentTypeId == -1)
 					{
-						this.defaultItem = item;
+						newDefault = item;
 					}
 					else
 					{
@@ -143,6 +144,7 @@ namespace com.TalnoNor.Trading.cache
 			// maps or the finished ones.
 			this.itemsByInstrumentId = dictionary2;
 			this.itemsByType = dictionary;
+			this.defaultItem = newDefault;
 		}
 
 		private static SpreadItem CreateSpreadItem(CommissionRow item, IInstrument instrument)
@@ -226,6 +228,10 @@ namespace com.TalnoNor.Trading.cache
 		public bool IsNeedLoadHistoryForSpread(InstrumentDescription instrDescr, int historyType)
 		{
 			SpreadItem item = this.GetItem(instrDescr);
+			if (item == null)
+			{
+				return false;
+			}
 			// Extra history is needed only for modes other than 0 and 1000, except ask mode with
 			// history type 1000 and bid mode with history type 1.
 			if (item.SpreadMode == 1 && historyType == 1000)
