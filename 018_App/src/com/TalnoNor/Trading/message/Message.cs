@@ -314,7 +314,9 @@ namespace com.TalnoNor.Trading.message {
                 CopyMessageTo(newMsg);
                 
                 // copy public field values from this to newMsg
-                System.Reflection.FieldInfo[] fields = type.GetFields(
+                for (Type t = type; t != null; t = t.BaseType)
+                {
+                System.Reflection.FieldInfo[] fields = t.GetFields(
                     System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic |
                     System.Reflection.BindingFlags.ExactBinding | System.Reflection.BindingFlags.FlattenHierarchy |
                     System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.GetField |
@@ -325,6 +327,7 @@ namespace com.TalnoNor.Trading.message {
                 {
                     var value = fields[i].GetValue(this);
                     fields[i].SetValue(newMsg, value);
+                }
                 }
                 
                 return newMsg;
