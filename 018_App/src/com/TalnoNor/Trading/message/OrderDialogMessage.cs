@@ -162,6 +162,10 @@ namespace com.TalnoNor.Trading.message
             copy.price = this.price;
             copy.comment = this.comment;
             copy.orderType_Renamed_Field = this.orderType_Renamed_Field;
+            copy.closeTime = this.closeTime;
+            copy.cancelTime = this.cancelTime;
+            copy.FAccount = this.FAccount;
+            copy.ProductType = this.ProductType;
         }
     }
 }
