@@ -29,6 +29,8 @@ namespace com.TalnoNor.Trading.message
 
 		private int typeId;
 
+		private int sortId;
+
 		/// <summary>
 		/// Represent instrument type name.
 		/// </summary>
@@ -61,6 +63,11 @@ namespace com.TalnoNor.Trading.message
 			set { typeId = value; }
 		}
 
+		public virtual int SortId {
+			get { return sortId; }
+			set { sortId = value; }
+		}
+
 		/// <summary>
 		/// Represent instrument type name.
 		/// </summary>
@@ -89,6 +96,7 @@ namespace com.TalnoNor.Trading.message
 			// will not see these values pass through them.
 			this.superTypeId = superTypeId;
 			this.typeId = typeId;
+			this.sortId = sortId;
 			this.typeName = typeName;
 			LanguageAliases = null;
 			MinimalLot = null;
@@ -97,12 +105,12 @@ namespace com.TalnoNor.Trading.message
 
 		public override void CopyMessageTo (Message msg)
 		{
-			// Throws InvalidCastException when msg is not an InstrumentTypeMessage. The sortId
-			// argument is never stored, so no copy or clone carries it.
+			// Throws InvalidCastException when msg is not an InstrumentTypeMessage.
 			InstrumentTypeMessage tmpMsg = (InstrumentTypeMessage)msg;
 
 			tmpMsg.superTypeId = superTypeId;
 			tmpMsg.typeId = typeId;
+			tmpMsg.sortId = sortId;
 			tmpMsg.typeName = typeName;
 			// Aliases are cloned so that editing them on the copy leaves this message unchanged.
 			tmpMsg.LanguageAliases = LanguageAliases != null ? LanguageAliases.GetClone () : null;
