@@ -29,9 +29,8 @@ namespace com.TalnoNor.Trading.util
 
         public override Boolean Equals(Object obj)
         {
-            // A direct cast: an object of another type throws InvalidCastException instead of
-            // returning false.
-            var clr = (PairColor)obj;
+            // A safe cast: an object of another type yields null and returns false.
+            var clr = obj as PairColor;
             if (clr == null) return false;
             return (this.Color1 == clr.Color1 && this.Color2 == clr.Color2);
         }
