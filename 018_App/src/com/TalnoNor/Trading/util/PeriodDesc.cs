@@ -40,8 +40,8 @@ namespace com.TalnoNor.Trading.util
                     return Koef + " " + (Koef == 1 ? Charting.Localization2.Translate("period.Day") : Charting.Localization2.Translate("period.Days"));
                 }
             }
-            // Multiples of 30 from 360 up match no branch and yield an empty caption.
-            if (Period == 1440 && Koef >= 30 && Koef < 360)
+            // Remaining day counts are multiples of 30 and are shown in months.
+            if (Period == 1440 && Koef >= 30)
             {
                 int months = Koef / 30;
                 return months + " " + (months == 1 ? Charting.Localization2.Translate("period.Month") : Charting.Localization2.Translate("period.Months"));

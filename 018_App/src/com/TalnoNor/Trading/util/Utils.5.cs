@@ -1338,9 +1338,8 @@ namespace Charting
         }
 
         /// <summary>
-        /// Day periods that are whole multiples of 30 below 360 show as months, for example a
-        /// Multiplier of 60 shows as "2 Months". Day multiples of 30 at 360 or above, and unknown
-        /// Minutes values, give an empty string.
+        /// Day periods that are whole multiples of 30 show as months, for example a
+        /// Multiplier of 60 shows as "2 Months". Unknown Minutes values give an empty string.
         /// </summary>
         public override string ToString()
         {
@@ -1355,7 +1354,7 @@ namespace Charting
                     return Multiplier + " " + ((Multiplier == 1) ? Localization2.Translate("period.Day") : Localization2.Translate("period.Days"));
                 }
             }
-            if (Minutes == 1440 && Multiplier >= 30 && Multiplier < 360)
+            if (Minutes == 1440 && Multiplier >= 30)
             {
                 int num = Multiplier / 30;
                 return num + " " + ((num == 1) ? Localization2.Translate("period.Month") : Localization2.Translate("period.Months"));
