@@ -103,10 +103,10 @@ namespace com.TalnoNor.Trading.util
             // Equal prices count as valid on both sides, because every comparison below is
             // inclusive.
             bool isValid = false;
-            if (sl)
+            if (!sl)
             {
-                // For a buy parent, SL must be at or above the parent price and TP at or below it.
-                // A sell parent mirrors this. Example: buy parent at 100 accepts SL 105 and TP 95.
+                // For a buy parent, SL must be at or below the parent price and TP at or above it.
+                // A sell parent mirrors this. Example: buy parent at 100 accepts SL 95 and TP 105.
                 if (parentOrderBuySell == SideBuy)
                 {
                     isValid = sltpPrice >= parentOrderPrice;
