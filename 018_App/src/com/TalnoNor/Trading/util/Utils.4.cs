@@ -748,13 +748,13 @@ namespace com.TalnoNor.Trading.util
                     break;
 
                 case TimePeriodsStringFormat.ONE_PERIOD:
-                    // Spans up to 10 ms keep one decimal, for example "2.5 ms". Spans up to 1 s
+                    // Spans up to 10 ms keep one decimal, for example "2.5 ms". Spans below 1 s
                     // show the whole milliseconds component only.
                     if (span.TotalMilliseconds <= 10.0)
                     {
                         str = $"{span.TotalMilliseconds:f1} {MillisecondsSuffix}";
                     }
-                    else if (span.TotalMilliseconds <= 1000.0)
+                    else if (span.TotalMilliseconds < 1000.0)
                     {
                         str = $"{span.Milliseconds} {MillisecondsSuffix}";
                     }
@@ -764,9 +764,9 @@ namespace com.TalnoNor.Trading.util
                     }
                     else
                     {
-                        // Minutes come from TotalMinutes formatted with f0, so they are the total
-                        // rounded. The seconds shown are only the seconds component.
-                        str = $"{span.TotalMinutes:f0} m {span.Seconds} {SecondsSuffix}";
+                        // Minutes come from TotalMinutes rounded down, so they are the whole
+                        // total minutes. The seconds shown are only the seconds component.
+                        str = $"{Math.Floor(span.TotalMinutes):f0} m {span.Seconds} {SecondsSuffix}";
                     }
 
                     break;
