@@ -742,7 +742,7 @@ namespace com.TalnoNor.Trading.util
                     text.Append(Environment.NewLine);
                     // A header is removed once it has been written, so it should appear only once
                     // per file.
-                    foreach (KeyValuePair<string, string> item in dictKey.Where(p => p.Key.StartsWith(value)).ToList())
+                    foreach (KeyValuePair<string, string> item in dictKey.Where(p => p.Key.StartsWith(pair.Key.Split('.')[0])).ToList())
                     {
                         dictKey.Remove(item.Key);
                     }
