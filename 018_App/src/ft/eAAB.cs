@@ -98,8 +98,8 @@ namespace ft
 						list.Add(result);
 					}
 				}
-				// This passes egAB even when the new holder went into ewAB.
-				bdi.wad(instrumentDescription, timeFrameInfo, egAB);
+				// This passes the list that the new holder went into.
+				bdi.wad(instrumentDescription, timeFrameInfo, list);
 			}
 			return result;
 		}

@@ -99,8 +99,8 @@ namespace Trading.Orders
                     else list.Add(quote);
                 }
 
-                // Always passes PrimaryQuotes, even when the new quote went into SecondaryQuotes.
-                QuoteCache.SortCashItems(instrumentDescription, timeFrameInfo, PrimaryQuotes);
+                // Passes the list that the new quote went into.
+                QuoteCache.SortCashItems(instrumentDescription, timeFrameInfo, list);
             }
             return quote;
         }
