@@ -73,11 +73,11 @@ namespace ft
 
 		internal bool aqsg(chc listener, int service)
 		{
-			// Check-then-set is not atomic; two threads adding the first listener for one service
-			// at once can each create a set, and one set replaces the other.
+			// GetOrAdd keeps a single set per service when two threads add the first listener
+			// for one service at once.
 			if (!listeners.TryGetValue(service, out var value))
 			{
-				listeners[service] = value = new ConcurrentDictionary<chc, object>();
+				value = listeners.GetOrAdd(service, _ => new ConcurrentDictionary<chc, object>());
 			}
 			// Returns false when this listener is already subscribed to the service, so duplicates
 			// are never counted twice.
