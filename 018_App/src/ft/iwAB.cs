@@ -16,7 +16,7 @@ namespace ft
 		public Dictionary<string, cju> jQAB;
 
 		/// <summary>
-		/// Renames every key starting with oldName by replacing the part before the first '$' with
+		/// Renames every key whose part before the first '$' is oldName by replacing that part with
 		/// newName, and tells clb holders their new name.
 		/// </summary>
 		public void aqsi(string oldName, string newName)
@@ -24,7 +24,7 @@ namespace ft
 			List<string> list = new List<string>();
 			foreach (string key in jQAB.Keys)
 			{
-				if (key.StartsWith(oldName))
+				if (key.StartsWith(oldName + "$"))
 				{
 					list.Add(key);
 				}
@@ -35,9 +35,8 @@ namespace ft
 			}
 			for (int i = 0; i < list.Count; i++)
 			{
-				// Replace swaps every occurrence of the prefix in the key, not only the leading
-				// one.
-				string text = list[i].Replace(list[i].Substring(0, list[i].IndexOf('$')), newName);
+				// Only the leading part before the first '$' is swapped for the new name.
+				string text = newName + list[i].Substring(list[i].IndexOf('$'));
 				lock (jQAB)
 				{
 					jQAB[text] = jQAB[list[i]];
