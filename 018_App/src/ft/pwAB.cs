@@ -56,7 +56,7 @@ namespace ft
 
 		/// <summary>
 		/// Unparsable numbers become 0; an unparsable date becomes DateTime.MinValue. Date cells,
-		/// except a "Totals:" label, have strValue rewritten to the parsed date's text.
+		/// except a "Totals:" label and unparsable text, have strValue rewritten to the parsed date's text.
 		/// </summary>
 		public static object qgAB(bool isNewDateTimeFormat, QuickTableComparingType type, ref string strValue)
 		{
@@ -108,7 +108,7 @@ namespace ft
 					value = DateTime.MinValue;
 				}
 				result = value;
-				if (strValue != "Totals:")
+				if (strValue != "Totals:" && value != DateTime.MinValue)
 				{
 					strValue = value.ToString();
 				}
@@ -331,7 +331,7 @@ namespace ft
 						XmlNode xmlNode7 = xmlNode2.ChildNodes[1].ChildNodes[i];
 						XmlNode xmlNode8 = xmlDocument.CreateElement("td");
 						xmlNode8.Attributes.Append(xmlDocument.CreateAttribute("type"));
-						xmlNode8.Attributes["type"].Value = DetectType(xmlNode7.InnerText);
+						xmlNode8.Attributes["type"].Value = DetectType(xmlNode7?.InnerText);
 						xmlNode8.InnerText = xmlNode6.InnerText;
 						xmlNode5.AppendChild(xmlNode8);
 					}
@@ -353,8 +353,7 @@ namespace ft
 		}
 
 		/// <summary>
-		/// "double" is not one of the type names aqss reads, so those columns end up typed as
-		/// strings.
+		/// Numeric values map to "NUMBER", which aqss reads as a decimal column.
 		/// </summary>
 		private static string DetectType(string value)
 		{
@@ -365,7 +364,7 @@ namespace ft
 			double result;
 			if (double.TryParse(value, NumberStyles.Any, numberFormatInfo, out result))
 			{
-				return "double";
+				return "NUMBER";
 			}
 			if (DateTime.TryParse(value, out var _))
 			{
