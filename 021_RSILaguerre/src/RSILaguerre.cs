@@ -45,12 +45,14 @@ namespace RSI_Laguerre
 
         /// <summary>
         /// Two slots per stage: [0] is the current filter value, [1] the value from the previous
-        /// update.
+        /// bar.
         /// </summary>
         private List<double> L0 = new List<double>(2);
         private List<double> L1 = new List<double>(2);
         private List<double> L2 = new List<double>(2);
         private List<double> L3 = new List<double>(2);
+
+        private int lastBarCount = -1;
 
         public RSILaguerre()
         {
@@ -77,8 +79,9 @@ namespace RSI_Laguerre
             L2.AddRange(new double[2]);
             L3.AddRange(new double[2]);
 
-            // Bands are fixed here from the field initializer, so OB/MIDDLE/OS sit at 80/50/20 by
-            // default, e.g. 0.8 * 100 = 80, and at 0.8/0.5/0.2 otherwise.
+            // Default bands from the field initializer, so OB/MIDDLE/OS sit at 80/50/20 by
+            // default, e.g. 0.8 * 100 = 80, and at 0.8/0.5/0.2 otherwise; Init sets them again
+            // from the applied inputs.
             int normalizationFactor = applyNormalization ? 100 : 1;
             double obLevel = 0.8 * normalizationFactor;
             double mdLevel = 0.5 * normalizationFactor;
@@ -93,6 +96,10 @@ namespace RSI_Laguerre
 
         public override void Init()
         {
+            int normalizationFactor = applyNormalization ? 100 : 1;
+            Thresholds["OB"].Level = 0.8 * normalizationFactor;
+            Thresholds["MIDDLE"].Level = 0.5 * normalizationFactor;
+            Thresholds["OS"].Level = 0.2 * normalizationFactor;
         }
 
         public override void Update(TickStatus args)
@@ -128,18 +135,22 @@ namespace RSI_Laguerre
                     // ignored and the price source switches to averagePrice instead of src.
                     double alpha = applyFractalsEnergy ? fractalsEnergy : this.alpha;
 
-                    // Slot 1 must take the previous slot 0 before slot 0 is overwritten, and
+                    // Slot 1 takes the previous slot 0 once per bar, before slot 0 is overwritten, and
                     // stages run L0 to L3 because each uses the new value of the one before.
-                    L0[1] = L0[0];
+                    if (HistoryDataSeries.Count != lastBarCount)
+                    {
+                        lastBarCount = HistoryDataSeries.Count;
+                        L0[1] = L0[0];
+                        L1[1] = L1[0];
+                        L2[1] = L2[0];
+                        L3[1] = L3[0];
+                    }
                     L0[0] = alpha * (applyFractalsEnergy ? averagePrice : HistoryDataSeries.GetValue(src, 0)) + (1 - alpha) * L0[1];
 
-                    L1[1] = L1[0];
                     L1[0] = -(1 - alpha) * L0[0] + L0[1] + (1 - alpha) * L1[1];
 
-                    L2[1] = L2[0];
                     L2[0] = -(1 - alpha) * L1[0] + L1[1] + (1 - alpha) * L2[1];
 
-                    L3[1] = L3[0];
                     L3[0] = -(1 - alpha) * L2[0] + L2[1] + (1 - alpha) * L3[1];
 
                     double cu = 0;
