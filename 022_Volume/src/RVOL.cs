@@ -115,10 +115,10 @@ namespace Volume
                 ma = IndicatorsManager.BuildIn.MA(
                             index => GetVolume(index), maLength, MAMode.LinearWeighted);
                 smoothMa = IndicatorsManager.BuildIn.MA(
-                            HistoryDataSeries, maLength / 2, MAMode.LinearWeighted);
+                            index => GetVolume(index), maLength / 2, MAMode.LinearWeighted);
                 doubleSmoothMa = IndicatorsManager.BuildIn.MA(
-                            x => smoothMa.Count >= x + 1 ? 2 * smoothMa.GetValue(x + 1, 0)
-                                - doubleSmoothMa.GetValue(x + 1, 0) : 0,
+                            x => smoothMa.Count >= x + 1 ? 2 * smoothMa.GetValue(x, 0)
+                                - ma.GetValue(x, 0) : 0,
                             (int)Math.Sqrt(maLength), MAMode.LinearWeighted);
             }
         }
@@ -152,6 +152,7 @@ namespace Volume
             if (volHit || rvolHit || lookbackHit)
             {
                 Lines["volume_positive"].SetValue(GetVolume(), 0);
+                Lines["volume_negative"].SetValue(0, 0);
                 // Alerts fire only on live ticks, never while history is replayed or when a bar
                 // completes.
                 if (args != TickStatus.History && args != TickStatus.Completed)
@@ -162,6 +163,7 @@ namespace Volume
             else
             {
                 Lines["volume_negative"].SetValue(GetVolume(), 0);
+                Lines["volume_positive"].SetValue(0, 0);
             }
 
             Lines["ma"].SetValue(basis, 0);
@@ -203,8 +205,8 @@ namespace Volume
         private double GetHighestVolume()
         {
             double highestVol = 0.0;
-            // Count - 1 caps the scan at the number of loaded bars when lookback is larger.
-            int len = Math.Min(lookback, HistoryDataSeries.Count - 1);
+            // Count caps the scan at the number of loaded bars when lookback is larger.
+            int len = Math.Min(lookback, HistoryDataSeries.Count);
             for (int i = 0; i < len; ++i)
             {
                 highestVol = GetVolume(i) > highestVol ? GetVolume(i) : highestVol;
