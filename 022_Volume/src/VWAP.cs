@@ -10,7 +10,7 @@ using Runtime.Script;
 namespace Volume
 {
 	/// <summary>
-	/// Plots VWAP from daily bars requested separately from the chart. Typical price times volume
+	/// Plots VWAP from minute bars requested separately from the chart. Typical price times volume
 	/// is accumulated within a cycle of DaysCount days, limited to a daily time window.
 	/// </summary>
 	public class VWAP : IndicatorBuilder
@@ -57,9 +57,9 @@ namespace Volume
 			if (calculator.IsValidTimeFrame(hr))
 			{
 				HistoricalDataManager.OnLoaded += OnLoaded;
-				// Daily bars for the chart's instrument and data type feed the calculation
+				// Minute bars for the chart's instrument and data type feed the calculation
 				// whatever the chart's own period is.
-				vwapHistoricalRequest = new TimeHistoricalRequest(hr.Instrument, hr.DataType, Period.Day, 1);
+				vwapHistoricalRequest = new TimeHistoricalRequest(hr.Instrument, hr.DataType, Period.Minute, 1);
 			}
 			else
 			{
@@ -69,6 +69,9 @@ namespace Volume
 
 		private void OnLoaded(HistoricalData historicalData)
 		{
+			var barData = historicalData as BarData;
+			if (vwapHistoryStatus != VWAPHistoryStatus.Loading || barData == null)
+				return;
 			ProcessVWAPHistory(historicalData);
 		}
 
@@ -125,7 +128,7 @@ namespace Volume
 						: barData.GetTicks(i);
 					double priceBar = barData.GetValue(PriceType.Typical, i);
 					DateTime dateTimeBarUtc = historicalData.GetTimeUtc(i);
-					// Daily bars with no matching chart bar are skipped. The rest are written at
+					// Minute bars with no matching chart bar are skipped. The rest are written at
 					// the chart offset that was found.
 					int localOffset = HistoryDataSeries.FindInterval(dateTimeBarUtc);
 					if (localOffset != -1)
