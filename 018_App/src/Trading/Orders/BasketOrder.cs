@@ -1022,8 +1022,7 @@ namespace Trading.Orders
                 xmlElement.SetAttribute("Operation", Side.ToString());
                 xmlElement.SetAttribute("Type", OrderType.ToString());
                 xmlElement.SetAttribute("Quantity", Quantity.ToString());
-                // A null CashQty writes an empty string. FromXml still passes that empty text to
-                // Utils.ParseDouble.
+                // A null CashQty writes an empty string, which FromXml reads back as null.
                 xmlElement.SetAttribute("CashQty", CashQty.ToString());
                 xmlElement.SetAttribute("TIF", TimeInForce.ToString());
                 xmlElement.SetAttribute("Account", AccountName.ToString());
@@ -1231,7 +1230,7 @@ namespace Trading.Orders
                     // (CashQty, CareComment, advanced parameters) are skipped.
                     basketOrder.Leverage = short.Parse(xml.Attributes["Leverage"].Value);
                 }
-                if (xml.Attributes["CashQty"] != null)
+                if (xml.Attributes["CashQty"] != null && !string.IsNullOrEmpty(xml.Attributes["CashQty"].Value))
                 {
                     basketOrder.CashQty = Utils.ParseDouble(xml.Attributes["CashQty"].Value);
                 }
