@@ -42,5 +42,20 @@ namespace Tests.Core018
             Assert.Equal("_TECHNICALREPORTKEY_Trades Report", trades.Key);
             Assert.Equal("Trades Report", trades.KeyForServer);
         }
+
+        /// <summary>
+        /// A pick list that closes in its first value still lets the parameters after it be read.
+        /// </summary>
+        [Fact]
+        public void PickListClosedInItsFirstValueKeepsTheParametersAfterIt()
+        {
+            DataCache2 cache = new DataCache2(new QuoteCache());
+            Property(cache, "_REPORTKEY_Fees Report", "8");
+            Property(cache, "_REPORTDETAILS_Fees Report", "[Account=3(1:All)],[Date From=2]");
+
+            AllowedReport fees = cache.ReportCache.GetAllowedReport("_REPORTKEY_Fees Report");
+            Assert.Equal(new[] { "Account", "Date From" }, fees.ReportParams.Select(p => p.Name));
+            Assert.Equal(new object[] { 1 }, fees.ReportParams[0].ListValues.Select(v => v.value));
+        }
     }
 }
