@@ -99,6 +99,31 @@ namespace Tests.Core018
             }
         }
 
+        /// <summary>
+        /// A position the server reports for a working order that it fills takes that opening order
+        /// out of the order book.
+        /// </summary>
+        [Fact]
+        public void PositionOfAFilledOrderTakesTheOrderOutOfTheBook()
+        {
+            DataCache2 cache = Connect();
+            try
+            {
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                positions.AddOpenOrder(new com.TalnoNor.Trading.message.OpenOrderMessage { OrderNumber = "9001", Account = account.AccountId, TradableId = "1001", RouteID = 1, OrderType = 10030, Quantity = 2, Price = 1.05, BuySell = Buy, UTCDateTime = DateTime.UtcNow });
+                Assert.NotNull(positions.FindOrder("9001"));
+
+                positions.AddPosition(new com.TalnoNor.Trading.message.PositionMessage { PositionId = "9002", OpenOrderId = "9001", Account = account.AccountId, TradableId = "1001", RouteId = 1, OperationType = Buy, Amount = 2, OpenPrice = 1.05, OpenTime = DateTime.UtcNow, CloseTime = DateTime.MinValue, OpenCrossPrice = 1 });
+
+                Assert.Null(positions.FindOrder("9001"));
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         internal const int Buy = 10000;
         internal const int Sell = 10001;
 
