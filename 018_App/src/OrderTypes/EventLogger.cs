@@ -234,7 +234,7 @@ namespace OrderTypes
                     }
                     else if (row[0] == RouteIdKey)
                     {
-                        int.TryParse(row[1], out routeId);
+                        routeId = int.TryParse(row[1], out var parsedRouteId) ? parsedRouteId : -1;
                     }
                 }
             }
@@ -521,10 +521,10 @@ namespace OrderTypes
                 }
                 else
                 {
-                    header = TranslateLeading(header, "AdditionalProperty.Can't close entry", "AdditionalProperty.Can't close entry", "");
+                    header = TranslateInner(header, "AdditionalProperty.Can't close entry", "AdditionalProperty.Can't close entry", "AdditionalProperty.Can't close entry".Length);
                     header = TranslateTrailing(header, "AdditionalProperty.no such position, no such order.");
                     header = TranslateLeading(header, "AdditionalProperty.Market price", "AdditionalProperty.Market price", " ");
-                    header = TranslateInner(header, "AdditionalProperty.is out of range", "AdditionalProperty.is out of range", 15);
+                    header = TranslateInner(header, "AdditionalProperty.is out of range", "AdditionalProperty.is out of range", "AdditionalProperty.is out of range".Length);
                     header = TranslateLeading(header, "AdditionalProperty.Remove SL for", "AdditionalProperty.Remove SL for", "");
                     header = TranslateInner(header, "because wrong price for Stop limit order", "AdditionalProperty.because wrong price for Stop limit order", 40);
                     header = TranslateLeading(header, "AdditionalProperty.Not enoght margin to create Order", "AdditionalProperty.Not enoght margin to create Order", "");

@@ -235,8 +235,8 @@ namespace Trading.Orders
                 }
                 else if (dRow[0] == RouteIdKey)
                 {
-                    // A failed parse sets rouId to 0, not -1, so a lookup with route 0 still runs.
-                    int.TryParse(dRow[1], out rouId);
+                    // A failed parse resets rouId to -1, so no lookup runs.
+                    rouId = int.TryParse(dRow[1], out var parsedRouId) ? parsedRouId : -1;
                 }
             }
 
@@ -566,10 +566,10 @@ namespace Trading.Orders
                     if (header.StartsWith("AdditionalProperty.Can't close entry")
                         && bq.Localizer.aaqr("AdditionalProperty.Can't close entry"))
                     {
-                        // TrimStart and TrimEnd strip any of the phrase's characters, not the
+                        // The TrimEnd call below strips any of the phrase's characters, not the
                         // exact phrase, so neighbouring characters that occur in the phrase are
                         // also removed.
-                        header = bq.Localizer.aaqt("AdditionalProperty.Can't close entry") + header.TrimStart("AdditionalProperty.Can't close entry".ToCharArray());
+                        header = bq.Localizer.aaqt("AdditionalProperty.Can't close entry") + header.Substring("AdditionalProperty.Can't close entry".Length);
                     }
 
                     if (header.EndsWith("AdditionalProperty.no such position, no such order.")
@@ -585,11 +585,11 @@ namespace Trading.Orders
 
                     if (header.Contains("AdditionalProperty.is out of range") && bq.Localizer.aaqr("AdditionalProperty.is out of range"))
                     {
-                        // The skip counts 15, 41, 3, 5 and 21 are shorter than the full marker
+                        // The skip counts 41, 3, 5 and 21 below are shorter than the full marker
                         // strings, so part of the original marker text remains after the
                         // translation.
                         header = header.Substring(0, header.IndexOf("AdditionalProperty.is out of range")) +
-                                 bq.Localizer.aaqt("AdditionalProperty.is out of range") + header.Substring(header.IndexOf("AdditionalProperty.is out of range") + 15);
+                                 bq.Localizer.aaqt("AdditionalProperty.is out of range") + header.Substring(header.IndexOf("AdditionalProperty.is out of range") + "AdditionalProperty.is out of range".Length);
                     }
 
                     if (header.StartsWith("AdditionalProperty.Remove SL for") && bq.Localizer.aaqr("AdditionalProperty.Remove SL for"))
