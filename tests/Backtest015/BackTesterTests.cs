@@ -88,6 +88,24 @@ namespace Tests.Backtest015
             }
         }
 
+        /// <summary>An instrument made on the tester's route keeps its name, with the route after it.</summary>
+        [Fact]
+        public void TesterRouteInstrumentKeepsItsName()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            try
+            {
+                DataCache2 live = TradeApplication.Instance.TradeManager.DCache;
+                var message = new com.TalnoNor.Trading.message.InstrumentMessage { Name = "EURUSD", Precision = 5, PointSize = 0.00001, LotSize = 1, InstrType = LorbeVik.Cache.Instruments.InstrumentTypeEnum.FOREX };
+                var instrument = new Trading.Orders.CachedInstrument(live.QuoteController, live, message, "1001", -200);
+                Assert.Equal("EURUSD:TESTER", instrument.FullName);
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>
         /// The tester's login (the simulated account of its TESTER data cache) leaves the terminal's session on the
         /// terminal's account: the rights read through it, such as the script builder's by which the scripts lookup lists
