@@ -70,6 +70,7 @@ namespace OrderEditing
 
         private bool updatingPrice = false;
         private bool spreadApplied = false;
+        private readonly object syncRoot = new object();
         protected com.TalnoNor.Trading.cache.ProductType productType;
 
         public virtual com.TalnoNor.Trading.cache.ProductType ProductType
@@ -285,16 +286,19 @@ namespace OrderEditing
 
         public void Recalculate(bool raiseEvent = true, bool byQuote = false, bool updateStopLimitInsteadStop = false)
         {
-            if (updateStopLimitInsteadStop)
+            lock (syncRoot)
             {
-                UpdatePendingStopOrder();
-            }
-            UpdateApplySpread(orderType);
-            UpdatePrice();
-            UpdateValuation();
-            if (raiseEvent && Cache != null)
-            {
-                Cache.aqqh(this, byQuote);
+                if (updateStopLimitInsteadStop)
+                {
+                    UpdatePendingStopOrder();
+                }
+                UpdateApplySpread(orderType);
+                UpdatePrice();
+                UpdateValuation();
+                if (raiseEvent && Cache != null)
+                {
+                    Cache.aqqh(this, byQuote);
+                }
             }
         }
 
@@ -393,16 +397,19 @@ namespace OrderEditing
             IsAnalysisEnabled = true;
             Task.Factory.StartNew(() => 
             {
-                var optionTicker1 = optionTrader.ayxc;
-                instrument = optionTicker1;
-                UpdateValuation();
-                ResolveRealInstrument();
-
-                if (amount != 0)
+                lock (syncRoot)
                 {
-                    SubscribeQuotes();
+                    var optionTicker1 = optionTrader.ayxc;
+                    instrument = optionTicker1;
+                    UpdateValuation();
+                    ResolveRealInstrument();
+
+                    if (amount != 0)
+                    {
+                        SubscribeQuotes();
+                    }
+                    Recalculate(raiseEvent: false);
                 }
-                Recalculate(raiseEvent: false);
             }); 
         }
 
@@ -773,6 +780,7 @@ namespace OrderEditing
                     StopLossTicks = TakeProfitTicks = StopLossPrice = TakeProfitPrice = StopLimitPrice = StopLimitTicks = double.NaN;
                 }
                 orderType = value;
+                PendingOrderType = null;
                 // Recalculate runs with the pending-stop update so that 10073 and 10076 are
                 // rewritten before pricing.
                 Recalculate(updateStopLimitInsteadStop: true);
@@ -1024,8 +1032,10 @@ namespace OrderEditing
 
         private void UpdatePendingStopOrder()
         {
-            // Both pending values are cleared first, so an order type without a case leaves no
-            // stale pending order behind.
+            // A type rewritten before is set back to 10073, then both pending values are cleared,
+            // so an order type without a case leaves no stale pending order behind.
+            if (orderType == 10033 && PendingOrderType == 10073)
+                orderType = 10073;
             PendingOrderType = null; PendingStopOrder = null;
             if (com.TalnoNor.Trading.util.Utils.aazl)
             {

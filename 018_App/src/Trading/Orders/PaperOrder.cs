@@ -43,6 +43,8 @@ namespace Trading.Orders
         /// </summary>
         private bool _updatingPrice = false;
 
+        private readonly object _syncRoot = new object();
+
         #region BOG 31 Order On Quote
 
         private bool _usesSpread;
@@ -482,6 +484,7 @@ namespace Trading.Orders
             set
             {
                 _orderType = value;
+                OriginalOrderType = null;
                 ApplyChanges(true, false, true);
             }
         }
@@ -767,14 +770,17 @@ namespace Trading.Orders
             // first constructor. The subscription then uses the freshly resolved instrument.
             Task.Factory.StartNew(() =>
             {
-                var defTicker = optionTrader.ayto;
-                _instrument = defTicker;
-                RefreshDerivedValues();
-                ResolveRealInstrument();
-                if (amount != 0)
-                    SubscribeToQuotes();
+                lock (_syncRoot)
+                {
+                    var defTicker = optionTrader.ayto;
+                    _instrument = defTicker;
+                    RefreshDerivedValues();
+                    ResolveRealInstrument();
+                    if (amount != 0)
+                        SubscribeToQuotes();
 
-            ApplyChanges(false);
+                    ApplyChanges(false);
+                }
             });
         }
 
@@ -865,21 +871,26 @@ namespace Trading.Orders
         /// </summary>
         public void ApplyChanges(bool raiseEvent = true, bool byQuote = false, bool updateStopLimitInsteadStop = false)
         {
-            if (updateStopLimitInsteadStop)
-                UpdateOrderTypeConversion();
-            UpdateUsesSpread(_orderType);
-            UpdatePriceFromQuote();
-            RefreshDerivedValues();
-            if (raiseEvent) PositionCache?.RaisePaperUpdated(this,byQuote);
+            lock (_syncRoot)
+            {
+                if (updateStopLimitInsteadStop)
+                    UpdateOrderTypeConversion();
+                UpdateUsesSpread(_orderType);
+                UpdatePriceFromQuote();
+                RefreshDerivedValues();
+                if (raiseEvent) PositionCache?.RaisePaperUpdated(this,byQuote);
+            }
         }
 
         /// <summary>
         /// When the flag is on, order type 10073 is rewritten as 10033 and the original type is
-        /// kept. Type 10076 keeps its type but gets a follow-up template. Both results are cleared
-        /// first, so leaving those types drops them.
+        /// kept. Type 10076 keeps its type but gets a follow-up template. A type converted before
+        /// is set back to 10073 and both results are cleared first, so leaving those types drops them.
         /// </summary>
         private void UpdateOrderTypeConversion()
         {
+            if (_orderType == 10033 && OriginalOrderType == 10073)
+                _orderType = 10073;
             OriginalOrderType = null;
             ModifiedOrder = null;
             if (Utils.useStopLimitInsteadStop)
