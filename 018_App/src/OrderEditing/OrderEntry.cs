@@ -131,11 +131,11 @@ namespace OrderEditing
                                                                                  instrument, acc, Operation, (decimal)price, true, true)
                                         : price;
 
-            // NaN becomes 0 because the stop price is converted to decimal, and a NaN-to-decimal
-            // cast throws.
-            StopPrice = !double.IsNaN(StopPrice) ? StopPrice : 0d;
+            // NaN becomes 0 in a local copy because the stop price is converted to decimal, and a
+            // NaN-to-decimal cast throws; the StopPrice property keeps its value.
+            double stopPrice = !double.IsNaN(StopPrice) ? StopPrice : 0d;
 
-            double advSql = (double)Utils.abfu(null, OrderType, Operation == SideBuy, comissionMult, marginMult, (decimal)priceComission, (decimal)StopPrice);
+            double advSql = (double)Utils.abfu(null, OrderType, Operation == SideBuy, comissionMult, marginMult, (decimal)priceComission, (decimal)stopPrice);
 
             SortedDictionary<OrderConfirmationParameter, string> commissionParams = cvr.appr(new hs
             {
@@ -145,7 +145,7 @@ namespace OrderEditing
                 audn=Operation,
                 audo=advSql,
                 audp=OrderType,
-                audq=StopPrice,
+                audq=stopPrice,
                 audr=ProductType
             }, Operation == SideBuy, acc.assetBalanceDefault);
 
@@ -1028,7 +1028,7 @@ namespace OrderEditing
             int clientSeed = -1;
             if( submitOrderParameters.IsGroupOrder )
             {
-                clientSeed = new Random( Utils.aytq.Millisecond ).Next();
+                clientSeed = new Random().Next();
             }
 
             for( int i = 0 ; i < accounts.Count ; i++ )
@@ -1184,7 +1184,7 @@ namespace OrderEditing
 
             List< ab.bvi > orderParamsCollection = new List< ab.bvi >();
 
-            var random = new Random(Utils.aytq.Millisecond);
+            var random = new Random();
             int clientSeed = random.Next();
 
             for( int i = 0 ; i < orderDataInfoList.Count ; i++ )

@@ -1308,7 +1308,7 @@ namespace OrderTypes
 			if (isIndex)
 			{
 				// MAM
-				expressID = new Random(Utils.ServerTime.Millisecond).Next();
+				expressID = new Random().Next();
 			}
 
 			//формируем сам ордер и отправляем его на выставление
@@ -1464,9 +1464,8 @@ namespace OrderTypes
 			}
 
 			var ons = new List<OrderRequestMessage>();
-			// One shared express id is used for the whole list. The seed limits it to 1000
-			// possible values, as in Submit.
-			int expressID = new Random(Utils.ServerTime.Millisecond).Next();
+			// One shared express id is used for the whole list.
+			int expressID = new Random().Next();
 
 			for (int i = 0; i < orderDataInfoList.Count; i++)
 			{

@@ -117,11 +117,11 @@ namespace Trading.Orders
             // Price and Side instead of Price itself.
             double nOffset = OrderType != 10034 ? Price : (double)Utils.abhk(instrument, account, Side, (decimal)Price, true, true);
 
-            // This assignment changes the StopPrice property itself, not a local copy, so building
-            // the confirmation turns a NaN stop price into 0.0 for all later steps.
-            StopPrice = !double.IsNaN(StopPrice) ? StopPrice : 0.0;
+            // A NaN stop price is turned into 0.0 in a local copy only, so the StopPrice property
+            // keeps its value for later steps.
+            double stopPrice = !double.IsNaN(StopPrice) ? StopPrice : 0.0;
             nOffset = !double.IsNaN(nOffset) ? nOffset : 0.0;
-            double volumecel = (double)Utils.abmg(null, OrderType, Side == 10000, tick, spread, (decimal)nOffset, (decimal)StopPrice);
+            double volumecel = (double)Utils.abmg(null, OrderType, Side == 10000, tick, spread, (decimal)nOffset, (decimal)stopPrice);
             var submitPrices = new List<ConfirmationRow>();
             // Order type 10076 is shown as two linked legs. Each leg's type and side come from
             // Conditions when set, otherwise the defaults 10030 and 10073 and the order side.
@@ -130,7 +130,7 @@ namespace Trading.Orders
                 var m_lStopOrderType = Conditions?.FourthIndex ?? 10030;
                 var m_lStopLimitOrderType = Conditions?.ThirdIndex ?? 10073;
                 var m_dStopOrderPrice = Price;
-                var m_dStopLimitOrderPrice = StopPrice;
+                var m_dStopLimitOrderPrice = stopPrice;
                 double? m_dStopOrderTrigger = null;
                 double? m_dStopLimitOrderTrigger = null;
                 var m_lOperation = Side;
@@ -147,7 +147,7 @@ namespace Trading.Orders
             }
             else
             {
-                submitPrices.Add(GetParamsForOrderConfirmation(OrderType, true, volumecel, StopPrice, Side, instrument, account));
+                submitPrices.Add(GetParamsForOrderConfirmation(OrderType, true, volumecel, stopPrice, Side, instrument, account));
             }
 
             return OrderConfirmationBuilder.BuildConfirmations(submitPrices);
@@ -889,10 +889,8 @@ namespace Trading.Orders
             int pOrderCIDToStart = -1;
             if (submitOrderParameters.IsGrouped)
             {
-                // One random client-id start is shared by every request in this batch; seeded from
-                // the current millisecond, so two batches in the same millisecond get the same
-                // value.
-                pOrderCIDToStart = new Random(Utils.ayqh.Millisecond).Next();
+                // One random client-id start is shared by every request in this batch.
+                pOrderCIDToStart = new Random().Next();
             }
             for (int ntac = 0; ntac < vector.Count; ntac++)
             {
@@ -1005,7 +1003,7 @@ namespace Trading.Orders
 
             var orderParametersTableList = new List<CreateRequest>();
             // Unlike PrepareOrders, this always gives the whole list one client-id start.
-            var pOrderCIDToStart = new Random(Utils.ayqh.Millisecond).Next();
+            var pOrderCIDToStart = new Random().Next();
             for (int i = 0; i < orderDataInfoList.Count; ++i)
             {
                 var confirmParam = orderDataInfoList[i];
