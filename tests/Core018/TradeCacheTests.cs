@@ -44,5 +44,18 @@ namespace Tests.Core018
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// A trade message with no open cross price (zero, as for ordinary trades) still builds the
+        /// trade execution, with the commission as sent; a cross price divides it.
+        /// </summary>
+        [Fact]
+        public void TradeWithZeroCrossPriceKeepsItsCommission()
+        {
+            var message = new com.TalnoNor.Trading.message.TradeMessage { TradeId = "7", AccountId = "1", Comission = 2, OpenCrossPrise = 0 };
+            Assert.Equal(2m, new TradeExecution(null, message).Commission);
+            message.OpenCrossPrise = 2;
+            Assert.Equal(1m, new TradeExecution(null, message).Commission);
+        }
     }
 }
