@@ -36,5 +36,22 @@ namespace Tests.Core018
             Assert.Equal("5 USD", plan.GetCommisionStringFormat("USD", CommissionTypes.PerTrancaction, CommissionOpearationType.CLOSE, 50, entries));
             Assert.Equal("6 USD", plan.GetCommisionStringFormat("USD", CommissionTypes.PerTrancaction, CommissionOpearationType.OPENBUY, 5, entries));
         }
+
+        /// <summary>
+        /// A volume fee with a minimum, set apart for open and for short: the open-short row shows
+        /// the open part plus the short part.
+        /// </summary>
+        [Fact]
+        public void OpenShortVolumeFeeWithMinimumIsTheOpenPartPlusTheShortPart()
+        {
+            RevenueCommissionEntryItem entry = new RevenueCommissionEntryItem();
+            RevenueCommissionItem volume = RevenueCommissionItem.GetItemByType(CommissionTypes.VolumeWithMinPd, entry);
+            volume.CommissionValueItems.Add(Row(CommissionOpearationType.OPEN, 0, -1, 1));
+            volume.CommissionValueItems.Add(Row(CommissionOpearationType.SHORT, 0, -1, 2));
+            entry.CommissionItems.Add(volume);
+            CommissionItem plan = new CommissionItem(entry);
+
+            Assert.Equal("3 %", plan.GetCommisionStringFormat("USD", CommissionTypes.VolumeWithMinPd, CommissionOpearationType.OPENSHORT, 0, plan.Entry));
+        }
     }
 }
