@@ -47,5 +47,20 @@ namespace Tests.Core018
             alert.State = AlertState.NotActive;
             Assert.False(alert.IsAllowedForChart());
         }
+
+        /// <summary>
+        /// A message the user wrote, written back to the default wording, gives way to the default.
+        /// </summary>
+        [Fact]
+        public void WritingTheDefaultWordingOverAnOwnMessageShowsTheDefaultAgain()
+        {
+            InstrumentAlert alert = new InstrumentAlert(1, null);
+            alert.Settings.AlertTypeValue = AlertType.ChangePR;
+            alert.Value = 2;
+            alert.MessageText = "EUR/USD moves";
+            alert.MessageText = alert.DefaultMessage;
+            alert.Value = 3;
+            Assert.Equal(alert.DefaultMessage, alert.MessageText);
+        }
     }
 }
