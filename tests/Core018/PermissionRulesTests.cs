@@ -44,5 +44,27 @@ namespace Tests.Core018
             Assert.Null(rules.GetRuleValue("FUNCTION_IGNORE_TRADE_SESSION_TIME", first));
             Assert.False(rules.isAllowedForUser("FUNCTION_IGNORE_TRADE_SESSION_TIME", user));
         }
+
+        /// <summary>
+        /// A number the server sends with a decimal point reads the same on a machine whose locale
+        /// writes a comma.
+        /// </summary>
+        [Fact]
+        public void DecimalRuleValueReadsTheSameUnderACommaLocale()
+        {
+            DataCache2 cache = new DataCache2(new QuoteCache());
+            Account account = new Account(cache) { AccountId = "101", User = new User("7", 0, "demo", "Demo", 0, cache) };
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                cache.newMessage(this, Rule(ErrorCodeB.Undefined, 0, "VALUE_DAILY_PROFIT_TARGET=1000.5"));
+                Assert.Equal(1000.5, cache.Rules.getRuleDoubleValue("VALUE_DAILY_PROFIT_TARGET", account));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }
