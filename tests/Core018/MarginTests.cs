@@ -107,6 +107,33 @@ namespace Tests.Core018
         }
 
         /// <summary>
+        /// A portfolio's maximal lot under the account's risk plan is the smallest of its legs'.
+        /// </summary>
+        [Fact]
+        public void PortfolioTakesTheMaximalLotOfItsLegs()
+        {
+            DataCache2 cache = PositionTests.Connect(server.Address);
+            try
+            {
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                RiskPlanMessage plan = Plan(73, null, null);
+                plan.PlanItems[0].Item.MaxLot = 5;
+                cache.newMessage(this, plan);
+                cache.newMessage(this, new PropertyMessage { name = "RULE", propertyKind = ErrorCodeB.Account, index = int.Parse(account.AccountId), value = "VALUE_RISK_ID=73" });
+                Assert.True(PositionTests.WaitFor(() => account.RiskPlan != null && account.RiskPlan.Id == 73), "the account did not take its risk plan");
+
+                Trading.Orders.PortfolioInstrument portfolio = Charting.UserSession.Current.Portfolios().CreateInstrument();
+                portfolio.instruments.Add(cache.Instruments.GetInstrumentByTradableRoute("1001", 1));
+                Assert.Equal(5, RiskPlan.GetMaxLot(account, portfolio, ProductType.General));
+                Charting.UserSession.Current.Portfolios().Unregister(portfolio);
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The data cache's periodic recalculation, until the position shows a result (it opens at
         /// the ask and is valued at the bid, so it does at once); the position's profit it used.
         /// </summary>
