@@ -233,6 +233,19 @@ namespace Tests.Scripts014
             Assert.Equal(100, ind.GetValue(0, 0), 9);
         }
 
+        /// <summary>RSI Laguerre with normalization off: its bands follow the input to 0.8/0.5/0.2, where its 0..1 values lie.</summary>
+        [Fact]
+        public void RsiLaguerreBandsFollowNormalizationOff()
+        {
+            var bars = ScriptCompileFixture.Bars(Enumerable.Range(0, 5).Select(i => new double[] { 10, 11, 9, 10, 10 }).ToArray());
+            BuiltInIndicator ind = scripts.Run("021_RSILaguerre/src/RSILaguerre.cs", "RSI_Laguerre.RSILaguerre", bars,
+                Tuple.Create("feLength", (object)1), Tuple.Create("applyFractalsEnergy", (object)false), Tuple.Create("applyNormalization", (object)false));
+            var thresholds = ((IndicatorBuilder)((Indicators.ScriptIndicator)ind.indicator).Script).Thresholds;
+            Assert.Equal(new[] { 0.8, 0.5, 0.2 }, new[] { thresholds["OB"].Level, thresholds["MIDDLE"].Level, thresholds["OS"].Level });
+            // as in RsiLaguerreFiltersAFlatClose, unscaled.
+            Assert.Equal(0.9919 / 1.2649, ind.GetValue(2, 0), 9);
+        }
+
         /// <summary>
         /// Carmine trend recolours a bar above its 17/34/72/144-bar averages as rising (body lines 2/3,
         /// shadows 10/11) and a bar below all four as falling (body 4/5, shadows 6/7), zeroing the rest.
