@@ -334,6 +334,17 @@ namespace Tests.Scripts014
             Assert.Equal(600.0 / 470, ind.GetValue(1, 3), 9);
         }
 
+        /// <summary>Relative volume with HMA 4: the basis is the Hull average of the volume, WMA 2 of (2 * WMA 2 - WMA 4).</summary>
+        [Fact]
+        public void RelativeVolumeHullAverageIsOfTheVolume()
+        {
+            BuiltInIndicator ind = scripts.Run("022_Volume/src/RVOL.cs", "Volume.RVOL", FiveBars(),
+                Tuple.Create("maLength", (object)4), Tuple.Create("maType", scripts.Assemblies["022_Volume/src/RVOL.cs"].GetType("Volume.MAType").GetField("HMA").GetValue(null)));
+            // volumes 100, 150, 120, 200, 90. bar4: WMA 2 = 520/3, WMA 4 = 156, 2 * 520/3 - 156 = 572/3;
+            // bar5: WMA 2 = 380/3, WMA 4 = 135, 355/3; WMA 2 of them: (2 * 355/3 + 572/3) / 3 = 1282/9.
+            Assert.Equal(1282.0 / 9, ind.GetValue(0, 2), 9);
+        }
+
         /// <summary>RVOLBS (length 3): volume over its simple average.</summary>
         [Fact]
         public void RvolbsIsVolumeOverItsAverage()
