@@ -1,49 +1,49 @@
 using System;
-using DataCachingManager = ScriptEngine.ScriptContext;
-using DataVector = TradeHistory.IDoubleVector;
-using IScriptItem = global::Indicators.IScriptItem;
+using System.Collections.Generic;
+using CachingTool = ScriptEngine.ScriptContext;
+using IRuntimeIndicator = global::Indicators.IScriptItem;
 
 namespace TradeApi.Indicators
 {
-	public sealed partial class BuiltInLine
+	/// <summary>
+	/// Exposes each output line of an indicator as a BuiltInLine, in the same order as the
+	/// indicator's data buffers.
+	/// </summary>
+	public sealed class BuiltInLines
 	{
-		private bool useCiCount;
+        private int linesCount;
+        private List<BuiltInLine> lines;
 
-		/// <summary>
-		/// Offset counts back from the newest value; anything outside 0..Count-1 is rethrown as
-		/// ArgumentOutOfRangeException.
-		/// </summary>
-		public double GetValue(int offset = 0)
-		{
-			try
-			{
-				return vector[Count - 1 - offset];
-			}
-			catch (IndexOutOfRangeException)
-			{
-				throw new ArgumentOutOfRangeException("offset", offset, "is out of the range 0..Count");
-			}
-		}
+        public int Count { get { return linesCount; } }
 
-		/// <summary>
-		/// Same as GetValue, so index 0 is the newest value, not the oldest.
-		/// </summary>
-		public double this[int offset]
-		{
-			get { return GetValue(offset); }
-		}
+        public BuiltInLine this[int lineNumber]
+        {
+            get
+            {
+                // Valid indices run from 0 to Count - 1. For example, with 3 lines, index 3
+                // throws.
+                if (lineNumber < 0 || lineNumber >= linesCount)
+                    throw new ArgumentOutOfRangeException("lineNumber", lineNumber, "is out of the range 0..LinesCount");
+                return lines[lineNumber];
+            }
+        }
 
-		internal BuiltInLine(DataVector vector, DataCachingManager cache, 
-			IScriptItem indicator)
-		{
-			this.vector = vector;
-			this.cache = cache;
-			this.indicator = indicator;
-			// Same rule as BuiltInIndicator, so a line and its indicator report the same Count.
-			useCiCount = false;
-		}
+        /// <summary>
+        /// Count is fixed at construction from indicator.Data.Length. Buffers the indicator adds
+        /// later are not picked up.
+        /// </summary>
+        internal BuiltInLines(CachingTool cache, IRuntimeIndicator indicator)
+        {
+            lines = new List<BuiltInLine>();
 
-		private int Count => 
-			useCiCount ? cache.GetCount(indicator.Parent) : indicator.Count;
-	}
+            linesCount = indicator.Data.Length;
+
+            // One BuiltInLine per data buffer, sharing the same cache and indicator, so that index
+            // i maps to Data[i].
+            for(int i = 0; i < linesCount; ++i)
+            {
+                lines.Add(new BuiltInLine(indicator.Data[i], cache, indicator));
+            }
+        }
+    }
 }
