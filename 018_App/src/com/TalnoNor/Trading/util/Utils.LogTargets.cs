@@ -8,7 +8,7 @@ using QuoteField = Trading.Orders.QuoteField;
 namespace com.TalnoNor.Trading.util
 {
     /// <summary>
-    /// Where the log of Utils.6.cs hands on: exceptions to the error file (ErrorLogger), lines for
+    /// Where the log of Utils.Log.cs hands on: exceptions to the error file (ErrorLogger), lines for
     /// the user to the event log (EventLogger), error texts to a message box (MessageBoxes).
     /// </summary>
     public partial class Utils

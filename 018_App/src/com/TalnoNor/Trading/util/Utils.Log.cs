@@ -9,7 +9,7 @@ namespace com.TalnoNor.Trading.util
     /// <summary>
     /// The program's diagnostic log and clock. Lines go to a daily file in AppConfig.AppDataLogsFolder
     /// (the user's event log lives in AppConfig.LogsFolder and is kept by EventLogger); exceptions also
-    /// go to ErrorLogger's error file, events shown to the user to EventLogger (Utils.7.cs). The
+    /// go to ErrorLogger's error file, events shown to the user to EventLogger (Utils.LogTargets.cs). The
     /// callers reach one and the same logger under many names.
     /// </summary>
     public partial class Utils
@@ -32,7 +32,7 @@ namespace com.TalnoNor.Trading.util
         }
 
         /// <summary>
-        /// The program's log folder: AppConfig.AppDataLogsFolder (Utils.10.cs), else "logs" in the
+        /// The program's log folder: AppConfig.AppDataLogsFolder (Utils.Paths.cs), else "logs" in the
         /// temporary folder.
         /// </summary>
         public static string LogsFolder
@@ -103,17 +103,17 @@ namespace com.TalnoNor.Trading.util
         }
 
         /// <summary>
-        /// Hands a logged exception on to the error file (Utils.7.cs).
+        /// Hands a logged exception on to the error file (Utils.LogTargets.cs).
         /// </summary>
         static partial void OnExceptionLogged(bool critical, Exception e, string comment);
 
         /// <summary>
-        /// Hands a line the user is to see on to the event log (Utils.7.cs).
+        /// Hands a line the user is to see on to the event log (Utils.LogTargets.cs).
         /// </summary>
         static partial void OnEventLogged(string source, string message, QuoteField2 type, QuoteField src);
 
         /// <summary>
-        /// Shows an error text to the user (Utils.7.cs).
+        /// Shows an error text to the user (Utils.LogTargets.cs).
         /// </summary>
         static partial void OnErrorShown(string text);
 
