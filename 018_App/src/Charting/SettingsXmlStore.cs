@@ -151,7 +151,7 @@ namespace Charting
 		}
 
 		/// <summary>
-		/// A settings file the program wrote encrypted, back to its XML (SettingsXmlStore.2.cs).
+		/// A settings file the program wrote encrypted, back to its XML (SettingsXmlStore.Encryption.cs).
 		/// </summary>
 		static partial void Decrypt(ref string text);
 

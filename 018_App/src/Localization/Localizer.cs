@@ -61,7 +61,7 @@ namespace Localization
 
 		/// <summary>
 		/// Switches the texts to the language, and reloads the texts the program keeps ready-made
-		/// (order statuses, sides, rejection reasons: Localizer.2.cs).
+		/// (order statuses, sides, rejection reasons: Localizer.LanguageChanged.cs).
 		/// </summary>
 		public static void SetLanguage(string language)
 		{
