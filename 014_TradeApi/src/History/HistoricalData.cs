@@ -115,16 +115,13 @@ namespace TradeApi.History
 
         private List<int> GetHighestLowest(PriceType type, Interval interval, HL hl)
         {
-            var cashI = cashItem;
             // When either end of the interval is not found, an empty list is returned.
-            int fromIndex = cashI.FindIntervalBE(interval.FromUtc.Ticks);
+            int fromIndex = cashItem.FindIntervalBE(interval.FromUtc.Ticks);
             if (fromIndex < 0)
             {
                 return new List<int>();
             }
-            var cashI2 = cashItem;
-            var toUtc = interval.ToUtc;
-            int toIndex = cashI2.FindIntervalBE(toUtc.Ticks);
+            int toIndex = cashItem.FindIntervalBE(interval.ToUtc.Ticks);
             if (toIndex < 0)
             {
                 return new List<int>();

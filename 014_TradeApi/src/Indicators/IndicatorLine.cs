@@ -44,10 +44,9 @@ namespace TradeApi.Indicators
             }
             set
             {
-                int tmp = value.ToArgb();
                 // The colour is stored as a decimal ARGB string, which is what the getter parses
                 // back.
-                indicator.setValue("Color", lineIndex + 1, tmp.ToString());
+                indicator.setValue("Color", lineIndex + 1, value.ToArgb().ToString());
             }
         }
 

@@ -45,11 +45,9 @@ namespace TradeApi.Indicators
             if (data.instrument == null)
                 throw new ArgumentNullException("data.instrument");
 
-            IRuntimeIndicator indicator = null;
-
             // The indicator reads the bars of the data's own series (custom and function-based
             // data included).
-            indicator = _script.ScriptCache.Indicator?.CreateIndicatorInstance(IndicatorClass, data.CashItem, parameters);
+            IRuntimeIndicator indicator = _script.ScriptCache.Indicator?.CreateIndicatorInstance(IndicatorClass, data.CashItem, parameters);
 
             // A null result means the class was not found or the parameters were rejected. It is
             // reported as null, not as an exception.

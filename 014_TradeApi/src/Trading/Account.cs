@@ -73,8 +73,7 @@ namespace TradeApi.Trading
         {
             // This defers to operator ==, so equality is identity of the wrapped account, not a
             // match on Id or Name.
-            var equals = obj is Account account && account == this;
-            return equals;
+            return obj is Account account && account == this;
         }
 
         /// <summary>

@@ -49,7 +49,6 @@ namespace TradeApi.UnitTest
             // History is loaded into the watcher before the indicator is created on it.
             mktDataDataWatcher.Reload(mktDataBaseIntervalCol, 0);
             // ------------------------------------------------------Create static indicator
-            IndicatorBuilder tmp = inputIndicator;
             if (inputIndicator == null)
             {
                 throw new ArgumentException("invalid indicator");
@@ -65,7 +64,7 @@ namespace TradeApi.UnitTest
 
             // The indicator is built as the program builds one from a script (its settings from
             // the script's own description), then set on the instrument, time frame and series.
-            ScriptIndicator staticChart = ScriptIndicator.FromScript((ICSharpScript)tmp);
+            ScriptIndicator staticChart = ScriptIndicator.FromScript((ICSharpScript)inputIndicator);
 
             if (staticChart == null)
                 throw new InvalidOperationException("Can't create indicator");
@@ -121,9 +120,7 @@ namespace TradeApi.UnitTest
         {
             // The period goes in as the first argument and the data type enum is passed as its int
             // value.
-            var className = request.GetPeriod();
-            var mainConnection = (int)request.DataType;
-            return new MktDataTimeFrameInfo(className, mainConnection, request.GetChartDataType(), request.GetAdditionalData());
+            return new MktDataTimeFrameInfo(request.GetPeriod(), (int)request.DataType, request.GetChartDataType(), request.GetAdditionalData());
         }
 
         /// <summary>
