@@ -120,9 +120,8 @@ namespace TradeApi.ToolBelt
         {
             get
             {
-                // Counts only active positions whose type code is 10000, taken from the statistics
-                // source.
-                return GetPositions().Count(l => l.Operation == 10000);
+                // Counts only active positions on the buy side, taken from the statistics source.
+                return GetPositions().Count(l => l.Operation == (int)Trading.PositionSide.Buy);
             }
         }
 
@@ -133,8 +132,8 @@ namespace TradeApi.ToolBelt
         {
             get
             {
-                // Counts only active positions whose type code is 10001.
-                return GetPositions().Count(l => l.Operation == 10001);
+                // Counts only active positions on the sell side.
+                return GetPositions().Count(l => l.Operation == (int)Trading.PositionSide.Sell);
             }
         }
 
