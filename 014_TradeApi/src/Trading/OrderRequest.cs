@@ -126,7 +126,7 @@ namespace TradeApi.Trading
 				return false;
 			}
 
-			//DEV -699 code, convert quantity to be multiple of instrument ALot
+			// Convert quantity to be multiple of instrument ALot
 			var internalInstrument = Instrument != null ? Instrument.InternalInstrument : null;
 			var account = script.ScriptCache.GetAccount();
 			// A double-to-decimal cast keeps at most 15 significant digits, so binary noise is
