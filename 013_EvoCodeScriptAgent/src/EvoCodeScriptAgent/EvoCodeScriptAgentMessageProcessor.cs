@@ -19,9 +19,7 @@ namespace EvoCodeScriptAgent
         protected override void OnProcess(com.TalnoNor.Trading.EvoCodeScriptAgentMessage message)
         {
             base.OnProcess(message);
-            // The cast repeats the parameter's declared type, so the null check below only catches
-            // a null message.
-            var inputMsg = message as com.TalnoNor.Trading.EvoCodeScriptAgentMessage;
+            var inputMsg = message;
             if (inputMsg == null) return;
 
             string uid = null;
