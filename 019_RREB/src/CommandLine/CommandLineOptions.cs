@@ -19,7 +19,7 @@ namespace CommandLine
         public void ParseArgs(string[] args)
         {
             if (args == null || args.Length == 0) return;
-            string argValue = args[0].ToString();
+            string argValue = args[0];
             if (argValue == DetectionArg)
             {
                 DetectionRequested = true;
