@@ -125,8 +125,7 @@ namespace Launcher
                 {
                     List<string> list = new List<string>();
                     List<KeyValuePair<Utils.ArgumentKind, string>> list2 = new List<KeyValuePair<Utils.ArgumentKind, string>>();
-                    List<KeyValuePair<Utils.ArgumentKind, string>> list3 = Utils.ParseArguments(args);
-                    foreach (KeyValuePair<Utils.ArgumentKind, string> item in list3)
+                    foreach (KeyValuePair<Utils.ArgumentKind, string> item in Utils.ParseArguments(args))
                     {
                         if (item.Key == Utils.ArgumentKind.FilePath)
                         {
