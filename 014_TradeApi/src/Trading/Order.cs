@@ -117,7 +117,7 @@ namespace TradeApi.Trading
                 // An empty id and "-1" both mean the order is bound to nothing.
                 if (string.IsNullOrEmpty(order.GetBindToId()) || order.GetBindToId() == "-1")
                     return null;
-                else if (parentOrder?.ID?.ToString() == order.GetBindToId())
+                else if (parentOrder?.ID == order.GetBindToId())
                     return parentOrder;
                 else
                 {
