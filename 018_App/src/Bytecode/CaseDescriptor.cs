@@ -9,7 +9,7 @@ namespace Bytecode
 	{
 		private string key;
 		private object value;
-		private awj caseType;
+		private CaseKind caseType;
 		private Runtime.Shared.ScriptDataTypes dataType;
 		public string Key
 		{
@@ -29,7 +29,7 @@ namespace Bytecode
 				return this.value;
 			}
 		}
-		public awj CaseType
+		public CaseKind CaseType
 		{
 			get
 			{
@@ -43,7 +43,7 @@ namespace Bytecode
 				return this.dataType;
 			}
 		}
-		public CaseDescriptor(awj caseType, Runtime.Shared.ScriptDataTypes dataType, string key, object value)
+		public CaseDescriptor(CaseKind caseType, Runtime.Shared.ScriptDataTypes dataType, string key, object value)
 		{
 			this.caseType = caseType;
 			this.key = key;
@@ -64,7 +64,7 @@ namespace Bytecode
 			xmlElement.Attributes.Append(ScriptUtilities.CreateAttribute("dataType", this.dataType));
 			// A constant case writes its value; any other case writes its key, so only one of the
 			// two survives in the XML.
-			xmlElement.Attributes.Append(ScriptUtilities.CreateAttribute("value", (this.caseType == awj.Constant) ? this.value : this.key));
+			xmlElement.Attributes.Append(ScriptUtilities.CreateAttribute("value", (this.caseType == CaseKind.Constant) ? this.value : this.key));
 			return xmlElement;
 		}
 	}

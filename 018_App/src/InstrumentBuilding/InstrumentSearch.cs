@@ -553,7 +553,7 @@ namespace InstrumentBuilding
             var result = new List<IInstrument>();
             if (res != null && res.Instruments != null)
             {
-                result = BuildInstruments(res.Instruments, CancellationToken.None, true, false, bmx.MODE_LOOK_FOR_OUTRIGHT).ToList();
+                result = BuildInstruments(res.Instruments, CancellationToken.None, true, false, InstrumentLookupMode.MODE_LOOK_FOR_OUTRIGHT).ToList();
 
                 SelectExchanges(res);
             }
@@ -619,7 +619,7 @@ namespace InstrumentBuilding
             List<IInstrument> result = new List<IInstrument>();
             if (res != null && res.Instruments != null)
             {
-                result = BuildInstruments(res.Instruments, cancellationToken, generateStrikes, OptionMasterLookupMode, bmx.MODE_LOOK_FOR_OUTRIGHT);
+                result = BuildInstruments(res.Instruments, cancellationToken, generateStrikes, OptionMasterLookupMode, InstrumentLookupMode.MODE_LOOK_FOR_OUTRIGHT);
             }
 
             if (callback != null)
@@ -630,7 +630,7 @@ namespace InstrumentBuilding
             return result;
         }
 
-        public List<IInstrument> BuildInstruments(List<InstrumentInfo> nfiiList, CancellationToken cancellationToken, bool generateStrikes = true, bool OptionMasterLookupMode = false, bmx lookupMode = bmx.MODE_LOOK_FOR_OUTRIGHT)
+        public List<IInstrument> BuildInstruments(List<InstrumentInfo> nfiiList, CancellationToken cancellationToken, bool generateStrikes = true, bool OptionMasterLookupMode = false, InstrumentLookupMode lookupMode = InstrumentLookupMode.MODE_LOOK_FOR_OUTRIGHT)
         {
             var result = new List<IInstrument>();
             foreach (var nfi in nfiiList)

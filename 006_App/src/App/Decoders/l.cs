@@ -746,7 +746,7 @@ namespace App.Decoders
 			textMessage.Pin = source.Severity.ToString();
 			textMessage.TargetPin = source.Channel.ToString();
 			textMessage.Text = source.Title;
-			textMessage.MessageType = (com.TalnoNor.Trading.xmlmessage.boh)source.Level;
+			textMessage.MessageType = (com.TalnoNor.Trading.xmlmessage.TextMessageType)source.Level;
 			textMessage.IsCommunityMessage = false;
 			textMessage.Time = source.Moment;
 			textMessage.TitleText = source.Comment;

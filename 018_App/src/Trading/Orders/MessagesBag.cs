@@ -96,9 +96,9 @@ namespace Trading.Orders
             }
 
             TextMessageItem message;
-            // Receipts of type boh.zbq carry XML whose first element names refobj and refid; a
+            // Receipts of type TextMessageType.zbq carry XML whose first element names refobj and refid; a
             // missing attribute throws here.
-            if (textMessage.MessageType == boh.zbq)
+            if (textMessage.MessageType == TextMessageType.zbq)
             {
                 if (isOwnMessage) return;
 
@@ -170,7 +170,7 @@ namespace Trading.Orders
                 message.Sender = isOwnMessage ? "Me" : "Broker";
                 messages["trader"].Add(message);
 
-                if (textMessage.MessageType == boh.zbt || textMessage.MessageType == boh.zbu || textMessage.MessageType == boh.zbv || textMessage.MessageType == boh.zbw || textMessage.MessageType == boh.zbx)
+                if (textMessage.MessageType == TextMessageType.zbt || textMessage.MessageType == TextMessageType.zbu || textMessage.MessageType == TextMessageType.zbv || textMessage.MessageType == TextMessageType.zbw || textMessage.MessageType == TextMessageType.zbx)
                 {
                     // Live messages notify only when the ugo.axnz setting is on; replayed ones
                     // always notify.
@@ -205,7 +205,7 @@ namespace Trading.Orders
 
                 messages[key].Add(message);
 
-                if (textMessage.MessageType == boh.zbt || textMessage.MessageType == boh.zbu || textMessage.MessageType == boh.zbv || textMessage.MessageType == boh.zbw || textMessage.MessageType == boh.zbx)
+                if (textMessage.MessageType == TextMessageType.zbt || textMessage.MessageType == TextMessageType.zbu || textMessage.MessageType == TextMessageType.zbv || textMessage.MessageType == TextMessageType.zbw || textMessage.MessageType == TextMessageType.zbx)
                 {
                     if (sender != null && hv.AppContext.axjs.ugo.axnz || sender == null)
                     {
@@ -266,8 +266,8 @@ namespace Trading.Orders
         public List<string> ResponseCases;
         public bool IsPinned;
         public bool IsCommunity;
-        public boh MessageType;
-        public boi DisplayMethod;
+        public TextMessageType MessageType;
+        public MessageDisplayMethod DisplayMethod;
         public string Title;
         public bool IsUnread;
         public bool ShowPopup;

@@ -19,8 +19,8 @@ namespace com.TalnoNor.Trading.xmlmessage
         public string Text;
         public string TitleText;
         public DateTime Time;
-        public boh MessageType;
-        public boi TextDisplayMethod;
+        public TextMessageType MessageType;
+        public MessageDisplayMethod TextDisplayMethod;
         public bool IsCommunityMessage;
         public bool ShowPopup;
         public bool IsUnread;

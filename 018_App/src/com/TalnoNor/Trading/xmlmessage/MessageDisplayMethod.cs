@@ -3,7 +3,7 @@ namespace com.TalnoNor.Trading.xmlmessage
     /// <summary>
     /// How a broker text message is shown.
     /// </summary>
-    public enum boi
+    public enum MessageDisplayMethod
     {
     }
 }

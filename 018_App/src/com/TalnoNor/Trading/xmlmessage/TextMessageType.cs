@@ -4,7 +4,7 @@ namespace com.TalnoNor.Trading.xmlmessage
     /// The kind of a broker text message. The names are one apart in their generated order
     /// (zbq, zbr, zbs, zbt ...), and the values follow that order.
     /// </summary>
-    public enum boh
+    public enum TextMessageType
     {
         zbq = 0,
         zbt = 3,

@@ -4,7 +4,7 @@ namespace InstrumentBuilding
     /// What an instrument lookup builds (InstrumentLookup.BuildInstruments): the outright
     /// instruments of the records.
     /// </summary>
-    public enum bmx
+    public enum InstrumentLookupMode
     {
         MODE_LOOK_FOR_OUTRIGHT
     }

@@ -3,7 +3,7 @@ namespace Bytecode
 	/// <summary>
 	/// The kind of a switch case (CaseDescriptor): a constant case compares with its value.
 	/// </summary>
-	public enum awj
+	public enum CaseKind
 	{
 		Constant = 0
 	}
