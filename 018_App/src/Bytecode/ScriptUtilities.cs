@@ -73,7 +73,7 @@ namespace Bytecode
 		{
 			try
 			{
-				new ae.ZipArchiver().Compress(zipName, sourceDir, false, filter);
+				new Utilities.ZipArchiver().Compress(zipName, sourceDir, false, filter);
 				return true;
 			}
 			catch (Exception)
@@ -86,7 +86,7 @@ namespace Bytecode
 		{
 			try
 			{
-				new ae.ZipArchiver().Extract(zipName, outDir, null);
+				new Utilities.ZipArchiver().Extract(zipName, outDir, null);
 				return true;
 			}
 			catch (Exception)
@@ -106,7 +106,7 @@ namespace Bytecode
 		public static XmlDocument LoadXmlFile(string fileName, string password)
 		{
 			XmlDocument result = new XmlDocument();
-			ae.SecureFileStore store = new ae.SecureFileStore();
+			Utilities.SecureFileStore store = new Utilities.SecureFileStore();
 			if (password != null)
 			{
 				store.Password = password;
@@ -117,24 +117,24 @@ namespace Bytecode
 
 		public static string ReadFileText(string fileName)
 		{
-			ae.SecureFileStore store = new ae.SecureFileStore();
+			Utilities.SecureFileStore store = new Utilities.SecureFileStore();
 			return store.Read(fileName);
 		}
 
 		public static byte[] ReadFileBytes(string fileName)
 		{
-			ae.SecureFileStore store = new ae.SecureFileStore();
+			Utilities.SecureFileStore store = new Utilities.SecureFileStore();
 			return store.ReadBytes(fileName);
 		}
 
 		public static byte[] ReadFileBlocks(string fileName, int blocksCount, out long size)
 		{
-			return new ae.SecureFileStore().ReadBlocks(fileName, blocksCount, out size);
+			return new Utilities.SecureFileStore().ReadBlocks(fileName, blocksCount, out size);
 		}
 
 		public static void WriteFileBytes(string fileName, byte[] bytes)
 		{
-			new ae.SecureFileStore
+			new Utilities.SecureFileStore
 			{
 				Password = ""
 			}.WriteBytes(fileName, bytes);

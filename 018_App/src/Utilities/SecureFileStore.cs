@@ -4,7 +4,7 @@ using System.Text;
 using System.Xml;
 using Ionic.Zip;
 
-namespace ae
+namespace Utilities
 {
 	/// <summary>
 	/// Reads and writes the program's data files (ScriptUtilities.LoadXmlFile, ReadFileBytes,

@@ -1,6 +1,6 @@
 using Ionic.Zip;
 
-namespace ae
+namespace Utilities
 {
 	/// <summary>
 	/// Packs a folder into a zip archive and unpacks an archive into a folder
