@@ -13,11 +13,11 @@ namespace ft
 	/// Per-instrument entry in the quote cache, holding its chart holders, instrument data, latest
 	/// quote messages and the listeners grouped by service.
 	/// </summary>
-	public class fQAB
+	public class InstrumentQuoteState
 	{
 		private InstrumentDescription instrument;
 
-		private readonly eAAB holder;
+		private readonly InstrumentSeriesCache holder;
 
 		private ckl instrumentData;
 
@@ -47,13 +47,13 @@ namespace ft
 			}
 		}
 
-		public eAAB hAAB => holder;
+		public InstrumentSeriesCache hAAB => holder;
 
 		public ckl hgAB => instrumentData;
         
-		public fQAB(InstrumentDescription instrDescr, bdi parent)
+		public InstrumentQuoteState(InstrumentDescription instrDescr, bdi parent)
 		{
-			holder = new eAAB(parent);
+			holder = new InstrumentSeriesCache(parent);
 			instrument = instrDescr;
 			parentCache = parent;
 			instrumentData = new ckl(instrDescr);

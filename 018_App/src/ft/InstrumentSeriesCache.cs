@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace ft
 {
-	public class eAAB
+	public class InstrumentSeriesCache
 	{
 		private bdi cache;
 
@@ -14,7 +14,7 @@ namespace ft
 
 		public List<cju> ewAB;
 
-		public eAAB(bdi quoteCache)
+		public InstrumentSeriesCache(bdi quoteCache)
 		{
 			cache = quoteCache;
 			egAB = new List<cju>();

@@ -6,48 +6,48 @@ namespace ft
 	/// <summary>
 	/// One report table: name, description, fetch size, column definitions and rows.
 	/// </summary>
-	public class rQAB
+	public class QuickTable
 	{
-		public string rgAB;
+		public string Name;
 
-		public string aqsu;
+		public string Description;
 
-		public string rwAB;
+		public string FetchSize;
 
-		public List<swAB> aqsv;
+		public List<QuickTableColumn> Columns;
 
-		public List<tAAB> sAAB;
+		public List<QuickTableRow> Rows;
 
-		public rQAB()
+		public QuickTable()
 		{
-			rgAB = string.Empty;
-			aqsu = string.Empty;
-			rwAB = string.Empty;
-			aqsv = new List<swAB>();
-			sAAB = new List<tAAB>();
+			Name = string.Empty;
+			Description = string.Empty;
+			FetchSize = string.Empty;
+			Columns = new List<QuickTableColumn>();
+			Rows = new List<QuickTableRow>();
 		}
 
 		/// <summary>
 		/// Returns null for an unknown column or a short row; a bad rowIndex still throws.
 		/// </summary>
-		public ugAB sQAB(string columnName, int rowIndex)
+		public QuickTableCell GetCell(string columnName, int rowIndex)
 		{
 			int num = IndexOfColumn(columnName);
-			if (num >= 0 && num < sAAB[rowIndex].aqsz.Count)
+			if (num >= 0 && num < Rows[rowIndex].Cells.Count)
 			{
-				return sAAB[rowIndex].aqsz[num];
+				return Rows[rowIndex].Cells[num];
 			}
 			return null;
 		}
 
-		public bool sgAB(string columnName)
+		public bool HasColumn(string columnName)
 		{
 			return IndexOfColumn(columnName) != -1;
 		}
 
 		private int IndexOfColumn(string columnName)
 		{
-			return aqsv.Select((swAB c) => c.aqsx).ToList().IndexOf(columnName);
+			return Columns.Select((QuickTableColumn c) => c.ColumnName).ToList().IndexOf(columnName);
 		}
 	}
 }

@@ -3,20 +3,20 @@ namespace ft
 	/// <summary>
 	/// Cell with its display text and typed value; the constants are report type names.
 	/// </summary>
-	public class ugAB
+	public class QuickTableCell
 	{
-		public string aqta;
+		public string Text;
 
-		public object aqtb;
+		public object Value;
 
-		public const string uwAB = "STRING";
+		public const string TypeString = "STRING";
 
-		public const string vAAB = "INTEGER";
+		public const string TypeInteger = "INTEGER";
 
-		public const string vQAB = "NUMBER";
+		public const string TypeNumber = "NUMBER";
 
-		public const string vgAB = "FLOAT";
+		public const string TypeFloat = "FLOAT";
 
-		public const string vwAB = "DATE";
+		public const string TypeDate = "DATE";
 	}
 }

@@ -5,25 +5,25 @@ namespace ft
 	/// <summary>
 	/// Column definition: name and how its values compare.
 	/// </summary>
-	public class swAB
+	public class QuickTableColumn
 	{
-		public string aqsx;
+		public string ColumnName;
 
-		public QuickTableComparingType aqsy;
+		public QuickTableComparingType ComparingType;
 
-		public swAB()
+		public QuickTableColumn()
 		{
 		}
 
-		public swAB(string name, QuickTableComparingType type)
+		public QuickTableColumn(string name, QuickTableComparingType type)
 		{
-			aqsx = name;
-			aqsy = type;
+			ColumnName = name;
+			ComparingType = type;
 		}
 
 		public override string ToString()
 		{
-			return aqsx;
+			return ColumnName;
 		}
 	}
 }

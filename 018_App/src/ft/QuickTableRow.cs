@@ -2,40 +2,40 @@ using System.Collections.Generic;
 
 namespace ft
 {
-	public class tAAB
+	public class QuickTableRow
 	{
-		public List<ugAB> aqsz;
+		public List<QuickTableCell> Cells;
 
-		public const string tQAB = "Totals:";
+		public const string TotalsLabel = "Totals:";
 
-		public const string tgAB = "Total";
+		public const string TotalLabel = "Total";
 
 		/// <summary>
 		/// The first cell holding "Totals:" or "Total" marks a totals row; an empty row throws
 		/// here.
 		/// </summary>
-		public bool uAAB => aqsz[0].aqta == "Totals:" || aqsz[0].aqta == "Total";
+		public bool IsTotalRow => Cells[0].Text == "Totals:" || Cells[0].Text == "Total";
 
-		public tAAB()
+		public QuickTableRow()
 		{
-			aqsz = new List<ugAB>();
+			Cells = new List<QuickTableCell>();
 		}
 
-		public void uQAB(string label, object value)
+		public void AddCell(string label, object value)
 		{
-			aqsz.Add(new ugAB
+			Cells.Add(new QuickTableCell
 			{
-				aqta = label,
-				aqtb = value
+				Text = label,
+				Value = value
 			});
 		}
 
-		public void uQAB(object value)
+		public void AddCell(object value)
 		{
-			aqsz.Add(new ugAB
+			Cells.Add(new QuickTableCell
 			{
-				aqta = ((value != null) ? value.ToString() : ""),
-				aqtb = value
+				Text = ((value != null) ? value.ToString() : ""),
+				Value = value
 			});
 		}
 	}

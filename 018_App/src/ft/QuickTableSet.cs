@@ -10,9 +10,9 @@ using System.Xml;
 
 namespace ft
 {
-	public class pwAB
+	public class QuickTableSet
 	{
-		public List<rQAB> aqso;
+		public List<QuickTable> aqso;
 
 		private string text;
 
@@ -30,9 +30,9 @@ namespace ft
 
 		public bool bblg => !string.IsNullOrEmpty(bblf);
 
-		public pwAB()
+		public QuickTableSet()
 		{
-			aqso = new List<rQAB>();
+			aqso = new List<QuickTable>();
 		}
 
 		/// <summary>
@@ -173,72 +173,72 @@ namespace ft
 		/// Headers with the same table name across messages merge into one table; a null name keeps
 		/// adding rows to the current table.
 		/// </summary>
-		public static pwAB aqss(List<cil> messages)
+		public static QuickTableSet aqss(List<cil> messages)
 		{
-			pwAB result = new pwAB();
-			rQAB current = null;
+			QuickTableSet result = new QuickTableSet();
+			QuickTable current = null;
 			foreach (cil item in messages)
 			{
 				foreach (cim tableHeader in item.bafx)
 				{
 					string tableName = tableHeader.bafy;
-					if (current == null || (tableName != null && current.rgAB != tableName))
+					if (current == null || (tableName != null && current.Name != tableName))
 					{
-						current = result.aqso.FirstOrDefault((rQAB x) => x.rgAB == tableName);
+						current = result.aqso.FirstOrDefault((QuickTable x) => x.Name == tableName);
 						if (current == null)
 						{
-							current = new rQAB();
-							current.rgAB = tableName;
+							current = new QuickTable();
+							current.Name = tableName;
 							result.aqso.Add(current);
 							foreach (cin column in tableHeader.bafz)
 							{
-								current.aqsv.Add(new swAB(column.bagc, GetComparingType(column.bagb)));
+								current.Columns.Add(new QuickTableColumn(column.bagc, GetComparingType(column.bagb)));
 							}
 						}
 					}
 					foreach (cio rowData in tableHeader.baga)
 					{
-						tAAB row = new tAAB();
+						QuickTableRow row = new QuickTableRow();
 						for (int i = 0; i < rowData.bagd.Count; i++)
 						{
 							string value = rowData.bagd[i];
 							// Cell i is typed by column i, so a row longer than its header throws.
-							object value2 = qgAB(true, current.aqsv[i].aqsy, ref value);
-							row.uQAB(value, value2);
+							object value2 = qgAB(true, current.Columns[i].ComparingType, ref value);
+							row.AddCell(value, value2);
 						}
-						current.sAAB.Add(row);
+						current.Rows.Add(row);
 					}
 				}
 			}
 			return result;
 		}
 
-		public static pwAB aqss(XmlDocument doc)
+		public static QuickTableSet aqss(XmlDocument doc)
 		{
-			pwAB result = new pwAB();
+			QuickTableSet result = new QuickTableSet();
 			// Each table element holds a "th" header row whose cells carry a "type" attribute; all
 			// other children are data rows typed by their column position.
 			XmlNodeList elementsByTagName = doc.GetElementsByTagName("table");
 			for (int i = 0; i < elementsByTagName.Count; i++)
 			{
 				XmlNode xmlNode = elementsByTagName[i];
-				rQAB table = new rQAB();
+				QuickTable table = new QuickTable();
 				if (xmlNode.Attributes["name"] != null)
 				{
-					table.rgAB = xmlNode.Attributes["name"].Value;
+					table.Name = xmlNode.Attributes["name"].Value;
 				}
 				if (xmlNode.Attributes["description"] != null)
 				{
-					table.aqsu = xmlNode.Attributes["description"].Value;
+					table.Description = xmlNode.Attributes["description"].Value;
 				}
 				if (xmlNode.Attributes["fetchSize"] != null)
 				{
-					table.rwAB = xmlNode.Attributes["fetchSize"].Value;
+					table.FetchSize = xmlNode.Attributes["fetchSize"].Value;
 				}
 				for (int j = 0; j < xmlNode.ChildNodes.Count; j++)
 				{
 					XmlNode xmlNode2 = xmlNode.ChildNodes[j];
-					tAAB row = new tAAB();
+					QuickTableRow row = new QuickTableRow();
 					for (int k = 0; k < xmlNode2.ChildNodes.Count; k++)
 					{
 						XmlNode xmlNode3 = xmlNode2.ChildNodes[k];
@@ -261,18 +261,18 @@ namespace ft
 								type = QuickTableComparingType.DateTime;
 								break;
 							}
-							table.aqsv.Add(new swAB(innerText, type));
+							table.Columns.Add(new QuickTableColumn(innerText, type));
 						}
 						else
 						{
 							string value = xmlNode3.InnerText;
-							object value2 = qgAB(false, table.aqsv[k].aqsy, ref value);
-							row.uQAB(value, value2);
+							object value2 = qgAB(false, table.Columns[k].ComparingType, ref value);
+							row.AddCell(value, value2);
 						}
 					}
 					if (xmlNode2.Name != "th")
 					{
-						table.sAAB.Add(row);
+						table.Rows.Add(row);
 					}
 				}
 				result.aqso.Add(table);

@@ -7,7 +7,7 @@ namespace ft
 	/// Quote delays per quote level; Clone makes a shallow copy so callers can change delays
 	/// without touching the shared instance.
 	/// </summary>
-	public class jwAB : ICloneable
+	public class QuoteDelaySettings : ICloneable
 	{
 		private int level1Delay;
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace ft
 {
-	public class owAB
+	public class ReceivedByOptions
 	{
 		public static bool aqsm()
 		{

@@ -9,7 +9,7 @@ namespace ft
 	/// Caches chart holders by a string key built from the instrument and time frame, where the
 	/// key's first part ends at a '$'.
 	/// </summary>
-	internal class iwAB
+	internal class SeriesRegistry
 	{
 		private readonly bdi cache;
 
@@ -79,7 +79,7 @@ namespace ft
 			return value;
 		}
 
-		internal iwAB(bdi qc)
+		internal SeriesRegistry(bdi qc)
 		{
 			jQAB = new Dictionary<string, cju>();
 			cache = qc;
