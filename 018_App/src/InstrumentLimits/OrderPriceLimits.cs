@@ -266,12 +266,12 @@ namespace InstrumentLimits {
 
     internal void ApplyPriceUpdate(ap.PriceUpdate message) {
       // A null field leaves the limit already stored for that side unchanged.
-      if (message.baie != null) {
-        LowerLimit = message.baie.Value;
+      if (message.LowerLimit != null) {
+        LowerLimit = message.LowerLimit.Value;
       }
 
-      if (message.baid != null) {
-        UpperLimit = message.baid.Value;
+      if (message.UpperLimit != null) {
+        UpperLimit = message.UpperLimit.Value;
       }
     }
 

@@ -2,11 +2,11 @@ namespace ap
 {
     /// <summary>
     /// New price-limit bands of an instrument (OrderPriceLimits.ApplyPriceUpdate): the upper band in
-    /// baid, the lower in baie; a null band leaves the stored one as it is.
+    /// UpperLimit, the lower in LowerLimit; a null band leaves the stored one as it is.
     /// </summary>
     public class PriceUpdate
     {
-        public double? baid;
-        public double? baie;
+        public double? UpperLimit;
+        public double? LowerLimit;
     }
 }
