@@ -7,11 +7,11 @@ namespace GgMB
     /// <summary>
     /// Merges the order history of several data caches into one view and one set of events.
     /// </summary>
-    public class KgMB : KQMB
+    public class MultiOrderHistoryCache : KQMB
     {
         private readonly bcl multiCache;
 
-        public KgMB(bcl multiDataCache)
+        public MultiOrderHistoryCache(bcl multiDataCache)
         {
             multiCache = multiDataCache;
         }

@@ -14,12 +14,12 @@ namespace GgMB
     /// Keeps the order history of one data cache keyed by history Id, capped in size, and raises
     /// events for new and removed entries.
     /// </summary>
-    public class GQMB : KQMB
+    public class OrderHistoryCache : KQMB
     {
         private readonly baz cache;
         private readonly IndexedHashtable orderHistories = IndexedHashtable.Synchronized(new IndexedHashtable());
 
-        public GQMB(baz dataCache)
+        public OrderHistoryCache(baz dataCache)
         {
             cache = dataCache;
         }

@@ -13,7 +13,7 @@ namespace EQMB
     /// Decides whether an option position may be exercised, and keeps a quote subscription on the
     /// underlying only while the ITM check can apply.
     /// </summary>
-    internal class EAMB : cgy, IDisposable
+    internal class ItmOptionExerciser : cgy, IDisposable
     {
         private readonly cul option;
         private readonly cul underlying;
@@ -25,7 +25,7 @@ namespace EQMB
         /// Subscribes at once, so the position must already carry its option, account and
         /// underlying when this runs.
         /// </summary>
-        public EAMB(cxi position)
+        public ItmOptionExerciser(cxi position)
         {
             optionPosition = position;
             option = position.angk;
