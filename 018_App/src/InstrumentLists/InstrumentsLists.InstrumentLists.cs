@@ -266,18 +266,18 @@ namespace InstrumentLists
         {
             // Tradable ids are resolved to non-fixed instruments and flattened across routes
             // before being handed to the favorites store.
-            List<InstrumentItem> list = (from pair in await be.ServiceHub.axom.udb.axsq.GetNonFixedInstrumentsByTradableIDsAsync(ilm.ayzc, CancellationToken.None)
+            List<InstrumentItem> list = (from pair in await be.ServiceHub.Context.udb.axsq.GetNonFixedInstrumentsByTradableIDsAsync(ilm.ayzc, CancellationToken.None)
                                          from instrument in pair.Value
                                          select instrument).ToList().Select((Instrument instrument) => new InstrumentItem(instrument.InstrumentDescription, null)).ToList();
-            be.ServiceHub.axom.DateNormalizer.wsk(ilm.ayyy, list, ilm.ayzd, ilm.ayzb);
+            be.ServiceHub.Context.DateNormalizer.wsk(ilm.ayyy, list, ilm.ayzd, ilm.ayzb);
             // Afterwards, lists other than the two excluded types that have no instruments are
             // removed. The names are read while removing from the same collection, so this relies
             // on that enumeration allowing removal.
-            foreach (string item in from f in be.ServiceHub.axom.DateNormalizer.aybr
+            foreach (string item in from f in be.ServiceHub.Context.DateNormalizer.aybr
                                     where f.ListType != InstrumentListType.DwYB && f.ListType != InstrumentListType.EAYB && !f.Instruments.Any()
                                     select f.Name)
             {
-                be.ServiceHub.axom.DateNormalizer.aybr.RemoveList(item);
+                be.ServiceHub.Context.DateNormalizer.aybr.RemoveList(item);
             }
         }
     }

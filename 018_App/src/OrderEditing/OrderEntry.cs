@@ -118,7 +118,7 @@ namespace OrderEditing
             afterTradeCash = null;
             warning = null;
 
-            var acc = be.ServiceHub.axom.udb.axsl.ywYB(tempAccount);
+            var acc = be.ServiceHub.Context.udb.axsl.ywYB(tempAccount);
             if (acc == null)
                 return;
 
@@ -420,7 +420,7 @@ namespace OrderEditing
             if( single )
             {
                 advConfirmationRequest = GetAdvancedConfirmation(false);
-                string commissionInfo = be.ServiceHub.axom.udb.axsl.ywYB(AccountLogin)?.CommissionPlan?.GetCommissionItem( Instrument )?.ShortCommissionInfo ?? string.Empty;
+                string commissionInfo = be.ServiceHub.Context.udb.axsl.ywYB(AccountLogin)?.CommissionPlan?.GetCommissionItem( Instrument )?.ShortCommissionInfo ?? string.Empty;
                 string commissionInfoTitle = string.Empty;
 
                 if( !gw.ResourceTranslator.aajv("screen.Confrimation.CommissionInfo") && !string.IsNullOrEmpty( commissionInfo ) )
@@ -496,7 +496,7 @@ namespace OrderEditing
             // popup is true.
             if( ExternalCheck && popup )
             {
-                popup = ea.bmo.ywx(be.ServiceHub.axom.udb.axsl.ywYB(AccountLogin), owner);
+                popup = ea.bmo.ywx(be.ServiceHub.Context.udb.axsl.ywYB(AccountLogin), owner);
             }
             return (popup, advConfirmationRequest);
         }
@@ -926,7 +926,7 @@ namespace OrderEditing
             if( submitOrderParameters == null )
                 return null;
 
-            if( be.ServiceHub.axom.axos.azln )
+            if( be.ServiceHub.Context.axos.azln )
             {
                 gl.bmf.yuf(gw.ResourceTranslator.aajr("panel.watchlist.cell.disconnected"), (string)null);
                 return submitOrderParameters;
@@ -1007,7 +1007,7 @@ namespace OrderEditing
 
             // Connection state is checked again after the dialog, because the session can drop
             // while the trader is deciding.
-            if( be.ServiceHub.axom.axos.agoj.Count > 0 && be.ServiceHub.axom.axos.agoj[ 0 ].azkb != SessionState.A )
+            if( be.ServiceHub.Context.axos.agoj.Count > 0 && be.ServiceHub.Context.axos.agoj[ 0 ].azkb != SessionState.A )
             {
                 gl.bmf.yuf(gw.ResourceTranslator.aajr("panel.watchlist.cell.disconnected"), (string)null);
                 return submitOrderParameters;
@@ -1170,13 +1170,13 @@ namespace OrderEditing
         /// </summary>
         public bool SendOrders( object owner, Instrument instrument, List< dz.bxb > orderDataInfoList )
         {
-            if( be.ServiceHub.axom.axos.azln )
+            if( be.ServiceHub.Context.axos.azln )
             {
                 gl.bmf.yuf(gw.ResourceTranslator.aajr("panel.watchlist.cell.disconnected"), (string)null);
                 return false;
             }
 
-            if( be.ServiceHub.axom.axos.agoj.Count > 0 && be.ServiceHub.axom.axos.agoj[ 0 ].azkb != SessionState.A )
+            if( be.ServiceHub.Context.axos.agoj.Count > 0 && be.ServiceHub.Context.axos.agoj[ 0 ].azkb != SessionState.A )
             {
                 gl.bmf.yuf(gw.ResourceTranslator.aajr("panel.watchlist.cell.disconnected"), (string)null);
                 return false;
@@ -1311,13 +1311,13 @@ namespace OrderEditing
             {
                 // Other types use their protocol adapter to derive price and stop; NaN inputs are
                 // sent as 0, and without an adapter the stop is NaN.
-                cwt protocolAdapter = be.ServiceHub.axom.udb.vgl.aqjp( this.OrderType );
+                cwt protocolAdapter = be.ServiceHub.Context.udb.vgl.aqjp( this.OrderType );
 
                 if( protocolAdapter != null )
                 {
                     cxe args = new cxe
                     {
-                        aqjs = be.ServiceHub.axom.udb.axsl.ywYB(basketOrder.bazm),
+                        aqjs = be.ServiceHub.Context.udb.axsl.ywYB(basketOrder.bazm),
                         aqjr = basketOrder.bazi,
                         aqju = basketOrder.bbad,
                         aqku = !double.IsNaN(basketOrder.bbaa) ? (decimal)basketOrder.bbaa : 0,

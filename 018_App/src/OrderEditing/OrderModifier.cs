@@ -476,7 +476,7 @@ namespace OrderEditing
         {
             get
             {
-                return be.ServiceHub.axom.udb.vmb("FUNCTION_TRAILING_SLTP_INOFFSET", (Account)null);
+                return be.ServiceHub.Context.udb.vmb("FUNCTION_TRAILING_SLTP_INOFFSET", (Account)null);
             }
         }
 
@@ -844,7 +844,7 @@ namespace OrderEditing
             if (data.GroupModify)
             {
                 text = data.Order.bayg.ToString();
-                List<cwg> list = be.ServiceHub.axom.udb.axst.__n1927e5d2bac9327bff0d7fc4(data.Order.bayg);
+                List<cwg> list = be.ServiceHub.Context.udb.axst.__n1927e5d2bac9327bff0d7fc4(data.Order.bayg);
                 d = default(decimal);
                 d2 = default(decimal);
                 for (int i = 0; i < list.Count; i++)
@@ -990,7 +990,7 @@ namespace OrderEditing
             }
             string text = "";
             // For this admin permission the text field is sent as null instead of an empty string.
-            if (be.ServiceHub.axom.udb.vmb("FUNCTION_USERSADMIN", (Account)null))
+            if (be.ServiceHub.Context.udb.vmb("FUNCTION_USERSADMIN", (Account)null))
             {
                 text = null;
             }
@@ -1081,11 +1081,11 @@ namespace OrderEditing
                 {
                     if (data.Order is cxk)
                     {
-                        list = be.ServiceHub.axom.udb.axst.__ne8933b6692509dd26f377f77(data.Order.bayg).Cast<csw>().ToList<csw>();
+                        list = be.ServiceHub.Context.udb.axst.__ne8933b6692509dd26f377f77(data.Order.bayg).Cast<csw>().ToList<csw>();
                     }
                     else
                     {
-                        list = be.ServiceHub.axom.udb.axst.__n1927e5d2bac9327bff0d7fc4(data.Order.bayg).Cast<csw>().ToList<csw>();
+                        list = be.ServiceHub.Context.udb.axst.__n1927e5d2bac9327bff0d7fc4(data.Order.bayg).Cast<csw>().ToList<csw>();
                     }
                 }
                 for (int i = 0; i < list.Count; i++)
@@ -1152,7 +1152,7 @@ namespace OrderEditing
                 int num = 0;
                 while (true)
                 {
-                    cwg pending = be.ServiceHub.axom.udb.axst.__ne20cf5967873fb9dedf6909a(orderId);
+                    cwg pending = be.ServiceHub.Context.udb.axst.__ne20cf5967873fb9dedf6909a(orderId);
                     if (num >= 30000 || pending == null)
                     {
                         break;
@@ -1188,11 +1188,11 @@ namespace OrderEditing
                 {
                     if (data.Order is cxk)
                     {
-                        list = be.ServiceHub.axom.udb.axst.__ne8933b6692509dd26f377f77(data.Order.bayg).Cast<csw>().ToList<csw>();
+                        list = be.ServiceHub.Context.udb.axst.__ne8933b6692509dd26f377f77(data.Order.bayg).Cast<csw>().ToList<csw>();
                     }
                     else
                     {
-                        list = be.ServiceHub.axom.udb.axst.__n1927e5d2bac9327bff0d7fc4(data.Order.bayg).Cast<csw>().ToList<csw>();
+                        list = be.ServiceHub.Context.udb.axst.__n1927e5d2bac9327bff0d7fc4(data.Order.bayg).Cast<csw>().ToList<csw>();
                     }
                 }
                 foreach (csw csw in list)
@@ -1366,7 +1366,7 @@ namespace OrderEditing
                 if (ReferenceEquals(cxk.baxr, this.Instrument)
                     && (this.orderSide == -1 || cxk.baxw == this.orderSide)
                     && (this.currentPrice == -1.0 || (decimal)cxk.baxx == (decimal)this.currentPrice)
-                    && (this.goodTillTicks == -1L || be.ServiceHub.axom.DateNormalizer.wsc(cxk.bayd, cxk.baxs) == new DateTime(this.GoodTillTicks)))
+                    && (this.goodTillTicks == -1L || be.ServiceHub.Context.DateNormalizer.wsc(cxk.bayd, cxk.baxs) == new DateTime(this.GoodTillTicks)))
                 {
                     orderChanged = false;
                 }
@@ -1917,7 +1917,7 @@ namespace OrderEditing
                 string limitText = data.OrderType == 10073 ? data.Instrument.formatPrice(data.EffectivePrice, true) : data.Instrument.formatPrice(data.EffectiveLimitPrice, true);
                 // Amount is multiplied by the lot size unless the normalizer flag says amounts are
                 // already in units.
-                double amount = data.CurrentPrice * (be.ServiceHub.axom.DateNormalizer.aybk ? 1 : data.Instrument.LotSize);
+                double amount = data.CurrentPrice * (be.ServiceHub.Context.DateNormalizer.aybk ? 1 : data.Instrument.LotSize);
                 string accountLogin = data.groupModify ? string.Empty : data.Order.baxu.AccountLogin;
                 cwi confirmation = Utils.abeg(data.OrderType, data.OrderSide, amount, data.TimeInForce, priceText, limitText, accountLogin, data.Order.baxr, data.ProductKind, null, data.groupModify, null, data.TrailingStopPrice != null, null, data.RouteCode, null, null, null, null);
                 confirmation.bbjy = data.Order;

@@ -202,7 +202,7 @@ namespace OrderEditing
                 var underlyingRouteId = Instrument != null ? Instrument.RouteId : -1;
                 if (underlyingRouteId != -1 && !string.IsNullOrEmpty(optionTradableId))
                 {
-                    RealInstrument = be.ServiceHub.axom.udb.axsq.GetInstrumentByTradableIdRouteId(optionTradableId, underlyingRouteId);
+                    RealInstrument = be.ServiceHub.Context.udb.axsq.GetInstrumentByTradableIdRouteId(optionTradableId, underlyingRouteId);
                 }
             }
             catch

@@ -149,7 +149,7 @@ namespace PriceLimits
                 case PriceLimitType.LastClose:
                 case PriceLimitType.AccountClose:
                     {
-                        com.TalnoNor.Trading.cache.Account account = be.ServiceHub.axom.udb.axsl.__na43cf7e01aaa74fa82e47fe2();
+                        com.TalnoNor.Trading.cache.Account account = be.ServiceHub.Context.udb.axsl.__na43cf7e01aaa74fa82e47fe2();
                         double num = instrument.InstrumentDayInfo.aotf(account);
                         double num2 = instrument.InstrumentDayInfo.aotl(account);
                         if (double.IsNaN(limitPrice) || (double.IsNaN(num2) && double.IsNaN(num)))

@@ -5,7 +5,7 @@ namespace be
 	/// </summary>
 	public static class ServiceHub
 	{
-		public static global::Charting.AppContext axom
+		public static global::Charting.AppContext Context
 		{
 			get
 			{
