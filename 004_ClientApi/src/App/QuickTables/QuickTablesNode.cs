@@ -23,8 +23,8 @@ namespace App.QuickTables
         /// </summary>
         List<Command> subCommands = new List<Command>
         {
-            new bn.TableRowsNode(),
-            new bq.TableColumnsNode(),
+            new TableRowsNode(),
+            new TableColumnsNode(),
             new App.Actions.ActionNode()
         };
     }

@@ -21,11 +21,10 @@ namespace App.Routing.Set {
         }
 
         /// <summary>
-        /// Order here is the order of the list handed out by SubCommands; the first entry sits in
-        /// namespace aw.
+        /// Order here is the order of the list handed out by SubCommands.
         /// </summary>
         private readonly List<Model.Command> subCommands = new List<Model.Command> {
-            new aw.SetLeafOne(),
+            new SetTimeFrameCommand(),
             new global::Menus.DrawingTools.DrawingToolsMenu(),
             new global::Menus.Templates.TemplatesMenu(),
         };

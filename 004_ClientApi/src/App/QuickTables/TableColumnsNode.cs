@@ -11,7 +11,7 @@ using Core;
 using Model;
 using QuickTables2;
 
-namespace bq
+namespace App.QuickTables
 {
     /// <summary>
     /// quicktables/columns: the columns of a quick table of a panel and, for each column that can

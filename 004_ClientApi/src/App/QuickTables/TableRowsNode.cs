@@ -9,7 +9,7 @@ using Core;
 using Model;
 using QuickTables2;
 
-namespace bn
+namespace App.QuickTables
 {
     /// <summary>
     /// quicktables/rows: the visible columns and rows, with their cells, of the quick tables of a

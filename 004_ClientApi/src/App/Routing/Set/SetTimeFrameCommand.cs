@@ -5,13 +5,13 @@ using ClientApi.Parameters;
 using Core;
 using Model;
 
-namespace aw
+namespace App.Routing.Set
 {
     /// <summary>
     /// charts/set/timeframe: sets a chart panel's time frame (chart type and period, ChartFactory), as the panel's own
     /// time-frame buttons do (the chart's DAILY_INTERVAL action).
     /// </summary>
-    internal class SetLeafOne : Command
+    internal class SetTimeFrameCommand : Command
     {
         public override string Description => "Allow set timeframe of chart panel (Parameters: {\"GUID\":\"value\", \"timeFrame\":{\"type\":\"time\", \"periodKind\":2, \"value\":5}})";
 
@@ -33,7 +33,7 @@ namespace aw
             JsonHelper.tm(panel, delegate
             {
                 panel.chartControl.ActionProcessor.ProcessAdvancedChartAction(
-                    Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, timeFrame, true), false);
+                    global::Charting.ChartAction.Create(global::Charting.ChartActionType.DAILY_INTERVAL, timeFrame, true), false);
                 shown = panel.chartControl.CurrentTimeFrame;
             });
             bool done = shown != null && shown.Period == timeFrame.Period;
