@@ -319,7 +319,7 @@ namespace Screens
 					i = PropertyItem.Find(properties, "AutoAllocateAccountsMode");
 					if (i != null)
 					{
-						kgoB.MultiAccount.SetAutoAllocateMode((kgoB.AccountsAutoAllocationMode)i.Value);
+						MamAllocation.MultiAccount.SetAutoAllocateMode((MamAllocation.AccountsAutoAllocationMode)i.Value);
 					}
 					i = PropertyItem.Find(properties, "_defaultInstrumentDescriptions");
 					object value4;

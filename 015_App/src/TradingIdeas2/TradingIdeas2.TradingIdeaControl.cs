@@ -555,7 +555,7 @@ namespace TradingIdeas2
     
     private string Download(string url, string path, WaitCallback downloadHandler, EventKind evType)
     {
-      if (ak.WebLoader.Load(url, path, downloadHandler, evType))
+      if (WebLoader.Load(url, path, downloadHandler, evType))
         return path;
       
       return string.Empty;

@@ -19,6 +19,6 @@ namespace App.Binding
         private ISettingsPage extraChangeApplier;
         private ISettingsPage changeCanceller;
         private RefreshHandler appliedCallback;
-        private bj.IPropertiesCallbackApplier callbackApplier;
+        private IPropertiesCallbackApplier callbackApplier;
     }
 }

@@ -488,11 +488,11 @@ namespace App.Binding {
         private void OnSetDefaultClicked(object sender, EventArgs e) {
             if (SettingsSource is SchemePropertiesOwner) {
                 for (int j = 0; j < pages.Count; j++) {
-                    if (pages[j] is bj.IPropertiesApplier) {
-                        (pages[j] as bj.IPropertiesApplier).ApplyProperties(properties);
+                    if (pages[j] is IPropertiesApplier) {
+                        (pages[j] as IPropertiesApplier).ApplyProperties(properties);
                     }
-                    else if (pages[j] is bj.IPropertiesCallbackApplier) {
-                        (pages[j] as bj.IPropertiesCallbackApplier).ApplyProperties(properties);
+                    else if (pages[j] is IPropertiesCallbackApplier) {
+                        (pages[j] as IPropertiesCallbackApplier).ApplyProperties(properties);
                     }
                     else {
                         pages[j].ApplyChanges();
@@ -605,11 +605,11 @@ namespace App.Binding {
                 App.Grid.GridColorUpdater.GetInstance().ApplyColors();
 
                 for (int j = 0; j < pages.Count; j++) {
-                    if (pages[j] is bj.IPropertiesApplier) {
-                        (pages[j] as bj.IPropertiesApplier).ApplyProperties(properties);
+                    if (pages[j] is IPropertiesApplier) {
+                        (pages[j] as IPropertiesApplier).ApplyProperties(properties);
                     }
-                    else if (pages[j] is bj.IPropertiesCallbackApplier) {
-                        (pages[j] as bj.IPropertiesCallbackApplier).ApplyProperties(properties);
+                    else if (pages[j] is IPropertiesCallbackApplier) {
+                        (pages[j] as IPropertiesCallbackApplier).ApplyProperties(properties);
                     }
                     else {
                         pages[j].ApplyChanges();

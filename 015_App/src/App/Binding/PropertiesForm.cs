@@ -21,7 +21,7 @@ using Point = System.Drawing.Point;
 using Timer = System.Windows.Forms.Timer;
 using PropertyComparer = Controls2.ControlOrderComparer;
 // The form's applier of the changed settings (the .5 piece names it propertiesApplier).
-using IChangeApplier = bj.IPropertiesApplier;
+using IChangeApplier = App.Binding.IPropertiesApplier;
 // The settings source that can go away (a chart's drawing): the form closes when it has.
 using UiTradeCaller = Charting.ICallerCheck;
 using CallerChangedHandler = System.Action;

@@ -11,11 +11,11 @@ namespace App.Trading.Ui {
     /// Shows the address of the cell the user selects, but only while this box has focus.
     /// </summary>
     public class CellInfoTextBox : AdvancedTextBox {
-        private aa.RangeWatcher rangeWatcher;
+        private RangeWatcher rangeWatcher;
         private object syncRoot = new object();
 
         public CellInfoTextBox() {
-            rangeWatcher = new aa.RangeWatcher();
+            rangeWatcher = new RangeWatcher();
             rangeWatcher.Start();
             this.Enter += new EventHandler(OnEnter);
             this.Leave += new EventHandler(OnLeave);
@@ -25,7 +25,7 @@ namespace App.Trading.Ui {
             if (rangeWatcher != null) {
                 // Detaches the handler before disposing the watcher, so no further callback
                 // reaches a disposed control.
-                rangeWatcher.RangeChanged -= new aa.RangeChangedHandler(OnRangeChanged);
+                rangeWatcher.RangeChanged -= new RangeChangedHandler(OnRangeChanged);
                 rangeWatcher.Dispose();
                 rangeWatcher = null;
             }
@@ -34,7 +34,7 @@ namespace App.Trading.Ui {
 
         private void OnLeave(object sender, EventArgs e) {
             if (rangeWatcher != null) {
-                rangeWatcher.RangeChanged -= new aa.RangeChangedHandler(OnRangeChanged);
+                rangeWatcher.RangeChanged -= new RangeChangedHandler(OnRangeChanged);
             }
         }
 
@@ -44,7 +44,7 @@ namespace App.Trading.Ui {
         /// </summary>
         private void OnEnter(object sender, EventArgs e) {
             if (rangeWatcher != null) {
-                rangeWatcher.RangeChanged += new aa.RangeChangedHandler(OnRangeChanged);
+                rangeWatcher.RangeChanged += new RangeChangedHandler(OnRangeChanged);
             }
         }
 
@@ -52,7 +52,7 @@ namespace App.Trading.Ui {
             if (this.InvokeRequired) {
                 // The text must be set on the control's thread, so the call is re-posted there and
                 // this pass stops.
-                this.BeginInvoke(new aa.RangeChangedHandler(OnRangeChanged), sender, Range);
+                this.BeginInvoke(new RangeChangedHandler(OnRangeChanged), sender, Range);
                 return;
             }
 

@@ -1,6 +1,6 @@
 using System;
 
-namespace aa
+namespace App.Trading.Ui
 {
     /// <summary>
     /// Stand-in for the link to a running spreadsheet application that reports the cells the user

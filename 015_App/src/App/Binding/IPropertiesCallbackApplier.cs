@@ -1,6 +1,6 @@
 using System.Collections;
 
-namespace bj
+namespace App.Binding
 {
     /// <summary>
     /// A settings page that applies the properties form's list through its owner's callback

@@ -4,7 +4,7 @@ using System.Threading;
 using com.TalnoNor.Trading.util;
 using OrderTypes;
 
-namespace ak
+namespace TradingIdeas2
 {
 	/// <summary>
 	/// Downloads a file from the web to a local path (the trading ideas' attachments): true when the file was

@@ -1,6 +1,6 @@
 using System.Collections;
 
-namespace bj
+namespace App.Binding
 {
     /// <summary>
     /// A settings page of the properties form that works on the form's property list itself:

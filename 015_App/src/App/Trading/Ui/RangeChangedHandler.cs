@@ -1,4 +1,4 @@
-namespace aa
+namespace App.Trading.Ui
 {
     /// <summary>
     /// The selection of a spreadsheet changed: sender is the worksheet (its Parent the workbook,

@@ -1,4 +1,4 @@
-namespace kgoB
+namespace MamAllocation
 {
     /// <summary>The accounts traded together (MAM): the allocation mode the MAM manager's settings share.</summary>
     public static class MultiAccount

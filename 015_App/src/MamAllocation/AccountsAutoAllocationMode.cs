@@ -1,4 +1,4 @@
-namespace kgoB
+namespace MamAllocation
 {
     /// <summary>
     /// How new accounts are allocated to the MAM groups, as the main window reads it from program.ini
