@@ -1,7 +1,6 @@
 using ClientApi.api.ResponseModel;
 using System.Collections.Generic;
 using System.Linq;
-using __ncc694124f976f4d0933b0a24;
 
 namespace ChartTimeframes
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace __ncc694124f976f4d0933b0a24
+namespace ChartTimeframes
 {
     /// <summary>
     /// The time frames a chart offers, as the program's chart period codes (0 ticks, 1 to 525960
