@@ -8,7 +8,7 @@ using ControlLayout;
 using Tests.Connect006;
 using TradeHistory;
 using Xunit;
-using AgentChannels = __nace610bb5dc23c8bbc321a66.__n4e7538eb4514b00f1b4134b8;
+using AgentChannels = __nace610bb5dc23c8bbc321a66.AgentChannels;
 
 namespace Tests.ScriptAgent013
 {
@@ -129,7 +129,7 @@ namespace Tests.ScriptAgent013
         /// <summary>The processes of the agents listening now.</summary>
         internal static int[] RunningAgents()
         {
-            return AgentChannels.__n7159e6af45bb3d6c01127c6a(-1, AgentChannels.__nb136f2f43122a4631b7c1586()).Select(w => w.ProcessId).ToArray();
+            return AgentChannels.FindOtherListeners(-1, AgentChannels.GetAgentChannel()).Select(w => w.ProcessId).ToArray();
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ using System.IO;
 using System.Windows.Forms;
 using com.TalnoNor.Trading;
 using __n779c7b43a41884833fa1d763;
-using AgentChannels = __nace610bb5dc23c8bbc321a66.__n4e7538eb4514b00f1b4134b8;
+using AgentChannels = __nace610bb5dc23c8bbc321a66.AgentChannels;
 
 namespace ControlLayout
 {
@@ -38,7 +38,7 @@ namespace ControlLayout
 
         private readonly Form window;
 
-        private readonly __n2b325e8fd1654521c2b81cd1 endpoint;
+        private readonly ChannelEndpoint endpoint;
 
         private readonly string replyChannel;
 
@@ -73,11 +73,11 @@ namespace ControlLayout
             this.window = new Form();
             this.window.CreateControl();
             this.replyChannel = "EvoCodeScriptAgentClient" + Process.GetCurrentProcess().Id;
-            this.endpoint = new __n2b325e8fd1654521c2b81cd1();
+            this.endpoint = new ChannelEndpoint();
             this.endpoint.AssignHandle(this.window.Handle);
-            this.endpoint.__n06212ceb4ac8ef7dca42ffa9().__n5b0f3d8766d6940a30b9d250(this.replyChannel);
-            this.endpoint.__n06212ceb4ac8ef7dca42ffa9().__n5b0f3d8766d6940a30b9d250(BroadcastChannel);
-            this.endpoint.__nce51a9a1045a479250493f62(OnMessageReceived);
+            this.endpoint.GetChannels().Register(this.replyChannel);
+            this.endpoint.GetChannels().Register(BroadcastChannel);
+            this.endpoint.AddReceivedHandler(OnMessageReceived);
             Application.ApplicationExit += OnApplicationExit;
         }
 
@@ -165,7 +165,7 @@ namespace ControlLayout
         /// </summary>
         private int FindFreeAgent()
         {
-            foreach (__n4968f5c456cc6a65c77f923b agent in AgentChannels.__n7159e6af45bb3d6c01127c6a(this.OwnHandle, AgentChannels.__nb136f2f43122a4631b7c1586()))
+            foreach (ChannelRegistration agent in AgentChannels.FindOtherListeners(this.OwnHandle, AgentChannels.GetAgentChannel()))
             {
                 EvoCodeScriptAgentMessage reply = Request(EvoCodeScriptAgentMessage.GET_LOADING_INFO, null, agent.Handle);
                 LoadingInfo info = (reply == null) ? null : reply.Data as LoadingInfo;
@@ -184,8 +184,8 @@ namespace ControlLayout
         /// </summary>
         private int StartAgent()
         {
-            string channel = AgentChannels.__nb136f2f43122a4631b7c1586();
-            if (AgentChannels.__n7159e6af45bb3d6c01127c6a(this.OwnHandle, channel).Count >= this.MaxAgentCount)
+            string channel = AgentChannels.GetAgentChannel();
+            if (AgentChannels.FindOtherListeners(this.OwnHandle, channel).Count >= this.MaxAgentCount)
             {
                 return -1;
             }
@@ -201,7 +201,7 @@ namespace ControlLayout
             int handle = -1;
             TradeHistory.ThreadRunner.PollUntil(100, StartTimeout / 100, () =>
             {
-                foreach (__n4968f5c456cc6a65c77f923b agent in AgentChannels.__n7159e6af45bb3d6c01127c6a(this.OwnHandle, channel))
+                foreach (ChannelRegistration agent in AgentChannels.FindOtherListeners(this.OwnHandle, channel))
                 {
                     if (agent.ProcessId == process.Id)
                     {
@@ -216,7 +216,7 @@ namespace ControlLayout
 
         private void Send(EvoCodeScriptAgentMessage message)
         {
-            this.endpoint.__nb863b0ea5558130d09549cf9(AgentChannels.__nb136f2f43122a4631b7c1586(), message, this.window);
+            this.endpoint.Send(AgentChannels.GetAgentChannel(), message, this.window);
         }
 
         /// <summary>

@@ -8,11 +8,11 @@ namespace __n779c7b43a41884833fa1d763
     /// </summary>
     public class ChannelList
     {
-        private readonly __n2b325e8fd1654521c2b81cd1 owner;
+        private readonly ChannelEndpoint owner;
 
         private readonly List<string> names = new List<string>();
 
-        internal ChannelList(__n2b325e8fd1654521c2b81cd1 owner)
+        internal ChannelList(ChannelEndpoint owner)
         {
             this.owner = owner;
         }
@@ -20,7 +20,7 @@ namespace __n779c7b43a41884833fa1d763
         /// <summary>
         /// Registers the channel for the endpoint's window; the window must have been assigned.
         /// </summary>
-        public void __n5b0f3d8766d6940a30b9d250(string channel)
+        public void Register(string channel)
         {
             int port = this.owner.StartReceiving();
             ChannelRegistry.Add(channel, (int)this.owner.Handle, port);

@@ -43,7 +43,7 @@ namespace __n779c7b43a41884833fa1d763
             Update(list =>
             {
                 list.RemoveAll(w => w.Channel == channel && w.Handle == handle);
-                list.Add(new __n4968f5c456cc6a65c77f923b(channel, handle, processId, port));
+                list.Add(new ChannelRegistration(channel, handle, processId, port));
             });
         }
 
@@ -58,18 +58,18 @@ namespace __n779c7b43a41884833fa1d763
         /// <summary>
         /// The windows listening on the channel, in the order they registered.
         /// </summary>
-        internal static List<__n4968f5c456cc6a65c77f923b> Find(string channel)
+        internal static List<ChannelRegistration> Find(string channel)
         {
-            List<__n4968f5c456cc6a65c77f923b> found = null;
+            List<ChannelRegistration> found = null;
             Update(list => found = list.FindAll(w => w.Channel == channel));
             return found;
         }
 
-        private static void Update(Action<List<__n4968f5c456cc6a65c77f923b>> change)
+        private static void Update(Action<List<ChannelRegistration>> change)
         {
             using (FileStream file = Open())
             {
-                List<__n4968f5c456cc6a65c77f923b> list = Read(file);
+                List<ChannelRegistration> list = Read(file);
                 string old = Format(list);
                 list.RemoveAll(w => !IsRunning(w.ProcessId));
                 change(list);
@@ -106,9 +106,9 @@ namespace __n779c7b43a41884833fa1d763
             }
         }
 
-        private static List<__n4968f5c456cc6a65c77f923b> Read(FileStream file)
+        private static List<ChannelRegistration> Read(FileStream file)
         {
-            List<__n4968f5c456cc6a65c77f923b> list = new List<__n4968f5c456cc6a65c77f923b>();
+            List<ChannelRegistration> list = new List<ChannelRegistration>();
             byte[] bytes = new byte[file.Length];
             int read = 0;
             while (read < bytes.Length)
@@ -126,16 +126,16 @@ namespace __n779c7b43a41884833fa1d763
                 int handle, processId, port;
                 if (parts.Length == 4 && int.TryParse(parts[1], out handle) && int.TryParse(parts[2], out processId) && int.TryParse(parts[3], out port))
                 {
-                    list.Add(new __n4968f5c456cc6a65c77f923b(parts[0], handle, processId, port));
+                    list.Add(new ChannelRegistration(parts[0], handle, processId, port));
                 }
             }
             return list;
         }
 
-        private static string Format(List<__n4968f5c456cc6a65c77f923b> list)
+        private static string Format(List<ChannelRegistration> list)
         {
             StringBuilder text = new StringBuilder();
-            foreach (__n4968f5c456cc6a65c77f923b w in list)
+            foreach (ChannelRegistration w in list)
             {
                 text.Append(w.Channel).Append('\t').Append(w.Handle).Append('\t').Append(w.ProcessId).Append('\t').Append(w.Port).Append('\n');
             }

@@ -9,6 +9,6 @@ namespace ScriptAgent.Core {
         /// The agent's message endpoint: takes the hidden form's handle as its address, listens on
         /// the agent channel and sends the replies.
         /// </summary>
-        internal __n779c7b43a41884833fa1d763.__n2b325e8fd1654521c2b81cd1 v;
+        internal __n779c7b43a41884833fa1d763.ChannelEndpoint v;
     }
 }

@@ -50,10 +50,10 @@ namespace ScriptAgent.Core {
             mainForm.CreateControl();
             ae = new MessageProcessor(this);
             processId = Process.GetCurrentProcess().Id;
-            v = new __n779c7b43a41884833fa1d763.__n2b325e8fd1654521c2b81cd1();
+            v = new __n779c7b43a41884833fa1d763.ChannelEndpoint();
             v.AssignHandle(mainForm.Handle);
-            v.__n06212ceb4ac8ef7dca42ffa9().__n5b0f3d8766d6940a30b9d250(__nace610bb5dc23c8bbc321a66.__n4e7538eb4514b00f1b4134b8.__nb136f2f43122a4631b7c1586());
-            v.__nce51a9a1045a479250493f62(OnMessageReceived);
+            v.GetChannels().Register(__nace610bb5dc23c8bbc321a66.AgentChannels.GetAgentChannel());
+            v.AddReceivedHandler(OnMessageReceived);
             activityTimer = new System.Threading.Timer(OnTimerTick);
             // The first tick comes after 500 ms, then one every 500 ms on a thread-pool thread.
             activityTimer.Change(500, 500);
@@ -80,7 +80,7 @@ namespace ScriptAgent.Core {
         }
 
         private void OnMessageReceived(object sender, __n779c7b43a41884833fa1d763.__neb2a904fc9f35c2c79eb0124 e) {
-            if (e.__n00dfb49029a38860fe870cd8() == __nace610bb5dc23c8bbc321a66.__n4e7538eb4514b00f1b4134b8.__nb136f2f43122a4631b7c1586()) {
+            if (e.__n00dfb49029a38860fe870cd8() == __nace610bb5dc23c8bbc321a66.AgentChannels.GetAgentChannel()) {
                 if (e.__ndb4eecd5905f2b67808b66b8() is EvoCodeScriptAgentMessage msg) {
                     // -1 marks a broadcast. Any other value must equal this form's handle, or the
                     // message belongs to another agent and is dropped.
@@ -285,7 +285,7 @@ namespace ScriptAgent.Core {
                 case "NOTIFY_EVO_CODE_CLOSING":
                     // The agent exits only when no other application remains on the broadcast
                     // channel. Otherwise it stays for them.
-                    List<__n779c7b43a41884833fa1d763.__n4968f5c456cc6a65c77f923b> apps = __nace610bb5dc23c8bbc321a66.__n4e7538eb4514b00f1b4134b8.__n7159e6af45bb3d6c01127c6a((int)at.mainForm.Handle,
+                    List<__n779c7b43a41884833fa1d763.ChannelRegistration> apps = __nace610bb5dc23c8bbc321a66.AgentChannels.FindOtherListeners((int)at.mainForm.Handle,
                         "EvoCodeBroadCast");
                     if (apps.Count == 0)
                         Application.Exit();
@@ -342,7 +342,7 @@ namespace ScriptAgent.Core {
         }
 
         private void SendResponse(string channelName, EvoCodeScriptAgentMessage messageData, Control c) {
-            at.v.__nb863b0ea5558130d09549cf9(channelName, messageData, c);
+            at.v.Send(channelName, messageData, c);
         }
     }
 

@@ -15,7 +15,7 @@ namespace __n779c7b43a41884833fa1d763
     /// connection to every endpoint the channel registry lists for the channel, in the order it
     /// is sent; the subscribers get it on the endpoint's receiving thread.
     /// </summary>
-    public class __n2b325e8fd1654521c2b81cd1 : NativeWindow, IDisposable
+    public class ChannelEndpoint : NativeWindow, IDisposable
     {
         private const int WM_DESTROY = 0x0002;
 
@@ -27,7 +27,7 @@ namespace __n779c7b43a41884833fa1d763
 
         private EventHandler<__neb2a904fc9f35c2c79eb0124> received;
 
-        public __n2b325e8fd1654521c2b81cd1()
+        public ChannelEndpoint()
         {
             this.channels = new ChannelList(this);
             AppDomain.CurrentDomain.ProcessExit += OnProcessExit;
@@ -47,7 +47,7 @@ namespace __n779c7b43a41884833fa1d763
         /// <summary>
         /// The channels the endpoint listens on.
         /// </summary>
-        public ChannelList __n06212ceb4ac8ef7dca42ffa9()
+        public ChannelList GetChannels()
         {
             return this.channels;
         }
@@ -55,7 +55,7 @@ namespace __n779c7b43a41884833fa1d763
         /// <summary>
         /// Subscribes a handler to the messages that arrive on the endpoint's channels.
         /// </summary>
-        public void __nce51a9a1045a479250493f62(EventHandler<__neb2a904fc9f35c2c79eb0124> handler)
+        public void AddReceivedHandler(EventHandler<__neb2a904fc9f35c2c79eb0124> handler)
         {
             this.received += handler;
         }
@@ -65,7 +65,7 @@ namespace __n779c7b43a41884833fa1d763
         /// in the name of the sender window. The message must be serializable. A listener whose
         /// port no longer answers is taken off the registry.
         /// </summary>
-        public void __nb863b0ea5558130d09549cf9(string channel, object message, Control sender)
+        public void Send(string channel, object message, Control sender)
         {
             int from = (sender != null) ? (int)sender.Handle : (int)this.Handle;
             byte[] packet;
@@ -74,7 +74,7 @@ namespace __n779c7b43a41884833fa1d763
                 new BinaryFormatter().Serialize(buffer, new __neb2a904fc9f35c2c79eb0124(channel, message, from));
                 packet = buffer.ToArray();
             }
-            foreach (__n4968f5c456cc6a65c77f923b window in ChannelRegistry.Find(channel))
+            foreach (ChannelRegistration window in ChannelRegistry.Find(channel))
             {
                 if (!Deliver(window.Port, packet))
                 {

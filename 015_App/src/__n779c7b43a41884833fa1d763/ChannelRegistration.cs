@@ -4,7 +4,7 @@ namespace __n779c7b43a41884833fa1d763
     /// A window that listens on a channel, as the channel registry lists it: its handle, the
     /// process it belongs to and the loopback port its endpoint receives on.
     /// </summary>
-    public class __n4968f5c456cc6a65c77f923b
+    public class ChannelRegistration
     {
         public readonly string Channel;
 
@@ -14,7 +14,7 @@ namespace __n779c7b43a41884833fa1d763
 
         public readonly int Port;
 
-        public __n4968f5c456cc6a65c77f923b(string channel, int handle, int processId, int port)
+        public ChannelRegistration(string channel, int handle, int processId, int port)
         {
             this.Channel = channel;
             this.Handle = handle;

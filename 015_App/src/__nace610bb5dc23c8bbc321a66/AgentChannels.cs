@@ -7,7 +7,7 @@ namespace __nace610bb5dc23c8bbc321a66
     /// The channels of the script agent: the one every agent listens on, and who else listens
     /// on a channel.
     /// </summary>
-    public static class __n4e7538eb4514b00f1b4134b8
+    public static class AgentChannels
     {
         private const string AgentChannel = "EvoCodeScriptAgent";
 
@@ -15,7 +15,7 @@ namespace __nace610bb5dc23c8bbc321a66
         /// The channel every script agent listens on; a message for one agent carries that
         /// agent's window handle as its filter.
         /// </summary>
-        public static string __nb136f2f43122a4631b7c1586()
+        public static string GetAgentChannel()
         {
             return AgentChannel;
         }
@@ -23,9 +23,9 @@ namespace __nace610bb5dc23c8bbc321a66
         /// <summary>
         /// The windows listening on the channel, the given one left out.
         /// </summary>
-        public static List<__n4968f5c456cc6a65c77f923b> __n7159e6af45bb3d6c01127c6a(int handle, string channel)
+        public static List<ChannelRegistration> FindOtherListeners(int handle, string channel)
         {
-            List<__n4968f5c456cc6a65c77f923b> windows = ChannelRegistry.Find(channel);
+            List<ChannelRegistration> windows = ChannelRegistry.Find(channel);
             windows.RemoveAll(w => w.Handle == handle);
             return windows;
         }
