@@ -125,7 +125,7 @@ namespace Strategies
                     ena.testItem = si;
                     Builder.BuilderManager.Instance.ApplyChartSettings(ena, ena.testItem);
                     ena.SetTestItem(ena.testItem, false);
-                    ena.Chart.__n10ef7b41cdffb62dad588fc6 = __n5cc6112f3f124048d05d569a.ReadOnly;
+                    ena.Chart.AccessMode = Charting.ChartAccessMode.ReadOnly;
                     // Resets the streamed bar counter, so throttled redraws start again from bar
                     // 0.
                     ena.Chart.LoadHistoryNewStarted += () => barCount = 0;
