@@ -73,7 +73,7 @@ namespace Positions
         private IncludedTradesType kfs;
         private ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair> kft;
         // The evolution chart (the brokers' balance lines) and the pool of the brokers' colours.
-        private __n799677151497a1684a165208.__n477036426b1e2f44d6a3d0c3 kex;
+        private AggressorBalanceChart kex;
         private zg kfp;
         private bool kfw;
         private bool kfx;

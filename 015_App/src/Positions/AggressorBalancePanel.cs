@@ -158,7 +158,7 @@ namespace Positions
             this.kel.Controls.Add(this.kep, 3, 0);
             global::AdvancedControls.AdvancedPanel chartGroup = new AdvancedControls.AdvancedPanel();
             chartGroup.Size = new global::System.Drawing.Size(620, 169);
-            this.kex = new __n799677151497a1684a165208.__n477036426b1e2f44d6a3d0c3();
+            this.kex = new AggressorBalanceChart();
             this.kex.Dock = global::System.Windows.Forms.DockStyle.Fill;
             chartGroup.Controls.Add(this.kex);
             this.keg = new QuickTableControls.QuickTable();
@@ -475,7 +475,7 @@ namespace Positions
                     }
                     this.kex.Invoke(new global::System.Action(delegate()
                     {
-                        this.kex.__nac3e1446e15491a352a33c3d(this.kft);
+                        this.kex.SetHistories(this.kft);
                     }));
                 }
                 if (this.kfx)
@@ -913,7 +913,7 @@ namespace Positions
             this.kev.ApplyProperties(properties);
             if (tradeTypeChanged)
             {
-                this.kex.__ndd696ad44374098a26530b23();
+                this.kex.Clear();
                 this.ScheduleReload(false, null);
             }
             base.callBack(properties);
@@ -1138,7 +1138,7 @@ namespace Positions
             }
             this.kfk = this.kew.SelectedInstrument.Session;
             this.ClearBrokerBars();
-            this.kex.__ndd696ad44374098a26530b23();
+            this.kex.Clear();
             this.UnsubscribeNotes();
             this.keg.ResetRows();
             this.keh.ResetRows();
@@ -1472,7 +1472,7 @@ namespace Positions
             value.id = brokerId;
             this.kft.TryAdd(value.ExternalId, value);
             this.UpdateEvolutionHeader();
-            this.kex.__nac3e1446e15491a352a33c3d(this.kft);
+            this.kex.SetHistories(this.kft);
         }
 
         /// <summary>
@@ -1488,7 +1488,7 @@ namespace Positions
                 result = this.kft[externalId].color;
                 com.TalnoNor.Trading.Charts.ColorAndHistoryPair colorAndHistoryPair;
                 this.kft.TryRemove(externalId, out colorAndHistoryPair);
-                this.kex.__nac3e1446e15491a352a33c3d(this.kft);
+                this.kex.SetHistories(this.kft);
             }
             else
             {

@@ -6,15 +6,15 @@ using System.Linq;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.Charts;
 
-namespace __n799677151497a1684a165208
+namespace Positions
 {
 	/// <summary>
 	/// The aggressor balance panel's evolution chart, a plain stand-in for the terminal's chart control:
 	/// one line per charted broker (its balance over the session, in the broker's colour), over a
-	/// shared time axis and value range with a zero line (a control host, as the performance chart views). __nac3e1446e15491a352a33c3d takes the brokers'
-	/// histories and draws them; __ndd696ad44374098a26530b23 empties the chart.
+	/// shared time axis and value range with a zero line (a control host, as the performance chart views). SetHistories takes the brokers'
+	/// histories and draws them; Clear empties the chart.
 	/// </summary>
-	public class __n477036426b1e2f44d6a3d0c3 : ChartViews.ChartHost
+	public class AggressorBalanceChart : ChartViews.ChartHost
 	{
 		private List<ColorAndHistoryPair> series = new List<ColorAndHistoryPair>();
 
@@ -25,13 +25,13 @@ namespace __n799677151497a1684a165208
 		}
 
 		/// <summary>Shows the given brokers' histories (keyed by broker), replacing what was shown.</summary>
-		public void __nac3e1446e15491a352a33c3d(ConcurrentDictionary<string, ColorAndHistoryPair> histories)
+		public void SetHistories(ConcurrentDictionary<string, ColorAndHistoryPair> histories)
 		{
 			series = histories == null ? new List<ColorAndHistoryPair>() : histories.Values.Where(v => v != null).ToList();
 			Invalidate();
 		}
 
-		public void __ndd696ad44374098a26530b23()
+		public void Clear()
 		{
 			series = new List<ColorAndHistoryPair>();
 			Invalidate();
