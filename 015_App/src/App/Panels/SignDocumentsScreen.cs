@@ -9,7 +9,6 @@ using Core2;
 using Resources;
 using Entitlements;
 using Browsing;
-using dq;
 using BrowserEvents = WebView2Extensions.WebView2ErrorHandler;
 using SignDocumentsController = WebView2Extensions.ValidationBridge;
 

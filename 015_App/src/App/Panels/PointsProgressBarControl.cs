@@ -8,7 +8,7 @@ using System.Resources;
 using System.Windows.Forms;
 using ITranslatable = Charting.ILocalizable;
 
-namespace dq
+namespace App.Panels
 {
     /// <summary>
     /// Step bar over a zero-based current point: steps run from 0 to pointNumber - 1, and pressing
@@ -139,9 +139,9 @@ namespace dq
 
         public void Localize()
         {
-            _backButtonControl.Text = Charting.Localization2.Translate("EntitlementProgressBarControl.BackButtonText");
-            _nextButtonControlText = Charting.Localization2.Translate("EntitlementProgressBarControl.NextButtonText");
-            _doneButtonControlText = Charting.Localization2.Translate("EntitlementProgressBarControl.DoneButtonText");
+            _backButtonControl.Text = global::Charting.Localization2.Translate("EntitlementProgressBarControl.BackButtonText");
+            _nextButtonControlText = global::Charting.Localization2.Translate("EntitlementProgressBarControl.NextButtonText");
+            _doneButtonControlText = global::Charting.Localization2.Translate("EntitlementProgressBarControl.DoneButtonText");
             // SetNextError is called again with the stored key so the reason text is looked up in
             // the new language.
             UpdateNextButtonControl();
@@ -193,7 +193,7 @@ namespace dq
             if (!string.IsNullOrEmpty(nextButtonErrorLocKey))
             {
                 _nextButtonNotAllowedReason = nextButtonErrorLocKey;
-                _nextButtonControl.SetEnabilityByIsAllowed(false, Charting.Localization2.Translate(_nextButtonNotAllowedReason));
+                _nextButtonControl.SetEnabilityByIsAllowed(false, global::Charting.Localization2.Translate(_nextButtonNotAllowedReason));
             }
         }
 

@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-namespace dq
+namespace App.Panels
 {
     /// <summary>
     /// The points strip of the step bar (PointsProgressBarControl): pointNumber points on one line, spread between
