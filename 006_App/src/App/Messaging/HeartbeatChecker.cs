@@ -51,7 +51,7 @@ namespace App.Messaging
             // Active pinging happens only when the parent's ezf is set or the static check is
             // true; otherwise the link is reported as alive without sending anything.
             if (!_parent.ezf &&
-                !__nf96e6d6f01ec2e087cbf7201.__ncc2a6f5884f3462be31536c3())
+                !ConnectionSwitches.ShouldPingAllStreams())
             {
                 return "ok";
             }

@@ -60,19 +60,19 @@ namespace App.Messaging
                 }
             }
 
-            __n1df441a8c9e1a2721c9ad1b8 connection = wrapper.Tracker;
+            RequestWaitState connection = wrapper.Tracker;
 
             if (connection != null)
             {
                 // The connection's method is called with true before polling and false after it,
                 // framing the wait.
-                connection.__n42286d095f0c56e5fa54496f(true);
+                connection.SetWaiting(true);
 
                 // Polls every delay ms, up to timeOut / delay times. With 10000 and 25 that is 400
                 // checks; a timeout shorter than the delay gives zero checks.
                 ThreadPoolHost.__n4f1e5ba3df22d5bd943b58ca(delay, timeOut / delay, IsResponseReady, wrapper);
 
-                connection.__n42286d095f0c56e5fa54496f(false);
+                connection.SetWaiting(false);
             }
             else if (wrapper.ResultMessage == null)
             {
@@ -181,7 +181,7 @@ namespace App.Messaging
         private bool IsResponseReady(object obj)
         {
             OrderMatcher wrapper = (OrderMatcher)obj;
-            __n1df441a8c9e1a2721c9ad1b8 connection = wrapper.Tracker;
+            RequestWaitState connection = wrapper.Tracker;
 
             if (connection != null &&
                 connection.IsCompleted)

@@ -34,7 +34,7 @@ namespace App.Messaging
         /// <summary>
         /// The wait state a blocking caller polls, when it gave one.
         /// </summary>
-        internal __nace610bb5dc23c8bbc321a66.__n1df441a8c9e1a2721c9ad1b8 Tracker;
+        internal __nace610bb5dc23c8bbc321a66.RequestWaitState Tracker;
 
         /// <summary>
         /// Decides whether an incoming message belongs to this pending request. Tests run in order:
