@@ -49,8 +49,8 @@ namespace Tests.ScriptAgent013
 
                 ChannelMessage received;
                 Assert.True(atAgent.TryTake(out received, 10000));
-                Assert.Equal(AgentChannels.GetAgentChannel(), received.__n00dfb49029a38860fe870cd8());
-                var message = (EvoCodeScriptAgentMessage)received.__ndb4eecd5905f2b67808b66b8();
+                Assert.Equal(AgentChannels.GetAgentChannel(), received.GetChannel());
+                var message = (EvoCodeScriptAgentMessage)received.GetData();
                 Assert.Equal(EvoCodeScriptAgentMessage.BACKTESTING_TASK, message.Command);
                 Assert.Equal(agentHandle, message.FilterHandleID);
                 Assert.Equal("task-1", ((InputData)message.Data).ID);
@@ -59,7 +59,7 @@ namespace Tests.ScriptAgent013
                     EvoCodeScriptAgentMessage.CreateResponceMessage(message, new LoadingInfo { IsBusy = true }), agentWindow);
 
                 Assert.True(atTerminal.TryTake(out received, 10000));
-                var answer = (EvoCodeScriptAgentMessage)received.__ndb4eecd5905f2b67808b66b8();
+                var answer = (EvoCodeScriptAgentMessage)received.GetData();
                 Assert.Equal(EvoCodeScriptAgentMessage.RESPONCE, answer.Command);
                 Assert.Equal(task.MessageId, answer.MessageId);
                 Assert.True(((LoadingInfo)answer.Data).IsBusy);

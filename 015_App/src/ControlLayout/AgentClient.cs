@@ -236,8 +236,8 @@ namespace ControlLayout
 
         private void OnMessageReceived(object sender, __neb2a904fc9f35c2c79eb0124 e)
         {
-            EvoCodeScriptAgentMessage reply = e.__ndb4eecd5905f2b67808b66b8() as EvoCodeScriptAgentMessage;
-            if (e.__n00dfb49029a38860fe870cd8() == this.replyChannel && reply != null && reply.Command == EvoCodeScriptAgentMessage.RESPONCE)
+            EvoCodeScriptAgentMessage reply = e.GetData() as EvoCodeScriptAgentMessage;
+            if (e.GetChannel() == this.replyChannel && reply != null && reply.Command == EvoCodeScriptAgentMessage.RESPONCE)
             {
                 this.pending.TryUpdate(reply.MessageId, reply, null);
             }

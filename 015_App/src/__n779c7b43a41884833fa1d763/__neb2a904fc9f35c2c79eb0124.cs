@@ -25,7 +25,7 @@ namespace __n779c7b43a41884833fa1d763
         /// <summary>
         /// The channel the message was sent on.
         /// </summary>
-        public string __n00dfb49029a38860fe870cd8()
+        public string GetChannel()
         {
             return this.channel;
         }
@@ -33,7 +33,7 @@ namespace __n779c7b43a41884833fa1d763
         /// <summary>
         /// The payload, as the sender handed it over.
         /// </summary>
-        public object __ndb4eecd5905f2b67808b66b8()
+        public object GetData()
         {
             return this.data;
         }

@@ -80,8 +80,8 @@ namespace ScriptAgent.Core {
         }
 
         private void OnMessageReceived(object sender, __n779c7b43a41884833fa1d763.__neb2a904fc9f35c2c79eb0124 e) {
-            if (e.__n00dfb49029a38860fe870cd8() == __nace610bb5dc23c8bbc321a66.AgentChannels.GetAgentChannel()) {
-                if (e.__ndb4eecd5905f2b67808b66b8() is EvoCodeScriptAgentMessage msg) {
+            if (e.GetChannel() == __nace610bb5dc23c8bbc321a66.AgentChannels.GetAgentChannel()) {
+                if (e.GetData() is EvoCodeScriptAgentMessage msg) {
                     // -1 marks a broadcast. Any other value must equal this form's handle, or the
                     // message belongs to another agent and is dropped.
                     if (msg.FilterHandleID != -1 && msg.FilterHandleID != (int)mainForm.Handle)
