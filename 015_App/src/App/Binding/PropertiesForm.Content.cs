@@ -6,7 +6,7 @@ namespace App.Binding
     /// <summary>
     /// The form's right side: the editors of the category shown (currentScheme), built in the content area with
     /// BuildPropertyControls. A change of a field that others depend on re-checks the rows (ReloadProperties) and
-    /// builds them again when a row shows or hides. PropertiesForm.5.cs names the area propertiesPanel and the
+    /// builds them again when a row shows or hides. PropertiesForm.BuildAndApply.cs names the area propertiesPanel and the
     /// rebuild RepopulateProperties.
     /// </summary>
     partial class PropertiesForm

@@ -4,7 +4,7 @@ namespace App.Binding
 {
     partial class PropertiesForm
     {
-        // The state PropertiesForm.5.cs reads: how the form was opened, its three buttons of the
+        // The state PropertiesForm.BuildAndApply.cs reads: how the form was opened, its three buttons of the
         // bottom row, and the pages told to apply / cancel the changes.
         // How OK and Cancel act, read from the form's button layout: every layout applies the changes on OK
         // (Normal) except Preview, which only asks about unsaved changes on Cancel.
