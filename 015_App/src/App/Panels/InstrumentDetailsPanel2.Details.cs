@@ -9,7 +9,7 @@ namespace App.Panels
         /// display text (the instrument cache's additional fields; MainForm registers it). The keys are the panel's
         /// visible rows for the instrument (GetInstrumentItems) and each value is the panel's own value of that row
         /// (ResolveProductTypeKey, with the product-type postfixes it resolves); rows without a value are skipped.
-        /// The panel's other rendering (InstrumentDetailsPanel.2.cs, left out) built the same dictionary on another
+        /// The panel's other rendering (InstrumentDetailsPanel2.TabItemDetails.cs, left out) built the same dictionary on another
         /// data provider.
         /// </summary>
         public static Dictionary<string, string> CreateDetailsDictionary(global::Trading.Orders.IInstrument instrument,
@@ -48,7 +48,7 @@ namespace App.Panels
         /// Replaces the single placeholder key in the table list with one serialized row per
         /// pre-trade risk limit. The placeholder is removed even when there are no limits, so an
         /// instrument without limits shows no row for this key. (Taken over unchanged from the
-        /// other rendering, InstrumentDetailsPanel.2.cs, which is left out.)
+        /// other rendering, InstrumentDetailsPanel2.TabItemDetails.cs, which is left out.)
         /// </summary>
         private static void AddPretradeRiskRows(string key, List<string> itemsForTable, VerticalPanelDataProvider2 VerticalPanelDataProvider, TradeHistory.SessionSettings sett)
         {
