@@ -4,7 +4,7 @@ using com.TalnoNor.Trading.cache;
 namespace Core2
 {
     /// <summary>
-    /// The trade-allowance question of the orders menu's group cancel (OrdersPanel.5): may these accounts trade this
+    /// The trade-allowance question of the orders menu's group cancel (OrdersPanel.PreparePopup): may these accounts trade this
     /// instrument - asked as a market order (10031, as the panels' other rights checks ask) of the default product type,
     /// with the clicked order's side and route kept beside it.
     /// </summary>

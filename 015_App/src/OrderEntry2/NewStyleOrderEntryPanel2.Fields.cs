@@ -13,7 +13,7 @@ namespace OrderEntry2
 {
 	/// <summary>
 	/// The order entry's controls and state, which its pieces share (the designer part of the
-	/// panel, NewStyleOrderEntryPanel2.9.cs, creates most controls; the ones no piece creates are
+	/// panel, NewStyleOrderEntryPanel2.Designer.cs, creates most controls; the ones no piece creates are
 	/// created here, as the designer did).
 	/// </summary>
 	public partial class NewStyleOrderEntryPanel2

@@ -2,7 +2,7 @@ namespace Scalper
 {
 	/// <summary>
 	/// A host of the scalper's ladder renderer. Named only in the class list of ScalperControl
-	/// (ScalperControl.5.cs); nothing calls the control through it, so it declares no member.
+	/// (ScalperControl.LadderCells.cs); nothing calls the control through it, so it declares no member.
 	/// </summary>
 	public interface IHRCore
 	{

@@ -2,7 +2,7 @@ namespace Scalper
 {
 	/// <summary>
 	/// A host of the scalper's ladder renderer, its internal side. Named only in the class list of
-	/// ScalperControl (ScalperControl.5.cs); nothing calls the control through it, so it declares no
+	/// ScalperControl (ScalperControl.LadderCells.cs); nothing calls the control through it, so it declares no
 	/// member.
 	/// </summary>
 	public interface IHRInternalUse

@@ -12,7 +12,7 @@ namespace Scalper
     {
         public bool Visible { get { return visible; } set { visible = value; } }
         public int WidthPercent { get { return barWidthPercent; } set { barWidthPercent = value; } }
-        // The scalper hands the ladder's font to the bars (ScalperControl.3, on each theme/settings change); the sums are drawn in it.
+        // The scalper hands the ladder's font to the bars (ScalperControl.Initialization, on each theme/settings change); the sums are drawn in it.
         public Font TextFont { get { return valueFont; } set { valueFont = value; } }
     
         /// <summary>The instrument whose sizes the bars show (the ladder hands it over on each switch).</summary>

@@ -6,7 +6,7 @@ using com.TalnoNor.Trading.util;
 namespace Screens
 {
     /// <summary>
-    /// Names the main window's settings callBack (MainForm.8) uses on the lower layers: the settings' load state,
+    /// Names the main window's settings callBack (MainForm.SettingsCallBack) uses on the lower layers: the settings' load state,
     /// the log's message filter and the custom settings kept on Utils, the program's folders handed to the session,
     /// the margin / spot product kinds, the session's multi-symbol list and its own settings.
     /// </summary>

@@ -369,7 +369,7 @@ namespace Screens
                         case Resources.TooltipKind.TableField:
                             // TableField entries are cast to ReportMessageTooltip, so that kind
                             // must always be queued as that type. The click opens the message's details
-                            // pop-up, as the main window does for a clicked deal ticket (MainForm.11).
+                            // pop-up, as the main window does for a clicked deal ticket (MainForm.HelperTypes).
                             App.Panels.AccessControl.Instance.ShowEventDialog(((ReportMessageTooltip)t.Tooltip).ReportMessage, Charting.AppContext.Instance.GetSettings(), global::Charting.UserSession.Current.DCache);                                        
                             break;
                         case Resources.TooltipKind.AlertNotification:
