@@ -1,7 +1,7 @@
 namespace OrderEntry2
 {
     /// <summary>
-    /// The manager control's parts under the names its panel (App/Panels/InstrumentDetailsPanel.2, MamManagerPanel)
+    /// The manager control's parts under the names its panel (App/Panels/MamManagerPanel.cs)
     /// reads them by.
     /// </summary>
     public partial class MamManagerControl

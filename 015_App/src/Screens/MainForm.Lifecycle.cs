@@ -357,7 +357,7 @@ namespace Screens {
 					Charting.SettingsXmlStore.Clear();
 
 					// The saved connections go first, as the main window of the older rendering
-					// saves them (NetTrader/MainForm.2.cs SaveSessionState): without them the next
+					// saves them (NetTrader/MainForm.FormEvents.cs SaveSessionState): without them the next
 					// start has no connection to log in with.
 					Charting.SettingsXmlStore.Add(TradeHistory.TradeApplication.Instance.Connections.ConnectionsNode);
 					Charting.SettingsXmlStore.Add(WorkspaceState);

@@ -710,7 +710,7 @@ namespace App.Binding
             }
             else
             {
-                ((BindingRelation)control.Tag).Field.Value = (Double)AppContext.Instance.GetSettings().ToServerTime(control.Value, global::Charting.UserSession.Current.DCache /* the session's cache; the picker's time back to UTC, the reverse of PropertiesForm.2's ConvertTime */, false).Ticks;
+                ((BindingRelation)control.Tag).Field.Value = (Double)AppContext.Instance.GetSettings().ToServerTime(control.Value, global::Charting.UserSession.Current.DCache /* the session's cache; the picker's time back to UTC, the reverse of PropertiesForm.ApplyProperty's ConvertTime */, false).Ticks;
             }
 
             RaiseRelation(((BindingRelation)control.Tag));
