@@ -11,13 +11,13 @@ namespace App.Panels
 		private volatile bool busy;
 
 		/// <summary>A load has started.</summary>
-		public void __n854f4eb719cf08363f08bc6a()
+		public void Start()
 		{
 			busy = true;
 		}
 
 		/// <summary>The load has ended.</summary>
-		public void __n1d8fb5a5368068da009aa8bd()
+		public void Stop()
 		{
 			busy = false;
 		}

@@ -371,7 +371,7 @@ namespace App.Panels
 			// for the timed refresh.
 			if (forceUpdate)
 			{
-				busyIndicator.__n854f4eb719cf08363f08bc6a();
+				busyIndicator.Start();
 			}
 
 			feedLoader = new RssFeedLoader(feedSources, new RssFeedLoader.FeedsLoadedCallback(this.OnFeedsLoaded));
@@ -438,7 +438,7 @@ namespace App.Panels
 			finally
 			{
 				// изменяем состояние фоновой обработки
-				this.busyIndicator.__n1d8fb5a5368068da009aa8bd();
+				this.busyIndicator.Stop();
 			}
 		}
 
