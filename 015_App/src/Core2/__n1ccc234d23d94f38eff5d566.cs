@@ -17,7 +17,7 @@ namespace Core2
                 return -1;
             if (y == null)
                 return 1;
-            return DateTime.Compare(x.__nd1fcb9319a64b0369628672a, y.__nd1fcb9319a64b0369628672a);
+            return DateTime.Compare(x.Time, y.Time);
         }
     }
 }

@@ -208,50 +208,50 @@ namespace App.Panels
 				__nb216cf689166269d6e37cb81 record = wvx[i];
 				// Start capital ends as the value of the last record before wvr, or of the first
 				// record if none lie before.
-				if (i == 0 || record.__nd1fcb9319a64b0369628672a < wvr)
+				if (i == 0 || record.Time < wvr)
 				{
-					wwf = record.__n70aa2e203575343b5743e44d;
+					wwf = record.Equity;
 				}
-				if (i == 0 || record.__nd1fcb9319a64b0369628672a < wvs)
+				if (i == 0 || record.Time < wvs)
 				{
-					wwg = record.__n70aa2e203575343b5743e44d;
+					wwg = record.Equity;
 				}
 				// Records with an empty, "0" or "N/A" key are counted as withdrawals and deposits,
 				// not as trades, and add no return.
-				if (string.IsNullOrEmpty(record.__nc9391aa4fce3a0184f77e263) || record.__nc9391aa4fce3a0184f77e263 == "0" || record.__nc9391aa4fce3a0184f77e263 == "N/A")
+				if (string.IsNullOrEmpty(record.TradeInfo) || record.TradeInfo == "0" || record.TradeInfo == "N/A")
 				{
-					if (record.__nd1fcb9319a64b0369628672a > wvr && record.__nd1fcb9319a64b0369628672a < wvs)
+					if (record.Time > wvr && record.Time < wvs)
 					{
-						withdrawal += record.__n951b7ca4e7e28487e2f2dd33;
-						deposit += record.__nab0430440edbbbc85fce22b2;
+						withdrawal += record.Withdrawal;
+						deposit += record.Deposit;
 					}
 				}
 				else
 				{
 					// Skips the first record, records with an unchanged value, and those whose
 					// earlier value is 0, which would divide by zero.
-					if (i <= 0 || record.__n70aa2e203575343b5743e44d == wvx[i - 1].__n70aa2e203575343b5743e44d || wvx[i - 1].__n70aa2e203575343b5743e44d == 0.0)
+					if (i <= 0 || record.Equity == wvx[i - 1].Equity || wvx[i - 1].Equity == 0.0)
 					{
 						continue;
 					}
 					// Each step multiplies in its growth from the previous record: going from 100
 					// to 110 multiplies by 1.1.
-					wwb *= 1.0 + (record.__n70aa2e203575343b5743e44d - wvx[i - 1].__n70aa2e203575343b5743e44d) / wvx[i - 1].__n70aa2e203575343b5743e44d;
-					if (record.__nd1fcb9319a64b0369628672a > wvr && record.__nd1fcb9319a64b0369628672a < wvs)
+					wwb *= 1.0 + (record.Equity - wvx[i - 1].Equity) / wvx[i - 1].Equity;
+					if (record.Time > wvr && record.Time < wvs)
 					{
-						wwa *= 1.0 + (record.__n70aa2e203575343b5743e44d - wvx[i - 1].__n70aa2e203575343b5743e44d) / wvx[i - 1].__n70aa2e203575343b5743e44d;
+						wwa *= 1.0 + (record.Equity - wvx[i - 1].Equity) / wvx[i - 1].Equity;
 					}
-					if (record.__nd1fcb9319a64b0369628672a > todayStart)
+					if (record.Time > todayStart)
 					{
-						wwc *= 1.0 + (record.__n70aa2e203575343b5743e44d - wvx[i - 1].__n70aa2e203575343b5743e44d) / wvx[i - 1].__n70aa2e203575343b5743e44d;
+						wwc *= 1.0 + (record.Equity - wvx[i - 1].Equity) / wvx[i - 1].Equity;
 					}
-					if (record.__nd1fcb9319a64b0369628672a > weekStart)
+					if (record.Time > weekStart)
 					{
-						wwd *= 1.0 + (record.__n70aa2e203575343b5743e44d - wvx[i - 1].__n70aa2e203575343b5743e44d) / wvx[i - 1].__n70aa2e203575343b5743e44d;
+						wwd *= 1.0 + (record.Equity - wvx[i - 1].Equity) / wvx[i - 1].Equity;
 					}
-					if (record.__nd1fcb9319a64b0369628672a > monthStart)
+					if (record.Time > monthStart)
 					{
-						wwe *= 1.0 + (record.__n70aa2e203575343b5743e44d - wvx[i - 1].__n70aa2e203575343b5743e44d) / wvx[i - 1].__n70aa2e203575343b5743e44d;
+						wwe *= 1.0 + (record.Equity - wvx[i - 1].Equity) / wvx[i - 1].Equity;
 					}
 				}
 			}
