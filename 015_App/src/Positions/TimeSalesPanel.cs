@@ -604,10 +604,10 @@ namespace Positions
 
                 try
                 {
-                    if (session.__n5e2dbd11b5ccaff9211211ba().__n16b03ac4866e3987d0098359.Count > 0)
+                    if (session.GetConnections().PendingHistoryRequests.Count > 0)
                         data.Switch86282 = false;
 
-                    tradeData = ChartDataCollection.__n5ceb3f6c79f75f0a6079f158(newInstrument != null ? newInstrument.InstrumentDescription : null, data, UserSession.Current, true);
+                    tradeData = ChartDataCollection.LoadTradeHistory(newInstrument != null ? newInstrument.InstrumentDescription : null, data, UserSession.Current, true);
 
                     // The collection loads asynchronously. Polling every 100 ms blocks only this
                     // worker thread, and CancelLoading can stop the wait by aborting it.
@@ -632,9 +632,9 @@ namespace Positions
                     {
                         // The range is half-open, from dt12 inclusive to dt22 exclusive, so a tick
                         // exactly at the end time is left out.
-                        if (tradeData.__n4f5d3598856347cabddc51eb()[i].LeftTicks >= dt12 && tradeData.__n4f5d3598856347cabddc51eb()[i].LeftTicks < dt22)
+                        if (tradeData.GetTradePrints()[i].LeftTicks >= dt12 && tradeData.GetTradePrints()[i].LeftTicks < dt22)
                         {
-                            var tick = tradeData.__n4f5d3598856347cabddc51eb()[i];
+                            var tick = tradeData.GetTradePrints()[i];
                             // In RealVolumeWSingleTick mode the price comes from GetData(1) and
                             // the real size is used. In other modes each tick counts as size 1
                             // with price from GetData(0).
@@ -650,7 +650,7 @@ namespace Positions
                                 // 0) keeps it too because it has no predecessor.
                                 if (newInstrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.RealVolumeMultiplyByPrice && i > 0)
                                 {
-                                    double prevPrice = tradeData.__n4f5d3598856347cabddc51eb()[i - 1].GetData(0);
+                                    double prevPrice = tradeData.GetTradePrints()[i - 1].GetData(0);
                                     if (Price > prevPrice)
                                         LType = Quote3Message.AgressorFlagType.Ask;
                                     else if (Price < prevPrice)

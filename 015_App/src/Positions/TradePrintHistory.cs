@@ -13,7 +13,7 @@ namespace Positions
     public class TradePrintHistory
     {
         /// <summary>The trade prints of the request; null when no connection can load history.</summary>
-        public List<Parties.__na8d1d99ed35773c2630e31ed> __n5b5c7bac50107a9dff4f4a2a(HistoryRequest request)
+        public List<Parties.__na8d1d99ed35773c2630e31ed> LoadHistory(HistoryRequest request)
         {
             List<BaseInterval> bars = Load(request);
             return bars == null ? null : ToTradePrints(bars);
@@ -70,10 +70,7 @@ namespace Positions
         extension(Charting.AppContext session)
         {
             /// <summary>The session's trade history loader.</summary>
-            public TradePrintHistory __n5056800ae8f26f81d2908650() => new TradePrintHistory();
-
-            /// <summary>The session's connection list (the list the connections are held in).</summary>
-            public Connections.ConnectionList __n5e2dbd11b5ccaff9211211ba() => TradeApplication.Instance?.Connections;
+            public TradePrintHistory GetTradePrintHistory() => new TradePrintHistory();
         }
 
         extension(Connections.ConnectionList connections)
@@ -82,7 +79,7 @@ namespace Positions
             /// The history requests still pending on the connections (a load bypasses the cache while others
             /// run). The connection list keeps no queue of them: none are pending.
             /// </summary>
-            public List<HistoryRequest> __n16b03ac4866e3987d0098359 => new List<HistoryRequest>();
+            public List<HistoryRequest> PendingHistoryRequests => new List<HistoryRequest>();
         }
 
         extension(ChartHost)
@@ -91,7 +88,7 @@ namespace Positions
             /// The trade history of the request as a series of the instrument, loaded before it is handed out
             /// (Loading is false on return; an instrument without a connection gives an empty series).
             /// </summary>
-            public static ChartHost __n5ceb3f6c79f75f0a6079f158(LorbeVik.Cache.Instruments.InstrumentDescription description, HistoryRequest request,
+            public static ChartHost LoadTradeHistory(LorbeVik.Cache.Instruments.InstrumentDescription description, HistoryRequest request,
                 global::Charting.UserSession session, bool subscribe)
             {
                 var series = new TradePrintSeries(description, request?.Options);
@@ -104,7 +101,7 @@ namespace Positions
         extension(ChartHost series)
         {
             /// <summary>The series' bars as trade prints (made once per series and kept while its bar count is unchanged).</summary>
-            public List<Parties.__na8d1d99ed35773c2630e31ed> __n4f5d3598856347cabddc51eb()
+            public List<Parties.__na8d1d99ed35773c2630e31ed> GetTradePrints()
             {
                 if (prints.TryGetValue(series, out var list) && list.Count == series.Count)
                     return list;

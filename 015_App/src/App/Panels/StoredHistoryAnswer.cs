@@ -15,7 +15,7 @@ namespace App.Panels
         {
             Result = result;
             TimeFrameInfo timeFrame = request?.Options;
-            __ncba34405cb8d4589c33b8d85 = FromIntervals(result?.Bars, timeFrame != null ? timeFrame.Period : 0, timeFrame != null ? timeFrame.HistoryType : 1);
+            Records = FromIntervals(result?.Bars, timeFrame != null ? timeFrame.Period : 0, timeFrame != null ? timeFrame.HistoryType : 1);
         }
 
         /// <summary>
@@ -44,14 +44,14 @@ namespace App.Panels
         public HistoryLoadResult Result { get; private set; }
 
         /// <summary>The records, in the store's order.</summary>
-        public List<Parties.__na8d1d99ed35773c2630e31ed> __ncba34405cb8d4589c33b8d85 { get; private set; }
+        public List<Parties.__na8d1d99ed35773c2630e31ed> Records { get; private set; }
     }
 
     /// <summary>The binary history viewer's name for reading the local history store.</summary>
     public static class StoredHistoryNames
     {
         /// <summary>Reads what the store holds for the request (LoadHistoryResult); no store gives no records.</summary>
-        public static StoredHistoryAnswer __n5b5c7bac50107a9dff4f4a2a(this IHistoryLoader store, HistoryRequest request)
+        public static StoredHistoryAnswer LoadHistory(this IHistoryLoader store, HistoryRequest request)
         {
             return new StoredHistoryAnswer(store?.LoadHistoryResult(request), request);
         }

@@ -112,7 +112,7 @@ namespace App.Panels
 			// The picker values are sent as raw DateTime ticks with no time zone conversion.
 			request.StartTicks = wvi.Value.Ticks;
 			request.EndTicks = wvi.ToValue.Ticks;
-			foreach (Parties.__na8d1d99ed35773c2630e31ed item in TradeHistory.ConnectionManager.CacheStore.__n5b5c7bac50107a9dff4f4a2a(request).__ncba34405cb8d4589c33b8d85)
+			foreach (Parties.__na8d1d99ed35773c2630e31ed item in TradeHistory.ConnectionManager.CacheStore.LoadHistory(request).Records)
 			{
 				// The casts below depend on the returned items matching the branch picked above; a
 				// wrong type throws InvalidCastException.
