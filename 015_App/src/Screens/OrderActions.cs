@@ -68,7 +68,7 @@ namespace Screens
                 // The dialog's CancelRequest is handed over only for this instrument and account
                 // check. The flag is cleared first so an earlier press does not carry into the new
                 // request.
-                if (Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)tdt).Instrument, ((__na7f8801c06be0fead0fb6cf4)tdt).GetAccount()))
+                if (Utils.IsAccountOrInstrumentLocked(((__na7f8801c06be0fead0fb6cf4)tdt).Instrument, ((__na7f8801c06be0fead0fb6cf4)tdt).GetAccount()))
                 {
                     tds.CancelConfirmed = false;
                     toCancelListener = tds;
@@ -144,8 +144,8 @@ namespace Screens
             // EURUSD and account 12345.
             if (Utils.confirmClosePosition && parameter.Message.IndexOf("symbol") > 0)
             {
-                string value = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "symbol");
-                string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "account");
+                string value = __nd2d3073a44198b19152b803b.GetAttributeValue(parameter.Message, "position-closed", "symbol");
+                string value2 = __nd2d3073a44198b19152b803b.GetAttributeValue(parameter.Message, "position-closed", "account");
                 AdvancedMessageBox.ShowErrorDialog(string.Concat(new string[]
                 {
                     Charting.Localization2.Translate("screen.closePosition.positionWasClose"),
@@ -175,8 +175,8 @@ namespace Screens
             }
             if (Utils.confirmClosePosition && parameter.Message.IndexOf("symbol") > 0)
             {
-                string value = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "symbol");
-                string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "account");
+                string value = __nd2d3073a44198b19152b803b.GetAttributeValue(parameter.Message, "position-closed", "symbol");
+                string value2 = __nd2d3073a44198b19152b803b.GetAttributeValue(parameter.Message, "position-closed", "account");
                 AdvancedMessageBox.ShowErrorDialog(string.Concat(new string[]
                 {
                     Charting.Localization2.Translate("screen.closePosition.positionWasClose"),
@@ -228,12 +228,12 @@ namespace Screens
             }
             else
             {
-                chars = order.__nabe658e9c1994dc92172d4f1();
+                chars = order.GetFormattedPrice();
             }
             // Quantity is multiplied by 1 when the session flag is set, otherwise by the lot size,
             // e.g. 3 × 100 = 300. Type 10073 shows the same text as chars instead of a formatted
             // price.
-            return Utils.GetActionData(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.TimeInForce, chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.GetStopPrice(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).ProductCategory, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.IfEffectiveValue());
+            return Utils.GetActionData(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.TimeInForce, chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.GetStopPrice(), true) : order.GetFormattedPrice(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).ProductCategory, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).GetChangeInitiator(), null, null, null, null, null, order.IfEffectiveValue());
         }
 
         // The default source is the chart's own trading (an order cancelled on the chart); the
@@ -247,17 +247,17 @@ namespace Screens
             }
             // No dialog is shown unless the stored checkbox value or the instrument check asks for
             // one; otherwise the cancel is sent straight away below.
-            if (Utils.ConfirmOrderCanceling || Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount()))
+            if (Utils.ConfirmOrderCanceling || Utils.IsAccountOrInstrumentLocked(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount()))
             {
                 string warningMessage = "";
                 List<OrderTypes.ProtectiveOrder> list = order.GetLinkedOrders();
                 if (list.Count > 0)
                 {
-                    warningMessage = Utils.__n3243c8fe8e55962f22d9bad4(order, list);
+                    warningMessage = Utils.GetBoundOrdersWarning(order, list);
                 }
                 // Auto-press only when the check passes and the stored value is off; the request
                 // is then already sent when the dialog appears.
-                bool autoPressButtonOk = Utils.__n007662ac17e1a64d98e4853b(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount()) && !Utils.ConfirmOrderCanceling;
+                bool autoPressButtonOk = Utils.IsAccountOrInstrumentLocked(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount()) && !Utils.ConfirmOrderCanceling;
                 ShowCancelConfirmation(order, Placed_from, autoPressButtonOk, owner, warningMessage);
                 return;
             }

@@ -15,13 +15,13 @@ namespace Screens
         extension(OrderTypes.PositionBase position)
         {
             /// <summary>The order or position the change starts from: the order itself.</summary>
-            public OrderTypes.PositionBase __n50c0b9e3a622ecd0e471e551() => position;
+            public OrderTypes.PositionBase GetChangeInitiator() => position;
         }
 
         extension(OrderTypes.ProtectiveOrder order)
         {
             /// <summary>The order's price as its instrument writes it.</summary>
-            public string __nabe658e9c1994dc92172d4f1()
+            public string GetFormattedPrice()
             {
                 return order.Instrument != null ? order.Instrument.formatPrice(order.GetPrice(), true) : order.GetPrice().ToString();
             }
@@ -33,13 +33,13 @@ namespace Screens
             /// The account or the instrument is locked (by the dealer): an order sent then carries the lock marker
             /// and waits to be confirmed, as the order executor marks it.
             /// </summary>
-            public static bool __n007662ac17e1a64d98e4853b(Trading.Orders.IInstrument instrument, Account account)
+            public static bool IsAccountOrInstrumentLocked(Trading.Orders.IInstrument instrument, Account account)
             {
                 return (account != null && account.LockedBySomebody) || (instrument != null && !string.IsNullOrEmpty(instrument.locked));
             }
 
             /// <summary>The warning that the orders bound to the cancelled one go with it (their ids).</summary>
-            public static string __n3243c8fe8e55962f22d9bad4(OrderTypes.ProtectiveOrder order, List<OrderTypes.ProtectiveOrder> boundOrders)
+            public static string GetBoundOrdersWarning(OrderTypes.ProtectiveOrder order, List<OrderTypes.ProtectiveOrder> boundOrders)
             {
                 List<string> ids = new List<string>();
                 foreach (OrderTypes.ProtectiveOrder bound in boundOrders)

@@ -9,7 +9,7 @@ namespace Screens
     /// </summary>
     internal static class __nd2d3073a44198b19152b803b
     {
-        public static string __n03ae0d1db7e2b124834bbde7(string text, string element, string attribute)
+        public static string GetAttributeValue(string text, string element, string attribute)
         {
             if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(element) || string.IsNullOrEmpty(attribute))
             {
