@@ -315,11 +315,11 @@ namespace Emulation
 			{
 				return null;
 			}
-			if (isSL && double.IsNaN(protection.__nb2c0209b9c0481c8557f950c))
+			if (isSL && double.IsNaN(protection.StopLoss))
 			{
 				return null;
 			}
-			if (!isSL && double.IsNaN(protection.__n364f41e5eb8081af66f2fa22))
+			if (!isSL && double.IsNaN(protection.TakeProfit))
 			{
 				return null;
 			}
@@ -334,7 +334,7 @@ namespace Emulation
 				protectionOrder.Kind = ((parentOrder.Kind == 10000) ? 10001 : 10000);
 				// The level is either an absolute price or an offset from the fill price; for kind
 				// 10000 the stop offset is subtracted.
-				protectionOrder.Price = ((protection.__nef318569591b6548d1d2851f != PriceType.Price) ? (double)parentOrder.Instrument.CalculatePrice(parentOrder.Commission, (decimal)(protection.__nb2c0209b9c0481c8557f950c * (double)((parentOrder.Kind == 10000) ? (-1) : 1)), false) : protection.__nb2c0209b9c0481c8557f950c);
+				protectionOrder.Price = ((protection.StopLossType != PriceType.Price) ? (double)parentOrder.Instrument.CalculatePrice(parentOrder.Commission, (decimal)(protection.StopLoss * (double)((parentOrder.Kind == 10000) ? (-1) : 1)), false) : protection.StopLoss);
 			}
 			else
 			{
@@ -342,7 +342,7 @@ namespace Emulation
 				protectionOrder.Kind = ((parentOrder.Kind == 10000) ? 10000 : 10001);
 				// The take-profit level goes in FilledQuantity, which the limit check reads as the
 				// limit price.
-				protectionOrder.FilledQuantity = ((protection.__n6da385b3fd1b91471265add7 != PriceType.Price) ? (double)parentOrder.Instrument.CalculatePrice(parentOrder.Commission, (decimal)(protection.__n364f41e5eb8081af66f2fa22 * (double)((parentOrder.Kind == 10000) ? 1 : (-1))), false) : protection.__n364f41e5eb8081af66f2fa22);
+				protectionOrder.FilledQuantity = ((protection.TakeProfitType != PriceType.Price) ? (double)parentOrder.Instrument.CalculatePrice(parentOrder.Commission, (decimal)(protection.TakeProfit * (double)((parentOrder.Kind == 10000) ? 1 : (-1))), false) : protection.TakeProfit);
 			}
 			protectionOrder.Currency = OrderTypes.ProtectiveOrder.BuildBoundOrderId(parentOrder.Exchange, isSL);
 			return protectionOrder;
