@@ -12,7 +12,7 @@ namespace __nace610bb5dc23c8bbc321a66
         /// Polls the condition every delay milliseconds, at most count times, and returns as soon
         /// as it holds.
         /// </summary>
-        internal static void __n4f1e5ba3df22d5bd943b58ca(int delay, int count, Func<object, bool> condition, object state)
+        internal static void WaitUntil(int delay, int count, Func<object, bool> condition, object state)
         {
             for (int i = 0; i < count; i++)
             {

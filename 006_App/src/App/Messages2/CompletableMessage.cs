@@ -11,7 +11,7 @@ namespace App.Messages2
 
         public bool IsComplete;
 
-        public string __na480fd7ca8c5d5f1662df5da() { return Text; }
+        public string GetText() { return Text; }
 
     }
 }

@@ -1,5 +1,4 @@
 using Certificates;
-using __nc4c91a78b8bc2d950e0eb2c0 = Certificates.VerifierFactory;
 using System;
 using System.Security.Cryptography.X509Certificates;
 
@@ -28,7 +27,7 @@ namespace App.Messaging
 
                 X509Certificate2 certificate = new X509Certificate2(certificateBytes);
 
-                _certificateIssuer = __nc4c91a78b8bc2d950e0eb2c0.CreateVerifier(certificate);
+                _certificateIssuer = VerifierFactory.CreateVerifier(certificate);
             }
             catch
             {

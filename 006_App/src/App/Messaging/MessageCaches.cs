@@ -70,7 +70,7 @@ namespace App.Messaging
 
                 // Polls every delay ms, up to timeOut / delay times. With 10000 and 25 that is 400
                 // checks; a timeout shorter than the delay gives zero checks.
-                ThreadPoolHost.__n4f1e5ba3df22d5bd943b58ca(delay, timeOut / delay, IsResponseReady, wrapper);
+                ThreadPoolHost.WaitUntil(delay, timeOut / delay, IsResponseReady, wrapper);
 
                 connection.SetWaiting(false);
             }

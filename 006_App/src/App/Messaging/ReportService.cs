@@ -198,7 +198,7 @@ namespace App.Messaging
         internal static OrderReport ParseReportResponse(System.Collections.Generic.List<Messages2.CompletableMessage> response)
         {
             System.Text.StringBuilder reportBody = new System.Text.StringBuilder();
-            response.ForEach(x => reportBody.Append(x.__na480fd7ca8c5d5f1662df5da()));
+            response.ForEach(x => reportBody.Append(x.GetText()));
 
             string builtXmlString = reportBody.ToString();
 
