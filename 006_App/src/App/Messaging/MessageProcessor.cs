@@ -597,7 +597,7 @@ internal partial class MessageProcessor : IDisposable
                 }
             }
 
-            var compIDsMessage = new global::Messages2.__n5fe0bd8ada5bac17ac7c90ca(competedPartyIDs);
+            var compIDsMessage = new global::Messages2.PartyIdsMessage(competedPartyIDs);
             aaz.NotifyListeners(compIDsMessage);
 
             RequestInstrumentList(lastLogonAnswer);
