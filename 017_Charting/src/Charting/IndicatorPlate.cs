@@ -49,7 +49,7 @@ namespace Charting {
             }
             // Drawing is skipped once the module reports this state or has been released by
             // Dispose, which sets it to null.
-            if (indicatorModule == null || indicatorModule.__n643d4d084c56970ff9ad132d()) {
+            if (indicatorModule == null || indicatorModule.IsCompleted()) {
                 return;
             }
             if (HasValidIndicatorData == false) {
@@ -328,7 +328,7 @@ namespace Charting {
                             AdvancedChartBaseIndicatorRenderer.DrawCurve(gr, indicatorModule[i], cnf, window, cnd != 0, cashItemSeries, startIndex, emptyValue,
                                    indicatorModule.LineWidths[i],
                                    indicatorModule.LineColors[i], lineType, true,
-                                   indicatorModule.__nddd68959fe99edca475e453f[i], new LineMarkerColors(indicatorModule.Lines[i]),
+                                   indicatorModule.MergeLineParts[i], new LineMarkerColors(indicatorModule.Lines[i]),
                                    converter);
                             gr.SmoothingMode = oldSm; 
                             if (indicatorModule.ShowLines[i]) {
@@ -547,7 +547,7 @@ namespace Charting {
             min = double.MaxValue;
             max = double.MinValue;
 
-            if (indicatorModule == null || indicatorModule.__n643d4d084c56970ff9ad132d() || indicatorModule.LinesCount == 0 ||
+            if (indicatorModule == null || indicatorModule.IsCompleted() || indicatorModule.LinesCount == 0 ||
                 indicatorModule[0] == null || Visible == false) {
                 return false;
             }
@@ -635,7 +635,7 @@ namespace Charting {
         }
 
         public override bool NeedRecalc {
-            get { return indicatorModule.__n7c7b3a345d87cb633208e6ee(); }
+            get { return indicatorModule.NeedsRecalculation(); }
         }
 
         public override bool AllowDublicate {
@@ -993,7 +993,7 @@ namespace Charting {
 
         public virtual ArrayList LoadSchemeDefaultProperties() {
             try {
-                return indicatorModule.__nf663719903131b4e61704b9e();
+                return indicatorModule.GetDefaultProperties();
             }
             catch (Exception ec) {
                 com.TalnoNor.Trading.util.Utils.LogException(ec);
@@ -1021,7 +1021,7 @@ namespace Charting {
 
         public override void UpdateIndicatorProperties() {
             if (indicatorModule != null) {
-                indicatorModule.__nce22325f07dda3f2320c1b4c();
+                indicatorModule.RefreshProperties();
             }
         }
 
