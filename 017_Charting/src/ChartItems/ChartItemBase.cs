@@ -16,10 +16,5 @@ namespace ChartItems
         {
             return key;
         }
-
-        public T __nfc809310bfbdbcfa934a07c2()
-        {
-            return key;
-        }
     }
 }

@@ -6,10 +6,5 @@ namespace ChartItems
     public interface IChartItem<T>
     {
         T GetKey();
-
-        /// <summary>
-        /// The key (hashed name of GetKey).
-        /// </summary>
-        T __nfc809310bfbdbcfa934a07c2();
     }
 }

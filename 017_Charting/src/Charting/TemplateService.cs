@@ -10,7 +10,7 @@ namespace Charting
         { }
     }
 
-    public partial class ChartCommandExecutor : ChartItems.__nfdfeface729ed9ea8c79170e<ChartPropertyKey>
+    public partial class ChartCommandExecutor : ChartItems.ChartCommandExecutorBase<ChartPropertyKey>
     {
         public ChartCommandExecutor( AdvancedChartControl chart )
             : base()
@@ -25,7 +25,7 @@ namespace Charting
         {
             // The command is assumed to be an item command; any other command type throws
             // InvalidCastException here.
-            ChartPropertyKey itemType = ( (ChartItems.ChartItemCommandBase<ChartPropertyKey>)command ).Item.__nfc809310bfbdbcfa934a07c2();
+            ChartPropertyKey itemType = ( (ChartItems.ChartItemCommandBase<ChartPropertyKey>)command ).Item.GetKey();
             switch ( itemType )
             {
                 case ChartPropertyKey.Gaib:
@@ -163,7 +163,7 @@ namespace Charting
         {
             get
             {
-                switch ( Item.__nfc809310bfbdbcfa934a07c2() )
+                switch ( Item.GetKey() )
                 {
                     case ChartPropertyKey.Selection:
                     case ChartPropertyKey.Scale:

@@ -3,10 +3,9 @@ using System;
 namespace ChartItems
 {
     /// <summary>
-    /// Runs commands on a chart while it is enabled (the chart's command executor base, under its
-    /// hashed name).
+    /// Runs commands on a chart while it is enabled (the chart's command executor base).
     /// </summary>
-    public abstract class __nfdfeface729ed9ea8c79170e<T> : IDisposable
+    public abstract class ChartCommandExecutorBase<T> : IDisposable
     {
         public bool Enabled { get; set; }
 
