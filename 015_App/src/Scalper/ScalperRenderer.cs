@@ -692,7 +692,7 @@ namespace Scalper
         /// </summary>
         public void ThemeChanged()
         {
-            TextFont = global::AppHost.AppContext2.GetInstance().FontList.__ndc8c91e615d59441d478f8bf();
+            TextFont = global::AppHost.AppContext2.GetInstance().FontList.TextFont();
 
             AskBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
             BidBackgroundColor = AppContext2.Instance.ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;

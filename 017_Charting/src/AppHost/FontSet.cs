@@ -30,7 +30,6 @@ namespace AppHost
         public Font TextFont() { return Fonts.Font9; }
         public Font TableFont() { return Fonts.Font9; }
         public Font Chart_General { get { return Fonts.Font9; } }
-        public Font __ndc8c91e615d59441d478f8bf() { return Fonts.Font9; }
         public Font GetTimeToNextBarFont() { return Fonts.Font9; }
         public Font GetChartVolumeBarFont() { return Fonts.Font7; }
         public Font GetSmallFont() { return Fonts.Font7; }

@@ -101,7 +101,7 @@ namespace ChartTools2
         public ElliottTool(DataCacheToolToolType toolType)
         {
             gdp = toolType;
-            TextFont = new Font(AppContext2.GetInstance().FontList.__ndc8c91e615d59441d478f8bf(),
+            TextFont = new Font(AppContext2.GetInstance().FontList.TextFont(),
                     FontStyle.Regular);
             LabelForeColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BilletForeColor;
             LabelBackColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_BilletBackColor;

@@ -1032,8 +1032,8 @@ namespace Charting
             BackColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_InfoWindowBackColor;
             ValueForeColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_InfoWindowForeColor;
             KeyForeColor = ThemeManager.Instance.ActiveTheme.Colors.Chart_InfoWindowForeColor;
-            NegativeValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(ThemeManager.Instance.ActiveTheme.Colors.TableValueDownForeColor);
-            PositiveValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(ThemeManager.Instance.ActiveTheme.Colors.TableValueUpForeColor);
+            NegativeValueBrush = ChartStyles.BrushFactory.CreateSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.TableValueDownForeColor);
+            PositiveValueBrush = ChartStyles.BrushFactory.CreateSolidBrush(ThemeManager.Instance.ActiveTheme.Colors.TableValueUpForeColor);
         }
 
         public static void LoadIcons()
@@ -1112,14 +1112,14 @@ namespace Charting
                 if (item != null)
                 {
                     value = item.Value;
-                    if (value is int) NegativeValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(Color.FromArgb((int)value));
+                    if (value is int) NegativeValueBrush = ChartStyles.BrushFactory.CreateSolidBrush(Color.FromArgb((int)value));
                 }
 
                 item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_positive_value_fore_color");
                 if (item != null)
                 {
                     value = item.Value;
-                    if (value is int) PositiveValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(Color.FromArgb((int)value));
+                    if (value is int) PositiveValueBrush = ChartStyles.BrushFactory.CreateSolidBrush(Color.FromArgb((int)value));
                 }
 
                 item = ChartStyles.PropertyItem.Find(properties, "infowindow_Docked");

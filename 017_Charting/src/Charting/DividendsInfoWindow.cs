@@ -155,12 +155,12 @@ namespace Charting
             bju = ChartStyles.BrushFactory.CreatePen(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
             bjv = ChartStyles.BrushFactory.CreatePen(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
             bjv.DashStyle = DashStyle.Dash;
-            bjs = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
-            bjt = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_DividendsIconHover);
-            bjr = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_Background);
-            bjo = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_HeaderForeground);
-            bjp = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_ItemForeground);
-            bjq = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_ItemAmountForeground);
+            bjs = ChartStyles.BrushFactory.CreateSolidBrush(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
+            bjt = ChartStyles.BrushFactory.CreateSolidBrush(colors.DividendsClendarPanel_Renderer_DividendsIconHover);
+            bjr = ChartStyles.BrushFactory.CreateSolidBrush(colors.DividendsClendarPanel_Renderer_Background);
+            bjo = ChartStyles.BrushFactory.CreateSolidBrush(colors.DividendsClendarPanel_Renderer_HeaderForeground);
+            bjp = ChartStyles.BrushFactory.CreateSolidBrush(colors.DividendsClendarPanel_Renderer_ItemForeground);
+            bjq = ChartStyles.BrushFactory.CreateSolidBrush(colors.DividendsClendarPanel_Renderer_ItemAmountForeground);
         }
 
         public override void Localize()

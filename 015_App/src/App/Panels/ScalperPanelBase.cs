@@ -91,7 +91,7 @@ namespace App.Panels
 		/// </summary>
 		static ScalperPanelBase()
 		{
-			ThemeManager.Instance.AddThemeChangedHandler(new AppHost.__n3641184fedf08ab9ef04ae51(ApplicationPanelBase.LoadThemeResources), true);
+			ThemeManager.Instance.AddThemeChangedHandler(new AppHost.ThemeChangedHandler(ApplicationPanelBase.LoadThemeResources), true);
 		}
 
 		/// <summary>
