@@ -47,8 +47,8 @@ namespace Charting
         {
             // Every pen and brush starts blue with a 2-pixel solid line. Callers are expected to
             // set the real colours.
-            LinePen = Utils.__nd5d0586ef2c3e1634970f54e(Color.Blue, 2, DashStyle.Solid);
-            HighlightPen = Utils.__nd5d0586ef2c3e1634970f54e(Color.Blue, 2, DashStyle.Solid);
+            LinePen = Utils.CreatePen(Color.Blue, 2, DashStyle.Solid);
+            HighlightPen = Utils.CreatePen(Color.Blue, 2, DashStyle.Solid);
             FillBrush = new SolidBrush(Color.Blue);
             BackgroundBrush = new SolidBrush(Color.Blue);
             TextBrush = new SolidBrush(Color.Blue);

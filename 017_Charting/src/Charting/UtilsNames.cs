@@ -129,7 +129,7 @@ namespace Charting
             /// <summary>Whether the grid's highlight lines are drawn after their width changed: a width above 0 draws them.</summary>
             public static bool UpdateFormat(bool highlighted, int width) { return width > 0; }
             /// <summary>A new pen of the colour, width and dash style.</summary>
-            public static Pen __nd5d0586ef2c3e1634970f54e(Color color, int width, System.Drawing.Drawing2D.DashStyle dashStyle) { return new Pen(color, width) { DashStyle = dashStyle }; }
+            public static Pen CreatePen(Color color, int width, System.Drawing.Drawing2D.DashStyle dashStyle) { return new Pen(color, width) { DashStyle = dashStyle }; }
 
             /// <summary>
             /// A value that is not a number or infinite gives the fallback.
