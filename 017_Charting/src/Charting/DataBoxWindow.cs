@@ -636,7 +636,7 @@ namespace Charting
                         break;
                         case InfoWindowItemType.Funding:
                             {
-                                double funding = dQEB.egEB(this.account, this.instrument);
+                                double funding = FundingRates.GetFundingRate(this.account, this.instrument);
                                 drawItems[item].Value = !double.IsNaN(funding) ? (funding + " %") : "---";
                             }
                             break;
