@@ -2095,7 +2095,7 @@ namespace Positions
                 {
                     long dayEnd = dayStart + 864000000000L;
                     Parties.__na3352957f0d2c28d331a7c23 query = this.CreateHistoryQuery(this.kew.SelectedInstrument, dayStart, dayEnd, forceReload);
-                    global::System.Collections.Generic.List<Parties.__na8d1d99ed35773c2630e31ed> trades = this.Core.__n5056800ae8f26f81d2908650()?.__n5b5c7bac50107a9dff4f4a2a(query);
+                    global::System.Collections.Generic.List<Parties.HistoryEntry> trades = this.Core.__n5056800ae8f26f81d2908650()?.__n5b5c7bac50107a9dff4f4a2a(query);
                     // If no history source is available, the method returns early. The finally
                     // block still drains the queue, restores the overlay, and shows the charts.
                     if (trades == null)
@@ -2108,7 +2108,7 @@ namespace Positions
                     {
                         com.TalnoNor.Trading.util.Utils.Log("History Limit Reached", new object[0]);
                     }
-                    foreach (Parties.__na8d1d99ed35773c2630e31ed trade in trades)
+                    foreach (Parties.HistoryEntry trade in trades)
                     {
                         if (AggressorBalancePanel.IsIncludedTrade(this.kfs, trade.AgressorFlag))
                         {

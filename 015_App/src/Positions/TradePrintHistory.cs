@@ -13,7 +13,7 @@ namespace Positions
     public class TradePrintHistory
     {
         /// <summary>The trade prints of the request; null when no connection can load history.</summary>
-        public List<Parties.__na8d1d99ed35773c2630e31ed> __n5b5c7bac50107a9dff4f4a2a(HistoryRequest request)
+        public List<Parties.HistoryEntry> __n5b5c7bac50107a9dff4f4a2a(HistoryRequest request)
         {
             List<BaseInterval> bars = Load(request);
             return bars == null ? null : ToTradePrints(bars);
@@ -37,13 +37,13 @@ namespace Positions
             return connection?.GetHistory2(request);
         }
 
-        public static List<Parties.__na8d1d99ed35773c2630e31ed> ToTradePrints(List<BaseInterval> bars)
+        public static List<Parties.HistoryEntry> ToTradePrints(List<BaseInterval> bars)
         {
-            var trades = new List<Parties.__na8d1d99ed35773c2630e31ed>(bars.Count);
+            var trades = new List<Parties.HistoryEntry>(bars.Count);
             foreach (BaseInterval bar in bars)
             {
                 if (bar != null)
-                    trades.Add(bar as Parties.__na8d1d99ed35773c2630e31ed ?? new Parties.__na8d1d99ed35773c2630e31ed(bar));
+                    trades.Add(bar as Parties.HistoryEntry ?? new Parties.HistoryEntry(bar));
             }
             return trades;
         }
@@ -64,8 +64,8 @@ namespace Positions
     /// <summary>The trade history names the time and sales and aggressor balance panels call on the session and on a loaded series.</summary>
     public static class TradePrintHistoryNames
     {
-        private static readonly ConditionalWeakTable<ChartHost, List<Parties.__na8d1d99ed35773c2630e31ed>> prints =
-            new ConditionalWeakTable<ChartHost, List<Parties.__na8d1d99ed35773c2630e31ed>>();
+        private static readonly ConditionalWeakTable<ChartHost, List<Parties.HistoryEntry>> prints =
+            new ConditionalWeakTable<ChartHost, List<Parties.HistoryEntry>>();
 
         extension(Charting.AppContext session)
         {
@@ -104,7 +104,7 @@ namespace Positions
         extension(ChartHost series)
         {
             /// <summary>The series' bars as trade prints (made once per series and kept while its bar count is unchanged).</summary>
-            public List<Parties.__na8d1d99ed35773c2630e31ed> __n4f5d3598856347cabddc51eb()
+            public List<Parties.HistoryEntry> __n4f5d3598856347cabddc51eb()
             {
                 if (prints.TryGetValue(series, out var list) && list.Count == series.Count)
                     return list;

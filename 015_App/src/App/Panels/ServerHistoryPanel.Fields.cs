@@ -6,7 +6,7 @@ namespace App.Panels
     partial class ServerHistoryPanel
     {
         /// <summary>The history records the panel lists.</summary>
-        private List<__na8d1d99ed35773c2630e31ed> wvo;
+        private List<HistoryEntry> wvo;
 
         /// <summary>The records' period: 0 for ticks, else bars.</summary>
         private int wvp;
@@ -18,7 +18,7 @@ namespace App.Panels
     /// <summary>The history viewer's name for a record that carries a value (its first price is set).</summary>
     public static class HistoryRecordNames
     {
-        extension(__na8d1d99ed35773c2630e31ed record)
+        extension(HistoryEntry record)
         {
             public bool IsValid => record.Values != null && record.Values.Length > 0 && !double.IsNaN(record.Values[0]);
         }

@@ -11,7 +11,7 @@ namespace App.Panels
 	[Controls2.ScreenNameAttribute("ViewServerHistoryPanel")]
 	internal partial class ServerHistoryPanel : ApplicationPanelBase
 	{
-		public ServerHistoryPanel(List<__na8d1d99ed35773c2630e31ed> history)
+		public ServerHistoryPanel(List<HistoryEntry> history)
 			: base(global::Charting.AppContext.Instance)
 		{
 			wvo = history;
@@ -20,8 +20,8 @@ namespace App.Panels
 			// that type in populate.
 			if (history.Count > 0)
 			{
-				__na8d1d99ed35773c2630e31ed first = history[0];
-				if (!(first is __nc249e333fc123a0a591e68ac))
+				HistoryEntry first = history[0];
+				if (!(first is QuoteHistoryEntry))
 				{
 					gridItem = new BarTableModel();
 					// For bars wvq is not set, so populate goes to the bar branch whatever its
@@ -69,10 +69,10 @@ namespace App.Panels
 		public override void populate()
 		{
 			base.populate();
-			foreach (__na8d1d99ed35773c2630e31ed item in wvo)
+			foreach (HistoryEntry item in wvo)
 			{
 				TableRow row = null;
-				row = ((wvp != 0 || wvq != 1) ? ((wvp == 0 && wvq == 4) ? PositionStore.GetOrCreateRow(new TradeTableModel(((__ne2386634ce9636175c3de947)item).__n8d99553c35f99cfb06e65008())) : PositionStore.GetOrCreateRow(new BarTableModel(((__nd582eec1157d2bfd0270a6e9)item).__n49041ef8c8df9083ba525949()))) : PositionStore.GetOrCreateRow(new QuoteTableModel(((__nc249e333fc123a0a591e68ac)item).__n9ae0d3bf9d0ffffcc3c63aa3())));
+				row = ((wvp != 0 || wvq != 1) ? ((wvp == 0 && wvq == 4) ? PositionStore.GetOrCreateRow(new TradeTableModel(((TradeHistoryEntry)item).__n8d99553c35f99cfb06e65008())) : PositionStore.GetOrCreateRow(new BarTableModel(((BarHistoryEntry)item).__n49041ef8c8df9083ba525949()))) : PositionStore.GetOrCreateRow(new QuoteTableModel(((QuoteHistoryEntry)item).__n9ae0d3bf9d0ffffcc3c63aa3())));
 				// Rows whose items are not valid stay in the table but are marked red.
 				if (!item.IsValid && row != null)
 				{

@@ -22,9 +22,9 @@ namespace App.Panels
         /// The records of stored intervals of one time frame: quotes for tick history of bid/ask (period 0,
         /// history type 1), trades for tick history of trades (period 0, type 4), bars for every other time frame.
         /// </summary>
-        public static List<Parties.__na8d1d99ed35773c2630e31ed> FromIntervals(IEnumerable<BaseInterval> intervals, int period, int historyType)
+        public static List<Parties.HistoryEntry> FromIntervals(IEnumerable<BaseInterval> intervals, int period, int historyType)
         {
-            List<Parties.__na8d1d99ed35773c2630e31ed> result = new List<Parties.__na8d1d99ed35773c2630e31ed>();
+            List<Parties.HistoryEntry> result = new List<Parties.HistoryEntry>();
             if (intervals == null)
                 return result;
             foreach (BaseInterval interval in intervals)
@@ -32,11 +32,11 @@ namespace App.Panels
                 if (interval == null)
                     continue;
                 if (period == 0 && historyType == 1)
-                    result.Add(new Parties.__nc249e333fc123a0a591e68ac(interval));
+                    result.Add(new Parties.QuoteHistoryEntry(interval));
                 else if (period == 0 && historyType == 4)
-                    result.Add(new Parties.__ne2386634ce9636175c3de947(interval));
+                    result.Add(new Parties.TradeHistoryEntry(interval));
                 else
-                    result.Add(new Parties.__nd582eec1157d2bfd0270a6e9(interval));
+                    result.Add(new Parties.BarHistoryEntry(interval));
             }
             return result;
         }
@@ -44,7 +44,7 @@ namespace App.Panels
         public HistoryLoadResult Result { get; private set; }
 
         /// <summary>The records, in the store's order.</summary>
-        public List<Parties.__na8d1d99ed35773c2630e31ed> __ncba34405cb8d4589c33b8d85 { get; private set; }
+        public List<Parties.HistoryEntry> __ncba34405cb8d4589c33b8d85 { get; private set; }
     }
 
     /// <summary>The binary history viewer's name for reading the local history store.</summary>

@@ -112,21 +112,21 @@ namespace App.Panels
 			// The picker values are sent as raw DateTime ticks with no time zone conversion.
 			request.StartTicks = wvi.Value.Ticks;
 			request.EndTicks = wvi.ToValue.Ticks;
-			foreach (Parties.__na8d1d99ed35773c2630e31ed item in TradeHistory.ConnectionManager.CacheStore.__n5b5c7bac50107a9dff4f4a2a(request).__ncba34405cb8d4589c33b8d85)
+			foreach (Parties.HistoryEntry item in TradeHistory.ConnectionManager.CacheStore.__n5b5c7bac50107a9dff4f4a2a(request).__ncba34405cb8d4589c33b8d85)
 			{
 				// The casts below depend on the returned items matching the branch picked above; a
 				// wrong type throws InvalidCastException.
 				if (period == 0 && historyType == 1)
 				{
-					PositionStore.GetOrCreateRow(new QuoteTableModel(((Parties.__nc249e333fc123a0a591e68ac)item).__n9ae0d3bf9d0ffffcc3c63aa3()));
+					PositionStore.GetOrCreateRow(new QuoteTableModel(((Parties.QuoteHistoryEntry)item).__n9ae0d3bf9d0ffffcc3c63aa3()));
 				}
 				else if (period == 0 && historyType == 4)
 				{
-					PositionStore.GetOrCreateRow(new TradeTableModel(((Parties.__ne2386634ce9636175c3de947)item).__n8d99553c35f99cfb06e65008()));
+					PositionStore.GetOrCreateRow(new TradeTableModel(((Parties.TradeHistoryEntry)item).__n8d99553c35f99cfb06e65008()));
 				}
 				else
 				{
-					PositionStore.GetOrCreateRow(new BarTableModel(((Parties.__nd582eec1157d2bfd0270a6e9)item).__n49041ef8c8df9083ba525949()));
+					PositionStore.GetOrCreateRow(new BarTableModel(((Parties.BarHistoryEntry)item).__n49041ef8c8df9083ba525949()));
 				}
 			}
 			string periodName = GetPeriodName(period);

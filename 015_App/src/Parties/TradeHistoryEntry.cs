@@ -3,9 +3,9 @@ using Charting3;
 namespace Parties
 {
     /// <summary>A trade record of a history answer (a tick record, as the quote ticks are).</summary>
-    public class __ne2386634ce9636175c3de947 : __nc249e333fc123a0a591e68ac
+    public class TradeHistoryEntry : QuoteHistoryEntry
     {
-        public __ne2386634ce9636175c3de947(BaseInterval interval)
+        public TradeHistoryEntry(BaseInterval interval)
             : base(interval)
         {
         }

@@ -3,9 +3,9 @@ using Charting3;
 namespace Parties
 {
     /// <summary>A tick record of a history answer (a bid/ask quote; trades are ticks too).</summary>
-    public class __nc249e333fc123a0a591e68ac : __na8d1d99ed35773c2630e31ed
+    public class QuoteHistoryEntry : HistoryEntry
     {
-        public __nc249e333fc123a0a591e68ac(BaseInterval interval)
+        public QuoteHistoryEntry(BaseInterval interval)
             : base(interval)
         {
         }

@@ -8,9 +8,9 @@ namespace Parties
     /// aggressor balance panels load): the history's bar of one trade under the names those panels read -
     /// its time (ticks), price values, size, aggressor side and buyer / seller broker ids.
     /// </summary>
-    public class __na8d1d99ed35773c2630e31ed : BaseInterval
+    public class HistoryEntry : BaseInterval
     {
-        public __na8d1d99ed35773c2630e31ed(BaseInterval trade) : base(trade)
+        public HistoryEntry(BaseInterval trade) : base(trade)
         {
             Values = trade.Values;
             Volume = trade.Volume;

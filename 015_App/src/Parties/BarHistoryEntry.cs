@@ -3,9 +3,9 @@ using Charting3;
 namespace Parties
 {
     /// <summary>A bar record of a history answer.</summary>
-    public class __nd582eec1157d2bfd0270a6e9 : __na8d1d99ed35773c2630e31ed
+    public class BarHistoryEntry : HistoryEntry
     {
-        public __nd582eec1157d2bfd0270a6e9(BaseInterval interval)
+        public BarHistoryEntry(BaseInterval interval)
             : base(interval)
         {
         }
