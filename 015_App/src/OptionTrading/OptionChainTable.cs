@@ -150,7 +150,7 @@ namespace OptionTrading
 
             RecenterSeriesWidth();
             // Picks the first selected series, else the first series, else selects nothing.
-            List<PricingLibrary.SeriesItem> playListIndexes = optionTrader.__nb05cd79731d106b710779472.__nd2cbd1e9763a96b8615ff62b(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359);
+            List<PricingLibrary.SeriesItem> playListIndexes = optionTrader.__nb05cd79731d106b710779472.__nd2cbd1e9763a96b8615ff62b(PricingLibrary.SeriesMarks.__nc4ecb2b206252f90abfd9359);
             PricingLibrary.SeriesItem item = playListIndexes.Count > 0 ? playListIndexes[0] : optionTrader.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be().Count > 0 ? optionTrader.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be()[0] : null;
             if (item != null)
             {
@@ -192,7 +192,7 @@ namespace OptionTrading
         private void CreateStrikesList()
         {
             strikeTable.ResetRows();
-            foreach (StrikePriceSettings strike in optionTrader.__n63a6b2419ddbf7d5b3edf41e(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, PricingLibrary.__nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632))
+            foreach (StrikePriceSettings strike in optionTrader.__n63a6b2419ddbf7d5b3edf41e(PricingLibrary.SeriesMarks.__nc4ecb2b206252f90abfd9359, PricingLibrary.__nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632))
             {
                 strikeTable.GetOrCreateRow(new StrikePriceItem(optionTrader.GetUnderlying(), strike, Charting.AppContext.Instance.GetSettings()));
             }
@@ -219,7 +219,7 @@ namespace OptionTrading
                 putTable.Dispose();
             }
 
-            List<PricingLibrary.SeriesItem> playListIndexes = optionTrader.__nb05cd79731d106b710779472.__nd2cbd1e9763a96b8615ff62b(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359);
+            List<PricingLibrary.SeriesItem> playListIndexes = optionTrader.__nb05cd79731d106b710779472.__nd2cbd1e9763a96b8615ff62b(PricingLibrary.SeriesMarks.__nc4ecb2b206252f90abfd9359);
             // With no selected series, the tables are built for a default series value.
             OrderTypes.ExpiryDate playListIndex = playListIndexes.Count > 0 ? playListIndexes[0].__n0a230322a202323c3b399276 : default(OrderTypes.ExpiryDate);
             List<StrikePriceSettings> strikePrices = optionTrader.__nd2b2927c6fa6ca0d5da50a9d(playListIndex);
@@ -326,9 +326,9 @@ namespace OptionTrading
         /// <summary>
         /// Rebuilds only when the change includes that flag and no reload is running.
         /// </summary>
-        private void LoadParmChanged(PricingLibrary.__n1c24b4a8273c03cfaed76707 parameter)
+        private void LoadParmChanged(PricingLibrary.SeriesMarksChange parameter)
         {
-            if (!isReloading && parameter.__n2e6dceb6c0aa9e400234d3b5.HasFlag(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359))
+            if (!isReloading && parameter.__n2e6dceb6c0aa9e400234d3b5.HasFlag(PricingLibrary.SeriesMarks.__nc4ecb2b206252f90abfd9359))
             {
                 CreateStrikesList();
                 PopulateStrikesList();
@@ -341,7 +341,7 @@ namespace OptionTrading
             RefreshTables(true);
         }
 
-        private void OnStrikeInfoChanged(PricingLibrary.__n5385095cdc3492f82940efd3 info)
+        private void OnStrikeInfoChanged(PricingLibrary.StrikeInfo info)
         {
             callTable?.UpdateRowState(info.__n4978a404171ca9a39f64bdbe, info.__na5566a935159d1626e95d27f, info.__n070efe08181e382729f752d1, RowState.None);
             putTable?.UpdateRowState(info.__n4978a404171ca9a39f64bdbe, info.__na5566a935159d1626e95d27f, info.__n070efe08181e382729f752d1, RowState.None);
@@ -452,8 +452,8 @@ namespace OptionTrading
         {
             PricingLibrary.SeriesItem obj = (PricingLibrary.SeriesItem)((Utils.ComboItem)seriesComboBox.SelectedItem).value;
             OrderTypes.ExpiryDate series = obj.__n0a230322a202323c3b399276;
-            optionTrader.__nb05cd79731d106b710779472.__n813c980e5655d96374ac6d3d(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, false);
-            optionTrader.__nb05cd79731d106b710779472.__n4a964cf2f95838f2f4be891d(series, PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, true, !isReloading);
+            optionTrader.__nb05cd79731d106b710779472.__n813c980e5655d96374ac6d3d(PricingLibrary.SeriesMarks.__nc4ecb2b206252f90abfd9359, false);
+            optionTrader.__nb05cd79731d106b710779472.__n4a964cf2f95838f2f4be891d(series, PricingLibrary.SeriesMarks.__nc4ecb2b206252f90abfd9359, true, !isReloading);
         }
 
         /// <summary>
@@ -674,7 +674,7 @@ namespace OptionTrading
                 if (quotesChanged)
                 {
                     RefreshTables(false);
-                    if (optionTrader.__nfef77236fd56758092d5b9a8() == PricingLibrary.__nb361ede055efb6092f7c2f89.__nf257cd8ea64f72a458c93ab7)
+                    if (optionTrader.__nfef77236fd56758092d5b9a8() == PricingLibrary.ChainColoring.__nf257cd8ea64f72a458c93ab7)
                     {
                         callTable?.UpdateQuote(optionTrader.__n587d5e202003d0acdc649b6b, optionTrader.__n4136a2263b2adfa3d51027cd());
                         putTable?.UpdateQuote(optionTrader.__n587d5e202003d0acdc649b6b, optionTrader.__n4136a2263b2adfa3d51027cd());
@@ -798,7 +798,7 @@ namespace OptionTrading
         /// </summary>
         private void UpdateTableScrollPositions()
         {
-            if (optionTrader.__n3fbcd42ea98cbd2ad51c9c7e() == PricingLibrary.__nc0ae90183da4574bb163e8f3.__ndced0aecbe99804163911bf5)
+            if (optionTrader.__n3fbcd42ea98cbd2ad51c9c7e() == PricingLibrary.StrikeScrolling.__ndced0aecbe99804163911bf5)
             {
                 return;
             }
@@ -1111,7 +1111,7 @@ namespace OptionTrading
             scrollBar.Dock = DockStyle.Right;
             scrollBar.Location = new System.Drawing.Point(1003, 25);
             scrollBar.Name = "scrollbar";
-            scrollBar.Orientation = Core2.__nfd92a0c8b7dc54b07567b03b.__nbf1d9d4b8f05fb0c5b39ebb0.Vertical;
+            scrollBar.Orientation = Core2.ScrollBarTypes.Orientation.Vertical;
             scrollBar.Size = new System.Drawing.Size(6, 427);
             scrollBar.TabIndex = 4;
             scrollBar.ThumbDown = false;

@@ -8,7 +8,7 @@ namespace PricingLibrary
 	/// The ways a series of the chain can be marked (flags): the series the chain tables show.
 	/// </summary>
 	[Flags]
-	public enum __n8e48442c7f2368d0b70ffae1
+	public enum SeriesMarks
 	{
 		None = 0,
 		/// <summary>The series shown in the chain tables.</summary>
@@ -22,32 +22,32 @@ namespace PricingLibrary
 	}
 
 	/// <summary>How the chain rows are coloured: by moneyness from the underlier's quote (the default), or by the trader's highlight ranges.</summary>
-	public enum __nb361ede055efb6092f7c2f89
+	public enum ChainColoring
 	{
 		__nf257cd8ea64f72a458c93ab7 = 0,
 		Highlights = 1
 	}
 
 	/// <summary>Whether the chain scrolls the selected strike to the middle (the default) or stays where the user scrolled.</summary>
-	public enum __nc0ae90183da4574bb163e8f3
+	public enum StrikeScrolling
 	{
 		Centered = 0,
 		__ndced0aecbe99804163911bf5 = 1
 	}
 
 	/// <summary>A change of the series marks: which marks changed.</summary>
-	public class __n1c24b4a8273c03cfaed76707
+	public class SeriesMarksChange
 	{
-		public __n8e48442c7f2368d0b70ffae1 __n2e6dceb6c0aa9e400234d3b5;
+		public SeriesMarks __n2e6dceb6c0aa9e400234d3b5;
 
-		public __n1c24b4a8273c03cfaed76707(__n8e48442c7f2368d0b70ffae1 changed)
+		public SeriesMarksChange(SeriesMarks changed)
 		{
 			__n2e6dceb6c0aa9e400234d3b5 = changed;
 		}
 	}
 
 	/// <summary>A strike of the chain whose row state changed: its expiration series, series version and strike.</summary>
-	public class __n5385095cdc3492f82940efd3
+	public class StrikeInfo
 	{
 		public OrderTypes.ExpiryDate __n4978a404171ca9a39f64bdbe;
 
@@ -55,7 +55,7 @@ namespace PricingLibrary
 
 		public decimal __n070efe08181e382729f752d1;
 
-		public __n5385095cdc3492f82940efd3(OrderTypes.ExpiryDate series, string version, decimal strike)
+		public StrikeInfo(OrderTypes.ExpiryDate series, string version, decimal strike)
 		{
 			__n4978a404171ca9a39f64bdbe = series;
 			__na5566a935159d1626e95d27f = version;
@@ -74,7 +74,7 @@ namespace PricingLibrary
 		/// <summary>The expiration series (its text is the series combo's entry).</summary>
 		public OrderTypes.ExpiryDate __n0a230322a202323c3b399276 { get; private set; }
 
-		public __n8e48442c7f2368d0b70ffae1 Marks { get; set; }
+		public SeriesMarks Marks { get; set; }
 	}
 
 	/// <summary>
@@ -85,9 +85,9 @@ namespace PricingLibrary
 	{
 		private readonly List<SeriesItem> items = new List<SeriesItem>();
 
-		private readonly Action<__n8e48442c7f2368d0b70ffae1> changed;
+		private readonly Action<SeriesMarks> changed;
 
-		public SeriesList(Action<__n8e48442c7f2368d0b70ffae1> changed)
+		public SeriesList(Action<SeriesMarks> changed)
 		{
 			this.changed = changed;
 		}
@@ -123,7 +123,7 @@ namespace PricingLibrary
 		}
 
 		/// <summary>The series carrying that mark.</summary>
-		public List<SeriesItem> __nd2cbd1e9763a96b8615ff62b(__n8e48442c7f2368d0b70ffae1 mark)
+		public List<SeriesItem> __nd2cbd1e9763a96b8615ff62b(SeriesMarks mark)
 		{
 			lock (items)
 			{
@@ -132,7 +132,7 @@ namespace PricingLibrary
 		}
 
 		/// <summary>Sets or clears the mark on every series (no notification).</summary>
-		public void __n813c980e5655d96374ac6d3d(__n8e48442c7f2368d0b70ffae1 mark, bool set)
+		public void __n813c980e5655d96374ac6d3d(SeriesMarks mark, bool set)
 		{
 			lock (items)
 			{
@@ -144,7 +144,7 @@ namespace PricingLibrary
 		}
 
 		/// <summary>Sets or clears the mark on that series; with notify the trader's listeners hear of the change.</summary>
-		public void __n4a964cf2f95838f2f4be891d(OrderTypes.ExpiryDate series, __n8e48442c7f2368d0b70ffae1 mark, bool set, bool notify)
+		public void __n4a964cf2f95838f2f4be891d(OrderTypes.ExpiryDate series, SeriesMarks mark, bool set, bool notify)
 		{
 			lock (items)
 			{

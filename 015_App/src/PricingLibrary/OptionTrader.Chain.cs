@@ -16,13 +16,13 @@ namespace PricingLibrary
 	{
 		private SeriesList seriesList;
 
-		private Action<__n5385095cdc3492f82940efd3> strikeInfoHandlers;
+		private Action<StrikeInfo> strikeInfoHandlers;
 
 		private Action toolsUnloadedHandlers;
 
 		private Action<InstrumentDayBarMessage> dayBarHandlers;
 
-		private Action<__n1c24b4a8273c03cfaed76707> seriesMarksHandlers;
+		private Action<SeriesMarksChange> seriesMarksHandlers;
 
 		private Action<IInstrument> instrumentsLoadedHandlers;
 
@@ -37,7 +37,7 @@ namespace PricingLibrary
 			{
 				if (seriesList == null)
 				{
-					seriesList = new SeriesList(mark => seriesMarksHandlers?.Invoke(new __n1c24b4a8273c03cfaed76707(mark)));
+					seriesList = new SeriesList(mark => seriesMarksHandlers?.Invoke(new SeriesMarksChange(mark)));
 				}
 				return seriesList;
 			}
@@ -66,9 +66,9 @@ namespace PricingLibrary
 		}
 
 		/// <summary>The chain rows are coloured by moneyness from the underlier's quote.</summary>
-		public __nb361ede055efb6092f7c2f89 __nfef77236fd56758092d5b9a8()
+		public ChainColoring __nfef77236fd56758092d5b9a8()
 		{
-			return __nb361ede055efb6092f7c2f89.__nf257cd8ea64f72a458c93ab7;
+			return ChainColoring.__nf257cd8ea64f72a458c93ab7;
 		}
 
 		/// <summary>The highlight ranges for the other colouring; none are set in this trader (null: nothing highlighted).</summary>
@@ -78,13 +78,13 @@ namespace PricingLibrary
 		}
 
 		/// <summary>The chain centres the selected strike.</summary>
-		public __nc0ae90183da4574bb163e8f3 __n3fbcd42ea98cbd2ad51c9c7e()
+		public StrikeScrolling __n3fbcd42ea98cbd2ad51c9c7e()
 		{
-			return __nc0ae90183da4574bb163e8f3.Centered;
+			return StrikeScrolling.Centered;
 		}
 
 		/// <summary>The strikes of the first series carrying the mark, by strike price.</summary>
-		public List<StrikePriceSettings> __n63a6b2419ddbf7d5b3edf41e(__n8e48442c7f2368d0b70ffae1 mark, __nc04e75d718285a2c8476035a kind)
+		public List<StrikePriceSettings> __n63a6b2419ddbf7d5b3edf41e(SeriesMarks mark, __nc04e75d718285a2c8476035a kind)
 		{
 			List<SeriesItem> marked = __nb05cd79731d106b710779472.__nd2cbd1e9763a96b8615ff62b(mark);
 			if (marked.Count == 0)
@@ -116,7 +116,7 @@ namespace PricingLibrary
 			{
 				return result;
 			}
-			List<double> strikes = __n63a6b2419ddbf7d5b3edf41e(__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, __nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632)
+			List<double> strikes = __n63a6b2419ddbf7d5b3edf41e(SeriesMarks.__nc4ecb2b206252f90abfd9359, __nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632)
 				.Select(s => s.StrikePrice).Distinct().ToList();
 			if (strikes.Count == 0)
 			{
@@ -139,7 +139,7 @@ namespace PricingLibrary
 		/// </summary>
 		public List<decimal> __n6154ce3102db868a86e03f50(__nc04e75d718285a2c8476035a kind)
 		{
-			List<StrikePriceSettings> strikes = __n63a6b2419ddbf7d5b3edf41e(__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, kind);
+			List<StrikePriceSettings> strikes = __n63a6b2419ddbf7d5b3edf41e(SeriesMarks.__nc4ecb2b206252f90abfd9359, kind);
 			if (editInstrument != null && strikes.Any(s => Math.Abs(s.StrikePrice - editInstrument.StrikePrice) < 1e-9))
 			{
 				return new List<decimal> { (decimal)editInstrument.StrikePrice };
@@ -155,18 +155,18 @@ namespace PricingLibrary
 			{
 				return 0;
 			}
-			List<StrikePriceSettings> strikes = __n63a6b2419ddbf7d5b3edf41e(__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, kind);
+			List<StrikePriceSettings> strikes = __n63a6b2419ddbf7d5b3edf41e(SeriesMarks.__nc4ecb2b206252f90abfd9359, kind);
 			int index = strikes.FindIndex(s => (decimal)s.StrikePrice == selected[0]);
 			return index < 0 ? 0 : index;
 		}
 
 		/// <summary>A chain row's state changed (a strike's row, by series, version and strike).</summary>
-		public void __n726fe5e209243d490beeff95(Action<__n5385095cdc3492f82940efd3> handler)
+		public void __n726fe5e209243d490beeff95(Action<StrikeInfo> handler)
 		{
 			strikeInfoHandlers += handler;
 		}
 
-		public void __ncd5b0313757df66d657a534f(Action<__n5385095cdc3492f82940efd3> handler)
+		public void __ncd5b0313757df66d657a534f(Action<StrikeInfo> handler)
 		{
 			strikeInfoHandlers -= handler;
 		}
@@ -194,12 +194,12 @@ namespace PricingLibrary
 		}
 
 		/// <summary>The series marks changed (a series chosen for the chain).</summary>
-		public void __n41f4210bc4b83a78fd3cb663(Action<__n1c24b4a8273c03cfaed76707> handler)
+		public void __n41f4210bc4b83a78fd3cb663(Action<SeriesMarksChange> handler)
 		{
 			seriesMarksHandlers += handler;
 		}
 
-		public void __n1a06baefa67f60cfe5d6c9e8(Action<__n1c24b4a8273c03cfaed76707> handler)
+		public void __n1a06baefa67f60cfe5d6c9e8(Action<SeriesMarksChange> handler)
 		{
 			seriesMarksHandlers -= handler;
 		}
@@ -270,7 +270,7 @@ namespace PricingLibrary
 				{
 					quoteInstruments.Add(strike.CallEnabled ? FindInstrument(strike.TradableIdCall) : null);
 					quoteInstruments.Add(strike.PutEnabled ? FindInstrument(strike.TradableIdPut) : null);
-					strikeInfoHandlers?.Invoke(new __n5385095cdc3492f82940efd3(series, strike.StrikeVersion, (decimal)strike.StrikePrice));
+					strikeInfoHandlers?.Invoke(new StrikeInfo(series, strike.StrikeVersion, (decimal)strike.StrikePrice));
 				}
 			}
 			quoteInstruments.RemoveAll(x => x == null || !updating);
