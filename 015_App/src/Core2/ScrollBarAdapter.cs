@@ -11,6 +11,6 @@ namespace Core2
     public class ScrollBarAdapter : App.Runtime.TextBoxScrollBar
     {
 
-        public __nfd92a0c8b7dc54b07567b03b.__nbf1d9d4b8f05fb0c5b39ebb0 Orientation { get; set; }
+        public ScrollBarTypes.Orientation Orientation { get; set; }
     }
 }

@@ -471,12 +471,12 @@ namespace Positions
 					{
 						// This can run on the timer thread, so visibility and range changes are
 						// posted to the UI thread rather than set directly.
-						scrollBar.BeginInvoke(new AppPaths.__nfb710eb974600bebb7124f48(scrollBar.Show));
+						scrollBar.BeginInvoke(new AppPaths.ActionCallback(scrollBar.Show));
 					}
 				}
 				else if (scrollBarShown)
 				{
-					scrollBar.BeginInvoke(new AppPaths.__nfb710eb974600bebb7124f48(scrollBar.Hide));
+					scrollBar.BeginInvoke(new AppPaths.ActionCallback(scrollBar.Hide));
 				}
 				if (scrollMaximum != num)
 				{

@@ -144,8 +144,8 @@ namespace Screens
             // EURUSD and account 12345.
             if (Utils.confirmClosePosition && parameter.Message.IndexOf("symbol") > 0)
             {
-                string value = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "symbol");
-                string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "account");
+                string value = MessageTagReader.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "symbol");
+                string value2 = MessageTagReader.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "account");
                 AdvancedMessageBox.ShowErrorDialog(string.Concat(new string[]
                 {
                     Charting.Localization2.Translate("screen.closePosition.positionWasClose"),
@@ -175,8 +175,8 @@ namespace Screens
             }
             if (Utils.confirmClosePosition && parameter.Message.IndexOf("symbol") > 0)
             {
-                string value = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "symbol");
-                string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "account");
+                string value = MessageTagReader.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "symbol");
+                string value2 = MessageTagReader.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "account");
                 AdvancedMessageBox.ShowErrorDialog(string.Concat(new string[]
                 {
                     Charting.Localization2.Translate("screen.closePosition.positionWasClose"),

@@ -9,7 +9,7 @@ namespace App.ConnectionSetup
 		/// Character and bounds are stored as given; the last reference defaults to null when
 		/// omitted.
 		/// </summary>
-		public GlyphCell(char value, System.Drawing.Rectangle clientRectangle, AppPaths.__nfb710eb974600bebb7124f48 ApplyChanges, AppPaths.__nfb710eb974600bebb7124f48 fullLookup = null)
+		public GlyphCell(char value, System.Drawing.Rectangle clientRectangle, AppPaths.ActionCallback ApplyChanges, AppPaths.ActionCallback fullLookup = null)
 		{
 			Character = value;
 			Bounds = clientRectangle;

@@ -631,7 +631,7 @@ namespace App.ConnectionSetup
             // Only connections without the flag get the inline remove button.
             if (!connection.isDefaultConnection)
             {
-                node.Button = new __nb14a31754cb0a1fda3aa24c4()
+                node.Button = new RemoveNodeButton()
                 {
                     __n0ba4c84f785259f89a68473d = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
                     __n3616959b164a22cb0e160b06 = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
@@ -652,7 +652,7 @@ namespace App.ConnectionSetup
             // A child gets the remove button only when its parent is not flagged.
             if (connectionNode.Tag != null && !((global::Connections.VendorConnection)connectionNode.Tag).isDefaultConnection)
             {
-                node.Button = new __nb14a31754cb0a1fda3aa24c4()
+                node.Button = new RemoveNodeButton()
                 {
                     __n0ba4c84f785259f89a68473d = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
                     __n3616959b164a22cb0e160b06 = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),

@@ -27,7 +27,7 @@ namespace App.Panels
         private double wwb;
         private StatisticReport wvu;
         private List<TradeMessage> wvw;
-        private List<__nb216cf689166269d6e37cb81> wvx;
+        private List<BalanceRecord> wvx;
         /// <summary>The accounts whose records the context holds (the account performance series' Accounts).</summary>
         public List<Account> woe;
     }

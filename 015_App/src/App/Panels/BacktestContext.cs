@@ -159,7 +159,7 @@ namespace App.Panels
 			wvs = DateTime.MaxValue;
 			wvu = new StatisticReport(new __n0908984526987eec96e00687.IAccountPerformItems());
 			wvw = new List<TradeMessage>();
-			wvx = new List<__nb216cf689166269d6e37cb81>();
+			wvx = new List<BalanceRecord>();
 			wwb = 0.0;
 		}
 		public void ReleaseReport()
@@ -193,7 +193,7 @@ namespace App.Panels
 			int daysSinceMonday = ((now.DayOfWeek != 0) ? ((int)now.DayOfWeek - 1) : 6);
 			DateTime weekStart = global::Charting.AppContext.Instance.GetSettings().ToServerTime(now.AddDays(-daysSinceMonday).Date, global::Charting.UserSession.Current.DCache, false);
 			DateTime monthStart = global::Charting.AppContext.Instance.GetSettings().ToServerTime(new DateTime(now.Year, now.Month, 1, 0, 0, 0), global::Charting.UserSession.Current.DCache, false);
-			wvx.Sort(new Core2.__n1ccc234d23d94f38eff5d566());
+			wvx.Sort(new Core2.BalanceRecordComparer());
 			double withdrawal = 0.0;
 			double deposit = 0.0;
 			// Returns are built as products of growth factors starting at 1 and turned into rates
@@ -205,7 +205,7 @@ namespace App.Panels
 			wwa = 1.0;
 			for (int i = 0; i < wvx.Count; i++)
 			{
-				__nb216cf689166269d6e37cb81 record = wvx[i];
+				BalanceRecord record = wvx[i];
 				// Start capital ends as the value of the last record before wvr, or of the first
 				// record if none lie before.
 				if (i == 0 || record.__nd1fcb9319a64b0369628672a < wvr)
@@ -275,7 +275,7 @@ namespace App.Panels
 			wwg = finalCapital;
 		}
 
-		public List<__nb216cf689166269d6e37cb81> SortedRecords
+		public List<BalanceRecord> SortedRecords
 		{
 			get
 			{
@@ -283,7 +283,7 @@ namespace App.Panels
 				{
 					// Sorts the shared list in place, so callers get the same list and not a copy;
 					// any failure returns null.
-					wvx.Sort(new Core2.__n1ccc234d23d94f38eff5d566());
+					wvx.Sort(new Core2.BalanceRecordComparer());
 					return wvx;
 				}
 				catch

@@ -217,9 +217,9 @@ namespace App.Panels
         /// </summary>
         protected virtual async Task HidePanelAsync(bool isPartially = false)
         {
-            Controls2.__n02388b902e8863267fa0ba8c.__n95039d4c63b3fcb765dfb7c5(this);
+            Controls2.LayoutSuspension.__n95039d4c63b3fcb765dfb7c5(this);
             await Task.Run(() => { PopUp_ShowHideAnimationForm(false, isPartially ? CaptionWidth : 0); });
-            Controls2.__n02388b902e8863267fa0ba8c.__n0aeeb2f7e87684d59d9e3d7b(this);
+            Controls2.LayoutSuspension.__n0aeeb2f7e87684d59d9e3d7b(this);
             if (isPartially)
             {
                 return;

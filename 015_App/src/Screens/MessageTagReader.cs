@@ -7,7 +7,7 @@ namespace Screens
     /// <c>&lt;position-closed symbol="EURUSD" account="12345"/&gt;</c>: the value of an attribute of the first element of
     /// that name; empty when the text has no such element or attribute.
     /// </summary>
-    internal static class __nd2d3073a44198b19152b803b
+    internal static class MessageTagReader
     {
         public static string __n03ae0d1db7e2b124834bbde7(string text, string element, string attribute)
         {

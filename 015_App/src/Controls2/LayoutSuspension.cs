@@ -7,7 +7,7 @@ namespace Controls2
     /// its layout is held before (__n95039d4c63b3fcb765dfb7c5) and done once after (__n0aeeb2f7e87684d59d9e3d7b).
     /// Declared once, spelled as called.
     /// </summary>
-    public static class __n02388b902e8863267fa0ba8c
+    public static class LayoutSuspension
     {
         public static void __n95039d4c63b3fcb765dfb7c5(Control control)
         {

@@ -10,12 +10,12 @@ namespace App.ConnectionSetup
     /// user (RemoveNodeEventArgs with Confirm set). Its members keep the hashed names the screen
     /// sets them by: the image, the image under the mouse and the action.
     /// </summary>
-    internal class __nb14a31754cb0a1fda3aa24c4 : NodeButton
+    internal class RemoveNodeButton : NodeButton
     {
         private Image normalImage;
         private Image hoverImage;
 
-        public __nb14a31754cb0a1fda3aa24c4()
+        public RemoveNodeButton()
             : base(null)
         {
             Click += OnClick;

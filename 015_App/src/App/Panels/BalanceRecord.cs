@@ -8,7 +8,7 @@ namespace App.Panels
     /// calculation (Panels/NullBacktestResults.CalculateStatistics, left out) reads them as Time, Equity, TradeInfo,
     /// Withdrawal and Deposit.
     /// </summary>
-    public class __nb216cf689166269d6e37cb81
+    public class BalanceRecord
     {
         /// <summary>When the balance was reached (Time).</summary>
         public DateTime __nd1fcb9319a64b0369628672a;

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using BalanceRecord = App.Panels.__nb216cf689166269d6e37cb81;
+using BalanceRecord = App.Panels.BalanceRecord;
 
 namespace Core2
 {
     /// <summary>
     /// Orders a backtest context's balance records by time, earliest first (the other rendering's BarsDataTimeComparer).
     /// </summary>
-    public class __n1ccc234d23d94f38eff5d566 : IComparer<BalanceRecord>
+    public class BalanceRecordComparer : IComparer<BalanceRecord>
     {
         public int Compare(BalanceRecord x, BalanceRecord y)
         {
