@@ -16,9 +16,9 @@ namespace GradationScale
         private string identifier;
         private Heatmap3.HeatmapController mapContainer;
         private Core2.ChartPanelHost hostSurface;
-        private List<HeatmapMessages.awn> sectorAreas;
-        private List<HeatmapMessages.awl> subsectorAreas;
-        private List<HeatmapMessages.awo> industryAreas;
+        private List<HeatmapMessages.SectorPainter> sectorAreas;
+        private List<HeatmapMessages.IndustryPainter> subsectorAreas;
+        private List<HeatmapMessages.StockTilePainter> industryAreas;
         private HeatmapMessages.HeatmapMessageRenderer overlay;
         private Heatmap2.HeatmapSettingsHolder settings;
         private int width;
@@ -37,9 +37,9 @@ namespace GradationScale
         public HeatmapAreaControl(Heatmap3.HeatmapController mapContainer, Heatmap2.HeatmapSettingsHolder settings)
         {
             identifier = GuidFactory.NewGuid();
-            sectorAreas = new List<HeatmapMessages.awn>();
-            subsectorAreas = new List<HeatmapMessages.awl>();
-            industryAreas = new List<HeatmapMessages.awo>();
+            sectorAreas = new List<HeatmapMessages.SectorPainter>();
+            subsectorAreas = new List<HeatmapMessages.IndustryPainter>();
+            industryAreas = new List<HeatmapMessages.StockTilePainter>();
             // Point.Empty marks that the cursor is outside the control. OnMouseLeave sets it back
             // to this value.
             cursorLocation = Point.Empty;
@@ -273,7 +273,7 @@ namespace GradationScale
                 {
                     if (FilterMode == Layout2.LayoutModeC.Sector)
                     {
-                        sectorAreas.Add(new HeatmapMessages.awn(sector, settings.ViewSettings));
+                        sectorAreas.Add(new HeatmapMessages.SectorPainter(sector, settings.ViewSettings));
                     }
                     CreateInsustries(sector);
                 }
@@ -288,7 +288,7 @@ namespace GradationScale
                 {
                     if (FilterMode != Layout2.LayoutModeC.Instrument)
                     {
-                        subsectorAreas.Add(new HeatmapMessages.awl(industry, settings.ViewSettings));
+                        subsectorAreas.Add(new HeatmapMessages.IndustryPainter(industry, settings.ViewSettings));
                     }
                     CreateCompanies(industry);
                 }
@@ -301,7 +301,7 @@ namespace GradationScale
             {
                 if (company.IsVisible)
                 {
-                    industryAreas.Add(new HeatmapMessages.awo(company, settings.ViewSettings));
+                    industryAreas.Add(new HeatmapMessages.StockTilePainter(company, settings.ViewSettings));
                 }
             }
         }

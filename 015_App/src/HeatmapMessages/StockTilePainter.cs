@@ -7,7 +7,7 @@ namespace HeatmapMessages
     /// Paints a stock's tile on the heatmap (Heatmap2.StockTile): the tile in the colour the map gives its change
     /// (Draw), then its symbol and change in percent when the tile is large enough, and its outline under the mouse (adba).
     /// </summary>
-    internal class awo : HeatmapPainterBase
+    internal class StockTilePainter : HeatmapPainterBase
     {
         private static readonly Font SymbolFont = new Font(FontFamily.GenericSansSerif, 8f, FontStyle.Bold);
         private static readonly Font ValueFont = new Font(FontFamily.GenericSansSerif, 7.5f);
@@ -15,7 +15,7 @@ namespace HeatmapMessages
         private readonly Heatmap2.HeatmapSettings settings;
         private Color fontColor;
 
-        public awo(Heatmap2.StockTile tile, Heatmap2.HeatmapSettings settings)
+        public StockTilePainter(Heatmap2.StockTile tile, Heatmap2.HeatmapSettings settings)
         {
             this.tile = tile;
             this.settings = settings;

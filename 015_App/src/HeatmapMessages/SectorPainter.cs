@@ -7,7 +7,7 @@ namespace HeatmapMessages
     /// Paints a sector of the heatmap's map (Heatmap2.SectorMap): its area in the settings' sector colours under the
     /// tiles (Draw), its name in its header and, under the mouse, its outline over them (adas).
     /// </summary>
-    internal class awn : HeatmapPainterBase
+    internal class SectorPainter : HeatmapPainterBase
     {
         private static readonly Font TitleFont = new Font(FontFamily.GenericSansSerif, 8f, FontStyle.Bold);
         private readonly Heatmap2.SectorMap sector;
@@ -15,7 +15,7 @@ namespace HeatmapMessages
         private Color backColor;
         private Color fontColor;
 
-        public awn(Heatmap2.SectorMap sector, Heatmap2.HeatmapSettings settings)
+        public SectorPainter(Heatmap2.SectorMap sector, Heatmap2.HeatmapSettings settings)
         {
             this.sector = sector;
             this.settings = settings;

@@ -7,7 +7,7 @@ namespace HeatmapMessages
     /// Paints an industry of the heatmap's map (Heatmap2.IndustryMap): its area in the settings' industry colours
     /// (Draw), its name in its header and, under the mouse, its outline over the tiles (adae).
     /// </summary>
-    internal class awl : HeatmapPainterBase
+    internal class IndustryPainter : HeatmapPainterBase
     {
         private static readonly Font TitleFont = new Font(FontFamily.GenericSansSerif, 7.5f);
         private readonly Heatmap2.IndustryMap industry;
@@ -15,7 +15,7 @@ namespace HeatmapMessages
         private Color backColor;
         private Color fontColor;
 
-        public awl(Heatmap2.IndustryMap industry, Heatmap2.HeatmapSettings settings)
+        public IndustryPainter(Heatmap2.IndustryMap industry, Heatmap2.HeatmapSettings settings)
         {
             this.industry = industry;
             this.settings = settings;
