@@ -479,7 +479,7 @@ namespace OrderEntry2
 			// by text; if either Tag lacks a type, only the text decides.
 			comboList.DropDownItems.Sort(delegate (ToolStripItem x, ToolStripItem y)
 			{
-				if (x.Tag is App.Panels.api apiX && y.Tag is App.Panels.api apiY)
+				if (x.Tag is App.Panels.FavoriteListTag apiX && y.Tag is App.Panels.FavoriteListTag apiY)
 				{
 					var listTypeComparison = CompareListTypes(apiX.awmi, apiY.awmi);
 					if (listTypeComparison != 0)
@@ -491,7 +491,7 @@ namespace OrderEntry2
 			comboList.DropDownItems.Add(addNewItem);
 		}
 
-		private int CompareListTypes(ugsB.wwsB x, ugsB.wwsB y)
+		private int CompareListTypes(ugsB.FavoriteListType x, ugsB.FavoriteListType y)
 		{
 			return GetListTypeOrder(x).CompareTo(GetListTypeOrder(y));
 		}
@@ -564,12 +564,12 @@ namespace OrderEntry2
 		/// Lower numbers sort first: wave search results come before issue selections, which come
 		/// before every other type.
 		/// </summary>
-		internal static int GetListTypeOrder(ugsB.wwsB listType)
+		internal static int GetListTypeOrder(ugsB.FavoriteListType listType)
 		{
 			return listType switch
 			{
-				ugsB.wwsB.brk80WavesSearchResult => 1,
-				ugsB.wwsB.brk81IssuesSelection => 2,
+				ugsB.FavoriteListType.brk80WavesSearchResult => 1,
+				ugsB.FavoriteListType.brk81IssuesSelection => 2,
 				_ => 3
 			};
 		}

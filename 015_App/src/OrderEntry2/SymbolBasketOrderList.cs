@@ -39,7 +39,7 @@ namespace OrderEntry2
             {
                 // The selected list's item is the one SelectCurrentList checks (Selected is only the
                 // highlight under the mouse, none when the list is selected by the program).
-                App.Panels.api api = DropDownItems.FirstOrDefault((ToolStripItem it) => it is ToolStripMenuItem item && item.Checked).Tag as App.Panels.api;
+                App.Panels.FavoriteListTag api = DropDownItems.FirstOrDefault((ToolStripItem it) => it is ToolStripMenuItem item && item.Checked).Tag as App.Panels.FavoriteListTag;
                 return api.awmg;
             }
         }
@@ -83,7 +83,7 @@ namespace OrderEntry2
                 AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newListName), Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Create Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
                 return;
             }
-            Charting.AppContext.Instance.GetSettings().__nf48ae6c9365a6d67f784fa08(newListName, new List<InstrumentItem>(), ugsB.wwsB.None, null, true);
+            Charting.AppContext.Instance.GetSettings().__nf48ae6c9365a6d67f784fa08(newListName, new List<InstrumentItem>(), ugsB.FavoriteListType.None, null, true);
             // Selecting the new list after it is stored lets the control show it once the store
             // refreshes.
             SelectedListName = newListName;
@@ -127,11 +127,11 @@ namespace OrderEntry2
                 Populate(_);
                 // The selection changes only when every list has one of the two list types; a list
                 // of any other type leaves the current selection as it is.
-                if (_.Any((ChartActionMenuItem l) => (l.Tag as App.Panels.api)?.awmi != ugsB.wwsB.crxsB && (l.Tag as App.Panels.api)?.awmi != ugsB.wwsB.crwsB))
+                if (_.Any((ChartActionMenuItem l) => (l.Tag as App.Panels.FavoriteListTag)?.awmi != ugsB.FavoriteListType.crxsB && (l.Tag as App.Panels.FavoriteListTag)?.awmi != ugsB.FavoriteListType.crwsB))
                 {
                     return;
                 }
-                ChartActionMenuItem api = _.FirstOrDefault((ChartActionMenuItem l) => (l.Tag as App.Panels.api)?.awmi == ugsB.wwsB.crxsB);
+                ChartActionMenuItem api = _.FirstOrDefault((ChartActionMenuItem l) => (l.Tag as App.Panels.FavoriteListTag)?.awmi == ugsB.FavoriteListType.crxsB);
                 if (!(api is null))
                 {
                     // Refresh events can arrive on another thread, so the selection is posted to
@@ -175,13 +175,13 @@ namespace OrderEntry2
             for (int i = 0; i < fobj.Count; i++)
             {
                 Favorite item = fobj[i];
-                App.Panels.api api = new App.Panels.api();
+                App.Panels.FavoriteListTag api = new App.Panels.FavoriteListTag();
                 api.awmh = item.Instruments.Select((InstrumentItem x) => x.InstrumentDescription).ToList();
                 api.awmg = item.Name;
                 api.awmi = item.ListType;
-                App.Panels.api api2 = api;
+                App.Panels.FavoriteListTag api2 = api;
                 InstrumentTypeLanguageAliases instrumentTypeLanguageAliases = (InstrumentTypeLanguageAliases)item.LanguageAliases;
-                App.Panels.api tag = api2;
+                App.Panels.FavoriteListTag tag = api2;
                 // Shows the current language alias when the list has one and falls back to the
                 // stored name otherwise.
                 ChartActionMenuItem _ = new ChartActionMenuItem(instrumentTypeLanguageAliases?.GetCurrentAlias() ?? api2.awmg, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png", "common_icons.16x16_icon_rename_hover.png")

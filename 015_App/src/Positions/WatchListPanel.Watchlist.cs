@@ -38,7 +38,7 @@ using ColumnKind = WatchlistColumns.ColumnKind;
 using InstrumentSortType = SymbolOptions.SymbolOptions2;
 using LookupMode = AccountLookup.SymbolLookupMode;
 using LookupFilter = AccountLookup.InstrumentDataProvider;
-using FavoriteTypeEnum = ugsB.wwsB;
+using FavoriteTypeEnum = ugsB.FavoriteListType;
 
 namespace Positions
 {

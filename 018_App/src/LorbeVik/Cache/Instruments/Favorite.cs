@@ -13,7 +13,7 @@ namespace LorbeVik.Cache.Instruments
         public List<InstrumentItem> Instruments = new List<InstrumentItem>();
 
         /// <summary>The list's kind (a plain list is None; the waves search and issues selection make their own kinds).</summary>
-        public ugsB.wwsB ListType;
+        public ugsB.FavoriteListType ListType;
 
         /// <summary>The names of the list in the user's languages (an InstrumentTypeLanguageAliases; null: the Name is shown). Not saved.</summary>
         [Newtonsoft.Json.JsonIgnore]

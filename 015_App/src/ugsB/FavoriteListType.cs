@@ -6,7 +6,7 @@ namespace ugsB
     /// (crxsB is preferred), and the lists made by the waves search and the issues selection, which
     /// the basket list sorts before the others; and the list made of a synthetic equation's constituents.
     /// </summary>
-    public enum wwsB
+    public enum FavoriteListType
     {
         None,
         crxsB,

@@ -8,10 +8,10 @@ namespace App.Panels
     /// hashed names as the basket and symbol list controls call them): its name, its instruments and
     /// its kind.
     /// </summary>
-    public class api
+    public class FavoriteListTag
     {
         public string awmg;
         public List<InstrumentDescription> awmh;
-        public ugsB.wwsB awmi;
+        public ugsB.FavoriteListType awmi;
     }
 }
