@@ -598,7 +598,7 @@ namespace AccountLookup
             qtreeInstruments.Name = "qtreeInstruments";
             qtreeInstruments.Size = new System.Drawing.Size(200, 369);
             qtreeInstruments.PaintSuspended = false;
-            qtreeInstruments.fln = kw.SingleClick;
+            qtreeInstruments.fln = ItemOpenClick.SingleClick;
             qtreeInstruments.TabIndex = 0;
             qtreeInstruments.flb = true;
             qtreeInstruments.SelectionMode = App.Trees.SelectionMode.Multiple;

@@ -38,9 +38,9 @@ namespace OrderEntry2
             set { barBrush = value; Invalidate(); }
         }
 
-        public bbo agun
+        public ValueBarMode agun
         {
-            get { return (bbo)mode; }
+            get { return (ValueBarMode)mode; }
             set { mode = (int)value; Invalidate(); }
         }
     }

@@ -74,7 +74,7 @@ namespace Positions
         private ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair> kft;
         // The evolution chart (the brokers' balance lines) and the pool of the brokers' colours.
         private AggressorBalanceChart kex;
-        private zg kfp;
+        private BrokerColorPool kfp;
         private bool kfw;
         private bool kfx;
         private bool kfy;

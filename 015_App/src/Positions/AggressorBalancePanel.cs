@@ -95,7 +95,7 @@ namespace Positions
             this.kfs = AggressorBalancePanel.IncludedTradesType.All;
             this.kft = new global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>();
             this.kfq = new OrderTypes.InstrumentStatistics();
-            this.kfp = new zg(AppContext2.Instance.GetTheme());
+            this.kfp = new BrokerColorPool(AppContext2.Instance.GetTheme());
             this.zch = true;
             this.zdq = true;
             this.kgb = 0;
@@ -717,7 +717,7 @@ namespace Positions
             {
                 evolutionBlock.ThemeChanged();
             }
-            zg colorPool = this.kfp;
+            BrokerColorPool colorPool = this.kfp;
             if (colorPool != null)
             {
                 colorPool.kjs(AppContext2.Instance.GetTheme());
@@ -1228,7 +1228,7 @@ namespace Positions
             OrderEntry2.ValueBar balanceBar = new OrderEntry2.ValueBar(this.kfq.MinQuantity, this.kfq.MaxQuantity, global::System.Convert.ToDouble(items[2]?.getValue(Accounts.AggressoBalanceItem.aoft)));
             balanceBar.agup = sourceName;
             balanceBar.DisplayText = global::System.Convert.ToString(items[2]?.getColumnLabel(Accounts.AggressoBalanceItem.aoft, out columnTag));
-            balanceBar.agun = OrderEntry2.bbo.Centered;
+            balanceBar.agun = OrderEntry2.ValueBarMode.Centered;
             balanceBar.Tag = new OrderTypes.AggressorKey
             {
                 BrokerId = brokerId,

@@ -31,9 +31,9 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 
 	public override void Run(object obj)
 	{
-		// The message is shown before the null check, so gd.czl receives OrderParams even when it
+		// The message is shown before the null check, so OrderParametersText.czl receives OrderParams even when it
 		// is null.
-		ShowAlertMessage("Place order " + gd.czl(OrderParams));
+		ShowAlertMessage("Place order " + OrderParametersText.czl(OrderParams));
 		if (OrderParams == null)
 		{
 			ShowAlertMessage("Theren't order params. Order placing canceled!");

@@ -4,9 +4,9 @@ namespace App.Trees
     {
         /// <summary>
         /// The click that opens an item (hashed name, as the instrument defaults lookup sets it): with
-        /// kw.SingleClick one click acts as the double click, as it does in a small lookup.
+        /// ItemOpenClick.SingleClick one click acts as the double click, as it does in a small lookup.
         /// </summary>
-        public kw fln { get; set; }
+        public ItemOpenClick fln { get; set; }
 
         /// <summary>A switch the instrument defaults lookup sets on its tree (hashed name); kept as set.</summary>
         public bool flb { get; set; }

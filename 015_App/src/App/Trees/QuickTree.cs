@@ -1146,7 +1146,7 @@ namespace App.Trees
                             }
                         }
                     }
-                    else if (IsSmallLookup || fln == kw.SingleClick)
+                    else if (IsSmallLookup || fln == ItemOpenClick.SingleClick)
                     {
                         // In small lookup a single click on an item acts as a double click,
                         // because hovering already selects.

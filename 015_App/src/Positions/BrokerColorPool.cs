@@ -11,7 +11,7 @@ namespace Positions
 	/// the palette is swapped and a colour of the old theme maps to the colour at its place in the
 	/// new one (kjq).
 	/// </summary>
-	internal class zg
+	internal class BrokerColorPool
 	{
 		private static readonly Color[] LightPalette =
 		{
@@ -30,7 +30,7 @@ namespace Positions
 		private Color[] palette;
 		private readonly List<int> used = new List<int>();
 
-		public zg(ThemeCode theme)
+		public BrokerColorPool(ThemeCode theme)
 		{
 			palette = PaletteOf(theme);
 		}

@@ -4,11 +4,11 @@ using System.Text;
 namespace TableAlerts
 {
     /// <summary>
-    /// The text of the order a table alert places, for its "Place order ..." message (gd.czl is
+    /// The text of the order a table alert places, for its "Place order ..." message (czl keeps
     /// the hashed name): the instrument, the side code, the quantity, the order type code and the
     /// prices that are set; "no order" when there are no parameters.
     /// </summary>
-    internal static class gd
+    internal static class OrderParametersText
     {
         public static string czl(Instruments2.OrderParameters p)
         {
