@@ -95,7 +95,7 @@ namespace Positions
             this.kfs = AggressorBalancePanel.IncludedTradesType.All;
             this.kft = new global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>();
             this.kfq = new OrderTypes.InstrumentStatistics();
-            this.kfp = new zg(AppContext2.Instance.GetTheme());
+            this.kfp = new BrokerColorPool(AppContext2.Instance.GetTheme());
             this.zch = true;
             this.zdq = true;
             this.kgb = 0;
@@ -717,7 +717,7 @@ namespace Positions
             {
                 evolutionBlock.ThemeChanged();
             }
-            zg colorPool = this.kfp;
+            BrokerColorPool colorPool = this.kfp;
             if (colorPool != null)
             {
                 colorPool.kjs(AppContext2.Instance.GetTheme());
@@ -1228,7 +1228,7 @@ namespace Positions
             OrderEntry2.ValueBar balanceBar = new OrderEntry2.ValueBar(this.kfq.MinQuantity, this.kfq.MaxQuantity, global::System.Convert.ToDouble(items[2]?.getValue(Accounts.AggressoBalanceItem.aoft)));
             balanceBar.agup = sourceName;
             balanceBar.DisplayText = global::System.Convert.ToString(items[2]?.getColumnLabel(Accounts.AggressoBalanceItem.aoft, out columnTag));
-            balanceBar.agun = OrderEntry2.bbo.Centered;
+            balanceBar.agun = OrderEntry2.ValueBarMode.Centered;
             balanceBar.Tag = new OrderTypes.AggressorKey
             {
                 BrokerId = brokerId,
@@ -2095,7 +2095,7 @@ namespace Positions
                 {
                     long dayEnd = dayStart + 864000000000L;
                     Parties.__na3352957f0d2c28d331a7c23 query = this.CreateHistoryQuery(this.kew.SelectedInstrument, dayStart, dayEnd, forceReload);
-                    global::System.Collections.Generic.List<Parties.__na8d1d99ed35773c2630e31ed> trades = this.Core.GetTradePrintHistory()?.LoadHistory(query);
+                    global::System.Collections.Generic.List<Parties.HistoryEntry> trades = this.Core.GetTradePrintHistory()?.LoadHistory(query);
                     // If no history source is available, the method returns early. The finally
                     // block still drains the queue, restores the overlay, and shows the charts.
                     if (trades == null)
@@ -2108,7 +2108,7 @@ namespace Positions
                     {
                         com.TalnoNor.Trading.util.Utils.Log("History Limit Reached", new object[0]);
                     }
-                    foreach (Parties.__na8d1d99ed35773c2630e31ed trade in trades)
+                    foreach (Parties.HistoryEntry trade in trades)
                     {
                         if (AggressorBalancePanel.IsIncludedTrade(this.kfs, trade.AgressorFlag))
                         {

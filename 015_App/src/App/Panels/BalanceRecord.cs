@@ -7,7 +7,7 @@ namespace App.Panels
     /// returns). The other rendering of the same calculation (Panels/NullBacktestResults.CalculateStatistics, left out)
     /// reads the same members.
     /// </summary>
-    public class __nb216cf689166269d6e37cb81
+    public class BalanceRecord
     {
         /// <summary>When the balance was reached.</summary>
         public DateTime Time;
