@@ -37,6 +37,8 @@ namespace Tests.Core018
                 TradeExecution fill = (TradeExecution)cache.TradeCache.Items[0];
                 Assert.Equal("1001", fill.TradableId);
                 Assert.Equal(PositionTests.Buy, fill.Operation);
+                // The cache stores the trade before it announces it, on the connection's thread.
+                Assert.True(PositionTests.WaitFor(() => { lock (announced) return announced.Count > 0; }), "the fill was not announced");
                 lock (announced) Assert.Same(fill, Assert.Single(announced));
             }
             finally
