@@ -95,7 +95,7 @@ namespace Positions
             this.kfs = AggressorBalancePanel.IncludedTradesType.All;
             this.kft = new global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>();
             this.kfq = new OrderTypes.InstrumentStatistics();
-            this.kfp = new zg(AppContext2.Instance.GetTheme());
+            this.kfp = new BrokerColorPool(AppContext2.Instance.GetTheme());
             this.zch = true;
             this.zdq = true;
             this.kgb = 0;
@@ -158,7 +158,7 @@ namespace Positions
             this.kel.Controls.Add(this.kep, 3, 0);
             global::AdvancedControls.AdvancedPanel chartGroup = new AdvancedControls.AdvancedPanel();
             chartGroup.Size = new global::System.Drawing.Size(620, 169);
-            this.kex = new __n799677151497a1684a165208.__n477036426b1e2f44d6a3d0c3();
+            this.kex = new AggressorBalanceChart();
             this.kex.Dock = global::System.Windows.Forms.DockStyle.Fill;
             chartGroup.Controls.Add(this.kex);
             this.keg = new QuickTableControls.QuickTable();
@@ -475,7 +475,7 @@ namespace Positions
                     }
                     this.kex.Invoke(new global::System.Action(delegate()
                     {
-                        this.kex.__nac3e1446e15491a352a33c3d(this.kft);
+                        this.kex.SetHistories(this.kft);
                     }));
                 }
                 if (this.kfx)
@@ -717,7 +717,7 @@ namespace Positions
             {
                 evolutionBlock.ThemeChanged();
             }
-            zg colorPool = this.kfp;
+            BrokerColorPool colorPool = this.kfp;
             if (colorPool != null)
             {
                 colorPool.kjs(AppContext2.Instance.GetTheme());
@@ -913,7 +913,7 @@ namespace Positions
             this.kev.ApplyProperties(properties);
             if (tradeTypeChanged)
             {
-                this.kex.__ndd696ad44374098a26530b23();
+                this.kex.Clear();
                 this.ScheduleReload(false, null);
             }
             base.callBack(properties);
@@ -1138,7 +1138,7 @@ namespace Positions
             }
             this.kfk = this.kew.SelectedInstrument.Session;
             this.ClearBrokerBars();
-            this.kex.__ndd696ad44374098a26530b23();
+            this.kex.Clear();
             this.UnsubscribeNotes();
             this.keg.ResetRows();
             this.keh.ResetRows();
@@ -1228,7 +1228,7 @@ namespace Positions
             OrderEntry2.ValueBar balanceBar = new OrderEntry2.ValueBar(this.kfq.MinQuantity, this.kfq.MaxQuantity, global::System.Convert.ToDouble(items[2]?.getValue(Accounts.AggressoBalanceItem.aoft)));
             balanceBar.agup = sourceName;
             balanceBar.DisplayText = global::System.Convert.ToString(items[2]?.getColumnLabel(Accounts.AggressoBalanceItem.aoft, out columnTag));
-            balanceBar.agun = OrderEntry2.bbo.Centered;
+            balanceBar.agun = OrderEntry2.ValueBarMode.Centered;
             balanceBar.Tag = new OrderTypes.AggressorKey
             {
                 BrokerId = brokerId,
@@ -1472,7 +1472,7 @@ namespace Positions
             value.id = brokerId;
             this.kft.TryAdd(value.ExternalId, value);
             this.UpdateEvolutionHeader();
-            this.kex.__nac3e1446e15491a352a33c3d(this.kft);
+            this.kex.SetHistories(this.kft);
         }
 
         /// <summary>
@@ -1488,7 +1488,7 @@ namespace Positions
                 result = this.kft[externalId].color;
                 com.TalnoNor.Trading.Charts.ColorAndHistoryPair colorAndHistoryPair;
                 this.kft.TryRemove(externalId, out colorAndHistoryPair);
-                this.kex.__nac3e1446e15491a352a33c3d(this.kft);
+                this.kex.SetHistories(this.kft);
             }
             else
             {
@@ -2095,7 +2095,7 @@ namespace Positions
                 {
                     long dayEnd = dayStart + 864000000000L;
                     Parties.__na3352957f0d2c28d331a7c23 query = this.CreateHistoryQuery(this.kew.SelectedInstrument, dayStart, dayEnd, forceReload);
-                    global::System.Collections.Generic.List<Parties.__na8d1d99ed35773c2630e31ed> trades = this.Core.__n5056800ae8f26f81d2908650()?.__n5b5c7bac50107a9dff4f4a2a(query);
+                    global::System.Collections.Generic.List<Parties.HistoryEntry> trades = this.Core.GetTradePrintHistory()?.LoadHistory(query);
                     // If no history source is available, the method returns early. The finally
                     // block still drains the queue, restores the overlay, and shows the charts.
                     if (trades == null)
@@ -2108,7 +2108,7 @@ namespace Positions
                     {
                         com.TalnoNor.Trading.util.Utils.Log("History Limit Reached", new object[0]);
                     }
-                    foreach (Parties.__na8d1d99ed35773c2630e31ed trade in trades)
+                    foreach (Parties.HistoryEntry trade in trades)
                     {
                         if (AggressorBalancePanel.IsIncludedTrade(this.kfs, trade.AgressorFlag))
                         {

@@ -15,16 +15,16 @@ namespace App.Panels
         {
             Result = result;
             TimeFrameInfo timeFrame = request?.Options;
-            __ncba34405cb8d4589c33b8d85 = FromIntervals(result?.Bars, timeFrame != null ? timeFrame.Period : 0, timeFrame != null ? timeFrame.HistoryType : 1);
+            Records = FromIntervals(result?.Bars, timeFrame != null ? timeFrame.Period : 0, timeFrame != null ? timeFrame.HistoryType : 1);
         }
 
         /// <summary>
         /// The records of stored intervals of one time frame: quotes for tick history of bid/ask (period 0,
         /// history type 1), trades for tick history of trades (period 0, type 4), bars for every other time frame.
         /// </summary>
-        public static List<Parties.__na8d1d99ed35773c2630e31ed> FromIntervals(IEnumerable<BaseInterval> intervals, int period, int historyType)
+        public static List<Parties.HistoryEntry> FromIntervals(IEnumerable<BaseInterval> intervals, int period, int historyType)
         {
-            List<Parties.__na8d1d99ed35773c2630e31ed> result = new List<Parties.__na8d1d99ed35773c2630e31ed>();
+            List<Parties.HistoryEntry> result = new List<Parties.HistoryEntry>();
             if (intervals == null)
                 return result;
             foreach (BaseInterval interval in intervals)
@@ -32,11 +32,11 @@ namespace App.Panels
                 if (interval == null)
                     continue;
                 if (period == 0 && historyType == 1)
-                    result.Add(new Parties.__nc249e333fc123a0a591e68ac(interval));
+                    result.Add(new Parties.QuoteHistoryEntry(interval));
                 else if (period == 0 && historyType == 4)
-                    result.Add(new Parties.__ne2386634ce9636175c3de947(interval));
+                    result.Add(new Parties.TradeHistoryEntry(interval));
                 else
-                    result.Add(new Parties.__nd582eec1157d2bfd0270a6e9(interval));
+                    result.Add(new Parties.BarHistoryEntry(interval));
             }
             return result;
         }
@@ -44,14 +44,14 @@ namespace App.Panels
         public HistoryLoadResult Result { get; private set; }
 
         /// <summary>The records, in the store's order.</summary>
-        public List<Parties.__na8d1d99ed35773c2630e31ed> __ncba34405cb8d4589c33b8d85 { get; private set; }
+        public List<Parties.HistoryEntry> Records { get; private set; }
     }
 
     /// <summary>The binary history viewer's name for reading the local history store.</summary>
     public static class StoredHistoryNames
     {
         /// <summary>Reads what the store holds for the request (LoadHistoryResult); no store gives no records.</summary>
-        public static StoredHistoryAnswer __n5b5c7bac50107a9dff4f4a2a(this IHistoryLoader store, HistoryRequest request)
+        public static StoredHistoryAnswer LoadHistory(this IHistoryLoader store, HistoryRequest request)
         {
             return new StoredHistoryAnswer(store?.LoadHistoryResult(request), request);
         }

@@ -1,0 +1,19 @@
+using Charting3;
+
+namespace Parties
+{
+    /// <summary>A bar record of a history answer.</summary>
+    public class BarHistoryEntry : HistoryEntry
+    {
+        public BarHistoryEntry(BaseInterval interval)
+            : base(interval)
+        {
+        }
+
+        /// <summary>The bar's data.</summary>
+        public Models.BarData __n49041ef8c8df9083ba525949()
+        {
+            return new Models.BarData(this);
+        }
+    }
+}

@@ -1,9 +1,0 @@
-namespace com.TalnoNor.Trading.xmlmessage
-{
-    /// <summary>
-    /// How a broker text message is shown.
-    /// </summary>
-    public enum boi
-    {
-    }
-}
