@@ -143,7 +143,7 @@ namespace AdvancedTabControls
             {
                 tabFrame.LeftBorder.SetColor(ThemeManager.Current2().ThemePalette.TabFrameOuterBorder);
                 tabFrame.RightBorder.SetColor(ThemeManager.Current2().ThemePalette.TabFrameOuterBorder);
-                tabFrame.BottomBorder.__n3b7eb9cddb6b61865073c360 = ThemeManager.Current2().ThemePalette.TabFrameOuterBorder;
+                tabFrame.BottomBorder.InnerLineColor = ThemeManager.Current2().ThemePalette.TabFrameOuterBorder;
                 tabFrame.BottomBorder.SetColor(ThemeManager.Current2().ThemePalette.TabFrameInnerBorder);
             }
         }

@@ -32,7 +32,7 @@ namespace AdvancedControls {
 		/// </summary>
 		public BorderSide RightBorder = new BorderSide();
 
-		// The side borders under the hashed names the tab host's frame uses (left, right and the
+		// The side borders under the names the tab host's frame uses (left, right and the
 		// two-line bottom, as its padding 1, 1, 2 leaves room for).
 		// The top side is the separator line between a panel and the one above it (as AccountSelection's
 		// bordered panel draws it); the bottom side the one below.
@@ -56,7 +56,7 @@ namespace AdvancedControls {
 			public void SetColor(Color color) {
 				OuterColor = color;
 			}
-			public Color __n3b7eb9cddb6b61865073c360 {
+			public Color InnerLineColor {
 				get => InnerColor;
 				set => InnerColor = value;
 			}

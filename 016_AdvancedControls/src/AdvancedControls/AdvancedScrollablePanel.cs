@@ -40,10 +40,10 @@ namespace AdvancedControls
 		public TextBoxScrollBar GetVerticalScrollBar() { return VerticalBar; }
 		// The inner panel that scrolls the content (its VerticalScroll and Controls).
 		public Panel GetScrollHost() { return ContentPanel; }
-		public Panel __nab27e84bbbcaf8d9dd31c134() { return ContentPanel; }
-		// The designers' other hashed names: the scrolled content's controls, and the smooth (double-buffered)
+		public Panel GetContentPanel() { return ContentPanel; }
+		// The designers' other names: the scrolled content's controls, and the smooth (double-buffered)
 		// scrolling switch they set right after Dock.
-		public Control.ControlCollection __ncace8050053b9673b3a7369b() { return ContentPanel.Controls; }
+		public Control.ControlCollection GetContentPanelControls() { return ContentPanel.Controls; }
 		// The background of the panel and of the content it scrolls.
 		public void SetBackColor(System.Drawing.Color color) { BackColor = color; if (contentPanel != null) contentPanel.BackColor = color; }
 		public void SetIsLeftBorderVisible(bool visible) { LeftBorder.Visible = visible; Invalidate(); }

@@ -407,7 +407,7 @@ namespace App.ModelCards {
             // scrollablePanel
             // 
             this.scrollablePanel.AutoScroll = true;
-            this.scrollablePanel.__ncace8050053b9673b3a7369b().Add(this.cardsPanel);
+            this.scrollablePanel.GetContentPanelControls().Add(this.cardsPanel);
             this.scrollablePanel.Dock = System.Windows.Forms.DockStyle.Fill;
             this.scrollablePanel.EnableScrollDoubleBuffered(true);
             this.scrollablePanel.Location = new System.Drawing.Point(0, 0);

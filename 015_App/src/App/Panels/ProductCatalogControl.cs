@@ -55,7 +55,7 @@ namespace App.Panels
         {
             get
             {
-                return scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().Sum(category => category.ProductCount);
+                return scrollablePanel.GetContentPanel().Controls.OfType<CategoryControl>().Sum(category => category.ProductCount);
             }
         }
         #endregion
@@ -96,18 +96,18 @@ namespace App.Panels
         #region Public
         public void RefreshCategoryStates()
         {
-            scrollablePanel.__nab27e84bbbcaf8d9dd31c134().SuspendLayout();
+            scrollablePanel.GetContentPanel().SuspendLayout();
 
             RestoreCategoryExpandedStates();
 
-            scrollablePanel.__nab27e84bbbcaf8d9dd31c134().ResumeLayout();
+            scrollablePanel.GetContentPanel().ResumeLayout();
         }
 
         public void RebuildCategories()
         {
             // ToList takes a snapshot, because removing controls while enumerating the live
             // collection would fail.
-            foreach (CategoryControl categoryControl in scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().ToList())
+            foreach (CategoryControl categoryControl in scrollablePanel.GetContentPanel().Controls.OfType<CategoryControl>().ToList())
             {
                 DisposeAndRemoveCategoryControl(categoryControl);
             }
@@ -125,7 +125,7 @@ namespace App.Panels
             infoIcon = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png");
             textBrush = new System.Drawing.SolidBrush(AppContext2.Instance.ThemeColors.Colors.TableForeColor);
 
-            foreach (var themeableControl in scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<Resources.IThemeable>())
+            foreach (var themeableControl in scrollablePanel.GetContentPanel().Controls.OfType<Resources.IThemeable>())
             {
                 themeableControl.ThemeChanged();
             }
@@ -143,7 +143,7 @@ namespace App.Panels
                 item.Text = global::Charting.Localization2.Translate(enumName);
             }
 
-            foreach (var localizableControl in scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<global::Charting.ILocalizable>())
+            foreach (var localizableControl in scrollablePanel.GetContentPanel().Controls.OfType<global::Charting.ILocalizable>())
             {
                 localizableControl.Localize();
             }
@@ -183,26 +183,26 @@ namespace App.Panels
                 return;
             }
 
-            var categoryControl = scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().FirstOrDefault(control => control.Category == product.Exchange);
+            var categoryControl = scrollablePanel.GetContentPanel().Controls.OfType<CategoryControl>().FirstOrDefault(control => control.Category == product.Exchange);
             if (categoryControl == null)
             {
                 categoryControl = new CategoryControl(product.Exchange) { Dock = System.Windows.Forms.DockStyle.Top};
                 categoryControl.ProductActionClick += ProductActionButtonClick;
                 categoryControl.CollapsedChanged += CategoryExpandedStateChanged;
 
-                scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.Add(categoryControl);
+                scrollablePanel.GetContentPanel().Controls.Add(categoryControl);
                 // Index is taken after the Add so the new control is part of the sort. Categories
                 // run in descending name order, which with Dock.Top stacking (higher child index
                 // sits higher up) lists them in ascending order from the top.
                 int newCategoryIndex = GetIndexPositionOfCategoryControl(categoryControl);
-                scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.SetChildIndex(categoryControl, newCategoryIndex);
+                scrollablePanel.GetContentPanel().Controls.SetChildIndex(categoryControl, newCategoryIndex);
             }
             categoryControl.AddProduct(product);
         }
 
         private void UpdateProductInCategory(Product product)
         {
-            var categoryControl = scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().FirstOrDefault(control => control.ContainsProduct(product.ProductId));
+            var categoryControl = scrollablePanel.GetContentPanel().Controls.OfType<CategoryControl>().FirstOrDefault(control => control.ContainsProduct(product.ProductId));
             if (categoryControl != null)
             {
                 // If the product's category changed, it is moved. The old category control is
@@ -225,7 +225,7 @@ namespace App.Panels
 
         private void RemoveProductFromCategory(int productId)
         {
-            var categoryControl = scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().FirstOrDefault(control => control.ContainsProduct(productId));
+            var categoryControl = scrollablePanel.GetContentPanel().Controls.OfType<CategoryControl>().FirstOrDefault(control => control.ContainsProduct(productId));
             if (categoryControl != null)
             {
                 categoryControl.RemoveProduct(productId);
@@ -238,7 +238,7 @@ namespace App.Panels
 
         private bool CategoryControlExists(int productId)
         {
-            return scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().Any(control => control.ContainsProduct(productId));
+            return scrollablePanel.GetContentPanel().Controls.OfType<CategoryControl>().Any(control => control.ContainsProduct(productId));
         }
         #endregion
 
@@ -247,7 +247,7 @@ namespace App.Panels
         {
             // With no saved states for the current filter, only the last category is forced
             // expanded.
-            var lastCategory = scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().LastOrDefault();
+            var lastCategory = scrollablePanel.GetContentPanel().Controls.OfType<CategoryControl>().LastOrDefault();
             if (lastCategory != null)
             {
                 lastCategory.IsCollapsed = false;
@@ -270,7 +270,7 @@ namespace App.Panels
 
         private void OnFilterComboboxChange(object sender, EventArgs e)
         {
-            scrollablePanel.__nab27e84bbbcaf8d9dd31c134().SuspendLayout();
+            scrollablePanel.GetContentPanel().SuspendLayout();
 
             FilterChanged?.Invoke();
             // selectedFilter changes only here, so collapse states saved afterwards go into the
@@ -278,7 +278,7 @@ namespace App.Panels
             selectedFilter = Bindings2.ComboBoxHelper.GetSelectedValue<CatalougeOperationType>(filterComboBox);
             RestoreCategoryExpandedStates();
 
-            scrollablePanel.__nab27e84bbbcaf8d9dd31c134().ResumeLayout();
+            scrollablePanel.GetContentPanel().ResumeLayout();
         }
         #endregion
 
@@ -343,7 +343,7 @@ namespace App.Panels
         {
             categoryControl.CollapsedChanged -= CategoryExpandedStateChanged;
             categoryControl.ProductActionClick -= ProductActionButtonClick;
-            scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.Remove(categoryControl);
+            scrollablePanel.GetContentPanel().Controls.Remove(categoryControl);
         }
 
         private void UpdateNoDataPlaceholderVisibility()
@@ -369,7 +369,7 @@ namespace App.Panels
                 return;
             }
 
-            foreach (var categoryControl in scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>())
+            foreach (var categoryControl in scrollablePanel.GetContentPanel().Controls.OfType<CategoryControl>())
             {
                 bool isCollapsed;
                 // Categories with no saved state for this filter keep whatever state they
@@ -383,7 +383,7 @@ namespace App.Panels
 
         private int GetIndexPositionOfCategoryControl(CategoryControl categoryControl)
         {
-            var sortedCategoriesList = scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().ToList();
+            var sortedCategoriesList = scrollablePanel.GetContentPanel().Controls.OfType<CategoryControl>().ToList();
             sortedCategoriesList.Sort((x, y) => y.Category.CompareTo(x.Category));
             return sortedCategoriesList.IndexOf(categoryControl);
         }

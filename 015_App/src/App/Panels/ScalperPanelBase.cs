@@ -175,7 +175,7 @@ namespace App.Panels
 			if (this.xfw != null)
 			{
 				AdvancedButton advancedButton = this.xfw;
-				AdvancedControls.ButtonStyleMap autoCenterStyle = AdvancedControls.ButtonStyleMap.__n529e2c5dd45c448939959769(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap autoCenterStyle = AdvancedControls.ButtonStyleMap.CreateForStyle(AdvancedButtonStyle.ToolBar);
 				Bitmap bitmap = theme.GetBitmap("p_visual_trading.scalper_autoscale_toggle_16x16.png", false);
 				Bitmap bitmap2 = theme.GetBitmap("p_visual_trading.scalper_autoscale_default_16x16.png", false);
 				Bitmap bitmap3 = theme.GetBitmap("p_visual_trading.scalper_autoscale_hover_16x16.png", false);
@@ -192,7 +192,7 @@ namespace App.Panels
 				Bitmap bitmap7 = theme.GetBitmap("p_visual_trading.mouse_trading_button_hover.png", false);
 				Bitmap bitmap8 = theme.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png", false);
 				Bitmap bitmap9 = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png", false);
-				AdvancedControls.ButtonStyleMap mouseTradingStyle = AdvancedControls.ButtonStyleMap.__n529e2c5dd45c448939959769(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap mouseTradingStyle = AdvancedControls.ButtonStyleMap.CreateForStyle(AdvancedButtonStyle.ToolBar);
 				mouseTradingStyle.SetRegularImages(bitmap5, bitmap7, bitmap5, bitmap8);
 				mouseTradingStyle.SetCheckedImages(bitmap6, bitmap6, bitmap6, bitmap9);
 				this.xfx.ApplyStyles(mouseTradingStyle);
