@@ -321,8 +321,8 @@ namespace ScriptAgent.Core {
                     // with no match is ignored.
                     string asString = inputMsg.Command;
                     if (string.IsNullOrEmpty(asString)) return;
-                    TradeHistory.DataCache2.__n7eb5552e077b6f4335544565? intEnum = null;
-                    foreach (TradeHistory.DataCache2.__n7eb5552e077b6f4335544565 item in Enum.GetValues(typeof(TradeHistory.DataCache2.__n7eb5552e077b6f4335544565))) {
+                    TradeHistory.DataCache2.DataCacheTaskType? intEnum = null;
+                    foreach (TradeHistory.DataCache2.DataCacheTaskType item in Enum.GetValues(typeof(TradeHistory.DataCache2.DataCacheTaskType))) {
                         string enumString = "DATACACHE_TASK_PREFIX_" + item.ToString().ToUpper();
                         if (enumString == asString) {
                             intEnum = item;
@@ -334,7 +334,7 @@ namespace ScriptAgent.Core {
                     // The task is recorded so WaitForDataCache waits for it. Data that is not a
                     // string is passed as null.
                     at.AddPendingTask(Task.Factory.StartNew(() => {
-                        global::Charting.UserSession.Current.DCache.__nacfd38aef54d6ac262a2379b(
+                        global::Charting.UserSession.Current.DCache.ExecuteTask(
                             intEnum.Value, inputMsg.Data as string);
                     }));
                     break;
