@@ -666,8 +666,8 @@ namespace Positions
                                 data_.cTime = tick.LeftTime;
                                 if (histBuffer != null && tick.Kind.HasValue)
                                 {
-                                    data_.BuyerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.Kind.Value.High16);
-                                    data_.SellerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.Kind.Value.Low16);
+                                    data_.BuyerSource = histBuffer.GetBrokerText(tick.Kind.Value.High16);
+                                    data_.SellerSource = histBuffer.GetBrokerText(tick.Kind.Value.Low16);
                                 }
                                 AddTradeItem(data_, newInstrument);
                             }
@@ -2059,7 +2059,7 @@ namespace Positions
 
                 if (symbolsLookup.SelectedInstrument != null)
                 {
-                    property = new PropertyItem("symbol", CachedInstrument.__n175cd6b0ebbc105864ce8744(symbolsLookup.SelectedInstrument), 3, "property.hidden");
+                    property = new PropertyItem("symbol", CachedInstrument.ToText(symbolsLookup.SelectedInstrument), 3, "property.hidden");
                     properties.Add(property);
                 }
                 return properties;
@@ -2138,7 +2138,7 @@ namespace Positions
                     {
                         // The stored symbol is kept and selected later by PopulateSymbols. It is
                         // not selected at once.
-                        instrumentDescriptionToSelect = CachedInstrument.__n238dd3e5997a3a145657895e(descrToSelect);
+                        instrumentDescriptionToSelect = CachedInstrument.FromText(descrToSelect);
                     }
                 }
                 prop = PropertyItem.Find(properties, "property.ShowOnlyDifferentCounterparties");

@@ -526,7 +526,7 @@ namespace App.Panels
 				// back into xfu and xfv, which are consumed later.
 				PropertyItem propertyItem = new PropertyItem("account", (this.xft?.SelectedItem as Account)?.AccountLogin, 3, "property.hidden");
 				properties.Add(propertyItem);
-				propertyItem = new PropertyItem("symbol", CachedInstrument.__n175cd6b0ebbc105864ce8744(this.CurrentInstrument), 3, "property.hidden");
+				propertyItem = new PropertyItem("symbol", CachedInstrument.ToText(this.CurrentInstrument), 3, "property.hidden");
 				properties.Add(propertyItem);
 				if (this.ViewPanelContent != null)
 				{
@@ -549,7 +549,7 @@ namespace App.Panels
 			{
 				// Only the parsed description is stored here. The instrument is looked up
 				// asynchronously on the next account change, in UpdateSymbolLookupAsync.
-				this.xfv = CachedInstrument.__n238dd3e5997a3a145657895e(item.Value.ToString());
+				this.xfv = CachedInstrument.FromText(item.Value.ToString());
 			}
 			this.ViewPanelContent?.callBack(properties);
 			this.SetCheckedButtons();

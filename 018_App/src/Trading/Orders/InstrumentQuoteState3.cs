@@ -174,7 +174,7 @@ public partial class InstrumentQuoteState3
 	public string StrClose(Account account) { return FormatPriceText(GetTodayClosePrice(account)); }
 	public string StrReferencePrice() { return ReferencePriceText; }
 	public double GetVolume() { return CurrentVolume; }
-	public double __n7af07c33a273620ec476c195() { return CurrentVolume; }
+	public double GetCurrentVolume() { return CurrentVolume; }
 	public long GetTicks() { return CurrentTickCount; }
 	// The watchlist row's lower-case names of the same values.
 	public long getOpenInterest() { return OpenInterest; }

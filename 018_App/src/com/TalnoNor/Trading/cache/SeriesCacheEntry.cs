@@ -30,6 +30,6 @@ namespace com.TalnoNor.Trading.cache
         }
 
         /// <summary>The broker's text as a trade print names its buyer / seller (its DisplayText); null for an unknown id.</summary>
-        public string __n637945b83de9d6b8a1176fc3(int id) => GetBroker(id)?.DisplayText;
+        public string GetBrokerText(int id) => GetBroker(id)?.DisplayText;
     }
 }
