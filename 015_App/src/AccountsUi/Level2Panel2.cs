@@ -12,7 +12,7 @@ using com.TalnoNor.Trading.util;
 
 namespace AccountsUi
 {
-	public partial class Level2Panel2 : Panel, IQuoteListener, Localization.__nac9fcda32dec521f4f588b94, Localization.__n07ce217700cedcf606d48afb, Theming.IContentControl
+	public partial class Level2Panel2 : Panel, IQuoteListener, Localization.IThemedComponent, Localization.ILocalizedComponent, Theming.IContentControl
 	{
 		public string Guid
 		{

@@ -9,7 +9,7 @@ using AppSettings;
 
 namespace AdvancedTabControls
 {
-    public partial class TabbedPanelHost : UserControl, __nac9fcda32dec521f4f588b94, __n07ce217700cedcf606d48afb
+    public partial class TabbedPanelHost : UserControl, IThemedComponent, ILocalizedComponent
     {
         /// <summary>
         /// Forwarded to the tab strip; it has no storage of its own.

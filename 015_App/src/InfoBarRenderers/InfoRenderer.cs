@@ -8,7 +8,7 @@ namespace InfoBarRenderers
     /// Base class for info bar items; subclasses set the brushes and fill itemWidths in UpdateSize,
     /// and Draw reads them back in the same order.
     /// </summary>
-    public class InfoRenderer<TData> : __nac9fcda32dec521f4f588b94
+    public class InfoRenderer<TData> : IThemedComponent
     {
         protected TData data;
         protected Rectangle bounds;

@@ -10,7 +10,7 @@ namespace InfoBarRenderers
     /// <summary>
     /// Lays out, draws and disposes the info bar renderers in the order they were added.
     /// </summary>
-    public class RendererCollection : IDisposable, __nac9fcda32dec521f4f588b94
+    public class RendererCollection : IDisposable, IThemedComponent
     {
         private List<axj> renderers;
         private bool isDisposed = false;

@@ -1,6 +1,6 @@
 namespace OrderEntry;
 
-public partial class OptionChainControl : System.Windows.Forms.Control, Localization.__nac9fcda32dec521f4f588b94, Localization.__n07ce217700cedcf606d48afb
+public partial class OptionChainControl : System.Windows.Forms.Control, Localization.IThemedComponent, Localization.ILocalizedComponent
 {
 	private QuickTables.QuickTable2 table;
 

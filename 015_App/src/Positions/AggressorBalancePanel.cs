@@ -1719,9 +1719,9 @@ namespace Positions
         /// Each query covers the primary account, or an empty id if there is none, for the
         /// instrument over the given tick range.
         /// </summary>
-        private Parties.__na3352957f0d2c28d331a7c23 CreateHistoryQuery(Trading.Orders.IInstrument instrument, long from, long to, bool forceReoload)
+        private Parties.HistoryQuery CreateHistoryQuery(Trading.Orders.IInstrument instrument, long from, long to, bool forceReoload)
         {
-            Parties.__na3352957f0d2c28d331a7c23 query = new Parties.__na3352957f0d2c28d331a7c23
+            Parties.HistoryQuery query = new Parties.HistoryQuery
             {
                 InstrumentsAccount = (global::Charting.UserSession.Current?.GetCurrentUser()?.Account?.AccountId ?? string.Empty)
             };
@@ -2094,7 +2094,7 @@ namespace Positions
                 for (long dayStart = from.Ticks; dayStart <= to.Ticks; dayStart += 864000000000L)
                 {
                     long dayEnd = dayStart + 864000000000L;
-                    Parties.__na3352957f0d2c28d331a7c23 query = this.CreateHistoryQuery(this.kew.SelectedInstrument, dayStart, dayEnd, forceReload);
+                    Parties.HistoryQuery query = this.CreateHistoryQuery(this.kew.SelectedInstrument, dayStart, dayEnd, forceReload);
                     global::System.Collections.Generic.List<Parties.HistoryEntry> trades = this.Core.GetTradePrintHistory()?.LoadHistory(query);
                     // If no history source is available, the method returns early. The finally
                     // block still drains the queue, restores the overlay, and shows the charts.

@@ -583,7 +583,7 @@ namespace Positions
                 long dt12 = session.GetSettings().ToServerTime(dt1_, UserSession.Current.DCache, false).Ticks;
                 long dt22 = session.GetSettings().ToServerTime(dt2_, UserSession.Current.DCache, false).Ticks;
 
-                var data = new __na3352957f0d2c28d331a7c23();
+                var data = new HistoryQuery();
                 data.InstrumentsAccount = account != null ? account.AccountId : "";
                 data.StartTicks = dt12;
                 data.EndTicks = dt22;

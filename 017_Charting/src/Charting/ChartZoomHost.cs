@@ -9,7 +9,7 @@ using ad;
 
 namespace Charting
 {
-    public partial class ChartZoomHost : Localization.IChartItem, Localization.__nac9fcda32dec521f4f588b94
+    public partial class ChartZoomHost : Localization.IChartItem, Localization.IThemedComponent
     {
         public ChartZoomHost(AxisBase yScale)
         {

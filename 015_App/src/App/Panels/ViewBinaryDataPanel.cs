@@ -106,7 +106,7 @@ namespace App.Panels
 			{
 				PositionStore.BindTable(new BarTableModel(), this);
 			}
-			Parties.__na3352957f0d2c28d331a7c23 request = new Parties.__na3352957f0d2c28d331a7c23();
+			Parties.HistoryQuery request = new Parties.HistoryQuery();
 			request.SetInstrument(instrument);
 			request.Options = new Parties.TimeFrame(period, historyType);
 			// The picker values are sent as raw DateTime ticks with no time zone conversion.

@@ -12,7 +12,7 @@ namespace App.Scalper
     /// <summary>
     /// Scalper>MarketDepth view mode
     /// </summary>
-    public partial class MarketDepthPanel : Localization.__nac9fcda32dec521f4f588b94
+    public partial class MarketDepthPanel : Localization.IThemedComponent
     {
         #region Properties
 

@@ -1375,7 +1375,7 @@ namespace App.Trading.Calc
 			}
 		}
 
-		public List<__na8d1d99ed35773c2630e31ed> GetHistory(__na3352957f0d2c28d331a7c23 historyParams)
+		public List<__na8d1d99ed35773c2630e31ed> GetHistory(HistoryQuery historyParams)
 		{
 			return new List<__na8d1d99ed35773c2630e31ed>();
 		}
@@ -1388,7 +1388,7 @@ namespace App.Trading.Calc
 				{
 					__ncd60df081b80b4ca67516673 moveDataMessage = (__ncd60df081b80b4ca67516673)message;
 					__na646497a91162b87eac58efe moveData = moveDataMessage.__nbcf2a6d715234d0c13a40bb6();
-					__na3352957f0d2c28d331a7c23 historyParams = moveDataMessage.__n1c0b91a5026b1187d6cff7cd();
+					HistoryQuery historyParams = moveDataMessage.__n1c0b91a5026b1187d6cff7cd();
 					CancellationToken cancellationToken = moveDataMessage.__n07157407e66a7a03e0bdd26c();
 					long period = 864000000000L;
 					__n165b2b600463cf86a4c883c2.__nb709af97b821f6d864774987((__n3440b4e1bd7de33941aeb21e)this, moveData, historyParams, cancellationToken, period);

@@ -4,7 +4,7 @@ namespace Localization
 	/// A component that translates its texts anew when the language changes (Localize), under the
 	/// hashed name its implementers list among their bases.
 	/// </summary>
-	public interface __n07ce217700cedcf606d48afb : Charting.ILocalizable
+	public interface ILocalizedComponent : Charting.ILocalizable
 	{
 	}
 }

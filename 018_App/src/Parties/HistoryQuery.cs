@@ -4,11 +4,11 @@ namespace Parties
 {
     /// <summary>
     /// The history query the time and sales and aggressor panels build: a history request (Charting3.HistoryRequest)
-    /// under the hashed names they call - the account (InstrumentsAccount), the period in ticks (StartTicks /
+    /// under the names they call - the account (InstrumentsAccount), the period in ticks (StartTicks /
     /// EndTicks), the instrument, the time frame (Options), the reload, trades-history and incremental switches,
     /// and whether the panel sits in a chart (kept with the query).
     /// </summary>
-    public class __na3352957f0d2c28d331a7c23 : HistoryRequest
+    public class HistoryQuery : HistoryRequest
     {
         /// <summary>The panel showing the data sits in a chart.</summary>
         public bool ChartIntegrated { get; set; }
