@@ -1129,7 +1129,7 @@ namespace Positions
                                 else
                                     tsqi.aoyg = "-";
                             }
-                            tsqi.Size = Utils.__n5b42e1e8670a5e73e543a42c(tsqi.Size, Qty);
+                            tsqi.Size = Utils.AddToSize(tsqi.Size, Qty);
                             PositionStore.UpdateRowAllColumns(tsqi.ItemId);
                         }
                         else

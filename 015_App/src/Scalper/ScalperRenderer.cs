@@ -429,7 +429,7 @@ namespace Scalper
                 hoverPenColor = value;
                 // The pen is rebuilt from all three hover fields. Setting width or opacity after
                 // the colour also takes effect, because each setter rebuilds it.
-                hoverPen = Utils.__n66fb7215b9c86894b0b5526a(hoverPenColor, hoverPenWidth, hoverPenOpacity);
+                hoverPen = Utils.CreateLinePen(hoverPenColor, hoverPenWidth, hoverPenOpacity);
             }
         }
 
@@ -442,7 +442,7 @@ namespace Scalper
             set
             {
                 hoverPenWidth = value;
-                hoverPen = Utils.__n66fb7215b9c86894b0b5526a(hoverPenColor, hoverPenWidth, hoverPenOpacity);
+                hoverPen = Utils.CreateLinePen(hoverPenColor, hoverPenWidth, hoverPenOpacity);
             }
         }
 
@@ -455,7 +455,7 @@ namespace Scalper
             set
             {
                 hoverPenOpacity = value;
-                hoverPen = Utils.__n66fb7215b9c86894b0b5526a(hoverPenColor, hoverPenWidth, hoverPenOpacity);
+                hoverPen = Utils.CreateLinePen(hoverPenColor, hoverPenWidth, hoverPenOpacity);
             }
         }
 
@@ -514,8 +514,8 @@ namespace Scalper
                 buyBackgroundBrush = new SolidBrush(buyBackgroundColor);
                 // Changing the buy colour rebuilds both buy pens using the current pen widths and
                 // opacities.
-                buyPrimaryPen = Utils.__n66fb7215b9c86894b0b5526a(buyBackgroundColor, primaryPenWidth, primaryPenOpacity);
-                buySecondaryPen = Utils.__n66fb7215b9c86894b0b5526a(buyBackgroundColor, secondaryPenWidth, secondaryPenOpacity);
+                buyPrimaryPen = Utils.CreateLinePen(buyBackgroundColor, primaryPenWidth, primaryPenOpacity);
+                buySecondaryPen = Utils.CreateLinePen(buyBackgroundColor, secondaryPenWidth, secondaryPenOpacity);
             }
         }
 
@@ -528,8 +528,8 @@ namespace Scalper
             set
             {
                 primaryPenWidth = value;
-                buyPrimaryPen = Utils.__n66fb7215b9c86894b0b5526a(buyBackgroundColor, primaryPenWidth, primaryPenOpacity);
-                sellPrimaryPen = Utils.__n66fb7215b9c86894b0b5526a(sellBackgroundColor, primaryPenWidth, primaryPenOpacity);
+                buyPrimaryPen = Utils.CreateLinePen(buyBackgroundColor, primaryPenWidth, primaryPenOpacity);
+                sellPrimaryPen = Utils.CreateLinePen(sellBackgroundColor, primaryPenWidth, primaryPenOpacity);
             }
         }
 
@@ -542,8 +542,8 @@ namespace Scalper
             set
             {
                 primaryPenOpacity = value;
-                buyPrimaryPen = Utils.__n66fb7215b9c86894b0b5526a(buyBackgroundColor, primaryPenWidth, primaryPenOpacity);
-                sellPrimaryPen = Utils.__n66fb7215b9c86894b0b5526a(sellBackgroundColor, primaryPenWidth, primaryPenOpacity);
+                buyPrimaryPen = Utils.CreateLinePen(buyBackgroundColor, primaryPenWidth, primaryPenOpacity);
+                sellPrimaryPen = Utils.CreateLinePen(sellBackgroundColor, primaryPenWidth, primaryPenOpacity);
             }
         }
 
@@ -556,8 +556,8 @@ namespace Scalper
             set
             {
                 secondaryPenWidth = value;
-                buySecondaryPen = Utils.__n66fb7215b9c86894b0b5526a(buyBackgroundColor, secondaryPenWidth, secondaryPenOpacity);
-                sellSecondaryPen = Utils.__n66fb7215b9c86894b0b5526a(sellBackgroundColor, secondaryPenWidth, secondaryPenOpacity);
+                buySecondaryPen = Utils.CreateLinePen(buyBackgroundColor, secondaryPenWidth, secondaryPenOpacity);
+                sellSecondaryPen = Utils.CreateLinePen(sellBackgroundColor, secondaryPenWidth, secondaryPenOpacity);
             }
         }
 
@@ -570,8 +570,8 @@ namespace Scalper
             set
             {
                 secondaryPenOpacity = value;
-                buySecondaryPen = Utils.__n66fb7215b9c86894b0b5526a(buyBackgroundColor, secondaryPenWidth, secondaryPenOpacity);
-                sellSecondaryPen = Utils.__n66fb7215b9c86894b0b5526a(sellBackgroundColor, secondaryPenWidth, secondaryPenOpacity);
+                buySecondaryPen = Utils.CreateLinePen(buyBackgroundColor, secondaryPenWidth, secondaryPenOpacity);
+                sellSecondaryPen = Utils.CreateLinePen(sellBackgroundColor, secondaryPenWidth, secondaryPenOpacity);
             }
         }
 
@@ -598,8 +598,8 @@ namespace Scalper
             {
                 sellBackgroundColor = value;
                 sellBackgroundBrush = new SolidBrush(sellBackgroundColor);
-                sellPrimaryPen = Utils.__n66fb7215b9c86894b0b5526a(sellBackgroundColor, primaryPenWidth, primaryPenOpacity);
-                sellSecondaryPen = Utils.__n66fb7215b9c86894b0b5526a(sellBackgroundColor, secondaryPenWidth, secondaryPenOpacity);
+                sellPrimaryPen = Utils.CreateLinePen(sellBackgroundColor, primaryPenWidth, primaryPenOpacity);
+                sellSecondaryPen = Utils.CreateLinePen(sellBackgroundColor, secondaryPenWidth, secondaryPenOpacity);
             }
         }
 

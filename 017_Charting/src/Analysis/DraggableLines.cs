@@ -195,7 +195,7 @@ namespace Analysis
       gr.SetClip(bounds);
       for (int index = 0; index < this.Lines.Count; ++index)
       {
-        using (Pen pen = Utils.__n66fb7215b9c86894b0b5526a(this.Style.__n23678201ae93645cc0a9d6ca, this.Style.__n739f906d556e1f467ee202f8, this.Style.__ne61631db7c874126156ed601))
+        using (Pen pen = Utils.CreateLinePen(this.Style.__n23678201ae93645cc0a9d6ca, this.Style.__n739f906d556e1f467ee202f8, this.Style.__ne61631db7c874126156ed601))
         {
           using (SolidBrush solidBrush = new SolidBrush(this.Style.__n23678201ae93645cc0a9d6ca))
           {

@@ -362,11 +362,11 @@ internal partial class MessageProcessor : IDisposable
         }
 
         //adding clientIp to logon message
-        if (!string.IsNullOrEmpty(Utils.__nbdf4abb51c1319165d33ff3d) && !string.IsNullOrEmpty(Utils.ApplicationVersion))
+        if (!string.IsNullOrEmpty(Utils.ClientAddressUrls) && !string.IsNullOrEmpty(Utils.ApplicationVersion))
         {
             logon.SetIpAddress(Utils.ApplicationVersion);//clientIp
         }
-        else if (!string.IsNullOrEmpty(Utils.__nbdf4abb51c1319165d33ff3d))
+        else if (!string.IsNullOrEmpty(Utils.ClientAddressUrls))
         {
             logon.SetIpAddress("0.0.0.0");
         }
@@ -655,10 +655,10 @@ internal partial class MessageProcessor : IDisposable
         try
         {
             //reading server address
-            if (!string.IsNullOrEmpty(Utils.__nbdf4abb51c1319165d33ff3d))
+            if (!string.IsNullOrEmpty(Utils.ClientAddressUrls))
             {
                 List<string> url_list = new List<string>();
-                string[] arr_url_list = Utils.__nbdf4abb51c1319165d33ff3d.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] arr_url_list = Utils.ClientAddressUrls.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var u in arr_url_list)
                 {
                     if (!string.IsNullOrEmpty(u))
@@ -737,7 +737,7 @@ internal partial class MessageProcessor : IDisposable
 
             SessionNotice notice = new SessionNotice();
             var messageWritten = "";
-            if (Utils.__n840294c86fc31c6c7500781d)
+            if (Utils.InactivityLogout)
             {
                 messageWritten = "Disconnect due to inactivity";
             }
@@ -757,7 +757,7 @@ internal partial class MessageProcessor : IDisposable
             }
             ClearSession();
 
-            if (reason != DisconnectReason.ByUser && reason != DisconnectReason.ByConnected && !Utils.__n840294c86fc31c6c7500781d)
+            if (reason != DisconnectReason.ByUser && reason != DisconnectReason.ByConnected && !Utils.InactivityLogout)
             {
                 Utils.Log(String.Format("SingleMessageProccessor. Disconnect reason: {0}", reason));
             }

@@ -249,7 +249,7 @@ namespace ScriptAgent.Core {
                     break;
                 case "STOP_BACKTESTING":
                     EvoCodeScriptAgentSettings settings = new EvoCodeScriptAgentSettings();
-                    settings.BacktesterSpeed = Utils.__n2b6149fa6f2d8bcbce843600;
+                    settings.BacktesterSpeed = Utils.DefaultBacktesterSpeed;
                     id = (String)inputMsg.Data;
                     // An unknown id is ignored. The empty catch keeps a failed stop from ending
                     // message processing.

@@ -61,7 +61,7 @@ namespace com.TalnoNor.Trading.util
         /// <summary>
         /// The back tester's speed when none is chosen: 10, the fastest of its scale (no pause between the bars).
         /// </summary>
-        public const int __n2b6149fa6f2d8bcbce843600 = 10;
+        public const int DefaultBacktesterSpeed = 10;
 
         /// <summary>
         /// How a backtest's replay steps through its quotes (Off: paced by BacktestingDelay only).

@@ -19,7 +19,7 @@ namespace com.TalnoNor.Trading.util
         /// <summary>
         /// A new pen of that colour and width with the dash style of the line style index.
         /// </summary>
-        public static System.Drawing.Pen __n66fb7215b9c86894b0b5526a(System.Drawing.Color color, int width, int style) { return Utils.ApplyLineStyle(new System.Drawing.Pen(color, width), style); }
+        public static System.Drawing.Pen CreateLinePen(System.Drawing.Color color, int width, int style) { return Utils.ApplyLineStyle(new System.Drawing.Pen(color, width), style); }
 
         /// <summary>The value rounded to the nearest multiple of the increment, as RoundToNearestStep; a non-positive increment leaves it.</summary>
         public static decimal RoundToIncrement(decimal value, decimal increment)

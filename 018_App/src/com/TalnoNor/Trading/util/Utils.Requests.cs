@@ -211,8 +211,8 @@ namespace com.TalnoNor.Trading.util
         // The session of the connection: the addresses that tell the client its public address
         // (';'-separated, asked before logon; empty sends none), logout for inactivity, the
         // script agent's history host.
-        public static string __nbdf4abb51c1319165d33ff3d = string.Empty;
-        public static bool __n840294c86fc31c6c7500781d;
+        public static string ClientAddressUrls = string.Empty;
+        public static bool InactivityLogout;
         public static bool m_bLoadScriptAgent;
 
         /// <summary>

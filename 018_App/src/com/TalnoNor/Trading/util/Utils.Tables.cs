@@ -172,7 +172,7 @@ namespace com.TalnoNor.Trading.util
         public static DateTime? Normalize(DateTime? time) => time ?? DateTime.MinValue;
 
         /// <summary>Two quantities added (the time and sales panel folds a print into its top row).</summary>
-        public static double __n5b42e1e8670a5e73e543a42c(double size, double quantity)
+        public static double AddToSize(double size, double quantity)
         {
             return size + quantity;
         }
