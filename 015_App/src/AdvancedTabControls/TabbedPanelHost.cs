@@ -9,7 +9,7 @@ using AppSettings;
 
 namespace AdvancedTabControls
 {
-    public partial class TabbedPanelHost : UserControl, __nac9fcda32dec521f4f588b94, __n07ce217700cedcf606d48afb
+    public partial class TabbedPanelHost : UserControl, IThemedComponent, ILocalizedComponent
     {
         /// <summary>
         /// Forwarded to the tab strip; it has no storage of its own.
@@ -143,7 +143,7 @@ namespace AdvancedTabControls
             {
                 tabFrame.LeftBorder.SetColor(ThemeManager.Current2().ThemePalette.TabFrameOuterBorder);
                 tabFrame.RightBorder.SetColor(ThemeManager.Current2().ThemePalette.TabFrameOuterBorder);
-                tabFrame.BottomBorder.__n3b7eb9cddb6b61865073c360 = ThemeManager.Current2().ThemePalette.TabFrameOuterBorder;
+                tabFrame.BottomBorder.InnerLineColor = ThemeManager.Current2().ThemePalette.TabFrameOuterBorder;
                 tabFrame.BottomBorder.SetColor(ThemeManager.Current2().ThemePalette.TabFrameInnerBorder);
             }
         }
