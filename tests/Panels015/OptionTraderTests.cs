@@ -82,7 +82,7 @@ namespace Tests.Panels015
                 chain.Activate();
                 trader.Reload(true);
                 QuickTableControls.QuickTable calls = Descendants(chain).OfType<OptionChainControl>().Select(c => c.agvq).First(t => (int)t.Tag == 0);
-                DateTime expiry = trader.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be()[0].__n0a230322a202323c3b399276.Date;
+                DateTime expiry = trader.Series.GetAll()[0].Series.Date;
                 QuickTableControls.TableRow row = calls.FindRow(OptionTrader.MakeStrikeKey(expiry, "", 100m));
                 QuickTableControls.QuickTableCell cell = row.Cells[3, true];
                 NumericUpDown quantity = (NumericUpDown)calls.BeginCellEdit(cell.Style, cell, row);

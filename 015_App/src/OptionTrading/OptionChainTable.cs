@@ -80,14 +80,14 @@ namespace OptionTrading
         {
             InitializeComponent();
             this.optionTrader = optionTrader;
-            optionTrader.__nc4414c125c58d19ab2ce3e72(OrderManager_onAccountChanged);
-            optionTrader.__n726fe5e209243d490beeff95(OnStrikeInfoChanged);
-            optionTrader.__n859c76eb037956fe8b70e59a(ToolsControl_onUnloadTools);
+            optionTrader.SubscribeAccountChanged(OrderManager_onAccountChanged);
+            optionTrader.SubscribeStrikeInfo(OnStrikeInfoChanged);
+            optionTrader.SubscribeToolsUnloaded(ToolsControl_onUnloadTools);
             optionTrader.Quote1Received += Quote1Method;
             optionTrader.Quote3Received += Quote3Method;
-            optionTrader.__n4a956029b3545e23c739f94c(InstrumentDayBarMsg);
-            optionTrader.__n41f4210bc4b83a78fd3cb663(LoadParmChanged);
-            optionTrader.__n26c75a7ec5dd7051240b43b4(OnPmTypeChanged);
+            optionTrader.SubscribeDayBar(InstrumentDayBarMsg);
+            optionTrader.SubscribeSeriesMarksChanged(LoadParmChanged);
+            optionTrader.SubscribePricingChanged(OnPmTypeChanged);
             optionTrader.PaperPositionCache.TwYB(new global::Trading.Orders.PaperHandler(onPaperExecute_Quote3Method));
             optionTrader.PaperPositionCache.VQYB(new global::Trading.Orders.PaperQuoteHandler(onPaperExecute_Quote1Method));
             optionTrader.PaperPositionCache.UgYB(new global::Trading.Orders.PaperHandler(OnPaperExecute_TtusType));
@@ -143,15 +143,15 @@ namespace OptionTrading
         {
             seriesComboBox.Items.Clear();
             seriesComboBox.Width = 200;
-            foreach (PricingLibrary.SeriesItem playList in optionTrader.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be())
+            foreach (PricingLibrary.SeriesItem playList in optionTrader.Series.GetAll())
             {
-                seriesComboBox.Items.Add(new Utils.ComboItem(playList.__n0a230322a202323c3b399276.ToString(), playList));
+                seriesComboBox.Items.Add(new Utils.ComboItem(playList.Series.ToString(), playList));
             }
 
             RecenterSeriesWidth();
             // Picks the first selected series, else the first series, else selects nothing.
-            List<PricingLibrary.SeriesItem> playListIndexes = optionTrader.__nb05cd79731d106b710779472.__nd2cbd1e9763a96b8615ff62b(PricingLibrary.SeriesMarks.__nc4ecb2b206252f90abfd9359);
-            PricingLibrary.SeriesItem item = playListIndexes.Count > 0 ? playListIndexes[0] : optionTrader.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be().Count > 0 ? optionTrader.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be()[0] : null;
+            List<PricingLibrary.SeriesItem> playListIndexes = optionTrader.Series.GetMarked(PricingLibrary.SeriesMarks.Shown);
+            PricingLibrary.SeriesItem item = playListIndexes.Count > 0 ? playListIndexes[0] : optionTrader.Series.GetAll().Count > 0 ? optionTrader.Series.GetAll()[0] : null;
             if (item != null)
             {
                 ComboBoxHelper.SelectItem(seriesComboBox, item);
@@ -192,7 +192,7 @@ namespace OptionTrading
         private void CreateStrikesList()
         {
             strikeTable.ResetRows();
-            foreach (StrikePriceSettings strike in optionTrader.__n63a6b2419ddbf7d5b3edf41e(PricingLibrary.SeriesMarks.__nc4ecb2b206252f90abfd9359, PricingLibrary.__nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632))
+            foreach (StrikePriceSettings strike in optionTrader.GetMarkedSeriesStrikes(PricingLibrary.SeriesMarks.Shown, PricingLibrary.StrikeKind.All))
             {
                 strikeTable.GetOrCreateRow(new StrikePriceItem(optionTrader.GetUnderlying(), strike, Charting.AppContext.Instance.GetSettings()));
             }
@@ -219,10 +219,10 @@ namespace OptionTrading
                 putTable.Dispose();
             }
 
-            List<PricingLibrary.SeriesItem> playListIndexes = optionTrader.__nb05cd79731d106b710779472.__nd2cbd1e9763a96b8615ff62b(PricingLibrary.SeriesMarks.__nc4ecb2b206252f90abfd9359);
+            List<PricingLibrary.SeriesItem> playListIndexes = optionTrader.Series.GetMarked(PricingLibrary.SeriesMarks.Shown);
             // With no selected series, the tables are built for a default series value.
-            OrderTypes.ExpiryDate playListIndex = playListIndexes.Count > 0 ? playListIndexes[0].__n0a230322a202323c3b399276 : default(OrderTypes.ExpiryDate);
-            List<StrikePriceSettings> strikePrices = optionTrader.__nd2b2927c6fa6ca0d5da50a9d(playListIndex);
+            OrderTypes.ExpiryDate playListIndex = playListIndexes.Count > 0 ? playListIndexes[0].Series : default(OrderTypes.ExpiryDate);
+            List<StrikePriceSettings> strikePrices = optionTrader.GetSeriesStrikes(playListIndex);
             strikePrices.Sort();
             // 0 marks the call side and 1 the put side, matching GetStrikeTableByPutCall.
             callTable = new OptionChainControl(optionTrader, playListIndex, 0, strikePrices, null);
@@ -328,7 +328,7 @@ namespace OptionTrading
         /// </summary>
         private void LoadParmChanged(PricingLibrary.SeriesMarksChange parameter)
         {
-            if (!isReloading && parameter.__n2e6dceb6c0aa9e400234d3b5.HasFlag(PricingLibrary.SeriesMarks.__nc4ecb2b206252f90abfd9359))
+            if (!isReloading && parameter.Changed.HasFlag(PricingLibrary.SeriesMarks.Shown))
             {
                 CreateStrikesList();
                 PopulateStrikesList();
@@ -343,8 +343,8 @@ namespace OptionTrading
 
         private void OnStrikeInfoChanged(PricingLibrary.StrikeInfo info)
         {
-            callTable?.UpdateRowState(info.__n4978a404171ca9a39f64bdbe, info.__na5566a935159d1626e95d27f, info.__n070efe08181e382729f752d1, RowState.None);
-            putTable?.UpdateRowState(info.__n4978a404171ca9a39f64bdbe, info.__na5566a935159d1626e95d27f, info.__n070efe08181e382729f752d1, RowState.None);
+            callTable?.UpdateRowState(info.Series, info.Version, info.Strike, RowState.None);
+            putTable?.UpdateRowState(info.Series, info.Version, info.Strike, RowState.None);
         }
 
         private void ToolsControl_onUnloadTools()
@@ -384,7 +384,7 @@ namespace OptionTrading
 
         private void CallsPutsTable_OnPaperClick(global::Trading.Orders.PaperOrder PaperPosition, PricingLibrary.PaperChangeType PaperPosMode)
         {
-            optionTrader.__n4ec382c42addf97cf5d23920(PaperPosition, PaperPosMode);
+            optionTrader.ApplyPaperChange(PaperPosition, PaperPosMode);
         }
 
         /// <summary>
@@ -451,9 +451,9 @@ namespace OptionTrading
         private void SeriesComboBox_SelectionChanged(object sender, EventArgs e)
         {
             PricingLibrary.SeriesItem obj = (PricingLibrary.SeriesItem)((Utils.ComboItem)seriesComboBox.SelectedItem).value;
-            OrderTypes.ExpiryDate series = obj.__n0a230322a202323c3b399276;
-            optionTrader.__nb05cd79731d106b710779472.__n813c980e5655d96374ac6d3d(PricingLibrary.SeriesMarks.__nc4ecb2b206252f90abfd9359, false);
-            optionTrader.__nb05cd79731d106b710779472.__n4a964cf2f95838f2f4be891d(series, PricingLibrary.SeriesMarks.__nc4ecb2b206252f90abfd9359, true, !isReloading);
+            OrderTypes.ExpiryDate series = obj.Series;
+            optionTrader.Series.SetMarkOnAll(PricingLibrary.SeriesMarks.Shown, false);
+            optionTrader.Series.SetMark(series, PricingLibrary.SeriesMarks.Shown, true, !isReloading);
         }
 
         /// <summary>
@@ -674,14 +674,14 @@ namespace OptionTrading
                 if (quotesChanged)
                 {
                     RefreshTables(false);
-                    if (optionTrader.__nfef77236fd56758092d5b9a8() == PricingLibrary.ChainColoring.__nf257cd8ea64f72a458c93ab7)
+                    if (optionTrader.GetChainColoring() == PricingLibrary.ChainColoring.Moneyness)
                     {
-                        callTable?.UpdateQuote(optionTrader.__n587d5e202003d0acdc649b6b, optionTrader.__n4136a2263b2adfa3d51027cd());
-                        putTable?.UpdateQuote(optionTrader.__n587d5e202003d0acdc649b6b, optionTrader.__n4136a2263b2adfa3d51027cd());
+                        callTable?.UpdateQuote(optionTrader.UnderlierQuote, optionTrader.GetUnderlierLastPrice());
+                        putTable?.UpdateQuote(optionTrader.UnderlierQuote, optionTrader.GetUnderlierLastPrice());
                     }
                     else
                     {
-                        PricingLibrary.HighlightData highlights = optionTrader.__n0882cf3116796945683b7179();
+                        PricingLibrary.HighlightData highlights = optionTrader.GetHighlightData();
                         if (highlights != null)
                         {
                             callTable?.ApplyHighlights(highlights);
@@ -689,7 +689,7 @@ namespace OptionTrading
                         }
                     }
 
-                    List<decimal> atmStrikes = optionTrader.__n89394aca6353851d162b5299();
+                    List<decimal> atmStrikes = optionTrader.GetAtTheMoneyStrikes();
                     // With an empty at-the-money list, strike cells keep whatever colour they had.
                     if (strikeTable != null && atmStrikes.Count > 0)
                     {
@@ -798,15 +798,15 @@ namespace OptionTrading
         /// </summary>
         private void UpdateTableScrollPositions()
         {
-            if (optionTrader.__n3fbcd42ea98cbd2ad51c9c7e() == PricingLibrary.StrikeScrolling.__ndced0aecbe99804163911bf5)
+            if (optionTrader.GetStrikeScrolling() == PricingLibrary.StrikeScrolling.Manual)
             {
                 return;
             }
 
-            List<decimal> selectedStrikes = optionTrader.__n6154ce3102db868a86e03f50(PricingLibrary.__nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632);
+            List<decimal> selectedStrikes = optionTrader.GetSelectedStrikes(PricingLibrary.StrikeKind.All);
             if (selectedStrikes != null && selectedStrikes.Count > 0)
             {
-                int num = optionTrader.__n9539aa26969fc2ab82a163d7(PricingLibrary.__nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632);
+                int num = optionTrader.GetSelectedStrikeIndex(PricingLibrary.StrikeKind.All);
                 if (strikeTable.ScrollRange > 0)
                 {
                     // Shifts back by half the rows not covered by ScrollRange. With index 50, 40
@@ -872,7 +872,7 @@ namespace OptionTrading
             foreach (Utils.ComboItem item in items)
             {
                 PricingLibrary.SeriesItem series = item.value as PricingLibrary.SeriesItem;
-                item.Text = series.__n0a230322a202323c3b399276.ToString();
+                item.Text = series.Series.ToString();
             }
 
             RecenterSeriesWidth();
@@ -929,7 +929,7 @@ namespace OptionTrading
         /// </summary>
         private void ShowLayoutWarningToolTip()
         {
-            if (optionTrader?.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be().Count == 0)
+            if (optionTrader?.Series.GetAll().Count == 0)
             {
                 SetNoDataText("No options for this underlier.");
             }
@@ -941,12 +941,12 @@ namespace OptionTrading
 
         public void SubscribeInstruments()
         {
-            optionTrader.__n2e2b1576411fe308c5799623(AllCallsPuts_onInstrumentsImported);
+            optionTrader.SubscribeInstrumentsLoaded(AllCallsPuts_onInstrumentsImported);
         }
 
         public void UnsubscribeInstruments()
         {
-            optionTrader.__nc161fc848dc43e28153287ef(AllCallsPuts_onInstrumentsImported);
+            optionTrader.UnsubscribeInstrumentsLoaded(AllCallsPuts_onInstrumentsImported);
         }
 
         // The names the option trader panel uses: the table layout it saves with its settings, the
@@ -983,14 +983,14 @@ namespace OptionTrading
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            optionTrader.__nc161fc848dc43e28153287ef(AllCallsPuts_onInstrumentsImported);
-            optionTrader.__n6a3ccfd317165b6f53986d18(OrderManager_onAccountChanged);
-            optionTrader.__ncd5b0313757df66d657a534f(OnStrikeInfoChanged);
-            optionTrader.__n933c35cd6144633533770bff(ToolsControl_onUnloadTools);
+            optionTrader.UnsubscribeInstrumentsLoaded(AllCallsPuts_onInstrumentsImported);
+            optionTrader.UnsubscribeAccountChanged(OrderManager_onAccountChanged);
+            optionTrader.UnsubscribeStrikeInfo(OnStrikeInfoChanged);
+            optionTrader.UnsubscribeToolsUnloaded(ToolsControl_onUnloadTools);
             optionTrader.Quote1Received -= Quote1Method;
-            optionTrader.__n849330a73ee0c39afef50dfe(InstrumentDayBarMsg);
-            optionTrader.__n1a06baefa67f60cfe5d6c9e8(LoadParmChanged);
-            optionTrader.__n23b2d91b84550b16e5e97e1e(OnPmTypeChanged);
+            optionTrader.UnsubscribeDayBar(InstrumentDayBarMsg);
+            optionTrader.UnsubscribeSeriesMarksChanged(LoadParmChanged);
+            optionTrader.UnsubscribePricingChanged(OnPmTypeChanged);
             optionTrader.PaperPositionCache.UAYB(new global::Trading.Orders.PaperHandler(onPaperExecute_Quote3Method));
             optionTrader.PaperPositionCache.VgYB(new global::Trading.Orders.PaperQuoteHandler(onPaperExecute_Quote1Method));
             optionTrader.PaperPositionCache.UwYB(new global::Trading.Orders.PaperHandler(OnPaperExecute_TtusType));

@@ -12,19 +12,19 @@ namespace PricingLibrary
 	{
 		None = 0,
 		/// <summary>The series shown in the chain tables.</summary>
-		__nc4ecb2b206252f90abfd9359 = 1
+		Shown = 1
 	}
 
 	/// <summary>Which strikes of the marked series are meant: all of them (the strike table's list).</summary>
-	public enum __nc04e75d718285a2c8476035a
+	public enum StrikeKind
 	{
-		__nf3968d99e705275792ba9632
+		All
 	}
 
 	/// <summary>How the chain rows are coloured: by moneyness from the underlier's quote (the default), or by the trader's highlight ranges.</summary>
 	public enum ChainColoring
 	{
-		__nf257cd8ea64f72a458c93ab7 = 0,
+		Moneyness = 0,
 		Highlights = 1
 	}
 
@@ -32,34 +32,34 @@ namespace PricingLibrary
 	public enum StrikeScrolling
 	{
 		Centered = 0,
-		__ndced0aecbe99804163911bf5 = 1
+		Manual = 1
 	}
 
 	/// <summary>A change of the series marks: which marks changed.</summary>
 	public class SeriesMarksChange
 	{
-		public SeriesMarks __n2e6dceb6c0aa9e400234d3b5;
+		public SeriesMarks Changed;
 
 		public SeriesMarksChange(SeriesMarks changed)
 		{
-			__n2e6dceb6c0aa9e400234d3b5 = changed;
+			Changed = changed;
 		}
 	}
 
 	/// <summary>A strike of the chain whose row state changed: its expiration series, series version and strike.</summary>
 	public class StrikeInfo
 	{
-		public OrderTypes.ExpiryDate __n4978a404171ca9a39f64bdbe;
+		public OrderTypes.ExpiryDate Series;
 
-		public string __na5566a935159d1626e95d27f;
+		public string Version;
 
-		public decimal __n070efe08181e382729f752d1;
+		public decimal Strike;
 
 		public StrikeInfo(OrderTypes.ExpiryDate series, string version, decimal strike)
 		{
-			__n4978a404171ca9a39f64bdbe = series;
-			__na5566a935159d1626e95d27f = version;
-			__n070efe08181e382729f752d1 = strike;
+			Series = series;
+			Version = version;
+			Strike = strike;
 		}
 	}
 
@@ -68,11 +68,11 @@ namespace PricingLibrary
 	{
 		public SeriesItem(OrderTypes.ExpiryDate series)
 		{
-			__n0a230322a202323c3b399276 = series;
+			Series = series;
 		}
 
 		/// <summary>The expiration series (its text is the series combo's entry).</summary>
-		public OrderTypes.ExpiryDate __n0a230322a202323c3b399276 { get; private set; }
+		public OrderTypes.ExpiryDate Series { get; private set; }
 
 		public SeriesMarks Marks { get; set; }
 	}
@@ -103,7 +103,7 @@ namespace PricingLibrary
 				foreach (OrderTypes.ExpiryDate s in (series ?? Enumerable.Empty<OrderTypes.ExpiryDate>()).OrderBy(x => x.Date))
 				{
 					SeriesItem item = new SeriesItem(s);
-					SeriesItem before = old.FirstOrDefault(o => o.__n0a230322a202323c3b399276.Date == s.Date && o.__n0a230322a202323c3b399276.SeriesGroupName == s.SeriesGroupName);
+					SeriesItem before = old.FirstOrDefault(o => o.Series.Date == s.Date && o.Series.SeriesGroupName == s.SeriesGroupName);
 					if (before != null)
 					{
 						item.Marks = before.Marks;
@@ -114,7 +114,7 @@ namespace PricingLibrary
 		}
 
 		/// <summary>All series.</summary>
-		public List<SeriesItem> __n9fa38136a7a5e1a5795909be()
+		public List<SeriesItem> GetAll()
 		{
 			lock (items)
 			{
@@ -123,7 +123,7 @@ namespace PricingLibrary
 		}
 
 		/// <summary>The series carrying that mark.</summary>
-		public List<SeriesItem> __nd2cbd1e9763a96b8615ff62b(SeriesMarks mark)
+		public List<SeriesItem> GetMarked(SeriesMarks mark)
 		{
 			lock (items)
 			{
@@ -132,7 +132,7 @@ namespace PricingLibrary
 		}
 
 		/// <summary>Sets or clears the mark on every series (no notification).</summary>
-		public void __n813c980e5655d96374ac6d3d(SeriesMarks mark, bool set)
+		public void SetMarkOnAll(SeriesMarks mark, bool set)
 		{
 			lock (items)
 			{
@@ -144,13 +144,13 @@ namespace PricingLibrary
 		}
 
 		/// <summary>Sets or clears the mark on that series; with notify the trader's listeners hear of the change.</summary>
-		public void __n4a964cf2f95838f2f4be891d(OrderTypes.ExpiryDate series, SeriesMarks mark, bool set, bool notify)
+		public void SetMark(OrderTypes.ExpiryDate series, SeriesMarks mark, bool set, bool notify)
 		{
 			lock (items)
 			{
 				foreach (SeriesItem item in items)
 				{
-					if (Equals(item.__n0a230322a202323c3b399276, series))
+					if (Equals(item.Series, series))
 					{
 						item.Marks = set ? item.Marks | mark : item.Marks & ~mark;
 					}

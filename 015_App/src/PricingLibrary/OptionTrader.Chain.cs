@@ -31,7 +31,7 @@ namespace PricingLibrary
 		private readonly Dictionary<Action, Action<PriceSource>> pricingHandlers = new Dictionary<Action, Action<PriceSource>>();
 
 		/// <summary>The underlying's expiration series; marking one with notification tells the series listeners.</summary>
-		public SeriesList __nb05cd79731d106b710779472
+		public SeriesList Series
 		{
 			get
 			{
@@ -50,13 +50,13 @@ namespace PricingLibrary
 		}
 
 		/// <summary>The underlier's last level-1 quote (null before any).</summary>
-		public Quote1Message __n587d5e202003d0acdc649b6b
+		public Quote1Message UnderlierQuote
 		{
 			get { return Underlier?.LastQuote; }
 		}
 
 		/// <summary>The underlier's last price for the trader's account (NaN without an underlying).</summary>
-		public double __n4136a2263b2adfa3d51027cd()
+		public double GetUnderlierLastPrice()
 		{
 			if (Underlier?.Level1 == null)
 			{
@@ -66,36 +66,36 @@ namespace PricingLibrary
 		}
 
 		/// <summary>The chain rows are coloured by moneyness from the underlier's quote.</summary>
-		public ChainColoring __nfef77236fd56758092d5b9a8()
+		public ChainColoring GetChainColoring()
 		{
-			return ChainColoring.__nf257cd8ea64f72a458c93ab7;
+			return ChainColoring.Moneyness;
 		}
 
 		/// <summary>The highlight ranges for the other colouring; none are set in this trader (null: nothing highlighted).</summary>
-		public HighlightData __n0882cf3116796945683b7179()
+		public HighlightData GetHighlightData()
 		{
 			return null;
 		}
 
 		/// <summary>The chain centres the selected strike.</summary>
-		public StrikeScrolling __n3fbcd42ea98cbd2ad51c9c7e()
+		public StrikeScrolling GetStrikeScrolling()
 		{
 			return StrikeScrolling.Centered;
 		}
 
 		/// <summary>The strikes of the first series carrying the mark, by strike price.</summary>
-		public List<StrikePriceSettings> __n63a6b2419ddbf7d5b3edf41e(SeriesMarks mark, __nc04e75d718285a2c8476035a kind)
+		public List<StrikePriceSettings> GetMarkedSeriesStrikes(SeriesMarks mark, StrikeKind kind)
 		{
-			List<SeriesItem> marked = __nb05cd79731d106b710779472.__nd2cbd1e9763a96b8615ff62b(mark);
+			List<SeriesItem> marked = Series.GetMarked(mark);
 			if (marked.Count == 0)
 			{
 				return new List<StrikePriceSettings>();
 			}
-			return __nd2b2927c6fa6ca0d5da50a9d(marked[0].__n0a230322a202323c3b399276).OrderBy(s => s.StrikePrice).ToList();
+			return GetSeriesStrikes(marked[0].Series).OrderBy(s => s.StrikePrice).ToList();
 		}
 
 		/// <summary>The strikes of one expiration series of the underlying.</summary>
-		public List<StrikePriceSettings> __nd2b2927c6fa6ca0d5da50a9d(OrderTypes.ExpiryDate series)
+		public List<StrikePriceSettings> GetSeriesStrikes(OrderTypes.ExpiryDate series)
 		{
 			if (underlying == null || series == null)
 			{
@@ -108,15 +108,15 @@ namespace PricingLibrary
 		/// The at-the-money strikes of the shown series: the strike nearest the underlier's last
 		/// price (both, when two are equally near); none without a price.
 		/// </summary>
-		public List<decimal> __n89394aca6353851d162b5299()
+		public List<decimal> GetAtTheMoneyStrikes()
 		{
 			List<decimal> result = new List<decimal>();
-			double price = __n4136a2263b2adfa3d51027cd();
+			double price = GetUnderlierLastPrice();
 			if (double.IsNaN(price) || price <= 0)
 			{
 				return result;
 			}
-			List<double> strikes = __n63a6b2419ddbf7d5b3edf41e(SeriesMarks.__nc4ecb2b206252f90abfd9359, __nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632)
+			List<double> strikes = GetMarkedSeriesStrikes(SeriesMarks.Shown, StrikeKind.All)
 				.Select(s => s.StrikePrice).Distinct().ToList();
 			if (strikes.Count == 0)
 			{
@@ -137,75 +137,75 @@ namespace PricingLibrary
 		/// The selected strikes: the edited option's strike when it is one of the shown strikes,
 		/// else the at-the-money ones.
 		/// </summary>
-		public List<decimal> __n6154ce3102db868a86e03f50(__nc04e75d718285a2c8476035a kind)
+		public List<decimal> GetSelectedStrikes(StrikeKind kind)
 		{
-			List<StrikePriceSettings> strikes = __n63a6b2419ddbf7d5b3edf41e(SeriesMarks.__nc4ecb2b206252f90abfd9359, kind);
+			List<StrikePriceSettings> strikes = GetMarkedSeriesStrikes(SeriesMarks.Shown, kind);
 			if (editInstrument != null && strikes.Any(s => Math.Abs(s.StrikePrice - editInstrument.StrikePrice) < 1e-9))
 			{
 				return new List<decimal> { (decimal)editInstrument.StrikePrice };
 			}
-			return __n89394aca6353851d162b5299();
+			return GetAtTheMoneyStrikes();
 		}
 
 		/// <summary>The row index of the first selected strike in the shown strike list (0 when there is none).</summary>
-		public int __n9539aa26969fc2ab82a163d7(__nc04e75d718285a2c8476035a kind)
+		public int GetSelectedStrikeIndex(StrikeKind kind)
 		{
-			List<decimal> selected = __n6154ce3102db868a86e03f50(kind);
+			List<decimal> selected = GetSelectedStrikes(kind);
 			if (selected.Count == 0)
 			{
 				return 0;
 			}
-			List<StrikePriceSettings> strikes = __n63a6b2419ddbf7d5b3edf41e(SeriesMarks.__nc4ecb2b206252f90abfd9359, kind);
+			List<StrikePriceSettings> strikes = GetMarkedSeriesStrikes(SeriesMarks.Shown, kind);
 			int index = strikes.FindIndex(s => (decimal)s.StrikePrice == selected[0]);
 			return index < 0 ? 0 : index;
 		}
 
 		/// <summary>A chain row's state changed (a strike's row, by series, version and strike).</summary>
-		public void __n726fe5e209243d490beeff95(Action<StrikeInfo> handler)
+		public void SubscribeStrikeInfo(Action<StrikeInfo> handler)
 		{
 			strikeInfoHandlers += handler;
 		}
 
-		public void __ncd5b0313757df66d657a534f(Action<StrikeInfo> handler)
+		public void UnsubscribeStrikeInfo(Action<StrikeInfo> handler)
 		{
 			strikeInfoHandlers -= handler;
 		}
 
 		/// <summary>The tools working on chain rows were unloaded: the rows go back to their plain state.</summary>
-		public void __n859c76eb037956fe8b70e59a(Action handler)
+		public void SubscribeToolsUnloaded(Action handler)
 		{
 			toolsUnloadedHandlers += handler;
 		}
 
-		public void __n933c35cd6144633533770bff(Action handler)
+		public void UnsubscribeToolsUnloaded(Action handler)
 		{
 			toolsUnloadedHandlers -= handler;
 		}
 
 		/// <summary>A day bar of a chain instrument reached the trader (newQuote).</summary>
-		public void __n4a956029b3545e23c739f94c(Action<InstrumentDayBarMessage> handler)
+		public void SubscribeDayBar(Action<InstrumentDayBarMessage> handler)
 		{
 			dayBarHandlers += handler;
 		}
 
-		public void __n849330a73ee0c39afef50dfe(Action<InstrumentDayBarMessage> handler)
+		public void UnsubscribeDayBar(Action<InstrumentDayBarMessage> handler)
 		{
 			dayBarHandlers -= handler;
 		}
 
 		/// <summary>The series marks changed (a series chosen for the chain).</summary>
-		public void __n41f4210bc4b83a78fd3cb663(Action<SeriesMarksChange> handler)
+		public void SubscribeSeriesMarksChanged(Action<SeriesMarksChange> handler)
 		{
 			seriesMarksHandlers += handler;
 		}
 
-		public void __n1a06baefa67f60cfe5d6c9e8(Action<SeriesMarksChange> handler)
+		public void UnsubscribeSeriesMarksChanged(Action<SeriesMarksChange> handler)
 		{
 			seriesMarksHandlers -= handler;
 		}
 
 		/// <summary>The pricing basis of the chain changed (the price source the option prices are read from).</summary>
-		public void __n26c75a7ec5dd7051240b43b4(Action handler)
+		public void SubscribePricingChanged(Action handler)
 		{
 			if (handler == null)
 			{
@@ -224,7 +224,7 @@ namespace PricingLibrary
 			SubscribePriceSourceChanged(wrapper);
 		}
 
-		public void __n23b2d91b84550b16e5e97e1e(Action handler)
+		public void UnsubscribePricingChanged(Action handler)
 		{
 			Action<PriceSource> wrapper;
 			lock (pricingHandlers)
@@ -239,12 +239,12 @@ namespace PricingLibrary
 		}
 
 		/// <summary>The underlying's options were loaded (the chain is rebuilt for it).</summary>
-		public void __n2e2b1576411fe308c5799623(Action<IInstrument> handler)
+		public void SubscribeInstrumentsLoaded(Action<IInstrument> handler)
 		{
 			instrumentsLoadedHandlers += handler;
 		}
 
-		public void __nc161fc848dc43e28153287ef(Action<IInstrument> handler)
+		public void UnsubscribeInstrumentsLoaded(Action<IInstrument> handler)
 		{
 			instrumentsLoadedHandlers -= handler;
 		}
@@ -256,7 +256,7 @@ namespace PricingLibrary
 		/// </summary>
 		private void ReloadChain()
 		{
-			__nb05cd79731d106b710779472.Load(underlying?.GetAllExpDates());
+			Series.Load(underlying?.GetAllExpDates());
 			UnsubscribeChainQuotes();
 			if (underlying == null)
 			{
@@ -266,7 +266,7 @@ namespace PricingLibrary
 			quoteInstruments.Add(Underlier);
 			foreach (OrderTypes.ExpiryDate series in underlying.GetAllExpDates() ?? new List<OrderTypes.ExpiryDate>())
 			{
-				foreach (StrikePriceSettings strike in __nd2b2927c6fa6ca0d5da50a9d(series))
+				foreach (StrikePriceSettings strike in GetSeriesStrikes(series))
 				{
 					quoteInstruments.Add(strike.CallEnabled ? FindInstrument(strike.TradableIdCall) : null);
 					quoteInstruments.Add(strike.PutEnabled ? FindInstrument(strike.TradableIdPut) : null);

@@ -28,7 +28,7 @@ namespace PricingLibrary
 		/// A paper edited in a chain row goes to the book: a new one is added, a changed one is
 		/// re-announced, a removed one leaves the book.
 		/// </summary>
-		public void __n4ec382c42addf97cf5d23920(PaperOrder paper, PaperChangeType change)
+		public void ApplyPaperChange(PaperOrder paper, PaperChangeType change)
 		{
 			if (paper == null)
 			{

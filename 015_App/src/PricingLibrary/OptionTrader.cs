@@ -153,13 +153,13 @@ namespace PricingLibrary
 		}
 
 		/// <summary>Subscribes to the trader's account changes (the chain re-reads its account).</summary>
-		public void __nc4414c125c58d19ab2ce3e72(Action<Account> handler)
+		public void SubscribeAccountChanged(Action<Account> handler)
 		{
 			accountHandlers += handler;
 		}
 
 		/// <summary>Unsubscribes from the trader's account changes.</summary>
-		public void __n6a3ccfd317165b6f53986d18(Action<Account> handler)
+		public void UnsubscribeAccountChanged(Action<Account> handler)
 		{
 			accountHandlers -= handler;
 		}
