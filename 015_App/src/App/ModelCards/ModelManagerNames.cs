@@ -13,12 +13,12 @@ namespace App.ModelCards
     public static class ModelManagerNames
     {
         /// <summary>The session's portfolio manager (its data cache's; null without a connection).</summary>
-        public static PortfolioCache __n107683b3f1dcc97a8d824810(this UserSession session)
+        public static PortfolioCache GetModelManager(this UserSession session)
         {
             return session?.DCache?.DepthCache;
         }
 
-        public static PortfolioCache __n107683b3f1dcc97a8d824810(this DataCache2 cache)
+        public static PortfolioCache GetModelManager(this DataCache2 cache)
         {
             return cache?.DepthCache;
         }
@@ -27,57 +27,57 @@ namespace App.ModelCards
         /// A model removed: the cache raises ModelUpdated with the model a cancel message took out of
         /// the system (the only place it raises it).
         /// </summary>
-        public static void __ned3808d3b4579f9134904df3(this PortfolioCache manager, Action<PortfolioSnapshot> handler)
+        public static void SubscribeModelRemoved(this PortfolioCache manager, Action<PortfolioSnapshot> handler)
         {
             if (manager != null)
                 manager.ModelUpdated += handler;
         }
 
-        public static void __nad271863b0b65b6fc888cd20(this PortfolioCache manager, Action<PortfolioSnapshot> handler)
+        public static void UnsubscribeModelRemoved(this PortfolioCache manager, Action<PortfolioSnapshot> handler)
         {
             if (manager != null)
                 manager.ModelUpdated -= handler;
         }
 
         /// <summary>A model added or changed: ModelSnapshot (a model message received).</summary>
-        public static void __n93847a626f94f2c209cb058b(this PortfolioCache manager, Action<PortfolioSnapshot> handler)
+        public static void SubscribeModelAddedOrUpdated(this PortfolioCache manager, Action<PortfolioSnapshot> handler)
         {
             if (manager != null)
                 manager.ModelSnapshot += handler;
         }
 
-        public static void __n8f8a211f80986938d211263e(this PortfolioCache manager, Action<PortfolioSnapshot> handler)
+        public static void UnsubscribeModelAddedOrUpdated(this PortfolioCache manager, Action<PortfolioSnapshot> handler)
         {
             if (manager != null)
                 manager.ModelSnapshot -= handler;
         }
 
         /// <summary>The id of the portfolio system the user is assigned to (the current group); null while none is.</summary>
-        public static int? __n90233044a0bd76b370cfea8f(this PortfolioCache manager)
+        public static int? GetPortfolioSystemId(this PortfolioCache manager)
         {
             return manager?.CurrentGroupId;
         }
 
         /// <summary>The models of the user's portfolio system.</summary>
-        public static List<PortfolioSnapshot> __n12ed2cf7214a7ed04dec4923(this PortfolioCache manager)
+        public static List<PortfolioSnapshot> GetModels(this PortfolioCache manager)
         {
             return manager?.CurrentModels ?? new List<PortfolioSnapshot>();
         }
 
         /// <summary>Sends a request to the server and returns once it is answered (SendToVendor).</summary>
-        public static void __n8cbe0d8a635fd93d84e78380(this DataCache2 cache, global::Connections.TerminalMessage request)
+        public static void SendToServer(this DataCache2 cache, global::Connections.TerminalMessage request)
         {
             cache?.SendToVendor(request);
         }
 
         /// <summary>The request was answered without an error.</summary>
-        public static bool __n7a594db07c72151fd93b0730(this Connection.IBrokerResponseCase response)
+        public static bool Succeeded(this Connection.IBrokerResponseCase response)
         {
             return response != null && response.IsSuccessful();
         }
 
         /// <summary>The error text the answer carried (empty when none).</summary>
-        public static string __n9ee64e21eb28a151398d9e56(this Connection.IBrokerResponseCase response)
+        public static string GetErrorText(this Connection.IBrokerResponseCase response)
         {
             return (response as global::Connections.TerminalMessage)?.azpe ?? string.Empty;
         }

@@ -527,8 +527,8 @@ namespace App.ModelCards {
             // subscribe to any model changes
             if (Core != null)
             {
-                global::Charting.UserSession.Current.__n107683b3f1dcc97a8d824810().__ned3808d3b4579f9134904df3(OnModelRemoved); // model removed
-                global::Charting.UserSession.Current.__n107683b3f1dcc97a8d824810().__n93847a626f94f2c209cb058b(OnModelAddedOrUpdated); // model added or updated
+                global::Charting.UserSession.Current.GetModelManager().SubscribeModelRemoved(OnModelRemoved); // model removed
+                global::Charting.UserSession.Current.GetModelManager().SubscribeModelAddedOrUpdated(OnModelAddedOrUpdated); // model added or updated
             }
         }
 
@@ -561,7 +561,7 @@ namespace App.ModelCards {
             if (string.IsNullOrEmpty(name))
                 return;
 
-            var portfolioSystemId = global::Charting.UserSession.Current.DCache?.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
+            var portfolioSystemId = global::Charting.UserSession.Current.DCache?.GetModelManager().GetPortfolioSystemId();
             if (!portfolioSystemId.HasValue)
             {
                 OrderEntry2.AdvancedMessageBox.ShowErrorDialog("Can't create model. Reason: can't find assigned portfolio system", null);
@@ -573,12 +573,12 @@ namespace App.ModelCards {
             await
                 System.Threading.Tasks.Task.Run(() =>
                 {
-                    global::Charting.UserSession.Current.DCache?.__n8cbe0d8a635fd93d84e78380(createNewModelRequest);
+                    global::Charting.UserSession.Current.DCache?.SendToServer(createNewModelRequest);
                 }).ConfigureAwait(true);
 
-            if (!((Connection.IBrokerResponseCase)createNewModelRequest).__n7a594db07c72151fd93b0730())
+            if (!((Connection.IBrokerResponseCase)createNewModelRequest).Succeeded())
             {
-                OrderEntry2.AdvancedMessageBox.ShowErrorDialog($"Can't create model. Reason: {((Connection.IBrokerResponseCase)createNewModelRequest).__n9ee64e21eb28a151398d9e56()}", null);
+                OrderEntry2.AdvancedMessageBox.ShowErrorDialog($"Can't create model. Reason: {((Connection.IBrokerResponseCase)createNewModelRequest).GetErrorText()}", null);
             }
         }
 
@@ -595,11 +595,11 @@ namespace App.ModelCards {
             if (!((cardModel as CardModel)?.awqv is GroupAccount modelCard))
                 return;
 
-            var portfolioSystemId = global::Charting.UserSession.Current.DCache.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
+            var portfolioSystemId = global::Charting.UserSession.Current.DCache.GetModelManager().GetPortfolioSystemId();
             if (!portfolioSystemId.HasValue)
                 return;
             var deleteModelRequest = new Connection.ModelSelectionRequest(portfolioSystemId.Value, modelCard.PortfolioId);
-            global::Charting.UserSession.Current.DCache?.__n8cbe0d8a635fd93d84e78380(deleteModelRequest);
+            global::Charting.UserSession.Current.DCache?.SendToServer(deleteModelRequest);
         }
 
         public override void ThemeChanged()
@@ -634,7 +634,7 @@ namespace App.ModelCards {
             if (dCache is null)
                 return;
 
-            var modelList = dCache.__n107683b3f1dcc97a8d824810().__n12ed2cf7214a7ed04dec4923();
+            var modelList = dCache.GetModelManager().GetModels();
             var cardList = new System.Collections.Generic.List<ModelInfo>();
 
             foreach (var model in modelList)
@@ -656,8 +656,8 @@ namespace App.ModelCards {
             // unsubscribe from all subscriptions
             if (Core != null)
             {
-                global::Charting.UserSession.Current.__n107683b3f1dcc97a8d824810().__nad271863b0b65b6fc888cd20(OnModelRemoved);
-                global::Charting.UserSession.Current.__n107683b3f1dcc97a8d824810().__n8f8a211f80986938d211263e(OnModelAddedOrUpdated);
+                global::Charting.UserSession.Current.GetModelManager().UnsubscribeModelRemoved(OnModelRemoved);
+                global::Charting.UserSession.Current.GetModelManager().UnsubscribeModelAddedOrUpdated(OnModelAddedOrUpdated);
             }
             if (this.cardsListControl != null)
             {
