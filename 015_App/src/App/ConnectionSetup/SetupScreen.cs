@@ -633,9 +633,9 @@ namespace App.ConnectionSetup
             {
                 node.Button = new RemoveNodeButton()
                 {
-                    __n0ba4c84f785259f89a68473d = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
-                    __n3616959b164a22cb0e160b06 = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
-                    __n9c7f29816ed8c7568ad47761 = new Action<object>(removeConnectionNode)
+                    NormalImage = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                    HoverImage = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                    RemoveAction = new Action<object>(removeConnectionNode)
                 };
             }
 
@@ -654,9 +654,9 @@ namespace App.ConnectionSetup
             {
                 node.Button = new RemoveNodeButton()
                 {
-                    __n0ba4c84f785259f89a68473d = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
-                    __n3616959b164a22cb0e160b06 = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
-                    __n9c7f29816ed8c7568ad47761 = new Action<object>(removeConnectionNode)
+                    NormalImage = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                    HoverImage = ThemeManager.Current().ActiveTheme.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                    RemoveAction = new Action<object>(removeConnectionNode)
                 };
             }
 
