@@ -46,9 +46,9 @@ namespace Controls2
 
         /// <summary>
         /// The space in pixels between the picture and the text (6 unless set); the sliding panel's
-        /// no-data notice sets it under this hashed name.
+        /// no-data notice sets it.
         /// </summary>
-        public void __nc1c9b72921a92de5dc31eed0(int pixels)
+        public void SetSpacing(int pixels)
         {
             spacing = pixels;
             Invalidate();

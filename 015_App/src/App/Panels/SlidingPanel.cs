@@ -70,7 +70,7 @@ namespace App.Panels
             noDataPictureBox.Name = "noDataPictureBoxWithText";
             noDataPictureBox.SetTextImageRelation(System.Windows.Forms.TextImageRelation.ImageAboveText);
             noDataPictureBox.SetStringFormatAlignment(System.Drawing.StringAlignment.Near);
-            noDataPictureBox.__nc1c9b72921a92de5dc31eed0(14);
+            noDataPictureBox.SetSpacing(14);
         }
 
         #region Static
@@ -217,9 +217,9 @@ namespace App.Panels
         /// </summary>
         protected virtual async Task HidePanelAsync(bool isPartially = false)
         {
-            Controls2.LayoutSuspension.__n95039d4c63b3fcb765dfb7c5(this);
+            Controls2.LayoutSuspension.Suspend(this);
             await Task.Run(() => { PopUp_ShowHideAnimationForm(false, isPartially ? CaptionWidth : 0); });
-            Controls2.LayoutSuspension.__n0aeeb2f7e87684d59d9e3d7b(this);
+            Controls2.LayoutSuspension.Resume(this);
             if (isPartially)
             {
                 return;
