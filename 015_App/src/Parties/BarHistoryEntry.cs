@@ -11,7 +11,7 @@ namespace Parties
         }
 
         /// <summary>The bar's data.</summary>
-        public Models.BarData __n49041ef8c8df9083ba525949()
+        public Models.BarData ToBarData()
         {
             return new Models.BarData(this);
         }

@@ -11,7 +11,7 @@ namespace Parties
         }
 
         /// <summary>The quote's data.</summary>
-        public Models.QuoteData __n9ae0d3bf9d0ffffcc3c63aa3()
+        public Models.QuoteData ToQuoteData()
         {
             return new Models.QuoteData(this);
         }

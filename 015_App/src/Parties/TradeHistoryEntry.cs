@@ -11,7 +11,7 @@ namespace Parties
         }
 
         /// <summary>The trade's data.</summary>
-        public Models.TradeData __n8d99553c35f99cfb06e65008()
+        public Models.TradeData ToTradeData()
         {
             return new Models.TradeData(this);
         }

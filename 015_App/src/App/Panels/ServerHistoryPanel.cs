@@ -72,7 +72,7 @@ namespace App.Panels
 			foreach (HistoryEntry item in wvo)
 			{
 				TableRow row = null;
-				row = ((wvp != 0 || wvq != 1) ? ((wvp == 0 && wvq == 4) ? PositionStore.GetOrCreateRow(new TradeTableModel(((TradeHistoryEntry)item).__n8d99553c35f99cfb06e65008())) : PositionStore.GetOrCreateRow(new BarTableModel(((BarHistoryEntry)item).__n49041ef8c8df9083ba525949()))) : PositionStore.GetOrCreateRow(new QuoteTableModel(((QuoteHistoryEntry)item).__n9ae0d3bf9d0ffffcc3c63aa3())));
+				row = ((wvp != 0 || wvq != 1) ? ((wvp == 0 && wvq == 4) ? PositionStore.GetOrCreateRow(new TradeTableModel(((TradeHistoryEntry)item).ToTradeData())) : PositionStore.GetOrCreateRow(new BarTableModel(((BarHistoryEntry)item).ToBarData()))) : PositionStore.GetOrCreateRow(new QuoteTableModel(((QuoteHistoryEntry)item).ToQuoteData())));
 				// Rows whose items are not valid stay in the table but are marked red.
 				if (!item.IsValid && row != null)
 				{

@@ -118,15 +118,15 @@ namespace App.Panels
 				// wrong type throws InvalidCastException.
 				if (period == 0 && historyType == 1)
 				{
-					PositionStore.GetOrCreateRow(new QuoteTableModel(((Parties.QuoteHistoryEntry)item).__n9ae0d3bf9d0ffffcc3c63aa3()));
+					PositionStore.GetOrCreateRow(new QuoteTableModel(((Parties.QuoteHistoryEntry)item).ToQuoteData()));
 				}
 				else if (period == 0 && historyType == 4)
 				{
-					PositionStore.GetOrCreateRow(new TradeTableModel(((Parties.TradeHistoryEntry)item).__n8d99553c35f99cfb06e65008()));
+					PositionStore.GetOrCreateRow(new TradeTableModel(((Parties.TradeHistoryEntry)item).ToTradeData()));
 				}
 				else
 				{
-					PositionStore.GetOrCreateRow(new BarTableModel(((Parties.BarHistoryEntry)item).__n49041ef8c8df9083ba525949()));
+					PositionStore.GetOrCreateRow(new BarTableModel(((Parties.BarHistoryEntry)item).ToBarData()));
 				}
 			}
 			string periodName = GetPeriodName(period);
