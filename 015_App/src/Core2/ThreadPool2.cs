@@ -26,10 +26,10 @@ namespace Core2
         }
 
         /// <summary>
-        /// WaitUntil under the hashed name the strategy runner waits by (at most tries checks, interval milliseconds
+        /// WaitUntil as the strategy runner waits by it (at most tries checks, interval milliseconds
         /// apart); with processMessages the window messages are handled between the checks (the runner passes false).
         /// </summary>
-        public static bool __n4f1e5ba3df22d5bd943b58ca(int tries, int interval, bool processMessages, Func<bool> condition)
+        public static bool WaitUntil(int tries, int interval, bool processMessages, Func<bool> condition)
         {
             if (!processMessages)
             {

@@ -33,8 +33,8 @@ namespace Infrastructure
 
         public static readonly StringFormat CenteredEllipsisFormat = CenterFormat;
 
-        /// <summary>The option chain's "no data" overlay text, centred in the panel (hashed name, as called).</summary>
-        public static readonly StringFormat __n13eb390ebb577cfc2eaa6c36 = CenterFormat;
+        /// <summary>The option chain's "no data" overlay text, centred in the panel.</summary>
+        public static readonly StringFormat NoDataFormat = CenterFormat;
 
         public static readonly StringFormat HeaderFormat = CenterFormat;
 

@@ -584,7 +584,7 @@ namespace OptionTrading
 
         private void NoData_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawString(overlayText, Font, AppContext2.Instance.ThemeColors.Brushes.TableForeBrush, overlayPanel.ClientRectangle, RenderResources.__n13eb390ebb577cfc2eaa6c36);
+            e.Graphics.DrawString(overlayText, Font, AppContext2.Instance.ThemeColors.Brushes.TableForeBrush, overlayPanel.ClientRectangle, RenderResources.NoDataFormat);
         }
 
         /// <summary>

@@ -138,7 +138,7 @@ namespace Strategies
                     // 10 and no result is checked, so a timeout just goes on.
                     var refreshed = false;
                     ena.Chart.AddRefreshCallback(() => refreshed = true);
-                    Core2.ThreadPool2.__n4f1e5ba3df22d5bd943b58ca(100, 10, false, () => refreshed);
+                    Core2.ThreadPool2.WaitUntil(100, 10, false, () => refreshed);
                 }
 
                 var sw = new Stopwatch();
@@ -181,7 +181,7 @@ namespace Strategies
                         var historyLoad = false;
                         ena.Chart.SubscribeLoaded(() => historyLoad = true);
                         ena.Chart.ReloadChart(false, false, false);
-                        Core2.ThreadPool2.__n4f1e5ba3df22d5bd943b58ca(50, 1000, false, () => historyLoad);
+                        Core2.ThreadPool2.WaitUntil(50, 1000, false, () => historyLoad);
                         ena.Chart.AddRefreshCallback(() =>
                         {
                             ena.Chart.CheckAndSeti1(0);
