@@ -83,7 +83,7 @@ namespace OrderEntry2
                 AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newListName), Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Create Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
                 return;
             }
-            Charting.AppContext.Instance.GetSettings().__nf48ae6c9365a6d67f784fa08(newListName, new List<InstrumentItem>(), ugsB.FavoriteListType.None, null, true);
+            Charting.AppContext.Instance.GetSettings().SaveFavoritesList(newListName, new List<InstrumentItem>(), ugsB.FavoriteListType.None, null, true);
             // Selecting the new list after it is stored lets the control show it once the store
             // refreshes.
             SelectedListName = newListName;

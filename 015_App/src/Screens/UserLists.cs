@@ -42,7 +42,7 @@ namespace Screens
 			{
 				return;
 			}
-			settings.__nf48ae6c9365a6d67f784fa08(name, instruments, ugsB.FavoriteListType.None, languageAliases, refresh);
+			settings.SaveFavoritesList(name, instruments, ugsB.FavoriteListType.None, languageAliases, refresh);
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace TradeHistory
 		/// of the list in the user's languages, and with refresh raises the store's change so the list controls
 		/// show it. A list of that name already there takes the new instruments.
 		/// </summary>
-		public void __nf48ae6c9365a6d67f784fa08(string name, List<InstrumentItem> instruments, ugsB.FavoriteListType listType, object languageAliases, bool refresh)
+		public void SaveFavoritesList(string name, List<InstrumentItem> instruments, ugsB.FavoriteListType listType, object languageAliases, bool refresh)
 		{
 			TradeHistory.ClientSettings client = this.Client;
 			if (client == null)
