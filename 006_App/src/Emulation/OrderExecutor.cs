@@ -46,7 +46,7 @@ namespace Emulation
 				// the order book.
 				if (emulator.IsUnderMarginCall)
 				{
-					((IOrderStore)emulator).CancelOrder(order.Currency, quote, null);
+					emulator.CancelOrder(order.Currency, quote, null);
 					return;
 				}
 				// A fill equal to the full quantity is the only case that takes the order off the
@@ -129,8 +129,8 @@ namespace Emulation
 					// The change in account balance across the swap is stored on the position.
 					position.StopPrice = balanceAfter - balanceBefore;
 					position.Commission = fillPrice;
-					position.Multiplier = ((QuoteMessage)bidAsk).quoteAdditionalInfo.CrossPrice;
-					position.ExpiresAt = ((QuoteMessage)bidAsk).cTime;
+					position.Multiplier = bidAsk.quoteAdditionalInfo.CrossPrice;
+					position.ExpiresAt = bidAsk.cTime;
 					position.Rate = quantity;
 					position.Exchange = position.Currency;
 					position.Priority = ((position.Kind != 10000) ? 1 : 0);
@@ -150,8 +150,8 @@ namespace Emulation
 			if (instrument != null && instrument.TradingPositionType == com.TalnoNor.Trading.cache.TradingPositionType.Netting)
 			{
 				position.Commission = fillPrice;
-				position.Multiplier = ((QuoteMessage)bidAsk).quoteAdditionalInfo.CrossPrice;
-				position.ExpiresAt = ((QuoteMessage)bidAsk).cTime;
+				position.Multiplier = bidAsk.quoteAdditionalInfo.CrossPrice;
+				position.ExpiresAt = bidAsk.cTime;
 				Order existing = FindPosition(position.InstrumentName);
 				if (existing == null)
 				{
@@ -194,7 +194,7 @@ namespace Emulation
 						// rounded to 5 decimals.
 						double averagePrice = Math.Round((existingPrice * existingQuantity + fillPrice * addedQuantity) / netQuantity, 5);
 						existing.Commission = averagePrice;
-						existing.Multiplier = ((QuoteMessage)bidAsk).quoteAdditionalInfo.CrossPrice;
+						existing.Multiplier = bidAsk.quoteAdditionalInfo.CrossPrice;
 						position.Rate = Math.Abs(netQuantity);
 						position.Exchange = existing.Currency;
 						position.Priority = ((existing.Kind != 10000) ? 1 : 0);
@@ -212,9 +212,9 @@ namespace Emulation
 					}
 					else if (Math.Abs(existingQuantity) > Math.Abs(addedQuantity))
 					{
-						double realized = emulator.RecalcBalance(existing.Kind == 10000, existing.Commission, fillPrice, existing.Instrument, PositionFlags.Balance, Math.Abs(addedQuantity), ((QuoteMessage)bidAsk).quoteAdditionalInfo.CrossPrice, existing.Margin);
+						double realized = emulator.RecalcBalance(existing.Kind == 10000, existing.Commission, fillPrice, existing.Instrument, PositionFlags.Balance, Math.Abs(addedQuantity), bidAsk.quoteAdditionalInfo.CrossPrice, existing.Margin);
 						activeUser.Balance += realized;
-						double charge = emulator.RecalcBalance(existing.Kind == 10000, existing.Commission, fillPrice, existing.Instrument, PositionFlags.Margin, Math.Abs(addedQuantity), ((QuoteMessage)bidAsk).quoteAdditionalInfo.CrossPrice, existing.Margin);
+						double charge = emulator.RecalcBalance(existing.Kind == 10000, existing.Commission, fillPrice, existing.Instrument, PositionFlags.Margin, Math.Abs(addedQuantity), bidAsk.quoteAdditionalInfo.CrossPrice, existing.Margin);
 						activeUser.Balance += charge;
 						position.StopPrice = realized;
 						position.Rate = Math.Abs(netQuantity);
@@ -247,8 +247,8 @@ namespace Emulation
 						// position in the fill's direction.
 						emulator.ClosePosition(existing, existing.Quantity, quoteHolder, null);
 						position.Commission = fillPrice;
-						position.Multiplier = ((QuoteMessage)bidAsk).quoteAdditionalInfo.CrossPrice;
-						position.ExpiresAt = ((QuoteMessage)bidAsk).cTime;
+						position.Multiplier = bidAsk.quoteAdditionalInfo.CrossPrice;
+						position.ExpiresAt = bidAsk.cTime;
 						position.Quantity = Math.Abs(netQuantity);
 						position.Rate = quantity;
 						position.Exchange = position.Currency;
@@ -271,8 +271,8 @@ namespace Emulation
 			else
 			{
 				position.Commission = fillPrice;
-				position.Multiplier = ((QuoteMessage)bidAsk).quoteAdditionalInfo.CrossPrice;
-				position.ExpiresAt = ((QuoteMessage)bidAsk).cTime;
+				position.Multiplier = bidAsk.quoteAdditionalInfo.CrossPrice;
+				position.ExpiresAt = bidAsk.cTime;
 				positions.Add(position);
 				position.Rate = quantity;
 				// A partial fill gets a fresh ID so it does not share one with the order still

@@ -68,7 +68,7 @@ namespace Quotes
         {
             // Only messages with code 1 are converted, and only while some tradable has deny
             // entries.
-            if (((Message)qm).Code == 1 && DenyTable.Count > 0)
+            if (qm.Code == 1 && DenyTable.Count > 0)
             {
                 return Quote2Message.GetQute2MessagesFromQuote1ByDenyTable((Quote1Message)(object)qm, DenyTable);
             }

@@ -65,7 +65,7 @@ namespace TradeCluster
 			proc.OnConnect -= this.OnStreamConnect;
 			proc.OnDisconnect -= this.OnStreamDisconnect;
 			proc.OnLoggedOn = (Action<ZaltalixGateway>)Delegate.Remove(proc.OnLoggedOn, new Action<ZaltalixGateway>(this.OnProcessorLoggedOn));
-			((Utilities.EventQueue<Message>)proc).Dispose();
+			proc.Dispose();
 		}
 
 		private LoginResponse FirstConnect(string address, string addiditionalVerificationPassword, ConnectionOptions additionlVerificationInfo)
@@ -881,7 +881,7 @@ namespace TradeCluster
 				case 314:
 					// A history stream opened for one request takes no part in the login's block
 					// transfer: its connect's start marker would leave the listener not ready.
-					if (((Connections.ConnectionEndpoint)sender).Mode == ServerConnectionMode.History && (((App.Messages2.PropertyMessage)message).name ?? string.Empty).EndsWith("blocktransfer"))
+					if (sender.Mode == ServerConnectionMode.History && (((App.Messages2.PropertyMessage)message).name ?? string.Empty).EndsWith("blocktransfer"))
 					{
 						return;
 					}
@@ -923,7 +923,7 @@ namespace TradeCluster
 				case 114:
 					// These codes are passed on only from quote-capable streams; the same codes
 					// from a trade-only stream are dropped.
-					if ((((Connections.ConnectionEndpoint)sender).Mode & ServerConnectionMode.Quote) != ServerConnectionMode.Quote)
+					if ((sender.Mode & ServerConnectionMode.Quote) != ServerConnectionMode.Quote)
 					{
 						break;
 					}

@@ -96,19 +96,19 @@ namespace TradingGateway
         }
         public Connections.StatusBase Reconnect()
         {
-            return (_stream as Connections.ConnectionEndpoint).Reconnect();
+            return _stream.Reconnect();
         }
         public Connections.StatusBase Connect(Connections.ParamsBase parameters)
         {
             if (_workingMode == WorkingMode.Tester)
             {
-                return (_stream as Connections.ConnectionEndpoint).Connect(parameters);
+                return _stream.Connect(parameters);
             }
 
             // Each live connect replaces the back end without detaching handlers from the previous
             // one, so the old processor still holds references to this gateway.
             _ProxyCreate();
-            return (_stream as Connections.ConnectionEndpoint).Connect(parameters);
+            return _stream.Connect(parameters);
         }
         public void Disconnect(DisconnectReason reason) { (_stream as Connections.ConnectionEndpoint)?.Disconnect(reason); }
         public void SendMessageToVendor(Connections.TerminalMessage message)
@@ -411,7 +411,7 @@ namespace TradingGateway
 
         internal void SendToVendor(VendorMessageEnvelope msg)
         {
-            (_stream as Connections.ConnectionEndpoint)?.SendMessageToVendor((Connections.TerminalMessage)msg);
+            (_stream as Connections.ConnectionEndpoint)?.SendMessageToVendor(msg);
         }
 
         #region RELOAD_CACHE

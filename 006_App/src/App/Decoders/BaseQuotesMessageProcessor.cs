@@ -95,7 +95,7 @@ namespace App.Decoders
                 foreach (RateMessage rate in rates)
                 {
                     App.Alerts.AlertLevel record = new App.Alerts.AlertLevel();
-                    record.Category = (OrderTypes.SwitchMode)rate.Side;
+                    record.Category = rate.Side;
                     record.Label = rate.Ticker;
                     record.FirstValue = rate.Mid;
                     record.SecondValue = rate.BidRate;

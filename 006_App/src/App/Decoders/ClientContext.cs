@@ -21,7 +21,7 @@ namespace App.Decoders
         private FieldModel.FieldSet ReadFieldSet(byte[] msg)
         {
             FieldModel.FieldSet fields = new FieldModel.FieldSet();
-            App.Messaging.BinaryBuffer buffer = new App.Messaging.BinaryBuffer((System.Collections.Generic.IEnumerable<byte>)msg);
+            App.Messaging.BinaryBuffer buffer = new App.Messaging.BinaryBuffer(msg);
             fields.Read(buffer);
             return fields;
         }

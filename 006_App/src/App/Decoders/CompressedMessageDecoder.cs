@@ -91,12 +91,12 @@ namespace App.Decoders
             destinationArray[index] = data[curIndex++];
           return destinationArray;
         }
-        return (byte[]) null;
+        return null;
       }
       catch (System.Exception ex)
       {
-        System.Console.WriteLine("GARRIVIK Copy Data Error! {0} ", (object) ex.Message);
-        return (byte[]) null;
+        System.Console.WriteLine("GARRIVIK Copy Data Error! {0} ", ex.Message);
+        return null;
       }
     }
 
@@ -128,7 +128,7 @@ namespace App.Decoders
     private FieldSet ReadFieldSet(byte[] msg)
     {
       FieldSet result = new FieldSet();
-      App.Messaging.BinaryBuffer reader = new App.Messaging.BinaryBuffer((IEnumerable<byte>) msg);
+      App.Messaging.BinaryBuffer reader = new App.Messaging.BinaryBuffer(msg);
       result.Read(reader);
       return result;
     }

@@ -407,7 +407,7 @@ namespace App.Decoders
                 limit.PointThreshold = limitFields.GetUpperLimit();
                 limit.PercentThreshold = limitFields.GetTheoreticalPrice();
                 limit.LimitUnit = limitFields.GetFlags();
-                limit.BonusMode = (OrderTypes.DataMode)limitFields.GetState();
+                limit.BonusMode = limitFields.GetState();
                 int decimalPlaces = limitFields.GetDecimalPlaces();
                 // -1 means no value was sent, so InstrumentCode is left unset.
                 if (decimalPlaces != -1)
@@ -464,7 +464,7 @@ namespace App.Decoders
                                     }
                                     if (set2.HasField(instance.CommissionMinTradedValue))
                                     {
-                                        ((RevenueCommissionValueItemForPerFill) item2).MinTradedValue = set2.GetDouble(instance.CommissionMinTradedValue);
+                                        item2.MinTradedValue = set2.GetDouble(instance.CommissionMinTradedValue);
                                     }
                                     item = item2;
                                     break;

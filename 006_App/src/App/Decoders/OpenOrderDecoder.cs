@@ -67,7 +67,7 @@ namespace App.Decoders
 			OpenOrderMessage openOrderMessage3 = openOrderMessage;
 			long value3 = fieldSet.GetLong(fieldName.OrderId);
 			openOrderMessage3.OrderNumber = value3.ToString();
-			((Message)openOrderMessage).ClientOrderId = fieldSet.GetStringOrNull(fieldName.ClientOrderId);
+			openOrderMessage.ClientOrderId = fieldSet.GetStringOrNull(fieldName.ClientOrderId);
 			openOrderMessage.OrderType = OrderEntryMessage.ToOrderTypeCode(value);
 			byte value5 = fieldSet.GetByte(fieldName.OperationType);
 			openOrderMessage.BuySell = OrderEntryMessage.ToSideCode(value5);
@@ -191,7 +191,7 @@ namespace App.Decoders
 			if (status == StatusCancelled || status == StatusRejected)
 			{
 				OrderDialogMessage orderDialogMessage4 = new OrderDialogMessage();
-				((Message)orderDialogMessage4).Code = 26;
+				orderDialogMessage4.Code = 26;
 				OrderDialogMessage orderDialogMessage5 = orderDialogMessage4;
 				value3 = fieldSet.GetLong(fieldName.OrderId);
 				orderDialogMessage5.OrderId = value3.ToString();

@@ -23,7 +23,7 @@ namespace App.Decoders
       // Tradable instrument ids arrive as longs and are stored as strings; the list is left as it
       // is when the field is missing.
       if (fieldSet.HasField(fields.FieldTradableInstrumentIds))
-        report.Entries.AddRange((IEnumerable<string>) fieldSet.GetValueAs<long[]>(fields.FieldTradableInstrumentIds).Select<long, string>(x => x.ToString()).ToList<string>());
+        report.Entries.AddRange(fieldSet.GetValueAs<long[]>(fields.FieldTradableInstrumentIds).Select<long, string>(x => x.ToString()).ToList<string>());
       return new Message[1]
       {
         report

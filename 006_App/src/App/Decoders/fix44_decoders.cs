@@ -50,7 +50,7 @@ namespace App.Decoders
         {
             var message = new App.Alerts.PositionMessage2();
             var tags = FieldModel.ProtocolFields.Instance;
-            ((Message)message).ReqerenceId = fieldSet.GetInt(tags.RequestId);
+            message.ReqerenceId = fieldSet.GetInt(tags.RequestId);
             message.Isin = fieldSet.GetLong(tags.OrderId).ToString();
             message.operId = fieldSet.GetInt(tags.AccountId).ToString();
             if (fieldSet.HasField(tags.CounterId))

@@ -122,7 +122,7 @@ namespace App.IxmevoHistory
                     else
                     {
                         this.quotesProvider = new MultiInstrumentQuotes(sources, modellingScheme, minValue, maxValue);
-                        this.probe.getQuote = new GetQuote(((MultiInstrumentQuotes)this.quotesProvider).GetNewQuote);
+                        this.probe.getQuote = new GetQuote(this.quotesProvider.GetNewQuote);
                     }
                     this.probe.reset = new Reset(this.quotesProvider.Reset);
                     // Every replayed quote is also passed to the simulated trade server so it can
@@ -236,25 +236,25 @@ namespace App.IxmevoHistory
 
         public void AddListener(App.Alerts.ConnectionBase listener)
         {
-            if (this.listeners.Contains((object)listener))
+            if (this.listeners.Contains(listener))
                 return;
             // New listeners are added at the front, so notifications reach the most recently added
             // listener first. Adding the same listener twice has no effect.
-            this.listeners.Insert(0, (object)listener);
+            this.listeners.Insert(0, listener);
         }
 
         public void RemoveListener(App.Alerts.ConnectionBase listener)
         {
-            if (!this.listeners.Contains((object)listener))
+            if (!this.listeners.Contains(listener))
                 return;
-            this.listeners.Remove((object)listener);
+            this.listeners.Remove(listener);
         }
 
         protected void NotifyListeners(global::com.TalnoNor.Trading.message.Message msg)
         {
             for (int index = 0; index < this.listeners.Count; ++index)
             {
-                ((App.Alerts.ConnectionBase)this.listeners[index]).newMessage((object)this, msg);
+                ((App.Alerts.ConnectionBase)this.listeners[index]).newMessage(this, msg);
             }
         }
 
@@ -335,7 +335,7 @@ namespace App.IxmevoHistory
             offlineDirectory = offlineDirectory != null ? offlineDirectory.Trim() : "";
             if (offlineDirectory == "")
                 return null;
-            DirectoryInfo directory = (DirectoryInfo)null;
+            DirectoryInfo directory = null;
             if (!Directory.Exists(offlineDirectory))
             {
                 try
@@ -346,7 +346,7 @@ namespace App.IxmevoHistory
                 }
                 catch (Exception)
                 {
-                    directory = (DirectoryInfo)null;
+                    directory = null;
                 }
             }
             else

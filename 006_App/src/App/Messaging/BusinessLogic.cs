@@ -155,7 +155,7 @@ namespace App.Messaging
 
         void MidLineProcess(HistoryParams historyParams, BidAskStructure bidAskStructure)
         {
-            global::Trading.Orders.IInstrument staticParamsMessage = historyParams.GetInstrument() as global::Trading.Orders.IInstrument;
+            global::Trading.Orders.IInstrument staticParamsMessage = historyParams.GetInstrument();
             bool isNeedGetMidLine = staticParamsMessage != null
                              && historyParams.GetChart().SpreadPlan != null && historyParams.GetChart().SpreadPlan.IsNotEmptyPlan(staticParamsMessage.InstrumentDescription)
                              && historyParams.GetChart().HistoryType != 4;

@@ -17,7 +17,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.FieldPortfolioModelId, (object) value);
+        this.SetField(this.fieldIds.FieldPortfolioModelId, value);
       }
     }
 
@@ -29,7 +29,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.FieldPortfolioSystemId, (object) value);
+        this.SetField(this.fieldIds.FieldPortfolioSystemId, value);
       }
     }
 

@@ -16,7 +16,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.FieldPortfolioSystemId, (object) value);
+        this.SetField(this.fieldIds.FieldPortfolioSystemId, value);
       }
     }
 
@@ -28,7 +28,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.Name, (object) value);
+        this.SetField(this.fieldIds.Name, value);
       }
     }
 
@@ -40,7 +40,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.Description, (object) value);
+        this.SetField(this.fieldIds.Description, value);
       }
     }
 

@@ -18,7 +18,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.OwnerType, (object) value);
+        this.SetField(this.fieldIds.OwnerType, value);
       }
     }
 
@@ -30,7 +30,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.Id, (object) value);
+        this.SetField(this.fieldIds.Id, value);
       }
     }
 
@@ -44,7 +44,7 @@ namespace TalnoNor.Messages
       set
       {
         // Assigning null stores a null value rather than removing the field.
-        this.SetField(this.fieldIds.Type, (object) value);
+        this.SetField(this.fieldIds.Type, value);
       }
     }
 
@@ -56,7 +56,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.Key, (object) value);
+        this.SetField(this.fieldIds.Key, value);
       }
     }
 
@@ -68,7 +68,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.RawBytes, (object) value);
+        this.SetField(this.fieldIds.RawBytes, value);
       }
     }
 

@@ -19,7 +19,7 @@ namespace TalnoNor.Messages
       this.Code = 466;
       // Ties RequestId to this instance's sequence id, which the base constructor has already
       // assigned at this point.
-      this.SetField(this.fieldIds.RequestId, (object) (int) this.ReadRequestId());
+      this.SetField(this.fieldIds.RequestId, (int) this.ReadRequestId());
     }
 
     public static void ProcessPortfolioModelRequest(App.Trading.Gateway.ZaltalixGateway processor)

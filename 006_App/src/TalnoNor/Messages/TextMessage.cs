@@ -21,7 +21,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.TextMessageType, (object) value);
+        this.SetField(this.fieldIds.TextMessageType, value);
       }
     }
 
@@ -41,7 +41,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.SenderId, (object) value);
+        this.SetField(this.fieldIds.SenderId, value);
       }
     }
 
@@ -53,7 +53,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.TargetId, (object) value);
+        this.SetField(this.fieldIds.TargetId, value);
       }
     }
 
@@ -65,7 +65,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.Text, (object) value);
+        this.SetField(this.fieldIds.Text, value);
       }
     }
 
@@ -77,7 +77,7 @@ namespace TalnoNor.Messages
       }
       set
       {
-        this.SetField(this.fieldIds.Date, (object) value);
+        this.SetField(this.fieldIds.Date, value);
       }
     }
 

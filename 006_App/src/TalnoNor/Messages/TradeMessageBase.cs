@@ -853,7 +853,7 @@ namespace TalnoNor.Messages
       set
       {
         base.Code = value;
-        this.fields.SetValue(this.fieldIds.MsgType, (object) (short) value);
+        this.fields.SetValue(this.fieldIds.MsgType, (short) value);
       }
     }
 
@@ -885,7 +885,7 @@ namespace TalnoNor.Messages
     public long AssignRequestId()
     {
       long num = this.ReadRequestId();
-      this.SetField(this.fieldIds.RequestId, (object) (int) num);
+      this.SetField(this.fieldIds.RequestId, (int) num);
       return num;
     }
 
@@ -928,8 +928,8 @@ namespace TalnoNor.Messages
     /// </summary>
     protected void SetDefaults()
     {
-      this.SetField(this.fieldIds.MaxSelvifenFieldIndex, (object) this.fieldIds.LastFieldIndex);
-      this.SetField(this.fieldIds.ProtocolId, (object) "1.11");
+      this.SetField(this.fieldIds.MaxSelvifenFieldIndex, this.fieldIds.LastFieldIndex);
+      this.SetField(this.fieldIds.ProtocolId, "1.11");
     }
   }
 }

@@ -592,8 +592,8 @@ namespace App.Trading.Gateway
                         // A match on client order id, or any id in ClientOrderIds, is tried before
                         // the order-number match. A message carrying both is therefore handled by
                         // this branch.
-                        if (((Message) msg).ClientOrderId == wrapper.ClientOrderId ||
-                            (wrapper.Tags != null && wrapper.Tags.Contains(((Message) msg).ClientOrderId)))
+                        if (msg.ClientOrderId == wrapper.ClientOrderId ||
+                            (wrapper.Tags != null && wrapper.Tags.Contains(msg.ClientOrderId)))
                         {
                             switch (msg.OrderStatus)
                             {
