@@ -110,9 +110,9 @@ namespace AdvancedControls
                 // form.
                 this.displayedColor = value;
                 this.previewBrush.Color = value;
-                this.redInput.Value = (decimal)this.displayedColor.R;
-                this.greenInput.Value = (decimal)this.displayedColor.G;
-                this.blueInput.Value = (decimal)this.displayedColor.B;
+                this.redInput.Value = this.displayedColor.R;
+                this.greenInput.Value = this.displayedColor.G;
+                this.blueInput.Value = this.displayedColor.B;
                 this.Refresh();
             }
         } 
@@ -615,17 +615,17 @@ namespace AdvancedControls
                         // Hovered swatches show their RGB with the alpha of the current opacity
                         // slider position.
                         Color paletteColor = this.paletteBitmap.GetPixel(this.hoverCell.X - this.paletteRect.X + 1, this.hoverCell.Y - this.paletteRect.Y + 1);
-                        this.DisplayedColor = Color.FromArgb(this.OpacityFromPosition(this.opacitySliderRect.X, this.opacityBarRect.X, this.opacityStep), (int)paletteColor.R, (int)paletteColor.G, (int)paletteColor.B);
+                        this.DisplayedColor = Color.FromArgb(this.OpacityFromPosition(this.opacitySliderRect.X, this.opacityBarRect.X, this.opacityStep), paletteColor.R, paletteColor.G, paletteColor.B);
                     }
                     else if (this.grayscaleRect.Contains(e.Location) && this.grayscaleRect.Contains(this.hoverCell))
                     {
                         Color grayColor = this.grayscaleBitmap.GetPixel(this.hoverCell.X - this.grayscaleRect.X + 1, this.hoverCell.Y - this.grayscaleRect.Y + 1);
-                        this.DisplayedColor = Color.FromArgb(this.OpacityFromPosition(this.opacitySliderRect.X, this.opacityBarRect.X, this.opacityStep), (int)grayColor.R, (int)grayColor.G, (int)grayColor.B);
+                        this.DisplayedColor = Color.FromArgb(this.OpacityFromPosition(this.opacitySliderRect.X, this.opacityBarRect.X, this.opacityStep), grayColor.R, grayColor.G, grayColor.B);
                     }
                     else if (this.recentRect.Contains(e.Location) && this.recentRect.Contains(this.hoverCell))
                     {
                         Color recentColor = this.recentBitmap.GetPixel(this.hoverCell.X - this.recentRect.X + 1, this.hoverCell.Y - this.recentRect.Y + 1);
-                        this.DisplayedColor = Color.FromArgb(this.OpacityFromPosition(this.opacitySliderRect.X, this.opacityBarRect.X, this.opacityStep), (int)recentColor.R, (int)recentColor.G, (int)recentColor.B);
+                        this.DisplayedColor = Color.FromArgb(this.OpacityFromPosition(this.opacitySliderRect.X, this.opacityBarRect.X, this.opacityStep), recentColor.R, recentColor.G, recentColor.B);
                     }
                 }
             }
@@ -663,7 +663,7 @@ namespace AdvancedControls
                 {
                     // A release on the opacity bar only re-applies the slider alpha to the
                     // selected RGB. The popup stays open.
-                    this.DisplayedColor = Color.FromArgb((int)this.DisplayedColor.A, (int)this.SelectedColor.R, (int)this.SelectedColor.G, (int)this.SelectedColor.B);
+                    this.DisplayedColor = Color.FromArgb(this.DisplayedColor.A, this.SelectedColor.R, this.SelectedColor.G, this.SelectedColor.B);
                     return;
                 }
                 return;
@@ -671,7 +671,7 @@ namespace AdvancedControls
             // A picked swatch keeps the alpha shown in the preview. A zero alpha is treated as
             // 255, so picking with the slider at its left end still gives an opaque colour.
             int alpha = (this.DisplayedColor.A != 0) ? ((int)this.DisplayedColor.A) : 255;
-            this.SelectedColor = Color.FromArgb(alpha, (int)this.SelectedColor.R, (int)this.SelectedColor.G, (int)this.SelectedColor.B);
+            this.SelectedColor = Color.FromArgb(alpha, this.SelectedColor.R, this.SelectedColor.G, this.SelectedColor.B);
             this.DisplayedColor = this.SelectedColor;
             this.SyncSelectors();
             this.HideForm(true);
@@ -726,7 +726,7 @@ namespace AdvancedControls
                 this.pipetteTimer.Start();
                 // Tells the screen picker form which screen area the eyedropper button covers.
                 ScreenPickerForm.Instance.IgnoredBounds = base.RectangleToScreen(this.pipetteButton.Bounds);
-                NativeMethods.SetWindowPos(ScreenPickerForm.Instance.Handle, new IntPtr((int)(-1)), ScreenPickerForm.Instance.Location.X, ScreenPickerForm.Instance.Location.Y, ScreenPickerForm.Instance.Width, ScreenPickerForm.Instance.Height, 16u);
+                NativeMethods.SetWindowPos(ScreenPickerForm.Instance.Handle, new IntPtr(-1), ScreenPickerForm.Instance.Location.X, ScreenPickerForm.Instance.Location.Y, ScreenPickerForm.Instance.Width, ScreenPickerForm.Instance.Height, 16u);
                 NativeMethods.ShowWindow(ScreenPickerForm.Instance.Handle, 4);
             }
         }
@@ -745,7 +745,7 @@ namespace AdvancedControls
             // the popup keeps the last outside colour.
             if (!base.Bounds.Contains(Cursor.Position))
             {
-                this.DisplayedColor = Color.FromArgb((int)red, (int)green, (int)blue);
+                this.DisplayedColor = Color.FromArgb(red, green, blue);
                 this.Invalidate(this.previewRect);
             }
         }
@@ -813,7 +813,7 @@ namespace AdvancedControls
             if (Instance.ColorSelected != null & changed)
             {
                 alpha = ColorChannelExtensions.ClampToByte(alpha);
-                Color value = Color.FromArgb(alpha, (int)Instance.SelectedColor.R, (int)Instance.SelectedColor.G, (int)Instance.SelectedColor.B);
+                Color value = Color.FromArgb(alpha, Instance.SelectedColor.R, Instance.SelectedColor.G, Instance.SelectedColor.B);
                 // Transparent black is reported as Color.Empty, so an all-zero result reads as "no
                 // colour" to the owner, the same as the clear button.
                 if (value.A == 0 && value.R == 0 && value.G == 0 && value.B == 0)
@@ -931,7 +931,7 @@ namespace AdvancedControls
 
         private void UpdateOpacityFromCursor()
         {
-            this.DisplayedColor = Color.FromArgb(this.OpacityFromPosition(this.cursorPoint.X, this.opacityBarRect.X, this.opacityStep), (int)this.DisplayedColor.R, (int)this.DisplayedColor.G, (int)this.DisplayedColor.B);
+            this.DisplayedColor = Color.FromArgb(this.OpacityFromPosition(this.cursorPoint.X, this.opacityBarRect.X, this.opacityStep), this.DisplayedColor.R, this.DisplayedColor.G, this.DisplayedColor.B);
             this.previewBrush.Color = this.DisplayedColor;
             // The slider follows the raw cursor X. During a drag the cursor clip keeps it over the
             // bar.

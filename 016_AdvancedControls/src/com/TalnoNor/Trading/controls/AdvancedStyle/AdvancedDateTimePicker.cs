@@ -1146,33 +1146,33 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                             // Without SeparateChange a step carries into the next larger unit. For
                             // example, the last day of a month plus one gives day 1 of the next
                             // month.
-                            a = this.SelectedDate.AddDays((double)direction);
+                            a = this.SelectedDate.AddDays(direction);
                         }
                         else if (this.currentRect == this.rectMonth)
                         {
-                            a = this.SelectedDate.AddMonths((int)direction);
+                            a = this.SelectedDate.AddMonths(direction);
                         }
                         else if (this.currentRect == this.rectYear)
                         {
-                            a = this.SelectedDate.AddYears((int)direction);
+                            a = this.SelectedDate.AddYears(direction);
                         }
                         else if (this.currentRect == this.rectHour)
                         {
-                            a = this.SelectedDate.AddHours((double)direction);
+                            a = this.SelectedDate.AddHours(direction);
                         }
                         else if (this.currentRect == this.rectMinute)
                         {
-                            a = this.SelectedDate.AddMinutes((double)direction);
+                            a = this.SelectedDate.AddMinutes(direction);
                         }
                         else if (this.currentRect == this.rectSecond)
                         {
-                            a = this.SelectedDate.AddSeconds((double)direction);
+                            a = this.SelectedDate.AddSeconds(direction);
                         }
                         else if (this.currentRect == this.rectDesignator)
                         {
                             // The designator moves the time by 12 hours in this mode and may
                             // change the day.
-                            a = this.SelectedDate.AddHours((double)(direction * 12));
+                            a = this.SelectedDate.AddHours(direction * 12);
                         }
                     }
                     else
@@ -1183,9 +1183,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                             // SeparateChange mode keeps the day inside its month. Up past the last
                             // day goes to day 1, and Down from day 1 goes to the last day. Month,
                             // year and time stay the same.
-                            if (this.SelectedDate.AddDays((double)direction).Month == this.SelectedDate.Month)
+                            if (this.SelectedDate.AddDays(direction).Month == this.SelectedDate.Month)
                             {
-                                a = this.SelectedDate.AddDays((double)direction);
+                                a = this.SelectedDate.AddDays(direction);
                             }
                             else
                             {
@@ -1206,9 +1206,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                         }
                         else if (this.currentRect == this.rectToDay)
                         {
-                            if (this.SelectedDateTo.AddDays((double)direction).Month == this.SelectedDateTo.Month)
+                            if (this.SelectedDateTo.AddDays(direction).Month == this.SelectedDateTo.Month)
                             {
-                                a = this.SelectedDateTo.AddDays((double)direction);
+                                a = this.SelectedDateTo.AddDays(direction);
                             }
                             else
                             {
@@ -1228,9 +1228,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                             // Months wrap inside the year: 12 Up gives 1 and 1 Down gives 12.
                             // AddMonths clamps the day to the target month's length, so day 31
                             // moved into a 30-day month becomes 30.
-                            if (this.SelectedDate.AddMonths((int)direction).Year == this.SelectedDate.Year)
+                            if (this.SelectedDate.AddMonths(direction).Year == this.SelectedDate.Year)
                             {
-                                a = this.SelectedDate.AddMonths((int)direction);
+                                a = this.SelectedDate.AddMonths(direction);
                             }
                             else
                             {
@@ -1241,9 +1241,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                         }
                         else if (this.currentRect == this.rectToMonth)
                         {
-                            if (this.SelectedDateTo.AddMonths((int)direction).Year == this.SelectedDateTo.Year)
+                            if (this.SelectedDateTo.AddMonths(direction).Year == this.SelectedDateTo.Year)
                             {
-                                a = this.SelectedDateTo.AddMonths((int)direction);
+                                a = this.SelectedDateTo.AddMonths(direction);
                             }
                             else
                             {
@@ -1253,11 +1253,11 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                         // Year Selected
                         else if (this.currentRect == this.rectYear)
                         {
-                            a = this.SelectedDate.AddYears((int)direction);
+                            a = this.SelectedDate.AddYears(direction);
                         }
                         else if (this.currentRect == this.rectToYear)
                         {
-                            a = this.SelectedDateTo.AddYears((int)direction);
+                            a = this.SelectedDateTo.AddYears(direction);
                         }
                         // Hour Selected
                         else if (this.currentRect == this.rectHour)
@@ -1268,7 +1268,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                                 // With an AM/PM field the hour cycles inside its half of the day:
                                 // 0..11 or 12..23. Up from 11 goes to 0, Down from 12 goes to 23,
                                 // Up from 23 goes to 12 and Down from 0 goes to 11.
-                                if (this.SelectedDate.AddHours((double)direction).Day == this.SelectedDate.Day)
+                                if (this.SelectedDate.AddHours(direction).Day == this.SelectedDate.Day)
                                 {
                                     if (this.SelectedDate.Hour == 11 && direction > 0)
                                     {
@@ -1280,7 +1280,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                                     }
                                     else
                                     {
-                                        a = this.SelectedDate.AddHours((double)direction);
+                                        a = this.SelectedDate.AddHours(direction);
                                     }
                                 }
                                 else
@@ -1294,9 +1294,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                             // without designator
                             else
                             {
-                                if (this.SelectedDate.AddHours((double)direction).Day == this.SelectedDate.Day)
+                                if (this.SelectedDate.AddHours(direction).Day == this.SelectedDate.Day)
                                 {
-                                    a = this.SelectedDate.AddHours((double)direction);
+                                    a = this.SelectedDate.AddHours(direction);
                                 }
                                 else
                                 {
@@ -1311,9 +1311,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                         {
                             // Minutes wrap 59↔0 and seconds wrap the same way, without changing
                             // the hour or the minute.
-                            if (this.SelectedDate.AddMinutes((double)direction).Hour == this.SelectedDate.Hour)
+                            if (this.SelectedDate.AddMinutes(direction).Hour == this.SelectedDate.Hour)
                             {
-                                a = this.SelectedDate.AddMinutes((double)direction);
+                                a = this.SelectedDate.AddMinutes(direction);
                             }
                             else
                             {
@@ -1323,9 +1323,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                         // Second Selected
                         else if (this.currentRect == this.rectSecond)
                         {
-                            if (this.SelectedDate.AddSeconds((double)direction).Minute == this.SelectedDate.Minute)
+                            if (this.SelectedDate.AddSeconds(direction).Minute == this.SelectedDate.Minute)
                             {
-                                a = this.SelectedDate.AddSeconds((double)direction);
+                                a = this.SelectedDate.AddSeconds(direction);
                             }
                             else
                             {
@@ -1335,9 +1335,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                         // Designator Selected
                         else if (this.currentRect == this.rectDesignator)
                         {
-                            if (this.SelectedDate.AddHours((double)(direction * 12)).Day == this.SelectedDate.Day)
+                            if (this.SelectedDate.AddHours(direction * 12).Day == this.SelectedDate.Day)
                             {
-                                a = this.SelectedDate.AddHours((double)(direction * 12));
+                                a = this.SelectedDate.AddHours(direction * 12);
                             }
                             else
                             {

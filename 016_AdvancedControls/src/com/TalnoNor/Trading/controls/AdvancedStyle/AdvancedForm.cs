@@ -677,7 +677,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
       {
         // Outside design mode the real border stays None and only the requested style is stored.
         if (myDesignMode)
-          base.FormBorderStyle = (System.Windows.Forms.FormBorderStyle)value;
+          base.FormBorderStyle = value;
         else
           propogatedFormBorderStyle = value;
       }

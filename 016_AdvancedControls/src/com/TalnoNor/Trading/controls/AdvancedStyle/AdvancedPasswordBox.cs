@@ -117,7 +117,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         {
             // The tooltip names the action a click will take: when the password is shown it offers
             // to hide it.
-            ToolTipForm.Instance.ShowTipDirected(_showPasswordPictureBox, ShowPassword ? (string)_showPasswordOffToolTip : (string)_showPasswordOnToolTip, TooltipPlacement.Top, Rectangle.Empty, false, false);
+            ToolTipForm.Instance.ShowTipDirected(_showPasswordPictureBox, ShowPassword ? _showPasswordOffToolTip : _showPasswordOnToolTip, TooltipPlacement.Top, Rectangle.Empty, false, false);
 
             Image dataOff, dataOn;
             if (_isShowPasswordImageHovered)

@@ -867,8 +867,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                 NativeMethods.GetScrollInfo(textBox.Handle, 1 /*SB_VERT*/, ref si);
 
                 verticalScrollBar.Minimum = 0;
-                verticalScrollBar.Maximum = (int)(si.nMax + 1);
-                verticalScrollBar.SmallChange = (int)si.nPage;
+                verticalScrollBar.Maximum = si.nMax + 1;
+                verticalScrollBar.SmallChange = si.nPage;
                 verticalScrollBar.LargeChange = 1;
                 verticalScrollBar.Value = si.nPos;
                 verticalScrollBar.Visible = !verticalScrollBar.IsScrollDisabled && !forceHideScrollbar;
