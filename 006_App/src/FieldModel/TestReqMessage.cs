@@ -359,8 +359,7 @@ namespace FieldModel
             array[0] = value;
             // The length bytes are copied from the rewound slice, right after the lead byte.
             buffer2.ReadBytes(buffer2.Length, array, 1);
-            int num3 = buffer2.Length + 1;
-            buffer.ReadBytes(num, array, num3);
+            buffer.ReadBytes(num, array, buffer2.Length + 1);
             Value = array;
         }
 

@@ -35,8 +35,7 @@ namespace App.Decoders
 			foreach (FieldSet item in fieldSet.GetGroups(45))
 			{
 				InstrumentRecord instrument = new InstrumentRecord();
-				int num = item.GetInt(fields.InstrumentId);
-				instrument.Code = num.ToString();
+				instrument.Code = item.GetInt(fields.InstrumentId).ToString();
 				// TradableInstrumentId is set only when the field is present, and otherwise keeps
 				// its default.
 				if (item.HasField(fields.TradableInstrumentId))

@@ -64,18 +64,14 @@ namespace App.Decoders
 			LorbeVik.Cache.Orders.OrderStatus? status = openOrderMessage.OrderStatus;
 			byte value = fieldSet.GetByte(fieldName.OrderType);
 			openOrderMessage.OrderWasManual = fieldSet.GetNullableBool(fieldName.OrderIsWasManual);
-			OpenOrderMessage openOrderMessage3 = openOrderMessage;
-			long value3 = fieldSet.GetLong(fieldName.OrderId);
-			openOrderMessage3.OrderNumber = value3.ToString();
+			openOrderMessage.OrderNumber = fieldSet.GetLong(fieldName.OrderId).ToString();
 			openOrderMessage.ClientOrderId = fieldSet.GetStringOrNull(fieldName.ClientOrderId);
 			openOrderMessage.OrderType = OrderEntryMessage.ToOrderTypeCode(value);
-			byte value5 = fieldSet.GetByte(fieldName.OperationType);
-			openOrderMessage.BuySell = OrderEntryMessage.ToSideCode(value5);
+			openOrderMessage.BuySell = OrderEntryMessage.ToSideCode(fieldSet.GetByte(fieldName.OperationType));
 			openOrderMessage.Quantity = fieldSet.GetDouble(fieldName.Amount);
 			openOrderMessage.DisClosedQuantity = fieldSet.GetDouble(fieldName.DisclosedQuantity);
 			openOrderMessage.SharesFilled = fieldSet.GetDouble(fieldName.FilledAmount);
 			openOrderMessage.LastAmount = fieldSet.GetNullableDouble(fieldName.LastAmount);
-			OpenOrderMessage openOrderMessage5 = openOrderMessage;
 			string positionId;
 			if (!fieldSet.HasField(fieldName.PositionId))
 			{
@@ -85,15 +81,13 @@ namespace App.Decoders
 			}
 			else
 			{
-				value3 = fieldSet.GetLong(fieldName.PositionId);
-				positionId = value3.ToString();
+				positionId = fieldSet.GetLong(fieldName.PositionId).ToString();
 			}
-			openOrderMessage5.PositionId = positionId;
+			openOrderMessage.PositionId = positionId;
 			if (fieldSet.HasField(fieldName.ExecutionType))
 			{
 				openOrderMessage.ExecutionType = (LorbeVik.Cache.Orders.OrderExecutionType)fieldSet.GetByte(fieldName.ExecutionType);
 			}
-			OpenOrderMessage openOrderMessage7 = openOrderMessage;
 			long? value9 = fieldSet.GetNullableLong(fieldName.BoundToOrderId);
 			string text;
 			if (!((value9).HasValue))
@@ -102,17 +96,14 @@ namespace App.Decoders
 			}
 			else
 			{
-				value3 = (value9 ?? 0);
-				text = value3.ToString();
+				text = (value9 ?? 0).ToString();
 			}
 			if (text == null)
 			{
 				text = "-1";
 			}
-			openOrderMessage7.BoundToOrderId = text;
-			OpenOrderMessage openOrderMessage8 = openOrderMessage;
-			int value10 = fieldSet.GetInt(fieldName.AccountId);
-			openOrderMessage8.Account = value10.ToString();
+			openOrderMessage.BoundToOrderId = text;
+			openOrderMessage.Account = fieldSet.GetInt(fieldName.AccountId).ToString();
 			openOrderMessage.EverageFilledPrice = fieldSet.GetDouble(fieldName.AverageFilledPrice);
 			openOrderMessage.RouteID = fieldSet.GetInt(fieldName.RouteId);
 			openOrderMessage.Active = (fieldSet.GetByte(fieldName.ActiveFlag) == 1);
@@ -140,20 +131,16 @@ namespace App.Decoders
 			openOrderMessage.LastPrice = fieldSet.GetNullableDouble(fieldName.LastPrice);
 			openOrderMessage.AverageFilledPrice = fieldSet.GetDouble(fieldName.AverageFilledPrice);
 			openOrderMessage.OrderGroupId = fieldSet.GetLong(fieldName.OrderGroupId);
-			long value12 = fieldSet.GetLong(fieldName.MasterId);
-			openOrderMessage.MasterID = value12.ToString();
+			openOrderMessage.MasterID = fieldSet.GetLong(fieldName.MasterId).ToString();
 			openOrderMessage.StopLimit = fieldSet.GetDouble(fieldName.StopPrice);
 			openOrderMessage.OrderCreatedByUser = fieldSet.GetString(fieldName.Login);
 			openOrderMessage.UTCDateTime = fieldSet.GetDateTime(fieldName.CreatedAt);
 			openOrderMessage.RemoteID = fieldSet.GetString(fieldName.OrderRefId);
-			byte value13 = fieldSet.GetByte(fieldName.Validity);
-			openOrderMessage.TimeInForce = OrderEntryMessage.ToValidityCode(value13);
+			openOrderMessage.TimeInForce = OrderEntryMessage.ToValidityCode(fieldSet.GetByte(fieldName.Validity));
 			openOrderMessage.ExpireTime = fieldSet.GetDateTime(fieldName.ExpireAt);
 			openOrderMessage.LastUpdateTime = fieldSet.GetDateTime(fieldName.Timestamp);
 			openOrderMessage.InitMargin = fieldSet.GetDouble(fieldName.InitMarginSize);
-			OpenOrderMessage openOrderMessage12 = openOrderMessage;
-			value3 = fieldSet.GetLong(fieldName.TradableInstrumentId);
-			openOrderMessage12.TradableId = value3.ToString();
+			openOrderMessage.TradableId = fieldSet.GetLong(fieldName.TradableInstrumentId).ToString();
 			openOrderMessage.Replaceable = true;
 			openOrderMessage.AutoTradeOrder = fieldSet.GetBool(fieldName.IsAutotradeOrder);
 			// Computed after the fields above are set, since the check receives the whole message.
@@ -192,17 +179,12 @@ namespace App.Decoders
 			{
 				OrderDialogMessage orderDialogMessage4 = new OrderDialogMessage();
 				orderDialogMessage4.Code = 26;
-				OrderDialogMessage orderDialogMessage5 = orderDialogMessage4;
-				value3 = fieldSet.GetLong(fieldName.OrderId);
-				orderDialogMessage5.OrderId = value3.ToString();
+				orderDialogMessage4.OrderId = fieldSet.GetLong(fieldName.OrderId).ToString();
 				orderDialogMessage4.CancelTime = fieldSet.GetDateTime(fieldName.Timestamp);
-				OrderDialogMessage orderDialogMessage7 = orderDialogMessage4;
-				orderDialogMessage7.BoundToOrderId = openOrderMessage.BoundToOrderId;
+				orderDialogMessage4.BoundToOrderId = openOrderMessage.BoundToOrderId;
 				orderDialogMessage4.Comment = fieldSet.GetString(fieldName.Comment);
 				orderDialogMessage4.OrderType = OrderEntryMessage.ToOrderTypeCode(value);
-				OrderDialogMessage orderDialogMessage8 = orderDialogMessage4;
-				value10 = fieldSet.GetInt(fieldName.AccountId);
-				orderDialogMessage8.Account = value10.ToString();
+				orderDialogMessage4.Account = fieldSet.GetInt(fieldName.AccountId).ToString();
 				orderDialogMessage4.Price = (-1.0);
 				orderDialogMessage4.DialogId = -1;
 				orderDialogMessage4.ProductType = (com.TalnoNor.Trading.cache.ProductType)fieldSet.GetByte(fieldName.ProductType);
@@ -406,8 +388,7 @@ namespace App.Decoders
 			orderState.RouteId = fieldSet.GetInt(fieldName.RouteId);
 			orderState.RemoteId = fieldSet.GetString(fieldName.OrderRefId);
 			orderState.StopLimit = fieldSet.GetDouble(fieldName.StopPrice);
-			byte value2 = fieldSet.GetByte(fieldName.Validity);
-			orderState.TimeInForce = OrderEntryMessage.ToValidityCode(value2);
+			orderState.TimeInForce = OrderEntryMessage.ToValidityCode(fieldSet.GetByte(fieldName.Validity));
 			orderState.Comment = fieldSet.GetString(fieldName.Login);
 			orderState.LastUpdateTime = cancelMessage.CancelTime;
 			orderState.Product = cancelMessage.ProductType;

@@ -26,10 +26,9 @@ namespace App.Decoders
 			// The status arrives as a byte and is widened to int for the setter.
 			statusData.FromValue = (int)fieldSet.GetValueAs<byte>(fieldName.ChangePwdStatus);
 			statusData.ToValue = fieldSet.GetValueAs<int>(fieldName.FieldMinPasswordLength);
-			StatusData statusData2 = statusData;
 			return new Message[]
 			{
-				statusData2
+				statusData
 			};
 		}
 	

@@ -75,8 +75,7 @@ namespace App.IxmevoHistory
                 query = (Query)message;
 
                 // quantization
-                bool flag = query.IsShowQuantized();
-                this.checkQuantization(flag);
+                this.checkQuantization(query.IsShowQuantized());
 
                 // Грид инструментов
                 source = query.GetSymbolGrid() ?? new List<Instrument1MGrid>();

@@ -161,8 +161,7 @@ internal partial class SocketConnector {
 	}
 
 	public void ResetConnection() {
-		object obj = this.syncRoot;
-		lock (obj) {
+		lock (this.syncRoot) {
 			if (this.connection != null) {
 				this.connection.ConnectionLost -= this.OnConnectionLost;
 				this.connection.Dispose();
