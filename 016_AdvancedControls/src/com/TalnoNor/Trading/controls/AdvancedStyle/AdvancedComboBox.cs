@@ -181,7 +181,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                         };
                         DwmExtendFrameIntoClientArea(Handle, ref pMarInset);
                     }
-                    else if (m.Msg == 522 && Enabled)
+                    else if (m.Msg == Interop.NativeMethods.WM_MOUSEWHEEL && Enabled)
                     {
                         // The cast to short keeps the sign. For example, a delta of -120 arrives
                         // as 0xFF88 in the high word, and the cast turns it back into -120. The
@@ -1257,7 +1257,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         {
             try
             {
-                if (m.Msg == 522 && Enabled)
+                if (m.Msg == Interop.NativeMethods.WM_MOUSEWHEEL && Enabled)
                 {
                     int num = (short)HighWord(m.WParam);
                     if (num != 0)

@@ -509,7 +509,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
     {
       if (e.Button == System.Windows.Forms.MouseButtons.Left)
       {
-        NativeMethods.SendMessage(this.Handle, 0xA1, (IntPtr)(int)code, IntPtr.Zero);
+        NativeMethods.SendMessage(this.Handle, NativeMethods.WM_NCLBUTTONDOWN, (IntPtr)(int)code, IntPtr.Zero);
       }
     }
 
