@@ -178,7 +178,7 @@ namespace App.Decoders
 			if (status == StatusCancelled || status == StatusRejected)
 			{
 				OrderDialogMessage orderDialogMessage4 = new OrderDialogMessage();
-				orderDialogMessage4.Code = 26;
+				orderDialogMessage4.Code = Message.CODE_CANCEL_ORDER;
 				orderDialogMessage4.OrderId = fieldSet.GetLong(fieldName.OrderId).ToString();
 				orderDialogMessage4.CancelTime = fieldSet.GetDateTime(fieldName.Timestamp);
 				orderDialogMessage4.BoundToOrderId = openOrderMessage.BoundToOrderId;

@@ -1848,7 +1848,7 @@ namespace App.IxmevoHistory
                     break;
                 case 26: // Order cancelled dialog
                     message.OrderDialogMessage ordD = new message.OrderDialogMessage();
-                    ordD.Code = 26;
+                    ordD.Code = message.Message.CODE_CANCEL_ORDER;
                     ordD.DialogId = 19940501;
                     ordD.OrderId = argument.Id;
                     ordD.Price = argument.LimitLevel;

@@ -71,7 +71,7 @@ namespace TalnoNor.Messages
 
 		public AlgorithmSubscribeRequest()
         {
-            Code = 453;
+            Code = CODE_SELVIFEN_ALGORITHM_SUBSCRIBE_MESSAGE;
 		}
 
 	}

@@ -41,7 +41,7 @@ namespace TalnoNor.Messages
     public CancelPortfolioModelMessage(FieldSet fieldSet)
       : base(fieldSet)
     {
-      this.Code = 468;
+      this.Code = CODE_SELVIFEN_CANCEL_PORTFOLIO_MODEL_MESSAGE;
     }
 
     public static void ProcessCancelPortfolioModel(App.Trading.Gateway.ZaltalixGateway processor, global::Connection.ModelSelectionRequest message)

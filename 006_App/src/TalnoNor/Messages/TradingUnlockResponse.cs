@@ -9,7 +9,7 @@ namespace TalnoNor.Messages {
 		}
 
 		public TradingUnlockResponse(FieldSet fieldSet) : base(fieldSet) {
-			this.Code = 439;
+			this.Code = CODE_TRADING_UNLOCK_MESSAGE_RESPONSE;
 		}
 
         /// <summary>
