@@ -162,41 +162,41 @@ namespace App.IxmevoHistory
                 ArrayList ret = new ArrayList();
 
                 DynProperty property = new DynProperty(_properties[0],
-                    (Object)balance, 1, "property.appearance");
+                    balance, 1, "property.appearance");
                 property.Increment = 1;
                 property.DecimalPlaces = 2;
                 ret.Add(property);
 
                 property = new DynProperty(_properties[2],
-                    (Object)_commisionData, 1, "property.appearance");
+                    _commisionData, 1, "property.appearance");
                 property.SortIndex = 4;
                 property.Increment = 1;
                 property.DecimalPlaces = 2;
                 ret.Add(property);
                 
                 property = new DynProperty(_properties[3],
-                    (Object)_commissionAccount, 60, "property.appearance", new object[] { "Lot", "Deal" });
+                    _commissionAccount, 60, "property.appearance", new object[] { "Lot", "Deal" });
 
                 property.SortIndex = 3;
                 ret.Add(property);
 
 
                 property = new DynProperty(_properties[4],
-                    (Object)_margincalData, 0, "property.appearance");
+                    _margincalData, 0, "property.appearance");
                 property.MinValue = 0;
                 property.MaxValue = 100;
                 ret.Add(property);
 
                 property = new DynProperty(_properties[5],
-                    (Object)_leverageData, 0, "property.appearance");
+                    _leverageData, 0, "property.appearance");
                 ret.Add(property);
 
                 property = new DynProperty(_properties[6],
-                    (Object)_multyAssetData, 4, "property.appearance");
+                    _multyAssetData, 4, "property.appearance");
                 ret.Add(property);
 
                 property = new DynProperty(_properties[7],
-                    (Object)_balanceData, 52, "property.appearance");
+                    _balanceData, 52, "property.appearance");
                 ret.Add(property);
 
                 return ret;
@@ -213,39 +213,39 @@ namespace App.IxmevoHistory
                 ArrayList ret = new ArrayList();
 
                 DynProperty property = new DynProperty(_properties[0],
-                    (Object)10000.0, 1, "property.appearance");
+                    10000.0, 1, "property.appearance");
                 property.Increment = 1;
                 property.DecimalPlaces = 2;
                 ret.Add(property);
 
                 property = new DynProperty(_properties[2],
-                    (Object)0.0, 1, "property.appearance");
+                    0.0, 1, "property.appearance");
                 property.SortIndex = 4;
                 property.Increment = 1;
                 property.DecimalPlaces = 2;
                 ret.Add(property);
 
                 property = new DynProperty(_properties[3],
-                    (Object)(false), 60, "property.appearance", new object[] { "Lot", "Deal" });
+                    false, 60, "property.appearance", new object[] { "Lot", "Deal" });
                 property.SortIndex = 3;
                 ret.Add(property);
 
                 property = new DynProperty(_properties[4],
-                    (Object)(100), 0, "property.appearance");
+                    100, 0, "property.appearance");
                 property.MinValue = 0;
                 property.MaxValue = 100;
                 ret.Add(property);
 
                 property = new DynProperty(_properties[5],
-                    (Object)(100), 0, "property.appearance");
+                    100, 0, "property.appearance");
                 ret.Add(property);
 
                 property = new DynProperty(_properties[6],
-                    (Object)(false), 4, "property.appearance");
+                    false, 4, "property.appearance");
                 ret.Add(property);
 
                 property = new DynProperty(_properties[7],
-                    (Object)(new Hashtable()), 52, "property.appearance");
+                    new Hashtable(), 52, "property.appearance");
                 ret.Add(property);
 
                 return ret;
