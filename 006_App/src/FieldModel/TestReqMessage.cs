@@ -182,8 +182,7 @@ namespace FieldModel
         public override void ReadValue(BinaryBuffer buffer)
         {
             FieldSet value = new FieldSet(buffer.ReadInt());
-            int num = buffer.ReadInt();
-            BinaryBuffer buffer2 = buffer.ReadSlice(num);
+            BinaryBuffer buffer2 = buffer.ReadSlice(buffer.ReadInt());
             value.Read(buffer2);
             Group = value;
         }
@@ -366,8 +365,7 @@ namespace FieldModel
         public override void WriteValue(BinaryBuffer buffer)
         {
             buffer.Write((short)FieldId);
-            BinaryBuffer value = new BinaryBuffer(ByteBlock);
-            buffer.Write(value);
+            buffer.Write(new BinaryBuffer(ByteBlock));
         }
     }
     #endregion

@@ -376,8 +376,7 @@ namespace App.Decoders
 								if (int.TryParse(array2[i], out value3))
 								{
 									// The cast to byte truncates values above 255 before mapping.
-									int item = TalnoNor.Messages.OrderEntryMessage.ToValidityCode((byte)value3);
-									list.Add(item);
+									list.Add(TalnoNor.Messages.OrderEntryMessage.ToValidityCode((byte)value3));
 								}
 							}
 						}

@@ -367,8 +367,7 @@ namespace App.Decoders
 				orderState.ExecutionType = (LorbeVik.Cache.Orders.OrderExecutionType)fieldSet.GetByte(fieldName.ExecutionType);
 			}
 			orderState.CreatedTime = fieldSet.GetDateTime(fieldName.CreatedAt);
-			byte value = fieldSet.GetByte(fieldName.OperationType);
-			orderState.BuySell = OrderEntryMessage.ToSideCode(value);
+			orderState.BuySell = OrderEntryMessage.ToSideCode(fieldSet.GetByte(fieldName.OperationType));
 			orderState.OrderNumber = cancelMessage.OrderId;
 			orderState.OrderType = cancelMessage.OrderType;
 			// The is-open field, when present, takes priority over the active flag for the active

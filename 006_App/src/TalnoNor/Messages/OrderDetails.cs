@@ -110,8 +110,7 @@ namespace TalnoNor.Messages
                     Description = o.GetDescription(),
                 };
                 idsConverted.SetDisplayName(o.DisplayName);
-                InstrumentModels.InstrumentDate item = idsConverted;
-                instrumentDateInfoListConverted.Add(item);
+                instrumentDateInfoListConverted.Add(idsConverted);
             }
             return instrumentDateInfoListConverted;
         }

@@ -874,8 +874,7 @@ namespace TalnoNor.Messages
       // 2 and so on.
       long current = TradeMessageBase.nextSequenceId;
       TradeMessageBase.nextSequenceId = current + 1L;
-      long num = current;
-      fieldSet.SetLong(sequenceField, num);
+      fieldSet.SetLong(sequenceField, current);
     }
 
     /// <summary>
