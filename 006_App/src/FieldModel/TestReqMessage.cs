@@ -76,7 +76,7 @@ namespace FieldModel
             buffer.Write(value.Length);
             for (int i = 0; i < value.Length; i++)
             {
-                buffer.Write((long)value[i]);
+                buffer.Write(value[i]);
             }
         }
 
@@ -142,7 +142,7 @@ namespace FieldModel
         public override void WriteValue(BinaryBuffer buffer)
         {
             buffer.Write((short)FieldId);
-            buffer.Write((long)LongValue);
+            buffer.Write(LongValue);
         }
     }
     #endregion
@@ -290,7 +290,7 @@ namespace FieldModel
             // The lookup is by exact runtime type, so a null value or one of an unregistered type
             // throws here after the field id is already written.
             IFieldCodec codec = codecsByType[Value.GetType()];
-            buffer.Write((byte)codec.WireCode);
+            buffer.Write(codec.WireCode);
             codec.Write(buffer, Value);
         }
     }

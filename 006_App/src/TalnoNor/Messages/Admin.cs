@@ -694,7 +694,7 @@ namespace TalnoNor.Messages
             // Int32.MaxValue is passed as the size bound to Fields.Write.
             Fields.Write(res, Int32.MaxValue);
 
-            int mlen = (int)res.Length;
+            int mlen = res.Length;
             // The buffer holds a four-byte length prefix followed by the encoded fields, so a
             // 300-byte body yields a 304-byte array.
             byte[] buf = new byte[mlen + 4];
