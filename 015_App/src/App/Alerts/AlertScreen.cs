@@ -301,14 +301,14 @@ namespace App.Alerts
                 notifications |= notification;
             }
 
-            ((PropertyBag)alert.Settings).SetNotifications(notifications);
+            alert.Settings.SetNotifications(notifications);
         }
 
-        private void OnAfterExecuteChanged(object sender, EventArgs e) => ((PropertyBag)alert.Settings).SetAfterExecuteAction(ComboBoxHelper.GetSelectedValue<AlertAfterExecuteAction>(sender as AdvancedComboBox));
+        private void OnAfterExecuteChanged(object sender, EventArgs e) => alert.Settings.SetAfterExecuteAction(ComboBoxHelper.GetSelectedValue<AlertAfterExecuteAction>(sender as AdvancedComboBox));
 
         private void OnImportanceChanged(object sender, EventArgs e)
         {
-            ((PropertyBag)alert.Settings).SetImportance(ComboBoxHelper.GetSelectedValue<AlertImportance>(sender as AdvancedComboBox));
+            alert.Settings.SetImportance(ComboBoxHelper.GetSelectedValue<AlertImportance>(sender as AdvancedComboBox));
             ApplyImportanceStyle();
         }
 
@@ -502,7 +502,7 @@ namespace App.Alerts
         /// selection.
         /// </summary>
         public bool ShouldCloseOnDeactivate => !ReferenceEquals(AdvancedSymbolLookupDropDownForm.Instance.ActiveLookup, symbolLookup) &&
-                            isOrderEntryBusy == false && notificationCombobox.IsDroppedDown == false && ((AdvancedControls.AdvancedPopupForm)AdvancedControls.MonthCalendarPopup.Instance).IsOpened() == false &&
+                            isOrderEntryBusy == false && notificationCombobox.IsDroppedDown == false && AdvancedControls.MonthCalendarPopup.Instance.IsOpened() == false &&
                             symbolLookup.IsUpdatingSelection == false &&
                             (AccountLookupComboBox<Account>.AccountLookupForm.ActiveLookup == null || AccountLookupComboBox<Account>.AccountLookupForm.ActiveLookup.Guid != accountsLookup.Guid);
 
@@ -513,7 +513,7 @@ namespace App.Alerts
         private void ApplyImportanceStyle()
         {
             var colors = AppContext2.Instance.ThemeColors.Colors;
-            AlertImportance importance = ((PropertyBag)alert.Settings).GetImportance();
+            AlertImportance importance = alert.Settings.GetImportance();
 
             applyButton.ApplyCustomBackgroundStyle(importance switch
             {
@@ -583,7 +583,7 @@ namespace App.Alerts
             {
                 if (InstrumentAlert.IsVisibleNotification(notification))
                 {
-                    notifications.Add(new BoolValue(InstrumentAlert.GetAlertNotificationStr(notification), ((AlertNotification)((PropertyBag)alert.Settings).GetNotifications()).HasFlag(notification), notification, null));
+                    notifications.Add(new BoolValue(InstrumentAlert.GetAlertNotificationStr(notification), alert.Settings.GetNotifications().HasFlag(notification), notification, null));
                 }
             }
 
@@ -638,7 +638,7 @@ namespace App.Alerts
 
             importanceLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.Importance");
             ComboBoxHelper.FillEnum<AlertImportance>(importanceCombobox, InstrumentAlert.GetImportanceStr);
-            ComboBoxHelper.SelectValue(importanceCombobox, ((PropertyBag)alert.Settings).GetImportance());
+            ComboBoxHelper.SelectValue(importanceCombobox, alert.Settings.GetImportance());
             importanceCombobox.SelectedIndexChanged += OnImportanceChanged;
 
             expirationLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.Expiration");
@@ -647,7 +647,7 @@ namespace App.Alerts
 
             afterExecuteLabel.Text = global::Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute");
             ComboBoxHelper.FillEnum<AlertAfterExecuteAction>(afterExecuteCombobox, InstrumentAlert.GetAfterExecutionStr);
-            ComboBoxHelper.SelectValue(afterExecuteCombobox, ((PropertyBag)alert.Settings).GetAfterExecuteAction());
+            ComboBoxHelper.SelectValue(afterExecuteCombobox, alert.Settings.GetAfterExecuteAction());
             afterExecuteCombobox.SelectedIndexChanged += OnAfterExecuteChanged;
 
             // A null flag means "not chosen" and shows the application default.
@@ -953,7 +953,7 @@ namespace App.Alerts
             int separator = (base.Width / 2) - buttonsPanel.Padding.Left - base.Padding.Left - 2;
 
             applyButton.Width = cancelButton.Width = separator;
-            ((LinkLabel)applyButton).Padding = new Padding(0, 0, 4, 0);
+            applyButton.Padding = new Padding(0, 0, 4, 0);
         }
 
         /// <summary>

@@ -217,7 +217,7 @@ namespace App.AutoTrading
 						foreach (IndicatorInfo info in savedIndicatorsInfo)
 						{
 							backtesterPanel.Chart.AddIndicator(info.Indicator as Indicators.ScriptIndicator, false, true, true, true);
-							((SettingsRenderer)backtesterPanel.Chart.IndicatorRenderers.Last()).callBack(info.Properties);
+							backtesterPanel.Chart.IndicatorRenderers.Last().callBack(info.Properties);
 							backtesterPanel.Chart.LayoutWindowsContainers();
 						}
 					}

@@ -501,14 +501,14 @@ namespace App.Binding
 				}
 				if (array != null)
 				{
-					((ArrayList)((AdvancedComboBox)control).Items).AddRange(array);
+					((AdvancedComboBox)control).Items.AddRange(array);
 				}
 				// A current value that is not in the list is appended, so it can still be
 				// selected. What is appended is prop.GetValue(), not the converted display name
 				// held in obj.
-				if (obj != null && !((ArrayList)((AdvancedComboBox)control).Items).Contains(obj))
+				if (obj != null && !((AdvancedComboBox)control).Items.Contains(obj))
 				{
-					((ArrayList)((AdvancedComboBox)control).Items).Add(prop.Value);
+					((AdvancedComboBox)control).Items.Add(prop.Value);
 				}
 				((AdvancedComboBox)control).SelectedItem = obj;
 				((AdvancedComboBox)control).SelectedValueChanged += new EventHandler(HandleComboValueConverted);
@@ -537,7 +537,7 @@ namespace App.Binding
 				}
 				if (prop.ArgAsObject != null)
 				{
-					((ArrayList)((AdvancedComboBox)control).Items).AddRange(prop.ArgAsObject);
+					((AdvancedComboBox)control).Items.AddRange(prop.ArgAsObject);
 				}
 				UiHelper.SelectComboItem((AdvancedComboBox)control, obj);
 				((AdvancedComboBox)control).SelectedValueChanged += new EventHandler(HandleComboSelectionChanged);
@@ -1045,7 +1045,7 @@ namespace App.Binding
 				// as the item's value.
 				foreach (TimeZoneInfo timeZone in TimeZoneInfo.GetSystemTimeZones())
 				{
-					((ArrayList)timeZoneCombo.Items).Add(new Utils.ComboItem(Utils.GetTimeZoneDisplayName(timeZone, null), timeZone));
+					timeZoneCombo.Items.Add(new Utils.ComboItem(Utils.GetTimeZoneDisplayName(timeZone, null), timeZone));
 				}
 				UiHelper.SelectComboItem(timeZoneCombo, prop.Value);
 				timeZoneCombo.SelectedValueChanged += new EventHandler(HandleComboValueConverted);
@@ -1106,7 +1106,7 @@ namespace App.Binding
 				// The cast assumes options are present. The 203 case above only builds a
 				// MenuControl when options exist; without options the later MenuControl cast also
 				// fails.
-				foreach (object obj8 in (object[])prop.ArgAsObject)
+				foreach (object obj8 in prop.ArgAsObject)
 				{
 					try
 					{

@@ -72,7 +72,7 @@ namespace App.ConnectionSetup {
                 // behind it; this assumes an active workspace exists.
                 dialog.TopMost = true;
                 dialog.nameTextBox.Focus();
-                dialog.Owner = (System.Windows.Forms.Form)TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.HostForm;
+                dialog.Owner = TalnoNor.Workspaces.WorkspaceManager.Instance.ActiveWorkspace.HostForm;
                 if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
                     text = dialog.nameTextBox.Text;
                 }

@@ -144,7 +144,7 @@ namespace App.ConnectionSetup
 			_newConlabel.PopupOpen += new System.EventHandler(_newConnamelabel_PopupOpen);
 
 			ChartActionToolStrip contextMenu = new ChartActionToolStrip();
-			contextMenu.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
+			contextMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 
 			contextMenu.Opening += new System.ComponentModel.CancelEventHandler(ContextMenuStrip_Opening);
 
@@ -885,7 +885,7 @@ namespace App.ConnectionSetup
             __n8ee01950138e3b9de8a995f9 usSelviFen = com.TalnoNor.Trading.VendorServices.GetOrderStream("SelviFen");
             try
             {
-                ((ServerConnection)usSelviFen).SendMessageToVendor(usmReq);
+                usSelviFen.SendMessageToVendor(usmReq);
                 _connect_result = usmReq.IsSuccess();
                 // This default message is kept only when neither a "failReason" field nor a
                 // message from the request is found.

@@ -161,7 +161,7 @@ namespace App.DividendsCalendar
 			// Item text stays empty until Localize fills it.
 			foreach (DividendsDayType item in Enum.GetValues(typeof(DividendsDayType)).Cast<DividendsDayType>())
 			{
-				((ArrayList)dayTypeComboBox.Items).Add(new ComboItem(string.Empty, item));
+				dayTypeComboBox.Items.Add(new ComboItem(string.Empty, item));
 			}
 			dayTypeComboBox.SelectedIndexChanged += OnDayTypeChanged;
 		}
@@ -202,9 +202,9 @@ namespace App.DividendsCalendar
 			dividendsTable.BindTable(new DividendsRow(null, null, sessionSettings), applicationPanel);
 			dividendsTable.PopupMenu = new ChartActionToolStrip
 			{
-				Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance
+				Renderer = App.Runtime.ThemedMenuRenderer.Instance
 			};
-			((ToolStrip)dividendsTable.PopupMenu).Items.AddRange(new ToolStripItem[3] { findMenuItem, symbolInfoMenuItem, columnsManagerMenuItem });
+			dividendsTable.PopupMenu.Items.AddRange(new ToolStripItem[3] { findMenuItem, symbolInfoMenuItem, columnsManagerMenuItem });
 			dividendsTable.ContextMenuOpening = OnDividendsMenuOpening;
 			dividendsTablePanel.Controls.Add(dividendsTable);
 		}

@@ -238,7 +238,7 @@ namespace App.ModelCards {
 
             addCardButton.BackColor = AppContext2.Instance.ThemeColors.Colors.ModelCardList_AddItemButtonBackgroundDefaultColor;
             addCardButton.SetBorderColors(AppContext2.Instance.ThemeColors.Colors.ModelCardList_AddItemButtonBorderDefaultColor, System.Drawing.Color.Empty);
-            addCardButton.BackgroundImage = (System.Drawing.Image)AppContext2.Instance.ThemeColors.GetBitmap(@"common_icons.add_item.png", false);
+            addCardButton.BackgroundImage = AppContext2.Instance.ThemeColors.GetBitmap(@"common_icons.add_item.png", false);
 
             cardsPanel.Controls.OfType<Resources.IThemeable>().ToList().ForEach(modelCardControl => modelCardControl.ThemeChanged());
         }
@@ -576,9 +576,9 @@ namespace App.ModelCards {
                     global::Charting.UserSession.Current.DCache?.SendToServer(createNewModelRequest);
                 }).ConfigureAwait(true);
 
-            if (!((Connection.IBrokerResponseCase)createNewModelRequest).Succeeded())
+            if (!createNewModelRequest.Succeeded())
             {
-                OrderEntry2.AdvancedMessageBox.ShowErrorDialog($"Can't create model. Reason: {((Connection.IBrokerResponseCase)createNewModelRequest).GetErrorText()}", null);
+                OrderEntry2.AdvancedMessageBox.ShowErrorDialog($"Can't create model. Reason: {createNewModelRequest.GetErrorText()}", null);
             }
         }
 

@@ -91,7 +91,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		try
 		{
 			guidePictureBox = new AdvancedPictureBox();
-			guidePictureBox.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("g_login.guide.png", false);
+			guidePictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("g_login.guide.png", false);
 			guidePictureBox.Size = new Size(22, 30);
 			guidePictureBox.Left = 10;
 			guidePictureBox.Top = 8;
@@ -268,10 +268,10 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		// avoided so black pixels in themed images stay opaque.
 		BackColor = Color.FromArgb(0, 0, 1);
 		closeButton.ApplyImages(
-			(Image)AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
-			(Image)AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_red.png", false),
-			(Image)AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
-			(Image)AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
+			AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
+			AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_red.png", false),
+			AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
+			AppContext2.Instance.ThemeColors.GetBitmap("components.buttons.9x9_close_blue.png", false),
 			null,
 			null,
 			drawBackground: false
@@ -284,8 +284,8 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		{
 			backgroundImageName = "g_login.login_background.png";
 		}
-		logoPictureBox.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap(TradeHistory.TerminalModeState.IsDealer ? "g_login.login_branding_dealerTerminal.png" : "g_login.login_branding.png", false);
-		guidePictureBox.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("g_login.guide.png", false);
+		logoPictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap(TradeHistory.TerminalModeState.IsDealer ? "g_login.login_branding_dealerTerminal.png" : "g_login.login_branding.png", false);
+		guidePictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("g_login.guide.png", false);
 		savePasswordCheckBox.Font = AppContext2.Instance.GetFonts().DefaultFont;
 		savePasswordCheckBox.RenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
 		loadingInstrumentsText = global::Charting.Localization2.Translate("screen.LoginScreen.LoadingInstruments");
@@ -1235,7 +1235,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	private void ShowConnectionsDialog(object sender, EventArgs e)
 	{
 		ClearError();
-		using App.ConnectionSetup.SetupScreen connectionsForm = new App.ConnectionSetup.SetupScreen(connections, (global::Charting.AppContext)global::Charting.AppContext.Instance);
+		using App.ConnectionSetup.SetupScreen connectionsForm = new App.ConnectionSetup.SetupScreen(connections, global::Charting.AppContext.Instance);
 		if (connectionsForm.ShowDialog() == DialogResult.OK)
 		{
 			// The connections list is rebuilt in comparer order from the dialog. Only the first
@@ -1468,7 +1468,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		passwordTextBox.Name = "PasswordTextBox";
 		passwordTextBox.PasswordChar = '●';
 		passwordTextBox.TabIndex = 2;
-		((UserControl)passwordTextBox).TextChanged += OnPasswordChanged;
+		passwordTextBox.TextChanged += OnPasswordChanged;
 		passwordTextBox.GotFocus += OnTextBoxGotFocus;
 		passwordTextBox.Size = new Size(200, 21);
 		savePasswordCheckBox.Location = new Point(40, 255);
@@ -1481,13 +1481,13 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		loginIdTextBox.Name = "LoginIDTextBox";
 		loginIdTextBox.Size = new Size(200, 21);
 		loginIdTextBox.TabIndex = 1;
-		((UserControl)loginIdTextBox).TextChanged += OnLoginIdChanged;
+		loginIdTextBox.TextChanged += OnLoginIdChanged;
 		loginIdTextBox.GotFocus += OnTextBoxGotFocus;
 		customerNoTextBox.Location = new Point(40, 174);
 		customerNoTextBox.Name = "tbxCustomerNo";
 		customerNoTextBox.Size = new Size(200, 21);
 		customerNoTextBox.TabIndex = 0;
-		((UserControl)customerNoTextBox).TextChanged += OnCustomerNoChanged;
+		customerNoTextBox.TextChanged += OnCustomerNoChanged;
 		customerNoTextBox.GotFocus += OnTextBoxGotFocus;
 		customerNoTextBox.Visible = false;
 		forgotLinkLabel.Location = new Point(163, 252);
@@ -1588,7 +1588,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		tokenTextBox.Location = new Point(40, 198);
 		tokenTextBox.Name = "LoginIDTextBox";
 		tokenTextBox.TabIndex = 0;
-		((UserControl)tokenTextBox).TextChanged += OnPasswordChanged;
+		tokenTextBox.TextChanged += OnPasswordChanged;
 		tokenTextBox.GotFocus += OnTextBoxGotFocus;
 		tokenTextBox.Visible = false;
 		tokenTextBox.Size = new Size(200, 21);

@@ -62,11 +62,11 @@ namespace App.MutualClosing
 				{
 					// This reads positions[0] before any count check, so the list must not be
 					// empty when the power of attorney feature is on.
-					OrderEntry.AdvancedOrderEntry.PopulatePowerOfAttorneyCombo(comboPowerOfAttorney, ((Position)positions[0]).GetAccount());
+					OrderEntry.AdvancedOrderEntry.PopulatePowerOfAttorneyCombo(comboPowerOfAttorney, positions[0].GetAccount());
 					
 					// The combo stays enabled only if every position belongs to the same account
 					// object as the first one. This compares references, not account ids.
-					bool hasSamePowerOfattorney = positions.Count > 0 && positions.Cast<OrderTypes.Position2>().Count(x => ((Position)x).GetAccount() == ((Position)positions[0]).GetAccount()) == positions.Count;
+					bool hasSamePowerOfattorney = positions.Count > 0 && positions.Cast<OrderTypes.Position2>().Count(x => x.GetAccount() == positions[0].GetAccount()) == positions.Count;
 					
 					comboPowerOfAttorney.Enabled = powerOfAttorneyLabel.Enabled = hasSamePowerOfattorney;
 					
@@ -132,20 +132,20 @@ namespace App.MutualClosing
 						// subtracts. The amount is used as is in lots mode and multiplied by
 						// LotSize otherwise. For example, a buy of 2 and a sell of 1 with LotSize
 						// 100 in units mode give 200 - 100 = 100.
-						if (((Position)element).GetSide() == 10000)
+						if (element.GetSide() == 10000)
 						{
-							total += (decimal)(global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).Instrument.LotSize);
+							total += (decimal)(global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? element.GetAmount() : element.GetAmount() * element.Instrument.LotSize);
 						}
 						else
 						{
-							total -= (decimal)(global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).Instrument.LotSize);
+							total -= (decimal)(global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? element.GetAmount() : element.GetAmount() * element.Instrument.LotSize);
 						}
 					}
 				}
 
 				if (this.positions.Count > 0)
 				{
-					instrumentLabel.Text = ((Position)positions[0]).GetInstrument().DisplayName;
+					instrumentLabel.Text = positions[0].GetInstrument().DisplayName;
 				}
 				else
 				{
@@ -241,20 +241,20 @@ namespace App.MutualClosing
 				string name = "";
 				double total = 0.0;
 
-				ProductType productType = ((Position)list[0]).ProductCategory;
+				ProductType productType = list[0].ProductCategory;
 				foreach (OrderTypes.Position2 item in list)
 				{
-					if (productType != ((Position)item).ProductCategory)
+					if (productType != item.ProductCategory)
 					{
 						return false;
 					}
 
-					if (!buy && ((Position)item).GetSide() == 10000)
+					if (!buy && item.GetSide() == 10000)
 					{
 						buy = true;
 					}
 					
-					if (!sell && ((Position)item).GetSide() == 10001)
+					if (!sell && item.GetSide() == 10001)
 					{
 					    sell = true;
 					}
@@ -263,9 +263,9 @@ namespace App.MutualClosing
 					// id and the second must match it.
 					if (accountId == "-1")
 					{
-						accountId = ((Position)item).GetAccount().AccountId;
+						accountId = item.GetAccount().AccountId;
 					}
-					else if (((Position)item).GetAccount().AccountId != accountId)
+					else if (item.GetAccount().AccountId != accountId)
 					{
 						return false;
 					}
@@ -274,27 +274,27 @@ namespace App.MutualClosing
 					// fills it in and the second must equal it.
 					if (name == "")
 					{
-					    name = ((Position)item).GetInstrument().FullName;
+					    name = item.GetInstrument().FullName;
 					}
-					else if (((Position)item).GetInstrument().FullName != name)
+					else if (item.GetInstrument().FullName != name)
 					{
 					    return false;
 					}
 
-					if (((Position)item).GetSide() == 10000)
+					if (item.GetSide() == 10000)
 					{
-						total += ((Position)item).GetAmount();
+						total += item.GetAmount();
 					}
 					
-					if (((Position)item).GetSide() == 10001)
+					if (item.GetSide() == 10001)
 					{
-						total -= ((Position)item).GetAmount();
+						total -= item.GetAmount();
 					}
 				}
 
 				// Only the first position's account is checked for the permission. The loop above
 				// has already confirmed that both positions share that account id.
-				if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PARTIAL_CLOSE", ((Position)list[0]).GetAccount()))
+				if (global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_PARTIAL_CLOSE", list[0].GetAccount()))
 				{
 					return buy && sell;
 				}
@@ -390,25 +390,25 @@ namespace App.MutualClosing
 				// in Sequence, the result callback in Venue.
 				fields.Quantity = 50000;
 
-				fields.Contract = ((Position)position).GetInstrument();
+				fields.Contract = position.GetInstrument();
 				fields.Instrument = fields.Contract.InstrumentDescription;
 
 				// The quantity is the smallest amount among the positions, which is the part that
 				// can be offset on both sides. For example, amounts of 5 and 3 give a quantity of
 				// 3.
-				double d = ((Position)position).GetAmount();
+				double d = position.GetAmount();
 
 				foreach (OrderTypes.Position2 pos in positions)
 				{
-					if (d > ((Position)pos).GetAmount())
+					if (d > (pos).GetAmount())
 					{
-						d = ((Position)pos).GetAmount();
+						d = pos.GetAmount();
 					}
 				}
 
 				fields.Price = d;
 
-				fields.StopPrice = Utils.GetValueOrDefault(((Position)position).GetPrice(), 0.0);
+				fields.StopPrice = Utils.GetValueOrDefault(position.GetPrice(), 0.0);
 
 				// The list is attached to the request first and filled with ids afterwards.
 				// Because the request holds the same ArrayList instance, it sees every id added
@@ -417,21 +417,21 @@ namespace App.MutualClosing
 
 				foreach (OrderTypes.Position2 pos in positions)
 				{
-					closePositionIds.Add(((Position)pos).GetPositionId());
+					closePositionIds.Add(pos.GetPositionId());
 				}
 
-				fields.Account = ((Position)position).GetAccount();
+				fields.Account = position.GetAccount();
 				fields.Origin = (global::Charting.ActiveTradeManager.PlacedFrom)(int)PlacedFrom.OTHER;
 				fields.Side = global::Charting.ActiveTradeManager.OrderRequestKind.MutualClose;
-				fields.ProductType = ((Position)position).ProductCategory;
+				fields.ProductType = position.ProductCategory;
 				fields.Remarks = powerOfAttorney;
 				fields.Sequence = receivedBy;
 				
-				fields.Comment = Utils.GetOrderComment(((Position)position).GetAccount(), ((Position)position).GetInstrument());
+				fields.Comment = Utils.GetOrderComment(position.GetAccount(), position.GetInstrument());
 
 				fields.Venue = closePositionsCallback;
 
-				((Position)(OrderTypes.Position2)positions[0]).GetConnection().GetTradingProcessor().SendClosePosition(closeRequest);
+				((OrderTypes.Position2)positions[0]).GetConnection().GetTradingProcessor().SendClosePosition(closeRequest);
 			}
 
 			private void createControl()

@@ -140,10 +140,10 @@ namespace App.MutualClosing
                 case ColumnIdx.Position:
                     // These casts assume the position is a TradePosition; any other IPosition
                     // implementation throws InvalidCastException here.
-                    return ((Position)Position).PositionId;
+                    return Position.PositionId;
 
                 case ColumnIdx.Side:
-                    return ((Position)Position).GetDescription(false, true, null);
+                    return Position.GetDescription(false, true, null);
 
                 // When lots are off, quantity is converted to units with the instrument's lot
                 // size, e.g. 2 lots with a lot size of 1000 give 2000 units.
@@ -151,9 +151,9 @@ namespace App.MutualClosing
                     if (position == null)
                         return 0.0;
                     else if (!SessionSettings.IsQuantityInLots)
-                        return ((Position)position).GetQuantity() * ((Position)position).GetInstrument().LotSize;
+                        return position.GetQuantity() * position.GetInstrument().LotSize;
                     else
-                        return ((Position)position).GetQuantity();
+                        return position.GetQuantity();
 
                 // An index outside the enum gives an empty cell rather than an error.
                 default:
@@ -180,7 +180,7 @@ namespace App.MutualClosing
                 // The (double) unboxing requires getValue to return a boxed double for the
                 // quantity column.
                 if (position != null)
-                    return global::Trading.Orders.LotLimits.FormatVolume(((Position)position).Instrument, (double)o, SessionSettings.IsQuantityInLots, ((Position)position).ProductCategory);
+                    return global::Trading.Orders.LotLimits.FormatVolume(position.Instrument, (double)o, SessionSettings.IsQuantityInLots, position.ProductCategory);
                 else if (SessionSettings.IsQuantityInLots)
                     return ((double)o).ToString();
                 else

@@ -150,7 +150,7 @@ namespace App.Panels
 
                         if (FeatureToggles != null && UserSession.Current != null)
                         {
-                            IInstrument instrument = await ((InstrumentCache)UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(symbol);
+                            IInstrument instrument = await UserSession.Current.GetInstrumentCache().GetInstrumentAsync(symbol);
 
                             if (instrument != null)
                             {
@@ -358,7 +358,7 @@ namespace App.Panels
             {
                 // The chart's OCO mode follows the side panel on every order-parameter change.
                 chartControl.OcoMode = _orderEntry.IsOcoModeActive;
-                ((ChartHost)chartControl).RequestRedraw();
+                chartControl.RequestRedraw();
             }
             catch
             {

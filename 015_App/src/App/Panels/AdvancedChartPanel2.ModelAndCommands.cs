@@ -78,7 +78,7 @@ namespace App.Panels
 				if (analyseToolsButton != null)
 				{
 					analyseToolsButton.Enabled = !featuresUnavailable;
-					((Control)analyseToolsButton).Visible = analyseToolsVisible;
+					analyseToolsButton.Visible = analyseToolsVisible;
 				}
 				UpdateToolBarLayout();
 				if (chartControl == null)
@@ -89,30 +89,30 @@ namespace App.Panels
 				// instrument is an index. A missing indicator is skipped.
 				if (chartControl.DragRenderer != null && (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
 				{
-					((ChartElement)chartControl.DragRenderer).Visible = false;
+					chartControl.DragRenderer.Visible = false;
 				}
 				if (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") || featuresUnavailable)
 				{
 					if (chartControl.FillVolumeProfile != null)
 					{
-						((ChartElement)chartControl.FillVolumeProfile).Visible = false;
+						chartControl.FillVolumeProfile.Visible = false;
 					}
 					if (chartControl.LeftVolumeProfile != null)
 					{
-						((ChartElement)chartControl.LeftVolumeProfile).Visible = false;
+						chartControl.LeftVolumeProfile.Visible = false;
 					}
 					if (chartControl.RightVolumeProfile != null)
 					{
-						((ChartElement)chartControl.RightVolumeProfile).Visible = false;
+						chartControl.RightVolumeProfile.Visible = false;
 					}
 				}
 				if (chartControl.OrderRenderer != null && (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
 				{
-					((ChartElement)chartControl.OrderRenderer).Visible = false;
+					chartControl.OrderRenderer.Visible = false;
 				}
 				if (chartControl.ChangeSymbolRenderer != null && (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
 				{
-					((ChartElement)chartControl.ChangeSymbolRenderer).Visible = false;
+					chartControl.ChangeSymbolRenderer.Visible = false;
 				}
 				// These two entries are marked as not allowed instead of hidden. ApplyCashUpdate
 				// reads priceStatisticItem.Allowed.
@@ -126,11 +126,11 @@ namespace App.Panels
 				}
 				if (chartControl.CrosshairRenderer != null && (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VWAP") || featuresUnavailable))
 				{
-					((ChartElement)chartControl.CrosshairRenderer).Visible = false;
+					chartControl.CrosshairRenderer.Visible = false;
 				}
 				if (chartControl.MarkerRenderer != null && (!global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS") || featuresUnavailable))
 				{
-					((ChartElement)chartControl.MarkerRenderer).Visible = false;
+					chartControl.MarkerRenderer.Visible = false;
 				}
 				UpdateChartVisibility();
 			}
@@ -160,7 +160,7 @@ namespace App.Panels
 		{
 			// Key-up is always forwarded so a released modifier is never left stuck. Key-down is
 			// forwarded only while this panel holds focus.
-			if (!(keyDown && !((Control)this).ContainsFocus))
+			if (!(keyDown && !this.ContainsFocus))
 			{
 				chartControl.OnControlKeyState(KeysPressed, keyDown);
 				RefreshCursorState();
@@ -199,14 +199,14 @@ namespace App.Panels
 				case AdvancedChartModelItem.DrawingTypes:
 					if (drawingStyleCombobox != null)
 					{
-						((ArrayList)drawingStyleCombobox.Items).Clear();
+						drawingStyleCombobox.Items.Clear();
 						List<AdvancedChartDrawingType> drawingTypes = chartControl.ViewSettings.allowedDrawingTypes;
 						foreach (AdvancedChartDrawingType drawingType in drawingTypes)
 						{
-							((ArrayList)drawingStyleCombobox.Items).Add((object)new Utils.ComboItem(Localization2.Translate("chart.tool." + drawingType.ToString().ToLower()), (object)drawingType));
+							drawingStyleCombobox.Items.Add((object)new Utils.ComboItem(Localization2.Translate("chart.tool." + drawingType.ToString().ToLower()), (object)drawingType));
 						}
 						ComboBoxHelper.SelectValue(drawingStyleCombobox, (object)chartControl.GetDrawingType());
-						((Control)drawingStyleCombobox).Enabled = drawingTypes.Count > 1;
+						drawingStyleCombobox.Enabled = drawingTypes.Count > 1;
 					}
 					break;
 				case AdvancedChartModelItem.Periods:
@@ -222,9 +222,9 @@ namespace App.Panels
 			};
 			// Once the chart has a handle, the update runs synchronously on its thread. Before
 			// that, it runs directly on the caller's thread.
-			if (((Control)chartControl).Created)
+			if (chartControl.Created)
 			{
-				((Control)chartControl).Invoke((Delegate)update);
+				chartControl.Invoke((Delegate)update);
 			}
 			else
 			{
@@ -253,7 +253,7 @@ namespace App.Panels
 			timeAndSalesController?.LoadData(Instrument, timeAndSalesItem, cashItem?.Period, value);
 			if (seriesLegend != null)
 			{
-				((ChartElement)seriesLegend).Series = (ChartSeries)chartControl.CurrentSeries;
+				((ChartElement)seriesLegend).Series = chartControl.CurrentSeries;
 				seriesLegend.RefreshLayout(-1);
 			}
 		}
@@ -266,7 +266,7 @@ namespace App.Panels
 				// This must be worked out before OnInlineEditorKey runs. Escape first cancels the
 				// current chart action. The panel closes only when nothing was cancelled and the
 				// panel, or its grid parent, is detached. The parent is closed before this panel.
-				bool closePanel = !((ChartHost)chartControl).CancelAction(ChartAction.Default) && (IsDetached || (ParentGridInnerPanel != null && ParentGridInnerPanel.IsDetached));
+				bool closePanel = !chartControl.CancelAction(ChartAction.Default) && (IsDetached || (ParentGridInnerPanel != null && ParentGridInnerPanel.IsDetached));
 				OnInlineEditorKey(this, e);
 				e.Handled = true;
 				if (closePanel)
@@ -283,11 +283,11 @@ namespace App.Panels
 			// not made, as on the back tester's chart), an order entry panel exists and does not have
 			// focus, and no hotkey is being edited. Otherwise the key goes to the base handler.
 			bool handled = symbolLookup == null || !symbolLookup.Visible;
-			handled = handled && _orderEntry != null && !((Control)_orderEntry).ContainsFocus;
+			handled = handled && _orderEntry != null && !_orderEntry.ContainsFocus;
 			handled = handled && !HotkeyManager.IsEditing();
 			if (handled)
 			{
-				Rectangle screenBounds = ((this.Parent != null) ? this.Parent.RectangleToScreen(((Control)this).Bounds) : ((Control)this).Bounds);
+				Rectangle screenBounds = ((this.Parent != null) ? this.Parent.RectangleToScreen(this.Bounds) : this.Bounds);
 				handled = handled && InstrumentAddScreen.TryShowForKeyPress(e.KeyChar, new Screens.InstrumentAddScreenParameter(e.KeyChar, screenBounds, new RefreshHandler(() => { LoadInstrumentAsync(); }), new RefreshHandler(OpenScreen)));
 			}
 			if (!handled)
@@ -300,7 +300,7 @@ namespace App.Panels
 		{
 			// Only the first selected instrument is loaded.
 			List<InstrumentDescription> instr = InstrumentAddScreen.Instance.SelectedInstruments;
-			Instrument = await ((InstrumentCache)UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(instr[0]);
+			Instrument = await UserSession.Current.GetInstrumentCache().GetInstrumentAsync(instr[0]);
 			UpdatePanelName();
 			symbolLookup.Text = Instrument.DisplayName;
 		}
@@ -314,9 +314,9 @@ namespace App.Panels
 		{
 			// When this message arrives, the panel takes focus if it can, unless it or a child
 			// already has it. The message is then passed on as usual.
-			if (((Message)m).Msg == 528 && ((Control)this).CanFocus && !((Control)this).Focused && !((Control)this).ContainsFocus)
+			if (m.Msg == 528 && this.CanFocus && !this.Focused && !this.ContainsFocus)
 			{
-				((Control)this).Focus();
+				this.Focus();
 			}
 			base.WndProc(ref m);
 		}
@@ -366,7 +366,7 @@ namespace App.Panels
 		{
 			if (inlineQuantityEditor != null && ((Control)inlineQuantityEditor).Visible)
 			{
-				((Control)inlineQuantityEditor.Editor).Tag = null;
+				inlineQuantityEditor.Editor.Tag = null;
 				customToolStripContainer1.ContentPanel.Controls.Remove((Control)(object)inlineQuantityEditor);
 			}
 		}
@@ -387,15 +387,15 @@ namespace App.Panels
 
 		private void CommitInlineOrder()
 		{
-			OrderTypes.ProtectiveOrder order = ((Control)inlineQuantityEditor.Editor).Tag as OrderTypes.ProtectiveOrder;
+			OrderTypes.ProtectiveOrder order = inlineQuantityEditor.Editor.Tag as OrderTypes.ProtectiveOrder;
 			// A request is sent only when an order is attached and the quantity actually changed.
-			if (order != null && ((OrderBase)order).GetQuantity() != (double)inlineQuantityEditor.GetEnteredQuantity())
+			if (order != null && order.GetQuantity() != (double)inlineQuantityEditor.GetEnteredQuantity())
 			{
-				OrderModifyRequest request = new OrderModifyRequest((OrderBase)order, PlacedFrom.CHART_VISUAL);
+				OrderModifyRequest request = new OrderModifyRequest(order, PlacedFrom.CHART_VISUAL);
 				decimal quantity = inlineQuantityEditor.GetEnteredQuantity();
 				// When quantities are not entered in lots, units are turned into lots. For
 				// example, 500 entered with a LotSize of 100 gives 5.
-				quantity = (global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? quantity : (quantity / (decimal)((OrderBase)order).GetInstrument().LotSize));
+				quantity = (global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? quantity : (quantity / (decimal)order.GetInstrument().LotSize));
 				request.SetQuantity((double)quantity);
 				// Both the quantity and the initial quantity are set to the new value.
 				request.SetInitialQuantity((double)quantity);

@@ -46,7 +46,7 @@ namespace App.Panels{
 					_orderEntry.UpdateOrderParams-=OnOrderEntryRefresh;_orderEntry.AccountSelected-=OnAccountSelected;_orderEntry.SymbolSelected-=OnSymbolSelected;_orderEntry.Dispose();_orderEntry=null;
 				}
 				if(accountLookup!=null){
-					((System.ComponentModel.Component)accountLookup).Dispose();accountLookup=null;
+					accountLookup.Dispose();accountLookup=null;
 				}
 				UserSession.Current.GetChartStorage().RemoveFileChangedHandler(new Core2.ChartFileHandler(ReloadChartsByFile));
 				_currentTemplate=null;
@@ -54,7 +54,7 @@ namespace App.Panels{
 				// _priceChart.ApplyRange, and _priceChart is still set at this point.
 				if(_allPriceAnalysis!=null){
 					((IAnalysisChart)_allPriceAnalysis).RemoveRangeChangedHandler(new Action<double,double>(allPricePanel.SetTimeRange));
-					((ChartElement)_allPriceAnalysis).Dispose();_allPriceAnalysis=null;
+					_allPriceAnalysis.Dispose();_allPriceAnalysis=null;
 				}
 				if(widget!=null){
 					widget.RemoveLoadedHandler(new Action(HandleLoaded));
@@ -84,11 +84,11 @@ namespace App.Panels{
 			}
 			if(timeSalesIndicator!=null){
 				timeSalesIndicator.RemoveRangeSelectedHandler(new Action<DateTime,DateTime>(RequestDataRange));
-				((ChartElement)timeSalesIndicator).Dispose();timeSalesIndicator=null;
+				timeSalesIndicator.Dispose();timeSalesIndicator=null;
 			}
 			if(_timeSalesAnalysis!=null){
 				((IAnalysisChart)_timeSalesAnalysis).RemoveRangeChangedHandler(new Action<double,double>(RequestDataRangeFromTicks));
-				((ChartElement)_timeSalesAnalysis).Dispose();_timeSalesAnalysis=null;
+				_timeSalesAnalysis.Dispose();_timeSalesAnalysis=null;
 			}
 			ChartTemplateMenu.ClearMenu();
 		}
@@ -248,16 +248,16 @@ namespace App.Panels{
 			if(templateListButton!=null){templateListButton.Tooltip=Localization2.Translate("chart.TemplateList.TemplateButton.Tooltip");}
 			if(symbolLookup!=null){symbolLookup.Localize();
 			}
-			if(accountLookup!=null){TooltipTypes.ToolTipR.Instance().SetToolTip((Control)accountLookup,Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"),false,false);
+			if(accountLookup!=null){TooltipTypes.ToolTipR.Instance().SetToolTip(accountLookup,Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"),false,false);
 			}
 			if(accountLookup!=null){accountLookup.Localize();}
 			// Period items are translated through the key "chart.tool." plus the lowercased item
 			// value. For example, a value of Line looks up "chart.tool.line".
 			if(drawingStyleCombobox!=null){foreach(Utils.ComboItem t in drawingStyleCombobox.Items){t.Text=Localization2.Translate("chart.tool."+t.value.ToString().ToLower());
-				}TooltipTypes.ToolTipR.Instance().SetToolTip((Control)drawingStyleCombobox,Localization2.Translate("chart.StyleButton.ToolTip"),false,false);drawingStyleCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.drawingStyle");}
+				}TooltipTypes.ToolTipR.Instance().SetToolTip(drawingStyleCombobox,Localization2.Translate("chart.StyleButton.ToolTip"),false,false);drawingStyleCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.drawingStyle");}
 			// Range items use their value text directly as the resource key.
 			if(styleTypeCombobox!=null){foreach(Utils.ComboItem t in styleTypeCombobox.Items){t.Text=Localization2.Translate(t.value.ToString());
-				}TooltipTypes.ToolTipR.Instance().SetToolTip((Control)styleTypeCombobox,Localization2.Translate("chart.timeframeselector.rangeButton.ToolTip"),false,false);styleTypeCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.dataPeriod");
+				}TooltipTypes.ToolTipR.Instance().SetToolTip(styleTypeCombobox,Localization2.Translate("chart.timeframeselector.rangeButton.ToolTip"),false,false);styleTypeCombobox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.dataPeriod");
 			}
 			if(widget!=null)((ChartHost)widget).Localize();
 			if(_instrumentInfoCP!=null){_instrumentInfoCP.Localize();}
@@ -286,16 +286,16 @@ namespace App.Panels{
 			if(widget!=null && widget.ViewSettings.Account!=null){
 				// A missing FDataCache counts as not permitted because of the ?? false. Trading
 				// also has to be enabled in the session's account data.
-				enable&=(((DataCacheBusinessObject)widget.ViewSettings.Account).FDataCache?.Rules.IsAllowed("FUNCTION_TRADING",widget.ViewSettings.Account)??false) && UserSession.Current.TradingStatus.IsEnabled();
+				enable&=(widget.ViewSettings.Account.FDataCache?.Rules.IsAllowed("FUNCTION_TRADING",widget.ViewSettings.Account)??false) && UserSession.Current.TradingStatus.IsEnabled();
 			}
 			// The button is touched only when its state actually differs. This keeps
 			// RefreshCursorState from running on every tick. View-only is applied again, so the
 			// button stays disabled in view-only mode whatever enable holds.
-			if(mouseTradeButton!=null && (mouseTradeButton.Enabled!=enable || ((Control)mouseTradeButton).Visible!=trading_activity)){mouseTradeButton.Enabled=!Utils.IsReadOnlyMode && enable;((Control)mouseTradeButton).Visible=trading_activity;
+			if(mouseTradeButton!=null && (mouseTradeButton.Enabled!=enable || mouseTradeButton.Visible!=trading_activity)){mouseTradeButton.Enabled=!Utils.IsReadOnlyMode && enable;mouseTradeButton.Visible=trading_activity;
 				RefreshCursorState();}
 			// Order-entry visibility follows the same change-only rule. UpdateOrderEntryVisibility
 			// runs only when the button is shown or hidden.
-			if(oeButton!=null && ((Control)oeButton).Visible!=is_trading_activity){((Control)oeButton).Visible=is_trading_activity;
+			if(oeButton!=null && oeButton.Visible!=is_trading_activity){oeButton.Visible=is_trading_activity;
 				UpdateOrderEntryVisibility();}
 		}
 		public override void UpdateGraphics(){base.UpdateGraphics();

@@ -85,7 +85,7 @@ namespace App.Panels
 					// The property dialog is modal, so the chart refresh below runs after it
 					// closes, whatever the dialog result.
 					bool result = App.Binding.PropertiesForm.ShowModal(new ControlLayout.ButtonBarInfo(propertiesOnly, new EditedSettings(propertiesOnly, callerOnly, null), ControlLayout.FormMode.OkCancel));
-					((ChartHost)chartControl).RequestRedraw();
+					chartControl.RequestRedraw();
 					return result;
 				case global::Charting.ScreenType.GetSubscribedSymbols:
 					// Only the first selected instrument is applied to the chart, but the whole
@@ -98,13 +98,13 @@ namespace App.Panels
 					}
 					// GetByDescription may find no instrument; in that case the chart keeps its
 					// current instrument but the descriptions are still returned.
-					var instrumentObject = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(instrumentDescriptions[0]);
+					var instrumentObject = UserSession.Current.GetInstrumentCache().FindInstrument(instrumentDescriptions[0]);
 					if (instrumentObject != null)
 						symbolLookup.SelectInstrumentInternalAsync(instrumentObject, false);
 					return instrumentDescriptions;
 				case global::Charting.ScreenType.TogglePeriodOptions:
 					objectManagerButton.Checked = true;
-					((Control)objectManagerButton).Invalidate();
+					objectManagerButton.Invalidate();
 					if (parameters != null && parameters["objectManagerType"] is ObjectManagerType)
 					{
 						ChartObjectManagerForm.ShowForPanel(this, (ObjectManagerType)parameters["objectManagerType"]);
@@ -145,10 +145,10 @@ namespace App.Panels
 						// The toggle is shown as checked only while the script picker is open. It
 						// is reset afterwards whatever the picker returns.
 						addIndicatorButton.Checked = true;
-						((Control)addIndicatorButton).Invalidate();
+						addIndicatorButton.Invalidate();
 						scriptLookup = ScriptsLookupScreen.ShowScriptPicker((ScriptLookupMode)parameters["ScriptLookupMode"]);
 						addIndicatorButton.Checked = false;
-						((Control)addIndicatorButton).Invalidate();
+						addIndicatorButton.Invalidate();
 					}
 					return scriptLookup;
 				case global::Charting.ScreenType.AddOverlayFromScript:
@@ -199,13 +199,13 @@ namespace App.Panels
 					break;
 				case global::Charting.ScreenType.ShowNewOverlay:
 					overlayButton.Checked = true;
-					((Control)overlayButton).Invalidate();
+					overlayButton.Invalidate();
 					if (chartControl != null)
 					{
 						OverlayScreen.ShowNewOverlayDialog(chartControl);
 					}
 					overlayButton.Checked = false;
-					((Control)overlayButton).Invalidate();
+					overlayButton.Invalidate();
 					return null;
 				case global::Charting.ScreenType.OpenPanels:
 					if (PanelManager.Instance != null)
@@ -262,12 +262,12 @@ namespace App.Panels
 							editFastOrderBarPanel = new AdvancedControls.NumericControl();
 							editFastOrderBarPanel.TradingNumeric = true;
 							editFastOrderBarPanel.ThemeChanged();
-							((Control)editFastOrderBarPanel.InnerNumeric).KeyDown += OnInlineEditorKey;
-							((Control)editFastOrderBarPanel.InnerNumeric).LostFocus += OnContentPanelLayout;
+							editFastOrderBarPanel.InnerNumeric.KeyDown += OnInlineEditorKey;
+							editFastOrderBarPanel.InnerNumeric.LostFocus += OnContentPanelLayout;
 						}
-						((Control)editFastOrderBarPanel).Location = rectArea.Value.Location;
-						((Control)editFastOrderBarPanel).Size = rectArea.Value.Size;
-						((Control)editFastOrderBarPanel.InnerNumeric).Tag = order;
+						editFastOrderBarPanel.Location = rectArea.Value.Location;
+						editFastOrderBarPanel.Size = rectArea.Value.Size;
+						editFastOrderBarPanel.InnerNumeric.Tag = order;
 						// The price editor is re-bound for every edit because the order held in
 						// Tag and the instrument may have changed.
 						ComboBoxHelper.BindOrderPriceEditor(editFastOrderBarPanel.InnerNumeric, getInstrument(), Core.GetSettings(), GetAccount());
@@ -276,15 +276,15 @@ namespace App.Panels
 						// mode the raw quantity is used as it is; otherwise it is multiplied by
 						// the instrument lot size. Example: a quantity of 2 with a lot size of 100
 						// shows as 200.
-						var lotSize = global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? ((InstrumentOrderBase)order).GetQuantity() : ((InstrumentOrderBase)order).GetQuantity() * ((InstrumentOrderBase)order).GetInstrument().LotSize;
+						var lotSize = global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? order.GetQuantity() : order.GetQuantity() * order.GetInstrument().LotSize;
 						editFastOrderBarPanel.Value = (decimal)lotSize;
 
 						// Adding the editor again each time is harmless: a control that is already
 						// in the collection stays where it is, and BringToFront keeps it above the
 						// chart.
 						customToolStripContainer1.ContentPanel.Controls.Add(editFastOrderBarPanel);
-						((Control)editFastOrderBarPanel).BringToFront();
-						((Control)editFastOrderBarPanel.InnerNumeric).Focus();
+						editFastOrderBarPanel.BringToFront();
+						editFastOrderBarPanel.InnerNumeric.Focus();
 					}
 					break;
 				case global::Charting.ScreenType.ShowCancelAllFastOrdersHandler:
@@ -388,9 +388,9 @@ namespace App.Panels
 				// The splitter is added to the host before the panel, which sets their relative
 				// docking order in the host.
 				allPriceSplitter = new AdvancedSplitter();
-				((Control)allPriceSplitter).Width = 5;
-				((Splitter)allPriceSplitter).MinExtra = 100;
-				((Control)allPriceSplitter).Visible = false;
+				allPriceSplitter.Width = 5;
+				allPriceSplitter.MinExtra = 100;
+				allPriceSplitter.Visible = false;
 				panel1.Controls.Add(allPriceSplitter);
 
 				allPricePanel = new AllPricePanel(Core, allPriceSettings);
@@ -422,19 +422,19 @@ namespace App.Panels
 
 			if (allPriceAnalysis == null)
 			{
-				allPriceAnalysis = new BarAnalysisElement((ChartHost)chartControl, allPriceSettings.Dock);
+				allPriceAnalysis = new BarAnalysisElement(chartControl, allPriceSettings.Dock);
 				allPriceAnalysis.FollowsChart = true;
-				((AnalysisElementBase)allPriceAnalysis).Priority = 15;
-				((AnalysisElementBase)allPriceAnalysis).Title = Localization2.Translate("panel.AllPrice.Name");
-				((ChartElement)allPriceAnalysis).Visible = false;
+				allPriceAnalysis.Priority = 15;
+				allPriceAnalysis.Title = Localization2.Translate("panel.AllPrice.Name");
+				allPriceAnalysis.Visible = false;
 				chartControl.MainWindow2.Renderers.Add(allPriceAnalysis);
-				((AnalysisElementBase)allPriceAnalysis).SubscribeRangeChanged(allPricePanel.SetTimeRange);
+				allPriceAnalysis.SubscribeRangeChanged(allPricePanel.SetTimeRange);
 			}
 
 			if (allPriceMarkers == null)
 			{
 				allPriceMarkers = new PriceMarkersElement(allPriceSettings);
-				((ChartElement)allPriceMarkers).Visible = allPriceSettings.ShowMarkers;
+				allPriceMarkers.Visible = allPriceSettings.ShowMarkers;
 				chartControl.MainWindow2.Renderers.Add(allPriceMarkers);
 			}
 
@@ -466,9 +466,9 @@ namespace App.Panels
 			if (timeSalesPanel == null)
 			{
 				timeSalesSplitter = new AdvancedSplitter();
-				((Control)timeSalesSplitter).Width = 5;
-				((Splitter)timeSalesSplitter).MinExtra = 100;
-				((Control)timeSalesSplitter).Visible = false;
+				timeSalesSplitter.Width = 5;
+				timeSalesSplitter.MinExtra = 100;
+				timeSalesSplitter.Visible = false;
 				panel1.Controls.Add(timeSalesSplitter);
 
 				timeSalesPanel = new TimeSalesPanel(Core, false, false, false, true, true);
@@ -498,24 +498,24 @@ namespace App.Panels
 
 			if (timeSalesAnalysis == null)
 			{
-				timeSalesAnalysis = new BarAnalysisElement((ChartHost)chartControl, timeSalesSettings.Dock);
-				((ChartElement)timeSalesAnalysis).Visible = false;
-				((AnalysisElementBase)timeSalesAnalysis).Title = Localization2.Translate("chart.timeAndSalesBarAnalysis.Name");
-				((AnalysisElementBase)timeSalesAnalysis).Priority = 20;
+				timeSalesAnalysis = new BarAnalysisElement(chartControl, timeSalesSettings.Dock);
+				timeSalesAnalysis.Visible = false;
+				timeSalesAnalysis.Title = Localization2.Translate("chart.timeAndSalesBarAnalysis.Name");
+				timeSalesAnalysis.Priority = 20;
 				timeSalesAnalysis.VolumeMaxWidth = 1000;
 				timeSalesAnalysis.VolumeMaxDefaultWidth = 10000;
 				chartControl.MainWindow2.Renderers.Add(timeSalesAnalysis);
-				((AnalysisElementBase)timeSalesAnalysis).SubscribeRangeChanged(RequestDataRangeFromTicks);
+				timeSalesAnalysis.SubscribeRangeChanged(RequestDataRangeFromTicks);
 			}
 
 			if (timeSalesIndicator == null)
 			{
 				timeSalesIndicator = new TimeSalesIndicator(timeSalesSettings.IndicatorSettings);
-				((ChartElement)timeSalesIndicator).Series = (BarSeries)chartControl.CurrentSeries;
+				timeSalesIndicator.Series = (BarSeries)chartControl.CurrentSeries;
 				// Inserts the indicator just before the element preceding the main series element,
 				// so it draws behind the main series. If the main series element is not in the
 				// list, IndexOf returns -1 and the index becomes -2, which makes Insert throw.
-				chartControl.MainWindow2.Renderers.Insert(chartControl.MainWindow2.Renderers.IndexOf((ChartElement)chartControl.eiy) - 1, timeSalesIndicator);
+				chartControl.MainWindow2.Renderers.Insert(chartControl.MainWindow2.Renderers.IndexOf(chartControl.eiy) - 1, timeSalesIndicator);
 				timeSalesIndicator.SubscribeTimeRangeChanged(RequestDataRange);
 			}
 		}
@@ -544,12 +544,12 @@ namespace App.Panels
 			if (btnAllPrice != null)
 			{
 				btnAllPrice.Checked = isAllPriceChecked;
-				((Control)btnAllPrice).Refresh();
+				btnAllPrice.Refresh();
 			}
 
 			if (btnTimeSales != null && isTimeSalesAvailable)
 			{
-				((Control)btnTimeSales).Refresh();
+				btnTimeSales.Refresh();
 			}
 
 			// Everything below this point depends on the toolbar layout, which is not ready yet;
@@ -568,7 +568,7 @@ namespace App.Panels
 				chartToolBar.PerformLayout();
 			}
 			pnlToolbar.Visible = ShowToolBar;
-			((Control)toolBarContainer).Height = ShowToolBar ? 25 + ((Control)toolBarContainer).Padding.Top + ((Control)toolBarContainer).Padding.Bottom : 0;
+			toolBarContainer.Height = ShowToolBar ? 25 + toolBarContainer.Padding.Top + toolBarContainer.Padding.Bottom : 0;
 		}
 
 		/// <summary>
@@ -584,10 +584,10 @@ namespace App.Panels
 			if (allPricePanel != null)
 			{
 				allPricePanel.Visible = allPriceSettings.IsVisible;
-				((Control)allPriceSplitter).Visible = allPriceSettings.IsVisible;
+				allPriceSplitter.Visible = allPriceSettings.IsVisible;
 				allPricePanel.Dock = allPriceSettings.Dock;
-				((Control)allPriceSplitter).Dock = allPriceSettings.Dock;
-				((ChartElement)allPriceMarkers).Visible = allPriceSettings.ShowMarkers;
+				allPriceSplitter.Dock = allPriceSettings.Dock;
+				allPriceMarkers.Visible = allPriceSettings.ShowMarkers;
 			}
 
 			if (allPriceAnalysis != null && allPricePanel != null)
@@ -595,20 +595,20 @@ namespace App.Panels
 				// The previous visibility is kept so the defaults are reset only when the analysis
 				// element becomes visible. Otherwise a user-set range would be overwritten on
 				// every refresh.
-				var isVisible = ((ChartElement)allPriceAnalysis).Visible;
-				((ChartElement)allPriceAnalysis).Visible = allPriceSettings.IsVisible && allPriceSettings.SeriesMode == SeriesDisplayMode.BarAnalysis;
-				if (((ChartHost)chartControl).HasCorrectData)
+				var isVisible = allPriceAnalysis.Visible;
+				allPriceAnalysis.Visible = allPriceSettings.IsVisible && allPriceSettings.SeriesMode == SeriesDisplayMode.BarAnalysis;
+				if (chartControl.HasCorrectData)
 				{
 					if (!allPriceSettings.IsVisible)
 					{
 						allPricePanel.StopLoading();
 					}
-					else if (((ChartElement)allPriceAnalysis).Visible)
+					else if (allPriceAnalysis.Visible)
 					{
-						if (((ChartElement)allPriceAnalysis).Visible != isVisible)
+						if (allPriceAnalysis.Visible != isVisible)
 						{
 							allPriceAnalysis.SetDefaultValues();
-							if (((AnalysisElementBase)allPriceAnalysis).Range.IsValid)
+							if (allPriceAnalysis.Range.IsValid)
 							{
 								allPricePanel.StartLoading();
 							}
@@ -631,23 +631,23 @@ namespace App.Panels
 			{
 				UpdateSeparatedSourceMode();
 				timeSalesPanel.Visible = timeSalesSettings.IsVisible;
-				((Control)timeSalesSplitter).Visible = timeSalesSettings.IsVisible;
+				timeSalesSplitter.Visible = timeSalesSettings.IsVisible;
 				timeSalesPanel.Dock = timeSalesSettings.Dock;
-				((Control)timeSalesSplitter).Dock = timeSalesSettings.Dock;
-				bool wasAnalysisVisible = ((ChartElement)timeSalesAnalysis).Visible;
-				bool wasIndicatorVisible = ((ChartElement)timeSalesIndicator).Visible;
-				((ChartElement)timeSalesIndicator).Visible = timeSalesSettings.IsVisible && timeSalesSettings.AnalysisMode == AnalysisDisplayMode.Indicator;
-				((ChartElement)timeSalesAnalysis).Visible = timeSalesSettings.IsVisible && timeSalesSettings.AnalysisMode == AnalysisDisplayMode.BarAnalysis;
-				if (((ChartElement)timeSalesAnalysis).Visible && wasAnalysisVisible != ((ChartElement)timeSalesAnalysis).Visible && ((ChartHost)chartControl).HasCorrectData)
+				timeSalesSplitter.Dock = timeSalesSettings.Dock;
+				bool wasAnalysisVisible = timeSalesAnalysis.Visible;
+				bool wasIndicatorVisible = timeSalesIndicator.Visible;
+				timeSalesIndicator.Visible = timeSalesSettings.IsVisible && timeSalesSettings.AnalysisMode == AnalysisDisplayMode.Indicator;
+				timeSalesAnalysis.Visible = timeSalesSettings.IsVisible && timeSalesSettings.AnalysisMode == AnalysisDisplayMode.BarAnalysis;
+				if (timeSalesAnalysis.Visible && wasAnalysisVisible != timeSalesAnalysis.Visible && chartControl.HasCorrectData)
 				{
 					timeSalesAnalysis.SetDefaultValues();
-					if (((AnalysisElementBase)timeSalesAnalysis).Range.IsValid)
+					if (timeSalesAnalysis.Range.IsValid)
 					{
 						// Data is requested only when the new default range is valid.
 						RequestDataRange(timeSalesAnalysis.GetRangeStart(), timeSalesAnalysis.GetRangeEnd());
 					}
 				}
-				if (((ChartElement)timeSalesIndicator).Visible && !wasIndicatorVisible && ((ChartHost)chartControl).HasCorrectData)
+				if (timeSalesIndicator.Visible && !wasIndicatorVisible && chartControl.HasCorrectData)
 				{
 					timeSalesIndicator.Reload();
 				}
@@ -661,7 +661,7 @@ namespace App.Panels
 		public void ResetObjectManagerToggle()
 		{
 			objectManagerButton.Checked = false;
-			((Control)objectManagerButton).Invalidate();
+			objectManagerButton.Invalidate();
 		}
 
 		private void OnToolBarCheckedChanged(object sender, bool visible)
@@ -669,7 +669,7 @@ namespace App.Panels
 			if (btnTimeSales != null)
 			{
 				btnTimeSales.Checked = visible;
-				((Control)btnTimeSales).Invalidate();
+				btnTimeSales.Invalidate();
 			}
 		}
 

@@ -44,7 +44,7 @@ namespace App.Panels
 
                 if (Core == null || global::Charting.UserSession.Current == null) return;
 
-                var inst = await ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(symbol);
+                var inst = await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(symbol);
                 if (inst != null)
                 {
                     // The chart model takes the instrument (as the panel's Instrument setter hands it over).
@@ -61,7 +61,7 @@ namespace App.Panels
             InstrumentInfo inst = null;
             if (_wastakenInstrumentId != null)
             {
-                inst = await ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(_wastakenInstrumentId);
+                inst = await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(_wastakenInstrumentId);
                 // Cleared after the lookup so a parked symbol is applied at most once.
                 _wastakenInstrumentId = null;
             }

@@ -473,9 +473,9 @@ namespace App.Panels
                     // Every window's price scale may hold a renderer bound to this item, so each
                     // one is repointed to the new indicator before the item itself switches;
                     // otherwise a renderer could keep drawing the disposed instance.
-                    for (int g = 0; g < ((WindowsContainer)chartControl.WindowsContainer).Windows.Count; g++)
+                    for (int g = 0; g < chartControl.WindowsContainer.Windows.Count; g++)
                     {
-                        ChartPriceScale i = ((WindowsContainer)chartControl.WindowsContainer).Windows[g].GetComponent<ChartPriceScale>();
+                        ChartPriceScale i = chartControl.WindowsContainer.Windows[g].GetComponent<ChartPriceScale>();
                         if (i != null)
                         {
                             IndicatorRenderer k = i.FindRenderer(b, false) as IndicatorRenderer;

@@ -161,7 +161,7 @@ namespace App.Panels
                 }
                 // Rows are grouped with PipSize, so a step change in the settings only takes
                 // effect after a reload.
-                Dictionary<double, PriceLevelInfo> allPrices = PriceLevelInfo.BuildProfile((HistoryData)cashItem, settings.GetFromTime(), settings.GetToTime(), PipSize);
+                Dictionary<double, PriceLevelInfo> allPrices = PriceLevelInfo.BuildProfile(cashItem, settings.GetFromTime(), settings.GetToTime(), PipSize);
                 FillTable(allPrices);
                 // Switched only after FillTable, so an empty result shows the no-data text rather
                 // than the loading text.
@@ -256,7 +256,7 @@ namespace App.Panels
                 Level2Book sp = cashItem.OrderBook;
                 if (((sp != null) ? sp.GetISecurityInfo() : null) != null)
                 {
-                    result = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItem.InstrumentDescription);
+                    result = UserSession.Current.GetInstrumentCache().FindInstrument(cashItem.InstrumentDescription);
                 }
             }
             return result;
@@ -377,7 +377,7 @@ namespace App.Panels
         private void CreateMenu()
         {
             addLineMenuItem = new ToolStripMenuItem(Localization2.Translate("panel.AllPrice.AddLine"));
-            addLineMenuItem.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("h_chart.tools.16x16_icon_horizontal_default.png", false);
+            addLineMenuItem.Image = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.tools.16x16_icon_horizontal_default.png", false);
             addLineMenuItem.Click += new EventHandler(this.AddLineMenuItem_Click);
             PopupMenu.Items.Add(addLineMenuItem);
             BuildPopupMenu(true);
@@ -475,7 +475,7 @@ namespace App.Panels
             base.ThemeChanged();
             if (addLineMenuItem != null)
             {
-                addLineMenuItem.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("h_chart.tools.16x16_icon_horizontal_default.png", false);
+                addLineMenuItem.Image = AppContext2.Instance.ThemeColors.GetBitmap("h_chart.tools.16x16_icon_horizontal_default.png", false);
             }
         }
 

@@ -59,12 +59,12 @@ namespace App.Panels
         private void CreateMenu()
         {
             toolStrip = new ChartActionToolStrip();
-            ((ToolStrip)toolStrip).Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
-            ((ToolStrip)toolStrip).ShowItemToolTips = false;
-            ((global::System.Windows.Forms.Control)toolStrip).VisibleChanged += OnToolStripVisibleChanged;
+            toolStrip.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
+            toolStrip.ShowItemToolTips = false;
+            toolStrip.VisibleChanged += OnToolStripVisibleChanged;
             foreach (KeyValuePair<ChartAction, ChartAction> actionPair in actionPairs)
             {
-                ((ToolStrip)toolStrip).Items.Add((ToolStripItem)CreateMenuItem(actionPair));
+                toolStrip.Items.Add((ToolStripItem)CreateMenuItem(actionPair));
             }
         }
 
@@ -89,13 +89,13 @@ namespace App.Panels
         {
             // Processor state events may arrive off the UI thread. The update is queued on the
             // strip's thread, and this call returns before it runs.
-            if (((global::System.Windows.Forms.Control)toolStrip).InvokeRequired)
+            if (toolStrip.InvokeRequired)
             {
-                ((global::System.Windows.Forms.Control)toolStrip).BeginInvoke(new Action(RefreshItems));
+                toolStrip.BeginInvoke(new Action(RefreshItems));
                 return;
             }
 
-            foreach (ChartActionMenuItem item in ((ToolStrip)toolStrip).Items)
+            foreach (ChartActionMenuItem item in toolStrip.Items)
             {
                 if (item == null)
                 {
@@ -105,43 +105,43 @@ namespace App.Panels
                 ChartAction advancedChartActionType = null;
                 ChartAction advancedChartActionType2 = null;
                 // Items whose Tag is not an action pair are left untouched.
-                if (((ToolStripItem)item).Tag != null && ((ToolStripItem)item).Tag is KeyValuePair<ChartAction, ChartAction>)
+                if (item.Tag != null && item.Tag is KeyValuePair<ChartAction, ChartAction>)
                 {
-                    advancedChartActionType = ((KeyValuePair<ChartAction, ChartAction>)((ToolStripItem)item).Tag).Key;
-                    advancedChartActionType2 = ((KeyValuePair<ChartAction, ChartAction>)((ToolStripItem)item).Tag).Value;
+                    advancedChartActionType = ((KeyValuePair<ChartAction, ChartAction>)item.Tag).Key;
+                    advancedChartActionType2 = ((KeyValuePair<ChartAction, ChartAction>)item.Tag).Value;
                 }
 
                 if (advancedChartActionType != null)
                 {
                     ChartActionState advancedChartActionState = chartProcessor.GetAdvancedChartActionState(advancedChartActionType);
-                    ((ToolStripItem)item).Enabled = advancedChartActionState.Enabled;
-                    ((ToolStripMenuItem)item).Checked = advancedChartActionState.IsChecked;
-                    ((ToolStripItem)item).Text = (string.IsNullOrEmpty(advancedChartActionState.Caption) ? Localization2.Translate(advancedChartActionState.MenuKey) : null);
-                    ((ToolStripItem)item).Visible = advancedChartActionState.IsVisible;
+                    item.Enabled = advancedChartActionState.Enabled;
+                    item.Checked = advancedChartActionState.IsChecked;
+                    item.Text = (string.IsNullOrEmpty(advancedChartActionState.Caption) ? Localization2.Translate(advancedChartActionState.MenuKey) : null);
+                    item.Visible = advancedChartActionState.IsVisible;
                     // Any non-string warning is treated as no warning.
                     string text = advancedChartActionState.Payload as string;
                     if (text != null)
                     {
-                        ((ToolStripItem)item).Text += "   ";
-                        ((ToolStripItem)item).ToolTipText = Localization2.Translate(text);
+                        item.Text += "   ";
+                        item.ToolTipText = Localization2.Translate(text);
                         item.ShowIcon = true;
                         // Only this warning gets warningIcon, and OnIconRectClick relies on that
                         // to offer a refresh. Every other warning shows normalIcon, which does
                         // nothing when clicked.
                         if (text == "chart.VolumeProfile.OutOfChartRange")
                         {
-                            ((ToolStripItem)item).Image = warningIcon;
+                            item.Image = warningIcon;
                         }
                         else
                         {
-                            ((ToolStripItem)item).Image = normalIcon;
+                            item.Image = normalIcon;
                         }
                     }
                     else
                     {
-                        ((ToolStripItem)item).ToolTipText = Localization2.Translate(advancedChartActionState.ButtonKey);
+                        item.ToolTipText = Localization2.Translate(advancedChartActionState.ButtonKey);
                         item.ShowIcon = false;
-                        ((ToolStripItem)item).Image = null;
+                        item.Image = null;
                     }
 
                     if (advancedChartActionType2 != null)
@@ -177,11 +177,11 @@ namespace App.Panels
             bool flag = actionPair.Key.ActionType == ChartActionType.VolumeProfile;
             ChartActionMenuItem tooltipToolStripMenuItem = new ChartActionMenuItem(Localization2.Translate(advancedChartActionState.MenuKey), hasSettings ? "components.buttons.04_toolbar_settings_button_default.png" : null, hasSettings ? "components.buttons.04_toolbar_settings_button_hover.png" : null, flag ? advancedChartActionState3.Caption : null, flag ? advancedChartActionState3.HintKey : null);
             tooltipToolStripMenuItem.UseCustomToolTip = true;
-            ((ToolStripItem)tooltipToolStripMenuItem).ToolTipText = Localization2.Translate(advancedChartActionState.ButtonKey);
-            ((ToolStripItem)tooltipToolStripMenuItem).Enabled = advancedChartActionState.Enabled;
-            ((ToolStripItem)tooltipToolStripMenuItem).Tag = actionPair;
-            ((ToolStripMenuItem)tooltipToolStripMenuItem).Checked = advancedChartActionState.IsChecked;
-            ((ToolStripItem)tooltipToolStripMenuItem).Click += OnItemClick;
+            tooltipToolStripMenuItem.ToolTipText = Localization2.Translate(advancedChartActionState.ButtonKey);
+            tooltipToolStripMenuItem.Enabled = advancedChartActionState.Enabled;
+            tooltipToolStripMenuItem.Tag = actionPair;
+            tooltipToolStripMenuItem.Checked = advancedChartActionState.IsChecked;
+            tooltipToolStripMenuItem.Click += OnItemClick;
             // An icon click is ignored unless the item is currently showing warningIcon.
             tooltipToolStripMenuItem.MouseClickOnIconRect(OnIconRectClick);
             if (hasSettings)
@@ -252,7 +252,7 @@ namespace App.Panels
                 return;
             }
 
-            object tag = ((ToolStripItem)tooltipToolStripMenuItem).Tag;
+            object tag = tooltipToolStripMenuItem.Tag;
             KeyValuePair<ChartAction, ChartAction> keyValuePair;
             if (tag is KeyValuePair<ChartAction, ChartAction>)
             {
@@ -265,7 +265,7 @@ namespace App.Panels
 
             // The comparison is by reference, so it holds only while the item carries the exact
             // bitmap loaded into warningIcon. Loading a new theme replaces that bitmap.
-            if (((ToolStripItem)tooltipToolStripMenuItem).Image == warningIcon)
+            if (tooltipToolStripMenuItem.Image == warningIcon)
             {
                 ChartActionType actionType = keyValuePair.Key.ActionType;
                 RefreshOutOfRangeTool(actionType);
@@ -370,9 +370,9 @@ namespace App.Panels
             // parameters are given.
             string text = (string)parameters[0];
             ChartActionMenuItem tooltipToolStripMenuItem = null;
-            foreach (ChartActionMenuItem item in ((ToolStrip)toolStrip).Items)
+            foreach (ChartActionMenuItem item in toolStrip.Items)
             {
-                if (!(((ToolStripItem)item).Text != text))
+                if (!(item.Text != text))
                 {
                     tooltipToolStripMenuItem = item;
                 }

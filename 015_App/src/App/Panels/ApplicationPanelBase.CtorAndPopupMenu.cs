@@ -596,7 +596,7 @@ namespace App.Panels
 
 		protected virtual void ShowExportScreen(object sender, EventArgs e)
 		{
-			App.MutualClosing.ExportHelper.ShowExportDialog(App.MutualClosing.ExportStructureType.csv, (IQuickTableHost)PositionStore, VisName, this, this, !Localizer.IsHidden("panel.menu.Print") && AllowPrintMenuPoint);
+			App.MutualClosing.ExportHelper.ShowExportDialog(App.MutualClosing.ExportStructureType.csv, PositionStore, VisName, this, this, !Localizer.IsHidden("panel.menu.Print") && AllowPrintMenuPoint);
 		}
 		
 

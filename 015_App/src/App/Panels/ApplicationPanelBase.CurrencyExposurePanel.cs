@@ -300,7 +300,7 @@ namespace App.Panels {
           string GroupIndex = GroupIter.Key;
           CurrencyExposure GroupInstance = GroupIter.Value;
           // The position is cast to Position, so any other IPosition implementation throws here.
-          if (GroupInstance.ContainsPosition(((Position)position).GetPositionId())) {
+          if (GroupInstance.ContainsPosition(position.GetPositionId())) {
             // A bucket whose removePosition returns true loses its grid row now, but its
             // dictionary key is only collected here and removed in the second locked pass.
             if (GroupInstance.removePosition(position)) {
@@ -331,22 +331,22 @@ namespace App.Panels {
 
     private void UpdateForeignExchangePosition(OrderTypes.Position2 position) {
       if (IsPositionRelevant(position)) {
-        string exp1 = ((Position)position).GetInstrument().Exp1;
-        string exp2 = ((Position)position).GetInstrument().Exp2;
-        string mappingExp1 = ((Position)position).GetInstrument().Exp1;
+        string exp1 = position.GetInstrument().Exp1;
+        string exp2 = position.GetInstrument().Exp2;
+        string mappingExp1 = position.GetInstrument().Exp1;
         string spliter = "$";
         // Each position feeds two buckets: Exp1 (only for forex symbols) and Exp2. The key is the
         // currency, a "$", and the billing currency code when not aggregating, so "EUR$" merges
         // all accounts while "EUR$840" keeps one row per billing currency.
         string bommitingKey = mappingExp1
                           + spliter
-                          + (aggregateByCurrency ? "" : ((Position)position).GetAccount().Currency); 
-        string mappingExp2 = ((Position)position).GetInstrument().Exp2;
+                          + (aggregateByCurrency ? "" : position.GetAccount().Currency); 
+        string mappingExp2 = position.GetInstrument().Exp2;
         string commmittingVal = mappingExp2
                                 + spliter
-                                + (aggregateByCurrency ? "" : ((Position)position).GetAccount().Currency);
+                                + (aggregateByCurrency ? "" : position.GetAccount().Currency);
         lock (lockObject) {
-        if (((Position)position).GetInstrument().isForexSymbol()) {
+        if (position.GetInstrument().isForexSymbol()) {
           // The lookup and the insert below both run while lockObject is held.
           if (exposureBuckets.TryGetValue(bommitingKey, out CurrencyExposure account)) {
             account.addPosition(position);
@@ -355,7 +355,7 @@ namespace App.Panels {
           else {
             CurrencyExposure item = new CurrencyExposure(exp1, 
                                              application?.GetSettings(),
-                                             ((Position)position).GetAccount().Currency,
+                                             position.GetAccount().Currency,
                                              aggregateByCurrency);
             item.addPosition(position);
             lock (lockObject) 
@@ -375,7 +375,7 @@ namespace App.Panels {
         else {
           CurrencyExposure fxItem = new CurrencyExposure(exp2,
                                              application?.GetSettings(),
-                                             ((Position)position).GetAccount().Currency,
+                                             position.GetAccount().Currency,
                                              aggregateByCurrency);
           fxItem.addPosition(position);
           lock (lockObject) {
@@ -389,12 +389,12 @@ namespace App.Panels {
   public bool IsPositionRelevant(OrderTypes.Position2 p) {
       // Instruments of type forex are excluded here, while isForexSymbol is tested separately in
       // UpdateForeignExchangePosition.
-      if (((Position)p).instrument.InstrType == InstrumentTypeEnum.FOREX) return false;
+      if (p.instrument.InstrType == InstrumentTypeEnum.FOREX) return false;
       if (p.isVirtual()) return false;
       // A null login list means no account filter, so every non-virtual position counts; an empty
       // list lets none through.
       if (selectedAccountLogins == null) return true;
-      return selectedAccountLogins.Contains(((Position)p).GetAccount().AccountLogin);
+      return selectedAccountLogins.Contains(p.GetAccount().AccountLogin);
     }
 
     public override void destroy() 

@@ -581,7 +581,7 @@ namespace App.Panels
                 var accounts2 = global::Charting.UserSession.Current.GetExcludedAccounts();
                 for (int i = 0; i < accounts.Count; i++)
                 {
-                    if (accounts2.ContainsValue((Account)accounts[i]))
+                    if (accounts2.ContainsValue(accounts[i]))
                     {
                         removedAccounts.Add(i);
                     }
@@ -677,7 +677,7 @@ namespace App.Panels
             // One menu is shared by all panels. The panel that opened it is stored in its Tag, and
             // LinkMenuItem_Click reads the target from that Tag.
             activeMenu = new ChartActionToolStrip();
-            activeMenu.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
+            activeMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             activeMenu.Opening += new CancelEventHandler(OnMenuDropDownChanged);
             activeMenu.Closed += new ToolStripDropDownClosedEventHandler(OnMenuDropDownChanged);
             ChartActionToolStrip linkingMenu = activeMenu;

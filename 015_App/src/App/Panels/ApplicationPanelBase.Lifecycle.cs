@@ -781,12 +781,12 @@ namespace App.Panels
                 // templates are skipped.
                 if (element != null && element.HasChildNodes)
                 {
-                    this.SetXmlSettings((XmlElement)element);
+                    this.SetXmlSettings(element);
                 }
                 var element2 = TemplateStore.Instance.getColumnsProperty(this.ToString(), false);
                 if (element2 != null && element2.HasChildNodes)
                 {
-                    this.SetXmlSettings((XmlElement)element2);
+                    this.SetXmlSettings(element2);
                 }
                 this.stateLoaded = true;
             }

@@ -34,7 +34,7 @@ namespace App.Panels
 			pendingCallback = new ChartActionToolStrip();
 			// The renderer is read once at build time, so later theme changes do not reach the
 			// shared menu.
-			pendingCallback.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
+			pendingCallback.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 			pendingCallback.Closed+=new ToolStripDropDownClosedEventHandler(OnMenuClosed);
 			// OnMenuDropDownChanged runs both on Opening and on Closed, so header buttons repaint
 			// when the menu opens and again when it closes.
@@ -161,7 +161,7 @@ namespace App.Panels
 					panel.CreateCopy();
 					break;
 				case PanelCommand.ShowToolBar:
-					((ToolStripMenuItem)item).Checked = panel.ShowToolBar = !panel.ShowToolBar;
+					item.Checked = panel.ShowToolBar = !panel.ShowToolBar;
 					break;
 			}
 		}
@@ -233,7 +233,7 @@ namespace App.Panels
                             // the four auto-hide dock states.
                             element.Available = !this.IsLinkingEnabled && PanelDockState != DockState.Document && isPinnable && !this.hideAutoHide;
 							if (PanelWindow != null) {
-                                ((ToolStripMenuItem)element).Checked = PanelWindow.DockState == DockState.DockTopAutoHide ||
+                                element.Checked = PanelWindow.DockState == DockState.DockTopAutoHide ||
                                                                       PanelWindow.DockState == DockState.DockRightAutoHide ||
                                                                       PanelWindow.DockState == DockState.DockLeftAutoHide ||
                                                                       PanelWindow.DockState == DockState.DockBottomAutoHide;
@@ -249,14 +249,14 @@ namespace App.Panels
 							break;
 						case PanelCommand.TopMost:
                             element.Available = this.IsLinkingEnabled && !this.hideAutoHide && IsHiddenByUser;
-							((ToolStripMenuItem)element).Checked = isFloating;
+							element.Checked = isFloating;
 							break;
 						case PanelCommand.CopyPanel:
 							element.Available = isAutoHeight;
 							break;
 						case PanelCommand.ShowToolBar:
 							element.Available = toolBarAvailable;
-							((ToolStripMenuItem)element).Checked = ShowToolBar;
+							element.Checked = ShowToolBar;
 							break;
 					}
 					if (element.Available)

@@ -201,7 +201,7 @@ namespace App.Panels
                 // id and route, and that result replaces the one picked above. The lookup may
                 // return null, which then ends the sale below.
                 if (long.TryParse(instument.TradableId, out long tradableId))
-                    instument = ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(tradableId, instument.RouteId);
+                    instument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByIds(tradableId, instument.RouteId);
             }
 
             if (instument == null)
@@ -378,14 +378,14 @@ namespace App.Panels
             // Exchange items from the previous popup are found by their "Exchange:" tag and
             // removed with their handlers, so repeated popups do not pile up duplicate items or
             // duplicate click handlers.
-            var exchangeItems = ((ToolStrip)PopupMenu).Items.OfType<ToolStripMenuItem>()
+            var exchangeItems = PopupMenu.Items.OfType<ToolStripMenuItem>()
                 .Where(i => i.Tag != null && i.Tag.ToString().StartsWith("Exchange:"))
                 .ToList();
 
             foreach (var item in exchangeItems)
             {
                 item.Click -= new EventHandler(_miChangeLot_Click);
-                ((ToolStrip)PopupMenu).Items.Remove(item);
+                PopupMenu.Items.Remove(item);
             }
 
             var canSell = CanSellAsset();
@@ -404,7 +404,7 @@ namespace App.Panels
                         Tag = "Exchange:" + exchange
                     };
                     exchangeItem.Click += new EventHandler(_miChangeLot_Click);
-                    ((ToolStrip)PopupMenu).Items.Insert(0, exchangeItem);
+                    PopupMenu.Items.Insert(0, exchangeItem);
                 }
             }
             else
@@ -417,7 +417,7 @@ namespace App.Panels
                     Tag = "Exchange:"
                 };
                 Core2.MenuHelper.ApplyValidation(sellItem, canSell, null);
-                ((ToolStrip)PopupMenu).Items.Insert(0, sellItem);
+                PopupMenu.Items.Insert(0, sellItem);
             }
         }
 
@@ -697,7 +697,7 @@ namespace App.Panels
         private void AddHotkeys()
         {
             BuildPopupMenu(true);
-            ((ToolStrip)PopupMenu).Items.Insert(0, new ToolStripSeparator());
+            PopupMenu.Items.Insert(0, new ToolStripSeparator());
             ProcessHotkeysMenu();
         }
 

@@ -110,7 +110,7 @@ namespace App.Panels
                     if (Row != null && Row.Cells[3, true].Button != null)
                     {
                         var proj = global::Charting.UserSession.Current.GetScriptManager().
-                            FindProject(((IScriptItem)script).GetProjectId(), ProjectType.Strategy);
+                            FindProject(script.GetProjectId(), ProjectType.Strategy);
                         if (proj != null && !proj.IsBuiltIn)
                         {
                             // Editing needs a state of 0, the script builder function and a row

@@ -1516,7 +1516,7 @@ namespace App.Panels
                         item.Order.RefreshState();
                         if (item.Order.GetInstrument() != null)
                         {
-                            var instruments = (InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache();
+                            var instruments = global::Charting.UserSession.Current.GetInstrumentCache();
                             item.Order.SetInstrument(instruments.FindInstrument(item.Order.GetInstrument()?.InstrumentDescription));
                         }
                     }
@@ -1662,7 +1662,7 @@ namespace App.Panels
         public override void SymbolLinking_In(InstrumentDescription newName, ApplicationPanelBase app = null)
         {
             base.SymbolLinking_In(newName, app);
-            _linkedInstrument = ((InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(newName);
+            _linkedInstrument = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(newName);
             if (_tradeList2 != null)
             {
                 var data = new object[_tradeList2.Rows.Count];
@@ -1684,7 +1684,7 @@ namespace App.Panels
 
                 for (var i = 0; i < items.Count; i++)
                 {
-                    var instrument = ((InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(newName);
+                    var instrument = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(newName);
                     if (instrument != null)
                     {
                         items[i].Order.SetInstrumentDescription(instrument.InstrumentDescription);
@@ -1857,7 +1857,7 @@ namespace App.Panels
         /// </summary>
         public virtual void addSymbol(InstrumentDescription symbol)
         {
-            var instrument = ((InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(symbol);
+            var instrument = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(symbol);
             if (instrument != null)
             {
                 var order = new BasketOrder2(instrument, Core);
@@ -2621,10 +2621,10 @@ namespace App.Panels
                 var takeProfitOffsetError = item.Row.Cells[33, true].TooltipText != null;
 
                 var account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
-                if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
-                    ((DataCacheBusinessObject) account).DataCache.Rules != null)
+                if (account != null && account.DataCache != null &&
+                    account.DataCache.Rules != null)
                 {
-                    var isAllowedStops = ((DataCacheBusinessObject) account).DataCache.Rules.IsAllowed("FUNCTION_SLTP", account);
+                    var isAllowedStops = account.DataCache.Rules.IsAllowed("FUNCTION_SLTP", account);
                     stopLossAllowed = Utils.IsStopLossAllowed(item.GetCurrentInstrument(), account) && isAllowedStops;
                     takeProfitAllowed = Utils.IsTakeProfitAllowed(item.GetCurrentInstrument(), account) && isAllowedStops;
                 }
@@ -2663,7 +2663,7 @@ namespace App.Panels
                 }
 
                 var solvedOrderType = false;
-                var instrument = ((InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(item.Order.GetInstrumentDescription());
+                var instrument = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(item.Order.GetInstrumentDescription());
                 if (instrument != null && ((CachedInstrument) instrument).DataCache != null)
                 {
                     var routeName = CachedInstrument.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
@@ -2676,10 +2676,10 @@ namespace App.Panels
 
                 bool trailingAllowed;
                 var account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(item.Order.GetAccountName());
-                if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
-                    ((DataCacheBusinessObject) account).DataCache.Rules != null)
+                if (account != null && account.DataCache != null &&
+                    account.DataCache.Rules != null)
                 {
-                    trailingAllowed = ((DataCacheBusinessObject) account).DataCache.Rules.IsAllowed("FUNCTION_TRAILING_STOP", account);
+                    trailingAllowed = account.DataCache.Rules.IsAllowed("FUNCTION_TRAILING_STOP", account);
                 }
                 else
                 {
@@ -2763,12 +2763,12 @@ namespace App.Panels
                         try
                         {
                             var account = global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(accountName);
-                            var instruments = (InstrumentCache) global::Charting.UserSession.Current.GetInstrumentCache();
+                            var instruments = global::Charting.UserSession.Current.GetInstrumentCache();
                             // The symbol is dropped when the new account's cache does not know it
                             // but does have subscribed symbols. The cast throws for an unknown
                             // account, and that is swallowed below.
-                            if (((DataCacheBusinessObject) account).DataCache != null && instruments.FindInstrument(basketItem.InstrumentInfo) == null &&
-                                ((DataCacheBusinessObject) account).DataCache.RouteCache.GetSubscribedSymbols().Length != 0)
+                            if (account.DataCache != null && instruments.FindInstrument(basketItem.InstrumentInfo) == null &&
+                                account.DataCache.RouteCache.GetSubscribedSymbols().Length != 0)
                             {
                                 order.SetInstrumentDescription(null);
                             }

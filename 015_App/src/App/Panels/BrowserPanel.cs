@@ -341,7 +341,7 @@ namespace App.Panels
                 webBrowser.CoreWebView2InitializationCompleted -= BrowserEvents.OnInitializationCompleted;
                 this.webBrowser.NavigationCompleted -= new System.EventHandler<Microsoft.Web.WebView2.Core.CoreWebView2NavigationCompletedEventArgs>(this.webBrowser_DocumentCompleted);
                 this.webBrowser.WebMessageReceived -= OnWebMessageReceived;
-                ((System.ComponentModel.Component)webBrowser).Dispose();
+                webBrowser.Dispose();
 
                 
             }

@@ -47,7 +47,7 @@ namespace App.Panels {
 					UpdateMenuItemTexts();
 				}
 				if (quitFullscreenLabel != null) {
-					TooltipTypes.ToolTipR.Instance().SetToolTip((Control)quitFullscreenLabel, global::Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
+					TooltipTypes.ToolTipR.Instance().SetToolTip(quitFullscreenLabel, global::Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
 				}
 			} catch (Exception c) {
 				Utils.LogException(c);

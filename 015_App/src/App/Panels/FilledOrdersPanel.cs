@@ -497,7 +497,7 @@ namespace App.Panels
                 // Reuses the live new-trade path, so loaded trades get the same account filter,
                 // duplicate check by TradeId and tooltip as trades pushed by the cache.
                 this.MultiDataCache_AddNewTradeEvent(
-                    ((DataCacheBusinessObject) filledOrders[i]).DataCache, filledOrders[i]);
+                    filledOrders[i].DataCache, filledOrders[i]);
                 this.PositionStore.IsUpdating =
                     false;
             }

@@ -710,7 +710,7 @@ namespace App.Panels
 						:
 						filterMessageIds.Contains(messageId)
 					)
-					|| messageId == (FulLogMessagesType)FulLogMessagesType.ClockSyncRequestTime
+					|| messageId == FulLogMessagesType.ClockSyncRequestTime
 					)
 				{
 					msg.MessageReceiveTimeString = Utils.GetCurrentTimeStr();

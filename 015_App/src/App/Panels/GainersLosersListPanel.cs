@@ -603,7 +603,7 @@ namespace App.Panels
 
                     // The lookup may return null; a null description is then both sent and stored
                     // as the last one.
-                    InstrumentDescription instrumentDescriptionByTradableId = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetBestMatchNonFixedInstrumentByTradableId(capitalMarketData.Tradable.InstrumentID, capitalMarketData.Tradable.Exchange)?.InstrumentDescription;
+                    InstrumentDescription instrumentDescriptionByTradableId = global::Charting.UserSession.Current.GetInstrumentCache().GetBestMatchNonFixedInstrumentByTradableId(capitalMarketData.Tradable.InstrumentID, capitalMarketData.Tradable.Exchange)?.InstrumentDescription;
 
                     if (this.lastInstrumentDescription == (InstrumentDescription)null || !this.lastInstrumentDescription.Equals(instrumentDescriptionByTradableId))
                     {

@@ -965,7 +965,7 @@ namespace App.Panels
             table.ShowMenuButton = true;
             table.ContextMenuOpening = new CancelEventHandler(CurrentColumns_beforeWriteXml);
             table.toolstrip = new ChartActionToolStrip();
-            table.toolstrip.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
+            table.toolstrip.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             table.toolstrip.Shown += new EventHandler(HighLow_Shown);
             table.SelectionChanged += new EventHandler(Table_EventRowClicked);
             table.ColumnVisibleChanged += new ColumnEventHandler(Table_ColumnVisibilityChanged);

@@ -210,7 +210,7 @@ namespace App.Panels
 		private static string AdditionalInfo(IInstrument instrument, string key)
 		{
 			if (instrument?.InstrumentAdditionalInfo != null && instrument.InstrumentAdditionalInfo.TryGetValue(key, out var item) && item != null)
-				return ((AdditionalInfoItem)item).Value?.ToString();
+				return item.Value?.ToString();
 			return null;
 		}
 	}

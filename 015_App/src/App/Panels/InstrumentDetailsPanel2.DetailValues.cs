@@ -495,7 +495,7 @@ namespace App.Panels
                     return commValue;
 
                 if (instrument.InstrumentAdditionalInfo != null && instrument.InstrumentAdditionalInfo.TryGetValue(key, out var additionalInfo))
-                    return ((AdditionalInfoItem)additionalInfo).Value.ToString();
+                    return additionalInfo.Value.ToString();
                 else if (key.Contains(KeyPriceChangeUp) || key.Contains(KeyPriceChangeDown))
                 {
                     // Price change keys carry serialized pretrade risk data within the key itself.

@@ -533,7 +533,7 @@ namespace App.Panels
                 // redundant reselect and relink loop.
                 if (instrument == null || !newName.Equals(instrument?.InstrumentDescription))
                 {
-                    instrument = await ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(newName);
+                    instrument = await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(newName);
                     // An edit in progress is reset before selecting the loaded instrument so typed
                     // text does not override it.
                     if (this.instrumentsLookup.IsEditing && this.FeatureToggles != null && global::Charting.UserSession.Current != null)

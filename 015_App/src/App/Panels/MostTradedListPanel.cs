@@ -164,7 +164,7 @@ namespace App.Panels
             {
                 // The instrument is looked up by tradable id and route id together, because the
                 // same tradable can appear on several routes.
-                return ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(book.Data.GetTradableId(), book.Data.GetRouteId());
+                return global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByIds(book.Data.GetTradableId(), book.Data.GetRouteId());
             }
             return null;
         }
@@ -263,12 +263,12 @@ namespace App.Panels
             // AccessControl.OpenPanel.
             this.OrderEntryMenu.Tag = "NAME_ADVANCED_ORDER_ENTRY_PANEL";
             this.OrderEntryMenu.Click += new EventHandler(PanelChangerMouseUp);
-            ((ToolStrip)PopupMenu).Items.Add(this.OrderEntryMenu);
+            PopupMenu.Items.Add(this.OrderEntryMenu);
             this.ChartMenu = new ToolStripMenuItem();
             this.ChartMenu.Tag = "CHARTPANEL";
             this.ChartMenu.Click += new EventHandler(PanelChangerMouseUp);
-            ((ToolStrip)PopupMenu).Items.Add(this.ChartMenu);
-            AddSymbolInfoMenu(((ToolStrip)PopupMenu).Items);
+            PopupMenu.Items.Add(this.ChartMenu);
+            AddSymbolInfoMenu(PopupMenu.Items);
         }
 
         private void RegisterChangeListenerAlgorithm()

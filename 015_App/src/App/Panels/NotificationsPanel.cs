@@ -152,7 +152,7 @@ namespace App.Panels
             base.ThemeChanged();
             Theme theme = AppContext2.Instance.ThemeColors;
             ThemeColors cs = theme.Colors;
-            if (noDataPicture != null) noDataPicture.Image = Utils.SetImageOpacity((Image)theme.GetBitmap("common_icons.notification.png"), 0.38F);
+            if (noDataPicture != null) noDataPicture.Image = Utils.SetImageOpacity(theme.GetBitmap("common_icons.notification.png"), 0.38F);
             BackColor = cs.AlertsManagerPanel_BackColor;
             SetBorderColor(cs.AppWindow_BackgroundColor);
             notificationList?.ThemeChanged();

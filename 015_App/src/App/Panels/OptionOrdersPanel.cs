@@ -183,11 +183,11 @@ namespace App.Panels
                     double price;
                     if (rowOrder.CurrentOrder.OrderType != 10073 && rowOrder.CurrentOrder.OrderType != 10034)
                     {
-                        price = Utils.GetCorrectOrderPrice(rowOrder.CurrentOrder.OrderType, ((TradeItem)rowOrder.CurrentOrder).GetCurrentPrice(), rowOrder.CurrentOrder.Price);
+                        price = Utils.GetCorrectOrderPrice(rowOrder.CurrentOrder.OrderType, rowOrder.CurrentOrder.GetCurrentPrice(), rowOrder.CurrentOrder.Price);
                     }
                     else
                     {
-                        price = Utils.GetCorrectSpecialOrderPrice(rowOrder.CurrentOrder.OrderType, ((TradeItem)rowOrder.CurrentOrder).GetCurrentPrice(), rowOrder.CurrentOrder.Price);
+                        price = Utils.GetCorrectSpecialOrderPrice(rowOrder.CurrentOrder.OrderType, rowOrder.CurrentOrder.GetCurrentPrice(), rowOrder.CurrentOrder.Price);
                     }
 
                     // The price is rounded to a whole number before it is multiplied into the
@@ -195,9 +195,9 @@ namespace App.Panels
                     total += OptionTraderPanel.SignedNotional(
                         Utils.Round(price, 0),
                         (double)PositionStore.Rows[i].Cells[5, true].Value,
-                        ((TradeItem)rowOrder.CurrentOrder).Operation);
+                        rowOrder.CurrentOrder.Operation);
 
-                    precCount = Math.Max(((TradeItem)rowOrder.CurrentOrder).UnderlyingInstrumentInfo.getPrecision(), precCount);
+                    precCount = Math.Max(rowOrder.CurrentOrder.UnderlyingInstrumentInfo.getPrecision(), precCount);
                 }
             }
 

@@ -111,7 +111,7 @@ namespace App.Panels
                 {
                     PositionRow trp = row.rowBase as PositionRow;
                     if (trp != null)
-                        if (((TradeItem)trp.Position).UnderlyingInstrumentId == ((TradeItem)paper.Position).UnderlyingInstrumentId)
+                        if (trp.Position.UnderlyingInstrumentId == paper.Position.UnderlyingInstrumentId)
                         {
                             trp.fireUpdate();
                         }
@@ -227,11 +227,11 @@ namespace App.Panels
                     continue;
 
                 total += OptionTraderPanel.SignedNotional(
-                    ((TradeItem)rowPosition.Position).GetCurrentPrice(),
+                    rowPosition.Position.GetCurrentPrice(),
                     (double)PositionStore.Rows[i].Cells[2, true].Value,
-                    ((TradeItem)rowPosition.Position).Operation);
+                    rowPosition.Position.Operation);
 
-                precCount = Math.Max(((TradeItem)rowPosition.Position).UnderlyingInstrumentInfo.getPrecision(), precCount);
+                precCount = Math.Max(rowPosition.Position.UnderlyingInstrumentInfo.getPrecision(), precCount);
             }
 
             totalValue = total;

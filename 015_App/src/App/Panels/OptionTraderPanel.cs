@@ -1038,7 +1038,7 @@ namespace App.Panels
 		public static ChartActionToolStrip CreateContextMenu()
 		{
 			ChartActionToolStrip globalContextMenu = new ChartActionToolStrip();
-			globalContextMenu.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
+			globalContextMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 			ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem( Localization2.Translate( "panel.neworder" ) );
 			toolStripMenuItem.Tag = "panel.neworder";
 			globalContextMenu.Items.Add( toolStripMenuItem );

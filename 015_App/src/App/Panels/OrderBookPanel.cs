@@ -229,7 +229,7 @@ namespace App.Panels
                 PositionStore.IsUpdating = true;
                 // Assumes every OrderHistory is a DataCacheBusinessObject; any other type throws
                 // here.
-                BaseDataCache_AddOrderHistoryEvent(((DataCacheBusinessObject)objList[i]).DataCache, objList[i]);
+                BaseDataCache_AddOrderHistoryEvent(objList[i].DataCache, objList[i]);
                 PositionStore.IsUpdating = false;
             }
 

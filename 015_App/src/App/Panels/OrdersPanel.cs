@@ -69,7 +69,7 @@ namespace App.Panels
             {
                 // Calls the base handler directly because this class overrides it with an empty
                 // body.
-                base.BaseDataCache_AddOrderEvent(((TradeItem)order).GetDataCache(), order);
+                base.BaseDataCache_AddOrderEvent(order.GetDataCache(), order);
             }
         }
 
@@ -85,8 +85,8 @@ namespace App.Panels
 
             // A null FDataCache makes the cast result null and throws here; only a null list from
             // GetOrders falls back to an empty one.
-            return ((AccountDataCache)((DataCacheBusinessObject)orderSource.BusinessObject).FDataCache?.OpenOrdersCache).GetOrders(
-                (IPerformAccount)orderSource, true) ?? new List<OrderTypes.ProtectiveOrder>();
+            return ((DataCacheBusinessObject)orderSource.BusinessObject).FDataCache?.OpenOrdersCache.GetOrders(
+                orderSource, true) ?? new List<OrderTypes.ProtectiveOrder>();
         }
 
         public override void preparePopup()

@@ -52,7 +52,7 @@ namespace App.Panels
             {
                 // Calls the base handler directly because this class overrides it with an empty
                 // body.
-                base.BaseDataCache_AddPositionEvent(((TradeItem)position).GetDataCache(), position);
+                base.BaseDataCache_AddPositionEvent(position.GetDataCache(), position);
             }
         }
         public PositionsPanel()
@@ -80,10 +80,10 @@ namespace App.Panels
             {
                 // The null-conditional only covers FDataCache; if it is null, cache is null and
                 // the next line throws.
-                AccountDataCache cache = (AccountDataCache)((DataCacheBusinessObject)positionSource.BusinessObject).FDataCache?.OpenOrdersCache;
+                AccountDataCache cache = ((DataCacheBusinessObject)positionSource.BusinessObject).FDataCache?.OpenOrdersCache;
 
-                List<OrderTypes.Position2> list = cache.GetOpenPositions((IPerformAccount)positionSource);
-                List<OrderTypes.Position2> collection = cache.GetClosedPositions((IPerformAccount)positionSource);
+                List<OrderTypes.Position2> list = cache.GetOpenPositions(positionSource);
+                List<OrderTypes.Position2> collection = cache.GetClosedPositions(positionSource);
                 list.AddRange(collection);
                 return list;
             }

@@ -250,7 +250,7 @@ namespace App.Panels
 			base.SymbolLinking_In(newName, app);
 			// Resolves the linked description through the session instrument cache. When no match
 			// is found, the current symbol is kept.
-			global::Trading.Orders.IInstrument gaib = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(newName);
+			global::Trading.Orders.IInstrument gaib = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(newName);
 			// Skips reselecting the same instrument, which would raise SymbolChanged and echo the
 			// link straight back out.
 			if (gaib != null && this.xfs.SelectedInstrument != gaib)
@@ -368,7 +368,7 @@ namespace App.Panels
 			this.xft.AddItems(list, true, account, true);
 			// The picker is enabled only when there is a real choice. With 0 or 1 accounts it
 			// stays disabled.
-			this.xft.ShowEnabled = (((ArrayList)this.xft.Items).Count > 1);
+			this.xft.ShowEnabled = (this.xft.Items.Count > 1);
 		}
 
 		private async Task UpdateSymbolLookupAsync()
@@ -384,7 +384,7 @@ namespace App.Panels
 			{
 				// This is a continuation: xfs, which was checked before the await, is used again
 				// after it.
-				gaib = await ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(this.xfv);
+				gaib = await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(this.xfv);
 				this.xfv = null;
 			}
 			this.xfs.ResetLookup(gaib, false);

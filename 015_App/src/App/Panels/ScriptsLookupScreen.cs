@@ -421,7 +421,7 @@ namespace App.Panels
                 // re-read on each iteration.
                 for (int i = 0; i < global::Charting.UserSession.Current.GetRunningScripts().Count; i++)
                 {
-                    if (((RunningScript)global::Charting.UserSession.Current.GetRunningScripts()[i]).GetName() == curScript.FileName)
+                    if (global::Charting.UserSession.Current.GetRunningScripts()[i].GetName() == curScript.FileName)
                     {
                         AdvancedMessageBox.ShowErrorDialog(global::Charting.Localization2.Translate("screen.lookup.scripts.CannotDeleteSelectedScript") + " " + curScriptName, global::Charting.ActiveTradeManager.GetProductName());
                         return;
@@ -1131,7 +1131,7 @@ namespace App.Panels
         {
             FunctionNode currentNode = node;
 
-            string[] filesList = ((ScriptManager)global::Charting.UserSession.Current.GetScriptManager()).GetProjectFiles(type);
+            string[] filesList = global::Charting.UserSession.Current.GetScriptManager().GetProjectFiles(type);
             // The raw file list is sorted first for a stable load order. The final display order
             // comes from Utils.SortScripts below.
             Array.Sort(filesList);

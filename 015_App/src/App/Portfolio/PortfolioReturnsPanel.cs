@@ -439,9 +439,9 @@ namespace App.Portfolio {
 
         private void ProcessStatisticsMessage(PortfolioStatisticsMessage message) {
             if (message != null
-                && ((IBrokerResponseCase)message).IsSuccess()
+                && message.IsSuccess()
                 && message.Payload != null) {
-                var account = global::Charting.UserSession.Current.GetAccounts().GetAccount(((IBrokerResponseCase)message).GetAccountId());
+                var account = global::Charting.UserSession.Current.GetAccounts().GetAccount(message.GetAccountId());
                 void addChartData(List<DailyReturn> portfolioReturns, List<AdditionalReturn> benchmarkReturns) {
                     foreach (var dailyResult in portfolioReturns) {
                         // A benchmark value is matched by calendar date only, ignoring time of
@@ -461,7 +461,7 @@ namespace App.Portfolio {
                     foreach (AssetReturn dailyResult in assetsStatisticsData) {
                         // Asset rows use SelectedAccount, while portfolio rows use the account
                         // resolved from the response's account id.
-                        PositionStore.GetOrCreateRow(new PortfolioReturnsItem(SelectedAccount, dailyResult.Date, dailyResult.Percent, ((AdditionalReturn)dailyResult).Percent, 43200));
+                        PositionStore.GetOrCreateRow(new PortfolioReturnsItem(SelectedAccount, dailyResult.Date, dailyResult.Percent, dailyResult.Percent, 43200));
                     }
 
                     portfolioReturnsChartPanel.SetDailyResults(assetsStatisticsData);

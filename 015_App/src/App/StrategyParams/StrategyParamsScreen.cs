@@ -129,7 +129,7 @@ namespace App.StrategyParams
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
             funcPanel.BackColor = Color.Transparent;
-            StratAmountButton.Image = (Image)Localizer.GetImage("resources.Settings.scripts.png");
+            StratAmountButton.Image = Localizer.GetImage("resources.Settings.scripts.png");
             instrumentsLookup.SetInstrumentTypeFilter(InstrumentSortType.All);
             instrumentsLookup.ResetLookup(null, false);
 
@@ -222,7 +222,7 @@ namespace App.StrategyParams
 
                 // The instrument is selected asynchronously, so it may show in the lookup after
                 // the constructor returns.
-                instrumentsLookup.SelectInstrumentInternalAsync(((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(((PropertyHelper)strat).InstrumentDescription), false);
+                instrumentsLookup.SelectInstrumentInternalAsync(UserSession.Current.GetInstrumentCache().FindInstrument(((PropertyHelper)strat).InstrumentDescription), false);
 
                 ArrayList props = GetProperties(strat);
                 SetProps(props);
@@ -377,10 +377,10 @@ namespace App.StrategyParams
                     return null;
                 // Mode, time frame and instrument are set right after creation, before the
                 // properties are read to fill the form.
-                ((Indicators.CustomColumnFactory)strategy).Mode = Indicators.CustomColumnFactory.ModeOff;
+                strategy.Mode = Indicators.CustomColumnFactory.ModeOff;
                 if (SelectedPeriod != null)
-                    ((PropertyHelper)strategy).TimeFrameInfo = ((PropertyHelper)strategy).TimeFrameInfo.CopyWith(SelectedPeriod.Period);
-                ((PropertyHelper)strategy).InstrumentDescription = UserSession.Current.GetInstrumentCache().GetByDescriptionOrDefault(SelectedInstrument).InstrumentDescription;
+                    strategy.TimeFrameInfo = strategy.TimeFrameInfo.CopyWith(SelectedPeriod.Period);
+                strategy.InstrumentDescription = UserSession.Current.GetInstrumentCache().GetByDescriptionOrDefault(SelectedInstrument).InstrumentDescription;
                 return strategy;
             }
             return null;

@@ -20,7 +20,7 @@ namespace App.Trading.Protective
             // The quantity comes from the risk calculation, not from the lots input, which is
             // hidden in UpdateControls.
             IsQuantityLocked = false;
-            ((Control)amountLabel).Visible = false;
+            amountLabel.Visible = false;
             IsAutoRefreshEnabled = false;
             IsOrderTypeEnabled = false;
             // The common params control shares the SL/TP control's calculator, so it must be
@@ -58,7 +58,7 @@ namespace App.Trading.Protective
 
         public override void UpdateControls()
         {
-            ((Control)lotsInput).Visible = false;
+            lotsInput.Visible = false;
             commonParamsControl?.UpdateLayout(Width, IsOrderEntryReadOnly);
             base.UpdateControls();
         }

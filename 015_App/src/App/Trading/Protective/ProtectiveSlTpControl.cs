@@ -57,9 +57,9 @@ namespace App.Trading.Protective
         public override void Localize()
         {
             base.Localize();
-            ((Control)calculationModeLabel).Text = global::Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.CalculationMode");
-            ((Control)quantityLabel).Text = global::Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.Quantity");
-            ((Control)maxRiskLabel).Text = global::Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.MaxRiskPerTrade");
+            calculationModeLabel.Text = global::Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.CalculationMode");
+            quantityLabel.Text = global::Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.Quantity");
+            maxRiskLabel.Text = global::Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.MaxRiskPerTrade");
             // The combo items hold localized text, so they are rebuilt on every language change;
             // the selected index is kept.
             UpdateCalculationModeItems();
@@ -226,12 +226,12 @@ namespace App.Trading.Protective
             }
             if (PanelMode == ProtectiveOrdersMode.SlTpOnly)
             {
-                ((Control)quantityInput).Visible = false;
-                ((Control)quantityLabel).Visible = false;
-                ((Control)maxRiskInput).Visible = false;
-                ((Control)maxRiskLabel).Visible = false;
-                ((Control)calculationModeComboBox).Visible = false;
-                ((Control)calculationModeLabel).Visible = false;
+                quantityInput.Visible = false;
+                quantityLabel.Visible = false;
+                maxRiskInput.Visible = false;
+                maxRiskLabel.Visible = false;
+                calculationModeComboBox.Visible = false;
+                calculationModeLabel.Visible = false;
                 // SlTpOnly mode hides all calculator fields and lays out the base SL/TP fields
                 // with SL, TP and trailing stop forced on.
                 base.UpdateControls(false, true, true, true, leftBorder, leftControlWidth, rightControlX, rightControlWidth, controlHeight, HSeparator);
@@ -240,61 +240,61 @@ namespace App.Trading.Protective
             {
                 slPriceInput.SetButtonVisible(false);
                 HideUnmappedRows();
-                ((Control)trailingStopPanel).Visible = false;
-                ((Control)trailingStopLabel).Visible = false;
-                ((Control)trailingStopButton).Visible = false;
-                ((Control)tpLabel).Visible = false;
-                ((Control)tpPriceInput).Visible = false;
+                trailingStopPanel.Visible = false;
+                trailingStopLabel.Visible = false;
+                trailingStopButton.Visible = false;
+                tpLabel.Visible = false;
+                tpPriceInput.Visible = false;
                 tpOffsetInput.Visible = false;
-                ((Control)tpOffsetLabel).Visible = false;
+                tpOffsetLabel.Visible = false;
                 slOffsetInput.Visible = false;
-                ((Control)slOffsetLabel).Visible = false;
-                ((Control)slLimitButton).Visible = false;
-                ((Control)slLimitOffsetInput).Visible = false;
-                ((Control)slLimitLabel).Visible = false;
-                ((Control)slLimitLabel).Visible = false;
+                slOffsetLabel.Visible = false;
+                slLimitButton.Visible = false;
+                slLimitOffsetInput.Visible = false;
+                slLimitLabel.Visible = false;
+                slLimitLabel.Visible = false;
                 slTypeSelector.Visible = true;
                 slPricePanel.Visible = true;
                 // Rows run top down from y = 0, each advancing by controlHeight + HSeparator; the
                 // final offset becomes the panel height.
                 int num4 = 0;
-                ((Control)slTypeLabel).Visible = true;
-                ((Control)slTypeLabel).Bounds = new Rectangle(leftBorder, num4, leftControlWidth, 21);
+                slTypeLabel.Visible = true;
+                slTypeLabel.Bounds = new Rectangle(leftBorder, num4, leftControlWidth, 21);
                 slTypeSelector.Bounds = new Rectangle(rightControlX, num4, rightControlWidth, 25);
                 num4 += controlHeight + HSeparator;
-                ((Control)calculationModeLabel).Bounds = new Rectangle(leftBorder, num4, leftControlWidth, 21);
-                ((Control)calculationModeComboBox).Bounds = new Rectangle(rightControlX, num4, rightControlWidth, 25);
+                calculationModeLabel.Bounds = new Rectangle(leftBorder, num4, leftControlWidth, 21);
+                calculationModeComboBox.Bounds = new Rectangle(rightControlX, num4, rightControlWidth, 25);
                 num4 += controlHeight + HSeparator;
                 // Only the active mode's input is shown: SL price in ByStopLossPrice mode, max
                 // risk in ByMaxRisk mode.
                 if (calculationMode == CalculationMode.ByStopLossPrice)
                 {
                     slPricePanel.Visible = true;
-                    ((Control)slPriceLabel).Visible = true;
-                    ((Control)slPriceLabel).Bounds = new Rectangle(leftBorder, num4, leftControlWidth, 21);
+                    slPriceLabel.Visible = true;
+                    slPriceLabel.Bounds = new Rectangle(leftBorder, num4, leftControlWidth, 21);
                     slPricePanel.Bounds = new Rectangle(rightControlX, num4, rightControlWidth, 25);
                     num4 += controlHeight + HSeparator;
                 }
                 else
                 {
                     slPricePanel.Visible = false;
-                    ((Control)slPriceLabel).Visible = false;
+                    slPriceLabel.Visible = false;
                 }
                 if (calculationMode == CalculationMode.ByMaxRisk)
                 {
-                    ((Control)maxRiskInput).Visible = true;
-                    ((Control)maxRiskLabel).Visible = true;
-                    ((Control)maxRiskLabel).Bounds = new Rectangle(leftBorder, num4, leftControlWidth, 21);
-                    ((Control)maxRiskInput).Bounds = new Rectangle(rightControlX, num4, rightControlWidth, 25);
+                    maxRiskInput.Visible = true;
+                    maxRiskLabel.Visible = true;
+                    maxRiskLabel.Bounds = new Rectangle(leftBorder, num4, leftControlWidth, 21);
+                    maxRiskInput.Bounds = new Rectangle(rightControlX, num4, rightControlWidth, 25);
                     num4 += controlHeight + HSeparator;
                 }
                 else
                 {
-                    ((Control)maxRiskInput).Visible = false;
-                    ((Control)maxRiskLabel).Visible = false;
+                    maxRiskInput.Visible = false;
+                    maxRiskLabel.Visible = false;
                 }
-                ((Control)quantityLabel).Bounds = new Rectangle(leftBorder, num4, leftControlWidth, 21);
-                ((Control)quantityInput).Bounds = new Rectangle(rightControlX, num4, rightControlWidth, 25);
+                quantityLabel.Bounds = new Rectangle(leftBorder, num4, leftControlWidth, 21);
+                quantityInput.Bounds = new Rectangle(rightControlX, num4, rightControlWidth, 25);
                 num4 += controlHeight + HSeparator;
                 Visible = true;
                 Height = num4;
@@ -530,68 +530,68 @@ namespace App.Trading.Protective
             maxRiskInput = new AdvancedControls.NumericControl();
             ((ISupportInitialize)maxRiskInput).BeginInit();
             SuspendLayout();
-            ((Control)calculationModeLabel).AutoSize = true;
+            calculationModeLabel.AutoSize = true;
             calculationModeLabel.CustomBackColor = Color.Empty;
             calculationModeLabel.CustomForeColor = Color.Empty;
             calculationModeLabel.CustomShadowColor = Color.Empty;
-            ((Control)calculationModeLabel).Location = new Point(30, 18);
-            ((Control)calculationModeLabel).Name = "_lblCalculationMode";
+            calculationModeLabel.Location = new Point(30, 18);
+            calculationModeLabel.Name = "_lblCalculationMode";
             calculationModeLabel.ShowToolTip = false;
-            ((Control)calculationModeLabel).Size = new Size(138, 18);
-            ((Control)calculationModeLabel).TabIndex = 0;
-            ((Control)calculationModeLabel).Text = "_lblCalculationMode";
-            ((Label)calculationModeLabel).TextAlign = ContentAlignment.MiddleLeft;
+            calculationModeLabel.Size = new Size(138, 18);
+            calculationModeLabel.TabIndex = 0;
+            calculationModeLabel.Text = "_lblCalculationMode";
+            calculationModeLabel.TextAlign = ContentAlignment.MiddleLeft;
             calculationModeLabel.TextAlignment = StringAlignment.Near;
             calculationModeLabel.TextLineAlignment = StringAlignment.Center;
             calculationModeComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
             calculationModeComboBox.DroppedDown = false;
-            ((Control)calculationModeComboBox).Location = new Point(33, 40);
+            calculationModeComboBox.Location = new Point(33, 40);
             calculationModeComboBox.MaxDisplayedItems = 10;
             calculationModeComboBox.MaxDropDownWidth = 400;
             calculationModeComboBox.MinDropDownWidth = 20;
-            ((Control)calculationModeComboBox).Name = "_cmbCalculationMode";
+            calculationModeComboBox.Name = "_cmbCalculationMode";
             calculationModeComboBox.SelectedIndex = -1;
             calculationModeComboBox.SelectedItem = null;
-            ((Control)calculationModeComboBox).Size = new Size(75, 25);
-            ((Control)calculationModeComboBox).TabIndex = 1;
+            calculationModeComboBox.Size = new Size(75, 25);
+            calculationModeComboBox.TabIndex = 1;
             calculationModeComboBox.ToolStripItemGroupIndex = -1;
             calculationModeComboBox.ToolStripItemText = "";
             calculationModeComboBox.TooltipDirection = AdvancedControls.TooltipPlacement.Bottom;
-            ((ButtonBase)calculationModeComboBox).UseVisualStyleBackColor = true;
+            calculationModeComboBox.UseVisualStyleBackColor = true;
             calculationModeComboBox.SelectedIndexChanged += OnCalculationModeChanged;
-            ((Control)quantityLabel).AutoSize = true;
+            quantityLabel.AutoSize = true;
             quantityLabel.CustomBackColor = Color.Empty;
             quantityLabel.CustomForeColor = Color.Empty;
             quantityLabel.CustomShadowColor = Color.Empty;
-            ((Control)quantityLabel).Location = new Point(33, 72);
-            ((Control)quantityLabel).Name = "_lblQuantity";
+            quantityLabel.Location = new Point(33, 72);
+            quantityLabel.Name = "_lblQuantity";
             quantityLabel.ShowToolTip = false;
-            ((Control)quantityLabel).Size = new Size(90, 18);
-            ((Control)quantityLabel).TabIndex = 2;
-            ((Control)quantityLabel).Text = "_lblQuantity";
-            ((Label)quantityLabel).TextAlign = ContentAlignment.MiddleLeft;
+            quantityLabel.Size = new Size(90, 18);
+            quantityLabel.TabIndex = 2;
+            quantityLabel.Text = "_lblQuantity";
+            quantityLabel.TextAlign = ContentAlignment.MiddleLeft;
             quantityLabel.TextAlignment = StringAlignment.Near;
             quantityLabel.TextLineAlignment = StringAlignment.Center;
-            ((Control)quantityInput).BackColor = Color.Transparent;
-            ((Control)quantityInput).Font = new Font("Trebuchet MS", 12f, FontStyle.Bold, GraphicsUnit.Pixel);
-            ((Control)quantityInput).Location = new Point(33, 94);
-            ((Control)quantityInput).Name = "_tbxQuantity";
+            quantityInput.BackColor = Color.Transparent;
+            quantityInput.Font = new Font("Trebuchet MS", 12f, FontStyle.Bold, GraphicsUnit.Pixel);
+            quantityInput.Location = new Point(33, 94);
+            quantityInput.Name = "_tbxQuantity";
             quantityInput.ReadOnly = true;
             quantityInput.UseCustomStyle = true;
-            ((Control)quantityInput).Size = new Size(150, 25);
-            ((Control)quantityInput).TabIndex = 3;
+            quantityInput.Size = new Size(150, 25);
+            quantityInput.TabIndex = 3;
             quantityInput.ClearText();
-            ((Control)maxRiskLabel).AutoSize = true;
+            maxRiskLabel.AutoSize = true;
             maxRiskLabel.CustomBackColor = Color.Empty;
             maxRiskLabel.CustomForeColor = Color.Empty;
             maxRiskLabel.CustomShadowColor = Color.Empty;
-            ((Control)maxRiskLabel).Location = new Point(36, 135);
-            ((Control)maxRiskLabel).Name = "_lblMaxRiskPerTrade";
+            maxRiskLabel.Location = new Point(36, 135);
+            maxRiskLabel.Name = "_lblMaxRiskPerTrade";
             maxRiskLabel.ShowToolTip = false;
-            ((Control)maxRiskLabel).Size = new Size(141, 18);
-            ((Control)maxRiskLabel).TabIndex = 4;
-            ((Control)maxRiskLabel).Text = "_lblMaxRiskPerTrade";
-            ((Label)maxRiskLabel).TextAlign = ContentAlignment.MiddleLeft;
+            maxRiskLabel.Size = new Size(141, 18);
+            maxRiskLabel.TabIndex = 4;
+            maxRiskLabel.Text = "_lblMaxRiskPerTrade";
+            maxRiskLabel.TextAlign = ContentAlignment.MiddleLeft;
             maxRiskLabel.TextAlignment = StringAlignment.Near;
             maxRiskLabel.TextLineAlignment = StringAlignment.Center;
             maxRiskInput.AllowEmptyValue = true;
@@ -605,17 +605,17 @@ namespace App.Trading.Protective
             maxRiskInput.EvenOddMode = EvenOddMode.None;
             maxRiskInput.SetIncrement(new decimal(new int[4] { 1, 0, 0, 0 }));
             maxRiskInput.KeyDownHandler = null;
-            ((Control)maxRiskInput).Location = new Point(36, 156);
+            maxRiskInput.Location = new Point(36, 156);
             maxRiskInput.LocationStyle = AdvancedButtonGroupLocation.Right;
             maxRiskInput.LostFocusAction = LostFocusAction.Apply;
             maxRiskInput.SetMaximum(decimal.MaxValue);
             maxRiskInput.SetMinimum(decimal.MinValue);
-            ((Control)maxRiskInput).Name = "_maxRiskPerTradeWrapper";
-            ((Control)maxRiskInput).Padding = new Padding(8, 0, 8, 0);
+            maxRiskInput.Name = "_maxRiskPerTradeWrapper";
+            maxRiskInput.Padding = new Padding(8, 0, 8, 0);
             maxRiskInput.ReadOnly = false;
             maxRiskInput.RoundToValue = new decimal(new int[4] { 1, 0, 0, 0 });
-            ((Control)maxRiskInput).Size = new Size(120, 25);
-            ((Control)maxRiskInput).TabIndex = 6;
+            maxRiskInput.Size = new Size(120, 25);
+            maxRiskInput.TabIndex = 6;
             maxRiskInput.UseCustomStyle = true;
             maxRiskInput.SetDefaultValue(0m);
             AdvancedControls.NumericControl numericInput = maxRiskInput;
