@@ -76,7 +76,7 @@ namespace Screens
             base.OnPaint(e);
 
             //Important Message
-            e.Graphics.DrawImageUnscaled((Image)AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false), 20, 38 + (_messageHeight - 32) / 2);
+            e.Graphics.DrawImageUnscaled(AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false), 20, 38 + (_messageHeight - 32) / 2);
             var yPos = 18;
             yPos += 20;
             Brush textBrush = AppContext2.Instance.ThemeColors.Brushes.LabelForeBrush;

@@ -51,7 +51,7 @@ namespace Screens
 			{
 				return false;
 			}
-			using (ChangePasswordDialog current2 = new ChangePasswordDialog(current.Properties, (VendorConnection)current.VendorConnectionObject))
+			using (ChangePasswordDialog current2 = new ChangePasswordDialog(current.Properties, current.VendorConnectionObject))
 			{
 				current2.TopMost = true;
 				if (current2.ShowDialog() != DialogResult.OK)

@@ -48,124 +48,124 @@ namespace Screens
 			base.SuspendLayout();
 			oldPasswordLabel.CustomBackColor = Color.Empty;
 			oldPasswordLabel.CustomForeColor = Color.Empty;
-			((Control)oldPasswordLabel).Location = new Point(12, 16);
-			((Control)oldPasswordLabel).Name = "OldPasswordLabel";
-			((Control)oldPasswordLabel).Size = new Size(150, 25);
-			((Control)oldPasswordLabel).TabIndex = 5;
-			((Control)oldPasswordLabel).Text = "OldPassword";
-			((Label)oldPasswordLabel).TextAlign = ContentAlignment.MiddleLeft;
+			oldPasswordLabel.Location = new Point(12, 16);
+			oldPasswordLabel.Name = "OldPasswordLabel";
+			oldPasswordLabel.Size = new Size(150, 25);
+			oldPasswordLabel.TabIndex = 5;
+			oldPasswordLabel.Text = "OldPassword";
+			oldPasswordLabel.TextAlign = ContentAlignment.MiddleLeft;
 			oldPasswordLabel.TextAlignment = StringAlignment.Near;
 			oldPasswordLabel.TextLineAlignment = StringAlignment.Center;
-			((AdvancedTextBox)oldPasswordTextBox).AutoCompleteSource = AutoCompleteSource.None;
-			((Control)oldPasswordTextBox).BackColor = Color.Transparent;
-			((Control)oldPasswordTextBox).Location = new Point(183, 16);
-			((AdvancedTextBox)oldPasswordTextBox).MaxLength = 32767;
-			((AdvancedTextBox)oldPasswordTextBox).Multiline = false;
-			((AdvancedTextBox)oldPasswordTextBox).Name = "OldPasswordTextBox";
-			((AdvancedTextBox)oldPasswordTextBox).PasswordChar = '●';
-			((AdvancedTextBox)oldPasswordTextBox).ReadOnly = false;
-			((AdvancedTextBox)oldPasswordTextBox).ScrollBars = ScrollBars.Vertical;
-			((AdvancedTextBox)oldPasswordTextBox).SelectionLength = 0;
-			((AdvancedTextBox)oldPasswordTextBox).SelectionStart = 0;
-			((Control)oldPasswordTextBox).Size = new Size(200, 25);
-			((Control)oldPasswordTextBox).TabIndex = 0;
-			((AdvancedTextBox)oldPasswordTextBox).WordWrap = true;
+			oldPasswordTextBox.AutoCompleteSource = AutoCompleteSource.None;
+			oldPasswordTextBox.BackColor = Color.Transparent;
+			oldPasswordTextBox.Location = new Point(183, 16);
+			oldPasswordTextBox.MaxLength = 32767;
+			oldPasswordTextBox.Multiline = false;
+			oldPasswordTextBox.Name = "OldPasswordTextBox";
+			oldPasswordTextBox.PasswordChar = '●';
+			oldPasswordTextBox.ReadOnly = false;
+			oldPasswordTextBox.ScrollBars = ScrollBars.Vertical;
+			oldPasswordTextBox.SelectionLength = 0;
+			oldPasswordTextBox.SelectionStart = 0;
+			oldPasswordTextBox.Size = new Size(200, 25);
+			oldPasswordTextBox.TabIndex = 0;
+			oldPasswordTextBox.WordWrap = true;
 			oldPasswordTextBox.ShowPasswordAllowed = PasswordSettings.IsShowPasswordEnabled();
 			newPasswordLabel.CustomBackColor = Color.Empty;
 			newPasswordLabel.CustomForeColor = Color.Empty;
-			((Control)newPasswordLabel).Location = new Point(12, 49);
-			((Control)newPasswordLabel).Name = "NewPasswordLabel";
-			((Control)newPasswordLabel).Size = new Size(150, 25);
-			((Control)newPasswordLabel).TabIndex = 6;
-			((Control)newPasswordLabel).Text = "NewPassword";
-			((Label)newPasswordLabel).TextAlign = ContentAlignment.MiddleLeft;
+			newPasswordLabel.Location = new Point(12, 49);
+			newPasswordLabel.Name = "NewPasswordLabel";
+			newPasswordLabel.Size = new Size(150, 25);
+			newPasswordLabel.TabIndex = 6;
+			newPasswordLabel.Text = "NewPassword";
+			newPasswordLabel.TextAlign = ContentAlignment.MiddleLeft;
 			newPasswordLabel.TextAlignment = StringAlignment.Near;
 			newPasswordLabel.TextLineAlignment = StringAlignment.Center;
 			confirmPasswordLabel.CustomBackColor = Color.Empty;
 			confirmPasswordLabel.CustomForeColor = Color.Empty;
-			((Control)confirmPasswordLabel).Location = new Point(12, 82);
-			((Control)confirmPasswordLabel).Name = "ComfirmPasswordLabel";
-			((Control)confirmPasswordLabel).Size = new Size(150, 25);
-			((Control)confirmPasswordLabel).TabIndex = 7;
-			((Control)confirmPasswordLabel).Text = "ConfirmPassword";
-			((Label)confirmPasswordLabel).TextAlign = ContentAlignment.MiddleLeft;
+			confirmPasswordLabel.Location = new Point(12, 82);
+			confirmPasswordLabel.Name = "ComfirmPasswordLabel";
+			confirmPasswordLabel.Size = new Size(150, 25);
+			confirmPasswordLabel.TabIndex = 7;
+			confirmPasswordLabel.Text = "ConfirmPassword";
+			confirmPasswordLabel.TextAlign = ContentAlignment.MiddleLeft;
 			confirmPasswordLabel.TextAlignment = StringAlignment.Near;
 			confirmPasswordLabel.TextLineAlignment = StringAlignment.Center;
-			((AdvancedTextBox)newPasswordTextBox).AutoCompleteSource = AutoCompleteSource.None;
-			((Control)newPasswordTextBox).BackColor = Color.Transparent;
-			((Control)newPasswordTextBox).Location = new Point(183, 49);
-			((AdvancedTextBox)newPasswordTextBox).MaxLength = 32767;
-			((AdvancedTextBox)newPasswordTextBox).Multiline = false;
-			((AdvancedTextBox)newPasswordTextBox).Name = "NewPasswordTextBox";
-			((AdvancedTextBox)newPasswordTextBox).PasswordChar = '●';
-			((AdvancedTextBox)newPasswordTextBox).ReadOnly = false;
-			((AdvancedTextBox)newPasswordTextBox).ScrollBars = ScrollBars.Vertical;
-			((AdvancedTextBox)newPasswordTextBox).SelectionLength = 0;
-			((AdvancedTextBox)newPasswordTextBox).SelectionStart = 0;
-			((Control)newPasswordTextBox).Size = new Size(200, 25);
-			((Control)newPasswordTextBox).TabIndex = 1;
-			((AdvancedTextBox)newPasswordTextBox).WordWrap = true;
+			newPasswordTextBox.AutoCompleteSource = AutoCompleteSource.None;
+			newPasswordTextBox.BackColor = Color.Transparent;
+			newPasswordTextBox.Location = new Point(183, 49);
+			newPasswordTextBox.MaxLength = 32767;
+			newPasswordTextBox.Multiline = false;
+			newPasswordTextBox.Name = "NewPasswordTextBox";
+			newPasswordTextBox.PasswordChar = '●';
+			newPasswordTextBox.ReadOnly = false;
+			newPasswordTextBox.ScrollBars = ScrollBars.Vertical;
+			newPasswordTextBox.SelectionLength = 0;
+			newPasswordTextBox.SelectionStart = 0;
+			newPasswordTextBox.Size = new Size(200, 25);
+			newPasswordTextBox.TabIndex = 1;
+			newPasswordTextBox.WordWrap = true;
 			newPasswordTextBox.ShowPasswordAllowed = PasswordSettings.IsShowPasswordEnabled();
-			((AdvancedTextBox)confirmPasswordTextBox).AutoCompleteSource = AutoCompleteSource.None;
-			((Control)confirmPasswordTextBox).BackColor = Color.Transparent;
-			((Control)confirmPasswordTextBox).Location = new Point(183, 82);
-			((AdvancedTextBox)confirmPasswordTextBox).MaxLength = 32767;
-			((AdvancedTextBox)confirmPasswordTextBox).Multiline = false;
-			((AdvancedTextBox)confirmPasswordTextBox).Name = "ConfirmPasswordTextBox";
-			((AdvancedTextBox)confirmPasswordTextBox).ReadOnly = false;
-			((AdvancedTextBox)confirmPasswordTextBox).ScrollBars = ScrollBars.Vertical;
-			((AdvancedTextBox)confirmPasswordTextBox).SelectionLength = 0;
-			((AdvancedTextBox)confirmPasswordTextBox).SelectionStart = 0;
-			((Control)confirmPasswordTextBox).Size = new Size(200, 25);
-			((Control)confirmPasswordTextBox).TabIndex = 2;
-			((AdvancedTextBox)confirmPasswordTextBox).WordWrap = true;
+			confirmPasswordTextBox.AutoCompleteSource = AutoCompleteSource.None;
+			confirmPasswordTextBox.BackColor = Color.Transparent;
+			confirmPasswordTextBox.Location = new Point(183, 82);
+			confirmPasswordTextBox.MaxLength = 32767;
+			confirmPasswordTextBox.Multiline = false;
+			confirmPasswordTextBox.Name = "ConfirmPasswordTextBox";
+			confirmPasswordTextBox.ReadOnly = false;
+			confirmPasswordTextBox.ScrollBars = ScrollBars.Vertical;
+			confirmPasswordTextBox.SelectionLength = 0;
+			confirmPasswordTextBox.SelectionStart = 0;
+			confirmPasswordTextBox.Size = new Size(200, 25);
+			confirmPasswordTextBox.TabIndex = 2;
+			confirmPasswordTextBox.WordWrap = true;
 			confirmPasswordTextBox.ShowPasswordAllowed = PasswordSettings.IsShowPasswordEnabled();
-			((Control)okButton).AccessibleRole = AccessibleRole.PushButton;
-			((Control)okButton).Anchor = AnchorStyles.Left | AnchorStyles.Bottom;
+			okButton.AccessibleRole = AccessibleRole.PushButton;
+			okButton.Anchor = AnchorStyles.Left | AnchorStyles.Bottom;
 			okButton.Checked = false;
-			((Control)okButton).Cursor = Cursors.Default;
+			okButton.Cursor = Cursors.Default;
 			okButton.DialogResult = DialogResult.None;
 			okButton.Image = null;
-			((Label)okButton).ImageAlign = ContentAlignment.MiddleLeft;
-			((Control)okButton).Location = new Point(14, 147);
+			okButton.ImageAlign = ContentAlignment.MiddleLeft;
+			okButton.Location = new Point(14, 147);
 			okButton.MinimumDropDownSize = new Size(0, 0);
-			((Control)okButton).Name = "OKButton";
-			((Control)okButton).Size = new Size(182, 25);
+			okButton.Name = "OKButton";
+			okButton.Size = new Size(182, 25);
 			okButton.StandartContextMenuBehaviour = true;
-			((Control)okButton).TabIndex = 3;
-			((LinkLabel)okButton).TabStop = true;
+			okButton.TabIndex = 3;
+			okButton.TabStop = true;
 			okButton.Style = AdvancedButtonStyle.Blue;
-			((Control)okButton).Text = "Change";
-			((Control)okButton).Click += new EventHandler(OkButton_Click);
-			((Control)cancelButton).AccessibleRole = AccessibleRole.PushButton;
-			((Control)cancelButton).Anchor = AnchorStyles.Left | AnchorStyles.Bottom;
+			okButton.Text = "Change";
+			okButton.Click += new EventHandler(OkButton_Click);
+			cancelButton.AccessibleRole = AccessibleRole.PushButton;
+			cancelButton.Anchor = AnchorStyles.Left | AnchorStyles.Bottom;
 			cancelButton.Checked = false;
-			((Control)cancelButton).Cursor = Cursors.Default;
+			cancelButton.Cursor = Cursors.Default;
 			cancelButton.DialogResult = DialogResult.Cancel;
 			cancelButton.Image = null;
-			((Label)cancelButton).ImageAlign = ContentAlignment.MiddleLeft;
-			((Control)cancelButton).Location = new Point(201, 147);
+			cancelButton.ImageAlign = ContentAlignment.MiddleLeft;
+			cancelButton.Location = new Point(201, 147);
 			cancelButton.MinimumDropDownSize = new Size(0, 0);
-			((Control)cancelButton).Name = "CancelButton2";
-			((Control)cancelButton).Size = new Size(182, 25);
+			cancelButton.Name = "CancelButton2";
+			cancelButton.Size = new Size(182, 25);
 			cancelButton.StandartContextMenuBehaviour = true;
-			((Control)cancelButton).TabIndex = 4;
-			((LinkLabel)cancelButton).TabStop = true;
+			cancelButton.TabIndex = 4;
+			cancelButton.TabStop = true;
 			cancelButton.Style = AdvancedButtonStyle.CancelButton;
-			((Control)cancelButton).Text = "Cancel";
-			((Control)cancelButton).Click += new EventHandler(CancelButton_Click);
-			base.AcceptButton = (IButtonControl)okButton;
+			cancelButton.Text = "Cancel";
+			cancelButton.Click += new EventHandler(CancelButton_Click);
+			base.AcceptButton = okButton;
 			this.AutoSize = false;
-			base.CancelButton = (IButtonControl)cancelButton;
+			base.CancelButton = cancelButton;
 			base.ClientSize = new Size(401, 194);
-			base.Controls.Add((Control)newPasswordTextBox);
-			base.Controls.Add((Control)oldPasswordTextBox);
-			base.Controls.Add((Control)oldPasswordLabel);
-			base.Controls.Add((Control)confirmPasswordLabel);
-			base.Controls.Add((Control)newPasswordLabel);
-			base.Controls.Add((Control)confirmPasswordTextBox);
-			base.Controls.Add((Control)okButton);
-			base.Controls.Add((Control)cancelButton);
+			base.Controls.Add(newPasswordTextBox);
+			base.Controls.Add(oldPasswordTextBox);
+			base.Controls.Add(oldPasswordLabel);
+			base.Controls.Add(confirmPasswordLabel);
+			base.Controls.Add(newPasswordLabel);
+			base.Controls.Add(confirmPasswordTextBox);
+			base.Controls.Add(okButton);
+			base.Controls.Add(cancelButton);
 			base.MaximizeBox = false;
 			base.MinimizeBox = false;
 			base.Name = "ChangePassScr";
@@ -179,17 +179,17 @@ namespace Screens
 		{
 			base.ThemeChanged();
 			this.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
-			AdvancedTextBox obj = (AdvancedTextBox)confirmPasswordTextBox;
+			AdvancedTextBox obj = confirmPasswordTextBox;
 			if (obj != null)
 			{
 				obj.ThemeChanged();
 			}
-			obj = (AdvancedTextBox)newPasswordTextBox;
+			obj = newPasswordTextBox;
 			if (obj != null)
 			{
 				obj.ThemeChanged();
 			}
-			obj = (AdvancedTextBox)oldPasswordTextBox;
+			obj = oldPasswordTextBox;
 			if (obj != null)
 			{
 				obj.ThemeChanged();
@@ -240,14 +240,14 @@ namespace Screens
 		public virtual void Localize()
 		{
 			this.Text = Charting.Localization2.Translate("screen.changepass.title");
-			((Control)oldPasswordLabel).Text = Charting.Localization2.Translate("screen.changepass.old");
-			((Control)newPasswordLabel).Text = Charting.Localization2.Translate("screen.changepass.new");
-			((Control)confirmPasswordLabel).Text = Charting.Localization2.Translate("screen.changepass.confirm");
-			((Control)okButton).Text = Charting.Localization2.Translate("screen.changepass.ok");
-			((Control)cancelButton).Text = Charting.Localization2.Translate("screen.changepass.cancel");
-			((AdvancedTextBox)oldPasswordTextBox).WatermarkText = Charting.Localization2.Translate("screen.changepass.watermark_old");
-			((AdvancedTextBox)newPasswordTextBox).WatermarkText = Charting.Localization2.Translate("screen.changepass.watermark_new");
-			((AdvancedTextBox)confirmPasswordTextBox).WatermarkText = Charting.Localization2.Translate("screen.changepass.watermark_confirm");
+			oldPasswordLabel.Text = Charting.Localization2.Translate("screen.changepass.old");
+			newPasswordLabel.Text = Charting.Localization2.Translate("screen.changepass.new");
+			confirmPasswordLabel.Text = Charting.Localization2.Translate("screen.changepass.confirm");
+			okButton.Text = Charting.Localization2.Translate("screen.changepass.ok");
+			cancelButton.Text = Charting.Localization2.Translate("screen.changepass.cancel");
+			oldPasswordTextBox.WatermarkText = Charting.Localization2.Translate("screen.changepass.watermark_old");
+			newPasswordTextBox.WatermarkText = Charting.Localization2.Translate("screen.changepass.watermark_new");
+			confirmPasswordTextBox.WatermarkText = Charting.Localization2.Translate("screen.changepass.watermark_confirm");
 		}
 
 		/// <summary>
@@ -260,7 +260,7 @@ namespace Screens
 		{
 			try
 			{
-				string text = ((Control)oldPasswordTextBox).Text;
+				string text = oldPasswordTextBox.Text;
 				System.Security.SecureString storedPassword = cache.GetAccountManager().GetPasswordSecure();
 				// A null stored password becomes null here, so the old-password check passes only
 				// when it equals the entered text.
@@ -268,32 +268,32 @@ namespace Screens
 				if (!string.Equals(text, text2))
 				{
 					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.wrong_old"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
-					((Control)oldPasswordTextBox).Text = "";
-					((Control)newPasswordTextBox).Text = "";
-					((Control)confirmPasswordTextBox).Text = "";
-					((Control)oldPasswordTextBox).Focus();
+					oldPasswordTextBox.Text = "";
+					newPasswordTextBox.Text = "";
+					confirmPasswordTextBox.Text = "";
+					oldPasswordTextBox.Focus();
 				}
-				else if (((Control)newPasswordTextBox).Text != ((Control)confirmPasswordTextBox).Text)
+				else if (newPasswordTextBox.Text != confirmPasswordTextBox.Text)
 				{
 					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.wrong_confirm"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
-					((Control)newPasswordTextBox).Text = "";
-					((Control)confirmPasswordTextBox).Text = "";
-					((Control)newPasswordTextBox).Focus();
+					newPasswordTextBox.Text = "";
+					confirmPasswordTextBox.Text = "";
+					newPasswordTextBox.Focus();
 				}
-				else if (string.IsNullOrEmpty(((Control)newPasswordTextBox).Text.Trim()))
+				else if (string.IsNullOrEmpty(newPasswordTextBox.Text.Trim()))
 				{
 					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.wrong_confirm0smb"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
-					((Control)oldPasswordTextBox).Text = "";
-					((Control)newPasswordTextBox).Text = "";
-					((Control)confirmPasswordTextBox).Text = "";
-					((Control)oldPasswordTextBox).Focus();
+					oldPasswordTextBox.Text = "";
+					newPasswordTextBox.Text = "";
+					confirmPasswordTextBox.Text = "";
+					oldPasswordTextBox.Focus();
 				}
-				else if (((Control)newPasswordTextBox).Text.Length > 255 || ((Control)oldPasswordTextBox).Text.Length > 255)
+				else if (newPasswordTextBox.Text.Length > 255 || oldPasswordTextBox.Text.Length > 255)
 				{
 					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.passwordIdIsTooLong"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
-					((Control)newPasswordTextBox).Text = "";
-					((Control)confirmPasswordTextBox).Text = "";
-					((Control)newPasswordTextBox).Focus();
+					newPasswordTextBox.Text = "";
+					confirmPasswordTextBox.Text = "";
+					newPasswordTextBox.Focus();
 				}
 				else
 				{
@@ -316,9 +316,9 @@ namespace Screens
 		private void SendChangeRequest(object obj)
 		{
 			string text = null;
-			if (cache != null && cache.VendorStream != null && ((VendorConnection)cache.VendorStream).Connected)
+			if (cache != null && cache.VendorStream != null && cache.VendorStream.Connected)
 			{
-				PasswordChangeRequest changePasswordRequest = BuildChangeRequest(cache, ((Control)oldPasswordTextBox).Text, ((Control)newPasswordTextBox).Text);
+				PasswordChangeRequest changePasswordRequest = BuildChangeRequest(cache, oldPasswordTextBox.Text, newPasswordTextBox.Text);
 				ChangeResult err = changePasswordRequest.GetErr();
 				text = changePasswordRequest.GetResult();
 				if (Localizer.HasKey(text))
@@ -342,7 +342,7 @@ namespace Screens
 						{
 							if (cache.VendorStream != null)
 							{
-								((VendorConnection)cache.VendorStream).SendMessageToVendor(changePasswordRequest);
+								cache.VendorStream.SendMessageToVendor(changePasswordRequest);
 							}
 							if (err == ChangeResult.CHPWD_OK)
 							{
@@ -402,10 +402,10 @@ namespace Screens
 			else if (!string.IsNullOrEmpty(text))
 			{
 				AdvancedMessageBox.ShowWithFocus(text, this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
-				((Control)oldPasswordTextBox).Text = "";
-				((Control)newPasswordTextBox).Text = "";
-				((Control)confirmPasswordTextBox).Text = "";
-				((Control)oldPasswordTextBox).Focus();
+				oldPasswordTextBox.Text = "";
+				newPasswordTextBox.Text = "";
+				confirmPasswordTextBox.Text = "";
+				oldPasswordTextBox.Focus();
 			}
 			okButton.Enabled = true;
 		}
@@ -429,7 +429,7 @@ namespace Screens
 				changePasswordRequest.SetResult("Connection lost.");
 				return changePasswordRequest;
 			}
-			((VendorConnection)session).SendMessageToVendor(changePasswordRequest);
+			session.SendMessageToVendor(changePasswordRequest);
 			string result = changePasswordRequest.GetResult();
 			if (!string.IsNullOrEmpty(result))
 			{
@@ -458,7 +458,7 @@ namespace Screens
 		/// </summary>
 		private void ApplyNewPassword(string message)
 		{
-			cache.GetAccountManager().SetPasswordFromPm(SecureStringHelper.ToSecureString(((Control)newPasswordTextBox).Text));
+			cache.GetAccountManager().SetPasswordFromPm(SecureStringHelper.ToSecureString(newPasswordTextBox.Text));
 			try
 			{
 				for (int i = 0; i < Charting.AppContext.Instance.GetVendorConnectionManager().Connections.Count; i++)
@@ -467,7 +467,7 @@ namespace Screens
 						&& com.TalnoNor.Trading.util.Utils.IsAutoReconnect)
 					{
 						Charting.AppContext.Instance.GetVendorConnectionManager().Connections[i]
-							.SetPasswordSecure(SecureStringHelper.ToSecureString(((Control)newPasswordTextBox).Text));
+							.SetPasswordSecure(SecureStringHelper.ToSecureString(newPasswordTextBox.Text));
 						break;
 					}
 				}
@@ -477,7 +477,7 @@ namespace Screens
 			}
 			base.DialogResult = DialogResult.OK;
 			base.Invoke(new Action(() => AdvancedMessageBox.ShowErrorDialog(message, Charting.Localization2.Translate("screen.changepass.title"))));
-			base.Invoke(new Action(() => ((Form)this).Close()));
+			base.Invoke(new Action(() => this.Close()));
 		}
 
 		/// <summary>

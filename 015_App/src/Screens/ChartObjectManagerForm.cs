@@ -215,7 +215,7 @@ namespace Screens {
 			this.UpdateColumnVisibility();
 		}
 		public void BuildContextMenu() {
-			this.contextMenu.Renderer = (System.Windows.Forms.ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
+			this.contextMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 			ToolStripMenuItem menuItem = new System.Windows.Forms.ToolStripMenuItem(Localization2.Translate("chart.menu.ObjectManager.RemoveSelected"));
 			menuItem.Tag = "chart.menu.ObjectManager.RemoveSelected";
 			menuItem.Visible = true;
@@ -350,10 +350,10 @@ namespace Screens {
 			ObjectManagerItem managerItem = item as ObjectManagerItem;
 			switch(activeTab){
 				case ObjectManagerType.Indicators:
-					((ChartElement)(IndicatorItem)managerItem.Data).Visible = !((ChartElement)(IndicatorItem)managerItem.Data).Visible;
+					((IndicatorItem)managerItem.Data).Visible = !((IndicatorItem)managerItem.Data).Visible;
 					break;
 				case ObjectManagerType.Overlays:
-					((ChartElement)((OverlayItem)managerItem.Data).Renderer).Visible = !((ChartElement)((OverlayItem)managerItem.Data).Renderer).Visible;
+					((OverlayItem)managerItem.Data).Renderer.Visible = !((OverlayItem)managerItem.Data).Renderer.Visible;
 					break;
 				default:
 					return;
@@ -582,7 +582,7 @@ namespace Screens {
 					// The chart panel is made the owner so that the window stays tied to its
 					// chart. OnKeyDown also depends on this, because it casts Owner to
 					// ApplicationPanelBase to pass hotkeys on.
-					form.Owner = (Form)AdvancedChartPanel;
+					form.Owner = AdvancedChartPanel;
 					openInstances[AdvancedChartPanel] = form;
 				}
 				mType = 
@@ -865,11 +865,11 @@ namespace Screens {
 					case 2:
 						switch(type) {
 							case ObjectManagerType.Indicators:
-								return ((ChartElement)(IndicatorItem)Data).Visible;
+								return ((IndicatorItem)Data).Visible;
 							case ObjectManagerType.DrawObjects:
 								return true;
 							case ObjectManagerType.Overlays:
-								return ((ChartElement)((OverlayItem)Data).Renderer).Visible;
+								return ((OverlayItem)Data).Renderer.Visible;
 							default:
 								return false;
 						}

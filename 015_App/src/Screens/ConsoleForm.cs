@@ -33,39 +33,39 @@ namespace Screens
 		public ConsoleForm()
 		{
 			this.InitializeComponent();
-			((NumericUpDown)this.errorSendingDelayNumeric).Value = (decimal)ConsoleForm.errorSendingDelay;
-			((NumericUpDown)this.errorSendingDelayNumeric).ValueChanged += new EventHandler(this.OnErrorSendingDelayChanged);
+			this.errorSendingDelayNumeric.Value = (decimal)ConsoleForm.errorSendingDelay;
+			this.errorSendingDelayNumeric.ValueChanged += new EventHandler(this.OnErrorSendingDelayChanged);
 			// Subscribes so the status panel repaints whenever a status changes. This is undone in
 			// Dispose.
 			TradeHistory.TradeAllowance.LogChanged += new EventHandler(this.OnStatusChanged); // (the trade checks' denial log: ReasonLog, LogChanged)
-			((Control)this.notAllowedPanel).Paint += new PaintEventHandler(this.OnNotAllowedPanelPaint);
-			((NumericUpDown)this.instrumentTimeoutNumeric).Value = (decimal)Utils.InstrumentTimeout;
-			((NumericUpDown)this.updateIntervalNumeric).Value = (decimal)RssManagement.UpdateChecker.CheckInterval;
-			((CheckBox)this.delayNonFixedSymbolCheckBox).Checked = Utils.DelayNonFixedSymbol;
-			((CheckBox)this.delayNonFixedSymbolCheckBox).CheckedChanged += new EventHandler(this.OnDelayNonFixedSymbolChanged);
-			((CheckBox)this.chartHistoryLogsCheckBox).Checked = Core2.ChartHostRegistry.HistoryLogsEnabled;
-			((CheckBox)this.allMessageLoggingCheckBox).Checked = Utils.AllMessageLogging;
-			((CheckBox)this.showAllLocalizationCheckBox).Checked = Localization.Localizer.IsShowingAllKeys();
-			((CheckBox)this.saveKeysCheckBox).Checked = false;
-			((Control)this.saveKeysComboBox).Enabled = false;
-			((CheckBox)this.layoutManagerCheckBox).Checked = Utils.LayoutManagerEnabled;
-			((ArrayList)this.saveKeysComboBox.Items).Clear();
+			this.notAllowedPanel.Paint += new PaintEventHandler(this.OnNotAllowedPanelPaint);
+			this.instrumentTimeoutNumeric.Value = (decimal)Utils.InstrumentTimeout;
+			this.updateIntervalNumeric.Value = (decimal)RssManagement.UpdateChecker.CheckInterval;
+			this.delayNonFixedSymbolCheckBox.Checked = Utils.DelayNonFixedSymbol;
+			this.delayNonFixedSymbolCheckBox.CheckedChanged += new EventHandler(this.OnDelayNonFixedSymbolChanged);
+			this.chartHistoryLogsCheckBox.Checked = Core2.ChartHostRegistry.HistoryLogsEnabled;
+			this.allMessageLoggingCheckBox.Checked = Utils.AllMessageLogging;
+			this.showAllLocalizationCheckBox.Checked = Localization.Localizer.IsShowingAllKeys();
+			this.saveKeysCheckBox.Checked = false;
+			this.saveKeysComboBox.Enabled = false;
+			this.layoutManagerCheckBox.Checked = Utils.LayoutManagerEnabled;
+			this.saveKeysComboBox.Items.Clear();
 			string[] array = Charting.Localization2.GetVisibleLocales();
 			for (int i = 0; i < array.Length; i++)
 			{
-				((ArrayList)this.saveKeysComboBox.Items).Add(new Utils.ComboItem(Charting.Localization2.Translate(Localization.Localizer.GetLanguageKey(array[i])), array[i]));
+				this.saveKeysComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(Localization.Localizer.GetLanguageKey(array[i])), array[i]));
 			}
 			// Assumes at least one language is returned. Selecting index 0 of an empty list
 			// throws.
 			this.saveKeysComboBox.SelectedIndex = 0;
-			((Control)this.saveIniButton).Text = "Save " + Charting.AppContext.Instance.GetIniFileName();
+			this.saveIniButton.Text = "Save " + Charting.AppContext.Instance.GetIniFileName();
 			// Values are pushed through SetNumericValue, presumably to respect the control's
 			// range: max bars is 100000 to 10000000, ping timeout at least 1000 ms, and ping
 			// period at least 100 ms.
-			AdvancedNumeric.SetNumericValue((NumericUpDown)this.maxBarsNumeric, Charting3.ChartHost.MaxBarsInRequest);
-			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingTimeoutNumeric, Connections.PingMonitor.PingInterval);
-			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingPeriodNumeric, Connections.PingMonitor.PingPeriod);
-			((CheckBox)this.displayAllSymbolsCheckBox).Checked = Positions.WatchlistSettings.DisplayAllSymbols;
+			AdvancedNumeric.SetNumericValue(this.maxBarsNumeric, Charting3.ChartHost.MaxBarsInRequest);
+			AdvancedNumeric.SetNumericValue(this.pingTimeoutNumeric, Connections.PingMonitor.PingInterval);
+			AdvancedNumeric.SetNumericValue(this.pingPeriodNumeric, Connections.PingMonitor.PingPeriod);
+			this.displayAllSymbolsCheckBox.Checked = Positions.WatchlistSettings.DisplayAllSymbols;
 			TooltipTypes.ToolTipR.Instance().SetToolTip(this.displayAllSymbolsCheckBox, "Need relogin", false, false);
 			this.ThemeChanged();
 		}
@@ -77,23 +77,23 @@ namespace Screens
 		}
 		private void OnDelayNonFixedSymbolChanged(object sender, EventArgs e)
 		{
-			Utils.DelayNonFixedSymbol = ((CheckBox)this.delayNonFixedSymbolCheckBox).Checked;
+			Utils.DelayNonFixedSymbol = this.delayNonFixedSymbolCheckBox.Checked;
 		}
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
 			base.BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
 			this.freeMemoryLabel.LinkColor = AppContext2.Instance.ThemeColors.Colors.LinkColor;
-			((Control)this.notAllowedPanel).BackColor = AppContext2.Instance.ThemeColors.Colors.Chart_BackgroundColor;
+			this.notAllowedPanel.BackColor = AppContext2.Instance.ThemeColors.Colors.Chart_BackgroundColor;
 			// Only direct child controls that are themeable are refreshed.
-			foreach (Resources.IThemeable current in ((IEnumerable)base.Controls).OfType<Resources.IThemeable>())
+			foreach (Resources.IThemeable current in base.Controls.OfType<Resources.IThemeable>())
 			{
 				current.ThemeChanged();
 			}
 		}
 		private void OnStatusChanged(object sender, EventArgs e)
 		{
-			((Control)this.notAllowedPanel).Invalidate();
+			this.notAllowedPanel.Invalidate();
 		}
 		private void OnNotAllowedPanelPaint(object sender, PaintEventArgs e)
 		{
@@ -147,7 +147,7 @@ namespace Screens
 			{
 				MainForm.Instance.ApplyLanguage(global::Charting.Localization2.CurrentLocale);
 			}
-			if (((CheckBox)this.saveKeysCheckBox).Checked && this.saveKeysComboBox.SelectedItem != null)
+			if (this.saveKeysCheckBox.Checked && this.saveKeysComboBox.SelectedItem != null)
 			{
 				SaveFileDialog saveFileDialog = new SaveFileDialog();
 				saveFileDialog.AddExtension = true;
@@ -173,7 +173,7 @@ namespace Screens
 			Charting3.ChartHost.MaxBarsInRequest = Convert.ToInt32(this.maxBarsNumeric.Value);
 			Connections.PingMonitor.PingInterval = Convert.ToInt32(this.pingTimeoutNumeric.Value);
 			Connections.PingMonitor.PingPeriod = Convert.ToInt32(this.pingPeriodNumeric.Value);
-			Positions.WatchlistSettings.DisplayAllSymbols = ((CheckBox)this.displayAllSymbolsCheckBox).Checked;
+			Positions.WatchlistSettings.DisplayAllSymbols = this.displayAllSymbolsCheckBox.Checked;
 			base.DialogResult = DialogResult.OK;
 			base.Close();
 		}
@@ -205,7 +205,7 @@ namespace Screens
 		}
 		private void OnSaveKeysCheckedChanged(object sender, EventArgs e)
 		{
-			((Control)this.saveKeysComboBox).Enabled = ((CheckBox)this.saveKeysCheckBox).Checked;
+			this.saveKeysComboBox.Enabled = this.saveKeysCheckBox.Checked;
 		}
 		private void OnFullLogsClick(object sender, EventArgs e)
 		{
@@ -236,14 +236,14 @@ namespace Screens
 			{
 				this.components.Dispose();
 			}
-			((Control)this.notAllowedPanel).Paint -= new PaintEventHandler(this.OnNotAllowedPanelPaint);
+			this.notAllowedPanel.Paint -= new PaintEventHandler(this.OnNotAllowedPanelPaint);
 			TradeHistory.TradeAllowance.LogChanged -= new EventHandler(this.OnStatusChanged);
 			base.Dispose(disposing);
 		}
 		private void OnClearStatusClick(object sender, EventArgs e)
 		{
 			TradeHistory.TradeAllowance.ReasonLog.Clear();
-			((Control)this.notAllowedPanel).Invalidate();
+			this.notAllowedPanel.Invalidate();
 		}
 		private void OnSaveIniClick(object sender, EventArgs e)
 		{

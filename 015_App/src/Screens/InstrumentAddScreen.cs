@@ -178,7 +178,7 @@ namespace Screens
 
             // The plain instruments of the cache: options and forwards (their flags unset) are left
             // out of the pool.
-            var instrumentCache = (App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache();
+            var instrumentCache = global::Charting.UserSession.Current.GetInstrumentCache();
             var instruments = instrumentCache.GetInstrumentsByType(SymbolOptions.SymbolOptions2.None);
             // Portfolio instruments join the search pool only when the session has the portfolio
             // function.

@@ -123,10 +123,10 @@ namespace Screens {
 			// Localized captions can change the centre control's width, so the caption controls
 			// are laid out again after the texts change.
 			ResizeCaptionControls();
-			((AdvancedControls.AdvancedPopupForm)Controls2.NotificationPopup.Current()).Localize();
+			Controls2.NotificationPopup.Current().Localize();
 			App.Trading.Ui.QuickSltpManagerForm.Instance.ApplyLocalizedText();
 			AccountLookupComboBox<com.TalnoNor.Trading.cache.Account>.AccountLookupForm.Instance.Localize();
-			((AdvancedControls.AdvancedPopupForm)AdvancedControls.MonthCalendarPopup.Instance).Localize();
+			AdvancedControls.MonthCalendarPopup.Instance.Localize();
 			com.TalnoNor.Trading.util.Utils.ResetCache();
 			TradeHistory.TradeAccessResult.LoadReasonMessages();
 			AccountLookup.ActionRegistry.ActionDispatcher.RelocalizeActions();
@@ -560,7 +560,7 @@ namespace Screens {
 			mainToolStrip.Move += HandleBarMoved;
 
 			toolbarContextMenu = new ChartActionToolStrip();
-			((ToolStrip)toolbarContextMenu).Renderer = App.Runtime.ThemedMenuRenderer.Instance;
+			toolbarContextMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 
 			mainToolStrip.ContextMenuStrip = toolbarContextMenu;
 
@@ -569,7 +569,7 @@ namespace Screens {
 			itCustomize.Text = Charting.Localization2.Translate("general.NewNetTrader.ToolStripMenuItem.it.Customize");
 			itCustomize.Click += CustomizeToolbar;
 
-			((ToolStrip)toolbarContextMenu).Items.Add(itCustomize);
+			toolbarContextMenu.Items.Add(itCustomize);
 			LoadToolbarActions();
 		}
 

@@ -312,7 +312,7 @@ namespace Screens
           App.Sounds.SoundManager.QueueSound("sound.modify");
         if (!reportMessage.IsTooltipRequired())
           return;
-        this.ShowTooltip((Resources.ITooltip) new ReportMessageTooltip(reportMessage));
+        this.ShowTooltip(new ReportMessageTooltip(reportMessage));
       }
     }
 
@@ -421,13 +421,13 @@ namespace Screens
     {
       Resources.OrderTooltip orderTooltip = new Resources.OrderTooltip(parameters.Title, parameters.Text, !parameters.IsHighlighted ? Resources.TooltipType.ToastrOrderSelected : Resources.TooltipType.ToastrOrderSelectedOrange);
       orderTooltip.Parameters = parameters;
-      this.ShowTooltip((Resources.ITooltip) orderTooltip);
+      this.ShowTooltip(orderTooltip);
     }
 
     private void ShowProductsError(string errorText)
     {
       SimpleTooltip tooltip = new SimpleTooltip("Products", errorText, Resources.TooltipType.ToastrErrors, (Action) null);
-      this.ShowTooltip((Resources.ITooltip) tooltip);
+      this.ShowTooltip(tooltip);
     }
 
     private void ShowDealMessage(ReportMessage message)
@@ -435,7 +435,7 @@ namespace Screens
       MainForm.DealMessageContext context = new MainForm.DealMessageContext();
       context.form = this;
       context.dealTicket = new ReportMessageTooltip(message);
-      this.ShowTooltip((Resources.ITooltip) context.dealTicket);
+      this.ShowTooltip(context.dealTicket);
       // Code 10 also opens the deal ticket. It is posted, so it runs after the notice has been
       // queued.
       if (message.Code != 10)
@@ -526,7 +526,7 @@ namespace Screens
               command.Visible = FeatureToggles.IsExternalComponentsEnabled();
               menuContext.group.Items.Add(command);
               key.Tag = (object) command;
-              GroupedMenuStrip.LocalizeItem((ToolStripItem) key);
+              GroupedMenuStrip.LocalizeItem(key);
               // The insertion index comes from the first command that reports a slot. Start or
               // BeforeTransfer inserts at that command, AfterTransfer inserts just past it, Default
               // stops the search and Other goes on. With no match, or an index past the end, the
@@ -554,9 +554,9 @@ namespace Screens
                 }
               }
               if (num == -1 || num >= toolStripMenuItem.DropDownItems.Count)
-                toolStripMenuItem.DropDownItems.Add((ToolStripItem) key);
+                toolStripMenuItem.DropDownItems.Add(key);
               else
-                toolStripMenuItem.DropDownItems.Insert(num, (ToolStripItem) key);
+                toolStripMenuItem.DropDownItems.Insert(num, key);
             }
           }
         }
@@ -600,7 +600,7 @@ namespace Screens
           if (pluginsGroup.Items.Count <= 0 || !pluginsGroup.Visible)
             break;
           pluginsGroup.Enabled = !flag;
-          toolStripMenuItem.DropDownItems.Add((ToolStripItem) GroupedMenuStrip.CreateGroupItem(pluginsGroup, new EventHandler(MainForm.Instance.menuStrip.OnItemClicked)));
+          toolStripMenuItem.DropDownItems.Add(GroupedMenuStrip.CreateGroupItem(pluginsGroup, new EventHandler(MainForm.Instance.menuStrip.OnItemClicked)));
           break;
         }
       }
@@ -636,7 +636,7 @@ namespace Screens
             command.Enabled = !keyValuePair.Value;
             command.Visible = FeatureToggles.IsExternalComponentsEnabled();
             key.Tag = (object) command;
-            GroupedMenuStrip.LocalizeItem((ToolStripItem) key);
+            GroupedMenuStrip.LocalizeItem(key);
             int num = -1;
             for (int index = 0; index < actionStrip.Items.Count; ++index)
             {
@@ -659,9 +659,9 @@ namespace Screens
               }
             }
             if (num == -1 || num >= actionStrip.Items.Count)
-              actionStrip.Items.Add((ToolStripItem) key);
+              actionStrip.Items.Add(key);
             else
-              actionStrip.Items.Insert(num, (ToolStripItem) key);
+              actionStrip.Items.Insert(num, key);
           }
         }
       }
@@ -711,7 +711,7 @@ namespace Screens
     private static List<AdvancedChartPanel2> GetChartItems()
     {
       List<AdvancedChartPanel2> chartPanels = new List<AdvancedChartPanel2>();
-      chartPanels.AddRange((IEnumerable<AdvancedChartPanel2>) TalnoNor.Workspaces.WorkspaceManager.Instance.GetPanels<AdvancedChartPanel2>());
+      chartPanels.AddRange(TalnoNor.Workspaces.WorkspaceManager.Instance.GetPanels<AdvancedChartPanel2>());
       chartPanels.AddRange(TalnoNor.Workspaces.WorkspaceManager.Instance.GetPanels<GridPanel>().SelectMany<GridPanel, ApplicationPanelBase>((Func<GridPanel, IEnumerable<ApplicationPanelBase>>) (g => g.ChildPanels)).OfType<AdvancedChartPanel2>());
       chartPanels.AddRange(TalnoNor.Workspaces.WorkspaceManager.Instance.GetPanels<PanelGroup>().SelectMany<PanelGroup, ApplicationPanelBase>((Func<PanelGroup, IEnumerable<ApplicationPanelBase>>) (a => a.ChildPanels)).OfType<AdvancedChartPanel2>());
       return chartPanels;

@@ -104,7 +104,7 @@ namespace Screens
             string currentID = "";
             if (order != null)
             {
-                currentID = isByGroup ? ((OrderTypes.PositionBase)order).GetGroupId().ToString() : ((OrderTypes.PositionBase)order).GetOrderID();
+                currentID = isByGroup ? order.GetGroupId().ToString() : order.GetOrderID();
             }
             // Only one modify screen per id is kept; a second request brings the existing one to
             // the front instead.
@@ -174,7 +174,7 @@ namespace Screens
             {
                 bool? slOrderEffectiveValue = GetSltpAllowed(true, position, slTpHolder);
                 bool? tpOrderEffectiveValue = GetSltpAllowed(false, position, slTpHolder);
-                return Utils.CreateModifyActionData(position, slTpHolder, ((OrderTypes.PositionBase)position).IsLong(), null, slOrderEffectiveValue, tpOrderEffectiveValue, null);
+                return Utils.CreateModifyActionData(position, slTpHolder, position.IsLong(), null, slOrderEffectiveValue, tpOrderEffectiveValue, null);
             }
             OrderTypes.ProtectiveOrder order = baseOrderPosition as OrderTypes.ProtectiveOrder;
             if (order != null)
@@ -211,7 +211,7 @@ namespace Screens
         /// </summary>
         public static bool? GetSltpAllowed(bool isSL, OrderTypes.Position2 position, OrderTriggerState slTpHolder)
         {
-            OrderTypes.PositionBase basePosition = (OrderTypes.PositionBase)position;
+            OrderTypes.PositionBase basePosition = position;
             if (!basePosition.GetAccount().AllowTradingOnPrepostMarket)
             {
                 return null;
@@ -313,7 +313,7 @@ namespace Screens
                 }
                 cancelOrderParams = OrderRequests.RequestFactory.CreateCancelParams(sltpOrder, (CloseCallback)null, (CancelRequest)null, ModifyFromScreen);
                 // The cancel is sent off the UI thread, and its result is not awaited.
-                Task.Run<CloseRequest>(() => ((OrderTypes.PositionBase)sltpOrder).DataCache.ConnectionManager.CancelOrder(cancelOrderParams));
+                Task.Run<CloseRequest>(() => sltpOrder.DataCache.ConnectionManager.CancelOrder(cancelOrderParams));
             }
         }
 

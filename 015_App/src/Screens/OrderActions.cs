@@ -68,7 +68,7 @@ namespace Screens
                 // The dialog's CancelRequest is handed over only for this instrument and account
                 // check. The flag is cleared first so an earlier press does not carry into the new
                 // request.
-                if (Utils.IsAccountOrInstrumentLocked(((__na7f8801c06be0fead0fb6cf4)tdt).Instrument, ((__na7f8801c06be0fead0fb6cf4)tdt).GetAccount()))
+                if (Utils.IsAccountOrInstrumentLocked(tdt.Instrument, tdt.GetAccount()))
                 {
                     tds.CancelConfirmed = false;
                     toCancelListener = tds;
@@ -76,7 +76,7 @@ namespace Screens
                 __n5a075586583024f5c5aaf831 cancelOrderParams = __n9c7c7a9fe14cf7d7fffea94d.CreateCancelParams(tdt, new CloseCallback(OnCloseResult), toCancelListener, tdu);
                 // Sent on the thread pool so the UI thread is not blocked; any callback from it
                 // may arrive on another thread.
-                Task.Run(() => ((__na7f8801c06be0fead0fb6cf4)tdt).DataCache.ConnectionManager.CancelOrder(cancelOrderParams));
+                Task.Run(() => tdt.DataCache.ConnectionManager.CancelOrder(cancelOrderParams));
                 base.DialogResult = DialogResult.OK;
             }
         }
@@ -200,27 +200,27 @@ namespace Screens
             {
                 int num;
                 decimal num2;
-                Utils.GetPrecisionAndIncrement(((__na7f8801c06be0fead0fb6cf4)order).Instrument, out num, out num2, true, ((__na7f8801c06be0fead0fb6cf4)order).GetPrice(), ((__na7f8801c06be0fead0fb6cf4)order).ExpiryMonth, ((__na7f8801c06be0fead0fb6cf4)order).ExpiryYear, ((__na7f8801c06be0fead0fb6cf4)order).ExpiryDay, ((__na7f8801c06be0fead0fb6cf4)order).GetStrikePrice(), ((__na7f8801c06be0fead0fb6cf4)order).putCall, null);
+                Utils.GetPrecisionAndIncrement(order.Instrument, out num, out num2, true, order.GetPrice(), order.ExpiryMonth, order.ExpiryYear, order.ExpiryDay, order.GetStrikePrice(), order.putCall, null);
                 // With no last quote, num3 stays 0, so the distance becomes the absolute value of
                 // the order's own price.
                 double num3 = 0.0;
-                if (((__na7f8801c06be0fead0fb6cf4)order).Instrument.LastQuote != null)
+                if (order.Instrument.LastQuote != null)
                 {
                     // Side 10000 measures against the ask spread, any other side against the bid.
-                    if (((__na7f8801c06be0fead0fb6cf4)order).GetSide() == 10000)
+                    if (order.GetSide() == 10000)
                     {
-                        num3 = ((__na7f8801c06be0fead0fb6cf4)order).Instrument.LastQuote.AskSpread(((__na7f8801c06be0fead0fb6cf4)order).GetAccount(), ((__na7f8801c06be0fead0fb6cf4)order).Instrument, true);
+                        num3 = order.Instrument.LastQuote.AskSpread(order.GetAccount(), order.Instrument, true);
                     }
                     else
                     {
-                        num3 = ((__na7f8801c06be0fead0fb6cf4)order).Instrument.LastQuote.BidSpread(((__na7f8801c06be0fead0fb6cf4)order).GetAccount(), ((__na7f8801c06be0fead0fb6cf4)order).Instrument, true);
+                        num3 = order.Instrument.LastQuote.BidSpread(order.GetAccount(), order.Instrument, true);
                     }
                 }
-                if (((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().isOptionSymbol())
+                if (order.GetInstrument().isOptionSymbol())
                 {
-                    Utils.GetMinimumTick(((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).GetPrice(), ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Month, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Year, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Day, (double)((__na7f8801c06be0fead0fb6cf4)order).GetStrikePrice(), ((__na7f8801c06be0fead0fb6cf4)order).putCall);
+                    Utils.GetMinimumTick(order.GetInstrument(), order.GetPrice(), order.GetInstrument().ExpDate.Month, order.GetInstrument().ExpDate.Year, order.GetInstrument().ExpDate.Day, (double)order.GetStrikePrice(), order.putCall);
                 }
-                decimal value = Utils.TicksFromAbsoluteOffset(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), (decimal)Math.Abs(num3 - ((__na7f8801c06be0fead0fb6cf4)order).GetPrice()), true);
+                decimal value = Utils.TicksFromAbsoluteOffset(order.Instrument, order.GetAccount(), order.GetSide(), (decimal)Math.Abs(num3 - order.GetPrice()), true);
                 // Rounded to the digit count from the call above, e.g. 0.00503 with num = 4 gives
                 // 0.0050.
                 value = Math.Round(value, num);
@@ -233,7 +233,7 @@ namespace Screens
             // Quantity is multiplied by 1 when the session flag is set, otherwise by the lot size,
             // e.g. 3 × 100 = 300. Type 10073 shows the same text as chars instead of a formatted
             // price.
-            return Utils.GetActionData(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.TimeInForce, chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.GetStopPrice(), true) : order.GetFormattedPrice(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).ProductCategory, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).GetChangeInitiator(), null, null, null, null, null, order.IfEffectiveValue());
+            return Utils.GetActionData(order.GetOrderType(), order.GetSide(), order.GetQuantity() * (Charting.AppContext.Instance.GetSettings().IsQuantityInLots ? 1 : order.GetInstrument().LotSize), order.TimeInForce, chars, (order.GetOrderType() != 10073) ? order.GetInstrument().formatPrice(order.GetStopPrice(), true) : order.GetFormattedPrice(), order.GetAccount().AccountLogin, order.GetInstrument(), order.ProductCategory, order.SlTpHolder, null, false, null, flag, null, order.GetChangeInitiator(), null, null, null, null, null, order.IfEffectiveValue());
         }
 
         // The default source is the chart's own trading (an order cancelled on the chart); the
@@ -247,7 +247,7 @@ namespace Screens
             }
             // No dialog is shown unless the stored checkbox value or the instrument check asks for
             // one; otherwise the cancel is sent straight away below.
-            if (Utils.ConfirmOrderCanceling || Utils.IsAccountOrInstrumentLocked(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount()))
+            if (Utils.ConfirmOrderCanceling || Utils.IsAccountOrInstrumentLocked(order.Instrument, order.GetAccount()))
             {
                 string warningMessage = "";
                 List<OrderTypes.ProtectiveOrder> list = order.GetLinkedOrders();
@@ -257,13 +257,13 @@ namespace Screens
                 }
                 // Auto-press only when the check passes and the stored value is off; the request
                 // is then already sent when the dialog appears.
-                bool autoPressButtonOk = Utils.IsAccountOrInstrumentLocked(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount()) && !Utils.ConfirmOrderCanceling;
+                bool autoPressButtonOk = Utils.IsAccountOrInstrumentLocked(order.Instrument, order.GetAccount()) && !Utils.ConfirmOrderCanceling;
                 ShowCancelConfirmation(order, Placed_from, autoPressButtonOk, owner, warningMessage);
                 return;
             }
             // With no dialog to receive the result, the static handler reports it.
             __n5a075586583024f5c5aaf831 cancelOrderParams = __n9c7c7a9fe14cf7d7fffea94d.CreateCancelParams(order, new CloseCallback(DispatchClosedPositionNotice), null, Placed_from);
-            Task.Run(() => ((__na7f8801c06be0fead0fb6cf4)order).DataCache.ConnectionManager.CancelOrder(cancelOrderParams));
+            Task.Run(() => order.DataCache.ConnectionManager.CancelOrder(cancelOrderParams));
         }
 
         public static DialogResult ShowCancelConfirmation(OrderTypes.ProtectiveOrder order, PlacedFrom Placed_from, bool autoPressButtonOk, IWin32Window owner = null, string warningMessage = "")

@@ -70,10 +70,10 @@ namespace Screens
                 tradePosition = position;
                 // The asset balance is looked up only when both the instrument and the account are
                 // known; otherwise it stays unset and the balance columns show zero.
-                if (((Position)position).GetInstrument() != null && ((Position)position).GetAccount() != null)
+                if (position.GetInstrument() != null && position.GetAccount() != null)
                 {
                     // Side 10000 (buy) is passed as the isBuy flag to GetAssetBalanceCorrect.
-                    assetBalance = ((Position)position).GetAccount().GetAssetBalanceCorrect(((Position)position).GetInstrument(), ((Position)position).GetSide() == 10000);
+                    assetBalance = position.GetAccount().GetAssetBalanceCorrect(position.GetInstrument(), position.GetSide() == 10000);
                 }
             }
         }
@@ -106,13 +106,13 @@ namespace Screens
                         // When quantity is shown in lots the raw amount is used, otherwise it is
                         // multiplied by the instrument lot size, e.g. amount 2 with lot size
                         // 100000 gives 200000.
-                        return (SessionSettings.IsQuantityInLots ? 1 : ((Position)tradePosition).GetInstrument().LotSize) * ((Position)tradePosition).GetAmount();
+                        return (SessionSettings.IsQuantityInLots ? 1 : tradePosition.GetInstrument().LotSize) * tradePosition.GetAmount();
                     case 2:
                         return closeQuantity;
                     case 3:
-                        return ((Position)tradePosition).GetAccount().AccountLogin;
+                        return tradePosition.GetAccount().AccountLogin;
                     case 4:
-                        if (assetBalance != null && ((Position)tradePosition).GetAccount() != null)
+                        if (assetBalance != null && tradePosition.GetAccount() != null)
                         {
                             if (useAccountCurrency)
                             {
@@ -124,16 +124,16 @@ namespace Screens
                         // so totals still add up.
                         return 0.0;
                     case 5:
-                        if (assetBalance != null && ((Position)tradePosition).GetAccount() != null)
+                        if (assetBalance != null && tradePosition.GetAccount() != null)
                         {
                             if (useAccountCurrency)
                             {
-                                return com.TalnoNor.Trading.util.Utils.GetAssetValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null);
+                                return com.TalnoNor.Trading.util.Utils.GetAssetValue(Instruments2.AssetField.CurrentBalance, tradePosition.GetAccount(), assetBalance, null);
                             }
                             // Without account currency the current balance is converted by
                             // multiplying with the cross price, matching column 4, which switches
                             // to BalanceCrossPrice.
-                            return com.TalnoNor.Trading.util.Utils.GetAssetValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null) * assetBalance.getCrossPrice();
+                            return com.TalnoNor.Trading.util.Utils.GetAssetValue(Instruments2.AssetField.CurrentBalance, tradePosition.GetAccount(), assetBalance, null) * assetBalance.getCrossPrice();
                         }
                         return 0.0;
                     default:
@@ -156,7 +156,7 @@ namespace Screens
             // getValue returns.
             if (column == 4)
             {
-                if (assetBalance != null && ((Position)tradePosition).GetAccount() != null)
+                if (assetBalance != null && tradePosition.GetAccount() != null)
                 {
                     return assetBalance.formatTruncatePrice(useAccountCurrency ? assetBalance.Balance : assetBalance.BalanceCrossPrice);
                 }
@@ -164,9 +164,9 @@ namespace Screens
             }
             if (column == 5)
             {
-                if (assetBalance != null && ((Position)tradePosition).GetAccount() != null)
+                if (assetBalance != null && tradePosition.GetAccount() != null)
                 {
-                    return useAccountCurrency ? com.TalnoNor.Trading.util.Utils.FormatAssetValue(Instruments2.AssetField.CurrentBalance, ((Position)tradePosition).GetAccount(), assetBalance, null) : assetBalance.formatTruncatePrice((double)value);
+                    return useAccountCurrency ? com.TalnoNor.Trading.util.Utils.FormatAssetValue(Instruments2.AssetField.CurrentBalance, tradePosition.GetAccount(), assetBalance, null) : assetBalance.formatTruncatePrice((double)value);
                 }
                 return "0.0";
             }

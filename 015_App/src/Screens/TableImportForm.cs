@@ -40,7 +40,7 @@ namespace Screens
 		{
 			importer = tableImporter;
 			InitializeComponent();
-			quickTable.BindTable((ITableItem)importer.CreateItem(null), null);
+			quickTable.BindTable(importer.CreateItem(null), null);
 			quickTable.tableColumns.ForEach(delegate (QuickTableColumn column)
 			{
 				column.Hidden = !importer.AllowedImportColumns.Contains(column.Index);
@@ -53,7 +53,7 @@ namespace Screens
 		public override void ThemeChanged()
 		{
 			base.ThemeChanged();
-			browseButton.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.16x16_icon_browse.png", false);
+			browseButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_velnonix.16x16_icon_browse.png", false);
 		}
 
 		public void Localize()

@@ -145,7 +145,7 @@ namespace Screens {
 
             // Warrants are left out. CFD instruments are filtered under the CFD type rather than
             // their own instrument type.
-            foreach (var instr in ((InstrumentCache)global::Charting.UserSession.Current.DCache.Instruments).getSortedInstruments(InstrumentSortType.ByName)) {
+            foreach (var instr in global::Charting.UserSession.Current.DCache.Instruments.getSortedInstruments(InstrumentSortType.ByName)) {
                 if (instr.InstrType != InstrumentTypeEnum.WARRANT) {
                     instruments.Add(instr);
                     availableInstrTypes.Add(instr.CFD ? InstrumentTypeEnum.CFD : instr.InstrType);

@@ -33,7 +33,7 @@ namespace Screens
             /// <summary>The session's hardware instruments (the cache's instruments of the HARDWARE type).</summary>
             public HardwareInstruments GetHardwareInstruments()
             {
-                return new HardwareInstruments((App.DataSource.InstrumentCache)session.DCache.Instruments);
+                return new HardwareInstruments(session.DCache.Instruments);
             }
         }
     }

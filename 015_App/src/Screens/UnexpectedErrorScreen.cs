@@ -36,7 +36,7 @@ namespace Screens
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            captionPictureBox.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
+            captionPictureBox.Image = AppContext2.Instance.ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
             BackColor = AppContext2.Instance.ThemeColors.Colors.Window_BackgroundColor;
         }
 

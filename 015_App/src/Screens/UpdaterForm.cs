@@ -33,7 +33,7 @@ namespace Screens
         /// </summary>
         public void OnProgressChanged(object sender, RssManagement.ProgressEventArgs progress)
         {
-            ((Controls2.ThemedProgressBar)progressBar).SetProgress(progress.Value);
+            progressBar.SetProgress(progress.Value);
         }
 
         public override void ThemeChanged()
@@ -71,7 +71,7 @@ namespace Screens
             progressBar = new ThemedProgressBar();
             titleLabel.Location = new Point(16, 20); titleLabel.Size = new Size(161, 21); titleLabel.Text = Charting.Localization2.Translate("screen.UpdaterScreenNew.Title");
             progressTitleLabel.Location = new Point(16, 71); progressTitleLabel.Size = new Size(270, 18); progressTitleLabel.Text = Charting.Localization2.Translate("screen.UpdaterScreenNew.ProgressBarTitle");
-            ((Controls2.ThemedProgressBar)progressBar).Maximum = 100;
+            progressBar.Maximum = 100;
             base.Controls.Add(titleLabel); base.Controls.Add(progressTitleLabel); base.Controls.Add(progressBar);
         }
     }

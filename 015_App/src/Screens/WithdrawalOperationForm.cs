@@ -691,7 +691,7 @@ namespace Screens
                 {
                     ReserveWithdrawOperation withdroperation = new ReserveWithdrawOperation();
                     withdroperation.OperationTypeId = 3;
-                    ((IBrokerResponseCase)withdroperation).AccountID = account.AccountId;
+                    withdroperation.AccountID = account.AccountId;
                     // Withdrawals are sent as a negative transfer. For example, 100 is sent as
                     // -100.
                     withdroperation.TransferAmount = decimal.Zero - _sum;
@@ -738,7 +738,7 @@ namespace Screens
 
                 if (global::Charting.UserSession.Current.DCache != null)
                 {
-                    global::Charting.UserSession.Current.DCache.SendReserveWithdrattRequest((IBrokerResponseCase)operation);
+                    global::Charting.UserSession.Current.DCache.SendReserveWithdrattRequest(operation);
                 }
 
                 OnOperationResponse(operation);
