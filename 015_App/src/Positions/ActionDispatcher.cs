@@ -25,10 +25,10 @@ namespace Positions
 			// A quick SL/TP sends its preset as the orders' one does: the screen applies it unseen.
 			if (args.SltpSelection != null && args.SltpSelection.IsQuickSlTp())
 			{
-				Screens.ModifyOrderScreen.OpenModifyScreen((OrderTypes.PositionBase)args.Position, args.Offset, args.SltpSelection.IsSlSelected(), args.SltpSelection.IsTpSelected(), args.ByGroup, true, args.FocusControl, args.PlacedFrom);
+				Screens.ModifyOrderScreen.OpenModifyScreen(args.Position, args.Offset, args.SltpSelection.IsSlSelected(), args.SltpSelection.IsTpSelected(), args.ByGroup, true, args.FocusControl, args.PlacedFrom);
 				return;
 			}
-			string id = ((OrderTypes.PositionBase)args.Position).GetOrderID();
+			string id = args.Position.GetOrderID();
 			if (Screens.ModifyOrderScreen.ActivateExisting(id))
 				return;
 			if (!Charting.AppContext.Instance.GetConnection().IsConnected)
@@ -36,7 +36,7 @@ namespace Positions
 				AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
 				return;
 			}
-			var screen = new Screens.ModifyOrderScreen((OrderTypes.PositionBase)args.Position, args.ByGroup);
+			var screen = new Screens.ModifyOrderScreen(args.Position, args.ByGroup);
 			IWin32Window owner = args.Owner != null ? args.Owner.FindForm() : null;
 			if (args.ShowDialog)
 				screen.ShowDialog(owner);

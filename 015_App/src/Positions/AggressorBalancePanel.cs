@@ -559,7 +559,7 @@ namespace Positions
             if (symbol != null && this.kew != null)
             {
                 // Linking ignores symbols that cannot be resolved in the instrument cache.
-                Trading.Orders.IInstrument instrument = ((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(symbol);
+                Trading.Orders.IInstrument instrument = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(symbol);
                 if (instrument == null)
                 {
                     return;
@@ -2051,7 +2051,7 @@ namespace Positions
             Trading.Orders.IInstrument instrument = null;
             if (this.kga != null)
             {
-                instrument = await ((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(this.kga);
+                instrument = await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(this.kga);
                 this.kga = null;
             }
             this.kew.ResetLookup(instrument, false);

@@ -76,7 +76,7 @@ namespace Positions {
 		protected override void OnDeactivate(System.EventArgs e) {
 			base.OnDeactivate(e);
 			// The popup stays open when focus moves away while the mouse is over a chart.
-			if (!((AdvancedControls.AdvancedPopupForm)AdvancedControls.MonthCalendarPopup.Instance).mouseOverChart())
+			if (!AdvancedControls.MonthCalendarPopup.Instance.mouseOverChart())
 				this.Visible = false;
 			if (popupInstance != null && popupInstance.toolbarButton != null)
 				popupInstance.toolbarButton.isPressed = false;

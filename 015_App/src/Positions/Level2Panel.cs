@@ -912,9 +912,9 @@ namespace Positions
                                     // The two nested tests together keep buy orders on the bid
                                     // side and sell orders on the ask side. An order with any
                                     // other side value appears on neither side.
-                                    if (!isBid || ((ITradeItem)item.Orders[i]).GetSide() == SideBuy)
+                                    if (!isBid || item.Orders[i].GetSide() == SideBuy)
                                     {
-                                        if (isBid || ((ITradeItem)item.Orders[i]).GetSide() == SideSell)
+                                        if (isBid || item.Orders[i].GetSide() == SideSell)
                                         {
                                             PriceLevelInfo order = new PriceLevelInfo();
                                             order.Orders = new List<OrderTypes.ProtectiveOrder>(new OrderTypes.ProtectiveOrder[] { item.Orders[i] });
@@ -936,13 +936,13 @@ namespace Positions
                             {
                                 for (int i = 0; i < item.StopOrders.Count; i++)
                                 {
-                                    if (!isBid || ((ITradeItem)item.StopOrders[i]).GetSide() == SideBuy)
+                                    if (!isBid || item.StopOrders[i].GetSide() == SideBuy)
                                     {
-                                        if (isBid || ((ITradeItem)item.StopOrders[i]).GetSide() == SideSell)
+                                        if (isBid || item.StopOrders[i].GetSide() == SideSell)
                                         {
                                             PriceLevelInfo order = new PriceLevelInfo();
                                             order.Orders = new List<OrderTypes.ProtectiveOrder>(new OrderTypes.ProtectiveOrder[] { item.StopOrders[i] });
-                                            order.Quantity = ((ITradeItem)item.StopOrders[i]).GetQuantity();
+                                            order.Quantity = item.StopOrders[i].GetQuantity();
                                             order.Price = item.Price;
                                             order.IsLimit = false;
 

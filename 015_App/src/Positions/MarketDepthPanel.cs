@@ -2274,7 +2274,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, Trading
                     // checked against the instrument parsed from the "symbol" property above.
                     if ((tmpcpt == DepthMode.BySourceConditionsWholeRow || tmpcpt == DepthMode.ByVolumeConditionsWholeRow || tmpcpt == DepthMode.BySourceAndVolumeConditions) 
                         && !IsSourceColoringAvailable(instrument ??
-                                                      ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).
+                                                      global::Charting.UserSession.Current.GetInstrumentCache().
                                                       FindInstrument(newInstrument)))
                     {
                         level2Panel.DisplayMode = DepthMode.ByPriceLevel;

@@ -147,7 +147,7 @@ namespace Positions
 
                 if (menuItemCloseAllBySymbol != null)
                 {
-                    var closeAllBySymbolResponce = TradeHistory.TradeAllowance.CheckInstrumentAccess(((TradeItem)point.Position).Instrument, null);
+                    var closeAllBySymbolResponce = TradeHistory.TradeAllowance.CheckInstrumentAccess(point.Position.Instrument, null);
                     // The account-wide close-all check runs only after the symbol check passes, so
                     // a disallowed symbol's reason is the one shown.
                     if (closeAllBySymbolResponce.IsAllowed)
@@ -184,12 +184,12 @@ namespace Positions
                     // zero-amount orders never enable the close options.
                     if (x != null && x.OptionExerciseStatus != OptionExerciseStatus.Cancelled)
                     {
-                        if (x.GetStopLossOrder() != null && ((TradeItem)x.GetStopLossOrder()).GetQuantity() > 0.0 && TradeHistory.TradeAllowance.CheckOrderModify(x.GetStopLossOrder()).IsAllowed)
+                        if (x.GetStopLossOrder() != null && x.GetStopLossOrder().GetQuantity() > 0.0 && TradeHistory.TradeAllowance.CheckOrderModify(x.GetStopLossOrder()).IsAllowed)
                         {
                             isAllowedSLOrders = true;
                         }
 
-                        if (x.GetTakeProfitOrder() != null && ((TradeItem)x.GetTakeProfitOrder()).GetQuantity() > 0.0 && TradeHistory.TradeAllowance.CheckOrderModify(x.GetTakeProfitOrder()).IsAllowed)
+                        if (x.GetTakeProfitOrder() != null && x.GetTakeProfitOrder().GetQuantity() > 0.0 && TradeHistory.TradeAllowance.CheckOrderModify(x.GetTakeProfitOrder()).IsAllowed)
                         {
                             isAllowedTPOrders = true;
                         }
@@ -254,12 +254,12 @@ namespace Positions
                     {
                         // In single-account mode the account suffix is empty. Otherwise, for
                         // example, it reads " in account 12345" after the symbol.
-                        var title = global::Charting.UserSession.Current.IsSingleAccount ? string.Empty : $" {Charting.Localization2.Translate("panel.positions.menu.InAccount")} {((TradeItem)point.Position).GetAccount()}";
+                        var title = global::Charting.UserSession.Current.IsSingleAccount ? string.Empty : $" {Charting.Localization2.Translate("panel.positions.menu.InAccount")} {point.Position.GetAccount()}";
                         MenuHelper.setEnableButton(reverseSelectedItem, TradeHistory.TradeAllowance.CanReversePositions(menuList.ToArray(), false));
 
                         if (selectedRows.Count == 1)
                         {
-                            reverseSelectedItem.Text = $"{Charting.Localization2.Translate("panel.positions.menu.reverse")} {((TradeItem)point.Position).GetSymbolName()}{title}";
+                            reverseSelectedItem.Text = $"{Charting.Localization2.Translate("panel.positions.menu.reverse")} {point.Position.GetSymbolName()}{title}";
                         }
                         else
                         {
@@ -272,7 +272,7 @@ namespace Positions
                         menuItemReverseAllBySymbol.Text = Charting.Localization2.Translate("panel.positions.menu.reverse.reverseAllBySymbol");
                         if (isAllowedSelectedReverse.IsAllowed)
                         {
-                            responseReason = TradeHistory.TradeAllowance.CheckInstrumentAccess(((TradeItem)point.Position).Instrument, null);
+                            responseReason = TradeHistory.TradeAllowance.CheckInstrumentAccess(point.Position.Instrument, null);
                             MenuHelper.setEnableButton(menuItemReverseAllBySymbol, responseReason, null);
                         }
                         else
@@ -318,11 +318,11 @@ namespace Positions
 
                     if (info.Position != null)
                     {
-                        if (((TradeItem)info.Position).HasGroupId())
+                        if (info.Position.HasGroupId())
                         {
-                            if (!listGroupBy.Contains(((TradeItem)info.Position).GetGroupId()))
+                            if (!listGroupBy.Contains(info.Position.GetGroupId()))
                             {
-                                listGroupBy.Add(((TradeItem)info.Position).GetGroupId());
+                                listGroupBy.Add(info.Position.GetGroupId());
                             }
                         }
                         else

@@ -237,7 +237,7 @@ namespace Positions
             // changes take effect without a rebuild.
             this.contextMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             this.contextMenu.Closing += new ToolStripDropDownClosingEventHandler(this.OnToolStripClosing);
-            ((ToolStripDropDown)this.contextMenu).Opening += this.OnToolStripOpening;
+            this.contextMenu.Opening += this.OnToolStripOpening;
             this.toolBarPanel.Size       = new System.Drawing.Size(20, 27);
             this.toolBarPanel.Dock       = System.Windows.Forms.DockStyle.Top;
             this.toolBarPanel.Visible    = true;
@@ -360,7 +360,7 @@ namespace Positions
             {
                 OrderTableModel porder = visibleOrders[i] as OrderTableModel;
                 if (porder != null && porder.CurrentOrder != null)
-                    visibleInTableOrders.Add((TradeOrder)porder.CurrentOrder);
+                    visibleInTableOrders.Add(porder.CurrentOrder);
             }
 			// A disabled menu has its items cleared, so stale quick SL/TP entries are never shown.
 			// With no order selected the SL/TP entries are left out and the remove entries are disabled.
@@ -434,7 +434,7 @@ namespace Positions
                         // A child order takes its stop-loss/take-profit from its parent's holder.
                         // Otherwise the order's own holder is used.
                         var sltpholder = portfItem.CurrentOrder.HasParent() ?
-                            portfItem.CurrentOrder.GetParent().SlTpHolder : ((TradeOrder)portfItem.CurrentOrder).SlTpHolder;
+                            portfItem.CurrentOrder.GetParent().SlTpHolder : portfItem.CurrentOrder.SlTpHolder;
                         // This is true only when stop-loss is permitted and either an SL column
                         // (41 or 43) was edited or no stop-loss exists yet. The same rule applies
                         // to take-profit on the next line.
@@ -532,54 +532,54 @@ namespace Positions
                             case 0:
                                 // Every branch casts to TradeOrder. An order of any other type
                                 // throws, and the whole request is dropped by the catch below.
-                                IDs.Add(((TradeOrder)order).GetId());
+                                IDs.Add(order.GetId());
                                 break;
                             case 1:
                                 // Both an instrument and an account are required. If either is
                                 // null, no order matches in this mode.
                                 IInstrument _instr = CachedInstrument.Normalize(instrument);
-                                if (instrument != null && ((TradeOrder)order).GetInstrument() == _instr &&
-                                    account != null && ((TradeOrder)order).GetAccount() == account)
+                                if (instrument != null && order.GetInstrument() == _instr &&
+                                    account != null && order.GetAccount() == account)
                                 {
-                                    IDs.Add(((TradeOrder)order).GetId());
+                                    IDs.Add(order.GetId());
                                 }
                                 break;
                             case 2:
                                 // Modes 2 and 3 select by side, mode 4 by order type,
                                 // mode 5 by trailing types, and modes 6 and 7 by time in force.
-                                if (((TradeOrder)order).GetSide() == 10000)
+                                if (order.GetSide() == 10000)
                                 {
-                                    IDs.Add(((TradeOrder)order).GetId());
+                                    IDs.Add(order.GetId());
                                 }
                                 break;
                             case 3:
-                                if (((TradeOrder)order).GetSide() == 10001)
+                                if (order.GetSide() == 10001)
                                 {
-                                    IDs.Add(((TradeOrder)order).GetId());
+                                    IDs.Add(order.GetId());
                                 }
                                 break;
                             case 4:
                                 if (order.GetOrderType() == 10073)
                                 {
-                                    IDs.Add(((TradeOrder)order).GetId());
+                                    IDs.Add(order.GetId());
                                 }
                                 break;
                             case 5:
                                 if (OrderTypes.OrderStatusMapper.IsTrailingType(order.GetOrderType()))
                                 {
-                                    IDs.Add(((TradeOrder)order).GetId());
+                                    IDs.Add(order.GetId());
                                 }
                                 break;
                             case 6:
                                 if (order.GetTimeInForce() == 10011)
                                 {
-                                    IDs.Add(((TradeOrder)order).GetId());
+                                    IDs.Add(order.GetId());
                                 }
                                 break;
                             case 7:
                                 if (order.GetTimeInForce() == 10008)
                                 {
-                                    IDs.Add(((TradeOrder)order).GetId());
+                                    IDs.Add(order.GetId());
                                 }
                                 break;
                         }

@@ -56,7 +56,7 @@ namespace Positions
                     return TradeHistory.TradeAccessResult.Create("Selected no SLTP order");
                 }
 
-                OrderTriggerState sltpHolder = ((TradeOrder)order).SlTpHolder;
+                OrderTriggerState sltpHolder = order.SlTpHolder;
                 // An order that has an offset but no price on either leg is refused.
                 if ((!sltpHolder.IsStopPriceUnset && sltpHolder.StopTriggerType != OrderSide.Price) || (!sltpHolder.IsTrailingPriceUnset && sltpHolder.LimitTriggerType != OrderSide.Price))
                 {
@@ -124,10 +124,10 @@ namespace Positions
 			for (int i = 0; i < ordersArray.Count; i++)
 			{
 				OrderTypes.ProtectiveOrder order = ordersArray[i];
-				if (order != null && !((TradeOrder)order).IsActiveOrder())
+				if (order != null && !order.IsActiveOrder())
 				{
 					num++;
-					singleOrderID = ((TradeOrder)order).GetId();
+					singleOrderID = order.GetId();
 				}
 			}
 			return num;
@@ -294,19 +294,19 @@ namespace Positions
 				return;
 			}
 			OrderTypes.ProtectiveOrder order = orders[0];
-			Account account = ((TradeOrder)order).GetAccount();
+			Account account = order.GetAccount();
 			if (global::Charting.UserSession.Current.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
 			{
 				string[] array = new string[orders.Count];
 				string[] array2 = new string[orders.Count];
-				array[0] = ((TradeOrder)order).GetId();
-				array2[0] = ((TradeOrder)order).GetMirroredOrderId();
+				array[0] = order.GetId();
+				array2[0] = order.GetMirroredOrderId();
 				for (int j = 1; j < array.Length; j++)
 				{
 					order = orders[j];
-					array[j] = ((TradeOrder)order).GetId();
-					array2[j] = ((TradeOrder)order).GetMirroredOrderId();
-					if (((TradeOrder)order).GetAccount() != account)
+					array[j] = order.GetId();
+					array2[j] = order.GetMirroredOrderId();
+					if (order.GetAccount() != account)
 					{
 						return;
 					}
@@ -318,8 +318,8 @@ namespace Positions
 				OrderTypes.ProtectiveOrder order3 = orders[1];
 				if (order2 != null && order3 != null)
 				{
-					ModifyOrder(order2, ((TradeOrder)order3).GetId(), ModifyCallback);
-					ModifyOrder(order3, ((TradeOrder)order2).GetId(), ModifyCallback);
+					ModifyOrder(order2, order3.GetId(), ModifyCallback);
+					ModifyOrder(order3, order2.GetId(), ModifyCallback);
 				}
 			}
 		}
@@ -356,7 +356,7 @@ namespace Positions
 				return;
 			}
 			OrderTypes.ProtectiveOrder order = orders[0];
-			Account account = ((TradeOrder)order).GetAccount();
+			Account account = order.GetAccount();
 			if (global::Charting.UserSession.Current.DCache.Rules.IsAllowed("FUNCTION_ADVANCED_OCO_MODE", account))
 			{
 				for (int i = 0; i < orders.Count; i++)
@@ -404,7 +404,7 @@ namespace Positions
 		/// </summary>
 		private static void ModifyOrder(OrderTypes.ProtectiveOrder order, string boundTo, CloseCallback ModifyCallback)
 		{
-			TradeOrder tradeOrder = (TradeOrder)order;
+			TradeOrder tradeOrder = order;
 			double num = tradeOrder.GetPrice();
 			// For this order type, the price is sent as a distance from the current
 			// spread-adjusted quote rather than as a level. For example, with a quote of 1.2000
@@ -451,7 +451,7 @@ namespace Positions
 			ArrayList arrayList = PositionStore.SelectedRows;
 			if (arrayList.Count > 0)
 			{
-				return ((TradeOrder)((OrderTableModel)arrayList[0]).CurrentOrder).Instrument;
+				return ((OrderTableModel)arrayList[0]).CurrentOrder.Instrument;
 			}
 			return null;
 		}
@@ -665,7 +665,7 @@ namespace Positions
 						// always reads row 0, not row i. When no order passes, nothing is shown.
 						if (arrayList[i] is OrderTableModel && TradeHistory.TradeAllowance.ValidateOrderBook(((OrderTableModel)arrayList[i]).CurrentOrder, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false).IsAllowed && AccountFilter.ConfirmForeignAccount(((OrderTableModel)arrayList[0]).GetCurrentAccount()))
 						{
-							list.Add((TradeOrder)((OrderTableModel)arrayList[i]).CurrentOrder);
+							list.Add(((OrderTableModel)arrayList[i]).CurrentOrder);
 						}
 					}
 					if (list.Count > 0)
@@ -695,7 +695,7 @@ namespace Positions
 			{
 				if (row is OrderTableModel && ((OrderTableModel)row).CurrentOrder != null)
 				{
-					ids.Add(((TradeOrder)((OrderTableModel)row).CurrentOrder).GetId());
+					ids.Add(((OrderTableModel)row).CurrentOrder.GetId());
 				}
 			}
 			SubmitOrderAction(8, null, null, ids, null, ShowOrderError, PlacedFrom.ORDERS_PANEL_CONTEXT_MENU);

@@ -214,7 +214,7 @@ namespace Positions
 
             // Orders whose account the action gate blocks are never added, but an existing row
             // for such an order is neither updated nor removed here.
-            if (actionGate != null && actionGate.IsHiddenByMode(((OrderTypes.PositionBase)order).GetAccount(), false))
+            if (actionGate != null && actionGate.IsHiddenByMode(order.GetAccount(), false))
                 return;
 
             TableRow rw = PositionStore.FindRow(OrderTableModel.GetOrderId(order));
@@ -285,7 +285,7 @@ namespace Positions
                             if (item.CurrentOrder.IsStopOrder())
                                 row.Cells[i, true].ReadOnlyCondition = () => true;
                             else
-                                row.Cells[i, true].ReadOnlyCondition = () => ((OrderTypes.PositionBase)item.CurrentOrder).IsActivatedLimit;
+                                row.Cells[i, true].ReadOnlyCondition = () => item.CurrentOrder.IsActivatedLimit;
                             break;
                         case 6:
                             cp = new CellStyle { Kind = 174, Wrap = false };
@@ -299,7 +299,7 @@ namespace Positions
                             // This test runs once per PopulateRow, so an order that becomes an
                             // activated limit later only turns read-only after the next add or
                             // update event repopulates the row.
-                            if (OrderTypes.OrderStatusMapper.IsTrailingType(item.CurrentOrder.OrderType) || item.CurrentOrder.OrderType == 10031 || ((OrderTypes.PositionBase)item.CurrentOrder).IsActivatedLimit)
+                            if (OrderTypes.OrderStatusMapper.IsTrailingType(item.CurrentOrder.OrderType) || item.CurrentOrder.OrderType == 10031 || item.CurrentOrder.IsActivatedLimit)
                                 row.Cells[i, true].ReadOnlyCondition = () => true;
                             else
                                 row.Cells[i, true].ReadOnlyCondition = () => !CanEditOrder(item, true);
@@ -359,7 +359,7 @@ namespace Positions
 
         private bool CanEditOrder(OrderTableModel item, bool checkSl)
         {
-            if (TradeHistory.TradeAllowance.HasSetPriceFlag(((OrderTypes.PositionBase)item.CurrentOrder).GetActionFlags(), ((OrderTypes.PositionBase)item.CurrentOrder).GetStateFlags()))
+            if (TradeHistory.TradeAllowance.HasSetPriceFlag(item.CurrentOrder.GetActionFlags(), item.CurrentOrder.GetStateFlags()))
             {
                 if (item.CurrentOrder.NewLimitPrice() != null)
                     return false;
@@ -369,8 +369,8 @@ namespace Positions
                 if (item.CurrentOrder.IsStopOrder())
                     return false;
 
-                if (checkSl ? !Utils.HasSetSlFlag(((OrderTypes.PositionBase)item.CurrentOrder).GetActionFlags(), ((OrderTypes.PositionBase)item.CurrentOrder).GetStateFlags()) :
-                              !Utils.HasSetTpFlag(((OrderTypes.PositionBase)item.CurrentOrder).GetActionFlags(), ((OrderTypes.PositionBase)item.CurrentOrder).GetStateFlags()))
+                if (checkSl ? !Utils.HasSetSlFlag(item.CurrentOrder.GetActionFlags(), item.CurrentOrder.GetStateFlags()) :
+                              !Utils.HasSetTpFlag(item.CurrentOrder.GetActionFlags(), item.CurrentOrder.GetStateFlags()))
                     return false;
             }
             return IsOrderEnabled(item);

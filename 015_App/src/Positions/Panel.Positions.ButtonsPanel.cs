@@ -177,19 +177,19 @@ namespace Positions
             reverseSelectedButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseSelected");
             closeCLXForInstrumentButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.clxForInstrument");
 
-            ((Control)cb_breakeven).Text = Charting.Localization2.Translate("panels.positions.buttons.breakeven");
-            ((Control)cb_closeAll).Text = Charting.Localization2.Translate("panels.positions.buttons.closeAll");
-            ((Control)cb_closeCLXAll).Text = Charting.Localization2.Translate("panels.positions.buttons.clxAll");
-            ((Control)cb_reverseAll).Text = Charting.Localization2.Translate("panels.positions.buttons.reverseAll");
-            ((Control)cb_closeNegative).Text = Charting.Localization2.Translate("panels.positions.buttons.closeNegative");
-            ((Control)cb_closePositive).Text = Charting.Localization2.Translate("panels.positions.buttons.closePositive");
-            ((Control)cb_closeLong).Text = Charting.Localization2.Translate("panels.positions.buttons.closeLong");
-            ((Control)cb_closeShort).Text = Charting.Localization2.Translate("panels.positions.buttons.closeShort");
-            ((Control)cb_closeForInstrument).Text = Charting.Localization2.Translate("panels.positions.buttons.closeForInstrument");
-            ((Control)cb_closeSelected).Text = Charting.Localization2.Translate("panels.positions.buttons.closeSelected");
-            ((Control)cb_reverseForInstrument).Text = Charting.Localization2.Translate("panels.positions.buttons.reverseForInstrument");
-            ((Control)cb_reverseSelected).Text = Charting.Localization2.Translate("panels.positions.buttons.reverseSelected");
-            ((Control)cb_closeCLXForInstrument).Text = Charting.Localization2.Translate("panels.positions.buttons.clxForInstrument");
+            cb_breakeven.Text = Charting.Localization2.Translate("panels.positions.buttons.breakeven");
+            cb_closeAll.Text = Charting.Localization2.Translate("panels.positions.buttons.closeAll");
+            cb_closeCLXAll.Text = Charting.Localization2.Translate("panels.positions.buttons.clxAll");
+            cb_reverseAll.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseAll");
+            cb_closeNegative.Text = Charting.Localization2.Translate("panels.positions.buttons.closeNegative");
+            cb_closePositive.Text = Charting.Localization2.Translate("panels.positions.buttons.closePositive");
+            cb_closeLong.Text = Charting.Localization2.Translate("panels.positions.buttons.closeLong");
+            cb_closeShort.Text = Charting.Localization2.Translate("panels.positions.buttons.closeShort");
+            cb_closeForInstrument.Text = Charting.Localization2.Translate("panels.positions.buttons.closeForInstrument");
+            cb_closeSelected.Text = Charting.Localization2.Translate("panels.positions.buttons.closeSelected");
+            cb_reverseForInstrument.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseForInstrument");
+            cb_reverseSelected.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseSelected");
+            cb_closeCLXForInstrument.Text = Charting.Localization2.Translate("panels.positions.buttons.clxForInstrument");
 
             cb_breakeven.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.breakeven.tooltip");
             cb_closeAll.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeAll.tooltip");
@@ -205,7 +205,7 @@ namespace Positions
             cb_reverseSelected.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.reverseSelected.tooltip");
             cb_closeCLXForInstrument.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.clxForInstrument.tooltip");
 
-            ((Control)helpLabelButtonsPanel).Text = Charting.Localization2.Translate("panels.positions.ButtonsPanel.helpLabel");
+            helpLabelButtonsPanel.Text = Charting.Localization2.Translate("panels.positions.ButtonsPanel.helpLabel");
 
             // The table may not exist yet when Localize runs during setup. In that case only the
             // buttons are translated, and rows are filled later.
@@ -252,7 +252,7 @@ namespace Positions
 
             // A null Position yields a null profit, which is passed to getAmountValue as is. A
             // Position that is not a PositionInfo throws, and that ends the loop in Localize.
-            item.Cells[0, true].Text = Utils.getAmountValue(((PositionInfo)positionItem.Position)?.GetNetProfit(true));
+            item.Cells[0, true].Text = Utils.getAmountValue(positionItem.Position?.GetNetProfit(true));
         }
     }
 }

@@ -47,16 +47,16 @@ namespace Positions
 			{
 				return Localizer.GetString("panel.positions.menu.CloseFifo", new string[]
 				{
-					((TradePosition)position.Position).GetQuantity().ToString(),
-					((TradePosition)position.Position).GetInstrument().DisplayName
+					position.Position.GetQuantity().ToString(),
+					position.Position.GetInstrument().DisplayName
 				}, null);
 			}
-			return string.Format(Charting.Localization2.Translate("panel.positions.menu.CloseByMkt"), ((TradePosition)position.Position).GetOrderType()) + text;
+			return string.Format(Charting.Localization2.Translate("panel.positions.menu.CloseByMkt"), position.Position.GetOrderType()) + text;
 		}
 
 		private string BuildCloseByOeText(PositionRow position)
 		{
-			return string.Format(Charting.Localization2.Translate("panel.positions.menu.CloseByOE"), ((TradePosition)position.Position).GetOrderType()) + this.BuildInAccountSuffix(position);
+			return string.Format(Charting.Localization2.Translate("panel.positions.menu.CloseByOE"), position.Position.GetOrderType()) + this.BuildInAccountSuffix(position);
 		}
 
 		private string BuildInAccountSuffix(PositionRow position)
@@ -65,7 +65,7 @@ namespace Positions
 			{
 				return string.Empty;
 			}
-			return " " + Charting.Localization2.Translate("panel.positions.menu.InAccount") + " " + ((TradePosition)position.Position).GetAccount()?.ToString();
+			return " " + Charting.Localization2.Translate("panel.positions.menu.InAccount") + " " + position.Position.GetAccount()?.ToString();
 		}
 
 		public AccountCheckResult ValidateSelection()
@@ -151,7 +151,7 @@ namespace Positions
 			// The linked symbol and account come from the first selected row only.
 			if (arrayList.Count > 0)
 			{
-				return ((TradePosition)((PositionRow)arrayList[0]).Position).GetInstrument();
+				return ((PositionRow)arrayList[0]).Position.GetInstrument();
 			}
 			return null;
 		}
@@ -161,7 +161,7 @@ namespace Positions
 			ArrayList arrayList = PositionStore.SelectedRows;
 			if (arrayList.Count > 0)
 			{
-				return ((TradePosition)((PositionRow)arrayList[0]).Position).GetAccount();
+				return ((PositionRow)arrayList[0]).Position.GetAccount();
 			}
 			return null;
 		}
@@ -207,7 +207,7 @@ namespace Positions
 			if (PositionStore.SelectedRows.Count > 0)
 			{
 				PositionRow row = (PositionRow)PositionStore.SelectedRows[0];
-				this.currentInstrument = ((TradePosition)row.Position).GetInstrument();
+				this.currentInstrument = row.Position.GetInstrument();
 				this.savedInstrument = true;
 			}
 		}
@@ -228,7 +228,7 @@ namespace Positions
 				return false;
 			}
 			PositionRow row = (PositionRow)PositionStore.SelectedRows[0];
-			if (!Utils.SupportsOrderTypes(((TradePosition)row.Position).GetInstrument(), new int[]
+			if (!Utils.SupportsOrderTypes(row.Position.GetInstrument(), new int[]
 			{
 				10073,
 				10030
@@ -265,7 +265,7 @@ namespace Positions
 				message = TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.SetBreakeven_OPT_EXPIRE).Message;
 				return false;
 			}
-			if (((TradePosition)row.Position).ProductCategory == ProductType.WARRANTS)
+			if (row.Position.ProductCategory == ProductType.WARRANTS)
 			{
 				message = TradeHistory.TradeAccessResult.Create(IsAllowedResponceReason.SetBreakeven_WARR_OR_CFD).Message;
 				return false;
@@ -354,9 +354,9 @@ namespace Positions
 				Dictionary<long, PositionRow> dictionary = new Dictionary<long, PositionRow>();
 				foreach (PositionRow row in selectedRows)
 				{
-					if (row.Position != null && ((TradePosition)row.Position).HasGroupId())
+					if (row.Position != null && row.Position.HasGroupId())
 					{
-						dictionary[((TradePosition)row.Position).GetGroupId()] = row;
+						dictionary[row.Position.GetGroupId()] = row;
 					}
 				}
 				// After clearing, the order follows the dictionary's key enumeration, not the
@@ -368,7 +368,7 @@ namespace Positions
 				}
 			}
 			List<TradePosition> list2 = (from PositionRow row in selectedRows
-			select (TradePosition)row.Position).ToList<TradePosition>();
+			select row.Position).ToList<TradePosition>();
 			if (isQuickSLTP && !ModifyOrderScreen.ConfirmSltpChange(list2.ConvertAll<OrderTypes.PositionBase>(p => p), isSLselected, isTPselected, offset))
 			{
 				return;
@@ -457,7 +457,7 @@ namespace Positions
 
 		public static void ClosePosition(OrderTypes.Position2 position, PlacedFrom Placed_from = default(PlacedFrom))
 		{
-			PositionsPanel.ClosePosition(position, (double)((TradePosition)position).GetQuantity(), Placed_from);
+			PositionsPanel.ClosePosition(position, (double)position.GetQuantity(), Placed_from);
 		}
 
 		/// <summary>
@@ -478,7 +478,7 @@ namespace Positions
 			closePositionVendorMessage.Origin = (ActiveTradeManager.PlacedFrom)(int)Placed_from;
 			// The request is sent on a worker thread so the UI does not wait; the caller is not
 			// told when it finishes or whether it fails.
-			Task.Run(() => ((TradePosition)position).DataCache.ConnectionManager.ClosePositionOnVendor(closePositionVendorMessage));
+			Task.Run(() => position.DataCache.ConnectionManager.ClosePositionOnVendor(closePositionVendorMessage));
 		}
 
 		public static void ShowClosePositionDialog(OrderTypes.Position2 position, PlacedFrom Placed_from = default(PlacedFrom), Form owner = null, bool showNextTimeCheckbox = true, bool ignoreLockTrading = false, double? qtyToClose = null)
@@ -489,7 +489,7 @@ namespace Positions
 				AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
 				return;
 			}
-			TradePosition tradePosition = (TradePosition)position;
+			TradePosition tradePosition = position;
 			ActionDispatcher.Dispatch(new PositionActionArgs
 			{
 				CanClose = true,
@@ -521,7 +521,7 @@ namespace Positions
 					if (TradeHistory.TradeAllowance.CheckPositionClose(position, false, false).IsAllowed)
 					{
 						ClosePositionOrder closePositionOrder = OrderFactories.ClosePositionOrderFactory.Create(position, placedFrom);
-						((TradePosition)position).GetConnection().ConnectionManager.ClosePositionOnVendor(closePositionOrder);
+						position.GetConnection().ConnectionManager.ClosePositionOnVendor(closePositionOrder);
 					}
 				}
 			});
@@ -537,10 +537,10 @@ namespace Positions
 			{
 				foreach (OrderTypes.Position2 position in positions)
 				{
-					if (TradeHistory.TradeAllowance.CanReverse((TradePosition)position, false, false).IsAllowed)
+					if (TradeHistory.TradeAllowance.CanReverse(position, false, false).IsAllowed)
 					{
-						App.Messages.OrderRequestMessage request = OrderExecutor.CreateReverseOrderMessage((TradePosition)position, (ActiveTradeManager.PlacedFrom)(int)placedFrom);
-						((TradePosition)position).GetConnection().ConnectionManager.ReversePosition(request);
+						App.Messages.OrderRequestMessage request = OrderExecutor.CreateReverseOrderMessage(position, (ActiveTradeManager.PlacedFrom)(int)placedFrom);
+						position.GetConnection().ConnectionManager.ReversePosition(request);
 					}
 				}
 			});

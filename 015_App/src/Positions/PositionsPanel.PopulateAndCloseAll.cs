@@ -86,7 +86,7 @@ namespace Positions
 
                 // Rows are added only for non-zero amounts, even when ShowZeroPositions lets a
                 // transactional position through the visibility check.
-                if (((BasePosition)position).GetPosAmount() != 0)
+                if (position.GetPosAmount() != 0)
                 {
                     TableRow row = PositionStore.GetOrCreateRow(CreatePositionItem(position, global::Charting.AppContext.Instance.GetSettings()));
                     ApplyPositionTags(row, position);
@@ -475,7 +475,7 @@ namespace Positions
                     OrderTypes.Position2 position = positions[i];
                     // An explicit amount is used when one exists at this index; otherwise the
                     // whole position amount is closed.
-                    double amount = amounts != null && i < amounts.Count ? amounts[i] : ((BasePosition)position).GetPosAmount();
+                    double amount = amounts != null && i < amounts.Count ? amounts[i] : position.GetPosAmount();
 
                     if (amount != 0)
                     {
@@ -502,7 +502,7 @@ namespace Positions
 
                 // The first position's host connection sends the whole batch. If every amount was
                 // zero, the parent is null and a null message is sent.
-                var success = ((BasePosition)positions[0]).DataCache.ConnectionManager.ClosePositionOnVendor(parentExecInstruction).Message;
+                var success = positions[0].DataCache.ConnectionManager.ClosePositionOnVendor(parentExecInstruction).Message;
                 // Success is judged only by the substring "accepted" in the status text; a null
                 // status counts as not accepted.
                 if (success == null || success.IndexOf("accepted") == -1)
@@ -582,7 +582,7 @@ namespace Positions
             {
                 for (int i = 0; i < instruments.Count; i++)
                 {
-                    ClosePosition((OrderTypes.Position2)instruments[i], ClosedFromPlace);
+                    ClosePosition(instruments[i], ClosedFromPlace);
                 }
             }
         }
@@ -599,7 +599,7 @@ namespace Positions
                 if (position.IsMultiCloseEnabled())
                 {
                     // Check if we have access to Multiclose Positions (it's enough to check on every account only once)
-                    Account account = ((BasePosition)position).GetAccount();
+                    Account account = position.GetAccount();
 
                     // Positions without an account are dropped, as are positions where multi-close
                     // is disabled.
@@ -620,7 +620,7 @@ namespace Positions
 
                         if (checkAccess)
                         {
-                            instruments.Add((BasePosition)position);
+                            instruments.Add(position);
                         }
                     }
                 }
@@ -631,14 +631,14 @@ namespace Positions
 
         private void ClosePosition(OrderTypes.Position2 position)
         {
-            if (!AccountFilter.ConfirmForeignAccount(((BasePosition)position).GetAccount()))
+            if (!AccountFilter.ConfirmForeignAccount(position.GetAccount()))
             {
                 return;
             }
 
             // Shows a confirmation dialog when settings, eligibility or netting require it;
             // otherwise closes at market at once.
-            if (Utils.confirmClosePosition || OrderEligibility.ReadyToMultipleClose(position) || Utils.GetIsNetting(((BasePosition)position).Instrument, ((BasePosition)position).GetAccount()))
+            if (Utils.confirmClosePosition || OrderEligibility.ReadyToMultipleClose(position) || Utils.GetIsNetting(position.Instrument, position.GetAccount()))
             {
                 ShowClosePositionDialog(position, ClosedFromPlace, this, true, false, null);
             }
@@ -652,7 +652,7 @@ namespace Positions
         {
             foreach (OrderTypes.Position2 position in positions)
             {
-                AdvancedOrderEntry orderEntry = (AccessControl.Instance.OpenOrderEntry(true, true, false, Screen.FromControl(this), ((BasePosition)position).Instrument?.InstrumentDescription, false) as AdvancedOrderEntryPanel)?.OrderEntryControl;
+                AdvancedOrderEntry orderEntry = (AccessControl.Instance.OpenOrderEntry(true, true, false, Screen.FromControl(this), position.Instrument?.InstrumentDescription, false) as AdvancedOrderEntryPanel)?.OrderEntryControl;
                 if (orderEntry == null)
                 {
                     // If one order entry form fails to open, the remaining positions get no form
@@ -661,12 +661,12 @@ namespace Positions
                 }
 
                 OrderParameters parameters = new OrderParameters();
-                parameters.SetAccount(((BasePosition)position).GetAccount());
-                parameters.SetInstrument(((BasePosition)position).GetInstrument().InstrumentDescription);
+                parameters.SetAccount(position.GetAccount());
+                parameters.SetInstrument(position.GetInstrument().InstrumentDescription);
                 // Sets the side to the opposite of the position so the order closes it: 10000
                 // becomes 10001, and anything else becomes 10000.
-                parameters.SetSide(((BasePosition)position).GetSide() == 10000 ? 10001 : 10000);
-                parameters.SetQuantity(((BasePosition)position).GetPosAmount());
+                parameters.SetSide(position.GetSide() == 10000 ? 10001 : 10000);
+                parameters.SetQuantity(position.GetPosAmount());
                 orderEntry.ApplyParams(parameters);
             }
         }
@@ -718,9 +718,9 @@ namespace Positions
                 {
                     if (rows[i] is PositionRow)
                     {
-                        if (!instruments.Contains(((BasePosition)((PositionRow)rows[i]).Position).Instrument))
+                        if (!instruments.Contains(((PositionRow)rows[i]).Position.Instrument))
                         {
-                            IInstrument instrument = ((BasePosition)((PositionRow)rows[i]).Position).GetInstrument();
+                            IInstrument instrument = ((PositionRow)rows[i]).Position.GetInstrument();
 
                             instruments.Add(instrument);
                         }
@@ -751,9 +751,9 @@ namespace Positions
                 {
                     if (rows[i] is PositionRow)
                     {
-                        if (!accounts.Contains(((BasePosition)((PositionRow)rows[i]).Position).GetAccount()))
+                        if (!accounts.Contains(((PositionRow)rows[i]).Position.GetAccount()))
                         {
-                            accounts.Add(((BasePosition)((PositionRow)rows[i]).Position).GetAccount());
+                            accounts.Add(((PositionRow)rows[i]).Position.GetAccount());
                         }
 
                         if (accounts.Count > 10)

@@ -42,12 +42,12 @@ namespace Positions
                 {
                     if (selRows[i] is PositionRow
                         && ((PositionRow)selRows[i]).Position.IsMine()
-                        && !((Position)((PositionRow)selRows[i]).Position).HasSuperPosition)
+                        && !((PositionRow)selRows[i]).Position.HasSuperPosition)
                         myPos.Add(((PositionRow)selRows[i]).Position);
 
                     // Subgroup parts are counted whether or not the position is the user's own.
                     if (selRows[i] is PositionRow
-                        && ((Position)((PositionRow)selRows[i]).Position).HasSuperPosition)
+                        && ((PositionRow)selRows[i]).Position.HasSuperPosition)
                         groupPartCount++;
                 }
                 // The warning number adds subgroup parts and positions for which IsPositionInvalid
@@ -114,9 +114,9 @@ namespace Positions
                     if (selRows[i] is PositionRow
                         && ((PositionRow)selRows[i]).Position != null
                         && ((PositionRow)selRows[i]).Position.IsMine()
-                        && ((Position)((PositionRow)selRows[i]).Position).GetInstrument() != null)
+                        && ((PositionRow)selRows[i]).Position.GetInstrument() != null)
                     {
-                        instruments.Add(new string[] { ((Position)((PositionRow)selRows[i]).Position).GetInstrumentFullName(), ((Position)((PositionRow)selRows[i]).Position).GetAccount().AccountLogin });
+                        instruments.Add(new string[] { ((PositionRow)selRows[i]).Position.GetInstrumentFullName(), ((PositionRow)selRows[i]).Position.GetAccount().AccountLogin });
                         // Only the first qualifying selected row is used. Reversing by instrument
                         // therefore covers one instrument and account pair, even when several rows
                         // are selected.
@@ -137,10 +137,10 @@ namespace Positions
                                         // A position matches only when both the instrument full
                                         // name and the account login are equal.
                                         return p[0] ==
-                                                 ((Position)pos).GetInstrumentFullName()
-                                                 && p[1] == ((Position)pos).GetAccount().AccountLogin;
+                                                 pos.GetInstrumentFullName()
+                                                 && p[1] == pos.GetAccount().AccountLogin;
                                     }) != null
-                                    && !(((Position)pos).HasSuperPosition))
+                                    && !(pos.HasSuperPosition))
                             myPos.Add(pos);
                     }
                     catch { }
@@ -241,16 +241,16 @@ namespace Positions
                     if (selRows[i] is PositionRow 
                         && ((PositionRow)selRows[i]).Position.IsMine()
                         && ((PositionRow)selRows[i]).Position != null 
-                        && ((Position)((PositionRow)selRows[i]).Position).GetAccount() != null
-                        && !accounts.Contains(((Position)((PositionRow)selRows[i]).Position).GetAccount().AccountLogin))
-                        accounts.Add(((Position)((PositionRow)selRows[i]).Position).GetAccount().AccountLogin);
+                        && ((PositionRow)selRows[i]).Position.GetAccount() != null
+                        && !accounts.Contains(((PositionRow)selRows[i]).Position.GetAccount().AccountLogin))
+                        accounts.Add(((PositionRow)selRows[i]).Position.GetAccount().AccountLogin);
                 }
                 ListPos allPositions = global::Charting.UserSession.Current.GetTradingCache().GetListOpenMine();
                 for (int i = 0; i < allPositions.Count; i++)
                 {
                     OrderTypes.Position2 pos = allPositions[i];
-                    if (pos != null && ((Position)pos).GetAccount() != null && accounts.Contains(((Position)pos).GetAccount().AccountLogin))
-                        if (!((Position)pos).HasSuperPosition)
+                    if (pos != null && pos.GetAccount() != null && accounts.Contains(pos.GetAccount().AccountLogin))
+                        if (!pos.HasSuperPosition)
                             myPositions.Add(pos);
                         else
                             groupPartCount++;
@@ -285,7 +285,7 @@ namespace Positions
 
                         if (row.Visible && row.ParentExpanded)
                         {
-                            if (!((Position)pos).HasSuperPosition && !pos.IsBlocked())
+                            if (!pos.HasSuperPosition && !pos.IsBlocked())
                                 gridRows.Add(pos);
                             else
                                 groupPartCount++;

@@ -208,7 +208,7 @@ namespace Positions
 									// the very same symbol object, since the object casts make
 									// this a reference comparison. The break refreshes each
 									// position at most once, however many orders match it.
-									bool flag3 = order != null && order.IsStopOrLimitOrder() && ((OrderTypes.PositionBase)order).GetOrderType() == 10001 && ((OrderTypes.PositionBase)order).Instrument.InstrumentDescription == ((OrderTypes.PositionBase)position).Instrument.InstrumentDescription && (object)((OrderTypes.PositionBase)order).Symbol == (object)((OrderTypes.PositionBase)position).Symbol;
+									bool flag3 = order != null && order.IsStopOrLimitOrder() && order.GetOrderType() == 10001 && order.Instrument.InstrumentDescription == position.Instrument.InstrumentDescription && (object)order.Symbol == (object)position.Symbol;
 									if (flag3)
 									{
 										this.RefreshRow(position);
@@ -290,7 +290,7 @@ namespace Positions
 		}
 		private void RefreshRow(OrderTypes.Position2 position)
 		{
-			TableRow row = this.PositionStore.FindRow(((OrderTypes.PositionBase)position).GetItemId());
+			TableRow row = this.PositionStore.FindRow(position.GetItemId());
 			bool flag = row != null;
 			if (flag)
 			{
@@ -372,15 +372,15 @@ namespace Positions
 					if (flag2)
 					{
 						OrderTypes.Position2 removedPosition;
-						bool flag4 = !this.pendingAdds.TryRemove(((OrderTypes.PositionBase)position).GetItemId(), out removedPosition);
+						bool flag4 = !this.pendingAdds.TryRemove(position.GetItemId(), out removedPosition);
 						if (flag4)
 						{
-							this.pendingRemovals.TryAdd(((OrderTypes.PositionBase)position).GetItemId(), position);
+							this.pendingRemovals.TryAdd(position.GetItemId(), position);
 						}
 					}
 					else
 					{
-						TableRow tableRow = this.PositionStore.FindRow(((OrderTypes.PositionBase)position).GetItemId());
+						TableRow tableRow = this.PositionStore.FindRow(position.GetItemId());
 						bool flag3 = tableRow == null;
 						if (!flag3)
 						{
@@ -413,7 +413,7 @@ namespace Positions
 				ActionGate actionGate = global::Charting.UserSession.Current.GetAccountSelection();
 				// Positions whose account the action gate blocks, or that are not visible under the
 				// current filter, are never added, neither buffered nor shown.
-				bool flag2 = actionGate != null && actionGate.IsHiddenByMode(((OrderTypes.PositionBase)position).GetAccount(), false);
+				bool flag2 = actionGate != null && actionGate.IsHiddenByMode(position.GetAccount(), false);
 				if (!flag2)
 				{
 					bool flag3 = !this.IsPositionVisible(position);
@@ -426,7 +426,7 @@ namespace Positions
 							{
 								// Buffered by item id; TryAdd keeps the first position for an id
 								// and ignores later duplicates until the load is done.
-								this.pendingAdds.TryAdd(((OrderTypes.PositionBase)position).GetItemId(), position);
+								this.pendingAdds.TryAdd(position.GetItemId(), position);
 							}
 							else
 							{
@@ -458,7 +458,7 @@ namespace Positions
 			bool orphan = position.IsOrphan();
 			if (orphan)
 			{
-				bool flag = this.PositionStore != null && this.PositionStore.FindRow(((OrderTypes.PositionBase)position).GetItemId()) != null;
+				bool flag = this.PositionStore != null && this.PositionStore.FindRow(position.GetItemId()) != null;
 				if (flag)
 				{
 					this.BaseDataCache_RemovePositionEvent(sender, position);

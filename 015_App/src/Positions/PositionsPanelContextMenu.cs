@@ -107,9 +107,9 @@ namespace Positions
             {
                 // This pass first sets each toolbar entry from its localizer hidden flag. The
                 // passes that follow can then only narrow that result.
-                for (int j = 0; j < ((ToolStrip)toolbarButtonsMenu).Items.Count; j++)
+                for (int j = 0; j < toolbarButtonsMenu.Items.Count; j++)
                 {
-                    ((ToolStrip)toolbarButtonsMenu).Items[j].Available = !Localizer.IsHidden(((ToolStrip)toolbarButtonsMenu).Items[j].Tag.ToString());
+                    toolbarButtonsMenu.Items[j].Available = !Localizer.IsHidden(toolbarButtonsMenu.Items[j].Tag.ToString());
                 }
 
                 ToolStripMenuItem[] array = new ToolStripMenuItem[8] { showCloseAllButtonItem, showCloseSelectedButtonItem, showReverseSelectedButtonItem, showReverseAllButtonItem, showCloseNegativeButtonItem, showClosePositiveButtonItem, showCloseLongButtonItem, showCloseShortButtonItem };

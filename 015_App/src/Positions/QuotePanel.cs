@@ -8,7 +8,7 @@ namespace Positions
     {
         public IInstrument Instrument
         {
-            get => (((Charting.IInstrumentView)presenter).Instrument);
+            get => (presenter.Instrument);
             set
             {
                 // SetInstrument returning false leads to a resize here, so the panel is
@@ -17,7 +17,7 @@ namespace Positions
                     UpdateSize();
                 // Visibility follows whether the presenter allows a data source for the instrument
                 // just set.
-                Visible = (((Charting.IInstrumentView)presenter).IsAllowDataSource);
+                Visible = (presenter.IsAllowDataSource);
             }
         }
 
@@ -25,7 +25,7 @@ namespace Positions
         {
             DoubleBuffered = true;
             presenter = new Charting.InfoPresenter(this);
-            ((Charting.IInstrumentView)presenter).OnNewQuote += Invalidate;
+            presenter.OnNewQuote += Invalidate;
             presenter.SetInvalidateCallback(Invalidate);
             // The presenter gets both rectangles anchored at the origin, so it lays out in control
             // coordinates whichever size is active.
@@ -35,25 +35,25 @@ namespace Positions
 
         public void Localize()
         {
-            ((Charting.IInstrumentView)presenter).Localize();
+            presenter.Localize();
         }
 
         public void ThemeChanged()
         {
             BackColor = AppContext2.Instance.ThemeColors.Colors.DataSourceExpandedControlBackgroundColor;
-            ((Charting.IInstrumentView)presenter).ThemeChanged();
+            presenter.ThemeChanged();
         }
 
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            ((Charting.IInstrumentView)presenter).Draw(e.Graphics);
+            presenter.Draw(e.Graphics);
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            ((Charting.IInstrumentView)presenter).MouseMove(e.X, e.Y);
+            presenter.MouseMove(e.X, e.Y);
         }
 
         protected override void OnMouseClick(MouseEventArgs e)
@@ -95,16 +95,16 @@ namespace Positions
 
         protected override void Dispose(bool disposing)
         {
-            ((Charting.IInstrumentView)presenter).Dispose();
+            presenter.Dispose();
             base.Dispose(disposing);
         }
 
         public Font ItemFont
         {
-            get => (((Charting.IInstrumentView)presenter).Font);
+            get => (presenter.Font);
             set
             {
-                ((Charting.IInstrumentView)presenter).Font = value;
+                presenter.Font = value;
                 // A new font can change the collapsed and expanded sizes, so both bounds are
                 // recomputed before the control is resized.
                 presenter.SetBounds(new Rectangle(new Point(0, 0), presenter.GetCollapsedSize()), new Rectangle(new Point(0, 0), presenter.GetExpandedSize()));

@@ -938,7 +938,7 @@ namespace Positions
             base.SymbolLinking_In(symbol, app);
             if (symbol != null && symbolsLookup != null)
             {
-                var instrument = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(symbol);
+                var instrument = UserSession.Current.GetInstrumentCache().FindInstrument(symbol);
                 if (instrument == null)
                     return;
 
@@ -995,7 +995,7 @@ namespace Positions
             // panel uses the object from the current cache.
             if (this.subscribedInstrument != null)
             {
-                subscribedInstrument = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(subscribedInstrument?.InstrumentDescription);
+                subscribedInstrument = UserSession.Current.GetInstrumentCache().FindInstrument(subscribedInstrument?.InstrumentDescription);
             }
 
             ApplyColumnVisibility();
@@ -1048,7 +1048,7 @@ namespace Positions
         {
             try
             {
-                var instrument = await ((InstrumentCache)UserSession.Current.GetInstrumentCache())
+                var instrument = await UserSession.Current.GetInstrumentCache()
                     .GetInstrumentAsync(instrumentDescriptionToSelect);
 
                 symbolsLookup.SetInstrumentTypeFilter(InstrumentSortType.All);
@@ -1431,7 +1431,7 @@ namespace Positions
             {
                 if (symbolsLookup != null)
                 {
-                    symbolsLookup.SelectInstrumentInternalAsync(((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(item.Description), false);
+                    symbolsLookup.SelectInstrumentInternalAsync(UserSession.Current.GetInstrumentCache().FindInstrument(item.Description), false);
                     return;
                 }
                 if (SymbolRequested != null)
