@@ -303,7 +303,7 @@ namespace AccountLookup
                 Tag = this.Tag,
                 Enabled = base.Enabled,
                 DisplayStyle = ToolStripItemDisplayStyle.Text,
-                Image = ToolStripImage == null ? (Image)base.Image : ToolStripImage
+                Image = ToolStripImage == null ? base.Image : ToolStripImage
             };
 
             // The hover swap is wired only when both images exist, so the item never switches to a

@@ -31,7 +31,7 @@ namespace AccountLookup
             {
                 EditorsPanel editor = manager.CurrentEditor;
                 if (editor != null && editor.ProjectModule != null)
-                    manager.SaveModuleAs(editor.ProjectModule, ((App.Scripting.ProjectModule)editor.ProjectModule).FileName);
+                    manager.SaveModuleAs(editor.ProjectModule, editor.ProjectModule.FileName);
             });
             RegisterBuilder("BUILDER_SAVEALL", manager => manager.Solution.SaveChangedModules());
             RegisterBuilder("BUILDER_CLOSE", manager => AppContext.Instance?.CloseActivePanel(false));

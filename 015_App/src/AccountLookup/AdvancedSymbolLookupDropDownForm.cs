@@ -88,7 +88,7 @@ namespace AccountLookup
 				{
 					return this.provider.DataStore.UseRemoteLookup;
 				}
-				return ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).UseRemoteLookup;
+				return global::Charting.UserSession.Current.GetInstrumentCache().UseRemoteLookup;
 			}
 		}
 
@@ -584,7 +584,7 @@ namespace AccountLookup
 			if (this.ExchangeAsMenuSelectionMode == SearchMode.SingleMenu)
 			{
 				int comboedExchIndexBeforeChanging = this.exchangeMenuForViewModeComboBox.SelectedIndex;
-				((ArrayList)this.exchangeMenuForViewModeComboBox.Items).Clear();
+				this.exchangeMenuForViewModeComboBox.Items.Clear();
 				List<Utils.ComboItem> comboItems = new List<Utils.ComboItem>();
 				foreach (string name in exchangeExist)
 				{
@@ -596,10 +596,10 @@ namespace AccountLookup
 						comboItems.Add(comboItem);
 					}
 				}
-				((ArrayList)this.exchangeMenuForViewModeComboBox.Items).AddRange(comboItems.ToArray());
+				this.exchangeMenuForViewModeComboBox.Items.AddRange(comboItems.ToArray());
 				// The previous index is kept only when it is above 0 and still in range; otherwise
 				// the first exchange is selected.
-				this.exchangeMenuForViewModeComboBox.SelectedIndex = ((comboedExchIndexBeforeChanging > 0 && comboedExchIndexBeforeChanging < ((ArrayList)this.exchangeMenuForViewModeComboBox.Items).Count) ? comboedExchIndexBeforeChanging : 0);
+				this.exchangeMenuForViewModeComboBox.SelectedIndex = ((comboedExchIndexBeforeChanging > 0 && comboedExchIndexBeforeChanging < this.exchangeMenuForViewModeComboBox.Items.Count) ? comboedExchIndexBeforeChanging : 0);
 				return;
 			}
 			// With one exchange or none there is nothing to choose, so existing values are
@@ -689,12 +689,12 @@ namespace AccountLookup
 							comboItems.Add(comboItem);
 						}
 					}
-					((ArrayList)this.instrTypesMenuForViewModeComboBox.Items).Clear();
-					((ArrayList)this.instrTypesMenuForViewModeComboBox.Items).AddRange(comboItems.ToArray());
+					this.instrTypesMenuForViewModeComboBox.Items.Clear();
+					this.instrTypesMenuForViewModeComboBox.Items.AddRange(comboItems.ToArray());
 					// Example: if index 2 was selected and the new list still has 3 or more items,
 					// index 2 stays selected. Otherwise the futures-root mode selects Futures, and
 					// other modes select the first chosen type, falling back to Equities.
-					if (comboedInstrTypesIndexBeforeChanging >= 0 && comboedInstrTypesIndexBeforeChanging < ((ArrayList)this.instrTypesMenuForViewModeComboBox.Items).Count)
+					if (comboedInstrTypesIndexBeforeChanging >= 0 && comboedInstrTypesIndexBeforeChanging < this.instrTypesMenuForViewModeComboBox.Items.Count)
 					{
 						this.instrTypesMenuForViewModeComboBox.SelectedIndex = comboedInstrTypesIndexBeforeChanging;
 						return;
@@ -738,12 +738,12 @@ namespace AccountLookup
 							comboItems2.Add(comboItem2);
 						}
 					}
-					((ArrayList)this.instrTypesMenuForViewModeComboBox.Items).Clear();
-					((ArrayList)this.instrTypesMenuForViewModeComboBox.Items).AddRange(comboItems2.ToArray());
+					this.instrTypesMenuForViewModeComboBox.Items.Clear();
+					this.instrTypesMenuForViewModeComboBox.Items.AddRange(comboItems2.ToArray());
 					this.instrTypesMenuForViewModeComboBox.SelectedIndex = 0;
 					// The loop runs to the end with no break, so if Equities appears it ends up
 					// selected. Otherwise index 0 stays selected.
-					for (int k = 0; k < ((ArrayList)this.instrTypesMenuForViewModeComboBox.Items).Count; k++)
+					for (int k = 0; k < this.instrTypesMenuForViewModeComboBox.Items.Count; k++)
 					{
 						if ((InstrumentTypeEnum)((Utils.ComboItem)((ArrayList)this.instrTypesMenuForViewModeComboBox.Items)[k]).value == InstrumentTypeEnum.EQUITIES)
 						{
@@ -768,7 +768,7 @@ namespace AccountLookup
 			{
 				if (this.InstrumentTypesAsMenuSelectionMode == SearchMode.SingleMenu)
 				{
-					((ArrayList)this.instrTypesMenuForViewModeComboBox.Items).Clear();
+					this.instrTypesMenuForViewModeComboBox.Items.Clear();
 					return;
 				}
 				this.typeDropDown.Values.Clear();
@@ -877,7 +877,7 @@ namespace AccountLookup
 			this.itemsCount = 0;
 			if (this.InstrumentTypesAsMenuSelectionMode == SearchMode.SingleMenu)
 			{
-				if (((ArrayList)this.instrTypesMenuForViewModeComboBox.Items).Count == 0)
+				if (this.instrTypesMenuForViewModeComboBox.Items.Count == 0)
 				{
 					return;
 				}

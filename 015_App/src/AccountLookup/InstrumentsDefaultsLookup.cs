@@ -56,16 +56,16 @@ namespace AccountLookup
             InitializeComponent();
             Guid = GuidFactory.NewGuid();
             contextMenu = new ChartActionToolStrip();
-            ((ToolStrip)contextMenu).Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
+            contextMenu.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
 
             ToolStripMenuItem mi = new ToolStripMenuItem(Charting.Localization2.Translate("builder.ribbon.edit.Delete"));
             mi.Click += DeleteMenuItem_Click;
-            ((ToolStrip)contextMenu).Items.Add(mi);
+            contextMenu.Items.Add(mi);
             ContextMenuStrip = contextMenu;
 
             qtreeInstruments.SelectionChanged += Tree_SelectionChanged;
             ((Control)tbSymbolSearch).TextChanged += SymbolSearch_TextChanged;
-            ((Control)btnAddInstrument).Click += AddInstrumentButton_Click;
+            btnAddInstrument.Click += AddInstrumentButton_Click;
 
             // A 100 ms tick groups keystrokes, so typing causes at most one refresh per tick
             // instead of one per character.
@@ -215,7 +215,7 @@ namespace AccountLookup
 
         async Task<Trading.Orders.IInstrument> ResolveInstrumentAsync(InstrumentDescription id)
         {
-            var instrument = AddInstrument(await ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(id));
+            var instrument = AddInstrument(await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(id));
             return instrument;
         }
 
@@ -260,8 +260,8 @@ namespace AccountLookup
 
             if (contextMenu != null)
             {
-                ((ToolStrip)contextMenu).Items.Clear();
-                ((Component)contextMenu).Dispose();
+                contextMenu.Items.Clear();
+                contextMenu.Dispose();
                 contextMenu = null;
             }
 
@@ -280,7 +280,7 @@ namespace AccountLookup
 
             if (btnAddInstrument != null)
             {
-                ((Control)btnAddInstrument).Click -= AddInstrumentButton_Click;
+                btnAddInstrument.Click -= AddInstrumentButton_Click;
                 btnAddInstrument = null;
             }
 
@@ -315,7 +315,7 @@ namespace AccountLookup
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            if (keyData == Keys.Delete && !((Control)tbSymbolSearch).ContainsFocus)
+            if (keyData == Keys.Delete && !tbSymbolSearch.ContainsFocus)
             {
                 // The selection is copied because deleting nodes changes the tree and the
                 // selection while this loop runs.
@@ -571,29 +571,29 @@ namespace AccountLookup
             tbSymbolSearch = new AdvancedTextBox();
             qtreeInstruments = new InstrumentQuickTree(true);
             headerPanel = new UnifiedControl();
-            ((System.Windows.Forms.Control)(this.headerPanel)).SuspendLayout();
+            this.headerPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.btnAddInstrument)).BeginInit();
             this.SuspendLayout();
             // 
             // headerPanel
             // 
-            ((System.Windows.Forms.Control)(this.headerPanel)).Dock = System.Windows.Forms.DockStyle.Top;
-            ((System.Windows.Forms.Control)(this.headerPanel)).Height = 25;
+            this.headerPanel.Dock = System.Windows.Forms.DockStyle.Top;
+            this.headerPanel.Height = 25;
 
             // 
             // btnAddInstrument
             // 
-            ((System.Windows.Forms.Control)(this.btnAddInstrument)).Name = "btnAddInstrument";
-            ((System.Windows.Forms.Control)(this.btnAddInstrument)).Size = new System.Drawing.Size(25, 25);
-            ((System.Windows.Forms.Control)(this.btnAddInstrument)).TabIndex = 1;
+            this.btnAddInstrument.Name = "btnAddInstrument";
+            this.btnAddInstrument.Size = new System.Drawing.Size(25, 25);
+            this.btnAddInstrument.TabIndex = 1;
             
             this.btnAddInstrument.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ToolBar;
 
-            ((System.Windows.Forms.Control)(this.tbSymbolSearch)).Width = 173;
+            this.tbSymbolSearch.Width = 173;
             tbSymbolSearch.MaxLength = 32767;
             
             tbSymbolSearch.Name = "tbSymbolSearch";
-            ((System.Windows.Forms.Control)(this.tbSymbolSearch)).TabIndex = 2;
+            this.tbSymbolSearch.TabIndex = 2;
 
             qtreeInstruments.Name = "qtreeInstruments";
             qtreeInstruments.Size = new System.Drawing.Size(200, 369);

@@ -150,7 +150,7 @@ namespace AccountPerformance
             if (basketOrder == null)
                 return null;
             IInstrument instrument = basketOrder.Instrument
-                ?? ((IInstrumentCache)AppContext.Instance.Baskets.Instruments).GetInstrument(basketOrder.Description);
+                ?? AppContext.Instance.Baskets.Instruments.GetInstrument(basketOrder.Description);
             // When the session does not count in units, quantity is in lots: 3 lots with a LotSize
             // of 50 sends 150. For price type 10034 the first price is the raw number, otherwise
             // the instrument's formatted price.

@@ -590,7 +590,7 @@ namespace AccountPerformanceUi
             }
 
             var newlyData1 = new AxisSeries();
-            ((ChartDataPoint)newlyData1).Values.AddRange(xdataCumulativePnL);
+            newlyData1.Values.AddRange(xdataCumulativePnL);
             newlyData1.Labels.AddRange(strXDataCumulativePnL);
 
             // The series order is significant to the chart: axis, balance, volume, time labels,
@@ -603,12 +603,12 @@ namespace AccountPerformanceUi
             };
 
             var newlyData2 = new AxisSeries();
-            ((ChartDataPoint)newlyData2).Values.AddRange(xdataCumulativePnL);
+            newlyData2.Values.AddRange(xdataCumulativePnL);
             newlyData2.Labels.AddRange(tradeTimeCumulativePnLData);
             cumulativePnLDataForDisplay.Add(newlyData2);
 
             var newlyData3 = new AxisSeries();
-            ((ChartDataPoint)newlyData3).Values.AddRange(xdataCumulativePnL);
+            newlyData3.Values.AddRange(xdataCumulativePnL);
             newlyData3.Labels.AddRange(tradeMessageList_cumulativePnL);
             cumulativePnLDataForDisplay.Add(newlyData3);
 
@@ -797,7 +797,7 @@ namespace AccountPerformanceUi
             dataProvider.samples = CalculateDrawdownStats(drawdownsData, balanceData, xdataDrawdowns);
 
             var newlyData1 = new AxisSeries();
-            ((ChartDataPoint)newlyData1).Values.AddRange(xdataDrawdowns);
+            newlyData1.Values.AddRange(xdataDrawdowns);
             newlyData1.Labels.AddRange(strXDataDrawdowns);
 
             var drawdownsDataForDisplay = new List<ChartDataPoint>()
@@ -808,7 +808,7 @@ namespace AccountPerformanceUi
             };
 
             var newlyData2 = new AxisSeries();
-            ((ChartDataPoint)newlyData2).Values.AddRange(xdataDrawdowns);
+            newlyData2.Values.AddRange(xdataDrawdowns);
             newlyData2.Labels.AddRange(tradeTimeData);
             drawdownsDataForDisplay.Add(newlyData2);
 
@@ -1160,7 +1160,7 @@ namespace AccountPerformanceUi
                 }
 
                 var axisData = new AxisSeries();
-                ((ChartDataPoint)axisData).Values.AddRange(xdataPeriods);
+                axisData.Values.AddRange(xdataPeriods);
 
                 for (int i = 0; i < periodsDivision; i++)
                 {
@@ -1234,7 +1234,7 @@ namespace AccountPerformanceUi
                         var valuesToDisplay = ((ISeriesHolder)instrumentChartSource).GetSeries()[j];
                         var item = tradePopulationDataForDisplay[j];
 
-                        ((ChartDataPoint)valuesToDisplay).CopyDataFrom(item);
+                        valuesToDisplay.CopyDataFrom(item);
                     }
                 }
 
@@ -1339,7 +1339,7 @@ namespace AccountPerformanceUi
             }
 
             var gd = new InstrumentAxisSeries();
-            ((ChartDataPoint)gd).Values.AddRange(xdataTradesPopulation);
+            gd.Values.AddRange(xdataTradesPopulation);
             gd.Labels.AddRange(strXDataTradesPopulation);
 
             var tradesPopulationDataForDisplay = new List<InstrumentDataPoint>() {
@@ -1349,7 +1349,7 @@ namespace AccountPerformanceUi
             };
 
             var timeData = new InstrumentAxisSeries();
-            ((ChartDataPoint)timeData).Values.AddRange(xdataTradesPopulation);
+            timeData.Values.AddRange(xdataTradesPopulation);
             timeData.Labels.AddRange(tradeTimeCumulativePnLData);
             tradesPopulationDataForDisplay.Add(timeData);
 

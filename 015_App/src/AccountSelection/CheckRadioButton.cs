@@ -66,7 +66,7 @@ namespace AccountSelection
 				var comparand = this.ValueChanged;
 				for (var oldComparand = comparand; ; oldComparand = comparand)
 				{
-					var target = (EventHandler)Delegate.Combine((Delegate)oldComparand, (Delegate)value);
+					var target = (EventHandler)Delegate.Combine(oldComparand, value);
 					if (System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.ValueChanged, target, oldComparand) == (object)oldComparand)
 						break;
 					comparand = this.ValueChanged;
@@ -77,7 +77,7 @@ namespace AccountSelection
 				var comparand = this.ValueChanged;
 				for (var oldComparand = comparand; ; oldComparand = comparand)
 				{
-					var source = (EventHandler)Delegate.Remove((Delegate)oldComparand, (Delegate)value);
+					var source = (EventHandler)Delegate.Remove(oldComparand, value);
 					if (System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.ValueChanged, source, oldComparand) == (object)oldComparand)
 						break;
 					comparand = this.ValueChanged;

@@ -37,7 +37,7 @@ namespace AccountSelection
 					boldButton.Checked = (value.Bold) ? true : false;
 					// Size is rounded to a whole number in the font's own unit. Under Math.Round's
 					// to-even rule, 10.5 becomes 10 and 11.5 becomes 12.
-					AdvancedNumeric.SetNumericValue((NumericUpDown)fontSizeNumeric, (decimal)System.Math.Round((double)value.Size));
+					AdvancedNumeric.SetNumericValue(fontSizeNumeric, (decimal)System.Math.Round((double)value.Size));
 				}
 				else
 				{
@@ -112,7 +112,7 @@ namespace AccountSelection
 						SetControlsEnabled(true);
 						// The rebuilt font is only Bold or Regular and keeps the current font's
 						// unit, or pixels when there is none.
-						font = new Font(((FontView)((ComboItem)(fontComboBox.SelectedItem)).value).Family, (float)((NumericUpDown)fontSizeNumeric).Value,
+						font = new Font(((FontView)((ComboItem)(fontComboBox.SelectedItem)).value).Family, (float)fontSizeNumeric.Value,
 							(boldButton.Checked) ? FontStyle.Bold : FontStyle.Regular, (font != null) ? font.Unit : GraphicsUnit.Pixel);
 					}
 				}
@@ -146,7 +146,7 @@ namespace AccountSelection
 				var comparand = this.ValueChanged;
 				for (var oldComparand = comparand; ; oldComparand = comparand)
 				{
-					var target = (EventHandler)Delegate.Combine((Delegate)oldComparand, (Delegate)value);
+					var target = (EventHandler)Delegate.Combine(oldComparand, value);
 					if (System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.ValueChanged, target, oldComparand) == (object)oldComparand)
 						break;
 					comparand = this.ValueChanged;
@@ -157,7 +157,7 @@ namespace AccountSelection
 				var comparand = this.ValueChanged;
 				for (var oldComparand = comparand; ; oldComparand = comparand)
 				{
-					var source = (EventHandler)Delegate.Remove((Delegate)oldComparand, (Delegate)value);
+					var source = (EventHandler)Delegate.Remove(oldComparand, value);
 					if (System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.ValueChanged, source, oldComparand) == (object)oldComparand)
 						break;
 					comparand = this.ValueChanged;

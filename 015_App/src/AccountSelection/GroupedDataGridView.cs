@@ -113,9 +113,9 @@ namespace AccountSelection
         private void CreateMenus()
         {
             this.filterMenu = new ChartActionToolStrip();
-            this.filterMenu.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
+            this.filterMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             this.triggerMenu = new ChartActionToolStrip();
-            this.triggerMenu.Renderer = (ToolStripRenderer)App.Runtime.ThemedMenuRenderer.Instance;
+            this.triggerMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
             this.triggerMenu.ItemClicked += this.OnTriggerMenuItemClicked;
         }
 
@@ -3986,7 +3986,7 @@ namespace AccountSelection
         {
             if (this.notifyNumericChanges && this.CellNumericupDownValueChanged != null)
             {
-                this.CellNumericupDownValueChanged(base.CurrentCell.ColumnIndex, base.CurrentCell.RowIndex, (double)((NumericUpDown)((NumericEditingControl)base.EditingControl)).Value);
+                this.CellNumericupDownValueChanged(base.CurrentCell.ColumnIndex, base.CurrentCell.RowIndex, (double)((NumericEditingControl)base.EditingControl).Value);
             }
         }
 

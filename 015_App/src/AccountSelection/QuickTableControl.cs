@@ -189,7 +189,7 @@ namespace AccountSelection
             table?.ThemeChanged();
 
             // Set button images
-            buttonAdd.Image = (Image)AppContext2.Instance.ThemeColors
+            buttonAdd.Image = AppContext2.Instance.ThemeColors
                 .GetBitmap("common_icons.16x16_icon_add.png", false);
         }
         #endregion

@@ -85,7 +85,7 @@ namespace AccountSelection
 			{
 				if (DisplayVendor)
 				{
-					return Report.ToString() + " on " + ((DataCacheBusinessObject)Report).FDataCache?.RouteName;
+					return Report.ToString() + " on " + Report.FDataCache?.RouteName;
 				}
 				return Report.ToString();
 			}
@@ -222,13 +222,13 @@ namespace AccountSelection
 				if (global::Charting.UserSession.Current.GetDataCaches().Count > 1)
 				{
 					Account acc = global::Charting.UserSession.Current.GetAccountCache().FindAccount(value);
-					if (acc != null && ((DataCacheBusinessObject)acc).DataCache != null)
+					if (acc != null && acc.DataCache != null)
 					{
-						string valueDataCacheName = ((DataCacheBusinessObject)acc).DataCache.RouteName;
+						string valueDataCacheName = acc.DataCache.RouteName;
 						int selectIndex = -1;
 						for (int j = 0; j < reportTypeCombo.Items.Count; j++)
 						{
-							string currentDataCacheName = ((DataCacheBusinessObject)((ReportItem)reportTypeCombo.Items[j]).Report).FDataCache?.RouteName;
+							string currentDataCacheName = ((ReportItem)reportTypeCombo.Items[j]).Report.FDataCache?.RouteName;
 							if (valueDataCacheName == currentDataCacheName)
 							{
 								selectIndex = j;
@@ -484,7 +484,7 @@ namespace AccountSelection
 				requestTable = new Hashtable();
 				ReportRequest request = new ReportRequest();
 				request.Parameters.Title = AccountNames;
-				requestTable[((DataCacheBusinessObject)allowedReport).FDataCache] = request;
+				requestTable[allowedReport.FDataCache] = request;
 				int reportId = 0;
 				string fixedParams = "";
 				if (allowedReport != null)
@@ -657,7 +657,7 @@ namespace AccountSelection
 			buttonPanel.Visible = false;
 			SuspendLayout();
 			// This must come before CreateParamControl below, which reads the key.
-			currentDataCacheKey = ((DataCacheBusinessObject)((ReportItem)reportTypeCombo.SelectedItem).Report).FDataCache?.RouteName;
+			currentDataCacheKey = ((ReportItem)reportTypeCombo.SelectedItem).Report.FDataCache?.RouteName;
 			if (fromDatePicker != null)
 			{
 				fromDatePicker.TextChanged -= new EventHandler(FromDatePicker_TextChanged);
@@ -686,7 +686,7 @@ namespace AccountSelection
 			int leftOffset = 8;
 			int topOffset = 9;
 			int paramY = leftOffset;
-			List<AllowedReportParam> PARAMS = new List<AllowedReportParam>((IEnumerable<AllowedReportParam>)report.ReportParams.ToArray());
+			List<AllowedReportParam> PARAMS = new List<AllowedReportParam>(report.ReportParams.ToArray());
 			PARAMS.Sort(new ParamOrderComparer());
 			bool accountMaskUsed = false;
 			for (int i = 0; i < PARAMS.Count; i++)

@@ -1502,7 +1502,7 @@ namespace Accounts
             {
                 // Unlike the loop above, Add throws here if an additional-info title equals a
                 // column title or if AssetAdditionalInfo is null.
-                result.Add(Charting.Localization2.Translate(item.Key), ((AdditionalInfoItem)item.Value).Value.ToString());
+                result.Add(Charting.Localization2.Translate(item.Key), item.Value.Value.ToString());
             }
 
             return result;

@@ -12,9 +12,9 @@ namespace Accounts
 	{
 		public BalanceKey(OrderTypes.Position2 position, bool aggregateBySymbol)
 		{
-			TradableId = ((OrderTypes.PositionBase)position).TradableId ?? string.Empty;
-			RouteId = aggregateBySymbol ? -1 : ((OrderTypes.PositionBase)position).RouteId;
-			PositionKeyField = ((OrderTypes.PositionBase)position).ProductCategory;
+			TradableId = position.TradableId ?? string.Empty;
+			RouteId = aggregateBySymbol ? -1 : position.RouteId;
+			PositionKeyField = position.ProductCategory;
 		}
 
 		public string TradableId { get; }

@@ -137,7 +137,7 @@ namespace Accounts
             }
             // Instrument lookup is only tried when the position has a data cache; if no instrument
             // is found, the raw quantity is returned unscaled.
-            var a = ((DataCacheBusinessObject)closedPosition).DataCache != null
+            var a = closedPosition.DataCache != null
               ? global::Charting.UserSession.Current.GetInstrumentCache()
                 .GetInstrumentByTradableRoute(closedPosition.TradableId, closedPosition.RouteId)
               : null;
@@ -166,26 +166,26 @@ namespace Accounts
         case 5:
           // Without calculations or a data cache, the raw stored time is shown with no time-zone
           // conversion.
-          if (SessionSettings == null || ((DataCacheBusinessObject)closedPosition).FDataCache == null)
+          if (SessionSettings == null || closedPosition.FDataCache == null)
           {
             return closedPosition.OpenTime;
           }
           else
           {
-            return SessionSettings.ToLocalTime(closedPosition.OpenTime, ((DataCacheBusinessObject)closedPosition).FDataCache);
+            return SessionSettings.ToLocalTime(closedPosition.OpenTime, closedPosition.FDataCache);
           }
 
         case 6:
           return closedPosition.OpenPrice;
 
         case 7:
-          if (SessionSettings == null || ((DataCacheBusinessObject)closedPosition).FDataCache == null)
+          if (SessionSettings == null || closedPosition.FDataCache == null)
           {
             return closedPosition.CloseTime;
           }
           else
           {
-            return SessionSettings.ToLocalTime(closedPosition.CloseTime, ((DataCacheBusinessObject)closedPosition).FDataCache);
+            return SessionSettings.ToLocalTime(closedPosition.CloseTime, closedPosition.FDataCache);
           }
 
         case 8:
@@ -196,13 +196,13 @@ namespace Accounts
 
         case 10:
           DateTime openTime;
-          if (SessionSettings == null || ((DataCacheBusinessObject)closedPosition).FDataCache == null)
+          if (SessionSettings == null || closedPosition.FDataCache == null)
           {
             openTime = closedPosition.OpenTime;
           }
           else
           {
-            openTime = SessionSettings.ToLocalTime(closedPosition.OpenTime, ((DataCacheBusinessObject)closedPosition).FDataCache);
+            openTime = SessionSettings.ToLocalTime(closedPosition.OpenTime, closedPosition.FDataCache);
           }
           // Date columns take the date after conversion, so a converted time can land on a
           // different day than the raw value.
@@ -210,13 +210,13 @@ namespace Accounts
 
         case 11:
           DateTime closeTime;
-          if (SessionSettings == null || ((DataCacheBusinessObject)closedPosition).FDataCache == null)
+          if (SessionSettings == null || closedPosition.FDataCache == null)
           {
             closeTime = closedPosition.CloseTime;
           }
           else
           {
-            closeTime = SessionSettings.ToLocalTime(closedPosition.CloseTime, ((DataCacheBusinessObject)closedPosition).FDataCache);
+            closeTime = SessionSettings.ToLocalTime(closedPosition.CloseTime, closedPosition.FDataCache);
           }
           return closeTime.Date;
       }
@@ -241,7 +241,7 @@ namespace Accounts
         case 2:
           // The quantity text is formatted by the instrument only when a data cache exists;
           // otherwise the number is printed as is.
-          if (((DataCacheBusinessObject)closedPosition).FDataCache != null)
+          if (closedPosition.FDataCache != null)
           {
             return Trading.Orders.LotLimits.FormatVolume(
               global::Charting.UserSession.Current.GetInstrumentCache()

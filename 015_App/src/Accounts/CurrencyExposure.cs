@@ -146,7 +146,7 @@ namespace Accounts
         {
             lock (positionLock)
             {
-                positions[((IPositionInfo)position).PositionId] = position;
+                positions[position.PositionId] = position;
             }
             UpdateBaseCurrency();
         }
@@ -157,7 +157,7 @@ namespace Accounts
         public virtual bool removePosition(OrderTypes.Position2 position)
         {
             lock (positionLock)
-                positions.Remove(((IPositionInfo)position).PositionId);
+                positions.Remove(position.PositionId);
 
             UpdateBaseCurrency();
             RecalculateTotals();
@@ -192,7 +192,7 @@ namespace Accounts
                 {
                     if (pos == null)
                         continue;
-                    var asset = ((IPositionInfo)pos).Account;
+                    var asset = pos.Account;
                     if (asset == null)
                         continue;
                     BaseCurrency = asset.Currency;
@@ -260,7 +260,7 @@ namespace Accounts
                 if (!IsPositionIncluded(pos))
                     continue;
 
-                IPositionInfo info = (IPositionInfo)pos;
+                IPositionInfo info = pos;
                 var order = info.Instrument;
 
                 double posAmount = 0;
@@ -365,7 +365,7 @@ namespace Accounts
             if (column >= columns.Length && ExtraLabels.ContainsKey(column))
             {
                 o = ExtraValues[column];
-                return (String)ExtraLabels[column];
+                return ExtraLabels[column];
             }
 
             o = getValue(column);

@@ -131,7 +131,7 @@ namespace Accounts
             if (column >= columns.Length && ExtraLabels.ContainsKey(column))
             {
                 o = ExtraValues[column];
-                return (String)ExtraLabels[column];
+                return ExtraLabels[column];
             }
 
             o = getValue(column);

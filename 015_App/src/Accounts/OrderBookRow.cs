@@ -204,9 +204,9 @@ namespace Accounts
             case 10: // '\n'
                 return orderHistory.RemoteId;
             case 11: // '\013'
-                return SessionSettings.ToLocalTime(orderHistory.Time, ((DataCacheBusinessObject) orderHistory).DataCache);
+                return SessionSettings.ToLocalTime(orderHistory.Time, orderHistory.DataCache);
             case 12: // '\f'
-                return SessionSettings.ToLocalTime(orderHistory.Date, ((DataCacheBusinessObject) orderHistory).DataCache);
+                return SessionSettings.ToLocalTime(orderHistory.Date, orderHistory.DataCache);
             case 13: // '\r'
                 // Commodity futures never show a time in force.
                 if (orderHistory.Instrument != null && orderHistory.Instrument.InstrType == InstrumentTypeEnum.COMMODITY_FUTURES)
@@ -219,7 +219,7 @@ namespace Accounts
                 }
                 else
                 {
-                    return Charting.ActiveTradeManager.FormatTif(orderHistory.TimeInForce, orderHistory.ExpireAt, ((DataCacheBusinessObject) orderHistory).DataCache);
+                    return Charting.ActiveTradeManager.FormatTif(orderHistory.TimeInForce, orderHistory.ExpireAt, orderHistory.DataCache);
                 }
 
 
@@ -238,7 +238,7 @@ namespace Accounts
             case 17:
                 if (orderHistory != null)
                 {
-                    if (orderHistory.Instrument != null && ((DataCacheBusinessObject) orderHistory).DataCache != null)
+                    if (orderHistory.Instrument != null && orderHistory.DataCache != null)
                     {
                         return Utils.GetInstrumentTypeName(orderHistory.Instrument);
                     }
@@ -280,7 +280,7 @@ namespace Accounts
                 }
                 if (orderHistory != null) {
                     if (dd != default(DateTime)) {
-                        return SessionSettings.ToLocalTime(dd, ((DataCacheBusinessObject) orderHistory).DataCache);
+                        return SessionSettings.ToLocalTime(dd, orderHistory.DataCache);
                     }
                 }
                 // MinValue is returned raw as the no-expiry marker that getColumnLabel blanks.
@@ -387,7 +387,7 @@ namespace Accounts
             // Falls through to the generic formatting when the cache has no entry text for this
             // order.
             if (column == 6) {
-                String ot = OrderTypeText.FromOrderTypeEntry(((DataCacheBusinessObject) orderHistory).DataCache?.OpenOrdersCache.FindOrderType(orderHistory.OrderNumber));
+                String ot = OrderTypeText.FromOrderTypeEntry(orderHistory.DataCache?.OpenOrdersCache.FindOrderType(orderHistory.OrderNumber));
                 if (!String.IsNullOrEmpty(ot)) {
                     return ot;
                 }
@@ -407,7 +407,7 @@ namespace Accounts
 
             if (column == 8) {
                 double d = SessionSettings.IsQuantityInLots || orderHistory.Instrument == null ? orderHistory.Quantity : orderHistory.Quantity * orderHistory.Instrument.LotSize;
-                if (((DataCacheBusinessObject) orderHistory).FDataCache != null) {
+                if (orderHistory.FDataCache != null) {
                     return Trading.Orders.LotLimits.FormatVolume(orderHistory.Instrument, d, SessionSettings.IsQuantityInLots, orderHistory.ProductType);
                 } else {
                     return d.ToString();
@@ -496,7 +496,7 @@ namespace Accounts
                     }
                 }
 
-                if (o is double && orderHistory != null && ((DataCacheBusinessObject) orderHistory).FDataCache != null) {
+                if (o is double && orderHistory != null && orderHistory.FDataCache != null) {
                     return Trading.Orders.LotLimits.FormatVolume(orderHistory.Instrument, (double) o, SessionSettings.IsQuantityInLots, orderHistory.ProductType);
                 } else if (o is int) {
                     return Utils.QuantityFormat.Format((int) o);

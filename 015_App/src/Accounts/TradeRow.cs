@@ -218,7 +218,7 @@ namespace Accounts
                 case COL_ACCOUNT:
                     // Resolved through the trade's own data cache. The cell is empty when there is
                     // no cache or no matching account.
-                    var account = ((DataCacheBusinessObject)trade).DataCache?.AccountCache.GetAccountById(trade.AccountId.ToString());
+                    var account = trade.DataCache?.AccountCache.GetAccountById(trade.AccountId.ToString());
                     return account?.AccountLogin ?? string.Empty;
                 case COL_OPERATION:
                     {
@@ -257,10 +257,10 @@ namespace Accounts
                 case COL_TIME:
                     // Time and Date return the same local DateTime. Only the label differs: Time
                     // shows the long time, and Date uses the default ToString.
-                    return SessionSettings.ToLocalTime(trade.Time, global::Charting.UserSession.Current != null ? global::Charting.UserSession.Current.DCache : ((DataCacheBusinessObject)trade).DataCache);
+                    return SessionSettings.ToLocalTime(trade.Time, global::Charting.UserSession.Current != null ? global::Charting.UserSession.Current.DCache : trade.DataCache);
 
                 case COL_DATE:
-                    return SessionSettings.ToLocalTime(trade.Time, global::Charting.UserSession.Current != null ? global::Charting.UserSession.Current.DCache : ((DataCacheBusinessObject)trade).DataCache);
+                    return SessionSettings.ToLocalTime(trade.Time, global::Charting.UserSession.Current != null ? global::Charting.UserSession.Current.DCache : trade.DataCache);
                 case COL_EXT_ID:
                 case COL_EXTERNAL_TRADE_NO:
                     return trade.ExtId;
@@ -339,7 +339,7 @@ namespace Accounts
                     }
                     if (expirationDate != default(DateTime))
                     {
-                        return SessionSettings.ToLocalTime(expirationDate, ((DataCacheBusinessObject)trade).DataCache);
+                        return SessionSettings.ToLocalTime(expirationDate, trade.DataCache);
                     }
                     return DateTime.MinValue;
                 case COL_EXTERNAL_ORDER_ID:
@@ -451,7 +451,7 @@ namespace Accounts
                     double amountOfCont = SessionSettings.IsQuantityInLots || trade.Instrument == null ? trade.Amount : trade.Amount * trade.Instrument.LotSize;
                     // Without an FDataCache, the amount is shown as a plain number with no
                     // instrument formatting.
-                    if (((DataCacheBusinessObject)trade).FDataCache != null)
+                    if (trade.FDataCache != null)
                     {
                         return Trading.Orders.LotLimits.FormatVolume(trade.Instrument, amountOfCont, SessionSettings.IsQuantityInLots, trade.ProductType);
                     }
@@ -516,7 +516,7 @@ namespace Accounts
                         // If the term asset is unknown, its name is appended to the raw value.
                         if (trade.Account.AccountType == AccountType.FOR_URS && trade.Instrument != null)
                         {
-                            if (Charting.AppContext.Instance == null || ((DataCacheBusinessObject)trade.Account).DataCache?.AccountCache != global::Charting.UserSession.Current)
+                            if (Charting.AppContext.Instance == null || trade.Account.DataCache?.AccountCache != global::Charting.UserSession.Current)
                             {
                                 if (assetTerm == null)
                                 {
@@ -629,7 +629,7 @@ namespace Accounts
                 {
                     if (account.AccountType == AccountType.FOR_URS)
                     {
-                        if (Charting.AppContext.Instance == null || ((DataCacheBusinessObject)account).DataCache?.AccountCache != global::Charting.UserSession.Current)
+                        if (Charting.AppContext.Instance == null || account.DataCache?.AccountCache != global::Charting.UserSession.Current)
                         {
                             if (trade.Instrument != null)
                             {

@@ -415,7 +415,7 @@ namespace Accounts
 					}
 				case ColumnKind.field_last_traded_time:
 					{
-						return Instrument == null ? (DateTime?)DateTime.MinValue : Utils.Normalize(Instrument.Level1.LastTradedTime);
+						return Instrument == null ? DateTime.MinValue : Utils.Normalize(Instrument.Level1.LastTradedTime);
 					}
 				case ColumnKind.field_total_sell_qty:
 					{
@@ -943,7 +943,7 @@ namespace Accounts
 						Instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentsById(instDescr.InstrumentId).FirstOrDefault(instr => instr.IsContiniousContract);
 				}
 				else if (searchInstrumentType == SearchInstrumentType.BY_DESCR)
-					Instrument = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(instDescr);
+					Instrument = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(instDescr);
 
 				else if (searchInstrumentType == SearchInstrumentType.BY_EXPIRY)
 				{

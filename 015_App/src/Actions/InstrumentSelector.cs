@@ -156,7 +156,7 @@ namespace Actions
         /// Uses the terminal's shared description provider. The provider must already exist,
         /// because the other constructor calls into it right away.
         /// </summary>
-        public InstrumentSelector() : this((IInstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()) { }
+        public InstrumentSelector() : this(global::Charting.UserSession.Current.GetInstrumentCache()) { }
         public InstrumentSelector(IInstrumentCache source) {
             this.DescriptionProvider = source;
             _lookupedInstrumentDescriptions = new List<IInstrument>();

@@ -153,7 +153,7 @@ namespace AssetAllocation
 			foreach (InstrumentDescription item in list)
 			{
 				ModelAllocation allocation = new ModelAllocation();
-				Trading.Orders.IInstrument fixedInstrumentByDescription = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(item);
+				Trading.Orders.IInstrument fixedInstrumentByDescription = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(item);
 				allocation.TradableId = fixedInstrumentByDescription.TradableId;
 				allocation.RouteId = fixedInstrumentByDescription.RouteId;
 				allocation.Instrument = fixedInstrumentByDescription;
@@ -224,7 +224,7 @@ namespace AssetAllocation
 				{
 					// GetRouteId() is read with .Value, so any allocation with a numeric tradable
 					// id must carry a route id.
-					allocation.Instrument = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(result, allocation.RouteId.Value);
+					allocation.Instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByIds(result, allocation.RouteId.Value);
 					if (allocation.Instrument != null)
 					{
 						ApplyCellStyles(allocationTable.GetOrCreateRow(new AllocationRow(allocation, context?.GetSettings())));

@@ -25,24 +25,24 @@ namespace Attachments {
 		/// </summary>
 		public event EventHandler ButtonActivated {
 			add {
-				((Control)titleLabel).Click += value;
-				((Control)pictureButton).Click += value;
-				((Control)extensionLabel).Click += value;
+				titleLabel.Click += value;
+				pictureButton.Click += value;
+				extensionLabel.Click += value;
 			}
 
 			remove {
-				((Control)titleLabel).Click -= value;
-				((Control)pictureButton).Click -= value;
-				((Control)extensionLabel).Click -= value;
+				titleLabel.Click -= value;
+				pictureButton.Click -= value;
+				extensionLabel.Click -= value;
 			}
 		}
 
 		public override string Text {
 			get {
-				return ((Control)titleLabel).Text;
+				return titleLabel.Text;
 			}
 			set {
-				((Control)titleLabel).Text = value;
+				titleLabel.Text = value;
 			}
 		}
 
@@ -93,20 +93,20 @@ namespace Attachments {
 			}
 			set {
 				base.BackColor = value;
-				((Control)titleLabel).BackColor = value;
-				((Control)pictureButton).BackColor = value;
-				((Control)extensionLabel).BackColor = value;
+				titleLabel.BackColor = value;
+				pictureButton.BackColor = value;
+				extensionLabel.BackColor = value;
 			}
 		}
 
 		public override Font Font {
 			get {
-				return ((Control)titleLabel).Font;
+				return titleLabel.Font;
 			}
 			set {
 				base.Font = value;
-				((Control)titleLabel).Font = value;
-				((Control)extensionLabel).Font = value;
+				titleLabel.Font = value;
+				extensionLabel.Font = value;
 			}
 		}
 
@@ -120,10 +120,10 @@ namespace Attachments {
 			}
 			set {
 				attachmentPath = value;
-				((Control)extensionLabel).Text = (Path.GetExtension(AttachmentPath) ?? string.Empty).ToLower();
+				extensionLabel.Text = (Path.GetExtension(AttachmentPath) ?? string.Empty).ToLower();
 				AdvancedButton advancedButton = pictureButton;
 				bool enabled;
-				((Control)titleLabel).Enabled = (enabled = ((Control)extensionLabel).Enabled = !string.IsNullOrEmpty(AttachmentPath));
+				titleLabel.Enabled = (enabled = extensionLabel.Enabled = !string.IsNullOrEmpty(AttachmentPath));
 				advancedButton.Enabled = enabled;
 			}
 		}
@@ -137,15 +137,15 @@ namespace Attachments {
 			Size size = new Size(width, height);
 			ClientSize = size;
 			MaximumSize = size;
-			((Control)titleLabel).Size = new Size(titleWidth, height);
+			titleLabel.Size = new Size(titleWidth, height);
 			size = new Size(pictureWidth, height);
-			((Control)pictureButton).ClientSize = size;
-			((Control)pictureButton).MaximumSize = size;
-			((Control)pictureButton).Location = new Point(((Control)titleLabel).Right, 0);
+			pictureButton.ClientSize = size;
+			pictureButton.MaximumSize = size;
+			pictureButton.Location = new Point(titleLabel.Right, 0);
 			size = new Size(width - titleWidth - pictureWidth, height);
-			((Control)extensionLabel).ClientSize = size;
-			((Control)extensionLabel).MaximumSize = size;
-			((Control)extensionLabel).Location = new Point(((Control)pictureButton).Right, 0);
+			extensionLabel.ClientSize = size;
+			extensionLabel.MaximumSize = size;
+			extensionLabel.Location = new Point(pictureButton.Right, 0);
 		}
 
 		/// <summary>
@@ -170,10 +170,10 @@ namespace Attachments {
 			titleLabel = new AdvancedLabel();
 			pictureButton = new AdvancedButton();
 			extensionLabel = new AdvancedLabel();
-			((Control)pictureButton).MouseEnter += HandleMouseEnter;
-			((Control)extensionLabel).MouseEnter += HandleMouseEnter;
-			((Control)pictureButton).MouseLeave += HandleMouseLeave;
-			((Control)extensionLabel).MouseLeave += HandleMouseLeave;
+			pictureButton.MouseEnter += HandleMouseEnter;
+			extensionLabel.MouseEnter += HandleMouseEnter;
+			pictureButton.MouseLeave += HandleMouseLeave;
+			extensionLabel.MouseLeave += HandleMouseLeave;
 			Controls.Add(titleLabel);
 			Controls.Add(pictureButton);
 			Controls.Add(extensionLabel);

@@ -112,7 +112,7 @@ namespace BlotterRenderers
                     // cache still resolves; any other entry is removed.
                     if (!(symbolsItem.Items[i] is SymbolEntry symbolEntry) ||
                         symbolEntry.Instrument == null ||
-                        ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache())
+                        global::Charting.UserSession.Current.GetInstrumentCache()
                         .FindInstrument(symbolEntry.Instrument) != null) continue;
                     DataCollection.RemoveItem(symbolEntry);
                     // The removal shifts the later entries down one slot, so the index steps back

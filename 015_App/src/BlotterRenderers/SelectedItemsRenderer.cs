@@ -60,7 +60,7 @@ namespace BlotterRenderers
 			for (int i = 0; i < itemTags.Count; i++)
 			{
 				InfoBarValue tag = itemTags[i];
-				gr.DrawString(((InfoBarEntry)tag).DisplayText, labelFont, labelBrush, (float)num, 12f, format);
+				gr.DrawString(tag.DisplayText, labelFont, labelBrush, (float)num, 12f, format);
 				num += itemDataSizes[num2++];
 				num += 10;
 				gr.DrawString(itemData.GetLabelByHeader(tag.HeaderKey), valueFont, valueBrush, (float)num, 11f, format);
@@ -115,7 +115,7 @@ namespace BlotterRenderers
 				// Advances match AppendDelimiter: 10 before the line, and 10 plus pen width after.
 				num += ((i == 0) ? 0 : 10);
 				InfoBarValue tag = itemTags[i];
-				int num2 = (int)gr.MeasureString(((InfoBarEntry)tag).DisplayText, labelFont, fSize, format).Width;
+				int num2 = (int)gr.MeasureString(tag.DisplayText, labelFont, fSize, format).Width;
 				itemDataSizes.Add(num2);
 				num += num2 + 10;
 				num2 = (int)gr.MeasureString(itemData.GetLabelByHeader(tag.HeaderKey), valueFont, fSize, format).Width;

@@ -252,7 +252,7 @@ namespace Builder
 				{
 					// With no default instrument, the first instrument in the loaded database is
 					// used. Failures are swallowed, so Instrument may stay null.
-					InstrumentDatabase c = new InstrumentDatabase((InstrumentCache)UserSession.Current.GetInstrumentCache());
+					InstrumentDatabase c = new InstrumentDatabase(UserSession.Current.GetInstrumentCache());
 					c.LoadInstruments(null);
 					Instrument = c.Instruments.Count > 0 ? c.Instruments[0] : null;
 				}
@@ -322,10 +322,10 @@ namespace Builder
 				}
 				// The lookup tries the panel's default description first, then the global default,
 				// and finally the first instrument in portfolio sort order.
-				Trading.Orders.IInstrument gaib = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(def);
+				Trading.Orders.IInstrument gaib = UserSession.Current.GetInstrumentCache().FindInstrument(def);
 				if (gaib == null)
 				{
-					List<Trading.Orders.IInstrument> list = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).GetAllInstruments(); // the cache's instruments in its sort order
+					List<Trading.Orders.IInstrument> list = UserSession.Current.GetInstrumentCache().GetAllInstruments(); // the cache's instruments in its sort order
 					if (list != null && list.Count > 0)
 					{
 						gaib = list[0];
@@ -347,7 +347,7 @@ namespace Builder
 			{
 				if (Instrument == null) return;
 
-				Trading.Orders.IInstrument dbi = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(Instrument.InstrumentDescription);
+				Trading.Orders.IInstrument dbi = UserSession.Current.GetInstrumentCache().FindInstrument(Instrument.InstrumentDescription);
 				// If the instrument is no longer in the cache, the exception is logged and
 				// Instrument keeps its old object.
 				if (dbi == null) throw new InvalidOperationException();
@@ -1236,7 +1236,7 @@ namespace Builder
 								}
 								else
 								{
-									Trading.Orders.IInstrument instrumentValue = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(prop.Value as InstrumentDescription);
+									Trading.Orders.IInstrument instrumentValue = UserSession.Current.GetInstrumentCache().FindInstrument(prop.Value as InstrumentDescription);
 									varInput.Value = PropertyHelper.GetValueByType(prop.GetDataType(), instrumentValue);
 								}
 							}
@@ -1309,7 +1309,7 @@ namespace Builder
 					}
 					else
 					{
-						Instrument = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(prop.Value as InstrumentDescription);
+						Instrument = UserSession.Current.GetInstrumentCache().FindInstrument(prop.Value as InstrumentDescription);
 					}
 
 					// An unknown or empty symbol falls back to the default instrument instead of
@@ -1698,12 +1698,12 @@ namespace Builder
 				InstrumentDescription instrumentDescription = mainProp.Value as InstrumentDescription;
 				if (instrumentDescription != null)
 				{
-					Trading.Orders.IInstrument gaibs = ((InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(instrumentDescription);
+					Trading.Orders.IInstrument gaibs = UserSession.Current.GetInstrumentCache().FindInstrument(instrumentDescription);
 					if (gaibs != null)
 					{
 						// These are the trigger modes currently offered, read back from the combo
 						// items.
-						List<OrderTriggerMode> list = ((object[])assignedProperty.ArgAsObject).Cast<Utils.ComboItem>().Select(enums => enums.value).Cast<OrderTriggerMode>().ToList();
+						List<OrderTriggerMode> list = assignedProperty.ArgAsObject.Cast<Utils.ComboItem>().Select(enums => enums.value).Cast<OrderTriggerMode>().ToList();
 
 						ChartHistoryType historyType = OverlayHelper.ResolveHistoryType(ChartHistoryType.ByInstrument, gaibs.DefaultChartHistoryType);
 						switch (historyType)

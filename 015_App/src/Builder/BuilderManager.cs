@@ -335,7 +335,7 @@ namespace Builder
 			newEditorPanel.ProjectModule = module as IScriptModule;
 
 			if (Charting.AppContext.Instance != null)
-				((ModuleBase)newEditorPanel.ProjectModule).DebugMode = Charting.AppContext.Instance.IsDebugMode();
+				newEditorPanel.ProjectModule.DebugMode = Charting.AppContext.Instance.IsDebugMode();
 
 			// The build mode goes back to Default unless the active item asks to keep it.
 			if (Charting.AppContext.Instance != null && Charting.AppContext.Instance.ActiveItem != null && !Charting.AppContext.Instance.ActiveItem.KeepBuildMode)
@@ -425,7 +425,7 @@ namespace Builder
 				// If the chosen name has no extension, the module's own file extension is appended
 				// before saving.
 				if (ext == "")
-					fileName += Path.GetExtension(((ModuleBase)mod).FileName);
+					fileName += Path.GetExtension(mod.FileName);
 				mod.Save(fileName);
 				return true;
 			}
@@ -566,7 +566,7 @@ namespace Builder
 				{
 					IScriptModule module = item as IScriptModule;
 					if (module != null &&
-					    (isRebuild || ((ModuleBase)module).NeedCompilation))
+					    (isRebuild || module.NeedCompilation))
 					{
 						if (runner.IsModuleInUse(module) == true)
 						{
@@ -581,9 +581,9 @@ namespace Builder
 				IScriptModule module = item as IScriptModule;
 				// A module compiled in the other debug mode has its result dropped, so the compile
 				// below rebuilds it in the current mode.
-				if (Charting.AppContext.Instance != null && module != null && ((ModuleBase)module).DebugMode != Charting.AppContext.Instance.IsDebugMode())
+				if (Charting.AppContext.Instance != null && module != null && module.DebugMode != Charting.AppContext.Instance.IsDebugMode())
 				{
-					((ModuleBase)module).DebugMode = Charting.AppContext.Instance.IsDebugMode();
+					module.DebugMode = Charting.AppContext.Instance.IsDebugMode();
 					module.DropCompilationResult();
 				}
 			}
@@ -607,23 +607,23 @@ namespace Builder
 		/// <returns>true, if module is successfully built. Othervise - false</returns>
 		internal async Task<bool> CompileModuleAsync(IScriptModule module)
 		{
-			if (module != null && Charting.AppContext.Instance != null && ((ModuleBase)module).DebugMode != Charting.AppContext.Instance.IsDebugMode())
+			if (module != null && Charting.AppContext.Instance != null && module.DebugMode != Charting.AppContext.Instance.IsDebugMode())
 			{
-				((ModuleBase)module).DebugMode = Charting.AppContext.Instance.IsDebugMode();
+				module.DebugMode = Charting.AppContext.Instance.IsDebugMode();
 				module.DropCompilationResult();
 			}
 
 			// Indicator groups are always compiled in debug mode. This is set after the mode sync
 			// above, so it overrides that sync.
-			if (module != null && ((ModuleBase)module).ModuleType == ProjectType.IndicatorGroup) {
-				((ModuleBase)module).DebugMode = true;
+			if (module != null && module.ModuleType == ProjectType.IndicatorGroup) {
+				module.DebugMode = true;
 			}
 
 			if (runner.IsDebugging && runner.IsModuleInUse(module))
 				RunDebugger();
 
 			// A module that needs no compilation returns true without a popup or a status message.
-			if (module != null && !((ModuleBase)module).NeedCompilation)
+			if (module != null && !module.NeedCompilation)
 				return true;
 
 			bool result = false;
@@ -672,7 +672,7 @@ namespace Builder
 					if (optimizerPanel != null && optimizerPanel.testItem == item)
 						ApplyChartSettings(optimizerPanel, item);
 					IScriptModule module = item?.EditorsPanel != null ? item.EditorsPanel.ProjectModule : null;
-					if (module != null && ((ModuleBase)module).ModuleType != ProjectType.Indicator)
+					if (module != null && module.ModuleType != ProjectType.Indicator)
 					{
 						BuilderBackTesterPanel backTesterPanel = context.BackTesterPanel;
 						if (backTesterPanel != null && backTesterPanel.testItem == item)
@@ -696,18 +696,18 @@ namespace Builder
 				{
 					// An order or position is updated only when both its tradable id and its quote
 					// route match the quote.
-					if (((TradingItem)order).GetTradableId() == message.TradableId && ((TradingItem)order).GetQuoteRouteId() == message.QuoteRouteId)
+					if (order.GetTradableId() == message.TradableId && order.GetQuoteRouteId() == message.QuoteRouteId)
 					{
 						order.RefreshFromLastQuote();
-						((TradingItem)order).RaiseChanged();
+						order.RaiseChanged();
 					}
 				}
 				foreach (OrderTypes.Position2 position in ((Core2.TradingState)runner.TradingAccount.GetState()).GetPositions())
 				{
-					if (((TradingItem)position).GetTradableId() == message.TradableId && ((TradingItem)position).GetQuoteRouteId() == message.QuoteRouteId)
+					if (position.GetTradableId() == message.TradableId && position.GetQuoteRouteId() == message.QuoteRouteId)
 					{
 						position.RefreshQuoteValues();
-						((TradingItem)position).RaiseChanged();
+						position.RaiseChanged();
 					}
 				}
 			}
@@ -1024,7 +1024,7 @@ namespace Builder
 		/// <param name="module">module to edit</param>
 		private void OpenInEditor(IScriptModule module)
 		{
-			EditorsPanel newEditorPanel = CreateEditor(((ModuleBase)module).FileName);
+			EditorsPanel newEditorPanel = CreateEditor(module.FileName);
 			newEditorPanel.ProjectModule = module;
 		}
 
@@ -1841,7 +1841,7 @@ namespace Builder
 				newEditorPanel = null;
 
 				if (!string.IsNullOrEmpty(specificFolder))
-					((Modules.ModuleRepository)UserSession.Current.GetModules()).RemoveModule(exeFileName, true);
+					UserSession.Current.GetModules().RemoveModule(exeFileName, true);
 			}
 
 			return true;
@@ -1874,10 +1874,10 @@ namespace Builder
 			// The document is attached and the module is added to the solution before the text is
 			// set. The module is then saved before it is compiled.
 			newModule.TextSource = newEditorPanel.Editor;
-			BuilderManager.Instance.Solution.AddModule((ModuleBase)newModule);
+			BuilderManager.Instance.Solution.AddModule(newModule);
 			newEditorPanel.ProjectModule = newModule;
 			newEditorPanel.Editor.DocumentText = code;
-			((ModuleBase)newModule).Save();
+			newModule.Save();
 			newEditorPanel.OnCompileModuleClick(null, null);
 			newEditorPanel.OutputView.Visible = true;
 			wrk.AddPanel(newEditorPanel, true, false);
@@ -1893,7 +1893,7 @@ namespace Builder
 			LorbeVik.Cache.Instruments.InstrumentDescription symbol =
 				objs[1] as LorbeVik.Cache.Instruments.InstrumentDescription;
 			int period = (int)objs[2];
-			string strategyName = ((ModuleBase)abStrategy).Name;
+			string strategyName = abStrategy.Name;
 			Modules.ModuleSetup strategySetup = UserSession.Current.GetModules().GetModuleSetup(strategyName, ProjectType.Strategy);
 			IAccountPerformItems strategy = IAccountPerformItems.Create(strategySetup.GetTypeName(), strategySetup.GetModuleParams());
 			if (strategy != null)

@@ -292,7 +292,7 @@ namespace ChartControls
                 }
                 // Builds a format such as "{0:N2}" for 2 decimal places, so 1234.5 shows as
                 // "1,234.50" in an en-US culture.
-                return (string)String.Format("{0:N" + YProperty.DecimalPlaces.ToString() + "}", value);
+                return String.Format("{0:N" + YProperty.DecimalPlaces.ToString() + "}", value);
             }
             else
             {

@@ -86,8 +86,8 @@ namespace ChartControls {
 			var pointSize = 0;
 			
 			offsetLimitPrice = new Charting.PriceOffset(1, 1, OffsetModeView.Step);
-			if(prop.ArgAsObject is object[] && ((object[])prop.ArgAsObject).Length > 0 && ((object[])prop.ArgAsObject)[0] is Trading.Orders.IInstrument) {
-				Trading.Orders.IInstrument symbol = ((object[])prop.ArgAsObject)[0] as Trading.Orders.IInstrument;
+			if(prop.ArgAsObject is object[] && prop.ArgAsObject.Length > 0 && prop.ArgAsObject[0] is Trading.Orders.IInstrument) {
+				Trading.Orders.IInstrument symbol = prop.ArgAsObject[0] as Trading.Orders.IInstrument;
 				Utils.GetPrecisionAndIncrement(symbol, out pointSize, out minPriceStep, true);
 				offsetLimitPrice = new Charting.PriceOffset(1, symbol.PointSize, Utils.OffsetMode);
 			}

@@ -652,7 +652,7 @@ namespace ControlLayout
         {
             if (numericCtrl != null)
             {
-                if ((instrument == null) || (((Trading.Orders.IDataCacheOwner)instrument).DataCache == null))
+                if ((instrument == null) || (instrument.DataCache == null))
                 {
                     numericCtrl.DecimalPlaces = 0;
                     numericCtrl.Increment = decimal.One;

@@ -50,7 +50,7 @@ public class GtdDateSelectorPopup : AdvancedControls.AdvancedPopupForm
         cancelButton.Text = "Cancel";
         cancelButton.Click += CancelButtonClick;
         Controls.Add(cancelButton);
-        ((AdvancedControls.AdvancedPopupForm)AdvancedControls.MonthCalendarPopup.Instance).AddPanelDisplayedHandler(OnPanelDisplayed);
+        AdvancedControls.MonthCalendarPopup.Instance.AddPanelDisplayedHandler(OnPanelDisplayed);
     }
 
     /// <summary>
@@ -95,7 +95,7 @@ public class GtdDateSelectorPopup : AdvancedControls.AdvancedPopupForm
         // The value is captured before the handlers are detached, so it is read on every close
         // path, Cancel included.
         selectedDate = datePicker.Value;
-        ((AdvancedControls.AdvancedPopupForm)AdvancedControls.MonthCalendarPopup.Instance).RemovePanelDisplayedHandler(OnPanelDisplayed);
+        AdvancedControls.MonthCalendarPopup.Instance.RemovePanelDisplayedHandler(OnPanelDisplayed);
         okButton.Click -= OkButtonClick;
         cancelButton.Click -= CancelButtonClick;
     }

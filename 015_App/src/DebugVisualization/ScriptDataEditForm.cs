@@ -113,7 +113,7 @@ namespace DebugVisualization
 				// full instrument through the terminal's instrument cache.
 				if (index == 0)
 				{
-					val.Data.instrument = ((IInstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrument((InstrumentDescription)value);
+					val.Data.instrument = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrument((InstrumentDescription)value);
 				}
 				if (val.Colorizer != null)
 				{

@@ -300,7 +300,7 @@ namespace MostTraded
 			{
 				return null;
 			}
-			return ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(mostTradedData.GetTradableId(), mostTradedData.GetRouteId());
+			return global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByIds(mostTradedData.GetTradableId(), mostTradedData.GetRouteId());
 		}
 
 		public object getValue(int column)
@@ -494,7 +494,7 @@ namespace MarketConsensus
 			// non-fixed instruments. Ids that do not parse as long skip this step and return null.
 			if (instrumentByTradableIdRouteId == null && long.TryParse(tradableId, out var result))
 			{
-				instrumentByTradableIdRouteId = ((global::App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(result, marketConsensusData.RouteId);
+				instrumentByTradableIdRouteId = global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentByIds(result, marketConsensusData.RouteId);
 			}
 			return instrumentByTradableIdRouteId;
 		}

@@ -110,7 +110,7 @@ namespace GridCellEditors
 						{
 							((AdvancedComboBox)control).SelectedItem = info.Cell.Text;
 						}
-						((Control)control).KeyDown += new KeyEventHandler(OnEditorKeyDown);
+						control.KeyDown += new KeyEventHandler(OnEditorKeyDown);
 						((AdvancedComboBox)control).SelectedIndexChanged += new EventHandler(OnSelectionCommitted);
 						// This break skips the text-box setup below; without it the combo would be
 						// overwritten by a text box.
@@ -118,10 +118,10 @@ namespace GridCellEditors
 					}
 					control = new AdvancedTextBox();
 					((AdvancedTextBox)control).BorderStyle = BorderStyle.None;
-					((Control)control).KeyDown += new KeyEventHandler(OnEditorKeyDown);
+					control.KeyDown += new KeyEventHandler(OnEditorKeyDown);
 					if (!string.IsNullOrEmpty(info.Cell.Text))
 					{
-						((Control)control).Text = info.Cell.Text;
+						control.Text = info.Cell.Text;
 						((AdvancedTextBox)control).Select(0, info.Cell.Text.Length);
 					}
 					break;
@@ -129,12 +129,12 @@ namespace GridCellEditors
 					control = new HotkeyTextBox();
 					((HotkeyTextBox)control).AllowNavigationKeys = info.IncludeInactive;
 					((HotkeyTextBox)control).BorderStyle = BorderStyle.None;
-					((Control)control).MinimumSize = new Size(0, 21);
+					control.MinimumSize = new Size(0, 21);
 					((HotkeyTextBox)control).EditCompleted += new EventHandler(OnEditCompleted);
 					((HotkeyTextBox)control).EditCanceled += new EventHandler(OnEditCanceled);
 					if (!string.IsNullOrEmpty(info.Cell.Text))
 					{
-						((Control)control).Text = info.Cell.Text;
+						control.Text = info.Cell.Text;
 						((HotkeyTextBox)control).Select(0, info.Cell.Text.Length);
 					}
 					break;
@@ -176,7 +176,7 @@ namespace GridCellEditors
 					}
 					catch { }
 
-					((Control)control).KeyDown += new KeyEventHandler(OnEditorKeyDown);
+					control.KeyDown += new KeyEventHandler(OnEditorKeyDown);
 					break;
 				}
 				case 27:
@@ -198,7 +198,7 @@ namespace GridCellEditors
 					items.AddRange(array);
 					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDownList;
 					((AdvancedComboBox)control).FocusCuesEnabled = false;
-					((Control)control).KeyDown += new KeyEventHandler(OnEditorKeyDown);
+					control.KeyDown += new KeyEventHandler(OnEditorKeyDown);
 					if (info.ItemValues != null)
 					{
 						object selectedValue = (info.ValueSelector != null) ? info.ValueSelector(item) : info.Cell.Value;
@@ -219,7 +219,7 @@ namespace GridCellEditors
 					// AutoSelectDefault from IsLive.
 					if (info.SharedSource == null)
 					{
-						selector = new InstrumentSelector((IInstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache());
+						selector = new InstrumentSelector(global::Charting.UserSession.Current.GetInstrumentCache());
 						selector.AutoSelectDefault = info.IsLive;
 					}
 					else
@@ -301,7 +301,7 @@ namespace GridCellEditors
 					break;
 				case 0:
 					control = new AdvancedNumeric();
-					((Control)control).KeyDown += new KeyEventHandler(OnEditorKeyDown);
+					control.KeyDown += new KeyEventHandler(OnEditorKeyDown);
 					((AdvancedNumeric)control).Minimum = info.MinimumValue;
 					((AdvancedNumeric)control).Maximum = info.MaximumValue;
 					((AdvancedNumeric)control).Increment = info.Increment;
@@ -325,7 +325,7 @@ namespace GridCellEditors
 
 			if (control is AccountEditor<Account>)
 			{
-				((Control)control).LostFocus += new EventHandler(OnEditorLostFocus);
+				control.LostFocus += new EventHandler(OnEditorLostFocus);
 			}
 			else if (control is NumericWrapper)
 			{
@@ -334,7 +334,7 @@ namespace GridCellEditors
 			}
 			else
 			{
-				((Control)control).LostFocus += new EventHandler(OnEditorLostFocus);
+				control.LostFocus += new EventHandler(OnEditorLostFocus);
 			}
 			return control;
 		}
@@ -442,7 +442,7 @@ namespace GridCellEditors
 			}
 			if (editingControl is AccountEditor<Account>)
 			{
-				((Control)editingControl).LostFocus -= OnEditorLostFocus;
+				editingControl.LostFocus -= OnEditorLostFocus;
 			}
 			else if (editingControl is NumericWrapper)
 			{

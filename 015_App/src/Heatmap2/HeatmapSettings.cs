@@ -334,7 +334,7 @@ namespace Heatmap2
         // The && binds tighter than ||, so this reads as (common and listed) or (not common and
         // not listed).
         if (isCommon && list.Contains(property.Name) || !isCommon && !list.Contains(property.Name))
-          element.AppendChild((System.Xml.XmlNode) property.ToXmlElement());
+          element.AppendChild(property.ToXmlElement());
       }
       return element;
     }

@@ -57,11 +57,11 @@ namespace HeatmapMessages
       {
         // Height / 2 - 16 centres the icon vertically, taking it as 32 px tall.
         gr.DrawImageUnscaled(this.infoImage.GetImage(ImageSizeMode.Default), num, clientRectangle.Height / 2 - 16);
-        gr.DrawString(message, font, (Brush) AppContext2.Instance.ThemeColors.Brushes.LabelForeBrush, (float) (num + 42), (float) (clientRectangle.Height / 2 - font.Height / 2));
+        gr.DrawString(message, font, AppContext2.Instance.ThemeColors.Brushes.LabelForeBrush, (float) (num + 42), (float) (clientRectangle.Height / 2 - font.Height / 2));
       }
       else
       {
-        gr.DrawString(message, font, (Brush) AppContext2.Instance.ThemeColors.Brushes.LabelForeBrush, (RectangleF) clientRectangle, RenderResources.CenteredEllipsisFormat);
+        gr.DrawString(message, font, AppContext2.Instance.ThemeColors.Brushes.LabelForeBrush, (RectangleF) clientRectangle, RenderResources.CenteredEllipsisFormat);
       }
     }
 

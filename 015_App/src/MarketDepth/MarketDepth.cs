@@ -357,7 +357,7 @@ namespace MarketDepth
 					}
 					return size;
 				case 3:
-					return Charting.AppContext.Instance.GetSettings().ToLocalTime(((QuoteMessage)aoag).cTime, ((CachedInstrument)aoai).DataCache);
+					return Charting.AppContext.Instance.GetSettings().ToLocalTime(aoag.cTime, ((CachedInstrument)aoai).DataCache);
 				case 4:
 					return aoam;
 				case 5:
@@ -389,7 +389,7 @@ namespace MarketDepth
 				case 11:
 					// Age is the current time minus the quote time, so this value changes on every
 					// read.
-					return Utils.ServerUtcTime - ((QuoteMessage)aoag).cTime;
+					return Utils.ServerUtcTime - aoag.cTime;
 				case 12:
 					return aoag.NumberOfOrders;
 				}

@@ -105,7 +105,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    OptimizerPassHandler c = (OptimizerPassHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    OptimizerPassHandler c = (OptimizerPassHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref OptimizationStateChanged, c, b);
                 }
                 while ((object)a != (object)b);
@@ -117,7 +117,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    OptimizerPassHandler c = (OptimizerPassHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    OptimizerPassHandler c = (OptimizerPassHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref OptimizationStateChanged, c, b);
                 }
                 while ((object)a != (object)b);

@@ -158,7 +158,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    EpochOptimizedHandler c = (EpochOptimizedHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    EpochOptimizedHandler c = (EpochOptimizedHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref OneEpochOptimize, c, b);
                 }
                 while ((object)a != (object)b);
@@ -170,7 +170,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    EpochOptimizedHandler c = (EpochOptimizedHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    EpochOptimizedHandler c = (EpochOptimizedHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref OneEpochOptimize, c, b);
                 }
                 while ((object)a != (object)b);
@@ -295,7 +295,7 @@ namespace Optimization
             {
                 appContext.ApplyConnectionSettings(builderSettings.ConnectionSettings);
                 testerQuoteCache = appContext.TradeManager.GetQuoteCache(RouteNames.TESTER.ToString());
-                ((Utilities.EventQueue<QuoteMessage>)testerQuoteCache).Enabled = false;
+                testerQuoteCache.Enabled = false;
                 testerDataCache = appContext.TradeManager.GetDataCache(RouteNames.TESTER.ToString());
                 return true;
             }
@@ -408,7 +408,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    EventHandler c = (EventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    EventHandler c = (EventHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref TestStarted, c, b);
                 }
                 while ((object)a != (object)b);
@@ -420,7 +420,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    EventHandler c = (EventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    EventHandler c = (EventHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref TestStarted, c, b);
                 }
                 while ((object)a != (object)b);
@@ -446,7 +446,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    EventHandler c = (EventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    EventHandler c = (EventHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref LoadingHistoryStarted, c, b);
                 }
                 while ((object)a != (object)b);
@@ -458,7 +458,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    EventHandler c = (EventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    EventHandler c = (EventHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref LoadingHistoryStarted, c, b);
                 }
                 while ((object)a != (object)b);
@@ -480,7 +480,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    EventHandler c = (EventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    EventHandler c = (EventHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref LoadingHistoryEnded, c, b);
                 }
                 while ((object)a != (object)b);
@@ -492,7 +492,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    EventHandler c = (EventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    EventHandler c = (EventHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref LoadingHistoryEnded, c, b);
                 }
                 while ((object)a != (object)b);
@@ -514,7 +514,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    LoadingProgressHandler c = (LoadingProgressHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    LoadingProgressHandler c = (LoadingProgressHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref LoadingHistoryProgress, c, b);
                 }
                 while ((object)a != (object)b);
@@ -526,7 +526,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    LoadingProgressHandler c = (LoadingProgressHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    LoadingProgressHandler c = (LoadingProgressHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref LoadingHistoryProgress, c, b);
                 }
                 while ((object)a != (object)b);
@@ -541,7 +541,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    EventHandler c = (EventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    EventHandler c = (EventHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref TestFinished, c, b);
                 }
                 while ((object)a != (object)b);
@@ -553,7 +553,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    EventHandler c = (EventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    EventHandler c = (EventHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref TestFinished, c, b);
                 }
                 while ((object)a != (object)b);
@@ -572,7 +572,7 @@ namespace Optimization
                 {
                     for (int a = 0; a < attachedCharts.Count; a++)
                     {
-                        attachedCharts[a].RemoveIndicator((IChartIndicator)CurrentIndicator, true);
+                        attachedCharts[a].RemoveIndicator(CurrentIndicator, true);
                     }
                     StoreIndicatorsXml();
                     CurrentIndicator.SubIndicators.Clear();
@@ -724,7 +724,7 @@ namespace Optimization
             var eventCancelArgs = RaiseScriptAdded(CurrentIndicator);
             if ((eventCancelArgs != null) &&
                 (!eventCancelArgs.Cancel) &&
-                (((ScriptProcess)eventCancelArgs.Script).GetProjectType() == ProjectType.Strategy))
+                (eventCancelArgs.Script.GetProjectType() == ProjectType.Strategy))
             {
                 var addonsInfo = TesterWorkspace.Instance;
                 if (addonsInfo != null)
@@ -737,7 +737,7 @@ namespace Optimization
                         {
                             try
                             {
-                                ((ScriptInstance)strat).MainChart = (IMainChart)indadm.Chart;
+                                strat.MainChart = (IMainChart)indadm.Chart;
                             }
                             catch (Exception dc)
                             {
@@ -902,7 +902,7 @@ namespace Optimization
                 settings.Add("CancelDayOrdersTime", DynProperty.FindProperty(strat.CustomProperties, "CancelDayOrdersTime"));
                 // Only these five fields go to the vendor as run settings.
                 var updsettings = new UpdateSettingsRequest(new ArrayList(settings.Values));
-                ((ServerConnection)vendor).SendMessageToVendor(updsettings);
+                vendor.SendMessageToVendor(updsettings);
                 // The price type comes from the tested instrument's data cache, the source cache.
                 var accTypeQc = testerQuoteCache;
                 testerDataCache.PriceType =
@@ -992,7 +992,7 @@ namespace Optimization
             // with FinishTest. Everything else, including a cancelled robot, sets the debugger to
             // Begin and stops the test.
             if ((eventCancelArgs != null) &&
-                (((ScriptProcess)eventCancelArgs.Script).GetProjectType() == ProjectType.Indicator))
+                (eventCancelArgs.Script.GetProjectType() == ProjectType.Indicator))
             {
                 if (CurrentIndicator.Phase == ScriptPhase.Completed)
                 {
@@ -1080,7 +1080,7 @@ namespace Optimization
                 new DateTime(testData.StartTime.Ticks, DateTimeKind.Utc),
                 new DateTime(testData.EndTime.Ticks, DateTimeKind.Utc));
             dataRequest = req;
-            ((ServerConnection)vendor).SendMessageToVendor(req);
+            vendor.SendMessageToVendor(req);
             return req.getQuotesCount();
         }
         public bool TestingPause
@@ -1202,11 +1202,11 @@ namespace Optimization
                 ConnectMessage settings = new ConnectMessage(testUnitStrategy.CustomProperties, new EmulationClock());
                 settings.SetOptimize(isOptimize);
                 settings.SetScriptCache(testUnitStrategy.Script?.ScriptCache);
-                ((ServerConnection)VendorChannel).SendMessageToVendor(settings);
+                VendorChannel.SendMessageToVendor(settings);
                 // Drops a margin-call mark left in the shared state table by an earlier run.
                 state.Remove("isUnderMarginCall");
-                var instrumentInfo = ((ScriptInstance)testUnitStrategy).InstrumentDescription;
-                var curScript = ((ScriptInstance)testUnitStrategy).Script;
+                var instrumentInfo = testUnitStrategy.InstrumentDescription;
+                var curScript = testUnitStrategy.Script;
                 if (curScript != null)
                 {
                     curScript.ScriptCache.IsOptimization = isOptimize;
@@ -1306,7 +1306,7 @@ namespace Optimization
                 catch
                 {
                 }
-                ((ServerConnection)VendorChannel).SendMessageToVendor(new StopTestingRequest());
+                VendorChannel.SendMessageToVendor(new StopTestingRequest());
                 throw ex;
             }
         }
@@ -1752,7 +1752,7 @@ namespace Optimization
                 {
                     testUnitStrategy.Mode = TradingStrategy.ModeOff;
                 }
-                ((ServerConnection)VendorChannel).SendMessageToVendor(new StopTestingRequest());
+                VendorChannel.SendMessageToVendor(new StopTestingRequest());
                 if (testUnitStrategy.Report != null)
                 {
                     testUnitStrategy.Report.Recalculate();
@@ -1927,9 +1927,9 @@ namespace Optimization
         /// </summary>
         internal ArrayList GetTestSettings()
         {
-            vendor = ((Connections.VendorConnection)testConnection).GetVendor();
+            vendor = testConnection.GetVendor();
             TestSettingsRequest req = new TestSettingsRequest();
-            ((ServerConnection)vendor).SendMessageToVendor(req);
+            vendor.SendMessageToVendor(req);
             Hashtable users = req.GetServerProperties();
             Hashtable loginUsers = (Hashtable)(object)((DynProperty)users["Users"]).Value;
             var loginPairs = (ArrayList)loginUsers["__INIT__"];
@@ -1969,7 +1969,7 @@ namespace Optimization
                     {
                         if (currentProcess.GetProjectType() == ProjectType.Indicator)
                         {
-                            IndicatorSettingsStore.Instance().Apply(currentProcess.GetSettingsKey(), (ISettingsGroup)(ScriptInstance)(object)currentProcess);
+                            IndicatorSettingsStore.Instance().Apply(currentProcess.GetSettingsKey(), (ScriptInstance)(object)currentProcess);
                         }
                     }
                 }
@@ -2135,7 +2135,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    DebugStartHandler c = (DebugStartHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    DebugStartHandler c = (DebugStartHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref StartDebugEvent, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2147,7 +2147,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    DebugStartHandler c = (DebugStartHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    DebugStartHandler c = (DebugStartHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref StartDebugEvent, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2169,7 +2169,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    EventHandler c = (EventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    EventHandler c = (EventHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref EndDebugEvent, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2181,7 +2181,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    EventHandler c = (EventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    EventHandler c = (EventHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref EndDebugEvent, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2289,7 +2289,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    OptimizationEventHandler c = (OptimizationEventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    OptimizationEventHandler c = (OptimizationEventHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref ExceptionEvent, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2301,7 +2301,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    OptimizationEventHandler c = (OptimizationEventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    OptimizationEventHandler c = (OptimizationEventHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref ExceptionEvent, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2353,7 +2353,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    ItemEventHandler c = (ItemEventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    ItemEventHandler c = (ItemEventHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref AddScriptEvent, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2365,7 +2365,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    ItemEventHandler c = (ItemEventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    ItemEventHandler c = (ItemEventHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref AddScriptEvent, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2425,7 +2425,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    ItemEventHandler c = (ItemEventHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    ItemEventHandler c = (ItemEventHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref RemoveScriptEvent, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2437,7 +2437,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    ItemEventHandler c = (ItemEventHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    ItemEventHandler c = (ItemEventHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref RemoveScriptEvent, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2459,7 +2459,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    OptimizationStoppedHandler c = (OptimizationStoppedHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    OptimizationStoppedHandler c = (OptimizationStoppedHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref OptimizationStopped, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2471,7 +2471,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    OptimizationStoppedHandler c = (OptimizationStoppedHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    OptimizationStoppedHandler c = (OptimizationStoppedHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref OptimizationStopped, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2540,7 +2540,7 @@ namespace Optimization
                     ScriptInstance chart = this.CurrentIndicator;
                     if (chart != null && chart.Parent != null && chart.Parent != null)
                     {
-                        TradeHistory.TradeApplication.Instance.TradeManager.RemoveIndicator((IChartIndicator)chart, true);
+                        TradeHistory.TradeApplication.Instance.TradeManager.RemoveIndicator(chart, true);
                     }
                     // The previous instance is disposed only when it is this item's tested
                     // strategy.
@@ -2871,7 +2871,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    QuoteProcessedHandler c = (QuoteProcessedHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    QuoteProcessedHandler c = (QuoteProcessedHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref OnQuoteProcessed, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2883,7 +2883,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    QuoteProcessedHandler c = (QuoteProcessedHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    QuoteProcessedHandler c = (QuoteProcessedHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref OnQuoteProcessed, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2898,7 +2898,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    BacktestProgressHandler c = (BacktestProgressHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    BacktestProgressHandler c = (BacktestProgressHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref OnProgresInc, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2910,7 +2910,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    BacktestProgressHandler c = (BacktestProgressHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    BacktestProgressHandler c = (BacktestProgressHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref OnProgresInc, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2925,7 +2925,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    OptimizationStartingHandler c = (OptimizationStartingHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    OptimizationStartingHandler c = (OptimizationStartingHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref OnOptimizationStarted, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2937,7 +2937,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    OptimizationStartingHandler c = (OptimizationStartingHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    OptimizationStartingHandler c = (OptimizationStartingHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref OnOptimizationStarted, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2952,7 +2952,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    AnimationHandler c = (AnimationHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
+                    AnimationHandler c = (AnimationHandler)(object)Delegate.Combine(b, value);
                     a = Interlocked.CompareExchange(ref OnAnimationStarted, c, b);
                 }
                 while ((object)a != (object)b);
@@ -2964,7 +2964,7 @@ namespace Optimization
                 do
                 {
                     b = a;
-                    AnimationHandler c = (AnimationHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
+                    AnimationHandler c = (AnimationHandler)(object)Delegate.Remove(b, value);
                     a = Interlocked.CompareExchange(ref OnAnimationStarted, c, b);
                 }
                 while ((object)a != (object)b);

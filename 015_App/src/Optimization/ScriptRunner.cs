@@ -141,7 +141,7 @@ namespace Optimization
         {
             if (!isRunning || module == null)
                 return false;
-            string file = ((ProjectModule)module).FileName;
+            string file = module.FileName;
             if (Settings != null && Settings.EditorsPanel != null && Settings.EditorsPanel.ProjectModule == module)
                 return true;
             return CurrentModule != null && !string.IsNullOrEmpty(file) && string.Equals(CurrentModule.Name, System.IO.Path.GetFileNameWithoutExtension(file), StringComparison.OrdinalIgnoreCase);

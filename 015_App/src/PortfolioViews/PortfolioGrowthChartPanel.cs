@@ -99,7 +99,7 @@ namespace PortfolioViews
             get
             {
                 ArrayList properties = base.Properties;
-                properties.AddRange(((Charting.AdvancedChartControl)growthChart).Properties);
+                properties.AddRange(growthChart.Properties);
                 return properties;
             }
             set
@@ -110,7 +110,7 @@ namespace PortfolioViews
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            ((Charting.AdvancedChartControl)growthChart).callBack(properties);
+            growthChart.callBack(properties);
         }
         protected override void Dispose(bool disposing)
         {
@@ -119,7 +119,7 @@ namespace PortfolioViews
                 // Removal passes a new delegate for the same method and instance, which equals the
                 // one added in the constructor, so the handler is detached.
                 growthChart.ShowSettingsRequested -= new Action(OnSettingsRequested);
-                ((Charting.AdvancedChartControl)growthChart).Dispose();
+                growthChart.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -352,7 +352,7 @@ namespace PricingLibrary
 			item = PropertyItem.Find(properties, SymbolKey);
 			if (item != null && item.Value is string symbol)
 			{
-				SetInstrument(((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetOptionInstrumentAsync(CachedInstrument.ParseDescription(symbol)).Result as CachedInstrument);
+				SetInstrument(global::Charting.UserSession.Current.GetInstrumentCache().GetOptionInstrumentAsync(CachedInstrument.ParseDescription(symbol)).Result as CachedInstrument);
 			}
 		}
 

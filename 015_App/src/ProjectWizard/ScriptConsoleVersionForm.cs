@@ -120,7 +120,7 @@ namespace ProjectWizard
         {
             base.ThemeChanged();
 
-            this.browseButton.Image = (Image)AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_browse.png", false);
+            this.browseButton.Image = AppContext2.Instance.ThemeColors.GetBitmap("j_evocode.16x16_icon_browse.png", false);
         }
 
         public void Localize()

@@ -116,7 +116,7 @@ namespace QuickTableControls
 				// The script check reads tableColumns, but the action runs from columns at the
 				// same index, so the two lists must stay index-aligned.
 				if ((object)this.tableColumns[row.Cells.IndexOf(cell)].ColumnScript != null)
-					this.columns[row.Cells.IndexOf(cell)].CompiledScript.Action((ITableItem2.ITableItem) row.Item);
+					this.columns[row.Cells.IndexOf(cell)].CompiledScript.Action(row.Item);
 				if (this.AfterButtonItem != null) {
 					this.AfterButtonItem(row.Item, row.Cells.IndexOf(cell));
 					// editHandled is set only when a button handler is attached.

@@ -64,9 +64,9 @@ namespace QuickTableControls
 					for (int i = 0; i < ColumnList.Count; i++)
 					{
 						// Get the value
-						object obj = ColumnList[i].ValueAccessor.GetValue((ITableItem)row.Item);
+						object obj = ColumnList[i].ValueAccessor.GetValue(row.Item);
 						row.Cells[ColumnList[i].Index, true].Value = obj;
-						row.Cells[ColumnList[i].Index, true].Text = ColumnList[i].ValueAccessor.FormatValue(obj, (ITableItem)row.Item);
+						row.Cells[ColumnList[i].Index, true].Text = ColumnList[i].ValueAccessor.FormatValue(obj, row.Item);
 					}
 				}
 				catch
@@ -152,7 +152,7 @@ namespace QuickTableControls
 					{
 						// The search starts just past the header, so the child lands inside its
 						// group.
-						InsertRowSorted(row, rows.IndexOf((TableRow)group) + 1);
+						InsertRowSorted(row, rows.IndexOf(group) + 1);
 						group.ChildRows.Add(row);
 						row.ParentExpanded = group.IsExpanded;
 					}

@@ -58,7 +58,7 @@ namespace Reconnection
 		private ReconnectManager()
 		{
 			this.statesByConnection = new Dictionary<Connections.VendorConnection, ReconnectState>();
-			Charting.AppContext context = (Charting.AppContext)Charting.AppContext.Instance;
+			Charting.AppContext context = Charting.AppContext.Instance;
 			this.sessions = context.Baskets;
 			this.mainControl = UiHelper.MainInvokeControl;
 		}

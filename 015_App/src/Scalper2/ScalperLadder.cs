@@ -54,7 +54,7 @@ namespace Scalper2
                 // Trading is enabled only if the flag is set, the Utils check passes, any given
                 // account is allowed FUNCTION_TRADING, and the instrument is not a NAMB.
                 if (amho != null)
-                    b &= ((DataCacheBusinessObject)amho).FDataCache?.Rules.IsAllowed("FUNCTION_TRADING", amho) ?? false;
+                    b &= amho.FDataCache?.Rules.IsAllowed("FUNCTION_TRADING", amho) ?? false;
                 if (b && amhn != null && amhn is NAMB)
                     b = false;
                 return this.enabled & b;

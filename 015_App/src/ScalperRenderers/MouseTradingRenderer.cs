@@ -419,13 +419,13 @@ namespace ScalperRenderers
         {
             // Position updates go to both renderers. A position that changed side is removed by
             // the non-matching one inside PlaceOrderTool.
-            PlaceOrderTool( (OrderTypes.PositionBase)position, null );
-            scalperRenderer.PlaceOrderTool( (OrderTypes.PositionBase)position, null );
+            PlaceOrderTool( position, null );
+            scalperRenderer.PlaceOrderTool( position, null );
         }
 
         private void OnTakeProfitAdded( TradeHistory.DataCache2 sender, OrderTypes.Position2 position )
         {
-            OrderTypes.PositionBase positionOrder = (OrderTypes.PositionBase)position;
+            OrderTypes.PositionBase positionOrder = position;
             BaseTradingTool baseTool;
             // A TP is attached only when the position's main cell exists in the partner renderer.
             // Without it, there is no parent to link to.
@@ -465,7 +465,7 @@ namespace ScalperRenderers
 
         private void OnStopLossAdded( TradeHistory.DataCache2 sender, OrderTypes.Position2 position )
         {
-            OrderTypes.PositionBase positionOrder = (OrderTypes.PositionBase)position;
+            OrderTypes.PositionBase positionOrder = position;
             BaseTradingTool baseTool;
             if( !scalperRenderer.toolIdToToolCollection.TryGetValue( positionOrder.GetId(), out baseTool ) )
                 return;
@@ -516,7 +516,7 @@ namespace ScalperRenderers
             }
 
             BaseTradingTool stopLimitBaseTool;
-            if( ( (OrderTypes.PositionBase)position ).HasStopLossLimit && toolIdToToolCollection.TryGetValue( String.Concat( position.GetStopOrder().GetId(), "-SLL" ), out stopLimitBaseTool ) )
+            if( ( position ).HasStopLossLimit && toolIdToToolCollection.TryGetValue( String.Concat( position.GetStopOrder().GetId(), "-SLL" ), out stopLimitBaseTool ) )
             {
                 // The stop-limit cell is removed at the stop order's price. If that row no longer
                 // holds it, TryRemoveToolAt falls back to the price recorded for its Id.
@@ -692,7 +692,7 @@ namespace ScalperRenderers
 
             foreach( OrderTypes.Position2 position in global::Charting.UserSession.Current.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
             {
-                PlaceOrderTool( (OrderTypes.PositionBase)position, null );
+                PlaceOrderTool( position, null );
             }
         }
 
@@ -749,11 +749,11 @@ namespace ScalperRenderers
             foreach( OrderTypes.Position2 position in global::Charting.UserSession.Current.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
             {
                 BaseTradingTool positionBaseTool;
-                if( scalperRenderer.toolIdToToolCollection.TryGetValue( ( (OrderTypes.PositionBase)position ).GetId(), out positionBaseTool ) )
+                if( scalperRenderer.toolIdToToolCollection.TryGetValue( ( position ).GetId(), out positionBaseTool ) )
                 {
                     if( position.GetTakeOrder() != null )
                     {
-                        BaseTradingTool takeBaseTool = PlaceOrderTool( position.GetTakeOrder(), (OrderTypes.PositionBase)position );
+                        BaseTradingTool takeBaseTool = PlaceOrderTool( position.GetTakeOrder(), position );
                         if( positionBaseTool.renderedOrders == null )
                             positionBaseTool.renderedOrders = new List<BaseTradingTool>();
                         positionBaseTool.renderedOrders.Add( takeBaseTool );
@@ -761,7 +761,7 @@ namespace ScalperRenderers
 
                     if( position.GetStopOrder() != null )
                     {
-                        BaseTradingTool stopBaseTool = PlaceOrderTool( position.GetStopOrder(), (OrderTypes.PositionBase)position );
+                        BaseTradingTool stopBaseTool = PlaceOrderTool( position.GetStopOrder(), position );
                         if( positionBaseTool.renderedOrders == null )
                             positionBaseTool.renderedOrders = new List<BaseTradingTool>();
                         positionBaseTool.renderedOrders.Add( stopBaseTool );
@@ -966,7 +966,7 @@ namespace ScalperRenderers
             Double price;
             if( baseOrderPosition is OrderTypes.Position2 position )
             {
-                price = ( (OrderTypes.PositionBase)position ).Price;
+                price = ( position ).Price;
             }
             else
             {

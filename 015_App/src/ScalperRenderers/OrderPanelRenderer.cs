@@ -22,8 +22,8 @@ namespace ScalperRenderers
         public OrderPanelRenderer(Control parentControl)
         {
             placeOrderRenderer = new InfoPresenter(parentControl);
-            ((IInstrumentView)placeOrderRenderer).ThemeChanged();
-            ((IInstrumentView)placeOrderRenderer).Localize();
+            placeOrderRenderer.ThemeChanged();
+            placeOrderRenderer.Localize();
         }
 
         public bool ContainsPoint(int x, int y) => this.placeOrderRenderer.HitTestArrow(x, y);
@@ -35,19 +35,19 @@ namespace ScalperRenderers
             var sendOrderButtonsRectangle = new Rectangle(0, screenRect.Height - buttonsHeight, buttonsWidth, buttonsHeight);
             var myOrderPositionButtonRectangle = new Rectangle(0, screenRect.Height - myOrderPositionButtonHeight, myOrderPositionButtonWidth, myOrderPositionButtonHeight);
             this.placeOrderRenderer.SetRectangles(sendOrderButtonsRectangle, myOrderPositionButtonRectangle);
-            ((IInstrumentView)this.placeOrderRenderer).Draw(gr);
+            this.placeOrderRenderer.Draw(gr);
         }
 
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            ((IInstrumentView)this.placeOrderRenderer).ThemeChanged();
+            this.placeOrderRenderer.ThemeChanged();
         }
 
         public override void Localize()
         {
             base.Localize();
-            ((IInstrumentView)this.placeOrderRenderer).Localize();
+            this.placeOrderRenderer.Localize();
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace ScalperRenderers
         /// </summary>
         public override bool ProcessMouseMove(MouseEventArgs e)
         {
-            ((IInstrumentView)this.placeOrderRenderer).MouseMove(e.X, e.Y);
+            this.placeOrderRenderer.MouseMove(e.X, e.Y);
             return this.placeOrderRenderer.HitTestArrow(e.X, e.Y);
         }
 
@@ -85,7 +85,7 @@ namespace ScalperRenderers
 
         public override void Dispose()
         {
-            ((IInstrumentView)placeOrderRenderer).Dispose();
+            placeOrderRenderer.Dispose();
             base.Dispose();
         }
 

@@ -221,7 +221,7 @@ namespace ScalperRenderers
 				// overlays the cell colour but not the price.
 				if (level.amgv == LevelKind.Animate)
 				{
-					gr.FillRectangle((Brush)Settings.AnimationBrush, rectangle);
+					gr.FillRectangle(Settings.AnimationBrush, rectangle);
 				}
 				gr.DrawString(text2, Settings.PriceFont, brush, rectangle, priceFormat);
 				if (!string.IsNullOrEmpty(text))

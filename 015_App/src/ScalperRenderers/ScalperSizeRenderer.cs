@@ -82,7 +82,7 @@ namespace ScalperRenderers
 				Rectangle layoutRectangle = new Rectangle(bounds.X, num, bounds.Width, Model.rowHeight);
 				if (level.amgv == LevelKind.Animate)
 				{
-					gr.FillRectangle((Brush)Settings.AnimationBrush, layoutRectangle);
+					gr.FillRectangle(Settings.AnimationBrush, layoutRectangle);
 				}
 				// Empty or non-positive sizes draw nothing beyond the animation fill; this also
 				// keeps the division below away from a zero size.

@@ -50,12 +50,12 @@ namespace TabOrdering
             var prop = PropertyItem.Find(props, "Tab Order");
 
             // A missing or empty "Tab Order" property keeps the current order, not an empty one.
-            if (prop == null || prop.Items == null || ((object[])prop.Items).Length == 0)
+            if (prop == null || prop.Items == null || prop.Items.Length == 0)
             {
                 return;
             }
 
-            var tabOrderElements = ((object[])prop.Items)[0] as List<PropertyTag>;
+            var tabOrderElements = prop.Items[0] as List<PropertyTag>;
 
             if (tabOrderElements == null || tabOrderElements.Count <= 0)
             {

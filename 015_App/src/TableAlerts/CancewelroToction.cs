@@ -78,7 +78,7 @@ namespace TableAlerts {
                     CancelOrderParams cancelOrderParams = CancelOrderBuilder.Create(order, this.OnCancelOrderResponse, null, PlacedFrom.TABLE_ALERT);
                     // The cancel call runs off the UI thread. The result arrives later through
                     // OnCancelOrderResponse, not through this await.
-                    await Task.Run(() => ((ITradingEntity)order).GetDataCache().VendorStream.CancelOrder(cancelOrderParams));
+                    await Task.Run(() => order.GetDataCache().VendorStream.CancelOrder(cancelOrderParams));
                 } catch {
                     this.ShowAlertMessage("Error occured during cancel order");
                 }
@@ -153,7 +153,7 @@ namespace TableAlerts {
 
                 foreach (OrderTypes.ProtectiveOrder t in global::Charting.UserSession.Current.DCache.GetOrders(true))
                 {
-                    listItems.Add(new Utils.ComboItem(((ITradingEntity)t).GetId() + " " + ((ITradingEntity)t).GetInstrument().DisplayName, ((ITradingEntity)t).GetId()));
+                    listItems.Add(new Utils.ComboItem(((ITradingEntity)t).GetId() + " " + t.GetInstrument().DisplayName, ((ITradingEntity)t).GetId()));
                 }
 
                 // Multiple selection is allowed, so the editor value can hold several

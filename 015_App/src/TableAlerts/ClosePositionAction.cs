@@ -90,8 +90,8 @@ namespace TableAlerts {
                         await Task.Run(() =>
                         {
                             ClosePositionMessage netCloseParam = Indicators.OrderExecutor.CreateClosePositionMessage(pos, Charting.ActiveTradeManager.PlacedFrom.TABLE_ALERT);
-                            ((IClosePositionFields)netCloseParam).Venue = this.OnClosePositionResponse;
-                            ((ITradingEntity)pos).GetDataCache().VendorStream.ClosePosition(netCloseParam);
+                            netCloseParam.Venue = this.OnClosePositionResponse;
+                            pos.GetDataCache().VendorStream.ClosePosition(netCloseParam);
                         });
                     }
                     catch
@@ -184,7 +184,7 @@ namespace TableAlerts {
                 {
                     foreach (OrderTypes.Position2 sv in tradingState.OpenOrdersCache.Positions)
                     {
-                        listItems.Add(new Utils.ComboItem(((ITradingEntity)sv).GetId() + " " + ((ITradingEntity)sv).GetInstrument().DisplayName, ((ITradingEntity)sv).GetId()));
+                        listItems.Add(new Utils.ComboItem(sv.GetId() + " " + sv.GetInstrument().DisplayName, sv.GetId()));
                     }
                 }
                 

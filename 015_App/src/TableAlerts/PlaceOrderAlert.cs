@@ -45,7 +45,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			// Several fields are read with .Value, so missing values throw and are reported by the
 			// catch below instead of placing a partial order.
 			OrderPlacer.Side = OrderParams.GetSide().Value;
-			OrderPlacer.Instrument = ((InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(OrderParams.GetInstrument());
+			OrderPlacer.Instrument = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(OrderParams.GetInstrument());
 			OrderPlacer.OrderType = OrderParams.GetOrderType().Value;
 			OrderPlacer.TimeInForce = OrderParams.GetTif().Value;
 			OrderPlacer.Price = OrderParams.GetPrice().Value;
@@ -223,7 +223,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 	{
 		if (OrderParams != null)
 		{
-			InstrumentCache descriptionController = (InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache();
+			InstrumentCache descriptionController = global::Charting.UserSession.Current.GetInstrumentCache();
 			Trading.Orders.IInstrument instrument = await descriptionController.GetInstrumentAsync(OrderParams.GetInstrument());
 			// Nothing happens when the instrument is not found or has no DataCache, for subscribe
 			// and unsubscribe alike.

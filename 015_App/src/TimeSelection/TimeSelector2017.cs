@@ -257,7 +257,7 @@ namespace TimeSelection
 			// The billet position is stored back into startBilletRect or endBilletRect by the
 			// callers, so hit testing uses where the billet was last drawn.
 			AppContext2.DrawRoundedRectangle(gr, rect, 4, null, Enabled ? backBrush : null, Color.Empty, BilletPen);
-			gr.DrawString(text, billetFont, Enabled ? fontBrush : ((Brush)fontDisabledBrush), rect.X + 1, rect.Y + 1);
+			gr.DrawString(text, billetFont, Enabled ? fontBrush : fontDisabledBrush, rect.X + 1, rect.Y + 1);
 			return rect.X;
 		}
 

@@ -74,7 +74,7 @@ namespace TradingIdeas2
             mainPanel.ContentAutoScroll = true;
             mainPanel.GetVerticalScrollBar().EnableMouseWheel(true);
             mainPanel.GetVerticalScrollBar().EnableAutoHide(true);
-            ((PanelBase)mainPanel).IsContentPanel = true;
+            mainPanel.IsContentPanel = true;
             // The default instrument type entry acts as "all". MatchesFilter treats a default
             // selection as matching every card.
             carousel.AddItem(new TypedItemFilter(new InstrumentTypeEnum()));

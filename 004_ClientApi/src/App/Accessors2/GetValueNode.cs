@@ -27,7 +27,7 @@ namespace App.Accessors2
             if (table == null)
                 return error;
             Dictionary<string, Dictionary<string, object>> filters = null;
-            JsonHelper.tm((System.Windows.Forms.Control)table, delegate
+            JsonHelper.tm(table, delegate
             {
                 List<QuickTableControls.QuickTableColumn> columns = table.columns.Cast<QuickTableControls.QuickTableColumn>()
                     .Where(c => string.IsNullOrEmpty(param.ColumnKey) || c.Key == param.ColumnKey).ToList();

@@ -120,7 +120,7 @@ namespace App.QuickTables
             global::Screens.MainForm.Instance
                 .BeginInvoke(new Action(() =>
                 {
-                    ((ToolStrip)table.ColumnsMenu).Items.Cast<ToolStripItem>()
+                    table.ColumnsMenu.Items.Cast<ToolStripItem>()
                     .FirstOrDefault(i => i.Text == global::Charting.Localization2.Translate("panel.menu.resetToDefault")).PerformClick();
                 }));
         }

@@ -38,7 +38,7 @@ namespace App.QuickTables
         internal static QuickTableControls.QuickTableColumn FindColumn(QuickTableControls.QuickTable table, string columnKey)
         {
             QuickTableControls.QuickTableColumn found = null;
-            ClientApi.Parameters.JsonHelper.tm((System.Windows.Forms.Control)table, delegate
+            ClientApi.Parameters.JsonHelper.tm(table, delegate
             {
                 foreach (QuickTableControls.QuickTableColumn column in table.columns)
                 {

@@ -39,7 +39,7 @@ namespace App.QuickTables
                 return ApiResponse.CreateErrorResponse("Quick table not found");
 
             var result = new TableColumnData { PanelName = panel.Text, GUID = table.Guid };
-            JsonHelper.tm((System.Windows.Forms.Control)table, delegate
+            JsonHelper.tm(table, delegate
             {
                 foreach (QuickTableControls.QuickTableColumn column in table.columns)
                     result.ColumnData.Add(column.ToColumnData());

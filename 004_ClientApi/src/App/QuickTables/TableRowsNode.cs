@@ -39,7 +39,7 @@ namespace App.QuickTables
 
             var result = new List<object>();
             foreach (QuickTableControls.QuickTable table in tables)
-                JsonHelper.tm((System.Windows.Forms.Control)table, () => result.Add(table.ToTableData()));
+                JsonHelper.tm(table, () => result.Add(table.ToTableData()));
             return ApiResponse.CreateSuccessResponce(result);
         }
     }

@@ -663,7 +663,7 @@ namespace TalnoNor.Workspaces
 
             mainForm.WorkspaceTabs.TabItems.Add(wsp);
 
-            ((Control)mainForm.WorkspaceTabs).Refresh();
+            mainForm.WorkspaceTabs.Refresh();
             mainForm.RefreshPanelBounds();
 
             if (mainForm.WorkspacesVisible)
@@ -717,7 +717,7 @@ namespace TalnoNor.Workspaces
                     {
                         mainForm.WorkspaceTabs.TabItems[i].Tag = null;
                         mainForm.WorkspaceTabs.TabItems.Remove(mainForm.WorkspaceTabs.TabItems[i]);
-                        ((Control)mainForm.WorkspaceTabs).Refresh();
+                        mainForm.WorkspaceTabs.Refresh();
                         break;
                     }
                 }
@@ -759,7 +759,7 @@ namespace TalnoNor.Workspaces
                     if (wsTab != null)
                     {
                         wsTab.Text = currentWRK.Name;
-                        ((Control)Screens.MainForm.Instance.WorkspaceTabs).Refresh();
+                        Screens.MainForm.Instance.WorkspaceTabs.Refresh();
                     }
                 }
 

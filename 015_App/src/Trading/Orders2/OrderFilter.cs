@@ -51,7 +51,7 @@ namespace Trading.Orders2
                 bool flag = obj != null;
                 if (flag)
                 {
-                    list.Add((PositionRecord)obj);
+                    list.Add(obj);
                 }
                 else
                 {
@@ -59,7 +59,7 @@ namespace Trading.Orders2
                     bool flag2 = obj2 != null;
                     if (flag2)
                     {
-                        list.Add((PositionRecord)obj2);
+                        list.Add(obj2);
                     }
                 }
                 i++;

@@ -167,7 +167,7 @@ namespace Runtime.Script.Settings
                     // Options are read back from their text only.
                     if( dp.Items != null )
                     {
-                        foreach( global::com.TalnoNor.Trading.util.Utils.ComboItem opt in ( object[] )dp.Items )
+                        foreach( global::com.TalnoNor.Trading.util.Utils.ComboItem opt in dp.Items )
                         {
                             options.Add( opt.Text );
                         }
