@@ -21,7 +21,7 @@ namespace AdvancedCharts
         private bool reloadHooked;
 
         public PortfolioReturnsChart(object context, Charting.AppContext app)
-            : this(context as ChartStyles.ChartPanelContext, (Charting.AppContext)Charting.AppContext.Instance)
+            : this(context as ChartStyles.ChartPanelContext, Charting.AppContext.Instance)
         {
         }
 

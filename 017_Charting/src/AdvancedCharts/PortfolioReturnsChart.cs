@@ -723,7 +723,7 @@ namespace AdvancedCharts
 				// The lookup tries tradable id plus route id first. It then falls back to the
 				// first instrument with the same tradable id, and finally to one shared
 				// placeholder, so every entry still gets drawn.
-				Trading.Orders.IInstrument gaib = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(num, num2);
+				Trading.Orders.IInstrument gaib = UserSession.Current.GetInstrumentCache().GetInstrumentByIds(num, num2);
 				if (gaib == null)
 				{
 					gaib = UserSession.Current.GetInstrumentCache().GetInstrumentsByTradableId(num.ToString()).FirstOrDefault<Trading.Orders.IInstrument>();

@@ -131,7 +131,7 @@ namespace Charting
         /// server allows) are the program's context's; the chart takes that context (the one instance).
         /// </summary>
         public AdvancedChartControl(ChartStyles.ChartPanelContext context, global::FeatureToggles toggles)
-            : this(context, (Charting.AppContext)Charting.AppContext.Instance)
+            : this(context, Charting.AppContext.Instance)
         {
         }
         /// <summary>

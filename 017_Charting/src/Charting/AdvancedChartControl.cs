@@ -4549,7 +4549,7 @@ namespace Charting
                     }
                     else if (array[0] is InstrumentDescription)
                     {
-                        dragInstrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument((InstrumentDescription)array[0]);
+                        dragInstrument = UserSession.Current.GetInstrumentCache().FindInstrument((InstrumentDescription)array[0]);
                     }
                     this.RenderTimer.Invalidated = true;
                 }
@@ -4559,7 +4559,7 @@ namespace Charting
                 InstrumentDescription instrumentDescription = (InstrumentDescription)e.Data.GetData(typeof(InstrumentDescription));
                 if (instrumentDescription != null)
                 {
-                    dragInstrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(instrumentDescription);
+                    dragInstrument = UserSession.Current.GetInstrumentCache().FindInstrument(instrumentDescription);
                     this.RenderTimer.Invalidated = true;
                 }
             }

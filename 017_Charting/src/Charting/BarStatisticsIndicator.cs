@@ -168,7 +168,7 @@ namespace Charting
                     }
                     else
                     {
-                        tableSettings = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItem.InstrumentDescription);
+                        tableSettings = UserSession.Current.GetInstrumentCache().FindInstrument(cashItem.InstrumentDescription);
                     }
                 }
             }

@@ -37,7 +37,7 @@ namespace Charting {
 			DrawMode ba = DrawMode.BelowChart;
 			if (window.IsMainWindow) {
 				var dp = advParams as DrawParams;
-				ba = dp != null && dp.Properties.ContainsKey(RenderKey.DrawMode) ? (DrawMode)dp.Properties[RenderKey.DrawMode] : DrawMode.BelowChart;
+				ba = dp != null && dp.Properties.ContainsKey(RenderKey.DrawMode) ? dp.Properties[RenderKey.DrawMode] : DrawMode.BelowChart;
 			} else {
 				ba = DrawMode.AboveChart;
 			}

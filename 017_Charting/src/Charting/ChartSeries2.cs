@@ -469,11 +469,11 @@ namespace Charting
                 {
                     if (this.CashItem_self.Quotes.GetVendorCatalog() != null)
                     {
-                        instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(this.CashItem_self.InstrumentDescription);
+                        instrument = UserSession.Current.GetInstrumentCache().FindInstrument(this.CashItem_self.InstrumentDescription);
                     }
                     if (instrument == null)
                     {
-                        instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(this.CashItem_self.InstrumentDescription);
+                        instrument = UserSession.Current.GetInstrumentCache().FindInstrument(this.CashItem_self.InstrumentDescription);
                     }
                 }
                 Utils.CorrectChartDataPeriod(ref ticks, ref ticks2, this.CashItem_self?.InstrumentDescription, this.CashItem_self, null, false, false);

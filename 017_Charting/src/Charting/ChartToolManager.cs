@@ -413,7 +413,7 @@ namespace Charting
 
             if (param.Properties.ContainsKey(RenderKey.ToolsVisible))
             {
-                toolsVisibility = (DrawMode)param.Properties[RenderKey.ToolsVisible];
+                toolsVisibility = param.Properties[RenderKey.ToolsVisible];
             }
 
             ChartSeries2 series = param.Chart.CurrentSeries;

@@ -268,7 +268,7 @@ namespace Charting
 
             if (cashItemSeries != null)
             {
-                DataMode priceRepresentation = window.IsPriceWindow || window is SubWindow ? (DataMode)cashItemSeries.Settings.ScaleType : DataMode.StockPrice;
+                DataMode priceRepresentation = window.IsPriceWindow || window is SubWindow ? cashItemSeries.Settings.ScaleType : DataMode.StockPrice;
                 switch (priceRepresentation)
                 {
                     case DataMode.StockPrice:

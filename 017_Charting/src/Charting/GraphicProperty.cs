@@ -61,7 +61,7 @@ namespace Charting
                 UnsubscribeFromHistory(); //проверяем наличие подписки
 
                 //подписываемся на новый инструмент
-                instrumentCache = ( (App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache() ).FindInstrument(value);
+                instrumentCache = UserSession.Current.GetInstrumentCache().FindInstrument(value);
 
                 // If no cache entry is found, value itself is kept, so the description may still
                 // be non-null while instrumentCache is null and nothing is subscribed.

@@ -693,7 +693,7 @@ namespace Charting
                     double nPriceLine = priceTp;
 
                     DataMode scaleMode = window.ToolManager.Chart.ScaleSettings != null
-                        ? (DataMode)window.ToolManager.Chart.ScaleSettings.ScaleType : DataMode.Linear;
+                        ? window.ToolManager.Chart.ScaleSettings.ScaleType : DataMode.Linear;
 
                     // Axis labels are placed in scaled coordinates, so each price goes through the
                     // chart's log or inverse-log transform. A -1 placeholder is left as is and not
@@ -889,7 +889,7 @@ namespace Charting
             isNewPosOutOfGraph = false;
             double newP = 0;
             DataMode dataType = cashItemSeries?.Settings != null ?
-                  (DataMode)cashItemSeries.Settings.ScaleType : DataMode.Linear;
+                  cashItemSeries.Settings.ScaleType : DataMode.Linear;
             switch (dataType)
             {
                 case DataMode.Linear:

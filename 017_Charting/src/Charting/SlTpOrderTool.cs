@@ -570,7 +570,7 @@ namespace Charting
 
 						string s = ftd.GetInstrument().formatPrice(moveP, true);
 
-						DataMode scaleType = window.fid.ScaleSettings != null ? (DataMode)window.fid.ScaleSettings.ScaleType : DataMode.Regular;
+						DataMode scaleType = window.fid.ScaleSettings != null ? window.fid.ScaleSettings.ScaleType : DataMode.Regular;
 						switch (scaleType)
 						{
 							case DataMode.Percent:
@@ -617,7 +617,7 @@ namespace Charting
 			// tracking its leader keeps the overridden anchor.
 			if(ftd!=null && fta==-1 && ftb==-1)
 			{
-				DataMode scaleType = window.fid.ScaleSettings != null ? (DataMode)window.fid.ScaleSettings.ScaleType : DataMode.Regular;
+				DataMode scaleType = window.fid.ScaleSettings != null ? window.fid.ScaleSettings.ScaleType : DataMode.Regular;
 				switch (scaleType)
 				{
 					case DataMode.Regular:
@@ -701,7 +701,7 @@ namespace Charting
                 base.ProcessNewPosition(window, x, y, cashItemSeries);
                 // Screen Y is turned into a price in the chart's own scale, then mapped back to
                 // the original price for percent or relative series.
-                DataMode scaleType = cashItemSeries?.Settings != null ? (DataMode)cashItemSeries.Settings.ScaleType : DataMode.Regular;
+                DataMode scaleType = cashItemSeries?.Settings != null ? cashItemSeries.Settings.ScaleType : DataMode.Regular;
                 switch (scaleType)
                 {
                     case DataMode.Regular:

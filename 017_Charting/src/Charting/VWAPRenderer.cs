@@ -32,7 +32,7 @@ namespace Charting
                 }
                 // The instrument is resolved before the checks, because Subscribe and the line
                 // refreshes depend on the flags those checks set.
-                instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(ChartSeries.CashItem.InstrumentDescription);
+                instrument = UserSession.Current.GetInstrumentCache().FindInstrument(ChartSeries.CashItem.InstrumentDescription);
                 CheckAggregationSupport();
                 CheckInstrument();
                 Subscribe();

@@ -63,7 +63,7 @@ namespace Charting
                 {
                     value.CashItem.backupedModified += IntervalChanged;
                     value.CashItem.QuoteReceived += QuoteReceived;
-                    instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(value.CashItem.InstrumentDescription);
+                    instrument = UserSession.Current.GetInstrumentCache().FindInstrument(value.CashItem.InstrumentDescription);
                 }
             }
         }
@@ -354,7 +354,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
+            IInstrument instrument = UserSession.Current.GetInstrumentCache().FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
 
             lock (movingAverageLock)
             {
@@ -385,7 +385,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
+            IInstrument instrument = UserSession.Current.GetInstrumentCache().FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
             int curIndex = cashItemSeries.Count - 1;
 
             // Returns until IntervalChanged has seeded the entry for the last index. Without that
@@ -436,7 +436,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
+            IInstrument instrument = UserSession.Current.GetInstrumentCache().FindInstrument(cashItemSeries.CashItem.InstrumentDescription);
 
             // A period equal to or larger than the bar count cannot fill a single window, so the
             // old cache is kept unchanged.

@@ -518,7 +518,7 @@ namespace Charting
 			DrawMode drawMode = DrawMode.None;
 			if (drawParams.Properties.ContainsKey(RenderKey.Coloring))
 			{
-				drawMode = (DrawMode)drawParams.Properties[RenderKey.Coloring];
+				drawMode = drawParams.Properties[RenderKey.Coloring];
 			}
 			// In indicator colouring mode only the range selector is drawn, not the histogram.
 			if (drawMode == DrawMode.Volume_Profile_Indicator && dateRangeRenderer != null)
@@ -1091,7 +1091,7 @@ namespace Charting
 				TradeHistory.QuoteCache subscription = DataSource.Quotes;
 				if (((subscription != null) ? subscription.GetVendorCatalog() : null) != null)
 				{
-					result = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(DataSource.InstrumentDescription);
+					result = UserSession.Current.GetInstrumentCache().FindInstrument(DataSource.InstrumentDescription);
 				}
 			}
 			return result;

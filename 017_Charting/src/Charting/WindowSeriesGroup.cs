@@ -86,7 +86,7 @@ namespace Charting
             DrawMode mode = DrawMode.Background;
             if (drawParams.Properties.ContainsKey(RenderKey.DrawMode))
             {
-                mode = (DrawMode)drawParams.Properties[RenderKey.DrawMode];
+                mode = drawParams.Properties[RenderKey.DrawMode];
             }
 
             for (int i = 0; i < this.renderers.Count; i++)

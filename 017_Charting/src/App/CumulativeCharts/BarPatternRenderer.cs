@@ -188,7 +188,7 @@ namespace App.CumulativeCharts
                     double whole = 100 - samePerCent;
                     double wholeMove = moves[0].Count == 0 ? 0 : moves[0].Average();
 
-                    var instrument = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(barData.InstrumentDescription);
+                    var instrument = UserSession.Current.GetInstrumentCache().FindInstrument(barData.InstrumentDescription);
                     if (instrument == null)
                     {
                         gr.ResetClip();

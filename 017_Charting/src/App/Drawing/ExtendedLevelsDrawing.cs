@@ -45,7 +45,7 @@ namespace App.Drawing {
 
 			DataMode fmt =
 				ww.HasMainSeries && ww.Chart.CurrentSeries.Settings != null
-					? (DataMode)ww.Chart.CurrentSeries.Settings.ScaleType
+					? ww.Chart.CurrentSeries.Settings.ScaleType
 					: DataMode.irfDefault;
 
 			for (int i = 0; i < genLines.Length; i++)

@@ -385,7 +385,7 @@ namespace App.Drawing
 		{
 			try{
 			PriceProjectionZoneTool tool = Tool as PriceProjectionZoneTool;
-			global::Trading.Orders.IInstrument byDescription = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).FindInstrument(Tool.Instrument);
+			global::Trading.Orders.IInstrument byDescription = UserSession.Current.GetInstrumentCache().FindInstrument(Tool.Instrument);
 			
 			if (tool == null || byDescription == null)
 			{
