@@ -42,7 +42,7 @@ namespace ChartTools2
             get
             {
                 ArrayList res = base.Properties;
-                PropertyItem prop = new PropertyItem("Angle", (object) this.Angle,1, "property.General");
+                PropertyItem prop = new PropertyItem("Angle", this.Angle,1, "property.General");
                 prop.DecimalPlaces = 2;
                 res.Add(prop);
 

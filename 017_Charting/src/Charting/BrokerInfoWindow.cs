@@ -170,12 +170,12 @@ namespace Charting
             ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(properties, "broker_infowindow_fx");
             if (property != null)
             {
-                csb.X = (int)(object)property.Value;
+                csb.X = (int)property.Value;
             }
             property = ChartStyles.PropertyItem.Find(properties, "broker_infowindow_fy");
             if (property != null)
             {
-                csb.Y = (int)(object)property.Value;
+                csb.Y = (int)property.Value;
             }
             ClearItems();
         }
@@ -186,8 +186,8 @@ namespace Charting
             {
                 return new ArrayList
                 {
-                    new ChartStyles.PropertyItem("broker_infowindow_fx", (object)csb.X, 0, "property.hidden"),
-                    new ChartStyles.PropertyItem("broker_infowindow_fy", (object)csb.Y, 0, "property.hidden")
+                    new ChartStyles.PropertyItem("broker_infowindow_fx", csb.X, 0, "property.hidden"),
+                    new ChartStyles.PropertyItem("broker_infowindow_fy", csb.Y, 0, "property.hidden")
                 };
             }
         }

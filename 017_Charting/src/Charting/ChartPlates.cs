@@ -562,7 +562,7 @@ namespace Charting {
 					}
 
 					ContextMenuStrip menu = new ContextMenuStrip();
-					ChartActionProcessor.BuildContextMenu(menu, list, (object)chart);
+					ChartActionProcessor.BuildContextMenu(menu, list, chart);
 					return menu;
 				}
 			}

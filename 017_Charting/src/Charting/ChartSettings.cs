@@ -73,7 +73,7 @@ namespace Charting
           // notification and the interval update for the rejected value.
           if (!UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_CLUSTER") && value.GetKind() == SelectionKind.Cluster || !UserSession.Current.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE") && value.GetKind() == SelectionKind.Profile)
           {
-            this.selection = (ChartSelection) null;
+            this.selection = null;
             this.EnsureSelection();
             return;
           }
@@ -305,7 +305,7 @@ namespace Charting
         }
         return currentSelection.ChartDataType.ToString();
       }
-      return (string) null;
+      return null;
     }
 
     public ChartScale CurrentInterval
@@ -476,9 +476,9 @@ namespace Charting
 
     public override void Dispose()
     {
-      this.account = (Account) null;
-      this.instrument = (Cache) null;
-      this.previousInstrument = (Cache) null;
+      this.account = null;
+      this.instrument = null;
+      this.previousInstrument = null;
     }
 
     public ArrayList Properties
@@ -486,18 +486,18 @@ namespace Charting
       get
       {
         ArrayList arrayList = new ArrayList();
-        PropertyItem descriptor = (PropertyItem) null;
+        PropertyItem descriptor = null;
         // The style and history-type editors are hidden for cluster selections. Profile selections
         // get only the history-type editor.
         if (this.CurrentSelection != null && this.CurrentSelection.GetKind() != SelectionKind.Cluster)
         {
           if (this.CurrentSelection.GetKind() != SelectionKind.Profile)
           {
-            descriptor = new PropertyItem("property.gr_type", (object) (int) this.DrawingType, (short) 185, "property.Data Style");
+            descriptor = new PropertyItem("property.gr_type", (int) this.DrawingType, (short) 185, "property.Data Style");
             List<AdvancedChartDrawingType> list1 = this.GetAllowedDrawingTypes(this.CurrentSelection);
-            descriptor.Values = (object) new object[list1.Count];
+            descriptor.Values = new object[list1.Count];
             for (int index = 0; index < list1.Count; ++index)
-              ((object[]) descriptor.Values)[index] = (object) new Utils.ComboItem(Localization2.Translate("chart.tool." + list1[index].ToString().ToLower()), (object) (int) list1[index]);
+              ((object[]) descriptor.Values)[index] = new Utils.ComboItem(Localization2.Translate("chart.tool." + list1[index].ToString().ToLower()), (int) list1[index]);
             descriptor.SortIndex = (byte) 0;
             descriptor.ValueType = 0;
             descriptor.DependentNames.AddRange((IEnumerable<string>) new string[7]
@@ -511,9 +511,9 @@ namespace Charting
               "property.HistogramLineColor"
             });
             descriptor.EditorKind = PropertyEditorKind.ComboBox;
-            arrayList.Add((object) descriptor);
+            arrayList.Add(descriptor);
           }
-          descriptor = new PropertyItem("HistoryType", (object) (int) this.HistoryMode, (short) 185, "property.Data Style");
+          descriptor = new PropertyItem("HistoryType", (int) this.HistoryMode, (short) 185, "property.Data Style");
           Array values = Enum.GetValues(typeof (ChartSeriesKind));
           ArrayList list2 = new ArrayList();
           if (this.selection != null)
@@ -522,7 +522,7 @@ namespace Charting
             {
               ActionState et = DataProcessor.GetActionState(new AvailabilityQuery((ChartSeriesKind) values.GetValue(index)), this.selection.Period, this.Instrument, this.HistoryMode);
               if (et.IsAvailable)
-                list2.Add((object) new Utils.ComboItem(Localization2.Translate(et.MenuKey), (object) (int) (ChartSeriesKind) values.GetValue(index)));
+                list2.Add(new Utils.ComboItem(Localization2.Translate(et.MenuKey), (int) (ChartSeriesKind) values.GetValue(index)));
             }
           }
           // If no history kind is available, the item is still added, but in the hidden group.
@@ -539,37 +539,37 @@ namespace Charting
             "property.LastPriceLineColor"
           });
           descriptor.EditorKind = PropertyEditorKind.ComboBox;
-          arrayList.Add((object) descriptor);
+          arrayList.Add(descriptor);
         }
         // The "#2#" prefix is part of the separator text shared by both Show options.
         string str1 = "#2#" + Localization2.Translate("property.SeparatorGroup.Show");
         if (this.isChartAllowed == null || this.isChartAllowed(MenuAction.ShowEmptyBars))
         {
-          descriptor = new PropertyItem("property.ShowEmptyBars", (object) this.ShowEmptyBars, (short) 4, "property.Time Scale");
+          descriptor = new PropertyItem("property.ShowEmptyBars", this.ShowEmptyBars, (short) 4, "property.Time Scale");
           descriptor.ParentGroup = str1;
           descriptor.SortIndex = (byte) 1;
-          arrayList.Add((object) descriptor);
+          arrayList.Add(descriptor);
         }
         if (!Utils.ForceAllSessions)
         {
-          descriptor = new PropertyItem("property.showAllSessions", (object) this.ShowAllSessions, (short) 4, "property.Time Scale");
+          descriptor = new PropertyItem("property.showAllSessions", this.ShowAllSessions, (short) 4, "property.Time Scale");
           descriptor.ParentGroup = str1;
           descriptor.SortIndex = (byte) 2;
-          arrayList.Add((object) descriptor);
+          arrayList.Add(descriptor);
         }
         if (this.selection != null)
         {
           // The selection is passed through a hidden item as text and parsed back in callBack.
-          descriptor = new PropertyItem("timeFrameInfo", (object) this.selection.ToXmlString(), (short) 3, "property.hidden");
+          descriptor = new PropertyItem("timeFrameInfo", this.selection.ToXmlString(), (short) 3, "property.hidden");
           descriptor.SortIndex = (byte) 2;
-          arrayList.Add((object) descriptor);
+          arrayList.Add(descriptor);
         }
         if (this.currentInterval != (ChartScale) null)
         {
           // Unit and count are split into two hidden items. callBack applies them only when both
           // come back as non-negative integers.
-          arrayList.Add((object) new PropertyItem("HistoryPeriod", (object) this.currentInterval.Unit, (short) 0, "property.hidden"));
-          arrayList.Add((object) new PropertyItem("HistoryKoef", (object) this.currentInterval.Count, (short) 0, "property.hidden"));
+          arrayList.Add(new PropertyItem("HistoryPeriod", this.currentInterval.Unit, (short) 0, "property.hidden"));
+          arrayList.Add(new PropertyItem("HistoryKoef", this.currentInterval.Count, (short) 0, "property.hidden"));
         }
         return arrayList;
       }

@@ -49,8 +49,8 @@ namespace Charting
             get
             {
                 ArrayList properties = base.Properties;
-                ChartStyles.PropertyItem item = new ChartStyles.PropertyItem("IsVisibleDividendsInfoWindow", (object)Visible, 4, "property.hidden");
-                properties.Add((object)item);
+                ChartStyles.PropertyItem item = new ChartStyles.PropertyItem("IsVisibleDividendsInfoWindow", Visible, 4, "property.hidden");
+                properties.Add(item);
                 return properties;
             }
         }
