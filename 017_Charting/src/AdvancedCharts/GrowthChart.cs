@@ -390,7 +390,7 @@ namespace AdvancedCharts
                 propItem.ArgAsObject = new object[AdvancedChartDrawingTypes.Length];
                 for (int i = 0; i < AdvancedChartDrawingTypes.Length; i++)
                 {
-                    ((object[])propItem.ArgAsObject)[i] = new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("chart.tool." + AdvancedChartDrawingTypes[i].ToString().ToLower()), (int)AdvancedChartDrawingTypes[i]);
+                    propItem.ArgAsObject[i] = new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("chart.tool." + AdvancedChartDrawingTypes[i].ToString().ToLower()), (int)AdvancedChartDrawingTypes[i]);
                 }
 
                 propItem.Flags = 0;

@@ -522,7 +522,7 @@ namespace AdvancedCharts
 				propertyItem.ArgAsObject = new object[array.Length];
 				for (int i = 0; i < array.Length; i++)
 				{
-					((object[])propertyItem.ArgAsObject)[i] = new Utils.ComboItem(Localization2.Translate("chart.tool." + array[i].ToString().ToLower()), (int)array[i]);
+					propertyItem.ArgAsObject[i] = new Utils.ComboItem(Localization2.Translate("chart.tool." + array[i].ToString().ToLower()), (int)array[i]);
 				}
 				// Index 0 is both the selected and the greyed entry in the drawing-type list.
 				propertyItem.ListIndex = 0;
@@ -717,7 +717,7 @@ namespace AdvancedCharts
 			for (int i = 0; i < balanceSeries.Count; i++)
 			{
 				DateTime day = ((ReturnNonFixedAggregatedLineSeries.PeriodReturn)balanceSeries[i]).day;
-				double totalReturn = ((ReturnNonFixedAggregatedLineSeries.DayReturn)balanceSeries[i]).totalReturn;
+				double totalReturn = balanceSeries[i].totalReturn;
 				long num = balanceSeries[i].iid;
 				int num2 = balanceSeries[i].rid;
 				// The lookup tries tradable id plus route id first. It then falls back to the

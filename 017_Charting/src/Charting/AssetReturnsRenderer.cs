@@ -227,7 +227,7 @@ namespace Charting
 				value.Items = new object[value3.Length];
 				for (int i = 0; i < value3.Length; i++)
 				{
-					((object[])value.Items)[i] = new Utils.ComboItem(Localization2.Translate("chart.tool." + value3[i].ToString().ToLower()), (int)value3[i]);
+					value.Items[i] = new Utils.ComboItem(Localization2.Translate("chart.tool." + value3[i].ToString().ToLower()), (int)value3[i]);
 				}
 				value.SortIndex = 0;
 				value.GroupIndex = 0;

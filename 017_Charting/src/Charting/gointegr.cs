@@ -55,7 +55,7 @@ namespace Charting
 
                 // Each sub-window gets a cloned DrawParams, so its own Instrument and Series do
                 // not leak into the next item or the caller.
-                DrawParams newParams = (DrawParams)par.Clone();
+                DrawParams newParams = par.Clone();
                 newParams.Instrument = AdvChartItems[i].fkb.Symbol;
                 newParams.SeriesRenderer = AdvChartItems[i].fkb.Series;
 

@@ -539,7 +539,7 @@ namespace Charting2
                 prop.ArgAsObject = new object[styleVariants.Length];
                 for (int i = 0; i < styleVariants.Length; i++)
                 {
-                    ((object[])prop.ArgAsObject)[i] = new ComboItem(Localization2.Translate("chart.tool." + styleVariants[i].ToString().ToLower()),
+                    prop.ArgAsObject[i] = new ComboItem(Localization2.Translate("chart.tool." + styleVariants[i].ToString().ToLower()),
                         (int)styleVariants[i]);
                 }
 
