@@ -45,8 +45,7 @@ namespace Charting
             }
             // Inverse of the thumb mapping: a pixel offset from _minX becomes an index in
             // MinX..MaxX, so CalcScrollPosition must run first to set _minX.
-            var res = ((double)(x - _minX) * (_atColorTradeChart.cMaxFloatX - _atColorTradeChart.cMinFloatX) / trackRect.Width) + _atColorTradeChart.cMinFloatX;
-            return res;
+            return ((double)(x - _minX) * (_atColorTradeChart.cMaxFloatX - _atColorTradeChart.cMinFloatX) / trackRect.Width) + _atColorTradeChart.cMinFloatX;
         }
 
         protected override double calcShiftByArrow(bool leftArrowClick)
