@@ -956,7 +956,7 @@ chart.TerminalScreens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "m
 // The time frame switch goes through the normal TimeFrame command with recursive = false, so the
 // default-tool reset and StateChanged both happen.
 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(Charting.ChartActionType.TimeFrame,
-new Charting3.TimeFrameInfo(1440, -1, (ChartDataType)0, string.Empty), true), false);
+new Charting3.TimeFrameInfo(1440, -1, ChartDataType.Default, string.Empty), true), false);
 }) } });
 }
 }
@@ -2110,46 +2110,46 @@ case Charting.ChartActionType.VolumeModeSelection:
 VolumeMode psp = (VolumeMode)action.Details;
 switch (psp)
 {
-case (VolumeMode)11:
+case VolumeMode.Trades:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.Trades";
 break;
-case (VolumeMode)2:
+case VolumeMode.TotalVolume:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.TotalVolume";
 break;
-case (VolumeMode)3:
+case VolumeMode.BuyVolume:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.BuyVolume";
 break;
-case (VolumeMode)4:
+case VolumeMode.SellVolume:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.SellVolume";
 break;
-case (VolumeMode)13:
+case VolumeMode.BuyVolumePercent:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.BuyVolumePercent";
 break;
-case (VolumeMode)14:
+case VolumeMode.SellVolumePercent:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.SellVolumePercent";
 break;
-case (VolumeMode)0:
+case VolumeMode.Delta:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.Delta";
 break;
-case (VolumeMode)1:
+case VolumeMode.DeltaPercent:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.DeltaPercent";
 break;
-case (VolumeMode)5:
+case VolumeMode.AverageTotalSize:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.AverageTotalSize";
 break;
-case (VolumeMode)6:
+case VolumeMode.AverageBuySize:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.AverageBuySize";
 break;
-case (VolumeMode)7:
+case VolumeMode.AverageSellSize:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.AverageSellSize";
 break;
-case (VolumeMode)8:
+case VolumeMode.CustomTotalVolumePercent:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.CustomTotalVolumePercent";
 break;
-case (VolumeMode)9:
+case VolumeMode.CustomBuyVolumePercent:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.CustomBuyVolumePercent";
 break;
-case (VolumeMode)10:
+case VolumeMode.CustomSellVolumePercent:
 advancedChartActionState.MenuKey = "property.VolumeMode.Short.CustomSellVolumePercent";
 break;
 }
