@@ -41,9 +41,9 @@ namespace Charting
 
         public BrokerInfoWindow(ChartWindow window) : base(window)
         {
-            // The box starts in dock mode 3; GetDockedCorrection only adds an offset when both
-            // boxes share mode 1 or 2.
-            docked = (DockMode)3;
+            // The box starts docked right; GetDockedCorrection only adds an offset when both
+            // boxes share the top or bottom dock.
+            docked = DockMode.Right;
             // The initial position sits one pixel right of the window origin and 15 pixels below
             // the top correction.
             csb.Location = new Point(window.fhe + 1, window.fhf + GetTopCorrection() + 15);
@@ -92,7 +92,7 @@ namespace Charting
             {
                 return 1;
             }
-            if ((dataBox.Docked == (DockMode)2 && Dock == (DockMode)2) || (dataBox.Docked == (DockMode)1 && Dock == (DockMode)1))
+            if ((dataBox.Docked == DockMode.Top && Dock == DockMode.Top) || (dataBox.Docked == DockMode.Bottom && Dock == DockMode.Bottom))
             {
                 return dataBox.csb.Height + 1;
             }

@@ -1967,8 +1967,8 @@ advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowTimePeriodsSe
 break;
 case Charting.ChartActionType.ShowEmptyBars:
 if (chart != null) {
-// Disabled when the current time frame has data type 2.
-advancedChartActionState.IsEnabled = !(chart.CurrentTimeFrame.ChartDataType == (ChartDataType)2);
+// Disabled when the current time frame draws Heikin Ashi bars.
+advancedChartActionState.IsEnabled = !(chart.CurrentTimeFrame.ChartDataType == ChartDataType.HeikinAshi);
 advancedChartActionState.IsChecked = chart.ScaleSettings.ShouldRecalc;
 }
 advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowEmptyBars";

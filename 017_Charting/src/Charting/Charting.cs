@@ -300,7 +300,7 @@ namespace Charting
                     DefaultValue = 6,
                     ArgAsObject = new object[]
 	{
-		(DateTimePickerType)3
+		DateTimePickerType.Range
 	}
                 };
                 arrayList.Add(item);
