@@ -157,7 +157,7 @@ namespace Charting
 			DataMode dataMode = this.advancedChart.ScaleSettings.ScaleType;
 			Rectangle containerRect = windowsContainer.LayoutRect;
 			Rectangle windowRect = window.ClientRectangle;
-			ChartSeries2 series = (ChartSeries2)drawParams.Chart.CurrentSeries;
+			ChartSeries2 series = drawParams.Chart.CurrentSeries;
 			// The clip runs from the window's top-left corner to the bottom-right corner of the
 			// whole chart area. This lets lines and labels reach past the window's right edge. It
 			// is cleared by ResetClip at the end.
