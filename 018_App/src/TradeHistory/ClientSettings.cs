@@ -179,7 +179,7 @@ namespace TradeHistory
 			}
 			else if (timeZoneId == "server" && dc != null)
 			{
-				time = time.AddHours((double)dc.TimeZoneOffset);
+				time = time.AddHours(dc.TimeZoneOffset);
 			}
 			return time;
 		}
@@ -232,7 +232,7 @@ namespace TradeHistory
 					}
 					// Server mode without a resolved zone subtracts the server offset, e.g. 14:00
 					// with offset 2 gives 12:00.
-					return time.AddHours((double)(-dc.TimeZoneOffset));
+					return time.AddHours(-dc.TimeZoneOffset);
 				}
 				// In server mode with no cache, the time is returned unconverted.
 				return time;

@@ -401,7 +401,7 @@ namespace TradeHistory
                             // MergeAndSave methods write it there and the loaders read it back.
                             barItem.SequenceNumber = reader.IsDBNull(7) ? 0 : (int)(Int64)bar["open_interest"];
                             barItem.AgressorFlag = reader.IsDBNull(8) ? Quote3Message.AgressorFlagType.NotSet : (Quote3Message.AgressorFlagType)(int)(long)bar["aggressor_flag"];
-                            barItem.ExtraTicks = reader.IsDBNull(9) ? (long?)null : (long)bar["day_bar_real_time"];
+                            barItem.ExtraTicks = reader.IsDBNull(9) ? null : (long)bar["day_bar_real_time"];
                             if (!reader.IsDBNull(10))
                             {
                                 barItem.Session = (MainTypes)(byte)(Int64)bar["session_id"];
@@ -753,7 +753,7 @@ namespace TradeHistory
                             // The buyer/seller value is stored as its source id and rebuilt with
                             // new PackedFieldId in LoadQuotes and LoadPeriodBars. NULL means no
                             // status.
-                            command.Parameters[6].Value = bi.Brokers.HasValue ? (int?)bi.Brokers.Value.GetSourceId() : (int?)null;
+                            command.Parameters[6].Value = bi.Brokers.HasValue ? bi.Brokers.Value.GetSourceId() : null;
 
                             command.Parameters[7].Value = (int)(byte)bi.Session;
 
@@ -1051,11 +1051,11 @@ namespace TradeHistory
                                 {
                                     var prms = new double[7];
                                     prms[0] = (Int64)bar["time"];
-                                    prms[1] = (double)bar.GetDouble(1);
-                                    prms[2] = (double)bar.GetDouble(2);
-                                    prms[3] = (double)bar.GetDouble(3);
-                                    prms[4] = (double)bar.GetDouble(4);
-                                    prms[5] = (double)bar.GetDouble(5);
+                                    prms[1] = bar.GetDouble(1);
+                                    prms[2] = bar.GetDouble(2);
+                                    prms[3] = bar.GetDouble(3);
+                                    prms[4] = bar.GetDouble(4);
+                                    prms[5] = bar.GetDouble(5);
                                     if (!reader.IsDBNull(6))
                                     {
                                         prms[6] = (Int64)bar["ticks"];

@@ -347,7 +347,7 @@ namespace TradeHistory
         Route = result,
         Strategy = ListenerFlags.Margin,
         StopPrice = this.commission,
-        LimitPrice = this.kind == UnspecifiedKind ? (double?)null : this.limit,
+        LimitPrice = this.kind == UnspecifiedKind ? null : this.limit,
         Side = this.kind,
 		Validity = this.direction,
         ProductKind = this.product,

@@ -145,7 +145,7 @@ namespace TradeHistory
         long num5 = 0;
         // Totals are kept per tradable id and route pair, so the same tradable on two routes gets
         // two separate summaries.
-        string key = string.Format("{0}:{1}", (object) tradableId, (object) routeId);
+        string key = string.Format("{0}:{1}", tradableId, routeId);
         try
         {
           // Working on a snapshot lets the loop run while other threads add or remove positions.
@@ -180,11 +180,11 @@ namespace TradeHistory
           // lock go to the summary instance without locking.
           lock (this.symbolTotals)
           {
-            summary = this.symbolTotals[(object) key] as InstrumentSummary;
+            summary = this.symbolTotals[key] as InstrumentSummary;
             if (summary == null)
             {
               summary = new InstrumentSummary(key);
-              this.symbolTotals[(object) key] = (object) summary;
+              this.symbolTotals[key] = summary;
             }
           }
           // Ticks holds the number of matching positions. Example: buys 2 at 10 and 3 at 12, and a
@@ -246,7 +246,7 @@ namespace TradeHistory
         do
         {
           eventHandler2 = eventHandler1;
-          EventHandler eventHandler3 = (EventHandler) Delegate.Combine((Delegate) eventHandler2, (Delegate) value);
+          EventHandler eventHandler3 = (EventHandler) Delegate.Combine(eventHandler2, value);
           eventHandler1 = Interlocked.CompareExchange<EventHandler>(ref this.cacheChanged, eventHandler3, eventHandler2);
         }
         while (eventHandler1 != eventHandler2);
@@ -258,7 +258,7 @@ namespace TradeHistory
         do
         {
           eventHandler2 = eventHandler1;
-          EventHandler eventHandler3 = (EventHandler) Delegate.Remove((Delegate) eventHandler2, (Delegate) value);
+          EventHandler eventHandler3 = (EventHandler) Delegate.Remove(eventHandler2, value);
           eventHandler1 = Interlocked.CompareExchange<EventHandler>(ref this.cacheChanged, eventHandler3, eventHandler2);
         }
         while (eventHandler1 != eventHandler2);
@@ -269,7 +269,7 @@ namespace TradeHistory
     {
       if (this.cacheChanged == null)
         return;
-      this.cacheChanged((object) this, (EventArgs) null);
+      this.cacheChanged(this, null);
     }
 
     /// <summary>
@@ -281,11 +281,11 @@ namespace TradeHistory
     internal object RecalculateAccountTotals()
     {
       if (!this.dataCache.IsReady)
-        return (object) null;
+        return null;
       List<Position2> positionList = this.Positions2;
       List<ProtectiveOrder> orderList = this.Orders2;
-      Position2 position = (Position2) null;
-      ProtectiveOrder order = (ProtectiveOrder) null;
+      Position2 position = null;
+      ProtectiveOrder order = null;
       Hashtable hashtable = new Hashtable();
 
       // The balance map is replaced by a new one, not cleared. Readers of the old map keep a
@@ -306,8 +306,8 @@ namespace TradeHistory
         if (position.Amount != 0.0 && position.Account != null && position.Instrument != null)
         {
           if (hashtable[(object) position.Account.AccountId] == null)
-            hashtable[(object) position.Account.AccountId] = (object) new AccountTotals(position.Account);
-          AccountTotals totals = (AccountTotals) hashtable[(object) position.Account.AccountId];
+            hashtable[position.Account.AccountId] = new AccountTotals(position.Account);
+          AccountTotals totals = (AccountTotals) hashtable[position.Account.AccountId];
           // Profit figures are added only for positions with a quote. Value, count and blocked
           // amounts below are added whether a quote exists or not.
           if (position.HasQuote)
@@ -373,7 +373,7 @@ namespace TradeHistory
           if (position.Account.AccountType == AccountType.MultiAsset)
           {
             string assetName = Trading.Orders.CachedInstrument.GetOrderReferenceSymbol(position.Symbol, position.Operation == 10000);
-            AccountTotals.AssetTotal assetTotal = (AccountTotals.AssetTotal) null;
+            AccountTotals.AssetTotal assetTotal = null;
             if (!totals.AssetTotalsByName.TryGetValue(assetName, out assetTotal))
             {
               assetTotal = new AccountTotals.AssetTotal();
@@ -382,7 +382,7 @@ namespace TradeHistory
             assetTotal.PositionQuantity += position.Amount;
             ++assetTotal.OpenPositionCount;
           }
-          InstrumentDescription instrumentDescription = position.Symbol != null ? position.Symbol.InstrumentDescription : (InstrumentDescription) null;
+          InstrumentDescription instrumentDescription = position.Symbol != null ? position.Symbol.InstrumentDescription : null;
           InstrumentBalances balances;
           // Balances are grouped by instrument description and, inside it, by account id. A
           // missing entry reads as zero through TryGetValue's default.
@@ -465,13 +465,13 @@ namespace TradeHistory
         if (order.Account != null && (order.IsManaged || !string.IsNullOrEmpty(order.BoundOrderId) && order.BoundOrderId != "-1" || !string.IsNullOrEmpty(order.PositionId2) && order.PositionId2 != "-1"))
         {
           if (hashtable[(object) order.Account.AccountId] == null)
-            hashtable[(object) order.Account.AccountId] = (object) new AccountTotals(order.Account);
-          AccountTotals totals = (AccountTotals) hashtable[(object) order.Account.AccountId];
+            hashtable[order.Account.AccountId] = new AccountTotals(order.Account);
+          AccountTotals totals = (AccountTotals) hashtable[order.Account.AccountId];
           ++totals.OpenOrdNumber;
           if (order.Account.AccountType == AccountType.MultiAsset && order.Instrument != null)
           {
             string assetName = Trading.Orders.CachedInstrument.GetOrderReferenceSymbol(order.Symbol, order.Operation == 10000);
-            AccountTotals.AssetTotal assetTotal = (AccountTotals.AssetTotal) null;
+            AccountTotals.AssetTotal assetTotal = null;
             if (!totals.AssetTotalsByName.TryGetValue(assetName, out assetTotal))
             {
               assetTotal = new AccountTotals.AssetTotal();
@@ -500,7 +500,7 @@ namespace TradeHistory
         {
           // Accounts with no positions or orders get the shared empty totals. Their figures are
           // then written back as zeros rather than keeping values from the last pass.
-          AccountTotals totals = (AccountTotals) hashtable[(object) account.AccountId] ?? this.emptyTotals;
+          AccountTotals totals = (AccountTotals) hashtable[account.AccountId] ?? this.emptyTotals;
           account.Profit = totals.Profit;
           account.OnlyLoss = totals.OnlyLoss;
           account.ProfitBase = totals.ProfitBase;
@@ -518,7 +518,7 @@ namespace TradeHistory
           account.PositionsValue = totals.PositionsValue;
           if (account.AccountType == AccountType.MultiAsset)
           {
-            AccountTotals.AssetTotal assetTotal = (AccountTotals.AssetTotal) null;
+            AccountTotals.AssetTotal assetTotal = null;
             // Asset balances with no matching totals, or that are empty, are reset to zero counts
             // so that counts from closed positions do not remain.
             foreach (AssetBalance assetBalance in account.assetBalances.Values)
@@ -537,7 +537,7 @@ namespace TradeHistory
           }
           if (num >= objArray.Length)
             Array.Resize<object>(ref objArray, num + 1);
-          objArray[num++] = (object) account;
+          objArray[num++] = account;
         }
       }
       catch (Exception ex)
@@ -554,7 +554,7 @@ namespace TradeHistory
       {
         foreach (InstrumentBalances bal in previousBalances.Values)
         {
-          InstrumentDescription instrumentDescription = bal.Instrument != null ? bal.Instrument.InstrumentDescription : (InstrumentDescription) null;
+          InstrumentDescription instrumentDescription = bal.Instrument != null ? bal.Instrument.InstrumentDescription : null;
           if (bal != null && bal.Instrument != null && !this.instrumentBalances.ContainsKey(instrumentDescription))
           {
             ClearPositionTotals(bal.Instrument);
@@ -583,13 +583,13 @@ namespace TradeHistory
             if (instrument != null)
               ApplyPositionTotals(instrument, bal);
           }
-          this.updatedInstruments[bal.Instrument != null ? bal.Instrument.InstrumentDescription : (InstrumentDescription) null] = true;
+          this.updatedInstruments[bal.Instrument != null ? bal.Instrument.InstrumentDescription : null] = true;
         }
       }
       // Listeners are notified only after all accounts and instruments are written, so they never
       // see a half-updated pass.
       this.RaiseChanged();
-      return (object) objArray;
+      return objArray;
     }
 
     /// <summary>
@@ -625,7 +625,7 @@ namespace TradeHistory
     {
       List<Position2> positionList = this.Positions2;
       Account account = this.Accounts.GetAccountById("1");
-      Position2 position = (Position2) null;
+      Position2 position = null;
       double num1 = 0.0;
       for (int index = 0; index < positionList.Count; ++index)
       {
@@ -747,7 +747,7 @@ namespace TradeHistory
     {
       if (this.Accounts.FindAccountByNumber(mess.Account) == null || this.InstrumentCache.FindInstrument(mess.TradableId, mess.RouteID) == null)
       {
-        Utils.LogError(string.Format("Order (id:{0}) cannot be added because symbol(tradable ID:{1}; route id: {2}) or account (account id: {3}) is unknown.", (object) mess.OrderNumber, (object) mess.TradableId, (object) mess.RouteID, (object) mess.Account));
+        Utils.LogError(string.Format("Order (id:{0}) cannot be added because symbol(tradable ID:{1}; route id: {2}) or account (account id: {3}) is unknown.", mess.OrderNumber, mess.TradableId, mess.RouteID, mess.Account));
       }
       else
       {
@@ -951,9 +951,9 @@ namespace TradeHistory
       if (!order.IsManaged)
       {
         if (order.IsSLOrder)
-          order.StopOrder.StopLossOrder = (ProtectiveOrder) null;
+          order.StopOrder.StopLossOrder = null;
         if (order.IsTPOrder)
-          order.StopOrder.TakeProfitOrder = (ProtectiveOrder) null;
+          order.StopOrder.TakeProfitOrder = null;
         order.StopOrder?.RaiseChanged();
       }
       // A close time of zero or one tick means no time was supplied, so the current server time is
@@ -1057,7 +1057,7 @@ namespace TradeHistory
     {
       BuySellFilter filter = new BuySellFilter();
       filter.BuySell = buySell;
-      return Enumerable.ToList<Position2>(Enumerable.Where<Position2>((IEnumerable<Position2>) this.GetPositionsFor(instrument, accountNumber), new Func<Position2, bool>(filter.MatchesBuySell)));
+      return Enumerable.ToList<Position2>(Enumerable.Where<Position2>(this.GetPositionsFor(instrument, accountNumber), new Func<Position2, bool>(filter.MatchesBuySell)));
     }
 
     public List<Position2> GetPositionsFor(IInstrument instrument, string accountNumber)
@@ -1093,7 +1093,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Combine((Delegate) action2, (Delegate) value);
+          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Combine(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, ProtectiveOrder>>(ref this.orderUpdated, action3, action2);
         }
         while (action1 != action2);
@@ -1105,7 +1105,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Remove((Delegate) action2, (Delegate) value);
+          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Remove(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, ProtectiveOrder>>(ref this.orderUpdated, action3, action2);
         }
         while (action1 != action2);
@@ -1132,7 +1132,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          OrderEventHandler handler3 = (OrderEventHandler) Delegate.Combine((Delegate) handler2, (Delegate) value);
+          OrderEventHandler handler3 = (OrderEventHandler) Delegate.Combine(handler2, value);
           handler1 = Interlocked.CompareExchange<OrderEventHandler>(ref this.orderRemoved, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1144,7 +1144,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          OrderEventHandler handler3 = (OrderEventHandler) Delegate.Remove((Delegate) handler2, (Delegate) value);
+          OrderEventHandler handler3 = (OrderEventHandler) Delegate.Remove(handler2, value);
           handler1 = Interlocked.CompareExchange<OrderEventHandler>(ref this.orderRemoved, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1167,7 +1167,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Combine((Delegate) action2, (Delegate) value);
+          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Combine(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, Position2>>(ref this.stopLossChanged, action3, action2);
         }
         while (action1 != action2);
@@ -1179,7 +1179,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Remove((Delegate) action2, (Delegate) value);
+          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Remove(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, Position2>>(ref this.stopLossChanged, action3, action2);
         }
         while (action1 != action2);
@@ -1202,7 +1202,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Combine((Delegate) action2, (Delegate) value);
+          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Combine(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, Position2>>(ref this.stopLossPositionClosed, action3, action2);
         }
         while (action1 != action2);
@@ -1214,7 +1214,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Remove((Delegate) action2, (Delegate) value);
+          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Remove(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, Position2>>(ref this.stopLossPositionClosed, action3, action2);
         }
         while (action1 != action2);
@@ -1237,7 +1237,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Combine((Delegate) action2, (Delegate) value);
+          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Combine(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, Position2>>(ref this.takeProfitChanged, action3, action2);
         }
         while (action1 != action2);
@@ -1249,7 +1249,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Remove((Delegate) action2, (Delegate) value);
+          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Remove(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, Position2>>(ref this.takeProfitChanged, action3, action2);
         }
         while (action1 != action2);
@@ -1286,7 +1286,7 @@ namespace TradeHistory
         if (order.PositionId == id)
           return order;
       }
-      return (ProtectiveOrder) null;
+      return null;
     }
 
     /// <summary>
@@ -1295,7 +1295,7 @@ namespace TradeHistory
     public ProtectiveOrder FindOrder(string id)
     {
       if (string.IsNullOrEmpty(id))
-        return (ProtectiveOrder) null;
+        return null;
       ProtectiveOrder order;
       this.orders.TryGetValue(id, out order);
       return order;
@@ -1396,7 +1396,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Combine((Delegate) action2, (Delegate) value);
+          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Combine(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, ProtectiveOrder>>(ref this.orderCreated, action3, action2);
         }
         while (action1 != action2);
@@ -1408,7 +1408,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Remove((Delegate) action2, (Delegate) value);
+          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Remove(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, ProtectiveOrder>>(ref this.orderCreated, action3, action2);
         }
         while (action1 != action2);
@@ -1431,7 +1431,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Combine((Delegate) action2, (Delegate) value);
+          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Combine(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, ProtectiveOrder>>(ref this.unattachedOrderChanged, action3, action2);
         }
         while (action1 != action2);
@@ -1443,7 +1443,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Remove((Delegate) action2, (Delegate) value);
+          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Remove(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, ProtectiveOrder>>(ref this.unattachedOrderChanged, action3, action2);
         }
         while (action1 != action2);
@@ -1466,7 +1466,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Combine((Delegate) action2, (Delegate) value);
+          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Combine(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, Position2>>(ref this.takeProfitPositionClosed, action3, action2);
         }
         while (action1 != action2);
@@ -1478,7 +1478,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Remove((Delegate) action2, (Delegate) value);
+          Action<DataCache2, Position2> action3 = (Action<DataCache2, Position2>) Delegate.Remove(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, Position2>>(ref this.takeProfitPositionClosed, action3, action2);
         }
         while (action1 != action2);
@@ -1501,7 +1501,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Combine((Delegate) action2, (Delegate) value);
+          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Combine(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, ProtectiveOrder>>(ref this.orderStatusChanged, action3, action2);
         }
         while (action1 != action2);
@@ -1513,7 +1513,7 @@ namespace TradeHistory
         do
         {
           action2 = action1;
-          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Remove((Delegate) action2, (Delegate) value);
+          Action<DataCache2, ProtectiveOrder> action3 = (Action<DataCache2, ProtectiveOrder>) Delegate.Remove(action2, value);
           action1 = Interlocked.CompareExchange<Action<DataCache2, ProtectiveOrder>>(ref this.orderStatusChanged, action3, action2);
         }
         while (action1 != action2);
@@ -1536,8 +1536,8 @@ namespace TradeHistory
     public Position2 FindAnyPosition(string key)
     {
       if (string.IsNullOrEmpty(key))
-        return (Position2) null;
-      Position2 position = (Position2) null;
+        return null;
+      Position2 position = null;
       ConcurrentDictionary<string, Position2> map = this.FindPositionMap(key);
       if (map != null)
         map.TryGetValue(key, out position);
@@ -1551,8 +1551,8 @@ namespace TradeHistory
     public Position2 FindPositionBy(string bindTo)
     {
       if (string.IsNullOrEmpty(bindTo) || bindTo == "-1")
-        return (Position2) null;
-      Position2 position = (Position2) null;
+        return null;
+      Position2 position = null;
       if (!this.positions.TryGetValue(bindTo, out position))
         position = this.FindPositionByKey(bindTo);
       return position;
@@ -1560,7 +1560,7 @@ namespace TradeHistory
 
     public Position2 FindPositionByKey(string key)
     {
-      Position2 position = (Position2) null;
+      Position2 position = null;
       this.positionsByOpenOrderId.TryGetValue(key, out position);
       return position;
     }
@@ -1646,7 +1646,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Combine((Delegate) handler2, (Delegate) value);
+          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Combine(handler2, value);
           handler1 = Interlocked.CompareExchange<PositionEventHandler>(ref this.positionOpened, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1658,7 +1658,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Remove((Delegate) handler2, (Delegate) value);
+          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Remove(handler2, value);
           handler1 = Interlocked.CompareExchange<PositionEventHandler>(ref this.positionOpened, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1674,7 +1674,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Combine((Delegate) handler2, (Delegate) value);
+          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Combine(handler2, value);
           handler1 = Interlocked.CompareExchange<PositionEventHandler>(ref this.corporateActionOpened, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1686,7 +1686,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Remove((Delegate) handler2, (Delegate) value);
+          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Remove(handler2, value);
           handler1 = Interlocked.CompareExchange<PositionEventHandler>(ref this.corporateActionOpened, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1719,7 +1719,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          OrderUpdateHandler handler3 = (OrderUpdateHandler) Delegate.Combine((Delegate) handler2, (Delegate) value);
+          OrderUpdateHandler handler3 = (OrderUpdateHandler) Delegate.Combine(handler2, value);
           handler1 = Interlocked.CompareExchange<OrderUpdateHandler>(ref this.positionClosed, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1731,7 +1731,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          OrderUpdateHandler handler3 = (OrderUpdateHandler) Delegate.Remove((Delegate) handler2, (Delegate) value);
+          OrderUpdateHandler handler3 = (OrderUpdateHandler) Delegate.Remove(handler2, value);
           handler1 = Interlocked.CompareExchange<OrderUpdateHandler>(ref this.positionClosed, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1747,7 +1747,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          OrderUpdateHandler handler3 = (OrderUpdateHandler) Delegate.Combine((Delegate) handler2, (Delegate) value);
+          OrderUpdateHandler handler3 = (OrderUpdateHandler) Delegate.Combine(handler2, value);
           handler1 = Interlocked.CompareExchange<OrderUpdateHandler>(ref this.corporateActionClosed, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1759,7 +1759,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          OrderUpdateHandler handler3 = (OrderUpdateHandler) Delegate.Remove((Delegate) handler2, (Delegate) value);
+          OrderUpdateHandler handler3 = (OrderUpdateHandler) Delegate.Remove(handler2, value);
           handler1 = Interlocked.CompareExchange<OrderUpdateHandler>(ref this.corporateActionClosed, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1788,7 +1788,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Combine((Delegate) handler2, (Delegate) value);
+          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Combine(handler2, value);
           handler1 = Interlocked.CompareExchange<PositionEventHandler>(ref this.positionUpdated, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1800,7 +1800,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Remove((Delegate) handler2, (Delegate) value);
+          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Remove(handler2, value);
           handler1 = Interlocked.CompareExchange<PositionEventHandler>(ref this.positionUpdated, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1816,7 +1816,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Combine((Delegate) handler2, (Delegate) value);
+          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Combine(handler2, value);
           handler1 = Interlocked.CompareExchange<PositionEventHandler>(ref this.corporateActionUpdated, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1828,7 +1828,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Remove((Delegate) handler2, (Delegate) value);
+          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Remove(handler2, value);
           handler1 = Interlocked.CompareExchange<PositionEventHandler>(ref this.corporateActionUpdated, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1857,7 +1857,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Combine((Delegate) handler2, (Delegate) value);
+          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Combine(handler2, value);
           handler1 = Interlocked.CompareExchange<PositionEventHandler>(ref this.optionExerciseChanged, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1869,7 +1869,7 @@ namespace TradeHistory
         do
         {
           handler2 = handler1;
-          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Remove((Delegate) handler2, (Delegate) value);
+          PositionEventHandler handler3 = (PositionEventHandler) Delegate.Remove(handler2, value);
           handler1 = Interlocked.CompareExchange<PositionEventHandler>(ref this.optionExerciseChanged, handler3, handler2);
         }
         while (handler1 != handler2);
@@ -1918,7 +1918,7 @@ namespace TradeHistory
       map.TryRemove(message.Id, out removedPosition);
       if (position.StopLossOrder != null)
       {
-        ProtectiveOrder stopLoss = (ProtectiveOrder) null;
+        ProtectiveOrder stopLoss = null;
         this.orders.TryGetValue(position.StopLossOrder.PositionId, out stopLoss);
         ProtectiveOrder removedOrder;
         this.orders.TryRemove(position.StopLossOrder.PositionId, out removedOrder);
@@ -1935,7 +1935,7 @@ namespace TradeHistory
       }
       if (position.TakeProfitOrder != null)
       {
-        ProtectiveOrder takeProfit = (ProtectiveOrder) null;
+        ProtectiveOrder takeProfit = null;
         this.orders.TryGetValue(position.TakeProfitOrder.PositionId, out takeProfit);
         ProtectiveOrder removedOrder;
         this.orders.TryRemove(position.TakeProfitOrder.PositionId, out removedOrder);
@@ -1988,7 +1988,7 @@ namespace TradeHistory
           }
         }
         ConcurrentDictionary<string, Position2> map = this.FindPositionMap(posMsg.PositionId);
-        Position2 pos = (Position2) null;
+        Position2 pos = null;
         if (map != null)
           map.TryGetValue(posMsg.PositionId, out pos);
         // A message for an unknown position with zero amount, or with position id "-1", creates
@@ -2074,10 +2074,10 @@ namespace TradeHistory
     {
       this.BindOrders(position);
       if (message.StopLossOrderId == "-1")
-        position.StopLossOrder = (ProtectiveOrder) null;
+        position.StopLossOrder = null;
       if (!(message.TakeProfitOrderId == "-1"))
         return;
-      position.TakeProfitOrder = (ProtectiveOrder) null;
+      position.TakeProfitOrder = null;
     }
 
     /// <summary>
@@ -2114,7 +2114,7 @@ namespace TradeHistory
         return this.auxiliaryPositions;
       if (this.corporateActionPositions.ContainsKey(positionId))
         return this.corporateActionPositions;
-      return (ConcurrentDictionary<string, Position2>) null;
+      return null;
     }
 
     /// <summary>
@@ -2178,7 +2178,7 @@ namespace TradeHistory
 
     public PositionBase FindOrderOrPosition(string orderId)
     {
-      PositionBase result = (PositionBase) null;
+      PositionBase result = null;
       ProtectiveOrder order;
       if (this.orders.TryGetValue(orderId, out order))
         result = order;
@@ -2346,7 +2346,7 @@ namespace TradeHistory
       this.positions.Values.CopyTo(array, 0);
       foreach (Position2 pos in array)
       {
-        if (this.MatchAccount(acc != null ? acc.AccountLogin : (string) null, pos.Account) && this.MatchSymbol(symbol, pos.Symbol) && this.MatchOperation(operation, pos.Operation))
+        if (this.MatchAccount(acc != null ? acc.AccountLogin : null, pos.Account) && this.MatchSymbol(symbol, pos.Symbol) && this.MatchOperation(operation, pos.Operation))
         {
           OrderDetailsMessage positionInfo = this.ToPositionInfo(pos);
           positionInfoList.Add(positionInfo);
@@ -2413,7 +2413,7 @@ namespace TradeHistory
     public List<ProtectiveOrder> GetActiveOrders()
     {
       List<ProtectiveOrder> list = new List<ProtectiveOrder>();
-      list.AddRange((IEnumerable<ProtectiveOrder>) this.Orders2);
+      list.AddRange(this.Orders2);
       List<ProtectiveOrder> pendingList = new List<ProtectiveOrder>();
       foreach (ProtectiveOrder order in list)
       {
@@ -2534,7 +2534,7 @@ namespace TradeHistory
       AccountInstrumentFilter filter = new AccountInstrumentFilter();
       filter.Account = account;
       filter.Instrument = instrument;
-      return filter.Instrument != null && filter.Account != null && Enumerable.Any<Position2>((IEnumerable<Position2>) this.CorporateActionPositionList, new Func<Position2, bool>(filter.MatchesAccountAndInstrument));
+      return filter.Instrument != null && filter.Account != null && Enumerable.Any<Position2>(this.CorporateActionPositionList, new Func<Position2, bool>(filter.MatchesAccountAndInstrument));
     }
 
     public List<Position2> GetPendingPositions(IInstrument instrument, Account account)
@@ -2543,7 +2543,7 @@ namespace TradeHistory
       filter.Account = account;
       filter.Instrument = instrument;
       if (filter.Instrument != null && filter.Account != null)
-        return Enumerable.ToList<Position2>(Enumerable.Where<Position2>((IEnumerable<Position2>) this.CorporateActionPositionList, new Func<Position2, bool>(filter.MatchesAccountAndInstrument)));
+        return Enumerable.ToList<Position2>(Enumerable.Where<Position2>(this.CorporateActionPositionList, new Func<Position2, bool>(filter.MatchesAccountAndInstrument)));
       return new List<Position2>();
     }
 
@@ -2619,7 +2619,7 @@ namespace TradeHistory
       List<string> list1;
       if (!this.orderIdsByPosition.TryGetValue(positionId, out list1))
         return list;
-      foreach (string id in new List<string>((IEnumerable<string>) list1))
+      foreach (string id in new List<string>(list1))
       {
         ProtectiveOrder order = this.FindOrder(id);
         if (!(order?.StopOrder?.PositionId != positionId))

@@ -2465,9 +2465,9 @@ namespace TradeHistory
                     try
                     {
                         instrumentTypeSettings.QtyInc = (decimal)(double)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "QtyInc" + text, (double)instrumentTypeSettings.QtyInc);
-                        instrumentTypeSettings.PriceIncKoef = (decimal)(int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "PriceInc" + text, (int)instrumentTypeSettings.PriceIncKoef);
-                        instrumentTypeSettings.PriceIncCtrl = (decimal)(int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "PriceIncCtrl" + text, (int)instrumentTypeSettings.PriceIncCtrl);
-                        instrumentTypeSettings.PriceIncAlt = (decimal)(int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "PriceIncAlt" + text, (int)instrumentTypeSettings.PriceIncAlt);
+                        instrumentTypeSettings.PriceIncKoef = (int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "PriceInc" + text, (int)instrumentTypeSettings.PriceIncKoef);
+                        instrumentTypeSettings.PriceIncCtrl = (int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "PriceIncCtrl" + text, (int)instrumentTypeSettings.PriceIncCtrl);
+                        instrumentTypeSettings.PriceIncAlt = (int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "PriceIncAlt" + text, (int)instrumentTypeSettings.PriceIncAlt);
                         instrumentTypeSettings.DefaultValueSL = (int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "DefaultValueSL" + text, instrumentTypeSettings.DefaultValueSL);
                         instrumentTypeSettings.DefaultValueTP = (int)Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "DefaultValueTP" + text, instrumentTypeSettings.DefaultValueTP);
                         instrumentTypeSettings.SLTPTriggerParameters.BuyTPTriggerNew = (TriggerPrice)Convert.ToInt32(Charting.DynProperty.GetValue(properties, "instrType" + instrumentTypeSettings.Name + "BuyTPTriggerPriceNew" + text, (int)instrumentTypeSettings.SLTPTriggerParameters.BuyTPTriggerNew));
