@@ -60,7 +60,7 @@ namespace App.Connections
             foreach (var server in connectServers)
             {
                 var url = com.TalnoNor.Trading.util.Utils.ConvertServerToHttpInvariant(server);
-                com.TalnoNor.Trading.VendorServices.SendSessionLessVendorMessage((TerminalMessage)message, url, useSsl);
+                com.TalnoNor.Trading.VendorServices.SendSessionLessVendorMessage(message, url, useSsl);
                 
                 if(!string.IsNullOrEmpty(message.Payload))
                 {

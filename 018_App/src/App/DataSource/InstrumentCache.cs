@@ -383,7 +383,7 @@ namespace App.DataSource
 				
 			// The inner dictionaries are copied to a list before enumeration so concurrent
 			// additions do not disturb the loop.
-			List<ConcurrentDictionary<string, IInstrument>> dict = new List<ConcurrentDictionary<string, IInstrument>>((IEnumerable<ConcurrentDictionary<string, IInstrument>>)value.Values);
+			List<ConcurrentDictionary<string, IInstrument>> dict = new List<ConcurrentDictionary<string, IInstrument>>(value.Values);
 			foreach (var val in dict)
 				instruments.AddRange(val.Values);
 			return instruments;
@@ -604,7 +604,7 @@ namespace App.DataSource
 
 			var instruments = new List<IInstrument>();
 
-			List<ConcurrentDictionary<string, IInstrument>> dict = new List<ConcurrentDictionary<string, IInstrument>>((IEnumerable<ConcurrentDictionary<string, IInstrument>>)value.Values);
+			List<ConcurrentDictionary<string, IInstrument>> dict = new List<ConcurrentDictionary<string, IInstrument>>(value.Values);
 			foreach (var val in dict)
 				instruments.AddRange(val.Values);
 
@@ -626,7 +626,7 @@ namespace App.DataSource
 			if(!instrumentsById.TryGetValue(instrumentID, out var value))
 				return instruments;
 
-			List<ConcurrentDictionary<string, IInstrument>> dict = new List<ConcurrentDictionary<string, IInstrument>>((IEnumerable<ConcurrentDictionary<string, IInstrument>>)value.Values);
+			List<ConcurrentDictionary<string, IInstrument>> dict = new List<ConcurrentDictionary<string, IInstrument>>(value.Values);
 				foreach (var val in dict)
 					instruments.AddRange(val.Values);
 					
@@ -666,7 +666,7 @@ namespace App.DataSource
 	{
 	    if (!instrumentsByTradableId.TryGetValue(tradableID, out var value)) return new List<IInstrument>();
 
-	    var instruments = new List<IInstrument>((IEnumerable<IInstrument>)value.Values);
+	    var instruments = new List<IInstrument>(value.Values);
 	    return instruments;
 	}
 	private List<IInstrument> GetInstrumentsByRoute(int routeId)
@@ -874,7 +874,7 @@ namespace App.DataSource
 		    if (!routeDict.TryGetValue(message.Frequency, out var inDict))
 			    return;
 
-		    List<IInstrument> dict = new List<IInstrument>((IEnumerable<IInstrument>)inDict.Values);
+		    List<IInstrument> dict = new List<IInstrument>(inDict.Values);
 		    foreach (var val in dict)
 		    {
 			    val.YieldRate = message.YieldToMaturity;

@@ -150,7 +150,7 @@ namespace App.Localization
             // Without an instrument there is nothing to validate, so the method returns null
             // instead of an empty string.
             if (this.Instrument == null)
-                return (string)null;
+                return null;
             // The quantity is converted to decimal once, so the limit and sum checks below
             // multiply by lot size in decimal.
             decimal orderQuantity = (decimal)this.Quantity;
@@ -173,7 +173,7 @@ namespace App.Localization
                     this.Price = this.Operation == 10000 ? ask + this.Price : bid - this.Price;
                 else if (this.OrderType == 10031)
                     this.Price = this.Operation == 10000 ? ask : bid;
-                else if (advancedOrderTypeParameters != null && !Enumerable.Contains<int>((IEnumerable<int>)global::Charting.ActiveTradeManager.ExchangeOrderKinds, this.OrderType) && this.OrderType != 10070 && this.OrderType != 0)
+                else if (advancedOrderTypeParameters != null && !Enumerable.Contains<int>(global::Charting.ActiveTradeManager.ExchangeOrderKinds, this.OrderType) && this.OrderType != 10070 && this.OrderType != 0)
                     this.Price = (double)Utils.CalculatePriceForSlTpUsingRiskAmount(false, this.OrderType, this.Operation == 10000, (decimal)bid, (decimal)ask, (decimal)this.Price, (decimal)this.SecondaryPrice);
             }
             if (!OnlyAdvancedModeArrors)
@@ -182,7 +182,7 @@ namespace App.Localization
                 {
                     // When axus is false, the quantity and the limit are both shown multiplied by
                     // lot size. For example, a quantity of 3 with lot size 100 is shown as 300.
-                    string quantityText = TradeApplication.Instance.Session.IsEnabled ? orderQuantity.ToString() : (orderQuantity * (decimal)this.Instrument.LotSize).ToString();
+                    string quantityText = TradeApplication.Instance.Session.IsEnabled ? orderQuantity.ToString() : (orderQuantity * this.Instrument.LotSize).ToString();
                     string limitText = Utils.DefaultHeight.ToString();
                     if (!TradeApplication.Instance.Session.IsEnabled)
                     {
@@ -194,7 +194,7 @@ namespace App.Localization
                     {
                         quantityText,
                         limitText
-                    }, (string)null));
+                    }, null));
                 }
                 if (Utils.IsHeightOverridden)
                 {
@@ -210,7 +210,7 @@ namespace App.Localization
                         {
                             sumText,
                             limitText
-                        }, (string)null));
+                        }, null));
                     }
                 }
                 Account currentAccount = this.Account;
@@ -229,7 +229,7 @@ namespace App.Localization
                             {
                                 currentAccount.GetAssetBalanceCorrect(this.Instrument, this.Operation == 10000).TodayVolume.ToString(),
                                 Utils.DefaultWidth.ToString()
-                            }, (string)null));
+                            }, null));
                         }
                     }
                     // When vgk is true, profit is added directly. Otherwise it is divided by the
@@ -241,13 +241,13 @@ namespace App.Localization
                         {
                             TradeApplication.Instance.TradeManager.IsFunctionAllowed(global::com.TalnoNor.Trading.RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY) || TradeApplication.Instance.TradeManager.DCache.GetBaseCurrencyAccount() == null ? currentAccount.formatTruncatePrice(todayGross) : TradeApplication.Instance.TradeManager.DCache.GetBaseCurrencyAccount().formatTruncatePrice(todayGross),
                             currentAccount.formatTruncatePrice(Utils.MaximumWidth)
-                        }, (string)null));
+                        }, null));
                     if (Utils.IsMaximumWidthSet && Utils.MinimumHeight > currentAccount.MarginAvailable)
                         stringBuilder.AppendLine(global::Charting.Localization2.TranslateWithParams("panel.OrderEntry.WarnIfAvailibleFundsLess", new string[2]
                         {
                             currentAccount.formatTruncatePrice(currentAccount.MarginAvailable),
                             Utils.MinimumHeight.ToString()
-                        }, (string)null));
+                        }, null));
                 }
             }
             if (this.OrderType == 10070 && IsPositionsAdminEnabled && (Utils.IsColumnCountSet && quote != null))
@@ -263,7 +263,7 @@ namespace App.Localization
                     {
                         this.Price.ToString("0.##########"),
                         this.Instrument.formatPrice(marketPrice, true)
-                    }, (string)null));
+                    }, null));
             }
             if (this.OrderType == 10031)
             {
@@ -404,7 +404,7 @@ namespace App.Localization
                 string quantityError = string.Empty;
                 decimal maxQuantity = (decimal)InstrumentLimits.GetMaxOrderLots(this.Instrument, this.Account, this.ProductType.Value);
                 decimal minQuantity = (decimal)InstrumentLimits.GetMinOrderLots(this.Instrument, this.Account, this.ProductType.Value);
-                decimal totalQuantity = orderQuantity * (decimal)this.Instrument.LotSize;
+                decimal totalQuantity = orderQuantity * this.Instrument.LotSize;
                 // A limit of -1 means there is no limit. When both limits fail, only the
                 // minimum-quantity message is kept, because it is assigned second.
                 if (maxQuantity != -1M && totalQuantity > maxQuantity)

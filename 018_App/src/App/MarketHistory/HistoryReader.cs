@@ -82,7 +82,7 @@ namespace App.MarketHistory {
             buffer.ChunkIndex = index;
             // The offset is computed in 64 bits so that large files do not overflow int. For
             // example, chunk 3 with 40-byte records starts at 23 + 3*100*40 = 12023.
-            long position = (long)this.headerSize + (long)((ulong)index * 100UL * (ulong)((long)this.recordSize));
+            long position = this.headerSize + (long)((ulong)index * 100UL * (ulong)((long)this.recordSize));
             byte[] array = new byte[this.recordSize * 100];
             this.stream.Seek(position, SeekOrigin.Begin);
             this.stream.Read(array, 0, this.recordSize * 100);

@@ -97,7 +97,7 @@ namespace App.MarketHistory {
             byte b = (byte)type;
             if (separated) {
                 // Stores the negation as an unsigned byte. For example, type 2 becomes 254.
-                b = (byte)(256 - (int)b);
+                b = (byte)(256 - b);
             }
             return b;
         }

@@ -475,7 +475,7 @@ public class VannaVolgaModel : ActionBase
 					}
 					// ATM volatility averages the call and put volatility over every ATM strike.
 					// With two strikes at a midpoint, four values are averaged.
-					AtmVolatility = volatilitySum / (double)(atmStrikes.Count * 2);
+					AtmVolatility = volatilitySum / (atmStrikes.Count * 2);
 					DeltaCallVolatility = VolatilitySmileCalculator.CalculateQuoteVolatility(quoteCache, optionSeries, Expiry.Date, callSettings[DeltaCallStrike], (double)underlierPrice, days, curveSource, 0, underlier);
 					DeltaPutVolatility = VolatilitySmileCalculator.CalculateQuoteVolatility(quoteCache, optionSeries, Expiry.Date, putSettings[DeltaPutStrike], (double)underlierPrice, days, curveSource, 1, underlier);
 				}
@@ -642,7 +642,7 @@ public class VannaVolgaModel : ActionBase
 					volatilitySum += VolatilitySmileCalculator.CalculateQuoteVolatility(quoteCache, optionSeries, Expiry.Date, putSettings[strike], (double)underlierPrice, days, curveSource, 1, underlier);
 				}
 				// Averages in decimal; atmStrikes is never empty once strikes is non-empty.
-				volatility = (decimal)volatilitySum / (decimal)(atmStrikes.Count * 2);
+				volatility = (decimal)volatilitySum / (atmStrikes.Count * 2);
 			}
 			catch (Exception)
 			{
@@ -779,7 +779,7 @@ public class VannaVolgaModel : ActionBase
 
 	private void UpdateTimeToExpiry()
 	{
-		TimeToExpiry = (double)GetDaysToExpiry() / 365.0;
+		TimeToExpiry = GetDaysToExpiry() / 365.0;
 	}
 
 	/// <summary>

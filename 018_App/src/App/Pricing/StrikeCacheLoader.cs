@@ -155,7 +155,7 @@ namespace App.Pricing
         {
             if (this.instruments == null)
             {
-                this.instruments = ((global::Charting.IInstrumentProvider)TradeApplication.Instance.TradeManager.PortfolioStore).GetInstrumentsByQuery(new MarketDataSource(BaseInstrument, null));
+                this.instruments = TradeApplication.Instance.TradeManager.PortfolioStore.GetInstrumentsByQuery(new MarketDataSource(BaseInstrument, null));
             }
             List<IInstrument> list = new List<IInstrument>();
             if (this.instruments == null || this.instruments.Count == 0)
@@ -184,7 +184,7 @@ namespace App.Pricing
                 }
                 if (flag)
                 {
-                    ((global::Charting.IInstrumentProvider)TradeApplication.Instance.TradeManager.PortfolioStore).LoadOptionChain(delegate (List<IInstrument> strikesList)
+                    TradeApplication.Instance.TradeManager.PortfolioStore.LoadOptionChain(delegate (List<IInstrument> strikesList)
                     {
                         // The callback writes into list; strikes appear in the result only if
                         // LoadOptionChain runs the callback before this method returns. The

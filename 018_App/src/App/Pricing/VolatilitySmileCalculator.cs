@@ -588,7 +588,7 @@ namespace App.Pricing
 
                         if (underlierPriceType == com.TalnoNor.Trading.util.VolatilitySmileUnderlierPriceType.Delta && _calcResult.HasValue)
                         {
-                            _data = Math.Abs(100 * CalculateDelta(isCall, 0, basePrice, (double)s.StrikePrice, daysToExpire, _calcResult.Value, int_Rate));
+                            _data = Math.Abs(100 * CalculateDelta(isCall, 0, basePrice, s.StrikePrice, daysToExpire, _calcResult.Value, int_Rate));
                         }
                     }
                     else
@@ -611,7 +611,7 @@ namespace App.Pricing
 
                             if (underlierPriceType == com.TalnoNor.Trading.util.VolatilitySmileUnderlierPriceType.Delta && _calcResult.HasValue)
                             {
-                                _data = 100 * CalculateDelta(true, 0, basePrice, (double)s.StrikePrice, daysToExpire, _calcResult.Value, int_Rate);
+                                _data = 100 * CalculateDelta(true, 0, basePrice, s.StrikePrice, daysToExpire, _calcResult.Value, int_Rate);
                             }
                         }
                         else if ((decimal)s.StrikePrice < minAtmStrike)
@@ -620,7 +620,7 @@ namespace App.Pricing
 
                             if (underlierPriceType == com.TalnoNor.Trading.util.VolatilitySmileUnderlierPriceType.Delta && _calcResult.HasValue)
                             {
-                                _data = 100 * CalculateDelta(false, 0, basePrice, (double)s.StrikePrice, daysToExpire, _calcResult.Value, int_Rate);
+                                _data = 100 * CalculateDelta(false, 0, basePrice, s.StrikePrice, daysToExpire, _calcResult.Value, int_Rate);
                             }
                         }
                         else
@@ -632,7 +632,7 @@ namespace App.Pricing
                             {
                                 if (_c.HasValue)
                                 {
-                                    _data = 100 * CalculateDelta(true, 0, basePrice, (double)s.StrikePrice, daysToExpire, _c.Value, int_Rate);
+                                    _data = 100 * CalculateDelta(true, 0, basePrice, s.StrikePrice, daysToExpire, _c.Value, int_Rate);
 
                                     // Inside the band, the call volatility goes straight into its
                                     // rounded call-delta bucket. Deltas above 50 or rounding to 0
@@ -648,7 +648,7 @@ namespace App.Pricing
                                 }
                                 if (_p.HasValue)
                                 {
-                                    _data = 100 * CalculateDelta(false, 0, basePrice, (double)s.StrikePrice, daysToExpire, _p.Value, int_Rate);
+                                    _data = 100 * CalculateDelta(false, 0, basePrice, s.StrikePrice, daysToExpire, _p.Value, int_Rate);
 
                                     // A put delta beyond 50 in magnitude drops the whole strike,
                                     // averaged value included.
@@ -693,7 +693,7 @@ namespace App.Pricing
                             }
                         }
                         else
-                            item.AddPoint(new PlotPoint((double)s.StrikePrice, (double)_calcResult.Value, s.StrikePrice.ToString()));
+                            item.AddPoint(new PlotPoint(s.StrikePrice, (double)_calcResult.Value, s.StrikePrice.ToString()));
                     }
                 }
             }
@@ -777,8 +777,8 @@ namespace App.Pricing
                 return null;
 
             double result = model == null ?
-                CalculateImpliedVolatility(isCall, 0, basePrice, (double)strikeSettings.StrikePrice, daysToExpire, iV, int_Rate) :
-                model.ImpliedVolatility(isCall, 0, basePrice, (double)strikeSettings.StrikePrice, daysToExpire, iV, int_Rate);
+                CalculateImpliedVolatility(isCall, 0, basePrice, strikeSettings.StrikePrice, daysToExpire, iV, int_Rate) :
+                model.ImpliedVolatility(isCall, 0, basePrice, strikeSettings.StrikePrice, daysToExpire, iV, int_Rate);
 
             // Volatilities at or below 0.0001 are treated as a failed solve.
             if (result <= 0.0001)
@@ -930,7 +930,7 @@ namespace App.Pricing
         {
             double ask = 0;
             double bid = 0;
-            double strikePrice = (double)strikePriceSett.StrikePrice;
+            double strikePrice = strikePriceSett.StrikePrice;
 
             com.TalnoNor.Trading.message.QuoteMessage quote = null;
 

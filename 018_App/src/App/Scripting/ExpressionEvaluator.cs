@@ -26,7 +26,7 @@ namespace App.Scripting
 
         public ExpressionEvaluator( Solution solution )
         {
-            AttachModule( solution, new ScriptModule2((IModuleInfo)this, solution, false) );
+            AttachModule( solution, new ScriptModule2(this, solution, false) );
         }
 
         #region IApplicationModuleStructure Members
@@ -136,7 +136,7 @@ namespace App.Scripting
                         // unset existing process 
                         ReleaseProcess();
                         // create new process
-                        var res = ErrorReporter.LoadProject((string)null, module.XmlDocument, ref evaluatorProcess);
+                        var res = ErrorReporter.LoadProject(null, module.XmlDocument, ref evaluatorProcess);
 
                         if (res != 0)
                         {

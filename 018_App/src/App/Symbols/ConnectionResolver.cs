@@ -118,7 +118,7 @@ namespace App.Symbols
                 case "LMAX":
                     // Any type other than Live is written as Demo, including Unknown.
                     property = new DynProperty("property.accountType",
-                                  connectionType == ConnectionType.Live ? (object)AccountType.Live : AccountType.Demo,
+                                  connectionType == ConnectionType.Live ? AccountType.Live : AccountType.Demo,
                                   185, "property.General")
                     {
                         ValueType = 0x0

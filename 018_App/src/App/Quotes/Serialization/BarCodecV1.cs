@@ -111,7 +111,7 @@ namespace App.Quotes.Serialization {
                 // Only the value 1 selects the trade-only layout. Every other value selects the
                 // bid/ask layout.
                 bool fullBar = bytes[position++] == 1;
-                int precision = (int)bytes[position++];
+                int precision = bytes[position++];
                 // These arrays are shared by all daily records in the file. Each HistoryRecord
                 // receives the same instances, so whether rows keep their own values depends on
                 // what the constructor does with them.
@@ -271,7 +271,7 @@ namespace App.Quotes.Serialization {
             // overflow, for example anything above about 2.147 at precision 9.
             double num = priceScales[info.Offset];
             global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Price * num));
-            global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)row.Size);
+            global::Charting.ByteCodec.WriteDouble(bytes, ref offset, row.Size);
             if (!string.IsNullOrEmpty(row.Mpid))
                 global::Charting.ByteCodec.WriteFixedString(bytes, ref offset, row.Mpid, MpidLength);
             else
@@ -318,9 +318,9 @@ namespace App.Quotes.Serialization {
                     global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
                     global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.AskTicks);
                     global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.TradeTicks);
-                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.Volume);
-                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.AskVolume);
-                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.TradeVolume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, @record.Volume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, @record.AskVolume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, @record.TradeVolume);
                     WriteRow(@record.TradeRowTotal, bytes, ref offset, info);
                 } else {
                     WriteRow(@record.BidRow, bytes, ref offset, info);
@@ -336,7 +336,7 @@ namespace App.Quotes.Serialization {
             } else {
                 if (info.Version == 1) {
                     WriteRow(@record.TradeRow, bytes, ref offset, info);
-                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.Volume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, @record.Volume);
                 } else {
                     WriteRow(@record.BidRow, bytes, ref offset, info);
                     WriteRow(@record.AskRow, bytes, ref offset, info);

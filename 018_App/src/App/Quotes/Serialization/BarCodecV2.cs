@@ -97,7 +97,7 @@ namespace App.Quotes.Serialization {
                 // Byte 21 is the full-bar flag and byte 22 is the precision. Records start at 23.
                 var position = 21; // data offset has to be 21
                 bool fullBar = bytes[position++] == 1;
-                int precision = (int)bytes[position++];
+                int precision = bytes[position++];
                 // These arrays are reused across all daily records and handed to each
                 // HistoryRecord.
                 long[] ticks = new long[3];
@@ -265,7 +265,7 @@ namespace App.Quotes.Serialization {
             // Int32 range overflow.
             double num = priceScales[info.Offset];
             global::Charting.ByteCodec.WriteInt32(bytes, ref offset, (int)System.Math.Round(row.Price * num));
-            global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)row.Size);
+            global::Charting.ByteCodec.WriteDouble(bytes, ref offset, row.Size);
             if (!string.IsNullOrEmpty(row.Mpid))
                 global::Charting.ByteCodec.WriteFixedString(bytes, ref offset, row.Mpid, MpidLength);
             else
@@ -313,9 +313,9 @@ namespace App.Quotes.Serialization {
                     global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.Ticks);
                     global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.AskTicks);
                     global::Charting.ByteCodec.WriteInt64(bytes, ref offset, @record.TradeTicks);
-                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.Volume);
-                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.AskVolume);
-                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.TradeVolume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, @record.Volume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, @record.AskVolume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, @record.TradeVolume);
                     WriteRow(@record.TradeRowTotal, bytes, ref offset, info);
                 } else {
                     WriteRow(@record.BidRow, bytes, ref offset, info);
@@ -333,7 +333,7 @@ namespace App.Quotes.Serialization {
             } else {
                 if (info.Version == 1) {
                     WriteRow(@record.TradeRow, bytes, ref offset, info);
-                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, (double)@record.Volume);
+                    global::Charting.ByteCodec.WriteDouble(bytes, ref offset, @record.Volume);
                 } else {
                     WriteRow(@record.BidRow, bytes, ref offset, info);
                     WriteRow(@record.AskRow, bytes, ref offset, info);

@@ -135,7 +135,7 @@ namespace App.Quotes.Serialization
                         if (nowtime > DateTime.MaxValue.Ticks)
                             return l_ret;
 
-                        HistoryRecord record = new HistoryRecord(oohlc, cohlc, ohlc, new DateTime(nowtime), (double)curvol, curticks, 0);
+                        HistoryRecord record = new HistoryRecord(oohlc, cohlc, ohlc, new DateTime(nowtime), curvol, curticks, 0);
 
                         record.BidRowTotal = oohlc;
                         record.AskRowTotal = cohlc;
@@ -153,9 +153,9 @@ namespace App.Quotes.Serialization
                             ReadShortRecord(bytes, pd, ref offset, oprice);
                             // The size is cut to a whole number through the long cast before it is
                             // stored.
-                            bidquote = new TickQuote(oprice[0], (double)(long)oprice[1]);
+                            bidquote = new TickQuote(oprice[0], (long)oprice[1]);
                             ReadShortRecord(bytes, pd, ref offset, oprice);
-                            askquote = new TickQuote(oprice[0], (double)(long)oprice[1]);
+                            askquote = new TickQuote(oprice[0], (long)oprice[1]);
                             if (bidquote.Price < 0 && askquote.Price < 0)
                                 continue;
                             tradequote = TickQuote.Empty;
@@ -165,7 +165,7 @@ namespace App.Quotes.Serialization
                             bidquote = TickQuote.Empty;
                             askquote = TickQuote.Empty;
                             ReadShortRecord(bytes, pd, ref offset, oprice);
-                            tradequote = new TickQuote(oprice[0], (double)(long)oprice[1]);
+                            tradequote = new TickQuote(oprice[0], (long)oprice[1]);
                             if (tradequote.Price < 0)
                                 continue;
                         }
@@ -200,7 +200,7 @@ namespace App.Quotes.Serialization
         {
             double Div = TDivs[info.Offset];
             ByteCodec.WriteInt32(bytes, ref offset, (int)Math.Round(row.Price * Div));
-            ByteCodec.WriteDouble(bytes, ref offset, (double)row.Size);
+            ByteCodec.WriteDouble(bytes, ref offset, row.Size);
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace App.Quotes.Serialization
                 if (record.TradeTick == null)
                 {
                     PriceEncode(record.TradeRow, bytes, ref offset, info);
-                    ByteCodec.WriteDouble(bytes, ref offset, (double)record.Volume);
+                    ByteCodec.WriteDouble(bytes, ref offset, record.Volume);
                 }
                 else
                 {
@@ -229,9 +229,9 @@ namespace App.Quotes.Serialization
                     PriceEncode(record.BidRow, bytes, ref offset, info);
                     // The same Ticks value follows both bid and ask rows; on read only the first
                     // copy is used.
-                    ByteCodec.WriteDouble(bytes, ref offset, (double)record.Ticks);
+                    ByteCodec.WriteDouble(bytes, ref offset, record.Ticks);
                     PriceEncode(record.AskRow, bytes, ref offset, info);
-                    ByteCodec.WriteDouble(bytes, ref offset, (double)record.Ticks);
+                    ByteCodec.WriteDouble(bytes, ref offset, record.Ticks);
                 }
                 else
                 {

@@ -289,7 +289,7 @@ namespace App.Quotes.Serialization
         {
             double Div = TDivs[info.Offset];
             ByteCodec.WriteInt32(bytes, ref offset, (int)Math.Round(row.Price * Div));
-            ByteCodec.WriteDouble(bytes, ref offset, (double)row.Size);
+            ByteCodec.WriteDouble(bytes, ref offset, row.Size);
             if (!string.IsNullOrEmpty(row.Mpid))
             {
                 ByteCodec.WriteFixedString(bytes, ref offset, row.Mpid, MpidLength);
@@ -350,9 +350,9 @@ namespace App.Quotes.Serialization
                     ByteCodec.WriteInt64(bytes, ref offset, record.TradeTicks);
                     // Volumes are written as doubles, keeping fractional values that format 110
                     // would truncate.
-                    ByteCodec.WriteDouble(bytes, ref offset, (double)record.Volume);
-                    ByteCodec.WriteDouble(bytes, ref offset, (double)record.AskVolume);
-                    ByteCodec.WriteDouble(bytes, ref offset, (double)record.TradeVolume);
+                    ByteCodec.WriteDouble(bytes, ref offset, record.Volume);
+                    ByteCodec.WriteDouble(bytes, ref offset, record.AskVolume);
+                    ByteCodec.WriteDouble(bytes, ref offset, record.TradeVolume);
                     RowEncode(record.TradeRowTotal, bytes, ref offset, info);
                 }
                 else
@@ -372,7 +372,7 @@ namespace App.Quotes.Serialization
                 if (info.Version == 1)
                 {
                     RowEncode(record.TradeRow, bytes, ref offset, info);
-                    ByteCodec.WriteDouble(bytes, ref offset, (double)record.Volume);
+                    ByteCodec.WriteDouble(bytes, ref offset, record.Volume);
                 }
                 else
                 {
