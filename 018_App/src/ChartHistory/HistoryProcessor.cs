@@ -81,7 +81,7 @@ namespace ChartHistory {
         }
 
         private static System.DateTime AlignToStep(System.DateTime time, int newPeriod) {
-            double num = (double)time.TimeOfDay.Ticks / ((double)newPeriod * System.TimeSpan.TicksPerSecond);
+            double num = time.TimeOfDay.Ticks / ((double)newPeriod * System.TimeSpan.TicksPerSecond);
             int num2 = (int)System.Math.Round((num - System.Math.Truncate(num)) * newPeriod);
             time = time.AddSeconds(-num2);
             return time;

@@ -373,8 +373,8 @@ namespace ChartHistory {
         }
 
         private static DateTime AlignToSession(DateTime timeUtc, DateTime sessionTime, int newPeriod) {
-            double num = (double)(timeUtc.Ticks - sessionTime.Ticks) / ((double)newPeriod * TimeSpan.TicksPerSecond * 60.0);
-            int num2 = (int)Math.Round((num - Math.Truncate(num)) * (double)newPeriod);
+            double num = (timeUtc.Ticks - sessionTime.Ticks) / ((double)newPeriod * TimeSpan.TicksPerSecond * 60.0);
+            int num2 = (int)Math.Round((num - Math.Truncate(num)) * newPeriod);
             timeUtc = timeUtc.AddMinutes(-num2);
             return timeUtc;
         }

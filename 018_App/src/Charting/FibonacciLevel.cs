@@ -58,25 +58,25 @@ namespace Charting {
 		public ArrayList Properties {
 			get {
 				ArrayList arrayList = new ArrayList();
-				DynProperty blo1 = new DynProperty("property.fibLevel.useCustom", (object)this.UseCustom, 4, "property.appearance");
+				DynProperty blo1 = new DynProperty("property.fibLevel.useCustom", this.UseCustom, 4, "property.appearance");
                 blo1.DependentNames.AddRange(new string[] { "property.fibLevel.line", "property.fibLevel.captionFont", "property.fibLevel.captionFontColor" });
                 blo1.DependencyModeValue = DependencyMode.Hide_If_False;
-				arrayList.Add((object)blo1);
+				arrayList.Add(blo1);
 				// The colour is passed as an ARGB integer, and callBack reads it back with
 				// Color.FromArgb.
-				DynProperty blo2 = new DynProperty("property.fibLevel.captionFontColor", (object)this.CaptionFontColor.ToArgb(), 2, "property.appearance");
+				DynProperty blo2 = new DynProperty("property.fibLevel.captionFontColor", this.CaptionFontColor.ToArgb(), 2, "property.appearance");
 				blo2.EnabledWhenFalse = this.UseCustom;
-				arrayList.Add((object)blo2);
-				DynProperty blo3 = new DynProperty("property.fibLevel.captionFont", (object)this.CaptionFont, 26, "property.appearance");
+				arrayList.Add(blo2);
+				DynProperty blo3 = new DynProperty("property.fibLevel.captionFont", this.CaptionFont, 26, "property.appearance");
 				blo3.EnabledWhenFalse = this.UseCustom;
-				arrayList.Add((object)blo3);
+				arrayList.Add(blo3);
 				// A copy of the pen goes to the editor so that edits do not change this level
 				// until callBack runs.
-				DynProperty blo4 = new DynProperty("property.fibLevel.line", (object)this.Line.Clone(), 187, "property.appearance");
+				DynProperty blo4 = new DynProperty("property.fibLevel.line", this.Line.Clone(), 187, "property.appearance");
 				blo4.EnabledWhenFalse = this.UseCustom;
-				arrayList.Add((object)blo4);
-				DynProperty blo5 = new DynProperty("fibLevel.level", (object)this.Level, 1, "property.hidden");
-				arrayList.Add((object)blo5);
+				arrayList.Add(blo4);
+				DynProperty blo5 = new DynProperty("fibLevel.level", this.Level, 1, "property.hidden");
+				arrayList.Add(blo5);
 				return arrayList;
 			}
 		}

@@ -57,6 +57,6 @@ namespace Charting {
 
 		public static bool operator !=(Interval<TValue> interval1, Interval<TValue> interval2) => !interval1.Equals(interval2);
 
-		public override string ToString() => string.Format("{0} - {1}", (object)this.From, (object)this.To);
+		public override string ToString() => string.Format("{0} - {1}", this.From, this.To);
 	}
 }

@@ -17,19 +17,19 @@ namespace Charting
             // The key is dropped from the hashtable only once the list holds no other
             // copy of the same listener.
             if (!this.Listeners.Contains(listener))
-                this.ListenerIndex.Remove((object)listener);
+                this.ListenerIndex.Remove(listener);
         }
 
         public void Add(T listener)
         {
             this.Listeners.Add(listener);
             // Adding a listener twice puts it in the list twice but only once in the index.
-            this.ListenerIndex[(object)listener] = (object)true;
+            this.ListenerIndex[listener] = true;
         }
 
         public bool Contains(T listener)
         {
-            return this.ListenerIndex.ContainsKey((object)listener);
+            return this.ListenerIndex.ContainsKey(listener);
         }
     }
 }

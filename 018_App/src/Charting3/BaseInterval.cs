@@ -191,9 +191,9 @@ namespace Charting3
             // A trade has no width: both borders sit on the trade time.
             LeftTicks = RightTicks = historyTrade.Time.Ticks;
             AgressorFlag = (Quote3Message.AgressorFlagType)historyTrade.AgressorFlag;
-            Brokers = historyTrade.BuyerSellerId == 0 ? (PackedFieldId?)null : new PackedFieldId(historyTrade.BuyerSellerId);
+            Brokers = historyTrade.BuyerSellerId == 0 ? null : new PackedFieldId(historyTrade.BuyerSellerId);
             Session = (MainTypes)historyTrade.Session;
-            LastQuoteId = historyTrade.LastQuoteId == -1 ? (int?)null : historyTrade.LastQuoteId;
+            LastQuoteId = historyTrade.LastQuoteId == -1 ? null : historyTrade.LastQuoteId;
         }
 
         internal BaseInterval(BarRecord historyBar, int period)
@@ -203,7 +203,7 @@ namespace Charting3
             var bars = new[] { historyBar.Time.Ticks, (double)historyBar.Open, (double)historyBar.Close, (double)historyBar.High, (double)historyBar.Low, (double)historyBar.Volume, (double)historyBar.Ticks };
             Init(bars, period, 0);
             Session = (MainTypes)historyBar.Session;
-            LastQuoteId = historyBar.LastQuoteId == -1 ? (int?)null : historyBar.LastQuoteId;
+            LastQuoteId = historyBar.LastQuoteId == -1 ? null : historyBar.LastQuoteId;
             LastQuoteIdDate = historyBar.LastQuoteIdDate;
         }
 
@@ -215,7 +215,7 @@ namespace Charting3
             var bars = new[] { historyQuote.Time.Ticks, historyQuote.BidPrice, historyQuote.AskPrice, 0, 0, historyQuote.Volume };
             Init(bars, 0, 0);
             Session = (MainTypes) historyQuote.Session;
-            LastQuoteId = historyQuote.LastQuoteId == -1 ? (int?) null : historyQuote.LastQuoteId;
+            LastQuoteId = historyQuote.LastQuoteId == -1 ? null : historyQuote.LastQuoteId;
         }
 
         internal TradeRecord ToTradeHistory()
@@ -354,10 +354,10 @@ namespace Charting3
             // indexes 0 to 2; volume and tick count are read only when present.
             if (period == 0)
             {
-                Values[0] = (double)valueRec[1];
-                Values[1] = (double)valueRec[2];
+                Values[0] = valueRec[1];
+                Values[1] = valueRec[2];
                 if (valueRec.Length > 5)
-                    Volume = (double)valueRec[5];
+                    Volume = valueRec[5];
 
                 if (valueRec.Length > 6)
                     TickCount = (long)valueRec[6];
@@ -366,11 +366,11 @@ namespace Charting3
             {
                 // Bar rows must have at least 6 items, because volume at index 5 is read without a
                 // length check.
-                Values[0] = (double)valueRec[1];
-                Values[1] = (double)valueRec[2];
-                Values[2] = (double)valueRec[3];
-                Values[3] = (double)valueRec[4];
-                Volume = (double)valueRec[5];
+                Values[0] = valueRec[1];
+                Values[1] = valueRec[2];
+                Values[2] = valueRec[3];
+                Values[3] = valueRec[4];
+                Volume = valueRec[5];
 
                 if (valueRec.Length > 6)
                 {
@@ -451,7 +451,7 @@ namespace Charting3
                     var (LeftTime, RightTime) = HistoryAggregator.GetSessionRange(new DateTime(leftBorder), instrument.Session, period, showExtendedSession);
                     leftBorder = LeftTime.Ticks;
                     // Session bar length is counted in minutes, capped at the session end below.
-                    long ticks = (long)period * 10000000L * 60L;
+                    long ticks = period * 10000000L * 60L;
                     rightBorder = leftBorder + ticks;
                     if (rightBorder > RightTime.Ticks)
                         rightBorder = RightTime.Ticks;
@@ -476,7 +476,7 @@ namespace Charting3
                                 // 12, so the bar starts at 12 - 3 = 09:00 on that day.
                                 int num2 = (hour + serverOffset) / num * num;
                                 leftBorder = new DateTime(year, month, day, 0, 0, 0).AddHours(num2 - serverOffset).Ticks;
-                                rightBorder = leftBorder + (long)period * 10000000L * 60L;
+                                rightBorder = leftBorder + period * 10000000L * 60L;
                                 break;
                             }
                         default:
@@ -487,7 +487,7 @@ namespace Charting3
                                 if (period > 1 && period < 1440)
                                 {
                                     leftBorder = ChartHost.AlignTime(new DateTime(leftBorder), period, 0L).Ticks;
-                                    long ticks = (long)period * 10000000L * 60L;
+                                    long ticks = period * 10000000L * 60L;
                                     rightBorder = leftBorder + ticks;
                                 }
                                 else if (period >= 43200 && period % 43200 == 0)

@@ -321,8 +321,8 @@ namespace Charting3
         public void GetVolumeAndTicks(int index, out double? volume, out long? ticks)
         {
             var bar = bars[index];
-            volume = double.IsNaN(bar.Volume) ? (double?)null : bar.Volume;
-            ticks = bar.TickCount > 0 ? bar.TickCount : (long?)null;
+            volume = double.IsNaN(bar.Volume) ? null : bar.Volume;
+            ticks = bar.TickCount > 0 ? bar.TickCount : null;
         }
 
         /// <summary>

@@ -391,7 +391,7 @@ namespace Charting3 {
             // The reversal amount comes from the Kagi settings parsed from AdditionalKey, and
             // defaults to 10.
             KagiSettings prOpt = new KagiSettings(timeFrameInfo.AdditionalKey);
-            this._reversalAmount = (decimal)prOpt.ReversalAmount;
+            this._reversalAmount = prOpt.ReversalAmount;
         }
 
         protected override void OnBaseHistoryBar(BaseInterval bi) {

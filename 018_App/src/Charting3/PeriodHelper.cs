@@ -164,7 +164,7 @@ namespace Charting3
             if (list.Count == 1)
             {
                 // A single allowed period is returned even if larger than the one requested.
-                return (int)list[0];
+                return list[0];
             }
 
             list.Sort();

@@ -373,7 +373,7 @@ namespace Charting3
                 }
                 if (message.SessionFlag != null)
                 {
-                    bi.Session = (com.TalnoNor.Trading.cache.MainTypes)message.SessionFlag.Value;
+                    bi.Session = message.SessionFlag.Value;
                 }
 
                 bi.IntervalCoef = 1;
@@ -484,7 +484,7 @@ namespace Charting3
         {
             PointAndFigureSettings pnfBarParams = new PointAndFigureSettings(timeFrameInfo.AdditionalKey);
             // Example: Height 5 with a pip size of 0.0001 gives a box of 0.0005.
-            this.boxSize = (decimal)pnfBarParams.Height * this.Instrument.PipsSize;
+            this.boxSize = pnfBarParams.Height * this.Instrument.PipsSize;
             this.style = pnfBarParams.Style;
             this.reverseBoxes = pnfBarParams.ReverseBoxes;
         }
@@ -523,8 +523,8 @@ namespace Charting3
             }
             else
             {
-                low = (double)this.LastBar.Data[2];
-                high = (double)this.LastBar.Data[3];
+                low = this.LastBar.Data[2];
+                high = this.LastBar.Data[3];
             }
 
             double up = this.GetLastValue(2);

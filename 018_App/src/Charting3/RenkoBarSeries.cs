@@ -34,10 +34,10 @@ namespace Charting3
       : base(instrDescr, parent, timeFrameInfo, allowRefreshMultiCashItemHimself)
     {
       RenkoSettings additionalArgs = new RenkoSettings(timeFrameInfo.AdditionalKey);
-      this._brickSize = (Decimal) additionalArgs.BrickSize;
+      this._brickSize = additionalArgs.BrickSize;
       this._renkoStyle = additionalArgs.Style;
-      this._extension = (Decimal) additionalArgs.Extension;
-      this._inversion = (Decimal) additionalArgs.Inversion;
+      this._extension = additionalArgs.Extension;
+      this._inversion = additionalArgs.Inversion;
       this._showWicks = additionalArgs.ShowWicks;
       this._buildCurrentBar = additionalArgs.BuildCurrentBar;
       this._newBoxOnBreak = additionalArgs.NewBoxOnBreak;
@@ -146,7 +146,7 @@ namespace Charting3
       Decimal num4 = this.instrument.CalculatePrice(minCandlePrice, -this._brickSize, true);
       Decimal privately1 = this.instrument.CaclulateTicks(BasePrice, num3 - (Decimal) BasePrice, false);
       Decimal privately2 = this.instrument.CaclulateTicks((double) num4, (Decimal) BasePrice - num4, false);
-      return string.Format("{0}t / {1}t", (object) Math.Round(privately1), (object) Math.Round(privately2));
+      return string.Format("{0}t / {1}t", Math.Round(privately1), Math.Round(privately2));
     }
 
     private void UpdateCurrentBar(BaseInterval bi, ForwardingChart.BuildStage buildBarsFrom)
@@ -158,7 +158,7 @@ namespace Charting3
     {
       // Style value 0 is treated like Classic; any style other than the four known ones builds
       // nothing.
-      if ((int) this._renkoStyle == 0 || this._renkoStyle == RenkoStyle.AdvancedClassic)
+      if (this._renkoStyle == 0 || this._renkoStyle == RenkoStyle.AdvancedClassic)
       {
         this.BuildClassicBars(bi, buildBarsFrom, barState);
       }
@@ -233,7 +233,7 @@ namespace Charting3
           {
             valueRec = new double[6]
             {
-              (double) Time,
+              Time,
               close,
               close,
               (double) (this._showWicks ? this._currentBarHigh : (Decimal) close),
@@ -250,7 +250,7 @@ namespace Charting3
             Decimal num12 = !this._showWicks || !(this._currentBarLow < num9) ? num9 : this._currentBarLow;
             valueRec = new double[6]
             {
-              (double) Time,
+              Time,
               (double) num9,
               (double) num10,
               (double) num11,
@@ -266,7 +266,7 @@ namespace Charting3
             Decimal num12 = this._showWicks ? this._currentBarLow : num10;
             valueRec = new double[6]
             {
-              (double) Time,
+              Time,
               (double) num9,
               (double) num10,
               (double) num11,
@@ -278,7 +278,7 @@ namespace Charting3
           {
             valueRec = new double[6]
             {
-              (double) Time,
+              Time,
               close,
               close,
               (double) (this._showWicks ? this._currentBarHigh : (Decimal) close),
@@ -329,7 +329,7 @@ namespace Charting3
         if (this.Bars.Count == 0 || this.Bars.Count == 1 && !((RenkoBar) this.Bars[0]).IsClosed)
         {
           int direction = open < close ? -1 : 1;
-          Decimal num2 = this.instrument.CalculatePrice(close, this._brickSize * (Decimal) direction, true);
+          Decimal num2 = this.instrument.CalculatePrice(close, this._brickSize * direction, true);
           Decimal num3 = (Decimal) close;
           Decimal num4 = Math.Max(num2, num3);
           Decimal num5 = Math.Min(num2, num3);
@@ -527,7 +527,7 @@ namespace Charting3
       if (this.Bars.Count == 0 || this.Bars.Count == 1 && !((RenkoBar) this.Bars[0]).IsClosed)
       {
         int direction = open < close ? -1 : 1;
-        Decimal num7 = this.instrument.CalculatePrice((double) close, this._brickSize * (Decimal) direction, true);
+        Decimal num7 = this.instrument.CalculatePrice((double) close, this._brickSize * direction, true);
         Decimal num8 = close;
         Decimal num9 = Math.Max(num7, num8);
         Decimal num10 = Math.Min(num7, num8);
@@ -659,7 +659,7 @@ namespace Charting3
     {
       if (this.BarsCount == 0)
         return Decimal.Zero;
-      RenkoBar lastClosed = (RenkoBar) null;
+      RenkoBar lastClosed = null;
       for (int index = this.BarsCount - 1; index >= 0; --index)
       {
         RenkoBar bar = this.Bars[index] as RenkoBar;

@@ -95,13 +95,13 @@ namespace Charting3
 
     public override ArrayList Properties => new ArrayList()
     {
-      (object) new DynProperty("Size", (object) this.BrickSize, 0, "property.appearance"),
-      (object) new DynProperty("Style", (object) this.Style, 27, "property.appearance", new ArrayList((ICollection) Enum.GetValues(typeof (RenkoStyle))).ToArray()),
-      (object) new DynProperty("Extension", (object) this.Extension, 0, "property.appearance"),
-      (object) new DynProperty("Inversion", (object) this.Inversion, 0, "property.appearance"),
-      (object) new DynProperty(nameof (ShowWicks), (object) this.ShowWicks, 4, "property.appearance"),
-      (object) new DynProperty(nameof (BuildCurrentBar), (object) this.BuildCurrentBar, 4, "property.appearance"),
-      (object) new DynProperty(nameof (NewBoxOnBreak), (object) this.NewBoxOnBreak, 4, "property.appearance")
+      new DynProperty("Size", this.BrickSize, 0, "property.appearance"),
+      new DynProperty("Style", this.Style, 27, "property.appearance", new ArrayList(Enum.GetValues(typeof (RenkoStyle))).ToArray()),
+      new DynProperty("Extension", this.Extension, 0, "property.appearance"),
+      new DynProperty("Inversion", this.Inversion, 0, "property.appearance"),
+      new DynProperty(nameof (ShowWicks), this.ShowWicks, 4, "property.appearance"),
+      new DynProperty(nameof (BuildCurrentBar), this.BuildCurrentBar, 4, "property.appearance"),
+      new DynProperty(nameof (NewBoxOnBreak), this.NewBoxOnBreak, 4, "property.appearance")
     };
 
     /// <summary>
@@ -110,16 +110,16 @@ namespace Charting3
     /// </summary>
     public override void callBack(ArrayList v)
     {
-      this._brickSize = (int) DynProperty.GetValue(v, "Size", (object) this.BrickSize);
-      this._style = (RenkoStyle) DynProperty.GetValue(v, "Style", (object) this.Style);
-      this._extension = (int) DynProperty.GetValue(v, "Extension", (object) this.Extension);
-      this._inversion = (int) DynProperty.GetValue(v, "Inversion", (object) this.Inversion);
-      this._showWicks = (bool) DynProperty.GetValue(v, "ShowWicks", (object) this.ShowWicks);
-      this._buildCurrentBar = (bool) DynProperty.GetValue(v, "BuildCurrentBar", (object) this.BuildCurrentBar);
-      this._newBoxOnBreak = (bool) DynProperty.GetValue(v, "NewBoxOnBreak", (object) this.NewBoxOnBreak);
+      this._brickSize = (int) DynProperty.GetValue(v, "Size", this.BrickSize);
+      this._style = (RenkoStyle) DynProperty.GetValue(v, "Style", this.Style);
+      this._extension = (int) DynProperty.GetValue(v, "Extension", this.Extension);
+      this._inversion = (int) DynProperty.GetValue(v, "Inversion", this.Inversion);
+      this._showWicks = (bool) DynProperty.GetValue(v, "ShowWicks", this.ShowWicks);
+      this._buildCurrentBar = (bool) DynProperty.GetValue(v, "BuildCurrentBar", this.BuildCurrentBar);
+      this._newBoxOnBreak = (bool) DynProperty.GetValue(v, "NewBoxOnBreak", this.NewBoxOnBreak);
     }
 
-    public override object Clone() => (object) new RenkoSettings(this._style, this._brickSize, this._extension, this._inversion, this._showWicks, this._buildCurrentBar, this._newBoxOnBreak);
+    public override object Clone() => new RenkoSettings(this._style, this._brickSize, this._extension, this._inversion, this._showWicks, this._buildCurrentBar, this._newBoxOnBreak);
 
     private void ResetAdvancedValues()
     {

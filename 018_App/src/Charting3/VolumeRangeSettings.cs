@@ -51,7 +51,7 @@ namespace Charting3
         /// The value read back is cast to int first, so any fraction entered in the property is
         /// dropped: 12.7 becomes 12.
         /// </summary>
-        public override void callBack(ArrayList v) => minimalVolume = (decimal)(int)DynProperty.GetValue(v, "VolumeRange", Volume);
+        public override void callBack(ArrayList v) => minimalVolume = (int)DynProperty.GetValue(v, "VolumeRange", Volume);
 
         /// <summary>
         /// Copies only the minimal volume, which is the only state this class holds.

@@ -393,7 +393,7 @@ namespace Charting3
                 var p = c.Key;
                 var cluster = c.Value;
                 // max is passed on only for the level whose price equals max exactly.
-                var newdPrice = RoundPrice(p, step, toStep, max == p ? max : (double?)null);
+                var newdPrice = RoundPrice(p, step, toStep, max == p ? max : null);
                 if (!result.ContainsKey(newdPrice))
                     result[newdPrice] = new VolumeStatistics();
                 result[newdPrice].Merge(cluster);
@@ -428,7 +428,7 @@ namespace Charting3
 
             // Nearest rounding is used. When max is an exact multiple of half a step, it is passed
             // on so that the top level rounds down instead of going up a step.
-            return BuildProfile(total, step, RoundingMode.Nearest, max % (step / 2) == 0 ? max : (double?)null);
+            return BuildProfile(total, step, RoundingMode.Nearest, max % (step / 2) == 0 ? max : null);
         }
 
 		public enum RoundingMode

@@ -25,7 +25,7 @@ namespace ColorIntervals
             double min = validItems.Min((T x) => x.Ratio);
             // This uses decimal so that the borders accumulate without double drift. When all
             // ratios are equal, the step is 0 and every band is empty-width.
-            decimal step = ((decimal)max - (decimal)min) / (decimal)intervalCount;
+            decimal step = ((decimal)max - (decimal)min) / intervalCount;
             decimal border = (decimal)min;
             List<ColorInterval> list = new List<ColorInterval>();
             for (int i = 0; i < intervalCount; i++)
@@ -69,7 +69,7 @@ namespace ColorIntervals
         }
         private int GetIntervalCount(int iteravalsCount)
         {
-            return (int)(1.0 + Math.Floor(Math.Log((double)iteravalsCount, 2.0)));
+            return (int)(1.0 + Math.Floor(Math.Log(iteravalsCount, 2.0)));
         }
         /// <summary>
         /// NaN ratios, which mean no price data, are excluded so that Max and Min stay meaningful.

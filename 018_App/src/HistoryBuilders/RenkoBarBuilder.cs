@@ -53,8 +53,8 @@ namespace HistoryBuilders
 				// The advanced styles shrink the reversal and extension distances by a percentage
 				// of the brick size, rounded in decimal; brick 10 with inversion 30 gives 10 - 3 =
 				// 7 points.
-				priceReversalAdvanced = (double)((decimal)(renkoParams.BrickSize) - Math.Round((decimal)(renkoParams.Inversion / 100d * renkoParams.BrickSize), MidpointRounding.AwayFromZero));
-				priceCorrectionAdvanced = (double)((decimal)(renkoParams.BrickSize) - Math.Round((decimal)(renkoParams.Extension / 100d * renkoParams.BrickSize), MidpointRounding.AwayFromZero));
+				priceReversalAdvanced = (double)(renkoParams.BrickSize - Math.Round((decimal)(renkoParams.Inversion / 100d * renkoParams.BrickSize), MidpointRounding.AwayFromZero));
+				priceCorrectionAdvanced = (double)(renkoParams.BrickSize - Math.Round((decimal)(renkoParams.Extension / 100d * renkoParams.BrickSize), MidpointRounding.AwayFromZero));
 
 				// If rounding leaves the full brick size, it is reduced by one point so the
 				// advanced styles still differ from the classic style, unless the brick is a
