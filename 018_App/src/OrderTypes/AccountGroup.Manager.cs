@@ -21,7 +21,7 @@ namespace OrderTypes
         public double GetStopPrice() => receivedStopPrice;
 
         /// <summary>The group order's deal price: the price handed over; null for a market order.</summary>
-        public double? GetPrice() => OrderType == 10031 ? (double?)null : receivedPrice;
+        public double? GetPrice() => OrderType == 10031 ? null : receivedPrice;
 
         public int TimeInForce { get; set; }
 

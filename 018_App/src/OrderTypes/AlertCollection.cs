@@ -106,7 +106,7 @@ namespace OrderTypes
                 {
                     if (!this[i].IsFlagged)
                     {
-                        XmlElement element = (XmlElement)this[i].XmlSettings;
+                        XmlElement element = this[i].XmlSettings;
                         result.AppendChild(element);
                     }
                 }

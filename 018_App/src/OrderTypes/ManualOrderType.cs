@@ -64,7 +64,7 @@ namespace OrderTypes
 			priceProperty.ControlBinding = ControlBinder.Numeric;
 			// The minimum price is one unit of the default precision. For example, precision 5
 			// gives 0.00001.
-			priceProperty.MinValue = Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
+			priceProperty.MinValue = Math.Pow(10.0, -NumberFormatter.MaxDecimalPlaces);
 			priceProperty.DecimalPlaces = NumberFormatter.MaxDecimalPlaces;
 			base.Properties.Add(priceProperty);
 			ActionButton buttonProp = new ActionButton("AdditionalProperty.crossrate.button.text", "AdditionalProperty.crossrate.button.tooltip");
@@ -74,7 +74,7 @@ namespace OrderTypes
 			crossRateProperty.MaxValue = 9999999999.0;
 			crossRateProperty.Increment = 0.00001;
 			crossRateProperty.ControlBinding = ControlBinder.Numeric;
-			double minStep = Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
+			double minStep = Math.Pow(10.0, -NumberFormatter.MaxDecimalPlaces);
 			// This overrides the 0.0 minimum set a few lines above, so the effective minimum is
 			// one step of the default precision.
 			crossRateProperty.MinValue = minStep;
@@ -182,7 +182,7 @@ namespace OrderTypes
 						result.Value = advancedParams.Request.LastQuote.Bid;
 					}
 					result.DecimalPlaces = NumberFormatter.MaxDecimalPlaces;
-					result.DefaultMinValue = Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
+					result.DefaultMinValue = Math.Pow(10.0, -NumberFormatter.MaxDecimalPlaces);
 					// MinValue 0 loosens the construction-time minimum. DefaultMinValue still
 					// carries one precision step.
 					result.MinValue = 0.0;
@@ -442,10 +442,10 @@ namespace OrderTypes
 			{
 				text = "CONTEXT_MENU_SPREAD_MEASURE_BASIS_POINTS";
 				text2 = "controls.SpreadControl.SpreadMeasure.BasisPoints";
-				num = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
+				num = (decimal)Math.Pow(10.0, -NumberFormatter.MaxDecimalPlaces);
 				num2 = NumberFormatter.MaxDecimalPlaces;
-				num3 = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
-				x = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
+				num3 = (decimal)Math.Pow(10.0, -NumberFormatter.MaxDecimalPlaces);
+				x = (decimal)Math.Pow(10.0, -NumberFormatter.MaxDecimalPlaces);
 				measureType = 2;
 				text3 = "basic_points";
 			}
@@ -453,10 +453,10 @@ namespace OrderTypes
 			{
 				text = "CONTEXT_MENU_SPREAD_MEASURE_PRICE";
 				text2 = "controls.SpreadControl.SpreadMeasure.Price";
-				num = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
+				num = (decimal)Math.Pow(10.0, -NumberFormatter.MaxDecimalPlaces);
 				num2 = NumberFormatter.MaxDecimalPlaces;
-				num3 = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
-				x = (decimal)Math.Pow(10.0, (double)(-NumberFormatter.MaxDecimalPlaces));
+				num3 = (decimal)Math.Pow(10.0, -NumberFormatter.MaxDecimalPlaces);
+				x = (decimal)Math.Pow(10.0, -NumberFormatter.MaxDecimalPlaces);
 				measureType = 1;
 				text3 = "price";
 			}

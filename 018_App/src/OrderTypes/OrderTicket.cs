@@ -583,7 +583,7 @@ namespace OrderTypes
 					// For Modifier kind 10033 a second price is appended, offset by
 					// Utils.SelectedIndex ticks: upward for buys and downward for sells.
 					int dir = Side == 10000 ? 1 : -1;
-					double valStatsSynth = (double)instrument.CalculatePrice(Price, (decimal)(Utils.SelectedIndex * dir), false);
+					double valStatsSynth = (double)instrument.CalculatePrice(Price, (Utils.SelectedIndex * dir), false);
 					stringPrice = stringPrice + "/" + instrument.formatPricePrecision(valStatsSynth);
 				}
 			}
@@ -984,7 +984,7 @@ namespace OrderTypes
 		private List<string> GetGroupNames()
 		{
 			List<string> groups = new List<string>();
-			if (dataManager.IsFunctionAllowed("FUNCTION_MAM", (Account)null))
+			if (dataManager.IsFunctionAllowed("FUNCTION_MAM", null))
 			{
 				string[] groupNames = dataManager.AccountGroups.GetGroupNames();
 				for (int i = 0; i < groupNames.Length; i++)

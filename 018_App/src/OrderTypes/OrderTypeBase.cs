@@ -374,7 +374,7 @@ namespace OrderTypes
           if( !double.IsNaN( p ) )
             dp.Value = (double)s.RoundPriceToNearestPointSize( p );
           else
-            dp.Value = (double)s.MinDelta;
+            dp.Value = s.MinDelta;
         }
 
         dp.DecimalPlaces = s.getPrecision();

@@ -49,7 +49,7 @@ namespace OrderTypes
 		/// <summary>The open P/L in the instrument's currency, and after the fees (null while no price is known).</summary>
 		public double UnrealizedPL(bool admin) => GetOpenValue(false);
 
-		public double? UnrealizedPLAfterClose(bool admin) => HasPrice ? GetNetProfit(false) : (double?)null;
+		public double? UnrealizedPLAfterClose(bool admin) => HasPrice ? GetNetProfit(false) : null;
 
 		public string BaseCurrency() => Instrument?.Exp1;
 

@@ -260,7 +260,7 @@ namespace OrderTypes
 		/// Scaled by the instrument lot size set in the constructor, e.g. 3 lots of size 100 give
 		/// 300.
 		/// </summary>
-		public double LotNotional => (double)Amount * (double)lotSize;
+		public double LotNotional => (double)Amount * lotSize;
 
 		public com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus? ExerciseStatus
 		{
@@ -810,7 +810,7 @@ namespace OrderTypes
 			{
 				return 1.0;
 			}
-			return ((((int)instrument.QuotingType == 0 && instrument.FuturesTickCoast > 0.0) ? (instrument.FuturesTickCoast / (double)instrument.PipsSize) : 1.0) * instrument.ContractMultiplier);
+			return (((instrument.QuotingType == 0 && instrument.FuturesTickCoast > 0.0) ? (instrument.FuturesTickCoast / (double)instrument.PipsSize) : 1.0) * instrument.ContractMultiplier);
 		}
 
 		/// <summary>
@@ -859,8 +859,8 @@ namespace OrderTypes
 			// Long adds the open value to the risk base and short subtracts it, e.g. 1000 - 50 =
 			// 950. Here riskBase is the value from the previous run, because RecalculateRiskBase
 			// follows.
-			totalValue = riskBase + (double)((Operation == 10000) ? 1 : (-1)) * (double)openValue;
-			totalValueAccount = riskBaseAccount + (double)((Operation == 10000) ? 1 : (-1)) * (double)openValueAccount;
+			totalValue = riskBase + ((Operation == 10000) ? 1 : (-1)) * (double)openValue;
+			totalValueAccount = riskBaseAccount + ((Operation == 10000) ? 1 : (-1)) * (double)openValueAccount;
 			bool riskBaseChanged = RecalculateRiskBase();
 			if (riskBaseChanged || previousOpenValue != openValue || previousOpenValueAccount != openValueAccount || previousValue != value || previousValueAccount != valueAccount || previousTotalValue != totalValue || previousTotalValueAccount != totalValueAccount)
 			{

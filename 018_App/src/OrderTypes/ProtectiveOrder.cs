@@ -850,7 +850,7 @@ namespace OrderTypes
                 {
                     // Without lots, the quantity is shown in units; whole numbers use the integer
                     // formatter, so with Amount 2.5 and LotSize 1000 the text is "2500".
-                    double num = this.Amount * (double)this.Instrument.LotSize;
+                    double num = this.Amount * this.Instrument.LotSize;
                     long num2 = (long)num;
                     bool flag = num == (double)num2;
                     if (flag)

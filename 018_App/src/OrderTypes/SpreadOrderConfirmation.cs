@@ -89,7 +89,7 @@ namespace OrderTypes
                         // Other measures are converted by the request through CalculatePrice with
                         // the signed spread value; Value must be non-null here, or reading .Value
                         // throws.
-                        calculatedPrice = (double)advancedParams.Request.CalculatePrice(lastPrice, (decimal)signCoef * (decimal)advancedParams.PriceSource.Value.Value, false);
+                        calculatedPrice = (double)advancedParams.Request.CalculatePrice(lastPrice, signCoef * (decimal)advancedParams.PriceSource.Value.Value, false);
                         break;
                 }
                 price = advancedParams.Request.formatPricePrecision(calculatedPrice);

@@ -186,7 +186,7 @@ namespace OrderTypes
 				rateType = value;
 			}
 		}
-		public string DisplayText => $"{Rate} {EnumDescriptionHelper.GetDescription((Enum)(DisplayHint)RateType)}";
+		public string DisplayText => $"{Rate} {EnumDescriptionHelper.GetDescription((DisplayHint)RateType)}";
 		/// <summary>
 		/// Equality uses only Code and Tier. Rate and RateType are ignored, so rows that differ
 		/// only in rate count as duplicates in sets and dictionaries.

@@ -244,8 +244,8 @@ namespace Trading.History
 
 			long newStep = (long)(minutes * 60d * TimeSpan.TicksPerSecond);
 
-			historyParams.StartTicks = (long)(Math.Floor(historyParams.StartTicks / (decimal)newStep) * (decimal)newStep);
-			historyParams.EndTicks = (long)(Math.Ceiling(historyParams.EndTicks / (decimal)newStep) * (decimal)newStep);
+			historyParams.StartTicks = (long)(Math.Floor(historyParams.StartTicks / (decimal)newStep) * newStep);
+			historyParams.EndTicks = (long)(Math.Ceiling(historyParams.EndTicks / (decimal)newStep) * newStep);
 		}
 
 		protected void RegisterOrderTypes()

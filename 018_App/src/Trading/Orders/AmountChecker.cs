@@ -90,7 +90,7 @@ namespace Trading.Orders
             }
             else if (!showLots && type != LorbeVik.Cache.Instruments.InstrumentTypeEnum.CRYPTO_CCY)
             {
-                return Utils.GetDecimalPlaces((decimal)ins.LotSize * minChange);
+                return Utils.GetDecimalPlaces(ins.LotSize * minChange);
             }
             else
             {
@@ -200,7 +200,7 @@ namespace Trading.Orders
             }
 
             int? effectiveMaxLot = GetEffectiveMaxLot(account, symbol, productType);
-            double? maxAmount = effectiveMaxLot.HasValue ? (double?)((double)effectiveMaxLot.GetValueOrDefault()) : null;
+            double? maxAmount = effectiveMaxLot.HasValue ? ((double)effectiveMaxLot.GetValueOrDefault()) : null;
             if (maxAmount == null || maxAmount <= 0)
             {
                 maxAmount = max;
@@ -211,7 +211,7 @@ namespace Trading.Orders
                 // The account cap is a cash amount, so it is divided by lot size to get lots; for
                 // example, 10000 with a lot size of 100 gives 100 lots. The smaller of the two
                 // caps wins.
-                var accMaxValue = (double)account.MaxOrderAmount / symbol.LotSize;
+                var accMaxValue = account.MaxOrderAmount / symbol.LotSize;
 
                 if (accMaxValue < maxAmount)
                 {
@@ -223,7 +223,7 @@ namespace Trading.Orders
 
         public static double GetMinOrderLots(Trading.Orders.IInstrument symbol, Account account, ProductType productType = ProductType.General)
         {
-            int min = (int)1;
+            int min = 1;
 
             if (symbol == null)
             {
@@ -236,7 +236,7 @@ namespace Trading.Orders
             }
 
             decimal? effectiveMinLot = GetEffectiveMinLot(account, symbol, productType);
-            double? minAmount = effectiveMinLot.HasValue ? (double?)((double)effectiveMinLot.GetValueOrDefault()) : null;
+            double? minAmount = effectiveMinLot.HasValue ? ((double)effectiveMinLot.GetValueOrDefault()) : null;
             // A null, zero or negative minimum falls back to one lot.
             if (minAmount == null || minAmount <= 0)
             {

@@ -1415,7 +1415,7 @@ namespace Trading.Orders
             // Only "yes" enables the unspreaded price.
             useUnspreadedPrice = additionalFields != null && additionalFields.ContainsKey("Show unspreaded price") && additionalFields["Show unspreaded price"].Trim().ToLower() == "yes";
             if (mess.DeliveryMethod != null)
-                DeliveryMethod = (int)mess.DeliveryMethod.Value;
+                DeliveryMethod = mess.DeliveryMethod.Value;
             CurPriceSource = mess.CurPriceSource;
             TradingBalance = mess.TradingBalance;
             TradingSessionsId = mess.TradingSessionsId;
@@ -1651,7 +1651,7 @@ namespace Trading.Orders
             {
                 foreach (var i in ds.StrikePricesList)
                 {
-                    if (i.StrikeVersion == der_instr.StrikeVersion && (double)i.StrikePrice == der_instr.StrikePrice)
+                    if (i.StrikeVersion == der_instr.StrikeVersion && i.StrikePrice == der_instr.StrikePrice)
                     {
                         if (der_instr.PutCall == 1)
                         {
@@ -2313,7 +2313,7 @@ namespace Trading.Orders
         {
             if (level1Calculator != null)
             {
-                level1Calculator.NewQuote((QuoteMessage)message);
+                level1Calculator.NewQuote(message);
             }
             if (instrumentDayInfoStore != null)
                 instrumentDayInfoStore.Update(message);

@@ -340,27 +340,27 @@ public partial class InstrumentQuoteState3
 		{
 			if (idbmMess.Open.HasValue)
 			{
-				tradeOpen = (double)idbmMess.Open.Value;
+				tradeOpen = idbmMess.Open.Value;
 			}
 			if (idbmMess.High.HasValue)
 			{
-				tradeHigh = (double)idbmMess.High.Value;
+				tradeHigh = idbmMess.High.Value;
 			}
 			if (idbmMess.Low.HasValue)
 			{
-				tradeLow = (double)idbmMess.Low.Value;
+				tradeLow = idbmMess.Low.Value;
 			}
 			if (idbmMess.PreviousClosePrice.HasValue)
 			{
-				tradePrevClose = (double)idbmMess.PreviousClosePrice.Value;
+				tradePrevClose = idbmMess.PreviousClosePrice.Value;
 			}
 			if (idbmMess.TodayClosePrice.HasValue)
 			{
-				tradeTodayClose = (double)idbmMess.TodayClosePrice.Value;
+				tradeTodayClose = idbmMess.TodayClosePrice.Value;
 			}
 			else if (idbmMess.LastPrice.HasValue && !double.IsNaN(tradeOpen))
 			{
-				tradeTodayClose = (double)idbmMess.LastPrice.Value;
+				tradeTodayClose = idbmMess.LastPrice.Value;
 			}
 			// Tick count and volume from a bar replace the counts built from live quotes; later
 			// quotes add on top of them.
@@ -370,7 +370,7 @@ public partial class InstrumentQuoteState3
 			}
 			if (idbmMess.Volume.HasValue)
 			{
-				tradeVolume = (double)idbmMess.Volume.Value;
+				tradeVolume = idbmMess.Volume.Value;
 			}
 			if (idbmMess.LastPrice.HasValue && !double.IsNaN(idbmMess.LastPrice.Value))
 			{
@@ -385,23 +385,23 @@ public partial class InstrumentQuoteState3
 		{
 			if (idbmMess.Open.HasValue)
 			{
-				askOpen = (double)idbmMess.Open.Value;
+				askOpen = idbmMess.Open.Value;
 			}
 			if (idbmMess.High.HasValue)
 			{
-				askHigh = (double)idbmMess.High.Value;
+				askHigh = idbmMess.High.Value;
 			}
 			if (idbmMess.Low.HasValue)
 			{
-				askLow = (double)idbmMess.Low.Value;
+				askLow = idbmMess.Low.Value;
 			}
 			if (idbmMess.PreviousClosePrice.HasValue)
 			{
-				askPrevClose = (double)idbmMess.PreviousClosePrice.Value;
+				askPrevClose = idbmMess.PreviousClosePrice.Value;
 			}
 			if (idbmMess.TodayClosePrice.HasValue)
 			{
-				askTodayClose = (double)idbmMess.TodayClosePrice.Value;
+				askTodayClose = idbmMess.TodayClosePrice.Value;
 			}
 			if (idbmMess.Ticks.HasValue)
 			{
@@ -409,30 +409,30 @@ public partial class InstrumentQuoteState3
 			}
 			if (idbmMess.Volume.HasValue)
 			{
-				askVolume = (double)idbmMess.Volume.Value;
+				askVolume = idbmMess.Volume.Value;
 			}
 		}
 		else
 		{
 			if (idbmMess.Open.HasValue)
 			{
-				bidOpen = (double)idbmMess.Open.Value;
+				bidOpen = idbmMess.Open.Value;
 			}
 			if (idbmMess.High.HasValue)
 			{
-				bidHigh = (double)idbmMess.High.Value;
+				bidHigh = idbmMess.High.Value;
 			}
 			if (idbmMess.Low.HasValue)
 			{
-				bidLow = (double)idbmMess.Low.Value;
+				bidLow = idbmMess.Low.Value;
 			}
 			if (idbmMess.PreviousClosePrice.HasValue)
 			{
-				bidPrevClose = (double)idbmMess.PreviousClosePrice.Value;
+				bidPrevClose = idbmMess.PreviousClosePrice.Value;
 			}
 			if (idbmMess.TodayClosePrice.HasValue)
 			{
-				bidTodayClose = (double)idbmMess.TodayClosePrice.Value;
+				bidTodayClose = idbmMess.TodayClosePrice.Value;
 			}
 			if (idbmMess.Ticks.HasValue)
 			{
@@ -440,7 +440,7 @@ public partial class InstrumentQuoteState3
 			}
 			if (idbmMess.Volume.HasValue)
 			{
-				bidVolume = (double)idbmMess.Volume.Value;
+				bidVolume = idbmMess.Volume.Value;
 			}
 		}
 		// The fields below are applied only from the bar whose type matches the instrument's
@@ -455,11 +455,11 @@ public partial class InstrumentQuoteState3
 		}
 		if (idbmMess.SettlementPrice.HasValue)
 		{
-			settlementPrice = (double)idbmMess.SettlementPrice.Value;
+			settlementPrice = idbmMess.SettlementPrice.Value;
 		}
 		if (idbmMess.PrevSettlementPrice.HasValue)
 		{
-			prevSettlementPrice = (double)idbmMess.PrevSettlementPrice.Value;
+			prevSettlementPrice = idbmMess.PrevSettlementPrice.Value;
 		}
 		if (idbmMess.FiftyTwoWeekHighPrice.HasValue)
 		{

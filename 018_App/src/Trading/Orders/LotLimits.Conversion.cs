@@ -18,7 +18,7 @@ namespace Trading.Orders
             if (double.IsNaN(price))
                 return double.NaN;
             double crossPrice = account?.DataCache?.CrossPrices.GetCrossPrice(instrument.Exp2, account.Currency) ?? 1.0;
-            return price * (double)instrument.LotSize * OrderTypes.Position2.GetContractFactor(instrument) * instrument.FaceValueMultiplier * crossPrice;
+            return price * instrument.LotSize * OrderTypes.Position2.GetContractFactor(instrument) * instrument.FaceValueMultiplier * crossPrice;
         }
     }
 }

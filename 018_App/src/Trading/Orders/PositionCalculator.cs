@@ -111,7 +111,7 @@ namespace Trading.Orders
 					decimal total = openingValue + marketValue;
 					// The markup is subtracted in the direction of the result, shrinking both
 					// gains and losses toward zero.
-					commissionsAndSwaps = total * (crossPrice - (decimal)Math.Sign(total) * Math.Abs(markup)) * contractValue;
+					commissionsAndSwaps = total * (crossPrice - Math.Sign(total) * Math.Abs(markup)) * contractValue;
 					break;
 				}
 				default:

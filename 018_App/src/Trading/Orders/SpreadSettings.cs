@@ -32,12 +32,12 @@ namespace Trading.Orders
 		{
 			// Measure and Value are exposed only for the SpreadMeasure kind. For other kinds they
 			// are null even though values are stored.
-			get { return spreadType == SpreadType.SpreadMeasure ? spreadMeasure : (SpreadMeasure?)null; }
+			get { return spreadType == SpreadType.SpreadMeasure ? spreadMeasure : null; }
 		}
 
 		public double? Value
 		{
-			get { return spreadType == SpreadType.SpreadMeasure ? spreadValue : (double?)null; }
+			get { return spreadType == SpreadType.SpreadMeasure ? spreadValue : null; }
 		}
 
 		public SpreadSettings(SpreadType spreadType, SpreadMeasure spreadMeasure, double spreadValue)

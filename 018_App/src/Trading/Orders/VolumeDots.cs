@@ -564,7 +564,7 @@ namespace Trading.Orders
 			{
 				// TimeRange is edited as whole minutes, so fractional minutes are truncated by the
 				// int cast in Properties.
-				this.Settings.TimeRange = System.TimeSpan.FromMinutes((double)((int)property.Value));
+				this.Settings.TimeRange = System.TimeSpan.FromMinutes(((int)property.Value));
 			}
 			property = OrderProperty.Find(properties, "VolumeDots.MaxVolume");
 			if (property != null)
