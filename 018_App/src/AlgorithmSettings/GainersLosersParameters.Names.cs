@@ -9,6 +9,6 @@ namespace AlgorithmSettings
     public partial class GainersLosersParameters
     {
 
-        public double? Volume => Depth == 0 ? (double?)null : Depth;
+        public double? Volume => Depth == 0 ? null : Depth;
     }
 }

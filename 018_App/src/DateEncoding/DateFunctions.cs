@@ -15,7 +15,7 @@ namespace DateEncoding
 		
 		internal static double CurrentDay()
 		{
-			return (double)DateTime.Now.Day;
+			return DateTime.Now.Day;
 		}
 		
 		/// <summary>
@@ -23,42 +23,42 @@ namespace DateEncoding
 		/// </summary>
 		internal static double CurrentDayOfWeek()
 		{
-			return (double)((byte)DateTime.Now.DayOfWeek + 1);
+			return ((byte)DateTime.Now.DayOfWeek + 1);
 		}
 		
 		internal static double CurrentHour()
 		{
-			return (double)DateTime.Now.Hour;
+			return DateTime.Now.Hour;
 		}
 		
 		internal static double CurrentMinute()
 		{
-			return (double)DateTime.Now.Minute;
+			return DateTime.Now.Minute;
 		}
 		
 		internal static double CurrentMonth()
 		{
-			return (double)DateTime.Now.Month;
+			return DateTime.Now.Month;
 		}
 		
 		internal static double CurrentSecond()
 		{
-			return (double)DateTime.Now.Second;
+			return DateTime.Now.Second;
 		}
 		
 		internal static double CurrentYear()
 		{
-			return (double)DateTime.Now.Year;
+			return DateTime.Now.Year;
 		}
 		
 		internal static double CurrentDayOfYear()
 		{
-			return (double)DateTime.Now.DayOfYear;
+			return DateTime.Now.DayOfYear;
 		}
 		
 		internal static double DayOf(double datetime)
 		{
-			return (double)Convert.DoubleToDateTime(datetime).Day;
+			return Convert.DoubleToDateTime(datetime).Day;
 		}
 		
 		/// <summary>
@@ -66,37 +66,37 @@ namespace DateEncoding
 		/// </summary>
 		internal static double DayOfWeekOf(double datetime)
 		{
-			return (double)((byte)Convert.DoubleToDateTime(datetime).DayOfWeek + 1);
+			return ((byte)Convert.DoubleToDateTime(datetime).DayOfWeek + 1);
 		}
 		
 		internal static double HourOf(double datetime)
 		{
-			return (double)Convert.DoubleToDateTime(datetime).Hour;
+			return Convert.DoubleToDateTime(datetime).Hour;
 		}
 		
 		internal static double MinuteOf(double datetime)
 		{
-			return (double)Convert.DoubleToDateTime(datetime).Minute;
+			return Convert.DoubleToDateTime(datetime).Minute;
 		}
 		
 		internal static double MonthOf(double datetime)
 		{
-			return (double)Convert.DoubleToDateTime(datetime).Month;
+			return Convert.DoubleToDateTime(datetime).Month;
 		}
 		
 		internal static double SecondOf(double datetime)
 		{
-			return (double)Convert.DoubleToDateTime(datetime).Second;
+			return Convert.DoubleToDateTime(datetime).Second;
 		}
 		
 		internal static double YearOf(double datetime)
 		{
-			return (double)Convert.DoubleToDateTime(datetime).Year;
+			return Convert.DoubleToDateTime(datetime).Year;
 		}
 		
 		internal static double DayOfYearOf(double datetime)
 		{
-			return (double)Convert.DoubleToDateTime(datetime).DayOfYear;
+			return Convert.DoubleToDateTime(datetime).DayOfYear;
 		}
 		
 		/// <summary>
@@ -105,7 +105,7 @@ namespace DateEncoding
 		/// </summary>
 		internal static double CurrentTicks()
 		{
-			return (double)DateTime.Now.Ticks;
+			return DateTime.Now.Ticks;
 		}
 		
 		protected DateFunctions()

@@ -40,7 +40,7 @@ namespace DateEncoding
 
         internal static long UnixSecondsToTicks(int timevalue)
         {
-            return JulianDateConverter.YearStartTicks(1970) + (long)timevalue * JulianDateConverter.TicksPerSecond;
+            return JulianDateConverter.YearStartTicks(1970) + timevalue * JulianDateConverter.TicksPerSecond;
         }
 
         internal static int TicksToDayCount(long dt)
@@ -52,7 +52,7 @@ namespace DateEncoding
 
         internal static long DayCountToTicks(int date)
         {
-            return JulianDateConverter.YearStartTicks(1900) + (long)date * JulianDateConverter.TicksPerDay;
+            return JulianDateConverter.YearStartTicks(1900) + date * JulianDateConverter.TicksPerDay;
         }
     }
 }

@@ -285,7 +285,7 @@ namespace DateEncoding {
         
         [PlatformFunction(@"  <function name=""MathMod"" type=""Double"" openParams=""False"" comment=""Group: Math; Type: All; Returns the remainder of division;"" >    <arg name=""value1"" type=""Double"" size=""0"" mode=""ParamByVal"" />    <arg name=""value2"" type=""Double"" size=""0"" mode=""ParamByVal"" />  </function>")]
         private static object MathMod(object[] args) {
-            return ((double)(((double)(args[0])) % ((double)(args[1]))));
+            return ((((double)(args[0])) % ((double)(args[1]))));
         }
         
         [PlatformFunction(@"  <function name=""MathLog"" type=""Double"" openParams=""False"" comment=""Group: Math; Type: All; Returns the logarithm of a specified number in a specified base;"" >    <arg name=""number"" type=""Double"" size=""0"" mode=""ParamByVal"" />    <arg name=""newBase"" type=""Double"" size=""0"" mode=""ParamByVal"" />  </function>")]
@@ -434,7 +434,7 @@ namespace DateEncoding {
                 return ((int)(val_d));
             }
             if ((val.Length > 0)) {
-                ret = ((int)(val[0]));
+                ret = val[0];
                 return ret;
             }
             return 0;
@@ -823,28 +823,28 @@ namespace DateEncoding {
         [PlatformFunction(@"	<function name=""AddDays"" type=""DateTime"" comment=""Group: DateTime; Type: All; Adds the specified number of days to the datetime value"" >		<arg name=""baseDT"" type=""DateTime"" size=""0"" mode=""ParamByVal"" comment=""system.AddDays.DateTime.Int.A1"" />		<arg name=""addedDays"" type=""Int"" size=""0"" mode=""ParamByVal"" comment=""system.AddDays.DateTime.Int.A2"" />	</function>	")]
         private static object AddDays(object[] args) {
             System.DateTime dt = new System.DateTime(((long)(args[0])));
-            dt = dt.AddDays(((double)(((int)(args[1])))));
+            dt = dt.AddDays((int)(args[1]));
             return dt.Ticks;
         }
         
         [PlatformFunction(@"	<function name=""AddHours"" type=""DateTime"" comment=""Group: DateTime; Type: All; Adds the specified number of hours to the datetime value"" >		<arg name=""value"" type=""DateTime"" size=""0"" mode=""ParamByVal"" comment=""system.AddHours.DateTime.Double.A1"" />		<arg name=""addedHours"" type=""Int"" size=""0"" mode=""ParamByVal"" comment=""system.AddHours.DateTime.Double.A2"" />	</function>	")]
         private static object AddHours(object[] args) {
             System.DateTime dt = new System.DateTime(((long)(args[0])));
-            dt = dt.AddHours(((double)(((int)(args[1])))));
+            dt = dt.AddHours((int)(args[1]));
             return dt.Ticks;
         }
         
         [PlatformFunction(@"	<function name=""AddMinutes"" type=""DateTime"" comment=""Group: DateTime; Type: All; Adds the specified number of minutes to the datetime value"" >		<arg name=""value"" type=""DateTime"" size=""0"" mode=""ParamByVal"" comment=""system.AddMinutes.DateTime.Double.A1"" />		<arg name=""addedMinutes"" type=""Int"" size=""0"" mode=""ParamByVal"" comment=""system.AddMinutes.DateTime.Double.A2"" />	</function>	")]
         private static object AddMinutes(object[] args) {
             System.DateTime dt = new System.DateTime(((long)(args[0])));
-            dt = dt.AddMinutes(((double)(((int)(args[1])))));
+            dt = dt.AddMinutes((int)(args[1]));
             return dt.Ticks;
         }
         
         [PlatformFunction(@"	<function name=""AddSeconds"" type=""DateTime"" comment=""Group: DateTime; Type: All; Adds the specified number of seconds to the datetime value"" >		<arg name=""value"" type=""DateTime"" size=""0"" mode=""ParamByVal"" comment=""system.AddSeconds.DateTime.Double.A1"" />		<arg name=""addedSeconds"" type=""Int"" size=""0"" mode=""ParamByVal"" comment=""system.AddSeconds.DateTime.Double.A2"" />	</function>	")]
         private static object AddSeconds(object[] args) {
             System.DateTime dt = new System.DateTime(((long)(args[0])));
-            dt = dt.AddSeconds(((double)(((int)(args[1])))));
+            dt = dt.AddSeconds((int)(args[1]));
             return dt.Ticks;
         }
         

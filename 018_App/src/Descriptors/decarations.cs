@@ -698,7 +698,7 @@ namespace Descriptors
 
         internal Descriptor GetLocal( string key )
         {
-            return (Descriptor)this.locals[key];
+            return this.locals[key];
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace HistoryCache
             int originalPeriod = historyParams.Options.Period;
             try
             {
-                int convertedPeriodValue = (int)vendor.ConvertToBasePeriod(historyParams);
+                int convertedPeriodValue = vendor.ConvertToBasePeriod(historyParams);
                 long now = Utils.ServerUtcTime.Ticks;
 
                 BinaryHistoryService serializer = ConnectionManager.TertiaryStore;

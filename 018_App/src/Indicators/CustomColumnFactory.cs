@@ -395,7 +395,7 @@ namespace Indicators
 
 				for (int i = 0; i < SubIndicators.Count; i++)
 				{
-					if ((int)SubIndicators[i].Source.CasheItemLinkingType == 0)
+					if (SubIndicators[i].Source.CasheItemLinkingType == 0)
 						SubIndicators[i].Source.Parent = value;
 				}
 			}
@@ -2654,7 +2654,7 @@ namespace Indicators
 			List<Position2> positions = ((PositionOrderCache)current.DataCache.OpenOrdersCache).FindPositionsMatching(this);
 			mode = ModeOn;
 
-			ActiveTradeManager.PlacedFrom placedFrom = Script != null && Script.ScriptCache != null ? (ActiveTradeManager.PlacedFrom)Script.ScriptCache.PlacedFrom : ActiveTradeManager.PlacedFrom.Strategy;
+			ActiveTradeManager.PlacedFrom placedFrom = Script != null && Script.ScriptCache != null ? Script.ScriptCache.PlacedFrom : ActiveTradeManager.PlacedFrom.Strategy;
 
 			for (int i = 0; i < positions.Count; i++)
 			{

@@ -345,7 +345,7 @@ namespace Indicators
 			else
 			{
 				SendReport(quoteController.VendorName, ProtocolCode.NotConnected, new string[0]);
-				result = new OrderResult("Not connected", (OrderMessageBase)closePositionMessage, false);
+				result = new OrderResult("Not connected", closePositionMessage, false);
 			}
 			closePositionMessage.Venue?.Invoke(result);
 			return result;
@@ -387,7 +387,7 @@ namespace Indicators
 			SendReport(quoteController.VendorName, ProtocolCode.NotConnected, new string[0]);
 			if (callBack != null)
 			{
-				callBack(new OrderResult("Not connected", (OrderMessageBase)null, false));
+				callBack(new OrderResult("Not connected", null, false));
 			}
 		}
 		/// <summary>
@@ -437,7 +437,7 @@ namespace Indicators
 			else
 			{
 				SendReport(quoteController.VendorName, ProtocolCode.NotConnected, new string[0]);
-				result = new OrderResult("Not connected", (OrderMessageBase)closePositionVendorMessage, false);
+				result = new OrderResult("Not connected", closePositionVendorMessage, false);
 			}
 			closePositionVendorMessage.Venue?.Invoke(result);
 		}
@@ -461,7 +461,7 @@ namespace Indicators
 		}
 		public OrderResult ReversePosition (OrderRequestMessage placeOrderVendorMessage)
 		{
-			OrderResult result = new OrderResult((OrderMessageBase)placeOrderVendorMessage);
+			OrderResult result = new OrderResult(placeOrderVendorMessage);
 			TradeSession session = Connection;
 			if (session != null && session.Connected)
 			{
@@ -576,7 +576,7 @@ namespace Indicators
 				// Without a caller callback, the handler is invoked directly with the response so
 				// the strategy still records the id and waits for the update.
 				string response = ClosePositionOnVendor(message).Message;
-				callBack(new OrderResult(response, (OrderMessageBase)message, true));
+				callBack(new OrderResult(response, message, true));
 				return response;
 			}
 		}
@@ -637,7 +637,7 @@ namespace Indicators
 		public OrderResult PlaceOrder (OrderRequestMessage pTable)
 		{
 			pTable.Side = new ActiveTradeManager.OrderRequestKind?(ActiveTradeManager.OrderRequestKind.Place);
-			OrderResult result = new OrderResult((OrderMessageBase)pTable);
+			OrderResult result = new OrderResult(pTable);
 			TradeSession session = Connection;
 			if (session != null && session.Connected)
 			{
@@ -662,7 +662,7 @@ namespace Indicators
 		/// </summary>
 		public OrderResult SubmitOrder (OrderRequestMessage paramTable)
 		{
-			OrderResult result = new OrderResult((OrderMessageBase)paramTable);
+			OrderResult result = new OrderResult(paramTable);
 			TradeSession session = Connection;
 			if (session != null && session.Connected)
 			{
@@ -691,7 +691,7 @@ namespace Indicators
 			else
 			{
 				SendReport(quoteController.VendorName, ProtocolCode.NotConnected, new string[0]);
-				result = new OrderResult("Not connected", (OrderMessageBase)cancelOrderVendorMessage, false);
+				result = new OrderResult("Not connected", cancelOrderVendorMessage, false);
 			}
 			cancelOrderVendorMessage.Venue?.Invoke(result);
 			return result;
@@ -710,7 +710,7 @@ namespace Indicators
 			else
 			{
 				SendReport(quoteController.VendorName, ProtocolCode.NotConnected, new string[0]);
-				result = new OrderResult("Not connected", (OrderMessageBase)paramsTable, false);
+				result = new OrderResult("Not connected", paramsTable, false);
 			}
 			LogWarnings(paramsTable.Tag);
 			paramsTable.Venue?.Invoke(result);
@@ -993,7 +993,7 @@ namespace Indicators
 					if (conditions.ThirdIndex == 10033 && conditions.Tolerance != -1d)
 					{
 						int secondDirection = (secondSide == 10000) ? 1 : -1;
-						double secondLimitPrice = (double)instrument.CalculatePrice(stopPrice, (decimal)conditions.Tolerance * (decimal)secondDirection, false);
+						double secondLimitPrice = (double)instrument.CalculatePrice(stopPrice, (decimal)conditions.Tolerance * secondDirection, false);
 						secondLimitText = "AdditionalProperty.Limit price:" + instrument.formatPrice(secondLimitPrice, true) + "; ";
 					}
 					else
@@ -1267,7 +1267,7 @@ namespace Indicators
 			SendReport(quoteController.VendorName, ProtocolCode.NotConnected, new string[0]);
 			if (callBack != null)
 			{
-				callBack(new OrderResult("Not connected", (OrderMessageBase)null, false));
+				callBack(new OrderResult("Not connected", null, false));
 			}
 			return false;
 		}
@@ -1307,7 +1307,7 @@ namespace Indicators
 			else
 			{
 				SendReport(quoteController?.VendorName, ProtocolCode.NotConnected, new string[0]);
-				result = new OrderResult("Not connected", (OrderMessageBase)null, false);
+				result = new OrderResult("Not connected", null, false);
 			}
 			if (callBack != null && result != null)
 			{
@@ -1358,7 +1358,7 @@ namespace Indicators
 				// shifted by the difference between the instrument session's UTC offset and the
 				// terminal's. For example, with instrument +2h and terminal +3h it moves one hour
 				// later. Any failure is logged and ValidUntil stays unset.
-				if (m_lTif == 11003 && instrument != null && !TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", (Account)null))
+				if (m_lTif == 11003 && instrument != null && !TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null))
 				{
 					try
 					{
@@ -1366,7 +1366,7 @@ namespace Indicators
 						long localOffset = (TradeApplication.Instance.Session.ActiveTimeZone != null) ? TradeApplication.Instance.Session.ActiveTimeZone.GetUtcOffset(ExpireTime).Ticks : 0L;
 						long difference = System.Math.Abs(instrumentOffset - localOffset);
 						int direction = (localOffset > instrumentOffset) ? 1 : -1;
-						message.ValidUntil = new System.DateTime?(serverExpireTime.AddTicks(difference * (long)direction));
+						message.ValidUntil = new System.DateTime?(serverExpireTime.AddTicks(difference * direction));
 					}
 					catch (System.Exception exception)
 					{
@@ -2498,7 +2498,7 @@ namespace Indicators
 				return CancelOrder(cancelOrderVendorMessage).Success;
 			}
 			string response = CancelOrder(cancelOrderVendorMessage).Message;
-			callBack(new OrderResult(response, (OrderMessageBase)null, true));
+			callBack(new OrderResult(response, null, true));
 			return OrderExecutor.TryProcessResponse(response, context.Strategy);
 		}
 		/// <summary>
@@ -2703,7 +2703,7 @@ namespace Indicators
 						}
 						if (this.Callback != null)
 						{
-							this.Callback(new OrderResult(this.OrderId, (OrderMessageBase)null, true));
+							this.Callback(new OrderResult(this.OrderId, null, true));
 							return;
 						}
 						return;
@@ -2729,7 +2729,7 @@ namespace Indicators
 				this.OrderId = "-1";
 				if (this.Callback != null)
 				{
-					this.Callback(new OrderResult(this.OrderId, (OrderMessageBase)null, false));
+					this.Callback(new OrderResult(this.OrderId, null, false));
 				}
 			}
 		}

@@ -704,7 +704,7 @@ namespace Trading.CustomLists
 			}
 			// This assumes the data cache's Instruments object is App.DataSource.InstrumentCache;
 			// any other type throws InvalidCastException.
-			return ((App.DataSource.InstrumentCache)dc.Instruments).StoredData.GetDisplayName(listId.Value);
+			return dc.Instruments.StoredData.GetDisplayName(listId.Value);
 		}
 
 		public static string GetIndustryName(IInstrument instrument)
@@ -772,7 +772,7 @@ namespace Trading.CustomLists
 			{
 				return null;
 			}
-			byte[] array = ((App.DataSource.InstrumentCache)dc.Instruments).StoredData.GetImageBytes(listId.Value);
+			byte[] array = dc.Instruments.StoredData.GetImageBytes(listId.Value);
 			if (array == null || array.Length == 0)
 			{
 				return null;

@@ -395,7 +395,7 @@ namespace InstrumentBuilding
                 // Strikes are matched by exact double equality. If several entries match, the last
                 // one that is enabled for the requested side wins. If none matches, the name stays
                 // null and the tradable id stays -1.
-                foreach (var si in ds.StrikePricesList != null ? ds.StrikePricesList.Where(x => (double)x.StrikePrice == strikeprice).ToList() : new List<StrikePriceSettings>())
+                foreach (var si in ds.StrikePricesList != null ? ds.StrikePricesList.Where(x => x.StrikePrice == strikeprice).ToList() : new List<StrikePriceSettings>())
                 {
                     if (putcall == (int)OptionPutCallEnum.Call && si.CallEnabled)
                     {
@@ -456,7 +456,7 @@ namespace InstrumentBuilding
 
             foreach (var price in strikePrices)
             {
-                var stringPrice = (double)price.StrikePrice;
+                var stringPrice = price.StrikePrice;
 
                 if (price.CallEnabled)
                 {

@@ -604,12 +604,12 @@ namespace Runtime.ScriptSystem
         {
             // Seconds since 1970-01-01; e.g. 86400 gives 1970-01-02. The result is of unspecified
             // kind, with no time-zone conversion.
-            return new System.DateTime(Convert.EpochTicks + (long)timevalue * Convert.TicksPerSecond);
+            return new System.DateTime(Convert.EpochTicks + timevalue * Convert.TicksPerSecond);
         }
 
         public static long UnixSecondsToTicks(int timevalue)
         {
-            return Convert.EpochTicks + (long)timevalue * Convert.TicksPerSecond;
+            return Convert.EpochTicks + timevalue * Convert.TicksPerSecond;
         }
 
         public static System.DateTime DoubleToDateTime(double timevalue)
@@ -641,7 +641,7 @@ namespace Runtime.ScriptSystem
 
         public static double DateToDouble(System.DateTime dt)
         {
-            return (double)System.Convert.ToInt32((double)Convert.DateTimeToInt(dt));
+            return System.Convert.ToInt32((double)Convert.DateTimeToInt(dt));
         }
 
         /// <summary>
@@ -705,7 +705,7 @@ namespace Runtime.ScriptSystem
             long ticks = new System.DateTime(1900, 1, 1, 0, 0, 0, 0).Ticks;
             // Ticks in one day.
             long num = new System.DateTime(1, 1, 2, 0, 0, 0, 0).Ticks;
-            return new System.DateTime(ticks + (long)date * num);
+            return new System.DateTime(ticks + date * num);
         }
 
         internal static double ParseToSeconds(string datetime)

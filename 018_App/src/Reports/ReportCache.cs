@@ -186,11 +186,11 @@ namespace Reports
         /// </summary>
         public void RegisterReports(ReportMessage msg)
         {
-            if (((ReportFlag) msg.Filter).HasFlag(ReportFlag.InstantReport))
+            if (msg.Filter.HasFlag(ReportFlag.InstantReport))
             {
                 AddReportDefinition("_REPORTKEY_" + msg.ReportName, msg.ReportId, msg.ReportParams);
             }
-            if (((ReportFlag)msg.Filter).HasFlag(ReportFlag.TechnicalReport))
+            if (msg.Filter.HasFlag(ReportFlag.TechnicalReport))
             {
                 AddReportDefinition("_TECHNICALREPORTKEY_" + msg.ReportName, msg.ReportId, msg.ReportParams);
             }
@@ -364,7 +364,7 @@ namespace Reports
                                     // Route id -1 stands for a route name that did not resolve;
                                     // GetInstrument then falls back to a lookup by tradable id
                                     // alone.
-                                    TradeRecord item = new TradeRecord(this.dataCache, tradeId, orderID, tradableIdStr, accountId, amount, price, ((crossPrice) != 0) ? executionFee / crossPrice : 0, ((crossPrice) != 0) ? profit / crossPrice : 0, dateTime, externalId, num6, ((route != null) ? route.RouteId : -1), exchangeStr, instruments, @"0", (double) 0, description, ((crossPrice) != 0) ? rebates / (double) crossPrice : 0, GetInstrument(tradableIdStr, (route?.RouteId) ?? -1), expyear, expmonth, expday, strikePrice, derivativeType, crossPrice, externalOrderId, PurchasePrice, open_TradeIds, close_TradeIds, productType);
+                                    TradeRecord item = new TradeRecord(this.dataCache, tradeId, orderID, tradableIdStr, accountId, amount, price, ((crossPrice) != 0) ? executionFee / crossPrice : 0, ((crossPrice) != 0) ? profit / crossPrice : 0, dateTime, externalId, num6, ((route != null) ? route.RouteId : -1), exchangeStr, instruments, @"0", 0, description, ((crossPrice) != 0) ? rebates / (double) crossPrice : 0, GetInstrument(tradableIdStr, (route?.RouteId) ?? -1), expyear, expmonth, expday, strikePrice, derivativeType, crossPrice, externalOrderId, PurchasePrice, open_TradeIds, close_TradeIds, productType);
                                     item.ExternalPrice = ExtPrice;
                                     
                                     if (table2.HasColumn("instrumentname"))
@@ -634,7 +634,7 @@ namespace Reports
                     }
                 }
                 // Oldest first, unlike trades.
-                list.Sort((Comparison<OrderHistory>) ((x, y) => DateTime.Compare(x.Time, y.Time)));
+                list.Sort(((x, y) => DateTime.Compare(x.Time, y.Time)));
                 callback?.Invoke(list);
                 callback?.Invoke(true);
                 return list.Count > 0;

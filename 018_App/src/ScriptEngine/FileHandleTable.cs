@@ -693,7 +693,7 @@ namespace ScriptEngine
         {
             try
             {
-                ScriptFile[] fileOpened = new ScriptFile[(int)files.Count];
+                ScriptFile[] fileOpened = new ScriptFile[files.Count];
                 // The values are copied first so closing streams cannot disturb the dictionary
                 // while it is being enumerated.
                 files.Values.CopyTo(fileOpened, 0);

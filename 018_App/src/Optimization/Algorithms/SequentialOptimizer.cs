@@ -99,7 +99,7 @@ namespace Optimization.Algorithms
             {
                 resIndex = Bytecode.ScriptUtilities.ComputeIndices(start+i,values);
                 for (int j = 0; j < resIndex.Length; j++)
-                    startValue[j] = (double)(resIndex[j]) / (Math.Pow(10, Task.IntegerVariables[j]));
+                    startValue[j] = (resIndex[j]) / (Math.Pow(10, Task.IntegerVariables[j]));
 
                 for (int j = 0; j < startValue.Length;j++ )
                     startValue[j] += lowBound[j];

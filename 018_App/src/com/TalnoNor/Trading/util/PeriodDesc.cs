@@ -93,7 +93,7 @@ namespace com.TalnoNor.Trading.util
                 return true;
             if ((object)a == null || (object)b == null)
                 return false;
-            return a.Equals((object)b);
+            return a.Equals(b);
         }
 
         public static bool operator !=(PeriodDesc a, PeriodDesc b)

@@ -10,7 +10,7 @@ namespace com.TalnoNor.Trading.util
         public static short? GetLeverage(Account account, IInstrument instrument)
         {
             var leverages = RiskPlan.GetLeverages(account, instrument, DefaultProductType, true);
-            return leverages.Count > 0 ? leverages.First() : (short?)null;
+            return leverages.Count > 0 ? leverages.First() : null;
         }
     }
 }

@@ -178,7 +178,7 @@ namespace com.TalnoNor.Trading.util
                 else
                 {
                     // With no account, the permission comes from the trade manager's global rule.
-                    isAllowedSlTp = TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_SLTP", (Account)null);
+                    isAllowedSlTp = TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_SLTP", null);
                 }
 
                 if (!isAllowedSlTp)
@@ -237,7 +237,7 @@ namespace com.TalnoNor.Trading.util
             }
             else
             {
-                isAllowedSlTp = TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_DISABLE_SL_TP_FOR_POSITION", (Account)null);
+                isAllowedSlTp = TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_DISABLE_SL_TP_FOR_POSITION", null);
             }
 
             // Returns true when the disabling rule is not in force. A multi-asset account never

@@ -72,15 +72,15 @@ namespace com.TalnoNor.Trading.util
 				{
 					// The sign is flipped for buys so the stop-loss value, measured below the base
 					// price for buys, becomes a signed offset from that base.
-					d = Utils.GetStopLossValue(orderType, operation == 10000, true, realOffset, instrument, account, (decimal)price, (decimal)Utils.ValueOrDefault(stopprice, 0.0)) * (decimal)((operation == 10000) ? -1 : 1);
+					d = Utils.GetStopLossValue(orderType, operation == 10000, true, realOffset, instrument, account, (decimal)price, (decimal)Utils.ValueOrDefault(stopprice, 0.0)) * ((operation == 10000) ? -1 : 1);
 				}
 				else
 				{
-					d = Utils.GetTakeProfitValue(orderType, operation == 10000, true, realOffset, instrument, account, (decimal)price, (decimal)Utils.ValueOrDefault(stopprice, 0.0), null) * (decimal)((operation == 10000) ? 1 : -1);
+					d = Utils.GetTakeProfitValue(orderType, operation == 10000, true, realOffset, instrument, account, (decimal)price, (decimal)Utils.ValueOrDefault(stopprice, 0.0), null) * ((operation == 10000) ? 1 : -1);
 				}
 				// With returnWholeTicsForForex and fractional forex ticks enabled for both the
 				// view and the instrument, the result is scaled by 10, e.g. 2.5 ticks become 25.
-				result = instrument.CaclulateTicks(num, d, false) * (decimal)(returnWholeTicsForForex ? ((Utils.OffsetMode == OffsetModeView.TicksFractionalForForex && instrument.AllowUseFractinalTicksForForex) ? 10 : 1) : 1);
+				result = instrument.CaclulateTicks(num, d, false) * (returnWholeTicsForForex ? ((Utils.OffsetMode == OffsetModeView.TicksFractionalForForex && instrument.AllowUseFractinalTicksForForex) ? 10 : 1) : 1);
 			}
 			return result;
 		}
@@ -134,7 +134,7 @@ namespace com.TalnoNor.Trading.util
 							// reapplied to the result, so a negative offset stays negative.
 							case SLTPOrder.SLL:
 								d = decimal.One;
-								num2 = (decimal)Math.Sign(offsetTicks);
+								num2 = Math.Sign(offsetTicks);
 								break;
 							case SLTPOrder.TP:
 								d = ((operation == 10000) ? decimal.One : decimal.MinusOne);
@@ -410,7 +410,7 @@ namespace com.TalnoNor.Trading.util
 								// Price input: the price text shows the stop distance in ticks
 								// from the quote-based price, truncated to the instrument
 								// precision.
-								num2 = lastInstrument.CaclulateTicks(d5, Utils.GetStopLossValue(OrderType, isBuy, slNumericInOffset, stopLossNumericValue, lastInstrument, account, priceNumericValue, stopPriceNumericValue, null) * (decimal)(isBuy ? -1 : 1), false);
+								num2 = lastInstrument.CaclulateTicks(d5, Utils.GetStopLossValue(OrderType, isBuy, slNumericInOffset, stopLossNumericValue, lastInstrument, account, priceNumericValue, stopPriceNumericValue, null) * (isBuy ? -1 : 1), false);
 								slPriceRisk_priceText = Utils.TruncateDecimal(num2, num).ToString();
 							}
 						}
@@ -471,7 +471,7 @@ namespace com.TalnoNor.Trading.util
 							{
 								Quote1Message lastValidQuote2 = lastInstrument.GetLastValidQuote(OrderType);
 								double d8 = (lastValidQuote2 != null) ? ((double)Utils.CalculatePriceForSlTpUsingRiskAmount(false, OrderType, isBuy, (decimal)lastValidQuote2.Bid, (decimal)lastValidQuote2.Ask, priceNumericValue, stopPriceNumericValue)) : 0.0;
-								num4 = lastInstrument.CaclulateTicks(d8, Utils.GetTakeProfitValue(OrderType, isBuy, tpNumericInOffset, takeProfitNumericValue, lastInstrument, account, priceNumericValue, stopPriceNumericValue, null) * (decimal)(isBuy ? 1 : -1), false);
+								num4 = lastInstrument.CaclulateTicks(d8, Utils.GetTakeProfitValue(OrderType, isBuy, tpNumericInOffset, takeProfitNumericValue, lastInstrument, account, priceNumericValue, stopPriceNumericValue, null) * (isBuy ? 1 : -1), false);
 								tpPriceRisk_priceText = Utils.TruncateDecimal(num4, num).ToString();
 							}
 						}

@@ -350,8 +350,8 @@ namespace Charting
         public FadingPen(Color color, int width = 1, double fadeFactor = 2d)
         {
             this.fadeFactor = fadeFactor;
-            this.pen = new Pen(color, (float)width);
-            this.fadedPen = new Pen(com.TalnoNor.Trading.util.Utils.FadeColor(color, fadeFactor), (float)width);
+            this.pen = new Pen(color, width);
+            this.fadedPen = new Pen(com.TalnoNor.Trading.util.Utils.FadeColor(color, fadeFactor), width);
         }
 
         public Pen GetPen(bool isFade)

@@ -908,7 +908,7 @@ namespace com.TalnoNor.Trading.util
         }
 
         [Obsolete("Этот метод не поддерживает переменный тиксайз! Необходимо использовать метод IInstrument.CalculateOffset")]
-        public static decimal TicksToAbsolute(IInstrument instrument, decimal ticksOffset, decimal optionsVariousPipsSize = (decimal)(-1))
+        public static decimal TicksToAbsolute(IInstrument instrument, decimal ticksOffset, decimal optionsVariousPipsSize = (-1))
         {
             // A null instrument returns the input unchanged. The result is then still in ticks,
             // not a price difference.
@@ -927,7 +927,7 @@ namespace com.TalnoNor.Trading.util
         }
 
         [Obsolete("Этот метод не поддерживает переменный тиксайз! Необходимо использовать метод IInstrument.CalculateTicks")]
-        public static decimal AbsoluteToTicks(IInstrument instrument, decimal absoluteOffset, decimal optionsVariousPipsSize = (decimal)(-1))
+        public static decimal AbsoluteToTicks(IInstrument instrument, decimal absoluteOffset, decimal optionsVariousPipsSize = (-1))
         {
             if (instrument == null)
             {
