@@ -361,39 +361,39 @@ namespace Charting3
             {
                 basePeriod = SecondPeriod;
             }
-            else if ((float)period / (float)OneYear >= 1f)
+            else if ((float)period / OneYear >= 1f)
             {
                 basePeriod = OneYear;
             }
-            else if ((float)period / (float)OneMonth >= 1f)
+            else if ((float)period / OneMonth >= 1f)
             {
                 basePeriod = OneMonth;
             }
-            else if ((float)period / (float)OneWeek >= 1f)
+            else if ((float)period / OneWeek >= 1f)
             {
                 basePeriod = OneWeek;
             }
-            else if ((float)period / (float)_1day >= 1f)
+            else if ((float)period / _1day >= 1f)
             {
                 basePeriod = _1day;
             }
-            else if ((float)period / (float)FourHours >= 1f)
+            else if ((float)period / FourHours >= 1f)
             {
                 basePeriod = FourHours;
             }
-            else if ((float)period / (float)OneHour >= 1f)
+            else if ((float)period / OneHour >= 1f)
             {
                 basePeriod = OneHour;               
             }
-            else if ((float)period / (float)_30min >= 1f)
+            else if ((float)period / _30min >= 1f)
             {
                 basePeriod = _30min;
             }
-            else if ((float)period / (float)FifteenMinutes >= 1f)
+            else if ((float)period / FifteenMinutes >= 1f)
             {
                 basePeriod = FifteenMinutes;
             }
-            else if ((float)period / (float)FiveMinutes >= 1f)
+            else if ((float)period / FiveMinutes >= 1f)
             {
                 basePeriod = FiveMinutes;
             }

@@ -47,7 +47,7 @@ namespace DateEncoding
         {
             // Rounds up, so any part of a day counts as the next day; e.g. 1900-01-01 12:00 gives
             // 1.
-            return (int)Math.Ceiling((double)(dt - JulianDateConverter.YearStartTicks(1900)) / (double)JulianDateConverter.TicksPerDay);
+            return (int)Math.Ceiling((double)(dt - JulianDateConverter.YearStartTicks(1900)) / JulianDateConverter.TicksPerDay);
         }
 
         internal static long DayCountToTicks(int date)

@@ -973,7 +973,7 @@ namespace Indicators
 						int direction = (firstSide == 10000) ? 1 : -1;
 						// The first leg's stop-limit price is the stop price moved by
 						// Utils.SelectedIndex ticks, upward for a buy and downward for a sell.
-						double limitPrice = (double)instrument.CalculatePrice(price, (decimal)Utils.SelectedIndex * (decimal)direction, false);
+						double limitPrice = (double)instrument.CalculatePrice(price, (decimal)Utils.SelectedIndex * direction, false);
 						firstLimitText = "AdditionalProperty.Limit price:" + instrument.formatPrice(limitPrice, true) + "; ";
 					}
 					if (conditions.SecondIndex != -1)

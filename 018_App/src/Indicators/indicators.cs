@@ -345,7 +345,7 @@ namespace Indicators
             adxMaMode = maMode;
             adxPeriod = maPeriod;
             // Mode 1 gives values from the first bar; other modes wait until period bars exist.
-            minBars = maMode == 1 ? (int)1 : (int)adxPeriod;
+            minBars = maMode == 1 ? 1 : adxPeriod;
         }
 
         public override string Name { get { return "iADXEx"; } set { } }
@@ -767,7 +767,7 @@ namespace Indicators
             movingAverage.Parent = Parent;
             movingAverage.PriceData = PriceData;
             // Exponential mode (1) draws from the first bar; others wait for a full period.
-            minBars = maMode == 1 ? (int)1 : (int)maPeriod;
+            minBars = maMode == 1 ? 1 : maPeriod;
             int num = ((VectorBase)lines[1]).Offset = ((VectorBase)lines[2]).Offset = bandsShift;
             ((VectorBase)lines[0]).Offset = num;
         }

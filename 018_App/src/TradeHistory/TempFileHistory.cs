@@ -191,7 +191,7 @@ namespace TradeHistory
 		private HistoryBlock LoadBlock(int index)
 		{
 			// Byte offset of the block: block 3 starts at 3 * 1000 * 8 = 24,000.
-			long num = (long)index * (long)blockSize * recordSize;
+			long num = (long)index * blockSize * recordSize;
 			byte[] array = new byte[recordSize * blockSize];
 			stream.Seek(num, SeekOrigin.Begin);
 			stream.Read(array, 0, recordSize * blockSize);

@@ -578,7 +578,7 @@ namespace Charting
             double num = 0.0;
             if (Total != 0L)
             {
-                num = (double)Current / (double)Total * 100.0;
+                num = (double)Current / Total * 100.0;
             }
             percent = (int)num;
             string text = Caption;
