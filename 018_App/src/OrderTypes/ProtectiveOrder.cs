@@ -144,8 +144,7 @@ namespace OrderTypes
             {
                 // The lookup happens on first read; a null result is not cached, so the next read
                 // tries again.
-                bool flag = this.instrumentAsset == null && !string.IsNullOrEmpty(this.instrumentId);
-                if (flag)
+                if (this.instrumentAsset == null && !string.IsNullOrEmpty(this.instrumentId))
                 {
                     TradeHistory.TradingDataManager manager = this.dataManager;
                     this.instrumentAsset = ((manager != null && manager.DCache != null) ? manager.DCache.FindAssetByName(this.instrumentId) : null);
@@ -356,8 +355,7 @@ namespace OrderTypes
                     // Price and Offset types already hold an absolute level; any other type holds
                     // a distance that is applied to Price, below it for Operation 10000 and above
                     // it otherwise.
-                    bool flag2 = this.SlPriceType != App.Alerts.OffsetType.Price && this.SlPriceType != App.Alerts.OffsetType.Offset;
-                    if (flag2)
+                    if (this.SlPriceType != App.Alerts.OffsetType.Price && this.SlPriceType != App.Alerts.OffsetType.Offset)
                     {
                         result = (double)this.Instrument.CalculatePrice(this.Price, (decimal)this.StopLossPrice * ((this.Operation == 10000) ? -1 : 1), true);
                     }
@@ -383,8 +381,7 @@ namespace OrderTypes
                 {
                     // Unlike the stop-loss level, an Offset type here still counts as a distance,
                     // measured from StopLossLevel rather than from the order Price.
-                    bool flag2 = this.SlPriceType != App.Alerts.OffsetType.Price;
-                    if (flag2)
+                    if (this.SlPriceType != App.Alerts.OffsetType.Price)
                     {
                         result = (double)this.Instrument.CalculatePrice(this.StopLossLevel, (decimal)this.StopLossLimitPrice * ((this.Operation == 10000) ? -1 : 1), true);
                     }
@@ -408,8 +405,7 @@ namespace OrderTypes
                 }
                 else
                 {
-                    bool flag2 = this.TpPriceType != App.Alerts.OffsetType.Price && this.TpPriceType != App.Alerts.OffsetType.Offset;
-                    if (flag2)
+                    if (this.TpPriceType != App.Alerts.OffsetType.Price && this.TpPriceType != App.Alerts.OffsetType.Offset)
                     {
                         // Take-profit moves the opposite way to stop-loss: above Price for
                         // Operation 10000 and below it otherwise.
@@ -437,8 +433,7 @@ namespace OrderTypes
                 {
                     // Only the Price type needs converting from a level to ticks; every other type
                     // already holds a tick or offset count and is returned as it is.
-                    bool flag2 = this.SlPriceType == App.Alerts.OffsetType.Price;
-                    if (flag2)
+                    if (this.SlPriceType == App.Alerts.OffsetType.Price)
                     {
                         result = (double)this.Instrument.CaclulateTicks(this.Price, (decimal)this.StopLossPrice - (decimal)this.Price, true);
                     }
@@ -462,8 +457,7 @@ namespace OrderTypes
                 }
                 else
                 {
-                    bool flag2 = this.SlPriceType != App.Alerts.OffsetType.Price;
-                    if (flag2)
+                    if (this.SlPriceType != App.Alerts.OffsetType.Price)
                     {
                         result = this.StopLossLimitPrice;
                     }
@@ -473,8 +467,7 @@ namespace OrderTypes
                         double num2 = (double)this.Instrument.CaclulateTicks(num, (decimal)num - (decimal)this.StopLossLimitPrice, true);
                         // The tick count is made negative when the limit lies on the far side of
                         // the stop: above it for Operation 10000 or below it for 10001.
-                        bool flag3 = (this.Operation == 10000 && this.StopLossLimitPrice > num) || (this.Operation == 10001 && this.StopLossLimitPrice < num);
-                        if (flag3)
+                        if ((this.Operation == 10000 && this.StopLossLimitPrice > num) || (this.Operation == 10001 && this.StopLossLimitPrice < num))
                         {
                             num2 = -num2;
                         }
@@ -496,8 +489,7 @@ namespace OrderTypes
                 }
                 else
                 {
-                    bool flag2 = this.TpPriceType == App.Alerts.OffsetType.Price;
-                    if (flag2)
+                    if (this.TpPriceType == App.Alerts.OffsetType.Price)
                     {
                         result = (double)this.Instrument.CaclulateTicks(this.Price, (decimal)this.TakeProfitPrice - (decimal)this.Price, true);
                     }
@@ -701,8 +693,7 @@ namespace OrderTypes
         public void RaiseUpdated()
         {
             Charting.SettingsChangedHandler handler = this.updated;
-            bool flag = handler != null;
-            if (flag)
+            if (handler != null)
             {
                 handler();
             }
@@ -764,8 +755,7 @@ namespace OrderTypes
         public void RaiseStatusChanged()
         {
             EventHandler eventHandler = this.statusChanged;
-            bool flag = eventHandler != null;
-            if (flag)
+            if (eventHandler != null)
             {
                 eventHandler(this, EventArgs.Empty);
             }
@@ -809,8 +799,7 @@ namespace OrderTypes
             this.DisplaySymbol = this.ShortName;
             // A slash at index 3 is removed from the display symbol, so "EUR/USD" shows as
             // "EURUSD"; ShortName keeps the slash.
-            bool flag = this.DisplaySymbol != null && this.DisplaySymbol.Length > 3 && this.DisplaySymbol[3] == '/';
-            if (flag)
+            if (this.DisplaySymbol != null && this.DisplaySymbol.Length > 3 && this.DisplaySymbol[3] == '/')
             {
                 this.DisplaySymbol = this.DisplaySymbol.Remove(3, 1);
             }
@@ -852,8 +841,7 @@ namespace OrderTypes
                     // formatter, so with Amount 2.5 and LotSize 1000 the text is "2500".
                     double num = this.Amount * this.Instrument.LotSize;
                     long num2 = (long)num;
-                    bool flag = num == (double)num2;
-                    if (flag)
+                    if (num == (double)num2)
                     {
                         TradeHistory.NumberFormatter formatter = new TradeHistory.NumberFormatter();
                         result = formatter.FormatLong(num2);
@@ -916,20 +904,17 @@ namespace OrderTypes
         internal void SetPrice(double newPrice)
         {
             // An unchanged price raises no events at all.
-            bool flag = this.Price != newPrice;
-            if (flag)
+            if (this.Price != newPrice)
             {
                 this.Price = newPrice;
                 this.RaiseChanged();
                 PositionBase boundOrder = this.BoundOrder;
                 // The stop-loss change is announced only for SL orders whose bound order is a
                 // Position2; other bound orders just get the plain change event.
-                bool flag2 = this.DataCache != null && this.IsSLOrder;
-                if (flag2)
+                if (this.DataCache != null && this.IsSLOrder)
                 {
                     Position2 position = boundOrder as Position2;
-                    bool flag3 = position != null;
-                    if (flag3)
+                    if (position != null)
                     {
                         ((TradeHistory.PositionOrderCache)this.DataCache.OpenOrdersCache).RaiseStopLossChanged(position);
                     }
@@ -980,30 +965,26 @@ namespace OrderTypes
         public static bool ShouldUseSessionQuotes(IInstrument instrument)
         {
             bool result;
-            bool flag = instrument == null;
-            if (flag)
+            if (instrument == null)
             {
                 result = false;
             }
             else
             {
-                bool flag2 = instrument.CurPriceSource == default(tt.CurPriceSource);
-                if (flag2)
+                if (instrument.CurPriceSource == default(tt.CurPriceSource))
                 {
                     result = false;
                 }
                 else
                 {
                     tt.CurPriceSource curPriceSource = instrument.CurPriceSource;
-                    bool flag3 = curPriceSource == tt.CurPriceSource.Trades;
-                    if (flag3)
+                    if (curPriceSource == tt.CurPriceSource.Trades)
                     {
                         result = true;
                     }
                     else
                     {
-                        bool flag4 = curPriceSource == tt.CurPriceSource.Level1MainOnly;
-                        if (flag4)
+                        if (curPriceSource == tt.CurPriceSource.Level1MainOnly)
                         {
                             tt.SessionPeriod currentSessionPeriod = instrument.Session.CurrentSessionPeriod;
                             bool flag5 = currentSessionPeriod == null || !currentSessionPeriod.IsMain;
@@ -1022,8 +1003,7 @@ namespace OrderTypes
         {
             // Unsubscribing is skipped when the cache's connection is the trade panel's own
             // manager.
-            bool flag = this.Instrument != null && this.DataCache != null && this.DataCache.TradeConnection != TradeHistory.TradeApplication.TradePanel.TradeManager;
-            if (flag)
+            if (this.Instrument != null && this.DataCache != null && this.DataCache.TradeConnection != TradeHistory.TradeApplication.TradePanel.TradeManager)
             {
                 this.Unsubscribe();
             }
@@ -1038,14 +1018,12 @@ namespace OrderTypes
             if (flag)
             {
                 lastQuote = this.Instrument.GetLastQuote(tt.QuoteValid.Last);
-                bool flag3 = lastQuote != null;
-                if (flag3)
+                if (lastQuote != null)
                 {
                     flag2 = true;
                 }
             }
-            bool flag4 = mess.Type == 1 || flag2;
-            if (flag4)
+            if (mess.Type == 1 || flag2)
             {
                 Quote1Message quote1Message = mess.Type == 1 ? ((Quote1Message)mess) : lastQuote;
                 double lastPrice = this.Instrument.Level1.getLastPrice(this.Account);
@@ -1054,29 +1032,25 @@ namespace OrderTypes
                 // Operation 10000 tracks the ask side and any other operation tracks the bid side;
                 // a missing side falls back to the instrument's last price.
                 this.ReferencePrice = ((this.Operation == 10000) ? num2 : num);
-                bool flag5 = double.IsNaN(this.ReferencePrice);
-                if (flag5)
+                if (double.IsNaN(this.ReferencePrice))
                 {
                     this.ReferencePrice = lastPrice;
                 }
                 // Session quotes use the last trade price for AveragePrice and leave it as it was
                 // when that price is NaN; otherwise the side opposite to ReferencePrice is used,
                 // with a fallback to the last price.
-                bool flag6 = !ProtectiveOrder.ShouldUseSessionQuotes(this.Instrument);
-                if (flag6)
+                if (!ProtectiveOrder.ShouldUseSessionQuotes(this.Instrument))
                 {
                     this.AveragePrice = ((this.Operation == 10000) ? num : num2);
                     this.priceUpdated = true;
-                    bool flag7 = double.IsNaN(this.AveragePrice);
-                    if (flag7)
+                    if (double.IsNaN(this.AveragePrice))
                     {
                         this.AveragePrice = lastPrice;
                     }
                 }
                 else
                 {
-                    bool flag8 = !double.IsNaN(lastPrice);
-                    if (flag8)
+                    if (!double.IsNaN(lastPrice))
                     {
                         this.AveragePrice = lastPrice;
                         this.priceUpdated = true;
@@ -1085,16 +1059,13 @@ namespace OrderTypes
                 // Trailing only runs when the cache allows it, the order type is 10034 and the
                 // order is really active; the stop only ever ratchets toward the market and never
                 // moves back.
-                bool flag9 = this.DataCache.allowTrailingStopOnQuote && this.OrderType == 10034 && this.IsRealActive;
-                if (flag9)
+                if (this.DataCache.allowTrailingStopOnQuote && this.OrderType == 10034 && this.IsRealActive)
                 {
                     // Trailing is done only when the order is tied either to another order or to a
                     // position; an order bound to neither, both ids "-1", is left where it is.
-                    bool flag10 = this.boundOrderId != "-1" || this.PositionId2 != "-1";
-                    if (flag10)
+                    if (this.boundOrderId != "-1" || this.PositionId2 != "-1")
                     {
-                        bool flag11 = this.Operation == 10000;
-                        if (flag11)
+                        if (this.Operation == 10000)
                         {
                             // For Operation 10000 the stop sits above the reference price and may
                             // only fall: with Ask 1.2000 and offset 0.0050 a stop at 1.2080 drops
@@ -1102,8 +1073,7 @@ namespace OrderTypes
                             double num3 = this.ReferencePrice + this.TrailingOffset;
                             // A Price of 0.0 means no stop level has been set yet, so the first
                             // non-zero candidate is accepted whatever its direction.
-                            bool flag12 = num3 < this.Price || (this.Price == 0.0 && num3 != 0.0);
-                            if (flag12)
+                            if (num3 < this.Price || (this.Price == 0.0 && num3 != 0.0))
                             {
                                 this.Price = num3;
                                 this.RaiseUpdated();
@@ -1115,8 +1085,7 @@ namespace OrderTypes
                             // only rise: with Bid 1.1000 and offset 0.0050 a stop at 1.0900 rises
                             // to 1.0950.
                             double num4 = this.ReferencePrice - this.TrailingOffset;
-                            bool flag13 = num4 > this.Price || (this.Price == 0.0 && num4 != 0.0);
-                            if (flag13)
+                            if (num4 > this.Price || (this.Price == 0.0 && num4 != 0.0))
                             {
                                 this.Price = num4;
                                 this.RaiseUpdated();
@@ -1139,15 +1108,13 @@ namespace OrderTypes
         {
             Quote1Message lastQuote = this.Instrument.LastQuote;
             double result;
-            bool flag = lastQuote == null;
-            if (flag)
+            if (lastQuote == null)
             {
                 result = 0.0;
             }
             else
             {
-                bool flag2 = this.Operation == 10000;
-                if (flag2)
+                if (this.Operation == 10000)
                 {
                     this.AveragePrice = lastQuote.Ask;
                     this.ReferencePrice = lastQuote.Bid;
@@ -1175,8 +1142,7 @@ namespace OrderTypes
                 {
                     // Only the unmanaged types 10073, 10072, 10034 and 10033 that are attached to
                     // an existing position count as stop-loss orders.
-                    bool flag = this.OrderType != 10073 && this.OrderType != 10072 && this.OrderType != 10034 && this.OrderType != 10033;
-                    if (flag)
+                    if (this.OrderType != 10073 && this.OrderType != 10072 && this.OrderType != 10034 && this.OrderType != 10033)
                     {
                         result = false;
                     }
@@ -1202,8 +1168,7 @@ namespace OrderTypes
                 {
                     // Only the unmanaged types 10030 and 10071 that are attached to an existing
                     // position count as take-profit orders.
-                    bool flag = this.OrderType != 10030 && this.OrderType != 10071;
-                    if (flag)
+                    if (this.OrderType != 10030 && this.OrderType != 10071)
                     {
                         result = false;
                     }
@@ -1261,8 +1226,7 @@ namespace OrderTypes
             get
             {
                 PositionBase order = this.DataCache.OpenOrdersCache.FindPositionBy(this.boundOrderId);
-                bool flag = order == null;
-                if (flag)
+                if (order == null)
                 {
                     order = this.DataCache.OpenOrdersCache.FindOrder(this.boundOrderId);
                 }
@@ -1433,8 +1397,7 @@ namespace OrderTypes
             this.LastUpdateTime = message.LastUpdateTime;
             // A missing status in the message keeps the current status and does not raise
             // StatusChanged.
-            bool flag = message.OrderStatus != null;
-            if (flag)
+            if (message.OrderStatus != null)
             {
                 this.Status = message.OrderStatus.Value;
             }
