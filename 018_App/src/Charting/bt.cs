@@ -155,8 +155,7 @@ namespace Charting
                 if (flag)
                 {
                     // Any first part other than "true" (in any case) counts as off.
-                    bool flag2 = text[0].ToLower() == "true";
-                    if (flag2)
+                    if (text[0].ToLower() == "true")
                     {
                         this.IsChecked = true;
                     }

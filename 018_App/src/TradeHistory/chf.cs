@@ -42,8 +42,7 @@ namespace TradeHistory
 		public int Compare(PositionSnapshot x, PositionSnapshot y)
 		{
 			int num = x.Date.Ticks.CompareTo(y.Date.Ticks);
-			bool flag = num == 0;
-			if (flag)
+			if (num == 0)
 			{
 				num = y.Profit.CompareTo(x.Profit);
 			}
@@ -154,8 +153,7 @@ namespace TradeHistory
 			}
 			else
 			{
-				bool flag2 = (object)n1 == null || (object)n2 == null;
-				if (flag2)
+				if ((object)n1 == null || (object)n2 == null)
 				{
 					result = false;
 				}
@@ -232,14 +230,12 @@ namespace TradeHistory
 			List<INewsListener> list;
 			lock (listeners)
 			{
-				bool flag = !listeners.TryGetValue(item, out list);
-				if (flag)
+				if (!listeners.TryGetValue(item, out list))
 				{
 					listeners[item] = (list = new List<INewsListener>());
 					SendSubscription(item, true);
 				}
-				bool flag3 = !list.Contains(listener);
-				if (flag3)
+				if (!list.Contains(listener))
 				{
 					list.Add(listener);
 				}
@@ -258,8 +254,7 @@ namespace TradeHistory
 				if (!flag)
 				{
 					list.Remove(listener);
-					bool flag2 = list.Count == 0;
-					if (flag2)
+					if (list.Count == 0)
 					{
 						listeners.Remove(item);
 						SendSubscription(item, false);
@@ -291,8 +286,7 @@ namespace TradeHistory
 			bool? enabled = route.IsActive;
 			if (enabled.GetValueOrDefault())
 			{
-				bool flag = !routes.ContainsKey(route.RouteId);
-				if (flag)
+				if (!routes.ContainsKey(route.RouteId))
 				{
 					routes[route.RouteId] = route.RouteName;
 				}
@@ -303,8 +297,7 @@ namespace TradeHistory
 		{
 			NewsItem news = new NewsItem(nMess, dataCache);
 			// An empty title is filled from news.Id before ansg reads the message.
-			bool flag = nMess.title == null || nMess.title == "";
-			if (flag)
+			if (nMess.title == null || nMess.title == "")
 			{
 				nMess.title = news.Id;
 			}
@@ -326,8 +319,7 @@ namespace TradeHistory
 				RouteKey item = new RouteKey(GetRouteName(news.RouteId), news.RouteId);
 				lock (listeners)
 				{
-					bool flag = !listeners.TryGetValue(item, out List<INewsListener> list);
-					if (flag)
+					if (!listeners.TryGetValue(item, out List<INewsListener> list))
 					{
 						return;
 					}
@@ -345,8 +337,7 @@ namespace TradeHistory
 		{
 			string key = GetReadNewsKey();
 			List<string> list = readNews.GetOrAdd(key, new List<string>());
-			bool flag = !list.Contains(news.Id);
-			if (flag)
+			if (!list.Contains(news.Id))
 			{
 				list.Add(news.Id);
 			}
@@ -379,8 +370,7 @@ namespace TradeHistory
 			else
 			{
 				List<int> list;
-				bool flag2 = routeId == AllRoutes;
-				if (flag2)
+				if (routeId == AllRoutes)
 				{
 					list = new List<int>(routes.Keys);
 				}
@@ -391,8 +381,7 @@ namespace TradeHistory
 						routeId
 					};
 				}
-				bool flag3 = list.Count == 0;
-				if (flag3)
+				if (list.Count == 0)
 				{
 					result = new List<NewsItem>();
 				}
@@ -422,8 +411,7 @@ namespace TradeHistory
 								return new List<NewsItem>();
 							}
 							NewsItem item = slots[j];
-							bool flag4 = item != null;
-							if (flag4)
+							if (item != null)
 							{
 								item.DataCache = dataCache;
 							}
@@ -464,8 +452,7 @@ namespace TradeHistory
 			{
 				Route route = dataCache?.RouteCache.FindRouteById(routeId.Value);
 				result = ((route != null) ? route.Name : null);
-				bool flag2 = result == null;
-				if (flag2)
+				if (result == null)
 				{
 					result = string.Empty;
 				}
@@ -536,8 +523,7 @@ namespace com.TalnoNor.Trading
 				{
 					// Removes only one marker: "_REPORTKEY_" if it is present, otherwise
 					// "_TECHNICALREPORTKEY_". A key with neither comes back unchanged.
-					bool flag2 = FKey.Contains("_REPORTKEY_");
-					if (flag2)
+					if (FKey.Contains("_REPORTKEY_"))
 					{
 						result = FKey.Replace("_REPORTKEY_", "");
 					}
@@ -612,8 +598,7 @@ namespace com.TalnoNor.Trading
 				// The value list reads as "value:text" pairs separated by commas, e.g.
 				// "1:Buy,2:Sell". Pairs with a missing side are skipped, but a value part that is
 				// not a number makes int.Parse throw.
-				bool flag = !string.IsNullOrEmpty(reportParam.ParamValue);
-				if (flag)
+				if (!string.IsNullOrEmpty(reportParam.ParamValue))
 				{
 					string[] array = reportParam.ParamValue.Split(new char[]
 					{
@@ -621,15 +606,13 @@ namespace com.TalnoNor.Trading
 					});
 					foreach (string text in array)
 					{
-						bool flag2 = !string.IsNullOrEmpty(text);
-						if (flag2)
+						if (!string.IsNullOrEmpty(text))
 						{
 							string[] array3 = text.Split(new char[]
 							{
 								':'
 							});
-							bool flag3 = array3.Length == 2 && !string.IsNullOrEmpty(array3[0]) && !string.IsNullOrEmpty(array3[1]);
-							if (flag3)
+							if (array3.Length == 2 && !string.IsNullOrEmpty(array3[0]) && !string.IsNullOrEmpty(array3[1]))
 							{
 								string text2 = array3[1];
 								int num = int.Parse(array3[0]);
@@ -672,8 +655,7 @@ namespace com.TalnoNor.Trading
 							']',
 							' '
 						});
-						bool flag2 = text.Contains("SmartLoadingMaxPeriodLenth");
-						if (flag2)
+						if (text.Contains("SmartLoadingMaxPeriodLenth"))
 						{
 							string[] array2 = text.Split(new char[]
 							{
@@ -717,16 +699,14 @@ namespace com.TalnoNor.Trading
 									int value2 = int.Parse(text2.Substring(0, text2.IndexOf(':')));
 									text3 = text2.Substring(text2.IndexOf(':') + 1);
 									bool flag4 = false;
-									bool flag5 = text3.Contains(")");
-									if (flag5)
+									if (text3.Contains(")"))
 									{
 										text3 = text3.Replace(")", "");
 										num = j;
 										flag4 = true;
 									}
 									allowedReportParam.AddValue(text3, value2);
-									bool flag6 = flag4;
-									if (flag6)
+									if (flag4)
 									{
 										break;
 									}
@@ -752,15 +732,13 @@ namespace com.TalnoNor.Trading
 				AllowedReportParam allowedReportParam2 = null;
 				for (int k = 0; k < ReportParams.Count; k++)
 				{
-					bool flag7 = ReportParams[k].ParamType == AllowedReportParamType.AccountLookup || ReportParams[k].ParamType == AllowedReportParamType.UsersLookup || ReportParams[k].ParamType == AllowedReportParamType.AccountLookupOnlyOneSelect;
-					if (flag7)
+					if (ReportParams[k].ParamType == AllowedReportParamType.AccountLookup || ReportParams[k].ParamType == AllowedReportParamType.UsersLookup || ReportParams[k].ParamType == AllowedReportParamType.AccountLookupOnlyOneSelect)
 					{
 						allowedReportParam2 = ReportParams[k];
 						break;
 					}
 				}
-				bool flag8 = allowedReportParam2 != null;
-				if (flag8)
+				if (allowedReportParam2 != null)
 				{
 					ReportParams.Remove(allowedReportParam2);
 					ReportParams.Insert(0, allowedReportParam2);
@@ -787,8 +765,7 @@ namespace com.TalnoNor.Trading
 			{
 				string text = "value='";
 				num = parameters.IndexOf(text, num);
-				bool flag2 = num < 0;
-				if (flag2)
+				if (num < 0)
 				{
 					result = "";
 				}
@@ -796,8 +773,7 @@ namespace com.TalnoNor.Trading
 				{
 					num += text.Length;
 					int num2 = parameters.IndexOf("'", num);
-					bool flag3 = num2 < 0 || num2 - num == 0;
-					if (flag3)
+					if (num2 < 0 || num2 - num == 0)
 					{
 						result = "";
 					}
