@@ -51,8 +51,7 @@ namespace com.TalnoNor.Trading.util
 			}
 			// For order type 10034 the price is first replaced by a value from
 			// TicksFromRoundedOffset, unless the trailing stop price is asked for directly.
-			bool flag = !useTrailingStopPriceInRealOffset && orderType == 10034;
-			if (flag)
+			if (!useTrailingStopPriceInRealOffset && orderType == 10034)
 			{
 				price = (double)Utils.TicksFromRoundedOffset(instrument, account, operation, (decimal)price, false, false);
 			}
@@ -94,8 +93,7 @@ namespace com.TalnoNor.Trading.util
 			decimal result;
 			try
 			{
-				bool flag = instrument == null;
-				if (flag)
+				if (instrument == null)
 				{
 					result = offsetTicks;
 				}
@@ -103,8 +101,7 @@ namespace com.TalnoNor.Trading.util
 				{
 					decimal ask;
 					decimal bid;
-					bool flag2 = !TryGetSpreads(instrument, account, orderType, out bid, out ask);
-					if (flag2)
+					if (!TryGetSpreads(instrument, account, orderType, out bid, out ask))
 					{
 						// With no usable quote the ticks are converted by pip size alone, e.g. 20
 						// ticks at 0.0001 give 0.002.
@@ -112,8 +109,7 @@ namespace com.TalnoNor.Trading.util
 					}
 					else
 					{
-						bool flag3 = double.IsNaN(price) || double.IsNaN(stopprice);
-						if (flag3)
+						if (double.IsNaN(price) || double.IsNaN(stopprice))
 						{
 							result = decimal.Zero;
 						}
@@ -179,20 +175,17 @@ namespace com.TalnoNor.Trading.util
 			}
 			else
 			{
-				bool flag2 = lastValidQuote != null;
-				if (flag2)
+				if (lastValidQuote != null)
 				{
 					double num = lastValidQuote.AskSpread(account, instrument);
 					// A NaN spread price leaves the out value at zero instead of throwing on the
 					// decimal cast.
-					bool flag3 = !double.IsNaN(num);
-					if (flag3)
+					if (!double.IsNaN(num))
 					{
 						ask = (decimal)num;
 					}
 					num = lastValidQuote.BidSpread(account, instrument);
-					bool flag4 = !double.IsNaN(num);
-					if (flag4)
+					if (!double.IsNaN(num))
 					{
 						bid = (decimal)num;
 					}
@@ -216,8 +209,7 @@ namespace com.TalnoNor.Trading.util
 			}
 			else
 			{
-				bool flag2 = !slNumericInOffset;
-				if (flag2)
+				if (!slNumericInOffset)
 				{
 					result = stopLossNumericValue;
 				}
@@ -244,15 +236,13 @@ namespace com.TalnoNor.Trading.util
 			{
 				// For order types 10076 and 10034 the input is always taken as an offset and
 				// returned unchanged.
-				bool flag2 = OrderType == 10076 || OrderType == 10034;
-				if (flag2)
+				if (OrderType == 10076 || OrderType == 10034)
 				{
 					result = stopLossNumericValue;
 				}
 				else
 				{
-					bool flag3 = slNumericInOffset;
-					if (flag3)
+					if (slNumericInOffset)
 					{
 						result = stopLossNumericValue;
 					}
@@ -280,8 +270,7 @@ namespace com.TalnoNor.Trading.util
 			}
 			else
 			{
-				bool flag2 = !tpNumericInOffset;
-				if (flag2)
+				if (!tpNumericInOffset)
 				{
 					result = takeProfitNumericValue;
 				}
@@ -305,15 +294,13 @@ namespace com.TalnoNor.Trading.util
 			}
 			else
 			{
-				bool flag2 = OrderType == 10076 || OrderType == 10034;
-				if (flag2)
+				if (OrderType == 10076 || OrderType == 10034)
 				{
 					result = takeProfitNumericValue;
 				}
 				else
 				{
-					bool flag3 = tpNumericInOffset;
-					if (flag3)
+					if (tpNumericInOffset)
 					{
 						result = takeProfitNumericValue;
 					}
@@ -383,21 +370,18 @@ namespace com.TalnoNor.Trading.util
 			{
 				// Each side's texts become empty when that side is not requested, there is no
 				// account, or any step throws.
-				bool flag2 = updateSL && account != null;
-				if (flag2)
+				if (updateSL && account != null)
 				{
 					try
 					{
 						decimal num2 = decimal.MinusOne;
-						bool flag3 = OrderType == 10076;
-						if (flag3)
+						if (OrderType == 10076)
 						{
 							slPriceRisk_priceText = "---";
 						}
 						else
 						{
-							bool flag4 = slNumericInOffset;
-							if (flag4)
+							if (slNumericInOffset)
 							{
 								// Offset input: the price text shows the resulting stop price.
 								num2 = Utils.GetStopLossDistance(OrderType, isBuy, slNumericInOffset, stopLossNumericValue, lastInstrument, account, priceNumericValue, stopPriceNumericValue, null);
@@ -419,8 +403,7 @@ namespace com.TalnoNor.Trading.util
 						// added to the stop distance, so risk is measured from the price where the
 						// order would trigger; e.g. buy price 1.2010 and stop price 1.2000 add
 						// 0.0010.
-						bool flag5 = OrderType == 10033;
-						if (flag5)
+						if (OrderType == 10033)
 						{
 							if (isBuy)
 							{
@@ -448,21 +431,18 @@ namespace com.TalnoNor.Trading.util
 					slPriceRisk_priceText = "";
 					slPriceRisk_riskText = "";
 				}
-				bool flag6 = updateTP && account != null;
-				if (flag6)
+				if (updateTP && account != null)
 				{
 					try
 					{
 						decimal num4 = decimal.MinusOne;
-						bool flag7 = OrderType == 10076;
-						if (flag7)
+						if (OrderType == 10076)
 						{
 							tpPriceRisk_priceText = "---";
 						}
 						else
 						{
-							bool flag8 = tpNumericInOffset;
-							if (flag8)
+							if (tpNumericInOffset)
 							{
 								num4 = Utils.GetTakeProfitDistance(OrderType, isBuy, tpNumericInOffset, takeProfitNumericValue, lastInstrument, account, priceNumericValue, stopPriceNumericValue, null);
 								tpPriceRisk_priceText = lastInstrument.formatPrice((double)num4, true);
@@ -542,19 +522,16 @@ namespace com.TalnoNor.Trading.util
 				case HotKeyAction.EstimatedEquity:
 				{
 					double num2 = 0.0;
-					bool flag2 = estimatedCurrency != null;
-					if (flag2)
+					if (estimatedCurrency != null)
 					{
 						// With more than one asset balance, only asset type 0 and crypto balances
 						// are converted into the chosen currency and summed; the given asset
 						// balance alone is used otherwise.
-						bool flag3 = account.assetBalances.Count > 1;
-						if (flag3)
+						if (account.assetBalances.Count > 1)
 						{
 							foreach (AssetBalance assetBalance2 in account.assetBalances.Values)
 							{
-								bool flag4 = assetBalance2.Asset.Type == 0 || assetBalance2.Asset.Type == AssetType.CRYPTO_CCY;
-								if (flag4)
+								if (assetBalance2.Asset.Type == 0 || assetBalance2.Asset.Type == AssetType.CRYPTO_CCY)
 								{
 									num2 += assetBalance2.Balance * TradeApplication.Instance.TradeManager.DCache.CrossRates.GetCrossPrice(assetBalance2.Asset.Name, estimatedCurrency.Name, AlertLevel.None);
 								}
@@ -583,8 +560,7 @@ namespace com.TalnoNor.Trading.util
 					// places, e.g. 250 over 10000 gives 2.5; a zero denominator gives 0.
 					double num4 = ((account.AccountType == AccountType.MultiAsset) ? assetBalance.BalancePlusAllRisks : account.BalancePlusAllRisks) - assetBalance.StockOrdersReq;
 					num4 += assetBalance.StocksLiquidity - assetBalance.OptionPremiumReq;
-					bool flag5 = num4 != 0.0;
-					if (flag5)
+					if (num4 != 0.0)
 					{
 						result = Math.Round(num3 / num4 * 100.0, 2);
 					}
@@ -600,15 +576,13 @@ namespace com.TalnoNor.Trading.util
 					// currency; multi-asset accounts convert with the asset's cross price.
 					num = ((account.AccountType == AccountType.MultiAsset) ? (assetBalance.BalancePlusAllRisks * assetBalance.getCrossPrice()) : (TradeApplication.Instance.TradeManager.IsFunctionAllowed(RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY) ? account.BalancePlusAllRisks : account.BalancePlusAllRisksCrossPrice)) - ((account.AccountType == AccountType.MultiAsset) ? (assetBalance.StockOrdersReq * assetBalance.getCrossPrice()) : (TradeApplication.Instance.TradeManager.IsFunctionAllowed(RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY) ? account.StockOrdersReq : account.StockOrdersReqCrossPrice));
 					num += assetBalance.StocksLiquidity - assetBalance.OptionPremiumReq;
-					bool flag6 = num == 0.0;
-					if (flag6)
+					if (num == 0.0)
 					{
 						result = 0.0;
 					}
 					else
 					{
-						bool flag7 = TradeApplication.Instance.TradeManager.IsFunctionAllowed(RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY);
-						if (flag7)
+						if (TradeApplication.Instance.TradeManager.IsFunctionAllowed(RulesSet.FUNCTION_CALCULATE_TOTAL_ATACCOUNT_CURRENCY_INSTEAD_SERVER_CURRENCY))
 						{
 							result = assetBalance.MaintanceMargin * 100.0 / num;
 						}
@@ -624,8 +598,7 @@ namespace com.TalnoNor.Trading.util
 					return result;
 				case HotKeyAction.LossesAlertLevel:
 					num = ((account.AccountType == AccountType.MultiAsset) ? assetBalance.BalancePlusAllRisks : account.BalancePlusAllRisks) - assetBalance.StockOrdersReq + assetBalance.StocksLiquidity - assetBalance.OptionPremiumReq;
-					bool flag8 = num == 0.0;
-					if (flag8)
+					if (num == 0.0)
 					{
 						result = 0.0;
 					}
@@ -684,8 +657,7 @@ namespace com.TalnoNor.Trading.util
 				case HotKeyAction.MTDDrawDown:
 				{
 					// NaN or absent drawdown reads as 0.
-					bool flag9 = account.MaxDrawDownLevel == null || double.IsNaN(account.MaxDrawDownLevel.Value);
-					if (flag9)
+					if (account.MaxDrawDownLevel == null || double.IsNaN(account.MaxDrawDownLevel.Value))
 					{
 						result = 0.0;
 						return result;
@@ -696,8 +668,7 @@ namespace com.TalnoNor.Trading.util
 				case HotKeyAction.MTDDrawDownCurrent:
 				{
 					// -1 marks an unset relative drawdown and reads as 0.
-					bool flag10 = account.MaxRelativeDrawDownLevel == null || account.MaxRelativeDrawDownLevel.Value == -1.0;
-					if (flag10)
+					if (account.MaxRelativeDrawDownLevel == null || account.MaxRelativeDrawDownLevel.Value == -1.0)
 					{
 						result = 0.0;
 						return result;
@@ -708,8 +679,7 @@ namespace com.TalnoNor.Trading.util
 				case HotKeyAction.InitialMargin:
 				{
 					// -1 marks an unset initial margin and reads as 0.
-					bool flag11 = assetBalance.InitialMarginWithoutWaived == -1.0;
-					if (flag11)
+					if (assetBalance.InitialMarginWithoutWaived == -1.0)
 					{
 						result = 0.0;
 						return result;
@@ -722,8 +692,7 @@ namespace com.TalnoNor.Trading.util
 					// Zero from GetDefaultRiskValue gives NaN, which the text method shows as not
 					// available.
 					double equity = Utils.GetDefaultRiskValue(account);
-					bool flag12 = equity == 0.0;
-					if (flag12)
+					if (equity == 0.0)
 					{
 						result = double.NaN;
 						return result;
@@ -734,8 +703,7 @@ namespace com.TalnoNor.Trading.util
 				case HotKeyAction.PositionMarginUsage:
 				{
 					double value = Utils.GetAccountValue(HotKeyAction.Equity, account, assetBalance, null);
-					bool flag13 = value == 0.0;
-					if (flag13)
+					if (value == 0.0)
 					{
 						result = double.NaN;
 						return result;
@@ -745,8 +713,7 @@ namespace com.TalnoNor.Trading.util
 				}
 				case HotKeyAction.ProfitTargetsPerc:
 				{
-					bool flag14 = account.Statistics.ProfitTarget == null;
-					if (flag14)
+					if (account.Statistics.ProfitTarget == null)
 					{
 						result = double.NaN;
 						return result;
@@ -770,8 +737,7 @@ namespace com.TalnoNor.Trading.util
 				case HotKeyAction.MarginFactor:
 				{
 					double num6 = Utils.GetDefaultRiskValue(account);
-					bool flag15 = num6 == 0.0;
-					if (flag15)
+					if (num6 == 0.0)
 					{
 						result = double.NaN;
 						return result;
@@ -782,8 +748,7 @@ namespace com.TalnoNor.Trading.util
 				}
 				case HotKeyAction.ProfitTargetsValue:
 				{
-					bool flag16 = account.Statistics.ProfitTarget == null;
-					if (flag16)
+					if (account.Statistics.ProfitTarget == null)
 					{
 						result = double.NaN;
 						return result;
@@ -796,8 +761,7 @@ namespace com.TalnoNor.Trading.util
 					return result;
 				case HotKeyAction.LossLimitPerTrade:
 				{
-					bool flag17 = account.LossLimitPerTrade == null;
-					if (flag17)
+					if (account.LossLimitPerTrade == null)
 					{
 						result = 0.0;
 						return result;
