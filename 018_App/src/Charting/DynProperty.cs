@@ -616,7 +616,7 @@ namespace Charting
                                             // a time, as a single-item list.
                                             fibonacciLevel.callBack(new ArrayList
                                             {
-                                                new DynProperty((XmlNode)item4)
+                                                new DynProperty(item4)
                                             });
                                         }
                                     }

@@ -440,7 +440,7 @@ namespace App.Scripting
 				{
 					solution.RemoveModule(this);
 					label = fileName;
-					solution.AddModule((ProjectModule)this);
+					solution.AddModule(this);
 				}
 				ExeFilePath = GetExeFileName();
 				// When a handler claims the file, nothing is written, yet the save still reports
