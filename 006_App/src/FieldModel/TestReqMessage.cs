@@ -76,7 +76,7 @@ namespace FieldModel
             buffer.Write(value.Length);
             for (int i = 0; i < value.Length; i++)
             {
-                buffer.Write((long)value[i]);
+                buffer.Write(value[i]);
             }
         }
 
@@ -142,7 +142,7 @@ namespace FieldModel
         public override void WriteValue(BinaryBuffer buffer)
         {
             buffer.Write((short)FieldId);
-            buffer.Write((long)LongValue);
+            buffer.Write(LongValue);
         }
     }
     #endregion
@@ -182,8 +182,7 @@ namespace FieldModel
         public override void ReadValue(BinaryBuffer buffer)
         {
             FieldSet value = new FieldSet(buffer.ReadInt());
-            int num = buffer.ReadInt();
-            BinaryBuffer buffer2 = buffer.ReadSlice(num);
+            BinaryBuffer buffer2 = buffer.ReadSlice(buffer.ReadInt());
             value.Read(buffer2);
             Group = value;
         }
@@ -291,7 +290,7 @@ namespace FieldModel
             // The lookup is by exact runtime type, so a null value or one of an unregistered type
             // throws here after the field id is already written.
             IFieldCodec codec = codecsByType[Value.GetType()];
-            buffer.Write((byte)codec.WireCode);
+            buffer.Write(codec.WireCode);
             codec.Write(buffer, Value);
         }
     }
@@ -359,16 +358,14 @@ namespace FieldModel
             array[0] = value;
             // The length bytes are copied from the rewound slice, right after the lead byte.
             buffer2.ReadBytes(buffer2.Length, array, 1);
-            int num3 = buffer2.Length + 1;
-            buffer.ReadBytes(num, array, num3);
+            buffer.ReadBytes(num, array, buffer2.Length + 1);
             Value = array;
         }
 
         public override void WriteValue(BinaryBuffer buffer)
         {
             buffer.Write((short)FieldId);
-            BinaryBuffer value = new BinaryBuffer(ByteBlock);
-            buffer.Write(value);
+            buffer.Write(new BinaryBuffer(ByteBlock));
         }
     }
     #endregion

@@ -357,7 +357,7 @@ namespace MarketDepth
 					}
 					return size;
 				case 3:
-					return Charting.AppContext.Instance.GetSettings().ToLocalTime(((QuoteMessage)aoag).cTime, ((CachedInstrument)aoai).DataCache);
+					return Charting.AppContext.Instance.GetSettings().ToLocalTime(aoag.cTime, ((CachedInstrument)aoai).DataCache);
 				case 4:
 					return aoam;
 				case 5:
@@ -389,7 +389,7 @@ namespace MarketDepth
 				case 11:
 					// Age is the current time minus the quote time, so this value changes on every
 					// read.
-					return Utils.ServerUtcTime - ((QuoteMessage)aoag).cTime;
+					return Utils.ServerUtcTime - aoag.cTime;
 				case 12:
 					return aoag.NumberOfOrders;
 				}
@@ -776,7 +776,7 @@ namespace Accounts
 				{
 					// Without an instrument, the price falls back to a formatter given 2, because
 					// there is no instrument precision to use.
-					return CachedInstrument.__n517f90cf668437fd0e2ffde0(ImportedPosition.OpenPrice, 2);
+					return CachedInstrument.FormatWithDecimals(ImportedPosition.OpenPrice, 2);
 				}
 				return halksymb.formatPrice(ImportedPosition.OpenPrice, true);
 			}
@@ -810,7 +810,7 @@ namespace Accounts
 				{
 					return string.Empty;
 				}
-				return CachedInstrument.__n517f90cf668437fd0e2ffde0((double)ImportedPosition.OpenCrossRatePrice, CachedInstrument.MaxDecimalPlaces);
+				return CachedInstrument.FormatWithDecimals((double)ImportedPosition.OpenCrossRatePrice, CachedInstrument.MaxDecimalPlaces);
 			}
 			// Case 15 returns empty when the value is null, but the earlier null check already
 			// covers that.

@@ -559,7 +559,7 @@ namespace Positions
             if (symbol != null && this.kew != null)
             {
                 // Linking ignores symbols that cannot be resolved in the instrument cache.
-                Trading.Orders.IInstrument instrument = ((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).FindInstrument(symbol);
+                Trading.Orders.IInstrument instrument = global::Charting.UserSession.Current.GetInstrumentCache().FindInstrument(symbol);
                 if (instrument == null)
                 {
                     return;
@@ -809,7 +809,7 @@ namespace Positions
             get
             {
                 global::System.Collections.ArrayList properties = base.Properties;
-                properties.Add(new PropertyItem("Symbol", CachedInstrument.__n175cd6b0ebbc105864ce8744(this.kew?.SelectedInstrument), 3, "property.hidden"));
+                properties.Add(new PropertyItem("Symbol", CachedInstrument.ToText(this.kew?.SelectedInstrument), 3, "property.hidden"));
                 properties.AddRange(this.kev.GetProperties());
                 PropertyItem tradeTypeProperty = new PropertyItem("panel.aggressorBalancePanel.tradeType", (int)this.kfs, 185, "property.appearance");
                 tradeTypeProperty.__nc886bc6262302a859163d5fb = 0;
@@ -851,7 +851,7 @@ namespace Positions
             PropertyItem property = PropertyItem.Find(properties, "Symbol");
             if (property != null && property.Value != null && this.kew != null)
             {
-                this.kga = CachedInstrument.__n238dd3e5997a3a145657895e(property.Value.ToString());
+                this.kga = CachedInstrument.FromText(property.Value.ToString());
             }
             property = PropertyItem.Find(properties, "panel.aggressorBalancePanel.tradeType");
             if (property != null && property.Value is int)
@@ -1719,9 +1719,9 @@ namespace Positions
         /// Each query covers the primary account, or an empty id if there is none, for the
         /// instrument over the given tick range.
         /// </summary>
-        private Parties.__na3352957f0d2c28d331a7c23 CreateHistoryQuery(Trading.Orders.IInstrument instrument, long from, long to, bool forceReoload)
+        private Parties.HistoryQuery CreateHistoryQuery(Trading.Orders.IInstrument instrument, long from, long to, bool forceReoload)
         {
-            Parties.__na3352957f0d2c28d331a7c23 query = new Parties.__na3352957f0d2c28d331a7c23
+            Parties.HistoryQuery query = new Parties.HistoryQuery
             {
                 InstrumentsAccount = (global::Charting.UserSession.Current?.GetCurrentUser()?.Account?.AccountId ?? string.Empty)
             };
@@ -2051,7 +2051,7 @@ namespace Positions
             Trading.Orders.IInstrument instrument = null;
             if (this.kga != null)
             {
-                instrument = await ((App.DataSource.InstrumentCache)global::Charting.UserSession.Current.GetInstrumentCache()).GetInstrumentAsync(this.kga);
+                instrument = await global::Charting.UserSession.Current.GetInstrumentCache().GetInstrumentAsync(this.kga);
                 this.kga = null;
             }
             this.kew.ResetLookup(instrument, false);
@@ -2094,7 +2094,7 @@ namespace Positions
                 for (long dayStart = from.Ticks; dayStart <= to.Ticks; dayStart += 864000000000L)
                 {
                     long dayEnd = dayStart + 864000000000L;
-                    Parties.__na3352957f0d2c28d331a7c23 query = this.CreateHistoryQuery(this.kew.SelectedInstrument, dayStart, dayEnd, forceReload);
+                    Parties.HistoryQuery query = this.CreateHistoryQuery(this.kew.SelectedInstrument, dayStart, dayEnd, forceReload);
                     global::System.Collections.Generic.List<Parties.HistoryEntry> trades = this.Core.GetTradePrintHistory()?.LoadHistory(query);
                     // If no history source is available, the method returns early. The finally
                     // block still drains the queue, restores the overlay, and shows the charts.

@@ -522,7 +522,7 @@ namespace AdvancedCharts
 				propertyItem.ArgAsObject = new object[array.Length];
 				for (int i = 0; i < array.Length; i++)
 				{
-					((object[])propertyItem.ArgAsObject)[i] = new Utils.ComboItem(Localization2.Translate("chart.tool." + array[i].ToString().ToLower()), (int)array[i]);
+					propertyItem.ArgAsObject[i] = new Utils.ComboItem(Localization2.Translate("chart.tool." + array[i].ToString().ToLower()), (int)array[i]);
 				}
 				// Index 0 is both the selected and the greyed entry in the drawing-type list.
 				propertyItem.ListIndex = 0;
@@ -717,13 +717,13 @@ namespace AdvancedCharts
 			for (int i = 0; i < balanceSeries.Count; i++)
 			{
 				DateTime day = ((ReturnNonFixedAggregatedLineSeries.PeriodReturn)balanceSeries[i]).day;
-				double totalReturn = ((ReturnNonFixedAggregatedLineSeries.DayReturn)balanceSeries[i]).totalReturn;
+				double totalReturn = balanceSeries[i].totalReturn;
 				long num = balanceSeries[i].iid;
 				int num2 = balanceSeries[i].rid;
 				// The lookup tries tradable id plus route id first. It then falls back to the
 				// first instrument with the same tradable id, and finally to one shared
 				// placeholder, so every entry still gets drawn.
-				Trading.Orders.IInstrument gaib = ((App.DataSource.InstrumentCache)UserSession.Current.GetInstrumentCache()).GetInstrumentByIds(num, num2);
+				Trading.Orders.IInstrument gaib = UserSession.Current.GetInstrumentCache().GetInstrumentByIds(num, num2);
 				if (gaib == null)
 				{
 					gaib = UserSession.Current.GetInstrumentCache().GetInstrumentsByTradableId(num.ToString()).FirstOrDefault<Trading.Orders.IInstrument>();

@@ -41,9 +41,9 @@ namespace Charting
 
         public BrokerInfoWindow(ChartWindow window) : base(window)
         {
-            // The box starts in dock mode 3; GetDockedCorrection only adds an offset when both
-            // boxes share mode 1 or 2.
-            docked = (DockMode)3;
+            // The box starts docked right; GetDockedCorrection only adds an offset when both
+            // boxes share the top or bottom dock.
+            docked = DockMode.Right;
             // The initial position sits one pixel right of the window origin and 15 pixels below
             // the top correction.
             csb.Location = new Point(window.fhe + 1, window.fhf + GetTopCorrection() + 15);
@@ -92,7 +92,7 @@ namespace Charting
             {
                 return 1;
             }
-            if ((dataBox.Docked == (DockMode)2 && Dock == (DockMode)2) || (dataBox.Docked == (DockMode)1 && Dock == (DockMode)1))
+            if ((dataBox.Docked == DockMode.Top && Dock == DockMode.Top) || (dataBox.Docked == DockMode.Bottom && Dock == DockMode.Bottom))
             {
                 return dataBox.csb.Height + 1;
             }
@@ -170,12 +170,12 @@ namespace Charting
             ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(properties, "broker_infowindow_fx");
             if (property != null)
             {
-                csb.X = (int)(object)property.Value;
+                csb.X = (int)property.Value;
             }
             property = ChartStyles.PropertyItem.Find(properties, "broker_infowindow_fy");
             if (property != null)
             {
-                csb.Y = (int)(object)property.Value;
+                csb.Y = (int)property.Value;
             }
             ClearItems();
         }
@@ -186,8 +186,8 @@ namespace Charting
             {
                 return new ArrayList
                 {
-                    new ChartStyles.PropertyItem("broker_infowindow_fx", (object)csb.X, 0, "property.hidden"),
-                    new ChartStyles.PropertyItem("broker_infowindow_fy", (object)csb.Y, 0, "property.hidden")
+                    new ChartStyles.PropertyItem("broker_infowindow_fx", csb.X, 0, "property.hidden"),
+                    new ChartStyles.PropertyItem("broker_infowindow_fy", csb.Y, 0, "property.hidden")
                 };
             }
         }

@@ -37,7 +37,7 @@ namespace Charting {
 			DrawMode ba = DrawMode.BelowChart;
 			if (window.IsMainWindow) {
 				var dp = advParams as DrawParams;
-				ba = dp != null && dp.Properties.ContainsKey(RenderKey.DrawMode) ? (DrawMode)dp.Properties[RenderKey.DrawMode] : DrawMode.BelowChart;
+				ba = dp != null && dp.Properties.ContainsKey(RenderKey.DrawMode) ? dp.Properties[RenderKey.DrawMode] : DrawMode.BelowChart;
 			} else {
 				ba = DrawMode.AboveChart;
 			}
@@ -562,7 +562,7 @@ namespace Charting {
 					}
 
 					ContextMenuStrip menu = new ContextMenuStrip();
-					ChartActionProcessor.BuildContextMenu(menu, list, (object)chart);
+					ChartActionProcessor.BuildContextMenu(menu, list, chart);
 					return menu;
 				}
 			}

@@ -40,19 +40,19 @@ namespace DateEncoding
 
         internal static long UnixSecondsToTicks(int timevalue)
         {
-            return JulianDateConverter.YearStartTicks(1970) + (long)timevalue * JulianDateConverter.TicksPerSecond;
+            return JulianDateConverter.YearStartTicks(1970) + timevalue * JulianDateConverter.TicksPerSecond;
         }
 
         internal static int TicksToDayCount(long dt)
         {
             // Rounds up, so any part of a day counts as the next day; e.g. 1900-01-01 12:00 gives
             // 1.
-            return (int)Math.Ceiling((double)(dt - JulianDateConverter.YearStartTicks(1900)) / (double)JulianDateConverter.TicksPerDay);
+            return (int)Math.Ceiling((double)(dt - JulianDateConverter.YearStartTicks(1900)) / JulianDateConverter.TicksPerDay);
         }
 
         internal static long DayCountToTicks(int date)
         {
-            return JulianDateConverter.YearStartTicks(1900) + (long)date * JulianDateConverter.TicksPerDay;
+            return JulianDateConverter.YearStartTicks(1900) + date * JulianDateConverter.TicksPerDay;
         }
     }
 }

@@ -853,7 +853,7 @@ namespace TalnoNor.Messages
       set
       {
         base.Code = value;
-        this.fields.SetValue(this.fieldIds.MsgType, (object) (short) value);
+        this.fields.SetValue(this.fieldIds.MsgType, (short) value);
       }
     }
 
@@ -874,8 +874,7 @@ namespace TalnoNor.Messages
       // 2 and so on.
       long current = TradeMessageBase.nextSequenceId;
       TradeMessageBase.nextSequenceId = current + 1L;
-      long num = current;
-      fieldSet.SetLong(sequenceField, num);
+      fieldSet.SetLong(sequenceField, current);
     }
 
     /// <summary>
@@ -885,7 +884,7 @@ namespace TalnoNor.Messages
     public long AssignRequestId()
     {
       long num = this.ReadRequestId();
-      this.SetField(this.fieldIds.RequestId, (object) (int) num);
+      this.SetField(this.fieldIds.RequestId, (int) num);
       return num;
     }
 
@@ -928,8 +927,8 @@ namespace TalnoNor.Messages
     /// </summary>
     protected void SetDefaults()
     {
-      this.SetField(this.fieldIds.MaxSelvifenFieldIndex, (object) this.fieldIds.LastFieldIndex);
-      this.SetField(this.fieldIds.ProtocolId, (object) "1.11");
+      this.SetField(this.fieldIds.MaxSelvifenFieldIndex, this.fieldIds.LastFieldIndex);
+      this.SetField(this.fieldIds.ProtocolId, "1.11");
     }
   }
 }

@@ -106,7 +106,7 @@ namespace App.Panels
 			{
 				PositionStore.BindTable(new BarTableModel(), this);
 			}
-			Parties.__na3352957f0d2c28d331a7c23 request = new Parties.__na3352957f0d2c28d331a7c23();
+			Parties.HistoryQuery request = new Parties.HistoryQuery();
 			request.SetInstrument(instrument);
 			request.Options = new Parties.TimeFrame(period, historyType);
 			// The picker values are sent as raw DateTime ticks with no time zone conversion.
@@ -118,15 +118,15 @@ namespace App.Panels
 				// wrong type throws InvalidCastException.
 				if (period == 0 && historyType == 1)
 				{
-					PositionStore.GetOrCreateRow(new QuoteTableModel(((Parties.QuoteHistoryEntry)item).__n9ae0d3bf9d0ffffcc3c63aa3()));
+					PositionStore.GetOrCreateRow(new QuoteTableModel(((Parties.QuoteHistoryEntry)item).ToQuoteData()));
 				}
 				else if (period == 0 && historyType == 4)
 				{
-					PositionStore.GetOrCreateRow(new TradeTableModel(((Parties.TradeHistoryEntry)item).__n8d99553c35f99cfb06e65008()));
+					PositionStore.GetOrCreateRow(new TradeTableModel(((Parties.TradeHistoryEntry)item).ToTradeData()));
 				}
 				else
 				{
-					PositionStore.GetOrCreateRow(new BarTableModel(((Parties.BarHistoryEntry)item).__n49041ef8c8df9083ba525949()));
+					PositionStore.GetOrCreateRow(new BarTableModel(((Parties.BarHistoryEntry)item).ToBarData()));
 				}
 			}
 			string periodName = GetPeriodName(period);

@@ -992,7 +992,7 @@ namespace Trading.Orders
 
         /// <summary>A value with the given number of decimals, N/A for NaN (= FormatPriceText).</summary>
         public static string FormatValue(double value, int decimals) { return FormatPriceText(value, decimals); }
-        public static string __n517f90cf668437fd0e2ffde0(double value, int decimals) { return FormatPriceText(value, decimals); }
+        public static string FormatWithDecimals(double value, int decimals) { return FormatPriceText(value, decimals); }
         public static string Format(double value, int decimals) { return FormatPriceText(value, decimals); }
         public static string FormatDecimal(double value, int decimals) { return FormatPriceText(value, decimals); }
 
@@ -1415,7 +1415,7 @@ namespace Trading.Orders
             // Only "yes" enables the unspreaded price.
             useUnspreadedPrice = additionalFields != null && additionalFields.ContainsKey("Show unspreaded price") && additionalFields["Show unspreaded price"].Trim().ToLower() == "yes";
             if (mess.DeliveryMethod != null)
-                DeliveryMethod = (int)mess.DeliveryMethod.Value;
+                DeliveryMethod = mess.DeliveryMethod.Value;
             CurPriceSource = mess.CurPriceSource;
             TradingBalance = mess.TradingBalance;
             TradingSessionsId = mess.TradingSessionsId;
@@ -1651,7 +1651,7 @@ namespace Trading.Orders
             {
                 foreach (var i in ds.StrikePricesList)
                 {
-                    if (i.StrikeVersion == der_instr.StrikeVersion && (double)i.StrikePrice == der_instr.StrikePrice)
+                    if (i.StrikeVersion == der_instr.StrikeVersion && i.StrikePrice == der_instr.StrikePrice)
                     {
                         if (der_instr.PutCall == 1)
                         {
@@ -2313,7 +2313,7 @@ namespace Trading.Orders
         {
             if (level1Calculator != null)
             {
-                level1Calculator.NewQuote((QuoteMessage)message);
+                level1Calculator.NewQuote(message);
             }
             if (instrumentDayInfoStore != null)
                 instrumentDayInfoStore.Update(message);
@@ -3813,11 +3813,11 @@ namespace Trading.Orders
         }
 
         /// <summary>The names the panels store and read back an instrument setting by (= SerializeInstrument / DeserializeInstrument).</summary>
-        public static string __n175cd6b0ebbc105864ce8744(IInstrument instrument) { return SerializeInstrument(instrument); }
+        public static string ToText(IInstrument instrument) { return SerializeInstrument(instrument); }
         public static string Format(IInstrument instrument) { return SerializeInstrument(instrument); }
         public static string FormatName(IInstrument instrument) { return SerializeInstrument(instrument); }
         public static string FormatDescription(LorbeVik.Cache.Instruments.InstrumentDescription description) { return description?.Serialize() ?? ""; }
-        public static LorbeVik.Cache.Instruments.InstrumentDescription __n238dd3e5997a3a145657895e(string text) { return DeserializeInstrument(text); }
+        public static LorbeVik.Cache.Instruments.InstrumentDescription FromText(string text) { return DeserializeInstrument(text); }
         public static LorbeVik.Cache.Instruments.InstrumentDescription Deserialize(string text) { return DeserializeInstrument(text); }
         public static LorbeVik.Cache.Instruments.InstrumentDescription Parse(string text) { return DeserializeInstrument(text); }
         public static LorbeVik.Cache.Instruments.InstrumentDescription ParseDescription(string text) { return DeserializeInstrument(text); }
