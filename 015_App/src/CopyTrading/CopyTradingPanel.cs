@@ -318,12 +318,12 @@ namespace CopyTrading
 
         private void applyButtonStyles(com.TalnoNor.Trading.ThemeColors colors)
         {
-            ButtonStyle2 stopButtonStyle = ButtonStyle2.CreateForStyle(AdvancedButtonStyle.Default);
-            stopButtonStyle.SetUncheckedBackColors(colors.CopyTradingRowControl_Button_Stop_BackColor,
+            ButtonStyle2 stopButtonStyle = ButtonStyle2.CreateFromStyle(AdvancedButtonStyle.Default);
+            stopButtonStyle.SetBaseBrushes(colors.CopyTradingRowControl_Button_Stop_BackColor,
                                           colors.CopyTradingRowControl_Button_Stop_BackColor_Hover,
                                           colors.CopyTradingRowControl_Button_Stop_BackColor,
                                           colors.CopyTradingRowControl_Button_Stop_BackColor_Disabled);
-            stopButtonStyle.SetUncheckedBorderColors(colors.CopyTradingRowControl_Button_Stop_BorderColor,
+            stopButtonStyle.SetBorderColors(colors.CopyTradingRowControl_Button_Stop_BorderColor,
                                             colors.CopyTradingRowControl_Button_Stop_BorderColor_Hover,
                                             colors.CopyTradingRowControl_Button_Stop_BorderColor,
                                             colors.CopyTradingRowControl_Button_Stop_BorderColor_Disabled);
@@ -333,12 +333,12 @@ namespace CopyTrading
                                           colors.CopyTradingRowControl_Button_Stop_ForegroundColor_Disabled);
             stopButton.ApplyStyles(stopButtonStyle);
 
-            ButtonStyle2 startButtonStyle = ButtonStyle2.CreateForStyle(AdvancedButtonStyle.Default);
-            startButtonStyle.SetUncheckedBackColors(colors.CopyTradingRowControl_Button_Start_BackColor,
+            ButtonStyle2 startButtonStyle = ButtonStyle2.CreateFromStyle(AdvancedButtonStyle.Default);
+            startButtonStyle.SetBaseBrushes(colors.CopyTradingRowControl_Button_Start_BackColor,
                                           colors.CopyTradingRowControl_Button_Start_BackColor_Hover,
                                           colors.CopyTradingRowControl_Button_Start_BackColor,
                                           colors.CopyTradingRowControl_Button_Start_BackColor_Disabled);
-            startButtonStyle.SetUncheckedBorderColors(colors.CopyTradingRowControl_Button_Start_BorderColor,
+            startButtonStyle.SetBorderColors(colors.CopyTradingRowControl_Button_Start_BorderColor,
                                             colors.CopyTradingRowControl_Button_Start_BorderColor_Hover,
                                             colors.CopyTradingRowControl_Button_Start_BorderColor,
                                             colors.CopyTradingRowControl_Button_Start_BorderColor_Disabled);

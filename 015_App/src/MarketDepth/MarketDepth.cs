@@ -776,7 +776,7 @@ namespace Accounts
 				{
 					// Without an instrument, the price falls back to a formatter given 2, because
 					// there is no instrument precision to use.
-					return CachedInstrument.FormatWithDecimals(ImportedPosition.OpenPrice, 2);
+					return CachedInstrument.FormatPriceText(ImportedPosition.OpenPrice, 2);
 				}
 				return halksymb.formatPrice(ImportedPosition.OpenPrice, true);
 			}
@@ -810,7 +810,7 @@ namespace Accounts
 				{
 					return string.Empty;
 				}
-				return CachedInstrument.FormatWithDecimals((double)ImportedPosition.OpenCrossRatePrice, CachedInstrument.MaxDecimalPlaces);
+				return CachedInstrument.FormatPriceText((double)ImportedPosition.OpenCrossRatePrice, CachedInstrument.MaxDecimalPlaces);
 			}
 			// Case 15 returns empty when the value is null, but the earlier null check already
 			// covers that.

@@ -94,7 +94,7 @@ namespace OptionTrading
 		{
 			get
 			{
-				return this.instrument?.InstrumentDayInfo.GetCurrentVolume() ?? double.NaN;
+				return this.instrument?.InstrumentDayInfo.CurrentVolume ?? double.NaN;
 			}
 		}
 
@@ -401,7 +401,7 @@ namespace OptionTrading
 				return "---";
 			}
 			// The number of decimals depends on the value itself, between 2 and 4.
-			return CachedInstrument.FormatWithDecimals(greek, Utils.GetDecimalPlaces(greek, 2, 4));
+			return CachedInstrument.FormatPriceText(greek, Utils.GetDecimalPlaces(greek, 2, 4));
 		}
 
 		public virtual string getColumnLabel(int column, out object value)

@@ -142,7 +142,7 @@ namespace OrderEntry2
 		public void ThemeChanged()
 		{
 			var theme = AppContext2.Instance.ThemeColors;
-			var imgSet1 = AdvancedControls.ButtonStyleMap.CreateForStyle(AdvancedButtonStyle.NumericButton);
+			var imgSet1 = AdvancedControls.ButtonStyleMap.CreateFromStyle(AdvancedButtonStyle.NumericButton);
 			var img1 = theme.GetBitmap("components.select.numericbutton_standard_default.png", global::App.Runtime.ScaleMode.Default);
 			var img2 = theme.GetBitmap("components.select.numericbutton_standard_disabled.png", global::App.Runtime.ScaleMode.Default);
 			var img3 = theme.GetBitmap("components.select.splitbutton_standard_checked.png", global::App.Runtime.ScaleMode.Default);
@@ -150,13 +150,13 @@ namespace OrderEntry2
 			comboList.ApplyStyles(imgSet1);
 			// The style table (016 ButtonStyleMap) has no list or trading button styles: the toolbar's image
 			// button style for the add button, the trading hot buttons' for the place-all button.
-			var imgSet2 = AdvancedControls.ButtonStyleMap.CreateForStyle(AdvancedButtonStyle.ToolBar);
+			var imgSet2 = AdvancedControls.ButtonStyleMap.CreateFromStyle(AdvancedButtonStyle.ToolBar);
 			var img4 = theme.GetBitmap("common_icons.16x16_icon_add.png", global::App.Runtime.ScaleMode.Default);
 			var img5 = theme.GetBitmap("common_icons.16x16_icon_add_disabled.png", global::App.Runtime.ScaleMode.Default);
 			var img6 = theme.GetBitmap("common_icons.16x16_icon_add_hovered.png", global::App.Runtime.ScaleMode.Default);
 			imgSet2.SetImages(img4, img6, img6, img5);
 			butAddOrder.ApplyStyles(imgSet2);
-			var imgSet3 = AdvancedControls.ButtonStyleMap.CreateForStyle(AdvancedButtonStyle.ToolbarHotButtons);
+			var imgSet3 = AdvancedControls.ButtonStyleMap.CreateFromStyle(AdvancedButtonStyle.ToolbarHotButtons);
 			placeAllActiveOrdersButton.ApplyStyles(imgSet3);
 
 			// Main Panel

@@ -809,7 +809,7 @@ namespace Positions
             get
             {
                 global::System.Collections.ArrayList properties = base.Properties;
-                properties.Add(new PropertyItem("Symbol", CachedInstrument.ToText(this.kew?.SelectedInstrument), 3, "property.hidden"));
+                properties.Add(new PropertyItem("Symbol", CachedInstrument.SerializeInstrument(this.kew?.SelectedInstrument), 3, "property.hidden"));
                 properties.AddRange(this.kev.GetProperties());
                 PropertyItem tradeTypeProperty = new PropertyItem("panel.aggressorBalancePanel.tradeType", (int)this.kfs, 185, "property.appearance");
                 tradeTypeProperty.__nc886bc6262302a859163d5fb = 0;
@@ -851,7 +851,7 @@ namespace Positions
             PropertyItem property = PropertyItem.Find(properties, "Symbol");
             if (property != null && property.Value != null && this.kew != null)
             {
-                this.kga = CachedInstrument.FromText(property.Value.ToString());
+                this.kga = CachedInstrument.DeserializeInstrument(property.Value.ToString());
             }
             property = PropertyItem.Find(properties, "panel.aggressorBalancePanel.tradeType");
             if (property != null && property.Value is int)

@@ -2059,7 +2059,7 @@ namespace Positions
 
                 if (symbolsLookup.SelectedInstrument != null)
                 {
-                    property = new PropertyItem("symbol", CachedInstrument.ToText(symbolsLookup.SelectedInstrument), 3, "property.hidden");
+                    property = new PropertyItem("symbol", CachedInstrument.SerializeInstrument(symbolsLookup.SelectedInstrument), 3, "property.hidden");
                     properties.Add(property);
                 }
                 return properties;
@@ -2138,7 +2138,7 @@ namespace Positions
                     {
                         // The stored symbol is kept and selected later by PopulateSymbols. It is
                         // not selected at once.
-                        instrumentDescriptionToSelect = CachedInstrument.FromText(descrToSelect);
+                        instrumentDescriptionToSelect = CachedInstrument.DeserializeInstrument(descrToSelect);
                     }
                 }
                 prop = PropertyItem.Find(properties, "property.ShowOnlyDifferentCounterparties");

@@ -155,7 +155,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			}
 			OrderParams = new OrderParameters();
 			OrderParams.SetAccount(global::Charting.UserSession.Current.GetAccountCache().GetByAccountLogin(value.Attributes["Account"].Value));
-			OrderParams.SetInstrument(CachedInstrument.FromText(value.Attributes["Symbol"].Value));
+			OrderParams.SetInstrument(CachedInstrument.DeserializeInstrument(value.Attributes["Symbol"].Value));
 			// Operation, Duration, OrderType, Amount and Price are parsed without fallback, so a
 			// missing or malformed value throws out of the setter.
 			OrderParams.SetSide(int.Parse(value.Attributes["Operation"].Value));

@@ -355,7 +355,6 @@ namespace AdvancedControls
         public static ButtonStyleMap CreateFromBase(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
         public static ButtonStyleMap CreateStyleSettingsForStyle(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
         public static ButtonStyleMap GenerateDefaultColors(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
-        public static ButtonStyleMap CreateForStyle(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
         public static ButtonStyleMap CreateStateStyles(PaintStyle @default, PaintStyle hover, PaintStyle pressed) => CreateFromColorSets(@default, hover, pressed);
         public void SetImages(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
         public void SetImages(Image @default, Image hover) => SetBaseImages(@default, hover, @default, @default);
@@ -375,8 +374,6 @@ namespace AdvancedControls
         public void SetStateImages(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
         public static ButtonStyleMap GetChartTradingButtonStyle(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
         // The copy-trading rows' names: the four unchecked states' background and border colours.
-        public void SetUncheckedBackColors(Color @default, Color hover, Color pressed, Color disabled) => SetBaseBrushes(@default, hover, pressed, disabled);
-        public void SetUncheckedBorderColors(Color @default, Color hover, Color pressed, Color disabled) => SetBorderColors(@default, hover, pressed, disabled);
         // The four unchecked states' text colours (the foreground brush of each state).
         public void SetForeground(Color @default, Color hover, Color pressed, Color disabled)
         {

@@ -175,7 +175,7 @@ namespace App.Panels
 			if (this.xfw != null)
 			{
 				AdvancedButton advancedButton = this.xfw;
-				AdvancedControls.ButtonStyleMap autoCenterStyle = AdvancedControls.ButtonStyleMap.CreateForStyle(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap autoCenterStyle = AdvancedControls.ButtonStyleMap.CreateFromStyle(AdvancedButtonStyle.ToolBar);
 				Bitmap bitmap = theme.GetBitmap("p_visual_trading.scalper_autoscale_toggle_16x16.png", false);
 				Bitmap bitmap2 = theme.GetBitmap("p_visual_trading.scalper_autoscale_default_16x16.png", false);
 				Bitmap bitmap3 = theme.GetBitmap("p_visual_trading.scalper_autoscale_hover_16x16.png", false);
@@ -192,7 +192,7 @@ namespace App.Panels
 				Bitmap bitmap7 = theme.GetBitmap("p_visual_trading.mouse_trading_button_hover.png", false);
 				Bitmap bitmap8 = theme.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png", false);
 				Bitmap bitmap9 = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png", false);
-				AdvancedControls.ButtonStyleMap mouseTradingStyle = AdvancedControls.ButtonStyleMap.CreateForStyle(AdvancedButtonStyle.ToolBar);
+				AdvancedControls.ButtonStyleMap mouseTradingStyle = AdvancedControls.ButtonStyleMap.CreateFromStyle(AdvancedButtonStyle.ToolBar);
 				mouseTradingStyle.SetRegularImages(bitmap5, bitmap7, bitmap5, bitmap8);
 				mouseTradingStyle.SetCheckedImages(bitmap6, bitmap6, bitmap6, bitmap9);
 				this.xfx.ApplyStyles(mouseTradingStyle);
@@ -526,7 +526,7 @@ namespace App.Panels
 				// back into xfu and xfv, which are consumed later.
 				PropertyItem propertyItem = new PropertyItem("account", (this.xft?.SelectedItem as Account)?.AccountLogin, 3, "property.hidden");
 				properties.Add(propertyItem);
-				propertyItem = new PropertyItem("symbol", CachedInstrument.ToText(this.CurrentInstrument), 3, "property.hidden");
+				propertyItem = new PropertyItem("symbol", CachedInstrument.SerializeInstrument(this.CurrentInstrument), 3, "property.hidden");
 				properties.Add(propertyItem);
 				if (this.ViewPanelContent != null)
 				{
@@ -549,7 +549,7 @@ namespace App.Panels
 			{
 				// Only the parsed description is stored here. The instrument is looked up
 				// asynchronously on the next account change, in UpdateSymbolLookupAsync.
-				this.xfv = CachedInstrument.FromText(item.Value.ToString());
+				this.xfv = CachedInstrument.DeserializeInstrument(item.Value.ToString());
 			}
 			this.ViewPanelContent?.callBack(properties);
 			this.SetCheckedButtons();

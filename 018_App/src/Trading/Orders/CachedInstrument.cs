@@ -992,7 +992,6 @@ namespace Trading.Orders
 
         /// <summary>A value with the given number of decimals, N/A for NaN (= FormatPriceText).</summary>
         public static string FormatValue(double value, int decimals) { return FormatPriceText(value, decimals); }
-        public static string FormatWithDecimals(double value, int decimals) { return FormatPriceText(value, decimals); }
         public static string Format(double value, int decimals) { return FormatPriceText(value, decimals); }
         public static string FormatDecimal(double value, int decimals) { return FormatPriceText(value, decimals); }
 
@@ -3813,11 +3812,9 @@ namespace Trading.Orders
         }
 
         /// <summary>The names the panels store and read back an instrument setting by (= SerializeInstrument / DeserializeInstrument).</summary>
-        public static string ToText(IInstrument instrument) { return SerializeInstrument(instrument); }
         public static string Format(IInstrument instrument) { return SerializeInstrument(instrument); }
         public static string FormatName(IInstrument instrument) { return SerializeInstrument(instrument); }
         public static string FormatDescription(LorbeVik.Cache.Instruments.InstrumentDescription description) { return description?.Serialize() ?? ""; }
-        public static LorbeVik.Cache.Instruments.InstrumentDescription FromText(string text) { return DeserializeInstrument(text); }
         public static LorbeVik.Cache.Instruments.InstrumentDescription Deserialize(string text) { return DeserializeInstrument(text); }
         public static LorbeVik.Cache.Instruments.InstrumentDescription Parse(string text) { return DeserializeInstrument(text); }
         public static LorbeVik.Cache.Instruments.InstrumentDescription ParseDescription(string text) { return DeserializeInstrument(text); }

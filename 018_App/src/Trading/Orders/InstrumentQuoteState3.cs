@@ -174,7 +174,6 @@ public partial class InstrumentQuoteState3
 	public string StrClose(Account account) { return FormatPriceText(GetTodayClosePrice(account)); }
 	public string StrReferencePrice() { return ReferencePriceText; }
 	public double GetVolume() { return CurrentVolume; }
-	public double GetCurrentVolume() { return CurrentVolume; }
 	public long GetTicks() { return CurrentTickCount; }
 	// The watchlist row's lower-case names of the same values.
 	public long getOpenInterest() { return OpenInterest; }
