@@ -106,9 +106,6 @@ internal partial class SocketConnector {
 					Utils.DebugPrint("SSlStream created. Trying to auth");
 				}
 				SslProtocols sslProtocols = SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12;
-				if (Platform.IsMono()) {
-					sslProtocols |= SslProtocols.Ssl3;
-				}
 				sslStream.AuthenticateAsClient(targetAddress, null, sslProtocols, false);
 				if (Utils.IsDebug == true) {
 					Utils.DebugPrint("AuthenticateAsClient suceess");
