@@ -160,11 +160,16 @@ namespace Messaging2
 
             try
             {
-                // Replaces the process-wide certificate callback, which affects every HTTPS and
-                // TLS connection in the process, not just this one.
+                // Replaces the process-wide certificate callback; requests to other hosts keep the
+                // platform's own check.
                 System.Net.ServicePointManager.ServerCertificateValidationCallback =
                     (sender, cert, chain, policyErrors) =>
                     {
+                        if (sender is System.Net.HttpWebRequest request && request.RequestUri.Host != url.Host)
+                        {
+                            return policyErrors == System.Net.Security.SslPolicyErrors.None;
+                        }
+
                         if (!CertificateChecker.__nd2f80404093cf645db8eeaf6(uriStr, cert, chain))
                         {
                             return false;

@@ -207,10 +207,14 @@ namespace App.Trading.Gateway
             try
             {
                 var clientWebSocket = new ClientWebSocket();
-                // This sets a process-wide callback, so it affects every HttpWebRequest-style TLS
-                // check in the process, not only this socket.
+                // This sets a process-wide callback; HttpWebRequest-style TLS checks of other
+                // hosts keep the platform's own result.
                 ServicePointManager.ServerCertificateValidationCallback = (object sender, System.Security.Cryptography.X509Certificates.X509Certificate cert, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors policyErrors) =>
                 {
+                    if (sender is HttpWebRequest request && request.RequestUri.Host != uri.Host)
+                    {
+                        return policyErrors == System.Net.Security.SslPolicyErrors.None;
+                    }
                     if (!CertificateVerificationHelper.Verify(wsUrl, cert, chain))
                     {
                         return false;
