@@ -142,6 +142,16 @@ namespace Tests.Connect006
         }
 
         /// <summary>
+        /// An alert command message reads back the command it was given, which it keeps as a byte field.
+        /// </summary>
+        [Fact]
+        public void AlertCommandReadsBackTheCommandSet()
+        {
+            var message = new TalnoNor.Messages.AlertCommandMessage { AlertId = 7, Command = com.TalnoNor.Trading.Alerts.AlertCommand.Stop };
+            Assert.Equal(com.TalnoNor.Trading.Alerts.AlertCommand.Stop, message.Command);
+        }
+
+        /// <summary>
         /// The plug-in's socket reader reports the connection lost as soon as the server closes it
         /// (a read of no bytes), without waiting for a ping to fail.
         /// </summary>

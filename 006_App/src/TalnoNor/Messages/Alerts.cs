@@ -1334,9 +1334,8 @@ namespace TalnoNor.Messages
 
         public AlertCommand Command
         {
-            // The setter stores a byte, so the getter's direct cast to AlertCommand depends on how
-            // the enum unboxes from that stored byte.
-            get { return (AlertCommand)this.GetField(fieldIds.FieldAlertCommand); }
+            // The setter stores a byte, so the getter unboxes that byte before the cast.
+            get { return (AlertCommand)(byte)this.GetField(fieldIds.FieldAlertCommand); }
             set { this.SetField(fieldIds.FieldAlertCommand, (byte)(int)value); }
         }
 
