@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using CashPricing;
 using Charting;
 using com.TalnoNor.Trading.message;
@@ -43,6 +45,26 @@ namespace Tests.Connect006
             }
         }
 
+        /// <summary>
+        /// The account the executor fills into: a book that keeps the positions, with no margin call.
+        /// </summary>
+        private class Portfolio : OrderBook, IPortfolio
+        {
+            public bool IsUnderMarginCall => false;
+
+            public bool MultiAsset => false;
+
+            public List<Order> Positions { get; } = new List<Order>();
+
+            public bool PauseUpdateBalance { get; set; }
+
+            public App.IxmevoHistory.LoginAccount ActiveUser { get; } = new App.IxmevoHistory.LoginAccount("tester", (App.IxmevoHistory.SimulatedTradeServer)Activator.CreateInstance(typeof(App.IxmevoHistory.SimulatedTradeServer), true));
+
+            public double RecalcBalance(bool isLong, double price, double lastPrice, Trading.Orders.IInstrument instrument, PositionFlags recalcMode, double volume, double crossPrice, double swaps) => 0;
+
+            public string ClosePosition(Order closingOrder, double closingLots, QuoteSnapshot quoteHolder, OrderResult parameter = null) => null;
+        }
+
         private readonly OrderBook book = new OrderBook();
 
         private OrderCheckResult Check(Order order, double bid, double ask, double? trade = null, double tradeSize = 0, PriceSide side = PriceSide.BidAsk)
@@ -68,6 +90,21 @@ namespace Tests.Connect006
             // Priced from the last trade, a market order waits for one.
             Assert.Null(Check(Buy(10031, 3), 1.1000, 1.1002, side: PriceSide.Trades));
             Assert.Equal(LinkState.Connected, Check(Buy(10031, 3), 1.1000, 1.1002, 1.1001, 5, PriceSide.Trades).UseLastTradePrice);
+        }
+
+        /// <summary>
+        /// A check that leaves the amount unset (NaN) fills the whole order, which then leaves the book.
+        /// </summary>
+        [Fact]
+        public void OrderFilledInFullByAnUnsetAmountLeavesTheBook()
+        {
+            Portfolio portfolio = new Portfolio();
+            Order order = Buy(10031, 3);
+            portfolio.Orders[order.Currency] = order;
+            QuoteSnapshot quote = new QuoteSnapshot(new Quote1Message { Bid = 1.1000, Ask = 1.1002, quoteAdditionalInfo = new QuoteAdditionalInfo() }, null);
+            new Emulation.OrderExecutor(portfolio).ApplyPosition(new Emulation.ExecutionParams { TargetOrder = order, MarketQuote = quote, CheckResult = new OrderCheckResult(true, double.NaN, LinkState.Disconnected) });
+            Assert.Equal(3, portfolio.Positions.Single().Quantity);
+            Assert.Empty(portfolio.Orders);
         }
 
         [Fact]

@@ -49,9 +49,9 @@ namespace Emulation
 					emulator.CancelOrder(order.Currency, quote, null);
 					return;
 				}
-				// A fill equal to the full quantity is the only case that takes the order off the
-				// book; a partial fill leaves the rest pending.
-				bool isFullFill = checkResult.FillAmount == order.Quantity;
+				// A fill equal to the full quantity, or a NaN or zero one that FillOrder takes as the
+				// whole quantity, takes the order off the book; a partial fill leaves the rest pending.
+				bool isFullFill = double.IsNaN(checkResult.FillAmount) || checkResult.FillAmount == 0.0 || checkResult.FillAmount == order.Quantity;
 				try
 				{
 					order.Status = (LorbeVik.Cache.Orders.OrderStatus)((!isFullFill) ? 30 : 31);
