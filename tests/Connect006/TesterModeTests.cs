@@ -91,6 +91,47 @@ namespace Tests.Connect006
             }
         }
 
+        /// <summary>
+        /// A quote of the tick series of the bid, the ask and the trades is still made when the trades
+        /// have no bar at their index (their series reloaded under the replay): the bid and the ask give
+        /// the quote, the trade is empty.
+        /// </summary>
+        [Fact]
+        public void TickQuoteIsMadeWhenTheTradesHaveNoBar()
+        {
+            DateTime start = new DateTime(2024, 3, 4, 10, 0, 0, DateTimeKind.Utc);
+            var grid = new List<ChartHost>();
+            foreach (var historyType in new[] { 1, 1000, 4 })
+            {
+                grid.Add(new ExportedHistorySeries(null, null, new TimeFrameInfo(0, historyType), new List<BaseInterval> { Bar(start, 1.1), Bar(start.AddSeconds(1), 1.1001) }, 0));
+            }
+            try
+            {
+                CashPricing.CashItemGroup group = CashPricing.QuoteAggregator.GroupCashItems(grid).Single();
+                group.Prepare();
+                group.itemIndices = new[] { 0, 0, 0 };
+                group.UpdateCurrent();
+                grid[2].Clear();
+
+                var source = (CashPricing.HistoricalQuoteSource)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(CashPricing.HistoricalQuoteSource));
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                typeof(CashPricing.HistoricalQuoteSource).GetField("cig", flags).SetValue(source, group);
+                typeof(CashPricing.HistoricalQuoteSource).GetField("quoteCache", flags).SetValue(source, new CashPricing.QuotePairPool(1));
+                typeof(CashPricing.HistoricalQuoteSource).GetField("m_data", flags).SetValue(source, InstrumentDescription.CreateInstrumentDescription(InstrumentTypeEnum.FOREX, "201", "EUR/USD", "2001", -200));
+                var quote = (Charting.QuoteSnapshot)typeof(CashPricing.HistoricalQuoteSource).GetMethod("CreateEmptyQuote", flags).Invoke(source, null);
+
+                Assert.Equal(start, quote.Quote1.cTime);
+                Assert.Equal(0, quote.Quote3.Price);
+            }
+            finally
+            {
+                foreach (ExportedHistorySeries series in grid)
+                {
+                    series.Dispose();
+                }
+            }
+        }
+
         [Fact]
         public void TesterFillsAMarketOrderAtTheReplayedAsk()
         {

@@ -323,9 +323,9 @@ namespace CashPricing
 			var intervalAsk = ivAsk.GetInterval(offT);
 			var intervalLastDeal = ivLastDeal.GetInterval(offTX);
 
-			var bidTimeExt = intervalBid.LeftTicks;
-			var askTimeExt = intervalAsk.LeftTicks;
-			var lastDealTimeExt = intervalLastDeal.LeftTicks;
+			var bidTimeExt = intervalBid != null ? intervalBid.LeftTicks : 0;
+			var askTimeExt = intervalAsk != null ? intervalAsk.LeftTicks : 0;
+			var lastDealTimeExt = intervalLastDeal != null ? intervalLastDeal.LeftTicks : 0;
 
 			if (bidTimeExt != askTimeExt)
 				throw new Exception("QuoteSource::CreateMessageBy::Bid/Ask time are not equal");
