@@ -130,11 +130,11 @@ namespace Carmine_Trend
                 {
                     Lines[4].SetValue(m_CurBarDat.GetOpen(p_NumBarTRa), p_NumBarTRa);
                     Lines[5].SetValue(m_CurBarDat.GetClose(p_NumBarTRa), p_NumBarTRa);
-                    Lines[6].SetValue(m_CurBarDat.GetHigh(p_NumBarTRa), p_NumBarTRa);
-                    Lines[7].SetValue(m_CurBarDat.GetLow(p_NumBarTRa), p_NumBarTRa);
+                    Lines[10].SetValue(m_CurBarDat.GetHigh(p_NumBarTRa), p_NumBarTRa);
+                    Lines[11].SetValue(m_CurBarDat.GetLow(p_NumBarTRa), p_NumBarTRa);
                     List<int> arr = new List<int>()
                     {
-                        0, 1, 2, 3, 8, 9, 10, 11
+                        0, 1, 2, 3, 6, 7, 8, 9
                     };
                     // The lines written above are not in this list. The rest are zeroed so that a
                     // bar which changes class between ticks does not keep the colour of its
@@ -145,13 +145,13 @@ namespace Carmine_Trend
                 {
                     Lines[2].SetValue(m_CurBarDat.GetOpen(p_NumBarTRa), p_NumBarTRa);
                     Lines[3].SetValue(m_CurBarDat.GetClose(p_NumBarTRa), p_NumBarTRa);
-                    Lines[10].SetValue(m_CurBarDat.GetHigh(p_NumBarTRa), p_NumBarTRa);
-                    Lines[11].SetValue(m_CurBarDat.GetLow(p_NumBarTRa), p_NumBarTRa);
+                    Lines[8].SetValue(m_CurBarDat.GetHigh(p_NumBarTRa), p_NumBarTRa);
+                    Lines[9].SetValue(m_CurBarDat.GetLow(p_NumBarTRa), p_NumBarTRa);
                     List<int> arr = new List<int>()
                     {
                         0, 1,
                         4, 5, 6, 7,
-                        8, 9,
+                        10, 11,
                     };
                     fillWithZero(arr, p_NumBarTRa);
                 }
@@ -159,12 +159,12 @@ namespace Carmine_Trend
                 {
                     Lines[0].SetValue(m_CurBarDat.GetOpen(p_NumBarTRa), p_NumBarTRa);
                     Lines[1].SetValue(m_CurBarDat.GetClose(p_NumBarTRa), p_NumBarTRa);
-                    Lines[8].SetValue(m_CurBarDat.GetHigh(p_NumBarTRa), p_NumBarTRa);
-                    Lines[9].SetValue(m_CurBarDat.GetLow(p_NumBarTRa), p_NumBarTRa);
+                    Lines[6].SetValue(m_CurBarDat.GetHigh(p_NumBarTRa), p_NumBarTRa);
+                    Lines[7].SetValue(m_CurBarDat.GetLow(p_NumBarTRa), p_NumBarTRa);
                     List<int> arr = new List<int>()
                     {
                         2, 3,
-                        4, 5, 6, 7,
+                        4, 5, 8, 9,
                         10, 11
                     };
                     fillWithZero(arr, p_NumBarTRa);

@@ -248,7 +248,7 @@ namespace Tests.Scripts014
 
         /// <summary>
         /// Carmine trend recolours a bar above its 17/34/72/144-bar averages as rising (body lines 2/3,
-        /// shadows 10/11) and a bar below all four as falling (body 4/5, shadows 6/7), zeroing the rest.
+        /// shadows 8/9) and a bar below all four as falling (body 4/5, shadows 10/11), zeroing the rest.
         /// </summary>
         [Fact]
         public void CarmineTrendColoursBarsByTheirAverages()
@@ -258,9 +258,9 @@ namespace Tests.Scripts014
             rows.Add(new double[] { 249, 250, 10, 20, 10 });
             BuiltInIndicator ind = scripts.Run("003_CarmineTrend/src/CarmineTrend.cs", "Carmine_Trend.CarmineTrend", ScriptCompileFixture.Bars(rows.ToArray()));
             // bar 149: close 249.5 above all four averages (the 144-bar one is 100.5 + 77.5 = 178).
-            Assert.Equal(new double[] { 0, 0, 249, 249.5, 0, 0, 0, 0, 0, 0, 250.5, 248.5 }, Enumerable.Range(0, 12).Select(l => ind.GetValue(1, l)).ToArray());
+            Assert.Equal(new double[] { 0, 0, 249, 249.5, 0, 0, 0, 0, 250.5, 248.5, 0, 0 }, Enumerable.Range(0, 12).Select(l => ind.GetValue(1, l)).ToArray());
             // last bar: close 20 below all four.
-            Assert.Equal(new double[] { 0, 0, 0, 0, 249, 20, 250, 10, 0, 0, 0, 0 }, Enumerable.Range(0, 12).Select(l => ind.GetValue(0, l)).ToArray());
+            Assert.Equal(new double[] { 0, 0, 0, 0, 249, 20, 0, 0, 0, 0, 250, 10 }, Enumerable.Range(0, 12).Select(l => ind.GetValue(0, l)).ToArray());
         }
 
         /// <summary>
