@@ -481,5 +481,17 @@ namespace Tests.Scripts014
             for (int line = 1; line <= 4; line++)
                 Assert.Equal(new double[5], Enumerable.Range(0, 5).Select(i => ind.GetValue(i, line)).ToArray());
         }
+
+        /// <summary>
+        /// Before the host attaches a script to an indicator its chart reads as null, as its short name
+        /// reads empty.
+        /// </summary>
+        [Fact]
+        public void ChartSourceIsNullBeforeTheScriptIsAttached()
+        {
+            IndicatorBuilder script = new IndicatorBuilder();
+            Assert.Equal("", script.ScriptShortName);
+            Assert.Null(script.ChartSource);
+        }
     }
 }

@@ -38,10 +38,10 @@ namespace TradeApi.Indicators
         /// </summary>
         public Chart ChartSource
         {
-            // Returns null while no main chart exists, so callers must check for null before use.
+            // Returns null while no scripts cache or main chart exists, so callers must check for null before use.
             get
             {
-                var cs = ScriptCache.Indicator.MainChart;
+                var cs = ScriptCache.Indicator?.MainChart;
                 if (cs == null)
                     return null;
                 // The Chart wrapper is cached and rebuilt only when the main chart object changes.
