@@ -337,14 +337,13 @@ namespace TradeApi.Trading
 
         /// <summary>
         /// This is reached through an IDisposable cast or from the finalizer. It drops the script
-        /// and Account references and disposes the cached instrument and parent order before
-        /// clearing them.
+        /// and Account references, disposes the cached instrument and clears it and the parent
+        /// order, which BoundTo handed to the caller and stays the caller's.
         /// </summary>
         void IDisposable.Dispose()
         {
             _script = null;
             ((IDisposable)instrument)?.Dispose();
-            ((IDisposable)parentOrder)?.Dispose();
             instrument = null;
             this.Account = null;
             parentOrder = null;
