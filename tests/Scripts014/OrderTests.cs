@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
+using LorbeVik.Cache.Orders;
 using Tests.Connect006;
 using Tests.Core018;
 using TradeHistory;
@@ -55,6 +57,41 @@ namespace Tests.Scripts014
             }
             finally
             {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A working order that the server fills in full leaves the book, and the strategy's orders
+        /// raise OnFill for it.
+        /// </summary>
+        [Fact]
+        public void FullyFilledOrderRaisesOnFill()
+        {
+            DataCache2 cache = PositionTests.Connect(server.Address);
+            TradeApi.Trading.StrategyBuilder script = new TradeApi.Trading.StrategyBuilder();
+            try
+            {
+                PositionOrderCache book = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                script.ScriptCache.DataCache = cache;
+                // As when the host attaches the script (ScriptCache.Updated).
+                typeof(TradeApi.Trading.OrdersViewer).GetMethod("Subscribe", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(script.Orders, null);
+                string filled = null;
+                script.Orders.OnFill += order => filled = order.ID;
+
+                book.AddOpenOrder(WorkingOrder(account, "9201", null));
+                OpenOrderMessage fill = WorkingOrder(account, "9201", null);
+                fill.SharesFilled = 2;
+                fill.OrderStatus = OrderStatus.STATUS_FILLED;
+                book.AddOpenOrder(fill);
+
+                Assert.Null(book.FindOrder("9201"));
+                Assert.True(PositionTests.WaitFor(() => filled == "9201"), "no fill event");
+            }
+            finally
+            {
+                script.Orders.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }

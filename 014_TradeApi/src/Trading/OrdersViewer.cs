@@ -198,13 +198,9 @@ namespace TradeApi.Trading
 
         void OnRemoveOrder(OrdersCollection sender, OrderTypes.ProtectiveOrder order)
         {
-            Action<Order> action = null;
-            // A removed order with status Filled raises nothing; PartiallyFilled maps to OnFill
-            // and every other status to OnCancel.
-            if (order.GetStatus() != OrderStatus.STATUS_FILLED)
-            {
-                action = order.GetStatus() == OrderStatus.STATUS_PARTIALLY_FILLED ? OnFill : OnCancel;
-            }
+            // A removed order with status Filled or PartiallyFilled maps to OnFill and every other
+            // status to OnCancel.
+            Action<Order> action = order.GetStatus() == OrderStatus.STATUS_FILLED || order.GetStatus() == OrderStatus.STATUS_PARTIALLY_FILLED ? OnFill : OnCancel;
             try
             {
                 if (action != null && _script != null && _script.AllowEventsHandling)
