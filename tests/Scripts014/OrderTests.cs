@@ -62,6 +62,39 @@ namespace Tests.Scripts014
         }
 
         /// <summary>
+        /// The instrument read from an order or a position stays the caller's when the order's or the
+        /// position's wrapper is disposed: its market depth still reads.
+        /// </summary>
+        [Fact]
+        public void InstrumentOutlivesTheOrderAndPositionItWasReadFrom()
+        {
+            DataCache2 cache = PositionTests.Connect(server.Address);
+            try
+            {
+                PositionOrderCache book = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                book.AddOpenOrder(WorkingOrder(account, "9301", null));
+                book.AddPosition(new PositionMessage { PositionId = "9302", OpenOrderId = "9300", Account = account.AccountId, TradableId = "1001", RouteId = 1, OperationType = PositionTests.Buy, Amount = 2, OpenPrice = 1.05, OpenTime = DateTime.UtcNow, CloseTime = DateTime.MinValue, OpenCrossPrice = 1 });
+                TradeApi.Trading.StrategyBuilder script = new TradeApi.Trading.StrategyBuilder();
+                script.ScriptCache.DataCache = cache;
+
+                TradeApi.Trading.Order order = new TradeApi.Trading.Order(book.FindOrder("9301"), script);
+                TradeApi.Instruments.Instrument ofOrder = order.Instrument;
+                ((IDisposable)order).Dispose();
+                TradeApi.Trading.Position position = new TradeApi.Trading.Position(book.FindPosition("9302"), script);
+                TradeApi.Instruments.Instrument ofPosition = position.Instrument;
+                ((IDisposable)position).Dispose();
+
+                Assert.NotNull(ofOrder.MarketDepth);
+                Assert.NotNull(ofPosition.MarketDepth);
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A working order that the server fills in full leaves the book, and the strategy's orders
         /// raise OnFill for it.
         /// </summary>

@@ -74,8 +74,8 @@ namespace TradeApi.Trading
         {
             get
             {
-                // The instrument is created on first read and reused afterwards. Dispose releases
-                // and clears it.
+                // The instrument is created on first read and reused afterwards. Dispose clears
+                // it.
                 if (instrument == null)
                     instrument = Instruments.Instrument.InstrumentFactory(order.Instrument);
                 return instrument;
@@ -337,13 +337,12 @@ namespace TradeApi.Trading
 
         /// <summary>
         /// This is reached through an IDisposable cast or from the finalizer. It drops the script
-        /// and Account references, disposes the cached instrument and clears it and the parent
-        /// order, which BoundTo handed to the caller and stays the caller's.
+        /// and Account references and clears the cached instrument and parent order, which
+        /// Instrument and BoundTo handed to the caller and stay the caller's.
         /// </summary>
         void IDisposable.Dispose()
         {
             _script = null;
-            ((IDisposable)instrument)?.Dispose();
             instrument = null;
             this.Account = null;
             parentOrder = null;

@@ -182,13 +182,13 @@ namespace TradeApi.Trading
         }
 
         /// <summary>
-        /// Only the cached instrument is disposed; the wrapped position is left as it is.
+        /// The cached instrument, which Instrument handed to the caller, is only cleared; the
+        /// wrapped position is left as it is.
         /// </summary>
         void IDisposable.Dispose()
         {
             _script = null;
 
-            ((IDisposable)instrument)?.Dispose();
             account = null;
             instrument = null;
         }
