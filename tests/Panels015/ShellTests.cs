@@ -146,6 +146,24 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The account drop-down's badge names a funded account funded and a challenge account challenge, each in
+        /// its own colour.
+        /// </summary>
+        [Fact]
+        public void AccountBadgeNamesFundedAndChallengeAccounts()
+        {
+            Setup();
+            AccountMenu.AccountTypeMenuItem.LoadAccountTypeLabels();
+            DataCache2 cache = new DataCache2(new QuoteCache());
+            com.TalnoNor.Trading.cache.Account funded = new com.TalnoNor.Trading.cache.Account(cache) { Type = com.TalnoNor.Trading.cache.AccountSeal.Funded };
+            com.TalnoNor.Trading.cache.Account challenge = new com.TalnoNor.Trading.cache.Account(cache) { Type = com.TalnoNor.Trading.cache.AccountSeal.Challenge };
+            Assert.Equal(Localization2.Translate("panel.accounts.accountDetails.DemoOrLive.Funded"), AccountMenu.AccountTypeMenuItem.GetAccountTypeText(funded));
+            Assert.Equal(Localization2.Translate("panel.accounts.accountDetails.DemoOrLive.Challenge"), AccountMenu.AccountTypeMenuItem.GetAccountTypeText(challenge));
+            FieldInfo fundedBrush = typeof(AccountMenu.AccountTypeMenuItem).GetField("fundedBrush", BindingFlags.Static | BindingFlags.NonPublic);
+            Assert.Same(fundedBrush.GetValue(null), AccountMenu.AccountTypeMenuItem.GetAccountTypeBrush(funded));
+        }
+
+        /// <summary>
         /// A table left to the finalizer (at exit, after the window system is gone) leaves its menus to
         /// their own finalizers instead of closing them through the window system.
         /// </summary>

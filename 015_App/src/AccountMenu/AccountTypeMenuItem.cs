@@ -110,9 +110,9 @@ namespace AccountMenu {
                 case AccountSeal.Contest:
                     return contestText;
                 case AccountSeal.Funded:
-                    return challengeText;
-                case AccountSeal.Challenge:
                     return fundedText;
+                case AccountSeal.Challenge:
+                    return challengeText;
                 default:
                     return demoText;
             }
@@ -141,9 +141,9 @@ namespace AccountMenu {
                 case AccountSeal.Contest:
                     return contestBrush;
                 case AccountSeal.Funded:
-                    return challengeBrush;
-                case AccountSeal.Challenge:
                     return fundedBrush;
+                case AccountSeal.Challenge:
+                    return challengeBrush;
                 default:
                     return demoBrush;
             }
