@@ -118,6 +118,31 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// Two imported basket rows, each with its advanced parameters (a commission of 1, then of 0), keep their own
+        /// values: the second row leaves the first order's parameters as imported.
+        /// </summary>
+        [Fact]
+        public void ImportedBasketRowsKeepTheirOwnAdvancedParameters()
+        {
+            try
+            {
+                PositionTests.Connect(server.Address);
+                AccountImport.BasketOrderImporter importer = new AccountImport.BasketOrderImporter();
+                string commission = Localization2.Translate("controls.Manual.Commission");
+                Accounts.BasketOrderItem first = importer.CreateItem(new Dictionary<string, string>());
+                Accounts.BasketOrderItem second = importer.CreateItem(new Dictionary<string, string>());
+                Assert.True(importer.TryUpdateItemValue(first, 35, commission + " = 1").IsChanged);
+                Assert.True(importer.TryUpdateItemValue(second, 35, commission + " = 0").IsChanged);
+                Assert.Equal(1, Charting.DynProperty.FindProperty(first.Order.AdvancedParameters, "controls.Manual.Commission").Value);
+                Assert.Equal(0, Charting.DynProperty.FindProperty(second.Order.AdvancedParameters, "controls.Manual.Commission").Value);
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The panel's row menu shown with its Quick SL/TP submenu open, as the pointer opens it.</summary>
         private static ToolStripMenuItem OpenQuickSltp(Control panel, ToolStripMenuItem quickSltp)
         {

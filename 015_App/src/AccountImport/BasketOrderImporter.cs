@@ -319,9 +319,9 @@ namespace AccountImport
 
         private ArrayList BuildAdvancedParams(string advancedParamsStr)
         {
-            // The items come from the shared parameter set and are changed in place. Unparsable
-            // values leave an item at its existing value.
-            ArrayList items = OrderParams.Get(10070).Items;
+            // The items are copies of the shared parameter set's, so each order keeps its own values.
+            // Unparsable values leave an item at its existing value.
+            ArrayList items = new ArrayList(OrderParams.Get(10070).Items.OfType<PropertyItem>().Select(item => item.Clone()).ToList());
             Dictionary<string, string> parsedParams = ParseAdvancedParams(advancedParamsStr);
             foreach (PropertyItem item in items.OfType<PropertyItem>())
             {
