@@ -143,6 +143,33 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// A consensus message with long entries and no short ones is drawn at the panel's refresh: the long table lists
+        /// its entry and the refresh ends without an error.
+        /// </summary>
+        [Fact]
+        public void ConsensusMessageWithoutShortEntriesFillsTheLongTable()
+        {
+            AccountDetails.MarketConsensusPanel panel = null;
+            try
+            {
+                PositionTests.Connect(server.Address);
+                panel = new AccountDetails.MarketConsensusPanel(Charting.AppContext.Instance);
+                App.Alerts.AlgorithmMarketConsensusMessage message = new App.Alerts.AlgorithmMarketConsensusMessage();
+                message.Buyers.Add(new Algorithms.InstrumentRoute("1001", 1, "EUR/USD", 60, false, 0));
+                panel.ProcessMessage(message);
+                Assert.Null(Record.Exception(() => panel.RecalculateTotal()));
+                QuickTableControls.QuickTable longTable = (QuickTableControls.QuickTable)typeof(AccountDetails.MarketConsensusPanel)
+                    .GetField("LongTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
+                Assert.Single(longTable.Rows);
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The panel's row menu shown with its Quick SL/TP submenu open, as the pointer opens it.</summary>
         private static ToolStripMenuItem OpenQuickSltp(Control panel, ToolStripMenuItem quickSltp)
         {

@@ -418,18 +418,18 @@ namespace AccountDetails
 
         /// <summary>
         /// Sets the bar scale to the largest entry value so the widest bar fills the cell. For
-        /// values 12, 30 and 45 the maximum is 45, and a 30 draws at two thirds width. Max throws
-        /// on an empty entry list.
+        /// values 12, 30 and 45 the maximum is 45, and a 30 draws at two thirds width. An empty
+        /// entry list gives 0.
         /// </summary>
         private void UpdateMaximumValue(MarketConsensusMessage lastMessage, bool isLong)
         {
             if (isLong)
             {
-                LongBarChart.MaximumValue = lastMessage.GetLongEntries().Max((i) => i.Percent);
+                LongBarChart.MaximumValue = lastMessage.GetLongEntries().Select((i) => i.Percent).DefaultIfEmpty().Max();
             }
             else
             {
-                ShortBarChart.MaximumValue = lastMessage.GetShortEntries().Max((i) => i.Percent);
+                ShortBarChart.MaximumValue = lastMessage.GetShortEntries().Select((i) => i.Percent).DefaultIfEmpty().Max();
             }
         }
 
