@@ -133,6 +133,52 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The builder's performance panel's P/L bars per hour count every hour of the day: a result with a win of 10 in
+        /// each hour, midnight's included, sums to 240 over the bars.
+        /// </summary>
+        [Fact]
+        public void BacktestResultPnLPerHourCountsTheMidnightHour()
+        {
+            PositionTests.Connect(server.Address);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            Form form = new Form { ShowInTaskbar = false, Size = new Size(700, 450) };
+            BuilderPanels.PerformancePanel panel = null;
+            try
+            {
+                panel = new BuilderPanels.PerformancePanel(Charting.AppContext.Instance, true) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                form.Show();
+                panel.Show();
+                Application.DoEvents();
+
+                BuilderPanels.BacktestResult result = new BuilderPanels.BacktestResult(null);
+                result.Report = new com.TalnoNor.Trading.util.StatisticReport();
+                result.Report.InitialBalance = 1000;
+                DateTime time = new DateTime(2026, 12, 1, 0, 30, 0);
+                for (int hour = 0; hour < 24; hour++)
+                    result.Report.AddToStatisticReport(PositionTests.Buy, 10, 0, 1010 + hour * 10, true, time.AddHours(hour), com.TalnoNor.Trading.util.AccountPerformanceRowsType.Closed, 1, "Trading", "1001", 1);
+                panel.CurrentPerformItems = result;
+                Application.DoEvents();
+
+                var bars = (System.Collections.Generic.List<Charting.Series>)typeof(AccountPerformanceChartControl).GetMethod("_getDataForAggregatePnL", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(Find<AccountPerformanceChartControl>(panel), null);
+                Assert.Equal(240d, bars[1].Values.Sum() + bars[3].Values.Sum());
+            }
+            finally
+            {
+                panel?.destroy();
+                form.Close();
+                form.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The builder's performance panel shows a back test's final capital as its start capital plus its net result, its
         /// losses included: a win of 50 and a loss of 20 on 1000 end at 1030.
         /// </summary>

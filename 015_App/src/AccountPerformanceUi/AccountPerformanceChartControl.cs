@@ -1045,11 +1045,10 @@ namespace AccountPerformanceUi
                     switch (scaleType)
                     {
                         case YAxeScaleType.TRADES:
-                        // TRADES uses the hourly grouping. The key is Hour - 1, so midnight gets
-                        // key -1. That key is stored but never read, because the output loop
-                        // covers 0 to 23 only.
+                        // TRADES uses the hourly grouping. The key is Hour - 1, and midnight
+                        // takes the last key, 23.
                         case YAxeScaleType.HOUR:
-                            currentTradeKey = tg.ToLocalTime(statItem.createdTime, dsf).Hour - 1;
+                            currentTradeKey = (tg.ToLocalTime(statItem.createdTime, dsf).Hour + 23) % 24;
                             break;
                         case YAxeScaleType.DAY:
                             // DayOfWeek is numbered from Sunday = 0, and the label loop uses the
@@ -1169,7 +1168,8 @@ namespace AccountPerformanceUi
                         case YAxeScaleType.TRADES:
                         case YAxeScaleType.HOUR:
                             // Hour labels are shifted by one to match the Hour - 1 key. For
-                            // example, key 0 holds trades from 01:00 and is labelled "1".
+                            // example, key 0 holds trades from 01:00 and is labelled "1", and key
+                            // 23 holds those from midnight and is labelled "24".
                             axisData.Labels.Add((i + 1).ToString());
                             break;
                         case YAxeScaleType.DAY:
