@@ -237,6 +237,29 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// Finding an instrument that neither the symbol box's list nor the server knows finds none: the result's list
+        /// is empty.
+        /// </summary>
+        [Fact]
+        public void FindingAnUnknownInstrumentFindsNone()
+        {
+            Connect();
+            try
+            {
+                using (Actions.InstrumentSelector selector = new Actions.InstrumentSelector(UserSession.Current.GetInstrumentCache()))
+                {
+                    var unknown = LorbeVik.Cache.Instruments.InstrumentDescription.CreateInstrumentDescription(LorbeVik.Cache.Instruments.InstrumentTypeEnum.EQUITIES, "9999", "NONE", "9999", 1);
+                    Actions.Toggle found = System.Threading.Tasks.Task.Run(() => selector.FindInstrumentAsync(unknown)).Result;
+                    Assert.Empty(found.LookupedInstruments);
+                }
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The program's start steps that a login needs: the vendor plug-in found beside the program, the
         /// application set up, its connection list from the settings' connection node, the active one
         /// connected; waits until the session's data is loaded.

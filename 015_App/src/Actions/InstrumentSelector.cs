@@ -325,11 +325,9 @@ namespace Actions
             // When nothing is found, or the match is excluded by type or predicate, the list stays
             // empty. Otherwise it holds exactly one instrument.
             res.LookupedInstruments = new List<IInstrument>();
-            // A null descriptor sets both skip flags false, so the Add below can insert a null
-            // element. Callers testing Count > 0 may then read a null first item.
             bool skipInst = defInstrumentDescriptor != null && exceptInstruments != null && exceptInstruments.Contains(defInstrumentDescriptor.InstrType);
             bool skipInstr = defInstrumentDescriptor != null && skipInstrumentPredicate != null && skipInstrumentPredicate(defInstrumentDescriptor);
-            if (!skipInst && !skipInstr)
+            if (defInstrumentDescriptor != null && !skipInst && !skipInstr)
             { 
                 res.LookupedInstruments.Add(defInstrumentDescriptor);
             }
