@@ -472,8 +472,7 @@ namespace AccountSelection
             }
             if (state)
             {
-                // Saves visibility and scroll bars on suspend. Resume puts back only the saved
-                // scroll bar setting.
+                // Saves visibility and scroll bars on suspend. Resume puts both back.
                 this.wasVisible = this.Visible;
                 this.savedScrollBars = base.ScrollBars;
                 base.ScrollBars = ScrollBars.None;
@@ -482,6 +481,7 @@ namespace AccountSelection
             else
             {
                 base.ScrollBars = this.savedScrollBars;
+                this.Visible = this.wasVisible;
             }
             this.redrawSuspended = state;
         }
