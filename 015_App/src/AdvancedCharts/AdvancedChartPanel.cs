@@ -155,12 +155,6 @@ namespace AdvancedCharts
                             if (AdvancedChartTradingOperationValues.IsOffset)
                             {
                                 double currentPrice = baseOrderPosition.GetCurrentPrice();
-                                // A NaN current price or NaN offset would give a meaningless stop,
-                                // so the request is dropped without sending anything.
-                                if (double.IsNaN(currentPrice) || double.IsNaN(AdvancedChartTradingOperationValues.Value))
-                                {
-                                    return;
-                                }
                                 if (baseOrderPosition.Quote != null && baseOrderPosition.Quote.CurPriceSource == CurPriceSource.Level1)
                                 {
                                     // With a Level1 price source, the reference is the bid for
@@ -169,6 +163,12 @@ namespace AdvancedCharts
                                     currentPrice = baseOrderPosition.GetSide() == 10000
                                         ? baseOrderPosition.Quote.Level1.getBid(baseOrderPosition.GetAccounts())
                                         : baseOrderPosition.Quote.Level1.getAsk(baseOrderPosition.GetAccounts());
+                                }
+                                // A NaN current price or NaN offset would give a meaningless stop,
+                                // so the request is dropped without sending anything.
+                                if (double.IsNaN(currentPrice) || double.IsNaN(AdvancedChartTradingOperationValues.Value))
+                                {
+                                    return;
                                 }
                                 visualModifyRequest.SetStopLoss((double)Instrument.CaclulateTicks(Utils.FixNaN(currentPrice, 0d), (decimal)Utils.FixNaN(AdvancedChartTradingOperationValues.Value, 0d), true));
                                 // The stop price is current price plus the offset. The sum is done
