@@ -572,14 +572,16 @@ namespace Alerts
         chs.__nb8d3eb137761a68cf88746ac((string)chq["pAcc"]);
         chs.__nd22508902c523307141aed26((string)chq["bstrBoundTo"]);
         chs.__ncd9eb770db970e4437e163cb((double)chq["lVolume"]);
-        // Trailing stop, stop loss, take profit and product type are optional. A missing slPrice
-        // or tpPrice throws on unboxing null and is swallowed, so the order still goes out. Any
-        // settings after the failing one are not applied.
+        // Trailing stop, stop loss, take profit and product type are optional; a missing one is
+        // not applied. A value of another type throws and is swallowed, so the order still goes
+        // out. Any settings after the failing one are not applied.
         try
         {
 	        chs.__na7b4993ce4da95ac11c194fb(chq.Contains("trailingStop") ? (bool)chq["trailingStop"] : false);
-	        chs.__n6bb7b32dd8cc371e0c24b801 = (double)chq["slPrice"];
-	        chs.__n03ccfeb7a89487541e30986d = (double)chq["tpPrice"];
+	        if (chq.ContainsKey("slPrice"))
+	        	chs.__n6bb7b32dd8cc371e0c24b801 = (double)chq["slPrice"];
+	        if (chq.ContainsKey("tpPrice"))
+	        	chs.__n03ccfeb7a89487541e30986d = (double)chq["tpPrice"];
 	        if (chq.ContainsKey("productType"))
 	        	chs.__n03edf7b580e819c67cc4b68d = (ProductType)chq["productType"];
         } catch {}
@@ -634,10 +636,13 @@ namespace Alerts
           el.SetAttribute("Amount", ((double)chq["lVolume"]).ToString());
           el.SetAttribute("Price", ((double)chq["dPrice"]).ToString());
           el.SetAttribute("BoundOrder", (string)chq["bstrBoundTo"]);
-          el.SetAttribute("StopPrice", ((double)chq["dStopPrice"]).ToString());
+          if (chq.ContainsKey("dStopPrice"))
+            el.SetAttribute("StopPrice", ((double)chq["dStopPrice"]).ToString());
           el.SetAttribute("ConfirmMessage", chq.ContainsKey("confirmMessage") ? chq["confirmMessage"].ToString() : "");
-          el.SetAttribute("StopLoss", ((double)chq["slPrice"]).ToString());
-          el.SetAttribute("TakeProfit", ((double)chq["tpPrice"]).ToString());
+          if (chq.ContainsKey("slPrice"))
+            el.SetAttribute("StopLoss", ((double)chq["slPrice"]).ToString());
+          if (chq.ContainsKey("tpPrice"))
+            el.SetAttribute("TakeProfit", ((double)chq["tpPrice"]).ToString());
           if (chq.ContainsKey("productType"))
           	el.SetAttribute("productType", chq["productType"].ToString());
         }
