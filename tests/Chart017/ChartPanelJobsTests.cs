@@ -245,5 +245,38 @@ namespace Tests.Chart017
                 TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// The chart's all-prices side panel (the default tick-size mode groups the history's rows by the
+        /// instrument's pip size) puts a live trade of EUR/USD in the row of its price, not in a row of the
+        /// price step that only the lot-size mode uses.
+        /// </summary>
+        [Fact]
+        public void AllPricesPanelPutsALiveTradeInTheRowOfItsPrice()
+        {
+            Form form = null;
+            AllPricePanel prices = null;
+            try
+            {
+                TradeHistory.DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), UserSession.Current.GetCurrentUser().Account);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading; }), "no bars");
+                prices = new AllPricePanel(Charting.AppContext.Instance, new AllPrice_Model()) { TopLevel = false };
+                form.Controls.Add(prices);
+                prices.Show();
+                prices.SetCashItem(chart.CurrentSeries.CashItem, false);
+                Assert.True(prices.PipSize < 0.001, "the pip size of EUR/USD is " + prices.PipSize);
+                ((App.Alerts.IQuoteListener)prices).newQuote(new com.TalnoNor.Trading.message.Quote3Message { Price = 1.23456, Size = 1, cTime = com.TalnoNor.Trading.util.Utils.ServerTime });
+                Assert.Contains(prices.DataStore.Rows, row => { double below = 1.23456 - double.Parse(((AllPriceItem)row.Item).ItemId); return below >= 0 && below < prices.PipSize; });
+            }
+            finally
+            {
+                prices?.Close();
+                form?.Close();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
     }
 }

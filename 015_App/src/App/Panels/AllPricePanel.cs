@@ -311,7 +311,7 @@ namespace App.Panels
             {
                 return;
             }
-            double num = PriceLevelInfo.RoundPrice(quote3Message.Price, settings.PriceStep, PriceLevelInfo.RoundingMode.Down, null);
+            double num = PriceLevelInfo.RoundPrice(quote3Message.Price, PipSize, PriceLevelInfo.RoundingMode.Down, null);
             // The row key must come from the same FormatPriceKey as AllPriceItem.ItemId, or the
             // trade would open a second row for the same price.
             string itemId = AllPriceItem.FormatPriceKey(num);
