@@ -65,6 +65,19 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The depth grid's export with its default arguments (as the depth panel's Export writes it) heads its columns
+        /// as the grid shows them by default: size, price, market participant.
+        /// </summary>
+        [Fact]
+        public void DepthGridExportHeadsItsShownColumns()
+        {
+            using (App.Tables.QuickTable grid = new App.Tables.QuickTable())
+            {
+                Assert.Equal(new[] { "panel.Level2.Size", "panel.Level2.Price", "panel.Level2.MPID" }.Select(Charting.Localization2.Translate), grid.GetExportDataTable().Headers);
+            }
+        }
+
+        /// <summary>
         /// The positions panel's grid lines item (property.gridShow, as the panel lists it for its settings dialog): its
         /// combo entry "all" applied through the panel's callBack (as the dialog's OK) makes the table draw a vertical line
         /// after its first column and a horizontal one under a row, "none" neither, and the item listed again shows the

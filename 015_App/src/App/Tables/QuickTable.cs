@@ -1636,12 +1636,8 @@ namespace App.Tables
                 visibleColumns = GetVisibleColumnIndices();
             }
 
-            // This copy is reversed unless reverseRows is set, so visibleColumns index the
-            // reversed order. Indices from GetVisibleColumnIndices refer to _columns unreversed,
-            // so with reverseRows false they select mirrored columns.
+            // visibleColumns index _columns in its own order, as GetVisibleColumnIndices gives them.
             List<QuickTableColumn> columnsView = _columns.ToList();
-            if (!reverseRows)
-                columnsView.Reverse();
 
             List<string> headers = new List<string>();
             List<DataGridViewContentAlignment> alignments = new List<DataGridViewContentAlignment>();
@@ -1668,6 +1664,8 @@ namespace App.Tables
                     data.Add(row);
                 }
             }
+            if (reverseRows)
+                data.Reverse();
 
             // Alignments are passed as an empty list, since no alignment is gathered per column.
             return new DataTableResult(data, alignments, headers, visibleColumns, HighlightColor, new List<string>());
