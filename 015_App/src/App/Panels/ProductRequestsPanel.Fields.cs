@@ -17,6 +17,7 @@ namespace App.Panels
     partial class ProductRequestsPanel
     {
         private object syncLock;
+        private int historyLoad;
         private QuickTable quickTable;
         private NewTradeSelector dateRangeBar;
         private Panel headerPanel;

@@ -204,10 +204,12 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 	}
 
 	/// <summary>
-	/// Rows are added as the history arrives; the caller clears the table before calling.
+	/// Rows are added as the history arrives; the caller clears the table before calling. A load
+	/// that a later one has replaced adds no rows.
 	/// </summary>
 	private async Task LoadHistoryAsync(DateTime from, DateTime to)
 	{
+		int load = ++historyLoad;
 		EntitlementCache dCache = (Core == null ? null : global::Charting.UserSession.Current)?.DCache?.TradeRiskCache;
 		if (dCache == null)
 		{
@@ -215,6 +217,10 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 		}
 		foreach (ProductHistoryItem item in await dCache.GetTradeHistoryAsync(from, to))
 		{
+			if (load != historyLoad)
+			{
+				return;
+			}
 			AddHistoryItem(item);
 		}
 	}
@@ -236,13 +242,12 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 	}
 
 	/// <summary>
-	/// The load is not awaited, so a second range change can clear rows while an earlier load is
-	/// still adding.
+	/// A second range change clears the rows and starts a load that replaces the earlier one.
 	/// </summary>
-	private void OnDateRangeChanged(DateRangeChangedArgs prms)
+	private async void OnDateRangeChanged(DateRangeChangedArgs prms)
 	{
 		quickTable.ResetRows();
-		LoadHistoryAsync(prms.StartTime, prms.EndTime);
+		await LoadHistoryAsync(prms.StartTime, prms.EndTime);
 	}
 
 	/// <summary>
