@@ -251,9 +251,9 @@ namespace CopyTrading
                 return;
             }
 
-            // Errors for START and STOP are ignored here, so a failed start or stop request leaves
-            // the row's buttons locked.
-            if (response.__n2d08fc01e64497ad7be12f28() == __n43f22d3ccf6bea9dd52c0c66.START || response.__n2d08fc01e64497ad7be12f28() == __n43f22d3ccf6bea9dd52c0c66.STOP)
+            // Only errors for the START and STOP requests the row sends concern it; they release the
+            // lock taken on click.
+            if (response.__n2d08fc01e64497ad7be12f28() != __n43f22d3ccf6bea9dd52c0c66.START && response.__n2d08fc01e64497ad7be12f28() != __n43f22d3ccf6bea9dd52c0c66.STOP)
             {
                 return;
             }
