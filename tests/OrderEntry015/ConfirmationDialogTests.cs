@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using App.Runtime;
@@ -68,6 +69,41 @@ namespace Tests.OrderEntry015
                 Assert.Equal(colors.TableVerticalNameForegroundColor, orderIdName.CustomForeColor);
                 Assert.Equal(colors.TableVerticalValueForegroundColor, values[0].CustomForeColor);
                 dialog.Close();
+            }
+        }
+
+        /// <summary>
+        /// The expiry date pop-up of an order's good-till-date-and-time validity (AdvancedOrderEntry.ApplyExpireTimeToTif
+        /// opens it) gives back the date it was given when its Cancel button closes it after the date was changed.
+        /// </summary>
+        [Fact]
+        public void GtdDatePopupCancelKeepsTheGivenDate()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            ThemeManager.Grids = new CultureProvider(Localization2.GetCulture);
+            AdvancedForm.myDesignMode = false;
+            com.TalnoNor.Trading.util.Utils.PrepareCulture();
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            System.DateTime given = System.DateTime.Today.AddDays(3).AddHours(12);
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    DateSelector.GtdDateSelectorPopup popup = Application.OpenForms.OfType<DateSelector.GtdDateSelectorPopup>().FirstOrDefault();
+                    if (popup == null || !popup.Visible)
+                    {
+                        return;
+                    }
+                    timer.Stop();
+                    ((AdvancedDateTimePicker)typeof(DateSelector.GtdDateSelectorPopup).GetField("datePicker", flags).GetValue(popup)).Value = given.AddDays(1);
+                    Control cancel = (Control)typeof(DateSelector.GtdDateSelectorPopup).GetField("cancelButton", flags).GetValue(popup);
+                    typeof(Control).GetMethod("OnClick", flags).Invoke(cancel, new object[] { System.EventArgs.Empty });
+                };
+                timer.Start();
+
+                Assert.Equal(given, DateSelector.GtdDateSelectorPopup.SelectDate(given, true, null, new Point(0, 0), true));
             }
         }
 

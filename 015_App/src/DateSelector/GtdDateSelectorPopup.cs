@@ -10,8 +10,8 @@ using DatePickerHelper = Trading.Orders2.GtdDateSelectorForm;
 namespace DateSelector;
 
 /// <summary>
-/// Popup that picks a good-till-date expiry. SelectDate returns the picker's value at close,
-/// whether the dialog was confirmed or cancelled.
+/// Popup that picks a good-till-date expiry. SelectDate returns the picker's value when the
+/// dialog is confirmed, and the date it was given when it is cancelled.
 /// </summary>
 public class GtdDateSelectorPopup : AdvancedControls.AdvancedPopupForm
 {
@@ -93,7 +93,7 @@ public class GtdDateSelectorPopup : AdvancedControls.AdvancedPopupForm
     {
         base.OnClosing(e);
         // The value is captured before the handlers are detached, so it is read on every close
-        // path, Cancel included.
+        // path; SelectDate keeps it only for OK.
         selectedDate = datePicker.Value;
         AdvancedControls.MonthCalendarPopup.Instance.RemovePanelDisplayedHandler(OnPanelDisplayed);
         okButton.Click -= OkButtonClick;
@@ -122,7 +122,7 @@ public class GtdDateSelectorPopup : AdvancedControls.AdvancedPopupForm
         popup.SetDate(selectedDate);
         popup.Location = location;
         popup.ShowDialog(parentForm);
-        return popup.selectedDate;
+        return popup.DialogResult == DialogResult.OK ? popup.selectedDate : selectedDate;
     }
 
     /// <summary>
