@@ -46,6 +46,20 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>A plug-in component whose content saves settings of its own.</summary>
+        private class SettingsContent : UserControl, com.TalnoNor.Trading.commons.external.IExternalComponent, com.TalnoNor.Trading.commons.external.IXmlSettingsComponent
+        {
+            public System.Drawing.Icon IconImage => null;
+            public string ComponentName => "content";
+            public string PanelHeader => "content";
+            public Control Content => this;
+            public void Populate() { }
+            public XmlElement GetXmlSettings(bool isCommon, bool allowHidden, bool isTemplate) => SettingsXmlStore.XmlDocumentProvider.CreateElement("content");
+            public void SetXmlSettings(XmlElement element) { }
+            public System.Collections.ArrayList Properties => new System.Collections.ArrayList();
+            public void Callback(System.Collections.ArrayList properties) { }
+        }
+
         private static PlainPanel OpenPanel()
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
@@ -79,6 +93,26 @@ namespace Tests.Panels015
                 restored.SetXmlSettings(settings);
 
                 Assert.False(restored.ShowToolBar);
+            }
+        }
+
+        /// <summary>
+        /// A plug-in panel whose content saves settings takes back settings saved without them (a layout
+        /// saved before its content had any): the panel's own settings come back, and nothing fails.
+        /// </summary>
+        [Fact]
+        public void PluginPanelTakesSettingsSavedWithoutItsContents()
+        {
+            using (PlainPanel saved = OpenPanel())
+            using (SettingsContent content = new SettingsContent())
+            using (ExternalComponentPanels.ExternalComponentPanel panel = new ExternalComponentPanels.ExternalComponentPanel(Charting.AppContext.Instance, content))
+            {
+                saved.ShowToolBar = false;
+                panel.ShowToolBar = true;
+
+                panel.SetXmlSettings(saved.GetXmlSettings(true, true, false));
+
+                Assert.False(panel.ShowToolBar);
             }
         }
 

@@ -223,9 +223,10 @@ namespace ExternalComponentPanels
             if (ct != null)
             {
                 XmlNode contentXmlSettingsNode = element.SelectSingleNode("contentXmlSettings");
-                // If the saved element has no "contentXmlSettings" node, contentXmlSettingsNode is
-                // null and this line throws.
-                ct.SetXmlSettings(contentXmlSettingsNode.FirstChild as XmlElement);
+                // A saved element without a "contentXmlSettings" node leaves the content's settings
+                // as they are.
+                if (contentXmlSettingsNode != null)
+                    ct.SetXmlSettings(contentXmlSettingsNode.FirstChild as XmlElement);
             }
         }
 
