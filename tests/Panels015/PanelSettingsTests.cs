@@ -117,6 +117,26 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The property items made from a settings table of the debug views (PropertyFactory) hold one item for
+        /// each value of a type they show, also where the table holds a value of another type (a date).
+        /// </summary>
+        [Fact]
+        public void SettingsTableItemsSkipOnlyAValueOfAnotherType()
+        {
+            OpenPanel().Dispose();
+            System.Collections.Hashtable settings = new System.Collections.Hashtable
+            {
+                { "Chromosomes count", 10 }, { "Mutation probability", 0.5 }, { "Started", DateTime.Today },
+                { "Log", true }, { "Name", "run" }, { "Particles count", 20 },
+            };
+
+            System.Collections.ArrayList items = DebugVisualization.PropertyFactory.CreatePropertyItems(settings, "property.General");
+
+            Assert.Equal(new[] { "Chromosomes count", "Log", "Mutation probability", "Name", "Particles count" },
+                items.Cast<DynProperty>().Select(i => i.Name).OrderBy(n => n, StringComparer.Ordinal));
+        }
+
+        /// <summary>
         /// A panel's saved settings carry its place in the workspace's dock layout (asgy, which the
         /// workspace sets before it writes the layout), so that the layout finds the panel again when
         /// the workspace is loaded at the next start.

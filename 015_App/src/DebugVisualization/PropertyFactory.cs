@@ -121,8 +121,13 @@ namespace DebugVisualization
                         spec = CreatePropertyItem(key.ToString(), val);
                     }
 
-                    // CreatePropertyItem returns null for unsupported types, so this call throws
-                    // there and the catch ends the whole loop early.
+                    // CreatePropertyItem returns null for unsupported types; such a value is
+                    // skipped.
+                    if (spec == null)
+                    {
+                        continue;
+                    }
+
                     if (!string.IsNullOrEmpty(parentGroup))
                     {
                         spec.SetParentCategory(parentGroup);
