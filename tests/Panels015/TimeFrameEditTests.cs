@@ -48,6 +48,44 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A table cell with a button (GridCellEditors.ButtonPainter, the favourites' remove button) that does not
+        /// start at the table's left edge draws its text up to its button only, none under the button.
+        /// </summary>
+        [Fact]
+        public void ButtonCellTextStopsAtItsButton()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            GridCellEditors.ButtonPainter painter = new GridCellEditors.ButtonPainter(null, null) { isPersistent = true };
+            using (QuickTableControls.QuickTable table = new QuickTableControls.QuickTable())
+            using (Bitmap bitmap = new Bitmap(300, 40))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            using (SolidBrush brush = new SolidBrush(Color.Black))
+            using (StringFormat format = new StringFormat(StringFormatFlags.NoWrap))
+            {
+                graphics.Clear(Color.White);
+                QuickTableControls.QuickTableCell cell = new QuickTableControls.QuickTableCell { Text = new string('W', 40), Bounds = new Rectangle(100, 10, 80, 20) };
+                painter.ProcessMouseEnter();
+                painter.ProcessMouseMove(null, new Point(110, 20));
+
+                painter.DrawCell(graphics, new QuickTableControls.CellPaintEventArgs(table, null, 0, cell, SystemFonts.DefaultFont, format, brush, cell.Bounds));
+
+                // The button is the cell's last 16 pixels, from 164.
+                System.Func<int, int, bool> inked = (from, to) =>
+                {
+                    for (int x = from; x < to; x++)
+                        for (int y = 10; y < 30; y++)
+                            if (bitmap.GetPixel(x, y).R < 128)
+                                return true;
+                    return false;
+                };
+                Assert.True(inked(100, 164), "no text is drawn");
+                Assert.False(inked(164, 300), "text is drawn under the button");
+            }
+            painter.Dispose();
+        }
+
+        /// <summary>
         /// A click on a row of the time-frame editor's favourites (the chart's time-frame selector opens
         /// it) picks that row's time frame and closes the editor.
         /// </summary>

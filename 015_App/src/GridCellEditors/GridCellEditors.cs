@@ -535,7 +535,7 @@ namespace GridCellEditors
             // text stops at the button. For example, a cell at X 100 and width 80 with padding 3
             // has its button at 164 and a text width of 61.
             var textRectangle = new Rectangle(ev.Cell.Bounds.X + ev.Table.SpacingWidth, ev.Cell.Bounds.Y + 1,
-                ev.Cell.Bounds.Width - (ev.Cell.Bounds.Width - buttonBounds.Left) - ev.Table.SpacingWidth, ev.Cell.Bounds.Height - 2);
+                ev.Cell.Bounds.Width - (ev.Cell.Bounds.Right - buttonBounds.Left) - ev.Table.SpacingWidth, ev.Cell.Bounds.Height - 2);
 
             Brush textColor = ev.Brush;
 
