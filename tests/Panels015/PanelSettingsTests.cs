@@ -46,6 +46,20 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>A plug-in component whose content saves settings of its own.</summary>
+        private class SettingsContent : UserControl, com.TalnoNor.Trading.commons.external.IExternalComponent, com.TalnoNor.Trading.commons.external.IXmlSettingsComponent
+        {
+            public System.Drawing.Icon IconImage => null;
+            public string ComponentName => "content";
+            public string PanelHeader => "content";
+            public Control Content => this;
+            public void Populate() { }
+            public XmlElement GetXmlSettings(bool isCommon, bool allowHidden, bool isTemplate) => SettingsXmlStore.XmlDocumentProvider.CreateElement("content");
+            public void SetXmlSettings(XmlElement element) { }
+            public System.Collections.ArrayList Properties => new System.Collections.ArrayList();
+            public void Callback(System.Collections.ArrayList properties) { }
+        }
+
         private static PlainPanel OpenPanel()
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
@@ -80,6 +94,46 @@ namespace Tests.Panels015
 
                 Assert.False(restored.ShowToolBar);
             }
+        }
+
+        /// <summary>
+        /// A plug-in panel whose content saves settings takes back settings saved without them (a layout
+        /// saved before its content had any): the panel's own settings come back, and nothing fails.
+        /// </summary>
+        [Fact]
+        public void PluginPanelTakesSettingsSavedWithoutItsContents()
+        {
+            using (PlainPanel saved = OpenPanel())
+            using (SettingsContent content = new SettingsContent())
+            using (ExternalComponentPanels.ExternalComponentPanel panel = new ExternalComponentPanels.ExternalComponentPanel(Charting.AppContext.Instance, content))
+            {
+                saved.ShowToolBar = false;
+                panel.ShowToolBar = true;
+
+                panel.SetXmlSettings(saved.GetXmlSettings(true, true, false));
+
+                Assert.False(panel.ShowToolBar);
+            }
+        }
+
+        /// <summary>
+        /// The property items made from a settings table of the debug views (PropertyFactory) hold one item for
+        /// each value of a type they show, also where the table holds a value of another type (a date).
+        /// </summary>
+        [Fact]
+        public void SettingsTableItemsSkipOnlyAValueOfAnotherType()
+        {
+            OpenPanel().Dispose();
+            System.Collections.Hashtable settings = new System.Collections.Hashtable
+            {
+                { "Chromosomes count", 10 }, { "Mutation probability", 0.5 }, { "Started", DateTime.Today },
+                { "Log", true }, { "Name", "run" }, { "Particles count", 20 },
+            };
+
+            System.Collections.ArrayList items = DebugVisualization.PropertyFactory.CreatePropertyItems(settings, "property.General");
+
+            Assert.Equal(new[] { "Chromosomes count", "Log", "Mutation probability", "Name", "Particles count" },
+                items.Cast<DynProperty>().Select(i => i.Name).OrderBy(n => n, StringComparer.Ordinal));
         }
 
         /// <summary>
