@@ -108,6 +108,45 @@ namespace Tests.Backtest015
         }
 
         /// <summary>
+        /// A result saved where the decimal separator is a comma reads back with its values: the results file keeps
+        /// its numbers (the table's and the inputs') with a point, as the results list reads them.
+        /// </summary>
+        [Fact]
+        public void AResultSavedUnderACommaCultureReadsBackItsValues()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            var doc = new System.Xml.XmlDocument();
+            System.Xml.XmlElement header = (System.Xml.XmlElement)doc.AppendChild(doc.CreateElement("header"));
+            header.SetAttribute("symbol", LorbeVik.Cache.Instruments.InstrumentDescription.CreateInstrumentDescription(LorbeVik.Cache.Instruments.InstrumentTypeEnum.FOREX, "1", "EURUSD", "1", 1).Serialize());
+            header.SetAttribute("account", "demo");
+            foreach (string count in new[] { "period", "qotesProcessed", "qotesIncomed", "barsProcessed" })
+                header.SetAttribute(count, "1");
+            header.SetAttribute("moduleFileName", "RoundTrips");
+            header.SetAttribute("tableData", "");
+            System.Xml.XmlElement parameter = doc.CreateElement("parameter");
+            parameter.SetAttribute("value", "1.5");
+            header.AppendChild(doc.CreateElement("parameters")).AppendChild(parameter);
+            doc.Save(file);
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                var saved = new BuilderPanels.BacktestResult(file);
+                for (int column = 0; column < saved.Values.Count; column++)
+                    saved.Values[column] = 2.5;
+                saved.Save();
+                var result = new BuilderPanels.BacktestResult(file);
+                Assert.Equal(2.5, result.Values[2]);
+                Assert.Equal(1.5, result.ParameterValues[0]);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                System.IO.File.Delete(file);
+            }
+        }
+
+        /// <summary>
         /// The back tester takes an optimization only with an enabled input whose range is not reversed and a used
         /// target of some weight; the passes it expects are the search's (genetic: iterations x population, one kept
         /// chromosome a generation less with elitism; brute force: the grid's points).

@@ -23,6 +23,7 @@ using com.TalnoNor.Trading.message;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -516,11 +517,11 @@ public partial class BacktestResult : Indicators.IScriptRuntime
         string text = "";
         // Every slot is written with a trailing separator, e.g. "3;637...;1.5;". The loader splits
         // with RemoveEmptyEntries, so a slot whose text is empty vanishes and shifts all later
-        // slots one position left. ToString here uses the current culture, while the loader parses
-        // numbers with the invariant culture.
+        // slots one position left. Numbers are written with the invariant culture, as the loader
+        // parses them.
         for (int i = 0; i < this.tableData.Count; i++)
         {
-            text = text + this.tableData[i].ToString() + ";";
+            text = text + ((IConvertible)this.tableData[i]).ToString(CultureInfo.InvariantCulture) + ";";
         }
         xmlNode.Attributes.Append(doc.CreateAttribute("tableData"));
         xmlNode.Attributes["tableData"].Value = text;
@@ -533,7 +534,7 @@ public partial class BacktestResult : Indicators.IScriptRuntime
             if (this.parameters[j] != null)
             {
                 xmlNode2.Attributes.Append(doc.CreateAttribute("value"));
-                xmlNode2.Attributes["value"].Value = this.parameters[j].ToString();
+                xmlNode2.Attributes["value"].Value = Convert.ToString(this.parameters[j], CultureInfo.InvariantCulture);
                 Type type = this.parameters[j].GetType();
                 xmlNode2.Attributes.Append(doc.CreateAttribute("type"));
                 // Both the assembly-qualified name and the separate assembly and type names are
@@ -661,7 +662,7 @@ public partial class BacktestResult : Indicators.IScriptRuntime
                         string value = xmlNode3.Attributes["value"].Value;
                         double num2;
                         bool flag2;
-                        if (double.TryParse(value, out num2))
+                        if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out num2))
                         {
                             this.parameters.Add(Utils.ConvertToDoubleWithInvariantCulture(value));
                         }
@@ -984,7 +985,7 @@ public partial class BacktestResult : Indicators.IScriptRuntime
         }
     }
 
-    /// <summary>The same input values as text, as the results file keeps them (null where a value is null).</summary>
+    /// <summary>The same input values as text in the current culture (null where a value is null).</summary>
     internal List<string> Variables
     {
         get
