@@ -57,5 +57,29 @@ namespace Tests.Panels015
                 Assert.NotSame(badge, hoverBadge);
             }
         }
+
+        /// <summary>
+        /// A vector picture drawn into a size of another shape keeps its proportions and fits inside it: a 300x200
+        /// picture asked for at 160x100 is drawn 150x100, centred, with the strips at its sides left clear.
+        /// </summary>
+        [Fact]
+        public void VectorPictureFitsASizeOfAnotherShape()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".svg");
+            System.IO.File.WriteAllText(file, "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"300\" height=\"200\"><rect width=\"300\" height=\"200\" fill=\"#ff0000\"/></svg>");
+            try
+            {
+                using (Bitmap picture = ControlLayout.UiHelper.LoadSvgBitmap(file, new Size(160, 100)))
+                {
+                    Assert.Equal(new Size(160, 100), picture.Size);
+                    Assert.Equal(0, picture.GetPixel(2, 50).A);
+                    Assert.Equal(255, picture.GetPixel(80, 98).A);
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
+        }
     }
 }

@@ -913,7 +913,7 @@ namespace ControlLayout
                 return svgDocument.Draw();
             // ratioSize is true when the target is relatively narrower than the document. The
             // width then sets the scale, and the leftover height is split above and below.
-            bool ratioSize = size.Width / size.Height < (float)svgDocument.Width / (float)svgDocument.Height;
+            bool ratioSize = (float)size.Width / size.Height < (float)svgDocument.Width / (float)svgDocument.Height;
             double ratioDraw = ratioSize ? size.Width / (float)svgDocument.Width : size.Height / (float)svgDocument.Height;
             Bitmap dragImageOrigin = svgDocument.Draw((int)((float)svgDocument.Width * ratioDraw), (int)((float)svgDocument.Height * ratioDraw));
             Bitmap dragImage = new Bitmap(size.Width, size.Height);
