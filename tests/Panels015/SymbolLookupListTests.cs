@@ -128,6 +128,24 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>The list's tree folds every node on CollapseAll (its collapse-all button) and opens them on ExpandAll.</summary>
+        [Fact]
+        public void ListTreeCollapseAllFoldsAndExpandAllOpensEveryNode()
+        {
+            using (InstrumentQuickTree tree = new InstrumentQuickTree(false))
+            {
+                InstrumentTreeNode exchange = new InstrumentTreeNode("NYSE") { IsExpanded = true };
+                InstrumentTreeNode type = new InstrumentTreeNode("Stocks") { IsExpanded = true };
+                exchange.Childs.Add(type);
+                tree.RootNodes.Add(exchange);
+
+                tree.CollapseAll();
+                Assert.False(exchange.IsExpanded || type.IsExpanded, "CollapseAll left a node open");
+                tree.ExpandAll();
+                Assert.True(exchange.IsExpanded && type.IsExpanded, "ExpandAll left a node folded");
+            }
+        }
+
         /// <summary>
         /// Keys typed in the symbol box reach its open list (the list's keyboard hook): Escape closes it.
         /// </summary>

@@ -2541,7 +2541,7 @@ namespace AccountLookup
 		protected void OnCollapseAllClicked(object sender, EventArgs e)
 		{
 			this.expandMode = ExpandMode.Collapsed;
-			this.quickTree.ExpandAll();
+			this.quickTree.CollapseAll();
 			if (this.quickTree.SelectedNodes.Count == 0)
 			{
 				this.quickTree.SelectNextNode(null);

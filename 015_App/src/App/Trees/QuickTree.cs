@@ -2095,7 +2095,7 @@ namespace App.Trees
         public void CollapseAll()
         {
             for (int i = 0; i < hierarchiedNodesList.Count; i++)
-                SetNodeCollapsed(hierarchiedNodesList[i], false, true, false);
+                SetNodeCollapsed(hierarchiedNodesList[i], true, true, false);
 
             dirty = true;
             levelGraphics.NeedsRedraw = true;
@@ -2104,7 +2104,7 @@ namespace App.Trees
         public void ExpandAll()
         {
             for (int i = 0; i < hierarchiedNodesList.Count; i++)
-                SetNodeCollapsed(hierarchiedNodesList[i], true, true, false);
+                SetNodeCollapsed(hierarchiedNodesList[i], false, true, false);
 
             dirty = true;
             levelGraphics.NeedsRedraw = true;
