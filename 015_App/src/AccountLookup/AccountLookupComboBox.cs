@@ -1128,10 +1128,10 @@ namespace AccountLookup
                         accountTree.Nodes.RemoveAt(0);
                     }
 
-                    // Everything is collapsed first, and then each account-group child is set
+                    // Everything is expanded first, and then each account-group child is set
                     // explicitly, so account groups get their own state no matter what the
-                    // collapse did.
-                    accountTree.CollapseAll();
+                    // expand did.
+                    accountTree.ExpandAll();
                     if (accGroup != null)
                     {
                         for (int i = 0; i < accGroup.Children.Count; i++)

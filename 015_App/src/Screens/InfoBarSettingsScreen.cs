@@ -110,12 +110,12 @@ namespace Screens
 
         private void ExpandAllButtonClick(object sender, EventArgs e)
         {
-            tree.CollapseAll();
+            tree.ExpandAll();
         }
 
         private void CollapseAllButtonClick(object sender, EventArgs e)
         {
-            tree.ExpandAll();
+            tree.CollapseAll();
         }
 
         public static InfoBarSettings EditSettings(InfoBarSettings settings)

@@ -1731,7 +1731,7 @@ namespace App.Trees
     {
       for (int i = 0; i < rootNodes.Count; i++)
       {
-        SetCollapsedState(rootNodes[i], false, true, false);
+        SetCollapsedState(rootNodes[i], true, true, false);
       }
       needsRebuild = true;
       host.NeedsRedraw = true;
@@ -1741,7 +1741,7 @@ namespace App.Trees
     {
       for (int i = 0; i < rootNodes.Count; i++)
       {
-        SetCollapsedState(rootNodes[i], true, true, false);
+        SetCollapsedState(rootNodes[i], false, true, false);
       }
       needsRebuild = true;
       host.NeedsRedraw = true;

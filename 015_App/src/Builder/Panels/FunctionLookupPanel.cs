@@ -74,15 +74,15 @@ namespace Builder.Panels
 				functionsTree.Nodes.Clear();
 				functionsTree.Nodes.AddRange(source);
 				functionsTree.ScrollPosition = 0;
-				// An empty filter shows the whole tree expanded; any filter collapses the results
-				// so that only matching top-level entries are listed.
+				// An empty filter shows the whole tree collapsed; any filter expands the results
+				// so that the matching entries are listed.
 				if (filterString == "")
 				{
-					functionsTree.ExpandAll();
+					functionsTree.CollapseAll();
 				}
 				else
 				{
-					functionsTree.CollapseAll();
+					functionsTree.ExpandAll();
 				}
 			}
 			catch (Exception ex)
