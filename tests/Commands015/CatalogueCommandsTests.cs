@@ -147,6 +147,41 @@ namespace Tests.Commands015
             }
         }
 
+        /// <summary>The scripts lookup's collapse-all menu item folds its groups and its expand-all item opens them.</summary>
+        [Fact]
+        public void ScriptsLookupCollapseAllFoldsAndExpandAllOpensTheGroups()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            try
+            {
+                new ActionRegistry(null).Execute("TOOLS_SCRIPTSERVER").GetAwaiter().GetResult();
+                App.Panels.ScriptsLookupScreen lookup = Application.OpenForms.OfType<App.Panels.ScriptsLookupScreen>().LastOrDefault();
+                Assert.NotNull(lookup);
+                try
+                {
+                    var group = new App.Trees.FunctionNode("Indicators");
+                    group.Children.Add(new App.Trees.FunctionNode("RSI"));
+                    lookup.treeView.Nodes.Add(group);
+                    Func<string, ToolStripMenuItem> item = name => (ToolStripMenuItem)typeof(App.Panels.ScriptsLookupScreen)
+                        .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(lookup);
+
+                    item("collapseAllItem").PerformClick();
+                    Assert.True(group.Collapsed, "collapse-all left the group open");
+                    item("expandAllItem").PerformClick();
+                    Assert.False(group.Collapsed, "expand-all left the group folded");
+                }
+                finally
+                {
+                    lookup.Close();
+                    lookup.Dispose();
+                }
+            }
+            finally
+            {
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The sidebar's logout button logs a connected session out.</summary>
         [Fact]
         public void LogoutCommandDisconnectsTheSession()

@@ -362,14 +362,14 @@ namespace App.Panels
         {
             if (sender == expandAllItem || sender == btnExpandAll)
             {
-                this.treeView.CollapseAll();
+                this.treeView.ExpandAll();
             }
             else if (sender == collapseAllItem || sender == btnCollapseAll)
             {
                 // Clearing the selection first means the rebuilt tree does not keep a selected
                 // node inside a branch that is about to collapse.
                 this.treeView.SelectedNode = null;
-                this.treeView.ExpandAll();
+                this.treeView.CollapseAll();
                 _collapsePending = true;
             }
         }
