@@ -409,6 +409,68 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// A basket row's order keeps its quantity in lots, and its check against the quantity limit takes it so: one lot
+        /// of EUR/USD (lot size 100000) is over a limit of half a lot.
+        /// </summary>
+        [Fact]
+        public void BasketRowChecksItsQuantityInLots()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            App.Panels.BasketPanel panel = null;
+            Timer dialogDriver = new Timer { Interval = 200 };
+            bool limited = com.TalnoNor.Trading.util.Utils.IsWidthOverridden;
+            double limit = com.TalnoNor.Trading.util.Utils.DefaultHeight;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableRoute("1001", 1);
+                panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Charting.AppContext.Instance).CreatePanel("BASKETPANEL");
+                panel.Show();
+                panel.SetPanelMode(null);
+                panel.populate();
+                Application.DoEvents();
+                QuickTableControls.QuickTable grid = Descendants(panel).OfType<QuickTableControls.QuickTable>().Single();
+                dialogDriver.Tick += (sender, e) =>
+                {
+                    OrderEntry.AdvancedOrderEntry entry = Application.OpenForms.OfType<AccountPerformance.ResizableDialog>()
+                        .SelectMany(Descendants).OfType<OrderEntry.AdvancedOrderEntry>().FirstOrDefault();
+                    if (entry == null)
+                        return;
+                    dialogDriver.Stop();
+                    entry.SetSymbol(eurUsd);
+                    entry.SubmitOrder();
+                };
+                dialogDriver.Start();
+                panel.GetMenuCommandById("panel.BasketOrder.menu.AddBasket").PerformClick();
+                Accounts.BasketOrderItem row = (Accounts.BasketOrderItem)grid.Rows.Cast<QuickTableControls.TableRow>().Single().Item;
+                row.Order.SetQuantity(1);
+                com.TalnoNor.Trading.util.Utils.IsWidthOverridden = true;
+                com.TalnoNor.Trading.util.Utils.DefaultHeight = 0.5;
+                Assert.Contains(Localization2.TranslateWithParams("general.trading.quantityExceed", new[] { "1", "0.5" }, null), row.ValidationError);
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.IsWidthOverridden = limited;
+                com.TalnoNor.Trading.util.Utils.DefaultHeight = limit;
+                dialogDriver.Dispose();
+                foreach (Form open in Application.OpenForms.OfType<AccountPerformance.ResizableDialog>().ToList())
+                    open.Dispose();
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A basket row's symbol cell is edited in the symbol lookup: a symbol typed in it and confirmed (Enter) becomes
         /// the row's order's instrument, and the row stays.
         /// </summary>

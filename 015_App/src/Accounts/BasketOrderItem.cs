@@ -154,9 +154,8 @@ namespace Accounts
                 ticket.SetSlTpSettings(basketOrder.StopsSettings);
                 ticket.IsModifyOrder = false;
                 ticket.ProductType = basketOrder.ProductType;
-                // The validator receives the quantity in lots. For example, a stored quantity of
-                // 300 with a lot size of 100 is passed as 3.
-                ticket.Quantity = basketOrder.GetQuantity() / basketOrder.GetInstrument().LotSize;
+                // The validator receives the quantity in lots, the unit the order stores it in.
+                ticket.Quantity = basketOrder.GetQuantity();
                 ticket.Price = basketOrder.GetPrice();
                 ticket.StopPrice = basketOrder.GetStopPrice();
                 ticket.SetDisclosedQuantity(basketOrder.GetDisclosedQuantity());

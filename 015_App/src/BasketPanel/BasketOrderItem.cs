@@ -50,11 +50,9 @@ namespace BasketPanel
                 request.SetHasTakeProfit(order.BracketPrices != null && !double.IsNaN(order.BracketPrices.TakeProfitValue));
                 request.SetIsModification(false);
                 request.SetProductType(this.BasketOrder.ProductType);
-                // The order keeps its quantity in the same unit that column 10 multiplies by the
-                // lot size, while the request takes lots, so it is divided back here. For example,
-                // a quantity of 500 with a lot size of 100 gives 5 lots. A lot size of zero would
-                // give infinity or NaN.
-                request.SetLots(order.GetQuantity() / order.GetInstrument().LotSize);
+                // The order keeps its quantity in lots, the unit that column 10 multiplies by the
+                // lot size, and the request takes lots, so it is passed unchanged.
+                request.SetLots(order.GetQuantity());
                 request.SetPrice(order.GetPrice());
                 request.SetStopPrice(order.GetStopPrice());
                 request.SetDisclosedQuantity(order.GetDisclosedQuantity());
