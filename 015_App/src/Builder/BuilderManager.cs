@@ -1694,7 +1694,7 @@ namespace Builder
 					while (offset >= 0)
 					{
 						offset = searchPanel.Editor.FindNext(what, options, true);
-						if (offset != -1)
+						if (offset >= 0)
 							resultList.Add(this.CreateFindResult(searchPanel, offset, what));
 					}
 					break;
