@@ -235,6 +235,41 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The IPO calendar, its date changed twice before the first load's rows came, lists the offering of the
+        /// later date alone.
+        /// </summary>
+        [Fact]
+        public void IpoCalendarListsOnlyTheLaterDatesOffering()
+        {
+            App.Panels.IpoCalendarPanel panel = null;
+            try
+            {
+                Scripts014.ChartScriptTests.Connect(server);
+                panel = new App.Panels.IpoCalendarPanel(Charting.AppContext.Instance);
+                panel.Show();
+                panel.populate();
+                object control = Field(panel, "instrumentsTable");
+                var offerings = (System.Collections.Generic.List<Exchange2.IpoInfoItem>)Field(Field(control, "_ipoManagement"), "items");
+                DateTime first = DateTime.Today.AddDays(10), second = DateTime.Today.AddDays(40);
+                offerings.Add(new Exchange2.IpoInfoItem("FIRST", "First", "NYSE", "USD", first, 10, 9, 0, 0, 0, 0, null, 0));
+                offerings.Add(new Exchange2.IpoInfoItem("SECOND", "Second", "NYSE", "USD", second, 10, 9, 0, 0, 0, 0, null, 0));
+                var calendar = (IpoCalendar.IpoMonthCalendarView)Field(control, "_monthCalendar");
+                calendar.SelectedDate = first;
+                calendar.SelectedDate = second;
+                QuickTable upcoming = (QuickTable)Field(control, "_ipoUpcomingQuickTable");
+                Assert.True(Core018.PositionTests.WaitFor(() => { Application.DoEvents(); return upcoming.Rows.Count > 0; }), "no offering row came");
+                for (int i = 0; i < 10; i++, System.Threading.Thread.Sleep(100))
+                    Application.DoEvents();
+                Assert.Equal(new[] { "SECOND" }, Core018.PositionTests.RowsOf(upcoming).Select(r => ((Exchange2.IpoInfoItem)Field(r.Item, "ipoInfo")).GetSymbol()));
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         private static object Field(object owner, string name)
         {
             return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);

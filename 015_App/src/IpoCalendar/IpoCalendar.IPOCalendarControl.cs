@@ -66,8 +66,12 @@ namespace IpoCalendar
             }
         }
 
+        /// <summary>
+        /// A load that a later one has replaced adds no rows.
+        /// </summary>
         private async Task SetDataSourcesAsync(bool isListed)
         {
+            int load = ++_dataLoad;
             List<IpoInfoItem> ipoInfoItems = null;
             // Both tables are emptied before the fetch, so the placeholder message shows while the
             // background query runs.
@@ -85,6 +89,10 @@ namespace IpoCalendar
             else
             {
                 ipoInfoItems = await Task.Run(() => GetUpcomingIpos()); // Slow procedure.
+            }
+            if (load != _dataLoad)
+            {
+                return;
             }
 
             // Rows are added first, and only then are the day and exchange filters applied, so
@@ -673,14 +681,12 @@ namespace IpoCalendar
             SelectedType = (IPOCalendarType)e.RightTab.Tag;
         }
 
-        private void monthCalendar_DateRangeChanged(object sender, EventArgs e)
+        private async void monthCalendar_DateRangeChanged(object sender, EventArgs e)
         {
             _weekLabel.Text = _monthCalendar.SelectedDate.ToString(_monthCalendar.DateFormat.ShortDatePattern) +
                 "-" + _monthCalendar.EndDate.ToString(_monthCalendar.DateFormat.ShortDatePattern);
-            // Fire-and-forget: the task is not awaited, so a quicker later date change can finish
-            // first and its results can be overwritten by an older, slower load. Exceptions thrown
-            // by the load are not observed here.
-            SetDataSourcesAsync(SelectedType == IPOCalendarType.Listed);
+            // A later date change replaces this load; awaiting it lets its exceptions reach the UI thread.
+            await SetDataSourcesAsync(SelectedType == IPOCalendarType.Listed);
         }
 
         private void monthCalendar_CalendarTypeChanged(object sender, EventArgs e)
@@ -1103,6 +1109,7 @@ namespace IpoCalendar
         private DayOfWeek? _filterDayOfWeek;
         private IpoWeekItem _weekWorkingData = new IpoWeekItem();
         private bool _isWeekTableClearingNow;
+        private int _dataLoad;
 
         private StringFormat tooltipLeftStringFormat = new StringFormat { Alignment = StringAlignment.Near, LineAlignment = StringAlignment.Center };
         private StringFormat tooltipRightStringFormat = new StringFormat { Alignment = StringAlignment.Far, LineAlignment = StringAlignment.Center };
