@@ -93,9 +93,6 @@ namespace MarketDepth
                 {
                     ((Position)Paper.Position).RemoveChangedListener(new EventHandler(PositionChanged));
                 }
-                // The position link on the paper is cleared as well, so the paper no longer refers
-                // to it after the row is detached.
-                Paper.Position = null;
                 Paper = null;
             }
         }
