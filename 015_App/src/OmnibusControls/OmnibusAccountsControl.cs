@@ -42,13 +42,11 @@ namespace OmnibusControls
             // same delegate is passed to Destroy in Dispose, so it must stay a method group on
             // this instance.
             omnibusAccountsProvider = new TW.AccountsDataSource(application.TradingApiModel);
-
-            // Subscription starts before DeclareControls creates the grid. The callback uses the
-            // grid, so data arriving in between would find it null.
-            omnibusAccountsProvider.InitiateDataProvider(OnOmnibusAccountsDataReceived);
             
             Dock = DockStyle.Fill;
             DeclareControls();
+            // Subscription starts once DeclareControls has created the grid the callback fills.
+            omnibusAccountsProvider.InitiateDataProvider(OnOmnibusAccountsDataReceived);
             // The panel menu and main-control wiring only happen when a parent panel is given.
             // Without one, the grid works on its own.
             if (parentPanel != null)
