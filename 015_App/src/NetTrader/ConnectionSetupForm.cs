@@ -1058,13 +1058,20 @@ namespace NetTrader
         }
 
         /// <summary>
-        /// The request takes the edited properties, and the result and any fail reason are read
-        /// back from the same property list afterwards.
+        /// The request takes the edited properties with hostName set to the tested url, and the
+        /// result and any fail reason are read back from the same property list afterwards.
         /// </summary>
         void TestConnection(object urlObj)
         {
             TestConnectionRequest req = new TestConnectionRequest();
-            req.setParameters(m_Properties);
+            ArrayList parameters = new ArrayList(m_Properties);
+            com.TalnoNor.Trading.util.DynProperty host = com.TalnoNor.Trading.util.DynProperty.FindProperty(parameters, "hostName");
+            if (host != null)
+            {
+                parameters[parameters.IndexOf(host)] = host = host.Clone();
+                host.Value = urlObj;
+            }
+            req.setParameters(parameters);
 
             Connection stream = com.TalnoNor.Trading.VendorServices.GetOrderStream("SelviFen");
 
@@ -1074,7 +1081,7 @@ namespace NetTrader
                 m_TestSucceeded = req.isSuccess();
                 // This default stands unless the request writes a failReason property.
                 m_TestFailReason = "Unexpected error during connect";
-                com.TalnoNor.Trading.util.DynProperty prop = com.TalnoNor.Trading.util.DynProperty.FindProperty(m_Properties, "failReason");
+                com.TalnoNor.Trading.util.DynProperty prop = com.TalnoNor.Trading.util.DynProperty.FindProperty(parameters, "failReason");
                 if (prop != null)
                 {
                     m_TestFailReason = (string)prop.Value;
