@@ -450,12 +450,12 @@ namespace NetTrader
 					double req = CalculateCommission();
 
 					feeLabel.Text = currentAssetBalance.formatTruncatePrice(req);
+					// Derives the withdrawal as available minus kept minus fee, so that withdrawal
+					// + fee + kept equals the available amount. requiredAmount is computed after
+					// this line from the new withdrawal value.
+					_withdrawalValue = currentAssetBalance.WithdrawalAvaliable(currentAccount) - _avaliableValue - (decimal)req;
 					requiredAmount = _withdrawalValue + (decimal)req;
 					requiredAmountLabel.Text = currentAssetBalance.formatTruncatePrice((double)requiredAmount);
-					// Derives the withdrawal as available minus kept minus fee, so that withdrawal
-					// + fee + kept equals the available amount. requiredAmount is computed before
-					// this line from the previous withdrawal value.
-					_withdrawalValue = currentAssetBalance.WithdrawalAvaliable(currentAccount) - _avaliableValue - (decimal)req;
 					UpdateText();
 				}
 				catch (Exception ex)
