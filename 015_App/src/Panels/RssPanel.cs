@@ -382,7 +382,7 @@ namespace Panels
 
         void OpenArticleUrlOnSite()
         {
-            List<TreeRow> rows = SelectionState.AllRows;
+            List<TreeRow> rows = SelectionState.SelectedRows;
             if (rows == null || rows.Count == 0)
             {
                 return;
