@@ -52,6 +52,22 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A recovery result that reaches the password recovery dialog after it was closed is dropped.
+        /// </summary>
+        [Fact]
+        public void RecoveryResultAfterTheDialogClosedIsDropped()
+        {
+            Setup();
+            using (PasswordRecovery.RecoveryPassForm form = new PasswordRecovery.RecoveryPassForm())
+            {
+                form.Show();
+                form.Close();
+            }
+            typeof(PasswordRecovery.RecoveryPassForm).GetMethod("recoveryPassProcess", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { new AccountMessages.RecoveryResult(BrokerResponses.RecoveryResultCode.Success, "x", "u") });
+        }
+
+        /// <summary>
         /// Two new workspaces (untranslated, their names hold a dot) are saved to files of their own, and
         /// closing the second (empty) one deletes its file only.
         /// </summary>

@@ -131,10 +131,14 @@ namespace PasswordRecovery
         {
             // Any control created on the form's thread can be used to test for and marshal back to
             // the UI thread. Here processLine is used, and the method re-enters itself through
-            // BeginInvoke.
-            if (currentForm.processLine.InvokeRequired)
+            // BeginInvoke. The form is read once, and a result that finds the dialog closed, here or
+            // when the queued call runs, is dropped.
+            RecoveryPassForm form = currentForm;
+            if (form == null)
+                return;
+            if (form.processLine.InvokeRequired)
             {
-                currentForm.processLine.BeginInvoke(new Action<AccountMessages.RecoveryResult>(recoveryPassProcess), resultMessage);
+                form.processLine.BeginInvoke(new Action<AccountMessages.RecoveryResult>(recoveryPassProcess), resultMessage);
                 return;
             }
             // Undoes the IsEnableControls = false set before the request started. It re-enables
