@@ -121,5 +121,27 @@ namespace Tests.OrderEntry015
                 form.Close();
             }
         }
+
+        /// <summary>
+        /// Switching the quantity type from Quantity to Volume puts the amount input in lots mode (its
+        /// drop-down lists lots).
+        /// </summary>
+        [Fact]
+        public void SwitchToVolumeSetsLotsMode()
+        {
+            QuantityControl box = OpenBox(out Form form);
+            try
+            {
+                var hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                box.QuantityMode = QuantityEnums.QuantityMode.QuantityControlWithEstimatedQty;
+                ((Controls2.QuantityComboBox)typeof(QuantityControl).GetField("quantityTypeCombo", hidden).GetValue(box)).SelectedIndex = 1;
+
+                Assert.True(((NumericComboCtrl)typeof(QuantityControl).GetField("amountNumeric", hidden).GetValue(box)).UseCustomLots);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
     }
 }

@@ -128,7 +128,7 @@ namespace OrderEntry2
 			{
 				var isSame = isLotsMode == value;
 				isLotsMode = value;
-				if (!isSame)
+				if (isSame)
 					return;
 
 				// field caption width depends on the selected mode
