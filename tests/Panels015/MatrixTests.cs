@@ -107,6 +107,38 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// With the buy buttons above the sell buttons (the inverted order), the pane's cancel area spans its buttons
+        /// from the top one (add bid) down to sell market.
+        /// </summary>
+        [Fact]
+        public void CancelAreaSpansInvertedButtons()
+        {
+            App.Panels.MatrixPanel panel = null;
+            bool reversed = com.TalnoNor.Trading.util.Utils.IsReversedButtonsOrder;
+            BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+            try
+            {
+                panel = OpenMatrix(PositionTests.Connect(server.Address));
+                var pane = (OrderEntry.NewStyleOrderEntryPanel2)typeof(Scalper.ScalperControl).GetField("tradeDetailsUc", hidden).GetValue(panel.scalperControl);
+                com.TalnoNor.Trading.util.Utils.IsReversedButtonsOrder = true;
+                pane.PrepareOrderAction(null);
+
+                Control cancel = (Control)typeof(OrderEntry.AdvancedOrderEntry).GetField("cancelPanel", hidden).GetValue(pane);
+                Control addBid = (Control)typeof(OrderEntry.NewStyleOrderEntryPanel).GetField("addBidButton", hidden).GetValue(pane);
+                Control sellMarket = (Control)typeof(OrderEntry.NewStyleOrderEntryPanel).GetField("sellMarketButton", hidden).GetValue(pane);
+                Assert.True(addBid.Top < sellMarket.Top, "the order is not inverted");
+                Assert.Equal(addBid.Top, cancel.Top);
+                Assert.Equal(sellMarket.Bottom, cancel.Bottom);
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.IsReversedButtonsOrder = reversed;
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The matrix on the EUR/USD ladder of the connected demo account, orders sent without confirmation.</summary>
         private static App.Panels.MatrixPanel OpenMatrix(DataCache2 cache)
         {

@@ -352,7 +352,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 			int num5 = (named525Width + named525IconWidth) / 2;
 			cancelButton.Bounds = new Rectangle(named525Offset + num5 + 2, 0, num5 - 4, 25);
 			cancelButton.Visible = true;
-			cancelPanel.Bounds = new Rectangle(0, sellMarketButton.Top, num3, addBidButton.Bottom - sellMarketButton.Top);
+			cancelPanel.Bounds = Rectangle.FromLTRB(0, Math.Min(sellMarketButton.Top, addBidButton.Top), num3, Math.Max(sellMarketButton.Bottom, addBidButton.Bottom));
 			cancelPanel.Visible = !IsInitialized;
 			// Space is reserved only in the pending-request case, where btnCancel is visible.
 			yOffset += (!IsInitialized ? ElementHeight + ElementSpacing : 0);
