@@ -185,11 +185,11 @@ namespace OrderEntry2
 
 		public virtual void newQuote(QuoteMessage message)
 		{
-			// Level 1 quotes are stored and passed to the SL/TP control before any other handling;
-			// every other quote type goes through newQuoteAction.
+			// Level 1 quotes are stored and passed to the SL/TP control at once, and Tick hands the
+			// latest one to newQuoteAction; every other quote type goes through newQuoteAction here.
 			if (message is Quote1Message)
 			{
-				lastLevel1Quote = (Quote1Message)message;
+				pendingQuote = lastLevel1Quote = (Quote1Message)message;
 				sltpControl?.updateQuote(lastLevel1Quote);
 			}
 			else
