@@ -164,6 +164,28 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// In viewer mode (no deal-tickets panel) the status bar takes the interactive-resize prompt without throwing.
+        /// </summary>
+        [Fact]
+        public void ViewerStatusBarTakesTheResizePrompt()
+        {
+            Setup();
+            new OrderEntry2.StatusBarControl().Dispose();
+            com.TalnoNor.Trading.util.Utils.IsReadOnlyMode = OrderEntry2.StatusBarOptions.InteractiveResizeEnabled = true;
+            try
+            {
+                using (OrderEntry2.StatusBarControl bar = new OrderEntry2.StatusBarControl())
+                {
+                    bar.EnqueueTooltip(new OrderEntry2.TooltipContent("h", "t", Resources.TooltipType.PromoteInteractiveResize));
+                }
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.IsReadOnlyMode = OrderEntry2.StatusBarOptions.InteractiveResizeEnabled = false;
+            }
+        }
+
+        /// <summary>
         /// A table left to the finalizer (at exit, after the window system is gone) leaves its menus to
         /// their own finalizers instead of closing them through the window system.
         /// </summary>

@@ -684,10 +684,10 @@ namespace OrderEntry2
 		public void EnqueueTooltip(Resources.ITooltip tooltip)
 		{
 			// The interactive-resize prompt is shown even when tooltips are switched off.
-			// dealTicketsPanel is only created outside viewer mode.
+			// dealTicketsPanel is only created outside viewer mode, so in viewer mode the prompt is not shown.
 			if(tooltip.TooltipType == TooltipType.PromoteInteractiveResize && StatusBarOptions.InteractiveResizeEnabled)
 			{
-				dealTicketsPanel.ShowTooltip(tooltip);
+				dealTicketsPanel?.ShowTooltip(tooltip);
 			}
 
 			if (GeneralSettings.ToolTipSettings.showToolTips == false)
@@ -707,9 +707,9 @@ namespace OrderEntry2
 		}
 		public void RefreshUpdatePanel()
 		{
-			// updatePanel exists only outside viewer mode. ShowUpdate is the panel's one way to get content (it sets
+			// updatePanel exists only outside viewer mode (in viewer mode nothing is shown). ShowUpdate is the panel's one way to get content (it sets
 			// the notification flag HasContent reports and starts the slide-in).
-			updatePanel.ShowUpdate();
+			updatePanel?.ShowUpdate();
 		}
 
 		public void ProcessCommand(NewStatusBarCommand command, params object[] parameters)
