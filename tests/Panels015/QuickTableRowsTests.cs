@@ -114,6 +114,20 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A MAM account row without an account (the table's template row) shows defaults in its quantity and fee columns.
+        /// </summary>
+        [Fact]
+        public void MamRowWithoutAccountShowsDefaults()
+        {
+            OrderEntry2.MamAccountItem row = new OrderEntry2.MamAccountItem();
+            object value;
+            Assert.Equal("0", row.getColumnLabel(1, out value));
+            Assert.Equal("", row.getColumnLabel(16, out value));
+            Assert.Equal("0.0 %", row.getColumnLabel(17, out value));
+            Assert.Equal("0.0 %", row.getColumnLabel(18, out value));
+        }
+
+        /// <summary>
         /// A grouped table sorted by a column it does not show still reads that column's values from the
         /// items: rows added to a group (GetOrCreateRow) land in the order of their sort index.
         /// </summary>

@@ -267,14 +267,18 @@ namespace OrderEntry2
                 case ColumnRemove:
                     return "";
                 case ColumnFeeType:
-                    // The fee columns read accountItem without a null check, unlike the other
-                    // columns.
-                    return accountItem.ManagementFeeType.ToString();
+                    if (accountItem != null)
+                        return accountItem.ManagementFeeType.ToString();
+                    return "";
 
                 case ColumnManagementFee:
-                    return accountItem.ManagementFee;
+                    if (accountItem != null)
+                        return accountItem.ManagementFee;
+                    return 0.0;
                 case ColumnPerformanceFee:
-                    return accountItem.PerformanceFee;
+                    if (accountItem != null)
+                        return accountItem.PerformanceFee;
+                    return 0.0;
                 case ColumnMaintMargin:
                     // Needs an asset balance as well as an account; without one the column reads
                     // 0.
@@ -303,7 +307,7 @@ namespace OrderEntry2
 
                     // Qty reuses the already converted value from getValue and formats it by the
                     // instrument, so lots mode decides both the number and its format.
-                    if (accountItem.Instrument != null)
+                    if (accountItem != null && accountItem.Instrument != null)
                         return Trading.Orders.LotLimits.FormatVolume(accountItem.Instrument, (double)o, SessionSettings.IsQuantityInLots, Utils.QuantityFormat);
 
                     return o.ToString();
