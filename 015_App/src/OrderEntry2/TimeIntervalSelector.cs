@@ -190,9 +190,9 @@ namespace OrderEntry2
             {
                 startScrollDateTime = value;
 
-                // Places the left handle so its right edge lands on the time, clamped to 0 near
-                // the range start.
-                int xCoordinate = GetXCoordinateForTime(startScrollDateTime) - leftSlider.Width;
+                // Places the left handle so its left edge lands on the time (where the start is
+                // read back), clamped to 0 near the range start.
+                int xCoordinate = GetXCoordinateForTime(startScrollDateTime);
                 leftSlider.X = xCoordinate > 0 ? xCoordinate : 0;
 
                 // Set before writing the picker so its ValueChanged handler skips clamping and
@@ -679,7 +679,7 @@ namespace OrderEntry2
                     fromDatePicker.Value = toDatePicker.Value.AddHours(-5);
                 }
                 startScrollDateTime = fromDatePicker.Value;
-                int xCoordinate = GetXCoordinateForTime(startScrollDateTime) - leftSlider.Width;
+                int xCoordinate = GetXCoordinateForTime(startScrollDateTime);
                 leftSlider.X = xCoordinate > 0 ? xCoordinate : 0;
 
                 SetScrollingSpace();
