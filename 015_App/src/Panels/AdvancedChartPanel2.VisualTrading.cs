@@ -358,15 +358,15 @@ namespace Panels
                     break;
                 case ChartOperation.ADJUST_REFERENCE_LINE:
                     // Shifts the visible price range so that the reference line sits 30 pixels
-                    // inside the scale. The offset is taken from the upper bound when the line is
-                    // at or below it, and from the lower bound otherwise.
+                    // inside the scale. The offset is taken from the lower bound when the line is
+                    // at or below the upper bound, and from the upper bound otherwise.
                     double upBound = chartView.PriceScale.UpperPrice, downBound = chartView.PriceScale.LowerPrice;
                     double referencePrice = AdvancedChartTradingOperationValues.StopPrice;
                     if (referencePrice < upBound)
                         referencePrice = chartView.PriceScale.Axis.PriceFromY(chartView.PriceScale.Axis.YFromPrice(referencePrice) + 30);
                     else
                         referencePrice = chartView.PriceScale.Axis.PriceFromY(chartView.PriceScale.Axis.YFromPrice(referencePrice) - 30);
-                    double priceDifference = referencePrice <= upBound ? referencePrice - upBound : referencePrice - downBound;
+                    double priceDifference = referencePrice <= upBound ? referencePrice - downBound : referencePrice - upBound;
                     // Auto-scaling is turned off so that it does not undo the manual range that
                     // follows.
                     chartView.PriceScale.AutoScale = false;
