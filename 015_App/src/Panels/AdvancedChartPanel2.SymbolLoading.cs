@@ -14,8 +14,13 @@ namespace Panels
         private async void LoadSelectedInstrument()
         {
             var selected = NetTrader.InstrumentAddForm.Instance.SelectedInstruments;
-            // Takes only the first selected instrument; an empty selection throws here.
+            // Takes only the first selected instrument; with none selected, or none loaded, the
+            // chart keeps its instrument.
+            if (selected.Count == 0)
+                return;
             var q = await ((Localization.IInstrumentProvider) AppContext2.AppContext.CurrentUser().Connection.GetService()).LoadInstrumentAsync(selected[0]);
+            if (q == null)
+                return;
             Instrument = q;
             InitializeOrderParams();
             UpdatePanelName();
