@@ -52,7 +52,7 @@ namespace Panels
             ResizePanel(475, 695);
             MinimumSize = minimumPanelSize;
 
-            sentIdeasControl = new aie<TradingIdeaControl>(tabHost);
+            sentIdeasControl = new aie<TradingIdeaControl>(this);
             sentIdeasControl.Dock = DockStyle.Fill;
             sentIdeasControl.Resize += OnSentIdeasResize;
             sentIdeasControl.apqr += OnIdeaExpanded;
