@@ -136,6 +136,37 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// A panel closed while its history loads (its end waits for the message loop, as in the program) throws
+        /// nothing when the load returns: the closed panel's loading layer is gone.
+        /// </summary>
+        [Fact]
+        public void ClosingThePanelWhileItsHistoryLoadsThrowsNothing()
+        {
+            App.Panels.ApplicationPanelBase panel = null;
+            System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
+            try
+            {
+                PositionTests.Connect(server.Address);
+                panel = new Positions.EventLogPanel(Charting.AppContext.Instance);
+                panel.SetPanelMode(null);
+                var range = new OrderEntry2.DateRangeChangedArgs(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1), OrderEntry2.PeriodRangeMode.Custom) { Categories = new System.Collections.Hashtable { { "Trading", true } } };
+                var context = new Xunit.Sdk.AsyncTestSyncContext(new WindowsFormsSynchronizationContext());
+                System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+                typeof(Positions.EventLogPanel).GetMethod("OnReloadRequested", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(panel, new object[] { range });
+                panel.destroy();
+                System.Threading.Tasks.Task<Exception> done = context.WaitForCompletionAsync();
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return done.IsCompleted; }), "the load does not end");
+                Assert.Null(done.Result);
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The texts of the panel's rows since the start (of one order's, given its number).</summary>
         private static string[] Reports(App.Panels.ApplicationPanelBase panel, DateTime start, string orderNumber)
         {

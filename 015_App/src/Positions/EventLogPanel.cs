@@ -835,8 +835,9 @@ namespace Positions
 			Task loadTask = Task.Run(() => LoadEvents(prms, token));
 			await loadTask;
 			// A cancelled load returns without hiding the indicator, because the load that
-			// replaced it has already shown it again and will hide it when it finishes.
-			if (loadTask.IsCanceled)
+			// replaced it has already shown it again and will hide it when it finishes, or the
+			// panel was destroyed and the indicator is gone.
+			if (token.IsCancellationRequested)
 			{
 				return;
 			}
