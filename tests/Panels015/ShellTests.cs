@@ -52,6 +52,22 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A recovery result that reaches the password recovery dialog after it was closed is dropped.
+        /// </summary>
+        [Fact]
+        public void RecoveryResultAfterTheDialogClosedIsDropped()
+        {
+            Setup();
+            using (PasswordRecovery.RecoveryPassForm form = new PasswordRecovery.RecoveryPassForm())
+            {
+                form.Show();
+                form.Close();
+            }
+            typeof(PasswordRecovery.RecoveryPassForm).GetMethod("recoveryPassProcess", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { new AccountMessages.RecoveryResult(BrokerResponses.RecoveryResultCode.Success, "x", "u") });
+        }
+
+        /// <summary>
         /// Two new workspaces (untranslated, their names hold a dot) are saved to files of their own, and
         /// closing the second (empty) one deletes its file only.
         /// </summary>
@@ -161,6 +177,28 @@ namespace Tests.Panels015
             Assert.Equal(Localization2.Translate("panel.accounts.accountDetails.DemoOrLive.Challenge"), AccountMenu.AccountTypeMenuItem.GetAccountTypeText(challenge));
             FieldInfo fundedBrush = typeof(AccountMenu.AccountTypeMenuItem).GetField("fundedBrush", BindingFlags.Static | BindingFlags.NonPublic);
             Assert.Same(fundedBrush.GetValue(null), AccountMenu.AccountTypeMenuItem.GetAccountTypeBrush(funded));
+        }
+
+        /// <summary>
+        /// In viewer mode (no deal-tickets panel) the status bar takes the interactive-resize prompt without throwing.
+        /// </summary>
+        [Fact]
+        public void ViewerStatusBarTakesTheResizePrompt()
+        {
+            Setup();
+            new OrderEntry2.StatusBarControl().Dispose();
+            com.TalnoNor.Trading.util.Utils.IsReadOnlyMode = OrderEntry2.StatusBarOptions.InteractiveResizeEnabled = true;
+            try
+            {
+                using (OrderEntry2.StatusBarControl bar = new OrderEntry2.StatusBarControl())
+                {
+                    bar.EnqueueTooltip(new OrderEntry2.TooltipContent("h", "t", Resources.TooltipType.PromoteInteractiveResize));
+                }
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.IsReadOnlyMode = OrderEntry2.StatusBarOptions.InteractiveResizeEnabled = false;
+            }
         }
 
         /// <summary>
