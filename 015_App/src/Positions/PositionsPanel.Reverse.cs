@@ -83,9 +83,9 @@ namespace Positions
                     myPos = AccountFilter.FilterAccessibleItems(myPos);
                 if (dr == DialogResult.Yes)
                 {
-                    // Sending depends on the first context-clicked row holding a position, not on
-                    // myPos being non-empty.
-                    if (((PositionRow)selRows[0]).Position != null)
+                    // Only the user's own positions collected above are sent; group header rows
+                    // and an empty selection send nothing.
+                    if (myPos.Count > 0)
                     {
                         // Drop-down menu clicks are tagged PositionsPanelMenu, and any other
                         // sender is tagged PositionItemMenu.
