@@ -86,7 +86,7 @@ namespace Positions
                 && !Localizer.IsHidden(closeNegativeMenuItem.Tag.ToString()) && !Utils.IsReadOnlyMode;
             adminMenuItem.Visible = global::Charting.UserSession.Current.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !Localizer.IsHidden(adminMenuItem.Tag.ToString());
             exportMenuItem.Available = !Localizer.IsHidden(exportMenuItem.Tag.ToString());
-            showTotalsMenuItem.Checked = PositionStore.ShowTotals;
+            showTotalsMenuItem.Checked = PositionStore.AllowReorder;
             showToolBarMenuItem.Checked = ShowToolBar;
             showZeroPositionsMenuItem.Checked = ShowZeroPositions;
             showToolBarMenuItem.Available = ToolbarAllowed;
