@@ -459,6 +459,63 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// The positions panel's View > Show Totals item shows the totals row (the table's AllowReorder) and, when the
+        /// row menu opens again, its check mark tells that the row is shown.
+        /// </summary>
+        [Fact]
+        public void PositionsShowTotalsItemIsCheckedWhileTheTotalsShow()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            Positions.PositionsPanel panel = null;
+            try
+            {
+                PositionTests.Connect(server.Address);
+                panel = new Positions.PositionsPanel(Charting.AppContext.Instance, false);
+                panel.Show();
+                panel.PositionStore.AllowReorder = false;
+                ToolStripMenuItem totals = (ToolStripMenuItem)typeof(Positions.PositionsPanel).GetField("showTotalsMenuItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
+                totals.PerformClick();
+                panel.OnPopupOpening(panel, new System.ComponentModel.CancelEventArgs());
+
+                Assert.True(panel.PositionStore.AllowReorder, "the totals row is not shown");
+                Assert.True(totals.Checked, "Show Totals is not checked");
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// Reverse on the positions panel with no row selected sends nothing and fails with no error in the log.
+        /// </summary>
+        [Fact]
+        public void PositionsReverseWithNothingSelectedLogsNoError()
+        {
+            Panels015.MarketPanelsTests.SetUpThemes();
+            Positions.PositionsPanel panel = null;
+            try
+            {
+                PositionTests.Connect(server.Address);
+                panel = new Positions.PositionsPanel(Charting.AppContext.Instance, false);
+                panel.Show();
+                string log = com.TalnoNor.Trading.util.Utils.TraceFilePath;
+                long before = System.IO.File.Exists(log) ? new System.IO.FileInfo(log).Length : 0;
+
+                panel.ReversePositionItemClick(null, EventArgs.Empty);
+
+                byte[] text = System.IO.File.Exists(log) ? System.IO.File.ReadAllBytes(log) : new byte[0];
+                Assert.DoesNotContain("ReversePositionItem_Click", System.Text.Encoding.UTF8.GetString(text, (int)before, text.Length - (int)before));
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A filled take profit closes the position it belongs to, not an older position of the same instrument.
         /// </summary>
         [Fact]
