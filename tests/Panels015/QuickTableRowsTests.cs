@@ -226,6 +226,43 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The history viewer's bar rows (BarTableModel) sorted by a price column (Close) come in the order of the prices'
+        /// values, not of their texts.
+        /// </summary>
+        [Fact]
+        public void BarRowsSortByCloseAsNumbers()
+        {
+            System.Type model = typeof(Models.BarData).Assembly.GetType("QuickTables.BarTableModel");
+            using (Form form = new Form { Size = new Size(400, 300) })
+            {
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill };
+                form.Controls.Add(table);
+                table.BindTable((ITableItem2.ITableItem)System.Activator.CreateInstance(model), null);
+                table.SortColumnIndex = 4;
+                table.SortAscending = true;
+                form.Show();
+
+                double[] closes = { 100, 9, 10 };
+                for (int i = 0; i < closes.Length; i++)
+                {
+                    Charting3.BaseInterval bar = new Charting3.BaseInterval { LeftTicks = new System.DateTime(2026, 1, 5).AddMinutes(i).Ticks };
+                    bar.Values = new[] { 1.0, closes[i], 1.0, 1.0 };
+                    table.GetOrCreateRow((ITableItem2.ITableItem)System.Activator.CreateInstance(model, new Models.BarData(bar)));
+                }
+                table.SortRowsAsync(null);
+                Application.DoEvents();
+
+                List<object> sorted = new List<object>();
+                foreach (TableRow row in table.rows)
+                {
+                    sorted.Add(row.Cells[4, true].Value);
+                }
+                Assert.Equal(new object[] { 9.0, 10.0, 100.0 }, sorted);
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// The table paints its rows' texts: a row's first cell holds drawn text (pixels of more than the
         /// row's background colour), and the column's sort command (what a header click asks for) orders the
         /// rows by that column, the second time the other way round.

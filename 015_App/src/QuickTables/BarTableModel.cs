@@ -145,19 +145,20 @@ namespace QuickTables
 			return QuickTableComparingType.TEXT;
 		}
         /// <summary>
-        /// Open to Volume sort as TEXT, so they compare as strings, not numbers.
+        /// Each type matches the value getValue gives: Open to Volume are doubles, Ticks a long, Session Type and
+        /// Last Quote Id ints, so they compare as numbers.
         /// </summary>
         private static QuickTableComparingType[] barDataTypes = new QuickTableComparingType[]
         {
             QuickTableComparingType.DATETIME,
-            QuickTableComparingType.TEXT,
-            QuickTableComparingType.TEXT,
-            QuickTableComparingType.TEXT,
-            QuickTableComparingType.TEXT,
-            QuickTableComparingType.TEXT,
+            QuickTableComparingType.DOUBLE,
+            QuickTableComparingType.DOUBLE,
+            QuickTableComparingType.DOUBLE,
+            QuickTableComparingType.DOUBLE,
+            QuickTableComparingType.DOUBLE,
+            QuickTableComparingType.LONG,
             QuickTableComparingType.INT,
-            QuickTableComparingType.LONG,
-            QuickTableComparingType.LONG,
+            QuickTableComparingType.INT,
             QuickTableComparingType.DATETIME
         };
         private static ColumnParams[] barColumns = new ColumnParams[]

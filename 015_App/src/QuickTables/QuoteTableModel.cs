@@ -126,16 +126,17 @@ namespace QuickTables
 			return QuickTableComparingType.TEXT;
 		}
         /// <summary>
-        /// Bid, Ask and Volume sort as TEXT, so they compare as strings.
+        /// Each type matches the value getValue gives: Bid, Ask and Volume are doubles, the session type and
+        /// Last Quote Id ints, so they compare as numbers.
         /// </summary>
         private static QuickTableComparingType[] quoteDataTypes = new QuickTableComparingType[]
         {
             QuickTableComparingType.DATETIME,
-            QuickTableComparingType.TEXT,
-            QuickTableComparingType.TEXT,
-            QuickTableComparingType.TEXT,
-            QuickTableComparingType.LONG,
-            QuickTableComparingType.LONG
+            QuickTableComparingType.DOUBLE,
+            QuickTableComparingType.DOUBLE,
+            QuickTableComparingType.DOUBLE,
+            QuickTableComparingType.INT,
+            QuickTableComparingType.INT
         };
         private static ColumnParams[] quoteColumns = new ColumnParams[]
         {

@@ -137,17 +137,18 @@ namespace QuickTables
 			return QuickTableComparingType.TEXT;
 		}
         /// <summary>
-        /// Price and Size sort as TEXT, so they compare as strings.
+        /// Each type matches the value getValue gives: Price and Size are doubles, the aggressor flag, session
+        /// type and Last Quote Id ints, so they compare as numbers.
         /// </summary>
         private static QuickTableComparingType[] tradeDataTypes = new QuickTableComparingType[]
         {
             QuickTableComparingType.DATETIME,
-            QuickTableComparingType.TEXT,
-            QuickTableComparingType.TEXT,
-            QuickTableComparingType.LONG,
+            QuickTableComparingType.DOUBLE,
+            QuickTableComparingType.DOUBLE,
+            QuickTableComparingType.INT,
             QuickTableComparingType.STRING,
-            QuickTableComparingType.LONG,
-            QuickTableComparingType.LONG
+            QuickTableComparingType.INT,
+            QuickTableComparingType.INT
         };
         private static ColumnParams[] tradeColumns = new ColumnParams[]
         {
