@@ -262,6 +262,50 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>A formula column's script that gives the column's sort type.</summary>
+        private class SortTypeScript : IColumnScript
+        {
+            private readonly QuickTableComparingType type;
+
+            public SortTypeScript(QuickTableComparingType type)
+            {
+                this.type = type;
+            }
+
+            public string GetName() => "script";
+            public string GetFullPath() => "script.cs";
+            public string GetFileName() => "script.cs";
+            public ColumnScriptKind GetColumnType() => ColumnScriptKind.Value;
+            public QuickTableComparingType GetComparingType() => type;
+            public void Reinitialize() { }
+            public object GetParameters() => null;
+            public void SetParameters(object parameters) { }
+        }
+
+        /// <summary>
+        /// Saved columns applied to a table replace its formula column by a new one at the same place, which gets a sort
+        /// type of its own, not the removed column's.
+        /// </summary>
+        [Fact]
+        public void AppliedFormulaColumnSortsByItsOwnType()
+        {
+            FieldInfo mode = typeof(QuickTableColumn).GetField("columnMode", BindingFlags.Instance | BindingFlags.NonPublic);
+            QuickTable table = new QuickTable();
+            table.BindTable(new PriceRow("0", "", 0), null);
+            QuickTableColumn numbers = table.CreateColumn(ColumnAlignment2.None);
+            mode.SetValue(numbers, 1);
+            numbers.ColumnScript = new SortTypeScript(QuickTableComparingType.Double);
+            table.AddColumn(numbers);
+            Assert.Equal(QuickTableComparingType.Double, table.ColumnDataTypes[2]);
+
+            QuickTableColumn saved = new QuickTableColumn(table) { Key = "texts" };
+            mode.SetValue(saved, 1);
+            saved.ColumnScript = new SortTypeScript(QuickTableComparingType.String);
+            table.ApplyColumns(new List<QuickTableColumn> { saved });
+            Assert.Equal(3, table.Columns.Count);
+            Assert.Equal(QuickTableComparingType.String, table.ColumnDataTypes[2]);
+        }
+
         /// <summary>
         /// The table paints its rows' texts: a row's first cell holds drawn text (pixels of more than the
         /// row's background colour), and the column's sort command (what a header click asks for) orders the

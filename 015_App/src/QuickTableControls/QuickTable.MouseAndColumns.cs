@@ -990,6 +990,14 @@ namespace QuickTableControls {
 					}
 				}
 			}
+			// The column's comparer goes with it, so the comparers stay at their columns' indexes.
+			int position = columns.IndexOf(customColumn);
+			if (position >= 0 && position < comparingTypes.Length)
+			{
+				List<QuickTableComparingType> sortTypeList = new List<QuickTableComparingType>(comparingTypes);
+				sortTypeList.RemoveAt(position);
+				comparingTypes = sortTypeList.ToArray();
+			}
 			columns.Remove(customColumn);
 			formulaColumns.Remove(customColumn);
 		}
@@ -1019,8 +1027,9 @@ namespace QuickTableControls {
 		private void EnsureComparers()
 		{
 			int columnCount = columns.Count;
-			// The comparer array only grows. Existing comparers keep their positions and new
-			// columns get one each, in index order.
+			// The comparer array only grows here (RemoveColumnBindings drops a removed column's
+			// comparer). Existing comparers keep their positions and new columns get one each, in
+			// index order.
 			if (comparingTypes.Length < columnCount)
 			{
 				List<QuickTableComparingType> sortTypeList = new List<QuickTableComparingType>(comparingTypes);
