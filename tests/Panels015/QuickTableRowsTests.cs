@@ -226,6 +226,87 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The history viewer's bar rows (BarTableModel) sorted by a price column (Close) come in the order of the prices'
+        /// values, not of their texts.
+        /// </summary>
+        [Fact]
+        public void BarRowsSortByCloseAsNumbers()
+        {
+            System.Type model = typeof(Models.BarData).Assembly.GetType("QuickTables.BarTableModel");
+            using (Form form = new Form { Size = new Size(400, 300) })
+            {
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill };
+                form.Controls.Add(table);
+                table.BindTable((ITableItem2.ITableItem)System.Activator.CreateInstance(model), null);
+                table.SortColumnIndex = 4;
+                table.SortAscending = true;
+                form.Show();
+
+                double[] closes = { 100, 9, 10 };
+                for (int i = 0; i < closes.Length; i++)
+                {
+                    Charting3.BaseInterval bar = new Charting3.BaseInterval { LeftTicks = new System.DateTime(2026, 1, 5).AddMinutes(i).Ticks };
+                    bar.Values = new[] { 1.0, closes[i], 1.0, 1.0 };
+                    table.GetOrCreateRow((ITableItem2.ITableItem)System.Activator.CreateInstance(model, new Models.BarData(bar)));
+                }
+                table.SortRowsAsync(null);
+                Application.DoEvents();
+
+                List<object> sorted = new List<object>();
+                foreach (TableRow row in table.rows)
+                {
+                    sorted.Add(row.Cells[4, true].Value);
+                }
+                Assert.Equal(new object[] { 9.0, 10.0, 100.0 }, sorted);
+                form.Close();
+            }
+        }
+
+        /// <summary>A formula column's script that gives the column's sort type.</summary>
+        private class SortTypeScript : IColumnScript
+        {
+            private readonly QuickTableComparingType type;
+
+            public SortTypeScript(QuickTableComparingType type)
+            {
+                this.type = type;
+            }
+
+            public string GetName() => "script";
+            public string GetFullPath() => "script.cs";
+            public string GetFileName() => "script.cs";
+            public ColumnScriptKind GetColumnType() => ColumnScriptKind.Value;
+            public QuickTableComparingType GetComparingType() => type;
+            public void Reinitialize() { }
+            public object GetParameters() => null;
+            public void SetParameters(object parameters) { }
+        }
+
+        /// <summary>
+        /// Saved columns applied to a table replace its formula column by a new one at the same place, which gets a sort
+        /// type of its own, not the removed column's.
+        /// </summary>
+        [Fact]
+        public void AppliedFormulaColumnSortsByItsOwnType()
+        {
+            FieldInfo mode = typeof(QuickTableColumn).GetField("columnMode", BindingFlags.Instance | BindingFlags.NonPublic);
+            QuickTable table = new QuickTable();
+            table.BindTable(new PriceRow("0", "", 0), null);
+            QuickTableColumn numbers = table.CreateColumn(ColumnAlignment2.None);
+            mode.SetValue(numbers, 1);
+            numbers.ColumnScript = new SortTypeScript(QuickTableComparingType.Double);
+            table.AddColumn(numbers);
+            Assert.Equal(QuickTableComparingType.Double, table.ColumnDataTypes[2]);
+
+            QuickTableColumn saved = new QuickTableColumn(table) { Key = "texts" };
+            mode.SetValue(saved, 1);
+            saved.ColumnScript = new SortTypeScript(QuickTableComparingType.String);
+            table.ApplyColumns(new List<QuickTableColumn> { saved });
+            Assert.Equal(3, table.Columns.Count);
+            Assert.Equal(QuickTableComparingType.String, table.ColumnDataTypes[2]);
+        }
+
+        /// <summary>
         /// The table paints its rows' texts: a row's first cell holds drawn text (pixels of more than the
         /// row's background colour), and the column's sort command (what a header click asks for) orders the
         /// rows by that column, the second time the other way round.
