@@ -143,6 +143,7 @@ namespace TradingIdeas
                         _listControlUser.ShowCarouselItem(ideaControl);
                 }
             }
+            RefreshList();
         }
         #endregion
 
