@@ -249,6 +249,22 @@ namespace Tests.Controls016
         }
 
         /// <summary>
+        /// A style map made from three looks keeps its Normal look when the disabled and checked states are given
+        /// their own images and brushes.
+        /// </summary>
+        [Fact]
+        public void ColourSetMapKeepsItsNormalLookWhenOtherStatesAreSet()
+        {
+            var map = AdvancedControls.ButtonStyleMap.CreateFromColorSets(new AdvancedControls.PaintStyle(Color.White, Color.Black, Color.Gray), new AdvancedControls.PaintStyle(Color.Blue, Color.Black, Color.Gray), new AdvancedControls.PaintStyle(Color.Navy, Color.Black, Color.Gray));
+            Bitmap normal = new Bitmap(1, 1), other = new Bitmap(1, 1);
+            map.SetBaseImages(normal, other, other, other);
+            map.SetCheckedImages(other, other, other, other);
+            map.SetCheckedBrushes(Color.Red, Color.Red, Color.Red, Color.Red);
+            Assert.Same(normal, map[AdvancedButtonState.Normal].BackgroundImage);
+            Assert.Equal(Color.White, ((SolidBrush)map[AdvancedButtonState.Normal].BackgroundBrush).Color);
+        }
+
+        /// <summary>
         /// A horizontal scroll bar whose page is wider than its range (content that fits in view) keeps its value at
         /// the minimum.
         /// </summary>

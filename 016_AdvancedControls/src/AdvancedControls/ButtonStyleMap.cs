@@ -52,9 +52,8 @@ namespace AdvancedControls
         /// </summary>
         public void SetBaseImages(Image @default, Image hover, Image pressed, Image disabled)
         {
-            // When the map came from CreateFromColorSets, Normal and Disabled share one
-            // PaintStyle. The Disabled image written a few lines below then also becomes the
-            // Normal image. Only CreateFromStyle gives every state its own instance.
+            // Both factories give Disabled a PaintStyle of its own, so the Disabled image written
+            // a few lines below stays off the Normal state.
             this[AdvancedButtonState.Normal].BackgroundImage = @default;
             this[AdvancedButtonState.Hover].BackgroundImage = hover;
             this[AdvancedButtonState.Pressed].BackgroundImage = pressed;
@@ -67,9 +66,8 @@ namespace AdvancedControls
         public void SetCheckedImages(Image @checked, Image checkedHover, Image checkedPressed,
                                 Image checkedDisabled)
         {
-            // In a map from CreateFromColorSets, all four checked states share the Normal style.
-            // This call and the next three write to that one object, so the CheckedDisabled image
-            // wins and also replaces the unchecked Normal image.
+            // In a map from CreateFromColorSets, each checked state holds its own copy of the
+            // Normal style, so these four images leave the unchecked Normal image alone.
             this[AdvancedButtonState.Checked].BackgroundImage = @checked;
             this[AdvancedButtonState.CheckedHover].BackgroundImage = checkedHover;
             this[AdvancedButtonState.CheckedPressed].BackgroundImage = checkedPressed;
@@ -109,19 +107,18 @@ namespace AdvancedControls
         public void SetCheckedBrushes(Color @default, Color hover, Color pressed,
                                 Color disabled)
         {
-            // With a map from CreateFromColorSets, these four assignments all land on the shared
-            // default style. The brush made from the last argument is the one that remains, and it
-            // also becomes the Normal and Disabled brush.
+            // With a map from CreateFromColorSets, these four assignments land on the checked
+            // states' own copies of the default style, not on the Normal or Disabled one.
             this[AdvancedButtonState.Checked].BackgroundBrush = @default.ToSolidBrush();
             this[AdvancedButtonState.CheckedHover].BackgroundBrush = hover.ToSolidBrush();
             this[AdvancedButtonState.CheckedPressed].BackgroundBrush = pressed.ToSolidBrush();
             this[AdvancedButtonState.CheckedDisabled].BackgroundBrush = disabled.ToSolidBrush();
         }
         /// <summary>
-        /// Builds a map from three looks without consulting the theme. Only Hover and Pressed get
-        /// their own objects. Disabled and all four checked states reuse the default instance, so a
-        /// checked button looks identical to an unchecked one. A null argument is stored as is, and
-        /// later Set calls then fail on that state.
+        /// Builds a map from three looks without consulting the theme. Disabled and all four
+        /// checked states get their own copies of the default look, so a checked button looks
+        /// identical to an unchecked one until a Set call changes them. A null argument is stored
+        /// as is, and later Set calls then fail on that state.
         /// </summary>
         public static ButtonStyleMap CreateFromColorSets(PaintStyle @default, PaintStyle hover, PaintStyle pressed)
         {
@@ -130,13 +127,13 @@ namespace AdvancedControls
             colors[AdvancedButtonState.Hover] = hover;
             colors[AdvancedButtonState.Pressed] = pressed;
             // Disabled is given the default look, not a dimmed one. A disabled button is only
-            // distinguishable if the caller later sets separate values, and because the instance
-            // is shared, that also alters Normal.
-            colors[AdvancedButtonState.Disabled] = @default;
-            colors[AdvancedButtonState.Checked] = @default;
-            colors[AdvancedButtonState.CheckedHover] = @default;
-            colors[AdvancedButtonState.CheckedPressed] = @default;
-            colors[AdvancedButtonState.CheckedDisabled] = @default;
+            // distinguishable if the caller later sets separate values; each state's copy keeps
+            // those values off Normal.
+            colors[AdvancedButtonState.Disabled] = @default?.Copy();
+            colors[AdvancedButtonState.Checked] = @default?.Copy();
+            colors[AdvancedButtonState.CheckedHover] = @default?.Copy();
+            colors[AdvancedButtonState.CheckedPressed] = @default?.Copy();
+            colors[AdvancedButtonState.CheckedDisabled] = @default?.Copy();
             return colors;
         }
         /// <summary>

@@ -58,5 +58,10 @@ namespace AdvancedControls {
 			: this(background, foreground, border) {
 			BackgroundImage = image;
 		}
+
+		/// <summary>
+		/// A new style holding the same brushes, pen and images, for a state that is to be set apart.
+		/// </summary>
+		public PaintStyle Copy() => (PaintStyle)MemberwiseClone();
 	}
 }
