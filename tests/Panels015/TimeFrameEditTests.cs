@@ -128,5 +128,26 @@ namespace Tests.Panels015
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// The time range selector's marker tooltips are the translations of their keys, looked up once.
+        /// </summary>
+        [Fact]
+        public void TimeRangeMarkerTooltipsAreTheirKeysTranslations()
+        {
+            Localization2.KeyMarkersEnabled = true;
+            try
+            {
+                using (var selector = new TimeSelection.TimeSelector())
+                {
+                    Assert.Equal(Localization2.Translate("timeSelector.startMarker.toolTip"), typeof(TimeSelection.TimeSelector).GetField("startToolTip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(selector));
+                    Assert.Equal(Localization2.Translate("timeSelector.endMarker.toolTip"), typeof(TimeSelection.TimeSelector).GetField("endToolTip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(selector));
+                }
+            }
+            finally
+            {
+                Localization2.KeyMarkersEnabled = false;
+            }
+        }
     }
 }

@@ -94,10 +94,10 @@ namespace TimeSelection
 			singleMarker = false;
 			DoubleBuffered = true;
 			SetStyle(ControlStyles.SupportsTransparentBackColor, true);
-			// The keys are resolved once here. Localize then looks each one up again, so tooltips
-			// follow a language change.
-			startToolTipKey = Charting.Localization2.Translate("timeSelector.startMarker.toolTip");
-			endToolTipKey = Charting.Localization2.Translate("timeSelector.endMarker.toolTip");
+			// Only the keys are kept here. Localize looks each one up, so tooltips follow a
+			// language change.
+			startToolTipKey = "timeSelector.startMarker.toolTip";
+			endToolTipKey = "timeSelector.endMarker.toolTip";
 			Localize();
 			ThemeChanged();
 		}
