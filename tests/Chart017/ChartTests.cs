@@ -350,6 +350,41 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// An export whose numbered name is taken (the second of three exports deleted, so the count of
+        /// the base name's files gives the third's number) goes to a free name: the third stays as it was.
+        /// </summary>
+        [Fact]
+        public void ExportKeepsAnEarlierExportOfTheNumberItCounts()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            List<string> files = new List<string>();
+            try
+            {
+                Trading.Orders.CachedInstrument instrument = EurUsd();
+                chart.ApplyCashItem(new InstrumentBars(Bars(60, 0.5), instrument));
+                chart.ViewSettings.Instrument = instrument;
+                chart.ViewSettings.RangeStart = new DateTime(2026, 12, 1);
+                com.TalnoNor.Trading.util.Utils.ExportSettings = null;
+                Assert.True(chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ExportData, null, true)));
+                string first = System.IO.Directory.GetFiles(com.TalnoNor.Trading.util.Utils.ExportSettings.DirectoryName, "*.csv").OrderByDescending(System.IO.File.GetLastWriteTimeUtc).First();
+                files.Add(first);
+                string third = first.Substring(0, first.Length - 4) + "3.csv";
+                files.Add(third);
+                System.IO.File.WriteAllText(third, "earlier");
+                string[] before = System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(first), "*.csv");
+                Assert.True(chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ExportData, null, true)));
+                files.AddRange(System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(first), "*.csv").Except(before));
+                Assert.Equal("earlier", System.IO.File.ReadAllText(third));
+                Assert.Equal(3, files.Count);
+            }
+            finally
+            {
+                files.ForEach(System.IO.File.Delete);
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// The data box switched to follow the cursor (the chart menu's data box command, through
         /// the action processor) shows the prices and volume of the bar under the mouse, and of
         /// another bar when the mouse moves on.

@@ -127,8 +127,8 @@ namespace App.Charting
                             // Counts every file whose name contains the base name,
                             // case-insensitively, not just exact matches. With
                             // "EURUSD_1m(Bid).csv" and "EURUSD_1m(Bid)2.csv" present, the count is
-                            // 2 and the new file is "EURUSD_1m(Bid)3.csv". If an earlier file was
-                            // deleted, the generated name can equal an existing file.
+                            // 2 and the new file is "EURUSD_1m(Bid)3.csv". If that name is taken (an
+                            // earlier file was deleted), the number goes on to the first free one.
                             for (int i = 0; i < files.Count; i++)
                             {
                                 if (Path.GetFileName(files[i]).ToLower().Contains(fileName.ToLower()))
@@ -144,6 +144,11 @@ namespace App.Charting
                             else
                             {
                                 fileName = baseName + ".csv";
+                            }
+
+                            while (File.Exists(settings.DirectoryName + "\\" + fileName))
+                            {
+                                fileName = baseName + (++sameNameCount + 1).ToString() + ".csv";
                             }
 
                             filePath = settings.DirectoryName + "\\" + fileName;
