@@ -62,6 +62,16 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The smile over deltas draws no price line (only the smile over strike prices has one).
+        /// </summary>
+        [Fact]
+        public void SmileOverDeltasHasNoPriceLine()
+        {
+            using (var chart = new AdvancedCharts.VolatilitySmileChart(new List<Charting.ChartSeries>(), com.TalnoNor.Trading.util.VolatilitySmileUnderlierPriceType.Delta))
+                Assert.DoesNotContain(chart.priceLine, chart.windowsManager.SharedRenderers);
+        }
+
+        /// <summary>
         /// The analyzer draws the profit and loss at expiration of the papers typed into the chain: 100 bought
         /// in the 100 call's quantity cell lose the premium flat below the strike and gain above it; its base
         /// price line stands at the underlying XYZ's price (the papers' forward base is the underlier).

@@ -58,7 +58,11 @@ namespace AdvancedCharts
 			scrollBar.Visible = true;
 			windowsManager.SharedRenderers.Add(scrollBar);
 			priceLine = new PriceLine();
-			windowsManager.SharedRenderers.Add(priceLine);
+			// Only the strike-price smile shows the price line (as ApplyUnderlierPriceType keeps it).
+			if (underlierPriceType == VolatilitySmileUnderlierPriceType.StrikePrices)
+			{
+				windowsManager.SharedRenderers.Add(priceLine);
+			}
 			// The smile has no legend, axis titles or count panel, so these are removed and
 			// disposed.
 			windowsManager.SharedRenderers.Remove(verticalPanel);
