@@ -97,10 +97,9 @@ namespace App.CumulativeCharts
 
 		public override bool ProcessMouseMove(ChartHitMouseEventArgs e)
 		{
-			// This branch calls the base mouse-down handler, not mouse-move, when the renderer
-			// does not apply.
+			// The base mouse-move handler takes the move when the renderer does not apply.
 			if (!Visible || (e?.CursorInObject == null || !e.CursorInObject.DrawCrossHair))
-				return base.ProcessMouseDown(e);
+				return base.ProcessMouseMove(e);
 
 			Rectangle rect = e.CursorInObject.ClientRectangle;
 			// The hover strip is 17 pixels wide at the right edge of the window plus the border
