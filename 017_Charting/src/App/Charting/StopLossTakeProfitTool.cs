@@ -339,7 +339,7 @@ namespace App.Charting
                         bool flag3 = order != null;
                         if (flag3)
                         {
-                            result = (order.GetStopLossType() == OrderKind.STOP);
+                            result = (order.GetStopLossType() == OrderKind.TrailingStop);
                         }
                         else
                         {
