@@ -79,9 +79,9 @@ namespace App.Charting
 				// is on the left.
 				if (((int)x1 < (int)x2 && (int)x1 <= (int)xc && !((int)xc > (int)x2)) || ((int)x2 < (int)x1 && (int)x2 <= (int)xc && !((int)xc > (int)x1)))
 				{
-					// The y value is the offset from y1 without adding y1, so it is relative to
-					// p1; for example p1=(0,10), p2=(10,30), xc=5 gives (5,10), not (5,20).
-					int price = (int)((xc - (int)x1) * (y2 - y1) / (x2 - x1));
+					// The y value is y1 plus the offset along the line; for example p1=(0,10),
+					// p2=(10,30), xc=5 gives (5,20).
+					int price = y1 + (int)((xc - (int)x1) * (y2 - y1) / (x2 - x1));
 					crossPoint = new Point(xc, price);
 					return true;
 				}
