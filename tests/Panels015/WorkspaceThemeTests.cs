@@ -338,5 +338,43 @@ namespace Tests.Panels015
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// The close of all workspaces run as a task (CloseAllWorkspacesAsync) closes an empty workspace's window on the UI thread
+        /// and removes the workspace.
+        /// </summary>
+        [Fact]
+        public void AsyncCloseAllClosesEmptyWorkspacesOnTheUiThread()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            Charting.AppConfig.EnsureDirectory(Charting.AppConfig.CurrentWorkspaceFolder);
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace first = workspaces.ActiveWorkspace;
+            int closedOn = -1;
+            try
+            {
+                first.HostForm.Disposed += (s, e) => closedOn = System.Threading.Thread.CurrentThread.ManagedThreadId;
+                System.Threading.Tasks.Task close = workspaces.CloseAllWorkspacesAsync(true);
+                for (int i = 0; i < 300 && !close.Wait(10); i++)
+                    Application.DoEvents();
+
+                Assert.True(close.IsCompleted, "the close of all workspaces does not end");
+                Assert.Equal(System.Threading.Thread.CurrentThread.ManagedThreadId, closedOn);
+                Assert.DoesNotContain(first, workspaces.Workspaces);
+            }
+            finally
+            {
+                if (workspaces.Workspaces.Contains(first))
+                    workspaces.CloseWorkspace(first, true);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
     }
 }

@@ -502,9 +502,10 @@ namespace TalnoNor.Workspaces
 
         public Task CloseAllWorkspacesAsync(bool isExit)
         {
+            // The workspaces' forms and tab strip are reached on the UI thread.
             return Task.Run(() =>
             {
-                CloseAllWorkspaces(isExit);
+                Bindings2.ComboBoxHelper.UiThreadControl.Invoke(new Action(() => CloseAllWorkspaces(isExit)));
             });
         }
 
