@@ -340,6 +340,28 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A workspace reads the file it is given (Workspace.LoadFromFile), not the path it held before.
+        /// </summary>
+        [Fact]
+        public void WorkspaceLoadsTheFileItIsGiven()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GivenWorkspace.wrk");
+            System.IO.File.WriteAllText(file, "<settings name=\"Given\" locked=\"false\"><panels /></settings>");
+            try
+            {
+                TalnoNor.Workspaces.Workspace workspace = new TalnoNor.Workspaces.Workspace();
+                Assert.True(workspace.LoadFromFile(file));
+                Assert.Equal("Given", workspace.Name);
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The close of all workspaces run as a task (CloseAllWorkspacesAsync) closes an empty workspace's window on the UI thread
         /// and removes the workspace.
         /// </summary>

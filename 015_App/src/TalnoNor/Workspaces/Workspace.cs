@@ -1258,9 +1258,8 @@ namespace TalnoNor.Workspaces
 
 		public bool LoadFromFile(string fileName)
 		{
-			// This loads from the current filePath field, not the fileName argument; fileName is
-			// only recorded after a successful apply.
-			XmlDocument xmlDoc = LoadXmlDocument(filePath);
+			// fileName is only recorded after a successful apply.
+			XmlDocument xmlDoc = LoadXmlDocument(fileName);
 			try
 			{
 				return ApplyLoadedDocument(xmlDoc, fileName);
@@ -1273,9 +1272,9 @@ namespace TalnoNor.Workspaces
 		}
 
 		/// <summary>
-		/// Falls back to the backup file when the main file fails to load. The guard compares
-		/// against the backup path built from this.filePath and stops the recursion once the backup
-		/// itself has failed; in that case it returns null.
+		/// Falls back to the backup file of the given file when it fails to load. The guard compares
+		/// against that backup path and stops the recursion once the backup itself has failed; in
+		/// that case it returns null.
 		/// </summary>
 		private XmlDocument LoadXmlDocument(string filePath)
 		{
@@ -1290,7 +1289,7 @@ namespace TalnoNor.Workspaces
 				xmlDocument = null;
 				Utils.LogError("WorkSpace::Load(File: {1} ) -> failed. Reason {0}", ex.Message, filePath);
 			}
-			string backupFilePath = GetBackupFilePath(this.filePath);
+			string backupFilePath = GetBackupFilePath(filePath);
 			if (xmlDocument == null && filePath == backupFilePath)
 			{
 				return null;
