@@ -410,6 +410,23 @@ namespace Tests.Panels015
                 }
             }
         }
+
+        /// <summary>
+        /// A table alert's place order action without an account (Run takes none then) writes its settings.
+        /// </summary>
+        [Fact]
+        public void PlaceOrderActionWithoutAnAccountWritesItsSettings()
+        {
+            Initialize();
+            var parameters = new Instruments2.OrderParameters();
+            parameters.SetInstrument(InstrumentDescription.CreateInstrumentDescription(default, "EUR/USD", "EUR/USD", "EUR/USD", 1));
+            parameters.SetSide(1);
+            parameters.SetOrderType(1);
+            var action = new PlaceOrderAlert(new Alert());
+            action.callBack(new ArrayList { new ChartStyles.PropertyItem("orderProps", parameters, 172, "property.appearance") });
+
+            Assert.Equal("", action.XmlSettings.GetAttribute("Account"));
+        }
     }
 
     public class MarketPanelReconnectTests : IClassFixture<Connect006.StandInServer>

@@ -118,7 +118,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			xmlSettings.SetAttribute("ActionCode", GetActionCode().ToString());
 			if (OrderParams != null)
 			{
-				xmlSettings.SetAttribute("Account", OrderParams.GetAccount().ToString());
+				xmlSettings.SetAttribute("Account", OrderParams.GetAccount()?.ToString() ?? string.Empty);
 				xmlSettings.SetAttribute("Symbol", OrderParams.GetInstrument().Serialize());
 				xmlSettings.SetAttribute("Operation", OrderParams.GetSide().Value.ToString());
 				xmlSettings.SetAttribute("Duration", OrderParams.GetTif().ToString());
