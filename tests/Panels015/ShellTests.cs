@@ -216,5 +216,17 @@ namespace Tests.Panels015
                 table.Dispose();
             }
         }
+
+        /// <summary>
+        /// The console's copy of the settings (Save program.ini) clears the logins although the settings hold a comment.
+        /// </summary>
+        [Fact]
+        public void IniCopyClearsLoginsBesideAComment()
+        {
+            XmlDocument ini = new XmlDocument();
+            ini.LoadXml("<settings><!--note--><orders OrdersLogin=\"demo\" OrdersPassword=\"secret\" /></settings>");
+            typeof(Screens.ConsoleForm).GetMethod("ClearIniData", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { ini });
+            Assert.Equal("", ini.DocumentElement["orders"].GetAttribute("OrdersPassword"));
+        }
     }
 }

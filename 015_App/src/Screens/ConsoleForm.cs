@@ -303,11 +303,15 @@ namespace Screens
 				// elements, nothing is masked here.
 				ConsoleForm.VisitNodes(elementsByTagName.Item(0), delegate(XmlNode node)
 				{
-					foreach (XmlNode xmlNode in node.Attributes)
+					// Text and comment nodes have no attribute collection.
+					if (node.Attributes != null)
 					{
-						if (ConsoleForm.PathRegex.Match(xmlNode.Value).Success)
+						foreach (XmlNode xmlNode in node.Attributes)
 						{
-							xmlNode.Value = Utils.HidePath(xmlNode.Value);
+							if (ConsoleForm.PathRegex.Match(xmlNode.Value).Success)
+							{
+								xmlNode.Value = Utils.HidePath(xmlNode.Value);
+							}
 						}
 					}
 					// Element nodes have a null Value, so only text-like nodes reach the regex.
@@ -350,7 +354,7 @@ namespace Screens
 			{
 				foreach (XmlNode xmlNode in elementsByTagName2[0])
 				{
-					XmlNode xmlNode2 = xmlNode.Attributes.GetNamedItem("name");
+					XmlNode xmlNode2 = xmlNode.Attributes?.GetNamedItem("name");
 					if (xmlNode2 != null && xmlNode2.Value.Contains("file"))
 					{
 						XmlNode xmlNode3 = xmlNode.Attributes.GetNamedItem("value");
@@ -372,7 +376,7 @@ namespace Screens
 					{
 						return;
 					}
-					XmlNode namedItem = node.Attributes.GetNamedItem("name");
+					XmlNode namedItem = node.Attributes?.GetNamedItem("name");
 					if (namedItem != null)
 					{
 						if (namedItem.Value == "user" || namedItem.Value == "password")
