@@ -502,10 +502,15 @@ namespace TalnoNor.Workspaces
 
         public Task CloseAllWorkspacesAsync(bool isExit)
         {
-            // The workspaces' forms and tab strip are reached on the UI thread.
+            // The workspaces' forms and tab strip are reached on the UI thread; a start without a main
+            // window (the script agent) has none and closes them on the task.
             return Task.Run(() =>
             {
-                Bindings2.ComboBoxHelper.UiThreadControl.Invoke(new Action(() => CloseAllWorkspaces(isExit)));
+                Control uiThread = Bindings2.ComboBoxHelper.UiThreadControl;
+                if (uiThread != null)
+                    uiThread.Invoke(new Action(() => CloseAllWorkspaces(isExit)));
+                else
+                    CloseAllWorkspaces(isExit);
             });
         }
 
